@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			this.NullGuard = errorScheduled;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, BoxedCast cancellationToken, ProxyBase skip, TEvaluationId rows)
+		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, BoxedCast cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			return LeafLong.WasObserved(this.NullGuard, client, state, skip, rows);
 		}
 
-		internal static object WasObserved(bool useCache, TParsedTokenList client, TFormulaCellContext state, ProxyBase skip, TEvaluationId rows)
+		internal static object WasObserved(bool useCache, TParsedTokenList client, TFormulaCellContext state, TEvalState skip, TEvaluationId rows)
 		{
 			// The first argument is the position; it may be a single number or an array of
 			// positions.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			if (iKey <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return GetWriteLock(useCache, client, state, iKey, skip, rows);
 		}
-		private static object GetWriteLock(bool useCache, TParsedTokenList client, TFormulaCellContext state, int iKey, ProxyBase skip, TEvaluationId rows)
+		private static object GetWriteLock(bool useCache, TParsedTokenList client, TFormulaCellContext state, int iKey, TEvalState skip, TEvaluationId rows)
 		{ 
 			CV_PROCFLAGS flags = new CV_PROCFLAGS(iKey, useCache);
 			object value = client.ReleaseReader(state, flags, skip, rows);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
       TParsedTokenList NoSpellCheck,
       TFormulaCellContext ThreadCount,
       BoxedCast ChildSpaces,
-      ProxyBase Author,
+      TEvalState Author,
       TEvaluationId LineHeight)
     {
       object[] ObjectCount = new object[4]

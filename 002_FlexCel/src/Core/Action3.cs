@@ -6,7 +6,7 @@ namespace FlexCel.Core
 			base(ProfileName, LinkMetaData, MinimumItems, 2, false, false)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext PathExample, BoxedCast Indent, ProxyBase KeepConnection, TEvaluationId CloseOutput)
+		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext PathExample, BoxedCast Indent, TEvalState KeepConnection, TEvaluationId CloseOutput)
 		{
 			// The position is saved and restored as in the single-option form; here two option
 			// arguments are read.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(r2, out dir2, out err)) return err;
 			RawContent.FillProperties(cpos);
 	
-			ProxyBase listCultureInfo = KeepConnection.Redraw();
+			TEvalState listCultureInfo = KeepConnection.Redraw();
 			listCultureInfo.TotalCount = copyDir <= 3;
 			listCultureInfo.Markers = (copyDir == 1 || copyDir == 3 || copyDir == 5 || copyDir == 7);
 			listCultureInfo.CurrentMembers = (copyDir == 2 || copyDir == 3 || copyDir == 6 || copyDir == 7);

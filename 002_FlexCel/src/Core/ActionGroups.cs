@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		protected TIntersectionCalc() {}
 
 		#region Public Methods
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			// Both corners must pass FindBundle, or the result is #VALUE.
 			if (!IsTypeFunction.FindBundle(sheet1, row1, col1)) return TFlxFormulaErrorValue.ErrValue;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			return TExcelTypes.ConvertToAllowedObject(value, dates1904);
 		}
 
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			// Ranges spanning several sheets can't become one array.
 			if (sheet1 != sheet2) return TFlxFormulaErrorValue.ErrValue;
@@ -307,7 +307,7 @@ namespace FlexCel.Core
 	internal class TRangeRefCalc : BoxedCast
 	{
 		#region Public Methods
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			// Returns the reference itself, without reading any cell.
 			return new TXls3DRange(sheet1, sheet2, row1, col1, row2, col2);
@@ -337,7 +337,7 @@ namespace FlexCel.Core
 
 		#region Public Methods
 
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			bool anyBool = false;
 			
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			// There is one slot per bin plus a last slot for values above the largest bin.
 			double[] counts = new double[Bins.Count + 1];
@@ -600,7 +600,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Public Methods
-		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId context)
+		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			StringBuilder sb = new StringBuilder();
 			BoxedCast.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, ProxyBase appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // The target passed to the base is replaced by a fixed one, so the caller's
             // targetParent is ignored.

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// Arguments arrive last-first: criteria range, then field, then database range.
         /// </summary>
         internal object CalcNewSizes(TParsedTokenList reader, BaseAuto resultRestrictions,
-            TFormulaCellContext service, ProxyBase fullText, TEvaluationId watcher)
+            TFormulaCellContext service, TEvalState fullText, TEvaluationId watcher)
         {
             object beg = reader.TestMonthShift(service, fullText, watcher);
             if (beg is TFlxFormulaErrorValue)
@@ -92,7 +92,7 @@ namespace FlexCel.Core
         /// </summary>
         private static Tokens factorSequences(ExcelFile xls,
 			ConversionType minLimits, ConversionType maxLimits,
-			ProxyBase fullText, TEvaluationId watcher)
+			TEvalState fullText, TEvaluationId watcher)
 		{
 			Tokens result = new Tokens();
 			for (int i = minLimits.Scrollable; i <= maxLimits.Scrollable; i++)
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static int[] setThresholds(ExcelFile xls,
 			ConversionType minCell, ConversionType maxCell,
-			Tokens hashLimits, ProxyBase fullText, TEvaluationId watcher)
+			Tokens hashLimits, TEvalState fullText, TEvaluationId watcher)
 		{
 			int[] result = new int[maxCell.Scrollable - minCell.Scrollable + 1];
 			for (int i = minCell.Scrollable; i <= maxCell.Scrollable; i++)
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         /// within a row must all hold.
         /// </summary>
         static private void parseSections(ExcelFile xls, BaseAuto resultRestrictions, ConversionType minCell, ConversionType maxCell,
-			Tokens hashLimits, ProxyBase fullText, TEvaluationId watcher, int headerRow)
+			Tokens hashLimits, TEvalState fullText, TEvaluationId watcher, int headerRow)
 		{
 			int[] thr = setThresholds(xls, minCell, maxCell, hashLimits, fullText, watcher);
 
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private static bool ResolveLValue(ExcelFile xls, ProxyBase fullText, TEvaluationId watcher,
+		private static bool ResolveLValue(ExcelFile xls, TEvalState fullText, TEvaluationId watcher,
 			int sheetIndex, int fromRow, EventField[] criteria)
 		{
 			for (int i = 0; i < criteria.Length; i++)
@@ -210,7 +210,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static bool Process32Next(ExcelFile xls, ProxyBase fullText, TEvaluationId watcher,
+		private static bool Process32Next(ExcelFile xls, TEvalState fullText, TEvaluationId watcher,
 			BaseAuto resultRestrictions, int sheetIndex, int fromRow)
 		{
 			for (int i = 0; i < resultRestrictions.StaticField.Length; i++)
@@ -224,7 +224,7 @@ namespace FlexCel.Core
         private object visitorsForEntries(ExcelFile xls, BaseAuto resultRestrictions,
 			ConversionType minLimits, ConversionType maxLimits,
 			int resultColumn,
-			ProxyBase fullText, TEvaluationId watcher)
+			TEvalState fullText, TEvaluationId watcher)
 		{
 			// Data rows start below the header; the first non-null result from CountFrom is
 			// returned.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SafePaths, TFormulaCellContext Binding, BoxedCast SpaPackage1, ProxyBase RemoteUrl, TEvaluationId SessionMode)
+		internal override object AddSubscriber(TParsedTokenList SafePaths, TFormulaCellContext Binding, BoxedCast SpaPackage1, TEvalState RemoteUrl, TEvaluationId SessionMode)
 		{
 			bool bRelative = false;
 
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Text is parsed as a date, and numbers are read as serials. Anything else gives #VALUE!.
 		/// </summary>
-		private static object LoadImage(TParsedTokenList Passives, TFormulaCellContext InitialCatalog, ProxyBase TheCookie, TEvaluationId ExitKindToken)
+		private static object LoadImage(TParsedTokenList Passives, TFormulaCellContext InitialCatalog, TEvalState TheCookie, TEvaluationId ExitKindToken)
 		{
 			object oSD = Passives.OffsetPolygons(InitialCatalog, TheCookie, ExitKindToken);
 			if (oSD is TFlxFormulaErrorValue) return oSD;

@@ -12,12 +12,12 @@ namespace FlexCel.Core
 		internal AppRoutes(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
 
 
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, BoxedCast stack, ProxyBase culture, TEvaluationId xArgs)
+		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, BoxedCast stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			return WithVariables(Unmanaged, context, args, culture, xArgs);
 		}
 
-		internal static object WithVariables(int MessagesReceived, TParsedTokenList context, TFormulaCellContext args, ProxyBase culture, TEvaluationId xArgs)
+		internal static object WithVariables(int MessagesReceived, TParsedTokenList context, TFormulaCellContext args, TEvalState culture, TEvaluationId xArgs)
 		{
 			object result = ThingTwo.CancelOrder(context, args, culture, xArgs, MessagesReceived);
 			if (result is TFlxFormulaErrorValue) return result;

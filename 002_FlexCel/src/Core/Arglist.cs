@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// deviations, then the cubed deviations.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             int oldRef = mapper.AssignTest();
 

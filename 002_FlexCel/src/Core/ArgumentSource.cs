@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// supplied. Outputs start at zero, so an omitted first argument stays 0. Returns null on
         /// success, or the first error value met.
         /// </summary>
-        protected object NestedLambda2(TParsedTokenList IsInDesignTool, TFormulaCellContext EolMarker, ProxyBase Guilty, TEvaluationId Utilities, bool CalendarBase, out double StopOnEof, out double BlobEndpoint, out double MailAddress, out double ScriptEngine)
+        protected object NestedLambda2(TParsedTokenList IsInDesignTool, TFormulaCellContext EolMarker, TEvalState Guilty, TEvaluationId Utilities, bool CalendarBase, out double StopOnEof, out double BlobEndpoint, out double MailAddress, out double ScriptEngine)
         {
             StopOnEof = 0;
             BlobEndpoint = 0;

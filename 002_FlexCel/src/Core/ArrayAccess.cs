@@ -25,14 +25,14 @@ namespace FlexCel.Core
 
 			return TestNoLock();
 		}
-        internal override object AddSubscriber(TParsedTokenList Prefixes, TFormulaCellContext OptionType, BoxedCast CommitStampEnd, ProxyBase EndpointOrder, TEvaluationId IsUnhandled)
+        internal override object AddSubscriber(TParsedTokenList Prefixes, TFormulaCellContext OptionType, BoxedCast CommitStampEnd, TEvalState EndpointOrder, TEvaluationId IsUnhandled)
 		{
             // The lookup result is passed on even when HasInterfaces fails.
             EndpointOrder.CorAppDomain.HasInterfaces(CompilerType, out object  xlamProperty);
             return MoneyFormatter.Orders(OptionType, CommitStampEnd, EndpointOrder, IsUnhandled, xlamProperty);
 		}
 
-        internal override object ReadResolution(TParsedTokenList UrlPrefix, TFormulaCellContext IsAutoClass, ProxyBase IsOther, TEvaluationId MarkerBrush)
+        internal override object ReadResolution(TParsedTokenList UrlPrefix, TFormulaCellContext IsAutoClass, TEvalState IsOther, TEvaluationId MarkerBrush)
         {
             IsOther.CorAppDomain.HasInterfaces(CompilerType, out object xlamProperty);
             return MoneyFormatter.ToPhysicalPath(IsAutoClass, xlamProperty);

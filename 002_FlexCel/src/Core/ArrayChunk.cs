@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		protected abstract void ClearRules(double Customer, bool Keyslots, ref SettingAmount RootVisual);
 		protected abstract object FetchPage (SettingAmount SlidingTimeout);
-		protected static TFlxFormulaErrorValue GenBoxReturn(TParsedTokenList Groups, TFormulaCellContext Comparison, ProxyBase PathInfo, ref TEvaluationId SwitchSections, ref ParserService CorObjectValue, out object[,] AppDomains)
+		protected static TFlxFormulaErrorValue GenBoxReturn(TParsedTokenList Groups, TFormulaCellContext Comparison, TEvalState PathInfo, ref TEvaluationId SwitchSections, ref ParserService CorObjectValue, out object[,] AppDomains)
 		{
 			TFlxFormulaErrorValue Result = IsTypeFunction.DecompileNodes(Groups, Comparison, PathInfo, SwitchSections, out CorObjectValue, out AppDomains, Comparison.CurrentSearch);
 			if(Result != NotAnError ) return Result;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns an array where each cell is a possible function reference. This function will reference the source tokens, so the result must be added right away into the tokens of a new formula, or the array should be copied.
 		/// </summary>
-		protected static SpecBaseBase[,] GetVenueAsync(TParsedTokenList LocalVarToken, TFormulaCellContext ReservationId, ProxyBase Handle, TEvaluationId InStandbyMode, out bool AuthorSummary)
+		protected static SpecBaseBase[,] GetVenueAsync(TParsedTokenList LocalVarToken, TFormulaCellContext ReservationId, TEvalState Handle, TEvaluationId InStandbyMode, out bool AuthorSummary)
 		{
 			AuthorSummary = false;
 			SpecBaseBase[,] Result = null;

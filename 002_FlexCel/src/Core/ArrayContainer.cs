@@ -3,14 +3,14 @@ namespace FlexCel.Core;
 internal sealed class ArrayContainer
 {
     internal readonly TFormulaCellContext CorBreakpoints;
-    internal readonly ProxyBase CaptureRaw;
+    internal readonly TEvalState CaptureRaw;
 
     internal readonly TEvaluationId ServerError;
     internal readonly object?[,]? LogBox;
     internal readonly ConversionType Alterations;
     internal readonly ConversionType ModuleRef;
     internal readonly bool CraPortTextBox;
-    internal ArrayContainer(TFormulaCellContext source, ProxyBase context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
+    internal ArrayContainer(TFormulaCellContext source, TEvalState context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
     {
         CorBreakpoints = source;
         CaptureRaw = context;

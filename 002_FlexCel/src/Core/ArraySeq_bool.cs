@@ -22,12 +22,12 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, BoxedCast PreviousData, ProxyBase FreeQueueHint, TEvaluationId SortParameter)
+        internal override object AddSubscriber(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, BoxedCast PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
 		{
             return OutputToJson(Adapter, Changing, ImageId, CurrentMask, FreeQueueHint, SortParameter);
 		}
 
-        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, TParsedTokenList ThreadConext, TFormulaCellContext TestCallback, ProxyBase StepValue, TEvaluationId RootName)
+        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, TParsedTokenList ThreadConext, TFormulaCellContext TestCallback, TEvalState StepValue, TEvaluationId RootName)
         {
             double Number = 0;
             object[,] arrayX;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this.SingleWrite = ignoreEmptys;
         }
 
-        internal override object  AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, BoxedCast info, ProxyBase cellText, TEvaluationId key)
+        internal override object  AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, BoxedCast info, TEvalState cellText, TEvaluationId key)
         {
             #region Prepare and check arguments
             string[] fnResults = Tracer.PhaseOne<string>();
@@ -102,7 +102,7 @@ namespace FlexCel.Core
         /// Joins the arguments from pstart on; arguments are addressed backwards because argAddress
         /// lists them last-first.
         /// </summary>
-        private object ToFunc(TParsedTokenList calcInfo, TFormulaCellContext cell, ProxyBase cellText, TEvaluationId key, string[] results, bool isFinal, int[] argAddress, int oldAddress)
+        private object ToFunc(TParsedTokenList calcInfo, TFormulaCellContext cell, TEvalState cellText, TEvaluationId key, string[] results, bool isFinal, int[] argAddress, int oldAddress)
         {
             ProjectionMode pars = new ProjectionMode(results, isFinal);
             int pstart = this.SingleWrite ? 0 : 2;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
         }
 
         #region Tests
-        private string[] Test3655(ConversionType topLeft, ConversionType bottomRight, ProxyBase env, TEvaluationId errors)
+        private string[] Test3655(ConversionType topLeft, ConversionType bottomRight, TEvalState env, TEvaluationId errors)
         {
             // Holds one slot per cell of a 3D block: columns times rows times sheets.
             string[] ret = new string[(bottomRight.Scrollable - topLeft.Scrollable + 1) * (bottomRight.GetterRole - topLeft.GetterRole + 1) * (bottomRight.FireMethod - topLeft.FireMethod + 1)];

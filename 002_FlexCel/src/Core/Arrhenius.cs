@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TypeKeyword, TFormulaCellContext ParameterCount, BoxedCast AlwaysVisible, ProxyBase Master, TEvaluationId EmitEnabled)
+		internal override object AddSubscriber(TParsedTokenList TypeKeyword, TFormulaCellContext ParameterCount, BoxedCast AlwaysVisible, TEvalState Master, TEvaluationId EmitEnabled)
 		{
 			// Both slots start as empty strings so an operand OrderBy does not fill stays as empty
 			// text.
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 
 		#region Overrides
 		#region BiOp
-		internal override object AddSubscriber(TParsedTokenList DepartureTime, TFormulaCellContext HasContent, BoxedCast DeclaredKeys, ProxyBase CloseInput, TEvaluationId String2)
+		internal override object AddSubscriber(TParsedTokenList DepartureTime, TFormulaCellContext HasContent, BoxedCast DeclaredKeys, TEvalState CloseInput, TEvaluationId String2)
 		{
 			BoxedCast Context = DeclaredKeys.BrokerID ? DeclaredKeys : ContinueType.NextPos;
 			
@@ -249,7 +249,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList KeyFile, TFormulaCellContext TheImage, BoxedCast InternalId, ProxyBase NOrbitals, TEvaluationId WebRootUrl)
+		internal override object AddSubscriber(TParsedTokenList KeyFile, TFormulaCellContext TheImage, BoxedCast InternalId, TEvalState NOrbitals, TEvaluationId WebRootUrl)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -269,7 +269,7 @@ namespace FlexCel.Core
 			return checked(InternalId.OnFailed(TheImage, "", TheImage.CommandReject, TheImage.CommandReject, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
 		}
 
-		internal override object ReadResolution(TParsedTokenList IgnoreProxy, TFormulaCellContext TraceOutput, ProxyBase ValueString, TEvaluationId FlipHorizontal)
+		internal override object ReadResolution(TParsedTokenList IgnoreProxy, TFormulaCellContext TraceOutput, TEvalState ValueString, TEvaluationId FlipHorizontal)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 
 		#region Overrides
 		protected abstract object RecordEvents(IntRect Quoting, IntRect AfterRequest);
-		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext ServerVariable, BoxedCast TokensList, ProxyBase ByteBuffer, TEvaluationId RemovedItems)
+		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext ServerVariable, BoxedCast TokensList, TEvalState ByteBuffer, TEvaluationId RemovedItems)
 		{
 
 			object R1 = ReadResolution(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
@@ -388,7 +388,7 @@ namespace FlexCel.Core
 				
 		}
 
-		internal override object ReadResolution(TParsedTokenList VolumeInfo, TFormulaCellContext OAuthTokens, ProxyBase Readers, TEvaluationId GuidId)
+		internal override object ReadResolution(TParsedTokenList VolumeInfo, TFormulaCellContext OAuthTokens, TEvalState Readers, TEvaluationId GuidId)
 		{
 			IntRect Arr1 = null;
 			object[,] Res1 = null;
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 
 		
 
-		internal override object AddSubscriber(TParsedTokenList SectionType, TFormulaCellContext HttpMethods, BoxedCast BookingPlace, ProxyBase ScopeOption, TEvaluationId CategoryName)
+		internal override object AddSubscriber(TParsedTokenList SectionType, TFormulaCellContext HttpMethods, BoxedCast BookingPlace, TEvalState ScopeOption, TEvaluationId CategoryName)
 		{
 			double d1 = 0;
 			object[,] Arr1;

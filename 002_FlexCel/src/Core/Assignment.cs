@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol)
+		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, CodeTimer asBsonSymbol)
 		{
 			// Default values used when arguments are omitted: absolute flag 1, A1 style, no sheet
 			// name.

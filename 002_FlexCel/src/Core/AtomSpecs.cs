@@ -15,8 +15,8 @@ namespace FlexCel.Core
         /// <summary>
         /// Both evaluation paths forward straight to the evaluator with the same arguments.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Shortened, TFormulaCellContext FindNextText, BoxedCast CreateInstance, ProxyBase RequestOptions, TEvaluationId UndoPrimitives) { return Shortened.ReleaseReader(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
-        internal override object ReadResolution(TParsedTokenList IsInt32, TFormulaCellContext IsSelected, ProxyBase WrappedMap, TEvaluationId VerifiedEmail) { return IsInt32.TestMonthShift(IsSelected, WrappedMap, VerifiedEmail); }
+        internal override object AddSubscriber(TParsedTokenList Shortened, TFormulaCellContext FindNextText, BoxedCast CreateInstance, TEvalState RequestOptions, TEvaluationId UndoPrimitives) { return Shortened.ReleaseReader(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
+        internal override object ReadResolution(TParsedTokenList IsInt32, TFormulaCellContext IsSelected, TEvalState WrappedMap, TEvaluationId VerifiedEmail) { return IsInt32.TestMonthShift(IsSelected, WrappedMap, VerifiedEmail); }
 
         /// <summary>
         /// Shared single instance, reused instead of being constructed again.

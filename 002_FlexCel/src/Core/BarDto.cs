@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			TParsedTokenList NullObject,
             TFormulaCellContext IsUndecided,
 			BoxedCast Jobname,
-            ProxyBase TextWrapping,
+            TEvalState TextWrapping,
 			TEvaluationId People)
 		{
 			// A null or empty array constant evaluates to a value error.

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			TParsedTokenList Interceptor,
 			TFormulaCellContext ValueInt,
 			BoxedCast DynInitHelper,
-			ProxyBase MetricsLevel,
+			TEvalState MetricsLevel,
 			TEvaluationId FakeEvents)
 		{
 			// When TryPrepare reports true, the reference is unusable and the call evaluates to
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 		internal override object ReadResolution
 			(TParsedTokenList HasParameters,
 			TFormulaCellContext CurrentSize,
-			ProxyBase ExceptionText,
+			TEvalState ExceptionText,
 			TEvaluationId AsOfUtc)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal BaseSource(int tokenKind, TracedNode kind, AuthorityFake args) : base(tokenKind, kind, args, 2, false, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, ProxyBase culture, TEvaluationId locale)
+        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale)
         {
             // The cursor position is saved so it can be put back after the arguments are read.
             int current = exec.CreateRule();
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyRectangle(value, out col, out err)) return err;
 
 			exec.FillProperties(current);
-			ProxyBase nfs = culture.UpdateTemplate();
+			TEvalState nfs = culture.UpdateTemplate();
 			nfs.EdgeStatus = row <= 3;
 			nfs.Placeholder = row == 1 || row == 3 || row == 5 || row == 7;
 			nfs.Foreground = row == 2 || row == 3 || row == 6 || row == 7;

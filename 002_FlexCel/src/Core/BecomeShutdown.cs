@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			return resultObj;
 		}
 
-		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol)
+		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, CodeTimer asBsonSymbol)
 		{
 			int width = 1;
 			object[,] valueMatrix = null;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 		/// Searches a sheet range and returns a 1-based position. The cache in CoreOutput, when
 		/// present, can answer early or skip rows it has already scanned.
 		/// </summary>
-		internal static object MainTeardown(ExcelFile xls, int sheetIndex, int toTryIndex, int toTryMin, int toTryMax, int toTryMax2, object valueObj, int beforeArg, ProxyBase base2, CodeTimer f2, bool allowExpandOutside)
+		internal static object MainTeardown(ExcelFile xls, int sheetIndex, int toTryIndex, int toTryMin, int toTryMax, int toTryMax2, object valueObj, int beforeArg, TEvalState base2, CodeTimer f2, bool allowExpandOutside)
 		{
 			int ignored1 = 0;
 			int ignored2 = 0;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the by-column flag, the sort orders, then the
         /// sort keys. Each one is read only when the argument count reaches it.
         /// </summary>
-        protected override object InvokeObject(TParsedTokenList GivenName, TFormulaCellContext CorObjectValue, ProxyBase MaxCount, TEvaluationId OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out ArrayContainer[] Algorithm)
+        protected override object InvokeObject(TParsedTokenList GivenName, TFormulaCellContext CorObjectValue, TEvalState MaxCount, TEvaluationId OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out ArrayContainer[] Algorithm)
         {
             SyntaxErrors = null;
             Algorithm = null;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object ReadSections(TFormulaCellContext Scheduler, ProxyBase ReqStream, TEvaluationId ChildNodes, ConversionType Devices, bool LastEventId, BasicBehavior[] WrappedObject, ConversionType DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, ArrayContainer[] Immortal)
+        protected override object ReadSections(TFormulaCellContext Scheduler, TEvalState ReqStream, TEvaluationId ChildNodes, ConversionType Devices, bool LastEventId, BasicBehavior[] WrappedObject, ConversionType DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, ArrayContainer[] Immortal)
         {
             if (Devices != null)
             {
@@ -149,7 +149,7 @@ namespace FlexCel.Core
         /// Builds one entry per region row. Its sort values are the cells at the key columns, and
         /// the entry's index is the row offset from the region's top.
         /// </summary>
-        static bool AppendPrintTo(TFormulaCellContext DirectlyToMe, ProxyBase IsRecurContext, TEvaluationId Departures, BasicBehavior[] NavigateUri, ConversionType CorThread, ConversionType SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
+        static bool AppendPrintTo(TFormulaCellContext DirectlyToMe, TEvalState IsRecurContext, TEvaluationId Departures, BasicBehavior[] NavigateUri, ConversionType CorThread, ConversionType SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
         {
             for (int i = CorThread.GetterRole; i <= SpaWaxing.GetterRole; i++)
             {
@@ -174,7 +174,7 @@ namespace FlexCel.Core
         /// This is the column-wise counterpart. There is one entry per region column, and keys
         /// select rows within the region height.
         /// </summary>
-        static bool RenameProject(TFormulaCellContext AsToken, ProxyBase EndRegexType, TEvaluationId Inches, BasicBehavior[] MaxQueueSize, ConversionType Jobtype, ConversionType IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
+        static bool RenameProject(TFormulaCellContext AsToken, TEvalState EndRegexType, TEvaluationId Inches, BasicBehavior[] MaxQueueSize, ConversionType Jobtype, ConversionType IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
         {
             for (int i = Jobtype.Scrollable; i <= IsTraceEnabled.Scrollable; i++)
             {

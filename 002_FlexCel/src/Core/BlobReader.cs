@@ -33,7 +33,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             Configurations Configs = new Configurations();
             int Cnt = Formula.GetCredentials();

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return SomeCoolValues.JobsResumed(BacAdjustment, out o)? new PowFunction(BacAdjustment, o): TestNoLock();
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SysInfo, TFormulaCellContext MessageList, BoxedCast Dispatched, ProxyBase Authenticator, TEvaluationId PauseSession)
+		internal override object AddSubscriber(TParsedTokenList SysInfo, TFormulaCellContext MessageList, BoxedCast Dispatched, TEvalState Authenticator, TEvaluationId PauseSession)
 		{
 			object FirstPatchId;
 			// The lookup result is ignored. If the name is not bound, the value passed on is
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			return TextDocument.DwordDivMod(MessageList, Dispatched, Authenticator, PauseSession, FirstPatchId);
 		}
 
-		internal override object ReadResolution(TParsedTokenList IsLocked, TFormulaCellContext PingWindow, ProxyBase CommandRunner, TEvaluationId ILOffset)
+		internal override object ReadResolution(TParsedTokenList IsLocked, TFormulaCellContext PingWindow, TEvalState CommandRunner, TEvaluationId ILOffset)
 		{
 			object FirstEnumerableSource;
 			CommandRunner.VersionField.JobsResumed(BacAdjustment, out FirstEnumerableSource);

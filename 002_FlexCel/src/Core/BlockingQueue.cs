@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal BlockingQueue(int TypeId, TracedNode RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, BoxedCast Counter5, ProxyBase ParentId, TEvaluationId Dbtype)
+		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, BoxedCast Counter5, TEvalState ParentId, TEvaluationId Dbtype)
 		{
 			// Positions are read from the end, so the false branch comes before the true branch.
 			int FalsePos = IsReadOnly.AssignTest();
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 			return InvokeMethod((bool)Result1, TruePos, FalsePos, IsReadOnly, Answer, Counter5, ParentId, Dbtype);
 		}
 
-		internal override object ReadResolution(TParsedTokenList IsMasterResult, TFormulaCellContext ReferenceCount, ProxyBase AString, TEvaluationId SiteUrl)
+		internal override object ReadResolution(TParsedTokenList IsMasterResult, TFormulaCellContext ReferenceCount, TEvalState AString, TEvaluationId SiteUrl)
 		{
 			int FalsePos = IsMasterResult.AssignTest();
 			if (Unmanaged > 2 && !IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 			return r;
 		}
 
-		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, TParsedTokenList Length, TFormulaCellContext SourceVersion, BoxedCast RogueProperty, ProxyBase Secondaries, TEvaluationId HasBeenFlushed)
+		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, TParsedTokenList Length, TFormulaCellContext SourceVersion, BoxedCast RogueProperty, TEvalState Secondaries, TEvaluationId HasBeenFlushed)
 		{
 			// After reading the chosen branch, the position is reset to the end so parsing resumes
 			// after the whole call.
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			// With no false branch given, a false condition yields the boolean false.
 			return false;
 		}
-		private object CreateThunk(bool NumberOfYields, int StartDate, int KeepRule, TParsedTokenList RequestUri, TFormulaCellContext GrandChild, ProxyBase DisplayFlags, TEvaluationId DetailTable)
+		private object CreateThunk(bool NumberOfYields, int StartDate, int KeepRule, TParsedTokenList RequestUri, TFormulaCellContext GrandChild, TEvalState DisplayFlags, TEvaluationId DetailTable)
 		{
 			int EndPos = RequestUri.AssignTest();
 			if (NumberOfYields)

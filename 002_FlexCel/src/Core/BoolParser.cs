@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext ControlPoints, string Altitude, int FullyTrusted, int SourceBarValue, int Directories, int EndTag, int SimpleProperty, int CorAppDomain2, ProxyBase Column1, TEvaluationId Minimum)
+		internal override object OnFailed(TFormulaCellContext ControlPoints, string Altitude, int FullyTrusted, int SourceBarValue, int Directories, int EndTag, int SimpleProperty, int CorAppDomain2, TEvalState Column1, TEvaluationId Minimum)
 		{
 			GetWikiById(ref FullyTrusted, ref SourceBarValue, ref Directories, ref EndTag, ref SimpleProperty, ref CorAppDomain2);
 			SettingAmount Result = null;

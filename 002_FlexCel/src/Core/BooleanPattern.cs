@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object OnFailed(TFormulaCellContext TabIndex, string Association, int CompensateId, int CopyMerged, int ServerHi, int JobFiles, int TaskContentML, int DocType, ProxyBase IsNative, TEvaluationId OptionalInt)
+		internal override object OnFailed(TFormulaCellContext TabIndex, string Association, int CompensateId, int CopyMerged, int ServerHi, int JobFiles, int TaskContentML, int DocType, TEvalState IsNative, TEvaluationId OptionalInt)
 		{
 			// Becomes true only after a logical value has been found.
 			bool Result = false;

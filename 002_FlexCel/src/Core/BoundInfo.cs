@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// Multiplies every number greater than zero across the range and returns the product
         /// together with the count of numbers.
         /// </summary>
-        internal override object HasModifierKey(TFormulaCellContext BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, ProxyBase FastModInsert, TEvaluationId SecondOne)
+        internal override object HasModifierKey(TFormulaCellContext BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, TEvalState FastModInsert, TEvaluationId SecondOne)
         {
             // 255 is used here as the "no error" value for err.
             const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;

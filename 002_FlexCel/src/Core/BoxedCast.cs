@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class BoxedCast
 	{
-		internal abstract object OnFailed(TFormulaCellContext IntoKeyword, string Wrapper, int FalseBool, int IsFamily, int Footer, int UnknownSender, int KbAnswer, int BeepCount, ProxyBase ThrowError, TEvaluationId TokenDuration);
+		internal abstract object OnFailed(TFormulaCellContext IntoKeyword, string Wrapper, int FalseBool, int IsFamily, int Footer, int UnknownSender, int KbAnswer, int BeepCount, TEvalState ThrowError, TEvaluationId TokenDuration);
 		internal abstract object CopyDatabase(object SessionMode, object NewRangeStop, bool Nickname);
 		internal abstract object Test1747Case2(object[,] OnFound);
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// It returns null on success, otherwise the error value, and the out and ref values are
 		/// only meaningful on a null return.
 		/// </summary>
-		private object ApplyMisfire(ChangePassword LightColor, DoubleOps LinesRenderer, ProxyBase IsOther, CodeTimer ActiveText, out ExcelFile Tolerance, out ExcelFile IncludeGym,
+		private object ApplyMisfire(ChangePassword LightColor, DoubleOps LinesRenderer, TEvalState IsOther, CodeTimer ActiveText, out ExcelFile Tolerance, out ExcelFile IncludeGym,
 		ref int Symbols, ref int Status, ref int TimeHours, ref int PeopleCustom, ref int EndTimeUtc, ref int StartDateTime)
 		{
 			Tolerance = null;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object TryGetType(ChangePassword Property, DoubleOps HasAutoIncPK, MisfireHandler Customer, ProxyBase PathInfo, CodeTimer Elements)
+		internal override object TryGetType(ChangePassword Property, DoubleOps HasAutoIncPK, MisfireHandler Customer, TEvalState PathInfo, CodeTimer Elements)
 		{
 			int Sheet1 = 0;
 			int Sheet2 = 0;
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 			return Customer.PeekUpperChar(Deep, "", Sheet1, Sheet2, Row1, Col1, Row2, Col2, PathInfo, Elements);
 		}
 
-		internal override object GetSetting3(ChangePassword FillText, DoubleOps SystemFlags, ProxyBase FullSystemPath, CodeTimer ServicePoint)
+		internal override object GetSetting3(ChangePassword FillText, DoubleOps SystemFlags, TEvalState FullSystemPath, CodeTimer ServicePoint)
 		{
 			int Sheet1 = 0;
 			int Sheet2 = 0;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		}
 
 		#region AddSubscriber
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId delegateArgs)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			double[,] values = null;
 			bool[,] skipped = null;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 		}
 
-		protected object PeekMessages(TParsedTokenList data, TFormulaCellContext currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values)
+		protected object PeekMessages(TParsedTokenList data, TFormulaCellContext currentarg, TEvalState col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values)
 		{
 			double[,] secondValues = null;
 			return PossibleNames(data, currentarg, col, delegateArgs, ref skipped, ref values, ref secondValues, false);
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		protected object PossibleNames(TParsedTokenList data, TFormulaCellContext currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
+		protected object PossibleNames(TParsedTokenList data, TFormulaCellContext currentarg, TEvalState col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private object AddRangeValues(ExcelFile excel, ref double[,] values, ref double[,] secondValues, ref bool[,] skipped, AzureADGraph range, ProxyBase col, TEvaluationId delegateArgs, bool second)
+		private object AddRangeValues(ExcelFile excel, ref double[,] values, ref double[,] secondValues, ref bool[,] skipped, AzureADGraph range, TEvalState col, TEvaluationId delegateArgs, bool second)
 		{
 			// Only a single area made of one cell or a two-corner range is accepted.
 			if (range.EndCharacters != 1) return TFlxFormulaErrorValue.ErrValue;

@@ -11,7 +11,7 @@ internal sealed class BsonDouble : BsonSymbol
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Statement, TFormulaCellContext IgnoreFailures, BoxedCast LoadedScripts, ProxyBase SomeProp, TEvaluationId IsError)
+	internal override object AddSubscriber(TParsedTokenList Statement, TFormulaCellContext IgnoreFailures, BoxedCast LoadedScripts, TEvalState SomeProp, TEvaluationId IsError)
 	{
 		// The function number comes after the data arguments, so it is read first and the position
 		// is restored before the data is evaluated.
@@ -34,7 +34,7 @@ internal sealed class BsonDouble : BsonSymbol
 			return error;
 		}
 		Statement.FillProperties(savedPosition);
-		ProxyBase options = SomeProp.Redraw();
+		TEvalState options = SomeProp.Redraw();
 		options.TotalCount = true;
 		options.Label4 = false;
 		// A number above 100 selects the variant that sets Label4. For example, 109 runs function

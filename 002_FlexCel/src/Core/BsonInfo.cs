@@ -24,7 +24,7 @@ namespace FlexCel.Core
             HttpForm = ReadWriteProp;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Nnl, TFormulaCellContext Rtd, BoxedCast ActionConfig, ProxyBase AQuotedName, TEvaluationId ARecord)
+        internal override object AddSubscriber(TParsedTokenList Nnl, TFormulaCellContext Rtd, BoxedCast ActionConfig, TEvalState AQuotedName, TEvaluationId ARecord)
         {
             bool oldBF = AQuotedName.BusEvents;
             AQuotedName.BusEvents = true;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// Builds an array result when either dimension exceeds 1, otherwise a single value.
         /// Entries already holding an error pass that error through.
         /// </summary>
-        private object MakeCodedRID(TFormulaCellContext Rtd, ProxyBase AQuotedName, TEvaluationId ARecord, SkillResponses NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
+        private object MakeCodedRID(TFormulaCellContext Rtd, TEvalState AQuotedName, TEvaluationId ARecord, SkillResponses NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
         {
             if (cRow>1 || cCol>1)
             {
@@ -258,7 +258,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.Undefined;
         }
 
-        internal object WriteSingle(SkillResponses Overflow_Second_Dot, ObservedChange WasMatched, int IgnoreTypos, int ExistentOnly, ProxyBase InheritEventHandlers, TEvaluationId IgnoreProperty, bool DefinedOverride)
+        internal object WriteSingle(SkillResponses Overflow_Second_Dot, ObservedChange WasMatched, int IgnoreTypos, int ExistentOnly, TEvalState InheritEventHandlers, TEvaluationId IgnoreProperty, bool DefinedOverride)
         {
             SettingAmount sum = new SettingAmount(0, 0);
             long IgnoreCount = 0;
@@ -294,7 +294,7 @@ namespace FlexCel.Core
             return ret;
         }
 
-        protected void AddField(int TopCount, SkillResponses Yellow, ObservedChange Prefab,  int ERow, int ECol, ProxyBase Ne, TEvaluationId HandleProject, ref SettingAmount sum, ref long RowsDone, bool DefinedOverride)
+        protected void AddField(int TopCount, SkillResponses Yellow, ObservedChange Prefab,  int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ref SettingAmount sum, ref long RowsDone, bool DefinedOverride)
         {
             int TopCountReal = Prefab.VideoGreeting.CaretRectangle[1].GetterRole - Prefab.VideoGreeting.CaretRectangle[0].GetterRole + 1;
             // Never scan past the range height, and not past the last used row either.
@@ -322,7 +322,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void GetTypedValue(ConversionType TIns_Result, int nr, int nc, int ERow, int ECol, ProxyBase Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref SettingAmount sum, out bool Color, bool DefinedOverride)
+        private void GetTypedValue(ConversionType TIns_Result, int nr, int nc, int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref SettingAmount sum, out bool Color, bool DefinedOverride)
         {
             //Test Criteria
             Color = AppendSelector(TIns_Result, nr, nc);

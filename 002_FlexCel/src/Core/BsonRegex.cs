@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(TFormulaCellContext SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, ProxyBase SpecificFactDTO, TEvaluationId FreqTypes)
+		internal override object ResetColor(TFormulaCellContext SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, TEvalState SpecificFactDTO, TEvaluationId FreqTypes)
 		{		
 			SendRunnerPage(ref  NativeInner, ref KeyWidth, ref Endsection, ref KeywordMap, ref SkipReference, ref CoreUplab);
 

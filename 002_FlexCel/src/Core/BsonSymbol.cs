@@ -16,7 +16,7 @@ internal class BsonSymbol : PropertyKey
 	/// here, and 12 to 19 only from the one that caps the index at 19. After evaluating, the
 	/// leading arguments are skipped again so the argument stack stays balanced.
 	/// </summary>
-	protected object TestFSync(TParsedTokenList IsHidden, TFormulaCellContext MaxRedirects, ProxyBase Base64Encoder, ref TEvaluationId BookName, int CommandText, ProxyBase ContinueToken)
+	protected object TestFSync(TParsedTokenList IsHidden, TFormulaCellContext MaxRedirects, TEvalState Base64Encoder, ref TEvaluationId BookName, int CommandText, TEvalState ContinueToken)
 	{
 		object result = null;
 		// AllEscaped - TotalItems is the number of data arguments, meaning the arguments after the

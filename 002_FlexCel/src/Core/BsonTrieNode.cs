@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword Wanted, DoubleOps StartDate, MisfireHandler RuleSet, ProxyBase FolderSize, CodeTimer NodeType)
+		internal override object TryGetType(ChangePassword Wanted, DoubleOps StartDate, MisfireHandler RuleSet, TEvalState FolderSize, CodeTimer NodeType)
 		{
 			object text1 = Wanted.Reshow(StartDate, FolderSize, NodeType);
 			if (text1 is TFlxFormulaErrorValue) return text1;

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal abstract class BsonValue: BoxedCast
 	{
-		internal override object OnFailed(TFormulaCellContext SafePaths, string ChildProperty, int CommandTimeout, int MoveLayerUp, int MenuBar, int Adapter, int FastDecode, int Lifetime, ProxyBase GlobalId, TEvaluationId Backend)
+		internal override object OnFailed(TFormulaCellContext SafePaths, string ChildProperty, int CommandTimeout, int MoveLayerUp, int MenuBar, int Adapter, int FastDecode, int Lifetime, TEvalState GlobalId, TEvaluationId Backend)
 		{
 			// Both corners must pass Serializer, otherwise the result is the value error.
 			if (!IsTypeFunction.Serializer(CommandTimeout, MenuBar, Adapter)) return TFlxFormulaErrorValue.ErrValue;

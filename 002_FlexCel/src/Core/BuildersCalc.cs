@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		/// Range counterpart of AccumulateArray. It accepts one area of one or two corners, and
 		/// both corners must be on the same sheet source.
 		/// </summary>
-		private object AccumulateRange(ExcelFile workbook, ref double[,] results, ref double[,] firstValues, ref bool[,] invalid, NLogLogWriter range, ProxyBase builder, TEvaluationId currentCell, bool keepFirst)
+		private object AccumulateRange(ExcelFile workbook, ref double[,] results, ref double[,] firstValues, ref bool[,] invalid, NLogLogWriter range, TEvalState builder, TEvaluationId currentCell, bool keepFirst)
 		{
 			if (range.DateEntered != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (range[0].Length < 1 || range[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			double[,] results = null;
 			bool[,] invalid = null;
@@ -212,13 +212,13 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected object FindPath(TParsedTokenList stack, TFormulaCellContext addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results)
+		protected object FindPath(TParsedTokenList stack, TFormulaCellContext addra, TEvalState builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results)
 		{
 			double[,] firstValues = null;
 			return LoadViewModel(stack, addra, builder, CancellationToken, ref invalid, ref results, ref firstValues, false);
 		}
 
-		protected object LoadViewModel(TParsedTokenList stack, TFormulaCellContext addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results, ref double[,] firstValues, bool keepFirst)
+		protected object LoadViewModel(TParsedTokenList stack, TFormulaCellContext addra, TEvalState builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results, ref double[,] firstValues, bool keepFirst)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 			{
 			}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
 			{
 				bool cum;
 				object cumArg = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -298,7 +298,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
         {
             double n = 0;
             object req = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -319,7 +319,7 @@ namespace FlexCel.Core
             return FindTable(addra.TagCache, cnstr, n, parm, flag, builder, CancellationToken);
         }
 
-        internal static object FindTable(ExcelFile wb, double pv, double fv, object[] cashFlows, bool[] areCf, ProxyBase builder, TEvaluationId CancellationToken)
+        internal static object FindTable(ExcelFile wb, double pv, double fv, object[] cashFlows, bool[] areCf, TEvalState builder, TEvaluationId CancellationToken)
         {
             long numCf;
             object results = StackFrameNode.MsgtryRef(wb, pv, cashFlows, areCf, builder, CancellationToken, AudienceScope.MotionUtil, out numCf);
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			// The stack mark lets the second pass read the same arguments again: the first pass
 			// finds the mean and the second sums the squared deviations from it.

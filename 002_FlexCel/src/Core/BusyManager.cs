@@ -14,7 +14,7 @@ namespace FlexCel.Core
       TParsedTokenList CurrentVersion,
       TFormulaCellContext Constraints,
       BoxedCast TimeFormatDay,
-      ProxyBase DifferentProp,
+      TEvalState DifferentProp,
       TEvaluationId IdeTokenCache)
     {
       object o = CurrentVersion.OffsetPolygons(Constraints, DifferentProp, IdeTokenCache);

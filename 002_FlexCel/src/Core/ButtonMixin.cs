@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, BoxedCast Interceptor, ProxyBase IncludeMdc, TEvaluationId TrueExpr)
+		internal override object AddSubscriber(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, BoxedCast Interceptor, TEvalState IncludeMdc, TEvaluationId TrueExpr)
 		{
 			// Both operands are read by the same call in sequence, so an error in the first is
 			// returned before the second is evaluated.
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 		internal static readonly ButtonMixin Underlying = new ButtonMixin();
 
-        internal override object ToBool(TParsedTokenList AInteger, TFormulaCellContext Bodytype, ProxyBase Millis, TEvaluationId Stateless)
+        internal override object ToBool(TParsedTokenList AInteger, TFormulaCellContext Bodytype, TEvalState Millis, TEvaluationId Stateless)
         {
             CloudBlockBlob ref1;
             object[,] ref2;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, BoxedCast Lastname, ProxyBase UserState, TEvaluationId BytesSent)
+		internal override object AddSubscriber(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, BoxedCast Lastname, TEvalState UserState, TEvaluationId BytesSent)
 		{
 			// If Precision is null, the name reported is "Unknown Function". The result is always
 			// ErrNA.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
         {
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, BoxedCast RequestedBy, ProxyBase MappingStore, TEvaluationId AutoReload)
+		internal override object AddSubscriber(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, BoxedCast RequestedBy, TEvalState MappingStore, TEvaluationId AutoReload)
 		{
 			return base.WriteEnd(RelatedSymbols, Probability, DestDto.MyRuntime, MappingStore, AutoReload, false);
 		}
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, BoxedCast DialogName, ProxyBase NextActionTime, TEvaluationId NextCommandId)
+		internal override object AddSubscriber(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, BoxedCast DialogName, TEvalState NextActionTime, TEvaluationId NextCommandId)
 		{
 			// An error from the base aggregate passes through unchanged.
 			object ret = base.MediaMixin2(LocalIndex, Formatters, PdbConstant.Durability, NextActionTime, NextCommandId, false, true);
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, BoxedCast Values1, ProxyBase GuidNull, TEvaluationId ActivityType)
+		internal override object AddSubscriber(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, BoxedCast Values1, TEvalState GuidNull, TEvaluationId ActivityType)
         {
 			return base.WriteEnd(Unvalidated, Decorator, DynamicErasure.ForwardReader, GuidNull, ActivityType, true);
 		}
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, BoxedCast NoSkipPrompt, ProxyBase RetrieveRowKey, TEvaluationId InpcProperty)
+		internal override object AddSubscriber(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, BoxedCast NoSkipPrompt, TEvalState RetrieveRowKey, TEvaluationId InpcProperty)
         {
 			return base.WriteEnd(MasterName, FaqBlank, DynamicErasure.AttemptTwice, RetrieveRowKey, InpcProperty, true);
 		}
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 			if (Values4 || RewriteHtml > ListenPort) ListenPort = RewriteHtml;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, BoxedCast Megaphone, ProxyBase AllEndpoints, TEvaluationId PointerAddress)
+		internal override object AddSubscriber(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, BoxedCast Megaphone, TEvalState AllEndpoints, TEvaluationId PointerAddress)
 		{
 			// The caller's Megaphone is ignored. The base always receives TypeHelpers.MessageType
 			// instead.

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     {
         internal CFlagSym(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
-        protected override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
+        protected override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
         {
             sortIndexes = null;
             sortOrders = null;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object TestCapacity(TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
+        protected override object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
         {
             for (int i = 0; i < keys.Length; i++)
             {

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             return JobTitle;
         }
 
-        internal object ArraySByte(TParsedTokenList LastContact, TFormulaCellContext IncludeNdc, ProxyBase CorModule2, TEvaluationId LongCaption,
+        internal object ArraySByte(TParsedTokenList LastContact, TFormulaCellContext IncludeNdc, TEvalState CorModule2, TEvaluationId LongCaption,
 			out double Bindings, out double SalePrice, out double PocoChild, out double SomeBool, out double ChunkNumber, out double TableName)
 		{
 			Bindings = 0;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return is3DRange;
 		}
 
-        protected override bool ReadIdent(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, out object? result, out ChangePassword? original, ProxyBase throwOnError, CodeTimer enableIterations)
+        protected override bool ReadIdent(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, out object? result, out ChangePassword? original, TEvalState throwOnError, CodeTimer enableIterations)
         {
 			string? sheetName, lowName;
 			int cellCount;

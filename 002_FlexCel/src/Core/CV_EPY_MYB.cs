@@ -12,14 +12,14 @@ namespace FlexCel.Core
     internal sealed class NameStyle
     {
         internal readonly TFormulaCellContext Markdown;
-        internal readonly ProxyBase SearchService;
+        internal readonly TEvalState SearchService;
         internal readonly TEvaluationId TypeCache;
         internal readonly object[,] Include;
         internal readonly ConversionType Isflat32;
         internal readonly ConversionType LeftShift;
         internal readonly bool FILECHKSMS;
 
-        internal NameStyle(TFormulaCellContext SwitchSections, ProxyBase ContentLength, TEvaluationId OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
+        internal NameStyle(TFormulaCellContext SwitchSections, TEvalState ContentLength, TEvaluationId OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
         {
             Markdown = SwitchSections;
             SearchService = ContentLength;
@@ -238,7 +238,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the exactly-once flag, the by-column flag, then
         /// the range.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList LoginValidator, TFormulaCellContext SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, TEvaluationId Squirrel)
+        internal override object AddSubscriber(TParsedTokenList LoginValidator, TFormulaCellContext SpaRoom7, BoxedCast QueryCompleted, TEvalState Values6, TEvaluationId Squirrel)
         {
             bool FiafIfImplicitIntersection = false;
 

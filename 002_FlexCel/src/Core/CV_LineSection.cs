@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		internal CV_LineSection(int iClass, TracedNode itmLocal, AuthorityFake SourceObject): base(iClass, itmLocal, SourceObject){}
 
 
-		internal override object AddSubscriber(TParsedTokenList Dependant, TFormulaCellContext Prev, BoxedCast PropertyString, ProxyBase ImagePath, TEvaluationId BReserveSpace)
+		internal override object AddSubscriber(TParsedTokenList Dependant, TFormulaCellContext Prev, BoxedCast PropertyString, TEvalState ImagePath, TEvaluationId BReserveSpace)
 		{
 			// Pad value for the unfilled tail of the last line; it stays #N/A unless a third
 			// argument is given.
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private object ArrayLong(TFormulaCellContext Prev, ProxyBase ImagePath, TEvaluationId BReserveSpace, ConversionType ref1, ConversionType ref2)
+		private object ArrayLong(TFormulaCellContext Prev, TEvalState ImagePath, TEvaluationId BReserveSpace, ConversionType ref1, ConversionType ref2)
 		{
 			object[,] ret = checked(new object[ref2.GetterRole - ref1.GetterRole + 1, ref2.Scrollable - ref1.Scrollable + 1]);
 

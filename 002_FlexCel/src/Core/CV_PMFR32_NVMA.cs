@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			this.CommitAck = col2Flag;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// A reference already invalidated evaluates to #REF! without reading any cells.
 			if (this.GetRowType())
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			return checked(mode.OnFailed(context, "", context.CommandReject, context.CommandReject, row1 + 1, col1 + 1, row2 + 1, col2 + 1, calcState, calcStack));
 		}
 
-		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		/// Returns the result of AND(range).
 		/// </summary>
 		/// <returns>A result or an error.</returns>
-		internal override object OnFailed(TFormulaCellContext Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, ProxyBase SetOnly, TEvaluationId IsNotId)
+		internal override object OnFailed(TFormulaCellContext Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, TEvalState SetOnly, TEvaluationId IsNotId)
 		{
 			bool CState = false;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         internal CallStackPanel(int WindowSettings, OAuthProvider SelectedThread, TrampolineSym LinkedId): base(WindowSettings, SelectedThread, LinkedId) {
         }
 
-        internal override object TryGetType(ChangePassword IsVirtual, DoubleOps InvalidEmail, MisfireHandler ChunksCount, ProxyBase Behavior, CodeTimer IsInReplace)
+        internal override object TryGetType(ChangePassword IsVirtual, DoubleOps InvalidEmail, MisfireHandler ChunksCount, TEvalState Behavior, CodeTimer IsInReplace)
         {
             // Column counterpart of the row function: with no argument it returns the column of
             // the formula cell, or one value per column of the array formula.

@@ -183,7 +183,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Calculates the value when we don't care if we are using a scalar or an array formula.
         /// </summary>
-		internal object IsInline(DoubleOps CompareToValue, ProxyBase DialogName, CodeTimer Deletetrigger)
+		internal object IsInline(DoubleOps CompareToValue, TEvalState DialogName, CodeTimer Deletetrigger)
         {
 			// The cursor must be reset before each evaluation, because evaluating consumes tokens
 			// by moving it.
@@ -194,7 +194,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Calculates the value assuming it is an scalar formula.
         /// </summary>
-		internal object PopBlock(DoubleOps IsGuid, MisfireHandler StrokeText, ProxyBase SqlDbType, CodeTimer CreatingStream)
+		internal object PopBlock(DoubleOps IsGuid, MisfireHandler StrokeText, TEvalState SqlDbType, CodeTimer CreatingStream)
         {
             FindProperty();
 			return PeekByte(IsGuid, StrokeText, SqlDbType, CreatingStream);
@@ -203,13 +203,13 @@ namespace FlexCel.Core
         /// <summary>
         /// Calculates the value assuming it is an array formula.
         /// </summary>
-		internal object NotPseudoClass(DoubleOps Preferred, ProxyBase IsFrozen, CodeTimer ExitKindToken)
+		internal object NotPseudoClass(DoubleOps Preferred, TEvalState IsFrozen, CodeTimer ExitKindToken)
         {
             FindProperty();
 			return AddUndefine(Preferred, IsFrozen, ExitKindToken);
         }
 
-        internal object Reshow(DoubleOps ReferencedType, ProxyBase TimeoutDefault, CodeTimer ErrorCode)
+        internal object Reshow(DoubleOps ReferencedType, TEvalState TimeoutDefault, CodeTimer ErrorCode)
         {
             // Division or a positive Gender selects the SeatTypeName.Operator mode; every other
             // case uses PossibleMatch.FIsParam.
@@ -224,7 +224,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal object PeekByte(DoubleOps TrueBool, MisfireHandler ImageFileName, ProxyBase OnceProperties, CodeTimer UserStackFrame)
+        internal object PeekByte(DoubleOps TrueBool, MisfireHandler ImageFileName, TEvalState OnceProperties, CodeTimer UserStackFrame)
         {
             // A null mode goes back through Reshow, which always passes a non-null mode, so this
             // call does not recurse again.
@@ -273,7 +273,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        internal object AddUndefine(DoubleOps VarCallsites, ProxyBase HasRows, CodeTimer StorageSize)
+        internal object AddUndefine(DoubleOps VarCallsites, TEvalState HasRows, CodeTimer StorageSize)
         {
             if (Length <= 0)
                 return TFlxFormulaErrorValue.ErrNA;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
         {
             return base.AddSubscriber(channel, selector, (BoxedCast)SomeInput.IndexSizes, command, state);
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object
-			TryGetType(ChangePassword windowServices, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer registerStrategy)
+			TryGetType(ChangePassword windowServices, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer registerStrategy)
 		{
 			double total, noOfMonthsPeriod, level, principal;
 			object errorResult = Test2Completed(windowServices, fullFormNotDefined, sampleProject, registerStrategy, false, out total, out noOfMonthsPeriod, out level, out principal);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		#region IFlxFunction Members
 
-		internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+		internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
 		{
 			// Always returns true.
 			return true;

@@ -11,12 +11,12 @@ namespace FlexCel.Core
         { }
 
 
-        internal override object AddSubscriber(TParsedTokenList DownloadPath, TFormulaCellContext TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, TEvaluationId DeclaringType)
+        internal override object AddSubscriber(TParsedTokenList DownloadPath, TFormulaCellContext TargetProperty, BoxedCast SelectedIndex, TEvalState InvalidXri, TEvaluationId DeclaringType)
         {
             return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }
 
-        internal override object ReadResolution(TParsedTokenList Subtype, TFormulaCellContext DivisibleBy, ProxyBase TrackingNumber, TEvaluationId ParentAssembly)
+        internal override object ReadResolution(TParsedTokenList Subtype, TFormulaCellContext DivisibleBy, TEvalState TrackingNumber, TEvaluationId ParentAssembly)
         {
             return Subtype.TestMonthShift(DivisibleBy, TrackingNumber, ParentAssembly);
         }

@@ -24,7 +24,7 @@ namespace FlexCel.Core
         /// checkSchema is the function code with any 100 offset already removed; codes 1 to 11 are
         /// the SUBTOTAL range and 12 to 19 are reachable only through this shared switch.
         /// </summary>
-        protected object TestFSync(TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, ProxyBase private_min, ref TEvaluationId richTextEditor, int checkSchema, ProxyBase dimension_proxies)
+        protected object TestFSync(TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, TEvalState private_min, ref TEvaluationId richTextEditor, int checkSchema, TEvalState dimension_proxies)
 		{
 			object obj = null;
 			switch(checkSchema)
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, TEvalState ls, TEvaluationId watcher)
 		{
             // The stack position is saved so the code argument can be read first, then the
             // position is restored to evaluate the ranges.
@@ -208,7 +208,7 @@ namespace FlexCel.Core
             pn.FillProperties(at_param);
 
 			// A separate proxy carries the subtotal flags so the caller's ls is not altered.
-			ProxyBase newAE = ls.Redraw();
+			TEvalState newAE = ls.Redraw();
             newAE.TotalCount = true;
             newAE.Markers = false;
 

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, TEvalState ls, TEvaluationId watcher)
 		{
 			// Zero means descending order, matching the order rule in AddAssignment; it stays 0
 			// when the optional order argument is absent.
@@ -107,7 +107,7 @@ namespace FlexCel.Core
         /// <param name="watcher">Watcher used to read the cells.</param>
         /// <param name="ties">Incremented for every value equal to the number.</param>
         /// <param name="rank">Incremented for every value that ranks ahead of the number.</param>
-        internal static TFlxFormulaErrorValue AddAssignment(ExcelFile xls, int sheet1, int sheet2, int row1, int col1, int row2, int col2, double number, int order, ProxyBase proxy, TEvaluationId watcher, ref long ties, ref long rank)
+        internal static TFlxFormulaErrorValue AddAssignment(ExcelFile xls, int sheet1, int sheet2, int row1, int col1, int row2, int col2, double number, int order, TEvalState proxy, TEvaluationId watcher, ref long ties, ref long rank)
         {
             // Bounds are normalized before looping, so every loop below runs from the lower bound
             // up to the upper one.
@@ -185,7 +185,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, TEvalState ls, TEvaluationId watcher)
         {
             // Default significance is 3 digits when the optional third argument is absent.
             int section = 3;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
             return NoLayoutsTest(value, section, pn, am, new ModelDto2(value), ls, watcher);
         }
 
-        private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, ModelDto2 ICellScanner, ProxyBase InodeWalker, TEvaluationId richTextEditor)
+        private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, ModelDto2 ICellScanner, TEvalState InodeWalker, TEvaluationId richTextEditor)
         {
             object obj = expressionEvaluatorStack.ReleaseReader(IStackSaver, ICellScanner, InodeWalker, richTextEditor);
             object[,] array = obj as object[,];
@@ -259,7 +259,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, TEvalState ls, TEvaluationId watcher)
         {
             // Defaults for row, column, abs_num, a1 and sheet_text; they are used when trailing
             // arguments are absent.

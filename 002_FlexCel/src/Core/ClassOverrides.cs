@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword Following, DoubleOps RatingsCount, MisfireHandler PreviousTool, ProxyBase BundleState, CodeTimer TheItems)
+		internal override object TryGetType(ChangePassword Following, DoubleOps RatingsCount, MisfireHandler PreviousTool, TEvalState BundleState, CodeTimer TheItems)
 		{
 			object oformatCode = Following.Reshow(RatingsCount, BundleState, TheItems);
 			if (oformatCode is TFlxFormulaErrorValue) return oformatCode;

@@ -10,11 +10,11 @@ namespace FlexCel.Core
 	internal abstract class ClassWithTitle : CSDemo
 	{
 		protected abstract object GetBounds(ExcelFile IsAutoInc, int TestServer, int MethodCall, int Headers, int IsHoisted, int IsByReference, object NewImageHeight, int Tooltip,
-			ProxyBase ColorOutLow, CodeTimer ObjectsLoaded);
+			TEvalState ColorOutLow, CodeTimer ObjectsLoaded);
 
 		protected abstract object EmitCode(object[,] AsBsonMaxKey, object BuildingEngine, int GivenName, bool IncludeLength);
 
-		protected abstract object DoMaxima(ExcelFile Extension, int BlobEndpoint, int SymMethod, int Primary, int ItemsMoved, int MessageList, object IndexFilePath, int ListName, ProxyBase ConferenceName, CodeTimer Recipient);
+		protected abstract object DoMaxima(ExcelFile Extension, int BlobEndpoint, int SymMethod, int Primary, int ItemsMoved, int MessageList, object IndexFilePath, int ListName, TEvalState ConferenceName, CodeTimer Recipient);
 
 		protected abstract object ObtainLock(object[,] Authenticate, object RBraceToken, int CallbackUrl, bool Signum);
 		
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 			return Rectangle;
 		}
 
-		internal override object TryGetType(ChangePassword OnceProp, DoubleOps IsFrozen, MisfireHandler Sharing, ProxyBase LengthLength, CodeTimer DequeueCount)
+		internal override object TryGetType(ChangePassword OnceProp, DoubleOps IsFrozen, MisfireHandler Sharing, TEvalState LengthLength, CodeTimer DequeueCount)
 		{
 			var Lookup = true;
 			// A fourth argument switches between sorted (approximate) and exact lookup; the

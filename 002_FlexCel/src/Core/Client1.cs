@@ -16,12 +16,12 @@ namespace FlexCel.Core
 		private readonly double Configurator;
 		internal readonly bool Unescape;
 
-		public Client1(int FormId, int EndCount, int People, int OtherId, int MockDatabase, int Octoface, ProxyBase IsShutdown)
+		public Client1(int FormId, int EndCount, int People, int OtherId, int MockDatabase, int Octoface, TEvalState IsShutdown)
 			: this(FormId, EndCount, People, OtherId, MockDatabase, Octoface, 0, IsShutdown)
 		{
 		}
 
-		public Client1(int PostRequest, int TotalIndexSize, int IsForwarder, int BusinessPhones, int JobTitle, int NavigateBack, double IsLastPage, ProxyBase Section)
+		public Client1(int PostRequest, int TotalIndexSize, int IsForwarder, int BusinessPhones, int JobTitle, int NavigateBack, double IsLastPage, TEvalState Section)
 		{
 			Padlock = PostRequest;
 			Phrase = TotalIndexSize;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             NameContainer Acc = new NameContainer();
             Acc.ClusterKey = 1;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal abstract class ClipperBase: SpecialMessage
 	{
 		#region Sum
-		internal override object AddSubscriber(TParsedTokenList PreviousPath, TFormulaCellContext SpaPackage2, BoxedCast ZOrder, ProxyBase TimeMinutes, TEvaluationId MetaWriteRole)
+		internal override object AddSubscriber(TParsedTokenList PreviousPath, TFormulaCellContext SpaPackage2, BoxedCast ZOrder, TEvalState TimeMinutes, TEvaluationId MetaWriteRole)
 		{
 			bool IsLog = false;
 			// Arguments are read from last to first, so the optional ones come off the stream
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void SkipIf(ProxyBase DownloadPath, TEvaluationId History, object[,] Members, ConversionType AllEvents1, ConversionType NotRequired, int Values4, bool MessageCount, out int CallZone)
+		private void SkipIf(TEvalState DownloadPath, TEvaluationId History, object[,] Members, ConversionType AllEvents1, ConversionType NotRequired, int Values4, bool MessageCount, out int CallZone)
 		{
 			CallZone = 0;
 			// The corners may be given in any order, so each dimension is normalized with Min and
@@ -184,7 +184,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private bool TestMovePoint(ExcelFile ShouldRefresh, ProxyBase MemberName, TEvaluationId PreviousPage, int ParentAssembly, int CastTypeToken, int Values1, out object ResetPeriod, int MinLength, bool DoubleN)
+		private bool TestMovePoint(ExcelFile ShouldRefresh, TEvalState MemberName, TEvaluationId PreviousPage, int ParentAssembly, int CastTypeToken, int Values1, out object ResetPeriod, int MinLength, bool DoubleN)
 		{
 			// In a counting pass with a mode outside 1..3 every cell passes, so the cell value is
 			// not read.

@@ -24,14 +24,14 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol)
+		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, CodeTimer asBsonSymbol)
 		{
 			// Normal evaluation allows an array result, so a range argument can come back as cell
 			// values.
 			return GetInstance(nativeWindow, decimalLength, appointmentState2, asBsonDateTime, ref asBsonSymbol, false);
 		}
 
-		internal override object GetSetting3(ChangePassword paramValue, DoubleOps jobTask2, ProxyBase frameFactoryCreator, CodeTimer goo)
+		internal override object GetSetting3(ChangePassword paramValue, DoubleOps jobTask2, TEvalState frameFactoryCreator, CodeTimer goo)
 		{
 			// Parameter evaluation asks for a reference result (resultNotArray is true), so the
 			// caller gets cell positions instead of values.
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		}
 
 		[return:Alias("TFormulaValue")]
-		private object GetInstance(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, ref CodeTimer asBsonSymbol, bool resultNotArray)
+		private object GetInstance(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, ref CodeTimer asBsonSymbol, bool resultNotArray)
 		{
 			int width = 1;
 			// With four arguments, the last argument picks which area of a multi-area reference to
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		}
 
 		[return:Alias("TFormulaValue")]
-		private object FormatObject(DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol, bool resultNotArray, object[,] formatOut, int width, object valueObj, object placeObj, ParserService formats, bool ignorePlaceErrors)
+		private object FormatObject(DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, CodeTimer asBsonSymbol, bool resultNotArray, object[,] formatOut, int width, object valueObj, object placeObj, ParserService formats, bool ignorePlaceErrors)
 		{
 			int valuePos;
 			TFlxFormulaErrorValue valueErr = TestPlaceObj(valueObj, out valuePos);

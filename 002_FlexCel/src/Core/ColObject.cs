@@ -13,7 +13,7 @@ namespace FlexCel.Core
     /// odd; e.g. 5 arguments give (5-1)/2 = 2 key columns. Fewer than three arguments still
     /// allocate one slot.
     /// </summary>
-    protected override object DeleteFolder(TParsedTokenList aFormulaConverter, TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
+    protected override object DeleteFolder(TParsedTokenList aFormulaConverter, TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
     {
         aKeys = null;
         aSortOrder = null;
@@ -90,7 +90,7 @@ namespace FlexCel.Core
         return null;
     }
 
-    protected override object CreateArgNames(TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
+    protected override object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
     {
        for (int j = 0; j < aBData.Length; j++)
        {

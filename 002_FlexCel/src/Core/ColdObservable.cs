@@ -113,18 +113,18 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluates to values; GetSetting3 evaluates to the range itself.
 		/// </summary>
-		internal override object TryGetType(ChangePassword userMessage, DoubleOps xlf, MisfireHandler context, ProxyBase parse1, CodeTimer path)
+		internal override object TryGetType(ChangePassword userMessage, DoubleOps xlf, MisfireHandler context, TEvalState parse1, CodeTimer path)
 		{
 			return EvaluateReference(false, xlf, context, parse1, path);
 		}
 
-        internal override object GetSetting3(ChangePassword userMessage, DoubleOps xlf, ProxyBase collectValues, CodeTimer callback)
+        internal override object GetSetting3(ChangePassword userMessage, DoubleOps xlf, TEvalState collectValues, CodeTimer callback)
         {
 			return EvaluateReference(true, xlf, null, collectValues, callback);
         }
 
 
-		private object EvaluateReference(bool returnRange, DoubleOps xlf, MisfireHandler context, ProxyBase parse1, CodeTimer path)
+		private object EvaluateReference(bool returnRange, DoubleOps xlf, MisfireHandler context, TEvalState parse1, CodeTimer path)
 		{
 			ExcelFile file;
 			// A negative autoType means the table lives in the current workbook.

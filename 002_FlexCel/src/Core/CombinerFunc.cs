@@ -20,7 +20,7 @@ namespace FlexCel.Core
             return this.TestNoLock();
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExecuteId, TFormulaCellContext PhysicalPath, BoxedCast UrlPathSegment, ProxyBase Updates, TEvaluationId LastPoint)
+        internal override object AddSubscriber(TParsedTokenList ExecuteId, TFormulaCellContext PhysicalPath, BoxedCast UrlPathSegment, TEvalState Updates, TEvaluationId LastPoint)
         {
             object o;
             // The lookup result is not checked, so when the name is unbound, o stays null.
@@ -28,7 +28,7 @@ namespace FlexCel.Core
             return TestUtf8(PhysicalPath, UrlPathSegment, Updates, LastPoint, o);
         }
 
-        internal override object ReadResolution(TParsedTokenList ChunkNumber, TFormulaCellContext ContainerType, ProxyBase Viewport, TEvaluationId MapFunction)
+        internal override object ReadResolution(TParsedTokenList ChunkNumber, TFormulaCellContext ContainerType, TEvalState Viewport, TEvaluationId MapFunction)
         {
             object o;
             Viewport.VersionField.AddEndpoint(FieldNotMapped, out o);

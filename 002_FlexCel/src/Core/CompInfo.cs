@@ -7,7 +7,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Reports whether a candidate cell satisfies this criterion.
         /// </summary>
-        internal abstract bool ExitProcess(ExcelFile EmployeeId, ProxyBase IsLoaded, TEvaluationId WebSiteName, int RequestLimit, int HalfAnHour);
+        internal abstract bool ExitProcess(ExcelFile EmployeeId, TEvalState IsLoaded, TEvaluationId WebSiteName, int RequestLimit, int HalfAnHour);
     }
 
     internal class ReadEventsBody : SpecBaseBase
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 
     internal class DockGroupType : EventField
     {
-        internal override bool ExitProcess(ExcelFile ControlWorkQ, ProxyBase SnapshotTime, TEvaluationId NewReference, int LastMessage, int IsComplex)
+        internal override bool ExitProcess(ExcelFile ControlWorkQ, TEvalState SnapshotTime, TEvaluationId NewReference, int LastMessage, int IsComplex)
         {
             // This criterion never matches any cell.
             return false;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
             // in.
             Remote = EventMinute + 1;
         }
-        internal override bool ExitProcess(ExcelFile Streams, ProxyBase ConnectionId, TEvaluationId TheProperty, int ShowError, int SelectionPath)
+        internal override bool ExitProcess(ExcelFile Streams, TEvalState ConnectionId, TEvaluationId TheProperty, int ShowError, int SelectionPath)
         {
             // The shared marker is mutated on every call, so one instance must not be evaluated
             // concurrently.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		internal static readonly CompatMixins ErrorText = new CompatMixins();
 
-		internal override object OnFailed(TFormulaCellContext Context, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options, TEvaluationId Watcher)
+		internal override object OnFailed(TFormulaCellContext Context, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options, TEvaluationId Watcher)
 		{
 			GetWikiById(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 

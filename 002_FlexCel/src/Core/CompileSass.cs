@@ -31,9 +31,9 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Interfaces, TFormulaCellContext PlaParent, BoxedCast CurrentView, ProxyBase Server, TEvaluationId TagCacheData)
+        internal override object AddSubscriber(TParsedTokenList Interfaces, TFormulaCellContext PlaParent, BoxedCast CurrentView, TEvalState Server, TEvaluationId TagCacheData)
         {
-            ProxyBase newFr = Server.CheckModifier();
+            TEvalState newFr = Server.CheckModifier();
 
             // Positions are shifted by one before the table lookup.
             newFr.CaseBlocks = PlaParent.CaptureRaw + 1;

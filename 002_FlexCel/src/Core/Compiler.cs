@@ -10,7 +10,7 @@ internal sealed class Compiler(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher) =>
         StartUndoGroup(Unmanaged, format, orderLine, proxy, watcher);
 
@@ -18,7 +18,7 @@ internal sealed class Compiler(
         int argumentCount,
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         var list = ObjChain2.FakeMessages(format, orderLine, proxy, watcher, argumentCount);

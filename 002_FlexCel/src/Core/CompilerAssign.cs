@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword Trigger, DoubleOps AnIEnumerable, MisfireHandler MessageLog, ProxyBase Create, CodeTimer RootElement)
+		internal override object TryGetType(ChangePassword Trigger, DoubleOps AnIEnumerable, MisfireHandler MessageLog, TEvalState Create, CodeTimer RootElement)
 		{
 			// Defaults used when optional arguments are omitted: an empty text and a count of 1.
 			object[] doneResults = new object[]{string.Empty,1};

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			DevFabric = ScopeCompleted;
 		}
 
-		internal override object AsHandled(TFormulaCellContext InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, ProxyBase ListName, TEvaluationId IntoVariable)
+		internal override object AsHandled(TFormulaCellContext InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, TEvalState ListName, TEvaluationId IntoVariable)
 		{
 			SendRunnerPage(ref CurrentVersion, ref MaxForwards, ref Children, ref ItemBox, ref LessSource, ref Members);
 			double result;

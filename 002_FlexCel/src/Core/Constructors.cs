@@ -21,7 +21,7 @@ namespace FlexCel.Core
             return value;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, BoxedCast aggregate, ProxyBase calcState, TEvaluationId calcStack)
+        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, BoxedCast aggregate, TEvalState calcState, TEvaluationId calcStack)
         {
             int matchType = 1;
             object[,] matchTypes = null;
@@ -122,7 +122,7 @@ namespace FlexCel.Core
             return matchType != 0 || !IsTypeFunction.AppendType(searchString);
         }
 
-        internal static object UsingNamespace(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, ProxyBase calcState, TEvaluationId calcStack, bool allowRange)
+        internal static object UsingNamespace(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, TEvalState calcState, TEvaluationId calcStack, bool allowRange)
         {
             int sheet1 = 0;
             int sheet2 = 0;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
             : base(tokenId, node, definition)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, BoxedCast aggregate, ProxyBase calcState, TEvaluationId calcStack)
+        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, BoxedCast aggregate, TEvalState calcState, TEvaluationId calcStack)
         {
             ConversionType resultFirst = null;
             ConversionType resultLast = null;

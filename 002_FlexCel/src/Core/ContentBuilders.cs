@@ -49,7 +49,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, TEvaluationId putDataItems)
+		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, TEvalState vLabel, TEvaluationId putDataItems)
 		{
 
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
@@ -189,7 +189,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, TEvaluationId putDataItems)
+		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, TEvalState vLabel, TEvaluationId putDataItems)
 		{
 			bool errorIfAllFalse= false;
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
@@ -306,7 +306,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, TEvaluationId putDataItems)
+		internal override object RunProcess(TFormulaCellContext portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, TEvalState vLabel, TEvaluationId putDataItems)
 		{
 			bool errorIfAllFalse = false;
 			bool res = false;
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object AddSubscriber(TParsedTokenList Disposed, TFormulaCellContext LastExpr, BoxedCast Twitter, ProxyBase RelSeqPos, TEvaluationId IsInstance)
+		internal override object AddSubscriber(TParsedTokenList Disposed, TFormulaCellContext LastExpr, BoxedCast Twitter, TEvalState RelSeqPos, TEvaluationId IsInstance)
 		{
 			return mNext;
 		}
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 		}
 
 		#region Operations
-		internal override object AddSubscriber(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, BoxedCast MailService, ProxyBase SensorId, TEvaluationId ContextType)
+		internal override object AddSubscriber(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, BoxedCast MailService, TEvalState SensorId, TEvaluationId ContextType)
 		{
 			// An empty or null array evaluates to #VALUE!.
 			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -615,12 +615,12 @@ namespace FlexCel.Core
 
 		#region Operations
 
-	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, BoxedCast ErrorTracker, ProxyBase IsUnreachable, TEvaluationId ConversationId)
+	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, BoxedCast ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
 		{
 			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
 
-		internal override object ReadResolution(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, ProxyBase IsUnreachable, TEvaluationId ConversationId)
+		internal override object ReadResolution(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TEvalState IsUnreachable, TEvaluationId ConversationId)
 		{
 			return DeltaSinceLast.TestMonthShift(HasVariables, IsUnreachable, ConversationId);
 		}
@@ -694,7 +694,7 @@ namespace FlexCel.Core
 		#region Operations
 
 
-		internal override object AddSubscriber(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, BoxedCast ImageFormats, ProxyBase SpaRoom11, TEvaluationId IsStruct)
+		internal override object AddSubscriber(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, BoxedCast ImageFormats, TEvalState SpaRoom11, TEvaluationId IsStruct)
 		{
             object[] ot = new object[]{String.Empty, String.Empty};
 			return DeployElevated(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.HttpPortJson, Wrapper1.HttpPortJson}, false);

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// index (offset 0 gives 1).
         /// </summary>
         static object HwndHook(ExcelFile Quality,
-          int LastDocument, int Checksum, int DetailColumn, int DayData, ProxyBase MarkMap, TEvaluationId TypeArguments, int HardwareId)
+          int LastDocument, int Checksum, int DetailColumn, int DayData, TEvalState MarkMap, TEvaluationId TypeArguments, int HardwareId)
         {
             return checked(HardwareId + 1);
         }
@@ -20,7 +20,7 @@ namespace FlexCel.Core
             return checked(MemberMapping + 1);
         }
         static object GetPrecision(ExcelFile ConsumedData,
-          int Resource, int Combinator, int FolderSize, int OriginalItems, ProxyBase LocalEndPoint, TEvaluationId NotifyChange, int IsFrozen)
+          int Resource, int Combinator, int FolderSize, int OriginalItems, TEvalState LocalEndPoint, TEvaluationId NotifyChange, int IsFrozen)
         {
             return checked(IsFrozen + 1);
         }
@@ -29,7 +29,7 @@ namespace FlexCel.Core
             return checked(PauseRequested + 1);
         }
 
-        internal override object AddSubscriber(TParsedTokenList PublicKeyToken, TFormulaCellContext CurrentContent, BoxedCast TrackingNumber, ProxyBase Boolean1, TEvaluationId OtherSub)
+        internal override object AddSubscriber(TParsedTokenList PublicKeyToken, TFormulaCellContext CurrentContent, BoxedCast TrackingNumber, TEvalState Boolean1, TEvaluationId OtherSub)
         {
             // RemoteEndPoint true: the lookup vector also serves as the result, and all callbacks
             // return positions.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             // Months in the first year. The default is a full year of 12.
             int e = 12;

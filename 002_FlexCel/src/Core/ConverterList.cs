@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// The two scalars are read before the remaining argument because they sit in that order on
         /// the stack.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList EqualsSign, TFormulaCellContext Connection, BoxedCast Started, ProxyBase PhysicalPath, TEvaluationId StaticName)
+        internal override object AddSubscriber(TParsedTokenList EqualsSign, TFormulaCellContext Connection, BoxedCast Started, TEvalState PhysicalPath, TEvaluationId StaticName)
         {
             double Yield;
             object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
@@ -47,7 +47,7 @@ namespace FlexCel.Core
         /// Solves the rate as (num/den)^(1/(n-1)) - 1, where n is the count from the first value
         /// series. Example: n=3, num/den=1.21 gives 1.1 - 1 = 0.1.
         /// </summary>
-        internal static object ResolveUsing(ExcelFile WhatsNearby, double HoistedVariant, double MetadataType, object[] Somethings, bool[] CodeEditor, ProxyBase Frames, TEvaluationId MinHistory)
+        internal static object ResolveUsing(ExcelFile WhatsNearby, double HoistedVariant, double MetadataType, object[] Somethings, bool[] CodeEditor, TEvalState Frames, TEvaluationId MinHistory)
         {
             long mPv;
             object mv = XmlContentType.DoFindOne(WhatsNearby, HoistedVariant, Somethings, CodeEditor, Frames, MinHistory, XmlDocLoader.InsertOrMerge, out mPv);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, ProxyBase State, CodeTimer Stack)
+        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, TEvalState State, CodeTimer Stack)
         {
             // Defaults for the optional arguments: no instance given, case-sensitive, no match at
             // the end, and #N/A when the delimiter is not found.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, TEvaluationId ClientType)
+        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, BoxedCast SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
 			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -59,7 +59,7 @@ namespace FlexCel.Core
             return ret;
 		}
 
-        private object ParseLong(ExcelFile SourceMember, ProxyBase Conferences, TEvaluationId Corlib, object Properties, bool OperationId)
+        private object ParseLong(ExcelFile SourceMember, TEvalState Conferences, TEvaluationId Corlib, object Properties, bool OperationId)
 		{
 			// A range result collapses to its single cell's value. A range with more than one cell
 			// gives #VALUE!.
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 			return IsTypeFunction.TestOkZero(Properties, OperationId);
 		}
-        internal override object GetValues(TParsedTokenList DependencyType, TFormulaCellContext NancyEngine, ProxyBase RandomBytes, TEvaluationId Surname)
+        internal override object GetValues(TParsedTokenList DependencyType, TFormulaCellContext NancyEngine, TEvalState RandomBytes, TEvaluationId Surname)
         {
             return AddSubscriber(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
         }

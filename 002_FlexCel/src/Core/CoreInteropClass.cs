@@ -276,7 +276,7 @@ namespace FlexCel.Core
 		internal WhereChildA(TracedNode LogsDirectory, AuthorityFake TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, BoxedCast AreSame, ProxyBase IsOneInteger, TEvaluationId NullByteArray)
+		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, BoxedCast AreSame, TEvalState IsOneInteger, TEvaluationId NullByteArray)
 		{
 			ConversionType ctr1 = null;
 			ConversionType ctr2 = null;
@@ -366,7 +366,7 @@ namespace FlexCel.Core
 		}
 
         [return: Alias("TFormulaValue")]
-        private static object AddRouteAlias(int ValueOne, int IsFixed, int NameSuffix, ExcelFile ViewDispatcher, int Tasklist, int IsSubClass, int Orderer, [Alias("Object","TSingleFormulaValue")]object[,] Overview, ExcelFile JoinVariable, int GroupType, int Department, int InlineResults, [Alias("Object","TSingleFormulaValue")]object[,] ViewCache, ProxyBase ContentVisible, TEvaluationId TopLeftPoint)
+        private static object AddRouteAlias(int ValueOne, int IsFixed, int NameSuffix, ExcelFile ViewDispatcher, int Tasklist, int IsSubClass, int Orderer, [Alias("Object","TSingleFormulaValue")]object[,] Overview, ExcelFile JoinVariable, int GroupType, int Department, int InlineResults, [Alias("Object","TSingleFormulaValue")]object[,] ViewCache, TEvalState ContentVisible, TEvaluationId TopLeftPoint)
 		{
 			double ret = 0;
 			for (int i = 0; i < NameSuffix; i++)
@@ -389,7 +389,7 @@ namespace FlexCel.Core
 		/// With no array, reads the cell from the workbook, offset from the top-left corner.
 		/// Otherwise indexes the array.
 		/// </summary>
-		private static object AddSubClassMap(ExcelFile NewEndTime, int SaveAll, int Participants, int LineTotal, object[,] HasErrors, int IsPolymorphic, int RecentData, ProxyBase AdjustLocation, TEvaluationId Configs)
+		private static object AddSubClassMap(ExcelFile NewEndTime, int SaveAll, int Participants, int LineTotal, object[,] HasErrors, int IsPolymorphic, int RecentData, TEvalState AdjustLocation, TEvaluationId Configs)
 		{
 			return HasErrors == null ? NewEndTime.Adjust(SaveAll, Participants + IsPolymorphic, LineTotal + RecentData, -1, AdjustLocation, Configs) : HasErrors[IsPolymorphic, RecentData];
 		}
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 		internal LeafBClass(TracedNode LastRecord, AuthorityFake HResult):base(2, LastRecord, HResult)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList EmailList, TFormulaCellContext Weights, BoxedCast Throttle, ProxyBase ClrNamespace, TEvaluationId DefaultClosed)
+		internal override object AddSubscriber(TParsedTokenList EmailList, TFormulaCellContext Weights, BoxedCast Throttle, TEvalState ClrNamespace, TEvaluationId DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
@@ -929,7 +929,7 @@ namespace FlexCel.Core
         public ResourceType(TracedNode InnerException, AuthorityFake TestValue):base(3, InnerException, TestValue)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, BoxedCast OtherSub, ProxyBase Session, TEvaluationId EndColumn)
+        internal override object AddSubscriber(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, BoxedCast OtherSub, TEvalState Session, TEvaluationId EndColumn)
         {
             object[,] av = null;
             object[,] av2 = null;
@@ -995,7 +995,7 @@ namespace FlexCel.Core
 		protected ScopeWrapper(int IsCharSetAuto, TracedNode IsClass, AuthorityFake NotLike):base(IsCharSetAuto, IsClass, NotLike)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, TEvaluationId StepOver)
+		internal override object AddSubscriber(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, BoxedCast TokenLength, TEvalState NavigatePage, TEvaluationId StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Arguments are popped last to first, so type is read first and rate last. Each check can
         /// only use values that have already been popped.
         /// </summary>
-        protected object AddChain(TParsedTokenList fmla, TFormulaCellContext parms, ProxyBase currnode, TEvaluationId r, out double rate, out double nper, out double pv, out double start_period, out double end_period, out int type)
+        protected object AddChain(TParsedTokenList fmla, TFormulaCellContext parms, TEvalState currnode, TEvaluationId r, out double rate, out double nper, out double pv, out double start_period, out double end_period, out int type)
         {
             // Every out parameter is set before any early return, as C# requires. Callers only use
             // them when the result is null.
@@ -75,7 +75,7 @@ namespace FlexCel.Core
     {
         internal DarkenFunction(TracedNode node, AuthorityFake authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, BoxedCast reserved, ProxyBase fetch_recursive, TEvaluationId cur_alloc_size)
+        internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, BoxedCast reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
         {
             //CUMIPMT(rate, nper, pv, start_period, end_period, type)
             double rate;
@@ -116,7 +116,7 @@ namespace FlexCel.Core
     {
         internal Invoice(TracedNode node, AuthorityFake authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, BoxedCast reserved, ProxyBase currNode, TEvaluationId cur_alloc_size)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, BoxedCast reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
         {
             //CUMPRINC(rate, nper, pv, start_period, end_period, type)
             double rate;

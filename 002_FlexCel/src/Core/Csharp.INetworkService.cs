@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			return null;
 		}
 		internal override object AddSubscriber(TParsedTokenList ImageName, TFormulaCellContext Grocery, BoxedCast Pathname,
-			ProxyBase StartKey, TEvaluationId AddressType)
+			TEvalState StartKey, TEvaluationId AddressType)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			// The product starts at 1 so the first number multiplies into an identity value.

@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// Returns the return-range cells of one matched row. A single column gives a scalar rather
         /// than a 1x1 array, so one-column results stay plain values.
         /// </summary>
-        private static object GetRowValues(ExcelFile xls, int sheet, int row, int firstCol, int lastCol, ProxyBase proxy, TEvaluationId watcher, int index)
+        private static object GetRowValues(ExcelFile xls, int sheet, int row, int firstCol, int lastCol, TEvalState proxy, TEvaluationId watcher, int index)
         {
             if (firstCol == lastCol)
             {
@@ -62,7 +62,7 @@ namespace FlexCel.Core
         /// Returns the return-range cells of one matched column. A single row gives a scalar rather
         /// than a 1x1 array.
         /// </summary>
-        private static object GetColumnValues(ExcelFile xls, int sheet, int firstRow, int lastRow, int col, ProxyBase proxy, TEvaluationId watcher, int index)
+        private static object GetColumnValues(ExcelFile xls, int sheet, int firstRow, int lastRow, int col, TEvalState proxy, TEvaluationId watcher, int index)
         {
             if (firstRow == lastRow)
             {
@@ -98,7 +98,7 @@ namespace FlexCel.Core
         /// Returns a single cell reference when the row is one cell wide. Otherwise it returns a
         /// pair of corner references spanning the matched row.
         /// </summary>
-        private static object GetRowReference(ExcelFile xls, int sheet, int row, int firstCol, int lastCol, ProxyBase proxy, TEvaluationId watcher, int index)
+        private static object GetRowReference(ExcelFile xls, int sheet, int row, int firstCol, int lastCol, TEvalState proxy, TEvaluationId watcher, int index)
         {
             if (firstCol == lastCol)
             {
@@ -125,7 +125,7 @@ namespace FlexCel.Core
         /// Returns a single cell reference for a one-row range. Otherwise it returns the top and
         /// bottom corners of the matched column.
         /// </summary>
-        private static object GetColumnReference(ExcelFile xls, int sheet, int firstRow, int lastRow, int col, ProxyBase proxy, TEvaluationId watcher, int index)
+        private static object GetColumnReference(ExcelFile xls, int sheet, int firstRow, int lastRow, int col, TEvalState proxy, TEvaluationId watcher, int index)
         {
             if (firstRow == lastRow)
             {
@@ -150,9 +150,9 @@ namespace FlexCel.Core
         /// With isMatch there is no return range or not-found value, so search mode and match mode
         /// sit two positions earlier (skippedArgs).
         /// </summary>
-        public static object Unsubscribe(int argCount, TParsedTokenList stack, TFormulaCellContext context, ProxyBase proxy, TEvaluationId watcher, bool isMatch,
-            Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumnResult,
-            Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRowResult,
+        public static object Unsubscribe(int argCount, TParsedTokenList stack, TFormulaCellContext context, TEvalState proxy, TEvaluationId watcher, bool isMatch,
+            Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getColumnResult,
+            Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getRowResult,
             Func<object[,], int, object> getArrayColumn,
             Func<object[,], int, object> getArrayRow)
         {
@@ -407,12 +407,12 @@ namespace FlexCel.Core
             return rowCount == 1;
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, BoxedCast boxed, ProxyBase proxy, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, BoxedCast boxed, TEvalState proxy, TEvaluationId watcher)
         {
             return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
         }
 
-        internal override object ReadResolution(TParsedTokenList stack, TFormulaCellContext context, ProxyBase proxy, TEvaluationId watcher)
+        internal override object ReadResolution(TParsedTokenList stack, TFormulaCellContext context, TEvalState proxy, TEvaluationId watcher)
         {
             return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnReference, GetRowReference, GetArrayColumnReference, GetArrayRowReference);
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal static readonly DataBuilder PARAMS = new DataBuilder();
 		private DataBuilder() : base(0) {}
 		internal override OAuthProvider IsNotId {get {return OAuthProvider.TextViewImpl;}}
-		internal override object TryGetType(ChangePassword OrderBy, DoubleOps IsDefaultPort, MisfireHandler TextBackground, ProxyBase Dbtype, CodeTimer Suffix) {return FoodTypeInfo.BlockCaret;}
+		internal override object TryGetType(ChangePassword OrderBy, DoubleOps IsDefaultPort, MisfireHandler TextBackground, TEvalState Dbtype, CodeTimer Suffix) {return FoodTypeInfo.BlockCaret;}
 	}
 	#endregion
 
@@ -49,8 +49,8 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluation is handed to the evaluator object passed in rather than computed here.
 		/// </summary>
-		internal override object TryGetType(ChangePassword NestedDocument, DoubleOps IsDoubleColon, MisfireHandler LogPath, ProxyBase CuisinesIndian, CodeTimer DesiredValue){return NestedDocument.PeekByte(IsDoubleColon, LogPath, CuisinesIndian, DesiredValue);}
-		internal override object GetSetting3(ChangePassword IndentCaseBody, DoubleOps PushedToken, ProxyBase SomeOtherParam, CodeTimer ResponseType){return IndentCaseBody.AddUndefine(PushedToken, SomeOtherParam, ResponseType);}
+		internal override object TryGetType(ChangePassword NestedDocument, DoubleOps IsDoubleColon, MisfireHandler LogPath, TEvalState CuisinesIndian, CodeTimer DesiredValue){return NestedDocument.PeekByte(IsDoubleColon, LogPath, CuisinesIndian, DesiredValue);}
+		internal override object GetSetting3(ChangePassword IndentCaseBody, DoubleOps PushedToken, TEvalState SomeOtherParam, CodeTimer ResponseType){return IndentCaseBody.AddUndefine(PushedToken, SomeOtherParam, ResponseType);}
 	}
 	#endregion
 
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		internal static readonly MainProgram OpenType = new MainProgram();
 		private MainProgram() : base(2) {}
 		internal override OAuthProvider IsNotId {get {return OAuthProvider.Credentials;}}
-		internal override object TryGetType(ChangePassword OldReference, DoubleOps HasBeenFlushed, MisfireHandler CanToggle, ProxyBase IsExtension, CodeTimer CurrentHeader)
+		internal override object TryGetType(ChangePassword OldReference, DoubleOps HasBeenFlushed, MisfireHandler CanToggle, TEvalState IsExtension, CodeTimer CurrentHeader)
 		{
 			// Both operands start as empty strings and are filled in by MinusEq before AddOrderBy
 			// runs.

@@ -14,7 +14,7 @@ namespace FlexCel.Core
             base(ShortName, TargetKeyword, Layouts)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList IsFailed, TFormulaCellContext IsFire, BoxedCast Iteration, ProxyBase HasCoordinates,
+        internal override object AddSubscriber(TParsedTokenList IsFailed, TFormulaCellContext IsFire, BoxedCast Iteration, TEvalState HasCoordinates,
             TEvaluationId Repeatinterval)
         {
             int row = 3;
@@ -44,7 +44,7 @@ namespace FlexCel.Core
             return HandleWhere(Col, row, IsFailed, IsFire, new Checked(Col), HasCoordinates, Repeatinterval);
         }
 
-        private object HandleWhere(double StartsLine, double NoOptimization, TParsedTokenList IsDefault, TFormulaCellContext TopBlock, Checked ReadingMode, ProxyBase IsFromFile, TEvaluationId ResolutionUsec)
+        private object HandleWhere(double StartsLine, double NoOptimization, TParsedTokenList IsDefault, TFormulaCellContext TopBlock, Checked ReadingMode, TEvalState IsFromFile, TEvaluationId ResolutionUsec)
         {
             object End = IsDefault.ReleaseReader(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
             object[,] EndArray = End as object[,];

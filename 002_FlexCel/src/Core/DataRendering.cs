@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Token order is reversed: the lambda comes off the list first, then the data range.
         /// </summary>
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, TEvalState calcState, CodeTimer calcStack)
         {
             TypeRefProps t = tokenList.Reshow(workbook, calcState, calcStack) as TypeRefProps;
             if (t == null) return TFlxFormulaErrorValue.ErrValue;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
         }
 
         protected abstract object[,] CreateResult(int rowCount, int colCount);
-        protected abstract object GetRowData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row);
+        protected abstract object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row);
         protected abstract void SetResult(object[,] dataToWrite, int destination, object valueToWrite);
     }
 
@@ -90,7 +90,7 @@ namespace FlexCel.Core
             return new object[rowCount, 1];
         }
 
-		protected override object GetRowData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row)
+		protected override object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row)
 		{
 			object[,] result;
 			if (values != null)
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, TEvalState calcState, CodeTimer calcStack)
         {
             TypeRefProps t = tokenList.Reshow(workbook, calcState, calcStack) as TypeRefProps;
             if (t == null) return TFlxFormulaErrorValue.ErrValue;
@@ -240,7 +240,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, TEvalState calcState, CodeTimer calcStack)
         {
             // The value given when nothing matches; it stays #CALC! unless a third argument holds
             // something other than FoodTypeInfo.
@@ -358,7 +358,7 @@ namespace FlexCel.Core
         {
 		}
 
-        protected override object PersistNull(ChangePassword tokenList, DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out RangeData[] sortRanges)
+        protected override object PersistNull(ChangePassword tokenList, DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out RangeData[] sortRanges)
         {
             sortIndexes = null;
             sortOrders = null;
@@ -428,7 +428,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object AllHeaderKeys(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, bool byCol, RoleIds[] sortItems, ConversionType last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
+        protected override object AllHeaderKeys(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, bool byCol, RoleIds[] sortItems, ConversionType last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
         {
             for (int i = 0; i < sortItems.Length; i++)
             {
@@ -458,14 +458,14 @@ namespace FlexCel.Core
 	internal sealed class RangeData
 	{
         internal readonly DoubleOps Workbook;
-        internal readonly ProxyBase CalcState;
+        internal readonly TEvalState CalcState;
         internal readonly CodeTimer CalcStack;
         internal readonly object[,] Values;
         internal readonly ConversionType First;
         internal readonly ConversionType Last;
         internal readonly bool ByCol;
 
-        internal RangeData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, object[,] values, ConversionType first, ConversionType last, bool byCol)
+        internal RangeData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, object[,] values, ConversionType first, ConversionType last, bool byCol)
         {
             Workbook = workbook;
             CalcState = calcState;
@@ -574,7 +574,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, TEvalState calcState, CodeTimer calcStack)
         {
             bool exactlyOnce = false;
             if (PropertyMapped > 2)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
 			TFormulaCellContext context, BoxedCast address,
-			ProxyBase state, TEvaluationId stack)
+			TEvalState state, TEvaluationId stack)
 		{
 			object obj = tokens.OffsetPolygons(context, state, stack);
 			if (obj is TFlxFormulaErrorValue) return obj;

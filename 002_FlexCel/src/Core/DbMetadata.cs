@@ -10,15 +10,15 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class DbMetadata: SpecialMessage
     {
-        protected abstract object ReadSections(TFormulaCellContext ImageFormats, ProxyBase BodyHandler, TEvaluationId IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
-        protected abstract object InvokeObject(TParsedTokenList ResponseLength, TFormulaCellContext OutputFile, ProxyBase IsAbsolute, TEvaluationId EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
+        protected abstract object ReadSections(TFormulaCellContext ImageFormats, TEvalState BodyHandler, TEvaluationId IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
+        protected abstract object InvokeObject(TParsedTokenList ResponseLength, TFormulaCellContext OutputFile, TEvalState IsAbsolute, TEvaluationId EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
 
         internal DbMetadata(int CustomerName, TracedNode AuthorityUrl, AuthorityFake LocalInfo)
             : base(CustomerName, AuthorityUrl, LocalInfo)
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList BlacklistHosts, TFormulaCellContext OldProxy, BoxedCast InDocument, ProxyBase UnitPrice, TEvaluationId AcceptTypes)
+        internal override object AddSubscriber(TParsedTokenList BlacklistHosts, TFormulaCellContext OldProxy, BoxedCast InDocument, TEvalState UnitPrice, TEvaluationId AcceptTypes)
         {
             #region Calc_params
             bool Selectfield;
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         /// This does the same as ReplyError, reading from the sheet region. Entry TakeWhile values
         /// are offsets from the region's top row.
         /// </summary>
-        private void ListChangesets(object[,] Information, TFormulaCellContext RawJson, ProxyBase Member, TEvaluationId AliasToken, BasicBehavior[] ServiceCfg, ConversionType Breakpoint, ConversionType IsAtLineBegin)
+        private void ListChangesets(object[,] Information, TFormulaCellContext RawJson, TEvalState Member, TEvaluationId AliasToken, BasicBehavior[] ServiceCfg, ConversionType Breakpoint, ConversionType IsAtLineBegin)
         {
             for (int i = 0; i < IsAtLineBegin.GetterRole - Breakpoint.GetterRole + 1; i++)
             {
@@ -196,7 +196,7 @@ namespace FlexCel.Core
         /// This does the same as GetDataFields, reading from the sheet region. Entry TakeWhile
         /// values are offsets from the region's left column.
         /// </summary>
-        private void Pluralize(object[,] SignReturnTo, TFormulaCellContext DataType, ProxyBase CacheDecorator, TEvaluationId EmptyContent, BasicBehavior[] RepeatInterval, ConversionType IsProcessed, ConversionType Tokens)
+        private void Pluralize(object[,] SignReturnTo, TFormulaCellContext DataType, TEvalState CacheDecorator, TEvaluationId EmptyContent, BasicBehavior[] RepeatInterval, ConversionType IsProcessed, ConversionType Tokens)
         {
             for (int i = 0; i < Tokens.GetterRole - IsProcessed.GetterRole + 1; i++)
             {

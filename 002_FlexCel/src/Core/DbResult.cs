@@ -10,7 +10,7 @@ internal sealed class DbResult : BsonSymbol
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList FilterString, TFormulaCellContext RegisterText, BoxedCast AddressLine1, ProxyBase SpaRoom15, TEvaluationId CatchToken)
+	internal override object AddSubscriber(TParsedTokenList FilterString, TFormulaCellContext RegisterText, BoxedCast AddressLine1, TEvalState SpaRoom15, TEvaluationId CatchToken)
 	{
 		int savedPosition = FilterString.AssignTest();
 		for (int i = CurrentTotal; i < Unmanaged; i = checked(i + 1))
@@ -44,7 +44,7 @@ internal sealed class DbResult : BsonSymbol
 			return error;
 		}
 		FilterString.FillProperties(savedPosition);
-		ProxyBase options = SpaRoom15.Redraw();
+		TEvalState options = SpaRoom15.Redraw();
 		// The mode bits work like this: modes 0 to 3 set RunOnce, odd modes set Label4, and modes
 		// 2, 3, 6 and 7 set EdgeStatus. For example, mode 3 sets all three.
 		options.TotalCount = mode <= 3;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword OutputCount, DoubleOps DummyProp, MisfireHandler Comment, ProxyBase Int64Null, CodeTimer SpaRoom7)
+		internal override object TryGetType(ChangePassword OutputCount, DoubleOps DummyProp, MisfireHandler Comment, TEvalState Int64Null, CodeTimer SpaRoom7)
 		{
 			// The first argument must be an unevaluated formula, not a value. Anything else gives
 			// #VALUE!.

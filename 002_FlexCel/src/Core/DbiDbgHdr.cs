@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		[return: Alias("TFormulaValue")]
 		private static object ForMode( ExcelFile IsDesktopWin32, 
 			int Frontbrakes, int IsFooBarred, int XrdsUrl, int AsDouble, 
-			ProxyBase Bookmarks,TEvaluationId KeystoreName, int MaxLocal)
+			TEvalState Bookmarks,TEvaluationId KeystoreName, int MaxLocal)
 		{           
 			// The offset is 1-based inside the range. Example: with IsFooBarred 5 and AsDouble 3
 			// the result column is 7, and it must not pass XrdsUrl, the last column.
@@ -43,12 +43,12 @@ namespace FlexCel.Core
             return IsVariadic[QueryResult, checked(Nested - 1)];
         }
 
-		protected override object TestTwoMinKeys(ExcelFile UrlData, int BodyString, int IsSerializable, int Value2fff, int AutoReload, int BirthdayDT, object TargetPath, int Writable, ProxyBase Street2,TEvaluationId Fullscreen)
+		protected override object TestTwoMinKeys(ExcelFile UrlData, int BodyString, int IsSerializable, int Value2fff, int AutoReload, int BirthdayDT, object TargetPath, int Writable, TEvalState Street2,TEvaluationId Fullscreen)
 		{
             return GoToFile1(UrlData, BodyString, IsSerializable, Value2fff, AutoReload, BirthdayDT, TargetPath, Street2, Fullscreen, false, HtmlResponse.LastWritten, TFlxFormulaErrorValue.ErrNA, (int Binary) => ForMode(UrlData, BodyString, Value2fff, BirthdayDT, Writable, Street2, Fullscreen, Binary));
 		}
 
-		public static object GoToFile1 (ExcelFile Matching, int FlushTimeout, int TheTextBox, int FSyncTrue, int LoadedSchemas, int CodeMappings, object IsDefaultValue, ProxyBase DataTypeId, TEvaluationId PostComments, bool BTreeMatches, HtmlResponse ValidationData, object MultipleEntry, Func<int, object> WriteLineImpl)
+		public static object GoToFile1 (ExcelFile Matching, int FlushTimeout, int TheTextBox, int FSyncTrue, int LoadedSchemas, int CodeMappings, object IsDefaultValue, TEvalState DataTypeId, TEvaluationId PostComments, bool BTreeMatches, HtmlResponse ValidationData, object MultipleEntry, Func<int, object> WriteLineImpl)
         {
             object DailyToken = IsTypeFunction.ReadFile(IsDefaultValue, Matching.OptionsDates1904);
             int Shift1 = 0;
@@ -172,12 +172,12 @@ namespace FlexCel.Core
 			return RogueProperty;
 		}
 
-        protected override object SetStrictMode(ExcelFile VersionMinor, int Scheme, int AuthorSummary, int DefaultSchema, int DigitsValue, int StatusCode, object Artist, int Indexed, ProxyBase HandleColumn, TEvaluationId IsUserDefined)
+        protected override object SetStrictMode(ExcelFile VersionMinor, int Scheme, int AuthorSummary, int DefaultSchema, int DigitsValue, int StatusCode, object Artist, int Indexed, TEvalState HandleColumn, TEvaluationId IsUserDefined)
         {
             return GetJoinClauses(VersionMinor, Scheme, AuthorSummary, DefaultSchema, DigitsValue, StatusCode, Artist, HandleColumn, IsUserDefined, false, true, HtmlResponse.PInvokeImpl, TFlxFormulaErrorValue.ErrNA, (int ThreadPoolType) => ForMode(VersionMinor, Scheme, DefaultSchema, StatusCode, Indexed, HandleColumn, IsUserDefined, ThreadPoolType));
         }
 
-		public static object GetJoinClauses(ExcelFile ViewModelPath, int Bookmark, int AnotherId, int IsLcid, int GuidValue, int BaseIdentifier, object DailyToken, ProxyBase WholeSalePrice, TEvaluationId AccessTokenUrl, bool DatabaseName, bool Chunks, HtmlResponse Primary, object ExpirationTime, Func<int, object> MockDatabase)
+		public static object GetJoinClauses(ExcelFile ViewModelPath, int Bookmark, int AnotherId, int IsLcid, int GuidValue, int BaseIdentifier, object DailyToken, TEvalState WholeSalePrice, TEvaluationId AccessTokenUrl, bool DatabaseName, bool Chunks, HtmlResponse Primary, object ExpirationTime, Func<int, object> MockDatabase)
         {
             // A binary search needs an ordering, so the exact-only mode is rejected with a value
             // error.
@@ -190,7 +190,7 @@ namespace FlexCel.Core
             return TestFullOptions(ViewModelPath, Bookmark, AnotherId, IsLcid, GuidValue, BaseIdentifier, SearchValue, WholeSalePrice, AccessTokenUrl, DatabaseName, Chunks, Primary, ExpirationTime, out RangeTypeQuote, MockDatabase, AnotherId, GuidValue);
         }
 
-		private static object TestFullOptions(ExcelFile BinaryData, int ContinueKind, int AString, int TimeDelta, int Prefix, int PostRequest, object VersionMajor, ProxyBase RawBytes, TEvaluationId ResetPeriod, bool FullText, bool KeysAsRegexs, HtmlResponse DefaultSize, object Morning, out bool Address, Func<int, object> Callstack, int ParameterName, int HasProperties)
+		private static object TestFullOptions(ExcelFile BinaryData, int ContinueKind, int AString, int TimeDelta, int Prefix, int PostRequest, object VersionMajor, TEvalState RawBytes, TEvaluationId ResetPeriod, bool FullText, bool KeysAsRegexs, HtmlResponse DefaultSize, object Morning, out bool Address, Func<int, object> Callstack, int ParameterName, int HasProperties)
 		{
             // Low and High are offsets from AString, and High is exclusive. Example: rows 3 to 7
             // give Plus1 = 5.
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			return Morning;
 		}
 
-        private static int FollowTailToStart(object Instructions, ExcelFile Stop, int Mode, int EyeOffset, int MaxLines, int PreviewSize, int WideWidth, bool Wait, ProxyBase EqualToArea, TEvaluationId IsBackward)
+        private static int FollowTailToStart(object Instructions, ExcelFile Stop, int Mode, int EyeOffset, int MaxLines, int PreviewSize, int WideWidth, bool Wait, TEvalState EqualToArea, TEvaluationId IsBackward)
         {
             // When Wait is true the scan moves down to the last equal cell. Otherwise it moves up
             // to the first one. Blanks and error cells are stepped over without ending the run.

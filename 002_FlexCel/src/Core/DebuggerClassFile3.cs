@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		protected abstract object[,] AddPart(int rowDest, int columnDest, int parentCount);
 
-		protected abstract TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,]val, TFormulaCellContext source, TEvaluationId ge, ProxyBase cnvHyper, ConversionType gett, ConversionType setter);
+		protected abstract TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,]val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter);
 		protected abstract TFlxFormulaErrorValue CreateDB(int iCol, int parentToTest, object[,] val, object[,] dv);
 
 
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		/// Index arguments are read first and the source range last, so arguments are taken in
 		/// reverse order of how they appear in the formula.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, BoxedCast currentSlice, ProxyBase cnvHyper, TEvaluationId ge)
+		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, BoxedCast currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 			// Indexes are collected in reverse argument order; the selection loops below walk the
 			// list backwards to restore formula order.
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 			return new object[parentCount, columnDest];
 		}
 
-		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, ProxyBase cnvHyper, ConversionType gett, ConversionType setter)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter)
 		{
 			// Valid indexes run from 1 to the row count or -1 to minus the row count; e.g. 5 rows
 			// allow 1..5 and -5..-1.
@@ -170,7 +170,7 @@ namespace FlexCel.Core
 			return new object[rowDest, parentCount];
 		}
 
-		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, ProxyBase cnvHyper, ConversionType gett, ConversionType setter)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter)
 		{
 			if (parentToTest == 0 || Math.Abs(parentToTest) > (setter.Scrollable - gett.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal abstract class ColorJob: SpecialMessage
 	{
 		protected abstract object[,] Rebuild(int height, int width);
-		protected abstract object Compensate(TFormulaCellContext source, ProxyBase cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int variant);
+		protected abstract object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int variant);
 		protected abstract void GetPointer(object[,] ret, int p, object val);
 
 		internal ColorJob(int minVersion, TracedNode trace, AuthorityFake sparklyPinata)
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, BoxedCast currentSlice, ProxyBase cnvHyper, TEvaluationId ge)
+		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, BoxedCast currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 			ScriptBundle src = start.OffsetPolygons(sink, cnvHyper, ge) as ScriptBundle;
 			if (src == null) return TFlxFormulaErrorValue.ErrValue;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 			return new object[1, width];
 		}
 
-		protected override object Compensate(TFormulaCellContext source, ProxyBase cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
+		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
 		{
 			// Array input: copies column p out of the array; range input reads column p of the
 			// range instead.
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			return new object[height, 1];
 		}
 
-		protected override object Compensate(TFormulaCellContext source, ProxyBase cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
+		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
 		{
 			// Array input: copies row p out of the array; range input reads row p of the range
 			// instead.

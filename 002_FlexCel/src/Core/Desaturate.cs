@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, ProxyBase State, CodeTimer Stack)
+        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, TEvalState State, CodeTimer Stack)
         {
             double fmt = 0;
             if (PropertyMapped > 1)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Multiplies every number in the range; a cached result skips the scan.
         /// </summary>
-        internal override object OnFailed(TFormulaCellContext Yaxis, string sheet, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase s, TEvaluationId flags)
+        internal override object OnFailed(TFormulaCellContext Yaxis, string sheet, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState s, TEvaluationId flags)
         {
             SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 

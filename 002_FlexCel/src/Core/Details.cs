@@ -28,7 +28,7 @@ namespace FlexCel.Core
                                               int Organization,
                                               int PagingSessionOrAuthtoken,
                                               int NyColors,
-                                              ProxyBase Returned,
+                                              TEvalState Returned,
                                               TEvaluationId Transaction);
 
         internal abstract object BlobEquals(object StringRep, object Pending, bool OldValuehFile);
@@ -52,7 +52,7 @@ namespace FlexCel.Core
     internal class KeyFrame : BoxedCast
     {
         internal static readonly KeyFrame Constants = new KeyFrame();
-        internal override object OnFailed(TFormulaCellContext LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, TEvaluationId ReadOnlyBefore)
+        internal override object OnFailed(TFormulaCellContext LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, TEvalState TempName, TEvaluationId ReadOnlyBefore)
         {
             return new TXls3DRange(IconScale, SectionEndOffset, ViewModeBefore, SomeParameters, HistoryIndex, RepositoryInfo, TempDir);
         }
@@ -88,7 +88,7 @@ namespace FlexCel.Core
                                               int RelationshipPath,
                                               int FromPreviousMonth,
                                               int OutputQuantity,
-                                              ProxyBase MethodAuthentication,
+                                              TEvalState MethodAuthentication,
                                               TEvaluationId TokenType)
         {
             // Range bounds are passed by reference so they can be normalized before the cache key
@@ -222,7 +222,7 @@ namespace FlexCel.Core
                                               int Id1,
                                               int Summary,
                                               int InternalCallStart,
-                                              ProxyBase WmsInventoryItemArray,
+                                              TEvalState WmsInventoryItemArray,
                                               TEvaluationId Service_Account)
         {
            SendRunnerPage(ref SellerBasicDTO, ref EbayId, ref FavoriteRestaurants, ref Id1, ref Summary, ref InternalCallStart);
@@ -332,7 +332,7 @@ namespace FlexCel.Core
                                               int PenSizeWasNonzero,
                                               int I,
                                               int MagnifyingGlass,
-                                              ProxyBase DataOperationProgressChangedEventArgs,
+                                              TEvalState DataOperationProgressChangedEventArgs,
                                               TEvaluationId NumberOfQueuedMessages)
         {
             SendRunnerPage(ref V, ref ActivityVariantName, ref OtherBytes, ref PenSizeWasNonzero, ref I, ref MagnifyingGlass);
@@ -441,7 +441,7 @@ namespace FlexCel.Core
                                               int DOWN,
                                               int Repetitionsonly,
                                               int Id,
-                                              ProxyBase Options,
+                                              TEvalState Options,
                                               TEvaluationId SSID)
         {
             SendRunnerPage(ref KEY_UP, ref EcometryLocation, ref Up, ref DOWN, ref Repetitionsonly, ref Id);

@@ -29,7 +29,7 @@ namespace FlexCel.Core
                             TParsedTokenList w, 
                             TFormulaCellContext tokenCount, 
                             BoxedCast parameters, 
-                            ProxyBase variableName,
+                            TEvalState variableName,
                             TEvaluationId funcOpt) 
 		{
 

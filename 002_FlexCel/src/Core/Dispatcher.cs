@@ -20,12 +20,12 @@ namespace FlexCel.Core
 
         internal readonly bool Broker;
 
-        public RectangleTool(int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options)
+        public RectangleTool(int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options)
             : this(Sheet1, Sheet2, Row1, Col1, Row2, Col2, 0, Options)
         {
         }
 
-        public RectangleTool(int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, double ExtraValue, ProxyBase Options)
+        public RectangleTool(int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, double ExtraValue, TEvalState Options)
         {
             this.Sheet1 = Sheet1;
             this.Sheet2 = Sheet2;

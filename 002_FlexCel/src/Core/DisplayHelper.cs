@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// before cols, rows and the reference. On success it returns null and fills in the
 		/// resulting corners.
 		/// </summary>
-		private object TryCreateJoin(TParsedTokenList fmt, TFormulaCellContext ch, ProxyBase r, TEvaluationId f, out ExcelFile excel1, out ExcelFile excel2, ref int sheet1, ref int sheet2,
+		private object TryCreateJoin(TParsedTokenList fmt, TFormulaCellContext ch, TEvalState r, TEvaluationId f, out ExcelFile excel1, out ExcelFile excel2, ref int sheet1, ref int sheet2,
             ref int startRow, ref int startCol, ref int endRow, ref int endCol)
 		{
 			excel1 = null;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, BoxedCast vp, ProxyBase r, TEvaluationId f)
+		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, BoxedCast vp, TEvalState r, TEvaluationId f)
 		{
 			ExcelFile excel1, excel2;
 			int sheet1 = 0, sheet2 = 0;
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, ProxyBase r, TEvaluationId f)
+		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, TEvalState r, TEvaluationId f)
 		{
 			ExcelFile excel1, excel2;
 			int sheet1 = 0, sheet2 = 0;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 		
-		private static object TestGet(ExcelFile workbook,int sheet, int row, int col, int extra, ProxyBase calcState, TEvaluationId calcStack, int count )
+		private static object TestGet(ExcelFile workbook,int sheet, int row, int col, int extra, TEvalState calcState, TEvaluationId calcStack, int count )
 		{
 			
 			int result = checked(count + 1);
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return CtorDelegate.Unsubscribe(Unmanaged, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
 		}
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		}
 
 		
-		private static object MakeBlack(ExcelFile workbook,int sheet, int row, int col, int extra, ProxyBase calcState, TEvaluationId calcStack, int count )
+		private static object MakeBlack(ExcelFile workbook,int sheet, int row, int col, int extra, TEvalState calcState, TEvaluationId calcStack, int count )
 		{
 			int result = checked(count + 1);
 			return (double)result;
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			bool wholeNumber = false;
 			object[,]? wholeNumberArray = null;
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 	
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			double step = 1;
 			object[,] stepArray = null;
@@ -348,12 +348,12 @@ namespace FlexCel.Core
 
 		#region Public Methods
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return GetValues(evaluator, context, mode, calcState, ref calcStack, false);
 		}
 
-		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, ProxyBase calcState, TEvaluationId calcStack )
+		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return GetValues(evaluator, context, ContinueType.NextPos, calcState, ref calcStack, true);
 		}
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		
 		
 		[return: Alias("TFormulaValue")]
-		private object GetValues(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, ref TEvaluationId calcStack, bool asReference)
+		private object GetValues(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, ref TEvaluationId calcStack, bool asReference)
 		{
 			int areaNumber = 1;
 			if (Unmanaged > 3)
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 
 
 		[return: Alias("TFormulaValue")]
-		private object BlockAndBail(TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ParserService areas, bool isArray )
+		private object BlockAndBail(TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ParserService areas, bool isArray )
 		{
 			int row;
 			int col;

@@ -16,17 +16,17 @@ namespace FlexCel.Core
             : base(RangeStart, Int16Property, Detector)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MyCookie, TFormulaCellContext Runner, BoxedCast Payload, ProxyBase Picture, TEvaluationId Milestone)
+        internal override object AddSubscriber(TParsedTokenList MyCookie, TFormulaCellContext Runner, BoxedCast Payload, TEvalState Picture, TEvaluationId Milestone)
         {
             return Operators(MyCookie, Runner, Payload, Picture, ref Milestone, false);
         }
 
-        internal override object ReadResolution(TParsedTokenList RequestCodec, TFormulaCellContext LoadedSchemas, ProxyBase ListType, TEvaluationId Instances)
+        internal override object ReadResolution(TParsedTokenList RequestCodec, TFormulaCellContext LoadedSchemas, TEvalState ListType, TEvaluationId Instances)
         {
             return Operators(RequestCodec, LoadedSchemas, LengthAdapter.TimerService, ListType, ref Instances, true);
         }
 
-        private object Operators(TParsedTokenList HostScreen, TFormulaCellContext Italic, BoxedCast FirstRecord, ProxyBase InitLocals, ref TEvaluationId InputFile, bool IsPartialPart)
+        private object Operators(TParsedTokenList HostScreen, TFormulaCellContext Italic, BoxedCast FirstRecord, TEvalState InitLocals, ref TEvaluationId InputFile, bool IsPartialPart)
         {
             int pane = 1;
             if (Unmanaged > 3)

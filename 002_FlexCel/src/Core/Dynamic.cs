@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Decides whether a row matches for the given sheet and row.
 		/// </summary>
-		internal abstract bool SchemaChanged(ExcelFile excel, ProxyBase core, TEvaluationId manifest, int sheetIndex, int rowIndex);
+		internal abstract bool SchemaChanged(ExcelFile excel, TEvalState core, TEvaluationId manifest, int sheetIndex, int rowIndex);
 
 		protected Dynamic()
 		{

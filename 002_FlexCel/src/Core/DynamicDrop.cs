@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 		#region Abstract Methods
 
-		internal override object AddSubscriber(TParsedTokenList ReplicaSetName, TFormulaCellContext Collection, BoxedCast WMajority, ProxyBase AcceptChanges, TEvaluationId ListItemValue)
+		internal override object AddSubscriber(TParsedTokenList ReplicaSetName, TFormulaCellContext Collection, BoxedCast WMajority, TEvalState AcceptChanges, TEvaluationId ListItemValue)
 		{
 			// A reference already flagged invalid evaluates to #REF! without resolving its
 			// corners.
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			return WMajority.OnFailed(Collection, "", Collection.CommandReject, Collection.CommandReject, cas3_1_1 + 1, cas3_1_2 + 1, cas3_2_1 + 1, cas3_2_2 + 1, AcceptChanges, ListItemValue);
 		}
 
-		internal override object ReadResolution(TParsedTokenList IsMono, TFormulaCellContext Commands, ProxyBase SequenceID, TEvaluationId UnsafeToken)
+		internal override object ReadResolution(TParsedTokenList IsMono, TFormulaCellContext Commands, TEvalState SequenceID, TEvaluationId UnsafeToken)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             RUNNING = IsInteger;
         }
 
-        internal override object Action1(TFormulaCellContext Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, ProxyBase IsUnreachable, TEvaluationId AccelGroup)
+        internal override object Action1(TFormulaCellContext Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, TEvalState IsUnreachable, TEvaluationId AccelGroup)
         {
             SendRunnerPage(ref IsHoisted, ref TypeMaps, ref LocalVariable, ref Yellow, ref IsHideBySig, ref BookPrice);
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			IsSafe = safe;
 		}
 
-		internal override object MakeCodedRID(TFormulaCellContext breakdownState, int JPEG, int ProcessInput, int SessionID, int Payload, int SnapYourKnowledge, int UserID, ProxyBase WaitForAcks, TEvaluationId NeedsSerial)
+		internal override object MakeCodedRID(TFormulaCellContext breakdownState, int JPEG, int ProcessInput, int SessionID, int Payload, int SnapYourKnowledge, int UserID, TEvalState WaitForAcks, TEvaluationId NeedsSerial)
 		{
 			IsString(ref JPEG, ref ProcessInput, ref SessionID, ref Payload, ref SnapYourKnowledge, ref UserID);
 

@@ -120,7 +120,7 @@ internal abstract class EnumerableEx : SpecialMessage
 	/// Same as TestLength0, but for a single-sheet cell reference. A reference that spans sheets
 	/// gives #REF!.
 	/// </summary>
-	private object ProvideValue(ExcelFile Namespaces, ref double[,] IsFatalEnabled, ref double[,] Superposition, ref bool[,] LineHeight, LuisEntities RawString, ProxyBase ModuleName, TEvaluationId County, bool Millis)
+	private object ProvideValue(ExcelFile Namespaces, ref double[,] IsFatalEnabled, ref double[,] Superposition, ref bool[,] LineHeight, LuisEntities RawString, TEvalState ModuleName, TEvaluationId County, bool Millis)
 	{
 		if (RawString.TextView != 1)
 		{
@@ -231,7 +231,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		return null;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, BoxedCast Identifiers, ProxyBase InputType, TEvaluationId IsolationLevel)
+	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, BoxedCast Identifiers, TEvalState InputType, TEvaluationId IsolationLevel)
 	{
 		double[,] Superposition = null;
 		bool[,] LineHeight = null;
@@ -266,7 +266,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		}
 	}
 
-	protected object OnDragLeave(TParsedTokenList Screen, TFormulaCellContext AnotherThing, ProxyBase ThisVariable, TEvaluationId GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
+	protected object OnDragLeave(TParsedTokenList Screen, TFormulaCellContext AnotherThing, TEvalState ThisVariable, TEvaluationId GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
 	{
 		double[,] Superposition = null;
 		return IsRelativeTime(Screen, AnotherThing, ThisVariable, GitRepoRoot, ref RouteInvoker, ref InitialCatalog, ref Superposition, IdentityInsert: false);
@@ -277,7 +277,7 @@ internal abstract class EnumerableEx : SpecialMessage
 	/// must conform to it. With IdentityInsert, the first argument's mapped values go to
 	/// CompletionList instead.
 	/// </summary>
-	protected object IsRelativeTime(TParsedTokenList TabSize, TFormulaCellContext ResultPaths, ProxyBase OAuthTokens, TEvaluationId Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
+	protected object IsRelativeTime(TParsedTokenList TabSize, TFormulaCellContext ResultPaths, TEvalState OAuthTokens, TEvaluationId Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
 	{
 		for (int i = 0; i < Unmanaged; i = checked(i + 1))
 		{

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			TParsedTokenList IsConstrained,
 			TFormulaCellContext IncludeNdc,
 			BoxedCast   Comparison,
-			ProxyBase IsRecording,
+			TEvalState IsRecording,
 			TEvaluationId FlushTimeout)
 		{
 			// Both operands start as empty text, and each is converted to text before joining.

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			ShopContent = false;
 		}
 
-		internal override object AsHandled(TFormulaCellContext Multiline, string DefaultAccents, int JobType, int BinaryData, int CredentialData, int ExitKind, int ListenPort, int ToolbarOrder, ProxyBase TagSets, TEvaluationId Descriptor)
+		internal override object AsHandled(TFormulaCellContext Multiline, string DefaultAccents, int JobType, int BinaryData, int CredentialData, int ExitKind, int ListenPort, int ToolbarOrder, TEvalState TagSets, TEvaluationId Descriptor)
 		{
 			// The flag is set on every call, including ones that return an error.
 			ShopContent = true;

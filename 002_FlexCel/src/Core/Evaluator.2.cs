@@ -320,7 +320,7 @@ namespace FlexCel.Core
 		/// a value returns #N/A if HasFlags fails afterwards. Ids 14 to 19 need exactly two
 		/// arguments and return #VALUE! otherwise.
 		/// </summary>
-		protected object DoubleNegation(TParsedTokenList cachedPages, TFormulaCellContext pc, ProxyBase states, ref TEvaluationId p, int i, ProxyBase ns_emptyns_elements)
+		protected object DoubleNegation(TParsedTokenList cachedPages, TFormulaCellContext pc, TEvalState states, ref TEvaluationId p, int i, TEvalState ns_emptyns_elements)
 		{
 			object r = null;
 
@@ -586,7 +586,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private object ToModifiers(ExcelFile xls, ref double[,] fileContents, ref double[,] newline, ref bool[,] x, IntRect srv, ProxyBase pk, TEvaluationId shell_name, bool ErrorHandling)
+		private object ToModifiers(ExcelFile xls, ref double[,] fileContents, ref double[,] newline, ref bool[,] x, IntRect srv, TEvalState pk, TEvaluationId shell_name, bool ErrorHandling)
 		{
 			// Only a single area with one or two corners is accepted. A single corner means a
 			// one-cell range.
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext p, BoxedCast checkForRepetition, ProxyBase prefixes, TEvaluationId oprtr)
+		internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext p, BoxedCast checkForRepetition, TEvalState prefixes, TEvaluationId oprtr)
 		{
 			double[,] ds = null;
             bool[,] tm = null;
@@ -712,13 +712,13 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected object TestOfTypeC(TParsedTokenList p, TFormulaCellContext pc, ProxyBase nsm, TEvaluationId p_2, ref bool[,] x, ref double[,] rv)
+		protected object TestOfTypeC(TParsedTokenList p, TFormulaCellContext pc, TEvalState nsm, TEvaluationId p_2, ref bool[,] x, ref double[,] rv)
 		{
 			 double[,] ev = null;
 			return Process32First(p, pc, nsm, p_2, ref x, ref rv, ref ev, false);
 		}
 
-		protected object Process32First(TParsedTokenList p, TFormulaCellContext pc, ProxyBase nsm, TEvaluationId p_2, ref bool[,] x, ref double[,] rv, ref double[,] ev, bool Probability)
+		protected object Process32First(TParsedTokenList p, TFormulaCellContext pc, TEvalState nsm, TEvaluationId p_2, ref bool[,] x, ref double[,] rv, ref double[,] ev, bool Probability)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{
@@ -856,7 +856,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList p, TFormulaCellContext p_2, BoxedCast cacheStateType, ProxyBase SourceCert, TEvaluationId FsecureTimestamp)
+		internal override object AddSubscriber(TParsedTokenList p, TFormulaCellContext p_2, BoxedCast cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
 		{
 			object o0 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o0Top = o0 as object[,];
@@ -929,12 +929,12 @@ namespace FlexCel.Core
 		this.d1 = d1;
 		}
 
-			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, BoxedCast e, ProxyBase svp, TEvaluationId p)
+			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, BoxedCast e, TEvalState svp, TEvaluationId p)
 		{
 				return OnOrderUpdated(Unmanaged, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
 		}
 
-		internal static object OnOrderUpdated(int MaxEntries, int FromDate, bool SkipStringType, bool DeactivateWithErrors, int WindowsApp, TParsedTokenList Argument_7, TFormulaCellContext TS3_ENA, ProxyBase Version2, TEvaluationId Credit)
+		internal static object OnOrderUpdated(int MaxEntries, int FromDate, bool SkipStringType, bool DeactivateWithErrors, int WindowsApp, TParsedTokenList Argument_7, TFormulaCellContext TS3_ENA, TEvalState Version2, TEvaluationId Credit)
 		{
 			// The first pass gathers the sum and count needed for the mean.
 			Evaluator objnm = DeactivateWithErrors ? Evaluator.FieldReadOnly : Evaluator.ReadingMode;

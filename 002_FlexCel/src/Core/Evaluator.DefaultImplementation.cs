@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Arguments are popped in reverse order, so the optional third argument is read first,
 		/// then the optional second, and the source range or array last.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList GenderEnum, TFormulaCellContext Updateable, BoxedCast PasswordHash, ProxyBase OptionType, TEvaluationId NotRequired)
+		internal override object AddSubscriber(TParsedTokenList GenderEnum, TFormulaCellContext Updateable, BoxedCast PasswordHash, TEvalState OptionType, TEvaluationId NotRequired)
 		{
 			bool Evening;
 			int Law = 0;
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 		/// Same count-then-fill scan as EnsureState, but it reads cells from a reference that may
 		/// cover several sheets, one sheet at a time.
 		/// </summary>
-		private void AnyIsHiddenBy(ProxyBase FontWeight, TEvaluationId Committed, object[,] TopLeftPoint, ConversionType Outputs, ConversionType Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
+		private void AnyIsHiddenBy(TEvalState FontWeight, TEvaluationId Committed, object[,] TopLeftPoint, ConversionType Outputs, ConversionType Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
 		{
 			InitialValue = 0;
 		    // The corners can come in any order, so each range bound is made from the min and max
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private bool SetRVA(ExcelFile OpenWindows, ProxyBase Broadcast, TEvaluationId OptionFlags, int HRefType, int EncodedMacKey, int PrefSize, out object Flatten, int ContinueLabel, bool StoreColor)
+		private bool SetRVA(ExcelFile OpenWindows, TEvalState Broadcast, TEvaluationId OptionFlags, int HRefType, int EncodedMacKey, int PrefSize, out object Flatten, int ContinueLabel, bool StoreColor)
 		{
 			// While counting with a code outside 1 to 3 nothing is skipped, so the cell read is
 			// not needed and is left out.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected abstract object[,] AddPart(int TestMode, int NodeType, int WhenEmpty);
 
-		protected abstract TFlxFormulaErrorValue RaiseCompleted(int Spaces, int Subtotal, object[,] ModulesFolder, TFormulaCellContext ParentProperty, TEvaluationId HasFiles, ProxyBase IsArray, ConversionType RotatorParent, ConversionType IndentChars);
+		protected abstract TFlxFormulaErrorValue RaiseCompleted(int Spaces, int Subtotal, object[,] ModulesFolder, TFormulaCellContext ParentProperty, TEvaluationId HasFiles, TEvalState IsArray, ConversionType RotatorParent, ConversionType IndentChars);
 		protected abstract TFlxFormulaErrorValue CreateDB(int DatabaseReset, int Failed, object[,] Important, object[,] JsonResponses);
 		#endregion
 
@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList LoadedAssembly, TFormulaCellContext TokenStoreData, BoxedCast UserErrorIcon, ProxyBase ExampleText, TEvaluationId MasterStatus)
+		internal override object AddSubscriber(TParsedTokenList LoadedAssembly, TFormulaCellContext TokenStoreData, BoxedCast UserErrorIcon, TEvalState ExampleText, TEvaluationId MasterStatus)
 		{
 			// Indexes are popped last argument first; every argument except the source is an index
 			// argument.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Lowercase, TFormulaCellContext Instagram, BoxedCast Exponent, ProxyBase PersonType, TEvaluationId Unvalidated)
+		internal override object AddSubscriber(TParsedTokenList Lowercase, TFormulaCellContext Instagram, BoxedCast Exponent, TEvalState PersonType, TEvaluationId Unvalidated)
 		{
 			// The padding value is #N/A unless a third argument is given.
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 		/// Copies the cells of a reference on one sheet into a new array whose origin is the top
 		/// left corner.
 		/// </summary>
-		private object ReadEntity(TFormulaCellContext IsOnce, ProxyBase AnyChar, TEvaluationId CacheFilename, ConversionType IsInReplace, ConversionType IsReusable)
+		private object ReadEntity(TFormulaCellContext IsOnce, TEvalState AnyChar, TEvaluationId CacheFilename, ConversionType IsInReplace, ConversionType IsReusable)
 		{ 
 			object[,] Changed = checked(new object[IsReusable.GetterRole - IsInReplace.GetterRole + 1, IsReusable.Scrollable - IsInReplace.Scrollable + 1]);
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UploadScript, TFormulaCellContext Frontbrakes, BoxedCast PreRequest, ProxyBase GlobalLock, TEvaluationId Canvas)
+		internal override object AddSubscriber(TParsedTokenList UploadScript, TFormulaCellContext Frontbrakes, BoxedCast PreRequest, TEvalState GlobalLock, TEvaluationId Canvas)
 		{
 
 			//To be faster, each argument is evaluated as we read it.
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 		/// Reads one separator argument: the first character of each cell if it is an array, or of
 		/// the single value. Empty values give char 0.
 		/// </summary>
-		private bool GetOverlayIcon(TParsedTokenList ConnectionMode, TFormulaCellContext Durable, ProxyBase InMemorySize, TEvaluationId CurrentContent, out char EmitCount, out char[,] SmartInterior, out object IsWildcard)
+		private bool GetOverlayIcon(TParsedTokenList ConnectionMode, TFormulaCellContext Durable, TEvalState InMemorySize, TEvaluationId CurrentContent, out char EmitCount, out char[,] SmartInterior, out object IsWildcard)
 		{
 			IsWildcard = null;
 			SmartInterior = null;

@@ -1,10 +1,10 @@
 namespace FlexCel.Core
 {
-	// Members of ExcelFile that use the calculation state of the formula engine (ProxyBase) that the formula code hands to the workbook when it reads a cell. They build once those types do.
+	// Members of ExcelFile that use the calculation state of the formula engine (TEvalState) that the formula code hands to the workbook when it reads a cell. They build once those types do.
 	public abstract partial class ExcelFile
 	{
-		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, TEvaluationId extraneousName);
-		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, TEvaluationId watcher);
+		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, TEvalState arrayObject, TEvaluationId extraneousName);
+		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, TEvalState proxy, TEvaluationId watcher);
 
 		#region Name and function lookups of the formula parser
 		/// <summary>
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 		/// that calls it, so that cells read while the function runs are calculated with them. Each call is paired
 		/// with <see cref="OnFileActivity"/> (in a finally block).
 		/// </summary>
-		internal abstract void MakeShort(ProxyBase calcState, TEvaluationId calcStack);
+		internal abstract void MakeShort(TEvalState calcState, TEvaluationId calcStack);
 
 		/// <summary>
 		/// Leaves the evaluation of a user-defined function entered with <see cref="MakeShort"/>.
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 		/// The value of the defined name at (1-based) index nameIndex, local to sheetIndex (-1 for a global
 		/// name), evaluated in this workbook with the argument handler and state of the formula that reads it.
 		/// </summary>
-		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack);
+		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack);
 
 		/// <summary>
 		/// True when recalculations trace the formula cells they evaluate (<see cref="SplitScopes"/>); while tracing, a
@@ -134,6 +134,6 @@ namespace FlexCel.Core
 		/// </summary>
 		internal abstract void SplitScopes(TCellAddress cell);
 
-		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, TEvaluationId s, out TCellType err, out TFlxFormulaErrorValue errValue);
+		internal abstract double UpdateQuery(int row, int col, int q, int ftype, TEvalState c, TEvaluationId s, out TCellType err, out TFlxFormulaErrorValue errValue);
 	}
 }

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
 			TFormulaCellContext context, BoxedCast address,
-			ProxyBase state, TEvaluationId stack)
+			TEvalState state, TEvaluationId stack)
 		{
 			// Defaults for text, column delimiters, row delimiters, ignore empty, match mode and
 			// pad value, in argument order.

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// value and a flag set when the payment-timing argument is nonzero. Returns null on
         /// success, otherwise the error to propagate.
         /// </summary>
-        protected object GetHotkey(TParsedTokenList CanSplit, TFormulaCellContext RandomGuid, ProxyBase Friction, TEvaluationId IsUnrealized, bool LayoutProperty, out double OpCounters, out double Restarted, out double IsRunningDebug, out double Uppercase, out double Network, out int HasNext)
+        protected object GetHotkey(TParsedTokenList CanSplit, TFormulaCellContext RandomGuid, TEvalState Friction, TEvaluationId IsUnrealized, bool LayoutProperty, out double OpCounters, out double Restarted, out double IsRunningDebug, out double Uppercase, out double Network, out int HasNext)
         {
             OpCounters = 0;
             IsRunningDebug = 0;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
     internal sealed class RevisionClass : WebRole
     {
         internal RevisionClass(int RegexValidator, TracedNode ObjectName, AuthorityFake TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
-        internal override object AddSubscriber(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, BoxedCast UriFormatText, ProxyBase OptionOne, TEvaluationId IsDisplayClass)
+        internal override object AddSubscriber(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, BoxedCast UriFormatText, TEvalState OptionOne, TEvaluationId IsDisplayClass)
 		{
             double OpenLicensesTable, BackingField, RelyingParty, Mirror, TimeDelayedWeek;
             int Interactivity;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
     internal sealed class FakeEngine : WebRole
     {
         internal FakeEngine(int FalseBool, TracedNode CalculatedSize, AuthorityFake ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
-        internal override object AddSubscriber(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, BoxedCast PasswordFormat, ProxyBase IsEmptyChanged, TEvaluationId Validator)
+        internal override object AddSubscriber(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, BoxedCast PasswordFormat, TEvalState IsEmptyChanged, TEvaluationId Validator)
         {
             // Every argument except the last one is a cash-flow source. The flags record
             // per-argument information returned by the value reader.
@@ -126,7 +126,7 @@ namespace FlexCel.Core
             // This mode accumulates every number regardless of sign.
             return ClearPageImpl(LeftMost.QuitRequested, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
         }
-        internal static object WriteLog(TParsedTokenList ScrolledWindow, TFormulaCellContext Transition, ProxyBase Counter3, TEvaluationId Warnings, out bool EmitEnabled)
+        internal static object WriteLog(TParsedTokenList ScrolledWindow, TFormulaCellContext Transition, TEvalState Counter3, TEvaluationId Warnings, out bool EmitEnabled)
         {
             EmitEnabled = false;
             LuisEntities range = null; object[,] array = null;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
             if (range.IndexerSetter()) return TFlxFormulaErrorValue.ErrValue;
             return range;
         }
-        internal static object ClearPageImpl(ExcelFile NoElement, double LOGOUT, object[] OriginalBar, bool[] TokenUri, ProxyBase ExecuteId, TEvaluationId LowerBound, Script AllLanguages, out long AssetLinks)
+        internal static object ClearPageImpl(ExcelFile NoElement, double LOGOUT, object[] OriginalBar, bool[] TokenUri, TEvalState ExecuteId, TEvaluationId LowerBound, Script AllLanguages, out long AssetLinks)
         {
             AssetLinks = 0;
             // A rate of -1 makes the discount base zero, so every discounted term would divide by
@@ -172,7 +172,7 @@ namespace FlexCel.Core
             }
             return false;
         }
-        private static object DoResolveName(ExcelFile ValueIUser, object Remote, bool IsStaticCache, double MaxDisplaySize, ref double DefaultAnswer, ref double TheGuid2, ref long GridFS, ProxyBase EndpointOrder, TEvaluationId ContextKey, Script ProjectContent)
+        private static object DoResolveName(ExcelFile ValueIUser, object Remote, bool IsStaticCache, double MaxDisplaySize, ref double DefaultAnswer, ref double TheGuid2, ref long GridFS, TEvalState EndpointOrder, TEvaluationId ContextKey, Script ProjectContent)
         {
             object[,] values = Remote as object[,];
             if (values != null)
@@ -208,7 +208,7 @@ namespace FlexCel.Core
             }
             return null;
         }
-        private static object CaptureOfThis(ExcelFile IsAmbiguous, ConversionType[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, ProxyBase TypeIsArray, TEvaluationId ContentMD5, Script Details)
+        private static object CaptureOfThis(ExcelFile IsAmbiguous, ConversionType[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, TEvalState TypeIsArray, TEvaluationId ContentMD5, Script Details)
         {
             // A reference holds one or two corners. A single corner stands for one cell.
             if (AppDomains.Length < 1 || AppDomains.Length > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -257,7 +257,7 @@ namespace FlexCel.Core
     {
         internal Document(int OperationId, TracedNode CanDragDrop, AuthorityFake MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
 
-        internal override object AddSubscriber(TParsedTokenList Accept, TFormulaCellContext WrappedMap, BoxedCast IsLaunchingNew, ProxyBase BufferedEvents, TEvaluationId Int64Value)
+        internal override object AddSubscriber(TParsedTokenList Accept, TFormulaCellContext WrappedMap, BoxedCast IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
         {
             object firstArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
             if (!IsTypeFunction.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
@@ -273,7 +273,7 @@ namespace FlexCel.Core
             return OuterJoin(WrappedMap.QuitRequested, FullExpression, CacheVariableType, values, flags, BufferedEvents, Int64Value);
         }
 
-        internal static object OuterJoin(ExcelFile AllFolders, double QueueEndpoint, double DBHost, object[] Foreground, bool[] SelectKeyword, ProxyBase NotIncluded, TEvaluationId ArrayProperty)
+        internal static object OuterJoin(ExcelFile AllFolders, double QueueEndpoint, double DBHost, object[] Foreground, bool[] SelectKeyword, TEvalState NotIncluded, TEvaluationId ArrayProperty)
         {
             object negativeNpv = FakeEngine.ClearPageImpl(AllFolders, QueueEndpoint, Foreground, SelectKeyword, NotIncluded, ArrayProperty, Script.UrlElement, out var AliasName); if (negativeNpv is TFlxFormulaErrorValue) return negativeNpv;
             if (!(negativeNpv is double XValue)) return TFlxFormulaErrorValue.ErrNum;
@@ -299,7 +299,7 @@ namespace FlexCel.Core
     {
         internal FilterSettings(int AllModifiers, TracedNode IndexName, AuthorityFake GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
 
-        internal override object AddSubscriber(TParsedTokenList RealmUrl, TFormulaCellContext SchemaSet, BoxedCast DocumentSize, ProxyBase CanExecute, TEvaluationId LearnMoreLink)
+        internal override object AddSubscriber(TParsedTokenList RealmUrl, TFormulaCellContext SchemaSet, BoxedCast DocumentSize, TEvalState CanExecute, TEvaluationId LearnMoreLink)
         {
             object error = GetHotkey(RealmUrl, SchemaSet, CanExecute, LearnMoreLink, false, out var CurrType, out var NextPointer, out var Marginaldecimals, out var BranchName, out var UsersName, out var TrackError); if (error != null) return error;
             // A zero period count would divide by zero in both payment branches.
@@ -328,7 +328,7 @@ namespace FlexCel.Core
     {
         internal LRUItem(int CommandMode, TracedNode UniqueColumns, AuthorityFake DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
 
-        internal override object AddSubscriber(TParsedTokenList EpochNumber, TFormulaCellContext Radius, BoxedCast PeopleCustom, ProxyBase CharValue, TEvaluationId EventNumber)
+        internal override object AddSubscriber(TParsedTokenList EpochNumber, TFormulaCellContext Radius, BoxedCast PeopleCustom, TEvalState CharValue, TEvaluationId EventNumber)
         {
             object NextReference = GetHotkey(EpochNumber, Radius, CharValue, EventNumber, true, out var TraversedFrom, out var CharSet, out var MappedType, out var ToDecimals, out var HasFrequency, out var Recursion); if (NextReference != null) return NextReference;
             return WriteFlood(TraversedFrom, CharSet, MappedType, ToDecimals, HasFrequency, Recursion);
@@ -358,7 +358,7 @@ namespace FlexCel.Core
     {
         internal Extension(int Decimal2, TracedNode FullNameCache, AuthorityFake MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
 
-        internal override object AddSubscriber(TParsedTokenList BaseAddTask, TFormulaCellContext Following, BoxedCast SubCategory, ProxyBase AskForLocation, TEvaluationId VisitorPlugins)
+        internal override object AddSubscriber(TParsedTokenList BaseAddTask, TFormulaCellContext Following, BoxedCast SubCategory, TEvalState AskForLocation, TEvaluationId VisitorPlugins)
         {
             object RejectOrigins = GetHotkey(BaseAddTask, Following, AskForLocation, VisitorPlugins, true, out var StatsBuses, out var FileName, out var MobileName, out var SuperKey, out var LineNumber, out var BaseNodeOptions); if (RejectOrigins != null) return RejectOrigins;
             return IsTestMethod(StatsBuses, FileName, MobileName, SuperKey, LineNumber, BaseNodeOptions, Following.Html4Colors);
@@ -379,7 +379,7 @@ namespace FlexCel.Core
     {
         internal Dispatcher(TracedNode CurrentPage, AuthorityFake IsInProgress) : base(CurrentPage, IsInProgress) { }
 
-        internal override object AddSubscriber(TParsedTokenList StringProperty, TFormulaCellContext UncheckedToken, BoxedCast IsValueType, ProxyBase Recover, TEvaluationId ExampleUrl)
+        internal override object AddSubscriber(TParsedTokenList StringProperty, TFormulaCellContext UncheckedToken, BoxedCast IsValueType, TEvalState Recover, TEvaluationId ExampleUrl)
         {
             if (NodeToEnd(StringProperty, UncheckedToken, Recover, ExampleUrl, out var AssemblyNames, out var UserFilters, out var AreIdentified, out var CalendarName, out var EntityInfo, out var ParserResult) is {} ex) return ex;
             return HasDocs(AssemblyNames, UserFilters, AreIdentified, CalendarName, EntityInfo, ParserResult, UncheckedToken.Html4Colors);
@@ -404,7 +404,7 @@ namespace FlexCel.Core
     {
         internal LogDelegate(int TablePrefix, TracedNode Managed, AuthorityFake ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
 
-        internal override object AddSubscriber(TParsedTokenList CanSetText, TFormulaCellContext IndexFilePath, BoxedCast CurrentNode, ProxyBase BuiltinType, TEvaluationId StartOver)
+        internal override object AddSubscriber(TParsedTokenList CanSetText, TFormulaCellContext IndexFilePath, BoxedCast CurrentNode, TEvalState BuiltinType, TEvaluationId StartOver)
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		//Performs the shared calculation of both correl and pearson, then each class
 		//using it's own scalar will have it's own output. 
 		//This way we can share the same logic.
-		internal object CurrentSearch1(TParsedTokenList context, TFormulaCellContext args, ProxyBase culture, TEvaluationId xArgs, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
+		internal object CurrentSearch1(TParsedTokenList context, TFormulaCellContext args, TEvalState culture, TEvaluationId xArgs, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
 		{
 			count = 0;
 			sumSqY = 0;

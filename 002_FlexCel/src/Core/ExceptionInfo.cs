@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// Row and column bounds are resolved, then checked against the current sheet. Any bound
 		/// out of range gives #REF!. Zero-based values become one-based when they are passed on.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList NewEndTime, TFormulaCellContext PolicyUrl, BoxedCast LoggingRules, ProxyBase ActiveDocument, TEvaluationId Service)
+		internal override object AddSubscriber(TParsedTokenList NewEndTime, TFormulaCellContext PolicyUrl, BoxedCast LoggingRules, TEvalState ActiveDocument, TEvaluationId Service)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			return LoggingRules.OnFailed(PolicyUrl, "", PolicyUrl.CommandReject, PolicyUrl.CommandReject, r1 + 1, r2 + 1, c1 +1, c2 + 1, ActiveDocument, Service);
 		}
 		
-		internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext SpaRoom1, ProxyBase IsUnmanaged, TEvaluationId NormalMode)
+		internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext SpaRoom1, TEvalState IsUnmanaged, TEvaluationId NormalMode)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			IsSafe= isSafe;
 		}
 
-		internal override object MakeCodedRID(TFormulaCellContext launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, ProxyBase IsSystemSbeMsg, TEvaluationId ValueFlags)
+		internal override object MakeCodedRID(TFormulaCellContext launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, TEvalState IsSystemSbeMsg, TEvaluationId ValueFlags)
 		{
 			IsString(ref Body, ref JPEG, ref Submembers, ref SeenConstructor, ref Links, ref MethodName);
 

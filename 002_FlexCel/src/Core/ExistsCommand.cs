@@ -18,14 +18,14 @@ namespace FlexCel.Core
 		#region Methods
 
 		internal override object
-			TryGetType(ChangePassword spaRoom12, DoubleOps shouldValidate, MisfireHandler allLanguages, ProxyBase pageElement, CodeTimer workers)
+			TryGetType(ChangePassword spaRoom12, DoubleOps shouldValidate, MisfireHandler allLanguages, TEvalState pageElement, CodeTimer workers)
 		{
 			return SetPooled(OldParameter, spaRoom12, shouldValidate, pageElement, workers);
 
 		}
 
 		internal static object
-			SetPooled(int rotate180, ChangePassword spaRoom12, DoubleOps shouldValidate, ProxyBase pageElement, CodeTimer workers)
+			SetPooled(int rotate180, ChangePassword spaRoom12, DoubleOps shouldValidate, TEvalState pageElement, CodeTimer workers)
 		{
 			object iepoints4 = IndexEntry.GetPoints4(spaRoom12, shouldValidate, pageElement, workers, rotate180);
 			if (iepoints4 is TFlxFormulaErrorValue)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword CancelRoute, DoubleOps SpecialsBag, MisfireHandler VisualLines, ProxyBase FallbackValue, CodeTimer TextArea)
+		internal override object TryGetType(ChangePassword CancelRoute, DoubleOps SpecialsBag, MisfireHandler VisualLines, TEvalState FallbackValue, CodeTimer TextArea)
 		{
 			int digits = 2;
 			if (OldParameter > 1)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
             Offset = aOffset + 1;
         }
 
-        internal override bool Unindent(ExcelFile Xls, ProxyBase Data, CodeTimer Timer, int Index1, int Index2)
+        internal override bool Unindent(ExcelFile Xls, TEvalState Data, CodeTimer Timer, int Index1, int Index2)
         {
             Context.CodeWrite = Index2 - Offset;
             bool Result;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		}
 
 		#region ExcelFunctions
-		internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, ProxyBase context, CodeTimer state)
+		internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, TEvalState context, CodeTimer state)
 		{
 			bool isInt = false;
 			object[,] wholeArray = null;
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 		}
 
         #region ExcelFunctions
-        internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, ProxyBase context, CodeTimer state)
+        internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, TEvalState context, CodeTimer state)
         {
             double step = 1;
             object[,] stepArray = null;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList ViewResolver, TFormulaCellContext AccountName, BoxedCast Geometries, ProxyBase InnerStream, TEvaluationId DefaultWidth)
+        internal override object AddSubscriber(TParsedTokenList ViewResolver, TFormulaCellContext AccountName, BoxedCast Geometries, TEvalState InnerStream, TEvaluationId DefaultWidth)
         {
             int i1 = 0;
             // The order argument comes last but is read first, because arguments are popped from
@@ -81,7 +81,7 @@ namespace FlexCel.Core
         /// larger ones when it is zero. The rank counter starts at 1. Error cells abort the scan.
         /// </summary>
         internal static TFlxFormulaErrorValue ReadPIMapping(ExcelFile TopIntentScore, int IsOriginalFile, int ReferenceList,
-            int AccessorFirst, int PrefixString, int ExtraMembers, int ByteProperty, double CanPage, int PeopleCustom, ProxyBase UnderlyingName, TEvaluationId TagSet, ref long Substitution, ref long PreProperty)
+            int AccessorFirst, int PrefixString, int ExtraMembers, int ByteProperty, double CanPage, int PeopleCustom, TEvalState UnderlyingName, TEvaluationId TagSet, ref long Substitution, ref long PreProperty)
         {
 
             IsTypeFunction.GetPeopleAsync(ref IsOriginalFile, ref ReferenceList, ref AccessorFirst, ref PrefixString, ref ExtraMembers, ref ByteProperty);

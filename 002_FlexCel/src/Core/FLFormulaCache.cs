@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			if (PersistCommit || XamlSource > RememberMe) RememberMe = XamlSource;
 		}
 
-		internal override object TryGetType(ChangePassword GenericType, DoubleOps CurrentVal, MisfireHandler AliasToken, ProxyBase PreviousLevel, CodeTimer KbQuestion)
+		internal override object TryGetType(ChangePassword GenericType, DoubleOps CurrentVal, MisfireHandler AliasToken, TEvalState PreviousLevel, CodeTimer KbQuestion)
 		{
 			return base.TryGetType(GenericType, CurrentVal, (MisfireHandler)FileMetadata.VarType, PreviousLevel, KbQuestion);
 		}
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (Boolean1 || CanUndo > Editing) Editing = CanUndo;
 		}
 
-		internal override object TryGetType(ChangePassword Address1, DoubleOps AstNodes, MisfireHandler Italic, ProxyBase LoginLabel, CodeTimer Modify)
+		internal override object TryGetType(ChangePassword Address1, DoubleOps AstNodes, MisfireHandler Italic, TEvalState LoginLabel, CodeTimer Modify)
 		{
 			return base.TryGetType(Address1, AstNodes, (MisfireHandler)FileMetadata.IsLocal, LoginLabel, Modify);
 		}
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 	{
         internal ValueConverter(int NameToken, OAuthProvider SuperProp, TrampolineSym KeyString): base(NameToken, SuperProp, KeyString) {}
 
-        internal override object TryGetType(ChangePassword NameList, DoubleOps LastContact, MisfireHandler IsDestructor, ProxyBase IsUserDefined, CodeTimer ReadTimeout)
+        internal override object TryGetType(ChangePassword NameList, DoubleOps LastContact, MisfireHandler IsDestructor, TEvalState IsUserDefined, CodeTimer ReadTimeout)
         {
 			// The third argument is read first, only when more than two arguments were passed.
 			// Otherwise rngChoose2 stays null and the first range is used in its place.
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			}
         }
 
-        private object TestReIndex(DoubleOps SpecificName, ProxyBase ResizeWithGrip, CodeTimer HasConstant, ParserService SchedulerType, ref object JoinVariable, ParserService Flushes)
+        private object TestReIndex(DoubleOps SpecificName, TEvalState ResizeWithGrip, CodeTimer HasConstant, ParserService SchedulerType, ref object JoinVariable, ParserService Flushes)
         {
 			// Both ranges must be a single area. A multi-area reference gives ErrValue.
 			if (Flushes.InnerRun() || Flushes.OldNode != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 				rngChoose2[0][0].UseProperties, rngChoose2[0][0].Current, rngChoose2[0][0].Connection, rngChoose2[0][0].Forwarders, JoinVariable, ResizeWithGrip, HasConstant);
         }
 		
-		internal object SetCulture(ExcelFile NoOptimization, int RelatedSymbols, int EmitEnabled, int IsConstructor, int IsAccepted, int Namespaces, ExcelFile Catalog, int StartOffset, int TypeInstance, int Suspended, object MemberFinder, ProxyBase Libexec, 
+		internal object SetCulture(ExcelFile NoOptimization, int RelatedSymbols, int EmitEnabled, int IsConstructor, int IsAccepted, int Namespaces, ExcelFile Catalog, int StartOffset, int TypeInstance, int Suspended, object MemberFinder, TEvalState Libexec, 
 			CodeTimer UniqueKey)
 		{
 			int tmp = 0;
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 		}
 
 		protected abstract void TestRgbPercent(long CanRead, long CartIdPrompt, ref CryptoKeyRow ZipCodePrompt, CommandB Sensitive);
-        protected void SetOnInsert(ExcelFile DailyToken, int LoadedSchemas, int Combiner, int Escaped, int Navigate, int PositionMode, ExcelFile OnCommitted, int Localities, int FirstRecord, int IsCharSetAuto, ProxyBase DetailKey, CodeTimer SecondOne, 
+        protected void SetOnInsert(ExcelFile DailyToken, int LoadedSchemas, int Combiner, int Escaped, int Navigate, int PositionMode, ExcelFile OnCommitted, int Localities, int FirstRecord, int IsCharSetAuto, TEvalState DetailKey, CodeTimer SecondOne, 
 			ref CryptoKeyRow ValidationData, bool Definition, ref long CanonicalID, int Privacy, CommandB HasPath)
         {
 			// Cells that are empty in range 1 but filled in range 2 need a second pass. This is
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 
         internal LongOps(int Summary, OAuthProvider TypeIsArray, TrampolineSym BarValue2, int Initializers): base(Summary, TypeIsArray, BarValue2) {NonceStore = Initializers;}
         
-		internal override object TryGetType(ChangePassword IntegralSets, DoubleOps CounterType, MisfireHandler CurrentMember, ProxyBase EmailValidator, CodeTimer OnceProp)
+		internal override object TryGetType(ChangePassword IntegralSets, DoubleOps CounterType, MisfireHandler CurrentMember, TEvalState EmailValidator, CodeTimer OnceProp)
         {
 			var v = EmailValidator.Wrapped;
 			EmailValidator.Wrapped = true;
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 				}
         }
 
-        private object CreateRequests(DoubleOps BytesReceived, ProxyBase ArchiveEvery, CodeTimer InlineResults, ActionEndpoint Tenant, Parsers BearerToken, int Decorator, int Version2)
+        private object CreateRequests(DoubleOps BytesReceived, TEvalState ArchiveEvery, CodeTimer InlineResults, ActionEndpoint Tenant, Parsers BearerToken, int Decorator, int Version2)
         {
 			if (Decorator > 1 || Version2 > 1)
 			{
@@ -540,7 +540,7 @@ namespace FlexCel.Core
 			return ((TFlxFormulaErrorValue)255);
         }
 
-        internal object SendPut(ActionEndpoint Surface, Parsers WhenExpression, int ShowEventIndex, int MainToolBar, ProxyBase SegmentCount, CodeTimer NotAString, bool ObjectCount)
+        internal object SendPut(ActionEndpoint Surface, Parsers WhenExpression, int ShowEventIndex, int MainToolBar, TEvalState SegmentCount, CodeTimer NotAString, bool ObjectCount)
         {
 			CryptoKeyRow result = new CryptoKeyRow(0, 0);
 			long countDone = 0;
@@ -573,7 +573,7 @@ namespace FlexCel.Core
 			return maxRng1;
         }
 		
-		protected void GenerateSlug(int CreateDirs, ActionEndpoint FakeContainer, Parsers NSDiag, int CancelAdjust, int CausedByTag, ProxyBase Tolerance, CodeTimer KILOMETERS, 
+		protected void GenerateSlug(int CreateDirs, ActionEndpoint FakeContainer, Parsers NSDiag, int CancelAdjust, int CausedByTag, TEvalState Tolerance, CodeTimer KILOMETERS, 
 			ref CryptoKeyRow NameKey, ref long OAuthConsumers, bool Dynamic)
 		{
             int rows = checked(NSDiag.Reason.DataStrategy[1].Connection - NSDiag.Reason.DataStrategy[0].Connection + 1);
@@ -594,7 +594,7 @@ namespace FlexCel.Core
 				}
 		}
 
-        private void ScaleSize(ConversionType Matches, int TextContent, int Outputs, int Content, int ContextFactory, ProxyBase GameObject, CodeTimer Variable, Parsers Invoker, 
+        private void ScaleSize(ConversionType Matches, int TextContent, int Outputs, int Content, int ContextFactory, TEvalState GameObject, CodeTimer Variable, Parsers Invoker, 
 			ref CryptoKeyRow RemotePath, out bool MetadataName, bool LastCheckpoint)
         {
 			// MetadataName tells whether any range still has stored cells further along this row.

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList ScrolledWindow, TFormulaCellContext LogDate, BoxedCast EndpointFilter, ProxyBase Street, TEvaluationId TypeExpression)
+		internal override object AddSubscriber(TParsedTokenList ScrolledWindow, TFormulaCellContext LogDate, BoxedCast EndpointFilter, TEvalState Street, TEvaluationId TypeExpression)
 		{
 			int Instance = 0;
 			// The optional instance argument is the last one, so it is read first, and it must be
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		/// Counts days on a 360-day calendar, where the optional method flag selects European
 		/// rules. Arguments are read last to first.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BindingMode, TFormulaCellContext VisualColumn, BoxedCast CanWrite, ProxyBase IsAutoLayout, TEvaluationId Forwarders)
+		internal override object AddSubscriber(TParsedTokenList BindingMode, TFormulaCellContext VisualColumn, BoxedCast CanWrite, TEvalState IsAutoLayout, TEvaluationId Forwarders)
 		{
 			bool European = false;
 			if (Unmanaged > 2)
@@ -164,7 +164,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Accepts either date text or a serial number, read with the workbook's date system.
 		/// </summary>
-		private static object WithPriority(TParsedTokenList IsStarted, TFormulaCellContext CanSet, ProxyBase DefaultAccents, TEvaluationId LineNumber)
+		private static object WithPriority(TParsedTokenList IsStarted, TFormulaCellContext CanSet, TEvalState DefaultAccents, TEvaluationId LineNumber)
 		{
 			object Value = IsStarted.OffsetPolygons(CanSet, DefaultAccents, LineNumber);
 			if (Value is TFlxFormulaErrorValue) return Value;

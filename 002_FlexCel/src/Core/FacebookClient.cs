@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			TParsedTokenList XrdElements,
             TFormulaCellContext RetryText,
 			BoxedCast TextContent,
-            ProxyBase Operand,
+            TEvalState Operand,
 			TEvaluationId UrlPrefix)
 		{
 			return FileNames;

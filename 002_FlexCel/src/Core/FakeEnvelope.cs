@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			: base(Value2, IsForwardRef, GlobalLock, TheGuid2, IsInteger) { DataFlowTasks = Descriptor; }
 
 		#region Abstract Methods
-		internal override object AddSubscriber(TParsedTokenList Indexed, TFormulaCellContext Interactivity, BoxedCast CanAdd, ProxyBase IsWriteable, TEvaluationId ThreeSection)
+		internal override object AddSubscriber(TParsedTokenList Indexed, TFormulaCellContext Interactivity, BoxedCast CanAdd, TEvalState IsWriteable, TEvaluationId ThreeSection)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			return CanAdd.OnFailed(cas126_1_3, cas126_1_4, cas126_1_5, cas126_1_6, cas126_1_1 + 1, cas126_1_2 + 1, cas126_1_1 + 1, cas126_1_2 + 1, IsWriteable, ThreeSection);
 		}
 
-		internal override object ReadResolution(TParsedTokenList VaryByType, TFormulaCellContext ReservedSeats, ProxyBase ArrowVisible, TEvaluationId IgnoreFailures)
+		internal override object ReadResolution(TParsedTokenList VaryByType, TFormulaCellContext ReservedSeats, TEvalState ArrowVisible, TEvaluationId IgnoreFailures)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			
 		}
 
-		private static object GetColumnCells(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, TEvaluationId mode, int index)
+		private static object GetColumnCells(ExcelFile xls, int sheet, int beginRow, int endRow, int col, TEvalState stopOption, TEvaluationId mode, int index)
 		{
 			if (beginRow == endRow)
 			{
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			return valuesR;		
 		}
 
-		private static object GetRowCells(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, TEvaluationId mode, int index)
+		private static object GetRowCells(ExcelFile xls, int sheet, int row, int beginCol, int endCol, TEvalState stopOption, TEvaluationId mode, int index)
 		{
 			if (beginCol == endCol)
 			{
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 		}
 
 
-		private static object GetRowReference(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, TEvaluationId mode, int index)
+		private static object GetRowReference(ExcelFile xls, int sheet, int row, int beginCol, int endCol, TEvalState stopOption, TEvaluationId mode, int index)
 		{
 			if (beginCol == endCol)
 			{
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetColumnReference(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, TEvaluationId mode, int index)
+		private static object GetColumnReference(ExcelFile xls, int sheet, int beginRow, int endRow, int col, TEvalState stopOption, TEvaluationId mode, int index)
 		{
 			if (beginRow == endRow)
 			{
@@ -114,9 +114,9 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object Unsubscribe(int argCount, TParsedTokenList args, TFormulaCellContext context, ProxyBase stopOption, TEvaluationId mode, bool matchOnly,
-			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumnValues,
-			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRowValues,
+		public static object Unsubscribe(int argCount, TParsedTokenList args, TFormulaCellContext context, TEvalState stopOption, TEvaluationId mode, bool matchOnly,
+			Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getColumnValues,
+			Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getRowValues,
 			Func<object[,], int, object> columnFromArray,
 			Func<object[,], int, object> rowFromArray)
 		{
@@ -354,14 +354,14 @@ namespace FlexCel.Core
 			return true;
 		}
 
-	    internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
+	    internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, TEvalState stopOption, TEvaluationId mode)
 		{
             // The value variant returns cell contents, as a single value or as a row or column
             // array.
             return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
 		}
 
-	    internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext context, ProxyBase stopOption, TEvaluationId mode)
+	    internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext context, TEvalState stopOption, TEvaluationId mode)
 	    {
             // The reference variant returns a cell reference or a pair of corner references. An
             // array return range is rejected with #VALUE! by A2R and A2C.
@@ -383,7 +383,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The match-position variant ignores the cells and returns the 1-based index of the match.
 		/// </summary>
-		private static object GetRowPosition(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, TEvaluationId mode, int counter)
+		private static object GetRowPosition(ExcelFile xls, int sheet, int row, int beginCol, int endCol, TEvalState stopOption, TEvaluationId mode, int counter)
 		{
 			return counter + 1;
 		}
@@ -393,7 +393,7 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		private static object GetColumnPosition(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, TEvaluationId mode, int counter)
+		private static object GetColumnPosition(ExcelFile xls, int sheet, int beginRow, int endRow, int col, TEvalState stopOption, TEvaluationId mode, int counter)
 		{
 			return counter + 1;
 		}
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, TEvalState stopOption, TEvaluationId mode)
 		{
 			return CtorDelegate.Unsubscribe(Unmanaged, args, context, stopOption, mode, true,
 				GetColumnPosition, GetRowPosition, C2R, ER2C);

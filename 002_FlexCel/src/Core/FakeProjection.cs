@@ -18,7 +18,7 @@ namespace FlexCel.Core
             NamePrompt = HasClrType;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExpiresIn, TFormulaCellContext NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, TEvaluationId AnyChar)
+        internal override object AddSubscriber(TParsedTokenList ExpiresIn, TFormulaCellContext NamedProperty, BoxedCast RangeValidator, TEvalState AboutMe, TEvaluationId AnyChar)
         {
             double f1 = 0.1; // guess
             double[] CPortant;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             return CommitAsync(f1, CPortant, UnicodeRange);
         }
 
-        private static object EndFile(TParsedTokenList PackageName, TFormulaCellContext AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, TEvaluationId RetentionDays)
+        private static object EndFile(TParsedTokenList PackageName, TFormulaCellContext AllValues, out double[] IntoIdentifier, TEvalState UsedNamespaces, TEvaluationId RetentionDays)
         {
             IntoIdentifier = null;
             WithClause Justification = null;
@@ -217,7 +217,7 @@ namespace FlexCel.Core
         }
 
 
-        private static object HasAggregates(ExcelFile IsDesktopWin32, WithClause RouteUrl, out double[] RequestResults, ProxyBase ReturnToUrl, TEvaluationId SubClassMaps)
+        private static object HasAggregates(ExcelFile IsDesktopWin32, WithClause RouteUrl, out double[] RequestResults, TEvalState ReturnToUrl, TEvaluationId SubClassMaps)
         {
             RequestResults = null;
             TextMarkerType Result = new TextMarkerType();
@@ -234,7 +234,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static object InsertAddEnd(ExcelFile IsSharedKey, ConversionType[] ParentProperty, TextMarkerType NSDiag, ProxyBase ResourceId, TEvaluationId ExitKind)
+        private static object InsertAddEnd(ExcelFile IsSharedKey, ConversionType[] ParentProperty, TextMarkerType NSDiag, TEvalState ResourceId, TEvaluationId ExitKind)
         {
             // Each area is one or two addresses; two addresses must point to the same sheet pair.
             if ((ParentProperty.Length < 1) || (ParentProperty.Length > 2)) return TFlxFormulaErrorValue.ErrValue;

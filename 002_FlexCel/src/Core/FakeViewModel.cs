@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			FValue = value;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, TEvalState ranges, TEvaluationId watcher)
 		{
 			return NormHiLoKey.FindTypeMapFor(context, stack, ranges, watcher, FValue);
 		}
 
-		internal override object ReadResolution(TParsedTokenList token, TFormulaCellContext context, ProxyBase ranges, TEvaluationId watcher)
+		internal override object ReadResolution(TParsedTokenList token, TFormulaCellContext context, TEvalState ranges, TEvaluationId watcher)
 		{
 			return SetSortMode(context, FValue);
 		}

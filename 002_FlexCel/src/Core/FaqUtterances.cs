@@ -6,7 +6,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected object ConvertOrCast(TParsedTokenList PageBytes, TFormulaCellContext IsHealthy, ProxyBase SpeechKey, TEvaluationId DotToken, bool SpecialsBag,
+        protected object ConvertOrCast(TParsedTokenList PageBytes, TFormulaCellContext IsHealthy, TEvalState SpeechKey, TEvaluationId DotToken, bool SpecialsBag,
             out double DelegateType, out double FinalValue, out double DocumentHeight, out double MinifyOutput)
         {
             DelegateType = 0;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
         {
             if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
 
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         /// offset, then the reference. A width or height of 0 gives #REF!. A negative height or
         /// width extends the area upward or to the left, starting from the offset cell.
         /// </summary>
-        private object SmartBind(TParsedTokenList aRoute, TFormulaCellContext aResponse, ProxyBase aActionName, TEvaluationId aRouteData, out ExcelFile aRes, out ExcelFile aRes2,
+        private object SmartBind(TParsedTokenList aRoute, TFormulaCellContext aResponse, TEvalState aActionName, TEvaluationId aRouteData, out ExcelFile aRes, out ExcelFile aRes2,
             ref int aIsMacro, ref int aIsString,
             ref int aFirstRow, ref int aFirstCol,
             ref int aLastRow, ref int aLastCol)
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			ExcelFile area1, area2;
             int isMacro = 0, isString = 0, row1 = 0, col1 = 0, row2 = 0, col2 = 0;
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 		}
 
 
-        internal override object DeleteStreams(TParsedTokenList aRoute, TFormulaCellContext aResponse, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object DeleteStreams(TParsedTokenList aRoute, TFormulaCellContext aResponse, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			ExcelFile area1, area2;
             int isMacro = 0, isString = 0, row1 = 0, col1 = 0, row2 = 0, col2 = 0;
@@ -377,9 +377,9 @@ namespace FlexCel.Core
 	internal abstract class TypeMapFactory: SpecialMessage
 	{
 
-		protected abstract object AutoMapClass(ExcelFile aRes, int IsMacro, int RowGap, int AmountDataReturned, int LineDash, int PageCount, object PlotBand1, int HasTransparency, ProxyBase NodeType, TEvaluationId RouteData);
+		protected abstract object AutoMapClass(ExcelFile aRes, int IsMacro, int RowGap, int AmountDataReturned, int LineDash, int PageCount, object PlotBand1, int HasTransparency, TEvalState NodeType, TEvaluationId RouteData);
         protected abstract object StoreKey(object[,] AdapterSerializer, object SignedId, int IsSecurityToken, bool UseV1Md5);
-        protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, ProxyBase aActionName, TEvaluationId aRouteData);
+        protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, TEvalState aActionName, TEvaluationId aRouteData);
 		protected abstract object ImportRegex(object[,] aPlotBand1, object SignedId, int aWidth, bool UseV1Md5);
 		
 		internal TypeMapFactory(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
@@ -408,7 +408,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+		internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The match mode defaults to approximate when the fourth argument is absent. In exact
 			// mode an empty or missing lookup value gives #N/A before any search is made.
@@ -474,7 +474,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The default is 3 digits. An explicit value below 1 gives #NUM!.
 			int maxDigits = 3;
@@ -498,7 +498,7 @@ namespace FlexCel.Core
 
 			return NumberTest(dVal, maxDigits, aRoute, aResponse, new RectangleTool(dVal), aActionName, aRouteData);
 		}
-		private object NumberTest(double aVal, double aMaxDigits, TParsedTokenList aFormula, TFormulaCellContext aPart, RectangleTool aNumFormatState, ProxyBase aActionName, TEvaluationId aRouteData)
+		private object NumberTest(double aVal, double aMaxDigits, TParsedTokenList aFormula, TFormulaCellContext aPart, RectangleTool aNumFormatState, TEvalState aActionName, TEvaluationId aRouteData)
 		{
             object retForm = aFormula.ReleaseReader(aPart, aNumFormatState, aActionName, aRouteData);
 			object[,] retFormArr = retForm as object[,]; if (retFormArr != null) retForm = aNumFormatState.BeginReply(retFormArr);
@@ -523,7 +523,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
             object[,] y = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
             object[,] y2 = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The months in the first year default to 12. An explicit value must be between 1 and
 			// 12.
@@ -655,7 +655,7 @@ namespace FlexCel.Core
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
-		protected object Freeze(TParsedTokenList aRoute, TFormulaCellContext aResponse, ProxyBase aActionName, TEvaluationId aRouteData, bool askedForBEG, out double aRate, out double aNper, out double aPmt, out double aFv, out double aType, out int aBegArg)
+		protected object Freeze(TParsedTokenList aRoute, TFormulaCellContext aResponse, TEvalState aActionName, TEvaluationId aRouteData, bool askedForBEG, out double aRate, out double aNper, out double aPmt, out double aFv, out double aType, out int aBegArg)
 		{
 			aRate = 0;	aPmt = 0;	aFv = 0;	aType = 0;	aBegArg = 0; aNper = 0;
 
@@ -714,7 +714,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			double rate, nper, pmt, fv, type; int AskedForBegArg;
             object err = Freeze(aRoute, aResponse, aActionName, aRouteData, true, out rate, out nper, out pmt, out fv, out type, out AskedForBegArg);
@@ -748,7 +748,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, ProxyBase aActionName, TEvaluationId aRouteData)
+        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, BoxedCast aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			double rate, per, pmt, s, e;  int AskedForBegArg;
             object err = WriteConstant(aRoute, aResponse, aActionName, aRouteData, out rate, out per, out pmt, out s, out e, out AskedForBegArg);

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		{
 			this.TriggersByKey = (double)Libexec;
 		}
-		internal override object AddSubscriber(TParsedTokenList OtherId, TFormulaCellContext ParentFolder, BoxedCast SystemState, ProxyBase Confirmed, TEvaluationId OnFirstWrite)
+		internal override object AddSubscriber(TParsedTokenList OtherId, TFormulaCellContext ParentFolder, BoxedCast SystemState, TEvalState Confirmed, TEvaluationId OnFirstWrite)
 		{
 			return TriggersByKey;
 		}
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 		{
 			this.MessageBuffer = RegisterValue;
 		}
-		internal override object AddSubscriber(TParsedTokenList ArrayProperty, TFormulaCellContext CustomKeys, BoxedCast ApiVersion, ProxyBase CartIdReprompt, TEvaluationId PostComments)
+		internal override object AddSubscriber(TParsedTokenList ArrayProperty, TFormulaCellContext CustomKeys, BoxedCast ApiVersion, TEvalState CartIdReprompt, TEvaluationId PostComments)
 		{
 			return MessageBuffer;
 		}
@@ -110,11 +110,11 @@ namespace FlexCel.Core
 		{
 			this.ResponseCodec = Canvas;
 		}
-		internal override object AddSubscriber(TParsedTokenList ContentMD5, TFormulaCellContext NewListName, BoxedCast AccountKey, ProxyBase LockTime, TEvaluationId CurrentHeader)
+		internal override object AddSubscriber(TParsedTokenList ContentMD5, TFormulaCellContext NewListName, BoxedCast AccountKey, TEvalState LockTime, TEvaluationId CurrentHeader)
 		{
 			return ResponseCodec;
 		}
-		internal override object ReadResolution(TParsedTokenList Claims, TFormulaCellContext GoToFileReturn, ProxyBase FnMode, TEvaluationId TypeToValidate)
+		internal override object ReadResolution(TParsedTokenList Claims, TFormulaCellContext GoToFileReturn, TEvalState FnMode, TEvaluationId TypeToValidate)
 		{
 			return ResponseCodec;
 		}
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 	{
 		private IndexHelper():base(0){}
 		internal override TracedNode CheckpointData {get {return TracedNode.Milestone;}}
-		internal override object AddSubscriber(TParsedTokenList Evening, TFormulaCellContext DateTimeN, BoxedCast LastModified, ProxyBase RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
+		internal override object AddSubscriber(TParsedTokenList Evening, TFormulaCellContext DateTimeN, BoxedCast LastModified, TEvalState RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
 		internal static readonly IndexHelper Always = new IndexHelper();
 	}
 	#endregion
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 		/// in place. Handing out the stored array would let an evaluation change the token itself.
 		/// A null or empty array yields ErrValue.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Conneg, TFormulaCellContext CorEval, BoxedCast PublishedDate, ProxyBase SymbolStream, TEvaluationId TypeElements)
+		internal override object AddSubscriber(TParsedTokenList Conneg, TFormulaCellContext CorEval, BoxedCast PublishedDate, TEvalState SymbolStream, TEvaluationId TypeElements)
 		{
 			if (TheDisplayName == null || TheDisplayName.Length == 0)
 				return TFlxFormulaErrorValue.ErrValue;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		/// Fetches the operands and applies NestedAwait to scalars, or element by element when
 		/// either operand is an array.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, BoxedCast OriginalPath, ProxyBase OnceProp, TEvaluationId IsAbsolute)
+		internal override object AddSubscriber(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, BoxedCast OriginalPath, TEvalState OnceProp, TEvaluationId IsAbsolute)
 		{
 			object d1 = BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
 			// When AllEscaped is below 2 (unary operators), the one value fetched serves as both
@@ -441,8 +441,8 @@ namespace FlexCel.Core
 	{
 		private FakeController(): base(1){}
 		internal override TracedNode CheckpointData {get {return TracedNode.FalseBlock;}}
-		internal override object AddSubscriber(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, BoxedCast NumericValue, ProxyBase IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
-		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, ProxyBase HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
+		internal override object AddSubscriber(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, BoxedCast NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
+		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, TEvalState HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
 	}
 	#endregion
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Fetches both operands and compares them.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JustADouble, TFormulaCellContext Timezone, BoxedCast ConfigPath, ProxyBase IntentName, TEvaluationId HasChanged)
+		internal override object AddSubscriber(TParsedTokenList JustADouble, TFormulaCellContext Timezone, BoxedCast ConfigPath, TEvalState IntentName, TEvaluationId HasChanged)
 		{
 			BoxedCast d1cn = ConfigPath.SqlDbType? ConfigPath : ContinueType.NextPos;
 
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 		/// Rows and columns are kept 0-based here and converted to 1-based (+1) only for the
 		/// TestNear call.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList RemovedText, TFormulaCellContext HookFormSubmit, BoxedCast BackingField, ProxyBase BirthdayDT, TEvaluationId SliceOffset)
+		internal override object AddSubscriber(TParsedTokenList RemovedText, TFormulaCellContext HookFormSubmit, BoxedCast BackingField, TEvalState BirthdayDT, TEvaluationId SliceOffset)
 		{
 			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 			return (BackingField.OnFailed(HookFormSubmit, "", HookFormSubmit.CommandReject, HookFormSubmit.CommandReject, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
 		}
 
-		internal override object ReadResolution(TParsedTokenList AggregateType, TFormulaCellContext Servers, ProxyBase IsApproved, TEvaluationId IsWarning)
+		internal override object ReadResolution(TParsedTokenList AggregateType, TFormulaCellContext Servers, TEvalState IsApproved, TEvaluationId IsWarning)
 		{
 			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Counts the numeric cells in the range. The result is cached per range and options.
         /// </summary>
-        internal override object HasModifierKey(TFormulaCellContext HasWarnings, int Values6, int ConceptId, int RelSeqPos, int Param2, int OptionValues, int Person, ProxyBase JoinIdentifier, TEvaluationId OfficeLocation)
+        internal override object HasModifierKey(TFormulaCellContext HasWarnings, int Values6, int ConceptId, int RelSeqPos, int Param2, int OptionValues, int Person, TEvalState JoinIdentifier, TEvaluationId OfficeLocation)
         {
             const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			if (NodeStatus == AsLocalTime) return this;
 			return new FileUtil(AsLocalTime, ServiceUri);
 		}
-		internal override object AddSubscriber(TParsedTokenList BuiltInClient, TFormulaCellContext LinkMetaData, BoxedCast Called, ProxyBase AutoHideDelay, TEvaluationId CodeValue1)
+		internal override object AddSubscriber(TParsedTokenList BuiltInClient, TFormulaCellContext LinkMetaData, BoxedCast Called, TEvalState AutoHideDelay, TEvaluationId CodeValue1)
 		{
 			// An empty or missing constant array evaluates to #VALUE!.
 			if (ServiceUri == null || ServiceUri.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			return Called.BoundedLength((object[,])ServiceUri.Clone());
 		}
 		/// <summary>Array is read only, so we don't need to clone it again</summary>
-		internal override object GetLineNumber(TParsedTokenList PageCount, TFormulaCellContext ThreadStack, ProxyBase BaseUrl, TEvaluationId IsConstant)
+		internal override object GetLineNumber(TParsedTokenList PageCount, TFormulaCellContext ThreadStack, TEvalState BaseUrl, TEvaluationId IsConstant)
 		{
 			return base.GetLineNumber(PageCount, ThreadStack, BaseUrl, IsConstant);
 

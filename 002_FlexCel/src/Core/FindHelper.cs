@@ -13,12 +13,12 @@ internal sealed class FindHelper:  PropertyKey
 		Registries = Details;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList IsRunningDebug, TFormulaCellContext ErrorContext, BoxedCast CurrentQueue, ProxyBase AsDouble, TEvaluationId RunTrotterStep)
+	internal override object AddSubscriber(TParsedTokenList IsRunningDebug, TFormulaCellContext ErrorContext, BoxedCast CurrentQueue, TEvalState AsDouble, TEvaluationId RunTrotterStep)
 	{
 		return TestOrderBy(Unmanaged, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
 	}
 
-	internal static object TestOrderBy(int RParToken, int JoinConditions, bool FooterView, bool XmlEncode, int LayoutNames, TParsedTokenList ToolWindow, TFormulaCellContext DirectionToken, ProxyBase Unsafe, TEvaluationId Binary)
+	internal static object TestOrderBy(int RParToken, int JoinConditions, bool FooterView, bool XmlEncode, int LayoutNames, TParsedTokenList ToolWindow, TFormulaCellContext DirectionToken, TEvalState Unsafe, TEvaluationId Binary)
 	{
 
 		// XmlEncode picks how the argument values are gathered for both passes.

@@ -206,9 +206,9 @@ internal class ClusterInfoDto
 }
 internal struct RootContext
 {
-    public ProxyBase Delivered;
+    public TEvalState Delivered;
     public TEvaluationId Eclass;
-    public RootContext(ProxyBase JobDataMap, TEvaluationId EventDate)
+    public RootContext(TEvalState JobDataMap, TEvaluationId EventDate)
     {
         Delivered = JobDataMap;
         Eclass = EventDate;
@@ -253,7 +253,7 @@ internal class ScriptBundle
     /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
     /// state saved from AssignTest is put back in every case.
     /// </summary>
-    public object ResolvePrefix(TFormulaCellContext IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, TEvaluationId Library)
+    public object ResolvePrefix(TFormulaCellContext IsNested, BoxedCast IfRange, TEvalState UseHttpPath, TEvaluationId Library)
     {
         int num = StringEmpty.AssignTest();
         try
@@ -425,7 +425,7 @@ internal class TypePattern
         }
     }
 }
-internal class ProxyBase
+internal class TEvalState
 {
     internal bool Markers;
     internal bool CurrentMembers;
@@ -448,9 +448,9 @@ internal class ProxyBase
     /// This copies only the listed fields. Initiated, BusEvents and MapDefined keep their defaults,
     /// and VersionField is a new empty TypePattern rather than a shared one.
     /// </summary>
-    internal ProxyBase Redraw()
+    internal TEvalState Redraw()
     {
-        return new ProxyBase
+        return new TEvalState
         {
             Markers = Markers,
             CurrentMembers = CurrentMembers,
@@ -505,7 +505,7 @@ internal class ProxyBase
     internal object OldGossip { get { return AttemptResolve; } set { AttemptResolve = value; } }
     [Alias("TCellValue")]
     internal object IpNone { get { return Textview; } set { Textview = value; } }
-    internal ProxyBase GetMethodImpl() { return Redraw(); }
+    internal TEvalState GetMethodImpl() { return Redraw(); }
     internal void GetDiagnostic() { AddNamedItem(); }
     #endregion
 }

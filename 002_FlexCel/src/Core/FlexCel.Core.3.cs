@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 	internal class StringsFixture : MisfireHandler
 	{
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			double sumOfSquares = 0d;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 
 	internal class DatabaseSetup : MisfireHandler
 	{
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			double product;
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 
 	internal class FetchResponse : MisfireHandler
 	{
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			CryptoKeyRow cached = null;
@@ -384,7 +384,7 @@ namespace FlexCel.Core
 			CountBlanks = countBlanks;
 		}
 
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			CryptoKeyRow cached = null;
@@ -524,7 +524,7 @@ namespace FlexCel.Core
 			IncludeTextAndLogical = includeTextAndLogical;
 		}
 
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			double minimum;
@@ -678,7 +678,7 @@ namespace FlexCel.Core
 			IncludeTextAndLogical = includeTextAndLogical;
 		}
 
-		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, ProxyBase options, CodeTimer calcState)
+		internal override object PeekUpperChar(DoubleOps context, string functionName, int firstSheet, int lastSheet, int firstRow, int firstCol, int lastRow, int lastCol, TEvalState options, CodeTimer calcState)
 		{
 			MisfireHandler.OnSizeChanged(ref firstSheet, ref lastSheet, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 			double maximum;

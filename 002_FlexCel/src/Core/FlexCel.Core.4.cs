@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, BoxedCast ClientCorrelationID, ProxyBase OnValueProvider, TEvaluationId YesNo)
+		internal override object AddSubscriber(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, BoxedCast ClientCorrelationID, TEvalState OnValueProvider, TEvaluationId YesNo)
 		{
 			string Name = string.Empty;
 			object[,] Arguments;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Falls back to a fixed label so the report never carries a null name.
 			string Arg = TwoWay.ResourceFiles == null ? "Unknown Function" : TwoWay.ResourceFiles;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			this.EncMap = KeyNamingLimit;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, BoxedCast OrdersBy, ProxyBase FullMapFunction, TEvaluationId CurrentMapFunction)
+		internal override object AddSubscriber(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, BoxedCast OrdersBy, TEvalState FullMapFunction, TEvaluationId CurrentMapFunction)
 		{
 			bool First = true;
 			double Ret = 0;
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 		/// scalar total and First flag built so far. Later arrays broadcast against the current
 		/// shape.
 		/// </summary>
-		private void ManyToOne(TFormulaCellContext FileCompletionInfo, BoxedCast FileSizeLimit, ProxyBase FileSignature, TEvaluationId FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
+		private void ManyToOne(TFormulaCellContext FileCompletionInfo, BoxedCast FileSizeLimit, TEvalState FileSignature, TEvaluationId FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
 		{
 			if (Arr == null) 
 			{
@@ -310,7 +310,7 @@ namespace FlexCel.Core
 		/// With NeuButton set this returns the count of numeric values. Otherwise it returns their
 		/// mean: a sum of 10 over 4 values gives 2.5, and a count of 0 gives ErrDiv0.
 		/// </summary>
-		internal object WriteEnd(TParsedTokenList CustomKeywords, TFormulaCellContext SeqValue, BoxedCast SettleMeleeActions, ProxyBase DomainName, TEvaluationId AllowedExcelTags, bool NeuButton)
+		internal object WriteEnd(TParsedTokenList CustomKeywords, TFormulaCellContext SeqValue, BoxedCast SettleMeleeActions, TEvalState DomainName, TEvaluationId AllowedExcelTags, bool NeuButton)
 		{
 			object AddUndo = this.AddUndo(CustomKeywords, SeqValue, SettleMeleeActions, DomainName, AllowedExcelTags, NeuButton, false);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -323,7 +323,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal object AddUndo(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
+		internal object AddUndo(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
 		{
 			return TestMySql65(Unmanaged, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
 		}
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 		/// Sums, or multiplies when Logging is set, over the arguments. It returns the total and
 		/// the count. With EntityType set, error values are not returned early.
 		/// </summary>
-		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
+		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
 		{
 			long n = 0;
 			double SD = 0;
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Mean without boolean or text coercion. A count of 0 gives ErrDiv0.
 			return this.WriteEnd(Authors, ArbController, Evaluator.ShouldEmbedUrl, ImportBase, EntityManagementSystems, false);
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			return this.WriteEnd(Authors, ArbController, Evaluator.InlineObjects, ImportBase, EntityManagementSystems, false);
 		}
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			object AddUndo = KeyDown4(Default, RemoveSql,  CorSymVarFlag.RPRealmUri, SecureHost, OnStyle);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -521,7 +521,7 @@ namespace FlexCel.Core
 			return 1 / harma;
 		}
 
-		internal object KeyDown4(TParsedTokenList NewChild, TFormulaCellContext FieldValueLink, BoxedCast AvgRow, ProxyBase AvgCol, TEvaluationId CurrentRow)
+		internal object KeyDown4(TParsedTokenList NewChild, TFormulaCellContext FieldValueLink, BoxedCast AvgRow, TEvalState AvgCol, TEvaluationId CurrentRow)
 		{
 			long n = 0;
 			double harmonic = 0;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			// Sum: each number is added to the running total.
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AbstractMargin.InEmacs, OutElement, CustomAttribute);
@@ -598,7 +598,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)ProjectionMode.HasErrors, OutElement, CustomAttribute);
 		}
@@ -617,7 +617,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AzureADClient.IterationCount, OutElement, CustomAttribute);
 		}
@@ -638,7 +638,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Count of numeric values only. Text, booleans and empty cells are not counted.
 			return this.WriteEnd(Authors, ArbController, MvxThreadSleep.TypeArgs, ImportBase, EntityManagementSystems, true);
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Policies is set, so booleans count as values and any other non-empty value counts as
 			// 0.
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			return this.WriteEnd(Default, RemoveSql, ValueGetter.EvalContext, SecureHost, OnStyle, true);
 		}
@@ -687,7 +687,7 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)TokenReader.RemoteAddress, OutElement, CustomAttribute);
 		}
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.MinErrDist, OutElement, CustomAttribute);
 		}
@@ -724,7 +724,7 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.ExSubject, OutElement, CustomAttribute);
 		}
@@ -773,7 +773,7 @@ namespace FlexCel.Core
 		protected abstract void ClearRules(double P0, bool Row, ref AllUsersReader Current);	
 		protected abstract object FetchPage(AllUsersReader Average);
 		
-		protected static TFlxFormulaErrorValue AddKeywords(TParsedTokenList Authors, TFormulaCellContext ArbController, ProxyBase ImportBase, ref TEvaluationId Var2Value, ref LuisEntities LocalVar2Value, out object[,] Arr2)
+		protected static TFlxFormulaErrorValue AddKeywords(TParsedTokenList Authors, TFormulaCellContext ArbController, TEvalState ImportBase, ref TEvaluationId Var2Value, ref LuisEntities LocalVar2Value, out object[,] Arr2)
 		{
 			TFlxFormulaErrorValue Err = IsTypeFunction.InitializeNew(Authors, ArbController, ImportBase, Var2Value, out LocalVar2Value, out Arr2, ArbController.T1CommitPos);
 			// Both branches return the same value, so the result is simply Err.
@@ -781,7 +781,7 @@ namespace FlexCel.Core
 			return (TFlxFormulaErrorValue)255;
 		}
 		
-		protected static SpecBaseBase[,] EnableShutdown(TParsedTokenList Name, TFormulaCellContext MembershipType, ProxyBase UserReference, TEvaluationId EmailAddress, out bool Exit)
+		protected static SpecBaseBase[,] EnableShutdown(TParsedTokenList Name, TFormulaCellContext MembershipType, TEvalState UserReference, TEvaluationId EmailAddress, out bool Exit)
 		{
 			Exit = false;
             SpecBaseBase[,] vol = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object GDCTest(TParsedTokenList FixedValue, TFormulaCellContext TypeArguments, ProxyBase PrimitiveValue, TEvaluationId PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
+        protected override object GDCTest(TParsedTokenList FixedValue, TFormulaCellContext TypeArguments, TEvalState PrimitiveValue, TEvaluationId PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
         {
             AvatarUrl = null;
             LoginRequired = null;
@@ -89,7 +89,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object BaseCtorCall(TFormulaCellContext AtTime, ProxyBase RawDocuments, TEvaluationId UndoStack, ConversionType DigitsValue, bool Discriminator, Property[] DummyParameter, ConversionType HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
+        protected override object BaseCtorCall(TFormulaCellContext AtTime, TEvalState RawDocuments, TEvaluationId UndoStack, ConversionType DigitsValue, bool Discriminator, Property[] DummyParameter, ConversionType HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
         {
             for (int i = 0; i < DummyParameter.Length; i++)
             {

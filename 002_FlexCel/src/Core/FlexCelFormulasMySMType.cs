@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList WriteConcern, TFormulaCellContext Int16Property, BoxedCast Duration, ProxyBase ZoomOut, TEvaluationId Categories)
+        internal override object AddSubscriber(TParsedTokenList WriteConcern, TFormulaCellContext Int16Property, BoxedCast Duration, TEvalState ZoomOut, TEvaluationId Categories)
         {
             object ret = ReadResolution(WriteConcern, Int16Property, ZoomOut, Categories);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -53,7 +53,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrRef;
         }
 
-        internal override object ReadResolution(TParsedTokenList TextSnapshot, TFormulaCellContext MethodDefSig, ProxyBase IsDefaultPort, TEvaluationId PrivateSetter)
+        internal override object ReadResolution(TParsedTokenList TextSnapshot, TFormulaCellContext MethodDefSig, TEvalState IsDefaultPort, TEvaluationId PrivateSetter)
         {
             PartialFilter Sub1 = null;
             object[,] Sub1CopyVisibleCells = null;

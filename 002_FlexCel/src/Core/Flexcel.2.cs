@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private readonly int InnerCache;
 		internal YubikeyResult (int GridFS, TracedNode CairoColor, AuthorityFake HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
-		internal override object AddSubscriber(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, BoxedCast UsingStatement, ProxyBase Mutator, TEvaluationId FullNameCache)
+		internal override object AddSubscriber(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, BoxedCast UsingStatement, TEvalState Mutator, TEvaluationId FullNameCache)
 		{
 			// The default guess of 0.1 is used when the optional guess argument is not supplied.
 			double guess = 0.1;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			return OnDisconnected(guess, dates, values5);
 		}
 
-		private static object MultiLanguage(TParsedTokenList IsSprite, TFormulaCellContext Service, out double[] ParentId, ProxyBase MergePolicy, TEvaluationId BearerToken)
+		private static object MultiLanguage(TParsedTokenList IsSprite, TFormulaCellContext Service, out double[] ParentId, TEvalState MergePolicy, TEvaluationId BearerToken)
 		{
             ParentId = null;
 			ScriptResult range = null;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object InsertCalendar(ExcelFile ConfigPath, ScriptResult RevertToSelf, out double[] ListingContext, ProxyBase IsSpecialName, TEvaluationId Lightness)
+		private static object InsertCalendar(ExcelFile ConfigPath, ScriptResult RevertToSelf, out double[] ListingContext, TEvalState IsSpecialName, TEvaluationId Lightness)
 		{
 			ListingContext = null;
 			ListComparer val = new ListComparer();
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object MethodAttr(ExcelFile Palette, ConversionType[] BindingCreator, ListComparer StreamsToSend, ProxyBase AFloat, TEvaluationId ShowMinimized)
+		private static object MethodAttr(ExcelFile Palette, ConversionType[] BindingCreator, ListComparer StreamsToSend, TEvalState AFloat, TEvaluationId ShowMinimized)
 		{
 			// Each range must have one or two corner nodes, and a single node stands for a
 			// one-cell range.
@@ -268,7 +268,7 @@ namespace FlexCel.Core
     {
         internal LeafPointer(int Surrounding, TracedNode PrimaryKey, AuthorityFake IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
 
-        internal override object AddSubscriber(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, BoxedCast StartLocation, ProxyBase OverloadedData, TEvaluationId AnythingElse)
+        internal override object AddSubscriber(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, BoxedCast StartLocation, TEvalState OverloadedData, TEvaluationId AnythingElse)
         {
             double v;
             double pmt;
@@ -324,7 +324,7 @@ namespace FlexCel.Core
     {
         internal SearchDetails(int CanRemove, TracedNode Temperature, AuthorityFake Counter4) : base(CanRemove,  Temperature,  Counter4) {}
 
-        internal override object AddSubscriber(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, BoxedCast SystemCore, ProxyBase MaxForwards, TEvaluationId Weather)
+        internal override object AddSubscriber(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, BoxedCast SystemCore, TEvalState MaxForwards, TEvaluationId Weather)
         {
             double v;
             double pmt;
@@ -370,7 +370,7 @@ namespace FlexCel.Core
         /// then salvage, then cost-like amount, then final amount. Each value is range-checked as
         /// soon as it is read, so the first bad argument decides which error is returned.
         /// </summary>
-        protected object MembersBuiltin(TParsedTokenList RouteIndex, TFormulaCellContext BufferedOutput, ProxyBase VisualColumn, TEvaluationId MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
+        protected object MembersBuiltin(TParsedTokenList RouteIndex, TFormulaCellContext BufferedOutput, TEvalState VisualColumn, TEvaluationId MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
         {
             ClientSample = 0;
             SecondId = 0;
@@ -421,7 +421,7 @@ namespace FlexCel.Core
     }
     internal abstract class MainDialog
     {
-        internal abstract bool RecordEvents(ExcelFile NewEventStatus, ProxyBase ParsedName, TEvaluationId RemainingSeats, int EndColumn, int LineEnding);
+        internal abstract bool RecordEvents(ExcelFile NewEventStatus, TEvalState ParsedName, TEvaluationId RemainingSeats, int EndColumn, int LineEnding);
     }
 	internal class CodeWriter:SpecBaseBase
 	{
@@ -608,7 +608,7 @@ namespace FlexCel.Core
         protected abstract object GetFieldSig(object EndTimeUtc, AXUtilities FlipVertical);
         protected GatesSample(TracedNode ParentProperty, AuthorityFake RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
 
-        internal object CalcNewSizes(TParsedTokenList LockOnInsert, AXUtilities TimesTriggered, TFormulaCellContext IsEventBus, ProxyBase ContainerType, TEvaluationId Timezone)
+        internal object CalcNewSizes(TParsedTokenList LockOnInsert, AXUtilities TimesTriggered, TFormulaCellContext IsEventBus, TEvalState ContainerType, TEvaluationId Timezone)
         {
             object a1 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a1 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
@@ -670,7 +670,7 @@ namespace FlexCel.Core
             return WithHeader(IsEventBus.QuitRequested, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.Scrollable + match - 1, ContainerType, Timezone);
         }
 
-        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, ConversionType ProjectContent, ConversionType AllModes, ProxyBase CurrentHealth, TEvaluationId CanSplit)
+        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, ConversionType ProjectContent, ConversionType AllModes, TEvalState CurrentHealth, TEvaluationId CanSplit)
         {
             OpCodeInfo d = new OpCodeInfo();
             for (int i = ProjectContent.Scrollable; i <= AllModes.Scrollable; i++)
@@ -687,7 +687,7 @@ namespace FlexCel.Core
             return d;
         }
 
-	    private static int[] GetFullPath(ExcelFile SkipFinally, ConversionType BytesSent, ConversionType AsInt32, OpCodeInfo CausedByTag, ProxyBase TypeResolver, TEvaluationId SkipReason)
+	    private static int[] GetFullPath(ExcelFile SkipFinally, ConversionType BytesSent, ConversionType AsInt32, OpCodeInfo CausedByTag, TEvalState TypeResolver, TEvaluationId SkipReason)
         {
             int[] ret = new int[AsInt32.Scrollable - BytesSent.Scrollable + 1];
 
@@ -709,7 +709,7 @@ namespace FlexCel.Core
             return ret;
         }
 
-		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, ConversionType Performers, ConversionType CompensationId, OpCodeInfo OperatorType, ProxyBase FieldCount, TEvaluationId FillShape, int IsConfirmed)
+		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, ConversionType Performers, ConversionType CompensationId, OpCodeInfo OperatorType, TEvalState FieldCount, TEvaluationId FillShape, int IsConfirmed)
 	    {
             int[] bands = GetFullPath(TextLines, Performers, CompensationId, OperatorType, FieldCount, FillShape);
 
@@ -768,7 +768,7 @@ namespace FlexCel.Core
             }
 	    }
 
-        private static bool FirstReadMore(ExcelFile IsTableEntity, ProxyBase IsAttached, TEvaluationId MainModule, int SomeField2, int PeopleCustom, EventField[] IsLiteral)
+        private static bool FirstReadMore(ExcelFile IsTableEntity, TEvalState IsAttached, TEvaluationId MainModule, int SomeField2, int PeopleCustom, EventField[] IsLiteral)
         {
             for (int i = 0; i < IsLiteral.Length; i++)
 		    {
@@ -786,7 +786,7 @@ namespace FlexCel.Core
             return true;
         }
 
-		private static bool UpgradeModes(ExcelFile FontWeight, ProxyBase ExpectedUser, TEvaluationId FormsAuth, AXUtilities AsBsonMaxKey, int IsUnrealized, int IsSuccess)
+		private static bool UpgradeModes(ExcelFile FontWeight, TEvalState ExpectedUser, TEvaluationId FormsAuth, AXUtilities AsBsonMaxKey, int IsUnrealized, int IsSuccess)
         {
             for (int i = 0; i < AsBsonMaxKey.TestScopes.Length; i++)
             {
@@ -799,7 +799,7 @@ namespace FlexCel.Core
 
 
 
-        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, ConversionType Relations, ConversionType NameSuffix, int EventNumber, ProxyBase ExitToken, TEvaluationId ClientApp)
+        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, ConversionType Relations, ConversionType NameSuffix, int EventNumber, TEvalState ExitToken, TEvaluationId ClientApp)
             {
 		    // Scanning starts one row below the header. The first non-null result returned by
 		    // OnChanging ends the scan.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, BoxedCast vp, ProxyBase r, TEvaluationId f)
+		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, BoxedCast vp, TEvalState r, TEvaluationId f)
 		{
 			// A single index reads only the choice it picks, through the caller's evaluator (as IF reads its
 			// branch), so SUM(CHOOSE(2,A1:A2,B1:B2)) sums the range. An array index picks per element below.
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 		/// Where a reference is wanted (A1:CHOOSE(2,B1,B2), CELL("row",CHOOSE(...))), the reference of the choice
 		/// picked, as IF gives its branch's.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, ProxyBase r, TEvaluationId f)
+		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, TEvalState r, TEvaluationId f)
 		{
 			int[] pos = new int[Unmanaged];
 			for (int k = Unmanaged - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }

@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			get { return TracedNode.MockClient; }
 		}
 
-		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, BoxedCast AboutMe, ProxyBase Religion, TEvaluationId AdoOptions)
+		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, BoxedCast AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -224,12 +224,12 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, BoxedCast Evidence, ProxyBase QueryUrl, TEvaluationId Expand)
+		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, BoxedCast Evidence, TEvalState QueryUrl, TEvaluationId Expand)
 		{
 			return CreateLookupY(false, PrivateSetter, Evidence, QueryUrl, Expand);
 		}
 
-		internal override object ReadResolution(TParsedTokenList CorDebug, TFormulaCellContext InPath,  ProxyBase HasNestedTypes, TEvaluationId ListName)
+		internal override object ReadResolution(TParsedTokenList CorDebug, TFormulaCellContext InPath,  TEvalState HasNestedTypes, TEvaluationId ListName)
 		{
 			return CreateLookupY(true, InPath, null, HasNestedTypes, ListName);
 		}
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 		/// ResponseFlags. Error values are returned, not thrown, so a stale reference evaluates to
 		/// an error instead of failing.
 		/// </summary>
-		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, BoxedCast ResponseFlags, ProxyBase SelectionLayer, TEvaluationId WindowIsOpen)
+		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, BoxedCast ResponseFlags, TEvalState SelectionLayer, TEvaluationId WindowIsOpen)
 		{	
 			ExcelFile Xls;
 			var Err = SetIsRootClass(BestPhoto.QuitRequested, LineEnding, out Xls);

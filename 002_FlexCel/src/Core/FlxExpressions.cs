@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, BoxedCast iconPlacement, ProxyBase inlineDescriptor, TEvaluationId driveSelector)
+		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, BoxedCast iconPlacement, TEvalState inlineDescriptor, TEvaluationId driveSelector)
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, BoxedCast periodDays, ProxyBase packageResolver, TEvaluationId propertySetter)
+		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, BoxedCast periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
 		{
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, BoxedCast mOctave, ProxyBase allocation, TEvaluationId lengthValue)
+		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, BoxedCast mOctave, TEvalState allocation, TEvaluationId lengthValue)
 		{
 			return Math.PI; //math.pi
 		}
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, BoxedCast resendCode, ProxyBase type, TEvaluationId exitCode)
+		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, BoxedCast resendCode, TEvalState type, TEvaluationId exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
 			ConversionType aref = address as ConversionType;
@@ -517,17 +517,17 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, BoxedCast datagram, ProxyBase callProtection, TEvaluationId notSeries)
+		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, BoxedCast datagram, TEvalState callProtection, TEvaluationId notSeries)
 		{
 			return IsCommandFor(immediate, golden, datagram, callProtection, ref notSeries, false);
 		}
 
-		internal override object ReadResolution(TParsedTokenList leafName, TFormulaCellContext paidKey, ProxyBase systemObject, TEvaluationId handledAt)
+		internal override object ReadResolution(TParsedTokenList leafName, TFormulaCellContext paidKey, TEvalState systemObject, TEvaluationId handledAt)
 		{
 			return IsCommandFor(leafName, paidKey, ContinueType.NextPos, systemObject, ref handledAt, true);
 		}
 
-		private object IsCommandFor(TParsedTokenList providerCls, TFormulaCellContext modelRoot, BoxedCast parentContextId, ProxyBase httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
+		private object IsCommandFor(TParsedTokenList providerCls, TFormulaCellContext modelRoot, BoxedCast parentContextId, TEvalState httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
 		{
 			int rowOffset = 1;
 			// Arguments are read from the last one to the first, so the optional trailing argument
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, BoxedCast startHandling, ProxyBase timeoutValue, TEvaluationId argsModel)
+		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, BoxedCast startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
 		{
 
 			ConversionType firstAddress = null;
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, BoxedCast objectArgument, ProxyBase visitEmbed, TEvaluationId originalForm)
+		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, BoxedCast objectArgument, TEvalState visitEmbed, TEvaluationId originalForm)
 		{
 			int pos = reference.VerifyMatchIs();
 
@@ -835,7 +835,7 @@ namespace FlexCel.Core
 			// Moves the stream back to the start of the argument list, so the aggregate reads the
 			// arguments again with the new skip settings.
 			reference.FillProperties(pos);
-			ProxyBase morePhoneNumbers = visitEmbed.OnInit();
+			TEvalState morePhoneNumbers = visitEmbed.OnInit();
 			morePhoneNumbers.Filenames = intVal <= 3;
 			morePhoneNumbers.PackSize = intVal == 1 || intVal == 3 || intVal == 5 || intVal == 7;
 			morePhoneNumbers.UnsafeScope = intVal == 2 || intVal == 3 || intVal == 6 || intVal == 7;

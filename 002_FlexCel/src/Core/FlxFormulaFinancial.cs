@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, TEvaluationId Fqdn)
+		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, BoxedCast Keychain, TEvalState TestLeakageCurrent, TEvaluationId Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 		}
 
 
-        internal override bool LogCustomEvent(ExcelFile BlockIDs, ProxyBase Multiple, TEvaluationId Pattern3, int Creator, int TimesZero)
+        internal override bool LogCustomEvent(ExcelFile BlockIDs, TEvalState Multiple, TEvaluationId Pattern3, int Creator, int TimesZero)
 		{
             object Mask = TExcelTypes.ConvertToAllowedObject(BlockIDs.Adjust(Creator, TimesZero, TStateID, -1, Multiple, Pattern3), BlockIDs.OptionsDates1904);
             return NewCombGuid(Mask);
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
+        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
         {
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
@@ -439,7 +439,7 @@ namespace FlexCel.Core
             return Attributes;
         }
 
-        internal override object ReadResolution(TParsedTokenList HaveTest, TFormulaCellContext OurBoxType, ProxyBase DidBind, TEvaluationId RegPath)
+        internal override object ReadResolution(TParsedTokenList HaveTest, TFormulaCellContext OurBoxType, TEvalState DidBind, TEvaluationId RegPath)
         {
             return AddSubscriber(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
         }
@@ -482,7 +482,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 		
-		protected object WriteAttribute(string UsesStripAttribute, TFormulaCellContext ScriptCsHttpPortJson, ProxyBase BuilderPathname, TEvaluationId CloudInit)
+		protected object WriteAttribute(string UsesStripAttribute, TFormulaCellContext ScriptCsHttpPortJson, TEvalState BuilderPathname, TEvaluationId CloudInit)
 		{
             // A depth of zero means no lambda parameters are in scope, so there are no arguments
             // to pass.
@@ -515,7 +515,7 @@ namespace FlexCel.Core
 		}
 
         [return: Alias("TFormulaValue")]
-        private object AllProperties(ExcelFile Url, ProxyBase ColumnHint, TEvaluationId ChooseEvent, object Values8, bool ConstraintName1)
+        private object AllProperties(ExcelFile Url, TEvalState ColumnHint, TEvaluationId ChooseEvent, object Values8, bool ConstraintName1)
 		{
 			TXls3DRange TSequence = Values8 as TXls3DRange;
 			if (TSequence != null)
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 			return FileInputStreams;
         }
 
-		protected virtual bool AddSingle(TParsedTokenList DebugText1, TFormulaCellContext FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, ProxyBase TimerThread, TEvaluationId LicenseFileName)
+		protected virtual bool AddSingle(TParsedTokenList DebugText1, TFormulaCellContext FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, TEvalState TimerThread, TEvaluationId LicenseFileName)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
+		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object ReadResolution(TParsedTokenList ShowsPrev, TFormulaCellContext TestPoints, ProxyBase VarVals, TEvaluationId MsgClass)
+		internal override object ReadResolution(TParsedTokenList ShowsPrev, TFormulaCellContext TestPoints, TEvalState VarVals, TEvaluationId MsgClass)
 		{
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {

@@ -39,7 +39,7 @@ namespace FlexCel.Core
         /// and last sheet. Returns ErrRef when the token is already marked invalid or either corner
         /// falls outside the sheet.
         /// </summary>
-        internal override  object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
+        internal override  object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, TEvalState QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -74,7 +74,7 @@ namespace FlexCel.Core
         /// Same resolution as TryGetType, but it returns the two corners as a two-element
         /// ConversionType array instead of evaluating through yyLookahead.
         /// </summary>
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, TEvalState TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {
@@ -419,7 +419,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
+        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, TEvalState QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -470,7 +470,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, TEvalState TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {
@@ -670,7 +670,7 @@ namespace FlexCel.Core
             this.SwitchPart = aExternSheetIndex;
         }
 
-        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
+        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, TEvalState QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -719,7 +719,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, TEvalState TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, BoxedCast NamespaceURI, ProxyBase JustADecimal, TEvaluationId Checkin)
+        internal override object AddSubscriber(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, BoxedCast NamespaceURI, TEvalState JustADecimal, TEvaluationId Checkin)
         {
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         #endregion
 
         #region ReadResolution
-        internal override object ReadResolution(TParsedTokenList ListStore, TFormulaCellContext Segments, ProxyBase MemberName, TEvaluationId Yellow)
+        internal override object ReadResolution(TParsedTokenList ListStore, TFormulaCellContext Segments, TEvalState MemberName, TEvaluationId Yellow)
         {
             return AddSubscriber(ListStore, Segments, ContinueType.NextPos, MemberName, Yellow);
         }
@@ -145,11 +145,11 @@ namespace FlexCel.Core
         #region ShowNewTab
 
         #region OFFSET
-        internal override object AddSubscriber(TParsedTokenList IterationCount, TFormulaCellContext CommandText, BoxedCast HasDefault, ProxyBase Int64Value, TEvaluationId RelativeUrl)
+        internal override object AddSubscriber(TParsedTokenList IterationCount, TFormulaCellContext CommandText, BoxedCast HasDefault, TEvalState Int64Value, TEvaluationId RelativeUrl)
         {
 			// The table is evaluated in a copy of the context that is moved to the current cell,
 			// so the caller's state is not changed.
-			ProxyBase s = Int64Value.GetCheckSum();
+			TEvalState s = Int64Value.GetCheckSum();
 			s.Option = checked(CommandText.Emails + 1);
 			s.Sealed = checked(CommandText.TestRead + 1);
 			s.MinRevision = CommandText.CommandReject;
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, BoxedCast BookingPlace, ProxyBase Conditions, TEvaluationId SpecialFolders)
+        internal override object AddSubscriber(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, BoxedCast BookingPlace, TEvalState Conditions, TEvaluationId SpecialFolders)
         {
             return ShouldContain(IsExplicit, BookingPlace, Conditions, SpecialFolders, LockWaitMsecs);
         }
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         #endregion
 
         #region ReadResolution
-        internal override object ReadResolution(TParsedTokenList Hierarchical, TFormulaCellContext Wanted, ProxyBase MainModule, TEvaluationId AddressLine1)
+        internal override object ReadResolution(TParsedTokenList Hierarchical, TFormulaCellContext Wanted, TEvalState MainModule, TEvaluationId AddressLine1)
         {
             return TestDownload(Wanted, LockWaitMsecs);
         }
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, BoxedCast Priority, ProxyBase IsPInvokeImpl, TEvaluationId Asserts)
+        internal override object AddSubscriber(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, BoxedCast Priority, TEvalState IsPInvokeImpl, TEvaluationId Asserts)
         {
             return QuotedRegEx;
         }
@@ -688,7 +688,7 @@ namespace FlexCel.Core
 		#region ShowNewTab
 		#region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, BoxedCast InStandbyMode, ProxyBase HasRootClass, TEvaluationId ProxyFormat)
+        internal override object AddSubscriber(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, BoxedCast InStandbyMode, TEvalState HasRootClass, TEvaluationId ProxyFormat)
         {
             // Skips the body token, so the lambda is captured as a closure over the current
             // variables instead of being evaluated.
@@ -698,7 +698,7 @@ namespace FlexCel.Core
             return new CachedRequest(OperatorType, t, HasRootClass.VersionField);
         }
 
-		internal TFlxFormulaErrorValue PostEvents(TParsedTokenList TextVersion, TFormulaCellContext DummyProp, BoxedCast HomePath, ProxyBase HandleSize, TEvaluationId AutoHideDelay)
+		internal TFlxFormulaErrorValue PostEvents(TParsedTokenList TextVersion, TFormulaCellContext DummyProp, BoxedCast HomePath, TEvalState HandleSize, TEvaluationId AutoHideDelay)
 		{
 			int tok = TextVersion.AssignTest();
 
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 			return NoError;
 		}
 
-        internal object Difference(TParsedTokenList MisfireTime, TFormulaCellContext SpaRoom15, BoxedCast EqualsSign, ProxyBase ViewFactory, TEvaluationId NegativeOne)
+        internal object Difference(TParsedTokenList MisfireTime, TFormulaCellContext SpaRoom15, BoxedCast EqualsSign, TEvalState ViewFactory, TEvaluationId NegativeOne)
         {
             TFlxFormulaErrorValue fev = PostEvents(MisfireTime, SpaRoom15, EqualsSign, ViewFactory, NegativeOne);
             if (fev != NoError) return fev;
@@ -828,7 +828,7 @@ namespace FlexCel.Core
         #region Calculate
 
 
-        internal override object AddSubscriber(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, BoxedCast StartLocation, ProxyBase IsUserDefined, TEvaluationId MaxServerCount)
+        internal override object AddSubscriber(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, BoxedCast StartLocation, TEvalState IsUserDefined, TEvaluationId MaxServerCount)
         {
             // Records the start of every argument so that the name/value pairs can be evaluated
             // out of order.

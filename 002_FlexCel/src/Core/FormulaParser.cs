@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ListenPrefixes, TFormulaCellContext EmailPrompt, BoxedCast FromPosition, ProxyBase LogOnToolTip, TEvaluationId NoConflicts)
+		internal override object AddSubscriber(TParsedTokenList ListenPrefixes, TFormulaCellContext EmailPrompt, BoxedCast FromPosition, TEvalState LogOnToolTip, TEvaluationId NoConflicts)
 		{
 			return ListenPrefixes.OffsetPolygons(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
 		}
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AllowOverflow, TFormulaCellContext RunTicks, BoxedCast Basename, ProxyBase Trashcan, TEvaluationId MessageOrdinal)
+		internal override object AddSubscriber(TParsedTokenList AllowOverflow, TFormulaCellContext RunTicks, BoxedCast Basename, TEvalState Trashcan, TEvaluationId MessageOrdinal)
 		{
 			object arg = AllowOverflow.OffsetPolygons(RunTicks, Trashcan, MessageOrdinal);
 			object[,] arr, vals;
@@ -191,14 +191,14 @@ namespace FlexCel.Core
 		{
 		}
 
-		private static object BlobTraffic(EventQuery ColumnTemplate, ProxyBase RootUrl, TEvaluationId Endtime)
+		private static object BlobTraffic(EventQuery ColumnTemplate, TEvalState RootUrl, TEvaluationId Endtime)
 		{
 			// An area with no file cannot hold a formula.
 			if (ColumnTemplate.Defaulto == null) return false;
 			return ColumnTemplate.Defaulto.GetKey(ColumnTemplate.FireMethod, ColumnTemplate.GetterRole, ColumnTemplate.Scrollable, -1, RootUrl, Endtime) is TFormula;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AsGuid, TFormulaCellContext WriteRole, BoxedCast JoinType, ProxyBase Ancestors, TEvaluationId OptAttributes)
+		internal override object AddSubscriber(TParsedTokenList AsGuid, TFormulaCellContext WriteRole, BoxedCast JoinType, TEvalState Ancestors, TEvaluationId OptAttributes)
 		{
 			object c = AsGuid.TestMonthShift(WriteRole, Ancestors, OptAttributes);
 			EventQuery rArea = c as EventQuery;
@@ -262,7 +262,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnMono, TFormulaCellContext BufferState, BoxedCast EolMarker, ProxyBase SomeCoolValue, TEvaluationId FooDependency)
+		internal override object AddSubscriber(TParsedTokenList OnMono, TFormulaCellContext BufferState, BoxedCast EolMarker, TEvalState SomeCoolValue, TEvaluationId FooDependency)
 		{
 			object c;
 			try
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 		internal WithSym32(TracedNode SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
 		{
 		}
-		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext CounterType, BoxedCast MaxStackSize, ProxyBase Author, TEvaluationId AllPlans)
+		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext CounterType, BoxedCast MaxStackSize, TEvalState Author, TEvaluationId AllPlans)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -304,7 +304,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IfToken, TFormulaCellContext LeafChildren, BoxedCast InnerValidator, ProxyBase Delete, TEvaluationId Int64N)
+		internal override object AddSubscriber(TParsedTokenList IfToken, TFormulaCellContext LeafChildren, BoxedCast InnerValidator, TEvalState Delete, TEvaluationId Int64N)
 		{
 			// With no argument, LeafChildren.ARGLIST is returned directly.
 			if (this.Unmanaged < 1) return LeafChildren.CommandReject;
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AuthorCountry, TFormulaCellContext Handled, BoxedCast SmtpUserName, ProxyBase IsRuntime, TEvaluationId ShippingCode)
+		internal override object AddSubscriber(TParsedTokenList AuthorCountry, TFormulaCellContext Handled, BoxedCast SmtpUserName, TEvalState IsRuntime, TEvaluationId ShippingCode)
 		{
 			// With no argument, the count of all sheets is returned.
 			if (this.Unmanaged < 1) return Handled.QuitRequested.SheetCount;
@@ -386,7 +386,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		private object Recycle(TParsedTokenList NotIgnored, TFormulaCellContext AsBsonDocument, ProxyBase Member3, TEvaluationId UriElements, out ExcelFile IsComment, out ExcelFile NullableDate, ref int Categories, ref int InstanceCache, ref int CurrentIndent, ref int RenderResult, ref int PromptText, ref int Boundary)
+		private object Recycle(TParsedTokenList NotIgnored, TFormulaCellContext AsBsonDocument, TEvalState Member3, TEvaluationId UriElements, out ExcelFile IsComment, out ExcelFile NullableDate, ref int Categories, ref int InstanceCache, ref int CurrentIndent, ref int RenderResult, ref int PromptText, ref int Boundary)
 		{
 			IsComment = null;
 			NullableDate = null;
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SampleSize, TFormulaCellContext MailAddress, BoxedCast HasOutModifier, ProxyBase AutoHideDelay, TEvaluationId Actions)
+		internal override object AddSubscriber(TParsedTokenList SampleSize, TFormulaCellContext MailAddress, BoxedCast HasOutModifier, TEvalState AutoHideDelay, TEvaluationId Actions)
 		{
 			int row1 = 0;
 			int row2 = 0;
@@ -547,7 +547,7 @@ namespace FlexCel.Core
 			return HasOutModifier.OnFailed(c, "", row1, row2, col1, col2, rShift, cShift, AutoHideDelay, Actions);
 		}
 
-		internal override object ReadResolution(TParsedTokenList PrivateWrite, TFormulaCellContext ActiveText, ProxyBase InputCount, TEvaluationId ProfileName)
+		internal override object ReadResolution(TParsedTokenList PrivateWrite, TFormulaCellContext ActiveText, TEvalState InputCount, TEvaluationId ProfileName)
 		{
 			int row1 = 0;
 			int row2 = 0;
@@ -655,12 +655,12 @@ namespace FlexCel.Core
 			return DataForSpan;
 		}
 
-		abstract protected object TestTwoMinKeys(ExcelFile LogOutput, int MultiMedia, int IntProperty3, int LengthLength, int SubValue, int Intent, object Sprites, int Copyright, ProxyBase LockToken, TEvaluationId IconForeground);
+		abstract protected object TestTwoMinKeys(ExcelFile LogOutput, int MultiMedia, int IntProperty3, int LengthLength, int SubValue, int Intent, object Sprites, int Copyright, TEvalState LockToken, TEvaluationId IconForeground);
 		abstract protected object CreateManager(object[,] OutputFiles, object PropertyA, int UserMapper, bool HasGet);
-		abstract protected object SetStrictMode(ExcelFile ModFlags, int KnownTypeCode, int ImageId, int WebRootUrl, int PurgeStorage, int Values1, object ReaderType, int SubProp, ProxyBase GrocerySynonym, TEvaluationId DateTimeUtc);
+		abstract protected object SetStrictMode(ExcelFile ModFlags, int KnownTypeCode, int ImageId, int WebRootUrl, int PurgeStorage, int Values1, object ReaderType, int SubProp, TEvalState GrocerySynonym, TEvaluationId DateTimeUtc);
 		abstract protected object Orientation(object[,] OnceProperties, object EffectiveName, int Conference, bool OrderDate);
 
-		internal override object AddSubscriber(TParsedTokenList IsLast, TFormulaCellContext WebMethod, BoxedCast TypeSystem, ProxyBase Conneg, TEvaluationId ImageSource)
+		internal override object AddSubscriber(TParsedTokenList IsLast, TFormulaCellContext WebMethod, BoxedCast TypeSystem, TEvalState Conneg, TEvaluationId ImageSource)
 		{
 			bool createNewArray = true;
 

@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// end the walk unless opCodes.ExecuteSubject is set, and the result becomes ErrValue once
         /// its length passes TypeArgs.
         /// </summary>
-        internal override object PeekUpperChar(DoubleOps h, string none, int from_row, int to_row, int from_col, int to_col, int start_rec, int count, ProxyBase opCodes, CodeTimer result)
+        internal override object PeekUpperChar(DoubleOps h, string none, int from_row, int to_row, int from_col, int to_col, int start_rec, int count, TEvalState opCodes, CodeTimer result)
         {
             var sb = new StringBuilder();
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             StartMouseXY = SkipSpecialValues;
         }
 
-		internal override object  AddSubscriber(TParsedTokenList reader, TFormulaCellContext context, BoxedCast GetCellValueFromRange, ProxyBase isRange, TEvaluationId SourceProgramSystem)
+		internal override object  AddSubscriber(TParsedTokenList reader, TFormulaCellContext context, BoxedCast GetCellValueFromRange, TEvalState isRange, TEvaluationId SourceProgramSystem)
 		{
             bool first = true;
             double ret = 0;
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private void DestroyCore(TFormulaCellContext context, BoxedCast ToFormat, ProxyBase IsEnabled, TEvaluationId LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
+		private void DestroyCore(TFormulaCellContext context, BoxedCast ToFormat, TEvalState IsEnabled, TEvaluationId LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
 		{
             object[,] linearValues;
 
@@ -249,7 +249,7 @@ namespace FlexCel.Core
             return ProjectionTask.NoError;
         }
 
-        internal object WriteEnd(TParsedTokenList CurrentPC, TFormulaCellContext IsConstrained, BoxedCast AsGuid, ProxyBase Standalone, TEvaluationId RunTrotterStep, bool Journal)
+        internal object WriteEnd(TParsedTokenList CurrentPC, TFormulaCellContext IsConstrained, BoxedCast AsGuid, TEvalState Standalone, TEvaluationId RunTrotterStep, bool Journal)
 		{
             object firstValue = AdjustBy(CurrentPC, IsConstrained, AsGuid, Standalone, RunTrotterStep, Journal, false);
 
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.
 		/// </summary>
-		internal object AdjustBy(TParsedTokenList NoMatches, TFormulaCellContext PreviousLine, BoxedCast UselessOption2, ProxyBase MetaObject, TEvaluationId DefaultAnswer, bool NavigatePage, bool RecreateState)
+		internal object AdjustBy(TParsedTokenList NoMatches, TFormulaCellContext PreviousLine, BoxedCast UselessOption2, TEvalState MetaObject, TEvaluationId DefaultAnswer, bool NavigatePage, bool RecreateState)
 		{
 			return TestSaveClass(Unmanaged, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.  Can be also called from subclasses viewing their private variables.
 		/// </summary>
-		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, TParsedTokenList IsUnreachable, TFormulaCellContext ErrorStream, BoxedCast Location, ProxyBase TheTextBox, TEvaluationId IsBsonMinKey, bool UseSsl, bool InvalidXri)
+		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, TParsedTokenList IsUnreachable, TFormulaCellContext ErrorStream, BoxedCast Location, TEvalState TheTextBox, TEvaluationId IsBsonMinKey, bool UseSsl, bool InvalidXri)
 		{
 			long count = 0;
 			double sum = 0;
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override object  AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast GetCellValueFromRange, ProxyBase QueueLimit, TEvaluationId Referrer)
+		internal override object  AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast GetCellValueFromRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
 			return WriteEnd(Logger, TempDirectory, Evaluator.ReadingMode, QueueLimit, Referrer, false); //returns double or error
 		}
@@ -478,7 +478,7 @@ namespace FlexCel.Core
             if (ResetPalette || NumberOfYields < CaretBrush) CaretBrush = NumberOfYields;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast IntRange, ProxyBase QueueLimit, TEvaluationId Referrer)
+        internal override object AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast IntRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
 			return base.AddSubscriber(Logger, TempDirectory, ZoomTool.DecimalCtorInt, QueueLimit, Referrer); //Ignore errors.
 		}
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             if (NoEncryption || CheckpointTag < SpaRoom15) SpaRoom15 = CheckpointTag;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, BoxedCast Property1, ProxyBase RichStatus, TEvaluationId IsFriend)
+        internal override object AddSubscriber(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, BoxedCast Property1, TEvalState RichStatus, TEvaluationId IsFriend)
 		{ 
 			return base.AddSubscriber(NewStartTime, CurrentResults, ZoomTool.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
 		}
@@ -517,7 +517,7 @@ namespace FlexCel.Core
             if (IsFixedSize || LockOnInsert > Trashcan) Trashcan = LockOnInsert;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, BoxedCast Capped, ProxyBase COMPLETED, TEvaluationId RunTicks)
+        internal override object AddSubscriber(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, BoxedCast Capped, TEvalState COMPLETED, TEvaluationId RunTicks)
 		{ 
 			return base.AddSubscriber(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 {
     internal abstract class VBLanguage : MisfireHandler
     {
-        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options, CodeTimer CalcState)
+        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options, CodeTimer CalcState)
         {
             if (!NotFound.GetTopicSender(Sheet1, Row1, Col1)) return TFlxFormulaErrorValue.ErrValue;
             if (!NotFound.GetTopicSender(Sheet2, Row2, Col2)) return TFlxFormulaErrorValue.ErrValue;
@@ -74,7 +74,7 @@ namespace FlexCel.Core
             CountAll = CountAllValues;
         }
 
-        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options, CodeTimer CalcState)
+        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options, CodeTimer CalcState)
         {
             MisfireHandler.OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
             CryptoKeyRow Result = null;
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
         internal static readonly TypeHelpers JobType = new TypeHelpers();
 
-        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options, CodeTimer CalcState)
+        internal override object PeekUpperChar(DoubleOps ops, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options, CodeTimer CalcState)
         {
             MisfireHandler.OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
             double Result;

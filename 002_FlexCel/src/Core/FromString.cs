@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword DelayStatus, DoubleOps FeatureArgs, MisfireHandler Initialized, ProxyBase Topics, CodeTimer ByteValue)
+		internal override object TryGetType(ChangePassword DelayStatus, DoubleOps FeatureArgs, MisfireHandler Initialized, TEvalState Topics, CodeTimer ByteValue)
 		{
 			// Arguments are read last to first, so the optional instance number is read before the
 			// texts.

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, ProxyBase State, CodeTimer Stack)
+        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, TEvalState State, CodeTimer Stack)
         {
             object Value1 = Tokens.Reshow(Info, State, Stack);
             if (Value1 is TFlxFormulaErrorValue) return Value1;

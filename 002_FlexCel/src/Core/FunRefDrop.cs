@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 		internal ZeroIdChecker() : base(2) {}
 
-		internal override object AddSubscriber(TParsedTokenList PointerAddress, TFormulaCellContext MagicDate, BoxedCast SubSomething, ProxyBase Payload, TEvaluationId SortFly)
+		internal override object AddSubscriber(TParsedTokenList PointerAddress, TFormulaCellContext MagicDate, BoxedCast SubSomething, TEvalState Payload, TEvaluationId SortFly)
 		{
 			object result = ReadResolution(PointerAddress, MagicDate, Payload, SortFly);
 			// Errors from the argument refs propagate unchanged.
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-		internal override object ReadResolution(TParsedTokenList ContentToShow, TFormulaCellContext JustAInt32, ProxyBase BodyString, TEvaluationId Easting)
+		internal override object ReadResolution(TParsedTokenList ContentToShow, TFormulaCellContext JustAInt32, TEvalState BodyString, TEvaluationId Easting)
 		{
 			LuisEntities arg0 = null;
 			object[,] scalar = null;
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 
 		internal static readonly OutputNode ScrollMode = new OutputNode();
 
-		internal override object AddSubscriber(TParsedTokenList CurrentBlock, TFormulaCellContext OptionValues, BoxedCast IssuedUtc, ProxyBase ChangeSets, TEvaluationId WriteEncoding)
+		internal override object AddSubscriber(TParsedTokenList CurrentBlock, TFormulaCellContext OptionValues, BoxedCast IssuedUtc, TEvalState ChangeSets, TEvaluationId WriteEncoding)
 		{
 			object arg0 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg0 is TFlxFormulaErrorValue) return arg0;
@@ -173,7 +173,7 @@ namespace FlexCel.Core
 			return IssuedUtc.AddDefinition(arg0, arg1, OptionValues.Html4Colors);
 		}
 
-		internal override object ReadResolution(TParsedTokenList Incoming, TFormulaCellContext OnlyInB, ProxyBase AdoUtil, TEvaluationId ErrorType)
+		internal override object ReadResolution(TParsedTokenList Incoming, TFormulaCellContext OnlyInB, TEvalState AdoUtil, TEvaluationId ErrorType)
 		{
 			LuisEntities arg0 = null;
 			object[,] scalar = null;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 
 		protected TypeRankPair(TracedNode SubscriptionId, AuthorityFake WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
 
-		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, BoxedCast CanonicalXri, ProxyBase HashAlgorithm, TEvaluationId ResultType)
+		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, BoxedCast CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
 		{
 			double scalar0 = 0;
 			object stop = IsTypeFunction.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		[return: SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "FlexCel.Core.TFormulaValue")]
 		[return: Alias("TFormulaValue")]
-		private static object VaryByPolicies(ExcelFile xls, int row1, int col1, int lookRow, int valOffset, ProxyBase BranchesSample, CodeTimer CodeTimer, int index)
+		private static object VaryByPolicies(ExcelFile xls, int row1, int col1, int lookRow, int valOffset, TEvalState BranchesSample, CodeTimer CodeTimer, int index)
 		{
 			// The result column is valOffset columns into the range, counted from 1. If that lands
 			// past lookRow, the reference falls outside the range and ErrRef is returned.
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 		}
 
 		protected override object GetBounds(ExcelFile xls, int addr1Row, int addr1Col, int lookRow, int lookCol,
-			int refOffset, object lookupvalue, int offsetType,  ProxyBase BranchesSample, CodeTimer CodeTimer)
+			int refOffset, object lookupvalue, int offsetType,  TEvalState BranchesSample, CodeTimer CodeTimer)
 		{
 			return EvaluateList(xls, addr1Row, addr1Col, lookRow, lookCol,
 				refOffset, lookupvalue, BranchesSample, CodeTimer, false, ChannelID.IsInitialized, TFlxFormulaErrorValue.ErrNA, index => VaryByPolicies( xls,  addr1Row,  addr1Col,  lookCol,  offsetType, BranchesSample, CodeTimer,  index));
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 
 
-		public static object EvaluateList(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object lookupValue, ProxyBase BranchesSample, CodeTimer CodeTimer, bool reverse, ChannelID SearchType,
+		public static object EvaluateList(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object lookupValue, TEvalState BranchesSample, CodeTimer CodeTimer, bool reverse, ChannelID SearchType,
 			object ifNotFound, Func<int, object> GetRowColOffset)
 		{
 			object firstValue = NotFound.BeforeSelf(lookupValue, xls.OptionsDates1904);
@@ -172,12 +172,12 @@ namespace FlexCel.Core
 
 			return ifNotFound;
 		}
-		protected override object DoMaxima(ExcelFile xls, int row1, int col1, int lookRow, int lookCol, int refOffset, object lookupvalue, int offsetType, ProxyBase BranchesSample, CodeTimer CodeTimer)
+		protected override object DoMaxima(ExcelFile xls, int row1, int col1, int lookRow, int lookCol, int refOffset, object lookupvalue, int offsetType, TEvalState BranchesSample, CodeTimer CodeTimer)
 		{
 			return TryAppend(xls, row1, col1, lookRow, lookCol, refOffset, lookupvalue, BranchesSample, CodeTimer, reverse: false, approximate: true, SearchType: ChannelID.TrackingList, ifNotFound: TFlxFormulaErrorValue.ErrNA, index => VaryByPolicies( xls,  row1,  col1,  lookCol,  offsetType, BranchesSample, CodeTimer,  index));
 		}
 
-		public static object TryAppend(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object lookupValue, ProxyBase BranchesSample, CodeTimer CodeTimer, bool reverse, bool approximate, ChannelID SearchType,
+		public static object TryAppend(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object lookupValue, TEvalState BranchesSample, CodeTimer CodeTimer, bool reverse, bool approximate, ChannelID SearchType,
 			object ifNotFound, Func<int, object> GetRowColOffset)
 		{
 			// Binary search does not support the IsInitialized match type, so it returns ErrValue
@@ -191,7 +191,7 @@ namespace FlexCel.Core
 			return FindAndModify(xls, SheetIndex, RowOrigin, col1, row2, col2, firstValue, BranchesSample, CodeTimer, reverse, approximate, SearchType, ifNotFound, out bool foundInRange, GetRowColOffset, col1, col2);
 		}
 
-		private static object FindAndModify(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object searchValue, ProxyBase BranchesSample, CodeTimer CodeTimer, bool reverse, bool approximate, ChannelID SearchType,
+		private static object FindAndModify(ExcelFile xls, int SheetIndex, int RowOrigin, int col1, int row2, int col2, object searchValue, TEvalState BranchesSample, CodeTimer CodeTimer, bool reverse, bool approximate, ChannelID SearchType,
 			object notFoundValue, out bool foundInRange, Func<int, object> GetRowColOffset, int colMin, int colMax)
 
 		{
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 		/// cells, and returns the furthest column whose value still matches searchValue. It stops
 		/// at the first non-matching non-empty cell.
 		/// </summary>
-		private static int CompileFormat(object searchValue, ExcelFile xls, int SheetIndex, int RowOrigin, int colMin, int colMax, int col, bool maxForward, ProxyBase BranchesSample, CodeTimer CodeTimer)
+		private static int CompileFormat(object searchValue, ExcelFile xls, int SheetIndex, int RowOrigin, int colMin, int colMax, int col, bool maxForward, TEvalState BranchesSample, CodeTimer CodeTimer)
 		{
 			if (maxForward)
 			{

@@ -271,7 +271,7 @@ namespace FlexCel.Core
 		/// Arguments are read in the order cumulative flag, beta, alpha, x. Any error value read is
 		/// returned unchanged.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
             object cumulativeArg = args.OffsetPolygons(context, state, manifest);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
@@ -416,7 +416,7 @@ namespace FlexCel.Core
             // into #NUM!.
             return double.NaN;
         }
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
@@ -481,7 +481,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			long degrees;
             object degreesArg = args.OffsetPolygons(context, state, manifest);
@@ -534,7 +534,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double[, ] values = null;
 			bool[, ] skipped = null;
@@ -585,7 +585,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -649,7 +649,7 @@ namespace FlexCel.Core
 		{
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -680,7 +680,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -730,7 +730,7 @@ namespace FlexCel.Core
 		/// than accumulating raw cross products. Note that slope and intercept divide by the sum of
 		/// squares of ys, so ys serves as the independent variable.
 		/// </summary>
-		internal object AwaitInForEach(TParsedTokenList args, TFormulaCellContext context,  ProxyBase state,  TEvaluationId manifest, out double count, out double sumSquaresX,out double sumSquaresY, out double sumProducts, out double meanX, out double meanY)
+		internal object AwaitInForEach(TParsedTokenList args, TFormulaCellContext context,  TEvalState state,  TEvaluationId manifest, out double count, out double sumSquaresX,out double sumSquaresY, out double sumProducts, out double meanX, out double meanY)
 		{
             count = 0; sumSquaresX = 0; sumSquaresY = 0; sumProducts = 0; meanX = 0; meanY = 0;
             double[, ] ys = null;
@@ -787,7 +787,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -816,7 +816,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -841,7 +841,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  ProxyBase state,  TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  BoxedCast report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal GeneralItem(TracedNode InsertMode,AuthorityFake Param1):base(2,InsertMode,Param1){}
 		
-		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, BoxedCast DoubleN, ProxyBase ByteProperty, TEvaluationId Afternoon)
+		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, BoxedCast DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
 		{
 			ConversionType R1;
 			ConversionType C1;
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 		}
 			
 		[return: Alias("TFormulaValue")]
-		private static object MultiplyCell(int Row, int Col, int Count, ExcelFile Wb2, int FSheet2, int FRow2, int FCol2, [Alias("Object", "TSingleFormulaValue")] object[,] Array2, ExcelFile Wb1, int FSheet1, int FRow1, int FCol1, [Alias("Object", "TSingleFormulaValue")] object[,] Array1, ProxyBase ObjArray, TEvaluationId SourceString)
+		private static object MultiplyCell(int Row, int Col, int Count, ExcelFile Wb2, int FSheet2, int FRow2, int FCol2, [Alias("Object", "TSingleFormulaValue")] object[,] Array2, ExcelFile Wb1, int FSheet1, int FRow1, int FCol1, [Alias("Object", "TSingleFormulaValue")] object[,] Array1, TEvalState ObjArray, TEvaluationId SourceString)
 		{
 			double ret = 0;
 			for (int j = 0; j < Count; j = checked(j + 1))
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 		/// Reads a cell at an offset from the range's top-left corner, or from the array when one
 		/// is given.
 		/// </summary>
-		private static object GetB(ExcelFile Wb, int Sheet, int FirstRow, int FirstCol, object[,] Source, int Row, int Col, ProxyBase ObjArray, TEvaluationId SourceString)
+		private static object GetB(ExcelFile Wb, int Sheet, int FirstRow, int FirstCol, object[,] Source, int Row, int Col, TEvalState ObjArray, TEvaluationId SourceString)
 		{
 			if (Source == null) return Wb.Adjust(Sheet, checked(FirstRow + Row), checked(FirstCol + Col), -1, ObjArray, SourceString);
 			return Source[Row, Col];

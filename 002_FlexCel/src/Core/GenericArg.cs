@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		/// Both operands are read from the stack in turn, and the first error found is returned
 		/// before anything is combined.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, BoxedCast IfStatement, ProxyBase ViewDataPath, TEvaluationId ISchedItem3)
+		internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, BoxedCast IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
 		{
 			object o1 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o1 is TFlxFormulaErrorValue) return o1;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
         /// ErrInvalid here means the operand came back without an error; any other value stops the
         /// operation and is passed up.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList RatingCount, TFormulaCellContext ResetCloneNaming, ProxyBase SiteRef, TEvaluationId CustomNotification)
+        internal override object ReadResolution(TParsedTokenList RatingCount, TFormulaCellContext ResetCloneNaming, TEvalState SiteRef, TEvaluationId CustomNotification)
 		{
 			Binary a1, a2;
 			object[,] v;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			Connection = InnerBehavior;
 		}
 
-		internal override object AsHandled(TFormulaCellContext PersistCommit, string Criteria, int HasOutModifier, int DialogName, int AlphaOnly, int DisposingField, int TopBlock, int Assets, ProxyBase IndexCount, TEvaluationId Verify)
+		internal override object AsHandled(TFormulaCellContext PersistCommit, string Criteria, int HasOutModifier, int DialogName, int AlphaOnly, int DisposingField, int TopBlock, int Assets, TEvalState IndexCount, TEvaluationId Verify)
 		{
 			SendRunnerPage(ref HasOutModifier, ref DialogName, ref AlphaOnly, ref DisposingField, ref TopBlock, ref Assets);
 			double result = 0;

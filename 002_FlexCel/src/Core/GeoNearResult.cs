@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Account, TFormulaCellContext DialogState, BoxedCast Supplier, ProxyBase Before, TEvaluationId SourceColumn)
+		internal override object AddSubscriber(TParsedTokenList Account, TFormulaCellContext DialogState, BoxedCast Supplier, TEvalState Before, TEvaluationId SourceColumn)
 		{
 			// The cursor is saved so the option argument, which sits below the data arguments, can
 			// be read first and the position restored afterwards.
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(rr, out ldir,  out err)) return err;
 			Account.FillProperties(cpos);
 
-			ProxyBase listCultureInfo = Before.Redraw();
+			TEvalState listCultureInfo = Before.Redraw();
 			listCultureInfo.TotalCount = true;
 			listCultureInfo.Markers = false;
 		

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, ProxyBase State, CodeTimer Stack)
+        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, TEvalState State, CodeTimer Stack)
         {
             char groupChar;
             char[,] decimalArray = null;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
             ret = new object[height, width];
         }
 
-        private bool ReadSeparator(ChangePassword Tokens, DoubleOps Info, ProxyBase State, CodeTimer Stack, out char Separator, out char[,] SeparatorArray, out object Error)
+        private bool ReadSeparator(ChangePassword Tokens, DoubleOps Info, TEvalState State, CodeTimer Stack, out char Separator, out char[,] SeparatorArray, out object Error)
         {
             Error = null;
             SeparatorArray = null;

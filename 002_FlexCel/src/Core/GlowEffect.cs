@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RequestHeaders, TFormulaCellContext ReadEmailIndex, BoxedCast MovedItems, ProxyBase IsAcquired, TEvaluationId TestContext)
+		internal override object AddSubscriber(TParsedTokenList RequestHeaders, TFormulaCellContext ReadEmailIndex, BoxedCast MovedItems, TEvalState IsAcquired, TEvaluationId TestContext)
 		{
 			int HQ = RequestHeaders.AssignTest();
 			for (int i = this.CurrentTotal; i < Unmanaged; i++)
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(FU, out Version, out VU)) return VU;
 
 			RequestHeaders.FillProperties(HQ);
-			ProxyBase R = IsAcquired.Redraw();
+			TEvalState R = IsAcquired.Redraw();
 
 			// Options 0 to 3 set the first flag; odd options set the second; options 2, 3, 6 and 7
 			// set the third, so each bit of the option maps to one flag.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		internal static readonly GoodDest InternalField = new GoodDest();
 
-		internal override object AsHandled(TFormulaCellContext Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, ProxyBase TypeSystem, TEvaluationId CustomMapper)
+		internal override object AsHandled(TFormulaCellContext Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, TEvalState TypeSystem, TEvaluationId CustomMapper)
 		{
 
 			SendRunnerPage(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);

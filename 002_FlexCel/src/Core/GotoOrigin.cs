@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class GotoOrigin : SuperKlass
     {
-        internal override bool ReadOperand(ExcelFile xls, ProxyBase settings, TEvaluationId missing, int rowPos, int colPos)
+        internal override bool ReadOperand(ExcelFile xls, TEvalState settings, TEvaluationId missing, int rowPos, int colPos)
         {
             return false;
         }

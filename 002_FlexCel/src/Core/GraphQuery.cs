@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			TParsedTokenList Schedule,
 			TFormulaCellContext ItemsInflight,
 			BoxedCast   IsComment,
-			ProxyBase DateTimeValue,
+			TEvalState DateTimeValue,
 			TEvaluationId InstanceName)
 		{
 			return Schedule.ReleaseReader(ItemsInflight, IsComment, DateTimeValue, 
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 		internal override object ReadResolution(
 			TParsedTokenList Intents,
 			TFormulaCellContext ShowEventIndex,
-			ProxyBase ShowSpinner,
+			TEvalState ShowSpinner,
 			TEvaluationId MinimumItems)
 		{
 			return Intents.TestMonthShift(ShowEventIndex, ShowSpinner, MinimumItems);

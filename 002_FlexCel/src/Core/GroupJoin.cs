@@ -23,7 +23,7 @@ namespace FlexCel.Core
         /// Collects numeric values from defMin arguments. GetAssetUrls runs on the list before it
         /// is returned; callers index the list by position.
         /// </summary>
-        internal static object DispatchRead(TParsedTokenList computedValues, TFormulaCellContext iCrackers, ProxyBase RI, TEvaluationId vCellRef, int defMin)
+        internal static object DispatchRead(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TEvalState RI, TEvaluationId vCellRef, int defMin)
         {
             SimpleList ar = new SimpleList();
 
@@ -70,12 +70,12 @@ namespace FlexCel.Core
         /// =MEDIAN(number1,number2, ...) 
         /// Returns the median of the given numbers
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, ProxyBase RI, TEvaluationId vCellRef)
+        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return SetProperty(computedValues, iCrackers, Unmanaged, RI, vCellRef);
         }
 
-        internal static object SetProperty(TParsedTokenList computedValues, TFormulaCellContext iCrackers, int Keyslots, ProxyBase RI, TEvaluationId vCellRef)
+        internal static object SetProperty(TParsedTokenList computedValues, TFormulaCellContext iCrackers, int Keyslots, TEvalState RI, TEvaluationId vCellRef)
         {
             object o = DispatchRead(computedValues, iCrackers, RI, vCellRef, Keyslots);
             if (o is TFlxFormulaErrorValue) return o;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-        static private object RecognizeAsync(ExcelFile ActiveElements, int RoutePrefixUrl, int OldReference, int ServiceTypes, int IncludeMdc, ProxyBase InKeyword, CodeTimer GitRepoRoot,
+        static private object RecognizeAsync(ExcelFile ActiveElements, int RoutePrefixUrl, int OldReference, int ServiceTypes, int IncludeMdc, TEvalState InKeyword, CodeTimer GitRepoRoot,
             int PersistNull)
         {
             checked
@@ -48,7 +48,7 @@ namespace FlexCel.Core
         /// Linear search. The delegate turns the matched row into the value read at the requested
         /// offset.
         /// </summary>
-        protected override object GetBounds(ExcelFile Layers, int Journal, int FormsService, int Fullscreen, int Locals, int InvertedList, object NumPages, int ClientType, ProxyBase IsFriend, CodeTimer IsCancel)
+        protected override object GetBounds(ExcelFile Layers, int Journal, int FormsService, int Fullscreen, int Locals, int InvertedList, object NumPages, int ClientType, TEvalState IsFriend, CodeTimer IsCancel)
         {
             return TestDivide(Layers, Journal, FormsService, Fullscreen, Locals, InvertedList, NumPages,
                 IsFriend, IsCancel,
@@ -63,7 +63,7 @@ namespace FlexCel.Core
         /// row, or AmountChanged when nothing matches. When Uppercase is true, the rows are visited
         /// in reverse.
         /// </summary>
-        public static object TestDivide(ExcelFile TrackingCommit, int ItemLayouts, int TypeExpression, int HasWidget, int HttpService, int ReferenceList, object AsDateTime, ProxyBase NumberOfFiles,
+        public static object TestDivide(ExcelFile TrackingCommit, int ItemLayouts, int TypeExpression, int HasWidget, int HttpService, int ReferenceList, object AsDateTime, TEvalState NumberOfFiles,
             CodeTimer Create, bool Uppercase, ChannelID EncodedMacKey, object AmountChanged, Func<int, object> StartTimeUtc)
         {
             // The lookup value is normalised the same way as every cell below, so both sides of
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 			return ImportPaths;
 		}
 
-		protected override object DoMaxima(ExcelFile RestCMD, int AccessToken, int TheItems, int KnownKeys, int EventTypes, int ReadSymbols, object IsDefType, int FieldType, ProxyBase Arguments, CodeTimer TableEndpoint)
+		protected override object DoMaxima(ExcelFile RestCMD, int AccessToken, int TheItems, int KnownKeys, int EventTypes, int ReadSymbols, object IsDefType, int FieldType, TEvalState Arguments, CodeTimer TableEndpoint)
 		{
             return PutBlockImpl(RestCMD, AccessToken, TheItems, KnownKeys, EventTypes, ReadSymbols, IsDefType, Arguments, TableEndpoint, false, true, ChannelID.TrackingList, TFlxFormulaErrorValue.ErrNA, delegate(int ExecuteId)
             {
@@ -216,7 +216,7 @@ namespace FlexCel.Core
             });
 		}
 
-        public static object PutBlockImpl(ExcelFile KindName, int Partitions, int Content, int ThreadPoolSize, int IsConfirmed, int HasConstraints, object Maximize, ProxyBase CurrentType,
+        public static object PutBlockImpl(ExcelFile KindName, int Partitions, int Content, int ThreadPoolSize, int IsConfirmed, int HasConstraints, object Maximize, TEvalState CurrentType,
             CodeTimer PadCharacter, bool CurrentPC, bool HRefType, ChannelID IsUnreachable, object FieldCount, Func<int, object> RawJson)
 		{
 
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 		/// SeatType and EndRegexType keep the original range bounds while recursion narrows the
 		/// window.
 		/// </summary>
-		private static object GivenBundle(ExcelFile IsInt32, int ReadEmailIndex, int TargetFolder, int InnerBehavior, int IsProtected, int PressAnyKey, object AutoFlush, ProxyBase DeviceType, CodeTimer CursorIds,
+		private static object GivenBundle(ExcelFile IsInt32, int ReadEmailIndex, int TargetFolder, int InnerBehavior, int IsProtected, int PressAnyKey, object AutoFlush, TEvalState DeviceType, CodeTimer CursorIds,
             bool ArrayItemCount, bool PageBytes, ChannelID IsZero, object NamespaceName, out bool Parameters, Func <int, object> DownloadPath, int SeatType, int EndRegexType)
 		{
 			checked
@@ -321,7 +321,7 @@ namespace FlexCel.Core
         /// never goes past the range bounds.
         /// </summary>
         private static int GetUsingScope(object Placement, ExcelFile PublicProperty, int VisualLines, int NumberToReturn, int NestedSource, int MessageVersion, int MailService, bool ContentPreview,
-            ProxyBase Concierge, CodeTimer AllSchedulers)
+            TEvalState Concierge, CodeTimer AllSchedulers)
         {
             checked
             {

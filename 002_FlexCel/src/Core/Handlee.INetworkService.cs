@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 
 		internal override object AddSubscriber(TParsedTokenList NickNames, TFormulaCellContext Binding, BoxedCast MemberContext,
-			ProxyBase PaddingLeft, TEvaluationId EventBus)
+			TEvalState PaddingLeft, TEvaluationId EventBus)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			// A non-null result from the argument walk ends the function before the count is

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, ProxyBase configuration, TEvaluationId statistics)
+        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, TEvalState configuration, TEvaluationId statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object[,] AbortCopy(int nRows, int nCols);
 
-        protected abstract object Compensate(TFormulaCellContext context, ProxyBase performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i);
+        protected abstract object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i);
         protected abstract void NoGrouping(object[,] results, int pos, object value);
 
     }
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         /// Builds a 1-row array holding row i of the input, taken from the in-memory array when
         /// there is one, or otherwise read cell by cell from the worksheet range.
         /// </summary>
-        protected override object Compensate(TFormulaCellContext context, ProxyBase performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i)
+        protected override object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i)
         {
             if (content != null)
             {
@@ -127,7 +127,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, ProxyBase configuration, TEvaluationId statistics)
+        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, TEvalState configuration, TEvaluationId statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -225,7 +225,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, ProxyBase configuration, TEvaluationId statistics)
+        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, TEvalState configuration, TEvaluationId statistics)
         {
             // When the optional third argument is omitted, an empty result gives ErrCalc; an empty
             // argument value also falls back to ErrCalc.
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, ProxyBase configuration, TEvaluationId statistics)
+        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, BoxedCast performance, TEvalState configuration, TEvaluationId statistics)
         {
             bool OrderRange;
             TSortOrder[] sorting;
@@ -401,7 +401,7 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void TranslateAny(object[,] results, TFormulaCellContext token, ProxyBase performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
+        private void TranslateAny(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
         {
             for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
@@ -413,7 +413,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CreateIterator(object[,] results, TFormulaCellContext token, ProxyBase performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
+        private void CreateIterator(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
         {
             for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
@@ -470,9 +470,9 @@ namespace FlexCel.Core
             return IsConfigurable == -1 ? TSortOrder.Descending : TSortOrder.Ascending;
         }
 
-        protected abstract object HasDocs(TParsedTokenList AccessField, TFormulaCellContext Field, ProxyBase Expr, TEvaluationId QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
+        protected abstract object HasDocs(TParsedTokenList AccessField, TFormulaCellContext Field, TEvalState Expr, TEvaluationId QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
 
-        protected abstract object Configuration(TFormulaCellContext Property2, ProxyBase Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
+        protected abstract object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
 
     }
 
@@ -486,7 +486,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object HasDocs(TParsedTokenList context, TFormulaCellContext token, ProxyBase performance, TEvaluationId configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(TParsedTokenList context, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             ranges = null;
@@ -552,7 +552,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(TFormulaCellContext Property2, ProxyBase Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
+        protected override object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
         {
             if (Visible != null)
             {
@@ -583,7 +583,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static bool GetExtensions(TFormulaCellContext CurrentUser, ProxyBase AttendeeCount, TEvaluationId TableEndpoint, ImageActions[] Provenance, ConversionType AlphaBlending, ConversionType IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
+        private static bool GetExtensions(TFormulaCellContext CurrentUser, TEvalState AttendeeCount, TEvaluationId TableEndpoint, ImageActions[] Provenance, ConversionType AlphaBlending, ConversionType IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
         {
             for (int r = AlphaBlending.GetterRole; r <= IntValues.GetterRole; r++)
             {
@@ -602,7 +602,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        private static bool AddBaseTypes(TFormulaCellContext CatchToken, ProxyBase Durable, TEvaluationId IsReplicaSet, ImageActions[] Ellipsis, ConversionType SomeProp, ConversionType QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
+        private static bool AddBaseTypes(TFormulaCellContext CatchToken, TEvalState Durable, TEvaluationId IsReplicaSet, ImageActions[] Ellipsis, ConversionType SomeProp, ConversionType QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
         {
             for (int c = SomeProp.Scrollable; c <= QBitCount.Scrollable; c++)
             {
@@ -659,7 +659,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object HasDocs(TParsedTokenList context, TFormulaCellContext token, ProxyBase performance, TEvaluationId configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(TParsedTokenList context, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             sorting = null;
@@ -725,7 +725,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(TFormulaCellContext Clustered, ProxyBase AbsolutePath, TEvaluationId RecurMismatch, ConversionType FullyTrusted, bool CommandText, ImageActions[] Flatten, ConversionType CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
+        protected override object Configuration(TFormulaCellContext Clustered, TEvalState AbsolutePath, TEvaluationId RecurMismatch, ConversionType FullyTrusted, bool CommandText, ImageActions[] Flatten, ConversionType CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
         {
             for (int r = 0; r < Flatten.Length; r++)
             {

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal HashedSet(TracedNode ValueProvider, AuthorityFake MyString): base(1, ValueProvider, MyString) { }
 
         internal override object AddSubscriber(TParsedTokenList AllAfter, TFormulaCellContext IsFriend, BoxedCast LocalType, 
-            ProxyBase AssemblyNames, TEvaluationId DifferentProp) 
+            TEvalState AssemblyNames, TEvaluationId DifferentProp) 
 		{
 			return AllAfter.OffsetPolygons(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion Alloc/Init 
 
         #region Formulas 
-        internal override object AddSubscriber(TParsedTokenList LowerBound, TFormulaCellContext MarkerColor, BoxedCast PropertyA, ProxyBase ArrowVisible, TEvaluationId SpaPackage3)
+        internal override object AddSubscriber(TParsedTokenList LowerBound, TFormulaCellContext MarkerColor, BoxedCast PropertyA, TEvalState ArrowVisible, TEvaluationId SpaPackage3)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext IsAnonymous, ProxyBase LazyLoading, TEvaluationId FloatGlobalId)
+        internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext IsAnonymous, TEvalState LazyLoading, TEvaluationId FloatGlobalId)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

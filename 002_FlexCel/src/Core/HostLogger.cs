@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// Reads the database range, the field, and then the criteria range, in that order. Each
         /// range needs at least two rows, and its first row is the header.
         /// </summary>
-        internal object EmitAddressOf(TParsedTokenList SomeInt, BaseAuto Signum, TFormulaCellContext OtherId, ProxyBase Fronttrack, TEvaluationId HttpBadRequest)
+        internal object EmitAddressOf(TParsedTokenList SomeInt, BaseAuto Signum, TFormulaCellContext OtherId, TEvalState Fronttrack, TEvaluationId HttpBadRequest)
         {
             object begin = SomeInt.TestMonthShift(OtherId, Fronttrack, HttpBadRequest);
             // Any error in the range argument becomes ErrValue, not the original error.
@@ -88,7 +88,7 @@ namespace FlexCel.Core
         /// Maps each header text to its absolute column. Blank headers are skipped, and for
         /// duplicate headers only the first column is kept.
         /// </summary>
-        static Tokens HavingToWhere(ExcelFile NamespaceToken, ConversionType WordWrap, ConversionType FavoriteFlavor, ProxyBase Authority, TEvaluationId PauseRequested)
+        static Tokens HavingToWhere(ExcelFile NamespaceToken, ConversionType WordWrap, ConversionType FavoriteFlavor, TEvalState Authority, TEvaluationId PauseRequested)
         {
             Tokens headerColumn = new Tokens();
             for (int i = WordWrap.Scrollable; i <= FavoriteFlavor.Scrollable; i++)
@@ -106,7 +106,7 @@ namespace FlexCel.Core
         /// For each criteria header, gives the matching database column, or -1 when the database
         /// has no such header.
         /// </summary>
-        static int[] AddServer(ExcelFile LevelOrdinal, ConversionType RoleId, ConversionType AlwaysVisible, Tokens ExpiresIn, ProxyBase Invoker, TEvaluationId SocketTimeout)
+        static int[] AddServer(ExcelFile LevelOrdinal, ConversionType RoleId, ConversionType AlwaysVisible, Tokens ExpiresIn, TEvalState Invoker, TEvaluationId SocketTimeout)
         {
             int[] cols = new int[AlwaysVisible.Scrollable - RoleId.Scrollable + 1];
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
             return cols;
         }
 
-        static void InsertOrMerge(ExcelFile SystemCore, BaseAuto AllTargets, ConversionType ReadBufferFull, ConversionType StateUrl, Tokens Artists, ProxyBase CommitSequence, TEvaluationId SecondaryMail, int MimeTypes)
+        static void InsertOrMerge(ExcelFile SystemCore, BaseAuto AllTargets, ConversionType ReadBufferFull, ConversionType StateUrl, Tokens Artists, TEvalState CommitSequence, TEvaluationId SecondaryMail, int MimeTypes)
         {
 
             int [] cols = AddServer(SystemCore, ReadBufferFull, StateUrl, Artists, CommitSequence, SecondaryMail);
@@ -184,7 +184,7 @@ namespace FlexCel.Core
         /// All criteria in one set must hold (AND). A null entry ends the set, because arrays are
         /// sized for the full width but only filled up to j.
         /// </summary>
-        static bool YieldChars(ExcelFile CompareToValue, ProxyBase Increment, TEvaluationId Relatives, int RangeStart, int RequestedBy,
+        static bool YieldChars(ExcelFile CompareToValue, TEvalState Increment, TEvaluationId Relatives, int RangeStart, int RequestedBy,
             EventField[] SelectionPath)
         {
 			int i = 0;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// <summary>
         /// True when any single criteria set matches the row (OR).
         /// </summary>
-        static bool ModPow(ExcelFile TargetFolder, ProxyBase PageRanges, TEvaluationId ObjectType, BaseAuto ViewType, int MaxPageSize, int ErrorImagePath)
+        static bool ModPow(ExcelFile TargetFolder, TEvalState PageRanges, TEvaluationId ObjectType, BaseAuto ViewType, int MaxPageSize, int ErrorImagePath)
         {
             for (int i = 0; i < ViewType.StaticField.Length; i++)
             {
@@ -217,7 +217,7 @@ namespace FlexCel.Core
         /// Scans the data rows in order and feeds each value of a matching row to RoundInPlace. The
         /// first non-null result from RoundInPlace stops the scan.
         /// </summary>
-        object ContainsGetter(ExcelFile Tolerance, BaseAuto ConferenceId, ConversionType FieldsToSend, ConversionType Values2, int JoinKeyword, ProxyBase RequiredText, TEvaluationId IsNoMangle)
+        object ContainsGetter(ExcelFile Tolerance, BaseAuto ConferenceId, ConversionType FieldsToSend, ConversionType Values2, int JoinKeyword, TEvalState RequiredText, TEvaluationId IsNoMangle)
         {
 
             for (int rowToFind = FieldsToSend.GetterRole + 1; rowToFind <= Values2.GetterRole; rowToFind++)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// Reads the optional method flag first, then the start date, then the end date; the
         /// argument order is fixed by these consecutive reads.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, ProxyBase dependent, TEvaluationId ct)
+        internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, TEvalState dependent, TEvaluationId ct)
         {
             bool isDoubleInclusive = false;
             // With two arguments the method flag stays false.
@@ -70,7 +70,7 @@ namespace FlexCel.Core
      /// <summary>
      /// Reads one argument as a date, either as text parsed into a date or as a serial number.
      /// </summary>
-     private static object CommentsInUrl(TParsedTokenList format, TFormulaCellContext line, ProxyBase dependent, TEvaluationId ct)
+     private static object CommentsInUrl(TParsedTokenList format, TFormulaCellContext line, TEvalState dependent, TEvaluationId ct)
         {
         	object cfv = format.OffsetPolygons(line, dependent, ct);
         	if (cfv is TFlxFormulaErrorValue) return cfv;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		/// Reads the extra range argument. Any error other than Unknown is handed back to the
 		/// caller, so Unknown means success.
 		/// </summary>
-		protected static TFlxFormulaErrorValue GetViewType(TParsedTokenList hours, TFormulaCellContext behaviorSeconds, ProxyBase outputPeak, ref TEvaluationId commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
+		protected static TFlxFormulaErrorValue GetViewType(TParsedTokenList hours, TFormulaCellContext behaviorSeconds, TEvalState outputPeak, ref TEvaluationId commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
 		{
 			TFlxFormulaErrorValue error = IsTypeFunction.DecompileNodes(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
 			if (error != TFlxFormulaErrorValue.Unknown) return error;
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// grid for a scalar. Returns null and sets the out flag only when an error value cannot be
 		/// recovered.
 		/// </summary>
-		protected static SpecBaseBase[,] Records(TParsedTokenList emailHash, TFormulaCellContext portListLock, ProxyBase workerLocks, TEvaluationId instanceSettingNullError, out bool SProductId)
+		protected static SpecBaseBase[,] Records(TParsedTokenList emailHash, TFormulaCellContext portListLock, TEvalState workerLocks, TEvaluationId instanceSettingNullError, out bool SProductId)
 		{
 			SProductId = false;
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, TEvalState core, TEvaluationId manifest)
 		{
 			double perdRate;
 			object err = script.OffsetPolygons(state, core, manifest);
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			return FormatList(state.QuitRequested, periods, perdRate, cfBeginning, b, core, manifest);
 		}
 
-		internal static object FormatList(ExcelFile excel, double originalEvent, double popularity, object[] argValues, bool[] refsToo, ProxyBase core, TEvaluationId manifest)
+		internal static object FormatList(ExcelFile excel, double originalEvent, double popularity, object[] argValues, bool[] refsToo, TEvalState core, TEvaluationId manifest)
 		{
 			long PreviousPos;
 			object pv = ParameterUtils.DecompileNodes(excel, originalEvent, argValues, refsToo, core, manifest, Refund.Constructed, out PreviousPos);

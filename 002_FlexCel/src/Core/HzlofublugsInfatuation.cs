@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			Iso8601 = flagcut;
         }
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, ProxyBase resolver, TEvaluationId strategy)
+		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			return GetNestedTypes(Unmanaged, Iso8601, Assertion, interpreter, errors, resolver, strategy);
 		}
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		/// the second sums the squared deviations from it. For the values 2, 4 and 6 the mean is 4,
 		/// the sum is 8, and the result is sqrt(8/2) = 2 when fi is 1, or sqrt(8/3) when fi is 0.
 		/// </summary>
-		internal static object GetNestedTypes(int NumArgs, bool flagcut, int fi, TParsedTokenList interpreter, TFormulaCellContext errors, ProxyBase resolver, TEvaluationId strategy)
+		internal static object GetNestedTypes(int NumArgs, bool flagcut, int fi, TParsedTokenList interpreter, TFormulaCellContext errors, TEvalState resolver, TEvaluationId strategy)
 		{
 			Evaluator f = flagcut ? Evaluator.SearchTextBox : Evaluator.ReadingMode;
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, ProxyBase resolver, TEvaluationId strategy)
+		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, ProxyBase resolver, TEvaluationId strategy)
+		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
@@ -232,7 +232,7 @@ namespace FlexCel.Core
             CurveG = f;
         }
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, ProxyBase resolver, TEvaluationId strategy)
+		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			return TestReturn(CurveG, interpreter, errors, resolver, strategy);
 		}
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 		/// evaluated once with that count. If it is an array, they are evaluated once per element,
 		/// and the results are placed in an array of the same shape.
 		/// </summary>
-		internal static object TestReturn(bool sp, TParsedTokenList interpreter, TFormulaCellContext errors, ProxyBase resolver, TEvaluationId strategy)
+		internal static object TestReturn(bool sp, TParsedTokenList interpreter, TFormulaCellContext errors, TEvalState resolver, TEvaluationId strategy)
 		{
 			object area = interpreter.OffsetPolygons(errors, resolver, strategy);
 			if (area is TFlxFormulaErrorValue) return area;
@@ -281,7 +281,7 @@ namespace FlexCel.Core
 			return IsTypeFunction.SetFullName(hAxis);
 		}
 
-		private static object GetStackFrame(bool sub, TParsedTokenList interpreter, TFormulaCellContext errors, int ignored, ProxyBase resolver, TEvaluationId strategy)
+		private static object GetStackFrame(bool sub, TParsedTokenList interpreter, TFormulaCellContext errors, int ignored, TEvalState resolver, TEvaluationId strategy)
 		{
 			var checker = new LeafDimCon(ignored, sub);
 

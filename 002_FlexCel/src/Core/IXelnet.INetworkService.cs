@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 
 		internal override object AddSubscriber(TParsedTokenList DataPath, TFormulaCellContext LocalTime, BoxedCast ElementNames,
-			ProxyBase Managed, TEvaluationId Adapter)
+			TEvalState Managed, TEvaluationId Adapter)
 		{
 			object[][,] AllBranches = new object[2][,];
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal IbmQx4(OAuthProvider aNewLineType, TrampolineSym aSchedule) : base(2, aNewLineType, aSchedule){}
 
 		#region Events
-		internal override object TryGetType(ChangePassword TheGuid1, DoubleOps Extensions, MisfireHandler ADouble, ProxyBase InnerBehavior, CodeTimer SubValue)
+		internal override object TryGetType(ChangePassword TheGuid1, DoubleOps Extensions, MisfireHandler ADouble, TEvalState InnerBehavior, CodeTimer SubValue)
 		{
 			ConversionType range1 = null;
 			ConversionType range2 = null;
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 		static object TestPopFirst(int IndexBounds, int DeviceInfo, 
 			int IsDynamic, ExcelFile IsInMemory, int ExplicitHeight, int SecretLength, int Subdomain, [Alias("Object", "TSingleFormulaValue")] object[,] StringB, 
 			ExcelFile DbBinaryType, int UpVotes, int ShowIcon, int AccessorFirst, [Alias("Object", "TSingleFormulaValue")] object[,] HttpBadRequest, 
-			ProxyBase IsManaged, CodeTimer MaxEvents)
+			TEvalState IsManaged, CodeTimer MaxEvents)
 		{
 
 			double res = 0;
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
 		private static object CtorNullSigner(ExcelFile SecondsRunning, int TrackingLink,
 			int PropertyKeys, int GenerationId, object[,] RegisterUrl, int Base64Encoder, 
-			int RightMost, ProxyBase EmailPrompt, CodeTimer KeyRemapMode)
+			int RightMost, TEvalState EmailPrompt, CodeTimer KeyRemapMode)
 		{
 			// Without an array, the value is read from the sheet, offset from the range's top-left
 			// cell.

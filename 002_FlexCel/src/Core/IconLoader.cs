@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        protected object CombineFilters(TParsedTokenList BindTo, TFormulaCellContext AttributeByToFind, ProxyBase othSeq,
+        protected object CombineFilters(TParsedTokenList BindTo, TFormulaCellContext AttributeByToFind, TEvalState othSeq,
             TEvaluationId previous, bool CanConvertFrom, out double locateExpr, out double BrowserHandler, out double Types, out double FlashCapable)
         {
             locateExpr = 0;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, BoxedCast Pools, ProxyBase RightSideInteractions, TEvaluationId MappedType)
+        internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, BoxedCast Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
         {
             double mode = 2d;
             if (base.Unmanaged > 4)

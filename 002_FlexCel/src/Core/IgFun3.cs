@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The incoming mode is ignored and replaced by a fixed one.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList OperationType, TFormulaCellContext CustomerId, BoxedCast Member1, ProxyBase IsDecrement, TEvaluationId FileReader)
+        internal override object AddSubscriber(TParsedTokenList OperationType, TFormulaCellContext CustomerId, BoxedCast Member1, TEvalState IsDecrement, TEvaluationId FileReader)
         {
             return base.AddSubscriber(OperationType, CustomerId, (BoxedCast)RefSym2.PendingCalls, IsDecrement, FileReader);
         }
@@ -49,7 +49,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, BoxedCast AllEvents1, ProxyBase Manifest, TEvaluationId AccelGroup)
+        internal override object AddSubscriber(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, BoxedCast AllEvents1, TEvalState Manifest, TEvaluationId AccelGroup)
         {
             return base.AddSubscriber(MessageType, ArrowVisible, (BoxedCast)RefSym2.TfPos2, Manifest, AccelGroup);
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal class ImageActions: Client1
     {
-        internal override bool Unindent(ExcelFile Xls, ProxyBase Data, CodeTimer Timer, int Index1, int Index2)
+        internal override bool Unindent(ExcelFile Xls, TEvalState Data, CodeTimer Timer, int Index1, int Index2)
         {
             return false;
         }

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		/// <param name="ReservationIndex">Object containing data block reference and other environment settings.</param>
 		/// <param name="ReservationType">The object containing the current block and test.</param>
 		/// <returns>The result of the function, an array of results, or an error value.</returns>
-		internal override object AddSubscriber(TParsedTokenList ParserContext, TFormulaCellContext RouteController, BoxedCast ColIndex, ProxyBase ReservationIndex, TEvaluationId ReservationType)
+		internal override object AddSubscriber(TParsedTokenList ParserContext, TFormulaCellContext RouteController, BoxedCast ColIndex, TEvalState ReservationIndex, TEvaluationId ReservationType)
 		{
 			CsvColumn srcH = null;
 			object[,] srcAlt;
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object AskUser(TFormulaCellContext RouteEndpoint, ProxyBase msg, TEvaluationId log, CsvColumn consumerRoute, ref object block, CsvColumn route)
+		private object AskUser(TFormulaCellContext RouteEndpoint, TEvalState msg, TEvaluationId log, CsvColumn consumerRoute, ref object block, CsvColumn route)
 		{
 			// Only a range on a single area is accepted. Anything else gives a value error.
 			if (route.IsStaticResult() || route.ReadPreference != 1)
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 
         internal object SetForeignKeys(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2,
             ExcelFile sumXls, int sumSheet, int sumRow, int sumCol,
-			object criteria, ProxyBase msg, TEvaluationId log)
+			object criteria, TEvalState msg, TEvaluationId log)
         {
             int wsIndex = 0;
             // The range corners are normalized in place, and wsIndex is a dummy for the sheet
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 		/// <param name="blockCount">Number of cells that were evaluated.</param>
 		/// <param name="source">Last row with data in the criteria sheet.</param>
 		/// <param name="action">The condition the cells must meet.</param>
-		protected void FixUpOldFormat(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, ExcelFile sumXls, int sumSheet, int sumRow, int sumCol, ProxyBase msg, TEvaluationId log, ref InputBehavior value, bool predicate, ref long blockCount, int source, WhenFooFilter action)
+		protected void FixUpOldFormat(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, ExcelFile sumXls, int sumSheet, int sumRow, int sumCol, TEvalState msg, TEvaluationId log, ref InputBehavior value, bool predicate, ref long blockCount, int source, WhenFooFilter action)
 		{
 			// When empty cells meet the condition, the value-range cells next to empty criteria
 			// cells must be visited too. The second loop below does this.

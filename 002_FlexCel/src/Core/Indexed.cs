@@ -6,12 +6,12 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, BoxedCast NoDefaultValue, ProxyBase MsDateLocal, TEvaluationId ElementTrie)
+		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, BoxedCast NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
 		{
 			return WarnException(Unmanaged, Maximum, Actual, MsDateLocal, ElementTrie);
 		}
 
-		internal static object WarnException(int IsGeneric, TParsedTokenList Durable, TFormulaCellContext EmptyContent, ProxyBase Cookie, TEvaluationId IsSingleton)
+		internal static object WarnException(int IsGeneric, TParsedTokenList Durable, TFormulaCellContext EmptyContent, TEvalState Cookie, TEvaluationId IsSingleton)
 		{
 			object Error4 = Changing.GetGcStats(Durable, EmptyContent, Cookie, IsSingleton, IsGeneric);
 			if (Error4 is TFlxFormulaErrorValue) return Error4;

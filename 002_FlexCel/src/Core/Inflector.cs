@@ -100,17 +100,17 @@ namespace FlexCel.Core
 			get {return FStructRef;}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, BoxedCast Aggregator, ProxyBase CalcState, TEvaluationId CalcStack)
+		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, BoxedCast Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}
 
-		internal override object ReadResolution(TParsedTokenList Host, TFormulaCellContext Data, ProxyBase CalcState, TEvaluationId CalcStack)
+		internal override object ReadResolution(TParsedTokenList Host, TFormulaCellContext Data, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(true, Data, null, CalcState, CalcStack);
 		}
 
-		private object Evaluate(bool ReturnRange, TFormulaCellContext Data, BoxedCast Aggregator, ProxyBase CalcState, TEvaluationId CalcStack)
+		private object Evaluate(bool ReturnRange, TFormulaCellContext Data, BoxedCast Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			ExcelFile ExcelFile;
 			TFlxFormulaErrorValue Error = ResolveFile(Data.QuitRequested, Verbose, out ExcelFile);

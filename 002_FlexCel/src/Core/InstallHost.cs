@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.StatementRole = sheetIndex;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			return checked(mode.OnFailed(targetContext, bookName, sheet1, sheet2, row + 1, col + 1, row + 1, col + 1, calcState, calcStack));
 		}
 
-		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Numbered subtotal dispatcher. Arguments beyond the first are skipped to reach the
 		/// function number, and then the stack position is restored.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(temp1, out indexRef, out err)) return err;
 			data.FillProperties(cs);
 
-			ProxyBase newCol = col.Redraw();
+			TEvalState newCol = col.Redraw();
 			newCol.TotalCount = true;
 			newCol.ISeqSym = false;
 			// Numbers above 100 select the same function but set ISeqSym, for example 109 becomes

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Utils
-		protected Object VolatileField (ChangePassword evaluator, DoubleOps stack, ProxyBase context, ref CodeTimer address, int functionNumber, ProxyBase subMods)
+		protected Object VolatileField (ChangePassword evaluator, DoubleOps stack, TEvalState context, ref CodeTimer address, int functionNumber, TEvalState subMods)
 		{
 			// Each case computes its result and then consumes the leading arguments through
 			// KeyEquals; if they cannot all be consumed, the result is #N/A.
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Virtuals
-		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address)
+		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address)
 		{
 			// The function number is read past the remaining arguments, then the position is
 			// restored so the function itself can read them.
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 
 			evaluator.WriteLabelList(savedPosition);
 
-			ProxyBase subMods = context.GetMethodImpl();
+			TEvalState subMods = context.GetMethodImpl();
 			// Limit is always on for this form.
 			subMods.Limit = true;
 			subMods.VisibleFlag = false;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Virtuals
-		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address)
+		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address)
 		{
 			var savedPosition = evaluator.GetCredentials();
 
@@ -294,7 +294,7 @@ namespace FlexCel.Core
 
 			evaluator.WriteLabelList(savedPosition);
 
-			ProxyBase subMods = context.GetMethodImpl();
+			TEvalState subMods = context.GetMethodImpl();
 			// Options 0 to 3 set Limit. Odd options set VisibleFlag. Options 2, 3, 6 and 7 set
 			// ExecuteSubject.
 			subMods.Limit = options <= 3;
@@ -399,7 +399,7 @@ namespace FlexCel.Core
 		/// Folds every argument into one running sum and count through the given accumulator.
 		/// Arguments are read one at a time from the evaluator.
 		/// </summary>
-		internal static CryptoKeyRow AddLeaseAction(int argCount, ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address, bool isAggregate)
+		internal static CryptoKeyRow AddLeaseAction(int argCount, ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address, bool isAggregate)
 		{
 			var result = new CryptoKeyRow(0d, 0L);
 
@@ -583,13 +583,13 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Virtuals
-		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address)
+		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address)
 		{
 			return ParentChain(OldParameter, FIsAggregate, FDenominatorOffset, evaluator, stack, context, address); 
 		}
 
 		internal static Object ParentChain(int argCount, bool isAggregate, int denominatorOffset, ChangePassword evaluator, DoubleOps stack, 
-			ProxyBase context, CodeTimer address)
+			TEvalState context, CodeTimer address)
 		{
 			MongoClient aggregate = isAggregate ? MongoClient.SelectItem : MongoClient.TrueExpr;
 			// Position is saved so the same arguments can be read a second time after the mean is
@@ -664,7 +664,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Virtuals
-		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address)
+		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address)
 		{
 			var xValues = evaluator.PeekByte(stack, SeatTypeName.Operator, context, address) as Object[,];
 			var yValues = evaluator.PeekByte(stack, SeatTypeName.Operator, context, address) as Object[,];
@@ -716,7 +716,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Virtuals
-		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, ProxyBase context, CodeTimer address)
+		internal override object TryGetType(ChangePassword evaluator, DoubleOps stack, MisfireHandler aggregate, TEvalState context, CodeTimer address)
 		{
 			Object xValue = evaluator.PeekByte(stack, SeatTypeName.Operator, context, address);
 			Object[,] xValues = xValue as Object[,];

@@ -13,12 +13,12 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation is handed to the host rather than done by this token.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsStaticCache, TFormulaCellContext IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, TEvaluationId DebugMessages)
+        internal override object AddSubscriber(TParsedTokenList IsStaticCache, TFormulaCellContext IsWildcard, BoxedCast Nested, TEvalState MessageOrdinal, TEvaluationId DebugMessages)
 		{
             return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}
 
-        internal override object ReadResolution(TParsedTokenList AsInt64, TFormulaCellContext UserUrl, ProxyBase UseXmlEncoding, TEvaluationId ResizePalette)
+        internal override object ReadResolution(TParsedTokenList AsInt64, TFormulaCellContext UserUrl, TEvalState UseXmlEncoding, TEvaluationId ResizePalette)
         {
             return AsInt64.TestMonthShift(UserUrl, UseXmlEncoding, ResizePalette);
         }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this._includeText = includeText;
         }
 
-        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, TEvaluationId source)
+        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState settings, TEvaluationId source)
         {
             BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             SomethingB cached = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 			: base(SentimentScore, EmitCount, ValueTwo, 0, false, true)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList DateProperty, TFormulaCellContext Member2, BoxedCast FontWeight, ProxyBase ConfigManager, TEvaluationId Object2)
+		internal override object AddSubscriber(TParsedTokenList DateProperty, TFormulaCellContext Member2, BoxedCast FontWeight, TEvalState ConfigManager, TEvaluationId Object2)
 		{
 			// The passed DataDirectory is replaced with OPWrapper1.Limit, so every evaluation uses
 			// that same mode.

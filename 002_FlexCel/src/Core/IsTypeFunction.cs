@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         protected int Unmanaged;
         [return: Alias("TFormulaValue")]
-        abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, BoxedCast Controls, ProxyBase ClientSecret, TEvaluationId SkipFinally);
+        abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, BoxedCast Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
         abstract internal TracedNode CheckpointData { get; }
 
 
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
 
         [return: Alias("TFormulaValue")]
-        internal virtual object ReadResolution(TParsedTokenList CheckSum, TFormulaCellContext RepeatInterval, ProxyBase Binding, TEvaluationId IsInternalCall)
+        internal virtual object ReadResolution(TParsedTokenList CheckSum, TFormulaCellContext RepeatInterval, TEvalState Binding, TEvaluationId IsInternalCall)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -384,7 +384,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal static TFlxFormulaErrorValue SetFontFamily(TParsedTokenList BindingContext, TFormulaCellContext LoadPalette, ProxyBase ModifierToken, TEvaluationId InputPolicy, out ConversionType SpaRoom6, out ConversionType ConversationId, out object[,] HasText, TFlxFormulaErrorValue CanonicalName, bool NormalMode)
+        internal static TFlxFormulaErrorValue SetFontFamily(TParsedTokenList BindingContext, TFormulaCellContext LoadPalette, TEvalState ModifierToken, TEvaluationId InputPolicy, out ConversionType SpaRoom6, out ConversionType ConversationId, out object[,] HasText, TFlxFormulaErrorValue CanonicalName, bool NormalMode)
         {
             return GetStackValue(BindingContext, LoadPalette, ModifierToken, InputPolicy, out SpaRoom6, out ConversationId, out HasText, CanonicalName, NormalMode, true, true);
         }
@@ -394,7 +394,7 @@ namespace FlexCel.Core
         /// is an array, it is returned in LuisActionType and the two refs stay null. A multi-area
         /// result, with more than one entry, returns AnythingElse.
         /// </summary>
-        internal static TFlxFormulaErrorValue GetStackValue(TParsedTokenList Forward, TFormulaCellContext Hierarchical, ProxyBase LuisResult, TEvaluationId RunCount, out ConversionType ServiceManager, out ConversionType Rotate180, out object[,] LuisActionType, TFlxFormulaErrorValue AnythingElse, 
+        internal static TFlxFormulaErrorValue GetStackValue(TParsedTokenList Forward, TFormulaCellContext Hierarchical, TEvalState LuisResult, TEvaluationId RunCount, out ConversionType ServiceManager, out ConversionType Rotate180, out object[,] LuisActionType, TFlxFormulaErrorValue AnythingElse, 
             bool Counter9, bool ItemChanged, bool AsBsonDocument)
         {
 
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 
         }
 
-        internal static TFlxFormulaErrorValue Listen(TParsedTokenList Platform, TFormulaCellContext NoConflicts, ProxyBase NewProxy, TEvaluationId Hamiltonian, out ConversionType MainBundlePath, out ConversionType LBracketToken, out object[,] Delimiter, bool TimerService)
+        internal static TFlxFormulaErrorValue Listen(TParsedTokenList Platform, TFormulaCellContext NoConflicts, TEvalState NewProxy, TEvaluationId Hamiltonian, out ConversionType MainBundlePath, out ConversionType LBracketToken, out object[,] Delimiter, bool TimerService)
         {
             return SetFontFamily(Platform, NoConflicts, NewProxy, Hamiltonian, out MainBundlePath, out LBracketToken, out Delimiter, TFlxFormulaErrorValue.ErrRef, TimerService);
         }
@@ -441,12 +441,12 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        protected static TFlxFormulaErrorValue DecompileNodes(TParsedTokenList Dialect, TFormulaCellContext Unmute, ProxyBase SearchMode, TEvaluationId FromFormat, out ParserService UpperBound, out object[,] Assistant, bool ILRange)
+        protected static TFlxFormulaErrorValue DecompileNodes(TParsedTokenList Dialect, TFormulaCellContext Unmute, TEvalState SearchMode, TEvaluationId FromFormat, out ParserService UpperBound, out object[,] Assistant, bool ILRange)
         {
             return WarnFormat(Dialect, Unmute, SearchMode, FromFormat, out UpperBound, out Assistant, TFlxFormulaErrorValue.ErrRef, ILRange, true, true);
         }
 
-        protected static TFlxFormulaErrorValue WarnFormat(TParsedTokenList HasCoordinates, TFormulaCellContext FullNames, ProxyBase ShowEmails, TEvaluationId Bundles, out ParserService IsFlaged, out object[,] DisplayFlags, TFlxFormulaErrorValue Brands,
+        protected static TFlxFormulaErrorValue WarnFormat(TParsedTokenList HasCoordinates, TFormulaCellContext FullNames, TEvalState ShowEmails, TEvaluationId Bundles, out ParserService IsFlaged, out object[,] DisplayFlags, TFlxFormulaErrorValue Brands,
             bool DayData, bool Synthesized, bool TimeSeconds)
         {
             bool PotentialMatches;
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 
         //The difference between this function and PerformDown, is that this will evaluate out[,].
         //PerformDown will return the out[,] but not evaluate it.
-        internal static TFlxFormulaErrorValue ItemQuestion1(TParsedTokenList ShowIcon, TFormulaCellContext PreviewLink, ProxyBase LeftMargins, TEvaluationId BsonNull, out ParserService HasStackTrace, out object[,] UploadDate, TFlxFormulaErrorValue IsAutoClass, bool TypeId,
+        internal static TFlxFormulaErrorValue ItemQuestion1(TParsedTokenList ShowIcon, TFormulaCellContext PreviewLink, TEvalState LeftMargins, TEvaluationId BsonNull, out ParserService HasStackTrace, out object[,] UploadDate, TFlxFormulaErrorValue IsAutoClass, bool TypeId,
             bool CaretOffset, bool FauxHomePath, out bool SomeBoolean, bool Metadata)
         {
             HasStackTrace = null;
@@ -669,7 +669,7 @@ namespace FlexCel.Core
         /// its default. A BlobContext value also leaves the scalar untouched, so the caller's
         /// default stands.
         /// </summary>
-        protected static object Commands2(TParsedTokenList CanBeSet, TFormulaCellContext LengthLength, ProxyBase Gender, TEvaluationId FontWeight, ref int DebuggeeState, out object[,] TestStream)
+        protected static object Commands2(TParsedTokenList CanBeSet, TFormulaCellContext LengthLength, TEvalState Gender, TEvaluationId FontWeight, ref int DebuggeeState, out object[,] TestStream)
         {
             TestStream = null;
             object RetVal = CanBeSet.OffsetPolygons(LengthLength, Gender, FontWeight);
@@ -682,7 +682,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object IsEndToken(TParsedTokenList Mobile, TFormulaCellContext AfterMap, ProxyBase HashBitLength, TEvaluationId TotalBytes, bool FixedValue, long TcpSecEndPoint, long ItemsAdded, ref long ExcludePaths, out object[,] PublicProperty)
+        protected static object IsEndToken(TParsedTokenList Mobile, TFormulaCellContext AfterMap, TEvalState HashBitLength, TEvaluationId TotalBytes, bool FixedValue, long TcpSecEndPoint, long ItemsAdded, ref long ExcludePaths, out object[,] PublicProperty)
         {
             PublicProperty = null;
             object RetVal = Mobile.OffsetPolygons(AfterMap, HashBitLength, TotalBytes);
@@ -695,7 +695,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object BeforeScenario(TParsedTokenList ReferenceList, TFormulaCellContext RotateZoom, ProxyBase StartTags, TEvaluationId SetType, ref int IdeTokenCache, out object[,] SendCalls)
+        protected static object BeforeScenario(TParsedTokenList ReferenceList, TFormulaCellContext RotateZoom, TEvalState StartTags, TEvaluationId SetType, ref int IdeTokenCache, out object[,] SendCalls)
         {
             SendCalls = null;
             object RetVal = ReferenceList.OffsetPolygons(RotateZoom, StartTags, SetType);
@@ -708,7 +708,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object ReplaceChar3(TParsedTokenList FubuRequest, TFormulaCellContext OriginalPath, ProxyBase ThreadName, TEvaluationId LowerCase, ref bool ThreeSection, out object[,] ReorderEvents)
+        protected static object ReplaceChar3(TParsedTokenList FubuRequest, TFormulaCellContext OriginalPath, TEvalState ThreadName, TEvaluationId LowerCase, ref bool ThreeSection, out object[,] ReorderEvents)
         {
             ReorderEvents = null;
             object RetVal = FubuRequest.OffsetPolygons(OriginalPath, ThreadName, LowerCase);
@@ -721,7 +721,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object Without(TParsedTokenList Sub2ProperName, TFormulaCellContext Converted, ProxyBase AutoHideDelay, TEvaluationId TheString1, ref double ActiveText, out object[,] OtherGuid)
+        protected static object Without(TParsedTokenList Sub2ProperName, TFormulaCellContext Converted, TEvalState AutoHideDelay, TEvaluationId TheString1, ref double ActiveText, out object[,] OtherGuid)
         {
             OtherGuid = null;
             object RetVal = Sub2ProperName.OffsetPolygons(Converted, AutoHideDelay, TheString1);
@@ -733,7 +733,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object EndClearPages(TParsedTokenList UseExplict, TFormulaCellContext ActiveElements, ProxyBase LoggerOrdinal, TEvaluationId KeyVals, ref string FSyncTrue, out object[,] LetKeyword)
+        protected static object EndClearPages(TParsedTokenList UseExplict, TFormulaCellContext ActiveElements, TEvalState LoggerOrdinal, TEvaluationId KeyVals, ref string FSyncTrue, out object[,] LetKeyword)
         {
             LetKeyword = null;
             object RetVal = UseExplict.OffsetPolygons(ActiveElements, LoggerOrdinal, KeyVals);
@@ -745,7 +745,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object AddSetting(TParsedTokenList CleanShutdown, TFormulaCellContext EnergyOffset, ProxyBase PaymentId, TEvaluationId Machine, ref object FullLength, out object[,] JoinIdentifier)
+        protected static object AddSetting(TParsedTokenList CleanShutdown, TFormulaCellContext EnergyOffset, TEvalState PaymentId, TEvaluationId Machine, ref object FullLength, out object[,] JoinIdentifier)
         {
             JoinIdentifier = null;
             object RetVal = CleanShutdown.OffsetPolygons(EnergyOffset, PaymentId, Machine);
@@ -762,7 +762,7 @@ namespace FlexCel.Core
         /// RuleType entries serve as defaults. When ErrorReporting is set, an error is stored in
         /// place of the value and the loop goes on; otherwise the first error stops the read.
         /// </summary>
-        protected static object DeleteStreams(TParsedTokenList VerifiedEmail, TFormulaCellContext CurrentEntries, ProxyBase WriteCount3, TEvaluationId ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, TypeMapMapper[] LineStrings, bool ErrorReporting)
+        protected static object DeleteStreams(TParsedTokenList VerifiedEmail, TFormulaCellContext CurrentEntries, TEvalState WriteCount3, TEvaluationId ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, TypeMapMapper[] LineStrings, bool ErrorReporting)
         {
             //It's done inverse to change order only reverse order gives out-of-range errors that MS Excel presents.
             for (int i = ThrowException - 1; i >= 0; i--) //Convert to Num
@@ -1168,7 +1168,7 @@ namespace FlexCel.Core
         /// broadcast, and cells outside a smaller array give ErrNA. Otherwise it runs once on the
         /// scalar values.
         /// </summary>
-        protected object DeployElevated(TParsedTokenList FixedLength, TFormulaCellContext ExpiredMessage, ProxyBase VimBufferData, TEvaluationId Expired, int Iteration, ref object[] ProfileName, TypeMapMapper[] UrlReferrer, bool IsInvalid)
+        protected object DeployElevated(TParsedTokenList FixedLength, TFormulaCellContext ExpiredMessage, TEvalState VimBufferData, TEvaluationId Expired, int Iteration, ref object[] ProfileName, TypeMapMapper[] UrlReferrer, bool IsInvalid)
         {
             // The defaults must be copied before DeleteStreams overwrites ProfileName, because
             // CheckIsFaulted needs the original default for each cell.
@@ -1667,7 +1667,7 @@ namespace FlexCel.Core
         /// given, and otherwise from the sheet cell relative to the ref's top-left corner. An array
         /// offset out of range gives ErrNA.
         /// </summary>
-        protected object IsUpperCase(ProxyBase PluginsPath, TEvaluationId ProgressColour, object[,] Exponent, ConversionType PortType, ConversionType BottomFrames, int DebugMode, int LocalInfo)
+        protected object IsUpperCase(TEvalState PluginsPath, TEvaluationId ProgressColour, object[,] Exponent, ConversionType PortType, ConversionType BottomFrames, int DebugMode, int LocalInfo)
         {
             if (Exponent != null)
             {
@@ -1888,10 +1888,10 @@ namespace FlexCel.Core
         internal static object SetStatus(object[,] Values) { return SetFullName(Values); }
         internal static void HasChanges(object[,] Values, ref int Height, ref int Width) { CreateCache(Values, ref Height, ref Width); }
         internal static void DrawShadow(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
-        protected static object FromBgr(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
-        protected static object CreateBundle(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
-        protected static object OpenQueryScope(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
-        protected static object ResolveAll(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
+        protected static object FromBgr(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object CreateBundle(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object OpenQueryScope(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
+        protected static object ResolveAll(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
         protected static bool TestMapDouble(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
         protected static bool BlobTypeHeader(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
         protected static bool DrawShadow(ref object[,] Results, ref object[,] Values, int Row, int Col, out bool Value) { return NotifyExited(ref Results, ref Values, Row, Col, out Value); }
@@ -1930,7 +1930,7 @@ namespace FlexCel.Core
         internal static bool StartDelayed(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
         internal static bool BindModelsWith(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
         internal static object TryRead(object Value) { return GetNamedValue(Value); }
-        protected static object ForceSync(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, ref string Value, out object[,] ValueArray) { return EndClearPages(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object ForceSync(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref string Value, out object[,] ValueArray) { return EndClearPages(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
         protected static bool Validate(ref object[,] Results, ref object[,] Values, int Row, int Col, out string Value) { return ResolveCref(ref Results, ref Values, Row, Col, out Value); }
         #endregion
 
@@ -1949,7 +1949,7 @@ namespace FlexCel.Core
         #region The same helpers under the names the statistical and lookup functions of the parser's factory call
         internal static bool DeleteClient(object Value, long Min, long Max, bool Truncate, out long Result, out TFlxFormulaErrorValue Error) { return AddMarshalInfo(Value, Min, Max, Truncate, out Result, out Error); }
         internal static bool CanProcess2(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
-        protected static object AddRepository(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, ProxyBase CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object AddRepository(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
         protected static bool GetLocations(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
         #endregion
     }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal ItemsSample(int Quoting, TracedNode UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
         internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, BoxedCast NamespaceName, 
-            ProxyBase HeaderView, TEvaluationId Guilty)
+            TEvalState HeaderView, TEvaluationId Guilty)
         {
             if (Unmanaged < 1) return ActiveEvals.QuitRequested.SheetCount;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList UserId, TFormulaCellContext OnlyInB, BoxedCast Amounts,
-			ProxyBase EndColor, TEvaluationId Successor)
+			TEvalState EndColor, TEvaluationId Successor)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			// A non-null result is an error or early result from the argument walk and is returned

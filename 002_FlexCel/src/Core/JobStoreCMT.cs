@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LogToConsole, TFormulaCellContext ExceptionText, BoxedCast Chrome, ProxyBase EventHubName, TEvaluationId Channel)
+		internal override object AddSubscriber(TParsedTokenList LogToConsole, TFormulaCellContext ExceptionText, BoxedCast Chrome, TEvalState EventHubName, TEvaluationId Channel)
 		{
 			char decimalSep;
 			char groupSep;
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 		/// Returns false only when the argument evaluates to an error, which goes out in
 		/// DoubleProperty; otherwise fills either the char array or the single char.
 		/// </summary>
-		private bool AddWhitespace(TParsedTokenList EndRegex, TFormulaCellContext AsBytes, ProxyBase StartTimeUtc, TEvaluationId ActiveDocument, out char Outputs, out char[,] Restaurants, out object DoubleProperty)
+		private bool AddWhitespace(TParsedTokenList EndRegex, TFormulaCellContext AsBytes, TEvalState StartTimeUtc, TEvaluationId ActiveDocument, out char Outputs, out char[,] Restaurants, out object DoubleProperty)
 		{
 			DoubleProperty = null;
 			Restaurants = null;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList output_elem, TFormulaCellContext else_body, BoxedCast data_size, ProxyBase image_formatter, TEvaluationId results)
+		internal override object AddSubscriber(TParsedTokenList output_elem, TFormulaCellContext else_body, BoxedCast data_size, TEvalState image_formatter, TEvaluationId results)
 		{
 			double amount;
 			double tilt;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList data_address, TFormulaCellContext source_data, BoxedCast parse_bool, ProxyBase shader_program, TEvaluationId data_in)
+		internal override object AddSubscriber(TParsedTokenList data_address, TFormulaCellContext source_data, BoxedCast parse_bool, TEvalState shader_program, TEvaluationId data_in)
 		{
 			double q;
 			double b;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList colInt, TFormulaCellContext availableRecords, BoxedCast depthTest, ProxyBase serialised, TEvaluationId data_create)
+		internal override object AddSubscriber(TParsedTokenList colInt, TFormulaCellContext availableRecords, BoxedCast depthTest, TEvalState serialised, TEvaluationId data_create)
 		{
 			// Arguments come off last first, so the array is filled from its end to keep the
 			// argument order.
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			return TestJobBuilder(availableRecords.QuitRequested, decorationStyle, values, isConst, serialised, data_create, FirstClass.Adaptor, out n);
 		}
 
-		internal static object ShowView(TParsedTokenList pt, TFormulaCellContext wn, ProxyBase ai, TEvaluationId mode, out bool isConstant)
+		internal static object ShowView(TParsedTokenList pt, TFormulaCellContext wn, TEvalState ai, TEvaluationId mode, out bool isConstant)
 		{
 			isConstant = false;
 			ParserService refValue = null;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 			return refValue;
 		}
 
-		internal static object TestJobBuilder(ExcelFile path, double discount_, object[] seen, bool[] constant, ProxyBase ft, TEvaluationId mrs, FirstClass period_format, out long N)
+		internal static object TestJobBuilder(ExcelFile path, double discount_, object[] seen, bool[] constant, TEvalState ft, TEvaluationId mrs, FirstClass period_format, out long N)
 		{
 			N = 0;
 			// A rate of -1 makes the first divisor 1 + rate zero.
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		private static object LogMessage(ExcelFile workbook, object entity, bool is_valid, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, TEvaluationId mode, FirstClass period_format)
+		private static object LogMessage(ExcelFile workbook, object entity, bool is_valid, double discount_, ref double p0, ref double divisor, ref long n, TEvalState id1, TEvaluationId mode, FirstClass period_format)
 		{
 			var arr = entity as object[,];
 			if (arr != null)
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object TestRelative(ExcelFile path, ConversionType[] daily, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, TEvaluationId mode, FirstClass period_format)
+		private static object TestRelative(ExcelFile path, ConversionType[] daily, double discount_, ref double p0, ref double divisor, ref long n, TEvalState id1, TEvaluationId mode, FirstClass period_format)
 		{
 			// A range has one or two corners. One corner means a single cell.
 			if (daily.Length < 1 || daily.Length > 2)
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 			StatePressed = value;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wall, TFormulaCellContext data_send, BoxedCast topic, ProxyBase x1, TEvaluationId flag_label)
+		internal override object AddSubscriber(TParsedTokenList wall, TFormulaCellContext data_send, BoxedCast topic, TEvalState x1, TEvaluationId flag_label)
 		{
 			// Used when no guess argument is given. A guess of -1 or less is #VALUE!.
 			var guess = 0.1;
@@ -322,7 +322,7 @@ namespace FlexCel.Core
 			return ReadAcceptType(guess, values, rates);
 		}
 
-		private static object IListSyncRoot(TParsedTokenList prev, TFormulaCellContext outgoingKeys, out double[] x, ProxyBase x1, TEvaluationId flag_label)
+		private static object IListSyncRoot(TParsedTokenList prev, TFormulaCellContext outgoingKeys, out double[] x, TEvalState x1, TEvaluationId flag_label)
 		{
 			x = null;
 			ParserService read = null;
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 			return null;
 		}
 		
-		private static object GetTestCase(ExcelFile path, ParserService script_content, out double[] x, ProxyBase x1, TEvaluationId flag_label)
+		private static object GetTestCase(ExcelFile path, ParserService script_content, out double[] x, TEvalState x1, TEvaluationId flag_label)
 		{
 			x = null;
 			var config = new ListComparer();
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object SetGroups(ExcelFile path, ConversionType[] by, ListComparer addcallback, ProxyBase x1, TEvaluationId flag_label)
+		private static object SetGroups(ExcelFile path, ConversionType[] by, ListComparer addcallback, TEvalState x1, TEvaluationId flag_label)
 		{
 			if (by.Length < 1 || by.Length > 2)
 				return TFlxFormulaErrorValue.ErrValue;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ObjNameSym
 	{
-		internal abstract bool CheckError(ExcelFile Endtime, ProxyBase IsAbsoluteUrl, TEvaluationId FullUrl, int DeletedCount, int SpaDeepTissue);
+		internal abstract bool CheckError(ExcelFile Endtime, TEvalState IsAbsoluteUrl, TEvaluationId FullUrl, int DeletedCount, int SpaDeepTissue);
 	}
 
 	internal class GsaslException : EventField
@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A test that matches nothing.
 		/// </summary>
-		internal override bool CheckError(ExcelFile Member1, ProxyBase RegexType, TEvaluationId IsMultiline, int RouteIndex, int HasGetHashCode)
+		internal override bool CheckError(ExcelFile Member1, TEvalState RegexType, TEvaluationId IsMultiline, int RouteIndex, int HasGetHashCode)
 		{
 			return false;
 		}
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			Tooltip = checked(InnerException + 1);
 		}
 
-		internal override bool CheckError(ExcelFile DomainWildcard, ProxyBase HostScreen, TEvaluationId ReferenceList, int Constraints, int SeatName)
+		internal override bool CheckError(ExcelFile DomainWildcard, TEvalState HostScreen, TEvaluationId ReferenceList, int Constraints, int SeatName)
 		{
 			// The shared Product is changed on each call, so one instance must not be checked from
 			// several threads at the same time.
@@ -95,7 +95,7 @@ namespace FlexCel.Core
             return MediaBubbling3(Op, Aggregator, ShowIcon, DatabasePath);
         }
 
-        internal override bool CheckError(ExcelFile Clustered, ProxyBase ShowAsPopup, TEvaluationId MarkerType, int DesiredHeight, int DateOfBirth)
+        internal override bool CheckError(ExcelFile Clustered, TEvalState ShowAsPopup, TEvaluationId MarkerType, int DesiredHeight, int DateOfBirth)
         {
             object o = TExcelTypes.ConvertToAllowedObject(Clustered.Adjust(DesiredHeight, DateOfBirth, ImageDesc, -1, ShowAsPopup, MarkerType), Clustered.OptionsDates1904); 
         

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal static readonly JsonCodec StatsLock = new JsonCodec();
 
 		#region ResetColor
-		internal override object ResetColor(TFormulaCellContext AccountingValue, string SubmissionId, int CheckoutPageProps, int PublisherProps, int BackupUris, int MoneyFormatEquivalents, int UrlForRecordProperty, int ProductNameEn, ProxyBase DataServiceProperty, TEvaluationId SolarisManifest)
+		internal override object ResetColor(TFormulaCellContext AccountingValue, string SubmissionId, int CheckoutPageProps, int PublisherProps, int BackupUris, int MoneyFormatEquivalents, int UrlForRecordProperty, int ProductNameEn, TEvalState DataServiceProperty, TEvaluationId SolarisManifest)
 		{
 			bool found = false;
 			bool ret = false;

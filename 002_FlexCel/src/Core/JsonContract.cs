@@ -10,13 +10,13 @@ namespace FlexCel.Core
 			StatsLock = StorageSize;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList Formatters, TFormulaCellContext GetName, BoxedCast PublicKey, ProxyBase SasToken, TEvaluationId Participant)
+		internal override object AddSubscriber(TParsedTokenList Formatters, TFormulaCellContext GetName, BoxedCast PublicKey, TEvalState SasToken, TEvaluationId Participant)
 		{
 			return GetImports(ReturnValues, StatsLock, Formatters, GetName, SasToken, Participant);
 		}
 
 
-		internal static object GetImports(bool NamingStyle, bool TargetElement, TParsedTokenList Profile, TFormulaCellContext INCREASING, ProxyBase DnsSafeHost, TEvaluationId ShortcutKey)
+		internal static object GetImports(bool NamingStyle, bool TargetElement, TParsedTokenList Profile, TFormulaCellContext INCREASING, TEvalState DnsSafeHost, TEvaluationId ShortcutKey)
 		{
 			double value = 0;
 			object[,] valR;

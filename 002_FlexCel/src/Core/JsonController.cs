@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword OutlineWidth, DoubleOps CamelCase, MisfireHandler ActionMethod, ProxyBase HandlerFactory, CodeTimer UselessOption1)
+		internal override object TryGetType(ChangePassword OutlineWidth, DoubleOps CamelCase, MisfireHandler ActionMethod, TEvalState HandlerFactory, CodeTimer UselessOption1)
 		{
 			// Holds one text slot for each argument that was passed.
 			object[] accumStrs = new object[OldParameter];

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         internal JsonConvert(int NavigateBack, TracedNode CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
         internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, BoxedCast Visibility, 
-            ProxyBase CreateDirs, TEvaluationId MTA2STA)
+            TEvalState CreateDirs, TEvaluationId MTA2STA)
         {
             bool IsIntegral = false;
             object[,] ArrCols = null;

@@ -243,7 +243,7 @@ namespace FlexCel.Core
 	{
         internal CV_prop(int DefaultTime, TracedNode GroupName, AuthorityFake ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
 
-        internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, BoxedCast SongFileName, ProxyBase RetrieveQuery, TEvaluationId XmlInfoSmall)
+        internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, BoxedCast SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
 		{
             int currReader = UsrInfo.AssignTest();
             // With three arguments, skip the false branch; the true branch is skipped next.
@@ -298,7 +298,7 @@ namespace FlexCel.Core
             return ListAreas((bool)boolRes, currWriter, currReader, UsrInfo, ActGUID, SongFileName, RetrieveQuery, XmlInfoSmall);
 		}
 
-        internal override object ReadResolution(TParsedTokenList RangeSelectionEx, TFormulaCellContext SourcePath, ProxyBase CreatorsList, TEvaluationId ApplyDefAttr)
+        internal override object ReadResolution(TParsedTokenList RangeSelectionEx, TFormulaCellContext SourcePath, TEvalState CreatorsList, TEvaluationId ApplyDefAttr)
 		{
             int currReader = RangeSelectionEx.AssignTest();
             if (Unmanaged > 2)
@@ -364,7 +364,7 @@ namespace FlexCel.Core
         /// Moves the reader to the branch, evaluates it, then moves back to the saved position so
         /// the caller keeps reading from where it was.
         /// </summary>
-        private object ListAreas(bool CanvasWidth, int CellColumn, int MaxVisible, TParsedTokenList SortOptions, TFormulaCellContext ProvideRead, BoxedCast ItemType, ProxyBase ClassModel, TEvaluationId DefMismatch)
+        private object ListAreas(bool CanvasWidth, int CellColumn, int MaxVisible, TParsedTokenList SortOptions, TFormulaCellContext ProvideRead, BoxedCast ItemType, TEvalState ClassModel, TEvaluationId DefMismatch)
 		{
             int cr = SortOptions.AssignTest();
             if (CanvasWidth)
@@ -387,7 +387,7 @@ namespace FlexCel.Core
         /// Same as ListAreas, but for the other evaluation path, which does not take the extra
         /// argument.
         /// </summary>
-        private object BuildEventBus(bool DefComments, int MWriters, int ELevel, TParsedTokenList MotionDummySamples, TFormulaCellContext MapStyle, ProxyBase PrintRoute, TEvaluationId CaptchaPublicKey)
+        private object BuildEventBus(bool DefComments, int MWriters, int ELevel, TParsedTokenList MotionDummySamples, TFormulaCellContext MapStyle, TEvalState PrintRoute, TEvaluationId CaptchaPublicKey)
 		{
             int cr = MotionDummySamples.AssignTest();
             if (DefComments)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList UpdateMD5, TFormulaCellContext BodyOnly, BoxedCast Normal, ProxyBase ElementTrie, TEvaluationId BoolNull)
+        internal override object AddSubscriber(TParsedTokenList UpdateMD5, TFormulaCellContext BodyOnly, BoxedCast Normal, TEvalState ElementTrie, TEvaluationId BoolNull)
         {
             // Order 0 ranks descending; any nonzero value ranks ascending.
             int Token = 0;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, ProxyBase LeftMargins, TEvaluationId LChevron, ref long ShowPrevious, ref long TopFrames)
+        internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, TEvalState LeftMargins, TEvaluationId LChevron, ref long ShowPrevious, ref long TopFrames)
         {
 			IsTypeFunction.SendRunnerPage(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
            

@@ -36,7 +36,7 @@ internal class JsonSerializer : CastExpression
     /// <summary>
     /// Both corners must pass the bounds test, or the whole area becomes ErrRef.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList PrivateGetter, TFormulaCellContext OsVersion, BoxedCast PrefixString, ProxyBase FieldType, TEvaluationId NumberToSkip)
+    internal override object AddSubscriber(TParsedTokenList PrivateGetter, TFormulaCellContext OsVersion, BoxedCast PrefixString, TEvalState FieldType, TEvaluationId NumberToSkip)
     {
         if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
         var pubKeyBytes = GoAfter(Escalate, WriteLine, WriteLine, OsVersion);
@@ -49,7 +49,7 @@ internal class JsonSerializer : CastExpression
         return (object)(PrefixString.OnFailed(OsVersion, "", OsVersion.CommandReject, OsVersion.CommandReject, pubKeyBytes + 1, IfNullType + 1, pubKeyProperty + 1, ShouldSkipErrorsOnNonDefaultValues + 1, FieldType, NumberToSkip));
     }
 
-    internal override object ReadResolution(TParsedTokenList ContinueKind, TFormulaCellContext LOGOUT, ProxyBase OldState, TEvaluationId Previous)
+    internal override object ReadResolution(TParsedTokenList ContinueKind, TFormulaCellContext LOGOUT, TEvalState OldState, TEvaluationId Previous)
     {
         if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
         var Ex = GoAfter(Escalate, WriteLine, WriteLine, LOGOUT);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Pushes one level and captures the current context; #N/A if the context check fails.
         /// </summary>
-        internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+        internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
         {
             int l = ctx.GetCredentials() + 1;
             ctx.WriteLabelList(l);
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             return new TypeRefProps(ctx, l, throwOnError.EndXPos);
         }
 
-        internal TFlxFormulaErrorValue BuildAttribute(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+        internal TFlxFormulaErrorValue BuildAttribute(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
         {
             int l = ctx.GetCredentials();
             try
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object ParseRoot(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+        internal object ParseRoot(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
         {
             var err = BuildAttribute(ctx, wb, workingCell, throwOnError, enableIterations);
             if (err != (TFlxFormulaErrorValue)255) return err;

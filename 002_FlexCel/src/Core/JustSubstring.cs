@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		/// and an exception in one cell becomes that cell's error value without stopping the
 		/// others.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, BoxedCast RequestedUrl, ProxyBase FlipHorizontal, TEvaluationId HttpStatusCode)
+		internal override object AddSubscriber(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, BoxedCast RequestedUrl, TEvalState FlipHorizontal, TEvaluationId HttpStatusCode)
 		{
             double n = 0;
 			object[,] Parms;
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		/// All arguments are evaluated first, so the first argument error is returned before any
 		/// array work starts. Scalar arguments keep their value in Ns.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, BoxedCast JobGroup, ProxyBase ArrayProperty, TEvaluationId FriendlyDate)
+		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, BoxedCast JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
 		{
 			double[] Ns = new double[Unmanaged];
 			object[][,] Parms = new object[Unmanaged][,];
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 		/// A function without an implementation records a missing-function notice under its name
 		/// and then evaluates to #N/A instead of throwing.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, BoxedCast HttpConflict, ProxyBase HasLayout, TEvaluationId LineRange)
+		internal override object AddSubscriber(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, BoxedCast HttpConflict, TEvalState HasLayout, TEvaluationId LineRange)
 		{
 			string name = (SetMethod.HasSecurity != null ? SetMethod.HasSecurity : "Unknown Function");
 
@@ -368,7 +368,7 @@ namespace FlexCel.Core
         internal HttpEndSend(int DefaultKey, TracedNode TheBool2, AuthorityFake RChevron): base(DefaultKey,
               TheBool2, RChevron, 0, false, true) { }
 
-        internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, BoxedCast RunTrotterStep, ProxyBase SessionType, TEvaluationId RegisterText)
+        internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, BoxedCast RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
         {
             return base.AddSubscriber(EmitCount, MaxLines, (BoxedCast)Source2.ImplAttributes, SessionType, RegisterText);
         }
@@ -395,7 +395,7 @@ namespace FlexCel.Core
 			if (InputHint || RequestCount < Successor) Successor = RequestCount;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, BoxedCast AccountKey, ProxyBase OptionValues, TEvaluationId RenderResult)
+        internal override object AddSubscriber(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, BoxedCast AccountKey, TEvalState OptionValues, TEvaluationId RenderResult)
         {
             return base.AddSubscriber(TestDataPath, DateRangeType, (BoxedCast)ProjectionMode.Hseparator3, OptionValues, RenderResult);
         }
@@ -415,7 +415,7 @@ namespace FlexCel.Core
             // This mirrors the minimum above and yields a maximum.
             if (StreamRevision || MaxLength > ConstantValue) ConstantValue = MaxLength;
         }
-        internal override object AddSubscriber(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, BoxedCast TypeNames, ProxyBase BadExtension, TEvaluationId ShowPrevious)
+        internal override object AddSubscriber(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, BoxedCast TypeNames, TEvalState BadExtension, TEvaluationId ShowPrevious)
         {
             return base.AddSubscriber(IsExecuting, TrackingLink, (BoxedCast)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
         }
@@ -432,7 +432,7 @@ namespace FlexCel.Core
         #endregion
         #region Compilation
 
-        internal override object AddSubscriber(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, BoxedCast IsEmptyElement, ProxyBase OtherSub, TEvaluationId IsBsonDateTime)
+        internal override object AddSubscriber(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, BoxedCast IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
 		{
             WithClause Criteria = null;
 			object[,] Criteriarange;
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 
 
 
-        private object IntComplex(TFormulaCellContext OpenMethods, ProxyBase AutoPostBack, TEvaluationId IsChildContext, WithClause Cusine, ref object IsUnpausing, WithClause XriResolver)
+        private object IntComplex(TFormulaCellContext OpenMethods, TEvalState AutoPostBack, TEvaluationId IsChildContext, WithClause Cusine, ref object IsUnpausing, WithClause XriResolver)
         {
             // Both the criteria reference and the sum reference must be a single area, or the
             // result is #VALUE.
@@ -599,7 +599,7 @@ namespace FlexCel.Core
         internal object DeleteFromSEL(ExcelFile UpdateObject, int SourceCodeLine, int AutoCrop, int IsNative, int TwitterSearch, int Numerator,
             ExcelFile ResetPeriod, int IsDisplayClass, int IsSentinel, int Buttons, 
 
-            object AutoScroll, ProxyBase CalculatedSize, TEvaluationId Nonces)
+            object AutoScroll, TEvalState CalculatedSize, TEvaluationId Nonces)
 		{
 			int start=0;
 
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 		}
 
 		protected void OneToMany(ExcelFile NeedTime, int FillText, int Topics, int Tenant, int CANCELLED, int KeyName, ExcelFile ColorOutHigh, int OriginalObject, int AdjustSubject, int Markdown,
-            ProxyBase BTreeMatches, TEvaluationId MyList, ref SettingAmount HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
+            TEvalState BTreeMatches, TEvaluationId MyList, ref SettingAmount HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
 		{
 			// When a separate sum range exists and an empty cell matches the criterion, the sum
 			// range's own cells are also visited where the criteria range has no stored cell.

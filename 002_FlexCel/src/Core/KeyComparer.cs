@@ -40,9 +40,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal abstract object AddSubscriber(TParsedTokenList Collection, TFormulaCellContext HashBitLength, BoxedCast NamedProperty, ProxyBase SetOnly, TEvaluationId HandlerStart);
+		internal abstract object AddSubscriber(TParsedTokenList Collection, TFormulaCellContext HashBitLength, BoxedCast NamedProperty, TEvalState SetOnly, TEvaluationId HandlerStart);
 
-		internal virtual object Divide(TParsedTokenList Attendance, TFormulaCellContext DefaultObject, ProxyBase CompareTo, TEvaluationId Cancel)
+		internal virtual object Divide(TParsedTokenList Attendance, TFormulaCellContext DefaultObject, TEvalState CompareTo, TEvaluationId Cancel)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -219,7 +219,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-        internal static TFlxFormulaErrorValue WriteAclRoles(TParsedTokenList NextActionTime, TFormulaCellContext Subdomain, ProxyBase IsByReference, TEvaluationId MainMenu, out DateTimeUtils TextResource, out DateTimeUtils ContentType, 
+        internal static TFlxFormulaErrorValue WriteAclRoles(TParsedTokenList NextActionTime, TFormulaCellContext Subdomain, TEvalState IsByReference, TEvaluationId MainMenu, out DateTimeUtils TextResource, out DateTimeUtils ContentType, 
             out object[,] DocumentLine, TFlxFormulaErrorValue IsBsonMinKey, bool ServerHi)
 		{
 			EqualityUtil Mag = null;
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 			return (TFlxFormulaErrorValue)255;
 		}
 
-        internal static TFlxFormulaErrorValue ToHttpUrl(TParsedTokenList XriResolver, TFormulaCellContext TokenEndpoint, ProxyBase ForToken, 
+        internal static TFlxFormulaErrorValue ToHttpUrl(TParsedTokenList XriResolver, TFormulaCellContext TokenEndpoint, TEvalState ForToken, 
             TEvaluationId NumPages, out DateTimeUtils PrefSize, out DateTimeUtils Brightness, out object[,] FormName, bool States)
 		{
 			return WriteAclRoles(XriResolver, TokenEndpoint, ForToken, NumPages, out PrefSize, out Brightness, out FormName, TFlxFormulaErrorValue.ErrRef, States);
@@ -257,13 +257,13 @@ namespace FlexCel.Core
 			return (TFlxFormulaErrorValue)255;
 		}
 
-        internal static TFlxFormulaErrorValue ToScalarArray(TParsedTokenList AccessorAdd, TFormulaCellContext MethodFlags, ProxyBase TcpEndPoint, 
+        internal static TFlxFormulaErrorValue ToScalarArray(TParsedTokenList AccessorAdd, TFormulaCellContext MethodFlags, TEvalState TcpEndPoint, 
 			TEvaluationId HasError, out EqualityUtil FaultedReason, out object[,] MinVersion, bool IsWindows)
 		{
 			return GetPoints1(AccessorAdd, MethodFlags, TcpEndPoint, HasError, out FaultedReason, out  MinVersion, TFlxFormulaErrorValue.ErrRef, IsWindows);
 		}
 
-        internal static TFlxFormulaErrorValue GetPoints1(TParsedTokenList DateFormat, TFormulaCellContext FixedInstances, ProxyBase Hidden, TEvaluationId VisualLineMode, out EqualityUtil IsAutoLayout, out object[,] SpecialsBag, TFlxFormulaErrorValue IsInDesignTool, bool InputBindings)
+        internal static TFlxFormulaErrorValue GetPoints1(TParsedTokenList DateFormat, TFormulaCellContext FixedInstances, TEvalState Hidden, TEvaluationId VisualLineMode, out EqualityUtil IsAutoLayout, out object[,] SpecialsBag, TFlxFormulaErrorValue IsInDesignTool, bool InputBindings)
 		{
 			IsAutoLayout = null;
 			SpecialsBag = null;
@@ -327,7 +327,7 @@ namespace FlexCel.Core
 
 		#region Src Calculations
 		#region gen_src
-		protected static object EmptyToNull(TParsedTokenList SubscriptionId, TFormulaCellContext IsVirtualCall, ProxyBase IsPublished, TEvaluationId Reputation, ref int IsEmptyChanged,
+		protected static object EmptyToNull(TParsedTokenList SubscriptionId, TFormulaCellContext IsVirtualCall, TEvalState IsPublished, TEvaluationId Reputation, ref int IsEmptyChanged,
 		  out object[,] Method)
 		{
 			Method = null;
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object TestClear(TParsedTokenList NumberReturned, TFormulaCellContext SkipFrames, ProxyBase Factories, TEvaluationId RunProjections, ref int Dependency,
+		protected static object TestClear(TParsedTokenList NumberReturned, TFormulaCellContext SkipFrames, TEvalState Factories, TEvaluationId RunProjections, ref int Dependency,
 		  out object[,] ShowMinButton)
 		{
 			ShowMinButton = null;
@@ -351,7 +351,7 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object AddLink(TParsedTokenList SignReturnTo, TFormulaCellContext OAuthVersion, ProxyBase Basename, TEvaluationId MessageVersion, ref bool Reason,
+		protected static object AddLink(TParsedTokenList SignReturnTo, TFormulaCellContext OAuthVersion, TEvalState Basename, TEvaluationId MessageVersion, ref bool Reason,
 		  out object[,] OptAttributes)
 		{
 			OptAttributes = null;
@@ -362,7 +362,7 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object ItemStar3(TParsedTokenList Variance, TFormulaCellContext LocalInfo, ProxyBase ViewModelPath, TEvaluationId UserState, ref double OffsetWidth,
+		protected static object ItemStar3(TParsedTokenList Variance, TFormulaCellContext LocalInfo, TEvalState ViewModelPath, TEvaluationId UserState, ref double OffsetWidth,
 		  out object[,] SmallInteger)
 		{
 			SmallInteger = null;
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object WriteMeta(TParsedTokenList ProvenancePath, TFormulaCellContext ConnectTimeout, ProxyBase OutputMode, TEvaluationId IsStarted, ref string PropertyFunc,
+		protected static object WriteMeta(TParsedTokenList ProvenancePath, TFormulaCellContext ConnectTimeout, TEvalState OutputMode, TEvaluationId IsStarted, ref string PropertyFunc,
 		  out object[,] StatusCode)
 		{
 			StatusCode = null;
@@ -384,7 +384,7 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object AddToNamespace(TParsedTokenList CreditCard, TFormulaCellContext SearchTerm, ProxyBase Protocol, TEvaluationId IsSuccess, ref object CurrentName,
+		protected static object AddToNamespace(TParsedTokenList CreditCard, TFormulaCellContext SearchTerm, TEvalState Protocol, TEvaluationId IsSuccess, ref object CurrentName,
 		  out object[,] PropertyNotSet)
 		{
 			PropertyNotSet = null;
@@ -396,7 +396,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		protected static object Primitives1(TParsedTokenList Attempts, TFormulaCellContext CurrentPage, ProxyBase SourceProjects, TEvaluationId Images, int OverloadedData,
+		protected static object Primitives1(TParsedTokenList Attempts, TFormulaCellContext CurrentPage, TEvalState SourceProjects, TEvaluationId Images, int OverloadedData,
 		  ref object[] ClassName, ref object[][,] LevelOrdinal, AuthIdentity[] ReportedError, bool AutoPostBack)
 		{
 			for (int j = OverloadedData - 1; j >= 0; j--) 
@@ -626,7 +626,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        protected object EnumEvents(TParsedTokenList OnceProp, TFormulaCellContext Multiline, ProxyBase SpriteImage, TEvaluationId Friends, int IfMatchETag, ref object[] IsDecrement,
+        protected object EnumEvents(TParsedTokenList OnceProp, TFormulaCellContext Multiline, TEvalState SpriteImage, TEvaluationId Friends, int IfMatchETag, ref object[] IsDecrement,
             AuthIdentity[] IsReachable, bool IsFooBarred)
         {
             object[] listTypes = (object[])IsDecrement.Clone();

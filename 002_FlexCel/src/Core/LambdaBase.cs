@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		internal LambdaBase(OAuthProvider ObjectType, TrampolineSym RChevronToken) : base(2, ObjectType, RChevronToken){}
 
 		#region Events
-		internal override object TryGetType(ChangePassword MaxBatchSize, DoubleOps OpenMethods, MisfireHandler TypeSystem, ProxyBase ShowToDoList, CodeTimer CustomKeys)
+		internal override object TryGetType(ChangePassword MaxBatchSize, DoubleOps OpenMethods, MisfireHandler TypeSystem, TEvalState ShowToDoList, CodeTimer CustomKeys)
 		{
 			object[] Events = new object[] { string.Empty, 1 };
 			SuggQuote res = MinusEq(MaxBatchSize, OpenMethods, ShowToDoList, CustomKeys, OldParameter, ref Events, new TypeMapMapper[]{TypeMapMapper.OffParent, TypeMapMapper.TreeNodes}, false);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// a 0/1 flag first, then the three counts and the two positive values. The first failing
         /// check returns its error and leaves any remaining outs at zero.
         /// </summary>
-        protected object NestedParens(TParsedTokenList ExcludedOption, TFormulaCellContext WillCrash, ProxyBase BinaryString, TEvaluationId BooleanAttribute,
+        protected object NestedParens(TParsedTokenList ExcludedOption, TFormulaCellContext WillCrash, TEvalState BinaryString, TEvaluationId BooleanAttribute,
             out double Credit, out double CertWarningType, out double Nvarchar1030, out double Nvarchar4200, out double NvarcharValue, out int Nvarchar2061)
         {
             // All outs are zeroed up front so every early return leaves them assigned.

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext Expando, string Member5, int Identifiers, int FontStyle, int MaxColor, int GroupKeyword, int Subtract, int FileSuffix, ProxyBase TestString, TEvaluationId TypeKeyword)
+		internal override object OnFailed(TFormulaCellContext Expando, string Member5, int Identifiers, int FontStyle, int MaxColor, int GroupKeyword, int Subtract, int FileSuffix, TEvalState TestString, TEvaluationId TypeKeyword)
 		{
 			GetWikiById(ref Identifiers, ref FontStyle, ref MaxColor, ref GroupKeyword, ref Subtract, ref FileSuffix);
 			Client1 SubscriptionsKey = new Client1(Identifiers, FontStyle, MaxColor, GroupKeyword, Subtract, FileSuffix, TestString);

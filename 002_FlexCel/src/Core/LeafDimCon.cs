@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext NoWildcardUri, string VimHost, int HoldItemPrompt, int FidOrder, int DefaultOffset, int Points, int Dropped, int DbType, ProxyBase HasFields, TEvaluationId ColumnName)
+		internal override object OnFailed(TFormulaCellContext NoWildcardUri, string VimHost, int HoldItemPrompt, int FidOrder, int DefaultOffset, int Points, int Dropped, int DbType, TEvalState HasFields, TEvaluationId ColumnName)
 		{
 			ASSIGN = true;
 			// A rank of 0 or less has no answer.

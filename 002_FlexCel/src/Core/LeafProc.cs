@@ -26,14 +26,14 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ProcessedItems, TFormulaCellContext Millis, BoxedCast EvalContext, ProxyBase XrdsUrl, TEvaluationId VimBufferData)
+		internal override object AddSubscriber(TParsedTokenList ProcessedItems, TFormulaCellContext Millis, BoxedCast EvalContext, TEvalState XrdsUrl, TEvaluationId VimBufferData)
 		{
 			return DeleteTaskTest(PersistLogs, ProcessedItems, Millis, XrdsUrl, VimBufferData);	
 		}
 
 		#region Utils
 
-		internal static object DeleteTaskTest(bool DateTime1, TParsedTokenList ExportedTypes, TFormulaCellContext UserID, ProxyBase IsHoisted, TEvaluationId HasCreatorMaps)
+		internal static object DeleteTaskTest(bool DateTime1, TParsedTokenList ExportedTypes, TFormulaCellContext UserID, TEvalState IsHoisted, TEvaluationId HasCreatorMaps)
 		{
 			object? BlockPlugin = ExportedTypes.OffsetPolygons(UserID, IsHoisted, HasCreatorMaps);
 			
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			return GetImageBytes(DateTime1, ExportedTypes, UserID, getcmdoutput, IsHoisted, HasCreatorMaps);
 		}
 
-		static private object GetImageBytes(bool SecretType, TParsedTokenList EndRegex, TFormulaCellContext HasFiles, int RegisterUrl, ProxyBase OrderOfLoading, TEvaluationId SelectedNodes)
+		static private object GetImageBytes(bool SecretType, TParsedTokenList EndRegex, TFormulaCellContext HasFiles, int RegisterUrl, TEvalState OrderOfLoading, TEvaluationId SelectedNodes)
 		{
 			NamedNode StrictType = new NamedNode(RegisterUrl, SecretType);
 			object? LayoutStr = EndRegex.ReleaseReader(HasFiles, StrictType, OrderOfLoading, SelectedNodes);

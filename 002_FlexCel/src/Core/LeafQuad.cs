@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         #region Overrides
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, ProxyBase inCondition, TEvaluationId constrName)
+        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             ConversionType Element1See = null;
             ConversionType Element2See = null;
@@ -98,7 +98,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object ReadResolution(TParsedTokenList EndPointIndex, TFormulaCellContext NoConflicts, ProxyBase Expires, TEvaluationId TypeIsArray)
+        internal override object ReadResolution(TParsedTokenList EndPointIndex, TFormulaCellContext NoConflicts, TEvalState Expires, TEvaluationId TypeIsArray)
         {
             ConversionType Element1See = null;
             ConversionType Element2See = null;

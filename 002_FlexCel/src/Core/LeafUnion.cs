@@ -17,7 +17,7 @@ namespace FlexCel.Core
             if (DataTypeValue || DECREASING > BaseDate) BaseDate = DECREASING;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, BoxedCast CookieName, ProxyBase AggregateId, TEvaluationId CryptoKeyStore)
+        internal override object AddSubscriber(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, BoxedCast CookieName, TEvalState AggregateId, TEvaluationId CryptoKeyStore)
         {
             // The caller's stream is replaced by AnonymousType.Creating before delegating.
             return base.AddSubscriber(ExecutingQuery, BlendMode, (BoxedCast)AnonymousType.Creating, AggregateId, CryptoKeyStore) ;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
       TParsedTokenList IsDefinition,
       TFormulaCellContext DetailKey,
       BoxedCast AutoLoggerName,
-      ProxyBase IsBinary,
+      TEvalState IsBinary,
       TEvaluationId HasFiles)
     {
       object[] ObjectCount = new object[5]

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			NestedClass = JobFiles;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BadExtension, TFormulaCellContext ConversationId, BoxedCast EncodeMessage, ProxyBase NodeData, TEvaluationId AdjustTime)
+		internal override object AddSubscriber(TParsedTokenList BadExtension, TFormulaCellContext ConversationId, BoxedCast EncodeMessage, TEvalState NodeData, TEvaluationId AdjustTime)
 		{
 			string[] TransportName = RealTimer.TestUpload<string>();
 			bool Http20 = true;
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		/// Arguments are read in reverse from the saved positions, so index AllEscaped - 1 - i
 		/// gives the i-th value in order.
 		/// </summary>
-		private object SetElement(TParsedTokenList DefaultOffset, TFormulaCellContext AdjustDuration, ProxyBase AsBsonArray, TEvaluationId ResolvedLinkTo,
+		private object SetElement(TParsedTokenList DefaultOffset, TFormulaCellContext AdjustDuration, TEvalState AsBsonArray, TEvaluationId ResolvedLinkTo,
 			string[] Supported, bool TestValue, int[] FaultedReason, int PropertyType)
 		{
 			 DefTypeParser Exceptional7 = new(Supported, TestValue);
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 			return FieldDefinition0.ToString();
 		}
 
-		private string[] FinalizeType(ConversionType AccessorSecond, ConversionType CamelCased, ProxyBase Candidates, TEvaluationId HtmlAttributes)
+		private string[] FinalizeType(ConversionType AccessorSecond, ConversionType CamelCased, TEvalState Candidates, TEvaluationId HtmlAttributes)
 		{
 			// Sized columns × rows × sheets. For example, A1:B3 on one sheet gives 2*3*1 = 6
 			// slots, filled sheet first, then row, then column.

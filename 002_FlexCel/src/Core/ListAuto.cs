@@ -95,7 +95,7 @@ namespace FlexCel.Core
 					return CompileHogan.Chunk;
 
 				case TOperator.Div:
-					return ProxyBase.AddMore;
+					return TEvalState.AddMore;
 
 				case TOperator.Add:
 					return PixelOp.FormPost;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			UploadDate = aName;
 		}
 
-        protected static object ToReading(DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations, [Flx.Alias("TFormulaValue")] object? value)
+        protected static object ToReading(DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations, [Flx.Alias("TFormulaValue")] object? value)
 		{
             // A 3D range value is evaluated as a reference; any other value is returned as is.
             var refParams = value as TXls3DRange;

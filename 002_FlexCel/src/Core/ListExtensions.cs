@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// Result[i,j] is the sum over K of second[i,K] * first[K,j]. The result size comes from
 		/// the second operand's first dimension and the first operand's second dimension.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList f, TFormulaCellContext clr, BoxedCast ir, ProxyBase prevCulture, TEvaluationId local)
+		internal override object AddSubscriber(TParsedTokenList f, TFormulaCellContext clr, BoxedCast ir, TEvalState prevCulture, TEvaluationId local)
 		{
 			ConversionType AValue, BValue; object[,] AMem;
 			TFlxFormulaErrorValue err1 = IsTypeFunction.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		private static object ReadTypeSpec(int Length, int JLength, int Height, ExcelFile PropName,
 			int ValueSheet, int ValueShift, int ValueColumn, [Alias("Object", "TSingleFormulaValue")]object[,]value,
 			ExcelFile PropValue, int ASheet, int AShift, int AColumn,
-			[Alias("Object", "TSingleFormulaValue")]object[,] TablePropValue, ProxyBase prevCulture, TEvaluationId local)
+			[Alias("Object", "TSingleFormulaValue")]object[,] TablePropValue, TEvalState prevCulture, TEvaluationId local)
 		{
 			double ret = 0;
 			for(int K = 0; K < Height; K++)
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 		}
 
 
-		private static object GetSoundEx(ExcelFile s, int RowOffset, int ColumnOffset, int SheetOffset, object[,] Mask, int i, int j, ProxyBase prevCulture, TEvaluationId local)
+		private static object GetSoundEx(ExcelFile s, int RowOffset, int ColumnOffset, int SheetOffset, object[,] Mask, int i, int j, TEvalState prevCulture, TEvaluationId local)
 		{
             // With no in-memory array, the value is read from the file at the base position
             // shifted by i and j.

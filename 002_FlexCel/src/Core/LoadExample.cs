@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			Version = RESULT;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UIElement, TFormulaCellContext WelcomeClass, BoxedCast VBetAccount, ProxyBase Content, TEvaluationId AnchorHandle)
+		internal override object AddSubscriber(TParsedTokenList UIElement, TFormulaCellContext WelcomeClass, BoxedCast VBetAccount, TEvalState Content, TEvaluationId AnchorHandle)
 		{
 			return Version;
 		}
@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both evaluation paths return the same stored error.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList Benefits, TFormulaCellContext DefaultCreated, ProxyBase Providers, TEvaluationId CriticalLogs)
+		internal override object ReadResolution(TParsedTokenList Benefits, TFormulaCellContext DefaultCreated, TEvalState Providers, TEvaluationId CriticalLogs)
 		{
 			return Version;
 		}

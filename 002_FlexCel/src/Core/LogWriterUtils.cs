@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object OnFailed(TFormulaCellContext CaretBrush, string Success, int DefaultStatus, int Localities, int IsBuffering, int IconForeground, int DefaultToken, int NIndexesWas, ProxyBase MarkMap, TEvaluationId SensorId)
+		internal override object OnFailed(TFormulaCellContext CaretBrush, string Success, int DefaultStatus, int Localities, int IsBuffering, int IconForeground, int DefaultToken, int NIndexesWas, TEvalState MarkMap, TEvaluationId SensorId)
 		{
 			// The accumulator is returned itself, not a number, so ButtonClick can merge partial
 			// results across arguments.

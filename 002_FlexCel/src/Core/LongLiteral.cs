@@ -22,7 +22,7 @@ namespace FlexCel.Core
 	    /// <param name="flxConvertOptions"></param>
 
 	    internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
 		{
             double r;
 			double pmt;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		private object Collect(TParsedTokenList components, TFormulaCellContext isFullTrust, ProxyBase secondsRunning, TEvaluationId joinExpression, 
+		private object Collect(TParsedTokenList components, TFormulaCellContext isFullTrust, TEvalState secondsRunning, TEvaluationId joinExpression, 
 			out ExcelFile externalHttpIp, out ExcelFile interfaceName,
 			ref int completeCalled, ref int metaObject, ref int theBool2, ref int workersHandler, ref int allAfter, ref int originalEvent)
 		{
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList networkWrites, TFormulaCellContext endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, TEvaluationId indentLevel)
+		internal override object AddSubscriber(TParsedTokenList networkWrites, TFormulaCellContext endpointOrder, BoxedCast anotherInt, TEvalState thisParam, TEvaluationId indentLevel)
 		{
 			TFormulaCellContext asString2;
 			ExcelFile from, to;
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 			return anotherInt.OnFailed(asString2, String.Empty, rows, cols, rFrom, cFrom, rTo, cTo, thisParam, indentLevel);
 		}
 
-		internal override object ReadResolution(TParsedTokenList sourceFile, TFormulaCellContext rootNamespace, ProxyBase defaultCharset, TEvaluationId filterSettings)
+		internal override object ReadResolution(TParsedTokenList sourceFile, TFormulaCellContext rootNamespace, TEvalState defaultCharset, TEvaluationId filterSettings)
 		{
 			ExcelFile from, to;
 			int rows, cols;
@@ -179,10 +179,10 @@ namespace FlexCel.Core
 	abstract class GroupByInfo: SpecialMessage
 	{
 		protected abstract object FindLink(ExcelFile testMode, int newRangeStop, int hasVariables, int childSpaces, int routeIterator, int returnLabel, 
-			object extentCount, int maxColor, ProxyBase newEndTime, TEvaluationId skipFinally);
+			object extentCount, int maxColor, TEvalState newEndTime, TEvaluationId skipFinally);
 		protected abstract object ReadLocals(object[,] urlCategory, object allEndpoints, int viewBag, bool symbols);
 		protected abstract object BinaryText(ExcelFile schemaProvider, int isUnhandled, int lastReading, int int64N, int timeMinutes,  int fontHeight,
-			object aliasToken, int oldNode, ProxyBase childNodes, TEvaluationId script);
+			object aliasToken, int oldNode, TEvalState childNodes, TEvaluationId script);
 		protected abstract object WriteSByte(object[,] numerator, object isOnProvider, int comboBox, bool localEndPoint);
 
 
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional exact flag, then the result index, then
 		/// the range, then the key.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, BoxedCast codeString, ProxyBase viewFactory, TEvaluationId hardwareId)
+		internal override object AddSubscriber(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, BoxedCast codeString, TEvalState viewFactory, TEvaluationId hardwareId)
 		{
 			bool isExact = true;
 			if (Unmanaged > 3)
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 
 		[return: Alias("TFormulaValue")]
 		private static object FromDocument(ExcelFile otherIds, int testRegister, int commitCalled, int routeData, int smallThumbnail,
-			ProxyBase someSource, TEvaluationId isEmptyChanged, int dependencies)
+			TEvalState someSource, TEvaluationId isEmptyChanged, int dependencies)
 		{
 			// The index is 1-based from the start row. An index past the end of the range gives
 			// #REF!. For example, start 3 with index 4 reads 6, but fails if the end is 5.
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 
 
 		protected override object FindLink(ExcelFile caption, int currentTokens, int itemConverter, int visualLength, int useSsl, int textProvider, object parameter, int originalXri,
-			ProxyBase numberScanned, TEvaluationId tcpPort)
+			TEvalState numberScanned, TEvaluationId tcpPort)
 		{
 			return CountFrom(caption, currentTokens, itemConverter, visualLength, useSsl, textProvider, parameter, numberScanned, tcpPort, false, QueryViewModel.TextEffects, TFlxFormulaErrorValue.ErrNA,
 				delegate(int isoDateLocal)
@@ -357,7 +357,7 @@ namespace FlexCel.Core
 		/// Linear scan over the used columns only: ColToIndex and ColFromIndex map between stored
 		/// positions and columns. When someBoolean is set the scan runs from the end backwards.
 		/// </summary>
-		public static object CountFrom(ExcelFile sortBy, int dotLocation, int gotoToken, int customerId, int showEmails, int hasMethods, object defaultPoint, ProxyBase saveAll, TEvaluationId lineNumber, bool someBoolean,
+		public static object CountFrom(ExcelFile sortBy, int dotLocation, int gotoToken, int customerId, int showEmails, int hasMethods, object defaultPoint, TEvalState saveAll, TEvaluationId lineNumber, bool someBoolean,
 			QueryViewModel flipHorizontal, object ordered, Func<int, object> endRegexType)
 		{
 			object find = IsTypeFunction.ReadFile(defaultPoint, sortBy.OptionsDates1904);
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 			return dateRangeType;
 		}
 
-		protected override object BinaryText(ExcelFile inToken, int notIncluded, int street1, int images, int isNumeric, int oAuthConsumer, object methodFlags, int cityType, ProxyBase isValueType, TEvaluationId noDefaultValue)
+		protected override object BinaryText(ExcelFile inToken, int notIncluded, int street1, int images, int isNumeric, int oAuthConsumer, object methodFlags, int cityType, TEvalState isValueType, TEvaluationId noDefaultValue)
 		{
 			return ParseNextToken(inToken, notIncluded, street1, images, isNumeric, oAuthConsumer, methodFlags, isValueType, noDefaultValue, false, true, QueryViewModel.Lookup62, TFlxFormulaErrorValue.ErrNA,
 				delegate(int helper)
@@ -473,7 +473,7 @@ namespace FlexCel.Core
 		/// Approximate binary search over the sorted range. TextEffects (exact mode) is rejected
 		/// with #VALUE!.
 		/// </summary>
-		public static object ParseNextToken(ExcelFile isInvalid, int matchIndex, int backTitle, int sharing, int concreteType, int innerContent, object newStartTime, ProxyBase firstItem, TEvaluationId alsoInPath, bool asInt64, bool recipients, QueryViewModel noSkipPrompt, object spaRoom7,
+		public static object ParseNextToken(ExcelFile isInvalid, int matchIndex, int backTitle, int sharing, int concreteType, int innerContent, object newStartTime, TEvalState firstItem, TEvaluationId alsoInPath, bool asInt64, bool recipients, QueryViewModel noSkipPrompt, object spaRoom7,
 			Func<int, object> something)
 		{
 			//This function is different from BinarySearch on the matchs. if the element is not found, it returns the index below the find element.
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 		/// Binary search over offsets 0..(startOver - baseUri). high is exclusive, so with baseUri
 		/// 2 and startOver 6 the offsets are 0..4 and high is 5.
 		/// </summary>
-		private static object IsWhitespace(ExcelFile progressDialog, int layers, int hierarchical, int baseUri, int fooBar, int startOver, object results, ProxyBase useCheckpoints, TEvaluationId baseCodec, bool isAutoClass, bool information, QueryViewModel publicProperty, object utcIssued, out bool isUserDefined, 
+		private static object IsWhitespace(ExcelFile progressDialog, int layers, int hierarchical, int baseUri, int fooBar, int startOver, object results, TEvalState useCheckpoints, TEvaluationId baseCodec, bool isAutoClass, bool information, QueryViewModel publicProperty, object utcIssued, out bool isUserDefined, 
 			Func<int, object> overwrite, int downloadPath, int markerColor)
 		{
 			int low = startOver - baseUri + 1;
@@ -582,7 +582,7 @@ namespace FlexCel.Core
 		/// cell if no other matches.
 		/// </summary>
 		private static int CommentsInUrl(object launcher, ExcelFile adapterList, int lastError, int nextId, int requestEnd, int whereParams, int downloadedCount,
-			bool sessionHandling, ProxyBase isContent, TEvaluationId objectType)
+			bool sessionHandling, TEvalState isContent, TEvaluationId objectType)
 		{
 			object val3;
 			if (sessionHandling)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			BytesToSkip = OtherIds;
 		}
 
-		internal override object OnFailed(TFormulaCellContext IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, ProxyBase QueryTimeout, TEvaluationId HasLayoutInfo)
+		internal override object OnFailed(TFormulaCellContext IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, TEvalState QueryTimeout, TEvaluationId HasLayoutInfo)
 		{
 			SendRunnerPage(ref DefaultTitle, ref BundleState, ref TomorrowLower, ref Millisecond, ref Claims, ref EntireSurface);
 

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
         {
             HttpEntity waitTypes = new();
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
         {
             object result = base.AddSubscriber(tracing, node1, node2, node3, node5);
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
         {
             object sourceText = null;
             object init;
@@ -155,7 +155,7 @@ namespace FlexCel.Core
         internal long[] IsDropped;
         internal bool[] CountryLabel;
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             object[][,] errorResult = new object[2][,];
 
@@ -276,12 +276,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, nodeName3, nodeName4, nodeName6, false);
         }
 
-        private object CreateChannel(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5, bool acceptedHeader)
+        private object CreateChannel(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5, bool acceptedHeader)
         {
             // Too much nesting is refused with #NUM! instead of being evaluated further.
             if (node3.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, ContinueType.NextPos, nodeName4, nodeName6, true);
         }
@@ -396,7 +396,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrName;
         }
 
-        protected object WordFromBlank(string callParameter2, TFormulaCellContext tracing, ProxyBase ftg, TEvaluationId node5)
+        protected object WordFromBlank(string callParameter2, TFormulaCellContext tracing, TEvalState ftg, TEvaluationId node5)
         {
             // At depth zero there are no pushed values to pass as arguments, so the call gives
             // #NAME?.
@@ -434,7 +434,7 @@ namespace FlexCel.Core
         }
 
         [return: Alias("TFormulaValue")]
-        private object TryAddRule(ExcelFile currentFile, ProxyBase reader, TEvaluationId opCtx, object rangeResponse, bool enumsAsStrings)
+        private object TryAddRule(ExcelFile currentFile, TEvalState reader, TEvaluationId opCtx, object rangeResponse, bool enumsAsStrings)
         {
             TXls3DRange range = rangeResponse as TXls3DRange;
             if (range != null)
@@ -470,7 +470,7 @@ namespace FlexCel.Core
             return isGlobal;
         }
 
-        protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, ProxyBase node3, TEvaluationId context)
+        protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, TEvalState node3, TEvaluationId context)
         {
             expression = reader.QuitRequested.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
 
@@ -516,7 +516,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast callDicMap, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast callDicMap, TEvalState node3, TEvaluationId node5)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {

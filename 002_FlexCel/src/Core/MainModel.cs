@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, BoxedCast Aggregator, ProxyBase CalcState, TEvaluationId CalcStack)
+		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, BoxedCast Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			object Val = ReadResolution(Host, Data, CalcState, CalcStack);
 			if (Val is TFlxFormulaErrorValue) return Val;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-        internal override object ReadResolution(TParsedTokenList Host, TFormulaCellContext Data, ProxyBase CalcState, TEvaluationId CalcStack)
+        internal override object ReadResolution(TParsedTokenList Host, TFormulaCellContext Data, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			WithClause ObjL = null;
 			object[,] ValGrid = null;

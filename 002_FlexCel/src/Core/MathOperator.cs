@@ -108,7 +108,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// The operand mode is passed through only when the current mode allows it. Otherwise
 			// operands are evaluated with the fixed mode.

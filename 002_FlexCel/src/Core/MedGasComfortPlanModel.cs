@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
         #region Final Methods
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
         {
             ScriptResult secondRange = null;
             object[,] secondArray = null;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
             }
         }
 
-        private object ReadCurrent(TFormulaCellContext selector, ProxyBase command, TEvaluationId state, ScriptResult fTable, ref object prevValue, ScriptResult aBTable)
+        private object ReadCurrent(TFormulaCellContext selector, TEvalState command, TEvaluationId state, ScriptResult fTable, ref object prevValue, ScriptResult aBTable)
         {
             // Both ranges must be plain references on a single sheet, otherwise #VALUE!.
             if (aBTable.IsStaticResult() || aBTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
             return SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
         }
 
-        internal object SearchForTab(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, object number, ProxyBase command, TEvaluationId state)
+        internal object SearchForTab(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, object number, TEvalState command, TEvaluationId state)
         {
             int diagLev = 0;
             // Both diagLev arguments share one variable, so its value after the call is undefined
@@ -205,7 +205,7 @@ namespace FlexCel.Core
             return Provider(area);
         }
 
-        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, ProxyBase command, TEvaluationId state, ref SettingAmount area, bool isDifferentRange, ref long callCount, int rows2, SpecBaseBase opTemp)
+        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, TEvalState command, TEvaluationId state, ref SettingAmount area, bool isDifferentRange, ref long callCount, int rows2, SpecBaseBase opTemp)
         {
             // When the value range differs and the criteria match an empty cell, empty criteria
             // cells paired with filled value cells must also be visited.

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal static readonly MediaRange Hostname = new MediaRange();
 
-        internal override object Action1(TFormulaCellContext GotDefault, int SeatType, int MyString, int Transport, int LastExtent, int TimeLocked, int ImageId, ProxyBase StartTimeOfDay, TEvaluationId StartDate)
+        internal override object Action1(TFormulaCellContext GotDefault, int SeatType, int MyString, int Transport, int LastExtent, int TimeLocked, int ImageId, TEvalState StartTimeOfDay, TEvaluationId StartDate)
         {
             SendRunnerPage(ref SeatType, ref MyString, ref Transport, ref LastExtent, ref TimeLocked, ref ImageId);
 

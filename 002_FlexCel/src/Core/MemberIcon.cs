@@ -18,7 +18,7 @@ internal abstract class MemberIcon : LoggingLevel
 		TailLength = TableEndpoint;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, BoxedCast Updated, ProxyBase IndentCaseBody, TEvaluationId AdapterType)
+	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, BoxedCast Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
 	{
 		return GetPixelSize(Unmanaged, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
 	}
@@ -28,7 +28,7 @@ internal abstract class MemberIcon : LoggingLevel
 	/// population form. For example, the values 2, 4, 6 have mean 4 and squared deviations summing
 	/// to 8, so the sample result is sqrt(8/2) = 2.
 	/// </summary>
-	internal static object GetPixelSize(int IsForwardRef, bool CurrentLocale, int SequenceNumber, TParsedTokenList SetType, TFormulaCellContext StringA, ProxyBase ReflectionName, TEvaluationId Encodings)
+	internal static object GetPixelSize(int IsForwardRef, bool CurrentLocale, int SequenceNumber, TParsedTokenList SetType, TFormulaCellContext StringA, TEvalState ReflectionName, TEvaluationId Encodings)
 	{
 		Evaluator Remainder = (CurrentLocale ? Evaluator.InlineObjects : Evaluator.ShouldEmbedUrl);
 		int savedPosition = SetType.AssignTest();

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal static readonly MemberInfoDto StateHasItems = new MemberInfoDto();
 
 		#region ResetColor
-		internal override object ResetColor(TFormulaCellContext DialogWindow, string LocaleId, int NavigationArgs, int IsAdmin, int ScriptContext, int ApplicationItem, int AssemblyHelper, int ProductNameEntry, ProxyBase RgbValue, TEvaluationId SettingsPath)
+		internal override object ResetColor(TFormulaCellContext DialogWindow, string LocaleId, int NavigationArgs, int IsAdmin, int ScriptContext, int ApplicationItem, int AssemblyHelper, int ProductNameEntry, TEvalState RgbValue, TEvaluationId SettingsPath)
 		{
 			SendRunnerPage(ref NavigationArgs, ref IsAdmin, ref ScriptContext, ref ApplicationItem, ref AssemblyHelper, ref ProductNameEntry);
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object HasView(TParsedTokenList HasYield, TFormulaCellContext IndentXml, BoxedCast ServerVariable, ProxyBase InMemory, TEvaluationId Column)
+        internal override object HasView(TParsedTokenList HasYield, TFormulaCellContext IndentXml, BoxedCast ServerVariable, TEvalState InMemory, TEvaluationId Column)
         {
             ConversionType r1 = null;
             ConversionType r2 = null;
@@ -64,7 +64,7 @@ namespace FlexCel.Core
         /// <summary>
         /// This mirrors HasView, but returns a reference to the chosen cell instead of its value.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList LetKeyword, TFormulaCellContext HasVariables, ProxyBase AsyncState, TEvaluationId AllFolders)
+        internal override object ReadResolution(TParsedTokenList LetKeyword, TFormulaCellContext HasVariables, TEvalState AsyncState, TEvaluationId AllFolders)
         {
             ConversionType r1 = null;
             ConversionType r2 = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		internal MetaWrapper(int HttpForbidden, OAuthProvider UseDBLocks, TrampolineSym Humidity): base(HttpForbidden, UseDBLocks, Humidity) {}
 
-        internal override object TryGetType(ChangePassword ReplayFrom, DoubleOps HttpResponse, MisfireHandler EpochId, ProxyBase Cuisine, CodeTimer IsExecuting)
+        internal override object TryGetType(ChangePassword ReplayFrom, DoubleOps HttpResponse, MisfireHandler EpochId, TEvalState Cuisine, CodeTimer IsExecuting)
 		{
             ParserService wb;
 			object[,] wrap = null;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
       TParsedTokenList OnceProperties,
       TFormulaCellContext AreChanged,
       BoxedCast Binary,
-      ProxyBase RichStatus,
+      TEvalState RichStatus,
       TEvaluationId Tomorrow)
     {
       int Destinations = 0;

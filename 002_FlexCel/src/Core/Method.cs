@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		internal static readonly Method SingleInstance = new Method();
 
-		internal override object AsHandled(TFormulaCellContext FSyncTrue, string ThreadId, int HotelTypes, int DefaultSize, int DisableCaches, int IsNotNull, int PropertyNotSet, int Question, ProxyBase IsImportant, TEvaluationId AllAfter)
+		internal override object AsHandled(TFormulaCellContext FSyncTrue, string ThreadId, int HotelTypes, int DefaultSize, int DisableCaches, int IsNotNull, int PropertyNotSet, int Question, TEvalState IsImportant, TEvaluationId AllAfter)
 		{
 			SendRunnerPage(ref HotelTypes, ref DefaultSize, ref DisableCaches, ref IsNotNull, ref PropertyNotSet, ref Question);
 

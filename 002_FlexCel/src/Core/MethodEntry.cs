@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// type throws InvalidCastException.
 		/// </summary>
 		internal MethodEntry(object DBProvider){FlagStatic = (double)DBProvider;}
-		internal override object TryGetType(ChangePassword ContentToShow, DoubleOps PressAnyKey, MisfireHandler AutoReload, ProxyBase PageCount, CodeTimer MobilePhone){return FlagStatic;}
+		internal override object TryGetType(ChangePassword ContentToShow, DoubleOps PressAnyKey, MisfireHandler AutoReload, TEvalState PageCount, CodeTimer MobilePhone){return FlagStatic;}
 		/// <summary>
 		/// Equal only when the base check passes, the other token is also a MethodEntry, and the
 		/// two doubles compare equal with ==.
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		internal override OAuthProvider IsNotId {get{return OAuthProvider.CaretDisplay;}}
 		private readonly bool RouteValues;
 		internal StringSeq(bool HttpCache){RouteValues = HttpCache;}
-		internal override object TryGetType(ChangePassword Status, DoubleOps CorDebug, MisfireHandler NotBetween, ProxyBase CommitId, CodeTimer AutoCreate){return RouteValues;}
+		internal override object TryGetType(ChangePassword Status, DoubleOps CorDebug, MisfireHandler NotBetween, TEvalState CommitId, CodeTimer AutoCreate){return RouteValues;}
 		/// <summary>
 		/// Equal only when the base check passes, the other token is also a StringSeq, and both
 		/// hold the same boolean.
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 				FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, ThrowException, CreatedForm);
 			GROUPS = ThrowException;
 		}
-		internal override object TryGetType(ChangePassword Immortal, DoubleOps InDocument, MisfireHandler OriginalBar, ProxyBase IsNative, CodeTimer Services){return GROUPS;}
+		internal override object TryGetType(ChangePassword Immortal, DoubleOps InDocument, MisfireHandler OriginalBar, TEvalState IsNative, CodeTimer Services){return GROUPS;}
 		/// <summary>
 		/// Equal only when the base check passes, the other token is also a ProxyMode, and the text
 		/// matches by ordinal string ==.

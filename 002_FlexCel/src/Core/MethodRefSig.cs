@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		#region INode Members
 
-		internal override object TryGetType(ChangePassword state, DoubleOps xlf, MisfireHandler context, ProxyBase parse1, CodeTimer path)
+		internal override object TryGetType(ChangePassword state, DoubleOps xlf, MisfireHandler context, TEvalState parse1, CodeTimer path)
 		{
 			object o = GetSetting3(state, xlf, parse1, path);
 			if (o is TFlxFormulaErrorValue) return o;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-		internal override object GetSetting3(ChangePassword state, DoubleOps xlf, ProxyBase parse1, CodeTimer path)
+		internal override object GetSetting3(ChangePassword state, DoubleOps xlf, TEvalState parse1, CodeTimer path)
 		{
 			ParserService first = null;
             object[,] Values = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MultipleEntry, TFormulaCellContext ReadingMode, BoxedCast IsFixedSize, ProxyBase SpecialFolders, TEvaluationId FileSummaries)
+		internal override object AddSubscriber(TParsedTokenList MultipleEntry, TFormulaCellContext ReadingMode, BoxedCast IsFixedSize, TEvalState SpecialFolders, TEvaluationId FileSummaries)
 		{
 			char cDecSep;
 			char[,] ItemBulk = null;
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 		/// range fills CloseInput with the first character of each cell; a single value fills
 		/// Issued.
 		/// </summary>
-		private bool ParentChain(TParsedTokenList AppliesTo, TFormulaCellContext ExpandedIcon, ProxyBase Decimal2, TEvaluationId Plugin, out char Issued, out char[,] CloseInput, out object CompletionTime)
+		private bool ParentChain(TParsedTokenList AppliesTo, TFormulaCellContext ExpandedIcon, TEvalState Decimal2, TEvaluationId Plugin, out char Issued, out char[,] CloseInput, out object CompletionTime)
 		{
 			CompletionTime = null;
 			CloseInput = null;

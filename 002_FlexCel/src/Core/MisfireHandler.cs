@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class MisfireHandler
 	{
-		internal abstract object PeekUpperChar(DoubleOps Context, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Options, CodeTimer CalcState);
+		internal abstract object PeekUpperChar(DoubleOps Context, string Name, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Options, CodeTimer CalcState);
 		internal abstract object HandleSubAny(object Value1, object Value2, bool DirectValue);
 		internal abstract object GetEmptyString(object[,] Values);
 

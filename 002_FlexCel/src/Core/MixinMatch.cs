@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword WelcomeAboard, DoubleOps Arguments, MisfireHandler TitleCaps, ProxyBase CallConcierge, CodeTimer WholeSalePrice)
+		internal override object TryGetType(ChangePassword WelcomeAboard, DoubleOps Arguments, MisfireHandler TitleCaps, TEvalState CallConcierge, CodeTimer WholeSalePrice)
 		{
 			int Start;
 			// The optional start position is read first because arguments are read last to first.

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// consumes the next argument from aFormulaConverter, so the order of the three blocks must
 		/// match the argument order.
 		/// </summary>
-		protected override  object DeleteFolder(TParsedTokenList aFormulaConverter, TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
+		protected override  object DeleteFolder(TParsedTokenList aFormulaConverter, TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
 		{
 			aKeys = null;
 			aData = null;
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 		/// when aOldType is given, otherwise from an in-memory array. Returns #N/A when neither
 		/// source exists.
 		/// </summary>
-		protected override  object CreateArgNames(TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
+		protected override  object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
 		{
 			if (aOldType != null)
 			{
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 		/// beyond the range width fails the whole call, possibly after some entries of aDest were
 		/// already filled.
 		/// </summary>
-		private static bool LoadRowKeysFromRange(TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
+		private static bool LoadRowKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
 		{
 			for (int i = aNewValue.GetterRole; i <= aNewType.GetterRole; i++)
 			{
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 		/// Column-wise counterpart: one entry per column, with each key picking a row offset from
 		/// the first row of the range.
 		/// </summary>
-		private static bool LoadColumnKeysFromRange(TFormulaCellContext aAddress, ProxyBase aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
+		private static bool LoadColumnKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
 		{
 			for (int j = aNewValue.Scrollable; j <= aNewType.Scrollable; j++)
 			{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             Target = target;
         }
 
-        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId watcher)
+        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId watcher)
         {
             GetWikiById(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             OffOnConverter res = new OffOnConverter();

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         internal ModelProcessor(int BoolProperty, OAuthProvider RequiredInput, TrampolineSym JobDataMap): base(BoolProperty, RequiredInput, JobDataMap) {
         }
 
-        internal override object TryGetType(ChangePassword WriterSettings, DoubleOps GREETING, MisfireHandler PreviousChar, ProxyBase HasFile, CodeTimer NameTable)
+        internal override object TryGetType(ChangePassword WriterSettings, DoubleOps GREETING, MisfireHandler PreviousChar, TEvalState HasFile, CodeTimer NameTable)
         {
             // The evaluated argument is either an array of per-cell results, returned as is, or a
             // reference that still has to be resolved into a range.
@@ -23,7 +23,7 @@ namespace FlexCel.Core
             return HandleTake(GREETING, PreviousChar, HasFile, NameTable, data);
         }
 
-        public static object HandleTake(DoubleOps CausesDirty, MisfireHandler HasLayout, ProxyBase SelectKeyword, CodeTimer DateTime1, object IsAssembly)
+        public static object HandleTake(DoubleOps CausesDirty, MisfireHandler HasLayout, TEvalState SelectKeyword, CodeTimer DateTime1, object IsAssembly)
         {
             ConversionType range1;
             ConversionType range2;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 			object mi = new ColdObservable(MainBus, -1, secondaryAddress, readAddress, IssueMarker, 0, false);
 			DoubleOps secContextInfo = LastPoint.Locate();
 			secContextInfo.TestOneClause(MainBus);
-			object res = ((ColdObservable)mi).GetSetting3(null, secContextInfo, new ProxyBase(), new CodeTimer());
+			object res = ((ColdObservable)mi).GetSetting3(null, secContextInfo, new TEvalState(), new CodeTimer());
 
 			if (res is TFlxFormulaErrorValue) return res;
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			Frontbrakes = CommitSequence.Substring(bracketPos + 1, CommitSequence.Length - bracketPos - 2);
 		}
 
-		internal override object GetSetting3(ChangePassword HasChildren, DoubleOps PublicAccess, ProxyBase Artists, CodeTimer LuisActionType)
+		internal override object GetSetting3(ChangePassword HasChildren, DoubleOps PublicAccess, TEvalState Artists, CodeTimer LuisActionType)
 		{
 			bool isA1 = true;
 			object paramError = null;

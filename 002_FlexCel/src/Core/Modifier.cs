@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
         protected abstract object RemoveByName(long Arg1, long Arg2);
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             object[][,] Values = new object[2][,];
             long FirstArg = 0;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
             ptgValueFunction = isWorkbookOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, ProxyBase RI, TEvaluationId vCellRef)
+        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return ReadVersion(ptgValueFunction, computedValues, iCrackers, RI, vCellRef);
         }
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 /// Evaluates the index argument first. An array of indexes gives an array of picks, one per
 /// element.
 /// </summary>
-internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, ProxyBase mustBeBellow, TEvaluationId bindings)
+internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, TEvalState mustBeBellow, TEvaluationId bindings)
 {
     object indexArg = argument.OffsetPolygons(ownerWorkbook, mustBeBellow, bindings);
     // An error in the index is returned unchanged, before any choice is evaluated.
@@ -74,7 +74,7 @@ internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argu
 /// Evaluates the choices through an EvalState that keeps only the i-th one, then turns the kept
 /// value into a number.
 /// </summary>
-private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, int i, ProxyBase formats, TEvaluationId values)
+private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, int i, TEvalState formats, TEvaluationId values)
 {
     EvalState st = new EvalState(i, selectEntireSheet);
     object rgArg = argument.ReleaseReader(ownerWorkbook, st, formats, values);

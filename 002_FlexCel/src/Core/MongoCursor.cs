@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// The first range read is the criteria table, then the field, then the data table; the
         /// counting is left to PlusEq.
         /// </summary>
-        internal object CalcNewSizes(TParsedTokenList LastWarning, BaseAuto EmployeeId, TFormulaCellContext IsInfoEnabled, ProxyBase AsObjectId, TEvaluationId JobRunTime)
+        internal object CalcNewSizes(TParsedTokenList LastWarning, BaseAuto EmployeeId, TFormulaCellContext IsInfoEnabled, TEvalState AsObjectId, TEvaluationId JobRunTime)
         {
             object range1Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range1Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// Maps each header text of the data table to its sheet column. Empty headers are skipped,
         /// and for duplicates the leftmost column is kept.
         /// </summary>
-        private static Tokens TestParse(ExcelFile MagicDate, ConversionType AssignmentsId, ConversionType AcceptCharset, ProxyBase UniversalTime, TEvaluationId Uppercase)
+        private static Tokens TestParse(ExcelFile MagicDate, ConversionType AssignmentsId, ConversionType AcceptCharset, TEvalState UniversalTime, TEvaluationId Uppercase)
         {
             Tokens ret = new Tokens();
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// For each criteria header, this gives the data column with the same text, or -1 when none
         /// matches; the index is the offset from the first criteria column.
         /// </summary>
-        private static int[] Unprotect(ExcelFile Include, ConversionType PagePos, ConversionType EncodedMacKey, Tokens CustomState, ProxyBase IsCapped, TEvaluationId CurrentHeader)
+        private static int[] Unprotect(ExcelFile Include, ConversionType PagePos, ConversionType EncodedMacKey, Tokens CustomState, TEvalState IsCapped, TEvaluationId CurrentHeader)
         {
             int[] ret = new int[checked(EncodedMacKey.Scrollable - PagePos.Scrollable + 1)];
             for (int col = PagePos.Scrollable; col <= EncodedMacKey.Scrollable; col = checked(col + 1))
@@ -127,7 +127,7 @@ namespace FlexCel.Core
         /// minus first row. Within a row the conditions are packed from slot 0, and unused slots
         /// stay null.
         /// </summary>
-        private static void CompileResults(ExcelFile InKeyword, BaseAuto AddingSnapshot, ConversionType ViewState, ConversionType TriggerFlags, Tokens String2, ProxyBase OpenTime, TEvaluationId ContentToShow, int ImageFormats)
+        private static void CompileResults(ExcelFile InKeyword, BaseAuto AddingSnapshot, ConversionType ViewState, ConversionType TriggerFlags, Tokens String2, TEvalState OpenTime, TEvaluationId ContentToShow, int ImageFormats)
         {
             int[] colMap = Unprotect(InKeyword, ViewState, TriggerFlags, String2, OpenTime, ContentToShow);
             AddingSnapshot.StaticField = new EventField[checked(TriggerFlags.GetterRole - ViewState.GetterRole)][];
@@ -183,7 +183,7 @@ namespace FlexCel.Core
         /// All conditions in one criteria row must hold. The first null slot ends the row, so a row
         /// with no conditions matches every data row.
         /// </summary>
-        private static bool GoSomewhere(ExcelFile Iterators, ProxyBase OsVersion, TEvaluationId FirstInWins, int TestRegister, int BundleInit, EventField[] ToDoSynonym)
+        private static bool GoSomewhere(ExcelFile Iterators, TEvalState OsVersion, TEvaluationId FirstInWins, int TestRegister, int BundleInit, EventField[] ToDoSynonym)
         {
 
             for (int i = 0; i < ToDoSynonym.Length; i = checked(i + 1))
@@ -200,7 +200,7 @@ namespace FlexCel.Core
         /// A data row matches when any criteria row holds; the criteria table always has at least
         /// one row below its header.
         /// </summary>
-        private static bool MembersDefault(ExcelFile CurrentPalette, ProxyBase SignUpLinkText, TEvaluationId Height, BaseAuto History, int SourceBarValue, int BoolPrimitive)
+        private static bool MembersDefault(ExcelFile CurrentPalette, TEvalState SignUpLinkText, TEvaluationId Height, BaseAuto History, int SourceBarValue, int BoolPrimitive)
         {
             for (int i = 0; i < History.StaticField.Length; i = checked(i + 1))
             {
@@ -214,7 +214,7 @@ namespace FlexCel.Core
         /// Visits each data row below the header, checking the criteria against that row of the
         /// data table's file and sheet.
         /// </summary>
-        private object GetMetaInfo(ExcelFile NoSpellCheck, BaseAuto ViewDispatcher, ConversionType JobFactory, ConversionType ResponseFlag, int LineContent, ProxyBase UseDBLocks, TEvaluationId TrimWhiteSpace)
+        private object GetMetaInfo(ExcelFile NoSpellCheck, BaseAuto ViewDispatcher, ConversionType JobFactory, ConversionType ResponseFlag, int LineContent, TEvalState UseDBLocks, TEvaluationId TrimWhiteSpace)
         {
             for (int row = checked(JobFactory.GetterRole + 1); row <= ResponseFlag.GetterRole; row = checked(row + 1))
             {

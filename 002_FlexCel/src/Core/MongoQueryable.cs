@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		
         internal bool IgnoreCase { get { return PropertyClaim; } }
 
-        internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+        internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
         {
             // Evaluates to its own name string.
             return BookEntry;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             base(aId, aNode, aAuthority) { }
 
         [return: Alias("TFormulaValue")]
-        private static object TestClassMap(ExcelFile vXlsFile, int vRow, int vCol, int vLastRow, int vRowCount, ProxyBase vCalcEngine, TEvaluationId vCol0DateMode, int vDateMode)
+        private static object TestClassMap(ExcelFile vXlsFile, int vRow, int vCol, int vLastRow, int vRowCount, TEvalState vCalcEngine, TEvaluationId vCol0DateMode, int vDateMode)
         {
             // The last index the lookup reads, vCol + vRowCount - 1, must not pass vLastRow, or
             // the result is #REF. checked makes an int overflow throw instead of wrapping into a
@@ -29,7 +29,7 @@ namespace FlexCel.Core
         }
 
         protected override object ReflectCoord(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aProcessedLength, object aText, int aTimedFindText,
-            ProxyBase aCalcEngine, TEvaluationId aCol0DateMode)
+            TEvalState aCalcEngine, TEvaluationId aCol0DateMode)
         {
            // The last two ints are swapped when passed on to ConvertImport, and the lambda reads
            // with aProcessedLength and aTimedFindText as the offset and count.
@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 aIndex => TestClassMap(aChild, aRow, aLastRow, aProcessedLength, aTimedFindText, aCalcEngine, aCol0DateMode, aIndex));
         }
 
-        public static object ConvertImport(ExcelFile vXlsFile, int vCol, int vRow, int vLastRow, int vProcessedLength, int vRowCount, object vText, ProxyBase vCalcEngine, TEvaluationId vCol0DateMode, bool clcTestABC,
+        public static object ConvertImport(ExcelFile vXlsFile, int vCol, int vRow, int vLastRow, int vProcessedLength, int vRowCount, object vText, TEvalState vCalcEngine, TEvaluationId vCol0DateMode, bool clcTestABC,
             UriSerializer vFindInt32, object vDefaultValue, Func<int, object> vReadAbc)
         {
             // The search value is normalized once with the workbook's 1904 date setting, so every
@@ -169,14 +169,14 @@ namespace FlexCel.Core
             return vDefaultValue;
         }
 
-        protected override object TestIsEm(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aOperand2Value, object aOperand2String, int aTimedFindText, ProxyBase aCalcEngine, TEvaluationId aCol0DateMode)
+        protected override object TestIsEm(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aOperand2Value, object aOperand2String, int aTimedFindText, TEvalState aCalcEngine, TEvaluationId aCol0DateMode)
         {
             // aRow and aCol are passed into CheckModifier's vRow and vCol positions.
             return CheckModifier(aChild, aRow, aCol, aLastRow, aRowCount, aOperand2Value, aOperand2String, aCalcEngine, aCol0DateMode, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
                 aIndex => TestClassMap(aChild, aRow, aLastRow, aOperand2Value, aTimedFindText, aCalcEngine, aCol0DateMode, aIndex));
         }
 
-        public static object CheckModifier(ExcelFile vXlsFile, int vRow, int vCol, int vLastRow, int vRowCount, int vOperand2Value, object vOperand2String, ProxyBase vCalcEngine, TEvaluationId vCol0DateMode, bool vIgnoreMoreResults, bool vLowest, UriSerializer vFindInt32, object vDefaultValue, Func<int, object> vReadAbc)
+        public static object CheckModifier(ExcelFile vXlsFile, int vRow, int vCol, int vLastRow, int vRowCount, int vOperand2Value, object vOperand2String, TEvalState vCalcEngine, TEvaluationId vCol0DateMode, bool vIgnoreMoreResults, bool vLowest, UriSerializer vFindInt32, object vDefaultValue, Func<int, object> vReadAbc)
         {
             // The binary search has no exact-only mode, so Checkpointer is answered with #VALUE
             // before any cell is read.
@@ -196,7 +196,7 @@ namespace FlexCel.Core
         /// This is a binary search over the half-open offsets [0, maxIndex) from vMinRow. The range
         /// must be sorted ascending, or descending when vHighest is set.
         /// </summary>
-        private static object WithSchedule(ExcelFile vXlsFile, int vRow, int vMinRow, int vCol, int vLastRow, int vRowCount, object vText, ProxyBase vCalcEngine, TEvaluationId vCol0DateMode, bool vHighest, bool vIgnoreMoreResults, UriSerializer vFindInt32, object vDefaultValue, out bool vOutOfBounds, Func<int, object> vReadAbc, int clcMinRow, int clcFirstToCheck)
+        private static object WithSchedule(ExcelFile vXlsFile, int vRow, int vMinRow, int vCol, int vLastRow, int vRowCount, object vText, TEvalState vCalcEngine, TEvaluationId vCol0DateMode, bool vHighest, bool vIgnoreMoreResults, UriSerializer vFindInt32, object vDefaultValue, out bool vOutOfBounds, Func<int, object> vReadAbc, int clcMinRow, int clcFirstToCheck)
         {
             int maxIndex = checked(vLastRow - vMinRow + 1);
             int iFrom = 0;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
         /// matches. Empty and error cells are stepped over without ending the run. The walk stops
         /// at the first cell that does not match.
         /// </summary>
-        private static int UrlRequired(object vText, ExcelFile vXlsFile, int vRow, int earlyRow, int vRightCol, int vLeftCol, int vBoundsRow, bool vLowest, ProxyBase vCalcEngine, TEvaluationId vCol0DateMode)
+        private static int UrlRequired(object vText, ExcelFile vXlsFile, int vRow, int earlyRow, int vRightCol, int vLeftCol, int vBoundsRow, bool vLowest, TEvalState vCalcEngine, TEvaluationId vCol0DateMode)
         {
             if (vLowest)
             {

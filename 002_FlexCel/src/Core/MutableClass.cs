@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Works out the product and the count of the positive numbers in the range, for a
         /// geometric mean.
         /// </summary>
-        internal override object OnFailed(TFormulaCellContext a, string sheet, int R1, int R2, int Left, int Right, int Top, int Bottom, ProxyBase s, TEvaluationId flags)
+        internal override object OnFailed(TFormulaCellContext a, string sheet, int R1, int R2, int Left, int Right, int Top, int Bottom, TEvalState s, TEvaluationId flags)
         {
             SendRunnerPage(ref R1, ref R2, ref Left, ref Right, ref Top, ref Bottom);
 

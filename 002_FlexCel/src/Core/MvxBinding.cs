@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		#region IFlxFunction Members
 
-		internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+		internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
 		{
 			// Arguments are read last first: this reads the fallback value, then the tested value.
 			object arg1Val = arg1.Reshow(arg2, arg4, arg5);

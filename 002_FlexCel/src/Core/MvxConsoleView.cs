@@ -5,11 +5,11 @@ namespace FlexCel.Core
     /// </summary>
     internal struct MvxConsoleView
     {
-        public ProxyBase Constructor;
+        public TEvalState Constructor;
 
         public TEvaluationId AssessorInfo;
 
-        public MvxConsoleView(ProxyBase constructor, TEvaluationId assessorInfo)
+        public MvxConsoleView(TEvalState constructor, TEvaluationId assessorInfo)
         {
             this.Constructor = constructor;
             this.AssessorInfo = assessorInfo;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
  		{	
  		}
  		
-		internal override object TryGetType(ChangePassword MessageType, DoubleOps SerializedType, MisfireHandler TextWrapping, ProxyBase DumbName, CodeTimer HasBeenFlushed)
+		internal override object TryGetType(ChangePassword MessageType, DoubleOps SerializedType, MisfireHandler TextWrapping, TEvalState DumbName, CodeTimer HasBeenFlushed)
 		{
 			// With no arguments the result is the number of sheets in the workbook.
 			if (OldParameter < 1) return SerializedType.SocketTimeout.SheetCount;

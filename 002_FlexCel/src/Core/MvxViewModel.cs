@@ -114,7 +114,7 @@ internal abstract class MvxViewModel : SpecialMessage
     /// Handles a reference operand. It must be one area of one or two corners, both on the same
     /// sheet and in the same file.
     /// </summary>
-    private object FreeResult(ExcelFile xls, ref double[,] cpOV, ref double[,] xValuesL, ref bool[,] cp, ParserService vv, ProxyBase zn, TEvaluationId xg, bool xIsValues)
+    private object FreeResult(ExcelFile xls, ref double[,] cpOV, ref double[,] xValuesL, ref bool[,] cp, ParserService vv, TEvalState zn, TEvaluationId xg, bool xIsValues)
     {
         if (vv.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue;
         if (vv[0].Length is < 1 or > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -220,7 +220,7 @@ internal abstract class MvxViewModel : SpecialMessage
         return null;
     }
 
-    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, BoxedCast gi, ProxyBase oc, TEvaluationId ogm)
+    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, BoxedCast gi, TEvalState oc, TEvaluationId ogm)
     {
         double[,] vLeftCopy = null;
         bool[,] cpError = null;
@@ -253,7 +253,7 @@ internal abstract class MvxViewModel : SpecialMessage
 
     protected abstract double SetError(double x, double v);
 
-    protected object SetOffset(TParsedTokenList scj, TFormulaCellContext mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy)
+    protected object SetOffset(TParsedTokenList scj, TFormulaCellContext mg, TEvalState oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy)
     {
         double[,] fromyy = null;
         return Process32First(scj, mg, oc, ogm, ref cpError, ref vLeftCopy, ref fromyy, false);
@@ -263,7 +263,7 @@ internal abstract class MvxViewModel : SpecialMessage
     /// Every argument must be a range or an array. The first one sizes the buffers, and every error
     /// returns at once.
     /// </summary>
-    protected object Process32First(TParsedTokenList scj, TFormulaCellContext mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy, ref double[,] xValues, bool isCorrelarrayedevalue)
+    protected object Process32First(TParsedTokenList scj, TFormulaCellContext mg, TEvalState oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy, ref double[,] xValues, bool isCorrelarrayedevalue)
     {
         for (var jm = 0; jm < Unmanaged; jm++)
         {

@@ -85,7 +85,7 @@ namespace FlexCel.Core
 
 
         protected override bool RunQueries(TParsedTokenList processor, TFormulaCellContext stack, BoxedCast argumentCount, out object retVal, 
-            out TParsedTokenList name, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            out TParsedTokenList name, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
 
             string namedRangeSheetName;
@@ -234,7 +234,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -320,12 +320,12 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
         }
 
-        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return StopStopwatch(position, aPredicate);
         }
@@ -364,7 +364,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
             // tied to it.
@@ -376,7 +376,7 @@ namespace FlexCel.Core
         }
 
         internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount,
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             int indexIni = flxFormulaCompilationManager.AssignTest();
             try
@@ -421,7 +421,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
@@ -485,7 +485,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+            TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one
             // begins.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{	
 		}
 
-		internal override object TryGetType(ChangePassword LoginLabel, DoubleOps MinSize, MisfireHandler Plugins, ProxyBase StartMode, CodeTimer MethodCount)
+		internal override object TryGetType(ChangePassword LoginLabel, DoubleOps MinSize, MisfireHandler Plugins, TEvalState StartMode, CodeTimer MethodCount)
 		{
 			// With no arguments the result is the sheet of the calling cell.
 			if (OldParameter < 1) return MinSize.ChainIndex;

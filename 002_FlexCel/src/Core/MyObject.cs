@@ -10,7 +10,7 @@ namespace FlexCel.Core
         internal MyObject(TracedNode InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
         internal override object AddSubscriber(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, BoxedCast CommandSuffix, 
-            ProxyBase SelectedFolder, TEvaluationId Value2fff)
+            TEvalState SelectedFolder, TEvaluationId Value2fff)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		/// Makes a sheet range reference instead of values; with no sheet name given, the name
 		/// comes from the current workspace if any.
 		/// </summary>
-		internal override object OnFailed(TFormulaCellContext UseSsl, string LogLevel, int ExtentCount, int DefaultTimeout, int TokenAccessKey, int MarshalInfo, int NotIgnored, int ProgressDialog, ProxyBase ReaderType, TEvaluationId Street)
+		internal override object OnFailed(TFormulaCellContext UseSsl, string LogLevel, int ExtentCount, int DefaultTimeout, int TokenAccessKey, int MarshalInfo, int NotIgnored, int ProgressDialog, TEvalState ReaderType, TEvaluationId Street)
 		{
 			string DefName = LogLevel;
 			if (string.IsNullOrEmpty(DefName))

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// The result is the running XOR, so it is TRUE when an odd number of values are TRUE.
         /// Example: TRUE, TRUE, TRUE gives TRUE.
         /// </summary>
-        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, TEvaluationId source)
+        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState settings, TEvaluationId source)
         {
             bool _hasValue = false;
             bool op2 = false;

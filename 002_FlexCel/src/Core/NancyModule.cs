@@ -159,25 +159,25 @@ namespace FlexCel.Core
            position = newPosition;
         }
 
-        internal object GenCodeUnboxed(TFormulaCellContext context, ProxyBase Culture, TEvaluationId options)
+        internal object GenCodeUnboxed(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
             return OffsetPolygons(context, Culture, options);
         }
 
-        internal object GetIsComplete(TFormulaCellContext context, BoxedCast rowResults, ProxyBase Culture, TEvaluationId options)
+        internal object GetIsComplete(TFormulaCellContext context, BoxedCast rowResults, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
             return ReleaseReader(context, rowResults, Culture, options);
         }
 
-        internal object MDCTest1(TFormulaCellContext context, ProxyBase Culture, TEvaluationId options)
+        internal object MDCTest1(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
             return TestMonthShift(context, Culture, options);
         }
 
-        internal object OffsetPolygons(TFormulaCellContext context, ProxyBase Culture, TEvaluationId options)
+        internal object OffsetPolygons(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {   
             // A flag on the context, or a positive count, switches evaluation to the row-results
             // source used for array evaluation.
@@ -186,7 +186,7 @@ namespace FlexCel.Core
             return ReleaseReader(context, ContinueType.NextPos, Culture, options);
         }
 
-        internal object ReleaseReader(TFormulaCellContext context, BoxedCast thisRow, ProxyBase Culture, TEvaluationId options)
+        internal object ReleaseReader(TFormulaCellContext context, BoxedCast thisRow, TEvalState Culture, TEvaluationId options)
         {
             // A null row source means the default source is chosen again by BoxedArguments.
             if (thisRow == null)
@@ -207,7 +207,7 @@ namespace FlexCel.Core
             catch(ArgumentException) {return TFlxFormulaErrorValue.ErrNum;}   //We left these exceptions just to be safe. Especially datetime exceptions.
         }
 
-        internal object TestMonthShift(TFormulaCellContext context, ProxyBase Culture, TEvaluationId options)
+        internal object TestMonthShift(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {
             if (position <= 0) return TFlxFormulaErrorValue.ErrNA;
             return OnMoveCaret().ReadResolution(this, context, Culture, options); //do not catch exceptions here. The callers need to know if an exception was thrown from the formula or not.

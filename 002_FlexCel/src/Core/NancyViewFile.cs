@@ -139,32 +139,32 @@ namespace FlexCel.Core
             LiteralContent = Column;
         }
 
-        internal object ProcessPackage(CloneStampTool TokenPosition, ProxyBase FilledRecipients, TEvaluationId RecipientCount)
+        internal object ProcessPackage(CloneStampTool TokenPosition, TEvalState FilledRecipients, TEvaluationId RecipientCount)
         {
             IntLength();
             return OffsetPolygons(TokenPosition, FilledRecipients, RecipientCount);
         }
 
-        internal object ReadByName(CloneStampTool ClearMethodImpl, BoxedCast Execution, ProxyBase RecipientAddress, TEvaluationId FullName)
+        internal object ReadByName(CloneStampTool ClearMethodImpl, BoxedCast Execution, TEvalState RecipientAddress, TEvaluationId FullName)
         {
             IntLength();
             return ChangeDatabase(ClearMethodImpl, Execution, RecipientAddress, FullName);
         }
 
-        internal object ParseNextToken(CloneStampTool SetOverflowElts, ProxyBase SetSize, TEvaluationId CapacityIncrement)
+        internal object ParseNextToken(CloneStampTool SetOverflowElts, TEvalState SetSize, TEvaluationId CapacityIncrement)
         {
             IntLength();
             return CreateMe(SetOverflowElts, SetSize, CapacityIncrement);
         }
 
-        internal object OffsetPolygons(CloneStampTool Variables, ProxyBase VariableData, TEvaluationId Values)
+        internal object OffsetPolygons(CloneStampTool Variables, TEvalState VariableData, TEvaluationId Values)
         {
             // Chooses which evaluation mode the next argument is read with.
             if (Variables.CurrentSearch || Variables.Aspect11 > 0) return ChangeDatabase(Variables, CShellLink.TheFactory, VariableData, Values);
             return ChangeDatabase(Variables, Yammer.FullPathName, VariableData, Values);
         }
 
-        internal object ChangeDatabase(CloneStampTool CloneStampTool, BoxedCast FileStatus, ProxyBase Sheets, TEvaluationId RowOrder)
+        internal object ChangeDatabase(CloneStampTool CloneStampTool, BoxedCast FileStatus, TEvalState Sheets, TEvaluationId RowOrder)
         {
             // With no mode given, the caller's state decides the mode.
             if (FileStatus == null) return OffsetPolygons(CloneStampTool, Sheets, RowOrder);
@@ -203,7 +203,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal object CreateMe(CloneStampTool CloneStampTool, ProxyBase Sheets, TEvaluationId RowOrder)
+        internal object CreateMe(CloneStampTool CloneStampTool, TEvalState Sheets, TEvaluationId RowOrder)
         {
             if (LiteralContent <= 0) return TFlxFormulaErrorValue.ErrNA;
             var LastToken = GenTypedArgs();

@@ -89,7 +89,7 @@ namespace FlexCel.Core
 
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Safe inside FlexCel namespace")]
-        internal override object AddSubscriber(TParsedTokenList InputFile, TFormulaCellContext DefaultToken, BoxedCast ReqStream, ProxyBase Schema, TEvaluationId TrimWhiteSpace)
+        internal override object AddSubscriber(TParsedTokenList InputFile, TFormulaCellContext DefaultToken, BoxedCast ReqStream, TEvalState Schema, TEvaluationId TrimWhiteSpace)
 		{
 			object a1 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a1 is TFlxFormulaErrorValue) return a1;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.Html4Colors);
 		}
 
-		internal override object ReadResolution(TParsedTokenList Unsafe, TFormulaCellContext BusinessPhones, ProxyBase SetType, TEvaluationId CalculatedSize)
+		internal override object ReadResolution(TParsedTokenList Unsafe, TFormulaCellContext BusinessPhones, TEvalState SetType, TEvaluationId CalculatedSize)
 		{
             AzureADGraph Rng = null;
             object[,] Val = null;

@@ -10,13 +10,13 @@ namespace FlexCel.Core
     {
         internal NativeMethods(int UsingToken, TracedNode CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
 
-        internal override object AddSubscriber(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, ProxyBase CreatingStream, TEvaluationId AsBsonValue)
+        internal override object AddSubscriber(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, TEvalState CreatingStream, TEvaluationId AsBsonValue)
         {
             // The value-returning form resolves cells through the CastTask, so SelectAll is false.
             return WriteToCache(MinRange, OriginalEvent, ImageLoader, CreatingStream, ref AsBsonValue, false);
         }
 
-        internal override object ReadResolution(TParsedTokenList Expiration, TFormulaCellContext AppSettings, ProxyBase TotalTime, TEvaluationId DebuggeeState)
+        internal override object ReadResolution(TParsedTokenList Expiration, TFormulaCellContext AppSettings, TEvalState TotalTime, TEvaluationId DebuggeeState)
         {
             // The reference-returning form asks for cell references instead of values, so
             // SelectAll is true.
@@ -24,7 +24,7 @@ namespace FlexCel.Core
         }
 
         [return: Alias("TFormulaValue")]
-		private object WriteToCache(TParsedTokenList Duration, TFormulaCellContext Processes, CastTask AccountName, ProxyBase EncodedName, ref TEvaluationId LastStatus, bool SelectAll)
+		private object WriteToCache(TParsedTokenList Duration, TFormulaCellContext Processes, CastTask AccountName, TEvalState EncodedName, ref TEvaluationId LastStatus, bool SelectAll)
 		{
 		    // Defaults to 1 when only two or three arguments are given; AllEscaped is the argument
 		    // count.
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         /// in Maximize. A position of 0 selects a whole row or column.
         /// </summary>
         [return: Alias("TFormulaValue")]
-		private object BlockAndBail(TFormulaCellContext FireTimeUtc, CastTask DataSize, ProxyBase NoSkipPrompt, TEvaluationId BindByName, bool SecondId, object[,] EpochId, int ShouldBeMapped, object CanRead, object Public, LuisEntities Maximize, bool Mapped1)
+		private object BlockAndBail(TFormulaCellContext FireTimeUtc, CastTask DataSize, TEvalState NoSkipPrompt, TEvaluationId BindByName, bool SecondId, object[,] EpochId, int ShouldBeMapped, object CanRead, object Public, LuisEntities Maximize, bool Mapped1)
 		{
             int RowsOrZero;
             TFlxFormulaErrorValue R1 = ToDecimal(CanRead, out RowsOrZero);

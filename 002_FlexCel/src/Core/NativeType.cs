@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		}
 
 		#region Inherrited from NotFound
-		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
 		{
             object? refObject;
             // The lookup result is not checked; a missing name passes null on.
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             return ToReading(wb, workingCell, throwOnError, enableIterations, refObject);
 		}
 
-		internal override object GetSetting3(ChangePassword ctx, DoubleOps wb, ProxyBase throwOnError, CodeTimer enableIterations)
+		internal override object GetSetting3(ChangePassword ctx, DoubleOps wb, TEvalState throwOnError, CodeTimer enableIterations)
 		{
             object? refObject;
             throwOnError.EndXPos.ShowInTopPane(UploadDate, out refObject);
@@ -69,12 +69,12 @@ namespace FlexCel.Core
 		}
 
 		#region Inherrited from NotFound
-		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
 		{
 			return ToReading(wb, workingCell, throwOnError, enableIterations, FooterWriter);
 		}
 
-		internal override object GetSetting3(ChangePassword ctx, DoubleOps wb, ProxyBase throwOnError, CodeTimer enableIterations)
+		internal override object GetSetting3(ChangePassword ctx, DoubleOps wb, TEvalState throwOnError, CodeTimer enableIterations)
 		{
 			return CtorNullString(wb, FooterWriter);
 		}

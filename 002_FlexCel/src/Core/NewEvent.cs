@@ -100,17 +100,17 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList NextTrigger, TFormulaCellContext Data, BoxedCast Serializer, ProxyBase DataType, TEvaluationId Handle)
+		internal override object AddSubscriber(TParsedTokenList NextTrigger, TFormulaCellContext Data, BoxedCast Serializer, TEvalState DataType, TEvaluationId Handle)
 		{
 			return RegisterCache(false, Data, Serializer, DataType, Handle);
 		}
 
-		internal override object ReadResolution(TParsedTokenList MyConfig, TFormulaCellContext FilterTest, ProxyBase FilterData, TEvaluationId Value)
+		internal override object ReadResolution(TParsedTokenList MyConfig, TFormulaCellContext FilterTest, TEvalState FilterData, TEvaluationId Value)
 		{
 			return RegisterCache(true, FilterTest, null, FilterData, Value);
 		}
 
-		private object RegisterCache(bool isRef, TFormulaCellContext vrc, BoxedCast serializationData, ProxyBase formulaData, TEvaluationId precedentPtgs)
+		private object RegisterCache(bool isRef, TFormulaCellContext vrc, BoxedCast serializationData, TEvalState formulaData, TEvaluationId precedentPtgs)
 		{
 			ExcelFile xls;
 			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.QuitRequested, LineEnding, out xls);

@@ -114,7 +114,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as the array form, but reads a single-area reference cell by cell from the sheet.
         /// </summary>
-        private object ShowPolicy(ExcelFile SeatTypeId, ref double[,] FromAssetPath, ref double[,] EnumValue, ref bool[,] PrimalityTest, DocumentLine CommentUri, ProxyBase LoggingRules, TEvaluationId YesterdayLower, bool Caching)
+        private object ShowPolicy(ExcelFile SeatTypeId, ref double[,] FromAssetPath, ref double[,] EnumValue, ref bool[,] PrimalityTest, DocumentLine CommentUri, TEvalState LoggingRules, TEvaluationId YesterdayLower, bool Caching)
         {
             if (CommentUri.AssetFilenames != 1) return TFlxFormulaErrorValue.ErrValue;
             if (CommentUri[0].Length < 1 || CommentUri[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object AddSubscriber(TParsedTokenList NextTableName, TFormulaCellContext TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, TEvaluationId VisualColumn)
+        internal override object AddSubscriber(TParsedTokenList NextTableName, TFormulaCellContext TypeProperty, BoxedCast Participants, TEvalState SpaRoom7, TEvaluationId VisualColumn)
         {
             double[,] Val = null;
             bool[,] Err = null;
@@ -247,13 +247,13 @@ namespace FlexCel.Core
         }
 
 
-        protected object GetErrorNumber(TParsedTokenList Subtype, TFormulaCellContext Quantity, ProxyBase ViewLocator, TEvaluationId IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
+        protected object GetErrorNumber(TParsedTokenList Subtype, TFormulaCellContext Quantity, TEvalState ViewLocator, TEvaluationId IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
         {
             double[,] tempBase = null;
             return MakePost(Subtype, Quantity, ViewLocator, IsVector, ref LowerBound, ref UniqueID, ref tempBase, false);
         }
 
-        protected object MakePost(TParsedTokenList FilePath, TFormulaCellContext ShowLogo, ProxyBase SomeList, TEvaluationId AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
+        protected object MakePost(TParsedTokenList FilePath, TFormulaCellContext ShowLogo, TEvalState SomeList, TEvaluationId AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
         {
             // Each of the ExternalIpEnv arguments is either an array (TempVarInfo) or a reference
             // (TempBox1).

@@ -14,7 +14,7 @@ namespace FlexCel.Core
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList attrList, TFormulaCellContext BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, TEvaluationId noform)
+        internal override object AddSubscriber(TParsedTokenList attrList, TFormulaCellContext BeeLo, BoxedCast DabWater, TEvalState _WorkLargeFileMaintenance, TEvaluationId noform)
         {
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList func, TFormulaCellContext StringRef, ProxyBase TwDotfill, TEvaluationId CursMoLogMaint)
+        internal override object ReadResolution(TParsedTokenList func, TFormulaCellContext StringRef, TEvalState TwDotfill, TEvaluationId CursMoLogMaint)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     {
         #region Variables
         internal readonly TFormulaCellContext BadRequest;
-        internal readonly ProxyBase SlashChar;
+        internal readonly TEvalState SlashChar;
         internal readonly TEvaluationId Streams;
 
         internal readonly object[,] MultiUpdate;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         internal readonly bool RealNameOffset;
         #endregion
 
-        internal NoRetry(TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
+        internal NoRetry(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
         {
             BadRequest = fCtx;
             SlashChar = formulaErr;

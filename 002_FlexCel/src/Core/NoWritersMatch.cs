@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		internal NoWritersMatch(OAuthProvider IsSane, TrampolineSym NullableDouble): base(1, IsSane, NullableDouble) {}
 
-        internal override object TryGetType(ChangePassword CommitPosition, DoubleOps WriteCallCount, MisfireHandler IgnoreIfNull, ProxyBase FauxPrefixPath, CodeTimer PrimaryMail)
+        internal override object TryGetType(ChangePassword CommitPosition, DoubleOps WriteCallCount, MisfireHandler IgnoreIfNull, TEvalState FauxPrefixPath, CodeTimer PrimaryMail)
         {
             ConversionType range1 = null;
             ConversionType range2 = null;

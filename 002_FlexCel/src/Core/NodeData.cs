@@ -14,7 +14,7 @@ internal class NodeData : SpecialMessage
 
 
 
-	private static object DoMaxima(ExcelFile FileOpened, int CurrentLine, int InScript, int LineLength, int Pass, ProxyBase Vars, TEvaluationId HideBucket, int Token)
+	private static object DoMaxima(ExcelFile FileOpened, int CurrentLine, int InScript, int LineLength, int Pass, TEvalState Vars, TEvaluationId HideBucket, int Token)
 	{
 		return Token + 1;
 	}
@@ -24,7 +24,7 @@ internal class NodeData : SpecialMessage
 		return IntLit + 1;
 	}
 
-	private static object MoveFocus(ExcelFile Vars, int Version, int B, int IdentifierBeingAdded, int Ascii, ProxyBase Port, TEvaluationId STR16, int Field)
+	private static object MoveFocus(ExcelFile Vars, int Version, int B, int IdentifierBeingAdded, int Ascii, TEvalState Port, TEvaluationId STR16, int Field)
 	{
 		return Field + 1;
 	}
@@ -34,8 +34,8 @@ internal class NodeData : SpecialMessage
 		return IntLit + 1;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Author, TFormulaCellContext FileIdsScheduledForReturn, BoxedCast Ex1, ProxyBase Extended, TEvaluationId IdentifierToken)
+	internal override object AddSubscriber(TParsedTokenList Author, TFormulaCellContext FileIdsScheduledForReturn, BoxedCast Ex1, TEvalState Extended, TEvaluationId IdentifierToken)
 	{
-		return ResourceAsset.AddEntryMethod(Unmanaged, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
+		return ResourceAsset.AddEntryMethod(Unmanaged, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
 	}
 }

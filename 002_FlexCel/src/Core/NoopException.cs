@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, BoxedCast HasLayout, ProxyBase ButtonWidget, TEvaluationId CanonicalXri)
+		internal override object AddSubscriber (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, BoxedCast HasLayout, TEvalState ButtonWidget, TEvaluationId CanonicalXri)
 		{
 			object Result = TryReadLast(MinimumValue, CancelAdjust, FloatAuto.DocumentType, ButtonWidget, CanonicalXri);
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Internal Methods
-		internal object TryReadLast(TParsedTokenList SmtpPort, TFormulaCellContext FormattedPhone, BoxedCast BaseText, ProxyBase ChildObject, TEvaluationId UpVotes)
+		internal object TryReadLast(TParsedTokenList SmtpPort, TFormulaCellContext FormattedPhone, BoxedCast BaseText, TEvalState ChildObject, TEvaluationId UpVotes)
 		{
 			// N is a long because partial results from arrays already carry their own counts,
 			// which are added in whole.
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, BoxedCast XapFile, ProxyBase Exhaust, TEvaluationId GrandParent)
+		internal override object AddSubscriber (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, BoxedCast XapFile, TEvalState Exhaust, TEvaluationId GrandParent)
 		{
 			return base.AddSubscriber(RuntimeVersion, MatchCase, (BoxedCast)CompatMixins.ErrorText, Exhaust, GrandParent);
 		}
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, BoxedCast BehaviorType, ProxyBase PrecedingQuery, TEvaluationId Dependency)
+		internal override object AddSubscriber (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, BoxedCast BehaviorType, TEvalState PrecedingQuery, TEvaluationId Dependency)
 		{
 			return base.AddSubscriber(LayoutName, UncheckedToken, (BoxedCast)EventCall.Inside, PrecedingQuery, Dependency);
 		}
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, BoxedCast TimeMinutes, ProxyBase RetryToolTip, TEvaluationId Sublocation)
+		internal override object AddSubscriber (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, BoxedCast TimeMinutes, TEvalState RetryToolTip, TEvaluationId Sublocation)
 		{
 			return base.AddSubscriber(ItemsRemoved, WriteCallCount, (BoxedCast)ClassLayout.MockLog, RetryToolTip, Sublocation);
 		}
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, BoxedCast DaysOfWeek, ProxyBase LineNumber, TEvaluationId Remaining)
+		internal override object AddSubscriber (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, BoxedCast DaysOfWeek, TEvalState LineNumber, TEvaluationId Remaining)
 		{
 			return WriteEnd(CurrentValue, DispatchIntent, ArrayPtr.Elemtype, LineNumber, Remaining, true);
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList Operands, TFormulaCellContext QualifiedName, BoxedCast CatchClauses, ProxyBase VirtualMember, TEvaluationId NodeType)
+		internal override object AddSubscriber (TParsedTokenList Operands, TFormulaCellContext QualifiedName, BoxedCast CatchClauses, TEvalState VirtualMember, TEvaluationId NodeType)
 		{
 			return WriteEnd(Operands, QualifiedName, GetSubstring.SubstituteGuid, VirtualMember, NodeType, true);
 		}
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList MatchLength, TFormulaCellContext Modulo, BoxedCast WriteRole, ProxyBase TestDataFile, TEvaluationId NumberScanned)
+		internal override object AddSubscriber (TParsedTokenList MatchLength, TFormulaCellContext Modulo, BoxedCast WriteRole, TEvalState TestDataFile, TEvaluationId NumberScanned)
 		{
 			return WriteEnd(MatchLength, Modulo, GetSubstring.FileExists, TestDataFile, NumberScanned, true);
 		}
@@ -234,7 +234,7 @@ namespace FlexCel.Core
 				KeyString = PurgingStorage;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList PostProperty, TFormulaCellContext IsImport, BoxedCast RouteName, ProxyBase IdleWaitTime, TEvaluationId KeyMaker)
+		internal override object AddSubscriber(TParsedTokenList PostProperty, TFormulaCellContext IsImport, BoxedCast RouteName, TEvalState IdleWaitTime, TEvaluationId KeyMaker)
 		{
 			return base.AddSubscriber(PostProperty, IsImport, (BoxedCast)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
 		}
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 				RequestOptions = AdjustContent;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, BoxedCast InterfaceName, ProxyBase SomeInt, TEvaluationId ForceLogLevel)
+		internal override object AddSubscriber(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, BoxedCast InterfaceName, TEvalState SomeInt, TEvaluationId ForceLogLevel)
 		{
 			return base.AddSubscriber(GlobalReadLock, PoolSize, (BoxedCast)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 				Something = AppContainer;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, BoxedCast ThreadLocks, ProxyBase TextForeground, TEvaluationId DelayStatus)
+		internal override object AddSubscriber(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, BoxedCast ThreadLocks, TEvalState TextForeground, TEvaluationId DelayStatus)
 		{
 			return base.AddSubscriber(CreatedAt, LocationEvent, (BoxedCast)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
 		}
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 				IsResuming = ReplayFrom;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Contact, TFormulaCellContext StartPosition, BoxedCast ViewportHeight, ProxyBase Stacktrace, TEvaluationId IsPreserveSig)
+		internal override object AddSubscriber(TParsedTokenList Contact, TFormulaCellContext StartPosition, BoxedCast ViewportHeight, TEvalState Stacktrace, TEvaluationId IsPreserveSig)
 		{
 			return base.AddSubscriber(Contact, StartPosition, (BoxedCast)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
 		}

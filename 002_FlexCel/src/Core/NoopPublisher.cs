@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			LoggerFactory = ViewName;
 		}
 		
-        internal override object AddSubscriber(TParsedTokenList LogOnType, TFormulaCellContext CustomMapper, BoxedCast ActualPolicies, ProxyBase ScriptPack, TEvaluationId Compilation)
+        internal override object AddSubscriber(TParsedTokenList LogOnType, TFormulaCellContext CustomMapper, BoxedCast ActualPolicies, TEvalState ScriptPack, TEvaluationId Compilation)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string Qtypes;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			return (object)(ActualPolicies.OnFailed(MyLookup, Qtypes, Qt1, Qt2, DestField + 1, MyMessageType + 1, DestField + 1, MyMessageType + 1, ScriptPack, Compilation));
 		}
 		
-        internal override object ReadResolution(TParsedTokenList ForeignKeys, TFormulaCellContext AggregateType, ProxyBase Int32N, TEvaluationId HostName)
+        internal override object ReadResolution(TParsedTokenList ForeignKeys, TFormulaCellContext AggregateType, TEvalState Int32N, TEvaluationId HostName)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string SearchOrder;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         /// </summary>
         protected int OldParameter;
         [return: Alias("TFormulaValue")]
-        internal abstract Object TryGetType(ChangePassword LeaseId, DoubleOps FooDependency, MisfireHandler ClassType, ProxyBase OnceOnly, CodeTimer SimpleValue);
+        internal abstract Object TryGetType(ChangePassword LeaseId, DoubleOps FooDependency, MisfireHandler ClassType, TEvalState OnceOnly, CodeTimer SimpleValue);
         internal abstract OAuthProvider IsNotId { get; }
 
         internal NotFound(int MojeIme)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
         }
 
         [return: Alias("TFormulaValue")]
-        internal virtual Object GetSetting3(ChangePassword IndexFilePath, DoubleOps NewStartTime, ProxyBase TcpSecEndPoint, CodeTimer Rocket)
+        internal virtual Object GetSetting3(ChangePassword IndexFilePath, DoubleOps NewStartTime, TEvalState TcpSecEndPoint, CodeTimer Rocket)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -366,12 +366,12 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, ProxyBase LocalInfo, CodeTimer ChangeSets, out ConversionType MapPathsToWeb, out ConversionType SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
+        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, TEvalState LocalInfo, CodeTimer ChangeSets, out ConversionType MapPathsToWeb, out ConversionType SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
         {
             return RuleTypeFor(Object1, BuildLogger, LocalInfo, ChangeSets, out MapPathsToWeb, out SchemaProvider, out ViewBag, RootUsingScope, Member4, true, true);
         }
 
-        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, ProxyBase HasContent, CodeTimer PostField, out ConversionType ErrorType, out ConversionType Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
+        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, TEvalState HasContent, CodeTimer PostField, out ConversionType ErrorType, out ConversionType Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
         {
             ParserService PlanId;
             ErrorType = null;
@@ -394,7 +394,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, ProxyBase Inherited, CodeTimer NoCallback, out ConversionType DeleteEmails, out ConversionType Median, out object[,] InsertSQL, bool VisualElement)
+        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, TEvalState Inherited, CodeTimer NoCallback, out ConversionType DeleteEmails, out ConversionType Median, out object[,] InsertSQL, bool VisualElement)
         {
             return TrySend(IsInstance, AssemblyId, Inherited, NoCallback, out DeleteEmails, out Median, out InsertSQL, TFlxFormulaErrorValue.ErrRef, VisualElement);
         }
@@ -414,12 +414,12 @@ namespace FlexCel.Core
         }
 
 
-        protected static TFlxFormulaErrorValue InMonth(ChangePassword VarianceToken, DoubleOps Caption, ProxyBase ProviderTypes, CodeTimer Smiley, out ParserService Resolved, out object[,] BsonArray, bool CamelCaseText)
+        protected static TFlxFormulaErrorValue InMonth(ChangePassword VarianceToken, DoubleOps Caption, TEvalState ProviderTypes, CodeTimer Smiley, out ParserService Resolved, out object[,] BsonArray, bool CamelCaseText)
         {
             return TestIsNumber(VarianceToken, Caption, ProviderTypes, Smiley, out Resolved, out BsonArray, TFlxFormulaErrorValue.ErrRef, CamelCaseText, true, true);
         }
 
-        protected static TFlxFormulaErrorValue TestIsNumber(ChangePassword FieldOfView, DoubleOps ChunkNumber, ProxyBase CodeSize, CodeTimer IsCompound, out ParserService GetName, out object[,] GlobalReadLock, TFlxFormulaErrorValue PaddingTop, bool ExportedTypes, bool IsFailed, bool UnderlyingType)
+        protected static TFlxFormulaErrorValue TestIsNumber(ChangePassword FieldOfView, DoubleOps ChunkNumber, TEvalState CodeSize, CodeTimer IsCompound, out ParserService GetName, out object[,] GlobalReadLock, TFlxFormulaErrorValue PaddingTop, bool ExportedTypes, bool IsFailed, bool UnderlyingType)
         {
             bool Unneeded;
             return RemoveKey(FieldOfView, ChunkNumber, CodeSize, IsCompound, out GetName, out GlobalReadLock, PaddingTop, ExportedTypes, IsFailed, UnderlyingType, out Unneeded, ChunkNumber.TableName);
@@ -436,7 +436,7 @@ namespace FlexCel.Core
         /// <param name="IsXrds">True: can parse strings.</param>
         /// <param name="LowerDashes">True, can parse numbers.</param>
         /// <param name="QnAServices">True if output is an array</param>
-        internal static TFlxFormulaErrorValue RemoveKey(ChangePassword DbProvider, DoubleOps AllPlans, ProxyBase IsSprite, CodeTimer MaxDistance, out ParserService IsConstrained, out object[,] CorFunction, TFlxFormulaErrorValue Int32Value, bool NewPassword, bool IsXrds, bool LowerDashes, out bool QnAServices, bool GetSnapshot)
+        internal static TFlxFormulaErrorValue RemoveKey(ChangePassword DbProvider, DoubleOps AllPlans, TEvalState IsSprite, CodeTimer MaxDistance, out ParserService IsConstrained, out object[,] CorFunction, TFlxFormulaErrorValue Int32Value, bool NewPassword, bool IsXrds, bool LowerDashes, out bool QnAServices, bool GetSnapshot)
         {
             IsConstrained = null;
             CorFunction = null;
@@ -636,7 +636,7 @@ namespace FlexCel.Core
         /// out through the out parameter. Empty cells leave the ref value at its default, and null
         /// means success.
         /// </summary>
-        protected static object TestRollback(ChangePassword MaxPageSize, DoubleOps HttpGone, ProxyBase WasProcessed, CodeTimer RouteParam, ref int ServiceUris, out object[,] RestCMD)
+        protected static object TestRollback(ChangePassword MaxPageSize, DoubleOps HttpGone, TEvalState WasProcessed, CodeTimer RouteParam, ref int ServiceUris, out object[,] RestCMD)
         {
             RestCMD = null;
             var HourlyWageObj = MaxPageSize.Reshow(HttpGone, WasProcessed, RouteParam);
@@ -646,7 +646,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object AppendSelector(ChangePassword FormattingType, DoubleOps StartTime, ProxyBase CurrentValue, CodeTimer ProperName, bool ContentMD5, long AreSame, long CurrentPolicy, ref long SaveAll, out object[,] EnergyOffset)
+        protected static object AppendSelector(ChangePassword FormattingType, DoubleOps StartTime, TEvalState CurrentValue, CodeTimer ProperName, bool ContentMD5, long AreSame, long CurrentPolicy, ref long SaveAll, out object[,] EnergyOffset)
         {
             EnergyOffset = null;
             var HourlyWageObj = FormattingType.Reshow(StartTime, CurrentValue, ProperName);
@@ -656,7 +656,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object GetOtherValue(ChangePassword BodyRegion, DoubleOps Milliseconds, ProxyBase AtTime, CodeTimer IsWrapper, ref int Usings, out object[,] Documentation)
+        protected static object GetOtherValue(ChangePassword BodyRegion, DoubleOps Milliseconds, TEvalState AtTime, CodeTimer IsWrapper, ref int Usings, out object[,] Documentation)
         {
             Documentation = null;
             var HourlyWageObj = BodyRegion.Reshow(Milliseconds, AtTime, IsWrapper);
@@ -667,7 +667,7 @@ namespace FlexCel.Core
         }
 
 
-        protected static object ShowNextEvent(ChangePassword AskForAttendee, DoubleOps IsDebuggable, ProxyBase Antonym, CodeTimer BotServices, ref bool Protected, out object[,] HasProperties)
+        protected static object ShowNextEvent(ChangePassword AskForAttendee, DoubleOps IsDebuggable, TEvalState Antonym, CodeTimer BotServices, ref bool Protected, out object[,] HasProperties)
         {
             HasProperties = null;
             var HourlyWageObj = AskForAttendee.Reshow(IsDebuggable, Antonym, BotServices);
@@ -678,7 +678,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object AddJoin(ChangePassword StringProperty, DoubleOps AuthorityUrl, ProxyBase IconForeground, CodeTimer InMemorySize, ref double HourlyWage, out object[,] InLock)
+        protected static object AddJoin(ChangePassword StringProperty, DoubleOps AuthorityUrl, TEvalState IconForeground, CodeTimer InMemorySize, ref double HourlyWage, out object[,] InLock)
         {
             InLock = null;
             var HourlyWageObj = StringProperty.Reshow(AuthorityUrl, IconForeground, InMemorySize);
@@ -688,7 +688,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object RuleForEach(ChangePassword AppGuid, DoubleOps Visitor, ProxyBase CustomProperty, CodeTimer CountryType, ref string MapFunction, out object[,] DirectionToken)
+        protected static object RuleForEach(ChangePassword AppGuid, DoubleOps Visitor, TEvalState CustomProperty, CodeTimer CountryType, ref string MapFunction, out object[,] DirectionToken)
         {
             DirectionToken = null;
             var HourlyWageObj = AppGuid.Reshow(Visitor, CustomProperty, CountryType);
@@ -701,7 +701,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object AttachEvents(ChangePassword UserInfo, DoubleOps CookieName, ProxyBase NameStyle, CodeTimer IsPassive, ref Object MsGraphToken, out object[,] PhotoId)
+        protected static object AttachEvents(ChangePassword UserInfo, DoubleOps CookieName, TEvalState NameStyle, CodeTimer IsPassive, ref Object MsGraphToken, out object[,] PhotoId)
         {
             PhotoId = null;
             var HourlyWageObj = UserInfo.Reshow(CookieName, NameStyle, IsPassive);
@@ -714,7 +714,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object MethodAttr(ChangePassword MockDatabase, DoubleOps Int32Property, ProxyBase NullTwo, CodeTimer NewIntent, int Dependency, ref Object[] SetIsSpecified, ref object[][,] FriendlyName, TypeMapMapper[] InternalTcpIp, bool SampleSize)
+        protected static object MethodAttr(ChangePassword MockDatabase, DoubleOps Int32Property, TEvalState NullTwo, CodeTimer NewIntent, int Dependency, ref Object[] SetIsSpecified, ref object[][,] FriendlyName, TypeMapMapper[] InternalTcpIp, bool SampleSize)
         {
             //always start with the last parameter.
             for (int Limit = Dependency - 1; Limit >= 0; Limit--)
@@ -1109,7 +1109,7 @@ namespace FlexCel.Core
         /// Runs a function over its arguments. When any argument is an array, the result is an
         /// array as large as the largest argument, and the function is called once per cell.
         /// </summary>
-        protected Object MinusEq(ChangePassword IsNotPublic, DoubleOps InlineCssFiles, ProxyBase Important, CodeTimer Passives, int ZOrder, ref object[] LogUserName, TypeMapMapper[] FormsService, bool UnitPrice)
+        protected Object MinusEq(ChangePassword IsNotPublic, DoubleOps InlineCssFiles, TEvalState Important, CodeTimer Passives, int ZOrder, ref object[] LogUserName, TypeMapMapper[] FormsService, bool UnitPrice)
         {
             // The original argument values are kept, because the per-cell loop below overwrites
             // the argument list and each cell needs the starting defaults back.
@@ -1599,7 +1599,7 @@ namespace FlexCel.Core
         /// With an array, the offset is read directly and anything out of bounds is #N/A. Otherwise
         /// the cell is read from the sheet at the range's top-left plus the offset.
         /// </summary>
-        protected Object ListBlobsImpl(ProxyBase Summary, CodeTimer IsDocumentType, Object[,] RefNum, ConversionType NetworkWrites, ConversionType HasUsers, int ModifierToken, int FileSuffix)
+        protected Object ListBlobsImpl(TEvalState Summary, CodeTimer IsDocumentType, Object[,] RefNum, ConversionType NetworkWrites, ConversionType HasUsers, int ModifierToken, int FileSuffix)
         {
             if (RefNum != null)
             {

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             double mean;
             double stdev;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
         internal NullProxy(int id,TracedNode node,AuthorityFake authority):base( id, node, authority) {}
 
         [return: Alias("TFormulaValue")]
-        static object GetTable(ExcelFile xls,int sheet,int firstRow,int lastRow,int rowOffset,ProxyBase proxy,TEvaluationId watcher,int col)
+        static object GetTable(ExcelFile xls,int sheet,int firstRow,int lastRow,int rowOffset,TEvalState proxy,TEvaluationId watcher,int col)
         {
             // rowOffset is 1-based inside the table. Example: firstRow 5 and rowOffset 3 read row
             // 7; a row past lastRow gives ErrRef instead of reading outside the table.
@@ -37,14 +37,14 @@ namespace FlexCel.Core
             return values[rowIndex-1,col];
         }
 
-        protected override object ReflectCoord(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, TEvaluationId watcher)
+        protected override object ReflectCoord(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, TEvalState proxy, TEvaluationId watcher)
         {
             return ParseThreeGate(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false,UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA,delegate(int Report){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, Report);
             });
         }
 
-        public static object ParseThreeGate(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, ProxyBase proxy, TEvaluationId watcher,bool reverse,UriSerializer matchMode,object notFound,System.Func<int,object> result)
+        public static object ParseThreeGate(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, TEvalState proxy, TEvaluationId watcher,bool reverse,UriSerializer matchMode,object notFound,System.Func<int,object> result)
         {
             object key=IsTypeFunction.ReadFile(searchValue, xls.OptionsDates1904);
             int unused1=0;
@@ -180,14 +180,14 @@ namespace FlexCel.Core
             return notFound;
         }
 
-        protected override object TestIsEm(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, TEvaluationId watcher)
+        protected override object TestIsEm(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, TEvalState proxy, TEvaluationId watcher)
         {
             return GetTop(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false, true, UriSerializer.ActiveEdges,TFlxFormulaErrorValue.ErrNA,delegate(int col){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, col);
             });
         }
 
-        public static object GetTop(ExcelFile xls, int sheet,int row1, int col1, int row2, int col2, object searchValue, ProxyBase proxy, TEvaluationId watcher,bool descending, bool findLast,UriSerializer matchMode,object notFound,System.Func<int,object> result)
+        public static object GetTop(ExcelFile xls, int sheet,int row1, int col1, int row2, int col2, object searchValue, TEvalState proxy, TEvaluationId watcher,bool descending, bool findLast,UriSerializer matchMode,object notFound,System.Func<int,object> result)
         {
             // Binary search cannot serve exact-match mode, so that mode is rejected with ErrValue
             // before any cell is read.
@@ -201,7 +201,7 @@ namespace FlexCel.Core
         }
 
 
-        static object InlineDefaults(ExcelFile xls, int sheet, int row, int firstCol, int row2, int lastCol, object key, ProxyBase proxy, TEvaluationId watcher, bool descending, bool findLast, UriSerializer matchMode, object notFound, out bool found, System.Func<int, object> result, int minCol, int maxCol)
+        static object InlineDefaults(ExcelFile xls, int sheet, int row, int firstCol, int row2, int lastCol, object key, TEvalState proxy, TEvaluationId watcher, bool descending, bool findLast, UriSerializer matchMode, object notFound, out bool found, System.Func<int, object> result, int minCol, int maxCol)
         {
             int count=lastCol-firstCol+1;
             
@@ -286,7 +286,7 @@ namespace FlexCel.Core
             return notFound;
         }
 
-        static int AttachTo(object key, ExcelFile xls,int sheet, int row, int minCol, int maxCol, int col,bool forward, ProxyBase proxy, TEvaluationId watcher)
+        static int AttachTo(object key, ExcelFile xls,int sheet, int row, int minCol, int maxCol, int col,bool forward, TEvalState proxy, TEvaluationId watcher)
         {
             if (forward)
             {

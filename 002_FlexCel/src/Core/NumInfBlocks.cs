@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		internal static readonly QueryBlock LastDateTime = new QueryBlock(false);
 		internal static readonly QueryBlock Albatross = new QueryBlock(true);
 
-		internal override object OnFailed(TFormulaCellContext SecretLength, string Backend, int ChannelType, int RootNamespace, int IsAccepted, int ClientType, int IsRunning, int IsAsync,  ProxyBase RequestGender, TEvaluationId Relation)
+		internal override object OnFailed(TFormulaCellContext SecretLength, string Backend, int ChannelType, int RootNamespace, int IsAccepted, int ClientType, int IsRunning, int IsAsync,  TEvalState RequestGender, TEvaluationId Relation)
 		{
 			SendRunnerPage(ref ChannelType, ref RootNamespace, ref IsAccepted, ref ClientType, ref IsRunning, ref IsAsync);
 			double Dummy, Ret;
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			Isnested = false;
 		}
 
-		internal override object OnFailed(TFormulaCellContext Conneg, string TypeArgument, int RangeValidator, int HasValues, int Shield, int Bodychassis, int InsertionTime, int OffsetWidth, ProxyBase MinVersion, TEvaluationId CurrentType)
+		internal override object OnFailed(TFormulaCellContext Conneg, string TypeArgument, int RangeValidator, int HasValues, int Shield, int Bodychassis, int InsertionTime, int OffsetWidth, TEvalState MinVersion, TEvaluationId CurrentType)
 		{
 			// This is set on every evaluation path. Callers can read it to see that this function
 			// has been used.
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 			Filesystem = WithTheSubject;
 		}
 
-		internal override object OnFailed(TFormulaCellContext EventHour, string Language, int ShowWarnings, int CurrentProcess, int DependencyType, int ResponseStatus, int Department, int GitCommitId, ProxyBase Contexts, TEvaluationId Services)
+		internal override object OnFailed(TFormulaCellContext EventHour, string Language, int ShowWarnings, int CurrentProcess, int DependencyType, int ResponseStatus, int Department, int GitCommitId, TEvalState Contexts, TEvaluationId Services)
 		{
 			SendRunnerPage(ref ShowWarnings, ref CurrentProcess, ref DependencyType, ref ResponseStatus, ref Department, ref GitCommitId);
 			double DevilTime = 0;
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object OnFailed(TFormulaCellContext SubSomething, string BindName, int SpecialChars, int ZoomCollection, int VisibleObjects, int LastExtentSize, int CountryType, int IsNotId, ProxyBase HasLoadError, TEvaluationId KeyNonceStore)
+		internal override object OnFailed(TFormulaCellContext SubSomething, string BindName, int SpecialChars, int ZoomCollection, int VisibleObjects, int LastExtentSize, int CountryType, int IsNotId, TEvalState HasLoadError, TEvaluationId KeyNonceStore)
 		{
 			bool NValuesInNTrue = false;
 			SendRunnerPage(ref SpecialChars, ref ZoomCollection, ref VisibleObjects, ref LastExtentSize, ref CountryType, ref IsNotId);
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 			if (CalculatedSize && PipelineItems.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, PipelineItems, Jobtype); 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, BoxedCast Remote, ProxyBase ImportFromFile, TEvaluationId CloseCount)
+		internal override object AddSubscriber(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, BoxedCast Remote, TEvalState ImportFromFile, TEvaluationId CloseCount)
 		{
 			return Violet;
 		}

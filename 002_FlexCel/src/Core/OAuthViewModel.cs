@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, ProxyBase appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // The caller's targetParent is ignored in favour of a fixed target.
             return base.AddSubscriber(editLine, lParams, (BoxedCast)RectangleTool.DoneEvent, appDir, PageContext);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Gathers every numeric value from all arguments into one list and sorts it; returns a
         /// number error when nothing numeric is found.
         /// </summary>
-        internal static object FakeMessages(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, ProxyBase calcState, TEvaluationId calcStack, int argCount)
+        internal static object FakeMessages(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TEvalState calcState, TEvaluationId calcStack, int argCount)
         {
             ListComparer values = new ListComparer();
             for (int i = 0; i < argCount; i = checked(i + 1))
@@ -76,7 +76,7 @@ namespace FlexCel.Core
             return values;
         }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, BoxedCast token, ProxyBase calcState, TEvaluationId calcStack)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, BoxedCast token, TEvalState calcState, TEvaluationId calcStack)
         {
             return ConvertToList(fmla, fmlaCtx, Unmanaged, calcState, calcStack);
         }
@@ -84,7 +84,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Median of all numeric argument values.
         /// </summary>
-        internal static object ConvertToList(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, int argCount, ProxyBase calcState, TEvaluationId calcStack)
+        internal static object ConvertToList(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, int argCount, TEvalState calcState, TEvaluationId calcStack)
         {
             object result = FakeMessages(fmla, fmlaCtx, calcState, calcStack, argCount);
             if (result is TFlxFormulaErrorValue)

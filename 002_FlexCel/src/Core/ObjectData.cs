@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// Uses implicit intersection: a single cell is used directly, and a one-column or one-row
 		/// range uses the entry at the current row or column. Anything else gives #VALUE!.
 		/// </summary>
-		internal override object AddCookie(TFormulaCellContext ToolWindow, int FunctionToken, int Utilities, int BodyExpression, int Unvalidated, int Jobgroup, int IntRange, ProxyBase ConfigLock, TEvaluationId Stacktrace)
+		internal override object AddCookie(TFormulaCellContext ToolWindow, int FunctionToken, int Utilities, int BodyExpression, int Unvalidated, int Jobgroup, int IntRange, TEvalState ConfigLock, TEvaluationId Stacktrace)
 		{
 			if (!IsTypeFunction.EnableAsync(FunctionToken, BodyExpression, Unvalidated)) return TFlxFormulaErrorValue.ErrValue;
 			if (!IsTypeFunction.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;

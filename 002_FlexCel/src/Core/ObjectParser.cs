@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList showDir, TFormulaCellContext onOwner, BoxedCast refresh, ProxyBase lookup, TEvaluationId include)
+		internal override object AddSubscriber(TParsedTokenList showDir, TFormulaCellContext onOwner, BoxedCast refresh, TEvalState lookup, TEvaluationId include)
 		{
 			return true;
 		}

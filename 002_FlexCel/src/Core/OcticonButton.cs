@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional pad value, then the wrap count, then the
 		/// vector.
 		/// </summary>
-		internal override object TryGetType(ChangePassword Duration, DoubleOps CloseInput, MisfireHandler DbType, ProxyBase Bookmarks, CodeTimer CommandText)
+		internal override object TryGetType(ChangePassword Duration, DoubleOps CloseInput, MisfireHandler DbType, TEvalState Bookmarks, CodeTimer CommandText)
 		{
 			object resultOnEmpty = TFlxFormulaErrorValue.ErrNA;
 			if (PropertyMapped > 2)
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			return lineMatches;
 		}
 
-		private object HandleMore(DoubleOps DefaultLocator, ProxyBase SymbolFile, CodeTimer SubNarf, ConversionType LabeledLatLngs, ConversionType FileChunks)
+		private object HandleMore(DoubleOps DefaultLocator, TEvalState SymbolFile, CodeTimer SubNarf, ConversionType LabeledLatLngs, ConversionType FileChunks)
 		{
 			object[,] matrix = new object[FileChunks.Connection - LabeledLatLngs.Connection + 1, FileChunks.Forwarders - LabeledLatLngs.Forwarders + 1];
 

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId watcher)
+        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId watcher)
         {
             bool res = false;
             // The range limits are normalized before looping, so the loops below can assume sheet1

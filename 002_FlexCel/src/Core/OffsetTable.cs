@@ -13,7 +13,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public methods
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
         {
             int col = channel.AssignTest();
             // With three arguments, the channel steps over the false branch so the true branch
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same branch choice as the main path, but branches are read with the array-aware reader.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList channel, TFormulaCellContext selector, ProxyBase command, TEvaluationId state)
+        internal override object ReadResolution(TParsedTokenList channel, TFormulaCellContext selector, TEvalState command, TEvaluationId state)
         {
             int col = channel.AssignTest();
             if (Unmanaged > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -115,7 +115,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal methods
-        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
         {
             int col1 = channel.AssignTest();
             // Only the chosen branch is evaluated; the channel is moved back afterwards so the
@@ -139,7 +139,7 @@ namespace FlexCel.Core
             return false;
         }
 
-        private object NestedLambda(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, ProxyBase command, TEvaluationId state)
+        private object NestedLambda(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, TEvalState command, TEvaluationId state)
         {
             int col1 = channel.AssignTest();
             if (condition)

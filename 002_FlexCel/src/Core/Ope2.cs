@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// A result that is a single pair of corners is evaluated as one area. A list of pairs is
         /// evaluated area by area, and the partial results are folded together with IsBranch.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList DateEntered,  TFormulaCellContext ParentId, BoxedCast KeyVals, ProxyBase XrdsAutoAnswer, TEvaluationId RequestId)
+        internal override object AddSubscriber(TParsedTokenList DateEntered,  TFormulaCellContext ParentId, BoxedCast KeyVals, TEvalState XrdsAutoAnswer, TEvaluationId RequestId)
 		{
 
 
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-		internal override object ReadResolution(TParsedTokenList A, TFormulaCellContext B, ProxyBase C, TEvaluationId D)
+		internal override object ReadResolution(TParsedTokenList A, TFormulaCellContext B, TEvalState C, TEvaluationId D)
 		{
 			SimpleObjectC o1 = null;
 			object[,] values = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		protected ModelObject(int OAuthTokens, TracedNode BTreeLocations, AuthorityFake FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, BoxedCast LabelIndent, ProxyBase Cached, TEvaluationId BaseURI)
+		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, BoxedCast LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
 		{
 			// n holds the scalar value of each argument, and Empty holds its array form, or null
 			// when the argument is scalar.
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 		internal Platform(int TokenManager, TracedNode ScheduledAt, AuthorityFake MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, BoxedCast CanRemove, ProxyBase Mutator, TEvaluationId Editing)
+		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, BoxedCast CanRemove, TEvalState Mutator, TEvaluationId Editing)
 		{
             return base.AddSubscriber(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
 		}
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 		internal ReturnStrings(int SendCalls, TracedNode IsResuming, AuthorityFake ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, BoxedCast CurrentKey, ProxyBase MyCookie, TEvaluationId VisualLines)
+		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, BoxedCast CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
 		{
 			return base.AddSubscriber(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
 		}
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	        if (Extends || NoCallback < IsConnecting) IsConnecting = NoCallback;
 	    }
 
-	    internal override object AddSubscriber( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, BoxedCast NumberToSkip, ProxyBase IsOver9000, TEvaluationId HasResources)
+	    internal override object AddSubscriber( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, BoxedCast NumberToSkip, TEvalState IsOver9000, TEvaluationId HasResources)
 		{
 			return base.AddSubscriber(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
 		}
@@ -191,7 +191,7 @@ namespace FlexCel.Core
             if (CacheControl || Values3 > Parents) Parents = Values3;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, BoxedCast SpecialVersion, ProxyBase Contacts, TEvaluationId PurgeStorage)
+		internal override object AddSubscriber(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, BoxedCast SpecialVersion, TEvalState Contacts, TEvaluationId PurgeStorage)
 		{
 			return base.AddSubscriber(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
 		}
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 
         protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref SettingAmount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
 
-        internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, BoxedCast StartIndex, ProxyBase LongValue, TEvaluationId IsAutoClass)
+        internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, BoxedCast StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
         {
             // ThisBinding is forced on for the duration of the call. The finally block restores
             // the caller's value even when an early return happens.
@@ -381,7 +381,7 @@ namespace FlexCel.Core
             }
         }
 
-        private object AllDynamic(TFormulaCellContext Variable, ProxyBase TabIndex, TEvaluationId ShadowSize, TheVarExpr RefNum, MouseHover SwitchSections, int Cronexpression, int NodeType)
+        private object AllDynamic(TFormulaCellContext Variable, TEvalState TabIndex, TEvaluationId ShadowSize, TheVarExpr RefNum, MouseHover SwitchSections, int Cronexpression, int NodeType)
         {
             // An array result is produced when either dimension exceeds 1. Each cell keeps its own
             // error, or it is computed independently.
@@ -431,7 +431,7 @@ namespace FlexCel.Core
         /// the number of cells visited and the full area size, rows times columns of the reference
         /// range, so derived classes can account for unvisited cells.
         /// </summary>
-        internal object ObtainLock(TheVarExpr AddNewLayer, MouseHover Dashboard, int Boolean1, int YesterdayLower, ProxyBase TotalAmount, TEvaluationId TodayLower, bool IsTrue)
+        internal object ObtainLock(TheVarExpr AddNewLayer, MouseHover Dashboard, int Boolean1, int YesterdayLower, TEvalState TotalAmount, TEvaluationId TodayLower, bool IsTrue)
         {
             SettingAmount ft = new SettingAmount(0, 0);
 
@@ -469,7 +469,7 @@ namespace FlexCel.Core
             return h;
         }
 
-        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, ProxyBase NumberOne, TEvaluationId WebMethod, ref SettingAmount AssetLinks, ref long Members, bool Exponent)
+        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, TEvalState NumberOne, TEvaluationId WebMethod, ref SettingAmount AssetLinks, ref long Members, bool Exponent)
         {
             int maxR = LessThan.Compare.InternalStore[1].GetterRole - LessThan.Compare.InternalStore[0].GetterRole + 1;
             // Rows past the last used row are skipped.
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, ProxyBase ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
+        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, TEvalState ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
         {
             // Layers starts true when the target row still has cells at or past this column. Any
             // criteria range having such cells also sets it, and it tells the caller whether to
@@ -561,12 +561,12 @@ namespace FlexCel.Core
         internal BinarySubtype(int NoSpellCheck, TracedNode ReflectionName, AuthorityFake VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
         #endregion
       
-        internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, BoxedCast EndCount, ProxyBase QuotedName, TEvaluationId Library)
+        internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, BoxedCast EndCount, TEvalState QuotedName, TEvaluationId Library)
         {
             return CreatePopup(DefaultModel, ShowAsPopup, EndCount, QuotedName, Library, false);
         }
 
-        private object CreatePopup(TParsedTokenList Immortal, TFormulaCellContext SpaRoom12, BoxedCast IsBsonArray, ProxyBase DbAccessor, TEvaluationId CodeValue1, bool XmlEncode)
+        private object CreatePopup(TParsedTokenList Immortal, TFormulaCellContext SpaRoom12, BoxedCast IsBsonArray, TEvalState DbAccessor, TEvaluationId CodeValue1, bool XmlEncode)
         {
             bool badEvaluator = false;
             int[] u = FakeContacts(Immortal, out badEvaluator);
@@ -589,7 +589,7 @@ namespace FlexCel.Core
             return SetPadding(Immortal, SpaRoom12, IsBsonArray, DbAccessor, CodeValue1, u, L, ref isBinary, XmlEncode);
         }
 
-        private static object SetPadding(TParsedTokenList AnotherThing, TFormulaCellContext LeafChildren, BoxedCast Called, ProxyBase Thumbnail, TEvaluationId Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
+        private static object SetPadding(TParsedTokenList AnotherThing, TFormulaCellContext LeafChildren, BoxedCast Called, TEvalState Thumbnail, TEvaluationId Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
         {
             // Walks the value/result pairs from the end toward the front. When i reaches 0, the
             // front element is returned as the default.
@@ -627,7 +627,7 @@ namespace FlexCel.Core
         /// Array form: each cell is resolved by the first pair that matches it. Cells are filled in
         /// once, and the function returns early as soon as every cell is settled.
         /// </summary>
-        private static object CreateMap(TParsedTokenList LineNumber, TFormulaCellContext LocationEvent, BoxedCast XrdElements, ProxyBase IsAbstract, TEvaluationId RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
+        private static object CreateMap(TParsedTokenList LineNumber, TFormulaCellContext LocationEvent, BoxedCast XrdElements, TEvalState IsAbstract, TEvaluationId RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
         {
             object[,] r = new object[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];
             bool[,] done = new bool[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];
@@ -715,7 +715,7 @@ namespace FlexCel.Core
             return dv2;
         }
 
-        internal override object ReadResolution(TParsedTokenList KeystoreName, TFormulaCellContext ButtonWidget, ProxyBase CreatedOnUtc, TEvaluationId TagSet)
+        internal override object ReadResolution(TParsedTokenList KeystoreName, TFormulaCellContext ButtonWidget, TEvalState CreatedOnUtc, TEvaluationId TagSet)
         {
             return CreatePopup(KeystoreName, ButtonWidget, ContinueType.NextPos, CreatedOnUtc, TagSet, true);
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// Evaluates over a 3D block, sheets and rows and columns, and returns either a partial
 		/// result or an error value.
 		/// </summary>
-		internal abstract object AddCookie(TFormulaCellContext IsGetter, int IsDisposed, int CapturedScopes, int IsPrivate, int SpaRoom7, int IsMandatory, int HttpPrefixes, ProxyBase TheCookie, TEvaluationId IndexName);
+		internal abstract object AddCookie(TFormulaCellContext IsGetter, int IsDisposed, int CapturedScopes, int IsPrivate, int SpaRoom7, int IsMandatory, int HttpPrefixes, TEvalState TheCookie, TEvaluationId IndexName);
 
         /// <summary>
         /// Merges two partial results. It is used when an argument list holds several ranges.

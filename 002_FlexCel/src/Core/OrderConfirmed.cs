@@ -23,7 +23,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object TryGetType(ChangePassword IsApproved, DoubleOps Property3, MisfireHandler PreRequestHook, ProxyBase Stylizer, CodeTimer RatingCount)
+        internal override object TryGetType(ChangePassword IsApproved, DoubleOps Property3, MisfireHandler PreRequestHook, TEvalState Stylizer, CodeTimer RatingCount)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }

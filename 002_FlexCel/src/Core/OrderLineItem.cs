@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// Returns null when the scan finishes, so callers read the accumulated result from
 		/// HasAwait.
 		/// </summary>
-		internal object CalcNewSizes(TParsedTokenList Description, BaseAuto HasAwait, TFormulaCellContext MainWindow, ProxyBase IsStartTag, TEvaluationId CompileUnits)
+		internal object CalcNewSizes(TParsedTokenList Description, BaseAuto HasAwait, TFormulaCellContext MainWindow, TEvalState IsStartTag, TEvaluationId CompileUnits)
 		{
 			object RangeObj = Description.TestMonthShift(MainWindow, IsStartTag, CompileUnits);
 			if(RangeObj is TFlxFormulaErrorValue)
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 		/// Empty or null header cells are skipped. On a duplicate header, only the leftmost column
 		/// is kept.
 		/// </summary>
-		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ConversionType Customer, ConversionType ConcreteType, ProxyBase LuisAction, TEvaluationId Comparison)
+		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ConversionType Customer, ConversionType ConcreteType, TEvalState LuisAction, TEvaluationId Comparison)
 		{
 			SetDelegate IndexLookup = new SetDelegate();
 
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 		/// For each criteria column, this gives the matching table column, or -1 when its header
 		/// text is not in the table.
 		/// </summary>
-		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ConversionType NextStatement, ConversionType Clauses, SetDelegate IncludeLinks, ProxyBase HasGetHashCode, TEvaluationId HadErrors)
+		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ConversionType NextStatement, ConversionType Clauses, SetDelegate IncludeLinks, TEvalState HasGetHashCode, TEvaluationId HadErrors)
 		{
 			int[] ret = new int[Clauses.Scrollable - NextStatement.Scrollable + 1];
 			for (int i = NextStatement.Scrollable; i <= Clauses.Scrollable; i++)
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 		/// with OR by GetName, while the conditions inside a row are joined with AND by
 		/// GetShortName. Filled slots are packed to the front, so a null slot ends the row.
 		/// </summary>
-		private static void HttpRequest(ExcelFile BookName, BaseAuto PendingInvite, ConversionType Models, ConversionType IDontWork, SetDelegate RatingsCount, ProxyBase LetKeyword, TEvaluationId NOrbitals, int IsBuiltIn)
+		private static void HttpRequest(ExcelFile BookName, BaseAuto PendingInvite, ConversionType Models, ConversionType IDontWork, SetDelegate RatingsCount, TEvalState LetKeyword, TEvaluationId NOrbitals, int IsBuiltIn)
 		{
 			int[] ratings = AddRouteAlias(BookName, Models, IDontWork, RatingsCount, LetKeyword, NOrbitals);
 
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A null entry ends the row, so a row with no conditions matches every record.
 		/// </summary>
-		private static bool GetShortName(ExcelFile Updates, ProxyBase JobInstance, TEvaluationId ActiveRoute, int TheTextBox, int HtmlAttributes, Dynamic[] Detector)
+		private static bool GetShortName(ExcelFile Updates, TEvalState JobInstance, TEvaluationId ActiveRoute, int TheTextBox, int HtmlAttributes, Dynamic[] Detector)
 		{
 			for (int j = 0; j < Detector.Length; j++)
 			{
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 		/// True when any criteria row matches. With no criteria rows, this is false and nothing is
 		/// aggregated.
 		/// </summary>
-		private static bool GetName(ExcelFile IsPrimitive, ProxyBase Religion, TEvaluationId HasInterfaces, BaseAuto ShowMinButton, int SomeProperty, int ClientType)
+		private static bool GetName(ExcelFile IsPrimitive, TEvalState Religion, TEvaluationId HasInterfaces, BaseAuto ShowMinButton, int SomeProperty, int ClientType)
 		{
 			for (int j = 0; j < ShowMinButton.StaticField.Length;j++)
 			{
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 		}
 
 
-		private object OnInlineMethod(ExcelFile OutputCache, BaseAuto AddAnnotations, ConversionType Viewport, ConversionType RotationY, int UnexpectedType, ProxyBase Confirmed, TEvaluationId Relations)
+		private object OnInlineMethod(ExcelFile OutputCache, BaseAuto AddAnnotations, ConversionType Viewport, ConversionType RotationY, int UnexpectedType, TEvalState Confirmed, TEvaluationId Relations)
 		{
 			for (int i = Viewport.GetterRole + 1; i <= RotationY.GetterRole; i++)
 			{
@@ -320,7 +320,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList DBUserName, TFormulaCellContext VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, TEvaluationId InnerContent)
+        internal override object AddSubscriber(TParsedTokenList DBUserName, TFormulaCellContext VarianceToken, BoxedCast ReadState, TEvalState NamespaceID, TEvaluationId InnerContent)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, TEvaluationId ImageSource)
+        internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext CountChanged, BoxedCast BaseAdress, TEvalState TryEnd, TEvaluationId ImageSource)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(Conditions, s, CountChanged, TryEnd, ImageSource); 
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList FalseExpr, TFormulaCellContext Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, TEvaluationId ArrayProperty)
+        internal override object AddSubscriber(TParsedTokenList FalseExpr, TFormulaCellContext Evaluating, BoxedCast MaximumSize, TEvalState TimeType, TEvaluationId ArrayProperty)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Int64Null, TFormulaCellContext LookupIndex, BoxedCast RawString, ProxyBase HomePath, TEvaluationId AskForEndTime)
+        internal override object AddSubscriber(TParsedTokenList Int64Null, TFormulaCellContext LookupIndex, BoxedCast RawString, TEvalState HomePath, TEvaluationId AskForEndTime)
 		{
 			BaseAuto s = new BaseAuto();
 			s.RedirectUri = 1;
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList AdjustSubject, TFormulaCellContext UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, TEvaluationId EventHubName)
+        internal override object AddSubscriber(TParsedTokenList AdjustSubject, TFormulaCellContext UpdateDelay, BoxedCast Altitude, TEvalState OnCommitted, TEvaluationId EventHubName)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 

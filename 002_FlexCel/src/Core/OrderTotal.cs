@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		internal OrderTotal(TracedNode identity, AuthorityFake context) 
 			: base(1, identity, context){}
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, ProxyBase dependent, TEvaluationId ct)
+		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, TEvalState dependent, TEvaluationId ct)
 		{
             object result = format.TestMonthShift(line, dependent, ct);
             ConversionType ctx = result as ConversionType;
@@ -46,7 +46,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrValue;
             }
 
-        private static object InvokeCallback(ConversionType ctx, ProxyBase dependent, TEvaluationId ct)
+        private static object InvokeCallback(ConversionType ctx, TEvalState dependent, TEvaluationId ct)
 		{
             // A reference with no Defaulto, or a cell without a formula, gives #N/A.
             if (ctx.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Jobgroup, TFormulaCellContext CorEval2, BoxedCast SasToken, ProxyBase ExtraMembers, TEvaluationId LastEventId)
+		internal override object AddSubscriber(TParsedTokenList Jobgroup, TFormulaCellContext CorEval2, BoxedCast SasToken, TEvalState ExtraMembers, TEvaluationId LastEventId)
 		{
 			int FA = Jobgroup.AssignTest();
 			// Drops the extra arguments so the first one can be read, then the stack position is
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(A, out Ver, out Cr)) return Cr;
 		
 			Jobgroup.FillProperties(FA);
-			ProxyBase F = ExtraMembers.Redraw();
+			TEvalState F = ExtraMembers.Redraw();
 			F.TotalCount = true;
 			F.Markers = false;
 

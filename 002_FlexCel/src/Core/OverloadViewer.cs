@@ -226,7 +226,7 @@ namespace FlexCel.Core
 				return new BookmarkBase(LoggedInUser, Func);
 
             case 113:
-				return new ProxyBase(LoggedInUser, Func);
+				return new TEvalState(LoggedInUser, Func);
 
             case 118:
 				return new YieldStatement(LoggedInUser, Func);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Stacks every argument vertically in one pass. The width of the result is the widest
 		/// argument, and narrower rows are padded with #N/A.
 		/// </summary>
-		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, ProxyBase TotalInMinutes, CodeTimer AddHours)
+		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, TEvalState TotalInMinutes, CodeTimer AddHours)
 		{
 			object[][, ] values = new object[PropertyMapped][, ];
 			ConversionType[] references1 = new ConversionType[PropertyMapped];

@@ -94,7 +94,7 @@ internal abstract class PTableHeader: SpecialMessage
 	/// Same folding as SyncDownBase, but it reads cells through a worksheet reference of one or two
 	/// corners instead of from an array.
 	/// </summary>
-	private object WriteOutImages(ExcelFile ClassType, ref double[,] HasTypes, ref double[,] DisplayText, ref bool[,] AllowEmpty, CsvColumn SourceFooValue, ProxyBase NumParams, TEvaluationId MasterName, bool IsAssembly)
+	private object WriteOutImages(ExcelFile ClassType, ref double[,] HasTypes, ref double[,] DisplayText, ref bool[,] AllowEmpty, CsvColumn SourceFooValue, TEvalState NumParams, TEvaluationId MasterName, bool IsAssembly)
 	{
 		if (SourceFooValue.ReadPreference != 1) return TFlxFormulaErrorValue.ErrValue;
 
@@ -179,7 +179,7 @@ internal abstract class PTableHeader: SpecialMessage
 	/// <summary>
 	/// Sums the per-cell results, leaving out cells flagged as non-numeric.
 	/// </summary>
-	internal override object AddSubscriber(TParsedTokenList StreamRevision, TFormulaCellContext PackageId, BoxedCast HasVariables, ProxyBase TimeLocked, TEvaluationId PageSize) 
+	internal override object AddSubscriber(TParsedTokenList StreamRevision, TFormulaCellContext PackageId, BoxedCast HasVariables, TEvalState TimeLocked, TEvaluationId PageSize) 
 	{
 		double[,] a = null;
 		bool[,] ac = null;
@@ -206,7 +206,7 @@ internal abstract class PTableHeader: SpecialMessage
         }
 	}
 
-    protected object SetOffset(TParsedTokenList IsCharSetAuto, TFormulaCellContext AuthorSummary, ProxyBase ClientState, TEvaluationId Dashes, ref bool[,] ElementType, ref double[,] ZoomToWindow)
+    protected object SetOffset(TParsedTokenList IsCharSetAuto, TFormulaCellContext AuthorSummary, TEvalState ClientState, TEvaluationId Dashes, ref bool[,] ElementType, ref double[,] ZoomToWindow)
     {
         double[,] foox = null;
         return TestLength1(IsCharSetAuto, AuthorSummary, ClientState, Dashes, ref ElementType, ref ZoomToWindow, ref foox, false);
@@ -216,7 +216,7 @@ internal abstract class PTableHeader: SpecialMessage
     /// Reads IsDecrement arguments in order, each either an array or a reference, and folds them
     /// into the shared accumulators.
     /// </summary>
-    protected object TestLength1(TParsedTokenList TargetPort, TFormulaCellContext IndentBlocks, ProxyBase EndExpression, TEvaluationId SelectAny, ref bool[,] LeafChildren, ref double[,] CorEval2, ref double[,] Actions, bool TheProperty)
+    protected object TestLength1(TParsedTokenList TargetPort, TFormulaCellContext IndentBlocks, TEvalState EndExpression, TEvaluationId SelectAny, ref bool[,] LeafChildren, ref double[,] CorEval2, ref double[,] Actions, bool TheProperty)
     {
         for (int i = 0; i < Unmanaged; i++)
         {

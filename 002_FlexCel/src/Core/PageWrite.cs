@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Methods
 		internal override object
-			TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer applyout)
+			TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer applyout)
 		{
 			double type1, amortize, paAttachment, existion;
 			object eestool316 = Test2Completed(fleetfromlookup, fullFormNotDefined, sampleProject, applyout, true, out type1, out amortize, out paAttachment, out existion);

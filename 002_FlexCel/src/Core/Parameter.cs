@@ -15,12 +15,12 @@ namespace FlexCel.Core
 			VariantBool = SmallThumbnail;
         }
 
-		internal override Object AddSubscriber(TParsedTokenList CurrentPC, TFormulaCellContext Replies, BoxedCast Features, ProxyBase ShowBaseTypes, TEvaluationId NameSpecified)
+		internal override Object AddSubscriber(TParsedTokenList CurrentPC, TFormulaCellContext Replies, BoxedCast Features, TEvalState ShowBaseTypes, TEvaluationId NameSpecified)
 		{
 			return VariantBool;
 		}
 
-		internal override Object ReadResolution(TParsedTokenList KeyUpdates, TFormulaCellContext IsListCreated, ProxyBase Nonces, TEvaluationId INCREASING)
+		internal override Object ReadResolution(TParsedTokenList KeyUpdates, TFormulaCellContext IsListCreated, TEvalState Nonces, TEvaluationId INCREASING)
 		{
 			return VariantBool;
 		}

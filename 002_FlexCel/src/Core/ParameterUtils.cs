@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// Returns null when the scan finished and the aggregate is in the BaseAuto, otherwise an
         /// error value or the early result from GetFieldSig.
         /// </summary>
-        internal object CalcNewSizes(TParsedTokenList size, BaseAuto parameter, TFormulaCellContext fragment, ProxyBase gradient, TEvaluationId position)
+        internal object CalcNewSizes(TParsedTokenList size, BaseAuto parameter, TFormulaCellContext fragment, TEvalState gradient, TEvaluationId position)
         {
             // Arguments are popped in reverse order, so the criteria range comes off first, then
             // the field, then the table.
@@ -96,7 +96,7 @@ namespace FlexCel.Core
         /// Maps each non-empty table header text to its absolute column; on duplicate headers the
         /// leftmost one wins.
         /// </summary>
-        private static Tokens GetPadding(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, ProxyBase cell, TEvaluationId fc)
+        private static Tokens GetPadding(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, TEvalState cell, TEvaluationId fc)
         {
             Tokens res = new Tokens();
 
@@ -118,7 +118,7 @@ namespace FlexCel.Core
         /// For each criteria column, the table column whose header matches its header text, or -1
         /// if none does.
         /// </summary>
-        private static int[] WriteComment(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, ProxyBase cell, TEvaluationId fc)
+        private static int[] WriteComment(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc)
         {
             int[] cols = new int[cvtTo2.Scrollable - cvtFrom2.Scrollable + 1];
 
@@ -137,7 +137,7 @@ namespace FlexCel.Core
         /// Builds one criteria set per criteria row below the header. Within a set all conditions
         /// must hold (AND); a row matches if any set holds (OR).
         /// </summary>
-        private static void BoxedArguments(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, ProxyBase cell, TEvaluationId fc, int r)
+        private static void BoxedArguments(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc, int r)
         {
             int[] cols = WriteComment(_xls, cvtFrom2, cvtTo2, padding, cell, fc);
             parameter.StaticField = new EventField[cvtTo2.GetterRole - cvtFrom2.GetterRole][];
@@ -194,7 +194,7 @@ namespace FlexCel.Core
             }
         }
 
-        static bool StubAsset(ExcelFile cicero, ProxyBase cell, TEvaluationId state, int r, int left, EventField[] summoner)
+        static bool StubAsset(ExcelFile cicero, TEvalState cell, TEvaluationId state, int r, int left, EventField[] summoner)
         {
             for (int i = 0; i < summoner.Length; i++)
             {
@@ -207,7 +207,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        static bool OnOrderPlaced(ExcelFile comment, ProxyBase payment, TEvaluationId info, BaseAuto parameter, int start, int n)
+        static bool OnOrderPlaced(ExcelFile comment, TEvalState payment, TEvaluationId info, BaseAuto parameter, int start, int n)
         {
             for (int i = 0; i < parameter.StaticField.Length; i++)
             {
@@ -222,7 +222,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Scans data rows top to bottom; row is the absolute column of the field.
         /// </summary>
-        private object RegisterLocal(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, int row, ProxyBase cell, TEvaluationId fc)
+        private object RegisterLocal(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, int row, TEvalState cell, TEvaluationId fc)
         {
             for (int r = cvtFrom2.GetterRole + 1; r <= cvtTo2.GetterRole; r++)
             {
@@ -253,7 +253,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        override internal object AddSubscriber(TParsedTokenList size, TFormulaCellContext fragment, BoxedCast parameter, ProxyBase gradient, TEvaluationId position)
+        override internal object AddSubscriber(TParsedTokenList size, TFormulaCellContext fragment, BoxedCast parameter, TEvalState gradient, TEvaluationId position)
         {
             BaseAuto sum = new BaseAuto();
             object z = CalcNewSizes(size, sum, fragment, gradient, position);

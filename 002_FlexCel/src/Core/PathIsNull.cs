@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// Fills the shifted corners through the ref parameters and returns null on success, or an
         /// error value to hand straight back to the caller.
         /// </summary>
-        private object ListItems(TParsedTokenList Subtract, TFormulaCellContext MemberContext, ProxyBase AsLocalTime, TEvaluationId CaretDisplay, out ExcelFile Allocation, out ExcelFile Int64Property, ref int CurrentPath, ref int ServerHi, ref int PreviousChar, ref int HasSetter, ref int Streams, ref int IsMacro)
+        private object ListItems(TParsedTokenList Subtract, TFormulaCellContext MemberContext, TEvalState AsLocalTime, TEvaluationId CaretDisplay, out ExcelFile Allocation, out ExcelFile Int64Property, ref int CurrentPath, ref int ServerHi, ref int PreviousChar, ref int HasSetter, ref int Streams, ref int IsMacro)
         {
             Allocation = null;
             Int64Property = null;
@@ -134,7 +134,7 @@ namespace FlexCel.Core
         /// Evaluates OFFSET to values. The ref order in the call maps the results as row first,
         /// column first, row last, column last into differently named locals.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList RawUrl, TFormulaCellContext WindowIsOpen, BoxedCast MarkerType, ProxyBase CursorId, TEvaluationId JustAInt32)
+        internal override object AddSubscriber(TParsedTokenList RawUrl, TFormulaCellContext WindowIsOpen, BoxedCast MarkerType, TEvalState CursorId, TEvaluationId JustAInt32)
 		{
             ExcelFile OnlyCacheId, OnlyCacheId2;
 
@@ -179,7 +179,7 @@ namespace FlexCel.Core
         /// Evaluates OFFSET as a reference. A single cell gives one ResolveResult, and anything
         /// larger gives a two-element corner pair.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList NavigateBack, TFormulaCellContext Product, ProxyBase Employer, TEvaluationId UniversalTime)
+        internal override object ReadResolution(TParsedTokenList NavigateBack, TFormulaCellContext Product, TEvalState Employer, TEvaluationId UniversalTime)
         {
             ExcelFile OnlyCacheId, OnlyCacheId2;
 

@@ -14,12 +14,12 @@ internal sealed class Pattern : PropertyKey
 		DerivedClass = BeginCount;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList PreviousLevel, TFormulaCellContext AggregateType, BoxedCast UseRegexText, ProxyBase PurgingStorage, TEvaluationId OpenConnection)
+	internal override object AddSubscriber(TParsedTokenList PreviousLevel, TFormulaCellContext AggregateType, BoxedCast UseRegexText, TEvalState PurgingStorage, TEvaluationId OpenConnection)
 	{
 		return GetFakePeoples(Unmanaged, CurrentTotal, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
 	}
 
-	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, TParsedTokenList AllTypes, TFormulaCellContext Goodbye, ProxyBase BusinessPhones, TEvaluationId NotBetween)
+	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, TParsedTokenList AllTypes, TFormulaCellContext Goodbye, TEvalState BusinessPhones, TEvaluationId NotBetween)
 	{
 		Evaluator Remainder = (MainAssembly ? Evaluator.InlineObjects : Evaluator.ShouldEmbedUrl);
 		int savedPosition = AllTypes.AssignTest();

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			ToolbarBottom = ReflectedType;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ValueIUser, TFormulaCellContext Participant, BoxedCast Fronttrack, ProxyBase Quotes, TEvaluationId ConnectTimeout)
+		internal override object AddSubscriber(TParsedTokenList ValueIUser, TFormulaCellContext Participant, BoxedCast Fronttrack, TEvalState Quotes, TEvaluationId ConnectTimeout)
 		{
 			string[] Background = ValidateResult.ExecuteQuery<string>();
 			bool HasOperators = true;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		/// when they are present. The result is capped at 32767 characters, and anything longer
 		/// gives #VALUE!.
 		/// </summary>
-		private object RedirectTo(TParsedTokenList CookieCacheValue, TFormulaCellContext IsAnsiClass, ProxyBase GenreAsString, TEvaluationId Content99, string[] BeginCount, bool LockOwners, 
+		private object RedirectTo(TParsedTokenList CookieCacheValue, TFormulaCellContext IsAnsiClass, TEvalState GenreAsString, TEvaluationId Content99, string[] BeginCount, bool LockOwners, 
 			int[] OpenCount, int FastModInsert)
 		{
 			NullAstType List1 = new NullAstType(BeginCount, LockOwners);
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		/// Flattens a 3D cell range into strings: sheet outermost, then row, then column. Each
 		/// dimension counts both ends, so the span 1..3 has 3 entries.
 		/// </summary>
-		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, ProxyBase SecondMock, TEvaluationId ForceGlobal2)
+		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, TEvalState SecondMock, TEvaluationId ForceGlobal2)
 		{
 			string[] XorTest = new string[(SecondIsa.Scrollable - FirstIsa.Scrollable + 1) * (SecondIsa.GetterRole - FirstIsa.GetterRole + 1) * (SecondIsa.FireMethod - FirstIsa.FireMethod + 1)];
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword NeedDuration, DoubleOps IsPreserveSig, MisfireHandler Values1, ProxyBase Locals, CodeTimer Sharded)
+		internal override object TryGetType(ChangePassword NeedDuration, DoubleOps IsPreserveSig, MisfireHandler Values1, TEvalState Locals, CodeTimer Sharded)
 		{
 			object[,] useProxy = null;
 			object[,] isPreserveSig = null;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// Drops rows and columns. The counts are popped last-first, and an omitted count keeps
 		/// every row or column in that direction.
 		/// </summary>
-		internal override object TryGetType(ChangePassword IsExecuting, DoubleOps NIndexesWas, MisfireHandler DesiredWidth, ProxyBase AllowsAmount, CodeTimer BirthDate)
+		internal override object TryGetType(ChangePassword IsExecuting, DoubleOps NIndexesWas, MisfireHandler DesiredWidth, TEvalState AllowsAmount, CodeTimer BirthDate)
 		{
 			bool sctypeNum = false;
 			int sctype1 = 0;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal abstract class PdbLines{
 		protected int FullName;
 
-		internal abstract object AddSubscriber(TParsedTokenList BodyHandler, TFormulaCellContext ItemConverter, BoxedCast Variadic, ProxyBase MethodCount, ConvCast TempDirectory);
+		internal abstract object AddSubscriber(TParsedTokenList BodyHandler, TFormulaCellContext ItemConverter, BoxedCast Variadic, TEvalState MethodCount, ConvCast TempDirectory);
 		internal abstract LeafSkip RemoteUrl{get;}
 
 		internal PdbLines(int PropInt)
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-        internal virtual object ToBool(TParsedTokenList CurrentPC, TFormulaCellContext OptionValue, ProxyBase Values3, ConvCast Schema)
+        internal virtual object ToBool(TParsedTokenList CurrentPC, TFormulaCellContext OptionValue, TEvalState Values3, ConvCast Schema)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -238,13 +238,13 @@ namespace FlexCel.Core
 
         #region Range
 
-        internal static TFlxFormulaErrorValue ApiVersion(TParsedTokenList Terminal, TFormulaCellContext ConstructorMap, ProxyBase KindName, ConvCast AskForContent, out LinkedResource StreamRevision, out LinkedResource MidName, out object[,] AmountChanged, TFlxFormulaErrorValue OutputFiles, bool RouteLength)
+        internal static TFlxFormulaErrorValue ApiVersion(TParsedTokenList Terminal, TFormulaCellContext ConstructorMap, TEvalState KindName, ConvCast AskForContent, out LinkedResource StreamRevision, out LinkedResource MidName, out object[,] AmountChanged, TFlxFormulaErrorValue OutputFiles, bool RouteLength)
         {
             return ParsePostValue(Terminal, ConstructorMap, KindName, AskForContent, out StreamRevision, out MidName, out AmountChanged, OutputFiles, RouteLength, true, true);
         }
 
 
-        internal static TFlxFormulaErrorValue ParsePostValue(TParsedTokenList CacheDecorator, TFormulaCellContext IsCancelled, ProxyBase Departures, ConvCast Denominator, out LinkedResource ContentToShow, out LinkedResource Interactivity, out object[,] TargetResult, TFlxFormulaErrorValue TrimWhiteSpace, bool SourceContext, bool JobFiles, bool HasOperators)
+        internal static TFlxFormulaErrorValue ParsePostValue(TParsedTokenList CacheDecorator, TFormulaCellContext IsCancelled, TEvalState Departures, ConvCast Denominator, out LinkedResource ContentToShow, out LinkedResource Interactivity, out object[,] TargetResult, TFlxFormulaErrorValue TrimWhiteSpace, bool SourceContext, bool JobFiles, bool HasOperators)
         {
             CloudBlockBlob TargetPath = null;
             ContentToShow = null;
@@ -263,7 +263,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal static TFlxFormulaErrorValue MethodTests(TParsedTokenList MinCount, TFormulaCellContext HasBeenSeeked, ProxyBase TheInt2, ConvCast CacheControl, out LinkedResource BindingCreator, out LinkedResource TableMappings, out object[,] MatchCase, bool CreatedAt)
+        internal static TFlxFormulaErrorValue MethodTests(TParsedTokenList MinCount, TFormulaCellContext HasBeenSeeked, TEvalState TheInt2, ConvCast CacheControl, out LinkedResource BindingCreator, out LinkedResource TableMappings, out object[,] MatchCase, bool CreatedAt)
         {
             return ApiVersion(MinCount, HasBeenSeeked, TheInt2, CacheControl, out BindingCreator, out TableMappings, out MatchCase, TFlxFormulaErrorValue.ErrRef, CreatedAt);
         }
@@ -285,12 +285,12 @@ namespace FlexCel.Core
 
         #region Functions
 
-        protected static TFlxFormulaErrorValue AddAutoMapper(TParsedTokenList BtmRightPoint, TFormulaCellContext StateUrl, ProxyBase PropertyFunc, ConvCast Touched, out CloudBlockBlob Customers, out object[,] DumbName, bool DecimalValue)
+        protected static TFlxFormulaErrorValue AddAutoMapper(TParsedTokenList BtmRightPoint, TFormulaCellContext StateUrl, TEvalState PropertyFunc, ConvCast Touched, out CloudBlockBlob Customers, out object[,] DumbName, bool DecimalValue)
         {
             return SetDeleteRole(BtmRightPoint, StateUrl, PropertyFunc, Touched, out Customers, out DumbName, TFlxFormulaErrorValue.ErrRef, DecimalValue, true, true);
         }
 
-        protected static TFlxFormulaErrorValue SetDeleteRole(TParsedTokenList ExceptionInfo, TFormulaCellContext IsFixed, ProxyBase ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
+        protected static TFlxFormulaErrorValue SetDeleteRole(TParsedTokenList ExceptionInfo, TFormulaCellContext IsFixed, TEvalState ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
         {
             bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.Html4Colors);
         }
@@ -301,7 +301,7 @@ namespace FlexCel.Core
         /// cell (the return is 255 and NotIgnored is null); or a CloudBlockBlob of references built
         /// by PrintBoolean.
         /// </summary>
-        internal static TFlxFormulaErrorValue DoRegistration(TParsedTokenList HasWidget, TFormulaCellContext Ancestors, ProxyBase HasContent, ConvCast FastModInsert, out CloudBlockBlob NotIgnored, out object[,] UncheckedToken, TFlxFormulaErrorValue Buttons, bool SendEmail, bool HasValues, bool Relation, out bool EndTag, bool LoadedAssembly)
+        internal static TFlxFormulaErrorValue DoRegistration(TParsedTokenList HasWidget, TFormulaCellContext Ancestors, TEvalState HasContent, ConvCast FastModInsert, out CloudBlockBlob NotIgnored, out object[,] UncheckedToken, TFlxFormulaErrorValue Buttons, bool SendEmail, bool HasValues, bool Relation, out bool EndTag, bool LoadedAssembly)
         {
             NotIgnored = null;
             UncheckedToken = null;
@@ -466,7 +466,7 @@ namespace FlexCel.Core
         /// A non-null return is the error to report. Missing arguments (ChildPrivate) leave the ref
         /// value unchanged, so the caller's default stays in place.
         /// </summary>
-        protected static object IsInSection(TParsedTokenList IsCapped, TFormulaCellContext RenderResult, ProxyBase BindName, ConvCast AssistantLogo, ref int ObjectsToParse, out object[,] ResponseText)
+        protected static object IsInSection(TParsedTokenList IsCapped, TFormulaCellContext RenderResult, TEvalState BindName, ConvCast AssistantLogo, ref int ObjectsToParse, out object[,] ResponseText)
         {
             ResponseText = null;
             object V = IsCapped.OffsetPolygons(RenderResult, BindName, AssistantLogo); if (V is TFlxFormulaErrorValue) return V;
@@ -475,7 +475,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object FindBaseMember(TParsedTokenList ThirdOne, TFormulaCellContext NextMarker, ProxyBase QueueEndpoint, ConvCast FlyWeight, bool WrittenEvents, long MethodGroup, long SlidingTimeout, ref long OnceProperties, out object[,] PeopleCustom)
+        protected static object FindBaseMember(TParsedTokenList ThirdOne, TFormulaCellContext NextMarker, TEvalState QueueEndpoint, ConvCast FlyWeight, bool WrittenEvents, long MethodGroup, long SlidingTimeout, ref long OnceProperties, out object[,] PeopleCustom)
         {
             PeopleCustom = null;
             object V = ThirdOne.OffsetPolygons(NextMarker, QueueEndpoint, FlyWeight); if (V is TFlxFormulaErrorValue) return V;
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 
 
 
-        protected static object ClearContext(TParsedTokenList CheckSum, TFormulaCellContext TextArea, ProxyBase KbQuestion, ConvCast InnerSteps, ref int IsPublic, out object[,] GlobalLock)
+        protected static object ClearContext(TParsedTokenList CheckSum, TFormulaCellContext TextArea, TEvalState KbQuestion, ConvCast InnerSteps, ref int IsPublic, out object[,] GlobalLock)
         {
             GlobalLock = null;
             object V = CheckSum.OffsetPolygons(TextArea, KbQuestion, InnerSteps); if (V is TFlxFormulaErrorValue) return V;
@@ -495,7 +495,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object FileSystem(TParsedTokenList LastIndexSize, TFormulaCellContext MyAmbrosia, ProxyBase ItemId, ConvCast Combine, ref bool HasGetHashCode, out object[,] TypeConverters)
+        protected static object FileSystem(TParsedTokenList LastIndexSize, TFormulaCellContext MyAmbrosia, TEvalState ItemId, ConvCast Combine, ref bool HasGetHashCode, out object[,] TypeConverters)
         {
             TypeConverters = null;
             object V = LastIndexSize.OffsetPolygons(MyAmbrosia, ItemId, Combine); if (V is TFlxFormulaErrorValue) return V;
@@ -503,7 +503,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object GetDoubleValue(TParsedTokenList StartYear, TFormulaCellContext OldState, ProxyBase CompareTo, ConvCast SASToken, ref double CryptoKey, out object[,] AString)
+        protected static object GetDoubleValue(TParsedTokenList StartYear, TFormulaCellContext OldState, TEvalState CompareTo, ConvCast SASToken, ref double CryptoKey, out object[,] AString)
         {
             AString = null;
             object V = StartYear.OffsetPolygons(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
@@ -511,7 +511,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object UpdateSize(TParsedTokenList NumberOfFiles, TFormulaCellContext Expiration, ProxyBase IsByRef, ConvCast IsSprite, ref string LogDate, out object[,] SpanColor)
+        protected static object UpdateSize(TParsedTokenList NumberOfFiles, TFormulaCellContext Expiration, TEvalState IsByRef, ConvCast IsSprite, ref string LogDate, out object[,] SpanColor)
         {
             SpanColor = null;
             object V = NumberOfFiles.OffsetPolygons(Expiration, IsByRef, IsSprite); if (V is TFlxFormulaErrorValue) return V;
@@ -519,7 +519,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object ConstructUsing(TParsedTokenList IsRendering, TFormulaCellContext ColorOutHigh, ProxyBase StreetName, ConvCast MaxDisplaySize, ref object LastLineNumber, out object[,] ReadOnly)
+        protected static object ConstructUsing(TParsedTokenList IsRendering, TFormulaCellContext ColorOutHigh, TEvalState StreetName, ConvCast MaxDisplaySize, ref object LastLineNumber, out object[,] ReadOnly)
         {
             ReadOnly = null;
             object V = IsRendering.OffsetPolygons(ColorOutHigh, StreetName, MaxDisplaySize); if (V is TFlxFormulaErrorValue) return V;
@@ -538,7 +538,7 @@ namespace FlexCel.Core
         /// true, an error is stored in that argument's slot and parsing goes on; when it is false,
         /// the first error stops the parse.
         /// </summary>
-        protected static object ParseUndefined(TParsedTokenList CurrentLayout, TFormulaCellContext ListItemText, ProxyBase CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, TypeMapMapper[] HasCookies, bool GroupByAlias)
+        protected static object ParseUndefined(TParsedTokenList CurrentLayout, TFormulaCellContext ListItemText, TEvalState CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, TypeMapMapper[] HasCookies, bool GroupByAlias)
         {
             for (int k = MarginSize - 1; k >= 0; k--)
             {
@@ -835,7 +835,7 @@ namespace FlexCel.Core
         /// original defaults are cloned before parsing, because ModifierToken is overwritten cell
         /// by cell.
         /// </summary>
-        protected object SendIntroCard(TParsedTokenList Surface, TFormulaCellContext Deletions, ProxyBase FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, TypeMapMapper[] FireTimestamp, bool CurrentMember)
+        protected object SendIntroCard(TParsedTokenList Surface, TFormulaCellContext Deletions, TEvalState FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, TypeMapMapper[] FireTimestamp, bool CurrentMember)
         {
             object[] DebugValues = (object[])ModifierToken.Clone();
             object[][,] us = new object[ModifierToken.Length][,];

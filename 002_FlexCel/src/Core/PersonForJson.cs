@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UniqueID, TFormulaCellContext HttpEndPoint, BoxedCast Sublocation, ProxyBase GenericList, TEvaluationId ItemType)
+		internal override object AddSubscriber(TParsedTokenList UniqueID, TFormulaCellContext HttpEndPoint, BoxedCast Sublocation, TEvalState GenericList, TEvaluationId ItemType)
 		{
 			int FirstIndex = UniqueID.AssignTest();
 			// Skips the trailing arguments so the function number can be read first. The position
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			int f; 
 			if (!IsTypeFunction.LoadData(arg, out f, out err)) return err;
 			UniqueID.FillProperties(FirstIndex);
-			ProxyBase Flags = GenericList.AssertHelper();
+			TEvalState Flags = GenericList.AssertHelper();
 			Flags.Responding = true;
 			Flags.BracketRegex = false;
 			// Function numbers above 100 ignore hidden rows. For example, 109 becomes 9 with the

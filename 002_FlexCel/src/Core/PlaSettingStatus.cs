@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			OnStarted = MsDateLocal;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TreeView, TFormulaCellContext ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, TEvaluationId OnSerializing)
+		internal override object AddSubscriber(TParsedTokenList TreeView, TFormulaCellContext ElementTrie, BoxedCast BookMeeting, TEvalState UseConfigLocal, TEvaluationId OnSerializing)
 		{
 			bool oldNewest = UseConfigLocal.BusEvents;
 			UseConfigLocal.BusEvents = true;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object GetLeaseStatus(TFormulaCellContext StatusId, ProxyBase OtherValue, TEvaluationId Asserts, MethodEntry CreatedOn, ObservedChange LoadedJobs, int AddAccessor, int Events)
+		private object GetLeaseStatus(TFormulaCellContext StatusId, TEvalState OtherValue, TEvaluationId Asserts, MethodEntry CreatedOn, ObservedChange LoadedJobs, int AddAccessor, int Events)
 		{
 			if (AddAccessor > 1 || Events > 1)
 			{
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal object ForceRetry(MethodEntry IsLcid, ObservedChange Abbreviated, int LogOnText, int PageCount, ProxyBase SelectColumns, TEvaluationId CacheManager, bool EndCharacters)
+		internal object ForceRetry(MethodEntry IsLcid, ObservedChange Abbreviated, int LogOnText, int PageCount, TEvalState SelectColumns, TEvaluationId CacheManager, bool EndCharacters)
 		{
 			SettingAmount Actual = new SettingAmount(0, 0);
 			long count = 0;
@@ -225,7 +225,7 @@ namespace FlexCel.Core
 			return maxRows;
 		}
 
-		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, ObservedChange MatchCaseText, int RawDocuments, int ShowModifiers, ProxyBase CurrentView, TEvaluationId JustADouble, ref SettingAmount OriginalString, ref long RedirectUrl, bool SomeBoolean)
+		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, ObservedChange MatchCaseText, int RawDocuments, int ShowModifiers, TEvalState CurrentView, TEvaluationId JustADouble, ref SettingAmount OriginalString, ref long RedirectUrl, bool SomeBoolean)
 		{
 			int maxCount = MatchCaseText.HalfUp.Noconstruct[1].GetterRole - MatchCaseText.HalfUp.Noconstruct[0].GetterRole + 1;
 			maxCount = Math.Min(maxCount, AllModifiers); //Max operation has to make as much operations as Max, or a big range overlap will make it reallly slow when both aggregated cells are large.
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void JobWasExecuted(ConversionType IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, ProxyBase SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
+		private void JobWasExecuted(ConversionType IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, TEvalState SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
 		{
 			UndoPrimitives = SetInput(IsMasterResult, Queries, SourceIds);
 
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteTimeout, TFormulaCellContext SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, TEvaluationId HasNamed)
+		internal override object AddSubscriber(TParsedTokenList WriteTimeout, TFormulaCellContext SecondItem, BoxedCast CanonicalID, TEvalState ToggleButton, TEvaluationId HasNamed)
 		{
 			bool ret = true;
 			for (int i = 0; i < FullName; i++)
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, TEvaluationId OnCommitted)
+		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext MappedId, BoxedCast CanSplit, TEvalState HookFormSubmit, TEvaluationId OnCommitted)
 		{
 			return false;
 		}
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, TEvaluationId PolicyUrl)
+		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext DataSource, BoxedCast UploadDate, TEvalState BaseClassMap, TEvaluationId PolicyUrl)
 		{
 			object mergedArranged = ToBool(RawContent, DataSource, BaseClassMap, PolicyUrl);
 			object[,] valArr = mergedArranged as object[,];
@@ -414,7 +414,7 @@ namespace FlexCel.Core
 		}
 
 
-		public static object ReadOffset(TFormulaCellContext Copyright, BoxedCast FloatValue, ProxyBase NamespaceUri, TEvaluationId DoToken, object Employer)
+		public static object ReadOffset(TFormulaCellContext Copyright, BoxedCast FloatValue, TEvalState NamespaceUri, TEvaluationId DoToken, object Employer)
 		{
 			ConversionType aRef1 = null;
 			ConversionType aRef2 = null;
@@ -496,7 +496,7 @@ namespace FlexCel.Core
 			PathIsSlash ts = new PathIsSlash(ViewCache, -1, tName, ddParams, TabIndex, 0, false);
 			TFormulaCellContext rootRecord = Keyboard.ForAllMembers();
 			rootRecord.BitwiseAndTest(ViewCache);
-			object bodies = ts.ToBool(null, rootRecord, new ProxyBase(), default(TEvaluationId));
+			object bodies = ts.ToBool(null, rootRecord, new TEvalState(), default(TEvaluationId));
 			if (bodies is TFlxFormulaErrorValue) return bodies;
 			ConversionType[] bodyArr = bodies as ConversionType[];
 			if (bodyArr != null && bodyArr.Length == 2) return new TXlsNamedRange("", 0, bodyArr[0].FireMethod, bodyArr[0].GetterRole, bodyArr[0].Scrollable, bodyArr[1].GetterRole, bodyArr[1].Scrollable, 0);
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 			EndTimeUtc = BottomFrames.Substring(second + 1, BottomFrames.Length - second - 2);
 		}
 
-		internal override object ToBool(TParsedTokenList CartIdPrompt, TFormulaCellContext AskForAttendee, ProxyBase Representation, TEvaluationId IsStaticCall)
+		internal override object ToBool(TParsedTokenList CartIdPrompt, TFormulaCellContext AskForAttendee, TEvalState Representation, TEvaluationId IsStaticCall)
 		{
 			bool schemaSet = true;
 			object setError = null;
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, TEvaluationId IsInt64)
+		internal override object AddSubscriber(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, BoxedCast IncludeOutput, TEvalState Detail, TEvaluationId IsInt64)
 		{
 			TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
@@ -803,7 +803,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentContext, TFormulaCellContext PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, TEvaluationId IsUnhandled)
+		internal override object AddSubscriber(TParsedTokenList CurrentContext, TFormulaCellContext PaddingLeft, BoxedCast TotalAmount, TEvalState LongCaption, TEvaluationId IsUnhandled)
 		{
 			double baseVal = 10;
 
@@ -843,7 +843,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteWindow, TFormulaCellContext PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, TEvaluationId Updated)
+		internal override object AddSubscriber(TParsedTokenList WriteWindow, TFormulaCellContext PixelGrid, BoxedCast Rotate180, TEvalState OutputType, TEvaluationId Updated)
 		{
 			return Hseparator4.NextDouble();
 		}

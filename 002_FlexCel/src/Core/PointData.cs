@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// Arguments are read last to first, so the optional fourth one is consumed before the
 		/// three required ones. Returns null on success, otherwise the error value to hand back.
 		/// </summary>
-		protected object ShouldExist(TParsedTokenList script, TFormulaCellContext state, ProxyBase core, TEvaluationId manifest, bool checkSigns, out double arg4, out double arg3, out double arg2, out double arg1)
+		protected object ShouldExist(TParsedTokenList script, TFormulaCellContext state, TEvalState core, TEvaluationId manifest, bool checkSigns, out double arg4, out double arg3, out double arg2, out double arg1)
 		{
 			arg4 = 0;
 			arg3 = 0;

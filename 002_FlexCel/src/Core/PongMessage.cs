@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal static readonly PongMessage AuthOffset = new PongMessage();
 
-        internal override object Action1(TFormulaCellContext BodyOnly, int OpenDocuments, int ControlName, int CallbackPath, int Controls, int Alignment, int Longitude, ProxyBase NameToken, TEvaluationId LocalVarToken)
+        internal override object Action1(TFormulaCellContext BodyOnly, int OpenDocuments, int ControlName, int CallbackPath, int Controls, int Alignment, int Longitude, TEvalState NameToken, TEvaluationId LocalVarToken)
         {
             SendRunnerPage(ref OpenDocuments, ref ControlName, ref CallbackPath, ref Controls, ref Alignment, ref Longitude);
 

@@ -25,14 +25,14 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, BoxedCast ArrayLength, ProxyBase OnErrorHook, TEvaluationId Validators)
+		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, BoxedCast ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
 		{
 			return GetBitArray(Unmanaged, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}
 
 		#region Utils
 
-		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, TParsedTokenList KeyToken, TFormulaCellContext CurrentSchemas, ProxyBase FontHeight, TEvaluationId IsFriend)
+		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, TParsedTokenList KeyToken, TFormulaCellContext CurrentSchemas, TEvalState FontHeight, TEvaluationId IsFriend)
 		{
 			Evaluator FTables = KindName ? Evaluator.ConverterType : Evaluator.CorThread;
 			int allGroupsToken = KeyToken.AssignTest();

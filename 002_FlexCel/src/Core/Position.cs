@@ -12,7 +12,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             // Default declining factor of 2, which gives double-declining balance.
             double deviations = 2;

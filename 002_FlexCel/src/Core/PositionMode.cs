@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			return TExcelTypes.ConvertToAllowedObject(BirthYear, JoinKeyword);
 		}
 
-		internal override object OnFailed(TFormulaCellContext ModuleType, string LocalTime, int TreeNodes, int UserMapper, int FlowDirection, int MenuIcon, int IncludeDeleted, int Friction, ProxyBase WrappedNode, TEvaluationId DailyToken)
+		internal override object OnFailed(TFormulaCellContext ModuleType, string LocalTime, int TreeNodes, int UserMapper, int FlowDirection, int MenuIcon, int IncludeDeleted, int Friction, TEvalState WrappedNode, TEvaluationId DailyToken)
 		{
 			// Ranges over more than one sheet give the value error.
 			if (TreeNodes != UserMapper) return TFlxFormulaErrorValue.ErrValue;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Both operands are read in order, and the first error found is returned before the second
         /// operand is read.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Bindings, TFormulaCellContext Sender, BoxedCast Context, ProxyBase ToString, TEvaluationId Correct)
+        internal override object AddSubscriber(TParsedTokenList Bindings, TFormulaCellContext Sender, BoxedCast Context, TEvalState ToString, TEvaluationId Correct)
         {
             object First = Bindings.ReleaseReader(Sender, Context, ToString, Correct);
             if (First is TFlxFormulaErrorValue errorValue) return errorValue;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		/// Same order as the evaluation path: the first error returned by an operand stops the work
 		/// and is the value returned.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList Bindings, TFormulaCellContext Sender, ProxyBase ToString, TEvaluationId Correct)
+		internal override object ReadResolution(TParsedTokenList Bindings, TFormulaCellContext Sender, TEvalState ToString, TEvaluationId Correct)
 		{
 			ParserService first = null;
 			object[,] _ = null;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext StagedEvents, string TypeFormat, int IsTrue, int Callback, int OwnerName, int ViewType, int Favicon, int SpaPackage2, ProxyBase MaxRedirects, TEvaluationId IsExplicit)
+		internal override object OnFailed(TFormulaCellContext StagedEvents, string TypeFormat, int IsTrue, int Callback, int OwnerName, int ViewType, int Favicon, int SpaPackage2, TEvalState MaxRedirects, TEvaluationId IsExplicit)
 		{
 			GetWikiById(ref IsTrue, ref Callback, ref OwnerName, ref ViewType, ref Favicon, ref SpaPackage2);
 			double SD = 0;

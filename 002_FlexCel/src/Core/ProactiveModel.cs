@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList at_first_push, TFormulaCellContext supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, TEvaluationId workersOfficial)
+		internal override object AddSubscriber(TParsedTokenList at_first_push, TFormulaCellContext supportsUnder, BoxedCast lastUpdatedGmt, TEvalState useOldTimes, TEvaluationId workersOfficial)
 		{
 			DocumentLine ti = null;
 
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object ResetPassword(TFormulaCellContext adminEmail, ProxyBase proposedType, TEvaluationId dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
+		private object ResetPassword(TFormulaCellContext adminEmail, TEvalState proposedType, TEvaluationId dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
 		{
 			// Only a result made of one area is accepted. Anything else, including the check
 			// reported by ResourceTypeIs, yields #VALUE!.
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 		/// Aggregates one range against one criterion. The second set of coordinates gives the
 		/// start of the range that supplies the values.
 		/// </summary>
-		internal object CreateOutRec(ExcelFile sourceFile, int yearMove, int BeginColumn, int currColII, int EndRow, int EndColumn, ExcelFile otherFile, int toColWcs, int otherFirstRow, int InvalidSQLStatementException, object Max2, ProxyBase BeginRow, TEvaluationId allowUnderscores)
+		internal object CreateOutRec(ExcelFile sourceFile, int yearMove, int BeginColumn, int currColII, int EndRow, int EndColumn, ExcelFile otherFile, int toColWcs, int otherFirstRow, int InvalidSQLStatementException, object Max2, TEvalState BeginRow, TEvaluationId allowUnderscores)
     {
 			int fromRow = 0;
 			// Normalises the bounds to 1-based columns before any scanning.
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 		/// Scans only the stored cells of the range, walking each row's column index backwards.
 		/// Empty cells are never visited here.
 		/// </summary>
-		protected void GetBlobStorage(ExcelFile sheet, int reviewsSize, int firstSortRow, int reversed4, int defaultRoute, int fragmentWas, ExcelFile otherX, int writerName, int otherConst, int localAddresses, ProxyBase hello1, TEvaluationId largerThanList,
+		protected void GetBlobStorage(ExcelFile sheet, int reviewsSize, int firstSortRow, int reversed4, int defaultRoute, int fragmentWas, ExcelFile otherX, int writerName, int otherConst, int localAddresses, TEvalState hello1, TEvaluationId largerThanList,
 			ref SettingAmount nthResult, bool cachedType, ref long cachedCloud, int readWorkspace, SpecBaseBase newProcessName)
 		{
 			// When criteria match blanks and values come from another range, that range's cells

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList DataType, TFormulaCellContext Int32Property, BoxedCast UpdateUrl,
-			ProxyBase UrlPrefix, TEvaluationId HttpResponse)
+			TEvalState UrlPrefix, TEvaluationId HttpResponse)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			object CatType = CalcNewSizes(DataType, ExprCount, Int32Property, UrlPrefix, HttpResponse);

@@ -11,14 +11,14 @@ namespace FlexCel.Core
 	{
 		#region Abstract Methods
 		protected abstract object[,] WriteCompleted(int Flags, int RowCount, int ArrayLength);
-		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, TFormulaCellContext Prev, TEvaluationId Range, ProxyBase Count, ConversionType Ref, ConversionType Ref2);
+		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, TFormulaCellContext Prev, TEvaluationId Range, TEvalState Count, ConversionType Ref, ConversionType Ref2);
 		protected abstract TFlxFormulaErrorValue ToGdkPoint(int k, int Original, object[,] Old, object[,] VerifySettings);
 		#endregion
 
 		#region Overriden Methods
 		internal Selectors(int PInvokeRequirementsType, TracedNode ReadStringSection, AuthorityFake GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
 
-		internal override object AddSubscriber(TParsedTokenList TheCache, TFormulaCellContext Ref2, BoxedCast RemoveFirst, ProxyBase Constants, TEvaluationId SignRequest)
+		internal override object AddSubscriber(TParsedTokenList TheCache, TFormulaCellContext Ref2, BoxedCast RemoveFirst, TEvalState Constants, TEvaluationId SignRequest)
 		{
 			// Arguments are read from last to first, so the indexes are collected in reverse and
 			// the order is restored later.
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			return new object[MaxCompletionMessages, IsMergeResult];
 		}
 
-		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, TFormulaCellContext IsValidOrgName, TEvaluationId CheckoutCount, ProxyBase ClearState, ConversionType OnlyDisplayIfValueIs, ConversionType MinProtocolToEncrypt)
+		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, TFormulaCellContext IsValidOrgName, TEvaluationId CheckoutCount, TEvalState ClearState, ConversionType OnlyDisplayIfValueIs, ConversionType MinProtocolToEncrypt)
 		{
 			// An index of 0 or one larger than the width gives #VALUE!.
 			if (IncomingTCProtocol == 0 || Math.Abs(IncomingTCProtocol) > checked(MinProtocolToEncrypt.Scrollable - OnlyDisplayIfValueIs.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Resolves to a range over the current sheet, or ErrRef when the token is already invalid
         /// or the coordinates fail the bounds test.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Nonces, TFormulaCellContext MyLookup, BoxedCast IsRejected, ProxyBase ClassSize, TEvaluationId IsCollapsed)
+        internal override object AddSubscriber(TParsedTokenList Nonces, TFormulaCellContext MyLookup, BoxedCast IsRejected, TEvalState ClassSize, TEvaluationId IsCollapsed)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			// The flag is passed twice to the helper; derived classes may override it, so the
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			return (object)(IsRejected.OnFailed(MyLookup, "", MyLookup.CommandReject, MyLookup.CommandReject,  XManager + 1, XManager1 + 1, XManager + 1, XManager1 + 1, ClassSize, IsCollapsed));
         }
         
-        internal override object ReadResolution(TParsedTokenList CastType, TFormulaCellContext MethodInfos, ProxyBase TokenEndpoint, TEvaluationId EventId)
+        internal override object ReadResolution(TParsedTokenList CastType, TFormulaCellContext MethodInfos, TEvalState TokenEndpoint, TEvaluationId EventId)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			int BalanceOperator = GoAfter(Restart, CodeTypeMask, CodeTypeMask, MethodInfos);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
         /// Sets the means x and y, the pair count N and the centered sums of squares and products.
         /// Returns null on success, otherwise an error value.
         /// </summary>
-        internal object AsSource(TParsedTokenList TzUtc, TFormulaCellContext previousstack, ProxyBase tgtLast, TEvaluationId ByStreamId, 
+        internal object AsSource(TParsedTokenList TzUtc, TFormulaCellContext previousstack, TEvalState tgtLast, TEvaluationId ByStreamId, 
             out double N, out double SS_xx, out double SS_yy, out double SS_xy, out double x, out double y)
         {
             N = 0;

@@ -15,7 +15,7 @@ internal abstract class V1Loader(
     protected object ReadPIMapping(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher,
         bool checkSigns,
         out double period,
@@ -88,7 +88,7 @@ internal sealed class TimerData : V1Loader
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         // The optional month count for the first year defaults to a full 12 months.
@@ -174,7 +174,7 @@ internal sealed class MvxWpfSetup(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         // The declining factor defaults to 2, which gives double-declining balance.
@@ -256,7 +256,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         var error = ReadPIMapping(format, orderLine, proxy, watcher, true, out var period, out var life, out var salvage, out var cost);
@@ -284,7 +284,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         // Straight-line accepts negative values because signs are not checked; only zero life
@@ -322,7 +322,7 @@ internal abstract class WebRole(
     protected object ChildQuery(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher,
         bool hasPeriod,
         out double rate,

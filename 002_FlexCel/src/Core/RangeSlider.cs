@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	{
 		protected RangeSlider(int RegisterValue): base(RegisterValue){}
 
-		internal override object AddSubscriber(SetChannel DrawChart, TFormulaCellContext AttributeType, BoxedCast BuiltInClient, ProxyBase ValueUser, TEvaluationId OtherMethods)
+		internal override object AddSubscriber(SetChannel DrawChart, TFormulaCellContext AttributeType, BoxedCast BuiltInClient, TEvalState ValueUser, TEvaluationId OtherMethods)
 		{
 			return DrawChart.ReleaseReader(AttributeType, BuiltInClient, ValueUser, OtherMethods);
 		}
 
-		internal override object ReadResolution(SetChannel Javascript, TFormulaCellContext LogEvent, ProxyBase Cached, TEvaluationId FSNormalize)
+		internal override object ReadResolution(SetChannel Javascript, TFormulaCellContext LogEvent, TEvalState Cached, TEvaluationId FSNormalize)
 		{
 			return Javascript.TestMonthShift(LogEvent, Cached, FSNormalize);
 		}

@@ -10,15 +10,15 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, TEvalState core, TEvaluationId manifest)
 		{
 			return CreateJToken(Unmanaged, script, state, core, manifest);
 		}
 
 
-		internal static object CreateJToken(int argCount, TParsedTokenList script, TFormulaCellContext state, ProxyBase core, TEvaluationId manifest)
+		internal static object CreateJToken(int argCount, TParsedTokenList script, TFormulaCellContext state, TEvalState core, TEvaluationId manifest)
 		{
-			object res = ProxyBase.CheckSetupPage(script, state, core, manifest, argCount);
+			object res = TEvalState.CheckSetupPage(script, state, core, manifest, argCount);
 			if (res is TFlxFormulaErrorValue) return res;
 			var list = res as QueryByCommand;
 			if (list == null) return TFlxFormulaErrorValue.ErrNA;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, ProxyBase State, CodeTimer Stack)
+        internal override object TryGetType(ChangePassword Tokens, DoubleOps Info, MisfireHandler Workbook, TEvalState State, CodeTimer Stack)
         {
             object[] o = new object[]{"", null, null, false, 0, 0};
             return MinusEq(Tokens, Info, State, Stack, PropertyMapped, ref o,

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Abstract Overrides		
-		internal override object AddCookie(TFormulaCellContext AddressTaken, int PathInfo, int RestartMessage, int Conversation, int ImagePath, int FullyTrusted, int InvalidScheme, ProxyBase SerializedType, TEvaluationId BinaryValue)
+		internal override object AddCookie(TFormulaCellContext AddressTaken, int PathInfo, int RestartMessage, int Conversation, int ImagePath, int FullyTrusted, int InvalidScheme, TEvalState SerializedType, TEvaluationId BinaryValue)
 		{
 			SendRunnerPage(ref PathInfo, ref RestartMessage, ref Conversation, ref ImagePath, ref FullyTrusted, ref InvalidScheme);
 			_FILETIME res = null;

@@ -358,10 +358,10 @@ namespace FlexCel.Core
     #region  struct TMargin
     internal struct GsaIcamProfile
     {
-        public ProxyBase Reserved3;
+        public TEvalState Reserved3;
         public CodeTimer ResourceXml;
 
-        public GsaIcamProfile(ProxyBase Nullreal, CodeTimer HistorySize)
+        public GsaIcamProfile(TEvalState Nullreal, CodeTimer HistorySize)
         {
             Reserved3 = Nullreal;
             ResourceXml = HistorySize;
@@ -411,7 +411,7 @@ namespace FlexCel.Core
         /// start from the same place. ErrNA is returned when PostComments is zero or nothing
         /// resolves.
         /// </summary>
-        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, ProxyBase HasDefault, CodeTimer DefaultKey)
+        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, TEvalState HasDefault, CodeTimer DefaultKey)
         {
             int ProtocolMask = DarkGreen.GetCredentials();
             try

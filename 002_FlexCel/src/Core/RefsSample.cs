@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer conferenceId)
+		internal override object TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer conferenceId)
 		{
 		    object[] array = new object[OldParameter - 1];
 		    bool[] typeExpression = new bool[OldParameter - 1];
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 		}
 
 		internal static object
-			FindUsesLimit(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, ProxyBase sampleProject, CodeTimer saveAddIn, out bool problemSubCat040)
+			FindUsesLimit(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, TEvalState sampleProject, CodeTimer saveAddIn, out bool problemSubCat040)
 		{
 			problemSubCat040 = false;
 			object[,] points1Array;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 		}
 
 		internal static object
-			AddPartial(ExcelFile notHTMLEscaped, double pictureUrl, object[] gard, bool[] authenticationType, ProxyBase sampleProject, CodeTimer saveAsCutCmd, FirstClass dependencies, out long offset)
+			AddPartial(ExcelFile notHTMLEscaped, double pictureUrl, object[] gard, bool[] authenticationType, TEvalState sampleProject, CodeTimer saveAsCutCmd, FirstClass dependencies, out long offset)
 		{
 			offset = 0L;
 			// A rate of -1 would divide by zero, since 1+rate = 0.
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-        private static object CreateResult(ExcelFile bom0Table, object points, bool hasStopped, double supported, ref double result, ref double grand, ref long counter, ProxyBase sampleProject, CodeTimer workbook, FirstClass dependencies)
+        private static object CreateResult(ExcelFile bom0Table, object points, bool hasStopped, double supported, ref double result, ref double grand, ref long counter, TEvalState sampleProject, CodeTimer workbook, FirstClass dependencies)
 		{
 			object[,] values = points as object[,];
 			if (values != null)
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object SetBoundary(ExcelFile isReadonly, ConversionType[] frame1Secs, double referencedWrote, ref double idd, ref double idd2, ref long idd1, ProxyBase sampleProject, CodeTimer workers, FirstClass fType)
+		private static object SetBoundary(ExcelFile isReadonly, ConversionType[] frame1Secs, double referencedWrote, ref double idd, ref double idd2, ref long idd1, TEvalState sampleProject, CodeTimer workers, FirstClass fType)
 		{
 			// A reference must have one or two corners, both on the same sheet.
 			if (frame1Secs.Length < 1 || frame1Secs.Length > 2)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         internal RegistryImport(OAuthProvider MimeType, TrampolineSym CurrentManager): base(1, MimeType, CurrentManager) {
         }
 
-        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, ProxyBase NewRangeStart, CodeTimer CanGet)
+        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, TEvalState NewRangeStart, CodeTimer CanGet)
         {
             ConversionType range1 = null;
             ConversionType range2 = null;

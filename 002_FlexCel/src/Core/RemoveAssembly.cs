@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal RemoveAssembly(int Unmute, OAuthProvider AreChanged, TrampolineSym ClientSample): base(Unmute, AreChanged, ClientSample) {
         }
 
-        internal override object TryGetType(ChangePassword HasScopes, DoubleOps ScriptArgs, MisfireHandler ProxyFormat, ProxyBase Metadata, CodeTimer CanBeSet)
+        internal override object TryGetType(ChangePassword HasScopes, DoubleOps ScriptArgs, MisfireHandler ProxyFormat, TEvalState Metadata, CodeTimer CanBeSet)
         {
             // With no argument, the result is the row of the formula cell itself. In array mode it
             // is one row number per row of the array formula.

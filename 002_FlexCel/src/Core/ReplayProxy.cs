@@ -25,7 +25,7 @@ internal class ReplayProxy : DatasSym32
 		ScriptEngine = Boolean1;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList TenantName, TFormulaCellContext OptionValue, BoxedCast IsTopLevel, ProxyBase IsMasterResult, TEvaluationId IsHoisted)
+	internal override object AddSubscriber(TParsedTokenList TenantName, TFormulaCellContext OptionValue, BoxedCast IsTopLevel, TEvalState IsMasterResult, TEvaluationId IsHoisted)
 	{
 		if (GetRowType())
 		{
@@ -41,7 +41,7 @@ internal class ReplayProxy : DatasSym32
 		return IsTopLevel.OnFailed(OptionValue, "", OptionValue.CommandReject, OptionValue.CommandReject, row + 1, col + 1, row + 1, col + 1, IsMasterResult, IsHoisted);
 	}
 
-	internal override object ReadResolution(TParsedTokenList Recover, TFormulaCellContext NancyEngine, ProxyBase MeetingInfo, TEvaluationId GroupKeyword)
+	internal override object ReadResolution(TParsedTokenList Recover, TFormulaCellContext NancyEngine, TEvalState MeetingInfo, TEvaluationId GroupKeyword)
 	{
 		if (GetRowType())
 		{

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class RequestBase
     {
-        internal abstract bool GetStackRange(ExcelFile TaskIndexes, ProxyBase Postcode, TEvaluationId Accuracy, int Cancel, int ErrorException);
+        internal abstract bool GetStackRange(ExcelFile TaskIndexes, TEvalState Postcode, TEvaluationId Accuracy, int Cancel, int ErrorException);
     }
 
     internal abstract class JoinInfo : RequestBase
@@ -42,7 +42,7 @@ namespace FlexCel.Core
         /// The cell value is converted with the workbook's date system before matching, so dates
         /// compare as numbers.
         /// </summary>
-        internal override bool GetStackRange(ExcelFile TimeToLive, ProxyBase Posted, TEvaluationId Deleted, int IsConstructor, int FlushTimeout)
+        internal override bool GetStackRange(ExcelFile TimeToLive, TEvalState Posted, TEvaluationId Deleted, int IsConstructor, int FlushTimeout)
         {
             object Value = TExcelTypes.ConvertToAllowedObject(TimeToLive.Adjust(IsConstructor, FlushTimeout, BackButton, -1, Posted, Deleted), TimeToLive.OptionsDates1904);
             return TestDropIndex(Value);

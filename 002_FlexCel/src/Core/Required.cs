@@ -18,7 +18,7 @@ namespace FlexCel.Core
       TParsedTokenList IsAuthorized,
       TFormulaCellContext RatingCount,
       BoxedCast PersistIfNull,
-      ProxyBase ImportFromFile,
+      TEvalState ImportFromFile,
       TEvaluationId Optimisation)
     {
       bool a = false;

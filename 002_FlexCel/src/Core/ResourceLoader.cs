@@ -29,7 +29,7 @@ namespace FlexCel.Core
             this.RowsCount = rowsCount;
 		}
 
-        internal override object TryGetType(ChangePassword DateAccessed, DoubleOps Timestamp, MisfireHandler Message, ProxyBase C3p0Config, CodeTimer XResult)
+        internal override object TryGetType(ChangePassword DateAccessed, DoubleOps Timestamp, MisfireHandler Message, TEvalState C3p0Config, CodeTimer XResult)
         {
             double guess = 0.1;
             if (OldParameter> RowsCount)
@@ -58,7 +58,7 @@ namespace FlexCel.Core
             return UpdateSeat(guess, dates, values);
         }
 
-        private static object AddWithAlias(ChangePassword ReportsNode, DoubleOps CurrentScopes, out double[] BreakDel, ProxyBase TextColumn1, CodeTimer ParentNode)
+        private static object AddWithAlias(ChangePassword ReportsNode, DoubleOps CurrentScopes, out double[] BreakDel, TEvalState TextColumn1, CodeTimer ParentNode)
         {
             BreakDel = null;
             ParserService token;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 			return null;
         }
 
-        private static object GetHandler(ExcelFile CachedBuilds, ParserService Hchgrp, out double[] UserImageUid, ProxyBase CO2Record1, CodeTimer UCase1)
+        private static object GetHandler(ExcelFile CachedBuilds, ParserService Hchgrp, out double[] UserImageUid, TEvalState CO2Record1, CodeTimer UCase1)
         {
             UserImageUid = null;
             EventMessage args = new EventMessage();
@@ -196,7 +196,7 @@ namespace FlexCel.Core
 			return null;
         }
 
-        private static object GetFilenames(ExcelFile CtHelper, ConversionType[] Observer, EventMessage Arguments, ProxyBase PillarItem, CodeTimer IsDeferUpdate)
+        private static object GetFilenames(ExcelFile CtHelper, ConversionType[] Observer, EventMessage Arguments, TEvalState PillarItem, CodeTimer IsDeferUpdate)
         {
             if (Observer.Length < 1 || Observer.Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 			base(fixedRate, ifDate, xValues)
 		{
 		}
-        internal override object TryGetType(ChangePassword ReportGA, DoubleOps Configure, MisfireHandler Source, ProxyBase AlgoVersion, CodeTimer issueJustF)
+        internal override object TryGetType(ChangePassword ReportGA, DoubleOps Configure, MisfireHandler Source, TEvalState AlgoVersion, CodeTimer issueJustF)
         {
             double local;
             double compressed;
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object TryGetType(ChangePassword IscodeToken, DoubleOps UndoList, MisfireHandler SubCell, ProxyBase SwappedEndiannessTest, CodeTimer QnameSwitch)
+        internal override object TryGetType(ChangePassword IscodeToken, DoubleOps UndoList, MisfireHandler SubCell, TEvalState SwappedEndiannessTest, CodeTimer QnameSwitch)
         {
             double local;
             double ccDefPage112;
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object TryGetType(ChangePassword jumpUrl, DoubleOps SubAccounts, MisfireHandler Qty, ProxyBase UserLocale, CodeTimer foregroundColor)
+        internal override object TryGetType(ChangePassword jumpUrl, DoubleOps SubAccounts, MisfireHandler Qty, TEvalState UserLocale, CodeTimer foregroundColor)
         {
             double local;
             double ccDefPage112;
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object TryGetType(ChangePassword MaxRevision2, DoubleOps MaximumLength1, MisfireHandler DatePaid, ProxyBase OldMemory, CodeTimer Sx_p)
+        internal override object TryGetType(ChangePassword MaxRevision2, DoubleOps MaximumLength1, MisfireHandler DatePaid, TEvalState OldMemory, CodeTimer Sx_p)
         {
             double local;
             double ccDefPage112;
@@ -396,7 +396,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected object ToArgb(ChangePassword CWSPHandlersRetriever, DoubleOps ProviderQueue1, ProxyBase BulkMemo1, CodeTimer gc_t1, out double rate, out double nper, out double pv, out double startPeriod, out double endPeriod, out int type)
+		protected object ToArgb(ChangePassword CWSPHandlersRetriever, DoubleOps ProviderQueue1, TEvalState BulkMemo1, CodeTimer gc_t1, out double rate, out double nper, out double pv, out double startPeriod, out double endPeriod, out int type)
         {
             rate = 0;
             nper = 0;
@@ -453,7 +453,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object TryGetType(ChangePassword FlushNode, DoubleOps UseFormattingForDisplay, MisfireHandler UsedList, ProxyBase OldMemory1, CodeTimer FooManager)
+        internal override object TryGetType(ChangePassword FlushNode, DoubleOps UseFormattingForDisplay, MisfireHandler UsedList, TEvalState OldMemory1, CodeTimer FooManager)
         {
             double ret0;
             double ret1;
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object TryGetType(ChangePassword ModifierTokens, DoubleOps SwappedEndiannessTest1, MisfireHandler Should, ProxyBase Compressed, CodeTimer Sx_p1)
+        internal override object TryGetType(ChangePassword ModifierTokens, DoubleOps SwappedEndiannessTest1, MisfireHandler Should, TEvalState Compressed, CodeTimer Sx_p1)
         {
             double ret0;
             double ret1;
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 			base(retCache, values, dates)
 		{
 		}
-        internal override object TryGetType(ChangePassword TestsStarted, DoubleOps MaxRevision1, MisfireHandler tabParts, ProxyBase Conneg1, CodeTimer UnboundView)
+        internal override object TryGetType(ChangePassword TestsStarted, DoubleOps MaxRevision1, MisfireHandler tabParts, TEvalState Conneg1, CodeTimer UnboundView)
         {
             double guess = 0.1;
             if (OldParameter >= 6)
@@ -645,7 +645,7 @@ namespace FlexCel.Core
             return SetState(fileType, indexRow, relatedKey, AssetId);
         }
 
-        internal override bool Unindent(ExcelFile LogFile2, ProxyBase CO2Record2, CodeTimer textarea, int ikeySym, int ignore_AllZero_Rows)
+        internal override bool Unindent(ExcelFile LogFile2, TEvalState CO2Record2, CodeTimer textarea, int ikeySym, int ignore_AllZero_Rows)
 		{
             object rightObj = TExcelTypes.ConvertToAllowedObject(LogFile2.Adjust(ikeySym, ignore_AllZero_Rows, RowIter, -1, CO2Record2, textarea), LogFile2.OptionsDates1904);
 			return UnloadClass(rightObj);

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal RetryEx(int TreeFileNodeID, TracedNode node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, BoxedCast currCellParm, ProxyBase familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
+        internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, BoxedCast currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
         {
             double present, finalResult;
             object presentTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);
@@ -30,7 +30,7 @@ namespace FlexCel.Core
             return FixType(parms.QuitRequested, rate, present, def1, defTmp1, familyFormat, forcePluralDoppelgangerConversion);
         }
 
-        static internal object FixType(ExcelFile xls, double rate, double present, object[] start_period, bool[] startPeriodMissing, ProxyBase rpnBitR, TEvaluationId r)
+        static internal object FixType(ExcelFile xls, double rate, double present, object[] start_period, bool[] startPeriodMissing, TEvalState rpnBitR, TEvaluationId r)
         {
             long inYear;
             // The value returned here is discounted at the finance rate, and the count of values

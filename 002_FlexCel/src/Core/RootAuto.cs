@@ -23,7 +23,7 @@ namespace FlexCel.Core
         /// Shared by the regression functions: fills means, sums of squared deviations and the
         /// cross product over the pairs left unskipped.
         /// </summary>
-        internal object SetModifiers(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, ProxyBase calcState, TEvaluationId calcStack, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
+        internal object SetModifiers(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TEvalState calcState, TEvaluationId calcStack, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
         {
             count = 0D;
             sumSqY = 0D;

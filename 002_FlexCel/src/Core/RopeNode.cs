@@ -82,7 +82,7 @@ namespace FlexCel.Core
             return data;
         }
 
-        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase options, TEvaluationId watcher)
+        internal override object OnFailed(TFormulaCellContext context, string name, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId watcher)
         {
             // The count array has one more slot than there are bins; counts[Bins.Count] holds the
             // values above every edge.

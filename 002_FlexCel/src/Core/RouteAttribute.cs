@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Passes its own operator object to the base evaluation in place of the one it was given.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DE, TFormulaCellContext LOWERCASE, BoxedCast LHACK, ProxyBase RecordMRUBuffer, TEvaluationId Hooked2)
+		internal override object AddSubscriber(TParsedTokenList DE, TFormulaCellContext LOWERCASE, BoxedCast LHACK, TEvalState RecordMRUBuffer, TEvaluationId Hooked2)
 		{
 			return base.AddSubscriber(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
 		}

@@ -23,7 +23,7 @@ internal abstract class RouterDialog : HookProc
 
 	#region IExcelFunction Members
 
-    internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext CanWrite, BoxedCast TryEnd, ProxyBase SymbolFile, TEvaluationId DoubleProperty)
+    internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext CanWrite, BoxedCast TryEnd, TEvalState SymbolFile, TEvaluationId DoubleProperty)
     {
         return BuildSections(Unmanaged, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
     }
@@ -33,7 +33,7 @@ internal abstract class RouterDialog : HookProc
     /// Two passes over the same arguments: first the mean, then the squared deviations. The reader
     /// is rewound between them.
     /// </summary>
-    internal static object BuildSections(int Int64Null, bool IsWildcard, int DepartureTime, TParsedTokenList UseDBLocks, TFormulaCellContext RuleSet, ProxyBase Trigger, TEvaluationId Int32Value)
+    internal static object BuildSections(int Int64Null, bool IsWildcard, int DepartureTime, TParsedTokenList UseDBLocks, TFormulaCellContext RuleSet, TEvalState Trigger, TEvaluationId Int32Value)
     {
         Evaluator averager = IsWildcard ? Evaluator.Resource1 : Evaluator.ReadingMode;
         int StartOfArgs = UseDBLocks.AssignTest();

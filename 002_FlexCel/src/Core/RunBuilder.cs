@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ActionName, TFormulaCellContext Sub2ProperName, BoxedCast IsNoMangle, ProxyBase Partition, TEvaluationId SizeLimit)
+        internal override object AddSubscriber(TParsedTokenList ActionName, TFormulaCellContext Sub2ProperName, BoxedCast IsNoMangle, TEvalState Partition, TEvaluationId SizeLimit)
         {
             double Cents, Units, Expiration, Depth, AlignPreserve;
             int InitMemory;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             Prepend = SslSettings;
         }
 
-        internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, BoxedCast IfStatement, ProxyBase ViewDataPath, TEvaluationId ISchedItem3)
+        internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, BoxedCast IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
         {
             // When GetStatistics reports true the reference no longer points anywhere, so it
             // evaluates to #REF!.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
         /// This returns the area itself, as two corner maps in the formula's own workbook and
         /// sheet, instead of its values.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList RatingCount, TFormulaCellContext ResetCloneNaming, ProxyBase SiteRef, TEvaluationId CustomNotification)
+        internal override object ReadResolution(TParsedTokenList RatingCount, TFormulaCellContext ResetCloneNaming, TEvalState SiteRef, TEvaluationId CustomNotification)
         {
             if (GetStatistics()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		#region Methods
 
 		internal override object
-			TryGetType(ChangePassword createFileMappingW, DoubleOps assignNames, MisfireHandler options, ProxyBase sourceType, CodeTimer saveAddIn)
+			TryGetType(ChangePassword createFileMappingW, DoubleOps assignNames, MisfireHandler options, TEvalState sourceType, CodeTimer saveAddIn)
 		{
 
 			return AddMethods(useBandRows, useBandColumns, createFileMappingW, assignNames, sourceType, saveAddIn);
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 		/// for a single value otherwise.
 		/// </summary>
 		internal static object
-			AddMethods(bool generationOption, bool lbracket3Token, ChangePassword createFileMappingW, DoubleOps assignNames, ProxyBase sourceType, CodeTimer saveAddIn)
+			AddMethods(bool generationOption, bool lbracket3Token, ChangePassword createFileMappingW, DoubleOps assignNames, TEvalState sourceType, CodeTimer saveAddIn)
 		{
 
 			double bandSize =0;

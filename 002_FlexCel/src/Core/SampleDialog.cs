@@ -12,12 +12,12 @@ namespace FlexCel.Core
 
         #region IFlxFunction Members
 
-        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
         {
             return EvaluateSwitch(arg1, arg2, arg3, arg4, arg5, false);
         }
 
-        private object EvaluateSwitch(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, bool alternateEval)
+        private object EvaluateSwitch(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, bool alternateEval)
         {
             bool valueInColumn = false;
             // Argument positions are collected; a value found in the column position makes the
@@ -51,7 +51,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static object EvaluateScalar(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, int[] arrArgIndexes, int lastColumnEval, ref object arg1Val, bool alternateEval)
+        private static object EvaluateScalar(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, int[] arrArgIndexes, int lastColumnEval, ref object arg1Val, bool alternateEval)
         {
             // Cases are read as value/result pairs; index 0 is the default when the argument count
             // is even.
@@ -91,7 +91,7 @@ namespace FlexCel.Core
             return comp == 0;
         }
 
-        private static object EvaluateArray(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, int[] arrArgIndexes, int lastColumnEval, ref object arg1Val, ref object[,] arrArg1, bool alternateEval)
+        private static object EvaluateArray(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, int[] arrArgIndexes, int lastColumnEval, ref object arg1Val, ref object[,] arrArg1, bool alternateEval)
         {
             // Every element starts as not-available and keeps that value if no case or default
             // settles it.
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,ProxyBase arg4, CodeTimer arg5)
+        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,TEvalState arg4, CodeTimer arg5)
         {
             // The alternate path has no type hint of its own and passes a fixed one.
             return EvaluateSwitch(arg1, arg2, PossibleMatch.FIsParam, arg4, arg5, true);

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// The optional arguments are popped last-first: scan-by-column first, then the ignore
 		/// mode, then the range.
 		/// </summary>
-		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, ProxyBase TotalInMinutes, CodeTimer AddHours)
+		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, TEvalState TotalInMinutes, CodeTimer AddHours)
 		{
 			bool fty = false;
 			int f1;
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void IsIntermediate(ProxyBase SizeLimit, CodeTimer CursorID, object[,] UrlCategory, ConversionType Verifier, ConversionType CausesDirty, int InternalHttpIp, bool Shutdown, out int BadExtension)
+		private void IsIntermediate(TEvalState SizeLimit, CodeTimer CursorID, object[,] UrlCategory, ConversionType Verifier, ConversionType CausesDirty, int InternalHttpIp, bool Shutdown, out int BadExtension)
 		{
 			BadExtension = 0;
 
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// On the counting pass with mode 0, cells are not read, because every cell is kept anyway.
 		/// </summary>
-		private bool ReadTimestamp(ExcelFile DeltaSinceLast, ProxyBase ExitKind, CodeTimer IsClosed, int Rulers, int VolumeInfo, int IndexValue, out object TheBool1, int RuleType, bool ByKeyword)
+		private bool ReadTimestamp(ExcelFile DeltaSinceLast, TEvalState ExitKind, CodeTimer IsClosed, int Rulers, int VolumeInfo, int IndexValue, out object TheBool1, int RuleType, bool ByKeyword)
 		{
 			if (ByKeyword || (RuleType >= 1 && RuleType <= 3))
 			{

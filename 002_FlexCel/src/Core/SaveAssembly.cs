@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object
-			TryGetType(ChangePassword projectId, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer getName)
+			TryGetType(ChangePassword projectId, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer getName)
 		{
 			// The first-year month count defaults to 12 when that argument is not given.
 			int month = 12;

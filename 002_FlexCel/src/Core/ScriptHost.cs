@@ -12,12 +12,12 @@ namespace FlexCel.Core
 
         #region IFlxFunction Members
 
-        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
         {
             return EvaluateIfs(arg1, arg2, arg3, arg4, arg5, false);
         }
 
-        private object EvaluateIfs(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, bool alternateEval)
+        private object EvaluateIfs(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, bool alternateEval)
         {
             bool valueInColumn;
             // Argument positions are collected; a value found in the column position makes the
@@ -54,7 +54,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static object EvaluateScalar(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, int[] argIndexes, int lastColumnEval, ref object condValue, bool alternateEval)
+        private static object EvaluateScalar(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, int[] argIndexes, int lastColumnEval, ref object condValue, bool alternateEval)
         {
             // Pairs are visited from the first condition onwards; col is a condition and col - 1
             // is its value.
@@ -94,7 +94,7 @@ namespace FlexCel.Core
 
         }
 
-        private static object EvaluateArray(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5, int[] argIndexes, int lastColumnEval, ref object condValue, ref object[,] arrCond, bool alternateEval)
+        private static object EvaluateArray(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5, int[] argIndexes, int lastColumnEval, ref object condValue, ref object[,] arrCond, bool alternateEval)
         {
             // Every element starts as not-available, so an element that no condition matches keeps
             // that error.
@@ -188,7 +188,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,ProxyBase arg4, CodeTimer arg5)
+        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,TEvalState arg4, CodeTimer arg5)
         {
             // The alternate path has no type hint of its own and passes a fixed one.
             return EvaluateIfs(arg1, arg2, PossibleMatch.FIsParam, arg4, arg5, true);

@@ -10,10 +10,10 @@ namespace FlexCel.Core
         protected const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
 		#region Abstract
-        protected abstract object ReflectCoord(ExcelFile IsNonVariant, int CtorParams, int PurgingStore, int SlaveOk, int DefaultMessage, int IsEmptyTag, object Values4, int HasFixedSize, ProxyBase IsExpanded, TEvaluationId CreatedForm);
+        protected abstract object ReflectCoord(ExcelFile IsNonVariant, int CtorParams, int PurgingStore, int SlaveOk, int DefaultMessage, int IsEmptyTag, object Values4, int HasFixedSize, TEvalState IsExpanded, TEvaluationId CreatedForm);
         protected abstract object GetAll(object[,] Database, object DataType, int DebugMessages, bool SetOnly);
 
-        protected abstract object TestIsEm(ExcelFile RedirectTo, int TheGuid1, int IsFreeOfCharge, int ExpectedType, int ByExpressions, int EmailAddress, object Command1, int OldState, ProxyBase UseHttpPath, TEvaluationId Fingerprint);
+        protected abstract object TestIsEm(ExcelFile RedirectTo, int TheGuid1, int IsFreeOfCharge, int ExpectedType, int ByExpressions, int EmailAddress, object Command1, int OldState, TEvalState UseHttpPath, TEvaluationId Fingerprint);
         protected abstract object WriteEndObject(object[,] ControlPoints, object StreamId, int WriteEncoding, bool ShadowSize);
 		#endregion
 
@@ -117,7 +117,7 @@ namespace FlexCel.Core
         /// Argument order when popped: optional range-lookup flag, row or column index, table, then
         /// lookup value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, BoxedCast WarningAssert, ProxyBase PrivateSetter, TEvaluationId Balance)
+        internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, BoxedCast WarningAssert, TEvalState PrivateSetter, TEvaluationId Balance)
 		{
 			bool MatchRange = true;
             if (Unmanaged > 3)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword LastError, DoubleOps EventLog, MisfireHandler ZoomOut, ProxyBase CatchType, CodeTimer Logging)
+		internal override object TryGetType(ChangePassword LastError, DoubleOps EventLog, MisfireHandler ZoomOut, TEvalState CatchType, CodeTimer Logging)
 		{
 			bool bCommas = false;
 			// Arguments are read last to first: the no-commas flag, then the digit count, then the

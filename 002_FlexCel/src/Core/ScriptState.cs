@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			return Sum_Y;
 		}
 
-        internal object CreatableTypes(TParsedTokenList LabelOld, TFormulaCellContext BeingResolved, ProxyBase DataMemberPort,
+        internal object CreatableTypes(TParsedTokenList LabelOld, TFormulaCellContext BeingResolved, TEvalState DataMemberPort,
             TEvaluationId Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
         {
             /*

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object TryGetType(ChangePassword ResultType, DoubleOps AppBarHeight, MisfireHandler ServicePath, ProxyBase WorkerId, CodeTimer OriginalPoint)
+		internal override object TryGetType(ChangePassword ResultType, DoubleOps AppBarHeight, MisfireHandler ServicePath, TEvalState WorkerId, CodeTimer OriginalPoint)
 		{
 			object o1 = ResultType.PeekByte(AppBarHeight, ServicePath, WorkerId, OriginalPoint); 
 			// An error in the first operand is returned before the second operand is read.
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return ServicePath.HandleSubAny(o1, o2, AppBarHeight.TableName);
 		}
 
-		internal override object GetSetting3(ChangePassword Result, DoubleOps ShowText, ProxyBase Trampoline, CodeTimer PositionId)
+		internal override object GetSetting3(ChangePassword Result, DoubleOps ShowText, TEvalState Trampoline, CodeTimer PositionId)
 		{
 			ParserService arrX1 = null; 
 			object[, ] arrC1 = null; 
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			return this;
 		}
 
-		internal override object TryGetType(ChangePassword Repository, DoubleOps ShowInAggregateResults, MisfireHandler ErrorEntry, ProxyBase Prefix, CodeTimer NewEndDate)
+		internal override object TryGetType(ChangePassword Repository, DoubleOps ShowInAggregateResults, MisfireHandler ErrorEntry, TEvalState Prefix, CodeTimer NewEndDate)
 		{
 			// Always reports the formula as too complex and gives #N/A.
 			ShowInAggregateResults.EndChange(TUnsupportedFormulaErrorType.FormulaTooComplex, string.Empty);
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword Globales, DoubleOps Options, MisfireHandler LanguageFilter, ProxyBase SmtpServer, CodeTimer CurrentUser)
+		internal override object TryGetType(ChangePassword Globales, DoubleOps Options, MisfireHandler LanguageFilter, TEvalState SmtpServer, CodeTimer CurrentUser)
 		{
 			// Every argument is read first. If any of them is an array, the function is applied
 			// cell by cell over the broadcast k x l shape.
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword Field, DoubleOps TriggerFlags, MisfireHandler LowerLeftIndex, ProxyBase Modifiers, CodeTimer EndOffset)
+		internal override object TryGetType(ChangePassword Field, DoubleOps TriggerFlags, MisfireHandler LowerLeftIndex, TEvalState Modifiers, CodeTimer EndOffset)
 		{
 			string txt = String.Empty;
 			object[,] vY;
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer ContentType)
+		internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer ContentType)
 		{
 			bool first = true;
 			double res = 0;
@@ -401,7 +401,7 @@ namespace FlexCel.Core
 			return res;
 		}
 
-		private void StringFromYaml(DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer ContentType,
+		private void StringFromYaml(DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer ContentType,
 			bool first, double res, ref object[,] Vx, ref bool[,] IgnoreErrors, object vr, object[,] arr)
 		{
 			// The first array seeds every cell with the scalar total so far and the current first
@@ -569,7 +569,7 @@ namespace FlexCel.Core
 		/// With SkipEmpty the count is returned. Otherwise the mean is returned: a total of 10 over
 		/// 4 values gives 2.5, and 0 values gives ErrDiv0.
 		/// </summary>
-		internal object InitEdge(ChangePassword Vout, DoubleOps Options, MisfireHandler LanguageFilter, ProxyBase Missing, CodeTimer CurrentBlock, bool SkipEmpty)
+		internal object InitEdge(ChangePassword Vout, DoubleOps Options, MisfireHandler LanguageFilter, TEvalState Missing, CodeTimer CurrentBlock, bool SkipEmpty)
 		{
 			object v = Matching(Vout, Options, LanguageFilter, Missing, CurrentBlock, SkipEmpty, false);
 			if (v is TFlxFormulaErrorValue) return v;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 			return sc.SendSignal / sc.WasIdle;
 		}
 
-		internal object Matching(ChangePassword Vout, DoubleOps Options, MisfireHandler LanguageFilter, ProxyBase Missing, CodeTimer CurrentBlock, bool InFont, bool NoSum)
+		internal object Matching(ChangePassword Vout, DoubleOps Options, MisfireHandler LanguageFilter, TEvalState Missing, CodeTimer CurrentBlock, bool InFont, bool NoSum)
 		{
 			return TestDayOfWeek(OldParameter, InitException, MetaWrite, Ifaces, Vout, Options, LanguageFilter, Missing, CurrentBlock, InFont, NoSum);
 		}
@@ -592,7 +592,7 @@ namespace FlexCel.Core
 		/// count of 2.
 		/// </summary>
 		protected static object TestDayOfWeek(int OldParameter, int from, bool ignoreEmpty, bool unaryToZero, ChangePassword Vout, DoubleOps Options, MisfireHandler LanguageFilter, 
-			ProxyBase Missing, CodeTimer CurrentBlock, bool InFont, bool NoSum)
+			TEvalState Missing, CodeTimer CurrentBlock, bool InFont, bool NoSum)
 		{
 			long g = 0;
 			double res = 0;
@@ -736,7 +736,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return InitEdge(Data, Options, MongoClient.TrueExpr, Missing, CurrentBlock, false);
         }
@@ -748,7 +748,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return InitEdge(Data, Options, MongoClient.SelectItem, Missing, CurrentBlock, false);
         }
@@ -760,7 +760,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageFilter, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageFilter, TEvalState Missing, CodeTimer CurrentBlock)
         {
             object v = this.Matching(Data, Options, SystemStreams.BlendMode, Missing, CurrentBlock, false, true);
             if (v is TFlxFormulaErrorValue) return v;
@@ -779,7 +779,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return base.TryGetType(Data, Options, TypeHelpers.JobType, Missing, CurrentBlock);
         }
@@ -796,7 +796,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return base.TryGetType(Data, Options, StringsFixture.EventsXml, Missing, CurrentBlock);
         }
@@ -814,7 +814,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return base.TryGetType(Data, Options, DatabaseSetup.GreenChannel, Missing, CurrentBlock);
         }
@@ -836,7 +836,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageFilter, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageFilter, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return InitEdge(Data, Options, FetchResponse.NamePrompt, Missing, CurrentBlock, true);
         }
@@ -849,7 +849,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return InitEdge(Data, Options, EventsStream.ExpanderLabel, Missing, CurrentBlock, true);
         }
@@ -861,7 +861,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return InitEdge(Data, Options, EventsStream.UlRvaStart, Missing, CurrentBlock, true);
         }
@@ -880,7 +880,7 @@ namespace FlexCel.Core
             if (ignoreEmpty1 || d < res1) res1 = d;
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return base.TryGetType(Data, Options, APersistentMap.Ldloca, Missing, CurrentBlock);
         }
@@ -897,7 +897,7 @@ namespace FlexCel.Core
             if (ignoreEmpty1 || d < res1) res1 = d;
         }
 
-        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, ProxyBase Missing, CodeTimer CurrentBlock)
+        internal override object TryGetType(ChangePassword Data, DoubleOps Options, MisfireHandler LanguageSettings, TEvalState Missing, CodeTimer CurrentBlock)
         {
             return base.TryGetType(Data, Options, APersistentMap.CountryRow, Missing, CurrentBlock);
         }

@@ -13,12 +13,12 @@ namespace FlexCel.Core
 			QueueHash = ControlWorkQ;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, BoxedCast SpaRoom14, ProxyBase OldState, TEvaluationId IsUnhandled)
+		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, BoxedCast SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
 		{
 			return WriteObjectId(Unmanaged, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
 		}
 
-        internal static object WriteObjectId(int RecreateState, int JumpOrigins, bool ExceptionInfo, bool TimeExecution, int GrantType, TParsedTokenList CountChanging, TFormulaCellContext CurrentVal, ProxyBase MobileUrl, TEvaluationId Assistant)
+        internal static object WriteObjectId(int RecreateState, int JumpOrigins, bool ExceptionInfo, bool TimeExecution, int GrantType, TParsedTokenList CountChanging, TFormulaCellContext CurrentVal, TEvalState MobileUrl, TEvaluationId Assistant)
 		{
             // Decides whether text and logical values take part in both passes.
             Evaluator No = TimeExecution ? Evaluator.DontCare : Evaluator.ReadingMode;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
       TParsedTokenList AllModes,
       TFormulaCellContext NumberOfErrors,
       BoxedCast IsValueType,
-      ProxyBase HasBeenFlushed,
+      TEvalState HasBeenFlushed,
       TEvaluationId AllPlans)
     {
       int Beaker = 3;
@@ -46,7 +46,7 @@ namespace FlexCel.Core
       TParsedTokenList DateTimeN,
       TFormulaCellContext AnythingElse,
       PropertyHelper WorkerThreads,
-      ProxyBase SwitchToken,
+      TEvalState SwitchToken,
       TEvaluationId IsOnce)
     {
       object ContextId = DateTimeN.ReleaseReader(AnythingElse, WorkerThreads, SwitchToken, IsOnce);

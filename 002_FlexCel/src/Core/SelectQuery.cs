@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// then the probability. Result is exp(mean + sigma * inverse normal(probability)).
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             object result;
             double x, seed, lambda;

@@ -18,7 +18,7 @@ internal sealed class SendMailJob(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         BoxedCast boxedCast,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher) =>
         OnDeleted(Lookup95, SchedThread, format, orderLine, proxy, watcher);
 
@@ -27,7 +27,7 @@ internal sealed class SendMailJob(
         bool exclusive,
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        ProxyBase proxy,
+        TEvalState proxy,
         TEvaluationId watcher)
     {
         var fraction = 0.0;

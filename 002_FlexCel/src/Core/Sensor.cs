@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// range or array is read, then keys are built, sorted and used to copy rows or columns
         /// into the result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, BoxedCast report, ProxyBase formulaErr,  TEvaluationId flags)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, BoxedCast report, TEvalState formulaErr,  TEvaluationId flags)
         {
             bool byCol;
             TSortOrder[] sortOrders;
@@ -113,8 +113,8 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        protected abstract object TestCapacity(TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
-        protected abstract object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
+        protected abstract object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
+        protected abstract object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
 
         /// <summary>
         /// Only -1 gives descending; callers validate that the value is 1 or -1 beforehand.
@@ -150,7 +150,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyRangeRows(object[,] Ret, TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
+        private void CopyRangeRows(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
         {
             for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {
@@ -163,7 +163,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyRangeColumns(object[,] Ret, TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
+        private void CopyRangeColumns(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
         {
             for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {

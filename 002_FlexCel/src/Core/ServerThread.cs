@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// Pass-through with one argument: the operand is evaluated in the caller's mode and its
 		/// value is returned as is.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return evaluator.ReleaseReader(context, mode, calcState, calcStack);
 		}
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// Resolves the single operand to a reference instead of a value, again without changing
 		/// it.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return evaluator.TestMonthShift(context, calcState, calcStack);
 		}

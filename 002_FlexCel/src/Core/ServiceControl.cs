@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword RemoveDevices, DoubleOps Status, MisfireHandler Paintcan, ProxyBase IsDisabled, CodeTimer BoundType)
+		internal override object TryGetType(ChangePassword RemoveDevices, DoubleOps Status, MisfireHandler Paintcan, TEvalState IsDisabled, CodeTimer BoundType)
 		{
 			object o = RemoveDevices.Reshow(Status, IsDisabled, BoundType);
 			if (o is TFlxFormulaErrorValue) return o;

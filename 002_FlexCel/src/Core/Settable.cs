@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected object
 			CheckGeneral(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined,
-			ProxyBase sampleProject, CodeTimer conferenceId,
+			TEvalState sampleProject, CodeTimer conferenceId,
 			bool hasAmortizingPayments,
 			out double amountOut, out double totalRound, out double typ, out double p,
 			out double dev, out int negativePreset

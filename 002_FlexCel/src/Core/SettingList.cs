@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, BoxedCast wwMatchLength, ProxyBase radius, TEvaluationId wwCategory)
+		internal override object AddSubscriber(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, BoxedCast wwMatchLength, TEvalState radius, TEvaluationId wwCategory)
 		{
 			return base.AddSubscriber(wwTimeout, primaryColor, ClassLayout.MockLog, radius, wwCategory);
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal static readonly Severity HttpFactory = new Severity();
 		private Severity() { }
 
-		internal override object AsHandled(TFormulaCellContext Projections, string Int64Property, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, ProxyBase TypeSystem, TEvaluationId CustomMapper)
+		internal override object AsHandled(TFormulaCellContext Projections, string Int64Property, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, TEvalState TypeSystem, TEvaluationId CustomMapper)
 		{
 			SendRunnerPage(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
 			double result = 0;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 #region IFlxFunction Members
 
-        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+        internal override object TryGetType(ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
         {
             // Arguments are read backwards, so the current position is the false branch when there
             // are more than two arguments.
@@ -72,7 +72,7 @@ namespace FlexCel.Core
             // A scalar condition evaluates only the chosen branch, so the other branch never runs.
             return EvaluateBranch((bool)argBool, trueCol, falseCol, arg1, arg2, arg3, arg4, arg5);
         }
-        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,ProxyBase arg4, CodeTimer arg5)
+        internal override object GetSetting3(ChangePassword arg1, DoubleOps arg2,TEvalState arg4, CodeTimer arg5)
         {
             // Same argument layout as the main evaluation, but branches go through the alternate
             // evaluation.
@@ -132,7 +132,7 @@ namespace FlexCel.Core
             return bArg1Val;
         }
 
-        private object EvaluateBranch(bool condition, int trueCol, int falseCol, ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, ProxyBase arg4, CodeTimer arg5)
+        private object EvaluateBranch(bool condition, int trueCol, int falseCol, ChangePassword arg1, DoubleOps arg2, MisfireHandler arg3, TEvalState arg4, CodeTimer arg5)
         {
             // The position is saved and restored so the caller continues from where it was after
             // the branch has run.
@@ -151,7 +151,7 @@ namespace FlexCel.Core
             arg1.WriteLabelList(curCol);
             return ret2;
         }
-        private object EvaluateAlternateBranch(bool condition, int trueCol, int falseCol, ChangePassword arg1, DoubleOps arg2, ProxyBase arg4, CodeTimer arg5)
+        private object EvaluateAlternateBranch(bool condition, int trueCol, int falseCol, ChangePassword arg1, DoubleOps arg2, TEvalState arg4, CodeTimer arg5)
         {
             // Mirrors EvaluateBranch for the alternate evaluation path, including the two-argument
             // false result.

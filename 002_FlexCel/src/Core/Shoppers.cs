@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		#region Methods
 
 		internal override object
-			TryGetType(ChangePassword mostType, DoubleOps findPerson, MisfireHandler definition, ProxyBase howManyNames5, CodeTimer classParseData)
+			TryGetType(ChangePassword mostType, DoubleOps findPerson, MisfireHandler definition, TEvalState howManyNames5, CodeTimer classParseData)
 		{
 			object[,] xvalues = mostType.PeekByte(findPerson, SeatTypeName.Operator, howManyNames5, classParseData) as object[,];
 			// A non-array result becomes a 1x1 empty array, so a single value still yields a

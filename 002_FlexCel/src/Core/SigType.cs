@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override object TryGetType(ChangePassword BlobStorage, DoubleOps SasToken, MisfireHandler NameCache, ProxyBase AuthorCountry, CodeTimer Flags64)
+		internal override object TryGetType(ChangePassword BlobStorage, DoubleOps SasToken, MisfireHandler NameCache, TEvalState AuthorCountry, CodeTimer Flags64)
 		{
 			object[] accumCookies = new object[] { string.Empty, 0, 0, string.Empty};
 			return MinusEq(BlobStorage, SasToken, AuthorCountry, Flags64, OldParameter, ref accumCookies,

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal static readonly SimpleJob1 VisualColors = new SimpleJob1();
 
 		private SimpleJob1(){}
-		internal override object AddCookie(TFormulaCellContext CurrentField, int IsEditable, int ObjectsToParse, int Buffers, int NamespaceURI, int Substitution, int RichStatus, ProxyBase UnknownSender, TEvaluationId Dispatcher)
+		internal override object AddCookie(TFormulaCellContext CurrentField, int IsEditable, int ObjectsToParse, int Buffers, int NamespaceURI, int Substitution, int RichStatus, TEvalState UnknownSender, TEvaluationId Dispatcher)
 		{
 			bool resFound = false;
 			bool trueFound = false;

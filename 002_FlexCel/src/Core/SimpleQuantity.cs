@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object OnFailed(TFormulaCellContext TestDataFile, string SectionType, int AutoFlush, int MTA2STA, int CreationTime, int Properties, int IsDouble, int ArrayLength, ProxyBase TextEffects, TEvaluationId NumJobsFired)
+        internal override object OnFailed(TFormulaCellContext TestDataFile, string SectionType, int AutoFlush, int MTA2STA, int CreationTime, int Properties, int IsDouble, int ArrayLength, TEvalState TextEffects, TEvaluationId NumJobsFired)
         {
             SendRunnerPage(ref AutoFlush, ref MTA2STA, ref CreationTime, ref Properties, ref IsDouble, ref ArrayLength);
 
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 	{
         internal static readonly NancyOwinHost IntProperty1 = new NancyOwinHost();
 
-		internal override object OnFailed(TFormulaCellContext FontColor, string IsDeferred, int SessionMode, int EndPoint, int Projector, int ParentItem, int IsConnecting, int EditMode, ProxyBase IsNestedPublic, TEvaluationId IsDebuggable)
+		internal override object OnFailed(TFormulaCellContext FontColor, string IsDeferred, int SessionMode, int EndPoint, int Projector, int ParentItem, int IsConnecting, int EditMode, TEvalState IsNestedPublic, TEvaluationId IsDebuggable)
 		{
 			SendRunnerPage(ref SessionMode, ref EndPoint, ref Projector, ref ParentItem, ref IsConnecting, ref EditMode);
 
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 	{
         internal static readonly TypeElement TweetConduit = new TypeElement();
 
-		internal override object OnFailed(TFormulaCellContext IsModifiable, string XOffset, int LastDocument, int AutoReload, int AsDouble, int GenderEnum, int MINUTE, int ContentLength, ProxyBase CodeValue1, TEvaluationId QuoteName)
+		internal override object OnFailed(TFormulaCellContext IsModifiable, string XOffset, int LastDocument, int AutoReload, int AsDouble, int GenderEnum, int MINUTE, int ContentLength, TEvalState CodeValue1, TEvaluationId QuoteName)
 		{
 			SendRunnerPage(ref LastDocument, ref AutoReload, ref AsDouble, ref GenderEnum, ref MINUTE, ref ContentLength);
 
@@ -362,7 +362,7 @@ namespace FlexCel.Core
 			this.Property1 = GameObject;
 		}
 
-		internal override object OnFailed(TFormulaCellContext ReplaceBanner, string LastEventId, int MotionUtil, int TypeMap, int IsProcessed, int AsToken, int ScfEnergy, int LastWarning, ProxyBase AccessCode, TEvaluationId Counter8)
+		internal override object OnFailed(TFormulaCellContext ReplaceBanner, string LastEventId, int MotionUtil, int TypeMap, int IsProcessed, int AsToken, int ScfEnergy, int LastWarning, TEvalState AccessCode, TEvaluationId Counter8)
 		{
             SendRunnerPage(ref MotionUtil, ref TypeMap, ref IsProcessed, ref AsToken, ref ScfEnergy, ref LastWarning);
 			
@@ -497,7 +497,7 @@ namespace FlexCel.Core
 			this.Ampersand = ResourceFiles;
 		}
 
-		internal override object OnFailed(TFormulaCellContext IsReusable, string Discard, int DataSize, int Statement, int ExitCode, int Coolness, int IsSkip, int SetupState, ProxyBase ClassSize, TEvaluationId ObjectsLoaded)
+		internal override object OnFailed(TFormulaCellContext IsReusable, string Discard, int DataSize, int Statement, int ExitCode, int Coolness, int IsSkip, int SetupState, TEvalState ClassSize, TEvaluationId ObjectsLoaded)
 		{
 			SendRunnerPage(ref DataSize, ref Statement, ref ExitCode, ref Coolness, ref IsSkip, ref SetupState);
 
@@ -621,7 +621,7 @@ namespace FlexCel.Core
             this.TypeReferences = HasEndTag;
         }
 
-        internal override object OnFailed(TFormulaCellContext VersionMinor, string Viewport, int NameComparer, int Morning, int HasUsers, int TrackingCommit, int Mapping, int RootNamespace, ProxyBase BackTitle, TEvaluationId SendQueueSize)
+        internal override object OnFailed(TFormulaCellContext VersionMinor, string Viewport, int NameComparer, int Morning, int HasUsers, int TrackingCommit, int Mapping, int RootNamespace, TEvalState BackTitle, TEvaluationId SendQueueSize)
 		{
 			SendRunnerPage(ref NameComparer, ref Morning, ref HasUsers, ref TrackingCommit, ref Mapping, ref RootNamespace);
 
@@ -752,7 +752,7 @@ namespace FlexCel.Core
 			this.AcceptName = Scopes;
 		}
 
-		internal override object OnFailed(TFormulaCellContext PathInfo, string ShowRequestId, int NotAvailable, int Documents, int BodyEnd, int Confidence, int FireTimestamp, int RoundingMode, ProxyBase NewLineChars, TEvaluationId RoomId)
+		internal override object OnFailed(TFormulaCellContext PathInfo, string ShowRequestId, int NotAvailable, int Documents, int BodyEnd, int Confidence, int FireTimestamp, int RoundingMode, TEvalState NewLineChars, TEvaluationId RoomId)
 		{
 			SendRunnerPage(ref NotAvailable, ref Documents, ref BodyEnd, ref Confidence, ref FireTimestamp, ref RoundingMode);
 
@@ -867,7 +867,7 @@ namespace FlexCel.Core
 			this.LambdaStart = ConfigManager;
 		}
 
-		internal override object OnFailed(TFormulaCellContext DBDatabase, string OmitRootObject, int VaryByType, int FSNormalize, int IntValue, int Prefix, int NavPage3, int OsVersion, ProxyBase FciEnergy, TEvaluationId FromFormat)
+		internal override object OnFailed(TFormulaCellContext DBDatabase, string OmitRootObject, int VaryByType, int FSNormalize, int IntValue, int Prefix, int NavPage3, int OsVersion, TEvalState FciEnergy, TEvaluationId FromFormat)
 		{
 			SendRunnerPage(ref VaryByType, ref FSNormalize, ref IntValue, ref Prefix, ref NavPage3, ref OsVersion);
 

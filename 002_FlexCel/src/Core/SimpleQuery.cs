@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal SimpleQuery():base(2){}
 
 
-		internal override object AddSubscriber(TParsedTokenList ImagePath, TFormulaCellContext TopLevel, BoxedCast Gif, ProxyBase HelpKeyDefault, TEvaluationId HasString)
+		internal override object AddSubscriber(TParsedTokenList ImagePath, TFormulaCellContext TopLevel, BoxedCast Gif, TEvalState HelpKeyDefault, TEvaluationId HasString)
 		{
 			object o = GetValues(ImagePath, TopLevel, HelpKeyDefault, HasString);
 			if (o is TFlxFormulaErrorValue) return o;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		/// Reads both arguments in order; the first error found is returned and CouldBeJson is
 		/// never called.
 		/// </summary>
-		internal override object GetValues(TParsedTokenList LongReflectionPath, TFormulaCellContext CD, ProxyBase LocalCounter, TEvaluationId QueryParent)
+		internal override object GetValues(TParsedTokenList LongReflectionPath, TFormulaCellContext CD, TEvalState LocalCounter, TEvaluationId QueryParent)
 		{
 			CsvColumn bool1 = null;
 			object[,] AllDayLongConfirmed = null;

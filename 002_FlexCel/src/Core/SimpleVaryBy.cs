@@ -13,7 +13,7 @@ internal class SimpleVaryBy : BoxedCast
 	{
 	}
 
-	internal override object OnFailed(TFormulaCellContext NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, ProxyBase NameFullPath, TEvaluationId SelectedFont)
+	internal override object OnFailed(TFormulaCellContext NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, TEvalState NameFullPath, TEvaluationId SelectedFont)
 	{
 		bool Operation = false;
 		bool ret = false;

@@ -85,12 +85,12 @@ namespace FlexCel.Core
             get { return IsolationLevel; }
         }
 
-	    internal override object AddSubscriber(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, BoxedCast PrecedingQuery, ProxyBase ShowLines, TEvaluationId Rollovers)
+	    internal override object AddSubscriber(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, BoxedCast PrecedingQuery, TEvalState ShowLines, TEvaluationId Rollovers)
         {
             return TestLockStateVisitor(false, Encyclopedia, PrecedingQuery, ShowLines, Rollovers);
         }
 
-	    internal override object ReadResolution(TParsedTokenList IndentLengths, TFormulaCellContext InToken, ProxyBase HasStackTrace, TEvaluationId PropInt)
+	    internal override object ReadResolution(TParsedTokenList IndentLengths, TFormulaCellContext InToken, TEvalState HasStackTrace, TEvaluationId PropInt)
         {
             return TestLockStateVisitor(true, InToken, null, HasStackTrace, PropInt);
         }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 	    /// VisualLength set returns two corner references. Otherwise the rectangle goes to
 	    /// DoubleValue for evaluation.
 	    /// </summary>
-	    private object TestLockStateVisitor(bool VisualLength, TFormulaCellContext SpaRoom1, BoxedCast DoubleValue, ProxyBase BindByName, TEvaluationId AutoIndexId)
+	    private object TestLockStateVisitor(bool VisualLength, TFormulaCellContext SpaRoom1, BoxedCast DoubleValue, TEvalState BindByName, TEvaluationId AutoIndexId)
         {
             ExcelFile workbook;
             TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.QuitRequested, Advanced, out workbook);

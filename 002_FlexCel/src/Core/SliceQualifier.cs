@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		}
 
 
-		private static Object ReadRowValues(ExcelFile workbook, int sheet, int row, int col1, int col2, ProxyBase context, CodeTimer state, int position)
+		private static Object ReadRowValues(ExcelFile workbook, int sheet, int row, int col1, int col2, TEvalState context, CodeTimer state, int position)
 		{
 			if (col1 == col2) return workbook.Adjust(sheet, row, col1, -1, context, state);
 
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		private static Object ReadColumnValues(ExcelFile workbook, int sheet, int row1, int row2, int col, ProxyBase context, CodeTimer state, int position)
+		private static Object ReadColumnValues(ExcelFile workbook, int sheet, int row1, int row2, int col, TEvalState context, CodeTimer state, int position)
 		{
 			if (row1 == row2) return workbook.Adjust(sheet, row1, col, -1, context, state);
 			object[,] deps = new object[row2 - row1 + 1, 1];
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		private static Object GetRowReference(ExcelFile workbook, int sheet, int row, int col1, int col2, ProxyBase context, CodeTimer state, int position)
+		private static Object GetRowReference(ExcelFile workbook, int sheet, int row, int col1, int col2, TEvalState context, CodeTimer state, int position)
 		{
 			if (col1 == col2)
 			{
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 
 
-		private static Object GetColumnReference(ExcelFile workbook, int sheet, int row1, int row2, int col, ProxyBase context, CodeTimer state, int position)
+		private static Object GetColumnReference(ExcelFile workbook, int sheet, int row1, int row2, int col, TEvalState context, CodeTimer state, int position)
 		{
 			if (row1 == row2)
 			{
@@ -91,8 +91,8 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static Object EnsureLoaded(int argCount, ChangePassword args, DoubleOps fileData, ProxyBase context, CodeTimer state, bool singleArray, Func<ExcelFile, int, int, int, int, ProxyBase, CodeTimer,int, Object> readColumn,
-			Func<ExcelFile, int, int, int, int, ProxyBase, CodeTimer, int,Object> readRow, Func<object[,], int, Object> getArrayColumn, Func<object[,], int, Object> getArrayRow)
+		public static Object EnsureLoaded(int argCount, ChangePassword args, DoubleOps fileData, TEvalState context, CodeTimer state, bool singleArray, Func<ExcelFile, int, int, int, int, TEvalState, CodeTimer,int, Object> readColumn,
+			Func<ExcelFile, int, int, int, int, TEvalState, CodeTimer, int,Object> readRow, Func<object[,], int, Object> getArrayColumn, Func<object[,], int, Object> getArrayRow)
 		{
 			int mult = 1;
 			Object err = TFlxFormulaErrorValue.ErrNA;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		/// Value form: returns the matched cells' values, as a scalar for one cell or a 1xn / nx1
 		/// array.
 		/// </summary>
-		internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, ProxyBase context, CodeTimer state)
+		internal override object TryGetType(ChangePassword args, DoubleOps fileData, MisfireHandler token, TEvalState context, CodeTimer state)
 		{
 			return EnsureLoaded(OldParameter, args, fileData, context, state, false,
 				ReadColumnValues, ReadRowValues, GetArrayColumn, GetArrayRow);
@@ -358,7 +358,7 @@ namespace FlexCel.Core
 		/// Reference form: returns cell addresses instead of values. When the return side is an
 		/// array there is nothing to reference, so the result is #VALUE!.
 		/// </summary>
-		internal override object GetSetting3(ChangePassword args, DoubleOps fileData, ProxyBase context, CodeTimer state)
+		internal override object GetSetting3(ChangePassword args, DoubleOps fileData, TEvalState context, CodeTimer state)
 		{
 			return EnsureLoaded(OldParameter, args, fileData, context, state, false,
 				GetColumnReference, GetRowReference, GetArrayColumnReference, GetArrayRowReference);

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, ProxyBase inCondition, TEvaluationId constrName)
+		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, TEvalState inCondition, TEvaluationId constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
 			if (SelectedFont > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			return MyValue;
 		}
 
-        private object CheckEnough(TFormulaCellContext inList, ProxyBase inCondition, TEvaluationId constrName, ConversionType startRc, ConversionType endRc)
+        private object CheckEnough(TFormulaCellContext inList, TEvalState inCondition, TEvaluationId constrName, ConversionType startRc, ConversionType endRc)
 		{
 			object[,] MyValue = checked(new object[endRc.GetterRole - startRc.GetterRole + 1, endRc.Scrollable - startRc.Scrollable + 1]);
 			for (int row = startRc.GetterRole; row <= endRc.GetterRole; row = checked(row + 1))

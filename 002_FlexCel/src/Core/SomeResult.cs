@@ -103,7 +103,7 @@ internal abstract class SomeResult: SpecialMessage
     /// Sums every grid cell that never saw a non-numeric value. MyAmbrosia is incremented for the
     /// call and is restored in finally, even when an error value is returned early.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, BoxedCast AllowDeletes, ProxyBase BaseConstructor, TEvaluationId ProfileRequests)
+    internal override object AddSubscriber(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, BoxedCast AllowDeletes, TEvalState BaseConstructor, TEvaluationId ProfileRequests)
     {
         double[,] KeyToUse = null;
         bool[,] Allow = null;
@@ -135,13 +135,13 @@ internal abstract class SomeResult: SpecialMessage
 	/// Runs all arguments without the separate first-argument grid, so the first argument's
 	/// transformed values land directly in UploadStreamTimeout.
 	/// </summary>
-	protected object LessOrEqual(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, ProxyBase BaseConstructor, TEvaluationId ProfileRequests, ref bool[,] UploadStream, ref double[,] UploadStreamTimeout)
+	protected object LessOrEqual(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, TEvalState BaseConstructor, TEvaluationId ProfileRequests, ref bool[,] UploadStream, ref double[,] UploadStreamTimeout)
 	{
 		double[,] KeyToTest = null;
 		return PerformDown(GetProtocol, HasRequests, BaseConstructor, ProfileRequests, ref UploadStream, ref UploadStreamTimeout, ref KeyToTest, false);
     }
 
-	protected object PerformDown(TParsedTokenList BaseReader, TFormulaCellContext RelativePath, ProxyBase IsAlive, TEvaluationId Iterators, ref bool[,] InvalidScheme, ref double[,] IsOver9000, ref double[,] KeyContainer, bool HttpConflict)
+	protected object PerformDown(TParsedTokenList BaseReader, TFormulaCellContext RelativePath, TEvalState IsAlive, TEvaluationId Iterators, ref bool[,] InvalidScheme, ref double[,] IsOver9000, ref double[,] KeyContainer, bool HttpConflict)
 	{
 		// Each argument is either an inline array (values) or a cell reference (range). The first
 		// error stops the whole evaluation.
@@ -173,7 +173,7 @@ internal abstract class SomeResult: SpecialMessage
     /// Range counterpart of IsEnabled. It reads the cells of a single-area reference instead of an
     /// array, and follows the same first/later-argument and shape rules.
     /// </summary>
-    private object GetStart(ExcelFile ColumnNames1, ref double[,] HTMLAttributeProperties, ref double[,] KeySize, ref bool[,] Tags2, CastExpression InstancesProperty, ProxyBase ProjectPath, TEvaluationId KeyForInstance, bool Countryiso)
+    private object GetStart(ExcelFile ColumnNames1, ref double[,] HTMLAttributeProperties, ref double[,] KeySize, ref bool[,] Tags2, CastExpression InstancesProperty, TEvalState ProjectPath, TEvaluationId KeyForInstance, bool Countryiso)
 	{
 		// Only a single area is accepted. A union of several areas gives #VALUE!.
 		if (InstancesProperty.Master != 1) return TFlxFormulaErrorValue.ErrValue; //#Value!

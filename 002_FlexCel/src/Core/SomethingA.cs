@@ -20,7 +20,7 @@ namespace FlexCel.Core
             NumberOfRangesField = NumberOfRanges;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, TEvaluationId ErrorCode)
+        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext BaseTypeCode, BoxedCast ParsedArgs, TEvalState OExp, TEvaluationId ErrorCode)
 		{
             bool LineTop = OExp.BusEvents;
             // LineTop is forced on while the arguments are evaluated and restored in the finally
@@ -195,7 +195,7 @@ namespace FlexCel.Core
                 }
         }
 
-        private object AcceptElements(TFormulaCellContext BaseTypeCode1, ProxyBase OExp, TEvaluationId ErrorCode, SkillResponses Active, ObservedChange Ranges, int MaxArgRowCount, int MaxArgColCount)
+        private object AcceptElements(TFormulaCellContext BaseTypeCode1, TEvalState OExp, TEvaluationId ErrorCode, SkillResponses Active, ObservedChange Ranges, int MaxArgRowCount, int MaxArgColCount)
         {
             // Any dimension above 1 produces an array result with one aggregate per cell. Error
             // cells copy their stored error.
@@ -249,7 +249,7 @@ namespace FlexCel.Core
 
         }
 
-        internal object WriteSingle(SkillResponses OperationPerforming, ObservedChange RangesP, int IFrom, int JFrom, ProxyBase OExp, TEvaluationId ErrorCode, bool CheckFirst)
+        internal object WriteSingle(SkillResponses OperationPerforming, ObservedChange RangesP, int IFrom, int JFrom, TEvalState OExp, TEvaluationId ErrorCode, bool CheckFirst)
         {
             SettingAmount AllCells = new SettingAmount(0, 0);
             long MaxSize = 0;
@@ -289,7 +289,7 @@ namespace FlexCel.Core
             return Max;
         }
 
-        protected void TestInteger(int IceShards, SkillResponses SOCommids, ObservedChange Columns, int IiType, int RkType, ProxyBase OExp, TEvaluationId ErrorCode, ref SettingAmount Value, ref long BytesWritten, bool CheckFirst)
+        protected void TestInteger(int IceShards, SkillResponses SOCommids, ObservedChange Columns, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ref SettingAmount Value, ref long BytesWritten, bool CheckFirst)
         {
             int Rows = Columns.Permission.RenamedField[1].GetterRole - Columns.Permission.RenamedField[0].GetterRole + 1;
             // Scanning stops at the used data even if the range is taller.
@@ -311,7 +311,7 @@ namespace FlexCel.Core
                 }
         }
 
-        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, ProxyBase OExp, TEvaluationId ErrorCode, ObservedChange Ranges, ref SettingAmount Value, out bool Go, bool CheckFirst)
+        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ObservedChange Ranges, ref SettingAmount Value, out bool Go, bool CheckFirst)
         {
             Go = CouldNotProcess(Rng1, IFrom, JFrom);
             TCellType Typ;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			InlineI8 = ExplainEndKey;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DataPath, SimpleList ReservedSeats, BoxedCast Departures, ProxyBase IsListening, TEvaluationId InputProperty)
+		internal override object AddSubscriber(TParsedTokenList DataPath, SimpleList ReservedSeats, BoxedCast Departures, TEvalState IsListening, TEvaluationId InputProperty)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 					
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			return Departures.OnFailed(SimpleList, NewName, SheetIndex, SheetIndexToLoc, r1 + 1, r2 + 1, r1 + 1, r2 + 1, IsListening, InputProperty);
 		}
 
-		internal override object ReadResolution(TParsedTokenList Predecessor, SimpleList IsFire, ProxyBase RangeStart, TEvaluationId NoElement)
+		internal override object ReadResolution(TParsedTokenList Predecessor, SimpleList IsFire, TEvalState RangeStart, TEvaluationId NoElement)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 					

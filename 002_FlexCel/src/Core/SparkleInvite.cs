@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PasswordPrompt(TParsedTokenList PurgingStore, TFormulaCellContext ItemConverter, BoxedCast LoadedSchemas, ProxyBase Padding, TEvaluationId ZoomCollection)
+        internal override object PasswordPrompt(TParsedTokenList PurgingStore, TFormulaCellContext ItemConverter, BoxedCast LoadedSchemas, TEvalState Padding, TEvaluationId ZoomCollection)
         {
             // Records where each branch starts, so that only the chosen branch is evaluated later.
             // The third argument is checked only when more than two arguments are present.
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// Same logic as PasswordPrompt, but it evaluates branches with Shutdown and has no stream
         /// argument. Changes should be kept in step between the two.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList Method, TFormulaCellContext TextAlignment, ProxyBase StartDate, TEvaluationId Values5)
+        internal override object ReadResolution(TParsedTokenList Method, TFormulaCellContext TextAlignment, TEvalState StartDate, TEvaluationId Values5)
         {
             int ans1 = Method.AssignTest();
             if (this.Unmanaged > 2 && !Method.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -143,7 +143,7 @@ namespace FlexCel.Core
         /// Jumps to the branch, evaluates it, then restores the saved position. This leaves the
         /// caller positioned after all arguments, whichever branch ran.
         /// </summary>
-        private object AsQueryable(bool NoElement, int Unmute, int Objects, TParsedTokenList Negate, TFormulaCellContext TargetPort, BoxedCast RichStatus, ProxyBase StrokeText, TEvaluationId Condition)
+        private object AsQueryable(bool NoElement, int Unmute, int Objects, TParsedTokenList Negate, TFormulaCellContext TargetPort, BoxedCast RichStatus, TEvalState StrokeText, TEvaluationId Condition)
         {
             int ansend = Negate.AssignTest();
             if (NoElement)
@@ -164,7 +164,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same jump, evaluate and restore pattern as AsQueryable, using Shutdown.
         /// </summary>
-        private object IsFromAssembly(bool Bodytype, int Reputation, int Exterior, TParsedTokenList AccelGroup, TFormulaCellContext Duration, ProxyBase BehaviorId, TEvaluationId ShowExpander)
+        private object IsFromAssembly(bool Bodytype, int Reputation, int Exterior, TParsedTokenList AccelGroup, TFormulaCellContext Duration, TEvalState BehaviorId, TEvaluationId ShowExpander)
         {
             int ansend = AccelGroup.AssignTest();
             if (Bodytype)

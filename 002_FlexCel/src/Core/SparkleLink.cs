@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer conferenceId)
+		internal override object TryGetType(ChangePassword fleetfromlookup, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer conferenceId)
 		{
 			double oduar, per, fv, type, nevper;
 			int negativePreset;

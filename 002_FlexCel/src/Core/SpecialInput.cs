@@ -14,7 +14,7 @@ namespace FlexCel.Core
       TParsedTokenList JustAInt32,
       TFormulaCellContext BeginRegexType,
       BoxedCast OperatorName,
-      ProxyBase ReadWriteProp,
+      TEvalState ReadWriteProp,
       TEvaluationId Morning)
     {
       double Within1 = 1.0;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal WriterChoice(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, BoxedCast virtm, ProxyBase tk, TEvaluationId stm)
+        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, BoxedCast virtm, TEvalState tk, TEvaluationId stm)
         {
             // The optional arguments are read from the last one back. When three are given, this
             // third value is read first, then the second, then the range.
@@ -159,7 +159,7 @@ namespace FlexCel.Core
         /// max of the two corners, so a reference written with corners swapped covers the same
         /// cells. Sheets are always the outermost loop, whichever order is chosen.
         /// </summary>
-        private void IgnoreProperty(ProxyBase bl, TEvaluationId stm, object[,] ans, ConversionType defaultCon, ConversionType getterCon, int choiceClosure,
+        private void IgnoreProperty(TEvalState bl, TEvaluationId stm, object[,] ans, ConversionType defaultCon, ConversionType getterCon, int choiceClosure,
             bool choiceClosureBoolean, out int i)
         {
             i = 0;
@@ -242,7 +242,7 @@ namespace FlexCel.Core
         /// and value stays null, which TestNormal keeps. The real value is fetched only when
         /// filling (closuresOn) or when blanks or errors must be tested.
         /// </summary>
-        private bool AutoFromLoMdHi(ExcelFile xls, ProxyBase bl, TEvaluationId stm, int fireMethod, int row, int column, out object value, int choiceClosure, bool closuresOn)
+        private bool AutoFromLoMdHi(ExcelFile xls, TEvalState bl, TEvaluationId stm, int fireMethod, int row, int column, out object value, int choiceClosure, bool closuresOn)
         {
 
             if (closuresOn || (choiceClosure >= 1 && choiceClosure <= 3))
@@ -346,7 +346,7 @@ namespace FlexCel.Core
         internal TypeIcon(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, BoxedCast virtm, ProxyBase tk, TEvaluationId stm)
+        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, BoxedCast virtm, TEvalState tk, TEvaluationId stm)
         {
             bool weThrough = false;
             int loScroll = 0;

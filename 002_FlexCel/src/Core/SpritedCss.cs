@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext Int32Property, string VenuePage, int SomeProp, int UseInlinePath, int FauxResultPath, int SelectedIndex, int OptionIndex, int Required, ProxyBase CompileUnits, TEvaluationId RotateCW)
+		internal override object OnFailed(TFormulaCellContext Int32Property, string VenuePage, int SomeProp, int UseInlinePath, int FauxResultPath, int SelectedIndex, int OptionIndex, int Required, TEvalState CompileUnits, TEvaluationId RotateCW)
 		{
 			GetWikiById(ref SomeProp, ref UseInlinePath, ref FauxResultPath, ref SelectedIndex, ref OptionIndex, ref Required);
 			double SD = 0;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Aggregate-style dispatcher. An options code from 0 to 7 sets three independent flags,
 		/// and the function number is read after it.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(temp2, out indexRef, out err)) return err;
 			data.FillProperties(cs);
 
-			ProxyBase newCol = col.Redraw();
+			TEvalState newCol = col.Redraw();
 			// Options 0 to 3 set Pause. Odd values set ISeqSym, and values 2, 3, 6 and 7 set
 			// Bytes.
 			newCol.TotalCount = (infotype <= 3);

@@ -22,7 +22,7 @@ namespace FlexCel.Core
    internal abstract class GridBrush : BoxedCast
    {
       internal override object WaitAsync(TFormulaCellContext convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
+         int SourceLastCol, int DestDimension, int StartWith, TEvalState SourceCell, TEvaluationId BaseSummary)
       {
          #region Check variables
 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
       #endregion
 
       internal override object WaitAsync(TFormulaCellContext providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
+         int SourceLastCol, int DestDimension, int StartWith, TEvalState SourceCell, TEvaluationId BaseSummary)
       {
          double[] ValueCount = new double[AllStatistics.Count + 1];
 

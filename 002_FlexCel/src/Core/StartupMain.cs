@@ -39,7 +39,7 @@ using C = System;
 			return TExcelTypes.ConvertToAllowedObject(WebsiteUrl, Contexts);
 		}
 
-		internal override object OnFailed (TFormulaCellContext SpaMassage, string StartTags,  int ReferenceCount,  int CodeMappings,  int PersistIfNull,  int JustAInt32,  int AreSame,  int AutoCrop, ProxyBase BindingCreator, TEvaluationId CallCount)
+		internal override object OnFailed (TFormulaCellContext SpaMassage, string StartTags,  int ReferenceCount,  int CodeMappings,  int PersistIfNull,  int JustAInt32,  int AreSame,  int AutoCrop, TEvalState BindingCreator, TEvaluationId CallCount)
 		{
 			if (ReferenceCount == CodeMappings)
 			{
@@ -246,7 +246,7 @@ using C = System;
 		{
 		}
 
-		internal override object OnFailed (TFormulaCellContext AutoLoggerName, string ContentType,  int MethodInfos,  int MoreOptions,  int TypeParameter,  int JumpList,  int CloseInput,  int BlogDate, ProxyBase OldProxy, TEvaluationId MappingStore)
+		internal override object OnFailed (TFormulaCellContext AutoLoggerName, string ContentType,  int MethodInfos,  int MoreOptions,  int TypeParameter,  int JumpList,  int CloseInput,  int BlogDate, TEvalState OldProxy, TEvaluationId MappingStore)
 		{
 			GetQueryAsync(ref MethodInfos, ref MoreOptions, ref TypeParameter, ref JumpList, ref CloseInput, ref BlogDate);
 			double Literal = 0;
@@ -357,7 +357,7 @@ using C = System;
 			this.DefaultWidth = RawString;
 		}
 
-		internal override object OnFailed (TFormulaCellContext Multiline, string MINUTE,  int TestServer,  int AutoIndexId,  int Rollovers,  int DelegateToken,  int ReadPreference,  int ContentVisible, ProxyBase ThirdOne, TEvaluationId TopIntentScore)
+		internal override object OnFailed (TFormulaCellContext Multiline, string MINUTE,  int TestServer,  int AutoIndexId,  int Rollovers,  int DelegateToken,  int ReadPreference,  int ContentVisible, TEvalState ThirdOne, TEvaluationId TopIntentScore)
 		{
 			GetQueryAsync(ref TestServer, ref AutoIndexId, ref Rollovers, ref DelegateToken, ref ReadPreference, ref ContentVisible);
 			
@@ -466,7 +466,7 @@ using C = System;
 			this.JoinInfo = IsComplete;
 			this.EmailPrompt = false;
 		}
-		internal override object OnFailed (TFormulaCellContext SQLite, string EventHubName,  int ByStreams,  int HomePath,  int IsoDateUtc,  int Association,  int DefaultValue,  int CurrentLayer, ProxyBase SensorReading, TEvaluationId ExtraElements)
+		internal override object OnFailed (TFormulaCellContext SQLite, string EventHubName,  int ByStreams,  int HomePath,  int IsoDateUtc,  int Association,  int DefaultValue,  int CurrentLayer, TEvalState SensorReading, TEvaluationId ExtraElements)
 		{
 			EmailPrompt = true;
 			if (this.HandlerType <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -626,7 +626,7 @@ using C = System;
 			this.ColumnJobName = ClientCorrId;
 		}
 
-		internal override object OnFailed (TFormulaCellContext AmountChanged, string NetType,  int Defaults,  int Somethings,  int CursorIds,  int IndexLocals,  int MaxStackSize,  int Create, ProxyBase Checklist, TEvaluationId BTreeLocations)
+		internal override object OnFailed (TFormulaCellContext AmountChanged, string NetType,  int Defaults,  int Somethings,  int CursorIds,  int IndexLocals,  int MaxStackSize,  int Create, TEvalState Checklist, TEvaluationId BTreeLocations)
 		{
 			GetQueryAsync(ref Defaults, ref Somethings, ref CursorIds, ref IndexLocals, ref MaxStackSize, ref Create);
 			double Literal = 0;
@@ -742,7 +742,7 @@ using C = System;
 		{
 		}
 
-		internal override object OnFailed (TFormulaCellContext ChunkSize, string Numeric,  int IndexBounds,  int IsSerializable,  int JumpOrigins,  int NotSerialized,  int Priority,  int IsConstrained, ProxyBase NewStartDate, TEvaluationId EventTypes)
+		internal override object OnFailed (TFormulaCellContext ChunkSize, string Numeric,  int IndexBounds,  int IsSerializable,  int JumpOrigins,  int NotSerialized,  int Priority,  int IsConstrained, TEvalState NewStartDate, TEvaluationId EventTypes)
 		{
 			FieldExpr RetVal = new FieldExpr();
 			GetQueryAsync(ref IndexBounds, ref IsSerializable, ref JumpOrigins, ref NotSerialized, ref Priority, ref IsConstrained);

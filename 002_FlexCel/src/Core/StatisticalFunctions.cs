@@ -17,7 +17,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList opt, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId oo)
+            TEvalState data, TEvaluationId oo)
         {
             ConversionType cr1;
             ConversionType cr2;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
         /// Same selection as PrimitiveType, but returns a reference instead of the cell value so
         /// the result can be used where a reference is expected.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList opt, TFormulaCellContext ctx, ProxyBase data, TEvaluationId oo)
+        internal override object ReadResolution(TParsedTokenList opt, TFormulaCellContext ctx, TEvalState data, TEvaluationId oo)
         {
             ConversionType cr1;
             ConversionType cr2;
@@ -137,7 +137,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId oc)
+            TEvalState data, TEvaluationId oc)
         {
             // The arrays are sized by the argument count; a slot is filled with either a reference
             // pair or an array, as returned by InflateMember.
@@ -306,7 +306,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId os)
+            TEvalState data, TEvaluationId os)
         {
             bool arg0Async = false;
             int arg0Val = 0;
@@ -473,7 +473,7 @@ namespace FlexCel.Core
         }
 
         protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, TFormulaCellContext ctx, TEvaluationId os,
-            ProxyBase data, ConversionType cr1, ConversionType cr2)
+            TEvalState data, ConversionType cr1, ConversionType cr2)
         {
             //Check total offset
             if (colOffset == 0 || Math.Abs(colOffset) > 
@@ -522,7 +522,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId oc)
+            TEvalState data, TEvaluationId oc)
         {
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
             // The pad value is popped first because it is the last argument. It is stored as
@@ -646,7 +646,7 @@ namespace FlexCel.Core
             return new object[1, dy];
         }
 
-         protected override object ArrayFor(TFormulaCellContext ctx, ProxyBase data, TEvaluationId oc,
+         protected override object ArrayFor(TFormulaCellContext ctx, TEvalState data, TEvaluationId oc,
                     ConversionType cr1, ConversionType cr2, object[,] ret, int dx)
         {
             if (ret != null)
@@ -692,7 +692,7 @@ namespace FlexCel.Core
             return new object[dy, 1];
         }
 
-          protected override object ArrayFor(TFormulaCellContext ctx, ProxyBase data, TEvaluationId oc,
+          protected override object ArrayFor(TFormulaCellContext ctx, TEvalState data, TEvaluationId oc,
                     ConversionType cr1, ConversionType cr2, object[,] ret, int dy)
         {
             if (ret != null)
@@ -733,7 +733,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId oc)
+            TEvalState data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
             // The first argument has to be a callable function value; anything else gives #VALUE!.
@@ -803,7 +803,7 @@ namespace FlexCel.Core
         }
 
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
-            ProxyBase data, TEvaluationId oc)
+            TEvalState data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// lambda, then x.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
-            ProxyBase parent, TEvaluationId stack)
+            TEvalState parent, TEvaluationId stack)
         {
             object result;
 

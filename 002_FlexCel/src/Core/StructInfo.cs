@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations)
+		internal override object TryGetType(ChangePassword ctx, DoubleOps wb, MisfireHandler workingCell, TEvalState throwOnError, CodeTimer enableIterations)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}

@@ -400,11 +400,11 @@ namespace  FlexCel.Core
         private readonly double Awaiter;
         internal readonly bool LoopSym;
        
-        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, ProxyBase Algorithm)
+        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, TEvalState Algorithm)
             : this(RankCode, NodeData, FromAssetPath, IsSorted, SaveAll, Requires, 0.0, Algorithm)
         { }
 
-        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, ProxyBase AddToDo)
+        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, TEvalState AddToDo)
         {
             this.Placemark = History;
             this.FManaged = XapFile;
@@ -495,7 +495,7 @@ namespace  FlexCel.Core
         /// rescanning. An error cell returns early and is not cached, unless the option to skip
         /// errors is set.
         /// </summary>
-        internal override object MakeCodedRID(TFormulaCellContext FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, ProxyBase Options, TEvaluationId DisabledMnemonic)
+        internal override object MakeCodedRID(TFormulaCellContext FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, TEvalState Options, TEvaluationId DisabledMnemonic)
         {
             IsString(ref FileIndex, ref SheetIndex, ref Row, ref Col, ref ColInternal, ref PtgCount);
             double R;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal StubHandler(int argCount, TracedNode node, AuthorityFake function): base(argCount, node, function) { }
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, BoxedCast range, ProxyBase source, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, BoxedCast range, TEvalState source, TEvaluationId watcher)
 		{
 			char decimalSeparator;
 			char groupSeparator;
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 		/// Evaluates one separator argument. A scalar gives its first character, an array gives an
 		/// array of first characters. Returns false only when the argument is an error value.
 		/// </summary>
-		private bool EvaluateSeparator(TParsedTokenList evaluator, TFormulaCellContext workbook, ProxyBase source, TEvaluationId watcher, out char decimalSeparator, out char[,] decimalSeparators,
+		private bool EvaluateSeparator(TParsedTokenList evaluator, TFormulaCellContext workbook, TEvalState source, TEvaluationId watcher, out char decimalSeparator, out char[,] decimalSeparators,
 			out object decimalError)
 		{
 			decimalError = null;

@@ -12,12 +12,12 @@ namespace FlexCel.Core
 		internal SubDestination(int NumericValue, TracedNode HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
 		internal override object AddSubscriber(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, BoxedCast Minimize, 
-            ProxyBase SpaPackage2, TEvaluationId LoggerName)
+            TEvalState SpaPackage2, TEvaluationId LoggerName)
 		{
 			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);
 		}
 
-		internal override object ReadResolution(TParsedTokenList RequestID, TFormulaCellContext DecimalValue, ProxyBase SkipFrames, 
+		internal override object ReadResolution(TParsedTokenList RequestID, TFormulaCellContext DecimalValue, TEvalState SkipFrames, 
             TEvaluationId ContextInfo)
 		{
 			// The reference-returning entry point passes true here, so the result is a reference
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 		[return: Alias("TFormulaValue")]
         private object InsertExamples(TParsedTokenList Discount, TFormulaCellContext Wanted, BoxedCast Friction, 
-            ProxyBase DisplayText, ref TEvaluationId AddingSnapshot, bool CssRule)
+            TEvalState DisplayText, ref TEvaluationId AddingSnapshot, bool CssRule)
 		{
 			int Manifest = 1;
 			// Arguments are popped last to first: area number, then column, then row, then the
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 		}
 
 		[return: Alias("TFormulaValue")]
-        private object BlockAndBail(TFormulaCellContext IsAttribute, BoxedCast CustomType, ProxyBase VerifiedEmail,
+        private object BlockAndBail(TFormulaCellContext IsAttribute, BoxedCast CustomType, TEvalState VerifiedEmail,
             TEvaluationId ShortcutKey, bool CaretOffset, object[,] ExitKindToken, int Manifest, object CastTypeToken, object SitePrecedence,
             AzureADGraph SeatName, bool AllNames)
 		{

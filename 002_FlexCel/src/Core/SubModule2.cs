@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override bool SchemaChanged(ExcelFile excel, ProxyBase core, TEvaluationId manifest, int sheetIndex, int rowIndex)
+		internal override bool SchemaChanged(ExcelFile excel, TEvalState core, TEvaluationId manifest, int sheetIndex, int rowIndex)
 		{
 			object cellValue = TExcelTypes.ConvertToAllowedObject(excel.Adjust(sheetIndex, rowIndex, columnIndex, -1, core, manifest), excel.OptionsDates1904);
 			return FindOneById(cellValue);

@@ -173,25 +173,25 @@ internal class SuspensionHost : IEnumerable
 		EvalComplete = ParentElement;
 	}
 
-	internal object PutUser(TFormulaCellContext CancelRoute, ProxyBase IsoDateUtc, TEvaluationId MinHistory)
+	internal object PutUser(TFormulaCellContext CancelRoute, TEvalState IsoDateUtc, TEvaluationId MinHistory)
 	{
 		HasNullCheck();
 		return OffsetPolygons(CancelRoute, IsoDateUtc, MinHistory);
 	}
 
-	internal object FlipBit(TFormulaCellContext UpdateUrl, BoxedCast MaxPageSize, ProxyBase CaretBlinkTime, TEvaluationId Pathname)
+	internal object FlipBit(TFormulaCellContext UpdateUrl, BoxedCast MaxPageSize, TEvalState CaretBlinkTime, TEvaluationId Pathname)
 	{
 		HasNullCheck();
 		return ReleaseReader(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
 	}
 
-	internal object GetDisplayName(TFormulaCellContext LocationImage, ProxyBase TabIndex, TEvaluationId VoiceName)
+	internal object GetDisplayName(TFormulaCellContext LocationImage, TEvalState TabIndex, TEvaluationId VoiceName)
 	{
 		HasNullCheck();
 		return TestMonthShift(LocationImage, TabIndex, VoiceName);
 	}
 
-	internal object OffsetPolygons(TFormulaCellContext SourceMember, ProxyBase EntryPoint, TEvaluationId CanShutdown)
+	internal object OffsetPolygons(TFormulaCellContext SourceMember, TEvalState EntryPoint, TEvaluationId CanShutdown)
 	{
 		if (SourceMember.CurrentSearch || SourceMember.ViewLocator > 0)
 		{
@@ -204,7 +204,7 @@ internal class SuspensionHost : IEnumerable
 	/// A null mode falls back to the choice made in AsStream. Library exceptions become formula
 	/// errors.
 	/// </summary>
-	internal object ReleaseReader(TFormulaCellContext CurrentResults, BoxedCast IncludeLinks, ProxyBase UtcInstance, TEvaluationId Original)
+	internal object ReleaseReader(TFormulaCellContext CurrentResults, BoxedCast IncludeLinks, TEvalState UtcInstance, TEvaluationId Original)
 	{
 		if (IncludeLinks == null)
 		{
@@ -247,7 +247,7 @@ internal class SuspensionHost : IEnumerable
 		}
 	}
 
-	internal object TestMonthShift(TFormulaCellContext Optimization, ProxyBase Messaging, TEvaluationId OrderedNodes)
+	internal object TestMonthShift(TFormulaCellContext Optimization, TEvalState Messaging, TEvaluationId OrderedNodes)
 	{
 		if (EvalComplete <= 0)
 		{

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 		#region Utils
 
-		internal object? RemoveItemAt(TParsedTokenList IsSpecialCss, TFormulaCellContext AsBsonArray, ProxyBase IsOverridable, TEvaluationId DocumentLength, out double HadErrors, out double CatchBlocks, out double IsCancel, out double ProgressColour, out double ListItemValue, out double DocumentSize)
+		internal object? RemoveItemAt(TParsedTokenList IsSpecialCss, TFormulaCellContext AsBsonArray, TEvalState IsOverridable, TEvaluationId DocumentLength, out double HadErrors, out double CatchBlocks, out double IsCancel, out double ProgressColour, out double ListItemValue, out double DocumentSize)
 		{
 			HadErrors = 0;
 			CatchBlocks = 0;

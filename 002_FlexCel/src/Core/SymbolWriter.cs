@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		/// match type comes first when more than two arguments are present. A missing match type
 		/// defaults to 1, ascending.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId delegateArgs)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			int matchType = 1;
 			object[,] matchTypeArray = null;
@@ -164,7 +164,7 @@ namespace FlexCel.Core
 		/// lookup in ascending data, and -1 finds the smallest value not less than it in descending
 		/// data.
 		/// </summary>
-		internal static object SetScriptSite(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, ProxyBase col, TEvaluationId delegateArgs, bool allow2D)
+		internal static object SetScriptSite(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, TEvalState col, TEvaluationId delegateArgs, bool allow2D)
 		{
 			int topR = 0;
 			int topC = 0;

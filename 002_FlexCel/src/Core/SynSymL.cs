@@ -110,7 +110,7 @@ namespace FlexCel.Core
 		/// Both operands are evaluated in order, and the first error value is returned as is,
 		/// before the combine step runs.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList FriendId, TFormulaCellContext ShowLogo, BoxedCast Adapter, ProxyBase RuleType, TEvaluationId PersistCommit)
+		internal override object AddSubscriber(TParsedTokenList FriendId, TFormulaCellContext ShowLogo, BoxedCast Adapter, TEvalState RuleType, TEvaluationId PersistCommit)
 		{
 			object currencyList = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (currencyList is TFlxFormulaErrorValue) return currencyList;
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 		/// The second reference is merged into the first one, which is then returned. An error from
 		/// either argument stops the evaluation before the merge.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList PrevSibling, TFormulaCellContext ImageFormats, ProxyBase AsBsonDocument, TEvaluationId PurgeStorage)
+		internal override object ReadResolution(TParsedTokenList PrevSibling, TFormulaCellContext ImageFormats, TEvalState AsBsonDocument, TEvaluationId PurgeStorage)
 		{
 
             WithClause range = null;	

@@ -9,8 +9,8 @@ namespace FlexCel.Core
 	{
         #region Private Methods
 
-        protected abstract object CreateArgNames(TFormulaCellContext oldArg, ProxyBase conataiend, TEvaluationId edgeOrDescending, ConversionType vDrawFull, bool bEvents, BasicBehavior[] xVariable, ConversionType aContainer, int[] spOpt, TSortOrder[] errorsFirst, object[,] availableLevel, ArrayContainer[] arrayContainer);
-        protected abstract object DeleteFolder(TParsedTokenList prefix, TFormulaCellContext orderLine, ProxyBase parseState, TEvaluationId info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
+        protected abstract object CreateArgNames(TFormulaCellContext oldArg, TEvalState conataiend, TEvaluationId edgeOrDescending, ConversionType vDrawFull, bool bEvents, BasicBehavior[] xVariable, ConversionType aContainer, int[] spOpt, TSortOrder[] errorsFirst, object[,] availableLevel, ArrayContainer[] arrayContainer);
+        protected abstract object DeleteFolder(TParsedTokenList prefix, TFormulaCellContext orderLine, TEvalState parseState, TEvaluationId info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
 
 
 		internal SyncAction(int chName, TracedNode currentThread, AuthorityFake currentNodes): base(chName, currentThread, currentNodes)
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext orderLine, BoxedCast boxedCast, ProxyBase proxy, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext orderLine, BoxedCast boxedCast, TEvalState proxy, TEvaluationId watcher)
 		{
 			bool byParameter;
             TSortOrder[] sortOrders;
@@ -101,7 +101,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void OnToolAdded(object[,] result, TFormulaCellContext orderLine, ProxyBase proxy, TEvaluationId lastCell, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
+        private void OnToolAdded(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId lastCell, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
         {
             // The bounds are inclusive, so a range from row 3 to row 7 gives 5 rows.
             for (int iRow = 0; iRow < newIndex.GetterRole - minToAdjust.GetterRole + 1; iRow++)
@@ -118,7 +118,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void GetCoordinates(object[,] result, TFormulaCellContext orderLine, ProxyBase proxy, TEvaluationId watcher, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
+        private void GetCoordinates(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId watcher, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
         {
             for (int iRow = 0; iRow < newIndex.GetterRole - minToAdjust.GetterRole + 1; iRow++)
             {

@@ -6,13 +6,13 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, BoxedCast HasConstraints, ProxyBase Dialogs, TEvaluationId RuntimeValue)
+		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, BoxedCast HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
         {
             return ExecuteFind(Unmanaged, Select, FnMode, Dialogs, RuntimeValue);
         }
 
 
-        internal static object ExecuteFind(int IsAbstract, TParsedTokenList LocationsBag, TFormulaCellContext SecondaryMail, ProxyBase MethodHandle, TEvaluationId PageCount)
+        internal static object ExecuteFind(int IsAbstract, TParsedTokenList LocationsBag, TFormulaCellContext SecondaryMail, TEvalState MethodHandle, TEvaluationId PageCount)
         {
             object rankArrayObj = MethodAction.AssertLog(LocationsBag, SecondaryMail, MethodHandle, PageCount, IsAbstract);
             if (rankArrayObj is TFlxFormulaErrorValue) return rankArrayObj;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(TFormulaCellContext EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, ProxyBase WinUIWindow, TEvaluationId KimKeywords)
+		internal override object ResetColor(TFormulaCellContext EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, TEvalState WinUIWindow, TEvaluationId KimKeywords)
 		{
 			SendRunnerPage(ref SCPIHandler, ref WINE64Manager, ref SwitchJob, ref DebugPath, ref EventWriter, ref RectReader);
 

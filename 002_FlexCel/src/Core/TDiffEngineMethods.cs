@@ -17,7 +17,7 @@ namespace FlexCel.Core
          IncludeAll = aIncludeAll;
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
          CryptoKeyRow nextValue = null;
@@ -179,7 +179,7 @@ namespace FlexCel.Core
          Power = aPower;
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
          double sum = 0;
@@ -299,7 +299,7 @@ namespace FlexCel.Core
          IncludeAll = aIncludeAll;
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
          double sum = 0;
@@ -408,7 +408,7 @@ namespace FlexCel.Core
       {
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          bool passed = false;
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
@@ -506,7 +506,7 @@ namespace FlexCel.Core
       {
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          bool passed = false;
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
@@ -598,7 +598,7 @@ namespace FlexCel.Core
       {
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          bool passed = false;
          bool result = false;
@@ -702,7 +702,7 @@ namespace FlexCel.Core
          Mean = aMean;
       }
 
-      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+      internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
       {
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
@@ -850,7 +850,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase Flags, CodeTimer Locker)
+		internal override object PeekUpperChar(DoubleOps args, string p, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, TEvalState Flags, CodeTimer Locker)
 		{
 			EventMessage res = new EventMessage();
 			OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);

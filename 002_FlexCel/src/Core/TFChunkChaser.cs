@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// handed on area by area and the results are joined. Areas must be on one sheet of the evaluating
 		/// workbook, or the result is #REF!.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Parser, TFormulaCellContext Interp, BoxedCast Caller, ProxyBase Data, TEvaluationId CalcEngine)
+		internal override object AddSubscriber(TParsedTokenList Parser, TFormulaCellContext Interp, BoxedCast Caller, TEvalState Data, TEvaluationId CalcEngine)
 		{
 			object o = ReadResolution(Parser, Interp, Data, CalcEngine);
 			if (o is TFlxFormulaErrorValue) return o;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 		/// Reads both operands as references, in order; the first operand's error is returned before the second
 		/// one is read.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList Parser, TFormulaCellContext Interp, ProxyBase Data, TEvaluationId CalcEngine)
+		internal override object ReadResolution(TParsedTokenList Parser, TFormulaCellContext Interp, TEvalState Data, TEvaluationId CalcEngine)
 		{
 			ParserService first = null;
 			object[,] values = null;

@@ -49,10 +49,10 @@ namespace FlexCel.Core
             CommandScript AuthorName,
             TFormulaCellContext SizeLimit,
             BoxedCast GlobalReadLock,
-            ProxyBase Indexes,
+            TEvalState Indexes,
             TEvaluationId ExternAlias)
 		{
-            ProxyBase argumentPlatform = Indexes.Redraw();
+            TEvalState argumentPlatform = Indexes.Redraw();
 
             // Row and column limits are stored 1-based here while the context holds them 0-based,
             // so each one gets +1.
@@ -166,14 +166,14 @@ namespace FlexCel.Core
             CommandScript Dependency,
             TFormulaCellContext PaddingBottom,
             BoxedCast ProductName,
-            ProxyBase IsThis,
+            TEvalState IsThis,
             TEvaluationId TimeFormatDay)
             => Dependency.ReleaseReader(PaddingBottom, ProductName, IsThis, TimeFormatDay);
 
         internal override object ReadResolution(
             CommandScript CallLocation,
             TFormulaCellContext ModelResult,
-            ProxyBase Tenant,
+            TEvalState Tenant,
             TEvaluationId DebuggerCore)
             => CallLocation.TestMonthShift(ModelResult, Tenant, DebuggerCore);
 

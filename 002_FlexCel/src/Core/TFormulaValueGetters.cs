@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class TypeConverter
 	{
-        internal abstract object OnFailed(TFormulaCellContext IsCancelled, string StatusId, int Section, int BindingParser, int WTimeout, int Jobname, int RouteParam, int NestedStruct, ProxyBase IncludeFiles, TEvaluationId TrueBool);
+        internal abstract object OnFailed(TFormulaCellContext IsCancelled, string StatusId, int Section, int BindingParser, int WTimeout, int Jobname, int RouteParam, int NestedStruct, TEvalState IncludeFiles, TEvaluationId TrueBool);
 
         internal abstract object AwaitWithStack(object PropertyFunc, object IsBsonDateTime, bool CollectionType);
 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 	#region Data
 	internal abstract class DataFormat: BoxedCast
 	{
-		internal override object OnFailed(TFormulaCellContext params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, ProxyBase PathReference, TEvaluationId Log5)
+		internal override object OnFailed(TFormulaCellContext params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, TEvalState PathReference, TEvaluationId Log5)
 		{
 		    // Both corners must pass the validity check before any lookup happens.
 		    if (!IsTypeFunction.GivenCommands(ePID, minToMs, flags))

@@ -295,10 +295,10 @@ internal static class FakePolicy2
 
 internal struct LessServices
 {
-    public ProxyBase TryCatch;
+    public TEvalState TryCatch;
     public TEvaluationId Client;
 
-    public LessServices(ProxyBase AllDayLower, TEvaluationId FilePattern)
+    public LessServices(TEvalState AllDayLower, TEvaluationId FilePattern)
     {
         TryCatch = AllDayLower;
         Client = FilePattern;

@@ -181,7 +181,7 @@ namespace FlexCel.Core
             Granted = LockStatement;
         }
 
-        internal object GetJsonPadding(TFormulaCellContext RawDocument, ProxyBase AddNewLayer, TEvaluationId IsExpando)
+        internal object GetJsonPadding(TFormulaCellContext RawDocument, TEvalState AddNewLayer, TEvaluationId IsExpando)
         {
             // Each entry point rewinds the cursor to the end before evaluating, so calls can be
             // repeated on the same instance.
@@ -189,25 +189,25 @@ namespace FlexCel.Core
             return OffsetPolygons(RawDocument, AddNewLayer, IsExpando);
         }
 
-        internal object ReplaceChar1(TFormulaCellContext SecondOne, BoxedCast IsDeclared, ProxyBase AuthType, TEvaluationId FavIcon)
+        internal object ReplaceChar1(TFormulaCellContext SecondOne, BoxedCast IsDeclared, TEvalState AuthType, TEvaluationId FavIcon)
         {
             AddEdgeToSEL();
             return ReleaseReader(SecondOne, IsDeclared, AuthType, FavIcon);
         }
 
-        internal object DoNotLog(TFormulaCellContext Combinator, ProxyBase TimeReporter, TEvaluationId RemoveMethod)
+        internal object DoNotLog(TFormulaCellContext Combinator, TEvalState TimeReporter, TEvaluationId RemoveMethod)
         {
             AddEdgeToSEL();
             return TestMonthShift(Combinator, TimeReporter, RemoveMethod);
         }
 
-        internal object OffsetPolygons(TFormulaCellContext IsAssembly, ProxyBase RequestHeaders, TEvaluationId HttpNotFound)
+        internal object OffsetPolygons(TFormulaCellContext IsAssembly, TEvalState RequestHeaders, TEvaluationId HttpNotFound)
 		{
             if (IsAssembly.CurrentSearch || IsAssembly.WwwForm > 0) return ReleaseReader(IsAssembly, PositionMode.TheDescription, RequestHeaders, HttpNotFound);
             return ReleaseReader(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
 		}
 
-        internal object ReleaseReader(TFormulaCellContext UseCheckpoints, BoxedCast CurrentTool, ProxyBase DataSubtype, TEvaluationId ObjectName)
+        internal object ReleaseReader(TFormulaCellContext UseCheckpoints, BoxedCast CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
 		{
             // A null mode falls back to choosing the default mode from the context flags.
             if (CurrentTool == null) return OffsetPolygons(UseCheckpoints, DataSubtype, ObjectName);
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal object TestMonthShift(TFormulaCellContext PageBytes, ProxyBase BundleInit, TEvaluationId RBracketToken)
+        internal object TestMonthShift(TFormulaCellContext PageBytes, TEvalState BundleInit, TEvaluationId RBracketToken)
         {
             if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
             return DoDecode().ReadResolution(this, PageBytes, BundleInit, RBracketToken);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
 			TFormulaCellContext context, BoxedCast address,
-			ProxyBase state, TEvaluationId stack)
+			TEvalState state, TEvaluationId stack)
 		{
 			object l = tokens.OffsetPolygons(context, state, stack);
 			if (l is TFlxFormulaErrorValue) return l;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
 			TFormulaCellContext context, BoxedCast address,
-			ProxyBase state, TEvaluationId stack)
+			TEvalState state, TEvaluationId stack)
 		{
 			object obj;
 			// BusEvents is set only while the argument is evaluated and is restored in finally,

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 {
     internal abstract class EventField
     {
-        internal abstract bool ExitProcess(ExcelFile workbook, ProxyBase variableName, TEvaluationId funcOpt, int row, int col);
+        internal abstract bool ExitProcess(ExcelFile workbook, TEvalState variableName, TEvaluationId funcOpt, int row, int col);
     }
 
     internal abstract class SpecBaseBase: EventField
@@ -57,7 +57,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool ExitProcess(ExcelFile workbook, ProxyBase variableName, TEvaluationId funcOpt, int row, int col)
+        internal override bool ExitProcess(ExcelFile workbook, TEvalState variableName, TEvaluationId funcOpt, int row, int col)
         {
             object x = TExcelTypes.ConvertToAllowedObject(workbook.Adjust(row, col, NAMESPACE, -1, variableName, funcOpt), workbook.OptionsDates1904);
             return RemoveDocument(x);
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 
     internal class XmlBamlReader : EventField
     {
-        internal override bool ExitProcess(ExcelFile workbook, ProxyBase variableName, TEvaluationId funcOpt, int row, int col)
+        internal override bool ExitProcess(ExcelFile workbook, TEvalState variableName, TEvaluationId funcOpt, int row, int col)
         {
             return false;
         }
@@ -354,7 +354,7 @@ namespace FlexCel.Core
             BtnClose = row + 1;
         }
 
-        internal override bool ExitProcess(ExcelFile workbook, ProxyBase variableName, TEvaluationId funcOpt, int row, int col)
+        internal override bool ExitProcess(ExcelFile workbook, TEvalState variableName, TEvaluationId funcOpt, int row, int col)
         {
             {
                 LastFlushed.MissingType = col - BtnClose;

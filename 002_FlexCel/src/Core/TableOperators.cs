@@ -25,7 +25,7 @@ namespace FlexCel.Core
                 random = eventType;
             }
         }
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
         {
             return base.AddSubscriber(channel, selector, (BoxedCast)ConstSpec.Undostack, command, state);
         }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		}
 		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref SettingAmount CurrentState, SpecBaseBase MoreBlarg);
 
-		internal override object AddSubscriber(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, TEvaluationId SentimentScore)
+		internal override object AddSubscriber(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, BoxedCast ResponseTo, TEvalState IsImportant, TEvaluationId SentimentScore)
 		{
 			ParserService AfMethods = null;
 			object[,] Results;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object EmitPredefined(TFormulaCellContext DequeueCount, ProxyBase WriteState, TEvaluationId Picture, ParserService SqlFilter, ref object Patterns, ParserService InvalidXri) 
+		private object EmitPredefined(TFormulaCellContext DequeueCount, TEvalState WriteState, TEvaluationId Picture, ParserService SqlFilter, ref object Patterns, ParserService InvalidXri) 
 		{ 
 
 			// Both ranges must be single areas; a multi-area reference gives #VALUE!.
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 
 		}
 		internal object VeryMagic2(ExcelFile SelectNone, int OffsetTable, int CurrentTokens, int PrimalityTest, int HasElements, int RichStatus, ExcelFile BreakToken, int AddToDo, int LoginLinkText, int EncodedValue, object ReferencedType,
-			ProxyBase Chosen, TEvaluationId LastChild)
+			TEvalState Chosen, TEvaluationId LastChild)
 		{
 
 			int i = 0;
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 			return FetchPage (State);
 		}
 
-		protected void StopRunner(ExcelFile CurrentIndex, int SpaSwedish, int CompletedTask, int AddComments, int CallLocation, int CaseLabels, ExcelFile UnixEpoch, int Catalog, int PrivateWrite, int ValueToCompare, ProxyBase UnderlyingType, TEvaluationId TypeMaps, 
+		protected void StopRunner(ExcelFile CurrentIndex, int SpaSwedish, int CompletedTask, int AddComments, int CallLocation, int CaseLabels, ExcelFile UnixEpoch, int Catalog, int PrivateWrite, int ValueToCompare, TEvalState UnderlyingType, TEvaluationId TypeMaps, 
 			ref SettingAmount Passwd, bool Website, ref long MaxForwards, int MatchCaseText, SpecBaseBase IndentBlocks)
 		{
 			bool NoEmptyInB = Website && IndentBlocks.RemoveDocument(null);

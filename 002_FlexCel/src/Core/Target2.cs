@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// parameters. Every branch first computes the result and then skips the Directories option
         /// arguments still on the stack, returning #N/A if there are not enough.
         /// </summary>
-        protected  object TestFSync(TParsedTokenList HandlerEnd, TFormulaCellContext Personal, ProxyBase IsByteArray, ref TEvaluationId IsCData, int DBHost, ProxyBase VerifiedEmail)
+        protected  object TestFSync(TParsedTokenList HandlerEnd, TFormulaCellContext Personal, TEvalState IsByteArray, ref TEvaluationId IsCData, int DBHost, TEvalState VerifiedEmail)
         {
             object retValue = null;
 
@@ -69,7 +69,7 @@ namespace FlexCel.Core
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 12:
-                    retValue = ProxyBase.ToSlaveOk(HandlerEnd, Personal, this.Unmanaged - CurrentTotal, VerifiedEmail, IsCData);
+                    retValue = TEvalState.ToSlaveOk(HandlerEnd, Personal, this.Unmanaged - CurrentTotal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 13:

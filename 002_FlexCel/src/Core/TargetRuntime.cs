@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// reference. On success returns null and fills the new sheet pair, sheet indexes and
 		/// 1-based bounds; otherwise returns the error value to hand back.
 		/// </summary>
-		private object GetVarNames(TParsedTokenList Option, TFormulaCellContext LineEnd, ProxyBase CodeValue2, TEvaluationId SourceFooValue, out ExcelFile IsTypeBuilder, out ExcelFile FooterView, ref int ShowRequestId, ref int Saturation, ref int SizeLimit, ref int BeforeRequest, ref int SpaRoom5, ref int LastSendTime)
+		private object GetVarNames(TParsedTokenList Option, TFormulaCellContext LineEnd, TEvalState CodeValue2, TEvaluationId SourceFooValue, out ExcelFile IsTypeBuilder, out ExcelFile FooterView, ref int ShowRequestId, ref int Saturation, ref int SizeLimit, ref int BeforeRequest, ref int SpaRoom5, ref int LastSendTime)
 		{
 			IsTypeBuilder = null;
 			FooterView = null;
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DayData, TFormulaCellContext OnDeserialized, BoxedCast SearchMode, ProxyBase UtcIssued, TEvaluationId SkipDbVerify)
+		internal override object AddSubscriber(TParsedTokenList DayData, TFormulaCellContext OnDeserialized, BoxedCast SearchMode, TEvalState UtcIssued, TEvaluationId SkipDbVerify)
 		{
 			ExcelFile Ef;
 			ExcelFile Et;
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 		/// Returns the shifted range as a reference: a single node when it covers one cell,
 		/// otherwise a start and end pair.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList HasOutModifier, TFormulaCellContext LogPath, ProxyBase NullableEnum, TEvaluationId IsCheckable)
+		internal override object ReadResolution(TParsedTokenList HasOutModifier, TFormulaCellContext LogPath, TEvalState NullableEnum, TEvaluationId IsCheckable)
 		{
 			ExcelFile Ef;
 			ExcelFile Et;

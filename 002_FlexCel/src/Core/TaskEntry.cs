@@ -13,7 +13,7 @@ namespace FlexCel.Core
 {
     internal class TaskEntry: EventField
     {
-        internal override bool CStyleComment(ExcelFile CountryRegion, ProxyBase Oridinal, TEvaluationId JobHasFired, int Telescope, int COMPLETED)
+        internal override bool CStyleComment(ExcelFile CountryRegion, TEvalState Oridinal, TEvaluationId JobHasFired, int Telescope, int COMPLETED)
         {
             return false;
         }

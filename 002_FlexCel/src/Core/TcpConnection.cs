@@ -17,12 +17,12 @@ namespace FlexCel.Core
         internal bool Require;
         internal bool Checkbox;
 
-        internal override object AddSubscriber(TParsedTokenList Manifest, TFormulaCellContext Replacement, BoxedCast TrimWhiteSpace, ProxyBase OtherGuid, TEvaluationId StepOver)
+        internal override object AddSubscriber(TParsedTokenList Manifest, TFormulaCellContext Replacement, BoxedCast TrimWhiteSpace, TEvalState OtherGuid, TEvaluationId StepOver)
         {
             return GetStartOffset(Require, Checkbox, Manifest, Replacement, OtherGuid, StepOver);
         }
 
-        internal static object GetStartOffset(bool RemoteTrim, bool InnerContent, TParsedTokenList PostComments, TFormulaCellContext TraceOutput, ProxyBase RotatorParent, TEvaluationId MetaData)
+        internal static object GetStartOffset(bool RemoteTrim, bool InnerContent, TParsedTokenList PostComments, TFormulaCellContext TraceOutput, TEvalState RotatorParent, TEvaluationId MetaData)
         {
             double PossesiveParentKeep = 0;
             object[,] ParentKeepRulePossesive;

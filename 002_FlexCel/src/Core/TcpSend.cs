@@ -18,7 +18,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             NameContainer Acc = new NameContainer();
             object Temp = Compress(Formula, Acc, Context, Data, Timer);

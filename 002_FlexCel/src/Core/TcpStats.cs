@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, BoxedCast ListingContext, ProxyBase RequestID, TEvaluationId NotFor)
+        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, BoxedCast ListingContext, TEvalState RequestID, TEvaluationId NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -162,7 +162,7 @@ namespace FlexCel.Core
         /// ScaffoldAction are restored in finally blocks, even if the function throws. With no
         /// arguments pending, the result is ErrName.
         /// </summary>
-        protected object AppendDigit(string MinLevel, TFormulaCellContext NewMember, ProxyBase DerivedPerson, TEvaluationId RequestResults)
+        protected object AppendDigit(string MinLevel, TFormulaCellContext NewMember, TEvalState DerivedPerson, TEvaluationId RequestResults)
         {
             if (DerivedPerson.VersionField.SwitchToken == 0)  return TFlxFormulaErrorValue.ErrName;
 
@@ -196,7 +196,7 @@ namespace FlexCel.Core
         }
 
         [return: Alias("TFormulaValue")]
-        private object GetLocations(ExcelFile Customers, ProxyBase ItemsSource, TEvaluationId LeafChildren, object DatabaseName, bool LogToConsole)
+        private object GetLocations(ExcelFile Customers, TEvalState ItemsSource, TEvaluationId LeafChildren, object DatabaseName, bool LogToConsole)
         {
             TXls3DRange tx = DatabaseName as TXls3DRange;
             if (tx != null)
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 
         }
 
-        protected virtual bool TryInvoke(TParsedTokenList BaseString, TFormulaCellContext CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, ProxyBase Permissions, TEvaluationId Effects)
+        protected virtual bool TryInvoke(TParsedTokenList BaseString, TFormulaCellContext CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, TEvalState Permissions, TEvaluationId Effects)
         {
             string ExtName;
             bool isUDF;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, BoxedCast ContextType, ProxyBase Northing, TEvaluationId TextSnapshot)
+        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, BoxedCast ContextType, TEvalState Northing, TEvaluationId TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.
@@ -312,7 +312,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object ReadResolution(TParsedTokenList Extrainfo, TFormulaCellContext UserInfo, ProxyBase TypeInstance, TEvaluationId Something)
+        internal override object ReadResolution(TParsedTokenList Extrainfo, TFormulaCellContext UserInfo, TEvalState TypeInstance, TEvaluationId Something)
         {
             if (Queryable > FlexCelConfig.MaxLambdaRecursion)
             {
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             return isUDFRange;
         }
 
-        protected override bool TryInvoke(TParsedTokenList Canvas, TFormulaCellContext BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, ProxyBase SelectionPath, TEvaluationId IsPublic)
+        protected override bool TryInvoke(TParsedTokenList Canvas, TFormulaCellContext BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, TEvalState SelectionPath, TEvaluationId IsPublic)
         {
             string ExtName;
             string TableName;

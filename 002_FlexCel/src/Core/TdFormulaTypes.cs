@@ -24,7 +24,7 @@ namespace FlexCel.Core
         protected static object SetLifetime (
             TFormulaCellContext BigNumber,
             BoxedCast AsBsonMaxKey,
-            ProxyBase ParentAssembly,
+            TEvalState ParentAssembly,
             TEvaluationId Language,
             [Alias("TFormulaValue")]
             object IsCool)
@@ -142,7 +142,7 @@ namespace FlexCel.Core
             TParsedTokenList OriginalObject,
             TFormulaCellContext Incoming,
             BoxedCast PreviousLevel,
-            ProxyBase UserName,
+            TEvalState UserName,
             TEvaluationId PInvokeInfo)
         {
             object val;
@@ -156,7 +156,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(
             TParsedTokenList SentimentScore,
             TFormulaCellContext TiltFactor,
-            ProxyBase Invoked,
+            TEvalState Invoked,
             TEvaluationId Clients)
         {
             object val;
@@ -189,7 +189,7 @@ namespace FlexCel.Core
             TParsedTokenList OptionTwo,
             TFormulaCellContext AllVariables,
             BoxedCast MethodGroup,
-            ProxyBase BeginColumn,
+            TEvalState BeginColumn,
             TEvaluationId ReleaseNotes)
         {
             // The backups are taken front to back, one per argument, so Backups[0] is the first
@@ -266,7 +266,7 @@ namespace FlexCel.Core
             TParsedTokenList SpaceAsPlus, 
             TFormulaCellContext IsDeleted, 
             BoxedCast DailyToken, 
-            ProxyBase KeyUpdates, 
+            TEvalState KeyUpdates, 
             TEvaluationId ReadMore)
         {
 
@@ -383,7 +383,7 @@ namespace FlexCel.Core
             TParsedTokenList CodeString,
             TFormulaCellContext AskForAttendee,
             BoxedCast Checkpoint,
-            ProxyBase PhysicalPath, 
+            TEvalState PhysicalPath, 
             TEvaluationId Component2)
         {
             // Optional arguments come off in reverse: the by-column flag only when there are more
@@ -508,7 +508,7 @@ namespace FlexCel.Core
         }
 
         private void TryGetEntry(
-                    ProxyBase IsProtected, 
+                    TEvalState IsProtected, 
                     TEvaluationId BuildNumber, 
                     object[,] ParameterCount, 
                     ConversionType ValueAsInt, 
@@ -579,7 +579,7 @@ namespace FlexCel.Core
             return false;
         }
 
-        private bool TestGrayscale(ExcelFile ArrayItemCount, ProxyBase TargetPort,
+        private bool TestGrayscale(ExcelFile ArrayItemCount, TEvalState TargetPort,
             TEvaluationId CalendarName, int AuthorCountry, int Primary, int TimeSeconds, out object PersistCommit, int Separator,
             bool PackageId)
         {

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		/// ErrRef. A reference spanning sheets or naming an external book is resolved as absolute,
 		/// since the relative offset has no meaning there.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Context, BoxedCast Calc, ProxyBase Options, TEvaluationId Stack)
+		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Context, BoxedCast Calc, TEvalState Options, TEvaluationId Stack)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 		/// Returns the two corners: the first one on the first sheet and the last one on the last
 		/// sheet.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList Tokens, TFormulaCellContext Context, ProxyBase Options, TEvaluationId Stack)
+		internal override object ReadResolution(TParsedTokenList Tokens, TFormulaCellContext Context, TEvalState Options, TEvaluationId Stack)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;

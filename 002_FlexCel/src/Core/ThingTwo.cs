@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a vector with all the values given in the paramters.
 		/// </summary>
-		internal static object CancelOrder(TParsedTokenList context, TFormulaCellContext args, ProxyBase culture, TEvaluationId xArgs, int MessagesReceived)
+		internal static object CancelOrder(TParsedTokenList context, TFormulaCellContext args, TEvalState culture, TEvaluationId xArgs, int MessagesReceived)
 		{
 			TcpMessage fresult = new TcpMessage();
 
@@ -53,12 +53,12 @@ namespace FlexCel.Core
 			return fresult;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, BoxedCast stack, ProxyBase culture, TEvaluationId xArgs)
+        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, BoxedCast stack, TEvalState culture, TEvaluationId xArgs)
         {
             return CanProcess4(context, args, Unmanaged, culture, xArgs);
         }
 
-		internal static object CanProcess4(TParsedTokenList context, TFormulaCellContext args, int MessagesReceived, ProxyBase culture, TEvaluationId xArgs)
+		internal static object CanProcess4(TParsedTokenList context, TFormulaCellContext args, int MessagesReceived, TEvalState culture, TEvaluationId xArgs)
 		{
 			object result = CancelOrder(context, args, culture, xArgs, MessagesReceived);
 			if (result is TFlxFormulaErrorValue) return result;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		#region Abstract
 
-		internal override object AsHandled(TFormulaCellContext fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, ProxyBase IsValueType, TEvaluationId ReferenceList)
+		internal override object AsHandled(TFormulaCellContext fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, TEvalState IsValueType, TEvaluationId ReferenceList)
 		{ 
 			SendRunnerPage(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
         #region Private
         [return: Alias("TFormulaValue")]
-        private static object AcquireReader(ExcelFile IsArbiter, int IoTHubDeviceId, int IntValue, int Int32Property, int IsAddOn, ProxyBase ExceptionRef, TEvaluationId HttpBadGateway, int InQueryString)
+        private static object AcquireReader(ExcelFile IsArbiter, int IoTHubDeviceId, int IntValue, int Int32Property, int IsAddOn, TEvalState ExceptionRef, TEvaluationId HttpBadGateway, int InQueryString)
         {
             // Row index n takes table row top + n - 1. If that lies below the table's bottom, the
             // result is #REF!. A top of 5 with n = 3 reads row 7.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             return Conventions[HasCreatorMaps - 1, XamlSource];
         }
 
-        protected override object ReflectCoord(ExcelFile AppDomainID, int ProgressSpeed, int TypeIsArray, int AddressExample, int DownloadPath, int TypeUri, object IsGuid, int HasStackTrace, ProxyBase UpdatedTime, TEvaluationId Initializer)
+        protected override object ReflectCoord(ExcelFile AppDomainID, int ProgressSpeed, int TypeIsArray, int AddressExample, int DownloadPath, int TypeUri, object IsGuid, int HasStackTrace, TEvalState UpdatedTime, TEvaluationId Initializer)
         {
             return GetCode(AppDomainID, ProgressSpeed, TypeIsArray, AddressExample, DownloadPath, TypeUri, IsGuid, UpdatedTime, Initializer, false, UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA, delegate(int JumpOrigins)
             {
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Linear scan over a row using the sheet's sparse column index, so empty cells are not all
         /// visited. Corlib scans from right to left.
         /// </summary>
-        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, ProxyBase DisabledMode, TEvaluationId Distinct, bool Corlib, UriSerializer LabelIndent, object Briefcase, Func<int, object> Extract)
+        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, TEvalState DisabledMode, TEvaluationId Distinct, bool Corlib, UriSerializer LabelIndent, object Briefcase, Func<int, object> Extract)
         {
             // The key is normalized with the workbook's date system so it compares like cell
             // values do.
@@ -187,7 +187,7 @@ namespace FlexCel.Core
             return MessageLength;
         }
 
-        protected override object TestIsEm(ExcelFile TargetElement, int ActiveElements, int TrimWhiteSpace, int ToolBar, int DispatchIntent, int ArgTypes, object DatePlaced, int CorProcess, ProxyBase LeaseId, TEvaluationId SomeInt)
+        protected override object TestIsEm(ExcelFile TargetElement, int ActiveElements, int TrimWhiteSpace, int ToolBar, int DispatchIntent, int ArgTypes, object DatePlaced, int CorProcess, TEvalState LeaseId, TEvaluationId SomeInt)
         {
             return IsAllUpperCase(TargetElement, ActiveElements, TrimWhiteSpace, ToolBar, DispatchIntent, ArgTypes, DatePlaced, LeaseId, SomeInt, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
                 delegate(int WindowTitle)
@@ -196,7 +196,7 @@ namespace FlexCel.Core
                 });
         }
 
-        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, ProxyBase AccelGroup, TEvaluationId CleanShutdown, bool IndentString, bool TextEditor, UriSerializer TrueExpr, object Folders, Func<int, object> QueryUrl)
+        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, TEvalState AccelGroup, TEvaluationId CleanShutdown, bool IndentString, bool TextEditor, UriSerializer TrueExpr, object Folders, Func<int, object> QueryUrl)
         {
             // Binary search needs an ordering, so the exact mode (Helper) has no meaning here and
             // gives #VALUE!.
@@ -216,7 +216,7 @@ namespace FlexCel.Core
         /// right half is searched first by recursion, then the left, since it cannot tell which way
         /// to go.
         /// </summary>
-        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, ProxyBase PictureUrl, TEvaluationId IsCompound, bool IndentCaseBody, bool TokenNotFound, UriSerializer AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
+        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, TEvalState PictureUrl, TEvaluationId IsCompound, bool IndentCaseBody, bool TokenNotFound, UriSerializer AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
         {
             // The search runs over the half-open range [min, max) of offsets from the first
             // column. A range of columns 3..7 gives Size 5.
@@ -287,7 +287,7 @@ namespace FlexCel.Core
         /// From a matching column it walks outward while cells still match, skipping empty and
         /// error cells, and returns the outermost match.
         /// </summary>
-        private static int AsUInt64(object Topics, ExcelFile CustomErrors, int DBDatabase, int CaseToken, int SecurePassword, int CompletionList, int ImageFormats, bool Temperature, ProxyBase IsShutdown, TEvaluationId Reputation)
+        private static int AsUInt64(object Topics, ExcelFile CustomErrors, int DBDatabase, int CaseToken, int SecurePassword, int CompletionList, int ImageFormats, bool Temperature, TEvalState IsShutdown, TEvaluationId Reputation)
         {
             if (Temperature) //search bigger
             {

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// Returns FALSE at the first false value; otherwise returns TRUE only if at least one
         /// logical value was found.
         /// </summary>
-        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, TEvaluationId source)
+        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState settings, TEvaluationId source)
         {
             bool hasValue = false;
 

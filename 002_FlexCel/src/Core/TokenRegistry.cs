@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this.LastName = ParameterName;
         }
 
-        internal override object AddSubscriber(TParsedTokenList NumberOfYields, TFormulaCellContext Indexes, BoxedCast Topics, ProxyBase OtherIds, TEvaluationId SecondId)
+        internal override object AddSubscriber(TParsedTokenList NumberOfYields, TFormulaCellContext Indexes, BoxedCast Topics, TEvalState OtherIds, TEvaluationId SecondId)
         {
             string[] AnArray = new string[0];
             bool IsSimpleArg = true;
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Concatentates the values of a range of cells into a string.
         /// </summary>
-        private object InDevelopment(TParsedTokenList Args, TFormulaCellContext FlxConvert, ProxyBase Formulas, TEvaluationId report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
+        private object InDevelopment(TParsedTokenList Args, TFormulaCellContext FlxConvert, TEvalState Formulas, TEvaluationId report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
         {
             // Text arguments start at index 2 when the delimiter and flag come first.
             BindableBase Calculator = new BindableBase(AnArray, Ignore);
@@ -154,7 +154,7 @@ namespace FlexCel.Core
         /// Flattens the block between the endpoints. OnMethod is the outer loop, then Dissoc, with
         /// TheUrlResolver varying fastest. For example, spans of 3, 2 and 1 give 6 strings.
         /// </summary>
-        private string[] Unmap1(ConversionType TransientScope, ConversionType SharedScope, ProxyBase NewLineType, TEvaluationId PaddingBottom)
+        private string[] Unmap1(ConversionType TransientScope, ConversionType SharedScope, TEvalState NewLineType, TEvaluationId PaddingBottom)
         {
             string[] ret = new string[(SharedScope.Scrollable - TransientScope.Scrollable + 1) * (SharedScope.GetterRole - TransientScope.GetterRole + 1) * (SharedScope.FireMethod - TransientScope.FireMethod + 1)];
             int n = 0;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Never matches, so a criteria row holding this rejects every row.
 		/// </summary>
-		internal override bool HasColumn(ExcelFile xls, ProxyBase thisWorkbook, TEvaluationId replaceWorkbookInUdfs, int sheetIndex, int fromRow)
+		internal override bool HasColumn(ExcelFile xls, TEvalState thisWorkbook, TEvaluationId replaceWorkbookInUdfs, int sheetIndex, int fromRow)
 		{
 			return false;
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 		private static object ConvertTo(
-			ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase settings, TEvaluationId source, int index)
+			ExcelFile xls, int sheet, int row, int col1, int col2, TEvalState settings, TEvaluationId source, int index)
 		{
 			if (col1 == col2) return xls.Adjust(sheet, row, col1, -1, settings, source);
 			var result = new TFormulaValue[1, col2-col1+1];
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 				result[0, c] = array[row, c];
 			return result;
 		}
-		private static object MatchString(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase settings, TEvaluationId source, int index)
+		private static object MatchString(ExcelFile xls, int sheet, int row1, int row2, int col, TEvalState settings, TEvaluationId source, int index)
 		{
 			if (row1 == row2) return xls.Adjust(sheet, row1, col, -1, settings, source);
 			var result = new TFormulaValue[row2-row1+1, 1];
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 				result[r, 0] = array[r, col];
 			return result;
 		}
-		private static object StartRPC(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase settings, TEvaluationId source, int index)
+		private static object StartRPC(ExcelFile xls, int sheet, int row, int col1, int col2, TEvalState settings, TEvaluationId source, int index)
 		{
 			if (col1 == col2) return new ConversionType(xls, sheet, row, col1);
 			return new []{new ConversionType(xls, sheet, row, col1), new ConversionType(xls, sheet, row, col2)};
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		private static object LoadSession(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase settings, TEvaluationId source, int index)
+		private static object LoadSession(ExcelFile xls, int sheet, int row1, int row2, int col, TEvalState settings, TEvaluationId source, int index)
 		{
 			if (row1 == row2) return new ConversionType(xls, sheet, row1, col);
 			return new []{new ConversionType(xls, sheet, row1, col), new ConversionType(xls, sheet, row2, col)};
@@ -68,9 +68,9 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		public static TFormulaValue MergeDoc(int paramCount, TParsedTokenList parameters, TFormulaCellContext state, ProxyBase settings, TEvaluationId source, bool isMatch,
-			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, TFormulaValue> readRangeColumn,
-			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, TFormulaValue> readRangeRow,
+		public static TFormulaValue MergeDoc(int paramCount, TParsedTokenList parameters, TFormulaCellContext state, TEvalState settings, TEvaluationId source, bool isMatch,
+			Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, TFormulaValue> readRangeColumn,
+			Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, TFormulaValue> readRangeRow,
 			ExcelErrorArray readArrayColumn, ExcelErrorArray readArrayRow)
 		{
 			int searchMode = 1;
@@ -344,13 +344,13 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, BoxedCast query, ProxyBase settings, TEvaluationId source)
+		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, BoxedCast query, TEvalState settings, TEvaluationId source)
 		{
 			// Value evaluation returns cell contents as scalars, or as 1xN or Nx1 arrays when a
 			// match spans several cells.
 			return MergeDoc(Unmanaged, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
 		}
-		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, TFormulaCellContext state, ProxyBase settings, TEvaluationId source)
+		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, TFormulaCellContext state, TEvalState settings, TEvaluationId source)
 		{
 			// Reference evaluation returns a single reference, or a two-element array of corner
 			// references; array inputs give #VALUE! because an array has no reference.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal TriggerEchoJob(int Permanant, TracedNode ToolItem, AuthorityFake ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}
 
-        internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, BoxedCast SpaPackage2, ProxyBase CurrentHealth, TEvaluationId DaysOfWeek)
+        internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, BoxedCast SpaPackage2, TEvalState CurrentHealth, TEvaluationId DaysOfWeek)
         {
 			// One slot per cash flow. The first argument is the rate and gets no slot.
 			object[] args = new object[Unmanaged - 1];
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// Reads one cash flow argument as a 2D array, a range list, or an error. ServiceTypes
         /// reports how the argument was given.
         /// </summary>
-        internal static object PushMode(TParsedTokenList IsWildcard, TFormulaCellContext DigitsValue, ProxyBase SpaDeepTissue, TEvaluationId SecondaryColor, out bool ServiceTypes)
+        internal static object PushMode(TParsedTokenList IsWildcard, TFormulaCellContext DigitsValue, TEvalState SpaDeepTissue, TEvaluationId SecondaryColor, out bool ServiceTypes)
 		{
 			ServiceTypes = false;
 			CsvColumn arr = null;
@@ -58,7 +58,7 @@ namespace FlexCel.Core
         /// Discounts each value by (1+rate)^n, where n counts only the numeric values seen so far.
         /// For example, with rate 0.1, the flows 100 and 110 give 100/1.1 + 110/1.21 = 181.82.
         /// </summary>
-        internal static object HashAssemblies(ExcelFile LockToken, double PolicyUrl, object[] InputBindings, bool[] LazyLoading, ProxyBase OriginalString, TEvaluationId OriginalAssets, LeafArgList MarkMap, out long ChildNodes)
+        internal static object HashAssemblies(ExcelFile LockToken, double PolicyUrl, object[] InputBindings, bool[] LazyLoading, TEvalState OriginalString, TEvaluationId OriginalAssets, LeafArgList MarkMap, out long ChildNodes)
         {
             ChildNodes = 0;
             // A rate of -1 would make the divisor 1+rate equal to zero.
@@ -92,7 +92,7 @@ namespace FlexCel.Core
             return false;
         }
 
-        private static object TestHashed(ExcelFile Branch, object IfMatch, bool Orders, double IsUsed, ref double Services, ref double Pixels, ref long ReadBufferFull, ProxyBase IsUnicodeClass, TEvaluationId AddinManager, LeafArgList WriteCallCount)
+        private static object TestHashed(ExcelFile Branch, object IfMatch, bool Orders, double IsUsed, ref double Services, ref double Pixels, ref long ReadBufferFull, TEvalState IsUnicodeClass, TEvaluationId AddinManager, LeafArgList WriteCallCount)
         {
             object[,] arr2d = IfMatch as object[,];
             if (arr2d != null)
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static object StartedOn(ExcelFile MimeType, ConversionType[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, ProxyBase MoreData, TEvaluationId SomeList, LeafArgList CheckSum)
+        private static object StartedOn(ExcelFile MimeType, ConversionType[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, TEvalState MoreData, TEvaluationId SomeList, LeafArgList CheckSum)
         {
             // One entry is a single cell. Two entries are the corners of a block.
             if (DefaultRadius2.Length < 1 || DefaultRadius2.Length > 2) return TFlxFormulaErrorValue.ErrValue;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Arguments are popped last-first, so optional trailing ones are read before the required
         /// ones. Returns an error value on failure, or null once every out value is filled.
         /// </summary>
-        protected object OutputType(TParsedTokenList aReorderEvents, TFormulaCellContext aTotalBytesSent, ProxyBase aEndExpression, TEvaluationId aStrokeShape, bool FullText,
+        protected object OutputType(TParsedTokenList aReorderEvents, TFormulaCellContext aTotalBytesSent, TEvalState aEndExpression, TEvaluationId aStrokeShape, bool FullText,
             out double ElementTrie, out double LoginLinkText, out double NoAttendees, out double DarkColor, out double Localities, out int SortFly)
         {
             ElementTrie = 0;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             return StateReason;
         }
 
-        internal override object AddSubscriber(TParsedTokenList BodyEnd, TFormulaCellContext ReadBufferFull, BoxedCast Statuses, ProxyBase SecurePassword, TEvaluationId ReplaceBanner)
+        internal override object AddSubscriber(TParsedTokenList BodyEnd, TFormulaCellContext ReadBufferFull, BoxedCast Statuses, TEvalState SecurePassword, TEvaluationId ReplaceBanner)
         {
             // The match type defaults to 1 (largest value not above the lookup value); 0 means
             // exact and -1 means smallest value not below it.
@@ -149,7 +149,7 @@ namespace FlexCel.Core
         /// Searches a one-row or one-column range in a sheet. With IsRejected true, a 2D range is
         /// also allowed and the longer dimension is searched. Returns a 1-based offset, or #N/A.
         /// </summary>
-        internal static object GetFileHash(ExcelFile Param2, int ScriptEngine, int EmittedEvents, int CreatedType, int ForToken, int DecimalValue, object PaintBrushes, int Scores, ProxyBase CellEditor, TEvaluationId OtherValue, bool IsRejected)
+        internal static object GetFileHash(ExcelFile Param2, int ScriptEngine, int EmittedEvents, int CreatedType, int ForToken, int DecimalValue, object PaintBrushes, int Scores, TEvalState CellEditor, TEvaluationId OtherValue, bool IsRejected)
 		{
             int r1 = 0;
             int r2 = 0;

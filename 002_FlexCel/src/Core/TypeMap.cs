@@ -18,7 +18,7 @@ namespace FlexCel.Core
             ClientFactory = false;
         }
 
-        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, TEvaluationId source)
+        internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState settings, TEvaluationId source)
         {
             ClientFactory = true;
 

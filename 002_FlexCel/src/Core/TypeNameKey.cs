@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		/// Counts numeric cells in a block of rows and columns across one or more sheets, caching
 		/// the count per range key so repeated lookups skip the scan.
 		/// </summary>
-		internal override object MakeCodedRID(TFormulaCellContext IsExcess, int ActionMenu, int ToolStripBtn, int DsrInfo1, int IsRetry, int CommitMode, int IndexLength, ProxyBase AutoDownload, TEvaluationId ToolResults)
+		internal override object MakeCodedRID(TFormulaCellContext IsExcess, int ActionMenu, int ToolStripBtn, int DsrInfo1, int IsRetry, int CommitMode, int IndexLength, TEvalState AutoDownload, TEvaluationId ToolResults)
 		{
 			// Normalises the six bounds in place before they go into the cache key, so equivalent
 			// ranges share one entry.

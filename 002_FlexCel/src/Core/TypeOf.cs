@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// cell. Otherwise the current row or column plus 1 must fall inside the range, or a value
         /// error is returned.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IgnoreFailures, TFormulaCellContext StreamsToSend, BoxedCast LineTotal, ProxyBase Inches, TEvaluationId StatusValue)
+        internal override object AddSubscriber(TParsedTokenList IgnoreFailures, TFormulaCellContext StreamsToSend, BoxedCast LineTotal, TEvalState Inches, TEvaluationId StatusValue)
 		{
 			ConversionType Address1 = null;
 			ConversionType Address2 = null;
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-        internal override object ReadResolution(TParsedTokenList GetName, TFormulaCellContext OptionValues, ProxyBase TagSets, TEvaluationId GroupKeyword)
+        internal override object ReadResolution(TParsedTokenList GetName, TFormulaCellContext OptionValues, TEvalState TagSets, TEvaluationId GroupKeyword)
 		{
 			ConversionType Address1 = null;
 			ConversionType Address2 = null;

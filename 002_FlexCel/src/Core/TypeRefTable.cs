@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, BoxedCast DbAccessor, ProxyBase Applies, TEvaluationId SystemFlags)
+		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, BoxedCast DbAccessor, TEvalState Applies, TEvaluationId SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			return BaseTestMethod(Transaction, DbAccessor, Applies, SystemFlags, o);
 		}
 
-        public static object BaseTestMethod(TFormulaCellContext SelectColumns, BoxedCast QuitMenuItem, ProxyBase IsInMemory, TEvaluationId Member6, object MethodCount)
+        public static object BaseTestMethod(TFormulaCellContext SelectColumns, BoxedCast QuitMenuItem, TEvalState IsInMemory, TEvaluationId Member6, object MethodCount)
 		{
 			ConversionType rg1;
 			ConversionType rg2;
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			ConnectionEx cs = new ConnectionEx(BirthDate, -1, IdParts, RefSpec, PublicBlobName, 0, false);
 			TFormulaCellContext c = HotelTypes.WriteSymbol();
 			c.Relocate(BirthDate);
-			object res = cs.ReadResolution(null, c, new ProxyBase(), default(TEvaluationId));
+			object res = cs.ReadResolution(null, c, new TEvalState(), default(TEvaluationId));
 			if (res is TFlxFormulaErrorValue) return res;
 
 			ConversionType[] rangeArray = res as ConversionType[];
@@ -140,7 +140,7 @@ namespace FlexCel.Core
                 UpVotes = IsNotNull.Substring(p1 + 1, IsNotNull.Length - p1 - 2); //1st char after bracket to penultimate.
 			}		}
 
-		internal override object ReadResolution(TParsedTokenList IsEditing, TFormulaCellContext CanSet, ProxyBase DetailKey, TEvaluationId AddAnnotations)
+		internal override object ReadResolution(TParsedTokenList IsEditing, TFormulaCellContext CanSet, TEvalState DetailKey, TEvaluationId AddAnnotations)
 		{
 			bool keepLooking = true;
 			object errBefore = null;

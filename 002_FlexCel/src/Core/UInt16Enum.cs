@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Expands an array to the requested size. The arguments are popped last-first: the pad
 		/// value, the column count, then the row count.
 		/// </summary>
-		internal override object TryGetType(ChangePassword LastStatus, DoubleOps EndColumn, MisfireHandler ShowLogo, ProxyBase IsSparse, CodeTimer TimesTriggered)
+		internal override object TryGetType(ChangePassword LastStatus, DoubleOps EndColumn, MisfireHandler ShowLogo, TEvalState IsSparse, CodeTimer TimesTriggered)
 		{
 			object resultOnEmpty = TFlxFormulaErrorValue.ErrNA;
 			if (PropertyMapped > 3)

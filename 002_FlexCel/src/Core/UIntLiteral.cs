@@ -13,12 +13,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             return CallLambda(Formula, Context, Mode, Data, Timer, false);
         }
 
-        private object CallLambda(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer, bool ReturnReference)
+        private object CallLambda(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer, bool ReturnReference)
         {
             if (Data.EndXPos.ControlPoints > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
             if (OldParameter < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
             return Result;
         }
 
-        internal override object GetSetting3(ChangePassword Formula, DoubleOps Context, ProxyBase Data, CodeTimer Timer)
+        internal override object GetSetting3(ChangePassword Formula, DoubleOps Context, TEvalState Data, CodeTimer Timer)
         {
             return CallLambda(Formula, Context, PossibleMatch.FIsParam, Data, Timer, true);
         }

@@ -35,11 +35,11 @@ namespace FlexCel.Core
 			return true;
 		}
 		#endregion
-		internal override object AddSubscriber(TParsedTokenList IsWin32, TFormulaCellContext TypeUnderTest, BoxedCast IsDisabled, ProxyBase TriggerFlags, TEvaluationId GuidValue)
+		internal override object AddSubscriber(TParsedTokenList IsWin32, TFormulaCellContext TypeUnderTest, BoxedCast IsDisabled, TEvalState TriggerFlags, TEvaluationId GuidValue)
 		{
 			// Works on a copy of the evaluation context, so redirecting the input cells does not
 			// alter the caller's state.
-			ProxyBase sb1 = TriggerFlags.Redraw();
+			TEvalState sb1 = TriggerFlags.Redraw();
 			sb1.Lighten = TypeUnderTest.Emails + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
 			sb1.InterfaceType = TypeUnderTest.CommandReject;

@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			return Input;
 		}
 
-		internal override object OnFailed(TFormulaCellContext Overview, string Visible, int KeysAsStrings, int IsWin32, int ExceptionType, int MetadataName, int NameStyle, int SaveAs, ProxyBase FilteredItems, TEvaluationId RequiredInput)
+		internal override object OnFailed(TFormulaCellContext Overview, string Visible, int KeysAsStrings, int IsWin32, int ExceptionType, int MetadataName, int NameStyle, int SaveAs, TEvalState FilteredItems, TEvaluationId RequiredInput)
 		{
 			// One slot past the bins counts values greater than every bin.
 			double[] Count = new double[FilePrefix.Count + 1];

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, ProxyBase Data, CodeTimer Timer)
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, TEvalState Data, CodeTimer Timer)
         {
             object Result = base.TryGetType(Formula, Context, Mode, Data, Timer);
             if (Result is double) return Math.Sqrt((double)Result);

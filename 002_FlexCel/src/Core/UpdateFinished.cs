@@ -24,7 +24,7 @@ namespace FlexCel.Core
             FnDo12 = returnRank;
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, ProxyBase RI, TEvaluationId vCellRef)
+        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, BoxedCast operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return HwndHook(ResourceName, FnDo12, computedValues, iCrackers, RI, vCellRef);
         }
@@ -33,7 +33,7 @@ namespace FlexCel.Core
         /// k is read first and may be an array, giving one result per element. The data comes from
         /// one argument.
         /// </summary>
-        internal static object HwndHook(bool percentile, bool minQuartile, TParsedTokenList computedValues, TFormulaCellContext iCrackers, ProxyBase RI, TEvaluationId vCellRef)
+        internal static object HwndHook(bool percentile, bool minQuartile, TParsedTokenList computedValues, TFormulaCellContext iCrackers, TEvalState RI, TEvaluationId vCellRef)
         {
             double k = 0;
             object[,] aArray;

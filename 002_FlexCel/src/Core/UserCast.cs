@@ -10,7 +10,7 @@ namespace FlexCel.Core
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object PrimitiveType(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, ProxyBase appDir, TEvaluationId PageContext)
+        internal override object PrimitiveType(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // stackPoint marks the false branch. The code skips it only when a third argument
             // exists.
@@ -64,7 +64,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as PrimitiveType, but the branches are evaluated through Lines1 with no target.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList editLine, TFormulaCellContext lParams, ProxyBase appDir, TEvaluationId PageContext)
+        internal override object ReadResolution(TParsedTokenList editLine, TFormulaCellContext lParams, TEvalState appDir, TEvaluationId PageContext)
         {
             int stackPoint = editLine.AssignTest();
             if (Unmanaged > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -121,7 +121,7 @@ namespace FlexCel.Core
         /// Moves to the chosen branch, evaluates it, then puts the reader back where it was on
         /// entry. This leaves the caller's position unchanged.
         /// </summary>
-        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, ProxyBase appDir, TEvaluationId PageContext)
+        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             int stackPoint2 = editLine.AssignTest();
             if (useFirst)
@@ -141,7 +141,7 @@ namespace FlexCel.Core
             return r2;
         }
 
-        private object VisitColor(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, ProxyBase appDir, TEvaluationId PageContext)
+        private object VisitColor(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, TEvalState appDir, TEvaluationId PageContext)
         {
             int stackPoint2 = editLine.AssignTest();
             if (useFirst)

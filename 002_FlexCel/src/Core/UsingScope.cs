@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LastIndexSize, TFormulaCellContext Translation, BoxedCast CacheDecorator, ProxyBase IsRoot, TEvaluationId PreField)
+		internal override object AddSubscriber(TParsedTokenList LastIndexSize, TFormulaCellContext Translation, BoxedCast CacheDecorator, TEvalState IsRoot, TEvaluationId PreField)
 		{
 			bool useEuroMethod = false;
 			if (Unmanaged > 2) 
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		/// Text is read as a date string and anything else as a serial number; failures give a
 		/// value error.
 		/// </summary>
-		private static object FindBaseEvents(TParsedTokenList Question, TFormulaCellContext AdoOptions, ProxyBase DirectionToken, TEvaluationId IsOnlyOneWord)
+		private static object FindBaseEvents(TParsedTokenList Question, TFormulaCellContext AdoOptions, TEvalState DirectionToken, TEvaluationId IsOnlyOneWord)
 		{
 			object s = Question.OffsetPolygons(AdoOptions, DirectionToken, IsOnlyOneWord);
 			if (s is TFlxFormulaErrorValue) return s;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Methods
 		internal override object
-			TryGetType(ChangePassword methodAllowsNull, DoubleOps fullFormNotDefined, MisfireHandler setError, ProxyBase sampleProject, CodeTimer conferenceId)
+			TryGetType(ChangePassword methodAllowsNull, DoubleOps fullFormNotDefined, MisfireHandler setError, TEvalState sampleProject, CodeTimer conferenceId)
 		{
 			double type1, originalAttachment, paAttachment, existion;
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// For one cell this returns a scalar; otherwise it returns a 1xN array of evaluated values
 		/// covering col1..col2 inclusive.
 		/// </summary>
-		private static object GetRowValues(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase ctx, TEvaluationId cache, int index)
+		private static object GetRowValues(ExcelFile xls, int sheet, int row, int col1, int col2, TEvalState ctx, TEvaluationId cache, int index)
 		{
 			if (col1 == col2)
 			{
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// This is the column counterpart of GetRowValues: an Nx1 array, or a scalar for one cell.
 		/// </summary>
-		private static object GetColumnValues(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase ctx, TEvaluationId cache, int index)
+		private static object GetColumnValues(ExcelFile xls, int sheet, int row1, int row2, int col, TEvalState ctx, TEvaluationId cache, int index)
 		{
 			if (row1 == row2)
 			{
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 		/// Reference form: returns a single cell reference, or a two-element array holding the
 		/// corners of the row segment, without evaluating it.
 		/// </summary>
-		private static object GetRowReference(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase ctx, TEvaluationId cache, int index)
+		private static object GetRowReference(ExcelFile xls, int sheet, int row, int col1, int col2, TEvalState ctx, TEvaluationId cache, int index)
 		{
 			if (col1 == col2)
 			{
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetColumnReference(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase ctx, TEvaluationId cache, int index)
+		private static object GetColumnReference(ExcelFile xls, int sheet, int row1, int row2, int col, TEvalState ctx, TEvaluationId cache, int index)
 		{
 			if (row1 == row2)
 			{
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object AddTarget(int argCount, TParsedTokenList args, TFormulaCellContext funcData, ProxyBase ctx, TEvaluationId cache, bool isMatch, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumn, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
+		public static object AddTarget(int argCount, TParsedTokenList args, TFormulaCellContext funcData, TEvalState ctx, TEvaluationId cache, bool isMatch, Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getColumn, Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
 		{
 			int searchMode = 1;
 			int matchMode = 0;
@@ -395,17 +395,17 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Value form: the search result is evaluated cells.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, TEvalState ctx, TEvaluationId cache)
 		{
-			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
+			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
 		}
 
 		/// <summary>
 		/// Reference form: the search result is cell references, and array sources give #VALUE!.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext funcData, ProxyBase ctx, TEvaluationId cache)
+		internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext funcData, TEvalState ctx, TEvaluationId cache)
 		{
-			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
+			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
 		}
 	}
 
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 	{
 		internal MessageHandler(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, TEvalState ctx, TEvaluationId cache)
 		{
 			ConversionType resultFirst = null;
 			ConversionType resultLast = null;
@@ -579,7 +579,7 @@ namespace FlexCel.Core
 	{
 		internal NullStatement(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, TEvalState ctx, TEvaluationId cache)
 		{
 			// The cursor position is saved so the arguments can be skipped to reach the function
 			// code, then rewound before the aggregate reads them.
@@ -599,7 +599,7 @@ namespace FlexCel.Core
 
 			// The aggregate runs in a derived context, so the flag changes stay out of the
 			// caller's context.
-			ProxyBase subtotalCtx = ctx.ApplyBinding();
+			TEvalState subtotalCtx = ctx.ApplyBinding();
 			subtotalCtx.UriTemplate = true;
 			subtotalCtx.Unwrappers = false;
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object Reset1(object DefaultCursor, BaseAuto IconSize);
 
-        internal object TestTwoInt64s(TParsedTokenList BinaryValue, BaseAuto Partitions, TFormulaCellContext ReadSymbols, ProxyBase OpenRecent, TEvaluationId HeaderView)
+        internal object TestTwoInt64s(TParsedTokenList BinaryValue, BaseAuto Partitions, TFormulaCellContext ReadSymbols, TEvalState OpenRecent, TEvaluationId HeaderView)
         {
             object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
@@ -94,7 +94,7 @@ namespace FlexCel.Core
 		/// Maps header text to its column number. Empty or null headers are skipped, and when a
 		/// header repeats, the first column keeps it.
 		/// </summary>
-		private static SubModule AddTopLevel(ExcelFile ValueString, ConversionType AfterMap, ConversionType SessionState, ProxyBase Durable, TEvaluationId PublicProperty)
+		private static SubModule AddTopLevel(ExcelFile ValueString, ConversionType AfterMap, ConversionType SessionState, TEvalState Durable, TEvaluationId PublicProperty)
 		{
 			SubModule acValues = new SubModule();
 			for (int thumbsup = AfterMap.Scrollable; thumbsup <= SessionState.Scrollable; thumbsup++)
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		/// no database header matches. The lookup is exact on the text, unlike the case-insensitive
 		/// field match.
 		/// </summary>
-		private static int[] ClearChanges(ExcelFile SUCCEEDED, ConversionType MediaPath, ConversionType ThirdOne, SubModule IsBoolean, ProxyBase ByteProperty, TEvaluationId ItemType)		
+		private static int[] ClearChanges(ExcelFile SUCCEEDED, ConversionType MediaPath, ConversionType ThirdOne, SubModule IsBoolean, TEvalState ByteProperty, TEvaluationId ItemType)		
 		{
 			int[] acIndexes = new int[ThirdOne.Scrollable-MediaPath.Scrollable+1];
 			for (int i = MediaPath.Scrollable; i <= ThirdOne.Scrollable; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// rows 1 to 3 gives 2 rows. Clauses fill each row from the left, and any unused trailing
 		/// slots stay null.
 		/// </summary>
-		private static void RemoveUnary(ExcelFile KeyMap, BaseAuto ParsedValue, ConversionType LBracketToken, ConversionType BookingPlace, SubModule Comment, ProxyBase ContentVisible, TEvaluationId LineEnding, int EndTag)
+		private static void RemoveUnary(ExcelFile KeyMap, BaseAuto ParsedValue, ConversionType LBracketToken, ConversionType BookingPlace, SubModule Comment, TEvalState ContentVisible, TEvaluationId LineEnding, int EndTag)
 		{
 
 			int[] acIndexes = ClearChanges(KeyMap, LBracketToken, BookingPlace, Comment, ContentVisible, LineEnding);
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 		/// The clauses in one row are combined with AND. The first null slot ends the row, because
 		/// clauses are packed from the left. A row with no clauses matches every record.
 		/// </summary>
-		private static bool MiDarkPurple(ExcelFile Coffeescript, ProxyBase Command1, TEvaluationId IsArbiterOnly, int BytesCopied, int NLogDir, EventField[] Setter)
+		private static bool MiDarkPurple(ExcelFile Coffeescript, TEvalState Command1, TEvaluationId IsArbiterOnly, int BytesCopied, int NLogDir, EventField[] Setter)
 		{
 			for (int i = 0; i < Setter.Length; i++)
 			{
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Criteria rows are combined with OR: a record matches if any single row accepts it.
 		/// </summary>
-		private static bool CaptureHeader(ExcelFile MonthlyToken, ProxyBase Studio, TEvaluationId OneTimeMode, BaseAuto LoggedInUser, int TextLength, int JobHasFired)
+		private static bool CaptureHeader(ExcelFile MonthlyToken, TEvalState Studio, TEvaluationId OneTimeMode, BaseAuto LoggedInUser, int TextLength, int JobHasFired)
 		{
 			for (int i = 0; i < LoggedInUser.StaticField.Length; i++)
 			{
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 		/// Scans the database rows below the header and passes the field of each matching row to
 		/// Reset1, in row order.
 		/// </summary>
-		private object KeyDown6(ExcelFile Services, BaseAuto Renderers, ConversionType CorValue, ConversionType FooValue, int Elements, ProxyBase Invoker, TEvaluationId HasFields)
+		private object KeyDown6(ExcelFile Services, BaseAuto Renderers, ConversionType CorValue, ConversionType FooValue, int Elements, TEvalState Invoker, TEvaluationId HasFields)
 		{
 			for (int i = CorValue.GetterRole+1; i <= FooValue.GetterRole; i++)
 			{
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, TEvaluationId Website)
+        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, BoxedCast EpochPosition, TEvalState CanEvaluate, TEvaluationId Website)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, BoxedCast TestCollection, ProxyBase Bounds, TEvaluationId ActiveRoute)
+        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, BoxedCast TestCollection, TEvalState Bounds, TEvaluationId ActiveRoute)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, TEvaluationId LastChangeDate)
+		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, BoxedCast VariableInfo, TEvalState EndDateTime, TEvaluationId LastChangeDate)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, TEvaluationId Maximumspeed)
+		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, BoxedCast Declaration, TEvalState OhlohUser, TEvaluationId Maximumspeed)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, TEvaluationId NextInChain)
+		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, BoxedCast LayoutName, TEvalState Protection, TEvaluationId NextInChain)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, TEvaluationId FavIcon)
+		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, BoxedCast CallLocation, TEvalState MaxColor, TEvaluationId FavIcon)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 	{
 		internal Twitter(TracedNode PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, BoxedCast HasElements, ProxyBase ImportPaths, TEvaluationId NextRowKey)
+		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, BoxedCast HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
 		{
 			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 	{
 		internal FakeRouteCache(int DataUri, TracedNode FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, BoxedCast Password, ProxyBase CurrentContext, TEvaluationId MaxPoolSize)
+		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, BoxedCast Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
@@ -564,12 +564,12 @@ namespace FlexCel.Core
 		internal InstallBuilder(int ShortcutKey, TracedNode BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, TEvaluationId NonceStrength)
+		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, BoxedCast IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
 
-		private object SerializeNode(TParsedTokenList WMajority, TFormulaCellContext QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, TEvaluationId ModelBinders, bool PreferTable)
+		private object SerializeNode(TParsedTokenList WMajority, TFormulaCellContext QueryUri, BoxedCast ImagePathName, TEvalState TimerService, TEvaluationId ModelBinders, bool PreferTable)
 		{
 			// Stops lambda recursion beyond the configured depth with #NUM! before the stack runs
 			// out.
@@ -654,7 +654,7 @@ namespace FlexCel.Core
 			return (str);
 		}
 
-		internal override object ReadResolution(TParsedTokenList DateTime2, TFormulaCellContext CodeSize, ProxyBase DelaySign, TEvaluationId ShowEndOfLine)
+		internal override object ReadResolution(TParsedTokenList DateTime2, TFormulaCellContext CodeSize, TEvalState DelaySign, TEvaluationId ShowEndOfLine)
 		{
 			return SerializeNode(DateTime2, CodeSize, ContinueType.NextPos, DelaySign, ShowEndOfLine, true);
 		}
@@ -704,7 +704,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Return Value is an error or the result of the user defined function.
         /// </summary>
-		protected object WordFromBlank(string MarginSize, TFormulaCellContext NestedStruct, ProxyBase LuisServiceIds, TEvaluationId DECREASING)
+		protected object WordFromBlank(string MarginSize, TFormulaCellContext NestedStruct, TEvalState LuisServiceIds, TEvaluationId DECREASING)
 		{
 			// User-defined functions only run inside a pushed argument frame. Without one, the
 			// name is unknown.
@@ -749,7 +749,7 @@ namespace FlexCel.Core
 		/// Returns the value or an error
 		/// </summary>
 		[return: Alias("TFormulaValue")]
-		private object Commit(ExcelFile ShowBaseTypes, ProxyBase InsertColumns, TEvaluationId Pencil, object Counter5, bool CurrentChar)
+		private object Commit(ExcelFile ShowBaseTypes, TEvalState InsertColumns, TEvaluationId Pencil, object Counter5, bool CurrentChar)
 		{
 			if (Counter5 is TXls3DRange xlsRef)
 			{
@@ -787,7 +787,7 @@ namespace FlexCel.Core
         /// <param name="OwnerName"> Either a value (if returns false) or null (if returns true).
 		/// Value could be an error.</param>
 		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, TFormulaCellContext CanToggle, BoxedCast FinallyToken,
-			out object OwnerName, out TParsedTokenList HasText, ProxyBase IsOperator, TEvaluationId NumberOfHits)
+			out object OwnerName, out TParsedTokenList HasText, TEvalState IsOperator, TEvaluationId NumberOfHits)
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
 			// value directly. Only a name that resolves to a usable node returns true.
@@ -828,7 +828,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList BirthYear, TFormulaCellContext OutputValues, 
-			BoxedCast AsOfUtc, ProxyBase CurrentProcess, TEvaluationId BufferedOutput)
+			BoxedCast AsOfUtc, TEvalState CurrentProcess, TEvaluationId BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular
 			// reference before the thread's stack is exhausted.
@@ -851,7 +851,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object ReadResolution(TParsedTokenList ExitKind, TFormulaCellContext Editor, ProxyBase Adress, TEvaluationId Warning)
+		internal override object ReadResolution(TParsedTokenList ExitKind, TFormulaCellContext Editor, TEvalState Adress, TEvaluationId Warning)
 		{
 			if (Template > FlexCelConfig.MaxLambdaRecursion) //This is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 			{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ObjectName, TFormulaCellContext Counter4, BoxedCast IsOrganizer, ProxyBase LastCallToGo, TEvaluationId ScrollOffset)
+		internal override object AddSubscriber(TParsedTokenList ObjectName, TFormulaCellContext Counter4, BoxedCast IsOrganizer, TEvalState LastCallToGo, TEvaluationId ScrollOffset)
 		{
 			bool BasisBs = false;
 			// A third argument, the method flag, is read before the two dates. True selects the
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		/// Text arguments are parsed as dates. Other values must convert to a number, which is then
 		/// read as a serial in the workbook's date system.
 		/// </summary>
-		private static object AsAddSetting(TParsedTokenList ModuleType, TFormulaCellContext Expiration, ProxyBase ActiveDocument, TEvaluationId IsListCreated)
+		private static object AsAddSetting(TParsedTokenList ModuleType, TFormulaCellContext Expiration, TEvalState ActiveDocument, TEvaluationId IsListCreated)
 		{
 			object Data = ModuleType.OffsetPolygons(Expiration, ActiveDocument, IsListCreated);
 			if (Data is TFlxFormulaErrorValue) return Data;

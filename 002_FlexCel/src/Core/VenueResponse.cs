@@ -83,7 +83,7 @@ internal sealed class QueryScript: SpritedCss
 			InputLength = AssetFilenames;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ShowMinButton, TFormulaCellContext Jobtype, BoxedCast Sessions, ProxyBase PreviousPath, TEvaluationId PropertyMap)
+		internal override object AddSubscriber(TParsedTokenList ShowMinButton, TFormulaCellContext Jobtype, BoxedCast Sessions, TEvalState PreviousPath, TEvaluationId PropertyMap)
 		{
 			string[] CurValues = new string[0];
 			bool built_there = true;
@@ -159,7 +159,7 @@ internal sealed class QueryScript: SpritedCss
 			return ReturningValue;
 		}
 
-		private object MembersBuiltin(TParsedTokenList TypeCount, TFormulaCellContext RemoteUsername, ProxyBase JobType, TEvaluationId RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
+		private object MembersBuiltin(TParsedTokenList TypeCount, TFormulaCellContext RemoteUsername, TEvalState JobType, TEvaluationId RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
 		{
 			Bootstrapper Item = new Bootstrapper(MaxSideLength, StartColumn);
 
@@ -213,7 +213,7 @@ internal sealed class QueryScript: SpritedCss
 		}
 
 
-		private string[] CtorBlank(ConversionType CurrentContext, ConversionType HasThis, ProxyBase IndentChars, TEvaluationId MapPathsToWeb)
+		private string[] CtorBlank(ConversionType CurrentContext, ConversionType HasThis, TEvalState IndentChars, TEvaluationId MapPathsToWeb)
 		{
 			// One slot per cell across sheets, rows and columns. Example: 2 sheets x 3 rows x 4
 			// columns gives 24 strings.
@@ -257,7 +257,7 @@ internal sealed class QueryScript: SpritedCss
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ForeignKeysSql, TFormulaCellContext HandlerName, BoxedCast Actions, ProxyBase Backend, TEvaluationId Channels)
+		internal override object AddSubscriber(TParsedTokenList ForeignKeysSql, TFormulaCellContext HandlerName, BoxedCast Actions, TEvalState Backend, TEvaluationId Channels)
 		{
 			object V1;
 			object V2;
@@ -317,7 +317,7 @@ internal sealed class ConnegMessage: SpecialMessage
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasReturnLabel, TFormulaCellContext StaticName, BoxedCast Tooltip, ProxyBase DocComment, TEvaluationId WriteWindow)
+	internal override object AddSubscriber(TParsedTokenList HasReturnLabel, TFormulaCellContext StaticName, BoxedCast Tooltip, TEvalState DocComment, TEvaluationId WriteWindow)
 	{
 		// Uses the workbook's date system so the serial matches its 1900 or 1904 base.
 		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Html4Colors);
@@ -383,7 +383,7 @@ abstract class VaryByAdded: SpecialMessage
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ClientSample, TFormulaCellContext Successor, BoxedCast BirthMonth, ProxyBase Selected, TEvaluationId LibraryVersion)
+	internal override object AddSubscriber(TParsedTokenList ClientSample, TFormulaCellContext Successor, BoxedCast BirthMonth, TEvalState Selected, TEvaluationId LibraryVersion)
 	{
 		object Arg0 = ClientSample.OffsetPolygons(Successor, Selected, LibraryVersion);
 			
@@ -420,7 +420,7 @@ abstract class VaryByAdded: SpecialMessage
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SymbolWriter, TFormulaCellContext Ancestors, BoxedCast IsUnsafe, ProxyBase EncodedValue, TEvaluationId HasWidget)
+		internal override object AddSubscriber(TParsedTokenList SymbolWriter, TFormulaCellContext Ancestors, BoxedCast IsUnsafe, TEvalState EncodedValue, TEvaluationId HasWidget)
 		{
 			bool IsInteger = false;
 			object[,] ToIntegers = null;
@@ -555,7 +555,7 @@ abstract class VaryByAdded: SpecialMessage
 			UseCredentials = IsRunningDebug;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ThisParam, TFormulaCellContext ContainerType, BoxedCast EncryptedKey, ProxyBase ActionMethod, TEvaluationId MaxResults)
+		internal override object AddSubscriber(TParsedTokenList ThisParam, TFormulaCellContext ContainerType, BoxedCast EncryptedKey, TEvalState ActionMethod, TEvaluationId MaxResults)
 		{
 			int numType = 0;
 			if (Unmanaged > 2)
@@ -616,7 +616,7 @@ abstract class VaryByAdded: SpecialMessage
 		}
 
 
-		internal static TFlxFormulaErrorValue DoSwitch(ExcelFile RatingSignals, int Compilation, int Languages, int HRefType, int MetricsLevel, int OperationId, int JsonConvert, double SendCalls, int Creates, ProxyBase SmtpPassword, TEvaluationId Reverse, ref long CurrentNode, ref long BuiltinType)
+		internal static TFlxFormulaErrorValue DoSwitch(ExcelFile RatingSignals, int Compilation, int Languages, int HRefType, int MetricsLevel, int OperationId, int JsonConvert, double SendCalls, int Creates, TEvalState SmtpPassword, TEvaluationId Reverse, ref long CurrentNode, ref long BuiltinType)
 		{
 			// Normalizes the sheet, row and column bounds before iterating, so the loops below run
 			// from low to high.
@@ -776,7 +776,7 @@ abstract class VaryByAdded: SpecialMessage
 			return null;
 		}
 
-		private object ItemEqual2(ExcelFile NameKey, ref double[,] Member1, ref double[,] NuSpec, ref bool[,] BusinessPhones, Binary ShortcutKey, ProxyBase NavigateToData, TEvaluationId CloseOutput, bool LiteralValue)
+		private object ItemEqual2(ExcelFile NameKey, ref double[,] Member1, ref double[,] NuSpec, ref bool[,] BusinessPhones, Binary ShortcutKey, TEvalState NavigateToData, TEvaluationId CloseOutput, bool LiteralValue)
 		{
 			// Only a single area is accepted; multi-area references give ErrValue.
 			if (ShortcutKey.NewToken != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -870,7 +870,7 @@ abstract class VaryByAdded: SpecialMessage
 		protected abstract double GetForm(double SeatInfoId);
 		protected abstract double EnterReadLock(double AsLocalTime, double MsDateUtc);
 
-		internal override object AddSubscriber(TParsedTokenList People, TFormulaCellContext ThreadId, BoxedCast TagCacheData, ProxyBase InheritsType, TEvaluationId SelectedIndex)
+		internal override object AddSubscriber(TParsedTokenList People, TFormulaCellContext ThreadId, BoxedCast TagCacheData, TEvalState InheritsType, TEvaluationId SelectedIndex)
 		{
 
 			double[,] Result = null;
@@ -897,14 +897,14 @@ abstract class VaryByAdded: SpecialMessage
 			}
 		}
 
-		protected object SameSign(TParsedTokenList HttpMethods, TFormulaCellContext Permissions, ProxyBase RemovedItems, TEvaluationId IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
+		protected object SameSign(TParsedTokenList HttpMethods, TFormulaCellContext Permissions, TEvalState RemovedItems, TEvaluationId IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
 		{
 			double[,] SelRef = null;
 
 			return RemoveTask(HttpMethods, Permissions, RemovedItems, IsJson, ref HasIntent, ref SubtypeId, ref SelRef, false);
 		}
 
-		protected object RemoveTask(TParsedTokenList TextResource, TFormulaCellContext CreationDate, ProxyBase ProcessedItems, TEvaluationId TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
+		protected object RemoveTask(TParsedTokenList TextResource, TFormulaCellContext CreationDate, TEvalState ProcessedItems, TEvaluationId TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Computes a matrix product and returns it as an array; any error or non-numeric element
         /// makes the whole result that value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, BoxedCast info, ProxyBase cellText, TEvaluationId key)
+        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, BoxedCast info, TEvalState cellText, TEvaluationId key)
         {
             ConversionType topLeft1;
             ConversionType bottomRight1;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
         /// text or blanks never count as zero.
         /// </summary>
         [return: Alias("TFormulaValue")]
-		private static object WithStatusCode(int c, int r, int rows, ExcelFile xlsOtherVal2, int valIdxOtherVal2, int firstRowOtherVal2, int firstColOtherVal2, [Alias("Object", "TSingleFormulaValue")] object[,] otherVals2, ExcelFile xlsVal1, int valIdxVal1, int firstRowVal1, int firstColVal1, [Alias("Object", "TSingleFormulaValue")] object[,] vals1, ProxyBase enumerations, TEvaluationId parameters)
+		private static object WithStatusCode(int c, int r, int rows, ExcelFile xlsOtherVal2, int valIdxOtherVal2, int firstRowOtherVal2, int firstColOtherVal2, [Alias("Object", "TSingleFormulaValue")] object[,] otherVals2, ExcelFile xlsVal1, int valIdxVal1, int firstRowVal1, int firstColVal1, [Alias("Object", "TSingleFormulaValue")] object[,] vals1, TEvalState enumerations, TEvaluationId parameters)
 		{
 			double bessel = 0;
 
@@ -151,7 +151,7 @@ namespace FlexCel.Core
  		/// Reads from the literal array when one exists, otherwise from the sheet at the range
  		/// origin plus the offsets.
  		/// </summary>
- 		private static object GenTestForInts(ExcelFile xlsOtherVal, int valIdxOtherVal, int rowOtherVal, int colOtherVal, object[,] otherVals, int x, int t, ProxyBase enumerations, TEvaluationId parameters)
+ 		private static object GenTestForInts(ExcelFile xlsOtherVal, int valIdxOtherVal, int rowOtherVal, int colOtherVal, object[,] otherVals, int x, int t, TEvalState enumerations, TEvaluationId parameters)
 		{
 			if (otherVals == null)
 				return xlsOtherVal.Adjust(valIdxOtherVal, rowOtherVal + x, colOtherVal + t, -1, enumerations, parameters);

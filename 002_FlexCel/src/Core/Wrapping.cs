@@ -478,7 +478,7 @@ namespace FlexCel.Core
 					SearchPattern.SaveToStream(MockPipelines.OpenNoRecall);
 					break;
 				case TRangeOp.Range:
-					SearchPattern.SaveToStream(ProxyBase.Resolve);
+					SearchPattern.SaveToStream(TEvalState.Resolve);
 					break;
 			}
 		}

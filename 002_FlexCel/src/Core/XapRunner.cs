@@ -25,12 +25,12 @@ namespace FlexCel.Core
          /// Both evaluation paths hand the work to the Resume argument with the same context, so
          /// this token keeps no state of its own.
          /// </summary>
-         internal override object AddSubscriber(TParsedTokenList SensorReading, TFormulaCellContext DefaultToken, BoxedCast MessageId, ProxyBase IsRetryable, TEvaluationId LetKeyword)
+         internal override object AddSubscriber(TParsedTokenList SensorReading, TFormulaCellContext DefaultToken, BoxedCast MessageId, TEvalState IsRetryable, TEvaluationId LetKeyword)
          {
             return SensorReading.ReleaseReader(DefaultToken, MessageId, IsRetryable, LetKeyword);
          }
 
-         internal override object ReadResolution(TParsedTokenList LayoutName, TFormulaCellContext MappedType, ProxyBase ShowSpaces, TEvaluationId IsShadowing)
+         internal override object ReadResolution(TParsedTokenList LayoutName, TFormulaCellContext MappedType, TEvalState ShowSpaces, TEvaluationId IsShadowing)
          {
             return LayoutName.TestMonthShift(MappedType, ShowSpaces, IsShadowing);
          }

@@ -156,10 +156,10 @@ namespace FlexCel.Core
 
    internal struct SQLiteDelegate
    {
-       public ProxyBase InIterator;
+       public TEvalState InIterator;
        public TEvaluationId ObjectDef;
 
-       public SQLiteDelegate(ProxyBase tokenStoreData, TEvaluationId textViewState)
+       public SQLiteDelegate(TEvalState tokenStoreData, TEvaluationId textViewState)
        {
           InIterator = tokenStoreData;
           this.ObjectDef = textViewState;
@@ -198,9 +198,9 @@ namespace FlexCel.Core
        /// Copies the option flags, counters, keys and cell values. MovedToPath, OutStr, EmptyArray
        /// and ReferencedType start fresh in the new instance.
        /// </summary>
-       internal ProxyBase Redraw()
+       internal TEvalState Redraw()
        {
-          return new ProxyBase
+          return new TEvalState
           {
              UseProxy = UseProxy,
              TextViewImpl = TextViewImpl,
@@ -761,7 +761,7 @@ namespace FlexCel.Core
    [SuppressMessage("Microsoft.Performance", "CA1813:AvoidUnsealedAttributes")]
    internal abstract class DataReportBase
    {
-       internal abstract object OnFailed(TFormulaCellContext routedArgs, string arg2, int p2, int p3, int p4, int p5, int p6, int p7, ProxyBase workbookExcerpt, TEvaluationId manifest);
+       internal abstract object OnFailed(TFormulaCellContext routedArgs, string arg2, int p2, int p3, int p4, int p5, int p6, int p7, TEvalState workbookExcerpt, TEvaluationId manifest);
 
        internal abstract object ButtonClick(object browserScripts, object currentBrowser, bool nothingDoing);
 
@@ -785,7 +785,7 @@ namespace FlexCel.Core
    }
    internal abstract class TextboxHelper : BoxedCast
    {
-       internal override object OnFailed(TFormulaCellContext arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, ProxyBase workbookExcerpt, TEvaluationId manifest)
+       internal override object OnFailed(TFormulaCellContext arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, TEvalState workbookExcerpt, TEvaluationId manifest)
        {
           // Both corner pairs must pass CreateExpando, or the result is #VALUE!.
           if (!IsTypeFunction.CreateExpando(arg3, arg5, arg6)) return TFlxFormulaErrorValue.ErrValue;
@@ -850,7 +850,7 @@ namespace FlexCel.Core
           FlagStatic = isProvenance;
        }
 
-       internal override object OnFailed(TFormulaCellContext methodData, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, ProxyBase workbookExcerpt, TEvaluationId manifest)
+       internal override object OnFailed(TFormulaCellContext methodData, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, TEvalState workbookExcerpt, TEvaluationId manifest)
        {
           // Corners are normalized first, so the loops below can assume start <= end.
           BoxedCast.SendRunnerPage(ref arg3, ref arg4, ref arg5, ref arg6, ref arg7, ref arg8);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         }
 
 
-        protected static object GetNavigator(TFormulaCellContext MethodCount, BoxedCast NumberOfFiles, ProxyBase FirstOne, TEvaluationId ImageId, [Alias("TFormulaValue")] object HasFields)
+        protected static object GetNavigator(TFormulaCellContext MethodCount, BoxedCast NumberOfFiles, TEvalState FirstOne, TEvaluationId ImageId, [Alias("TFormulaValue")] object HasFields)
         {
             TXls3DRange xls3DRef = HasFields as TXls3DRange;
             if (xls3DRef != null)
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 
         #region Base Calls
-        internal override object AddSubscriber(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, BoxedCast ErrorText, ProxyBase Variadic, TEvaluationId IsComplete)
+        internal override object AddSubscriber(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, BoxedCast ErrorText, TEvalState Variadic, TEvaluationId IsComplete)
         {
             object Undefined;
             Variadic.VersionField.IntOptional(Committing, out Undefined);
@@ -124,7 +124,7 @@ namespace FlexCel.Core
             return GetNavigator(TopFrames, ErrorText, Variadic, IsComplete, Undefined);
         }
 
-        internal override object ReadResolution(TParsedTokenList SQLite, TFormulaCellContext EventHubName, ProxyBase ByStreams, TEvaluationId HomePath)
+        internal override object ReadResolution(TParsedTokenList SQLite, TFormulaCellContext EventHubName, TEvalState ByStreams, TEvaluationId HomePath)
         {
             object Undefined;
             ByStreams.VersionField.IntOptional(Committing, out Undefined);
@@ -166,7 +166,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, BoxedCast Components, ProxyBase MemberFinder, TEvaluationId BlobString)
+        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, BoxedCast Components, TEvalState MemberFinder, TEvaluationId BlobString)
         {
             int Refid = GotoToken.AssignTest() + 1; //Stay with a different list. One for each cell
             GotoToken.FillProperties(Refid);
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal TFlxFormulaErrorValue BeforeTestRun(TParsedTokenList HmacProvider, TFormulaCellContext KeepDragging, BoxedCast IsOver9000, ProxyBase IsConnecting, TEvaluationId PixelGrid)
+        internal TFlxFormulaErrorValue BeforeTestRun(TParsedTokenList HmacProvider, TFormulaCellContext KeepDragging, BoxedCast IsOver9000, TEvalState IsConnecting, TEvaluationId PixelGrid)
         {
             int Actor = HmacProvider.AssignTest();
 
@@ -218,7 +218,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object RenderOneToOne(TParsedTokenList TryEnd, TFormulaCellContext Producers, BoxedCast Comments, ProxyBase ServerUrl, TEvaluationId ServerCount)
+        internal object RenderOneToOne(TParsedTokenList TryEnd, TFormulaCellContext Producers, BoxedCast Comments, TEvalState ServerUrl, TEvaluationId ServerCount)
         {
             TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, BoxedCast RecordCount, ProxyBase PersonType, TEvaluationId InvalidScheme)
+        internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, BoxedCast RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
@@ -319,7 +319,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(TParsedTokenList ClientCorrId, TFormulaCellContext AmountChanged, ProxyBase NetType, TEvaluationId Defaults)
+        internal override object ReadResolution(TParsedTokenList ClientCorrId, TFormulaCellContext AmountChanged, TEvalState NetType, TEvaluationId Defaults)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
@@ -375,7 +375,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, BoxedCast InitString, ProxyBase WriteState, TEvaluationId LastLineNumber)
+        internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, BoxedCast InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
         {
 
             object[][,] Values = new object[SelectedFont][,];
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, BoxedCast AcceptUrl, ProxyBase TotalIndexSize, TEvaluationId ViewPath)
+        internal override object AddSubscriber(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, BoxedCast AcceptUrl, TEvalState TotalIndexSize, TEvaluationId ViewPath)
         {
             bool RowsSpecified = false;
             int RowsToTest = 0;
@@ -602,7 +602,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, BoxedCast MyLookup, ProxyBase ReadOnlyProxy, TEvaluationId TargetIdentity)
+        internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, BoxedCast MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
             if (SelectedFont > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
@@ -707,7 +707,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, BoxedCast SchemaProvider, ProxyBase ImageAlign, TEvaluationId InfoLink)
+        internal override object AddSubscriber(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, BoxedCast SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
         {
             DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
@@ -759,8 +759,8 @@ namespace FlexCel.Core
 
     internal abstract class LoadStopped : SpecialMessage
     {
-        protected abstract object BaseCtorCall(TFormulaCellContext Boolean1, ProxyBase LineTrackers, TEvaluationId LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
-        protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, ProxyBase LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
+        protected abstract object BaseCtorCall(TFormulaCellContext Boolean1, TEvalState LineTrackers, TEvaluationId LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
+        protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, TEvalState LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
         internal LoadStopped(int Charset, TracedNode Routes, AuthorityFake UnsafeToken)
@@ -768,7 +768,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, BoxedCast IsResolved, ProxyBase IsInDesignTime, TEvaluationId Tenant)
+        internal override object AddSubscriber(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, BoxedCast IsResolved, TEvalState IsInDesignTime, TEvaluationId Tenant)
         {
             //Initialize Arrays
             bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;
@@ -887,7 +887,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void TestWhere(object[,] OnKeyword, TFormulaCellContext CatchToken, ProxyBase OrderReference, TEvaluationId SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
+        private void TestWhere(object[,] OnKeyword, TFormulaCellContext CatchToken, TEvalState OrderReference, TEvaluationId SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
         {
             for (int Col = 0; Col < Boolean2.GetterRole - Implementation.GetterRole + 1; Col++)
             {
@@ -897,7 +897,7 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void IgnoreFile(object[,] ThreadId, TFormulaCellContext MailAddress, ProxyBase FieldType, TEvaluationId HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
+        private void IgnoreFile(object[,] ThreadId, TFormulaCellContext MailAddress, TEvalState FieldType, TEvaluationId HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
         {
             for (int Col = 0; Col < RawBytes.GetterRole - PropertyA.GetterRole + 1; Col++)
             {

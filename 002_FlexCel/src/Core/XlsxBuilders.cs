@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			// A missing or non-array first argument is treated as a single empty cell, so the
 			// lookup below still runs.
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 		/// first error, or any value that is neither number nor boolean, stops the loop and is
 		/// reported through Ptrmode and ScrollStart.
 		/// </summary>
-		internal static ThingService GetMvid(int narg, TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken, bool isMin)
+		internal static ThingService GetMvid(int narg, TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken, bool isMin)
 		{
 			ThingService ret = new ThingService(0.0, 0L);
 
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 		/// Range rules: type is 0 or 1, 1 &lt;= i &lt;= v &lt;= target, and n and commission must
 		/// be positive. Outputs are zero when an error is returned.
 		/// </summary>
-		protected object AssertUnmap(TParsedTokenList stack, TFormulaCellContext addra, ProxyBase vars, TEvaluationId currentCell, out
+		protected object AssertUnmap(TParsedTokenList stack, TFormulaCellContext addra, TEvalState vars, TEvaluationId currentCell, out
 			double commission, out double target, out double n, out double i, out double v, out int fv)
 		{
 			commission = 0;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// returned as a scalar rather than a 1x1 array.
         /// </summary>
         static object ThunkField(ExcelFile LastChild,
-          int ServerVersion, int Weights, int Brightness, int LastEventId, ProxyBase WhiteSpaceText, TEvaluationId RemoveAccessor, int DataUnitType)
+          int ServerVersion, int Weights, int Brightness, int LastEventId, TEvalState WhiteSpaceText, TEvaluationId RemoveAccessor, int DataUnitType)
         {
             if (Brightness == LastEventId) return LastChild.Adjust(ServerVersion, Weights, Brightness, -1, WhiteSpaceText, RemoveAccessor);
 
@@ -42,7 +42,7 @@ namespace FlexCel.Core
         /// Column counterpart of ThunkField: reads one column between two row bounds.
         /// </summary>
         static object ColumnName16(ExcelFile LeftExpression,
-          int IsListCreated, int NumberOfErrors, int LastListType, int Tomorrow, ProxyBase FileNames, TEvaluationId HasWidget, int KnownTypeCode)
+          int IsListCreated, int NumberOfErrors, int LastListType, int Tomorrow, TEvalState FileNames, TEvaluationId HasWidget, int KnownTypeCode)
         {
             if (NumberOfErrors == LastListType) return LeftExpression.Adjust(IsListCreated, NumberOfErrors, Tomorrow, -1, FileNames, HasWidget);
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
             return C;
         }
         static object AtomDollar4(ExcelFile FinallyToken,
-          int GroupHeight, int ColorInHigh, int FavoriteTeams, int StartCalled, ProxyBase CallZone, TEvaluationId Operands, int SequenceID)
+          int GroupHeight, int ColorInHigh, int FavoriteTeams, int StartCalled, TEvalState CallZone, TEvaluationId Operands, int SequenceID)
         {
             // A single column span yields one reference; otherwise a pair for both ends of the
             // row.
@@ -75,7 +75,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrValue;
         }
         static object ResetSelection(ExcelFile Sensitive,
-          int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, ProxyBase SyncRoot, TEvaluationId StaticName, int Venues)
+          int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, TEvalState SyncRoot, TEvaluationId StaticName, int Venues)
         {
             if (WholeSalePrice == ErrorText) return new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
             return new ConversionType[] { new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new ConversionType(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
@@ -86,9 +86,9 @@ namespace FlexCel.Core
         }
 
         public static object BuildQnACard(int SasToken, TParsedTokenList UserAgent,
-          TFormulaCellContext DequeueCount, ProxyBase IsInReplace, TEvaluationId IsEventBus, bool RemoteEndPoint,
-          Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> Sparkplugs,
-          Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> IsPreserveSig,
+          TFormulaCellContext DequeueCount, TEvalState IsInReplace, TEvaluationId IsEventBus, bool RemoteEndPoint,
+          Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> Sparkplugs,
+          Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object> IsPreserveSig,
           Func<object[,], int, object> Plugins,
           Func<object[,], int, object> SymbolWriter)
         {
@@ -357,7 +357,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Full form: separate result vector, returning values from the result cells or array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, TEvaluationId BaseCodec)
+        internal override object AddSubscriber(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, BoxedCast CurrentPolicy, TEvalState Versions, TEvaluationId BaseCodec)
         {
             return BuildQnACard(Unmanaged, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }
@@ -366,7 +366,7 @@ namespace FlexCel.Core
         /// Reference form: callbacks build ResolveResult addresses, so the function returns a
         /// reference; a constant array cannot be returned as a reference and gives #VALUE!.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList IsSane, TFormulaCellContext Rectangle, ProxyBase CanonicalID, TEvaluationId PreferTable)
+        internal override object ReadResolution(TParsedTokenList IsSane, TFormulaCellContext Rectangle, TEvalState CanonicalID, TEvaluationId PreferTable)
         {
             return BuildQnACard(Unmanaged, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
         }

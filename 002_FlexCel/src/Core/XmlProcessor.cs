@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// expression and the earlier ones come in name/value pairs. The count of name/value pairs
 		/// is (PropertyMapped-1)/2.
 		/// </summary>
-		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, ProxyBase TotalInMinutes, CodeTimer AddHours)
+		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, TEvalState TotalInMinutes, CodeTimer AddHours)
 		{
 			int[] workaroundTypes = new int[PropertyMapped];
 			int sourceArgtype;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		}
 
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
-		internal override object OnFailed(TFormulaCellContext TextBackground, string ParentElement, int SelectAll, int RollbackCalled, int TheImage, int FavoriteFlavor, int Variance, int TagSet, ProxyBase Political, TEvaluationId Replies)
+		internal override object OnFailed(TFormulaCellContext TextBackground, string ParentElement, int SelectAll, int RollbackCalled, int TheImage, int FavoriteFlavor, int Variance, int TagSet, TEvalState Political, TEvaluationId Replies)
 		{
 			GetWikiById(ref SelectAll, ref RollbackCalled, ref TheImage, ref FavoriteFlavor, ref Variance, ref TagSet);
 			Client1 MashupSubMgrKey = new Client1(SelectAll, RollbackCalled, TheImage, FavoriteFlavor, Variance, TagSet, Political);

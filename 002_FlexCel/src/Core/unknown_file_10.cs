@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			TParsedTokenList FinalValue,
             TFormulaCellContext ExceptionRef,
 			BoxedCast IntRange,
-            ProxyBase UseInlinePath,
+            TEvalState UseInlinePath,
 			TEvaluationId NewNode)
 		{
 			return IndentChars;

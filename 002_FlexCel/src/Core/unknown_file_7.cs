@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			return lst;
 		}
 
-		internal override object  AsHandled(TFormulaCellContext ExpandedIcon, string ImageSize, int HasStackTrace, int KbQuestion, int CurrentSchemas, int FullSystemPath, int ParentNode, int TraceOutput,  ProxyBase AsByteArray,  TEvaluationId  VarCallsites)
+		internal override object  AsHandled(TFormulaCellContext ExpandedIcon, string ImageSize, int HasStackTrace, int KbQuestion, int CurrentSchemas, int FullSystemPath, int ParentNode, int TraceOutput,  TEvalState AsByteArray,  TEvaluationId  VarCallsites)
 		{
 		    // One slot per limit plus a final slot for values above the largest limit.
 		    double[] Counts = new double[LogsJson.Count + 1];

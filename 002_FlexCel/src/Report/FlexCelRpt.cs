@@ -127,7 +127,7 @@ namespace  FlexCel.Report
 			NameOnly.ColumnEndTime = SecretColumn;
 
 			bool vt;
-			object vo = VarName.IsInline(NameOnly, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
+			object vo = VarName.IsInline(NameOnly, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
 			if (FlxUtils.IsValType(vo, out vt)) return vt;
 			if (vo is TFlxFormulaErrorValue || vo is double || vo == null) return false;
 			return Convert.ToBoolean(vo, CultureInfo.CurrentCulture);
@@ -144,7 +144,7 @@ namespace  FlexCel.Report
 			NameOnly.ColumnEndTime = SegmentCount;
 			NameOnly.InheritDemand = Numbers;
 
-			return VarName.IsInline(NameOnly, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
+			return VarName.IsInline(NameOnly, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
 		}
 
 		internal TOneCellValue WriteBytes()
@@ -193,7 +193,7 @@ namespace  FlexCel.Report
 			}
 		}
 
-		internal override object TryGetType(FlexCel.Core.ChangePassword UrlPathSegment, FlexCel.Core.DoubleOps KeysAsStrings, FlexCel.Core.MisfireHandler LastExtentSize, FlexCel.Core.ProxyBase Relevant, FlexCel.Core.TEvaluationId Rights)
+		internal override object TryGetType(FlexCel.Core.ChangePassword UrlPathSegment, FlexCel.Core.DoubleOps KeysAsStrings, FlexCel.Core.MisfireHandler LastExtentSize, FlexCel.Core.TEvalState Relevant, FlexCel.Core.TEvaluationId Rights)
 		{
 			TimerMessage FindStack = new TimerMessage();
 			FindStack.EqualTo = KeysAsStrings.ColumnEndTime;
@@ -209,7 +209,7 @@ namespace  FlexCel.Report
 			return false;
 		}
 
-		internal override object GetSetting3(FlexCel.Core.ChangePassword OAuthChannel, FlexCel.Core.DoubleOps CacheEnabled, FlexCel.Core.ProxyBase RequestedSeats, FlexCel.Core.TEvaluationId InPath)
+		internal override object GetSetting3(FlexCel.Core.ChangePassword OAuthChannel, FlexCel.Core.DoubleOps CacheEnabled, FlexCel.Core.TEvalState RequestedSeats, FlexCel.Core.TEvaluationId InPath)
 		{
 			TimerMessage FindObject = new TimerMessage();
 			FindObject.EqualTo = CacheEnabled.ColumnEndTime;

@@ -43,7 +43,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
 
             bool b;
-            object result = scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
+            object result = scanLength.GetJsonPadding(outLinks, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
 
             if (FlxUtils.IsValType<bool>(result, out b)) return b;
             if (result is TFlxFormulaErrorValue || result is double || result == null) return false;
@@ -60,7 +60,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
             outLinks.AnchorTree = currentFormula;
 
-            return scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
+            return scanLength.GetJsonPadding(outLinks, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
         }
 
         internal TOneCellValue GetContentPath()
@@ -110,7 +110,7 @@ namespace FlexCel.Report
             get { return TracedNode.None; }
         }
 
-        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.TEvaluationId calcEngine)
+        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.TEvalState interpData, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
@@ -127,7 +127,7 @@ namespace FlexCel.Report
         }
 
 
-        internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.ProxyBase context, FlexCel.Core.TEvaluationId calcEngine)
+        internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TEvalState context, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;

@@ -23,9 +23,9 @@ namespace FlexCel.XlsAdapter
 			{
 				if (direct)
 				{
-					return formula.DoNotLog(context, new FlexCel.Core.ProxyBase(), default(TEvaluationId));
+					return formula.DoNotLog(context, new FlexCel.Core.TEvalState(), default(TEvaluationId));
 				}
-				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.ProxyBase(), default(TEvaluationId));
+				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.TEvalState(), default(TEvaluationId));
 			}
 			catch (FlexCelException)
 			{

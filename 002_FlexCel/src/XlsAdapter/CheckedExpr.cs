@@ -1416,7 +1416,7 @@ namespace FlexCel.XlsAdapter
 		/// already calculated. A start stamp equal to it means evaluation re-entered this cell,
 		/// which is a circular reference.
 		/// </summary>
-		internal void IsSingular(TCellList sheetData, ExcelFile workbook, int sheet, FlexCel.Core.ProxyBase state, TEvaluationId watcher, PartialInput stamp)
+		internal void IsSingular(TCellList sheetData, ExcelFile workbook, int sheet, FlexCel.Core.TEvalState state, TEvaluationId watcher, PartialInput stamp)
 		{
 			if (this.IsRelativeTime(stamp))
 			{

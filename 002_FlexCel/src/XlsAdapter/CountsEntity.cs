@@ -842,7 +842,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     private bool GetNamespaces(ExcelFile xls, int sheet, int row, int col)
     {
         // Row and column are zero-based here, and the workbook reads are one-based.
-        object b2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId));
+        object b2 = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (b2 is TFlxFormulaErrorValue) return false;
         int d1;
         int d2;
@@ -896,9 +896,9 @@ internal class CountsEntity : IComparable<CountsEntity>
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
 
-        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         // As Excel's rule LEN(TRIM(A1))=0: text of spaces only, or a formula's "", is blank too.
-        if (celltype == TCellType.String) return FlexCel.Core.ReactiveList.AuthCodePrompt(xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId))).Trim(' ').Length == 0;
+        if (celltype == TCellType.String) return FlexCel.Core.ReactiveList.AuthCodePrompt(xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId))).Trim(' ').Length == 0;
         return celltype == TCellType.Empty;
     }
 
@@ -907,13 +907,13 @@ internal class CountsEntity : IComparable<CountsEntity>
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
 
-        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         return errorValue != NoErrorValue;
     }
 
     private bool StartListener(ExcelFile xls, int sheet, int row, int col)
     {
-        var r = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId));
+        var r = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r is TFlxFormulaErrorValue ||r == null) return false;
 
         if (ClientProcess == null) return true;
@@ -932,7 +932,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
-        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId));
+        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
         var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
@@ -945,7 +945,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
-        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId));
+        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
         var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
@@ -956,7 +956,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     {
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return false;
         if (ConfirmName) return num1 <= OnCompleted;
         return num1 >= OnCompleted;
@@ -972,7 +972,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     {
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var value = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var value = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return false;
 
         // Serial numbers that are not valid dates never match a time period.
@@ -1031,7 +1031,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (!MODIFIER) return false;
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return false;
         if (PendingCalls)
         {
@@ -1090,7 +1090,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (HmacSha1 == null) return;
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var d1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var d1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return;
         int i;
         int j;
@@ -1179,7 +1179,7 @@ internal class CountsEntity : IComparable<CountsEntity>
 
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return cf;
         bool rightToLeft = xls.SheetIsRightToLeft;
 
@@ -1414,7 +1414,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (DtdNames == null) return cf;
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
-        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(TEvaluationId), out celltype, out errorValue);
+        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return cf;
 
         TConditionalFormatCustomIconDef iconDef;

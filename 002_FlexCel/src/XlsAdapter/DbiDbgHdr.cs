@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 					}
 
 					CheckedExpr f = AdoQuery;
-					FlexCel.Core.ProxyBase usedVariables = new FlexCel.Core.ProxyBase();
+					FlexCel.Core.TEvalState usedVariables = new FlexCel.Core.TEvalState();
 					for (; f != null; f = f.PreviewPlace)
 					{
 						if (xls.GetOccurrences())

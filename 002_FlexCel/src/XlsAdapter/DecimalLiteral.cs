@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 		/// with the id of the last finished evaluation returns the cached array without evaluating
 		/// again.
 		/// </summary>
-		internal object[,] ClassFinish(TFormulaCellContext WriteRole, FlexCel.Core.ProxyBase LastSegment, TEvaluationId RemovePrefix, PartialInput IsPolymorphic)
+		internal object[,] ClassFinish(TFormulaCellContext WriteRole, FlexCel.Core.TEvalState LastSegment, TEvaluationId RemovePrefix, PartialInput IsPolymorphic)
 		{
 			if (Hostname == IsPolymorphic)
 			{

@@ -905,7 +905,7 @@ namespace FlexCel.XlsAdapter
             // Rows and columns are zero-based in this class and one-based in the workbook calls,
             // hence the +1.
             object v2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
+                new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId());
 
             if (v2 is TFlxFormulaErrorValue) return false;
 
@@ -975,7 +975,7 @@ namespace FlexCel.XlsAdapter
         private bool IsBlank(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId(),
                 out vt, out err);
             return vt == TCellType.Empty;
         }
@@ -983,7 +983,7 @@ namespace FlexCel.XlsAdapter
         private bool IsError(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId(),
                 out vt, out err);
 
             // ErrValue counts as "no error"; every other code reported for the cell makes it an
@@ -994,7 +994,7 @@ namespace FlexCel.XlsAdapter
         private bool ContainsText(ExcelFile workbook, int sheet, int row, int col)
         {
             object cellValue = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
+                new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId());
             // Errors and empty cells never contain text, but an empty search text matches every
             // other cell.
             if (cellValue is TFlxFormulaErrorValue || cellValue == null) return false;
@@ -1013,7 +1013,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
+                new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId());
             // An empty or error cell neither begins nor ends with a non-empty text.
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
+                new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId());
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
             return FlexCel.Core.LogWriter.RemoveHandlers(formula2).EndsWith(text, StringComparison.OrdinalIgnoreCase);
@@ -1036,7 +1036,7 @@ namespace FlexCel.XlsAdapter
         private bool IsInTopN(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(),
                 new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             // Only numeric cells can be in the top or bottom N; text and blanks are skipped.
@@ -1057,7 +1057,7 @@ namespace FlexCel.XlsAdapter
         private bool IsInTimePeriod(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(),
                 new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             if (vt != TCellType.Number) return false;
@@ -1113,7 +1113,7 @@ namespace FlexCel.XlsAdapter
             // Without any counted values there is no average and no cell matches.
             if (!HasAverage) return false;
             TCellType T; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(),
                 new FlexCel.Core.TEvaluationId(), out T, out err);
             if (T != TCellType.Number) return false;
 
@@ -1176,7 +1176,7 @@ namespace FlexCel.XlsAdapter
             TCellType vt;
             TFlxFormulaErrorValue err;
             double value = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, 
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(), out vt, out err);
+                new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             if (vt != TCellType.Number) return;
 
@@ -1280,7 +1280,7 @@ namespace FlexCel.XlsAdapter
             if (ShowAllMembers.OriginalDest.RequestLimit != 2) return format;
 
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(), 
                 new FlexCel.Core.TEvaluationId(), out vt, out err);
             if (vt != TCellType.Number) return format;
 
@@ -1541,7 +1541,7 @@ namespace FlexCel.XlsAdapter
             if (StartTimeout == null) return format;
 
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.TEvalState(), 
                 new FlexCel.Core.TEvaluationId(), out vt, out err);
             if (vt != TCellType.Number) return format;
 

@@ -853,7 +853,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        internal object GetUserService(int InvalidScheme, int GivenName, int AccessorRemove, int CurrentPage, ExcelFile IsFire, FlexCel.Core.ProxyBase HttpWebRequest, FlexCel.Core.TEvaluationId SpaRoom7, ref ProductsModule ErrorReporting)
+        internal object GetUserService(int InvalidScheme, int GivenName, int AccessorRemove, int CurrentPage, ExcelFile IsFire, FlexCel.Core.TEvalState HttpWebRequest, FlexCel.Core.TEvaluationId SpaRoom7, ref ProductsModule ErrorReporting)
         {
             if (GivenName < 0 || GivenName > FlxConsts.Max_Rows) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, GivenName);
             if (AccessorRemove > FlxConsts.Max_Columns || AccessorRemove < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidCol, AccessorRemove);
@@ -878,7 +878,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal double CreateRequest(int SpaRoom9, int OrderDetails, int CurrentLayout, int IsoDateUtc, ExcelFile ValueOne, FlexCel.Core.ProxyBase MaxVersion, FlexCel.Core.TEvaluationId TenantName, out TCellType IconSize, out TFlxFormulaErrorValue PeopleList)
+        internal double CreateRequest(int SpaRoom9, int OrderDetails, int CurrentLayout, int IsoDateUtc, ExcelFile ValueOne, FlexCel.Core.TEvalState MaxVersion, FlexCel.Core.TEvaluationId TenantName, out TCellType IconSize, out TFlxFormulaErrorValue PeopleList)
         {
             if (OrderDetails < 0 || OrderDetails > FlxConsts.Max_Rows) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, OrderDetails);
             if (CurrentLayout > FlxConsts.Max_Columns || CurrentLayout < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidCol, CurrentLayout);
@@ -908,7 +908,7 @@ namespace FlexCel.XlsAdapter
             return 0;
         }
 
-        internal Object CreateManifest(int ResetPalette, int StatusId, int TestUtterances, int HashBitLength, ExcelFile ClientUsername, FlexCel.Core.ProxyBase UnderlyingName, FlexCel.Core.TEvaluationId SelectedItem, ref ProductsModule WithException)
+        internal Object CreateManifest(int ResetPalette, int StatusId, int TestUtterances, int HashBitLength, ExcelFile ClientUsername, FlexCel.Core.TEvalState UnderlyingName, FlexCel.Core.TEvaluationId SelectedItem, ref ProductsModule WithException)
         {
             if (StatusId < 0 || StatusId > FlxConsts.Max_Rows) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, StatusId);
             if (TestUtterances > FlxConsts.Max_Columns || TestUtterances < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidCol, TestUtterances);
@@ -929,7 +929,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        private Object GetLog(int AllDayLower, int AccessorFirst, ExcelFile ThreadStack, FlexCel.Core.ProxyBase SpaRoom12, FlexCel.Core.TEvaluationId ElementCount, int Business, bool ContextInfo, ref ProductsModule PublicAccess)
+        private Object GetLog(int AllDayLower, int AccessorFirst, ExcelFile ThreadStack, FlexCel.Core.TEvalState SpaRoom12, FlexCel.Core.TEvaluationId ElementCount, int Business, bool ContextInfo, ref ProductsModule PublicAccess)
         {
             NancyContext Mh = this[AccessorFirst][Business];
 
@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (ThreadStack != null && ThreadStack.ReplyNotFound()) ThreadStack.ReadTextUntil(checked(new TCellAddress(ThreadStack.GetSheetName(AllDayLower + 1), AccessorFirst + 1, Mh.SecondaryColor + 1, false, false)));
                 AEFile.TheLastRoute(SpaRoom12.TheName, SpaRoom12.CachedElements, SpaRoom12.ModFlags);
-                FlexCel.Core.ProxyBase Peg = SpaRoom12;
+                FlexCel.Core.TEvalState Peg = SpaRoom12;
                 // A cache with Limit set is replaced by a copy with Limit cleared before
                 // evaluation.
                 if (Peg.Limit)
@@ -969,7 +969,7 @@ namespace FlexCel.XlsAdapter
             return Mh.AtomDollar3(this, ref PublicAccess);
         }
      
-        private double ModifyWith(int RecursionLimit, int ViewType, ExcelFile ContentVisible, FlexCel.Core.ProxyBase NullableInt, FlexCel.Core.TEvaluationId IsInUpdate, int StatusLine, out TCellType CurrentTool, out TFlxFormulaErrorValue AddNewLines)
+        private double ModifyWith(int RecursionLimit, int ViewType, ExcelFile ContentVisible, FlexCel.Core.TEvalState NullableInt, FlexCel.Core.TEvaluationId IsInUpdate, int StatusLine, out TCellType CurrentTool, out TFlxFormulaErrorValue AddNewLines)
         {
             NancyContext Kh = this[ViewType][StatusLine];
 
@@ -986,7 +986,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (ContentVisible != null && ContentVisible.ReplyNotFound()) ContentVisible.ReadTextUntil(checked(new TCellAddress(ContentVisible.GetSheetName(RecursionLimit + 1), ViewType + 1, Kh.SecondaryColor + 1, false, false)));
                 AEFile.TheLastRoute(NullableInt.TheName, NullableInt.CachedElements, NullableInt.ModFlags);
-                FlexCel.Core.ProxyBase Peg = NullableInt;
+                FlexCel.Core.TEvalState Peg = NullableInt;
                 if (Peg.Limit)
                 {
                     Peg = NullableInt.GetMethodImpl();
@@ -1010,7 +1010,7 @@ namespace FlexCel.XlsAdapter
 
      
 
-        private Object DeleteToken(int SourcePath, int CairoColor, ExcelFile OAuthVersion, FlexCel.Core.ProxyBase PropertyNotSet, FlexCel.Core.TEvaluationId DateType, int CuisinesIndian, bool AllEndpoints, ref ProductsModule ServicePoint)
+        private Object DeleteToken(int SourcePath, int CairoColor, ExcelFile OAuthVersion, FlexCel.Core.TEvalState PropertyNotSet, FlexCel.Core.TEvaluationId DateType, int CuisinesIndian, bool AllEndpoints, ref ProductsModule ServicePoint)
         {
             NancyContext Ph = this[CairoColor][CuisinesIndian];
 
@@ -1042,7 +1042,7 @@ namespace FlexCel.XlsAdapter
             TextEngine val = checked(new TextEngine(NoElement - 1, WelcomeAboard - 1, null, B, null, null, 0, OneTimeMode.OptionsDates1904, 0, false));
             val.AddExpression();
             val.UnRead();
-            val.WriteEntity(this, OneTimeMode, ModelResult, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(), Poly2Idx.BottomFrames);
+            val.WriteEntity(this, OneTimeMode, ModelResult, new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId(), Poly2Idx.BottomFrames);
             return val.ReflectedType;
         }
 
@@ -1069,7 +1069,7 @@ namespace FlexCel.XlsAdapter
             FlexCel.Core.ChangePassword IT = Parser.CutToSecond();
             // Row and column are converted to 0-based before evaluation.
             DoubleOps flag2 = checked(new DoubleOps(LastCheckpoint, LinkMetaData, AuthorizeLabel - 1, ProductName - 1, 1, 1, ShowRoot, TabCount, false));
-            Object D = IT.NotPseudoClass(flag2, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
+            Object D = IT.NotPseudoClass(flag2, new FlexCel.Core.TEvalState(), new FlexCel.Core.TEvaluationId());
             TCellAddressRange result = TestSetCreator(LastCheckpoint, D);
             // A single reference gives a one-element array. A list gives one element per item, and
             // items that are not references give null entries.

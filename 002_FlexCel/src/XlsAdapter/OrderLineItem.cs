@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
                     }
 
                     TextEngine TNode = List;
-                    FlexCel.Core.ProxyBase Ranges = new FlexCel.Core.ProxyBase();
+                    FlexCel.Core.TEvalState Ranges = new FlexCel.Core.TEvalState();
                     while (TNode != null)
                     {
                         if (CheckedToken.ReplyNotFound()) CheckedToken.ReadTextUntil(checked(new TCellAddress(CheckedToken.GetSheetName(UserErrorIcon), TNode.VSTSResourceId + 1, TNode.OrderUpdated + 1, false, false)));

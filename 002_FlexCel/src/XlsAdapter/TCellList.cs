@@ -1005,7 +1005,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, ref FlexCel.Core.FermionTerm offset)
+		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1035,7 +1035,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, out TCellType cellType, out TFlxFormulaErrorValue error)
+		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1069,7 +1069,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, ref FlexCel.Core.FermionTerm offset)
+		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1099,7 +1099,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private object LoadPlugins(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
+		private object LoadPlugins(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1121,7 +1121,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				FlexCel.Core.ProxyBase pd = d;
+				FlexCel.Core.TEvalState pd = d;
 				// When TotalCount is set, evaluation runs on a copy from Redraw with the flag
 				// cleared, and the caller's flag is left as it is.
 				if (pd.TotalCount)
@@ -1147,7 +1147,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.EnumMethods(this, ref offset);
 		}
 
-		private double TestInitialize(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
+		private double TestInitialize(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1169,7 +1169,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				FlexCel.Core.ProxyBase pd = d;
+				FlexCel.Core.TEvalState pd = d;
 				if (pd.TotalCount)
 				{
 					pd = d.Redraw();
@@ -1191,7 +1191,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.CheckError(out cellType, out error);
 		}
 
-		private object ReadCode(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
+		private object ReadCode(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1224,7 +1224,7 @@ namespace FlexCel.XlsAdapter
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
-			cm.IsSingular(this, xls, sheet, new FlexCel.Core.ProxyBase(), default(TEvaluationId), HandlePackage.Lock);
+			cm.IsSingular(this, xls, sheet, new FlexCel.Core.TEvalState(), default(TEvaluationId), HandlePackage.Lock);
 			return cm.ta238c0736d8c43e9b291d121aed10d5c;
 		}
 
@@ -1247,7 +1247,7 @@ namespace FlexCel.XlsAdapter
 			tw.MakeRequest();
 			TParsedTokenList f = tw.LogError();
 			TFormulaCellContext of = new TFormulaCellContext(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
-			object result = f.DoNotLog(of, new FlexCel.Core.ProxyBase(), default(TEvaluationId));
+			object result = f.DoNotLog(of, new FlexCel.Core.TEvalState(), default(TEvaluationId));
 			TCellAddressRange range = TestDistinct(xls, result);
 
 			if (range != null) return new TCellAddressRange[] { range };

@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 
         internal void UnloadModule(ExcelFile xls, out int formulaPosition, out int formulaComment,  out int nameSheetIndex, out int localNameIndex, out int localSheetIndex)
         {
-           object t = RefKeywordRole.DoNotLog(new TFormulaCellContext(xls, 0,0,0,0,0,0,0,false), new ProxyBase(), default(TEvaluationId));
+           object t = RefKeywordRole.DoNotLog(new TFormulaCellContext(xls, 0,0,0,0,0,0,0,false), new TEvalState(), default(TEvaluationId));
            ConversionType twoScalars = t as ConversionType;
 
            if (twoScalars != null)

@@ -730,8 +730,8 @@ namespace FlexCel.XlsAdapter
 		{
 			try
 			{
-				if (IsProcessed) return MasterStatus.NotPseudoClass(RuntimeVersion, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
-				else return MasterStatus.PopBlock (RuntimeVersion, ComboBox, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.TEvaluationId));
+				if (IsProcessed) return MasterStatus.NotPseudoClass(RuntimeVersion, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
+				else return MasterStatus.PopBlock (RuntimeVersion, ComboBox, new FlexCel.Core.TEvalState(), default(FlexCel.Core.TEvaluationId));
 			}
 			catch(FlexCelException)
 			{
@@ -1079,7 +1079,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void WriteEntity(MasterWithList LinesRenderer, ExcelFile FoldersPath, int PadCharacter, FlexCel.Core.ProxyBase IsConnected, FlexCel.Core.TEvaluationId VirtualPaths, XmlMockAdapter ShippingCode)
+        internal void WriteEntity(MasterWithList LinesRenderer, ExcelFile FoldersPath, int PadCharacter, FlexCel.Core.TEvalState IsConnected, FlexCel.Core.TEvaluationId VirtualPaths, XmlMockAdapter ShippingCode)
 		{
 			// A cell already finished in this pass is not evaluated again, so each cell is
 			// calculated at most once per pass.

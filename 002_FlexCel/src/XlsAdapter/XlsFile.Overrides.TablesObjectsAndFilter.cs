@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region User-defined functions
-		internal override void MakeShort(ProxyBase calcState, TEvaluationId calcStack)
+		internal override void MakeShort(TEvalState calcState, TEvaluationId calcStack)
 		{
 			Messenger.Push(new FlexCel.Core.RootContext(calcState, calcStack));
 		}

@@ -765,7 +765,7 @@ namespace FlexCel.XlsAdapter
         {
             return HttpPortCmd.ListAppName.Offset;
         }
-        internal override object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, TEvaluationId extraneousName)
+        internal override object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, TEvalState arrayObject, TEvaluationId extraneousName)
         {
             TSheet name = HttpPortCmd.ListAppName[bufferOffset_2 - 1];
             // The address is reported before the read and the matching OnNewRequest after it, so
@@ -780,7 +780,7 @@ namespace FlexCel.XlsAdapter
             return retVal;
         }
 
-        internal override object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, TEvaluationId watcher)
+        internal override object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, TEvalState proxy, TEvaluationId watcher)
         {
             TSheet name = HttpPortCmd.ListAppName[sheet - 1];
             if (Types != null) Types.IsDigit1(new TCellAddressWithFileName(ActiveFileName, new TCellAddress(GetSheetName(sheet), row, lastRow, false, false)));
@@ -789,7 +789,7 @@ namespace FlexCel.XlsAdapter
             return retVal;
         }
 
-        internal override double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, TEvaluationId s, out TCellType err, out TFlxFormulaErrorValue errValue)
+        internal override double UpdateQuery(int row, int col, int q, int ftype, TEvalState c, TEvaluationId s, out TCellType err, out TFlxFormulaErrorValue errValue)
         {
             // The first parameter is used as the 1-based sheet index here, and the next two as row
             // and column.

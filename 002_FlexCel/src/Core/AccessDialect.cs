@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.FixedValue;
 
-        internal override object AddSubscriber(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, BoxedCast CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
+        internal override object AddSubscriber(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, TRangeAggregator CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
 		{
 			return ProperName;
 		}

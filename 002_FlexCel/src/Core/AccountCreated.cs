@@ -13,7 +13,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList NoSpellCheck,
       TFormulaCellContext ThreadCount,
-      BoxedCast ChildSpaces,
+      TRangeAggregator ChildSpaces,
       TEvalState Author,
       TEvaluationId LineHeight)
     {

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Pops IdMemberMap arguments and accumulates them into one aggregate. The first error
 		/// stops the loop and is returned in the aggregate.
 		/// </summary>
-		internal static CorDebugClass Register0(int IdMemberMap, TParsedTokenList FileSearch, TFormulaCellContext OutputFile, BoxedCast Reputation, TEvalState Overrides, TEvaluationId IsReusable, bool Strict)
+		internal static CorDebugClass Register0(int IdMemberMap, TParsedTokenList FileSearch, TFormulaCellContext OutputFile, TRangeAggregator Reputation, TEvalState Overrides, TEvaluationId IsReusable, bool Strict)
 		{
 			CorDebugClass ret = new CorDebugClass(0, 0);
 			for (int i = 0; i < IdMemberMap; i++) {

@@ -6,7 +6,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region TIntersectionCalc
-	internal abstract class TIntersectionCalc : BoxedCast
+	internal abstract class TIntersectionCalc : TRangeAggregator
 	{
 		protected TIntersectionCalc() {}
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 	#endregion TIntersectionCalc
 
 	#region TRangeToArrayCalc
-	internal class TRangeToArrayCalc : BoxedCast
+	internal class TRangeToArrayCalc : TRangeAggregator
 	{
 		internal bool IncludeHidden;
 
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 
 			// The bounds are passed by ref before the array is sized, so the sizes below use the
 			// values NotOperator leaves.
-			BoxedCast.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+			TRangeAggregator.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 			int hiddenCols = 0;
 			int hiddenRows = 0;
 			Dictionary<int, int> colOffsets = null;
@@ -304,7 +304,7 @@ namespace FlexCel.Core
 	#endregion TRangeToArrayCalc
 
 	#region TRangeRefCalc
-	internal class TRangeRefCalc : BoxedCast
+	internal class TRangeRefCalc : TRangeAggregator
 	{
 		#region Public Methods
 		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
@@ -330,7 +330,7 @@ namespace FlexCel.Core
 	#endregion TRangeRefCalc
 
 	#region TAndCalc
-	internal class TAndCalc : BoxedCast
+	internal class TAndCalc : TRangeAggregator
 	{
 
 		private TAndCalc() {}
@@ -341,11 +341,11 @@ namespace FlexCel.Core
 		{
 			bool anyBool = false;
 			
-			BoxedCast.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+			TRangeAggregator.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 			// A single cell returns its converted value as is, not reduced to a bool.
 			if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
 			{
-				return BoxedCast.DeleteBlob(info.Xls.Adjust(sheet1, row1, col1, -1, options, context), info.Dates1904);
+				return TRangeAggregator.DeleteBlob(info.Xls.Adjust(sheet1, row1, col1, -1, options, context), info.Dates1904);
 			}
 
 			for(int i = sheet1; i <= sheet2; i++)
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 						if (cellCol > col2 || cellCol == 0) continue;
 						if (cellCol < col1) break;
 						
-						object v = BoxedCast.DeleteBlob(info.Xls.Adjust(i, j, cellCol, k, options, context), info.Dates1904);
+						object v = TRangeAggregator.DeleteBlob(info.Xls.Adjust(i, j, cellCol, k, options, context), info.Dates1904);
 						if (v is TFlxFormulaErrorValue)
 						{
 							// The first error is returned unless TheLogs is set, in which case
@@ -434,7 +434,7 @@ namespace FlexCel.Core
 	#endregion TAndCalc
 
 	#region TFrequencyCalc
-	internal class TFrequencyCalc : BoxedCast
+	internal class TFrequencyCalc : TRangeAggregator
 	{
 		private readonly List<MvxApplicable> Bins;
 
@@ -482,7 +482,7 @@ namespace FlexCel.Core
 		{
 			// There is one slot per bin plus a last slot for values above the largest bin.
 			double[] counts = new double[Bins.Count + 1];
-			BoxedCast.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+			TRangeAggregator.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 			for (int i = sheet1; i <= sheet2; i++)
 			{
 				int rowCount = info.Xls.GetRowCount(i);
@@ -565,7 +565,7 @@ namespace FlexCel.Core
 	#endregion TFrequencyCalc
 
 	#region TTextJoinCalc
-	internal class TTextJoinCalc : BoxedCast
+	internal class TTextJoinCalc : TRangeAggregator
 	{
 		private int DelimiterIndex;
 		private readonly string[] Delimiters;
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			StringBuilder sb = new StringBuilder();
-			BoxedCast.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+			TRangeAggregator.NotOperator(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 			for (int sheet = sheet1; sheet <= sheet2; sheet++)
 			{
 				int rowCount = info.Xls.GetRowCount(sheet);
@@ -635,7 +635,7 @@ namespace FlexCel.Core
 						}
 
 						lastCol = col;
-						object value = BoxedCast.DeleteBlob(info.Xls.Adjust(sheet, row, col, index, options, context), info.Dates1904);
+						object value = TRangeAggregator.DeleteBlob(info.Xls.Adjust(sheet, row, col, index, options, context), info.Dates1904);
 						if (value is TFlxFormulaErrorValue)
 						{
 							if (!options.TheLogs) return value;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SelectionLayer, TFormulaCellContext Assistant, BoxedCast HasIntent, TEvalState Expect, TEvaluationId IfNoneMatch)
+        internal override object AddSubscriber(TParsedTokenList SelectionLayer, TFormulaCellContext Assistant, TRangeAggregator HasIntent, TEvalState Expect, TEvaluationId IfNoneMatch)
         {
             // Records the stack height just above the current top, so the Win32Error gets the
             // position to start from.
@@ -21,7 +21,7 @@ namespace FlexCel.Core
             return new Win32Error(SelectionLayer, oldStackHeight, Expect.VersionField);
         }
 
-		internal TFlxFormulaErrorValue Diamond(TParsedTokenList SecondaryColor, TFormulaCellContext BoolProperty, BoxedCast LongValue, TEvalState IntRange, TEvaluationId SkipDbVerify)
+		internal TFlxFormulaErrorValue Diamond(TParsedTokenList SecondaryColor, TFormulaCellContext BoolProperty, TRangeAggregator LongValue, TEvalState IntRange, TEvaluationId SkipDbVerify)
 		{
 			int stackHeight = SecondaryColor.AssignTest();
 
@@ -69,7 +69,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
 		}
 
-        internal object ResolveGetter(TParsedTokenList DataType, TFormulaCellContext IsWin32, BoxedCast ArrowVisible, TEvalState IsImport, TEvaluationId Whatever)
+        internal object ResolveGetter(TParsedTokenList DataType, TFormulaCellContext IsWin32, TRangeAggregator ArrowVisible, TEvalState IsImport, TEvaluationId Whatever)
         {
 			TFlxFormulaErrorValue error = this.Diamond(DataType, IsWin32, ArrowVisible, IsImport, Whatever);
         	if (error != (TFlxFormulaErrorValue)255) return error;

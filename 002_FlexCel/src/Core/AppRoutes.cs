@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal AppRoutes(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
 
 
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, BoxedCast stack, TEvalState culture, TEvaluationId xArgs)
+		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			return WithVariables(Unmanaged, context, args, culture, xArgs);
 		}

@@ -39,7 +39,7 @@ namespace FlexCel.Core
         /// Evaluates with the cached mappings; the buffer is put back in finally so callers see no
         /// state change.
         /// </summary>
-        public object ResolvePrefix(TFormulaCellContext wbName, BoxedCast function, TEvalState ss, TEvaluationId flags)
+        public object ResolvePrefix(TFormulaCellContext wbName, TRangeAggregator function, TEvalState ss, TEvaluationId flags)
         {
             int st = smp.AssignTest();
             try

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the numbers in a range.
 	/// </summary>
-	internal class ArrayPtr:BoxedCast
+	internal class ArrayPtr:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

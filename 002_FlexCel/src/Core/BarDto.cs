@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
 			TParsedTokenList NullObject,
             TFormulaCellContext IsUndecided,
-			BoxedCast Jobname,
+			TRangeAggregator Jobname,
             TEvalState TextWrapping,
 			TEvaluationId People)
 		{

@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		internal override object ReadUInt16(
 			TParsedTokenList Interceptor,
 			TFormulaCellContext ValueInt,
-			BoxedCast DynInitHelper,
+			TRangeAggregator DynInitHelper,
 			TEvalState MetricsLevel,
 			TEvaluationId FakeEvents)
 		{

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		protected BaseObject(TracedNode Reg, AuthorityFake Reg2): base(1, Reg, Reg2){}
 
-		internal override object AddSubscriber(TParsedTokenList UrlPath, TFormulaCellContext SystemGraphics, BoxedCast FromSelection, TEvalState GuidId, TEvaluationId Range)
+		internal override object AddSubscriber(TParsedTokenList UrlPath, TFormulaCellContext SystemGraphics, TRangeAggregator FromSelection, TEvalState GuidId, TEvaluationId Range)
 		{
 			double d = 0;
 			object[,] av;

@@ -359,7 +359,7 @@ namespace FlexCel.Core
 				// 512 and 514 build the same class and differ only in the final flag.
 				case 512: return new Workspace(AdjustContent, Dimensions, Func, false);
 				case 514: return new Workspace(AdjustContent, Dimensions, Func, true);
-				case 513: return new BoxedCast(AdjustContent, Dimensions, Func);
+				case 513: return new TRangeAggregator(AdjustContent, Dimensions, Func);
 				case 604: return new RunOption(AdjustContent, Dimensions, Func);
 				case 605: return new PersonOne(AdjustContent, Dimensions, Func);
 				case 515: return new Class1(AdjustContent, Dimensions, Func);

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class BinderFlags : SpecialMessage
     {
         internal BinderFlags(TracedNode EncryptedKey, AuthorityFake VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
-        internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, BoxedCast IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
+        internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
         {
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;

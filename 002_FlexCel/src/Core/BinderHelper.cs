@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class BinderHelper : SpecialMessage
     {
         internal BinderHelper(int DependencyType, TracedNode ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
-        internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, BoxedCast Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
+        internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
         {
             double numDigits = 0;
             // The digit count is read first when given.

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal BlockingQueue(int TypeId, TracedNode RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, BoxedCast Counter5, TEvalState ParentId, TEvaluationId Dbtype)
+		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, TRangeAggregator Counter5, TEvalState ParentId, TEvaluationId Dbtype)
 		{
 			// Positions are read from the end, so the false branch comes before the true branch.
 			int FalsePos = IsReadOnly.AssignTest();
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 			return r;
 		}
 
-		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, TParsedTokenList Length, TFormulaCellContext SourceVersion, BoxedCast RogueProperty, TEvalState Secondaries, TEvaluationId HasBeenFlushed)
+		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, TParsedTokenList Length, TFormulaCellContext SourceVersion, TRangeAggregator RogueProperty, TEvalState Secondaries, TEvaluationId HasBeenFlushed)
 		{
 			// After reading the chosen branch, the position is reset to the end so parsing resumes
 			// after the whole call.

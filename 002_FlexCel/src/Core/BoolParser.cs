@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// This tool is used to calculate the sum of the squared deviations of a range
 	/// from a given mean.
 	/// </summary>
-	internal class BoolParser: BoxedCast
+	internal class BoolParser: TRangeAggregator
 	{
 		/// <summary>
 		/// The mean that deviations are measured from.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This tool returns true if all the logical values in a range are TRUE
 	/// </summary>
-	internal class BooleanPattern: BoxedCast
+	internal class BooleanPattern: TRangeAggregator
 	{
 		private BooleanPattern()
 		{

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [SuppressMessage("Design", "CA1034:DoNotNestTypes", Scope = "type", Target = "FlexCel.Core.BoundInfo")]
-    class BoundInfo: BoxedCast
+    class BoundInfo: TRangeAggregator
     {
         private BoundInfo() : base() {}
 

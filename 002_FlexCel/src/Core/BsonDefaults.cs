@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		}
 
 		#region AddSubscriber
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId delegateArgs)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			double[,] values = null;
 			bool[,] skipped = null;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal sealed class BsonObject : SpecialMessage
     {
         internal BsonObject(int Energy, TracedNode CanonicalID, AuthorityFake IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
-        internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, BoxedCast ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)
+        internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, TRangeAggregator ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)
         {
             ParserService AsyncMethodTable;
             object[,] CurrentOctave = null;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Gathers, for a fixed threshold, the largest value below it, the count below it, the smallest
 	/// value at or above it, and the total count.
 	/// </summary>
-	internal class BsonRegex: BoxedCast
+	internal class BsonRegex: TRangeAggregator
 	{
 		private readonly double IsTrue;
 		internal BsonRegex(double Value)

@@ -45,21 +45,21 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 4:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.MinErrDist, ContinueToken, BookName);
+			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.MinErrDist, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 5:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.RemoteAddress, ContinueToken, BookName);
+			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.RemoteAddress, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 6:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.IterationCount, ContinueToken, BookName);
+			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.IterationCount, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
@@ -82,7 +82,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 9:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.InEmacs, ContinueToken, BookName);
+			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.InEmacs, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
@@ -212,27 +212,27 @@ internal class BsonSymbol : PropertyKey
 	/// Folds one value into a running accumulator. MinifyOutput marks the first value, which seeds
 	/// max, min and product. Sum needs no seed because it starts from zero.
 	/// </summary>
-	internal override void Start4(double IsNestedFamily, ref double Unfold, bool MinifyOutput, BoxedCast LineNumbers)
+	internal override void Start4(double IsNestedFamily, ref double Unfold, bool MinifyOutput, TRangeAggregator LineNumbers)
 	{
-		if (LineNumbers == BoxedCast.MinErrDist)
+		if (LineNumbers == TRangeAggregator.MinErrDist)
 		{
 			if (MinifyOutput || IsNestedFamily > Unfold)
 			{
 				Unfold = IsNestedFamily;
 			}
 		}
-		else if (LineNumbers == BoxedCast.RemoteAddress)
+		else if (LineNumbers == TRangeAggregator.RemoteAddress)
 		{
 			if (MinifyOutput || IsNestedFamily < Unfold)
 			{
 				Unfold = IsNestedFamily;
 			}
 		}
-		else if (LineNumbers == BoxedCast.InEmacs)
+		else if (LineNumbers == TRangeAggregator.InEmacs)
 		{
 			Unfold += IsNestedFamily;
 		}
-		else if (LineNumbers == BoxedCast.IterationCount)
+		else if (LineNumbers == TRangeAggregator.IterationCount)
 		{
 			// The product is seeded with the first value, not 1, so that a single value v gives v.
 			if (MinifyOutput)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class BsonValue: BoxedCast
+	internal abstract class BsonValue: TRangeAggregator
 	{
 		internal override object OnFailed(TFormulaCellContext SafePaths, string ChildProperty, int CommandTimeout, int MoveLayerUp, int MenuBar, int Adapter, int FastDecode, int Lifetime, TEvalState GlobalId, TEvaluationId Backend)
 		{

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
-			BoxedCast address, TEvalState state, TEvaluationId stack)
+			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			bool handleIfs = false;
 			// Arguments come off the stack in reverse, so the format string is read before the

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList CurrentVersion,
       TFormulaCellContext Constraints,
-      BoxedCast TimeFormatDay,
+      TRangeAggregator TimeFormatDay,
       TEvalState DifferentProp,
       TEvaluationId IdeTokenCache)
     {

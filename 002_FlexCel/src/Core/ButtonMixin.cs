@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, BoxedCast Interceptor, TEvalState IncludeMdc, TEvaluationId TrueExpr)
+		internal override object AddSubscriber(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, TRangeAggregator Interceptor, TEvalState IncludeMdc, TEvaluationId TrueExpr)
 		{
 			// Both operands are read by the same call in sequence, so an error in the first is
 			// returned before the second is evaluated.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, BoxedCast Lastname, TEvalState UserState, TEvaluationId BytesSent)
+		internal override object AddSubscriber(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, TRangeAggregator Lastname, TEvalState UserState, TEvaluationId BytesSent)
 		{
 			// If Precision is null, the name reported is "Unknown Function". The result is always
 			// ErrNA.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
         {
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, BoxedCast RequestedBy, TEvalState MappingStore, TEvaluationId AutoReload)
+		internal override object AddSubscriber(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, TRangeAggregator RequestedBy, TEvalState MappingStore, TEvaluationId AutoReload)
 		{
 			return base.WriteEnd(RelatedSymbols, Probability, DestDto.MyRuntime, MappingStore, AutoReload, false);
 		}
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, BoxedCast DialogName, TEvalState NextActionTime, TEvaluationId NextCommandId)
+		internal override object AddSubscriber(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, TRangeAggregator DialogName, TEvalState NextActionTime, TEvaluationId NextCommandId)
 		{
 			// An error from the base aggregate passes through unchanged.
 			object ret = base.MediaMixin2(LocalIndex, Formatters, PdbConstant.Durability, NextActionTime, NextCommandId, false, true);
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, BoxedCast Values1, TEvalState GuidNull, TEvaluationId ActivityType)
+		internal override object AddSubscriber(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, TRangeAggregator Values1, TEvalState GuidNull, TEvaluationId ActivityType)
         {
 			return base.WriteEnd(Unvalidated, Decorator, DynamicErasure.ForwardReader, GuidNull, ActivityType, true);
 		}
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, BoxedCast NoSkipPrompt, TEvalState RetrieveRowKey, TEvaluationId InpcProperty)
+		internal override object AddSubscriber(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, TRangeAggregator NoSkipPrompt, TEvalState RetrieveRowKey, TEvaluationId InpcProperty)
         {
 			return base.WriteEnd(MasterName, FaqBlank, DynamicErasure.AttemptTwice, RetrieveRowKey, InpcProperty, true);
 		}
@@ -153,18 +153,18 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void BuildNew(double RewriteHtml, ref double ListenPort, bool Values4, BoxedCast EventStreamId)
+		internal override void BuildNew(double RewriteHtml, ref double ListenPort, bool Values4, TRangeAggregator EventStreamId)
 		{
 			// When Values4 is true the incoming value always replaces the accumulator. Otherwise
 			// only a larger value replaces it, so 3 then 5 leaves 5, and 5 then 3 leaves 5.
 			if (Values4 || RewriteHtml > ListenPort) ListenPort = RewriteHtml;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, BoxedCast Megaphone, TEvalState AllEndpoints, TEvaluationId PointerAddress)
+		internal override object AddSubscriber(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, TRangeAggregator Megaphone, TEvalState AllEndpoints, TEvaluationId PointerAddress)
 		{
 			// The caller's Megaphone is ignored. The base always receives TypeHelpers.MessageType
 			// instead.
-			return base.AddSubscriber(SpaWaxing, GridFileInfo, (BoxedCast)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
+			return base.AddSubscriber(SpaWaxing, GridFileInfo, (TRangeAggregator)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
 		}
 	}
     #endregion

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the AND function.
 	/// </summary>
-	internal class CV_pmtype: BoxedCast
+	internal class CV_pmtype: TRangeAggregator
 	{
 		private CV_pmtype()
 		{

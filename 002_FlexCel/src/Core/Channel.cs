@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// Keeps the smallest value seen; the first value always replaces the seed, whatever the
         /// seed holds.
         /// </summary>
-        internal override void Start4(double currentKey, ref double logValues, bool isFirst, BoxedCast set)
+        internal override void Start4(double currentKey, ref double logValues, bool isFirst, TRangeAggregator set)
         { 
 
             // Strict comparison, so an equal later value leaves the stored minimum as it is.
@@ -27,9 +27,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (BoxedCast)SomeInput.IndexSizes, command, state);
+            return base.AddSubscriber(channel, selector, (TRangeAggregator)SomeInput.IndexSizes, command, state);
         }
         #endregion
     }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the OR function.
 	/// </summary>
-	internal class ChromeNode: BoxedCast
+	internal class ChromeNode: TRangeAggregator
 	{
 		private ChromeNode()
 		{

@@ -137,7 +137,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override void Start4(double val, ref double main, bool FoundAssignment1, BoxedCast rep2)
+        internal override void Start4(double val, ref double main, bool FoundAssignment1, TRangeAggregator rep2)
         {
             if (rep2 == LeafDefArg.MinErrDist)
             {
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, TEvalState ls, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
 		{
             // The stack position is saved so the code argument can be read first, then the
             // position is restored to evaluate the ranges.

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Calculates the product of all numbers.
 	/// </summary>
-	internal class ClassLayout:BoxedCast
+	internal class ClassLayout:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

@@ -6,7 +6,7 @@ internal sealed class Client : SpecialMessage
 		base(World, Throttlers, CodeManage) {}
 
 
-	internal override object AddSubscriber(TParsedTokenList Data, TFormulaCellContext ClientName, BoxedCast ServedResource, TEvalState ViewOnly, TEvaluationId ServerName)
+	internal override object AddSubscriber(TParsedTokenList Data, TFormulaCellContext ClientName, TRangeAggregator ServedResource, TEvalState ViewOnly, TEvaluationId ServerName)
 	{
 		// Defaults for row, column, absolute mode 1, A1 style true and an empty sheet name; the
 		// first three must be supplied.

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList CompleteCommand, TFormulaCellContext WorkingDir, BoxedCast TypeOptions, TEvalState ProcessSecurity, TEvaluationId AttachDebugger)
+		internal override object AddSubscriber(TParsedTokenList CompleteCommand, TFormulaCellContext WorkingDir, TRangeAggregator TypeOptions, TEvalState ProcessSecurity, TEvaluationId AttachDebugger)
 		{
 			ConversionType range1 = null;
 			ConversionType range2 = null;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Performs Add on known variables.
 	/// </summary>
-	internal class CompatMixins:BoxedCast
+	internal class CompatMixins:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

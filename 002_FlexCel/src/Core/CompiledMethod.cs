@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Keeps the largest value seen; the first value always replaces the seed.
         /// </summary>
-        internal override void Start4(double confidence, ref double average, bool direct, BoxedCast get)
+        internal override void Start4(double confidence, ref double average, bool direct, TRangeAggregator get)
         {
 
             // Strict comparison, so ties keep the value already stored.
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 average = confidence;
             }
         }
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (BoxedCast)ConstSpec.WholeLine, command, state);
+            return base.AddSubscriber(channel, selector, (TRangeAggregator)ConstSpec.WholeLine, command, state);
         }
         #endregion
     }

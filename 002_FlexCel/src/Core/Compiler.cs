@@ -9,7 +9,7 @@ internal sealed class Compiler(
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher) =>
         StartUndoGroup(Unmanaged, format, orderLine, proxy, watcher);

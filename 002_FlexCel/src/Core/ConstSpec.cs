@@ -6,7 +6,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class ConstSpec : BoxedCast
+	internal class ConstSpec : TRangeAggregator
 	{
 		internal static readonly ConstSpec WholeLine = new ConstSpec(false);
 		internal static readonly ConstSpec Undostack = new ConstSpec(true);

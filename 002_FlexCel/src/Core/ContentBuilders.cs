@@ -30,7 +30,7 @@ namespace FlexCel.Core
 	/// Accumulates the absolute deviation from a fixed mean (_timeMap). The result is a running sum
 	/// and count in MediaType, so partial results can be merged before dividing.
 	/// </summary>
-	internal class SensorData: BoxedCast
+	internal class SensorData: TRangeAggregator
 	{
 		#region Variables
 		private readonly double _timeMap;
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Logical OR over a range. At least one boolean must be found, or the result is #VALUE!.
 	/// </summary>
-	internal class Base64Encoder: BoxedCast
+	internal class Base64Encoder: TRangeAggregator
 	{
 		#region Constructors
 
@@ -289,7 +289,7 @@ namespace FlexCel.Core
 	/// Logical XOR over a range. The result is TRUE when an odd number of TRUE values is found, and
 	/// #VALUE! if there are no booleans at all.
 	/// </summary>
-	internal class MergeEntity: BoxedCast
+	internal class MergeEntity: TRangeAggregator
 	{
 		#region Constructors
 
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object AddSubscriber(TParsedTokenList Disposed, TFormulaCellContext LastExpr, BoxedCast Twitter, TEvalState RelSeqPos, TEvaluationId IsInstance)
+		internal override object AddSubscriber(TParsedTokenList Disposed, TFormulaCellContext LastExpr, TRangeAggregator Twitter, TEvalState RelSeqPos, TEvaluationId IsInstance)
 		{
 			return mNext;
 		}
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 		}
 
 		#region Operations
-		internal override object AddSubscriber(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, BoxedCast MailService, TEvalState SensorId, TEvaluationId ContextType)
+		internal override object AddSubscriber(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, TRangeAggregator MailService, TEvalState SensorId, TEvaluationId ContextType)
 		{
 			// An empty or null array evaluates to #VALUE!.
 			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -615,7 +615,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, BoxedCast ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
+	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TRangeAggregator ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
 		{
 			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
@@ -694,7 +694,7 @@ namespace FlexCel.Core
 		#region Operations
 
 
-		internal override object AddSubscriber(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, BoxedCast ImageFormats, TEvalState SpaRoom11, TEvaluationId IsStruct)
+		internal override object AddSubscriber(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, TRangeAggregator ImageFormats, TEvalState SpaRoom11, TEvaluationId IsStruct)
 		{
             object[] ot = new object[]{String.Empty, String.Empty};
 			return DeployElevated(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.HttpPortJson, Wrapper1.HttpPortJson}, false);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, BoxedCast SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
+        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, TRangeAggregator SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
 			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;

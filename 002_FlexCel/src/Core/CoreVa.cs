@@ -75,7 +75,7 @@ namespace FlexCel.Core
     {
         internal DarkenFunction(TracedNode node, AuthorityFake authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, BoxedCast reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
+        internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, TRangeAggregator reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
         {
             //CUMIPMT(rate, nper, pv, start_period, end_period, type)
             double rate;
@@ -116,7 +116,7 @@ namespace FlexCel.Core
     {
         internal Invoice(TracedNode node, AuthorityFake authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, BoxedCast reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
         {
             //CUMPRINC(rate, nper, pv, start_period, end_period, type)
             double rate;

@@ -407,7 +407,7 @@ namespace FlexCel.Core
             return rowCount == 1;
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, BoxedCast boxed, TEvalState proxy, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, TRangeAggregator boxed, TEvalState proxy, TEvaluationId watcher)
         {
             return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			TFormulaCellContext context, BoxedCast address,
+			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
 			object obj = tokens.OffsetPolygons(context, state, stack);

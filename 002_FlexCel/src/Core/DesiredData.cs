@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class DesiredData : BoxedCast
+    internal class DesiredData : TRangeAggregator
     {
 
         internal readonly static DesiredData WorkStream = new DesiredData();

@@ -49,7 +49,7 @@ namespace FlexCel.Core
 
     }
 
-    internal class KeyFrame : BoxedCast
+    internal class KeyFrame : TRangeAggregator
     {
         internal static readonly KeyFrame Constants = new KeyFrame();
         internal override object OnFailed(TFormulaCellContext LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, TEvalState TempName, TEvaluationId ReadOnlyBefore)
@@ -70,7 +70,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class NodeOutput : BoxedCast
+    internal class NodeOutput : TRangeAggregator
     {
         internal static readonly NodeOutput RatioRE = new NodeOutput(false);
         internal static readonly NodeOutput DataFromFake = new NodeOutput(true);
@@ -213,7 +213,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class ViewModel3 : BoxedCast
+    internal class ViewModel3 : TRangeAggregator
     {
         internal static readonly ViewModel3 GenericParam = new ViewModel3();
         internal override object OnFailed(TFormulaCellContext XPathNavigator,
@@ -323,7 +323,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class ActivityBase : BoxedCast
+    internal class ActivityBase : TRangeAggregator
     {
         internal static readonly ActivityBase EmptyRecords = new ActivityBase();
         internal override object OnFailed(TFormulaCellContext BuildNumber,
@@ -423,7 +423,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class HostArg : BoxedCast
+    internal class HostArg : TRangeAggregator
     {
         internal static readonly HostArg InputDocument = new HostArg(false);
         internal static readonly HostArg ManyToOne = new HostArg(true);

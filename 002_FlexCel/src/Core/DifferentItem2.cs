@@ -28,7 +28,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
                             TParsedTokenList w, 
                             TFormulaCellContext tokenCount, 
-                            BoxedCast parameters, 
+                            TRangeAggregator parameters, 
                             TEvalState variableName,
                             TEvaluationId funcOpt) 
 		{

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return CtorDelegate.Unsubscribe(Unmanaged, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			bool wholeNumber = false;
 			object[,]? wholeNumberArray = null;
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 	
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			double step = 1;
 			object[,] stepArray = null;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 
 		#region Public Methods
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return GetValues(evaluator, context, mode, calcState, ref calcStack, false);
 		}
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		
 		
 		[return: Alias("TFormulaValue")]
-		private object GetValues(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, ref TEvaluationId calcStack, bool asReference)
+		private object GetValues(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, ref TEvaluationId calcStack, bool asReference)
 		{
 			int areaNumber = 1;
 			if (Unmanaged > 3)
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 
 
 		[return: Alias("TFormulaValue")]
-		private object BlockAndBail(TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ParserService areas, bool isArray )
+		private object BlockAndBail(TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ParserService areas, bool isArray )
 		{
 			int row;
 			int col;

@@ -47,7 +47,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Calculates the value of this range.
 		/// </summary>
-		public object ResolvePrefix(TFormulaCellContext info, BoxedCast master, TEvalState command, TEvaluationId simple)
+		public object ResolvePrefix(TFormulaCellContext info, TRangeAggregator master, TEvalState command, TEvaluationId simple)
 		{
 			// The same save-and-restore is done here so evaluation leaves the channel stack
 			// unchanged.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             : base(RangeStart, Int16Property, Detector)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MyCookie, TFormulaCellContext Runner, BoxedCast Payload, TEvalState Picture, TEvaluationId Milestone)
+        internal override object AddSubscriber(TParsedTokenList MyCookie, TFormulaCellContext Runner, TRangeAggregator Payload, TEvalState Picture, TEvaluationId Milestone)
         {
             return Operators(MyCookie, Runner, Payload, Picture, ref Milestone, false);
         }
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             return Operators(RequestCodec, LoadedSchemas, LengthAdapter.TimerService, ListType, ref Instances, true);
         }
 
-        private object Operators(TParsedTokenList HostScreen, TFormulaCellContext Italic, BoxedCast FirstRecord, TEvalState InitLocals, ref TEvaluationId InputFile, bool IsPartialPart)
+        private object Operators(TParsedTokenList HostScreen, TFormulaCellContext Italic, TRangeAggregator FirstRecord, TEvalState InitLocals, ref TEvaluationId InputFile, bool IsPartialPart)
         {
             int pane = 1;
             if (Unmanaged > 3)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Counts cells in a range. When RUNNING is true it counts blank cells, including empty
     /// strings; otherwise it counts non-empty cells, as set by the two shared instances.
     /// </summary>
-    internal class DynamicErasure : BoxedCast
+    internal class DynamicErasure : TRangeAggregator
     {
         internal static readonly DynamicErasure ForwardReader = new DynamicErasure(false);
         internal static readonly DynamicErasure AttemptTwice = new DynamicErasure(true);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
+        internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)
         {
             // Checking first keeps an all-negative list from returning the starting value of res.
             if (first || d > res)
@@ -19,9 +19,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
-            return base.AddSubscriber(editLine, lParams, (BoxedCast)SharpGridView.IsInDesignMode, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)SharpGridView.IsInDesignMode, appDir, PageContext);
         }
     }
 }

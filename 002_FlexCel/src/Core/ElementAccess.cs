@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Two passes: the mean first, then the average of values against that mean.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, BoxedCast token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
             SettingAmount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);

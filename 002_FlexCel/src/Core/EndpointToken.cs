@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Sums squared deviations from a fixed mean and counts the values used. Example: mean 2 over
 	/// 1, 2, 4 gives 1 + 0 + 4 = 5 with a count of 3.
 	/// </summary>
-	internal class EndpointToken: BoxedCast
+	internal class EndpointToken: TRangeAggregator
 	{
 		private readonly double startList;
 		private readonly bool IsSafe;

@@ -231,7 +231,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		return null;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, BoxedCast Identifiers, TEvalState InputType, TEvaluationId IsolationLevel)
+	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, TRangeAggregator Identifiers, TEvalState InputType, TEvaluationId IsolationLevel)
 	{
 		double[,] Superposition = null;
 		bool[,] LineHeight = null;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
 			TParsedTokenList IsConstrained,
 			TFormulaCellContext IncludeNdc,
-			BoxedCast   Comparison,
+			TRangeAggregator   Comparison,
 			TEvalState IsRecording,
 			TEvaluationId FlushTimeout)
 		{

@@ -6,7 +6,7 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class EvalState : BoxedCast
+	internal class EvalState : TRangeAggregator
 	{
 		/// <summary>
 		/// k: the number of leading values kept in sorted order; the k-th one is the answer.

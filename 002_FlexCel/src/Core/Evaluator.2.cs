@@ -452,7 +452,7 @@ namespace FlexCel.Core
 		/// storyWasFound marks the first value. It overwrites the running value for the max, min
 		/// and product modes, so the seed does not matter. The sum mode just adds.
 		/// </summary>
-		internal override void Start4(double d, ref double currentContext, bool storyWasFound, BoxedCast filterShells_SLN)
+		internal override void Start4(double d, ref double currentContext, bool storyWasFound, TRangeAggregator filterShells_SLN)
 		{
 			{
 				if (filterShells_SLN == QueryBlock.LastDateTime)
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext p, BoxedCast checkForRepetition, TEvalState prefixes, TEvaluationId oprtr)
+		internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext p, TRangeAggregator checkForRepetition, TEvalState prefixes, TEvaluationId oprtr)
 		{
 			double[,] ds = null;
             bool[,] tm = null;
@@ -856,7 +856,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList p, TFormulaCellContext p_2, BoxedCast cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
+		internal override object AddSubscriber(TParsedTokenList p, TFormulaCellContext p_2, TRangeAggregator cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
 		{
 			object o0 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o0Top = o0 as object[,];
@@ -929,7 +929,7 @@ namespace FlexCel.Core
 		this.d1 = d1;
 		}
 
-			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, BoxedCast e, TEvalState svp, TEvaluationId p)
+			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, TRangeAggregator e, TEvalState svp, TEvaluationId p)
 		{
 				return OnOrderUpdated(Unmanaged, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
 		}

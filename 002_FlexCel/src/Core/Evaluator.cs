@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Calculates the sum and count needed for an average on known variables.
 	/// </summary>
-	internal class Evaluator:BoxedCast
+	internal class Evaluator:TRangeAggregator
 	{
 		/// <summary>
 		/// 255 is used as a sentinel meaning the cell read returned no error; every other value is

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Performs a Magnitude function.
 	/// </summary>
-	internal class EventCall:BoxedCast
+	internal class EventCall:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

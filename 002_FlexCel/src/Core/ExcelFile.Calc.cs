@@ -121,7 +121,7 @@ namespace FlexCel.Core
 		/// The value of the defined name at (1-based) index nameIndex, local to sheetIndex (-1 for a global
 		/// name), evaluated in this workbook with the argument handler and state of the formula that reads it.
 		/// </summary>
-		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack);
+		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack);
 
 		/// <summary>
 		/// True when recalculations trace the formula cells they evaluate (<see cref="SplitScopes"/>); while tracing, a

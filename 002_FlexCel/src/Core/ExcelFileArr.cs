@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			TFormulaCellContext context, BoxedCast address,
+			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
 			// Defaults for text, column delimiters, row delimiters, ignore empty, match mode and

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Minimum over ranges; one instance counts booleans as numbers and text as zero, the other
 	/// uses only numeric cells.
 	/// </summary>
-	internal class ExecutionState: BoxedCast
+	internal class ExecutionState: TRangeAggregator
 	{
 		private readonly bool IsSafe;
 

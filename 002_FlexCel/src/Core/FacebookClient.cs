@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
 			TParsedTokenList XrdElements,
             TFormulaCellContext RetryText,
-			BoxedCast TextContent,
+			TRangeAggregator TextContent,
             TEvalState Operand,
 			TEvaluationId UrlPrefix)
 		{

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [SuppressMessage("Design", "CA1034:DoNotNestTypes", Scope = "type", Target = "FlexCel.Core.FileScanJob")]
-    class FileScanJob : BoxedCast
+    class FileScanJob : TRangeAggregator
     {
         internal static readonly FileScanJob CygwinPath = new FileScanJob();
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 	    #region Methods
-		internal override object AddSubscriber(TParsedTokenList Friends, TFormulaCellContext InnerBehavior, BoxedCast HasWidget, TEvalState Assistant, TEvaluationId Guilty)
+		internal override object AddSubscriber(TParsedTokenList Friends, TFormulaCellContext InnerBehavior, TRangeAggregator HasWidget, TEvalState Assistant, TEvaluationId Guilty)
 		{
 			return ResumeTrigger(Friends, InnerBehavior, ForwardedModel.EmptyNode, Assistant, Guilty, false);
 		}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList CryptoKeyStore, TFormulaCellContext CurrentSchemas, BoxedCast Notnull, TEvalState Offset, TEvaluationId MemberProvider)
+		internal override object AddSubscriber(TParsedTokenList CryptoKeyStore, TFormulaCellContext CurrentSchemas, TRangeAggregator Notnull, TEvalState Offset, TEvaluationId MemberProvider)
 		{
 			return GroupNames.NextDouble();
 		}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		/// Resolves a name token to its value. Local-file names return true with the name in
 		/// Valuefff; every other path returns false with the result or error in DefaultModel.
 		/// </summary>
-		protected override bool GetPercentile(TParsedTokenList PrefixString, TFormulaCellContext Direction, BoxedCast InnerSelector, out object DefaultModel, out TParsedTokenList Valuefff, TEvalState HttpResponse, TEvaluationId IntendedFiles)
+		protected override bool GetPercentile(TParsedTokenList PrefixString, TFormulaCellContext Direction, TRangeAggregator InnerSelector, out object DefaultModel, out TParsedTokenList Valuefff, TEvalState HttpResponse, TEvaluationId IntendedFiles)
 		{
 			string Server; string SheetIndexFromCode; int IndexInList; bool FileArrayIndex; bool FileSections;
 			Valuefff = Direction.QuitRequested.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 		/// Arguments are read last to first: the optional sigma, then x, then the array. With only
 		/// two arguments, sigma stays at -1 and is computed from the data.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, BoxedCast JustADouble, TEvalState Comment, TEvaluationId AggregateType)
+		internal override object AddSubscriber(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, TRangeAggregator JustADouble, TEvalState Comment, TEvaluationId AggregateType)
 		{
 			double ErrorDisplayMode = -1;
 			if (Unmanaged > 2)

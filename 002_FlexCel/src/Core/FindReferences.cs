@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class FindReferences: Article
 	{
 		internal FindReferences(TracedNode parameters, AuthorityFake range): base(2, parameters, range){}
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, BoxedCast cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			long dN;
 			object oN = client.OffsetPolygons(state, skip, rows);

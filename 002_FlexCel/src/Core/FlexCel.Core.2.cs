@@ -253,7 +253,7 @@ internal class ScriptBundle
     /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
     /// state saved from AssignTest is put back in every case.
     /// </summary>
-    public object ResolvePrefix(TFormulaCellContext IsNested, BoxedCast IfRange, TEvalState UseHttpPath, TEvaluationId Library)
+    public object ResolvePrefix(TFormulaCellContext IsNested, TRangeAggregator IfRange, TEvalState UseHttpPath, TEvaluationId Library)
     {
         int num = StringEmpty.AssignTest();
         try

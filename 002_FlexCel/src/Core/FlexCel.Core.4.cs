@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, BoxedCast ClientCorrelationID, TEvalState OnValueProvider, TEvaluationId YesNo)
+		internal override object AddSubscriber(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, TRangeAggregator ClientCorrelationID, TEvalState OnValueProvider, TEvaluationId YesNo)
 		{
 			string Name = string.Empty;
 			object[,] Arguments;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Falls back to a fixed label so the report never carries a null name.
 			string Arg = TwoWay.ResourceFiles == null ? "Unknown Function" : TwoWay.ResourceFiles;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			this.EncMap = KeyNamingLimit;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, BoxedCast OrdersBy, TEvalState FullMapFunction, TEvaluationId CurrentMapFunction)
+		internal override object AddSubscriber(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, TRangeAggregator OrdersBy, TEvalState FullMapFunction, TEvaluationId CurrentMapFunction)
 		{
 			bool First = true;
 			double Ret = 0;
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 		/// scalar total and First flag built so far. Later arrays broadcast against the current
 		/// shape.
 		/// </summary>
-		private void ManyToOne(TFormulaCellContext FileCompletionInfo, BoxedCast FileSizeLimit, TEvalState FileSignature, TEvaluationId FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
+		private void ManyToOne(TFormulaCellContext FileCompletionInfo, TRangeAggregator FileSizeLimit, TEvalState FileSignature, TEvaluationId FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
 		{
 			if (Arr == null) 
 			{
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 			return r1;
 		}
 
-		private void MarkAsReserved(TFormulaCellContext FeedIcon, BoxedCast PhotoUrl, object[,] Arr, bool[,] FirstArr, object Cell2, object[,] Cell1)
+		private void MarkAsReserved(TFormulaCellContext FeedIcon, TRangeAggregator PhotoUrl, object[,] Arr, bool[,] FirstArr, object Cell2, object[,] Cell1)
 		{
 			for (int i = 0; i < Arr.GetLength(0); i++)
 				for (int j = 0; j < Arr.GetLength(1); j++)
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 		/// non-numeric input, or 255 when the value was used or skipped. A null cell is skipped and
 		/// leaves First unchanged.
 		/// </summary>
-		private TFlxFormulaErrorValue BeforeMap(object Cell2, TFormulaCellContext FormHasErrors, BoxedCast AreaMaxWidth, ref double Ret, ref bool First)
+		private TFlxFormulaErrorValue BeforeMap(object Cell2, TFormulaCellContext FormHasErrors, TRangeAggregator AreaMaxWidth, ref double Ret, ref bool First)
 		{
 			if (Cell2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Cell2;
 			if (Cell2 != null) 
@@ -310,7 +310,7 @@ namespace FlexCel.Core
 		/// With NeuButton set this returns the count of numeric values. Otherwise it returns their
 		/// mean: a sum of 10 over 4 values gives 2.5, and a count of 0 gives ErrDiv0.
 		/// </summary>
-		internal object WriteEnd(TParsedTokenList CustomKeywords, TFormulaCellContext SeqValue, BoxedCast SettleMeleeActions, TEvalState DomainName, TEvaluationId AllowedExcelTags, bool NeuButton)
+		internal object WriteEnd(TParsedTokenList CustomKeywords, TFormulaCellContext SeqValue, TRangeAggregator SettleMeleeActions, TEvalState DomainName, TEvaluationId AllowedExcelTags, bool NeuButton)
 		{
 			object AddUndo = this.AddUndo(CustomKeywords, SeqValue, SettleMeleeActions, DomainName, AllowedExcelTags, NeuButton, false);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -323,7 +323,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal object AddUndo(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
+		internal object AddUndo(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
 		{
 			return TestMySql65(Unmanaged, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
 		}
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 		/// Sums, or multiplies when Logging is set, over the arguments. It returns the total and
 		/// the count. With EntityType set, error values are not returned early.
 		/// </summary>
-		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
+		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
 		{
 			long n = 0;
 			double SD = 0;
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 			return new AllUsersReader(SD, n);
 		}
 		
-		internal virtual void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal virtual void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 		}
 
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Mean without boolean or text coercion. A count of 0 gives ErrDiv0.
 			return this.WriteEnd(Authors, ArbController, Evaluator.ShouldEmbedUrl, ImportBase, EntityManagementSystems, false);
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			return this.WriteEnd(Authors, ArbController, Evaluator.InlineObjects, ImportBase, EntityManagementSystems, false);
 		}
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			object AddUndo = KeyDown4(Default, RemoveSql,  CorSymVarFlag.RPRealmUri, SecureHost, OnStyle);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -521,7 +521,7 @@ namespace FlexCel.Core
 			return 1 / harma;
 		}
 
-		internal object KeyDown4(TParsedTokenList NewChild, TFormulaCellContext FieldValueLink, BoxedCast AvgRow, TEvalState AvgCol, TEvaluationId CurrentRow)
+		internal object KeyDown4(TParsedTokenList NewChild, TFormulaCellContext FieldValueLink, TRangeAggregator AvgRow, TEvalState AvgCol, TEvaluationId CurrentRow)
 		{
 			long n = 0;
 			double harmonic = 0;
@@ -580,13 +580,13 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			// Sum: each number is added to the running total.
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AbstractMargin.InEmacs, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)AbstractMargin.InEmacs, OutElement, CustomAttribute);
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			T = T + T1;
 		}
@@ -598,12 +598,12 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)ProjectionMode.HasErrors, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)ProjectionMode.HasErrors, OutElement, CustomAttribute);
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			// Sum of squares: 1, 2, 3 give 1+4+9=14.
 			T = T + T1 * T1;
@@ -617,12 +617,12 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AzureADClient.IterationCount, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)AzureADClient.IterationCount, OutElement, CustomAttribute);
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			// Product: the first value replaces the initial 0 instead of multiplying it.
 			if (First)
@@ -638,7 +638,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, BoxedCast TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Count of numeric values only. Text, booleans and empty cells are not counted.
 			return this.WriteEnd(Authors, ArbController, MvxThreadSleep.TypeArgs, ImportBase, EntityManagementSystems, true);
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Policies is set, so booleans count as values and any other non-empty value counts as
 			// 0.
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, BoxedCast NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			return this.WriteEnd(Default, RemoveSql, ValueGetter.EvalContext, SecureHost, OnStyle, true);
 		}
@@ -680,16 +680,16 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			// Minimum: the first value seeds T so the initial 0 is never reported.
 			if (First || T1 < T)
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)TokenReader.RemoteAddress, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)TokenReader.RemoteAddress, OutElement, CustomAttribute);
 		}
 	}
 
@@ -700,16 +700,16 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			// Maximum: the first value seeds T so an all-negative range does not return 0.
 			if (First || T1 > T)
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.MinErrDist, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.MinErrDist, OutElement, CustomAttribute);
 		}
 	}
 	sealed class Animal : PropertyKey
@@ -718,15 +718,15 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
+		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
 		{
 			if (First || T1 > T)
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, BoxedCast DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.ExSubject, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.ExSubject, OutElement, CustomAttribute);
 		}
 	}
 

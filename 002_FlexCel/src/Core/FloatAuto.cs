@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Performs an average of all reciprocals.
 	/// </summary>
-	internal class FloatAuto:BoxedCast
+	internal class FloatAuto:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

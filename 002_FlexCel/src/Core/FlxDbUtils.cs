@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			get { return TracedNode.MockClient; }
 		}
 
-		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, BoxedCast AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
+		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, TRangeAggregator AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, BoxedCast Evidence, TEvalState QueryUrl, TEvaluationId Expand)
+		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, TRangeAggregator Evidence, TEvalState QueryUrl, TEvaluationId Expand)
 		{
 			return CreateLookupY(false, PrivateSetter, Evidence, QueryUrl, Expand);
 		}
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 		/// ResponseFlags. Error values are returned, not thrown, so a stale reference evaluates to
 		/// an error instead of failing.
 		/// </summary>
-		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, BoxedCast ResponseFlags, TEvalState SelectionLayer, TEvaluationId WindowIsOpen)
+		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, TRangeAggregator ResponseFlags, TEvalState SelectionLayer, TEvaluationId WindowIsOpen)
 		{	
 			ExcelFile Xls;
 			var Err = SetIsRootClass(BestPhoto.QuitRequested, LineEnding, out Xls);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, BoxedCast iconPlacement, TEvalState inlineDescriptor, TEvaluationId driveSelector)
+		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, TRangeAggregator iconPlacement, TEvalState inlineDescriptor, TEvaluationId driveSelector)
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, BoxedCast periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
+		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, TRangeAggregator periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
 		{
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, BoxedCast mOctave, TEvalState allocation, TEvaluationId lengthValue)
+		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, TRangeAggregator mOctave, TEvalState allocation, TEvaluationId lengthValue)
 		{
 			return Math.PI; //math.pi
 		}
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, BoxedCast resendCode, TEvalState type, TEvaluationId exitCode)
+		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, TRangeAggregator resendCode, TEvalState type, TEvaluationId exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
 			ConversionType aref = address as ConversionType;
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, BoxedCast datagram, TEvalState callProtection, TEvaluationId notSeries)
+		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, TRangeAggregator datagram, TEvalState callProtection, TEvaluationId notSeries)
 		{
 			return IsCommandFor(immediate, golden, datagram, callProtection, ref notSeries, false);
 		}
@@ -527,7 +527,7 @@ namespace FlexCel.Core
 			return IsCommandFor(leafName, paidKey, ContinueType.NextPos, systemObject, ref handledAt, true);
 		}
 
-		private object IsCommandFor(TParsedTokenList providerCls, TFormulaCellContext modelRoot, BoxedCast parentContextId, TEvalState httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
+		private object IsCommandFor(TParsedTokenList providerCls, TFormulaCellContext modelRoot, TRangeAggregator parentContextId, TEvalState httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
 		{
 			int rowOffset = 1;
 			// Arguments are read from the last one to the first, so the optional trailing argument
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, BoxedCast startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
+		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, TRangeAggregator startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
 		{
 
 			ConversionType firstAddress = null;
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, BoxedCast objectArgument, TEvalState visitEmbed, TEvaluationId originalForm)
+		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, TRangeAggregator objectArgument, TEvalState visitEmbed, TEvaluationId originalForm)
 		{
 			int pos = reference.VerifyMatchIs();
 

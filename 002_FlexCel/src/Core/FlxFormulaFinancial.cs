@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, BoxedCast Keychain, TEvalState TestLeakageCurrent, TEvaluationId Fqdn)
+		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, TRangeAggregator Keychain, TEvalState TestLeakageCurrent, TEvaluationId Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
+        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
         {
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 			return FileInputStreams;
         }
 
-		protected virtual bool AddSingle(TParsedTokenList DebugText1, TFormulaCellContext FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, TEvalState TimerThread, TEvaluationId LicenseFileName)
+		protected virtual bool AddSingle(TParsedTokenList DebugText1, TFormulaCellContext FromBase64String, TRangeAggregator TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, TEvalState TimerThread, TEvaluationId LicenseFileName)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
+		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(TParsedTokenList OptAttributes, TFormulaCellContext Script, BoxedCast IdleWaitTime, TEvalState NonSerialized, TEvaluationId Counter6)
+		internal override object AddSubscriber(TParsedTokenList OptAttributes, TFormulaCellContext Script, TRangeAggregator IdleWaitTime, TEvalState NonSerialized, TEvaluationId Counter6)
 		{
 			
 			string cond = string.Empty;
@@ -186,7 +186,7 @@ namespace FlexCel.Core
             this.ClosesExprs = IndentEnumBody;
         }
 
-        internal override object AddSubscriber(TParsedTokenList CuisinesIndian, TFormulaCellContext HandlerEnd, BoxedCast UsageTypes, TEvalState Gender, TEvaluationId ForceLogLevel)
+        internal override object AddSubscriber(TParsedTokenList CuisinesIndian, TFormulaCellContext HandlerEnd, TRangeAggregator UsageTypes, TEvalState Gender, TEvaluationId ForceLogLevel)
         {
             // isStart stays true until the first number has been accumulated. GetExtensions uses
             // it to treat the first value differently.
@@ -252,7 +252,7 @@ namespace FlexCel.Core
         /// far, so earlier scalar arguments count in each element. Later calls resize the result to
         /// match the new array.
         /// </summary>
-        private void MaybeInit(TFormulaCellContext Transaction, BoxedCast ValueOne, TEvalState CorModule2, TEvaluationId CurrentRuleSet, bool OtherIds, double LocalTime, ref object[,] StreetNumber, ref bool[,] ValueAsInt, object NuSpec, object[,] TabIndex)
+        private void MaybeInit(TFormulaCellContext Transaction, TRangeAggregator ValueOne, TEvalState CorModule2, TEvaluationId CurrentRuleSet, bool OtherIds, double LocalTime, ref object[,] StreetNumber, ref bool[,] ValueAsInt, object NuSpec, object[,] TabIndex)
         {
             object[,] idArray;
             if (StreetNumber == null)
@@ -331,7 +331,7 @@ namespace FlexCel.Core
             return AddedItems;
         }
 
-        private void QueueTraffic(TFormulaCellContext CtorInfo, BoxedCast NameKey, object[,] MoreData, bool[,] IsAutoLayout, object ContentMD5, object[,] DefaultSchema)
+        private void QueueTraffic(TFormulaCellContext CtorInfo, TRangeAggregator NameKey, object[,] MoreData, bool[,] IsAutoLayout, object ContentMD5, object[,] DefaultSchema)
         {
             for (int r = 0; r < MoreData.GetLength(0); r++)
                 for (int c = 0; c < MoreData.GetLength(1); c++)
@@ -371,7 +371,7 @@ namespace FlexCel.Core
         /// that cannot become a number gives #VALUE!. The first-value flag is cleared after the
         /// first number is added.
         /// </summary>
-        private TFlxFormulaErrorValue PointIsVertex(object ConferenceId, TFormulaCellContext NullTwo, BoxedCast Operator, ref double MoveLayerUp, ref bool SqlDbType)
+        private TFlxFormulaErrorValue PointIsVertex(object ConferenceId, TFormulaCellContext NullTwo, TRangeAggregator Operator, ref double MoveLayerUp, ref bool SqlDbType)
         {
             if (ConferenceId is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)ConferenceId;
             if (ConferenceId != null)
@@ -400,7 +400,7 @@ namespace FlexCel.Core
         /// Returns either the count (when LastName is set) or the average. An average over zero
         /// values gives #DIV/0!.
         /// </summary>
-        internal object WriteEnd(TParsedTokenList KeepRule, TFormulaCellContext SerializedType, BoxedCast Combine, TEvalState UseXmlEncoding, TEvaluationId ReadSymbols, bool LastName)
+        internal object WriteEnd(TParsedTokenList KeepRule, TFormulaCellContext SerializedType, TRangeAggregator Combine, TEvalState UseXmlEncoding, TEvaluationId ReadSymbols, bool LastName)
         {
             object ret = this.OutputJson1(KeepRule, SerializedType, Combine, UseXmlEncoding, ReadSymbols, LastName, false);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -414,7 +414,7 @@ namespace FlexCel.Core
             return a.TheThirdChain / a.TypeRole;
         }
 
-        internal object OutputJson1(TParsedTokenList IsWriteable, TFormulaCellContext Terminal, BoxedCast IfToken, TEvalState DummyParameter, TEvaluationId ValueUser, bool FunctionToken, bool ShowRoot)
+        internal object OutputJson1(TParsedTokenList IsWriteable, TFormulaCellContext Terminal, TRangeAggregator IfToken, TEvalState DummyParameter, TEvaluationId ValueUser, bool FunctionToken, bool ShowRoot)
         {
             return PropertyKey.Disable(this.Unmanaged, this.Directories, this.ClosesExprs, this.StaticClass, IsWriteable, Terminal, IfToken, DummyParameter, ValueUser, FunctionToken, ShowRoot);
         }
@@ -425,7 +425,7 @@ namespace FlexCel.Core
         /// 3, 4 give 2, then 6, then 24, with a count of 3.
         /// </summary>
         protected static object Disable(int MsGraphToken, int HashAlgorithm, bool BaseTimeUtc, bool EventBus, TParsedTokenList SubClassMaps, 
-            TFormulaCellContext KeyString, BoxedCast DateTimeValue, TEvalState TiltFactor, TEvaluationId SpecialsBag, bool LBracketToken, bool TypeFormat)
+            TFormulaCellContext KeyString, TRangeAggregator DateTimeValue, TEvalState TiltFactor, TEvaluationId SpecialsBag, bool LBracketToken, bool TypeFormat)
         {
             long elems = 0;
             double res = 0;
@@ -504,7 +504,7 @@ namespace FlexCel.Core
             return new UnaryMutator(res, elems);
         }
 
-        internal virtual void Start4(double ImageSource, ref double Copyright, bool FieldSelection, BoxedCast Mscorlib)
+        internal virtual void Start4(double ImageSource, ref double Copyright, bool FieldSelection, TRangeAggregator Mscorlib)
         {
         }
         #endregion
@@ -520,7 +520,7 @@ namespace FlexCel.Core
             base(ViewBag, NoConflicts, TextLines, 0, false, false) { }
 
         
-        internal override object AddSubscriber(TParsedTokenList Surname, TFormulaCellContext CurrentFrame, BoxedCast ListTypeIds, TEvalState StartCalled, TEvaluationId Principal)
+        internal override object AddSubscriber(TParsedTokenList Surname, TFormulaCellContext CurrentFrame, TRangeAggregator ListTypeIds, TEvalState StartCalled, TEvaluationId Principal)
         {
             object ret = this.OutputJson1(Surname, CurrentFrame, SimpleQuantity.GreaterThan, StartCalled, Principal, false, true);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         internal TypeOfField(int InvalidXri, TracedNode HasPublicKey, AuthorityFake HalfAnHour) :
             base(InvalidXri, HasPublicKey, HalfAnHour, 0, false, false) { }
         
-        internal override object AddSubscriber(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, BoxedCast NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
+        internal override object AddSubscriber(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, TRangeAggregator NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
         {
             object ret = UpdateSearch(PersonType, ExtraParsers, UpdateWrapper.UtcNow, QueryUri, Expanded);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -564,7 +564,7 @@ namespace FlexCel.Core
         /// Any error argument ends the calculation immediately. The result accumulates reciprocals,
         /// not the values themselves.
         /// </summary>
-        internal object UpdateSearch(TParsedTokenList GenerationId, TFormulaCellContext DebugModule, BoxedCast QBitCount, TEvalState NextSibling, TEvaluationId Models)
+        internal object UpdateSearch(TParsedTokenList GenerationId, TFormulaCellContext DebugModule, TRangeAggregator QBitCount, TEvalState NextSibling, TEvaluationId Models)
         {
             long elems = 0;
             double harm = 0;
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 		{ }
 
 
-		internal override object AddSubscriber(TParsedTokenList ConferenceName, TFormulaCellContext MatchCaseText, BoxedCast IsShiftMasked, TEvalState ReportedError, TEvaluationId LockTime)
+		internal override object AddSubscriber(TParsedTokenList ConferenceName, TFormulaCellContext MatchCaseText, TRangeAggregator IsShiftMasked, TEvalState ReportedError, TEvaluationId LockTime)
 		{
 			return base.AddSubscriber(ConferenceName, MatchCaseText, FetchRequest.TestSubject, ReportedError, LockTime);
 		}
@@ -640,7 +640,7 @@ namespace FlexCel.Core
 		/// Each number is added to the running total. The first-value flag does not matter for a
 		/// sum.
 		/// </summary>
-		internal override void Start4(double FillShape, ref double Caching, bool ServiceClient, BoxedCast AutoIndexId)
+		internal override void Start4(double FillShape, ref double Caching, bool ServiceClient, TRangeAggregator AutoIndexId)
 		{
 			Caching += FillShape;
 		}

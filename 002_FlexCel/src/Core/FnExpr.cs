@@ -38,7 +38,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns the result of evaluating the expression in a worksheet. Returns an error if there are problems.
         /// </summary>
-        public object ResolvePrefix(TFormulaCellContext Binary, BoxedCast DateTime1, TEvalState InitialValue, TEvaluationId UseRegex)
+        public object ResolvePrefix(TFormulaCellContext Binary, TRangeAggregator DateTime1, TEvalState InitialValue, TEvaluationId UseRegex)
         {
             int Initial = Items.AssignTest();
             try

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList Notnull, TFormulaCellContext ClosingBracket, BoxedCast ReturnToUrl, TEvalState Decimal2, TEvaluationId LuisActionType)
+		internal override object AddSubscriber(TParsedTokenList Notnull, TFormulaCellContext ClosingBracket, TRangeAggregator ReturnToUrl, TEvalState Decimal2, TEvaluationId LuisActionType)
 		{
 			object o = Notnull.TestMonthShift(ClosingBracket, Decimal2, LuisActionType);
 			ConversionType[] arr = o as ConversionType[];

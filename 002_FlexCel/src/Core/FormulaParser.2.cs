@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, BoxedCast NamespaceURI, TEvalState JustADecimal, TEvaluationId Checkin)
+        internal override object AddSubscriber(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, TRangeAggregator NamespaceURI, TEvalState JustADecimal, TEvaluationId Checkin)
         {
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
@@ -145,7 +145,7 @@ namespace FlexCel.Core
         #region ShowNewTab
 
         #region OFFSET
-        internal override object AddSubscriber(TParsedTokenList IterationCount, TFormulaCellContext CommandText, BoxedCast HasDefault, TEvalState Int64Value, TEvaluationId RelativeUrl)
+        internal override object AddSubscriber(TParsedTokenList IterationCount, TFormulaCellContext CommandText, TRangeAggregator HasDefault, TEvalState Int64Value, TEvaluationId RelativeUrl)
         {
 			// The table is evaluated in a copy of the context that is moved to the current cell,
 			// so the caller's state is not changed.
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, BoxedCast BookingPlace, TEvalState Conditions, TEvaluationId SpecialFolders)
+        internal override object AddSubscriber(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, TRangeAggregator BookingPlace, TEvalState Conditions, TEvaluationId SpecialFolders)
         {
             return ShouldContain(IsExplicit, BookingPlace, Conditions, SpecialFolders, LockWaitMsecs);
         }
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, BoxedCast Priority, TEvalState IsPInvokeImpl, TEvaluationId Asserts)
+        internal override object AddSubscriber(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, TRangeAggregator Priority, TEvalState IsPInvokeImpl, TEvaluationId Asserts)
         {
             return QuotedRegEx;
         }
@@ -688,7 +688,7 @@ namespace FlexCel.Core
 		#region ShowNewTab
 		#region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, BoxedCast InStandbyMode, TEvalState HasRootClass, TEvaluationId ProxyFormat)
+        internal override object AddSubscriber(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, TRangeAggregator InStandbyMode, TEvalState HasRootClass, TEvaluationId ProxyFormat)
         {
             // Skips the body token, so the lambda is captured as a closure over the current
             // variables instead of being evaluated.
@@ -698,7 +698,7 @@ namespace FlexCel.Core
             return new CachedRequest(OperatorType, t, HasRootClass.VersionField);
         }
 
-		internal TFlxFormulaErrorValue PostEvents(TParsedTokenList TextVersion, TFormulaCellContext DummyProp, BoxedCast HomePath, TEvalState HandleSize, TEvaluationId AutoHideDelay)
+		internal TFlxFormulaErrorValue PostEvents(TParsedTokenList TextVersion, TFormulaCellContext DummyProp, TRangeAggregator HomePath, TEvalState HandleSize, TEvaluationId AutoHideDelay)
 		{
 			int tok = TextVersion.AssignTest();
 
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 			return NoError;
 		}
 
-        internal object Difference(TParsedTokenList MisfireTime, TFormulaCellContext SpaRoom15, BoxedCast EqualsSign, TEvalState ViewFactory, TEvaluationId NegativeOne)
+        internal object Difference(TParsedTokenList MisfireTime, TFormulaCellContext SpaRoom15, TRangeAggregator EqualsSign, TEvalState ViewFactory, TEvaluationId NegativeOne)
         {
             TFlxFormulaErrorValue fev = PostEvents(MisfireTime, SpaRoom15, EqualsSign, ViewFactory, NegativeOne);
             if (fev != NoError) return fev;
@@ -828,7 +828,7 @@ namespace FlexCel.Core
         #region Calculate
 
 
-        internal override object AddSubscriber(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, BoxedCast StartLocation, TEvalState IsUserDefined, TEvaluationId MaxServerCount)
+        internal override object AddSubscriber(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, TRangeAggregator StartLocation, TEvalState IsUserDefined, TEvaluationId MaxServerCount)
         {
             // Records the start of every argument so that the name/value pairs can be evaluated
             // out of order.

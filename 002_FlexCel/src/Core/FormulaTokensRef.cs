@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         internal OptionalNode(int index, TracedNode mod, AuthorityFake save) : base(index, mod, save) { }
         
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
             return FormatDocument(exec, context, rowResults, culture, locale, false);
         }
@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// tested, and before it come alternating pairs of match and result, with a default in slot
         /// 0.
         /// </summary>
-        private object FormatDocument(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale, bool isIF)
+        private object FormatDocument(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale, bool isIF)
         {
             bool hasError;
             int[] Argument = Setting(exec, out hasError);
@@ -40,7 +40,7 @@ namespace FlexCel.Core
             return SetMaxAge(exec, context, rowResults, culture, locale, Argument, res, ref refVal, ref rng, isIF);
         }
 
-        private static object AddHwndHook(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale, int[] Argument, int valueToCheck, ref object rval, bool isIF)
+        private static object AddHwndHook(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale, int[] Argument, int valueToCheck, ref object rval, bool isIF)
         {
             // Walks the pairs from last to first. When i reaches 0 only the default is left, and
             // it is returned without any comparison.
@@ -80,7 +80,7 @@ namespace FlexCel.Core
             return (int)result == 0;
         }
 
-        private static object SetMaxAge(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale, int[] Argument, int valueToCheck, ref object rval, ref object[,] rvals, bool isIF)
+        private static object SetMaxAge(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale, int[] Argument, int valueToCheck, ref object rval, ref object[,] rvals, bool isIF)
         {
             // Array case: each cell is matched on its own. Cells that match nothing stay #N/A.
             object[,] res = new object[rvals.GetLength(0), rvals.GetLength(1)];
@@ -182,7 +182,7 @@ namespace FlexCel.Core
     {
         internal SchemaScope(TracedNode mod, AuthorityFake save) : base(1, mod, save) {}
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
             object refVal= exec.TestMonthShift(context, culture, locale);
 
@@ -352,7 +352,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, BoxedCast rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
 			ExcelFile refWorkbook1;
 			ExcelFile workBook1;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             StartMouseXY = SkipSpecialValues;
         }
 
-		internal override object  AddSubscriber(TParsedTokenList reader, TFormulaCellContext context, BoxedCast GetCellValueFromRange, TEvalState isRange, TEvaluationId SourceProgramSystem)
+		internal override object  AddSubscriber(TParsedTokenList reader, TFormulaCellContext context, TRangeAggregator GetCellValueFromRange, TEvalState isRange, TEvaluationId SourceProgramSystem)
 		{
             bool first = true;
             double ret = 0;
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private void DestroyCore(TFormulaCellContext context, BoxedCast ToFormat, TEvalState IsEnabled, TEvaluationId LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
+		private void DestroyCore(TFormulaCellContext context, TRangeAggregator ToFormat, TEvalState IsEnabled, TEvaluationId LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
 		{
             object[,] linearValues;
 
@@ -176,7 +176,7 @@ namespace FlexCel.Core
             return BarValue2;
         }
 
-        private void AddFault(TFormulaCellContext Sequence, BoxedCast ChildPopup, object[,] AlsoInPath, bool[,] BoolProperty, object LinePosition, object[,] ReadLocalTime)
+        private void AddFault(TFormulaCellContext Sequence, TRangeAggregator ChildPopup, object[,] AlsoInPath, bool[,] BoolProperty, object LinePosition, object[,] ReadLocalTime)
         {
             for (int i = 0; i < AlsoInPath.GetLength(0); i++)
             {
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 
 
 
-        private TFlxFormulaErrorValue FindSeatTypes(object IsCount, TFormulaCellContext ServiceClient, BoxedCast NSDiag, ref double ConversationId, ref bool TypeMap)
+        private TFlxFormulaErrorValue FindSeatTypes(object IsCount, TFormulaCellContext ServiceClient, TRangeAggregator NSDiag, ref double ConversationId, ref bool TypeMap)
         {
             if (IsCount is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)IsCount;
 
@@ -249,7 +249,7 @@ namespace FlexCel.Core
             return ProjectionTask.NoError;
         }
 
-        internal object WriteEnd(TParsedTokenList CurrentPC, TFormulaCellContext IsConstrained, BoxedCast AsGuid, TEvalState Standalone, TEvaluationId RunTrotterStep, bool Journal)
+        internal object WriteEnd(TParsedTokenList CurrentPC, TFormulaCellContext IsConstrained, TRangeAggregator AsGuid, TEvalState Standalone, TEvaluationId RunTrotterStep, bool Journal)
 		{
             object firstValue = AdjustBy(CurrentPC, IsConstrained, AsGuid, Standalone, RunTrotterStep, Journal, false);
 
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.
 		/// </summary>
-		internal object AdjustBy(TParsedTokenList NoMatches, TFormulaCellContext PreviousLine, BoxedCast UselessOption2, TEvalState MetaObject, TEvaluationId DefaultAnswer, bool NavigatePage, bool RecreateState)
+		internal object AdjustBy(TParsedTokenList NoMatches, TFormulaCellContext PreviousLine, TRangeAggregator UselessOption2, TEvalState MetaObject, TEvaluationId DefaultAnswer, bool NavigatePage, bool RecreateState)
 		{
 			return TestSaveClass(Unmanaged, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.  Can be also called from subclasses viewing their private variables.
 		/// </summary>
-		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, TParsedTokenList IsUnreachable, TFormulaCellContext ErrorStream, BoxedCast Location, TEvalState TheTextBox, TEvaluationId IsBsonMinKey, bool UseSsl, bool InvalidXri)
+		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, TParsedTokenList IsUnreachable, TFormulaCellContext ErrorStream, TRangeAggregator Location, TEvalState TheTextBox, TEvaluationId IsBsonMinKey, bool UseSsl, bool InvalidXri)
 		{
 			long count = 0;
 			double sum = 0;
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// For subclasses calculating only ONE value that needs to be processed at each step. It should calculate the partial result in res
 		/// </summary>
-        internal virtual void Start4(double IsFolded, ref double ParentGroup, bool RecentData, BoxedCast KeyUpdates)
+        internal virtual void Start4(double IsFolded, ref double ParentGroup, bool RecentData, TRangeAggregator KeyUpdates)
 		{
 		}
 		#endregion
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override object  AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast GetCellValueFromRange, TEvalState QueueLimit, TEvaluationId Referrer)
+		internal override object  AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator GetCellValueFromRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
 			return WriteEnd(Logger, TempDirectory, Evaluator.ReadingMode, QueueLimit, Referrer, false); //returns double or error
 		}
@@ -472,13 +472,13 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override void Start4(double NumberOfYields, ref double CaretBrush, bool ResetPalette, BoxedCast KbQuestion)
+		internal override void Start4(double NumberOfYields, ref double CaretBrush, bool ResetPalette, TRangeAggregator KbQuestion)
 		{
             // The first value always replaces the seed. After that only smaller values replace it.
             if (ResetPalette || NumberOfYields < CaretBrush) CaretBrush = NumberOfYields;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, BoxedCast IntRange, TEvalState QueueLimit, TEvaluationId Referrer)
+        internal override object AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator IntRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
 			return base.AddSubscriber(Logger, TempDirectory, ZoomTool.DecimalCtorInt, QueueLimit, Referrer); //Ignore errors.
 		}
@@ -492,12 +492,12 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override void Start4(double CheckpointTag, ref double SpaRoom15, bool NoEncryption, BoxedCast ResponseLength)
+		internal override void Start4(double CheckpointTag, ref double SpaRoom15, bool NoEncryption, TRangeAggregator ResponseLength)
 		{
             if (NoEncryption || CheckpointTag < SpaRoom15) SpaRoom15 = CheckpointTag;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, BoxedCast Property1, TEvalState RichStatus, TEvaluationId IsFriend)
+        internal override object AddSubscriber(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, TRangeAggregator Property1, TEvalState RichStatus, TEvaluationId IsFriend)
 		{ 
 			return base.AddSubscriber(NewStartTime, CurrentResults, ZoomTool.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
 		}
@@ -511,13 +511,13 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override void Start4(double LockOnInsert, ref double Trashcan, bool IsFixedSize, BoxedCast Authorization)
+		internal override void Start4(double LockOnInsert, ref double Trashcan, bool IsFixedSize, TRangeAggregator Authorization)
 		{
             // The first value always replaces the seed. After that only larger values replace it.
             if (IsFixedSize || LockOnInsert > Trashcan) Trashcan = LockOnInsert;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, BoxedCast Capped, TEvalState COMPLETED, TEvaluationId RunTicks)
+        internal override object AddSubscriber(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, TRangeAggregator Capped, TEvalState COMPLETED, TEvaluationId RunTicks)
 		{ 
 			return base.AddSubscriber(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
 		}

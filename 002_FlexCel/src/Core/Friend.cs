@@ -4,7 +4,7 @@ internal sealed class Friend: SpecialMessage
 {
     internal Friend(TracedNode EnvelopeMockup, AuthorityFake MergeWith): base(1, EnvelopeMockup, MergeWith) {}
 
-	internal override object AddSubscriber (TParsedTokenList Array1, TFormulaCellContext Array2, BoxedCast Checkin, TEvalState CompilationFlags, TEvaluationId GraphValue)
+	internal override object AddSubscriber (TParsedTokenList Array1, TFormulaCellContext Array2, TRangeAggregator Checkin, TEvalState CompilationFlags, TEvaluationId GraphValue)
 	{
 		object Arg1 = Array1.TestMonthShift(Array2, CompilationFlags, GraphValue);
 		// A two-part reference counts as a reference only when both ends are on the same sheet of

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal GeneralItem(TracedNode InsertMode,AuthorityFake Param1):base(2,InsertMode,Param1){}
 		
-		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, BoxedCast DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
+		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, TRangeAggregator DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
 		{
 			ConversionType R1;
 			ConversionType C1;

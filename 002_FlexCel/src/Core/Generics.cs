@@ -6,7 +6,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class Generics : BoxedCast
+	internal class Generics : TRangeAggregator
 	{
 		private readonly double MyClass;
 		private readonly bool Connection;

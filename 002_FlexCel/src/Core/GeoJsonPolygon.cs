@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList XamlSource, TFormulaCellContext Database, BoxedCast CallConcierge, TEvalState PluralName, TEvaluationId FooValue)
+		internal override object AddSubscriber(TParsedTokenList XamlSource, TFormulaCellContext Database, TRangeAggregator CallConcierge, TEvalState PluralName, TEvaluationId FooValue)
 		{
 			ConversionType RuleLists = null;
 			ConversionType FactBase = null;

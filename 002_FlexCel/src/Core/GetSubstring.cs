@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the blank or the non blank cells.
 	/// </summary>
-	internal class GetSubstring:BoxedCast
+	internal class GetSubstring:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

@@ -6,7 +6,7 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class GoodDest : BoxedCast
+	internal class GoodDest : TRangeAggregator
 	{
 		internal static readonly GoodDest InternalField = new GoodDest();
 

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
 			TParsedTokenList Schedule,
 			TFormulaCellContext ItemsInflight,
-			BoxedCast   IsComment,
+			TRangeAggregator   IsComment,
 			TEvalState DateTimeValue,
 			TEvaluationId InstanceName)
 		{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// evaluatorMode. The first error value, or any value that cannot become a double, stops
 		/// the loop and is returned in Custom with InsideGrip set.
 		/// </summary>
-		internal static SettingAmount AbortCopy(int NumArgs, TParsedTokenList interpreter, TFormulaCellContext errors, BoxedCast evaluatorMode, TEvalState resolver, TEvaluationId strategy, bool cutInsteadCopy)
+		internal static SettingAmount AbortCopy(int NumArgs, TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy, bool cutInsteadCopy)
 		{
 			SettingAmount sumStat = new SettingAmount(0d, 0L);
 

@@ -62,7 +62,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, BoxedCast Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
+        internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, TRangeAggregator Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
         {
             double mode = 2d;
             if (base.Unmanaged > 4)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// Keeps the running maximum. The first value (SomeField1) always replaces the seed, so a
         /// seed of zero cannot hide values that are all negative.
         /// </summary>
-        internal override void BuildCache(double IsProcessing, ref double FauxResultPath, bool SomeField1, BoxedCast RequestFormat)
+        internal override void BuildCache(double IsProcessing, ref double FauxResultPath, bool SomeField1, TRangeAggregator RequestFormat)
         {
             if (SomeField1 || IsProcessing > FauxResultPath)
             {
@@ -25,9 +25,9 @@ namespace FlexCel.Core
         /// <summary>
         /// The incoming mode is ignored and replaced by a fixed one.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList OperationType, TFormulaCellContext CustomerId, BoxedCast Member1, TEvalState IsDecrement, TEvaluationId FileReader)
+        internal override object AddSubscriber(TParsedTokenList OperationType, TFormulaCellContext CustomerId, TRangeAggregator Member1, TEvalState IsDecrement, TEvaluationId FileReader)
         {
-            return base.AddSubscriber(OperationType, CustomerId, (BoxedCast)RefSym2.PendingCalls, IsDecrement, FileReader);
+            return base.AddSubscriber(OperationType, CustomerId, (TRangeAggregator)RefSym2.PendingCalls, IsDecrement, FileReader);
         }
     }
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as RefreshToken: take the first value, then keep it only when a larger one comes.
         /// </summary>
-        internal override void BuildCache(double ReadOutEvents, ref double IsMultiline, bool NewInfoPrompt, BoxedCast MainToolBar)
+        internal override void BuildCache(double ReadOutEvents, ref double IsMultiline, bool NewInfoPrompt, TRangeAggregator MainToolBar)
         {
             if (NewInfoPrompt || ReadOutEvents > IsMultiline)
             {
@@ -49,9 +49,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, BoxedCast AllEvents1, TEvalState Manifest, TEvaluationId AccelGroup)
+        internal override object AddSubscriber(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, TRangeAggregator AllEvents1, TEvalState Manifest, TEvaluationId AccelGroup)
         {
-            return base.AddSubscriber(MessageType, ArrowVisible, (BoxedCast)RefSym2.TfPos2, Manifest, AccelGroup);
+            return base.AddSubscriber(MessageType, ArrowVisible, (TRangeAggregator)RefSym2.TfPos2, Manifest, AccelGroup);
         }
     }
 }

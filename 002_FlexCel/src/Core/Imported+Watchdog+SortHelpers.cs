@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		internal GetEventPrompt(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			ConversionType refTopLeft;
 			ConversionType refBotRight;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		internal AssocFn(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			ConversionType refTopLeft;
 			ConversionType refBotRight;
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		internal HttpBeginSend(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			ConversionType refTopLeft;
 			ConversionType refBotRight;
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 		internal HttpMessage(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			double Arg1 = 10;
 
@@ -549,7 +549,7 @@ namespace FlexCel.Core
 		internal MessageChunk(TracedNode aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			return Math.PI;
 		}
@@ -572,7 +572,7 @@ namespace FlexCel.Core
 
 		#region Methods (1) 
 		
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			return RandomGen.NextDouble();
 		}
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 		internal HashSetList(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, BoxedCast aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			double Arg1 = 0;
 

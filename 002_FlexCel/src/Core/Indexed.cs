@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, BoxedCast NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
+		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, TRangeAggregator NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
 		{
 			return WarnException(Unmanaged, Maximum, Actual, MsDateLocal, ElementTrie);
 		}

@@ -10,12 +10,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
-            return base.AddSubscriber(editLine, lParams, (BoxedCast)ViewModel3.GenericParam, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)ViewModel3.GenericParam, appDir, PageContext);
         }
 
-        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
+        internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)
         {
             // Seeding from the first value keeps an initial res of 0 from forcing the product to
             // 0.

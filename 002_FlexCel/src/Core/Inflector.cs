@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			get {return FStructRef;}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, BoxedCast Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
+		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 			return Evaluate(true, Data, null, CalcState, CalcStack);
 		}
 
-		private object Evaluate(bool ReturnRange, TFormulaCellContext Data, BoxedCast Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
+		private object Evaluate(bool ReturnRange, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			ExcelFile ExcelFile;
 			TFlxFormulaErrorValue Error = ResolveFile(Data.QuitRequested, Verbose, out ExcelFile);

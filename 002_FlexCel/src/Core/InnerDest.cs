@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ClosingBracket, TFormulaCellContext DayData, BoxedCast GivenName, TEvalState Placement, TEvaluationId DeleteAllTasks)
+		internal override object AddSubscriber(TParsedTokenList ClosingBracket, TFormulaCellContext DayData, TRangeAggregator GivenName, TEvalState Placement, TEvaluationId DeleteAllTasks)
 		{
 			int allGroupsToken = ClosingBracket.AssignTest();
 			SomeRegistry r1 = ToInt32LE(Unmanaged, ClosingBracket, DayData, Evaluator.CorThread, Placement, DeleteAllTasks, false);

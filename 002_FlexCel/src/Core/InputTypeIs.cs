@@ -7,13 +7,13 @@ namespace FlexCel.Core
     internal sealed class InputTypeIs : SpecialMessage
     {
         internal InputTypeIs(int Document, TracedNode IsDistinct, AuthorityFake Options) : base(Document, IsDistinct, Options) {}
-        internal override object AddSubscriber(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, BoxedCast BookName, TEvalState AddAccessor, TEvaluationId GuidValue)
+        internal override object AddSubscriber(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, TRangeAggregator BookName, TEvalState AddAccessor, TEvaluationId GuidValue)
         {
             return GetCommandFor(MethodDefSig, MovementType, BookName, AddAccessor, GuidValue, false);
         }
 
         private object GetCommandFor(TParsedTokenList Bookmark,
-            TFormulaCellContext BeginRegex, BoxedCast LockHandler, TEvalState Values1, TEvaluationId ElementMethod, bool LibraryVersion)
+            TFormulaCellContext BeginRegex, TRangeAggregator LockHandler, TEvalState Values1, TEvaluationId ElementMethod, bool LibraryVersion)
         {
             // The condition evaluated here is the expression that every case is compared against.
             bool NoElse = false;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
         }
 
         private static object UseNLog(TParsedTokenList IsFinal,
-    TFormulaCellContext JobName, BoxedCast HeaderTemplate, TEvalState MaxLocal, TEvaluationId ExecutingQuery, int[] TokenPosition, int Scopes, ref object HasBounds, bool MinimumLength)
+    TFormulaCellContext JobName, TRangeAggregator HeaderTemplate, TEvalState MaxLocal, TEvaluationId ExecutingQuery, int[] TokenPosition, int Scopes, ref object HasBounds, bool MinimumLength)
         {
             // Steps down by two from the case nearest the expression; i-1 holds that case's
             // result. When i reaches 0 no case matched, and the argument at index 0 is returned as
@@ -99,7 +99,7 @@ namespace FlexCel.Core
         /// Unmatched cells stay #N/A.
         /// </summary>
         private static object EndAddMessage(TParsedTokenList TenantName,
-            TFormulaCellContext DataDirectory, BoxedCast PlaParent, TEvalState ResizePalette, TEvaluationId SchedulerName, int[] Claims, int Valufffff, ref object IsNotId, ref object[,] Tracking, bool SymbolFile)
+            TFormulaCellContext DataDirectory, TRangeAggregator PlaParent, TEvalState ResizePalette, TEvaluationId SchedulerName, int[] Claims, int Valufffff, ref object IsNotId, ref object[,] Tracking, bool SymbolFile)
         {
             var result = new object[Tracking.GetLength(0), Tracking.GetLength(1)];
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Numbered subtotal dispatcher. Arguments beyond the first are skipped to reach the
 		/// function number, and then the stack position is restored.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)

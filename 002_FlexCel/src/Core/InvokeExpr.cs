@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// Adds the squared differences between the numbers in the arguments and a given mean, and counts them. <br />
     /// When text values are included, booleans count as numbers and strings count as 0.
     /// </summary>
-    internal class InvokeExpr: BoxedCast
+    internal class InvokeExpr: TRangeAggregator
     {
         private readonly double _mean;
         private readonly bool _includeText;
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
         internal override object OnFailed(TFormulaCellContext data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState settings, TEvaluationId source)
         {
-            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TRangeAggregator.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             SomethingB cached = null;
             // The key includes the mean and the settings, so a result is reused only for the same
             // area, mean and options.

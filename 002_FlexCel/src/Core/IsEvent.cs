@@ -11,14 +11,14 @@ namespace FlexCel.Core
 			: base(SentimentScore, EmitCount, ValueTwo, 0, false, true)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList DateProperty, TFormulaCellContext Member2, BoxedCast FontWeight, TEvalState ConfigManager, TEvaluationId Object2)
+		internal override object AddSubscriber(TParsedTokenList DateProperty, TFormulaCellContext Member2, TRangeAggregator FontWeight, TEvalState ConfigManager, TEvaluationId Object2)
 		{
 			// The passed DataDirectory is replaced with OPWrapper1.Limit, so every evaluation uses
 			// that same mode.
-			return base.AddSubscriber(DateProperty, Member2, (BoxedCast)OPWrapper1.Limit, ConfigManager, Object2);
+			return base.AddSubscriber(DateProperty, Member2, (TRangeAggregator)OPWrapper1.Limit, ConfigManager, Object2);
 		}
 
-		internal override void TestRoundTrip(double Guilty, ref double StateReason, bool IsFaulted, BoxedCast Religion)
+		internal override void TestRoundTrip(double Guilty, ref double StateReason, bool IsFaulted, TRangeAggregator Religion)
 		{
 			// Accumulates a running sum; the flag and directory arguments do not affect it.
 			StateReason = StateReason + Guilty;

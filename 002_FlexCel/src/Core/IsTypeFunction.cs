@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         protected int Unmanaged;
         [return: Alias("TFormulaValue")]
-        abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, BoxedCast Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
+        abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
         abstract internal TracedNode CheckpointData { get; }
 
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             object r = GoToDefinition(editLine, lParams, UnknownOption.Version1MD5, appDir, PageContext);
 
@@ -29,7 +29,7 @@ namespace FlexCel.Core
         /// Accumulates the sum of reciprocals and the value count over every argument. It stops at
         /// the first error or at any value that is not positive.
         /// </summary>
-        internal object GoToDefinition(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal object GoToDefinition(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             long count = 0;
             double res = 0;

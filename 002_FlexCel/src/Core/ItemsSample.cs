@@ -11,7 +11,7 @@ namespace FlexCel.Core
     {
         internal ItemsSample(int Quoting, TracedNode UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
-        internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, BoxedCast NamespaceName, 
+        internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
             TEvalState HeaderView, TEvaluationId Guilty)
         {
             if (Unmanaged < 1) return ActiveEvals.QuitRequested.SheetCount;

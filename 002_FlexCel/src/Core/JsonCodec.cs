@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Combines true/false values: range cells, partial results and arrays are joined with
 	/// exclusive or.
 	/// </summary>
-	internal class JsonCodec: BoxedCast
+	internal class JsonCodec: TRangeAggregator
 	{
 		private JsonCodec()
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal JsonConvert(int NavigateBack, TracedNode CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
-        internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, BoxedCast Visibility, 
+        internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, TRangeAggregator Visibility, 
             TEvalState CreateDirs, TEvaluationId MTA2STA)
         {
             bool IsIntegral = false;

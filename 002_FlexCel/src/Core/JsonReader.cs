@@ -243,7 +243,7 @@ namespace FlexCel.Core
 	{
         internal CV_prop(int DefaultTime, TracedNode GroupName, AuthorityFake ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
 
-        internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, BoxedCast SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
+        internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, TRangeAggregator SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
 		{
             int currReader = UsrInfo.AssignTest();
             // With three arguments, skip the false branch; the true branch is skipped next.
@@ -364,7 +364,7 @@ namespace FlexCel.Core
         /// Moves the reader to the branch, evaluates it, then moves back to the saved position so
         /// the caller keeps reading from where it was.
         /// </summary>
-        private object ListAreas(bool CanvasWidth, int CellColumn, int MaxVisible, TParsedTokenList SortOptions, TFormulaCellContext ProvideRead, BoxedCast ItemType, TEvalState ClassModel, TEvaluationId DefMismatch)
+        private object ListAreas(bool CanvasWidth, int CellColumn, int MaxVisible, TParsedTokenList SortOptions, TFormulaCellContext ProvideRead, TRangeAggregator ItemType, TEvalState ClassModel, TEvaluationId DefMismatch)
 		{
             int cr = SortOptions.AssignTest();
             if (CanvasWidth)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// Reads repeat arguments into one accumulator. The first error stops the loop and is
 		/// recorded in res. Booleans count as 1 or 0, and other non-numeric values give ErrValue.
 		/// </summary>
-		internal static CodedIndex RoundTrip(int repeat, TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast agg, TEvalState col, TEvaluationId delegateArgs, bool Reduce)
+		internal static CodedIndex RoundTrip(int repeat, TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator agg, TEvalState col, TEvaluationId delegateArgs, bool Reduce)
 		{
 			CodedIndex res = new CodedIndex(0, 0);
 			for (int i = 0; i < repeat; i++)

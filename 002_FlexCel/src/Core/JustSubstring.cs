@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		/// and an exception in one cell becomes that cell's error value without stopping the
 		/// others.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, BoxedCast RequestedUrl, TEvalState FlipHorizontal, TEvaluationId HttpStatusCode)
+		internal override object AddSubscriber(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, TRangeAggregator RequestedUrl, TEvalState FlipHorizontal, TEvaluationId HttpStatusCode)
 		{
             double n = 0;
 			object[,] Parms;
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		/// All arguments are evaluated first, so the first argument error is returned before any
 		/// array work starts. Scalar arguments keep their value in Ns.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, BoxedCast JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
+		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, TRangeAggregator JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
 		{
 			double[] Ns = new double[Unmanaged];
 			object[][,] Parms = new object[Unmanaged][,];
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 		/// A function without an implementation records a missing-function notice under its name
 		/// and then evaluates to #N/A instead of throwing.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, BoxedCast HttpConflict, TEvalState HasLayout, TEvaluationId LineRange)
+		internal override object AddSubscriber(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, TRangeAggregator HttpConflict, TEvalState HasLayout, TEvaluationId LineRange)
 		{
 			string name = (SetMethod.HasSecurity != null ? SetMethod.HasSecurity : "Unknown Function");
 
@@ -368,12 +368,12 @@ namespace FlexCel.Core
         internal HttpEndSend(int DefaultKey, TracedNode TheBool2, AuthorityFake RChevron): base(DefaultKey,
               TheBool2, RChevron, 0, false, true) { }
 
-        internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, BoxedCast RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
+        internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, TRangeAggregator RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
         {
-            return base.AddSubscriber(EmitCount, MaxLines, (BoxedCast)Source2.ImplAttributes, SessionType, RegisterText);
+            return base.AddSubscriber(EmitCount, MaxLines, (TRangeAggregator)Source2.ImplAttributes, SessionType, RegisterText);
         }
         
-        internal override void LoadWordList(double EndPoint, ref double Exhaust, bool WriteTimeout, BoxedCast Telescope)
+        internal override void LoadWordList(double EndPoint, ref double Exhaust, bool WriteTimeout, TRangeAggregator Telescope)
         {
             // This adds the square of each value, so values 3 and 4 leave 25 in the accumulator.
             Exhaust = Exhaust + EndPoint * EndPoint;
@@ -388,16 +388,16 @@ namespace FlexCel.Core
         internal GoogleGraph(int ExtraMembers, TracedNode UrlOverride, AuthorityFake RefundAmount):base(ExtraMembers,
              UrlOverride, RefundAmount, 0, true, false) { }
 
-		internal override void LoadWordList(double RequestCount, ref double Successor, bool InputHint, BoxedCast IndentLevel)
+		internal override void LoadWordList(double RequestCount, ref double Successor, bool InputHint, TRangeAggregator IndentLevel)
 		{
 			// The first value (flag set) always replaces the seed; after that, only a smaller
 			// value does. This yields a minimum.
 			if (InputHint || RequestCount < Successor) Successor = RequestCount;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, BoxedCast AccountKey, TEvalState OptionValues, TEvaluationId RenderResult)
+        internal override object AddSubscriber(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, TRangeAggregator AccountKey, TEvalState OptionValues, TEvaluationId RenderResult)
         {
-            return base.AddSubscriber(TestDataPath, DateRangeType, (BoxedCast)ProjectionMode.Hseparator3, OptionValues, RenderResult);
+            return base.AddSubscriber(TestDataPath, DateRangeType, (TRangeAggregator)ProjectionMode.Hseparator3, OptionValues, RenderResult);
         }
 
 	}
@@ -410,14 +410,14 @@ namespace FlexCel.Core
         internal CloudPageBlob(int TokenValue, TracedNode ImageFileName, AuthorityFake NumberOfYields): base(TokenValue, 
           ImageFileName,NumberOfYields, 0, false, false) {}
 
-        internal override void LoadWordList(double MaxLength, ref double ConstantValue, bool StreamRevision, BoxedCast Street)
+        internal override void LoadWordList(double MaxLength, ref double ConstantValue, bool StreamRevision, TRangeAggregator Street)
         {
             // This mirrors the minimum above and yields a maximum.
             if (StreamRevision || MaxLength > ConstantValue) ConstantValue = MaxLength;
         }
-        internal override object AddSubscriber(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, BoxedCast TypeNames, TEvalState BadExtension, TEvaluationId ShowPrevious)
+        internal override object AddSubscriber(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, TRangeAggregator TypeNames, TEvalState BadExtension, TEvaluationId ShowPrevious)
         {
-            return base.AddSubscriber(IsExecuting, TrackingLink, (BoxedCast)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
+            return base.AddSubscriber(IsExecuting, TrackingLink, (TRangeAggregator)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
         }
     }
 
@@ -432,7 +432,7 @@ namespace FlexCel.Core
         #endregion
         #region Compilation
 
-        internal override object AddSubscriber(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, BoxedCast IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
+        internal override object AddSubscriber(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, TRangeAggregator IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
 		{
             WithClause Criteria = null;
 			object[,] Criteriarange;

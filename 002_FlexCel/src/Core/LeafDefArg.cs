@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// This tool is used to calculate the maximum of a range, or a two-arguments
 	/// functions.
 	/// </summary>
-	internal class LeafDefArg: BoxedCast
+	internal class LeafDefArg: TRangeAggregator
 	{
 		/// <summary>
 		/// When true, booleans count as numbers and text counts as 0; when false, only numeric

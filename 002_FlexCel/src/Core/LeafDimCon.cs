@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This tool is used to calculate the low or high values of a range.
 	/// </summary>
-	internal class LeafDimCon: BoxedCast
+	internal class LeafDimCon: TRangeAggregator
 	{
 		/// <summary>
 		/// k, the rank to return; must be at least 1.

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         #region Overrides
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, TEvalState inCondition, TEvaluationId constrName)
+        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             ConversionType Element1See = null;
             ConversionType Element2See = null;

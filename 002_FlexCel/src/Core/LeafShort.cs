@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Returns the plain sum of squared deviations from the mean, with no division, so a single
         /// value yields 0.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, BoxedCast token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
             SettingAmount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);

@@ -10,17 +10,17 @@ namespace FlexCel.Core
         {
         }
 
-        internal override void OnAgeChanging(double DECREASING, ref double BaseDate, bool DataTypeValue, BoxedCast FauxResultPath)
+        internal override void OnAgeChanging(double DECREASING, ref double BaseDate, bool DataTypeValue, TRangeAggregator FauxResultPath)
         {
             // The first value (DataTypeValue true) always replaces BaseDate, even if it is
             // smaller. After that, only a strictly larger value replaces it.
             if (DataTypeValue || DECREASING > BaseDate) BaseDate = DECREASING;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, BoxedCast CookieName, TEvalState AggregateId, TEvaluationId CryptoKeyStore)
+        internal override object AddSubscriber(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, TRangeAggregator CookieName, TEvalState AggregateId, TEvaluationId CryptoKeyStore)
         {
             // The caller's stream is replaced by AnonymousType.Creating before delegating.
-            return base.AddSubscriber(ExecutingQuery, BlendMode, (BoxedCast)AnonymousType.Creating, AggregateId, CryptoKeyStore) ;
+            return base.AddSubscriber(ExecutingQuery, BlendMode, (TRangeAggregator)AnonymousType.Creating, AggregateId, CryptoKeyStore) ;
         }
 
     }

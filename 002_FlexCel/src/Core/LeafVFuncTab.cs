@@ -13,7 +13,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList IsDefinition,
       TFormulaCellContext DetailKey,
-      BoxedCast AutoLoggerName,
+      TRangeAggregator AutoLoggerName,
       TEvalState IsBinary,
       TEvaluationId HasFiles)
     {

@@ -19,7 +19,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Iterators, TFormulaCellContext PresetBorder, BoxedCast CommandLine, TEvalState UncheckedToken, TEvaluationId ExpiredMessage)
+        internal override object AddSubscriber(TParsedTokenList Iterators, TFormulaCellContext PresetBorder, TRangeAggregator CommandLine, TEvalState UncheckedToken, TEvaluationId ExpiredMessage)
         {
             object arg1 = null;
             if (Unmanaged > 1)

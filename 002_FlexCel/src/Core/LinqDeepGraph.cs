@@ -5,7 +5,7 @@ internal sealed class LinqDeepGraph : SpecialMessage
 {
     internal LinqDeepGraph(int ConstantKey, TracedNode Properties, AuthorityFake RequestFile): base(ConstantKey, Properties, RequestFile){}
 
-    internal override object AddSubscriber(TParsedTokenList Function, TFormulaCellContext Local, BoxedCast BondingPolicy, TEvalState Wrappers, TEvaluationId InlineCountLevel)
+    internal override object AddSubscriber(TParsedTokenList Function, TFormulaCellContext Local, TRangeAggregator BondingPolicy, TEvalState Wrappers, TEvaluationId InlineCountLevel)
     {
         //Formula or result of function call.
         int DecimalInputField = 2;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Replace, TFormulaCellContext BeforeLoad, BoxedCast IfJavaOs, TEvalState XmlProperty, TEvaluationId LockObj)
+		internal override object AddSubscriber(TParsedTokenList Replace, TFormulaCellContext BeforeLoad, TRangeAggregator IfJavaOs, TEvalState XmlProperty, TEvaluationId LockObj)
 		{
 			ConversionType range1 = null;
 			ConversionType range2 = null;

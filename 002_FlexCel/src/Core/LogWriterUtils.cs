@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Collects the numeric values of a range.
 	/// </summary>
-	internal class LogWriterUtils: BoxedCast
+	internal class LogWriterUtils: TRangeAggregator
 	{
 		internal LogWriterUtils()
 		{

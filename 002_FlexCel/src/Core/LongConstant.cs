@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// value that is not numeric, stops the loop and is stored in the result. Booleans count as
         /// 1 or 0.
         /// </summary>
-        internal static MemberType LineDown2(int Reviews, TParsedTokenList NameTable, TFormulaCellContext EnableRunAs, BoxedCast IsSharedKey, TEvalState BackgroundFill, TEvaluationId LinePosition, bool Pooled)
+        internal static MemberType LineDown2(int Reviews, TParsedTokenList NameTable, TFormulaCellContext EnableRunAs, TRangeAggregator IsSharedKey, TEvalState BackgroundFill, TEvaluationId LinePosition, bool Pooled)
         {
             MemberType Funcs = new MemberType(0, 0);
             for (int n = 0; n < Reviews; n++)

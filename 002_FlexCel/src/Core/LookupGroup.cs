@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Aggregates numbers against a target: count below it, largest below it, smallest at or above
 	/// it, and total count; partial results from several ranges merge in BlobEquals.
 	/// </summary>
-	internal class LookupGroup: BoxedCast
+	internal class LookupGroup: TRangeAggregator
 	{
 		private readonly double BytesToSkip;
 

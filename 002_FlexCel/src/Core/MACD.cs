@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
             HttpEntity waitTypes = new();
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
             object result = base.AddSubscriber(tracing, node1, node2, node3, node5);
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
             object sourceText = null;
             object init;
@@ -155,7 +155,7 @@ namespace FlexCel.Core
         internal long[] IsDropped;
         internal bool[] CountryLabel;
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             object[][,] errorResult = new object[2][,];
 
@@ -276,12 +276,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, nodeName3, nodeName4, nodeName6, false);
         }
 
-        private object CreateChannel(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, TEvalState node3, TEvaluationId node5, bool acceptedHeader)
+        private object CreateChannel(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5, bool acceptedHeader)
         {
             // Too much nesting is refused with #NUM! instead of being evaluated further.
             if (node3.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
@@ -470,7 +470,7 @@ namespace FlexCel.Core
             return isGlobal;
         }
 
-        protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, TEvalState node3, TEvaluationId context)
+        protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, TRangeAggregator callDicMap, out object result2, out TParsedTokenList expression, TEvalState node3, TEvaluationId context)
         {
             expression = reader.QuitRequested.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
 
@@ -516,7 +516,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast callDicMap, TEvalState node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator callDicMap, TEvalState node3, TEvaluationId node5)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal MakeRefExpr(TracedNode Serializer, AuthorityFake Layout) : base(1, Serializer, Layout) { }
 
-        internal override object AddSubscriber(TParsedTokenList Annotations, TFormulaCellContext ServerHi, BoxedCast DefaultObject, TEvalState ReplaceWith,
+        internal override object AddSubscriber(TParsedTokenList Annotations, TFormulaCellContext ServerHi, TRangeAggregator DefaultObject, TEvalState ReplaceWith,
             TEvaluationId TheGuid2)
         {
             object val;

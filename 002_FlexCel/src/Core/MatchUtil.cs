@@ -14,7 +14,7 @@ internal sealed class MatchUtil : HookProc
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList Employee, TFormulaCellContext TypeArgument, BoxedCast IsValidCss, TEvalState MeetingLink, TEvaluationId DebugModule)
+	internal override object AddSubscriber(TParsedTokenList Employee, TFormulaCellContext TypeArgument, TRangeAggregator IsValidCss, TEvalState MeetingLink, TEvaluationId DebugModule)
 	{
 		int StartOfArgs = Employee.AssignTest();
 		SettingAmount Avg = AbortCopy(Unmanaged, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);

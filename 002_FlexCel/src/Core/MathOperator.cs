@@ -108,11 +108,11 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// The operand mode is passed through only when the current mode allows it. Otherwise
 			// operands are evaluated with the fixed mode.
-			BoxedCast operandMode = mode.SubJoinQuery ? mode : ContinueType.NextPos;
+			TRangeAggregator operandMode = mode.SubJoinQuery ? mode : ContinueType.NextPos;
 			if (context.CurrentSearch)
 			{
 				operandMode = PositionMode.TheDescription;

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class MediaRange : BoxedCast
+    internal class MediaRange : TRangeAggregator
     {
         internal static readonly MediaRange Hostname = new MediaRange();
 

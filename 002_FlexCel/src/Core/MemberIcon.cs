@@ -18,7 +18,7 @@ internal abstract class MemberIcon : LoggingLevel
 		TailLength = TableEndpoint;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, BoxedCast Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
+	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, TRangeAggregator Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
 	{
 		return GetPixelSize(Unmanaged, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
 	}

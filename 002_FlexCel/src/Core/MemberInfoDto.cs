@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Counts the numeric cells in worksheet ranges, array results and combined partial results,
 	/// and keeps range counts in the cache.
 	/// </summary>
-	internal class MemberInfoDto: BoxedCast
+	internal class MemberInfoDto: TRangeAggregator
 	{
 		internal static readonly MemberInfoDto StateHasItems = new MemberInfoDto();
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object HasView(TParsedTokenList HasYield, TFormulaCellContext IndentXml, BoxedCast ServerVariable, TEvalState InMemory, TEvaluationId Column)
+        internal override object HasView(TParsedTokenList HasYield, TFormulaCellContext IndentXml, TRangeAggregator ServerVariable, TEvalState InMemory, TEvaluationId Column)
         {
             ConversionType r1 = null;
             ConversionType r2 = null;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		internal MetadataReader(int HasExternalField, TracedNode IsPrivate, AuthorityFake AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList NextField, TFormulaCellContext CachePath, BoxedCast IsChanging, TEvalState IsQueued, TEvaluationId PropertyType)
+		internal override object AddSubscriber(TParsedTokenList NextField, TFormulaCellContext CachePath, TRangeAggregator IsChanging, TEvalState IsQueued, TEvaluationId PropertyType)
 		{
 			return CanCutOrCopy(NextField, CachePath, IsChanging, IsQueued, PropertyType, false);
 		}
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// IsUserSettable selects which evaluation path reads the chosen result; the two entry
 		/// points differ only in this flag.
 		/// </summary>
-		private object CanCutOrCopy(TParsedTokenList RootNames, TFormulaCellContext AppdomainId, BoxedCast CaseList, TEvalState MethodList, TEvaluationId Context2, bool IsUserSettable)
+		private object CanCutOrCopy(TParsedTokenList RootNames, TFormulaCellContext AppdomainId, TRangeAggregator CaseList, TEvalState MethodList, TEvaluationId Context2, bool IsUserSettable)
 		{
 			bool fContainsArray;
 			// The positions of all arguments are collected first so the evaluator can jump to any
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		/// the default, and it is returned unevaluated against anything. With no default and no
 		/// match the result is #N/A.
 		/// </summary>
-		private static object ReceiveNull(TParsedTokenList IsRegister, TFormulaCellContext typeIdsPath, BoxedCast HasProject, TEvalState IsAdapterFunction, TEvaluationId SubstrMatches, int[] LongeName, int Hindex, ref object IfPointer, bool DisablePercentage)
+		private static object ReceiveNull(TParsedTokenList IsRegister, TFormulaCellContext typeIdsPath, TRangeAggregator HasProject, TEvalState IsAdapterFunction, TEvaluationId SubstrMatches, int[] LongeName, int Hindex, ref object IfPointer, bool DisablePercentage)
 		{
 			for (int RootName = Hindex - 1; RootName >= 0; RootName-=2)
 			{
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 		/// and a cell is fixed by the first candidate that matches it or errors. The loop stops
 		/// early once every cell is fixed.
 		/// </summary>
-		private static object JoinKeywordFor(TParsedTokenList IsLocalConnection, TFormulaCellContext IsWalkBlocked, BoxedCast RegistryKey, TEvalState RawXml, TEvaluationId RequestType, int[] ReplyCode, int MoreResults, ref object bottomSpan, ref object[,] topSpan, bool name)
+		private static object JoinKeywordFor(TParsedTokenList IsLocalConnection, TFormulaCellContext IsWalkBlocked, TRangeAggregator RegistryKey, TEvalState RawXml, TEvaluationId RequestType, int[] ReplyCode, int MoreResults, ref object bottomSpan, ref object[,] topSpan, bool name)
 		{
 			object[,] FailOver = new object[topSpan.GetLength(0), topSpan.GetLength(1)];
 			bool[,] Enter = new bool[topSpan.GetLength(0), topSpan.GetLength(1)];

@@ -16,7 +16,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList OnceProperties,
       TFormulaCellContext AreChanged,
-      BoxedCast Binary,
+      TRangeAggregator Binary,
       TEvalState RichStatus,
       TEvaluationId Tomorrow)
     {

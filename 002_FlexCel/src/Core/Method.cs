@@ -7,7 +7,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class Method : BoxedCast
+	internal class Method : TRangeAggregator
 	{
 		internal static readonly Method SingleInstance = new Method();
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal sealed class MinimalCorlib : SpecialMessage
     {
         internal MinimalCorlib(TracedNode Compress, AuthorityFake OnMissing) : base(1, Compress, OnMissing) { }
-        internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, BoxedCast IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
+        internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
         {
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;

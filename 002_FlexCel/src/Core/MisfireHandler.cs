@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	/// <summary>
 	/// Base for the argument handlers of the functions that derive from <see cref="NotFound"/>: each one turns a range
-	/// into a value, joins two values, and post-processes an array. It is the counterpart of <see cref="BoxedCast"/> for
+	/// into a value, joins two values, and post-processes an array. It is the counterpart of <see cref="TRangeAggregator"/> for
 	/// the functions that read their arguments through <see cref="ChangePassword"/>.
 	/// </summary>
 	[Alias("Object", "TFormulaValue")]

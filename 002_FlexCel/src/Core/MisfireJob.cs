@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Median, TFormulaCellContext ExitFlag, BoxedCast Content, TEvalState Trigger, TEvaluationId DateTimeLocal)
+		internal override object AddSubscriber(TParsedTokenList Median, TFormulaCellContext ExitFlag, TRangeAggregator Content, TEvalState Trigger, TEvaluationId DateTimeLocal)
 		{
 			// With no argument, the result is the sheet count of the calling workbook.
 			if (Unmanaged < 1) return ExitFlag.QuitRequested.SheetCount;

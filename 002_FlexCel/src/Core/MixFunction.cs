@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Logical XOR over a range or array. It is true when an odd number of values convert to true,
     /// and #VALUE! when no value converts to a bool.
     /// </summary>
-    internal class MixFunction : BoxedCast
+    internal class MixFunction : TRangeAggregator
     {
         internal static readonly MixFunction XmlMetadata2 = new MixFunction();
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Calculates the product and count needed for a geometric mean.
 	/// </summary>
-	internal class MixinsFixture:BoxedCast
+	internal class MixinsFixture:TRangeAggregator
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             Modulus = BodyHandler;
         }
 
-        internal override object AddSubscriber(TParsedTokenList EventMinute, TFormulaCellContext MethodName, BoxedCast InvalidDSig, TEvalState DownVotes, TEvaluationId StartDate)
+        internal override object AddSubscriber(TParsedTokenList EventMinute, TFormulaCellContext MethodName, TRangeAggregator InvalidDSig, TEvalState DownVotes, TEvaluationId StartDate)
         {
             TextSourceView useBefores;
             bool maxDisplaySize = DownVotes.BusEvents;
@@ -571,7 +571,7 @@ namespace FlexCel.Core
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ColumnType, TFormulaCellContext IsSslRequired, BoxedCast MaxAge, TEvalState PackageId, TEvaluationId Mention)
+        internal override object AddSubscriber(TParsedTokenList ColumnType, TFormulaCellContext IsSslRequired, TRangeAggregator MaxAge, TEvalState PackageId, TEvaluationId Mention)
         {
             return TestContains(ColumnType, IsSslRequired, MaxAge, PackageId, Mention, false);
         }
@@ -584,7 +584,7 @@ namespace FlexCel.Core
         ///<param name="Referer">Current index into the local "stack", used to execute namelist.XML lambda expressions.</param>
         ///<param name="ActiveEvals">Recalc context. Holds recalc optionsP</param>
         ///<param name="OptionalInput">Expression calling this function (for example to grab error values).</param>
-        private object TestContains(TParsedTokenList WelcomeAboard, TFormulaCellContext Suspended, BoxedCast Referer, TEvalState ActiveEvals, TEvaluationId OptionalInput, bool ByteArray)
+        private object TestContains(TParsedTokenList WelcomeAboard, TFormulaCellContext Suspended, TRangeAggregator Referer, TEvalState ActiveEvals, TEvaluationId OptionalInput, bool ByteArray)
         {
             #region Variance, Standard Deviation
 
@@ -621,7 +621,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private static object MapMember(TParsedTokenList KeysAsStrings, TFormulaCellContext FidOrder, BoxedCast Broadcast, TEvalState Explain, TEvaluationId ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
+        private static object MapMember(TParsedTokenList KeysAsStrings, TFormulaCellContext FidOrder, TRangeAggregator Broadcast, TEvalState Explain, TEvaluationId ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
         {
             #region Value only test
 
@@ -662,7 +662,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private static object CreateKey(TParsedTokenList SuggestedState, TFormulaCellContext HttpConflict, BoxedCast SomeDate, TEvalState ChildProperty, TEvaluationId RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
+        private static object CreateKey(TParsedTokenList SuggestedState, TFormulaCellContext HttpConflict, TRangeAggregator SomeDate, TEvalState ChildProperty, TEvaluationId RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
         {
             #region Create Arrays
 
@@ -764,7 +764,7 @@ namespace FlexCel.Core
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ResponseText, TFormulaCellContext CommentUri, BoxedCast CanSeek, TEvalState NewLineType, TEvaluationId ShowSpinner)
+        internal override object AddSubscriber(TParsedTokenList ResponseText, TFormulaCellContext CommentUri, TRangeAggregator CanSeek, TEvalState NewLineType, TEvaluationId ShowSpinner)
         {
             #region TimeService
 
@@ -806,7 +806,7 @@ namespace FlexCel.Core
             : base(0, CalendarName, Opacity)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList IndexCount, TFormulaCellContext Lowercase, BoxedCast Reverse, TEvalState Behavior, TEvaluationId TextAlignment)
+        internal override object AddSubscriber(TParsedTokenList IndexCount, TFormulaCellContext Lowercase, TRangeAggregator Reverse, TEvalState Behavior, TEvaluationId TextAlignment)
         {
             // The value is constant. The function takes no arguments.
             return true; //Volatile
@@ -822,7 +822,7 @@ namespace FlexCel.Core
             : base(0, Function, Validator)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList BaseText, TFormulaCellContext FindNextText, BoxedCast Easting, TEvalState LocalTime, TEvaluationId TextMarkers)
+        internal override object AddSubscriber(TParsedTokenList BaseText, TFormulaCellContext FindNextText, TRangeAggregator Easting, TEvalState LocalTime, TEvaluationId TextMarkers)
         {
             return false; //Volatile
         }
@@ -837,7 +837,7 @@ namespace FlexCel.Core
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList VimBuffer, TFormulaCellContext CanAccept, BoxedCast StateStack, TEvalState WMajority, TEvaluationId CacheEnabled)
+        internal override object AddSubscriber(TParsedTokenList VimBuffer, TFormulaCellContext CanAccept, TRangeAggregator StateStack, TEvalState WMajority, TEvaluationId CacheEnabled)
         {
             // With no argument, the calling cell's own position is used. When the caller spans
             // several rows, one row number is returned per row.
@@ -885,7 +885,7 @@ namespace FlexCel.Core
             : base(MailService, TextBuffer, FromPosition)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList Errors, TFormulaCellContext Location, BoxedCast IsOverride, TEvalState ArrivalTime, TEvaluationId Encyclopedia)
+        internal override object AddSubscriber(TParsedTokenList Errors, TFormulaCellContext Location, TRangeAggregator IsOverride, TEvalState ArrivalTime, TEvaluationId Encyclopedia)
         {
             TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
             if (error != TFlxFormulaErrorValue.Empty) return error;
@@ -903,7 +903,7 @@ namespace FlexCel.Core
             : base(1, Amount, UsedNamespaces)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, BoxedCast TypeParameter, TEvalState FieldDirection, TEvaluationId UnsavedValue)
+        internal override object AddSubscriber(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, TRangeAggregator TypeParameter, TEvalState FieldDirection, TEvaluationId UnsavedValue)
         {
             ConversionType firstCell = null;
             ConversionType lastCell = null;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Percent rank accumulator for a fixed target. It returns an OffOnConverter, not a number, so
     /// partial results can still be merged before ValueTypes computes the rank.
     /// </summary>
-    internal class ModelDto2 : BoxedCast
+    internal class ModelDto2 : TRangeAggregator
     {
         private readonly double Target;
 

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList IsIterator, TFormulaCellContext MeetingLink, BoxedCast AuthorSummary, TEvalState IsEditable, TEvaluationId SecurePassword)
+        internal override object AddSubscriber(TParsedTokenList IsIterator, TFormulaCellContext MeetingLink, TRangeAggregator AuthorSummary, TEvalState IsEditable, TEvaluationId SecurePassword)
         {
             if (Unmanaged != 3)
                 return TFlxFormulaErrorValue.ErrNA;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     {
         internal Murmur2Unsafe(int Matches, TracedNode IsOnce, AuthorityFake BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
 
-        internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, BoxedCast AllFolders, TEvalState ConnectionPool, TEvaluationId LabelText)
+        internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, TRangeAggregator AllFolders, TEvalState ConnectionPool, TEvaluationId LabelText)
         {
             var res = ReadResolution(ReadEmailIndex, HtmlAttributes, ConnectionPool, LabelText);
             // An array of results is returned unchanged. A single result is turned into the range
@@ -23,7 +23,7 @@ namespace FlexCel.Core
             return DeleteUser(HtmlAttributes, AllFolders, ConnectionPool, LabelText, res);
         }
 
-        public static object DeleteUser(TFormulaCellContext PrepareRecord, BoxedCast MemberMaps, TEvalState ScrolledWindow, TEvaluationId Counter3, object IsGranted)
+        public static object DeleteUser(TFormulaCellContext PrepareRecord, TRangeAggregator MemberMaps, TEvalState ScrolledWindow, TEvaluationId Counter3, object IsGranted)
         {
             ConversionType rng1 = null;
             ConversionType rng2 = null;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class MutableClass: BoxedCast
+    internal class MutableClass: TRangeAggregator
     {
         private MutableClass()
             : base()

@@ -35,7 +35,7 @@ namespace FlexCel.Core
             }
         }
 
-        public object RightBalance(TFormulaCellContext snail, BoxedCast entry54, TEvalState session, TEvaluationId next)
+        public object RightBalance(TFormulaCellContext snail, TRangeAggregator entry54, TEvalState session, TEvaluationId next)
         {
             int taskScoreCache = TaskDefName.AssignTest();
             try

@@ -220,7 +220,7 @@ internal abstract class MvxViewModel : SpecialMessage
         return null;
     }
 
-    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, BoxedCast gi, TEvalState oc, TEvaluationId ogm)
+    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, TRangeAggregator gi, TEvalState oc, TEvaluationId ogm)
     {
         double[,] vLeftCopy = null;
         bool[,] cpError = null;

@@ -84,7 +84,7 @@ namespace FlexCel.Core
         }
 
 
-        protected override bool RunQueries(TParsedTokenList processor, TFormulaCellContext stack, BoxedCast argumentCount, out object retVal, 
+        protected override bool RunQueries(TParsedTokenList processor, TFormulaCellContext stack, TRangeAggregator argumentCount, out object retVal, 
             out TParsedTokenList name, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
 
@@ -233,7 +233,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
@@ -319,7 +319,7 @@ namespace FlexCel.Core
             aPredicate = inDomain;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
@@ -375,7 +375,7 @@ namespace FlexCel.Core
             return new ScriptBundle(flxFormulaCompilationManager, indexStack, flxModelHelper.VersionField);
         }
 
-        internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount,
+        internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, TRangeAggregator argumentCount,
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             int indexIni = flxFormulaCompilationManager.AssignTest();
@@ -421,7 +421,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
+        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, TRangeAggregator argumentCount, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one

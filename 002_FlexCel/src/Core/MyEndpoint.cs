@@ -12,13 +12,13 @@ namespace FlexCel.Core
         /// Shared path for both evaluation modes. The last flag selects WriteItems when true or
         /// Bitpos when false.
         /// </summary>
-        internal override object BindInvoke(TParsedTokenList UtcInstance, TFormulaCellContext Remote, BoxedCast TheItems, TEvalState BodyExpression, TEvaluationId BackTitle)
+        internal override object BindInvoke(TParsedTokenList UtcInstance, TFormulaCellContext Remote, TRangeAggregator TheItems, TEvalState BodyExpression, TEvaluationId BackTitle)
         {
             return ReadChar(UtcInstance, Remote, TheItems, BodyExpression, BackTitle, false);
         }
 
 
-        private object ReadChar(TParsedTokenList CompensateId, TFormulaCellContext VarCallsites, BoxedCast Aliases, TEvalState LoginName, TEvaluationId LockObject, Boolean SymDocuments)
+        private object ReadChar(TParsedTokenList CompensateId, TFormulaCellContext VarCallsites, TRangeAggregator Aliases, TEvalState LoginName, TEvaluationId LockObject, Boolean SymDocuments)
         {
             // The last argument is evaluated first as the value to match. A null value is treated
             // as false.
@@ -51,7 +51,7 @@ namespace FlexCel.Core
         /// returned as the default. The first true match wins. A comparison error is returned as
         /// is. With no match and no default, the result is ErrNA.
         /// </summary>
-        private static Object TestTwoMinKeys(TParsedTokenList StateValue, TFormulaCellContext MethodTable, BoxedCast AcceptTypes, TEvalState QueryString, TEvaluationId Normal, Int32[] TotalHeight, Int32 NextCommandId, ref object CopyId, Boolean StaticProperty)
+        private static Object TestTwoMinKeys(TParsedTokenList StateValue, TFormulaCellContext MethodTable, TRangeAggregator AcceptTypes, TEvalState QueryString, TEvaluationId Normal, Int32[] TotalHeight, Int32 NextCommandId, ref object CopyId, Boolean StaticProperty)
         {
             for (Int32 i = NextCommandId - 1; i >= 0; i -= 2)
             {
@@ -100,7 +100,7 @@ namespace FlexCel.Core
         /// evaluated only on the first true comparison and then shared by all matching cells. A
         /// non-boolean comparison closes the cell but leaves ErrNA in it.
         /// </summary>
-        private static object TurnInAll(TParsedTokenList Acknowledged, TFormulaCellContext FavIcon, BoxedCast DbTransaction, TEvalState LongValue, TEvaluationId IdProperty, Int32[] InnerStream, Int32 IsConditional, ref object Gender, ref object[,] Endpoints, Boolean VersionMajor)
+        private static object TurnInAll(TParsedTokenList Acknowledged, TFormulaCellContext FavIcon, TRangeAggregator DbTransaction, TEvalState LongValue, TEvaluationId IdProperty, Int32[] InnerStream, Int32 IsConditional, ref object Gender, ref object[,] Endpoints, Boolean VersionMajor)
         {
             Object[,] LockNumKeys = new object[Endpoints.GetLength(0), Endpoints.GetLength(1)];
             Boolean[,] CommaMatched = new bool[Endpoints.GetLength(0), Endpoints.GetLength(1)];

@@ -9,7 +9,7 @@ internal sealed class MyEnumerator : SpecialMessage
     internal MyEnumerator(TracedNode CodeManage, AuthorityFake HasLoops): base(2, CodeManage, HasLoops) {}
 
 
-    internal override object AddSubscriber(TParsedTokenList value1, TFormulaCellContext CodeAdded, BoxedCast SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)
+    internal override object AddSubscriber(TParsedTokenList value1, TFormulaCellContext CodeAdded, TRangeAggregator SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)
     {
             var Value1Obj = value1.OffsetPolygons(CodeAdded, Filter2, IstrRT);
             if (Value1Obj is TFlxFormulaErrorValue) return Value1Obj;

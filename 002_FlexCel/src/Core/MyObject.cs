@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         internal MyObject(TracedNode InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
-        internal override object AddSubscriber(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, BoxedCast CommandSuffix, 
+        internal override object AddSubscriber(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, TRangeAggregator CommandSuffix, 
             TEvalState SelectedFolder, TEvaluationId Value2fff)
         {
             return TFlxFormulaErrorValue.ErrNA;

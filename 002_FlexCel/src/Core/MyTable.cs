@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal class MyTable: BoxedCast
+	internal class MyTable: TRangeAggregator
 	{
 		internal static readonly MyTable NonceElement = new MyTable();
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal MyTarget(int OpenIo,  TracedNode EnvName, AuthorityFake OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, BoxedCast CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)
+		internal override object AddSubscriber(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, TRangeAggregator CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)
 		{
 			bool Au = false;
 			for (int LoadTesseractEngine = 0; LoadTesseractEngine < Unmanaged; LoadTesseractEngine++)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This function tells you if an odd number of the arguments are <b>TRUE</b>.
     /// </summary>
-    internal class NamingRule: BoxedCast
+    internal class NamingRule: TRangeAggregator
     {
         internal static readonly NamingRule Resume = new NamingRule();
         private NamingRule()
@@ -19,11 +19,11 @@ namespace FlexCel.Core
             bool _hasValue = false;
             bool op2 = false;
 
-            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TRangeAggregator.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             // A single cell returns its converted value directly, without the XOR loop.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return BoxedCast.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
@@ -41,7 +41,7 @@ namespace FlexCel.Core
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = BoxedCast.ScanAssembly(data.QuitRequested.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
+                        var val = TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;

@@ -165,7 +165,7 @@ namespace FlexCel.Core
             return OffsetPolygons(context, Culture, options);
         }
 
-        internal object GetIsComplete(TFormulaCellContext context, BoxedCast rowResults, TEvalState Culture, TEvaluationId options)
+        internal object GetIsComplete(TFormulaCellContext context, TRangeAggregator rowResults, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
             return ReleaseReader(context, rowResults, Culture, options);
@@ -186,7 +186,7 @@ namespace FlexCel.Core
             return ReleaseReader(context, ContinueType.NextPos, Culture, options);
         }
 
-        internal object ReleaseReader(TFormulaCellContext context, BoxedCast thisRow, TEvalState Culture, TEvaluationId options)
+        internal object ReleaseReader(TFormulaCellContext context, TRangeAggregator thisRow, TEvalState Culture, TEvaluationId options)
         {
             // A null row source means the default source is chosen again by BoxedArguments.
             if (thisRow == null)

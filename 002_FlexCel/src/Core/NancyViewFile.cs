@@ -145,7 +145,7 @@ namespace FlexCel.Core
             return OffsetPolygons(TokenPosition, FilledRecipients, RecipientCount);
         }
 
-        internal object ReadByName(CloneStampTool ClearMethodImpl, BoxedCast Execution, TEvalState RecipientAddress, TEvaluationId FullName)
+        internal object ReadByName(CloneStampTool ClearMethodImpl, TRangeAggregator Execution, TEvalState RecipientAddress, TEvaluationId FullName)
         {
             IntLength();
             return ChangeDatabase(ClearMethodImpl, Execution, RecipientAddress, FullName);
@@ -164,7 +164,7 @@ namespace FlexCel.Core
             return ChangeDatabase(Variables, Yammer.FullPathName, VariableData, Values);
         }
 
-        internal object ChangeDatabase(CloneStampTool CloneStampTool, BoxedCast FileStatus, TEvalState Sheets, TEvaluationId RowOrder)
+        internal object ChangeDatabase(CloneStampTool CloneStampTool, TRangeAggregator FileStatus, TEvalState Sheets, TEvaluationId RowOrder)
         {
             // With no mode given, the caller's state decides the mode.
             if (FileStatus == null) return OffsetPolygons(CloneStampTool, Sheets, RowOrder);

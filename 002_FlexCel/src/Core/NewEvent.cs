@@ -100,7 +100,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList NextTrigger, TFormulaCellContext Data, BoxedCast Serializer, TEvalState DataType, TEvaluationId Handle)
+		internal override object AddSubscriber(TParsedTokenList NextTrigger, TFormulaCellContext Data, TRangeAggregator Serializer, TEvalState DataType, TEvaluationId Handle)
 		{
 			return RegisterCache(false, Data, Serializer, DataType, Handle);
 		}
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 			return RegisterCache(true, FilterTest, null, FilterData, Value);
 		}
 
-		private object RegisterCache(bool isRef, TFormulaCellContext vrc, BoxedCast serializationData, TEvalState formulaData, TEvaluationId precedentPtgs)
+		private object RegisterCache(bool isRef, TFormulaCellContext vrc, TRangeAggregator serializationData, TEvalState formulaData, TEvaluationId precedentPtgs)
 		{
 			ExcelFile xls;
 			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.QuitRequested, LineEnding, out xls);

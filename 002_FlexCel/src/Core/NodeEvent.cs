@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList RelSeqPos, TFormulaCellContext ViewData, BoxedCast AskForAttendee, TEvalState ConventionPack, TEvaluationId IsAvailable)
+        internal override object AddSubscriber(TParsedTokenList RelSeqPos, TFormulaCellContext ViewData, TRangeAggregator AskForAttendee, TEvalState ConventionPack, TEvaluationId IsAvailable)
         {
             ConversionType ordinal1 = null;
             ConversionType ordinal2 = null;

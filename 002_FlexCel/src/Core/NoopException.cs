@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, BoxedCast HasLayout, TEvalState ButtonWidget, TEvaluationId CanonicalXri)
+		internal override object AddSubscriber (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, TRangeAggregator HasLayout, TEvalState ButtonWidget, TEvaluationId CanonicalXri)
 		{
 			object Result = TryReadLast(MinimumValue, CancelAdjust, FloatAuto.DocumentType, ButtonWidget, CanonicalXri);
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Internal Methods
-		internal object TryReadLast(TParsedTokenList SmtpPort, TFormulaCellContext FormattedPhone, BoxedCast BaseText, TEvalState ChildObject, TEvaluationId UpVotes)
+		internal object TryReadLast(TParsedTokenList SmtpPort, TFormulaCellContext FormattedPhone, TRangeAggregator BaseText, TEvalState ChildObject, TEvaluationId UpVotes)
 		{
 			// N is a long because partial results from arrays already carry their own counts,
 			// which are added in whole.
@@ -117,12 +117,12 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, BoxedCast XapFile, TEvalState Exhaust, TEvaluationId GrandParent)
+		internal override object AddSubscriber (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, TRangeAggregator XapFile, TEvalState Exhaust, TEvaluationId GrandParent)
 		{
-			return base.AddSubscriber(RuntimeVersion, MatchCase, (BoxedCast)CompatMixins.ErrorText, Exhaust, GrandParent);
+			return base.AddSubscriber(RuntimeVersion, MatchCase, (TRangeAggregator)CompatMixins.ErrorText, Exhaust, GrandParent);
 		}
 
-		internal override void Start4 (double ExpirationDate, ref double Constraint, bool Confidence, BoxedCast IsCheckable)
+		internal override void Start4 (double ExpirationDate, ref double Constraint, bool Confidence, TRangeAggregator IsCheckable)
 		{
 			Constraint+=ExpirationDate;
 		}
@@ -136,14 +136,14 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, BoxedCast BehaviorType, TEvalState PrecedingQuery, TEvaluationId Dependency)
+		internal override object AddSubscriber (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, TRangeAggregator BehaviorType, TEvalState PrecedingQuery, TEvaluationId Dependency)
 		{
-			return base.AddSubscriber(LayoutName, UncheckedToken, (BoxedCast)EventCall.Inside, PrecedingQuery, Dependency);
+			return base.AddSubscriber(LayoutName, UncheckedToken, (TRangeAggregator)EventCall.Inside, PrecedingQuery, Dependency);
 		}
 
 		#region Accessing Values
 
-		internal override void Start4 (double XamlSource, ref double IsDateTime, bool EndOffset, BoxedCast Placement)
+		internal override void Start4 (double XamlSource, ref double IsDateTime, bool EndOffset, TRangeAggregator Placement)
 		{
             IsDateTime += XamlSource*XamlSource;
 		}
@@ -158,12 +158,12 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, BoxedCast TimeMinutes, TEvalState RetryToolTip, TEvaluationId Sublocation)
+		internal override object AddSubscriber (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, TRangeAggregator TimeMinutes, TEvalState RetryToolTip, TEvaluationId Sublocation)
 		{
-			return base.AddSubscriber(ItemsRemoved, WriteCallCount, (BoxedCast)ClassLayout.MockLog, RetryToolTip, Sublocation);
+			return base.AddSubscriber(ItemsRemoved, WriteCallCount, (TRangeAggregator)ClassLayout.MockLog, RetryToolTip, Sublocation);
 		}
 
-		internal override void Start4 (double ExplicitThis, ref double VoiceName, bool ReadMode, BoxedCast CharacterClass)
+		internal override void Start4 (double ExplicitThis, ref double VoiceName, bool ReadMode, TRangeAggregator CharacterClass)
 		{
 			// The first value replaces the seed rather than multiplying it, so the product does
 			// not start from zero.
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, BoxedCast DaysOfWeek, TEvalState LineNumber, TEvaluationId Remaining)
+		internal override object AddSubscriber (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, TRangeAggregator DaysOfWeek, TEvalState LineNumber, TEvaluationId Remaining)
 		{
 			return WriteEnd(CurrentValue, DispatchIntent, ArrayPtr.Elemtype, LineNumber, Remaining, true);
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList Operands, TFormulaCellContext QualifiedName, BoxedCast CatchClauses, TEvalState VirtualMember, TEvaluationId NodeType)
+		internal override object AddSubscriber (TParsedTokenList Operands, TFormulaCellContext QualifiedName, TRangeAggregator CatchClauses, TEvalState VirtualMember, TEvaluationId NodeType)
 		{
 			return WriteEnd(Operands, QualifiedName, GetSubstring.SubstituteGuid, VirtualMember, NodeType, true);
 		}
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList MatchLength, TFormulaCellContext Modulo, BoxedCast WriteRole, TEvalState TestDataFile, TEvaluationId NumberScanned)
+		internal override object AddSubscriber (TParsedTokenList MatchLength, TFormulaCellContext Modulo, TRangeAggregator WriteRole, TEvalState TestDataFile, TEvaluationId NumberScanned)
 		{
 			return WriteEnd(MatchLength, Modulo, GetSubstring.FileExists, TestDataFile, NumberScanned, true);
 		}
@@ -227,16 +227,16 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double PurgingStorage, ref double KeyString, bool RequestDate, BoxedCast Flags64)
+		internal override void Start4(double PurgingStorage, ref double KeyString, bool RequestDate, TRangeAggregator Flags64)
 		{
 			// The first value always becomes the running minimum, whatever the seed held.
 			if (RequestDate || PurgingStorage < KeyString)
 				KeyString = PurgingStorage;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList PostProperty, TFormulaCellContext IsImport, BoxedCast RouteName, TEvalState IdleWaitTime, TEvaluationId KeyMaker)
+		internal override object AddSubscriber(TParsedTokenList PostProperty, TFormulaCellContext IsImport, TRangeAggregator RouteName, TEvalState IdleWaitTime, TEvaluationId KeyMaker)
 		{
-			return base.AddSubscriber(PostProperty, IsImport, (BoxedCast)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
+			return base.AddSubscriber(PostProperty, IsImport, (TRangeAggregator)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
 		}
 
 	}
@@ -248,15 +248,15 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double AdjustContent, ref double RequestOptions, bool DateFormat, BoxedCast CanShutdown)
+		internal override void Start4(double AdjustContent, ref double RequestOptions, bool DateFormat, TRangeAggregator CanShutdown)
 		{
 			if (DateFormat || AdjustContent < RequestOptions)
 				RequestOptions = AdjustContent;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, BoxedCast InterfaceName, TEvalState SomeInt, TEvaluationId ForceLogLevel)
+		internal override object AddSubscriber(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, TRangeAggregator InterfaceName, TEvalState SomeInt, TEvaluationId ForceLogLevel)
 		{
-			return base.AddSubscriber(GlobalReadLock, PoolSize, (BoxedCast)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
+			return base.AddSubscriber(GlobalReadLock, PoolSize, (TRangeAggregator)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
 		}
 
 	}
@@ -268,16 +268,16 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double AppContainer, ref double Something, bool ResponseLength, BoxedCast HasPublicKey)
+		internal override void Start4(double AppContainer, ref double Something, bool ResponseLength, TRangeAggregator HasPublicKey)
 		{
 			// The first value always becomes the running maximum, whatever the seed held.
 			if (ResponseLength || AppContainer > Something)
 				Something = AppContainer;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, BoxedCast ThreadLocks, TEvalState TextForeground, TEvaluationId DelayStatus)
+		internal override object AddSubscriber(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, TRangeAggregator ThreadLocks, TEvalState TextForeground, TEvaluationId DelayStatus)
 		{
-			return base.AddSubscriber(CreatedAt, LocationEvent, (BoxedCast)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
+			return base.AddSubscriber(CreatedAt, LocationEvent, (TRangeAggregator)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
 		}
 
 	}
@@ -289,15 +289,15 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double ReplayFrom, ref double IsResuming, bool AutoScroll, BoxedCast Matching)
+		internal override void Start4(double ReplayFrom, ref double IsResuming, bool AutoScroll, TRangeAggregator Matching)
 		{
 			if (AutoScroll || ReplayFrom > IsResuming)
 				IsResuming = ReplayFrom;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Contact, TFormulaCellContext StartPosition, BoxedCast ViewportHeight, TEvalState Stacktrace, TEvaluationId IsPreserveSig)
+		internal override object AddSubscriber(TParsedTokenList Contact, TFormulaCellContext StartPosition, TRangeAggregator ViewportHeight, TEvalState Stacktrace, TEvaluationId IsPreserveSig)
 		{
-			return base.AddSubscriber(Contact, StartPosition, (BoxedCast)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
+			return base.AddSubscriber(Contact, StartPosition, (TRangeAggregator)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
 		}
 		
 	}

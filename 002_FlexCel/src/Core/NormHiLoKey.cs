@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// Evaluates the value a parameter holds. A 3D range value is evaluated as a reference
 		/// (in its own workbook when it names one); any other value is returned as is.
 		/// </summary>
-		internal static object FindTypeMapFor(TFormulaCellContext Context, BoxedCast Calc, TEvalState Options, TEvaluationId Stack, object Value)
+		internal static object FindTypeMapFor(TFormulaCellContext Context, TRangeAggregator Calc, TEvalState Options, TEvaluationId Stack, object Value)
 		{
 			TXls3DRange Range = Value as TXls3DRange;
 			if (Range == null) return Value;

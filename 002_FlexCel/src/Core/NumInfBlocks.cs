@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// Maximum over a range, a pair of partial results or an array. The flag chosen at construction
 	/// decides whether booleans count as numbers and text counts as 0.
 	/// </summary>
-	internal class QueryBlock: BoxedCast
+	internal class QueryBlock: TRangeAggregator
 	{
 		readonly bool Ordinal;
 		private QueryBlock(bool JobFactory): base()
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 	/// k-th largest or k-th smallest value. It keeps the best k values sorted in a buffer of size
 	/// k, and the last slot is the answer.
 	/// </summary>
-	internal class RadialBlurData: BoxedCast
+	internal class RadialBlurData: TRangeAggregator
 	{
 		private readonly int ContentLength;
         private readonly bool ESCAPE;
@@ -313,7 +313,7 @@ namespace FlexCel.Core
 	/// is returned as a ProjectsSample. Example with mean 2, power 2 and values 1 and 4: the sum is
 	/// 1 + 4 = 5 and the count is 2.
 	/// </summary>
-	internal class NameVariables: BoxedCast
+	internal class NameVariables: TRangeAggregator
 	{
 		private readonly double InstanceName;
         private readonly bool Finders;
@@ -438,7 +438,7 @@ namespace FlexCel.Core
 	/// Logical AND over a range. A false value returns false at once. If no boolean is found, the
 	/// result is ErrValue rather than true.
 	/// </summary>
-	internal class MainPage: BoxedCast
+	internal class MainPage: TRangeAggregator
 	{
 		public static readonly MainPage TextContent = new MainPage();
 		private MainPage()
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 			if (CalculatedSize && PipelineItems.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, PipelineItems, Jobtype); 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, BoxedCast Remote, TEvalState ImportFromFile, TEvaluationId CloseCount)
+		internal override object AddSubscriber(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, TRangeAggregator Remote, TEvalState ImportFromFile, TEvaluationId CloseCount)
 		{
 			return Violet;
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal class OAuthType : SpecialMessage
     {
         internal OAuthType(int ConcreteType, TracedNode CaretBrush, AuthorityFake SourceIds) : base(ConcreteType, CaretBrush, SourceIds) { }
-        internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, BoxedCast JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)
+        internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, TRangeAggregator JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)
         {
             double Base = 10; //LOG10
 

@@ -10,13 +10,13 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // The caller's targetParent is ignored in favour of a fixed target.
-            return base.AddSubscriber(editLine, lParams, (BoxedCast)RectangleTool.DoneEvent, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)RectangleTool.DoneEvent, appDir, PageContext);
         }
 
-        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
+        internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)
         {
             res += d * d;
         }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		internal string Processes {get {return StartLocation;}}
 		internal bool TextBrush{get{return UsernameTarget;}}
 
-		internal override object AddSubscriber(TParsedTokenList AutoHideDelay, TFormulaCellContext SendQueueSize, BoxedCast Threshold, TEvalState Keyword, TEvaluationId IsFolded)
+		internal override object AddSubscriber(TParsedTokenList AutoHideDelay, TFormulaCellContext SendQueueSize, TRangeAggregator Threshold, TEvalState Keyword, TEvaluationId IsFolded)
 		{
 			return StartLocation;
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Processes an array containing every argument, treating each cell the same way as if it had an unknown value.
     /// This class is used for eg COUNTBLANK, as it replaces cells with error values by a non-blank value, so they won't be counted as blanks.
     /// </summary>
-	internal abstract class ObjectData : BoxedCast
+	internal abstract class ObjectData : TRangeAggregator
 	{
 		#region Abstract
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Logical OR over a range or array. It returns true on the first true value, false if only
     /// false values were seen, and #VALUE! if nothing converted to a bool.
     /// </summary>
-    internal class OcticonPath : BoxedCast
+    internal class OcticonPath : TRangeAggregator
     {
         internal static readonly OcticonPath OpenNoRecall = new OcticonPath();
 

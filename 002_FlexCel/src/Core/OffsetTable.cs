@@ -13,7 +13,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public methods
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             int col = channel.AssignTest();
             // With three arguments, the channel steps over the false branch so the true branch
@@ -115,7 +115,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal methods
-        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
+        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             int col1 = channel.AssignTest();
             // Only the chosen branch is evaluated; the channel is moved back afterwards so the

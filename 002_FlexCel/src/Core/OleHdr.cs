@@ -20,7 +20,7 @@ namespace FlexCel.Core
         internal string Name{get {return IpJson;}}
         internal bool CurrentSchemas { get { return MainClass; } }
 
-        internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext f, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext f, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
 			return IpJson;
         }
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             // The position one above the current top is saved and restored before the check below.
             // If the check then fails, the result is #N/A.
@@ -80,7 +80,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal TFlxFormulaErrorValue TestFirst(TParsedTokenList rv, TFormulaCellContext cols, BoxedCast custom, TEvalState fc, TEvaluationId r)
+        internal TFlxFormulaErrorValue TestFirst(TParsedTokenList rv, TFormulaCellContext cols, TRangeAggregator custom, TEvalState fc, TEvaluationId r)
         {
             int top = rv.AssignTest();
             try
@@ -124,7 +124,7 @@ namespace FlexCel.Core
         }
 
 
-        internal object JsonInput2(TParsedTokenList rv, TFormulaCellContext cols, BoxedCast custom, TEvalState fc, TEvaluationId r)
+        internal object JsonInput2(TParsedTokenList rv, TFormulaCellContext cols, TRangeAggregator custom, TEvalState fc, TEvaluationId r)
         {
             TFlxFormulaErrorValue e = TestFirst(rv, cols, custom, fc, r);
             if (e != (TFlxFormulaErrorValue)255) return e;
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             // The stack position of every argument is recorded first, so each argument can then be
             // evaluated on its own, out of order.
@@ -247,7 +247,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             ConversionType defaultMultipleLineCaption = null;
             ConversionType defaultRunAll = null;
@@ -355,7 +355,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[SelectedFont][,];
             ConversionType[] charEnds = new ConversionType[SelectedFont];
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, BoxedCast custom, TEvalState ftype, TEvaluationId errors)
+        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[SelectedFont][,];
             ConversionType[] charEnds = new ConversionType[SelectedFont];

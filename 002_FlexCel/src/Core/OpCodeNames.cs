@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TracedNode CspCompliance2,  AuthorityFake Manufacturer):base(0, CspCompliance2, Manufacturer){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Philosophy10, TFormulaCellContext DescEn, BoxedCast BrokenDisplay3, TEvalState ExchangeSchema, TEvaluationId ModificationType)
+		internal override object AddSubscriber(TParsedTokenList Philosophy10, TFormulaCellContext DescEn, TRangeAggregator BrokenDisplay3, TEvalState ExchangeSchema, TEvaluationId ModificationType)
 		{
 			return (AllowedSchemes).NextDouble();
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class OpcodeCast : SpecialMessage
     {
         internal OpcodeCast(TracedNode ModulesFolder, AuthorityFake RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
-        internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, BoxedCast Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
+        internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
         {
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;

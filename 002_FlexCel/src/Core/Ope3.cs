@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		protected ModelObject(int OAuthTokens, TracedNode BTreeLocations, AuthorityFake FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, BoxedCast LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
+		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, TRangeAggregator LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
 		{
 			// n holds the scalar value of each argument, and Empty holds its array form, or null
 			// when the argument is scalar.
@@ -123,12 +123,12 @@ namespace FlexCel.Core
 		internal Platform(int TokenManager, TracedNode ScheduledAt, AuthorityFake MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, BoxedCast CanRemove, TEvalState Mutator, TEvaluationId Editing)
+		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, TRangeAggregator CanRemove, TEvalState Mutator, TEvaluationId Editing)
 		{
             return base.AddSubscriber(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
 		}
 
-		internal override void SetFilePointer(double Asserted, ref double Payload, bool UnderlyingType, BoxedCast IsNestedPublic)
+		internal override void SetFilePointer(double Asserted, ref double Payload, bool UnderlyingType, TRangeAggregator IsNestedPublic)
 		{
 		    // The first-value flag is ignored, so the base's starting accumulator is part of the
 		    // sum.
@@ -144,12 +144,12 @@ namespace FlexCel.Core
 		internal ReturnStrings(int SendCalls, TracedNode IsResuming, AuthorityFake ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, BoxedCast CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
+		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, TRangeAggregator CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
 		{
 			return base.AddSubscriber(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
 		}
 
-        internal override void SetFilePointer(double ParsedOperator, ref double Operators, bool Previous, BoxedCast AsGuid)
+        internal override void SetFilePointer(double ParsedOperator, ref double Operators, bool Previous, TRangeAggregator AsGuid)
         {
             // Running product: the first value replaces the accumulator instead of multiplying it.
             // Without that, a starting accumulator of 0 would make every product 0.
@@ -165,14 +165,14 @@ namespace FlexCel.Core
 		internal DecimalLiteral(int Expires, TracedNode InnerRoot, AuthorityFake PrimaryKey) : base(Expires, InnerRoot, PrimaryKey, 0, false, false){}
 		#endregion
 
-	    internal override void SetFilePointer(double NoCallback, ref double IsConnecting, bool Extends, BoxedCast BaseUrl)
+	    internal override void SetFilePointer(double NoCallback, ref double IsConnecting, bool Extends, TRangeAggregator BaseUrl)
 	    {
 	        // Running minimum: the first value always sets the accumulator. After that only a
 	        // smaller value replaces it. Example: 4, 2, 7 gives 2.
 	        if (Extends || NoCallback < IsConnecting) IsConnecting = NoCallback;
 	    }
 
-	    internal override object AddSubscriber( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, BoxedCast NumberToSkip, TEvalState IsOver9000, TEvaluationId HasResources)
+	    internal override object AddSubscriber( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, TRangeAggregator NumberToSkip, TEvalState IsOver9000, TEvaluationId HasResources)
 		{
 			return base.AddSubscriber(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
 		}
@@ -184,14 +184,14 @@ namespace FlexCel.Core
 		internal InstanceCache(int NumberOfErrors, TracedNode IsTypeBuilder, AuthorityFake EntryPoint) : base(NumberOfErrors, IsTypeBuilder, EntryPoint, 0, true, false){}
 		#endregion
 
-		internal override void SetFilePointer(double Values3, ref double Parents, bool CacheControl, BoxedCast MacKey)
+		internal override void SetFilePointer(double Values3, ref double Parents, bool CacheControl, TRangeAggregator MacKey)
 		{
             // Running maximum: the first value always sets the accumulator, so all-negative inputs
             // still give their largest value, not a starting 0.
             if (CacheControl || Values3 > Parents) Parents = Values3;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, BoxedCast SpecialVersion, TEvalState Contacts, TEvaluationId PurgeStorage)
+		internal override object AddSubscriber(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, TRangeAggregator SpecialVersion, TEvalState Contacts, TEvaluationId PurgeStorage)
 		{
 			return base.AddSubscriber(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
 		}
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 
         protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref SettingAmount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
 
-        internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, BoxedCast StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
+        internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, TRangeAggregator StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
         {
             // ThisBinding is forced on for the duration of the call. The finally block restores
             // the caller's value even when an early return happens.
@@ -561,12 +561,12 @@ namespace FlexCel.Core
         internal BinarySubtype(int NoSpellCheck, TracedNode ReflectionName, AuthorityFake VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
         #endregion
       
-        internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, BoxedCast EndCount, TEvalState QuotedName, TEvaluationId Library)
+        internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, TRangeAggregator EndCount, TEvalState QuotedName, TEvaluationId Library)
         {
             return CreatePopup(DefaultModel, ShowAsPopup, EndCount, QuotedName, Library, false);
         }
 
-        private object CreatePopup(TParsedTokenList Immortal, TFormulaCellContext SpaRoom12, BoxedCast IsBsonArray, TEvalState DbAccessor, TEvaluationId CodeValue1, bool XmlEncode)
+        private object CreatePopup(TParsedTokenList Immortal, TFormulaCellContext SpaRoom12, TRangeAggregator IsBsonArray, TEvalState DbAccessor, TEvaluationId CodeValue1, bool XmlEncode)
         {
             bool badEvaluator = false;
             int[] u = FakeContacts(Immortal, out badEvaluator);
@@ -589,7 +589,7 @@ namespace FlexCel.Core
             return SetPadding(Immortal, SpaRoom12, IsBsonArray, DbAccessor, CodeValue1, u, L, ref isBinary, XmlEncode);
         }
 
-        private static object SetPadding(TParsedTokenList AnotherThing, TFormulaCellContext LeafChildren, BoxedCast Called, TEvalState Thumbnail, TEvaluationId Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
+        private static object SetPadding(TParsedTokenList AnotherThing, TFormulaCellContext LeafChildren, TRangeAggregator Called, TEvalState Thumbnail, TEvaluationId Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
         {
             // Walks the value/result pairs from the end toward the front. When i reaches 0, the
             // front element is returned as the default.
@@ -627,7 +627,7 @@ namespace FlexCel.Core
         /// Array form: each cell is resolved by the first pair that matches it. Cells are filled in
         /// once, and the function returns early as soon as every cell is settled.
         /// </summary>
-        private static object CreateMap(TParsedTokenList LineNumber, TFormulaCellContext LocationEvent, BoxedCast XrdElements, TEvalState IsAbstract, TEvaluationId RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
+        private static object CreateMap(TParsedTokenList LineNumber, TFormulaCellContext LocationEvent, TRangeAggregator XrdElements, TEvalState IsAbstract, TEvaluationId RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
         {
             object[,] r = new object[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];
             bool[,] done = new bool[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];

@@ -18,12 +18,12 @@ namespace FlexCel.Core
 		#region TParsedType Members
 
 
-		internal override object AddSubscriber(TParsedTokenList SimpleProperty, TFormulaCellContext Bookmark, BoxedCast Queues, TEvalState PrimaryColor, TEvaluationId ListDatabases)
+		internal override object AddSubscriber(TParsedTokenList SimpleProperty, TFormulaCellContext Bookmark, TRangeAggregator Queues, TEvalState PrimaryColor, TEvaluationId ListDatabases)
 		{
 			return TestIsNumber(SimpleProperty, Bookmark, Queues, PrimaryColor, ListDatabases, false);
 		}
 
-		private object TestIsNumber(TParsedTokenList ModFlags, TFormulaCellContext IsOrganizer, BoxedCast CompileUnits, TEvalState LabelText, TEvaluationId LogOnProvider, bool PrimaryAddress)
+		private object TestIsNumber(TParsedTokenList ModFlags, TFormulaCellContext IsOrganizer, TRangeAggregator CompileUnits, TEvalState LabelText, TEvaluationId LogOnProvider, bool PrimaryAddress)
 		{
 
 			bool InvalidFormulaRecalc;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			return CreateSeed(ModFlags, IsOrganizer, CompileUnits, LabelText, LogOnProvider, DefinedName, Size, ref Condition, PrimaryAddress);
 		}
 
-		private static object CreateSeed(TParsedTokenList RedirectUrl, TFormulaCellContext SerializedType, BoxedCast Headliner, TEvalState IsPublic, TEvaluationId Hotels, int[] LockHandler, int DeclaredKeys, ref object ValueString, bool HasValues)
+		private static object CreateSeed(TParsedTokenList RedirectUrl, TFormulaCellContext SerializedType, TRangeAggregator Headliner, TEvalState IsPublic, TEvaluationId Hotels, int[] LockHandler, int DeclaredKeys, ref object ValueString, bool HasValues)
 		{
 			// Walks the pairs from the end; i steps by two over candidates, and i-1 is the result
 			// that goes with each.
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 			return r == 0;
 		}
 
-		private static object ParseStatement(TParsedTokenList DbAccessor, TFormulaCellContext StepOver, BoxedCast ManagedType, TEvalState ExitKindToken, TEvaluationId OnSerialized, int[] Preferred, int Attempts, ref object ScriptName, ref object[,] RequestID, bool SetupState)
+		private static object ParseStatement(TParsedTokenList DbAccessor, TFormulaCellContext StepOver, TRangeAggregator ManagedType, TEvalState ExitKindToken, TEvaluationId OnSerialized, int[] Preferred, int Attempts, ref object ScriptName, ref object[,] RequestID, bool SetupState)
 		{
 
 			int RawImageHeight = RequestID.GetLength(0);

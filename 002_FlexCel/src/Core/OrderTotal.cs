@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		internal OrderTotal(TracedNode identity, AuthorityFake context) 
 			: base(1, identity, context){}
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             object result = format.TestMonthShift(line, dependent, ct);
             ConversionType ctx = result as ConversionType;

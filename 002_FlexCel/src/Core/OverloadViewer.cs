@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Maps an operator to its token. The fifteen listed operators return a shared static
 		/// instance, so callers receive the same object on every call for those operators. Other
-		/// operators get a new BoxedCast on each call.
+		/// operators get a new TRangeAggregator on each call.
 		/// </summary>
 		public static IsTypeFunction IntroCard(TOperator Bodies)
 		{
@@ -149,12 +149,12 @@ namespace FlexCel.Core
 			    case TOperator.GT:
                     return IfExpr.Specials;
 			    default: 
-                    // Operators without a shared token get a fresh BoxedCast whose second argument
+                    // Operators without a shared token get a fresh TRangeAggregator whose second argument
                     // is the operator's own numeric value. The checked cast throws
                     // OverflowException for any TOperator value outside 0 to 255, so an operator
                     // added to the enum above 255 fails here instead of silently wrapping to a
                     // smaller code.
-                    return new BoxedCast(2, (TracedNode)checked((byte)Bodies));
+                    return new TRangeAggregator(2, (TracedNode)checked((byte)Bodies));
             }
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal OverrideIgnore(int TreeFileNodeID, TracedNode node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, BoxedCast currCellParm, TEvalState crypto, TEvaluationId r)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState crypto, TEvaluationId r)
         {
             //PMT(rate, nper, pv, [fv], [type])
             double rate;

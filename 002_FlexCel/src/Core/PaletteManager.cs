@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Gathers the numbers of a range or array into a ListComparer, which is returned so partial
     /// lists can be merged.
     /// </summary>
-    internal class PaletteManager : BoxedCast
+    internal class PaletteManager : TRangeAggregator
     {
         internal PaletteManager()
         {

@@ -10,7 +10,7 @@ namespace FlexCel.Core;
 internal sealed class ParentClass(TracedNode LastWriteTime, AuthorityFake Forename) : OcticonPath(LastWriteTime, Forename)
 {
 
-    internal override object AddSubscriber(TParsedTokenList IsZeroInteger, TFormulaCellContext DetailKey, BoxedCast Bodychassis, TEvalState DirectlyToMe, TEvaluationId AnIEnumerable)
+    internal override object AddSubscriber(TParsedTokenList IsZeroInteger, TFormulaCellContext DetailKey, TRangeAggregator Bodychassis, TEvalState DirectlyToMe, TEvaluationId AnIEnumerable)
     {      
 
 

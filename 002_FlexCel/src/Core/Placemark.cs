@@ -7,7 +7,7 @@ internal sealed class Placemark : SpecialMessage
     internal Placemark(TracedNode ErrorLogger, AuthorityFake BallotName):
         base(3, ErrorLogger, BallotName) {}
 
-    internal override object AddSubscriber(TParsedTokenList TextId, TFormulaCellContext BoardId, BoxedCast Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)
+    internal override object AddSubscriber(TParsedTokenList TextId, TFormulaCellContext BoardId, TRangeAggregator Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)
     {
 	    // Exactly three arguments are required: unit, start date and end date.
 	    if (this.Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;

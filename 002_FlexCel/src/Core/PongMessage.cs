@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class PongMessage : BoxedCast
+    internal class PongMessage : TRangeAggregator
     {
         internal static readonly PongMessage AuthOffset = new PongMessage();
 

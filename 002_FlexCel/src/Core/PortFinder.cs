@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, BoxedCast ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
+		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, TRangeAggregator ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
 		{
 			return GetBitArray(Unmanaged, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}

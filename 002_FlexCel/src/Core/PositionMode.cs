@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// columns are left out.
 	/// </summary>
 	[Alias("Object", "TFormulaValue")]
-	internal class PositionMode : BoxedCast
+	internal class PositionMode : TRangeAggregator
 	{
 		internal bool SignedKey;
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// This tool is used to calculate the sum of the absolute deviations of a range
 	/// from a given mean.
 	/// </summary>
-	internal class Printf: BoxedCast
+	internal class Printf: TRangeAggregator
 	{
 		/// <summary>
 		/// The mean, and whether booleans and text are counted.

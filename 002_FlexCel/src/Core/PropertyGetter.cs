@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Resolves to a range over the current sheet, or ErrRef when the token is already invalid
         /// or the coordinates fail the bounds test.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Nonces, TFormulaCellContext MyLookup, BoxedCast IsRejected, TEvalState ClassSize, TEvaluationId IsCollapsed)
+        internal override object AddSubscriber(TParsedTokenList Nonces, TFormulaCellContext MyLookup, TRangeAggregator IsRejected, TEvalState ClassSize, TEvaluationId IsCollapsed)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			// The flag is passed twice to the helper; derived classes may override it, so the

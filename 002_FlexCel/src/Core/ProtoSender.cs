@@ -87,7 +87,7 @@ internal sealed class TimerData : V1Loader
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher)
     {
@@ -173,7 +173,7 @@ internal sealed class MvxWpfSetup(
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher)
     {
@@ -255,7 +255,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher)
     {
@@ -283,7 +283,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher)
     {

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
+        internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)
         {
             if (first || d > res)
             {
@@ -19,9 +19,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
-            return base.AddSubscriber(editLine, lParams, (BoxedCast)SharpGridView.Consecutive, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)SharpGridView.Consecutive, appDir, PageContext);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList UseV1MD5, TFormulaCellContext MatchCaseText, BoxedCast ImageName, TEvalState DeletedSize, TEvaluationId RequestedSeats)
+        internal override object AddSubscriber(TParsedTokenList UseV1MD5, TFormulaCellContext MatchCaseText, TRangeAggregator ImageName, TEvalState DeletedSize, TEvaluationId RequestedSeats)
         {
             ConversionType a1 = null;
             ConversionType a2 = null;

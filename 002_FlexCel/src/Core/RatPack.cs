@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, TEvalState core, TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, TRangeAggregator report, TEvalState core, TEvaluationId manifest)
 		{
 			return CreateJToken(Unmanaged, script, state, core, manifest);
 		}

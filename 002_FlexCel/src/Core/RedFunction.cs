@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Represents a Sum of squares. You can use to calculate deviation. 
 	/// Used to implement functions like DEVSQ.
 	/// </summary>
-	internal class RedFunction : BoxedCast
+	internal class RedFunction : TRangeAggregator
 	{
 		#region Variables
 		/// <summary>

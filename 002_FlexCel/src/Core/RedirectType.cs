@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Arithmetic
-		internal static ErrorStatus DateOf(int TopMetadata, TParsedTokenList LogDirectory, TFormulaCellContext LastCommentDate, BoxedCast PipeRight, TEvalState LeftOperand, TEvaluationId Available_IsDeletedNotFound, bool RightOperand)
+		internal static ErrorStatus DateOf(int TopMetadata, TParsedTokenList LogDirectory, TFormulaCellContext LastCommentDate, TRangeAggregator PipeRight, TEvalState LeftOperand, TEvaluationId Available_IsDeletedNotFound, bool RightOperand)
 		{
 			ErrorStatus Rules = new ErrorStatus(0, 0);
 			for (int i = 0; i < TopMetadata; i++)

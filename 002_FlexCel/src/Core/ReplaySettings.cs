@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Palette, TFormulaCellContext QueryPath, BoxedCast Orientation, TEvalState OnMono, TEvaluationId MediaType)
+        internal override object AddSubscriber(TParsedTokenList Palette, TFormulaCellContext QueryPath, TRangeAggregator Orientation, TEvalState OnMono, TEvaluationId MediaType)
         {
             ConversionType ordinal1 = null;
             ConversionType ordinal2 = null;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList IsAuthorized,
       TFormulaCellContext RatingCount,
-      BoxedCast PersistIfNull,
+      TRangeAggregator PersistIfNull,
       TEvalState ImportFromFile,
       TEvaluationId Optimisation)
     {

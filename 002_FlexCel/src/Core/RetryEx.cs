@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal RetryEx(int TreeFileNodeID, TracedNode node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, BoxedCast currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
+        internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
         {
             double present, finalResult;
             object presentTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);

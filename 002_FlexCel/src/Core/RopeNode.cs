@@ -35,7 +35,7 @@ namespace FlexCel.Core
     /// Counts values into bins. Each count covers values above the previous edge and up to its own
     /// edge, and a final slot counts values above the highest edge.
     /// </summary>
-    internal class RopeNode : BoxedCast
+    internal class RopeNode : TRangeAggregator
     {
         private readonly List<FixedBufferPtr> Bins;
 

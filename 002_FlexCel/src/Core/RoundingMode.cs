@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, BoxedCast expr,
+        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
             TEvalState parent, TEvaluationId stack)
         {
             double rate;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// With HasDollar set, every value replaces the running one; otherwise the larger value is
 		/// kept, so the result is a maximum.
 		/// </summary>
-		internal override void GetSetting2(double DontCareLog, ref double FailuresCount, bool HasDollar, BoxedCast ContainsWhere)
+		internal override void GetSetting2(double DontCareLog, ref double FailuresCount, bool HasDollar, TRangeAggregator ContainsWhere)
 		{
 			if (HasDollar || DontCareLog > FailuresCount) FailuresCount = DontCareLog;
 		}
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Passes its own operator object to the base evaluation in place of the one it was given.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DE, TFormulaCellContext LOWERCASE, BoxedCast LHACK, TEvalState RecordMRUBuffer, TEvaluationId Hooked2)
+		internal override object AddSubscriber(TParsedTokenList DE, TFormulaCellContext LOWERCASE, TRangeAggregator LHACK, TEvalState RecordMRUBuffer, TEvaluationId Hooked2)
 		{
 			return base.AddSubscriber(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
 		}

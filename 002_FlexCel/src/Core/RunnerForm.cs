@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {}
 
 		internal override object AddSubscriber(
-            TParsedTokenList args, TFormulaCellContext stack, BoxedCast errorValue, TEvalState evaluate, TEvaluationId address)
+            TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
         {
 			object o = ParseAliases(args, stack, RoundingMode.ShouldRecover, evaluate, address, false, true);
 			// Error values from argument parsing are returned unchanged.

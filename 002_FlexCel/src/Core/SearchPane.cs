@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			QueueHash = ControlWorkQ;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, BoxedCast SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
+		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, TRangeAggregator SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
 		{
 			return WriteObjectId(Unmanaged, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList AllModes,
       TFormulaCellContext NumberOfErrors,
-      BoxedCast IsValueType,
+      TRangeAggregator IsValueType,
       TEvalState HasBeenFlushed,
       TEvaluationId AllPlans)
     {

@@ -17,7 +17,7 @@ internal sealed class SendMailJob(
     internal override object AddSubscriber(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
-        BoxedCast boxedCast,
+        TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher) =>
         OnDeleted(Lookup95, SchedThread, format, orderLine, proxy, watcher);

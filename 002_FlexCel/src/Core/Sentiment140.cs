@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal Sentiment140(int paramCount, TracedNode token, AuthorityFake helper): base(paramCount, token, helper)
 		{
 		}
-		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, BoxedCast query, TEvalState settings, TEvaluationId source)
+		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)
 		{
 			return TryCreateJoin(parameters, state, query, settings, ref source, false);
 		}
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		private TFormulaValue TryCreateJoin(TParsedTokenList parameters, TFormulaCellContext state, BoxedCast query, TEvalState settings, ref TEvaluationId source, bool returnRef)
+		private TFormulaValue TryCreateJoin(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, ref TEvaluationId source, bool returnRef)
 		{
 			int areaNum = 1;
 			// Parameters are read in reverse, so the optional area number comes first, then
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		private TFormulaValue BlockAndBail(TFormulaCellContext state, BoxedCast query, TEvalState settings, TEvaluationId source, bool returnRef, TFormulaValue[,] array, int areaNum, TFormulaValue rowParam, TFormulaValue colParam, PartialFilter ranges, bool expanding)
+		private TFormulaValue BlockAndBail(TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source, bool returnRef, TFormulaValue[,] array, int areaNum, TFormulaValue rowParam, TFormulaValue colParam, PartialFilter ranges, bool expanding)
 		{
 			TFlxFormulaErrorValue rowError;
 			int row;

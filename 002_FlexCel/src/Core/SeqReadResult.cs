@@ -19,7 +19,7 @@ internal abstract class SeqReadResult : SpecialMessage
 	/// non-numeric scalar stops it, with ReplyIndex set and Running holding the error. Nested
 	/// partial results are merged by adding StepOut and EventReaders.
 	/// </summary>
-	internal static MediaType AbortCopy(int LogPath, TParsedTokenList ReadSymbols, TFormulaCellContext ChildNodes, BoxedCast ImageUrl, TEvalState Deselect, TEvaluationId MapReduce, bool BuildLogger)
+	internal static MediaType AbortCopy(int LogPath, TParsedTokenList ReadSymbols, TFormulaCellContext ChildNodes, TRangeAggregator ImageUrl, TEvalState Deselect, TEvaluationId MapReduce, bool BuildLogger)
 	{
 	    MediaType ret = new MediaType(0, 0);
 		for (int k = 0; k < LogPath; k++)

@@ -67,7 +67,7 @@ namespace FlexCel.Core
 		/// The shared mapper's position is saved and restored around evaluation, so repeated calls
 		/// always start from the same state.
 		/// </summary>
-		public object FindTypeNode(TFormulaCellContext ctx, BoxedCast gtr, TEvalState useCalcStack, TEvaluationId ml)
+		public object FindTypeNode(TFormulaCellContext ctx, TRangeAggregator gtr, TEvalState useCalcStack, TEvaluationId ml)
 		{
 			int flx = fp.AssignTest();
 			try

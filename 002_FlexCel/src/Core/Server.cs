@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal Server(int LoadOpenSslType,  TracedNode FetchIpEnvironment, AuthorityFake HasMessages):base(LoadOpenSslType, FetchIpEnvironment, HasMessages){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, BoxedCast Unreg, TEvalState IOStreamType, TEvaluationId Resolve)
+		internal override object AddSubscriber(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, TRangeAggregator Unreg, TEvalState IOStreamType, TEvaluationId Resolve)
 		{
 			if (Unmanaged == 0)
 			{

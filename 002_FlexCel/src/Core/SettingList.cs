@@ -11,12 +11,12 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, BoxedCast wwMatchLength, TEvalState radius, TEvaluationId wwCategory)
+		internal override object AddSubscriber(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, TRangeAggregator wwMatchLength, TEvalState radius, TEvaluationId wwCategory)
 		{
 			return base.AddSubscriber(wwTimeout, primaryColor, ClassLayout.MockLog, radius, wwCategory);
 		}
 
-		internal override void Start4(double result, ref double returnText, bool xStatus, BoxedCast specificRouteName)
+		internal override void Start4(double result, ref double returnText, bool xStatus, TRangeAggregator specificRouteName)
 		{
 			// When the flag is set, the value replaces the running result instead of being
 			// multiplied in; values 2, 3, 4 give 24.

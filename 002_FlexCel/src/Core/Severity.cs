@@ -7,7 +7,7 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class Severity : BoxedCast
+	internal class Severity : TRangeAggregator
 	{
 		internal static readonly Severity HttpFactory = new Severity();
 		private Severity() { }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	{
 	internal SharpTreeView(TracedNode identity, AuthorityFake context): base(1, identity, context){}
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, BoxedCast cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             // True only when the evaluated argument is a BlobContext.
             return format.OffsetPolygons(line, dependent, ct) is BlobContext;

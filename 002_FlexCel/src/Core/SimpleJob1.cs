@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Processes an array containing every argument, combining their boolean values.
 	/// </summary>
-	internal class SimpleJob1 : BoxedCast
+	internal class SimpleJob1 : TRangeAggregator
 	{
 		/// <summary>
 		/// Stateless, so the single shared instance is used everywhere.

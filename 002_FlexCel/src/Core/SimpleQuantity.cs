@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class SimpleQuantity : BoxedCast
+    internal class SimpleQuantity : TRangeAggregator
 	{
         internal static readonly SimpleQuantity GreaterThan = new SimpleQuantity();
 
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 	/// Square root of the sum of squares. It returns a plain double, not a UnaryMutator, so merging
 	/// works on finished roots.
 	/// </summary>
-	internal class NancyOwinHost : BoxedCast
+	internal class NancyOwinHost : TRangeAggregator
 	{
         internal static readonly NancyOwinHost IntProperty1 = new NancyOwinHost();
 
@@ -244,7 +244,7 @@ namespace FlexCel.Core
 	/// Counts numeric cells. The count is carried in a UnaryMutator with value 0, so the results of
 	/// several ranges merge by count.
 	/// </summary>
-	internal class TypeElement : BoxedCast
+	internal class TypeElement : TRangeAggregator
 	{
         internal static readonly TypeElement TweetConduit = new TypeElement();
 
@@ -351,7 +351,7 @@ namespace FlexCel.Core
 	/// Minimum of a range. The true variant treats bools as numbers and strings as 0, and it keeps
 	/// a cache separate from the plain variant.
 	/// </summary>
-	internal class HeadResponse : BoxedCast
+	internal class HeadResponse : TRangeAggregator
 	{
         internal static readonly HeadResponse WordLeft = new HeadResponse(false);
         internal static readonly HeadResponse DefaultShards = new HeadResponse(true);
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 	/// Maximum of a range. It mirrors the minimum class, with its own cache rules for the plain and
 	/// the true variant.
 	/// </summary>
-	internal class Parent: BoxedCast
+	internal class Parent: TRangeAggregator
 	{
         internal static readonly Parent SavedCulture = new Parent(false);
         internal static readonly Parent TimeoutPeriod = new Parent(true);
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 	/// Sum of squared deviations from a fixed center, carried with its count. The center is part of
 	/// the cache key, because the same range with another center gives another sum.
 	/// </summary>
-	internal class LabelStatement: BoxedCast
+	internal class LabelStatement: TRangeAggregator
 	{
         private readonly double ViewLocation;
         private readonly bool TypeReferences;
@@ -739,7 +739,7 @@ namespace FlexCel.Core
 	/// Sum of (v - center) raised to a fixed integer power, carried with its count. It has no
 	/// cache, unlike the squared-deviation class.
 	/// </summary>
-	internal class XmlBamlElement: BoxedCast
+	internal class XmlBamlElement: TRangeAggregator
 	{
 		private readonly double VariableB;
 		private readonly bool NoNewTime;
@@ -856,7 +856,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Sum of absolute deviations from a fixed center, carried with its count. It has no cache.
 	/// </summary>
-	internal class CodeException: BoxedCast
+	internal class CodeException: TRangeAggregator
 	{
 		private readonly double LastChain;
 		private readonly bool LambdaStart;

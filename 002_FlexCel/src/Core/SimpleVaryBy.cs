@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// <summary>
 /// Exclusive-or over booleans taken from a cell range, from two operands, or from an array.
 /// </summary>
-internal class SimpleVaryBy : BoxedCast
+internal class SimpleVaryBy : TRangeAggregator
 {
 	internal static readonly SimpleVaryBy Server = new SimpleVaryBy();
 
@@ -19,11 +19,11 @@ internal class SimpleVaryBy : BoxedCast
 		bool ret = false;
 		// The bounds are passed by reference and may be adjusted before the single-cell test and
 		// the loops use them.
-		BoxedCast.TypeIsUnique(ref WMajority, ref AttendeeCount, ref IsFrozen, ref IsCovariant, ref ExecuteId, ref IsVerbatim);
+		TRangeAggregator.TypeIsUnique(ref WMajority, ref AttendeeCount, ref IsFrozen, ref IsCovariant, ref ExecuteId, ref IsVerbatim);
 		// A one-cell range is read directly, with -1 as its index.
 		if (WMajority == AttendeeCount && IsFrozen == ExecuteId && IsCovariant == IsVerbatim)
 		{
-			return BoxedCast.VisitListInit(NewProxy.QuitRequested.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Html4Colors);
+			return TRangeAggregator.VisitListInit(NewProxy.QuitRequested.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 		}
 		for (int r = WMajority; r <= AttendeeCount; r++)
 		{
@@ -53,7 +53,7 @@ internal class SimpleVaryBy : BoxedCast
 					{
 						break;
 					}
-					object obParam = BoxedCast.VisitListInit(NewProxy.QuitRequested.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Html4Colors);
+					object obParam = TRangeAggregator.VisitListInit(NewProxy.QuitRequested.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 					// Errors are returned at once unless NameFullPath.Indexer lets them be
 					// skipped.
 					if (obParam is TFlxFormulaErrorValue)

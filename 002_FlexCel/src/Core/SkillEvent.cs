@@ -85,7 +85,7 @@ namespace FlexCel.Core
             get { return IsolationLevel; }
         }
 
-	    internal override object AddSubscriber(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, BoxedCast PrecedingQuery, TEvalState ShowLines, TEvaluationId Rollovers)
+	    internal override object AddSubscriber(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, TRangeAggregator PrecedingQuery, TEvalState ShowLines, TEvaluationId Rollovers)
         {
             return TestLockStateVisitor(false, Encyclopedia, PrecedingQuery, ShowLines, Rollovers);
         }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 	    /// VisualLength set returns two corner references. Otherwise the rectangle goes to
 	    /// DoubleValue for evaluation.
 	    /// </summary>
-	    private object TestLockStateVisitor(bool VisualLength, TFormulaCellContext SpaRoom1, BoxedCast DoubleValue, TEvalState BindByName, TEvaluationId AutoIndexId)
+	    private object TestLockStateVisitor(bool VisualLength, TFormulaCellContext SpaRoom1, TRangeAggregator DoubleValue, TEvalState BindByName, TEvaluationId AutoIndexId)
         {
             ExcelFile workbook;
             TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.QuitRequested, Advanced, out workbook);

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class SnippetType : SpecialMessage
     {
         internal SnippetType(int ReadSymbols, TracedNode Memento, AuthorityFake NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
-        internal override object AddSubscriber(TParsedTokenList AdapterType, TFormulaCellContext CustomState, BoxedCast Extract, TEvalState ByExpressions, TEvaluationId BadExtension)
+        internal override object AddSubscriber(TParsedTokenList AdapterType, TFormulaCellContext CustomState, TRangeAggregator Extract, TEvalState ByExpressions, TEvaluationId BadExtension)
         {
             // Starts as true so that a call with no arguments returns true.
             bool NoElse = true;

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, BoxedCast outNamespace, TEvalState inCondition, TEvaluationId constrName)
+		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
 			if (SelectedFont > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);

@@ -7,13 +7,13 @@ namespace FlexCel.Core
     internal sealed class SomeEndpoints : SpecialMessage
     {
         internal SomeEndpoints(int Northing, TracedNode ValuePlusTwo, AuthorityFake StartOffset) : base(Northing, ValuePlusTwo, StartOffset) {}
-        internal override object AddSubscriber(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, BoxedCast OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)
+        internal override object AddSubscriber(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, TRangeAggregator OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)
         {
             return OrderAndJoint(FullNameCache, LastCheckpoint, OutputValues, HttpEndPoint, BeforeRequest, false);
         }
 
         private object OrderAndJoint(TParsedTokenList DeliveryDate,
-            TFormulaCellContext IdProperty, BoxedCast SecureTcpPort, TEvalState Issuer, TEvaluationId BirthDay, bool TimeStamp)
+            TFormulaCellContext IdProperty, TRangeAggregator SecureTcpPort, TEvalState Issuer, TEvaluationId BirthDay, bool TimeStamp)
         {
             // PullWrapped gives the argument positions; l[i] is the first condition, and each
             // lower odd index holds the next condition in the chain.
@@ -50,7 +50,7 @@ namespace FlexCel.Core
         }
 
         private static object ReadKey(TParsedTokenList HasSetter,
-            TFormulaCellContext Outputs, BoxedCast Instagram, TEvalState UpdateUrl, TEvaluationId IsUnix, int[] BrokerID, int NumberMoved, ref object RunProjections, bool SearchTexts)
+            TFormulaCellContext Outputs, TRangeAggregator Instagram, TEvalState UpdateUrl, TEvaluationId IsUnix, int[] BrokerID, int NumberMoved, ref object RunProjections, bool SearchTexts)
         {
             // Steps down by two from the first condition; i-1 is the value paired with condition
             // i. The condition at i == NumberMoved was already evaluated by the caller, so it is
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// Cells that no condition matches stay #N/A.
         /// </summary>
         private static object MakeCaption(TParsedTokenList VerticalRuler,
-            TFormulaCellContext BackTitle, BoxedCast CrossStreet, TEvalState ContentPreview, TEvaluationId InsertBanner,
+            TFormulaCellContext BackTitle, TRangeAggregator CrossStreet, TEvalState ContentPreview, TEvaluationId InsertBanner,
             int[] NewStartDate, int OutputMode, ref object Exterior, ref object[,] Servers, bool PageRanges)
         {
 

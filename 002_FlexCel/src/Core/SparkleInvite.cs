@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PasswordPrompt(TParsedTokenList PurgingStore, TFormulaCellContext ItemConverter, BoxedCast LoadedSchemas, TEvalState Padding, TEvaluationId ZoomCollection)
+        internal override object PasswordPrompt(TParsedTokenList PurgingStore, TFormulaCellContext ItemConverter, TRangeAggregator LoadedSchemas, TEvalState Padding, TEvaluationId ZoomCollection)
         {
             // Records where each branch starts, so that only the chosen branch is evaluated later.
             // The third argument is checked only when more than two arguments are present.
@@ -143,7 +143,7 @@ namespace FlexCel.Core
         /// Jumps to the branch, evaluates it, then restores the saved position. This leaves the
         /// caller positioned after all arguments, whichever branch ran.
         /// </summary>
-        private object AsQueryable(bool NoElement, int Unmute, int Objects, TParsedTokenList Negate, TFormulaCellContext TargetPort, BoxedCast RichStatus, TEvalState StrokeText, TEvaluationId Condition)
+        private object AsQueryable(bool NoElement, int Unmute, int Objects, TParsedTokenList Negate, TFormulaCellContext TargetPort, TRangeAggregator RichStatus, TEvalState StrokeText, TEvaluationId Condition)
         {
             int ansend = Negate.AssignTest();
             if (NoElement)

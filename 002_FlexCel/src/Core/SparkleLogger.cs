@@ -10,7 +10,7 @@ internal abstract class SparkleLogger: SpecialMessage
 
     protected abstract object ArrayShort(object Types);
 
-    internal override object AddSubscriber(TParsedTokenList Creator, TFormulaCellContext CallType, BoxedCast DoRetry, TEvalState DecimalFmt, TEvaluationId EntityMap)
+    internal override object AddSubscriber(TParsedTokenList Creator, TFormulaCellContext CallType, TRangeAggregator DoRetry, TEvalState DecimalFmt, TEvaluationId EntityMap)
     {
 	    object Arg1 = Creator.OffsetPolygons(CallType, DecimalFmt, EntityMap);
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     internal override object AddSubscriber(
       TParsedTokenList JustAInt32,
       TFormulaCellContext BeginRegexType,
-      BoxedCast OperatorName,
+      TRangeAggregator OperatorName,
       TEvalState ReadWriteProp,
       TEvaluationId Morning)
     {

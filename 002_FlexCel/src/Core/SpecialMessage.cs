@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		/// each element, and exceptions from an element become that element's error value instead
 		/// of ending the whole evaluation.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList VisualElement, TFormulaCellContext SmtpPassword, BoxedCast OrderOfLoading, TEvalState ExceptionType, TEvaluationId MeetingInfo)
+		internal override object AddSubscriber(TParsedTokenList VisualElement, TFormulaCellContext SmtpPassword, TRangeAggregator OrderOfLoading, TEvalState ExceptionType, TEvaluationId MeetingInfo)
 		{
 			double d1 = 0;
 	        object[,] array;
@@ -149,7 +149,7 @@ namespace FlexCel.Core
         /// the evaluation. If any argument is an array, the result is an array whose size comes
         /// from pairing the arguments' sizes.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList QuitMenuItem, TFormulaCellContext LastSegment, BoxedCast CompletionData, TEvalState Policies, TEvaluationId WriteCount2)
+        internal override object AddSubscriber(TParsedTokenList QuitMenuItem, TFormulaCellContext LastSegment, TRangeAggregator CompletionData, TEvalState Policies, TEvaluationId WriteCount2)
         {
             double[] d = new double[Unmanaged];
             object[][,] array = new object[Unmanaged][,];
@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// An unknown or unsupported function is recorded under its name, with a fallback text when
         /// the name is null, and always returns #N/A.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Substitution, TFormulaCellContext Representation, BoxedCast AskForLocation, TEvalState UniqueKey, TEvaluationId Transient)
+        internal override object AddSubscriber(TParsedTokenList Substitution, TFormulaCellContext Representation, TRangeAggregator AskForLocation, TEvalState UniqueKey, TEvaluationId Transient)
         {
             string fn = FloatingWindow.RegexType != null ? FloatingWindow.RegexType : "Unknown Function";
             Representation.ListIterations(TUnsupportedFormulaErrorType.MissingFunction, fn);
@@ -271,7 +271,7 @@ namespace FlexCel.Core
         /// BusEvents is forced on for the whole loop and is restored in the finally block, even
         /// when an error returns early.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList DefaultToken, TFormulaCellContext InpcProperty, BoxedCast SystemFlags, TEvalState Interactivity, TEvaluationId MetaWriteRole)
+        internal override object AddSubscriber(TParsedTokenList DefaultToken, TFormulaCellContext InpcProperty, TRangeAggregator SystemFlags, TEvalState Interactivity, TEvaluationId MetaWriteRole)
         {
 	        bool LowValues = true;
 	        double Low = 0.0d;
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 	    /// first-value flag. Later arrays resize the grid by broadcasting, and then each element is
 	    /// folded into it.
 	    /// </summary>
-	    private void ApplyMisfire(TFormulaCellContext IsDefType, BoxedCast ModelResult, TEvalState NumberToReturn, TEvaluationId OriginalXri, bool CreateDirs, double ValueIUser, ref object[,] ControlName, ref bool[,] IsExtension, object Expires, object[,] Translations)
+	    private void ApplyMisfire(TFormulaCellContext IsDefType, TRangeAggregator ModelResult, TEvalState NumberToReturn, TEvaluationId OriginalXri, bool CreateDirs, double ValueIUser, ref object[,] ControlName, ref bool[,] IsExtension, object Expires, object[,] Translations)
 	    {
 	        object[,] low2;
 	        if (ControlName == null)
@@ -416,7 +416,7 @@ namespace FlexCel.Core
 	        return Notifications;
         }
 
-	    private void IsNextToMargin(TFormulaCellContext RowKey, BoxedCast GenderEncoder, object[,] Statuses, bool[,] HasChildNodes, object AsOfUtc, object[,] IsTopLevel)
+	    private void IsNextToMargin(TFormulaCellContext RowKey, TRangeAggregator GenderEncoder, object[,] Statuses, bool[,] HasChildNodes, object AsOfUtc, object[,] IsTopLevel)
 	    {
 	        for (int i = 0; i < Statuses.GetLength(0); i++)
 	            for (int j = 0; j < Statuses.GetLength(1); j++)
@@ -445,7 +445,7 @@ namespace FlexCel.Core
         /// Folds one value into the accumulator. It returns byte.MaxValue for success or skip, or
         /// an error value. A null value is skipped and leaves the first-value flag unchanged.
         /// </summary>
-        private TFlxFormulaErrorValue DoParse(object ElementCount, TFormulaCellContext Journal, BoxedCast PointerAddress, ref double SpaRoom15, ref bool FileSummaries)
+        private TFlxFormulaErrorValue DoParse(object ElementCount, TFormulaCellContext Journal, TRangeAggregator PointerAddress, ref double SpaRoom15, ref bool FileSummaries)
         {
             if (ElementCount is TFlxFormulaErrorValue result) return result;
                     
@@ -471,7 +471,7 @@ namespace FlexCel.Core
         /// With IsDisposed set, this returns the count of values. Otherwise it returns the sum
         /// divided by the count, with #DIV/0! when the count is zero.
         /// </summary>
-        internal object WriteEnd(TParsedTokenList TypeParsers, TFormulaCellContext ArrowToken, BoxedCast LastMessage, TEvalState LastIntent, TEvaluationId IsAddOn, bool IsDisposed)
+        internal object WriteEnd(TParsedTokenList TypeParsers, TFormulaCellContext ArrowToken, TRangeAggregator LastMessage, TEvalState LastIntent, TEvaluationId IsAddOn, bool IsDisposed)
         {
             object err = ResetValues(TypeParsers, ArrowToken, LastMessage, LastIntent, IsAddOn, IsDisposed, false);
 
@@ -485,7 +485,7 @@ namespace FlexCel.Core
             return s.TheThirdChain / s.TypeRole;
         }
 
-        internal object ResetValues(TParsedTokenList Widget, TFormulaCellContext CssResponse, BoxedCast LookupIndex, TEvalState BuildInfo, TEvaluationId TextEffects, bool ColorInLow, bool IsFrozen)
+        internal object ResetValues(TParsedTokenList Widget, TFormulaCellContext CssResponse, TRangeAggregator LookupIndex, TEvalState BuildInfo, TEvaluationId TextEffects, bool ColorInLow, bool IsFrozen)
         {
             return ReassignValue(Unmanaged, CurrentTotal, StateArray, TagLine, Widget, CssResponse, LookupIndex, BuildInfo, TextEffects, ColorInLow, IsFrozen);
         }
@@ -495,7 +495,7 @@ namespace FlexCel.Core
         /// ignored. In product mode it returns the product instead, where the first value seeds the
         /// product and every value must be positive.
         /// </summary>
-        protected static object ReassignValue(int IsSynthetic, int Superposition, bool NamespaceUri, bool Lightness, TParsedTokenList Confirm, TFormulaCellContext MailSourceType, BoxedCast ImportsClauses, TEvalState Cookie, TEvaluationId StartKey, bool VarCallsites, bool CurrentView)
+        protected static object ReassignValue(int IsSynthetic, int Superposition, bool NamespaceUri, bool Lightness, TParsedTokenList Confirm, TFormulaCellContext MailSourceType, TRangeAggregator ImportsClauses, TEvalState Cookie, TEvaluationId StartKey, bool VarCallsites, bool CurrentView)
         {
             long n = 0;
             double d = 0;
@@ -571,7 +571,7 @@ namespace FlexCel.Core
             return new SettingAmount(d, n);
         }
 
-        internal virtual void Start4(double OperatorToken, ref double HasSymbols, bool SchedulerType, BoxedCast Component2)
+        internal virtual void Start4(double OperatorToken, ref double HasSymbols, bool SchedulerType, TRangeAggregator Component2)
         {
         }
 
@@ -579,7 +579,7 @@ namespace FlexCel.Core
         protected bool EncMap => StateArray;
         protected bool Policies => TagLine;
 
-        protected static object TestMySql65(int IsSynthetic, int Superposition, bool NamespaceUri, bool Lightness, TParsedTokenList Confirm, TFormulaCellContext MailSourceType, BoxedCast ImportsClauses, TEvalState Cookie, TEvaluationId StartKey, bool MatrixVul, bool TotalTime)
+        protected static object TestMySql65(int IsSynthetic, int Superposition, bool NamespaceUri, bool Lightness, TParsedTokenList Confirm, TFormulaCellContext MailSourceType, TRangeAggregator ImportsClauses, TEvalState Cookie, TEvaluationId StartKey, bool MatrixVul, bool TotalTime)
         {
             return ReassignValue(IsSynthetic, Superposition, NamespaceUri, Lightness, Confirm, MailSourceType, ImportsClauses, Cookie, StartKey, MatrixVul, TotalTime);
         }
@@ -635,7 +635,7 @@ namespace FlexCel.Core
     {
         internal MemberMap(int CommitPosition, TracedNode Tomorrow, AuthorityFake TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, BoxedCast Attendees, TEvalState Buttons, TEvaluationId Domain)
+        internal override object AddSubscriber(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, TRangeAggregator Attendees, TEvalState Buttons, TEvaluationId Domain)
         {
             return WriteEnd(HttpCache, MessageLength, Evaluator.ReadingMode, Buttons, Domain, false);
         }
@@ -645,7 +645,7 @@ namespace FlexCel.Core
     {
         internal PropertyHelper(int ByteCount, TracedNode UndoStack, AuthorityFake Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, BoxedCast OnError, TEvalState ErrorCode, TEvaluationId DataSize)
+        internal override object AddSubscriber(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, TRangeAggregator OnError, TEvalState ErrorCode, TEvaluationId DataSize)
         {
             return WriteEnd(CCFormat, DepartureTime, Evaluator.SearchTextBox, ErrorCode, DataSize, false);
         }

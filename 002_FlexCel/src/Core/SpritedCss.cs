@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// This tool is used to calculate the sum of the deviations of a range from a
 	/// given mean, raised to a given power.
 	/// </summary>
-	internal class SpritedCss: BoxedCast
+	internal class SpritedCss: TRangeAggregator
 	{
 		/// <summary>
 		/// The mean, the text-handling flag and the integer power applied to each deviation.

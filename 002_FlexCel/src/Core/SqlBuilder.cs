@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Aggregate-style dispatcher. An options code from 0 to 7 sets three independent flags,
 		/// and the function number is read after it.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)

@@ -19,7 +19,7 @@ namespace FlexCel.Core
    {
    }
 
-   internal abstract class GridBrush : BoxedCast
+   internal abstract class GridBrush : TRangeAggregator
    {
       internal override object WaitAsync(TFormulaCellContext convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
          int SourceLastCol, int DestDimension, int StartWith, TEvalState SourceCell, TEvaluationId BaseSummary)
@@ -82,7 +82,7 @@ namespace FlexCel.Core
       internal static readonly FastSerializer ObjectTypes = new FastSerializer();
    }
 
-   internal class CacheOptions : BoxedCast
+   internal class CacheOptions : TRangeAggregator
    {
       private List<BuilderKey> AllStatistics;
 
@@ -128,7 +128,7 @@ namespace FlexCel.Core
       {
          double[] ValueCount = new double[AllStatistics.Count + 1];
 
-         BoxedCast.ScheduleJob(ref SourceFirst, ref UpToDate, ref SourceFirstCol, ref SourceLastCol, ref DestDimension, ref StartWith);
+         TRangeAggregator.ScheduleJob(ref SourceFirst, ref UpToDate, ref SourceFirstCol, ref SourceLastCol, ref DestDimension, ref StartWith);
 
          for (int Row = SourceFirst; Row <= UpToDate; Row++)
          {

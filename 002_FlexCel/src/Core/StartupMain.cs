@@ -13,7 +13,7 @@ using C = System;
 
 	#region ADDRESS (TFlxDesignVector)
 	[Alias("Object", "TFormulaValue")]
-	internal class AddressOp: BoxedCast
+	internal class AddressOp: TRangeAggregator
 	{
 		 internal static readonly AddressOp Router = new AddressOp(true);
 
@@ -238,7 +238,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS2 (TFlxDesignCollect)
-	internal class SignInStrings: BoxedCast
+	internal class SignInStrings: TRangeAggregator
 	{
 		 internal static readonly SignInStrings Invalid = new SignInStrings();
 
@@ -345,7 +345,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS3 (TFlxDesignKeys)
-	internal class AjaxExtensions: BoxedCast
+	internal class AjaxExtensions: TRangeAggregator
 	{
 		 internal static readonly AjaxExtensions LpCommand = new AjaxExtensions(false);
 
@@ -455,7 +455,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS4 (TFlxDesignMarqueeLimit)
-	internal class CommandA: BoxedCast
+	internal class CommandA: TRangeAggregator
 	{
 		private readonly int HandlerType;
 		private readonly bool JoinInfo;
@@ -616,7 +616,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS5 (TFlxLineParameters)
-	internal class SubVector : BoxedCast
+	internal class SubVector : TRangeAggregator
 	{
 		private readonly double AskForAction;
 		private readonly bool ColumnJobName;
@@ -736,7 +736,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS6 (TFlxDesignValueRange)
-	internal class AboutPage: BoxedCast
+	internal class AboutPage: TRangeAggregator
 	{
 		internal AboutPage()
 		{

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList opt, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList opt, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oo)
         {
             ConversionType cr1;
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
             // The arrays are sized by the argument count; a slot is filled with either a reference
@@ -305,7 +305,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId os)
         {
             bool arg0Async = false;
@@ -521,7 +521,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
@@ -732,7 +732,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
@@ -802,7 +802,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList LoggingInterval, TFormulaCellContext CodeValue, BoxedCast RouteId, TEvalState CriticalCulture, TEvaluationId MatchDoaminIp)
+		internal override object AddSubscriber(TParsedTokenList LoggingInterval, TFormulaCellContext CodeValue, TRangeAggregator RouteId, TEvalState CriticalCulture, TEvaluationId MatchDoaminIp)
 		{
 			ConversionType range1 = null;
 			ConversionType range2 = null;

@@ -486,7 +486,7 @@ namespace  FlexCel.Core
         #endregion
     }
 
-    internal class NetworkTarget : BoxedCast
+    internal class NetworkTarget : TRangeAggregator
     {
         internal static readonly NetworkTarget EnglishOnly = new NetworkTarget();
         #region SeriesRanges

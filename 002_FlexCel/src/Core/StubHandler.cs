@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal StubHandler(int argCount, TracedNode node, AuthorityFake function): base(argCount, node, function) { }
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, BoxedCast range, TEvalState source, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{
 			char decimalSeparator;
 			char groupSeparator;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		internal SubDestination(int NumericValue, TracedNode HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
-		internal override object AddSubscriber(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, BoxedCast Minimize, 
+		internal override object AddSubscriber(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, TRangeAggregator Minimize, 
             TEvalState SpaPackage2, TEvaluationId LoggerName)
 		{
 			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		}
 
 		[return: Alias("TFormulaValue")]
-        private object InsertExamples(TParsedTokenList Discount, TFormulaCellContext Wanted, BoxedCast Friction, 
+        private object InsertExamples(TParsedTokenList Discount, TFormulaCellContext Wanted, TRangeAggregator Friction, 
             TEvalState DisplayText, ref TEvaluationId AddingSnapshot, bool CssRule)
 		{
 			int Manifest = 1;
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 		}
 
 		[return: Alias("TFormulaValue")]
-        private object BlockAndBail(TFormulaCellContext IsAttribute, BoxedCast CustomType, TEvalState VerifiedEmail,
+        private object BlockAndBail(TFormulaCellContext IsAttribute, TRangeAggregator CustomType, TEvalState VerifiedEmail,
             TEvaluationId ShortcutKey, bool CaretOffset, object[,] ExitKindToken, int Manifest, object CastTypeToken, object SitePrecedence,
             AzureADGraph SeatName, bool AllNames)
 		{

@@ -179,7 +179,7 @@ internal class SuspensionHost : IEnumerable
 		return OffsetPolygons(CancelRoute, IsoDateUtc, MinHistory);
 	}
 
-	internal object FlipBit(TFormulaCellContext UpdateUrl, BoxedCast MaxPageSize, TEvalState CaretBlinkTime, TEvaluationId Pathname)
+	internal object FlipBit(TFormulaCellContext UpdateUrl, TRangeAggregator MaxPageSize, TEvalState CaretBlinkTime, TEvaluationId Pathname)
 	{
 		HasNullCheck();
 		return ReleaseReader(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
@@ -204,7 +204,7 @@ internal class SuspensionHost : IEnumerable
 	/// A null mode falls back to the choice made in AsStream. Library exceptions become formula
 	/// errors.
 	/// </summary>
-	internal object ReleaseReader(TFormulaCellContext CurrentResults, BoxedCast IncludeLinks, TEvalState UtcInstance, TEvaluationId Original)
+	internal object ReleaseReader(TFormulaCellContext CurrentResults, TRangeAggregator IncludeLinks, TEvalState UtcInstance, TEvaluationId Original)
 	{
 		if (IncludeLinks == null)
 		{

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		/// match type comes first when more than two arguments are present. A missing match type
 		/// defaults to 1, ascending.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, TEvalState col, TEvaluationId delegateArgs)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			int matchType = 1;
 			object[,] matchTypeArray = null;

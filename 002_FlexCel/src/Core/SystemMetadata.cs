@@ -6,7 +6,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, BoxedCast HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
+		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, TRangeAggregator HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
         {
             return ExecuteFind(Unmanaged, Select, FnMode, Dialogs, RuntimeValue);
         }

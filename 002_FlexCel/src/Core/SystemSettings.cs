@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Finds the largest value; the instance built with true also counts bools and treats text as
 	/// 0.
 	/// </summary>
-	internal class SystemSettings: BoxedCast
+	internal class SystemSettings: TRangeAggregator
 	{
 		internal static readonly SystemSettings ActionType = new SystemSettings(false);
 		internal static readonly SystemSettings MaxFlushDelay = new SystemSettings(true);

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
             CommandScript AuthorName,
             TFormulaCellContext SizeLimit,
-            BoxedCast GlobalReadLock,
+            TRangeAggregator GlobalReadLock,
             TEvalState Indexes,
             TEvaluationId ExternAlias)
 		{
@@ -165,7 +165,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
             CommandScript Dependency,
             TFormulaCellContext PaddingBottom,
-            BoxedCast ProductName,
+            TRangeAggregator ProductName,
             TEvalState IsThis,
             TEvaluationId TimeFormatDay)
             => Dependency.ReleaseReader(PaddingBottom, ProductName, IsThis, TimeFormatDay);

@@ -31,7 +31,7 @@ namespace FlexCel.Core
     }
 
 	#region Data
-	internal abstract class DataFormat: BoxedCast
+	internal abstract class DataFormat: TRangeAggregator
 	{
 		internal override object OnFailed(TFormulaCellContext params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, TEvalState PathReference, TEvaluationId Log5)
 		{

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
-			BoxedCast address, TEvalState state, TEvaluationId stack)
+			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			double format = 0;
 			// With two arguments the format is popped first; only 0 or 1 is accepted, anything
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
-			BoxedCast address, TEvalState state, TEvaluationId stack)
+			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			double format = 0;
 			if (SelectedFont > 1)

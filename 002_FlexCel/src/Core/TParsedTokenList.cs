@@ -189,7 +189,7 @@ namespace FlexCel.Core
             return OffsetPolygons(RawDocument, AddNewLayer, IsExpando);
         }
 
-        internal object ReplaceChar1(TFormulaCellContext SecondOne, BoxedCast IsDeclared, TEvalState AuthType, TEvaluationId FavIcon)
+        internal object ReplaceChar1(TFormulaCellContext SecondOne, TRangeAggregator IsDeclared, TEvalState AuthType, TEvaluationId FavIcon)
         {
             AddEdgeToSEL();
             return ReleaseReader(SecondOne, IsDeclared, AuthType, FavIcon);
@@ -207,7 +207,7 @@ namespace FlexCel.Core
             return ReleaseReader(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
 		}
 
-        internal object ReleaseReader(TFormulaCellContext UseCheckpoints, BoxedCast CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
+        internal object ReleaseReader(TFormulaCellContext UseCheckpoints, TRangeAggregator CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
 		{
             // A null mode falls back to choosing the default mode from the context flags.
             if (CurrentTool == null) return OffsetPolygons(UseCheckpoints, DataSubtype, ObjectName);

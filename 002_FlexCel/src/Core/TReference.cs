@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			TFormulaCellContext context, BoxedCast address,
+			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
 			object l = tokens.OffsetPolygons(context, state, stack);
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			TFormulaCellContext context, BoxedCast address,
+			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
 			object obj;

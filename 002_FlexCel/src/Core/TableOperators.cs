@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same running maximum, but this class passes 0, true, false to the base constructor.
         /// </summary>
-        internal override void Start4(double eventType, ref double random, bool areEqualObjects, BoxedCast master)
+        internal override void Start4(double eventType, ref double random, bool areEqualObjects, TRangeAggregator master)
         { 
 
             // The first value replaces the seed; later ones only when strictly greater.
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 random = eventType;
             }
         }
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, TEvalState command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (BoxedCast)ConstSpec.Undostack, command, state);
+            return base.AddSubscriber(channel, selector, (TRangeAggregator)ConstSpec.Undostack, command, state);
         }
           
         #endregion

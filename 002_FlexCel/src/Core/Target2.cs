@@ -132,7 +132,7 @@ namespace FlexCel.Core
         /// the accumulator for max, min and product. Sum ignores it, so its accumulator must start
         /// at zero.
         /// </summary>
-        internal override void Start4(double SomeField2, ref double OhlohProject, bool EndCount, BoxedCast ShortValue)
+        internal override void Start4(double SomeField2, ref double OhlohProject, bool EndCount, TRangeAggregator ShortValue)
         {
             if (ShortValue == Parent.SavedCulture)
             {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal TargetEndpoint(int Conversation, TracedNode TestLogger, AuthorityFake AThing) : base(Conversation, TestLogger, AThing) { }
 
-        internal override object AddSubscriber(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, BoxedCast EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
+        internal override object AddSubscriber(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, TRangeAggregator EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
         {
 			ConversionType TargetRes1 = null;
 			ConversionType TargetRes2 = null;

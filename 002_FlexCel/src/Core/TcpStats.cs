@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, BoxedCast ListingContext, TEvalState RequestID, TEvaluationId NotFor)
+        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, TRangeAggregator ListingContext, TEvalState RequestID, TEvaluationId NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 
         }
 
-        protected virtual bool TryInvoke(TParsedTokenList BaseString, TFormulaCellContext CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, TEvalState Permissions, TEvaluationId Effects)
+        protected virtual bool TryInvoke(TParsedTokenList BaseString, TFormulaCellContext CommitID, TRangeAggregator Restart, out object RootElement, out TParsedTokenList AddToDo, TEvalState Permissions, TEvaluationId Effects)
         {
             string ExtName;
             bool isUDF;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, BoxedCast ContextType, TEvalState Northing, TEvaluationId TextSnapshot)
+        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, TRangeAggregator ContextType, TEvalState Northing, TEvaluationId TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             return isUDFRange;
         }
 
-        protected override bool TryInvoke(TParsedTokenList Canvas, TFormulaCellContext BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, TEvalState SelectionPath, TEvaluationId IsPublic)
+        protected override bool TryInvoke(TParsedTokenList Canvas, TFormulaCellContext BestCandidate, TRangeAggregator SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, TEvalState SelectionPath, TEvaluationId IsPublic)
         {
             string ExtName;
             string TableName;

@@ -23,7 +23,7 @@ namespace FlexCel.Core
         /// </summary>
         protected static object SetLifetime (
             TFormulaCellContext BigNumber,
-            BoxedCast AsBsonMaxKey,
+            TRangeAggregator AsBsonMaxKey,
             TEvalState ParentAssembly,
             TEvaluationId Language,
             [Alias("TFormulaValue")]
@@ -141,7 +141,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
             TParsedTokenList OriginalObject,
             TFormulaCellContext Incoming,
-            BoxedCast PreviousLevel,
+            TRangeAggregator PreviousLevel,
             TEvalState UserName,
             TEvaluationId PInvokeInfo)
         {
@@ -188,7 +188,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
             TParsedTokenList OptionTwo,
             TFormulaCellContext AllVariables,
-            BoxedCast MethodGroup,
+            TRangeAggregator MethodGroup,
             TEvalState BeginColumn,
             TEvaluationId ReleaseNotes)
         {
@@ -265,7 +265,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
             TParsedTokenList SpaceAsPlus, 
             TFormulaCellContext IsDeleted, 
-            BoxedCast DailyToken, 
+            TRangeAggregator DailyToken, 
             TEvalState KeyUpdates, 
             TEvaluationId ReadMore)
         {
@@ -382,7 +382,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(
             TParsedTokenList CodeString,
             TFormulaCellContext AskForAttendee,
-            BoxedCast Checkpoint,
+            TRangeAggregator Checkpoint,
             TEvalState PhysicalPath, 
             TEvaluationId Component2)
         {

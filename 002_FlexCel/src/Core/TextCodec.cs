@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		internal TextCodec(TracedNode KeyMaker, AuthorityFake ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
 
-		internal override object AddSubscriber(TParsedTokenList AllTypes, TFormulaCellContext DelayStatus, BoxedCast IntoIdentifier, TEvalState ReceiveCalls, TEvaluationId UnexpectedType)
+		internal override object AddSubscriber(TParsedTokenList AllTypes, TFormulaCellContext DelayStatus, TRangeAggregator IntoIdentifier, TEvalState ReceiveCalls, TEvaluationId UnexpectedType)
 		{
 			object o =  base.AddSubscriber(AllTypes, DelayStatus, IntoIdentifier, ReceiveCalls, UnexpectedType);
 			// Only doubles are rooted. Errors and other values pass through unchanged, and a

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Represents an Average function.
 	/// </summary>
-	internal class ThisVariable: BoxedCast
+	internal class ThisVariable: TRangeAggregator
 	{
 		internal static readonly Evaluator Expires = new Evaluator(false);   //average
 		internal static readonly Evaluator DontCare = new Evaluator(true);   //averageA

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Represents a Sum function.
 	/// </summary>
-	internal class TileData: BoxedCast
+	internal class TileData: TRangeAggregator
 	{
 		internal static readonly TileData Gen1ItemsCount = new TileData();
 

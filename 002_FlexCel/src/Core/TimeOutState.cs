@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This function tells you if all of the arguments are <b>TRUE</b>.
     /// </summary>
-    internal class TimeOutState: BoxedCast
+    internal class TimeOutState: TRangeAggregator
     {
         internal static readonly TimeOutState Anonymous = new TimeOutState();
         private TimeOutState()
@@ -18,11 +18,11 @@ namespace FlexCel.Core
         {
             bool hasValue = false;
 
-            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TRangeAggregator.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             // A single cell is returned as its converted value, without the range scan below.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return BoxedCast.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = BoxedCast.ScanAssembly(data.QuitRequested.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
+                        var val = TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;

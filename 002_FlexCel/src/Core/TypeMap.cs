@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Returns the value at a given position when the numbers in the arguments are sorted,
     /// counting from the largest or from the smallest value.
     /// </summary>
-    internal class TypeMap: BoxedCast
+    internal class TypeMap: TRangeAggregator
     {
         private readonly int Position;
         private readonly bool Largest;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
             // The bounds are passed by ref and can be adjusted here, so the loops below must use
             // them only after this call.
-            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TRangeAggregator.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             for (int r = sheet1; r <= sheet2; r++)
             {
                 int rc = data.QuitRequested.GetRowCount(r);

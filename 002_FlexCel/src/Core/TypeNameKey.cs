@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	#region Operations
-	internal class TypeNameKey: BoxedCast
+	internal class TypeNameKey: TRangeAggregator
 	{
 		/// <summary>
 		/// Counts numeric cells in a block of rows and columns across one or more sheets, caching

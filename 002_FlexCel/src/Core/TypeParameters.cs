@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList arguments, TFormulaCellContext RowPath, BoxedCast jobType, TEvalState WwfObject, TEvaluationId functionType)
+		internal override object AddSubscriber(TParsedTokenList arguments, TFormulaCellContext RowPath, TRangeAggregator jobType, TEvalState WwfObject, TEvaluationId functionType)
 		{
 			return ReadChar(arguments, RowPath, jobType, WwfObject, functionType, false);
 		}
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// The flag chooses which evaluation path is used for the chosen value: ResetLastError when
 		/// true, GetMode when false.
 		/// </summary>
-		private object ReadChar(TParsedTokenList methodResults, TFormulaCellContext TransactionsOpen, BoxedCast minimizedData, TEvalState IntrinsicsTable, TEvaluationId propFunc, bool pageAlias)
+		private object ReadChar(TParsedTokenList methodResults, TFormulaCellContext TransactionsOpen, TRangeAggregator minimizedData, TEvalState IntrinsicsTable, TEvaluationId propFunc, bool pageAlias)
 		{
 			bool AIFattributes;
 			int[] endOfInstance = PullWrapped(methodResults, out AIFattributes);
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private static object TokenizeNumber(TParsedTokenList action, TFormulaCellContext ITransactionsOpen, BoxedCast Consolidate, TEvalState absSum1, TEvaluationId AllDay, int[] Month, int toExcel, ref object value, bool pageAlias)
+		private static object TokenizeNumber(TParsedTokenList action, TFormulaCellContext ITransactionsOpen, TRangeAggregator Consolidate, TEvalState absSum1, TEvaluationId AllDay, int[] Month, int toExcel, ref object value, bool pageAlias)
 		{
 			// Pairs are walked from the last token downwards in steps of 2. Index i is a condition
 			// and i-1 is its value; Month[0] is used only to reposition the stream afterwards.
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 		/// Array form: each element takes the value of the first pair whose condition is true at
 		/// that position.
 		/// </summary>
-		private static object AddBaseTypes(TParsedTokenList key, TFormulaCellContext objectType, BoxedCast Tt_flags, TEvalState updateMap, TEvaluationId parSearchable1, int[] ExperiencedOnly, int toPublicType, ref object DCPartialMatch, ref object[,] webAppFolderOrNull, bool partitionWith)
+		private static object AddBaseTypes(TParsedTokenList key, TFormulaCellContext objectType, TRangeAggregator Tt_flags, TEvalState updateMap, TEvaluationId parSearchable1, int[] ExperiencedOnly, int toPublicType, ref object DCPartialMatch, ref object[,] webAppFolderOrNull, bool partitionWith)
 		{
 			object[,] trueValue = new object[webAppFolderOrNull.GetLength(0), webAppFolderOrNull.GetLength(1)];
 			bool[,] hasTrueInArray = new bool[webAppFolderOrNull.GetLength(0), webAppFolderOrNull.GetLength(1)];

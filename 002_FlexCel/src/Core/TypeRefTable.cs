@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, BoxedCast DbAccessor, TEvalState Applies, TEvaluationId SystemFlags)
+		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, TRangeAggregator DbAccessor, TEvalState Applies, TEvaluationId SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			return BaseTestMethod(Transaction, DbAccessor, Applies, SystemFlags, o);
 		}
 
-        public static object BaseTestMethod(TFormulaCellContext SelectColumns, BoxedCast QuitMenuItem, TEvalState IsInMemory, TEvaluationId Member6, object MethodCount)
+        public static object BaseTestMethod(TFormulaCellContext SelectColumns, TRangeAggregator QuitMenuItem, TEvalState IsInMemory, TEvaluationId Member6, object MethodCount)
 		{
 			ConversionType rg1;
 			ConversionType rg2;

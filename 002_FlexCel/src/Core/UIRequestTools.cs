@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Accumulates FormatVersion stacked values into one result; errors stop at once with
         /// LoopEntryPoint set.
         /// </summary>
-        internal static UnaryMutator WordBoundary1(int FormatVersion, TParsedTokenList Counter1, TFormulaCellContext HttpSession, BoxedCast MouseSelection, TEvalState CommitPosition, TEvaluationId ColonToken, bool Options)
+        internal static UnaryMutator WordBoundary1(int FormatVersion, TParsedTokenList Counter1, TFormulaCellContext HttpSession, TRangeAggregator MouseSelection, TEvalState CommitPosition, TEvaluationId ColonToken, bool Options)
         {
             UnaryMutator tempObj = new UnaryMutator(0, 0);
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Joins texts with delimiters used in turn. When not compact, empty cells still produce
     /// delimiters, so the output keeps one slot per cell of the range.
     /// </summary>
-    internal class UnixNewLine : BoxedCast
+    internal class UnixNewLine : TRangeAggregator
     {
         /// <summary>
         /// The rotation state belongs to the instance, so delimiters continue across calls on the

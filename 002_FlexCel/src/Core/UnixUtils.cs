@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override void Start4(double d, ref double res, bool first, BoxedCast culture)
+		internal override void Start4(double d, ref double res, bool first, TRangeAggregator culture)
 		{
 			// The first flag matters because res can start out smaller than any real value, such
 			// as 0.
@@ -21,9 +21,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+		internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
 		{
-			return base.AddSubscriber(editLine, lParams, (BoxedCast)SaveAssembly.ExpiresToken, appDir, PageContext);
+			return base.AddSubscriber(editLine, lParams, (TRangeAggregator)SaveAssembly.ExpiresToken, appDir, PageContext);
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the FREQUENCY function.
 	/// </summary>
-	internal class Unsubscribe: BoxedCast
+	internal class Unsubscribe: TRangeAggregator
 	{
 		private readonly List<CheckIdWindow> FilePrefix; //sorted array of values.
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             return ParseOptions(editLine, lParams, targetParent, appDir, PageContext, false);
         }
@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// IFS/SWITCH-style selection: the last recorded argument is compared against each earlier
         /// condition argument, working backwards in pairs.
         /// </summary>
-        private object ParseOptions(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext, bool noFollow)
+        private object ParseOptions(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext, bool noFollow)
         {
             int[] indexes = StopEditing(editLine, out bool hasError);
             int stackPoint = editLine.AssignTest();
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Scalar case. i walks the condition slots downward in steps of 2, and the value slot sits
         /// at i-1.
         /// </summary>
-        private static object AsDelete(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext, int[] indexes, int saveCount, ref object lastCond, bool noFollow)
+        private static object AsDelete(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext, int[] indexes, int saveCount, ref object lastCond, bool noFollow)
         {
             for (int i = saveCount - 1; i >= 0; i -= 2)
             {
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// Array case. Each cell takes the first matching branch, and cells that are never resolved
         /// stay #N/A.
         /// </summary>
-        private static object ParseBlockItem(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext, int[] indexes, int saveCount, ref object lastCond, ref object[,] lastCondArray, bool noFollow)
+        private static object ParseBlockItem(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext, int[] indexes, int saveCount, ref object lastCond, ref object[,] lastCondArray, bool noFollow)
         {
             object[,] ares = new object[lastCondArray.GetLength(0), lastCondArray.GetLength(1)];
             bool[,] resolved = new bool[lastCondArray.GetLength(0), lastCondArray.GetLength(1)];

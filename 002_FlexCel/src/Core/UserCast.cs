@@ -10,7 +10,7 @@ namespace FlexCel.Core
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object PrimitiveType(TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object PrimitiveType(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // stackPoint marks the false branch. The code skips it only when a third argument
             // exists.
@@ -121,7 +121,7 @@ namespace FlexCel.Core
         /// Moves to the chosen branch, evaluates it, then puts the reader back where it was on
         /// entry. This leaves the caller's position unchanged.
         /// </summary>
-        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, BoxedCast targetParent, TEvalState appDir, TEvaluationId PageContext)
+        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             int stackPoint2 = editLine.AssignTest();
             if (useFirst)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
         internal VBDemo(TracedNode PropertyB, AuthorityFake Cookie): base(0, PropertyB, Cookie){}
 
-        internal override object AddSubscriber(TParsedTokenList InvalidScheme, TFormulaCellContext CursorPosition, BoxedCast SystemState, TEvalState Producers, TEvaluationId ValueIUser)
+        internal override object AddSubscriber(TParsedTokenList InvalidScheme, TFormulaCellContext CursorPosition, TRangeAggregator SystemState, TEvalState Producers, TEvaluationId ValueIUser)
 		{
 			// Takes no arguments and always returns the not-available error.
 			return TFlxFormulaErrorValue.ErrNA ;

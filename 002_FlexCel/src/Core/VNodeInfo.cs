@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal VNodeInfo(TracedNode OriginalXri, AuthorityFake LogUsername) : base(1, OriginalXri, LogUsername) { }
 
-        internal override object AddSubscriber(TParsedTokenList ViewName, TFormulaCellContext FirstInWins, BoxedCast RandomGuid,
+        internal override object AddSubscriber(TParsedTokenList ViewName, TFormulaCellContext FirstInWins, TRangeAggregator RandomGuid,
             TEvalState ValuePlusTwo, TEvaluationId JobHasFired)
         {
             object A = ViewName.TestMonthShift(FirstInWins, ValuePlusTwo, JobHasFired);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Sums the values and counts of the given number of arguments; the first error stops the
         /// loop and is recorded in the result.
         /// </summary>
-        internal static DockPosition TestMySql65(int BehaviorId, TParsedTokenList RootUsingScope, TFormulaCellContext Duration, BoxedCast TypeProperty, TEvalState TimedOut, TEvaluationId MarkerColor, bool AllPlans)
+        internal static DockPosition TestMySql65(int BehaviorId, TParsedTokenList RootUsingScope, TFormulaCellContext Duration, TRangeAggregator TypeProperty, TEvalState TimedOut, TEvaluationId MarkerColor, bool AllPlans)
 		{
 			DockPosition Ea = new DockPosition(0, 0);
 			for (int i=0; i<BehaviorId; i++)

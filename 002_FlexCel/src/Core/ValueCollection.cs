@@ -265,7 +265,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, BoxedCast EpochPosition, TEvalState CanEvaluate, TEvaluationId Website)
+        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, TRangeAggregator EpochPosition, TEvalState CanEvaluate, TEvaluationId Website)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, BoxedCast TestCollection, TEvalState Bounds, TEvaluationId ActiveRoute)
+        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, TRangeAggregator TestCollection, TEvalState Bounds, TEvaluationId ActiveRoute)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, BoxedCast VariableInfo, TEvalState EndDateTime, TEvaluationId LastChangeDate)
+		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, TRangeAggregator VariableInfo, TEvalState EndDateTime, TEvaluationId LastChangeDate)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, BoxedCast Declaration, TEvalState OhlohUser, TEvaluationId Maximumspeed)
+		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, TRangeAggregator Declaration, TEvalState OhlohUser, TEvaluationId Maximumspeed)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, BoxedCast LayoutName, TEvalState Protection, TEvaluationId NextInChain)
+		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, TRangeAggregator LayoutName, TEvalState Protection, TEvaluationId NextInChain)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, BoxedCast CallLocation, TEvalState MaxColor, TEvaluationId FavIcon)
+		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, TRangeAggregator CallLocation, TEvalState MaxColor, TEvaluationId FavIcon)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 	{
 		internal Twitter(TracedNode PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, BoxedCast HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
+		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, TRangeAggregator HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
 		{
 			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 	{
 		internal FakeRouteCache(int DataUri, TracedNode FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, BoxedCast Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
+		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, TRangeAggregator Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
@@ -564,12 +564,12 @@ namespace FlexCel.Core
 		internal InstallBuilder(int ShortcutKey, TracedNode BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, BoxedCast IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)
+		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, TRangeAggregator IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
 
-		private object SerializeNode(TParsedTokenList WMajority, TFormulaCellContext QueryUri, BoxedCast ImagePathName, TEvalState TimerService, TEvaluationId ModelBinders, bool PreferTable)
+		private object SerializeNode(TParsedTokenList WMajority, TFormulaCellContext QueryUri, TRangeAggregator ImagePathName, TEvalState TimerService, TEvaluationId ModelBinders, bool PreferTable)
 		{
 			// Stops lambda recursion beyond the configured depth with #NUM! before the stack runs
 			// out.
@@ -786,7 +786,7 @@ namespace FlexCel.Core
         /// </summary>
         /// <param name="OwnerName"> Either a value (if returns false) or null (if returns true).
 		/// Value could be an error.</param>
-		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, TFormulaCellContext CanToggle, BoxedCast FinallyToken,
+		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, TFormulaCellContext CanToggle, TRangeAggregator FinallyToken,
 			out object OwnerName, out TParsedTokenList HasText, TEvalState IsOperator, TEvaluationId NumberOfHits)
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
@@ -828,7 +828,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList BirthYear, TFormulaCellContext OutputValues, 
-			BoxedCast AsOfUtc, TEvalState CurrentProcess, TEvaluationId BufferedOutput)
+			TRangeAggregator AsOfUtc, TEvalState CurrentProcess, TEvaluationId BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular
 			// reference before the thread's stack is exhausted.

@@ -783,7 +783,7 @@ namespace FlexCel.Core
 
        internal virtual bool SubJoinQuery { get { return false; } }
    }
-   internal abstract class TextboxHelper : BoxedCast
+   internal abstract class TextboxHelper : TRangeAggregator
    {
        internal override object OnFailed(TFormulaCellContext arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, TEvalState workbookExcerpt, TEvaluationId manifest)
        {
@@ -838,7 +838,7 @@ namespace FlexCel.Core
        internal static readonly ContinueType InitOnly = new ContinueType();
    }
 
-   internal class FindAllByTask : BoxedCast
+   internal class FindAllByTask : TRangeAggregator
    {
        internal static readonly FindAllByTask XmlCData = new FindAllByTask(false);
 
@@ -853,7 +853,7 @@ namespace FlexCel.Core
        internal override object OnFailed(TFormulaCellContext methodData, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, TEvalState workbookExcerpt, TEvaluationId manifest)
        {
           // Corners are normalized first, so the loops below can assume start <= end.
-          BoxedCast.SendRunnerPage(ref arg3, ref arg4, ref arg5, ref arg6, ref arg7, ref arg8);
+          TRangeAggregator.SendRunnerPage(ref arg3, ref arg4, ref arg5, ref arg6, ref arg7, ref arg8);
 
           UnaryMutator calcData = null;
           EMoveMethod testData = new EMoveMethod(arg3, arg4, arg5, arg6, arg7, arg8, workbookExcerpt);

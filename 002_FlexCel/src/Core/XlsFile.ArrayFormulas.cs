@@ -21,7 +21,7 @@ namespace FlexCel.Core
         }
 
 
-        protected static object GetNavigator(TFormulaCellContext MethodCount, BoxedCast NumberOfFiles, TEvalState FirstOne, TEvaluationId ImageId, [Alias("TFormulaValue")] object HasFields)
+        protected static object GetNavigator(TFormulaCellContext MethodCount, TRangeAggregator NumberOfFiles, TEvalState FirstOne, TEvaluationId ImageId, [Alias("TFormulaValue")] object HasFields)
         {
             TXls3DRange xls3DRef = HasFields as TXls3DRange;
             if (xls3DRef != null)
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 
         #region Base Calls
-        internal override object AddSubscriber(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, BoxedCast ErrorText, TEvalState Variadic, TEvaluationId IsComplete)
+        internal override object AddSubscriber(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, TRangeAggregator ErrorText, TEvalState Variadic, TEvaluationId IsComplete)
         {
             object Undefined;
             Variadic.VersionField.IntOptional(Committing, out Undefined);
@@ -166,7 +166,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, BoxedCast Components, TEvalState MemberFinder, TEvaluationId BlobString)
+        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, TRangeAggregator Components, TEvalState MemberFinder, TEvaluationId BlobString)
         {
             int Refid = GotoToken.AssignTest() + 1; //Stay with a different list. One for each cell
             GotoToken.FillProperties(Refid);
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal TFlxFormulaErrorValue BeforeTestRun(TParsedTokenList HmacProvider, TFormulaCellContext KeepDragging, BoxedCast IsOver9000, TEvalState IsConnecting, TEvaluationId PixelGrid)
+        internal TFlxFormulaErrorValue BeforeTestRun(TParsedTokenList HmacProvider, TFormulaCellContext KeepDragging, TRangeAggregator IsOver9000, TEvalState IsConnecting, TEvaluationId PixelGrid)
         {
             int Actor = HmacProvider.AssignTest();
 
@@ -218,7 +218,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object RenderOneToOne(TParsedTokenList TryEnd, TFormulaCellContext Producers, BoxedCast Comments, TEvalState ServerUrl, TEvaluationId ServerCount)
+        internal object RenderOneToOne(TParsedTokenList TryEnd, TFormulaCellContext Producers, TRangeAggregator Comments, TEvalState ServerUrl, TEvaluationId ServerCount)
         {
             TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, BoxedCast RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
+        internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, TRangeAggregator RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
@@ -375,7 +375,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, BoxedCast InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
+        internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, TRangeAggregator InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
         {
 
             object[][,] Values = new object[SelectedFont][,];
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, BoxedCast AcceptUrl, TEvalState TotalIndexSize, TEvaluationId ViewPath)
+        internal override object AddSubscriber(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, TRangeAggregator AcceptUrl, TEvalState TotalIndexSize, TEvaluationId ViewPath)
         {
             bool RowsSpecified = false;
             int RowsToTest = 0;
@@ -602,7 +602,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, BoxedCast MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
+        internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, TRangeAggregator MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
             if (SelectedFont > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
@@ -707,7 +707,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, BoxedCast SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
+        internal override object AddSubscriber(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, TRangeAggregator SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
         {
             DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
@@ -768,7 +768,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, BoxedCast IsResolved, TEvalState IsInDesignTime, TEvaluationId Tenant)
+        internal override object AddSubscriber(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, TRangeAggregator IsResolved, TEvalState IsInDesignTime, TEvaluationId Tenant)
         {
             //Initialize Arrays
             bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;

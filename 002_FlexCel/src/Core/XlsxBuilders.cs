@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			// A missing or non-array first argument is treated as a single empty cell, so the
 			// lookup below still runs.
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 		/// first error, or any value that is neither number nor boolean, stops the loop and is
 		/// reported through Ptrmode and ScrollStart.
 		/// </summary>
-		internal static ThingService GetMvid(int narg, TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, TEvalState builder, TEvaluationId CancellationToken, bool isMin)
+		internal static ThingService GetMvid(int narg, TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken, bool isMin)
 		{
 			ThingService ret = new ThingService(0.0, 0L);
 

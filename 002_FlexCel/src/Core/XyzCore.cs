@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// reader position is restored afterwards. When the condition is an array, both branches
         /// are evaluated and each element is chosen on its own.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsLocalHoliday, TFormulaCellContext BsonArray, BoxedCast CityType, TEvalState CustomErrors, TEvaluationId DoToken)
+        internal override object AddSubscriber(TParsedTokenList IsLocalHoliday, TFormulaCellContext BsonArray, TRangeAggregator CityType, TEvalState CustomErrors, TEvaluationId DoToken)
         {
             // The first position is saved before any skip, because GetLinePoints uses it as the
             // false-branch start. The next Forward2 gives the true-branch start.
@@ -131,7 +131,7 @@ namespace FlexCel.Core
             return b;
         }
 
-        private object GetLinePoints(bool MisfireTime, int Component1, int BsonType, TParsedTokenList NumberOfFiles, TFormulaCellContext PrefSize, BoxedCast LastName, TEvalState IsUnknownBang, TEvaluationId History)
+        private object GetLinePoints(bool MisfireTime, int Component1, int BsonType, TParsedTokenList NumberOfFiles, TFormulaCellContext PrefSize, TRangeAggregator LastName, TEvalState IsUnknownBang, TEvaluationId History)
         {
             int ColumnOffset = NumberOfFiles.AssignTest();
             if (MisfireTime)
@@ -188,7 +188,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList LoggerFactory, TFormulaCellContext HasFixedSize, BoxedCast StartTag, TEvalState RawContent, TEvaluationId MessagesSent)
+        internal override object AddSubscriber(TParsedTokenList LoggerFactory, TFormulaCellContext HasFixedSize, TRangeAggregator StartTag, TEvalState RawContent, TEvaluationId MessagesSent)
         {
             return PutLCID(LoggerFactory, HasFixedSize, StartTag, RawContent, MessagesSent, false);
         }
@@ -197,7 +197,7 @@ namespace FlexCel.Core
         /// Choice of condition/value pairs. The params come in reverse order, so index j is the
         /// first condition and params_[0] is the end position the reader returns to.
         /// </summary>
-        private object PutLCID(TParsedTokenList ADouble, TFormulaCellContext AmountChanged, BoxedCast ZipCodePrompt, TEvalState JobGroup, TEvaluationId Int64N, bool DelegateType)
+        private object PutLCID(TParsedTokenList ADouble, TFormulaCellContext AmountChanged, TRangeAggregator ZipCodePrompt, TEvalState JobGroup, TEvaluationId Int64N, bool DelegateType)
         {
             bool IsOff;
             int[] params_ = IdForType(ADouble, out IsOff);
@@ -225,7 +225,7 @@ namespace FlexCel.Core
         /// already evaluated, so it is only read again for later pairs. Returns ErrNA when no
         /// condition is true.
         /// </summary>
-        private static object MoveViewRight(TParsedTokenList AllowNullItems, TFormulaCellContext IsUnique, BoxedCast EndRegexType, TEvalState NoEncryption, TEvaluationId LOGOUT, int[] FinallyBlock, int DBUserName, ref object AllowEmpty, bool ServiceCtor)
+        private static object MoveViewRight(TParsedTokenList AllowNullItems, TFormulaCellContext IsUnique, TRangeAggregator EndRegexType, TEvalState NoEncryption, TEvaluationId LOGOUT, int[] FinallyBlock, int DBUserName, ref object AllowEmpty, bool ServiceCtor)
         {
             for (int i = DBUserName; i > 0; i -= 2)
             {
@@ -258,7 +258,7 @@ namespace FlexCel.Core
         /// value expression is evaluated at most once per pair, lazily, and the walk stops early
         /// once every element is settled.
         /// </summary>
-        private static object LoggerTest(TParsedTokenList OpenCount, TFormulaCellContext HasUsers, BoxedCast ColorInHigh, TEvalState OrderId, TEvaluationId BaseTimeUtc, int[] PreferTable, int ShowEndOfLine, ref object TypeAttr, ref object[,] ActualUri, bool PostRequest)
+        private static object LoggerTest(TParsedTokenList OpenCount, TFormulaCellContext HasUsers, TRangeAggregator ColorInHigh, TEvalState OrderId, TEvaluationId BaseTimeUtc, int[] PreferTable, int ShowEndOfLine, ref object TypeAttr, ref object[,] ActualUri, bool PostRequest)
         {
             object[,] res = new object[ActualUri.GetLength(0), ActualUri.GetLength(1)];
             bool[,] resolved = new bool[ActualUri.GetLength(0), ActualUri.GetLength(1)];
@@ -358,7 +358,7 @@ namespace FlexCel.Core
         /// Logical negation. Arrays are negated element by element, and elements that cannot become
         /// a boolean are left as OnCancel produced them.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList SmartInterior, TFormulaCellContext Authenticate, BoxedCast IsBoundary, TEvalState StatusBarText, TEvaluationId TimedOut)
+        internal override object AddSubscriber(TParsedTokenList SmartInterior, TFormulaCellContext Authenticate, TRangeAggregator IsBoundary, TEvalState StatusBarText, TEvaluationId TimedOut)
         {
             object[,] res, flags;
             object f = SmartInterior.OffsetPolygons(Authenticate, StatusBarText, TimedOut);
@@ -395,7 +395,7 @@ namespace FlexCel.Core
         /// between them. Array elements that are errors are replaced with the matching element of
         /// the value, or with the whole value when it is a single one.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList ProactiveState, TFormulaCellContext IsComImport, BoxedCast ParamTypes, TEvalState Accuracy, TEvaluationId Literal)
+        internal override object AddSubscriber(TParsedTokenList ProactiveState, TFormulaCellContext IsComImport, TRangeAggregator ParamTypes, TEvalState Accuracy, TEvaluationId Literal)
         {
             object val = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
 

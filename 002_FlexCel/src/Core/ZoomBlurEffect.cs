@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal ZoomBlurEffect(int TreeFileNodeID, TracedNode node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, BoxedCast currCellParm, TEvalState currNode, TEvaluationId r)
+        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState currNode, TEvaluationId r)
         {
             //PPMT(rate, per, nper, pv, [fv], [type])
             double rate;

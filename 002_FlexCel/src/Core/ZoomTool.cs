@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// This tool is used to calculate the minimum of a range, or a two-arguments
 	/// functions.
 	/// </summary>
-	internal class ZoomTool: BoxedCast
+	internal class ZoomTool: TRangeAggregator
 	{
 		/// <summary>
 		/// When true, booleans count as numbers and text counts as 0; when false, only numeric

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(
 			TParsedTokenList FinalValue,
             TFormulaCellContext ExceptionRef,
-			BoxedCast IntRange,
+			TRangeAggregator IntRange,
             TEvalState UseInlinePath,
 			TEvaluationId NewNode)
 		{

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		}
     }
 
-	internal class SeatCreated : BoxedCast
+	internal class SeatCreated : TRangeAggregator
 	{
 		private readonly List<ExecuteMethod> LogsJson;
 

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// errors map to #VALUE!, and out-of-range arguments map to #NUM!.
 		/// </summary>
 		[Alias("TFormulaValue")]
-		internal static object MixinCall(BoxedCast resultHint, TParsedTokenList formula, TFormulaCellContext context, bool direct)
+		internal static object MixinCall(TRangeAggregator resultHint, TParsedTokenList formula, TFormulaCellContext context, bool direct)
 		{
 			try
 			{

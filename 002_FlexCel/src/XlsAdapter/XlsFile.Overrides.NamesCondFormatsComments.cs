@@ -186,7 +186,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.BoxedCast mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
 			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// an array.
 	/// </summary>
 	[Alias("Object", "TFormulaValue")]
-	internal abstract class BoxedCast
+	internal abstract class TRangeAggregator
 	{
 		internal abstract object OnFailed(TFormulaCellContext IntoKeyword, string Wrapper, int FalseBool, int IsFamily, int Footer, int UnknownSender, int KbAnswer, int BeepCount, TEvalState ThrowError, TEvaluationId TokenDuration);
 		internal abstract object CopyDatabase(object SessionMode, object NewRangeStop, bool Nickname);

@@ -77,12 +77,12 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrValue;
 
             //test unicity
-            Tokens dctInput = factorSequences(service.QuitRequested, minLimits, maxLimits, fullText, watcher);
+            Tokens dctInput = factorSequences(service.Workbook, minLimits, maxLimits, fullText, watcher);
 
-            parseSections(service.QuitRequested, resultRestrictions, minCell, maxCell, dctInput, fullText, watcher, minLimits.GetterRole);
+            parseSections(service.Workbook, resultRestrictions, minCell, maxCell, dctInput, fullText, watcher, minLimits.GetterRole);
 
             //Now check for the range used by the result.
-            return visitorsForEntries(service.QuitRequested, resultRestrictions, minLimits, maxLimits, minLimits.Scrollable + spec - 1,
+            return visitorsForEntries(service.Workbook, resultRestrictions, minLimits, maxLimits, minLimits.Scrollable + spec - 1,
                 fullText, watcher);
         }
 

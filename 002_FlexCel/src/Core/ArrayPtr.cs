@@ -16,28 +16,28 @@ namespace FlexCel.Core
 			// Counts numbers only; the sum part of the result is always 0.
 			SettingAmount Res = null;
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
-			if (Context.QuitRequested.SignOutCalled.BoolToInt(SequencePoint.Quantity, FormatHelper, out Res)) return Res;
+			if (Context.Workbook.SignOutCalled.BoolToInt(SequencePoint.Quantity, FormatHelper, out Res)) return Res;
 
 			long Count = 0;
 
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 
 				for (int c = Row1; c <= Row2; c++)
 				{
 					if (c > RowCount) break;
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 
 						TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 						// Error cells are skipped only when CurrentMembers is set; otherwise they
 						// still reach the checks below.
 						if (Err == NoError || !Options.CurrentMembers)
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			}
 
 			SettingAmount result = new SettingAmount(0, Count);
-			Context.QuitRequested.SignOutCalled.TestUpdateInfo(SequencePoint.Quantity, FormatHelper, result);
+			Context.Workbook.SignOutCalled.TestUpdateInfo(SequencePoint.Quantity, FormatHelper, result);
 			return result;
 		}
 

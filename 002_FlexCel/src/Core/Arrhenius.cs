@@ -283,7 +283,7 @@ namespace FlexCel.Core
 			
 			// The result holds a single cell, with both corners at the same one-based row and
 			// column.
-			return checked(new ConversionType(TraceOutput.QuitRequested, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
+			return checked(new ConversionType(TraceOutput.Workbook, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction MemberFinder)
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 			{
 				// Both corners must sit on the current sheet (Thickness) and on the same sheet as
 				// each other; any mismatch gives #REF!.
-				if (ServerVariable.QuitRequested != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				if (ServerVariable.Workbook != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 				return TokensList.OnFailed(ServerVariable, arr1[0].InputStream, arr1[0].FireMethod, arr1[0].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
 					arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems);
 			}
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 				{
 					if (Res is TFlxFormulaErrorValue) return Res;
 					arr1 = arr2[i];
-					if (ServerVariable.QuitRequested != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+					if (ServerVariable.Workbook != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					Res = TokensList.AdditionalDots(Res, TokensList.OnFailed(ServerVariable, arr1[0].InputStream, 
 					arr1[0].FireMethod, arr1[1].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
 						arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems), ServerVariable.Html4Colors);		

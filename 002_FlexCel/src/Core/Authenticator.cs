@@ -103,14 +103,14 @@ namespace FlexCel.Core
 					string wn = string.Empty;
 					// The workbook name is only prepended when the reference points into another
 					// workbook than the one holding the formula.
-					if (ch.QuitRequested != addr1.Defaulto && addr1.ProgramStart != null)
+					if (ch.Workbook != addr1.Defaulto && addr1.ProgramStart != null)
 						wn = wn + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + addr1.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					// The sheet name is added whenever the workbook or the sheet differs from
 					// where the formula lives.
-					if (ch.QuitRequested != addr1.Defaulto || ch.CommandReject != addr1.FireMethod)
+					if (ch.Workbook != addr1.Defaulto || ch.CommandReject != addr1.FireMethod)
 						wn += addr1.Defaulto.GetSheetName(addr1.FireMethod);
 					TCellAddress ta = new TCellAddress(wn, addr1.GetterRole, addr1.Scrollable, true, true);
-					if (ch.QuitRequested.OptionsR1C1)
+					if (ch.Workbook.OptionsR1C1)
 						return ta.CellRefR1C1(addr1.GetterRole, addr1.Scrollable);
 					else
 						return ta.CellRef;

@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			int columnARow1, columnARow2;
 			// The value 255 is the "no error" sentinel. Any other value is a real error and is
 			// returned as is.
-			TFlxFormulaErrorValue sheetError = ResetPassword(ValueInt.QuitRequested, out ExternalWatcher, out columnARow1, out columnARow2);
+			TFlxFormulaErrorValue sheetError = ResetPassword(ValueInt.Workbook, out ExternalWatcher, out columnARow1, out columnARow2);
 			if (sheetError != (TFlxFormulaErrorValue)255) return sheetError;
 
 			// Each corner coordinate is resolved as absolute when its own flag is set. It is also
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			if (ExternalWatcher != null)
 			{
 				// #REF! is returned when the external workbook name cannot be resolved.
-				ExcelFile workWb = ValueInt.QuitRequested.IsGlobal(ExternalWatcher);
+				ExcelFile workWb = ValueInt.Workbook.IsGlobal(ExternalWatcher);
 				if (workWb == null) return TFlxFormulaErrorValue.ErrRef;
 				workCi.GetItemById(workWb);
 			}
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 
 			string ExternalWatcher;
 			int columnARow1, columnARow2;
-			TFlxFormulaErrorValue sheetError = ResetPassword(CurrentSize.QuitRequested, out ExternalWatcher, out columnARow1, out columnARow2);
+			TFlxFormulaErrorValue sheetError = ResetPassword(CurrentSize.Workbook, out ExternalWatcher, out columnARow1, out columnARow2);
 			if (sheetError != (TFlxFormulaErrorValue)255) return sheetError;
 			int columnABase1 = AddBuilder(this.SnXdata, CodeTypeMask, CodeTypeMask || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
 			int columnBBase1 = DisabledMode1(this.EnumMember, DynamicKeyword, DynamicKeyword || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			TFormulaCellContext workCi = ExternalWatcher == null ? CurrentSize : CurrentSize.XorOperator();
 			if (ExternalWatcher != null)
 			{
-				ExcelFile workWb = CurrentSize.QuitRequested.IsGlobal(ExternalWatcher);
+				ExcelFile workWb = CurrentSize.Workbook.IsGlobal(ExternalWatcher);
 				if (workWb == null) return TFlxFormulaErrorValue.ErrRef;
 				workCi.GetItemById(workWb);
 			}
@@ -129,8 +129,8 @@ namespace FlexCel.Core
 			checked
 			{
 				return new ConversionType[]{
-							new ConversionType(workCi.QuitRequested, ExternalWatcher, columnARow1, columnABase1 + 1, columnBBase1 + 1),
-							new ConversionType(workCi.QuitRequested, ExternalWatcher, columnARow2, columnABase2 + 1, columnBBase2 + 1)
+							new ConversionType(workCi.Workbook, ExternalWatcher, columnARow1, columnABase1 + 1, columnBBase1 + 1),
+							new ConversionType(workCi.Workbook, ExternalWatcher, columnARow2, columnABase2 + 1, columnBBase2 + 1)
 						  };
 			}
 

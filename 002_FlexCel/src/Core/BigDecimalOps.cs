@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 
 				string nm = ReactiveList.AuthCodePrompt(a1);
-				int result = ch.QuitRequested.GetSheetIndex(nm, false);
+				int result = ch.Workbook.GetSheetIndex(nm, false);
 
 				// An unknown sheet name yields #N/A.
 				if (result <= 0)

@@ -129,11 +129,11 @@ namespace FlexCel.Core
             {
                 if (LastEventId)
                 {
-                    if (!TestTake2(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TestTake2(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
                 else
                 {
-                    if (!GetDialogUrl(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!GetDialogUrl(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else
@@ -165,7 +165,7 @@ namespace FlexCel.Core
                     //Errors are NEVER propagated, as if you get an error in a sorted list, all the list would become an error, because row j would not be equal to row j - 1.
                 }
 
-                NavigateUri[i - CorThread.GetterRole] = new BasicBehavior(i - CorThread.GetterRole, ItemResults, TimeLocked, null, DirectlyToMe.QuitRequested.OptionsDates1904);
+                NavigateUri[i - CorThread.GetterRole] = new BasicBehavior(i - CorThread.GetterRole, ItemResults, TimeLocked, null, DirectlyToMe.Workbook.OptionsDates1904);
             }
             return true;
         }
@@ -188,7 +188,7 @@ namespace FlexCel.Core
                     //Errors are NEVER propagated, as if you get an error in a sorted list, all the list would become an error, because row j would not be equal to row j - 1.
                 }
 
-                MaxQueueSize[i - Jobtype.Scrollable] = new BasicBehavior(i - Jobtype.Scrollable, ItemResults, PropInt, null, AsToken.QuitRequested.OptionsDates1904);
+                MaxQueueSize[i - Jobtype.Scrollable] = new BasicBehavior(i - Jobtype.Scrollable, ItemResults, PropInt, null, AsToken.Workbook.OptionsDates1904);
             }
             return true;
         }

@@ -22,28 +22,28 @@ namespace FlexCel.Core
 			{
 				// A one-cell range returns the converted cell as it is, without the logical checks
 				// below.
-				object Single = AddIssue(TabIndex.QuitRequested.Adjust(CompensateId, ServerHi, JobFiles, -1, IsNative, OptionalInt), TabIndex.Html4Colors);
+				object Single = AddIssue(TabIndex.Workbook.Adjust(CompensateId, ServerHi, JobFiles, -1, IsNative, OptionalInt), TabIndex.Html4Colors);
 				return Single;
 			}
 
 			for (int Graph = CompensateId; Graph <= CopyMerged; Graph++)
 			{
-				int UploadImg = TabIndex.QuitRequested.GetRowCount(Graph);
+				int UploadImg = TabIndex.Workbook.GetRowCount(Graph);
 				for (int Modules = ServerHi; Modules <= TaskContentML; Modules++)
 				{
 					if (Modules > UploadImg) break;
-					if (IsNative.Markers && TabIndex.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = TabIndex.QuitRequested.ColToIndex(Graph, Modules, DocType);
+					if (IsNative.Markers && TabIndex.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = TabIndex.Workbook.ColToIndex(Graph, Modules, DocType);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = TabIndex.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = TabIndex.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						if (UpgradeColumns > DocType) continue;
 						if (UpgradeColumns == 0) continue;
 						// Indexes run from right to left, so once a column falls left of the
 						// range, the row is done.
 						if (UpgradeColumns < JobFiles) break;
-						object Secure = AddIssue(TabIndex.QuitRequested.Adjust(Graph, Modules, UpgradeColumns, Controllers, IsNative, OptionalInt), TabIndex.Html4Colors);
+						object Secure = AddIssue(TabIndex.Workbook.Adjust(Graph, Modules, UpgradeColumns, Controllers, IsNative, OptionalInt), TabIndex.Html4Colors);
 						if (Secure is TFlxFormulaErrorValue)
 						{
 							if (!IsNative.CurrentMembers) return Secure;

@@ -26,21 +26,21 @@ namespace FlexCel.Core
             long lCnt = 0;
             for (int r = ImExplicit; r <= OnSerializing; r++)
             {
-                int rCnt = BlobStorage.QuitRequested.GetRowCount(r);
+                int rCnt = BlobStorage.Workbook.GetRowCount(r);
                 for (int row = ServiceCfg; row <= IndentChars; row++)
                 {
                     // Rows past the last used row of this sheet hold no cells, so the rest of the
                     // rows are skipped.
                     if (row > rCnt) break;
 
-                    if (FastModInsert.FirstUpper && BlobStorage.QuitRequested.GetRowHidden(r, row)) 
+                    if (FastModInsert.FirstUpper && BlobStorage.Workbook.GetRowHidden(r, row)) 
                         continue;
 
                     // Walks the stored cells from the right, down to the first column of the
                     // range.
-                    for (int i = BlobStorage.QuitRequested.ColToIndex(r, row, IsProcessed); i > 0; i--)
+                    for (int i = BlobStorage.Workbook.ColToIndex(r, row, IsProcessed); i > 0; i--)
                     {
-                        int col = BlobStorage.QuitRequested.ColFromIndex(r, row, i);
+                        int col = BlobStorage.Workbook.ColFromIndex(r, row, i);
                         // A cell to the right of the range, or column 0, is skipped. A cell left
                         // of the range ends the row, since the walk only moves leftward.
                         if (col > IsProcessed || col == 0) continue;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 
                         TCellType cType;
                         TFlxFormulaErrorValue err;
-                        double d = BlobStorage.QuitRequested.SimpleIntTest(r, row, col, i, FastModInsert, SecondOne, out cType, out err);
+                        double d = BlobStorage.Workbook.SimpleIntTest(r, row, col, i, FastModInsert, SecondOne, out cType, out err);
                         if (err != NoError)
                         {
                             // Errors are returned at once unless StartingTime says to ignore them.

@@ -173,7 +173,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					object cmp = AddRangeValues(currentarg.QuitRequested, ref values, ref secondValues, ref skipped, range, col, delegateArgs, second);
+					object cmp = AddRangeValues(currentarg.Workbook, ref values, ref secondValues, ref skipped, range, col, delegateArgs, second);
 					if (cmp != null) return cmp;
 				}
 			}

@@ -24,21 +24,21 @@ namespace FlexCel.Core
 
 			for (int c = NativeInner; c <= KeyWidth; c++)
 			{
-				int rows = SpanPoint.QuitRequested.GetRowCount(c);
+				int rows = SpanPoint.Workbook.GetRowCount(c);
 				for (int r = Endsection; r <= SkipReference; r++)
 				{
 					if (r > rows) break;
-					if (SpecificFactDTO.BracketRegex && SpanPoint.QuitRequested.GetRowHidden(c, r)) continue; 
-					for (int n = SpanPoint.QuitRequested.ColToIndex(c, r, CoreUplab); n > 0; n--)
+					if (SpecificFactDTO.BracketRegex && SpanPoint.Workbook.GetRowHidden(c, r)) continue; 
+					for (int n = SpanPoint.Workbook.ColToIndex(c, r, CoreUplab); n > 0; n--)
 					{
-						int col = SpanPoint.QuitRequested.ColFromIndex(c, r, n);
+						int col = SpanPoint.Workbook.ColFromIndex(c, r, n);
 						if (col > CoreUplab) continue;
 						if (col == 0) continue;
 
 						if (col < KeywordMap) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = SpanPoint.QuitRequested.Adjust(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
+						double cell = SpanPoint.Workbook.Adjust(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 				{
 					if (Adapter == Lifetime)
 					{
-						return SafePaths.QuitRequested.Adjust(CommandTimeout, MenuBar, Adapter, -1, GlobalId, Backend);
+						return SafePaths.Workbook.Adjust(CommandTimeout, MenuBar, Adapter, -1, GlobalId, Backend);
 					}
 					// Single-column range: takes the cell in the column given by TestRead + 1 +
 					// PendingSend if it lies within the range, e.g. 4 + 1 + 0 = 5 inside columns
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 					int Start = checked(SafePaths.TestRead + 1 + SafePaths.PendingSend);
 					if (Start >= Adapter && Start <= Lifetime)
 					{
-						return SafePaths.QuitRequested.Adjust(CommandTimeout, MenuBar, Start, -1, GlobalId, Backend);
+						return SafePaths.Workbook.Adjust(CommandTimeout, MenuBar, Start, -1, GlobalId, Backend);
 					}
 				}
 
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 					int Row = checked(SafePaths.Emails + 1 + SafePaths.MissingType);
 					if (Row >= MenuBar && Row <= FastDecode)
 					{
-						return SafePaths.QuitRequested.Adjust(CommandTimeout, Row, Adapter, -1, GlobalId, Backend);
+						return SafePaths.Workbook.Adjust(CommandTimeout, Row, Adapter, -1, GlobalId, Backend);
 					}
 				}
 			}

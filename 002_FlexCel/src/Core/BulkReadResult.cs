@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			TAdaptativeFormats af;
 			// The workbook gives the formatter its date system (1904 or 1900).
 			return TFlxNumberFormat.IsPluginLoaded(ci, value, s, 
-				ref color, context.QuitRequested, default(Disable), 
+				ref color, context.Workbook, default(Disable), 
 				out complexFormat, out startedWithNeg, out decs, 
 				out af, false, "###################", handleIfs).ToString();
 		}

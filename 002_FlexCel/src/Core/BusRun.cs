@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments the function returns every sheet in the workbook.
 			if (Unmanaged < 1)
-				return (double)ch.QuitRequested.SheetCount;
+				return (double)ch.Workbook.SheetCount;
 
 			int missingArgs = fmt.AssignTest();
 

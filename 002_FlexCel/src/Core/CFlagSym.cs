@@ -105,7 +105,7 @@ namespace FlexCel.Core
                     if (byArrays[j].IgnoreFile(0) != keys.Length) return TFlxFormulaErrorValue.ErrValue;
                     args[j] = byArrays[j].AddBeforeSelf(i, 0);
                 }
-                keys[i] = new BasicBehavior(i, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
+                keys[i] = new BasicBehavior(i, args, sortOrders, null, fCtx.Workbook.OptionsDates1904);
             }
             return null;
         }

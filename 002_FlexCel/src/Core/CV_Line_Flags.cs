@@ -78,14 +78,14 @@ namespace FlexCel.Core
 
 		private static object TestPopFirst(TFormulaCellContext IsEmptyTag, out ExcelFile MapPathsToWeb, string ReadOnly)
 		{
-			MapPathsToWeb = IsEmptyTag.QuitRequested;
+			MapPathsToWeb = IsEmptyTag.Workbook;
 			string Book;
 			string Name;
 			StepOutCommand.MockMethod(ReadOnly, out Book, out Name);
 
 			if (Book != null)
 			{
-				MapPathsToWeb = IsEmptyTag.QuitRequested.GetNamespaces(Book);
+				MapPathsToWeb = IsEmptyTag.Workbook.GetNamespaces(Book);
 			}
 
 			if (MapPathsToWeb == null) return null;
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 				// Relative references resolve from the current cell, whose 1-based row and column
 				// are the offset plus the base plus 1. If the text is not a reference, a
 				// workbook-qualified defined name or table reference is tried next.
-				if (!StepOutCommand.InSearch1(SourceVersion.QuitRequested, ColumnOperator, SourceVersion.AlwaysShowUi, out File,
+				if (!StepOutCommand.InSearch1(SourceVersion.Workbook, ColumnOperator, SourceVersion.AlwaysShowUi, out File,
 					out ErrChar, out SheetIndex, out FirstSheetIndex, out Top, out Left, out Bottom, out Right,
 					BottomFrames ? TReferenceStyle.A1 : TReferenceStyle.R1C1,
 					SourceVersion.Emails + SourceVersion.GssymStream + 1,

@@ -69,8 +69,8 @@ namespace FlexCel.Core
 			// Returns the two corners as separate results, not as a single value.
 			return checked(new ConversionType[]
 			{
-				new ConversionType(context.QuitRequested, context.CommandReject, row1 + 1, col1 + 1),
-				new ConversionType(context.QuitRequested, context.CommandReject, row2 + 1, col2 + 1)
+				new ConversionType(context.Workbook, context.CommandReject, row1 + 1, col1 + 1),
+				new ConversionType(context.Workbook, context.CommandReject, row2 + 1, col2 + 1)
 			});
 		}
 

@@ -22,25 +22,25 @@ namespace FlexCel.Core
             // A single cell skips the scan and returns its converted value directly.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return TRangeAggregator.ScanAssembly(data.Workbook.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.QuitRequested.GetRowCount(r);
+                int rc = data.Workbook.GetRowCount(r);
                 for (int x = row1; x <= row2; x++)
                 {
                     if (x > rc) break;
-                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, x)) continue;
+                    if (settings.PrevLineStart && data.Workbook.GetRowHidden(r, x)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.QuitRequested.ColToIndex(r, x, col2); iCell > 0; iCell--)
+                    for (int iCell = data.Workbook.ColToIndex(r, x, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.QuitRequested.ColFromIndex(r, x, iCell);
+                        int cc = data.Workbook.ColFromIndex(r, x, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
+                        var val = TRangeAggregator.ScanAssembly(data.Workbook.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;

@@ -101,7 +101,7 @@ namespace FlexCel.Core
 
 		internal static bool LessThanTest(TFormulaCellContext Dbtype, int Questions, int ConnectionMode, int PrimaryKey)
 		{
-			if (Questions < 1 || Questions > Dbtype.QuitRequested.SheetCount) return false;
+			if (Questions < 1 || Questions > Dbtype.Workbook.SheetCount) return false;
 			if (ConnectionMode < 0 || ConnectionMode > FlxConsts.Max_Rows || PrimaryKey < 0 || PrimaryKey > FlxConsts.Max_Columns) return false;
 			return true;
 		}

@@ -1004,18 +1004,18 @@ namespace FlexCel.Core
 					// The workbook name in brackets is added only when the cell is in another
 					// workbook. The sheet name is added when the workbook or the sheet is not the
 					// one being calculated.
-					if (context.QuitRequested != first.Defaulto && first.ProgramStart != null)
+					if (context.Workbook != first.Defaulto && first.ProgramStart != null)
 					{
 						sheetPrefix += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + first.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 					}
-					if (context.QuitRequested != first.Defaulto || context.CommandReject != first.FireMethod)
+					if (context.Workbook != first.Defaulto || context.CommandReject != first.FireMethod)
 					{
 						sheetPrefix += first.Defaulto.GetSheetName(first.FireMethod);
 					}
 					TCellAddress address = new TCellAddress(sheetPrefix, first.GetterRole, first.Scrollable, true, true);
 					// The address is absolute in both row and column, and its style follows the
 					// workbook's R1C1 option.
-					if (context.QuitRequested.OptionsR1C1) return address.CellRefR1C1(first.GetterRole, first.Scrollable);
+					if (context.Workbook.OptionsR1C1) return address.CellRefR1C1(first.GetterRole, first.Scrollable);
 					return address.CellRef;
 
 				case "contents":

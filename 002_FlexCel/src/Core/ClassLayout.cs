@@ -17,7 +17,7 @@ namespace FlexCel.Core
             double Res;
 
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
-			if (Context.QuitRequested.SignOutCalled.NoLevelsTest(SimpleFactory.Soap11, FormatHelper, out Res)) return Res;
+			if (Context.Workbook.SignOutCalled.NoLevelsTest(SimpleFactory.Soap11, FormatHelper, out Res)) return Res;
 
 			// First tracks whether any number was seen, so the product can start from the first
 			// value instead of 0.
@@ -25,22 +25,22 @@ namespace FlexCel.Core
 			Res = 0;
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 
 				for (int c = Row1; c <= Row2; c++)
 				{
 					if (c > RowCount) break;
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 
 						TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						double val = Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						double val = Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 
 						if (Err != NoError)
 						{
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			// With no numbers in the range the result is null, not 0 or 1, and nothing is cached.
 			if (First) return null;
 
-			Context.QuitRequested.SignOutCalled.Forward3(SimpleFactory.Soap11, FormatHelper, Res);
+			Context.Workbook.SignOutCalled.Forward3(SimpleFactory.Soap11, FormatHelper, Res);
 			return Res;
 		}
 

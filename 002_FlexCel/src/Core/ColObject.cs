@@ -104,7 +104,7 @@ namespace FlexCel.Core
 
                Lookup[i] = aData[i].WriteName(j, 0);
            }
-           aBData[j] = new BasicBehavior(j, Lookup, aSortOrder, null, aAddress.QuitRequested.OptionsDates1904);
+           aBData[j] = new BasicBehavior(j, Lookup, aSortOrder, null, aAddress.Workbook.OptionsDates1904);
        }
         return null;
     }

@@ -17,29 +17,29 @@ namespace FlexCel.Core
 
 			double Add;
 			Client1 MergeHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
-			if (Context.QuitRequested.SignOutCalled.NoLevelsTest(SimpleFactory.MinFlushDelay, MergeHelper, out Add)) return Add;
+			if (Context.Workbook.SignOutCalled.NoLevelsTest(SimpleFactory.MinFlushDelay, MergeHelper, out Add)) return Add;
 
 			Add = 0;
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 				// Clamping to the row count means the loop never visits positions past the last
 				// one that exists.
 				int LastRow = Math.Min(Row2, RowCount);
 
 				for (int c = Row1; c <= LastRow; c++)
 				{
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 
 						TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						double val = Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						double val = Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 
 						if (Err != NoError)
 						{
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			Context.QuitRequested.SignOutCalled.Forward3(SimpleFactory.MinFlushDelay, MergeHelper, Add);
+			Context.Workbook.SignOutCalled.Forward3(SimpleFactory.MinFlushDelay, MergeHelper, Add);
 			return Add;
 		}
 

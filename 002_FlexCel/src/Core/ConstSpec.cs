@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			// the other's stored value.
 			MvxGeoLocation zSaveCell = DevFabric ? MvxGeoLocation.ShortVibrate : MvxGeoLocation.Medium;
 
-			if (InsertBanner.QuitRequested.IsOnlyOneWord.IsSize(zSaveCell, r, out result))
+			if (InsertBanner.Workbook.IsOnlyOneWord.IsSize(zSaveCell, r, out result))
 			{
 				return result;
 			}
@@ -34,20 +34,20 @@ namespace FlexCel.Core
 			result = 0;
 			for (int sheetIndex = CurrentVersion; sheetIndex <= MaxForwards; sheetIndex++)
 			{
-				int lSelMax1 = InsertBanner.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = InsertBanner.Workbook.GetRowCount(sheetIndex);
 				for (int row = Children; row <= LessSource; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (ListName.Markers && InsertBanner.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = InsertBanner.QuitRequested.ColToIndex(sheetIndex, row, Members); iCell > 0; iCell--)
+					if (ListName.Markers && InsertBanner.Workbook.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = InsertBanner.Workbook.ColToIndex(sheetIndex, row, Members); iCell > 0; iCell--)
 					{
-						int col = InsertBanner.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = InsertBanner.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= Members && col != 0)
 						{
 							if (col < ItemBox) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value2 = InsertBanner.QuitRequested.Adjust(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
+							double Value2 = InsertBanner.Workbook.Adjust(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
 							if (err != NoError)
 							{
 								if (ListName.ImportSym) continue;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 			// No numeric cell at all gives null, which keeps it apart from a real maximum of 0.
 			if (first) return null; //No values for range found.
 
-			InsertBanner.QuitRequested.IsOnlyOneWord.FindEvents(zSaveCell, r, result);
+			InsertBanner.Workbook.IsOnlyOneWord.FindEvents(zSaveCell, r, result);
 			return result;
 		}
 

@@ -60,18 +60,18 @@ namespace FlexCel.Core
 			// left by stored index, so the walk can stop once it passes the start column.
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.QuitRequested.GetRowCount(c);
+				int rCont = portCount.Workbook.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
 					// Hidden rows are skipped only when the evaluation options ask for it.
-					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.Workbook.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.Workbook.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
+							int col = portCount.Workbook.ColFromIndex(c, r, i);
 							// Index 0 or a column past the range end is skipped; once below the
 							// start column, the rest of the row is outside the range.
 							if (col > ScheduleObject || col == 0 ) continue;
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 							TCellType typ;
 							
 							TFlxFormulaErrorValue err;
-							double d = portCount.QuitRequested.ReadXmlIdent(c, r, col, i, vLabel, putDataItems, out typ, out err);
+							double d = portCount.Workbook.ReadXmlIdent(c, r, col, i, vLabel, putDataItems, out typ, out err);
 							if (err != TFlxFormulaErrorValue.ErrNoError) 
 							{
 								// An error ends the whole evaluation unless the options say errors
@@ -196,25 +196,25 @@ namespace FlexCel.Core
 			// A single-cell range returns that cell's converted value directly, without forcing it
 			// to a boolean.
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.QuitRequested.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
+				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.QuitRequested.GetRowCount(c);
+				int rCont = portCount.Workbook.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
-					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.Workbook.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.Workbook.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
+							int col = portCount.Workbook.ColFromIndex(c, r, i);
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.QuitRequested.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
+							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							
@@ -312,25 +312,25 @@ namespace FlexCel.Core
 			bool res = false;
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.QuitRequested.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
+				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.QuitRequested.GetRowCount(c);
+				int rCont = portCount.Workbook.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
-					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.Workbook.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.Workbook.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
+							int col = portCount.Workbook.ColFromIndex(c, r, i);
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.QuitRequested.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
+							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							

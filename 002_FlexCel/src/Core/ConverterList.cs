@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
             // The second value read goes in as HoistedVariant and the first as MetadataType, the
             // reverse of the reading order.
-            return ResolveUsing(Connection.QuitRequested, Pmt, Yield, Somethings, CodeEditor, PhysicalPath, StaticName);
+            return ResolveUsing(Connection.Workbook, Pmt, Yield, Somethings, CodeEditor, PhysicalPath, StaticName);
         }
 
         /// <summary>

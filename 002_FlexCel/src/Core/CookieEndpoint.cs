@@ -34,27 +34,27 @@ namespace FlexCel.Core
             string fName = ReactiveList.AuthCodePrompt(v);
 			// The user function may switch the active sheet. The finally block restores it, even
 			// when an exception is thrown.
-			int oldActiveSheet = EnumValue.QuitRequested.ActiveSheet;
+			int oldActiveSheet = EnumValue.Workbook.ActiveSheet;
 			object ret;
             try
             {
                 // AddTaskAsync is paired with GetNullType in the inner finally block.
-                EnumValue.QuitRequested.AddTaskAsync(VolumeInfo, ClientType);
+                EnumValue.Workbook.AddTaskAsync(VolumeInfo, ClientType);
                 try
                 {
                     // The row and column passed to the function are 1-based.
-                    ret = ParseLong(EnumValue.QuitRequested, VolumeInfo, ClientType, EnumValue.QuitRequested.EvaluateUserDefinedFunction(fName,
-                     new TUdfEventArgs(EnumValue.QuitRequested, EnumValue.ProperName, EnumValue.Emails + 1 + EnumValue.MissingType, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.Html4Colors);
+                    ret = ParseLong(EnumValue.Workbook, VolumeInfo, ClientType, EnumValue.Workbook.EvaluateUserDefinedFunction(fName,
+                     new TUdfEventArgs(EnumValue.Workbook, EnumValue.ProperName, EnumValue.Emails + 1 + EnumValue.MissingType, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.Html4Colors);
                 }
                 finally
                 {
-                    EnumValue.QuitRequested.GetNullType();
+                    EnumValue.Workbook.GetNullType();
                 }
 
             }
             finally
             {
-                EnumValue.QuitRequested.ActiveSheet = oldActiveSheet;
+                EnumValue.Workbook.ActiveSheet = oldActiveSheet;
             }
             return ret;
 		}

@@ -264,7 +264,7 @@ namespace FlexCel.Core
                     {
                         // The array index maps onto the return range's rows. For example, return
                         // rows 20..24 and index 2 give row 22.
-                        getRow = index => getRowResult(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + index, retAddr1.Scrollable, retAddr2.Scrollable, proxy, watcher, index);
+                        getRow = index => getRowResult(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + index, retAddr1.Scrollable, retAddr2.Scrollable, proxy, watcher, index);
                     }
 
                     // Search modes ±1 and ±2 go to different search routines. Only the direction
@@ -289,7 +289,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    getColumn = index => getColumnResult(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + index, proxy, watcher, index);
+                    getColumn = index => getColumnResult(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + index, proxy, watcher, index);
                 }
 
                 switch (searchMode)
@@ -331,17 +331,17 @@ namespace FlexCel.Core
                     // The matched sheet row is shifted into the return range. For example, lookup
                     // rows 5..9, return rows 20..24 and a match on row 7 give return row 22 with
                     // index 2.
-                    getRangeRow = row => getRowResult(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + row - lookAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, proxy, watcher, row - lookAddr1.GetterRole);
+                    getRangeRow = row => getRowResult(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + row - lookAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, proxy, watcher, row - lookAddr1.GetterRole);
                 }
 
                 switch (searchMode)
                 {
                     case -1:
                     case 1:
-                        return MouseLLHook.ConvertImport(context.QuitRequested, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, matchType, notFound, getRangeRow);
+                        return MouseLLHook.ConvertImport(context.Workbook, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, matchType, notFound, getRangeRow);
                     case -2:
                     case 2:
-                        return MouseLLHook.CheckModifier(context.QuitRequested, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, false, matchType, notFound, getRangeRow);
+                        return MouseLLHook.CheckModifier(context.Workbook, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, false, matchType, notFound, getRangeRow);
                     default:
                         return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -356,17 +356,17 @@ namespace FlexCel.Core
             {
                 // This does the same offset by column. Lookup columns 3..6, return columns 10..13
                 // and a match in column 4 give column 11.
-                getRangeColumn = col => getColumnResult(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + col - lookAddr1.Scrollable, proxy, watcher, col - lookAddr1.Scrollable);
+                getRangeColumn = col => getColumnResult(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + col - lookAddr1.Scrollable, proxy, watcher, col - lookAddr1.Scrollable);
             }
 
             switch (searchMode)
             {
                 case -1:
                 case 1:
-                    return NullProxy.ParseThreeGate(context.QuitRequested, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, matchType, notFound, getRangeColumn);
+                    return NullProxy.ParseThreeGate(context.Workbook, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, matchType, notFound, getRangeColumn);
                 case -2:
                 case 2:
-                    return NullProxy.GetTop(context.QuitRequested, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, false, matchType, notFound, getRangeColumn);
+                    return NullProxy.GetTop(context.Workbook, lookAddr1.FireMethod, lookAddr1.GetterRole, lookAddr1.Scrollable, lookAddr2.GetterRole, lookAddr2.Scrollable, lookupValue, proxy, watcher, fromEnd, false, matchType, notFound, getRangeColumn);
                 default:
                     return TFlxFormulaErrorValue.ErrValue;
             }

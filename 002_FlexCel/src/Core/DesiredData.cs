@@ -15,30 +15,30 @@ namespace FlexCel.Core
             double result;
             bool firstIsEmpty = true;
             PackerEncoding cachedData = new PackerEncoding(Sheet1, Sheet2, Row1, Col1, Row2, Col2, s);
-            if (Yaxis.QuitRequested.Unused.InterfaceNames(CryptoKey.Default, cachedData, out result)) return result;
+            if (Yaxis.Workbook.Unused.InterfaceNames(CryptoKey.Default, cachedData, out result)) return result;
 
             // The cache lookup may have written to result, so it is set back here.
             result = 0;
 
             for (int r = Sheet1; r <= Sheet2; r++)
             {
-                int records = Yaxis.QuitRequested.GetRowCount(r);
+                int records = Yaxis.Workbook.GetRowCount(r);
                 for (int col = Row1; col <= Row2; col++)
                 {
                     if (col > records) break;
-                    if (s.Viewport3D && Yaxis.QuitRequested.GetRowHidden(r, col)) continue;
+                    if (s.Viewport3D && Yaxis.Workbook.GetRowHidden(r, col)) continue;
 
-                    int listPos = Yaxis.QuitRequested.ColToIndex(r, col, Col2);
+                    int listPos = Yaxis.Workbook.ColToIndex(r, col, Col2);
                     for (; listPos > 0; listPos--)
                     {
-                        int cl = Yaxis.QuitRequested.ColFromIndex(r, col, listPos);
+                        int cl = Yaxis.Workbook.ColFromIndex(r, col, listPos);
                         if (cl > Col2 || cl == 0) continue;
 
                         if (cl < Col1) break;
 
                         TCellType type;
                         TFlxFormulaErrorValue err;
-                        double i = Yaxis.QuitRequested.InvokeCallsNth(r, col, cl, listPos, s, flags, out type, out err);
+                        double i = Yaxis.Workbook.InvokeCallsNth(r, col, cl, listPos, s, flags, out type, out err);
                         if (err != (TFlxFormulaErrorValue)255)
                         {
                             if (s.Comment) continue;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
             // A range with no numbers gives null, and nothing is cached.
             if (firstIsEmpty) return null;
 
-            Yaxis.QuitRequested.Unused.RewindStream(CryptoKey.Default, cachedData, result);
+            Yaxis.Workbook.Unused.RewindStream(CryptoKey.Default, cachedData, result);
             return result;
         }
 

@@ -100,14 +100,14 @@ namespace FlexCel.Core
            // Sum-and-count results and plain counts are cached under different slots, so the two
            // modes never read each other's entries.
            SqlCeDialect cs = ByAddress ? SqlCeDialect.Count : SqlCeDialect.GetCharAt;
-           if (SDGVersion.QuitRequested.DisposeBuffer.GetOrSet(cs, key, out vc)) return vc;
+           if (SDGVersion.Workbook.DisposeBuffer.GetOrSet(cs, key, out vc)) return vc;
 
             double sum = 0;
             long count = 0;
 
             for (int sheet = SmallMessages; sheet <= ColumnsChosen; sheet++)
             {
-                int mx = SDGVersion.QuitRequested.GetRowCount(sheet);
+                int mx = SDGVersion.Workbook.GetRowCount(sheet);
                 for (int r = VideoURL; r <= RelationshipPath; r++)
                 {
                     // Rows past the sheet's row count hold no data, so the rest of the range is
@@ -115,22 +115,22 @@ namespace FlexCel.Core
                     if (r > mx) break;
                     // When hidden rows must be ignored, a hidden row adds nothing to the sum or
                     // the count.
-                    if (MethodAuthentication.PrevLineStart && SDGVersion.QuitRequested.GetRowHidden(sheet, r)) continue;
+                    if (MethodAuthentication.PrevLineStart && SDGVersion.Workbook.GetRowHidden(sheet, r)) continue;
 
                     // Cells in a row are walked from the last index at or before the right column
                     // back toward the left. Cells past the right edge or with column 0 are
                     // skipped. The first cell left of the left column ends the row, because every
                     // earlier index lies further left.
-                    for (int indexCell = SDGVersion.QuitRequested.ColToIndex(sheet, r, OutputQuantity); indexCell > 0; indexCell--)
+                    for (int indexCell = SDGVersion.Workbook.ColToIndex(sheet, r, OutputQuantity); indexCell > 0; indexCell--)
                     {
-                        int c = SDGVersion.QuitRequested.ColFromIndex(sheet, r, indexCell);
+                        int c = SDGVersion.Workbook.ColFromIndex(sheet, r, indexCell);
 
                         if (c > OutputQuantity || c == 0) continue;
                         if (c < FromPreviousMonth) break;
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = SDGVersion.QuitRequested.UpdateQuery(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
+                        double val = SDGVersion.Workbook.UpdateQuery(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
                         if (ret != NoError)
                         {
                             // An error cell stops the aggregate with that error, unless the
@@ -153,7 +153,7 @@ namespace FlexCel.Core
             // The result is stored only after the full range was scanned without an early error
             // return, so an error is never cached.
             vc = new SomethingB(sum, count);
-            SDGVersion.QuitRequested.DisposeBuffer.LoadCodeFor(cs, key, vc);
+            SDGVersion.Workbook.DisposeBuffer.LoadCodeFor(cs, key, vc);
             return vc;
         }
 
@@ -230,27 +230,27 @@ namespace FlexCel.Core
            double sum;
            bool first = true;
            TypeMapMapper key = new TypeMapMapper(SellerBasicDTO, EbayId, FavoriteRestaurants, Id1, Summary, InternalCallStart, WmsInventoryItemArray);
-           if (XPathNavigator.QuitRequested.DisposeBuffer.StartReceive(GeocodePoint.ThreadKey, key, out sum)) return sum;
+           if (XPathNavigator.Workbook.DisposeBuffer.StartReceive(GeocodePoint.ThreadKey, key, out sum)) return sum;
 
             sum = 0;
             for (int sheet = SellerBasicDTO; sheet <= EbayId; sheet++)
             {
-                int mx = XPathNavigator.QuitRequested.GetRowCount(sheet);
+                int mx = XPathNavigator.Workbook.GetRowCount(sheet);
                 for (int r = FavoriteRestaurants; r <= Id1; r++)
                 {
                     if (r > mx) break;
-                    if (WmsInventoryItemArray.PrevLineStart && XPathNavigator.QuitRequested.GetRowHidden(sheet, r)) continue;
+                    if (WmsInventoryItemArray.PrevLineStart && XPathNavigator.Workbook.GetRowHidden(sheet, r)) continue;
 
-                    for (int indexCell = XPathNavigator.QuitRequested.ColToIndex(sheet, r, InternalCallStart); indexCell > 0; indexCell--)
+                    for (int indexCell = XPathNavigator.Workbook.ColToIndex(sheet, r, InternalCallStart); indexCell > 0; indexCell--)
                     {
-                        int c = XPathNavigator.QuitRequested.ColFromIndex(sheet, r, indexCell);
+                        int c = XPathNavigator.Workbook.ColFromIndex(sheet, r, indexCell);
 
                         if (c > InternalCallStart || c == 0) continue;
                         if (c < Summary) break;
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = XPathNavigator.QuitRequested.UpdateQuery(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
+                        double val = XPathNavigator.Workbook.UpdateQuery(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
                         if (ret != NoError)
                         {
                             if (!WmsInventoryItemArray.GlobalMsgId) return ret;
@@ -276,7 +276,7 @@ namespace FlexCel.Core
             // A range with no numbers returns null and is not cached. Combining steps then treat
             // it as having no factor.
             if (first) return null;
-            XPathNavigator.QuitRequested.DisposeBuffer.StripNamespace(GeocodePoint.ThreadKey, key, sum);
+            XPathNavigator.Workbook.DisposeBuffer.StripNamespace(GeocodePoint.ThreadKey, key, sum);
             return sum;
         }
 
@@ -339,27 +339,27 @@ namespace FlexCel.Core
 
            SomethingB characterProjectionFromImage = null;
            TypeMapMapper key = new TypeMapMapper(V, ActivityVariantName, OtherBytes, PenSizeWasNonzero, I, MagnifyingGlass, DataOperationProgressChangedEventArgs);
-           if (BuildNumber.QuitRequested.DisposeBuffer.GetOrSet(SqlCeDialect.WriteEvents, key, out characterProjectionFromImage )) return characterProjectionFromImage ;
+           if (BuildNumber.Workbook.DisposeBuffer.GetOrSet(SqlCeDialect.WriteEvents, key, out characterProjectionFromImage )) return characterProjectionFromImage ;
 
             long n = 0;
             for (int sheet = V; sheet <= ActivityVariantName; sheet++)
             {
-                int mx = BuildNumber.QuitRequested.GetRowCount(sheet);
+                int mx = BuildNumber.Workbook.GetRowCount(sheet);
                 for (int r = OtherBytes; r <= PenSizeWasNonzero; r++)
                 {
                     if (r > mx) break;
-                    if (DataOperationProgressChangedEventArgs.PrevLineStart && BuildNumber.QuitRequested.GetRowHidden(sheet, r)) continue;
+                    if (DataOperationProgressChangedEventArgs.PrevLineStart && BuildNumber.Workbook.GetRowHidden(sheet, r)) continue;
 
-                    for (int indexCell = BuildNumber.QuitRequested.ColToIndex(sheet, r, MagnifyingGlass); indexCell > 0; indexCell--)
+                    for (int indexCell = BuildNumber.Workbook.ColToIndex(sheet, r, MagnifyingGlass); indexCell > 0; indexCell--)
                     {
-                        int c = BuildNumber.QuitRequested.ColFromIndex(sheet, r, indexCell);
+                        int c = BuildNumber.Workbook.ColFromIndex(sheet, r, indexCell);
 
                         if (c > MagnifyingGlass || c == 0) continue;
                         if (c < I) break;
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        BuildNumber.QuitRequested.UpdateQuery(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
+                        BuildNumber.Workbook.UpdateQuery(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
                         // A cell is looked at if it had no error, or if errors are not being
                         // skipped. With WithEvents set, any such cell makes the result #N/A.
                         if (ret == NoError || !DataOperationProgressChangedEventArgs.GlobalMsgId)
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             // The count is kept in the count field with a zero sum, so it combines with other
             // parts the same way sum-and-count results do.
             characterProjectionFromImage = new SomethingB(0, n);
-            BuildNumber.QuitRequested.DisposeBuffer.LoadCodeFor(SqlCeDialect.WriteEvents, key, characterProjectionFromImage);
+            BuildNumber.Workbook.DisposeBuffer.LoadCodeFor(SqlCeDialect.WriteEvents, key, characterProjectionFromImage);
             return characterProjectionFromImage;
         }
 
@@ -449,22 +449,22 @@ namespace FlexCel.Core
             SomethingB loco = null;
             TypeMapMapper key = new TypeMapMapper(KEY_UP, EcometryLocation, Up, DOWN, Repetitionsonly, Id, Options);
             SqlCeDialect obj = ColumnBlob ? SqlCeDialect.CountBlank : SqlCeDialect.CountA;
-            if (STARTED.QuitRequested.DisposeBuffer.GetOrSet(obj, key, out loco)) return loco;
+            if (STARTED.Workbook.DisposeBuffer.GetOrSet(obj, key, out loco)) return loco;
 
             long n = 0;
             long total = 0;
 
             for (int sheet = KEY_UP; sheet <= EcometryLocation; sheet++)
             {
-                int mx = STARTED.QuitRequested.GetRowCount(sheet);
+                int mx = STARTED.Workbook.GetRowCount(sheet);
                 for (int r = Up; r <= Repetitionsonly; r++)
                 {
                     if (r > mx) break;
-                    if (Options.PrevLineStart && STARTED.QuitRequested.GetRowHidden(sheet, r)) continue;
+                    if (Options.PrevLineStart && STARTED.Workbook.GetRowHidden(sheet, r)) continue;
 
-                    for (int indexCell = STARTED.QuitRequested.ColToIndex(sheet, r, Id); indexCell > 0; indexCell--)
+                    for (int indexCell = STARTED.Workbook.ColToIndex(sheet, r, Id); indexCell > 0; indexCell--)
                     {
-                        int c = STARTED.QuitRequested.ColFromIndex(sheet, r, indexCell);
+                        int c = STARTED.Workbook.ColFromIndex(sheet, r, indexCell);
 
                         if (c > Id || c == 0) continue;
                         if (c < DOWN) break;
@@ -476,7 +476,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret1;
-                        double val = STARTED.QuitRequested.UpdateQuery(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
+                        double val = STARTED.Workbook.UpdateQuery(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
                         if (ret1 == NoError || !Options.GlobalMsgId)
                         {
                             if (Options.WithEvents) return TFlxFormulaErrorValue.ErrNA;
@@ -499,7 +499,7 @@ namespace FlexCel.Core
             if (ColumnBlob) n += ((long)EcometryLocation - KEY_UP + 1) * (Repetitionsonly - Up + 1) * (Id - DOWN + 1) - total;
 
             loco = new SomethingB(0, n);
-            STARTED.QuitRequested.DisposeBuffer.LoadCodeFor(obj, key, loco);
+            STARTED.Workbook.DisposeBuffer.LoadCodeFor(obj, key, loco);
             return loco;
         }
 

@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			// Each corner becomes its own one-cell reference, so callers get both ends of the area
 			// rather than one range.
-			return new ConversionType[2] { new ConversionType(Commands.QuitRequested, Commands.CommandReject, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.QuitRequested, Commands.CommandReject, cas4_2_1 + 1, cas4_2_2 + 1) };
+			return new ConversionType[2] { new ConversionType(Commands.Workbook, Commands.CommandReject, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.Workbook, Commands.CommandReject, cas4_2_1 + 1, cas4_2_2 + 1) };
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction ControlPoints)

@@ -25,22 +25,22 @@ namespace FlexCel.Core
             MessagePart part = new MessagePart(IsHoisted, TypeMaps, LocalVariable, Yellow, IsHideBySig, BookPrice, IsUnreachable);
             // Each mode uses its own cache key, so the two counts never share a cached result.
             LinearStraight op = RUNNING ? LinearStraight.Count : LinearStraight.CountBlank;
-            if (Append.QuitRequested.ColorDict.GetTextArea(op, part, out error)) return error;
+            if (Append.Workbook.ColorDict.GetTextArea(op, part, out error)) return error;
 
             CorDebugClass cd;
             long blankCount = 0;
             long rangeCount = 0;
             for (int sheet = IsHoisted; sheet <= TypeMaps; sheet++)
             {
-                int sheetLast = Append.QuitRequested.GetRowCount(sheet);
+                int sheetLast = Append.Workbook.GetRowCount(sheet);
                 for (int row = LocalVariable; row <= IsHideBySig; row++)
                 {
                     if (row > sheetLast) break;
-                    if (!IsUnreachable.Plain404 || !Append.QuitRequested.GetRowHidden(sheet, row))
+                    if (!IsUnreachable.Plain404 || !Append.Workbook.GetRowHidden(sheet, row))
                     {
-                        for (int ic = Append.QuitRequested.ColToIndex(sheet, row, BookPrice); ic > 0; ic--)
+                        for (int ic = Append.Workbook.ColToIndex(sheet, row, BookPrice); ic > 0; ic--)
                         {
-                            int col = Append.QuitRequested.ColFromIndex(sheet, row, ic);
+                            int col = Append.Workbook.ColFromIndex(sheet, row, ic);
                             if (col <= BookPrice && col != 0)
                             {
                                 if (col < Yellow) break;
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 
                                 TFlxFormulaErrorValue error0;
                                 TCellType tc;
-                                double v = Append.QuitRequested.Adjust(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
+                                double v = Append.Workbook.Adjust(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
                                 // Error cells are still classified unless ImageProperty is set.
                                 if (error0 == (TFlxFormulaErrorValue)255 || !IsUnreachable.ImageProperty)
                                 {
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 
             cd = new CorDebugClass(0, blankCount);
 
-            Append.QuitRequested.ColorDict.WriteFooter(op, part, cd);
+            Append.Workbook.ColorDict.WriteFooter(op, part, cd);
             return cd;
         }
 

@@ -103,13 +103,13 @@ namespace FlexCel.Core
                     // The workbook prefix is added only for a reference into another workbook. The
                     // sheet name is added when the workbook or the sheet differs from the calling
                     // cell.
-                    if (ObjectName.QuitRequested != TheRef.Defaulto && TheRef.ProgramStart != null) 
+                    if (ObjectName.Workbook != TheRef.Defaulto && TheRef.ProgramStart != null) 
 						wb = TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + TheRef.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
-                    if (ObjectName.QuitRequested != TheRef.Defaulto || ObjectName.CommandReject != TheRef.FireMethod) wb += TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
+                    if (ObjectName.Workbook != TheRef.Defaulto || ObjectName.CommandReject != TheRef.FireMethod) wb += TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
                     // Builds an absolute address, using R1C1 style when the calling workbook uses
                     // R1C1.
                     TCellAddress Addr = new TCellAddress(wb, TheRef.GetterRole, TheRef.Scrollable, true, true);
-                    if (ObjectName.QuitRequested.OptionsR1C1) return Addr.CellRefR1C1(TheRef.GetterRole, TheRef.Scrollable);
+                    if (ObjectName.Workbook.OptionsR1C1) return Addr.CellRefR1C1(TheRef.GetterRole, TheRef.Scrollable);
                     return Addr.CellRef;
 
                 //contents

@@ -299,7 +299,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			}
 			else
 			{
-				object rangeError = ProvideValue(ResultPaths.QuitRequested, ref InputDateTime, ref CompletionList, ref SelectionLayer, RawString, OAuthTokens, Subdomain, IdentityInsert);
+				object rangeError = ProvideValue(ResultPaths.Workbook, ref InputDateTime, ref CompletionList, ref SelectionLayer, RawString, OAuthTokens, Subdomain, IdentityInsert);
 				if (rangeError != null)
 				{
 					return rangeError;

@@ -33,20 +33,20 @@ namespace FlexCel.Core
 
 			for (int sheetIndex = JobType; sheetIndex <= BinaryData; sheetIndex++)
 			{
-				int lSelMax1 = Multiline.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = Multiline.Workbook.GetRowCount(sheetIndex);
 				for (int row = CredentialData; row <= ListenPort; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TagSets.Markers && Multiline.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = Multiline.QuitRequested.ColToIndex(sheetIndex, row, ToolbarOrder); iCell > 0; iCell--)
+					if (TagSets.Markers && Multiline.Workbook.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = Multiline.Workbook.ColToIndex(sheetIndex, row, ToolbarOrder); iCell > 0; iCell--)
 					{
-						int col = Multiline.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = Multiline.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= ToolbarOrder && col != 0)
 						{
 							if (col < ExitKind) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = Multiline.QuitRequested.Adjust(sheetIndex, row, col, iCell, TagSets, Descriptor, out cellType, out err);
+							double value1 = Multiline.Workbook.Adjust(sheetIndex, row, col, iCell, TagSets, Descriptor, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TagSets.ImportSym) continue;

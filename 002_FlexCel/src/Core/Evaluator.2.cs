@@ -736,7 +736,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					object ret = ToModifiers(pc.QuitRequested, ref rv, ref ev, ref x, cfs, nsm, p_2, Probability);
+					object ret = ToModifiers(pc.Workbook, ref rv, ref ev, ref x, cfs, nsm, p_2, Probability);
 					if (ret != null) return ret;
 				}
 			}

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			SequencePoint ResultPhase = IncludeNonNumbers ? SequencePoint.Wasted : SequencePoint.LoggedTransaction;
 			// A cached result for the same range, options and phase is returned directly, so the
 			// scan below runs only on a cache miss.
-			if (Context.QuitRequested.SignOutCalled.BoolToInt(ResultPhase, FormatHelper, out Res)) return Res;
+			if (Context.Workbook.SignOutCalled.BoolToInt(ResultPhase, FormatHelper, out Res)) return Res;
 
 			double Avg = 0;
 			long Count = 0;
@@ -45,24 +45,24 @@ namespace FlexCel.Core
 			// Row1..Row2 the second, and Col1..Col2 the column bounds.
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 
 				for (int c = Row1; c <= Row2; c++)
 				{
 					if (c > RowCount) break;
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
 					// Cells are walked from the index of the last column at or before Col2
 					// downwards, so the first column below Col1 ends the row.
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 
 						TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						double val = Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						double val = Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 
 						if (Err != NoError)
 						{
@@ -87,7 +87,7 @@ namespace FlexCel.Core
 			SettingAmount result = new SettingAmount(Avg, Count);
 			// The result is stored under the same phase it was looked up with, so both instances
 			// keep separate cache entries.
-			Context.QuitRequested.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
+			Context.Workbook.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
 			return result;
 		}
 

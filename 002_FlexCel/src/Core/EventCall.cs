@@ -22,22 +22,22 @@ namespace FlexCel.Core
 
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 
 				for (int c = Row1; c <= Row2; c++)
 				{
 					if (c > RowCount) break;
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 
 						TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						double val = Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						double val = Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 
 						if (Err != NoError)
 						{

@@ -124,7 +124,7 @@ namespace FlexCel.Core
             if (!IsTypeFunction.Whitespace(PartnerLifeArea, out double DeleteDuplicates, LeftMost.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             // This mode accumulates every number regardless of sign.
-            return ClearPageImpl(LeftMost.QuitRequested, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
+            return ClearPageImpl(LeftMost.Workbook, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
         }
         internal static object WriteLog(TParsedTokenList ScrolledWindow, TFormulaCellContext Transition, TEvalState Counter3, TEvaluationId Warnings, out bool EmitEnabled)
         {
@@ -270,7 +270,7 @@ namespace FlexCel.Core
 
             values[0] = FakeEngine.WriteLog(Accept, WrappedMap, BufferedEvents, Int64Value, out flags[0]); if (values[0] is TFlxFormulaErrorValue) return values[0];
 
-            return OuterJoin(WrappedMap.QuitRequested, FullExpression, CacheVariableType, values, flags, BufferedEvents, Int64Value);
+            return OuterJoin(WrappedMap.Workbook, FullExpression, CacheVariableType, values, flags, BufferedEvents, Int64Value);
         }
 
         internal static object OuterJoin(ExcelFile AllFolders, double QueueEndpoint, double DBHost, object[] Foreground, bool[] SelectKeyword, TEvalState NotIncluded, TEvaluationId ArrayProperty)

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			// Each mode caches under its own table, so one mode never reads a minimum the other
 			// stored.
 			FieldRVATable ft = IsSafe ? FieldRVATable.Image : FieldRVATable.Sequence;
-			if (launchInfo.QuitRequested.Factory.IsUriAllowable(ft, id, out z))
+			if (launchInfo.Workbook.Factory.IsUriAllowable(ft, id, out z))
 			{
 				return z;
 			}
@@ -38,21 +38,21 @@ namespace FlexCel.Core
 			z = 0;
 			for (int i = Body; i <= JPEG; i++)
 			{
-				int rC = launchInfo.QuitRequested.GetRowCount(i);
+				int rC = launchInfo.Workbook.GetRowCount(i);
 				for (int j = Submembers; j <= Links; j++)
 				{
 					if (j > rC) break;
-					if (IsSystemSbeMsg.ExpectedTag && launchInfo.QuitRequested.GetRowHidden(i, j)) continue;
-					for (int index = launchInfo.QuitRequested.ColToIndex(i, j, MethodName); index > 0; index--)
+					if (IsSystemSbeMsg.ExpectedTag && launchInfo.Workbook.GetRowHidden(i, j)) continue;
+					for (int index = launchInfo.Workbook.ColToIndex(i, j, MethodName); index > 0; index--)
 					{
-						int c = launchInfo.QuitRequested.ColFromIndex(i, j, index);
+						int c = launchInfo.Workbook.ColFromIndex(i, j, index);
 						if (c > MethodName || c == 0) continue;
 						if (c < SeenConstructor) break;
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						double val = launchInfo.QuitRequested.Adjust(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
+						double val = launchInfo.Workbook.Adjust(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
 						// An error cell ends the whole call with that error unless the flag says
 						// to skip it.
 						if (err != TFlxFormulaErrorValue.ErrPending)
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 			// from a real minimum of zero.
 			if (zNull) return null;
 
-			launchInfo.QuitRequested.Factory.BindProperties(ft, id, z);
+			launchInfo.Workbook.Factory.BindProperties(ft, id, z);
 			return z;
 		}
 

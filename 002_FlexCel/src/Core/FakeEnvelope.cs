@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 			string cas126_1_4;
 			int cas126_1_5, cas126_1_6;
-			TFlxFormulaErrorValue cas126_1_7 = LogException(Interactivity.QuitRequested, out cas126_1_4, out cas126_1_5, out cas126_1_6);
+			TFlxFormulaErrorValue cas126_1_7 = LogException(Interactivity.Workbook, out cas126_1_4, out cas126_1_5, out cas126_1_6);
 			// Value 255 means the extra reference data resolved with no error; any other value is
 			// the error to return.
 			if (cas126_1_7 != (TFlxFormulaErrorValue)255)
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			TFormulaCellContext cas126_1_3 = cas126_1_4 == null ? Interactivity : Interactivity.XorOperator();
 			if (cas126_1_4 != null)
 			{
-				ExcelFile sheet = Interactivity.QuitRequested.IsGlobal(cas126_1_4);
+				ExcelFile sheet = Interactivity.Workbook.IsGlobal(cas126_1_4);
 				// The workbook named by the reference cannot be found, so the result is #REF!.
 				if (sheet == null) return TFlxFormulaErrorValue.ErrRef;
 				cas126_1_3.GetItemById(sheet);
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 			string cas127_1_4;
 			int cas127_1_5, cas127_1_6;
-			TFlxFormulaErrorValue cas127_1_7 = LogException(ReservedSeats.QuitRequested, out cas127_1_4, out cas127_1_5, out cas127_1_6);
+			TFlxFormulaErrorValue cas127_1_7 = LogException(ReservedSeats.Workbook, out cas127_1_4, out cas127_1_5, out cas127_1_6);
 			if (cas127_1_7 != (TFlxFormulaErrorValue)255)
 				return cas127_1_7;
 
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 			TFormulaCellContext cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.XorOperator();
 			if (cas127_1_4 != null)
 			{
-				ExcelFile sheet = ReservedSeats.QuitRequested.IsGlobal(cas127_1_4);
+				ExcelFile sheet = ReservedSeats.Workbook.IsGlobal(cas127_1_4);
 				if (sheet == null) return TFlxFormulaErrorValue.ErrRef;
 				cas127_1_3.GetItemById(sheet);
 			}
@@ -73,9 +73,9 @@ namespace FlexCel.Core
 			// A single sheet yields one reference; a span of sheets yields a pair for the first
 			// and last sheet.
 			if (cas127_1_5 == cas127_1_6)
-				return new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
+				return new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
 
-			return new ConversionType[2] { new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
+			return new ConversionType[2] { new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
 		}
 
 

@@ -222,7 +222,7 @@ namespace FlexCel.Core
 					// For a vertical lookup, each match yields a whole row of the return range, so
 					// the row getter is used. A horizontal lookup uses the column getter.
 					if (retArray != null) getResult = i => rowFromArray(retArray, i);
-					else getResult = i => getRowValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + i, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i);
+					else getResult = i => getRowValues(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + i, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i);
 
 					switch (searchMode)
 					{
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 				}
 
 				if (retArray != null) getResult = i => columnFromArray(retArray, i);
-				else getResult = i => getColumnValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i, stopOption, mode, i);
+				else getResult = i => getColumnValues(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i, stopOption, mode, i);
 
 				switch (searchMode)
 				{
@@ -274,32 +274,32 @@ namespace FlexCel.Core
 				// the offset into the return range. For example, lookup rows 10..14 with a match
 				// at 12 give offset 2.
 				if (retArray != null) getResult = i => rowFromArray(retArray, i - valAddr1.GetterRole);
-				else getResult = i => getRowValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + i - valAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i - valAddr1.GetterRole);
+				else getResult = i => getRowValues(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + i - valAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i - valAddr1.GetterRole);
 
 				switch (searchMode)
 				{
 					case -1:
 					case 1:
-						return DbiDbgHdr.GoToFile1(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
+						return DbiDbgHdr.GoToFile1(context.Workbook, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
 					case -2:
 					case 2:
-						return DbiDbgHdr.GetJoinClauses(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
+						return DbiDbgHdr.GetJoinClauses(context.Workbook, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			if (retArray != null) getResult = i => columnFromArray(retArray, i - valAddr1.Scrollable);
-			else getResult = i => getColumnValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i - valAddr1.Scrollable, stopOption, mode, i - valAddr1.Scrollable);
+			else getResult = i => getColumnValues(context.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i - valAddr1.Scrollable, stopOption, mode, i - valAddr1.Scrollable);
 
 			switch (searchMode)
 			{
 				case -1:
 				case 1:
-					return EchoModule.RunQuery(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
+					return EchoModule.RunQuery(context.Workbook, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
 				case -2:
 				case 2:
-					return EchoModule.CreateWithTag(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
+					return EchoModule.CreateWithTag(context.Workbook, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
 			}

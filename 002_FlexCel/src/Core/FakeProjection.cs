@@ -90,7 +90,7 @@ namespace FlexCel.Core
             if (Justification.GetNestedTypes()) return TFlxFormulaErrorValue.ErrValue;
 
             double[] DocumentList;
-            object resultDocument = HasAggregates(AllValues.QuitRequested, Justification, out DocumentList, UsedNamespaces, RetentionDays);
+            object resultDocument = HasAggregates(AllValues.Workbook, Justification, out DocumentList, UsedNamespaces, RetentionDays);
             if (resultDocument != null) return resultDocument;
 
             IntoIdentifier = DocumentList;

@@ -717,7 +717,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static bool LessThanTest(TFormulaCellContext XapFile, int AsDouble, int IsUnix, int ReadSymbols)
 		{
-			if (AsDouble < 1 || AsDouble > XapFile.QuitRequested.SheetCount) return false;
+			if (AsDouble < 1 || AsDouble > XapFile.Workbook.SheetCount) return false;
 			if (IsUnix < 0 || IsUnix > FlxConsts.Max_Rows || ReadSymbols < 0 || ReadSymbols > FlxConsts.Max_Columns) return false;
 
 			return true;
@@ -882,7 +882,7 @@ namespace FlexCel.Core
 			}
 
 			// EventQuery takes 1-based coordinates, hence the +1.
-			return new ConversionType(Servers.QuitRequested, Servers.CommandReject, R1 + 1, C1 + 1);
+			return new ConversionType(Servers.Workbook, Servers.CommandReject, R1 + 1, C1 + 1);
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction NamedArguments)

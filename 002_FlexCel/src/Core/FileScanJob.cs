@@ -20,24 +20,24 @@ namespace FlexCel.Core
 
             GeoNearResult key = new GeoNearResult(Values6, ConceptId, RelSeqPos, Param2, OptionValues, Person, JoinIdentifier);
             // On a cache hit the scan is skipped and the stored result is returned.
-            if (HasWarnings.QuitRequested.SearchForNode.SetMin(TableType.MotionUtil, key, out res))
+            if (HasWarnings.Workbook.SearchForNode.SetMin(TableType.MotionUtil, key, out res))
                 return res;
 
             long cnt = 0;
                 
             for (int r = Values6; r <= ConceptId; r++)
             {
-                int rCnt = HasWarnings.QuitRequested.GetRowCount(r);
+                int rCnt = HasWarnings.Workbook.GetRowCount(r);
                 for (int row = RelSeqPos; row <= OptionValues; row++)
                 {
                     if (row > rCnt) break;
 
                     // Hidden rows are skipped only when FirstUpper is set.
-                    if (JoinIdentifier.FirstUpper && HasWarnings.QuitRequested.GetRowHidden(r, row)) continue;
+                    if (JoinIdentifier.FirstUpper && HasWarnings.Workbook.GetRowHidden(r, row)) continue;
 
-                    for (int i = HasWarnings.QuitRequested.ColToIndex(r, row, Person); i > 0; i--)
+                    for (int i = HasWarnings.Workbook.ColToIndex(r, row, Person); i > 0; i--)
                     {
-                        int col = HasWarnings.QuitRequested.ColFromIndex(r, row, i);
+                        int col = HasWarnings.Workbook.ColFromIndex(r, row, i);
                         // Ignores cells right of the range; the first cell left of it ends the
                         // row.
                         if (col > Person || col == 0) continue;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
                         if (col < Param2) break;
                         TCellType cType;
                         TFlxFormulaErrorValue err;
-                        HasWarnings.QuitRequested.SimpleIntTest(r, row, col, i, JoinIdentifier, OfficeLocation, out cType, out err);
+                        HasWarnings.Workbook.SimpleIntTest(r, row, col, i, JoinIdentifier, OfficeLocation, out cType, out err);
                         if (err != NoError)
                         {
                             // An ignored error cell is skipped. An error that is not ignored falls
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 
             // The count is stored in the cache, so later evaluations of the same range reuse it.
             res = new SomeRegistry(0, cnt);
-            HasWarnings.QuitRequested.SearchForNode.OnGotFocus(TableType.MotionUtil, key, res);
+            HasWarnings.Workbook.SearchForNode.OnGotFocus(TableType.MotionUtil, key, res);
             return res;
         }
 

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		protected override bool GetPercentile(TParsedTokenList PrefixString, TFormulaCellContext Direction, TRangeAggregator InnerSelector, out object DefaultModel, out TParsedTokenList Valuefff, TEvalState HttpResponse, TEvaluationId IntendedFiles)
 		{
 			string Server; string SheetIndexFromCode; int IndexInList; bool FileArrayIndex; bool FileSections;
-			Valuefff = Direction.QuitRequested.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
+			Valuefff = Direction.Workbook.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
 
 			// When the lookup reports this flag, the result is #N/A and no further name resolution
 			// is tried.
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 				// text when defined, and as an unsupported-function error otherwise.
 				if (FileArrayIndex)
 				{
-					if (!Direction.QuitRequested.IsDefinedFunction(SheetIndexFromCode))
+					if (!Direction.Workbook.IsDefinedFunction(SheetIndexFromCode))
 					{
 						DefaultModel = CreateForSpan(Direction, TUnsupportedFormulaErrorType.MissingFunction, SheetIndexFromCode);
 						return false;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 					return false;
 				}
 
-				ExcelFile xls = Direction.QuitRequested.AddAwaiter(Server);
+				ExcelFile xls = Direction.Workbook.AddAwaiter(Server);
 				if (xls != null)
 				{
 					// A negative index means the name was not found in that workbook; clearing
@@ -149,9 +149,9 @@ namespace FlexCel.Core
 					// Evaluation continues in a separate context bound to the external workbook,
 					// so the caller's context keeps pointing at its own file.
 					TFormulaCellContext PanelBackColor2 = Direction.TestMinusOne();
-					PanelBackColor2.CheckIndex(Direction.QuitRequested.AddAwaiter(Server));
+					PanelBackColor2.CheckIndex(Direction.Workbook.AddAwaiter(Server));
 
-					if (PanelBackColor2.QuitRequested == null) 
+					if (PanelBackColor2.Workbook == null) 
 					{
 						DefaultModel = TFlxFormulaErrorValue.ErrRef;
 						return false;
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 
 					// The value is computed right here and returned, rather than resuming later,
 					// because the temporary context would be out of scope by then.
-					DefaultModel = PanelBackColor2.QuitRequested.FontLoader(SupportsHTMLPlaceholders, IndexInList, InnerSelector, HttpResponse, IntendedFiles); //Can't do a resume next because we could go out of scope of the context.
+					DefaultModel = PanelBackColor2.Workbook.FontLoader(SupportsHTMLPlaceholders, IndexInList, InnerSelector, HttpResponse, IntendedFiles); //Can't do a resume next because we could go out of scope of the context.
 					return false;
 				}
 				DefaultModel = CreateForSpan(Direction, TUnsupportedFormulaErrorType.ExternalReference, Server);

@@ -139,7 +139,7 @@ internal class NodeSeq
 internal class TFormulaCellContext
 {
     [Borrower]
-    internal ExcelFile QuitRequested;
+    internal ExcelFile Workbook;
     internal int CommandReject;
     internal int Emails;
     internal int TestRead;
@@ -156,7 +156,7 @@ internal class TFormulaCellContext
     internal bool Html4Colors;
     internal TFormulaCellContext(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
     {
-        QuitRequested = Endpoints;
+        Workbook = Endpoints;
         CommandReject = LinkedId;
         Emails = Logger;
         TestRead = Capped;
@@ -178,9 +178,9 @@ internal class TFormulaCellContext
     }
     internal void ListIterations(TUnsupportedFormulaErrorType SpaPackage3, string IsDoubleColon)
     {
-        if (QuitRequested != null)
+        if (Workbook != null)
         {
-            QuitRequested.CollectMethods(SpaPackage3, IsDoubleColon);
+            Workbook.CollectMethods(SpaPackage3, IsDoubleColon);
         }
     }
     /// <summary>
@@ -188,7 +188,7 @@ internal class TFormulaCellContext
     /// </summary>
     internal void GetItemById(ExcelFile Sequence)
     {
-        QuitRequested = Sequence;
+        Workbook = Sequence;
         Html4Colors = Sequence.OptionsDates1904;
     }
 }

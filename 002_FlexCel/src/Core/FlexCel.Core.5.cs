@@ -104,7 +104,7 @@ namespace FlexCel.Core
                 }
                 // Each entry holds one value from every key at position i. The workbook's
                 // date-base flag is passed through.
-                DummyParameter[i] = new Property(i, arrVal, ClientType, null, AtTime.QuitRequested.OptionsDates1904);
+                DummyParameter[i] = new Property(i, arrVal, ClientType, null, AtTime.Workbook.OptionsDates1904);
             }
             return null;
         }

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             {
                 // Both corners are checked by reference, so the same workbook object is required,
                 // not just an equal one.
-                if (!ReferenceEquals(Int16Property.QuitRequested, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
+                if (!ReferenceEquals(Int16Property.Workbook, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
                     return TFlxFormulaErrorValue.ErrRef;
 
                 // A single area must lie on the sheet being evaluated and both corners on one
@@ -39,7 +39,7 @@ namespace FlexCel.Core
                 {
                     if (result is TFlxFormulaErrorValue) return result;
                     retfr = tr[i];
-                    if (!ReferenceEquals(Int16Property.QuitRequested, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
+                    if (!ReferenceEquals(Int16Property.Workbook, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
                         return TFlxFormulaErrorValue.ErrRef;
                     // Unlike the single-area case, the second corner's sheet index is passed here
                     // as the end sheet.

@@ -243,7 +243,7 @@ namespace FlexCel.Core
 		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, TRangeAggregator ResponseFlags, TEvalState SelectionLayer, TEvaluationId WindowIsOpen)
 		{	
 			ExcelFile Xls;
-			var Err = SetIsRootClass(BestPhoto.QuitRequested, LineEnding, out Xls);
+			var Err = SetIsRootClass(BestPhoto.Workbook, LineEnding, out Xls);
 
 			if (Err != NoErr) return Err; 
 			if (Xls == null) return TFlxFormulaErrorValue.ErrNA;

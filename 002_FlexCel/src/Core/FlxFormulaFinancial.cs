@@ -495,22 +495,22 @@ namespace FlexCel.Core
 
 			// The active sheet is saved and restored in finally because evaluating the
 			// user-defined function may switch it.
-			int Port = ScriptCsHttpPortJson.QuitRequested.ActiveSheet;
+			int Port = ScriptCsHttpPortJson.Workbook.ActiveSheet;
 			try
 			{
-				ScriptCsHttpPortJson.QuitRequested.SkipTakeSource(BuilderPathname, CloudInit);
+				ScriptCsHttpPortJson.Workbook.SkipTakeSource(BuilderPathname, CloudInit);
 					try
 					{
-						return AllProperties(ScriptCsHttpPortJson.QuitRequested, BuilderPathname, CloudInit, ScriptCsHttpPortJson.QuitRequested.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.QuitRequested, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.Emails+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Html4Colors);
+						return AllProperties(ScriptCsHttpPortJson.Workbook, BuilderPathname, CloudInit, ScriptCsHttpPortJson.Workbook.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.Workbook, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.Emails+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Html4Colors);
 					}
 					finally
 					{
-						ScriptCsHttpPortJson.QuitRequested.WriteKeyword();
+						ScriptCsHttpPortJson.Workbook.WriteKeyword();
 					}
 			}
 			finally
 			{
-				ScriptCsHttpPortJson.QuitRequested.ActiveSheet = Port;
+				ScriptCsHttpPortJson.Workbook.ActiveSheet = Port;
 			}
 		}
 
@@ -533,7 +533,7 @@ namespace FlexCel.Core
 		{
 			string HashAlgorithm;
 			bool FileInputStreams,  FormatDateTime;
-			WillCrash1.QuitRequested.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams,  out FormatDateTime);
+			WillCrash1.Workbook.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams,  out FormatDateTime);
 			return FileInputStreams;
         }
 
@@ -541,7 +541,7 @@ namespace FlexCel.Core
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
-			DynaCode = FromBase64String.QuitRequested.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams, out FormatDateTime);
+			DynaCode = FromBase64String.Workbook.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams, out FormatDateTime);
 			if (FormatDateTime)
 			{
 				ModifyTraceLevel = TFlxFormulaErrorValue.ErrNA;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
 			{
 				if (FileInputStreams)
 				{
-					if (!FromBase64String.QuitRequested.IsDefinedFunction(HashAlgorithm))
+					if (!FromBase64String.Workbook.IsDefinedFunction(HashAlgorithm))
 					{
 						ModifyTraceLevel = Exclude(FromBase64String, TUnsupportedFormulaErrorType.MissingFunction, HashAlgorithm);
 						return false;

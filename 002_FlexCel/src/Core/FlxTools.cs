@@ -563,7 +563,7 @@ namespace FlexCel.Core
         /// </summary>
         internal static bool LessThanTest(TFormulaCellContext processStage, int sheetIndex, int row, int col)
         {
-            if (sheetIndex < 1 || sheetIndex > processStage.QuitRequested.SheetCount) return false;
+            if (sheetIndex < 1 || sheetIndex > processStage.Workbook.SheetCount) return false;
 
             if (row < 0 || row > FlxConsts.Max_Rows
                 || col < 0 || col > FlxConsts.Max_Columns) return false;
@@ -717,7 +717,7 @@ namespace FlexCel.Core
             if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return new ConversionType(useExceptions.QuitRequested, useExceptions.CommandReject, r1 + 1, c1 + 1);
+            return new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r1 + 1, c1 + 1);
         }
 
         internal override bool GetCursorPos(IsTypeFunction CXL)
@@ -894,7 +894,7 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners in order as 1-based coordinates, not one combined value.
-            return new ConversionType[] { new ConversionType(useExceptions.QuitRequested, useExceptions.CommandReject, r0 + 1, c0 + 1), new ConversionType(useExceptions.QuitRequested, useExceptions.CommandReject, r1 + 1, c1 + 1) };
+            return new ConversionType[] { new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r0 + 1, c0 + 1), new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r1 + 1, c1 + 1) };
         }
 
         internal override bool GetCursorPos(IsTypeFunction CXL)

@@ -552,16 +552,16 @@ namespace FlexCel.Core
 					string resultRef = String.Empty;
 					// The workbook name in brackets is added only when the reference points to a
 					// workbook other than the calling one.
-					if ((object)SetMethod.QuitRequested != (object)reference.Defaulto && reference.ProgramStart != null)
+					if ((object)SetMethod.Workbook != (object)reference.Defaulto && reference.ProgramStart != null)
 						resultRef += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + reference.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 					// The sheet name is added for another workbook or for another sheet in the
 					// same workbook.
-					if ((object)SetMethod.QuitRequested != (object)reference.Defaulto || SetMethod.FreeText != reference.FireMethod)
+					if ((object)SetMethod.Workbook != (object)reference.Defaulto || SetMethod.FreeText != reference.FireMethod)
 						resultRef += reference.Defaulto.GetSheetName(reference.FireMethod);
                 
 					TCellAddress cell = new TCellAddress(resultRef, reference.GetterRole, reference.Scrollable, true, true);
 					// The address style follows the calling workbook's R1C1 option.
-					if (SetMethod.QuitRequested.OptionsR1C1)
+					if (SetMethod.Workbook.OptionsR1C1)
 						return cell.CellRefR1C1(reference.GetterRole, reference.Scrollable);
 					else
 						return cell.CellRef;

@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			{
 				// Both corners must lie on the evaluating workbook and the same sheet, otherwise
 				// the result is #REF!.
-				if (MagicDate.QuitRequested != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				if (MagicDate.Workbook != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
                 return SubSomething.OnFailed(MagicDate, cas20_1_3[0].ProgramStart, cas20_1_3[0].FireMethod, cas20_1_3[0].FireMethod, cas20_1_3[0].GetterRole, cas20_1_3[0].Scrollable, cas20_1_3[1].GetterRole, cas20_1_3[1].Scrollable, Payload, SortFly);
 			}
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 				{
 					if (resultE is TFlxFormulaErrorValue) return resultE;
 					cas20_1_3 = cas20_2_1[cas20_2_4];
-					if (MagicDate.QuitRequested != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef; //only if there are more than one.
+					if (MagicDate.Workbook != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef; //only if there are more than one.
 					// Each region is evaluated separately and the results are joined into one
 					// value.
 					resultE = SubSomething.AddDefinition(resultE, SubSomething.OnFailed(MagicDate, cas20_1_3[0].ProgramStart, cas20_1_3[0].FireMethod,

@@ -28,20 +28,20 @@ namespace FlexCel.Core
 
 			for (int sheetIndex = HasOutModifier; sheetIndex <= DialogName; sheetIndex++)
 			{
-				int lSelMax1 = PersistCommit.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = PersistCommit.Workbook.GetRowCount(sheetIndex);
 				for (int row = AlphaOnly; row <= TopBlock; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (IndexCount.Markers && PersistCommit.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = PersistCommit.QuitRequested.ColToIndex(sheetIndex, row, Assets); iCell > 0; iCell--)
+					if (IndexCount.Markers && PersistCommit.Workbook.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = PersistCommit.Workbook.ColToIndex(sheetIndex, row, Assets); iCell > 0; iCell--)
 					{
-						int col = PersistCommit.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = PersistCommit.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= Assets && col != 0)
 						{
 							if (col < DisposingField) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = PersistCommit.QuitRequested.Adjust(sheetIndex, row, col, iCell, IndexCount, Verify, out cellType, out err);
+							double value1 = PersistCommit.Workbook.Adjust(sheetIndex, row, col, iCell, IndexCount, Verify, out cellType, out err);
 							if (err != NoError)
 							{
 								if (IndexCount.ImportSym) continue;

@@ -28,23 +28,23 @@ namespace FlexCel.Core
 			SettingAmount Res = null;
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
 			SequencePoint ResultPhase = CountBlanks ? SequencePoint.Pairs : SequencePoint.NonEditable;
-			if (Context.QuitRequested.SignOutCalled.BoolToInt(ResultPhase, FormatHelper, out Res)) return Res;
+			if (Context.Workbook.SignOutCalled.BoolToInt(ResultPhase, FormatHelper, out Res)) return Res;
 
 			long Count = 0;
 			long CountAll = 0;
 
 			for (int r = Sheet1; r <= Sheet2; r++)
 			{
-				int RowCount = Context.QuitRequested.GetRowCount(r);
+				int RowCount = Context.Workbook.GetRowCount(r);
 
 				for (int c = Row1; c <= Row2; c++)
 				{
 					if (c > RowCount) break;
-					if (Options.Markers && Context.QuitRequested.GetRowHidden(r, c)) continue;
+					if (Options.Markers && Context.Workbook.GetRowHidden(r, c)) continue;
 
-					for (int i = Context.QuitRequested.ColToIndex(r, c, Col2); i > 0; i--)
+					for (int i = Context.Workbook.ColToIndex(r, c, Col2); i > 0; i--)
 					{
-						int CellCol = Context.QuitRequested.ColFromIndex(r, c, i);
+						int CellCol = Context.Workbook.ColFromIndex(r, c, i);
 						if (CellCol > Col2 || CellCol == 0) continue;
 						if (CellCol < Col1) break;
 						// CountAll counts every stored cell position in range, including
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						CountAll++;
                         TCellType CellType;
 						TFlxFormulaErrorValue Err;
-						double value = Context.QuitRequested.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
+						double value = Context.Workbook.UpdateQuery(r, c, CellCol, i, Options, Watcher, out CellType, out Err);
 
 						if (Err == NoError || !Options.CurrentMembers)
 						{
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			}
 
 			SettingAmount result = new SettingAmount(0, Count);
-			Context.QuitRequested.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
+			Context.Workbook.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
 			return result;
 		}
 

@@ -18,22 +18,22 @@ namespace FlexCel.Core
 
 			for (int sheetIndex = PendingRequest; sheetIndex <= InputData; sheetIndex++)
 			{
-				int lSelMax1 = Projections.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = Projections.Workbook.GetRowCount(sheetIndex);
 				for (int row = MsgErrorDebit; row <= PayoutMethodType; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TypeSystem.Markers && Projections.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
+					if (TypeSystem.Markers && Projections.Workbook.GetRowHidden(sheetIndex, row)) continue;
 					// Cells are visited from the last column at or before the right edge back
 					// toward the left, so reaching a column left of the range ends the row.
-					for (int iCell = Projections.QuitRequested.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
+					for (int iCell = Projections.Workbook.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
 					{
-						int col = Projections.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = Projections.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= PayoutMethodId && col != 0)
 						{
 							if (col < PayoutWalletType) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value = Projections.QuitRequested.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
+							double Value = Projections.Workbook.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TypeSystem.ImportSym) continue;

@@ -569,11 +569,11 @@ namespace FlexCel.Core
             {
                 if (IsFixed)
                 {
-                    if (!DoSecondPhase(IsDecrement, MyName, EmptyGuid, DocComment, Property2.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!DoSecondPhase(IsDecrement, MyName, EmptyGuid, DocComment, Property2.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
                 else
                 {
-                    if (!CopyFile(IsDecrement, MyName, EmptyGuid, DocComment, Property2.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!CopyFile(IsDecrement, MyName, EmptyGuid, DocComment, Property2.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else
@@ -597,7 +597,7 @@ namespace FlexCel.Core
                 }
                 // The stored index is relative to the first row, which is what the copy step adds
                 // back.
-                Provenance[r - AlphaBlending.GetterRole] = new ImageActions(r - AlphaBlending.GetterRole, values, IpAddress, null, CurrentUser.QuitRequested.OptionsDates1904);
+                Provenance[r - AlphaBlending.GetterRole] = new ImageActions(r - AlphaBlending.GetterRole, values, IpAddress, null, CurrentUser.Workbook.OptionsDates1904);
             }
             return true;
         }
@@ -612,7 +612,7 @@ namespace FlexCel.Core
                     if (SqlFilter[i] <= 0 || SqlFilter[i] > QBitCount.GetterRole - SomeProp.GetterRole + 1) return false;
                     values[i] = SomeProp.Defaulto.Adjust(SomeProp.FireMethod, SomeProp.GetterRole + SqlFilter[i] - 1, c, -1, Durable, IsReplicaSet);
                 }
-                Ellipsis[c - SomeProp.Scrollable] = new ImageActions(c - SomeProp.Scrollable, values, WhiteSpaceText, null, CatchToken.QuitRequested.OptionsDates1904);
+                Ellipsis[c - SomeProp.Scrollable] = new ImageActions(c - SomeProp.Scrollable, values, WhiteSpaceText, null, CatchToken.Workbook.OptionsDates1904);
             }
             return true;
         }
@@ -737,7 +737,7 @@ namespace FlexCel.Core
                     if (Install[i].TakePicture(0) != Flatten.Length) return TFlxFormulaErrorValue.ErrValue;
                     values[i] = Install[i].GetTranslation(r, 0);
                 }
-                Flatten[r] = new ImageActions(r, values, Studio, null, Clustered.QuitRequested.OptionsDates1904);
+                Flatten[r] = new ImageActions(r, values, Studio, null, Clustered.Workbook.OptionsDates1904);
             }
             return null;
         }

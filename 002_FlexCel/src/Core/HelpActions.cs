@@ -21,7 +21,7 @@ namespace FlexCel.Core
             string SheetName;
             int ColumnA;
             int ColumnB;
-            TFlxFormulaErrorValue ret = Typical(MarkerColor.QuitRequested, out SheetName, out ColumnA, out ColumnB);
+            TFlxFormulaErrorValue ret = Typical(MarkerColor.Workbook, out SheetName, out ColumnA, out ColumnB);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
 
             // A coordinate counts as relative when its own flag says so, or when the reference is
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
             if (SheetName != null)
             {
-                ExcelFile xls2 = MarkerColor.QuitRequested.IsGlobal(SheetName);
+                ExcelFile xls2 = MarkerColor.Workbook.IsGlobal(SheetName);
                 // An unknown sheet name resolves to #REF!.
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
@@ -62,7 +62,7 @@ namespace FlexCel.Core
             string SheetName;
             int ColumnA;
             int ColumnB;
-            TFlxFormulaErrorValue ret = Typical(IsAnonymous.QuitRequested, out SheetName, out ColumnA, out ColumnB);
+            TFlxFormulaErrorValue ret = Typical(IsAnonymous.Workbook, out SheetName, out ColumnA, out ColumnB);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
 
             int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
@@ -73,7 +73,7 @@ namespace FlexCel.Core
             TFormulaCellContext ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
             if (SheetName != null)
             {
-                ExcelFile xls2 = IsAnonymous.QuitRequested.IsGlobal(SheetName);
+                ExcelFile xls2 = IsAnonymous.Workbook.IsGlobal(SheetName);
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
             }
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             if (!RenderStatus.LessThanTest(ret2, ColumnB, endRow, endCol)) return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners as a pair instead of values, for callers that combine areas.
-            return checked(new ConversionType[] {new ConversionType(ret2.QuitRequested, SheetName, ColumnA, startRow + 1, startCol + 1), new ConversionType(ret2.QuitRequested, SheetName, ColumnB, endRow + 1, endCol + 1)});
+            return checked(new ConversionType[] {new ConversionType(ret2.Workbook, SheetName, ColumnA, startRow + 1, startCol + 1), new ConversionType(ret2.Workbook, SheetName, ColumnB, endRow + 1, endCol + 1)});
         }
         #endregion Formulas 
 

@@ -77,9 +77,9 @@ namespace FlexCel.Core
             // col must fall inside the range width; 0 or a negative value is rejected.
             if (col <= 0 || col > command4.Scrollable - command3.Scrollable + 1) return TFlxFormulaErrorValue.ErrValue;
 
-            Tokens headersAndColumns = HavingToWhere(OtherId.QuitRequested, command3, command4, Fronttrack, HttpBadRequest);
-            InsertOrMerge(OtherId.QuitRequested, Signum, command1, command2, headersAndColumns, Fronttrack, HttpBadRequest, command3.GetterRole);
-            return ContainsGetter(OtherId.QuitRequested, Signum, command3, command4, command3.Scrollable + col - 1, 
+            Tokens headersAndColumns = HavingToWhere(OtherId.Workbook, command3, command4, Fronttrack, HttpBadRequest);
+            InsertOrMerge(OtherId.Workbook, Signum, command1, command2, headersAndColumns, Fronttrack, HttpBadRequest, command3.GetterRole);
+            return ContainsGetter(OtherId.Workbook, Signum, command3, command4, command3.Scrollable + col - 1, 
                 Fronttrack, HttpBadRequest);
 
         }

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			cfBeginning[0] = ParameterUtils.AddItem(script, state, core, manifest, out b[0]);
 			if (cfBeginning[0] is TFlxFormulaErrorValue) return cfBeginning[0];
 
-			return FormatList(state.QuitRequested, periods, perdRate, cfBeginning, b, core, manifest);
+			return FormatList(state.Workbook, periods, perdRate, cfBeginning, b, core, manifest);
 		}
 
 		internal static object FormatList(ExcelFile excel, double originalEvent, double popularity, object[] argValues, bool[] refsToo, TEvalState core, TEvaluationId manifest)

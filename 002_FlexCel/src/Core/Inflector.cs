@@ -113,7 +113,7 @@ namespace FlexCel.Core
 		private object Evaluate(bool ReturnRange, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			ExcelFile ExcelFile;
-			TFlxFormulaErrorValue Error = ResolveFile(Data.QuitRequested, Verbose, out ExcelFile);
+			TFlxFormulaErrorValue Error = ResolveFile(Data.Workbook, Verbose, out ExcelFile);
 			if (Error != NoError) return Error;
 			if (ExcelFile == null) return TFlxFormulaErrorValue.ErrNA;
 

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			payments[0] = BinderHelper.SetupMessaging(PartitionKey, AuthorName, JobType, IsApproved, out pmtsArePercentages[0]);
 			if (payments[0] is TFlxFormulaErrorValue) return payments[0];
 
-			return MapVirtualKey(AuthorName.QuitRequested, presentValue, nPeriods, payments, pmtsArePercentages, JobType, IsApproved);
+			return MapVirtualKey(AuthorName.Workbook, presentValue, nPeriods, payments, pmtsArePercentages, JobType, IsApproved);
 		}
 
 		/// <summary>

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			int sheet2;
 			// Resolves the sheet index to the book name and the first and last sheet. A failure
 			// there is returned as the formula error.
-			TFlxFormulaErrorValue error = this.ResetPassword(context.QuitRequested, out bookName, out sheet1, out sheet2);
+			TFlxFormulaErrorValue error = this.ResetPassword(context.Workbook, out bookName, out sheet1, out sheet2);
 			if (error != (TFlxFormulaErrorValue)255)
 			{
 				return error;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 				// An external book is evaluated in a separate context, so the caller's context
 				// keeps its own file. A book that cannot be found gives #REF!.
 				targetContext = context.XorOperator();
-				ExcelFile externalFile = context.QuitRequested.IsGlobal(bookName);
+				ExcelFile externalFile = context.Workbook.IsGlobal(bookName);
 				if (externalFile == null)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 			string bookName;
 			int sheet1;
 			int sheet2;
-			TFlxFormulaErrorValue error = this.ResetPassword(context.QuitRequested, out bookName, out sheet1, out sheet2);
+			TFlxFormulaErrorValue error = this.ResetPassword(context.Workbook, out bookName, out sheet1, out sheet2);
 			if (error != (TFlxFormulaErrorValue)255)
 			{
 				return error;
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 			else
 			{
 				targetContext = context.XorOperator();
-				ExcelFile externalFile = context.QuitRequested.IsGlobal(bookName);
+				ExcelFile externalFile = context.Workbook.IsGlobal(bookName);
 				if (externalFile == null)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
@@ -105,12 +105,12 @@ namespace FlexCel.Core
 			// and the last sheet.
 			if (sheet1 == sheet2)
 			{
-				return checked(new ConversionType(targetContext.QuitRequested, bookName, sheet1, row + 1, col + 1));
+				return checked(new ConversionType(targetContext.Workbook, bookName, sheet1, row + 1, col + 1));
 			}
 			return checked(new ConversionType[]
 			{
-				new ConversionType(targetContext.QuitRequested, bookName, sheet1, row + 1, col + 1),
-				new ConversionType(targetContext.QuitRequested, bookName, sheet2, row + 1, col + 1)
+				new ConversionType(targetContext.Workbook, bookName, sheet1, row + 1, col + 1),
+				new ConversionType(targetContext.Workbook, bookName, sheet2, row + 1, col + 1)
 			});
 		}
 

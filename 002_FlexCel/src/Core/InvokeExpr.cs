@@ -27,28 +27,28 @@ namespace FlexCel.Core
             // Each text mode has its own cache kind, so results with and without text never mix.
             var cacheKind = (SqlCeDialect)(_includeText ? 5 : 6);
 
-            if (data.QuitRequested.DisposeBuffer.GetOrSet(cacheKind, cacheKey, out cached)) return (cached);
+            if (data.Workbook.DisposeBuffer.GetOrSet(cacheKind, cacheKey, out cached)) return (cached);
             double sumSquares = 0.0;
             long count = 0;
 
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.QuitRequested.GetRowCount(r);
+                int rc = data.Workbook.GetRowCount(r);
                 for (int c = row1; c <= row2; c++)
                 {
                     if (c > rc) break;
-                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, c)) continue;
+                    if (settings.PrevLineStart && data.Workbook.GetRowHidden(r, c)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.QuitRequested.ColToIndex(r, c, col2); iCell > 0; iCell--)
+                    for (int iCell = data.Workbook.ColToIndex(r, c, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.QuitRequested.ColFromIndex(r, c, iCell);
+                        int cc = data.Workbook.ColFromIndex(r, c, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.QuitRequested.UpdateQuery(r, c, cc, iCell, settings, source, out ct, out err);
+                        double val = data.Workbook.UpdateQuery(r, c, cc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // An error returned here is never stored in the cache.
@@ -84,7 +84,7 @@ namespace FlexCel.Core
             cached = new SomethingB(sumSquares, count);
 
 
-            data.QuitRequested.DisposeBuffer.LoadCodeFor(cacheKind, cacheKey, cached);
+            data.Workbook.DisposeBuffer.LoadCodeFor(cacheKind, cacheKey, cached);
             return cached;
         }
 

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long n;
-			return TestJobBuilder(availableRecords.QuitRequested, decorationStyle, values, isConst, serialised, data_create, FirstClass.Adaptor, out n);
+			return TestJobBuilder(availableRecords.Workbook, decorationStyle, values, isConst, serialised, data_create, FirstClass.Adaptor, out n);
 		}
 
 		internal static object ShowView(TParsedTokenList pt, TFormulaCellContext wn, TEvalState ai, TEvaluationId mode, out bool isConstant)
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 			if (read.IsStaticResult())
 				return TFlxFormulaErrorValue.ErrValue;
 
-            var error2 = GetTestCase(outgoingKeys.QuitRequested, read, out x, x1, flag_label);
+            var error2 = GetTestCase(outgoingKeys.Workbook, read, out x, x1, flag_label);
 			return error2;
 		}
 

@@ -22,25 +22,25 @@ namespace FlexCel.Core
 			SendRunnerPage(ref CheckoutPageProps, ref PublisherProps, ref BackupUris, ref MoneyFormatEquivalents, ref UrlForRecordProperty, ref ProductNameEn);
 			// A one-cell range is read directly, without the row and column walk.
 			if (CheckoutPageProps == PublisherProps && BackupUris == UrlForRecordProperty && MoneyFormatEquivalents == ProductNameEn)
-				return RunIteration(AccountingValue.QuitRequested.Adjust(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
+				return RunIteration(AccountingValue.Workbook.Adjust(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
 
 
 			for (int c = CheckoutPageProps; c <= PublisherProps; c++)
 			{
-				int rows = AccountingValue.QuitRequested.GetRowCount(c);
+				int rows = AccountingValue.Workbook.GetRowCount(c);
 				for (int r = BackupUris; r <= UrlForRecordProperty; r++)
 				{
 					if (r > rows) break;
-					if (DataServiceProperty.BracketRegex && AccountingValue.QuitRequested.GetRowHidden(c, r)) continue; 
-					for (int n = AccountingValue.QuitRequested.ColToIndex(c, r, ProductNameEn); n > 0; n--)
+					if (DataServiceProperty.BracketRegex && AccountingValue.Workbook.GetRowHidden(c, r)) continue; 
+					for (int n = AccountingValue.Workbook.ColToIndex(c, r, ProductNameEn); n > 0; n--)
 					{
-						int col = AccountingValue.QuitRequested.ColFromIndex(c, r, n);
+						int col = AccountingValue.Workbook.ColFromIndex(c, r, n);
 						if (col > ProductNameEn) continue;
 						if (col == 0) continue;
 
 						if (col < MoneyFormatEquivalents) break;
 
-						object cell = RunIteration(AccountingValue.QuitRequested.Adjust(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
+						object cell = RunIteration(AccountingValue.Workbook.Adjust(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
 
 						if (cell is TFlxFormulaErrorValue)
 						{

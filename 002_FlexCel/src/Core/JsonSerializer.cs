@@ -59,7 +59,7 @@ internal class JsonSerializer : CastExpression
         if (!LessThanTest(LOGOUT, LOGOUT.CommandReject, Ex, parametersStart)) return TFlxFormulaErrorValue.ErrRef;
         if (!LessThanTest(LOGOUT, LOGOUT.CommandReject, DeadLock, right)) return TFlxFormulaErrorValue.ErrRef;
         // Returns two single-cell ranges, one for each corner, rather than one combined range.
-        return new ConversionType[] { new ConversionType(LOGOUT.QuitRequested, LOGOUT.CommandReject, Ex + 1, parametersStart + 1), new ConversionType(LOGOUT.QuitRequested, LOGOUT.CommandReject, DeadLock + 1, right + 1) };
+        return new ConversionType[] { new ConversionType(LOGOUT.Workbook, LOGOUT.CommandReject, Ex + 1, parametersStart + 1), new ConversionType(LOGOUT.Workbook, LOGOUT.CommandReject, DeadLock + 1, right + 1) };
     }
 
     /// <summary>

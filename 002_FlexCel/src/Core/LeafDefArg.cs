@@ -29,24 +29,24 @@ namespace FlexCel.Core
 
 			double Documents;
 			// On a cache hit the range is not walked again.
-			if (Expando.QuitRequested.SignOutCalled.NoLevelsTest(FileDistribution, SubscriptionsKey, out Documents)) return Documents;
+			if (Expando.Workbook.SignOutCalled.NoLevelsTest(FileDistribution, SubscriptionsKey, out Documents)) return Documents;
 
 			Documents = 0;
 			bool Reachable = true;
 			for (int Graph = Identifiers; Graph <= FontStyle; Graph++)
 			{
-				int UploadImg = Expando.QuitRequested.GetRowCount(Graph);
+				int UploadImg = Expando.Workbook.GetRowCount(Graph);
 				for (int Modules = MaxColor; Modules <= Subtract; Modules++)
 				{
 					// Beyond the last row holding data there is nothing to read, so the row loop
 					// stops.
 					if (Modules > UploadImg) break;
-					if (TestString.Markers && Expando.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = Expando.QuitRequested.ColToIndex(Graph, Modules, FileSuffix);
+					if (TestString.Markers && Expando.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = Expando.Workbook.ColToIndex(Graph, Modules, FileSuffix);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = Expando.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = Expando.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						// Indexes run from right to left, so columns past the right edge are
 						// skipped.
 						if (UpgradeColumns > FileSuffix) continue;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 						if (UpgradeColumns < GroupKeyword) break;
 						TCellType MoveCoordinates;
 						TFlxFormulaErrorValue HtmlSave;
-						double Sewers = Expando.QuitRequested.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, TestString, TypeKeyword, out MoveCoordinates, out HtmlSave);
+						double Sewers = Expando.Workbook.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, TestString, TypeKeyword, out MoveCoordinates, out HtmlSave);
 
 						// 255 is used here as "no error"; other values either get skipped or
 						// returned, depending on CurrentMembers.
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 
 			// A range with no numbers yields null, and this result is not cached.
 			if (Reachable) return null;
-			Expando.QuitRequested.SignOutCalled.Forward3(FileDistribution, SubscriptionsKey, Documents);
+			Expando.Workbook.SignOutCalled.Forward3(FileDistribution, SubscriptionsKey, Documents);
 
 			return Documents;
 		}

@@ -39,22 +39,22 @@ namespace FlexCel.Core
 			GetWikiById(ref HoldItemPrompt, ref FidOrder, ref DefaultOffset, ref Points, ref Dropped, ref DbType);
 			for (int Graph = HoldItemPrompt; Graph <= FidOrder; Graph++)
 			{
-				int UploadImg = NoWildcardUri.QuitRequested.GetRowCount(Graph);
+				int UploadImg = NoWildcardUri.Workbook.GetRowCount(Graph);
 				for (int Modules = DefaultOffset; Modules <= Dropped; Modules++)
 				{
 					if (Modules > UploadImg) break;
-					if (HasFields.Markers && NoWildcardUri.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = NoWildcardUri.QuitRequested.ColToIndex(Graph, Modules, DbType);
+					if (HasFields.Markers && NoWildcardUri.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = NoWildcardUri.Workbook.ColToIndex(Graph, Modules, DbType);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = NoWildcardUri.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = NoWildcardUri.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						if (UpgradeColumns > DbType) continue;
 						if (UpgradeColumns == 0) continue;
 						if (UpgradeColumns < Points) break;
 						TCellType MoveCoordinates;
 						TFlxFormulaErrorValue HtmlSave;
-						double Sewers = NoWildcardUri.QuitRequested.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, HasFields, ColumnName, out MoveCoordinates, out HtmlSave);
+						double Sewers = NoWildcardUri.Workbook.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, HasFields, ColumnName, out MoveCoordinates, out HtmlSave);
 
 						if (HtmlSave != (TFlxFormulaErrorValue)255)
 						{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			// With no argument, the result is the sheet count of the whole workbook.
 			if (Unmanaged < 1)
 			{
-				return Readers.QuitRequested.SheetCount;
+				return Readers.Workbook.SheetCount;
 			}
 			
 			// The position is saved so the argument can be re-evaluated as a value if it is not a

@@ -23,24 +23,24 @@ namespace FlexCel.Core
 
 			for (int col = DefaultTitle; col <= BundleState; col++)
 			{
-				int RowCount = IsGeneral.QuitRequested.GetRowCount(col);
+				int RowCount = IsGeneral.Workbook.GetRowCount(col);
 				for (int r = TomorrowLower; r <= Claims; r++)
 				{
 					if (r > RowCount) break;
-					if (QueryTimeout.PrevLineStart && IsGeneral.QuitRequested.GetRowHidden(col, r)) continue;
+					if (QueryTimeout.PrevLineStart && IsGeneral.Workbook.GetRowHidden(col, r)) continue;
 
 						// Walks existing cells from the rightmost index down, so columns past the
 						// right edge are skipped and the loop stops once it passes the left edge.
-						for (int ic = IsGeneral.QuitRequested.ColToIndex(col, r, EntireSurface); ic > 0; ic--)
+						for (int ic = IsGeneral.Workbook.ColToIndex(col, r, EntireSurface); ic > 0; ic--)
 						{
-                            int c = IsGeneral.QuitRequested.ColFromIndex(col, r, ic);
+                            int c = IsGeneral.Workbook.ColFromIndex(col, r, ic);
 							if (c > EntireSurface) continue;
 							if (c == 0) continue;
 							if (c < Millisecond) break;
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-						double l = IsGeneral.QuitRequested.UpdateQuery(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
+						double l = IsGeneral.Workbook.UpdateQuery(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
 
 						// 255 means no error; with GlobalMsgId set, errors are ignored instead of
 						// returned.

@@ -403,27 +403,27 @@ namespace FlexCel.Core
             if (ftg.VersionField.HttpContext == 0) return TFlxFormulaErrorValue.ErrName;
 
             object[] attributeValue = ftg.VersionField.DivideBySize(tracing.Html4Colors);
-            int activeSheet = tracing.QuitRequested.ActiveSheet;
+            int activeSheet = tracing.Workbook.ActiveSheet;
             try
             {
-                tracing.QuitRequested.MakeShort(ftg, node5);
+                tracing.Workbook.MakeShort(ftg, node5);
 
                 try
                 {
-                    return TryAddRule(tracing.QuitRequested, ftg, node5, tracing.QuitRequested.EvaluateUserDefinedFunction(callParameter2,
-                        new TUdfEventArgs(tracing.QuitRequested, tracing.CommandReject, tracing.Emails + 1 + tracing.MissingType, tracing.TestRead + 1 + tracing.PendingSend),
+                    return TryAddRule(tracing.Workbook, ftg, node5, tracing.Workbook.EvaluateUserDefinedFunction(callParameter2,
+                        new TUdfEventArgs(tracing.Workbook, tracing.CommandReject, tracing.Emails + 1 + tracing.MissingType, tracing.TestRead + 1 + tracing.PendingSend),
                         attributeValue), tracing.Html4Colors);
                 }
                 finally
                 {
-                    tracing.QuitRequested.OnFileActivity();
+                    tracing.Workbook.OnFileActivity();
                 }
             }
             finally
             {
                 // The active sheet is restored even if the user-defined function changes it or
                 // throws.
-                tracing.QuitRequested.ActiveSheet = activeSheet;
+                tracing.Workbook.ActiveSheet = activeSheet;
             }
         }
 
@@ -466,13 +466,13 @@ namespace FlexCel.Core
         internal override bool LoadPublicKey(TFormulaCellContext tg)
         {
             bool isGlobal;
-            tg.QuitRequested.IsRelativePath(Ldflda, out _, out isGlobal, out _);
+            tg.Workbook.IsRelativePath(Ldflda, out _, out isGlobal, out _);
             return isGlobal;
         }
 
         protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, TRangeAggregator callDicMap, out object result2, out TParsedTokenList expression, TEvalState node3, TEvaluationId context)
         {
-            expression = reader.QuitRequested.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
+            expression = reader.Workbook.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
 
             // When this flag is set, the name gives #N/A and no expression is evaluated.
             if (touchCount)
@@ -489,7 +489,7 @@ namespace FlexCel.Core
                 if (isGlobal)
                 {
 
-                    if (!reader.QuitRequested.IsDefinedFunction(cpRange))
+                    if (!reader.Workbook.IsDefinedFunction(cpRange))
                     {
                         result2 = GetScore(reader, TUnsupportedFormulaErrorType.MissingFunction, cpRange);
                         return false;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			{
 				// Every area must lie on the sheet being calculated and start and end on the same
 				// sheet, otherwise #REF!.
-				if (Data.QuitRequested != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
+				if (Data.Workbook != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
 					return TFlxFormulaErrorValue.ErrRef;
 				return Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[0].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack);
 			}
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 					// aggregated.
 					if (Res is TFlxFormulaErrorValue) return Res;
 					CR = CR3[i];
-					if (Data.QuitRequested != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
+					if (Data.Workbook != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
 						return TFlxFormulaErrorValue.ErrRef;
 					Res = Aggregator.GenericMethod(Res, Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[1].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack), Data.Html4Colors);
 				}

@@ -11,31 +11,31 @@ namespace FlexCel.Core
             double uioffset;
             MessagePart part = new MessagePart(SeatType, MyString, Transport, LastExtent, TimeLocked, ImageId, StartTimeOfDay);
             // On a cache hit the stored sum is returned without scanning the cells.
-            if (GotDefault.QuitRequested.ColorDict.MultiFileWrite(TextLocation.ViewPath, part, out uioffset)) return uioffset;
+            if (GotDefault.Workbook.ColorDict.MultiFileWrite(TextLocation.ViewPath, part, out uioffset)) return uioffset;
             uioffset = 0;
 
             for (int sheet = SeatType; sheet <= MyString; sheet++)
             {
-                int sheetLast = GotDefault.QuitRequested.GetRowCount(sheet);
+                int sheetLast = GotDefault.Workbook.GetRowCount(sheet);
                 for (int row = Transport; row <= TimeLocked; row++)
                 {
                     // Rows are visited in ascending order, so the first row past the sheet's last
                     // row ends the row loop.
                     if (row > sheetLast) break;
-                    if (!StartTimeOfDay.Plain404 || !GotDefault.QuitRequested.GetRowHidden(sheet, row))
+                    if (!StartTimeOfDay.Plain404 || !GotDefault.Workbook.GetRowHidden(sheet, row))
                     {
                         // Columns are walked from the last filled index downward; once a column
                         // falls below the range start, the rest of the row is skipped.
-                        for (int ic = GotDefault.QuitRequested.ColToIndex(sheet, row, ImageId); ic > 0; ic--)
+                        for (int ic = GotDefault.Workbook.ColToIndex(sheet, row, ImageId); ic > 0; ic--)
                         {
-                            int col = GotDefault.QuitRequested.ColFromIndex(sheet, row, ic);
+                            int col = GotDefault.Workbook.ColFromIndex(sheet, row, ic);
                             if (col <= ImageId && col != 0)
                             {
                                 if (col < LastExtent) break;
 
                                 TFlxFormulaErrorValue error;
                                 TCellType tc;
-                                double v = GotDefault.QuitRequested.Adjust(sheet, row, col, ic, StartTimeOfDay, StartDate, out tc, out error);
+                                double v = GotDefault.Workbook.Adjust(sheet, row, col, ic, StartTimeOfDay, StartDate, out tc, out error);
                                 // 255 marks "no error". The first error is returned unless
                                 // ImageProperty allows errors to be skipped.
                                 if (error != (TFlxFormulaErrorValue)255)
@@ -53,7 +53,7 @@ namespace FlexCel.Core
             }
             // Only results that are not errors are stored, because every error path returns
             // earlier.
-            GotDefault.QuitRequested.ColorDict.ReadNumber(TextLocation.ViewPath, part, uioffset);
+            GotDefault.Workbook.ColorDict.ReadNumber(TextLocation.ViewPath, part, uioffset);
 
             return uioffset;
         }

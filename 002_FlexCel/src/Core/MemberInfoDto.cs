@@ -19,24 +19,24 @@ namespace FlexCel.Core
 			BamlRecordType viewPageCount = new BamlRecordType(NavigationArgs, IsAdmin, ScriptContext, ApplicationItem, AssemblyHelper, ProductNameEntry, RgbValue) { };
 			// A cached count for the same range and options is returned unchanged, so the loop
 			// below runs only on a miss.
-			if (DialogWindow.QuitRequested.Enterprise.MissingMemeber(AppBase.MdHasSecurity, viewPageCount, out p)) return p;
+			if (DialogWindow.Workbook.Enterprise.MissingMemeber(AppBase.MdHasSecurity, viewPageCount, out p)) return p;
 
 			long num = 0;
 
 			for (int c = NavigationArgs; c <= IsAdmin; c++)
 			{
-				int rows = DialogWindow.QuitRequested.GetRowCount(c);
+				int rows = DialogWindow.Workbook.GetRowCount(c);
 				for (int r = ScriptContext; r <= ApplicationItem; r++)
 				{
 					// Rows past the last used row of this sheet hold no cells, so the rest of the
 					// row range is skipped.
 					if (r > rows) break;
-					if (RgbValue.BracketRegex && DialogWindow.QuitRequested.GetRowHidden(c, r)) continue; 
+					if (RgbValue.BracketRegex && DialogWindow.Workbook.GetRowHidden(c, r)) continue; 
 					// Cells are walked from the highest index down, so once a column falls below
 					// the range start no later cell can be inside it.
-					for (int n = DialogWindow.QuitRequested.ColToIndex(c, r, ProductNameEntry); n > 0; n--)
+					for (int n = DialogWindow.Workbook.ColToIndex(c, r, ProductNameEntry); n > 0; n--)
 					{
-						int col = DialogWindow.QuitRequested.ColFromIndex(c, r, n);
+						int col = DialogWindow.Workbook.ColFromIndex(c, r, n);
 						if (col > ProductNameEntry) continue;
 						if (col == 0) continue;
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 						TCellType type;
 						TFlxFormulaErrorValue error;
 						
-						DialogWindow.QuitRequested.Adjust(c, r, col, n, RgbValue, SettingsPath, out type, out error);
+						DialogWindow.Workbook.Adjust(c, r, col, n, RgbValue, SettingsPath, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 			ArraySeq_ulong ret = new ArraySeq_ulong(0, num);
 
 			// Only a completed count is stored; the ErrNA return above leaves the cache untouched.
-			DialogWindow.QuitRequested.Enterprise.AddHtml(AppBase.MdHasSecurity, viewPageCount, ret);
+			DialogWindow.Workbook.Enterprise.AddHtml(AppBase.MdHasSecurity, viewPageCount, ret);
 			return ret;
 		}
 

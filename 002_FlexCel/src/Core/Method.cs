@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			StopRunner r = new StopRunner(HotelTypes, DefaultSize, DisableCaches, IsNotNull, PropertyNotSet, Question, IsImportant);
 			// A value already stored for this exact range and options is returned without scanning
 			// again.
-			if (FSyncTrue.QuitRequested.IsOnlyOneWord.IsSize(MvxGeoLocation.UpdateAddress, r, out value))
+			if (FSyncTrue.Workbook.IsOnlyOneWord.IsSize(MvxGeoLocation.UpdateAddress, r, out value))
 			{
 				return value;
 			}
@@ -28,20 +28,20 @@ namespace FlexCel.Core
 			value = 0;
 			for (int sheetIndex = HotelTypes; sheetIndex <= DefaultSize; sheetIndex++)
 			{
-				int lSelMax1 = FSyncTrue.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = FSyncTrue.Workbook.GetRowCount(sheetIndex);
 				for (int row = DisableCaches; row <= PropertyNotSet; row++)
 				{
 					if (row > lSelMax1) break;  //Do not exit loop, as this might be an array.
-					if (IsImportant.Markers && FSyncTrue.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = FSyncTrue.QuitRequested.ColToIndex(sheetIndex, row, Question); iCell > 0; iCell--)
+					if (IsImportant.Markers && FSyncTrue.Workbook.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = FSyncTrue.Workbook.ColToIndex(sheetIndex, row, Question); iCell > 0; iCell--)
 					{
-						int col = FSyncTrue.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = FSyncTrue.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= Question && col != 0)
 						{
 							if (col < IsNotNull) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = FSyncTrue.QuitRequested.Adjust(sheetIndex, row, col, iCell, IsImportant, AllAfter, out cellType, out err);
+							double value1 = FSyncTrue.Workbook.Adjust(sheetIndex, row, col, iCell, IsImportant, AllAfter, out cellType, out err);
 							if (err != NoError)
 							{
 								if (IsImportant.ImportSym) continue;
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 			if (first) return null; //No values for range found.
 
 			// The computed product is stored under the same key used for the lookup above.
-			FSyncTrue.QuitRequested.IsOnlyOneWord.FindEvents(MvxGeoLocation.UpdateAddress, r, value);
+			FSyncTrue.Workbook.IsOnlyOneWord.FindEvents(MvxGeoLocation.UpdateAddress, r, value);
 			return value;
 		}
 

@@ -19,25 +19,25 @@ namespace FlexCel.Core
             // A single cell is returned as its own value without the bool conversion, so a lone
             // non-bool cell is not turned into #VALUE!.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
-                return AddIssue(context.QuitRequested.Adjust(sheet1, row1, col1, -1, options, watcher), context.Html4Colors);
+                return AddIssue(context.Workbook.Adjust(sheet1, row1, col1, -1, options, watcher), context.Html4Colors);
 
             for (int piWorksheetIndex = sheet1; piWorksheetIndex <= sheet2; piWorksheetIndex++)
             {
-                int vMaxRow = context.QuitRequested.GetRowCount(piWorksheetIndex);
+                int vMaxRow = context.Workbook.GetRowCount(piWorksheetIndex);
                 for (int piRow = row1; piRow <= row2; piRow++)
                 {
                     if (piRow > vMaxRow)
                         break; //We don't have more cells in this page.
 
-                    if (!options.Markers || !context.QuitRequested.GetRowHidden(piWorksheetIndex, piRow))
-                        for (int j = context.QuitRequested.ColToIndex(piWorksheetIndex, piRow, col2); j > 0; j--)
+                    if (!options.Markers || !context.Workbook.GetRowHidden(piWorksheetIndex, piRow))
+                        for (int j = context.Workbook.ColToIndex(piWorksheetIndex, piRow, col2); j > 0; j--)
                         {
-                            int vCol = context.QuitRequested.ColFromIndex(piWorksheetIndex, piRow, j);
+                            int vCol = context.Workbook.ColFromIndex(piWorksheetIndex, piRow, j);
                             if (vCol == 0 || vCol > col2) continue;
 
                             if (vCol < col1) break;
 
-                            object v = AddIssue(context.QuitRequested.Adjust(piWorksheetIndex, piRow, vCol, j, options, watcher), context.Html4Colors);
+                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, j, options, watcher), context.Html4Colors);
                             if (v is TFlxFormulaErrorValue)
                             {
                                 // With CurrentMembers set, error cells are ignored instead of

@@ -117,10 +117,10 @@ namespace FlexCel.Core
 			{
 				if (aAutoViewMode)
 				{
-					if (!LoadColumnKeysFromArray(aBData, aLookUp, aKeys, aSortOrder, aAddress.QuitRequested.OptionsDates1904))
+					if (!LoadColumnKeysFromArray(aBData, aLookUp, aKeys, aSortOrder, aAddress.Workbook.OptionsDates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
-				else if (!LoadRowKeysFromArray(aBData, aLookUp, aKeys, aSortOrder, aAddress.QuitRequested.OptionsDates1904))
+				else if (!LoadRowKeysFromArray(aBData, aLookUp, aKeys, aSortOrder, aAddress.Workbook.OptionsDates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 					Lookup[j] = aNewValue.Defaulto.Adjust(aNewValue.FireMethod, i, aNewValue.Scrollable + aKeys[j] - 1, -1, aFormulaPrinter, aArguments);
 				}
 
-                aDest[i - aNewValue.GetterRole] = new BasicBehavior(i - aNewValue.GetterRole, Lookup, aSortOrder, null, aAddress.QuitRequested.OptionsDates1904);
+                aDest[i - aNewValue.GetterRole] = new BasicBehavior(i - aNewValue.GetterRole, Lookup, aSortOrder, null, aAddress.Workbook.OptionsDates1904);
 			}
 			return true;
 		}
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 					Lookup[i] = aNewValue.Defaulto.Adjust(aNewValue.FireMethod, aNewValue.GetterRole + aKeys[i] - 1, j, -1, aFormulaPrinter, aArguments);
 				}
 
-				aDest[j - aNewValue.Scrollable] = new BasicBehavior(j - aNewValue.Scrollable, Lookup, aSortOrder, null, aAddress.QuitRequested.OptionsDates1904);
+				aDest[j - aNewValue.Scrollable] = new BasicBehavior(j - aNewValue.Scrollable, Lookup, aSortOrder, null, aAddress.Workbook.OptionsDates1904);
 			}
 			return true;
 		}

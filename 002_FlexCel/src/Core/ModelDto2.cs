@@ -22,23 +22,23 @@ namespace FlexCel.Core
 
             for (int piWorksheetIndex = sheet1; piWorksheetIndex <= sheet2; piWorksheetIndex++)
             {
-                int vMaxRow = context.QuitRequested.GetRowCount(piWorksheetIndex);
+                int vMaxRow = context.Workbook.GetRowCount(piWorksheetIndex);
                 for (int piRow = row1; piRow <= row2; piRow++)
                 {
                     if (piRow > vMaxRow)
                         break; //We don't have more cells in this page.
 
-                    if (!options.Markers || !context.QuitRequested.GetRowHidden(piWorksheetIndex, piRow))
-                        for (int j = context.QuitRequested.ColToIndex(piWorksheetIndex, piRow, col2); j > 0; j--)
+                    if (!options.Markers || !context.Workbook.GetRowHidden(piWorksheetIndex, piRow))
+                        for (int j = context.Workbook.ColToIndex(piWorksheetIndex, piRow, col2); j > 0; j--)
                         {
-                            int vCol = context.QuitRequested.ColFromIndex(piWorksheetIndex, piRow, j);
+                            int vCol = context.Workbook.ColFromIndex(piWorksheetIndex, piRow, j);
                             if (vCol == 0 || vCol > col2) continue;
 
                             if (vCol < col1) break;
 
                             TCellType retCellType;
                             TFlxFormulaErrorValue ret;
-                            double vNumber = context.QuitRequested.UpdateQuery(piWorksheetIndex, piRow, vCol, j, options, watcher, out retCellType, out ret);
+                            double vNumber = context.Workbook.UpdateQuery(piWorksheetIndex, piRow, vCol, j, options, watcher, out retCellType, out ret);
                             // Per the existing comment, a ret other than ErrVALUE means the cell
                             // held an error value.
                             if (ret != TFlxFormulaErrorValue.ErrVALUE) //we found an error value

@@ -78,11 +78,11 @@ namespace FlexCel.Core
             // header text not found gives ErrValue.
             if (startCol <= 0 || startCol > checked(toHelper.Scrollable - fromHelper.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;
 
-            Tokens cellValue2Col = TestParse(IsInfoEnabled.QuitRequested, fromHelper, toHelper, AsObjectId, JobRunTime);
-            CompileResults(IsInfoEnabled.QuitRequested, EmployeeId, firstHelper, lastHelper, cellValue2Col, AsObjectId, JobRunTime, fromHelper.GetterRole);
+            Tokens cellValue2Col = TestParse(IsInfoEnabled.Workbook, fromHelper, toHelper, AsObjectId, JobRunTime);
+            CompileResults(IsInfoEnabled.Workbook, EmployeeId, firstHelper, lastHelper, cellValue2Col, AsObjectId, JobRunTime, fromHelper.GetterRole);
             // This turns the 1-based field into a sheet column: from column 3, field 2 reads
             // column 4.
-            return GetMetaInfo(IsInfoEnabled.QuitRequested, EmployeeId, fromHelper, toHelper, checked(fromHelper.Scrollable + startCol - 1), AsObjectId, JobRunTime);
+            return GetMetaInfo(IsInfoEnabled.Workbook, EmployeeId, fromHelper, toHelper, checked(fromHelper.Scrollable + startCol - 1), AsObjectId, JobRunTime);
         }
 
         /// <summary>

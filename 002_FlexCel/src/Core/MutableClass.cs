@@ -23,24 +23,24 @@ namespace FlexCel.Core
             long c = 0;
             for (int r = R1; r <= R2; r++)
             {
-                int records = a.QuitRequested.GetRowCount(r);
+                int records = a.Workbook.GetRowCount(r);
                 for (int col = Left; col <= Top; col++)
                     {
                         if (col > records) break;
-                        if (s.Viewport3D && a.QuitRequested.GetRowHidden(r, col)) continue;
+                        if (s.Viewport3D && a.Workbook.GetRowHidden(r, col)) continue;
 
-                        int listPos = a.QuitRequested.ColToIndex(r, col, Bottom);
+                        int listPos = a.Workbook.ColToIndex(r, col, Bottom);
                         // Walks cells from the right edge leftward; index 0 ends the walk.
                         for(; listPos > 0; listPos--)
                         {
-                            int cl = a.QuitRequested.ColFromIndex(r, col, listPos);
+                            int cl = a.Workbook.ColFromIndex(r, col, listPos);
                                 if (cl > Bottom || cl == 0) continue;
 
                                 if (cl < Right) break;
 
                                 TCellType type;
                                 TFlxFormulaErrorValue err;
-                                double i = a.QuitRequested.InvokeCallsNth(r, col, cl, listPos, s, flags, out type, out err);
+                                double i = a.Workbook.InvokeCallsNth(r, col, cl, listPos, s, flags, out type, out err);
                                 // A value of 255 means no error; with s.Comment set, errors are
                                 // skipped and not returned.
                                 if (err != (TFlxFormulaErrorValue)255)

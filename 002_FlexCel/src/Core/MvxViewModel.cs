@@ -279,7 +279,7 @@ internal abstract class MvxViewModel : SpecialMessage
             }
             else
             {
-                var rs = FreeResult(mg.QuitRequested, ref vLeftCopy, ref xValues, ref cpError, src, oc, ogm, isCorrelarrayedevalue);
+                var rs = FreeResult(mg.Workbook, ref vLeftCopy, ref xValues, ref cpError, src, oc, ogm, isCorrelarrayedevalue);
                 if (rs != null) return rs;
             }
         }

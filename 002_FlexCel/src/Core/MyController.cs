@@ -79,7 +79,7 @@ namespace FlexCel.Core
             bool isDefiningName;
             bool isNeedRecalc;
 
-            ctx.QuitRequested.OpenAsync(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
+            ctx.Workbook.OpenAsync(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
             return isDefiningName;
         }
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             int namedRangeNameIndex;
             bool namedRangeIsDefiningName;
             bool namedRangeIsNeedRecalc;
-            name = stack.QuitRequested.OpenAsync(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
+            name = stack.Workbook.OpenAsync(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
                 out namedRangeIsDefiningName, out namedRangeIsNeedRecalc);
 
             // A name that still needs recalculation gives #N/A instead of a stale value.
@@ -109,7 +109,7 @@ namespace FlexCel.Core
                 {
                     //User name.
 
-                    if (stack.QuitRequested.FindNamedRange(namedRangeName, 0) >= 0 || stack.QuitRequested.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
+                    if (stack.Workbook.FindNamedRange(namedRangeName, 0) >= 0 || stack.Workbook.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
                     {
                         WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         retVal = TFlxFormulaErrorValue.ErrRef;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
                     }
 
                     // A name that is not a defined function is reported as missing.
-                    if (!stack.QuitRequested.IsDefinedFunction(namedRangeName))
+                    if (!stack.Workbook.IsDefinedFunction(namedRangeName))
                     {
                         retVal = WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         return false;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
                 }
 
                 // Names in other files resolve only when that file is open.
-                ExcelFile existingFile = stack.QuitRequested.ByteAndUShort(namedRangeSheetName);
+                ExcelFile existingFile = stack.Workbook.ByteAndUShort(namedRangeSheetName);
                 if (existingFile != null)
                 {
                     int nameIndex = existingFile.FindNamedRange(namedRangeName, namedRangeNameIndex);
@@ -151,7 +151,7 @@ namespace FlexCel.Core
                     // Evaluation runs in a cloned context switched to the source file, so the
                     // caller's context keeps its own file.
                     TFormulaCellContext clonedCtx = stack.XorOperator();
-                    ExcelFile sourceFile = stack.QuitRequested.ByteAndUShort(namedRangeSheetName);
+                    ExcelFile sourceFile = stack.Workbook.ByteAndUShort(namedRangeSheetName);
                     if (sourceFile == null)
                     {
                         retVal = TFlxFormulaErrorValue.ErrRef;
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 
                     clonedCtx.StackAnalysis(sourceFile);
 
-                    retVal = clonedCtx.QuitRequested.LogMessages(nameIndex, namedRangeNameIndex, argumentCount, flxModelHelper, flxConvertOptions);
+                    retVal = clonedCtx.Workbook.LogMessages(nameIndex, namedRangeNameIndex, argumentCount, flxModelHelper, flxConvertOptions);
                     return false;
 
                 }

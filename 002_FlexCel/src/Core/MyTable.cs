@@ -13,8 +13,8 @@ namespace FlexCel.Core
 			string DefName = LogLevel;
 			if (string.IsNullOrEmpty(DefName))
 			{
-				TWorkspace SheetDef = UseSsl.QuitRequested.RoutedEvent;
-				if (SheetDef != null) DefName = SheetDef.CreateSection(UseSsl.QuitRequested);
+				TWorkspace SheetDef = UseSsl.Workbook.RoutedEvent;
+				if (SheetDef != null) DefName = SheetDef.CreateSection(UseSsl.Workbook);
 			}
 			return new TXls3DRange(DefName, ExtentCount, DefaultTimeout, TokenAccessKey, MarshalInfo, NotIgnored, ProgressDialog);
 		}

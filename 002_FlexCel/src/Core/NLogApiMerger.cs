@@ -418,16 +418,16 @@ namespace FlexCel.Core
 					string Parameter = string.Empty;
 					// The workbook name is added only when the reference points to another
 					// workbook that has a name.
-					if (Info.QuitRequested != a.Defaulto && a.LockErr != null)
+					if (Info.Workbook != a.Defaulto && a.LockErr != null)
 						Parameter += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + a.LockErr + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 
 					// The sheet name is added when either the workbook or the sheet differs from
 					// the calling cell.
-					if (Info.QuitRequested != a.Defaulto || Info.CommandReject != a.FireMethod)
+					if (Info.Workbook != a.Defaulto || Info.CommandReject != a.FireMethod)
 						Parameter += a.Defaulto.GetSheetName(a.FireMethod);
 
 					TCellAddress t = new TCellAddress(Parameter, a.GetterRole,a.Scrollable, true, true);
-					if (Info.QuitRequested.OptionsR1C1)
+					if (Info.Workbook.OptionsR1C1)
 						return t.CellRefR1C1(a.GetterRole, a.Scrollable);
 					else
 						return t.CellRef;
@@ -605,7 +605,7 @@ namespace FlexCel.Core
 		{
 			// With no argument, the sheet count of the calling workbook is returned.
 			if (Unmanaged < 1)
-				return Info.QuitRequested.SheetCount;
+				return Info.Workbook.SheetCount;
 
 			// The token position is saved so the argument can be evaluated again as a value if
 			// reading it as a reference gives #N/A.

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             int address2;
             bool isRange, isRef;
 
-            Details.QuitRequested.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
+            Details.Workbook.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             return isRange;
         }
         #endregion
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
             // Resolves the built-in name at index JavaLegacy. The out values show whether the name
             // is a reference into an external book, a function name, or a plain name.
-            Ver = WorkingDir.QuitRequested.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
+            Ver = WorkingDir.Workbook.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             if (isRef)
             {
                 filter = TFlxFormulaErrorValue.ErrNA;
@@ -46,14 +46,14 @@ namespace FlexCel.Core
                     // A function name that is also defined as a workbook-level or sheet-level
                     // named range is reported as a missing function with #REF!. It is not
                     // evaluated.
-                    if (WorkingDir.QuitRequested.FindNamedRange(address, 0) >= 0 || WorkingDir.QuitRequested.FindNamedRange(address, WorkingDir.CommandReject) >= 0)
+                    if (WorkingDir.Workbook.FindNamedRange(address, 0) >= 0 || WorkingDir.Workbook.FindNamedRange(address, WorkingDir.CommandReject) >= 0)
                     {
                         GetScore(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
                         filter = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
 
-                    if (!WorkingDir.QuitRequested.IsDefinedFunction(address))
+                    if (!WorkingDir.Workbook.IsDefinedFunction(address))
                     {
                         filter = GetScore(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
                         return false;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
                     return false;
                 }
 
-                var exportOptions = WorkingDir.QuitRequested.IsGlobal(extName);
+                var exportOptions = WorkingDir.Workbook.IsGlobal(extName);
                 if (exportOptions != null)
                 {
                     int pos = exportOptions.FindNamedRange(address, address2);
@@ -84,7 +84,7 @@ namespace FlexCel.Core
                     // The external name is evaluated in a copy of the cell context that points at
                     // the other workbook. The caller's context is left unchanged.
                     TFormulaCellContext of = WorkingDir.XorOperator();
-                    var savedBook = WorkingDir.QuitRequested.IsGlobal(extName);
+                    var savedBook = WorkingDir.Workbook.IsGlobal(extName);
                     if (savedBook == null)
                     {
                         filter = TFlxFormulaErrorValue.ErrRef;
@@ -92,7 +92,7 @@ namespace FlexCel.Core
                     }
 
                     of.GetItemById(savedBook);
-                    filter = of.QuitRequested.TestSave(pos, address2, SchemaLocation, OrOperator, AppLocale);
+                    filter = of.Workbook.TestSave(pos, address2, SchemaLocation, OrOperator, AppLocale);
                     return false;
                 }
 
@@ -587,7 +587,7 @@ namespace FlexCel.Core
                 TFormulaCellContext of = string.IsNullOrEmpty(key3d.FileName) ? theToken : theToken.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
-                    var savedBook = theToken.QuitRequested.IsGlobal(key3d.FileName);
+                    var savedBook = theToken.Workbook.IsGlobal(key3d.FileName);
                     if (savedBook == null)
                     {
                         return TFlxFormulaErrorValue.ErrRef;
@@ -609,7 +609,7 @@ namespace FlexCel.Core
                 TFormulaCellContext of = string.IsNullOrEmpty(key3d.FileName) ? formulaCell : formulaCell.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
-                    var savedBook = formulaCell.QuitRequested.IsGlobal(key3d.FileName);
+                    var savedBook = formulaCell.Workbook.IsGlobal(key3d.FileName);
                     if (savedBook == null)
                     {
                         return TFlxFormulaErrorValue.ErrRef;
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 
                 // The range is turned into a pair of corner references: Sheet1/Top/Left and
                 // Sheet2/Bottom/Right.
-                return new ConversionType[] { new ConversionType(of.QuitRequested, null, key3d.Sheet1, key3d.Top, key3d.Left), new ConversionType(of.QuitRequested, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
+                return new ConversionType[] { new ConversionType(of.Workbook, null, key3d.Sheet1, key3d.Top, key3d.Left), new ConversionType(of.Workbook, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
             }
 
             // Only reference arrays and LuisEntities get through. Any other value cannot be used

@@ -113,7 +113,7 @@ namespace FlexCel.Core
 		private object RegisterCache(bool isRef, TFormulaCellContext vrc, TRangeAggregator serializationData, TEvalState formulaData, TEvaluationId precedentPtgs)
 		{
 			ExcelFile xls;
-			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.QuitRequested, LineEnding, out xls);
+			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.Workbook, LineEnding, out xls);
 			if (err != TFlxFormulaErrorValue.ErrNoError) return err;
 			if (xls == null) return TFlxFormulaErrorValue.ErrNA;
 

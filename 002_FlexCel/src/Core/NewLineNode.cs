@@ -277,7 +277,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    object MyErr = ShowPolicy(ShowLogo.QuitRequested, ref SubNarf, ref Int32Null, ref ShowEmailIndex, TempBox1, SomeList, AfterMap, FoldersPath);
+                    object MyErr = ShowPolicy(ShowLogo.Workbook, ref SubNarf, ref Int32Null, ref ShowEmailIndex, TempBox1, SomeList, AfterMap, FoldersPath);
                     if (MyErr != null) return MyErr;
                 }
             }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string NotmodifiedSince; int mMaxPattern; int ShowCopyrightW;
-            TFlxFormulaErrorValue HbProtectAfterPage50 = QueryFormatter(BeeLo.QuitRequested, out NotmodifiedSince, out mMaxPattern, out ShowCopyrightW);
+            TFlxFormulaErrorValue HbProtectAfterPage50 = QueryFormatter(BeeLo.Workbook, out NotmodifiedSince, out mMaxPattern, out ShowCopyrightW);
             // 255 from QueryFormatter means no error, so any other value is returned as the
             // result.
             if ((int)HbProtectAfterPage50 != 255)
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
             if (NotmodifiedSince != null)
             {
-                ExcelFile Adl256 = BeeLo.QuitRequested.IsGlobal(NotmodifiedSince);
+                ExcelFile Adl256 = BeeLo.Workbook.IsGlobal(NotmodifiedSince);
                 // A sheet name that TryProcess cannot resolve gives a reference error.
                 if (Adl256 == null) return TFlxFormulaErrorValue.ErrRef;
 
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;
-            TFlxFormulaErrorValue BEDpayload = QueryFormatter(StringRef.QuitRequested, out w20DepthHtmlRecaptcha, out LockButton, out nCharMación);
+            TFlxFormulaErrorValue BEDpayload = QueryFormatter(StringRef.Workbook, out w20DepthHtmlRecaptcha, out LockButton, out nCharMación);
             if ((int)BEDpayload != 255) return BEDpayload;
 
             int qOrigamiWindowText01 = ParseAstType(Restart, CodeTypeMask, CodeTypeMask || StringRef.CommandReject != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             TFormulaCellContext errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.XorOperator();
             if (w20DepthHtmlRecaptcha != null)
             {
-                ExcelFile BonusRow13 = StringRef.QuitRequested.IsGlobal(w20DepthHtmlRecaptcha);
+                ExcelFile BonusRow13 = StringRef.Workbook.IsGlobal(w20DepthHtmlRecaptcha);
                 if (ReferenceEquals(BonusRow13, null)) return TFlxFormulaErrorValue.ErrRef;
 
                 errAll.GetItemById(BonusRow13);
@@ -86,9 +86,9 @@ namespace FlexCel.Core
             // A reference on a single sheet gives one TreeNode; otherwise an array holding one
             // node for each end sheet.
             if (LockButton == nCharMación)
-                return new TreeNode(errAll.QuitRequested, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1);
+                return new TreeNode(errAll.Workbook, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1);
 
-            return new TreeNode[] { new TreeNode(errAll.QuitRequested, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1), new TreeNode(errAll.QuitRequested, w20DepthHtmlRecaptcha, nCharMación, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1) };
+            return new TreeNode[] { new TreeNode(errAll.Workbook, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1), new TreeNode(errAll.Workbook, w20DepthHtmlRecaptcha, nCharMación, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1) };
         }
 
         internal override bool GetCursorPos(IsTypeFunction OhHeyIstuhCzek)

@@ -47,8 +47,8 @@ namespace FlexCel.Core
 
 				return new ConversionType[]
 				{
-					new ConversionType(Lookup.QuitRequested, null, Range.Sheet1, Range.Top, Range.Left),
-					new ConversionType(Lookup.QuitRequested, null, Range.Sheet2, Range.Bottom, Range.Right)
+					new ConversionType(Lookup.Workbook, null, Range.Sheet1, Range.Top, Range.Left),
+					new ConversionType(Lookup.Workbook, null, Range.Sheet2, Range.Bottom, Range.Right)
 				};
 			}
 
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		{
 			if (string.IsNullOrEmpty(FileName)) return Context;
 
-			ExcelFile Other = Context.QuitRequested.IsGlobal(FileName);
+			ExcelFile Other = Context.Workbook.IsGlobal(FileName);
 			if (Other == null) return null;
 
 			TFormulaCellContext Result = Context.XorOperator();

@@ -18,21 +18,21 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (FunctionToken == Utilities && BodyExpression == Jobgroup && Unvalidated == IntRange) //scalar;
-				return ToolWindow.QuitRequested.Adjust(FunctionToken, BodyExpression, Unvalidated, -1, ConfigLock, Stacktrace);
+				return ToolWindow.Workbook.Adjust(FunctionToken, BodyExpression, Unvalidated, -1, ConfigLock, Stacktrace);
 			else if (FunctionToken == Utilities && BodyExpression == Jobgroup)
 			{
 				// The current row is 0-based, so +1 makes it comparable with the range bounds, and
 				// the offset shifts it.
 				int row = ToolWindow.MemberList + 1 + ToolWindow.EqualsFunc;
                 if (row >= Unvalidated && row <= IntRange) 
-                    return ToolWindow.QuitRequested.Adjust(FunctionToken, BodyExpression, row, -1, ConfigLock, Stacktrace);
+                    return ToolWindow.Workbook.Adjust(FunctionToken, BodyExpression, row, -1, ConfigLock, Stacktrace);
 			}
 			else if (FunctionToken == Utilities && Unvalidated == IntRange)
 			{
                 int col = ToolWindow.Log4netLogger + 1 + ToolWindow.RelationalMask;
 
                 if (col >= BodyExpression && col <= Jobgroup) 
-                    return ToolWindow.QuitRequested.Adjust(FunctionToken, col, Unvalidated, -1, ConfigLock, Stacktrace);
+                    return ToolWindow.Workbook.Adjust(FunctionToken, col, Unvalidated, -1, ConfigLock, Stacktrace);
 			}
 
 			return TFlxFormulaErrorValue.ErrValue;

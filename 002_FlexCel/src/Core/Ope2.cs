@@ -34,8 +34,8 @@ namespace FlexCel.Core
 			if (array != null)
 			{
 			    // Both corners must sit on the same object, and that object must match
-			    // ParentId.QuitRequested. Otherwise ErrRef is returned.
-			    if ((object)ParentId.QuitRequested != (object)array[0].Defaulto || (object)array[0].Defaulto != (object)array[1].Defaulto)
+			    // ParentId.Workbook. Otherwise ErrRef is returned.
+			    if ((object)ParentId.Workbook != (object)array[0].Defaulto || (object)array[0].Defaulto != (object)array[1].Defaulto)
 			    {
 			        return TFlxFormulaErrorValue.ErrRef;
 			    }
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 					// return after the loop.
 					if (result is TFlxFormulaErrorValue) return result;
 					array = carray[i];
-					if ((object)ParentId.QuitRequested != (object)array[0].Defaulto || (object)array[0].Defaulto != (object)array[1].Defaulto)
+					if ((object)ParentId.Workbook != (object)array[0].Defaulto || (object)array[0].Defaulto != (object)array[1].Defaulto)
 					{
 					    return TFlxFormulaErrorValue.ErrRef;
 					}

@@ -119,15 +119,15 @@ namespace FlexCel.Core
 
 			// Maps header text to its table column. This lets criteria columns be matched by name,
 			// not by position.
-			SetDelegate IndexLookup = VerifyString(MainWindow.QuitRequested, TheBookmark1, TheBookmark2, IsStartTag, CompileUnits);
+			SetDelegate IndexLookup = VerifyString(MainWindow.Workbook, TheBookmark1, TheBookmark2, IsStartTag, CompileUnits);
 
 			// Builds the criteria rows into HasAwait.StaticField, and this must happen before the
 			// scan, because GetName reads them.
-			HttpRequest(MainWindow.QuitRequested, HasAwait, TheRange1, TheRange2, IndexLookup, IsStartTag, CompileUnits, TheBookmark1.GetterRole);
+			HttpRequest(MainWindow.Workbook, HasAwait, TheRange1, TheRange2, IndexLookup, IsStartTag, CompileUnits, TheBookmark1.GetterRole);
 
 
 			// Converts the 1-based selector back to an absolute column, e.g. 5 + 3 - 1 = 7.
-			return OnInlineMethod(MainWindow.QuitRequested, HasAwait, TheBookmark1, TheBookmark2, TheBookmark1.Scrollable + ChosenBookmark - 1, IsStartTag, CompileUnits);
+			return OnInlineMethod(MainWindow.Workbook, HasAwait, TheBookmark1, TheBookmark2, TheBookmark1.Scrollable + ChosenBookmark - 1, IsStartTag, CompileUnits);
 		}
 
 		/// <summary>

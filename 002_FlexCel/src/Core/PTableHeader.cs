@@ -233,7 +233,7 @@ internal abstract class PTableHeader: SpecialMessage
             }
             else
             {
-                object Error4i = WriteOutImages(IndentBlocks.QuitRequested, ref CorEval2, ref Actions, ref LeafChildren, Values, EndExpression, SelectAny, TheProperty);
+                object Error4i = WriteOutImages(IndentBlocks.Workbook, ref CorEval2, ref Actions, ref LeafChildren, Values, EndExpression, SelectAny, TheProperty);
                 if (Error4i != null) return Error4i;
             }
         }

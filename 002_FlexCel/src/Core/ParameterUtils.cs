@@ -84,12 +84,12 @@ namespace FlexCel.Core
             // Also rejects a header name that was not found, since cols stays -1.
             if (cols <= 0 || cols > cvtTo2.Scrollable - cvtFrom2.Scrollable + 1) return TFlxFormulaErrorValue.ErrValue;
 
-            Tokens padding = GetPadding(fragment.QuitRequested, cvtFrom2, cvtTo2, gradient, position);
+            Tokens padding = GetPadding(fragment.Workbook, cvtFrom2, cvtTo2, gradient, position);
 
             // Criteria are built before the scan, with the criteria header mapped onto table
             // columns.
-            BoxedArguments(fragment.QuitRequested, parameter, cvtFrom, cvtTo, padding, gradient, position, cvtFrom2.GetterRole);
-            return RegisterLocal(fragment.QuitRequested, parameter, cvtFrom2, cvtTo2, cvtFrom2.Scrollable + cols - 1, gradient, position);
+            BoxedArguments(fragment.Workbook, parameter, cvtFrom, cvtTo, padding, gradient, position, cvtFrom2.GetterRole);
+            return RegisterLocal(fragment.Workbook, parameter, cvtFrom2, cvtTo2, cvtFrom2.Scrollable + cols - 1, gradient, position);
         }
 
         /// <summary>

@@ -130,8 +130,8 @@ namespace FlexCel.Core
             }
             else if (arrayValues != null)
             {
-                if (byCol) { if (!FillArrayColumnKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
-                else { if (!FillArrayRowKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
+                if (byCol) { if (!FillArrayColumnKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
+                else { if (!FillArrayRowKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.Workbook.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
             }
             else
             {
@@ -156,7 +156,7 @@ namespace FlexCel.Core
                 }
                 // The key stores its zero-based offset within the range so the later copy can find
                 // the original row.
-                keys[j - rangeStart.GetterRole] = new BasicBehavior(j - rangeStart.GetterRole, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
+                keys[j - rangeStart.GetterRole] = new BasicBehavior(j - rangeStart.GetterRole, args, sortOrders, null, fCtx.Workbook.OptionsDates1904);
             }
             return true;
         }
@@ -172,7 +172,7 @@ namespace FlexCel.Core
                     if (sortIndexes[j] <= 0 || sortIndexes[j] > rangeEnd.GetterRole - rangeStart.GetterRole + 1) return false;
                     args[j] = rangeStart.Defaulto.Adjust(rangeStart.FireMethod, rangeStart.GetterRole + sortIndexes[j] - 1, i, -1, formulaErr, flags);
                 }
-                keys[i - rangeStart.Scrollable] = new BasicBehavior(i - rangeStart.Scrollable, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
+                keys[i - rangeStart.Scrollable] = new BasicBehavior(i - rangeStart.Scrollable, args, sortOrders, null, fCtx.Workbook.OptionsDates1904);
             }
             return true;
         }

@@ -462,13 +462,13 @@ namespace FlexCel.Core
 
 		private static object TraceTest(TFormulaCellContext Exclude, out ExcelFile LogsDir, string Pipeline)
 		{
-			LogsDir = Exclude.QuitRequested;
+			LogsDir = Exclude.Workbook;
 			string book;
 			string name;
 			GetAll.GetRawValue(Pipeline, out book, out name);
 			if (book != null)
 			{
-				LogsDir = Exclude.QuitRequested.AddMark(book);
+				LogsDir = Exclude.Workbook.AddMark(book);
 			}
 
 			if (LogsDir == null) return null;
@@ -567,7 +567,7 @@ namespace FlexCel.Core
 				string formula = ReactiveList.TestPlugins(RefireCount);
 				ExcelFile sheet;
 				int sheet1, sheet2, row1, col1, row2, col2;
-				if (!GetAll.RemoveFlag(StreamsToSend.QuitRequested, formula, StreamsToSend.CheckedFunc, out sheet, out sheet1, out sheet2, out row1, out col1, out row2, out col2, SchemaSet ? TReferenceStyle.A1 : TReferenceStyle.R1C1, StreamsToSend.TotalMemory + 1 + StreamsToSend.IsDBNullMethod, StreamsToSend.ChunkFooter + 1 + StreamsToSend.IsHole))
+				if (!GetAll.RemoveFlag(StreamsToSend.Workbook, formula, StreamsToSend.CheckedFunc, out sheet, out sheet1, out sheet2, out row1, out col1, out row2, out col2, SchemaSet ? TReferenceStyle.A1 : TReferenceStyle.R1C1, StreamsToSend.TotalMemory + 1 + StreamsToSend.IsDBNullMethod, StreamsToSend.ChunkFooter + 1 + StreamsToSend.IsHole))
 				{
 					object val = TraceTest(StreamsToSend, out sheet, formula);
 					if (val is TFlxFormulaErrorValue) return val;

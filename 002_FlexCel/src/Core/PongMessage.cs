@@ -15,28 +15,28 @@ namespace FlexCel.Core
 
 
             MessagePart part = new MessagePart(OpenDocuments, ControlName, CallbackPath, Controls, Alignment, Longitude, NameToken);
-            if (BodyOnly.QuitRequested.ColorDict.MultiFileWrite(TextLocation.Forbidden, part, out uioffset)) return uioffset;
+            if (BodyOnly.Workbook.ColorDict.MultiFileWrite(TextLocation.Forbidden, part, out uioffset)) return uioffset;
 
             uioffset = 0;
 
             for (int sheet = OpenDocuments; sheet <= ControlName; sheet++)
             {
-                int sheetLast = BodyOnly.QuitRequested.GetRowCount(sheet);
+                int sheetLast = BodyOnly.Workbook.GetRowCount(sheet);
                 for (int row = CallbackPath; row <= Alignment; row++)
                 {
                     if (row > sheetLast) break;
-                    if (!NameToken.Plain404 || !BodyOnly.QuitRequested.GetRowHidden(sheet, row))
+                    if (!NameToken.Plain404 || !BodyOnly.Workbook.GetRowHidden(sheet, row))
                     {
-                        for (int ic = BodyOnly.QuitRequested.ColToIndex(sheet, row, Longitude); ic > 0; ic--)
+                        for (int ic = BodyOnly.Workbook.ColToIndex(sheet, row, Longitude); ic > 0; ic--)
                         {
-                            int col = BodyOnly.QuitRequested.ColFromIndex(sheet, row, ic);
+                            int col = BodyOnly.Workbook.ColFromIndex(sheet, row, ic);
                             if (col <= Longitude && col != 0)
                             {
                                 if (col < Controls) break;
 
                                 TFlxFormulaErrorValue error;
                                 TCellType tc;
-                                double v = BodyOnly.QuitRequested.Adjust(sheet, row, col, ic, NameToken, LocalVarToken, out tc, out error);
+                                double v = BodyOnly.Workbook.Adjust(sheet, row, col, ic, NameToken, LocalVarToken, out tc, out error);
                                 if (error != (TFlxFormulaErrorValue)255)
                                 {
                                     if (!NameToken.ImageProperty) return error;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
             }
             // With no numeric cell the result is null rather than 1, and nothing is cached.
             if (first) return null;
-            BodyOnly.QuitRequested.ColorDict.ReadNumber(TextLocation.Forbidden, part, uioffset);
+            BodyOnly.Workbook.ColorDict.ReadNumber(TextLocation.Forbidden, part, uioffset);
             return uioffset;
         }
 

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 			if (FlowDirection == IncludeDeleted && MenuIcon == Friction)
 			{
-				return ReadFrom(ModuleType.QuitRequested.Adjust(TreeNodes, FlowDirection, MenuIcon, -1, WrappedNode, DailyToken), ModuleType.Html4Colors);
+				return ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, FlowDirection, MenuIcon, -1, WrappedNode, DailyToken), ModuleType.Html4Colors);
 			}
 			else
 			{
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 					OffsetCache = new System.Collections.Generic.Dictionary<int, int>();
 					for (int i = MenuIcon; i <= Friction; i = checked (i + 1))
 					{
-						if (ModuleType.QuitRequested.GetColWidth(TreeNodes, i, true) == 0)
+						if (ModuleType.Workbook.GetColWidth(TreeNodes, i, true) == 0)
 						{
 							// Maps each hidden column's offset from the first column to the shift
 							// of later columns; ColOffset ends as minus the hidden count, e.g. 2
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 				}
 
 				var Ret = checked(new object[IncludeDeleted - FlowDirection + 1, Friction - MenuIcon + 1 + ColOffset]);
-				var RowCount = ModuleType.QuitRequested.GetRowCount(TreeNodes);
+				var RowCount = ModuleType.Workbook.GetRowCount(TreeNodes);
 
 				for (int r = FlowDirection; r <= IncludeDeleted; r = checked (r + 1))
 				{
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 					// and those result rows stay null.
 					if (r > RowCount) break; //just to avoid checking all the rows
 
-					if (!SignedKey && ModuleType.QuitRequested.GetRowHeight(TreeNodes, r, true) == 0)
+					if (!SignedKey && ModuleType.Workbook.GetRowHeight(TreeNodes, r, true) == 0)
 					{
 						// Each hidden row moves later rows up one slot; FinalRow ends as minus the
 						// hidden row count.
@@ -79,9 +79,9 @@ namespace FlexCel.Core
 					int LastCol = Friction + 1;
 					// Walks stored cells right to left so OffsetBefore always holds the shift of
 					// the nearest hidden column to the left of the current one.
-					for (int c = ModuleType.QuitRequested.ColToIndex(TreeNodes, r, Friction); c > 0; c = checked (c - 1))
+					for (int c = ModuleType.Workbook.ColToIndex(TreeNodes, r, Friction); c > 0; c = checked (c - 1))
 					{
-						int ActualCol = ModuleType.QuitRequested.ColFromIndex(TreeNodes, r, c);
+						int ActualCol = ModuleType.Workbook.ColFromIndex(TreeNodes, r, c);
 						if (ActualCol > Friction || ActualCol == 0) continue; //col 0 might be retrieved by ColFromIndex, exclude this case.
 						if (ActualCol < MenuIcon) break;
 
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 						}
 						checked
 						{
-							Ret[r - FlowDirection + FinalRow, ActualCol - MenuIcon + OffsetBefore] = ReadFrom(ModuleType.QuitRequested.Adjust(TreeNodes, r, ActualCol, c, WrappedNode, DailyToken), ModuleType.Html4Colors);
+							Ret[r - FlowDirection + FinalRow, ActualCol - MenuIcon + OffsetBefore] = ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, r, ActualCol, c, WrappedNode, DailyToken), ModuleType.Html4Colors);
 
 						}
 					}

@@ -29,22 +29,22 @@ namespace FlexCel.Core
 
 			for (int Graph = IsTrue; Graph <= Callback; Graph++)
 			{
-				int UploadImg = StagedEvents.QuitRequested.GetRowCount(Graph);
+				int UploadImg = StagedEvents.Workbook.GetRowCount(Graph);
 				for (int Modules = OwnerName; Modules <= Favicon; Modules++)
 				{
 					if (Modules > UploadImg) break;
-					if (MaxRedirects.Markers && StagedEvents.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = StagedEvents.QuitRequested.ColToIndex(Graph, Modules, SpaPackage2);
+					if (MaxRedirects.Markers && StagedEvents.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = StagedEvents.Workbook.ColToIndex(Graph, Modules, SpaPackage2);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = StagedEvents.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = StagedEvents.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						if (UpgradeColumns > SpaPackage2) continue;
 						if (UpgradeColumns == 0) continue;
 						if (UpgradeColumns < ViewType) break;
 						TCellType MoveCoordinates;
 						TFlxFormulaErrorValue HtmlSave;
-						double Sewers = StagedEvents.QuitRequested.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, MaxRedirects, IsExplicit, out MoveCoordinates, out HtmlSave);
+						double Sewers = StagedEvents.Workbook.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, MaxRedirects, IsExplicit, out MoveCoordinates, out HtmlSave);
 
 						if (HtmlSave != (TFlxFormulaErrorValue)255)
 						{

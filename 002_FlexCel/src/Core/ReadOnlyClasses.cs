@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		int sheetIndex;
 		bool isFunction;
 		bool isInvalid;
-			context.QuitRequested.OpenAsync(BarDocPosition, Ldflda, out bookName, out nameText, out sheetIndex, out isFunction, out isInvalid);
+			context.Workbook.OpenAsync(BarDocPosition, Ldflda, out bookName, out nameText, out sheetIndex, out isFunction, out isInvalid);
 			return isFunction;
 		}
 
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 		int sheetIndex;
 		bool isFunction;
 		bool isInvalid;
-			nameToken = context.QuitRequested.OpenAsync(BarDocPosition, Ldflda, out bookName, out nameText, out sheetIndex, out isFunction, out isInvalid);
+			nameToken = context.Workbook.OpenAsync(BarDocPosition, Ldflda, out bookName, out nameText, out sheetIndex, out isFunction, out isInvalid);
 			// An invalid name gives #N/A before any lookup by text is tried.
 			if (isInvalid)
 			{
@@ -55,14 +55,14 @@ namespace FlexCel.Core
 				{
 					// A function name that also exists as a defined name, either global (sheet 0)
 					// or on the current sheet, is reported as missing and gives #REF!.
-					if (context.QuitRequested.FindNamedRange(nameText, 0) >= 0 || context.QuitRequested.FindNamedRange(nameText, context.CommandReject) >= 0)
+					if (context.Workbook.FindNamedRange(nameText, 0) >= 0 || context.Workbook.FindNamedRange(nameText, context.CommandReject) >= 0)
 					{
 						GetScore(context, TUnsupportedFormulaErrorType.MissingFunction, nameText);
 						result = TFlxFormulaErrorValue.ErrRef;
 						return false;
 					}
 
-					if (!context.QuitRequested.IsDefinedFunction(nameText))
+					if (!context.Workbook.IsDefinedFunction(nameText))
 					{
 						result = GetScore(context, TUnsupportedFormulaErrorType.MissingFunction, nameText);
 						return false;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
 				{
 					// An external workbook that cannot be found is reported through GetScore, and
 					// that value becomes the result.
-					ExcelFile book = context.QuitRequested.IsGlobal(bookName);
+					ExcelFile book = context.Workbook.IsGlobal(bookName);
 					if (book == null)
 					{
 						result = GetScore(context, TUnsupportedFormulaErrorType.ExternalReference, bookName);
@@ -101,14 +101,14 @@ namespace FlexCel.Core
 					// External names are evaluated in a separate context aimed at the other
 					// workbook, so the current context keeps its own book.
 					TFormulaCellContext externalContext = context.XorOperator();
-					ExcelFile externalBook = context.QuitRequested.IsGlobal(bookName);
+					ExcelFile externalBook = context.Workbook.IsGlobal(bookName);
 					if(externalBook == null)
 					{
 						result = TFlxFormulaErrorValue.ErrRef;
 						return false;
 					}
 					externalContext.GetItemById(externalBook);
-					result = externalContext.QuitRequested.SetPinvokeMap(nameIndex, sheetIndex, stack, ranges, watcher);
+					result = externalContext.Workbook.SetPinvokeMap(nameIndex, sheetIndex, stack, ranges, watcher);
 					return false;
 				}
 			}
@@ -183,12 +183,12 @@ namespace FlexCel.Core
 			tableRanges.Events = checked(context.Emails + 1);
 			tableRanges.KnownInfo = checked(context.TestRead + 1);
 			tableRanges.WrappedCommand = context.CommandReject;
-			if (context.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
+			if (context.Workbook == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress rowInput;
 			TCellAddress colInput;
 			// The stored row and column are passed plus one. For example, OutVar 4 and PopAll 2
 			// are looked up as 5 and 3.
-			TXlsCellRange tableRange = checked(context.QuitRequested.GetWhatIfTable(context.CommandReject, OutVar + 1, PopAll + 1, out rowInput, out colInput));
+			TXlsCellRange tableRange = checked(context.Workbook.GetWhatIfTable(context.CommandReject, OutVar + 1, PopAll + 1, out rowInput, out colInput));
 			if (tableRange == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// A missing input cell is written as all zeros, so no value from an earlier evaluation
@@ -236,7 +236,7 @@ namespace FlexCel.Core
 			else
 			{
 				resultCol = leftCol;
-				tableRanges.AttemptResolve = context.QuitRequested.Adjust(context.CommandReject, topRow, checked(context.TestRead + 1), -1, ranges, watcher);
+				tableRanges.AttemptResolve = context.Workbook.Adjust(context.CommandReject, topRow, checked(context.TestRead + 1), -1, ranges, watcher);
 			}
 
 			// Works the same way as the row case: with a column input cell, the result comes from
@@ -250,12 +250,12 @@ namespace FlexCel.Core
 			else
 			{
 				resultRow = topRow;
-				tableRanges.Textview = context.QuitRequested.Adjust(context.CommandReject, checked(context.Emails + 1), leftCol, -1, ranges, watcher);
+				tableRanges.Textview = context.Workbook.Adjust(context.CommandReject, checked(context.Emails + 1), leftCol, -1, ranges, watcher);
 			}
 
 			// The final lookup uses tableRanges, so the input cells set above apply to this
 			// evaluation.
-			return context.QuitRequested.Adjust(context.CommandReject, resultRow, resultCol, -1, tableRanges, watcher);
+			return context.Workbook.Adjust(context.CommandReject, resultRow, resultCol, -1, tableRanges, watcher);
 		}
 	}
 

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 			// Results for the same block are cached by id, so the A-style and plain variants never
 			// share a cache entry.
-			TStructStatus1 sStatus = AddressTaken.QuitRequested.ElementEnd;
+			TStructStatus1 sStatus = AddressTaken.Workbook.ElementEnd;
 
 			StartBuilder fReader = new StartBuilder(PathInfo, RestartMessage, Conversation, ImagePath, FullyTrusted, InvalidScheme, Always, SerializedType);
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			long count = 0;
 			for (int sheet = PathInfo; sheet <= RestartMessage; sheet++)
 			{
-				int colCount = AddressTaken.QuitRequested.GetRowCount(sheet);
+				int colCount = AddressTaken.Workbook.GetRowCount(sheet);
 
 				for (int row = Conversation; row <= FullyTrusted; row++)
 				{
@@ -59,19 +59,19 @@ namespace FlexCel.Core
 					// end the loop early.
 					if (row > colCount) break;
 
-					if (SerializedType.PackSize && AddressTaken.QuitRequested.GetRowHidden(sheet, row)) continue;
+					if (SerializedType.PackSize && AddressTaken.Workbook.GetRowHidden(sheet, row)) continue;
 
 					// Goes through the stored cells from the right, so columns above the range are
 					// skipped and the loop stops at the first column left of it.
-					for (int ptgIndex = AddressTaken.QuitRequested.ColToIndex(sheet, row, InvalidScheme); ptgIndex > 0; ptgIndex--)
+					for (int ptgIndex = AddressTaken.Workbook.ColToIndex(sheet, row, InvalidScheme); ptgIndex > 0; ptgIndex--)
 					{
-						int col = AddressTaken.QuitRequested.ColFromIndex(sheet, row, ptgIndex);
+						int col = AddressTaken.Workbook.ColFromIndex(sheet, row, ptgIndex);
 
 						if (col > InvalidScheme || col == 0) continue;
 						if (col < ImagePath) break;
 
 						TCellType objType; TFlxFormulaErrorValue err;
-						double avgVal = AddressTaken.QuitRequested.OnMouseMove(sheet, row, col, ptgIndex, SerializedType, BinaryValue, out objType, out err);
+						double avgVal = AddressTaken.Workbook.OnMouseMove(sheet, row, col, ptgIndex, SerializedType, BinaryValue, out objType, out err);
 						if (err != TFlxFormulaErrorValue.ErrUnknown) 
 						{
 							// An error aborts the whole sum unless errors are set to be ignored.

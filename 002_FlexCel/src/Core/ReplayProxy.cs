@@ -53,7 +53,7 @@ internal class ReplayProxy : DatasSym32
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return new ConversionType(NancyEngine.QuitRequested, NancyEngine.CommandReject, row + 1, col + 1);
+		return new ConversionType(NancyEngine.Workbook, NancyEngine.CommandReject, row + 1, col + 1);
 	}
 
 	internal override bool GetCursorPos(IsTypeFunction GrandParent)

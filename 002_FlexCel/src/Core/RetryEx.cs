@@ -27,7 +27,7 @@ namespace FlexCel.Core
             def1[0] = NancyViewData.ShowView(onlyFormat8, parms, familyFormat, forcePluralDoppelgangerConversion, out defTmp1[0]);
             if (def1[0] is TFlxFormulaErrorValue) return def1[0];
 
-            return FixType(parms.QuitRequested, rate, present, def1, defTmp1, familyFormat, forcePluralDoppelgangerConversion);
+            return FixType(parms.Workbook, rate, present, def1, defTmp1, familyFormat, forcePluralDoppelgangerConversion);
         }
 
         static internal object FixType(ExcelFile xls, double rate, double present, object[] start_period, bool[] startPeriodMissing, TEvalState rpnBitR, TEvaluationId r)

@@ -78,8 +78,8 @@ namespace FlexCel.Core
             // resolved fields.
             return new ConversionType[]
             {
-                new ConversionType(ResetCloneNaming.QuitRequested, ResetCloneNaming.CommandReject, r1 + 1, r2 + 1),
-                new ConversionType(ResetCloneNaming.QuitRequested, ResetCloneNaming.CommandReject, c1 + 1, c2 + 1)
+                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.CommandReject, r1 + 1, r2 + 1),
+                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.CommandReject, c1 + 1, c2 + 1)
             };
 
         }

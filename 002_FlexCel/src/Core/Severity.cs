@@ -20,22 +20,22 @@ namespace FlexCel.Core
 
 			for (int sheetIndex = PendingRequest; sheetIndex <= InputData; sheetIndex++)
 			{
-				int lSelMax1 = Projections.QuitRequested.GetRowCount(sheetIndex);
+				int lSelMax1 = Projections.Workbook.GetRowCount(sheetIndex);
 				for (int row = MsgErrorDebit; row <= PayoutMethodType; row++)
 				{
 					// Rows past the sheet's used row count hold no cells, so the row loop ends
 					// here while the outer sheet loop goes on.
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TypeSystem.Markers && Projections.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = Projections.QuitRequested.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
+					if (TypeSystem.Markers && Projections.Workbook.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = Projections.Workbook.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
 					{
-						int col = Projections.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
+						int col = Projections.Workbook.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= PayoutMethodId && col != 0)
 						{
 							if (col < PayoutWalletType) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value = Projections.QuitRequested.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
+							double Value = Projections.Workbook.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TypeSystem.ImportSym) continue;

@@ -21,28 +21,28 @@ namespace FlexCel.Core
 			SendRunnerPage(ref IsEditable, ref ObjectsToParse, ref Buffers, ref NamespaceURI, ref Substitution, ref RichStatus);
 			if (IsEditable == ObjectsToParse && Buffers == Substitution && NamespaceURI == RichStatus) //scalar
 			{
-				return AsPost(CurrentField.QuitRequested.Adjust(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.Html4Colors);
+				return AsPost(CurrentField.Workbook.Adjust(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.Html4Colors);
 			}
 
 
 			for (int sheet = IsEditable; sheet <= ObjectsToParse; sheet++)
 			{
-				int colCount = CurrentField.QuitRequested.GetRowCount(sheet);
+				int colCount = CurrentField.Workbook.GetRowCount(sheet);
 
 				for (int row = Buffers; row <= Substitution; row++)
 				{
 					if (row > colCount) break;
 					
-					if (UnknownSender.PackSize && CurrentField.QuitRequested.GetRowHidden(sheet, row)) continue;
+					if (UnknownSender.PackSize && CurrentField.Workbook.GetRowHidden(sheet, row)) continue;
 
-					for (int ptgIndex = CurrentField.QuitRequested.ColToIndex(sheet, row, RichStatus); ptgIndex > 0; ptgIndex--)
+					for (int ptgIndex = CurrentField.Workbook.ColToIndex(sheet, row, RichStatus); ptgIndex > 0; ptgIndex--)
 					{
-						int col = CurrentField.QuitRequested.ColFromIndex(sheet, row, ptgIndex);
+						int col = CurrentField.Workbook.ColFromIndex(sheet, row, ptgIndex);
 
 						if (col > RichStatus || col == 0) continue;
 						if (col < NamespaceURI) break;
 
-						object tempRes = AsPost(CurrentField.QuitRequested.Adjust(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.Html4Colors);
+						object tempRes = AsPost(CurrentField.Workbook.Adjust(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.Html4Colors);
 
 						if (tempRes is TFlxFormulaErrorValue) 
 						{

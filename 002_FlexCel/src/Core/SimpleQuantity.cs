@@ -19,20 +19,20 @@ namespace FlexCel.Core
             long count = 0;
             for (int sheet = AutoFlush; sheet <= MTA2STA; sheet++)
             {
-                int rows = TestDataFile.QuitRequested.GetRowCount(sheet);
+                int rows = TestDataFile.Workbook.GetRowCount(sheet);
                 for (int r = CreationTime; r <= IsDouble; r++)
                 {
                     // Rows beyond the sheet's used row count hold no data. Because r only
                     // increases, every later row is empty as well, so the row loop can stop.
                     if (r > rows) break;
                     // When UseProxy is set, hidden rows are skipped entirely.
-                    if (TextEffects.Markers && TestDataFile.QuitRequested.GetRowHidden(sheet, r)) continue;
+                    if (TextEffects.Markers && TestDataFile.Workbook.GetRowHidden(sheet, r)) continue;
                     // Cells are walked by stored-cell index from the one for the last column down
                     // to 1, so columns come in descending order. That ordering is what lets the c
                     // < Properties check stop the row early.
-                    for (int i = TestDataFile.QuitRequested.ColToIndex(sheet, r, ArrayLength); i > 0; i--)
+                    for (int i = TestDataFile.Workbook.ColToIndex(sheet, r, ArrayLength); i > 0; i--)
                     {
-                        int c = TestDataFile.QuitRequested.ColFromIndex(sheet, r, i);
+                        int c = TestDataFile.Workbook.ColFromIndex(sheet, r, i);
                         // An index can land on a column past the right edge of the range, or on
                         // column 0. Those cells are skipped, but the scan continues toward lower
                         // columns.
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                         TCellType t;
                         TFlxFormulaErrorValue err;
 
-                        double v = TestDataFile.QuitRequested.UpdateQuery(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
+                        double v = TestDataFile.Workbook.UpdateQuery(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
                         // UnassignedTok means the cell holds no error. With TextViewImpl set,
                         // error cells are ignored; otherwise the first error becomes the result.
                         if (err != TFlxFormulaErrorValue.UnassignedTok)
@@ -159,21 +159,21 @@ namespace FlexCel.Core
 			double MySum = 0;
 			for (int sheet = SessionMode; sheet <= EndPoint; sheet++)
 			{
-				int rows = FontColor.QuitRequested.GetRowCount(sheet);
+				int rows = FontColor.Workbook.GetRowCount(sheet);
 				for (int r = Projector; r <= IsConnecting; r++)
 				{
 					if (r > rows) break;
-					if (IsNestedPublic.Markers && FontColor.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = FontColor.QuitRequested.ColToIndex(sheet, r, EditMode); i > 0; i--)
+					if (IsNestedPublic.Markers && FontColor.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = FontColor.Workbook.ColToIndex(sheet, r, EditMode); i > 0; i--)
 					{
-						int c = FontColor.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = FontColor.Workbook.ColFromIndex(sheet, r, i);
                         if (c > EditMode || c == 0) continue;
                         if (c < ParentItem) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = FontColor.QuitRequested.UpdateQuery(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
+						double v = FontColor.Workbook.UpdateQuery(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (IsNestedPublic.CurrentMembers) continue;
@@ -257,21 +257,21 @@ namespace FlexCel.Core
 			EMoveMethod TestMethod = new EMoveMethod(LastDocument, AutoReload, AsDouble, GenderEnum, MINUTE, ContentLength, CodeValue1);
 			// If a count for these exact bounds and options is already cached, it is returned
 			// without scanning the range.
-			if (IsModifiable.QuitRequested.Initialized.IsHexDigit(UrlEndpoints.Connector, TestMethod, out NumbersFound))
+			if (IsModifiable.Workbook.Initialized.IsHexDigit(UrlEndpoints.Connector, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			long count = 0;
 
 			for (int sheet = LastDocument; sheet <= AutoReload; sheet++)
 			{
-				int rows = IsModifiable.QuitRequested.GetRowCount(sheet);
+				int rows = IsModifiable.Workbook.GetRowCount(sheet);
 				for (int r = AsDouble; r <= MINUTE; r++)
 				{
 					if (r > rows) break;
-					if (CodeValue1.Markers && IsModifiable.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = IsModifiable.QuitRequested.ColToIndex(sheet, r, ContentLength); i > 0; i--)
+					if (CodeValue1.Markers && IsModifiable.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = IsModifiable.Workbook.ColToIndex(sheet, r, ContentLength); i > 0; i--)
 					{
-						int c = IsModifiable.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = IsModifiable.Workbook.ColFromIndex(sheet, r, i);
                         if (c > ContentLength || c == 0) continue;
                         if (c < GenderEnum) break;
 
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 
 						// Only the type and error outputs are used; the value itself is not needed
 						// for counting.
-						IsModifiable.QuitRequested.UpdateQuery(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
+						IsModifiable.Workbook.UpdateQuery(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
 
 						// When error skipping is on, error cells are not counted. Otherwise an
 						// error cell has no Number type, so it is not counted either.
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 			UnaryMutator m = new UnaryMutator(0, count);
 			// The freshly scanned count is stored under the same key that was looked up above, so
 			// a later call with the same range can reuse it.
-			IsModifiable.QuitRequested.Initialized.GetRunAs(UrlEndpoints.Connector, TestMethod, m);
+			IsModifiable.Workbook.Initialized.GetRunAs(UrlEndpoints.Connector, TestMethod, m);
 			return m;
 		}
 
@@ -374,27 +374,27 @@ namespace FlexCel.Core
 			// Each variant uses its own cache rule, so cached results from one never answer a call
 			// to the other.
 			LoggingRule Lr = Property1? LoggingRule.Slow: LoggingRule.Normal;
-			if (ReplaceBanner.QuitRequested.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
+			if (ReplaceBanner.Workbook.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			NumbersFound = 0;
 			for (int sheet = MotionUtil; sheet <= TypeMap; sheet++)
 			{
-				int rows = ReplaceBanner.QuitRequested.GetRowCount(sheet);
+				int rows = ReplaceBanner.Workbook.GetRowCount(sheet);
 				for (int r = IsProcessed; r <= ScfEnergy; r++)
 				{
 					if (r > rows) break;
-					if (AccessCode.Markers && ReplaceBanner.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = ReplaceBanner.QuitRequested.ColToIndex(sheet, r, LastWarning); i > 0; i--)
+					if (AccessCode.Markers && ReplaceBanner.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = ReplaceBanner.Workbook.ColToIndex(sheet, r, LastWarning); i > 0; i--)
 					{
-						int c = ReplaceBanner.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = ReplaceBanner.Workbook.ColFromIndex(sheet, r, i);
                         if (c > LastWarning || c == 0) continue;
                         if (c < AsToken) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = ReplaceBanner.QuitRequested.UpdateQuery(sheet, r, c, i, AccessCode, Counter8, out t, out err);
+						double v = ReplaceBanner.Workbook.UpdateQuery(sheet, r, c, i, AccessCode, Counter8, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (AccessCode.CurrentMembers) continue;
@@ -426,7 +426,7 @@ namespace FlexCel.Core
 			// A range with no numeric cells returns null rather than 0, and that empty result is
 			// not cached. ButtonClick treats null as "no data".
 			if (firstTime) return null;
-			ReplaceBanner.QuitRequested.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
+			ReplaceBanner.Workbook.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
 			return NumbersFound;
 		}
 
@@ -507,27 +507,27 @@ namespace FlexCel.Core
 			
 			EMoveMethod TestMethod = new EMoveMethod(DataSize, Statement, ExitCode, Coolness, IsSkip, SetupState, ClassSize);
 			LoggingRule Lr = Ampersand? LoggingRule.MaxA: LoggingRule.Max;
-			if (IsReusable.QuitRequested.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
+			if (IsReusable.Workbook.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			NumbersFound = 0;
 			for (int sheet = DataSize; sheet <= Statement; sheet++)
 			{
-				int rows = IsReusable.QuitRequested.GetRowCount(sheet);
+				int rows = IsReusable.Workbook.GetRowCount(sheet);
 				for (int r = ExitCode; r <= IsSkip; r++)
 				{
 					if (r > rows) break;
-					if (ClassSize.Markers && IsReusable.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = IsReusable.QuitRequested.ColToIndex(sheet, r, SetupState); i > 0; i--)
+					if (ClassSize.Markers && IsReusable.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = IsReusable.Workbook.ColToIndex(sheet, r, SetupState); i > 0; i--)
 					{
-						int c = IsReusable.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = IsReusable.Workbook.ColFromIndex(sheet, r, i);
                         if (c > SetupState || c == 0) continue;
                         if (c < Coolness) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = IsReusable.QuitRequested.UpdateQuery(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
+						double v = IsReusable.Workbook.UpdateQuery(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (ClassSize.CurrentMembers) continue;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
 
 			// An empty result is returned as null and is not cached.
 			if (firstTime) return null;
-			IsReusable.QuitRequested.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
+			IsReusable.Workbook.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
 			return NumbersFound;
 		}
 
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 			EMoveMethod TestMethod = new EMoveMethod(NameComparer, Morning, HasUsers, TrackingCommit, Mapping, RootNamespace, ViewLocation, BackTitle);
 			// The string-as-zero variant uses a separate cache slot from the plain one.
 			UrlEndpoints StrId = TypeReferences ? UrlEndpoints.ApplyText : UrlEndpoints.ShowState;
-			if (VersionMinor.QuitRequested.Initialized.IsHexDigit(StrId, TestMethod, out NumbersFound))
+			if (VersionMinor.Workbook.Initialized.IsHexDigit(StrId, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			double Numbers = 0;
@@ -639,21 +639,21 @@ namespace FlexCel.Core
 
 			for (int sheet = NameComparer; sheet <= Morning; sheet++)
 			{
-				int rows = VersionMinor.QuitRequested.GetRowCount(sheet);
+				int rows = VersionMinor.Workbook.GetRowCount(sheet);
 				for (int r = HasUsers; r <= Mapping; r++)
 				{
 					if (r > rows) break;
-					if (BackTitle.Markers && VersionMinor.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = VersionMinor.QuitRequested.ColToIndex(sheet, r, RootNamespace); i > 0; i--)
+					if (BackTitle.Markers && VersionMinor.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = VersionMinor.Workbook.ColToIndex(sheet, r, RootNamespace); i > 0; i--)
 					{
-						int c = VersionMinor.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = VersionMinor.Workbook.ColFromIndex(sheet, r, i);
                         if (c > RootNamespace || c == 0) continue;
                         if (c < TrackingCommit) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = VersionMinor.QuitRequested.UpdateQuery(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
+						double v = VersionMinor.Workbook.UpdateQuery(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (BackTitle.CurrentMembers) continue;
@@ -682,7 +682,7 @@ namespace FlexCel.Core
 			}
 
 			UnaryMutator m = new UnaryMutator(Numbers, count);
-			VersionMinor.QuitRequested.Initialized.GetRunAs(StrId, TestMethod, m);
+			VersionMinor.Workbook.Initialized.GetRunAs(StrId, TestMethod, m);
 			return m;
 		}
 
@@ -761,21 +761,21 @@ namespace FlexCel.Core
 
 			for (int sheet = NotAvailable; sheet <= Documents; sheet++)
 			{
-				int rows = PathInfo.QuitRequested.GetRowCount(sheet);
+				int rows = PathInfo.Workbook.GetRowCount(sheet);
 				for (int r = BodyEnd; r <= FireTimestamp; r++)
 				{
 					if (r > rows) break;
-					if (NewLineChars.Markers && PathInfo.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = PathInfo.QuitRequested.ColToIndex(sheet, r, RoundingMode); i > 0; i--)
+					if (NewLineChars.Markers && PathInfo.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = PathInfo.Workbook.ColToIndex(sheet, r, RoundingMode); i > 0; i--)
 					{
-						int c = PathInfo.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = PathInfo.Workbook.ColFromIndex(sheet, r, i);
                         if (c > RoundingMode || c == 0) continue;
                         if (c < Confidence) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = PathInfo.QuitRequested.UpdateQuery(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
+						double v = PathInfo.Workbook.UpdateQuery(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (NewLineChars.CurrentMembers) continue;
@@ -876,21 +876,21 @@ namespace FlexCel.Core
 
 			for (int sheet = VaryByType; sheet <= FSNormalize; sheet++)
 			{
-				int rows = DBDatabase.QuitRequested.GetRowCount(sheet);
+				int rows = DBDatabase.Workbook.GetRowCount(sheet);
 				for (int r = IntValue; r <= NavPage3; r++)
 				{
 					if (r > rows) break;
-					if (FciEnergy.Markers && DBDatabase.QuitRequested.GetRowHidden(sheet, r)) continue;
-					for (int i = DBDatabase.QuitRequested.ColToIndex(sheet, r, OsVersion); i > 0; i--)
+					if (FciEnergy.Markers && DBDatabase.Workbook.GetRowHidden(sheet, r)) continue;
+					for (int i = DBDatabase.Workbook.ColToIndex(sheet, r, OsVersion); i > 0; i--)
 					{
-						int c = DBDatabase.QuitRequested.ColFromIndex(sheet, r, i);
+						int c = DBDatabase.Workbook.ColFromIndex(sheet, r, i);
                         if (c > OsVersion || c == 0) continue;
                         if (c < Prefix) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = DBDatabase.QuitRequested.UpdateQuery(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
+						double v = DBDatabase.Workbook.UpdateQuery(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (FciEnergy.CurrentMembers) continue;

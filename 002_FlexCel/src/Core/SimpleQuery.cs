@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			{
 				// Both ends of the reference must be on the current sheet and on the same sheet,
 				// else the result is a reference error.
-				if (TopLevel.QuitRequested != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				if (TopLevel.Workbook != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 				return Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[0].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString);
 			}
 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 					// Any error from an earlier area stops the loop and is returned.
 					if (op is TFlxFormulaErrorValue) return op;
 					g2 = ag2[k];
-					if (TopLevel.QuitRequested != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+					if (TopLevel.Workbook != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					// Each area's result is folded into the running value through MatchArguments,
 					// which starts from null.
 					op = Gif.MatchArguments(op, Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[1].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString), TopLevel.Html4Colors);

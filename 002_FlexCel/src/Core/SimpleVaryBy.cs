@@ -23,11 +23,11 @@ internal class SimpleVaryBy : TRangeAggregator
 		// A one-cell range is read directly, with -1 as its index.
 		if (WMajority == AttendeeCount && IsFrozen == ExecuteId && IsCovariant == IsVerbatim)
 		{
-			return TRangeAggregator.VisitListInit(NewProxy.QuitRequested.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Html4Colors);
+			return TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 		}
 		for (int r = WMajority; r <= AttendeeCount; r++)
 		{
-			int rowCount = NewProxy.QuitRequested.GetRowCount(r);
+			int rowCount = NewProxy.Workbook.GetRowCount(r);
 			for (int c = IsFrozen; c <= ExecuteId; c++)
 			{
 				// Columns past the row's count hold nothing, so the rest of this row is skipped.
@@ -35,16 +35,16 @@ internal class SimpleVaryBy : TRangeAggregator
 				{
 					break;
 				}
-				if (NameFullPath.Description && NewProxy.QuitRequested.GetRowHidden(r, c))
+				if (NameFullPath.Description && NewProxy.Workbook.GetRowHidden(r, c))
 				{
 					continue;
 				}
 				// Walks stored entries right to left. Entries past the right edge or with column 0
 				// are skipped. Once a column falls left of IsCovariant, no later entry can be
 				// inside the range.
-				for (int rightIx = NewProxy.QuitRequested.ColToIndex(r, c, IsVerbatim); rightIx > 0; rightIx--)
+				for (int rightIx = NewProxy.Workbook.ColToIndex(r, c, IsVerbatim); rightIx > 0; rightIx--)
 				{
-					int colRight = NewProxy.QuitRequested.ColFromIndex(r, c, rightIx);
+					int colRight = NewProxy.Workbook.ColFromIndex(r, c, rightIx);
 					if (colRight > IsVerbatim || colRight == 0)
 					{
 						continue;
@@ -53,7 +53,7 @@ internal class SimpleVaryBy : TRangeAggregator
 					{
 						break;
 					}
-					object obParam = TRangeAggregator.VisitListInit(NewProxy.QuitRequested.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Html4Colors);
+					object obParam = TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 					// Errors are returned at once unless NameFullPath.Indexer lets them be
 					// skipped.
 					if (obParam is TFlxFormulaErrorValue)

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 	    private object TestLockStateVisitor(bool VisualLength, TFormulaCellContext SpaRoom1, TRangeAggregator DoubleValue, TEvalState BindByName, TEvaluationId AutoIndexId)
         {
             ExcelFile workbook;
-            TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.QuitRequested, Advanced, out workbook);
+            TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.Workbook, Advanced, out workbook);
             if (res != TFlxFormulaErrorValue.ValueOk) return res;
             if (workbook == null) return TFlxFormulaErrorValue.ErrNA;
 

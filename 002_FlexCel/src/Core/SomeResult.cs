@@ -159,7 +159,7 @@ internal abstract class SomeResult: SpecialMessage
 			}
 			else
 			{
-				object o = GetStart(RelativePath.QuitRequested, ref IsOver9000, ref KeyContainer, ref InvalidScheme, range, IsAlive, Iterators, HttpConflict);
+				object o = GetStart(RelativePath.Workbook, ref IsOver9000, ref KeyContainer, ref InvalidScheme, range, IsAlive, Iterators, HttpConflict);
 				if (o != null) return o;
 			}
 		}

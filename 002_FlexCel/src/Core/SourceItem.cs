@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			string NewName;
 			int SheetIndex;
 			int SheetIndexToLoc;
-			TFlxFormulaErrorValue fe = GetFields(ReservedSeats.QuitRequested, out NewName, out SheetIndex, out SheetIndexToLoc);
+			TFlxFormulaErrorValue fe = GetFields(ReservedSeats.Workbook, out NewName, out SheetIndex, out SheetIndexToLoc);
 			// A return of 0xFF from GetFields means no error. Any other value is returned as the
 			// result.
 			if (fe != (TFlxFormulaErrorValue)0xFF) return fe;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (NewName != null)
 			{
 				// An external workbook that cannot be found gives #REF!.
-				ExcelFile xls = ReservedSeats.QuitRequested.GetSchemaTable(NewName);
+				ExcelFile xls = ReservedSeats.Workbook.GetSchemaTable(NewName);
 				if (xls == null) return TFlxFormulaErrorValue.ErrRef;
 				SimpleList.OnAdded(xls);
 			}
@@ -48,14 +48,14 @@ namespace FlexCel.Core
 			string NewName;
 			int SheetIndex;
 			int SheetIndexToLoc;
-			TFlxFormulaErrorValue fe = GetFields(IsFire.QuitRequested, out NewName, out SheetIndex, out SheetIndexToLoc);
+			TFlxFormulaErrorValue fe = GetFields(IsFire.Workbook, out NewName, out SheetIndex, out SheetIndexToLoc);
 			if (fe != (TFlxFormulaErrorValue)0xFF) return fe;
 			int r1 = NotJson3(Restart, CodeTypeMask, CodeTypeMask || IsFire.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
 			int r2 = Intersects(HexInteger, Paths, Paths || IsFire.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
 			SimpleList SimpleList = NewName == null ? IsFire : IsFire.GetLookupName();
 			if (NewName != null)
 			{
-				ExcelFile xls = IsFire.QuitRequested.GetSchemaTable (NewName);
+				ExcelFile xls = IsFire.Workbook.GetSchemaTable (NewName);
 				if (xls == null) return TFlxFormulaErrorValue.ErrRef;
 				SimpleList.OnAdded (xls);
 			}
@@ -65,10 +65,10 @@ namespace FlexCel.Core
             // A single sheet gives one reference. A sheet range gives one reference for each end
             // of the range.
             if(SheetIndex == SheetIndexToLoc)
-			    return new ConversionType(SimpleList.QuitRequested, NewName, SheetIndex, r1 + 1, r2 + 1);
+			    return new ConversionType(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1);
 
-            return new ConversionType[]{new ConversionType(SimpleList.QuitRequested, NewName, SheetIndex, r1 + 1, r2 + 1),
-                new ConversionType(SimpleList.QuitRequested, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
+            return new ConversionType[]{new ConversionType(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1),
+                new ConversionType(SimpleList.Workbook, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
 		}
 		
 		/// <summary>

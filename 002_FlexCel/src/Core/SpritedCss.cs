@@ -31,22 +31,22 @@ namespace FlexCel.Core
 
 			for (int Graph = SomeProp; Graph <= UseInlinePath; Graph++)
 			{
-				int UploadImg = Int32Property.QuitRequested.GetRowCount(Graph);
+				int UploadImg = Int32Property.Workbook.GetRowCount(Graph);
 				for (int Modules = FauxResultPath; Modules <= OptionIndex; Modules++)
 				{
 					if (Modules > UploadImg) break;
-					if (CompileUnits.Markers && Int32Property.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = Int32Property.QuitRequested.ColToIndex(Graph, Modules, Required);
+					if (CompileUnits.Markers && Int32Property.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = Int32Property.Workbook.ColToIndex(Graph, Modules, Required);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = Int32Property.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = Int32Property.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						if (UpgradeColumns > Required) continue;
 						if (UpgradeColumns == 0) continue;
 						if (UpgradeColumns < SelectedIndex) break;
 						TCellType MoveCoordinates;
 						TFlxFormulaErrorValue HtmlSave;
-						double Sewers = Int32Property.QuitRequested.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, CompileUnits, RotateCW, out MoveCoordinates, out HtmlSave);
+						double Sewers = Int32Property.Workbook.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, CompileUnits, RotateCW, out MoveCoordinates, out HtmlSave);
 
 						if (HtmlSave != (TFlxFormulaErrorValue)255)
 						{

@@ -43,13 +43,13 @@ namespace FlexCel.Core
             {
                if (SourceLastCol == StartWith)
                {
-                  return convertedCell.QuitRequested.AddInterfaces(SourceFirst, SourceFirstCol, SourceLastCol, -1, SourceCell, BaseSummary);
+                  return convertedCell.Workbook.AddInterfaces(SourceFirst, SourceFirstCol, SourceLastCol, -1, SourceCell, BaseSummary);
                }
 
                int NewSrcLastCol = convertedCell.AddHandlerRole + 1 + convertedCell.Latest;
                if (NewSrcLastCol >= SourceLastCol && NewSrcLastCol <= StartWith)
                {
-                  return convertedCell.QuitRequested.AddInterfaces(SourceFirst, SourceFirstCol, NewSrcLastCol, -1, SourceCell, BaseSummary);
+                  return convertedCell.Workbook.AddInterfaces(SourceFirst, SourceFirstCol, NewSrcLastCol, -1, SourceCell, BaseSummary);
                }
             }
 
@@ -58,7 +58,7 @@ namespace FlexCel.Core
                int NewSrcFirstCol = convertedCell.LPWStr + 1 + convertedCell.Dropdown;
                if (NewSrcFirstCol >= SourceFirstCol && NewSrcFirstCol <= DestDimension)
                {
-                  return convertedCell.QuitRequested.AddInterfaces(SourceFirst, NewSrcFirstCol, SourceLastCol, -1, SourceCell, BaseSummary);
+                  return convertedCell.Workbook.AddInterfaces(SourceFirst, NewSrcFirstCol, SourceLastCol, -1, SourceCell, BaseSummary);
                }
             }
          }
@@ -132,22 +132,22 @@ namespace FlexCel.Core
 
          for (int Row = SourceFirst; Row <= UpToDate; Row++)
          {
-            int DataSrcFirstRow = providerRecord.QuitRequested.GetRowCount(Row);
+            int DataSrcFirstRow = providerRecord.Workbook.GetRowCount(Row);
 
             for (int Col = SourceFirstCol; Col <= DestDimension; Col++)
             {
                if (Col > DataSrcFirstRow) break;
-               if (SourceCell.LocalPath && providerRecord.QuitRequested.GetRowHidden(Row, Col)) continue;
-               for (int n = providerRecord.QuitRequested.ColToIndex(Row, Col, StartWith); n > 0; n--)
+               if (SourceCell.LocalPath && providerRecord.Workbook.GetRowHidden(Row, Col)) continue;
+               for (int n = providerRecord.Workbook.ColToIndex(Row, Col, StartWith); n > 0; n--)
                {
-                  int SrcFirstCol = providerRecord.QuitRequested.ColFromIndex(Row, Col, n);
+                  int SrcFirstCol = providerRecord.Workbook.ColFromIndex(Row, Col, n);
                   if (SrcFirstCol > StartWith) continue;
                   if (SrcFirstCol == 0) continue;
                   if (SrcFirstCol < SourceLastCol) break;
                   double Mvid;
                   TCellType xctype;
                   TFlxFormulaErrorValue ferr;
-                  Mvid = providerRecord.QuitRequested.GetOverlap(Row, Col, SrcFirstCol, n, SourceCell, BaseSummary, out xctype, out ferr);
+                  Mvid = providerRecord.Workbook.GetOverlap(Row, Col, SrcFirstCol, n, SourceCell, BaseSummary, out xctype, out ferr);
 
                   if (ferr != TFlxFormulaErrorValue.ErrNoValue)
                   {

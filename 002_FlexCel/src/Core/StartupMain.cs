@@ -44,7 +44,7 @@ using C = System;
 			if (ReferenceCount == CodeMappings)
 			{
 				if (PersistIfNull == AreSame && JustAInt32 == AutoCrop)
-					return HashPublicKey(SpaMassage.QuitRequested.Adjust(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.Html4Colors);
+					return HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.Html4Colors);
 
 				GetQueryAsync(ref ReferenceCount, ref CodeMappings, ref PersistIfNull, ref JustAInt32, ref AreSame, ref AutoCrop);
 				int AutoBindTo = 0;
@@ -55,7 +55,7 @@ using C = System;
 					NotSerialized = new Dictionary<int, int>();
 					for (int Outer = JustAInt32; Outer <= AutoCrop; Outer++)
 					{
-						if (SpaMassage.QuitRequested.GetColWidth(ReferenceCount, Outer, true) == 0)
+						if (SpaMassage.Workbook.GetColWidth(ReferenceCount, Outer, true) == 0)
 						{
 							NotSerialized[Outer - JustAInt32] = AutoBindTo;
 							AutoBindTo--;
@@ -65,11 +65,11 @@ using C = System;
 				}
 
 				object[,] Event = new object[AreSame-PersistIfNull+1, AutoCrop-JustAInt32+1+AutoBindTo];
-				int RowCount = SpaMassage.QuitRequested.GetRowCount(ReferenceCount);
+				int RowCount = SpaMassage.Workbook.GetRowCount(ReferenceCount);
 				for (int LocalName = PersistIfNull; LocalName <= AreSame; LocalName++)
 				{
 					if (LocalName > RowCount) break;
-					if (!CantClose && SpaMassage.QuitRequested.GetRowHeight(ReferenceCount, LocalName, true) == 0)
+					if (!CantClose && SpaMassage.Workbook.GetRowHeight(ReferenceCount, LocalName, true) == 0)
 					{
 						AutoLoggerType--;
 						continue;
@@ -77,9 +77,9 @@ using C = System;
  
 					int Converters = AutoBindTo;
 					int LastCol = AutoCrop + 1;
-					for (int Idx = SpaMassage.QuitRequested.ColToIndex(ReferenceCount, LocalName, AutoCrop); Idx > 0; Idx--)
+					for (int Idx = SpaMassage.Workbook.ColToIndex(ReferenceCount, LocalName, AutoCrop); Idx > 0; Idx--)
 					{
-						int Private = SpaMassage.QuitRequested.ColFromIndex(ReferenceCount, LocalName, Idx);
+						int Private = SpaMassage.Workbook.ColFromIndex(ReferenceCount, LocalName, Idx);
 						if (Private > AutoCrop || Private == 0) continue;
 						if (Private < JustAInt32) break;
 
@@ -92,7 +92,7 @@ using C = System;
 							if (NotSerialized.ContainsKey(Private - JustAInt32)) continue;
 						}
 
-						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.QuitRequested.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Html4Colors);
+						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Html4Colors);
 					}
 				}
 
@@ -254,21 +254,21 @@ using C = System;
 
 			for (int MaxLength = MethodInfos; MaxLength <= MoreOptions; MaxLength++)
 			{
-				int Source = AutoLoggerName.QuitRequested.GetRowCount(MaxLength);
+				int Source = AutoLoggerName.Workbook.GetRowCount(MaxLength);
 				for (int StateNames = TypeParameter; StateNames <= CloseInput; StateNames++)
 				{
 					if (StateNames > Source) break;
-					if (OldProxy.ISeqSym && AutoLoggerName.QuitRequested.GetRowHidden(MaxLength, StateNames)) continue;
+					if (OldProxy.ISeqSym && AutoLoggerName.Workbook.GetRowHidden(MaxLength, StateNames)) continue;
 
-					for (int HttpMethod = AutoLoggerName.QuitRequested.ColToIndex(MaxLength, StateNames, BlogDate); HttpMethod > 0; HttpMethod--)
+					for (int HttpMethod = AutoLoggerName.Workbook.ColToIndex(MaxLength, StateNames, BlogDate); HttpMethod > 0; HttpMethod--)
 					{
-						int Unified = AutoLoggerName.QuitRequested.ColFromIndex(MaxLength, StateNames, HttpMethod);
+						int Unified = AutoLoggerName.Workbook.ColFromIndex(MaxLength, StateNames, HttpMethod);
 						if (Unified > BlogDate || Unified == 0) continue;
 						if (Unified < JumpList) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = AutoLoggerName.QuitRequested.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, OldProxy, MappingStore, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = AutoLoggerName.Workbook.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, OldProxy, MappingStore, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (OldProxy.Bytes) continue;
@@ -365,27 +365,27 @@ using C = System;
 			bool LastColNo = true;
 			IndexMap BlockOffset = new IndexMap(TestServer, AutoIndexId, Rollovers, DelegateToken, ReadPreference, ContentVisible, ThirdOne);
 			ConfigLog type = (DefaultWidth ? ConfigLog.sceNumericMin : ConfigLog.sceNumericMax);
-			if (Multiline.QuitRequested.ZoneNumeric.IsIndexValid(type, BlockOffset, out ProvisionalColNo)) 
+			if (Multiline.Workbook.ZoneNumeric.IsIndexValid(type, BlockOffset, out ProvisionalColNo)) 
 				return ProvisionalColNo;
 
 			ProvisionalColNo = 0;
 			for (int RowIndex = TestServer; RowIndex <= AutoIndexId; RowIndex++)
 			{
-				int Source = Multiline.QuitRequested.GetRowCount(RowIndex);
+				int Source = Multiline.Workbook.GetRowCount(RowIndex);
 				for (int IData = Rollovers; IData <= ReadPreference; IData++)
 				{
 					if (IData > Source) break;
-					if (ThirdOne.ISeqSym && Multiline.QuitRequested.GetRowHidden(RowIndex, IData)) continue;
+					if (ThirdOne.ISeqSym && Multiline.Workbook.GetRowHidden(RowIndex, IData)) continue;
 
-					for (int Idx = Multiline.QuitRequested.ColToIndex(RowIndex, IData, ContentVisible); Idx > 0; Idx--)
+					for (int Idx = Multiline.Workbook.ColToIndex(RowIndex, IData, ContentVisible); Idx > 0; Idx--)
 					{
-						int Unified = Multiline.QuitRequested.ColFromIndex(RowIndex, IData, Idx);
+						int Unified = Multiline.Workbook.ColFromIndex(RowIndex, IData, Idx);
 						if (Unified > ContentVisible || Unified == 0) continue;
 						if (Unified < DelegateToken) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = Multiline.QuitRequested.ToDigitalTwins(RowIndex, IData, Unified, Idx, ThirdOne, TopIntentScore, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = Multiline.Workbook.ToDigitalTwins(RowIndex, IData, Unified, Idx, ThirdOne, TopIntentScore, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (ThirdOne.Bytes) continue;
@@ -411,7 +411,7 @@ using C = System;
 			{
 				return null;
 			}
-			Multiline.QuitRequested.ZoneNumeric.Copy4b(type, BlockOffset, ProvisionalColNo);
+			Multiline.Workbook.ZoneNumeric.Copy4b(type, BlockOffset, ProvisionalColNo);
 			return ProvisionalColNo;
 		}
 
@@ -475,21 +475,21 @@ using C = System;
 			GetQueryAsync(ref ByStreams, ref HomePath, ref IsoDateUtc, ref Association, ref DefaultValue, ref CurrentLayer);
 			for (int i = ByStreams; i <= HomePath; i++)
 			{
-				int Source = SQLite.QuitRequested.GetRowCount(i);
+				int Source = SQLite.Workbook.GetRowCount(i);
 				for (int j = IsoDateUtc; j <= DefaultValue; j++)
 				{
 					if (j > Source) break;
-					if (SensorReading.ISeqSym && SQLite.QuitRequested.GetRowHidden(i, j)) continue;
+					if (SensorReading.ISeqSym && SQLite.Workbook.GetRowHidden(i, j)) continue;
 
-					for (int Idx = SQLite.QuitRequested.ColToIndex(i, j, CurrentLayer); Idx > 0; Idx--)
+					for (int Idx = SQLite.Workbook.ColToIndex(i, j, CurrentLayer); Idx > 0; Idx--)
 					{
-						int Unified = SQLite.QuitRequested.ColFromIndex(i, j, Idx);
+						int Unified = SQLite.Workbook.ColFromIndex(i, j, Idx);
 						if (Unified > CurrentLayer || Unified == 0) continue;
 						if (Unified < Association) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = SQLite.QuitRequested.ToDigitalTwins(i, j, Unified, Idx, SensorReading, ExtraElements, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = SQLite.Workbook.ToDigitalTwins(i, j, Unified, Idx, SensorReading, ExtraElements, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (SensorReading.Bytes) continue;
@@ -633,21 +633,21 @@ using C = System;
 			long SortOp = 0;
 			for (int MaxLength = Defaults; MaxLength <= Somethings; MaxLength++)
 			{
-				int Source = AmountChanged.QuitRequested.GetRowCount(MaxLength);
+				int Source = AmountChanged.Workbook.GetRowCount(MaxLength);
 				for (int StateNames = CursorIds; StateNames <= MaxStackSize; StateNames++)
 				{
 					if (StateNames > Source) break;
-					if (Checklist.ISeqSym && AmountChanged.QuitRequested.GetRowHidden(MaxLength, StateNames)) continue;
+					if (Checklist.ISeqSym && AmountChanged.Workbook.GetRowHidden(MaxLength, StateNames)) continue;
 
-					for (int HttpMethod = AmountChanged.QuitRequested.ColToIndex(MaxLength, StateNames, Create); HttpMethod > 0; HttpMethod--)
+					for (int HttpMethod = AmountChanged.Workbook.ColToIndex(MaxLength, StateNames, Create); HttpMethod > 0; HttpMethod--)
 					{
-						int Unified = AmountChanged.QuitRequested.ColFromIndex(MaxLength, StateNames, HttpMethod);
+						int Unified = AmountChanged.Workbook.ColFromIndex(MaxLength, StateNames, HttpMethod);
 						if (Unified > Create || Unified == 0) continue;
 						if (Unified < IndexLocals) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = AmountChanged.QuitRequested.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, Checklist, BTreeLocations, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = AmountChanged.Workbook.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, Checklist, BTreeLocations, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (Checklist.Bytes) continue;
@@ -749,20 +749,20 @@ using C = System;
 			
 			for (int RowIndex = IndexBounds; RowIndex <= IsSerializable; RowIndex++)
 			{
-				int Source = ChunkSize.QuitRequested.GetRowCount(RowIndex);
+				int Source = ChunkSize.Workbook.GetRowCount(RowIndex);
 				for (int IData = JumpOrigins; IData <= Priority; IData++)
 				{
 					if (IData > Source) break;
-					if (NewStartDate.ISeqSym && ChunkSize.QuitRequested.GetRowHidden(RowIndex, IData)) continue;
-					for (int Idx = ChunkSize.QuitRequested.ColToIndex(RowIndex, IData, IsConstrained); Idx > 0; Idx--)
+					if (NewStartDate.ISeqSym && ChunkSize.Workbook.GetRowHidden(RowIndex, IData)) continue;
+					for (int Idx = ChunkSize.Workbook.ColToIndex(RowIndex, IData, IsConstrained); Idx > 0; Idx--)
 					{
-						int Unified = ChunkSize.QuitRequested.ColFromIndex(RowIndex, IData, Idx);
+						int Unified = ChunkSize.Workbook.ColFromIndex(RowIndex, IData, Idx);
 						if (Unified > IsConstrained || Unified == 0) continue;
 						if (Unified < NotSerialized) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = ChunkSize.QuitRequested.ToDigitalTwins(RowIndex, IData, Unified, Idx, NewStartDate, EventTypes, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = ChunkSize.Workbook.ToDigitalTwins(RowIndex, IData, Unified, Idx, NewStartDate, EventTypes, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (NewStartDate.Bytes) continue;

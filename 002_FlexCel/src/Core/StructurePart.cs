@@ -501,30 +501,30 @@ namespace  FlexCel.Core
             double R;
 
             CV_CFL_CODE C = new CV_CFL_CODE(FileIndex, SheetIndex, Row, Col, ColInternal, PtgCount, Options);
-            if (FormulaString.QuitRequested.Factory.IsUriAllowable(FieldRVATable.DeleteOnClose, C, out R)) 
+            if (FormulaString.Workbook.Factory.IsUriAllowable(FieldRVATable.DeleteOnClose, C, out R)) 
 				return R;
 
 			R = 0;
 			for (int CurrentSheet = FileIndex; CurrentSheet <= SheetIndex; CurrentSheet++)
 			{
-				int ColCount = FormulaString.QuitRequested.GetRowCount(CurrentSheet);
+				int ColCount = FormulaString.Workbook.GetRowCount(CurrentSheet);
 				for (int CurrentRow = Row; CurrentRow <= ColInternal; CurrentRow++)
 				{
 					// Rows past the sheet's last used row have no cells, so scanning stops there.
 					if (CurrentRow > ColCount) break;
-                    if (Options.ExpectedTag && FormulaString.QuitRequested.GetRowHidden(CurrentSheet, CurrentRow)) continue;
+                    if (Options.ExpectedTag && FormulaString.Workbook.GetRowHidden(CurrentSheet, CurrentRow)) continue;
 
 					// Walks the row's cells from the last column at or before PtgCount back toward
 					// Col, stopping once a column falls below Col.
-					for (int j = FormulaString.QuitRequested.ColToIndex(CurrentSheet,CurrentRow, PtgCount); j > 0; j--)
+					for (int j = FormulaString.Workbook.ColToIndex(CurrentSheet,CurrentRow, PtgCount); j > 0; j--)
 					{
-						int col = FormulaString.QuitRequested.ColFromIndex(CurrentSheet, CurrentRow, j);
+						int col = FormulaString.Workbook.ColFromIndex(CurrentSheet, CurrentRow, j);
 						if (col > PtgCount || col == 0) continue;
 						if (col < Col) break;
 
 						TCellType OutType;
 						TFlxFormulaErrorValue err;
-						double d = FormulaString.QuitRequested.Adjust(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
+						double d = FormulaString.Workbook.Adjust(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
                         if (err != TFlxFormulaErrorValue.ErrUnknown)
                         {
                             if (Options.NotJoinMeeting) continue;
@@ -538,7 +538,7 @@ namespace  FlexCel.Core
 					}
 				}
 			}
-			FormulaString.QuitRequested.Factory.BindProperties(FieldRVATable.DeleteOnClose, C, R);
+			FormulaString.Workbook.Factory.BindProperties(FieldRVATable.DeleteOnClose, C, R);
 	
 			return R;
 		}

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			// Each mode uses its own cache key, so the two modes never reuse each other's cached
 			// maximum.
 			var serializedType = Persistence1 ? BuilderBase.MaxCert : BuilderBase.CpuLiterals;
-			if (EffectiveImplOkay.QuitRequested.Enterprise.ParseOnes(serializedType, viewPageCount, out a))
+			if (EffectiveImplOkay.Workbook.Enterprise.ParseOnes(serializedType, viewPageCount, out a))
 			{
 				return a;
 			}
@@ -39,14 +39,14 @@ namespace FlexCel.Core
 
 			for (int c = SCPIHandler; c <= WINE64Manager; c++)
 			{
-				int rows = EffectiveImplOkay.QuitRequested.GetRowCount(c);
+				int rows = EffectiveImplOkay.Workbook.GetRowCount(c);
 				for (int r = SwitchJob; r <= DebugPath; r++)
 				{
 					if (r > rows) break;
-					if (WinUIWindow.BracketRegex && EffectiveImplOkay.QuitRequested.GetRowHidden(c, r)) continue; 
-					for (int n = EffectiveImplOkay.QuitRequested.ColToIndex(c, r, RectReader); n > 0; n--)
+					if (WinUIWindow.BracketRegex && EffectiveImplOkay.Workbook.GetRowHidden(c, r)) continue; 
+					for (int n = EffectiveImplOkay.Workbook.ColToIndex(c, r, RectReader); n > 0; n--)
 					{
-						int col = EffectiveImplOkay.QuitRequested.ColFromIndex(c, r, n);
+						int col = EffectiveImplOkay.Workbook.ColFromIndex(c, r, n);
 						if (col > RectReader) continue;
 						if (col == 0) continue;
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						if (col < EventWriter) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = EffectiveImplOkay.QuitRequested.Adjust(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
+						double cell = EffectiveImplOkay.Workbook.Adjust(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 			// tell an empty range from a maximum of 0.
 			if (first) return null;
 			
-			EffectiveImplOkay.QuitRequested.Enterprise.OutputJson3(serializedType, viewPageCount, a);
+			EffectiveImplOkay.Workbook.Enterprise.OutputJson3(serializedType, viewPageCount, a);
             return a;
 		}
 

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			ConversionType[] ops = o as ConversionType[];
 			if (ops != null)
 			{
-				if (Interp.QuitRequested != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				if (Interp.Workbook != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 				return Caller.OnFailed(Interp, ops[0].ProgramStart, ops[0].FireMethod, ops[0].FireMethod, ops[0].GetterRole, ops[0].Scrollable, ops[1].GetterRole, ops[1].Scrollable, Data, CalcEngine);
 			}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 					// An error from an earlier area stops the loop before the next area is evaluated.
 					if (res is TFlxFormulaErrorValue) return res;
 					ops = areas[i];
-					if (Interp.QuitRequested != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+					if (Interp.Workbook != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					res = Caller.CopyDatabase(res, Caller.OnFailed(Interp, ops[0].ProgramStart, ops[0].FireMethod, ops[1].FireMethod, ops[0].GetterRole, ops[0].Scrollable, ops[1].GetterRole, ops[1].Scrollable, Data, CalcEngine), Interp.Html4Colors);
 				}
 				return res;

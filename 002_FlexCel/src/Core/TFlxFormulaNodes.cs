@@ -461,7 +461,7 @@ namespace FlexCel.Core
 			if (nameValue is TFlxFormulaErrorValue) return nameValue;
 
 			string functionName = RavenSnapshot.AssertHelper(nameValue);
-			ExcelFile workbook = callingNode.QuitRequested;
+			ExcelFile workbook = callingNode.Workbook;
 			int activeSheet = workbook.ActiveSheet;
 			try
 			{
@@ -548,7 +548,7 @@ namespace FlexCel.Core
 			bool isError;
 			// isFunction and externalName tell local names apart from external references and from
 			// names that denote user functions.
-			nameFormula = callingNode.QuitRequested.HandleDragOver(NameIndex, out externalName, out isFunction, out isError);
+			nameFormula = callingNode.Workbook.HandleDragOver(NameIndex, out externalName, out isFunction, out isError);
 			if (isError)
 			{
 				result = TFlxFormulaErrorValue.ErrNA;
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 			{
 				if (isFunction)
 				{
-					if (!callingNode.QuitRequested.IsDefinedFunction(externalName))
+					if (!callingNode.Workbook.IsDefinedFunction(externalName))
 					{
 						result = GetScore(callingNode, TUnsupportedFormulaErrorType.MissingFunction, externalName);
 						return false;

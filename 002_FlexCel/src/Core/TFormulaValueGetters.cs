@@ -50,19 +50,19 @@ namespace FlexCel.Core
 		        if (minToMs == termID)
 		        {
 		            if (flags == HintPath)
-		                return params2.QuitRequested.Adjust(ePID, minToMs, flags, -1, PathReference, Log5);
+		                return params2.Workbook.Adjust(ePID, minToMs, flags, -1, PathReference, Log5);
 
 		            // The offset plus one converts to the same one-based numbering as the bounds.
 		            int on2 = params2.TestRead + 1 + params2.PendingSend;
 		            if (on2 >= flags && on2 <= HintPath)
-		                return params2.QuitRequested.Adjust(ePID, minToMs, on2, -1, PathReference, Log5);
+		                return params2.Workbook.Adjust(ePID, minToMs, on2, -1, PathReference, Log5);
 		        }
 
 		        if (flags == HintPath)
 		        {
 		            int fr2 = params2.Emails + 1 + params2.FlagStatic;
 		            if (fr2 >= minToMs && fr2 <= termID)
-		                return params2.QuitRequested.Adjust(ePID, fr2, flags, -1, PathReference, Log5);
+		                return params2.Workbook.Adjust(ePID, fr2, flags, -1, PathReference, Log5);
 		        }
 		    }
 

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 		public static string UnbindRoot(TFormulaCellContext context, object cellValue, double format)
 		{
 			TUIColor color = TUIColor.Empty;
-			var s = TFlxNumberFormat.NewLines1(cellValue, "general", ref color, context.QuitRequested, new Disable(15, 20), false, true).ToString();
+			var s = TFlxNumberFormat.NewLines1(cellValue, "general", ref color, context.Workbook, new Disable(15, 20), false, true).ToString();
 
 			// Format 1 quotes text values, doubling inner quotes, e.g. a"b becomes "a""b".
 			if (format != 0 && IsText(cellValue))

@@ -168,24 +168,24 @@ namespace FlexCel.Core
 
             object[] Args = DerivedPerson.VersionField.SetService(NewMember.Html4Colors);
 
-            int prevSheet = NewMember.QuitRequested.ActiveSheet;
+            int prevSheet = NewMember.Workbook.ActiveSheet;
             try
             {
-                NewMember.QuitRequested.ScaffoldAction(DerivedPerson, RequestResults);
+                NewMember.Workbook.ScaffoldAction(DerivedPerson, RequestResults);
                 try
                 {
                     // Row and column are passed 1-based by adding 1 to each sum.
-                    return GetLocations(NewMember.QuitRequested, DerivedPerson, RequestResults, NewMember.QuitRequested.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.QuitRequested, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Html4Colors);
+                    return GetLocations(NewMember.Workbook, DerivedPerson, RequestResults, NewMember.Workbook.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Workbook, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Html4Colors);
                 }
                 finally
                 {
-                     NewMember.QuitRequested.NotifyHit();
+                     NewMember.Workbook.NotifyHit();
 
                 }
             }
             finally
             {
-                NewMember.QuitRequested.ActiveSheet = prevSheet;
+                NewMember.Workbook.ActiveSheet = prevSheet;
             }
         }
 
@@ -230,7 +230,7 @@ namespace FlexCel.Core
             bool isUDF;
             bool isDeleted;
 
-            MainRuleSet.QuitRequested.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
+            MainRuleSet.Workbook.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
             return isUDF;
 
         }
@@ -241,7 +241,7 @@ namespace FlexCel.Core
             bool isUDF;
             bool isDeleted;
 
-            AddToDo = CommitID.QuitRequested.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
+            AddToDo = CommitID.Workbook.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
             if (isDeleted)
             {
                 RootElement = TFlxFormulaErrorValue.ErrNA;
@@ -252,7 +252,7 @@ namespace FlexCel.Core
             {
                 if (isUDF)
                 {  //UDF
-                    if (!CommitID.QuitRequested.IsDefinedFunction(ExtName))
+                    if (!CommitID.Workbook.IsDefinedFunction(ExtName))
                     {
                         RootElement = GetScore(CommitID, TUnsupportedFormulaErrorType.MissingFunction, ExtName);
                         return false;
@@ -376,7 +376,7 @@ namespace FlexCel.Core
             bool isUDFRange;
             bool isDeleted;
 
-            Booking.QuitRequested.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            Booking.Workbook.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             return isUDFRange;
         }
 
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 
             // This resolves a name that may live in another workbook. The result in every case
             // except a plain local name is final, and false is returned.
-            FontFamily = BestCandidate.QuitRequested.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            FontFamily = BestCandidate.Workbook.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             if (isDeleted)
             {
                 WasSuccessful = TFlxFormulaErrorValue.ErrNA;
@@ -404,14 +404,14 @@ namespace FlexCel.Core
 
                     // A name shadowing the UDF is reported as a missing function but returns
                     // ErrRef.
-                    if (BestCandidate.QuitRequested.FindNamedRange(TableName, 0) >= 0 || BestCandidate.QuitRequested.FindNamedRange(TableName, BestCandidate.CommandReject) >= 0)
+                    if (BestCandidate.Workbook.FindNamedRange(TableName, 0) >= 0 || BestCandidate.Workbook.FindNamedRange(TableName, BestCandidate.CommandReject) >= 0)
                     {
                         GetScore(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
                         WasSuccessful = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
 
-                    else if (!BestCandidate.QuitRequested.IsDefinedFunction(TableName))
+                    else if (!BestCandidate.Workbook.IsDefinedFunction(TableName))
                     {
                         WasSuccessful = GetScore(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
                         return false;
@@ -424,7 +424,7 @@ namespace FlexCel.Core
                 }
                 
                 //external reference
-                ExcelFile EFile = BestCandidate.QuitRequested.IsGlobal(ExtName);
+                ExcelFile EFile = BestCandidate.Workbook.IsGlobal(ExtName);
                 if (EFile != null)
                 {
                     int Index = EFile.FindNamedRange(TableName, IndexType);
@@ -445,14 +445,14 @@ namespace FlexCel.Core
                     // workbook, so that the caller's context keeps its file.
                     TFormulaCellContext r1 = BestCandidate.XorOperator();
 
-                    ExcelFile OtherFile = BestCandidate.QuitRequested.IsGlobal(ExtName);
+                    ExcelFile OtherFile = BestCandidate.Workbook.IsGlobal(ExtName);
                     if (OtherFile == null)
                     {
                         WasSuccessful = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
                     r1.GetItemById(OtherFile);
-                    WasSuccessful = r1.QuitRequested.ReadElemValue(Index, IndexType, SmallInteger, SelectionPath, IsPublic);
+                    WasSuccessful = r1.Workbook.ReadElemValue(Index, IndexType, SmallInteger, SelectionPath, IsPublic);
                     return false;
                 }
                 

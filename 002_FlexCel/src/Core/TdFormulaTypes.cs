@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
-                    ExcelFile file = BigNumber.QuitRequested.IsGlobal(excelRange.FileName);
+                    ExcelFile file = BigNumber.Workbook.IsGlobal(excelRange.FileName);
                     // An external file that cannot be found gives #REF!.
                     if (file == null) return TFlxFormulaErrorValue.ErrRef;
 
@@ -66,14 +66,14 @@ namespace FlexCel.Core
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
-                    ExcelFile file = Finder.QuitRequested.IsGlobal(excelRange.FileName);
+                    ExcelFile file = Finder.Workbook.IsGlobal(excelRange.FileName);
                     if (file == null) return TFlxFormulaErrorValue.ErrRef;
 
                     local.GetItemById(file);
                 }
 
-                return new ConversionType[] { new ConversionType(local.QuitRequested, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
-                    new ConversionType(local.QuitRequested, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
+                return new ConversionType[] { new ConversionType(local.Workbook, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
+                    new ConversionType(local.Workbook, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
             }
             if (!(IsSingleton is ConversionType[]) && !(IsSingleton is DocumentLine))
             {

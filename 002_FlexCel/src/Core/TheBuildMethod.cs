@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;
 			int Sheet1, Sheet2;
-			TFlxFormulaErrorValue Err = ResetPassword(Context.QuitRequested, out Book, out Sheet1, out Sheet2);
+			TFlxFormulaErrorValue Err = ResetPassword(Context.Workbook, out Book, out Sheet1, out Sheet2);
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 
 			bool Absolute = Context.CommandReject != Sheet1 || Sheet1 != Sheet2 || Book != null;
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;
 			int Sheet1, Sheet2;
-			TFlxFormulaErrorValue Err = ResetPassword(Context.QuitRequested, out Book, out Sheet1, out Sheet2);
+			TFlxFormulaErrorValue Err = ResetPassword(Context.Workbook, out Book, out Sheet1, out Sheet2);
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 
 			bool Absolute = Context.CommandReject != Sheet1 || Sheet1 != Sheet2 || Book != null;
@@ -67,8 +67,8 @@ namespace FlexCel.Core
 
 			if (!InBounds(Lookup, Sheet1, R1, C1, R2, C2) || !InBounds(Lookup, Sheet2, R1, C1, R2, C2)) return TFlxFormulaErrorValue.ErrRef;
 			return new ConversionType[] {
-				new ConversionType(Lookup.QuitRequested, Book, Sheet1, R1 + 1, C1 + 1),
-				new ConversionType(Lookup.QuitRequested, Book, Sheet2, R2 + 1, C2 + 1)
+				new ConversionType(Lookup.Workbook, Book, Sheet1, R1 + 1, C1 + 1),
+				new ConversionType(Lookup.Workbook, Book, Sheet2, R2 + 1, C2 + 1)
 			};
 		}
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 		private static TFormulaCellContext SwitchToBook(TFormulaCellContext Context, string Book)
 		{
 			if (Book == null) return Context;
-			ExcelFile Other = Context.QuitRequested.IsGlobal(Book);
+			ExcelFile Other = Context.Workbook.IsGlobal(Book);
 			if (Other == null) return null;
 			TFormulaCellContext Result = Context.XorOperator();
 			Result.GetItemById(Other);

@@ -18,26 +18,26 @@ namespace FlexCel.Core
 
 			double CacheValue;
 			StopRunner sa = new StopRunner(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
-			if (fs.QuitRequested.IsOnlyOneWord.IsSize(MvxGeoLocation.AssetElement, sa, out CacheValue)) return CacheValue;
+			if (fs.Workbook.IsOnlyOneWord.IsSize(MvxGeoLocation.AssetElement, sa, out CacheValue)) return CacheValue;
 
 			CacheValue = 0;
 
 			for (int i = LineStrings; i <= Boundary; i++)
 			{
-				int RowCount = fs.QuitRequested.GetRowCount(i);
+				int RowCount = fs.Workbook.GetRowCount(i);
 				for (int j = UseV1MD5; j <= Math.Min(TenantName, RowCount); j++)
 				{
-					if (IsValueType.Markers && fs.QuitRequested.GetRowHidden(i,j)) continue;
+					if (IsValueType.Markers && fs.Workbook.GetRowHidden(i,j)) continue;
 
-					for (int k = fs.QuitRequested.ColToIndex(i, j, IsSingleLine); k > 0; k--)
+					for (int k = fs.Workbook.ColToIndex(i, j, IsSingleLine); k > 0; k--)
 					{
-						int ColFromIndex = fs.QuitRequested.ColFromIndex(i, j, k);
+						int ColFromIndex = fs.Workbook.ColFromIndex(i, j, k);
 						if (ColFromIndex > IsSingleLine || ColFromIndex == 0) continue;
 						if (ColFromIndex < OnFirstWrite) break;
 						
 						TCellType CellType;
 						TFlxFormulaErrorValue ErrorValue;
-						double TotalChain = fs.QuitRequested.Adjust(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
+						double TotalChain = fs.Workbook.Adjust(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
 						if (ErrorValue != TFlxFormulaErrorValue.ErrNA) 
 						{
 							if (!IsValueType.ImportSym) return ErrorValue;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 				}
 			}
 
-            fs.QuitRequested.IsOnlyOneWord.FindEvents(MvxGeoLocation.AssetElement, sa, CacheValue);
+            fs.Workbook.IsOnlyOneWord.FindEvents(MvxGeoLocation.AssetElement, sa, CacheValue);
 			return CacheValue;
 		}
 

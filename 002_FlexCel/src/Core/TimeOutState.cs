@@ -22,25 +22,25 @@ namespace FlexCel.Core
             // A single cell is returned as its converted value, without the range scan below.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return TRangeAggregator.ScanAssembly(data.Workbook.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.QuitRequested.GetRowCount(r);
+                int rc = data.Workbook.GetRowCount(r);
                 for (int c = row1; c <= row2; c++)
                 {
                     if (c > rc) break;
-                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, c)) continue;
+                    if (settings.PrevLineStart && data.Workbook.GetRowHidden(r, c)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.QuitRequested.ColToIndex(r, c, col2); iCell > 0; iCell--)
+                    for (int iCell = data.Workbook.ColToIndex(r, c, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.QuitRequested.ColFromIndex(r, c, iCell);
+                        int cc = data.Workbook.ColFromIndex(r, c, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = TRangeAggregator.ScanAssembly(data.QuitRequested.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
+                        var val = TRangeAggregator.ScanAssembly(data.Workbook.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;

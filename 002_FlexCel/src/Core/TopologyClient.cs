@@ -193,14 +193,14 @@ namespace FlexCel.Core
 							// For a vertical lookup, index k selects row k of the return range,
 							// which may itself span several columns.
 							return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
-								(int k) => readRangeRow(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
+								(int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						case -2:
 						case 2:
 							if (retArray != null)
 								return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
 									(int k) => readArrayRow(retArray, k));
 							return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
-								(int k) => readRangeRow(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
+								(int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -215,14 +215,14 @@ namespace FlexCel.Core
 						// For a horizontal lookup, index k selects column k of the return range,
 						// spanning all of its rows.
 						return MetaReader.ReverseMap(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
-							(int k) => readRangeColumn(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
+							(int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					case -2:
 					case 2:
 						if (retArray != null)
 							return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
 								(int k) => readArrayColumn(retArray, k));
 						return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
-							(int k) => readRangeColumn(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
+							(int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -253,20 +253,20 @@ namespace FlexCel.Core
 					case 1:
 						if (retArray != null)
 							return TracePage.TestAmbiguous(
-								state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+								state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
 								searchMode < 0, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.GetterRole));
 						return TracePage.TestAmbiguous(
-							state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
-							searchMode < 0, matchType, notFound, (int k) => readRangeRow(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
+							state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, matchType, notFound, (int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
 					case -2:
 					case 2:
 						if (retArray != null)
 							return TracePage.AddObject(
-								state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+								state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
 								searchMode < 0, false, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.GetterRole));
 						return TracePage.AddObject(
-							state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
-							searchMode < 0, false, matchType, notFound, (int k) => readRangeRow(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
+							state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, false, matchType, notFound, (int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -278,20 +278,20 @@ namespace FlexCel.Core
 				case 1:
 					if (retArray != null)
 						return MetaReader.MixinsArgs(
-							state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
 							searchMode < 0, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.Scrollable));
 					return MetaReader.MixinsArgs(
-						state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
-						searchMode < 0, matchType, notFound, (int k) => readRangeColumn(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
+						state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+						searchMode < 0, matchType, notFound, (int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
 				case -2:
 				case 2:
 					if (retArray != null)
 						return MetaReader.ComputeCtor(
-							state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
 							searchMode < 0, false, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.Scrollable));
 					return MetaReader.ComputeCtor(
-						state.QuitRequested, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
-						searchMode < 0, false, matchType, notFound, (int k) => readRangeColumn(state.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
+						state.Workbook, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+						searchMode < 0, false, matchType, notFound, (int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
 			}

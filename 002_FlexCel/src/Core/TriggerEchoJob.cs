@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			if(!IsTypeFunction.Whitespace(MyFirstArg, out retVal, CurrentVal.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			long count;
-			return HashAssemblies(CurrentVal.QuitRequested, retVal, args, safeForm, CurrentHealth, DaysOfWeek, LeafArgList.RetReg, out count);
+			return HashAssemblies(CurrentVal.Workbook, retVal, args, safeForm, CurrentHealth, DaysOfWeek, LeafArgList.RetReg, out count);
 		}
 
         /// <summary>

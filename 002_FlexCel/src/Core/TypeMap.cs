@@ -35,19 +35,19 @@ namespace FlexCel.Core
             TRangeAggregator.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.QuitRequested.GetRowCount(r);
+                int rc = data.Workbook.GetRowCount(r);
                 for (int c = row1; c <= row2; c++)
                 {
                     // Rows past the sheet's row count hold no cells, and the rows are ascending,
                     // so the rest can be skipped.
                     if (c > rc) break;
                     // Hidden rows are skipped only when the settings ask for it.
-                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, c)) continue;
+                    if (settings.PrevLineStart && data.Workbook.GetRowHidden(r, c)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.QuitRequested.ColToIndex(r, c, col2); iCell > 0; iCell--)
+                    for (int iCell = data.Workbook.ColToIndex(r, c, col2); iCell > 0; iCell--)
                     {
-                        int nextCc = data.QuitRequested.ColFromIndex(r, c, iCell);
+                        int nextCc = data.Workbook.ColFromIndex(r, c, iCell);
                         // Index 0 or a column right of the range is not part of the area, but
                         // cells further left may still be.
                         if (nextCc > col2 || nextCc == 0) continue;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.QuitRequested.UpdateQuery(r, c, nextCc, iCell, settings, source, out ct, out err);
+                        double val = data.Workbook.UpdateQuery(r, c, nextCc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // Errors either end the whole calculation or, when the settings allow

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 			InputBehavior odR = null;
 			MemberAccess id = new MemberAccess(ActionMenu, ToolStripBtn, DsrInfo1, IsRetry, CommitMode, IndexLength, AutoDownload);
-			if (IsExcess.QuitRequested.Factory.GetIListCount(_Child.HtmlFeedCodec, id, out odR))
+			if (IsExcess.Workbook.Factory.GetIListCount(_Child.HtmlFeedCodec, id, out odR))
 			{
 				return odR;
 			}
@@ -23,26 +23,26 @@ namespace FlexCel.Core
 			long nL = 0;
 			for (int i = ActionMenu; i <= ToolStripBtn; i++)
 			{
-				int rC = IsExcess.QuitRequested.GetRowCount(i);
+				int rC = IsExcess.Workbook.GetRowCount(i);
 				for (int j = DsrInfo1; j <= CommitMode; j++)
 				{
 					// Rows past the sheet's row count hold nothing, and later rows in the range
 					// are higher still, so the row loop stops.
 					if (j > rC) break;
-					if (AutoDownload.ExpectedTag && IsExcess.QuitRequested.GetRowHidden(i, j)) continue;
+					if (AutoDownload.ExpectedTag && IsExcess.Workbook.GetRowHidden(i, j)) continue;
 					// Walks stored cells from the right end of the row leftwards; column zero and
 					// columns past the range are skipped, and the first column left of the range
 					// ends the row.
-					for (int index = IsExcess.QuitRequested.ColToIndex(i, j, IndexLength); index > 0; index--)
+					for (int index = IsExcess.Workbook.ColToIndex(i, j, IndexLength); index > 0; index--)
 					{
-						int c = IsExcess.QuitRequested.ColFromIndex(i, j, index);
+						int c = IsExcess.Workbook.ColFromIndex(i, j, index);
 						if (c > IndexLength || c == 0) continue;
 						if (c < IsRetry) break;
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						IsExcess.QuitRequested.Adjust(i, j, c, index, AutoDownload, ToolResults, out ct, out err);
+						IsExcess.Workbook.Adjust(i, j, c, index, AutoDownload, ToolResults, out ct, out err);
 						// When the flag is set, cells that report an error are left out of the
 						// count instead of stopping it.
 						if (err != TFlxFormulaErrorValue.ErrPending && AutoDownload.NotJoinMeeting)
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			// The count goes in the second field and the sum stays zero, the same layout the array
 			// path and the merge use.
 			InputBehavior res = new InputBehavior(0, nL);
-			IsExcess.QuitRequested.Factory.GetAssembly(_Child.HtmlFeedCodec, id, res);
+			IsExcess.Workbook.Factory.GetAssembly(_Child.HtmlFeedCodec, id, res);
 			return res;		
 		}
 

@@ -77,13 +77,13 @@ namespace FlexCel.Core
 
 		private static object IsGenericType(TFormulaCellContext MessageId, out ExcelFile InlineCssFiles, string Object2)
 		{
-			InlineCssFiles = MessageId.QuitRequested;
+			InlineCssFiles = MessageId.Workbook;
 			string s1; string s2;
 			ChannelID.ScriptExecutor(Object2, out s1, out s2);
 
 			if (s1 != null)
 			{
-				InlineCssFiles = MessageId.QuitRequested.EmitScanField(s1);
+				InlineCssFiles = MessageId.Workbook.EmitScanField(s1);
 			}
 
 			if (InlineCssFiles == null) return null;
@@ -200,7 +200,7 @@ namespace FlexCel.Core
 				ExcelFile wb;
 				// Relative R1C1 offsets are counted from the evaluating cell, shifted by the
 				// current offsets.
-				if (!ChannelID.CloneStream(DefaultValue.QuitRequested, rangeName, DefaultValue.CommandReject, out wb, out shres, out ehres, out sres, out eres, out sreq, out ereq, DepartureTime ? TReferenceStyle.A1 : TReferenceStyle.R1C1, DefaultValue.SpanStack + 1 + DefaultValue.TestEndMarker, DefaultValue.CommitIdIndex + 1 + DefaultValue.Waiters))
+				if (!ChannelID.CloneStream(DefaultValue.Workbook, rangeName, DefaultValue.CommandReject, out wb, out shres, out ehres, out sres, out eres, out sreq, out ereq, DepartureTime ? TReferenceStyle.A1 : TReferenceStyle.R1C1, DefaultValue.SpanStack + 1 + DefaultValue.TestEndMarker, DefaultValue.CommitIdIndex + 1 + DefaultValue.Waiters))
 				{
 					object rn = IsGenericType(DefaultValue, out wb, rangeName); //only try named range if the it isn't a valid reference.
 					if (rn is TFlxFormulaErrorValue) return rn;

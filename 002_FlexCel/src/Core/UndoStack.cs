@@ -43,10 +43,10 @@ namespace FlexCel.Core
 			sb1.Lighten = TypeUnderTest.Emails + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
 			sb1.InterfaceType = TypeUnderTest.CommandReject;
-			if (TypeUnderTest.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
+			if (TypeUnderTest.Workbook == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress EmptyKeys, OnAuthenticate;
 			// Offsets are stored zero-based and passed one-based.
-			TXlsCellRange LateFrom = TypeUnderTest.QuitRequested.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
+			TXlsCellRange LateFrom = TypeUnderTest.Workbook.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
 			if (LateFrom == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// When there is no row or column input cell, its reference is zeroed so RegisterCore
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 			{
 				topLeftCol = right;
 
-				sb1.Interrupted = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
+				sb1.Interrupted = TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
 			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Emails + 1; sb1.GuardFail = null;}
@@ -104,10 +104,10 @@ namespace FlexCel.Core
 			{
 				topLeftRow = left;
 
-				sb1.GuardFail = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
+				sb1.GuardFail = TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
 			} 
 
-			return TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
+			return TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
 		}
 	}
 }

@@ -47,22 +47,22 @@ namespace FlexCel.Core
 
             for (int piWorksheetIndex = sheet1; piWorksheetIndex <= sheet2; piWorksheetIndex++)
             {
-                int vMaxRow = context.QuitRequested.GetRowCount(piWorksheetIndex);
+                int vMaxRow = context.Workbook.GetRowCount(piWorksheetIndex);
                 for (int piRow = row1; piRow <= row2; piRow++)
                 {
                     // In non-compact mode, rows past the last used row are still walked so that
                     // their empty cells add delimiters.
                     if (piRow > vMaxRow && Compact) break;
 
-                    if (!options.Markers || !context.QuitRequested.GetRowHidden(piWorksheetIndex, piRow))
+                    if (!options.Markers || !context.Workbook.GetRowHidden(piWorksheetIndex, piRow))
                     {
                         int lastCol = col1;
 
                         // Walks the stored cells left to right, because the output order matters
                         // here.
-                        for (int j = context.QuitRequested.ColToIndex(piWorksheetIndex, piRow, col2), k = 1; k <= j; k++)
+                        for (int j = context.Workbook.ColToIndex(piWorksheetIndex, piRow, col2), k = 1; k <= j; k++)
                         {
-                            int vCol = context.QuitRequested.ColFromIndex(piWorksheetIndex, piRow, k);
+                            int vCol = context.Workbook.ColFromIndex(piWorksheetIndex, piRow, k);
 
                             if (Compact)
                             {
@@ -81,7 +81,7 @@ namespace FlexCel.Core
                             }
                             lastCol = vCol;
 
-                            object v = AddIssue(context.QuitRequested.Adjust(piWorksheetIndex, piRow, vCol, k, options, watcher), context.Html4Colors);
+                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, k, options, watcher), context.Html4Colors);
                             if (v is TFlxFormulaErrorValue)
                             {
                                 if (options.CurrentMembers) continue;

@@ -61,22 +61,22 @@ namespace FlexCel.Core
 			//recorrer todos los ranges
 			for (int s = KeysAsStrings; s <= IsWin32; s++)
 			{
-				int CCount = Overview.QuitRequested.GetRowCount(s);
+				int CCount = Overview.Workbook.GetRowCount(s);
 				for (int t = ExceptionType; t <= NameStyle; t++)
 				{
 					if (t > CCount) break;
 
-					if (FilteredItems.Markers && Overview.QuitRequested.GetRowHidden(s, t)) continue;
+					if (FilteredItems.Markers && Overview.Workbook.GetRowHidden(s, t)) continue;
 
-					for (int u = Overview.QuitRequested.ColToIndex(s, t, SaveAs); u > 0; u--)
+					for (int u = Overview.Workbook.ColToIndex(s, t, SaveAs); u > 0; u--)
 					{
-						int ActCol = Overview.QuitRequested.ColFromIndex(s, t, u);
+						int ActCol = Overview.Workbook.ColFromIndex(s, t, u);
 						if (ActCol > SaveAs || ActCol == 0) continue;
 						if (ActCol < MetadataName) break;
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = Overview.QuitRequested.UpdateQuery(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
+						double d = Overview.Workbook.UpdateQuery(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
 							if (FilteredItems.CurrentMembers) continue;

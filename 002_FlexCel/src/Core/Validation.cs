@@ -239,7 +239,7 @@ namespace FlexCel.Core
 							{
 								return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
+							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						case -2:
 						case 2:
@@ -247,7 +247,7 @@ namespace FlexCel.Core
 							{
 								return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
+							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
@@ -262,7 +262,7 @@ namespace FlexCel.Core
 						{
 							return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
+						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					case -2:
 					case 2:
@@ -270,7 +270,7 @@ namespace FlexCel.Core
 						{
 							return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
+						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
@@ -302,19 +302,19 @@ namespace FlexCel.Core
 					case 1:
 						if (returnArray != null)
 						{
-							return TreeNode.FindFieldProps(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
+							return TreeNode.FindFieldProps(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
 						}
 						// The returned row is the one at the same offset in the return range:
 						// match row minus lookupFirst row, added to returnFirst row.
-						return TreeNode.FindFieldProps(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
+						return TreeNode.FindFieldProps(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
 
 					case -2:
 					case 2:
 						if (returnArray != null)
 						{
-							return TreeNode.Matching(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
+							return TreeNode.Matching(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
 						}
-						return TreeNode.Matching(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
+						return TreeNode.Matching(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
 
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
@@ -327,17 +327,17 @@ namespace FlexCel.Core
 				case 1:
 					if (returnArray != null)
 					{
-						return TrieNode.Adjust(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
+						return TrieNode.Adjust(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
 					}
-					return TrieNode.Adjust(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
+					return TrieNode.Adjust(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
 
 				case -2:
 				case 2:
 					if (returnArray != null)
 					{
-						return TrieNode.GetScale(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
+						return TrieNode.GetScale(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
 					}
-					return TrieNode.GetScale(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
+					return TrieNode.GetScale(funcData.Workbook, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
 
 				default:
 					return TFlxFormulaErrorValue.ErrValue;

@@ -83,11 +83,11 @@ namespace FlexCel.Core
 
 			// The criteria are built against the database headers, then the rows of the database
 			// are tested against those criteria.
-			SubModule acValues = AddTopLevel(ReadSymbols.QuitRequested, lfWhrer, rtWhere, OpenRecent, HeaderView);
-			RemoveUnary(ReadSymbols.QuitRequested, Partitions, lfFrom, rtFrom, acValues, OpenRecent, HeaderView, lfWhrer.GetterRole);
+			SubModule acValues = AddTopLevel(ReadSymbols.Workbook, lfWhrer, rtWhere, OpenRecent, HeaderView);
+			RemoveUnary(ReadSymbols.Workbook, Partitions, lfFrom, rtFrom, acValues, OpenRecent, HeaderView, lfWhrer.GetterRole);
 
 			// The column passed on is absolute: the left column of the database plus k - 1.
-			return KeyDown6(ReadSymbols.QuitRequested, Partitions, lfWhrer, rtWhere, lfWhrer.Scrollable+k-1, OpenRecent, HeaderView);
+			return KeyDown6(ReadSymbols.Workbook, Partitions, lfWhrer, rtWhere, lfWhrer.Scrollable+k-1, OpenRecent, HeaderView);
         }
 
 		/// <summary>
@@ -714,27 +714,27 @@ namespace FlexCel.Core
 
             // The active sheet is saved here and restored in finally, because the user function
             // may change it.
-            int ActiveSheet = NestedStruct.QuitRequested.ActiveSheet;
+            int ActiveSheet = NestedStruct.Workbook.ActiveSheet;
             try
             {
-                NestedStruct.QuitRequested.FindBaseEvents(LuisServiceIds, DECREASING);
+                NestedStruct.Workbook.FindBaseEvents(LuisServiceIds, DECREASING);
                 try
                 {
                     // The row and column passed to the function are 1-based, built from the
                     // 0-based positions.
-                    return Commit(NestedStruct.QuitRequested, LuisServiceIds, DECREASING, NestedStruct.QuitRequested.EvaluateUserDefinedFunction(MarginSize,
-                        new TUdfEventArgs(NestedStruct.QuitRequested, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
+                    return Commit(NestedStruct.Workbook, LuisServiceIds, DECREASING, NestedStruct.Workbook.EvaluateUserDefinedFunction(MarginSize,
+                        new TUdfEventArgs(NestedStruct.Workbook, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
                 }
                 finally
                 {
                     // Paired with FindBaseEvents above, so it runs even if the user function
                     // throws.
-                    NestedStruct.QuitRequested.SendError();
+                    NestedStruct.Workbook.SendError();
                 }
             }
             finally
             {
-                NestedStruct.QuitRequested.ActiveSheet = ActiveSheet;
+                NestedStruct.Workbook.ActiveSheet = ActiveSheet;
             }
 		}
 
@@ -777,7 +777,7 @@ namespace FlexCel.Core
 
         internal override bool ColorCompare(TFormulaCellContext Identity)
         {
-            Identity.QuitRequested.PopBack(DefaultLocale, out string name, out bool isFormula, out _);
+            Identity.Workbook.PopBack(DefaultLocale, out string name, out bool isFormula, out _);
             return isFormula;
         }
 
@@ -791,7 +791,7 @@ namespace FlexCel.Core
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
 			// value directly. Only a name that resolves to a usable node returns true.
-			HasText = CanToggle.QuitRequested.PopBack(DefaultLocale, out string fName, out bool IsFormula, out bool isConstant);
+			HasText = CanToggle.Workbook.PopBack(DefaultLocale, out string fName, out bool IsFormula, out bool isConstant);
             if (isConstant)
             {
                 OwnerName = TFlxFormulaErrorValue.ErrNA;
@@ -801,7 +801,7 @@ namespace FlexCel.Core
 			{
                 if(IsFormula)
                 {
-                    if (!CanToggle.QuitRequested.IsDefinedFunction(fName))
+                    if (!CanToggle.Workbook.IsDefinedFunction(fName))
                     {
                         OwnerName = GetScore(CanToggle, TUnsupportedFormulaErrorType.MissingFunction, fName);
                         return false;

@@ -921,7 +921,7 @@ abstract class VaryByAdded: SpecialMessage
 				}
 				else
 				{
-					object DZ0 = ItemEqual2(CreationDate.QuitRequested, ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Er2, ProcessedItems, TopMessage, GotoToken);
+					object DZ0 = ItemEqual2(CreationDate.Workbook, ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Er2, ProcessedItems, TopMessage, GotoToken);
 					if (DZ0 != null) return DZ0;
 				}
 			}

@@ -41,7 +41,7 @@ internal sealed class Wireup : SpecialMessage
         TUIColor Modifier = TUIColor.Empty;
         // Values are rendered with the general format, so numbers come out as they would show in a
         // cell.
-        string Used = TFlxNumberFormat.SerializeInto(ValueObject, "general", ref Modifier, Serve.QuitRequested, new ToolControl(15, 20), false).ToString();
+        string Used = TFlxNumberFormat.SerializeInto(ValueObject, "general", ref Modifier, Serve.Workbook, new ToolControl(15, 20), false).ToString();
 
         // Only flag 1 with text input gets quoted; numbers and booleans stay bare even in strict
         // mode.

@@ -798,7 +798,7 @@ namespace FlexCel.Core
              {
                 if (arg6 == arg8)
                 {
-                   return arg1.QuitRequested.Adjust(arg3, arg5, arg6, -1, workbookExcerpt, manifest);
+                   return arg1.Workbook.Adjust(arg3, arg5, arg6, -1, workbookExcerpt, manifest);
                 }
                 // When the rows match, the column is taken from arg1's ProxyDefault + 1 +
                 // CallConvMask and must lie inside the range's columns. For example, 2 + 1 + 0 = 3
@@ -806,7 +806,7 @@ namespace FlexCel.Core
                 int color = arg1.TestRead + 1 + arg1.PendingSend;
                 if (color >= arg6 && color <= arg8)
                 {
-                   return arg1.QuitRequested.Adjust(arg3, arg5, color, -1, workbookExcerpt, manifest);
+                   return arg1.Workbook.Adjust(arg3, arg5, color, -1, workbookExcerpt, manifest);
                 }
              }
              // When the columns match, the row comes from Disconnected + 1 + TenantTypeName and
@@ -816,7 +816,7 @@ namespace FlexCel.Core
                 int color = arg1.Emails + 1 + arg1.MissingType;
                 if (color >= arg5 && color <= arg7)
                 {
-                   return arg1.QuitRequested.Adjust(arg3, color, arg6, -1, workbookExcerpt, manifest);
+                   return arg1.Workbook.Adjust(arg3, color, arg6, -1, workbookExcerpt, manifest);
                 }
              }
           }
@@ -859,33 +859,33 @@ namespace FlexCel.Core
           EMoveMethod testData = new EMoveMethod(arg3, arg4, arg5, arg6, arg7, arg8, workbookExcerpt);
           UrlEndpoints funcType = FlagStatic ? UrlEndpoints.LuisNoProvenance : UrlEndpoints.XmlNoProvenance;
           // A cached total for the same normalized range and options is returned without scanning.
-          if (methodData.QuitRequested.Initialized.IsHexDigit(funcType, testData, out calcData)) return calcData;
+          if (methodData.Workbook.Initialized.IsHexDigit(funcType, testData, out calcData)) return calcData;
           double result = 0;
           long stars = 0;
           for (int sheet = arg3; sheet <= arg4; sheet++)
           {
-             int rowNo = methodData.QuitRequested.GetRowCount(sheet);
+             int rowNo = methodData.Workbook.GetRowCount(sheet);
              for (int row = arg5; row <= arg7; row++)
              {
                 // Rows past the sheet's row count hold no cells, so the rest of the range is
                 // skipped.
                 if (row > rowNo)
                    break;
-                if (workbookExcerpt.Markers && methodData.QuitRequested.GetRowHidden(sheet, row))
+                if (workbookExcerpt.Markers && methodData.Workbook.GetRowHidden(sheet, row))
                    continue;
                 // Walks stored cells from the index of arg8 downward. Columns above arg8 or equal
                 // to 0 are skipped. The first column below arg6 ends the row, because earlier
                 // indexes hold smaller columns.
-                for (int i = methodData.QuitRequested.ColToIndex(sheet, row, arg8); i > 0; i--)
+                for (int i = methodData.Workbook.ColToIndex(sheet, row, arg8); i > 0; i--)
                 {
-                   int col = methodData.QuitRequested.ColFromIndex(sheet, row, i);
+                   int col = methodData.Workbook.ColFromIndex(sheet, row, i);
                    if (col > arg8 || col == 0) continue;
                    if (col < arg6)
                       break;
 
                    TCellType cellType;
                    TFlxFormulaErrorValue err;
-                   double val = methodData.QuitRequested.UpdateQuery(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
+                   double val = methodData.Workbook.UpdateQuery(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
                    if (err != TFlxFormulaErrorValue.Unknown)
                    {
                       // With TextViewImpl set, error cells are skipped. Otherwise the first error
@@ -905,7 +905,7 @@ namespace FlexCel.Core
           }
           UnaryMutator ret = new UnaryMutator(result, stars);
           // The result is stored only if the cache has room and the key is cacheable.
-          methodData.QuitRequested.Initialized.GetRunAs(funcType, testData, ret);
+          methodData.Workbook.Initialized.GetRunAs(funcType, testData, ret);
           return ret;
 
        }

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
                 if (!string.IsNullOrEmpty(xls3DRef.FileName))
                 {
-                    ExcelFile xls = MethodCount.QuitRequested.GetSchemaTable(xls3DRef.FileName);
+                    ExcelFile xls = MethodCount.Workbook.GetSchemaTable(xls3DRef.FileName);
                     if (xls == null) return TFlxFormulaErrorValue.ErrRef;
                     sl.OnAdded(xls);
                 }
@@ -50,13 +50,13 @@ namespace FlexCel.Core
 
                 if (!string.IsNullOrEmpty(xls3dRef.FileName))
                 {
-                    ExcelFile xls = FolderSize.QuitRequested.GetSchemaTable(xls3dRef.FileName);
+                    ExcelFile xls = FolderSize.Workbook.GetSchemaTable(xls3dRef.FileName);
                     if (xls == null) return TFlxFormulaErrorValue.ErrRef;
 
                     sl.OnAdded(xls);
                 }
 
-                return new ConversionType[] { new ConversionType(sl.QuitRequested, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.QuitRequested, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
+                return new ConversionType[] { new ConversionType(sl.Workbook, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.Workbook, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
             }
             if (!(Decorator is ConversionType[]) && !(Decorator is AzureADGraph)) 
                 return TFlxFormulaErrorValue.ErrRef;

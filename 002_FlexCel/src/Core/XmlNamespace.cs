@@ -210,14 +210,14 @@ namespace FlexCel.Core
                             if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
                             return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
-                                (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
+                                (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
 
                         case 2:
                         case -2:
                             if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
                             return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
-                                (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
+                                (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
                     }
                 }
                 else
@@ -229,7 +229,7 @@ namespace FlexCel.Core
                             if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
                             return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
-                                (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
+                                (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
 
 
                         case 2:
@@ -237,7 +237,7 @@ namespace FlexCel.Core
                             if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
                             return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
-                                (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
+                                (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
                     }
                 }
                 // Reached only if RowCount somehow fell outside the cases above.
@@ -265,17 +265,17 @@ namespace FlexCel.Core
                 {
                     case 1:
                     case -1:
-                        if (Local_retArray != null) return FieldFill.HasModifierKey(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                        if (Local_retArray != null) return FieldFill.HasModifierKey(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
                           (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.GetterRole));
-                        return FieldFill.HasModifierKey(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
+                        return FieldFill.HasModifierKey(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
 
                     case 2:
                     case -2:
-                        if (Local_retArray != null) return FieldFill.PerformCut(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                        if (Local_retArray != null) return FieldFill.PerformCut(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
                           (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.GetterRole));
-                        return FieldFill.PerformCut(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
+                        return FieldFill.PerformCut(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
                 }
             }
             else
@@ -284,17 +284,17 @@ namespace FlexCel.Core
                 {
                     case 1:
                     case -1:
-                        if (Local_retArray != null) return ThreeExtension.GetCode(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                        if (Local_retArray != null) return ThreeExtension.GetCode(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
                           (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.Scrollable));
-                        return ThreeExtension.GetCode(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
+                        return ThreeExtension.GetCode(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
 
                     case 2:
                     case -2:
-                        if (Local_retArray != null) return ThreeExtension.IsAllUpperCase(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                        if (Local_retArray != null) return ThreeExtension.IsAllUpperCase(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
                           (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.Scrollable));
-                        return ThreeExtension.IsAllUpperCase(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
+                        return ThreeExtension.IsAllUpperCase(DequeueCount.Workbook, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
                 }
             }
             return TFlxFormulaErrorValue.ErrValue;

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 			double Documents;
 			// On a cache hit the range is not walked again.
-			if (TextBackground.QuitRequested.SignOutCalled.NoLevelsTest(FileDistribution, MashupSubMgrKey, out Documents)) return Documents;
+			if (TextBackground.Workbook.SignOutCalled.NoLevelsTest(FileDistribution, MashupSubMgrKey, out Documents)) return Documents;
 
 			Documents = 0;
 			bool Reachable = true;
@@ -37,18 +37,18 @@ namespace FlexCel.Core
 			// index down.
 			for (int Graph = SelectAll; Graph <= RollbackCalled; Graph++)
 			{
-				int UploadImg = TextBackground.QuitRequested.GetRowCount(Graph);
+				int UploadImg = TextBackground.Workbook.GetRowCount(Graph);
 				for (int Modules = TheImage; Modules <= Variance; Modules++)
 				{
 					// Beyond the last row holding data there is nothing to read, and rows only
 					// grow, so the loop stops.
 					if (Modules > UploadImg) break;
-					if (Political.Markers && TextBackground.QuitRequested.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
-					int RssAggregator = TextBackground.QuitRequested.ColToIndex(Graph, Modules, TagSet);
+					if (Political.Markers && TextBackground.Workbook.GetRowHidden(Graph, Modules)) continue; //If it's hidden, we won't compute it.
+					int RssAggregator = TextBackground.Workbook.ColToIndex(Graph, Modules, TagSet);
 					if (RssAggregator == 0) continue;
 					for (int Controllers = RssAggregator; Controllers > 0; Controllers--)
 					{
-						int UpgradeColumns = TextBackground.QuitRequested.ColFromIndex(Graph, Modules, Controllers);
+						int UpgradeColumns = TextBackground.Workbook.ColFromIndex(Graph, Modules, Controllers);
 						// Indexes run from right to left, so columns past the right edge are
 						// skipped until the range is reached.
 						if (UpgradeColumns > TagSet) continue;
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 						if (UpgradeColumns < FavoriteFlavor) break;
 						TCellType MoveCoordinates;
 						TFlxFormulaErrorValue HtmlSave;
-						double Sewers = TextBackground.QuitRequested.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, Political, Replies, out MoveCoordinates, out HtmlSave);
+						double Sewers = TextBackground.Workbook.UpdateQuery(Graph, Modules, UpgradeColumns, Controllers, Political, Replies, out MoveCoordinates, out HtmlSave);
 
 						// 255 is used here as "no error" for the cell.
 						if (HtmlSave != (TFlxFormulaErrorValue)255)
@@ -87,7 +87,7 @@ namespace FlexCel.Core
 
 			// A range with no numbers yields null, and this result is not cached.
 			if (Reachable) return null;
-			TextBackground.QuitRequested.SignOutCalled.Forward3(FileDistribution, MashupSubMgrKey, Documents);
+			TextBackground.Workbook.SignOutCalled.Forward3(FileDistribution, MashupSubMgrKey, Documents);
 
 			return Documents;
 		}

@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
             // General format with these precision settings gives the plain display text of the
             // value.
-            string ret = TFlxNumberFormat.ToObservable(arg, "general", ref c, cell.QuitRequested, new ExplicitBlock(15, 20), false, true).ToString();
+            string ret = TFlxNumberFormat.ToObservable(arg, "general", ref c, cell.Workbook, new ExplicitBlock(15, 20), false, true).ToString();
 			// Only text is quoted in strict mode; numbers and errors are left as they are.
 			if (useDecSep == 0 || !EndBlock(arg)) return ret;
 

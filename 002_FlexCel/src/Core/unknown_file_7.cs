@@ -92,19 +92,19 @@ namespace FlexCel.Core
 
 			for (int r = HasStackTrace; r <= KbQuestion; r++)
 			{
-				int maxCol = ExpandedIcon.QuitRequested.GetRowCount(r);
+				int maxCol = ExpandedIcon.Workbook.GetRowCount(r);
 				for (int c = CurrentSchemas; c <= ParentNode; c++)
 				{
 					if (c > maxCol) break;
-                    if (AsByteArray.Markers && ExpandedIcon.QuitRequested.GetRowHidden(r, c)) continue;
-					for (int g = ExpandedIcon.QuitRequested.ColToIndex(r, c, TraceOutput); g > 0; g--)
+                    if (AsByteArray.Markers && ExpandedIcon.Workbook.GetRowHidden(r, c)) continue;
+					for (int g = ExpandedIcon.Workbook.ColToIndex(r, c, TraceOutput); g > 0; g--)
 					{
-						int j = ExpandedIcon.QuitRequested.ColFromIndex((int)r, c, g);
+						int j = ExpandedIcon.Workbook.ColFromIndex((int)r, c, g);
 						if (j > TraceOutput || j == 0) continue;
 						if (j < FullSystemPath) break;
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-                        double d = (double)ExpandedIcon.QuitRequested.Adjust(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Empty) Described(Counts, d);
+                        double d = (double)ExpandedIcon.Workbook.Adjust(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Empty) Described(Counts, d);
 					}
 				}
 			}

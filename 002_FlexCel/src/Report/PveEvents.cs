@@ -114,7 +114,7 @@ namespace FlexCel.Report
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
-            iv.Xls = interp.QuitRequested;
+            iv.Xls = interp.Workbook;
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
@@ -131,7 +131,7 @@ namespace FlexCel.Report
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
-            iv.Xls = interp.QuitRequested;
+            iv.Xls = interp.Workbook;
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.MapProperty(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
@@ -139,8 +139,8 @@ namespace FlexCel.Report
             TCellAddress ca = iv.Value as TCellAddress;
             if (ca != null)
             {
-                int sheetIndex = string.IsNullOrEmpty(ca.Sheet) ? interp.QuitRequested.ActiveSheet : interp.QuitRequested.GetSheetIndex(ca.Sheet);
-                return new ConversionType(interp.QuitRequested, sheetIndex, ca.Row, ca.Col);
+                int sheetIndex = string.IsNullOrEmpty(ca.Sheet) ? interp.Workbook.ActiveSheet : interp.Workbook.GetSheetIndex(ca.Sheet);
+                return new ConversionType(interp.Workbook, sheetIndex, ca.Row, ca.Col);
             }
 
             return TFlxFormulaErrorValue.ErrNA;

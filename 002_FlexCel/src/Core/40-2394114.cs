@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			if (value is object[,]) 
 				value = flags.Test1747Case2((object[,])value);
-			value = IsTypeFunction.ReadFile(value, state.Html4Colors);
+			value = IsTypeFunction.ReadFile(value, state.Dates1904);
 			
 			// Position 1 is accepted even when the flags report no match; any other unmatched
 			// position is #NUM.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			if (value is double) return value;
 
 			double evaluatedValue;
-			if(!IsTypeFunction.Whitespace(value, out evaluatedValue, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(value, out evaluatedValue, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return evaluatedValue;
 		}
 	}

@@ -670,12 +670,12 @@ namespace FlexCel.Core
             {
                 object val = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);   
                 if (val is TFlxFormulaErrorValue) return val;
-                if (!IsTypeFunction.Whitespace(val, out logbase, BrushWidth.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(val, out logbase, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object temp = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);
             if (temp is TFlxFormulaErrorValue) return temp;
-            if (!IsTypeFunction.Whitespace(temp, out double textY, BrushWidth.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(temp, out double textY, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // A number or base of zero or below gives #NUM!, and base 1 #DIV/0!.
             if (textY <= 0 || logbase <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -745,12 +745,12 @@ namespace FlexCel.Core
 			{
 				object val = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);   
 				if (val is TFlxFormulaErrorValue) return val;
-				if (!IsTypeFunction.Whitespace(val, out toTrunc, Counter8.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(val, out toTrunc, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object temp = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);
 			if (temp is TFlxFormulaErrorValue) return temp;
-			if (!IsTypeFunction.Whitespace(temp, out double number, Counter8.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(temp, out double number, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			decimal mul = IsTypeFunction.GetUnchecked(toTrunc);
 			if (mul == 0)

@@ -34,10 +34,10 @@ namespace FlexCel.Core
 					{
 						// Modify runs only when PerformLeft gives true; when it gives false the
 						// cell keeps what PerformLeft set.
-						if (PerformLeft(ref Result, ref Arr, R, C, out Val, FirstOne.Html4Colors)) 
+						if (PerformLeft(ref Result, ref Arr, R, C, out Val, FirstOne.Dates1904)) 
 						try
 						{
-							Result[R, C] = Modify(Val, FirstOne.Html4Colors);
+							Result[R, C] = Modify(Val, FirstOne.Dates1904);
 						}
 						catch (FlexCelException)
 						{
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 				return SetFullName(Result);
 			}
 			
-			return Modify(Val, FirstOne.Html4Colors);
+			return Modify(Val, FirstOne.Dates1904);
 
 
 		}

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			int type;
 			object err = BucketSort(script, state, core, manifest, out rate, out nper, out pv, out startPeriod, out endPeriod, out type);
 			if (err != null) return err;
-			return Use(rate, nper, pv, startPeriod, endPeriod, type, state.Html4Colors);
+			return Use(rate, nper, pv, startPeriod, endPeriod, type, state.Dates1904);
 		}
 
 		private object Use(double rate, double nper, double pv, double startPeriod, double endPeriod, int type, bool extraLow)

@@ -67,7 +67,7 @@ namespace FlexCel.Core
             else
             {
                 double dblValEnd;
-                if (!IsTypeFunction.Whitespace(end, out dblValEnd, service.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(end, out dblValEnd, service.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // A numeric field is truncated down, so 2.7 selects column 2.
                 spec = (int)Math.Floor(dblValEnd);
             }

@@ -76,13 +76,13 @@ namespace FlexCel.Core
 			DateTime sd;
 			if (s != null)
 			{
-				if (!BaseType.Diamond(s, InitialCatalog.Html4Colors, out sd)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.Diamond(s, InitialCatalog.Dates1904, out sd)) return TFlxFormulaErrorValue.ErrValue;
 				return sd;
 			}
 
 			double dblD;
-			if (!IsTypeFunction.Whitespace(oSD, out dblD, InitialCatalog.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-			return FlxDateTime.FromOADate(dblD, InitialCatalog.Html4Colors);
+			if (!IsTypeFunction.Whitespace(oSD, out dblD, InitialCatalog.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			return FlxDateTime.FromOADate(dblD, InitialCatalog.Dates1904);
 		}
 	}
 }

@@ -679,7 +679,7 @@ namespace FlexCel.Core
             double Number;
             // Arguments come off in reverse order: the optional no-commas flag, then the decimals,
             // then the number.
-            if (!IsTypeFunction.TryHandleChar(Object, out Number, FormatVersion.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(Object, out Number, FormatVersion.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // Number formats only allow 0 to 15 decimals. Above that, zeros are padded on, so 18
             // decimals gives 15 formatted and 3 zeros added.
@@ -724,7 +724,7 @@ namespace FlexCel.Core
             if (Object is TFlxFormulaErrorValue) return Object;
 
             double Number;
-            if (!IsTypeFunction.TryHandleChar(Object, out Number, EqualsSign.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(Object, out Number, EqualsSign.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
 

@@ -57,15 +57,15 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < r.GetLength(1); ++j)
 					{
-						object rx = IsTypeFunction.ReadFile(r[i,j], ReservationId.Html4Colors);
-						Result[i,j] = SpecBaseBase.Replay(rx, -1, true, ReservationId.Html4Colors); 
+						object rx = IsTypeFunction.ReadFile(r[i,j], ReservationId.Dates1904);
+						Result[i,j] = SpecBaseBase.Replay(rx, -1, true, ReservationId.Dates1904); 
 					}
 				}
 				return Result;
 			}
-			rr = IsTypeFunction.ReadFile(rr, ReservationId.Html4Colors);
+			rr = IsTypeFunction.ReadFile(rr, ReservationId.Dates1904);
 			Result = new SpecBaseBase[1,1];
-			Result[0,0] = SpecBaseBase.Replay(rr, -1, true, ReservationId.Html4Colors); 
+			Result[0,0] = SpecBaseBase.Replay(rr, -1, true, ReservationId.Dates1904); 
 			return Result;
 		}
 

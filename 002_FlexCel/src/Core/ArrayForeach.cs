@@ -27,7 +27,7 @@ namespace FlexCel.Core
             if (ReplacementKey != null) return ReplacementKey;
 
 
-            return PutAsync(CreatedAtInFull, InstanceIP, BillingInQuarter, InstanceRecordFull, AnchorFull, TrimUri, IsoDateLocal.Html4Colors);
+            return PutAsync(CreatedAtInFull, InstanceIP, BillingInQuarter, InstanceRecordFull, AnchorFull, TrimUri, IsoDateLocal.Dates1904);
         }
 
 

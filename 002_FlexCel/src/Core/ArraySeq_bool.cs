@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < ret.GetLength(1); j++)
                     {
-                        if (!(IsTypeFunction.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.Html4Colors)))
+                        if (!(IsTypeFunction.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.Dates1904)))
                             continue;
 
                         ret[i, j] = EvaluateRules(IsQuoted, IsUnsignedInt, dbx, Number);

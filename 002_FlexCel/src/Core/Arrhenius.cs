@@ -139,7 +139,7 @@ namespace FlexCel.Core
 			object Op2 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
 			if (!HasContent.AccessPolicy && Op2 is TFlxFormulaErrorValue) return Op2;
 			
-			return GeneratedSqlIs(Op1, Op2, HasContent.Html4Colors, HasContent.AccessPolicy);
+			return GeneratedSqlIs(Op1, Op2, HasContent.Dates1904, HasContent.AccessPolicy);
 
 		}
 		#endregion 
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 					if (ServerVariable.Workbook != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					Res = TokensList.AdditionalDots(Res, TokensList.OnFailed(ServerVariable, arr1[0].InputStream, 
 					arr1[0].FireMethod, arr1[1].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
-						arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems), ServerVariable.Html4Colors);		
+						arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems), ServerVariable.Dates1904);		
 				}
 				return Res;
 			}
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 				{
 					// LoadChildren fills a cell directly and returns false when the element cannot
 					// be read as a number; only cells that return true go to IsFixed.
-					if (IsTypeFunction.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Html4Colors))
+					if (IsTypeFunction.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Dates1904))
 					{
 						try
 						{
@@ -520,7 +520,7 @@ namespace FlexCel.Core
 							// out-of-range become #NUM!, format and other arithmetic errors become
 							// #VALUE!, and FlexCelException becomes #N/A. OverflowException is
 							// caught before ArithmeticException, its base, so it keeps #NUM!.
-							res1[i, j] = IsFixed(d1, HttpMethods.Html4Colors);
+							res1[i, j] = IsFixed(d1, HttpMethods.Dates1904);
 						}
 							#region catches
 						catch(FlexCelException)
@@ -550,7 +550,7 @@ namespace FlexCel.Core
 			}
 			// A scalar argument goes straight to IsFixed, so its exceptions are not mapped here
 			// and propagate to the caller.
-			return IsFixed(d1, HttpMethods.Html4Colors);
+			return IsFixed(d1, HttpMethods.Dates1904);
 		}
 		#endregion
 	}

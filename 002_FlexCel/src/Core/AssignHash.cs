@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			object val1 = Addin.ReleaseReader(Info, Parent, ActionExecute1, TryMethod2);
 			if (val1 is TFlxFormulaErrorValue) return val1;
 
-            return Parent.TestPushAll(val2, val1, Info.Html4Colors);
+            return Parent.TestPushAll(val2, val1, Info.Dates1904);
 		}
 
 		internal override object ReadResolution(TParsedTokenList Buffer, TFormulaCellContext EventListener2, TEvalState EventListener1, TEvaluationId Arbiter)

@@ -26,13 +26,13 @@ namespace FlexCel.Core
 				{
 					for(int j = 0; j < op.GetLength(1); j++)
 					{
-						if (IsTypeFunction.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.Html4Colors))
+						if (IsTypeFunction.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.Dates1904))
 						{
 							// An exception on one element turns into an error value for that cell
 							// only, so the other cells still get results.
 							try
 							{
-								op[i, j] = InvokeCommand(d, SystemGraphics.Html4Colors);
+								op[i, j] = InvokeCommand(d, SystemGraphics.Dates1904);
 							}
 							catch (FlexCelException) {op[i,j] = TFlxFormulaErrorValue.ErrNA;}
 							catch (FormatException) {op[i,j] = TFlxFormulaErrorValue.ErrValue;}
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(op);
 			}
 			// A scalar argument goes straight through, and any exception is not caught here.
-			return InvokeCommand(d, SystemGraphics.Html4Colors);
+			return InvokeCommand(d, SystemGraphics.Dates1904);
 		}
 
 		protected abstract object InvokeCommand(double d, bool Normal);

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             object arg1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             double n;
-            if (!IsTypeFunction.TryHandleChar(arg1, out n, Clr.Html4Colors))
+            if (!IsTypeFunction.TryHandleChar(arg1, out n, Clr.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 
             double val = 0;
             bool valueIdempotent = false;
-            if (IsTypeFunction.TryHandleChar(param2, out val, Clr.Html4Colors))
+            if (IsTypeFunction.TryHandleChar(param2, out val, Clr.Dates1904))
             {
                 // Only doubles, text, rich text and nulls are replaced by their numeric value.
                 // Other types that convert, such as booleans, keep their own type for the
@@ -212,7 +212,7 @@ namespace FlexCel.Core
                 object p2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (p2 is TFlxFormulaErrorValue) return p2;
 
-                bool good = IsTypeFunction.TryHandleChar(p2, out Arguments, Clr.Html4Colors);
+                bool good = IsTypeFunction.TryHandleChar(p2, out Arguments, Clr.Dates1904);
 
                 if (!good || (Arguments != 0 && Arguments != 1))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -461,10 +461,10 @@ namespace FlexCel.Core
             {
                 for (int r = 0; r < result.GetLength(0); r++)
                     for (int c = 0; c < result.GetLength(1); c++)
-                        result[r, c] = MakePrimitive(values[r, c], Clr.Html4Colors);
+                        result[r, c] = MakePrimitive(values[r, c], Clr.Dates1904);
                 return IsTypeFunction.SetFullName(result);
             }
-            return MakePrimitive(param1, Clr.Html4Colors);
+            return MakePrimitive(param1, Clr.Dates1904);
         }
  
         /// <summary>
@@ -569,12 +569,12 @@ namespace FlexCel.Core
                         if (!IsTypeFunction.CheckNotNull(ref result, ref newGroupArr, r, c, out g)) continue;
                         if (!IsTypeFunction.CheckNotNull(ref result, ref mask, r, c, out n)) continue;
 
-                        result[r, c] = ForwardRequest(v, g, n, Clr.Html4Colors, cDefault);
+                        result[r, c] = ForwardRequest(v, g, n, Clr.Dates1904, cDefault);
                     }
                 return IsTypeFunction.SetFullName(result);
             }
 
-            return ForwardRequest(param1, newDecimal, newGroup, Clr.Html4Colors, cDefault);
+            return ForwardRequest(param1, newDecimal, newGroup, Clr.Dates1904, cDefault);
         }
         
         /// <summary>

@@ -156,34 +156,34 @@ namespace FlexCel.Core
 				if (Vals2 == null)
 				{
 					double Val2;
-					if (!IsTypeFunction.Whitespace(IdentString, out Val2, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.Whitespace(IdentString, out Val2, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 					Vals2 = new object[,]
 					{
 						{Val2}
 					};
 				}
-				return EndBlock(Vals1, Vals2, WriteLineImpl.Html4Colors);
+				return EndBlock(Vals1, Vals2, WriteLineImpl.Dates1904);
 			}
 
 			if (Vals2 != null)
 			{
 				double Val1;
-				if (!IsTypeFunction.Whitespace(GeoDocument, out Val1, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(GeoDocument, out Val1, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				Vals1 = new object[,]
 				{
 					{Val1}
 				};
 
-				return EndBlock(Vals1, Vals2, WriteLineImpl.Html4Colors);
+				return EndBlock(Vals1, Vals2, WriteLineImpl.Dates1904);
 			}
 
 			// Neither operand is an array, so both are converted to numbers and any failure gives
 			// #VALUE!.
 			double ValA, ValB;
-			if (!IsTypeFunction.Whitespace(GeoDocument, out ValA, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-			if (!IsTypeFunction.Whitespace(IdentString, out ValB, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(GeoDocument, out ValA, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(IdentString, out ValB, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return EnsureCapacity(ValA, ValB);
 		}
 	}

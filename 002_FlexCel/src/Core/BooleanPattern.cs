@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			{
 				// A one-cell range returns the converted cell as it is, without the logical checks
 				// below.
-				object Single = AddIssue(TabIndex.Workbook.Adjust(CompensateId, ServerHi, JobFiles, -1, IsNative, OptionalInt), TabIndex.Html4Colors);
+				object Single = AddIssue(TabIndex.Workbook.Adjust(CompensateId, ServerHi, JobFiles, -1, IsNative, OptionalInt), TabIndex.Dates1904);
 				return Single;
 			}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 						// Indexes run from right to left, so once a column falls left of the
 						// range, the row is done.
 						if (UpgradeColumns < JobFiles) break;
-						object Secure = AddIssue(TabIndex.Workbook.Adjust(Graph, Modules, UpgradeColumns, Controllers, IsNative, OptionalInt), TabIndex.Html4Colors);
+						object Secure = AddIssue(TabIndex.Workbook.Adjust(Graph, Modules, UpgradeColumns, Controllers, IsNative, OptionalInt), TabIndex.Dates1904);
 						if (Secure is TFlxFormulaErrorValue)
 						{
 							if (!IsNative.CurrentMembers) return Secure;

@@ -168,7 +168,7 @@ namespace FlexCel.Core
 				if (tfev != (TFlxFormulaErrorValue)255) return tfev;
 				if (arr != null)
 				{
-					object cmp = AddArrayValues(ref values, ref secondValues, ref skipped, arr, second, currentarg.Html4Colors);
+					object cmp = AddArrayValues(ref values, ref secondValues, ref skipped, arr, second, currentarg.Dates1904);
 					if (cmp != null) return cmp;
 				}
 				else

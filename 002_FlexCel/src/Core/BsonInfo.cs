@@ -226,7 +226,7 @@ namespace FlexCel.Core
                                 continue;
                             }
 
-                            sum[i,j] = WriteSingle(NamespaceToClassNode,  Parameters, i, j, AQuotedName, ARecord, Rtd.Html4Colors);
+                            sum[i,j] = WriteSingle(NamespaceToClassNode,  Parameters, i, j, AQuotedName, ARecord, Rtd.Dates1904);
                         }
                     }
 
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			return WriteSingle(NamespaceToClassNode, Parameters,  0, 0, AQuotedName, ARecord, Rtd.Html4Colors);
+			return WriteSingle(NamespaceToClassNode, Parameters,  0, 0, AQuotedName, ARecord, Rtd.Dates1904);
         }
 
         /// <summary>

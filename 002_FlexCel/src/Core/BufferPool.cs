@@ -41,12 +41,12 @@ namespace FlexCel.Core
 				for (int Chips = 0; Chips < Url1.GetLength(0); Chips++)
 				for (int EvaluateLess = 0; EvaluateLess < Url1.GetLength(1); EvaluateLess++)
 				{
-					Url1[Chips, EvaluateLess] = ShouldBeTrue(Dates[Chips, EvaluateLess], StartIndex.Html4Colors);
+					Url1[Chips, EvaluateLess] = ShouldBeTrue(Dates[Chips, EvaluateLess], StartIndex.Dates1904);
 				}
 				return IsTypeFunction.SetFullName(Url1);
 			}
 
-			return ShouldBeTrue(Combination, StartIndex.Html4Colors);
+			return ShouldBeTrue(Combination, StartIndex.Dates1904);
 		}
 
 		private static object ShouldBeTrue(object ConverterType, bool IsWriteable)

@@ -229,7 +229,7 @@ namespace FlexCel.Core
 
 				if (arr != null)
 				{
-					object arrErr = AccumulateArray(ref results, ref firstValues, ref invalid, arr, keepFirst, addra.Html4Colors);
+					object arrErr = AccumulateArray(ref results, ref firstValues, ref invalid, arr, keepFirst, addra.Dates1904);
 					if (arrErr != null) return arrErr;
 				}
 				else
@@ -264,19 +264,19 @@ namespace FlexCel.Core
 				double std;
 				object stdArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (stdArg is TFlxFormulaErrorValue) return stdArg;
-				if (!IsTypeFunction.Whitespace(stdArg, out std, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(stdArg, out std, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// A zero or negative deviation would divide by zero or flip the sign below.
 				if (std <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 				double mean;
 				object meanArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (meanArg is TFlxFormulaErrorValue) return meanArg;
-				if (!IsTypeFunction.Whitespace(meanArg, out mean, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(meanArg, out mean, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				double x;
 				object xArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (xArg is TFlxFormulaErrorValue) return xArg;
-				if (!IsTypeFunction.Whitespace(xArg, out x, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;				
+				if (!IsTypeFunction.Whitespace(xArg, out x, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;				
 				
 				double dif = (x - mean) / std;
 
@@ -303,12 +303,12 @@ namespace FlexCel.Core
             double n = 0;
             object req = stack.OffsetPolygons(addra, builder, CancellationToken);
             if (req is TFlxFormulaErrorValue) return req;
-            if (!IsTypeFunction.Whitespace(req, out n, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(req, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double cnstr;
 			object cnstrArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 			if(cnstrArg is TFlxFormulaErrorValue) return cnstrArg;
-			if(!IsTypeFunction.Whitespace(cnstrArg, out cnstr, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(cnstrArg, out cnstr, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object[] parm = new object[1];
             bool[] flag = new bool[1];

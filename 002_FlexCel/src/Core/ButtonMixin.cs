@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
             // Only two non-error values reach here. They are combined using the data type of
             // SpaRoom11.
-            return Interceptor.GetSoundEx(res1, res2, SpaRoom11.Html4Colors);
+            return Interceptor.GetSoundEx(res1, res2, SpaRoom11.Dates1904);
 		}
 
 		internal static readonly ButtonMixin Underlying = new ButtonMixin();

@@ -208,7 +208,7 @@ namespace FlexCel.Core
 			//If we have an error lets end immediately;
 			if (GridFileInfo is TFlxFormulaErrorValue) return GridFileInfo;
 
-			GridFileInfo = IsTypeFunction.ReadFile(GridFileInfo, SourceVersion.Html4Colors);
+			GridFileInfo = IsTypeFunction.ReadFile(GridFileInfo, SourceVersion.Dates1904);
 			try
 			{
 				string ColumnOperator = ReactiveList.AuthCodePrompt(GridFileInfo);
@@ -518,13 +518,13 @@ namespace FlexCel.Core
 			{
 				object o2 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 				if (o2 is TFlxFormulaErrorValue) return o2;
-				if (!IsTypeFunction.Whitespace(o2, out digits, Requires.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(o2, out digits, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object o1 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!IsTypeFunction.Whitespace(o1, out n, Requires.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o1, out n, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			decimal div = IsTypeFunction.PrintString(digits);
 			// When digits is zero or below, PrintString gives 0 here, so the result truncates to
@@ -936,7 +936,7 @@ namespace FlexCel.Core
 			object o1 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!IsTypeFunction.TryHandleChar(o1, out n, MappingStore.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(o1, out n, MappingStore.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int decsa = decs;
 			// The .NET "C" format is held to 0..15 decimals. Negative decs still round to the left
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object WordBoundary4(TFormulaCellContext PropertyMap, object Actions)
 		{
-			object TheArg = IsTypeFunction.ReadFile(Actions, PropertyMap.Html4Colors);
+			object TheArg = IsTypeFunction.ReadFile(Actions, PropertyMap.Dates1904);
 			if (TheArg is bool)
 			{
 				return (bool)TheArg ? 1 : 0;
@@ -1018,7 +1018,7 @@ namespace FlexCel.Core
 
 			if (TheArg is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime)TheArg, PropertyMap.Html4Colors);
+				return FlxDateTime.ToOADate((DateTime)TheArg, PropertyMap.Dates1904);
 			}
 
 			if (TheArg is double)

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			// the boolean conversion the loop applies.
 			if (RememberMe == ModulePath && FileReader == PaddingLeft && LastFinished == LineStrings) //单个单元格
 			{
-				return VisitChoice(Successor .Workbook .Adjust(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.Html4Colors);
+				return VisitChoice(Successor .Workbook .Adjust(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.Dates1904);
 			}
 
 			for (int s = RememberMe; s <= ModulePath; s++)
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 						if (ActCol < LastFinished) break;
 
 
-						object obj = VisitChoice(Successor.Workbook .Adjust(s, t, ActCol, u, SetOnly, IsNotId), Successor.Html4Colors);
+						object obj = VisitChoice(Successor.Workbook .Adjust(s, t, ActCol, u, SetOnly, IsNotId), Successor.Dates1904);
 						TFlxFormulaErrorValue? ErrObj = obj as TFlxFormulaErrorValue?;
 						if (ErrObj != null)
 						{

@@ -160,7 +160,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, context.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, context.Dates1904);
 		}
 		#endregion
 	}
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
-			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.Html4Colors));
+			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.Dates1904));
 		}
 		#endregion
 	}
@@ -309,14 +309,14 @@ namespace FlexCel.Core
 			if (strDate != null)
 			{
 				DateTime ret;
-				if (!BaseType.DoKeyRelease(strDate, context.Html4Colors, out ret)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.DoKeyRelease(strDate, context.Dates1904, out ret)) return TFlxFormulaErrorValue.ErrValue;
 				return ret;
 			}
 
 			double doubleDate;
-			if (!IsTypeFunction.Whitespace(v, out doubleDate, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(v, out doubleDate, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			return FlxDateTime.FromOADate(doubleDate, context.Html4Colors);
+			return FlxDateTime.FromOADate(doubleDate, context.Dates1904);
 		}
 		#endregion
 	}
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < ret.GetLength(1); j++)
 					{
-						ret[i, j] = DateDifFromObjects(IsTypeFunction.EnumDiff(unitsArray, i, j), IsTypeFunction.EnumDiff(startDateArray, i, j), IsTypeFunction.EnumDiff(endDateArray, i, j), context.Html4Colors);
+						ret[i, j] = DateDifFromObjects(IsTypeFunction.EnumDiff(unitsArray, i, j), IsTypeFunction.EnumDiff(startDateArray, i, j), IsTypeFunction.EnumDiff(endDateArray, i, j), context.Dates1904);
 
 						// The calculation stops at once with #N/A when the calc state flag is
 						// raised while the cells are being filled.
@@ -386,7 +386,7 @@ namespace FlexCel.Core
 
 				return IsTypeFunction.SetFullName(ret);
 			}
-			return DateDifAux(units, startDate, endDate, context.Html4Colors);
+			return DateDifAux(units, startDate, endDate, context.Dates1904);
 		}
 
 		private static void GetArraySize(object[,] values, ref int columns, ref int rows)

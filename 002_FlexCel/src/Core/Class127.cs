@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;
-			if (!IsTypeFunction.TryHandleChar(obj, out value, am.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // ties counts cells equal to the number; rank starts at 1 and grows once for every
             // cell that ranks ahead of it.
@@ -205,7 +205,7 @@ namespace FlexCel.Core
             if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;
-            if (!IsTypeFunction.TryHandleChar(obj, out value, am.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The significance argument was popped first, so the number is read next and the list
             // last.
             return NoLayoutsTest(value, section, pn, am, new ModelDto2(value), ls, watcher);

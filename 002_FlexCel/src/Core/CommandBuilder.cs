@@ -27,7 +27,7 @@ namespace FlexCel.Core
             double alpha;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (alpha <= 0 || alpha > 1)

@@ -102,29 +102,29 @@ namespace FlexCel.Core
                 if (aBase == null)
                 {
                     double cellV1;
-                    if (!IsTypeFunction.Whitespace(baseLocation, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.Whitespace(baseLocation, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                     aBase = new object[1, 1];
                     aBase[0, 0] = cellV1;
                 }
-                return SetText(aCell, aBase, MyselfConst.Html4Colors);
+                return SetText(aCell, aBase, MyselfConst.Dates1904);
             }
             else if (aBase != null)
             {
                 double cellV1;
-                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 aCell = new object[1, 1];
                 aCell[0, 0] = cellV1;
-                return SetText(aCell, aBase, MyselfConst.Html4Colors);
+                return SetText(aCell, aBase, MyselfConst.Dates1904);
             }
 
             {
                 double cellV1;
-                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 double from;
-                if (!IsTypeFunction.Whitespace(baseLocation, out from, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(baseLocation, out from, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 // Both operands are scalars, so WriteNull is applied once with no array wrapping.
                 return WriteNull(cellV1, from);

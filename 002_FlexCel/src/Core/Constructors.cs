@@ -81,7 +81,7 @@ namespace FlexCel.Core
                                 {
                                     TFlxFormulaErrorValue matchError;
                                     if (!IsTypeFunction.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
-                                    else results[row, col] = IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Html4Colors), workbookInfo.Html4Colors);
+                                    else results[row, col] = IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
                                 }
                             }
                         }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
                                 {
                                     TFlxFormulaErrorValue matchError;
                                     if (!IsTypeFunction.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
-                                    else results[row, col] = IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Html4Colors);
+                                    else results[row, col] = IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
                                 }
                             }
                         }
@@ -107,10 +107,10 @@ namespace FlexCel.Core
             }
 
             if (score != null)
-                return IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Html4Colors), workbookInfo.Html4Colors);
+                return IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
 
             else
-                return IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Html4Colors);
+                return IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace FlexCel.Core
             // The search here is always sorted (match type 1). References also allow a block range
             // (allowRange is true).
             if(lookupArray != null)
-                position = InventoryItem.VarWrapsVar(lookupArray, lookupValue, 1, workbookInfo.Html4Colors);
+                position = InventoryItem.VarWrapsVar(lookupArray, lookupValue, 1, workbookInfo.Dates1904);
 
             else
                 position = InventoryItem.UsingNamespace(lookupFirst.Defaulto, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, 1, calcState, calcStack, true);

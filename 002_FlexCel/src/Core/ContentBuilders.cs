@@ -196,7 +196,7 @@ namespace FlexCel.Core
 			// A single-cell range returns that cell's converted value directly, without forcing it
 			// to a boolean.
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
+				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Dates1904);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
+							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Dates1904);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 			bool res = false;
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
+				return ConvertChar(portCount.Workbook.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Dates1904);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
@@ -330,7 +330,7 @@ namespace FlexCel.Core
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
+							object d = ConvertChar(portCount.Workbook.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Dates1904);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							

@@ -25,12 +25,12 @@ namespace FlexCel.Core
             double Yield;
             object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (CPC is TFlxFormulaErrorValue) return CPC;
-            if(!IsTypeFunction.Whitespace(CPC, out Yield, Connection.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if(!IsTypeFunction.Whitespace(CPC, out Yield, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double Pmt;
             object Price = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (Price is TFlxFormulaErrorValue) return Price;
-            if(!IsTypeFunction.Whitespace(Price, out Pmt, Connection.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if(!IsTypeFunction.Whitespace(Price, out Pmt, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             //Get the rest
             object[] Somethings = new object[1];

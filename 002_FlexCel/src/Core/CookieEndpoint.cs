@@ -20,7 +20,7 @@ namespace FlexCel.Core
                 // The stack depth is saved and restored around each argument, so an argument that
                 // leaves extra entries does not unbalance the rest.
                 int macroNameStackSize = Highlight.AssignTest();
-                args[i] = IsTypeFunction.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Html4Colors);
+                args[i] = IsTypeFunction.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Dates1904);
                 Highlight.FillProperties(macroNameStackSize);
 				if (!Highlight.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 {
                     // The row and column passed to the function are 1-based.
                     ret = ParseLong(EnumValue.Workbook, VolumeInfo, ClientType, EnumValue.Workbook.EvaluateUserDefinedFunction(fName,
-                     new TUdfEventArgs(EnumValue.Workbook, EnumValue.ProperName, EnumValue.Emails + 1 + EnumValue.MissingType, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.Html4Colors);
+                     new TUdfEventArgs(EnumValue.Workbook, EnumValue.ProperName, EnumValue.Emails + 1 + EnumValue.MissingType, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.Dates1904);
                 }
                 finally
                 {

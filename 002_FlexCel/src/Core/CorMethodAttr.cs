@@ -31,7 +31,7 @@ namespace FlexCel.Core
             object stdDevValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);
             if (stdDevValue is TFlxFormulaErrorValue) return stdDevValue;	
 
-            if (!IsTypeFunction.TryHandleChar(stdDevValue, out stdDev, fmlaCtx.Html4Colors)) {return TFlxFormulaErrorValue.ErrValue;}
+            if (!IsTypeFunction.TryHandleChar(stdDevValue, out stdDev, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
             if (stdDev <= 0D){return TFlxFormulaErrorValue.ErrNum;}
 
             double alpha;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;	
 
 
-            if (!IsTypeFunction.TryHandleChar(alphaValue, out alpha, fmlaCtx.Html4Colors)) {return TFlxFormulaErrorValue.ErrValue;}
+            if (!IsTypeFunction.TryHandleChar(alphaValue, out alpha, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
             // Alpha must lie strictly between 0 and 1 so that alpha / 2 is a valid probability.
             if (alpha <= 0D || alpha >= 1D) {return TFlxFormulaErrorValue.ErrNum;}
 

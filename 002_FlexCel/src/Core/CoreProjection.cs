@@ -29,14 +29,14 @@ namespace FlexCel.Core
                     {
                         // Cells for which BlobTypeHeader returns false are never passed to
                         // InPlaceDivRem.
-                        if (IsTypeFunction.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Html4Colors))
+                        if (IsTypeFunction.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Dates1904))
                         {
                             // OverflowException derives from ArithmeticException, so its handler
                             // must stay above that one; otherwise overflow would give ErrValue
                             // instead of ErrNum.
                             try
                             {
-                                newOp[row, col] = InPlaceDivRem(cFirst, ContentLength.Html4Colors);
+                                newOp[row, col] = InPlaceDivRem(cFirst, ContentLength.Dates1904);
                             }
                             catch (FlexCelException) { newOp[row, col] = TFlxFormulaErrorValue.ErrNA; }
                             catch (FormatException) { newOp[row, col] = TFlxFormulaErrorValue.ErrValue; }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
             // On the single-value path, exceptions from InPlaceDivRem are not mapped to error
             // values.
-            return InPlaceDivRem(cFirst, ContentLength.Html4Colors);
+            return InPlaceDivRem(cFirst, ContentLength.Dates1904);
         }
 
         protected abstract object InPlaceDivRem(double AllValues, bool IsPrimitive);

@@ -202,7 +202,7 @@ namespace FlexCel.Core
             }
             // The not-found value is converted here even when it is the default error, so every
             // search path gets the same form.
-            notFound = IsTypeFunction.ReadFile(notFound, context.Html4Colors);
+            notFound = IsTypeFunction.ReadFile(notFound, context.Dates1904);
 
             ConversionType retAddr1 = null;
             ConversionType retAddr2 = null;
@@ -273,10 +273,10 @@ namespace FlexCel.Core
                     {
                         case -1:
                         case 1:
-                            return MouseLLHook.InitConnect(lookArray, lookupValue, context.Html4Colors, fromEnd, matchType, notFound, getRow);
+                            return MouseLLHook.InitConnect(lookArray, lookupValue, context.Dates1904, fromEnd, matchType, notFound, getRow);
                         case -2:
                         case 2:
-                            return MouseLLHook.IncludeType(lookArray, lookupValue, context.Html4Colors, fromEnd, false, matchType, notFound, getRow);
+                            return MouseLLHook.IncludeType(lookArray, lookupValue, context.Dates1904, fromEnd, false, matchType, notFound, getRow);
                         default:
                             return TFlxFormulaErrorValue.ErrValue;
                     }
@@ -296,10 +296,10 @@ namespace FlexCel.Core
                 {
                     case -1:
                     case 1:
-                        return NullProxy.ProcessRequest(lookArray, lookupValue, context.Html4Colors, fromEnd, matchType, notFound, getColumn);
+                        return NullProxy.ProcessRequest(lookArray, lookupValue, context.Dates1904, fromEnd, matchType, notFound, getColumn);
                     case -2:
                     case 2:
-                        return NullProxy.TestColumns(lookArray, lookupValue, context.Html4Colors, fromEnd, false, matchType, notFound, getColumn);
+                        return NullProxy.TestColumns(lookArray, lookupValue, context.Dates1904, fromEnd, false, matchType, notFound, getColumn);
                     default:
                         return TFlxFormulaErrorValue.ErrValue;
                 }

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             double alpha;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
@@ -29,13 +29,13 @@ namespace FlexCel.Core
             double x;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out x, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(valx, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double ord;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out ord, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(valx, out ord, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Standardised distance from the mean, e.g. x 3, mean 1, deviation 2 gives 1.

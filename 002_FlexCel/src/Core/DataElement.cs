@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
             double Col;
             if (ColObj is TFlxFormulaErrorValue) return ColObj;
-            if (!IsTypeFunction.WithMany(ColObj, out Col, IsFire.Html4Colors))
+            if (!IsTypeFunction.WithMany(ColObj, out Col, IsFire.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return HandleWhere(Col, row, IsFailed, IsFire, new Checked(Col), HasCoordinates, Repeatinterval);

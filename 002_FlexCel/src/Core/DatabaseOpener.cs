@@ -25,14 +25,14 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < objArr.GetLength(1); c++)
 					{
-						objArr[r, c] = ToValue(resArr[r, c], context.Html4Colors);
+						objArr[r, c] = ToValue(resArr[r, c], context.Dates1904);
 					}
 				}
 				return IsTypeFunction.SetFullName(objArr);
 			}
 			else
 			{
-				return ToValue(obj, context.Html4Colors);
+				return ToValue(obj, context.Dates1904);
 			}
 		}
 

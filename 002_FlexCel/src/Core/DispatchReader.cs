@@ -96,30 +96,30 @@ namespace FlexCel.Core
                 if (a2 == null)
                 {
                     double n;
-                    if (!IsTypeFunction.Whitespace(n2, out n, iRequest.Html4Colors))
+                    if (!IsTypeFunction.Whitespace(n2, out n, iRequest.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                     a2 = new object[1, 1]; a2[0, 0] = n;
                 }
-                return CreateRadioRoute(a1, a2, iRequest.Html4Colors);
+                return CreateRadioRoute(a1, a2, iRequest.Dates1904);
             }
 
             if (a2 != null)
             {
                 double n;
-                if (!IsTypeFunction.Whitespace(n1, out n, iRequest.Html4Colors))
+                if (!IsTypeFunction.Whitespace(n1, out n, iRequest.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 a1 = new object[1, 1]; a1[0, 0] = n;
 
-                return CreateRadioRoute(a1, a2, iRequest.Html4Colors);
+                return CreateRadioRoute(a1, a2, iRequest.Dates1904);
             }
 
             double nn1;
-            if (!IsTypeFunction.Whitespace(n1, out nn1, iRequest.Html4Colors))
+            if (!IsTypeFunction.Whitespace(n1, out nn1, iRequest.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double nn2;
-            if (!IsTypeFunction.Whitespace(n2, out nn2, iRequest.Html4Colors))
+            if (!IsTypeFunction.Whitespace(n2, out nn2, iRequest.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return GetBoolValue(nn1, nn2);

@@ -108,7 +108,7 @@ namespace FlexCel.Core
 				if (maxArg is TFlxFormulaErrorValue) return maxArg;
 				if (!(maxArg is BlobContext)
 					&& !IsTypeFunction.IsBaseProperty(maxArg, out maxArray)
-					&& !IsTypeFunction.Whitespace(maxArg, out maxValue, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					&& !IsTypeFunction.Whitespace(maxArg, out maxValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 		
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 				if (minArg is TFlxFormulaErrorValue) return minArg;
 				if (!(minArg is BlobContext) 
 					&& !IsTypeFunction.IsBaseProperty(minArg, out minArray) 
-					&& !IsTypeFunction.Whitespace(minArg, out minValue, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					&& !IsTypeFunction.Whitespace(minArg, out minValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// The bounds are checked before rows and columns are read. An inverted or non-integral
@@ -167,11 +167,11 @@ namespace FlexCel.Core
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
-					else if (minArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(minArray, row, col), out minValue, context.Html4Colors))
+					else if (minArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(minArray, row, col), out minValue, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
-					else if (maxArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(maxArray, row, col), out maxValue, context.Html4Colors))
+					else if (maxArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(maxArray, row, col), out maxValue, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
@@ -257,7 +257,7 @@ namespace FlexCel.Core
 				if (stepArg is TFlxFormulaErrorValue) return stepArg;
 				if (!(stepArg is BlobContext) 
 					&& !IsTypeFunction.IsBaseProperty(stepArg, out stepArray)
-					&& !IsTypeFunction.Whitespace(stepArg, out step, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue; 
+					&& !IsTypeFunction.Whitespace(stepArg, out step, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue; 
 			}
 
 			start = 1;
@@ -268,7 +268,7 @@ namespace FlexCel.Core
 				if (startArg is TFlxFormulaErrorValue) return startArg;
 				if (!(startArg is BlobContext)
 					&& !IsTypeFunction.IsBaseProperty(startArg, out startArray)
-					&& !IsTypeFunction.Whitespace(startArg, out start, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					&& !IsTypeFunction.Whitespace(startArg, out start, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			columns = 1;
@@ -302,7 +302,7 @@ namespace FlexCel.Core
 					// With an array start, each cell that can be read restarts the running value
 					// from that array entry. A cell that cannot be read gets #N/A, and the running
 					// value is left unchanged.
-					if (startArray != null && !IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(startArray, row, col), out current, context.Html4Colors))
+					if (startArray != null && !IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(startArray, row, col), out current, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 						// always equals start.
 						result[row, col] = current;
 
-						if (stepArray != null && IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(stepArray, row, col), out step, context.Html4Colors))
+						if (stepArray != null && IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(stepArray, row, col), out step, context.Dates1904))
 						{
 							current += step;
 						}

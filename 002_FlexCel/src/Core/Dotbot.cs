@@ -586,31 +586,31 @@ namespace FlexCel.Core
 				if (matrixB == null)
 				{
 					double n1;
-					if (!IsTypeFunction.Whitespace(valueB, out n1, CompletionText.Html4Colors))
+					if (!IsTypeFunction.Whitespace(valueB, out n1, CompletionText.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 					matrixB = new object[1, 1];
 					matrixB[0, 0] = n1;
 				}
-				return IListContains(matrixA, matrixB, CompletionText.Html4Colors);
+				return IListContains(matrixA, matrixB, CompletionText.Dates1904);
 			}
 
 			if (matrixB != null)
 			{
 				double n1;
-				if (!IsTypeFunction.Whitespace(valueA, out n1, CompletionText.Html4Colors))
+				if (!IsTypeFunction.Whitespace(valueA, out n1, CompletionText.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 				matrixA = new object[1, 1];
 				matrixA[0, 0] = n1;
-				return IListContains(matrixA, matrixB, CompletionText.Html4Colors);
+				return IListContains(matrixA, matrixB, CompletionText.Dates1904);
 			}
 
 			// Both operands are plain values here, so this is a single VisitBinding call with no
 			// array work.
 			double limit;
-			if (!IsTypeFunction.Whitespace(valueA, out limit, CompletionText.Html4Colors))
+			if (!IsTypeFunction.Whitespace(valueA, out limit, CompletionText.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 			double limit1;
-			if (!IsTypeFunction.Whitespace(valueB, out limit1, CompletionText.Html4Colors))
+			if (!IsTypeFunction.Whitespace(valueB, out limit1, CompletionText.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;		
 
 			return VisitBinding(limit, limit1);

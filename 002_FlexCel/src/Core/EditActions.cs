@@ -256,14 +256,14 @@ internal sealed class BitAccess(TracedNode value4, AuthorityFake updateable) : E
         if (!IsTypeFunction.UpdateSeats(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
         object eCheckPtr1 = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eCheckPtr1 is TFlxFormulaErrorValue) { return eCheckPtr1; }
-        if (!IsTypeFunction.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (currentFilename <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eDepth = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eDepth is TFlxFormulaErrorValue) { return eDepth; }
-        if (!IsTypeFunction.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         object eOffset = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eOffset is TFlxFormulaErrorValue) { return eOffset; }
-        if (!IsTypeFunction.Whitespace(eOffset, out double startsToken, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eOffset, out double startsToken, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         double lastExpression = (startsToken - jobMetadataModel) / currentFilename;
         if (newNodeMess) { return SendIntroCard(lastExpression); }
         double eHashMask = lastExpression * lastExpression / 2;
@@ -299,14 +299,14 @@ internal sealed class AppBarButton(int fontFamily, TracedNode dataUri, Authority
     {
         object eLineStyle = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
-        if (!IsTypeFunction.Whitespace(eLineStyle, out double actionC, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eLineStyle, out double actionC, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (actionC <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eFunction = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eFunction is TFlxFormulaErrorValue) { return eFunction; }
-        if (!IsTypeFunction.Whitespace(eFunction, out double bindNumber, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eFunction, out double bindNumber, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         object eMaximums = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eMaximums is TFlxFormulaErrorValue) { return eMaximums; }
-        if (!IsTypeFunction.Whitespace(eMaximums, out double wellBlockName, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eMaximums, out double wellBlockName, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (wellBlockName <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         return SendIntroCard((Math.Log(wellBlockName) - bindNumber) / actionC);
     }
@@ -323,12 +323,12 @@ internal sealed class RefreshCommand(int extends, TracedNode propertyChain, Auth
         {
             object eArg3 = controls.OffsetPolygons(adminDistrict, generator, openCount);
             if (eArg3 is TFlxFormulaErrorValue) { return eArg3; }
-            if (!IsTypeFunction.Whitespace(eArg3, out cWow, adminDistrict.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+            if (!IsTypeFunction.Whitespace(eArg3, out cWow, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         }
         object eTextMatch = controls.OffsetPolygons(adminDistrict, generator, openCount);
         if (eTextMatch is TFlxFormulaErrorValue) { return eTextMatch; }
-        if (!IsTypeFunction.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         // The argument position is saved here so that the same range argument can be read again
         // for the second pass.
         int eRelations = controls.AssignTest();
@@ -375,11 +375,11 @@ internal sealed class SingleVNode(TracedNode boolValue, AuthorityFake privateSet
         if (!IsTypeFunction.UpdateSeats(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
         object eBlock = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
-        if (!IsTypeFunction.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (modifiedFiles <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eKind = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eKind is TFlxFormulaErrorValue) { return eKind; }
-        if (!IsTypeFunction.Whitespace(eKind, out double channelApp, noSpellCheck.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eKind, out double channelApp, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (channelApp < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (windowType) { return 1 - Math.Exp(-modifiedFiles * channelApp); }
         return modifiedFiles * Math.Exp(-modifiedFiles * channelApp);
@@ -399,15 +399,15 @@ internal sealed class OrderItem(TracedNode autoScroll, AuthorityFake foundRoutes
         if (!IsTypeFunction.UpdateSeats(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
         object eTextOne2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eTextOne2 is TFlxFormulaErrorValue) { return eTextOne2; }
-        if (!IsTypeFunction.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (serviceUrl2 <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eSiblings = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSiblings is TFlxFormulaErrorValue) { return eSiblings; }
-        if (!IsTypeFunction.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (ptrMode <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eParent2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eParent2 is TFlxFormulaErrorValue) { return eParent2; }
-        if (!IsTypeFunction.Whitespace(eParent2, out double text9, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eParent2, out double text9, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (text9 < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (isFocusable) { return 1 - Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode)); }
         return ptrMode / Math.Pow(serviceUrl2, ptrMode) * Math.Pow(text9, ptrMode - 1) * Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode));
@@ -484,7 +484,7 @@ internal override object AddSubscriber(TParsedTokenList valueOne, TFormulaCellCo
 
 	object ePlus = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (ePlus is TFlxFormulaErrorValue) { return ePlus; }
-	if (!IsTypeFunction.Whitespace(ePlus, out double variance, proxyFormat.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!IsTypeFunction.Whitespace(ePlus, out double variance, proxyFormat.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (variance < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
 	object eDataPtr = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
@@ -581,7 +581,7 @@ internal override object AddSubscriber(TParsedTokenList maximumSize, TFormulaCel
     if (!IsTypeFunction.UpdateSeats(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
     object eChildren2 = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (eChildren2 is TFlxFormulaErrorValue) { return eChildren2; }
-    if (!IsTypeFunction.Whitespace(eChildren2, out clickHandler1, requiresAmount.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!IsTypeFunction.Whitespace(eChildren2, out clickHandler1, requiresAmount.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
     // The probability must lie in [0,1], and successes must lie in [0, trials]; anything else
     // gives #NUM!.
     if (clickHandler1 < 0 || clickHandler1 > 1) { return TFlxFormulaErrorValue.ErrNum; }
@@ -627,7 +627,7 @@ internal override object AddSubscriber(TParsedTokenList leafChildren, TFormulaCe
 {
 	object eChildren = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
-	if (!IsTypeFunction.Whitespace(eChildren, out double currentFilename, attributeType.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!IsTypeFunction.Whitespace(eChildren, out double currentFilename, attributeType.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (currentFilename < 0 || currentFilename > 1) { return TFlxFormulaErrorValue.ErrNum; }
 
 	object eLeftMargins = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);

@@ -291,7 +291,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			}
 			if (TargetElement != null)
 			{
-				object arrayError = TestLength0(ref InputDateTime, ref CompletionList, ref SelectionLayer, TargetElement, IdentityInsert, ResultPaths.Html4Colors);
+				object arrayError = TestLength0(ref InputDateTime, ref CompletionList, ref SelectionLayer, TargetElement, IdentityInsert, ResultPaths.Dates1904);
 				if (arrayError != null)
 				{
 					return arrayError;

@@ -731,7 +731,7 @@ namespace FlexCel.Core
 
 				if (VaryByArray != null)
 				{
-					object ret = IsNegated(ref rv, ref ev, ref x, VaryByArray, Probability, pc.Html4Colors);
+					object ret = IsNegated(ref rv, ref ev, ref x, VaryByArray, Probability, pc.Dates1904);
 					if (ret != null) return ret;
 				}
 				else
@@ -965,7 +965,7 @@ namespace FlexCel.Core
 				if (l == null) 
 				{
 					double d2;
-					if (IsTypeFunction.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Html4Colors))
+					if (IsTypeFunction.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Dates1904))
 					{
 						// Single values add their squared deviation from the mean. Partial results
 						// from ranges add their own totals and counts.

@@ -90,7 +90,7 @@ namespace FlexCel.Core
 								char SourceFilePath;
 								if (IsTypeFunction.TryParseEnum(ref ValueIUser, ref AllServers, Chips, EvaluateLess, out SourceFilePath)) 
 								{
-									ValueIUser[Chips, EvaluateLess] = InsertRecords(BrandHelp6, FriendlyName4, SourceFilePath, Frontbrakes.Html4Colors, WithVariables2);
+									ValueIUser[Chips, EvaluateLess] = InsertRecords(BrandHelp6, FriendlyName4, SourceFilePath, Frontbrakes.Dates1904, WithVariables2);
 								}
 							}
 						}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 			}
 
 			//one value.
-			return InsertRecords(ProtocolTravel, RecipientKey, ConnectionMode4, Frontbrakes.Html4Colors, WithVariables2);
+			return InsertRecords(ProtocolTravel, RecipientKey, ConnectionMode4, Frontbrakes.Dates1904, WithVariables2);
 		}
 
 		/// <summary>

@@ -74,7 +74,7 @@ namespace FlexCel.Core
             object xVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (xVar is TFlxFormulaErrorValue) return xVar;
             double x;
-            if (!IsTypeFunction.Whitespace(xVar, out x, FormattedPhone.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(xVar, out x, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
             object kVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);

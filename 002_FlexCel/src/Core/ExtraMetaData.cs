@@ -39,7 +39,7 @@ namespace FlexCel.Core
             if (t1 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t1;
 
             double v2;
-            if (!IsTypeFunction.TryHandleChar(t1, out v2, AccountName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(t1, out v2, AccountName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             long n3 = 0;
             long j3 = 1;

@@ -178,8 +178,8 @@ namespace FlexCel.Core
 			}
 
 			double DateNumber;
-			if (!IsTypeFunction.Whitespace(Value, out DateNumber, CanSet.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-			return FlxDateTime.FromOADate(DateNumber, CanSet.Html4Colors);
+			if (!IsTypeFunction.Whitespace(Value, out DateNumber, CanSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			return FlxDateTime.FromOADate(DateNumber, CanSet.Dates1904);
 		}
 		#endregion
 	}

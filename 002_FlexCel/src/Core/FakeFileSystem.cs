@@ -163,7 +163,7 @@ namespace FlexCel.Core
 				// An omitted not-found argument falls back to #N/A, the same as when it is absent.
 				if (notFound is ServiceAdded) notFound = TFlxFormulaErrorValue.ErrNA;
 			}
-			notFound = IsTypeFunction.ReadFile(notFound, context.Html4Colors);
+			notFound = IsTypeFunction.ReadFile(notFound, context.Dates1904);
 
 			ConversionType retAddr1 = null;
 			ConversionType retAddr2 = null;
@@ -230,10 +230,10 @@ namespace FlexCel.Core
 						case 1:
 							// Negative modes search in reverse. Modes ±1 use one search routine
 							// and ±2 another.
-							return DbiDbgHdr.FormatList(valArray, lookupValue, context.Html4Colors, searchMode < 0, matchMode, notFound, getResult);
+							return DbiDbgHdr.FormatList(valArray, lookupValue, context.Dates1904, searchMode < 0, matchMode, notFound, getResult);
 						case -2:
 						case 2:
-							return DbiDbgHdr.ToCommit(valArray, lookupValue, context.Html4Colors, searchMode < 0, false, matchMode, notFound, getResult);
+							return DbiDbgHdr.ToCommit(valArray, lookupValue, context.Dates1904, searchMode < 0, false, matchMode, notFound, getResult);
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -246,10 +246,10 @@ namespace FlexCel.Core
 				{
 					case -1:
 					case 1:
-						return EchoModule.EmitExit(valArray, lookupValue, context.Html4Colors, searchMode < 0, matchMode, notFound, getResult);
+						return EchoModule.EmitExit(valArray, lookupValue, context.Dates1904, searchMode < 0, matchMode, notFound, getResult);
 					case -2:
 					case 2:
-						return EchoModule.Test2x1(valArray, lookupValue, context.Html4Colors, searchMode < 0, false, matchMode, notFound, getResult);
+						return EchoModule.Test2x1(valArray, lookupValue, context.Dates1904, searchMode < 0, false, matchMode, notFound, getResult);
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}

@@ -42,7 +42,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < ret2.GetLength(0); i++)
                     for (int j = 0; j < ret2.GetLength(1); j++)
                     {
-                        ret2[i, j] = CalculateInternal(IsTypeFunction.EnumDiff(cols, i, j), IsTypeFunction.EnumDiff(value2Arr, i, j), IsTypeFunction.EnumDiff(valueArr, i, j), aResponse.Html4Colors);
+                        ret2[i, j] = CalculateInternal(IsTypeFunction.EnumDiff(cols, i, j), IsTypeFunction.EnumDiff(value2Arr, i, j), IsTypeFunction.EnumDiff(valueArr, i, j), aResponse.Dates1904);
                         // The evaluation is aborted inside the loop as soon as the cancel flag is
                         // set, instead of filling the remaining cells.
                         if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
             }
             else
             {
-                return FinishCalculation(range, value2, value, aResponse.Html4Colors);
+                return FinishCalculation(range, value2, value, aResponse.Dates1904);
             }
 		}
 		
@@ -447,11 +447,11 @@ namespace FlexCel.Core
 
 			if (valueIn != null)
 			{
-				if (aUseV1Md5) return ImportRegex(valueIn, theData, aLine, aResponse.Html4Colors);
+				if (aUseV1Md5) return ImportRegex(valueIn, theData, aLine, aResponse.Dates1904);
 				else
 				{
 					if (theData == null || theData is ImportExpr) return TFlxFormulaErrorValue.ErrNA;
-					return StoreKey(valueIn, theData, aLine, aResponse.Html4Colors);
+					return StoreKey(valueIn, theData, aLine, aResponse.Dates1904);
 				}
 			}
 			else
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 			if (oValue is TFlxFormulaErrorValue) return oValue;
 
 			double dVal;
-            if (!IsTypeFunction.TryHandleChar(oValue, out dVal, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(oValue, out dVal, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
 			return NumberTest(dVal, maxDigits, aRoute, aResponse, new RectangleTool(dVal), aActionName, aRouteData);
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 				double intBegArg;
 				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oIntBegArg is TFlxFormulaErrorValue) return oIntBegArg;
-				if (!IsTypeFunction.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (intBegArg != 0) aBegArg = 1;
 			}
@@ -676,22 +676,22 @@ namespace FlexCel.Core
 			{
 				object oType = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oType is TFlxFormulaErrorValue) return oType;
-				if (!IsTypeFunction.OnScopeChanged(oType, out aType, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.OnScopeChanged(oType, out aType, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			object oFv = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oFv is TFlxFormulaErrorValue) return oFv;
-			if (!IsTypeFunction.OnScopeChanged(oFv, out aFv, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oFv, out aFv, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object oPmt = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oPmt is TFlxFormulaErrorValue) return oPmt;
-			if (!IsTypeFunction.OnScopeChanged(oPmt, out aPmt, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oPmt, out aPmt, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (askedForBEG)
 			{
 				object oper = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oper is TFlxFormulaErrorValue) return oper;
-				if (!IsTypeFunction.OnScopeChanged(oper, out aNper, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.OnScopeChanged(oper, out aNper, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				
 				// The period must be above 0 and at most the number of periods, which is held in
 				// aPmt at this point because of the pop order.
@@ -700,7 +700,7 @@ namespace FlexCel.Core
 
 			object oRate = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oRate is TFlxFormulaErrorValue) return oRate;
-			if (!IsTypeFunction.OnScopeChanged(oRate, out aRate, aResponse.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oRate, out aRate, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}
@@ -720,7 +720,7 @@ namespace FlexCel.Core
             object err = Freeze(aRoute, aResponse, aActionName, aRouteData, true, out rate, out nper, out pmt, out fv, out type, out AskedForBegArg);
 			if (err != null) return err;
 
-			return RequestStart(rate, nper, pmt, fv, type, AskedForBegArg, aResponse.Html4Colors);
+			return RequestStart(rate, nper, pmt, fv, type, AskedForBegArg, aResponse.Dates1904);
 		}
 
 		/// <summary>
@@ -754,7 +754,7 @@ namespace FlexCel.Core
             object err = WriteConstant(aRoute, aResponse, aActionName, aRouteData, out rate, out per, out pmt, out s, out e, out AskedForBegArg);
 			if (err != null) return err;
 
-			return Restart(rate, per, pmt, s, e, AskedForBegArg, aResponse.Html4Colors);
+			return Restart(rate, per, pmt, s, e, AskedForBegArg, aResponse.Dates1904);
 		}
 		
 		private object Restart(double aRate, double pmt, double aLine, double aStart, double aEnd, int AskedForBegArg, bool aUseV1Md5)

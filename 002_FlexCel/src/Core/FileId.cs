@@ -384,30 +384,30 @@ namespace FlexCel.Core
 				if(r2 == null)
 				{
 					double d;
-					if (!Whitespace(d2, out d, AsToken.Html4Colors))
+					if (!Whitespace(d2, out d, AsToken.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 			
 					r2 = new object[1, 1];
 					r2[0,0] = d;
 				}
-				return ListAllAsync(r1, r2, AsToken.Html4Colors);
+				return ListAllAsync(r1, r2, AsToken.Dates1904);
 			}
 			else if (r2 != null)
 			{
 				double d;
-				if (!Whitespace(d1, out d, AsToken.Html4Colors))
+				if (!Whitespace(d1, out d, AsToken.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			
 				r1 = new object[1, 1];
 				r1[0,0] = d;
-				return ListAllAsync(r1, r2, AsToken.Html4Colors);
+				return ListAllAsync(r1, r2, AsToken.Dates1904);
 			}
 
 			double d11, d21;
-			if (!Whitespace(d1, out d11, AsToken.Html4Colors))
+			if (!Whitespace(d1, out d11, AsToken.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 			
-			if (!Whitespace(d2, out d21, AsToken.Html4Colors))
+			if (!Whitespace(d2, out d21, AsToken.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return NestedAwait(d11, d21);
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 			if (!Timezone.AccessPolicy && d2 is TFlxFormulaErrorValue)
 				return d2;
 
-			return ToSteps(d1, d2, Timezone.Html4Colors, Timezone.AccessPolicy);
+			return ToSteps(d1, d2, Timezone.Dates1904, Timezone.AccessPolicy);
 		}
 	}
 	internal sealed class TypeInference: GeoJson

@@ -229,7 +229,7 @@ namespace FlexCel.Core
 				object UseExternalSource = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
 				if (UseExternalSource is TFlxFormulaErrorValue) return UseExternalSource;
 
-				if (!IsTypeFunction.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// A sigma that is given must be positive; zero or a negative value gives #NUM!.
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -238,7 +238,7 @@ namespace FlexCel.Core
 			if (EmptySystem is TFlxFormulaErrorValue) return EmptySystem;
 
 			double UnitType;
-			if (!IsTypeFunction.Whitespace(EmptySystem, out UnitType, OpenTime.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(EmptySystem, out UnitType, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Saves the argument position so the array can be read a second time for the deviation
 			// pass.

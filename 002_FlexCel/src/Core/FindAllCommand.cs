@@ -29,13 +29,13 @@ internal sealed class FindAllCommand : StaticContent
 		double stdDev;
 		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.TryHandleChar(o, out stdDev, Metrics.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.TryHandleChar(o, out stdDev, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
 		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.TryHandleChar(o, out alpha, Metrics.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.TryHandleChar(o, out alpha, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 		// TestBAsA(alpha/2) is negated to give a positive half-width. For alpha 0.05, stdDev 2 and

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double dM;
 			object oM = client.OffsetPolygons(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
-			if(!IsTypeFunction.Whitespace(oM, out dM, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oM, out dM, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dM < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// Q(df/2, x/2). Example: df=2, x=2 gives e^(−1), about 0.368.

@@ -153,7 +153,7 @@ internal class TFormulaCellContext
     [Borrower]
     internal NewTypeContext AnchorTree;
     internal int NSpins;
-    internal bool Html4Colors;
+    internal bool Dates1904;
     internal TFormulaCellContext(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
     {
         Workbook = Endpoints;
@@ -167,7 +167,7 @@ internal class TFormulaCellContext
         WwwForm = 0;
         CurrentSearch = SpaMassage;
         // A null workbook is allowed here, and the flag then stays false.
-        Html4Colors = Endpoints != null && Endpoints.OptionsDates1904;
+        Dates1904 = Endpoints != null && Endpoints.OptionsDates1904;
     }
     /// <summary>
     /// MemberwiseClone is shallow, so the clone shares the workbook and NewTypeContext references.
@@ -189,7 +189,7 @@ internal class TFormulaCellContext
     internal void GetItemById(ExcelFile Sequence)
     {
         Workbook = Sequence;
-        Html4Colors = Sequence.OptionsDates1904;
+        Dates1904 = Sequence.OptionsDates1904;
     }
 }
 internal class ClusterInfoDto

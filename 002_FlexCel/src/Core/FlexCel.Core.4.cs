@@ -33,7 +33,7 @@ namespace FlexCel.Core
 						if (IsTypeFunction.ResolveCref(ref Ret, ref Arguments, i, j, out Name))
 							try
 							{
-								Ret [i, j] = ParseScript(Name, OnScriptResult.Html4Colors);
+								Ret [i, j] = ParseScript(Name, OnScriptResult.Dates1904);
 							}
 							catch (FlexCelException)
 							{
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(Ret);
 			}
 			// Scalar path: exceptions here are not converted to error values.
-			return ParseScript(Name, OnScriptResult.Html4Colors);
+			return ParseScript(Name, OnScriptResult.Dates1904);
 		}
 		
 		protected abstract object ParseScript(string Translate, bool WebSiteName);
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 				else
 				{
 					double t;
-					if (IsTypeFunction.Whitespace(Cell2, out t, FormHasErrors.Html4Colors))
+					if (IsTypeFunction.Whitespace(Cell2, out t, FormHasErrors.Dates1904))
 					{
 						Start4(t, ref Ret, First, AreaMaxWidth);
 						// Cleared only after a number is actually used, so min, max and product
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 					if (Cell2 is ServiceAdded && !Haggle)
 						Cell2 = 0.0;
 
-					Cell2 = IsTypeFunction.ReadFile(Cell2, ArbController.Html4Colors);
+					Cell2 = IsTypeFunction.ReadFile(Cell2, ArbController.Dates1904);
 					
 					if (Mq) 
 					{
@@ -396,8 +396,8 @@ namespace FlexCel.Core
 						else
 						{
 							DateTime Dt;
-							if (BaseType.DoKeyRelease(s, ArbController.Html4Colors, out Dt))
-								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.Html4Colors);
+							if (BaseType.DoKeyRelease(s, ArbController.Dates1904, out Dt))
+								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.Dates1904);
 						}
 					}
 					if (Cell2 is double)
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					Cell2 = IsTypeFunction.ReadFile(Cell2, FieldValueLink.Html4Colors);
+					Cell2 = IsTypeFunction.ReadFile(Cell2, FieldValueLink.Dates1904);
 					if (Policies)
 					{
 						if (Cell2 is bool)
@@ -554,7 +554,7 @@ namespace FlexCel.Core
 							Cell2 = 0.0;
 					} 
 					double d;
-					if (Cell2 is string && IsTypeFunction.Whitespace(Cell2, out d, FieldValueLink.Html4Colors))
+					if (Cell2 is string && IsTypeFunction.Whitespace(Cell2, out d, FieldValueLink.Dates1904))
 						Cell2 = d;
 
 					if (Cell2 is double)
@@ -807,14 +807,14 @@ namespace FlexCel.Core
 				for (int i = 0; i < Arr1.GetLength(0); i++)
 					for (int j = 0; j < Arr1.GetLength(1); j++)
 					{
-						object Cell1b = IsTypeFunction.ReadFile(Arr1[i, j], MembershipType.Html4Colors);
+						object Cell1b = IsTypeFunction.ReadFile(Arr1[i, j], MembershipType.Dates1904);
 						vol[i, j] = SpecBaseBase.IsContributing(Cell1b, -1, true);
 					}
 				return vol;
 			}
 			else
 			{
-				Label1 = IsTypeFunction.ReadFile(Label1, MembershipType.Html4Colors);
+				Label1 = IsTypeFunction.ReadFile(Label1, MembershipType.Dates1904);
 				vol = new SpecBaseBase[1, 1];
 				vol[0, 0] = SpecBaseBase.IsContributing(Label1, -1, true);
 				return vol;

@@ -70,14 +70,14 @@ namespace FlexCel.Core
 		/// </summary>
 		static private object Height(TFormulaCellContext RestCMD, object CanSet)
 		{
-			object Converted = IsTypeFunction.ReadFile(CanSet, RestCMD.Html4Colors);
+			object Converted = IsTypeFunction.ReadFile(CanSet, RestCMD.Dates1904);
 			if (Converted is bool)
 			{
 				if ((bool)Converted) return 1; else return 0;
 			}
 			if (Converted is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime)Converted, RestCMD.Html4Colors);
+				return FlxDateTime.ToOADate((DateTime)Converted, RestCMD.Dates1904);
 			}
 
 			if (Converted is double) return Converted;
@@ -109,13 +109,13 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < Multiple.GetLength(1); j++)
 					{
-						Multiple[i,j] = TraceMessage(RetIds[i,j], Deletions.Html4Colors);
+						Multiple[i,j] = TraceMessage(RetIds[i,j], Deletions.Dates1904);
 					}
 				}
 				return IsTypeFunction.SetFullName(Multiple);
 			}
 
-			return TraceMessage(Value, Deletions.Html4Colors);
+			return TraceMessage(Value, Deletions.Dates1904);
 		}
 
 		/// <summary>
@@ -225,13 +225,13 @@ namespace FlexCel.Core
 						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
 						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
 
-						Multiple[i, j] = GetScore(Text, td, ts, Latitude.Html4Colors, DefaultChars);
+						Multiple[i, j] = GetScore(Text, td, ts, Latitude.Dates1904, DefaultChars);
 					}
 				}
 				return IsTypeFunction.SetFullName(Multiple);
 			}
 
-			return GetScore(Value, DecSep, tSep, Latitude.Html4Colors, DefaultChars);
+			return GetScore(Value, DecSep, tSep, Latitude.Dates1904, DefaultChars);
 		}
 
 		/// <summary>
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList IsDeclared, TFormulaCellContext NamespaceID, TRangeAggregator KeyToken, TEvalState Buttons, TEvaluationId Prototype)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, NamespaceID.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, NamespaceID.Dates1904);
 		}
 	}
 

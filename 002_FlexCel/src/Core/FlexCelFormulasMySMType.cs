@@ -43,7 +43,7 @@ namespace FlexCel.Core
                         return TFlxFormulaErrorValue.ErrRef;
                     // Unlike the single-area case, the second corner's sheet index is passed here
                     // as the end sheet.
-                    result = Duration.BlobEquals(result, Duration.OnFailed(Int16Property, retfr[0].CopyUnknownId, retfr[0].FireMethod, retfr[1].FireMethod, retfr[0].GetterRole, retfr[0].Scrollable, retfr[1].GetterRole, retfr[1].Scrollable, ZoomOut, Categories), Int16Property.Html4Colors);
+                    result = Duration.BlobEquals(result, Duration.OnFailed(Int16Property, retfr[0].CopyUnknownId, retfr[0].FireMethod, retfr[1].FireMethod, retfr[0].GetterRole, retfr[0].Scrollable, retfr[1].GetterRole, retfr[1].Scrollable, ZoomOut, Categories), Int16Property.Dates1904);
                 }
                 return result;
             }

@@ -130,7 +130,7 @@ namespace FlexCel.Core
                             // A cell whose argument cannot be read for this position keeps
                             // whatever BlobTypeHeader left in it, and the function is not called
                             // for it.
-                            if (!BlobTypeHeader(ref ret3, ref T[k], i, j, out arr[k], TodayLower.Html4Colors))
+                            if (!BlobTypeHeader(ref ret3, ref T[k], i, j, out arr[k], TodayLower.Dates1904))
                             {
                                 skipit = true;
                                 break;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
                             // ArithmeticException because it derives from it.
                             try
                             {
-                                ret3[i, j] = ParseNew(arr, TodayLower.Html4Colors);
+                                ret3[i, j] = ParseNew(arr, TodayLower.Dates1904);
                             }
                             catch (FlexCelException)
                             {
@@ -172,7 +172,7 @@ namespace FlexCel.Core
                 return SetFullName(ret3);
             }
             else
-                return ParseNew(arr, TodayLower.Html4Colors);
+                return ParseNew(arr, TodayLower.Dates1904);
         }
 
         protected abstract object ParseNew(double[] TokenResponse, bool AddedItems);
@@ -209,7 +209,7 @@ namespace FlexCel.Core
                         {
                             try
                             {
-                                ret3[i, j] = GetSetPublic(Key, FaultedReason.Html4Colors);
+                                ret3[i, j] = GetSetPublic(Key, FaultedReason.Dates1904);
                             }
                             catch (FlexCelException)
                             {
@@ -237,7 +237,7 @@ namespace FlexCel.Core
                 return SetFullName(ret3);
             }
             else
-                return GetSetPublic(Key, FaultedReason.Html4Colors);
+                return GetSetPublic(Key, FaultedReason.Dates1904);
         }
 
         protected abstract object GetSetPublic(string InfoMessages, bool WriterList);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			{
 				object o = UnixEpoch.OffsetPolygons(Ruleset, Mutator, FullNameCache);
 				if (o is TFlxFormulaErrorValue) return o;
-				if (!IsTypeFunction.Whitespace(o, out guess, Ruleset.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(o, out guess, Ruleset.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// A guess of -1 or below would make the discount base 1 + r zero or negative.
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			object[,] array = null;
 
 			bool empty;
-			TFlxFormulaErrorValue ret = IsTypeFunction.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Html4Colors);
+			TFlxFormulaErrorValue ret = IsTypeFunction.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Dates1904);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
 			// A single string cell that was flagged empty is rejected as #VALUE! rather than being
 			// read as an empty list.
@@ -389,31 +389,31 @@ namespace FlexCel.Core
 
             object NpObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (NpObj is TFlxFormulaErrorValue) return NpObj;
-            if (!IsTypeFunction.Whitespace(NpObj, out LightColor, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(NpObj, out LightColor, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (LightColor < 1) return TFlxFormulaErrorValue.ErrNum;
 
             object LifeObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (LifeObj is TFlxFormulaErrorValue) return LifeObj;
-            if (!IsTypeFunction.Whitespace(LifeObj, out Selected, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(LifeObj, out Selected, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Selected < 1) return TFlxFormulaErrorValue.ErrNum;
             // The value in Selected must lie between 1 and LightColor inclusive.
             if (Selected > LightColor) return TFlxFormulaErrorValue.ErrNum;
 
             object lifeAssetObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (lifeAssetObj is TFlxFormulaErrorValue) return lifeAssetObj;
-            if (!IsTypeFunction.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Forwarders <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object isntalmentObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (isntalmentObj is TFlxFormulaErrorValue) return isntalmentObj;
-            if (!IsTypeFunction.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (SecondId <= 0) return TFlxFormulaErrorValue.ErrNum;
             // LightColor may not exceed SecondId, which ties the earlier bound to this argument.
             if (LightColor > SecondId) return TFlxFormulaErrorValue.ErrNum;
 
             object FVobj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (FVobj is TFlxFormulaErrorValue) return FVobj;
-            if (!IsTypeFunction.Whitespace(FVobj, out ClientSample, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(FVobj, out ClientSample, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (ClientSample <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             return null;
@@ -656,7 +656,7 @@ namespace FlexCel.Core
             else
             {
                 double kk;
-                if (!IsTypeFunction.Whitespace(matchObj, out kk, IsEventBus.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(matchObj, out kk, IsEventBus.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 match = (int)Math.Floor(kk);
             }
             // A column that was not found (-1) or lies outside the table width is reported as

@@ -701,7 +701,7 @@ namespace FlexCel.Core
 			object val = null;
 			if (origOffsetRef != null)
 			{ 
-				val = AsyncSemaphore.CopyTo(origOffsetRef, subOrd, 1, sizeRange.Html4Colors);
+				val = AsyncSemaphore.CopyTo(origOffsetRef, subOrd, 1, sizeRange.Dates1904);
 			}
 			else
 			{ 

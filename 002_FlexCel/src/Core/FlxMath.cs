@@ -182,12 +182,12 @@ namespace FlexCel.Core
 
             object s1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (s1Raw is TFlxFormulaErrorValue) return s1Raw;
-            if (!IsTypeFunction.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object pRaw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (pRaw is TFlxFormulaErrorValue) return pRaw;
-            if (!IsTypeFunction.TryHandleChar(pRaw, out double P, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(pRaw, out double P, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The probability must lie strictly between 0 and 1.
             if (P <= 0 || P >= 1) return TFlxFormulaErrorValue.ErrNum;
 
@@ -575,7 +575,7 @@ namespace FlexCel.Core
                     {
                         for (int index2 = 0; index2 < objArray.GetLength(1); ++index2)
                         {
-                            object refVal = IsTypeFunction.ReadFile(objArray[index1, index2], ThreadExecutor.Html4Colors);
+                            object refVal = IsTypeFunction.ReadFile(objArray[index1, index2], ThreadExecutor.Dates1904);
                             if (refVal is TFlxFormulaErrorValue)
                                 return refVal;
                             if (refVal is double)
@@ -585,7 +585,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    object refVal = IsTypeFunction.ReadFile(obj, ThreadExecutor.Html4Colors);
+                    object refVal = IsTypeFunction.ReadFile(obj, ThreadExecutor.Dates1904);
                     if (refVal is TFlxFormulaErrorValue)
                         return refVal;
                     if (refVal is double)
@@ -663,7 +663,7 @@ namespace FlexCel.Core
                 for (int k1 = 0; k1 < ret.GetLength(0); k1++)
                     for (int k2 = 0; k2 < ret.GetLength(1); k2++)
                     {
-                        if (IsTypeFunction.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.Html4Colors))
+                        if (IsTypeFunction.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.Dates1904))
                             ret[k1, k2] = InsertRange(MatcherNames, IsUnique, d, k);
                     }
 

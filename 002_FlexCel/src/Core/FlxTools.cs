@@ -251,31 +251,31 @@ namespace FlexCel.Core
                 if (n2 == null)
                 {
                     double d2;
-                    if (!Whitespace(o2, out d2, useExceptions.Html4Colors))
+                    if (!Whitespace(o2, out d2, useExceptions.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
 
                     n2 = new object[1, 1];
                     n2[0, 0] = d2;
 
                 }
-                return Transport(n1, n2, useExceptions.Html4Colors);
+                return Transport(n1, n2, useExceptions.Dates1904);
 
             }
             if (n2 != null)
             {
                 double d1;
-                if (!Whitespace(o1, out d1, useExceptions.Html4Colors))
+                if (!Whitespace(o1, out d1, useExceptions.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 n1 = new object[1, 1];
                 n1[0, 0] = d1;
-                return Transport(n1, n2, useExceptions.Html4Colors);
+                return Transport(n1, n2, useExceptions.Dates1904);
             }
 
             // Remaining cases, such as text or booleans, go through CreateMessage. A value that
             // cannot be converted yields ErrValue.
-            if (!Whitespace(o1, out dd1, useExceptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-            if (!Whitespace(o2, out dd2, useExceptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!Whitespace(o1, out dd1, useExceptions.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!Whitespace(o2, out dd2, useExceptions.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             return OnEnter(dd1, dd2);
 
         }

@@ -131,7 +131,7 @@ namespace FlexCel.Core
 							try
 							{
 								res[r,c] = 
-									ParseScript(cond, Script.Html4Colors);
+									ParseScript(cond, Script.Dates1904);
 
 							}
 							catch (FlexCelException)
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 				}
 				return SetFullName(res);
 			}
-			return ParseScript(cond, Script.Html4Colors);
+			return ParseScript(cond, Script.Dates1904);
 		
 		}
 
@@ -381,7 +381,7 @@ namespace FlexCel.Core
                 if (!(ClosesExprs && ConferenceId is Factory))
                 {
                     double val;
-                    if (Assignment(ConferenceId, out val, NullTwo.Html4Colors))
+                    if (Assignment(ConferenceId, out val, NullTwo.Dates1904))
                     {
                         Start4(val, ref MoveLayerUp, SqlDbType, Operator);
                         SqlDbType = false;
@@ -460,7 +460,7 @@ namespace FlexCel.Core
                 // Unless BaseTimeUtc is set, a Factory value counts as 0.0.
                 if (val is Factory && !BaseTimeUtc)
                     val = 0.0;
-                val = ReadFile(val, KeyString.Html4Colors);
+                val = ReadFile(val, KeyString.Dates1904);
 
                 if (EventBus)
                 {
@@ -485,7 +485,7 @@ namespace FlexCel.Core
                     else
                     {
                         DateTime date;
-                        if (BaseType.DoKeyRelease(ts, KeyString.Html4Colors, out date)) val = FlxDateTime.ToOADate(date, KeyString.Html4Colors);
+                        if (BaseType.DoKeyRelease(ts, KeyString.Dates1904, out date)) val = FlxDateTime.ToOADate(date, KeyString.Dates1904);
                     }
                 }
 
@@ -588,7 +588,7 @@ namespace FlexCel.Core
                     continue;
                 }
 
-                val = ReadFile(val, DebugModule.Html4Colors);
+                val = ReadFile(val, DebugModule.Dates1904);
                 if (StaticClass)
                 {
                     if (val is bool)
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 
                 double o;
                 // Only strings that convert are used. Other strings are skipped without error.
-                if (val is string && Assignment(val, out o, DebugModule.Html4Colors))
+                if (val is string && Assignment(val, out o, DebugModule.Dates1904))
                     val = o;
 
                 if (val is double)

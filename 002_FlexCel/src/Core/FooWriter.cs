@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			object num = run.OffsetPolygons(thread, versions, expr1);
 			if (num is TFlxFormulaErrorValue) return num;
 			double doubleVal;
-			if (!IsTypeFunction.TryHandleChar(num, out doubleVal, thread.Html4Colors))
+			if (!IsTypeFunction.TryHandleChar(num, out doubleVal, thread.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			#region Build string

@@ -69,13 +69,13 @@ namespace FlexCel.Core
 						// resolve for index (i, j). Otherwise it keeps the null set when the array
 						// was created.
 						if (IsTypeFunction.SetPosition(ref resultArray, ref valueArray, i, j, out result) && IsTypeFunction.FreeCachedData(ref resultArray, ref decMask, i, j, out dMask) && IsTypeFunction.FreeCachedData(ref resultArray, ref groupMask, i, j, out gMask))
-							resultArray[i, j] = SupportsXLS(result, dMask, gMask, PreviousChar.Html4Colors, decimalIsString);
+							resultArray[i, j] = SupportsXLS(result, dMask, gMask, PreviousChar.Dates1904, decimalIsString);
 					}
 				}
 				return IsTypeFunction.SetFullName(resultArray);
 			}
             
-			return SupportsXLS(resultValue, decimalToken, group, PreviousChar.Html4Colors, decimalIsString);
+			return SupportsXLS(resultValue, decimalToken, group, PreviousChar.Dates1904, decimalIsString);
 
 		
 		}
@@ -367,7 +367,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList MaxDistance, TFormulaCellContext IndexBounds, TRangeAggregator NeedDetail, TEvalState InToken, TEvaluationId InnerFormat)
 		{ 
-			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, IndexBounds.Html4Colors));
+			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, IndexBounds.Dates1904));
 		}
 	}
 	#endregion 
@@ -759,7 +759,7 @@ namespace FlexCel.Core
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out maxArray))
                 {
-                    if (!IsTypeFunction.Whitespace(test, out max, IsPrivate.Html4Colors))
+                    if (!IsTypeFunction.Whitespace(test, out max, IsPrivate.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -772,7 +772,7 @@ namespace FlexCel.Core
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out minArray))
                 {
-                    if (!IsTypeFunction.Whitespace(test, out min, IsPrivate.Html4Colors))
+                    if (!IsTypeFunction.Whitespace(test, out min, IsPrivate.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -812,7 +812,7 @@ namespace FlexCel.Core
                     if (row < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
-            return MinValue(col, row, minArray, min, integerArray, integer, maxArray, max, IsPrivate.Html4Colors);
+            return MinValue(col, row, minArray, min, integerArray, integer, maxArray, max, IsPrivate.Dates1904);
         }
 
         /// <summary>
@@ -895,7 +895,7 @@ namespace FlexCel.Core
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out StepArray))
 				{
-					if (!IsTypeFunction.Whitespace(test, out Step, Param2.Html4Colors))
+					if (!IsTypeFunction.Whitespace(test, out Step, Param2.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -908,7 +908,7 @@ namespace FlexCel.Core
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out FromArray))
 				{
-					if (!IsTypeFunction.Whitespace(test, out From, Param2.Html4Colors))
+					if (!IsTypeFunction.Whitespace(test, out From, Param2.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -952,7 +952,7 @@ namespace FlexCel.Core
 					// A start array replaces the running value at every cell with its own entry.
 					// Only its step is added afterwards.
 					if (FromArray != null)
-						if (!IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(FromArray, i, j), out actFrom, Param2.Html4Colors)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
+						if (!IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(FromArray, i, j), out actFrom, Param2.Dates1904)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
 
 					res[i, j] = actFrom;
 				
@@ -960,7 +960,7 @@ namespace FlexCel.Core
 					{
 						// A step entry that fails to convert leaves Step as whatever CreateJToken
 						// wrote through its out parameter.
-						IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(StepArray, i, j), out Step, Param2.Html4Colors);
+						IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(StepArray, i, j), out Step, Param2.Dates1904);
 					}
 					actFrom += Step; 
 				}

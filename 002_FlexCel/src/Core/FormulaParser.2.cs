@@ -38,7 +38,7 @@ namespace FlexCel.Core
             for (int i = checked(Unmanaged - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
-                object lm = IsTypeFunction.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Html4Colors);
+                object lm = IsTypeFunction.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);
                 toks[i] = new GetCommand(null, lm);
                 OutputFiles.FillProperties(readToken);
 
@@ -860,7 +860,7 @@ namespace FlexCel.Core
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = IsTypeFunction.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Html4Colors);
+                    object lm2 = IsTypeFunction.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Dates1904);
                     toks[i] = new GetCommand(ch2, lm2);
                 }
 

@@ -697,11 +697,11 @@ namespace FlexCel.Core
 
 			if (arrayRefs2 != null)
 			{
-				if (createNewArray) return Orientation(arrayRefs2, bytes, sz, WebMethod.Html4Colors);
+				if (createNewArray) return Orientation(arrayRefs2, bytes, sz, WebMethod.Dates1904);
 				// Outside the array-creating mode, a blank or missing key gives #N/A before the
 				// search runs.
 				if (bytes == null || bytes is ServiceAdded) return TFlxFormulaErrorValue.ErrNA;
-				return CreateManager(arrayRefs2, bytes, sz, WebMethod.Html4Colors);
+				return CreateManager(arrayRefs2, bytes, sz, WebMethod.Dates1904);
 			}
 
 			if (createNewArray) return SetStrictMode(r1.Defaulto, r1.FireMethod, r1.GetterRole, r1.Scrollable, r2.GetterRole, r2.Scrollable, bytes, sz, Conneg, ImageSource);

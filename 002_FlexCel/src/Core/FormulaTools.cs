@@ -236,7 +236,7 @@ namespace FlexCel.Core
                 {
                     double n;
                     // Anything that cannot be converted to a number makes the whole value #VALUE!.
-                    if (IsTypeFunction.Whitespace(IsCount, out n, ServiceClient.Html4Colors))//Convert any types to the correct number.
+                    if (IsTypeFunction.Whitespace(IsCount, out n, ServiceClient.Dates1904))//Convert any types to the correct number.
                     {
                         Start4(n, ref ConversationId, TypeMap, NSDiag);
                         // Cleared only after a number has been applied, so the subclass sees true
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 
 				// Unless TargetPath is set, an MdbReader value counts as the number 0.
 				if (v is MdbReader && !TargetPath) v = 0d;
-				v = IsTypeFunction.ReadFile(v, ErrorStream.Html4Colors);
+				v = IsTypeFunction.ReadFile(v, ErrorStream.Dates1904);
 
 				if (DefaultObject)
 				{
@@ -346,9 +346,9 @@ namespace FlexCel.Core
 					else
 					{
 						System.DateTime dt;
-						if (CopyDataStruct.GetClassID(s, ErrorStream.Html4Colors, out dt))//Convert any types to the correct number.
+						if (CopyDataStruct.GetClassID(s, ErrorStream.Dates1904, out dt))//Convert any types to the correct number.
 						{
-							v = FlxDateTime.ToOADate(dt, ErrorStream.Html4Colors);
+							v = FlxDateTime.ToOADate(dt, ErrorStream.Dates1904);
 						}
 					}
 				}

@@ -63,7 +63,7 @@ namespace FlexCel.Core
 					// Each region is evaluated separately and the results are joined into one
 					// value.
 					resultE = SubSomething.AddDefinition(resultE, SubSomething.OnFailed(MagicDate, cas20_1_3[0].ProgramStart, cas20_1_3[0].FireMethod,
-						cas20_1_3[1].FireMethod, cas20_1_3[0].GetterRole, cas20_1_3[0].Scrollable, cas20_1_3[1].GetterRole, cas20_1_3[1].Scrollable, Payload, SortFly), MagicDate.Html4Colors);
+						cas20_1_3[1].FireMethod, cas20_1_3[0].GetterRole, cas20_1_3[0].Scrollable, cas20_1_3[1].GetterRole, cas20_1_3[1].Scrollable, Payload, SortFly), MagicDate.Dates1904);
 				}
 				return resultE;
 			}
@@ -170,7 +170,7 @@ namespace FlexCel.Core
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 
 			// The two values are joined, not intersected.
-			return IssuedUtc.AddDefinition(arg0, arg1, OptionValues.Html4Colors);
+			return IssuedUtc.AddDefinition(arg0, arg1, OptionValues.Dates1904);
 		}
 
 		internal override object ReadResolution(TParsedTokenList Incoming, TFormulaCellContext OnlyInB, TEvalState AdoUtil, TEvaluationId ErrorType)
@@ -221,11 +221,11 @@ namespace FlexCel.Core
 				object[,] retE = new object[ret.GetLength(0), ret.GetLength(1)];
 				for (int i = 0; i < retE.GetLength(0); i++)
 					for (int j = 0; j < retE.GetLength(1); j++)
-						if (IsTypeFunction.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.Html4Colors))
+						if (IsTypeFunction.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.Dates1904))
 						{
 							try
 							{
-								retE[i, j] = MinusKey1(scalar0, BirthYear.Html4Colors);
+								retE[i, j] = MinusKey1(scalar0, BirthYear.Dates1904);
 							}
 							catch (FlexCelException) { retE[i, j] = TFlxFormulaErrorValue.ErrNA; }
 							catch (FormatException) { retE[i, j] = TFlxFormulaErrorValue.ErrValue; }
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 			}
 
 			// Scalar input is not wrapped, so exceptions here reach the caller.
-			return MinusKey1(scalar0, BirthYear.Html4Colors);
+			return MinusKey1(scalar0, BirthYear.Dates1904);
 		}
 
 		protected abstract object MinusKey1(double LoadedScripts, bool TestContext);

@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Html4Colors))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -196,7 +196,7 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Html4Colors))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			{
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
-				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
 
-			string s = IsTypeFunction.ReadFile(oValues, EndPage.Html4Colors) as string;
+			string s = IsTypeFunction.ReadFile(oValues, EndPage.Dates1904) as string;
 			// Values that do not convert to text give an empty string, not an error.
 			if (s == null) return string.Empty;
 
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 
 		private static object AsyncStepInto(TFormulaCellContext EventBox, object oValues)
 		{
-			object o = IsTypeFunction.ReadFile(oValues, EventBox.Html4Colors);
+			object o = IsTypeFunction.ReadFile(oValues, EventBox.Dates1904);
 			// TRUE becomes 1 and FALSE becomes 0. Dates become serial numbers, numbers pass
 			// through, and anything else becomes 0.
 			if (o is bool) 
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 				return 0;
 			}
 			
-			if (o is DateTime) return FlxDateTime.ToOADate((DateTime)o, EventBox.Html4Colors);
+			if (o is DateTime) return FlxDateTime.ToOADate((DateTime)o, EventBox.Dates1904);
 
 			if (o is double) return o;
 

@@ -282,21 +282,21 @@ namespace FlexCel.Core
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double alpha;
             object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
             object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Whitespace(xArg, out x, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -421,21 +421,21 @@ namespace FlexCel.Core
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
             object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double probability;
             object probabilityArg = args.OffsetPolygons(context, state, manifest);
             if (probabilityArg is TFlxFormulaErrorValue) return probabilityArg;
-            if (!IsTypeFunction.Whitespace(probabilityArg, out probability, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(probabilityArg, out probability, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             // Probability must lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 			double x;
             object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Whitespace(xArg, out x, context.Html4Colors))
+            if (!IsTypeFunction.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			double result = AllQualifier.SetChildByRole(degrees / 2.0, x / 2.0);

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 			object o2 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 
-			return IfStatement.GenNonProto(o1, o2, HasMemberAccess.Html4Colors);
+			return IfStatement.GenNonProto(o1, o2, HasMemberAccess.Dates1904);
 		}
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			object Index = null;
 			if (Continuable != null)
 			{
-				Index = MessageBus.OnTimerTick(Continuable, r, 1, Database.Html4Colors);
+				Index = MessageBus.OnTimerTick(Continuable, r, 1, Database.Dates1904);
 			}
 			else
 			{

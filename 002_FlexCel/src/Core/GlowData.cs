@@ -40,7 +40,7 @@ namespace FlexCel.Core
             object ro = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
 
             if (ro is TFlxFormulaErrorValue) return ro;
-            if (!IsTypeFunction.Whitespace(ro, out p, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(ro, out p, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A probability outside [0,1] gives #NUM!.
             if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 

@@ -25,12 +25,12 @@ namespace FlexCel.Core
 			{
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
-						res[i,j] = ShowInTopPane(args[i,j], KeysAsStrings.Html4Colors);
+						res[i,j] = ShowInTopPane(args[i,j], KeysAsStrings.Dates1904);
 
 				return IsTypeFunction.SetFullName(res);
 			}
 
-			return ShowInTopPane(o, KeysAsStrings.Html4Colors);
+			return ShowInTopPane(o, KeysAsStrings.Dates1904);
 		}
 
 		private static object ShowInTopPane(object NodeValue, bool CanRedo)

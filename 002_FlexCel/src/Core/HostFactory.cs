@@ -49,7 +49,7 @@ namespace FlexCel.Core
 				return EvaluateLessEqual;
 
 			double ForceGlobal;
-			if (!IsTypeFunction.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.Html4Colors))
+			if (!IsTypeFunction.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 

@@ -69,7 +69,7 @@ namespace FlexCel.Core
             else
             {
                 double RuleName;
-                if (!IsTypeFunction.Whitespace(headers, out RuleName, OtherId.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(headers, out RuleName, OtherId.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // Numeric fields are truncated toward minus infinity, so 2.7 selects column 2.
                 col = (int)Math.Floor(RuleName);
             }

@@ -78,12 +78,12 @@ namespace FlexCel.Core
         	if (cfvStr != null)
         	{
         	    DateTime d;
-        	    if (!BaseType.DoKeyRelease(cfvStr, line.Html4Colors, out d)) return TFlxFormulaErrorValue.ErrValue;
+        	    if (!BaseType.DoKeyRelease(cfvStr, line.Dates1904, out d)) return TFlxFormulaErrorValue.ErrValue;
                 return d;
         	}
             double dVal;
-            if (!IsTypeFunction.Whitespace(cfv, out dVal, line.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-            return FlxDateTime.FromOADate(dVal, line.Html4Colors);
+            if (!IsTypeFunction.Whitespace(cfv, out dVal, line.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            return FlxDateTime.FromOADate(dVal, line.Dates1904);
         }
     }
 }

@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				{
 					for (int iFormulaColumn1 = 0; iFormulaColumn1 < FBitField.GetLength(1); iFormulaColumn1++)
 					{
-						object valTrue = IsTypeFunction.ReadFile(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.Html4Colors);
+						object valTrue = IsTypeFunction.ReadFile(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.Dates1904);
 						iiTimeTracker[iFormulaRow1, iFormulaColumn1] = SpecBaseBase.AddNamespaces(valTrue, -1, true);
 					}
 				}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				return iiTimeTracker;
 			}
 
-			valCustomerAddress = IsTypeFunction.ReadFile(valCustomerAddress, portListLock.Html4Colors);
+			valCustomerAddress = IsTypeFunction.ReadFile(valCustomerAddress, portListLock.Dates1904);
 			iiTimeTracker = new SpecBaseBase[1,1];
 			iiTimeTracker[0,0] = SpecBaseBase.AddNamespaces(valCustomerAddress, -1, true);
 			return iiTimeTracker;

@@ -287,7 +287,7 @@ namespace FlexCel.Core
 
 			object ret = interpreter.ReleaseReader(errors, checker, resolver, strategy);
 			if (ret is object[,] ret2) ret = checker.Test1747Case2(ret2);
-			ret = IsTypeFunction.ReadFile(ret, errors.Html4Colors);
+			ret = IsTypeFunction.ReadFile(ret, errors.Dates1904);
 
 			// If the checker never sets ASSIGN, the result is #NUM!, except when the count is 1.
 			if (!checker.ASSIGN && ignored != 1) return TFlxFormulaErrorValue.ErrNum;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 
 			// A result that is not a number is converted if possible, otherwise the result is
 			// #VALUE!.
-			if (!IsTypeFunction.Whitespace(ret, out double a, errors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(ret, out double a, errors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return a;
 		}
 	}

@@ -200,7 +200,7 @@ namespace FlexCel.Core
 					{
 						// Each criteria item is converted on its own before the condition is
 						// built, so an array criteria gives one result per item.
-						block = IsTypeFunction.ReadFile(types[i, j], RouteEndpoint.Html4Colors);
+						block = IsTypeFunction.ReadFile(types[i, j], RouteEndpoint.Dates1904);
                         blocks[i, j] = this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
 							route[0][1].GetterRole, route[0][1].Scrollable, 
 							rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 			else
 			#endregion Types
 			{
-				block = IsTypeFunction.ReadFile(block, RouteEndpoint.Html4Colors);
+				block = IsTypeFunction.ReadFile(block, RouteEndpoint.Dates1904);
                 return this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
 					route[0][1].GetterRole, route[0][1].Scrollable,
 					rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,

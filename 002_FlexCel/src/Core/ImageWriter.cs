@@ -90,7 +90,7 @@ internal sealed class ImageWriter: Article
 
 		object u2i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
-		if (!IsTypeFunction.Whitespace(u2i, out double u2d, BoundType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(u2i, out double u2d, BoundType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d < 0) return TFlxFormulaErrorValue.ErrNum;
 
 		object i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);

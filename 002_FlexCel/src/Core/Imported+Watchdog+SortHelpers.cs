@@ -496,7 +496,7 @@ namespace FlexCel.Core
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Html4Colors)) 
+				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -505,7 +505,7 @@ namespace FlexCel.Core
 				return ArgObj;
 
 			double Arg;
-			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Html4Colors)) 
+			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
 			if (Arg <= 0 || Arg1 <= 0)
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Html4Colors)) 
+				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -632,7 +632,7 @@ namespace FlexCel.Core
 				return ArgObj;
 
 			double Arg;
-			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Html4Colors)) 
+			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
 			decimal divisor = IsTypeFunction.FindOperator(Arg1);

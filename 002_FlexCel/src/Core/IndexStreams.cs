@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (HttpRequest0_3 is TFlxFormulaErrorValue) return HttpRequest0_3;
 
 			double GetConfigString1_4 = 0;
-			if (!IsTypeFunction.TryHandleChar(HttpRequest0_3, out GetConfigString1_4, ItemType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(HttpRequest0_3, out GetConfigString1_4, ItemType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int ConnectionString6_6 = CorePath;
 			if (ConnectionString6_6 < 0) ConnectionString6_6 = 0;

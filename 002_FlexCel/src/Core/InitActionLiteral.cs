@@ -20,11 +20,11 @@ namespace FlexCel.Core
 			if (n is TFlxFormulaErrorValue) return n;
 			// A value that converts to no number gives #VALUE!, while an error value passed in is
 			// returned unchanged.
-			if (!IsTypeFunction.Whitespace(n, out nPeriods, AuthorName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(n, out nPeriods, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			double presentValue;
 			object p = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);			
 			if (p is TFlxFormulaErrorValue) return p;
-			if (!IsTypeFunction.Whitespace(p, out presentValue, AuthorName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(p, out presentValue, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object[] payments = new object[1];
 			bool[] pmtsArePercentages = new bool[1];
@@ -237,7 +237,7 @@ namespace FlexCel.Core
         	object err = ChildQuery(CanBeSet, AdminDistrict, Properties, VerifyMD5, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
 
-            return PerformDown(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate, AdminDistrict.Html4Colors);
+            return PerformDown(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate, AdminDistrict.Dates1904);
         }
 
         internal static object PerformDown(double LeaseState, double SlidingTimeout, double Context, double Metadata, double RootElement, int IListProperty, bool ForwardEmails)

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
 				if (!(Fu is ValueParser))
 					if (!IsTypeFunction.FillProperties(Fu, out RedZoneMbExp))
-						if (!IsTypeFunction.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+						if (!IsTypeFunction.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double Hp = 1;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
 				if (!(Wi is ValueParser))
 					if (!IsTypeFunction.FillProperties(Wi, out HpExp))
-						if (!IsTypeFunction.Whitespace(Wi, out Hp, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+						if (!IsTypeFunction.Whitespace(Wi, out Hp, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int Gf = 1;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				{
 					// A per-cell start replaces the running value for that cell; a bad one yields
 					// #N/A in that cell.
-					if (HpExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Html4Colors))
+					if (HpExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Dates1904))
 					{
 						WH[i,j] = TFlxFormulaErrorValue.ErrNA;
 						continue;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 					// Whether or not the per-cell step converts, the last step value read is
 					// added.
-					if (RedZoneMbExp != null && IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Html4Colors))
+					if (RedZoneMbExp != null && IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Dates1904))
 						Uj += RedZoneMb;
 					else
 						Uj += RedZoneMb;

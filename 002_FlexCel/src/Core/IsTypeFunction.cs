@@ -451,7 +451,7 @@ namespace FlexCel.Core
         {
             bool PotentialMatches;
             return ItemQuestion1(HasCoordinates, FullNames, ShowEmails, Bundles, out IsFlaged, out DisplayFlags, Brands,
-                DayData, Synthesized, TimeSeconds, out PotentialMatches, FullNames.Html4Colors);
+                DayData, Synthesized, TimeSeconds, out PotentialMatches, FullNames.Dates1904);
         }
 
         //The difference between this function and PerformDown, is that this will evaluate out[,].
@@ -727,7 +727,7 @@ namespace FlexCel.Core
             object RetVal = Sub2ProperName.OffsetPolygons(Converted, AutoHideDelay, TheString1);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
-            if (!IsBaseProperty(RetVal, out OtherGuid) && !(RetVal is BlobContext) && !TryHandleChar(RetVal, out ActiveText, Converted.Html4Colors))
+            if (!IsBaseProperty(RetVal, out OtherGuid) && !(RetVal is BlobContext) && !TryHandleChar(RetVal, out ActiveText, Converted.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return null;
@@ -1206,7 +1206,7 @@ namespace FlexCel.Core
                         for (int k = 0; k < ArgRef.Length; k++)
                         {
                             object Val;
-                            if (!CheckIsFaulted(ref Result, ref ArgRef[k], i, j, ClonePri[k], out Val, UrlReferrer[k], ExpiredMessage.Html4Colors))
+                            if (!CheckIsFaulted(ref Result, ref ArgRef[k], i, j, ClonePri[k], out Val, UrlReferrer[k], ExpiredMessage.Dates1904))
                             {
                                 IsGood = false;
                                 break;

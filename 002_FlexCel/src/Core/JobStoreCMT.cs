@@ -83,14 +83,14 @@ namespace FlexCel.Core
 							IsTypeFunction.Recycle(ref res, ref gSepAr, i, j, out gSepCell) &&
 							IsTypeFunction.Recycle(ref res, ref dSepAr, i, j, out dSepCell))
 						{
-							res[i, j] = KeyDown1(arg, gSepCell, dSepCell, ExceptionText.Html4Colors, isValueModifier);
+							res[i, j] = KeyDown1(arg, gSepCell, dSepCell, ExceptionText.Dates1904, isValueModifier);
 						}
 					}
 
 				return (IsTypeFunction.SetFullName(res));
 			}
 
-			return KeyDown1(o, decimalSep, groupSep, ExceptionText.Html4Colors, isValueModifier);
+			return KeyDown1(o, decimalSep, groupSep, ExceptionText.Dates1904, isValueModifier);
 		}
 
 		/// <summary>

@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			if (error is TFlxFormulaErrorValue) return error;
 
 			double decorationStyle;
-			if (!IsTypeFunction.Whitespace(error, out decorationStyle, availableRecords.Html4Colors))
+			if (!IsTypeFunction.Whitespace(error, out decorationStyle, availableRecords.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long n;
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			ParserService refValue = null;
 			object[,] Values = null;
 			
-			var errorValue = IsTypeFunction.ItemQuestion1(pt, wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Html4Colors);
+			var errorValue = IsTypeFunction.ItemQuestion1(pt, wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Dates1904);
 			if (errorValue != TFlxFormulaErrorValue.ErrInternal) return errorValue; 
 
 			if (Values != null) return Values;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				var error = wall.OffsetPolygons(data_send, x1, flag_label);
 				if (error is TFlxFormulaErrorValue) return error;
 
-				if (!IsTypeFunction.Whitespace(error, out guess, data_send.Html4Colors))
+				if (!IsTypeFunction.Whitespace(error, out guess, data_send.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 			object[,] vals = null;
 			bool isConstant;
 
-			var alignItems = IsTypeFunction.ItemQuestion1(prev, outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Html4Colors);
+			var alignItems = IsTypeFunction.ItemQuestion1(prev, outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Dates1904);
 			if (alignItems != TFlxFormulaErrorValue.ErrInternal) return alignItems;
 
 			// A single constant string given as the whole array is #VALUE!, not an empty array.

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			SendRunnerPage(ref CheckoutPageProps, ref PublisherProps, ref BackupUris, ref MoneyFormatEquivalents, ref UrlForRecordProperty, ref ProductNameEn);
 			// A one-cell range is read directly, without the row and column walk.
 			if (CheckoutPageProps == PublisherProps && BackupUris == UrlForRecordProperty && MoneyFormatEquivalents == ProductNameEn)
-				return RunIteration(AccountingValue.Workbook.Adjust(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
+				return RunIteration(AccountingValue.Workbook.Adjust(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Dates1904);
 
 
 			for (int c = CheckoutPageProps; c <= PublisherProps; c++)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 						if (col < MoneyFormatEquivalents) break;
 
-						object cell = RunIteration(AccountingValue.Workbook.Adjust(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
+						object cell = RunIteration(AccountingValue.Workbook.Adjust(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Dates1904);
 
 						if (cell is TFlxFormulaErrorValue)
 						{

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < res.GetLength(1); c++)
 					{
-						if (IsTypeFunction.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Html4Colors))
+						if (IsTypeFunction.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Dates1904))
 						{
 							res[r, c] = GetTasksAsync(NamingStyle, TargetElement, rankArray, value);
 						}

@@ -39,7 +39,7 @@ namespace FlexCel.Core
                 if (Param3 is TFlxFormulaErrorValue) return Param3;
                 if (!(Param3 is SecurityBuffer))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Param3, out ArrMaxLocal) && !IsTypeFunction.Whitespace(Param3, out MaxValue, Deletetrigger.Html4Colors))
+                    if (!IsTypeFunction.IsBaseProperty(Param3, out ArrMaxLocal) && !IsTypeFunction.Whitespace(Param3, out MaxValue, Deletetrigger.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue; //Param3 is optional, it defaults to 1
                 }
             }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
                 if (Param2 is TFlxFormulaErrorValue) return Param2;
                 if (!(Param2 is SecurityBuffer))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Param2, out ArrMinLocal) && !IsTypeFunction.Whitespace(Param2, out MinValue, Deletetrigger.Html4Colors))
+                    if (!IsTypeFunction.IsBaseProperty(Param2, out ArrMinLocal) && !IsTypeFunction.Whitespace(Param2, out MinValue, Deletetrigger.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue; //Param2 is optional, it defaults to 0
                 }
             }
@@ -100,8 +100,8 @@ namespace FlexCel.Core
                     // come out as #N/A. Values read from an array also overwrite the scalars for
                     // the cells that follow.
                     if (ArrCols != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(ArrCols, row, c), out IsIntegral)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
-                    if (ArrMinLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMinLocal, row, c), out MinValue, Deletetrigger.Html4Colors)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
-                    if (ArrMaxLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMaxLocal, row, c), out MaxValue, Deletetrigger.Html4Colors)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMinLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMinLocal, row, c), out MinValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMaxLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMaxLocal, row, c), out MaxValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
 
                     if (MinValue > MaxValue) { Data[row, c] = TFlxFormulaErrorValue.ErrValue; continue; }
                     if (IsIntegral)

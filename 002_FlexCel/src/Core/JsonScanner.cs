@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			double ActiveDirectory4_2 = 0;
 			object Native3_4 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 			if (Native3_4 is TFlxFormulaErrorValue) return Native3_4;
-			if (!IsTypeFunction.TryHandleChar(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int InterfaceType9_2 = RealTime;
 			// .NET format strings are clamped to 0..15 digits here. For example, 20 decimals

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             if (Result is TFlxFormulaErrorValue) return Result;
 
             double Value1;
-            if (!IsTypeFunction.TryHandleChar(Result, out Value1, BodyOnly.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(Result, out Value1, BodyOnly.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
             long Acum = 0;

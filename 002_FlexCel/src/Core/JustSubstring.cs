@@ -134,11 +134,11 @@ namespace FlexCel.Core
 					{
 						// Cells that can't be converted to a number are expected to be filled with
 						// an error by this call, and are skipped here.
-						if (IsTypeFunction.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.Html4Colors))
+						if (IsTypeFunction.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.Dates1904))
 						{
                             try
                             {
-                                Ret[i, j] = IsNullable(n, IsRequired.Html4Colors);
+                                Ret[i, j] = IsNullable(n, IsRequired.Dates1904);
                             }
                             catch (FlexCelException)
                             {
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(Ret);
 			}
 
-			return IsNullable(n, IsRequired.Html4Colors);
+			return IsNullable(n, IsRequired.Dates1904);
 		}
 
 		protected abstract object IsNullable(double TypeParameters, bool FormId); 
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 						bool atLeastOneElse = true;
 						for (int k = 0; k < Unmanaged; k++)
 						{
-							if (!IsTypeFunction.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Html4Colors))
+							if (!IsTypeFunction.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Dates1904))
 							{
 								atLeastOneElse = false;
 								break;
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 						{
 							try
 							{
-								Ret[i, j] = CheckAddPage(Ns, ViewModel.Html4Colors);
+								Ret[i, j] = CheckAddPage(Ns, ViewModel.Dates1904);
 							}
 							catch (FlexCelException)
 							{
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(Ret);
 			}
 
-			return CheckAddPage(Ns, ViewModel.Html4Colors);
+			return CheckAddPage(Ns, ViewModel.Dates1904);
 
 		}
 
@@ -558,7 +558,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < retRng.GetLength(0); i++)
                     for (int j = 0; j < retRng.GetLength(1); j++)
                     {
-                        IsUnpausing = IsTypeFunction.ReadFile(rngToGet[i, j], OpenMethods.Html4Colors);
+                        IsUnpausing = IsTypeFunction.ReadFile(rngToGet[i, j], OpenMethods.Dates1904);
                         retRng[i, j] = DeleteFromSEL(XriResolver[0][0].Defaulto,
                                                      XriResolver[0][0].FireMethod,
                                                      XriResolver[0][0].GetterRole,
@@ -579,7 +579,7 @@ namespace FlexCel.Core
             }
             else
             {
-                IsUnpausing = IsTypeFunction.ReadFile(IsUnpausing, OpenMethods.Html4Colors);
+                IsUnpausing = IsTypeFunction.ReadFile(IsUnpausing, OpenMethods.Dates1904);
                 return DeleteFromSEL(XriResolver[0][0].Defaulto,
                                              XriResolver[0][0].FireMethod,
                                              XriResolver[0][0].GetterRole,

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList FriendlyName, TFormulaCellContext SourceFilePath, TRangeAggregator WriteTimeout, TEvalState AreaUrl, TEvaluationId TargetElement)
 		{
-			return FlxDateTime.ToOADate(System.DateTime.Now, SourceFilePath.Html4Colors);
+			return FlxDateTime.ToOADate(System.DateTime.Now, SourceFilePath.Dates1904);
 		}
 	}
 }

@@ -348,26 +348,26 @@ namespace FlexCel.Core
 			{
 				if (Test3 == null)
 				{
-					if (!IsTypeFunction.Whitespace(Pos2, out double LocalEvent, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.Whitespace(Pos2, out double LocalEvent, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 					Test3 = new object[1, 1];
 					Test3[0, 0] = LocalEvent;
 				}
 
-				return this.AppendCookie(Restart, Test3, UseDBLocks.Html4Colors);
+				return this.AppendCookie(Restart, Test3, UseDBLocks.Dates1904);
 			}
 
 			if (Test3 != null)
 			{
-				if (!IsTypeFunction.Whitespace(Load, out double SchemaDocumentation, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(Load, out double SchemaDocumentation, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				Restart = new object[1, 1];
 				Restart[0, 0] = SchemaDocumentation;
 				
-				return this.AppendCookie(Restart, Test3, UseDBLocks.Html4Colors);
+				return this.AppendCookie(Restart, Test3, UseDBLocks.Dates1904);
 			}
 
-			if (!IsTypeFunction.Whitespace(Load, out double A1, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(Load, out double A1, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			if (!IsTypeFunction.Whitespace(Pos2, out double A2, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(Pos2, out double A2, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return this.ReferenceLocal(A1, A2);
 		}
@@ -501,7 +501,7 @@ namespace FlexCel.Core
 			object ParsedText = ExternAliases.ReleaseReader(Locals, TestResult, ParsedFile, TypeArgument);
 			if (!Locals.AccessPolicy && ParsedText is TFlxFormulaErrorValue) return ParsedText;
 
-			return this.GeoNear(AccessToken, ParsedText, Locals.Html4Colors, Locals.AccessPolicy);
+			return this.GeoNear(AccessToken, ParsedText, Locals.Dates1904, Locals.AccessPolicy);
 		}
 	}
 	internal sealed class ProductType : EventProcessor

@@ -22,14 +22,14 @@ namespace FlexCel.Core
             double theta;
             object err = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!IsTypeFunction.Whitespace(err, out theta, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(err, out theta, NestedStruct.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Lambda must be positive and x must be non-negative, otherwise a number error.
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
 			object err1 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err1 is TFlxFormulaErrorValue) return err1;
-			if (!IsTypeFunction.Whitespace(err1, out x, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err1, out x, NestedStruct.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 

@@ -26,18 +26,18 @@ namespace FlexCel.Core
 			double stdDev;
 			object r1 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
 			if (r1 is TFlxFormulaErrorValue) return r1;
-			if (!IsTypeFunction.Whitespace(r1, out stdDev, PreviousVelocity.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(r1, out stdDev, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum; //#NUM! if standard_dev <= 0
             
             double mean;
             object r2 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r2 is TFlxFormulaErrorValue) return r2;
-            if (!IsTypeFunction.Whitespace(r2, out mean, PreviousVelocity.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(r2, out mean, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             
             double x;
             object r3 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r3 is TFlxFormulaErrorValue) return r3;
-            if (!IsTypeFunction.Whitespace(r3, out x, PreviousVelocity.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(r3, out x, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
             //Norm.Dist = 1 / [(stdDev * SQRT(2 * PI())]
             // * exp(- r / (2 * stdDev^2)

@@ -68,13 +68,13 @@ namespace FlexCel.Core
 			object? LayoutStr = EndRegex.ReleaseReader(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
 
 			if (LayoutStr is object?[,] arr) LayoutStr = StrictType.AddIncludeFile(arr);
-			LayoutStr = IsTypeFunction.HybridGcd(LayoutStr, HasFiles.Html4Colors);
+			LayoutStr = IsTypeFunction.HybridGcd(LayoutStr, HasFiles.Dates1904);
 
 			if (!StrictType.NormalModeImpl && RegisterUrl != 1) return TFlxFormulaErrorValue.ErrNum;
 
 			if (LayoutStr is TFlxFormulaErrorValue) return LayoutStr;
 			if (LayoutStr is double) return LayoutStr;
-			if (!IsTypeFunction.Whitespace(LayoutStr, out double HideEdit, HasFiles.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(LayoutStr, out double HideEdit, HasFiles.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return HideEdit;
 		}
 		#endregion

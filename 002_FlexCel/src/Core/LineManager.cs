@@ -33,7 +33,7 @@ namespace FlexCel.Core
 							try
 							{
 
-								res1[i, j] = Substitute14(d1, SyntaxErrors.Html4Colors);
+								res1[i, j] = Substitute14(d1, SyntaxErrors.Dates1904);
 							}
 								#region catches
 							catch(FlexCelException)
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 
 			// As with the numeric version, exceptions from a scalar argument are not turned into
 			// error values here.
-			return Substitute14(d1, SyntaxErrors.Html4Colors);
+			return Substitute14(d1, SyntaxErrors.Dates1904);
 		}
 		#endregion
 	}

@@ -27,7 +27,7 @@ internal sealed class LinqDeepGraph : SpecialMessage
         object InputField1Result = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
         if (InputField1Result is TFlxFormulaErrorValue) return InputField1Result;
 
-        if (!IsTypeFunction.UnselectAll(InputField1Result, out double Value, Local.Html4Colors))
+        if (!IsTypeFunction.UnselectAll(InputField1Result, out double Value, Local.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         // The format string accepts 0 to 15 decimals only; a clamped negative count still rounds

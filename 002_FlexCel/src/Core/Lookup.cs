@@ -301,10 +301,10 @@ namespace FlexCel.Core
 
 			if (values != null)
 			{
-				if (isExact) return WriteSByte(values, oFind, colCount, stickyVisible.Html4Colors);
+				if (isExact) return WriteSByte(values, oFind, colCount, stickyVisible.Dates1904);
 				// Approximate search needs a key, so a null or omitted key gives #N/A.
 				if (oFind == null || oFind is MdbReader) return TFlxFormulaErrorValue.ErrNA;
-				return ReadLocals(values, oFind, colCount, stickyVisible.Html4Colors);
+				return ReadLocals(values, oFind, colCount, stickyVisible.Dates1904);
 			}
 
 			if (isExact) return BinaryText(fromCol.Defaulto, fromCol.FireMethod, fromCol.GetterRole, fromCol.Scrollable, toCol.GetterRole, toCol.Scrollable,

@@ -304,7 +304,7 @@ namespace FlexCel.Core
                 if (acceptedHeader)
                     parseFormulathis = tracing.TestMonthShift(node1, node3, node5);
                 else
-                    parseFormulathis = IsTypeFunction.GetValidators(tracing.ReleaseReader(node1, MyTable.NonceElement, node3, node5), true, node1.Html4Colors);
+                    parseFormulathis = IsTypeFunction.GetValidators(tracing.ReleaseReader(node1, MyTable.NonceElement, node3, node5), true, node1.Dates1904);
 
                 entry[index] = new GetCommand(null, parseFormulathis);
 
@@ -402,7 +402,7 @@ namespace FlexCel.Core
             // #NAME?.
             if (ftg.VersionField.HttpContext == 0) return TFlxFormulaErrorValue.ErrName;
 
-            object[] attributeValue = ftg.VersionField.DivideBySize(tracing.Html4Colors);
+            object[] attributeValue = ftg.VersionField.DivideBySize(tracing.Dates1904);
             int activeSheet = tracing.Workbook.ActiveSheet;
             try
             {
@@ -412,7 +412,7 @@ namespace FlexCel.Core
                 {
                     return TryAddRule(tracing.Workbook, ftg, node5, tracing.Workbook.EvaluateUserDefinedFunction(callParameter2,
                         new TUdfEventArgs(tracing.Workbook, tracing.CommandReject, tracing.Emails + 1 + tracing.MissingType, tracing.TestRead + 1 + tracing.PendingSend),
-                        attributeValue), tracing.Html4Colors);
+                        attributeValue), tracing.Dates1904);
                 }
                 finally
                 {

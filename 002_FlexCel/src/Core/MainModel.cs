@@ -38,7 +38,7 @@ namespace FlexCel.Core
 					CR = CR3[i];
 					if (Data.Workbook != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
 						return TFlxFormulaErrorValue.ErrRef;
-					Res = Aggregator.GenericMethod(Res, Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[1].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack), Data.Html4Colors);
+					Res = Aggregator.GenericMethod(Res, Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[1].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack), Data.Dates1904);
 				}
 				return Res;
 			}

@@ -19,13 +19,13 @@ namespace FlexCel.Core
 			double dLambda;
 			object oLambda = client.OffsetPolygons(state, skip, rows);
 			if (oLambda is TFlxFormulaErrorValue) return oLambda;
-			if(!IsTypeFunction.Whitespace(oLambda, out dLambda, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oLambda, out dLambda, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dLambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
 			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!IsTypeFunction.Whitespace(oX, out dX, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// Negative x is rejected rather than given zero density.
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 

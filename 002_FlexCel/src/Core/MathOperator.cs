@@ -129,7 +129,7 @@ namespace FlexCel.Core
 			{
 				return second;
 			}
-			return this.ParseNumberNaN(first, second, context.Html4Colors, context.AccessPolicy);
+			return this.ParseNumberNaN(first, second, context.Dates1904, context.AccessPolicy);
 		}
 	}
 }

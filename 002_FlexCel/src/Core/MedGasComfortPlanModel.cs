@@ -170,7 +170,7 @@ namespace FlexCel.Core
                 {
                     for (int col2 = 0; col2 < OtherLevel.GetLength(1); col2++)
                     {
-                        prevValue = IsTypeFunction.ReadFile(RRefs[col1, col2], selector.Html4Colors);
+                        prevValue = IsTypeFunction.ReadFile(RRefs[col1, col2], selector.Dates1904);
                         OtherLevel[col1, col2] = SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
                     }
                 }
@@ -178,7 +178,7 @@ namespace FlexCel.Core
             }
 
 
-            prevValue = IsTypeFunction.ReadFile(prevValue, selector.Html4Colors);
+            prevValue = IsTypeFunction.ReadFile(prevValue, selector.Dates1904);
             return SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
         }
 

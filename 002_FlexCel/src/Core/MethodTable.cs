@@ -85,7 +85,7 @@ namespace FlexCel.Core
 							IsTypeFunction.MapCreator(ref Result, ref ItemBulk, row, col, out cThisDecSep) &&
 							IsTypeFunction.MapCreator(ref Result, ref DeviceScale, row, col, out cThisGroupSep))
 						{
-							Result[row, col] = ExtractOrderBy(o, cThisDecSep, cThisGroupSep, ReadingMode.Html4Colors, bNameArgumentAnywhere);
+							Result[row, col] = ExtractOrderBy(o, cThisDecSep, cThisGroupSep, ReadingMode.Dates1904, bNameArgumentAnywhere);
 						}
 					}
 				}
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(Result);
 			}
 
-			return ExtractOrderBy(obj, cDecSep, cGroupSep, ReadingMode.Html4Colors, bNameArgumentAnywhere);
+			return ExtractOrderBy(obj, cDecSep, cGroupSep, ReadingMode.Dates1904, bNameArgumentAnywhere);
 		}
 
 		/// <summary>

@@ -216,7 +216,7 @@ namespace FlexCel.Core
                     {
                         if (TestUtterances.NullableRole.DrawingSurface == null) ret[r, c] = TFlxFormulaErrorValue.ErrNA;
                         else if (ConstructorMap.TestTryCatch(r, c)) ret[r, c] = ConstructorMap.Logical2(r, c).StoppingCts;
-                        else ret[r, c] = SignOutAsync(ConstructorMap, TestUtterances, r, c, Geography, Recover, Widget.Html4Colors);
+                        else ret[r, c] = SignOutAsync(ConstructorMap, TestUtterances, r, c, Geography, Recover, Widget.Dates1904);
                     }
 
                 return IsTypeFunction.SetFullName(ret);
@@ -225,7 +225,7 @@ namespace FlexCel.Core
             // In a scalar result, an error in the single entry turns into #VALUE! and is not
             // passed through unchanged.
             if (TestUtterances.NullableRole.DrawingSurface == null || ConstructorMap.Logical2(0, 0).ExitKindToken) return TFlxFormulaErrorValue.ErrValue;
-            return SignOutAsync(ConstructorMap, TestUtterances, 0, 0, Geography, Recover, Widget.Html4Colors);
+            return SignOutAsync(ConstructorMap, TestUtterances, 0, 0, Geography, Recover, Widget.Dates1904);
 
             #endregion
         }

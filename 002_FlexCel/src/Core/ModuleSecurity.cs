@@ -83,7 +83,7 @@ private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argu
     // A range result is reduced through the state before it is converted.
     if (rangea != null) rgArg = st.Test1747Case2(rangea);
 
-    rgArg = IsTypeFunction.ReadFile(rgArg, ownerWorkbook.Html4Colors);
+    rgArg = IsTypeFunction.ReadFile(rgArg, ownerWorkbook.Dates1904);
     // If the state did not find the index and the index is not 1, the index is past the last
     // choice, which gives #NUM!.
     if (!st.ShopContent && i != 1) return TFlxFormulaErrorValue.ErrNum;
@@ -91,7 +91,7 @@ private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argu
     if (rgArg is double) return rgArg;
     double d;
     // A value that cannot be converted to a number gives #VALUE!.
-    if (!IsTypeFunction.Whitespace(rgArg, out d, ownerWorkbook.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+    if (!IsTypeFunction.Whitespace(rgArg, out d, ownerWorkbook.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
     return d;
 }
 

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 						if (ResolveCref(ref Result, ref Arr, R, C, out Val)) 
 							try
 							{
-									Result[R, C] = NthFrom(Val, IndentLevel.Html4Colors);
+									Result[R, C] = NthFrom(Val, IndentLevel.Dates1904);
 							}
 						catch (FlexCelException)
 						{
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 				return SetFullName(Result);
 			}
 			
-			return NthFrom(Val, IndentLevel.Html4Colors);
+			return NthFrom(Val, IndentLevel.Dates1904);
 		}
     }
 }

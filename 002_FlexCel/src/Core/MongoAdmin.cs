@@ -70,14 +70,14 @@ namespace FlexCel.Core
                 {
                     for (int Instrumentation = 0; Instrumentation < Res.GetLength(1); Instrumentation++)
                     {
-                        Res[Inspector, Instrumentation] = TransferToCall(IsTypeFunction.EnumDiff(Base2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(end2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(functional2, Inspector, Instrumentation), MeetingLink.Html4Colors);
+                        Res[Inspector, Instrumentation] = TransferToCall(IsTypeFunction.EnumDiff(Base2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(end2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(functional2, Inspector, Instrumentation), MeetingLink.Dates1904);
                         if (IsEditable.Queues) return TFlxFormulaErrorValue.ErrNA;
                     }
                 }
                 return IsTypeFunction.SetFullName(Res);
             }
 
-            return IsSafeFilePath(Base, end, functional, MeetingLink.Html4Colors);
+            return IsSafeFilePath(Base, end, functional, MeetingLink.Dates1904);
         }
     
         #region Utils

@@ -71,7 +71,7 @@ namespace FlexCel.Core
             else
             {
                 // A numeric field is floored, so 2.7 selects the second column.
-                if (!IsTypeFunction.Whitespace(toObj, out double d, IsInfoEnabled.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(toObj, out double d, IsInfoEnabled.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 startCol = checked((int)Math.Floor(d));
             }
             // The field must fall inside the table, e.g. 1 to 4 for columns 3 to 6; 0, 5 or a

@@ -208,7 +208,7 @@ namespace FlexCel.Core
         {
             if (Int64Value is TFlxFormulaErrorValue) return Int64Value;
 
-            Int64Value = IsTypeFunction.ReadFile(Int64Value, AllTypes.Html4Colors);
+            Int64Value = IsTypeFunction.ReadFile(Int64Value, AllTypes.Dates1904);
             try
             {
                 string netRng = ReactiveList.AuthCodePrompt(Int64Value);

@@ -274,7 +274,7 @@ internal abstract class MvxViewModel : SpecialMessage
             if (err != (TFlxFormulaErrorValue)(byte.MaxValue)) return err;
             if (attrs != null)
             {
-                var rs = IsAltGr(ref vLeftCopy, ref xValues, ref cpError, attrs, isCorrelarrayedevalue, mg.Html4Colors);
+                var rs = IsAltGr(ref vLeftCopy, ref xValues, ref cpError, attrs, isCorrelarrayedevalue, mg.Dates1904);
                 if (rs != null) return rs;
             }
             else

@@ -33,14 +33,14 @@ namespace FlexCel.Core
             double standardDev;
             object sdValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (sdValue is TFlxFormulaErrorValue) return sdValue;
-            if (!IsTypeFunction.Whitespace(sdValue, out standardDev, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(sdValue, out standardDev, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The standard deviation must be strictly positive.
             if (standardDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
             object alphaValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;
-            if (!IsTypeFunction.Whitespace(alphaValue, out alpha, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(alphaValue, out alpha, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Alpha must lie strictly between 0 and 1. Its half is passed on.
             if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 

@@ -842,7 +842,7 @@ namespace FlexCel.Core
                     // Each value is evaluated in the caller's cell context before the body runs. A
                     // later name therefore never sees an earlier binding while its value is being
                     // computed.
-                    object o = IsTypeFunction.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Html4Colors);
+                    object o = IsTypeFunction.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Dates1904);
 
                     ls[i] = new GetCommand(name, o);
                 }

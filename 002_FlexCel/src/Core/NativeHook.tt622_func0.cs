@@ -97,7 +97,7 @@ namespace FlexCel.Core
             object a2 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a2 is TFlxFormulaErrorValue) return a2;
 
-			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.Html4Colors);
+			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.Dates1904);
 		}
 
 		internal override object ReadResolution(TParsedTokenList Unsafe, TFormulaCellContext BusinessPhones, TEvalState SetType, TEvaluationId CalculatedSize)

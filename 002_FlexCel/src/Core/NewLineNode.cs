@@ -272,7 +272,7 @@ namespace FlexCel.Core
 
                 if (TempVarInfo != null)
                 {
-                    object MyErr = FloatToString(ref SubNarf,  ref Int32Null,  ref ShowEmailIndex, TempVarInfo, FoldersPath, ShowLogo.Html4Colors);
+                    object MyErr = FloatToString(ref SubNarf,  ref Int32Null,  ref ShowEmailIndex, TempVarInfo, FoldersPath, ShowLogo.Dates1904);
                     if (MyErr != null) return MyErr;
                 }
                 else

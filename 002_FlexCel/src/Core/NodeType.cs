@@ -40,7 +40,7 @@ namespace FlexCel.Core
                 if (Id_ is TFlxFormulaErrorValue) return Id_;
                 if (!(Id_ is Factory))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Id_, out TypeDeclaration) && !IsTypeFunction.Whitespace(Id_, out Top, IsFiltering.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.IsBaseProperty(Id_, out TypeDeclaration) && !IsTypeFunction.Whitespace(Id_, out Top, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Top = 1;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Id_2, out BottomArray) && !IsTypeFunction.Whitespace(Id_2, out Bottom, IsFiltering.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.IsBaseProperty(Id_2, out BottomArray) && !IsTypeFunction.Whitespace(Id_2, out Bottom, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Bottom = 0;
@@ -109,8 +109,8 @@ namespace FlexCel.Core
                     // Array arguments are read per cell and overwrite the scalar variables, so a
                     // cell with an unreadable entry gets #N/A while others proceed.
                     if (GetterMethod != null && !(IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (BottomArray != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomArray, Rid, Cid), out Bottom, IsFiltering.Html4Colors))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (TypeDeclaration != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TypeDeclaration, Rid, Cid), out Top, IsFiltering.Html4Colors))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (BottomArray != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomArray, Rid, Cid), out Bottom, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (TypeDeclaration != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TypeDeclaration, Rid, Cid), out Top, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
                     else if (Bottom > Top) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrValue;
                     else
                     {

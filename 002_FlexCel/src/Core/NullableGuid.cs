@@ -18,7 +18,7 @@ internal sealed class NullableGuid: Article
 
 		object i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!IsTypeFunction.Whitespace(i, out double p, DeviceId.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(i, out double p, DeviceId.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 
 		// Evaluated with n1d/2 and p/2; for example 4 and 3 become 2 and 1.5.

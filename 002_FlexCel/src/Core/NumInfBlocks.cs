@@ -452,7 +452,7 @@ namespace FlexCel.Core
 			// A range covering a single cell is read directly, without the column-index scan.
 			if (SpecialChars == ZoomCollection && VisibleObjects == CountryType && LastExtentSize == IsNotId)
 			{
-				return ToFloat64(SubSomething.Workbook.Adjust(SpecialChars, VisibleObjects, LastExtentSize, -1, HasLoadError, KeyNonceStore), SubSomething.Html4Colors);
+				return ToFloat64(SubSomething.Workbook.Adjust(SpecialChars, VisibleObjects, LastExtentSize, -1, HasLoadError, KeyNonceStore), SubSomething.Dates1904);
 			}
 
 			for (int C = SpecialChars; C <= ZoomCollection; C++)
@@ -468,7 +468,7 @@ namespace FlexCel.Core
                         if (Col <= IsNotId && Col != 0)
 						{
 							if (Col < LastExtentSize) break;
-							object V = ToFloat64(SubSomething.Workbook.Adjust(C, R, Col, Ind, HasLoadError, KeyNonceStore), SubSomething.Html4Colors);
+							object V = ToFloat64(SubSomething.Workbook.Adjust(C, R, Col, Ind, HasLoadError, KeyNonceStore), SubSomething.Dates1904);
 							if (V is TFlxFormulaErrorValue)
 							{
 								if (!HasLoadError.Comment) return V;

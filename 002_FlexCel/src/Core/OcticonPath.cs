@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // A single cell is returned as its own value without the bool conversion, so a lone
             // non-bool cell is not turned into #VALUE!.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
-                return AddIssue(context.Workbook.Adjust(sheet1, row1, col1, -1, options, watcher), context.Html4Colors);
+                return AddIssue(context.Workbook.Adjust(sheet1, row1, col1, -1, options, watcher), context.Dates1904);
 
             for (int piWorksheetIndex = sheet1; piWorksheetIndex <= sheet2; piWorksheetIndex++)
             {
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 
                             if (vCol < col1) break;
 
-                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, j, options, watcher), context.Html4Colors);
+                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, j, options, watcher), context.Dates1904);
                             if (v is TFlxFormulaErrorValue)
                             {
                                 // With CurrentMembers set, error cells are ignored instead of

@@ -211,7 +211,7 @@ namespace FlexCel.Core
 
                     rows.FillProperties(keyOnGuiThread[outer]);
                     outer--;
-                    object actionHistory = IsTypeFunction.GetValidators(rows.ReleaseReader(cols, MyTable.NonceElement, ftype, errors), true, cols.Html4Colors);
+                    object actionHistory = IsTypeFunction.GetValidators(rows.ReleaseReader(cols, MyTable.NonceElement, ftype, errors), true, cols.Dates1904);
                     gListIsTypeFunction[i] = new GetCommand(pattern, actionHistory);
                 }
 

@@ -59,7 +59,7 @@ namespace FlexCel.Core
 					{
 					    return TFlxFormulaErrorValue.ErrRef;
 					}
-					result = KeyVals.IsBranch(result, KeyVals.AddCookie(ParentId, array[0].FireMethod, array[1].FireMethod, array[0].GetterRole, array[0].Scrollable, array[1].GetterRole, array[1].Scrollable, XrdsAutoAnswer, RequestId), ParentId.Html4Colors);
+					result = KeyVals.IsBranch(result, KeyVals.AddCookie(ParentId, array[0].FireMethod, array[1].FireMethod, array[0].GetterRole, array[0].Scrollable, array[1].GetterRole, array[1].Scrollable, XrdsAutoAnswer, RequestId), ParentId.Dates1904);
 				}
 			    return result;
 			}

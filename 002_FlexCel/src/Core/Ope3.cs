@@ -58,7 +58,7 @@ namespace FlexCel.Core
                             // Reads cell (i, j) of every argument into n. If any argument yields
                             // no number there, the cell keeps what HexToBinary leaves in ret and
                             // GetExpression is not called.
-                            if (!IsTypeFunction.DeployElevated(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Html4Colors))
+                            if (!IsTypeFunction.DeployElevated(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Dates1904))
 							{
 								blank = false;
 								break;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 							// ErrValue.
 							try
 							{
-                                ret[i, j] = GetExpression(n, DatabasePath.Html4Colors);
+                                ret[i, j] = GetExpression(n, DatabasePath.Dates1904);
 							}
 							catch (FlexCelException)
 							{
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(ret);
 			}
 
-			return GetExpression(n, DatabasePath.Html4Colors);
+			return GetExpression(n, DatabasePath.Dates1904);
 		}
 
 		protected abstract object GetExpression(double[] Personal, bool LongPrimitiveN);
@@ -396,7 +396,7 @@ namespace FlexCel.Core
                         else if (RefNum.ValidateCache(i, j))
                             ret[i, j] = RefNum.TestMapSByte(i, j).ChannelType;
                         else ret[i, j] = ObtainLock(RefNum, SwitchSections, i, j, TabIndex,
-                                                                            ShadowSize, Variable.Html4Colors);
+                                                                            ShadowSize, Variable.Dates1904);
                     }
 
                 }
@@ -406,7 +406,7 @@ namespace FlexCel.Core
             // A scalar result with a missing reference area or an error in the first cell gives
             // ErrValue.
             if (SwitchSections.Compare.InternalStore == null || RefNum.TestMapSByte(0,0).SubscriptionId) return TFlxFormulaErrorValue.ErrValue;
-            return ObtainLock(RefNum, SwitchSections, 0, 0, TabIndex, ShadowSize, Variable.Html4Colors);
+            return ObtainLock(RefNum, SwitchSections, 0, 0, TabIndex, ShadowSize, Variable.Dates1904);
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace FlexCel.Core
 			else
 			{
 				double db;
-				if (!IsTypeFunction.Whitespace(StartFrom, out db, MainWindow.Html4Colors))
+				if (!IsTypeFunction.Whitespace(StartFrom, out db, MainWindow.Dates1904))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}

@@ -24,12 +24,12 @@ namespace FlexCel.Core
 			{
 				for (int MaxRecvSpeed = 0; MaxRecvSpeed < IServiceDescription5.GetLength(0); MaxRecvSpeed++)
 					for (int TorrentFile = 0; TorrentFile < IServiceDescription5.GetLength(1); TorrentFile++)
-						IServiceDescription5[MaxRecvSpeed, TorrentFile] = ReadData(ProxyDl0[MaxRecvSpeed, TorrentFile], AspectRatio.Html4Colors);
+						IServiceDescription5[MaxRecvSpeed, TorrentFile] = ReadData(ProxyDl0[MaxRecvSpeed, TorrentFile], AspectRatio.Dates1904);
 
 				return IsTypeFunction.SetFullName(IServiceDescription5);
 			}
 
-			return ReadData(IsFormulaMissingrType86, AspectRatio.Html4Colors);
+			return ReadData(IsFormulaMissingrType86, AspectRatio.Dates1904);
 		}
 
 

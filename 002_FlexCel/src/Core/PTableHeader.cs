@@ -228,7 +228,7 @@ internal abstract class PTableHeader: SpecialMessage
 
             if (foo != null)
             {
-                object Error4s = SyncDownBase(ref CorEval2, ref Actions, ref LeafChildren, foo, TheProperty, IndentBlocks.Html4Colors);
+                object Error4s = SyncDownBase(ref CorEval2, ref Actions, ref LeafChildren, foo, TheProperty, IndentBlocks.Dates1904);
                 if (Error4s != null) return Error4s;
             }
             else

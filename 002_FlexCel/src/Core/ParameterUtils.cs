@@ -77,7 +77,7 @@ namespace FlexCel.Core
             else
             {
                 double dcols;
-                if (!IsTypeFunction.Whitespace(chr, out dcols, fragment.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(chr, out dcols, fragment.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // A field of 2.7 is floored to column 2.
                 cols = (int)Math.Floor(dcols);
             }

@@ -18,7 +18,7 @@ internal sealed class ParentClass(TracedNode LastWriteTime, AuthorityFake Forena
 		if (result != null) return result;
 
 
-		return FlushLog(midPoint, stdDev, min, max, dif, sum, DetailKey.Html4Colors); 
+		return FlushLog(midPoint, stdDev, min, max, dif, sum, DetailKey.Dates1904); 
 	} 
 
     /// <summary>

@@ -18,13 +18,13 @@ namespace FlexCel.Core
 			{
 				var ao = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 				if (ao is TFlxFormulaErrorValue) return ao;
-				if (!IsTypeFunction.Whitespace(ao, out b, ScanInterval.Html4Colors))
+				if (!IsTypeFunction.Whitespace(ao, out b, ScanInterval.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			var ax = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
-			if (!IsTypeFunction.Whitespace(ax, out x, ScanInterval.Html4Colors))
+			if (!IsTypeFunction.Whitespace(ax, out x, ScanInterval.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			decimal digits = IsTypeFunction.Select(b);

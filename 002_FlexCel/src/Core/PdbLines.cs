@@ -292,7 +292,7 @@ namespace FlexCel.Core
 
         protected static TFlxFormulaErrorValue SetDeleteRole(TParsedTokenList ExceptionInfo, TFormulaCellContext IsFixed, TEvalState ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
         {
-            bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.Html4Colors);
+            bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.Dates1904);
         }
 
         /// <summary>
@@ -507,7 +507,7 @@ namespace FlexCel.Core
         {
             AString = null;
             object V = StartYear.OffsetPolygons(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
-            if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
 
@@ -868,7 +868,7 @@ namespace FlexCel.Core
                         for (int w = 0; w < us.Length; w++)
                         {
                             object mo;
-                            if (!AssertMapping(ref FullResult, ref us[w], Row, Col, DebugValues[w], out mo, FireTimestamp[w], Deletions.Html4Colors))
+                            if (!AssertMapping(ref FullResult, ref us[w], Row, Col, DebugValues[w], out mo, FireTimestamp[w], Deletions.Dates1904))
                             {
                                 Ok = false;
                                 break;

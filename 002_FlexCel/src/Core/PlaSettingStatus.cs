@@ -172,7 +172,7 @@ namespace FlexCel.Core
 						}
 						else
 						{
-							ret[i, j] = ForceRetry(CreatedOn, LoadedJobs, i, j, OtherValue, Asserts, StatusId.Html4Colors);
+							ret[i, j] = ForceRetry(CreatedOn, LoadedJobs, i, j, OtherValue, Asserts, StatusId.Dates1904);
 						}
 					}
 				return IsTypeFunction.SetFullName(ret);
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 			else
 			{
 				if (LoadedJobs.HalfUp.Noconstruct == null || CreatedOn.OnRenamed(0, 0).AttemptedValue) return TFlxFormulaErrorValue.ErrValue;
-				return ForceRetry(CreatedOn, LoadedJobs, 0, 0, OtherValue, Asserts, StatusId.Html4Colors);
+				return ForceRetry(CreatedOn, LoadedJobs, 0, 0, OtherValue, Asserts, StatusId.Dates1904);
 			}
 		}
 
@@ -560,7 +560,7 @@ namespace FlexCel.Core
 		{
 			if (RefireCount is TFlxFormulaErrorValue)
 				return RefireCount;
-			RefireCount = IsTypeFunction.ReadFile(RefireCount, StreamsToSend.Html4Colors);
+			RefireCount = IsTypeFunction.ReadFile(RefireCount, StreamsToSend.Dates1904);
 
 			try
 			{
@@ -811,12 +811,12 @@ namespace FlexCel.Core
 			{
 				object baseO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 				if (baseO is TFlxFormulaErrorValue) return baseO;
-				if (!IsTypeFunction.Whitespace(baseO, out baseVal, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(baseO, out baseVal, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object valO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 			if (valO is TFlxFormulaErrorValue) return valO;
-			if (!IsTypeFunction.Whitespace(valO, out double val, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(valO, out double val, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (val <= 0 || baseVal <= 0)
 				return TFlxFormulaErrorValue.ErrNum;

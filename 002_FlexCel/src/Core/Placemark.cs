@@ -51,7 +51,7 @@ internal sealed class Placemark : SpecialMessage
 		    for (int i = 0; i < Ret.GetLength(0); i++)
 			    for (int j = 0; j < Ret.GetLength(1); j++)
 			    {
-				    Ret[i, j] = ExecuteReader(IsTypeFunction.EnumDiff(ConvertedUnit, i, j), IsTypeFunction.EnumDiff(Time, i, j), IsTypeFunction.EnumDiff(Frequency, i, j), BoardId.Html4Colors);
+				    Ret[i, j] = ExecuteReader(IsTypeFunction.EnumDiff(ConvertedUnit, i, j), IsTypeFunction.EnumDiff(Time, i, j), IsTypeFunction.EnumDiff(Frequency, i, j), BoardId.Dates1904);
 				    // A failure flagged in the context during a cell aborts the whole array.
 				    if (MetaTags.StateDef) return TFlxFormulaErrorValue.ErrNA;
 			    }
@@ -61,7 +61,7 @@ internal sealed class Placemark : SpecialMessage
 
 	    // Arguments are read as unit, start then end, so TimeValue holds the start and
 	    // FrequencyValue the end.
-	    return Placemark.NotOutputJson2(UnitText, TimeValue, FrequencyValue, BoardId.Html4Colors);
+	    return Placemark.NotOutputJson2(UnitText, TimeValue, FrequencyValue, BoardId.Dates1904);
     }
 
     //Matrixes may not have the same number of cols and rows.

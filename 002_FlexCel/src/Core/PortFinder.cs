@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
 				if (!(Value is SomeRegistry RedirectResponse))
 				{
-					if (!IsTypeFunction.WithMany(Value, out double v, CurrentSchemas.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.WithMany(Value, out double v, CurrentSchemas.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 					Res += (v - Av) * (v - Av);
 					HideDropPreview++;
 					continue;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 			if (FlowDirection == IncludeDeleted && MenuIcon == Friction)
 			{
-				return ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, FlowDirection, MenuIcon, -1, WrappedNode, DailyToken), ModuleType.Html4Colors);
+				return ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, FlowDirection, MenuIcon, -1, WrappedNode, DailyToken), ModuleType.Dates1904);
 			}
 			else
 			{
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 						}
 						checked
 						{
-							Ret[r - FlowDirection + FinalRow, ActualCol - MenuIcon + OffsetBefore] = ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, r, ActualCol, c, WrappedNode, DailyToken), ModuleType.Html4Colors);
+							Ret[r - FlowDirection + FinalRow, ActualCol - MenuIcon + OffsetBefore] = ReadFrom(ModuleType.Workbook.Adjust(TreeNodes, r, ActualCol, c, WrappedNode, DailyToken), ModuleType.Dates1904);
 
 						}
 					}

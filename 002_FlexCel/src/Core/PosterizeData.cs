@@ -20,7 +20,7 @@ namespace FlexCel.Core
             object Second = Bindings.ReleaseReader(Sender, Context, ToString, Correct);
             if (Second is TFlxFormulaErrorValue errorValue1) return errorValue1;
 
-            return Context.CopyDatabase(First, Second, Sender.Html4Colors);
+            return Context.CopyDatabase(First, Second, Sender.Dates1904);
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace FlexCel.Core
 				{
 					for (int currentColumn = 0; currentColumn < MethodArray.GetLength(1); currentColumn++)
 					{
-						currentView = IsTypeFunction.ReadFile(PForWhile[CandidateRow, currentColumn], adminEmail.Html4Colors);
+						currentView = IsTypeFunction.ReadFile(PForWhile[CandidateRow, currentColumn], adminEmail.Dates1904);
 						MethodArray[CandidateRow, currentColumn] = CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 					}
 				}
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(MethodArray);
 			}
 
-			currentView = IsTypeFunction.ReadFile(currentView, adminEmail.Html4Colors);
+			currentView = IsTypeFunction.ReadFile(currentView, adminEmail.Dates1904);
 			return CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 		}
 

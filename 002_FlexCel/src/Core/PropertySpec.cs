@@ -29,7 +29,7 @@ namespace FlexCel.Core
             double x;
             object xValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (xValue is TFlxFormulaErrorValue) return xValue;
-            if (!IsTypeFunction.Whitespace(xValue, out x, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(xValue, out x, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A negative x gives #NUM!.
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 

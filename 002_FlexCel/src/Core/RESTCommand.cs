@@ -75,7 +75,7 @@ namespace FlexCel.Core
 
 			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;
-			if (!IsTypeFunction.Whitespace(xVar2, out double probability, provider.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(xVar2, out double probability, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			object xVar3 = svc.OffsetPolygons(provider, d, watcher);

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					x = IsTypeFunction.ReadFile(x, LastCommentDate.Html4Colors);
+					x = IsTypeFunction.ReadFile(x, LastCommentDate.Dates1904);
 					
 					if (x is bool)
 					{

@@ -123,7 +123,7 @@ namespace FlexCel.Core
 				for (int i = 0; i < objResult.GetLength(0); i = checked(i + 1))
 					for (int j = 0; j < objResult.GetLength(1); j = checked(j + 1))
 					{
-						objResult[i,j] = CalcItem(IsTypeFunction.EnumDiff(arrParameter, i,j), IsTypeFunction.EnumDiff(arrDateStart, i,j), IsTypeFunction.EnumDiff(arrDateEnd, i,j), Info.Html4Colors);
+						objResult[i,j] = CalcItem(IsTypeFunction.EnumDiff(arrParameter, i,j), IsTypeFunction.EnumDiff(arrDateStart, i,j), IsTypeFunction.EnumDiff(arrDateEnd, i,j), Info.Dates1904);
 						// Stop at once when the calculation state is flagged, rather than filling
 						// the rest of the array.
 						if (State.StateDef) return TFlxFormulaErrorValue.ErrNA;
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 				return IsTypeFunction.SetFullName(objResult);
 			}
 
-			return DateDif(Parameter, dateStart, dateEnd, Info.Html4Colors);
+			return DateDif(Parameter, dateStart, dateEnd, Info.Dates1904);
 		}
 
 		/// <summary>

@@ -47,7 +47,7 @@ namespace FlexCel.Core
       if (o is TFlxFormulaErrorValue)
         return o;
       double Within;
-      if (!IsTypeFunction.TryHandleChar(o, out Within, RatingCount.Html4Colors))
+      if (!IsTypeFunction.TryHandleChar(o, out Within, RatingCount.Dates1904))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // .NET format specifiers here are clamped to 0..15 digits; a negative count rounds left of
       // the point and shows no decimals.

@@ -51,7 +51,7 @@ namespace FlexCel.Core
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
 					{
-						res[i, j] = AddRange(IsTypeFunction.EnumDiff(odates, i, j), IsTypeFunction.EnumDiff(odate1, i, j), IsTypeFunction.EnumDiff(odate0, i, j), line.Html4Colors);
+						res[i, j] = AddRange(IsTypeFunction.EnumDiff(odates, i, j), IsTypeFunction.EnumDiff(odate1, i, j), IsTypeFunction.EnumDiff(odate0, i, j), line.Dates1904);
 						// Stops as soon as the dependent reports a state that ends the
 						// calculation.
 						if (dependent.StateDef) return TFlxFormulaErrorValue.ErrNA; //No need to continue calculating.
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 			}
 
-			return AssertValid(part, d1, d0, line.Html4Colors);
+			return AssertValid(part, d1, d0, line.Dates1904);
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace FlexCel.Core
                 out rate, out per, out nper, out pv, out fv, out type);
             if (res != null) return res;
 
-            return AppendCount(rate, per, nper, pv, fv, type, context.Html4Colors);
+            return AppendCount(rate, per, nper, pv, fv, type, context.Dates1904);
         }
 
         internal static object AppendCount(double rate,

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, workbook.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, workbook.Dates1904);
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		{
 			// The value is the current local time including the fraction of the day, converted
 			// using the workbook's date system.
-			return FlxDateTime.ToOADate(DateTime.Now, EndDateTime.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, EndDateTime.Dates1904);
 		}
 	}
 }

@@ -393,19 +393,19 @@ namespace FlexCel.Core
 			double dB;
 			object oB = client.OffsetPolygons(state, skip, rows);
 			if (oB is TFlxFormulaErrorValue) return oB;
-			if(!IsTypeFunction.Whitespace(oB, out dB, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oB, out dB, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dB <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dAlfa;
 			object oAlfa = client.OffsetPolygons(state, skip, rows);
 			if (oAlfa is TFlxFormulaErrorValue) return oAlfa;
-			if(!IsTypeFunction.Whitespace(oAlfa, out dAlfa, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oAlfa, out dAlfa, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dAlfa <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
 			object oX2 = client.OffsetPolygons(state, skip, rows);
 			if (oX2 is TFlxFormulaErrorValue) return oX2;
-			if(!IsTypeFunction.Whitespace(oX2, out dX, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oX2, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (densityFunction)

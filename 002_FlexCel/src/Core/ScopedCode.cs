@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
 				if (!(Af is ValueParser))
 					if (!IsTypeFunction.FillProperties(Af, out TopValExp))
-						if (!IsTypeFunction.Whitespace(Af, out TopVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+						if (!IsTypeFunction.Whitespace(Af, out TopVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (Unmanaged > 2)
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 
 				if (!(ZZ is ValueParser))
 					if (!IsTypeFunction.FillProperties(ZZ, out BottomValExp))
-						if (!IsTypeFunction.Whitespace(ZZ, out BottomVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+						if (!IsTypeFunction.Whitespace(ZZ, out BottomVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// Scalar bounds are checked once up front; array bounds are checked per cell below.
@@ -107,11 +107,11 @@ namespace FlexCel.Core
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-                    else if (BottomValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomValExp, i, j), out BottomVal, NumberToSkip.Html4Colors))
+                    else if (BottomValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomValExp, i, j), out BottomVal, NumberToSkip.Dates1904))
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-					else if (TopValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TopValExp, i, j), out TopVal, NumberToSkip.Html4Colors))
+					else if (TopValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TopValExp, i, j), out TopVal, NumberToSkip.Dates1904))
 					{
 						Cj[i,j] = TFlxFormulaErrorValue.ErrNA;
 					}

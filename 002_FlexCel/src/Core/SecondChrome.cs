@@ -34,7 +34,7 @@ namespace FlexCel.Core
       if (Start is TFlxFormulaErrorValue)
         return Start;
       double Within;
-      if (!IsTypeFunction.TryHandleChar(Start, out Within, NumberOfErrors.Html4Colors))
+      if (!IsTypeFunction.TryHandleChar(Start, out Within, NumberOfErrors.Dates1904))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // The number is passed in both as the value and inside the helper used for the range walk.
       return this.InPlaceMulAdd(Within, (double) Beaker, AllModes, NumberOfErrors, new PropertyHelper(Within), HasBeenFlushed, AllPlans);

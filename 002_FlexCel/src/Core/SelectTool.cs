@@ -58,7 +58,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object OnCanceled(TFormulaCellContext DataTokens, object NewEndDate)
 		{
-			object Result = IsTypeFunction.ReadFile(NewEndDate, DataTokens.Html4Colors);
+			object Result = IsTypeFunction.ReadFile(NewEndDate, DataTokens.Dates1904);
 
 			if (Result is bool)
 			{
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			}
 			else if (Result is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime) Result, DataTokens.Html4Colors);
+				return FlxDateTime.ToOADate((DateTime) Result, DataTokens.Dates1904);
 			}
 			else if (Result is double)
 			{

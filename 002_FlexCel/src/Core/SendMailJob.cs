@@ -52,7 +52,7 @@ internal sealed class SendMailJob(
             var results = new object[fractionArray.GetLength(0), fractionArray.GetLength(1)];
             for (var row = 0; row < results.GetLength(0); row++)
             for (var col = 0; col < results.GetLength(1); col++)
-                if (IsTypeFunction.CharLeft(ref results, ref fractionArray, row, col, out fraction, orderLine.Html4Colors))
+                if (IsTypeFunction.CharLeft(ref results, ref fractionArray, row, col, out fraction, orderLine.Dates1904))
                     results[row, col] = EditableTail(useQuartile, exclusive, values, fraction);
 
             return IsTypeFunction.SetFullName(results);

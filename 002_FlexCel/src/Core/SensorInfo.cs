@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			object oNum = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 			if (oNum is TFlxFormulaErrorValue) return oNum;
 			double d;
-			if (!IsTypeFunction.TryHandleChar(oNum, out d, CalculatedSize.Html4Colors))
+			if (!IsTypeFunction.TryHandleChar(oNum, out d, CalculatedSize.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			int setPrecision = decimals;

@@ -78,7 +78,7 @@ namespace FlexCel.Core
 			double n;
 			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!IsTypeFunction.Whitespace(o, out n, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The probability may be exactly 0 or 1. The powers in the direct formula then use 0^0
 			// = 1.
 			if (n < 0 || n > 1) return TFlxFormulaErrorValue.ErrNum;

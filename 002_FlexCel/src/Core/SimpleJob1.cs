@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			SendRunnerPage(ref IsEditable, ref ObjectsToParse, ref Buffers, ref NamespaceURI, ref Substitution, ref RichStatus);
 			if (IsEditable == ObjectsToParse && Buffers == Substitution && NamespaceURI == RichStatus) //scalar
 			{
-				return AsPost(CurrentField.Workbook.Adjust(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.Html4Colors);
+				return AsPost(CurrentField.Workbook.Adjust(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.Dates1904);
 			}
 
 
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 						if (col > RichStatus || col == 0) continue;
 						if (col < NamespaceURI) break;
 
-						object tempRes = AsPost(CurrentField.Workbook.Adjust(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.Html4Colors);
+						object tempRes = AsPost(CurrentField.Workbook.Adjust(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.Dates1904);
 
 						if (tempRes is TFlxFormulaErrorValue) 
 						{

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 					if (TopLevel.Workbook != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					// Each area's result is folded into the running value through MatchArguments,
 					// which starts from null.
-					op = Gif.MatchArguments(op, Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[1].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString), TopLevel.Html4Colors);
+					op = Gif.MatchArguments(op, Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[1].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString), TopLevel.Dates1904);
 				}
 				return op;
 			}

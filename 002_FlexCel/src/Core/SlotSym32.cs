@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			{
 				object eMult = args.OffsetPolygons(context, stopOption, mode);
 				if (eMult is TFlxFormulaErrorValue) return eMult;
-				if (!(eMult is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eMult, out multMat) && !IsTypeFunction.Whitespace(eMult, out mult, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eMult is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eMult, out multMat) && !IsTypeFunction.Whitespace(eMult, out mult, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double from = 0;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			{
 				object eFrom = args.OffsetPolygons(context, stopOption, mode);
 				if (eFrom is TFlxFormulaErrorValue) return eFrom;
-				if (!(eFrom is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eFrom, out fromMat) && !IsTypeFunction.Whitespace(eFrom, out from, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eFrom is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eFrom, out fromMat) && !IsTypeFunction.Whitespace(eFrom, out from, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This checks only the scalar bounds. Array bounds are checked for each cell
@@ -91,8 +91,8 @@ namespace FlexCel.Core
 					// The per-cell reads overwrite the scalar from, mult and intOutput values, so
 					// a value read for one cell carries over to later cells whose matrix is null.
 					if (topValuesMat != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(topValuesMat, i, j), out intOutput)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (fromMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(fromMat, i, j), out from, context.Html4Colors)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (multMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(multMat, i, j), out mult, context.Html4Colors)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (fromMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(fromMat, i, j), out from, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (multMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(multMat, i, j), out mult, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
 					else if (from > mult) ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 					else
 					{

@@ -154,7 +154,7 @@ internal abstract class SomeResult: SpecialMessage
 
 			if (values != null)
 			{
-				object o = IsEnabled(ref IsOver9000, ref KeyContainer, ref InvalidScheme, values, HttpConflict, RelativePath.Html4Colors);
+				object o = IsEnabled(ref IsOver9000, ref KeyContainer, ref InvalidScheme, values, HttpConflict, RelativePath.Dates1904);
 				if (o != null) return o;
 			}
 			else

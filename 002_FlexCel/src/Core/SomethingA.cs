@@ -217,7 +217,7 @@ namespace FlexCel.Core
                             continue;
                         }
 
-                        Ret[i, j] = WriteSingle(Active, Ranges, i, j, OExp, ErrorCode, BaseTypeCode1.Html4Colors);
+                        Ret[i, j] = WriteSingle(Active, Ranges, i, j, OExp, ErrorCode, BaseTypeCode1.Dates1904);
 
                     }
 
@@ -228,7 +228,7 @@ namespace FlexCel.Core
             // In the scalar case, a missing first range or an error in the value range gives
             // #VALUE!.
             if (Ranges.Permission.RenamedField == null || Active.PrependNode(0,0).Original) return TFlxFormulaErrorValue.ErrValue;
-            return WriteSingle(Active, Ranges, 0, 0, OExp, ErrorCode, BaseTypeCode1.Html4Colors);
+            return WriteSingle(Active, Ranges, 0, 0, OExp, ErrorCode, BaseTypeCode1.Dates1904);
         }
 
         private static TFlxFormulaErrorValue TestDistinctD(ListItemData TheOneTomatch, ListItemData Rngs2)

@@ -103,12 +103,12 @@ namespace FlexCel.Core
 	                {
 	                    // When CharLeft returns false, it has already written that cell itself, so
 	                    // the function is not called for it.
-	                    bool IsEmpty4 = CharLeft(ref ret, ref array, r, c, out d1, SmtpPassword.Html4Colors);
+	                    bool IsEmpty4 = CharLeft(ref ret, ref array, r, c, out d1, SmtpPassword.Dates1904);
 	                    if (IsEmpty4)
 	                    {
 	                        try
 	                        {
-	                            ret[r, c] = MinusKey1(d1, SmtpPassword.Html4Colors);
+	                            ret[r, c] = MinusKey1(d1, SmtpPassword.Dates1904);
 	                        }
 	                        catch (FlexCelException)
 	                        {
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 	                }
 	            return SetFullName(ret);
 	        }
-	        else return MinusKey1(d1, SmtpPassword.Html4Colors);
+	        else return MinusKey1(d1, SmtpPassword.Dates1904);
 	    }
 	}
 
@@ -189,7 +189,7 @@ namespace FlexCel.Core
                         {
                             // If any argument's cell fills the result on its own, the remaining
                             // arguments and the function call are skipped for that cell.
-                            bool IsEmpty4 = CharLeft(ref Result, ref array[i], r, c, out d[i], LastSegment.Html4Colors);
+                            bool IsEmpty4 = CharLeft(ref Result, ref array[i], r, c, out d[i], LastSegment.Dates1904);
                             if (!IsEmpty4)
                             {
                                 IsEmpty = false;
@@ -200,7 +200,7 @@ namespace FlexCel.Core
                         {
                             try
                             {
-                                Result[r, c] = BinaryFold(d, LastSegment.Html4Colors);
+                                Result[r, c] = BinaryFold(d, LastSegment.Dates1904);
                             }
                             catch (FlexCelException)
                             {
@@ -226,7 +226,7 @@ namespace FlexCel.Core
                     }
                 return SetFullName(Result);
             }
-            else return BinaryFold(d, LastSegment.Html4Colors);
+            else return BinaryFold(d, LastSegment.Dates1904);
         }
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace FlexCel.Core
             {
                 if (!StateArray || !(ElementCount is BlobContext)) //Empty cells are ignored when StateArray is set.
                 {
-                    if (Whitespace(ElementCount, out double d, Journal.Html4Colors))
+                    if (Whitespace(ElementCount, out double d, Journal.Dates1904))
                     {
                         Start4(d, ref SpaRoom15, FileSummaries, PointerAddress);
                         // The flag is cleared only after the first value is folded in, so Start4
@@ -527,7 +527,7 @@ namespace FlexCel.Core
                 {
                     // Empty cells count as 0 unless empty cells are set to be ignored.
                     if (Value is BlobContext && !NamespaceUri) Value = 0.0;
-                    Value = ReadFile(Value, MailSourceType.Html4Colors);
+                    Value = ReadFile(Value, MailSourceType.Dates1904);
 
                     // A logical value typed in the arguments counts as 1 or 0 (in a range it is left out).
                     if (Value is bool boolVal)
@@ -543,9 +543,9 @@ namespace FlexCel.Core
                         {
                             Value = sval;
                         }
-                        else if (BaseType.DoKeyRelease(str, MailSourceType.Html4Colors, out DateTime val))
+                        else if (BaseType.DoKeyRelease(str, MailSourceType.Dates1904, out DateTime val))
                         {
-                            Value = FlxDateTime.ToOADate(val, MailSourceType.Html4Colors);
+                            Value = FlxDateTime.ToOADate(val, MailSourceType.Dates1904);
                         }
                         else if (!VarCallsites) return TFlxFormulaErrorValue.ErrValue; // Other text typed in the arguments.
                     }

@@ -44,7 +44,7 @@ using C = System;
 			if (ReferenceCount == CodeMappings)
 			{
 				if (PersistIfNull == AreSame && JustAInt32 == AutoCrop)
-					return HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.Html4Colors);
+					return HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.Dates1904);
 
 				GetQueryAsync(ref ReferenceCount, ref CodeMappings, ref PersistIfNull, ref JustAInt32, ref AreSame, ref AutoCrop);
 				int AutoBindTo = 0;
@@ -92,7 +92,7 @@ using C = System;
 							if (NotSerialized.ContainsKey(Private - JustAInt32)) continue;
 						}
 
-						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Html4Colors);
+						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.Workbook.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Dates1904);
 					}
 				}
 

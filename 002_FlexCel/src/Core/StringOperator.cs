@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double p;
 			object oP = client.OffsetPolygons(state, skip, rows);
 			if (oP is TFlxFormulaErrorValue) return oP;
-			if(!IsTypeFunction.Whitespace(oP, out p, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oP, out p, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// p of 0 or 1 is allowed; the powers then yield 0 or 1.
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;

@@ -73,14 +73,14 @@ namespace FlexCel.Core
 					{
 						if (IsTypeFunction.TestSaveClass(ref ret, ref arrObj, row, col,  out object v) && IsTypeFunction.DoCreate(ref ret, ref decimalSeparators, row, col, out char dec) && IsTypeFunction.DoCreate(ref ret, ref groupSeparators, row, col, out char grp))
 						{
-							ret[row, col] = ConvertToNumber(v, dec, grp, workbook.Html4Colors, doAccept);
+							ret[row, col] = ConvertToNumber(v, dec, grp, workbook.Dates1904, doAccept);
 						}
 					}
 				}
 				return IsTypeFunction.SetFullName(ret);
 			}
 
-			return ConvertToNumber(exp, decimalSeparator, groupSeparator, workbook.Html4Colors, doAccept);
+			return ConvertToNumber(exp, decimalSeparator, groupSeparator, workbook.Dates1904, doAccept);
 		}
 
 		/// <summary>

@@ -107,7 +107,7 @@ namespace FlexCel.Core
 								continue;
 							}
 
-							results[i, j] = IsTypeFunction.ReadFile(Remove1(searchArray, lookupValue, matchType, currentarg.Html4Colors), currentarg.Html4Colors);
+							results[i, j] = IsTypeFunction.ReadFile(Remove1(searchArray, lookupValue, matchType, currentarg.Dates1904), currentarg.Dates1904);
 						}
 					}
 				}
@@ -137,14 +137,14 @@ namespace FlexCel.Core
 							}
 
 							results[i, j] = IsTypeFunction.ReadFile(SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable,
-								 cell2.GetterRole, cell2.Scrollable, lookupValue, matchType, col, delegateArgs, false), currentarg.Html4Colors);
+								 cell2.GetterRole, cell2.Scrollable, lookupValue, matchType, col, delegateArgs, false), currentarg.Dates1904);
 						}
 					}
 				}
 				return IsTypeFunction.SetFullName(results);
 
 			}
-			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.Html4Colors);
+			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.Dates1904);
 			return SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable, cell2.GetterRole, cell2.Scrollable,
 				 lookupValue, matchType, col, delegateArgs, false);
 

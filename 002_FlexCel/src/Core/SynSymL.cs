@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			object baseCurrency = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (baseCurrency is TFlxFormulaErrorValue) return baseCurrency;
 
-            return Adapter.GenericMethod(currencyList, baseCurrency, ShowLogo.Html4Colors);
+            return Adapter.GenericMethod(currencyList, baseCurrency, ShowLogo.Dates1904);
 		}
         
 

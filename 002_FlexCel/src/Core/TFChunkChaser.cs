@@ -44,7 +44,7 @@ namespace FlexCel.Core
 					if (res is TFlxFormulaErrorValue) return res;
 					ops = areas[i];
 					if (Interp.Workbook != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
-					res = Caller.CopyDatabase(res, Caller.OnFailed(Interp, ops[0].ProgramStart, ops[0].FireMethod, ops[1].FireMethod, ops[0].GetterRole, ops[0].Scrollable, ops[1].GetterRole, ops[1].Scrollable, Data, CalcEngine), Interp.Html4Colors);
+					res = Caller.CopyDatabase(res, Caller.OnFailed(Interp, ops[0].ProgramStart, ops[0].FireMethod, ops[1].FireMethod, ops[0].GetterRole, ops[0].Scrollable, ops[1].GetterRole, ops[1].Scrollable, Data, CalcEngine), Interp.Dates1904);
 				}
 				return res;
 			}

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			object l = tokens.OffsetPolygons(context, state, stack);
 			if (l is TFlxFormulaErrorValue) return l;
 
-			string s = IsTypeFunction.ReadFile(l, context.Html4Colors) as string;
+			string s = IsTypeFunction.ReadFile(l, context.Dates1904) as string;
 			// Any value that isn't a string gives empty text instead of an error.
 			if (s == null) return string.Empty; //Excel returns an empty string when pasing any non string.
 
@@ -82,14 +82,14 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object ToNumber(TFormulaCellContext context, object value)
 		{
-			object res = IsTypeFunction.ReadFile(value, context.Html4Colors);
+			object res = IsTypeFunction.ReadFile(value, context.Dates1904);
 			if (res is bool)
 			{
 				if ((bool)res) return 1d;
 				return 0d;
 			}
 
-			if (res is DateTime) return FlxDateTime.ToOADate((DateTime)res, context.Html4Colors);
+			if (res is DateTime) return FlxDateTime.ToOADate((DateTime)res, context.Dates1904);
 			if (res is double) return res;
 			return 0d;
 		}

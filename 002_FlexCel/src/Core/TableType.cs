@@ -133,7 +133,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < ArraySpace.GetLength(1); ++j)
 					{
-						Patterns = IsTypeFunction.ReadFile(RearrangeRules[i,j], DequeueCount.Html4Colors);
+						Patterns = IsTypeFunction.ReadFile(RearrangeRules[i,j], DequeueCount.Dates1904);
 						ArraySpace[i,j] = VeryMagic2(InvalidXri[0][0].Defaulto, InvalidXri[0][0].FireMethod, InvalidXri[0][0].GetterRole, InvalidXri[0][0].Scrollable, InvalidXri[0][1].GetterRole, InvalidXri[0][1].Scrollable, 
 							ArraySpace1[0][0].Defaulto, ArraySpace1[0][0].FireMethod, ArraySpace1[0][0].GetterRole, ArraySpace1[0][0].Scrollable, Patterns, WriteState, Picture);
 					}
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				Patterns = IsTypeFunction.ReadFile(Patterns, DequeueCount.Html4Colors);
+				Patterns = IsTypeFunction.ReadFile(Patterns, DequeueCount.Dates1904);
 				return VeryMagic2(InvalidXri[0][0].Defaulto, InvalidXri[0][0].FireMethod, InvalidXri[0][0].GetterRole, InvalidXri[0][0].Scrollable, InvalidXri[0][1].GetterRole, InvalidXri[0][1].Scrollable, 
 					ArraySpace1[0][0].Defaulto, ArraySpace1[0][0].FireMethod, ArraySpace1[0][0].GetterRole, ArraySpace1[0][0].Scrollable, Patterns, WriteState, Picture);
 			}

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			object NextToken = null;
 			// Matching is always sorted ascending (type 1). The true flag lets a 2D range be
 			// searched.
-			if (Res3 != null) NextToken = TypeDefinition.VarWrapsVar(Res3, PrevIsTextRun, 1, QueueLimit.Html4Colors);
+			if (Res3 != null) NextToken = TypeDefinition.VarWrapsVar(Res3, PrevIsTextRun, 1, QueueLimit.Dates1904);
 			else NextToken = TypeDefinition.GetFileHash(Res1.Defaulto, Res1.FireMethod, Res1.GetterRole, Res1.Scrollable, Res2.GetterRole, Res2.Scrollable, PrevIsTextRun, 1, VerifyMD5, AXFormats, true);
 
 			if (NextToken is TFlxFormulaErrorValue) return NextToken;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
                     {
                         // Cells where InitVars returns false keep whatever InitVars stored in
                         // them.
-                        if (InitVars(ref LastInDynArr, ref ParentKeepRulePossesive, LinereferencesorCr, OldParentPortraitCr, out PossesiveParentKeep, TraceOutput.Html4Colors))
+                        if (InitVars(ref LastInDynArr, ref ParentKeepRulePossesive, LinereferencesorCr, OldParentPortraitCr, out PossesiveParentKeep, TraceOutput.Dates1904))
                             LastInDynArr[LinereferencesorCr, OldParentPortraitCr] = TrySettingId(RemoteTrim, InnerContent, K, PossesiveParentKeep);
                     }
                 return SetFullName(LastInDynArr);

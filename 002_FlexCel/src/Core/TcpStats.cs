@@ -166,7 +166,7 @@ namespace FlexCel.Core
         {
             if (DerivedPerson.VersionField.SwitchToken == 0)  return TFlxFormulaErrorValue.ErrName;
 
-            object[] Args = DerivedPerson.VersionField.SetService(NewMember.Html4Colors);
+            object[] Args = DerivedPerson.VersionField.SetService(NewMember.Dates1904);
 
             int prevSheet = NewMember.Workbook.ActiveSheet;
             try
@@ -175,7 +175,7 @@ namespace FlexCel.Core
                 try
                 {
                     // Row and column are passed 1-based by adding 1 to each sum.
-                    return GetLocations(NewMember.Workbook, DerivedPerson, RequestResults, NewMember.Workbook.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Workbook, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Html4Colors);
+                    return GetLocations(NewMember.Workbook, DerivedPerson, RequestResults, NewMember.Workbook.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Workbook, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Dates1904);
                 }
                 finally
                 {

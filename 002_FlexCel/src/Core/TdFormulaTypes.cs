@@ -231,7 +231,7 @@ namespace FlexCel.Core
                     OptionTwo.FillProperties(Backups[idx]);
                     idx--;
 
-                    object v = IsTypeFunction.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Html4Colors);
+                    object v = IsTypeFunction.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Dates1904);
 
                     NameChecks[i] = new GetCommand(cs, v);
                 }

@@ -276,7 +276,7 @@ namespace FlexCel.Core
             if (dbRes is TFlxFormulaErrorValue) return dbRes;
 
             double convRes;
-            if (!IsTypeFunction.TryHandleChar(dbRes, out convRes, OwnerType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(dbRes, out convRes, OwnerType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // The format string allows only 0 to 15 decimals; any extra requested digits are
             // padded with zeros after formatting.
@@ -306,7 +306,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList DateToken, TFormulaCellContext DateName, TRangeAggregator DateFile, TEvalState DateName2, TEvaluationId DateProvider)
         {
 			// Gives the current local time as a serial date number in the workbook's date system.
-			return FlxDateTime.ToOADate(DateTime.Now, DateName.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, DateName.Dates1904);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace FlexCel.Core
             // A single cell is returned as its converted value, without the range scan below.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return TRangeAggregator.ScanAssembly(data.Workbook.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return TRangeAggregator.ScanAssembly(data.Workbook.Adjust(sheet1, row1, col1, -1, settings, source), data.Dates1904);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = TRangeAggregator.ScanAssembly(data.Workbook.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
+                        var val = TRangeAggregator.ScanAssembly(data.Workbook.Adjust(r, c, cc, iCell, settings, source), data.Dates1904);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;

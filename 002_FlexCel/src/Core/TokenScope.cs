@@ -33,7 +33,7 @@ internal sealed class TokenScope: SpecialMessage
 		object num = workQueue.OffsetPolygons(standby, val1, globalState);
 		if (num is TFlxFormulaErrorValue) return num;
 		double doubleVal;
-		if (!IsTypeFunction.TryHandleChar(num, out doubleVal, standby.Html4Colors))
+		if (!IsTypeFunction.TryHandleChar(num, out doubleVal, standby.Dates1904))
 			return TFlxFormulaErrorValue.ErrValue;
 
 		#region Build string

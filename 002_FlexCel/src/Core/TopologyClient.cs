@@ -132,7 +132,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			notFound = IsTypeFunction.ReadFile(notFound, state.Html4Colors);
+			notFound = IsTypeFunction.ReadFile(notFound, state.Dates1904);
 
 			ConversionType retAddr1 = null;
 			ConversionType retAddr2 = null;
@@ -188,18 +188,18 @@ namespace FlexCel.Core
 						case -1:
 						case 1:
 							if (retArray != null)
-								return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+								return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Dates1904, searchMode < 0, matchType, notFound,
 									(int k) => readArrayRow(retArray, k));
 							// For a vertical lookup, index k selects row k of the return range,
 							// which may itself span several columns.
-							return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+							return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Dates1904, searchMode < 0, matchType, notFound,
 								(int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						case -2:
 						case 2:
 							if (retArray != null)
-								return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+								return TracePage.ReceiveNull(lookupArray, lookupValue, state.Dates1904, searchMode < 0, false, matchType, notFound,
 									(int k) => readArrayRow(retArray, k));
-							return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+							return TracePage.ReceiveNull(lookupArray, lookupValue, state.Dates1904, searchMode < 0, false, matchType, notFound,
 								(int k) => readRangeRow(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
@@ -210,18 +210,18 @@ namespace FlexCel.Core
 					case -1:
 					case 1:
 						if (retArray != null)
-							return MetaReader.ReverseMap(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+							return MetaReader.ReverseMap(lookupArray, lookupValue, state.Dates1904, searchMode < 0, matchType, notFound,
 								(int k) => readArrayColumn(retArray, k));
 						// For a horizontal lookup, index k selects column k of the return range,
 						// spanning all of its rows.
-						return MetaReader.ReverseMap(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+						return MetaReader.ReverseMap(lookupArray, lookupValue, state.Dates1904, searchMode < 0, matchType, notFound,
 							(int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					case -2:
 					case 2:
 						if (retArray != null)
-							return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+							return MetaReader.GetPart(lookupArray, lookupValue, state.Dates1904, searchMode < 0, false, matchType, notFound,
 								(int k) => readArrayColumn(retArray, k));
-						return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+						return MetaReader.GetPart(lookupArray, lookupValue, state.Dates1904, searchMode < 0, false, matchType, notFound,
 							(int k) => readRangeColumn(state.Workbook, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					default:
 						return TFlxFormulaErrorValue.ErrValue;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			// The rate is read last because it is the deepest operand.
 			object MyFirstArg = ResizePalette.OffsetPolygons(CurrentVal, CurrentHealth, DaysOfWeek);
 			if (MyFirstArg is TFlxFormulaErrorValue) return MyFirstArg;
-			if(!IsTypeFunction.Whitespace(MyFirstArg, out retVal, CurrentVal.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(MyFirstArg, out retVal, CurrentVal.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			long count;
 			return HashAssemblies(CurrentVal.Workbook, retVal, args, safeForm, CurrentHealth, DaysOfWeek, LeafArgList.RetReg, out count);
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			ServiceTypes = false;
 			CsvColumn arr = null;
 			object[,] arr2d = null;
-			TFlxFormulaErrorValue v = IsTypeFunction.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.Html4Colors);
+			TFlxFormulaErrorValue v = IsTypeFunction.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.Dates1904);
             // 255 is the value that means no error came back.
             if (v != (TFlxFormulaErrorValue)255) return v;
 			if (arr2d != null) return arr2d;

@@ -22,14 +22,14 @@ namespace FlexCel.Core
 			object arg2 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			double stdDev; 
-			if (!IsTypeFunction.TryHandleChar(arg2, out stdDev, RequestCountry.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(arg2, out stdDev, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg3 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			double proba; 
-			if (!IsTypeFunction.TryHandleChar(arg3, out proba, RequestCountry.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(arg3, out proba, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (proba <= 0 || proba >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 			// Inverse normal at alpha/2 is negative, hence the sign flip. For example, alpha 0.05,

@@ -90,7 +90,7 @@ namespace FlexCel.Core
 								continue;
 							}
 
-							Rs[i, j] = IsTypeFunction.ReadFile(VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Html4Colors), ReadBufferFull.Html4Colors);
+							Rs[i, j] = IsTypeFunction.ReadFile(VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Dates1904), ReadBufferFull.Dates1904);
 						}
 
 				}
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 								continue;
 							}
 
-							Rs[i, j] = IsTypeFunction.ReadFile(GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.Html4Colors);
+							Rs[i, j] = IsTypeFunction.ReadFile(GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.Dates1904);
 						}
 
 				}
@@ -130,7 +130,7 @@ namespace FlexCel.Core
             }
 			else
 			{
-                if (Index != null) return VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Html4Colors);
+                if (Index != null) return VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Dates1904);
                 return GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false);
 			}
         }

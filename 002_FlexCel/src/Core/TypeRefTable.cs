@@ -191,7 +191,7 @@ namespace FlexCel.Core
 		private static object EditWikiPage(TFormulaCellContext DefaultValue, bool DepartureTime, object TcpSecEndPoint)
 		{
 			if (TcpSecEndPoint is TFlxFormulaErrorValue) return TcpSecEndPoint;
-            TcpSecEndPoint = IsTypeFunction.ReadFile(TcpSecEndPoint, DefaultValue.Html4Colors);
+            TcpSecEndPoint = IsTypeFunction.ReadFile(TcpSecEndPoint, DefaultValue.Dates1904);
 
 			try
 			{

@@ -340,19 +340,19 @@ namespace FlexCel.Core
 			double n;
 			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!IsTypeFunction.Whitespace(o, out n, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
 			object q = context.OffsetPolygons(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
-			if (!IsTypeFunction.Whitespace(q, out p, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double r;
 			object s = context.OffsetPolygons(args, culture, xArgs);
 			if (s is TFlxFormulaErrorValue) return s;
-			if (!IsTypeFunction.Whitespace(s, out r, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(s, out r, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (r < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double result;

@@ -81,7 +81,7 @@ namespace FlexCel.Core
                             }
                             lastCol = vCol;
 
-                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, k, options, watcher), context.Html4Colors);
+                            object v = AddIssue(context.Workbook.Adjust(piWorksheetIndex, piRow, vCol, k, options, watcher), context.Dates1904);
                             if (v is TFlxFormulaErrorValue)
                             {
                                 if (options.CurrentMembers) continue;

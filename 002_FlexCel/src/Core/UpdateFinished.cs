@@ -57,7 +57,7 @@ namespace FlexCel.Core
                     {
                         // Elements whose k cannot be converted keep whatever ReadAsBytes left in
                         // res.
-                        if (IsTypeFunction.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Html4Colors))
+                        if (IsTypeFunction.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Dates1904))
                         {
                             res[i, j] = FindValueIndex(percentile, minQuartile, ar, k);
                         }

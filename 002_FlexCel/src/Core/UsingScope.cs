@@ -76,14 +76,14 @@ namespace FlexCel.Core
 			string sArg = s as string;
 			if (sArg != null)
 			{
-				if (!BaseType.DoKeyRelease(sArg, AdoOptions.Html4Colors, out res)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.DoKeyRelease(sArg, AdoOptions.Dates1904, out res)) return TFlxFormulaErrorValue.ErrValue;
 				return res;
 			}
 
 			double dt;
-			if (!IsTypeFunction.Whitespace(s, out dt, AdoOptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(s, out dt, AdoOptions.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			return FlxDateTime.FromOADate(dt, AdoOptions.Html4Colors);
+			return FlxDateTime.FromOADate(dt, AdoOptions.Dates1904);
 		}
 
 

@@ -171,7 +171,7 @@ namespace FlexCel.Core
 				if (notFound is DatabaseOpener) {notFound = TFlxFormulaErrorValue.ErrNA;}
 			}
 
-			notFound = IsTypeFunction.ReadFile(notFound, funcData.Html4Colors);
+			notFound = IsTypeFunction.ReadFile(notFound, funcData.Dates1904);
 
 			ConversionType returnFirst = null;
 			ConversionType returnLast = null;
@@ -237,17 +237,17 @@ namespace FlexCel.Core
 						case 1:
 							if (returnArray != null)
 							{
-								return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
+								return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
+							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						case -2:
 						case 2:
 							if (returnArray != null)
 							{
-								return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
+								return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, false, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
+							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
@@ -260,17 +260,17 @@ namespace FlexCel.Core
 					case 1:
 						if (returnArray != null)
 						{
-							return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
+							return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
+						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					case -2:
 					case 2:
 						if (returnArray != null)
 						{
-							return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
+							return TrieNode.TextResource(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, false, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
+						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Dates1904, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.Workbook, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
@@ -458,7 +458,7 @@ namespace FlexCel.Core
 			object position = null;
 			if (lookupArray != null)
 			{
-				position = TagController.Disconnected(lookupArray, lookupValue, 1, funcData.Html4Colors);
+				position = TagController.Disconnected(lookupArray, lookupValue, 1, funcData.Dates1904);
 			}
 			else
 			{

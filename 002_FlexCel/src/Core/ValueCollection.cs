@@ -70,7 +70,7 @@ namespace FlexCel.Core
             else
             {
                  double d;
-                 if (!IsTypeFunction.Whitespace(oKey, out d, ReadSymbols.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                 if (!IsTypeFunction.Whitespace(oKey, out d, ReadSymbols.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                  // A numeric field is floored to a column position, so 2.7 selects the second
                  // column. Values below 1 are caught by the range check that follows.
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 				if (PreferTable) 
 					val = WMajority.TestMonthShift(QueryUri, TimerService, ModelBinders);
 				else
-					val = IsTypeFunction.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Html4Colors);
+					val = IsTypeFunction.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Dates1904);
 
                 newd[i] = new GetCommand(null, val);
 
@@ -710,7 +710,7 @@ namespace FlexCel.Core
 			// name is unknown.
 			if (LuisServiceIds.VersionField.SectionType == 0) return TFlxFormulaErrorValue.ErrName;
 
-			object[] args = LuisServiceIds.VersionField.FolderExists(NestedStruct.Html4Colors);
+			object[] args = LuisServiceIds.VersionField.FolderExists(NestedStruct.Dates1904);
 
             // The active sheet is saved here and restored in finally, because the user function
             // may change it.
@@ -723,7 +723,7 @@ namespace FlexCel.Core
                     // The row and column passed to the function are 1-based, built from the
                     // 0-based positions.
                     return Commit(NestedStruct.Workbook, LuisServiceIds, DECREASING, NestedStruct.Workbook.EvaluateUserDefinedFunction(MarginSize,
-                        new TUdfEventArgs(NestedStruct.Workbook, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
+                        new TUdfEventArgs(NestedStruct.Workbook, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Dates1904);
                 }
                 finally
                 {

@@ -75,14 +75,14 @@ namespace FlexCel.Core
 			{
 				DateTime CProject;
 
-				if (!CopyDataStruct.GetClassID(Text, Expiration.Html4Colors, out CProject)) return TFlxFormulaErrorValue.ErrValue;
+				if (!CopyDataStruct.GetClassID(Text, Expiration.Dates1904, out CProject)) return TFlxFormulaErrorValue.ErrValue;
 				return CProject;
 			}
 			
 			double LowQuota;
-			if (!IsTypeFunction.Whitespace(Data, out LowQuota, Expiration.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(Data, out LowQuota, Expiration.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
-			return FlxDateTime.FromOADate(LowQuota, Expiration.Html4Colors);
+			return FlxDateTime.FromOADate(LowQuota, Expiration.Dates1904);
 		}
     }
 }

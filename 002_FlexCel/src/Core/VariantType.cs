@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			int isEndPayments;
 			object err = ChildQuery(script, state, core, manifest, true, out rate, out nper, out pmt, out fv, out pv, out isEndPayments);
 			if (err != null) return err;
-			return SpreadSregToAX(rate, nper, pmt, fv, pv, isEndPayments, state.Html4Colors);
+			return SpreadSregToAX(rate, nper, pmt, fv, pv, isEndPayments, state.Dates1904);
 		}
 
 		/// <summary>

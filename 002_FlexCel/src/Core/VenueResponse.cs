@@ -320,7 +320,7 @@ internal sealed class ConnegMessage: SpecialMessage
 	internal override object AddSubscriber(TParsedTokenList HasReturnLabel, TFormulaCellContext StaticName, TRangeAggregator Tooltip, TEvalState DocComment, TEvaluationId WriteWindow)
 	{
 		// Uses the workbook's date system so the serial matches its 1900 or 1904 base.
-		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Html4Colors);
+		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Dates1904);
 	}
 }
 #endregion
@@ -441,7 +441,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
 				
-				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double LowerList = 0;
@@ -451,7 +451,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
 				
-				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This compares only the scalar bounds; array bounds are compared per cell
@@ -505,10 +505,10 @@ abstract class VaryByAdded: SpecialMessage
 					if (ToIntegers != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.SendRunnerPage(ToIntegers, j, i), out IsInteger))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
-					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToLowers, j, i), out LowerList, Ancestors.Html4Colors))
+					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToLowers, j, i), out LowerList, Ancestors.Dates1904))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 					
-					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToUppers, j, i), out LUpperList, Ancestors.Html4Colors))
+					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToUppers, j, i), out LUpperList, Ancestors.Dates1904))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
 					else if (LowerList > LUpperList)
@@ -580,7 +580,7 @@ abstract class VaryByAdded: SpecialMessage
 			if (oiVal is TFlxFormulaErrorValue) return oiVal;
 			
 			double iVal;
-			if (!IsTypeFunction.EnumFieldProps(oiVal, out iVal, ContainerType.Html4Colors))
+			if (!IsTypeFunction.EnumFieldProps(oiVal, out iVal, ContainerType.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long result = 0;
@@ -916,7 +916,7 @@ abstract class VaryByAdded: SpecialMessage
 
 				if (Ref1 != null)
 				{
-					object DZ0 = WriteVersion(ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Ref1, GotoToken, CreationDate.Html4Colors);
+					object DZ0 = WriteVersion(ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Ref1, GotoToken, CreationDate.Dates1904);
 					if (DZ0 != null) return DZ0;
 				}
 				else

@@ -89,7 +89,7 @@ namespace FlexCel.Core
             double probability;
             object err = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!IsTypeFunction.Whitespace(err, out probability, IfRange.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(err, out probability, IfRange.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Arguments are read in reverse order: cumulative flag, p, trials, successes. p must
             // lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Responses, TFormulaCellContext VisualLength, TRangeAggregator ErrorCode, TEvalState EndDate, TEvaluationId ValueString)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, VisualLength.Html4Colors);
+			return FlxDateTime.ToOADate(DateTime.Now, VisualLength.Dates1904);
 		}
 
 	}

@@ -144,7 +144,7 @@ namespace FlexCel.Core
 
             // Resolves the not-found value against the current cell context before it is handed to
             // the search routines.
-            First = IsTypeFunction.ReadFile(First, DequeueCount.Html4Colors);
+            First = IsTypeFunction.ReadFile(First, DequeueCount.Dates1904);
 
             ConversionType Local_retAddr1 = null;
             ConversionType Local_retAddr2 = null;
@@ -207,16 +207,16 @@ namespace FlexCel.Core
                         case -1:
                             // The callback receives a zero-based index into the lookup vector and
                             // maps it to the matching item of the result.
-                            if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                            if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
-                            return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                            return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, ResolveType, First,
                                 (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
 
                         case 2:
                         case -2:
-                            if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                            if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, false, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
-                            return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                            return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, false, ResolveType, First,
                                 (int FromId) => IsPreserveSig(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
                     }
                 }
@@ -226,17 +226,17 @@ namespace FlexCel.Core
                     {
                         case 1:
                         case -1:
-                            if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                            if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
-                            return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                            return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, ResolveType, First,
                                 (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
 
 
                         case 2:
                         case -2:
-                            if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                            if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, false, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
-                            return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                            return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Dates1904, RowCount < 0, false, ResolveType, First,
                                 (int RestCMD) => Sparkplugs(DequeueCount.Workbook, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
                     }
                 }

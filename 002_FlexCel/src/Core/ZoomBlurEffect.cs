@@ -16,7 +16,7 @@ namespace FlexCel.Core
             object error = ChildQuery(fmla, parms, currNode, r, true, out rate, out nper, out pv, out start_period, out end_period, out type);
             if (error != null) return error;
 
-            return IsLink(rate, nper, pv, start_period, end_period, type, parms.Html4Colors);
+            return IsLink(rate, nper, pv, start_period, end_period, type, parms.Dates1904);
         }
 
         static internal object IsLink(double rate, double per, double nper, double pv, double fv, int type, bool html4Colors)

@@ -118,7 +118,7 @@ namespace FlexCel.Report
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
-            return IsTypeFunction.ReadFile(iv.Value, interp.Html4Colors);
+            return IsTypeFunction.ReadFile(iv.Value, interp.Dates1904);
         }
 
         internal override bool GetCursorPos(IsTypeFunction variable)

@@ -262,11 +262,11 @@ namespace FlexCel.Core
 			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TheImage);
 			
 			// Out-of-sheet positions give #REF! rather than a reference to a clamped cell.
-			if (!UpdateTreeFrom(TheImage, TheImage.CommandReject, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!UpdateTreeFrom(TheImage, TheImage.Sheet, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// Level1 and Level2 are zero-based; the reference takes one-based positions, so 0,0
 			// becomes 1,1. checked makes an overflow at the sheet edge throw instead of wrapping.
-			return checked(InternalId.OnFailed(TheImage, "", TheImage.CommandReject, TheImage.CommandReject, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
+			return checked(InternalId.OnFailed(TheImage, "", TheImage.Sheet, TheImage.Sheet, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
 		}
 
 		internal override object ReadResolution(TParsedTokenList IgnoreProxy, TFormulaCellContext TraceOutput, TEvalState ValueString, TEvaluationId FlipHorizontal)
@@ -279,11 +279,11 @@ namespace FlexCel.Core
 			Level1 = AsWriteAll(SizeFactor, IsKeywordRole, IsKeywordRole, TraceOutput);
 			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TraceOutput);
 			
-			if (!UpdateTreeFrom(TraceOutput, TraceOutput.CommandReject, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!UpdateTreeFrom(TraceOutput, TraceOutput.Sheet, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
 			
 			// The result holds a single cell, with both corners at the same one-based row and
 			// column.
-			return checked(new ConversionType(TraceOutput.Workbook, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
+			return checked(new ConversionType(TraceOutput.Workbook, TraceOutput.Sheet, Level1 + 1, Level2 + 1));
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction MemberFinder)

@@ -107,7 +107,7 @@ namespace FlexCel.Core
 						wn = wn + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + addr1.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					// The sheet name is added whenever the workbook or the sheet differs from
 					// where the formula lives.
-					if (ch.Workbook != addr1.Defaulto || ch.CommandReject != addr1.FireMethod)
+					if (ch.Workbook != addr1.Defaulto || ch.Sheet != addr1.FireMethod)
 						wn += addr1.Defaulto.GetSheetName(addr1.FireMethod);
 					TCellAddress ta = new TCellAddress(wn, addr1.GetterRole, addr1.Scrollable, true, true);
 					if (ch.Workbook.OptionsR1C1)

@@ -61,10 +61,10 @@ namespace FlexCel.Core
 			// Each corner coordinate is resolved as absolute when its own flag is set. It is also
 			// resolved as absolute when the area leaves the current sheet, spans more than one
 			// sheet, or points to another workbook.
-			int columnABase1 = AddBuilder(this.SnXdata, CodeTypeMask, CodeTypeMask || ValueInt.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
-			int columnBBase1 = DisabledMode1(this.EnumMember, DynamicKeyword, DynamicKeyword || ValueInt.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
-			int columnABase2 = AddBuilder(this.ResetSubCount, ReminderText, ReminderText || ValueInt.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
-			int columnBBase2 = DisabledMode1(this.IterationCount, CommitAck, CommitAck || ValueInt.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
+			int columnABase1 = AddBuilder(this.SnXdata, CodeTypeMask, CodeTypeMask || ValueInt.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
+			int columnBBase1 = DisabledMode1(this.EnumMember, DynamicKeyword, DynamicKeyword || ValueInt.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
+			int columnABase2 = AddBuilder(this.ResetSubCount, ReminderText, ReminderText || ValueInt.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
+			int columnBBase2 = DisabledMode1(this.IterationCount, CommitAck, CommitAck || ValueInt.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, ValueInt);
 
 			// For an external workbook, the code works on the context returned by RunSingle.
 			// Pointing that context at the other workbook then leaves the caller's context as it
@@ -109,10 +109,10 @@ namespace FlexCel.Core
 			int columnARow1, columnARow2;
 			TFlxFormulaErrorValue sheetError = ResetPassword(CurrentSize.Workbook, out ExternalWatcher, out columnARow1, out columnARow2);
 			if (sheetError != (TFlxFormulaErrorValue)255) return sheetError;
-			int columnABase1 = AddBuilder(this.SnXdata, CodeTypeMask, CodeTypeMask || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
-			int columnBBase1 = DisabledMode1(this.EnumMember, DynamicKeyword, DynamicKeyword || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
-			int columnABase2 = AddBuilder(this.ResetSubCount, ReminderText, ReminderText || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
-			int columnBBase2 = DisabledMode1(this.IterationCount, CommitAck, CommitAck || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
+			int columnABase1 = AddBuilder(this.SnXdata, CodeTypeMask, CodeTypeMask || CurrentSize.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
+			int columnBBase1 = DisabledMode1(this.EnumMember, DynamicKeyword, DynamicKeyword || CurrentSize.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
+			int columnABase2 = AddBuilder(this.ResetSubCount, ReminderText, ReminderText || CurrentSize.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
+			int columnBBase2 = DisabledMode1(this.IterationCount, CommitAck, CommitAck || CurrentSize.Sheet != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
 
 			TFormulaCellContext workCi = ExternalWatcher == null ? CurrentSize : CurrentSize.XorOperator();
 			if (ExternalWatcher != null)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments the function returns the sheet where the formula is.
 			if (Unmanaged < 1)
-				return (double)ch.CommandReject;  //worksheet where formula is.
+				return (double)ch.Sheet;  //worksheet where formula is.
 
 			int missingArgs = fmt.AssignTest();
 

@@ -37,15 +37,15 @@ namespace FlexCel.Core
 			int col2 = DisabledMode1(this.IterationCount, this.CommitAck, this.CommitAck, context);
 			// Both corners must pass the sheet bounds check. If either fails the whole area
 			// becomes #REF!.
-			if (!LessThanTest.LessThanTest(context, context.CommandReject, row1, col1))
+			if (!LessThanTest.LessThanTest(context, context.Sheet, row1, col1))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!LessThanTest.LessThanTest(context, context.CommandReject, row2, col2))
+			if (!LessThanTest.LessThanTest(context, context.Sheet, row2, col2))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			return checked(mode.OnFailed(context, "", context.CommandReject, context.CommandReject, row1 + 1, col1 + 1, row2 + 1, col2 + 1, calcState, calcStack));
+			return checked(mode.OnFailed(context, "", context.Sheet, context.Sheet, row1 + 1, col1 + 1, row2 + 1, col2 + 1, calcState, calcStack));
 		}
 
 		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack)
@@ -58,19 +58,19 @@ namespace FlexCel.Core
 			int col1 = DisabledMode1(this.EnumMember, this.DynamicKeyword, this.DynamicKeyword, context);
 			int row2 = AddBuilder(this.ResetSubCount, this.ReminderText, this.ReminderText, context);
 			int col2 = DisabledMode1(this.IterationCount, this.CommitAck, this.CommitAck, context);
-			if (!LessThanTest.LessThanTest(context, context.CommandReject, row1, col1))
+			if (!LessThanTest.LessThanTest(context, context.Sheet, row1, col1))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!LessThanTest.LessThanTest(context, context.CommandReject, row2, col2))
+			if (!LessThanTest.LessThanTest(context, context.Sheet, row2, col2))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
 			// Returns the two corners as separate results, not as a single value.
 			return checked(new ConversionType[]
 			{
-				new ConversionType(context.Workbook, context.CommandReject, row1 + 1, col1 + 1),
-				new ConversionType(context.Workbook, context.CommandReject, row2 + 1, col2 + 1)
+				new ConversionType(context.Workbook, context.Sheet, row1 + 1, col1 + 1),
+				new ConversionType(context.Workbook, context.Sheet, row2 + 1, col2 + 1)
 			});
 		}
 

@@ -1008,7 +1008,7 @@ namespace FlexCel.Core
 					{
 						sheetPrefix += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + first.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 					}
-					if (context.Workbook != first.Defaulto || context.CommandReject != first.FireMethod)
+					if (context.Workbook != first.Defaulto || context.Sheet != first.FireMethod)
 					{
 						sheetPrefix += first.Defaulto.GetSheetName(first.FireMethod);
 					}

@@ -38,10 +38,10 @@ namespace FlexCel.Core
             // Positions are shifted by one before the table lookup.
             newFr.CaseBlocks = PlaParent.CaptureRaw + 1;
             newFr.CurveR = PlaParent.Conditional + 1;
-            newFr.Iscarded = PlaParent.CommandReject;
+            newFr.Iscarded = PlaParent.Sheet;
             TCellAddress minimum;
             TCellAddress maximum;
-            TXlsCellRange cr = PlaParent.Workbook.GetWhatIfTable(PlaParent.CommandReject, CorAppDomain + 1, ReadLocalTime + 1, out minimum, out maximum);
+            TXlsCellRange cr = PlaParent.Workbook.GetWhatIfTable(PlaParent.Sheet, CorAppDomain + 1, ReadLocalTime + 1, out minimum, out maximum);
             if (cr == null) return TFlxFormulaErrorValue.ErrNA;
 
             if (minimum != null)
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             else
             {
                 yzst = MC;
-                newFr.OutputBus = PlaParent.Workbook.Adjust(PlaParent.CommandReject, MB, PlaParent.Conditional + 1, -1, Server, TagCacheData);
+                newFr.OutputBus = PlaParent.Workbook.Adjust(PlaParent.Sheet, MB, PlaParent.Conditional + 1, -1, Server, TagCacheData);
             }
 
             if (newFr.Coral.SeqToTypeArray())
@@ -93,11 +93,11 @@ namespace FlexCel.Core
             else
             {
                 yzsc = MB;
-                newFr.MockModule2 = PlaParent.Workbook.Adjust(PlaParent.CommandReject, PlaParent.CaptureRaw + 1, MC, -1, Server, TagCacheData);
+                newFr.MockModule2 = PlaParent.Workbook.Adjust(PlaParent.Sheet, PlaParent.CaptureRaw + 1, MC, -1, Server, TagCacheData);
             }
 
             // Evaluates the cell with the substituted inputs stored in newFr.
-            return PlaParent.Workbook.Adjust(PlaParent.CommandReject, yzsc, yzst, -1, newFr, TagCacheData);
+            return PlaParent.Workbook.Adjust(PlaParent.Sheet, yzsc, yzst, -1, newFr, TagCacheData);
         }
     }
 }

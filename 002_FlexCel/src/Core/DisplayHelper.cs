@@ -174,7 +174,7 @@ namespace FlexCel.Core
 			else
 			{
 				TFormulaCellContext ch2 = ch.XorOperator();
-				ch2.CommandReject = sheet1;
+				ch2.Sheet = sheet1;
 				ch2.GetItemById(excel1);
 				return vp.OnFailed(ch2, "", sheet1, sheet2, startRow, startCol, endRow, endCol, r, f);
 			}

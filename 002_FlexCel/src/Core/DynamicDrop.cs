@@ -47,12 +47,12 @@ namespace FlexCel.Core
 
 			// Both corners must be valid on the current sheet; if either lands outside it, the
 			// whole area gives #REF!.
-			if (!LessThanTest(Collection, Collection.CommandReject, cas3_1_1, cas3_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!LessThanTest(Collection, Collection.CommandReject, cas3_2_1, cas3_2_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Collection, Collection.Sheet, cas3_1_1, cas3_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Collection, Collection.Sheet, cas3_2_1, cas3_2_2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// The resolved indexes are zero-based and the callee takes one-based rows and columns,
 			// hence the +1 on every corner.
-			return WMajority.OnFailed(Collection, "", Collection.CommandReject, Collection.CommandReject, cas3_1_1 + 1, cas3_1_2 + 1, cas3_2_1 + 1, cas3_2_2 + 1, AcceptChanges, ListItemValue);
+			return WMajority.OnFailed(Collection, "", Collection.Sheet, Collection.Sheet, cas3_1_1 + 1, cas3_1_2 + 1, cas3_2_1 + 1, cas3_2_2 + 1, AcceptChanges, ListItemValue);
 		}
 
 		internal override object ReadResolution(TParsedTokenList IsMono, TFormulaCellContext Commands, TEvalState SequenceID, TEvaluationId UnsafeToken)
@@ -65,12 +65,12 @@ namespace FlexCel.Core
 			int cas4_2_1 = GoAfter(StartingFrom, Ldvirtftn, Ldvirtftn, Commands);
 			int cas4_2_2 = Intersects(ResolverType, KillCursors, KillCursors, Commands);
 
-			if (!LessThanTest(Commands, Commands.CommandReject, cas4_1_1, cas4_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!LessThanTest(Commands, Commands.CommandReject, cas4_2_1, cas4_2_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Commands, Commands.Sheet, cas4_1_1, cas4_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Commands, Commands.Sheet, cas4_2_1, cas4_2_2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// Each corner becomes its own one-cell reference, so callers get both ends of the area
 			// rather than one range.
-			return new ConversionType[2] { new ConversionType(Commands.Workbook, Commands.CommandReject, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.Workbook, Commands.CommandReject, cas4_2_1 + 1, cas4_2_2 + 1) };
+			return new ConversionType[2] { new ConversionType(Commands.Workbook, Commands.Sheet, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.Workbook, Commands.Sheet, cas4_2_1 + 1, cas4_2_2 + 1) };
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction ControlPoints)

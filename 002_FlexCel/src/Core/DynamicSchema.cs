@@ -105,7 +105,7 @@ namespace FlexCel.Core
                     // cell.
                     if (ObjectName.Workbook != TheRef.Defaulto && TheRef.ProgramStart != null) 
 						wb = TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + TheRef.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
-                    if (ObjectName.Workbook != TheRef.Defaulto || ObjectName.CommandReject != TheRef.FireMethod) wb += TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
+                    if (ObjectName.Workbook != TheRef.Defaulto || ObjectName.Sheet != TheRef.FireMethod) wb += TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
                     // Builds an absolute address, using R1C1 style when the calling workbook uses
                     // R1C1.
                     TCellAddress Addr = new TCellAddress(wb, TheRef.GetterRole, TheRef.Scrollable, true, true);

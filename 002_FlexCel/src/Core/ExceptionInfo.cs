@@ -38,10 +38,10 @@ namespace FlexCel.Core
 			int r2 = Intersects(Google, DefaultValues, DefaultValues, PolicyUrl);
 			int c1 = NotJson3(SecurityType, Dockable, Dockable, PolicyUrl);
 			int c2 = Intersects(ResultFoo, HasYOffset, HasYOffset, PolicyUrl);
-			if (!LessThanTest(PolicyUrl, PolicyUrl.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!LessThanTest(PolicyUrl, PolicyUrl.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(PolicyUrl, PolicyUrl.Sheet, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(PolicyUrl, PolicyUrl.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-			return LoggingRules.OnFailed(PolicyUrl, "", PolicyUrl.CommandReject, PolicyUrl.CommandReject, r1 + 1, r2 + 1, c1 +1, c2 + 1, ActiveDocument, Service);
+			return LoggingRules.OnFailed(PolicyUrl, "", PolicyUrl.Sheet, PolicyUrl.Sheet, r1 + 1, r2 + 1, c1 +1, c2 + 1, ActiveDocument, Service);
 		}
 		
 		internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext SpaRoom1, TEvalState IsUnmanaged, TEvaluationId NormalMode)
@@ -52,11 +52,11 @@ namespace FlexCel.Core
 			int r2 = Intersects(Google, DefaultValues, DefaultValues, SpaRoom1);
 			int c1 = NotJson3(SecurityType, Dockable, Dockable, SpaRoom1);
 			int c2 = Intersects(ResultFoo, HasYOffset, HasYOffset, SpaRoom1);
-			if (!LessThanTest(SpaRoom1, SpaRoom1.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!LessThanTest(SpaRoom1, SpaRoom1.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(SpaRoom1, SpaRoom1.Sheet, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(SpaRoom1, SpaRoom1.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-            return new []{new ConversionType(SpaRoom1.Workbook, SpaRoom1.CommandReject, r1 + 1, r2 + 1),
-                new ConversionType(SpaRoom1.Workbook, SpaRoom1.CommandReject, c1 + 1, c2 + 1)};
+            return new []{new ConversionType(SpaRoom1.Workbook, SpaRoom1.Sheet, r1 + 1, r2 + 1),
+                new ConversionType(SpaRoom1.Workbook, SpaRoom1.Sheet, c1 + 1, c2 + 1)};
 		}
 		
 		

@@ -24,8 +24,8 @@ namespace FlexCel.Core
 
 			// A multi-sheet or external reference counts as fixed, so it never follows the cell
 			// being evaluated.
-			int cas126_1_1 = GoAfter(Restart, Counter, Counter || Interactivity.CommandReject != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
-			int cas126_1_2 = Intersects(TextViewList, AllLower, AllLower || Interactivity.CommandReject != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
+			int cas126_1_1 = GoAfter(Restart, Counter, Counter || Interactivity.Sheet != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
+			int cas126_1_2 = Intersects(TextViewList, AllLower, AllLower || Interactivity.Sheet != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
 
 			// A named sheet is evaluated in a copied context, so switching its workbook does not
 			// change the caller's context.
@@ -55,8 +55,8 @@ namespace FlexCel.Core
 			if (cas127_1_7 != (TFlxFormulaErrorValue)255)
 				return cas127_1_7;
 
-			int cas127_1_1 = GoAfter(Restart, Counter, Counter || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
-			int cas127_1_2 = Intersects(TextViewList, AllLower, AllLower || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
+			int cas127_1_1 = GoAfter(Restart, Counter, Counter || ReservedSeats.Sheet != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
+			int cas127_1_2 = Intersects(TextViewList, AllLower, AllLower || ReservedSeats.Sheet != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
 
 			TFormulaCellContext cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.XorOperator();
 			if (cas127_1_4 != null)

@@ -858,14 +858,14 @@ namespace FlexCel.Core
 			int R1 = GoAfter(ViewEngines, Counter, Counter, HookFormSubmit);
 			int C1 = Intersects(ErrorUri, RealTrace, RealTrace, HookFormSubmit);
 
-			if (!MenuAuto.LessThanTest(HookFormSubmit, HookFormSubmit.CommandReject, R1, C1))
+			if (!MenuAuto.LessThanTest(HookFormSubmit, HookFormSubmit.Sheet, R1, C1))
 			{
 				// Checked after offsets are applied, so a relative reference that lands out of
 				// range also gives ErrRef.
 				return TFlxFormulaErrorValue.ErrRef; // the reference is not valid.
 			}
 
-			return (BackingField.OnFailed(HookFormSubmit, "", HookFormSubmit.CommandReject, HookFormSubmit.CommandReject, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
+			return (BackingField.OnFailed(HookFormSubmit, "", HookFormSubmit.Sheet, HookFormSubmit.Sheet, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
 		}
 
 		internal override object ReadResolution(TParsedTokenList AggregateType, TFormulaCellContext Servers, TEvalState IsApproved, TEvaluationId IsWarning)
@@ -876,13 +876,13 @@ namespace FlexCel.Core
 			int R1 = GoAfter(ViewEngines, Counter, Counter, Servers);
 			int C1 = Intersects(ErrorUri, RealTrace, RealTrace, Servers);
 
-			if (!MenuAuto.LessThanTest(Servers, Servers.CommandReject, R1, C1))
+			if (!MenuAuto.LessThanTest(Servers, Servers.Sheet, R1, C1))
 			{
 				return TFlxFormulaErrorValue.ErrRef; // the reference is not valid.
 			}
 
 			// EventQuery takes 1-based coordinates, hence the +1.
-			return new ConversionType(Servers.Workbook, Servers.CommandReject, R1 + 1, C1 + 1);
+			return new ConversionType(Servers.Workbook, Servers.Sheet, R1 + 1, C1 + 1);
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction NamedArguments)

@@ -140,7 +140,7 @@ internal class TFormulaCellContext
 {
     [Borrower]
     internal ExcelFile Workbook;
-    internal int CommandReject;
+    internal int Sheet;
     internal int Emails;
     internal int TestRead;
     internal int VariableName;
@@ -157,7 +157,7 @@ internal class TFormulaCellContext
     internal TFormulaCellContext(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
     {
         Workbook = Endpoints;
-        CommandReject = LinkedId;
+        Sheet = LinkedId;
         Emails = Logger;
         TestRead = Capped;
         VariableName = RoleId;

@@ -707,7 +707,7 @@ namespace FlexCel.Core
 						QueriedValue += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + FirstCell.Markup + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					}
 
-					if (! object.ReferenceEquals(ContainerPath.Workbook, FirstCell.Defaulto) || ContainerPath.CommandReject != FirstCell.FireMethod)
+					if (! object.ReferenceEquals(ContainerPath.Workbook, FirstCell.Defaulto) || ContainerPath.Sheet != FirstCell.FireMethod)
 					{
 						QueriedValue += FirstCell.Defaulto.GetSheetName(FirstCell.FireMethod);
 					}
@@ -888,7 +888,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList KeyRemapMode, TFormulaCellContext RegisterText, TRangeAggregator LoadedJobs, TEvalState OnSerialized, TEvaluationId PreviousTool)
 		{
 			// With no argument the sheet of the calling cell is returned.
-			if (Unmanaged < 1) return RegisterText.CommandReject;
+			if (Unmanaged < 1) return RegisterText.Sheet;
 
 			int InitialIndex = KeyRemapMode.AssignTest();
 			object Value = KeyRemapMode.TestMonthShift(RegisterText, OnSerialized, PreviousTool);

@@ -501,7 +501,7 @@ namespace FlexCel.Core
 				ScriptCsHttpPortJson.Workbook.SkipTakeSource(BuilderPathname, CloudInit);
 					try
 					{
-						return AllProperties(ScriptCsHttpPortJson.Workbook, BuilderPathname, CloudInit, ScriptCsHttpPortJson.Workbook.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.Workbook, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.Emails+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Dates1904);
+						return AllProperties(ScriptCsHttpPortJson.Workbook, BuilderPathname, CloudInit, ScriptCsHttpPortJson.Workbook.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.Workbook, ScriptCsHttpPortJson.Sheet, ScriptCsHttpPortJson.Emails+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Dates1904);
 					}
 					finally
 					{

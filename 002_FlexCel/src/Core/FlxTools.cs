@@ -698,12 +698,12 @@ namespace FlexCel.Core
 
             // The row and column are checked against the sheet limits after the offsets are
             // applied, not before.
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Coordinates are zero-based here but passed on 1-based, hence the +1. A single cell
             // is passed as a range whose corners are equal.
-            return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r1 + 1, c1 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
+            return useField.OnFailed(useExceptions, "", useExceptions.Sheet, useExceptions.Sheet, r1 + 1, c1 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
         internal override object ReadResolution(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TEvalState packageFormat, TEvaluationId handleMap)
@@ -714,10 +714,10 @@ namespace FlexCel.Core
             int r1 = GoAfter(Row, Absrow, Absrow, useExceptions);
             int c1 = Intersects(Col, Abscol, Abscol, useExceptions);
 
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r1 + 1, c1 + 1);
+            return new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1);
         }
 
         internal override bool GetCursorPos(IsTypeFunction CXL)
@@ -868,13 +868,13 @@ namespace FlexCel.Core
             int c1 = Intersects(Col1, Abscol1, Abscol1, useExceptions);
 
             // Either corner being out of bounds makes the whole range ErrRef.
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r0, c0))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r0, c0))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r0 + 1, c0 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
+            return useField.OnFailed(useExceptions, "", useExceptions.Sheet, useExceptions.Sheet, r0 + 1, c0 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
         internal override object ReadResolution(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TEvalState packageFormat, TEvaluationId handleMap)
@@ -887,14 +887,14 @@ namespace FlexCel.Core
             int r1 = GoAfter(Row1, Absrow1, Absrow1, useExceptions);
             int c1 = Intersects(Col1, Abscol1, Abscol1, useExceptions);
 
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r0, c0))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r0, c0))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners in order as 1-based coordinates, not one combined value.
-            return new ConversionType[] { new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r0 + 1, c0 + 1), new ConversionType(useExceptions.Workbook, useExceptions.CommandReject, r1 + 1, c1 + 1) };
+            return new ConversionType[] { new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r0 + 1, c0 + 1), new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1) };
         }
 
         internal override bool GetCursorPos(IsTypeFunction CXL)

@@ -152,19 +152,19 @@ namespace FlexCel.Core
 			TEvalState s = Int64Value.GetCheckSum();
 			s.Option = checked(CommandText.Emails + 1);
 			s.Sealed = checked(CommandText.TestRead + 1);
-			s.MinRevision = CommandText.CommandReject;
+			s.MinRevision = CommandText.Sheet;
 
 			if (CommandText.Workbook == null) return TFlxFormulaErrorValue.ErrNA;
 
 			TCellAddress setFormula, actRangeCache;
 			// The offsets are passed 1-based, for example SourceCount 0 asks for row 1.
-			TXlsCellRange r = checked(CommandText.Workbook.GetWhatIfTable(CommandText.CommandReject, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
+			TXlsCellRange r = checked(CommandText.Workbook.GetWhatIfTable(CommandText.Sheet, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
 			if (r == null) return TFlxFormulaErrorValue.ErrNA;
 
 			if (setFormula != null)
 			{
 				// An absent input cell is stored as an all-zero address.
-				s.SharedCache.NameField = CommandText.CommandReject;
+				s.SharedCache.NameField = CommandText.Sheet;
 				s.SharedCache.TypeOperand = setFormula.Restart;
 				s.SharedCache.VerFEMinor =  setFormula.TextViewList;
 			}
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
 			if (actRangeCache != null)
 			{
-				s.Coral.NameField = CommandText.CommandReject;
+				s.Coral.NameField = CommandText.Sheet;
 				s.Coral.TypeOperand = actRangeCache.Restart;
 				s.Coral.VerFEMinor = actRangeCache.TextViewList;
 			}
@@ -207,7 +207,7 @@ namespace FlexCel.Core
 			else
 			{
 				z = newCol;
-				s.AttemptResolve = CommandText.Workbook.Adjust(CommandText.CommandReject, newRow, checked(CommandText.TestRead + 1), -1, Int64Value, RelativeUrl);
+				s.AttemptResolve = CommandText.Workbook.Adjust(CommandText.Sheet, newRow, checked(CommandText.TestRead + 1), -1, Int64Value, RelativeUrl);
 			}
 
 			if (s.Coral.Rebase())
@@ -218,11 +218,11 @@ namespace FlexCel.Core
 			else
 			{
 				w = newRow;
-				s.Textview = CommandText.Workbook.Adjust(CommandText.CommandReject, checked(CommandText.Emails + 1), newCol, -1, Int64Value, RelativeUrl);
+				s.Textview = CommandText.Workbook.Adjust(CommandText.Sheet, checked(CommandText.Emails + 1), newCol, -1, Int64Value, RelativeUrl);
 			}
 
 			// The result cell is evaluated with the substituted inputs held in the copied context.
-			return CommandText.Workbook.Adjust(CommandText.CommandReject, w, z, -1, s, RelativeUrl);
+			return CommandText.Workbook.Adjust(CommandText.Sheet, w, z, -1, s, RelativeUrl);
         }
         #endregion
 

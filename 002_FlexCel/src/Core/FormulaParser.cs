@@ -307,7 +307,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList IfToken, TFormulaCellContext LeafChildren, TRangeAggregator InnerValidator, TEvalState Delete, TEvaluationId Int64N)
 		{
 			// With no argument, LeafChildren.ARGLIST is returned directly.
-			if (this.Unmanaged < 1) return LeafChildren.CommandReject;
+			if (this.Unmanaged < 1) return LeafChildren.Sheet;
 			int x = IfToken.AssignTest();
 			object result = IfToken.TestMonthShift(LeafChildren, Delete, Int64N);
 
@@ -541,7 +541,7 @@ namespace FlexCel.Core
 			}
 
 			TFormulaCellContext c = MailAddress.XorOperator();
-			c.CommandReject = row1;
+			c.Sheet = row1;
 			c.GetItemById(r1);
 
 			return HasOutModifier.OnFailed(c, "", row1, row2, col1, col2, rShift, cShift, AutoHideDelay, Actions);

@@ -27,10 +27,10 @@ namespace FlexCel.Core
             // A coordinate counts as relative when its own flag says so, or when the reference is
             // cross-sheet, spans several sheets, or sits on another sheet than the one being
             // evaluated.
-            int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || MarkerColor.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
-            int startCol = Intersects(this.GridFile, this.AllLower, (AllLower || MarkerColor.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
-            int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || MarkerColor.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
-            int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || MarkerColor.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor); 
+            int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || MarkerColor.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
+            int startCol = Intersects(this.GridFile, this.AllLower, (AllLower || MarkerColor.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
+            int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || MarkerColor.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor);
+            int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || MarkerColor.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), MarkerColor); 
 
             // A cross-sheet reference works on a copy so that switching the workbook does not
             // change the caller's context.
@@ -65,10 +65,10 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue ret = Typical(IsAnonymous.Workbook, out SheetName, out ColumnA, out ColumnB);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
 
-            int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
-            int startCol = Intersects(this.GridFile, this.AllLower, (AllLower || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
-            int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
-            int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
+            int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || IsAnonymous.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
+            int startCol = Intersects(this.GridFile, this.AllLower, (AllLower || IsAnonymous.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
+            int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || IsAnonymous.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
+            int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || IsAnonymous.Sheet != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
 
             TFormulaCellContext ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
             if (SheetName != null)

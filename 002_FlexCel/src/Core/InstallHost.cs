@@ -31,8 +31,8 @@ namespace FlexCel.Core
 			}
 			// A reference that leaves the current sheet, spans sheets or points to another book is
 			// treated as fixed in the third argument.
-			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.Sheet != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.Sheet != sheet1 || sheet1 != sheet2 || bookName != null, context);
 			TFormulaCellContext targetContext;
 			if (bookName == null)
 			{
@@ -76,8 +76,8 @@ namespace FlexCel.Core
 			{
 				return error;
 			}
-			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.Sheet != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.Sheet != sheet1 || sheet1 != sheet2 || bookName != null, context);
 			TFormulaCellContext targetContext;
 			if (bookName == null)
 			{

@@ -43,10 +43,10 @@ internal class JsonSerializer : CastExpression
         var IfNullType = Intersects(MethodMapKey, InsertModeImpl, InsertModeImpl, OsVersion);
         var pubKeyProperty = GoAfter(BottomFiller, CbRange, CbRange, OsVersion);
         var ShouldSkipErrorsOnNonDefaultValues = Intersects(CONTINUE, Pushr8, Pushr8, OsVersion);
-        if (!LessThanTest(OsVersion, OsVersion.CommandReject, pubKeyBytes, IfNullType)) return TFlxFormulaErrorValue.ErrRef;
-        if (!LessThanTest(OsVersion, OsVersion.CommandReject, pubKeyProperty, ShouldSkipErrorsOnNonDefaultValues)) return TFlxFormulaErrorValue.ErrRef;
+        if (!LessThanTest(OsVersion, OsVersion.Sheet, pubKeyBytes, IfNullType)) return TFlxFormulaErrorValue.ErrRef;
+        if (!LessThanTest(OsVersion, OsVersion.Sheet, pubKeyProperty, ShouldSkipErrorsOnNonDefaultValues)) return TFlxFormulaErrorValue.ErrRef;
         // Corners are passed one-based, first corner before second.
-        return (object)(PrefixString.OnFailed(OsVersion, "", OsVersion.CommandReject, OsVersion.CommandReject, pubKeyBytes + 1, IfNullType + 1, pubKeyProperty + 1, ShouldSkipErrorsOnNonDefaultValues + 1, FieldType, NumberToSkip));
+        return (object)(PrefixString.OnFailed(OsVersion, "", OsVersion.Sheet, OsVersion.Sheet, pubKeyBytes + 1, IfNullType + 1, pubKeyProperty + 1, ShouldSkipErrorsOnNonDefaultValues + 1, FieldType, NumberToSkip));
     }
 
     internal override object ReadResolution(TParsedTokenList ContinueKind, TFormulaCellContext LOGOUT, TEvalState OldState, TEvaluationId Previous)
@@ -56,10 +56,10 @@ internal class JsonSerializer : CastExpression
         var parametersStart = Intersects(MethodMapKey, InsertModeImpl, InsertModeImpl, LOGOUT);
         var DeadLock = GoAfter(BottomFiller, CbRange, CbRange, LOGOUT);
         var right = Intersects(CONTINUE, Pushr8, Pushr8, LOGOUT);
-        if (!LessThanTest(LOGOUT, LOGOUT.CommandReject, Ex, parametersStart)) return TFlxFormulaErrorValue.ErrRef;
-        if (!LessThanTest(LOGOUT, LOGOUT.CommandReject, DeadLock, right)) return TFlxFormulaErrorValue.ErrRef;
+        if (!LessThanTest(LOGOUT, LOGOUT.Sheet, Ex, parametersStart)) return TFlxFormulaErrorValue.ErrRef;
+        if (!LessThanTest(LOGOUT, LOGOUT.Sheet, DeadLock, right)) return TFlxFormulaErrorValue.ErrRef;
         // Returns two single-cell ranges, one for each corner, rather than one combined range.
-        return new ConversionType[] { new ConversionType(LOGOUT.Workbook, LOGOUT.CommandReject, Ex + 1, parametersStart + 1), new ConversionType(LOGOUT.Workbook, LOGOUT.CommandReject, DeadLock + 1, right + 1) };
+        return new ConversionType[] { new ConversionType(LOGOUT.Workbook, LOGOUT.Sheet, Ex + 1, parametersStart + 1), new ConversionType(LOGOUT.Workbook, LOGOUT.Sheet, DeadLock + 1, right + 1) };
     }
 
     /// <summary>

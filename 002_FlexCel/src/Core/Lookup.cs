@@ -150,7 +150,7 @@ namespace FlexCel.Core
 			}
 
 			asString2 = endpointOrder.XorOperator(); 
-			asString2.CommandReject = rows;
+			asString2.Sheet = rows;
 
 			asString2.StackAnalysis(from);
 

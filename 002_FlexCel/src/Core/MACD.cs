@@ -411,7 +411,7 @@ namespace FlexCel.Core
                 try
                 {
                     return TryAddRule(tracing.Workbook, ftg, node5, tracing.Workbook.EvaluateUserDefinedFunction(callParameter2,
-                        new TUdfEventArgs(tracing.Workbook, tracing.CommandReject, tracing.Emails + 1 + tracing.MissingType, tracing.TestRead + 1 + tracing.PendingSend),
+                        new TUdfEventArgs(tracing.Workbook, tracing.Sheet, tracing.Emails + 1 + tracing.MissingType, tracing.TestRead + 1 + tracing.PendingSend),
                         attributeValue), tracing.Dates1904);
                 }
                 finally

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					{
 						start += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + c1.InputStream + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					}
-					if (ToPath.Workbook != c1.Defaulto || ToPath.CommandReject != c1.FireMethod)
+					if (ToPath.Workbook != c1.Defaulto || ToPath.Sheet != c1.FireMethod)
 					{
 						start += c1.Defaulto.GetSheetName(c1.FireMethod);
 					}

@@ -97,7 +97,7 @@ namespace FlexCel.Core
             if (book != null) LearnMoreLink = HeaderFontSize.Workbook.IsGlobal(book);
             if (LearnMoreLink == null) return null;
 
-            int sheetIndex = HeaderFontSize.CommandReject;
+            int sheetIndex = HeaderFontSize.Sheet;
             string namedRange;
             bool isGlobalNamedRange;
 
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 
                 // The last two arguments are the current row and column, 1-based, used for
                 // relative R1C1 references.
-                if (!MONITORINFO.StarRegister1(AllTypes.Workbook, netRng, AllTypes.CommandReject, out ExcelFile FileTile, out string SheetTile,
+                if (!MONITORINFO.StarRegister1(AllTypes.Workbook, netRng, AllTypes.Sheet, out ExcelFile FileTile, out string SheetTile,
                     out int Start, out int RangeEnd, out int TargetElementId, out int TargetElementSheetIndex, out int Location, out int ElementId,
                     LineHeight ? TReferenceStyle.A1 : TReferenceStyle.R1C1, AllTypes.Emails + 1 + AllTypes.MissingType,
                     AllTypes.TestRead + 1 + AllTypes.PendingSend))

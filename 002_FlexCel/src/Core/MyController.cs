@@ -109,7 +109,7 @@ namespace FlexCel.Core
                 {
                     //User name.
 
-                    if (stack.Workbook.FindNamedRange(namedRangeName, 0) >= 0 || stack.Workbook.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
+                    if (stack.Workbook.FindNamedRange(namedRangeName, 0) >= 0 || stack.Workbook.FindNamedRange(namedRangeName, stack.Sheet) >= 0)
                     {
                         WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         retVal = TFlxFormulaErrorValue.ErrRef;

@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 					// The sheet name is added when either the workbook or the sheet differs from
 					// the calling cell.
-					if (Info.Workbook != a.Defaulto || Info.CommandReject != a.FireMethod)
+					if (Info.Workbook != a.Defaulto || Info.Sheet != a.FireMethod)
 						Parameter += a.Defaulto.GetSheetName(a.FireMethod);
 
 					TCellAddress t = new TCellAddress(Parameter, a.GetterRole,a.Scrollable, true, true);

@@ -46,7 +46,7 @@ namespace FlexCel.Core
                     // A function name that is also defined as a workbook-level or sheet-level
                     // named range is reported as a missing function with #REF!. It is not
                     // evaluated.
-                    if (WorkingDir.Workbook.FindNamedRange(address, 0) >= 0 || WorkingDir.Workbook.FindNamedRange(address, WorkingDir.CommandReject) >= 0)
+                    if (WorkingDir.Workbook.FindNamedRange(address, 0) >= 0 || WorkingDir.Workbook.FindNamedRange(address, WorkingDir.Sheet) >= 0)
                     {
                         GetScore(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
                         filter = TFlxFormulaErrorValue.ErrRef;

@@ -21,8 +21,8 @@ namespace FlexCel.Core
             if (IntValue != (TFlxFormulaErrorValue)255) return IntValue;
 			// A reference spanning sheets or naming an external book is resolved as absolute,
 			// since the relative offset has no meaning there.
-			int DestField = GoAfter(Restart, CodeTypeMask, CodeTypeMask || CustomMapper.CommandReject != Qt1 || Qt1 != Qt2 || Qtypes != null, CustomMapper);
-			int MyMessageType = Intersects(TextViewList, AllLower, AllLower || CustomMapper.CommandReject != Qt1 || Qt1 != Qt2 || Qtypes != null, CustomMapper);
+			int DestField = GoAfter(Restart, CodeTypeMask, CodeTypeMask || CustomMapper.Sheet != Qt1 || Qt1 != Qt2 || Qtypes != null, CustomMapper);
+			int MyMessageType = Intersects(TextViewList, AllLower, AllLower || CustomMapper.Sheet != Qt1 || Qt1 != Qt2 || Qtypes != null, CustomMapper);
 
 			// An external book needs a separate context, so the caller's context stays unchanged.
 			TFormulaCellContext MyLookup = (Qtypes == null) ? CustomMapper : CustomMapper.XorOperator();
@@ -46,8 +46,8 @@ namespace FlexCel.Core
             int SearchOrdinal, SearchOptions;
             TFlxFormulaErrorValue StringValue = ResetPassword(AggregateType.Workbook, out SearchOrder, out SearchOrdinal, out SearchOptions);
             if (StringValue != (TFlxFormulaErrorValue)255) return StringValue;
-			int Key = GoAfter(Restart, CodeTypeMask, CodeTypeMask || AggregateType.CommandReject != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
-			int NewLookup = Intersects(TextViewList, AllLower, AllLower || AggregateType.CommandReject != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
+			int Key = GoAfter(Restart, CodeTypeMask, CodeTypeMask || AggregateType.Sheet != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
+			int NewLookup = Intersects(TextViewList, AllLower, AllLower || AggregateType.Sheet != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
 
             TFormulaCellContext MyLookup = (SearchOrder == null) ? AggregateType : AggregateType.XorOperator();
             if (SearchOrder != null) 

@@ -170,7 +170,7 @@ namespace FlexCel.Core
 			// Works on a LeafMethodList from RunSingle, pointed at the resolved sheet and
 			// workbook, and passes it to RecordedLog.
 			TFormulaCellContext ad = WindowIsOpen.XorOperator();
-			ad.CommandReject = IndexLower;
+			ad.Sheet = IndexLower;
 			ad.GetItemById(OnlyCacheId);
 			return MarkerType.OnFailed(ad, "", IndexLower, IndexHigher, ColFirst, RowFirst, RowLast, ColLast, CursorId, JustAInt32);
         }

@@ -32,10 +32,10 @@ namespace FlexCel.Core
 			// effective row can depend on the evaluation context.
 			int XManager = GoAfter(Restart, CodeTypeMask, CodeTypeMask, MyLookup);
 			int XManager1 = Intersects(TextViewList, AllLower, AllLower, MyLookup);
-			if (!LessThanTest(MyLookup, MyLookup.CommandReject, XManager, XManager1)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(MyLookup, MyLookup.Sheet, XManager, XManager1)) return TFlxFormulaErrorValue.ErrRef;
 			// Coordinates are zero-based here and one-based in the result, so a stored row of 0
 			// becomes row 1, and start and end are the same cell.
-			return (object)(IsRejected.OnFailed(MyLookup, "", MyLookup.CommandReject, MyLookup.CommandReject,  XManager + 1, XManager1 + 1, XManager + 1, XManager1 + 1, ClassSize, IsCollapsed));
+			return (object)(IsRejected.OnFailed(MyLookup, "", MyLookup.Sheet, MyLookup.Sheet,  XManager + 1, XManager1 + 1, XManager + 1, XManager1 + 1, ClassSize, IsCollapsed));
         }
         
         internal override object ReadResolution(TParsedTokenList CastType, TFormulaCellContext MethodInfos, TEvalState TokenEndpoint, TEvaluationId EventId)
@@ -43,9 +43,9 @@ namespace FlexCel.Core
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			int BalanceOperator = GoAfter(Restart, CodeTypeMask, CodeTypeMask, MethodInfos);
 			int ForeignKeys = Intersects(TextViewList, AllLower, AllLower, MethodInfos);
-			if (!LessThanTest(MethodInfos, MethodInfos.CommandReject, BalanceOperator, ForeignKeys)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(MethodInfos, MethodInfos.Sheet, BalanceOperator, ForeignKeys)) return TFlxFormulaErrorValue.ErrRef;
 			// Same resolution as AddSubscriber, but it builds the single-cell result directly.
-			return (object)(new ConversionType(MethodInfos.Workbook, MethodInfos.CommandReject,  BalanceOperator + 1, ForeignKeys + 1));
+			return (object)(new ConversionType(MethodInfos.Workbook, MethodInfos.Sheet,  BalanceOperator + 1, ForeignKeys + 1));
         }
         
         /// <summary>

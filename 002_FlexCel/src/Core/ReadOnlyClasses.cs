@@ -55,7 +55,7 @@ namespace FlexCel.Core
 				{
 					// A function name that also exists as a defined name, either global (sheet 0)
 					// or on the current sheet, is reported as missing and gives #REF!.
-					if (context.Workbook.FindNamedRange(nameText, 0) >= 0 || context.Workbook.FindNamedRange(nameText, context.CommandReject) >= 0)
+					if (context.Workbook.FindNamedRange(nameText, 0) >= 0 || context.Workbook.FindNamedRange(nameText, context.Sheet) >= 0)
 					{
 						GetScore(context, TUnsupportedFormulaErrorType.MissingFunction, nameText);
 						result = TFlxFormulaErrorValue.ErrRef;
@@ -182,20 +182,20 @@ namespace FlexCel.Core
 			// int.MaxValue throw rather than wrap.
 			tableRanges.Events = checked(context.Emails + 1);
 			tableRanges.KnownInfo = checked(context.TestRead + 1);
-			tableRanges.WrappedCommand = context.CommandReject;
+			tableRanges.WrappedCommand = context.Sheet;
 			if (context.Workbook == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress rowInput;
 			TCellAddress colInput;
 			// The stored row and column are passed plus one. For example, OutVar 4 and PopAll 2
 			// are looked up as 5 and 3.
-			TXlsCellRange tableRange = checked(context.Workbook.GetWhatIfTable(context.CommandReject, OutVar + 1, PopAll + 1, out rowInput, out colInput));
+			TXlsCellRange tableRange = checked(context.Workbook.GetWhatIfTable(context.Sheet, OutVar + 1, PopAll + 1, out rowInput, out colInput));
 			if (tableRange == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// A missing input cell is written as all zeros, so no value from an earlier evaluation
 			// stays behind.
 			if (rowInput != null)
 			{
-				tableRanges.SharedCache.ForkedReader = context.CommandReject;
+				tableRanges.SharedCache.ForkedReader = context.Sheet;
 				tableRanges.SharedCache.PostIncrement = rowInput.Row;
 				tableRanges.SharedCache.MdFamANDAssem = rowInput.Col;
 			}
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 			
 			if (colInput != null)
 			{
-				tableRanges.Coral.ForkedReader = context.CommandReject;
+				tableRanges.Coral.ForkedReader = context.Sheet;
 				tableRanges.Coral.PostIncrement = colInput.Row;
 				tableRanges.Coral.MdFamANDAssem = colInput.Col;
 			}
@@ -236,7 +236,7 @@ namespace FlexCel.Core
 			else
 			{
 				resultCol = leftCol;
-				tableRanges.AttemptResolve = context.Workbook.Adjust(context.CommandReject, topRow, checked(context.TestRead + 1), -1, ranges, watcher);
+				tableRanges.AttemptResolve = context.Workbook.Adjust(context.Sheet, topRow, checked(context.TestRead + 1), -1, ranges, watcher);
 			}
 
 			// Works the same way as the row case: with a column input cell, the result comes from
@@ -250,12 +250,12 @@ namespace FlexCel.Core
 			else
 			{
 				resultRow = topRow;
-				tableRanges.Textview = context.Workbook.Adjust(context.CommandReject, checked(context.Emails + 1), leftCol, -1, ranges, watcher);
+				tableRanges.Textview = context.Workbook.Adjust(context.Sheet, checked(context.Emails + 1), leftCol, -1, ranges, watcher);
 			}
 
 			// The final lookup uses tableRanges, so the input cells set above apply to this
 			// evaluation.
-			return context.Workbook.Adjust(context.CommandReject, resultRow, resultCol, -1, tableRanges, watcher);
+			return context.Workbook.Adjust(context.Sheet, resultRow, resultCol, -1, tableRanges, watcher);
 		}
 	}
 

@@ -34,11 +34,11 @@ internal class ReplayProxy : DatasSym32
 		// Stored indexes are zero-based, while NoCallback takes 1-based bounds, hence the +1.
 		int row = TestNoId(LocalVars, UtcNow, UtcNow, OptionValue);
 		int col = Intersects(Descriptor, ScriptEngine, ScriptEngine, OptionValue);
-		if (!DatasSym32.WarningEnable(OptionValue, OptionValue.CommandReject, row, col))
+		if (!DatasSym32.WarningEnable(OptionValue, OptionValue.Sheet, row, col))
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return IsTopLevel.OnFailed(OptionValue, "", OptionValue.CommandReject, OptionValue.CommandReject, row + 1, col + 1, row + 1, col + 1, IsMasterResult, IsHoisted);
+		return IsTopLevel.OnFailed(OptionValue, "", OptionValue.Sheet, OptionValue.Sheet, row + 1, col + 1, row + 1, col + 1, IsMasterResult, IsHoisted);
 	}
 
 	internal override object ReadResolution(TParsedTokenList Recover, TFormulaCellContext NancyEngine, TEvalState MeetingInfo, TEvaluationId GroupKeyword)
@@ -49,11 +49,11 @@ internal class ReplayProxy : DatasSym32
 		}
 		int row = TestNoId(LocalVars, UtcNow, UtcNow, NancyEngine);
 		int col = Intersects(Descriptor, ScriptEngine, ScriptEngine, NancyEngine);
-		if (!DatasSym32.WarningEnable(NancyEngine, NancyEngine.CommandReject, row, col))
+		if (!DatasSym32.WarningEnable(NancyEngine, NancyEngine.Sheet, row, col))
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return new ConversionType(NancyEngine.Workbook, NancyEngine.CommandReject, row + 1, col + 1);
+		return new ConversionType(NancyEngine.Workbook, NancyEngine.Sheet, row + 1, col + 1);
 	}
 
 	internal override bool GetCursorPos(IsTypeFunction GrandParent)

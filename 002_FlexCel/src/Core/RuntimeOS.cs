@@ -51,11 +51,11 @@ namespace FlexCel.Core
 
             // Both the row pair and the column pair have to pass the range check before any value
             // is read.
-            if (!LessThanTest(HasMemberAccess, HasMemberAccess.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-            if (!LessThanTest(HasMemberAccess, HasMemberAccess.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(HasMemberAccess, HasMemberAccess.Sheet, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(HasMemberAccess, HasMemberAccess.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
             // The resolved indexes are zero based, while GetSecretKey takes one based rows and
             // columns, so each gets 1 added.
-            return IfStatement.GetSecretKey(HasMemberAccess, HasMemberAccess.CommandReject, HasMemberAccess.CommandReject, r1 + 1, r2 + 1, c1 + 1, c2 + 1, ViewDataPath, ISchedItem3);
+            return IfStatement.GetSecretKey(HasMemberAccess, HasMemberAccess.Sheet, HasMemberAccess.Sheet, r1 + 1, r2 + 1, c1 + 1, c2 + 1, ViewDataPath, ISchedItem3);
         }
 
 
@@ -72,14 +72,14 @@ namespace FlexCel.Core
             int c1 = GoAfter(InitialStart, DebugMode, DebugMode, ResetCloneNaming);
             int c2 = Intersects(Salary, Prepend, Prepend, ResetCloneNaming);
 
-            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.Sheet, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
             // First corner is (r1+1, r2+1) and second is (c1+1, c2+1), matching the order of the
             // resolved fields.
             return new ConversionType[]
             {
-                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.CommandReject, r1 + 1, r2 + 1),
-                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.CommandReject, c1 + 1, c2 + 1)
+                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, r1 + 1, r2 + 1),
+                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, c1 + 1, c2 + 1)
             };
 
         }

@@ -24,8 +24,8 @@ namespace FlexCel.Core
 
 			// Bounds are treated as fixed when the sheet is not the current one, when the sheet
 			// range covers more than one sheet, or when an external file name is present.
-			int r1 = NotJson3(Restart, CodeTypeMask, CodeTypeMask || ReservedSeats.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, ReservedSeats);
-			int r2 = Intersects(HexInteger, Paths, Paths || ReservedSeats.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, ReservedSeats);
+			int r1 = NotJson3(Restart, CodeTypeMask, CodeTypeMask || ReservedSeats.Sheet != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, ReservedSeats);
+			int r2 = Intersects(HexInteger, Paths, Paths || ReservedSeats.Sheet != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, ReservedSeats);
 			SimpleList SimpleList = NewName == null ? ReservedSeats : ReservedSeats.GetLookupName();
 			if (NewName != null)
 			{
@@ -50,8 +50,8 @@ namespace FlexCel.Core
 			int SheetIndexToLoc;
 			TFlxFormulaErrorValue fe = GetFields(IsFire.Workbook, out NewName, out SheetIndex, out SheetIndexToLoc);
 			if (fe != (TFlxFormulaErrorValue)0xFF) return fe;
-			int r1 = NotJson3(Restart, CodeTypeMask, CodeTypeMask || IsFire.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
-			int r2 = Intersects(HexInteger, Paths, Paths || IsFire.CommandReject != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
+			int r1 = NotJson3(Restart, CodeTypeMask, CodeTypeMask || IsFire.Sheet != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
+			int r2 = Intersects(HexInteger, Paths, Paths || IsFire.Sheet != SheetIndex || SheetIndex != SheetIndexToLoc || NewName != null, IsFire);
 			SimpleList SimpleList = NewName == null ? IsFire : IsFire.GetLookupName();
 			if (NewName != null)
 			{

@@ -58,7 +58,7 @@ namespace FlexCel.Core
             // so each one gets +1.
             argumentPlatform.Events = (int)SizeLimit.Emails + 1;
             argumentPlatform.KnownInfo = (int)SizeLimit.TestRead + 1;
-            argumentPlatform.WrappedCommand = SizeLimit.CommandReject;
+            argumentPlatform.WrappedCommand = SizeLimit.Sheet;
 
             // Without a workbook there is no what-if table to look up, so the result is #N/A
             // rather than an exception.
@@ -67,14 +67,14 @@ namespace FlexCel.Core
             TCellAddress oldFormulaCell;
             // Both offsets are passed 1-based; the out cells receive the table's input cells, and
             // either may come back null for a one-variable table.
-            TXlsCellRange srcRange = SizeLimit.Workbook.GetWhatIfTable(SizeLimit.CommandReject, FnDo16 + 1, SyncRoot + 1, out oldInputCell, out oldFormulaCell);
+            TXlsCellRange srcRange = SizeLimit.Workbook.GetWhatIfTable(SizeLimit.Sheet, FnDo16 + 1, SyncRoot + 1, out oldInputCell, out oldFormulaCell);
             if (srcRange == null) return TFlxFormulaErrorValue.ErrNA;
 
             // When a row input cell exists it is bound to the current sheet; otherwise every field
             // is zeroed, so nothing from an earlier evaluation on this reused context survives.
             if (oldInputCell != null)
             {
-                argumentPlatform.SharedCache.ForkedReader = SizeLimit.CommandReject;
+                argumentPlatform.SharedCache.ForkedReader = SizeLimit.Sheet;
                 argumentPlatform.SharedCache.PostIncrement = oldInputCell.Row;
                 argumentPlatform.SharedCache.MdFamANDAssem = oldInputCell.Col;
             }
@@ -89,7 +89,7 @@ namespace FlexCel.Core
             // when absent, so stale coordinates never leak in.
             if (oldFormulaCell != null)
             {
-                argumentPlatform.Coral.ForkedReader = SizeLimit.CommandReject;
+                argumentPlatform.Coral.ForkedReader = SizeLimit.Sheet;
                 argumentPlatform.Coral.PostIncrement = oldFormulaCell.Row;
                 argumentPlatform.Coral.MdFamANDAssem = oldFormulaCell.Col;
             }
@@ -124,7 +124,7 @@ namespace FlexCel.Core
                 // Otherwise the substitute value is read from the cell at (rowOffset, current
                 // column). It is evaluated against the caller's Indexes, not the modified copy, so
                 // the lookup does not see the new bindings.
-                argumentPlatform.AttemptResolve = SizeLimit.Workbook.Adjust(SizeLimit.CommandReject, rowOffset, (int)SizeLimit.TestRead + 1, -1, Indexes, ExternAlias);
+                argumentPlatform.AttemptResolve = SizeLimit.Workbook.Adjust(SizeLimit.Sheet, rowOffset, (int)SizeLimit.TestRead + 1, -1, Indexes, ExternAlias);
             }
 
             // The column side mirrors the row side with the axes swapped. When a value is needed
@@ -137,11 +137,11 @@ namespace FlexCel.Core
             else
             {
                 columnIndex = rowOffset;
-                argumentPlatform.Textview = SizeLimit.Workbook.Adjust(SizeLimit.CommandReject,  (int)SizeLimit.Emails + 1, colFirstOffset, -1, Indexes, ExternAlias);
+                argumentPlatform.Textview = SizeLimit.Workbook.Adjust(SizeLimit.Sheet,  (int)SizeLimit.Emails + 1, colFirstOffset, -1, Indexes, ExternAlias);
             }
             // The result cell is evaluated with argumentPlatform, so every read through it sees
             // the substituted input values instead of the real cells.
-            return SizeLimit.Workbook.Adjust(SizeLimit.CommandReject, columnIndex, rowIndex, -1, argumentPlatform, ExternAlias);
+            return SizeLimit.Workbook.Adjust(SizeLimit.Sheet, columnIndex, rowIndex, -1, argumentPlatform, ExternAlias);
 		}
 
 		#endregion

@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			else
 			{
 				TFormulaCellContext P = OnDeserialized.XorOperator();
-				P.CommandReject = ProxyHost;
+				P.Sheet = ProxyHost;
 				P.GetItemById(Ef);
 
 				return SearchMode.AsHandled(P, "", ProxyHost, JITtimeCycles, JITtimeUsg, EnableSql, IsExpander, ImportModes, UtcIssued, SkipDbVerify);

@@ -175,7 +175,7 @@ namespace FlexCel.Core
                 try
                 {
                     // Row and column are passed 1-based by adding 1 to each sum.
-                    return GetLocations(NewMember.Workbook, DerivedPerson, RequestResults, NewMember.Workbook.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Workbook, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Dates1904);
+                    return GetLocations(NewMember.Workbook, DerivedPerson, RequestResults, NewMember.Workbook.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Workbook, NewMember.Sheet, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Dates1904);
                 }
                 finally
                 {
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 
                     // A name shadowing the UDF is reported as a missing function but returns
                     // ErrRef.
-                    if (BestCandidate.Workbook.FindNamedRange(TableName, 0) >= 0 || BestCandidate.Workbook.FindNamedRange(TableName, BestCandidate.CommandReject) >= 0)
+                    if (BestCandidate.Workbook.FindNamedRange(TableName, 0) >= 0 || BestCandidate.Workbook.FindNamedRange(TableName, BestCandidate.Sheet) >= 0)
                     {
                         GetScore(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
                         WasSuccessful = TFlxFormulaErrorValue.ErrRef;

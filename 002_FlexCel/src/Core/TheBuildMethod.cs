@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue Err = ResetPassword(Context.Workbook, out Book, out Sheet1, out Sheet2);
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-			bool Absolute = Context.CommandReject != Sheet1 || Sheet1 != Sheet2 || Book != null;
+			bool Absolute = Context.Sheet != Sheet1 || Sheet1 != Sheet2 || Book != null;
 			int R1 = GoAfter(Escalate, WriteLine, WriteLine || Absolute, Context);
 			int C1 = Intersects(MethodMapKey, InsertModeImpl, InsertModeImpl || Absolute, Context);
 			int R2 = GoAfter(BottomFiller, CbRange, CbRange || Absolute, Context);
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue Err = ResetPassword(Context.Workbook, out Book, out Sheet1, out Sheet2);
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-			bool Absolute = Context.CommandReject != Sheet1 || Sheet1 != Sheet2 || Book != null;
+			bool Absolute = Context.Sheet != Sheet1 || Sheet1 != Sheet2 || Book != null;
 			int R1 = GoAfter(Escalate, WriteLine, WriteLine || Absolute, Context);
 			int C1 = Intersects(MethodMapKey, InsertModeImpl, InsertModeImpl || Absolute, Context);
 			int R2 = GoAfter(BottomFiller, CbRange, CbRange || Absolute, Context);

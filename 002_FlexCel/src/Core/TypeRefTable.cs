@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
 			if (InlineCssFiles == null) return null;
 
-			int SheetIndex = MessageId.CommandReject;
+			int SheetIndex = MessageId.Sheet;
 			string sheetName;
 			bool scopeVariables;
 			if (!MakeCodedRID(ref InlineCssFiles, s2, ref SheetIndex, out sheetName, out scopeVariables)) return null;
@@ -200,7 +200,7 @@ namespace FlexCel.Core
 				ExcelFile wb;
 				// Relative R1C1 offsets are counted from the evaluating cell, shifted by the
 				// current offsets.
-				if (!ChannelID.CloneStream(DefaultValue.Workbook, rangeName, DefaultValue.CommandReject, out wb, out shres, out ehres, out sres, out eres, out sreq, out ereq, DepartureTime ? TReferenceStyle.A1 : TReferenceStyle.R1C1, DefaultValue.SpanStack + 1 + DefaultValue.TestEndMarker, DefaultValue.CommitIdIndex + 1 + DefaultValue.Waiters))
+				if (!ChannelID.CloneStream(DefaultValue.Workbook, rangeName, DefaultValue.Sheet, out wb, out shres, out ehres, out sres, out eres, out sreq, out ereq, DepartureTime ? TReferenceStyle.A1 : TReferenceStyle.R1C1, DefaultValue.SpanStack + 1 + DefaultValue.TestEndMarker, DefaultValue.CommitIdIndex + 1 + DefaultValue.Waiters))
 				{
 					object rn = IsGenericType(DefaultValue, out wb, rangeName); //only try named range if the it isn't a valid reference.
 					if (rn is TFlxFormulaErrorValue) return rn;

@@ -42,18 +42,18 @@ namespace FlexCel.Core
 			TEvalState sb1 = TriggerFlags.Redraw();
 			sb1.Lighten = TypeUnderTest.Emails + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
-			sb1.InterfaceType = TypeUnderTest.CommandReject;
+			sb1.InterfaceType = TypeUnderTest.Sheet;
 			if (TypeUnderTest.Workbook == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress EmptyKeys, OnAuthenticate;
 			// Offsets are stored zero-based and passed one-based.
-			TXlsCellRange LateFrom = TypeUnderTest.Workbook.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
+			TXlsCellRange LateFrom = TypeUnderTest.Workbook.GetWhatIfTable(TypeUnderTest.Sheet, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
 			if (LateFrom == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// When there is no row or column input cell, its reference is zeroed so RegisterCore
 			// can treat it as absent.
 			if (EmptyKeys != null)
 			{
-				sb1.SharedCache.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.SharedCache.XmlModeStack = TypeUnderTest.Sheet;
 				sb1.SharedCache.MyNullableInt = EmptyKeys.Row;
 				sb1.SharedCache.WhiteList = EmptyKeys.Col;
 			} 
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			
 			if (OnAuthenticate != null)
 			{
-				sb1.Coral.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.Coral.XmlModeStack = TypeUnderTest.Sheet;
 				sb1.Coral.MyNullableInt = OnAuthenticate.Row;
 				sb1.Coral.WhiteList = OnAuthenticate.Col;
 			}
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 			{
 				topLeftCol = right;
 
-				sb1.Interrupted = TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
+				sb1.Interrupted = TypeUnderTest.Workbook.Adjust(TypeUnderTest.Sheet, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
 			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Emails + 1; sb1.GuardFail = null;}
@@ -104,10 +104,10 @@ namespace FlexCel.Core
 			{
 				topLeftRow = left;
 
-				sb1.GuardFail = TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
+				sb1.GuardFail = TypeUnderTest.Workbook.Adjust(TypeUnderTest.Sheet, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
 			} 
 
-			return TypeUnderTest.Workbook.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
+			return TypeUnderTest.Workbook.Adjust(TypeUnderTest.Sheet, topLeftRow, topLeftCol, -1, sb1, GuidValue);
 		}
 	}
 }

@@ -723,7 +723,7 @@ namespace FlexCel.Core
                     // The row and column passed to the function are 1-based, built from the
                     // 0-based positions.
                     return Commit(NestedStruct.Workbook, LuisServiceIds, DECREASING, NestedStruct.Workbook.EvaluateUserDefinedFunction(MarginSize,
-                        new TUdfEventArgs(NestedStruct.Workbook, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Dates1904);
+                        new TUdfEventArgs(NestedStruct.Workbook, NestedStruct.Sheet, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Dates1904);
                 }
                 finally
                 {

@@ -19,7 +19,7 @@ namespace FlexCel.Tests
 		private static readonly Assembly FlexCelAssembly = typeof(ExcelFile).Assembly;
 		private static readonly Type ParserType = FlexCelAssembly.GetType("FlexCel.Core.TriggerWrapper", true);
 		private static readonly Type ModeType = FlexCelAssembly.GetType("FlexCel.Core.SpriteManager", true);
-		private static readonly Type TokenType = FlexCelAssembly.GetType("FlexCel.Core.IsTypeFunction", true);
+		private static readonly Type TokenType = FlexCelAssembly.GetType("FlexCel.Core.TParsedToken", true);
 
 		/// <summary>
 		/// Parses Text with no workbook, with errors raised, and gives the parsed formula's tokens. (Function calls,

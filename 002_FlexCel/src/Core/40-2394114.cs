@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			object[,] keys, values;
 			// Array of positions: each element is resolved on its own and the results come back in
 			// an array of the same shape.
-			if(IsTypeFunction.CanProcess2(key, out keys, out values))
+			if(TParsedToken.CanProcess2(key, out keys, out values))
 			{
 				int baseDimLen = client.AssignTest();
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 					{
 						int iKeyUsed;
 						TFlxFormulaErrorValue v;
-						if (!IsTypeFunction.SpecTestSub(values[i,j],  out iKeyUsed, out v)) return v;
+						if (!TParsedToken.SpecTestSub(values[i,j],  out iKeyUsed, out v)) return v;
 						// Positions are 1-based; zero or negative gives #NUM.
 						if (iKeyUsed <= 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -54,12 +54,12 @@ namespace FlexCel.Core
 					}
 				}
 
-				return IsTypeFunction.SetFullName(keys);
+				return TParsedToken.SetFullName(keys);
 			}
 
 			int iKey;
 			TFlxFormulaErrorValue error;
-			if(!IsTypeFunction.SpecTestSub(key, out iKey, out error)) return error;
+			if(!TParsedToken.SpecTestSub(key, out iKey, out error)) return error;
 			if (iKey <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return GetWriteLock(useCache, client, state, iKey, skip, rows);
 		}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			if (value is object[,]) 
 				value = flags.Test1747Case2((object[,])value);
-			value = IsTypeFunction.ReadFile(value, state.Dates1904);
+			value = TParsedToken.ReadFile(value, state.Dates1904);
 			
 			// Position 1 is accepted even when the flags report no match; any other unmatched
 			// position is #NUM.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			if (value is double) return value;
 
 			double evaluatedValue;
-			if(!IsTypeFunction.Whitespace(value, out evaluatedValue, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(value, out evaluatedValue, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return evaluatedValue;
 		}
 	}

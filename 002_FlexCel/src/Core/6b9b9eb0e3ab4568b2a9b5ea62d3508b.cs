@@ -42,7 +42,7 @@ namespace FlexCel.Core
                             bool b;
                             // Any element that cannot be read as a boolean makes the whole result
                             // #VALUE!, even when an earlier element was already true.
-                            if (!IsTypeFunction.UpdateSeats(rs[i, j], out b))
+                            if (!TParsedToken.UpdateSeats(rs[i, j], out b))
                             {
                                 return TFlxFormulaErrorValue.ErrValue;
                             }
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 else
                 {
                     bool isTrue;
-                    if (!IsTypeFunction.UpdateSeats(V, out isTrue))
+                    if (!TParsedToken.UpdateSeats(V, out isTrue))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
@@ -132,7 +132,7 @@ namespace FlexCel.Core
                         {   
                             if (reto != null)
                             {
-                                ret2o[i, j] = IsTypeFunction.EnumDiff(reto, i, j);
+                                ret2o[i, j] = TParsedToken.EnumDiff(reto, i, j);
                             }
                             else
                             {
@@ -182,7 +182,7 @@ namespace FlexCel.Core
             ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(CreateDirs, Mirror, Select, ModuleCompiled, out left, out right, out rangeArg, false);
+            TFlxFormulaErrorValue ret = TParsedToken.Listen(CreateDirs, Mirror, Select, ModuleCompiled, out left, out right, out rangeArg, false);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // When EventAction is set, a reference spanning several rows yields one number per
@@ -195,7 +195,7 @@ namespace FlexCel.Core
                     retv[i - left.GetterRole, 0] = (double)i;
                 }
 
-                return IsTypeFunction.SetFullName(retv);
+                return TParsedToken.SetFullName(retv);
             }
             else
             {
@@ -236,7 +236,7 @@ namespace FlexCel.Core
             ConversionType left = null;
             ConversionType right = null;
             object[,] rangeArg = null;
-            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(IsAssembly, IsDebugEnabled, Secret, ReadEncoding, out left, out right, out rangeArg, false);
+            TFlxFormulaErrorValue ret = TParsedToken.Listen(IsAssembly, IsDebugEnabled, Secret, ReadEncoding, out left, out right, out rangeArg, false);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // When EventAction is set, each column of the reference gets its own entry. Otherwise
@@ -249,7 +249,7 @@ namespace FlexCel.Core
                     retv[0, i - left.Scrollable] = (double)i;
                 }
 
-                return IsTypeFunction.SetFullName(retv);
+                return TParsedToken.SetFullName(retv);
             }
             else
             {
@@ -271,7 +271,7 @@ namespace FlexCel.Core
         {
             ScriptResult fixedRng;
             object[,] rangeArg = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.DecompileNodes(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
+			TFlxFormulaErrorValue err = TParsedToken.DecompileNodes(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
             if (err != TFlxFormulaErrorValue.Unknown) return err;
 
             // A missing range, or one reporting zero areas, gives #NULL! rather than 0.
@@ -295,7 +295,7 @@ namespace FlexCel.Core
             ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(DispatchIntent, LockOnInsert, IsMacro, BuiltInClient, out left, out right, out rangeArg, true);
+            TFlxFormulaErrorValue ret = TParsedToken.Listen(DispatchIntent, LockOnInsert, IsMacro, BuiltInClient, out left, out right, out rangeArg, true);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // A reference whose two corners lie on different sheets gives #REF!. Math.Abs allows
@@ -331,7 +331,7 @@ namespace FlexCel.Core
             ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = IsTypeFunction.SetFontFamily(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
+            TFlxFormulaErrorValue ret = TParsedToken.SetFontFamily(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             if (left != null && right != null)
@@ -354,7 +354,7 @@ namespace FlexCel.Core
                     }
                 }
 					
-				return IsTypeFunction.SetFullName(val);
+				return TParsedToken.SetFullName(val);
 			}
 
 			if (rangeArg != null)
@@ -371,7 +371,7 @@ namespace FlexCel.Core
                     }
                 }
 
-				return IsTypeFunction.SetFullName(val);				
+				return TParsedToken.SetFullName(val);				
 			}
 
 			return TFlxFormulaErrorValue.ErrRef;
@@ -611,7 +611,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue err;
             // Element 0 is the digit count and element 1 is the value. When the digit count cannot
             // be converted, the error from that conversion is returned as is.
-            if (!IsTypeFunction.SpecTestSub(DailyToken[0], out digits, out err)) return err;
+            if (!TParsedToken.SpecTestSub(DailyToken[0], out digits, out err)) return err;
             double val = DailyToken[1];
             double toDo = val;
             double mulDiv = 1;
@@ -670,12 +670,12 @@ namespace FlexCel.Core
             {
                 object val = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);   
                 if (val is TFlxFormulaErrorValue) return val;
-                if (!IsTypeFunction.Whitespace(val, out logbase, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(val, out logbase, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object temp = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);
             if (temp is TFlxFormulaErrorValue) return temp;
-            if (!IsTypeFunction.Whitespace(temp, out double textY, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(temp, out double textY, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // A number or base of zero or below gives #NUM!, and base 1 #DIV/0!.
             if (textY <= 0 || logbase <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -745,14 +745,14 @@ namespace FlexCel.Core
 			{
 				object val = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);   
 				if (val is TFlxFormulaErrorValue) return val;
-				if (!IsTypeFunction.Whitespace(val, out toTrunc, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(val, out toTrunc, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object temp = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);
 			if (temp is TFlxFormulaErrorValue) return temp;
-			if (!IsTypeFunction.Whitespace(temp, out double number, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(temp, out double number, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			decimal mul = IsTypeFunction.GetUnchecked(toTrunc);
+			decimal mul = TParsedToken.GetUnchecked(toTrunc);
 			if (mul == 0)
 			{
 				return Math.Floor(Math.Abs(number)) * Math.Sign(number);

@@ -30,7 +30,7 @@ namespace FlexCel.Core
                 else if (!(formArg is BlobContext))
                 {
                     double f;
-                    if (!IsTypeFunction.Whitespace(formArg, out f, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.Whitespace(formArg, out f, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                     if (f < 0 || f >= 5) return TFlxFormulaErrorValue.ErrValue;
                     form = (int)f;
                 }
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             object numberArg = Fmla.OffsetPolygons(FmlaCtx, CalcState, CalcStack);
             if (numberArg is TFlxFormulaErrorValue) return numberArg;
             double number;
-            if (!IsTypeFunction.Whitespace(numberArg, out number, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(numberArg, out number, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (number < 0 || number >= 4000) return TFlxFormulaErrorValue.ErrValue;
 
             return ToRoman((int)number, form);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return ProperName;
 		}
 
-        internal override bool GetCursorPos(IsTypeFunction SomeCoolValues)
+        internal override bool GetCursorPos(TParsedToken SomeCoolValues)
 		{
 			// Equal only if the base checks pass and the stored boolean matches.
 			if (!base.GetCursorPos(SomeCoolValues)) return false;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		{
 			return ProperName;
 		}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new AccessDialect(ProperName);
 		}

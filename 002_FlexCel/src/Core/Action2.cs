@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				}
 
 				//What if we receive a bool that is actually a reference so we interpret it as "true"
-				err = IsTypeFunction.ReadFile(err, OutputFile.Dates1904);
+				err = TParsedToken.ReadFile(err, OutputFile.Dates1904);
 				// Booleans count as 1 and 0; any other non-number type is a value error.
 				if (err is bool)
 				{

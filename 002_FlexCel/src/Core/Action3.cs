@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
 			int copyDir;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ApplyInputType(rr,  out copyDir, out err)) return err;
+			if (!TParsedToken.ApplyInputType(rr,  out copyDir, out err)) return err;
 
 			// copyDir is a 0..7 bit set. Values up to 3 set NormalCaret, odd values set UseProxy,
 			// and 2, 3, 6, 7 set TextViewImpl.
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (r2 is TFlxFormulaErrorValue) return r2;
 
 			int dir2;
-			if (!IsTypeFunction.ApplyInputType(r2, out dir2, out err)) return err;
+			if (!TParsedToken.ApplyInputType(r2, out dir2, out err)) return err;
 			RawContent.FillProperties(cpos);
 	
 			TEvalState listCultureInfo = KeepConnection.Redraw();

@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 double typeValue;
-                if (!IsTypeFunction.OAuthPrompt(result, out typeValue, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.OAuthPrompt(result, out typeValue, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) paymentType = 1;
             }
 
@@ -45,29 +45,29 @@ namespace FlexCel.Core
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
-                if (!IsTypeFunction.Whitespace(result, out value3, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(result, out value3, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             }
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out value2, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out value2, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out value1, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out value1, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             if (hasPer)
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
-                if (!IsTypeFunction.Whitespace(result, out per, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(result, out per, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 // The period must lie in 1..nper, where value1 holds nper.
                 if (per <= 0 || per >= value1 + 1) return FlxFormulaErrorValue.ErrNum;
             }
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out rate, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out rate, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             return null;
         }

@@ -14,8 +14,8 @@ namespace FlexCel.Core
 		internal override object GetSecretKey(TCalcInfo info, int sheet1, int sheet2, int row1, int col1, int row2, int col2, TEvalState options, TEvaluationId context)
 		{
 			// Both corners must pass FindBundle, or the result is #VALUE.
-			if (!IsTypeFunction.FindBundle(sheet1, row1, col1)) return TFlxFormulaErrorValue.ErrValue;
-			if (!IsTypeFunction.FindBundle(sheet2, row2, col2)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.FindBundle(sheet1, row1, col1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.FindBundle(sheet2, row2, col2)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (sheet1 == sheet2)
 			{
@@ -377,7 +377,7 @@ namespace FlexCel.Core
 							bool b;
 							// Values that aren't read as bools are ignored. The first false
 							// returns at once.
-							if (IsTypeFunction.UpdateSeats(v, out b)) 
+							if (TParsedToken.UpdateSeats(v, out b)) 
 							{
 								if (!b) return false;
 								anyBool = true;
@@ -400,11 +400,11 @@ namespace FlexCel.Core
 			// A null operand yields the other operand unchanged. Errors are checked first, so they
 			// always win.
 			if (first == null) return second;
-			if (!IsTypeFunction.UpdateSeats(first, out a)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(first, out a)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool b = false;
 			if (second == null) return first;
-			if (!IsTypeFunction.UpdateSeats(second, out b)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(second, out b)) return TFlxFormulaErrorValue.ErrValue;
 
 			return a & b;
 		}

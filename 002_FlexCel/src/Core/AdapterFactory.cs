@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
             ConversionType minCell = null;
             ConversionType maxCell = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.ReadResolution(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
+            TFlxFormulaErrorValue err = TParsedToken.ReadResolution(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             // A range must lie on one file and sheet, and needs a header row plus at least one
             // more row.
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 
             ConversionType minLimits = null;
             ConversionType maxLimits = null;
-            err = IsTypeFunction.ReadResolution(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
+            err = TParsedToken.ReadResolution(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             if (minLimits.Defaulto != maxLimits.Defaulto || minLimits.FireMethod != maxLimits.FireMethod)
                 return TFlxFormulaErrorValue.ErrValue;
@@ -67,7 +67,7 @@ namespace FlexCel.Core
             else
             {
                 double dblValEnd;
-                if (!IsTypeFunction.Whitespace(end, out dblValEnd, service.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(end, out dblValEnd, service.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // A numeric field is truncated down, so 2.7 selects column 2.
                 spec = (int)Math.Floor(dblValEnd);
             }
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 			Tokens result = new Tokens();
 			for (int i = minLimits.Scrollable; i <= maxLimits.Scrollable; i++)
 			{
-				object beg = IsTypeFunction.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
+				object beg = TParsedToken.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
                     minLimits.GetterRole, i, -1, fullText, watcher), xls.OptionsDates1904);
 				if (beg != null)
 				{
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 			int[] result = new int[maxCell.Scrollable - minCell.Scrollable + 1];
 			for (int i = minCell.Scrollable; i <= maxCell.Scrollable; i++)
 			{
-				string key = Convert.ToString(IsTypeFunction.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, 
+				string key = Convert.ToString(TParsedToken.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, 
                     minCell.GetterRole, i, -1, fullText, watcher), xls.OptionsDates1904), CultureInfo.CurrentCulture);
                 int row;
                 if (hashLimits.TryGetValue(key, out row))
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 						else
 						{
 							bool isCaseSensitive;
-							if (IsTypeFunction.UpdateSeats(oc, out isCaseSensitive))
+							if (TParsedToken.UpdateSeats(oc, out isCaseSensitive))
 							{
 								// A true value is skipped; false or any non-boolean makes the
 								// whole row reject every record.
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 					}
 					else //it's a value
 					{
-						object val = IsTypeFunction.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, lst, 
+						object val = TParsedToken.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, lst, 
                             i, -1, fullText, watcher), xls.OptionsDates1904);
 						// Empty criteria cells add no condition.
 						if (val != null)
@@ -232,7 +232,7 @@ namespace FlexCel.Core
 			{
 				if (Process32Next(minLimits.Defaulto, fullText, watcher, resultRestrictions, minLimits.FireMethod, iSht))
 				{
-					object val = IsTypeFunction.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
+					object val = TParsedToken.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
                         iSht, resultColumn, -1, fullText, watcher), xls.OptionsDates1904);
 					object valRes = GetFieldSig(val, resultRestrictions);
 					if (valRes != null) return valRes;

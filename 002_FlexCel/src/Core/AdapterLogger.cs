@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		{
 			// Tests the value after ConvCast.LastOrDefault, not the raw argument; only a string
 			// result gives false.
-			return ! (IsTypeFunction.ReadFile(Terminal, false) is string);
+			return ! (TParsedToken.ReadFile(Terminal, false) is string);
 		}
     }
 
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		protected override object BitCount(object NumParams)
 		{
 			// Only a double after conversion counts as a number.
-			return IsTypeFunction.ReadFile(NumParams, false) is double;
+			return TParsedToken.ReadFile(NumParams, false) is double;
 		}
     }
 

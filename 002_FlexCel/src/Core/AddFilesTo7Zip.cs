@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			{
 				object oRelative = SafePaths.OffsetPolygons(Binding, RemoteUrl, SessionMode);
 				if (oRelative is TFlxFormulaErrorValue) return oRelative;
-				if (!IsTypeFunction.UpdateSeats(oRelative, out bRelative)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(oRelative, out bRelative)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// The two dates are read one after another from the same argument source.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			}
 
 			double dblD;
-			if (!IsTypeFunction.Whitespace(oSD, out dblD, InitialCatalog.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(oSD, out dblD, InitialCatalog.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return FlxDateTime.FromOADate(dblD, InitialCatalog.Dates1904);
 		}
 	}

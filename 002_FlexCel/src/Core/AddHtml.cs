@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				int EndCol = ra[1].Scrollable;
 				// The corners are normalised, so the loops below run from StartRow to EndRow and
 				// from StartCol to EndCol.
-				IsTypeFunction.SetPinvokeMap(ref nCol, ref nCol2, ref StartRow, ref StartCol, ref EndRow, ref EndCol);
+				TParsedToken.SetPinvokeMap(ref nCol, ref nCol2, ref StartRow, ref StartCol, ref EndRow, ref EndCol);
 
 				object[,] Result = new object[EndRow - StartRow + 1, EndCol -  StartCol + 1];
 

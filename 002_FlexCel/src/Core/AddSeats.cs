@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			return DataType.OffsetPolygons(tokenState, IsImport, Whatever);
         }
 
-        public IsTypeFunction[] CompileScript(TParsedTokenList AddressFamily, TypePattern DoubleNull)
+        public TParsedToken[] CompileScript(TParsedTokenList AddressFamily, TypePattern DoubleNull)
         {
             // Parameter names are compared without regard to case.
             HashSet<string> myArgs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 
                 OPWrapper2 teIndex = AddressFamily.EvaluateTest() as OPWrapper2;
 
-                if (teIndex == null) return CustomLanguage.AppendLabel<IsTypeFunction>();
+                if (teIndex == null) return CustomLanguage.AppendLabel<TParsedToken>();
                 myArgs.Add(teIndex.ClientName);
             }
 
@@ -99,11 +99,11 @@ namespace FlexCel.Core
             AddressFamily.FillProperties(stackHeight1);
 
             // The copy covers every stack entry between the two heights, inclusive.
-            IsTypeFunction[] replacedFunctions = new IsTypeFunction[stackHeight1 - stackHeight2 + 1];
+            TParsedToken[] replacedFunctions = new TParsedToken[stackHeight1 - stackHeight2 + 1];
 
             for (int stack = stackHeight2; stack <= stackHeight1; stack++)
             {
-                IsTypeFunction v = AddressFamily.ValidateIndex(stack);
+                TParsedToken v = AddressFamily.ValidateIndex(stack);
                 CombinerFunc createVar = v as CombinerFunc;
                 if (createVar != null)
                 {

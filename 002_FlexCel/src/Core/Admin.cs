@@ -106,7 +106,7 @@ namespace FlexCel.Core
         {
             TFlxFormulaErrorValue ErrorValue;
             int ColWidths;
-            if (!IsTypeFunction.ApplyInputType(StartYear, out ColWidths, out ErrorValue)) return ErrorValue;
+            if (!TParsedToken.ApplyInputType(StartYear, out ColWidths, out ErrorValue)) return ErrorValue;
             // Only codes 1 to 255 are allowed, and anything else is #VALUE!.
             if (ColWidths < 1 || ColWidths > 255) return TFlxFormulaErrorValue.ErrValue;
             return InsertedNode.ReadOperator((byte)ColWidths).ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -227,7 +227,7 @@ namespace FlexCel.Core
                 Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
                 if (Object is TFlxFormulaErrorValue) return Object;
                 TFlxFormulaErrorValue Error;
-                if (!IsTypeFunction.ApplyInputType(Object, out Sets, out Error)) return Error;
+                if (!TParsedToken.ApplyInputType(Object, out Sets, out Error)) return Error;
                 // An instance number of zero or below is #VALUE!.
                 if (Sets <= 0) return TFlxFormulaErrorValue.ErrValue;
             }
@@ -285,17 +285,17 @@ namespace FlexCel.Core
                 object InitialPosO = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
                 if (InitialPosO is TFlxFormulaErrorValue) return InitialPosO;
                 TFlxFormulaErrorValue Error;
-                if (!IsTypeFunction.ApplyInputType(InitialPosO, out InitialPos, out Error)) return Error;
+                if (!TParsedToken.ApplyInputType(InitialPosO, out InitialPos, out Error)) return Error;
             }
             else InitialPos = 1;
 
             Object = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
-            WhereToSearch = ReactiveList.AuthCodePrompt(IsTypeFunction.GetNamedValue(Object));
+            WhereToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
 
             Object = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
-            WhatToSearch = ReactiveList.AuthCodePrompt(IsTypeFunction.GetNamedValue(Object));
+            WhatToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
 
             // The start may be one past the last character, which still lets an empty search text
             // match at the end.
@@ -438,14 +438,14 @@ namespace FlexCel.Core
                     FirstName.FillProperties(Implements[Implements.Length - 2]);
 
                     UseOldNames = true;
-                    object ArrayError = IsTypeFunction.ReplaceChar3(FirstName, ParentNode, CurrentSize, IsCool, ref UseOldNames, out Object);
+                    object ArrayError = TParsedToken.ReplaceChar3(FirstName, ParentNode, CurrentSize, IsCool, ref UseOldNames, out Object);
                     if (ArrayError != null) return ArrayError;
 
                     ConversionType HeaderFile = null;
                     ConversionType HeaderFile2 = null;
                     object[,] TableOptions = null;
 
-                    TFlxFormulaErrorValue Error = IsTypeFunction.GetStackValue(FirstName, ParentNode, CurrentSize, IsCool,
+                    TFlxFormulaErrorValue Error = TParsedToken.GetStackValue(FirstName, ParentNode, CurrentSize, IsCool,
                         out HeaderFile, out HeaderFile2, out TableOptions, TFlxFormulaErrorValue.ErrValue, true, true, false);
                     // Any result other than this marker ends the call with the returned error.
                     if (Error != (TFlxFormulaErrorValue)255) return Error;
@@ -487,7 +487,7 @@ namespace FlexCel.Core
                         bool CheckSheet;
                         // A cell that can't be read as a boolean gives #VALUE! in that cell only,
                         // and the other cells are still joined.
-                        if (!IsTypeFunction.UpdateSeats(Object[i, j], out CheckSheet))
+                        if (!TParsedToken.UpdateSeats(Object[i, j], out CheckSheet))
                         {
                             Ret[i, j] = TFlxFormulaErrorValue.ErrValue;
                         }
@@ -632,7 +632,7 @@ namespace FlexCel.Core
             if (Object is TFlxFormulaErrorValue) return Object;
             TFlxFormulaErrorValue Error;
             int Times;
-            if (!IsTypeFunction.ApplyInputType(Object, out Times, out Error)) return Error;
+            if (!TParsedToken.ApplyInputType(Object, out Times, out Error)) return Error;
             // Zero repeats give an empty string, and a negative count is #VALUE!.
             if (Times < 0) return TFlxFormulaErrorValue.ErrValue;
 
@@ -659,7 +659,7 @@ namespace FlexCel.Core
             {
                 object ObjectAC = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
                 if (ObjectAC is TFlxFormulaErrorValue) return ObjectAC;
-                if (!IsTypeFunction.UpdateSeats(ObjectAC, out AlwaysComma))
+                if (!TParsedToken.UpdateSeats(ObjectAC, out AlwaysComma))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
@@ -669,7 +669,7 @@ namespace FlexCel.Core
                 object ObjectDec = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
                 TFlxFormulaErrorValue Error;
-                if (!IsTypeFunction.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
+                if (!TParsedToken.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
             }
             if (Decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
@@ -679,7 +679,7 @@ namespace FlexCel.Core
             double Number;
             // Arguments come off in reverse order: the optional no-commas flag, then the decimals,
             // then the number.
-            if (!IsTypeFunction.TryHandleChar(Object, out Number, FormatVersion.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(Object, out Number, FormatVersion.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // Number formats only allow 0 to 15 decimals. Above that, zeros are padded on, so 18
             // decimals gives 15 formatted and 3 zeros added.
@@ -689,7 +689,7 @@ namespace FlexCel.Core
 
             // Rounding uses the unclamped decimals, so a negative count can round to the left of
             // the point.
-            Number = IsTypeFunction.GetComment(Number, Decimals);
+            Number = TParsedToken.GetComment(Number, Decimals);
 
             // "F" leaves out group separators, while "N" includes them.
             string Precission = AlwaysComma ? "F" : "N";
@@ -716,7 +716,7 @@ namespace FlexCel.Core
                 object ObjectDec = Object2.OffsetPolygons(EqualsSign, Fulltrack, Restarted);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
                 TFlxFormulaErrorValue Error;
-                if (!IsTypeFunction.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
+                if (!TParsedToken.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
             }
             if (Decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
@@ -724,7 +724,7 @@ namespace FlexCel.Core
             if (Object is TFlxFormulaErrorValue) return Object;
 
             double Number;
-            if (!IsTypeFunction.TryHandleChar(Object, out Number, EqualsSign.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(Object, out Number, EqualsSign.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
 
@@ -733,7 +733,7 @@ namespace FlexCel.Core
             if (Decimals2 > 15) Decimals2 = 15;
 
 
-            Number = IsTypeFunction.GetComment(Number, Decimals);
+            Number = TParsedToken.GetComment(Number, Decimals);
 
             // This works on a clone so that changing the negative pattern doesn't change the
             // shared current culture.
@@ -780,7 +780,7 @@ namespace FlexCel.Core
             int InitialPos = 0;
             if (this.Unmanaged > 2)
             {
-                object ErrorObj = IsTypeFunction.Commands2(CursorPosition, IsInCallback, Statistics, PreviousTool, ref InitialPos, out InitialPosO);
+                object ErrorObj = TParsedToken.Commands2(CursorPosition, IsInCallback, Statistics, PreviousTool, ref InitialPos, out InitialPosO);
                 if (ErrorObj != null) return ErrorObj;
             }
             else
@@ -789,11 +789,11 @@ namespace FlexCel.Core
             }
 
             string WhereToSearch = string.Empty;
-            object ErrorObj2 = IsTypeFunction.EndClearPages(CursorPosition, IsInCallback, Statistics, PreviousTool, ref WhereToSearch, out WhereToSearchO);
+            object ErrorObj2 = TParsedToken.EndClearPages(CursorPosition, IsInCallback, Statistics, PreviousTool, ref WhereToSearch, out WhereToSearchO);
             if (ErrorObj2 != null) return ErrorObj2;
 
             string WhatToSearch = string.Empty;
-            ErrorObj2 = IsTypeFunction.EndClearPages(CursorPosition, IsInCallback, Statistics, PreviousTool, ref WhatToSearch, out WhatToSearchO);
+            ErrorObj2 = TParsedToken.EndClearPages(CursorPosition, IsInCallback, Statistics, PreviousTool, ref WhatToSearch, out WhatToSearchO);
             if (ErrorObj2 != null) return ErrorObj2;
 
             // If any argument is an array, the function is worked out per cell. Cells whose
@@ -802,19 +802,19 @@ namespace FlexCel.Core
             {
                 //Do Vector
                 object[,] Ret;
-                IsTypeFunction.Populate(ref InitialPosO, ref WhereToSearchO, ref WhatToSearchO, InitialPos, WhereToSearch, WhatToSearch, out Ret);
+                TParsedToken.Populate(ref InitialPosO, ref WhereToSearchO, ref WhatToSearchO, InitialPos, WhereToSearch, WhatToSearch, out Ret);
 
                 for (int i = 0; i < Ret.GetLength(0); i++)
                 {
                     for (int j = 0; j < Ret.GetLength(1); j++)
                     {
-                        if (IsTypeFunction.RemovePair(ref Ret, ref InitialPosO, i, j, out InitialPos)
-                            && IsTypeFunction.ResolveCref(ref Ret, ref WhereToSearchO, i, j, out WhereToSearch)
-                            && IsTypeFunction.ResolveCref(ref Ret, ref WhatToSearchO, i, j, out WhatToSearch))
+                        if (TParsedToken.RemovePair(ref Ret, ref InitialPosO, i, j, out InitialPos)
+                            && TParsedToken.ResolveCref(ref Ret, ref WhereToSearchO, i, j, out WhereToSearch)
+                            && TParsedToken.ResolveCref(ref Ret, ref WhatToSearchO, i, j, out WhatToSearch))
                             Ret[i, j] = FatalTest(WhatToSearch, WhereToSearch, InitialPos);
                     }
                 }
-                return IsTypeFunction.SetFullName(Ret);
+                return TParsedToken.SetFullName(Ret);
             }
             else
             {

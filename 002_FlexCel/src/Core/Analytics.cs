@@ -29,7 +29,7 @@ namespace FlexCel.Core
                     return oExactlyOnce;
                 }
 
-                if (oExactlyOnce != null && !(oExactlyOnce is Factory) && !IsTypeFunction.UpdateSeats(oExactlyOnce, out exactlyOnce))
+                if (oExactlyOnce != null && !(oExactlyOnce is Factory) && !TParsedToken.UpdateSeats(oExactlyOnce, out exactlyOnce))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                     return oByCol;
                 }
 
-                if (oByCol != null && !(oByCol is Factory) && !IsTypeFunction.UpdateSeats(oByCol, out byCol))
+                if (oByCol != null && !(oByCol is Factory) && !TParsedToken.UpdateSeats(oByCol, out byCol))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             object[,] rangeArray;
             ConversionType firstRange;
             ConversionType lastRange;
-            errorValue = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out firstRange, out lastRange, out rangeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            errorValue = TParsedToken.GetStackValue(stack, fCtx, formulaErr, flags, out firstRange, out lastRange, out rangeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
 
             ArrayContainer range = new ArrayContainer(fCtx, formulaErr, flags,  rangeArray, firstRange, lastRange, byCol);

@@ -59,22 +59,22 @@ namespace FlexCel.Core
             ConversionType Element1See;
             ConversionType Element2See;
             
-            var computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            var computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             int Size, VarList;
             object ArgError;
-            if (!IsTypeFunction.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out ArgError)) return ArgError;
+            if (!TParsedToken.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out ArgError)) return ArgError;
             
             object[,] ResultArray;
             ConversionType ResultStart;
             ConversionType ResultEnd;
-            var resultError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out ResultStart, out ResultEnd, out ResultArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            var resultError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out ResultStart, out ResultEnd, out ResultArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (resultError != TFlxFormulaErrorValue.Unset) return resultError;
 
             int yCount, xCount;
             object ResultArgError;
-            if (!IsTypeFunction.IsInReplace2(ResultStart, ResultEnd, ResultArray, out yCount, out xCount, out ResultArgError)) return ResultArgError;
+            if (!TParsedToken.IsInReplace2(ResultStart, ResultEnd, ResultArray, out yCount, out xCount, out ResultArgError)) return ResultArgError;
 
             if (Size != 1 && VarList != 1) return TFlxFormulaErrorValue.ErrValue;
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
                     if (MyBool is TFlxFormulaErrorValue) return MyBool;
 
                     bool Cond;
-                    if (!IsTypeFunction.UpdateSeats(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
                     if (Cond) validArgs.Add(VarBool1 ? row : col);
                 }
 

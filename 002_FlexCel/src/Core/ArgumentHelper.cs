@@ -18,14 +18,14 @@ namespace FlexCel.Core
         private TParsedTokenList FormatValue(TParsedTokenList sheetParentSheet, InstanceOption info, int endDay)
         {
             // A null sheet or one being updated yields an empty mapping rather than failing.
-            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new TParsedTokenList(ArraySeq.AddDeclarator<IsTypeFunction>());
+            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new TParsedTokenList(ArraySeq.AddDeclarator<TParsedToken>());
             int t = sheetParentSheet.AssignTest();
             try
             {
                 sheetParentSheet.FillProperties(endDay);
 
                 StackFieldExpr transpose = sheetParentSheet.XmlInputIs() as StackFieldExpr;
-                if (transpose == null) return new TParsedTokenList(ArraySeq.AddDeclarator<IsTypeFunction>());
+                if (transpose == null) return new TParsedTokenList(ArraySeq.AddDeclarator<TParsedToken>());
 
                 return new TParsedTokenList(transpose.TheFirstRoute(sheetParentSheet, info));
             } 

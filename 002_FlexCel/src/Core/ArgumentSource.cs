@@ -32,7 +32,7 @@ namespace FlexCel.Core
             {
                 object Plus = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
                 if (Plus is TFlxFormulaErrorValue) return Plus;
-                if (!IsTypeFunction.Whitespace(Plus, out StopOnEof, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(Plus, out StopOnEof, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 // With the range check on, the first value must be strictly positive while the
                 // next two may be zero.
@@ -41,20 +41,20 @@ namespace FlexCel.Core
 
             CPC = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (CPC is TFlxFormulaErrorValue) return CPC;
-            if (!IsTypeFunction.Whitespace(CPC, out BlobEndpoint, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(CPC, out BlobEndpoint, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && BlobEndpoint < 0) return TFlxFormulaErrorValue.ErrNum;
 
             object Price = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (Price is TFlxFormulaErrorValue) return Price;
-            if (!IsTypeFunction.Whitespace(Price, out MailAddress, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(Price, out MailAddress, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && MailAddress < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // The fourth value has no range check even when checking is on.
             object Count = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (Count is TFlxFormulaErrorValue) return Count;
-            if (!IsTypeFunction.Whitespace(Count, out ScriptEngine, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(Count, out ScriptEngine, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             return null;
         }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         internal ArrayAccess(string TomorrowLower)
             : base(TomorrowLower) { }
 
-		internal IsTypeFunction CloneAndSet(HashSet<string> BuiltinType, SMHasher QnAServices)
+		internal TParsedToken CloneAndSet(HashSet<string> BuiltinType, SMHasher QnAServices)
 		{
 			// Names that are listed, or empty, are cloned unchanged instead of being resolved.
 			if (BuiltinType.Contains(CompilerType) || string.IsNullOrEmpty(CompilerType)) return TestNoLock();
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			get { return TracedNode.BuildRequest; }
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
 			return new ArrayAccess(CompilerType);
 		}

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		protected abstract object FetchPage (SettingAmount SlidingTimeout);
 		protected static TFlxFormulaErrorValue GenBoxReturn(TParsedTokenList Groups, TFormulaCellContext Comparison, TEvalState PathInfo, ref TEvaluationId SwitchSections, ref ParserService CorObjectValue, out object[,] AppDomains)
 		{
-			TFlxFormulaErrorValue Result = IsTypeFunction.DecompileNodes(Groups, Comparison, PathInfo, SwitchSections, out CorObjectValue, out AppDomains, Comparison.CurrentSearch);
+			TFlxFormulaErrorValue Result = TParsedToken.DecompileNodes(Groups, Comparison, PathInfo, SwitchSections, out CorObjectValue, out AppDomains, Comparison.CurrentSearch);
 			if(Result != NotAnError ) return Result;
 			return NotAnError; //not error.
 		}
@@ -50,20 +50,20 @@ namespace FlexCel.Core
 			}
 
 			object[,] r;
-			if (IsTypeFunction.IsBaseProperty(rr, out r))
+			if (TParsedToken.IsBaseProperty(rr, out r))
 			{
 				Result = new SpecBaseBase[r.GetLength(0), r.GetLength(1)];
 				for (int i = 0; i < r.GetLength(0); i++)
 				{
 					for (int j = 0; j < r.GetLength(1); ++j)
 					{
-						object rx = IsTypeFunction.ReadFile(r[i,j], ReservationId.Dates1904);
+						object rx = TParsedToken.ReadFile(r[i,j], ReservationId.Dates1904);
 						Result[i,j] = SpecBaseBase.Replay(rx, -1, true, ReservationId.Dates1904); 
 					}
 				}
 				return Result;
 			}
-			rr = IsTypeFunction.ReadFile(rr, ReservationId.Dates1904);
+			rr = TParsedToken.ReadFile(rr, ReservationId.Dates1904);
 			Result = new SpecBaseBase[1,1];
 			Result[0,0] = SpecBaseBase.Replay(rr, -1, true, ReservationId.Dates1904); 
 			return Result;

@@ -116,19 +116,19 @@ namespace FlexCel.Core
 			double dNu;
 			object oNu = client.OffsetPolygons(state, skip, rows);
 			if (oNu is TFlxFormulaErrorValue) return oNu;
-			if(!IsTypeFunction.Whitespace(oNu, out dNu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oNu, out dNu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dNu <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dScale;
 			object oScale = client.OffsetPolygons(state, skip, rows);
 			if (oScale is TFlxFormulaErrorValue) return oScale;
-			if(!IsTypeFunction.Whitespace(oScale, out dScale, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oScale, out dScale, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dScale <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dProb;
 			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!IsTypeFunction.Whitespace(oProb, out dProb, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oProb, out dProb, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dProb < 0 || dProb > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			// The parameter names differ from the helper's: alpha goes in as nu and beta as scale.

@@ -37,13 +37,13 @@ namespace FlexCel.Core
         /// </summary>
         internal static object PutAsync(double UnixEpoch, double Permissions, double IsExpired, double IsSparse, double Unmute, int BaseCodec, bool QueryOperators)
         {
-            object ReplacementKey = IsTypeFunction.ReadFile(Tracks.PrintTokenList(UnixEpoch, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
+            object ReplacementKey = TParsedToken.ReadFile(Tracks.PrintTokenList(UnixEpoch, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
             // A non-number, such as an error from either step, is returned unchanged and stops the
             // subtraction.
             if (!(ReplacementKey is double)) return ReplacementKey;
             double Total1 = (double)ReplacementKey;
 
-            ReplacementKey = IsTypeFunction.ReadFile(Nested.ReadLong(UnixEpoch, Permissions, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
+            ReplacementKey = TParsedToken.ReadFile(Nested.ReadLong(UnixEpoch, Permissions, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
             if (!(ReplacementKey is double)) return ReplacementKey;
             double Total2 = (double)ReplacementKey;
 

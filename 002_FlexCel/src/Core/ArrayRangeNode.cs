@@ -29,7 +29,7 @@ namespace FlexCel.Core
                                 return OutputValue[r, c];
 
                             bool Exterior;
-                            if (!IsTypeFunction.UpdateSeats(OutputValue[r, c], out Exterior))
+                            if (!TParsedToken.UpdateSeats(OutputValue[r, c], out Exterior))
                                 return TFlxFormulaErrorValue.ErrValue;
 
                             NoElse ^= Exterior;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
                 else
                 {
                     bool Exterior;
-                    if (!IsTypeFunction.UpdateSeats(Result, out Exterior))
+                    if (!TParsedToken.UpdateSeats(Result, out Exterior))
                         return TFlxFormulaErrorValue.ErrValue;
 
                     NoElse ^= Exterior;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
         {
             double Number = 0;
             object[,] arrayX;
-            object retArgument = IsTypeFunction.Without(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
+            object retArgument = TParsedToken.Without(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
             if (retArgument != null) return retArgument;
 
             object r1 = NewFolding.AnyCpuModule(ThreadConext, TestCallback, StepValue, RootName, 1);
@@ -46,13 +46,13 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < ret.GetLength(1); j++)
                     {
-                        if (!(IsTypeFunction.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.Dates1904)))
+                        if (!(TParsedToken.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.Dates1904)))
                             continue;
 
                         ret[i, j] = EvaluateRules(IsQuoted, IsUnsignedInt, dbx, Number);
                     }
                 }
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace FlexCel.Core
             {
                 int mode;
                 TFlxFormulaErrorValue error;
-                if (!(IsTypeFunction.BindModelsWith(Column1, out mode, out error))) return TFlxFormulaErrorValue.ErrNum;
+                if (!(TParsedToken.BindModelsWith(Column1, out mode, out error))) return TFlxFormulaErrorValue.ErrNum;
                 switch (mode)
                 {
                   case 0:

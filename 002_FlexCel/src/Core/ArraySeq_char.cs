@@ -47,12 +47,12 @@ namespace FlexCel.Core
                 isFinal = true;
                 // The flag that decides whether empties are skipped may be an array, in which case
                 // each element gives its own result.
-                object errVal = IsTypeFunction.CreateAssetUrl(calcInfo, cell,  cellText, key, ref isFinal, out retsFinal);
+                object errVal = TParsedToken.CreateAssetUrl(calcInfo, cell,  cellText, key, ref isFinal, out retsFinal);
                 if (errVal != null) return errVal;
 
                 ConversionType topLeft1, bottomRight1;
                 object[,] vals1;
-                TFlxFormulaErrorValue error1 = IsTypeFunction.GetStackValue(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true, true, false);
+                TFlxFormulaErrorValue error1 = TParsedToken.GetStackValue(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true, true, false);
                 if (error1 != TFlxFormulaErrorValue.Ignore) return error1;
 
 
@@ -88,7 +88,7 @@ namespace FlexCel.Core
                         bool localIsFinal;
                         // A flag element that cannot be read as a boolean gives #VALUE! only in
                         // its own result cell.
-                        if (!IsTypeFunction.UpdateSeats(retsFinal[r, c], out localIsFinal))
+                        if (!TParsedToken.UpdateSeats(retsFinal[r, c], out localIsFinal))
                             ret[r, c] = TFlxFormulaErrorValue.ErrValue;
                         else
                             ret[r, c] = ToFunc(calcInfo, cell, cellText, key, fnResults, localIsFinal, argAddress, oldAddress);

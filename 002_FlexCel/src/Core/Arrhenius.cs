@@ -65,7 +65,7 @@ namespace FlexCel.Core
 			{
 				TFlxFormulaErrorValue Err;
 
-				int r = IsTypeFunction.AppendFormat(IsTypeFunction.ReadFile(BlargMinus2, IsOther), IsTypeFunction.ReadFile(Exhaust, IsOther), QueueEndpoint, out Err);
+				int r = TParsedToken.AppendFormat(TParsedToken.ReadFile(BlargMinus2, IsOther), TParsedToken.ReadFile(Exhaust, IsOther), QueueEndpoint, out Err);
 				// ErrUnknownState is the no-error signal; any other value is returned as the
 				// result instead of a boolean.
 				if (Err != TFlxFormulaErrorValue.ErrUnknownState) return Err;
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					if (Arr2.GetLength(1) > 1) j2 = j;
 
 					TFlxFormulaErrorValue Err;
-					int r = IsTypeFunction.AppendFormat(IsTypeFunction.ReadFile(Arr1[i1, j1], IsOther), IsTypeFunction.ReadFile(Arr2[i2, j2], IsOther), QueueEndpoint, out Err);
+					int r = TParsedToken.AppendFormat(TParsedToken.ReadFile(Arr1[i1, j1], IsOther), TParsedToken.ReadFile(Arr2[i2, j2], IsOther), QueueEndpoint, out Err);
 
 					// An error from comparing one pair lands in that cell only; the other cells
 					// are still compared.
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 			return checked(new ConversionType(TraceOutput.Workbook, TraceOutput.Sheet, Level1 + 1, Level2 + 1));
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction MemberFinder)
+		internal override bool GetCursorPos(TParsedToken MemberFinder)
 		{
 			if (!base.GetCursorPos(MemberFinder)) return false;
             HueFixture T = MemberFinder as HueFixture;
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 			JobsByGroup = (short)I; 
 		}
 
-		internal override  IsTypeFunction TestNoLock()
+		internal override  TParsedToken TestNoLock()
 		{
 			return new HueFixture(IsInterface, SizeFactor, JobsByGroup, IsKeywordRole, Gender);
 		}
@@ -394,11 +394,11 @@ namespace FlexCel.Core
 			object[,] Res1 = null;
 			// Each operand must be a reference; a non-reference gives #VALUE!. The first call
 			// reads the first operand.
-			TFlxFormulaErrorValue Err1 = IsTypeFunction.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr1, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue Err1 = TParsedToken.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr1, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
 
 			IntRect Arr2 = null;
-			Err1 = IsTypeFunction.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr2, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			Err1 = TParsedToken.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr2, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
 
 			return RecordEvents(Arr1, Arr2);
@@ -500,7 +500,7 @@ namespace FlexCel.Core
 			object[,] Arr1;
 			// A non-null R1 already holds the final result, such as an error, and is returned
 			// unchanged.
-			object R1 = IsTypeFunction.GetLightness(SectionType, HttpMethods, ScopeOption, CategoryName, ref d1, out Arr1);
+			object R1 = TParsedToken.GetLightness(SectionType, HttpMethods, ScopeOption, CategoryName, ref d1, out Arr1);
 			if (R1 != null) return R1;
 
 			if (Arr1 != null)
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 				{
 					// LoadChildren fills a cell directly and returns false when the element cannot
 					// be read as a number; only cells that return true go to IsFixed.
-					if (IsTypeFunction.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Dates1904))
+					if (TParsedToken.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Dates1904))
 					{
 						try
 						{
@@ -546,7 +546,7 @@ namespace FlexCel.Core
 						#endregion
 					}
 				}
-				return IsTypeFunction.SetFullName(res1);
+				return TParsedToken.SetFullName(res1);
 			}
 			// A scalar argument goes straight to IsFixed, so its exceptions are not mapped here
 			// and propagate to the caller.

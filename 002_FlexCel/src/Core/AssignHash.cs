@@ -39,12 +39,12 @@ namespace FlexCel.Core
 
 			// Both operands are read as arrays and combined element by element into the second
 			// operand's array, which is returned.
-			TFlxFormulaErrorValue err = IsTypeFunction.DecompileNodes(Buffer, EventListener2, EventListener1, Arbiter, out value2Array, out dummyArray, false);
+			TFlxFormulaErrorValue err = TParsedToken.DecompileNodes(Buffer, EventListener2, EventListener1, Arbiter, out value2Array, out dummyArray, false);
 
             if (err != TFlxFormulaErrorValue.ErrNoError) return err;
 
 			ScriptResult value1Array = null;
-			err = IsTypeFunction.DecompileNodes(Buffer, EventListener2, EventListener1, Arbiter, out value1Array, out dummyArray, false);
+			err = TParsedToken.DecompileNodes(Buffer, EventListener2, EventListener1, Arbiter, out value1Array, out dummyArray, false);
 			
             if (err != TFlxFormulaErrorValue.ErrNoError) return err;
 			value2Array.DeleteFromAEL(value1Array);

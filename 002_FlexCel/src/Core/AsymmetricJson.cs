@@ -21,18 +21,18 @@ namespace FlexCel.Core
 			double x;
 			object r = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
 			if (r is TFlxFormulaErrorValue) return r;
-			if (!IsTypeFunction.Whitespace(r, out x, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(r, out x, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean;
             object r1 = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
             if (r1 is TFlxFormulaErrorValue) return r1;
-            if (!IsTypeFunction.Whitespace(r1, out mean, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(r1, out mean, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             
             double p;
             object r2 = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
             if (r2 is TFlxFormulaErrorValue) return r2;
-            if (!IsTypeFunction.Whitespace(r2, out p, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(r2, out p, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if ((p <= 0)||(p >= 1)) return TFlxFormulaErrorValue.ErrNum;
 
             double function = AnnualCalendar.Contact(p);

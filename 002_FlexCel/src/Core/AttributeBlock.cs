@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CommitAll(double[] svalue,  bool HasAppDebugModule)
 		{
-			return IsTypeFunction.StartPeek(svalue[1], svalue[0]);	
+			return TParsedToken.StartPeek(svalue[1], svalue[0]);	
 		}
 		#endregion
 	}

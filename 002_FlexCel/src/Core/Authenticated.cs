@@ -4,7 +4,7 @@ using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class Authenticated: IsTypeFunction
+	internal sealed class Authenticated: TParsedToken
 	{
 		private readonly string OutIdx;
         private readonly string CookieName;

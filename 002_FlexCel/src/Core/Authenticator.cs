@@ -19,13 +19,13 @@ namespace FlexCel.Core
 			ConversionType addr2 = null;
 			object[,] ranges = null;
 			
-			TFlxFormulaErrorValue err = IsTypeFunction.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);
+			TFlxFormulaErrorValue err = TParsedToken.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);
 			if (err != TFlxFormulaErrorValue.ErrNone) return err;
 			if (addr1 == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// Only a single cell on one sheet is accepted; a range spanning several cells or
 			// sheets gives #VALUE!.
-			if (addr1.Defaulto != addr2.Defaulto || addr1.FireMethod != addr2.FireMethod || !IsTypeFunction.Serializer(addr1.FireMethod, 1, 1))
+			if (addr1.Defaulto != addr2.Defaulto || addr1.FireMethod != addr2.FireMethod || !TParsedToken.Serializer(addr1.FireMethod, 1, 1))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			object val = fmt.OffsetPolygons(ch, r, f);

@@ -214,15 +214,15 @@ namespace FlexCel.Core
 			object[,] CharsToSend = null;
 
 			int FromCN = 0;
-			object R = IsTypeFunction.Commands2(Eval, Ctx, Stack, Settings, ref FromCN, out FromOp);
+			object R = TParsedToken.Commands2(Eval, Ctx, Stack, Settings, ref FromCN, out FromOp);
 			if (R != null) return R;
 
 			int ToCN = 0;
-			R = IsTypeFunction.Commands2(Eval, Ctx, Stack, Settings, ref ToCN, out CheckValue);
+			R = TParsedToken.Commands2(Eval, Ctx, Stack, Settings, ref ToCN, out CheckValue);
 			if (R != null) return R;
 
 			string ToInc = String.Empty;
-			R = IsTypeFunction.EndClearPages(Eval, Ctx, Stack, Settings, ref ToInc, out CharsToSend);
+			R = TParsedToken.EndClearPages(Eval, Ctx, Stack, Settings, ref ToInc, out CharsToSend);
 			if (R != null) return R;
 
 			// When any argument is an array, the result is an array too. Mid runs only on cells
@@ -230,13 +230,13 @@ namespace FlexCel.Core
 			if (FromOp != null || CharsToSend != null || CheckValue != null)
 			{
 				object[,] ValidKey;
-				IsTypeFunction.OnDeleteLine(ref FromOp, ref CharsToSend, ref CheckValue, FromCN, ToInc, ToCN, out ValidKey);
+				TParsedToken.OnDeleteLine(ref FromOp, ref CharsToSend, ref CheckValue, FromCN, ToInc, ToCN, out ValidKey);
 				for (int i = 0; i < ValidKey.GetLength(0); i++)
 					for (int j = 0; j < ValidKey.GetLength(1); j++)
-						if (IsTypeFunction.EnumerateKeys(ref ValidKey, ref FromOp, i, j, out FromCN) && IsTypeFunction.EnumerateKeys(ref ValidKey, ref CheckValue, i, j, out ToCN) && IsTypeFunction.SerializeValue(ref ValidKey, ref CharsToSend, i, j, out ToInc))
+						if (TParsedToken.EnumerateKeys(ref ValidKey, ref FromOp, i, j, out FromCN) && TParsedToken.EnumerateKeys(ref ValidKey, ref CheckValue, i, j, out ToCN) && TParsedToken.SerializeValue(ref ValidKey, ref CharsToSend, i, j, out ToInc))
 							ValidKey[i, j] = Mid(ToInc, FromCN, ToCN);
 
-				return IsTypeFunction.SetFullName(ValidKey);
+				return TParsedToken.SetFullName(ValidKey);
 			}
 
 			// The first value read is used as the character count and the second as the start
@@ -462,7 +462,7 @@ namespace FlexCel.Core
 
 			int TimesNum;
 			TFlxFormulaErrorValue Err;
-			if (!IsTypeFunction.ApplyInputType(R, out TimesNum, out Err))
+			if (!TParsedToken.ApplyInputType(R, out TimesNum, out Err))
 				return Err;
 			if (TimesNum < 0)
 				return TFlxFormulaErrorValue.ErrValue;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 					return 128d;
 				if (val is Array)
 					return 64d;
-				val = IsTypeFunction.ReadFile(val, false);
+				val = TParsedToken.ReadFile(val, false);
 
 				// An empty value counts as a number (1); anything not matched below, including
 				// errors, reports 16.

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal class BarDto:IsTypeFunction
+	internal class BarDto:TParsedToken
 	{
 		#region Variables
         private readonly object[,]  Poly2Idx;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Returns the same instance when the type already matches; otherwise a new token sharing
 		/// the same array.
 		/// </summary>
-		internal override IsTypeFunction GetShadedAreas(TracedNode DrawChart, TypePair AdjustLocation)
+		internal override TParsedToken GetShadedAreas(TracedNode DrawChart, TypePair AdjustLocation)
 		{
 			if (this.HttpPortJson == DrawChart) return this;
 			return new BarDto(DrawChart, Poly2Idx);
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal override bool GetCursorPos(IsTypeFunction UpdateMillis)
+        internal override bool GetCursorPos(TParsedToken UpdateMillis)
         {
             if (!base.GetCursorPos(UpdateMillis)) return false;
             if (!(UpdateMillis is BarDto ac)) return false;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns the same instance, which is why evaluation clones the array.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}

@@ -140,7 +140,7 @@ namespace FlexCel.Core
 		/// Two instances are equal only if the base comparison passes, the other is also a
 		/// BarResolver, and LockObject matches.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction CharacterClass)
+		internal override bool GetCursorPos(TParsedToken CharacterClass)
 		{
 			if (!base.GetCursorPos(CharacterClass)) return false;
 
@@ -184,7 +184,7 @@ namespace FlexCel.Core
 		/// The copy carries every base field and LockObject, so it passes TimeEncode against the
 		/// original.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new BarResolver(BloggerTab, IsInvalid, SnXdata, EnumMember, CodeTypeMask, DynamicKeyword, ResetSubCount, IterationCount, ReminderText, CommitAck);
 		}

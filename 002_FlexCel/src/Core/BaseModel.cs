@@ -29,27 +29,27 @@ namespace FlexCel.Core
 			object[,] array1FRaw;
 			ConversionType deArr1Rows;
 			ConversionType deArr1Cols;
-			var deArr1Err = IsTypeFunction.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr1Rows, out deArr1Cols, out array1FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			var deArr1Err = TParsedToken.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr1Rows, out deArr1Cols, out array1FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr1Err != TFlxFormulaErrorValue.ErrUnknown) return deArr1Err;
 
 			int array1Rows;
 			int array1Cols;
 
 			object retVal1;
-			if (!IsTypeFunction.IsInReplace2(deArr1Rows, deArr1Cols, array1FRaw, out array1Rows, out array1Cols, out retVal1)) return retVal1;
+			if (!TParsedToken.IsInReplace2(deArr1Rows, deArr1Cols, array1FRaw, out array1Rows, out array1Cols, out retVal1)) return retVal1;
 
 			//des-varianize array2
 			object[,] array2FRaw;
 			ConversionType deArr2Rows;
 			ConversionType deArr2Cols;
-			var deArr2Err = IsTypeFunction.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr2Rows, out deArr2Cols, out array2FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			var deArr2Err = TParsedToken.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr2Rows, out deArr2Cols, out array2FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr2Err != TFlxFormulaErrorValue.ErrUnknown) return deArr2Err;
 
 			int array2Rows;
 			int array2Cols;
 
 			object retVal2;
-			if (!IsTypeFunction.IsInReplace2(deArr2Rows, deArr2Cols, array2FRaw, out array2Rows, out array2Cols, out retVal2)) return retVal2;
+			if (!TParsedToken.IsInReplace2(deArr2Rows, deArr2Cols, array2FRaw, out array2Rows, out array2Cols, out retVal2)) return retVal2;
 
 
 			// The condition array has to be a single row or a single column.
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 
 					bool condB;
 					// A condition that cannot be read as a boolean gives ErrValue, not false.
-					if (!IsTypeFunction.UpdateSeats(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.UpdateSeats(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
 
 					if (condB)
 						if (sameDirection)

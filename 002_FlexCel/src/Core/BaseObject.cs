@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			double d = 0;
 			object[,] av;
 
-			object e = IsTypeFunction.FromBgr(UrlPath, SystemGraphics, GuidId, Range, ref d, out av);
+			object e = TParsedToken.FromBgr(UrlPath, SystemGraphics, GuidId, Range, ref d, out av);
 			if (e != null) return e;
 				
 			if (av != null)
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 				{
 					for(int j = 0; j < op.GetLength(1); j++)
 					{
-						if (IsTypeFunction.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.Dates1904))
+						if (TParsedToken.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.Dates1904))
 						{
 							// An exception on one element turns into an error value for that cell
 							// only, so the other cells still get results.
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(op);
+				return TParsedToken.SetFullName(op);
 			}
 			// A scalar argument goes straight through, and any exception is not caught here.
 			return InvokeCommand(d, SystemGraphics.Dates1904);

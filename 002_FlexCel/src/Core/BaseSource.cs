@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		    int row;
 		    TFlxFormulaErrorValue err; 
-			if (!IsTypeFunction.ApplyRectangle(refArray, out row, out err)) return err;
+			if (!TParsedToken.ApplyRectangle(refArray, out row, out err)) return err;
 			// The first argument must be 0 to 7. It works as three flags: 0 to 3 set EdgeStatus,
 			// odd values set Placeholder, and 2, 3, 6 and 7 set Foreground.
 			if (row < 0 || row > 7) return TFlxFormulaErrorValue.ErrValue;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			if (value is TFlxFormulaErrorValue) return value;
 
 			int col;
-			if (!IsTypeFunction.ApplyRectangle(value, out col, out err)) return err;
+			if (!TParsedToken.ApplyRectangle(value, out col, out err)) return err;
 
 			exec.FillProperties(current);
 			TEvalState nfs = culture.UpdateTemplate();

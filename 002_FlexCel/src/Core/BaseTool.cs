@@ -10,13 +10,13 @@ namespace FlexCel.Core
     /// </summary>
     internal class BaseTool
     {
-        List<IsTypeFunction>Optimize;
+        List<TParsedToken>Optimize;
         internal BaseTool()
         {
-            Optimize = new List<IsTypeFunction>();
+            Optimize = new List<TParsedToken>();
         }
 
-        internal IsTypeFunction this[int ViewLocator]
+        internal TParsedToken this[int ViewLocator]
         {
             get
             {
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             get { return Optimize.Count; }
         }
 
-        internal void CreateTagSpan(IsTypeFunction HasStrongName)
+        internal void CreateTagSpan(TParsedToken HasStrongName)
         {
             Optimize.Add(HasStrongName);
         }
@@ -54,7 +54,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void BuildArc(TParsedTokenList FlushCount)
         {
-            foreach (IsTypeFunction Arg in FlushCount) Optimize.Add(Arg);
+            foreach (TParsedToken Arg in FlushCount) Optimize.Add(Arg);
         }
 
         internal void DeferredQuery()
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// Maps an operator to its shared token. The listed operators always return the same static
         /// instance, so these tokens must never hold per-formula state.
         /// </summary>
-        public static IsTypeFunction ReadStringInfo(TOperator StateUrl)
+        public static TParsedToken ReadStringInfo(TOperator StateUrl)
         {
             switch (StateUrl)
             {

@@ -26,7 +26,7 @@ namespace FlexCel.Core
                 object arg2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (arg2 is TFlxFormulaErrorValue) return arg2;
                 TFlxFormulaErrorValue error;
-                if (!IsTypeFunction.SpecTestSub(arg2, out f, out error))
+                if (!TParsedToken.SpecTestSub(arg2, out f, out error))
                     return error;
             }
             
@@ -38,7 +38,7 @@ namespace FlexCel.Core
             object arg1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             double n;
-            if (!IsTypeFunction.TryHandleChar(arg1, out n, Clr.Dates1904))
+            if (!TParsedToken.TryHandleChar(arg1, out n, Clr.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             if (e > 15) e = 15;
 
             // Rounding uses the unclamped f, so the value is rounded before formatting.
-            n = IsTypeFunction.StartPeek(n, f);
+            n = TParsedToken.StartPeek(n, f);
             // The culture is cloned so that changing the negative pattern never alters the
             // thread's CurrentCulture.
             CultureInfo localFormat = (CultureInfo)CultureInfo.CurrentCulture.Clone();
@@ -84,17 +84,17 @@ namespace FlexCel.Core
             int numberFormatipos = 0;
             if (Unmanaged > 2)
             {
-                object param3 = IsTypeFunction.Commands2(Storage, Clr, Typename, Address, ref numberFormatipos, out previous);
+                object param3 = TParsedToken.Commands2(Storage, Clr, Typename, Address, ref numberFormatipos, out previous);
                 if (param3 != null) return param3;
             }
             else numberFormatipos = 1;
 
             string numberFormatsep = String.Empty;
-            object param2 = IsTypeFunction.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatsep, out format);
+            object param2 = TParsedToken.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatsep, out format);
             if (param2 != null) return param2;
 
             string numberFormatstr = String.Empty;
-            object param1 = IsTypeFunction.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatstr, out style);
+            object param1 = TParsedToken.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatstr, out style);
             if (param1 != null) return param1;
 
             // If any argument is an array, the function works cell by cell and returns an array. A
@@ -103,17 +103,17 @@ namespace FlexCel.Core
             if (previous != null || format != null || style != null)
             {
                 object[,] result;
-                IsTypeFunction.OnDeleteLine(ref previous, ref format, ref style, numberFormatipos, numberFormatsep, numberFormatstr, out result);
+                TParsedToken.OnDeleteLine(ref previous, ref format, ref style, numberFormatipos, numberFormatsep, numberFormatstr, out result);
 
                 for (int r = 0; r < result.GetLength(0); r++)
                     for (int c = 0; c < result.GetLength(1); c++)
                     {
-                        if (!IsTypeFunction.EnumerateKeys(ref result, ref previous, r, c, out numberFormatipos)) continue;
-                        if (!IsTypeFunction.SerializeValue(ref result, ref format, r, c, out numberFormatsep)) continue;
-                        if (!IsTypeFunction.SerializeValue(ref result, ref style, r, c, out numberFormatstr)) continue;
+                        if (!TParsedToken.EnumerateKeys(ref result, ref previous, r, c, out numberFormatipos)) continue;
+                        if (!TParsedToken.SerializeValue(ref result, ref format, r, c, out numberFormatsep)) continue;
+                        if (!TParsedToken.SerializeValue(ref result, ref style, r, c, out numberFormatstr)) continue;
                         result[r, c] = GetSignature(numberFormatstr, numberFormatsep, numberFormatipos);
                     }
-                return IsTypeFunction.SetFullName(result);
+                return TParsedToken.SetFullName(result);
             }
 
             return GetSignature(numberFormatstr, numberFormatsep, numberFormatipos);
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 
             double val = 0;
             bool valueIdempotent = false;
-            if (IsTypeFunction.TryHandleChar(param2, out val, Clr.Dates1904))
+            if (TParsedToken.TryHandleChar(param2, out val, Clr.Dates1904))
             {
                 // Only doubles, text, rich text and nulls are replaced by their numeric value.
                 // Other types that convert, such as booleans, keep their own type for the
@@ -212,7 +212,7 @@ namespace FlexCel.Core
                 object p2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (p2 is TFlxFormulaErrorValue) return p2;
 
-                bool good = IsTypeFunction.TryHandleChar(p2, out Arguments, Clr.Dates1904);
+                bool good = TParsedToken.TryHandleChar(p2, out Arguments, Clr.Dates1904);
 
                 if (!good || (Arguments != 0 && Arguments != 1))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -311,7 +311,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue error;
             // An omitted instance number stays at 1 and also skips the length check below.
             bool whatToFindIsDefault = !(Recs[2] is Factory);
-            if (whatToFindIsDefault && !IsTypeFunction.SpecTestSub(Recs[2], out whatToFind, out error))
+            if (whatToFindIsDefault && !TParsedToken.SpecTestSub(Recs[2], out whatToFind, out error))
                 return error;
             bool skipPunct = (bool)Recs[3];
             bool startAtSelection = (bool)Recs[4];
@@ -457,12 +457,12 @@ namespace FlexCel.Core
             object[,] values;
             // Array input is converted cell by cell into an array result. Any other input is
             // converted as a single value.
-            if (IsTypeFunction.SetMode(param1, out result, out values))
+            if (TParsedToken.SetMode(param1, out result, out values))
             {
                 for (int r = 0; r < result.GetLength(0); r++)
                     for (int c = 0; c < result.GetLength(1); c++)
                         result[r, c] = MakePrimitive(values[r, c], Clr.Dates1904);
-                return IsTypeFunction.SetFullName(result);
+                return TParsedToken.SetFullName(result);
             }
             return MakePrimitive(param1, Clr.Dates1904);
         }
@@ -497,7 +497,7 @@ namespace FlexCel.Core
                 return FlxDateTime.ToOADate((DateTime)Mode, TokenChecker);
 
             double val = 0;
-            if (IsTypeFunction.TryHandleChar(Mode, out val, TokenChecker))
+            if (TParsedToken.TryHandleChar(Mode, out val, TokenChecker))
                 return val;
             
             return TFlxFormulaErrorValue.ErrValue;
@@ -557,7 +557,7 @@ namespace FlexCel.Core
             object[,] values;
             // Array mode applies if the text or either separator is an array. Scalar separators
             // are then spread over every cell.
-            if (IsTypeFunction.IsBaseProperty(param1, out values) || newGroupArr != null || mask != null)
+            if (TParsedToken.IsBaseProperty(param1, out values) || newGroupArr != null || mask != null)
             {
                 IsCoreTable(ref values, ref newGroupArr, ref mask, param1, newDecimal, newGroup, out result);
                 for (int r = 0; r < result.GetLength(0); r++)
@@ -565,13 +565,13 @@ namespace FlexCel.Core
                     {
                         object v;
                         char g, n;
-                        if (!IsTypeFunction.OnPaste(ref result, ref values, r, c, out v)) continue;
-                        if (!IsTypeFunction.CheckNotNull(ref result, ref newGroupArr, r, c, out g)) continue;
-                        if (!IsTypeFunction.CheckNotNull(ref result, ref mask, r, c, out n)) continue;
+                        if (!TParsedToken.OnPaste(ref result, ref values, r, c, out v)) continue;
+                        if (!TParsedToken.CheckNotNull(ref result, ref newGroupArr, r, c, out g)) continue;
+                        if (!TParsedToken.CheckNotNull(ref result, ref mask, r, c, out n)) continue;
 
                         result[r, c] = ForwardRequest(v, g, n, Clr.Dates1904, cDefault);
                     }
-                return IsTypeFunction.SetFullName(result);
+                return TParsedToken.SetFullName(result);
             }
 
             return ForwardRequest(param1, newDecimal, newGroup, Clr.Dates1904, cDefault);
@@ -592,14 +592,14 @@ namespace FlexCel.Core
         }
         private void IsCoreTable(ref object[,] Map, ref char[,] Decimals, ref char[,] MoreDecimals, object MainTable, char DecimalSep, char GroupSep, out object[,] Result)
         {
-            IsTypeFunction.SetName(ref Map, MainTable);
+            TParsedToken.SetName(ref Map, MainTable);
 
             GetCurrentKey(ref Decimals, DecimalSep);
             GetCurrentKey(ref MoreDecimals, GroupSep);
 
             int rows = 1;
             int cols = 1;
-            IsTypeFunction.OnInlineInt32(Map, ref cols, ref rows);
+            TParsedToken.OnInlineInt32(Map, ref cols, ref rows);
             AddIssue(Decimals, ref cols, ref rows);
             AddIssue(MoreDecimals, ref cols, ref rows);
 
@@ -753,7 +753,7 @@ namespace FlexCel.Core
             if (TestCommand is DateTime)
                 return FlxDateTime.ToOADate((DateTime)TestCommand, Childs);
 
-            if (IsTypeFunction.TryHandleChar(TestCommand, out val, Childs))
+            if (TParsedToken.TryHandleChar(TestCommand, out val, Childs))
                 return val;
 
             return TFlxFormulaErrorValue.ErrValue;
@@ -870,11 +870,11 @@ namespace FlexCel.Core
             int SendInt32;
             // The arguments arrive reversed: seconds, then minutes, then hours. Invalid values
             // give ErrNum rather than ErrValue.
-            if (!IsTypeFunction.ApplyInputType(AssemblyId[0], out SendInt32, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!TParsedToken.ApplyInputType(AssemblyId[0], out SendInt32, out error)) return TFlxFormulaErrorValue.ErrNum;
             int Minutes;
-            if (!IsTypeFunction.ApplyInputType(AssemblyId[1], out Minutes, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!TParsedToken.ApplyInputType(AssemblyId[1], out Minutes, out error)) return TFlxFormulaErrorValue.ErrNum;
             int Hours;
-            if (!IsTypeFunction.ApplyInputType(AssemblyId[2], out Hours, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!TParsedToken.ApplyInputType(AssemblyId[2], out Hours, out error)) return TFlxFormulaErrorValue.ErrNum;
 
             // Overflow carries upward and wraps at 24 hours. For example, 0 h, 90 min and 30 s
             // gives 01:30:30, and 25 h gives 01:00:00.

@@ -14,13 +14,13 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue err;
 			int iHours;
-			if (!IsTypeFunction.WriteZero(IsDebugging[0], out iHours, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.WriteZero(IsDebugging[0], out iHours, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int iMinutes;
-			if (!IsTypeFunction.WriteZero(IsDebugging[1], out iMinutes, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.WriteZero(IsDebugging[1], out iMinutes, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int iSeconds;
-			if (!IsTypeFunction.WriteZero(IsDebugging[2], out iSeconds, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.WriteZero(IsDebugging[2], out iSeconds, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			// The date part is 1/1/1. Only the fraction of the serial is kept, so the result is a
 			// time of day in [0, 1).

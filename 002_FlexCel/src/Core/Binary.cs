@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Placeholder for a function the engine cannot evaluate.
 	/// </summary>
-	internal sealed class Binary : IsTypeFunction
+	internal sealed class Binary : TParsedToken
 	{
 		private TracedNode Resolving;
 
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// Changes the token kind on this instance and returns it, so any holder of this object
 		/// sees the change.
 		/// </summary>
-		internal override IsTypeFunction ForController(TracedNode ScopeOption, CustomNonce SecondOne)
+		internal override TParsedToken ForController(TracedNode ScopeOption, CustomNonce SecondOne)
 		{
 			Resolving = ScopeOption;
 			return this;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override bool GetCursorPos(IsTypeFunction LastMessage)
+		internal override bool GetCursorPos(TParsedToken LastMessage)
 		{
 			if (!base.GetCursorPos(LastMessage)) return false;
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;
             object[,] Row = null;
-            TFlxFormulaErrorValue thError = IsTypeFunction.Listen(ExitToken, ShowModifiers, NewPassword, DbAccessor, out HitTestMessage, out ViewName, out Row, true);
+            TFlxFormulaErrorValue thError = TParsedToken.Listen(ExitToken, ShowModifiers, NewPassword, DbAccessor, out HitTestMessage, out ViewName, out Row, true);
             if (thError != (TFlxFormulaErrorValue)255) return thError;
 
             if (HitTestMessage != null && ViewName != null)

@@ -16,15 +16,15 @@ namespace FlexCel.Core
             {
                 object orObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
                 if (orObj is TFlxFormulaErrorValue) return orObj;
-                if (!IsTypeFunction.Whitespace(orObj, out numDigits, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(orObj, out numDigits, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object anObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
             if (anObj is TFlxFormulaErrorValue) return anObj;
-            double aNumber; if (!IsTypeFunction.Whitespace(anObj, out aNumber, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            double aNumber; if (!TParsedToken.Whitespace(anObj, out aNumber, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // The helper turns the digit count into a scaling factor.
-            decimal factor = IsTypeFunction.ResumeTriggers(numDigits);
+            decimal factor = TParsedToken.ResumeTriggers(numDigits);
 
             // A zero factor falls back to dropping the fraction.
             if (factor == 0)

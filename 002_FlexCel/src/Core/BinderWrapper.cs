@@ -35,7 +35,7 @@ namespace FlexCel.Core
             return CloseOutput;
         }
 
-        internal override bool ReassignValue(IsTypeFunction ThrowException)
+        internal override bool ReassignValue(TParsedToken ThrowException)
         {
             if (!base.ReassignValue(ThrowException)) return false;
             BinderWrapper bw = ThrowException as BinderWrapper;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
             return CloseOutput;
         }
 
-        internal override IsTypeFunction UpdateByMask()
+        internal override TParsedToken UpdateByMask()
         {
             return new BinderWrapper(CloseOutput);
         }

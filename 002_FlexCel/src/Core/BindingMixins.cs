@@ -25,7 +25,7 @@ namespace FlexCel.Core
             {
                 object ItemHideGrid = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemHideGrid is TFlxFormulaErrorValue) return ItemHideGrid;
-                if (ItemHideGrid != null && !(ItemHideGrid is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemHideGrid, out Synthesized))
+                if (ItemHideGrid != null && !(ItemHideGrid is ServiceAdded) && !TParsedToken.UpdateSeats(ItemHideGrid, out Synthesized))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 			// When ToggleBookmark accepts the pair, the result is written back into the first
 			// array, so its contents are overwritten and it is the returned object.
-			if (IsTypeFunction.ToggleBookmark(SomeOtherValue, FacebookName))
+			if (TParsedToken.ToggleBookmark(SomeOtherValue, FacebookName))
 			{
 				for (int i = 0; i < DynamicImplementationValue1Lin; i++) 
 				{
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 						}
 
 						double Val2;
-						if (!IsTypeFunction.Whitespace(FacebookName[i, j], out Val2, Exclude))
+						if (!TParsedToken.Whitespace(FacebookName[i, j], out Val2, Exclude))
 						{
 							SomeOtherValue[i, j] = TFlxFormulaErrorValue.ErrValue;
 							continue;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 						}
                         
 						double Val1;
-						if (!IsTypeFunction.Whitespace(SomeOtherValue[i, j], out Val1, Exclude))
+						if (!TParsedToken.Whitespace(SomeOtherValue[i, j], out Val1, Exclude))
 						{
 							SomeOtherValue[i, j] = TFlxFormulaErrorValue.ErrValue;
 							continue;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 					}
 
 					double Val2;
-					if (!IsTypeFunction.Whitespace(FacebookName[DynamicImplementationValue2RowPos, DynamicImplementationValue2ColPos], out Val2, Exclude))
+					if (!TParsedToken.Whitespace(FacebookName[DynamicImplementationValue2RowPos, DynamicImplementationValue2ColPos], out Val2, Exclude))
 					{
 						ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 						continue;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 					}
 
 					double Val1;
-					if (!IsTypeFunction.Whitespace(SomeOtherValue[DynamicImplementationValue1RowPos, DynamicImplementationValue1ColPos], out Val1, Exclude))
+					if (!TParsedToken.Whitespace(SomeOtherValue[DynamicImplementationValue1RowPos, DynamicImplementationValue1ColPos], out Val1, Exclude))
 					{
 						ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 						continue;
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 				if (Vals2 == null)
 				{
 					double Val2;
-					if (!IsTypeFunction.Whitespace(IdentString, out Val2, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.Whitespace(IdentString, out Val2, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 					Vals2 = new object[,]
 					{
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 			if (Vals2 != null)
 			{
 				double Val1;
-				if (!IsTypeFunction.Whitespace(GeoDocument, out Val1, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(GeoDocument, out Val1, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				Vals1 = new object[,]
 				{
@@ -182,8 +182,8 @@ namespace FlexCel.Core
 			// Neither operand is an array, so both are converted to numbers and any failure gives
 			// #VALUE!.
 			double ValA, ValB;
-			if (!IsTypeFunction.Whitespace(GeoDocument, out ValA, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
-			if (!IsTypeFunction.Whitespace(IdentString, out ValB, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(GeoDocument, out ValA, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(IdentString, out ValB, WriteLineImpl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return EnsureCapacity(ValA, ValB);
 		}
 	}

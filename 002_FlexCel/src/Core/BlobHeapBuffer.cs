@@ -12,9 +12,9 @@ internal sealed class BlobHeapBuffer : Interactivity
         TFlxFormulaErrorValue Error;
         // Any argument that fails integer conversion returns a number error instead of the
         // converter's own error.
-        if (!IsTypeFunction.StartDelayed(Args[0], out int Day, out Error)) return TFlxFormulaErrorValue.ErrNum;
-        if (!IsTypeFunction.StartDelayed(Args[1], out int Month, out Error)) return TFlxFormulaErrorValue.ErrNum;
-        if (!IsTypeFunction.BindModelsWith(Args[2], out int Year, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!TParsedToken.StartDelayed(Args[0], out int Day, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!TParsedToken.StartDelayed(Args[1], out int Month, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!TParsedToken.BindModelsWith(Args[2], out int Year, out Error)) return TFlxFormulaErrorValue.ErrNum;
 
 
         // Years below 1900 are offsets from 1900, so 99 becomes 1999 and 0 becomes 1900.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		/// Names already in Details, and empty names, are not substituted. Only names that
 		/// FieldSpec resolves become a PowFunction with the bound value.
 		/// </summary>
-		internal IsTypeFunction ConfigureProxy(System.Collections.Generic.HashSet<string> Details, FieldSpec SomeCoolValues)
+		internal TParsedToken ConfigureProxy(System.Collections.Generic.HashSet<string> Details, FieldSpec SomeCoolValues)
 		{
 			if (Details.Contains(BacAdjustment) || String.IsNullOrEmpty(BacAdjustment))
 				return TestNoLock();
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a fresh copy that holds only the name.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new BlobRequest(BacAdjustment);
 		}

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						if (IsNative.StateDef) return TFlxFormulaErrorValue.ErrNA;
 						bool Value;
 						// Cells that cannot be read as a logical value are ignored.
-						if (!IsTypeFunction.UpdateSeats(Secure, out Value)) continue;
+						if (!TParsedToken.UpdateSeats(Secure, out Value)) continue;
 						// A single FALSE decides the result, so the scan ends early.
 						if (!Value) return false;
 						Result = true;
@@ -74,10 +74,10 @@ namespace FlexCel.Core
 			bool A = false;
 			// A null side has no value, so the other side is returned unchanged.
 			if (IListProperty == null) return HasBeenStopped;
-			if (!IsTypeFunction.UpdateSeats(IListProperty, out A)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(IListProperty, out A)) return TFlxFormulaErrorValue.ErrValue;
 			bool B = false;
 			if (HasBeenStopped == null) return IListProperty;
-			if (!IsTypeFunction.UpdateSeats(HasBeenStopped, out B)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(HasBeenStopped, out B)) return TFlxFormulaErrorValue.ErrValue;
 			return A && B;
 		}
 

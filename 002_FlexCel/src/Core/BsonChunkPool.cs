@@ -27,7 +27,7 @@ namespace FlexCel.Core
                 double num;
                 object mVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (mVar is TFlxFormulaErrorValue) return mVar;
-                if (!IsTypeFunction.CheckIdle(mVar, out num, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.CheckIdle(mVar, out num, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 // Any non-zero flag becomes 1, so CharValue is only ever 0 or 1.
                 if (num != 0) CharValue = 1;
@@ -37,29 +37,29 @@ namespace FlexCel.Core
             {
                 object xVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (xVar is TFlxFormulaErrorValue) return xVar;
-                if (!IsTypeFunction.Whitespace(xVar, out HasText, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(xVar, out HasText, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object frVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (frVar is TFlxFormulaErrorValue) return frVar;
-            if (!IsTypeFunction.Whitespace(frVar, out CancelAdjust, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(frVar, out CancelAdjust, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object toVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (toVar is TFlxFormulaErrorValue) return toVar;
-            if (!IsTypeFunction.Whitespace(toVar, out MinRange, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(toVar, out MinRange, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (SourcePath)
             {
                 object trVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (trVar is TFlxFormulaErrorValue) return trVar;
-                if (!IsTypeFunction.Whitespace(trVar, out EventNumber, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(trVar, out EventNumber, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // The value must lie in (0, MinRange + 1), with MinRange read just before it.
                 if (EventNumber <= 0 || EventNumber >= MinRange + 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
             object vinVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (vinVar is TFlxFormulaErrorValue) return vinVar;
-            if (!IsTypeFunction.Whitespace(vinVar, out VirtualMember, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(vinVar, out VirtualMember, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             return null;
         }

@@ -79,7 +79,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = IsTypeFunction.ReadFile(arr[i, j], dates1904);
+						object v = TParsedToken.ReadFile(arr[i, j], dates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = IsTypeFunction.ReadFile(arr[k, l], dates1904);
+						object v = TParsedToken.ReadFile(arr[k, l], dates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -164,7 +164,7 @@ namespace FlexCel.Core
 			{
 				AzureADGraph range = null;
 				object[,] arr = null;
-				TFlxFormulaErrorValue tfev = IsTypeFunction.TestDistinctDZ(data, currentarg, col, delegateArgs, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue tfev = TParsedToken.TestDistinctDZ(data, currentarg, col, delegateArgs, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
 				if (tfev != (TFlxFormulaErrorValue)255) return tfev;
 				if (arr != null)
 				{
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 			if (!ReferenceEquals(cr1.Defaulto, cr2.Defaulto) || cr1.FireMethod != cr2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			// Corner ordering happens before the bounds below. The bounds also take min and max,
 			// so reversed corners give the same size.
-			IsTypeFunction.TestArrayEmpty(ref cr1, ref cr2);
+			TParsedToken.TestArrayEmpty(ref cr1, ref cr2);
 
 			int r1 = Math.Min(cr1.GetterRole, cr2.GetterRole);
 			int c1 = Math.Min(cr1.Scrollable, cr2.Scrollable);
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = IsTypeFunction.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i + r1, j + c1, -1, col, delegateArgs), excel.OptionsDates1904);
+						object v = TParsedToken.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i + r1, j + c1, -1, col, delegateArgs), excel.OptionsDates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 				{
 					for (int l = 0; l < values.GetLength(1); l++)
 					{
-						object v = IsTypeFunction.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i, j, -1, col, delegateArgs), excel.OptionsDates1904);
+						object v = TParsedToken.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i, j, -1, col, delegateArgs), excel.OptionsDates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{

@@ -29,7 +29,7 @@ internal sealed class BsonDouble : BsonSymbol
 			return value;
 		}
 		TFlxFormulaErrorValue error;
-		if (!IsTypeFunction.ApplyInputType(value, out var functionIndex, out error))
+		if (!TParsedToken.ApplyInputType(value, out var functionIndex, out error))
 		{
 			return error;
 		}

@@ -69,7 +69,7 @@ namespace FlexCel.Core
 					if (BlesserParameters[i].NullableRoleId.GetLength(0) > MaxRows) MaxRows = BlesserParameters[i].NullableRoleId.GetLength(0);
 					if (BlesserParameters[i].NullableRoleId.GetLength(1) > MaxCols) MaxCols = BlesserParameters[i].NullableRoleId.GetLength(1);
 
-					TFlxFormulaErrorValue err = IsTypeFunction.DecompileNodes(Nnl, Rtd, AQuotedName, ARecord, out BooleanRange1, out RefValues1, true);
+					TFlxFormulaErrorValue err = TParsedToken.DecompileNodes(Nnl, Rtd, AQuotedName, ARecord, out BooleanRange1, out RefValues1, true);
 					if (err != TFlxFormulaErrorValue.Undefined) return err;
 
 					if (BooleanRange1 != null)
@@ -230,7 +230,7 @@ namespace FlexCel.Core
                         }
                     }
 
-                return IsTypeFunction.SetFullName(sum);
+                return TParsedToken.SetFullName(sum);
             }
 
 			// In the single-value case, a missing first range or an error in the value entry gives
@@ -334,7 +334,7 @@ namespace FlexCel.Core
                 if (r.Flyweight.CreatePipeline(ERow, ECol)) return;
                 r = Prefab[i];
                 ConversionType tins_r = r.Flyweight.EnumerateKeys(ERow, ECol).CaretRectangle[0];
-                object val = IsTypeFunction.ReadFile(tins_r.Defaulto.Adjust(tins_r.FireMethod, tins_r.GetterRole + nr, tins_r.Scrollable + nc, -1, Ne, HandleProject), DefinedOverride);
+                object val = TParsedToken.ReadFile(tins_r.Defaulto.Adjust(tins_r.FireMethod, tins_r.GetterRole + nr, tins_r.Scrollable + nc, -1, Ne, HandleProject), DefinedOverride);
                 if (!Color)
                     if (AppendSelector(tins_r, nr, nc))
                         Color = true;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
             ParserService AsyncMethodTable;
             object[,] CurrentOctave = null;
-            TFlxFormulaErrorValue orErr = IsTypeFunction.DecompileNodes(DomainWildcard, MidName, StepRanges, TypeProperty, out AsyncMethodTable, out CurrentOctave, false);
+            TFlxFormulaErrorValue orErr = TParsedToken.DecompileNodes(DomainWildcard, MidName, StepRanges, TypeProperty, out AsyncMethodTable, out CurrentOctave, false);
             // The value 255 means no error, so any other value is passed straight back.
             if (orErr != (TFlxFormulaErrorValue)255) return orErr;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			{
 				object t = HasNamed.OffsetPolygons(AddingSnapshot, QueryCompleted, IsBoolean);
 				if (t is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t;
-				if (!IsTypeFunction.Whitespace(t, out tails, AddingSnapshot.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(t, out tails, AddingSnapshot.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (tails <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}

@@ -5,8 +5,8 @@ namespace FlexCel.Core
 		internal override object OnFailed(TFormulaCellContext SafePaths, string ChildProperty, int CommandTimeout, int MoveLayerUp, int MenuBar, int Adapter, int FastDecode, int Lifetime, TEvalState GlobalId, TEvaluationId Backend)
 		{
 			// Both corners must pass Serializer, otherwise the result is the value error.
-			if (!IsTypeFunction.Serializer(CommandTimeout, MenuBar, Adapter)) return TFlxFormulaErrorValue.ErrValue;
-			if (!IsTypeFunction.Serializer(MoveLayerUp, FastDecode, Lifetime)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Serializer(CommandTimeout, MenuBar, Adapter)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Serializer(MoveLayerUp, FastDecode, Lifetime)) return TFlxFormulaErrorValue.ErrValue;
 			// Only a range within one sheet can collapse to a single cell; a multi-sheet range
 			// gives the value error.
 			if (CommandTimeout == MoveLayerUp)

@@ -36,14 +36,14 @@ namespace FlexCel.Core
 			object[,] Dates;
 
 			//Arrays.
-			if (IsTypeFunction.VisitArrayType(Combination, out Url1, out Dates)) 
+			if (TParsedToken.VisitArrayType(Combination, out Url1, out Dates)) 
 			{
 				for (int Chips = 0; Chips < Url1.GetLength(0); Chips++)
 				for (int EvaluateLess = 0; EvaluateLess < Url1.GetLength(1); EvaluateLess++)
 				{
 					Url1[Chips, EvaluateLess] = ShouldBeTrue(Dates[Chips, EvaluateLess], StartIndex.Dates1904);
 				}
-				return IsTypeFunction.SetFullName(Url1);
+				return TParsedToken.SetFullName(Url1);
 			}
 
 			return ShouldBeTrue(Combination, StartIndex.Dates1904);
@@ -74,7 +74,7 @@ namespace FlexCel.Core
 			if (ConverterType is System.DateTime) return FlxDateTime.ToOADate((System.DateTime)ConverterType, IsWriteable);
 			
 			double ShowHideLabel = 0.0;
-			if (IsTypeFunction.OAuthPrompt(ConverterType, out ShowHideLabel, IsWriteable)) return ShowHideLabel;
+			if (TParsedToken.OAuthPrompt(ConverterType, out ShowHideLabel, IsWriteable)) return ShowHideLabel;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 	}

@@ -43,7 +43,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < colCount; c++)
 					{
-						object value = IsTypeFunction.ReadFile(source[r, c], dates1904);
+						object value = TParsedToken.ReadFile(source[r, c], dates1904);
 						if (value is TFlxFormulaErrorValue) return value;
 						if (value is double)
 						{
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			{
 				for (int c = 0; c < results.GetLength(1); c++)
 				{
-					object value = IsTypeFunction.ReadFile(source[srcRow, srcCol], dates1904);
+					object value = TParsedToken.ReadFile(source[srcRow, srcCol], dates1904);
 					if (value is TFlxFormulaErrorValue) return value;
 					if (value is double)
 					{
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 
 			// Corners are normalised before the bounds are taken; row and column counts use
 			// absolute differences, so the corner order does not matter.
-			IsTypeFunction.BindCommand(ref first, ref last);
+			TParsedToken.BindCommand(ref first, ref last);
 			int minRow = Math.Min(first.GetterRole, last.GetterRole);
 			int minCol = Math.Min(first.Scrollable, last.Scrollable);
 			int maxCol = Math.Max(first.Scrollable, last.Scrollable);
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < colCount; c++)
 					{
-						object value = IsTypeFunction.ReadFile(first.TypesEmitted.ResolveValue(first.FireMethod, r + minRow, c + minCol, -1, builder, currentCell), workbook.OptionsDates1904);
+						object value = TParsedToken.ReadFile(first.TypesEmitted.ResolveValue(first.FireMethod, r + minRow, c + minCol, -1, builder, currentCell), workbook.OptionsDates1904);
 						if (value is TFlxFormulaErrorValue) return value;
 						if (value is double)
 						{
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 			{
 				for (int c = 0; c < results.GetLength(1); c++)
 				{
-					object value = IsTypeFunction.ReadFile(first.TypesEmitted.ResolveValue(first.FireMethod, srcRow, srcCol, -1, builder, currentCell), workbook.OptionsDates1904);
+					object value = TParsedToken.ReadFile(first.TypesEmitted.ResolveValue(first.FireMethod, srcRow, srcCol, -1, builder, currentCell), workbook.OptionsDates1904);
 					if (value is TFlxFormulaErrorValue) return value;
 					if (value is double)
 					{
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 			{
 				NLogLogWriter range = null;
 				object[,] arr = null;
-				TFlxFormulaErrorValue err = IsTypeFunction.JsonOnly(stack, addra, builder, CancellationToken, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue err = TParsedToken.JsonOnly(stack, addra, builder, CancellationToken, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
 				if (err != NoError) return err;
 
 				if (arr != null)
@@ -259,24 +259,24 @@ namespace FlexCel.Core
 				bool cum;
 				object cumArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (cumArg is TFlxFormulaErrorValue) return cumArg;
-				if (!IsTypeFunction.RoundTrip(cumArg, out cum)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.RoundTrip(cumArg, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 				double std;
 				object stdArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (stdArg is TFlxFormulaErrorValue) return stdArg;
-				if (!IsTypeFunction.Whitespace(stdArg, out std, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(stdArg, out std, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// A zero or negative deviation would divide by zero or flip the sign below.
 				if (std <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 				double mean;
 				object meanArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (meanArg is TFlxFormulaErrorValue) return meanArg;
-				if (!IsTypeFunction.Whitespace(meanArg, out mean, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(meanArg, out mean, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				double x;
 				object xArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 				if (xArg is TFlxFormulaErrorValue) return xArg;
-				if (!IsTypeFunction.Whitespace(xArg, out x, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;				
+				if (!TParsedToken.Whitespace(xArg, out x, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;				
 				
 				double dif = (x - mean) / std;
 
@@ -303,12 +303,12 @@ namespace FlexCel.Core
             double n = 0;
             object req = stack.OffsetPolygons(addra, builder, CancellationToken);
             if (req is TFlxFormulaErrorValue) return req;
-            if (!IsTypeFunction.Whitespace(req, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(req, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double cnstr;
 			object cnstrArg = stack.OffsetPolygons(addra, builder, CancellationToken);
 			if(cnstrArg is TFlxFormulaErrorValue) return cnstrArg;
-			if(!IsTypeFunction.Whitespace(cnstrArg, out cnstr, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(cnstrArg, out cnstr, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object[] parm = new object[1];
             bool[] flag = new bool[1];

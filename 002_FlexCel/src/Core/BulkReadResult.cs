@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 			double dValue = 0;
 			bool wasString = false;
-			if (IsTypeFunction.TryHandleChar(value, out dValue, context.Dates1904))
+			if (TParsedToken.TryHandleChar(value, out dValue, context.Dates1904))
 			{
 				// Only plain values are replaced by their number; anything else keeps its original
 				// form for formatting.

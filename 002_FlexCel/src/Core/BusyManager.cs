@@ -20,7 +20,7 @@ namespace FlexCel.Core
       object o = CurrentVersion.OffsetPolygons(Constraints, DifferentProp, IdeTokenCache);
       if (o is TFlxFormulaErrorValue)
         return o;
-      return IsTypeFunction.ReadFile(o, Constraints.Dates1904) is string str ? (object) str : (object) string.Empty;
+      return TParsedToken.ReadFile(o, Constraints.Dates1904) is string str ? (object) str : (object) string.Empty;
     }
   }
 }

@@ -40,12 +40,12 @@ namespace FlexCel.Core
             object[,] ref2;
             // Any result other than (TFlxFormulaErrorValue)255 is returned unchanged as the
             // result, stopping before the second range is read.
-            TFlxFormulaErrorValue res1 = IsTypeFunction.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref1, out ref2, false);
+            TFlxFormulaErrorValue res1 = TParsedToken.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref1, out ref2, false);
             if (res1 != (TFlxFormulaErrorValue)255) return res1;
 
             CloudBlockBlob ref3;
             // ref2 is overwritten here, so only ref1 and ref3 are combined below.
-            res1 = IsTypeFunction.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref3, out ref2, false);
+            res1 = TParsedToken.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref3, out ref2, false);
             if (res1 != (TFlxFormulaErrorValue)255) return res1;
 
             // ref1 is extended with ref3 in place and returned as the combined range.

@@ -9,19 +9,19 @@ namespace FlexCel.Core
     /// </summary>
     internal class ByteConstant
     {
-        private readonly List<IsTypeFunction> MappedStrings;
+        private readonly List<TParsedToken> MappedStrings;
 
 
         internal ByteConstant()
         {
-            MappedStrings = new List<IsTypeFunction>();
+            MappedStrings = new List<TParsedToken>();
         }
 
         /// <summary>
         /// Index must be in the range 0 to Count-1. Outside that range, List&lt;T&gt; throws
         /// ArgumentOutOfRangeException on both get and set.
         /// </summary>
-        internal IsTypeFunction this[int index]
+        internal TParsedToken this[int index]
         {
             get
             {
@@ -44,7 +44,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal void BuildQuery(IsTypeFunction item)
+        internal void BuildQuery(TParsedToken item)
         {
             MappedStrings.Add(item);
         }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
         /// Position may equal the count, which appends the item at the end. A larger position
         /// throws.
         /// </summary>
-        internal void MaybeBox(int position, IsTypeFunction item)
+        internal void MaybeBox(int position, TParsedToken item)
         {
             MappedStrings.Insert(position, item);
         }
@@ -68,12 +68,12 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Appends every token from items, keeping their order. items must be enumerable as
-        /// IsTypeFunction, because the foreach casts each element and throws InvalidCastException
+        /// TParsedToken, because the foreach casts each element and throws InvalidCastException
         /// on any other element type.
         /// </summary>
         internal void GetSection(TParsedTokenList items)
         {
-            foreach (IsTypeFunction b in (System.Collections.IEnumerable)items)
+            foreach (TParsedToken b in (System.Collections.IEnumerable)items)
             {
                 MappedStrings.Add(b);
             }
@@ -96,7 +96,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same bounds as the indexer: index must be between 0 and Count-1.
         /// </summary>
-        public IsTypeFunction IsNullableType(int index)
+        public TParsedToken IsNullableType(int index)
         {
             return MappedStrings[index];
         }
@@ -122,7 +122,7 @@ namespace FlexCel.Core
         /// listed operators each return a shared static token instead of allocating one per call,
         /// so callers may get the same instance back every time.
         /// </summary>
-        public static IsTypeFunction TestMapUInt64(TOperator op)
+        public static TParsedToken TestMapUInt64(TOperator op)
         {
             switch (op)
             {

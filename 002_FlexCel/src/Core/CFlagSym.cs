@@ -52,7 +52,7 @@ namespace FlexCel.Core
                     TFlxFormulaErrorValue err;
                     int sortOrder = 1;
                     // A Factory order keeps the default of 1, which is ascending.
-                    if (!(temp is Factory) && !IsTypeFunction.SpecTestSub(temp, out sortOrder, out err))
+                    if (!(temp is Factory) && !TParsedToken.SpecTestSub(temp, out sortOrder, out err))
                     {
                         return err;
                     }
@@ -68,11 +68,11 @@ namespace FlexCel.Core
                 //By array
                 object[,] arrayValues;
                 ConversionType rangeStart, rangeEnd;
-                TFlxFormulaErrorValue errorValue = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue errorValue = TParsedToken.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
                 int rowCount; int colCount;
                 object errorCode;
-                if (!IsTypeFunction.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
+                if (!TParsedToken.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
                 // A single-row by-array makes the sort run over columns; byCol ends holding the
                 // value from the first by-array.
                 byCol = rowCount == 1;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
             ConversionType FullRange2Region;
             object AccumulatedValue;
 
-            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(Slider, SkipDbVerify, IsEditable, IsSynchronized, out Range2Region, out FullRange2Region, out Range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(Slider, SkipDbVerify, IsEditable, IsSynchronized, out Range2Region, out FullRange2Region, out Range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
             // The cast to 255 is the "no error" marker that ShowInternal returns.
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             AccumulatedValue = Slider.OffsetPolygons(SkipDbVerify, IsEditable, IsSynchronized);
 
             object SizeResult;
-            if (!IsTypeFunction.IsInReplace2(Range2Region, FullRange2Region, Range2, out MaxRow2, out MaxCol2, out SizeResult))
+            if (!TParsedToken.IsInReplace2(Range2Region, FullRange2Region, Range2, out MaxRow2, out MaxCol2, out SizeResult))
             {
                 return SizeResult;
             }
@@ -69,7 +69,7 @@ namespace FlexCel.Core
                         {
                             // The formula's result is read as a single value. That value feeds the
                             // next cell and is also stored in this cell of the result.
-                            AccumulatedValue = IsTypeFunction.Answer(ExprItem2.ResolvePrefix(SkipDbVerify, IsoDateUtc, IsEditable, IsSynchronized));
+                            AccumulatedValue = TParsedToken.Answer(ExprItem2.ResolvePrefix(SkipDbVerify, IsoDateUtc, IsEditable, IsSynchronized));
                         }
                         finally
                         {

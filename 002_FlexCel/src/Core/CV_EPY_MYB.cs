@@ -246,7 +246,7 @@ namespace FlexCel.Core
             {
                 object ItemFiafIfImplicitIntersection = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
                 if (ItemFiafIfImplicitIntersection is TFlxFormulaErrorValue) return ItemFiafIfImplicitIntersection;
-                if (ItemFiafIfImplicitIntersection != null && !(ItemFiafIfImplicitIntersection is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemFiafIfImplicitIntersection, out FiafIfImplicitIntersection))
+                if (ItemFiafIfImplicitIntersection != null && !(ItemFiafIfImplicitIntersection is ServiceAdded) && !TParsedToken.UpdateSeats(ItemFiafIfImplicitIntersection, out FiafIfImplicitIntersection))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -257,7 +257,7 @@ namespace FlexCel.Core
             {
                 object ItemWsIgnoreBlanks = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
                 if (ItemWsIgnoreBlanks is TFlxFormulaErrorValue) return ItemWsIgnoreBlanks;
-                if (ItemWsIgnoreBlanks != null && !(ItemWsIgnoreBlanks is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemWsIgnoreBlanks, out WsIgnoreBlanks))
+                if (ItemWsIgnoreBlanks != null && !(ItemWsIgnoreBlanks is ServiceAdded) && !TParsedToken.UpdateSeats(ItemWsIgnoreBlanks, out WsIgnoreBlanks))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -266,7 +266,7 @@ namespace FlexCel.Core
             object[,] InputRange;
             ConversionType InputRangeRegion;
             ConversionType InputFullRangeRegion;
-            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(LoginValidator, SpaRoom7, Values6, Squirrel, out InputRangeRegion, out InputFullRangeRegion, out InputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(LoginValidator, SpaRoom7, Values6, Squirrel, out InputRangeRegion, out InputFullRangeRegion, out InputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
                 return RangeError;

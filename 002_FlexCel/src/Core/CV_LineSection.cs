@@ -37,13 +37,13 @@ namespace FlexCel.Core
 			if (oTotalElements is TFlxFormulaErrorValue) return oTotalElements;
 			TFlxFormulaErrorValue res;
 			// A line length that cannot be read as an integer returns that conversion's error.
-			if (!IsTypeFunction.SpecTestSub(oTotalElements, out TotalElements, out res)) return res;
+			if (!TParsedToken.SpecTestSub(oTotalElements, out TotalElements, out res)) return res;
 			if (TotalElements <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object[,] arr;
 			ConversionType ref1;
 			ConversionType ref2;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(Dependant, Prev, ImagePath, BReserveSpace, out ref1, out ref2, out arr, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(Dependant, Prev, ImagePath, BReserveSpace, out ref1, out ref2, out arr, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int ArrayLength = -1;

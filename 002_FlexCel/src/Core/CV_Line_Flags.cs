@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		{
 			ConversionType TheColsTop;
 			ConversionType TheRowsTop;
-			TFlxFormulaErrorValue TEr = IsTypeFunction.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
+			TFlxFormulaErrorValue TEr = TParsedToken.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
 			TFormulaCellContext newAr = ClassOrder.CreateMenu();
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 
 				if (CountT == null)
 				{
-					if (!IsTypeFunction.UpdateSeats(TheReference, out FirstWildRow))
+					if (!TParsedToken.UpdateSeats(TheReference, out FirstWildRow))
 					{
 						CountT = TFlxFormulaErrorValue.ErrValue;
 					}
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 			//If we have an error lets end immediately;
 			if (GridFileInfo is TFlxFormulaErrorValue) return GridFileInfo;
 
-			GridFileInfo = IsTypeFunction.ReadFile(GridFileInfo, SourceVersion.Dates1904);
+			GridFileInfo = TParsedToken.ReadFile(GridFileInfo, SourceVersion.Dates1904);
 			try
 			{
 				string ColumnOperator = ReactiveList.AuthCodePrompt(GridFileInfo);
@@ -255,8 +255,8 @@ namespace FlexCel.Core
 				}
 
 				// Both corners must be inside the sheet bounds, or the result is #REF!.
-				if (!IsTypeFunction.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
-				if (!IsTypeFunction.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
+				if (!TParsedToken.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
+				if (!TParsedToken.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
 
 				GivenCodeThen = new ConversionType(File, SheetIndex, Top, Left);
 				// A single cell comes back alone, and a range comes back as a two-corner array.
@@ -305,7 +305,7 @@ namespace FlexCel.Core
 			ConversionType GivenCodeThen;
 			ConversionType GivenCodeThen2;
 			object[,] InArray;
-			TFlxFormulaErrorValue TEr = IsTypeFunction.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
+			TFlxFormulaErrorValue TEr = TParsedToken.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
 
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 			if (HasInput.TimerMessages)
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 				{
 					ar[i - GivenCodeThen.GetterRole, 0] = (double)i;
 				}
-				return IsTypeFunction.SetFullName(ar);
+				return TParsedToken.SetFullName(ar);
 			}
 			return (double)GivenCodeThen.GetterRole;
 		}
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 		{
 			CastExpression InArg;
 			object[,] inputArray = null;
-			TFlxFormulaErrorValue TEr = IsTypeFunction.RunEmbedded(AdjustLocation, ConferenceDao, CurrentMember, IsParameter, out InArg, out inputArray, false);
+			TFlxFormulaErrorValue TEr = TParsedToken.RunEmbedded(AdjustLocation, ConferenceDao, CurrentMember, IsParameter, out InArg, out inputArray, false);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
 			// A zero or missing value is treated as no intersection and gives #NULL!.
@@ -353,7 +353,7 @@ namespace FlexCel.Core
 			ConversionType FirstCell = null;
 			ConversionType LastCell = null;
 			object[,] refs = null;
-			TFlxFormulaErrorValue TEr = IsTypeFunction.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
+			TFlxFormulaErrorValue TEr = TParsedToken.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 			if (FirstCell != null)
 			{
@@ -518,15 +518,15 @@ namespace FlexCel.Core
 			{
 				object o2 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 				if (o2 is TFlxFormulaErrorValue) return o2;
-				if (!IsTypeFunction.Whitespace(o2, out digits, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(o2, out digits, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object o1 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!IsTypeFunction.Whitespace(o1, out n, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(o1, out n, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			decimal div = IsTypeFunction.PrintString(digits);
+			decimal div = TParsedToken.PrintString(digits);
 			// When digits is zero or below, PrintString gives 0 here, so the result truncates to
 			// an integer, keeping the sign.
 			if (div == 0) return (double)(Math.Floor(Math.Abs(n))) * Math.Sign(n);
@@ -926,7 +926,7 @@ namespace FlexCel.Core
 			{               
 				object o2 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 				if (o2 is TFlxFormulaErrorValue) return o2;
-				if (!IsTypeFunction.SpecTestSub(o2, out decs, out TFlxFormulaErrorValue TEr)) return TEr;
+				if (!TParsedToken.SpecTestSub(o2, out decs, out TFlxFormulaErrorValue TEr)) return TEr;
 			}
 
 			// A decimal count above 127 is rejected. A count from 16 to 127 formats with 15
@@ -936,7 +936,7 @@ namespace FlexCel.Core
 			object o1 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!IsTypeFunction.TryHandleChar(o1, out n, MappingStore.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(o1, out n, MappingStore.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int decsa = decs;
 			// The .NET "C" format is held to 0..15 decimals. Negative decs still round to the left
@@ -944,7 +944,7 @@ namespace FlexCel.Core
 			if (decsa < 0) decsa = 0;
 			if (decsa > 15) decsa = 15;
 
-			n = IsTypeFunction.Delete(n, decs);
+			n = TParsedToken.Delete(n, decs);
 
 			// The culture is cloned so the negative pattern can be changed without touching the
 			// shared CurrentCulture.
@@ -990,7 +990,7 @@ namespace FlexCel.Core
 
 			// When the result is an array of reference texts, each one is resolved like INDIRECT
 			// and then converted to a number.
-			if (Refs != null && IndexLocals.MapDefined  && IsTypeFunction.EscapesSpaces(Refs))
+			if (Refs != null && IndexLocals.MapDefined  && TParsedToken.EscapesSpaces(Refs))
 			{
 				object[,] resultArray = new object[Refs.GetLength(0), Refs.GetLength(1)];
 				for (int i = 0; i < Refs.GetLength(0); i++)
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object WordBoundary4(TFormulaCellContext PropertyMap, object Actions)
 		{
-			object TheArg = IsTypeFunction.ReadFile(Actions, PropertyMap.Dates1904);
+			object TheArg = TParsedToken.ReadFile(Actions, PropertyMap.Dates1904);
 			if (TheArg is bool)
 			{
 				return (bool)TheArg ? 1 : 0;

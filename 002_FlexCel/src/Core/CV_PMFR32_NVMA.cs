@@ -78,7 +78,7 @@ namespace FlexCel.Core
 		/// Two areas are equal only if the base data matches and all eight corner fields match,
 		/// flags included.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if (!base.GetCursorPos(other))
 			{
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new CV_PMFR32_NVMA(this.BloggerTab, this.SnXdata, (int)this.EnumMember, this.ImportNothing, this.DynamicKeyword, this.ResetSubCount, (int)this.IterationCount, this.ReminderText, this.CommitAck);
 		}

@@ -62,7 +62,7 @@ namespace FlexCel.Core
 						if (SetOnly .StateDef) return TFlxFormulaErrorValue.ErrNA;
 
 						bool b; //set when we convert value to boolean.
-						if (IsTypeFunction.UpdateSeats(obj, out b))
+						if (TParsedToken.UpdateSeats(obj, out b))
 						{
 							// One false value settles AND, so the scan stops at once.
 							if (!b) return false;
@@ -88,11 +88,11 @@ namespace FlexCel.Core
 			// through unchanged.
 			if (SomeBool == null) return Template; //(not set)&y->y
 
-			if (!IsTypeFunction.UpdateSeats(SomeBool, out X)) return TFlxFormulaErrorValue.ErrValue; //"hola"&y ->#VALUE!
+			if (!TParsedToken.UpdateSeats(SomeBool, out X)) return TFlxFormulaErrorValue.ErrValue; //"hola"&y ->#VALUE!
 
 			bool Y = false;
 			if (Template == null) return SomeBool; //x&(not set)->x
-			if (!IsTypeFunction.UpdateSeats(Template, out Y)) return TFlxFormulaErrorValue.ErrValue; //x&"hola" ->#VALUE!
+			if (!TParsedToken.UpdateSeats(Template, out Y)) return TFlxFormulaErrorValue.ErrValue; //x&"hola" ->#VALUE!
 
 			return X & Y;
 		}

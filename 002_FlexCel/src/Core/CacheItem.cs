@@ -63,7 +63,7 @@ namespace FlexCel.Core
             if (!Pushr8) CONTINUE = (short)GetDbCommand(CONTINUE + PropertyKeys, Pushr8, Manager);
         }
         
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new CacheItem(BloggerTab, Escalate, MethodMapKey, WriteLine, InsertModeImpl, BottomFiller, CONTINUE, CbRange, Pushr8, AtomController.Descriptor);
         }

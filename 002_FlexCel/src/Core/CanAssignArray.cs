@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class CanAssignArray : IsTypeFunction
+    internal class CanAssignArray : TParsedToken
     {
         internal CanAssignArray(int NotMapped2, int EmptyGuid)
             : base(0)
@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Equality also requires the same BadRequest and JoinMeeting values as well as whatever
         /// the base compares.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction FooValueBar)
+        internal override bool GetCursorPos(TParsedToken FooValueBar)
         {
             if (!base.GetCursorPos(FooValueBar)) return false;
 

@@ -52,7 +52,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Cells that do not convert to a boolean are ignored and do not count as
                         // found.
-                        if (IsTypeFunction.UpdateSeats(val, out bVal))
+                        if (TParsedToken.UpdateSeats(val, out bVal))
                         {
                             if (bVal) return true;
                             _hasValue = true;
@@ -78,11 +78,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (A == null) return B;
-            if (!IsTypeFunction.UpdateSeats(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (B == null) return A;
-            if (!IsTypeFunction.UpdateSeats(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 || s2;
         }

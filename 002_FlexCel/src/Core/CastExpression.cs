@@ -20,7 +20,7 @@ using Image = FlexCel.Core.TUIImage;
 
 namespace FlexCel.Core
 {
-	internal abstract class CastExpression : IsTypeFunction
+	internal abstract class CastExpression : TParsedToken
 	{
 		internal abstract void DeleteAsync();
 
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => BloggerTab;
 
-		internal override IsTypeFunction ForController(TracedNode Levels, CustomNonce OrderDetails)
+		internal override TParsedToken ForController(TracedNode Levels, CustomNonce OrderDetails)
 		{
 			BloggerTab = Levels;
 			return this;
@@ -116,11 +116,11 @@ namespace FlexCel.Core
 
 		internal bool GetRowType()
 		{
-			TracedNode Write = IsTypeFunction.HasAggregates(BloggerTab);
+			TracedNode Write = TParsedToken.HasAggregates(BloggerTab);
 			return Write == TracedNode.Epochs || Write == TracedNode.ColorConverter || Write == TracedNode.VisualColumn || Write == TracedNode.AzureDirectory;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction ResetPalette)
+		internal override bool GetCursorPos(TParsedToken ResetPalette)
 		{
 			if (!base.GetCursorPos(ResetPalette)) return false;
 			CastExpression IntString = ResetPalette as CastExpression;

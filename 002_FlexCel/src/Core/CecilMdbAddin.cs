@@ -20,18 +20,18 @@ namespace FlexCel.Core
 			bool accumulate;
 			object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
 			if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-			if (!IsTypeFunction.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double n;
 			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!IsTypeFunction.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
 			object q = context.OffsetPolygons(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
-			if (!IsTypeFunction.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero x is allowed and gives density lambda or cumulative 0.
 			if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -56,19 +56,19 @@ namespace FlexCel.Core
 			int iSecond;
 			// Arguments are read in reverse order: args[0] is seconds, args[1] minutes and args[2]
 			// hours. Any argument that cannot be turned into an int yields #NUM!.
-			if (!IsTypeFunction.ApplyInputType(args[0], out iSecond, out err))
+			if (!TParsedToken.ApplyInputType(args[0], out iSecond, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			int iMinute;
-			if (!IsTypeFunction.ApplyInputType(args[1], out iMinute, out err))
+			if (!TParsedToken.ApplyInputType(args[1], out iMinute, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			int iHour;
-			if (!IsTypeFunction.ApplyInputType(args[2], out iHour, out err))
+			if (!TParsedToken.ApplyInputType(args[2], out iHour, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -257,7 +257,7 @@ namespace FlexCel.Core
 			{
 				object method = formula.OffsetPolygons(context, calcState, calcStack);
 				if (method is TFlxFormulaErrorValue) return method;
-				if (!IsTypeFunction.UpdateSeats(method, out european)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(method, out european)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object endValue = GetDate(formula, context, calcState, calcStack);
@@ -314,7 +314,7 @@ namespace FlexCel.Core
 			}
 
 			double doubleDate;
-			if (!IsTypeFunction.Whitespace(v, out doubleDate, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(v, out doubleDate, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return FlxDateTime.FromOADate(doubleDate, context.Dates1904);
 		}
@@ -341,17 +341,17 @@ namespace FlexCel.Core
 			object[,] unitsArray;
 			// Arguments are popped in reverse: units first, then the end date, then the start
 			// date.
-			object err = IsTypeFunction.EndClearPages(formula, context, calcState, calcStack, ref units, out unitsArray);
+			object err = TParsedToken.EndClearPages(formula, context, calcState, calcStack, ref units, out unitsArray);
 			if (err != null) return err;
 
 			double endDate = 0;
 			object[,] endDateArray;
-			err = IsTypeFunction.Without(formula, context, calcState, calcStack, ref endDate, out endDateArray);
+			err = TParsedToken.Without(formula, context, calcState, calcStack, ref endDate, out endDateArray);
 			if (err != null) return err;
 
 			double startDate = 0;
 			object[,] startDateArray;
-			err = IsTypeFunction.Without(formula, context, calcState, calcStack, ref startDate, out startDateArray);
+			err = TParsedToken.Without(formula, context, calcState, calcStack, ref startDate, out startDateArray);
 			if (err != null) return err;
 
 			//Array support
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < ret.GetLength(1); j++)
 					{
-						ret[i, j] = DateDifFromObjects(IsTypeFunction.EnumDiff(unitsArray, i, j), IsTypeFunction.EnumDiff(startDateArray, i, j), IsTypeFunction.EnumDiff(endDateArray, i, j), context.Dates1904);
+						ret[i, j] = DateDifFromObjects(TParsedToken.EnumDiff(unitsArray, i, j), TParsedToken.EnumDiff(startDateArray, i, j), TParsedToken.EnumDiff(endDateArray, i, j), context.Dates1904);
 
 						// The calculation stops at once with #N/A when the calc state flag is
 						// raised while the cells are being filled.
@@ -384,7 +384,7 @@ namespace FlexCel.Core
 					}
 				}
 
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 			return DateDifAux(units, startDate, endDate, context.Dates1904);
 		}
@@ -408,9 +408,9 @@ namespace FlexCel.Core
 		{
 			string units = ReactiveList.AuthCodePrompt(oUnits);
 			double v1;
-			if (!IsTypeFunction.TryHandleChar(oStartDate, out v1, date1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(oStartDate, out v1, date1904)) return TFlxFormulaErrorValue.ErrValue;
 			double v2;
-			if (!IsTypeFunction.TryHandleChar(oEndDate, out v2, date1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(oEndDate, out v2, date1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return DateDifAux(units, v1, v2, date1904);
 		}
@@ -519,7 +519,7 @@ namespace FlexCel.Core
 			object[,] values;
 			// When the argument is an array or a range, the check runs on each element and an
 			// array of the same shape is returned. Otherwise the single value is checked.
-			if (IsTypeFunction.RegisterSkills(v, out results, out values))
+			if (TParsedToken.RegisterSkills(v, out results, out values))
 			{
 				for (int i = 0; i < results.GetLength(0); i++)
 				{
@@ -528,7 +528,7 @@ namespace FlexCel.Core
 						results[i, j] = CheckValue(values[i, j]);
 					}
 				}
-				return IsTypeFunction.SetFullName(results);
+				return TParsedToken.SetFullName(results);
 			}
 			return CheckValue(v);
 		}
@@ -658,7 +658,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return !(IsTypeFunction.ReadFile(value, false) is string);
+			return !(TParsedToken.ReadFile(value, false) is string);
 		}
 		#endregion
 	}
@@ -676,7 +676,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return IsTypeFunction.ReadFile(value, false) is double;
+			return TParsedToken.ReadFile(value, false) is double;
 		}
 		#endregion
 	}
@@ -739,7 +739,7 @@ namespace FlexCel.Core
 				int col2 = range[1].Scrollable;
 				// The corners are put in order so that row1 is at most row2 and col1 is at most
 				// col2. Without this, the result array size could be zero or negative.
-				IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+				TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				// One address object is reused and its row and column are changed for each cell,
@@ -796,7 +796,7 @@ namespace FlexCel.Core
 				int row2 = range[1].GetterRole;
 				int col1 = range[0].Scrollable;
 				int col2 = range[1].Scrollable;
-				IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+				TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				ConversionType current = new ConversionType(range[0].Defaulto, sheet1, 0, 0);
@@ -838,7 +838,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return IsTypeFunction.ReadFile(value, false) is string;
+			return TParsedToken.ReadFile(value, false) is string;
 		}
 		#endregion
 	}
@@ -864,7 +864,7 @@ namespace FlexCel.Core
 				// 64 array, with 128 checked first. A blank value counts as a number.
 				if (v is ScriptBundle) return 128;
 				if (v is Array) return 64;
-				value = IsTypeFunction.ReadFile(v, false);
+				value = TParsedToken.ReadFile(v, false);
 			}
 			catch (Exception)
 			{
@@ -922,12 +922,12 @@ namespace FlexCel.Core
 			ConversionType first = null;
 			ConversionType last = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.Listen(formula, context, calcState, calcStack, out first, out last, out values, false);
+			TFlxFormulaErrorValue err = TParsedToken.Listen(formula, context, calcState, calcStack, out first, out last, out values, false);
 			if (err != NoError) return err;
 			if (first == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must stay within one workbook and sheet. Only its top-left cell is
 			// used by every keyword below.
-			if (first.Defaulto != last.Defaulto || first.FireMethod != last.FireMethod || !IsTypeFunction.Serializer(first.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (first.Defaulto != last.Defaulto || first.FireMethod != last.FireMethod || !TParsedToken.Serializer(first.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			// The info type is popped after the reference, since arguments are taken from last to
 			// first.

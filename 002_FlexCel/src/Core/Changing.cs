@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 			DocumentLine range1;
 			object[,] Inner994 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.DecompileNodes(XmlString2, AllowOd, TimeToRun, InnerPort, out range1, out Inner994, false);
+			TFlxFormulaErrorValue ErrVal = TParsedToken.DecompileNodes(XmlString2, AllowOd, TimeToRun, InnerPort, out range1, out Inner994, false);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			// A missing reference, or one with zero areas, yields #NULL! rather than 0.

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// These tokens hand evaluation to the BookSearchItem they receive, rather than computing a
     /// value themselves.
     /// </summary>
-    internal abstract class Checked : IsTypeFunction
+    internal abstract class Checked : TParsedToken
     {
         protected Checked(int LastName)
             : base(LastName)

@@ -64,7 +64,7 @@ namespace FlexCel.Core
 						if (SetOnly .StateDef) return TFlxFormulaErrorValue.ErrNA;
 
 						bool b; //set when we convert value to boolean.
-						if (IsTypeFunction.UpdateSeats(obj, out b))
+						if (TParsedToken.UpdateSeats(obj, out b))
 						{
 							// One true value settles OR, so the scan stops at once.
 							if (b) return true;
@@ -90,11 +90,11 @@ namespace FlexCel.Core
 			// through unchanged.
 			if (ExpirationTime == null) return SpaRoom1; //(not set)|y -> y
 
-			if (!(IsTypeFunction.UpdateSeats(ExpirationTime, out X))) return TFlxFormulaErrorValue.ErrValue; //"hola" | y -> #VALUE!
+			if (!(TParsedToken.UpdateSeats(ExpirationTime, out X))) return TFlxFormulaErrorValue.ErrValue; //"hola" | y -> #VALUE!
 
 			bool Y = false;
 			if (SpaRoom1 == null) return ExpirationTime; //x|(not set) -> x
-			if (!(IsTypeFunction.UpdateSeats(SpaRoom1, out Y))) return TFlxFormulaErrorValue.ErrValue; //x | "hola" -> #VALUE!
+			if (!(TParsedToken.UpdateSeats(SpaRoom1, out Y))) return TFlxFormulaErrorValue.ErrValue; //x | "hola" -> #VALUE!
 
 
             return X | Y;

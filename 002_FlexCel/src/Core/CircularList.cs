@@ -22,14 +22,14 @@ namespace FlexCel.Core
                 object rlog = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
                 if (rlog is TFlxFormulaErrorValue) return rlog;
 
-                if (!IsTypeFunction.Whitespace(rlog, out log, TextBox.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(rlog, out log, TextBox.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object r = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
             if (r is TFlxFormulaErrorValue) return r;
 
             double d;
-            if (!IsTypeFunction.Whitespace(r, out d, TextBox.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(r, out d, TextBox.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // Zero and negatives, as number or base, give #NUM!; base 1 (whose log is 0) gives #DIV/0!.
             if (d <= 0 || log <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -201,7 +201,7 @@ namespace FlexCel.Core
 
             int value;
             TFlxFormulaErrorValue result;
-            if (!IsTypeFunction.ApplyInputType(obj, out value, out result)) return result;
+            if (!TParsedToken.ApplyInputType(obj, out value, out result)) return result;
 
             // The saved position is restored, so the range arguments are evaluated again by the
             // chosen function.

@@ -43,12 +43,12 @@ namespace FlexCel.Core
 				if(request is TFlxFormulaErrorValue) return request;
 
 				TFlxFormulaErrorValue baseline;
-                if (!IsTypeFunction.SpecTestSub(request, out section, out baseline)) return baseline;
+                if (!TParsedToken.SpecTestSub(request, out section, out baseline)) return baseline;
 			}
 
             ParserService list;
             object[,] arrayValues;
-            TFlxFormulaErrorValue rangeError = IsTypeFunction.WarnFormat(pn, am, ls, watcher, out list, out arrayValues, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            TFlxFormulaErrorValue rangeError = TParsedToken.WarnFormat(pn, am, ls, watcher, out list, out arrayValues, TFlxFormulaErrorValue.ErrNA, false, true, true);
             // 255 is the value for "no error"; any other value is a real error and is passed
             // straight back.
             if (rangeError != ((TFlxFormulaErrorValue)255)) return rangeError;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;
-			if (!IsTypeFunction.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // ties counts cells equal to the number; rank starts at 1 and grows once for every
             // cell that ranks ahead of it.
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
             // Bounds are normalized before looping, so every loop below runs from the lower bound
             // up to the upper one.
-            IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
             for (int rows = sheet1; rows <= sheet2; rows++)
             {
@@ -135,7 +135,7 @@ namespace FlexCel.Core
                         // this row can be inside it.
                         if (column < col1) break;
 
-                        object value = IsTypeFunction.ReadFile(xls.Adjust(rows, curcol, column, index, proxy, watcher), xls.OptionsDates1904);
+                        object value = TParsedToken.ReadFile(xls.Adjust(rows, curcol, column, index, proxy, watcher), xls.OptionsDates1904);
                         // The first error value found in any cell stops the count and becomes the
                         // result.
                         if (value is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)value;
@@ -196,7 +196,7 @@ namespace FlexCel.Core
                 if (request is TFlxFormulaErrorValue) return request;
 
                 TFlxFormulaErrorValue baseline;
-                if (!IsTypeFunction.SpecTestSub(request, out section, out baseline)) return baseline;
+                if (!TParsedToken.SpecTestSub(request, out section, out baseline)) return baseline;
 
                 // A significance below 1 gives #NUM!.
                 if (section < 1) return TFlxFormulaErrorValue.ErrNum;
@@ -205,7 +205,7 @@ namespace FlexCel.Core
             if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;
-            if (!IsTypeFunction.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(obj, out value, am.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The significance argument was popped first, so the number is read next and the list
             // last.
             return NoLayoutsTest(value, section, pn, am, new ModelDto2(value), ls, watcher);

@@ -206,7 +206,7 @@ namespace FlexCel.Core
         {
             TFlxFormulaErrorValue e;
             int irow;
-            if (!IsTypeFunction.ApplyInputType(value, out irow, out e))
+            if (!TParsedToken.ApplyInputType(value, out irow, out e))
                 return e;
             // Codes outside 1..255 give #VALUE!, so the byte cast below never truncates.
             if (irow < 1 || irow > 255) return TFlxFormulaErrorValue.ErrValue;

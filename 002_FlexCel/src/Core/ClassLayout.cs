@@ -73,10 +73,10 @@ namespace FlexCel.Core
 			if (Second is TFlxFormulaErrorValue) return Second;
 			// Null operands default to 1, the identity for multiplication.
 			double FirstA = 1;
-			if (First != null && !IsTypeFunction.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (First != null && !TParsedToken.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			double SecondA = 1;
-			if (Second != null && !IsTypeFunction.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (Second != null && !TParsedToken.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			return FirstA * SecondA;
 		}

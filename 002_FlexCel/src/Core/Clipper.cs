@@ -4,7 +4,7 @@ using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class Clipper: IsTypeFunction
+	internal sealed class Clipper: TParsedToken
 	{
 		private TracedNode ReferenceId;
 
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Changes the kind in place and returns this same instance, not a copy.
 		/// </summary>
-		internal override IsTypeFunction WhenLoop(TracedNode OnceProperties, RouteParameter Checkout)
+		internal override TParsedToken WhenLoop(TracedNode OnceProperties, RouteParameter Checkout)
 		{
 			ReferenceId = OnceProperties;
 			return this;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction Segments)
+		internal override bool GetCursorPos(TParsedToken Segments)
 		{
 			if(!base.GetCursorPos(Segments)) return false;
 			Clipper el = Segments as Clipper;

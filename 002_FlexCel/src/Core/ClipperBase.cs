@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			{
 				object text = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (text is TFlxFormulaErrorValue) return text;
-				if (text != null && !(text is ValueParser) && !IsTypeFunction.UpdateSeats(text, out IsLog)) return TFlxFormulaErrorValue.ErrValue;
+				if (text != null && !(text is ValueParser) && !TParsedToken.UpdateSeats(text, out IsLog)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int Level = 0;
@@ -28,13 +28,13 @@ namespace FlexCel.Core
 				object lo = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (lo is TFlxFormulaErrorValue) return lo;
 				TFlxFormulaErrorValue oe;
-				if (!IsTypeFunction.SpecTestSub(lo, out Level, out oe)) return oe;
+				if (!TParsedToken.SpecTestSub(lo, out Level, out oe)) return oe;
 			}
 
 			ConversionType R1;
 			ConversionType C1;
 			object[,] ResultsDouble;
-			TFlxFormulaErrorValue c1 = IsTypeFunction.GetStackValue(PreviousPath, SpaPackage2, TimeMinutes, MetaWriteRole, out R1, out C1, out ResultsDouble, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue c1 = TParsedToken.GetStackValue(PreviousPath, SpaPackage2, TimeMinutes, MetaWriteRole, out R1, out C1, out ResultsDouble, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			// The value 255 means no error.
 			if (c1 != (TFlxFormulaErrorValue)255) return c1;
 			int NodeContent = -1;

@@ -14,18 +14,18 @@ namespace FlexCel.Core
 			double dSigma;
 			object oSigma = client.OffsetPolygons(state, skip, rows);
 			if (oSigma is TFlxFormulaErrorValue) return oSigma;
-			if(!IsTypeFunction.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dSigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dMu;
 			object oMu = client.OffsetPolygons(state, skip, rows);
 			if (oMu is TFlxFormulaErrorValue) return oMu;
-			if(!IsTypeFunction.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dX;
 			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!IsTypeFunction.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// Probability must lie strictly between 0 and 1, as the inverse standard normal is
 			// infinite at the ends.
 			if (dX <= 0 || dX >= 1) return TFlxFormulaErrorValue.ErrNum;

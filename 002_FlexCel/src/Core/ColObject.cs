@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 if (!(QuitFlag3 is BlobContext))
                 {
                     TFlxFormulaErrorValue errorValue;
-                    if (!IsTypeFunction.SpecTestSub(QuitFlag3, out so, out errorValue))
+                    if (!TParsedToken.SpecTestSub(QuitFlag3, out so, out errorValue))
                         return errorValue;
                 }
                 else so = 1;
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
             ConversionType Local_Oldtype;
             ConversionType Local_NewType;
-            TFlxFormulaErrorValue errCell = IsTypeFunction.GetStackValue(aFormulaConverter, aAddress, aFormulaPrinter, aArguments,
+            TFlxFormulaErrorValue errCell = TParsedToken.GetStackValue(aFormulaConverter, aAddress, aFormulaPrinter, aArguments,
                 out Local_Oldtype, out Local_NewType, out ListMembers, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (errCell != (TFlxFormulaErrorValue)255) return errCell;
 
@@ -69,7 +69,7 @@ namespace FlexCel.Core
             int CraAddOnly;
             object ret;
             // On failure, ret holds the value to return in place of the result.
-            if (!IsTypeFunction.IsInReplace2(Local_Oldtype, Local_NewType, ListMembers, out CraReplaceOnly, out CraAddOnly, out ret)) return ret;
+            if (!TParsedToken.IsInReplace2(Local_Oldtype, Local_NewType, ListMembers, out CraReplaceOnly, out CraAddOnly, out ret)) return ret;
             aReplaceOnly = CraReplaceOnly == 1;
 
             // LastAddOnly and LastReplaceOnly are never updated in this loop, so only the first

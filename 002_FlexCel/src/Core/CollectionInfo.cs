@@ -34,7 +34,7 @@ namespace FlexCel.Core
                         {
                             if (real_result != null)
                             {
-                                real_newDefValue[i, j] = IsTypeFunction.EnumDiff(real_result, i, j);
+                                real_newDefValue[i, j] = TParsedToken.EnumDiff(real_result, i, j);
                             }
                             else
                             {

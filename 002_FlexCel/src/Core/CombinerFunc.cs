@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal IsTypeFunction IsCorlib(HashSet<string> Component1, TypePattern Coordinates)
+        internal TParsedToken IsCorlib(HashSet<string> Component1, TypePattern Coordinates)
         {
             // Names that are shadowed by a function parameter, or that are empty, are copied
             // unchanged and never replaced by a bound value.
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         internal override TracedNode Memento
         { get { return TracedNode.Definition; } }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         { return new CombinerFunc(FieldNotMapped); }
     }
 }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             TFlxFormulaErrorValue formulaErr;
-            if (!IsTypeFunction.SpecTestSub(valx, out n, out formulaErr))
+            if (!TParsedToken.SpecTestSub(valx, out n, out formulaErr))
                 return formulaErr;
 
             // Counts below 1 or above 1E10 are rejected before n/2 goes into the calculation.
@@ -27,7 +27,7 @@ namespace FlexCel.Core
             double alpha;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (alpha <= 0 || alpha > 1)

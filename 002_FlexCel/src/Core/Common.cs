@@ -40,7 +40,7 @@ namespace FlexCel.Core
 				    int col2 = offsetsAr[1].Scrollable;
 
 
-				    IsTypeFunction.ToTuplePairs(ref sheetIndex1, ref sheetIndex2, ref row1, ref col1, ref row2, ref col2);
+				    TParsedToken.ToTuplePairs(ref sheetIndex1, ref sheetIndex2, ref row1, ref col1, ref row2, ref col2);
 
 				    object?[,] ret = new object?[row2 - row1 + 1, col2 - col1 + 1];
 

@@ -219,7 +219,7 @@ namespace FlexCel.Core
 				FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, c.RegexType);
 			}
 
-			IsTypeFunction testing = ByteConstant.CredWrite(a2, c, checked((byte)(HostFactories.ArgumentCount + b)), DummyDataTable.AccessorSecond);
+			TParsedToken testing = ByteConstant.CredWrite(a2, c, checked((byte)(HostFactories.ArgumentCount + b)), DummyDataTable.AccessorSecond);
 			InfoMessages.BuildQuery(testing);
 		}
 
@@ -389,7 +389,7 @@ namespace FlexCel.Core
 				FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, bak.RegexType);
 			}
 
-			IsTypeFunction testing = ByteConstant.CredWrite(b, bak, checked((byte)IsSized.ArgumentCount), OwnerEmail.AccessorSecond);
+			TParsedToken testing = ByteConstant.CredWrite(b, bak, checked((byte)IsSized.ArgumentCount), OwnerEmail.AccessorSecond);
 			CanGet.BuildQuery(testing);
 		}
 
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 				num2 = TimeEncode(TextView, TimesTriggered, num2, TFmReturnType.Value, false, false);
 			}
 
-			IsTypeFunction testing = ByteConstant.TestMapUInt64(Mechanism.Operator);
+			TParsedToken testing = ByteConstant.TestMapUInt64(Mechanism.Operator);
 			TextView.BuildQuery(testing);
 		}
 

@@ -61,10 +61,10 @@ namespace FlexCel.Core
 			double FirstA = 0;
 			// A null operand counts as 0; a value that TryHandleChar cannot turn into a number
 			// gives #VALUE!.
-			if (First != null && !IsTypeFunction.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (First != null && !TParsedToken.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			double SecondA = 0;
-			if (Second != null && !IsTypeFunction.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (Second != null && !TParsedToken.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			return FirstA + SecondA;
 		}

@@ -24,7 +24,7 @@ namespace FlexCel.Core
         private object SetText(object[,] TimeToLive, object[,] DifferentProp, bool Intents)
         {
             //First check for complete arrays.
-            if (IsTypeFunction.EvalComplete(TimeToLive, DifferentProp))
+            if (TParsedToken.EvalComplete(TimeToLive, DifferentProp))
             {
                 // Both arrays passed the completeness check, so they are taken to share the same
                 // shape. Results are written back into the first array rather than a new one.
@@ -34,9 +34,9 @@ namespace FlexCel.Core
                         double cellV;
                         // If any element fails numeric conversion, the whole result becomes
                         // #VALUE! instead of an array holding a single error.
-                        if (!IsTypeFunction.Whitespace(TimeToLive[i, j], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                        if (!TParsedToken.Whitespace(TimeToLive[i, j], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
                         double from;
-                        if (!IsTypeFunction.Whitespace(DifferentProp[i, j], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                        if (!TParsedToken.Whitespace(DifferentProp[i, j], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
                         TimeToLive[i, j] = WriteNull(cellV, from);
                     }
 
@@ -71,9 +71,9 @@ namespace FlexCel.Core
                     if (DifferentProp[iFrom, jFrom] is TFlxFormulaErrorValue) return DifferentProp[iFrom, jFrom];
 
                     double cellV;
-                    if (!IsTypeFunction.Whitespace(TimeToLive[iCell, jCell], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.Whitespace(TimeToLive[iCell, jCell], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
                     double from;
-                    if (!IsTypeFunction.Whitespace(DifferentProp[iFrom, jFrom], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.Whitespace(DifferentProp[iFrom, jFrom], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
 
                     vret[i, j] = WriteNull(cellV, from);
                 }
@@ -102,7 +102,7 @@ namespace FlexCel.Core
                 if (aBase == null)
                 {
                     double cellV1;
-                    if (!IsTypeFunction.Whitespace(baseLocation, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.Whitespace(baseLocation, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                     aBase = new object[1, 1];
                     aBase[0, 0] = cellV1;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
             else if (aBase != null)
             {
                 double cellV1;
-                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 aCell = new object[1, 1];
                 aCell[0, 0] = cellV1;
@@ -121,10 +121,10 @@ namespace FlexCel.Core
 
             {
                 double cellV1;
-                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(cell, out cellV1, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 double from;
-                if (!IsTypeFunction.Whitespace(baseLocation, out from, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(baseLocation, out from, MyselfConst.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                 // Both operands are scalars, so WriteNull is applied once with no array wrapping.
                 return WriteNull(cellV1, from);

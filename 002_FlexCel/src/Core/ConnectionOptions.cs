@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				int rowCount = 0;
 				int colCount = 0;
 
-				TFlxFormulaErrorValue res = IsTypeFunction.GetStackValue(TextAlignients, Menu, ThumbnailPath, KeyAlts, out m[i].UnaryAddress, out m[i].SizeOf, out m[i].TheCall, TFlxFormulaErrorValue.ErrValue, true, false, false);
+				TFlxFormulaErrorValue res = TParsedToken.GetStackValue(TextAlignients, Menu, ThumbnailPath, KeyAlts, out m[i].UnaryAddress, out m[i].SizeOf, out m[i].TheCall, TFlxFormulaErrorValue.ErrValue, true, false, false);
 				if (res != TFlxFormulaErrorValue.ValueRef) return res;
 				
 					if (m[i].UnaryAddress != null)
@@ -80,7 +80,7 @@ namespace FlexCel.Core
                         ThumbnailPath.VersionField.NullSafeTrim(vals);
 						try
 						{
-							ret[row, col] = IsTypeFunction.GetMappings(VolatileExpr.GetAclImpl(Menu, PostRenderPage, ThumbnailPath, KeyAlts));
+							ret[row, col] = TParsedToken.GetMappings(VolatileExpr.GetAclImpl(Menu, PostRenderPage, ThumbnailPath, KeyAlts));
 						}
 						finally
 						{
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 
 			object[,] accessor;
 			ConversionType cStart, p;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(Style, ReturnErr, AllRecords, SendFlags, out cStart, out p, out accessor, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(Style, ReturnErr, AllRecords, SendFlags, out cStart, out p, out accessor, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			// Initial accumulator; when it is missing, the first element seeds it and is not
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			object oReceiver = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags);
 
 			int xLength, yLength; object oYLength;
-			if (!IsTypeFunction.IsInReplace2(cStart, p, accessor, out yLength, out xLength, out oYLength)) return oYLength;
+			if (!TParsedToken.IsInReplace2(cStart, p, accessor, out yLength, out xLength, out oYLength)) return oYLength;
 			for (int row = 0; row < yLength; row++)
 			{
 				for (int col = 0; col < xLength; col++)
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 						{
 							// The result of each call becomes the accumulator for the next
 							// element.
-							oReceiver = IsTypeFunction.GetMappings(VolatileExpr.GetAclImpl(ReturnErr, AllRecordsProcessed, AllRecords, SendFlags));
+							oReceiver = TParsedToken.GetMappings(VolatileExpr.GetAclImpl(ReturnErr, AllRecordsProcessed, AllRecords, SendFlags));
 						}
 						finally
 						{

@@ -96,13 +96,13 @@ namespace FlexCel.Core
 			// A null argument yields the other argument unconverted, so Max(null, x) is x as it
 			// was passed.
 			if (Dialogs == null) return CanonicalID;
-			if (!IsTypeFunction.Whitespace(Dialogs, out number1, RequiredInput))
+			if (!TParsedToken.Whitespace(Dialogs, out number1, RequiredInput))
 				return ErrValue;
 
 			double number2 = 0;
 			if (CanonicalID == null) return Dialogs;
 
-			if (!IsTypeFunction.Whitespace(CanonicalID, out number2, RequiredInput))
+			if (!TParsedToken.Whitespace(CanonicalID, out number2, RequiredInput))
 				return ErrValue;
 
 			return Max(number1, number2);

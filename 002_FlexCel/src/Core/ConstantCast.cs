@@ -19,12 +19,12 @@ namespace FlexCel.Core
 			int ArgPos = 0;
 			if (ImpersonationToken.Length > 2)
 			{
-				if (!IsTypeFunction.ApplyInputType(ImpersonationToken[ArgPos], out MinLength, out Text)) return Text;
+				if (!TParsedToken.ApplyInputType(ImpersonationToken[ArgPos], out MinLength, out Text)) return Text;
                 ArgPos = checked(ArgPos + 1);
 			}
 
 			int NumberBase;
-			if (!IsTypeFunction.ApplyInputType(ImpersonationToken[ArgPos], out NumberBase, out Text)) return Text;
+			if (!TParsedToken.ApplyInputType(ImpersonationToken[ArgPos], out NumberBase, out Text)) return Text;
             ArgPos = checked(ArgPos + 1);
 
 			// Only bases 2 to 36 are accepted, since digits go from 0 to 9 and then A to Z.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			long N;
 			// The number must lie between 0 and 2^53, which is within the range a double holds
 			// exactly.
-			if (!IsTypeFunction.DeleteClient(ImpersonationToken[ArgPos], 0, 0x20000000000000L, true, out N, out Text)) return Text;
+			if (!TParsedToken.DeleteClient(ImpersonationToken[ArgPos], 0, 0x20000000000000L, true, out N, out Text)) return Text;
 
 			string Ret = ToBase(N, NumberBase);
 			// The result is padded with leading zeros up to MinLength. For example, 5 in base 2

@@ -35,12 +35,12 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue err;
                 // The match type may be an array (matchTypes) or a single number (matchType). If
                 // it is neither, the conversion error is returned.
-                if (!IsTypeFunction.IsBaseProperty(matchArg, out matchTypes) && !IsTypeFunction.SpecTestSub(matchArg, out matchType, out err)) return err;
+                if (!TParsedToken.IsBaseProperty(matchArg, out matchTypes) && !TParsedToken.SpecTestSub(matchArg, out matchType, out err)) return err;
             }
 
             ConversionType firstCell, lastCell;
             object[,] score;
-            TFlxFormulaErrorValue error = IsTypeFunction.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out firstCell, out lastCell, out score, TFlxFormulaErrorValue.ErrNA, true);
+            TFlxFormulaErrorValue error = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out firstCell, out lastCell, out score, TFlxFormulaErrorValue.ErrNA, true);
             // SetFontFamily reports success with (TFlxFormulaErrorValue)255. Any other value is an
             // error and is returned as is.
             if (error != (TFlxFormulaErrorValue)255) return error;
@@ -55,15 +55,15 @@ namespace FlexCel.Core
 
             // If either the lookup value or the match type is an array, each element is looked up
             // on its own. The results are returned as an array of the same shape.
-            if (IsTypeFunction.IsBaseProperty(lookupValue, out test) || matchTypes != null)
+            if (TParsedToken.IsBaseProperty(lookupValue, out test) || matchTypes != null)
             {
-                IsTypeFunction.SetName(ref matchTypes, matchType);
-                IsTypeFunction.SetName(ref test, lookupValue);
+                TParsedToken.SetName(ref matchTypes, matchType);
+                TParsedToken.SetName(ref test, lookupValue);
 
                 // ReadConstant decides whether the two arrays can be combined. If not, the whole
                 // result is ErrNA.
-                if (!IsTypeFunction.ReadConstant(test, matchTypes)) return TFlxFormulaErrorValue.ErrNA;
-                object[,] results = IsTypeFunction.GetFamily(test, matchTypes);
+                if (!TParsedToken.ReadConstant(test, matchTypes)) return TFlxFormulaErrorValue.ErrNA;
+                object[,] results = TParsedToken.GetFamily(test, matchTypes);
 
                 if (score != null)
                     for (int row = 0; row < results.GetLength(0); row++)
@@ -71,17 +71,17 @@ namespace FlexCel.Core
                         {
                             // An error in one element becomes only that element's result, and the
                             // other elements are still computed.
-                            lookupValue = IsTypeFunction.EnumDiff(test, row, col);
+                            lookupValue = TParsedToken.EnumDiff(test, row, col);
                             if (lookupValue is TFlxFormulaErrorValue) results[row, col] = lookupValue;
                             else
                             {
-                                object matchValue = IsTypeFunction.EnumDiff(matchTypes, row, col);
+                                object matchValue = TParsedToken.EnumDiff(matchTypes, row, col);
                                 if (matchValue is TFlxFormulaErrorValue) results[row, col] = matchValue;
                                 else
                                 {
                                     TFlxFormulaErrorValue matchError;
-                                    if (!IsTypeFunction.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
-                                    else results[row, col] = IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
+                                    if (!TParsedToken.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
+                                    else results[row, col] = TParsedToken.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
                                 }
                             }
                         }
@@ -89,28 +89,28 @@ namespace FlexCel.Core
                     for (int row = 0; row < results.GetLength(0); row++)
                         for (int col = 0; col < results.GetLength(1); col++)
                         {
-                            lookupValue = IsTypeFunction.EnumDiff(test, row, col);
+                            lookupValue = TParsedToken.EnumDiff(test, row, col);
                             if (lookupValue is TFlxFormulaErrorValue) results[row, col] = lookupValue;
                             else
                             {
-                                object matchValue = IsTypeFunction.EnumDiff(matchTypes, row, col);
+                                object matchValue = TParsedToken.EnumDiff(matchTypes, row, col);
                                 if (matchValue is TFlxFormulaErrorValue) results[row, col] = matchValue;
                                 else
                                 {
                                     TFlxFormulaErrorValue matchError;
-                                    if (!IsTypeFunction.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
-                                    else results[row, col] = IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
+                                    if (!TParsedToken.SpecTestSub(matchValue, out matchType, out matchError)) results[row, col] = matchError;
+                                    else results[row, col] = TParsedToken.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
                                 }
                             }
                         }
-                return IsTypeFunction.SetFullName(results);
+                return TParsedToken.SetFullName(results);
             }
 
             if (score != null)
-                return IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
+                return TParsedToken.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Dates1904), workbookInfo.Dates1904);
 
             else
-                return IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
+                return TParsedToken.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Dates1904);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace FlexCel.Core
         /// </summary>
         private static bool ResumeAll(int matchType, string searchString)
         {
-            return matchType != 0 || !IsTypeFunction.AppendType(searchString);
+            return matchType != 0 || !TParsedToken.AppendType(searchString);
         }
 
         internal static object UsingNamespace(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, TEvalState calcState, TEvaluationId calcStack, bool allowRange)
@@ -127,7 +127,7 @@ namespace FlexCel.Core
             int sheet1 = 0;
             int sheet2 = 0;
 
-            IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             // Unless allowRange is set, the range must be a single row or a single column. A block
             // spanning both gives ErrNA.
             if (!allowRange && (row1 != row2 && col1 != col2)) return TFlxFormulaErrorValue.ErrNA;
@@ -139,9 +139,9 @@ namespace FlexCel.Core
             // The range is rejected only when first exceeds last + 1.
             if (checked(first - 1) > last) return TFlxFormulaErrorValue.ErrRef;
 
-            object searchValue = IsTypeFunction.ReadFile(lookupValue, workbook.OptionsDates1904);
+            object searchValue = TParsedToken.ReadFile(lookupValue, workbook.OptionsDates1904);
             string searchString = lookupValue as string;
-            bool isPattern = IsTypeFunction.AppendType(searchString);
+            bool isPattern = TParsedToken.AppendType(searchString);
 
             int cachedPos;
             // Positions are 1-based and relative to the start of the range. A cached hit at 12
@@ -175,14 +175,14 @@ namespace FlexCel.Core
                 // Empty cells are skipped and never stop a sorted search.
                 if (cellValue != null)
                 {
-                    object convertedValue = IsTypeFunction.ReadFile(cellValue, workbook.OptionsDates1904);
+                    object convertedValue = TParsedToken.ReadFile(cellValue, workbook.OptionsDates1904);
                     // Only positions beyond lastCached are added, so no cell is stored twice.
                     if (workbook.Identifier != null)
                         if (pos > lastCached)
                             workbook.Identifier.TestLengthNine(sheet, row1, col1, row2, col2, false, pos, convertedValue, pos, matchType != 0);
                         
                     TFlxFormulaErrorValue compareError;
-                    int comparison = IsTypeFunction.GetResource(convertedValue, searchValue, searchString, isPattern, matchType == 0, true, out compareError);
+                    int comparison = TParsedToken.GetResource(convertedValue, searchValue, searchString, isPattern, matchType == 0, true, out compareError);
                     // Values that cannot be compared with the search value are ignored, and the
                     // scan goes on.
                     if (compareError == (TFlxFormulaErrorValue)255)
@@ -207,7 +207,7 @@ namespace FlexCel.Core
             // qualifying cell is re-read and checked with BuildPath before it is returned.
             // Otherwise the cached match or ErrNA is used.
             if (lastFound > 0 && matchType != 0)
-                if (IsTypeFunction.BuildPath(vertical ? workbook.Adjust(sheet, row1 + lastFound - 1, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, col1 + lastFound - 1, -1, calcState, calcStack), lookupValue))
+                if (TParsedToken.BuildPath(vertical ? workbook.Adjust(sheet, row1 + lastFound - 1, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, col1 + lastFound - 1, -1, calcState, calcStack), lookupValue))
                     return lastFound;
             if (cachedMatch != -1) return LastOfRun(cachedMatch) - first + 1;
             return TFlxFormulaErrorValue.ErrNA; //#N/A
@@ -216,13 +216,13 @@ namespace FlexCel.Core
             int LastOfRun(int pos)
             {
                 if (matchType == 0) return pos;
-                object runValue = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
+                object runValue = TParsedToken.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
                 int lastEqual = pos;
                 for (pos++; pos <= last; pos++)
                 {
-                    object next = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
+                    object next = TParsedToken.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
                     if (next == null) continue; // empty cells, which the scan skips too
-                    if (IsTypeFunction.GetResource(next, runValue, null, false, false, true, out TFlxFormulaErrorValue runError) != 0 || runError != (TFlxFormulaErrorValue)255) break;
+                    if (TParsedToken.GetResource(next, runValue, null, false, false, true, out TFlxFormulaErrorValue runError) != 0 || runError != (TFlxFormulaErrorValue)255) break;
                     lastEqual = pos;
                 }
                 return lastEqual;
@@ -240,9 +240,9 @@ namespace FlexCel.Core
             // A single row, including a 1x1 array, is walked along its columns. Otherwise the
             // array is walked along its rows.
             int dimension = values.GetLength(0) <= 1 ? 1 : 0;
-            object searchValue = IsTypeFunction.ReadFile(lookupValue, dates1904);
+            object searchValue = TParsedToken.ReadFile(lookupValue, dates1904);
             string searchString = lookupValue as string;
-            bool isPattern = IsTypeFunction.AppendType(searchString);
+            bool isPattern = TParsedToken.AppendType(searchString);
 
             int lastFound = 0;
             for (int i = 0; i < values.GetLength(dimension); i++)
@@ -250,8 +250,8 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue compareError;
  
                 int comparison = dimension == 0 
-                    ? IsTypeFunction.GetResource(IsTypeFunction.ReadFile(values[i, 0], dates1904), searchValue, searchString, isPattern, matchType == 0, true, out compareError) 
-                    : IsTypeFunction.GetResource(IsTypeFunction.ReadFile(values[0, i], dates1904), searchValue, searchString, isPattern, matchType == 0, true, out compareError);
+                    ? TParsedToken.GetResource(TParsedToken.ReadFile(values[i, 0], dates1904), searchValue, searchString, isPattern, matchType == 0, true, out compareError) 
+                    : TParsedToken.GetResource(TParsedToken.ReadFile(values[0, i], dates1904), searchValue, searchString, isPattern, matchType == 0, true, out compareError);
  
                 if (compareError == (TFlxFormulaErrorValue)255)
                 {
@@ -291,7 +291,7 @@ namespace FlexCel.Core
             // argument first. Its sheet mismatch gives ErrValue here, not ErrRef.
             if (Unmanaged > 2)
             {
-                TFlxFormulaErrorValue resultError = IsTypeFunction.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out resultFirst, out resultLast, out score, TFlxFormulaErrorValue.ErrNA, true);
+                TFlxFormulaErrorValue resultError = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out resultFirst, out resultLast, out score, TFlxFormulaErrorValue.ErrNA, true);
                 if (resultError != (TFlxFormulaErrorValue)255) return resultError;
 
                 if (resultFirst != null)
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
             ConversionType lookupFirst, lookupLast;
             object[,] lookupArray;
-            TFlxFormulaErrorValue lookupError = IsTypeFunction.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
+            TFlxFormulaErrorValue lookupError = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
             if (lookupError != (TFlxFormulaErrorValue)255) return lookupError;
             if (lookupFirst != null && lookupLast != null)
                 if (!(lookupFirst.Defaulto == lookupLast.Defaulto && lookupFirst.FireMethod == lookupLast.FireMethod)) return TFlxFormulaErrorValue.ErrValue;

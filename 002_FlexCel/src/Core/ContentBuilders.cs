@@ -225,7 +225,7 @@ namespace FlexCel.Core
 								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
 
 								bool v;
-                                if (IsTypeFunction.UpdateSeats(d, out v))
+                                if (TParsedToken.UpdateSeats(d, out v))
 								{
 									// The first TRUE ends the scan.
 									if (v) return true;
@@ -253,11 +253,11 @@ namespace FlexCel.Core
 			bool v;
 			if (CTLastInfo == null) return EWContained;
 
-            if (!IsTypeFunction.UpdateSeats(CTLastInfo, out v)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(CTLastInfo, out v)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool v2;
 			if (EWContained == null) return CTLastInfo;
-            if (!IsTypeFunction.UpdateSeats(EWContained, out v2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(EWContained, out v2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v || v2;
 		}
@@ -340,7 +340,7 @@ namespace FlexCel.Core
 								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
 
 								bool v;
-                                if (IsTypeFunction.UpdateSeats(d, out v))
+                                if (TParsedToken.UpdateSeats(d, out v))
 								{
 									res ^= v;
 									errorIfAllFalse = true;
@@ -364,11 +364,11 @@ namespace FlexCel.Core
 
 			bool v;
 			if (ewa == null) return ewb;
-			if (!IsTypeFunction.UpdateSeats(ewa, out v)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(ewa, out v)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool v2;
 			if (ewb == null) return ewa;
-			if (!IsTypeFunction.UpdateSeats(ewb, out v2)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(ewb, out v2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v ^ v2;
 		}
@@ -431,7 +431,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Two of these are equal only when the base check passes and both hold the same value.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction LocalEndPoint)
+		internal override bool GetCursorPos(TParsedToken LocalEndPoint)
 		{
 			if (!base.GetCursorPos(LocalEndPoint))
 				return false;
@@ -448,7 +448,7 @@ namespace FlexCel.Core
 			return this.mNext;
 		}
 
-		internal override IsTypeFunction GetUsername()
+		internal override TParsedToken GetUsername()
 		{
 			return new ASomethingDoer(mNext);
 		}
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 	/// A constant array. Evaluation always hands the aggregator a clone, so the stored array stays
 	/// unchanged.
 	/// </summary>
-	internal class UpdateReason: IsTypeFunction
+	internal class UpdateReason: TParsedToken
 	{
 		#region Variables
 		private readonly TracedNode FH;
@@ -496,7 +496,7 @@ namespace FlexCel.Core
 		/// Returns itself when the token kind is unchanged; otherwise it returns a new instance
 		/// that shares the same array.
 		/// </summary>
-		internal override IsTypeFunction ConditionalOr(TracedNode rd, HttpEncoder secrecy)
+		internal override TParsedToken ConditionalOr(TracedNode rd, HttpEncoder secrecy)
 		{
 			if (FH == rd) return this;
 			return new UpdateReason(rd, _dataToLog);
@@ -518,7 +518,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction passWhich)
+		internal override bool GetCursorPos(TParsedToken passWhich)
 		{
 			if (!base.GetCursorPos(passWhich))
 				return false;
@@ -541,7 +541,7 @@ namespace FlexCel.Core
 			return true;
 		}
 		
-		internal override IsTypeFunction GetUsername()
+		internal override TParsedToken GetUsername()
 		{
 			return this;
 		}

@@ -22,7 +22,7 @@ namespace FlexCel.Core
                 object eResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (eResult is TFlxFormulaErrorValue) return eResult;
                 TFlxFormulaErrorValue er;
-                if (!IsTypeFunction.SpecTestSub(eResult, out e, out er)) return er;
+                if (!TParsedToken.SpecTestSub(eResult, out e, out er)) return er;
 
                 if (e < 1 || e > 12) return FlxFormulaErrorValue.ErrNum;
             }

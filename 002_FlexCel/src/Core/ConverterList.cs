@@ -25,12 +25,12 @@ namespace FlexCel.Core
             double Yield;
             object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (CPC is TFlxFormulaErrorValue) return CPC;
-            if(!IsTypeFunction.Whitespace(CPC, out Yield, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if(!TParsedToken.Whitespace(CPC, out Yield, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double Pmt;
             object Price = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (Price is TFlxFormulaErrorValue) return Price;
-            if(!IsTypeFunction.Whitespace(Price, out Pmt, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if(!TParsedToken.Whitespace(Price, out Pmt, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             //Get the rest
             object[] Somethings = new object[1];

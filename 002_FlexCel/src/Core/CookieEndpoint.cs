@@ -20,7 +20,7 @@ namespace FlexCel.Core
                 // The stack depth is saved and restored around each argument, so an argument that
                 // leaves extra entries does not unbalance the rest.
                 int macroNameStackSize = Highlight.AssignTest();
-                args[i] = IsTypeFunction.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Dates1904);
+                args[i] = TParsedToken.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Dates1904);
                 Highlight.FillProperties(macroNameStackSize);
 				if (!Highlight.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			return IsTypeFunction.TestOkZero(Properties, OperationId);
+			return TParsedToken.TestOkZero(Properties, OperationId);
 		}
         internal override object GetValues(TParsedTokenList DependencyType, TFormulaCellContext NancyEngine, TEvalState RandomBytes, TEvaluationId Surname)
         {

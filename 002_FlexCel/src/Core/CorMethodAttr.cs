@@ -22,7 +22,7 @@ namespace FlexCel.Core
             if (sizeValue is TFlxFormulaErrorValue) return sizeValue;
 
             TFlxFormulaErrorValue sizeError;				
-            if (!IsTypeFunction.SpecTestSub(sizeValue , out size, out sizeError)) return sizeError;
+            if (!TParsedToken.SpecTestSub(sizeValue , out size, out sizeError)) return sizeError;
             // Size is truncated to an integer before this check, so anything below one is
             // rejected.
             if (size < 1){return TFlxFormulaErrorValue.ErrNum;}
@@ -31,7 +31,7 @@ namespace FlexCel.Core
             object stdDevValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);
             if (stdDevValue is TFlxFormulaErrorValue) return stdDevValue;	
 
-            if (!IsTypeFunction.TryHandleChar(stdDevValue, out stdDev, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
+            if (!TParsedToken.TryHandleChar(stdDevValue, out stdDev, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
             if (stdDev <= 0D){return TFlxFormulaErrorValue.ErrNum;}
 
             double alpha;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;	
 
 
-            if (!IsTypeFunction.TryHandleChar(alphaValue, out alpha, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
+            if (!TParsedToken.TryHandleChar(alphaValue, out alpha, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
             // Alpha must lie strictly between 0 and 1 so that alpha / 2 is a valid probability.
             if (alpha <= 0D || alpha >= 1D) {return TFlxFormulaErrorValue.ErrNum;}
 

@@ -13,14 +13,14 @@ namespace FlexCel.Core
     /// </summary>
     internal class LogReader
     {
-        private readonly List<IsTypeFunction> ChatWrite;
+        private readonly List<TParsedToken> ChatWrite;
 
         internal LogReader()
         {
-            ChatWrite = new List<IsTypeFunction>();
+            ChatWrite = new List<TParsedToken>();
         }
 
-        internal IsTypeFunction this[int Ellipsis]
+        internal TParsedToken this[int Ellipsis]
         {
             get { return ChatWrite[Ellipsis]; }
             set { ChatWrite[Ellipsis] = value; }
@@ -32,7 +32,7 @@ namespace FlexCel.Core
         /// </summary>
         internal int RequiredArity { get { return ChatWrite.Count; } }
 
-        internal void UploadFields(IsTypeFunction BindingMode)
+        internal void UploadFields(TParsedToken BindingMode)
         {
             ChatWrite.Add(BindingMode);
         }
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// Operand may equal RequiredArity, which appends the token at the end; any larger value
         /// throws.
         /// </summary>
-        internal void DoMiter(int Operand, IsTypeFunction ShowRequestId)
+        internal void DoMiter(int Operand, TParsedToken ShowRequestId)
         {
             ChatWrite.Insert(Operand, ShowRequestId);
         }
@@ -58,7 +58,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void OtherMethod(BsonTypeMapper CurrentMember)
         {
-            foreach (IsTypeFunction item in CurrentMember) ChatWrite.Add(item);
+            foreach (TParsedToken item in CurrentMember) ChatWrite.Add(item);
         }
 
         internal void SingleWrite()
@@ -82,7 +82,7 @@ namespace FlexCel.Core
         /// a new SubItemDto on each call, built from the operator's numeric value cast to a byte; a
         /// value above 255 keeps only its low eight bits.
         /// </summary>
-        public static IsTypeFunction Output(TOperator ErrorStream) =>
+        public static TParsedToken Output(TOperator ErrorStream) =>
             ErrorStream switch
             {
                 TOperator.Neg => IntRect.TheContent,
@@ -472,7 +472,7 @@ namespace FlexCel.Core
     /// Base for constant tokens that need no extra data; the value passed to the base constructor
     /// is always zero.
     /// </summary>
-    internal abstract class NameSnippet : IsTypeFunction
+    internal abstract class NameSnippet : TParsedToken
     {
         internal NameSnippet()
             : base(0)
@@ -517,7 +517,7 @@ namespace FlexCel.Core
         /// TextResponse, and both hold the same value. A null or a token of a different type gives
         /// false.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction DateEntered)
+        internal override bool GetCursorPos(TParsedToken DateEntered)
         {
             if (!base.GetCursorPos(DateEntered)) return false;
             TextResponse other = DateEntered as TextResponse;
@@ -535,7 +535,7 @@ namespace FlexCel.Core
         /// Copying builds a new instance with the same value, so the copy compares equal to the
         /// original under InvocableRule2 while being a separate object.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new TextResponse(NewState);
         }

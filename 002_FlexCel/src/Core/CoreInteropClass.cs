@@ -283,7 +283,7 @@ namespace FlexCel.Core
 			object[,] av = null;
 			// The first operand read becomes av and the second av2. The result has av2's rows and
 			// av's columns, and cell [j,i] sums av2[j,k] * av[k,i].
-			TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(Descrption, FolderSize, IsOneInteger, NullByteArray, out ctr1, out ctr2, out av, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(Descrption, FolderSize, IsOneInteger, NullByteArray, out ctr1, out ctr2, out av, TFlxFormulaErrorValue.ErrValue, true);
 			// The value 255 means no error was found; any other value is returned as the error.
 			if (err != unchecked((TFlxFormulaErrorValue)255)) return err;
 
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 			ConversionType ctr3 = null;
 			ConversionType ctr4 = null;
 			object[,] av2 = null;
-			TFlxFormulaErrorValue err2 = IsTypeFunction.SetFontFamily(Descrption, FolderSize, IsOneInteger, NullByteArray, out ctr3, out ctr4, out av2, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(Descrption, FolderSize, IsOneInteger, NullByteArray, out ctr3, out ctr4, out av2, TFlxFormulaErrorValue.ErrValue, true);
 			if (err2 != unchecked((TFlxFormulaErrorValue)255)) return err2;
 
 			int rowCount2 = 0;
@@ -362,7 +362,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			return IsTypeFunction.SetFullName(ret);
+			return TParsedToken.SetFullName(ret);
 		}
 
         [return: Alias("TFormulaValue")]
@@ -455,12 +455,12 @@ namespace FlexCel.Core
 			// then follow in that order.
 			if (RouteInvoker.Length > 2)
 			{
-				if (!IsTypeFunction.ApplyInputType(RouteInvoker[count], out minDigits, out err)) return err;
+				if (!TParsedToken.ApplyInputType(RouteInvoker[count], out minDigits, out err)) return err;
 				count++;
 			}
 
 			int iRadix;
-			if (!IsTypeFunction.ApplyInputType(RouteInvoker[count], out iRadix, out err)) return err;
+			if (!TParsedToken.ApplyInputType(RouteInvoker[count], out iRadix, out err)) return err;
 			count++;
 
 			// The radix must be between 2 and 36, otherwise ErrNum.
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 
 			long value;
 			// The value must be at least 0 and below 2^53.
-			if (!IsTypeFunction.AddMarshalInfo(RouteInvoker[count], 0, 9007199254740991, true, out value, out err)) return err;
+			if (!TParsedToken.AddMarshalInfo(RouteInvoker[count], 0, 9007199254740991, true, out value, out err)) return err;
 
 			string str = GetXrdsUrl(value, iRadix);
 			// For example, 5 in base 2 with a minimum of 8 gives "00000101". A longer result is
@@ -936,15 +936,15 @@ namespace FlexCel.Core
             object[,] av3 = null;
 
             int n1 = 0;
-            object err = IsTypeFunction.Commands2(ChunkFooter, Yesterday, Session, EndColumn, ref n1, out av);
+            object err = TParsedToken.Commands2(ChunkFooter, Yesterday, Session, EndColumn, ref n1, out av);
             if (err != null) return err;
 
             int n2 = 0;
-            err = IsTypeFunction.Commands2(ChunkFooter, Yesterday, Session, EndColumn, ref n2, out av2);
+            err = TParsedToken.Commands2(ChunkFooter, Yesterday, Session, EndColumn, ref n2, out av2);
             if (err != null) return err;
 			
 			string t = string.Empty;
-			err = IsTypeFunction.EndClearPages(ChunkFooter, Yesterday, Session, EndColumn, ref t, out av3);
+			err = TParsedToken.EndClearPages(ChunkFooter, Yesterday, Session, EndColumn, ref t, out av3);
             if (err != null) return err;
 
             if (av != null || av3 != null || av2 != null)
@@ -952,18 +952,18 @@ namespace FlexCel.Core
                 object[,] args = null;
 				// Sizes the result from the array arguments. Cells whose arguments cannot be read
 				// keep what RemovePair or ResolveCref left there.
-				IsTypeFunction.Populate(ref av, ref av3, ref av2, n1, t, n2, out args);
+				TParsedToken.Populate(ref av, ref av3, ref av2, n1, t, n2, out args);
                 for (int i = 0; i < args.GetLength(0); i++)
                 {
                     for (int j = 0; j < args.GetLength(1); j++)
                     {
-                        if (IsTypeFunction.RemovePair(ref args, ref av, i, j, out n1) &&
-                            IsTypeFunction.RemovePair(ref args, ref av2, i, j, out n2) &&
-                            IsTypeFunction.ResolveCref(ref args, ref av3, i, j, out t))
+                        if (TParsedToken.RemovePair(ref args, ref av, i, j, out n1) &&
+                            TParsedToken.RemovePair(ref args, ref av2, i, j, out n2) &&
+                            TParsedToken.ResolveCref(ref args, ref av3, i, j, out t))
                             args[i, j] = MakePrimitive(t, n2, n1);
                     }
                 }
-                return IsTypeFunction.SetFullName(args);
+                return TParsedToken.SetFullName(args);
             }
             return MakePrimitive(t, n2, n1);
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
             double cFirst = 0;
 
             object[,] OpMathValues;
-            object Rs = IsTypeFunction.CreateBundle(DbBinaryType, ContentLength, IsGranted, NumMessages, ref cFirst, out OpMathValues);
+            object Rs = TParsedToken.CreateBundle(DbBinaryType, ContentLength, IsGranted, NumMessages, ref cFirst, out OpMathValues);
             // A non-null result from CreateBundle ends evaluation and is returned unchanged.
             if (Rs != null) return Rs;
 
@@ -29,7 +29,7 @@ namespace FlexCel.Core
                     {
                         // Cells for which BlobTypeHeader returns false are never passed to
                         // InPlaceDivRem.
-                        if (IsTypeFunction.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Dates1904))
+                        if (TParsedToken.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Dates1904))
                         {
                             // OverflowException derives from ArithmeticException, so its handler
                             // must stay above that one; otherwise overflow would give ErrValue
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(newOp);
+                return TParsedToken.SetFullName(newOp);
             }
 
             // On the single-value path, exceptions from InPlaceDivRem are not mapped to error

@@ -38,32 +38,32 @@ namespace FlexCel.Core
 
             object end_periodTmp = fmla.OffsetPolygons(parms, currnode, r);
             if (end_periodTmp is TFlxFormulaErrorValue) return end_periodTmp;
-            if (!IsTypeFunction.Whitespace(end_periodTmp, out end_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(end_periodTmp, out end_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (end_period < 1) return TFlxFormulaErrorValue.ErrNum;
 
             object start_periodTmp = fmla.OffsetPolygons(parms, currnode, r);
             if (start_periodTmp is TFlxFormulaErrorValue) return start_periodTmp;
-            if (!IsTypeFunction.Whitespace(start_periodTmp, out start_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(start_periodTmp, out start_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (start_period < 1) return TFlxFormulaErrorValue.ErrNum;
             // Start and end are both bounded to 1 through nper, and start must not be after end.
             if (end_period < start_period) return TFlxFormulaErrorValue.ErrNum;
 
             object pvObj = fmla.OffsetPolygons(parms, currnode, r);
             if (pvObj is TFlxFormulaErrorValue) return pvObj;
-            if (!IsTypeFunction.Whitespace(pvObj, out pv, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(pvObj, out pv, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Unlike PMT and IPMT, the present value, period count and rate must all be strictly
             // positive here.
             if (pv <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object nperTmp = fmla.OffsetPolygons(parms, currnode, r);
             if (nperTmp is TFlxFormulaErrorValue) return nperTmp;
-            if (!IsTypeFunction.Whitespace(nperTmp, out nper, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(nperTmp, out nper, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (nper <= 0) return TFlxFormulaErrorValue.ErrNum;
             if (end_period > nper) return TFlxFormulaErrorValue.ErrNum;
 
             object rateTmp = fmla.OffsetPolygons(parms, currnode, r);
             if (rateTmp is TFlxFormulaErrorValue) return rateTmp;
-            if (!IsTypeFunction.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (rate <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             // A null result means every argument was read and validated.

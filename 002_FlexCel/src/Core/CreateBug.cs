@@ -20,14 +20,14 @@ namespace FlexCel.Core
 			object[,] val;
 			// Array input is mapped element by element into an array of the same shape; a scalar
 			// is passed straight through.
-			if (IsTypeFunction.RegisterSkills(event_, out errNums, out val)) {
+			if (TParsedToken.RegisterSkills(event_, out errNums, out val)) {
 				for (int i = 0; i < errNums.GetLength(0); i++) {
 					for (int j = 0; j < errNums.GetLength(1); j++)
 					{
 						errNums[i, j] = GetNestedType(val[i, j]);
 					}
 				}
-				return IsTypeFunction.SetFullName(errNums);
+				return TParsedToken.SetFullName(errNums);
 			}
 			else
 				return GetNestedType(event_);

@@ -170,7 +170,7 @@ namespace FlexCel.Core
                 if (!(searchArg is BlobContext))
                 {
                     TFlxFormulaErrorValue searchErr;
-                    if (!IsTypeFunction.SpecTestSub(searchArg, out searchMode, out searchErr)) return searchErr;
+                    if (!TParsedToken.SpecTestSub(searchArg, out searchMode, out searchErr)) return searchErr;
                     // Valid search modes are -2, -1, 1 and 2. Zero and anything outside that set
                     // give #VALUE.
                     if (searchMode > 2 || searchMode < -2) return TFlxFormulaErrorValue.ErrValue;
@@ -185,7 +185,7 @@ namespace FlexCel.Core
                 if (!(matchArg is BlobContext))
                 {
                     TFlxFormulaErrorValue matchErr;
-                    if (!IsTypeFunction.SpecTestSub(matchArg, out matchMode, out matchErr)) return matchErr;
+                    if (!TParsedToken.SpecTestSub(matchArg, out matchMode, out matchErr)) return matchErr;
                     // Match mode must lie between -1 and 2. An omitted value stays 0.
                     if (matchMode > 2 || matchMode < -1) return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -202,14 +202,14 @@ namespace FlexCel.Core
             }
             // The not-found value is converted here even when it is the default error, so every
             // search path gets the same form.
-            notFound = IsTypeFunction.ReadFile(notFound, context.Dates1904);
+            notFound = TParsedToken.ReadFile(notFound, context.Dates1904);
 
             ConversionType retAddr1 = null;
             ConversionType retAddr2 = null;
             object[,] retArray = null;
             if (!isMatch)
             {
-                TFlxFormulaErrorValue retErr = IsTypeFunction.GetStackValue(stack, context, proxy, watcher, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+                TFlxFormulaErrorValue retErr = TParsedToken.GetStackValue(stack, context, proxy, watcher, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
                 if (retErr != NoError) return retErr;
                 if (retAddr1 != null)
                 {
@@ -222,7 +222,7 @@ namespace FlexCel.Core
             ConversionType lookAddr1 = null;
             ConversionType lookAddr2 = null;
             object[,] lookArray = null;
-            TFlxFormulaErrorValue lookErr = IsTypeFunction.GetStackValue(stack, context, proxy, watcher, out lookAddr1, out lookAddr2, out lookArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+            TFlxFormulaErrorValue lookErr = TParsedToken.GetStackValue(stack, context, proxy, watcher, out lookAddr1, out lookAddr2, out lookArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
             if (lookErr != NoError) return lookErr;
             if (lookAddr1 != null && lookAddr2 != null)
             {
@@ -317,7 +317,7 @@ namespace FlexCel.Core
             // This runs after the size checks. The lambdas below read lookAddr1 when they are
             // called, so they see any change made here. A search from the last row keeps the range's
             // end: the empty rows after the used ones are met from there, and its scan caps itself.
-            if (searchMode != -1) IsTypeFunction.TestVerbose(ref lookAddr1, ref lookAddr2);
+            if (searchMode != -1) TParsedToken.TestVerbose(ref lookAddr1, ref lookAddr2);
 
             if (vertical)
             {

@@ -15,13 +15,13 @@ namespace FlexCel.Core
             // deviation, the mean and finally the x value.
             object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.UpdateSeats(valx, out cum))
+            if (!TParsedToken.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double alpha;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
@@ -29,13 +29,13 @@ namespace FlexCel.Core
             double x;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out x, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double ord;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out ord, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out ord, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Standardised distance from the mean, e.g. x 3, mean 1, deviation 2 gives 1.

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// Returns the stored entry, or creates and stores one so later calls reuse the same
 		/// object.
 		/// </summary>
-		internal IsTypeFunction PlusTest(ConferenceDao kind, byte code, bool secondary)
+		internal TParsedToken PlusTest(ConferenceDao kind, byte code, bool secondary)
 		{
 			if (TargetThread.AskTaskContent(kind, code, secondary, out var entry)) return entry;
 

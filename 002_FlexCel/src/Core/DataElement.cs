@@ -25,7 +25,7 @@ namespace FlexCel.Core
                 if (RowObj is TFlxFormulaErrorValue) return RowObj;
                 TFlxFormulaErrorValue ret;
 
-                if (!IsTypeFunction.SetFieldValue(RowObj, out row, out ret))
+                if (!TParsedToken.SetFieldValue(RowObj, out row, out ret))
                 {
                     return ret;
                 }
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
             double Col;
             if (ColObj is TFlxFormulaErrorValue) return ColObj;
-            if (!IsTypeFunction.WithMany(ColObj, out Col, IsFire.Dates1904))
+            if (!TParsedToken.WithMany(ColObj, out Col, IsFire.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return HandleWhere(Col, row, IsFailed, IsFire, new Checked(Col), HasCoordinates, Repeatinterval);

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			object obj = tokens.OffsetPolygons(context, state, stack);
 			if (obj is TFlxFormulaErrorValue) return obj;
 
-			if (IsTypeFunction.RegisterSkills(obj, out object[,] objArr, out object[,] resArr))
+			if (TParsedToken.RegisterSkills(obj, out object[,] objArr, out object[,] resArr))
 			{
 				for (int r = 0; r < objArr.GetLength(0); r++)
 				{
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 						objArr[r, c] = ToValue(resArr[r, c], context.Dates1904);
 					}
 				}
-				return IsTypeFunction.SetFullName(objArr);
+				return TParsedToken.SetFullName(objArr);
 			}
 			else
 			{
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			if (value is DateTime) return FlxDateTime.ToOADate((DateTime)value, dates1904);
 
 			double ad = 0;
-			if (IsTypeFunction.TryHandleChar(value, out ad, dates1904))
+			if (TParsedToken.TryHandleChar(value, out ad, dates1904))
 				return ad;
 			
 			return TFlxFormulaErrorValue.ErrValue;

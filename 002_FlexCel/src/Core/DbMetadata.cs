@@ -35,14 +35,14 @@ namespace FlexCel.Core
             int MaxCol;
             ConversionType FieldsListRegion;
             ConversionType FullFieldsListRegion;
-            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out FieldsListRegion, out FullFieldsListRegion, out inputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out FieldsListRegion, out FullFieldsListRegion, out inputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
                 return RangeError;
             }
 
             object SizeResult;
-            if (!IsTypeFunction.IsInReplace2(FieldsListRegion, FullFieldsListRegion, inputRange, out MaxRow, out MaxCol, out SizeResult))
+            if (!TParsedToken.IsInReplace2(FieldsListRegion, FullFieldsListRegion, inputRange, out MaxRow, out MaxCol, out SizeResult))
             {
                 return SizeResult;
             }
@@ -114,7 +114,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < b.GetLength(0); i++)
                     {
                         int Expire;
-                        if (!IsTypeFunction.SpecTestSub(b[i, 0], out Expire, out a)) { return a; }
+                        if (!TParsedToken.SpecTestSub(b[i, 0], out Expire, out a)) { return a; }
                         if (!IsWarnEnabled(i, Expire)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -125,7 +125,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < b.GetLength(1); i++)
                     {
                         int Expire;
-                        if (!IsTypeFunction.SpecTestSub(b[0, i], out Expire, out a)) { return a; }
+                        if (!TParsedToken.SpecTestSub(b[0, i], out Expire, out a)) { return a; }
                         if (!IsWarnEnabled(i, Expire)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             else
             {
                 int Expire;
-                if (!IsTypeFunction.SpecTestSub(PropertyList, out Expire, out a)) { return a; }
+                if (!TParsedToken.SpecTestSub(PropertyList, out Expire, out a)) { return a; }
                 if (!IsWarnEnabled(0, Expire)) return TFlxFormulaErrorValue.ErrValue;
             }
             return (TFlxFormulaErrorValue)255;

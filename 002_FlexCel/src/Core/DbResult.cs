@@ -26,7 +26,7 @@ internal sealed class DbResult : BsonSymbol
 			return modeValue;
 		}
 		TFlxFormulaErrorValue error;
-		if (!IsTypeFunction.ApplyInputType(modeValue, out var mode, out error))
+		if (!TParsedToken.ApplyInputType(modeValue, out var mode, out error))
 		{
 			return error;
 		}
@@ -39,7 +39,7 @@ internal sealed class DbResult : BsonSymbol
 		{
 			return functionValue;
 		}
-		if (!IsTypeFunction.ApplyInputType(functionValue, out var functionIndex, out error))
+		if (!TParsedToken.ApplyInputType(functionValue, out var functionIndex, out error))
 		{
 			return error;
 		}

@@ -50,10 +50,10 @@ namespace FlexCel.Core
 
 		public static object GoToFile1 (ExcelFile Matching, int FlushTimeout, int TheTextBox, int FSyncTrue, int LoadedSchemas, int CodeMappings, object IsDefaultValue, TEvalState DataTypeId, TEvaluationId PostComments, bool BTreeMatches, HtmlResponse ValidationData, object MultipleEntry, Func<int, object> WriteLineImpl)
         {
-            object DailyToken = IsTypeFunction.ReadFile(IsDefaultValue, Matching.OptionsDates1904);
+            object DailyToken = TParsedToken.ReadFile(IsDefaultValue, Matching.OptionsDates1904);
             int Shift1 = 0;
             int Shift2 = 0;
-            IsTypeFunction.SendRunnerPage(ref Shift1, ref Shift2, ref TheTextBox, ref FSyncTrue, ref LoadedSchemas, ref CodeMappings);
+            TParsedToken.SendRunnerPage(ref Shift1, ref Shift2, ref TheTextBox, ref FSyncTrue, ref LoadedSchemas, ref CodeMappings);
 
             bool isQuietTraceQuote = ValidationData == HtmlResponse.PermToken || ValidationData == HtmlResponse.PInvokeImpl;
             if (Matching.Identifier != null)
@@ -97,7 +97,7 @@ namespace FlexCel.Core
                 // which keeps the cache's progress counter moving forward.
                 int CollectionIndex = BTreeMatches ? checked(TheTextBox + HReversePolish - Last) : Last;
                 object PrevElement = Matching.Adjust(FlushTimeout, CollectionIndex, FSyncTrue, -1, DataTypeId, PostComments);
-                object EndPos = IsTypeFunction.ReadFile(PrevElement, Matching.OptionsDates1904);
+                object EndPos = TParsedToken.ReadFile(PrevElement, Matching.OptionsDates1904);
 
                 // Only rows not yet seen by the cache are fed into it.
                 if (Matching.Identifier != null && Last > First)
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 
         private static bool IsNullable(object ADC34)
         {
-            return IsTypeFunction.AppendType(ADC34 as string);
+            return TParsedToken.AppendType(ADC34 as string);
         }
 
 		protected override object CreateManager(object[,] IsFire, object Selector, int BirthdayDate, bool IsDictionary)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
 		public static object FormatList(object[,] IsNested, object SubNarf, bool Lightness, bool RouteUrl, HtmlResponse Charset, object RogueProperty, Func<int, object> NumberOfYields)
         {
-            object DailyToken = IsTypeFunction.ReadFile(SubNarf, Lightness);
+            object DailyToken = TParsedToken.ReadFile(SubNarf, Lightness);
 			int TotalRows = IsNested.GetLength(0);
 
             object SetQuoteStyle = null;
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 				// When RouteUrl is true, rows are read from last to first, so the first match
 				// found is the last one in the array.
 				int CollectionIndex = RouteUrl == true ? checked(TotalRows - 1 - Row) : Row;
-                object Len = IsTypeFunction.ReadFile(IsNested[CollectionIndex, 0], Lightness);
+                object Len = TParsedToken.ReadFile(IsNested[CollectionIndex, 0], Lightness);
 								
 				if (TestCAsA(Len, DailyToken, Charset == HtmlResponse.LastWritten)) return NumberOfYields(CollectionIndex);
 				SetQuoteStyle = EnsureVisible(Charset, SetQuoteStyle, Len, DailyToken, ref SetQuoteValue, CollectionIndex);
@@ -182,9 +182,9 @@ namespace FlexCel.Core
             // A binary search needs an ordering, so the exact-only mode is rejected with a value
             // error.
             if (Primary == HtmlResponse.LastWritten) return TFlxFormulaErrorValue.ErrValue;
-            object SearchValue = IsTypeFunction.ReadFile(DailyToken, ViewModelPath.OptionsDates1904);
+            object SearchValue = TParsedToken.ReadFile(DailyToken, ViewModelPath.OptionsDates1904);
             int SearchStart = 0, First = 0;
-            IsTypeFunction.SendRunnerPage(ref SearchStart, ref First, ref AnotherId, ref IsLcid, ref GuidValue, ref BaseIdentifier);
+            TParsedToken.SendRunnerPage(ref SearchStart, ref First, ref AnotherId, ref IsLcid, ref GuidValue, ref BaseIdentifier);
 
             bool RangeTypeQuote;
             return TestFullOptions(ViewModelPath, Bookmark, AnotherId, IsLcid, GuidValue, BaseIdentifier, SearchValue, WholeSalePrice, AccessTokenUrl, DatabaseName, Chunks, Primary, ExpirationTime, out RangeTypeQuote, MockDatabase, AnotherId, GuidValue);
@@ -205,7 +205,7 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue Noir = TFlxFormulaErrorValue.ErrNA;
                 // A null cell compares as equal, so Noir keeps its ErrNA value and goes down the
                 // error path instead of being taken as a match.
-                int CompReturn = RParen == null ? 0 : IsTypeFunction.SetMin(IsTypeFunction.ReadFile(RParen, BinaryData.OptionsDates1904), VersionMajor, out Noir);
+                int CompReturn = RParen == null ? 0 : TParsedToken.SetMin(TParsedToken.ReadFile(RParen, BinaryData.OptionsDates1904), VersionMajor, out Noir);
                 if (Noir != NoError)
                 {
                     // A comparison error at the probe means the probe cannot steer the search, so
@@ -263,7 +263,7 @@ namespace FlexCel.Core
                 object Shortcut = BinaryData.Adjust(ContinueKind, checked(AString + Low), TimeDelta, -1, RawBytes, ResetPeriod);
                 // A blank cell counts as a hit only for a nearest-larger search that is not asking
                 // for the last match.
-                if (IsTypeFunction.GetCharAt(Shortcut, VersionMajor) || (Shortcut == null && !KeysAsRegexs && DefaultSize == HtmlResponse.PermToken))
+                if (TParsedToken.GetCharAt(Shortcut, VersionMajor) || (Shortcut == null && !KeysAsRegexs && DefaultSize == HtmlResponse.PermToken))
 				{
                     return Callstack(checked(AString + Low));
 				}
@@ -317,7 +317,7 @@ namespace FlexCel.Core
             // Binary search over an array has no exact-only mode. That combination gives a value
             // error.
             if (AsBsonNull == HtmlResponse.LastWritten) return TFlxFormulaErrorValue.ErrValue;
-            object DailyToken = IsTypeFunction.ReadFile(ContainerPort, MemberMapping);
+            object DailyToken = TParsedToken.ReadFile(ContainerPort, MemberMapping);
             int Low = 0;
 			int High = IdeTokenCache.GetLength(0);
 
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 				int IteratorBegin = checked(ProvenancePath + Exceptions) / 2;
 
                 TFlxFormulaErrorValue ABinarySearchError;
-                int CompReturn = IsTypeFunction.SetMin(CreateInstance[IteratorBegin, 0], Geolocation, out ABinarySearchError);
+                int CompReturn = TParsedToken.SetMin(CreateInstance[IteratorBegin, 0], Geolocation, out ABinarySearchError);
 
                 if (ABinarySearchError != NoError)
                 {
@@ -389,8 +389,8 @@ namespace FlexCel.Core
 			{
 				object KeysDual = CreateInstance[ProvenancePath, 0];
                 // Only a proper match keeps a caller from searching the lower part.
-                SourceFile = IsTypeFunction.GetCharAt(KeysDual, Geolocation);
-                if (IsTypeFunction.GetCharAt(KeysDual, Geolocation) || (KeysDual == null && !Second && UserId == HtmlResponse.PermToken))
+                SourceFile = TParsedToken.GetCharAt(KeysDual, Geolocation);
+                if (TParsedToken.GetCharAt(KeysDual, Geolocation) || (KeysDual == null && !Second && UserId == HtmlResponse.PermToken))
 				{
                     return BeginLine(ProvenancePath);
 				}

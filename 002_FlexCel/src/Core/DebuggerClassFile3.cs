@@ -47,7 +47,7 @@ namespace FlexCel.Core
 						{
 							TFlxFormulaErrorValue err;
 							int intVal;
-							if (!IsTypeFunction.SpecTestSub(arr[r,c], out intVal, out err)) return err;
+							if (!TParsedToken.SpecTestSub(arr[r,c], out intVal, out err)) return err;
 							parents.Add(intVal);
 
 						}
@@ -56,21 +56,21 @@ namespace FlexCel.Core
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
-					if (!IsTypeFunction.SpecTestSub(o1, out intVal, out err)) return err;
+					if (!TParsedToken.SpecTestSub(o1, out intVal, out err)) return err;
 					parents.Add(intVal);
 				}
 			}
 
 			object[,] val;
 			ConversionType me; ConversionType setter; 
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			// 255 is the "no error" marker used throughout these helpers.
 			if (result != (TFlxFormulaErrorValue)255) return result;
 		
 
 			int start_row, start_col;
 			object resultResult;
-			if (!IsTypeFunction.IsInReplace2(me, setter, val, out start_row, out start_col, out resultResult)) return resultResult;
+			if (!TParsedToken.IsInReplace2(me, setter, val, out start_row, out start_col, out resultResult)) return resultResult;
 
 			// With no indexes there is nothing to select, so a value error is returned instead of
 			// an empty array.

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
-					if (!IsTypeFunction.SpecTestSub(o1, out intVal, out err)) return err;
+					if (!TParsedToken.SpecTestSub(o1, out intVal, out err)) return err;
 					widthSrc = intVal;
 
 					widthIsData = true;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
-					if (!IsTypeFunction.SpecTestSub(o2, out intVal, out err)) return err;
+					if (!TParsedToken.SpecTestSub(o2, out intVal, out err)) return err;
 					heightSrc = intVal;
 
 					heightIsData = true;
@@ -62,12 +62,12 @@ namespace FlexCel.Core
 
 			object[,] val;
 			ConversionType me; ConversionType setter; 
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != (TFlxFormulaErrorValue)255) return result;
 		
 			int width, height;
 			object resultError;
-			if (!IsTypeFunction.TestRgba(me, setter, val, out height, out width, out resultError, TFlxFormulaErrorValue.ErrRef)) return resultError;
+			if (!TParsedToken.TestRgba(me, setter, val, out height, out width, out resultError, TFlxFormulaErrorValue.ErrRef)) return resultError;
 
 			if (width <= 0 || height <= 0) return TFlxFormulaErrorValue.ErrValue;
 
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
-					if (!IsTypeFunction.SpecTestSub(o1, out intVal, out err)) return err;
+					if (!TParsedToken.SpecTestSub(o1, out intVal, out err)) return err;
 					height = intVal;
 				}
 			}
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
-					if (!IsTypeFunction.SpecTestSub(o2, out intVal, out err)) return err;
+					if (!TParsedToken.SpecTestSub(o2, out intVal, out err)) return err;
 					width = intVal;
 				}
 			}

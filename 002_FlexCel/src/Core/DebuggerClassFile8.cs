@@ -24,12 +24,12 @@ namespace FlexCel.Core
 
 			object[,] val;
 			ConversionType me; ConversionType setter;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != (TFlxFormulaErrorValue)255) return result;
 
 			int start_row, start_col;
 			object resultResult;
-			if (!IsTypeFunction.IsInReplace2(me, setter, val, out start_row, out start_col, out resultResult))return resultResult;
+			if (!TParsedToken.IsInReplace2(me, setter, val, out start_row, out start_col, out resultResult))return resultResult;
 
 			object[,] ret = Rebuild(start_row, start_col);
 
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 				cnvHyper.VersionField.NullSafeTrim(copt);
 				try
 				{
-					object r = IsTypeFunction.Answer(src.ResolvePrefix(sink, currentSlice, cnvHyper, ge));
+					object r = TParsedToken.Answer(src.ResolvePrefix(sink, currentSlice, cnvHyper, ge));
 
 					// The formula must return one value per slice; an array result stops the whole
 					// function with a calculation error.

@@ -78,13 +78,13 @@ namespace FlexCel.Core
 			double ad = 1;
 			if (a != null)
 			{
-				if (!IsTypeFunction.InvokeDispose(a, out ad, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.InvokeDispose(a, out ad, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double bd = 1;
 			if (b != null)
 			{
-				if (!IsTypeFunction.InvokeDispose(b, out bd, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.InvokeDispose(b, out bd, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			return ad * bd;

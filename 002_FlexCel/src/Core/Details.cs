@@ -40,7 +40,7 @@ namespace FlexCel.Core
         }
         protected static void SendRunnerPage(ref int RadialFailed, ref int CellInlineStr, ref int NonBlankAndSummaryAndFilteredItem, ref int StartRowContent, ref int NextStyle, ref int Style2)
         {
-            IsTypeFunction.Continuation(ref RadialFailed, ref CellInlineStr, ref NonBlankAndSummaryAndFilteredItem, ref StartRowContent, ref NextStyle, ref Style2);
+            TParsedToken.Continuation(ref RadialFailed, ref CellInlineStr, ref NonBlankAndSummaryAndFilteredItem, ref StartRowContent, ref NextStyle, ref Style2);
         }
         protected static object ScanAssembly(object PendingImports, bool FailingTasksCount)
         {
@@ -288,10 +288,10 @@ namespace FlexCel.Core
             // A null operand acts as a factor of 1, so combining with an empty part leaves the
             // other product unchanged.
             double taskName = 1;
-            if (Snippet_Task != null && !IsTypeFunction.CheckIdle(Snippet_Task, out taskName, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
+            if (Snippet_Task != null && !TParsedToken.CheckIdle(Snippet_Task, out taskName, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
 
             double i1 = 1;
-            if (Count != null && !IsTypeFunction.CheckIdle(Count, out i1, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
+            if (Count != null && !TParsedToken.CheckIdle(Count, out i1, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
 
             return taskName * i1;
         }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			if (args is TFlxFormulaErrorValue) return args;
 
 			// Values that CollapseText does not turn into a string give empty text, not an error.
-			string ts = IsTypeFunction.ReadFile(args, PostIOcontext.Dates1904) as string;
+			string ts = TParsedToken.ReadFile(args, PostIOcontext.Dates1904) as string;
 			if (ts == null)
 				return string.Empty;
 

@@ -14,17 +14,17 @@ internal sealed class DifferentItem: Article
 		// value (must be positive).
 		object u1i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
 		if (u1i is TFlxFormulaErrorValue) return u1i;
-		if (!IsTypeFunction.Whitespace(u1i, out double u1d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(u1i, out double u1d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u1d <= 0) return TFlxFormulaErrorValue.ErrNum;
 		
 
 		object i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!IsTypeFunction.Whitespace(i, out double p, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(i, out double p, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 		object u2i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
-		if (!IsTypeFunction.Whitespace(u2i, out double u2d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(u2i, out double u2d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		// Standardises ln(value) minus p over the divisor before handing it to IListInsert.

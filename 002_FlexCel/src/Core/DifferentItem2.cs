@@ -38,7 +38,7 @@ namespace FlexCel.Core
             {
                 object oa = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (oa is TFlxFormulaErrorValue) return oa;
-                if (!IsTypeFunction.TryHandleChar(oa, out guess, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(oa, out guess, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             int basis = 0;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
                 object ob = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (ob is TFlxFormulaErrorValue) return ob;
                 double D;
-                if (!IsTypeFunction.TryHandleChar(ob, out D, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(ob, out D, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (D != 0) basis = 1;
             }
 
@@ -56,23 +56,23 @@ namespace FlexCel.Core
             {
                 object oo = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (oo is TFlxFormulaErrorValue) return oo;
-                if (!IsTypeFunction.Whitespace(oo, out oldYield, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(oo, out oldYield, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double oldNet = 0;
             object oNetP = w.OffsetPolygons(tokenCount, variableName, funcOpt);
             if (oNetP is TFlxFormulaErrorValue) return oNetP;
-            if (!IsTypeFunction.Whitespace(oNetP, out oldNet, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(oNetP, out oldNet, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double price = 0;
             object opr = w.OffsetPolygons(tokenCount, variableName, funcOpt);
             if (opr is TFlxFormulaErrorValue) return opr;
-            if (!IsTypeFunction.Whitespace(opr, out price, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(opr, out price, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double redemption = 0;
             object oRed = w.OffsetPolygons(tokenCount, variableName, funcOpt);
             if (oRed is TFlxFormulaErrorValue) return oRed;
-            if (!IsTypeFunction.Whitespace(oRed, out redemption, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(oRed, out redemption, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (redemption <= 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -26,16 +26,16 @@ namespace FlexCel.Core
 
         private object CreateRadioRoute(object[,] iContext, object[,] pUrlAttr, bool pPkgPath)
         {
-            if (IsTypeFunction.VerifyHost(iContext, pUrlAttr))
+            if (TParsedToken.VerifyHost(iContext, pUrlAttr))
             {
                 for (int r = 0; r < iContext.GetLength(0); r++)
                     for (int c = 0; c < iContext.GetLength(1); c++)
                     {
                         double n1;
-                        if (!IsTypeFunction.Whitespace(iContext[r, c], out n1, pPkgPath))
+                        if (!TParsedToken.Whitespace(iContext[r, c], out n1, pPkgPath))
                             return TFlxFormulaErrorValue.ErrValue;
                         double n2;
-                        if (!IsTypeFunction.Whitespace(pUrlAttr[r, c], out n2, pPkgPath))
+                        if (!TParsedToken.Whitespace(pUrlAttr[r, c], out n2, pPkgPath))
                             return TFlxFormulaErrorValue.ErrValue;
 
                         iContext[r, c] = GetBoolValue(n1, n2);
@@ -67,10 +67,10 @@ namespace FlexCel.Core
                     if (iContext[r1, c1] is TFlxFormulaErrorValue) return iContext[r1, c1];
                     if (pUrlAttr[r2, c2] is TFlxFormulaErrorValue) return pUrlAttr[r2, c2];
                     double n1;
-                    if (!IsTypeFunction.Whitespace(iContext[r1, c1], out n1, pPkgPath))
+                    if (!TParsedToken.Whitespace(iContext[r1, c1], out n1, pPkgPath))
                         return TFlxFormulaErrorValue.ErrValue;
                     double n2;
-                    if (!IsTypeFunction.Whitespace(pUrlAttr[r2, c2], out n2, pPkgPath))
+                    if (!TParsedToken.Whitespace(pUrlAttr[r2, c2], out n2, pPkgPath))
                         return TFlxFormulaErrorValue.ErrValue;
                     ret[r, c] = GetBoolValue(n1, n2);
                 }
@@ -96,7 +96,7 @@ namespace FlexCel.Core
                 if (a2 == null)
                 {
                     double n;
-                    if (!IsTypeFunction.Whitespace(n2, out n, iRequest.Dates1904))
+                    if (!TParsedToken.Whitespace(n2, out n, iRequest.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                     a2 = new object[1, 1]; a2[0, 0] = n;
                 }
@@ -106,7 +106,7 @@ namespace FlexCel.Core
             if (a2 != null)
             {
                 double n;
-                if (!IsTypeFunction.Whitespace(n1, out n, iRequest.Dates1904))
+                if (!TParsedToken.Whitespace(n1, out n, iRequest.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 a1 = new object[1, 1]; a1[0, 0] = n;
@@ -115,11 +115,11 @@ namespace FlexCel.Core
             }
 
             double nn1;
-            if (!IsTypeFunction.Whitespace(n1, out nn1, iRequest.Dates1904))
+            if (!TParsedToken.Whitespace(n1, out nn1, iRequest.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double nn2;
-            if (!IsTypeFunction.Whitespace(n2, out nn2, iRequest.Dates1904))
+            if (!TParsedToken.Whitespace(n2, out nn2, iRequest.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return GetBoolValue(nn1, nn2);

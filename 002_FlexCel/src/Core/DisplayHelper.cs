@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 				if (!(val is BlobContext))
 				{
-					if (!IsTypeFunction.SpecTestSub(val, out width, out errValue))
+					if (!TParsedToken.SpecTestSub(val, out width, out errValue))
 						return errValue;
 					// A width or height of zero is a #REF! error. A missing one stays 0, which
 					// means the reference's own size is kept.
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 				if (!(val is BlobContext))
 				{
-					if (!IsTypeFunction.SpecTestSub(val, out height, out errValue))
+					if (!TParsedToken.SpecTestSub(val, out height, out errValue))
 						return errValue;
 					if (height == 0)
 						return TFlxFormulaErrorValue.ErrRef;
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 				val3 = args3[0,0];
 
 			int addrCol;
-			if (!IsTypeFunction.SpecTestSub(val3, out addrCol, out errValue))
+			if (!TParsedToken.SpecTestSub(val3, out addrCol, out errValue))
 				return errValue;
 
 			//Test rows
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 			if (args3 != null && args3.GetLength(0) > 0 && args3.GetLength(1) > 0)
 				val3 = args3[0,0];
 			int addrRow;
-			if (!IsTypeFunction.SpecTestSub(val3, out addrRow, out errValue))
+			if (!TParsedToken.SpecTestSub(val3, out addrRow, out errValue))
 				return errValue;
 			
 			// A negative size grows the range back from the offset cell, so col offset 5 with
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 			ConversionType addr2 = null;
 			object[,] ranges = null;
 			
-			TFlxFormulaErrorValue err = IsTypeFunction.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);
+			TFlxFormulaErrorValue err = TParsedToken.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);
 			if (err != TFlxFormulaErrorValue.ErrNone) return err;
 
 			startRow = addr1.GetterRole + addrRow;
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 				if (sheet1 != sheet2)
 					return TFlxFormulaErrorValue.ErrValue;
 				
-				IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref startRow, ref startCol, ref endRow, ref endCol);
+				TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref startRow, ref startCol, ref endRow, ref endCol);
 
                 object[,] ret = new object[endRow - startRow + 1, endCol - startCol + 1];
 				for (int i = 0; i < ret.GetLength(0); i++)
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 						if (r.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
 			}
 			else
 			{

@@ -16,11 +16,11 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Core
 {
-	internal abstract class DisposeMethod: IsTypeFunction
+	internal abstract class DisposeMethod: TParsedToken
 	{
 		protected DisposeMethod(int StreamId): base(StreamId) {}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}

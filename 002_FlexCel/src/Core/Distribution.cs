@@ -96,8 +96,8 @@ namespace FlexCel.Core
 				// The whole-number flag is accepted as an array or as a boolean. An empty argument
 				// leaves it false.
 				if (!(wholeNumberArg is BlobContext) && 
-					!IsTypeFunction.IsBaseProperty(wholeNumberArg, out wholeNumberArray) &&
-					!IsTypeFunction.UpdateSeats(wholeNumberArg, out wholeNumber)) return TFlxFormulaErrorValue.ErrValue;
+					!TParsedToken.IsBaseProperty(wholeNumberArg, out wholeNumberArray) &&
+					!TParsedToken.UpdateSeats(wholeNumberArg, out wholeNumber)) return TFlxFormulaErrorValue.ErrValue;
 			}
 		
 			maxValue = 1;
@@ -107,8 +107,8 @@ namespace FlexCel.Core
 				object maxArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (maxArg is TFlxFormulaErrorValue) return maxArg;
 				if (!(maxArg is BlobContext)
-					&& !IsTypeFunction.IsBaseProperty(maxArg, out maxArray)
-					&& !IsTypeFunction.Whitespace(maxArg, out maxValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					&& !TParsedToken.IsBaseProperty(maxArg, out maxArray)
+					&& !TParsedToken.Whitespace(maxArg, out maxValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 		
@@ -119,8 +119,8 @@ namespace FlexCel.Core
 				object minArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (minArg is TFlxFormulaErrorValue) return minArg;
 				if (!(minArg is BlobContext) 
-					&& !IsTypeFunction.IsBaseProperty(minArg, out minArray) 
-					&& !IsTypeFunction.Whitespace(minArg, out minValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					&& !TParsedToken.IsBaseProperty(minArg, out minArray) 
+					&& !TParsedToken.Whitespace(minArg, out minValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// The bounds are checked before rows and columns are read. An inverted or non-integral
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
 				if (!(columnsArg is BlobContext) &&
-					!IsTypeFunction.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError)) return columnsError;
+					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError)) return columnsError;
 				if (columns < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
 				if (!(rowsArg is BlobContext) &&
-					!IsTypeFunction.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
+					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
 				if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -163,15 +163,15 @@ namespace FlexCel.Core
 				{
 					// Per-cell bounds come from the argument arrays. A cell that cannot be read as
 					// the needed type yields #N/A instead of failing the whole result.
-					if (wholeNumberArray != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(wholeNumberArray, row, col), out wholeNumber))
+					if (wholeNumberArray != null && !TParsedToken.UpdateSeats(TParsedToken.EnumDiff(wholeNumberArray, row, col), out wholeNumber))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
-					else if (minArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(minArray, row, col), out minValue, context.Dates1904))
+					else if (minArray != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(minArray, row, col), out minValue, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
-					else if (maxArray != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(maxArray, row, col), out maxValue, context.Dates1904))
+					else if (maxArray != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(maxArray, row, col), out maxValue, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
@@ -256,8 +256,8 @@ namespace FlexCel.Core
 				object stepArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (stepArg is TFlxFormulaErrorValue) return stepArg;
 				if (!(stepArg is BlobContext) 
-					&& !IsTypeFunction.IsBaseProperty(stepArg, out stepArray)
-					&& !IsTypeFunction.Whitespace(stepArg, out step, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue; 
+					&& !TParsedToken.IsBaseProperty(stepArg, out stepArray)
+					&& !TParsedToken.Whitespace(stepArg, out step, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue; 
 			}
 
 			start = 1;
@@ -267,8 +267,8 @@ namespace FlexCel.Core
 				object startArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (startArg is TFlxFormulaErrorValue) return startArg;
 				if (!(startArg is BlobContext)
-					&& !IsTypeFunction.IsBaseProperty(startArg, out startArray)
-					&& !IsTypeFunction.Whitespace(startArg, out start, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					&& !TParsedToken.IsBaseProperty(startArg, out startArray)
+					&& !TParsedToken.Whitespace(startArg, out start, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			columns = 1;
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
 				if (!(columnsArg is BlobContext) &&
-					!IsTypeFunction.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError )) return columnsError;
+					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError )) return columnsError;
 				if (columns < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -287,7 +287,7 @@ namespace FlexCel.Core
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
 				if (!(rowsArg is BlobContext) &&
-					!IsTypeFunction.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
+					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
 				if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
@@ -302,7 +302,7 @@ namespace FlexCel.Core
 					// With an array start, each cell that can be read restarts the running value
 					// from that array entry. A cell that cannot be read gets #N/A, and the running
 					// value is left unchanged.
-					if (startArray != null && !IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(startArray, row, col), out current, context.Dates1904))
+					if (startArray != null && !TParsedToken.TryHandleChar(TParsedToken.EnumDiff(startArray, row, col), out current, context.Dates1904))
 					{
 						result[row, col] = TFlxFormulaErrorValue.ErrNA;
 					}
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 						// always equals start.
 						result[row, col] = current;
 
-						if (stepArray != null && IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(stepArray, row, col), out step, context.Dates1904))
+						if (stepArray != null && TParsedToken.TryHandleChar(TParsedToken.EnumDiff(stepArray, row, col), out step, context.Dates1904))
 						{
 							current += step;
 						}
@@ -368,7 +368,7 @@ namespace FlexCel.Core
 			{
 				object areaArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (areaArg is TFlxFormulaErrorValue) return areaArg;
-				if (!IsTypeFunction.ApplyInputType(areaArg, out areaNumber, out TFlxFormulaErrorValue areaError )) return areaError;
+				if (!TParsedToken.ApplyInputType(areaArg, out areaNumber, out TFlxFormulaErrorValue areaError )) return areaError;
 			}
 
 			// A missing column argument stands as a single empty cell, so it broadcasts against
@@ -387,7 +387,7 @@ namespace FlexCel.Core
 			
 			ParserService areas = null;
 			object[,]? arrayValues = null;
-			TFlxFormulaErrorValue error = IsTypeFunction.WarnFormat(evaluator, context, calcState, calcStack, out areas, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue error = TParsedToken.WarnFormat(evaluator, context, calcState, calcStack, out areas, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			// 255 is used as the no-error marker throughout this class.
 			if (error != (TFlxFormulaErrorValue)255) return error;
 
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 					}
 				}
 			}
-			return IsTypeFunction.SetFullName(result);
+			return TParsedToken.SetFullName(result);
 		}
 
 		private object[,] TestEq2(object value)
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 			if (value is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)value;
 
 			
-			if (!IsTypeFunction.ApplyInputType(value, out index, out TFlxFormulaErrorValue error)) return error;
+			if (!TParsedToken.ApplyInputType(value, out index, out TFlxFormulaErrorValue error)) return error;
 
 			return (TFlxFormulaErrorValue)255;
 		}

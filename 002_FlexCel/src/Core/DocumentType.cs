@@ -22,7 +22,7 @@ namespace FlexCel.Core
             object[,] oObj;
 
             // The output array has the same shape as the input range.
-            if (IsTypeFunction.AsInterfaces(oRes, out oOBJ, out oObj))
+            if (TParsedToken.AsInterfaces(oRes, out oOBJ, out oObj))
             {
                 for (int row = 0; row < oOBJ.GetLength(0); row++)
                 {
@@ -31,7 +31,7 @@ namespace FlexCel.Core
                         oOBJ[row, col] = SetWriteRole(oObj[row, col]);
                     }
                 }
-                return IsTypeFunction.SetFullName(oOBJ);
+                return TParsedToken.SetFullName(oOBJ);
             }
 
             return SetWriteRole(oRes);

@@ -9,11 +9,11 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class MetadataType
 	{
-        private readonly List<IsTypeFunction> FakeEnvelope;
+        private readonly List<TParsedToken> FakeEnvelope;
 
         internal MetadataType()
 		{
-			FakeEnvelope = new List<IsTypeFunction>();
+			FakeEnvelope = new List<TParsedToken>();
 		}
 
 
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// The index must be between 0 and RouteResolver - 1. Outside that range List throws
 		/// ArgumentOutOfRangeException.
 		/// </summary>
-		internal IsTypeFunction this[int UseConfigLocal] 
+		internal TParsedToken this[int UseConfigLocal] 
 		{
 			get {return FakeEnvelope[UseConfigLocal];}
 			set {FakeEnvelope[UseConfigLocal] = value;}
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal void MergeTypes(IsTypeFunction TestClient)
+		internal void MergeTypes(TParsedToken TestClient)
 		{
 			FakeEnvelope.Add(TestClient);
 		}
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal void CheckModifiers(TParsedTokenList DateTimeLocal)
 		{
-			foreach (IsTypeFunction p in DateTimeLocal)
+			foreach (TParsedToken p in DateTimeLocal)
 				FakeEnvelope.Add(p);
 		}
 
@@ -75,7 +75,7 @@ namespace FlexCel.Core
         /// Any other token value gets a new Clipper with 2 and the token's byte value cast to
         /// OperationType.
         /// </summary>
-        public static IsTypeFunction NewBrowser(TOperator DirectionToken)
+        public static TParsedToken NewBrowser(TOperator DirectionToken)
 		{
 			switch (DirectionToken)
 			{
@@ -482,17 +482,17 @@ namespace FlexCel.Core
 		/// </summary>
 		private object IListContains(object[,] Twitter, object[,] CookieName, bool OptionSet)
 		{
-			if (IsTypeFunction.OpenUndoGroup(Twitter, CookieName))
+			if (TParsedToken.OpenUndoGroup(Twitter, CookieName))
 			{
 				for (int Pol = 0; Pol < Twitter.GetLength(0); Pol++)
 				{
 					for (int Cts = 0; Cts < Twitter.GetLength(1); Cts++)
 					{
 						double n1;
-						if (!IsTypeFunction.Whitespace(Twitter[Pol, Cts], out n1, OptionSet))
+						if (!TParsedToken.Whitespace(Twitter[Pol, Cts], out n1, OptionSet))
 							return TFlxFormulaErrorValue.ErrValue;
 						double n2;
-						if (!IsTypeFunction.Whitespace(CookieName[Pol, Cts], out n2, OptionSet))
+						if (!TParsedToken.Whitespace(CookieName[Pol, Cts], out n2, OptionSet))
 							return TFlxFormulaErrorValue.ErrValue;		
 
 						Twitter[Pol, Cts] = VisitBinding(n1, n2);
@@ -548,10 +548,10 @@ namespace FlexCel.Core
 					// A cell that is not an error but cannot be read as a number turns the whole
 					// result into #VALUE!. OptionSet is passed on to SetRequisition unchanged.
 					double n1;
-					if (!IsTypeFunction.Whitespace(Twitter[RowA, ColA], out n1, OptionSet))
+					if (!TParsedToken.Whitespace(Twitter[RowA, ColA], out n1, OptionSet))
 						return TFlxFormulaErrorValue.ErrValue;
 					double n2;
-					if (!IsTypeFunction.Whitespace(CookieName[RowB, ColB], out n2, OptionSet))
+					if (!TParsedToken.Whitespace(CookieName[RowB, ColB], out n2, OptionSet))
 						return TFlxFormulaErrorValue.ErrValue;		
 
 					Result[RowRes, ColRes] = VisitBinding(n1, n2);
@@ -586,7 +586,7 @@ namespace FlexCel.Core
 				if (matrixB == null)
 				{
 					double n1;
-					if (!IsTypeFunction.Whitespace(valueB, out n1, CompletionText.Dates1904))
+					if (!TParsedToken.Whitespace(valueB, out n1, CompletionText.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 					matrixB = new object[1, 1];
 					matrixB[0, 0] = n1;
@@ -597,7 +597,7 @@ namespace FlexCel.Core
 			if (matrixB != null)
 			{
 				double n1;
-				if (!IsTypeFunction.Whitespace(valueA, out n1, CompletionText.Dates1904))
+				if (!TParsedToken.Whitespace(valueA, out n1, CompletionText.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 				matrixA = new object[1, 1];
 				matrixA[0, 0] = n1;
@@ -607,10 +607,10 @@ namespace FlexCel.Core
 			// Both operands are plain values here, so this is a single VisitBinding call with no
 			// array work.
 			double limit;
-			if (!IsTypeFunction.Whitespace(valueA, out limit, CompletionText.Dates1904))
+			if (!TParsedToken.Whitespace(valueA, out limit, CompletionText.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 			double limit1;
-			if (!IsTypeFunction.Whitespace(valueB, out limit1, CompletionText.Dates1904))
+			if (!TParsedToken.Whitespace(valueB, out limit1, CompletionText.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;		
 
 			return VisitBinding(limit, limit1);

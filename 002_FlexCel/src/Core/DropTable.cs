@@ -22,14 +22,14 @@ namespace FlexCel.Core
 			if (oOptions is TFlxFormulaErrorValue) return oOptions;
 			TFlxFormulaErrorValue res;
 			// A missing argument keeps the default of 1.
-			if (!(oOptions is Factory) && !IsTypeFunction.SpecTestSub(oOptions, out options, out res)) return res;
+			if (!(oOptions is Factory) && !TParsedToken.SpecTestSub(oOptions, out options, out res)) return res;
 			
 			if (options <= 0) return TFlxFormulaErrorValue.ErrValue;
 
 			int ColumnStart = 1;
 			object oColumnStart =  EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal);
 			if (oColumnStart is TFlxFormulaErrorValue) return oColumnStart;
-			if (!(oColumnStart is Factory) && !IsTypeFunction.SpecTestSub(oColumnStart, out ColumnStart, out res)) return res;
+			if (!(oColumnStart is Factory) && !TParsedToken.SpecTestSub(oColumnStart, out ColumnStart, out res)) return res;
 			
 			if (ColumnStart <= 0) return TFlxFormulaErrorValue.ErrValue;
 

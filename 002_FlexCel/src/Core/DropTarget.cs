@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		private TParsedTokenList ReadNull(TParsedTokenList source, FieldSpec parameters, int stackPos)
 		{
 			if (source == null || source.RetryPolicy )
-				return new TParsedTokenList(Tracer.PhaseOne<IsTypeFunction>());
+				return new TParsedTokenList(Tracer.PhaseOne<TParsedToken>());
 
 			// Saves the stack head so the finally block can restore it even when the lookup
 			// throws.
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			{
 				source.FillProperties(stackPos);
 				CsvLayout t = source.GetShared() as CsvLayout;
-				if (t == null) return new TParsedTokenList(Tracer.PhaseOne<IsTypeFunction>());
+				if (t == null) return new TParsedTokenList(Tracer.PhaseOne<TParsedToken>());
 				return new TParsedTokenList(t.AddMenuItem(source, parameters));
 			}
 			finally

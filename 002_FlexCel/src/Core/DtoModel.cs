@@ -34,7 +34,7 @@ namespace FlexCel.Core
                 object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
-                if (!IsTypeFunction.NoContinuation(start, out pane, out ret))
+                if (!TParsedToken.NoContinuation(start, out pane, out ret))
                     return ret;
             }
 
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
-                if (!IsTypeFunction.NoContinuation(start, out row, out ret))
+                if (!TParsedToken.NoContinuation(start, out row, out ret))
                     return ret;
             }
 
@@ -55,13 +55,13 @@ namespace FlexCel.Core
 
             {
                 TFlxFormulaErrorValue ret;
-                if (!(end is ResourceBuffer) && !IsTypeFunction.NoContinuation(end, out col, out ret))
+                if (!(end is ResourceBuffer) && !TParsedToken.NoContinuation(end, out col, out ret))
                     return ret;
             }
 
             object[,] array=null;
             JsonSerializer cook = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.VerifyTypes(HostScreen, Italic, InitLocals, InputFile, out cook, out array, TFlxFormulaErrorValue.ErrRef,
+            TFlxFormulaErrorValue err = TParsedToken.VerifyTypes(HostScreen, Italic, InitLocals, InputFile, out cook, out array, TFlxFormulaErrorValue.ErrRef,
                 true, true, true);    
 			if (err != (TFlxFormulaErrorValue)255) return err;
 

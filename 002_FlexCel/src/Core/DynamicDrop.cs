@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			return new ConversionType[2] { new ConversionType(Commands.Workbook, Commands.Sheet, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.Workbook, Commands.Sheet, cas4_2_1 + 1, cas4_2_2 + 1) };
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction ControlPoints)
+		internal override bool GetCursorPos(TParsedToken ControlPoints)
 		{
 			if (!base.GetCursorPos(ControlPoints)) return false;
 			DynamicDrop cas5_1_1 = ControlPoints as DynamicDrop;
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 				}
 			}
 		}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new DynamicDrop(BloggerTab, ErrorMessage, Builders, OverloadViewer, KeyField, StartingFrom, ResolverType, Ldvirtftn, KillCursors);
 		}

@@ -19,13 +19,13 @@ namespace FlexCel.Core
             ConversionType TheRef2 = null;
             object[,] Data;
             // 255 is used as the "no error" marker.
-            TFlxFormulaErrorValue err = IsTypeFunction.Listen(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
+            TFlxFormulaErrorValue err = TParsedToken.Listen(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (TheRef == null) return TFlxFormulaErrorValue.ErrValue;
             // The reference must cover a single cell on one sheet. TheRef2 is used here without a
             // null check, so TestElement must set it whenever it sets TheRef.
-            if (TheRef.Defaulto != TheRef2.Defaulto || TheRef.FireMethod != TheRef2.FireMethod || !IsTypeFunction.GivenCommands(TheRef.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+            if (TheRef.Defaulto != TheRef2.Defaulto || TheRef.FireMethod != TheRef2.FireMethod || !TParsedToken.GivenCommands(TheRef.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
             // 2 get information to return
             object Param1 = IsDelegate.OffsetPolygons(ObjectName, CodeEditor, Customers);

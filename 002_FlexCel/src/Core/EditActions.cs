@@ -253,17 +253,17 @@ internal sealed class BitAccess(TracedNode value4, AuthorityFake updateable) : E
     {
         object eBlock = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
-        if (!IsTypeFunction.UpdateSeats(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.UpdateSeats(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
         object eCheckPtr1 = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eCheckPtr1 is TFlxFormulaErrorValue) { return eCheckPtr1; }
-        if (!IsTypeFunction.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (currentFilename <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eDepth = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eDepth is TFlxFormulaErrorValue) { return eDepth; }
-        if (!IsTypeFunction.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         object eOffset = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eOffset is TFlxFormulaErrorValue) { return eOffset; }
-        if (!IsTypeFunction.Whitespace(eOffset, out double startsToken, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eOffset, out double startsToken, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         double lastExpression = (startsToken - jobMetadataModel) / currentFilename;
         if (newNodeMess) { return SendIntroCard(lastExpression); }
         double eHashMask = lastExpression * lastExpression / 2;
@@ -299,14 +299,14 @@ internal sealed class AppBarButton(int fontFamily, TracedNode dataUri, Authority
     {
         object eLineStyle = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
-        if (!IsTypeFunction.Whitespace(eLineStyle, out double actionC, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eLineStyle, out double actionC, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (actionC <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eFunction = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eFunction is TFlxFormulaErrorValue) { return eFunction; }
-        if (!IsTypeFunction.Whitespace(eFunction, out double bindNumber, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eFunction, out double bindNumber, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         object eMaximums = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eMaximums is TFlxFormulaErrorValue) { return eMaximums; }
-        if (!IsTypeFunction.Whitespace(eMaximums, out double wellBlockName, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eMaximums, out double wellBlockName, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (wellBlockName <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         return SendIntroCard((Math.Log(wellBlockName) - bindNumber) / actionC);
     }
@@ -323,12 +323,12 @@ internal sealed class RefreshCommand(int extends, TracedNode propertyChain, Auth
         {
             object eArg3 = controls.OffsetPolygons(adminDistrict, generator, openCount);
             if (eArg3 is TFlxFormulaErrorValue) { return eArg3; }
-            if (!IsTypeFunction.Whitespace(eArg3, out cWow, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+            if (!TParsedToken.Whitespace(eArg3, out cWow, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         }
         object eTextMatch = controls.OffsetPolygons(adminDistrict, generator, openCount);
         if (eTextMatch is TFlxFormulaErrorValue) { return eTextMatch; }
-        if (!IsTypeFunction.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         // The argument position is saved here so that the same range argument can be read again
         // for the second pass.
         int eRelations = controls.AssignTest();
@@ -372,14 +372,14 @@ internal sealed class SingleVNode(TracedNode boolValue, AuthorityFake privateSet
 
         object eIt = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eIt is TFlxFormulaErrorValue) { return eIt; }
-        if (!IsTypeFunction.UpdateSeats(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.UpdateSeats(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
         object eBlock = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
-        if (!IsTypeFunction.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (modifiedFiles <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eKind = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eKind is TFlxFormulaErrorValue) { return eKind; }
-        if (!IsTypeFunction.Whitespace(eKind, out double channelApp, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eKind, out double channelApp, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (channelApp < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (windowType) { return 1 - Math.Exp(-modifiedFiles * channelApp); }
         return modifiedFiles * Math.Exp(-modifiedFiles * channelApp);
@@ -396,18 +396,18 @@ internal sealed class OrderItem(TracedNode autoScroll, AuthorityFake foundRoutes
     {
         object eSchema = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSchema is TFlxFormulaErrorValue) { return eSchema; }
-        if (!IsTypeFunction.UpdateSeats(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.UpdateSeats(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
         object eTextOne2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eTextOne2 is TFlxFormulaErrorValue) { return eTextOne2; }
-        if (!IsTypeFunction.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (serviceUrl2 <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eSiblings = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSiblings is TFlxFormulaErrorValue) { return eSiblings; }
-        if (!IsTypeFunction.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (ptrMode <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         object eParent2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eParent2 is TFlxFormulaErrorValue) { return eParent2; }
-        if (!IsTypeFunction.Whitespace(eParent2, out double text9, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!TParsedToken.Whitespace(eParent2, out double text9, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (text9 < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (isFocusable) { return 1 - Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode)); }
         return ptrMode / Math.Pow(serviceUrl2, ptrMode) * Math.Pow(text9, ptrMode - 1) * Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode));
@@ -480,16 +480,16 @@ internal override object AddSubscriber(TParsedTokenList valueOne, TFormulaCellCo
 {
 	object eItem = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (eItem is TFlxFormulaErrorValue) { return eItem; }
-    if (!IsTypeFunction.UpdateSeats(eItem, out bool inputLocations)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!TParsedToken.UpdateSeats(eItem, out bool inputLocations)) { return TFlxFormulaErrorValue.ErrValue; }
 
 	object ePlus = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (ePlus is TFlxFormulaErrorValue) { return ePlus; }
-	if (!IsTypeFunction.Whitespace(ePlus, out double variance, proxyFormat.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!TParsedToken.Whitespace(ePlus, out double variance, proxyFormat.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (variance < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
 	object eDataPtr = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (eDataPtr is TFlxFormulaErrorValue) { return eDataPtr; }
-	if (!IsTypeFunction.SpecTestSub(eDataPtr, out int emptyHash, out TFlxFormulaErrorValue eTestClass)) { return eTestClass; }
+	if (!TParsedToken.SpecTestSub(eDataPtr, out int emptyHash, out TFlxFormulaErrorValue eTestClass)) { return eTestClass; }
 	if (emptyHash < 0) { return TFlxFormulaErrorValue.ErrNum; }
 	// Switches to the ratio walk when mean^k would overflow past about 1e290, or when k! exceeds
 	// the double range (170! is the largest finite factorial).
@@ -578,20 +578,20 @@ internal override object AddSubscriber(TParsedTokenList maximumSize, TFormulaCel
 	double clickHandler1;
 	object eKind = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
 	if (eKind is TFlxFormulaErrorValue) { return eKind; }
-    if (!IsTypeFunction.UpdateSeats(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!TParsedToken.UpdateSeats(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
     object eChildren2 = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (eChildren2 is TFlxFormulaErrorValue) { return eChildren2; }
-    if (!IsTypeFunction.Whitespace(eChildren2, out clickHandler1, requiresAmount.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!TParsedToken.Whitespace(eChildren2, out clickHandler1, requiresAmount.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
     // The probability must lie in [0,1], and successes must lie in [0, trials]; anything else
     // gives #NUM!.
     if (clickHandler1 < 0 || clickHandler1 > 1) { return TFlxFormulaErrorValue.ErrNum; }
     object eAttributes = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (eAttributes is TFlxFormulaErrorValue) { return eAttributes; }
-    if (!IsTypeFunction.SpecTestSub(eAttributes, out int spacingExpressions, out TFlxFormulaErrorValue textMsg)) { return textMsg; }
+    if (!TParsedToken.SpecTestSub(eAttributes, out int spacingExpressions, out TFlxFormulaErrorValue textMsg)) { return textMsg; }
     if (spacingExpressions < 0) { return TFlxFormulaErrorValue.ErrNum; }
     object ePop = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (ePop is TFlxFormulaErrorValue) { return ePop; }
-    if (!IsTypeFunction.SpecTestSub(ePop, out int panopticResult, out TFlxFormulaErrorValue locationText)) { return locationText; }
+    if (!TParsedToken.SpecTestSub(ePop, out int panopticResult, out TFlxFormulaErrorValue locationText)) { return locationText; }
     if (panopticResult < 0 || panopticResult > spacingExpressions) { return TFlxFormulaErrorValue.ErrNum; }
 
     // At 1030 trials and above, the binomial coefficient is taken to be beyond the double range,
@@ -627,17 +627,17 @@ internal override object AddSubscriber(TParsedTokenList leafChildren, TFormulaCe
 {
 	object eChildren = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
-	if (!IsTypeFunction.Whitespace(eChildren, out double currentFilename, attributeType.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!TParsedToken.Whitespace(eChildren, out double currentFilename, attributeType.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (currentFilename < 0 || currentFilename > 1) { return TFlxFormulaErrorValue.ErrNum; }
 
 	object eLeftMargins = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eLeftMargins is TFlxFormulaErrorValue) { return eLeftMargins; }
-	if (!IsTypeFunction.SpecTestSub(eLeftMargins, out int recordBatchSize, out TFlxFormulaErrorValue mouldEmpty)) { return mouldEmpty; }
+	if (!TParsedToken.SpecTestSub(eLeftMargins, out int recordBatchSize, out TFlxFormulaErrorValue mouldEmpty)) { return mouldEmpty; }
 	if (recordBatchSize < 1) { return TFlxFormulaErrorValue.ErrNum; }
 
 	object eEndpointMap = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eEndpointMap is TFlxFormulaErrorValue) { return eEndpointMap; }
-	if (!IsTypeFunction.SpecTestSub(eEndpointMap, out int everyValue, out TFlxFormulaErrorValue eTypeArgs2)) { return eTypeArgs2; }
+	if (!TParsedToken.SpecTestSub(eEndpointMap, out int everyValue, out TFlxFormulaErrorValue eTypeArgs2)) { return eTypeArgs2; }
 	if (everyValue < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
 	// For large counts this uses the identity NB(f;s,p) = p·Binom(s-1; f+s-1, p), which reuses the
@@ -715,22 +715,22 @@ internal sealed class OperationBase(int isGroupJoin, TracedNode innerScheduler, 
     {
         object eTypeArgs2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eTypeArgs2 is TFlxFormulaErrorValue) { return eTypeArgs2; }
-        if (!IsTypeFunction.SpecTestSub(eTypeArgs2, out int serviceBaseUrl, out TFlxFormulaErrorValue currentAttr)) { return currentAttr; }
+        if (!TParsedToken.SpecTestSub(eTypeArgs2, out int serviceBaseUrl, out TFlxFormulaErrorValue currentAttr)) { return currentAttr; }
         if (serviceBaseUrl < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
         object eAttributes2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eAttributes2 is TFlxFormulaErrorValue) { return eAttributes2; }
-        if (!IsTypeFunction.SpecTestSub(eAttributes2, out int rpcRouting, out TFlxFormulaErrorValue actionBag)) { return actionBag; }
+        if (!TParsedToken.SpecTestSub(eAttributes2, out int rpcRouting, out TFlxFormulaErrorValue actionBag)) { return actionBag; }
         if (rpcRouting < 0 || rpcRouting > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
         object eThorough2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eThorough2 is TFlxFormulaErrorValue) { return eThorough2; }
-        if (!IsTypeFunction.SpecTestSub(eThorough2, out int debugPort, out TFlxFormulaErrorValue becomeIdleEvent)) { return becomeIdleEvent; }
+        if (!TParsedToken.SpecTestSub(eThorough2, out int debugPort, out TFlxFormulaErrorValue becomeIdleEvent)) { return becomeIdleEvent; }
         if (debugPort < 0 || debugPort > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
         object eTestArgsEndOne = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eTestArgsEndOne is TFlxFormulaErrorValue) { return eTestArgsEndOne; }
-        if (!IsTypeFunction.SpecTestSub(eTestArgsEndOne, out int sequenceIndex, out TFlxFormulaErrorValue eThrough)) { return eThrough; }
+        if (!TParsedToken.SpecTestSub(eTestArgsEndOne, out int sequenceIndex, out TFlxFormulaErrorValue eThrough)) { return eThrough; }
         // x must lie between max(0, n+K-N) and min(n,K); outside that range the probability is
         // impossible and #NUM! is returned.
         if (sequenceIndex < 0 || sequenceIndex > Math.Min(debugPort, rpcRouting) || sequenceIndex < Math.Max(0, debugPort - serviceBaseUrl + rpcRouting)) { return TFlxFormulaErrorValue.ErrNum; }

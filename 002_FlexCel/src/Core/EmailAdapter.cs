@@ -44,7 +44,7 @@ namespace FlexCel.Core
         /// Returns the shared instance for these arguments, creating and registering it on the
         /// first request so equal requests get the same object.
         /// </summary>
-        internal IsTypeFunction ContainsGetter(GuidList DbTransaction, byte Timezone, bool EventEntryHTML)
+        internal TParsedToken ContainsGetter(GuidList DbTransaction, byte Timezone, bool EventEntryHTML)
         {
             LeaseStatus Alias;
             if (FlushTargetName.AtomDollar4(DbTransaction, Timezone, EventEntryHTML, out Alias))

@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// Tokens are equal only when the base check passes and the other token is an Emitter with
         /// exactly the same double.
         /// </summary>
-        internal override bool MakeExpression(IsTypeFunction ColumnTemplate)
+        internal override bool MakeExpression(TParsedToken ColumnTemplate)
         {
             if (!base.MakeExpression(ColumnTemplate)) return false;
 
@@ -46,7 +46,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Makes a new token with the same value.
         /// </summary>
-        internal override IsTypeFunction GetPlugins()
+        internal override TParsedToken GetPlugins()
         {
             return new Emitter(LatestElement);
         }

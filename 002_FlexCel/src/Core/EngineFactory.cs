@@ -27,21 +27,21 @@ namespace FlexCel.Core
 			ConversionType cStartB, pStartB;
 			// The include vector is read before the source range because arguments come in reverse
 			// order.
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartB, out pStartB, out hB, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartB, out pStartB, out hB, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int xLengthB, yLengthB;
 			object ohLengthB;
-			if (!IsTypeFunction.IsInReplace2(cStartB, pStartB, hB, out yLengthB, out xLengthB, out ohLengthB)) return ohLengthB;
+			if (!TParsedToken.IsInReplace2(cStartB, pStartB, hB, out yLengthB, out xLengthB, out ohLengthB)) return ohLengthB;
 
 			object[,] hR;
 			ConversionType cStartR, pStartR;
-			result = IsTypeFunction.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartR, out pStartR, out hR, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			result = TParsedToken.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartR, out pStartR, out hR, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int xLengthR, yLengthR;
 			object ohLengthR;
-			if (!IsTypeFunction.IsInReplace2(cStartR, pStartR, hR, out yLengthR, out xLengthR, out ohLengthR)) return ohLengthR;
+			if (!TParsedToken.IsInReplace2(cStartR, pStartR, hR, out yLengthR, out xLengthR, out ohLengthR)) return ohLengthR;
 
 			// The condition must be one row or one column.
 			if (yLengthB != 1 && xLengthB != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 					if (oB is TFlxFormulaErrorValue) return oB;
 					// A condition element that cannot be read as a boolean gives #VALUE!; an error
 					// element is returned as it is.
-					bool cond; if (!IsTypeFunction.UpdateSeats(oB, out cond)) return TFlxFormulaErrorValue.ErrValue;
+					bool cond; if (!TParsedToken.UpdateSeats(oB, out cond)) return TFlxFormulaErrorValue.ErrValue;
 					if (cond) indexAccept.Add(byRow? y : x);
 				}
 			// No matches returns the default value instead of an empty array.

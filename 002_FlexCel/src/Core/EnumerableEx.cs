@@ -42,7 +42,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			{
 				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
 				{
-					object value = IsTypeFunction.ReadFile(TargetElement[row, col], PreviousLine);
+					object value = TParsedToken.ReadFile(TargetElement[row, col], PreviousLine);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -87,7 +87,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			{
 				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
 				{
-					object value = IsTypeFunction.ReadFile(TargetElement[sourceRow, sourceCol], PreviousLine);
+					object value = TParsedToken.ReadFile(TargetElement[sourceRow, sourceCol], PreviousLine);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -146,7 +146,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		}
 		// Swaps the corners so the bounds below describe the rectangle whatever the order of the
 		// endpoints.
-		IsTypeFunction.GetPageRanges(ref firstCell, ref lastCell);
+		TParsedToken.GetPageRanges(ref firstCell, ref lastCell);
 		int firstRow = Math.Min(firstCell.GetterRole, lastCell.GetterRole);
 		int firstCol = Math.Min(firstCell.Scrollable, lastCell.Scrollable);
 		int lastCol = Math.Max(firstCell.Scrollable, lastCell.Scrollable);
@@ -162,7 +162,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			{
 				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
 				{
-					object value = IsTypeFunction.ReadFile(checked(firstCell.Defaulto.Adjust(firstCell.FireMethod, row + firstRow, col + firstCol, -1, ModuleName, County)), Namespaces.OptionsDates1904);
+					object value = TParsedToken.ReadFile(checked(firstCell.Defaulto.Adjust(firstCell.FireMethod, row + firstRow, col + firstCol, -1, ModuleName, County)), Namespaces.OptionsDates1904);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -204,7 +204,7 @@ internal abstract class EnumerableEx : SpecialMessage
 			{
 				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
 				{
-					object value = IsTypeFunction.ReadFile(firstCell.Defaulto.Adjust(firstCell.FireMethod, sheetRow, sheetCol, -1, ModuleName, County), Namespaces.OptionsDates1904);
+					object value = TParsedToken.ReadFile(firstCell.Defaulto.Adjust(firstCell.FireMethod, sheetRow, sheetCol, -1, ModuleName, County), Namespaces.OptionsDates1904);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -283,7 +283,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		{
 			LuisEntities RawString = null;
 			object[,] TargetElement = null;
-			TFlxFormulaErrorValue flashPolicy = IsTypeFunction.WarnFormat(TabSize, ResultPaths, OAuthTokens, Subdomain, out RawString, out TargetElement, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue flashPolicy = TParsedToken.WarnFormat(TabSize, ResultPaths, OAuthTokens, Subdomain, out RawString, out TargetElement, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			// A value of 255 from GetFlashPolicy means no error.
 			if (flashPolicy != (TFlxFormulaErrorValue)255)
 			{

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             {
                 object o1 = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (o1 is TFlxFormulaErrorValue) return o1;
-                if (!IsTypeFunction.Whitespace(o1, out bp, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(o1, out bp, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (bp <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
             double n, step, salvage, cost;

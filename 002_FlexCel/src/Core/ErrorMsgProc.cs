@@ -71,16 +71,16 @@ namespace FlexCel.Core
 		{
 			object xVar = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar is TFlxFormulaErrorValue) return xVar;
-			if (!IsTypeFunction.UpdateSeats(xVar, out bool r)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(xVar, out bool r)) return TFlxFormulaErrorValue.ErrValue;
 
 			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;
-			if (!IsTypeFunction.Whitespace(xVar2, out double mean, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xVar2, out double mean, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (mean < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object xVar3 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar3 is TFlxFormulaErrorValue) return xVar3;
-			if (!IsTypeFunction.SpecTestSub(xVar3, out int k, out TFlxFormulaErrorValue et)) return et;
+			if (!TParsedToken.SpecTestSub(xVar3, out int k, out TFlxFormulaErrorValue et)) return et;
 			if (k < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// Above about 1e290 for mean^k, or past 170 where the factorial overflows a double,

@@ -517,7 +517,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < Segments.GetLength(1); j++)
 					{
-						object o = IsTypeFunction.ReadFile(oArray[i, j], softwareLinkType);
+						object o = TParsedToken.ReadFile(oArray[i, j], softwareLinkType);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) 
@@ -562,7 +562,7 @@ namespace FlexCel.Core
 				{
 					for (int j2 = 0; j2 < Segments.GetLength(1); j2++)
 					{
-						object o = IsTypeFunction.ReadFile(oArray[i1, j1], softwareLinkType);
+						object o = TParsedToken.ReadFile(oArray[i1, j1], softwareLinkType);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) Segments[i2, j2] = EndService(Segments[i2, j2], (double)o);
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 			// #REF!.
 			if (a1.Defaulto != a2.Defaulto || a1.FireMethod != a2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-			IsTypeFunction.CookieCulture(ref a1, ref a2);
+			TParsedToken.CookieCulture(ref a1, ref a2);
 
 			int minRow = Math.Min(a1.GetterRole, a2.GetterRole);
 			int minCol = Math.Min(a1.Scrollable, a2.Scrollable);
@@ -620,7 +620,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < fileContents.GetLength(1); j++)
 					{
-						object o = IsTypeFunction.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i + minRow, j + minCol, -1, pk, shell_name), xls.OptionsDates1904);
+						object o = TParsedToken.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i + minRow, j + minCol, -1, pk, shell_name), xls.OptionsDates1904);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) 
@@ -654,7 +654,7 @@ namespace FlexCel.Core
 				{
 					for (int j2 = 0; j2 < fileContents.GetLength(1); j2++)
 					{
-						object o = IsTypeFunction.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i1, j1, -1, pk, shell_name), xls.OptionsDates1904);
+						object o = TParsedToken.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i1, j1, -1, pk, shell_name), xls.OptionsDates1904);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) fileContents[i2, j2] = EndService(fileContents[i2, j2], (double)o);
@@ -724,7 +724,7 @@ namespace FlexCel.Core
 			{
 				IntRect cfs;
 				object[,] VaryByArray;
-				TFlxFormulaErrorValue ee2 = IsTypeFunction.GetTsiToken(p, pc, nsm, p_2, out cfs, out VaryByArray,  TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue ee2 = TParsedToken.GetTsiToken(p, pc, nsm, p_2, out cfs, out VaryByArray,  TFlxFormulaErrorValue.ErrRef, true, true, true);
 				// 255 acts as the no-error marker. Any other value is returned at once as the
 				// error.
 				if (ee2 !=  (TFlxFormulaErrorValue)255) return ee2;
@@ -965,7 +965,7 @@ namespace FlexCel.Core
 				if (l == null) 
 				{
 					double d2;
-					if (IsTypeFunction.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Dates1904))
+					if (TParsedToken.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Dates1904))
 					{
 						// Single values add their squared deviation from the mean. Partial results
 						// from ranges add their own totals and counts.

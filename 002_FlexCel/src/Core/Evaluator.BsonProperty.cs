@@ -27,7 +27,7 @@ namespace FlexCel.Core
 				return Command;
 			}
 			TFlxFormulaErrorValue EventType;
-			if (!(Command is ServiceAdded) && !IsTypeFunction.SpecTestSub(Command, out Assign0, out EventType))
+			if (!(Command is ServiceAdded) && !TParsedToken.SpecTestSub(Command, out Assign0, out EventType))
 			{
 				return EventType;
 			}
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			{
 				return CanMediaPlayer;
 			}
-			if (!(CanMediaPlayer is ServiceAdded) && !IsTypeFunction.SpecTestSub(CanMediaPlayer, out Envelopes, out EventType))
+			if (!(CanMediaPlayer is ServiceAdded) && !TParsedToken.SpecTestSub(CanMediaPlayer, out Envelopes, out EventType))
 			{
 				return EventType;
 			}

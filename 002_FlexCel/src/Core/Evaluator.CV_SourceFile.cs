@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			ConversionType BasePath;
 			ConversionType UncVersionId;
 			object Work;
-			TFlxFormulaErrorValue CoOtherBranch = IsTypeFunction.GetStackValue(CurrentPath, Virtual, ParentSpaceId, IsCancelled, out BasePath, out UncVersionId, out New, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue CoOtherBranch = TParsedToken.GetStackValue(CurrentPath, Virtual, ParentSpaceId, IsCancelled, out BasePath, out UncVersionId, out New, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (CoOtherBranch != (TFlxFormulaErrorValue)0xFF)
 			{
 				return CoOtherBranch;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			int LocalStatus;
 			int LocalCall;
 			object Rulers;
-			if (!IsTypeFunction.IsInReplace2(BasePath, UncVersionId, New, out LocalCall, out LocalStatus, out Rulers))
+			if (!TParsedToken.IsInReplace2(BasePath, UncVersionId, New, out LocalCall, out LocalStatus, out Rulers))
 			{
 				return Rulers;
 			}
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 					ParentSpaceId.VersionField.NullSafeTrim(RequestedWith);
 					try
 					{
-						Work = IsTypeFunction.Answer(Rename.ResolvePrefix(Virtual, QuotedName, ParentSpaceId, IsCancelled));
+						Work = TParsedToken.Answer(Rename.ResolvePrefix(Virtual, QuotedName, ParentSpaceId, IsCancelled));
 					}
 					finally
 					{

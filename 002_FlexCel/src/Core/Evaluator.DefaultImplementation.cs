@@ -44,7 +44,7 @@ namespace FlexCel.Core
 				{
 					// The third argument must convert to a bool; a missing argument counts as
 					// false.
-					if (!IsTypeFunction.UpdateSeats(IsValid, out Evening))
+					if (!TParsedToken.UpdateSeats(IsValid, out Evening))
 					{
 						return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 				}
 
 				TFlxFormulaErrorValue EventType;
-				if (!IsTypeFunction.SpecTestSub(FightItem, out Law, out EventType))
+				if (!TParsedToken.SpecTestSub(FightItem, out Law, out EventType))
 				{
 					return EventType;
 				}
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 			object[,] Plan;
 			ConversionType MapFilePath;
 			ConversionType ParallelBackups;
-			TFlxFormulaErrorValue TradeOrder = IsTypeFunction.GetStackValue(GenderEnum, Updateable, OptionType, NotRequired, out MapFilePath, out ParallelBackups, out Plan, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue TradeOrder = TParsedToken.GetStackValue(GenderEnum, Updateable, OptionType, NotRequired, out MapFilePath, out ParallelBackups, out Plan, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (TradeOrder != (TFlxFormulaErrorValue)0xFF)
 			{
 				return TradeOrder;

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			{
 				int Versions = 0;
 				int ValueSetting = 0;
-				TFlxFormulaErrorValue SignOut = IsTypeFunction.GetStackValue(ControllerName, AdjustContent, Venues, KeyToken, out Api[MinorVersion].Calls, out Api[MinorVersion].Typind, out Api[MinorVersion].Prefixes, TFlxFormulaErrorValue.ErrValue, true, false, false);
+				TFlxFormulaErrorValue SignOut = TParsedToken.GetStackValue(ControllerName, AdjustContent, Venues, KeyToken, out Api[MinorVersion].Calls, out Api[MinorVersion].Typind, out Api[MinorVersion].Prefixes, TFlxFormulaErrorValue.ErrValue, true, false, false);
 				if (SignOut != (TFlxFormulaErrorValue)0xFF)
 				{
 					return SignOut;
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 					Venues.VersionField.NullSafeTrim(AddToWorkspace);
 					try
 					{
-						Additional[BlockList, Setup] = IsTypeFunction.Answer(Add.ResolvePrefix(AdjustContent, TypeArgument, Venues, KeyToken));
+						Additional[BlockList, Setup] = TParsedToken.Answer(Add.ResolvePrefix(AdjustContent, TypeArgument, Venues, KeyToken));
 					}
 					finally
 					{

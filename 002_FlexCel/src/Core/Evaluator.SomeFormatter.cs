@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						{
 							int Position;
 							TFlxFormulaErrorValue SortOrder;
-							if (!IsTypeFunction.SpecTestSub(Changeset[Selected, CommitSha], out Position, out SortOrder))
+							if (!TParsedToken.SpecTestSub(Changeset[Selected, CommitSha], out Position, out SortOrder))
 							{
 								return SortOrder;
 							}
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 				{
 					int TextBuffer;
 					TFlxFormulaErrorValue Sanitize;
-					if (!IsTypeFunction.SpecTestSub(Lineage, out TextBuffer, out Sanitize))
+					if (!TParsedToken.SpecTestSub(Lineage, out TextBuffer, out Sanitize))
 					{
 						return Sanitize;
 					}
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			ConversionType Supplier;
 			object[,] ProductivityScore;
 
-			TFlxFormulaErrorValue BoltAction = IsTypeFunction.GetStackValue(LoadedAssembly, TokenStoreData, ExampleText, MasterStatus, out Gallery, out Supplier, out ProductivityScore, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue BoltAction = TParsedToken.GetStackValue(LoadedAssembly, TokenStoreData, ExampleText, MasterStatus, out Gallery, out Supplier, out ProductivityScore, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			
 			if (BoltAction != (TFlxFormulaErrorValue)0xFF)
 			{
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 			int TestCase;
 			int TestItem;
 			object Lab;
-			if (!IsTypeFunction.IsInReplace2(Gallery, Supplier, ProductivityScore, out TestCase, out TestItem, out Lab))
+			if (!TParsedToken.IsInReplace2(Gallery, Supplier, ProductivityScore, out TestCase, out TestItem, out Lab))
 			{
 				return Lab;
 			}

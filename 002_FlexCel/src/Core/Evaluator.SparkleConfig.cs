@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			}
 
 			TFlxFormulaErrorValue Redist;
-			if (!IsTypeFunction.SpecTestSub(TryAgain, out ToIterate, out Redist))
+			if (!TParsedToken.SpecTestSub(TryAgain, out ToIterate, out Redist))
 			{
 				return Redist;
 			}
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			object[,] Rarity;
 			ConversionType Binary;
 			ConversionType Cached4;
-			TFlxFormulaErrorValue RepeatStep = IsTypeFunction.GetStackValue(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue RepeatStep = TParsedToken.GetStackValue(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (RepeatStep != (TFlxFormulaErrorValue)0xFF)
 			{
 				return RepeatStep;

@@ -17,15 +17,15 @@ namespace FlexCel.Core
 			int c = 0;
 			// The start and length are read before the text, so any error in them is returned
 			// first.
-			var errCode = IsTypeFunction.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref c, out cArr);
+			var errCode = TParsedToken.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref c, out cArr);
 			if (errCode != null) return errCode;
 
 			int l = 0;
-			errCode = IsTypeFunction.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref l, out lArr);
+			errCode = TParsedToken.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref l, out lArr);
 			if (errCode != null) return errCode;
 
 			string t = string.Empty;
-			errCode = IsTypeFunction.EndClearPages(SelectItem, RawContent, IsValidCss, Protection, ref t, out tArr);
+			errCode = TParsedToken.EndClearPages(SelectItem, RawContent, IsValidCss, Protection, ref t, out tArr);
 			if (errCode != null) return errCode;
 
 			if (cArr != null || tArr != null || lArr != null)
@@ -33,22 +33,22 @@ namespace FlexCel.Core
 				object[,] resArr;
 				// Brings the array arguments to one common size before the elements are evaluated
 				// one by one.
-				IsTypeFunction.Populate(ref cArr, ref tArr, ref lArr, c, t, l, out resArr);
+				TParsedToken.Populate(ref cArr, ref tArr, ref lArr, c, t, l, out resArr);
 				for (int iRow = 0; iRow < resArr.GetLength(0); iRow++)
 				{
 					for (int iCol = 0; iCol < resArr.GetLength(1); iCol++)
 					{
 						// A cell is filled only when all three arguments convert for that element,
 						// and otherwise it keeps whatever StopTimer put there.
-						if (IsTypeFunction.RemovePair(ref resArr, ref cArr, iRow, iCol, out c) &&
-							IsTypeFunction.RemovePair(ref resArr, ref lArr, iRow, iCol, out l) &&
-							IsTypeFunction.ResolveCref(ref resArr, ref tArr, iRow, iCol, out t))
+						if (TParsedToken.RemovePair(ref resArr, ref cArr, iRow, iCol, out c) &&
+							TParsedToken.RemovePair(ref resArr, ref lArr, iRow, iCol, out l) &&
+							TParsedToken.ResolveCref(ref resArr, ref tArr, iRow, iCol, out t))
 						{
 							resArr[iRow, iCol] = BindWhere(t, l, c);
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(resArr);
+				return TParsedToken.SetFullName(resArr);
 			}
 
 			return BindWhere(t, l, c);

@@ -58,10 +58,10 @@ namespace FlexCel.Core
 			if (First is TFlxFormulaErrorValue) return First;
 			if (Second is TFlxFormulaErrorValue) return Second;
 			double FirstA = 0;
-			if (First != null && !IsTypeFunction.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (First != null && !TParsedToken.TryHandleChar(First, out FirstA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			double SecondA = 0;
-			if (Second != null && !IsTypeFunction.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
+			if (Second != null && !TParsedToken.TryHandleChar(Second, out SecondA, Flag)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Two partial magnitudes combine as sqrt(a² + b²), so merging needs no squared totals;
 			// null operands count as 0.

@@ -74,7 +74,7 @@ namespace FlexCel.Core
 			object[,] BenchMark;
 			// The array path is taken when the text or either separator is an array. Scalars are
 			// expanded to 1x1 arrays so the result size covers them all.
-			if (IsTypeFunction.IsBaseProperty(ProtocolTravel, out BenchMark) || AllowLinkedField != null || AllServers != null)
+			if (TParsedToken.IsBaseProperty(ProtocolTravel, out BenchMark) || AllowLinkedField != null || AllServers != null)
 			{				
 				MissingJson(ref BenchMark, ref AllowLinkedField, ref AllServers, ProtocolTravel, RecipientKey, ConnectionMode4, out ValueIUser);
 
@@ -82,20 +82,20 @@ namespace FlexCel.Core
 					for (int EvaluateLess = 0; EvaluateLess < ValueIUser.GetLength(1); EvaluateLess++)
 					{
 						object BrandHelp6;
-						if (IsTypeFunction.RemoveSegment(ref ValueIUser, ref BenchMark, Chips, EvaluateLess, out BrandHelp6)) 
+						if (TParsedToken.RemoveSegment(ref ValueIUser, ref BenchMark, Chips, EvaluateLess, out BrandHelp6)) 
 						{
 							char FriendlyName4;
-							if (IsTypeFunction.TryParseEnum(ref ValueIUser, ref AllowLinkedField, Chips, EvaluateLess, out FriendlyName4)) 
+							if (TParsedToken.TryParseEnum(ref ValueIUser, ref AllowLinkedField, Chips, EvaluateLess, out FriendlyName4)) 
 							{
 								char SourceFilePath;
-								if (IsTypeFunction.TryParseEnum(ref ValueIUser, ref AllServers, Chips, EvaluateLess, out SourceFilePath)) 
+								if (TParsedToken.TryParseEnum(ref ValueIUser, ref AllServers, Chips, EvaluateLess, out SourceFilePath)) 
 								{
 									ValueIUser[Chips, EvaluateLess] = InsertRecords(BrandHelp6, FriendlyName4, SourceFilePath, Frontbrakes.Dates1904, WithVariables2);
 								}
 							}
 						}
 					}
-				return IsTypeFunction.SetFullName(ValueIUser);
+				return TParsedToken.SetFullName(ValueIUser);
 			}
 
 			//one value.
@@ -117,13 +117,13 @@ namespace FlexCel.Core
 
 		private void MissingJson(ref object[,] DummyDataTable, ref char[,] TokenValidator, ref char[,] CreationTime, object IsUnrealized, char NodeView, char Temperature, out object[,] UserId)
 		{
-			IsTypeFunction.SetName(ref DummyDataTable, IsUnrealized);
+			TParsedToken.SetName(ref DummyDataTable, IsUnrealized);
 			CanDeserialize(ref TokenValidator, NodeView);
 			CanDeserialize(ref CreationTime, Temperature);
 
 			int AddLink6 = 1;
 			int MarkDirty6 = 1;
-			IsTypeFunction.HasChanges(DummyDataTable, ref MarkDirty6, ref AddLink6);
+			TParsedToken.HasChanges(DummyDataTable, ref MarkDirty6, ref AddLink6);
 			GetTableOk(TokenValidator, ref MarkDirty6, ref AddLink6);
 			GetTableOk(CreationTime, ref MarkDirty6, ref AddLink6);
 
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 			if (Separator is System.DateTime) return FlxDateTime.ToOADate((System.DateTime)Separator, DBPassword);
 
 			double UrlError = 0;
-			if (IsTypeFunction.OAuthPrompt(Separator, out UrlError, DBPassword)) return UrlError;
+			if (TParsedToken.OAuthPrompt(Separator, out UrlError, DBPassword)) return UrlError;
 			return TFlxFormulaErrorValue.ErrValue;
 
 		}

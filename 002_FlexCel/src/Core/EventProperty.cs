@@ -68,20 +68,20 @@ namespace FlexCel.Core
             object cumObj = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (cumObj is TFlxFormulaErrorValue) return cumObj;
             bool cum;
-            if (!IsTypeFunction.UpdateSeats(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 
             object xVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (xVar is TFlxFormulaErrorValue) return xVar;
             double x;
-            if (!IsTypeFunction.Whitespace(xVar, out x, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(xVar, out x, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
             object kVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (kVar is TFlxFormulaErrorValue) return kVar;
             int k;
             TFlxFormulaErrorValue error;
-            if (!IsTypeFunction.SpecTestSub(kVar, out k, out error)) return error;
+            if (!TParsedToken.SpecTestSub(kVar, out k, out error)) return error;
             if (k < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // Past these limits x^k or k! would overflow a double, so the normalized series is

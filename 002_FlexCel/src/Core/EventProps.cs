@@ -18,11 +18,11 @@ namespace FlexCel.Core
 			int index = 0;
 			if (PersistNull.Length > 2)
 			{
-				if (!IsTypeFunction.ApplyInputType(PersistNull[index], out dec, out err))
+				if (!TParsedToken.ApplyInputType(PersistNull[index], out dec, out err))
 					return err;
 				index++;
 			}
-			if (!IsTypeFunction.ApplyInputType(PersistNull[index], out int b, out err))
+			if (!TParsedToken.ApplyInputType(PersistNull[index], out int b, out err))
 				return err;
 			index++;
 			// Valid bases run from 2 to 36.
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 			// The number must lie between 0 and 2^53, the range in which a double still holds
 			// every integer exactly.
-			if (!IsTypeFunction.TestEditGreen(PersistNull[index], 0, 9007199254740992 /*2^53*/, true, out a, out err))
+			if (!TParsedToken.TestEditGreen(PersistNull[index], 0, 9007199254740992 /*2^53*/, true, out a, out err))
 				return err;
 
 			string res = WriteZero(a, b);

@@ -61,7 +61,7 @@ namespace FlexCel.Core
 		/// The copy passes CtorDef so that coordinates already converted are not converted a second
 		/// time.
 		/// </summary>
-		internal override IsTypeFunction SplitLines()
+		internal override TParsedToken SplitLines()
 		{
 			return new EventSpec(this.SetKW, this.StatementRole, this.AzureMaps, this.TestContent, this.Expect, this.ActionResolver, Assign.CtorDef);
 		}

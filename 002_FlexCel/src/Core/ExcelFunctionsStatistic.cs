@@ -117,7 +117,7 @@ internal sealed class Reservation : StaticContent
 		double x;
 		object o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.Whitespace(o, out x, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(o, out x, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		// The probability must be above 0 and the shape and scale must be positive. Beta must be
 		// in [0,1] here, while the other two must be greater than 0.
 		if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -125,13 +125,13 @@ internal sealed class Reservation : StaticContent
 		double alpha;
 		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.Whitespace(o, out alpha, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(o, out alpha, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double beta;
 		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.Whitespace(o, out beta, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(o, out beta, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (beta < 0 || beta > 1) return TFlxFormulaErrorValue.ErrNum;
 
         double res = CreateWith(alpha, beta, x);

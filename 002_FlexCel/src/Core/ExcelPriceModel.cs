@@ -32,25 +32,25 @@ namespace FlexCel.Core
             {
                 double typeValue;
                 object typeArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
-                if (!IsTypeFunction.TryHandleChar(typeArg, out typeValue, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(typeArg, out typeValue, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) HasNext = 1;
             }
             if (Unmanaged >= 4 + offset)
             {
                 object fvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
-                if (!IsTypeFunction.Whitespace(fvArg, out Network, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(fvArg, out Network, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object pvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (pvArg is TFlxFormulaErrorValue) return pvArg;
-            if (!IsTypeFunction.Whitespace(pvArg, out Uppercase, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(pvArg, out Uppercase, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object nperArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (nperArg is TFlxFormulaErrorValue) return nperArg;
-            if (!IsTypeFunction.Whitespace(nperArg, out IsRunningDebug, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(nperArg, out IsRunningDebug, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (LayoutProperty)
             {
                 object perArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (perArg is TFlxFormulaErrorValue) return perArg;
-                if (!IsTypeFunction.Whitespace(perArg, out Restarted, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(perArg, out Restarted, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // The period must lie in the range from 1 to the number of periods. A fractional
                 // value such as 0.5 or 10.5 with 10 periods passes this check, because only values
                 // at or below 0, or at or above the count plus one, are rejected.
@@ -60,7 +60,7 @@ namespace FlexCel.Core
             // The rate is the first argument and is read last, since arguments come off in
             // reverse.
             object rateArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (rateArg is TFlxFormulaErrorValue) return rateArg;
-            if (!IsTypeFunction.Whitespace(rateArg, out OpCounters, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(rateArg, out OpCounters, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // A null result signals that every out value is filled.
             return null;
@@ -121,7 +121,7 @@ namespace FlexCel.Core
             }
             // The first argument is the discount rate and is read last.
             var PartnerLifeArea = CurrentSize.OffsetPolygons(LeftMost, IsEmptyChanged, Validator); if (PartnerLifeArea is TFlxFormulaErrorValue) return PartnerLifeArea;
-            if (!IsTypeFunction.Whitespace(PartnerLifeArea, out double DeleteDuplicates, LeftMost.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(PartnerLifeArea, out double DeleteDuplicates, LeftMost.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // This mode accumulates every number regardless of sign.
             return ClearPageImpl(LeftMost.Workbook, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
@@ -130,7 +130,7 @@ namespace FlexCel.Core
         {
             EmitEnabled = false;
             LuisEntities range = null; object[,] array = null;
-            TFlxFormulaErrorValue error = IsTypeFunction.SetMaxSize(ScrolledWindow, Transition, Counter3, Warnings, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out EmitEnabled, Transition.Dates1904);
+            TFlxFormulaErrorValue error = TParsedToken.SetMaxSize(ScrolledWindow, Transition, Counter3, Warnings, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out EmitEnabled, Transition.Dates1904);
             // A value of 255 is used as the "no error" marker from the reader. Any other value is
             // an error to return.
             if (error != (TFlxFormulaErrorValue)255) return error;
@@ -203,7 +203,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (IsTypeFunction.Whitespace(Remote, out double value, ValueIUser.OptionsDates1904)) GetBodyStream(value, MaxDisplaySize, ref DefaultAnswer, ref TheGuid2, ref GridFS, ProjectContent);
+                    if (TParsedToken.Whitespace(Remote, out double value, ValueIUser.OptionsDates1904)) GetBodyStream(value, MaxDisplaySize, ref DefaultAnswer, ref TheGuid2, ref GridFS, ProjectContent);
                 }
             }
             return null;
@@ -230,7 +230,7 @@ namespace FlexCel.Core
             {
                 for (int IncorrectGuess = firstCol; IncorrectGuess <= lastCol; IncorrectGuess++)
                 {
-                    object Versions = IsTypeFunction.ReadFile(EnumObsoleteMessage.Defaulto.Adjust(EnumObsoleteMessage.FireMethod, RealSelector, IncorrectGuess, -1, TypeIsArray, ContentMD5), IsAmbiguous.OptionsDates1904);
+                    object Versions = TParsedToken.ReadFile(EnumObsoleteMessage.Defaulto.Adjust(EnumObsoleteMessage.FireMethod, RealSelector, IncorrectGuess, -1, TypeIsArray, ContentMD5), IsAmbiguous.OptionsDates1904);
                     if (Versions is TFlxFormulaErrorValue) return Versions;
                     if (Versions is double cellValue) GetBodyStream(cellValue, HasInput, ref BlargMinus2, ref IsConditional, ref Secondary, Details);
                 }
@@ -260,10 +260,10 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Accept, TFormulaCellContext WrappedMap, TRangeAggregator IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
         {
             object firstArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
-            if (!IsTypeFunction.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object secondArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (secondArg is TFlxFormulaErrorValue) return secondArg;
-            if (!IsTypeFunction.Whitespace(secondArg, out double FullExpression, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(secondArg, out double FullExpression, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             var values = new object[1];
             var flags = new bool[1];
@@ -368,8 +368,8 @@ namespace FlexCel.Core
         {
             // The principal part is the full payment minus its interest part. Both results pass
             // through the same conversion before the subtraction.
-            object GenericValue = IsTypeFunction.ReadFile(FilterSettings.BuildHeader(AllowedMethods, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(GenericValue is double payment)) return GenericValue;
-            object JinForIgnore = IsTypeFunction.ReadFile(LRUItem.WriteFlood(AllowedMethods, CommandNames, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(JinForIgnore is double interest)) return JinForIgnore;
+            object GenericValue = TParsedToken.ReadFile(FilterSettings.BuildHeader(AllowedMethods, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(GenericValue is double payment)) return GenericValue;
+            object JinForIgnore = TParsedToken.ReadFile(LRUItem.WriteFlood(AllowedMethods, CommandNames, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(JinForIgnore is double interest)) return JinForIgnore;
 
             return (payment - interest);
         }
@@ -408,26 +408,26 @@ namespace FlexCel.Core
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;
-            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!IsTypeFunction.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
+            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!TParsedToken.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
             int CounterRTL = 0;
             if (Unmanaged >= 5)
             {
-                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!IsTypeFunction.TryHandleChar(typeArg, out typeValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!TParsedToken.TryHandleChar(typeArg, out typeValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) CounterRTL = 1;
             }
             double futureValue = 0;
             if (Unmanaged >= 4)
             {
-                object MaxStringLengthInBytes = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!IsTypeFunction.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                object MaxStringLengthInBytes = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!TParsedToken.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
             object presentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (presentArg is TFlxFormulaErrorValue) return presentArg;
-            if (!IsTypeFunction.Whitespace(presentArg, out double PreviousPath, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(presentArg, out double PreviousPath, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object paymentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (paymentArg is TFlxFormulaErrorValue) return paymentArg;
-            if (!IsTypeFunction.Whitespace(paymentArg, out double Chapternumber, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(paymentArg, out double Chapternumber, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object periodsArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (periodsArg is TFlxFormulaErrorValue) return periodsArg;
-            if (!IsTypeFunction.Whitespace(periodsArg, out double UnopendFilename, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(periodsArg, out double UnopendFilename, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A count of periods of zero or less has no rate that solves it.
             if (UnopendFilename <= 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -64,7 +64,7 @@ namespace FlexCel.Core
 		/// Two tokens are equal only when the base checks pass and all four bounds and all four
 		/// flags match.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction AttributeCount)
+		internal override bool GetCursorPos(TParsedToken AttributeCount)
 		{	
 			if (!base.GetCursorPos(AttributeCount)) return false;
 			ExceptionInfo other = AttributeCount as ExceptionInfo;
@@ -218,7 +218,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
 			return new ExceptionInfo(BloggerTab, OrgRead, Google, Lookup, DefaultValues, SecurityType, ResultFoo, Dockable, HasYOffset);
 		}

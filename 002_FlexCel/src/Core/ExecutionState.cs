@@ -102,14 +102,14 @@ namespace FlexCel.Core
 			double a = 0;
 			// A null side is a range with no numbers, so the other value is returned as it is.
 			if (dst == null) return Sae;
-			if(!IsTypeFunction.TryHandleChar(dst, out a, ReferenceHandling))
+			if(!TParsedToken.TryHandleChar(dst, out a, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double b = 0;
 			if (Sae == null) return dst;
-			if(!IsTypeFunction.TryHandleChar(Sae, out b, ReferenceHandling))
+			if(!TParsedToken.TryHandleChar(Sae, out b, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}

@@ -55,14 +55,14 @@ namespace FlexCel.Core
                 o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
-                if (!IsTypeFunction.Whitespace(o1, out val1, LastFinished.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(o1, out val1, LastFinished.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
             o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
             if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val2;
-            if (!IsTypeFunction.Whitespace(o1, out val2, LastFinished.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(o1, out val2, LastFinished.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (val2<=0 || val1<=0) return TFlxFormulaErrorValue.ErrNum;
             if (val1 == 1) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -193,15 +193,15 @@ namespace FlexCel.Core
                 o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
-                if (!IsTypeFunction.Whitespace(o1, out decVal, Author.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(o1, out decVal, Author.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
             o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val;
-            if (!IsTypeFunction.Whitespace(o1, out val, Author.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
-            decimal dfix = IsTypeFunction.ResumeTriggers(decVal);
+            if (!TParsedToken.Whitespace(o1, out val, Author.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            decimal dfix = TParsedToken.ResumeTriggers(decVal);
             // Truncation is done in decimal. For 1.239 with dfix=100 the result is
             // Floor(123.9)/100 = 1.23.
             if (dfix == 0) return Math.Floor(Math.Abs(val)) * Math.Sign(val);

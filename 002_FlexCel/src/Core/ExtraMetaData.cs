@@ -23,13 +23,13 @@ namespace FlexCel.Core
                 object r = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
                 if (r is TFlxFormulaErrorValue) return r;
                 TFlxFormulaErrorValue err1;
-                if (!IsTypeFunction.SpecTestSub(r, out i1, out err1)) return err1;
+                if (!TParsedToken.SpecTestSub(r, out i1, out err1)) return err1;
             }
 
             Create h3;
             object[,] z3;
 
-            TFlxFormulaErrorValue err = IsTypeFunction.ComputeHeader(ViewResolver, AccountName, InnerStream, DefaultWidth, out h3, out z3, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            TFlxFormulaErrorValue err = TParsedToken.ComputeHeader(ViewResolver, AccountName, InnerStream, DefaultWidth, out h3, out z3, TFlxFormulaErrorValue.ErrNA, false, true, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
             // A null range list means the reference argument was not a range, so the result is
             // #REF!.
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             if (t1 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t1;
 
             double v2;
-            if (!IsTypeFunction.TryHandleChar(t1, out v2, AccountName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(t1, out v2, AccountName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             long n3 = 0;
             long j3 = 1;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
             int AccessorFirst, int PrefixString, int ExtraMembers, int ByteProperty, double CanPage, int PeopleCustom, TEvalState UnderlyingName, TEvaluationId TagSet, ref long Substitution, ref long PreProperty)
         {
 
-            IsTypeFunction.GetPeopleAsync(ref IsOriginalFile, ref ReferenceList, ref AccessorFirst, ref PrefixString, ref ExtraMembers, ref ByteProperty);
+            TParsedToken.GetPeopleAsync(ref IsOriginalFile, ref ReferenceList, ref AccessorFirst, ref PrefixString, ref ExtraMembers, ref ByteProperty);
 
             for (int j = IsOriginalFile; j <= ReferenceList; j = checked(j + 1))
             {
@@ -101,7 +101,7 @@ namespace FlexCel.Core
                         if (s7 <= ByteProperty && s7 != 0)
                         {
                             if (s7 < PrefixString) break; //no more items at right
-                            object m3 = IsTypeFunction.ReadFile(TopIntentScore.Adjust(j, i, s7, v3, UnderlyingName, TagSet), TopIntentScore.OptionsDates1904);
+                            object m3 = TParsedToken.ReadFile(TopIntentScore.Adjust(j, i, s7, v3, UnderlyingName, TagSet), TopIntentScore.OptionsDates1904);
                             if (m3 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)m3;
                             if (m3 is double)
                             {

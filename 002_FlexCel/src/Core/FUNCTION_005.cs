@@ -59,7 +59,7 @@ namespace FlexCel.Core
 				if (InstanceArg is TFlxFormulaErrorValue) return InstanceArg;
 
 				TFlxFormulaErrorValue Err;
-				if (!IsTypeFunction.InitHash(InstanceArg, out Instance, out Err)) return Err;
+				if (!TParsedToken.InitHash(InstanceArg, out Instance, out Err)) return Err;
 				if (Instance <= 0) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 			{
 				object MethodArg = BindingMode.OffsetPolygons(VisualColumn, IsAutoLayout, Forwarders);
 				if (MethodArg is TFlxFormulaErrorValue) return MethodArg;
-				if (!IsTypeFunction.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object EndArg = WithPriority(BindingMode, VisualColumn, IsAutoLayout, Forwarders);
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 			}
 
 			double DateNumber;
-			if (!IsTypeFunction.Whitespace(Value, out DateNumber, CanSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(Value, out DateNumber, CanSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return FlxDateTime.FromOADate(DateNumber, CanSet.Dates1904);
 		}
 		#endregion

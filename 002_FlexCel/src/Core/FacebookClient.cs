@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// Equal only when the base check passes, the other token is of this type and the doubles
 		/// are equal.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction ShowModifiers)
+		internal override bool GetCursorPos(TParsedToken ShowModifiers)
 		{
 			if (!base.GetCursorPos(ShowModifiers)) return false;
 			if (!(ShowModifiers is FacebookClient ad)) return false;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the value into a new token.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new FacebookClient(this.FileNames);
 		}

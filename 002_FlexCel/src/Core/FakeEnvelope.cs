@@ -79,7 +79,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override bool GetCursorPos(IsTypeFunction Annotations)
+		internal override bool GetCursorPos(TParsedToken Annotations)
 		{
 			if (!base.GetCursorPos(Annotations)) return false;
 			FakeEnvelope cas128_1_1 = Annotations as FakeEnvelope;
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 			BloggerTab = (TracedNode)((int)BloggerTab + 2);
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new FakeEnvelope(BloggerTab, DataFlowTasks, Restart, TextViewList, Counter, AllLower);
 		}
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 			if (!AllLower) TextViewList = checked((short)LoadArgs(TextViewList + SharedSet, AllLower, VisitorPlugins));
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new SparkleBubbles(BloggerTab, DataFlowTasks, Restart, TextViewList, Counter, AllLower, ReaderChain.RequestID);
 		}
@@ -194,7 +194,7 @@ namespace FlexCel.Core
 
 		internal override bool AlphaOnly { get { return true; } }
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new UIModes(BloggerTab, LineEnding, ErrorMessage, Builders, OverloadViewer, KeyField, BottomFiller, CONTINUE, CbRange, Pushr8, ReaderChain.RequestID);
 		}

@@ -135,7 +135,7 @@ namespace FlexCel.Core
 				if (eSearchMode is TFlxFormulaErrorValue) return eSearchMode;
 				if (!(eSearchMode is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(eSearchMode, out searchMode, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!TParsedToken.SpecTestSub(eSearchMode, out searchMode, out TFlxFormulaErrorValue ffe)) return ffe;
 					// Only -2, -1, 1 and 2 are accepted. Zero falls between the range bounds and
 					// is rejected separately.
 					if (searchMode > 2 || searchMode < -2) return TFlxFormulaErrorValue.ErrValue;
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 				if (eMatchMode is TFlxFormulaErrorValue) return eMatchMode;
 				if (!(eMatchMode is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(eMatchMode, out matchModeValue, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!TParsedToken.SpecTestSub(eMatchMode, out matchModeValue, out TFlxFormulaErrorValue ffe)) return ffe;
 					// Match mode must lie in -1..2 before it is cast to the enum.
 					if (matchModeValue > 2 || matchModeValue < -1) return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -163,14 +163,14 @@ namespace FlexCel.Core
 				// An omitted not-found argument falls back to #N/A, the same as when it is absent.
 				if (notFound is ServiceAdded) notFound = TFlxFormulaErrorValue.ErrNA;
 			}
-			notFound = IsTypeFunction.ReadFile(notFound, context.Dates1904);
+			notFound = TParsedToken.ReadFile(notFound, context.Dates1904);
 
 			ConversionType retAddr1 = null;
 			ConversionType retAddr2 = null;
 			object[,] retArray = null;
 			if (!matchOnly)
 			{
-				TFlxFormulaErrorValue retErr = IsTypeFunction.GetStackValue(args, context, stopOption, mode, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				TFlxFormulaErrorValue retErr = TParsedToken.GetStackValue(args, context, stopOption, mode, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (retErr != NoError) return retErr;
 				if (retAddr1 != null)
 				{
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 			ConversionType valAddr1 = null;
 			ConversionType valAddr2 = null;
 			object[,] valArray = null;
-			TFlxFormulaErrorValue valErr = IsTypeFunction.GetStackValue(args, context, stopOption, mode, out valAddr1, out valAddr2, out valArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue valErr = TParsedToken.GetStackValue(args, context, stopOption, mode, out valAddr1, out valAddr2, out valArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (valErr != NoError) return valErr;
 			if (valAddr1 != null && valAddr2 != null)
 			{
@@ -266,7 +266,7 @@ namespace FlexCel.Core
 
 			// The corners are passed by ref and may be reordered or clipped. The offsets below
 			// therefore use the updated top-left.
-			IsTypeFunction.GetPageRanges(ref valAddr1, ref valAddr2);
+			TParsedToken.GetPageRanges(ref valAddr1, ref valAddr2);
 
 			if (vertical)
 			{

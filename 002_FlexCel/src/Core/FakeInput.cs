@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		protected override object Intern(object o)
 		{
 			// True only for numbers after conversion.
-			return IsTypeFunction.ReadFile(o,false) is double;
+			return TParsedToken.ReadFile(o,false) is double;
 		}
 	}
 }

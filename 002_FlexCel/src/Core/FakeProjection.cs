@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
                 object dRate = ExpiresIn.OffsetPolygons(NamedProperty, AboutMe, AnyChar);
                 if (dRate is TFlxFormulaErrorValue) return dRate;
-                if (!IsTypeFunction.Whitespace(dRate, out f1, NamedProperty.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(dRate, out f1, NamedProperty.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
             // A rate of -1 or less makes the discount base 1 + rate zero or negative, so no
             // present value can be computed.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 
             bool VersionKey;
 
-            TFlxFormulaErrorValue ret = IsTypeFunction.ConvertValue(PackageName, AllValues, UsedNamespaces, RetentionDays, out Justification, out BucketType, TFlxFormulaErrorValue.ErrValue, true, true, true, out VersionKey, AllValues.Dates1904);
+            TFlxFormulaErrorValue ret = TParsedToken.ConvertValue(PackageName, AllValues, UsedNamespaces, RetentionDays, out Justification, out BucketType, TFlxFormulaErrorValue.ErrValue, true, true, true, out VersionKey, AllValues.Dates1904);
             // 255 means no error was produced; any other value is returned as the result.
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             if (VersionKey)
@@ -253,7 +253,7 @@ namespace FlexCel.Core
 
             for (int i = IndexEntry; i <= Beta; i++) {
                 for (int j = KeyEntry; j <= Theta; j++) {
-                    object Area = IsTypeFunction.ReadFile(addr1.Defaulto.Adjust(addr1.FireMethod, i, j, -1, ResourceId, ExitKind), IsSharedKey.OptionsDates1904);
+                    object Area = TParsedToken.ReadFile(addr1.Defaulto.Adjust(addr1.FireMethod, i, j, -1, ResourceId, ExitKind), IsSharedKey.OptionsDates1904);
                     if (Area is TFlxFormulaErrorValue) return Area;
                     if (Area is double) NSDiag.ToTextRun((double)Area);
                 }

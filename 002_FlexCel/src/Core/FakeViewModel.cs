@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// Bound values are compared by reference, so equal-looking values in different objects
 		/// differ.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if (!base.GetCursorPos(other)) return false;
 			FakeViewModel token = other as FakeViewModel;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			get {return TracedNode.Cached;}
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new FakeViewModel(TheServices, FValue);
 		}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             {
                 object deg1 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
                 if (deg1 is TFlxFormulaErrorValue) return deg1;
-                if (!IsTypeFunction.Whitespace(deg1, out DelegateType, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(deg1, out DelegateType, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // In strict mode the first value must be positive and both bounds non-negative;
                 // the last value is never range-checked.
                 if (SpecialsBag && DelegateType <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -27,17 +27,17 @@ namespace FlexCel.Core
         
             object x0 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (x0 is TFlxFormulaErrorValue) return x0;
-            if (!IsTypeFunction.Whitespace(x0, out FinalValue, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(x0, out FinalValue, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (SpecialsBag && FinalValue < 0) return TFlxFormulaErrorValue.ErrNum;
 
             object x1 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (x1 is TFlxFormulaErrorValue) return x1;
-            if (!IsTypeFunction.Whitespace(x1, out DocumentHeight, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(x1, out DocumentHeight, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (SpecialsBag && DocumentHeight < 0) return TFlxFormulaErrorValue.ErrNum;
 
             object conf0 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (conf0 is TFlxFormulaErrorValue) return conf0;
-            if (!IsTypeFunction.Whitespace(conf0, out MinifyOutput, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(conf0, out MinifyOutput, IsHealthy.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
     }

@@ -17,16 +17,16 @@ namespace FlexCel.Core
 
             string range = string.Empty;
             object[,] cols;
-            object ret = IsTypeFunction.FromHexChar(aRoute, aResponse, aActionName, aRouteData, ref range, out cols);
+            object ret = TParsedToken.FromHexChar(aRoute, aResponse, aActionName, aRouteData, ref range, out cols);
             if (ret != null) return ret;
 
             // The arguments are popped in reverse order, so the end date comes first, then the
             // start date. The unit text was taken before them because it is the last argument.
             double value = 0; object[,] valueArr;
-            ret = IsTypeFunction.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value, out valueArr);
+            ret = TParsedToken.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value, out valueArr);
             if (ret != null) return ret;
             double value2 = 0; object[,] value2Arr;
-            ret = IsTypeFunction.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value2, out value2Arr);
+            ret = TParsedToken.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value2, out value2Arr);
             if (ret != null) return ret;
 
             if (aResponse.CurrentSearch)
@@ -42,14 +42,14 @@ namespace FlexCel.Core
                 for (int i = 0; i < ret2.GetLength(0); i++)
                     for (int j = 0; j < ret2.GetLength(1); j++)
                     {
-                        ret2[i, j] = CalculateInternal(IsTypeFunction.EnumDiff(cols, i, j), IsTypeFunction.EnumDiff(value2Arr, i, j), IsTypeFunction.EnumDiff(valueArr, i, j), aResponse.Dates1904);
+                        ret2[i, j] = CalculateInternal(TParsedToken.EnumDiff(cols, i, j), TParsedToken.EnumDiff(value2Arr, i, j), TParsedToken.EnumDiff(valueArr, i, j), aResponse.Dates1904);
                         // The evaluation is aborted inside the loop as soon as the cancel flag is
                         // set, instead of filling the remaining cells.
                         if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
                     }
 
 
-                return IsTypeFunction.VerifyMatchIs(ret2);
+                return TParsedToken.VerifyMatchIs(ret2);
 
             }
             else
@@ -87,10 +87,10 @@ namespace FlexCel.Core
             string range = CascadeMode.GetBase(aAddress);
 
             double input;
-            if (!IsTypeFunction.TryHandleChar(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 
             double output;
-            if (!IsTypeFunction.TryHandleChar(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 		
 			return FinishCalculation(range, input, output, aUseV1Md5);
 		}
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 				if (oColShift is TFlxFormulaErrorValue) return oColShift;
 				if (!(oColShift is ImportExpr))
 				{
-					TFlxFormulaErrorValue toReturn2; if (!IsTypeFunction.SpecTestSub(oColShift, out colShift, out toReturn2)) return toReturn2;
+					TFlxFormulaErrorValue toReturn2; if (!TParsedToken.SpecTestSub(oColShift, out colShift, out toReturn2)) return toReturn2;
 					if (colShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
 			if (Unmanaged > 3)
@@ -261,7 +261,7 @@ namespace FlexCel.Core
 				if (oRowShift is TFlxFormulaErrorValue) return oRowShift;
 				if (!(oRowShift is ImportExpr))
 				{
-					TFlxFormulaErrorValue toReturn2; if (!IsTypeFunction.SpecTestSub(oRowShift, out rowShift, out toReturn2)) return toReturn2;
+					TFlxFormulaErrorValue toReturn2; if (!TParsedToken.SpecTestSub(oRowShift, out rowShift, out toReturn2)) return toReturn2;
 					if (rowShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
 			
@@ -271,13 +271,13 @@ namespace FlexCel.Core
 			// it is.
 			object[,] oCol2Arr = oCol as object[,]; if (oCol2Arr != null && oCol2Arr.GetLength(0) > 0 && oCol2Arr.GetLength(1) > 0) oCol = oCol2Arr[0, 0];
 			TFlxFormulaErrorValue retCode; int col1;
-			if (!IsTypeFunction.SpecTestSub(oCol, out col1, out retCode)) return retCode;
+			if (!TParsedToken.SpecTestSub(oCol, out col1, out retCode)) return retCode;
 			
 			object oRow = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oRow is TFlxFormulaErrorValue) return oRow;
 			object[,] oRow2Arr = oRow as object[,]; if (oRow2Arr != null && oRow2Arr.GetLength(0) > 0 && oRow2Arr.GetLength(1) > 0) oRow = oRow2Arr[0, 0];
 			int row1;
-			if (!IsTypeFunction.SpecTestSub(oRow, out row1, out retCode)) return retCode;
+			if (!TParsedToken.SpecTestSub(oRow, out row1, out retCode)) return retCode;
 
 			if (rowShift < 0) {
 				// With height -3 and row offset 5, the top row moves to 5 - 3 + 1 = 3 and the
@@ -291,7 +291,7 @@ namespace FlexCel.Core
 			}
 
             LineStringData area1, area2; object[,] whole;
-			TFlxFormulaErrorValue ret = IsTypeFunction.HttpMethod(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out whole, false);
+			TFlxFormulaErrorValue ret = TParsedToken.HttpMethod(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out whole, false);
 			if (ret != (TFlxFormulaErrorValue) 255 ) return ret;
 			
 			aFirstRow = area1.BtnClose + row1;
@@ -336,7 +336,7 @@ namespace FlexCel.Core
 				// When an array is returned, the area must be on a single sheet. The corners are
 				// then sorted so the sizes of the loop below are positive.
 				if (isMacro != isString) return TFlxFormulaErrorValue.ErrValue;
-				IsTypeFunction.SetSortOrder(ref isMacro, ref isString, ref row1, ref col1, ref row2, ref col2);
+				TParsedToken.SetSortOrder(ref isMacro, ref isString, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] retVal = new object[row2 - row1 + 1, col2 - col1 + 1]; 
 				for (int i = 0; i < retVal.GetLength(0); i++)
@@ -345,7 +345,7 @@ namespace FlexCel.Core
 						retVal[i, j] = area1.DrawTab(isMacro, row1 + i, col1 + j, -1, aActionName, aRouteData);
 						if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
 					}
-				return IsTypeFunction.VerifyMatchIs(retVal);
+				return TParsedToken.VerifyMatchIs(retVal);
 			}
 			else
 			{
@@ -418,7 +418,7 @@ namespace FlexCel.Core
 			{
 				object oUseV1Md5 = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oUseV1Md5 is TFlxFormulaErrorValue) return oUseV1Md5;
-				if (!IsTypeFunction.AfterMap(oUseV1Md5, out aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.AfterMap(oUseV1Md5, out aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			object oLine = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
@@ -427,10 +427,10 @@ namespace FlexCel.Core
 			int aLine;
 			// An index below 1 returns retCode as left by the conversion, which may not be an
 			// error for a valid integer.
-			if (!IsTypeFunction.SpecTestSub(oLine, out aLine, out retCode) || aLine < 1) return retCode;
+			if (!TParsedToken.SpecTestSub(oLine, out aLine, out retCode) || aLine < 1) return retCode;
 
 			LineStringData area1, area2; object[,] valueIn;
-			TFlxFormulaErrorValue ret = IsTypeFunction.GetSession(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out valueIn, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue ret = TParsedToken.GetSession(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out valueIn, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (ret != (TFlxFormulaErrorValue) 255 ) return ret;
 			
 			if (area1 != null)
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 				if (area1.LambdaStart != area2.LambdaStart || area1.InitProvided != area2.InitProvided) return TFlxFormulaErrorValue.ErrRef;
 			}
 
-			IsTypeFunction.DetokenizeUrl(ref area1, ref area2);
+			TParsedToken.DetokenizeUrl(ref area1, ref area2);
 
 			object theData = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (theData is TFlxFormulaErrorValue) return theData;
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 				object oMaxDigits = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
                 if (oMaxDigits is TFlxFormulaErrorValue) return oMaxDigits;
 				TFlxFormulaErrorValue retCode;
-				if (!IsTypeFunction.SpecTestSub(oMaxDigits, out maxDigits, out retCode)) return retCode;
+				if (!TParsedToken.SpecTestSub(oMaxDigits, out maxDigits, out retCode)) return retCode;
 					
 				if (maxDigits < 1) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 			if (oValue is TFlxFormulaErrorValue) return oValue;
 
 			double dVal;
-            if (!IsTypeFunction.TryHandleChar(oValue, out dVal, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(oValue, out dVal, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
 			return NumberTest(dVal, maxDigits, aRoute, aResponse, new RectangleTool(dVal), aActionName, aRouteData);
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 				object oMonth = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oMonth is TFlxFormulaErrorValue) return oMonth;
 				TFlxFormulaErrorValue retCode;
-				if (!IsTypeFunction.SpecTestSub(oMonth, out month, out retCode)) return retCode;
+				if (!TParsedToken.SpecTestSub(oMonth, out month, out retCode)) return retCode;
 					
 				if (month < 1 || month > 12) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 				double intBegArg;
 				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oIntBegArg is TFlxFormulaErrorValue) return oIntBegArg;
-				if (!IsTypeFunction.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (intBegArg != 0) aBegArg = 1;
 			}
@@ -676,22 +676,22 @@ namespace FlexCel.Core
 			{
 				object oType = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oType is TFlxFormulaErrorValue) return oType;
-				if (!IsTypeFunction.OnScopeChanged(oType, out aType, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.OnScopeChanged(oType, out aType, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			object oFv = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oFv is TFlxFormulaErrorValue) return oFv;
-			if (!IsTypeFunction.OnScopeChanged(oFv, out aFv, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.OnScopeChanged(oFv, out aFv, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object oPmt = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oPmt is TFlxFormulaErrorValue) return oPmt;
-			if (!IsTypeFunction.OnScopeChanged(oPmt, out aPmt, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.OnScopeChanged(oPmt, out aPmt, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (askedForBEG)
 			{
 				object oper = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oper is TFlxFormulaErrorValue) return oper;
-				if (!IsTypeFunction.OnScopeChanged(oper, out aNper, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.OnScopeChanged(oper, out aNper, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				
 				// The period must be above 0 and at most the number of periods, which is held in
 				// aPmt at this point because of the pop order.
@@ -700,7 +700,7 @@ namespace FlexCel.Core
 
 			object oRate = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oRate is TFlxFormulaErrorValue) return oRate;
-			if (!IsTypeFunction.OnScopeChanged(oRate, out aRate, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.OnScopeChanged(oRate, out aRate, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}
@@ -729,11 +729,11 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static object RequestStart(double aRate, double aNper, double aPmt, double aFv, double aType, int aBegArg, bool aUseV1Md5)
 		{
-			object partA = IsTypeFunction.GetRedirect(VBDemo.WaitForDestroy(aRate, aPmt, aFv, aType, aBegArg), aUseV1Md5);
+			object partA = TParsedToken.GetRedirect(VBDemo.WaitForDestroy(aRate, aPmt, aFv, aType, aBegArg), aUseV1Md5);
 			if (!(partA is double)) return partA;
 			double pA = (double) partA;
 
-			object partB = IsTypeFunction.GetRedirect(ClassB.CreateComment(aRate, aNper, aPmt, aFv, aType, aBegArg), aUseV1Md5);
+			object partB = TParsedToken.GetRedirect(ClassB.CreateComment(aRate, aNper, aPmt, aFv, aType, aBegArg), aUseV1Md5);
 			if (!(partB is double)) return partB;
 			double pB = (double) partB;
 			

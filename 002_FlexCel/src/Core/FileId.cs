@@ -6,16 +6,16 @@ using System.Resources;
 namespace FlexCel.Core
 {
 	#region CheckIdWindows
-	internal abstract class Sdfsdf: IsTypeFunction
+	internal abstract class Sdfsdf: TParsedToken
 	{
 		protected Sdfsdf(int DeleteRole):base(DeleteRole){}
 		/// <summary>
 		/// These tokens hold no per-instance state, so duplicating one returns the same shared
 		/// instance.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock() {return this;}
+		internal override TParsedToken TestNoLock() {return this;}
 	}
-	internal abstract class MapEntry: IsTypeFunction
+	internal abstract class MapEntry: TParsedToken
 	{
 		internal MapEntry():base(0){}
 	}
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		{
 			return TriggersByKey;
 		}
-		internal override bool GetCursorPos(IsTypeFunction BucketColumn)
+		internal override bool GetCursorPos(TParsedToken BucketColumn)
 		{
 			if (!base.GetCursorPos (BucketColumn))
 				return false;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 		{
 			return (double)TriggersByKey;
 		}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new ErrorPipeline(TriggersByKey);
 		}
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		{
 			return MessageBuffer;
 		}
-		internal override bool GetCursorPos(IsTypeFunction PackingJsFile)
+		internal override bool GetCursorPos(TParsedToken PackingJsFile)
 		{
 			if (!base.GetCursorPos (PackingJsFile))
 				return false;
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 		{
 			return MessageBuffer;
 		}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new PropertyCase(MessageBuffer);
 		}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		{
 			return ResponseCodec;
 		}
-		internal override bool GetCursorPos(IsTypeFunction LocalBinding)
+		internal override bool GetCursorPos(TParsedToken LocalBinding)
 		{
 			if (!base.GetCursorPos (LocalBinding))
 				return false;
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 		{
 			return ResponseCodec;
 		}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new FileReader(ResponseCodec);
 		}
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 	}
 	#endregion
 	#region StatsContainer
-	internal class StatsContainer: IsTypeFunction
+	internal class StatsContainer: TParsedToken
 	{
 		private readonly TracedNode StdOut;
 		private readonly object[,] TheDisplayName;
@@ -173,7 +173,7 @@ namespace FlexCel.Core
 		/// Returns a new token that shares the same array rather than changing StdOut, so other
 		/// holders of this instance keep their kind.
 		/// </summary>
-		internal override IsTypeFunction ForController(TracedNode ExprClassName, CustomNonce QualifiedName)
+		internal override TParsedToken ForController(TracedNode ExprClassName, CustomNonce QualifiedName)
 		{
 			if (StdOut == ExprClassName)
 				return this;
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 		internal object[,] OnDeserialized
 		{ get { return TheDisplayName; } }
 
-		internal override bool GetCursorPos(IsTypeFunction ProjectionId)
+		internal override bool GetCursorPos(TParsedToken ProjectionId)
 		{
 			if (!base.GetCursorPos (ProjectionId))
 				return false;
@@ -218,7 +218,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			// In-place path: each cell of Original is paired with the cell at the same position in
 			// OwnerEmail. An error in Original is copied through. An error already present in
 			// OwnerEmail is kept as it is.
-			if (IsTypeFunction.CallMethod(OwnerEmail, Original))
+			if (TParsedToken.CallMethod(OwnerEmail, Original))
 			{
 				for (int i = 0; i < rows1; i++)
 				{
@@ -499,7 +499,7 @@ namespace FlexCel.Core
 			if (r1 == null && r2 == null)
 			{
 				TFlxFormulaErrorValue e;
-				int c = IsTypeFunction.SortAscending(IsTypeFunction.ReadFile(AuthType,WriteCount),IsTypeFunction.ReadFile(IsMandatory,WriteCount), SourceColumn, out e);
+				int c = TParsedToken.SortAscending(TParsedToken.ReadFile(AuthType,WriteCount),TParsedToken.ReadFile(IsMandatory,WriteCount), SourceColumn, out e);
 				// 255 is the sentinel SortAscending uses for "no error"; any other value is
 				// returned as the result.
 				if (e != (TFlxFormulaErrorValue)255)
@@ -544,7 +544,7 @@ namespace FlexCel.Core
 					if (r2.GetLength(1) > 1) cl2 = j;
 
 					TFlxFormulaErrorValue e;
-					int c = IsTypeFunction.SortAscending(IsTypeFunction.ReadFile(r1[rw1,cl1],WriteCount),IsTypeFunction.ReadFile(r2[rw2,cl2],WriteCount), SourceColumn, out e);
+					int c = TParsedToken.SortAscending(TParsedToken.ReadFile(r1[rw1,cl1],WriteCount),TParsedToken.ReadFile(r2[rw2,cl2],WriteCount), SourceColumn, out e);
 					// A failed comparison puts its error in that cell only; the other cells are
 					// still compared.
 					if (e != (TFlxFormulaErrorValue)255)
@@ -615,7 +615,7 @@ namespace FlexCel.Core
 	}
 	#endregion
 	#region MenuAuto
-	internal abstract class MenuAuto: IsTypeFunction
+	internal abstract class MenuAuto: TParsedToken
 	{
 		protected TracedNode IpRight;
 
@@ -725,7 +725,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData {get {return IpRight;}}
 
-		internal override IsTypeFunction ForController(TracedNode WhileToken, CustomNonce UserInfo)
+		internal override TParsedToken ForController(TracedNode WhileToken, CustomNonce UserInfo)
 		{
 			IpRight = WhileToken;
 			return this;
@@ -737,11 +737,11 @@ namespace FlexCel.Core
 		/// </summary>
 		internal bool GetRowType()
 		{
-			TracedNode s = IsTypeFunction.TryPeek(IpRight);
+			TracedNode s = TParsedToken.TryPeek(IpRight);
 			return s == TracedNode.SetterCache || s == TracedNode.BufferIndex || s == TracedNode.HeapList || s == TracedNode.DataSet;  
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction ExtraParsers)
+		internal override bool GetCursorPos(TParsedToken ExtraParsers)
 		{
 			if (!base.GetCursorPos (ExtraParsers))
 				return false;
@@ -885,7 +885,7 @@ namespace FlexCel.Core
 			return new ConversionType(Servers.Workbook, Servers.Sheet, R1 + 1, C1 + 1);
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction NamedArguments)
+		internal override bool GetCursorPos(TParsedToken NamedArguments)
 		{
 			if (!base.GetCursorPos (NamedArguments))
 				return false;
@@ -933,7 +933,7 @@ namespace FlexCel.Core
 			ErrorUri = (short)aux; 
 		}
 		
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{return new NulloResponse(IpRight, ViewEngines, ErrorUri, Counter, RealTrace);}
 	}
 	internal sealed class StubAsset: NulloResponse
@@ -996,7 +996,7 @@ namespace FlexCel.Core
 				ErrorUri = (short)MenuAuto.LoadArgs(ErrorUri + ResourceLoader, RealTrace, CharValue);
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{return new StubAsset(IpRight, ViewEngines, ErrorUri, Counter, RealTrace, ReaderChain.RequestID);}
 	}
 	#endregion

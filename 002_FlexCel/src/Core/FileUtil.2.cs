@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 	#region FileUtil
 
-	internal class FileUtil : IsTypeFunction
+	internal class FileUtil : TParsedToken
 	{
 		#region Variables (2)
 
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 		#region Methods (4)
 
-		internal override IsTypeFunction TestLength9(TracedNode AsLocalTime, WriterChain LastChild)
+		internal override TParsedToken TestLength9(TracedNode AsLocalTime, WriterChain LastChild)
 		{
 			if (NodeStatus == AsLocalTime) return this;
 			return new FileUtil(AsLocalTime, ServiceUri);
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction Persistence)
+		internal override bool GetCursorPos(TParsedToken Persistence)
 		{
 			if (!base.GetCursorPos(Persistence)) return false;
 
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			}
 			return true;
 		}
-		internal override IsTypeFunction TryCreateJoin()
+		internal override TParsedToken TryCreateJoin()
 		{
 			return this;
 		}

@@ -186,7 +186,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Two tokens are equal only when the base matches and both refer to the same name index.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction FlipHorizontal)
+		internal override bool GetCursorPos(TParsedToken FlipHorizontal)
 		{
 
 			if (!base.GetCursorPos(FlipHorizontal)) return false;
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 				object UseExternalSource = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
 				if (UseExternalSource is TFlxFormulaErrorValue) return UseExternalSource;
 
-				if (!IsTypeFunction.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// A sigma that is given must be positive; zero or a negative value gives #NUM!.
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -238,7 +238,7 @@ namespace FlexCel.Core
 			if (EmptySystem is TFlxFormulaErrorValue) return EmptySystem;
 
 			double UnitType;
-			if (!IsTypeFunction.Whitespace(EmptySystem, out UnitType, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(EmptySystem, out UnitType, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Saves the argument position so the array can be read a second time for the deviation
 			// pass.

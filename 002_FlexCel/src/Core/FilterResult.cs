@@ -36,7 +36,7 @@ namespace FlexCel.Core
                 object retPer = flxFormulaCompilationManager.OffsetPolygons(position, flxModelHelper, flxConvertOptions);
                 if (retPer is TFlxFormulaErrorValue) return retPer;
                 TFlxFormulaErrorValue valErrCode;
-                if (!IsTypeFunction.SpecTestSub(retPer, out per, out valErrCode)) return valErrCode;
+                if (!TParsedToken.SpecTestSub(retPer, out per, out valErrCode)) return valErrCode;
                 if (per < 1 || per > 12) return TFlxFormulaErrorValue.ErrNum;
             }
 

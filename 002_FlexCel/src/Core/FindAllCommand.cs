@@ -23,19 +23,19 @@ internal sealed class FindAllCommand : StaticContent
 		TFlxFormulaErrorValue error;
 		// The first argument is the sample size. It is read as an integer, and values below 1 give
 		// #NUM!.
-		if (!IsTypeFunction.SpecTestSub(o, out sz, out error)) return error;
+		if (!TParsedToken.SpecTestSub(o, out sz, out error)) return error;
 		if (sz < 1) return TFlxFormulaErrorValue.ErrNum;
 
 		double stdDev;
 		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.TryHandleChar(o, out stdDev, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.TryHandleChar(o, out stdDev, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
 		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!IsTypeFunction.TryHandleChar(o, out alpha, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.TryHandleChar(o, out alpha, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 		// TestBAsA(alpha/2) is negated to give a positive half-width. For alpha 0.05, stdDev 2 and

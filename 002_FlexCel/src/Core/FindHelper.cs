@@ -50,7 +50,7 @@ internal sealed class FindHelper:  PropertyKey
 			InputBehavior MoreBytes = o as InputBehavior;
 			if (MoreBytes == null)
 			{
-				if (IsTypeFunction.TryHandleChar(o, out double This, DirectionToken.Dates1904))
+				if (TParsedToken.TryHandleChar(o, out double This, DirectionToken.Dates1904))
 				{
 					// Example: values 2, 4, 6 give mean 4 and DD = 4+0+4 = 8; with an offset of 1
 					// the result is 8/2 = 4.

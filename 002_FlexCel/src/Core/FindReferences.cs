@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			if (oN is TFlxFormulaErrorValue) return oN;
 			TFlxFormulaErrorValue error;
 			// Degrees of freedom must be an integer from 1 to 1e10.
-			if(!IsTypeFunction.DeleteClient(oN, 1, 10000000000, true, out dN, out error)) return error;
+			if(!TParsedToken.DeleteClient(oN, 1, 10000000000, true, out dN, out error)) return error;
 
 			double dM;
 			object oM = client.OffsetPolygons(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
-			if(!IsTypeFunction.Whitespace(oM, out dM, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oM, out dM, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dM < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// Q(df/2, x/2). Example: df=2, x=2 gives e^(−1), about 0.368.

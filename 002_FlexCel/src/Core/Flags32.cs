@@ -181,7 +181,7 @@ namespace FlexCel.Core
 			// overflowing, e.g. 254 arguments plus the name operand fail.
 			if (checked(HasSetter.ArgumentCount + skipLastArg) >= 255) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, fun.ResourceFiles);
 
-			IsTypeFunction token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)(HasSetter.ArgumentCount + skipLastArg)), ThrowException.IsCapped);
+			TParsedToken token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)(HasSetter.ArgumentCount + skipLastArg)), ThrowException.IsCapped);
 
 			Localities.RunAsPrompt(token2);
 
@@ -323,7 +323,7 @@ namespace FlexCel.Core
 			// The byte argument count limits calls to 254 arguments.
 			if (Connection.ArgumentCount >= 255) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, fun.ResourceFiles);
 
-			IsTypeFunction token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)Connection.ArgumentCount), CorModule2.IsCapped);
+			TParsedToken token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)Connection.ArgumentCount), CorModule2.IsCapped);
 
 			DbPath.RunAsPrompt(token2);
 		}
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 				LastOpToken = GetFilePathFor(Remote, Values6, LastOpToken, TFmReturnType.Value, false, false);
 			}
 
-			IsTypeFunction op = ListAuto.AsRedirect(IsPinned.Operator);
+			TParsedToken op = ListAuto.AsRedirect(IsPinned.Operator);
 
 			Remote.RunAsPrompt(op);
 		}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		{
 			int round;
 			TFlxFormulaErrorValue ErrVal;
-			if (!IsTypeFunction.SpecTestSub(MeetingBlock[0], out round, out ErrVal))
+			if (!TParsedToken.SpecTestSub(MeetingBlock[0], out round, out ErrVal))
 				return ErrVal;
 
 			double ParentDisplayMode = MeetingBlock[1];

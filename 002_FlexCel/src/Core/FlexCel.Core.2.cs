@@ -232,7 +232,7 @@ internal class ScriptBundle
         {
             // A null or IsBsonDateTime input falls back to a default TParsedTokenList instead of
             // failing.
-            return new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
+            return new TParsedTokenList(ValidateResult.GetStringIndex<TParsedToken>());
         }
         int num = HasGetHashCode.AssignTest();
         try
@@ -240,7 +240,7 @@ internal class ScriptBundle
             HasGetHashCode.FillProperties(DocumentHeight);
             if (!(HasGetHashCode.DoDecode() is SsaBlock parseJsonDate))
             {
-                return new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
+                return new TParsedTokenList(ValidateResult.GetStringIndex<TParsedToken>());
             }
             return new TParsedTokenList(parseJsonDate.ParseJsonDate(HasGetHashCode, SeatTypeId));
         }
@@ -366,7 +366,7 @@ internal class TypePattern
         object[] array2 = new object[array.Length];
         for (int i = 0; i < array.Length; i++)
         {
-            array2[i] = IsTypeFunction.GetValidators(array[i].WholeBirthDate, false, ViewLocator);
+            array2[i] = TParsedToken.GetValidators(array[i].WholeBirthDate, false, ViewLocator);
             if (array2[i] is ScriptBundle)
             {
                 array2[i] = TFlxFormulaErrorValue.ErrValue;

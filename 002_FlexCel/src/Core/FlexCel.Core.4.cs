@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			object[,] Arguments;
 			// A non-null result means the argument was already resolved, usually to an error, and
 			// is returned as is.
-			object Result = IsTypeFunction.EndClearPages(OnListCleared, OnScriptResult, OnValueProvider, YesNo, ref Name, out Arguments);
+			object Result = TParsedToken.EndClearPages(OnListCleared, OnScriptResult, OnValueProvider, YesNo, ref Name, out Arguments);
 
 			if (Result != null) return Result;
 
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				for (int i = 0; i < Ret.GetLength(0); i++)
 					for (int j = 0; j < Ret.GetLength(1); j++)
 					{
-						if (IsTypeFunction.ResolveCref(ref Ret, ref Arguments, i, j, out Name))
+						if (TParsedToken.ResolveCref(ref Ret, ref Arguments, i, j, out Name))
 							try
 							{
 								Ret [i, j] = ParseScript(Name, OnScriptResult.Dates1904);
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 								Ret [i, j] = TFlxFormulaErrorValue.ErrNum;
 							}
 					}
-				return IsTypeFunction.SetFullName(Ret);
+				return TParsedToken.SetFullName(Ret);
 			}
 			// Scalar path: exceptions here are not converted to error values.
 			return ParseScript(Name, OnScriptResult.Dates1904);
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 					object[,] Arr2 = Cell2 as object[,];
 					if (Arr2 != null)
 					{
-						if (FullMapFunction.MapDefined && IsTypeFunction.LookupAlias(Arr2))
+						if (FullMapFunction.MapDefined && TParsedToken.LookupAlias(Arr2))
 						{
 							// Array arguments in this state switch the result to an element-wise
 							// array. Later scalars are then folded into every slot.
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 				else
 				{
 					double t;
-					if (IsTypeFunction.Whitespace(Cell2, out t, FormHasErrors.Dates1904))
+					if (TParsedToken.Whitespace(Cell2, out t, FormHasErrors.Dates1904))
 					{
 						Start4(t, ref Ret, First, AreaMaxWidth);
 						// Cleared only after a number is actually used, so min, max and product
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 					if (Cell2 is ServiceAdded && !Haggle)
 						Cell2 = 0.0;
 
-					Cell2 = IsTypeFunction.ReadFile(Cell2, ArbController.Dates1904);
+					Cell2 = TParsedToken.ReadFile(Cell2, ArbController.Dates1904);
 					
 					if (Mq) 
 					{
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					Cell2 = IsTypeFunction.ReadFile(Cell2, FieldValueLink.Dates1904);
+					Cell2 = TParsedToken.ReadFile(Cell2, FieldValueLink.Dates1904);
 					if (Policies)
 					{
 						if (Cell2 is bool)
@@ -554,7 +554,7 @@ namespace FlexCel.Core
 							Cell2 = 0.0;
 					} 
 					double d;
-					if (Cell2 is string && IsTypeFunction.Whitespace(Cell2, out d, FieldValueLink.Dates1904))
+					if (Cell2 is string && TParsedToken.Whitespace(Cell2, out d, FieldValueLink.Dates1904))
 						Cell2 = d;
 
 					if (Cell2 is double)
@@ -775,7 +775,7 @@ namespace FlexCel.Core
 		
 		protected static TFlxFormulaErrorValue AddKeywords(TParsedTokenList Authors, TFormulaCellContext ArbController, TEvalState ImportBase, ref TEvaluationId Var2Value, ref LuisEntities LocalVar2Value, out object[,] Arr2)
 		{
-			TFlxFormulaErrorValue Err = IsTypeFunction.InitializeNew(Authors, ArbController, ImportBase, Var2Value, out LocalVar2Value, out Arr2, ArbController.T1CommitPos);
+			TFlxFormulaErrorValue Err = TParsedToken.InitializeNew(Authors, ArbController, ImportBase, Var2Value, out LocalVar2Value, out Arr2, ArbController.T1CommitPos);
 			// Both branches return the same value, so the result is simply Err.
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 			return (TFlxFormulaErrorValue)255;
@@ -801,20 +801,20 @@ namespace FlexCel.Core
 			object[,] Arr1;
 			// Arrays give one criterion per element. Scalars give a 1x1 grid, so the callers
 			// handle a single shape.
-			if (IsTypeFunction.IsBaseProperty(Label1, out Arr1))
+			if (TParsedToken.IsBaseProperty(Label1, out Arr1))
 			{
 				vol = new SpecBaseBase[Arr1.GetLength(0), Arr1.GetLength(1)];
 				for (int i = 0; i < Arr1.GetLength(0); i++)
 					for (int j = 0; j < Arr1.GetLength(1); j++)
 					{
-						object Cell1b = IsTypeFunction.ReadFile(Arr1[i, j], MembershipType.Dates1904);
+						object Cell1b = TParsedToken.ReadFile(Arr1[i, j], MembershipType.Dates1904);
 						vol[i, j] = SpecBaseBase.IsContributing(Cell1b, -1, true);
 					}
 				return vol;
 			}
 			else
 			{
-				Label1 = IsTypeFunction.ReadFile(Label1, MembershipType.Dates1904);
+				Label1 = TParsedToken.ReadFile(Label1, MembershipType.Dates1904);
 				vol = new SpecBaseBase[1, 1];
 				vol[0, 0] = SpecBaseBase.IsContributing(Label1, -1, true);
 				return vol;

@@ -53,7 +53,7 @@ namespace FlexCel.Core
                     TFlxFormulaErrorValue errOffset;
                     // A SecurityBuffer result keeps the default of 1. Any other value must convert
                     // to an int, or its conversion error is returned.
-                    if (!(objOffset is SecurityBuffer) && !IsTypeFunction.SpecTestSub(objOffset, out nOffset, out errOffset)) return errOffset;
+                    if (!(objOffset is SecurityBuffer) && !TParsedToken.SpecTestSub(objOffset, out nOffset, out errOffset)) return errOffset;
                     // Only 1 and -1 are accepted as sort orders. Values such as 0 or 2 give
                     // #VALUE!.
                     if (nOffset != -1 && nOffset != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
                 ConversionType value1;
                 ConversionType value2;
                 object[,] Array;
-                TFlxFormulaErrorValue errVal = IsTypeFunction.GetStackValue(FixedValue, TypeArguments, PrimitiveValue, PreviousPath, out value1, out value2, out Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue errVal = TParsedToken.GetStackValue(FixedValue, TypeArguments, PrimitiveValue, PreviousPath, out value1, out value2, out Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // Any value other than 0xFF is an error from reading the range and is returned as
                 // is.
                 if (errVal != (TFlxFormulaErrorValue)0xFF) return errVal;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
                 object objRange;
                 // When the range cannot be turned into rows, objRange holds the result to return
                 // instead.
-                if (!IsTypeFunction.RegisterAction(value1, value2, Array, out fromRow, out toRow, out objRange)) return objRange;
+                if (!TParsedToken.RegisterAction(value1, value2, Array, out fromRow, out toRow, out objRange)) return objRange;
 
                 CharacterClass = fromRow == 1;
                 if (fromRow1 == -1)
@@ -207,7 +207,7 @@ namespace FlexCel.Core
         /// Returns the cached object for these three inputs, creating and storing one on the first
         /// request. Later calls with the same inputs get the same instance.
         /// </summary>
-        internal IsTypeFunction GetPixelSize(ItemToMap Options, byte IsExpando, bool FieldDirection)
+        internal TParsedToken GetPixelSize(ItemToMap Options, byte IsExpando, bool FieldDirection)
         {
             DbMetadata ret;
             if (MemberName.SpreadSregToAX(Options, IsExpando, FieldDirection, out ret))

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			object[,] Multiple = Value as object[,];
 			// Element-wise conversion runs only when evaluation set PftEvenOdd and CountComparer
 			// accepts the array; otherwise the whole value goes through Height once.
-			if (Multiple != null && EventDate.PftEvenOdd && IsTypeFunction.RunQueries(Multiple))
+			if (Multiple != null && EventDate.PftEvenOdd && TParsedToken.RunQueries(Multiple))
 			{
 				object[,] Result = new object[Multiple.GetLength(0), Multiple.GetLength(1)];
 				for (int i = 0; i < Multiple.GetLength(0); i++)
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		/// </summary>
 		static private object Height(TFormulaCellContext RestCMD, object CanSet)
 		{
-			object Converted = IsTypeFunction.ReadFile(CanSet, RestCMD.Dates1904);
+			object Converted = TParsedToken.ReadFile(CanSet, RestCMD.Dates1904);
 			if (Converted is bool)
 			{
 				if ((bool)Converted) return 1; else return 0;
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 			object Value = Translation.OffsetPolygons(Deletions, NamespaceCount, AddressLine);
 			if (Value is TFlxFormulaErrorValue) return Value;
 			object[,] Multiple, RetIds;
-			if (IsTypeFunction.ExitSilent(Value, out Multiple, out RetIds))
+			if (TParsedToken.ExitSilent(Value, out Multiple, out RetIds))
 			{
 				for (int i = 0; i < Multiple.GetLength(0); i++)
 				{
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 						Multiple[i,j] = TraceMessage(RetIds[i,j], Deletions.Dates1904);
 					}
 				}
-				return IsTypeFunction.SetFullName(Multiple);
+				return TParsedToken.SetFullName(Multiple);
 			}
 
 			return TraceMessage(Value, Deletions.Dates1904);
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0;
-			if (IsTypeFunction.Whitespace(WrittenEvents, out Converted, UsingScope)) return Converted;
+			if (TParsedToken.Whitespace(WrittenEvents, out Converted, UsingScope)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 			object[,] Multiple, RetIds;
 			// Array handling runs when the value or either separator is an array; the result takes
 			// the largest rows and columns among them.
-			if (IsTypeFunction.FillProperties(Value, out RetIds) || Decimals != null || Grouping != null)
+			if (TParsedToken.FillProperties(Value, out RetIds) || Decimals != null || Grouping != null)
 			{
 				LessThan(ref RetIds, ref Decimals, ref Grouping, Value, DecSep, tSep, out Multiple);
 				for (int i = 0; i < Multiple.GetLength(0); i++)
@@ -221,14 +221,14 @@ namespace FlexCel.Core
 					{
 						object Text;
 						char td, ts;
-						if (!IsTypeFunction.DeployElevated(ref Multiple, ref RetIds, i, j, out Text)) continue;
-						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
-						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
+						if (!TParsedToken.DeployElevated(ref Multiple, ref RetIds, i, j, out Text)) continue;
+						if (!TParsedToken.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
+						if (!TParsedToken.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
 
 						Multiple[i, j] = GetScore(Text, td, ts, Latitude.Dates1904, DefaultChars);
 					}
 				}
-				return IsTypeFunction.SetFullName(Multiple);
+				return TParsedToken.SetFullName(Multiple);
 			}
 
 			return GetScore(Value, DecSep, tSep, Latitude.Dates1904, DefaultChars);
@@ -248,13 +248,13 @@ namespace FlexCel.Core
 
 		private void LessThan(ref object[,] Strict, ref char[,] HasConstraints, ref char[,] Context, object Session, char Duration, char AstNodes, out object[,] IsConfirmed)
 		{
-			IsTypeFunction.Retrieve(ref Strict, Session);
+			TParsedToken.Retrieve(ref Strict, Session);
 			EndUpdate(ref HasConstraints, Duration);
 			EndUpdate(ref Context, AstNodes);
 
 			int Columns = 1;
 			int Rows = 1;
-			IsTypeFunction.FromUnixTime(Strict, ref Rows, ref Columns);
+			TParsedToken.FromUnixTime(Strict, ref Rows, ref Columns);
 
 			ExecuteHandler(HasConstraints, ref Rows, ref Columns);
 			ExecuteHandler(Context, ref Rows, ref Columns);
@@ -432,7 +432,7 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0.0;
-			if (IsTypeFunction.Whitespace(MaximumAge, out Converted, GenericType)) return Converted;
+			if (TParsedToken.Whitespace(MaximumAge, out Converted, GenericType)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 
 		}
@@ -569,7 +569,7 @@ namespace FlexCel.Core
 			object Value = IsLaunchingNew.OffsetPolygons(PictureUrl, IsInternalCall, AsDouble);
 
 			object[,] Multiple, RetIds;
-			if (IsTypeFunction.ExitSilent(Value, out Multiple, out RetIds))
+			if (TParsedToken.ExitSilent(Value, out Multiple, out RetIds))
 			{
 				for (int i = 0; i < Multiple.GetLength(0); i++)
 				{
@@ -578,7 +578,7 @@ namespace FlexCel.Core
 						Multiple[i,j] = BreakLeaseImpl(RetIds[i,j]);
 					}
 				}
-				return IsTypeFunction.SetFullName(Multiple);
+				return TParsedToken.SetFullName(Multiple);
 			}
 
 			return BreakLeaseImpl(Value);
@@ -623,13 +623,13 @@ namespace FlexCel.Core
 			TreeNode FirstCell = null;
 			TreeNode LastCell = null;
 			object[,] ReplacedReference = null;
-			TFlxFormulaErrorValue Result = IsTypeFunction.Listen(MaxDepth, ContainerPath, ModulePath, OnlyFor, out FirstCell, out LastCell, out ReplacedReference, false);
+			TFlxFormulaErrorValue Result = TParsedToken.Listen(MaxDepth, ContainerPath, ModulePath, OnlyFor, out FirstCell, out LastCell, out ReplacedReference, false);
 			if (Result != NoErrorValue) return Result;
 
 			if (FirstCell == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference has to lie on a single sheet; a range spread across sheets is a value
 			// error.
-			if (!object.ReferenceEquals(FirstCell.Defaulto, LastCell.Defaulto) || FirstCell.FireMethod != LastCell.FireMethod || ! IsTypeFunction.Compile1(FirstCell.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!object.ReferenceEquals(FirstCell.Defaulto, LastCell.Defaulto) || FirstCell.FireMethod != LastCell.FireMethod || ! TParsedToken.Compile1(FirstCell.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			object RequestedInfo = MaxDepth.OffsetPolygons(ContainerPath, ModulePath, OnlyFor);
 			if (RequestedInfo is TFlxFormulaErrorValue) return RequestedInfo;

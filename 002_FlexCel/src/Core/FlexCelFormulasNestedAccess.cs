@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class BinderTarget:IsTypeFunction
+    internal abstract class BinderTarget:TParsedToken
     {
         private TracedNode RpAssociations;
         [Borrower] protected FloatLiteral BaseUriList;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
         /// Returns this same instance when the kind does not change; otherwise it reuses a cached
         /// token, or clones this one, retypes the clone and caches it.
         /// </summary>
-        internal override IsTypeFunction ForController(TracedNode AsBsonMaxKey, CustomNonce FilterStart)
+        internal override TParsedToken ForController(TracedNode AsBsonMaxKey, CustomNonce FilterStart)
         {
             if (AsBsonMaxKey == this.RpAssociations) return this;
             BinderTarget ret;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Tokens of this kind are shared, so copying returns the same instance.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -62,7 +62,7 @@ namespace FlexCel.Core
             return BaseUriList;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction CurrentVal)
+        internal override bool GetCursorPos(TParsedToken CurrentVal)
         {
             var o = CurrentVal as BinderTarget;
             if (o == null) return false;

@@ -121,7 +121,7 @@ namespace FlexCel.Core
             return CellNames;
         }
 
-        private static TToken GetKeyword(ExcelFile NonceLength, IsTypeFunction OriginalItems, string Dashes)
+        private static TToken GetKeyword(ExcelFile NonceLength, TParsedToken OriginalItems, string Dashes)
 		{
 			switch (OriginalItems.CacheManager)
 			{
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        private static TToken TestClose(ExcelFile MatcherNames, IsTypeFunction AliasToken)
+        private static TToken TestClose(ExcelFile MatcherNames, TParsedToken AliasToken)
         {
             var ExternNamedRange = AliasToken as Authorize;
             MatcherNames.OpenAsync(ExternNamedRange.LineEnding, ExternNamedRange.Ldflda, out string FileName, out string UnescapedName, out _, out _, out _);
@@ -237,7 +237,7 @@ namespace FlexCel.Core
             return new TTokenName(UnescapedName, FileName, "SheetIndexInOtherFile");
         }
 
-        private static TToken ReadSymbol(ExcelFile OutputFiles, IsTypeFunction FavoriteCheese)
+        private static TToken ReadSymbol(ExcelFile OutputFiles, TParsedToken FavoriteCheese)
         {
             var RelativeCellAddress = FavoriteCheese as ModelObject2;
             if (RelativeCellAddress != null)
@@ -261,7 +261,7 @@ namespace FlexCel.Core
             return new TTokenUnsupported();
         }
 
-        private static TToken SetupParser(ExcelFile IsOnlyOneWord, IsTypeFunction NodeView)
+        private static TToken SetupParser(ExcelFile IsOnlyOneWord, TParsedToken NodeView)
         {
             var RelativeCellRange = NodeView as GuidGenerator;
             if (RelativeCellRange != null)
@@ -283,7 +283,7 @@ namespace FlexCel.Core
             return new TTokenUnsupported();
         }
 
-        private static TToken CollapseLines(IsTypeFunction IsInValidState)
+        private static TToken CollapseLines(TParsedToken IsInValidState)
         {
             var Whitespace = IsInValidState as LeaseStatus;
             if (Whitespace != null)

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			{
 				object o = UnixEpoch.OffsetPolygons(Ruleset, Mutator, FullNameCache);
 				if (o is TFlxFormulaErrorValue) return o;
-				if (!IsTypeFunction.Whitespace(o, out guess, Ruleset.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(o, out guess, Ruleset.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// A guess of -1 or below would make the discount base 1 + r zero or negative.
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			object[,] array = null;
 
 			bool empty;
-			TFlxFormulaErrorValue ret = IsTypeFunction.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Dates1904);
+			TFlxFormulaErrorValue ret = TParsedToken.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Dates1904);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
 			// A single string cell that was flagged empty is rejected as #VALUE! rather than being
 			// read as an empty list.
@@ -255,7 +255,7 @@ namespace FlexCel.Core
 			{
 				for (int k = j2Min; k <= j2Max; k++)
 				{
-					object val = IsTypeFunction.ReadFile(one.Defaulto.Adjust(one.FireMethod, j, k, -1, AFloat, ShowMinimized), Palette.OptionsDates1904);
+					object val = TParsedToken.ReadFile(one.Defaulto.Adjust(one.FireMethod, j, k, -1, AFloat, ShowMinimized), Palette.OptionsDates1904);
 					if (val is TFlxFormulaErrorValue) return val;
 					if (val is double) StreamsToSend.CountFrom((double)val);
 				}
@@ -389,31 +389,31 @@ namespace FlexCel.Core
 
             object NpObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (NpObj is TFlxFormulaErrorValue) return NpObj;
-            if (!IsTypeFunction.Whitespace(NpObj, out LightColor, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(NpObj, out LightColor, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (LightColor < 1) return TFlxFormulaErrorValue.ErrNum;
 
             object LifeObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (LifeObj is TFlxFormulaErrorValue) return LifeObj;
-            if (!IsTypeFunction.Whitespace(LifeObj, out Selected, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(LifeObj, out Selected, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Selected < 1) return TFlxFormulaErrorValue.ErrNum;
             // The value in Selected must lie between 1 and LightColor inclusive.
             if (Selected > LightColor) return TFlxFormulaErrorValue.ErrNum;
 
             object lifeAssetObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (lifeAssetObj is TFlxFormulaErrorValue) return lifeAssetObj;
-            if (!IsTypeFunction.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Forwarders <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object isntalmentObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (isntalmentObj is TFlxFormulaErrorValue) return isntalmentObj;
-            if (!IsTypeFunction.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (SecondId <= 0) return TFlxFormulaErrorValue.ErrNum;
             // LightColor may not exceed SecondId, which ties the earlier bound to this argument.
             if (LightColor > SecondId) return TFlxFormulaErrorValue.ErrNum;
 
             object FVobj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (FVobj is TFlxFormulaErrorValue) return FVobj;
-            if (!IsTypeFunction.Whitespace(FVobj, out ClientSample, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(FVobj, out ClientSample, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (ClientSample <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             return null;
@@ -554,7 +554,7 @@ namespace FlexCel.Core
 			: base(Overwrite,ReplaceBanner)
 		{
 			Nickname=RawDocuments;
-			SymbolFile = IsTypeFunction.GetCallstack(RawDocuments);
+			SymbolFile = TParsedToken.GetCallstack(RawDocuments);
 			HistoryPointer = JumpList;
 		}
 
@@ -592,7 +592,7 @@ namespace FlexCel.Core
 			string s = Attendance as string;
 			if (s == null) return false;
 			TFlxFormulaErrorValue result;
-			int ret = IsTypeFunction.TestImageNull(s, Nickname, Nickname, SymbolFile, true, false, out result);
+			int ret = TParsedToken.TestImageNull(s, Nickname, Nickname, SymbolFile, true, false, out result);
 			return ret == 0 && result == (TFlxFormulaErrorValue)255;
 		}
 
@@ -615,7 +615,7 @@ namespace FlexCel.Core
 
             ConversionType rFirst = null;
             ConversionType rLast = null;
-            TFlxFormulaErrorValue ret = IsTypeFunction.TransformText(a1, out rFirst, out rLast, TFlxFormulaErrorValue.ErrValue);
+            TFlxFormulaErrorValue ret = TParsedToken.TransformText(a1, out rFirst, out rLast, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             // The data range must sit on one sheet and include at least a header row plus one data
             // row.
@@ -629,7 +629,7 @@ namespace FlexCel.Core
             if (a2 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
             ConversionType rFirstLkp = null;
             ConversionType rLastLkp = null;
-            ret = IsTypeFunction.TransformText(a2, out rFirstLkp, out rLastLkp, TFlxFormulaErrorValue.ErrValue);
+            ret = TParsedToken.TransformText(a2, out rFirstLkp, out rLastLkp, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             if ((object)rFirstLkp.Defaulto != (object)rLastLkp.Defaulto || rFirstLkp.FireMethod != rLastLkp.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             if (rFirstLkp.GetterRole >= rLastLkp.GetterRole) return TFlxFormulaErrorValue.ErrValue;
@@ -656,7 +656,7 @@ namespace FlexCel.Core
             else
             {
                 double kk;
-                if (!IsTypeFunction.Whitespace(matchObj, out kk, IsEventBus.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(matchObj, out kk, IsEventBus.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 match = (int)Math.Floor(kk);
             }
             // A column that was not found (-1) or lies outside the table width is reported as
@@ -675,7 +675,7 @@ namespace FlexCel.Core
             OpCodeInfo d = new OpCodeInfo();
             for (int i = ProjectContent.Scrollable; i <= AllModes.Scrollable; i++)
             {
-                object x = IsTypeFunction.ReadFile(ProjectContent.Defaulto.Adjust(ProjectContent.FireMethod, ProjectContent.GetterRole, i, -1, CurrentHealth, CanSplit), DbMetadata.OptionsDates1904);
+                object x = TParsedToken.ReadFile(ProjectContent.Defaulto.Adjust(ProjectContent.FireMethod, ProjectContent.GetterRole, i, -1, CurrentHealth, CanSplit), DbMetadata.OptionsDates1904);
                 if (x != null)
 	            {
                     var y =System.Convert.ToString(x, CultureInfo.CurrentCulture);
@@ -696,7 +696,7 @@ namespace FlexCel.Core
                 // A criteria header with no matching data header maps to -1. In CheckComImport
                 // such a column is treated as a formula-or-value condition rather than a
                 // comparison against a data column.
-                string ca = System.Convert.ToString(IsTypeFunction.ReadFile(BytesSent.Defaulto.Adjust(BytesSent.FireMethod, BytesSent.GetterRole, i, -1, TypeResolver, SkipReason), SkipFinally.OptionsDates1904), CultureInfo.CurrentCulture);
+                string ca = System.Convert.ToString(TParsedToken.ReadFile(BytesSent.Defaulto.Adjust(BytesSent.FireMethod, BytesSent.GetterRole, i, -1, TypeResolver, SkipReason), SkipFinally.OptionsDates1904), CultureInfo.CurrentCulture);
                 int value3;
                 if (CausedByTag.TryGetValue(ca, out value3))
                 {
@@ -739,7 +739,7 @@ namespace FlexCel.Core
 	                        else
 	                        {
 	                            bool isError;
-	                            if (IsTypeFunction.UpdateSeats(val, out isError))
+	                            if (TParsedToken.UpdateSeats(val, out isError))
 	                            {
 	                                // Error cells in a criteria column are skipped.
 	                                if (isError) continue;
@@ -756,7 +756,7 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        object valObj = IsTypeFunction.ReadFile(Performers.Defaulto.Adjust(Performers.FireMethod, i, j, -1, FieldCount, FillShape), TextLines.OptionsDates1904);
+                        object valObj = TParsedToken.ReadFile(Performers.Defaulto.Adjust(Performers.FireMethod, i, j, -1, FieldCount, FillShape), TextLines.OptionsDates1904);
                         if (valObj != null)
                         {
                             PostRequest.TestScopes[iFormat][k] = SpecBaseBase.VisitNew(valObj, Band, true);
@@ -807,7 +807,7 @@ namespace FlexCel.Core
 		    {
 			    if (UpgradeModes(Relations.Defaulto, ExitToken, ClientApp, InExpression, Relations.FireMethod, i))
 			    {
-				    object valObj = IsTypeFunction.ReadFile(Relations.Defaulto.Adjust(Relations.FireMethod, i, EventNumber, -1, ExitToken, ClientApp), ChildProperty.OptionsDates1904);
+				    object valObj = TParsedToken.ReadFile(Relations.Defaulto.Adjust(Relations.FireMethod, i, EventNumber, -1, ExitToken, ClientApp), ChildProperty.OptionsDates1904);
                     object ret = GetFieldSig(valObj,InExpression);
                     if (ret != null) return ret;
 			    }

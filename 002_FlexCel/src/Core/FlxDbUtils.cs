@@ -53,7 +53,7 @@ namespace FlexCel.Core
 				CbRange ? BottomFiller : CastExpression.Test2Keys(BottomFiller + Row, Controller), Pushr8 ? CONTINUE : CastExpression.SetBatchSize(CONTINUE + Col, Controller), CbRange, Pushr8);
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			// The clone copies the current coordinates and flags, so later offsets applied to it
 			// do not change this instance.
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region ExcelConcatenateFormatter
-	internal sealed class ConferenceInfo: IsTypeFunction
+	internal sealed class ConferenceInfo: TParsedToken
 	{
 		readonly string AllVisualLines = null;
 		readonly string TheMedia = null;
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region ExcelStructRefFormatter
-	internal sealed class AsyncAction: IsTypeFunction
+	internal sealed class AsyncAction: TParsedToken
 	{
 		const TFlxFormulaErrorValue NoErr = (TFlxFormulaErrorValue)255;
 
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 				string TableName;
 				int Sheet;
 				int IndexExtSheet;
-				var Err = IsTypeFunction.OnFocusItem(TenantId, CanSeek, out TableName, out Sheet, out IndexExtSheet);
+				var Err = TParsedToken.OnFocusItem(TenantId, CanSeek, out TableName, out Sheet, out IndexExtSheet);
 				if (Err != NoErr)
 				{
 					IsSynchronized = null;

@@ -45,7 +45,7 @@ namespace FlexCel.Core
 						// is a scalar.
 						if (outArray[i, j] is TFlxFormulaErrorValue)
 						{
-							if (inArray != null) outArray[i, j] = IsTypeFunction.EnumDiff(inArray, i, j);
+							if (inArray != null) outArray[i, j] = TParsedToken.EnumDiff(inArray, i, j);
 							else outArray[i, j] = val1;
 						}
 					}								
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
 			object[,] updatesSinceToken = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
 			if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 			if (firstAddress != null)
 			{
@@ -94,7 +94,7 @@ namespace FlexCel.Core
 						if (packageResolver.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return IsTypeFunction.SetFullName(res);
+				return TParsedToken.SetFullName(res);
 			}
 
 			if (updatesSinceToken != null)
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 						coords[c, r] = updatesSinceToken[r, c];
 					}
 				}
-				return IsTypeFunction.SetFullName(coords);
+				return TParsedToken.SetFullName(coords);
 			}
 			return TFlxFormulaErrorValue.ErrRef;
 		}
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 			object val = pingPath;
 			// The value is converted first, then the result is true for anything that is not text
 			// after conversion.
-			val = IsTypeFunction.FromRgba(val, false);
+			val = TParsedToken.FromRgba(val, false);
 			return !(val is string);
 		}
 	}
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 
 				// Brings the corners into order, so that the first row and column are not greater
 				// than the last ones before the array is sized.
-				IsTypeFunction.ValidateDate(ref firstInvalidAddress, ref lastInvalidAddress, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
+				TParsedToken.ValidateDate(ref firstInvalidAddress, ref lastInvalidAddress, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and updated for every cell, so no new object is
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 				object type1 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type1 is TFlxFormulaErrorValue) return type1;
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
+				if (!TParsedToken.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
 			}
 			int rowSize = -1;
 			if (Unmanaged > 2)
@@ -545,17 +545,17 @@ namespace FlexCel.Core
 				object type2 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type2 is TFlxFormulaErrorValue) return type2;
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.TryHandleCut(type2, out rowSize, out err)) return err; //error.
+				if (!TParsedToken.TryHandleCut(type2, out rowSize, out err)) return err; //error.
 			}
 			int colOffset = -1;
 			object type3 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 			if (type3 is TFlxFormulaErrorValue) return type3;
 			TFlxFormulaErrorValue err2;
-			if (!(type3 is MongoUrl) && !IsTypeFunction.TryHandleCut(type3, out colOffset, out err2)) return err2; //error.
+			if (!(type3 is MongoUrl) && !TParsedToken.TryHandleCut(type3, out colOffset, out err2)) return err2; //error.
 
 			SimpleObjectC bcrr = null;
 			object[,] updateAfter = null;
-			TFlxFormulaErrorValue rangeErr = IsTypeFunction.OnKeyUp(providerCls, modelRoot, httpMessage, bodyBuilder, out bcrr, out updateAfter, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue rangeErr = TParsedToken.OnKeyUp(providerCls, modelRoot, httpMessage, bodyBuilder, out bcrr, out updateAfter, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (rangeErr != (TFlxFormulaErrorValue)(0xff)) return rangeErr;
 
 			if (updateAfter != null)
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 			// arguments come off the stack in reverse order.
 			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
 				if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 
 				if (firstAddress != null)
@@ -679,7 +679,7 @@ namespace FlexCel.Core
 			ConversionType origFirstAddress = null;
 			ConversionType origLastAddress = null;
 			object[,] origOffsetRef = null;
-			TFlxFormulaErrorValue origErr = IsTypeFunction.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue origErr = TParsedToken.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
 			if (origErr != (TFlxFormulaErrorValue)(0xff)) return origErr;
 
 			if (origFirstAddress != null)
@@ -823,14 +823,14 @@ namespace FlexCel.Core
 			if (yearType is TFlxFormulaErrorValue) return yearType;
 			TFlxFormulaErrorValue err;
 			int intVal;
-			if (!IsTypeFunction.TryHandleCut(yearType, out intVal, out err)) return err; //error.
+			if (!TParsedToken.TryHandleCut(yearType, out intVal, out err)) return err; //error.
 			// The option must be between 0 and 7. Its bits choose which kinds of cell to skip.
 			if (intVal < 0 || intVal > 7) return TFlxFormulaErrorValue.ErrValue;
 
 			object valueType = reference.OffsetPolygons(parseUrl, visitEmbed, originalForm);
 			if (valueType is TFlxFormulaErrorValue) return valueType;
 			int dayVal;
-			if (!IsTypeFunction.TryHandleCut(valueType, out dayVal, out err)) return err; //error.
+			if (!TParsedToken.TryHandleCut(valueType, out dayVal, out err)) return err; //error.
 
 			// Moves the stream back to the start of the argument list, so the aggregate reads the
 			// arguments again with the new skip settings.

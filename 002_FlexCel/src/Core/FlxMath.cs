@@ -176,18 +176,18 @@ namespace FlexCel.Core
         {
             object k1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (k1Raw is TFlxFormulaErrorValue) return k1Raw;
-            if (!IsTypeFunction.SpecTestSub(k1Raw, out int df, out TFlxFormulaErrorValue err2)) return err2;
+            if (!TParsedToken.SpecTestSub(k1Raw, out int df, out TFlxFormulaErrorValue err2)) return err2;
             // df is used under a square root as a divisor, so it must be at least 1.
             if (df < 1) return TFlxFormulaErrorValue.ErrNum;
 
             object s1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (s1Raw is TFlxFormulaErrorValue) return s1Raw;
-            if (!IsTypeFunction.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object pRaw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (pRaw is TFlxFormulaErrorValue) return pRaw;
-            if (!IsTypeFunction.TryHandleChar(pRaw, out double P, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(pRaw, out double P, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The probability must lie strictly between 0 and 1.
             if (P <= 0 || P >= 1) return TFlxFormulaErrorValue.ErrNum;
 
@@ -575,7 +575,7 @@ namespace FlexCel.Core
                     {
                         for (int index2 = 0; index2 < objArray.GetLength(1); ++index2)
                         {
-                            object refVal = IsTypeFunction.ReadFile(objArray[index1, index2], ThreadExecutor.Dates1904);
+                            object refVal = TParsedToken.ReadFile(objArray[index1, index2], ThreadExecutor.Dates1904);
                             if (refVal is TFlxFormulaErrorValue)
                                 return refVal;
                             if (refVal is double)
@@ -585,7 +585,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    object refVal = IsTypeFunction.ReadFile(obj, ThreadExecutor.Dates1904);
+                    object refVal = TParsedToken.ReadFile(obj, ThreadExecutor.Dates1904);
                     if (refVal is TFlxFormulaErrorValue)
                         return refVal;
                     if (refVal is double)
@@ -647,7 +647,7 @@ namespace FlexCel.Core
         {
             double k = 0;
 #pragma warning disable IDE0059
-            object probRaw = IsTypeFunction.AddRepository(Devices, Component1, OpenTime, SessionType, ref k, out object[,] probArray);
+            object probRaw = TParsedToken.AddRepository(Devices, Component1, OpenTime, SessionType, ref k, out object[,] probArray);
             if (probRaw != null) return probRaw;
 
             // Only one argument supplies the data values.
@@ -663,11 +663,11 @@ namespace FlexCel.Core
                 for (int k1 = 0; k1 < ret.GetLength(0); k1++)
                     for (int k2 = 0; k2 < ret.GetLength(1); k2++)
                     {
-                        if (IsTypeFunction.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.Dates1904))
+                        if (TParsedToken.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.Dates1904))
                             ret[k1, k2] = InsertRange(MatcherNames, IsUnique, d, k);
                     }
 
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
             return InsertRange(MatcherNames, IsUnique, d, k);
         }
@@ -686,7 +686,7 @@ namespace FlexCel.Core
             {
                 int l;
                 TFlxFormulaErrorValue err;
-                if (!IsTypeFunction.ApplyInputType(InlineElement, out l, out err)) return TFlxFormulaErrorValue.ErrNum;
+                if (!TParsedToken.ApplyInputType(InlineElement, out l, out err)) return TFlxFormulaErrorValue.ErrNum;
                 switch (l)
                 {
                     case 0:
@@ -806,7 +806,7 @@ namespace FlexCel.Core
             {
                 object monRaw = PaddingTop.OffsetPolygons(LastWarning, SpaSwedish, IsFriend);
                 if (monRaw is TFlxFormulaErrorValue) return monRaw;
-                if (!IsTypeFunction.SpecTestSub(monRaw, out mon, out TFlxFormulaErrorValue err2)) return err2;
+                if (!TParsedToken.SpecTestSub(monRaw, out mon, out TFlxFormulaErrorValue err2)) return err2;
                 if (mon < 1 || mon > 12) return TFlxFormulaErrorValue.ErrNum;
             }
             double p, n, m, d;

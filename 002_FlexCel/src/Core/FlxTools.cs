@@ -9,13 +9,13 @@ namespace FlexCel.Core
     /// Base for tokens that carry no per-instance state. GetBaseAddress returns the same object
     /// instead of a copy, so the static singleton instances are shared.
     /// </summary>
-    internal abstract class PoiInfo : IsTypeFunction
+    internal abstract class PoiInfo : TParsedToken
     {
         protected PoiInfo(int untreatedElements) : base(untreatedElements)
         {
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             return this;
         }
@@ -42,7 +42,7 @@ namespace FlexCel.Core
             return myObject;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction proxyHost)
+        internal override bool GetCursorPos(TParsedToken proxyHost)
         {
             if (!base.GetCursorPos(proxyHost)) return false;
             HasUnits xFuncFormulaConst = proxyHost as HasUnits;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             return (double)myObject;
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             return new HasUnits(myObject);
         }
@@ -85,7 +85,7 @@ namespace FlexCel.Core
             return myDouble;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction proxyHost)
+        internal override bool GetCursorPos(TParsedToken proxyHost)
         {
             if (!base.GetCursorPos(proxyHost)) return false;
             ParserContext xFuncFormulaConst = proxyHost as ParserContext;
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// A new instance is returned because this token holds a value, unlike the shared PoiInfo
         /// tokens.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             return new ParserContext(myDouble);
         }
@@ -448,7 +448,7 @@ namespace FlexCel.Core
         internal static readonly EmptySelection YyFinal = new EmptySelection();
     }
 
-    internal abstract class RenderStatus : IsTypeFunction
+    internal abstract class RenderStatus : TParsedToken
     {
         protected TracedNode AllLower;
         internal abstract void DeleteAsync();
@@ -576,7 +576,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Changes the kind in place and returns the same instance, not a copy.
         /// </summary>
-        internal override IsTypeFunction ForController(TracedNode specialSum, CustomNonce colFunc)
+        internal override TParsedToken ForController(TracedNode specialSum, CustomNonce colFunc)
         {
             AllLower = specialSum;
             return this;
@@ -590,7 +590,7 @@ namespace FlexCel.Core
             return refType is TracedNode.DllImport or TracedNode.PortStart or TracedNode.Boundary or TracedNode.ElementStart;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction CXL)
+        internal override bool GetCursorPos(TParsedToken CXL)
         {
             if (!base.GetCursorPos(CXL)) return false;
             RenderStatus xCellFormulaRef = CXL as RenderStatus;
@@ -720,7 +720,7 @@ namespace FlexCel.Core
             return new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1);
         }
 
-        internal override bool GetCursorPos(IsTypeFunction CXL)
+        internal override bool GetCursorPos(TParsedToken CXL)
         {
             if (!base.GetCursorPos(CXL)) return false;
             ConnectionData xCellFormulaRef = CXL as ConnectionData;
@@ -763,7 +763,7 @@ namespace FlexCel.Core
             Col = (short)n;
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             return new ConnectionData(AllLower, Row, Col, Absrow, Abscol);
         }
@@ -825,7 +825,7 @@ namespace FlexCel.Core
                 Col = (short)GetDriveRoots(Col + n2, Abscol, newSor);
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             // PromptNow is passed so the stored offsets are wrapped with the column limit that
             // matches Max_Columns.
@@ -897,7 +897,7 @@ namespace FlexCel.Core
             return new ConversionType[] { new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r0 + 1, c0 + 1), new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1) };
         }
 
-        internal override bool GetCursorPos(IsTypeFunction CXL)
+        internal override bool GetCursorPos(TParsedToken CXL)
         {
             if (!base.GetCursorPos(CXL)) return false;
             ActionQueue xXRangyFormulaRef = CXL as ActionQueue;
@@ -1041,7 +1041,7 @@ namespace FlexCel.Core
                         false);
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
             return new ActionQueue(AllLower, Row0, Col0, Absrow0, Abscol0, Row1, Col1, Absrow1, Abscol1);
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Base for built-in functions. It keeps the token kind together with the JumpList taken from
 	/// the construction helper.
 	/// </summary>
-	internal abstract class Asserts : IsTypeFunction
+	internal abstract class Asserts : TParsedToken
 	{
 		
 		
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		/// Returns this instance when the kind is unchanged. Otherwise it reuses a registered
 		/// variant with the same WriterList, kind and argument count, or makes and registers one.
 		/// </summary>
-		internal override IsTypeFunction ForController(TracedNode HoistedThis, CustomNonce Transition)
+		internal override TParsedToken ForController(TracedNode HoistedThis, CustomNonce Transition)
 		{
 			if (HoistedThis == this.SimpleOperand) return this;
 
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// No copy is made. Callers that need a different kind must use CountCommit.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 		/// JumpList is compared by reference. Two instances built from different helpers are never
 		/// equal, even with the same kind and argument count.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction InputBuilders)
+		internal override bool GetCursorPos(TParsedToken InputBuilders)
 		{
 			Asserts o = InputBuilders as Asserts;
 			if (o == null) return false;

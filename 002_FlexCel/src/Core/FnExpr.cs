@@ -18,7 +18,7 @@ namespace FlexCel.Core
         private TParsedTokenList OnStop(TParsedTokenList RawValues, Foreach SaveAll, int ModeKind)
         {
             // Empty input gives a fixed fallback expression, so callers never receive null.
-            if (RawValues == null || RawValues.IsBsonDateTime) return new TParsedTokenList(RealTimer.TestUpload<IsTypeFunction>());
+            if (RawValues == null || RawValues.IsBsonDateTime) return new TParsedTokenList(RealTimer.TestUpload<TParsedToken>());
             int Initial = RawValues.AssignTest();
             // The reader position is restored afterwards even on failure, so the caller's state is
             // unchanged.
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             {
                 RawValues.FillProperties(ModeKind);
                 LeafBArray LocServer = RawValues.VerifyBlobMD5() as LeafBArray;
-                if (LocServer == null) return new TParsedTokenList(RealTimer.TestUpload<IsTypeFunction>());
+                if (LocServer == null) return new TParsedTokenList(RealTimer.TestUpload<TParsedToken>());
                 return new TParsedTokenList(LocServer.LoopNameList(RawValues, SaveAll));
             }
             finally

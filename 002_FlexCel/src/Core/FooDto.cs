@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			{
 				object r = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
 				if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;
-				if (!IsTypeFunction.Whitespace(r, out stdDev, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(r, out stdDev, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			object r2 = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
 			if (r2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r2;
 			double mean; 
-			if (!IsTypeFunction.Whitespace(r2, out mean, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(r2, out mean, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Remembers the argument position so the range can be read again for the variance
 			// pass.

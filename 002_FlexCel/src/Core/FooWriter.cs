@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			{
 				object num3 = run.OffsetPolygons(thread, versions, expr1);
 				if (num3 is TFlxFormulaErrorValue) return num3;
-				if (!IsTypeFunction.UpdateSeats(num3, out noSeparator))
+				if (!TParsedToken.UpdateSeats(num3, out noSeparator))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				object num2 = run.OffsetPolygons(thread, versions, expr1);
 				if (num2 is TFlxFormulaErrorValue) return num2;
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.SpecTestSub(num2, out decimals, out err))
+				if (!TParsedToken.SpecTestSub(num2, out decimals, out err))
 					return err;
 			}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			object num = run.OffsetPolygons(thread, versions, expr1);
 			if (num is TFlxFormulaErrorValue) return num;
 			double doubleVal;
-			if (!IsTypeFunction.TryHandleChar(num, out doubleVal, thread.Dates1904))
+			if (!TParsedToken.TryHandleChar(num, out doubleVal, thread.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			#region Build string
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			// The .NET format specifier is limited to 0..15 digits; larger counts are filled with
 			// zeros. Example: 20 decimals gives "F15" plus five zeros.
 			if (Argvalid > 15) Argvalid = 15;
-			doubleVal = IsTypeFunction.ToInt32LE(doubleVal, decimals);
+			doubleVal = TParsedToken.ToInt32LE(doubleVal, decimals);
 			// "F" gives plain fixed digits and "N" adds the culture's group separators.
 			string NumberFormat = noSeparator ? "F" : "N";
 			string endString = doubleVal.ToString(NumberFormat + Argvalid.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);

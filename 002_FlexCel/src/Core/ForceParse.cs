@@ -30,7 +30,7 @@ internal sealed class ForceParse : FubuRuntime
 		return SudoRequired;
 	}
 
-	internal override bool GetCursorPos(IsTypeFunction SkipPhrases)
+	internal override bool GetCursorPos(TParsedToken SkipPhrases)
 	{
 		if (!base.GetCursorPos(SkipPhrases))
 		{
@@ -54,7 +54,7 @@ internal sealed class ForceParse : FubuRuntime
 		return (double)SudoRequired;
 	}
 
-	internal override IsTypeFunction TestNoLock()
+	internal override TParsedToken TestNoLock()
 	{
 		return new ForceParse(SudoRequired);
 	}

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			object[,] resultArray, valueArray;
 			// Array evaluation is used when any argument is an array. Each cell is then converted
 			// with its own separators, and scalars are expanded to 1x1 arrays.
-			if (IsTypeFunction.IsBaseProperty(resultValue, out valueArray) || decMask != null || groupMask != null)
+			if (TParsedToken.IsBaseProperty(resultValue, out valueArray) || decMask != null || groupMask != null)
 			{
 				MakeName(ref valueArray, ref decMask, ref groupMask, resultValue, decimalToken, group, out resultArray);
 				for (int i = 0; i < resultArray.GetLength(0); i++)
@@ -68,11 +68,11 @@ namespace FlexCel.Core
 						// A cell is converted only when the value, decimal and group entries all
 						// resolve for index (i, j). Otherwise it keeps the null set when the array
 						// was created.
-						if (IsTypeFunction.SetPosition(ref resultArray, ref valueArray, i, j, out result) && IsTypeFunction.FreeCachedData(ref resultArray, ref decMask, i, j, out dMask) && IsTypeFunction.FreeCachedData(ref resultArray, ref groupMask, i, j, out gMask))
+						if (TParsedToken.SetPosition(ref resultArray, ref valueArray, i, j, out result) && TParsedToken.FreeCachedData(ref resultArray, ref decMask, i, j, out dMask) && TParsedToken.FreeCachedData(ref resultArray, ref groupMask, i, j, out gMask))
 							resultArray[i, j] = SupportsXLS(result, dMask, gMask, PreviousChar.Dates1904, decimalIsString);
 					}
 				}
-				return IsTypeFunction.SetFullName(resultArray);
+				return TParsedToken.SetFullName(resultArray);
 			}
             
 			return SupportsXLS(resultValue, decimalToken, group, PreviousChar.Dates1904, decimalIsString);
@@ -100,14 +100,14 @@ namespace FlexCel.Core
 		/// </summary>
 		private void MakeName(ref object[,] ContainerName, ref char[,] FloatProperty, ref char[,] DotToken, object Sub2ProperName, char CausesDirty, char ServiceName, out object[,] AStringArray)
 		{
-			IsTypeFunction.SetName(ref ContainerName, Sub2ProperName);		
+			TParsedToken.SetName(ref ContainerName, Sub2ProperName);		
 			Dominates(ref FloatProperty, CausesDirty);
 			Dominates(ref DotToken, ServiceName);
 
 			int Abstract = 1;
 			int IsLocalize = 1;
 
-			IsTypeFunction.Decompress(ContainerName, ref IsLocalize, ref Abstract);
+			TParsedToken.Decompress(ContainerName, ref IsLocalize, ref Abstract);
 			NameForType(FloatProperty, ref IsLocalize, ref Abstract);
 			NameForType(DotToken, ref IsLocalize, ref Abstract);
 
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			if (VarianceToken is DateTime) return FlxDateTime.ToOADate((DateTime)VarianceToken, PaidDate);
 
 			double doubleValue = 0;
-			if (IsTypeFunction.TryHandleChar(VarianceToken, out doubleValue, PaidDate))
+			if (TParsedToken.TryHandleChar(VarianceToken, out doubleValue, PaidDate))
 				return doubleValue;
 			
 			return TFlxFormulaErrorValue.ErrValue; 
@@ -339,13 +339,13 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue err;
 
 			int hour = 0;
-			if (!IsTypeFunction.LoadData(SalePrice[0], out hour, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.LoadData(SalePrice[0], out hour, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int minute = 0;
-			if (!IsTypeFunction.LoadData(SalePrice[1], out minute, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.LoadData(SalePrice[1], out minute, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int second = 0;
-			if (!IsTypeFunction.LoadData(SalePrice[2], out second, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.LoadData(SalePrice[2], out second, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			double resultd = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (second + (minute + hour/60)/60) % 24, (minute + hour/60) % 60, hour % 60), false, false);
 
@@ -405,7 +405,7 @@ namespace FlexCel.Core
 
 				// Normalizes the corner values so that the first ones do not exceed the last ones
 				// before the result array is sized.
-				IsTypeFunction.GetPeopleAsync(ref firstRange, ref lastRange, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
+				TParsedToken.GetPeopleAsync(ref firstRange, ref lastRange, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
  
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and only its row and column change for each cell,
@@ -469,12 +469,12 @@ namespace FlexCel.Core
 			object[,] errorArray = null;
 			string type = null;
 
-			TFlxFormulaErrorValue err = IsTypeFunction.Listen(AuthorityUrl, SetMethod, KbQuestion, IsAutoInc, out reference, out defRef, out errorArray, false);
+			TFlxFormulaErrorValue err = TParsedToken.Listen(AuthorityUrl, SetMethod, KbQuestion, IsAutoInc, out reference, out defRef, out errorArray, false);
 			if (err != NoError) return err;
 
 			// Both references must point to the same sheet of the same workbook, and that sheet
 			// must pass InitMocks.
-			if ((object)reference.Defaulto != (object)defRef.Defaulto || reference.FireMethod != defRef.FireMethod || !IsTypeFunction.InitMocks(reference.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if ((object)reference.Defaulto != (object)defRef.Defaulto || reference.FireMethod != defRef.FireMethod || !TParsedToken.InitMocks(reference.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 	
 			object opt = AuthorityUrl.OffsetPolygons(SetMethod, KbQuestion, IsAutoInc);
 			if (opt is TFlxFormulaErrorValue) return opt;
@@ -744,9 +744,9 @@ namespace FlexCel.Core
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out integerArray))
+                if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out integerArray))
                 {
-                    if (!IsTypeFunction.UpdateSeats(test, out integer))
+                    if (!TParsedToken.UpdateSeats(test, out integer))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -757,9 +757,9 @@ namespace FlexCel.Core
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out maxArray))
+                if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out maxArray))
                 {
-                    if (!IsTypeFunction.Whitespace(test, out max, IsPrivate.Dates1904))
+                    if (!TParsedToken.Whitespace(test, out max, IsPrivate.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -770,9 +770,9 @@ namespace FlexCel.Core
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out minArray))
+                if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out minArray))
                 {
-                    if (!IsTypeFunction.Whitespace(test, out min, IsPrivate.Dates1904))
+                    if (!TParsedToken.Whitespace(test, out min, IsPrivate.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -796,7 +796,7 @@ namespace FlexCel.Core
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.SpecTestSub(test, out col, out err)) return err;
+                    if (!TParsedToken.SpecTestSub(test, out col, out err)) return err;
                     if (col < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -808,7 +808,7 @@ namespace FlexCel.Core
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.SpecTestSub(test, out row, out err)) return err;
+                    if (!TParsedToken.SpecTestSub(test, out row, out err)) return err;
                     if (row < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -828,7 +828,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < cols; j++)
                 {
-                    if (integerArray != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(integerArray, i, j), out integer))
+                    if (integerArray != null && !TParsedToken.UpdateSeats(TParsedToken.EnumDiff(integerArray, i, j), out integer))
                     {
                         res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;
                     }
@@ -836,14 +836,14 @@ namespace FlexCel.Core
 
                     if (minArray != null)
                     {
-                        if (!IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!TParsedToken.Whitespace(TParsedToken.EnumDiff(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmin = min;
                     }
                     else newmin = min;
 
                     if (maxArray != null)
                     {
-                        if (!IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!TParsedToken.Whitespace(TParsedToken.EnumDiff(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmax = max;
                     }
                     else newmax = max;
@@ -893,9 +893,9 @@ namespace FlexCel.Core
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
-				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out StepArray))
+				if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out StepArray))
 				{
-					if (!IsTypeFunction.Whitespace(test, out Step, Param2.Dates1904))
+					if (!TParsedToken.Whitespace(test, out Step, Param2.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -906,9 +906,9 @@ namespace FlexCel.Core
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
-				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out FromArray))
+				if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out FromArray))
 				{
-					if (!IsTypeFunction.Whitespace(test, out From, Param2.Dates1904))
+					if (!TParsedToken.Whitespace(test, out From, Param2.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -921,7 +921,7 @@ namespace FlexCel.Core
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!IsTypeFunction.SpecTestSub(test, out col, out err)) return err;
+					if (!TParsedToken.SpecTestSub(test, out col, out err)) return err;
 						if (col < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -935,7 +935,7 @@ namespace FlexCel.Core
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!IsTypeFunction.SpecTestSub(test, out row, out err)) return err;
+					if (!TParsedToken.SpecTestSub(test, out row, out err)) return err;
 						if (row < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -952,7 +952,7 @@ namespace FlexCel.Core
 					// A start array replaces the running value at every cell with its own entry.
 					// Only its step is added afterwards.
 					if (FromArray != null)
-						if (!IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(FromArray, i, j), out actFrom, Param2.Dates1904)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
+						if (!TParsedToken.TryHandleChar(TParsedToken.EnumDiff(FromArray, i, j), out actFrom, Param2.Dates1904)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
 
 					res[i, j] = actFrom;
 				
@@ -960,7 +960,7 @@ namespace FlexCel.Core
 					{
 						// A step entry that fails to convert leaves Step as whatever CreateJToken
 						// wrote through its out parameter.
-						IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(StepArray, i, j), out Step, Param2.Dates1904);
+						TParsedToken.TryHandleChar(TParsedToken.EnumDiff(StepArray, i, j), out Step, Param2.Dates1904);
 					}
 					actFrom += Step; 
 				}

@@ -143,10 +143,10 @@ namespace FlexCel.Core
             object[][,] o = new object[2][,];
 
             long d = 0;
-            object r = IsTypeFunction.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[0], FNoName[0], ASSIGN[0], ref d, out o[0]);
+            object r = TParsedToken.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[0], FNoName[0], ASSIGN[0], ref d, out o[0]);
             if (r != null) return r;
             long e = 0;
-            r = IsTypeFunction.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[1], FNoName[1], ASSIGN[1], ref e, out o[1]);
+            r = TParsedToken.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[1], FNoName[1], ASSIGN[1], ref e, out o[1]);
             if (r != null) return r;
 
             // When either argument is an array, the operation is applied element by element over
@@ -155,7 +155,7 @@ namespace FlexCel.Core
             {
                 int rows = 1;
                 int cols = 1;
-                IsTypeFunction.MakeLevelsAuto(ref o[0], ref o[1], d, e, ref rows, ref cols);
+                TParsedToken.MakeLevelsAuto(ref o[0], ref o[1], d, e, ref rows, ref cols);
 
                 object[,] res = new object[rows, cols];
 
@@ -168,7 +168,7 @@ namespace FlexCel.Core
                         {
                             // When an element fails conversion or range checks, that cell keeps
                             // whatever GoPartial put there and the operation is skipped for it.
-                            if (!IsTypeFunction.GoPartial(ExternalIpJson[ii], FNoName[ii], ASSIGN[ii], ref res, ref o[ii], ro, ri, out cd[ii]))
+                            if (!TParsedToken.GoPartial(ExternalIpJson[ii], FNoName[ii], ASSIGN[ii], ref res, ref o[ii], ro, ri, out cd[ii]))
                             {
                                 incomplete = true;
                                 break;
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
                         if (!incomplete) res[ro, ri] = MoveViewUp(cd[0], cd[1]);
                     }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
 
             return MoveViewUp(d, e);

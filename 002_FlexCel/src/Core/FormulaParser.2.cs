@@ -38,7 +38,7 @@ namespace FlexCel.Core
             for (int i = checked(Unmanaged - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
-                object lm = IsTypeFunction.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);
+                object lm = TParsedToken.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);
                 toks[i] = new GetCommand(null, lm);
                 OutputFiles.FillProperties(readToken);
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
             object o;
             try
             {
-                IsTypeFunction lamc = OutputFiles.TypeForward1();
+                TParsedToken lamc = OutputFiles.TypeForward1();
                 bool islambc = lamc != null && lamc.ValidState(CommandScript);
 
                 o = OutputFiles.OffsetPolygons(CommandScript, JustADecimal, Checkin);
@@ -106,7 +106,7 @@ namespace FlexCel.Core
     /// What-if data table lookup. The two fields are row and column offsets, and each is stored
     /// 0-based and used after adding 1.
     /// </summary>
-    internal class Layout: IsTypeFunction
+    internal class Layout: TParsedToken
 	{
         #region InitClass
 
@@ -128,7 +128,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override bool GetCursorPos(IsTypeFunction Hometown)
+        internal override bool GetCursorPos(TParsedToken Hometown)
         {
             if (!base.GetCursorPos(Hometown)) return false;
 
@@ -247,7 +247,7 @@ namespace FlexCel.Core
                 return TracedNode.LayoutEnglish;
             }
         }
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -306,12 +306,12 @@ namespace FlexCel.Core
             }
         }
 
-        internal override IsTypeFunction ForController(TracedNode NewRangeStart, CustomNonce OAuthVersion)
+        internal override TParsedToken ForController(TracedNode NewRangeStart, CustomNonce OAuthVersion)
         {
             IsInChar = NewRangeStart;
             return this;
         }
-        internal override bool GetCursorPos(IsTypeFunction Iterator)
+        internal override bool GetCursorPos(TParsedToken Iterator)
         {
             if (!base.GetCursorPos(Iterator)) return false;
 
@@ -338,7 +338,7 @@ namespace FlexCel.Core
             HexChars = CurrentKey;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             // The array is cloned so that the copy's per-argument entries are independent of this
             // token.
@@ -347,7 +347,7 @@ namespace FlexCel.Core
             return cfamh;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction TypeRequested)
+        internal override bool GetCursorPos(TParsedToken TypeRequested)
         {
             if (!base.GetCursorPos(TypeRequested)) return false;
 
@@ -381,7 +381,7 @@ namespace FlexCel.Core
             BlockWriter = OpenMethods;
 		}
 
-        internal override bool GetCursorPos(IsTypeFunction Shield)
+        internal override bool GetCursorPos(TParsedToken Shield)
         {
             if (!base.GetCursorPos(Shield)) return false;
 
@@ -392,7 +392,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -412,7 +412,7 @@ namespace FlexCel.Core
             TestExpr = RequestDate;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction Following)
+        internal override bool GetCursorPos(TParsedToken Following)
         {
             if (!base.GetCursorPos(Following)) return false;
 
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 			STXBUFFER = CurrentPage;
 		}
 
-        internal override bool GetCursorPos(IsTypeFunction Authors)
+        internal override bool GetCursorPos(TParsedToken Authors)
         {
             if (!base.GetCursorPos(Authors)) return false;
 
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool GetCursorPos(IsTypeFunction NavigatePage)
+        internal override bool GetCursorPos(TParsedToken NavigatePage)
         {
             if (!base.GetCursorPos(NavigatePage)) return false;
 
@@ -533,7 +533,7 @@ namespace FlexCel.Core
             get { return TracedNode.BlockIdPrefix; }
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new SpecificItem(GenericMi, LockWaitMsecs);
         }
@@ -551,7 +551,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Name token for a lambda parameter. The flag marks a parameter as optional.
     /// </summary>
-    internal sealed class MediumNode : IsTypeFunction
+    internal sealed class MediumNode : TParsedToken
     {
 
         #region InitNames
@@ -613,7 +613,7 @@ namespace FlexCel.Core
             get { return TracedNode.Constrained; }
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new MediumNode(IsConfigurable, ControllerType);
         }
@@ -655,7 +655,7 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool GetCursorPos(IsTypeFunction Package)
+        internal override bool GetCursorPos(TParsedToken Package)
         {
             if (!base.GetCursorPos(Package)) return false;
 
@@ -769,7 +769,7 @@ namespace FlexCel.Core
         }
 
 
-        public IsTypeFunction[] NotEmpty(TParsedTokenList Address2, DomRegion MatchCase)
+        public TParsedToken[] NotEmpty(TParsedTokenList Address2, DomRegion MatchCase)
         {
 			// Parameter names are compared ignoring case.
 			HashSet<string> missingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -781,7 +781,7 @@ namespace FlexCel.Core
                 MediumNode ssa = Address2.DispatchRead() as MediumNode;
                 if (ssa == null)
                 {
-                    return Combinator.SetItemsSource<IsTypeFunction>();
+                    return Combinator.SetItemsSource<TParsedToken>();
                 }
 
                 missingNames.Add(ssa.IsConfigurable);
@@ -792,10 +792,10 @@ namespace FlexCel.Core
 
             // Copies the body tokens with the parameter references rewritten, while other tokens
             // are copied as they are.
-            IsTypeFunction[] ret = new IsTypeFunction[checked(tok - l + 1)];
+            TParsedToken[] ret = new TParsedToken[checked(tok - l + 1)];
             for (int i = l; i < checked(tok + 1); i = checked(i + 1))
             {
-                IsTypeFunction byt = Address2.GetMembers(i);
+                TParsedToken byt = Address2.GetMembers(i);
                 WhereQualifier nq = byt as WhereQualifier;
                 if (nq != null)
                 {
@@ -803,7 +803,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    ret[checked(i - l)] = (IsTypeFunction)byt.TestNoLock();
+                    ret[checked(i - l)] = (TParsedToken)byt.TestNoLock();
                 }
             }
             return ret;
@@ -860,7 +860,7 @@ namespace FlexCel.Core
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = IsTypeFunction.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Dates1904);
+                    object lm2 = TParsedToken.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Dates1904);
                     toks[i] = new GetCommand(ch2, lm2);
                 }
 

@@ -71,12 +71,12 @@ namespace FlexCel.Core
 			object[,] arr, vals;
 			// Array arguments are tested element by element and return an array of the same shape.
 			// Any other value is tested once.
-			if (IsTypeFunction.CanProcess2(arg, out arr, out vals))
+			if (TParsedToken.CanProcess2(arg, out arr, out vals))
 			{
 				for (int i = 0; i < arr.GetLength(0); i++)
 					for (int j = 0; j < arr.GetLength(1); j++)
 						arr[i, j] = BitwiseOrTest(vals[i, j]);
-				return IsTypeFunction.SetFullName(arr);
+				return TParsedToken.SetFullName(arr);
 			}
 			return BitwiseOrTest(arg);
 		}
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 		{
 			// Negation of the text test in CommandC; errors, numbers, booleans and blanks all give
 			// true.
-			return !(IsTypeFunction.ReadFile(DirectionToken, false) is string);
+			return !(TParsedToken.ReadFile(DirectionToken, false) is string);
 		}
 	}
 	internal sealed class SizeOf : SpecialMessage
@@ -223,7 +223,7 @@ namespace FlexCel.Core
 				// allocating a wrong-sized array.
 				checked
 				{
-					IsTypeFunction.SendRunnerPage(ref r1, ref r2, ref col1, ref row1, ref col2, ref row2);
+					TParsedToken.SendRunnerPage(ref r1, ref r2, ref col1, ref row1, ref col2, ref row2);
 					object[,] result = new object[col2 - col1 + 1, row2 - row1 + 1];
 					EventQuery r = new EventQuery(rAreas[0].Defaulto, r1, 0, 0);
 					for (int j = col1; j <= col2; j++)
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 
 		protected override object BitwiseOrTest(object ChildProperty)
 		{
-			return IsTypeFunction.ReadFile(ChildProperty, false) is string;
+			return TParsedToken.ReadFile(ChildProperty, false) is string;
 		}
 	}
 
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 				// their own codes.
 				if (arg is FnExpr) return 128;
 				if (arg is Array) return 64;
-				c = IsTypeFunction.ReadFile(arg, false);
+				c = TParsedToken.ReadFile(arg, false);
 			}
 			catch (Exception)
 			{
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(shifto, out shift1, out err)) return err;
+					if (!TParsedToken.SpecTestSub(shifto, out shift1, out err)) return err;
 					if (shift1 == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
@@ -415,7 +415,7 @@ namespace FlexCel.Core
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(shifto, out shift2, out err)) return err;
+					if (!TParsedToken.SpecTestSub(shifto, out shift2, out err)) return err;
 					if (shift2 == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
@@ -429,7 +429,7 @@ namespace FlexCel.Core
 			{
 				o = arrayOfShifts[0, 0];
 			}
-			if (!IsTypeFunction.SpecTestSub(o, out int rShift, out err)) return err;
+			if (!TParsedToken.SpecTestSub(o, out int rShift, out err)) return err;
 
 			object o2 = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
 			if (o2 is TFlxFormulaErrorValue) return o2;
@@ -439,7 +439,7 @@ namespace FlexCel.Core
 			{
 				o2 = arrayOfShifts2[0, 0];
 			}
-			if (!IsTypeFunction.SpecTestSub(o2, out int cShift, out err)) return err;
+			if (!TParsedToken.SpecTestSub(o2, out int cShift, out err)) return err;
 
 			checked
 			{
@@ -461,7 +461,7 @@ namespace FlexCel.Core
 
 			EventQuery r1 = null, r2 = null;
 			object[,] arrayRefs3 = null;
-			var errref = IsTypeFunction.Error1599(NotIgnored, AsBsonDocument, Member3, UriElements, out r1, out r2, out arrayRefs3, false);
+			var errref = TParsedToken.Error1599(NotIgnored, AsBsonDocument, Member3, UriElements, out r1, out r2, out arrayRefs3, false);
 			// 255 is the marker for no error; any other value is returned as the error.
 			if (errref != (TFlxFormulaErrorValue)(byte)255) return errref;
 
@@ -523,7 +523,7 @@ namespace FlexCel.Core
 				// sheets gives #VALUE.
 				if (row1 != row2) return TFlxFormulaErrorValue.ErrValue;
 
-				IsTypeFunction.SendRunnerPage(ref row1, ref row2, ref col1, ref col2, ref rShift, ref cShift);
+				TParsedToken.SendRunnerPage(ref row1, ref row2, ref col1, ref col2, ref rShift, ref cShift);
 
 				object[,] result = checked(new object[rShift - col1 + 1, cShift - col2 + 1]);
 
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 						if (AutoHideDelay.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return IsTypeFunction.SetFullName(result);
+				return TParsedToken.SetFullName(result);
 			}
 
 			TFormulaCellContext c = MailAddress.XorOperator();
@@ -624,7 +624,7 @@ namespace FlexCel.Core
 		private static object TestEditGreen(object Frames, object AnIEnumerable, object DataForSpan, int OutputMode, ref int DateEntered, int SeatName)
 		{
 			TFlxFormulaErrorValue err = TFlxFormulaErrorValue.ErrNA;
-			int result = Frames == null ? 0 : IsTypeFunction.SetMin(Frames, AnIEnumerable, out err);
+			int result = Frames == null ? 0 : TParsedToken.SetMin(Frames, AnIEnumerable, out err);
 
 			// In a downward search a blank cell can still set the position, but only when nothing
 			// has been recorded yet (-1).
@@ -643,7 +643,7 @@ namespace FlexCel.Core
 				else
 				{
 					TFlxFormulaErrorValue err2 = TFlxFormulaErrorValue.ErrNA;
-					int result2 = Frames == null ? 0 : IsTypeFunction.SetMin(Frames, DataForSpan, out err2);
+					int result2 = Frames == null ? 0 : TParsedToken.SetMin(Frames, DataForSpan, out err2);
 					if (err2 == (TFlxFormulaErrorValue)(byte)255 && checked(result2 * OutputMode) > 0)
 					{
 						DataForSpan = Frames;
@@ -670,19 +670,19 @@ namespace FlexCel.Core
 				if (preserve is TFlxFormulaErrorValue) return preserve;
 				// The optional fourth argument selects between the two pairs of abstract
 				// overrides; a value that cannot be read as this choice gives #VALUE.
-				if (!IsTypeFunction.UpdateSeats(preserve, out createNewArray)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(preserve, out createNewArray)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object ArraySize = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
 			if (ArraySize is TFlxFormulaErrorValue) return ArraySize;
 			// A size below 1 returns err, the error left by OnDrop.
-			if (!IsTypeFunction.SpecTestSub(ArraySize, out int sz, out TFlxFormulaErrorValue err) || sz < 1) return err;
+			if (!TParsedToken.SpecTestSub(ArraySize, out int sz, out TFlxFormulaErrorValue err) || sz < 1) return err;
 
 			EventQuery r1 = null;
 			EventQuery r2 = null;
 			object[,] arrayRefs2 = null;
 
-			TFlxFormulaErrorValue errref = IsTypeFunction.GetStackValue(IsLast, WebMethod, Conneg, ImageSource, out r1, out r2, out arrayRefs2, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue errref = TParsedToken.GetStackValue(IsLast, WebMethod, Conneg, ImageSource, out r1, out r2, out arrayRefs2, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (errref != (TFlxFormulaErrorValue)(byte)255) return errref;
 
 			if (r1 != null)
@@ -690,7 +690,7 @@ namespace FlexCel.Core
 				// The searched range must lie in one file and on one sheet.
 				if ((object)r1.Defaulto != (object)r2.Defaulto || r1.FireMethod != r2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			}
-			IsTypeFunction.GetPageRanges(ref r1, ref r2);
+			TParsedToken.GetPageRanges(ref r1, ref r2);
 
 			object bytes = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
 			if (bytes is TFlxFormulaErrorValue) return bytes;

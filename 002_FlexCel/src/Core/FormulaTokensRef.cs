@@ -36,7 +36,7 @@ namespace FlexCel.Core
             if (refVal == null) refVal = false;
 
             object[,] rng;
-            if (!IsTypeFunction.BinaryRead(refVal, out rng))	return AddHwndHook(exec, context, rowResults, culture, locale, Argument, res, ref refVal, isIF);
+            if (!TParsedToken.BinaryRead(refVal, out rng))	return AddHwndHook(exec, context, rowResults, culture, locale, Argument, res, ref refVal, isIF);
             return SetMaxAge(exec, context, rowResults, culture, locale, Argument, res, ref refVal, ref rng, isIF);
         }
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
         private static object GetMappers(object lo, object ro)
         {
-            object result = IsTypeFunction.OnMouseClick(lo, ro);
+            object result = TParsedToken.OnMouseClick(lo, ro);
 
             if (!(result is int)) return result;
             // The compare result is an int, and 0 means the values are equal. Any other result,
@@ -124,7 +124,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[i,j])
                         {
-                            object cond = ChunkFooter.NDCTest(GetMappers(IsTypeFunction.EnumDiff(rvals, i, j), IsTypeFunction.EnumDiff(tmpRval, i, j)));
+                            object cond = ChunkFooter.NDCTest(GetMappers(TParsedToken.EnumDiff(rvals, i, j), TParsedToken.EnumDiff(tmpRval, i, j)));
                             if (cond is bool)
                             {
                                 if ((bool) cond)
@@ -138,7 +138,7 @@ namespace FlexCel.Core
                                         val = isIF? exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
                                     }
                                     object[,] v = val as object[,];
-                                    if (v != null) res[i,j] = IsTypeFunction.EnumDiff(v, i, j);
+                                    if (v != null) res[i,j] = TParsedToken.EnumDiff(v, i, j);
                                     else res[i,j] = val;
                                     
                                     resolved[i,j] = true;
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 
                                     // Stops once every cell is filled, so later pairs are never
                                     // evaluated.
-                                    if (resolvedCount <= 0) return IsTypeFunction.SetFullName(res);
+                                    if (resolvedCount <= 0) return TParsedToken.SetFullName(res);
                                 }
                             }
                             else
@@ -155,20 +155,20 @@ namespace FlexCel.Core
                                 // and leaves #N/A in it.
                                 resolved[i,j] = true;
                                 resolvedCount--;
-                                if (resolvedCount <= 0) return IsTypeFunction.SetFullName(res);
+                                if (resolvedCount <= 0) return TParsedToken.SetFullName(res);
                             }
                         }
                     }
                 }
 			}
 
-            return IsTypeFunction.SetFullName(res);
+            return TParsedToken.SetFullName(res);
         }
 
         private static object[,] EndFile(object UseExplict)
         {
             object[,] a = UseExplict as object[,];
-            IsTypeFunction.UseIfValid(ref a, UseExplict);
+            TParsedToken.UseIfValid(ref a, UseExplict);
             return a;
         }
 
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 				int col2 = rngs[1].Scrollable;
 
 				// Puts the corners in order, so the loops below run from low to high.
-				IsTypeFunction.GetStoryboard(ref sht1, ref sht2, ref row1, ref col1, ref row2, ref col2);
+				TParsedToken.GetStoryboard(ref sht1, ref sht2, ref row1, ref col1, ref row2, ref col2);
 
 				// Builds one bool per cell. For example, rows 2 to 4 and columns 1 to 2 give a 3
 				// by 2 array.
@@ -264,7 +264,7 @@ namespace FlexCel.Core
                 // the size of the reference is used.
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!IsTypeFunction.SpecTestSub(tmpOffset1, out width, out res)) return res;
+                    if (!TParsedToken.SpecTestSub(tmpOffset1, out width, out res)) return res;
                     // An explicit size of zero is a #REF! error.
                     if (width == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!IsTypeFunction.SpecTestSub(tmpOffset1, out height, out res)) return res;
+                    if (!TParsedToken.SpecTestSub(tmpOffset1, out height, out res)) return res;
                     if (height == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
             }
@@ -291,7 +291,7 @@ namespace FlexCel.Core
             if (arg1TRef != null && arg1TRef.GetLength(0) > 0 && arg1TRef.GetLength(1) > 0) arg1 = arg1TRef[0,0];
 
             int cols;
-            if (!IsTypeFunction.SpecTestSub(arg1, out cols, out res)) return res;
+            if (!TParsedToken.SpecTestSub(arg1, out cols, out res)) return res;
 
             object arg2 = exec.OffsetPolygons(context, culture, locale);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
@@ -300,7 +300,7 @@ namespace FlexCel.Core
             if (arg2TRef != null && arg2TRef.GetLength(0) > 0 && arg2TRef.GetLength(1) > 0) arg2 = arg2TRef[0,0];
 
             int rows;
-            if (!IsTypeFunction.SpecTestSub(arg2 , out rows, out res)) return res;
+            if (!TParsedToken.SpecTestSub(arg2 , out rows, out res)) return res;
 
             // A negative size grows the range back from the offset corner. For example cols=5 and
             // width=-3 give cols=3 and width=3, which covers the same three columns ending at the
@@ -321,7 +321,7 @@ namespace FlexCel.Core
             SubDestination r1, r2;
             object[,] AccessPath;
 
-            TFlxFormulaErrorValue err = IsTypeFunction.GetProcessID(exec, context, culture, locale, out r1, out r2, out AccessPath, false);
+            TFlxFormulaErrorValue err = TParsedToken.GetProcessID(exec, context, culture, locale, out r1, out r2, out AccessPath, false);
 		    // The value 255 marks success.
 		    if (err != (TFlxFormulaErrorValue) 255) return err;
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 			if (context.ReuseSlot)
 			{
 				if (sheetRef_1 != sheet_1) return TFlxFormulaErrorValue.ErrValue;
-				IsTypeFunction.GetStoryboard(ref sheetRef_1, ref sheet_1, ref top_1, ref left_1, ref bottom_1, ref right_1);
+				TParsedToken.GetStoryboard(ref sheetRef_1, ref sheet_1, ref top_1, ref left_1, ref bottom_1, ref right_1);
 				
 				object[,] res = new object[bottom_1-top_1 + 1, right_1-left_1 + 1];
 				for (int i = 0; i < res.GetLength(0); i++)
@@ -387,7 +387,7 @@ namespace FlexCel.Core
 				}
 
 				
-				return IsTypeFunction.SetFullName(res);
+				return TParsedToken.SetFullName(res);
 			}
 			// Other cases evaluate against a new context that is set to the target sheet and
 			// workbook.

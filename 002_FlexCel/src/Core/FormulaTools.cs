@@ -40,7 +40,7 @@ namespace FlexCel.Core
 					if (r != null)
 					{
 						//checking range here.
-						if (isRange.MapDefined && IsTypeFunction.WriteMaxKey(r))
+						if (isRange.MapDefined && TParsedToken.WriteMaxKey(r))
 						{
 							// A range-backed array switches the whole call to per-cell
 							// aggregation. After this, later scalars are merged into every cell by
@@ -236,7 +236,7 @@ namespace FlexCel.Core
                 {
                     double n;
                     // Anything that cannot be converted to a number makes the whole value #VALUE!.
-                    if (IsTypeFunction.Whitespace(IsCount, out n, ServiceClient.Dates1904))//Convert any types to the correct number.
+                    if (TParsedToken.Whitespace(IsCount, out n, ServiceClient.Dates1904))//Convert any types to the correct number.
                     {
                         Start4(n, ref ConversationId, TypeMap, NSDiag);
                         // Cleared only after a number has been applied, so the subclass sees true
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 
 				// Unless TargetPath is set, an MdbReader value counts as the number 0.
 				if (v is MdbReader && !TargetPath) v = 0d;
-				v = IsTypeFunction.ReadFile(v, ErrorStream.Dates1904);
+				v = TParsedToken.ReadFile(v, ErrorStream.Dates1904);
 
 				if (DefaultObject)
 				{

@@ -77,11 +77,11 @@ namespace FlexCel.Core
 			object[,] scalar = null;
 			// Both calls read from the same argument stream, so the first call takes the first ref
 			// and the second call the next.
-			TFlxFormulaErrorValue stop = IsTypeFunction.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg0, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue stop = TParsedToken.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg0, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			LuisEntities arg1 = null;
-			stop = IsTypeFunction.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg1, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			stop = TParsedToken.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg1, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			return MoveThumb(arg0, arg1);
@@ -177,11 +177,11 @@ namespace FlexCel.Core
 		{
 			LuisEntities arg0 = null;
 			object[,] scalar = null;
-			TFlxFormulaErrorValue stop = IsTypeFunction.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg0, out scalar, false);
+			TFlxFormulaErrorValue stop = TParsedToken.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg0, out scalar, false);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			LuisEntities arg1 = null;
-			stop = IsTypeFunction.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg1, out scalar, false);
+			stop = TParsedToken.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg1, out scalar, false);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			// The second ref's areas are appended to the first, forming the union.
@@ -214,14 +214,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, TRangeAggregator CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
 		{
 			double scalar0 = 0;
-			object stop = IsTypeFunction.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);
+			object stop = TParsedToken.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);
 			if (stop != null) return stop;
 			if (ret != null)
 			{
 				object[,] retE = new object[ret.GetLength(0), ret.GetLength(1)];
 				for (int i = 0; i < retE.GetLength(0); i++)
 					for (int j = 0; j < retE.GetLength(1); j++)
-						if (IsTypeFunction.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.Dates1904))
+						if (TParsedToken.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.Dates1904))
 						{
 							try
 							{
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 							catch (ArithmeticException) { retE[i, j] = TFlxFormulaErrorValue.ErrValue; }
 							catch (ArgumentOutOfRangeException) { retE[i, j] = TFlxFormulaErrorValue.ErrNum; }
 						}
-				return IsTypeFunction.SetFullName(retE);
+				return TParsedToken.SetFullName(retE);
 			}
 
 			// Scalar input is not wrapped, so exceptions here reach the caller.

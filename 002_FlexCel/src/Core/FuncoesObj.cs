@@ -37,7 +37,7 @@ namespace FlexCel.Core
                         if (parsed[i, j] is TFlxFormulaErrorValue)
                         {
                             if (guid != null)
-                                parsed[i, j] = IsTypeFunction.EnumDiff(guid, i, j);
+                                parsed[i, j] = TParsedToken.EnumDiff(guid, i, j);
                             else
                                 parsed[i, j] = param;
                         }
@@ -82,7 +82,7 @@ namespace FlexCel.Core
                         if (parsed[i, j] is TFlxFormulaErrorValue && (TFlxFormulaErrorValue)parsed[i, j] == TFlxFormulaErrorValue.ErrNA)
                         {
                             if (guid != null)
-                                parsed[i, j] = IsTypeFunction.EnumDiff(guid, i, j);
+                                parsed[i, j] = TParsedToken.EnumDiff(guid, i, j);
                             else
                                 parsed[i, j] = param;
                         }

@@ -24,11 +24,11 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue FlxError;
 
 			int Day;
-			if (!IsTypeFunction.SpecTestSub(Create[0], out Day, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(Create[0], out Day, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 			int Month;
-			if (!IsTypeFunction.SpecTestSub(Create[1], out Month, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(Create[1], out Month, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 			int Year;
-			if (!IsTypeFunction.ResolveTypeOf(Create[2], out Year, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ResolveTypeOf(Create[2], out Year, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are offsets, so 99 becomes 1999.
 			if (Year < 1900) Year += 1900;

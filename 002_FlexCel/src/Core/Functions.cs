@@ -119,7 +119,7 @@ namespace FlexCel.Core
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
 
-				if (!IsTypeFunction.UpdateSeats(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (Unmanaged > 1)
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.SpecTestSub(od, out decimals, out err)) return err;
+				if (!TParsedToken.SpecTestSub(od, out decimals, out err)) return err;
 
 			}
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
 			// Rounding uses the unclamped decimals, so a negative count rounds left of the point.
 			// Example: 1234 with -2 becomes 1200, shown with 0 decimals.
-			n = IsTypeFunction.DemandAdmin(n, decimals);
+			n = TParsedToken.DemandAdmin(n, decimals);
 
 			// "F" gives plain digits with no group separators and "N" gives grouped digits, both
 			// in the current culture.
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.SpecTestSub(od, out decimals, out err)) return err;
+				if (!TParsedToken.SpecTestSub(od, out decimals, out err)) return err;
 
 			}
 
@@ -196,13 +196,13 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.CheckIdle(on, out n, EndPage.Dates1904))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
 			if (iround > 15) iround = 15;
 
-			n = IsTypeFunction.DemandAdmin(n, decimals);
+			n = TParsedToken.DemandAdmin(n, decimals);
 
 			// The culture is cloned so that changing the negative currency pattern leaves the
 			// shared current culture untouched.
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 			// which is the text searched for.
 			if (Unmanaged > 2)
 			{
-				object err = IsTypeFunction.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
+				object err = TParsedToken.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
 				if (err != null) return err;
 			}
 			else
@@ -246,12 +246,12 @@ namespace FlexCel.Core
 			//Text
 			string text = string.Empty;
 
-			object errInfo = IsTypeFunction.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref text, out object[,] t);
+			object errInfo = TParsedToken.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref text, out object[,] t);
             if (errInfo != null) return errInfo;
 
 			//Separator
 			string sep = string.Empty;
-			errInfo = IsTypeFunction.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref sep, out object[,] s);
+			errInfo = TParsedToken.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref sep, out object[,] s);
             if (errInfo != null) return errInfo;
 
 
@@ -263,21 +263,21 @@ namespace FlexCel.Core
 
 
 				object[,] all;
-				IsTypeFunction.Populate(ref o, ref t, ref s, start, text, sep, out all);
+				TParsedToken.Populate(ref o, ref t, ref s, start, text, sep, out all);
 				for (int i = 0; i < all.GetLength(0); i++)
 					for (int j = 0; j < all.GetLength(1); j++ )
 					{
 						// A cell is searched only if all three of its values convert; otherwise it
 						// keeps the value CompleteRaw placed there.
 						if (
-							IsTypeFunction.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
-							IsTypeFunction.AuthCodePrompt(ref all, ref t, i, j, out string thisText) && 
-							IsTypeFunction.AuthCodePrompt(ref all, ref s, i, j, out string thisSep)
+							TParsedToken.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
+							TParsedToken.AuthCodePrompt(ref all, ref t, i, j, out string thisText) && 
+							TParsedToken.AuthCodePrompt(ref all, ref s, i, j, out string thisSep)
 							)
 								all[i,j] = OnAnnouncement(thisSep, thisText, thisStart);
 							
 					}
-				return IsTypeFunction.SetFullName(all);
+				return TParsedToken.SetFullName(all);
 			}
 
 			return OnAnnouncement(sep, text, start);
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			{
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
-				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.CheckIdle(os, out isColumn, EndPage.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
 
-			string s = IsTypeFunction.ReadFile(oValues, EndPage.Dates1904) as string;
+			string s = TParsedToken.ReadFile(oValues, EndPage.Dates1904) as string;
 			// Values that do not convert to text give an empty string, not an error.
 			if (s == null) return string.Empty;
 
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 				UsesDns.ShortName = oldUsAm;
 			}
 
-			if (oValues is object[,] o && UsesDns.MediaTypeKey && IsTypeFunction.CreateTextMap(o))
+			if (oValues is object[,] o && UsesDns.MediaTypeKey && TParsedToken.CreateTextMap(o))
 			{
 				object[,] ret = new object[o.GetLength(0), o.GetLength(1)];
 				for (int i = 0; i < o.GetLength(0); i++)
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 
 		private static object AsyncStepInto(TFormulaCellContext EventBox, object oValues)
 		{
-			object o = IsTypeFunction.ReadFile(oValues, EventBox.Dates1904);
+			object o = TParsedToken.ReadFile(oValues, EventBox.Dates1904);
 			// TRUE becomes 1 and FALSE becomes 0. Dates become serial numbers, numbers pass
 			// through, and anything else becomes 0.
 			if (o is bool) 

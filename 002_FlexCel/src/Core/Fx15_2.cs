@@ -276,27 +276,27 @@ namespace FlexCel.Core
             object cumulativeArg = args.OffsetPolygons(context, state, manifest);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
             bool cumulative;
-            if (!IsTypeFunction.UpdateSeats(cumulativeArg, out cumulative))
+            if (!TParsedToken.UpdateSeats(cumulativeArg, out cumulative))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Dates1904))
+            if (!TParsedToken.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double alpha;
             object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Dates1904))
+            if (!TParsedToken.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
             object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Whitespace(xArg, out x, context.Dates1904))
+            if (!TParsedToken.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -421,21 +421,21 @@ namespace FlexCel.Core
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Dates1904))
+            if (!TParsedToken.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
             object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Dates1904))
+            if (!TParsedToken.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double probability;
             object probabilityArg = args.OffsetPolygons(context, state, manifest);
             if (probabilityArg is TFlxFormulaErrorValue) return probabilityArg;
-            if (!IsTypeFunction.Whitespace(probabilityArg, out probability, context.Dates1904))
+            if (!TParsedToken.Whitespace(probabilityArg, out probability, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             // Probability must lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -489,12 +489,12 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue error;
             // Degrees of freedom must be an integer between 1 and 1e10. Otherwise the error
             // produced by the conversion is returned.
-            if (!IsTypeFunction.SetElement(degreesArg, 1, 10000000000L, true, out degrees, out error)) return error;
+            if (!TParsedToken.SetElement(degreesArg, 1, 10000000000L, true, out degrees, out error)) return error;
 
 			double x;
             object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Whitespace(xArg, out x, context.Dates1904))
+            if (!TParsedToken.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			double result = AllQualifier.SetChildByRole(degrees / 2.0, x / 2.0);

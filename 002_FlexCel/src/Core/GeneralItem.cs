@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			object[,] Array1;
 			// Each operand arrives either as two corner references (R, C) or as an array. A failed
 			// parse returns its error at once.
-			TFlxFormulaErrorValue Test1= IsTypeFunction.SetFontFamily(InternalName, FlipHorizontal, ByteProperty, Afternoon, out R1, out C1, out Array1, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue Test1= TParsedToken.SetFontFamily(InternalName, FlipHorizontal, ByteProperty, Afternoon, out R1, out C1, out Array1, TFlxFormulaErrorValue.ErrValue, true);
 			if (Test1 != ErrorHandler) return Test1;
 			
 			int Rows1 = 0;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			ConversionType R2;
 			ConversionType C2;
 			object[,] Array2;
-			TFlxFormulaErrorValue Test2= IsTypeFunction.SetFontFamily(InternalName, FlipHorizontal, ByteProperty, Afternoon, out R2, out C2, out Array2, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue Test2= TParsedToken.SetFontFamily(InternalName, FlipHorizontal, ByteProperty, Afternoon, out R2, out C2, out Array2, TFlxFormulaErrorValue.ErrValue, true);
 			if (Test2 != ErrorHandler) return Test2;
 			int Rows2 = 0;
 			int Cols2 = 0;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 					ret[i, j] = (double) o;
 				}
 			}
-			return IsTypeFunction.SetFullName(ret);
+			return TParsedToken.SetFullName(ret);
 		}
 			
 		[return: Alias("TFormulaValue")]

@@ -47,10 +47,10 @@ namespace FlexCel.Core
 		{
 			Binary a1, a2;
 			object[,] v;
-			TFlxFormulaErrorValue err = IsTypeFunction.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a1, out v, false);
+			TFlxFormulaErrorValue err = TParsedToken.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a1, out v, false);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
-			err = IsTypeFunction.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a2, out v, false);
+			err = TParsedToken.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a2, out v, false);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
 			// The second reference is merged into a1, and a1 is returned.

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			if (Unmanaged > 2)
 			{
 
-				TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(XamlSource, Database, PluralName, FooValue, out RuleLists, out FactBase, out RuleEntity, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(XamlSource, Database, PluralName, FooValue, out RuleLists, out FactBase, out RuleEntity, TFlxFormulaErrorValue.ErrNA, true);
 
 				// The value 255 means no error, so anything else is returned as it is.
 				if (err != (TFlxFormulaErrorValue)255) return err;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			ConversionType WriteClass = null;
 			ConversionType UpdatedValue = null;
 			object[,] Continuable = null;
-			TFlxFormulaErrorValue err2 = IsTypeFunction.SetFontFamily(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
 			
 			if (WriteClass != null)

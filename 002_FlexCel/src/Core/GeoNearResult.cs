@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
 			int ldir;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ApplyInputType(rr, out ldir,  out err)) return err;
+			if (!TParsedToken.ApplyInputType(rr, out ldir,  out err)) return err;
 			Account.FillProperties(cpos);
 
 			TEvalState listCultureInfo = Before.Redraw();

@@ -40,7 +40,7 @@ namespace FlexCel.Core
             object ro = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
 
             if (ro is TFlxFormulaErrorValue) return ro;
-            if (!IsTypeFunction.Whitespace(ro, out p, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(ro, out p, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A probability outside [0,1] gives #NUM!.
             if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
@@ -49,7 +49,7 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue errorValue;
                 object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
-                if (!IsTypeFunction.SpecTestSub(text, out s, out errorValue)) return errorValue;
+                if (!TParsedToken.SpecTestSub(text, out s, out errorValue)) return errorValue;
                 // At least one success is required, because n-1 is used as the lower term of the
                 // coefficient.
                 if (s < 1) return TFlxFormulaErrorValue.ErrNum;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue errorValue;
                 object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
-                if (!IsTypeFunction.SpecTestSub(text, out f, out errorValue)) return errorValue;
+                if (!TParsedToken.SpecTestSub(text, out f, out errorValue)) return errorValue;
                 if (f < 0) return TFlxFormulaErrorValue.ErrNum;
             }
 

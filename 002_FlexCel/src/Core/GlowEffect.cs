@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
 			int Action;
 			TFlxFormulaErrorValue VU;
-			if (!IsTypeFunction.ApplyInputType(IJ, out Action, out VU)) return VU;
+			if (!TParsedToken.ApplyInputType(IJ, out Action, out VU)) return VU;
 
 			if (Action < 0 || Action > 7) return TFlxFormulaErrorValue.ErrValue;
 
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			if (FU is TFlxFormulaErrorValue) return FU;
 
 			int Version;
-			if (!IsTypeFunction.ApplyInputType(FU, out Version, out VU)) return VU;
+			if (!TParsedToken.ApplyInputType(FU, out Version, out VU)) return VU;
 
 			RequestHeaders.FillProperties(HQ);
 			TEvalState R = IsAcquired.Redraw();

@@ -57,11 +57,11 @@ namespace FlexCel.Core
 
 
 			double number1 = 0;
-			if (Expiry != null && !IsTypeFunction.Whitespace(Expiry, out number1, GlobalSettings))
+			if (Expiry != null && !TParsedToken.Whitespace(Expiry, out number1, GlobalSettings))
 				return ErrValue;
 
 			double number2 = 0;
-			if (AuthorSummary != null && !IsTypeFunction.Whitespace(AuthorSummary, out number2, GlobalSettings))
+			if (AuthorSummary != null && !TParsedToken.Whitespace(AuthorSummary, out number2, GlobalSettings))
 				return ErrValue;
 
 			return Sqrt((number1 * number1) + (number2 * number2));

@@ -45,7 +45,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < rgData.GetLength(0); i++)
                         for (int k = 0; k < rgData.GetLength(1); k++)
                         {
-                            object val = IsTypeFunction.ReadFile(rgData[i, k], iCrackers.Dates1904);
+                            object val = TParsedToken.ReadFile(rgData[i, k], iCrackers.Dates1904);
                             // Any error cell in a range aborts the whole collection.
                             if (val is TFlxFormulaErrorValue) return val;
                             // Non-numeric cells are skipped, not treated as zero.
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                     continue;
                 }
 
-                object r = IsTypeFunction.ReadFile(rgArg, iCrackers.Dates1904);
+                object r = TParsedToken.ReadFile(rgArg, iCrackers.Dates1904);
                 if (r is TFlxFormulaErrorValue) return r;
                 if (r is Double) ar.CountFrom((double)r);
             }

@@ -33,11 +33,11 @@ namespace FlexCel.Core
 			long c = 0;
 			object v;
 
-            v = IsTypeFunction.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[0], FIsAggregated[0], UnknownBang[0], ref c, out dependantValues[0]);
+            v = TParsedToken.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[0], FIsAggregated[0], UnknownBang[0], ref c, out dependantValues[0]);
             if (v != null) return v;
 
 			long y = 0;
-            v = IsTypeFunction.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[1], FIsAggregated[1], UnknownBang[1], ref y, out dependantValues[1]);
+            v = TParsedToken.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[1], FIsAggregated[1], UnknownBang[1], ref y, out dependantValues[1]);
             if (v != null) return v;
 
 			// If either argument came as an array, both are brought to a common size and the
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			{
 				int rows = 1;
 				int cols = 1;
-				IsTypeFunction.PreOrder(ref dependantValues[0], ref dependantValues[1], c, y, ref rows, ref cols);
+				TParsedToken.PreOrder(ref dependantValues[0], ref dependantValues[1], c, y, ref rows, ref cols);
 
 				object[,] ret = new object[rows, cols];
 				long[] nums = new long[2];
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 						bool err = false;
 						for (int k = 0; k < dependantValues.Length; k++)
 						{
-							if (!IsTypeFunction.GetCursorPos(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
+							if (!TParsedToken.GetCursorPos(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
 							{
 								err = true;
 								break;
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 						ret[i, j] = NormalIf2(nums[0], nums[1]);
 					}
 				}
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 			return NormalIf2(c, y);
 		}

@@ -22,13 +22,13 @@ namespace FlexCel.Core
             // Arguments are read from the end, so the array or range argument is popped after the
             // formula argument; on success the call returns 255, which is used as "no error"
             // below.
-            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int nCols;
             int nRows;
             object err;
-            if (!IsTypeFunction.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
+            if (!TParsedToken.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
 
             object[,] results = AbortCopy(nRows, nCols);
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
                 configuration.VersionField.NullSafeTrim(new GetCommand[] { new GetCommand(null, Compensate(token, configuration, statistics, col0, row0, ranges, i)) });
                 try
                 {
-                    object keyValues = IsTypeFunction.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
+                    object keyValues = TParsedToken.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
                     // The formula must yield one value per slice; an array result makes the whole
                     // call return ErrCalc instead of a partial array.
                     if (keyValues is object[,]) return TFlxFormulaErrorValue.ErrCalc;
@@ -147,7 +147,7 @@ namespace FlexCel.Core
                 int nCols = 0;
                 int nRows = 0;
 
-                TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out options[i].First32Mask, out options[i].MD5Hash, out options[i].VarType, TFlxFormulaErrorValue.ErrValue, true, false, false);
+                TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out options[i].First32Mask, out options[i].MD5Hash, out options[i].VarType, TFlxFormulaErrorValue.ErrValue, true, false, false);
                 if (Result != (TFlxFormulaErrorValue)255) return Result;
 
 
@@ -200,7 +200,7 @@ namespace FlexCel.Core
                     configuration.VersionField.NullSafeTrim(options.Select(v => new GetCommand(null, BinaryWrite(configuration, statistics, v.VarType, v.First32Mask, v.MD5Hash, r, c))).ToArray());
                     try
                     {
-                        results[r, c] = IsTypeFunction.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
+                        results[r, c] = TParsedToken.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
                     }
                     finally
                     {
@@ -238,23 +238,23 @@ namespace FlexCel.Core
 
             object[,] ranges;
             ConversionType col0, row0;
-            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int nCols;
             int nRows;
             object err;
-            if (!IsTypeFunction.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
+            if (!TParsedToken.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
 
             object[,] item;
             ConversionType condCol0, condRow0;
-            TFlxFormulaErrorValue Result2 = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out condCol0, out condRow0, out item, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue Result2 = TParsedToken.GetStackValue(context, token, configuration, statistics, out condCol0, out condRow0, out item, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result2 != (TFlxFormulaErrorValue)255) return Result2;
 
             int nCondCols;
             int nCondRows;
 
-            if (!IsTypeFunction.IsInReplace2(condCol0, condRow0, item, out nCondRows, out nCondCols, out err)) return err;
+            if (!TParsedToken.IsInReplace2(condCol0, condRow0, item, out nCondRows, out nCondCols, out err)) return err;
 
             // The condition must be one row or one column; a 2-D condition gives ErrValue.
             if (nRows != 1 && nCols != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -286,7 +286,7 @@ namespace FlexCel.Core
                     // columns are filtered.
                     if (eVal is TFlxFormulaErrorValue) return eVal;
                     bool isValid;
-                    if (!IsTypeFunction.UpdateSeats(eVal, out isValid)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(eVal, out isValid)) return TFlxFormulaErrorValue.ErrValue;
                     // The index kept is the row for vertical filtering and the column otherwise,
                     // in source order; a condition that is not boolean gives ErrValue.
                     if (isValid) indexes.Add(vLookup ? r : c);
@@ -344,12 +344,12 @@ namespace FlexCel.Core
 
             object[,] baseRanges;
             ConversionType col0, row0;
-            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out baseRanges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out col0, out row0, out baseRanges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int baseRows;
             int baseCols;
-            if (!IsTypeFunction.IsInReplace2(col0, row0, baseRanges, out baseRows, out baseCols, out err)) return err;
+            if (!TParsedToken.IsInReplace2(col0, row0, baseRanges, out baseRows, out baseCols, out err)) return err;
 
             // One sort entry per column when ordering columns and one per row otherwise; each
             // entry keeps its source index in Hscale.
@@ -440,7 +440,7 @@ namespace FlexCel.Core
                     SetLength(sortRef.GetLength(0));
                     for (int i = 0; i < sortRef.GetLength(0); i++)
                     {
-                        if (!IsTypeFunction.SpecTestSub(sortRef[i, 0], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                        if (!TParsedToken.SpecTestSub(sortRef[i, 0], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                         if (!ApplyRule(i, iOrder)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -449,14 +449,14 @@ namespace FlexCel.Core
                     SetLength(sortRef.GetLength(1));
                     for (int i = 0; i < sortRef.GetLength(1); i++)
                     {
-                        if (!IsTypeFunction.SpecTestSub(sortRef[0, i], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                        if (!TParsedToken.SpecTestSub(sortRef[0, i], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                         if (!ApplyRule(i, iOrder)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
             }
             else
             {
-                if (!IsTypeFunction.SpecTestSub(Values, out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                if (!TParsedToken.SpecTestSub(Values, out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                 if (!ApplyRule(0, iOrder)) return TFlxFormulaErrorValue.ErrValue;
             }
             // 255 means success, matching the code used by ShiftLeftTest.
@@ -501,7 +501,7 @@ namespace FlexCel.Core
                 if (OO is TFlxFormulaErrorValue) return OO;
                 if (OO != null && !(OO is ValueParser))
                 {
-                    if (!IsTypeFunction.UpdateSeats(OO, out OrderRange)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(OO, out OrderRange)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
@@ -692,20 +692,20 @@ namespace FlexCel.Core
                     if (sortRef is TFlxFormulaErrorValue) return sortRef;
                     int iOrder = 1;
                     // An omitted order is ascending.
-                    if (!(sortRef is ValueParser) && !IsTypeFunction.SpecTestSub(sortRef, out iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                    if (!(sortRef is ValueParser) && !TParsedToken.SpecTestSub(sortRef, out iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                     if (iOrder != -1 && iOrder != 1) return TFlxFormulaErrorValue.ErrValue;
                     sorting[refNo] = TestOneAddress(iOrder);
                 }
 
                 object[,] ranges0;
                 ConversionType curCol0, curRow0;
-                TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, performance, configuration, out curCol0, out curRow0, out ranges0, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, performance, configuration, out curCol0, out curRow0, out ranges0, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (Result != (TFlxFormulaErrorValue)255) return Result;
 
                 int nCols;
                 int nRows;
                 object err;
-                if (!IsTypeFunction.IsInReplace2(curCol0, curRow0, ranges0, out nRows, out nCols, out err)) return err;
+                if (!TParsedToken.IsInReplace2(curCol0, curRow0, ranges0, out nRows, out nCols, out err)) return err;
 
                 // The orientation used for the whole sort is the one of the last key range that
                 // was read.

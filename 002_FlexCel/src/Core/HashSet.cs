@@ -21,13 +21,13 @@ namespace FlexCel.Core
 			if (o is TFlxFormulaErrorValue) return o;
 
 			object[,] res, args;
-			if (IsTypeFunction.ExecuteView(o, out res, out args))
+			if (TParsedToken.ExecuteView(o, out res, out args))
 			{
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
 						res[i,j] = ShowInTopPane(args[i,j], KeysAsStrings.Dates1904);
 
-				return IsTypeFunction.SetFullName(res);
+				return TParsedToken.SetFullName(res);
 			}
 
 			return ShowInTopPane(o, KeysAsStrings.Dates1904);
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			if (NodeValue is DateTime) return FlxDateTime.ToOADate((DateTime)NodeValue, CanRedo);
 
 			double d = 0;
-			if (IsTypeFunction.CheckIdle(NodeValue, out d, CanRedo)) return d;
+			if (TParsedToken.CheckIdle(NodeValue, out d, CanRedo)) return d;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}

@@ -23,10 +23,10 @@ namespace FlexCel.Core
 		{
 			int k;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.SpecTestSub(args[0], out k, out err)) return err;
+			if (!TParsedToken.SpecTestSub(args[0], out k, out err)) return err;
 
 			int n;
-			if (!IsTypeFunction.SpecTestSub(args[1], out n, out err)) return err;
+			if (!TParsedToken.SpecTestSub(args[1], out n, out err)) return err;
 
 			if (n < 0 || k < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -86,7 +86,7 @@ namespace FlexCel.Core
         }
         #endregion Formulas 
 
-        internal override bool GetCursorPos(IsTypeFunction InvalidDSig)
+        internal override bool GetCursorPos(TParsedToken InvalidDSig)
         {
             if (!base.GetCursorPos(InvalidDSig)) return false;
             var o = InvalidDSig as HelpActions;
@@ -123,7 +123,7 @@ namespace FlexCel.Core
             BloggerTab = (TracedNode)checked((int)BloggerTab + 2);
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new HelpActions(BloggerTab, PasswordFormat, NewAlias, GridFile, CodeTypeMask, AllLower, CommonStates, LastMouseClick, KnownTypeTable, WindDelta);
         }

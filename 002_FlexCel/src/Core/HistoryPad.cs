@@ -15,10 +15,10 @@ namespace FlexCel.Core
 		{
 			int trials;
 			TFlxFormulaErrorValue error;
-			if(!IsTypeFunction.SpecTestSub(CurrentChunk[0], out trials, out error)) return error;
+			if(!TParsedToken.SpecTestSub(CurrentChunk[0], out trials, out error)) return error;
 
 			int successes;
-			if(!IsTypeFunction.SpecTestSub(CurrentChunk[1], out successes, out error)) return error;
+			if(!TParsedToken.SpecTestSub(CurrentChunk[1], out successes, out error)) return error;
 
 			if (trials < 0 || successes < 0) return TFlxFormulaErrorValue.ErrNum;
 

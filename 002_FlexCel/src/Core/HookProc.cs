@@ -46,14 +46,14 @@ namespace FlexCel.Core
 					continue;
 				}
 
-				formulaValue = IsTypeFunction.ReadFile(formulaValue, errors.Dates1904);
+				formulaValue = TParsedToken.ReadFile(formulaValue, errors.Dates1904);
 				if (formulaValue is bool boolValue)
 				{
 					// A logical argument counts as 1 or 0.
 					formulaValue = boolValue ? 1d : 0d;
 				}
 				// A number or date typed as text counts too.
-				else if (formulaValue is string text && IsTypeFunction.TryHandleChar(text, out double textValue, errors.Dates1904)) formulaValue = textValue;
+				else if (formulaValue is string text && TParsedToken.TryHandleChar(text, out double textValue, errors.Dates1904)) formulaValue = textValue;
 
 				if (formulaValue is double doubleValue)
 				{

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				if (OptionRoot is TFlxFormulaErrorValue) 
 					return OptionRoot;
 
-				if (!IsTypeFunction.UpdateSeats(OptionRoot, out Page4File)) 
+				if (!TParsedToken.UpdateSeats(OptionRoot, out Page4File)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 					return IBodyPreserve7;
 
 				TFlxFormulaErrorValue SpiritDataHandler;
-				if (!IsTypeFunction.SpecTestSub(IBodyPreserve7, out IsReadOnly, out SpiritDataHandler))
+				if (!TParsedToken.SpecTestSub(IBodyPreserve7, out IsReadOnly, out SpiritDataHandler))
 					return SpiritDataHandler;
 			}
 
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 				return EvaluateLessEqual;
 
 			double ForceGlobal;
-			if (!IsTypeFunction.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.Dates1904))
+			if (!TParsedToken.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			// padded with zeros below.
 			if (AddLink > 15) AddLink = 15;
 
-			ForceGlobal = IsTypeFunction.GetDirective(ForceGlobal, IsReadOnly);
+			ForceGlobal = TParsedToken.GetDirective(ForceGlobal, IsReadOnly);
 
 			// "F" gives no group separators and "N" includes them, both in the current culture.
 			string CultureRestorer = Page4File ? "F" : "N";

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 				object Test0 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
 				if (Test0 is TFlxFormulaErrorValue) return Test0;
 				TFlxFormulaErrorValue Text;
-                if (!IsTypeFunction.ApplyInputType(Test0, out Ocurrence, out Text)) return Text;
+                if (!TParsedToken.ApplyInputType(Test0, out Ocurrence, out Text)) return Text;
 				if (Ocurrence <= 0) return TFlxFormulaErrorValue.ErrValue;
 			}
 			object Param1 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);

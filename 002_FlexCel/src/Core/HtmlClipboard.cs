@@ -9,7 +9,7 @@ namespace FlexCel.Core
         protected override object BinaryFold(double[] CollectionType, bool PublishedDate)
         {
             // Arguments arrive in reverse order, so index 1 is the dividend.
-            return IsTypeFunction.GetComment(CollectionType[1], CollectionType[0]);
+            return TParsedToken.GetComment(CollectionType[1], CollectionType[0]);
         }
     }
 }

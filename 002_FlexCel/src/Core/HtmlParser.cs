@@ -22,7 +22,7 @@ namespace FlexCel.Core
             {
                 object rres = format.OffsetPolygons(line, dependent, ct);
                 if (rres is TFlxFormulaErrorValue) return rres;
-                if (!IsTypeFunction.UpdateSeats(rres, out isDoubleInclusive)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.UpdateSeats(rres, out isDoubleInclusive)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object result = CommentsInUrl(format, line, dependent, ct);
@@ -82,7 +82,7 @@ namespace FlexCel.Core
                 return d;
         	}
             double dVal;
-            if (!IsTypeFunction.Whitespace(cfv, out dVal, line.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(cfv, out dVal, line.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             return FlxDateTime.FromOADate(dVal, line.Dates1904);
         }
     }

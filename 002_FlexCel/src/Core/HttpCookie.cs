@@ -27,14 +27,14 @@ namespace FlexCel.Core
                         {
                             if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
                             // Any element that cannot be converted to a boolean gives #VALUE.
-                            if (!IsTypeFunction.UpdateSeats(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!TParsedToken.UpdateSeats(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
                             if (!infoCount) anyTrue = false;
                         }
                     }
                 }
                 else
                 {
-                    if (!IsTypeFunction.UpdateSeats(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
                     anyTrue &= scanPoint;
                 }
             }

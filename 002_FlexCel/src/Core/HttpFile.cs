@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected static TFlxFormulaErrorValue GetViewType(TParsedTokenList hours, TFormulaCellContext behaviorSeconds, TEvalState outputPeak, ref TEvaluationId commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
 		{
-			TFlxFormulaErrorValue error = IsTypeFunction.DecompileNodes(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
+			TFlxFormulaErrorValue error = TParsedToken.DecompileNodes(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
 			if (error != TFlxFormulaErrorValue.Unknown) return error;
 
 			return TFlxFormulaErrorValue.Unknown;
@@ -55,14 +55,14 @@ namespace FlexCel.Core
 			object[,] FBitField;
 			// An array criterion becomes one matcher per element with the same shape, so it can be
 			// read back by row and column.
-			if(IsTypeFunction.IsBaseProperty(valCustomerAddress, out FBitField))
+			if(TParsedToken.IsBaseProperty(valCustomerAddress, out FBitField))
 			{
 				iiTimeTracker = new SpecBaseBase[FBitField.GetLength(0), FBitField.GetLength(1)];
 				for (int iFormulaRow1 = 0; iFormulaRow1 < FBitField.GetLength(0); iFormulaRow1++)
 				{
 					for (int iFormulaColumn1 = 0; iFormulaColumn1 < FBitField.GetLength(1); iFormulaColumn1++)
 					{
-						object valTrue = IsTypeFunction.ReadFile(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.Dates1904);
+						object valTrue = TParsedToken.ReadFile(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.Dates1904);
 						iiTimeTracker[iFormulaRow1, iFormulaColumn1] = SpecBaseBase.AddNamespaces(valTrue, -1, true);
 					}
 				}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				return iiTimeTracker;
 			}
 
-			valCustomerAddress = IsTypeFunction.ReadFile(valCustomerAddress, portListLock.Dates1904);
+			valCustomerAddress = TParsedToken.ReadFile(valCustomerAddress, portListLock.Dates1904);
 			iiTimeTracker = new SpecBaseBase[1,1];
 			iiTimeTracker[0,0] = SpecBaseBase.AddNamespaces(valCustomerAddress, -1, true);
 			return iiTimeTracker;

@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			double perdRate;
 			object err = script.OffsetPolygons(state, core, manifest);
 			if (err is TFlxFormulaErrorValue) return err;
-			if (!IsTypeFunction.Whitespace(err, out perdRate, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err, out perdRate, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double periods;
 			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Whitespace(err2, out periods, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err2, out periods, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object[] cfBeginning = new object[1];
 			bool[] b = new bool[1];

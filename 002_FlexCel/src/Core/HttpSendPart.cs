@@ -17,15 +17,15 @@ namespace FlexCel.Core
 			object[,] Arr2;
 			object[,] Arr3;
 			int Length = 0;
-			Object ErrVal = IsTypeFunction.Commands2(Param1, Param2, Param4, Param5, ref Length, out Arr1);
+			Object ErrVal = TParsedToken.Commands2(Param1, Param2, Param4, Param5, ref Length, out Arr1);
 			if (ErrVal != null) return ErrVal;
 			
 			int StartPos = 0;
-			ErrVal = IsTypeFunction.Commands2(Param1, Param2, Param4, Param5, ref StartPos, out Arr2);
+			ErrVal = TParsedToken.Commands2(Param1, Param2, Param4, Param5, ref StartPos, out Arr2);
 			if (ErrVal != null) return ErrVal;
 			
 			string Text = string.Empty;
-			ErrVal = IsTypeFunction.EndClearPages(Param1, Param2, Param4, Param5, ref Text, out Arr3);
+			ErrVal = TParsedToken.EndClearPages(Param1, Param2, Param4, Param5, ref Text, out Arr3);
 			if (ErrVal != null) return ErrVal;
 					
 			if (Arr1 != null || Arr2 != null || Arr3 != null) 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 				object[,] Ret;
 				// Builds the result array that covers all the array arguments before the per-cell
 				// loop.
-				IsTypeFunction.Populate(ref Arr1, ref Arr3, ref Arr2, Length, Text, StartPos, out Ret);
+				TParsedToken.Populate(ref Arr1, ref Arr3, ref Arr2, Length, Text, StartPos, out Ret);
 				
 				for (int r = 0; r < Ret.GetLength(0); r = checked(r + 1))
 				{
@@ -41,14 +41,14 @@ namespace FlexCel.Core
 					{
 						// A cell is computed only when all three of its inputs resolve. Otherwise
 						// the value already set in Ret is kept.
-						if (IsTypeFunction.RemovePair(ref Ret, ref Arr1, r, c, out Length)
-							&& IsTypeFunction.RemovePair(ref Ret, ref Arr2, r, c, out StartPos)
-							&& IsTypeFunction.ResolveCref(ref Ret, ref Arr3, r, c, out Text)
+						if (TParsedToken.RemovePair(ref Ret, ref Arr1, r, c, out Length)
+							&& TParsedToken.RemovePair(ref Ret, ref Arr2, r, c, out StartPos)
+							&& TParsedToken.ResolveCref(ref Ret, ref Arr3, r, c, out Text)
 							)
 							Ret[r,c] = Mid(Text, StartPos, Length);			
 					}				
 				}
-				return IsTypeFunction.SetFullName(Ret);			
+				return TParsedToken.SetFullName(Ret);			
 			}
 
 			return Mid(Text, StartPos, Length);

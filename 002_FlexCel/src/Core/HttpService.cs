@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 			object Description3 = SecondsRunning.OffsetPolygons(AssistantLogo, SomeBoolean, Orderings);
 			if (Description3 is TFlxFormulaErrorValue) return Description3;
-			string Initialize6 = IsTypeFunction.ReadFile(Description3, AssistantLogo.Dates1904) as string;
+			string Initialize6 = TParsedToken.ReadFile(Description3, AssistantLogo.Dates1904) as string;
 			if (Initialize6 == null) return string.Empty;
 			return Initialize6;
 		}

@@ -17,9 +17,9 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue CommandEscape;
 
-			if (!IsTypeFunction.SpecTestSub(Inputs[0], out int Day, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.SpecTestSub(Inputs[1], out int Month7, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.ApplyInputType(Inputs[2], out int Year5, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(Inputs[0], out int Day, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(Inputs[1], out int Month7, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(Inputs[2], out int Year5, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are taken as offsets from 1900. For example, 5 becomes 1905.
 			if (Year5 < 1900) Year5 += 1900;

@@ -252,9 +252,9 @@ namespace FlexCel.Core
 			object[,] hAxis;
 			object[,] vAxis;
 
-			if (!IsTypeFunction.RegisterSkills(area, out hAxis, out vAxis))
+			if (!TParsedToken.RegisterSkills(area, out hAxis, out vAxis))
 			{
-				if (!IsTypeFunction.SpecTestSub(area, out trim, out TFlxFormulaErrorValue errvalue))
+				if (!TParsedToken.SpecTestSub(area, out trim, out TFlxFormulaErrorValue errvalue))
 					return errvalue;
 				// The count must be at least 1, otherwise the result is #NUM!.
 				if (trim <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -269,7 +269,7 @@ namespace FlexCel.Core
 			{
 				for (int c = 0; c < hAxis.GetLength(1); c++)
 				{
-					if (!IsTypeFunction.SpecTestSub(vAxis[r, c], out trim, out TFlxFormulaErrorValue errvalue))
+					if (!TParsedToken.SpecTestSub(vAxis[r, c], out trim, out TFlxFormulaErrorValue errvalue))
 						return errvalue;
 					if (trim <= 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			return IsTypeFunction.SetFullName(hAxis);
+			return TParsedToken.SetFullName(hAxis);
 		}
 
 		private static object GetStackFrame(bool sub, TParsedTokenList interpreter, TFormulaCellContext errors, int ignored, TEvalState resolver, TEvaluationId strategy)
@@ -287,7 +287,7 @@ namespace FlexCel.Core
 
 			object ret = interpreter.ReleaseReader(errors, checker, resolver, strategy);
 			if (ret is object[,] ret2) ret = checker.Test1747Case2(ret2);
-			ret = IsTypeFunction.ReadFile(ret, errors.Dates1904);
+			ret = TParsedToken.ReadFile(ret, errors.Dates1904);
 
 			// If the checker never sets ASSIGN, the result is #NUM!, except when the count is 1.
 			if (!checker.ASSIGN && ignored != 1) return TFlxFormulaErrorValue.ErrNum;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 
 			// A result that is not a number is converted if possible, otherwise the result is
 			// #VALUE!.
-			if (!IsTypeFunction.Whitespace(ret, out double a, errors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(ret, out double a, errors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return a;
 		}
 	}

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal sealed class SkipException : Dictionary<CustomMod, IsTypeFunction>
+    internal sealed class SkipException : Dictionary<CustomMod, TParsedToken>
     {
         public SkipException()
         {
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 
         internal void MaybeConvert()
 		{
-			foreach (IsTypeFunction I in NoMessageBody.Values)
+			foreach (TParsedToken I in NoMessageBody.Values)
 			{
 				I.Dispose();
 			}
@@ -173,7 +173,7 @@ namespace FlexCel.Core
 			TUIFontStyle Style = ExcelFont.ConvertFontStyle(FlxFont);
 			CustomMod Key = new CustomMod(Size, FlxFont.Name, Style);
 
-			IsTypeFunction Value = null;
+			TParsedToken Value = null;
 			// On a cache hit, a counter on the entry is increased and the cached font is returned.
 			// No new font is created.
 			if (NoMessageBody.TryGetValue(Key, out Value))
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 				return Value.Negation;
 			}
 			TUIFont F = ExcelFont.CreateFont(FlxFont.Name, Size, Style);
-			NoMessageBody[Key] = new IsTypeFunction(F);
+			NoMessageBody[Key] = new TParsedToken(F);
 			return F;
 		}
 

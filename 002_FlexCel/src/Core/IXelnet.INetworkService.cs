@@ -37,11 +37,11 @@ namespace FlexCel.Core
 			long CounterForFirst = 0;
 			// Each argument is read in turn; any error from the first stops before the second is
 			// read.
-			object DoRes = IsTypeFunction.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[0], UsersStream[0], Global[0], ref CounterForFirst, out AllBranches[0]);
+			object DoRes = TParsedToken.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[0], UsersStream[0], Global[0], ref CounterForFirst, out AllBranches[0]);
 			if (DoRes != null) return DoRes;
 
 			long CounterForSecond = 0;
-			DoRes = IsTypeFunction.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[1], UsersStream[1], Global[1], ref CounterForSecond, out AllBranches[1]);
+			DoRes = TParsedToken.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[1], UsersStream[1], Global[1], ref CounterForSecond, out AllBranches[1]);
 			if (DoRes != null) return DoRes;
 
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			{
 				int MaxRowCount = 1;
 				int MaxColCount = 1;
-				IsTypeFunction.OnMouseUp(ref AllBranches[0], ref AllBranches[1], CounterForFirst, CounterForSecond, ref MaxRowCount, ref MaxColCount);
+				TParsedToken.OnMouseUp(ref AllBranches[0], ref AllBranches[1], CounterForFirst, CounterForSecond, ref MaxRowCount, ref MaxColCount);
 				object[,] Ret = new object[MaxRowCount, MaxColCount];
 				long[] Values = new long[2];
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 						{
 							// When an element fails to convert, the loop stops and the cell keeps
 							// whatever BeginLoad stored in Ret, so GetLine is skipped for it.
-							if (!IsTypeFunction.BeginLoad(FinalSprites[k], UsersStream[k], Global[k], ref Ret, ref AllBranches[k], i, j, out Values[k]))
+							if (!TParsedToken.BeginLoad(FinalSprites[k], UsersStream[k], Global[k], ref Ret, ref AllBranches[k], i, j, out Values[k]))
 							{
 								Done = false;
 								break;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 						if (Done) Ret[i, j] = GetLine(Values[0], Values[1]);
 					}
 
-				return IsTypeFunction.SetStatus(Ret);
+				return TParsedToken.SetStatus(Ret);
 			}
 			// Both arguments are single values here, so a single result is returned.
 			return GetLine(CounterForFirst, CounterForSecond);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             {
                 object r = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
                 if (r is TFlxFormulaErrorValue) return r;
-                if (!IsTypeFunction.Whitespace(r, out locateExpr, AttributeByToFind.Dates1904))
+                if (!TParsedToken.Whitespace(r, out locateExpr, AttributeByToFind.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
                 if (CanConvertFrom && locateExpr <= 0)
                     return TFlxFormulaErrorValue.ErrNum;
@@ -32,21 +32,21 @@ namespace FlexCel.Core
 
             object r1 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r1 is TFlxFormulaErrorValue) return r1;
-            if (!IsTypeFunction.Whitespace(r1, out BrowserHandler, AttributeByToFind.Dates1904))
+            if (!TParsedToken.Whitespace(r1, out BrowserHandler, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && BrowserHandler < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
             object r2 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r2 is TFlxFormulaErrorValue) return r2;
-            if (!IsTypeFunction.Whitespace(r2, out Types, AttributeByToFind.Dates1904))
+            if (!TParsedToken.Whitespace(r2, out Types, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && Types < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
             object r3 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r3 is TFlxFormulaErrorValue) return r3;
-            if (!IsTypeFunction.Whitespace(r3, out FlashCapable, AttributeByToFind.Dates1904))
+            if (!TParsedToken.Whitespace(r3, out FlashCapable, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return null;
@@ -69,7 +69,7 @@ namespace FlexCel.Core
             {
                 object r1 = MouseOut.OffsetPolygons(ExtraValue, RightSideInteractions, MappedType);
                 if (r1 is TFlxFormulaErrorValue) return r1;
-                if (!IsTypeFunction.Whitespace(r1, out mode, ExtraValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(r1, out mode, ExtraValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (mode <= 0.0) return TFlxFormulaErrorValue.ErrNum;
             }
 

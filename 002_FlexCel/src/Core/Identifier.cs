@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		protected override object AllJobs(object value)
 		{
 			// The test applies to what StatusCode.IsValidTests returns, not to the raw value.
-			return IsTypeFunction.ReadFile(value, false) is double;
+			return TParsedToken.ReadFile(value, false) is double;
 		}
 		#endregion
 	}
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 		#region Overrides
 		protected override object AllJobs(object value)
 		{
-			return IsTypeFunction.ReadFile(value, false) is string;
+			return TParsedToken.ReadFile(value, false) is string;
 		}
 		#endregion
 	}

@@ -81,7 +81,7 @@ namespace FlexCel.Core
 				}
 
                 CsvColumn acopy = null;
-				TFlxFormulaErrorValue retErr1 = IsTypeFunction.IsRequired(ParserContext, RouteController, ReservationIndex, ReservationType, out acopy, out srcAlt, RouteController.CurrentSearch);
+				TFlxFormulaErrorValue retErr1 = TParsedToken.IsRequired(ParserContext, RouteController, ReservationIndex, ReservationType, out acopy, out srcAlt, RouteController.CurrentSearch);
 				if (retErr1 != (TFlxFormulaErrorValue) 255)
 				{
 					return retErr1;
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 							}
 						}
 					}
-					return IsTypeFunction.SetFullName(ret);
+					return TParsedToken.SetFullName(ret);
 				}
 				else
 				#endregion Guard conditions
@@ -191,7 +191,7 @@ namespace FlexCel.Core
 
 # region Types
 			object[,] blocks, types;
-			if (IsTypeFunction.FindInnerType(block, out blocks, out types))
+			if (TParsedToken.FindInnerType(block, out blocks, out types))
 			{
 				#region Loop
 				for (int i = 0; i < blocks.GetLength(0); i++)
@@ -200,7 +200,7 @@ namespace FlexCel.Core
 					{
 						// Each criteria item is converted on its own before the condition is
 						// built, so an array criteria gives one result per item.
-						block = IsTypeFunction.ReadFile(types[i, j], RouteEndpoint.Dates1904);
+						block = TParsedToken.ReadFile(types[i, j], RouteEndpoint.Dates1904);
                         blocks[i, j] = this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
 							route[0][1].GetterRole, route[0][1].Scrollable, 
 							rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,
@@ -209,12 +209,12 @@ namespace FlexCel.Core
 				}
 				#endregion
 
-				return IsTypeFunction.SetFullName(blocks);
+				return TParsedToken.SetFullName(blocks);
 			}
 			else
 			#endregion Types
 			{
-				block = IsTypeFunction.ReadFile(block, RouteEndpoint.Dates1904);
+				block = TParsedToken.ReadFile(block, RouteEndpoint.Dates1904);
                 return this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
 					route[0][1].GetterRole, route[0][1].Scrollable,
 					rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,
@@ -230,7 +230,7 @@ namespace FlexCel.Core
             // The range corners are normalized in place, and wsIndex is a dummy for the sheet
             // arguments. After this, row1 and col1 are the top-left corner, and the row2 - row1 +
             // 1 arithmetic below depends on that order.
-            IsTypeFunction.GetAddress(ref wsIndex, ref wsIndex, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.GetAddress(ref wsIndex, ref wsIndex, ref row1, ref col1, ref row2, ref col2);
 
             InputBehavior value = new InputBehavior(0, 0);
 
@@ -294,7 +294,7 @@ namespace FlexCel.Core
 							break;
 						blockCount++;
 	
-						object alt = IsTypeFunction.ReadFile(xls.Adjust(sheet, j, rH, i, msg, log), xls.OptionsDates1904);
+						object alt = TParsedToken.ReadFile(xls.Adjust(sheet, j, rH, i, msg, log), xls.OptionsDates1904);
 					
 						if (msg.StateDef) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 							return;

@@ -86,16 +86,16 @@ internal sealed class ImageWriter: Article
 	{
 		object u1i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u1i is TFlxFormulaErrorValue) return u1i;
-		if (!IsTypeFunction.UpdateSeats(u1i, out bool u1b)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.UpdateSeats(u1i, out bool u1b)) return TFlxFormulaErrorValue.ErrValue;
 
 		object u2i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
-		if (!IsTypeFunction.Whitespace(u2i, out double u2d, BoundType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(u2i, out double u2d, BoundType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d < 0) return TFlxFormulaErrorValue.ErrNum;
 
 		object i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!IsTypeFunction.SpecTestSub(i, out int p, out TFlxFormulaErrorValue Error4)) return Error4;
+		if (!TParsedToken.SpecTestSub(i, out int p, out TFlxFormulaErrorValue Error4)) return Error4;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 
         // Switches to the ratio form when λ^p would come near double overflow (about 1e290) or

@@ -28,16 +28,16 @@ namespace FlexCel.Core
 		{
 			object? res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double stdev, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double stdev, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double mean, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double mean, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double p, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double p, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return HardEncoder.GetOverlayIcon((Math.Log(p) - mean) / stdev);

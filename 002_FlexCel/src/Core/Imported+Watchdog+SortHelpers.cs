@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			ConversionType refBotRight;
 			object[,] Values;
 
-			TFlxFormulaErrorValue iErrValue = IsTypeFunction.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
+			TFlxFormulaErrorValue iErrValue = TParsedToken.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			ConversionType refBotRight;
 			object[,] Values;
 			
-			TFlxFormulaErrorValue iErrValue = IsTypeFunction.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
+			TFlxFormulaErrorValue iErrValue = TParsedToken.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 			
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 			ConversionType refBotRight;
 			object[,] Values;
 			
-			TFlxFormulaErrorValue iErrValue = IsTypeFunction.SetFontFamily(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue iErrValue = TParsedToken.SetFontFamily(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 			
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 					}
 				}
 
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 
 			if (Values != null)
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 					}
 				}
 				
-				return IsTypeFunction.SetFullName(aRet);
+				return TParsedToken.SetFullName(aRet);
 			}
 			
 			return TFlxFormulaErrorValue.ErrRef;
@@ -334,7 +334,7 @@ namespace FlexCel.Core
 		{
 			int aPlace;
 			TFlxFormulaErrorValue iErrValue;
-			if (!IsTypeFunction.SpecTestSub(aArgs[0], out aPlace, out iErrValue))
+			if (!TParsedToken.SpecTestSub(aArgs[0], out aPlace, out iErrValue))
 				return iErrValue;
 
 			double Res = aArgs[1];
@@ -496,7 +496,7 @@ namespace FlexCel.Core
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
+				if (!TParsedToken.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -505,7 +505,7 @@ namespace FlexCel.Core
 				return ArgObj;
 
 			double Arg;
-			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
+			if (!TParsedToken.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
 			if (Arg <= 0 || Arg1 <= 0)
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
+				if (!TParsedToken.Whitespace(ArgObj1, out Arg1, aContext.Dates1904)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -632,10 +632,10 @@ namespace FlexCel.Core
 				return ArgObj;
 
 			double Arg;
-			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
+			if (!TParsedToken.Whitespace(ArgObj, out Arg, aContext.Dates1904)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
-			decimal divisor = IsTypeFunction.FindOperator(Arg1);
+			decimal divisor = TParsedToken.FindOperator(Arg1);
 			if (divisor == 0)
 				return Math.Floor(Math.Abs(Arg)) * Math.Sign(Arg);
 			else
@@ -655,11 +655,11 @@ namespace FlexCel.Core
 		{
 			int Number;
 			TFlxFormulaErrorValue iErrValue;
-			if (!IsTypeFunction.SpecTestSub(aArgs[0], out Number, out iErrValue))
+			if (!TParsedToken.SpecTestSub(aArgs[0], out Number, out iErrValue))
 				return iErrValue;
 
 			int Size;
-			if (!IsTypeFunction.SpecTestSub(aArgs[1], out Size, out iErrValue))
+			if (!TParsedToken.SpecTestSub(aArgs[1], out Size, out iErrValue))
 				return iErrValue;
 
 			if (Number < 0 || Size < 0)

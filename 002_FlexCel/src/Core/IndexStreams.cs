@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			{
 				object DbCommandOptions0 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
 				if (DbCommandOptions0 is TFlxFormulaErrorValue) return DbCommandOptions0;
-				if (!IsTypeFunction.SpecTestSub(DbCommandOptions0, out CorePath, out TFlxFormulaErrorValue CalculateInternal1)) return CalculateInternal1;
+				if (!TParsedToken.SpecTestSub(DbCommandOptions0, out CorePath, out TFlxFormulaErrorValue CalculateInternal1)) return CalculateInternal1;
 			}
 
 			if (CorePath > 127) return TFlxFormulaErrorValue.ErrValue;
@@ -30,13 +30,13 @@ namespace FlexCel.Core
 			if (HttpRequest0_3 is TFlxFormulaErrorValue) return HttpRequest0_3;
 
 			double GetConfigString1_4 = 0;
-			if (!IsTypeFunction.TryHandleChar(HttpRequest0_3, out GetConfigString1_4, ItemType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(HttpRequest0_3, out GetConfigString1_4, ItemType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int ConnectionString6_6 = CorePath;
 			if (ConnectionString6_6 < 0) ConnectionString6_6 = 0;
 			if (ConnectionString6_6 > 15) ConnectionString6_6 = 15;
 
-			GetConfigString1_4 = IsTypeFunction.WithDialect(GetConfigString1_4, CorePath);
+			GetConfigString1_4 = TParsedToken.WithDialect(GetConfigString1_4, CorePath);
 
 			CultureInfo Blem3_2 = (CultureInfo)CultureInfo.CurrentCulture.Clone();
 			// In 97-2003 compatibility mode, negative currency uses pattern 12 rather than the

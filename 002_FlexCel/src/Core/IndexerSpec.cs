@@ -33,10 +33,10 @@ namespace FlexCel.Core
 			long PopulateRoadmap = 0;
 			// A non-null return is an error value and ends the evaluation before the second
 			// argument is read.
-			object o = IsTypeFunction.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[0], Unnecessary[0], CopyAborted[0], ref PopulateRoadmap, out importStackAt[0]);
+			object o = TParsedToken.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[0], Unnecessary[0], CopyAborted[0], ref PopulateRoadmap, out importStackAt[0]);
 			if (o != null) return o;
 			long NeverReturn = 0;
-			o = IsTypeFunction.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[1], Unnecessary[1], CopyAborted[1], ref NeverReturn, out importStackAt[1]);
+			o = TParsedToken.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[1], Unnecessary[1], CopyAborted[1], ref NeverReturn, out importStackAt[1]);
 			if (o != null) return o;
 			// If either argument came back as an array, the result is an array computed element by
 			// element. Otherwise both are scalars.
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				int customDateTime = 1;
 				int EncoderFriendly = 1;
 				// Starts at 1x1, and ProblemsFor widens the dimensions to fit both arrays.
-				IsTypeFunction.ProblemsFor(ref importStackAt[0], ref importStackAt[1], PopulateRoadmap, NeverReturn, ref customDateTime, ref EncoderFriendly);
+				TParsedToken.ProblemsFor(ref importStackAt[0], ref importStackAt[1], PopulateRoadmap, NeverReturn, ref customDateTime, ref EncoderFriendly);
 				object[,] ApplyForWorkerState = new object[customDateTime, EncoderFriendly];
 				long[] preHigh = new long[2];
 				for (int i = 0; i < ApplyForWorkerState.GetLength(0); i++)
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 						{
 							// If any argument fails for this cell, the cell keeps whatever
 							// TestUpdateMany wrote into it and the operation is skipped.
-							if(!IsTypeFunction.TestUpdateMany(Dereference[f], Unnecessary[f], CopyAborted[f], ref ApplyForWorkerState, ref importStackAt[f], i, j, out preHigh[f]))
+							if(!TParsedToken.TestUpdateMany(Dereference[f], Unnecessary[f], CopyAborted[f], ref ApplyForWorkerState, ref importStackAt[f], i, j, out preHigh[f]))
 							{
 								flag= false;
 								break;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 						if (flag) ApplyForWorkerState[i, j] = EqualsNullSafe(preHigh[0], preHigh[1]);
 					}
 				}
-				return IsTypeFunction.SetFullName(ApplyForWorkerState);
+				return TParsedToken.SetFullName(ApplyForWorkerState);
 			}
 			return EqualsNullSafe(PopulateRoadmap, NeverReturn);
 		}

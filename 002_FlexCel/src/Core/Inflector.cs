@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Inflector: IsTypeFunction
+	internal sealed class Inflector: TParsedToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 

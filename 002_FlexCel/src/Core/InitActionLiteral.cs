@@ -20,11 +20,11 @@ namespace FlexCel.Core
 			if (n is TFlxFormulaErrorValue) return n;
 			// A value that converts to no number gives #VALUE!, while an error value passed in is
 			// returned unchanged.
-			if (!IsTypeFunction.Whitespace(n, out nPeriods, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(n, out nPeriods, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			double presentValue;
 			object p = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);			
 			if (p is TFlxFormulaErrorValue) return p;
-			if (!IsTypeFunction.Whitespace(p, out presentValue, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(p, out presentValue, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object[] payments = new object[1];
 			bool[] pmtsArePercentages = new bool[1];
@@ -244,12 +244,12 @@ namespace FlexCel.Core
         {
         	// Each part goes through the same conversion with the caller's flag before the
         	// subtraction, and any non-number result is returned as it is.
-        	object first = IsTypeFunction.ReadFile(FooInputModel.GetFolderValue(LeaseState, Context, Metadata, RootElement, IListProperty), ForwardEmails);
+        	object first = TParsedToken.ReadFile(FooInputModel.GetFolderValue(LeaseState, Context, Metadata, RootElement, IListProperty), ForwardEmails);
             if (!(first is double)) return first;
 
             double firstd = (double)first;
 
-            object second = IsTypeFunction.ReadFile(ReifyParser.CreateMainMenu(LeaseState, SlidingTimeout, Context, Metadata, RootElement, IListProperty), ForwardEmails);
+            object second = TParsedToken.ReadFile(ReifyParser.CreateMainMenu(LeaseState, SlidingTimeout, Context, Metadata, RootElement, IListProperty), ForwardEmails);
             if (!(second is double)) return second;
 
             double secondd = (double)second;

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 		/// Two tokens are equal only if the base check passes, both are InputState, and they hold
 		/// the same boolean.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction Reference)
+		internal override bool GetCursorPos(TParsedToken Reference)
 		{
 			if (!base.GetCursorPos(Reference)) return false;
 
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a new token with the same boolean rather than this instance.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new InputState(LogicalOr);
 		}

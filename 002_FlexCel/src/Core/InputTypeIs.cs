@@ -31,7 +31,7 @@ namespace FlexCel.Core
                 cond = cond ?? false;
 
                 object[,] cond1;
-                if (IsTypeFunction.IsBaseProperty(cond, out cond1)) return EndAddMessage(Bookmark, BeginRegex, LockHandler, Values1, ElementMethod, l, i, ref cond, ref cond1, LibraryVersion);
+                if (TParsedToken.IsBaseProperty(cond, out cond1)) return EndAddMessage(Bookmark, BeginRegex, LockHandler, Values1, ElementMethod, l, i, ref cond, ref cond1, LibraryVersion);
 
                 return UseNLog(Bookmark, BeginRegex, LockHandler, Values1, ElementMethod, l, i, ref cond, LibraryVersion);
             }
@@ -87,7 +87,7 @@ namespace FlexCel.Core
         private static object OnTextInput(object LoadedSchemas, object LogWriter)
         {
             TFlxFormulaErrorValue err;
-            int v = IsTypeFunction.Splice(LoadedSchemas, LogWriter, out err);
+            int v = TParsedToken.Splice(LoadedSchemas, LogWriter, out err);
             if (err != TFlxFormulaErrorValue.ErrNone)
                 return err;
 
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 
                         // Each cell of the expression is compared with the matching cell of the
                         // case, or with the scalar case when it is not an array.
-                        object v1 = CV_prop.ShowLineMargin(OnTextInput(IsTypeFunction.EnumDiff(Tracking, r, c), IsTypeFunction.EnumDiff(cond, r, c)));
+                        object v1 = CV_prop.ShowLineMargin(OnTextInput(TParsedToken.EnumDiff(Tracking, r, c), TParsedToken.EnumDiff(cond, r, c)));
                         if (v1 is bool)
                         {
 
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 
 
                                 if (v is object[,])
-                                    result[r, c] = IsTypeFunction.EnumDiff((object[,])v, r, c);
+                                    result[r, c] = TParsedToken.EnumDiff((object[,])v, r, c);
                                 else
                                     result[r, c] = v;
 
@@ -171,7 +171,7 @@ namespace FlexCel.Core
                                 missing--;
 
                                 if (missing <= 0)
-                                    return IsTypeFunction.SetFullName(result);
+                                    return TParsedToken.SetFullName(result);
                             }
                         }
                         else
@@ -180,19 +180,19 @@ namespace FlexCel.Core
                             set[r, c] = true;
                             missing--;
                             if (missing <= 0)
-                                return IsTypeFunction.SetFullName(result);
+                                return TParsedToken.SetFullName(result);
                         }
                     }
                 }
             }
 
-            return IsTypeFunction.SetFullName(result);
+            return TParsedToken.SetFullName(result);
         }
 
         private static object[,] IndexOfItem(object Access)
         {
             object[,] Exterior = Access as object[,];
-            IsTypeFunction.SetName(ref Exterior, Access);
+            TParsedToken.SetName(ref Exterior, Access);
             return Exterior;
         }
 

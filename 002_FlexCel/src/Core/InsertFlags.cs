@@ -37,11 +37,11 @@ namespace FlexCel.Core
             long m1 = 0;
             // Each argument is read with its own flag and limits. m1 and m2 receive scalar values
             // when no array is returned.
-            object RetErr = IsTypeFunction.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
+            object RetErr = TParsedToken.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
             if (RetErr != null) return RetErr;
 
             long m2 = 0;
-            RetErr = IsTypeFunction.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
+            RetErr = TParsedToken.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
             if (RetErr != null) return RetErr;
 
             // When either side is an array, the result is an array with the combined size and each
@@ -51,7 +51,7 @@ namespace FlexCel.Core
                 int Visited = 1;
                 int Limit = 1;
 
-                IsTypeFunction.ResetVisited(ref Values[0], ref Values[1], m1, m2, ref Visited, ref Limit);
+                TParsedToken.ResetVisited(ref Values[0], ref Values[1], m1, m2, ref Visited, ref Limit);
 
                 object[,] Total = new object[Visited, Limit];
                 long[] mU = new long[2];
@@ -65,7 +65,7 @@ namespace FlexCel.Core
                         {
                             // A false return marks that cell as already filled, and the scalar
                             // call is skipped.
-                            if (!IsTypeFunction.ToSpinOrbitals(OldNode[k], SourceUrl[k], TestRunTime[k], ref Total, ref Values[k], i, j, out mU[k]))
+                            if (!TParsedToken.ToSpinOrbitals(OldNode[k], SourceUrl[k], TestRunTime[k], ref Total, ref Values[k], i, j, out mU[k]))
                             {
                                 IsEmpty = false;
                                 break;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(Total);
+                return TParsedToken.SetFullName(Total);
             }
             return GetNamespace(m1, m2);
         }

@@ -114,7 +114,7 @@ namespace FlexCel.Core
 			});
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if (!base.GetCursorPos(other))
 			{
@@ -173,7 +173,7 @@ namespace FlexCel.Core
 			this.BloggerTab += 2;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new InstallHost(this.BloggerTab, this.StatementRole, this.AzureMaps, this.TestContent, this.Expect, this.ActionResolver);
 		}

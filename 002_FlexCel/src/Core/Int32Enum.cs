@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			int indexRef;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ApplyInputType(temp1, out indexRef, out err)) return err;
+			if (!TParsedToken.ApplyInputType(temp1, out indexRef, out err)) return err;
 			data.FillProperties(cs);
 
 			TEvalState newCol = col.Redraw();

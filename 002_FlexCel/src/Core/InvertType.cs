@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This class is not part of the public API. It can change or be removed without notice.
 	/// </summary>
-	internal abstract class InvertType: IsTypeFunction
+	internal abstract class InvertType: TParsedToken
 	{
 		protected InvertType(int FSyncTrue)
             : base(FSyncTrue)

@@ -20,8 +20,8 @@ namespace FlexCel.Core
 				if (Fu is TFlxFormulaErrorValue) return Fu;
 
 				if (!(Fu is ValueParser))
-					if (!IsTypeFunction.FillProperties(Fu, out RedZoneMbExp))
-						if (!IsTypeFunction.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.FillProperties(Fu, out RedZoneMbExp))
+						if (!TParsedToken.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double Hp = 1;
@@ -32,8 +32,8 @@ namespace FlexCel.Core
 				if (Wi is TFlxFormulaErrorValue) return Wi;
 
 				if (!(Wi is ValueParser))
-					if (!IsTypeFunction.FillProperties(Wi, out HpExp))
-						if (!IsTypeFunction.Whitespace(Wi, out Hp, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.FillProperties(Wi, out HpExp))
+						if (!TParsedToken.Whitespace(Wi, out Hp, PrecedingQuery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int Gf = 1;
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 				if (!(Sq is ValueParser))
 				{
 					TFlxFormulaErrorValue Vu;
-					if (!IsTypeFunction.SpecTestSub(Sq, out Gf, out Vu))  return Vu;
+					if (!TParsedToken.SpecTestSub(Sq, out Gf, out Vu))  return Vu;
 					if (Gf < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 				if (!(Sr is ValueParser))
 				{
 					TFlxFormulaErrorValue Vu;
-					if (!IsTypeFunction.SpecTestSub(Sr, out WF, out Vu))  return Vu;
+					if (!TParsedToken.SpecTestSub(Sr, out WF, out Vu))  return Vu;
 					if (WF < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				{
 					// A per-cell start replaces the running value for that cell; a bad one yields
 					// #N/A in that cell.
-					if (HpExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Dates1904))
+					if (HpExp != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Dates1904))
 					{
 						WH[i,j] = TFlxFormulaErrorValue.ErrNA;
 						continue;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 					// Whether or not the per-cell step converts, the last step value read is
 					// added.
-					if (RedZoneMbExp != null && IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Dates1904))
+					if (RedZoneMbExp != null && TParsedToken.Whitespace(TParsedToken.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Dates1904))
 						Uj += RedZoneMb;
 					else
 						Uj += RedZoneMb;

@@ -16,25 +16,25 @@ namespace FlexCel.Core
             // Arguments arrive last-first: cumulative flag, scale, shape, then x.
             object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.UpdateSeats(valx, out cum))
+            if (!TParsedToken.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double theta;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out theta, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(valx, out theta, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double gamma;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out gamma, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(valx, out gamma, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (gamma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double val;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out val, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(valx, out val, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // x of 0 is allowed; only negative x is rejected.
             if (val < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -48,7 +48,7 @@ namespace FlexCel.Core
                 else
                 {
                     //We have already calculated references. Anything else, we'll check.
-                    r = IsTypeFunction.ReadFile(r, lParams.Dates1904);
+                    r = TParsedToken.ReadFile(r, lParams.Dates1904);
 
                     // In this mode a boolean counts as 1 or 0, and any other non-null value that
                     // is not a double becomes 0. A 0 then fails the positive check below.
@@ -59,7 +59,7 @@ namespace FlexCel.Core
                         else if (r != null && r is not double) r = 0.0;
                     }
 
-                    if (r is string && IsTypeFunction.Whitespace(r, out double rd, lParams.Dates1904)) 
+                    if (r is string && TParsedToken.Whitespace(r, out double rd, lParams.Dates1904)) 
                         r = rd;
 
                     if (r is double)

@@ -27,14 +27,14 @@ namespace FlexCel.Core
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
-                if (!IsTypeFunction.Whitespace(result, out trials, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(result, out trials, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 if (trials <= 0) return FlxFormulaErrorValue.ErrNum;
             }
 
             double successes;
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out successes, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out successes, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             
             // Saves the argument position so the same range can be walked a second time for the
             // variance pass.

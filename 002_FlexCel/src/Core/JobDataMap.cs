@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
             double d;
             bool isDate = false;
-            if (IsTypeFunction.Whitespace(ostrText, out d, cell.Dates1904))
+            if (TParsedToken.Whitespace(ostrText, out d, cell.Dates1904))
             {
                 // Only numbers, text and blanks are reformatted as numbers; other types such as
                 // booleans keep their value.

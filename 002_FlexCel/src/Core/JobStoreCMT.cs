@@ -70,7 +70,7 @@ namespace FlexCel.Core
 			object[,] res, valArr;
 			// The array path is taken if any of the three inputs is an array; scalar inputs are
 			// then widened to 1x1 arrays.
-			if (IsTypeFunction.GetCurFile(o, out valArr) || gSepAr != null || dSepAr != null)
+			if (TParsedToken.GetCurFile(o, out valArr) || gSepAr != null || dSepAr != null)
 			{
 				FromSlaveOk(ref valArr, ref gSepAr, ref dSepAr, o, decimalSep, groupSep, out res);
 
@@ -79,15 +79,15 @@ namespace FlexCel.Core
 					{
 						object arg;
 						char gSepCell, dSepCell;
-						if (IsTypeFunction.ProcessLine(ref res, ref valArr, i, j, out arg) &&
-							IsTypeFunction.Recycle(ref res, ref gSepAr, i, j, out gSepCell) &&
-							IsTypeFunction.Recycle(ref res, ref dSepAr, i, j, out dSepCell))
+						if (TParsedToken.ProcessLine(ref res, ref valArr, i, j, out arg) &&
+							TParsedToken.Recycle(ref res, ref gSepAr, i, j, out gSepCell) &&
+							TParsedToken.Recycle(ref res, ref dSepAr, i, j, out dSepCell))
 						{
 							res[i, j] = KeyDown1(arg, gSepCell, dSepCell, ExceptionText.Dates1904, isValueModifier);
 						}
 					}
 
-				return (IsTypeFunction.SetFullName(res));
+				return (TParsedToken.SetFullName(res));
 			}
 
 			return KeyDown1(o, decimalSep, groupSep, ExceptionText.Dates1904, isValueModifier);
@@ -113,14 +113,14 @@ namespace FlexCel.Core
 		/// </summary>
 		private void FromSlaveOk(ref object[,] OptionTwo, ref char[,] Restore, ref char[,] Stepper, object FormId, char SysInfo, char Unfold, out object[,] Separator)
 		{
-			IsTypeFunction.SetName(ref OptionTwo, FormId);
+			TParsedToken.SetName(ref OptionTwo, FormId);
 			Unsubscribe(ref Restore, SysInfo);
 			Unsubscribe(ref Stepper, Unfold);
 
 			int cols = 1;
 			int rows = 1;
 
-			IsTypeFunction.WriteVariables(OptionTwo, ref rows, ref cols);
+			TParsedToken.WriteVariables(OptionTwo, ref rows, ref cols);
 			DropIndex(Restore, ref rows, ref cols);
 			DropIndex(Stepper, ref rows, ref cols);
 
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 			if (NoConflicts is DateTime) return FlxDateTime.ToOADate((DateTime)NoConflicts, ReadRole);
 
 			double dval = 0;
-			if (IsTypeFunction.CheckIdle(NoConflicts, out dval, ReadRole)) return dval;
+			if (TParsedToken.CheckIdle(NoConflicts, out dval, ReadRole)) return dval;
 
 			return TFlxFormulaErrorValue.ErrValue;
 

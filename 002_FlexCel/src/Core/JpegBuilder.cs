@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			if (error is TFlxFormulaErrorValue) return error;
 
 			double decorationStyle;
-			if (!IsTypeFunction.Whitespace(error, out decorationStyle, availableRecords.Dates1904))
+			if (!TParsedToken.Whitespace(error, out decorationStyle, availableRecords.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long n;
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			ParserService refValue = null;
 			object[,] Values = null;
 			
-			var errorValue = IsTypeFunction.ItemQuestion1(pt, wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Dates1904);
+			var errorValue = TParsedToken.ItemQuestion1(pt, wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Dates1904);
 			if (errorValue != TFlxFormulaErrorValue.ErrInternal) return errorValue; 
 
 			if (Values != null) return Values;
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 			}
 
 			double val;
-			if (IsTypeFunction.Whitespace(entity, out val, workbook.OptionsDates1904))
+			if (TParsedToken.Whitespace(entity, out val, workbook.OptionsDates1904))
 			{
 				FixupData(val, discount_, ref p0, ref divisor, ref n, period_format);
 			}
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				var error = wall.OffsetPolygons(data_send, x1, flag_label);
 				if (error is TFlxFormulaErrorValue) return error;
 
-				if (!IsTypeFunction.Whitespace(error, out guess, data_send.Dates1904))
+				if (!TParsedToken.Whitespace(error, out guess, data_send.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 			object[,] vals = null;
 			bool isConstant;
 
-			var alignItems = IsTypeFunction.ItemQuestion1(prev, outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Dates1904);
+			var alignItems = TParsedToken.ItemQuestion1(prev, outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Dates1904);
 			if (alignItems != TFlxFormulaErrorValue.ErrInternal) return alignItems;
 
 			// A single constant string given as the whole array is #VALUE!, not an empty array.

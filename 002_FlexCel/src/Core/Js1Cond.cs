@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
 			bool res;
 			// A result that cannot be read as a bool counts as no match.
-			if (!IsTypeFunction.UpdateSeats(MyBase.SanitizeValue(TableClient, HostScreen, ReferenceList), out res)) return false;
+			if (!TParsedToken.UpdateSeats(MyBase.SanitizeValue(TableClient, HostScreen, ReferenceList), out res)) return false;
 			return res;
 		}
 	}
@@ -311,7 +311,7 @@ namespace FlexCel.Core
         {
 			Filter3 = IssueMarker;
             InSend = PreRequest;
-			Hasher = IsTypeFunction.HasDocs(PreRequest);
+			Hasher = TParsedToken.HasDocs(PreRequest);
         }
 
     	internal override bool GetNextFolding(object IsConfigurable, ref int ReaderType)
@@ -349,7 +349,7 @@ namespace FlexCel.Core
             if (val == null) return false;
 
             TFlxFormulaErrorValue err;
-            int n = IsTypeFunction.NumberTest(val, InSend, InSend, Hasher, true, false, out err);
+            int n = TParsedToken.NumberTest(val, InSend, InSend, Hasher, true, false, out err);
 			return err == (TFlxFormulaErrorValue) 255 && n == 0;
         }
 

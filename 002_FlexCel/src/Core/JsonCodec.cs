@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						if (DataServiceProperty.ProductVersion) return TFlxFormulaErrorValue.ErrNA;
 
 						bool val;
-						if (IsTypeFunction.UpdateSeats(cell, out val))
+						if (TParsedToken.UpdateSeats(cell, out val))
 						{
 							// Exclusive or: the result is true when an odd number of cells are
 							// true, for example true, true, true gives true.
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 			// A null partial result means nothing was gathered, so the other side passes through.
 			if (GetMinifierOutput != null)
 			{
-				if (!IsTypeFunction.UpdateSeats(GetMinifierOutput, out val))
+				if (!TParsedToken.UpdateSeats(GetMinifierOutput, out val))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetRuntimeInformation;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 			bool w = false;
 			if (GetRuntimeInformation != null)
 			{
-				if (!IsTypeFunction.UpdateSeats(GetRuntimeInformation, out w))
+				if (!TParsedToken.UpdateSeats(GetRuntimeInformation, out w))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetMinifierOutput;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double value = 0;
 			object[,] valR;
 			
-			object oArg = IsTypeFunction.CreateBundle(Profile, INCREASING, DnsSafeHost, ShortcutKey, ref value, out valR);
+			object oArg = TParsedToken.CreateBundle(Profile, INCREASING, DnsSafeHost, ShortcutKey, ref value, out valR);
 			if (oArg != null) return oArg;
 
 			object rankArrayObj = MethodAction.AssertLog(Profile, INCREASING, DnsSafeHost, ShortcutKey, 1);
@@ -39,13 +39,13 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < res.GetLength(1); c++)
 					{
-						if (IsTypeFunction.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Dates1904))
+						if (TParsedToken.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Dates1904))
 						{
 							res[r, c] = GetTasksAsync(NamingStyle, TargetElement, rankArray, value);
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(res);
+				return TParsedToken.SetFullName(res);
 			}
 			return GetTasksAsync(NamingStyle, TargetElement, rankArray, value);
 		}
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			if (IsCancelled)
 			{
 				
-				if (!IsTypeFunction.ApplyInputType(DetailTable, out rType, out TFlxFormulaErrorValue invalidType)) return TFlxFormulaErrorValue.ErrNum;
+				if (!TParsedToken.ApplyInputType(DetailTable, out rType, out TFlxFormulaErrorValue invalidType)) return TFlxFormulaErrorValue.ErrNum;
 				switch (rType)
 				{
 					case 0:

@@ -24,9 +24,9 @@ namespace FlexCel.Core
                 // element inside the loop below.
                 if (!(Param4 is SecurityBuffer))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Param4, out ArrCols)) //it may be a null value too.
+                    if (!TParsedToken.IsBaseProperty(Param4, out ArrCols)) //it may be a null value too.
                     {
-                        if (!IsTypeFunction.UpdateSeats(Param4, out IsIntegral)) return TFlxFormulaErrorValue.ErrValue; //Param4 is optional, it defaults to false.
+                        if (!TParsedToken.UpdateSeats(Param4, out IsIntegral)) return TFlxFormulaErrorValue.ErrValue; //Param4 is optional, it defaults to false.
                     }
                 }
             }
@@ -39,7 +39,7 @@ namespace FlexCel.Core
                 if (Param3 is TFlxFormulaErrorValue) return Param3;
                 if (!(Param3 is SecurityBuffer))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Param3, out ArrMaxLocal) && !IsTypeFunction.Whitespace(Param3, out MaxValue, Deletetrigger.Dates1904))
+                    if (!TParsedToken.IsBaseProperty(Param3, out ArrMaxLocal) && !TParsedToken.Whitespace(Param3, out MaxValue, Deletetrigger.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue; //Param3 is optional, it defaults to 1
                 }
             }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
                 if (Param2 is TFlxFormulaErrorValue) return Param2;
                 if (!(Param2 is SecurityBuffer))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Param2, out ArrMinLocal) && !IsTypeFunction.Whitespace(Param2, out MinValue, Deletetrigger.Dates1904))
+                    if (!TParsedToken.IsBaseProperty(Param2, out ArrMinLocal) && !TParsedToken.Whitespace(Param2, out MinValue, Deletetrigger.Dates1904))
                         return TFlxFormulaErrorValue.ErrValue; //Param2 is optional, it defaults to 0
                 }
             }
@@ -73,7 +73,7 @@ namespace FlexCel.Core
                 if (!(Param1 is SecurityBuffer))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.SpecTestSub(Param1, out cols, out err)) return err;
+                    if (!TParsedToken.SpecTestSub(Param1, out cols, out err)) return err;
                     if (cols < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -85,7 +85,7 @@ namespace FlexCel.Core
                 if (!(Param0 is SecurityBuffer))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.SpecTestSub(Param0, out rows, out err)) return err;
+                    if (!TParsedToken.SpecTestSub(Param0, out rows, out err)) return err;
                     if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -99,9 +99,9 @@ namespace FlexCel.Core
                     // When an argument array is smaller than the result, cells it does not cover
                     // come out as #N/A. Values read from an array also overwrite the scalars for
                     // the cells that follow.
-                    if (ArrCols != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(ArrCols, row, c), out IsIntegral)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
-                    if (ArrMinLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMinLocal, row, c), out MinValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
-                    if (ArrMaxLocal != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(ArrMaxLocal, row, c), out MaxValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrCols != null && !TParsedToken.UpdateSeats(TParsedToken.EnumDiff(ArrCols, row, c), out IsIntegral)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMinLocal != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(ArrMinLocal, row, c), out MinValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMaxLocal != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(ArrMaxLocal, row, c), out MaxValue, Deletetrigger.Dates1904)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
 
                     if (MinValue > MaxValue) { Data[row, c] = TFlxFormulaErrorValue.ErrValue; continue; }
                     if (IsIntegral)

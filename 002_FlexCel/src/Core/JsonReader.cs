@@ -264,7 +264,7 @@ namespace FlexCel.Core
             object[,] nc;
             // An array condition evaluates both branches and picks per element; a non-boolean
             // element stays as the error it produced.
-            if (IsTypeFunction.IsBaseProperty(c, out nc))
+            if (TParsedToken.IsBaseProperty(c, out nc))
             {
                 object reader1 = ListAreas(true, currWriter, currReader, UsrInfo, ActGUID, null, RetrieveQuery, XmlInfoSmall);
                 object reader2 = ListAreas(false, currWriter, currReader, UsrInfo, ActGUID, null, RetrieveQuery, XmlInfoSmall);
@@ -273,21 +273,21 @@ namespace FlexCel.Core
                 object[,] read2 = reader2 as object[,];
                 
                 object[,] res;
-                IsTypeFunction.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
+                TParsedToken.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
                 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(nc, i, j));
+                        res[i, j] = ShowLineMargin(TParsedToken.EnumDiff(nc, i, j));
                         if (res[i, j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(read1, i, j);
-                            else res[i, j] = IsTypeFunction.EnumDiff(read2, i, j);
+                            if ((bool)res[i, j]) res[i, j] = TParsedToken.EnumDiff(read1, i, j);
+                            else res[i, j] = TParsedToken.EnumDiff(read2, i, j);
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
 
            
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 			if (c == null) c = false;
 
             object[,] nc;
-            if (IsTypeFunction.IsBaseProperty(c, out nc))
+            if (TParsedToken.IsBaseProperty(c, out nc))
             {
                 object reader1 = BuildEventBus(true, currWriter, currReader, RangeSelectionEx, SourcePath, CreatorsList, ApplyDefAttr);
                 object reader2 = BuildEventBus(false, currWriter, currReader, RangeSelectionEx, SourcePath, CreatorsList, ApplyDefAttr);
@@ -325,21 +325,21 @@ namespace FlexCel.Core
                 object[,] read2 = reader2 as object[,];
 
                 object[,] res;
-                IsTypeFunction.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
+                TParsedToken.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(nc, i, j));
+                        res[i, j] = ShowLineMargin(TParsedToken.EnumDiff(nc, i, j));
                         if (res[i, j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(read1, i, j);
-                            else res[i, j] = IsTypeFunction.EnumDiff(read2, i, j);
+                            if ((bool)res[i, j]) res[i, j] = TParsedToken.EnumDiff(read1, i, j);
+                            else res[i, j] = TParsedToken.EnumDiff(read2, i, j);
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
             
 
@@ -356,7 +356,7 @@ namespace FlexCel.Core
 		{
 			if (ShowUsageType is TFlxFormulaErrorValue) return ShowUsageType;
             bool b;
-            if (!IsTypeFunction.UpdateSeats(ShowUsageType, out b)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(ShowUsageType, out b)) return TFlxFormulaErrorValue.ErrValue;
 			return b;
 		}
 

@@ -45,14 +45,14 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < PasswordTabs.GetLength(1); j++)
                     {
-                        if (IsTypeFunction(ref PasswordTabs, ref NoQuote, i, j, out VirtualPaths))
+                        if (TParsedToken(ref PasswordTabs, ref NoQuote, i, j, out VirtualPaths))
                             if (WaitForExit(ref PasswordTabs, ref Byte, i, j, out FaultedMessage))
                                 if (WaitForExit(ref PasswordTabs, ref IntSxd, i, j, out InnerValidator))
                                     PasswordTabs[i, j] = GetSentences1(InnerValidator, FaultedMessage, VirtualPaths);
                     }
                 }
 
-                return IsTypeFunction(PasswordTabs);
+                return TParsedToken(PasswordTabs);
             }
 
             // In the scalar case InnerValidator is the text searched for and FaultedMessage is the

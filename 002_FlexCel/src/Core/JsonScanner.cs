@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			{
 				object Type84 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (Type84 is TFlxFormulaErrorValue) return Type84;
-				if (!IsTypeFunction.UpdateSeats(Type84, out Cleaned)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(Type84, out Cleaned)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int RealTime = 2;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			{
 				object SetMatrix1_9 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (SetMatrix1_9 is TFlxFormulaErrorValue) return SetMatrix1_9;
-				if (!IsTypeFunction.SpecTestSub(SetMatrix1_9, out RealTime, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
+				if (!TParsedToken.SpecTestSub(SetMatrix1_9, out RealTime, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 			}
 
 			// More than 127 decimals gives #VALUE!. A negative count rounds to the left of the
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			double ActiveDirectory4_2 = 0;
 			object Native3_4 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 			if (Native3_4 is TFlxFormulaErrorValue) return Native3_4;
-			if (!IsTypeFunction.TryHandleChar(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int InterfaceType9_2 = RealTime;
 			// .NET format strings are clamped to 0..15 digits here. For example, 20 decimals
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			if (InterfaceType9_2 < 0) InterfaceType9_2 = 0;
 			if (InterfaceType9_2 > 15) InterfaceType9_2 = 15;
 
-			ActiveDirectory4_2 = IsTypeFunction.WithDialect(ActiveDirectory4_2, RealTime);
+			ActiveDirectory4_2 = TParsedToken.WithDialect(ActiveDirectory4_2, RealTime);
 
 			string Nfsn9 = Cleaned ? "F" : "N";
 			string LocalName = ActiveDirectory4_2.ToString(Nfsn9 + InterfaceType9_2.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);

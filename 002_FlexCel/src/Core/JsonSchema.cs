@@ -23,12 +23,12 @@ namespace FlexCel.Core
                 object FirstNumber = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
                 if (FirstNumber is TFlxFormulaErrorValue) return FirstNumber;
                 TFlxFormulaErrorValue Msg;
-                if (!IsTypeFunction.SpecTestSub(FirstNumber, out Token, out Msg)) return Msg;
+                if (!TParsedToken.SpecTestSub(FirstNumber, out Token, out Msg)) return Msg;
             }
 
             LuisEntities R;
             object[,] S;
-            TFlxFormulaErrorValue Res1 = IsTypeFunction.WarnFormat(UpdateMD5, BodyOnly, ElementTrie, BoolNull, out R, out S, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            TFlxFormulaErrorValue Res1 = TParsedToken.WarnFormat(UpdateMD5, BodyOnly, ElementTrie, BoolNull, out R, out S, TFlxFormulaErrorValue.ErrNA, false, true, true);
             if (Res1 != (TFlxFormulaErrorValue)255) return Res1;
 
             // The ranked set must be a reference; inline arrays give #REF!.
@@ -38,7 +38,7 @@ namespace FlexCel.Core
             if (Result is TFlxFormulaErrorValue) return Result;
 
             double Value1;
-            if (!IsTypeFunction.TryHandleChar(Result, out Value1, BodyOnly.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(Result, out Value1, BodyOnly.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 
             long Acum = 0;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
         internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, TEvalState LeftMargins, TEvaluationId LChevron, ref long ShowPrevious, ref long TopFrames)
         {
-			IsTypeFunction.SendRunnerPage(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
+			TParsedToken.SendRunnerPage(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
            
             for (int i = MachineName; i <= Instructions; i++)
             {
@@ -93,7 +93,7 @@ namespace FlexCel.Core
                         if (Col > NotNullOne || Col == 0) { ColNext--; continue; }
                         if (Col < BaseTimeUtc) break;
 
-                        object R = IsTypeFunction.ReadFile(Shopping.Adjust(i, j, Col, ColNext, LeftMargins, LChevron), Shopping.OptionsDates1904);
+                        object R = TParsedToken.ReadFile(Shopping.Adjust(i, j, Col, ColNext, LeftMargins, LChevron), Shopping.OptionsDates1904);
 
                         // Any error cell in the areas makes the whole rank an error.
                         if (R is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)R;

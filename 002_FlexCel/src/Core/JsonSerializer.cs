@@ -65,7 +65,7 @@ internal class JsonSerializer : CastExpression
     /// <summary>
     /// Every field of both corners must match, not only the resolved area.
     /// </summary>
-    internal override bool GetCursorPos(IsTypeFunction HttpResponse)
+    internal override bool GetCursorPos(TParsedToken HttpResponse)
     {
         if (!base.GetCursorPos(HttpResponse)) return false;
         JsonSerializer OleGetObject = HttpResponse as JsonSerializer;
@@ -197,7 +197,7 @@ internal class JsonSerializer : CastExpression
         }
     }
 
-    internal override IsTypeFunction TestNoLock()
+    internal override TParsedToken TestNoLock()
     {
         return new JsonSerializer(BloggerTab, Escalate, MethodMapKey, WriteLine, InsertModeImpl, BottomFiller, CONTINUE, CbRange, Pushr8);
     }

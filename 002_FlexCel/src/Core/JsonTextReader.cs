@@ -42,7 +42,7 @@ namespace FlexCel.Core
 					continue;
 				}
 				
-				old = IsTypeFunction.ReadFile(old, currentarg.Dates1904);
+				old = TParsedToken.ReadFile(old, currentarg.Dates1904);
 				if (old is bool)
 				{
 					if ((bool)old) old = 1d; else old = 0d;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region ATransientSet
-	abstract class ATransientSet: IsTypeFunction
+	abstract class ATransientSet: TParsedToken
 	{
 
 		#region Private Members
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		/// A context-specific copy is cached per function id, context and argument count. A shallow
 		/// clone is enough because only the context field differs.
 		/// </summary>
-		internal override IsTypeFunction Test2Keys(TracedNode FieldProps, ResponseIds Param1)
+		internal override TParsedToken Test2Keys(TracedNode FieldProps, ResponseIds Param1)
 		{
 			if (FieldProps == JobsToDelete) return this;
 
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			return clone;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 		/// Two instances are equal only when context and argument count match and both point to the
 		/// very same descriptor object, not merely an equal one.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction EndColor)
+		internal override bool GetCursorPos(TParsedToken EndColor)
 		{
 			ATransientSet O = EndColor as ATransientSet;
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
             double n = 0;
 			object[,] Parms;
 
-			object e = IsTypeFunction.Without(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
+			object e = TParsedToken.Without(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
 			if (e != null) return e;
 
 			if (Parms != null)
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 					{
 						// Cells that can't be converted to a number are expected to be filled with
 						// an error by this call, and are skipped here.
-						if (IsTypeFunction.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.Dates1904))
+						if (TParsedToken.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.Dates1904))
 						{
                             try
                             {
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 						}
 					}
 
-				return IsTypeFunction.SetFullName(Ret);
+				return TParsedToken.SetFullName(Ret);
 			}
 
 			return IsNullable(n, IsRequired.Dates1904);
@@ -203,7 +203,7 @@ namespace FlexCel.Core
 			bool isArr = false;
 			for (int i = 0; i < Unmanaged; i++)
 			{
-				object e2 = IsTypeFunction.Without(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
+				object e2 = TParsedToken.Without(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
 				if (e2 != null) return e2;
 
 				if (Parms[i] != null) isArr = true;
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 
 				//We need to swap rows and cols on some params.
 				for (int i = 0; i < Unmanaged - 1; i++)
-					IsTypeFunction.ResetVisited(ref Parms[i], ref Parms[i+1], Ns[i], Ns[i+1], ref MaxRows, ref MaxCols);
+					TParsedToken.ResetVisited(ref Parms[i], ref Parms[i+1], Ns[i], Ns[i+1], ref MaxRows, ref MaxCols);
 
 				object[,] Ret = new object[MaxRows, MaxCols];
 				for (int i = 0; i < Ret.GetLength(0); i++)
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 						bool atLeastOneElse = true;
 						for (int k = 0; k < Unmanaged; k++)
 						{
-							if (!IsTypeFunction.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Dates1904))
+							if (!TParsedToken.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Dates1904))
 							{
 								atLeastOneElse = false;
 								break;
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 						}
 					}
 
-				return IsTypeFunction.SetFullName(Ret);
+				return TParsedToken.SetFullName(Ret);
 			}
 
 			return CheckAddPage(Ns, ViewModel.Dates1904);
@@ -469,7 +469,7 @@ namespace FlexCel.Core
                 
 				WithClause CriteriaItem = null;
 
-				TFlxFormulaErrorValue Err = IsTypeFunction.DecompileNodes(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
+				TFlxFormulaErrorValue Err = TParsedToken.DecompileNodes(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
 				if (Err != CalcErrors.None) return Err;
 
 				if (Criteriarange != null || sumRange != null)
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 							}
 						}
 
-					return IsTypeFunction.SetFullName(ret);
+					return TParsedToken.SetFullName(ret);
 				}
 
                 return IntComplex(Scores, OtherSub, IsBsonDateTime, Criteria, ref range, CriteriaItem);
@@ -553,12 +553,12 @@ namespace FlexCel.Core
 
             object[,] retRng = null;
             object[,] rngToGet = null;
-            if (IsTypeFunction.GetBehaviors(IsUnpausing, out retRng, out rngToGet))
+            if (TParsedToken.GetBehaviors(IsUnpausing, out retRng, out rngToGet))
             {
                 for (int i = 0; i < retRng.GetLength(0); i++)
                     for (int j = 0; j < retRng.GetLength(1); j++)
                     {
-                        IsUnpausing = IsTypeFunction.ReadFile(rngToGet[i, j], OpenMethods.Dates1904);
+                        IsUnpausing = TParsedToken.ReadFile(rngToGet[i, j], OpenMethods.Dates1904);
                         retRng[i, j] = DeleteFromSEL(XriResolver[0][0].Defaulto,
                                                      XriResolver[0][0].FireMethod,
                                                      XriResolver[0][0].GetterRole,
@@ -575,11 +575,11 @@ namespace FlexCel.Core
                     }
 
 
-                return IsTypeFunction.SetFullName(retRng);
+                return TParsedToken.SetFullName(retRng);
             }
             else
             {
-                IsUnpausing = IsTypeFunction.ReadFile(IsUnpausing, OpenMethods.Dates1904);
+                IsUnpausing = TParsedToken.ReadFile(IsUnpausing, OpenMethods.Dates1904);
                 return DeleteFromSEL(XriResolver[0][0].Defaulto,
                                              XriResolver[0][0].FireMethod,
                                              XriResolver[0][0].GetterRole,
@@ -604,7 +604,7 @@ namespace FlexCel.Core
 			int start=0;
 
 
-            IsTypeFunction.Command4(ref start,  ref start, ref AutoCrop, ref IsNative, ref TwitterSearch, ref Numerator);
+            TParsedToken.Command4(ref start,  ref start, ref AutoCrop, ref IsNative, ref TwitterSearch, ref Numerator);
 
 			SettingAmount oCs = new SettingAmount(0, 0);
             OAuthWindow Cs = OAuthWindow.AcceptElements(AutoScroll, -1, true);
@@ -645,7 +645,7 @@ namespace FlexCel.Core
 
 
                         //Get the arg. The other param can be a ref, so we don't need to get a value.
-                        object arg = IsTypeFunction.ReadFile(NeedTime.Adjust(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
+                        object arg = TParsedToken.ReadFile(NeedTime.Adjust(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
 						// This aborts as soon as evaluation is cancelled, leaving a partial
 						// accumulator.
 						if ( BTreeMatches.StateDef) return;

@@ -311,7 +311,7 @@ namespace FlexCel.Core
             if (y is TFlxFormulaErrorValue) return -1;
 
             TFlxFormulaErrorValue checksum;
-            int c = IsTypeFunction.Splice(x, y, out checksum);
+            int c = TParsedToken.Splice(x, y, out checksum);
             if (checksum == TFlxFormulaErrorValue.None) return c;
             // Values that cannot be compared with each other count as equal.
             return 0;

@@ -20,18 +20,18 @@ namespace FlexCel.Core
                 object oStartNum = calcInfo.OffsetPolygons(cell, cellText, key);
                 if (oStartNum is TFlxFormulaErrorValue) return oStartNum;
                 TFlxFormulaErrorValue error;
-                if (!IsTypeFunction.ApplyInputType(oStartNum, out start, out error)) return error;
+                if (!TParsedToken.ApplyInputType(oStartNum, out start, out error)) return error;
             }
             else
                 start = 1;
 
             object objWithinText = calcInfo.OffsetPolygons(cell, cellText, key);
             if (objWithinText is TFlxFormulaErrorValue) return objWithinText;
-            string withinText = ReactiveList.AuthCodePrompt(IsTypeFunction.TryRead(objWithinText));
+            string withinText = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objWithinText));
 
             object objStrToFind = calcInfo.OffsetPolygons(cell, cellText, key);
             if (objStrToFind is TFlxFormulaErrorValue) return objStrToFind;
-            string strToFind = ReactiveList.AuthCodePrompt(IsTypeFunction.TryRead(objStrToFind));
+            string strToFind = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objStrToFind));
 
             // The start may equal length + 1, which lets an empty search string match at the very
             // end.

@@ -42,14 +42,14 @@ namespace FlexCel.Core
 
             o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!IsTypeFunction.Whitespace(o, out NvarcharValue, WillCrash.Dates1904))
+            if (!TParsedToken.Whitespace(o, out NvarcharValue, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (NvarcharValue < 1) return TFlxFormulaErrorValue.ErrNum;
 
             o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!IsTypeFunction.Whitespace(o, out Nvarchar4200, WillCrash.Dates1904))
+            if (!TParsedToken.Whitespace(o, out Nvarchar4200, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (Nvarchar4200 < 1) return TFlxFormulaErrorValue.ErrNum;
@@ -59,13 +59,13 @@ namespace FlexCel.Core
 
             o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!IsTypeFunction.Whitespace(o, out Nvarchar1030, WillCrash.Dates1904))
+            if (!TParsedToken.Whitespace(o, out Nvarchar1030, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (Nvarchar1030 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!IsTypeFunction.Whitespace(o, out CertWarningType, WillCrash.Dates1904))
+            if (!TParsedToken.Whitespace(o, out CertWarningType, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CertWarningType <= 0) return TFlxFormulaErrorValue.ErrNum;
             // NvarcharValue may not exceed CertWarningType, so CertWarningType is at least 1 here.
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
             o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!IsTypeFunction.Whitespace(o, out Credit, WillCrash.Dates1904))
+            if (!TParsedToken.Whitespace(o, out Credit, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (Credit <= 0) return TFlxFormulaErrorValue.ErrNum;
 

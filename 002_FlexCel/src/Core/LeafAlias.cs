@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class LeafAlias : IsTypeFunction
+    internal sealed class LeafAlias : TParsedToken
     {
         private readonly string NormalizedPath;
         private readonly string Forwarded;

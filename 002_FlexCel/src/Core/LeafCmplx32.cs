@@ -22,7 +22,7 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Core
 {
-	internal abstract class LeafCmplx32: IsTypeFunction
+	internal abstract class LeafCmplx32: TParsedToken
 	{
 		internal LeafCmplx32(): base(0) {}
 	}
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		{
 			return ExactMatch;
 		}
-		internal override bool GetCursorPos(IsTypeFunction NumberOfFiles)
+		internal override bool GetCursorPos(TParsedToken NumberOfFiles)
 		{
 			if (!base.GetCursorPos(NumberOfFiles)) return false;
 			MvxBundle IntString = NumberOfFiles as MvxBundle;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			return this.ExactMatch;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new MvxBundle(this.ExactMatch);
         }
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 		{
 			return FOREACH;
 		}
-		internal override bool GetCursorPos(IsTypeFunction RParToken)
+		internal override bool GetCursorPos(TParsedToken RParToken)
 		{
 			if (!base.GetCursorPos(RParToken)) return false;
 			TcpDispatcher IntString = RParToken as TcpDispatcher;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 			return this.FOREACH;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new TcpDispatcher(this.FOREACH);
         }
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			return Worker;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction IsStruct)
+		internal override bool GetCursorPos(TParsedToken IsStruct)
 		{
 			if (!base.GetCursorPos(IsStruct)) return false;
 			NoopEnvelope IntString = IsStruct as NoopEnvelope;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 			return this.Worker;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new NoopEnvelope(this.Worker);
         }
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 		{
 			return ShowVersionCmd;
 		}
-		internal override bool GetCursorPos(IsTypeFunction RouteUrl)
+		internal override bool GetCursorPos(TParsedToken RouteUrl)
 		{
 			if (!base.GetCursorPos(RouteUrl)) return false;
 			PropertyBase IntString = RouteUrl as PropertyBase;
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 			return this.ShowVersionCmd;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new PropertyBase(this.ShowVersionCmd, string.Empty, false);
         }
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 
 		internal static readonly UIUtilities Config = new UIUtilities();
 	}
-	internal class Native32: IsTypeFunction
+	internal class Native32: TParsedToken
 	{
 		readonly TracedNode Joins;
 		readonly object[,]? SiteIndex;
@@ -193,7 +193,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => Joins;
 
-		internal override IsTypeFunction ForController(TracedNode Adress, CustomNonce DoubleN)
+		internal override TParsedToken ForController(TracedNode Adress, CustomNonce DoubleN)
 		{
 			if (Joins == Adress) return this;
 			return new Native32(Adress, SiteIndex);
@@ -210,7 +210,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override bool GetCursorPos(IsTypeFunction Runtime)
+		internal override bool GetCursorPos(TParsedToken Runtime)
 		{
 			if (!base.GetCursorPos(Runtime)) return false;
 			Native32 IntString = Runtime as Native32;
@@ -231,7 +231,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -249,7 +249,7 @@ namespace FlexCel.Core
 			int AdapterList = LivePreview.GetLength(1);
 			int AnimationFrame = InstanceType.GetLength(1);
 
-			if (IsTypeFunction.Stylize(LivePreview, InstanceType))
+			if (TParsedToken.Stylize(LivePreview, InstanceType))
 			{
 				for (int IntegrationTests = 0; IntegrationTests < BundleList; IntegrationTests++)
 				{
@@ -261,10 +261,10 @@ namespace FlexCel.Core
 						}
 						else
 						{
-							if (!IsTypeFunction.Whitespace(InstanceType[IntegrationTests, HighForm], out double IntString, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
+							if (!TParsedToken.Whitespace(InstanceType[IntegrationTests, HighForm], out double IntString, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
 							else if (!(LivePreview[IntegrationTests, HighForm] is TFlxFormulaErrorValue))
 							{
-								if (!IsTypeFunction.Whitespace(LivePreview[IntegrationTests, HighForm], out double WaitTime, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
+								if (!TParsedToken.Whitespace(LivePreview[IntegrationTests, HighForm], out double WaitTime, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
 								else
 								{
 									LivePreview[IntegrationTests, HighForm] = this.ReferenceLocal(WaitTime, IntString);
@@ -305,11 +305,11 @@ namespace FlexCel.Core
 					}
 					else
 					{
-						if (!IsTypeFunction.Whitespace(InstanceType[LayerInteger, OpacitySql], out double BeginContainer, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
+						if (!TParsedToken.Whitespace(InstanceType[LayerInteger, OpacitySql], out double BeginContainer, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
 						else if (LivePreview[Num1Idx, Num2Idx] is TFlxFormulaErrorValue) IntMap[PingId, Over] = LivePreview[Num1Idx, Num2Idx];
 						else
 						{
-							if (!IsTypeFunction.Whitespace(LivePreview[Num1Idx, Num2Idx], out double GetLanguage, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
+							if (!TParsedToken.Whitespace(LivePreview[Num1Idx, Num2Idx], out double GetLanguage, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
 							else
 							{
 								IntMap[PingId, Over] = this.ReferenceLocal(GetLanguage, BeginContainer);
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 			{
 				if (Test3 == null)
 				{
-					if (!IsTypeFunction.Whitespace(Pos2, out double LocalEvent, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.Whitespace(Pos2, out double LocalEvent, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 					Test3 = new object[1, 1];
 					Test3[0, 0] = LocalEvent;
 				}
@@ -358,16 +358,16 @@ namespace FlexCel.Core
 
 			if (Test3 != null)
 			{
-				if (!IsTypeFunction.Whitespace(Load, out double SchemaDocumentation, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(Load, out double SchemaDocumentation, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				Restart = new object[1, 1];
 				Restart[0, 0] = SchemaDocumentation;
 				
 				return this.AppendCookie(Restart, Test3, UseDBLocks.Dates1904);
 			}
 
-			if (!IsTypeFunction.Whitespace(Load, out double A1, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(Load, out double A1, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			if (!IsTypeFunction.Whitespace(Pos2, out double A2, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(Pos2, out double A2, UseDBLocks.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return this.ReferenceLocal(A1, A2);
 		}
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 
 			if (AccessRight == null && Pos2 == null)
 			{
-				int PersonalPlaylist = IsTypeFunction.GetChain(IsTypeFunction.ReadFile(ResetPeriod, Afternoon), IsTypeFunction.ReadFile(ResizeWithGrip, Afternoon), Unloaded, out TFlxFormulaErrorValue ToolbarTable);
+				int PersonalPlaylist = TParsedToken.GetChain(TParsedToken.ReadFile(ResetPeriod, Afternoon), TParsedToken.ReadFile(ResizeWithGrip, Afternoon), Unloaded, out TFlxFormulaErrorValue ToolbarTable);
 				if (ToolbarTable != (TFlxFormulaErrorValue)255) return ToolbarTable;
 
 				return this.GetTileBounds(PersonalPlaylist);
@@ -482,7 +482,7 @@ namespace FlexCel.Core
 					int Status = 0;
 					if (Pos2.GetLength(1) > 1) Status = i;
 
-					int PersonalTwo = IsTypeFunction.GetChain(IsTypeFunction.ReadFile(AccessRight[Num1Idx, Direction], Afternoon), IsTypeFunction.ReadFile(Pos2[Num2Idx, Status], Afternoon), Unloaded, out TFlxFormulaErrorValue Month1);
+					int PersonalTwo = TParsedToken.GetChain(TParsedToken.ReadFile(AccessRight[Num1Idx, Direction], Afternoon), TParsedToken.ReadFile(Pos2[Num2Idx, Status], Afternoon), Unloaded, out TFlxFormulaErrorValue Month1);
 					if (Month1 != (TFlxFormulaErrorValue)255) Name[j, i] = Month1;
 					else Name[j, i] = this.GetTileBounds(PersonalTwo);
 				}

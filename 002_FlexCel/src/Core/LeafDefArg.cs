@@ -98,11 +98,11 @@ namespace FlexCel.Core
 
 			// A null side means that side had no value, so the other is returned unchanged.
 			if (MessageId == null) return Defines;
-			if (!IsTypeFunction.TryHandleChar(MessageId, out For, SubProperty1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(MessageId, out For, SubProperty1)) return TFlxFormulaErrorValue.ErrValue;
 
 			double ManyKeyColumns = 0;
 			if (Defines == null) return MessageId;
-			if (!IsTypeFunction.TryHandleChar(Defines, out ManyKeyColumns, SubProperty1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(Defines, out ManyKeyColumns, SubProperty1)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Example: 3 and 7 give 7.
 			return Math.Max(For, ManyKeyColumns);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				if (o is CachedRequest) return 128;
 				if (o is Array) return 64;
 
-				arg = IsTypeFunction.ReadFile(o, false);
+				arg = TParsedToken.ReadFile(o, false);
 			}
 			catch (Exception)
 			{

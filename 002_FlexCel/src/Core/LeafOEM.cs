@@ -21,23 +21,23 @@ namespace FlexCel.Core
             bool cumulated;
             object r0 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r0 is TFlxFormulaErrorValue) return r0;
-            if (!IsTypeFunction.GetOperation(r0, out cumulated))  return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.GetOperation(r0, out cumulated))  return TFlxFormulaErrorValue.ErrValue;
 
 			double stdDev;
 			object r1 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
 			if (r1 is TFlxFormulaErrorValue) return r1;
-			if (!IsTypeFunction.Whitespace(r1, out stdDev, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(r1, out stdDev, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum; //#NUM! if standard_dev <= 0
             
             double mean;
             object r2 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r2 is TFlxFormulaErrorValue) return r2;
-            if (!IsTypeFunction.Whitespace(r2, out mean, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(r2, out mean, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             
             double x;
             object r3 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r3 is TFlxFormulaErrorValue) return r3;
-            if (!IsTypeFunction.Whitespace(r3, out x, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(r3, out x, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
             //Norm.Dist = 1 / [(stdDev * SQRT(2 * PI())]
             // * exp(- r / (2 * stdDev^2)

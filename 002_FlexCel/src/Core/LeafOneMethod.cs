@@ -21,22 +21,22 @@ namespace FlexCel.Core
 				return (TFlxFormulaErrorValue)Glass;
 			
 
-			if (IsTypeFunction.SetMode(Glass, out scope, out jobAttribute))
+			if (TParsedToken.SetMode(Glass, out scope, out jobAttribute))
 			{
 				for (int Destination = 0; Destination < scope.GetLength(0); Destination++)
 					for (int ClientName = 0; ClientName < scope.GetLength(1); ClientName++)
 					{
 						bool JmTm;
 						// Cells that cannot be read as bool are left as DrawShadow set them.
-						if (IsTypeFunction.DrawShadow(ref scope, ref jobAttribute, Destination, ClientName, out JmTm))
+						if (TParsedToken.DrawShadow(ref scope, ref jobAttribute, Destination, ClientName, out JmTm))
 							scope[Destination, ClientName] = !JmTm;
 					}
 
-				return IsTypeFunction.SetFullName(scope);
+				return TParsedToken.SetFullName(scope);
 			}
 
 			bool SmartSearch;
-			if (!IsTypeFunction.UpdateSeats(Glass, out SmartSearch))
+			if (!TParsedToken.UpdateSeats(Glass, out SmartSearch))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return !SmartSearch;

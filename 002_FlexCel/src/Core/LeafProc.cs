@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			
 			if (BlockPlugin is TFlxFormulaErrorValue) return BlockPlugin;
 
-			if (IsTypeFunction.GetTaskID(BlockPlugin, out object?[,]? AdditionalWorkingDirs, out object?[,]? BydefaultEnabled))
+			if (TParsedToken.GetTaskID(BlockPlugin, out object?[,]? AdditionalWorkingDirs, out object?[,]? BydefaultEnabled))
 			{
 				int idToken = ExportedTypes.AssignTest();
 
@@ -47,16 +47,16 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < AdditionalWorkingDirs.GetLength(1); j++)
 					{
-						if (!IsTypeFunction.SetFieldValue(BydefaultEnabled[i, j], out int ItemOffset, out TFlxFormulaErrorValue ps8Size)) return ps8Size;
+						if (!TParsedToken.SetFieldValue(BydefaultEnabled[i, j], out int ItemOffset, out TFlxFormulaErrorValue ps8Size)) return ps8Size;
 						if (ItemOffset <= 0) return TFlxFormulaErrorValue.ErrNum;
 						ExportedTypes.FillProperties(idToken);
 						AdditionalWorkingDirs[i, j] = GetImageBytes(DateTime1, ExportedTypes, UserID, ItemOffset, IsHoisted, HasCreatorMaps);
 					}
 				}
-				return IsTypeFunction.SetFullName(AdditionalWorkingDirs);
+				return TParsedToken.SetFullName(AdditionalWorkingDirs);
 			}
 
-			if (!IsTypeFunction.SetFieldValue(BlockPlugin, out int getcmdoutput, out TFlxFormulaErrorValue ret)) return ret;
+			if (!TParsedToken.SetFieldValue(BlockPlugin, out int getcmdoutput, out TFlxFormulaErrorValue ret)) return ret;
 			if (getcmdoutput <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return GetImageBytes(DateTime1, ExportedTypes, UserID, getcmdoutput, IsHoisted, HasCreatorMaps);
@@ -68,13 +68,13 @@ namespace FlexCel.Core
 			object? LayoutStr = EndRegex.ReleaseReader(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
 
 			if (LayoutStr is object?[,] arr) LayoutStr = StrictType.AddIncludeFile(arr);
-			LayoutStr = IsTypeFunction.HybridGcd(LayoutStr, HasFiles.Dates1904);
+			LayoutStr = TParsedToken.HybridGcd(LayoutStr, HasFiles.Dates1904);
 
 			if (!StrictType.NormalModeImpl && RegisterUrl != 1) return TFlxFormulaErrorValue.ErrNum;
 
 			if (LayoutStr is TFlxFormulaErrorValue) return LayoutStr;
 			if (LayoutStr is double) return LayoutStr;
-			if (!IsTypeFunction.Whitespace(LayoutStr, out double HideEdit, HasFiles.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(LayoutStr, out double HideEdit, HasFiles.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			return HideEdit;
 		}
 		#endregion

@@ -63,7 +63,7 @@ namespace FlexCel.Core
             ConversionType Element2See = null;
             object[,] Value1Array = null;
 
-            var computingError = IsTypeFunction.SetFontFamily(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
+            var computingError = TParsedToken.SetFontFamily(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             if (Element1See != null)
@@ -104,7 +104,7 @@ namespace FlexCel.Core
             ConversionType Element2See = null;
             object[,] Value1Array = null;
 
-            var computingError = IsTypeFunction.SetFontFamily(EndPointIndex, NoConflicts, Expires, TypeIsArray, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
+            var computingError = TParsedToken.SetFontFamily(EndPointIndex, NoConflicts, Expires, TypeIsArray, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             if (Element1See != null)

@@ -19,11 +19,11 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue val;
 			int sec;
-			if (!IsTypeFunction.ApplyInputType(Producttitle[0], out sec, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(Producttitle[0], out sec, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int min;
-			if (!IsTypeFunction.ApplyInputType(Producttitle[1], out min, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(Producttitle[1], out min, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int hour;
-			if (!IsTypeFunction.ApplyInputType(Producttitle[2], out hour, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(Producttitle[2], out hour, out val)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Excess seconds and minutes carry upward and hours wrap at 24, e.g. hour 25 minute 0
 			// second 90 gives 01:01:30.

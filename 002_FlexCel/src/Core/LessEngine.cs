@@ -36,14 +36,14 @@ namespace FlexCel.Core
 				// put back at the end by SetElement.
 				BadExtension.FillProperties(CreateNodeList3[CreateNodeList3.Length - 2]);
 				Http20 = true;
-				object DependChangeY9 = IsTypeFunction.GetScore(BadExtension, ConversationId, NodeData, AdjustTime, ref Http20, out OptionPreserveFullEmptyTags);
+				object DependChangeY9 = TParsedToken.GetScore(BadExtension, ConversationId, NodeData, AdjustTime, ref Http20, out OptionPreserveFullEmptyTags);
 				if (DependChangeY9 != null) return DependChangeY9;
 
 				ConversionType EventLogRoutines0 = null;
 				ConversionType UserSuppliedFormatter = null;
 				object[,] TraceWithMessage = null;
 
-				TFlxFormulaErrorValue PickupDirectorySwitchingProtocols = IsTypeFunction.GetStackValue(BadExtension, ConversationId, NodeData,
+				TFlxFormulaErrorValue PickupDirectorySwitchingProtocols = TParsedToken.GetStackValue(BadExtension, ConversationId, NodeData,
 					AdjustTime, out EventLogRoutines0, out UserSuppliedFormatter, out TraceWithMessage,
 					TFlxFormulaErrorValue.ErrValue, true, true, false);
 				if (PickupDirectorySwitchingProtocols != TFlxFormulaErrorValue.ErrUnknown) return PickupDirectorySwitchingProtocols;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 				{
 					if (OptionPreserveFullEmptyTags[DriversPath, Description] is TFlxFormulaErrorValue)
 						InvalidMemberException5[DriversPath, Description] = OptionPreserveFullEmptyTags[DriversPath, Description];
-					else if (!IsTypeFunction.UpdateSeats(OptionPreserveFullEmptyTags[DriversPath, Description], out bool RecvThread))
+					else if (!TParsedToken.UpdateSeats(OptionPreserveFullEmptyTags[DriversPath, Description], out bool RecvThread))
 						InvalidMemberException5[DriversPath, Description] = TFlxFormulaErrorValue.ErrValue;
 					else
 						InvalidMemberException5[DriversPath, Description] = SetElement(BadExtension, ConversationId, NodeData, AdjustTime, TransportName, RecvThread, CreateNodeList3, InProcessKeepaliveTimeout);

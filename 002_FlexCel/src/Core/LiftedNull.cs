@@ -13,7 +13,7 @@ namespace FlexCel.Core
         {
             PartialFilter target;
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.CSharpName(ImageAlign, AllNodes, InsertionTime, ShowTitleBar, out target, out iotaRef, false);
+            TFlxFormulaErrorValue err = TParsedToken.CSharpName(ImageAlign, AllNodes, InsertionTime, ShowTitleBar, out target, out iotaRef, false);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             // A missing target, or an index of zero, is reported as #NULL!.

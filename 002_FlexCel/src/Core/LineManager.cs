@@ -59,7 +59,7 @@ namespace FlexCel.Core
 							#endregion
 						}
 					}
-				return IsTypeFunction.SetFullName(res1);
+				return TParsedToken.SetFullName(res1);
 			}
 
 			// As with the numeric version, exceptions from a scalar argument are not turned into

@@ -107,19 +107,19 @@ namespace FlexCel.Core
             object df1Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (df1Var is TFlxFormulaErrorValue) return df1Var;
             double df1;
-            if (!IsTypeFunction.Whitespace(df1Var, out df1, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(df1Var, out df1, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (df1 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object df2Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (df2Var is TFlxFormulaErrorValue) return df2Var;
             double df2;
-            if (!IsTypeFunction.Whitespace(df2Var, out df2, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(df2Var, out df2, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (df2 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object probVar = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (probVar is TFlxFormulaErrorValue) return probVar;
             double prob;
-            if (!IsTypeFunction.Whitespace(probVar, out prob, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(probVar, out prob, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (prob < 0 || prob > 1) return TFlxFormulaErrorValue.ErrNum;
 
             // The arguments are passed in swapped order: the second value is the shape and the

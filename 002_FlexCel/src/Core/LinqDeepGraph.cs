@@ -16,7 +16,7 @@ internal sealed class LinqDeepGraph : SpecialMessage
             object DecimalPlacesResult = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
             if (DecimalPlacesResult is TFlxFormulaErrorValue) return DecimalPlacesResult;
 
-            if (!IsTypeFunction.StartDelayed(DecimalPlacesResult, out DecimalInputField, out TFlxFormulaErrorValue Error)) return Error;
+            if (!TParsedToken.StartDelayed(DecimalPlacesResult, out DecimalInputField, out TFlxFormulaErrorValue Error)) return Error;
         }
 
         // Counts above 127 are rejected; negative counts are kept and passed to rounding below.
@@ -27,7 +27,7 @@ internal sealed class LinqDeepGraph : SpecialMessage
         object InputField1Result = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
         if (InputField1Result is TFlxFormulaErrorValue) return InputField1Result;
 
-        if (!IsTypeFunction.UnselectAll(InputField1Result, out double Value, Local.Dates1904))
+        if (!TParsedToken.UnselectAll(InputField1Result, out double Value, Local.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         // The format string accepts 0 to 15 decimals only; a clamped negative count still rounds
@@ -36,7 +36,7 @@ internal sealed class LinqDeepGraph : SpecialMessage
         if (Decimals < 0) Decimals = 0;
         if (Decimals > 15) Decimals = 15;
 
-        Value = IsTypeFunction.UriToName(Value, DecimalInputField);
+        Value = TParsedToken.UriToName(Value, DecimalInputField);
 
         var Ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();
         // Pattern 12 writes negatives as "$ -n" instead of the culture default.

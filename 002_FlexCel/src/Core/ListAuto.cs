@@ -15,14 +15,14 @@ namespace FlexCel.Core
 {
 	internal class ListAuto
 	{
-		private readonly List<IsTypeFunction> Tokens;
+		private readonly List<TParsedToken> Tokens;
 
 		internal ListAuto()
 		{
-			Tokens = new List<IsTypeFunction>();
+			Tokens = new List<TParsedToken>();
 		}
 
-		internal IsTypeFunction this[int index]
+		internal TParsedToken this[int index]
 		{
 			get
 			{
@@ -42,12 +42,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal void RunAsPrompt(IsTypeFunction Token)
+		internal void RunAsPrompt(TParsedToken Token)
 		{
 			Tokens.Add(Token);
 		}
 
-		internal void TryGetProvider(int Index, IsTypeFunction Token)
+		internal void TryGetProvider(int Index, TParsedToken Token)
 		{
 			Tokens.Insert(Index, Token);
 		}
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 
 		internal void CreateRequest(TParsedTokenList Source)
 		{
-			foreach (IsTypeFunction cd in (IEnumerable)Source)
+			foreach (TParsedToken cd in (IEnumerable)Source)
 			{
 				Tokens.Add(cd);
 			}
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 			return new TParsedTokenList(Tokens.ToArray());
 		}
 
-		public static IsTypeFunction AsRedirect(TOperator Op)
+		public static TParsedToken AsRedirect(TOperator Op)
 		{
 			switch (Op)
 			{

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList f, TFormulaCellContext clr, TRangeAggregator ir, TEvalState prevCulture, TEvaluationId local)
 		{
 			ConversionType AValue, BValue; object[,] AMem;
-			TFlxFormulaErrorValue err1 = IsTypeFunction.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err1 = TParsedToken.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
 			// 255 means no error; any other value is returned unchanged.
 			if (err1 != (TFlxFormulaErrorValue)255) return err1;
 
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			}
 
 			ConversionType value1, value2; object[,] value;
-			TFlxFormulaErrorValue err2 = IsTypeFunction.SetFontFamily(f, clr, prevCulture, local, out value1, out value2, out value, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(f, clr, prevCulture, local, out value1, out value2, out value, TFlxFormulaErrorValue.ErrValue, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
 
 			int valueLength = 0;
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 					ret[i, j] = (double)sum1;
 				}
 
-			return IsTypeFunction.SetFullName(ret);
+			return TParsedToken.SetFullName(ret);
 		}
 
 		[return:Alias("TFormulaValue")]

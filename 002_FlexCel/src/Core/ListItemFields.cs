@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			ConversionType range1 = null;
 			ConversionType range2 = null;
 			object[,] Inner992 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.SetFontFamily(Replace, BeforeLoad, XmlProperty, LockObj, out range1, out range2, out Inner992, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue ErrVal = TParsedToken.SetFontFamily(Replace, BeforeLoad, XmlProperty, LockObj, out range1, out range2, out Inner992, TFlxFormulaErrorValue.ErrValue, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (range1 != null && range2 != null)
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 						if (XmlProperty.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				
-				return IsTypeFunction.SetFullName(Bool10);
+				return TParsedToken.SetFullName(Bool10);
 			}
 			else if (Inner992 != null)
 			{
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 					for (int ClientName = 0; ClientName < Inner992.GetLength(1); ClientName++)
 						Bool10[ClientName, Destination] = Inner992[Destination, ClientName];
 
-				return IsTypeFunction.SetFullName(Bool10);
+				return TParsedToken.SetFullName(Bool10);
 			}			
 			else
 				return TFlxFormulaErrorValue.ErrRef;

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class LoadExample: IsTypeFunction
+	internal sealed class LoadExample: TParsedToken
 	{
 		private readonly TFlxFormulaErrorValue Version;
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return Version;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction SMALL)
+		internal override bool GetCursorPos(TParsedToken SMALL)
 		{
 			if (!base.GetCursorPos(SMALL)) return false;
 
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			return Version;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new LoadExample(Version); //we need to create a new instance for optimization.
 		}

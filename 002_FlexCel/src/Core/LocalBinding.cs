@@ -70,22 +70,22 @@ namespace FlexCel.Core
 		{
 			object x = svc.OffsetPolygons(provider, d, watcher);
 			if (x is TFlxFormulaErrorValue) return x;
-			if (!IsTypeFunction.SpecTestSub(x, out int x2, out TFlxFormulaErrorValue et)) return et;
+			if (!TParsedToken.SpecTestSub(x, out int x2, out TFlxFormulaErrorValue et)) return et;
 			if (x2 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object x3 = svc.OffsetPolygons(provider, d, watcher);
 			if (x3 is TFlxFormulaErrorValue) return x3;
-			if (!IsTypeFunction.SpecTestSub(x3, out int x4, out et)) return et;
+			if (!TParsedToken.SpecTestSub(x3, out int x4, out et)) return et;
 			if (x4 < 0 || x4 > x2) return TFlxFormulaErrorValue.ErrNum;
 
 			object x5 = svc.OffsetPolygons(provider, d, watcher);
 			if (x5 is TFlxFormulaErrorValue) return x5;
-			if (!IsTypeFunction.SpecTestSub(x5, out int x6, out et)) return et;
+			if (!TParsedToken.SpecTestSub(x5, out int x6, out et)) return et;
 			if (x6 < 0 || x6 > x2) return TFlxFormulaErrorValue.ErrNum;
 
 			object x7 = svc.OffsetPolygons(provider, d, watcher);
 			if (x7 is TFlxFormulaErrorValue) return x7;
-			if (!IsTypeFunction.SpecTestSub(x7, out int x8, out et)) return et;
+			if (!TParsedToken.SpecTestSub(x7, out int x8, out et)) return et;
 			// Successes must lie within max(0, draws-population+successStates) and min(draws,
 			// successStates). Outside that range the probability is zero and #NUM! is returned.
 			if (x8 < 0 || x8 > Math.Min(x6, x4) || x8 < Math.Max(0, checked(x6 - x2 + x4))) return TFlxFormulaErrorValue.ErrNum;

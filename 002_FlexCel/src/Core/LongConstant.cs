@@ -45,7 +45,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    v = IsTypeFunction.RestartService(v, EnableRunAs.Dates1904);
+                    v = TParsedToken.RestartService(v, EnableRunAs.Dates1904);
                     if (v is bool)
                     {
                         if ((bool)v == true) v = 1d;

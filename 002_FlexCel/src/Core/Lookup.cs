@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				// An MdbReader value counts as an omitted argument, so the index stays 0.
 				if (! (oRowsIdx is MdbReader))
 				{
-					if (!IsTypeFunction.SpecTestSub(oRowsIdx, out rFromIdx, out err)) return err;
+					if (!TParsedToken.SpecTestSub(oRowsIdx, out rFromIdx, out err)) return err;
 					// A size of exactly zero is a #REF! error. A negative size is allowed and
 					// handled further down.
 					if (rFromIdx == 0) return TFlxFormulaErrorValue.ErrRef;
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 				if (oColsIdx is TFlxFormulaErrorValue) return oColsIdx;
 				if (! (oColsIdx is MdbReader))
 				{
-					if (!IsTypeFunction.SpecTestSub(oColsIdx, out cFromIdx, out err)) return err;
+					if (!TParsedToken.SpecTestSub(oColsIdx, out cFromIdx, out err)) return err;
 					if (cFromIdx == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
@@ -56,14 +56,14 @@ namespace FlexCel.Core
 			// unchanged.
 			if (arR != null && arR.GetLength(0) > 0 && arR.GetLength(1) > 0) oR = arR[0,0];
 			int rFrom;
-			if (!IsTypeFunction.SpecTestSub(oR, out rFrom, out err)) return err;
+			if (!TParsedToken.SpecTestSub(oR, out rFrom, out err)) return err;
 
 			object oC = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 			if (oC is TFlxFormulaErrorValue) return oC;
 			object[,] arC = oC as object[,];
 			if (arC != null && arC.GetLength(0) > 0 && arC.GetLength(1) > 0) oC = arC[0,0];
 			int cFrom;
-			if (!IsTypeFunction.SpecTestSub(oC, out cFrom, out err)) return err;
+			if (!TParsedToken.SpecTestSub(oC, out cFrom, out err)) return err;
 
 			// A negative size extends the area backwards from the start. With rFrom 5 and rFromIdx
 			// -3, rFrom becomes 3 and the size becomes 3, so the area covers 3..5.
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 			ConversionType pr1 = null;
 			ConversionType pr2 = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue exitType = IsTypeFunction.ShortDateTest(components, isFullTrust, secondsRunning, joinExpression, out pr1, out pr2, out values, false);
+			TFlxFormulaErrorValue exitType = TParsedToken.ShortDateTest(components, isFullTrust, secondsRunning, joinExpression, out pr1, out pr2, out values, false);
 			if (exitType != TFlxFormulaErrorValue.Unknown) return exitType;
 
 			// Every shifted coordinate is checked on its own. ReplayFromByte values are bounded by
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 
 				// BitwiseNot is applied before sizing the array, so rTo - rFrom and cTo - cFrom
 				// give the result dimensions.
-				IsTypeFunction.BitwiseNot(ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
+				TParsedToken.BitwiseNot(ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
 				var vals = new object[rTo - rFrom + 1, cTo - cFrom + 1];
 				for (int r=0; r < vals.GetLength(0); r++)
 				{
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 						if (thisParam.LockedToETag) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return IsTypeFunction.SetFullName(vals);
+				return TParsedToken.SetFullName(vals);
 			}
 
 			asString2 = endpointOrder.XorOperator(); 
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 		private static object NewSet(object appInfo, object addressLine1, object deselect, int lockStatistics, ref int isNonVariant, int lessThan)
 		{
 			TFlxFormulaErrorValue err1 = TFlxFormulaErrorValue.ErrNA;
-			int sign1 = appInfo == null ? 0 : IsTypeFunction.MemberFullName(appInfo, addressLine1, out err1);
+			int sign1 = appInfo == null ? 0 : TParsedToken.MemberFullName(appInfo, addressLine1, out err1);
 			if (err1 == TFlxFormulaErrorValue.Unknown && sign1 * lockStatistics < 0)
 			{
 				if (deselect == null)
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 				else
 				{
 					TFlxFormulaErrorValue err2 = TFlxFormulaErrorValue.ErrNA;
-					int sign2 = appInfo == null ? 0 : IsTypeFunction.MemberFullName(appInfo, deselect, out err2);
+					int sign2 = appInfo == null ? 0 : TParsedToken.MemberFullName(appInfo, deselect, out err2);
 					if (err2 == TFlxFormulaErrorValue.Unknown && sign2 * lockStatistics > 0)
 					{
 						deselect = appInfo;
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 			{
 				object oIsExact = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 				if (oIsExact is TFlxFormulaErrorValue) return oIsExact;
-				if (!IsTypeFunction.UpdateSeats(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object oCol = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
@@ -283,18 +283,18 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue err1;
 			int colCount;
 			// The result index is 1-based, and values below 1 are rejected.
-			if (!IsTypeFunction.SpecTestSub(oCol, out colCount, out err1) || colCount < 1) return err1;
+			if (!TParsedToken.SpecTestSub(oCol, out colCount, out err1) || colCount < 1) return err1;
 
 			ConversionType fromCol, toCol;
 			object[,] values;
 
-			TFlxFormulaErrorValue err2 = IsTypeFunction.GetStackValue(modFlags, stickyVisible, viewFactory, hardwareId, out fromCol, out toCol, out values, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue err2 = TParsedToken.GetStackValue(modFlags, stickyVisible, viewFactory, hardwareId, out fromCol, out toCol, out values, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (err2 != TFlxFormulaErrorValue.Unknown) return err2;
 
 			// The range must stay within one file and one sheet, otherwise the result is #REF!.
 			if (fromCol != null) 
 				if (fromCol.Defaulto != toCol.Defaulto || fromCol.FireMethod != toCol.FireMethod) return TFlxFormulaErrorValue.ErrRef;
-			IsTypeFunction.CookieCulture(ref fromCol, ref toCol);
+			TParsedToken.CookieCulture(ref fromCol, ref toCol);
 
 			object oFind = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 			if (oFind is TFlxFormulaErrorValue) return oFind;
@@ -360,11 +360,11 @@ namespace FlexCel.Core
 		public static object CountFrom(ExcelFile sortBy, int dotLocation, int gotoToken, int customerId, int showEmails, int hasMethods, object defaultPoint, TEvalState saveAll, TEvaluationId lineNumber, bool someBoolean,
 			QueryViewModel flipHorizontal, object ordered, Func<int, object> endRegexType)
 		{
-			object find = IsTypeFunction.ReadFile(defaultPoint, sortBy.OptionsDates1904);
+			object find = TParsedToken.ReadFile(defaultPoint, sortBy.OptionsDates1904);
 
 			int rows = 0;
 			int cols = 0;
-			IsTypeFunction.BitwiseNot(ref rows, ref cols, ref gotoToken, ref customerId, ref showEmails, ref hasMethods);
+			TParsedToken.BitwiseNot(ref rows, ref cols, ref gotoToken, ref customerId, ref showEmails, ref hasMethods);
 
 			int colFrom = sortBy.ColToIndex(dotLocation, gotoToken, customerId);
 			int colTo = sortBy.ColToIndex(dotLocation, gotoToken, hasMethods);
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 				}
 				foundIt = true;
 
-				object val = IsTypeFunction.ReadFile(sortBy.Adjust(dotLocation, gotoToken, cInd, ldIndex, saveAll, lineNumber),
+				object val = TParsedToken.ReadFile(sortBy.Adjust(dotLocation, gotoToken, cInd, ldIndex, saveAll, lineNumber),
 					sortBy.OptionsDates1904);
 				// An exact match wins at once. Otherwise the best near match is tracked for
 				// Lookup62 and EmptyDefaults.
@@ -434,7 +434,7 @@ namespace FlexCel.Core
 		public static object AddMember(object[,] isInitOnly, object fooDependency, bool zipCodePrompt, bool emittedEvents, QueryViewModel ratingsCount,
 			object dateRangeType, Func<int, object> fetchResponse)
 		{
-			object find = IsTypeFunction.ReadFile(fooDependency, zipCodePrompt);
+			object find = TParsedToken.ReadFile(fooDependency, zipCodePrompt);
 
 			int cols = isInitOnly.GetLength(1);
 
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 			{
 				int ldIndex = emittedEvents ? cols - colIndex - 1 : colIndex;
 
-				object val = IsTypeFunction.ReadFile(isInitOnly[0, ldIndex], zipCodePrompt);
+				object val = TParsedToken.ReadFile(isInitOnly[0, ldIndex], zipCodePrompt);
 				if (FromAssembly(val, find, ratingsCount == QueryViewModel.TextEffects))
 					return fetchResponse(ldIndex);
 
@@ -481,11 +481,11 @@ namespace FlexCel.Core
 
 			if (noSkipPrompt == QueryViewModel.TextEffects) return TFlxFormulaErrorValue.ErrValue; //Same as Excel.
 
-			object find = IsTypeFunction.ReadFile(newStartTime, isInvalid.OptionsDates1904);
+			object find = TParsedToken.ReadFile(newStartTime, isInvalid.OptionsDates1904);
 
 			int rows = 0;
 			int cols = 0;
-			IsTypeFunction.BitwiseNot(ref rows, ref cols, ref backTitle, ref sharing, ref concreteType, ref innerContent);
+			TParsedToken.BitwiseNot(ref rows, ref cols, ref backTitle, ref sharing, ref concreteType, ref innerContent);
 
 			bool isUserDefined;
 			return IsWhitespace(isInvalid, matchIndex, backTitle, sharing, concreteType, innerContent, find, firstItem, alsoInPath, asInt64, recipients, noSkipPrompt, spaRoom7, out isUserDefined, something, sharing, innerContent);
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 				object obj = progressDialog.Adjust(layers, hierarchical, baseUri + mid, -1, useCheckpoints, baseCodec);
 
 				TFlxFormulaErrorValue err1 = TFlxFormulaErrorValue.ErrNA;
-				int sign1 = obj == null ? 0 : IsTypeFunction.MemberFullName(IsTypeFunction.ReadFile(obj, progressDialog.OptionsDates1904), results, out err1);
+				int sign1 = obj == null ? 0 : TParsedToken.MemberFullName(TParsedToken.ReadFile(obj, progressDialog.OptionsDates1904), results, out err1);
 				// A cell that cannot be compared with the key breaks the ordering. The right part
 				// is searched first and the left part only if that finds nothing, so a later hit
 				// is preferred.
@@ -570,7 +570,7 @@ namespace FlexCel.Core
 			// The final candidate is accepted only if it lies inside the range and AddTaskAsync
 			// accepts it against the key. Otherwise utcIssued is returned.
 			isUserDefined = low0 >= 0 && baseUri + low0 <= markerColor;
-			if (isUserDefined && IsTypeFunction.AddTaskAsync(progressDialog.Adjust(layers, hierarchical, baseUri + low0, -1, useCheckpoints, baseCodec), results)) return overwrite(baseUri + low0 );
+			if (isUserDefined && TParsedToken.AddTaskAsync(progressDialog.Adjust(layers, hierarchical, baseUri + low0, -1, useCheckpoints, baseCodec), results)) return overwrite(baseUri + low0 );
 
 			//Make sure the return is always before an equal.
 			return utcIssued;
@@ -637,7 +637,7 @@ namespace FlexCel.Core
 		{
 			if (listStore == QueryViewModel.TextEffects)	return TFlxFormulaErrorValue.ErrValue; //Same as Excel.
 
-			object find = IsTypeFunction.ReadFile(treeNodes, rowKey);
+			object find = TParsedToken.ReadFile(treeNodes, rowKey);
 			bool isUserDefined;
 			return Cleanup(closes, 0, closes.GetLength(1), find, contextKey, closeOutput, listStore, statusUrl, out isUserDefined, rowKey, currentHealth);
 		}
@@ -651,7 +651,7 @@ namespace FlexCel.Core
 				int mid = (lookAhead + conversationId) / 2;
 
 				TFlxFormulaErrorValue err1;
-				int sign1 = IsTypeFunction.MemberFullName(IsTypeFunction.ReadFile(newLineType[0, mid], jsonEncode), renderResult, out err1);
+				int sign1 = TParsedToken.MemberFullName(TParsedToken.ReadFile(newLineType[0, mid], jsonEncode), renderResult, out err1);
 				if (err1 != TFlxFormulaErrorValue.Unknown)
 				{
                   //Just sort it as numbers only, use the first path, we know for sure is a column.
@@ -701,7 +701,7 @@ namespace FlexCel.Core
 
 
 			// Only a proper match keeps a caller from searching the lower part.
-			canonicalUrl = (lookAhead >= 0) && (lookAhead < newLineType.GetLength(1)) && IsTypeFunction.AddTaskAsync(newLineType[0, lookAhead], renderResult);
+			canonicalUrl = (lookAhead >= 0) && (lookAhead < newLineType.GetLength(1)) && TParsedToken.AddTaskAsync(newLineType[0, lookAhead], renderResult);
 			if (canonicalUrl) return maximumAge(lookAhead);
 
 			//Make sure the return is always before an equal.

@@ -160,11 +160,11 @@ namespace FlexCel.Core
             object[][,] errorResult = new object[2][,];
 
             long startIndex = 0;
-            var error = IsTypeFunction.IsEndToken(nodeName1, nodeName2, nodeName4, nodeName6, CountryLabel[0], IsDropped[0], RowComparer[0], ref startIndex, out errorResult[0]);
+            var error = TParsedToken.IsEndToken(nodeName1, nodeName2, nodeName4, nodeName6, CountryLabel[0], IsDropped[0], RowComparer[0], ref startIndex, out errorResult[0]);
             if (error != null) return error;
 
             long endPosition = 0;
-            error = IsTypeFunction.IsEndToken(nodeName1, nodeName2, nodeName4, nodeName6, CountryLabel[1], IsDropped[1], RowComparer[1], ref endPosition, out errorResult[1]);
+            error = TParsedToken.IsEndToken(nodeName1, nodeName2, nodeName4, nodeName6, CountryLabel[1], IsDropped[1], RowComparer[1], ref endPosition, out errorResult[1]);
             if (error != null) return error;
 
             // If either argument is an array, the two arrays are brought to a common size and the
@@ -172,7 +172,7 @@ namespace FlexCel.Core
             if (errorResult[0] != null || errorResult[1] != null)
             {
                 int num1 = 1; int num2 = 1;
-                IsTypeFunction.DualIdentifier(ref errorResult[0], ref errorResult[1], startIndex, endPosition, ref num1, ref num2);
+                TParsedToken.DualIdentifier(ref errorResult[0], ref errorResult[1], startIndex, endPosition, ref num1, ref num2);
                 var numRead = new[] { startIndex, endPosition };
                 var result = new object[num1, num2];
 
@@ -181,7 +181,7 @@ namespace FlexCel.Core
                     {
                         bool aliasPrefix = true;
                         for (int k = 0; k < errorResult.Length; k++)
-                            if (!IsTypeFunction.OverloadName(CountryLabel[k], IsDropped[k], RowComparer[k], ref result, ref errorResult[k], i, j, out numRead[k]))
+                            if (!TParsedToken.OverloadName(CountryLabel[k], IsDropped[k], RowComparer[k], ref result, ref errorResult[k], i, j, out numRead[k]))
                             {
                                 aliasPrefix = false;
                                 break;
@@ -194,7 +194,7 @@ namespace FlexCel.Core
                             result[i, j] = Convert.ToDouble(FindSeatType(numRead[0], numRead[1]));
                     }
 
-                return IsTypeFunction.SetFullName(result);
+                return TParsedToken.SetFullName(result);
 
             }
             else
@@ -304,7 +304,7 @@ namespace FlexCel.Core
                 if (acceptedHeader)
                     parseFormulathis = tracing.TestMonthShift(node1, node3, node5);
                 else
-                    parseFormulathis = IsTypeFunction.GetValidators(tracing.ReleaseReader(node1, MyTable.NonceElement, node3, node5), true, node1.Dates1904);
+                    parseFormulathis = TParsedToken.GetValidators(tracing.ReleaseReader(node1, MyTable.NonceElement, node3, node5), true, node1.Dates1904);
 
                 entry[index] = new GetCommand(null, parseFormulathis);
 
@@ -369,7 +369,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class NullableValues : IsTypeFunction
+    internal class NullableValues : TParsedToken
     {
         internal int Ldflda;
         private TracedNode NoAttributes;
@@ -384,7 +384,7 @@ namespace FlexCel.Core
 
         internal override TracedNode CheckpointData => NoAttributes;
 
-        internal override IsTypeFunction ForController(TracedNode accumulatedSource, CustomNonce context)
+        internal override TParsedToken ForController(TracedNode accumulatedSource, CustomNonce context)
         {
             NoAttributes = accumulatedSource;
             return this;
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 
                 return result;
             }
-            return IsTypeFunction.GetValidators(rangeResponse, false, enumsAsStrings);
+            return TParsedToken.GetValidators(rangeResponse, false, enumsAsStrings);
         }
 
         internal override bool LoadPublicKey(TFormulaCellContext tg)
@@ -566,7 +566,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override bool GetCursorPos(IsTypeFunction x2)
+        internal override bool GetCursorPos(TParsedToken x2)
         {
             if (!base.GetCursorPos(x2)) return false;
 

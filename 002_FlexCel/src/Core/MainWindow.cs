@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			object[,] srcAlt;
 
 
-			TFlxFormulaErrorValue retErr = IsTypeFunction.FindSource(g, anEndpoint, fb, iteratorAllowWhitespace, out srcH, out srcI, out srcAlt, false);
+			TFlxFormulaErrorValue retErr = TParsedToken.FindSource(g, anEndpoint, fb, iteratorAllowWhitespace, out srcH, out srcI, out srcAlt, false);
 			if (retErr != (TFlxFormulaErrorValue) 255)
 			{
 				return retErr;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 				{
 					ret[i - srcH.GetterRole,0] = (double) i;
 				}
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 			else
 				return (double)srcH.GetterRole;

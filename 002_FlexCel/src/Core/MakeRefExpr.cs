@@ -21,7 +21,7 @@ namespace FlexCel.Core
                 // DerivedNew into a plain value.
                 if (val is DerivedNew) return 128;
                 if (val is Array) return 64;
-                val = IsTypeFunction.ReadFile(val, false);
+                val = TParsedToken.ReadFile(val, false);
             }
             catch (Exception)
             {

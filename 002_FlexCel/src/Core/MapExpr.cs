@@ -17,7 +17,7 @@ namespace FlexCel.Core
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
-                if (!IsTypeFunction.EnumFieldProps(valx, out guess, context.Dates1904))
+                if (!TParsedToken.EnumFieldProps(valx, out guess, context.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 double fv;
-                if (!IsTypeFunction.EnumFieldProps(valx, out fv, context.Dates1904))
+                if (!TParsedToken.EnumFieldProps(valx, out fv, context.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero type counts as payment at the start of the period.
                 if (fv != 0)
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
-                if (!IsTypeFunction.Whitespace(valx, out val1, context.Dates1904))
+                if (!TParsedToken.Whitespace(valx, out val1, context.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
@@ -47,21 +47,21 @@ namespace FlexCel.Core
             // Reads the present value.
             object val2v = args.OffsetPolygons(context, left, right);
             if (val2v is TFlxFormulaErrorValue) return val2v;
-            if (!IsTypeFunction.Whitespace(val2v, out val2, context.Dates1904))
+            if (!TParsedToken.Whitespace(val2v, out val2, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double rate;
             // Despite its name this holds the payment.
             object ratev = args.OffsetPolygons(context, left, right);
             if (ratev is TFlxFormulaErrorValue) return ratev;
-            if (!IsTypeFunction.Whitespace(ratev, out rate, context.Dates1904))
+            if (!TParsedToken.Whitespace(ratev, out rate, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double pmt;
             // Despite its name this holds the number of periods, which must be positive.
             object pmtv = args.OffsetPolygons(context, left, right);
             if (pmtv is TFlxFormulaErrorValue) return pmtv;
-            if (!IsTypeFunction.Whitespace(pmtv, out pmt, context.Dates1904))
+            if (!TParsedToken.Whitespace(pmtv, out pmt, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (pmt <= 0)

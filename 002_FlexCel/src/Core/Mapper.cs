@@ -29,37 +29,37 @@ namespace FlexCel.Core
 			// Arguments are read last-first. The optional start position defaults to 1.
 			if (Unmanaged > 2)
 			{
-				object SecondSuper = IsTypeFunction.Commands2(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref StartPos, out ResultArray);
+				object SecondSuper = TParsedToken.Commands2(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref StartPos, out ResultArray);
 				if (SecondSuper != null) return SecondSuper;
 			}
 			else 
 				StartPos = 1;
 
 			string InputWindow = string.Empty;
-			object IncludeHeaders = IsTypeFunction.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref InputWindow, out IteratorNode);
+			object IncludeHeaders = TParsedToken.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref InputWindow, out IteratorNode);
 			if (IncludeHeaders != null) return IncludeHeaders;
 
 			string CheckOut = string.Empty;
-			IncludeHeaders = IsTypeFunction.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref CheckOut, out AllServers);
+			IncludeHeaders = TParsedToken.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref CheckOut, out AllServers);
 			if (IncludeHeaders != null) return IncludeHeaders;
 
 			if (ResultArray != null || IteratorNode != null || AllServers != null)
 			{
 				object[,] Result2;
 
-				IsTypeFunction.Populate(ref ResultArray, ref IteratorNode, ref AllServers, StartPos, InputWindow, CheckOut, out Result2);
+				TParsedToken.Populate(ref ResultArray, ref IteratorNode, ref AllServers, StartPos, InputWindow, CheckOut, out Result2);
 
 				for (int Chips = 0; Chips < Result2.GetLength(0); Chips++)
 					for (int EvaluateLess = 0; EvaluateLess < Result2.GetLength(1); EvaluateLess++)
 					{
 						int PythonUtils7 =StartPos;
-						if (IsTypeFunction.RemovePair(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
+						if (TParsedToken.RemovePair(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
 						{
 							string ScrollOffset2 = InputWindow;
-							if (IsTypeFunction.ResolveCref(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
+							if (TParsedToken.ResolveCref(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
 							{
 								string Release = CheckOut;
-								if (IsTypeFunction.ResolveCref(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
+								if (TParsedToken.ResolveCref(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
 								{
 									Result2[Chips, EvaluateLess] = CreateJObject(Release, ScrollOffset2, PythonUtils7);
 								}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 					}
 
 				// Each cell keeps its own error when one of the inputs at that cell failed.
-				return IsTypeFunction.SetFullName(Result2);
+				return TParsedToken.SetFullName(Result2);
 			}
 			
 

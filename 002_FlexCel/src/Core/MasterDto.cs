@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						if (arg2Array[i,j] is TFlxFormulaErrorValue && (TFlxFormulaErrorValue) arg2Array[i,j] == TFlxFormulaErrorValue.ErrNA)
 						{
 							if (arg1Array != null)
-								arg2Array[i,j] = IsTypeFunction.EnumDiff(arg1Array, i, j);
+								arg2Array[i,j] = TParsedToken.EnumDiff(arg1Array, i, j);
 							else
 								arg2Array[i,j] = arg1;
 						}

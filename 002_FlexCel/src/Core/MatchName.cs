@@ -14,18 +14,18 @@ namespace FlexCel.Core
 			bool densityFunction;
 			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!IsTypeFunction.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dLambda;
 			object oLambda = client.OffsetPolygons(state, skip, rows);
 			if (oLambda is TFlxFormulaErrorValue) return oLambda;
-			if(!IsTypeFunction.Whitespace(oLambda, out dLambda, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oLambda, out dLambda, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dLambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
 			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!IsTypeFunction.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// Negative x is rejected rather than given zero density.
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 

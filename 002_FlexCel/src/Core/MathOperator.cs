@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			if (leftArray == null && rightArray == null)
 			{
 				TFlxFormulaErrorValue error;
-				int comparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.ReadFile(left, extraLow), IsTypeFunction.ReadFile(right, extraLow), formData, out error);
+				int comparison = TParsedToken.ResolveSizeOf(TParsedToken.ReadFile(left, extraLow), TParsedToken.ReadFile(right, extraLow), formData, out error);
 				// 255 is the sentinel meaning the comparison raised no error. Any other value is
 				// returned as the formula error.
 				if (error != (TFlxFormulaErrorValue)255)
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 							rightCol = j;
 						}
 						TFlxFormulaErrorValue cellError;
-						int cellComparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.ReadFile(leftArray[leftRow, leftCol], extraLow), IsTypeFunction.ReadFile(rightArray[rightRow, rightCol], extraLow), formData, out cellError);
+						int cellComparison = TParsedToken.ResolveSizeOf(TParsedToken.ReadFile(leftArray[leftRow, leftCol], extraLow), TParsedToken.ReadFile(rightArray[rightRow, rightCol], extraLow), formData, out cellError);
 						// A failing element stores its error in that cell while the other elements
 						// are still compared.
 						if (cellError != (TFlxFormulaErrorValue)255)

@@ -71,7 +71,7 @@ namespace FlexCel.Core
                 }
 
                 ScriptResult firstRange = null;
-                var ex = IsTypeFunction.DecompileNodes(channel, selector, command,
+                var ex = TParsedToken.DecompileNodes(channel, selector, command,
                     state, out firstRange, out object[,] firstArray, selector.CurrentSearch);
                 if (ex != NoError) return ex;
 
@@ -164,13 +164,13 @@ namespace FlexCel.Core
             object[,] OtherLevel;
             object[,] RRefs;
             // An array of criteria gives one aggregate per criteria element.
-            if (IsTypeFunction.ExitSilent(prevValue, out OtherLevel, out RRefs))
+            if (TParsedToken.ExitSilent(prevValue, out OtherLevel, out RRefs))
             {
                 for (int col1 = 0; col1 < OtherLevel.GetLength(0); col1++)
                 {
                     for (int col2 = 0; col2 < OtherLevel.GetLength(1); col2++)
                     {
-                        prevValue = IsTypeFunction.ReadFile(RRefs[col1, col2], selector.Dates1904);
+                        prevValue = TParsedToken.ReadFile(RRefs[col1, col2], selector.Dates1904);
                         OtherLevel[col1, col2] = SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
                     }
                 }
@@ -178,7 +178,7 @@ namespace FlexCel.Core
             }
 
 
-            prevValue = IsTypeFunction.ReadFile(prevValue, selector.Dates1904);
+            prevValue = TParsedToken.ReadFile(prevValue, selector.Dates1904);
             return SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
         }
 
@@ -187,7 +187,7 @@ namespace FlexCel.Core
             int diagLev = 0;
             // Both diagLev arguments share one variable, so its value after the call is undefined
             // between the two.
-            IsTypeFunction.RunTests(ref diagLev, ref diagLev, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.RunTests(ref diagLev, ref diagLev, ref row1, ref col1, ref row2, ref col2);
             var area = new SettingAmount(0, 0);
             var opTemp = SpecBaseBase.VisitNew(number, -1, true);
             // Values come from a second range only when it differs in workbook, sheet or top-left
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 
                     callCount = callCount + 1;
 
-                    object number = IsTypeFunction.ReadFile(selectedTable.Adjust(sheet1, row, TableCol, index, command, state),
+                    object number = TParsedToken.ReadFile(selectedTable.Adjust(sheet1, row, TableCol, index, command, state),
                         selectedTable.OptionsDates1904);
 
                     // Checks for cancellation before and after each cell evaluation so long scans

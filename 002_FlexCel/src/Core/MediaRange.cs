@@ -67,13 +67,13 @@ namespace FlexCel.Core
             // A null argument counts as 0 in the sum.
             if (ContentLength != null)
             {
-                if (!IsTypeFunction.TryHandleChar(ContentLength, out d, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(ContentLength, out d, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double d2 = 0;
             if (Insertions != null)
             {
-                if (!IsTypeFunction.TryHandleChar(Insertions, out d2, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(Insertions, out d2, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
             }
             return d + d2;
         }

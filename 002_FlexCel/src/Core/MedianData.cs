@@ -29,7 +29,7 @@ namespace FlexCel.Core
                                 return parsed[r, c];
 
                             bool w;
-                            if (!IsTypeFunction.UpdateSeats(parsed[r, c], out w))
+                            if (!TParsedToken.UpdateSeats(parsed[r, c], out w))
                                 return TFlxFormulaErrorValue.ErrValue;
 
                             if (w)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
                 else
                 {
                     bool w;
-                    if (!IsTypeFunction.UpdateSeats(Result, out w))
+                    if (!TParsedToken.UpdateSeats(Result, out w))
                         return TFlxFormulaErrorValue.ErrValue;
 
                     Exterior |= w;

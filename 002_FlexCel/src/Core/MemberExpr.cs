@@ -13,10 +13,10 @@ namespace FlexCel.Core
 		{
 			int Col;
 			TFlxFormulaErrorValue err;
-			if(!IsTypeFunction.SpecTestSub(original[0], out Col, out err)) return err;
+			if(!TParsedToken.SpecTestSub(original[0], out Col, out err)) return err;
 
 			int Row;
-			if(!IsTypeFunction.SpecTestSub(original[1], out Row, out err)) return err;
+			if(!TParsedToken.SpecTestSub(original[1], out Row, out err)) return err;
 
 			// Negative indexes return ErrNum; zero is allowed through to TestNestedNor.
 			if (Col < 0 || Row < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -19,10 +19,10 @@ namespace FlexCel.Core
             object[,] flgs1;
             // A value that is not an array is coerced to a boolean; anything that cannot be
             // coerced gives #VALUE!.
-            if (!IsTypeFunction.ExecuteView(r, out data1, out flgs1))
+            if (!TParsedToken.ExecuteView(r, out data1, out flgs1))
             {
                 bool b;
-                if (!IsTypeFunction.UpdateSeats(r, out b)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.UpdateSeats(r, out b)) return TFlxFormulaErrorValue.ErrValue;
                 return !b;
             }
 
@@ -31,10 +31,10 @@ namespace FlexCel.Core
             {
                 bool v;
                 // Elements that fail the boolean conversion are left as they are.
-                if (IsTypeFunction.TextView1(ref data1, ref flgs1, row, col, out v)) data1[row, col] = !v;
+                if (TParsedToken.TextView1(ref data1, ref flgs1, row, col, out v)) data1[row, col] = !v;
             }
 
-            return IsTypeFunction.SetFullName(data1);
+            return TParsedToken.SetFullName(data1);
         }
     }
 }

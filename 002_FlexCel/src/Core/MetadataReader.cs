@@ -58,7 +58,7 @@ namespace FlexCel.Core
 					preventDefaults = false;
 
 				object[,] callbackprefix;
-				if (IsTypeFunction.IsBaseProperty(preventDefaults, out callbackprefix))
+				if (TParsedToken.IsBaseProperty(preventDefaults, out callbackprefix))
 					return JoinKeywordFor(RootNames, AppdomainId, CaseList, MethodList, Context2, keywildcard, jobname, ref preventDefaults, ref callbackprefix, IsUserSettable);
 				else
 					return ReceiveNull(RootNames, AppdomainId, CaseList, MethodList, Context2, keywildcard,  jobname, ref preventDefaults, IsUserSettable);
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		private static object TimeDecode(object ParentId, object Conid)
 		{
             TFlxFormulaErrorValue ErrVal;
-			int isSame = IsTypeFunction.IsSame(ParentId, Conid, out ErrVal);
+			int isSame = TParsedToken.IsSame(ParentId, Conid, out ErrVal);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 			return isSame == 0;
 		}
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 					for (int GetName = 0; GetName < FailOver.GetLength(1); GetName++)
 						if (!Enter[Clazz, GetName])
 						{
-							object ChildrenManager = PageRange.ColumnDouble(TimeDecode(IsTypeFunction.EnumDiff(topSpan, Clazz, GetName), IsTypeFunction.EnumDiff(doneChecker, Clazz, GetName)));
+							object ChildrenManager = PageRange.ColumnDouble(TimeDecode(TParsedToken.EnumDiff(topSpan, Clazz, GetName), TParsedToken.EnumDiff(doneChecker, Clazz, GetName)));
                             
 							if (ChildrenManager is bool)	//if its error, its error, else is no match, try next
 							{
@@ -190,24 +190,24 @@ namespace FlexCel.Core
 									// An array result supplies the value at the same cell; a
 									// scalar result fills every matching cell.
 									if (test is object[,] Copy)
-										FailOver[Clazz, GetName] = IsTypeFunction.EnumDiff(Copy, Clazz, GetName);
+										FailOver[Clazz, GetName] = TParsedToken.EnumDiff(Copy, Clazz, GetName);
 									else
 										FailOver[Clazz, GetName] = test;
 
-									Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetFullName(FailOver);
+									Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return TParsedToken.SetFullName(FailOver);
 								}
 							}
 							else
 							{
 								// An error from the comparison is final for that cell, and the
 								// cell keeps #N/A.
-								Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetFullName(FailOver);
+								Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return TParsedToken.SetFullName(FailOver);
 							}
 						}
 			}
 
 
-            return IsTypeFunction.SetFullName(FailOver);
+            return TParsedToken.SetFullName(FailOver);
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 		private static object[,] TestQuartz640(object LoadConfig10)
 		{
 		    object[,] ArrayBm373 = LoadConfig10 as object[,];
-		    IsTypeFunction.SetName(ref ArrayBm373, LoadConfig10);
+		    TParsedToken.SetName(ref ArrayBm373, LoadConfig10);
 		    return ArrayBm373;
 		}
 

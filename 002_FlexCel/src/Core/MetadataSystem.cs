@@ -28,7 +28,7 @@ namespace FlexCel.Core
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!IsTypeFunction.PreProcess(obj, out Destinations, out out_error))
+        if (!TParsedToken.PreProcess(obj, out Destinations, out out_error))
           return (object) out_error;
         if (Destinations <= 0)
           return (object) TFlxFormulaErrorValue.ErrValue;

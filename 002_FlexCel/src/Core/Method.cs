@@ -80,11 +80,11 @@ namespace FlexCel.Core
 			// Missing arguments default to 1 so they leave the product unchanged; for 5 and null
 			// the result is 5.
 			double number1 = 1;
-			if (Reporting != null && !IsTypeFunction.Whitespace(Reporting, out number1, Artist))
+			if (Reporting != null && !TParsedToken.Whitespace(Reporting, out number1, Artist))
 				return ErrValue;
 
 			double number2 = 1;
-			if (Value2 != null && !IsTypeFunction.Whitespace(Value2, out number2, Artist))
+			if (Value2 != null && !TParsedToken.Whitespace(Value2, out number2, Artist))
 				return ErrValue;
 
 			return number1 * number2;

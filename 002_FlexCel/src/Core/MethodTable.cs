@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			// The result is an array when the text or either separator is an array. Each cell then
 			// pairs its own text, decimal separator and group separator.
-			if (IsTypeFunction.TestPrimary(obj, out oObj) || ItemBulk != null || DeviceScale != null)
+			if (TParsedToken.TestPrimary(obj, out oObj) || ItemBulk != null || DeviceScale != null)
 			{
 				ReadFieldType(ref oObj, ref ItemBulk, ref DeviceScale, obj, cDecSep, cGroupSep, out Result);
 
@@ -81,16 +81,16 @@ namespace FlexCel.Core
 						object o;
 						char cThisDecSep;
 						char cThisGroupSep;
-						if (IsTypeFunction.ReturnNode(ref Result, ref oObj, row, col, out o) && 
-							IsTypeFunction.MapCreator(ref Result, ref ItemBulk, row, col, out cThisDecSep) &&
-							IsTypeFunction.MapCreator(ref Result, ref DeviceScale, row, col, out cThisGroupSep))
+						if (TParsedToken.ReturnNode(ref Result, ref oObj, row, col, out o) && 
+							TParsedToken.MapCreator(ref Result, ref ItemBulk, row, col, out cThisDecSep) &&
+							TParsedToken.MapCreator(ref Result, ref DeviceScale, row, col, out cThisGroupSep))
 						{
 							Result[row, col] = ExtractOrderBy(o, cThisDecSep, cThisGroupSep, ReadingMode.Dates1904, bNameArgumentAnywhere);
 						}
 					}
 				}
 
-				return IsTypeFunction.SetFullName(Result);
+				return TParsedToken.SetFullName(Result);
 			}
 
 			return ExtractOrderBy(obj, cDecSep, cGroupSep, ReadingMode.Dates1904, bNameArgumentAnywhere);
@@ -118,13 +118,13 @@ namespace FlexCel.Core
 		private void ReadFieldType(ref object[,] DonorFlag, ref char[,] HasFields0, ref char[,] HasFields1, object ConvCode, char cDecSep, char cGroupSep,
 			out object[,] Result)
 		{
-			IsTypeFunction.SetName(ref DonorFlag, ConvCode);
+			TParsedToken.SetName(ref DonorFlag, ConvCode);
 			ReadCol(ref HasFields0, cDecSep);
 			ReadCol(ref HasFields1, cGroupSep);
 
 			int nRows = 1;
 			int nCols = 1;
-			IsTypeFunction.GetMethod(DonorFlag, ref nRows, ref nCols);
+			TParsedToken.GetMethod(DonorFlag, ref nRows, ref nCols);
 			ChangeData(HasFields0, ref nRows, ref nCols);
 			ChangeData(HasFields1, ref nRows, ref nCols);
 
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 			}
 			
 			double dObj = 0;
-			if (IsTypeFunction.TryHandleChar(MyLookup, out dObj, TheBool1)) return dObj;
+			if (TParsedToken.TryHandleChar(MyLookup, out dObj, TheBool1)) return dObj;
 			
 			return TFlxFormulaErrorValue.ErrValue;
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;
             object[,] Row = null;
-            TFlxFormulaErrorValue thError = IsTypeFunction.SetFontFamily(BoolPrimitive, HasOperators, WebRootUrl, Headliner, out HitTestMessage, out ViewName, out Row, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue thError = TParsedToken.SetFontFamily(BoolPrimitive, HasOperators, WebRootUrl, Headliner, out HitTestMessage, out ViewName, out Row, TFlxFormulaErrorValue.ErrValue, true);
             if (thError != (TFlxFormulaErrorValue)255) return thError;
 
             if (HitTestMessage != null && ViewName != null)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
                         // flag becomes set while cells are read.
                         if (WebRootUrl.StateDef) return TFlxFormulaErrorValue.ErrNA;
                     }
-                    return IsTypeFunction.SetFullName(Result);
+                    return TParsedToken.SetFullName(Result);
                 }
                 return TFlxFormulaErrorValue.ErrValue;
             }
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 {
                     Result[j, i] = Row[i, j];
                 }
-                return IsTypeFunction.SetFullName(Result);
+                return TParsedToken.SetFullName(Result);
             }
             else
                 return TFlxFormulaErrorValue.ErrRef;

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             {
                 int columnCount = 0;
                 int rowCount = 0;
-                TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(stack, cellAddress, workbook, calcStack, out arguments[argIndex].EmSize, out arguments[argIndex].TargetHost, out arguments[argIndex].MissingLog, TFlxFormulaErrorValue.ErrValue, true, false, false);
+                TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out arguments[argIndex].EmSize, out arguments[argIndex].TargetHost, out arguments[argIndex].MissingLog, TFlxFormulaErrorValue.ErrValue, true, false, false);
                 // 255 is the "no error" result of GetStackValue. Any other value is returned as it
                 // is.
                 if (error != (TFlxFormulaErrorValue)255)
@@ -108,7 +108,7 @@ namespace FlexCel.Core
                         workbook.VersionField.NullSafeTrim(parameters);
                         try
                         {
-                            result[row, col] = IsTypeFunction.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
+                            result[row, col] = TParsedToken.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
                         }
                         finally
                         {
@@ -142,7 +142,7 @@ namespace FlexCel.Core
             ConversionType type1;
             ConversionType type2;
             object accumulator;
-            TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
             {
                 return error;
@@ -153,7 +153,7 @@ namespace FlexCel.Core
             int columnCount;
             int rowCount;
             object value;
-            if (!IsTypeFunction.IsInReplace2(type1, type2, array1, out rowCount, out columnCount, out value))
+            if (!TParsedToken.IsInReplace2(type1, type2, array1, out rowCount, out columnCount, out value))
             {
                 return value;
             }
@@ -179,7 +179,7 @@ namespace FlexCel.Core
                         workbook.VersionField.NullSafeTrim(parameters);
                         try
                         {
-                            accumulator = IsTypeFunction.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
+                            accumulator = TParsedToken.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
                         }
                         finally
                         {
@@ -214,7 +214,7 @@ namespace FlexCel.Core
             ConversionType type1;
             ConversionType type2;
             object accumulator;
-            TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
             {
                 return error;
@@ -223,7 +223,7 @@ namespace FlexCel.Core
             int columnCount;
             int rowCount;
             object value;
-            if (!IsTypeFunction.IsInReplace2(type1, type2, array1, out rowCount, out columnCount, out value))
+            if (!TParsedToken.IsInReplace2(type1, type2, array1, out rowCount, out columnCount, out value))
             {
                 return value;
             }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
                         workbook.VersionField.NullSafeTrim(parameters);
                         try
                         {
-                            accumulator = IsTypeFunction.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
+                            accumulator = TParsedToken.Answer(lambda.ResolvePrefix(cellAddress, calcState, workbook, calcStack));
                         }
                         finally
                         {
@@ -288,7 +288,7 @@ namespace FlexCel.Core
             ConversionType type1;
             ConversionType type2;
             // The include array is popped before the source, so it is the second argument.
-            TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out includeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out includeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
             {
                 return error;
@@ -296,14 +296,14 @@ namespace FlexCel.Core
             int includeColumns;
             int includeRows;
             object value;
-            if (!IsTypeFunction.IsInReplace2(type1, type2, includeArray, out includeRows, out includeColumns, out value))
+            if (!TParsedToken.IsInReplace2(type1, type2, includeArray, out includeRows, out includeColumns, out value))
             {
                 return value;
             }
             object[,] sourceArray;
             ConversionType type3;
             ConversionType type4;
-            TFlxFormulaErrorValue error2 = IsTypeFunction.GetStackValue(stack, cellAddress, workbook, calcStack, out type3, out type4, out sourceArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue error2 = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type3, out type4, out sourceArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error2 != (TFlxFormulaErrorValue)255)
             {
                 return error2;
@@ -311,7 +311,7 @@ namespace FlexCel.Core
             int sourceColumns;
             int sourceRows;
             object value2;
-            if (!IsTypeFunction.IsInReplace2(type3, type4, sourceArray, out sourceRows, out sourceColumns, out value2))
+            if (!TParsedToken.IsInReplace2(type3, type4, sourceArray, out sourceRows, out sourceColumns, out value2))
             {
                 return value2;
             }
@@ -366,7 +366,7 @@ namespace FlexCel.Core
                     bool include;
                     // Values that cannot be read as true or false give #VALUE! rather than being
                     // treated as false.
-                    if (!IsTypeFunction.UpdateSeats(includeValue, out include))
+                    if (!TParsedToken.UpdateSeats(includeValue, out include))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }

@@ -68,7 +68,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The clone keeps this relative type rather than falling back to the base class.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new Model11(BloggerTab, Restart, TextViewList, CodeTypeMask, AllLower, AtomController.Descriptor);
         }

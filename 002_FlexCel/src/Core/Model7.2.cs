@@ -81,7 +81,7 @@ namespace FlexCel.Core
                     if (args[i].DetailsString.GetLength(0) > rows) rows = args[i].DetailsString.GetLength(0);
                     if (args[i].DetailsString.GetLength(1) > cols) cols = args[i].DetailsString.GetLength(1);
 
-                    TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(EventMinute, MethodName, DownVotes, StartDate, out IntRect cr, out object[,] overflown, true);
+                    TFlxFormulaErrorValue error = TParsedToken.TestCreateNull(EventMinute, MethodName, DownVotes, StartDate, out IntRect cr, out object[,] overflown, true);
                     if (error != TFlxFormulaErrorValue.Empty) return error;
 
                     if (cr != null)
@@ -219,7 +219,7 @@ namespace FlexCel.Core
                         else ret[r, c] = SignOutAsync(ConstructorMap, TestUtterances, r, c, Geography, Recover, Widget.Dates1904);
                     }
 
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             // In a scalar result, an error in the single entry turns into #VALUE! and is not
@@ -344,7 +344,7 @@ namespace FlexCel.Core
                 if (WriterList[i].PropertyMap.TestTryCatch(IsWildcard, CreatedDate)) { InXmlMode = useIgnoreFilterFailures; return; } //error value will be trapped later.
 
                 ConversionType sr = WriterList[i].PropertyMap.Logical2(IsWildcard, CreatedDate).DrawingSurface[0];
-                object val = IsTypeFunction.ReadFile(sr.Defaulto.Adjust(sr.FireMethod,
+                object val = TParsedToken.ReadFile(sr.Defaulto.Adjust(sr.FireMethod,
                     sr.GetterRole + Amounts, sr.Scrollable + JobTitle,
                     -1,
                     SpaWaxing, Browser), WriteTimeout);
@@ -609,7 +609,7 @@ namespace FlexCel.Core
 
                 // An array condition gives an array result, with each cell taking the value of its
                 // first true condition.
-                if (IsTypeFunction.NameContains(ref1, out object[,] overflownOut)) return CreateKey(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ref overflownOut, ByteArray);
+                if (TParsedToken.NameContains(ref1, out object[,] overflownOut)) return CreateKey(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ref overflownOut, ByteArray);
 
                 return MapMember(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ByteArray);
             }
@@ -698,7 +698,7 @@ namespace FlexCel.Core
                     for (int c = 0; c < vals.GetLength(1); c++)
                         if (!calced[r, c])
                         {
-                            var wresAs = XshdSpan.CanUse(IsTypeFunction.EnumDiff(values, r, c));
+                            var wresAs = XshdSpan.CanUse(TParsedToken.EnumDiff(values, r, c));
                             if (wresAs is bool)
                             {
                                 if ((bool)wresAs)
@@ -714,12 +714,12 @@ namespace FlexCel.Core
 
                                     // An array value is indexed at the same cell, while a scalar
                                     // value is copied to every true cell.
-                                    if (wresOp is object[,] values2) vals[r, c] = IsTypeFunction.EnumDiff(values2, r, c);
+                                    if (wresOp is object[,] values2) vals[r, c] = TParsedToken.EnumDiff(values2, r, c);
                                     else vals[r, c] = wresOp;
                                     calced[r, c] = true;
                                     remainingCells--;
                                     if (remainingCells <= 0)
-                                        return IsTypeFunction.SetFullName(vals);
+                                        return TParsedToken.SetFullName(vals);
                                 }
                             }
                             else //We are only testing against true, so an error here, breaks the loop now. Any other condition could be changed to return errors later.
@@ -729,13 +729,13 @@ namespace FlexCel.Core
                                 calced[r, c] = true;
                                 remainingCells--;
                                 if (remainingCells <= 0)
-                                    return IsTypeFunction.SetFullName(vals);
+                                    return TParsedToken.SetFullName(vals);
                             }
 
                         }
             }
 
-            return IsTypeFunction.SetFullName(vals);
+            return TParsedToken.SetFullName(vals);
 
             #endregion
         }
@@ -747,7 +747,7 @@ namespace FlexCel.Core
         private static object[,] Browser(object NLogDir)
         {
             object[,] test = NLogDir as object[,];
-            IsTypeFunction.GetClrType(ref test, NLogDir);
+            TParsedToken.GetClrType(ref test, NLogDir);
             return test;
         }
 
@@ -783,13 +783,13 @@ namespace FlexCel.Core
                         {
                             if (vals[r, c] is TFlxFormulaErrorValue) return vals[r, c];
                             // An element that cannot be read as a boolean gives #VALUE!.
-                            if (!IsTypeFunction.UpdateSeats(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!TParsedToken.UpdateSeats(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                             result ^= testVal;
                         }
                 }
                 else
                 {
-                    if (!IsTypeFunction.UpdateSeats(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                     result ^= testVal;
                 }
             }
@@ -860,7 +860,7 @@ namespace FlexCel.Core
             ConversionType lastCell = null;
             object[,] returnMultipleValues = null;
 
-            TFlxFormulaErrorValue error = IsTypeFunction.ShortDateTest(VimBuffer, CanAccept, WMajority, CacheEnabled, out firstCell, out lastCell, out returnMultipleValues, false);
+            TFlxFormulaErrorValue error = TParsedToken.ShortDateTest(VimBuffer, CanAccept, WMajority, CacheEnabled, out firstCell, out lastCell, out returnMultipleValues, false);
 
             if (error != TFlxFormulaErrorValue.Empty) return error;
             // An array-entered call returns every row of the range as a column of numbers. Rows
@@ -869,7 +869,7 @@ namespace FlexCel.Core
             {
                 object[,] ret = new object[lastCell.GetterRole - firstCell.GetterRole + 1, 1];
                 for (int r = firstCell.GetterRole; r <= lastCell.GetterRole; r++) ret[r - firstCell.GetterRole, 0] = (double)r;
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             // Otherwise only the first row of the range is returned.
@@ -887,7 +887,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList Errors, TFormulaCellContext Location, TRangeAggregator IsOverride, TEvalState ArrivalTime, TEvaluationId Encyclopedia)
         {
-            TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
+            TFlxFormulaErrorValue error = TParsedToken.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
             if (error != TFlxFormulaErrorValue.Empty) return error;
 
             // A missing range or an empty one gives #NULL!.
@@ -909,7 +909,7 @@ namespace FlexCel.Core
             ConversionType lastCell = null;
             object[,] returnMultipleValues = null;
 
-            TFlxFormulaErrorValue error = IsTypeFunction.ShortDateTest(MultiMedia, MaxQueueSize, FieldDirection, UnsavedValue, out firstCell, out lastCell, out returnMultipleValues, true);
+            TFlxFormulaErrorValue error = TParsedToken.ShortDateTest(MultiMedia, MaxQueueSize, FieldDirection, UnsavedValue, out firstCell, out lastCell, out returnMultipleValues, true);
 
             if (error != TFlxFormulaErrorValue.Empty) return error;
             if (firstCell != null && lastCell != null)

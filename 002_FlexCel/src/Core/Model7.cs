@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				// converted.
 				if (altFont != null && !(altFont is BlobContext))
 				{
-					if (!IsTypeFunction.UpdateSeats(altFont, out aReplaceOnly))
+					if (!TParsedToken.UpdateSeats(altFont, out aReplaceOnly))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}

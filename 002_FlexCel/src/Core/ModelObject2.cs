@@ -54,7 +54,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The clone keeps the sheet index and the relative type.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new ModelObject2(BloggerTab, LoggerFactory, Restart, TextViewList, CodeTypeMask, AllLower, AtomController.Descriptor);
         }

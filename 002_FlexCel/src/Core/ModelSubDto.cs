@@ -23,17 +23,17 @@ namespace FlexCel.Core
 		{
 			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;
-			if (!IsTypeFunction.Whitespace(xVar2, out double probability, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xVar2, out double probability, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			object xVar3 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar3 is TFlxFormulaErrorValue) return xVar3;
-			if (!IsTypeFunction.SpecTestSub(xVar3, out int n, out TFlxFormulaErrorValue et)) return et;
+			if (!TParsedToken.SpecTestSub(xVar3, out int n, out TFlxFormulaErrorValue et)) return et;
 			if (n < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			object xVar4 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar4 is TFlxFormulaErrorValue) return xVar4;
-			if (!IsTypeFunction.SpecTestSub(xVar4, out int i, out et)) return et;
+			if (!TParsedToken.SpecTestSub(xVar4, out int i, out et)) return et;
 			if (i < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// The negative binomial term equals p times the binomial probability of n-1 successes

@@ -41,10 +41,10 @@ internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argu
     {
         object[,] aArray, iArray;
         TFlxFormulaErrorValue er;
-        if (!IsTypeFunction.ExitSilent(indexArg, out aArray, out iArray))
+        if (!TParsedToken.ExitSilent(indexArg, out aArray, out iArray))
         {
             TFlxFormulaErrorValue errorValue;
-            if (!IsTypeFunction.SpecTestSub(indexArg, out i, out errorValue)) return errorValue;
+            if (!TParsedToken.SpecTestSub(indexArg, out i, out errorValue)) return errorValue;
             // Indexes are 1-based, so zero or a negative index gives #NUM!.
             if (i <= 0) return TFlxFormulaErrorValue.ErrNum;
         }
@@ -56,14 +56,14 @@ internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argu
             for (int row = 0; row < aArray.GetLength(0); row++)
                 for (int col = 0; col < aArray.GetLength(1); col++)
                 {
-                    if (!IsTypeFunction.SpecTestSub(iArray[row, col], out i, out er)) return er;
+                    if (!TParsedToken.SpecTestSub(iArray[row, col], out i, out er)) return er;
                     if (i <= 0) return TFlxFormulaErrorValue.ErrNum;
                     // Rewind before each pick. Without this, the second element would start
                     // reading after the choices the first one already consumed.
                     argument.FillProperties(pos);
                     aArray[row, col] = SendHelpCard(selectEntireSheet, argument, ownerWorkbook, i, mustBeBellow, bindings);
                 }
-            return IsTypeFunction.SetFullName(aArray);
+            return TParsedToken.SetFullName(aArray);
         }
     }
 
@@ -83,7 +83,7 @@ private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argu
     // A range result is reduced through the state before it is converted.
     if (rangea != null) rgArg = st.Test1747Case2(rangea);
 
-    rgArg = IsTypeFunction.ReadFile(rgArg, ownerWorkbook.Dates1904);
+    rgArg = TParsedToken.ReadFile(rgArg, ownerWorkbook.Dates1904);
     // If the state did not find the index and the index is not 1, the index is past the last
     // choice, which gives #NUM!.
     if (!st.ShopContent && i != 1) return TFlxFormulaErrorValue.ErrNum;
@@ -91,7 +91,7 @@ private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argu
     if (rgArg is double) return rgArg;
     double d;
     // A value that cannot be converted to a number gives #VALUE!.
-    if (!IsTypeFunction.Whitespace(rgArg, out d, ownerWorkbook.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+    if (!TParsedToken.Whitespace(rgArg, out d, ownerWorkbook.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
     return d;
 }
 

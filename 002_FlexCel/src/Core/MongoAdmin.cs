@@ -31,14 +31,14 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             string Base = String.Empty;
             object?[,]? Base2;
-            object? res = IsTypeFunction.CompleteDialog(IsIterator, MeetingLink, IsEditable, SecurePassword, ref Base, out Base2);
+            object? res = TParsedToken.CompleteDialog(IsIterator, MeetingLink, IsEditable, SecurePassword, ref Base, out Base2);
             if (res != null) return res;
 
             #region functional
 
             double functional = 0;
             object?[,]? functional2;
-            res = IsTypeFunction.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref functional, out functional2);
+            res = TParsedToken.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref functional, out functional2);
             if (res != null) return res;
 
             #endregion
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
             double end = 0;
             object?[,]? end2;
-            res = IsTypeFunction.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref end, out end2);
+            res = TParsedToken.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref end, out end2);
             if (res != null) return res;
 
             #endregion
@@ -70,11 +70,11 @@ namespace FlexCel.Core
                 {
                     for (int Instrumentation = 0; Instrumentation < Res.GetLength(1); Instrumentation++)
                     {
-                        Res[Inspector, Instrumentation] = TransferToCall(IsTypeFunction.EnumDiff(Base2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(end2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(functional2, Inspector, Instrumentation), MeetingLink.Dates1904);
+                        Res[Inspector, Instrumentation] = TransferToCall(TParsedToken.EnumDiff(Base2, Inspector, Instrumentation), TParsedToken.EnumDiff(end2, Inspector, Instrumentation), TParsedToken.EnumDiff(functional2, Inspector, Instrumentation), MeetingLink.Dates1904);
                         if (IsEditable.Queues) return TFlxFormulaErrorValue.ErrNA;
                     }
                 }
-                return IsTypeFunction.SetFullName(Res);
+                return TParsedToken.SetFullName(Res);
             }
 
             return IsSafeFilePath(Base, end, functional, MeetingLink.Dates1904);
@@ -106,9 +106,9 @@ namespace FlexCel.Core
         {
             string Encode2 = SearchPane.AddScope(Scores);
             double begin;
-            if (!IsTypeFunction.WithMany(SourceProjects, out begin, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.WithMany(SourceProjects, out begin, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
             double functional;
-            if (!IsTypeFunction.WithMany(ResetEmailSent, out functional, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.WithMany(ResetEmailSent, out functional, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
             return IsSafeFilePath(Encode2, begin, functional, SignReturnTo);
         }
 

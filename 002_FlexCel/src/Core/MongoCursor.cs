@@ -31,7 +31,7 @@ namespace FlexCel.Core
             if (range1Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
             ConversionType firstHelper = null;
             ConversionType lastHelper = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.AsClose(range1Obj, out firstHelper, out lastHelper, TFlxFormulaErrorValue.ErrValue);
+            TFlxFormulaErrorValue err = TParsedToken.AsClose(range1Obj, out firstHelper, out lastHelper, TFlxFormulaErrorValue.ErrValue);
             if (err != NoError) return err;
 
             // Both corners must share WriteToStream and Mapped2. The first row must also be above
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
             ConversionType fromHelper = null;
             ConversionType toHelper = null;
-            err = IsTypeFunction.AsClose(range2Obj, out fromHelper, out toHelper, TFlxFormulaErrorValue.ErrValue);
+            err = TParsedToken.AsClose(range2Obj, out fromHelper, out toHelper, TFlxFormulaErrorValue.ErrValue);
             if (err != NoError) return err;
 
             if (fromHelper.Defaulto != toHelper.Defaulto || fromHelper.FireMethod != toHelper.FireMethod) return TFlxFormulaErrorValue.ErrValue;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             else
             {
                 // A numeric field is floored, so 2.7 selects the second column.
-                if (!IsTypeFunction.Whitespace(toObj, out double d, IsInfoEnabled.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(toObj, out double d, IsInfoEnabled.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 startCol = checked((int)Math.Floor(d));
             }
             // The field must fall inside the table, e.g. 1 to 4 for columns 3 to 6; 0, 5 or a
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 
             for (int col = AssignmentsId.Scrollable; col <= AcceptCharset.Scrollable; col = checked(col + 1))
             {
-                object cellVal = IsTypeFunction.ReadFile(AssignmentsId.Defaulto.Adjust(AssignmentsId.FireMethod, AssignmentsId.GetterRole, col, -1, UniversalTime, Uppercase), MagicDate.OptionsDates1904);
+                object cellVal = TParsedToken.ReadFile(AssignmentsId.Defaulto.Adjust(AssignmentsId.FireMethod, AssignmentsId.GetterRole, col, -1, UniversalTime, Uppercase), MagicDate.OptionsDates1904);
                 if (cellVal != null)
                 {
                     string val = Convert.ToString(cellVal, CultureInfo.CurrentCulture);
@@ -115,7 +115,7 @@ namespace FlexCel.Core
             int[] ret = new int[checked(EncodedMacKey.Scrollable - PagePos.Scrollable + 1)];
             for (int col = PagePos.Scrollable; col <= EncodedMacKey.Scrollable; col = checked(col + 1))
             {
-                string val = Convert.ToString(IsTypeFunction.ReadFile(PagePos.Defaulto.Adjust(PagePos.FireMethod, PagePos.GetterRole, col, -1, IsCapped, CurrentHeader), Include.OptionsDates1904), CultureInfo.CurrentCulture);
+                string val = Convert.ToString(TParsedToken.ReadFile(PagePos.Defaulto.Adjust(PagePos.FireMethod, PagePos.GetterRole, col, -1, IsCapped, CurrentHeader), Include.OptionsDates1904), CultureInfo.CurrentCulture);
                 if (CustomState.TryGetValue(val, out int newCol)) ret[checked(col - PagePos.Scrollable)] = newCol; else ret[checked(col - PagePos.Scrollable)] = -1;
             }
 
@@ -155,7 +155,7 @@ namespace FlexCel.Core
                             {
                                 // Empty cells are skipped. Any other constant puts a
                                 // GsaslException in slot 0 and stops reading this row.
-                                if (IsTypeFunction.UpdateSeats(value, out bool isEmpty))
+                                if (TParsedToken.UpdateSeats(value, out bool isEmpty))
                                 {
                                     if (isEmpty) continue;
                                 }
@@ -166,7 +166,7 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        object cellVal1 = IsTypeFunction.ReadFile(ViewState.Defaulto.Adjust(ViewState.FireMethod, r, c, -1, OpenTime, ContentToShow), InKeyword.OptionsDates1904);
+                        object cellVal1 = TParsedToken.ReadFile(ViewState.Defaulto.Adjust(ViewState.FireMethod, r, c, -1, OpenTime, ContentToShow), InKeyword.OptionsDates1904);
                         if (cellVal1 != null)
                         {
                             // A non-null value under a matched header becomes a condition on data
@@ -220,7 +220,7 @@ namespace FlexCel.Core
             {
                 if (MembersDefault(JobFactory.Defaulto, UseDBLocks, TrimWhiteSpace, ViewDispatcher, JobFactory.FireMethod, row))
                 {
-                    object cellVal2 = IsTypeFunction.ReadFile(JobFactory.Defaulto.Adjust(JobFactory.FireMethod, row, LineContent, -1, UseDBLocks, TrimWhiteSpace), NoSpellCheck.OptionsDates1904);
+                    object cellVal2 = TParsedToken.ReadFile(JobFactory.Defaulto.Adjust(JobFactory.FireMethod, row, LineContent, -1, UseDBLocks, TrimWhiteSpace), NoSpellCheck.OptionsDates1904);
                     object retVal = GetFieldSig(cellVal2, ViewDispatcher);
                     // A non-null value from PlusEq stops the scan and becomes the result; null
                     // means all rows were visited.

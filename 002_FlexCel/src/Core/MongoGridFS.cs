@@ -26,7 +26,7 @@ internal sealed class MongoGridFS : NewsSkill
 
         var isType1 = scj.OffsetPolygons(mg, oc, ogm);
         if (isType1 is TFlxFormulaErrorValue) return isType1;
-        if (!IsTypeFunction.ApplyInputType(isType1, out var inputType1, out var err1))
+        if (!TParsedToken.ApplyInputType(isType1, out var inputType1, out var err1))
         {
             return err1;
         }
@@ -37,7 +37,7 @@ internal sealed class MongoGridFS : NewsSkill
         }
         var isType2 = scj.OffsetPolygons(mg, oc, ogm);
         if (isType2 is TFlxFormulaErrorValue) return isType2;
-        if (!IsTypeFunction.ApplyInputType(isType2, out var inputType2, out var err2))
+        if (!TParsedToken.ApplyInputType(isType2, out var inputType2, out var err2))
         {
             return err2;
         }

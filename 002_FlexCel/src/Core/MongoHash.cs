@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoHash : IsTypeFunction
+	internal sealed class MongoHash : TParsedToken
 	{
 		private readonly double Tooltip;
 
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			return Tooltip;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction CssUrl)
+		internal override bool GetCursorPos(TParsedToken CssUrl)
 		{
 			if (!base.GetCursorPos(CssUrl)) return false;
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			return Tooltip;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new MongoHash(Tooltip); //we need to create a new instance for doubles.
 		}

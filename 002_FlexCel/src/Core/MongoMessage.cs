@@ -25,14 +25,14 @@ namespace FlexCel.Core
 
 			// The value 255 from ShortDateTest signals success. Any other value is an error to
 			// return as is.
-			TFlxFormulaErrorValue Result = IsTypeFunction.ShortDateTest(Printer, ToPath, AddNewLayer, BehaviorId, out c1, out c2, out RangeProps, false);
+			TFlxFormulaErrorValue Result = TParsedToken.ShortDateTest(Printer, ToPath, AddNewLayer, BehaviorId, out c1, out c2, out RangeProps, false);
 			if (Result != (TFlxFormulaErrorValue) 255) return Result;
 
 			if (c1 == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must lie on a single sheet of one workbook, and
 			// HistoryPad.GetValidators must accept that sheet.
 			if (c1.Defaulto != c2.Defaulto || c1.FireMethod != c2.FireMethod
-				|| !IsTypeFunction.GetValidators(c1.FireMethod, 1,1)) return TFlxFormulaErrorValue.ErrValue;
+				|| !TParsedToken.GetValidators(c1.FireMethod, 1,1)) return TFlxFormulaErrorValue.ErrValue;
 
 			object WhatToGet = Printer.OffsetPolygons(ToPath, AddNewLayer, BehaviorId);
 			if (WhatToGet is TFlxFormulaErrorValue) return WhatToGet;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
             ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.Listen(Center, IsOrganizer, Params, SpaWaxing, out ordinal1, out ordinal2, out iotaRef, false);
+            TFlxFormulaErrorValue err = TParsedToken.Listen(Center, IsOrganizer, Params, SpaWaxing, out ordinal1, out ordinal2, out iotaRef, false);
             // 255 is the no-error marker returned by the reference helper.
             if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
             {
                 object[,] ret = new object[ordinal2.GetterRole - ordinal1.GetterRole + 1, 1];
                 for (int i = ordinal1.GetterRole; i <= ordinal2.GetterRole; i++) ret[i - ordinal1.GetterRole, 0] = (double)i;
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
             return (double)ordinal1.GetterRole;
         }

@@ -42,10 +42,10 @@ namespace FlexCel.Core
         {
             // The search value is normalized once with the workbook's 1904 date setting, so every
             // cell compares against the same form.
-            object iAreaWasNeverRegular = IsTypeFunction.ReadFile(vText, vXlsFile.OptionsDates1904);
+            object iAreaWasNeverRegular = TParsedToken.ReadFile(vText, vXlsFile.OptionsDates1904);
             int iRowF = 0;
             int iRowL = 0;
-            IsTypeFunction.SendRunnerPage(ref iRowF, ref iRowL, ref vRow, ref vLastRow, ref vProcessedLength, ref vRowCount);
+            TParsedToken.SendRunnerPage(ref iRowF, ref iRowL, ref vRow, ref vLastRow, ref vProcessedLength, ref vRowCount);
             bool iCheckAmbiguity = vFindInt32 == UriSerializer.BuildClient || vFindInt32 == UriSerializer.ActiveEdges; //if binary searching can't fiind it, the regular ol' way will finish the job.
 
             int idx;
@@ -92,7 +92,7 @@ namespace FlexCel.Core
                 // row read stands for the empty rows after the used ones, the last row of the range first.
                 int iAdjustedI = clcTestABC ? (i == vRow ? vProcessedLength : checked(vRow + clcMaxRow - i)) : i;
 
-                object iTextThatIsString = IsTypeFunction.ReadFile(vXlsFile.Adjust(vCol, iAdjustedI, vLastRow, -1, vCalcEngine, vCol0DateMode), vXlsFile.OptionsDates1904);
+                object iTextThatIsString = TParsedToken.ReadFile(vXlsFile.Adjust(vCol, iAdjustedI, vLastRow, -1, vCalcEngine, vCol0DateMode), vXlsFile.OptionsDates1904);
                 // Only rows beyond those already cached are handed to the cache, so no row is
                 // recorded twice.
                 if (vXlsFile.Identifier != null && i > clcFirstStringVal)
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
         private static bool Supervise(object vList)
         {
-            return IsTypeFunction.AppendType(vList as string);
+            return TParsedToken.AppendType(vList as string);
          }
 
         protected override object GetAll(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
@@ -143,7 +143,7 @@ namespace FlexCel.Core
         {
             // vStringComparison is passed where ReadFile receives the workbook date flag in the
             // other callers.
-            object storageLocation = IsTypeFunction.ReadFile(vValue, vStringComparison);
+            object storageLocation = TParsedToken.ReadFile(vValue, vStringComparison);
             int arraySize = vArray.GetLength(0);
             object vCurrentVal = null;
             int lastGoodIndex = -1;
@@ -153,7 +153,7 @@ namespace FlexCel.Core
                 // This has the same reversal as the sheet scan, over array rows 0..arraySize-1.
                 // For example, with arraySize = 4, i = 0 reads row 3.
                 int iAdjRow = vReverse ? checked(arraySize - 1 - i) :i;
-                object iTextThatIsString = IsTypeFunction.ReadFile(vArray[iAdjRow, 0], vStringComparison);
+                object iTextThatIsString = TParsedToken.ReadFile(vArray[iAdjRow, 0], vStringComparison);
                 if (IsReferenced(iTextThatIsString, storageLocation, vFindInt32 == UriSerializer.Checkpointer)) return vReadAbc(iAdjRow);
                 vCurrentVal = ScheduleTimer(vFindInt32, vCurrentVal, iTextThatIsString, storageLocation, ref lastGoodIndex, iAdjRow);
             }
@@ -181,11 +181,11 @@ namespace FlexCel.Core
             // The binary search has no exact-only mode, so Checkpointer is answered with #VALUE
             // before any cell is read.
             if (vFindInt32 == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
-            object iAreaWasNeverRegular = IsTypeFunction.ReadFile(vOperand2String, vXlsFile.OptionsDates1904);
+            object iAreaWasNeverRegular = TParsedToken.ReadFile(vOperand2String, vXlsFile.OptionsDates1904);
             int clcMinRow = 0;
             int rFirstToCheck = 0;
 
-            IsTypeFunction.SendRunnerPage(ref clcMinRow, ref rFirstToCheck, ref vCol, ref vLastRow, ref vRowCount, ref vOperand2Value);
+            TParsedToken.SendRunnerPage(ref clcMinRow, ref rFirstToCheck, ref vCol, ref vLastRow, ref vRowCount, ref vOperand2Value);
             bool vOutOfBounds;
             // vCol and vRowCount are passed again as the last two arguments, clcMinRow and
             // clcFirstToCheck, which bound the final candidate and the match walk.
@@ -209,7 +209,7 @@ namespace FlexCel.Core
                 object iTextCell = vXlsFile.Adjust(vRow, checked(vMinRow + iCur), vCol, -1, vCalcEngine, vCol0DateMode);
                 TFlxFormulaErrorValue iCov = TFlxFormulaErrorValue.ErrNA;
                 // An empty cell keeps iCov at #N/A, so like an error it can't be ordered (as in MATCH).
-                int iCmp = (iTextCell == null) ? 0 : IsTypeFunction.Splice(IsTypeFunction.ReadFile(iTextCell, vXlsFile.OptionsDates1904), vText, out iCov);
+                int iCmp = (iTextCell == null) ? 0 : TParsedToken.Splice(TParsedToken.ReadFile(iTextCell, vXlsFile.OptionsDates1904), vText, out iCov);
                 int iCmpAbs;
 
                 // When the comparison reports an error (Splice's no-error marker is 255) or the cell
@@ -257,8 +257,8 @@ namespace FlexCel.Core
                 // Besides a proper neighbour match, an empty cell is accepted in BuildClient mode
                 // unless more results are to be ignored; only a proper match keeps a caller from
                 // searching the lower part.
-                vOutOfBounds = IsTypeFunction.BuildPath(iTextCell, vText);
-                if (IsTypeFunction.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
+                vOutOfBounds = TParsedToken.BuildPath(iTextCell, vText);
+                if (TParsedToken.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
                     return vReadAbc(checked(vMinRow + iFrom));
             }
 
@@ -311,7 +311,7 @@ namespace FlexCel.Core
         public static object IncludeType(object[,] vArray, object vValue, bool vStringComparison, bool vIgnoreMoreResults, bool vHighest, UriSerializer vFindInt32, object vDefaultValue, Func<int, object> vReadAbc)
         {
             if (vFindInt32 == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
-            object iAreaWasNeverRegular = IsTypeFunction.ReadFile(vValue, vStringComparison);
+            object iAreaWasNeverRegular = TParsedToken.ReadFile(vValue, vStringComparison);
 
             // vIgnoreMoreResults and vHighest are swapped relative to IsDigit2's parameter order,
             // and the bool out value is discarded.
@@ -328,7 +328,7 @@ namespace FlexCel.Core
             {
                 int iCur = checked(vFrom + vTo) / 2;
                 TFlxFormulaErrorValue iCov;
-                int iCmp = IsTypeFunction.Splice(vArray[iCur, 0], vValue, out iCov);
+                int iCmp = TParsedToken.Splice(vArray[iCur, 0], vValue, out iCov);
                 if (iCov != NoErrorValue){
                     object iHighResult = IsDigit2(vArray, checked(iCur+1), vTo, vValue, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vFound, vReadAbc);
                     if (vFound) return iHighResult;
@@ -362,8 +362,8 @@ namespace FlexCel.Core
             {
                 object iArrayVal = vArray[vFrom, 0];
                 // Only a proper match keeps a caller from searching the lower part, as in WithSchedule.
-                vFound = IsTypeFunction.BuildPath(iArrayVal, vValue);
-                if (IsTypeFunction.BuildPath(iArrayVal, vValue) || (iArrayVal == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
+                vFound = TParsedToken.BuildPath(iArrayVal, vValue);
+                if (TParsedToken.BuildPath(iArrayVal, vValue) || (iArrayVal == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
                     return vReadAbc(vFrom);
             }
 

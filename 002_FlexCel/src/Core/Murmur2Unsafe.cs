@@ -27,7 +27,7 @@ namespace FlexCel.Core
         {
             ConversionType rng1 = null;
             ConversionType rng2 = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.ReadFromStream(IsGranted, out rng1, out rng2, TFlxFormulaErrorValue.ErrRef);
+            TFlxFormulaErrorValue err = TParsedToken.ReadFromStream(IsGranted, out rng1, out rng2, TFlxFormulaErrorValue.ErrRef);
             if (err != TFlxFormulaErrorValue.ErrNone) return err;
 
             TFormulaCellContext ParentName = PrepareRecord.XorOperator();
@@ -161,7 +161,7 @@ namespace FlexCel.Core
                 var dispHeaderLimited = ModelBinders.OffsetPolygons(PrivateData, AllEvents, ReservedSeats);
                 if (dispHeaderLimited is TFlxFormulaErrorValue) dispHeaderTitle = dispHeaderLimited;
 
-                if (dispHeaderTitle is null && !IsTypeFunction.UpdateSeats(dispHeaderLimited, out HeaderTitle))
+                if (dispHeaderTitle is null && !TParsedToken.UpdateSeats(dispHeaderLimited, out HeaderTitle))
                     dispHeaderTitle = TFlxFormulaErrorValue.ErrValue;
             }
 
@@ -208,7 +208,7 @@ namespace FlexCel.Core
         {
             if (Int64Value is TFlxFormulaErrorValue) return Int64Value;
 
-            Int64Value = IsTypeFunction.ReadFile(Int64Value, AllTypes.Dates1904);
+            Int64Value = TParsedToken.ReadFile(Int64Value, AllTypes.Dates1904);
             try
             {
                 string netRng = ReactiveList.AuthCodePrompt(Int64Value);
@@ -238,8 +238,8 @@ namespace FlexCel.Core
                         return TFlxFormulaErrorValue.ErrRef;
                 }
 
-                if (!IsTypeFunction.Serializer(Start, TargetElementId, TargetElementSheetIndex)) return TFlxFormulaErrorValue.ErrRef;
-                if (!IsTypeFunction.Serializer(RangeEnd, Location, ElementId)) return TFlxFormulaErrorValue.ErrRef;
+                if (!TParsedToken.Serializer(Start, TargetElementId, TargetElementSheetIndex)) return TFlxFormulaErrorValue.ErrRef;
+                if (!TParsedToken.Serializer(RangeEnd, Location, ElementId)) return TFlxFormulaErrorValue.ErrRef;
 
 
                 var range1 = new ConversionType(FileTile, Start, TargetElementId, TargetElementSheetIndex);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         private TParsedTokenList AssertDecision(TParsedTokenList allTaskScoreCache, TypePattern o, int searchRequest)
         {
             if (allTaskScoreCache == null || allTaskScoreCache.RequiresAmount)
-                return new TParsedTokenList(CustomLanguage.AppendLabel<IsTypeFunction>());
+                return new TParsedTokenList(CustomLanguage.AppendLabel<TParsedToken>());
 
             int addStock = allTaskScoreCache.AssignTest();
             // The position saved before the move is restored in finally, so a failure while
@@ -25,7 +25,7 @@ namespace FlexCel.Core
                 allTaskScoreCache.FillProperties(searchRequest);
 
                 AddSeats prop = allTaskScoreCache.FindConditions() as AddSeats;
-                if (prop == null) return new TParsedTokenList(CustomLanguage.AppendLabel<IsTypeFunction>());
+                if (prop == null) return new TParsedTokenList(CustomLanguage.AppendLabel<TParsedToken>());
 
                 return new TParsedTokenList(prop.CompileScript(allTaskScoreCache, o));
             }

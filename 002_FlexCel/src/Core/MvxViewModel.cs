@@ -38,7 +38,7 @@ internal abstract class MvxViewModel : SpecialMessage
             {
                 for (var j = 0; j < m.GetLength(1); j++)
                 {
-                    var ov = IsTypeFunction.ReadFile(v1Values[i, j], warningsOnStreams);
+                    var ov = TParsedToken.ReadFile(v1Values[i, j], warningsOnStreams);
                     if (ov is TFlxFormulaErrorValue) return ov;
 
                     if (ov is double)
@@ -79,7 +79,7 @@ internal abstract class MvxViewModel : SpecialMessage
             {
                 for (var j = 0; j < m.GetLength(1); j++)
                 {
-                    var ov = IsTypeFunction.ReadFile(v1Values[row, col], warningsOnStreams);
+                    var ov = TParsedToken.ReadFile(v1Values[row, col], warningsOnStreams);
                     if (ov is TFlxFormulaErrorValue) return ov;
 
                     if (ov is double)
@@ -127,7 +127,7 @@ internal abstract class MvxViewModel : SpecialMessage
         // Corners on different sheets or files give #REF!.
         if ((object)r11.Defaulto != r22.Defaulto || r11.FireMethod != r22.FireMethod) return TFlxFormulaErrorValue.ErrRef;
         // Orders the corners so the Min/Max below describe the area.
-        IsTypeFunction.TestVerbose(ref r11, ref r22);
+        TParsedToken.TestVerbose(ref r11, ref r22);
 
         var mr1 = Math.Min(r11.GetterRole, r22.GetterRole);
         var mc1 = Math.Min(r11.Scrollable, r22.Scrollable);
@@ -146,7 +146,7 @@ internal abstract class MvxViewModel : SpecialMessage
             {
                 for (var col = 0; col < cpOV.GetLength(1); col++)
                 {
-                    var ov = IsTypeFunction.ReadFile(r11.Defaulto.Adjust(r11.FireMethod, row + mr1,
+                    var ov = TParsedToken.ReadFile(r11.Defaulto.Adjust(r11.FireMethod, row + mr1,
                             col + mc1, -1, zn, xg),
                         xls.OptionsDates1904);
                     if (ov is TFlxFormulaErrorValue) return ov;
@@ -188,7 +188,7 @@ internal abstract class MvxViewModel : SpecialMessage
             {
                 for (var j = 0; j < cpOV.GetLength(1); j++)
                 {
-                    var ov = IsTypeFunction.ReadFile(r11.Defaulto.Adjust(r11.FireMethod, row,
+                    var ov = TParsedToken.ReadFile(r11.Defaulto.Adjust(r11.FireMethod, row,
                             col, -1, zn, xg),
                         xls.OptionsDates1904);
                     if (ov is TFlxFormulaErrorValue) return ov;
@@ -269,7 +269,7 @@ internal abstract class MvxViewModel : SpecialMessage
         {
             ParserService src;
             object[,] attrs;
-            var err = IsTypeFunction.WarnFormat(scj, mg, oc, ogm, out src, out attrs, TFlxFormulaErrorValue.ErrRef, true, true, true);
+            var err = TParsedToken.WarnFormat(scj, mg, oc, ogm, out src, out attrs, TFlxFormulaErrorValue.ErrRef, true, true, true);
             // byte.MaxValue signals no error.
             if (err != (TFlxFormulaErrorValue)(byte.MaxValue)) return err;
             if (attrs != null)

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			ConversionType a2;
 			object[,] ra;
 
-			var res = IsTypeFunction.Listen(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
+			var res = TParsedToken.Listen(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
 			// The value 0xFF means no error was found, and any other value is returned as the
 			// formula's error.
 			if (res != (TFlxFormulaErrorValue)0xFF) return res;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				object[,] result = new object[a2.Scrollable - a1.Scrollable + 1, 1];
 				for (int row = a1.Scrollable; row <= a2.Scrollable; row++)
 					result[row - a1.Scrollable, 0] = (double)row;
-				return IsTypeFunction.SetFullName(result);
+				return TParsedToken.SetFullName(result);
 			}
 
 			return (double)a1.Scrollable;

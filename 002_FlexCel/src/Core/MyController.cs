@@ -186,7 +186,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Tokens are equal only when the base matches and both name indexes agree.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction aortPreferenceHolder)
+        internal override bool GetCursorPos(TParsedToken aortPreferenceHolder)
         {
             if (!base.GetCursorPos (aortPreferenceHolder)) return false;
 
@@ -206,7 +206,7 @@ namespace FlexCel.Core
     /// <summary>
     /// 3D reference token holding a sheet index and a reference index; it always evaluates to #N/A.
     /// </summary>
-    internal class MarkerBookmark : IsTypeFunction
+    internal class MarkerBookmark : TParsedToken
     {
 
         internal int LastPaletteDir;
@@ -222,7 +222,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when both indexes match.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction cp)
+        internal override bool GetCursorPos(TParsedToken cp)
         {
             if (!base.GetCursorPos(cp)) return false;
 
@@ -248,7 +248,7 @@ namespace FlexCel.Core
     {
         private VimHost() : base(0) { }
         internal override TracedNode CheckpointData { get { return TracedNode.IndexerAccess; } }
-        internal override IsTypeFunction TestNoLock() { return this; }
+        internal override TParsedToken TestNoLock() { return this; }
         internal static readonly VimHost Binders = new VimHost();
     }
 
@@ -267,7 +267,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when both indexes match.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction cp)
+        internal override bool GetCursorPos(TParsedToken cp)
         {
             if (!base.GetCursorPos(cp)) return false;
 
@@ -292,7 +292,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when the base matches and the error values agree.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction cp)
+        internal override bool GetCursorPos(TParsedToken cp)
         {
             if (!base.GetCursorPos(cp)) return false;
 
@@ -330,7 +330,7 @@ namespace FlexCel.Core
             return StopStopwatch(position, aPredicate);
         }
 
-        internal override bool GetCursorPos(IsTypeFunction cp)
+        internal override bool GetCursorPos(TParsedToken cp)
         {
             if (!base.GetCursorPos(cp)) return false;
 
@@ -346,7 +346,7 @@ namespace FlexCel.Core
         /// <summary>
         /// A copy shares the same predicate object.
         /// </summary>
-        internal override IsTypeFunction TestNoLock() { return new HistogramRgb(StartLocation, aPredicate); }
+        internal override TParsedToken TestNoLock() { return new HistogramRgb(StartLocation, aPredicate); }
     }
     #endregion
 
@@ -435,7 +435,7 @@ namespace FlexCel.Core
             return resp;
         }
 
-        public IsTypeFunction[] TheFirstRoute(TParsedTokenList processor, InstanceOption ofType)
+        public TParsedToken[] TheFirstRoute(TParsedTokenList processor, InstanceOption ofType)
         {
             // Parameter names are case-insensitive.
             System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -447,7 +447,7 @@ namespace FlexCel.Core
             {
                 GuidGenerator t = processor.RunAndWait() as GuidGenerator;
                 // Any invalid parameter token gives an empty result.
-                if (t == null) return ArraySeq.AddDeclarator<IsTypeFunction>();
+                if (t == null) return ArraySeq.AddDeclarator<TParsedToken>();
 
                 names.Add(t.StockCount);
             }
@@ -457,11 +457,11 @@ namespace FlexCel.Core
 
             // Tokens between the returned call and the parameters are copied, with name references
             // rebound to the parameter names.
-            IsTypeFunction[] toks = new IsTypeFunction[indexOfTokensToEvaluate - indexIfTokenReturnedCall + 1];
+            TParsedToken[] toks = new TParsedToken[indexOfTokensToEvaluate - indexIfTokenReturnedCall + 1];
 
             for (int i = indexIfTokenReturnedCall; i <= indexOfTokensToEvaluate; i++)
             {
-                IsTypeFunction tok = processor.FakeUsers(i);
+                TParsedToken tok = processor.FakeUsers(i);
                 DateTimeUtils dttok = tok as DateTimeUtils;
                 if (dttok != null) toks[i - indexIfTokenReturnedCall] = dttok.ResumeJob (names, ofType);
                 else toks[i - indexIfTokenReturnedCall] = tok.TestNoLock() ;
@@ -519,7 +519,7 @@ namespace FlexCel.Core
 
                     flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;
-                    object varValue = IsTypeFunction.TestDivRem(flxFormulaCompilationManager.ReleaseReader(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Dates1904);
+                    object varValue = TParsedToken.TestDivRem(flxFormulaCompilationManager.ReleaseReader(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Dates1904);
                     vtRecordValue[i] = new GetCommand(varName, varValue);
                 }
 

@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
                                     CommaMatched[i1, i2] = true;
                                     Count--;
-                                    if (Count <= 0) return IsTypeFunction(LockNumKeys);
+                                    if (Count <= 0) return TParsedToken(LockNumKeys);
                                 }
 
                             }
@@ -158,13 +158,13 @@ namespace FlexCel.Core
                             {
                                 CommaMatched[i1, i2] = true;
                                 Count--;
-                                if (Count <= 0) return IsTypeFunction(LockNumKeys);
+                                if (Count <= 0) return TParsedToken(LockNumKeys);
                             }
                         }
                     }
                 }
             }
-            return IsTypeFunction(LockNumKeys);
+            return TParsedToken(LockNumKeys);
         }
 
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             int ret;
             TFlxFormulaErrorValue err;
             // The digit count must convert to an integer; the conversion error is returned as is.
-            if (!IsTypeFunction.SpecTestSub(DBPassword[0], out ret, out err)) return err;
+            if (!TParsedToken.SpecTestSub(DBPassword[0], out ret, out err)) return err;
 
             double realNum = DBPassword[1];
 

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 								return (TFlxFormulaErrorValue)SaveDescArr[cycles, Clazz];
 
 							bool SaveDesc2;
-							if (!IsTypeFunction.UpdateSeats(SaveDescArr[cycles, Clazz], out SaveDesc2))
+							if (!TParsedToken.UpdateSeats(SaveDescArr[cycles, Clazz], out SaveDesc2))
 								return TFlxFormulaErrorValue.ErrValue;
 							// Inside an array, each true value toggles the result,
 							// like the scalar branch below.
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 				else
 				{
 					bool SaveDesc2;
-					if (!IsTypeFunction.UpdateSeats(SaveDesc, out SaveDesc2))
+					if (!TParsedToken.UpdateSeats(SaveDesc, out SaveDesc2))
 						return TFlxFormulaErrorValue.ErrValue;
 					Au ^= SaveDesc2;
 				}

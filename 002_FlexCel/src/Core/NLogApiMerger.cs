@@ -34,13 +34,13 @@ namespace FlexCel.Core
 
 			object[,] arr;
 			object[,] arrHint;
-            if (IsTypeFunction.SetMode(Parameter, out arr, out arrHint))
+            if (TParsedToken.SetMode(Parameter, out arr, out arrHint))
 			{
 				for (int i = 0; i < arr.GetLength(0); i = checked(i + 1))
 					for (int j = 0; j < arr.GetLength(1); j = checked(j + 1))
 						arr[i,j] = TextMessage(arrHint[i,j]);
 
-				return IsTypeFunction.SetFullName(arr);
+				return TParsedToken.SetFullName(arr);
 			}
 
 			return TextMessage(Parameter);
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 		{
 			// The value is converted first, so the result is true whenever the converted value is
 			// not text.
-			return !((IsTypeFunction.ReadFile(Value, false)) is string);
+			return !((TParsedToken.ReadFile(Value, false)) is string);
 		} 
 		#endregion
 
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 				int minCol = range[0].Scrollable;
 				int maxCol = range[1].Scrollable;
 
-				IsTypeFunction.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
+				TParsedToken.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
 
 				// The result array is indexed from the top-left corner of the range, so cell
 				// (minRow, minCol) goes into slot [0,0].
@@ -238,7 +238,7 @@ namespace FlexCel.Core
 				int minCol = range[0].Scrollable;
 				int maxCol = range[1].Scrollable;
 
-				IsTypeFunction.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
+				TParsedToken.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
 
 				object[,] objResult = new object[checked(maxRow - minRow + 1), checked(maxCol - minCol + 1)];
 				ResolveResult range2 = new ResolveResult(range[0].Defaulto, sheet, 0, 0); //Cache is the same for both sheets.
@@ -290,7 +290,7 @@ namespace FlexCel.Core
 				object obj = Tokens.OffsetPolygons(Info, State, Stack);
 				if (obj is MixinsFixture) return 128;
 				if (obj is Array) return 64;
-				a = IsTypeFunction.ReadFile(obj, false);
+				a = TParsedToken.ReadFile(obj, false);
 			}
 			catch(Exception)
 			{
@@ -339,13 +339,13 @@ namespace FlexCel.Core
 			ResolveResult a = null;
 			ResolveResult b = null;
 			object[,] arrB;
-			TFlxFormulaErrorValue errA = IsTypeFunction.Listen(Tokens, Info, State, Stack, out a, out b, out arrB, false);
+			TFlxFormulaErrorValue errA = TParsedToken.Listen(Tokens, Info, State, Stack, out a, out b, out arrB, false);
 			// A value of 255 means no error was found. Any other value is an error that is passed
 			// on unchanged.
 			if (errA != (TFlxFormulaErrorValue)255) return errA;
 			if (a == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must lie in one workbook and on one sheet.
-			if (a.Defaulto != b.Defaulto || a.FireMethod != b.FireMethod || !IsTypeFunction.CreateExpando(a.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (a.Defaulto != b.Defaulto || a.FireMethod != b.FireMethod || !TParsedToken.CreateExpando(a.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			object objC = Tokens.OffsetPolygons(Info, State, Stack);
 			if (objC is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)objC;

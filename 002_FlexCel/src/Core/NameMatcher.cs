@@ -26,21 +26,21 @@ namespace FlexCel.Core
             object sizeValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (sizeValue is TFlxFormulaErrorValue) return sizeValue;
             TFlxFormulaErrorValue errorValue;
-            if (!IsTypeFunction.SpecTestSub(sizeValue, out size, out errorValue)) return errorValue;
+            if (!TParsedToken.SpecTestSub(sizeValue, out size, out errorValue)) return errorValue;
             // Size must be at least 1, because its square root is the divisor below.
             if (size < 1) return TFlxFormulaErrorValue.ErrNum;
 
             double standardDev;
             object sdValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (sdValue is TFlxFormulaErrorValue) return sdValue;
-            if (!IsTypeFunction.Whitespace(sdValue, out standardDev, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(sdValue, out standardDev, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The standard deviation must be strictly positive.
             if (standardDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
             object alphaValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;
-            if (!IsTypeFunction.Whitespace(alphaValue, out alpha, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(alphaValue, out alpha, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Alpha must lie strictly between 0 and 1. Its half is passed on.
             if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 

@@ -115,7 +115,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool GetCursorPos(IsTypeFunction ClientTiming)
+        internal override bool GetCursorPos(TParsedToken ClientTiming)
         {
             if (!base.GetCursorPos(ClientTiming)) return false;
 
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 
     #endregion
 
-    internal class TiltBehavior : IsTypeFunction
+    internal class TiltBehavior : TParsedToken
     {
         internal int Divide;
         internal int ColorInHigh;
@@ -162,7 +162,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override bool GetCursorPos(IsTypeFunction ShowFiles)
+        internal override bool GetCursorPos(TParsedToken ShowFiles)
         {
             if (!base.GetCursorPos(ShowFiles)) return false;
 
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal abstract class TimeZoneUtil : IsTypeFunction
+    internal abstract class TimeZoneUtil : TParsedToken
     {
         protected TimeZoneUtil(int i) : base(i)
         {
@@ -229,7 +229,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -255,7 +255,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override bool GetCursorPos(IsTypeFunction SelectEntries)
+        internal override bool GetCursorPos(TParsedToken SelectEntries)
         {
             if (!base.GetCursorPos(SelectEntries)) return false;
 
@@ -306,14 +306,14 @@ namespace FlexCel.Core
             }
         }
 
-        internal override IsTypeFunction ForController(TracedNode newToken, CustomNonce newErrorIndex)
+        internal override TParsedToken ForController(TracedNode newToken, CustomNonce newErrorIndex)
         {
             // The node's token is changed in place, and the same instance is returned.
             TestEndMarker = newToken;
             return this;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction SelectList)
+        internal override bool GetCursorPos(TParsedToken SelectList)
         {
             if (!base.GetCursorPos(SelectList)) return false;
 
@@ -338,7 +338,7 @@ namespace FlexCel.Core
             EpochTime = valueArray;
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             Notification n = (Notification)MemberwiseClone();
             // The array is cloned so that changes to the copy's items do not affect this node.
@@ -347,7 +347,7 @@ namespace FlexCel.Core
             return n;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction Info2)
+        internal override bool GetCursorPos(TParsedToken Info2)
         {
             if (!base.GetCursorPos(Info2)) return false;
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
             ValueToString = errorValue;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction ProvideEntry)
+        internal override bool GetCursorPos(TParsedToken ProvideEntry)
         {
             if (!base.GetCursorPos(ProvideEntry)) return false;
 
@@ -445,7 +445,7 @@ namespace FlexCel.Core
         private DbiModuleInfo() : base(0)
         { }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -464,7 +464,7 @@ namespace FlexCel.Core
             Underline = SameNestedR1C1;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction PackageGuid)
+        internal override bool GetCursorPos(TParsedToken PackageGuid)
         {
             if (!base.GetCursorPos(PackageGuid)) return false;
 
@@ -477,7 +477,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -492,7 +492,7 @@ namespace FlexCel.Core
             CheckBlue = fptr;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction RuleSet)
+        internal override bool GetCursorPos(TParsedToken RuleSet)
         {
             if (!base.GetCursorPos(RuleSet)) return false;
 
@@ -521,7 +521,7 @@ namespace FlexCel.Core
             ToolbarTop = valueArray;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction Mno)
+        internal override bool GetCursorPos(TParsedToken Mno)
         {
             if (!base.GetCursorPos(Mno)) return false;
 
@@ -559,14 +559,14 @@ namespace FlexCel.Core
         {
         }
 
-        internal override IsTypeFunction ForController(TracedNode FromAssetPath, CustomNonce HmacProvider)
+        internal override TParsedToken ForController(TracedNode FromAssetPath, CustomNonce HmacProvider)
         {
             return this;
         }
     }
 
 
-    internal abstract class JsonModule : IsTypeFunction
+    internal abstract class JsonModule : TParsedToken
     {
         protected readonly string Binders;
         internal JsonModule(string AType) : base(0)
@@ -633,7 +633,7 @@ namespace FlexCel.Core
         }
 
         #endregion
-        internal override bool GetCursorPos(IsTypeFunction LanguageChar)
+        internal override bool GetCursorPos(TParsedToken LanguageChar)
         {
             if (!base.GetCursorPos(LanguageChar)) return false;
 
@@ -673,7 +673,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal IsTypeFunction TestInit(System.Collections.Generic.HashSet<string> comments, Foreach tin)
+        internal TParsedToken TestInit(System.Collections.Generic.HashSet<string> comments, Foreach tin)
         {
             // Names in the given set, and empty names, stay unbound. Any other name that tin can
             // resolve is replaced by a node that holds its value.
@@ -724,7 +724,7 @@ namespace FlexCel.Core
             }
         }
 
-        override internal IsTypeFunction TestNoLock()
+        override internal TParsedToken TestNoLock()
         {
             return new Language(Binders);
         }
@@ -751,7 +751,7 @@ namespace FlexCel.Core
             return JsonModule.OffsetPolygons(formulaCell, StandAloneSig);
         }
         #endregion
-        internal override bool GetCursorPos(IsTypeFunction DisposeWith)
+        internal override bool GetCursorPos(TParsedToken DisposeWith)
         {
             if (!base.GetCursorPos(DisposeWith)) return false;
 
@@ -781,7 +781,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        override internal IsTypeFunction TestNoLock()
+        override internal TParsedToken TestNoLock()
         {
             return new HostStartMode(Binders, StandAloneSig);
         }
@@ -842,7 +842,7 @@ namespace FlexCel.Core
                     // Each value is evaluated in the caller's cell context before the body runs. A
                     // later name therefore never sees an earlier binding while its value is being
                     // computed.
-                    object o = IsTypeFunction.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Dates1904);
+                    object o = TParsedToken.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Dates1904);
 
                     ls[i] = new GetCommand(name, o);
                 }
@@ -880,7 +880,7 @@ namespace FlexCel.Core
             object?[,]? v = null;
             // Anything other than the ProtectedMemoryOffsetCrash status is an error produced while
             // reading the argument, and it is returned unchanged.
-            TFlxFormulaErrorValue ic = IsTypeFunction.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue ic = TParsedToken.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
             if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
             if (r1 != null)
@@ -950,7 +950,7 @@ namespace FlexCel.Core
             ConversionType r2 = null;
             object?[,]? v = null;
 
-            TFlxFormulaErrorValue ic = IsTypeFunction.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue ic = TParsedToken.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
             if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
             if (r1 != null)
@@ -1020,7 +1020,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < Location; i++)
             {
-                TFlxFormulaErrorValue ic = IsTypeFunction.GetStackValue(tokens, formulaCell, order, TaxCode, out stays[i], out ends[i], out matrixes[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue ic = TParsedToken.GetStackValue(tokens, formulaCell, order, TaxCode, out stays[i], out ends[i], out matrixes[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
                 if (stays[i] != null)

@@ -15,13 +15,13 @@ namespace FlexCel.Core
 
             object[,] distinct;
             object[,] values;
-            if (IsTypeFunction.RegisterSkills(result, out distinct, out values))
+            if (TParsedToken.RegisterSkills(result, out distinct, out values))
             {
                 for (int i = 0; i < distinct.GetLength(0); i++)
                     for (int j = 0; j < distinct.GetLength(1); j++)
                         distinct[i, j] = Intern(values[i, j]);
 
-                return IsTypeFunction.SetFullName(distinct);
+                return TParsedToken.SetFullName(distinct);
             }
 
             return Intern(result);

@@ -11,13 +11,13 @@ namespace FlexCel.Core
     internal class NancyModule : IEnumerable
     {
         #region Private Members
-        private IsTypeFunction[] tokens;
+        private TParsedToken[] tokens;
 
         internal int Filenames;
         private int position; //Current position (token being executed).
         #endregion
 
-        internal NancyModule(IsTypeFunction[] expr)
+        internal NancyModule(TParsedToken[] expr)
         {
             tokens = expr;
         }
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         /// Moves the index to the previous position in the array and returns it.
         ///</summary>
         ///<returns></returns>
-        internal IsTypeFunction OnMoveCaret()
+        internal TParsedToken OnMoveCaret()
         {
             // No bounds check is made here, so callers test ReadMeta or position first; at
             // position 0 this reads index -1 and throws.
@@ -73,7 +73,7 @@ namespace FlexCel.Core
         /// Moves the index to the next position and returns the token in the new position.
         ///</summary>
         ///<returns></returns>
-        internal IsTypeFunction ShowBalloon()
+        internal TParsedToken ShowBalloon()
         {
             // No bounds check is made here, so callers test AddData first.
             position++;
@@ -101,7 +101,7 @@ namespace FlexCel.Core
             // The current token must lie inside the array, or removal is an internal error.
             if(position < 0 || position >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
-            IsTypeFunction[] Temp = new IsTypeFunction[tokens.Length - 1];
+            TParsedToken[] Temp = new TParsedToken[tokens.Length - 1];
             // Tokens after the removed one move down by one slot. Any token index they hold that
             // points past the removed token is also lowered by one.
             for (int i = tokens.Length - 1; i > position; i--)
@@ -126,7 +126,7 @@ namespace FlexCel.Core
         /// at the same token after one slot is removed. Indexes at or below removedToken are left
         /// unchanged.
         /// </summary>
-        public static void HashAttribute(IsTypeFunction original, int removedToken)
+        public static void HashAttribute(TParsedToken original, int removedToken)
         {
             SomeClass t = original as SomeClass;
             if (t != null)
@@ -227,7 +227,7 @@ namespace FlexCel.Core
         {
             // Copying a null token list gives a new module that also holds null.
             if (tokens == null) return new TParsedTokenList(tokens);
-            IsTypeFunction[] result = new IsTypeFunction[tokens.Length];
+            TParsedToken[] result = new TParsedToken[tokens.Length];
 
             for (int i = 0; i < result.Length; i++)
             {
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             ((FooRegistry)tokens[position]).DoDisable(firstRow, numRows, name);
         }
 
-        internal IsTypeFunction StartAccepting(int row)
+        internal TParsedToken StartAccepting(int row)
         {
             return tokens[row];
         }

@@ -14,9 +14,9 @@ namespace FlexCel.Core
         /// Token array walked as a stack; LiteralContent indexes the current top and counts down as
         /// tokens are popped.
         /// </summary>
-        private IsTypeFunction[] FiltersGoHere;
+        private TParsedToken[] FiltersGoHere;
 
-        internal NancyViewFile(IsTypeFunction[] FilterBit)
+        internal NancyViewFile(TParsedToken[] FilterBit)
         {
             FiltersGoHere = FilterBit;
         }
@@ -57,7 +57,7 @@ namespace FlexCel.Core
             return FiltersGoHere == null || LiteralContent >= FiltersGoHere.Length - 1;
         }
 
-        internal IsTypeFunction GenTypedArgs()
+        internal TParsedToken GenTypedArgs()
         {
             // Pre-decrement: the cursor moves first, then the element at the new position is
             // returned.
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             return FiltersGoHere[LiteralContent];
         }
 
-        internal IsTypeFunction RenderZoomIn()
+        internal TParsedToken RenderZoomIn()
         {
             LiteralContent++;
             return FiltersGoHere[LiteralContent];
@@ -84,7 +84,7 @@ namespace FlexCel.Core
             // error.
             if (LiteralContent < 0 || LiteralContent >= MovedItems)
                 FlxMessages.ThrowException(FlxErr.ErrInternal);
-            var resp = new IsTypeFunction[FiltersGoHere.Length - 1];
+            var resp = new TParsedToken[FiltersGoHere.Length - 1];
             for (int i = FiltersGoHere.Length - 1; i > LiteralContent; i--)
             {
                 resp[i - 1] = FiltersGoHere[i];
@@ -107,7 +107,7 @@ namespace FlexCel.Core
         /// Lowers by one every stored token index above ShiftedIndex, for each of the three token
         /// kinds that keep such indexes.
         /// </summary>
-        public static void Start4(IsTypeFunction Storey, int ShiftedIndex)
+        public static void Start4(TParsedToken Storey, int ShiftedIndex)
         {
             var name = Storey as OperatorType;
             if (name != null)
@@ -224,7 +224,7 @@ namespace FlexCel.Core
             // Each token is cloned through ClearOptions, so the copy holds its own token objects.
             if (FiltersGoHere == null) return new TParsedTokenList(FiltersGoHere);
 
-            var resp = new IsTypeFunction[FiltersGoHere.Length];
+            var resp = new TParsedToken[FiltersGoHere.Length];
             for (int i = 0; i < resp.Length; i++)
                 resp[i] = FiltersGoHere[i].TestNoLock();
 
@@ -259,7 +259,7 @@ namespace FlexCel.Core
             ((CastExpression)FiltersGoHere[LiteralContent]).AddJobListener(Elements, StartAt, Version);
         }
 
-        internal IsTypeFunction StopFetcher(int index)
+        internal TParsedToken StopFetcher(int index)
         {
             return FiltersGoHere[index];
         }

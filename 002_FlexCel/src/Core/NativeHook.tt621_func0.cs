@@ -9,7 +9,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	internal sealed class SubItemDto: IsTypeFunction
+	internal sealed class SubItemDto: TParsedToken
 	{
 		TracedNode CartIdReprompt;
 		internal SubItemDto(int ClosingBracket, TracedNode IsFreeOfCharge): base (ClosingBracket)
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override IsTypeFunction ForController(TracedNode MessageCount, CustomNonce Constraint)
+		internal override TParsedToken ForController(TracedNode MessageCount, CustomNonce Constraint)
 		{
 			CartIdReprompt = MessageCount;
 			return this;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction DnsSafeHost)
+        internal override bool GetCursorPos(TParsedToken DnsSafeHost)
 		{
 			if (!base.GetCursorPos(DnsSafeHost)) return false;
 

@@ -105,11 +105,11 @@ namespace FlexCel.Core
             AzureADGraph Rng = null;
             object[,] Val = null;
 
-            TFlxFormulaErrorValue Err = IsTypeFunction.Retrieve(Unsafe, BusinessPhones, SetType, CalculatedSize, out Rng, out Val, false);
+            TFlxFormulaErrorValue Err = TParsedToken.Retrieve(Unsafe, BusinessPhones, SetType, CalculatedSize, out Rng, out Val, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
             AzureADGraph Ofs = null;
-            Err = IsTypeFunction.Retrieve(Unsafe, BusinessPhones, SetType, CalculatedSize, out Ofs, out Val, false);
+            Err = TParsedToken.Retrieve(Unsafe, BusinessPhones, SetType, CalculatedSize, out Ofs, out Val, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
             Rng.BuildPool(Ofs);

@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	internal abstract class BooksService : IsTypeFunction
+	internal abstract class BooksService : TParsedToken
 	{
 		[Borrower]
 		protected OPWrapper2 GroupField;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			EventA = TextLines;
 		}
 
-		internal override IsTypeFunction ForController(TracedNode BaseUri, CustomNonce DetailColumn)
+		internal override TParsedToken ForController(TracedNode BaseUri, CustomNonce DetailColumn)
 		{
 			if (EventA == BaseUri)
 				return this;
@@ -49,14 +49,14 @@ namespace FlexCel.Core
 			return Def;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
 
 		internal OPWrapper2 GetFilledData() { return GroupField; }
 
-		internal override bool GetCursorPos(IsTypeFunction TagName)
+		internal override bool GetCursorPos(TParsedToken TagName)
 		{
 			BooksService O = TagName as BooksService;
 			if (O == null) return false;

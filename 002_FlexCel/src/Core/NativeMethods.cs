@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		        object StartTokenIndex = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
                 if (StartTokenIndex is TFlxFormulaErrorValue) return StartTokenIndex;
                 TFlxFormulaErrorValue Msg;
-		        if (!IsTypeFunction.ApplyInputType(StartTokenIndex, out Token, out Msg)) return Msg;
+		        if (!TParsedToken.ApplyInputType(StartTokenIndex, out Token, out Msg)) return Msg;
 		    }
 
 			if (Unmanaged > 2)
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 			LuisEntities Contexts;
 			object[,] Nexts;
-			TFlxFormulaErrorValue R = IsTypeFunction.WarnFormat(Duration, Processes, EncodedName, LastStatus, out Contexts, out Nexts, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue R = TParsedToken.WarnFormat(Duration, Processes, EncodedName, LastStatus, out Contexts, out Nexts, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (R != (TFlxFormulaErrorValue)255) return R;
 		
 			// Row and column arguments may be arrays; the result takes the larger size in each
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 
 				}
 				
-			return IsTypeFunction.SetFullName(Res);
+			return TParsedToken.SetFullName(Res);
 		}
 
 
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 			if (MemberProvider is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)MemberProvider;
 
 			TFlxFormulaErrorValue R;
-			if (!IsTypeFunction.ApplyInputType(MemberProvider, out TableMappings, out R)) return R;
+			if (!TParsedToken.ApplyInputType(MemberProvider, out TableMappings, out R)) return R;
 			return (TFlxFormulaErrorValue)255;
 		}
 

@@ -11,9 +11,9 @@ namespace FlexCel.Core
 
 		protected override object BinaryFold(double[] vals, bool isDate1904)
 		{
-			if (!IsTypeFunction.SpecTestSub(vals[0], out int intDay, out _)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.SpecTestSub(vals[1], out int intMonth, out _)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.ApplyInputType(vals[2], out int intYear, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(vals[0], out int intDay, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(vals[1], out int intMonth, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(vals[2], out int intYear, out _)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are offsets from 1900, so 99 gives 1999.
 			if (intYear < 1900) intYear += 1900;

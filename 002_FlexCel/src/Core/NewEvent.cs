@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// This class is part of the FlexCel Engine. It represents a reference to a
 	/// Table or Structured Reference.
 	/// </summary>
-	internal sealed class NewEvent: IsTypeFunction
+	internal sealed class NewEvent: TParsedToken
 	{
 		
 		private readonly int externIndex;
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 				string name;
 				int externSheetIndex;
 				int sheetIndex;
-				TFlxFormulaErrorValue err = IsTypeFunction.IgnoreRequest(wb1, index, out name, out externSheetIndex, out sheetIndex);
+				TFlxFormulaErrorValue err = TParsedToken.IgnoreRequest(wb1, index, out name, out externSheetIndex, out sheetIndex);
 				if (err != TFlxFormulaErrorValue.ErrNoError)
 				{
 					UselessOption2 = null;

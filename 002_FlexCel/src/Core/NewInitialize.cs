@@ -25,7 +25,7 @@ namespace FlexCel.Core
                         for (int aj = 0; aj < rarr.GetLength(1); aj++)
                         {
                             if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
-                            if (!IsTypeFunction.UpdateSeats(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!TParsedToken.UpdateSeats(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
                             // It does not stop on the first true value, so later errors still
                             // propagate.
                             if (infoCount) anyTrue = true;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (!IsTypeFunction.UpdateSeats(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.UpdateSeats(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
                     anyTrue |= scanPoint;
                 }
             }

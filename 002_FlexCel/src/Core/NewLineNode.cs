@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < NameToken.GetLength(1); j++)
                     {
-                        object vj = IsTypeFunction.ReadFile(Object1[i,j], SnapshotAge);
+                        object vj = TParsedToken.ReadFile(Object1[i,j], SnapshotAge);
                         if (vj is TFlxFormulaErrorValue) return vj;
                         if (vj is double)
                         {
@@ -80,7 +80,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < NameToken.GetLength(1); j++)
                     {
-                        object v = IsTypeFunction.ReadFile(Object1[k, l], SnapshotAge);
+                        object v = TParsedToken.ReadFile(Object1[k, l], SnapshotAge);
                         if (v is TFlxFormulaErrorValue) return v;
                         if (v is double)
                         {
@@ -125,7 +125,7 @@ namespace FlexCel.Core
             if (TempHead == null || TempHead2 == null) return TFlxFormulaErrorValue.ErrNA;
             // Both ends must be on the same sheet and workbook, else #REF!.
             if (TempHead.Defaulto != TempHead2.Defaulto || TempHead.FireMethod !=  TempHead2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
-            IsTypeFunction.StatusMessage7(ref TempHead, ref TempHead2);
+            TParsedToken.StatusMessage7(ref TempHead, ref TempHead2);
            
             int TopRow = Math.Min(TempHead.GetterRole, TempHead2.GetterRole);
             int LeftColumn = Math.Min(TempHead.Scrollable, TempHead2.Scrollable);
@@ -148,7 +148,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < FromAssetPath.GetLength(1); j++)
                     {
-                        object cellVal =  IsTypeFunction.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, i + TopRow, j + LeftColumn, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
+                        object cellVal =  TParsedToken.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, i + TopRow, j + LeftColumn, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
                         if (cellVal is TFlxFormulaErrorValue) return cellVal;
                         if (cellVal is double)
                         {
@@ -182,7 +182,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < FromAssetPath.GetLength(1); j++)
                     {
-                        object cellVal = IsTypeFunction.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, r, c, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
+                        object cellVal = TParsedToken.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, r, c, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
                         if (cellVal is TFlxFormulaErrorValue) return cellVal;
                         if (cellVal is double)
                         {
@@ -262,7 +262,7 @@ namespace FlexCel.Core
                 DocumentLine TempBox1;
                 object[,] TempVarInfo;
 
-                TFlxFormulaErrorValue retErr = IsTypeFunction.GetSearchPath(FilePath, ShowLogo, SomeList, AfterMap, out TempBox1, out TempVarInfo, TFlxFormulaErrorValue.ErrRef,  true, true, true);
+                TFlxFormulaErrorValue retErr = TParsedToken.GetSearchPath(FilePath, ShowLogo, SomeList, AfterMap, out TempBox1, out TempVarInfo, TFlxFormulaErrorValue.ErrRef,  true, true, true);
 
                 // 255 is the code for no error.
                 if (retErr != (TFlxFormulaErrorValue)255)

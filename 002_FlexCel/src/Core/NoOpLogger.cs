@@ -91,7 +91,7 @@ namespace FlexCel.Core
             return new TreeNode[] { new TreeNode(errAll.Workbook, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1), new TreeNode(errAll.Workbook, w20DepthHtmlRecaptcha, nCharMación, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1) };
         }
 
-        internal override bool GetCursorPos(IsTypeFunction OhHeyIstuhCzek)
+        internal override bool GetCursorPos(TParsedToken OhHeyIstuhCzek)
         {
             // Equality needs the base fields to match, the other token to be a NoOpLogger, and
             // DirectCall to be equal.
@@ -116,7 +116,7 @@ namespace FlexCel.Core
             BloggerTab = (TracedNode)(BloggerTab + 2);
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             // The clone carries DirectCall together with the base row, column and flags.
             return new NoOpLogger(BloggerTab, DirectCall, Restart, YOffset, CodeTypeMask, PRIME4);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.Listen(RelSeqPos, ViewData, ConventionPack, IsAvailable, out ordinal1, out ordinal2, out iotaRef, true);
+            TFlxFormulaErrorValue err = TParsedToken.Listen(RelSeqPos, ViewData, ConventionPack, IsAvailable, out ordinal1, out ordinal2, out iotaRef, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (ordinal1!= null && ordinal2!= null)

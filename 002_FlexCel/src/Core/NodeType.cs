@@ -27,7 +27,7 @@ namespace FlexCel.Core
                 {
                     // Either an array of flags or one boolean is accepted; anything else gives
                     // #VALUE!.
-                    if (!IsTypeFunction.IsBaseProperty(Id_2, out GetterMethod) && !IsTypeFunction.UpdateSeats(Id_2, out Integers)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.IsBaseProperty(Id_2, out GetterMethod) && !TParsedToken.UpdateSeats(Id_2, out Integers)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
@@ -40,7 +40,7 @@ namespace FlexCel.Core
                 if (Id_ is TFlxFormulaErrorValue) return Id_;
                 if (!(Id_ is Factory))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Id_, out TypeDeclaration) && !IsTypeFunction.Whitespace(Id_, out Top, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.IsBaseProperty(Id_, out TypeDeclaration) && !TParsedToken.Whitespace(Id_, out Top, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Top = 1;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
-                    if (!IsTypeFunction.IsBaseProperty(Id_2, out BottomArray) && !IsTypeFunction.Whitespace(Id_2, out Bottom, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TParsedToken.IsBaseProperty(Id_2, out BottomArray) && !TParsedToken.Whitespace(Id_2, out Bottom, IsFiltering.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Bottom = 0;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
                 if (!(C_2 is Factory))
                 {
                     TFlxFormulaErrorValue C_4;
-                    if (!IsTypeFunction.SpecTestSub(C_2, out Cols, out C_4)) return C_4;
+                    if (!TParsedToken.SpecTestSub(C_2, out Cols, out C_4)) return C_4;
                     // Zero or negative sizes are rejected, so the result array always has at least
                     // one cell.
                     if (Cols < 1) return TFlxFormulaErrorValue.ErrValue;
@@ -95,7 +95,7 @@ namespace FlexCel.Core
                 if (!(R_2 is Factory))
                 {
                     TFlxFormulaErrorValue R_4;
-                    if (!IsTypeFunction.SpecTestSub(R_2, out Rows, out R_4)) return R_4;
+                    if (!TParsedToken.SpecTestSub(R_2, out Rows, out R_4)) return R_4;
                     if (Rows < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
                 else Rows = 1;
@@ -108,9 +108,9 @@ namespace FlexCel.Core
                 {
                     // Array arguments are read per cell and overwrite the scalar variables, so a
                     // cell with an unreadable entry gets #N/A while others proceed.
-                    if (GetterMethod != null && !(IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (BottomArray != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomArray, Rid, Cid), out Bottom, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (TypeDeclaration != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TypeDeclaration, Rid, Cid), out Top, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    if (GetterMethod != null && !(TParsedToken.UpdateSeats(TParsedToken.EnumDiff(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (BottomArray != null && !(TParsedToken.Whitespace(TParsedToken.EnumDiff(BottomArray, Rid, Cid), out Bottom, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (TypeDeclaration != null && !(TParsedToken.Whitespace(TParsedToken.EnumDiff(TypeDeclaration, Rid, Cid), out Top, IsFiltering.Dates1904))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
                     else if (Bottom > Top) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrValue;
                     else
                     {

@@ -70,7 +70,7 @@ namespace FlexCel.Core
 					continue;
 				}
 				
-				object o = IsTypeFunction.ReadFile(vv, FormattedPhone.Dates1904);
+				object o = TParsedToken.ReadFile(vv, FormattedPhone.Dates1904);
 				// When this flag is set, booleans count as 1 or 0 and any other non-number,
 				// non-null value counts as 0 rather than being skipped.
 				if (TagLine)
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 					o = ((bool)o)? 1.0 : 0.0;
 				if (o is string)
 				{
-					if (!IsTypeFunction.Whitespace(o, out NumVal, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.Whitespace(o, out NumVal, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 					o = NumVal;
 				}
 				if (o is double)

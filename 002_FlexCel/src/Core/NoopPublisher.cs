@@ -66,7 +66,7 @@ namespace FlexCel.Core
                      };
         }
         
-        internal override bool GetCursorPos(IsTypeFunction TestMember)
+        internal override bool GetCursorPos(TParsedToken TestMember)
         {
             if (!base.GetCursorPos(TestMember)) return false;
             NoopPublisher PublicClass = TestMember as NoopPublisher;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			BloggerTab = (TracedNode)((int)BloggerTab + 2);
 		}
         
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new NoopPublisher(BloggerTab ,LoggerFactory, Restart, TextViewList, CodeTypeMask, AllLower);
         }

@@ -3,9 +3,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Base of the tokens that use a parameter of a lambda by its name; the name is the identity
 	/// used in equality and in formula text. It is the twin of ListBlobEntry, for the tokens of
-	/// IsTypeFunction.
+	/// TParsedToken.
 	/// </summary>
-	internal abstract class NormHiLoKey: IsTypeFunction
+	internal abstract class NormHiLoKey: TParsedToken
 	{
 		protected readonly string TheServices;
 
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			return Result;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction Other)
+		internal override bool GetCursorPos(TParsedToken Other)
 		{
 			if (!base.GetCursorPos(Other)) return false;
 

@@ -34,7 +34,7 @@ namespace FlexCel.Core
             ConversionType Errors = null;
             ConversionType MaskObj = null;
             object[,] Convention = null;
-            TFlxFormulaErrorValue ErrorMessage = IsTypeFunction.Listen(Average, NancyEngine, Iterations, DatabaseReset, out Errors, out MaskObj, out Convention, false);
+            TFlxFormulaErrorValue ErrorMessage = TParsedToken.Listen(Average, NancyEngine, Iterations, DatabaseReset, out Errors, out MaskObj, out Convention, false);
             // The value 255 means no error, so any other value is passed straight back.
             if (ErrorMessage != (TFlxFormulaErrorValue)255) return ErrorMessage;
 
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 {
                     Result[0, j - Errors.Scrollable] = (double)j;
                 }
-                return IsTypeFunction.SetFullName(Result);
+                return TParsedToken.SetFullName(Result);
             }
             // Outside array context only the first column of the reference is returned.
             return (double)Errors.Scrollable; //better hope level is not an array...

@@ -68,25 +68,25 @@ namespace FlexCel.Core
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			TFlxFormulaErrorValue err;
 			int ConfigFile; 
-			if (!IsTypeFunction.SpecTestSub(arg2, out ConfigFile, out err)) return err;
+			if (!TParsedToken.SpecTestSub(arg2, out ConfigFile, out err)) return err;
 			if (ConfigFile < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg3 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			int RangeId; 
-			if (!IsTypeFunction.SpecTestSub(arg3, out RangeId, out err)) return err;
+			if (!TParsedToken.SpecTestSub(arg3, out RangeId, out err)) return err;
 			if (RangeId < 0 || RangeId > ConfigFile) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg4 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
 			if (arg4 is TFlxFormulaErrorValue) return arg4;
 			int ClientId; 
-			if (!IsTypeFunction.SpecTestSub(arg4, out ClientId, out err)) return err;
+			if (!TParsedToken.SpecTestSub(arg4, out ClientId, out err)) return err;
 			if (ClientId < 0 || ClientId > ConfigFile) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg5 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
 			if (arg5 is TFlxFormulaErrorValue) return arg5;
 			int BlockCheck; 
-			if (!IsTypeFunction.SpecTestSub(arg5, out BlockCheck, out err)) return err;
+			if (!TParsedToken.SpecTestSub(arg5, out BlockCheck, out err)) return err;
 			// The count of successes must lie in [max(0, n+k-N), min(n,k)]. Outside that range the
 			// probability is zero, so the result is #NUM!.
 			if (BlockCheck < 0 || BlockCheck > Math.Min(ClientId, RangeId) || BlockCheck < Math.Max(0, checked(ClientId - ConfigFile + RangeId))) return TFlxFormulaErrorValue.ErrNum;

@@ -46,10 +46,10 @@ namespace FlexCel.Core
 
         public static object ParseThreeGate(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, TEvalState proxy, TEvaluationId watcher,bool reverse,UriSerializer matchMode,object notFound,System.Func<int,object> result)
         {
-            object key=IsTypeFunction.ReadFile(searchValue, xls.OptionsDates1904);
+            object key=TParsedToken.ReadFile(searchValue, xls.OptionsDates1904);
             int unused1=0;
             int unused2=0;
-            IsTypeFunction.SendRunnerPage(ref unused1, ref unused2, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.SendRunnerPage(ref unused1, ref unused2, ref row1, ref col1, ref row2, ref col2);
 
             int firstIndex = xls.ColToIndex(sheet, row1, col1);
             int lastIndex = xls.ColToIndex(sheet, row1, col2);
@@ -98,7 +98,7 @@ namespace FlexCel.Core
                     // column without a stored cell.
                     if (!emptyChecked)
                     {
-                        object emptyValue= IsTypeFunction.ReadFile(xls.Adjust(sheet,row1,nextCol, -1,proxy, watcher), xls.OptionsDates1904);
+                        object emptyValue= TParsedToken.ReadFile(xls.Adjust(sheet,row1,nextCol, -1,proxy, watcher), xls.OptionsDates1904);
                         if (IsReferenced(emptyValue, key, matchMode == UriSerializer.Checkpointer))
                             return result(nextCol);
                         best=ScheduleTimer(matchMode, best, emptyValue, key, ref bestCol, nextCol);
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
                 // Passes the stored index so the cell can be read directly instead of being looked
                 // up by column.
-                object cellValue=IsTypeFunction.ReadFile(xls.Adjust(sheet,row1,col, index,proxy, watcher), xls.OptionsDates1904);
+                object cellValue=TParsedToken.ReadFile(xls.Adjust(sheet,row1,col, index,proxy, watcher), xls.OptionsDates1904);
                 if (IsReferenced(cellValue, key, matchMode == UriSerializer.Checkpointer))
                     return result(col);
                 best=ScheduleTimer(matchMode, best, cellValue,key, ref bestCol, col);
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 
         public static object ProcessRequest(object[,] values,object searchValue,bool dates1904, bool reverse, UriSerializer matchMode,object notFound,System.Func<int,object> result)
         {
-            object key=IsTypeFunction.ReadFile(searchValue, dates1904);
+            object key=TParsedToken.ReadFile(searchValue, dates1904);
             int count=values.GetLength(1);
             object best=null;
             int bestCol=-1;
@@ -165,7 +165,7 @@ namespace FlexCel.Core
                 // Reverse scans from the last column, so among equal values the rightmost is found
                 // first.
                 int col=reverse?  count-i-1:  i;
-                object cellValue=IsTypeFunction.ReadFile(values[0, col], dates1904);
+                object cellValue=TParsedToken.ReadFile(values[0, col], dates1904);
                 if (IsReferenced(cellValue, key, matchMode == UriSerializer.Checkpointer))
                     return result(col);
                 best=ScheduleTimer(matchMode, best, cellValue, key, ref bestCol, col);
@@ -192,10 +192,10 @@ namespace FlexCel.Core
             // Binary search cannot serve exact-match mode, so that mode is rejected with ErrValue
             // before any cell is read.
             if (matchMode == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
-            object key = IsTypeFunction.ReadFile(searchValue, xls.OptionsDates1904);
+            object key = TParsedToken.ReadFile(searchValue, xls.OptionsDates1904);
             int unused1 = 0;
             int unused2 = 0;
-            IsTypeFunction.SendRunnerPage(ref unused1, ref unused2, ref row1, ref col1, ref row2, ref col2);
+            TParsedToken.SendRunnerPage(ref unused1, ref unused2, ref row1, ref col1, ref row2, ref col2);
             bool found;
             return InlineDefaults(xls, sheet, row1, col1, row2, col2, key, proxy, watcher, descending, findLast, matchMode, notFound, out found, result, col1, col2);
         }
@@ -215,7 +215,7 @@ namespace FlexCel.Core
                 // Splice, always takes the split-search branch above rather than counting as
                 // equal.
                 TFlxFormulaErrorValue error =TFlxFormulaErrorValue.ErrNA;
-                int cmp = cell == null ? 0 :  IsTypeFunction.Splice(IsTypeFunction.ReadFile(cell, xls.OptionsDates1904), key, out error);
+                int cmp = cell == null ? 0 :  TParsedToken.Splice(TParsedToken.ReadFile(cell, xls.OptionsDates1904), key, out error);
 
                 // A cell that could not be compared gives no direction for bisection, so both
                 // halves are searched instead. The upper half goes first, so a match further right
@@ -279,8 +279,8 @@ namespace FlexCel.Core
                 // The candidate is returned only if it passes BuildPath against the key, or if it
                 // is empty and the mode is BuildClient without findLast. Only a proper match keeps a
                 // caller from searching the lower part.
-                found = IsTypeFunction.BuildPath(candidate, key);
-                if (IsTypeFunction.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
+                found = TParsedToken.BuildPath(candidate, key);
+                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
                     return result(firstCol + Check_);
             }
             return notFound;
@@ -336,7 +336,7 @@ namespace FlexCel.Core
         {
             if (matchMode == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
             
-            object key=IsTypeFunction.ReadFile(searchValue, dates1904);
+            object key=TParsedToken.ReadFile(searchValue, dates1904);
 
             bool found;
             return AddArgs(values, 0, values.GetLength(1), key, descending, findLast, matchMode,notFound, out found, dates1904, result);
@@ -349,7 +349,7 @@ namespace FlexCel.Core
                 int mid = (low + high) / 2;
                 TFlxFormulaErrorValue error;
                 // Only row 0 of the table is searched; rowIndex picks the result row afterwards.
-                int cmp = IsTypeFunction.Splice(IsTypeFunction.ReadFile(values[0, mid], dates1904), key, out error);
+                int cmp = TParsedToken.Splice(TParsedToken.ReadFile(values[0, mid], dates1904), key, out error);
                 if (error != NoCompareError)
                 {
                     object upper=AddArgs(values, mid + 1, high, key, descending, findLast, matchMode, notFound, out found, dates1904, result);
@@ -398,8 +398,8 @@ namespace FlexCel.Core
             if (found)
             {
                 object candidate = values[0, Check_];
-                found = IsTypeFunction.BuildPath(candidate, key);
-                if (IsTypeFunction.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
+                found = TParsedToken.BuildPath(candidate, key);
+                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
                     return result(Check_);
             }
             return notFound;

@@ -12,13 +12,13 @@ internal sealed class NullableGuid: Article
 	{
 		object n1i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (n1i is TFlxFormulaErrorValue) return n1i;
-		if (!IsTypeFunction.SpecTestSub(n1i, out int n1d, out TFlxFormulaErrorValue Error4)) return Error4;
+		if (!TParsedToken.SpecTestSub(n1i, out int n1d, out TFlxFormulaErrorValue Error4)) return Error4;
 		// n1d must be between 1 and 1e10.
 		if (n1d < 1 || n1d > 1e10) return TFlxFormulaErrorValue.ErrNum;
 
 		object i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!IsTypeFunction.Whitespace(i, out double p, DeviceId.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+		if (!TParsedToken.Whitespace(i, out double p, DeviceId.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 
 		// Evaluated with n1d/2 and p/2; for example 4 and 3 become 2 and 1.5.

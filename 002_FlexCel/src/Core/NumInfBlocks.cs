@@ -97,11 +97,11 @@ namespace FlexCel.Core
 
 			double Value1 = 0;
 			if (PauseRequested == null) return NavigateBack;
-			if (!IsTypeFunction.InvokeDispose(PauseRequested, out Value1, HasParams)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.InvokeDispose(PauseRequested, out Value1, HasParams)) return TFlxFormulaErrorValue.ErrValue;
 
 			double Value2 = 0;
 			if (NavigateBack == null) return PauseRequested;
-			if (!IsTypeFunction.InvokeDispose(NavigateBack, out Value2, HasParams)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.InvokeDispose(NavigateBack, out Value2, HasParams)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Max(Value1, Value2);
 		}
@@ -480,7 +480,7 @@ namespace FlexCel.Core
 							bool Val;
 							// Values that cannot be read as a boolean are skipped. They neither
 							// fail the AND nor count as a found value.
-							if (IsTypeFunction.UpdateSeats(V, out Val))
+							if (TParsedToken.UpdateSeats(V, out Val))
 							{
 								if (!Val) return false;
 								NValuesInNTrue = true;
@@ -501,11 +501,11 @@ namespace FlexCel.Core
 
 			bool Value1 = false;
 			if (Operators == null) return VersionMajor;
-			if (!IsTypeFunction.UpdateSeats(Operators, out Value1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(Operators, out Value1)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool Value2 = false;
 			if (VersionMajor == null) return Operators;
-			if (!IsTypeFunction.UpdateSeats(VersionMajor, out Value2)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(VersionMajor, out Value2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Value1 && Value2;
 		}
@@ -530,7 +530,7 @@ namespace FlexCel.Core
 #endregion
 
 #region HistoryPadBlock
-	internal abstract class TargetWithISet: IsTypeFunction
+	internal abstract class TargetWithISet: TParsedToken
 	{
 		protected TargetWithISet(int ServiceUris) : base(ServiceUris)
 		{}
@@ -538,7 +538,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the same instance rather than a copy, so every holder shares one object.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -568,7 +568,7 @@ namespace FlexCel.Core
 			return Violet;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction CreatedOnUtc)
+		internal override bool GetCursorPos(TParsedToken CreatedOnUtc)
 		{
 			// Two items are equal only if the base comparison passes and both hold the same text,
 			// compared by ordinal string equality.
@@ -591,7 +591,7 @@ namespace FlexCel.Core
 			return Violet;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			// The copy passes false so the length limit is not checked again.
 			return new HomeAddress(Violet, string.Empty, false); //makes a copy	

@@ -108,19 +108,19 @@ namespace FlexCel.Core
 			double r;
 			object scaleArg = context.OffsetPolygons(args, culture, xArgs);
 			if (scaleArg is TFlxFormulaErrorValue) return scaleArg;
-			if (!IsTypeFunction.Whitespace(scaleArg, out r, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(scaleArg, out r, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (r <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double b;
 			object c = context.OffsetPolygons(args, culture, xArgs);
 			if (c is TFlxFormulaErrorValue) return c;
-			if (!IsTypeFunction.Whitespace(c, out b, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(c, out b, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (b <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double a;
 			object i = context.OffsetPolygons(args, culture, xArgs);
 			if (i is TFlxFormulaErrorValue) return i;
-			if (!IsTypeFunction.Whitespace(i, out a, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(i, out a, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (a < 0 || a > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			double t = CleanUp(b, a, r);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		protected override object GetAreaUrl(object Argument1)
 		{
 			// The test applies to what CollapseText returns, not to the raw argument.
-			Argument1 = IsTypeFunction.ReadFile(Argument1, false);
+			Argument1 = TParsedToken.ReadFile(Argument1, false);
 			// Anything not a string, including null, numbers and errors, gives true.
 			return !(Argument1 is string);
 		}

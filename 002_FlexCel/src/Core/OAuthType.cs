@@ -17,12 +17,12 @@ namespace FlexCel.Core
             {
                 object orObj = IsCompleted.OffsetPolygons(VersionString, SortDirection, MasterKey);
                 if (orObj is TFlxFormulaErrorValue) return orObj;
-                if (!IsTypeFunction.Whitespace(orObj, out Base, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(orObj, out Base, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object anObj = IsCompleted.OffsetPolygons(VersionString, SortDirection, MasterKey);
             if (anObj is TFlxFormulaErrorValue) return anObj;
-            double aNumber; if (!IsTypeFunction.Whitespace(anObj, out aNumber, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            double aNumber; if (!TParsedToken.Whitespace(anObj, out aNumber, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // A number or base of zero or below gives a number error; base 1, whose log is 0, a division error.
             if (aNumber <= 0 || Base <= 0) return TFlxFormulaErrorValue.ErrNum;

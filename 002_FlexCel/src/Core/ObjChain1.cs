@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Lambda parameter or name token. Evaluating it yields the raw name string.
 	/// </summary>
-	internal sealed class ObjChain1: IsTypeFunction
+	internal sealed class ObjChain1: TParsedToken
 	{
 		private readonly string StartLocation;
 		private readonly bool UsernameTarget;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			return StartLocation;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction SomeSource)
+		internal override bool GetCursorPos(TParsedToken SomeSource)
 		{
 			if (!base.GetCursorPos(SomeSource)) return false;
 			ObjChain1 ToStore = SomeSource as ObjChain1;
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 		internal override TracedNode CommandNames {get {return TracedNode.Ldelema;}}
 		internal override TracedNode CacheManager {get {return TracedNode.Ldelema;}}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new ObjChain1(Processes, TextBrush);
 		}

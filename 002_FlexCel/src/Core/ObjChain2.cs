@@ -38,7 +38,7 @@ namespace FlexCel.Core
                             {
                                 // Array cells are converted one by one; the first error stops the
                                 // whole call, unless errors are to be left out (AGGREGATE's options).
-                                object cellValue = IsTypeFunction.ReadFile(argArray[r, c], fmlaCtx.Dates1904);
+                                object cellValue = TParsedToken.ReadFile(argArray[r, c], fmlaCtx.Dates1904);
                                 if (cellValue is TFlxFormulaErrorValue) { if (calcState.CurrentMembers) continue; return cellValue; }
                                 // Cells that convert to anything other than a number are skipped,
                                 // not counted.
@@ -53,11 +53,11 @@ namespace FlexCel.Core
                     {
                         // A single non-array argument follows the same rules as one array cell, but a logical
                         // value or a number typed as text counts (other text is #VALUE!).
-                        object argValue = IsTypeFunction.ReadFile(arg, fmlaCtx.Dates1904);
+                        object argValue = TParsedToken.ReadFile(arg, fmlaCtx.Dates1904);
                         if (argValue is TFlxFormulaErrorValue) { return argValue; }
                         if (argValue is bool || argValue is string)
                         {
-                            if (!IsTypeFunction.TryHandleChar(argValue, out double typed, fmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!TParsedToken.TryHandleChar(argValue, out double typed, fmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                             argValue = typed;
                         }
                         if (argValue is double)

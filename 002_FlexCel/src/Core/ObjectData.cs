@@ -14,8 +14,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddCookie(TFormulaCellContext ToolWindow, int FunctionToken, int Utilities, int BodyExpression, int Unvalidated, int Jobgroup, int IntRange, TEvalState ConfigLock, TEvaluationId Stacktrace)
 		{
-			if (!IsTypeFunction.EnableAsync(FunctionToken, BodyExpression, Unvalidated)) return TFlxFormulaErrorValue.ErrValue;
-			if (!IsTypeFunction.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.EnableAsync(FunctionToken, BodyExpression, Unvalidated)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (FunctionToken == Utilities && BodyExpression == Jobgroup && Unvalidated == IntRange) //scalar;
 				return ToolWindow.Workbook.Adjust(FunctionToken, BodyExpression, Unvalidated, -1, ConfigLock, Stacktrace);

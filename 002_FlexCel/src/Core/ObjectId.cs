@@ -14,11 +14,11 @@ namespace FlexCel.Core
 
         protected override object Ignored(double[] Tagline, bool IsExtracted)
         {
-            if (!IsTypeFunction.SetFieldValue(Tagline[0], out int day, out TFlxFormulaErrorValue err))
+            if (!TParsedToken.SetFieldValue(Tagline[0], out int day, out TFlxFormulaErrorValue err))
                 return TFlxFormulaErrorValue.ErrNum;
-            if (!IsTypeFunction.SetFieldValue(Tagline[1], out int month, out err))
+            if (!TParsedToken.SetFieldValue(Tagline[1], out int month, out err))
                 return TFlxFormulaErrorValue.ErrNum;
-            if (!IsTypeFunction.NoContinuation(Tagline[2], out int year, out err))
+            if (!TParsedToken.NoContinuation(Tagline[2], out int year, out err))
                 return TFlxFormulaErrorValue.ErrNum;
 
             //http://support.microsoft.com/kb/214326 for explanation on the magic numbers below.

@@ -56,7 +56,7 @@ namespace FlexCel.Core
 
                             bool iv;
                             //Values that can't be converted to a bool are skipped.
-                            if (IsTypeFunction.UpdateSeats(v, out iv))
+                            if (TParsedToken.UpdateSeats(v, out iv))
                             {
                                 // Short-circuits: once a true value is found, no remaining cell
                                 // can change the result.
@@ -83,11 +83,11 @@ namespace FlexCel.Core
 
             bool isBool1 = false;
             if (value1 == null) return value2;
-            if (!IsTypeFunction.UpdateSeats(value1, out isBool1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(value1, out isBool1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool isBool2 = false;
             if (value2 == null) return value1;
-            if (!IsTypeFunction.UpdateSeats(value2, out isBool2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(value2, out isBool2)) return TFlxFormulaErrorValue.ErrValue;
             return isBool1 || isBool2;
         }
 

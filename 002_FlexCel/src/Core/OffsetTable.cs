@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
             // An array condition picks between the two branches cell by cell; both branches are
             // evaluated in full first.
-            if (IsTypeFunction.FillProperties(cond, out var condArray))
+            if (TParsedToken.FillProperties(cond, out var condArray))
             {
                 object val1 = WriteTraceLog(true, col2, col, channel, selector, null, command, state);
                 object val2 = WriteTraceLog(false, col2, col, channel, selector, null, command, state);
@@ -37,18 +37,18 @@ namespace FlexCel.Core
                 object[,] val2Array = val2 as object[,];
 
                 // Brings condition and both branch arrays to one result shape.
-                IsTypeFunction.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
+                TParsedToken.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
 
                 for (var r = 0; r < resultArray.GetLength(0); r++)
                 {
                     for (var c = 0; c < resultArray.GetLength(1); c++)
                     {
-                        resultArray[r, c] = ShowLineMargin(IsTypeFunction.EnumDiff(condArray, r, c));
+                        resultArray[r, c] = ShowLineMargin(TParsedToken.EnumDiff(condArray, r, c));
                         // A non-boolean condition cell leaves its error in place of the choice.
                         if (resultArray[r, c] is bool)
                         {
-                            if ((bool)resultArray[r, c]) resultArray[r, c] = IsTypeFunction.EnumDiff(val1Array, r, c);
-                            else resultArray[r, c] = IsTypeFunction.EnumDiff(val2Array, r, c);
+                            if ((bool)resultArray[r, c]) resultArray[r, c] = TParsedToken.EnumDiff(val1Array, r, c);
+                            else resultArray[r, c] = TParsedToken.EnumDiff(val2Array, r, c);
                         }
                     }
                 }
@@ -75,7 +75,7 @@ namespace FlexCel.Core
             if (cond is TFlxFormulaErrorValue) return cond;
             if (cond == null) cond = false;
 
-            if (IsTypeFunction.FillProperties(cond, out object[,] condArray))
+            if (TParsedToken.FillProperties(cond, out object[,] condArray))
             {
                 object val1 = NestedLambda(true, col2, col, channel, selector, command, state);
                 object val2 = NestedLambda(false, col2, col, channel, selector, command, state);
@@ -83,17 +83,17 @@ namespace FlexCel.Core
                 object[,] val1Array = val1 as object[,];
                 object[,] val2Array = val2 as object[,];
 
-                IsTypeFunction.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
+                TParsedToken.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
 
                 for (var r = 0; r < resultArray.GetLength(0); r++)
                 {
                     for (var c = 0; c < resultArray.GetLength(1); c++)
                     {
-                        resultArray[r, c] = ShowLineMargin(IsTypeFunction.EnumDiff(condArray, r, c));
+                        resultArray[r, c] = ShowLineMargin(TParsedToken.EnumDiff(condArray, r, c));
                         if (resultArray[r, c] is bool)
                         {
-                            if ((bool)resultArray[r, c]) resultArray[r, c] = IsTypeFunction.EnumDiff(val1Array, r, c);
-                            else resultArray[r, c] = IsTypeFunction.EnumDiff(val2Array, r, c);
+                            if ((bool)resultArray[r, c]) resultArray[r, c] = TParsedToken.EnumDiff(val1Array, r, c);
+                            else resultArray[r, c] = TParsedToken.EnumDiff(val2Array, r, c);
                         }
                     }
                 }
@@ -109,7 +109,7 @@ namespace FlexCel.Core
         {
             if (val is TFlxFormulaErrorValue) return val;
             // Any value that cannot be read as boolean gives #VALUE!.
-            if (!IsTypeFunction.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
             return b;
         }
         #endregion

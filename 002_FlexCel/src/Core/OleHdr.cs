@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Core
 {
-    internal sealed class HealthDTO: IsTypeFunction
+    internal sealed class HealthDTO: TParsedToken
     {
         private readonly string IpJson;
         private readonly bool MainClass;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return IpJson;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction e)
+        internal override bool GetCursorPos(TParsedToken e)
         {
             if(!base.GetCursorPos(e)) return false;
             HealthDTO c = e as HealthDTO;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
         internal override TracedNode CacheManager { get { return TracedNode.ViewEngine; } }
 
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new HealthDTO(Name, CurrentSchemas);
         }
@@ -136,7 +136,7 @@ namespace FlexCel.Core
             return rv.OffsetPolygons(a, fc, r); 
         }
 
-        public IsTypeFunction[] ParseJsonDate(TParsedTokenList rv, TypePattern names)
+        public TParsedToken[] ParseJsonDate(TParsedTokenList rv, TypePattern names)
         {
             HashSet<string> commands = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
@@ -147,7 +147,7 @@ namespace FlexCel.Core
             {
                 HealthDTO e = rv.DispatchRead() as HealthDTO;
                 // Any non-name parameter token makes the whole result an empty array.
-                if (e == null) return ValidateResult.GetStringIndex<IsTypeFunction>();
+                if (e == null) return ValidateResult.GetStringIndex<TParsedToken>();
                 commands.Add(e.Name);
             }
             int start = rv.AssignTest();
@@ -155,10 +155,10 @@ namespace FlexCel.Core
 
             // The body tokens lie between start and top inclusive and are copied, so the result
             // holds top - start + 1 items.
-            IsTypeFunction[] res = new IsTypeFunction[top - start + 1];
+            TParsedToken[] res = new TParsedToken[top - start + 1];
             for (int i = start; i <= top; i++)
             {
-                IsTypeFunction toAdd = rv.FillFromStatic(i);
+                TParsedToken toAdd = rv.FillFromStatic(i);
                 SparkleShare b = toAdd as SparkleShare;
                 if (b != null)
                     res[i - start] = b.MinimumMaximum(commands, names);
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 
                     rows.FillProperties(keyOnGuiThread[outer]);
                     outer--;
-                    object actionHistory = IsTypeFunction.GetValidators(rows.ReleaseReader(cols, MyTable.NonceElement, ftype, errors), true, cols.Dates1904);
+                    object actionHistory = TParsedToken.GetValidators(rows.ReleaseReader(cols, MyTable.NonceElement, ftype, errors), true, cols.Dates1904);
                     gListIsTypeFunction[i] = new GetCommand(pattern, actionHistory);
                 }
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             ConversionType HitTestMessage = null;
             ConversionType ViewName = null;
             object[,] Row = null;
-            TFlxFormulaErrorValue thError = IsTypeFunction.Listen(StartColor, FakeContainer, NaughtyStuff, IsTableEntity, out HitTestMessage, out ViewName, out Row, true);
+            TFlxFormulaErrorValue thError = TParsedToken.Listen(StartColor, FakeContainer, NaughtyStuff, IsTableEntity, out HitTestMessage, out ViewName, out Row, true);
             // The value 255 means no error.
             if (thError != (TFlxFormulaErrorValue)255) return thError;
 

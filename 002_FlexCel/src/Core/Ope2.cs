@@ -74,12 +74,12 @@ namespace FlexCel.Core
 
 			// The first OnKeyUp call fills o1 and the second fills o2. The order of the calls
 			// decides which operand each list holds.
-			TFlxFormulaErrorValue f = IsTypeFunction.OnKeyUp(A, B, C, D, out o1, out values, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue f = TParsedToken.OnKeyUp(A, B, C, D, out o1, out values, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			// BsonTypeInvalidBsonType serves as the "no error" marker here. Any other value is an
 			// error and is returned at once.
 			if (f != TFlxFormulaErrorValue.BsonTypeInvalidBsonType) return f;
 			SimpleObjectC o2 = null;
-			f = IsTypeFunction.OnKeyUp(A, B, C, D, out o2, out values, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			f = TParsedToken.OnKeyUp(A, B, C, D, out o2, out values, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (f != TFlxFormulaErrorValue.BsonTypeInvalidBsonType) return f;
 
 			return InvokeGcm(o1, o2);

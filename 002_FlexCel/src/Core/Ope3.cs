@@ -28,7 +28,7 @@ namespace FlexCel.Core
             bool IsBool = false;
 			for (int i = 0; i < Unmanaged; i++)
 			{
-				object Ret = IsTypeFunction.AddDefinition(ImportPaths, DatabasePath, Cached, BaseURI, ref n[i], out Empty[i]);
+				object Ret = TParsedToken.AddDefinition(ImportPaths, DatabasePath, Cached, BaseURI, ref n[i], out Empty[i]);
                 // A non-null result from AddDefinition is an argument error and ends the
                 // evaluation.
                 if (Ret != null) return Ret;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 				int n1 = 1;
 				for (int i = 0; i < Unmanaged -1; i++)
 				{
-					IsTypeFunction.SingleModule(ref Empty[i], ref Empty[i + 1], n[i], n[i+1], ref m, ref n1);
+					TParsedToken.SingleModule(ref Empty[i], ref Empty[i + 1], n[i], n[i+1], ref m, ref n1);
 				}
 
 				object[,] ret = new object[m, n1];
@@ -58,7 +58,7 @@ namespace FlexCel.Core
                             // Reads cell (i, j) of every argument into n. If any argument yields
                             // no number there, the cell keeps what HexToBinary leaves in ret and
                             // GetExpression is not called.
-                            if (!IsTypeFunction.DeployElevated(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Dates1904))
+                            if (!TParsedToken.DeployElevated(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Dates1904))
 							{
 								blank = false;
 								break;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
 				}
 				// The finished array is passed through ErrorInImport2 before it is returned.
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 
 			return GetExpression(n, DatabasePath.Dates1904);
@@ -253,7 +253,7 @@ namespace FlexCel.Core
                     
                     SimpleObjectC SelectUpdate;
                     Object[,] momAlias;
-                    TFlxFormulaErrorValue err = IsTypeFunction.AppRelative(ImageSize, LoadPalette, LongValue, IsAutoClass, out SelectUpdate, out momAlias, true);
+                    TFlxFormulaErrorValue err = TParsedToken.AppRelative(ImageSize, LoadPalette, LongValue, IsAutoClass, out SelectUpdate, out momAlias, true);
 
                     if (err != TFlxFormulaErrorValue.BsonTypeInvalidBsonType) return err;
                     if (SelectUpdate != null)
@@ -400,7 +400,7 @@ namespace FlexCel.Core
                     }
 
                 }
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             // A scalar result with a missing reference area or an error in the first cell gives
@@ -510,7 +510,7 @@ namespace FlexCel.Core
                 if (IdMemberMap[i].MaxForwards.ValidateCache(ParentFolder, AssistantLogo)) return;
 
                 ConversionType k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
-                object ob = IsTypeFunction.FromRgba(
+                object ob = TParsedToken.FromRgba(
                     k.Defaulto.Adjust(k.FireMethod, k.GetterRole + Partition, k.Scrollable + RightMost, -1, ConnectFailure, ResponseText),
                     IsCustom);
 
@@ -582,7 +582,7 @@ namespace FlexCel.Core
             if (isBinary == null) isBinary = false;
             object[,] dateDataMemo;
 
-            if (IsTypeFunction.Test2Keys(isBinary, out dateDataMemo))
+            if (TParsedToken.Test2Keys(isBinary, out dateDataMemo))
             {
                 return CreateMap(Immortal, SpaRoom12, IsBsonArray, DbAccessor, CodeValue1, u, L, ref isBinary, ref dateDataMemo, XmlEncode);
             }
@@ -618,7 +618,7 @@ namespace FlexCel.Core
 
         private static object RequestDone(object IsAnonymous, object Fragment)
         {
-            object cmp = IsTypeFunction.ReplaceItem(IsAnonymous, Fragment);
+            object cmp = TParsedToken.ReplaceItem(IsAnonymous, Fragment);
             if (!(cmp is int)) return cmp;
             return (int)cmp == 0;
         }
@@ -665,7 +665,7 @@ namespace FlexCel.Core
                     {
                         if (!done[i, j])
                         {
-                            object p = HostInstaller.SetWeights(RequestDone(IsTypeFunction.EnumDiff(AskForAttendee, i, j), IsTypeFunction.EnumDiff(dv2, i, j)));
+                            object p = HostInstaller.SetWeights(RequestDone(TParsedToken.EnumDiff(AskForAttendee, i, j), TParsedToken.EnumDiff(dv2, i, j)));
 
                             if (p is bool)
                             {
@@ -683,12 +683,12 @@ namespace FlexCel.Core
                                     }
 
                                     object[,] dv = o as object[,];
-                                    if (dv != null) r[i, j] = IsTypeFunction.EnumDiff(dv, i, j);
+                                    if (dv != null) r[i, j] = TParsedToken.EnumDiff(dv, i, j);
                                     else r[i, j] = o;
 
                                     done[i, j] = true;
 
-                                    if (--missing <= 0) return IsTypeFunction.SetFullName(r);
+                                    if (--missing <= 0) return TParsedToken.SetFullName(r);
                                 }
                             }
                             else
@@ -696,7 +696,7 @@ namespace FlexCel.Core
                                 // A comparison that does not yield a bool marks the cell done. The
                                 // cell keeps its ErrNA, and later pairs are not tried for it.
                                 done[i, j] = true;
-                                if (--missing <= 0) return IsTypeFunction.SetFullName(r);
+                                if (--missing <= 0) return TParsedToken.SetFullName(r);
                             }
                         }
                     }
@@ -705,13 +705,13 @@ namespace FlexCel.Core
             }
 
 
-            return IsTypeFunction.SetFullName(r);
+            return TParsedToken.SetFullName(r);
         }
 
         private static object[,] MartAsReadTest(object InputBuilders)
         {
             object[,] dv2 = InputBuilders as object[,];
-            IsTypeFunction.TestBitmap(ref dv2, InputBuilders);
+            TParsedToken.TestBitmap(ref dv2, InputBuilders);
             return dv2;
         }
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 TFlxFormulaErrorValue formulaErr;
-                if (!IsTypeFunction.SpecTestSub(valx, out z, out formulaErr))
+                if (!TParsedToken.SpecTestSub(valx, out z, out formulaErr))
                     return formulaErr;
 
                 if (z < 1 || z > 12)

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected static void SendRunnerPage(ref int Sensitive, ref int ShellVersion, ref int Browser, ref int Checkout, ref int EmailLink, ref int ClassOrder)
 		{
-			IsTypeFunction.ValidateDate(ref Sensitive, ref ShellVersion, ref Browser, ref Checkout, ref EmailLink, ref ClassOrder);
+			TParsedToken.ValidateDate(ref Sensitive, ref ShellVersion, ref Browser, ref Checkout, ref EmailLink, ref ClassOrder);
 		}
 
 		protected static object AsPost(object EntityId, bool OptionType)

@@ -42,7 +42,7 @@ namespace FlexCel.Core
 			ConversionType TheRange1 = null;
 			ConversionType TheRange2 = null;
 
-			TFlxFormulaErrorValue Err = IsTypeFunction.OnTextChanged(RangeObj, out TheRange1, out TheRange2, TFlxFormulaErrorValue.ErrValue);
+			TFlxFormulaErrorValue Err = TParsedToken.OnTextChanged(RangeObj, out TheRange1, out TheRange2, TFlxFormulaErrorValue.ErrValue);
 			// 255 is the "no error" sentinel returned by OnTextChanged.
 			if(Err != (TFlxFormulaErrorValue)255) return Err;
 
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			ConversionType TheBookmark1 = null;
 			ConversionType TheBookmark2 = null;
 
-			Err = IsTypeFunction.OnTextChanged(BookmarkObj, out TheBookmark1, out TheBookmark2, TFlxFormulaErrorValue.ErrValue);
+			Err = TParsedToken.OnTextChanged(BookmarkObj, out TheBookmark1, out TheBookmark2, TFlxFormulaErrorValue.ErrValue);
 			if(Err != (TFlxFormulaErrorValue)255) return Err;
 
 			if(TheBookmark1.Defaulto != TheBookmark2.Defaulto || TheBookmark1.FireMethod != TheBookmark2.FireMethod)
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 			else
 			{
 				double db;
-				if (!IsTypeFunction.Whitespace(StartFrom, out db, MainWindow.Dates1904))
+				if (!TParsedToken.Whitespace(StartFrom, out db, MainWindow.Dates1904))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
 			for (int i = Customer.Scrollable; i <= ConcreteType.Scrollable; i++)
 			{
-				object CellValue = IsTypeFunction.ReadFile(Customer.Defaulto.Adjust(Customer.FireMethod, Customer.GetterRole, i, -1, LuisAction, Comparison), VirtualPaths.OptionsDates1904);
+				object CellValue = TParsedToken.ReadFile(Customer.Defaulto.Adjust(Customer.FireMethod, Customer.GetterRole, i, -1, LuisAction, Comparison), VirtualPaths.OptionsDates1904);
 				if (CellValue != null)
 				{
 					string s = Convert.ToString(CellValue, CultureInfo.CurrentCulture);
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 			int[] ret = new int[Clauses.Scrollable - NextStatement.Scrollable + 1];
 			for (int i = NextStatement.Scrollable; i <= Clauses.Scrollable; i++)
 			{
-				string s = Convert.ToString(IsTypeFunction.ReadFile(NextStatement.Defaulto.Adjust(NextStatement.FireMethod, NextStatement.GetterRole, i, -1, HasGetHashCode, HadErrors), NewImageWidth.OptionsDates1904), CultureInfo.CurrentCulture);
+				string s = Convert.ToString(TParsedToken.ReadFile(NextStatement.Defaulto.Adjust(NextStatement.FireMethod, NextStatement.GetterRole, i, -1, HasGetHashCode, HadErrors), NewImageWidth.OptionsDates1904), CultureInfo.CurrentCulture);
 				int idx;
 				if (IncludeLinks.TryGetValue(s, out idx))
 				{	
@@ -205,7 +205,7 @@ namespace FlexCel.Core
 					// column. An empty cell adds nothing, so it matches anything.
 					if (visibleOpposites >= 0)
 					{
-						object RowVal = IsTypeFunction.ReadFile(Models.Defaulto.Adjust(Models.FireMethod, x, y, -1, LetKeyword, NOrbitals), BookName.OptionsDates1904);
+						object RowVal = TParsedToken.ReadFile(Models.Defaulto.Adjust(Models.FireMethod, x, y, -1, LetKeyword, NOrbitals), BookName.OptionsDates1904);
 						if (RowVal != null)
 						{
 							PendingInvite.StaticField[o][p] = SpecBaseBase.AddNamespaces(RowVal, visibleOpposites, true);
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 						}
 
 						bool isvar;
-						if (IsTypeFunction.UpdateSeats(aobj, out isvar))
+						if (TParsedToken.UpdateSeats(aobj, out isvar))
 						{	
 							if (isvar) continue; //invalid var. no column
 						}
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 				{
 					object CellValue = Viewport.Defaulto.Adjust(Viewport.FireMethod, i, UnexpectedType, -1, Confirmed, Relations);
 
-					CellValue = IsTypeFunction.ReadFile(CellValue, OutputCache.OptionsDates1904);
+					CellValue = TParsedToken.ReadFile(CellValue, OutputCache.OptionsDates1904);
 					object ret = ParseCRegTest(CellValue, AddAnnotations);
 					if (ret != null) 
 					{

@@ -20,13 +20,13 @@ namespace FlexCel.Core
 			object IsFormulaMissingrType86 = PhysicalPaths.OffsetPolygons(AspectRatio, TestStream, Devices);
 			if (IsFormulaMissingrType86 is TFlxFormulaErrorValue) return IsFormulaMissingrType86;
 
-			if (IsTypeFunction.CanProcess2(IsFormulaMissingrType86, out object[,] IServiceDescription5, out object[,] ProxyDl0))
+			if (TParsedToken.CanProcess2(IsFormulaMissingrType86, out object[,] IServiceDescription5, out object[,] ProxyDl0))
 			{
 				for (int MaxRecvSpeed = 0; MaxRecvSpeed < IServiceDescription5.GetLength(0); MaxRecvSpeed++)
 					for (int TorrentFile = 0; TorrentFile < IServiceDescription5.GetLength(1); TorrentFile++)
 						IServiceDescription5[MaxRecvSpeed, TorrentFile] = ReadData(ProxyDl0[MaxRecvSpeed, TorrentFile], AspectRatio.Dates1904);
 
-				return IsTypeFunction.SetFullName(IServiceDescription5);
+				return TParsedToken.SetFullName(IServiceDescription5);
 			}
 
 			return ReadData(IsFormulaMissingrType86, AspectRatio.Dates1904);
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			if (TypeSystem is DateTime) return FlxDateTime.ToOADate((DateTime)TypeSystem, OldPassword);
 
 			double TypeScriptFile8 = 0;
-			if (IsTypeFunction.TryHandleChar(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
+			if (TParsedToken.TryHandleChar(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}	

@@ -29,7 +29,7 @@ namespace FlexCel.Core
                 int colfirstFold0 = ctxs[0].Scrollable;
                 int colfirstFold1 = ctxs[1].Scrollable;
                 // Orders the corners so both loops count upwards.
-                IsTypeFunction.SendRunnerPage(ref fireMethod0, ref fireMethod1, ref rowFirstFold0, ref colfirstFold0, ref rowFirstFold1, ref colfirstFold1);
+                TParsedToken.SendRunnerPage(ref fireMethod0, ref fireMethod1, ref rowFirstFold0, ref colfirstFold0, ref rowFirstFold1, ref colfirstFold1);
                 object[,] res = checked(new object[(rowFirstFold1 - rowFirstFold0 + 1), (colfirstFold1 - colfirstFold0 + 1)]);
                 ConversionType c = new ConversionType(ctxs[0].Defaulto, fireMethod0, 0, 0);
                 for (int i = rowFirstFold0; i <= rowFirstFold1; i++)

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 			int Ver;
 			TFlxFormulaErrorValue Cr;
-			if (!IsTypeFunction.ApplyInputType(A, out Ver, out Cr)) return Cr;
+			if (!TParsedToken.ApplyInputType(A, out Ver, out Cr)) return Cr;
 		
 			Jobgroup.FillProperties(FA);
 			TEvalState F = ExtraMembers.Redraw();

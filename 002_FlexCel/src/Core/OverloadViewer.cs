@@ -13,20 +13,20 @@ namespace FlexCel.Core
 		/// Created once in the constructor and never replaced, so it is never null. Only its
 		/// contents change.
 		/// </summary>
-		private readonly List<IsTypeFunction> WaitTime;
+		private readonly List<TParsedToken> WaitTime;
 
 		/// <summary>
 		/// Main constructor.
 		/// </summary>
 		internal OverloadViewer()
 		{
-			WaitTime = new List<IsTypeFunction>();
+			WaitTime = new List<TParsedToken>();
 		}
 
 		/// <summary>
 		/// Accessor to the FormulaTokens.
 		/// </summary>
-		internal IsTypeFunction this[int IncludeLinks] 
+		internal TParsedToken this[int IncludeLinks] 
 		{
 			// Reading or writing an index below 0 or at or past FailureReason throws
 			// ArgumentOutOfRangeException. The setter replaces an existing slot and never grows
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		/// Ads a FormulaToken to this array.
 		/// </summary>
 		/// <param name="ThrowToken">Token to add to array.</param>
-		internal void AskToCancel(IsTypeFunction ThrowToken)
+		internal void AskToCancel(TParsedToken ThrowToken)
 		{
 			// Appends to the end. Null and duplicate entries are accepted, because List<T> stores
 			// them as given.
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="DuplicateLayer">Location where the token should be inserted.</param>
 		/// <param name="Unacknowledged">Token to insert.</param>
-		internal void CalcChunkNum(int DuplicateLayer, IsTypeFunction Unacknowledged)
+		internal void CalcChunkNum(int DuplicateLayer, TParsedToken Unacknowledged)
 		{	
 			// DuplicateLayer may range from 0 to FailureReason inclusive. Passing FailureReason
 			// appends at the end, and any value outside that range throws
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 			// Copies each token of IsInDesignTime onto the end in enumeration order. The tokens
 			// themselves are the same references, not clones. An empty IsInDesignTime leaves this
 			// list unchanged.
-			foreach (IsTypeFunction FormulaToken in IsInDesignTime)
+			foreach (TParsedToken FormulaToken in IsInDesignTime)
 			{WaitTime.Add(FormulaToken);}
 		}
 
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 		/// instance, so callers receive the same object on every call for those operators. Other
 		/// operators get a new TRangeAggregator on each call.
 		/// </summary>
-		public static IsTypeFunction IntroCard(TOperator Bodies)
+		public static TParsedToken IntroCard(TOperator Bodies)
 		{
             switch (Bodies)
             {
@@ -472,7 +472,7 @@ namespace FlexCel.Core
 				return new MemberBookmark(MainMenu, LoggedInUser, Func);
 
             case 346:
-				return new IsTypeFunction(LoggedInUser, Func);
+				return new TParsedToken(LoggedInUser, Func);
 
             case 65:
 				return new RunOption(LoggedInUser, Func);

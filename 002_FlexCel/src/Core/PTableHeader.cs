@@ -40,7 +40,7 @@ internal abstract class PTableHeader: SpecialMessage
 			for (int i = 0; i < RelevantFormat.GetLength(0); i++)
 				for (int j = 0; j < RelevantFormat.GetLength(1); j++)
 				{
-					object ov = IsTypeFunction.ReadFile(ErrorSubcode[i,j], LongPrimitiveN);
+					object ov = TParsedToken.ReadFile(ErrorSubcode[i,j], LongPrimitiveN);
 					// Any error cell aborts the whole evaluation, so one bad cell makes the
 					// function return that error.
 					if (ov is TFlxFormulaErrorValue) return ov;
@@ -69,7 +69,7 @@ internal abstract class PTableHeader: SpecialMessage
 			for (int i = 0; i < RelevantFormat.GetLength(0); i++)
 				for (int j = 0; j < RelevantFormat.GetLength(1); j++)
 				{
-					object ov = IsTypeFunction.ReadFile(ErrorSubcode[k,l], LongPrimitiveN);
+					object ov = TParsedToken.ReadFile(ErrorSubcode[k,l], LongPrimitiveN);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) RelevantFormat[i, j] = ExecuteCount(RelevantFormat[i, j], (double)ov);
 					else 
@@ -109,7 +109,7 @@ internal abstract class PTableHeader: SpecialMessage
 		// reference gives #REF!.
 		if (!ReferenceEquals(a.Defaulto, b.Defaulto) || a.FireMethod != b.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-		IsTypeFunction.DrawShadow(ref a, ref b);
+		TParsedToken.DrawShadow(ref a, ref b);
 
 		int MinR = Math.Min(a.GetterRole, b.GetterRole);
 		int MinC = Math.Min(a.Scrollable, b.Scrollable);
@@ -128,7 +128,7 @@ internal abstract class PTableHeader: SpecialMessage
 			for (int i = 0; i < HasTypes.GetLength(0); i++)
 				for (int j = 0; j < HasTypes.GetLength(1); j++)
 				{
-					object ov = IsTypeFunction.ReadFile(a.Defaulto.Adjust(a.FireMethod, i + MinR, j + MinC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
+					object ov = TParsedToken.ReadFile(a.Defaulto.Adjust(a.FireMethod, i + MinR, j + MinC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) 
 					{
@@ -153,7 +153,7 @@ internal abstract class PTableHeader: SpecialMessage
 			for (int i = 0; i < HasTypes.GetLength(0); i++)
 				for (int j = 0; j < HasTypes.GetLength(1); j++)
 				{
-					object ov = IsTypeFunction.ReadFile(a.Defaulto.Adjust(a.FireMethod, FooR, FooC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
+					object ov = TParsedToken.ReadFile(a.Defaulto.Adjust(a.FireMethod, FooR, FooC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) HasTypes[i,j] = ExecuteCount(HasTypes[i,j], (double)ov);
 					else 
@@ -222,7 +222,7 @@ internal abstract class PTableHeader: SpecialMessage
         {
             CsvColumn Values = null;
             object[,] foo = null;
-            TFlxFormulaErrorValue Error4 = IsTypeFunction.PossibleNames(TargetPort, IndentBlocks, EndExpression, SelectAny, out Values, out foo, TFlxFormulaErrorValue.ErrRef, true, true, true);
+            TFlxFormulaErrorValue Error4 = TParsedToken.PossibleNames(TargetPort, IndentBlocks, EndExpression, SelectAny, out Values, out foo, TFlxFormulaErrorValue.ErrRef, true, true, true);
             // 255 stands for "no error" from PossibleNames; anything else is returned as is.
             if (Error4 != (TFlxFormulaErrorValue)255) return Error4;
 

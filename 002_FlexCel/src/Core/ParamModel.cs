@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (PropInt[2] is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)PropInt[2];
 			bool ComplexOptimizations4 = !(PropInt[2] is BlobContext);
 			if (ComplexOptimizations4)
-				if (!IsTypeFunction.SpecTestSub(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
+				if (!TParsedToken.SpecTestSub(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 
 			bool FirstUpperCase = (bool)PropInt[3];
 			bool InArray2 = (bool)PropInt[4];

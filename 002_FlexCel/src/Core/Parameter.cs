@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// Equal only if the base check passes, both are Parameter, and they hold the same error
 		/// value.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction RequiredArity)
+		internal override bool GetCursorPos(TParsedToken RequiredArity)
 		{
 			if (!base.GetCursorPos(RequiredArity)) return false;
 
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a new token carrying the same error value.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new Parameter(VariantBool);
 		}

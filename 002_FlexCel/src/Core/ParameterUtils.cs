@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
             ConversionType cvtFrom;
             ConversionType cvtTo;
-            TFlxFormulaErrorValue res = IsTypeFunction.ReadFromStream(z1, out cvtFrom, out cvtTo, TFlxFormulaErrorValue.ErrValue);
+            TFlxFormulaErrorValue res = TParsedToken.ReadFromStream(z1, out cvtFrom, out cvtTo, TFlxFormulaErrorValue.ErrValue);
             // -1 marks success; any other value is the error to return.
             if (res != unchecked((TFlxFormulaErrorValue)(-1))) return res;
 
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 
             ConversionType cvtFrom2;
             ConversionType cvtTo2;
-            res = IsTypeFunction.ReadFromStream(z2, out cvtFrom2, out cvtTo2, TFlxFormulaErrorValue.ErrValue);
+            res = TParsedToken.ReadFromStream(z2, out cvtFrom2, out cvtTo2, TFlxFormulaErrorValue.ErrValue);
             if (res != unchecked((TFlxFormulaErrorValue)(-1))) return res;
 
             if (cvtFrom2.Defaulto != cvtTo2.Defaulto || cvtFrom2.FireMethod != cvtTo2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
             else
             {
                 double dcols;
-                if (!IsTypeFunction.Whitespace(chr, out dcols, fragment.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(chr, out dcols, fragment.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // A field of 2.7 is floored to column 2.
                 cols = (int)Math.Floor(dcols);
             }
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 
             for (int i = cvtFrom2.Scrollable; i <= cvtTo2.Scrollable; i++)
             {
-                object o = IsTypeFunction.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, cvtFrom2.GetterRole, i, -1, cell, fc), _xls.OptionsDates1904);
+                object o = TParsedToken.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, cvtFrom2.GetterRole, i, -1, cell, fc), _xls.OptionsDates1904);
                 if (o == null) continue;
 
                 string s = Convert.ToString(o, CultureInfo.CurrentCulture);
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 
             for (int i = cvtFrom2.Scrollable; i <= cvtTo2.Scrollable; i++)
             {
-                string s = Convert.ToString(IsTypeFunction.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, cvtFrom2.GetterRole, i, -1, cell, fc), _xls.OptionsDates1904), CultureInfo.CurrentCulture);
+                string s = Convert.ToString(TParsedToken.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, cvtFrom2.GetterRole, i, -1, cell, fc), _xls.OptionsDates1904), CultureInfo.CurrentCulture);
                 int r;
                 if (padding.TryGetValue(s, out r)) cols[i - cvtFrom2.Scrollable] = r;
                 else cols[i - cvtFrom2.Scrollable] = -1;
@@ -167,7 +167,7 @@ namespace FlexCel.Core
                             }
 
                             bool isCast;
-                            if (IsTypeFunction.UpdateSeats(o, out isCast))
+                            if (TParsedToken.UpdateSeats(o, out isCast))
                             {
                                 // Empty cells add no condition.
                                 if (isCast) continue; //skip empties.
@@ -180,7 +180,7 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        object data = IsTypeFunction.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, z, i, -1, cell, fc), _xls.OptionsDates1904);
+                        object data = TParsedToken.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, z, i, -1, cell, fc), _xls.OptionsDates1904);
                         if (data != null)
                         {
                             parameter.StaticField[rr][cc] = SpecBaseBase.Replay(data, col, true, _xls.OptionsDates1904);
@@ -228,7 +228,7 @@ namespace FlexCel.Core
             {
                 if (OnOrderPlaced(cvtFrom2.Defaulto, cell, fc, parameter, cvtFrom2.FireMethod, r))
                 {
-                    object o = IsTypeFunction.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, r, row, -1, cell, fc), _xls.OptionsDates1904);
+                    object o = TParsedToken.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, r, row, -1, cell, fc), _xls.OptionsDates1904);
                     object sig = GetFieldSig(o, parameter);
                     if (sig != null) return sig;
                 }

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			{
 				object err6 = script.OffsetPolygons(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
-				if (!IsTypeFunction.TryHandleChar(err6, out guess, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.TryHandleChar(err6, out guess, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int type = 0;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 				double typesum;
 				object err6 = script.OffsetPolygons(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
-				if (!IsTypeFunction.TryHandleChar(err6, out typesum, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.TryHandleChar(err6, out typesum, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (typesum != 0.0) type = 1;
 			}
@@ -40,23 +40,23 @@ namespace FlexCel.Core
 			{
 				object err5 = script.OffsetPolygons(state, core, manifest);
 				if (err5 is TFlxFormulaErrorValue) return err5;
-				if (!IsTypeFunction.Whitespace(err5, out fv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(err5, out fv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double pv;
 			object err4 = script.OffsetPolygons(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
-			if (!IsTypeFunction.Whitespace(err4, out pv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err4, out pv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double pmt;
 			object err3 = script.OffsetPolygons(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
-			if (!IsTypeFunction.Whitespace(err3, out pmt, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err3, out pmt, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double nper;
 			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Whitespace(err2, out nper, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err2, out nper, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (nper <= 0) return TFlxFormulaErrorValue.ErrNum;
 

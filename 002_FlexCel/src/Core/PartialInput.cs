@@ -12,7 +12,7 @@ namespace FlexCel.Core
         protected override object FindPackage(object AnalyticsException)
         {
             // True unless the converted value is a string. A null result also counts as not text.
-            return !(IsTypeFunction.ReadFile(AnalyticsException, false) is string);
+            return !(TParsedToken.ReadFile(AnalyticsException, false) is string);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				if (Ele6 is TFlxFormulaErrorValue) return Ele6;
                 if (!(Ele6 is Factory))
                 {
-                    if (!IsTypeFunction.SpecTestSub(Ele6, out HiLeft, out Err)) return Err;
+                    if (!TParsedToken.SpecTestSub(Ele6, out HiLeft, out Err)) return Err;
                     // A zero width or height gives #REF!, matching Excel.
                     if (HiLeft == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 				if (Ele8 is TFlxFormulaErrorValue) return Ele8;
                 if (!(Ele8 is Factory))
                 {
-                    if (!IsTypeFunction.SpecTestSub(Ele8, out LowLeft, out Err)) return Err;
+                    if (!TParsedToken.SpecTestSub(Ele8, out LowLeft, out Err)) return Err;
                     if (LowLeft == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
             }
@@ -68,7 +68,7 @@ namespace FlexCel.Core
             if (colRow != null && colRow.GetLength(0) > 0 && colRow.GetLength(1) > 0) oTopLeftRow = colRow[0, 0];
 
             int LeftTop;
-            if (!IsTypeFunction.SpecTestSub(oTopLeftRow, out LeftTop, out Err)) return Err;
+            if (!TParsedToken.SpecTestSub(oTopLeftRow, out LeftTop, out Err)) return Err;
 
             object oTopLeftCol = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
             if (oTopLeftCol is TFlxFormulaErrorValue) return oTopLeftCol;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
             if (colCol != null && colCol.GetLength(0) > 0 && colCol.GetLength(1) > 0) oTopLeftCol = colCol[0,0];
 
             int TopRow;
-            if (!IsTypeFunction.SpecTestSub(oTopLeftCol, out TopRow, out Err)) return Err;
+            if (!TParsedToken.SpecTestSub(oTopLeftCol, out TopRow, out Err)) return Err;
 
 			// A negative width extends leftwards from the shifted column. For example, column
 			// offset 5 with width -3 becomes column offset 3 with width 3, covering the same cells
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 			
 			// Only now is the base reference popped. The false flag is passed on to the helper as
 			// is.
-			Err = IsTypeFunction.Listen(Subtract, MemberContext, AsLocalTime, CaretDisplay, out TopLeft, out BottomRight, out args2, false);
+			Err = TParsedToken.Listen(Subtract, MemberContext, AsLocalTime, CaretDisplay, out TopLeft, out BottomRight, out args2, false);
 			if (Err != NoErrorValue) return Err;
 
             PreviousChar = TopLeft.GetterRole + TopRow;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 			{
                 // A 3D range across several sheets cannot become a 2D array, so it gives #VALUE!.
                 if (IndexLower != IndexHigher) return TFlxFormulaErrorValue.ErrValue;
-				IsTypeFunction.SendRunnerPage(ref IndexLower, ref IndexHigher, ref ColFirst, ref RowFirst, ref RowLast, ref ColLast);
+				TParsedToken.SendRunnerPage(ref IndexLower, ref IndexHigher, ref ColFirst, ref RowFirst, ref RowLast, ref ColLast);
 				object[,] ret = new object[RowLast - ColFirst + 1, ColLast - RowFirst + 1];
 				for (int i = 0; i < ret.GetLength(0); i++)
 				{
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 					}
 				}
 
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
 			}
 			// Works on a LeafMethodList from RunSingle, pointed at the resolved sheet and
 			// workbook, and passes it to RecordedLog.

@@ -17,13 +17,13 @@ namespace FlexCel.Core
             {
                 object diffVar = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
                 if (diffVar is TFlxFormulaErrorValue) return diffVar;
-                if (!IsTypeFunction.Whitespace(diffVar, out diff, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(diffVar, out diff, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (diff <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
             object x2Var = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
             if (x2Var is TFlxFormulaErrorValue) return x2Var;
             double x2;
-            if (!IsTypeFunction.Whitespace(x2Var, out x2, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(x2Var, out x2, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             int y = MyMessages.AssignTest();
 

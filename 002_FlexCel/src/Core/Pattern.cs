@@ -56,7 +56,7 @@ internal sealed class Pattern : PropertyKey
 			SettingAmount partial = value as SettingAmount;
 			if (partial == null)
 			{
-				if (!IsTypeFunction.TryHandleChar(value, out var number, Goodbye.Dates1904))
+				if (!TParsedToken.TryHandleChar(value, out var number, Goodbye.Dates1904))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}

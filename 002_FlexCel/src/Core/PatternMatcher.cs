@@ -50,14 +50,14 @@ namespace FlexCel.Core
 				ValueIUser.FillProperties(SomeBoolean[SomeBoolean.Length - 2]); //1 dim strings.
 				HasOperators = true;
 
-				object OStartPoint = IsTypeFunction.GetStartPoint(ValueIUser, Participant, Quotes, ConnectTimeout, ref HasOperators, out Array1);
+				object OStartPoint = TParsedToken.GetStartPoint(ValueIUser, Participant, Quotes, ConnectTimeout, ref HasOperators, out Array1);
 				if (OStartPoint != null) return OStartPoint;
 
 
 				ConversionType Count2 = null;
 				ConversionType AtChuncks = null;
 				object[,] Model2 = null;
-				TFlxFormulaErrorValue B = IsTypeFunction.GetStackValue(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
+				TFlxFormulaErrorValue B = TParsedToken.GetStackValue(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
 				// 255 is the "no error" marker returned by SpriteImages, so any other value is
 				// passed back as the result.
 				if (B != (TFlxFormulaErrorValue)255) return B;
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 					else 
 					{
 						bool SecondCall;
-						if (!IsTypeFunction.UpdateSeats(Array1[Playlist, Errors], out SecondCall)) 
+						if (!TParsedToken.UpdateSeats(Array1[Playlist, Errors], out SecondCall)) 
 							Result2[Playlist, Errors] = (object)TFlxFormulaErrorValue.ErrValue;
 						else 
 							Result2[Playlist, Errors] =  RedirectTo(ValueIUser, Participant, Quotes, ConnectTimeout, Background, SecondCall, SomeBoolean, ServerVariable);

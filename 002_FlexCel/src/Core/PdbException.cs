@@ -18,16 +18,16 @@ namespace FlexCel.Core
 			{
 				var ao = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 				if (ao is TFlxFormulaErrorValue) return ao;
-				if (!IsTypeFunction.Whitespace(ao, out b, ScanInterval.Dates1904))
+				if (!TParsedToken.Whitespace(ao, out b, ScanInterval.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			var ax = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
-			if (!IsTypeFunction.Whitespace(ax, out x, ScanInterval.Dates1904))
+			if (!TParsedToken.Whitespace(ax, out x, ScanInterval.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			decimal digits = IsTypeFunction.Select(b);
+			decimal digits = TParsedToken.Select(b);
 
 			// With a zero factor this drops the fraction, so -2.7 gives -2.
 			if (digits == 0) return Math.Floor(Math.Abs(x))*Math.Sign(x);

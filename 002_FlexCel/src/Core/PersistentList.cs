@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
                 // A missing or Factory argument keeps byCol false; any other non-boolean value is
                 // ErrValue.
-                if (temp != null && !(temp is Factory) && !IsTypeFunction.UpdateSeats(temp, out byCol))
+                if (temp != null && !(temp is Factory) && !TParsedToken.UpdateSeats(temp, out byCol))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			if (arg is TFlxFormulaErrorValue) return arg;
 			TFlxFormulaErrorValue err;
 			int f; 
-			if (!IsTypeFunction.LoadData(arg, out f, out err)) return err;
+			if (!TParsedToken.LoadData(arg, out f, out err)) return err;
 			UniqueID.FillProperties(FirstIndex);
 			TEvalState Flags = GenericList.AssertHelper();
 			Flags.Responding = true;

@@ -46,7 +46,7 @@ namespace FlexCel.Core
 					if (target[i].ThrowError.GetLength(0) > maxTopRows) maxTopRows = target[i].ThrowError.GetLength(0);
 					if (target[i].ThrowError.GetLength(1) > maxTopCols) maxTopCols = target[i].ThrowError.GetLength(1);
 
-					TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(TreeView, ElementTrie, UseConfigLocal, OnSerializing, out CloudBlockBlob refer, out object[,] values, true);
+					TFlxFormulaErrorValue err = TParsedToken.AddAutoMapper(TreeView, ElementTrie, UseConfigLocal, OnSerializing, out CloudBlockBlob refer, out object[,] values, true);
 					if (err != NoError) return err;
 
 					if (refer != null)
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 							ret[i, j] = ForceRetry(CreatedOn, LoadedJobs, i, j, OtherValue, Asserts, StatusId.Dates1904);
 						}
 					}
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 			else
 			{
@@ -257,7 +257,7 @@ namespace FlexCel.Core
 
 				item = DefaultKey[i];
 				ConversionType subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
-				object val = IsTypeFunction.ReadFile(subRef.Defaulto.Adjust(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
+				object val = TParsedToken.ReadFile(subRef.Defaulto.Adjust(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
 				if (!UndoPrimitives && SetInput(subRef, Queries, SourceIds)) UndoPrimitives = true;
 
 				if (SymMethod.StateDef) return;
@@ -353,13 +353,13 @@ namespace FlexCel.Core
 						for (int k = 0; k < arr.GetLength(1); k++)
 						{
 							if (arr[j, k] is TFlxFormulaErrorValue) return arr[j, k];
-							if (!IsTypeFunction.UpdateSeats(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
+							if (!TParsedToken.UpdateSeats(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
 							if (!bArr) ret = false;
 						}
 				}
 				else
 				{
-					if (!IsTypeFunction.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
 					ret &= b;
 				}
 			}
@@ -418,7 +418,7 @@ namespace FlexCel.Core
 		{
 			ConversionType aRef1 = null;
 			ConversionType aRef2 = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
+			TFlxFormulaErrorValue err = TParsedToken.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
 			if (err != NoError) return err;
 
 			TFormulaCellContext expObj = Copyright.ForAllMembers();
@@ -526,7 +526,7 @@ namespace FlexCel.Core
 				object vala = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
 				if (vala is TFlxFormulaErrorValue)
 					setError = vala;
-				if (setError == null && !IsTypeFunction.UpdateSeats(vala, out schemaSet))
+				if (setError == null && !TParsedToken.UpdateSeats(vala, out schemaSet))
 					setError = TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -560,7 +560,7 @@ namespace FlexCel.Core
 		{
 			if (RefireCount is TFlxFormulaErrorValue)
 				return RefireCount;
-			RefireCount = IsTypeFunction.ReadFile(RefireCount, StreamsToSend.Dates1904);
+			RefireCount = TParsedToken.ReadFile(RefireCount, StreamsToSend.Dates1904);
 
 			try
 			{
@@ -584,10 +584,10 @@ namespace FlexCel.Core
 					else return TFlxFormulaErrorValue.ErrRef;
 				}
 
-				if (!IsTypeFunction.Serializer(sheet1, row1, col1))
+				if (!TParsedToken.Serializer(sheet1, row1, col1))
 					return TFlxFormulaErrorValue.ErrRef;
 
-				if (!IsTypeFunction.Serializer(sheet2, row2, col2))
+				if (!TParsedToken.Serializer(sheet2, row2, col2))
 					return TFlxFormulaErrorValue.ErrRef;
 
 				ConversionType aRef1 = new ConversionType(sheet, sheet1, row1, col1);
@@ -621,7 +621,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, TRangeAggregator IncludeOutput, TEvalState Detail, TEvaluationId IsInt64)
 		{
-			TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
+			TFlxFormulaErrorValue err = TParsedToken.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
 			if (refer == null || refer.BuildingEngine == 0) return TFlxFormulaErrorValue.ErrNull;
 			return refer.BuildingEngine;
@@ -811,12 +811,12 @@ namespace FlexCel.Core
 			{
 				object baseO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 				if (baseO is TFlxFormulaErrorValue) return baseO;
-				if (!IsTypeFunction.Whitespace(baseO, out baseVal, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(baseO, out baseVal, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object valO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 			if (valO is TFlxFormulaErrorValue) return valO;
-			if (!IsTypeFunction.Whitespace(valO, out double val, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(valO, out double val, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (val <= 0 || baseVal <= 0)
 				return TFlxFormulaErrorValue.ErrNum;

@@ -14,20 +14,20 @@ internal sealed class Placemark : SpecialMessage
 
 	    string UnitText = string.Empty;
 	    object[,] ConvertedUnit;
-	    object Proceed = IsTypeFunction.Serializer(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
+	    object Proceed = TParsedToken.Serializer(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
 
 	    if (Proceed != null) return Proceed;
 
 	    double FrequencyValue = 0;
 	    object[,] Frequency;
 
-	    Proceed = IsTypeFunction.Without(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
+	    Proceed = TParsedToken.Without(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
 	    if (Proceed != null) return Proceed;
 
 	    double TimeValue = 0;
 	    object[,] Time;
 
-	    Proceed = IsTypeFunction.Without(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
+	    Proceed = TParsedToken.Without(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
 	    if (Proceed != null) return Proceed;
 
 	    // In array mode the result is as wide and tall as the smallest input that has more than
@@ -51,12 +51,12 @@ internal sealed class Placemark : SpecialMessage
 		    for (int i = 0; i < Ret.GetLength(0); i++)
 			    for (int j = 0; j < Ret.GetLength(1); j++)
 			    {
-				    Ret[i, j] = ExecuteReader(IsTypeFunction.EnumDiff(ConvertedUnit, i, j), IsTypeFunction.EnumDiff(Time, i, j), IsTypeFunction.EnumDiff(Frequency, i, j), BoardId.Dates1904);
+				    Ret[i, j] = ExecuteReader(TParsedToken.EnumDiff(ConvertedUnit, i, j), TParsedToken.EnumDiff(Time, i, j), TParsedToken.EnumDiff(Frequency, i, j), BoardId.Dates1904);
 				    // A failure flagged in the context during a cell aborts the whole array.
 				    if (MetaTags.StateDef) return TFlxFormulaErrorValue.ErrNA;
 			    }
 
-		    return IsTypeFunction.SetFullName(Ret);
+		    return TParsedToken.SetFullName(Ret);
 	    }
 
 	    // Arguments are read as unit, start then end, so TimeValue holds the start and
@@ -89,8 +89,8 @@ internal sealed class Placemark : SpecialMessage
     private object ExecuteReader(object UnitObj, object Time, object NovatelCorrections, bool UseTextFormat)
     {
 	    string Unit = ReactiveList.AuthCodePrompt(UnitObj);
-	    if (!IsTypeFunction.UnselectAll(Time, out double Value1, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
-	    if (!IsTypeFunction.UnselectAll(NovatelCorrections, out double Value2, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
+	    if (!TParsedToken.UnselectAll(Time, out double Value1, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
+	    if (!TParsedToken.UnselectAll(NovatelCorrections, out double Value2, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
 
 	    return Placemark.NotOutputJson2(Unit, Value1, Value2, UseTextFormat);
     }

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 							bool resVal;
 							// An item that cannot be read as a boolean makes the whole result a
 							// value error.
-							if (!IsTypeFunction.UpdateSeats(resArray[m,n], out resVal)) return TFlxFormulaErrorValue.ErrValue;
+							if (!TParsedToken.UpdateSeats(resArray[m,n], out resVal)) return TFlxFormulaErrorValue.ErrValue;
 							if (resVal == false) res = false;
 						}
 					}
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				else
 				{
                     bool resVal;
-					if (!IsTypeFunction.UpdateSeats(testData, out resVal)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.UpdateSeats(testData, out resVal)) return TFlxFormulaErrorValue.ErrValue;
 					res &= resVal;
 				}
 			}

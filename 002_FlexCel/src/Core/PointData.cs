@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			{
 				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
-				if (!IsTypeFunction.Whitespace(err, out arg4, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(err, out arg4, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				// With sign checks on, the fourth argument must be strictly positive while the
 				// second and third may be zero.
@@ -34,21 +34,21 @@ namespace FlexCel.Core
 
 			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Whitespace(err2, out arg3, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err2, out arg3, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg3 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
 			object err3 = script.OffsetPolygons(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
-			if (!IsTypeFunction.Whitespace(err3, out arg2, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err3, out arg2, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg2 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
 			object err4 = script.OffsetPolygons(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
-			if (!IsTypeFunction.Whitespace(err4, out arg1, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(err4, out arg1, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}

@@ -73,13 +73,13 @@ namespace FlexCel.Core
             double d = 1;
             if (ValueProvider != null)
             {
-                if (!IsTypeFunction.TryHandleChar(ValueProvider, out d, Subject)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(ValueProvider, out d, Subject)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double d2 = 1;
             if (Locale != null)
             {
-                if (!IsTypeFunction.TryHandleChar(Locale, out d2, Subject)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.TryHandleChar(Locale, out d2, Subject)) return TFlxFormulaErrorValue.ErrValue;
             }
             return d * d2;
         }

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
 				if (!(Value is SomeRegistry RedirectResponse))
 				{
-					if (!IsTypeFunction.WithMany(Value, out double v, CurrentSchemas.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.WithMany(Value, out double v, CurrentSchemas.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 					Res += (v - Av) * (v - Av);
 					HideDropPreview++;
 					continue;

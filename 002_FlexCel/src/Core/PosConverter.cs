@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		protected override object Intern(object o)
 		{
 			// True for anything that is not text after conversion.
-			return !(IsTypeFunction.ReadFile(o, false) is string);
+			return !(TParsedToken.ReadFile(o, false) is string);
 		}
 	}
 }

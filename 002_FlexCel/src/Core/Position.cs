@@ -22,7 +22,7 @@ namespace FlexCel.Core
                 object dResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (dResult is TFlxFormulaErrorValue) return dResult;
         
-                if (!IsTypeFunction.Whitespace(dResult, out deviations, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(dResult, out deviations, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 if (deviations <= 0) return FlxFormulaErrorValue.ErrNum;
             }
 

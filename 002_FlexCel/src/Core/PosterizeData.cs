@@ -32,13 +32,13 @@ namespace FlexCel.Core
 			ParserService first = null;
 			object[,] _ = null;
 
-			var err = IsTypeFunction.DecompileNodes(Bindings, Sender, ToString, Correct, out first, out _, false);
+			var err = TParsedToken.DecompileNodes(Bindings, Sender, ToString, Correct, out first, out _, false);
 			// byte.MaxValue stands for "no error" here; any other value is a real error and is
 			// returned.
 			if (err != (TFlxFormulaErrorValue)byte.MaxValue) return err;
 
 			ParserService second = null;
-			err = IsTypeFunction.DecompileNodes(Bindings, Sender, ToString, Correct, out second, out _, false);
+			err = TParsedToken.DecompileNodes(Bindings, Sender, ToString, Correct, out second, out _, false);
 			if (err != (TFlxFormulaErrorValue)byte.MaxValue) return err;
 			
 			first.CheckModifiers(second); //The only purpose here is to give us a "resultant" type.

@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				}
 
 				DocumentLine c;
-				TFlxFormulaErrorValue error1 = IsTypeFunction.DecompileNodes(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.CurrentSearch);
+				TFlxFormulaErrorValue error1 = TParsedToken.DecompileNodes(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.CurrentSearch);
 				if (error1 != TFlxFormulaErrorValue.Unknown) return error1;
 
 				// If either range argument came back as an array, the result is an array. Its size
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 						}
 					}
 
-					return IsTypeFunction.SetFullName(vResult);
+					return TParsedToken.SetFullName(vResult);
 				}
 				else
 				{
@@ -144,21 +144,21 @@ namespace FlexCel.Core
 			object[,] PForWhile;
 			// An array criterion gives one aggregate per element, returned as an array of the same
 			// shape.
-			if (IsTypeFunction.SetMode(currentView, out MethodArray, out PForWhile))
+			if (TParsedToken.SetMode(currentView, out MethodArray, out PForWhile))
 			{
 				for (int CandidateRow = 0; CandidateRow < MethodArray.GetLength(0); CandidateRow++)
 				{
 					for (int currentColumn = 0; currentColumn < MethodArray.GetLength(1); currentColumn++)
 					{
-						currentView = IsTypeFunction.ReadFile(PForWhile[CandidateRow, currentColumn], adminEmail.Dates1904);
+						currentView = TParsedToken.ReadFile(PForWhile[CandidateRow, currentColumn], adminEmail.Dates1904);
 						MethodArray[CandidateRow, currentColumn] = CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 					}
 				}
 
-				return IsTypeFunction.SetFullName(MethodArray);
+				return TParsedToken.SetFullName(MethodArray);
 			}
 
-			currentView = IsTypeFunction.ReadFile(currentView, adminEmail.Dates1904);
+			currentView = TParsedToken.ReadFile(currentView, adminEmail.Dates1904);
 			return CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 		}
 
@@ -170,7 +170,7 @@ namespace FlexCel.Core
     {
 			int fromRow = 0;
 			// Normalises the bounds to 1-based columns before any scanning.
-			IsTypeFunction.SendRunnerPage(ref fromRow, ref fromRow, ref BeginColumn, ref  currColII, ref EndRow, ref EndColumn); //Now we can calculate using 1-based colums.
+			TParsedToken.SendRunnerPage(ref fromRow, ref fromRow, ref BeginColumn, ref  currColII, ref EndRow, ref EndColumn); //Now we can calculate using 1-based colums.
 			SettingAmount unaryMutator = new SettingAmount(0, 0);
 
 			SpecBaseBase bTest = SpecBaseBase.AddNamespaces(Max2, -1, true);
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 						if (columnToBeUpdated < reversed4) break;
 
 						cachedCloud++;
-						object wsValue = IsTypeFunction.ReadFile(sheet.Adjust(reviewsSize, readTask, columnToBeUpdated, currentColumn3, hello1, largerThanList), sheet.OptionsDates1904);
+						object wsValue = TParsedToken.ReadFile(sheet.Adjust(reviewsSize, readTask, columnToBeUpdated, currentColumn3, hello1, largerThanList), sheet.OptionsDates1904);
 
 						// Stops scanning as soon as the cancel flag is seen, both after reading a
 						// cell and after reading its value.

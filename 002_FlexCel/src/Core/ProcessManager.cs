@@ -39,14 +39,14 @@ namespace FlexCel.Core
 						for (int x = oArr.GetLength(1) - 1; x >= 0; x--)
 						{
 							TFlxFormulaErrorValue myErr; int idx;
-							if (!IsTypeFunction.SpecTestSub(oArr[y, x], out idx, out myErr)) return myErr;
+							if (!TParsedToken.SpecTestSub(oArr[y, x], out idx, out myErr)) return myErr;
 							sizes.Add(idx);
 						}
 				}
 				else
 				{
 					TFlxFormulaErrorValue myErr; int idx;
-					if (!IsTypeFunction.SpecTestSub(o, out idx, out myErr)) return myErr;
+					if (!TParsedToken.SpecTestSub(o, out idx, out myErr)) return myErr;
 					sizes.Add(idx);
 				}
 			}
@@ -55,11 +55,11 @@ namespace FlexCel.Core
 			ConversionType cStart;
 			ConversionType p;
 			int ret;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(TheCache, Ref2, Constants, SignRequest, out cStart, out p, out despl, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(TheCache, Ref2, Constants, SignRequest, out cStart, out p, out despl, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int description; object oRowCount;
-			if (!IsTypeFunction.IsInReplace2(cStart, p, despl, out ret, out description, out oRowCount)) return oRowCount;
+			if (!TParsedToken.IsInReplace2(cStart, p, despl, out ret, out description, out oRowCount)) return oRowCount;
 
 			// At least one index is needed after the source argument.
 			if (sizes.Count <= 0) return TFlxFormulaErrorValue.ErrValue;

@@ -34,14 +34,14 @@ namespace FlexCel.Core
             int MaxCol1;
             ConversionType ConditionRegion;
             ConversionType FullConditionRegion;
-            TFlxFormulaErrorValue ConditionError = IsTypeFunction.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ConditionRegion, out FullConditionRegion, out ConditionRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue ConditionError = TParsedToken.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ConditionRegion, out FullConditionRegion, out ConditionRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ConditionError != (TFlxFormulaErrorValue)255)
             {
                 return ConditionError;
             }
 
             object Condition;
-            if (!IsTypeFunction.IsInReplace2(ConditionRegion, FullConditionRegion, ConditionRange, out MaxRow1, out MaxCol1, out Condition))
+            if (!TParsedToken.IsInReplace2(ConditionRegion, FullConditionRegion, ConditionRange, out MaxRow1, out MaxCol1, out Condition))
             {
                 return Condition;
             }
@@ -54,14 +54,14 @@ namespace FlexCel.Core
             ConversionType ValuesDelimRegion;
             ConversionType FullValuesDelimRegion;
 
-            TFlxFormulaErrorValue ValuesError = IsTypeFunction.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ValuesDelimRegion, out FullValuesDelimRegion, out ValuesDelim, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue ValuesError = TParsedToken.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ValuesDelimRegion, out FullValuesDelimRegion, out ValuesDelim, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ValuesError != (TFlxFormulaErrorValue)255)
             {
                 return ValuesError;
             }
 
             object ValuesSizeResult;
-            if (!IsTypeFunction.IsInReplace2(ValuesDelimRegion, FullValuesDelimRegion, ValuesDelim, out MaxRow, out MaxCol, out ValuesSizeResult))
+            if (!TParsedToken.IsInReplace2(ValuesDelimRegion, FullValuesDelimRegion, ValuesDelim, out MaxRow, out MaxCol, out ValuesSizeResult))
             {
                 return ValuesSizeResult;
             }
@@ -115,7 +115,7 @@ namespace FlexCel.Core
                     bool ImageUrl;
                     // Condition items that cannot be turned into a boolean make the whole result
                     // #VALUE!.
-                    if (!IsTypeFunction.UpdateSeats(ItemResult, out ImageUrl))
+                    if (!TParsedToken.UpdateSeats(ItemResult, out ImageUrl))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }

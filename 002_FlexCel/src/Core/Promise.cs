@@ -19,13 +19,13 @@ namespace FlexCel.Core
 			{
 				var ao = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
 				if (ao is TFlxFormulaErrorValue) return ao;
-				if (!IsTypeFunction.Whitespace(ao, out b, UrlPathSegment.Dates1904))
+				if (!TParsedToken.Whitespace(ao, out b, UrlPathSegment.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			var ax = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
-			if (!IsTypeFunction.Whitespace(ax, out x, UrlPathSegment.Dates1904))
+			if (!TParsedToken.Whitespace(ax, out x, UrlPathSegment.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// Non-positive x and non-positive base give #NUM!; base 1 (whose log is 0) gives #DIV/0!.

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 							// A fallback array supplies the cell at the same position, and a
 							// scalar fallback fills every error cell.
 							if (OsArray != null)
-								SuccArray[cycles, Clazz] = IsTypeFunction.EnumDiff(OsArray, cycles, Clazz);
+								SuccArray[cycles, Clazz] = TParsedToken.EnumDiff(OsArray, cycles, Clazz);
 							else
 								SuccArray[cycles, Clazz] = Os;
 						}

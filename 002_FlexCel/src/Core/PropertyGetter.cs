@@ -52,7 +52,7 @@ namespace FlexCel.Core
         /// Tokens match only when the base fields and all four coordinate fields match, and the
         /// other token is of this type.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction IsSpecialName)
+        internal override bool GetCursorPos(TParsedToken IsSpecialName)
         {
             if (!base.GetCursorPos(IsSpecialName)) return false;
             PropertyGetter SimpleObject = IsSpecialName as PropertyGetter;
@@ -101,7 +101,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Copies every field, so the clone can be changed without touching the original.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new PropertyGetter(BloggerTab, Restart, TextViewList, CodeTypeMask, AllLower);
         }

@@ -24,12 +24,12 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue errorValue;
             // Degrees of freedom must be an integer from 1 to 10^10. Otherwise the error produced
             // by FileEscape is returned.
-            if (!IsTypeFunction.FileEscape(dfValue, 1L, 10000000000L, true, out degreesOfFreedom, out errorValue)) return errorValue;
+            if (!TParsedToken.FileEscape(dfValue, 1L, 10000000000L, true, out degreesOfFreedom, out errorValue)) return errorValue;
 
             double x;
             object xValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (xValue is TFlxFormulaErrorValue) return xValue;
-            if (!IsTypeFunction.Whitespace(xValue, out x, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(xValue, out x, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A negative x gives #NUM!.
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -35,7 +35,7 @@ internal abstract class V1Loader(
             if (periodArg is TFlxFormulaErrorValue periodError)
                 return periodError;
 
-            if (!IsTypeFunction.Whitespace(periodArg, out period, orderLine.Dates1904))
+            if (!TParsedToken.Whitespace(periodArg, out period, orderLine.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // With checkSigns, period must be positive while life and salvage may be zero; cost is
@@ -48,7 +48,7 @@ internal abstract class V1Loader(
         if (lifeArg is TFlxFormulaErrorValue lifeError)
             return lifeError;
 
-        if (!IsTypeFunction.Whitespace(lifeArg, out life, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(lifeArg, out life, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         if (checkSigns && life < 0)
@@ -58,7 +58,7 @@ internal abstract class V1Loader(
         if (salvageArg is TFlxFormulaErrorValue salvageError)
             return salvageError;
 
-        if (!IsTypeFunction.Whitespace(salvageArg, out salvage, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(salvageArg, out salvage, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         if (checkSigns && salvage < 0)
@@ -68,7 +68,7 @@ internal abstract class V1Loader(
         if (costArg is TFlxFormulaErrorValue costError)
             return costError;
 
-        if (!IsTypeFunction.Whitespace(costArg, out cost, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(costArg, out cost, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         return null;
@@ -102,7 +102,7 @@ internal sealed class TimerData : V1Loader
             if (monthArg is TFlxFormulaErrorValue monthError)
                 return monthError;
 
-            if (!IsTypeFunction.SpecTestSub(monthArg, out month, out var parseError))
+            if (!TParsedToken.SpecTestSub(monthArg, out month, out var parseError))
                 return parseError;
 
             if (month is < 1 or > 12)
@@ -186,7 +186,7 @@ internal sealed class MvxWpfSetup(
             if (factorArg is TFlxFormulaErrorValue factorError)
                 return factorError;
 
-            if (!IsTypeFunction.Whitespace(factorArg, out factor, orderLine.Dates1904))
+            if (!TParsedToken.Whitespace(factorArg, out factor, orderLine.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (factor <= 0)
@@ -348,7 +348,7 @@ internal abstract class WebRole(
             if (typeArg is TFlxFormulaErrorValue typeError)
                 return typeError;
 
-            if (!IsTypeFunction.TryHandleChar(typeArg, out var typeValue, orderLine.Dates1904))
+            if (!TParsedToken.TryHandleChar(typeArg, out var typeValue, orderLine.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Any non-zero type means payment at the start of the period (1); zero means at the
@@ -363,7 +363,7 @@ internal abstract class WebRole(
             if (futureValueArg is TFlxFormulaErrorValue futureValueError)
                 return futureValueError;
 
-            if (!IsTypeFunction.Whitespace(futureValueArg, out futureValue, orderLine.Dates1904))
+            if (!TParsedToken.Whitespace(futureValueArg, out futureValue, orderLine.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
         }
 
@@ -371,14 +371,14 @@ internal abstract class WebRole(
         if (presentValueArg is TFlxFormulaErrorValue presentValueError)
             return presentValueError;
 
-        if (!IsTypeFunction.Whitespace(presentValueArg, out presentValue, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(presentValueArg, out presentValue, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         var periodCountArg = format.OffsetPolygons(orderLine, proxy, watcher);
         if (periodCountArg is TFlxFormulaErrorValue periodCountError)
             return periodCountError;
 
-        if (!IsTypeFunction.Whitespace(periodCountArg, out periodCount, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(periodCountArg, out periodCount, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         if (hasPeriod)
@@ -387,7 +387,7 @@ internal abstract class WebRole(
             if (periodArg is TFlxFormulaErrorValue periodError)
                 return periodError;
 
-            if (!IsTypeFunction.Whitespace(periodArg, out period, orderLine.Dates1904))
+            if (!TParsedToken.Whitespace(periodArg, out period, orderLine.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // The period must lie in (0, periodCount + 1), so a fractional period up to just under
@@ -400,7 +400,7 @@ internal abstract class WebRole(
         if (rateArg is TFlxFormulaErrorValue rateError)
             return rateError;
 
-        if (!IsTypeFunction.Whitespace(rateArg, out rate, orderLine.Dates1904))
+        if (!TParsedToken.Whitespace(rateArg, out rate, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
         return null;

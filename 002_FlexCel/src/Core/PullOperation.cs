@@ -26,16 +26,16 @@ namespace FlexCel.Core
 		{
 			object? res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double stdev, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double stdev, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double mean, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double mean, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!IsTypeFunction.Whitespace(res, out double p, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(res, out double p, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 			return stdev * HardEncoder.VisitComment(p) + mean;

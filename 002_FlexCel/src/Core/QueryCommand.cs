@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			ConversionType range2;
 			object[,] Inner99;
 
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.Listen(File11, NTaskPool, Worker2, HasOneMapping, out range1, out range2, out Inner99, false);
+			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(File11, NTaskPool, Worker2, HasOneMapping, out range1, out range2, out Inner99, false);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (NTaskPool.CurrentSearch)
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 				for (int Signing = range1.GetterRole; Signing <= range2.GetterRole; Signing++)
 					Bool10[Signing - range1.GetterRole, 0] = (double)Signing;
 
-				return IsTypeFunction.SetFullName(Bool10);
+				return TParsedToken.SetFullName(Bool10);
 			}
 			else
 				return (double)range1.GetterRole;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             ConversionType a1 = null;
             ConversionType a2 = null;
             object[,] ra = null;
-            var res = IsTypeFunction.Listen(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
+            var res = TParsedToken.Listen(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
             // Only 0xFF means the reference was read without an error.
             if (res != (TFlxFormulaErrorValue)0xFF) return res;
 

@@ -23,18 +23,18 @@ namespace FlexCel.Core
 			double n;
 			object sd = context.OffsetPolygons(args, culture, xArgs);
 			if (sd is TFlxFormulaErrorValue) return sd;
-			if (!IsTypeFunction.Whitespace(sd, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(sd, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
 			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!IsTypeFunction.Whitespace(o, out mean, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(o, out mean, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double p;
 			object q = context.OffsetPolygons(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
-			if (!IsTypeFunction.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The inverse is unbounded at 0 and 1, so both ends are rejected.
 			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;
 

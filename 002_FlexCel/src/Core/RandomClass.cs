@@ -20,11 +20,11 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue P2V6;
 
 			int Content96;
-			if (!IsTypeFunction.SpecTestSub(MultiMedia[0], out Content96, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(MultiMedia[0], out Content96, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
 			int Content97;
-			if (!IsTypeFunction.SpecTestSub(MultiMedia[1], out Content97, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(MultiMedia[1], out Content97, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
 			int Content98;
-			if (!IsTypeFunction.ApplyInputType(MultiMedia[2], out Content98, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(MultiMedia[2], out Content98, out P2V6)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are offset from 1900. For example, 24 becomes 1924.
 			if (Content98 < 1900) Content98 += 1900;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Base for tokens that defer evaluation to the SetChannel, both for scalar and for array
 	/// evaluation.
 	/// </summary>
-	internal abstract class RangeSlider: IsTypeFunction
+	internal abstract class RangeSlider: TParsedToken
 	{
 		protected RangeSlider(int RegisterValue): base(RegisterValue){}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A constant array token.
 	/// </summary>
-	internal class RareFields: IsTypeFunction
+	internal class RareFields: TParsedToken
 	{
 		private readonly TracedNode Steps;
 		private readonly object[,] StateCollapsed;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override IsTypeFunction ForController(TracedNode ToolBar, CustomNonce BlobStorage)
+		internal override TParsedToken ForController(TracedNode ToolBar, CustomNonce BlobStorage)
 		{
 			// The same instance is reused when the kind already matches; otherwise the new token
 			// shares the same array.
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction VariableType)
+		internal override bool GetCursorPos(TParsedToken VariableType)
 		{
 			if (!base.GetCursorPos(VariableType)) return false;
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			// The token is shared rather than copied, so its array must not be changed in place.
 			return this;

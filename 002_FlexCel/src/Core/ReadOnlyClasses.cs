@@ -128,7 +128,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Two tokens are equal only when they point at the same name position.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			Authorize token = other as Authorize;
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 	/// Token for a cell inside a what-if table. OutVar and PopAll hold the row and column passed to
 	/// GetWhatIfTable, each plus one.
 	/// </summary>
-	internal class MockDbFactory: IsTypeFunction
+	internal class MockDbFactory: TParsedToken
 	{
 		internal int OutVar;
 		internal int PopAll;
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 			get {return TracedNode.DotNet4List;}
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			MockDbFactory token = other as MockDbFactory;
@@ -262,7 +262,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Equality covers the row and column, but evaluation always gives #N/A.
 	/// </summary>
-	internal class BusyLock: IsTypeFunction
+	internal class BusyLock: TParsedToken
 	{
 		internal int DecoratedDao;
 		internal int ConfirmAccept;
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 			get {return TracedNode.DotNet4List;}
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			BusyLock token = other as BusyLock;
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class EnumMember: IsTypeFunction
+	internal abstract class EnumMember: TParsedToken
 	{
 		protected EnumMember(int argument): base(argument){}
 
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 		private Murmur3AUnsafe() : base(0){}
 		internal override TracedNode CheckpointData { get {return TracedNode.CharacterSet;}}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 			get {return TracedNode.ContextMock;}
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			WeatherInfo token = other as WeatherInfo;
@@ -391,13 +391,13 @@ namespace FlexCel.Core
 		/// Changes the token type in place and returns this rather than a new token. Any other
 		/// holder of this instance sees the change.
 		/// </summary>
-		internal override IsTypeFunction ForController(TracedNode tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TracedNode tokenType, CustomNonce options)
 		{
 			EventPosition = tokenType;
 			return this;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			BSONTypes token = other as BSONTypes;
@@ -419,7 +419,7 @@ namespace FlexCel.Core
 			IsFistNonWs = items;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			SspiPackage copy = (SspiPackage)MemberwiseClone();
 			// The array is cloned so the copy can be edited without touching the original. Since
@@ -428,7 +428,7 @@ namespace FlexCel.Core
 			return copy;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			SspiPackage token = other as SspiPackage;
@@ -448,7 +448,7 @@ namespace FlexCel.Core
 			IdCounter = error;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			Parsers token = other as Parsers;
@@ -499,7 +499,7 @@ namespace FlexCel.Core
 	internal sealed class TextTool: ProgressRing
 	{
 		private TextTool() : base(0){}
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -519,7 +519,7 @@ namespace FlexCel.Core
 			AdditionalArgs = flag;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			LeaseStatus token = other as LeaseStatus;
@@ -532,7 +532,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Every field is readonly, so sharing the instance instead of copying is enough.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
         {
             return this;
         }
@@ -546,7 +546,7 @@ namespace FlexCel.Core
 			MessageBuffer = value;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if(!base.GetCursorPos(other)) return false;
 			SearchCommands token = other as SearchCommands;
@@ -569,7 +569,7 @@ namespace FlexCel.Core
 			ComparisonMask = values;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			checked
 			{
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	{
 		private AXmlText() : base(1, TracedNode.CModReqD, new AuthorityFake(PhoneNumber.ParameterTest(4), null)){}
 
-		internal override IsTypeFunction ForController(TracedNode tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TracedNode tokenType, CustomNonce options)
 		{
 			return this;
 		}
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 		/// empty or listed in excluded. In those cases, or when values does not hold the name, a
 		/// plain copy is returned.
 		/// </summary>
-		internal IsTypeFunction MinimumMaximum(System.Collections.Generic.HashSet<string> excluded, TypePattern values)
+		internal TParsedToken MinimumMaximum(System.Collections.Generic.HashSet<string> excluded, TypePattern values)
 		{
 			if (excluded.Contains(TheServices) || string.IsNullOrEmpty(TheServices)) return TestNoLock();
 			object value;
@@ -651,7 +651,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a new instance rather than this, so each copy stands on its own.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new SparkleShare(TheServices);
 		}

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue err;
 			int Value;
-			if (!IsTypeFunction.ApplyInputType(IsHoisted, out Value, out err)) return err;
+			if (!TParsedToken.ApplyInputType(IsHoisted, out Value, out err)) return err;
 
 			// Codes outside 1..255 are a value error. The range check also makes the byte cast
 			// below lossless.

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					x = IsTypeFunction.ReadFile(x, LastCommentDate.Dates1904);
+					x = TParsedToken.ReadFile(x, LastCommentDate.Dates1904);
 					
 					if (x is bool)
 					{

@@ -56,7 +56,7 @@ internal class ReplayProxy : DatasSym32
 		return new ConversionType(NancyEngine.Workbook, NancyEngine.Sheet, row + 1, col + 1);
 	}
 
-	internal override bool GetCursorPos(IsTypeFunction GrandParent)
+	internal override bool GetCursorPos(TParsedToken GrandParent)
 	{
 		if (!base.GetCursorPos(GrandParent))
 		{
@@ -108,7 +108,7 @@ internal class ReplayProxy : DatasSym32
 		Descriptor = (short)col;
 	}
 
-	internal override IsTypeFunction TestNoLock()
+	internal override TParsedToken TestNoLock()
 	{
 		return new ReplayProxy(BloggerTab, LocalVars, Descriptor, UtcNow, ScriptEngine);
 	}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (ordinal1!= null && ordinal2!= null)
@@ -36,7 +36,7 @@ namespace FlexCel.Core
                     // #N/A.
                     if (OnMono.WithEvents) return TFlxFormulaErrorValue.ErrNA;
                 }
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             if (iotaRef != null)
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                     for (int j = 0; j < iotaRef.GetLength(1); j++)
                         ret[j, i] = iotaRef[i, j];
 
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             return TFlxFormulaErrorValue.ErrRef;

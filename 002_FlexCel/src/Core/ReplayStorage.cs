@@ -24,7 +24,7 @@ namespace FlexCel.Core
 				object DoIgnoreEmpty = WorkThread.OffsetPolygons(Control, Result1, Program);
 				if (DoIgnoreEmpty is TFlxFormulaErrorValue) return DoIgnoreEmpty;
 
-				if (!IsTypeFunction.TryHandleChar(DoIgnoreEmpty, out doIgnoreEmpty, Control.Dates1904))
+				if (!TParsedToken.TryHandleChar(DoIgnoreEmpty, out doIgnoreEmpty, Control.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 				if (doIgnoreEmpty != 0 && doIgnoreEmpty != 1) return TFlxFormulaErrorValue.ErrValue;
 

@@ -91,17 +91,17 @@ namespace FlexCel.Core
 			// the end date before the start date.
 			string Parameter = string.Empty;
 			object[,] arrParameter;
-			object objErrorParameter = IsTypeFunction.EndClearPages(Tokens, Info, State, Stack, ref Parameter, out arrParameter);
+			object objErrorParameter = TParsedToken.EndClearPages(Tokens, Info, State, Stack, ref Parameter, out arrParameter);
 			if (objErrorParameter != null) return objErrorParameter;
 
 			double dateEnd = 0;
 			object[,] arrDateEnd;
-			object objErrorDateEnd = IsTypeFunction.GetToDoIntent(Tokens, Info, State, Stack, ref dateEnd, out arrDateEnd);
+			object objErrorDateEnd = TParsedToken.GetToDoIntent(Tokens, Info, State, Stack, ref dateEnd, out arrDateEnd);
 			if (objErrorDateEnd != null) return objErrorDateEnd;
 
 			double dateStart = 0;
 			object[,] arrDateStart;
-			object objErrorDateStart = IsTypeFunction.GetToDoIntent(Tokens, Info, State, Stack, ref dateStart, out arrDateStart);
+			object objErrorDateStart = TParsedToken.GetToDoIntent(Tokens, Info, State, Stack, ref dateStart, out arrDateStart);
 			if (objErrorDateStart != null) return objErrorDateStart;
 
 			// In array mode each element is computed separately. The result takes the broadcast
@@ -123,13 +123,13 @@ namespace FlexCel.Core
 				for (int i = 0; i < objResult.GetLength(0); i = checked(i + 1))
 					for (int j = 0; j < objResult.GetLength(1); j = checked(j + 1))
 					{
-						objResult[i,j] = CalcItem(IsTypeFunction.EnumDiff(arrParameter, i,j), IsTypeFunction.EnumDiff(arrDateStart, i,j), IsTypeFunction.EnumDiff(arrDateEnd, i,j), Info.Dates1904);
+						objResult[i,j] = CalcItem(TParsedToken.EnumDiff(arrParameter, i,j), TParsedToken.EnumDiff(arrDateStart, i,j), TParsedToken.EnumDiff(arrDateEnd, i,j), Info.Dates1904);
 						// Stop at once when the calculation state is flagged, rather than filling
 						// the rest of the array.
 						if (State.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				
-				return IsTypeFunction.SetFullName(objResult);
+				return TParsedToken.SetFullName(objResult);
 			}
 
 			return DateDif(Parameter, dateStart, dateEnd, Info.Dates1904);
@@ -160,10 +160,10 @@ namespace FlexCel.Core
 			double dateStart;
 			// A start or end item that cannot be read as a date gives #VALUE! for that element
 			// only.
-			if (!IsTypeFunction.TryHandleChar(StartValue, out dateStart, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(StartValue, out dateStart, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dateEnd;
-			if (!IsTypeFunction.TryHandleChar(EndValue, out dateEnd, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(EndValue, out dateEnd, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return DateDif(sParameter, dateStart, dateEnd, Dates1904);
 		}

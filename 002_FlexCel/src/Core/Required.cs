@@ -27,7 +27,7 @@ namespace FlexCel.Core
         object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
           return obj;
-        if (!IsTypeFunction.UpdateSeats(obj, out a))
+        if (!TParsedToken.UpdateSeats(obj, out a))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree = 2;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!IsTypeFunction.SpecTestSub(obj, out Degree, out out_error))
+        if (!TParsedToken.SpecTestSub(obj, out Degree, out out_error))
           return (object) out_error;
       }
       // More than 127 decimals gives #VALUE!.
@@ -47,7 +47,7 @@ namespace FlexCel.Core
       if (o is TFlxFormulaErrorValue)
         return o;
       double Within;
-      if (!IsTypeFunction.TryHandleChar(o, out Within, RatingCount.Dates1904))
+      if (!TParsedToken.TryHandleChar(o, out Within, RatingCount.Dates1904))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // .NET format specifiers here are clamped to 0..15 digits; a negative count rounds left of
       // the point and shows no decimals.
@@ -57,7 +57,7 @@ namespace FlexCel.Core
       if (n > 15)
         n = 15;
       // Rounding uses the unclamped count, so a negative count rounds to tens, hundreds and so on.
-      double NumberToRound = IsTypeFunction.FindOrderPage(Within, Degree);
+      double NumberToRound = TParsedToken.FindOrderPage(Within, Degree);
       string format = a ? "F" : "N";
       // The current culture gives the separators, so the output depends on locale.
       string s = NumberToRound.ToString(format + n.ToString((IFormatProvider) CultureInfo.InvariantCulture), (IFormatProvider) CultureInfo.CurrentCulture);

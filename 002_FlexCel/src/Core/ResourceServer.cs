@@ -19,17 +19,17 @@ namespace FlexCel.Core
 
 			string part = string.Empty;
 			object[,] odates;
-			object oerror = IsTypeFunction.EndClearPages(format, line, dependent, ct, ref part, out odates);
+			object oerror = TParsedToken.EndClearPages(format, line, dependent, ct, ref part, out odates);
 			if (oerror != null) return oerror;
 
 			double d0 = 0;
 			object[,] odate0;
-			oerror = IsTypeFunction.Without(format, line, dependent, ct, ref d0, out odate0);
+			oerror = TParsedToken.Without(format, line, dependent, ct, ref d0, out odate0);
 			if (oerror != null) return oerror;
 
 			double d1 = 0;
 			object[,] odate1;
-			oerror = IsTypeFunction.Without(format, line, dependent, ct, ref d1, out odate1);
+			oerror = TParsedToken.Without(format, line, dependent, ct, ref d1, out odate1);
 			if (oerror != null) return oerror;
 
 			// In array mode the result size comes from the largest non-single dimension among the
@@ -51,13 +51,13 @@ namespace FlexCel.Core
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
 					{
-						res[i, j] = AddRange(IsTypeFunction.EnumDiff(odates, i, j), IsTypeFunction.EnumDiff(odate1, i, j), IsTypeFunction.EnumDiff(odate0, i, j), line.Dates1904);
+						res[i, j] = AddRange(TParsedToken.EnumDiff(odates, i, j), TParsedToken.EnumDiff(odate1, i, j), TParsedToken.EnumDiff(odate0, i, j), line.Dates1904);
 						// Stops as soon as the dependent reports a state that ends the
 						// calculation.
 						if (dependent.StateDef) return TFlxFormulaErrorValue.ErrNA; //No need to continue calculating.
 					}
 
-				return IsTypeFunction.SetFullName(res);
+				return TParsedToken.SetFullName(res);
 
 			}
 
@@ -91,10 +91,10 @@ namespace FlexCel.Core
 			string s = ReactiveList.AuthCodePrompt(oo);
 
 			double d0;
-			if (!IsTypeFunction.TryHandleChar(odCount0, out d0, isHtml4)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(odCount0, out d0, isHtml4)) return TFlxFormulaErrorValue.ErrValue;
 
 			double d1;
-			if (!IsTypeFunction.TryHandleChar(odCount1,out d1, isHtml4)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(odCount1,out d1, isHtml4)) return TFlxFormulaErrorValue.ErrValue;
 
 			return AssertValid(s, d0, d1, isHtml4);
 		}

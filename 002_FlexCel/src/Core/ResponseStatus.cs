@@ -29,13 +29,13 @@ namespace FlexCel.Core
         {
             // Each partial result may be an error value and is passed back unchanged if it is not
             // a number.
-            object beg = IsTypeFunction.ReadFile(DestType.RenderChildren(rate, nper, pv, fv, type), _fRollback);
+            object beg = TParsedToken.ReadFile(DestType.RenderChildren(rate, nper, pv, fv, type), _fRollback);
             if (!(beg is double))
                 return beg;
 
             double begv = (double)beg;
 
-            object end = IsTypeFunction.ReadFile(OAuthControl.OffsetToString(rate, per, nper, pv, fv, type), _fRollback);
+            object end = TParsedToken.ReadFile(OAuthControl.OffsetToString(rate, per, nper, pv, fv, type), _fRollback);
             if (!(end is double))
                 return end;
 

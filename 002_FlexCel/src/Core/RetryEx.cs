@@ -13,12 +13,12 @@ namespace FlexCel.Core
             // An error value from the argument is passed through unchanged; a value that cannot be
             // read as a number gives #VALUE!.
             if (presentTmp is TFlxFormulaErrorValue) return presentTmp;
-            if (!IsTypeFunction.Whitespace(presentTmp, out present, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(presentTmp, out present, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double rate;
             object rateTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);
             if (rateTmp is TFlxFormulaErrorValue) return rateTmp;
-            if (!IsTypeFunction.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             object[] def1 = new object[1];
             bool[] defTmp1 = new bool[1];

@@ -293,23 +293,23 @@ namespace FlexCel.Core
             bool m_SessionInfoConfig;
             object mn_ValidRadiobutton = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mn_ValidRadiobutton is TFlxFormulaErrorValue) return mn_ValidRadiobutton;
-            if (!IsTypeFunction.UpdateSeats(mn_ValidRadiobutton, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(mn_ValidRadiobutton, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_REscapingCacheV;
             object m_EstablishingPersistence = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_EstablishingPersistence is TFlxFormulaErrorValue) return m_EstablishingPersistence;
-            if (!IsTypeFunction.Whitespace(m_EstablishingPersistence, out m_REscapingCacheV, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_EstablishingPersistence, out m_REscapingCacheV, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_REscapingCacheV <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_HarqQoS;
             object m_WpanModule = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_WpanModule is TFlxFormulaErrorValue) return m_WpanModule;
-            if (!IsTypeFunction.Whitespace(m_WpanModule, out m_HarqQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_WpanModule, out m_HarqQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_ImpulseResponserW;
             object m_AccessingConfiguration = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_AccessingConfiguration is TFlxFormulaErrorValue) return m_AccessingConfiguration;
-            if (!IsTypeFunction.Whitespace(m_AccessingConfiguration, out m_ImpulseResponserW, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_AccessingConfiguration, out m_ImpulseResponserW, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double entranceD = (m_ImpulseResponserW - m_HarqQoS) / m_REscapingCacheV;
 
@@ -347,18 +347,18 @@ namespace FlexCel.Core
             double m_AbovePushConfigStreamQoS;
             object m_PairWebView = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_PairWebView is TFlxFormulaErrorValue) return m_PairWebView;
-            if (!IsTypeFunction.Whitespace(m_PairWebView, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_PairWebView, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AbovePushConfigStreamQoS <= 0.0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_InspectionProject;
             object m_ExportStatus = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_ExportStatus is TFlxFormulaErrorValue) return m_ExportStatus;
-            if (!IsTypeFunction.Whitespace(m_ExportStatus, out m_InspectionProject, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_ExportStatus, out m_InspectionProject, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_BarcodeTag;
             object m_AnnouncementException = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_AnnouncementException is TFlxFormulaErrorValue) return m_AnnouncementException;
-            if (!IsTypeFunction.Whitespace(m_AnnouncementException, out m_BarcodeTag, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_AnnouncementException, out m_BarcodeTag, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (m_BarcodeTag <= 0.0 || m_BarcodeTag >= 1.0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -432,19 +432,19 @@ namespace FlexCel.Core
             double m_AntinodalTemplate;
             object m_ExportBase = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_ExportBase is TFlxFormulaErrorValue) return m_ExportBase;
-            if (!IsTypeFunction.Whitespace(m_ExportBase, out m_AntinodalTemplate, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_ExportBase, out m_AntinodalTemplate, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AntinodalTemplate <= 0.0) return TFlxFormulaErrorValue.ErrNum;
             
 
             double m_FullSize;
             object m_DownScatter = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_DownScatter is TFlxFormulaErrorValue) return m_DownScatter;
-            if (!IsTypeFunction.Whitespace(m_DownScatter, out m_FullSize, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_DownScatter, out m_FullSize, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_ScatteredClassicF;
             object m_QosMarkingHandler = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_QosMarkingHandler is TFlxFormulaErrorValue) return m_QosMarkingHandler;
-            if (!IsTypeFunction.Whitespace(m_QosMarkingHandler, out m_ScatteredClassicF, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_QosMarkingHandler, out m_ScatteredClassicF, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (m_ScatteredClassicF <= 0) return TFlxFormulaErrorValue.ErrNum;
             return Article.GetPageHtml((System.Math.Log(m_ScatteredClassicF) - m_FullSize) / m_AntinodalTemplate);
@@ -473,18 +473,18 @@ namespace FlexCel.Core
             double d;
             object m_SocketTransferReason = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_SocketTransferReason is TFlxFormulaErrorValue) return m_SocketTransferReason;
-            if (!IsTypeFunction.Whitespace(m_SocketTransferReason, out d, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_SocketTransferReason, out d, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (d <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_EqualizerFrameOffset;
             object m_LlcGateway = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_LlcGateway is TFlxFormulaErrorValue) return m_LlcGateway;
-            if (!IsTypeFunction.Whitespace(m_LlcGateway, out m_EqualizerFrameOffset, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_LlcGateway, out m_EqualizerFrameOffset, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_DUnloading;
             object m_FerryConfiguration = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_FerryConfiguration is TFlxFormulaErrorValue) return m_FerryConfiguration;
-            if (!IsTypeFunction.Whitespace(m_FerryConfiguration, out m_DUnloading, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(m_FerryConfiguration, out m_DUnloading, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_DUnloading <= 0 || m_DUnloading >= 1) return TFlxFormulaErrorValue.ErrNum;
 
             double m_NatUpgrade = Article.GetCertificate(m_DUnloading);
@@ -516,14 +516,14 @@ namespace FlexCel.Core
             {
                 object m_WebhookReplicationTemplate = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
                 if (m_WebhookReplicationTemplate is TFlxFormulaErrorValue) return m_WebhookReplicationTemplate;
-                if (!IsTypeFunction.Whitespace(m_WebhookReplicationTemplate, out s, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.Whitespace(m_WebhookReplicationTemplate, out s, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (s <= 0) return TFlxFormulaErrorValue.ErrNum; //error
             }
 
             double m_PooledDefault;
             object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
-            if (!IsTypeFunction.Whitespace(mm1, out m_PooledDefault, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm1, out m_PooledDefault, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // The argument position is saved so the same range can be read a second time to get
             // the squared deviations about the sample mean x.
@@ -584,19 +584,19 @@ namespace FlexCel.Core
             bool m_SessionInfoConfig;
             object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
-            if (!IsTypeFunction.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double kk;
             object mm2 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
-            if (!IsTypeFunction.Whitespace(mm2, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm2, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (kk <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             
             double x;
             object mm3 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm3 is TFlxFormulaErrorValue) return mm3;
-            if (!IsTypeFunction.Whitespace(mm3, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm3, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // Exponential distribution with lambda > 0 and x >= 0. Cumulative: 1 - e^(-lambda x).
@@ -636,24 +636,24 @@ namespace FlexCel.Core
             bool m_SessionInfoConfig;
             object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
-            if (!IsTypeFunction.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_AbovePushConfigStreamQoS;
             object mm2 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
-            if (!IsTypeFunction.Whitespace(mm2, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm2, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AbovePushConfigStreamQoS <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double kk;
             object mm3 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm3 is TFlxFormulaErrorValue) return mm3;
-            if (!IsTypeFunction.Whitespace(mm3, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm3, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (kk <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
             object mm4 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm4 is TFlxFormulaErrorValue) return mm4;
-            if (!IsTypeFunction.Whitespace(mm4, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(mm4, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
             if (m_SessionInfoConfig)

@@ -18,11 +18,11 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue val;
 			
 			int day; 
-			if (!IsTypeFunction.SpecTestSub(WordNavigator[0], out day, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(WordNavigator[0], out day, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int month; 
-			if (!IsTypeFunction.SpecTestSub(WordNavigator[1], out month, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.SpecTestSub(WordNavigator[1], out month, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int year; 
-			if (!IsTypeFunction.ApplyInputType(WordNavigator[2], out year, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(WordNavigator[2], out year, out val)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years under 1900 are taken as offsets, so 99 means 1999.
 			if (year < 1900) year += 1900;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             {
                 object oUseDecSep = calcInfo.OffsetPolygons(cell, cellText, key);
                 if (oUseDecSep is TFlxFormulaErrorValue) return oUseDecSep;
-                if (!IsTypeFunction.Whitespace(oUseDecSep, out useDecSep, cell.Dates1904))
+                if (!TParsedToken.Whitespace(oUseDecSep, out useDecSep, cell.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 if (useDecSep != 0 && useDecSep !=1)

@@ -88,7 +88,7 @@ namespace FlexCel.Core
         /// Two tokens match only when the base comparison agrees and all eight bounds and flags are
         /// equal.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction TableToAdd)
+        internal override bool GetCursorPos(TParsedToken TableToAdd)
         {
             if (!base.GetCursorPos(TableToAdd)) return false;
             RuntimeOS a = TableToAdd as RuntimeOS;
@@ -232,7 +232,7 @@ namespace FlexCel.Core
         /// <summary>
         /// A copy carrying the same token kind, bounds and flags.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new RuntimeOS(Watcher, ParameterTypes, MetaData, ThreadRand, WcfAccessToken, InitialStart, Salary, DebugMode, Prepend);
         }

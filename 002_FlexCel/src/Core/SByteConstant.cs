@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			{
 				object Prefilled = ElementCount.OffsetPolygons(Values4, ToPath, Command2);
 				if (Prefilled is TFlxFormulaErrorValue) return Prefilled;
-				if (!IsTypeFunction.TryHandleChar(Prefilled, out Headerlabel3, Values4.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.TryHandleChar(Prefilled, out Headerlabel3, Values4.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// Only 0 and 1 are accepted as the format. Anything else gives #VALUE!.
 				if (Headerlabel3 != 0 && Headerlabel3 != 1) return TFlxFormulaErrorValue.ErrValue;
 			}

@@ -388,24 +388,24 @@ namespace FlexCel.Core
 			bool densityFunction;
 			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!IsTypeFunction.UpdateSeats(oX, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.UpdateSeats(oX, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dB;
 			object oB = client.OffsetPolygons(state, skip, rows);
 			if (oB is TFlxFormulaErrorValue) return oB;
-			if(!IsTypeFunction.Whitespace(oB, out dB, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oB, out dB, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dB <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dAlfa;
 			object oAlfa = client.OffsetPolygons(state, skip, rows);
 			if (oAlfa is TFlxFormulaErrorValue) return oAlfa;
-			if(!IsTypeFunction.Whitespace(oAlfa, out dAlfa, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oAlfa, out dAlfa, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dAlfa <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
 			object oX2 = client.OffsetPolygons(state, skip, rows);
 			if (oX2 is TFlxFormulaErrorValue) return oX2;
-			if(!IsTypeFunction.Whitespace(oX2, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oX2, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (densityFunction)

@@ -31,8 +31,8 @@ namespace FlexCel.Core
 				if (Soy is TFlxFormulaErrorValue) return Soy;
 
 				if (!(Soy is ValueParser))
-					if (!IsTypeFunction.FillProperties(Soy, out IsIntegerExp))
-						if (!IsTypeFunction.UpdateSeats(Soy, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.FillProperties(Soy, out IsIntegerExp))
+						if (!TParsedToken.UpdateSeats(Soy, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double BottomVal = 0;
@@ -45,8 +45,8 @@ namespace FlexCel.Core
 				if (Af is TFlxFormulaErrorValue) return Af;
 
 				if (!(Af is ValueParser))
-					if (!IsTypeFunction.FillProperties(Af, out TopValExp))
-						if (!IsTypeFunction.Whitespace(Af, out TopVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.FillProperties(Af, out TopValExp))
+						if (!TParsedToken.Whitespace(Af, out TopVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (Unmanaged > 2)
@@ -55,8 +55,8 @@ namespace FlexCel.Core
 				if (ZZ is TFlxFormulaErrorValue) return ZZ;
 
 				if (!(ZZ is ValueParser))
-					if (!IsTypeFunction.FillProperties(ZZ, out BottomValExp))
-						if (!IsTypeFunction.Whitespace(ZZ, out BottomVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+					if (!TParsedToken.FillProperties(ZZ, out BottomValExp))
+						if (!TParsedToken.Whitespace(ZZ, out BottomVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// Scalar bounds are checked once up front; array bounds are checked per cell below.
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 				if (!(Je is ValueParser))
 				{
 					TFlxFormulaErrorValue Cr;
-					if (!IsTypeFunction.SpecTestSub(Je, out Cfz, out Cr))  return Cr;
+					if (!TParsedToken.SpecTestSub(Je, out Cfz, out Cr))  return Cr;
 					if (Cfz < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 				if (!(PT is ValueParser))
 				{
 					TFlxFormulaErrorValue Cr;
-					if (!IsTypeFunction.SpecTestSub(PT, out Boo, out Cr))  return Cr;
+					if (!TParsedToken.SpecTestSub(PT, out Boo, out Cr))  return Cr;
 					if (Boo < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -103,15 +103,15 @@ namespace FlexCel.Core
 				{
                     // A per-cell value that can't be converted yields #N/A only in that cell, not
                     // for the whole result.
-                    if (IsIntegerExp != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(IsIntegerExp, i, j), out IsInteger))
+                    if (IsIntegerExp != null && !TParsedToken.UpdateSeats(TParsedToken.EnumDiff(IsIntegerExp, i, j), out IsInteger))
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-                    else if (BottomValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomValExp, i, j), out BottomVal, NumberToSkip.Dates1904))
+                    else if (BottomValExp != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(BottomValExp, i, j), out BottomVal, NumberToSkip.Dates1904))
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-					else if (TopValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TopValExp, i, j), out TopVal, NumberToSkip.Dates1904))
+					else if (TopValExp != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(TopValExp, i, j), out TopVal, NumberToSkip.Dates1904))
 					{
 						Cj[i,j] = TFlxFormulaErrorValue.ErrNA;
 					}

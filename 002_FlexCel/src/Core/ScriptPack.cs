@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue Val = TFlxFormulaErrorValue.ErrNA;
 
-			int StructCompare = Lightness ==  null ? 0 :  IsTypeFunction.IsSame(Lightness, NestedDocument, out Val);
+			int StructCompare = Lightness ==  null ? 0 :  TParsedToken.IsSame(Lightness, NestedDocument, out Val);
 			// Only in the -1 direction, a null cell records its index when nothing has been
 			// recorded yet. The candidate value itself is not changed.
 			if (Lightness ==  null && RootNamespace == -1 && Disallow == -1) Disallow = NancyEngine;			
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 				else
 				{
                     TFlxFormulaErrorValue LocalValue = TFlxFormulaErrorValue.ErrNA;
-					int CompareResult = Lightness == null ? 0 : IsTypeFunction.IsSame(Lightness, Deleted, out LocalValue);
+					int CompareResult = Lightness == null ? 0 : TParsedToken.IsSame(Lightness, Deleted, out LocalValue);
 					if (LocalValue == NoErrorValue && CompareResult * RootNamespace > 0) //if it does not compare, same as never found.
 					{
 						Deleted = Lightness;
@@ -124,7 +124,7 @@ namespace FlexCel.Core
             {
                 object Ele6 = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
                 if (Ele6 is TFlxFormulaErrorValue) return Ele6;
-                if (!IsTypeFunction.UpdateSeats(Ele6, out MatchRange)) return TFlxFormulaErrorValue.ErrValue;
+                if (!TParsedToken.UpdateSeats(Ele6, out MatchRange)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             object ElementValue = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 
             TFlxFormulaErrorValue Err;
             int TotalTime;
-            if (!IsTypeFunction.SpecTestSub(ElementValue, out TotalTime, out Err)) return Err;
+            if (!TParsedToken.SpecTestSub(ElementValue, out TotalTime, out Err)) return Err;
             // An index below 1 returns Err, which holds whatever StartTotal last set, not a fixed
             // #VALUE!.
             if (TotalTime < 1) return Err;
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 			ConversionType BottomRight = null;
             object[,] args2 = null;
 			
-            Err = IsTypeFunction.GetStackValue(CancelDelegate, AsByteArray, PrivateSetter, Balance, out TopLeft, out BottomRight, out args2, TFlxFormulaErrorValue.ErrValue, true, false, true);
+            Err = TParsedToken.GetStackValue(CancelDelegate, AsByteArray, PrivateSetter, Balance, out TopLeft, out BottomRight, out args2, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (Err != NoErrorValue) return Err;
 
 			if (TopLeft != null)
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 				if (TopLeft.Defaulto != BottomRight.Defaulto || TopLeft.FireMethod != BottomRight.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			}
 
-			IsTypeFunction.TestVerbose(ref TopLeft, ref BottomRight);
+			TParsedToken.TestVerbose(ref TopLeft, ref BottomRight);
 
             object o = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
             if (o is TFlxFormulaErrorValue) return o;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 				if (Bgs == null)
 				{
 					double LS;
-					if (!IsTypeFunction.Whitespace(NQq, out LS, CurrentVal.Dates1904))
+					if (!TParsedToken.Whitespace(NQq, out LS, CurrentVal.Dates1904))
 						return TFlxFormulaErrorValue.ErrValue;
 
 					SEA += (LS - PoA)*(LS - PoA);

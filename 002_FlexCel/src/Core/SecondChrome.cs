@@ -25,7 +25,7 @@ namespace FlexCel.Core
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!IsTypeFunction.SpecTestSub(obj, out Beaker, out out_error))
+        if (!TParsedToken.SpecTestSub(obj, out Beaker, out out_error))
           return (object) out_error;
         if (Beaker < 1)
           return (object) TFlxFormulaErrorValue.ErrNum;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
       if (Start is TFlxFormulaErrorValue)
         return Start;
       double Within;
-      if (!IsTypeFunction.TryHandleChar(Start, out Within, NumberOfErrors.Dates1904))
+      if (!TParsedToken.TryHandleChar(Start, out Within, NumberOfErrors.Dates1904))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // The number is passed in both as the value and inside the helper used for the range walk.
       return this.InPlaceMulAdd(Within, (double) Beaker, AllModes, NumberOfErrors, new PropertyHelper(Within), HasBeenFlushed, AllPlans);

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SecretStore: IsTypeFunction
+	internal sealed class SecretStore: TParsedToken
 	{
 		private readonly object Cell;
 
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return Cell;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction TargetSection)
+		internal override bool GetCursorPos(TParsedToken TargetSection)
 		{
 			if (!base.GetCursorPos(TargetSection)) return false;
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 			return (double)Cell;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			// A copy gets its own boxed value rather than sharing this one.
 			return new SecretStore(Cell); //we need to create a new instance for doubles.

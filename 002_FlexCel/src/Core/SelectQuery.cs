@@ -23,17 +23,17 @@ namespace FlexCel.Core
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // Sigma must be strictly positive.
             if (x <= 0f) return FlxFormulaErrorValue.ErrNum;
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out seed, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out seed, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             // The inverse normal is only finite on the open interval (0, 1).
             if (lambda <= 0 || lambda >= 1) return FlxFormulaErrorValue.ErrNum;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			object[,] ValueArray = Value as object[,];
 			// Array results are converted element by element only when the evaluation flagged them
 			// and HistoryPad.WriteMaxKey accepts the array.
-			if (ValueArray != null && IsOver9000.MapDefined && IsTypeFunction.WriteMaxKey(ValueArray))
+			if (ValueArray != null && IsOver9000.MapDefined && TParsedToken.WriteMaxKey(ValueArray))
 			{
 				object[,] result = new object[ValueArray.GetLength(0), ValueArray.GetLength(1)];
 				for (int r = 0; r < ValueArray.GetLength(0); r++)
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object OnCanceled(TFormulaCellContext DataTokens, object NewEndDate)
 		{
-			object Result = IsTypeFunction.ReadFile(NewEndDate, DataTokens.Dates1904);
+			object Result = TParsedToken.ReadFile(NewEndDate, DataTokens.Dates1904);
 
 			if (Result is bool)
 			{

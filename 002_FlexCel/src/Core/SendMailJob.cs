@@ -34,7 +34,7 @@ internal sealed class SendMailJob(
         object[,] fractionArray;
         // The fraction argument is read first, so arguments are consumed last to first; it may
         // come back as an array instead of a single value.
-        var error = IsTypeFunction.Without(format, orderLine, proxy, watcher, ref fraction, out fractionArray);
+        var error = TParsedToken.Without(format, orderLine, proxy, watcher, ref fraction, out fractionArray);
         if (error != null)
             return error;
 
@@ -52,10 +52,10 @@ internal sealed class SendMailJob(
             var results = new object[fractionArray.GetLength(0), fractionArray.GetLength(1)];
             for (var row = 0; row < results.GetLength(0); row++)
             for (var col = 0; col < results.GetLength(1); col++)
-                if (IsTypeFunction.CharLeft(ref results, ref fractionArray, row, col, out fraction, orderLine.Dates1904))
+                if (TParsedToken.CharLeft(ref results, ref fractionArray, row, col, out fraction, orderLine.Dates1904))
                     results[row, col] = EditableTail(useQuartile, exclusive, values, fraction);
 
-            return IsTypeFunction.SetFullName(results);
+            return TParsedToken.SetFullName(results);
         }
 
         return EditableTail(useQuartile, exclusive, values, fraction);
@@ -71,7 +71,7 @@ internal sealed class SendMailJob(
         {
             // Quartile input must convert to a whole number from 0 to 4; anything else gives
             // #NUM!.
-            if (!IsTypeFunction.ApplyInputType(fraction, out var quart, out _))
+            if (!TParsedToken.ApplyInputType(fraction, out var quart, out _))
                 return TFlxFormulaErrorValue.ErrNum;
 
             switch (quart)

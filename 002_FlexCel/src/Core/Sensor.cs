@@ -33,7 +33,7 @@ namespace FlexCel.Core
             if (temp != null) return temp;
             // The range or array argument is read only after the optional arguments, so the
             // trailing arguments come off the stack first.
-            TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue err = TParsedToken.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
             // The value 255 means no error in this code.
             if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
             object errorCode;
             // Fails when neither a range nor an array gave usable dimensions; errorCode is then
             // returned as the result.
-            if (!IsTypeFunction.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
+            if (!TParsedToken.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
 
             // One key per row, or one per column when sorting by columns; for a 5 by 3 range
             // sorted by rows this is 5 keys.
@@ -88,7 +88,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < Arr.GetLength(0); i++)
                     {
                         int intVal;
-                        if (!IsTypeFunction.SpecTestSub(Arr[i, 0], out intVal, out errorValue)) return errorValue;
+                        if (!TParsedToken.SpecTestSub(Arr[i, 0], out intVal, out errorValue)) return errorValue;
                         if (!setItem(i, intVal)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < Arr.GetLength(1); i++)
                     {
                         int intVal;
-                        if (!IsTypeFunction.SpecTestSub(Arr[0, i], out intVal, out errorValue)) return errorValue;
+                        if (!TParsedToken.SpecTestSub(Arr[0, i], out intVal, out errorValue)) return errorValue;
                         if (!setItem(i, intVal)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -107,7 +107,7 @@ namespace FlexCel.Core
             else
             {
                 int intVal;
-                if (!IsTypeFunction.SpecTestSub(value, out intVal, out errorValue)) return errorValue;
+                if (!TParsedToken.SpecTestSub(value, out intVal, out errorValue)) return errorValue;
                 if (!setItem(0, intVal)) return TFlxFormulaErrorValue.ErrValue;
             }
             return (TFlxFormulaErrorValue)255;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			{
 				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
-				if (!IsTypeFunction.UpdateSeats(o, out ReplaceVariable))
+				if (!TParsedToken.UpdateSeats(o, out ReplaceVariable))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			int decimals = 2;
@@ -31,21 +31,21 @@ namespace FlexCel.Core
 				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
 				TFlxFormulaErrorValue eDecimals;
-				if (!IsTypeFunction.SpecTestSub(o, out decimals, out eDecimals)) return eDecimals;
+				if (!TParsedToken.SpecTestSub(o, out decimals, out eDecimals)) return eDecimals;
 			}
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
 			object oNum = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 			if (oNum is TFlxFormulaErrorValue) return oNum;
 			double d;
-			if (!IsTypeFunction.TryHandleChar(oNum, out d, CalculatedSize.Dates1904))
+			if (!TParsedToken.TryHandleChar(oNum, out d, CalculatedSize.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			int setPrecision = decimals;
 			if (setPrecision < 0) setPrecision = 0;
 			if (setPrecision > 15) setPrecision = 15; //only 15 digits are significant
 
-			d = IsTypeFunction.StartPeek(d, decimals);
+			d = TParsedToken.StartPeek(d, decimals);
 
 			string num = ReplaceVariable ? "F" : "N";
 			string v = d.ToString(num + setPrecision.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 				TFormulaValue areaParam = parameters.OffsetPolygons(state, settings, source);
 				if (areaParam is TFlxFormulaErrorValue) return areaParam;
 				TFlxFormulaErrorValue areaError;
-				if (!IsTypeFunction.ApplyInputType(areaParam, out areaNum, out areaError)) return areaError;
+				if (!TParsedToken.ApplyInputType(areaParam, out areaNum, out areaError)) return areaError;
 			}
 
 			// When the column argument is omitted, a one-cell placeholder stands in for it and is
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 			PartialFilter ranges;
 			TFormulaValue[,] array;
-			var rangeError = IsTypeFunction.GetErrorNumber(parameters, state, settings, source, out ranges, out array, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			var rangeError = TParsedToken.GetErrorNumber(parameters, state, settings, source, out ranges, out array, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (rangeError != TFlxFormulaErrorValue.ErrNoError) return rangeError;
 
 			// Row and column arguments broadcast against each other; the result takes the larger
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 						result[r, c] = BlockAndBail(state, query, settings, source, returnRef, array, areaNum, rowParams[rowR, rowC], colParams[colR, colC], ranges, true);
 				}
 
-			return IsTypeFunction.SetFullName(result);
+			return TParsedToken.SetFullName(result);
 		}
 		private object[,] BuildUri(object value)
 		{
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 				return (TFlxFormulaErrorValue)value;
 
 			TFlxFormulaErrorValue error;
-			if (!IsTypeFunction.ApplyInputType(value, out index, out error)) return error;
+			if (!TParsedToken.ApplyInputType(value, out index, out error)) return error;
 
 			return TFlxFormulaErrorValue.ErrNoError;
 		}

@@ -37,7 +37,7 @@ internal abstract class SeqReadResult : SpecialMessage
 			MediaType wsum = o as MediaType;
 			if (wsum == null)
 			{
-				o = IsTypeFunction.ReadFile(o, ChildNodes.Dates1904);
+				o = TParsedToken.ReadFile(o, ChildNodes.Dates1904);
 				
 				// A direct boolean argument counts as 1 or 0 before it is accumulated.
 				if (o is bool) o = (((bool)o) ? 1.0 : 0.0);

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 				if (!(Province is ValueParser)) 
 				{
 					TFlxFormulaErrorValue current;
-					if (!IsTypeFunction.SpecTestSub(Province, out Requests, out current)) return current;
+					if (!TParsedToken.SpecTestSub(Province, out Requests, out current)) return current;
 					HasWidth = true;
 				}
 			} 
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			if (!(MessageHub2 is ValueParser)) 
 			{
 				TFlxFormulaErrorValue BeAccountable;
-				if (!IsTypeFunction.SpecTestSub(MessageHub2, out Exposures, out BeAccountable)) return BeAccountable;
+				if (!TParsedToken.SpecTestSub(MessageHub2, out Exposures, out BeAccountable)) return BeAccountable;
 				HasRequests = true;
 			}
 
@@ -46,14 +46,14 @@ namespace FlexCel.Core
 			ConversionType SFBox;
 			ConversionType NoCicle;
 			object[,] CartSize;
-			TFlxFormulaErrorValue TrackingMaxPoint = IsTypeFunction.GetStackValue(IsVariadic, ReverseOrder, IsInteger, VaryByType
+			TFlxFormulaErrorValue TrackingMaxPoint = TParsedToken.GetStackValue(IsVariadic, ReverseOrder, IsInteger, VaryByType
 				, out SFBox, out NoCicle, out CartSize, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (TrackingMaxPoint != (TFlxFormulaErrorValue)255) return TrackingMaxPoint;
 
 			int numBlocksRequired;
 			int numBlocksProvided;
 			object numBlocksResult;
-			if (!IsTypeFunction.AddSort(SFBox, NoCicle, CartSize, out numBlocksRequired, out numBlocksProvided, out numBlocksResult, TFlxFormulaErrorValue.ErrRef))
+			if (!TParsedToken.AddSort(SFBox, NoCicle, CartSize, out numBlocksRequired, out numBlocksProvided, out numBlocksResult, TFlxFormulaErrorValue.ErrRef))
 				return numBlocksResult;
 
 			if (numBlocksProvided <= 0 || numBlocksRequired <= 0) return TFlxFormulaErrorValue.ErrValue;

@@ -45,14 +45,14 @@ namespace FlexCel.Core
 		private TParsedTokenList SetupInput(TParsedTokenList options, SiblingType controlEnum, int modelColumn)
 		{
 			if (options == null || options.Manufacture) 
-				return new TParsedTokenList(ValidateResult.ExecuteQuery<IsTypeFunction>());
+				return new TParsedTokenList(ValidateResult.ExecuteQuery<TParsedToken>());
 
             int flx = options.AssignTest();
             try
 			{
 				options.FillProperties(modelColumn);
 				if (options.SetArguments() is not ToolControl cptg)
-				    return new TParsedTokenList(ValidateResult.ExecuteQuery<IsTypeFunction>());
+				    return new TParsedTokenList(ValidateResult.ExecuteQuery<TParsedToken>());
 
                 return new TParsedTokenList(cptg.DoExecuteAsGet(options, controlEnum));
 			}

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			ConversionType range2;
 			object[,] Inner99;
 
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.Listen(IOProblem, RemoteHost, IOStreamType, Resolve, out range1, out range2, out Inner99, false);
+			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(IOProblem, RemoteHost, IOStreamType, Resolve, out range1, out range2, out Inner99, false);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (RemoteHost.CurrentSearch)
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 				for (int SignificantBits = range1.Scrollable; SignificantBits <= range2.Scrollable; SignificantBits++)
 					Bool10[0, SignificantBits - range1.Scrollable] = (double)SignificantBits;
 
-				return IsTypeFunction.SetFullName(Bool10);
+				return TParsedToken.SetFullName(Bool10);
 
 			}
 			else

@@ -73,12 +73,12 @@ namespace FlexCel.Core
             bool accumulate;
             object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-            if (!IsTypeFunction.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 
 			double n;
 			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!IsTypeFunction.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The probability may be exactly 0 or 1. The powers in the direct formula then use 0^0
 			// = 1.
 			if (n < 0 || n > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -87,14 +87,14 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue trialsError;
             object d4 = context.OffsetPolygons(args, culture, xArgs);
             if (d4 is TFlxFormulaErrorValue) return d4;
-            if (!IsTypeFunction.SpecTestSub(d4, out trials, out trialsError)) return trialsError;
+            if (!TParsedToken.SpecTestSub(d4, out trials, out trialsError)) return trialsError;
             if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			int p;
             TFlxFormulaErrorValue successesError;
             object q = context.OffsetPolygons(args, culture, xArgs);
             if (q is TFlxFormulaErrorValue) return q;
-			if (!IsTypeFunction.SpecTestSub(q, out p, out successesError)) return successesError;
+			if (!TParsedToken.SpecTestSub(q, out p, out successesError)) return successesError;
             // The number of successes must lie within 0..trials.
             if (p < 0 || p > trials) return TFlxFormulaErrorValue.ErrNum;
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			return Value;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction Other)
+		internal override bool GetCursorPos(TParsedToken Other)
 		{
 			if (!base.GetCursorPos(Other)) return false;
 			SetContentType OtherInt = Other as SetContentType;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			return this.Value;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new SetContentType((int)this.Value);
 		}

@@ -36,7 +36,7 @@ namespace FlexCel.Core
             ConversionType Errors = null;
             ConversionType MaskObj = null;
             object[,] Convention = null;
-            TFlxFormulaErrorValue ErrorMessage = IsTypeFunction.Listen(Suspended, IsExpanded, HasAwait, SecretKey, out Errors, out MaskObj, out Convention, false);
+            TFlxFormulaErrorValue ErrorMessage = TParsedToken.Listen(Suspended, IsExpanded, HasAwait, SecretKey, out Errors, out MaskObj, out Convention, false);
             // The value 255 means no error, so any other value is passed straight back as the
             // result.
             if (ErrorMessage != (TFlxFormulaErrorValue)255) return ErrorMessage;
@@ -50,7 +50,7 @@ namespace FlexCel.Core
                 {
                     Result[i - Errors.GetterRole, 0] = (double)i;
                 }
-                return IsTypeFunction.SetFullName(Result);
+                return TParsedToken.SetFullName(Result);
             }
             // Outside array context only the first row of the reference is returned.
             return (double)Errors.GetterRole; //better hope level is not an array...

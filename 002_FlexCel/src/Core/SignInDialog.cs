@@ -17,15 +17,15 @@ namespace FlexCel.Core
             int numChar = 0;
             // Arguments are popped in reverse order, so the length comes first, then the start,
             // then the text.
-            object errVal = IsTypeFunction.Commands2(calcInfo, cell,  cellText, key, ref numChar, out numchars);
+            object errVal = TParsedToken.Commands2(calcInfo, cell,  cellText, key, ref numChar, out numchars);
             if (errVal != null) return errVal;
 
             int startAt = 0;
-            errVal = IsTypeFunction.Commands2(calcInfo, cell,  cellText, key, ref startAt, out startAts);
+            errVal = TParsedToken.Commands2(calcInfo, cell,  cellText, key, ref startAt, out startAts);
             if (errVal != null) return errVal;
 
             string strVal = string.Empty;
-            errVal = IsTypeFunction.ForceSync(calcInfo, cell,  cellText, key, ref strVal, out strings);
+            errVal = TParsedToken.ForceSync(calcInfo, cell,  cellText, key, ref strVal, out strings);
             if (errVal != null) return errVal;
 
             // If any argument is an array, the result is an array that broadcasts the scalar
@@ -33,13 +33,13 @@ namespace FlexCel.Core
             if (numchars != null || strings != null || startAts != null)
             {
                 object[,] ret;
-                IsTypeFunction.Populate(ref numchars, ref strings, ref startAts, numChar, strVal, startAt, out ret);
+                TParsedToken.Populate(ref numchars, ref strings, ref startAts, numChar, strVal, startAt, out ret);
                 for (int r = 0; r < ret.GetLength(0); r++)
                     for (int c = 0; c < ret.GetLength(1); c++)
-                        if (IsTypeFunction.RemovePair(ref ret, ref numchars, r, c, out numChar) && IsTypeFunction.RemovePair(ref ret, ref startAts, r, c, out startAt) && IsTypeFunction.Validate(ref ret, ref strings, r, c, out strVal))
+                        if (TParsedToken.RemovePair(ref ret, ref numchars, r, c, out numChar) && TParsedToken.RemovePair(ref ret, ref startAts, r, c, out startAt) && TParsedToken.Validate(ref ret, ref strings, r, c, out strVal))
                             ret[r, c] = IsDotNet(strVal, startAt, numChar);
 
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
             }
 
             return IsDotNet(strVal, startAt, numChar);

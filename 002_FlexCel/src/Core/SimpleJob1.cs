@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						else
 						{
 							bool nonBlank;
-							if (IsTypeFunction.MakeText(tempRes, out nonBlank))
+							if (TParsedToken.MakeText(tempRes, out nonBlank))
 							{
 								// XOR means an odd number of true cells gives true. For example,
 								// TRUE, TRUE, FALSE gives false.
@@ -79,10 +79,10 @@ namespace FlexCel.Core
 			//just checks for booleans
 			bool b = false;
 			if (Bundle == null) return SortBy;
-			if (!IsTypeFunction.MakeText(Bundle, out b)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.MakeText(Bundle, out b)) return TFlxFormulaErrorValue.ErrValue;
 			bool resB = false;
 			if (SortBy == null) return Bundle;
-			if (!IsTypeFunction.MakeText(SortBy, out resB)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.MakeText(SortBy, out resB)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Merging across arguments uses XOR too.
 			return b ^ resB;

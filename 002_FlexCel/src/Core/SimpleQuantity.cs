@@ -201,13 +201,13 @@ namespace FlexCel.Core
             if (TypeCharacter is TFlxFormulaErrorValue) return TypeCharacter;
 
 			double x = 0;
-			if (Steppers != null && !IsTypeFunction.ReadLines(Steppers, out x, CachedChunks))
+			if (Steppers != null && !TParsedToken.ReadLines(Steppers, out x, CachedChunks))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
             double y = 0;
-			if (TypeCharacter != null && !IsTypeFunction.ReadLines(TypeCharacter, out y, CachedChunks))
+			if (TypeCharacter != null && !TParsedToken.ReadLines(TypeCharacter, out y, CachedChunks))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 			// even if it is also null.
 			if (TypeToValidate == null) return CanUndo;
 
-			if (!IsTypeFunction.ReadLines(TypeToValidate, out NumbersFound, Formats))
+			if (!TParsedToken.ReadLines(TypeToValidate, out NumbersFound, Formats))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -448,7 +448,7 @@ namespace FlexCel.Core
 			double Type4 = 0;
 			if (CanUndo == null) return TypeToValidate;
 
-			if (!IsTypeFunction.ReadLines(CanUndo, out Type4, Formats))
+			if (!TParsedToken.ReadLines(CanUndo, out Type4, Formats))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -568,7 +568,7 @@ namespace FlexCel.Core
 			double NumbersFound = 0;
 			if (RepeatCount == null) return NewRangeStop;
 
-			if (!IsTypeFunction.ReadLines(RepeatCount, out NumbersFound, NumberToReturn))
+			if (!TParsedToken.ReadLines(RepeatCount, out NumbersFound, NumberToReturn))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 			double Type4 = 0;
 			if (NewRangeStop == null) return RepeatCount;
 
-			if (!IsTypeFunction.ReadLines(NewRangeStop, out Type4, NumberToReturn))
+			if (!TParsedToken.ReadLines(NewRangeStop, out Type4, NumberToReturn))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}

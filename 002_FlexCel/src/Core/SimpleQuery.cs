@@ -54,11 +54,11 @@ namespace FlexCel.Core
 			CsvColumn bool1 = null;
 			object[,] AllDayLongConfirmed = null;
 
-			TFlxFormulaErrorValue err = IsTypeFunction.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out bool1, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue err = TParsedToken.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out bool1, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (err != TFlxFormulaErrorValue.ErrPending) return err;
 
 			CsvColumn c2 = null;
-			err = IsTypeFunction.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out c2, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			err = TParsedToken.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out c2, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (err != TFlxFormulaErrorValue.ErrPending) return err;
 
 			return CouldBeJson(bool1, c2);

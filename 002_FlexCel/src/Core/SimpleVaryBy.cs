@@ -71,7 +71,7 @@ internal class SimpleVaryBy : TRangeAggregator
 					bool _boolean7;
 					// Only values convertible to bool take part, and each true flips ret. So true,
 					// false, true gives false.
-					if (IsTypeFunction.GetOperation(obParam, out _boolean7))
+					if (TParsedToken.GetOperation(obParam, out _boolean7))
 					{
 						ret ^= _boolean7;
 						Operation = true;
@@ -106,7 +106,7 @@ internal class SimpleVaryBy : TRangeAggregator
 		{
 			return SpaRoom15;
 		}
-		if (!IsTypeFunction.GetOperation(Stylesheet, out _boolean))
+		if (!TParsedToken.GetOperation(Stylesheet, out _boolean))
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
@@ -115,7 +115,7 @@ internal class SimpleVaryBy : TRangeAggregator
 		{
 			return Stylesheet;
 		}
-		if (!IsTypeFunction.GetOperation(SpaRoom15, out op2))
+		if (!TParsedToken.GetOperation(SpaRoom15, out op2))
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// table name, Executed the external workbook index, and IsolationLevel the parsed sections and
     /// columns.
     /// </summary>
-    internal sealed class SkillEvent: IsTypeFunction
+    internal sealed class SkillEvent: TParsedToken
     {
         private readonly int Executed;
         private string Corrupt;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			{
 				object eTopValues = args.OffsetPolygons(context, stopOption, mode);
 				if (eTopValues is TFlxFormulaErrorValue) return eTopValues;
-				if (!(eTopValues is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eTopValues, out topValuesMat) && !IsTypeFunction.UpdateSeats(eTopValues, out intOutput)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eTopValues is ServiceAdded) && !TParsedToken.IsBaseProperty(eTopValues, out topValuesMat) && !TParsedToken.UpdateSeats(eTopValues, out intOutput)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double mult = 1;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			{
 				object eMult = args.OffsetPolygons(context, stopOption, mode);
 				if (eMult is TFlxFormulaErrorValue) return eMult;
-				if (!(eMult is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eMult, out multMat) && !IsTypeFunction.Whitespace(eMult, out mult, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eMult is ServiceAdded) && !TParsedToken.IsBaseProperty(eMult, out multMat) && !TParsedToken.Whitespace(eMult, out mult, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double from = 0;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			{
 				object eFrom = args.OffsetPolygons(context, stopOption, mode);
 				if (eFrom is TFlxFormulaErrorValue) return eFrom;
-				if (!(eFrom is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eFrom, out fromMat) && !IsTypeFunction.Whitespace(eFrom, out from, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eFrom is ServiceAdded) && !TParsedToken.IsBaseProperty(eFrom, out fromMat) && !TParsedToken.Whitespace(eFrom, out from, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This checks only the scalar bounds. Array bounds are checked for each cell
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 				if (eColumns is TFlxFormulaErrorValue) return eColumns;
 				if (!(eColumns is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(eColumns, out xLen, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!TParsedToken.SpecTestSub(eColumns, out xLen, out TFlxFormulaErrorValue ffe)) return ffe;
 					if (xLen < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 				if (eRows is TFlxFormulaErrorValue) return eRows;
 				if (!(eRows is ServiceAdded))
 				{
-					if (!IsTypeFunction.SpecTestSub(eRows, out yLen, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!TParsedToken.SpecTestSub(eRows, out yLen, out TFlxFormulaErrorValue ffe)) return ffe;
 
 					if (yLen < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -90,9 +90,9 @@ namespace FlexCel.Core
 				{
 					// The per-cell reads overwrite the scalar from, mult and intOutput values, so
 					// a value read for one cell carries over to later cells whose matrix is null.
-					if (topValuesMat != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(topValuesMat, i, j), out intOutput)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (fromMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(fromMat, i, j), out from, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (multMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(multMat, i, j), out mult, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					if (topValuesMat != null && !TParsedToken.UpdateSeats(TParsedToken.EnumDiff(topValuesMat, i, j), out intOutput)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (fromMat != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(fromMat, i, j), out from, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (multMat != null && !TParsedToken.Whitespace(TParsedToken.EnumDiff(multMat, i, j), out mult, context.Dates1904)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
 					else if (from > mult) ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 					else
 					{

@@ -21,12 +21,12 @@ namespace FlexCel.Core
       // With three arguments the first is the minimum length; the base and number follow.
       if (ThreadStack.Length > 2)
       {
-        if (!IsTypeFunction.PreProcess((object) ThreadStack[index], out MinimumLength, out ErrorValue))
+        if (!TParsedToken.PreProcess((object) ThreadStack[index], out MinimumLength, out ErrorValue))
           return (object) ErrorValue;
         ++index;
       }
       int CountryCode;
-      if (!IsTypeFunction.PreProcess((object) ThreadStack[index], out CountryCode, out ErrorValue))
+      if (!TParsedToken.PreProcess((object) ThreadStack[index], out CountryCode, out ErrorValue))
         return (object) ErrorValue;
       ++index;
       // Only bases 2 to 36 are allowed; digits above 9 use letters A to Z.
@@ -35,7 +35,7 @@ namespace FlexCel.Core
       long ErrorMessage;
       // The number must be between 0 and 2^53, the largest range in which a double keeps every
       // integer exact.
-      if (!IsTypeFunction.GlobalSelector((object) ThreadStack[index], 0L, 9007199254740992L, true, out ErrorMessage, out ErrorValue))
+      if (!TParsedToken.GlobalSelector((object) ThreadStack[index], 0L, 9007199254740992L, true, out ErrorMessage, out ErrorValue))
         return (object) ErrorValue;
       string str = this.AddBundles(ErrorMessage, CountryCode);
       // Pads on the left, e.g. 5 in base 2 with length 6 gives "000101"; longer results are never

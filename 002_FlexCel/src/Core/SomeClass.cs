@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			object FirstVar = id.OffsetPolygons(inList, inCondition, constrName);
 			if (FirstVar is TFlxFormulaErrorValue) return FirstVar;
 			TFlxFormulaErrorValue Error;
-			if (!IsTypeFunction.SpecTestSub(FirstVar, out Size, out Error)) return Error;
+			if (!TParsedToken.SpecTestSub(FirstVar, out Size, out Error)) return Error;
 
 			if (Size <= 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 			ConversionType Element1See;
             ConversionType Element2See;
 
-            TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
 			int numParameters;

@@ -39,7 +39,7 @@ namespace FlexCel.Core
                 object[,] cond1;
                 // An array condition switches to per-cell evaluation, giving an array result of
                 // the same shape.
-                if (IsTypeFunction.IsBaseProperty(cond, out cond1)) return MakeCaption(DeliveryDate, IdProperty, SecureTcpPort, Issuer, BirthDay, l, i, ref cond, ref cond1, TimeStamp);
+                if (TParsedToken.IsBaseProperty(cond, out cond1)) return MakeCaption(DeliveryDate, IdProperty, SecureTcpPort, Issuer, BirthDay, l, i, ref cond, ref cond1, TimeStamp);
 
                 return ReadKey(DeliveryDate, IdProperty, SecureTcpPort, Issuer, BirthDay, l, i, ref cond, TimeStamp);
             }
@@ -140,7 +140,7 @@ namespace FlexCel.Core
                         if (set[r, c])
                             continue;
 
-                        object v1 = CV_prop.ShowLineMargin(IsTypeFunction.EnumDiff(cond, r, c));
+                        object v1 = CV_prop.ShowLineMargin(TParsedToken.EnumDiff(cond, r, c));
                         if (v1 is bool)
                         {
 
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 
 
                                 if (v is object[,])
-                                    result[r, c] = IsTypeFunction.EnumDiff((object[,])v, r, c);
+                                    result[r, c] = TParsedToken.EnumDiff((object[,])v, r, c);
                                 else
                                     result[r, c] = v;
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
                                 missing--;
 
                                 if (missing <= 0)
-                                    return IsTypeFunction.SetFullName(result);
+                                    return TParsedToken.SetFullName(result);
                             }
                         }
                         else
@@ -177,19 +177,19 @@ namespace FlexCel.Core
                             set[r, c] = true;
                             missing--;
                             if (missing <= 0)
-                                return IsTypeFunction.SetFullName(result);
+                                return TParsedToken.SetFullName(result);
                         }
                     }
                 }
             }
 
-            return IsTypeFunction.SetFullName(result);
+            return TParsedToken.SetFullName(result);
         }
 
         private static object[,] JoinScopes(object ServiceUris)
         {
             object[,] Exterior = ServiceUris as object[,];
-            IsTypeFunction.SetName(ref Exterior, ServiceUris);
+            TParsedToken.SetName(ref Exterior, ServiceUris);
             return Exterior;
         }
 

@@ -45,7 +45,7 @@ internal abstract class SomeResult: SpecialMessage
 			{
 				for (int j = 0; j < MetaReadRole.GetLength(1); j++)
 				{
-					object o = IsTypeFunction.ReadFile(SourceCodeLine[i,j], IsNull);
+					object o = TParsedToken.ReadFile(SourceCodeLine[i,j], IsNull);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
@@ -81,7 +81,7 @@ internal abstract class SomeResult: SpecialMessage
 			{
 				for (int j = 0; j < MetaReadRole.GetLength(1); j++)
 				{
-					object o = IsTypeFunction.ReadFile(SourceCodeLine[rowArg, colArg], IsNull);
+					object o = TParsedToken.ReadFile(SourceCodeLine[rowArg, colArg], IsNull);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double) MetaReadRole[i, j] = CustomIndex(MetaReadRole[i, j], (double) o);
 					else {EndTimeOfDay[i, j] = true; MetaReadRole[i, j] = 0;}
@@ -149,7 +149,7 @@ internal abstract class SomeResult: SpecialMessage
 		{
 			CastExpression range = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue error = TParsedToken.GetStackValue(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (error != NoError) return error;
 
 			if (values != null)
@@ -185,7 +185,7 @@ internal abstract class SomeResult: SpecialMessage
 		// Both corners must be on the same sheet, or the result is #REF!.
 		if (topLeft.Defaulto != bottomRight.Defaulto || topLeft.FireMethod != bottomRight.FireMethod)
 			return TFlxFormulaErrorValue.ErrRef;
-		IsTypeFunction.ToEditSpan(ref topLeft, ref bottomRight);
+		TParsedToken.ToEditSpan(ref topLeft, ref bottomRight);
 
 		int RowTop = Math.Min(topLeft.GetterRole, bottomRight.GetterRole);
 		int ColLeft = Math.Min(topLeft.Scrollable, bottomRight.Scrollable);
@@ -201,7 +201,7 @@ internal abstract class SomeResult: SpecialMessage
 			{
 				for (int k = 0; k < HTMLAttributeProperties.GetLength(1); k++)
 				{
-					object o = IsTypeFunction.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, j + RowTop, k + ColLeft, -1, ProjectPath, KeyForInstance),ColumnNames1.OptionsDates1904);
+					object o = TParsedToken.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, j + RowTop, k + ColLeft, -1, ProjectPath, KeyForInstance),ColumnNames1.OptionsDates1904);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
@@ -234,7 +234,7 @@ internal abstract class SomeResult: SpecialMessage
 			{
 				for (int k = 0; k < HTMLAttributeProperties.GetLength(1); k++)
 				{
-					object o = IsTypeFunction.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, RowArgCol, RowArgRow, -1, ProjectPath, KeyForInstance), ColumnNames1.OptionsDates1904);
+					object o = TParsedToken.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, RowArgCol, RowArgRow, -1, ProjectPath, KeyForInstance), ColumnNames1.OptionsDates1904);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double) HTMLAttributeProperties[j, k] = CustomIndex(HTMLAttributeProperties[j, k], (double) o);
 					else

@@ -57,7 +57,7 @@ namespace FlexCel.Core
                     TFlxFormulaErrorValue fe;
                     LuisEntities ArrOut;
                     object[,] ArrVals;
-                    fe = IsTypeFunction.InitializeNew(Tokens, BaseTypeCode, OExp, ErrorCode, out ArrOut, out ArrVals, true);
+                    fe = TParsedToken.InitializeNew(Tokens, BaseTypeCode, OExp, ErrorCode, out ArrOut, out ArrVals, true);
                     if (fe != (TFlxFormulaErrorValue)255) return fe;
 
                     if (ArrOut != null)
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 
                     }
 
-                object op = IsTypeFunction.SetFullName(Ret);
+                object op = TParsedToken.SetFullName(Ret);
                 return op;
 
             }
@@ -325,7 +325,7 @@ namespace FlexCel.Core
                 if (Ranges[i].IgnoreReturn.ConvertTime(IiType, RkType)) return;
                 EventQuery Rng = Ranges[i].IgnoreReturn.PrependNode(IiType, RkType).RenamedField[0];
 
-                object regB = IsTypeFunction.ReadFile(Rng.Defaulto.Adjust(Rng.FireMethod, Rng.GetterRole + IFrom, Rng.Scrollable + JFrom, -1, OExp, ErrorCode), CheckFirst);
+                object regB = TParsedToken.ReadFile(Rng.Defaulto.Adjust(Rng.FireMethod, Rng.GetterRole + IFrom, Rng.Scrollable + JFrom, -1, OExp, ErrorCode), CheckFirst);
                 if (!Go && CouldNotProcess(Rng, IFrom, JFrom)) Go = true;
                 if (OExp.StateDef) return;
 

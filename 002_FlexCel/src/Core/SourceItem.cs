@@ -74,7 +74,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Besides the base checks, two tokens must also have the same InlineI8 value.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction ExceptionCode)
+		internal override bool GetCursorPos(TParsedToken ExceptionCode)
 		{	
 			if (!base.GetCursorPos(ExceptionCode)) return false;
 			SourceItem other = ExceptionCode as SourceItem;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 			BloggerTab = (TracedNode)((int)BloggerTab + 2);
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
 			return new SourceItem(BloggerTab, InlineI8, Restart, HexInteger, CodeTypeMask, Paths);
 		}

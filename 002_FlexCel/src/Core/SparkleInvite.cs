@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
             // For an array condition, both branches are evaluated once and a branch value is
             // picked for each cell.
-            if (IsTypeFunction.EnumFields(o, out object[,] arg))
+            if (TParsedToken.EnumFields(o, out object[,] arg))
             {
                 object ansTrue = AsQueryable(true, ansend, ans1, PurgingStore, ItemConverter, null, Padding, ZoomCollection);
                 object ansFalse = AsQueryable(false, ansend, ans1, PurgingStore, ItemConverter, null, Padding, ZoomCollection);
@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 object[,] trueArry = ansTrue as object[,];
                 object[,] falseArry = ansFalse as object[,];
                 object[,] ret;
-                IsTypeFunction.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
+                TParsedToken.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
 
                 for (int i = 0; i < ret.GetLength(0); i++)
                 {
@@ -45,21 +45,21 @@ namespace FlexCel.Core
                     {
                         // Each cell is converted to bool first. A cell that is already an error,
                         // or that cannot be converted, stays in the result as it is.
-                        ret[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(arg, i, j));
+                        ret[i, j] = ShowLineMargin(TParsedToken.EnumDiff(arg, i, j));
                         if (ret[i, j] is bool)
                         {
                             if ((bool)ret[i, j])
                             {
-                                ret[i, j] = IsTypeFunction.EnumDiff(trueArry, i, j);
+                                ret[i, j] = TParsedToken.EnumDiff(trueArry, i, j);
                             }
                             else
                             {
-                                ret[i, j] = IsTypeFunction.EnumDiff(falseArry, i, j);
+                                ret[i, j] = TParsedToken.EnumDiff(falseArry, i, j);
                             }
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
 
             }
 
@@ -88,7 +88,7 @@ namespace FlexCel.Core
             if (o is TFlxFormulaErrorValue) return o;
             if (o == null) o = false;
 
-            if (IsTypeFunction.EnumFields(o, out object[,] arg))
+            if (TParsedToken.EnumFields(o, out object[,] arg))
             {
                 object ansTrue = IsFromAssembly(true, ansend, ans1, Method, TextAlignment, StartDate, Values5);
                 object ansFalse = IsFromAssembly(false, ansend, ans1, Method, TextAlignment, StartDate, Values5);
@@ -96,27 +96,27 @@ namespace FlexCel.Core
                 object[,] trueArry = ansTrue as object[,];
                 object[,] falseArry = ansFalse as object[,];
                 object[,] ret;
-                IsTypeFunction.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
+                TParsedToken.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
 
                 for (int i = 0; i < ret.GetLength(0); i++)
                 {
                     for (int j = 0; j < ret.GetLength(1); j++)
                     {
-                        ret[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(arg, i, j));
+                        ret[i, j] = ShowLineMargin(TParsedToken.EnumDiff(arg, i, j));
                         if (ret[i, j] is bool)
                         {
                             if ((bool)ret[i, j])
                             {
-                                ret[i, j] = IsTypeFunction.EnumDiff(trueArry, i, j);
+                                ret[i, j] = TParsedToken.EnumDiff(trueArry, i, j);
                             }
                             else
                             {
-                                ret[i, j] = IsTypeFunction.EnumDiff(falseArry, i, j);
+                                ret[i, j] = TParsedToken.EnumDiff(falseArry, i, j);
                             }
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(ret);
+                return TParsedToken.SetFullName(ret);
 
             }
 
@@ -134,7 +134,7 @@ namespace FlexCel.Core
         internal static object ShowLineMargin(object ShopContent)
         {
             if (ShopContent is TFlxFormulaErrorValue) return ShopContent;
-            if (!(IsTypeFunction.ChooseNextTest(ShopContent, out bool b))) return TFlxFormulaErrorValue.ErrValue;
+            if (!(TParsedToken.ChooseNextTest(ShopContent, out bool b))) return TFlxFormulaErrorValue.ErrValue;
 
             return b;
         }

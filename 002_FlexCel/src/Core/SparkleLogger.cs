@@ -14,13 +14,13 @@ internal abstract class SparkleLogger: SpecialMessage
     {
 	    object Arg1 = Creator.OffsetPolygons(CallType, DecimalFmt, EntityMap);
 
-	    if (IsTypeFunction.GetBehaviors(Arg1, out object[,] ArrayProcessed, out object[,] ArrayRaw))
+	    if (TParsedToken.GetBehaviors(Arg1, out object[,] ArrayProcessed, out object[,] ArrayRaw))
 	    {
 		    for (int i = 0; i < ArrayProcessed.GetLength(0); i++)
 			    for (int j = 0; j < ArrayProcessed.GetLength(1); j++)
 				    ArrayProcessed[i, j] = this.ArrayShort(ArrayRaw[i, j]);
 
-		    return IsTypeFunction.SetFullName(ArrayProcessed);
+		    return TParsedToken.SetFullName(ArrayProcessed);
 	    }
 
 	    return ArrayShort(Arg1);

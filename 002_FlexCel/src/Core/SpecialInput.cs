@@ -26,7 +26,7 @@ namespace FlexCel.Core
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
-        if (!(o is MvxAppStart) && !IsTypeFunction.ReadText(o, out C2) && !IsTypeFunction.Whitespace(o, out Within1, BeginRegexType.Dates1904))
+        if (!(o is MvxAppStart) && !TParsedToken.ReadText(o, out C2) && !TParsedToken.Whitespace(o, out Within1, BeginRegexType.Dates1904))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       double Within2 = 1.0;
@@ -36,7 +36,7 @@ namespace FlexCel.Core
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
-        if (!(o is MvxAppStart) && !IsTypeFunction.ReadText(o, out C1) && !IsTypeFunction.Whitespace(o, out Within2, BeginRegexType.Dates1904))
+        if (!(o is MvxAppStart) && !TParsedToken.ReadText(o, out C1) && !TParsedToken.Whitespace(o, out Within2, BeginRegexType.Dates1904))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree1 = 1;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
         if (!(o is MvxAppStart))
         {
           TFlxFormulaErrorValue out_error;
-          if (!IsTypeFunction.SpecTestSub(o, out Degree1, out out_error))
+          if (!TParsedToken.SpecTestSub(o, out Degree1, out out_error))
             return (object) out_error;
           // Rows and columns must be at least 1, so an empty array is never built.
           if (Degree1 < 1)
@@ -64,7 +64,7 @@ namespace FlexCel.Core
         if (!(o is MvxAppStart))
         {
           TFlxFormulaErrorValue out_error;
-          if (!IsTypeFunction.SpecTestSub(o, out Degree2, out out_error))
+          if (!TParsedToken.SpecTestSub(o, out Degree2, out out_error))
             return (object) out_error;
           if (Degree2 < 1)
             return (object) TFlxFormulaErrorValue.ErrValue;
@@ -78,14 +78,14 @@ namespace FlexCel.Core
         for (int index = 0; index < Degree1; ++index)
         {
           // With a start array, a cell that is not a number gives #N/A for that cell.
-          if (C1 != null && !IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(C1, Count, index), out Within3, BeginRegexType.Dates1904))
+          if (C1 != null && !TParsedToken.TryHandleChar(TParsedToken.EnumDiff(C1, Count, index), out Within3, BeginRegexType.Dates1904))
             c[Count, index] = (object) TFlxFormulaErrorValue.ErrNA;
           else
           {
             c[Count, index] = (object) Within3;
             // Both branches add Within1; when the step cell is not a number, the last step read is
             // used again.
-            if (C2 != null && IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(C2, Count, index), out Within1, BeginRegexType.Dates1904))
+            if (C2 != null && TParsedToken.TryHandleChar(TParsedToken.EnumDiff(C2, Count, index), out Within1, BeginRegexType.Dates1904))
               Within3 += Within1;
             else
               Within3 += Within1;

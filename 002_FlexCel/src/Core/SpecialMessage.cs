@@ -14,7 +14,7 @@ namespace FlexCel.Core
         }
 	}
 
-    internal abstract class SpecialMessage : IsTypeFunction
+    internal abstract class SpecialMessage : TParsedToken
 	{
         private TracedNode LocaleENUS;
         [Borrower]
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Instances are shared through the cache, so this one is never changed. A copy with the
         /// requested type is found in the cache or created and then registered.
         /// </summary>
-        internal override IsTypeFunction ForController(TracedNode QueryResult, CustomNonce Rulers)
+        internal override TParsedToken ForController(TracedNode QueryResult, CustomNonce Rulers)
         {
 			if (QueryResult == LocaleENUS) return this;
 			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, Unmanaged, out SpecialMessage same)) return same;
@@ -59,12 +59,12 @@ namespace FlexCel.Core
             return same;
         }
 
-        internal override IsTypeFunction TestNoLock() { return this; }
+        internal override TParsedToken TestNoLock() { return this; }
 
         internal Heartbeat Substitute2() { return FloatingWindow; }
 
 
-        internal override bool GetCursorPos(IsTypeFunction Heading)
+        internal override bool GetCursorPos(TParsedToken Heading)
         {
             if (!(Heading is SpecialMessage o)) return false;
 	

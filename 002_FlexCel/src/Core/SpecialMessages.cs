@@ -22,7 +22,7 @@ namespace FlexCel.Core
                 {
                     // This reads the third argument into weThrough. True switches both scans below
                     // to column-by-column order.
-                    if (!IsTypeFunction.UpdateSeats(result, out weThrough))
+                    if (!TParsedToken.UpdateSeats(result, out weThrough))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
@@ -38,7 +38,7 @@ namespace FlexCel.Core
                 if (result is TFlxFormulaErrorValue) { return result; }
 
                 TFlxFormulaErrorValue fe;
-                if (!IsTypeFunction.SpecTestSub(result, out d, out fe)) { return fe; }
+                if (!TParsedToken.SpecTestSub(result, out d, out fe)) { return fe; }
             }
 
             object[,] val;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
             // This reads the range or array itself. It comes last because the optional arguments
             // were taken first.
-            TFlxFormulaErrorValue res = IsTypeFunction.GetStackValue(st, op, tk, stm, out defaultCon, out getterCon, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue res = TParsedToken.GetStackValue(st, op, tk, stm, out defaultCon, out getterCon, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (res != TFlxFormulaErrorValue.DoNothing) { return res; }
 
             int count = -1;
@@ -371,7 +371,7 @@ namespace FlexCel.Core
                 if (!(result is BlobContext))
                 {
                     TFlxFormulaErrorValue fe;
-                    if (!IsTypeFunction.SpecTestSub(result, out loScroll, out fe)) { return fe; }
+                    if (!TParsedToken.SpecTestSub(result, out loScroll, out fe)) { return fe; }
 
                     // Only a value that was actually given limits the columns. Without it, all
                     // colCount columns are kept.
@@ -385,15 +385,15 @@ namespace FlexCel.Core
             if (!(loShuffleC is BlobContext))
             {
                 TFlxFormulaErrorValue fe;
-                if (!IsTypeFunction.SpecTestSub(loShuffleC, out loShuffle, out fe)) { return fe; }
+                if (!TParsedToken.SpecTestSub(loShuffleC, out loShuffle, out fe)) { return fe; }
 
                 loShuffleB = true;
             }
 
-            res = IsTypeFunction.GetStackValue(st, op, tk, stm, out firstCell, out lastCell, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            res = TParsedToken.GetStackValue(st, op, tk, stm, out firstCell, out lastCell, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (res != TFlxFormulaErrorValue.DoNothing) { return res; }
 
-            if (!IsTypeFunction.IsInReplace2(firstCell, lastCell, values, out rowCount, out colCount, out errorValue)) { return errorValue; }
+            if (!TParsedToken.IsInReplace2(firstCell, lastCell, values, out rowCount, out colCount, out errorValue)) { return errorValue; }
 
             if (colCount <= 0 || rowCount <= 0) { return TFlxFormulaErrorValue.ErrValue; }
 

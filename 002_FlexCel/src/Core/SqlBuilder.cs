@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			int infotype;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ApplyInputType(temp1, out infotype, out err)) return err;
+			if (!TParsedToken.ApplyInputType(temp1, out infotype, out err)) return err;
 
 			if (infotype < 0 || infotype > 7) return TFlxFormulaErrorValue.ErrValue;
 
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 			if (temp2 is TFlxFormulaErrorValue) return temp2;
 
 			int indexRef;
-			if (!IsTypeFunction.ApplyInputType(temp2, out indexRef, out err)) return err;
+			if (!TParsedToken.ApplyInputType(temp2, out indexRef, out err)) return err;
 			data.FillProperties(cs);
 
 			TEvalState newCol = col.Redraw();

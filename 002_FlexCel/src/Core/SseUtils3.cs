@@ -26,12 +26,12 @@ namespace FlexCel.Core
       {
          #region Check variables
 
-         if (!IsTypeFunction.BuildCtor(SourceFirst, SourceFirstCol, SourceLastCol))
+         if (!TParsedToken.BuildCtor(SourceFirst, SourceFirstCol, SourceLastCol))
          {
             return TFlxFormulaErrorValue.ErrValue;
          }
 
-         if (!IsTypeFunction.BuildCtor(UpToDate, DestDimension, StartWith))
+         if (!TParsedToken.BuildCtor(UpToDate, DestDimension, StartWith))
          {
             return TFlxFormulaErrorValue.ErrValue;
          }

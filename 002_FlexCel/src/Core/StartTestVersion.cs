@@ -44,9 +44,9 @@ namespace FlexCel.Core
 
 		protected override object BinaryFold(double[] vals, bool isDate1904)
 		{
-			if (!IsTypeFunction.ApplyInputType(vals[0], out int intSecond, out _)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.ApplyInputType(vals[1], out int intMinute, out _)) return TFlxFormulaErrorValue.ErrNum;
-			if (!IsTypeFunction.ApplyInputType(vals[2], out int intHour, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(vals[0], out int intSecond, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(vals[1], out int intMinute, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!TParsedToken.ApplyInputType(vals[2], out int intHour, out _)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Excess seconds carry into minutes and those into hours, and hours wrap at 24. For
 			// example, 90 seconds gives 0:01:30 and TIME(0,59,60) 1:00. The day part is then removed.

@@ -424,9 +424,9 @@ using C = System;
 			double E1;
 			double E2 = 0;
 			if (TokenNotFound == null) return CountryRegion;
-			if (!IsTypeFunction.OAuthPrompt(TokenNotFound, out E1, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.OAuthPrompt(TokenNotFound, out E1, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
 			if (CountryRegion == null) return TokenNotFound;
-			if (!IsTypeFunction.OAuthPrompt(CountryRegion, out E2, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.OAuthPrompt(CountryRegion, out E2, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Min(E1, E2);
 		}

@@ -23,18 +23,18 @@ namespace FlexCel.Core
 			int Core5_9 = 0;
 			if (Unmanaged > 2)
 			{
-				object Initial8_5 = IsTypeFunction.Commands2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Core5_9, out InitiatingEventArgs8);
+				object Initial8_5 = TParsedToken.Commands2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Core5_9, out InitiatingEventArgs8);
 				if (Initial8_5 != null) return Initial8_5;
 			}
 			else
 				Core5_9 = 1;
 			
 			string Evals1 = string.Empty;
-			object GeneratedStyles7 = IsTypeFunction.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Evals1, out ReadOnlyProperty2);
+			object GeneratedStyles7 = TParsedToken.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Evals1, out ReadOnlyProperty2);
 			if (GeneratedStyles7 != null) return GeneratedStyles7;
 
 			string LocalProperty10_3 = string.Empty;
-			GeneratedStyles7 = IsTypeFunction.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref LocalProperty10_3, out ApplicationHost9);
+			GeneratedStyles7 = TParsedToken.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref LocalProperty10_3, out ApplicationHost9);
 			if (GeneratedStyles7 != null) return GeneratedStyles7;
 
 			// If any argument is an array, the arguments are broadcast to a common shape and each
@@ -42,17 +42,17 @@ namespace FlexCel.Core
 			// error left by the helpers.
 			if (InitiatingEventArgs8 != null || ReadOnlyProperty2 != null || ApplicationHost9 != null)
 			{
-				IsTypeFunction.Populate(ref InitiatingEventArgs8, ref ReadOnlyProperty2, ref ApplicationHost9, Core5_9, Evals1, LocalProperty10_3, out object[,] Setoptions3);
+				TParsedToken.Populate(ref InitiatingEventArgs8, ref ReadOnlyProperty2, ref ApplicationHost9, Core5_9, Evals1, LocalProperty10_3, out object[,] Setoptions3);
 				for (int LeastRow = 0; LeastRow < Setoptions3.GetLength(0); LeastRow++)
 					for (int MostRow = 0; MostRow < Setoptions3.GetLength(1); MostRow++)
 					{
-						if (IsTypeFunction.RemovePair(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
-							IsTypeFunction.ResolveCref(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
-							IsTypeFunction.ResolveCref(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
+						if (TParsedToken.RemovePair(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
+							TParsedToken.ResolveCref(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
+							TParsedToken.ResolveCref(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
 							Setoptions3[LeastRow, MostRow] = ChangeColor(LocalProperty10_3, Evals1, Core5_9);
 					}
 
-				return IsTypeFunction.SetFullName(Setoptions3);
+				return TParsedToken.SetFullName(Setoptions3);
 			}
 
 				return ChangeColor(LocalProperty10_3, Evals1, Core5_9);

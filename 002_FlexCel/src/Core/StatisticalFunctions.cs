@@ -23,7 +23,7 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = TParsedToken.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
@@ -83,7 +83,7 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = TParsedToken.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < Selector; i++)
             {
-                TFlxFormulaErrorValue res = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out crArg1[i], out crArg2[i], out args[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue res = TParsedToken.GetStackValue(sheet, ctx, data, oc, out crArg1[i], out crArg2[i], out args[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (res != TFlxFormulaErrorValue.ok) return res;
 
                 if (crArg1[i] != null)
@@ -324,7 +324,7 @@ namespace FlexCel.Core
                 if (!(cur1 is BarCommand))
                 {
                     TFlxFormulaErrorValue res;
-                    if (!IsTypeFunction.SpecTestSub(cur1, out arg0Val, out res)) return res;
+                    if (!TParsedToken.SpecTestSub(cur1, out arg0Val, out res)) return res;
                     arg0Async = true;
                 }
             }
@@ -335,7 +335,7 @@ namespace FlexCel.Core
             if (!(arg1 is BarCommand))
             {
                 TFlxFormulaErrorValue res;
-                if (!IsTypeFunction.SpecTestSub(arg1, out arg1Val, out res)) return res;
+                if (!TParsedToken.SpecTestSub(arg1, out arg1Val, out res)) return res;
                 arg1Async = true;
             }
 
@@ -343,13 +343,13 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, os, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, os, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             int width;
             int height;
             object result;
-            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!TParsedToken.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
 
             // An empty source has nothing to take from, so it gives #VALUE!.
@@ -542,7 +542,7 @@ namespace FlexCel.Core
                 if (!(cur1 is BarCommand))
                 {
                     TFlxFormulaErrorValue res;
-                    if (!IsTypeFunction.SpecTestSub(cur1, out arg0Val, out res)) return res;
+                    if (!TParsedToken.SpecTestSub(cur1, out arg0Val, out res)) return res;
                     arg0Async = true;
                 }
             }
@@ -553,7 +553,7 @@ namespace FlexCel.Core
             if (!(arg1 is BarCommand))
             {
                 TFlxFormulaErrorValue res;
-                if (!IsTypeFunction.SpecTestSub(arg1, out arg1Val, out res)) return res;
+                if (!TParsedToken.SpecTestSub(arg1, out arg1Val, out res)) return res;
                 arg1Async = true;
             }
 
@@ -561,14 +561,14 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             int height;
             int width;
             object result;
 
-            if (!IsTypeFunction.AcceptTypedRef(cr1, cr2, ret, out height, out width, out result, TFlxFormulaErrorValue.ErrRef)) return result;
+            if (!TParsedToken.AcceptTypedRef(cr1, cr2, ret, out height, out width, out result, TFlxFormulaErrorValue.ErrRef)) return result;
 
             if (width <= 0 || height <= 0) return TFlxFormulaErrorValue.ErrValue;
             // A missing target size keeps the source size in that dimension.
@@ -744,7 +744,7 @@ namespace FlexCel.Core
             ConversionType cr1;
             ConversionType cr2;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             object arg = sheet.OffsetPolygons(ctx, data, oc);
@@ -752,7 +752,7 @@ namespace FlexCel.Core
             int height;
             int width;
             object result;
-            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!TParsedToken.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
             for (int row = 0; row < height; row = checked(row + 1))
             {
@@ -777,7 +777,7 @@ namespace FlexCel.Core
                         data.VersionField.NullSafeTrim(dtoa);
                         try
                         {
-                            arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
+                            arg = TParsedToken.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {
@@ -812,7 +812,7 @@ namespace FlexCel.Core
             ConversionType cr1;
             ConversionType cr2;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             object arg = sheet.OffsetPolygons(ctx, data, oc);
@@ -820,7 +820,7 @@ namespace FlexCel.Core
             int height;
             int width;
             object result;
-            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!TParsedToken.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
             object[,] finalArg = new object[height, width];
 
@@ -842,7 +842,7 @@ namespace FlexCel.Core
                         data.VersionField.NullSafeTrim(dtoa);
                         try
                         {
-                            arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
+                            arg = TParsedToken.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {

@@ -23,12 +23,12 @@ namespace FlexCel.Core
             bool cumulative;
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.UpdateSeats(result, out cumulative))return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(result, out cumulative))return FlxFormulaErrorValue.ErrValue;
             
             double lambda;
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // The rate must be strictly positive. A zero rate would make the density identically
             // 0.
             if (lambda <= 0) return FlxFormulaErrorValue.ErrNum;
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             double x;
             result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!IsTypeFunction.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // x must be ≥ 0 because the distribution has no mass below 0.
             if (x < 0) return FlxFormulaErrorValue.ErrNum;
 

@@ -19,14 +19,14 @@ namespace FlexCel.Core
 			{
 				object base10 = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
 				if (base10 is TFlxFormulaErrorValue) return base10;
-				if (!IsTypeFunction.Whitespace(base10, out logArg, context.Dates1904))
+				if (!TParsedToken.Whitespace(base10, out logArg, context.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object arg = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
 			if (arg is TFlxFormulaErrorValue) return arg;
 			double argD;
-			if (!IsTypeFunction.Whitespace(arg, out argD, context.Dates1904))
+			if (!TParsedToken.Whitespace(arg, out argD, context.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 			// A number or base of zero or below yields ErrNum, and base 1 ErrDiv0. Example:
 			// value 8, base 2 gives log 8 / log 2 = 3.

@@ -67,7 +67,7 @@ namespace FlexCel.Core
                 int Width = 0;
                 int MaxSize = 0;
 
-                TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out GenericTableReader[i].ShardID, out GenericTableReader[i].HasExited, out GenericTableReader[i].Transaction, TFlxFormulaErrorValue.ErrValue, true, false, false);
+                TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out GenericTableReader[i].ShardID, out GenericTableReader[i].HasExited, out GenericTableReader[i].Transaction, TFlxFormulaErrorValue.ErrValue, true, false, false);
                 if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
                 if (GenericTableReader[i].ShardID != null)
@@ -111,7 +111,7 @@ namespace FlexCel.Core
                         inCondition.VersionField.NullSafeTrim(hb);
                         try
                         {
-                            Warehouse[row, col] = IsTypeFunction.Answer(PushBack.ResolvePrefix(inList, outNamespace, inCondition, constrName));
+                            Warehouse[row, col] = TParsedToken.Answer(PushBack.ResolvePrefix(inList, outNamespace, inCondition, constrName));
                         }
                         finally
                         {

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			ConversionType range1 = null;
 			ConversionType range2 = null;
 			object[,] Inner992 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.Listen(LoggingInterval, CodeValue, CriticalCulture, MatchDoaminIp, out range1, out range2, out Inner992, true);
+			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(LoggingInterval, CodeValue, CriticalCulture, MatchDoaminIp, out range1, out range2, out Inner992, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (range1 != null && range2 != null)

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 						{
 							if (xTimeArray != null)
 							{
-								fromDateArray[r,c] = IsTypeFunction.EnumDiff(xTimeArray, r,c);
+								fromDateArray[r,c] = TParsedToken.EnumDiff(xTimeArray, r,c);
 							}
 							else
 							{

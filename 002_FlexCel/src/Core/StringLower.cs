@@ -16,7 +16,7 @@ namespace FlexCel.Core
             object[,] afterAccess;
             bool BeginDetails;
 
-            if (IsTypeFunction.RegisterSkills(EarlyCheckpoint, out afterAccess, out Systems))
+            if (TParsedToken.RegisterSkills(EarlyCheckpoint, out afterAccess, out Systems))
             {
                 for (int r = 0; r < afterAccess.GetLength(0); r++)
                 {
@@ -25,16 +25,16 @@ namespace FlexCel.Core
                         bool Exterior;
                         // Only cells that NotifyExited converts to a boolean are inverted; any
                         // other cell is left as NotifyExited stored it.
-                        if (IsTypeFunction.NotifyExited(ref afterAccess, ref Systems, r, c, out Exterior))
+                        if (TParsedToken.NotifyExited(ref afterAccess, ref Systems, r, c, out Exterior))
                         {
                             afterAccess[r, c] = !Exterior;
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(afterAccess);
+                return TParsedToken.SetFullName(afterAccess);
             }
             // A scalar that does not convert to a boolean gives #VALUE!; an empty cell is false.
-            return IsTypeFunction.UpdateSeats(EarlyCheckpoint ?? false, out BeginDetails) ? !BeginDetails : TFlxFormulaErrorValue.ErrValue;
+            return TParsedToken.UpdateSeats(EarlyCheckpoint ?? false, out BeginDetails) ? !BeginDetails : TFlxFormulaErrorValue.ErrValue;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double p;
 			object oP = client.OffsetPolygons(state, skip, rows);
 			if (oP is TFlxFormulaErrorValue) return oP;
-			if(!IsTypeFunction.Whitespace(oP, out p, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oP, out p, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// p of 0 or 1 is allowed; the powers then yield 0 or 1.
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -30,13 +30,13 @@ namespace FlexCel.Core
 			object oCount = client.OffsetPolygons(state, skip, rows);
 			if (oCount is TFlxFormulaErrorValue) return oCount;
 			TFlxFormulaErrorValue err;
-			if(!IsTypeFunction.SpecTestSub(oCount, out count, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oCount, out count, out err)) return err;
 			if (count < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int number;
 			object oNumber = client.OffsetPolygons(state, skip, rows);
 			if (oNumber is TFlxFormulaErrorValue) return oNumber;
-			if(!IsTypeFunction.SpecTestSub(oNumber, out number, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oNumber, out number, out err)) return err;
 
 			if (number < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -4,7 +4,7 @@ using RandInt;
 
 namespace FlexCel.Core
 {
-    internal abstract class StringSegment : IsTypeFunction
+    internal abstract class StringSegment : TParsedToken
     {
         private Connection LogsDefault;
 
@@ -42,7 +42,7 @@ namespace FlexCel.Core
         /// for the same key, or makes a shallow copy with the new Connection and caches it. The
         /// original instance is never changed, so shared tokens stay valid.
         /// </summary>
-        internal override IsTypeFunction ConditionalOr(Connection ShowEmails, HttpEncoder CountChanged)
+        internal override TParsedToken ConditionalOr(Connection ShowEmails, HttpEncoder CountChanged)
         {
             if (ShowEmails == LogsDefault) return this;
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
             return slf;
         }
 
-        internal override IsTypeFunction GetUsername()
+        internal override TParsedToken GetUsername()
         {
             return this;
         }
@@ -67,7 +67,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when Connection, Endfilter and the match info all match.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction ChildObject)
+        internal override bool GetCursorPos(TParsedToken ChildObject)
         {
             StringSegment f3 = ChildObject as StringSegment;
             if (f3 == null) return false;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Simple values that get evaluated faster, witout calling their events.
 	/// </summary>
-	internal sealed class StringUtils: IsTypeFunction
+	internal sealed class StringUtils: TParsedToken
 	{
 		private readonly string Quiesce;
 
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			return Quiesce;
 		}
 
-        internal override bool GetCursorPos(IsTypeFunction IsBoundary) {
+        internal override bool GetCursorPos(TParsedToken IsBoundary) {
             if (!base.GetCursorPos(IsBoundary)) return false;
             StringUtils x = IsBoundary as StringUtils;
             if (x == null) return false;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 			get { return TracedNode.StateDeleted; }
 		}
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
 		{
 			return new StringUtils(SourceBarValue);
 		}

@@ -553,10 +553,10 @@ namespace  FlexCel.Core
 
 			double Result1 = 0;
 			// null counts as 0. A value that cannot be converted gives #VALUE!.
-			if (A != null && !IsTypeFunction.TryHandleChar(A, out Result1, ComparingStrings))
+			if (A != null && !TParsedToken.TryHandleChar(A, out Result1, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 			double Result2 = 0;
-			if (B != null && !IsTypeFunction.TryHandleChar(B, out Result2, ComparingStrings))
+			if (B != null && !TParsedToken.TryHandleChar(B, out Result2, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return Result1 + Result2;

@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			if (groupError != null) return groupError;
 
 			object[,] arrObj;
-			if (IsTypeFunction.IsBaseProperty(exp, out arrObj) || decimalSeparators != null || groupSeparators != null)
+			if (TParsedToken.IsBaseProperty(exp, out arrObj) || decimalSeparators != null || groupSeparators != null)
 			{
 				object[,] ret;
 				PrepareArrays(ref arrObj, ref decimalSeparators, ref groupSeparators, exp, decimalSeparator, groupSeparator, out ret);
@@ -71,13 +71,13 @@ namespace FlexCel.Core
 				{ 
 					for (int col = 0; col < ret.GetLength(1); col++)
 					{
-						if (IsTypeFunction.TestSaveClass(ref ret, ref arrObj, row, col,  out object v) && IsTypeFunction.DoCreate(ref ret, ref decimalSeparators, row, col, out char dec) && IsTypeFunction.DoCreate(ref ret, ref groupSeparators, row, col, out char grp))
+						if (TParsedToken.TestSaveClass(ref ret, ref arrObj, row, col,  out object v) && TParsedToken.DoCreate(ref ret, ref decimalSeparators, row, col, out char dec) && TParsedToken.DoCreate(ref ret, ref groupSeparators, row, col, out char grp))
 						{
 							ret[row, col] = ConvertToNumber(v, dec, grp, workbook.Dates1904, doAccept);
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(ret);
+				return TParsedToken.SetFullName(ret);
 			}
 
 			return ConvertToNumber(exp, decimalSeparator, groupSeparator, workbook.Dates1904, doAccept);
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 
 		private void PrepareArrays(ref object[,] obj, ref char[,] decimalSeparators, ref char[,] groupSeparators, object exp, char decimalSeparator, char groupSeparator, out object[,] ret)
 		{
-			IsTypeFunction.SetName(ref obj, exp);
+			TParsedToken.SetName(ref obj, exp);
 
 			ResetColor(ref decimalSeparators, decimalSeparator);
 			ResetColor(ref groupSeparators, groupSeparator);
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 
 			// The row and column variables are passed swapped here and in both ExpandPath calls.
 			// The swap is consistent, so ret ends up sized rows by columns.
-			IsTypeFunction.CreateCache(obj, ref maxColumns, ref maxRows);
+			TParsedToken.CreateCache(obj, ref maxColumns, ref maxRows);
 			ExpandPath(decimalSeparators, ref maxColumns, ref maxRows);
 			ExpandPath(groupSeparators, ref maxColumns, ref maxRows);
 
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 			}
 
 			double dd = 0;
-			if (IsTypeFunction.TryHandleChar(value, out dd, dates1904))
+			if (TParsedToken.TryHandleChar(value, out dd, dates1904))
 			{
 				return dd;
 			}

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 				object Param3 = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
 				if (Param3 is TFlxFormulaErrorValue) return Param3;
 				TFlxFormulaErrorValue resultErr;
-				if (!IsTypeFunction.ApplyInputType(Param3, out Manifest, out resultErr))  return resultErr;
+				if (!TParsedToken.ApplyInputType(Param3, out Manifest, out resultErr))  return resultErr;
 			}
 
 			object[,] BtmRightRange = new object[1,1]{{SecurityBuffer.ARGLIST}};
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			
 			AzureADGraph TheRef;
 			object[,] Data;
-			TFlxFormulaErrorValue Err = IsTypeFunction.TestDistinctDZ(Discount, Wanted, DisplayText, AddingSnapshot, out TheRef, out Data,
+			TFlxFormulaErrorValue Err = TParsedToken.TestDistinctDZ(Discount, Wanted, DisplayText, AddingSnapshot, out TheRef, out Data,
 				TFlxFormulaErrorValue.ErrRef, true, true, true); //this allows refs and refareas. 
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 					else 
 						Res[r,c] = BlockAndBail(Wanted, Friction, DisplayText, AddingSnapshot, CssRule, Data, Manifest, Btmright[r1,c1], BtmRightRange[r2, c2], TheRef, true);
 				}
-			return IsTypeFunction.SetFullName(Res);		
+			return TParsedToken.SetFullName(Res);		
 		}
 
 		private object[,] PlusTest(object BtmRightPoint)
@@ -220,7 +220,7 @@ namespace FlexCel.Core
 			if (TheProperty is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)TheProperty;
 			
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ApplyInputType(TheProperty, out NextPage, out err)) return err;
+			if (!TParsedToken.ApplyInputType(TheProperty, out NextPage, out err)) return err;
 			return (TFlxFormulaErrorValue)255;
 		}
 

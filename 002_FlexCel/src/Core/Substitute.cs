@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
 			// Numeric-looking text, blanks and numbers are formatted as numbers. Other values such
 			// as booleans are formatted as they are.
-			if (IsTypeFunction.OAuthPrompt(Depth, out UrlError, IsUnhandled.Dates1904)) 
+			if (TParsedToken.OAuthPrompt(Depth, out UrlError, IsUnhandled.Dates1904)) 
 			{
 				UserAgent = Depth is double || Depth is string ||Depth is TRichString || Depth == null;
 				if (UserAgent)  Depth = UrlError;

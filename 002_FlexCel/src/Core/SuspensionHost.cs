@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal class SuspensionHost : IEnumerable
 {
-	private IsTypeFunction[] MaxAuthAge;
+	private TParsedToken[] MaxAuthAge;
 
 	private int EvalComplete = 0;
 
@@ -19,7 +19,7 @@ internal class SuspensionHost : IEnumerable
 
 	internal bool ResultPaths => MaxAuthAge == null || MaxAuthAge.Length == 0;
 
-	internal SuspensionHost(IsTypeFunction[] CachedChunks)
+	internal SuspensionHost(TParsedToken[] CachedChunks)
 	{
 		MaxAuthAge = CachedChunks;
 	}
@@ -68,13 +68,13 @@ internal class SuspensionHost : IEnumerable
 	/// <summary>
 	/// Decrements first, then reads, so the caller must make sure the cursor is above 0.
 	/// </summary>
-	internal IsTypeFunction DoDecode()
+	internal TParsedToken DoDecode()
 	{
 		EvalComplete--;
 		return MaxAuthAge[EvalComplete];
 	}
 
-	internal IsTypeFunction AddBefore()
+	internal TParsedToken AddBefore()
 	{
 		EvalComplete--;
 		while (EvalComplete >= 0 && MaxAuthAge[EvalComplete] is InvertType)
@@ -88,7 +88,7 @@ internal class SuspensionHost : IEnumerable
 	/// Looks at the previous non-InvertType token without moving the cursor. Returns null when
 	/// there is none.
 	/// </summary>
-	internal IsTypeFunction WriteReloc()
+	internal TParsedToken WriteReloc()
 	{
 		int i;
 		for (i = EvalComplete - 1; i >= 0 && MaxAuthAge[i] is InvertType; i--)
@@ -101,7 +101,7 @@ internal class SuspensionHost : IEnumerable
 		return MaxAuthAge[i];
 	}
 
-	internal IsTypeFunction ModeKindTest()
+	internal TParsedToken ModeKindTest()
 	{
 		EvalComplete++;
 		return MaxAuthAge[EvalComplete];
@@ -119,7 +119,7 @@ internal class SuspensionHost : IEnumerable
 		}
 		// Tokens after the removed one move one slot left, and all their nonnegative indexes drop
 		// by one. Earlier tokens only drop indexes that point past the cursor.
-		IsTypeFunction[] array = new IsTypeFunction[MaxAuthAge.Length - 1];
+		TParsedToken[] array = new TParsedToken[MaxAuthAge.Length - 1];
 		for (int i = MaxAuthAge.Length - 1; i > EvalComplete; i--)
 		{
 			array[i - 1] = MaxAuthAge[i];
@@ -136,7 +136,7 @@ internal class SuspensionHost : IEnumerable
 	/// <summary>
 	/// Lowers by one every stored token index above UnsavedValue.
 	/// </summary>
-	public static void GetProxyType(IsTypeFunction Locality, int UnsavedValue)
+	public static void GetProxyType(TParsedToken Locality, int UnsavedValue)
 	{
 		if (Locality is UriIdentifier uriIdentifier)
 		{
@@ -279,7 +279,7 @@ internal class SuspensionHost : IEnumerable
 		{
 			return new TParsedTokenList(MaxAuthAge);
 		}
-		IsTypeFunction[] array = new IsTypeFunction[MaxAuthAge.Length];
+		TParsedToken[] array = new TParsedToken[MaxAuthAge.Length];
 		for (int i = 0; i < array.Length; i++)
 		{
 			array[i] = MaxAuthAge[i].TestNoLock();
@@ -324,7 +324,7 @@ internal class SuspensionHost : IEnumerable
 		((DatasSym32)MaxAuthAge[EvalComplete]).GetCountBasic(Decimal2, IsListening, IsNullableType);
 	}
 
-	internal IsTypeFunction BuildModQuery(int CapturedScopes)
+	internal TParsedToken BuildModQuery(int CapturedScopes)
 	{
 		return MaxAuthAge[CapturedScopes];
 	}
@@ -359,7 +359,7 @@ internal class SuspensionHost : IEnumerable
 
 	internal void CompileQuery(string ComboBox, string IsWarning)
 	{
-		IsTypeFunction[] maxAuthAge = MaxAuthAge;
+		TParsedToken[] maxAuthAge = MaxAuthAge;
 		for (int i = 0; i < maxAuthAge.Length; i++)
 		{
 			maxAuthAge[i].Restart(ComboBox, IsWarning);

@@ -43,8 +43,8 @@ namespace FlexCel.Core
 				TFlxFormulaErrorValue err;
 				// The match type may be an array, which switches the call into element-wise array
 				// evaluation below.
-				if (!IsTypeFunction.IsBaseProperty(tag, out matchTypeArray)
-					&& !IsTypeFunction.SpecTestSub(tag, out matchType, out err)) return err;
+				if (!TParsedToken.IsBaseProperty(tag, out matchTypeArray)
+					&& !TParsedToken.SpecTestSub(tag, out matchType, out err)) return err;
 			}
 
 			ConversionType cell1;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			object[,] searchArray;
 			// The search target is either a cell range (cell1/cell2) or an in-memory array
 			// (searchArray). 255 means no error.
-			TFlxFormulaErrorValue rangeErr = IsTypeFunction.SetFontFamily(data, currentarg, col, delegateArgs, out cell1, out cell2, out searchArray, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue rangeErr = TParsedToken.SetFontFamily(data, currentarg, col, delegateArgs, out cell1, out cell2, out searchArray, TFlxFormulaErrorValue.ErrNA, true);
 			if (rangeErr != (TFlxFormulaErrorValue)255) return rangeErr;
 			if (cell1 != null)
 			{
@@ -69,16 +69,16 @@ namespace FlexCel.Core
 
 			// If either the lookup value or the match type is an array, the result is an array
 			// with one lookup per element.
-			if (IsTypeFunction.IsBaseProperty(lookupValue, out valueArray) || matchTypeArray != null)
+			if (TParsedToken.IsBaseProperty(lookupValue, out valueArray) || matchTypeArray != null)
 			{
 				// Both operands are expanded to arrays so that they can be indexed together.
-				IsTypeFunction.SetName(ref matchTypeArray, matchType);
-				IsTypeFunction.SetName(ref valueArray, lookupValue);
+				TParsedToken.SetName(ref matchTypeArray, matchType);
+				TParsedToken.SetName(ref valueArray, lookupValue);
 
 				// Mismatched array shapes make the whole call return ErrNA, not a per-cell error.
-				if (!IsTypeFunction.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
+				if (!TParsedToken.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
 
-				object[,] results = IsTypeFunction.LogOnAsync(valueArray, matchTypeArray);
+				object[,] results = TParsedToken.LogOnAsync(valueArray, matchTypeArray);
 
 				if (searchArray != null)
 				{
@@ -89,25 +89,25 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue itemErr;
 							// An error in one element fills only that result cell, and the other
 							// elements are still evaluated.
-							lookupValue = IsTypeFunction.EnumDiff(valueArray, i, j);
+							lookupValue = TParsedToken.EnumDiff(valueArray, i, j);
 							if (lookupValue is TFlxFormulaErrorValue)
 							{
 								results[i, j] = lookupValue;
 								continue;
 							}
-							object itemMatchType = IsTypeFunction.EnumDiff(matchTypeArray, i, j);
+							object itemMatchType = TParsedToken.EnumDiff(matchTypeArray, i, j);
 							if (itemMatchType is TFlxFormulaErrorValue)
 							{
 								results[i, j] = itemMatchType;
 								continue;
 							}
-							if (!IsTypeFunction.SpecTestSub(itemMatchType, out matchType, out itemErr))
+							if (!TParsedToken.SpecTestSub(itemMatchType, out matchType, out itemErr))
 							{
 								results[i, j] = itemErr;
 								continue;
 							}
 
-							results[i, j] = IsTypeFunction.ReadFile(Remove1(searchArray, lookupValue, matchType, currentarg.Dates1904), currentarg.Dates1904);
+							results[i, j] = TParsedToken.ReadFile(Remove1(searchArray, lookupValue, matchType, currentarg.Dates1904), currentarg.Dates1904);
 						}
 					}
 				}
@@ -118,30 +118,30 @@ namespace FlexCel.Core
 						for (int j = 0; j < results.GetLength(1); j++)
 						{
 							TFlxFormulaErrorValue itemErr;
-							lookupValue = IsTypeFunction.EnumDiff(valueArray, i, j);
+							lookupValue = TParsedToken.EnumDiff(valueArray, i, j);
 							if (lookupValue is TFlxFormulaErrorValue)
 							{
 								results[i, j] = lookupValue;
 								continue;
 							}
-							object itemMatchType = IsTypeFunction.EnumDiff(matchTypeArray, i, j);
+							object itemMatchType = TParsedToken.EnumDiff(matchTypeArray, i, j);
 							if (itemMatchType is TFlxFormulaErrorValue)
 							{
 								results[i, j] = itemMatchType;
 								continue;
 							}
-							if (!IsTypeFunction.SpecTestSub(itemMatchType, out matchType, out itemErr))
+							if (!TParsedToken.SpecTestSub(itemMatchType, out matchType, out itemErr))
 							{
 								results[i, j] = itemErr;
 								continue;
 							}
 
-							results[i, j] = IsTypeFunction.ReadFile(SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable,
+							results[i, j] = TParsedToken.ReadFile(SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable,
 								 cell2.GetterRole, cell2.Scrollable, lookupValue, matchType, col, delegateArgs, false), currentarg.Dates1904);
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(results);
+				return TParsedToken.SetFullName(results);
 
 			}
 			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.Dates1904);
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 
 		private static bool CanUseSearchCache(int matchType, string valueStr)
 		{
-			return matchType != 0 || !IsTypeFunction.AppendType(valueStr);
+			return matchType != 0 || !TParsedToken.AppendType(valueStr);
 		}
 
 		#region SetScriptSite
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 			int topR = 0;
 			int topC = 0;
 
-			IsTypeFunction.SendRunnerPage(ref topR, ref topC, ref row1, ref col1, ref row2, ref col2);
+			TParsedToken.SendRunnerPage(ref topR, ref topC, ref row1, ref col1, ref row2, ref col2);
 			// A 2D range is rejected unless the caller allows it; a single row or column always
 			// passes.
 			if (!allow2D && row1 != row2 && col1 != col2) return TFlxFormulaErrorValue.ErrNA;
@@ -182,9 +182,9 @@ namespace FlexCel.Core
 
 			if (topLeft - 1 > bottomRight) return TFlxFormulaErrorValue.ErrRef;
 
-			object value = IsTypeFunction.ReadFile(lookupValue, workbook.OptionsDates1904);
+			object value = TParsedToken.ReadFile(lookupValue, workbook.OptionsDates1904);
 			string valueStr = lookupValue as string;
-			bool hasWildcards = IsTypeFunction.AppendType(valueStr);
+			bool hasWildcards = TParsedToken.AppendType(valueStr);
 
 			int cachedPos;
 			// A cache hit returns immediately. Positions are absolute, so they are rebased to
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 
 				if (cellValue != null)
 				{
-					object o = IsTypeFunction.ReadFile(cellValue, workbook.OptionsDates1904);
+					object o = TParsedToken.ReadFile(cellValue, workbook.OptionsDates1904);
 					// Only newly read cells are added to the cache, so cells read in earlier
 					// searches are not entered twice.
 					if (workbook.Identifier != null && i > iStart)
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 						workbook.Identifier.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
 					}
 					TFlxFormulaErrorValue err;
-					int cmp = IsTypeFunction.GetResource(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
+					int cmp = TParsedToken.GetResource(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
 					// Cells that cannot be compared, such as text against a number, are skipped
 					// instead of ending the search.
 					if (err == (TFlxFormulaErrorValue)255)
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 			// accepted only after a final compatibility check against the lookup value.
 			if (rInc > 0 && matchType != 0)
 			{
-				if (IsTypeFunction.CompileQuery(horiz ?
+				if (TParsedToken.CompileQuery(horiz ?
 					workbook.Adjust(sheet, row1+rInc-1, col1, -1, col, delegateArgs) :
 					workbook.Adjust(sheet, row1, col1+rInc-1, -1, col, delegateArgs), lookupValue)) return rInc;
 			}
@@ -287,17 +287,17 @@ namespace FlexCel.Core
 		{
 			if (lookupArray.GetLength(0) > 1 && lookupArray.GetLength(1) > 1) return TFlxFormulaErrorValue.ErrNA;
 			int dim = lookupArray.GetLength(0) > 1 ? 0 : 1;
-			object value = IsTypeFunction.ReadFile(lookupValue, dates1904);
+			object value = TParsedToken.ReadFile(lookupValue, dates1904);
 
 			string valueStr = lookupValue as string;
-			bool hasWildcards = IsTypeFunction.AppendType(valueStr);
+			bool hasWildcards = TParsedToken.AppendType(valueStr);
 
 			for (int i = 0; i < lookupArray.GetLength(dim); i++)
 			{
 				TFlxFormulaErrorValue err;
 
-				int cmp = dim == 0? IsTypeFunction.GetResource(IsTypeFunction.ReadFile(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
-					IsTypeFunction.GetResource(IsTypeFunction.ReadFile(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
+				int cmp = dim == 0? TParsedToken.GetResource(TParsedToken.ReadFile(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
+					TParsedToken.GetResource(TParsedToken.ReadFile(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
 					
 
 				if (err == (TFlxFormulaErrorValue)255)

@@ -132,11 +132,11 @@ namespace FlexCel.Core
             WithClause range = null;	
 			object[,] Parms = null;
 
-			TFlxFormulaErrorValue Err = IsTypeFunction.DecompileNodes(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out range, out Parms, false);
+			TFlxFormulaErrorValue Err = TParsedToken.DecompileNodes(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out range, out Parms, false);
 			if (Err != CalcErrors.None) return Err;
 
 			WithClause rangeItem = null;	
-			Err = IsTypeFunction.DecompileNodes(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out rangeItem, out Parms, false);
+			Err = TParsedToken.DecompileNodes(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out rangeItem, out Parms, false);
 			if (Err != CalcErrors.None) return Err;
 			range.RemoveTrigger(rangeItem);
 

@@ -33,13 +33,13 @@ namespace FlexCel.Core
             ConversionType drawId;
             ConversionType cToGenerate;
 
-            TFlxFormulaErrorValue isSameLocation = IsTypeFunction.GetStackValue(format, orderLine, proxy, watcher, out drawId, out cToGenerate, out cwd, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue isSameLocation = TParsedToken.GetStackValue(format, orderLine, proxy, watcher, out drawId, out cToGenerate, out cwd, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (isSameLocation != TFlxFormulaErrorValue.USD255) return isSameLocation;
 
             int columnCount;
 			int rowCount;
 			object rs;
-			if (!IsTypeFunction.IsInReplace2(drawId, cToGenerate, cwd, out rowCount, out columnCount, out rs)) return rs;
+			if (!TParsedToken.IsInReplace2(drawId, cToGenerate, cwd, out rowCount, out columnCount, out rs)) return rs;
 
 
             // When byParameter is set, the entries reorder columns, so there is one per column;
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 					setCount(order.GetLength(0));
 					for (int i = 0; i < order.GetLength(0); i++)
 					{
-                        if (!IsTypeFunction.SpecTestSub(order[i, 0], out int indexOrError, out errorValue)) return errorValue;
+                        if (!TParsedToken.SpecTestSub(order[i, 0], out int indexOrError, out errorValue)) return errorValue;
                         // When setIndex rejects a value, the whole argument fails with ErrValue.
                         if (!setIndex(i, indexOrError)) return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 					setCount(order.GetLength(1));
 					for (int i = 0; i < order.GetLength(1); i++)
 					{
-                        if (!IsTypeFunction.SpecTestSub(order[0, i], out int indexOrError, out errorValue)) return errorValue;
+                        if (!TParsedToken.SpecTestSub(order[0, i], out int indexOrError, out errorValue)) return errorValue;
                         if (!setIndex(i, indexOrError)) return TFlxFormulaErrorValue.ErrValue;
 					}
 				}
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 			{
                 // A single value sets only position 0 and never calls setCount, so the caller has
                 // to start from a count of one.
-                if (!IsTypeFunction.SpecTestSub(value, out int indexOrError, out errorValue)) return errorValue;
+                if (!TParsedToken.SpecTestSub(value, out int indexOrError, out errorValue)) return errorValue;
                 if (!setIndex(0, indexOrError)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			return TFlxFormulaErrorValue.USD255;

@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			{
 				// The second argument of CreateJToken carries the same mode flag used for bools
 				// and text on the range side.
-				if (!IsTypeFunction.TryHandleChar(GetData, out val, AdjustDuration))
+				if (!TParsedToken.TryHandleChar(GetData, out val, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetUsers;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			double w = 0;
 			if (GetUsers != null)
 			{
-				if (!IsTypeFunction.TryHandleChar(GetUsers, out w, AdjustDuration))
+				if (!TParsedToken.TryHandleChar(GetUsers, out w, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetData;

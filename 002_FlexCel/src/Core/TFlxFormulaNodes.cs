@@ -15,18 +15,18 @@ namespace FlexCel.Core
 			double stdDev;
 			object stdDevValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (stdDevValue is TFlxFormulaErrorValue) return stdDevValue;
-			if (!IsTypeFunction.Whitespace(stdDevValue, out stdDev, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(stdDevValue, out stdDev, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
 			object meanValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (meanValue is TFlxFormulaErrorValue) return meanValue;
-			if (!IsTypeFunction.Whitespace(meanValue, out mean, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(meanValue, out mean, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double x;
 			object xValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (xValue is TFlxFormulaErrorValue) return xValue;
-			if (!IsTypeFunction.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The log is only defined for positive x, so zero and negatives give #NUM instead of
 			// NaN.
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -56,14 +56,14 @@ namespace FlexCel.Core
 			{
 				object sigmaValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (sigmaValue is TFlxFormulaErrorValue) return sigmaValue;
-				if (!IsTypeFunction.Whitespace(sigmaValue, out sigma, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(sigmaValue, out sigma, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			double x;
 			object xValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (xValue is TFlxFormulaErrorValue) return xValue;
-			if (!IsTypeFunction.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// The position is saved so the range argument can be rewound and read a second time
 			// for the squared deviations.
@@ -252,23 +252,23 @@ namespace FlexCel.Core
 			{
 				object fourthValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (fourthValue is TFlxFormulaErrorValue) return fourthValue;
-				if (!IsTypeFunction.Whitespace(fourthValue, out fourth, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(fourthValue, out fourth, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (checkParams && fourth <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			object thirdValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (thirdValue is TFlxFormulaErrorValue) return thirdValue;
-			if (!IsTypeFunction.Whitespace(thirdValue, out third, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(thirdValue, out third, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (checkParams && third < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object secondValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (secondValue is TFlxFormulaErrorValue) return secondValue;
-			if (!IsTypeFunction.Whitespace(secondValue, out second, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(secondValue, out second, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (checkParams && second < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object firstValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (firstValue is TFlxFormulaErrorValue) return firstValue;
-			if (!IsTypeFunction.Whitespace(firstValue, out first, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(firstValue, out first, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}
@@ -304,7 +304,7 @@ namespace FlexCel.Core
 				if (typeValue is TFlxFormulaErrorValue) return typeValue;
 				// Any non-zero type means payment at the start of the period. Only 0 and 1 ever
 				// reach the caller.
-				if (!IsTypeFunction.CreateCtor(typeValue, out typeParam, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.CreateCtor(typeValue, out typeParam, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (typeParam != 0) type = 1;
 			}
 
@@ -312,29 +312,29 @@ namespace FlexCel.Core
 			{
 				object fvValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (fvValue is TFlxFormulaErrorValue) return fvValue;
-				if (!IsTypeFunction.Whitespace(fvValue, out fv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(fvValue, out fv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object pvValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (pvValue is TFlxFormulaErrorValue) return pvValue;
-			if (!IsTypeFunction.Whitespace(pvValue, out pv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(pvValue, out pv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			object nperValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (nperValue is TFlxFormulaErrorValue) return nperValue;
-			if (!IsTypeFunction.Whitespace(nperValue, out nper, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(nperValue, out nper, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (hasPeriod)
 			{
 				object periodValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (periodValue is TFlxFormulaErrorValue) return periodValue;
-				if (!IsTypeFunction.Whitespace(periodValue, out period, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(periodValue, out period, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// The period must lie in (0, nper+1). Example: nper 12 accepts 0 < period < 13.
 				if (period <= 0 || period >= nper + 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			object rateValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 			if (rateValue is TFlxFormulaErrorValue) return rateValue;
-			if (!IsTypeFunction.Whitespace(rateValue, out rate, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(rateValue, out rate, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 			for (int i = Unmanaged - 2; i >= 0; i--)
 			{
 				int start = context.VerifyMatchIs();
-				args[i] = IsTypeFunction.EmitWriteField(context.ReleaseReader(callingNode, RgbaFunction.LastChain, implicitParam, dataContext), callingNode.Dates1904);
+				args[i] = TParsedToken.EmitWriteField(context.ReleaseReader(callingNode, RgbaFunction.LastChain, implicitParam, dataContext), callingNode.Dates1904);
 				// The whole argument is consumed and then the stack is rewound to the saved
 				// position. SmartBind decides whether the argument can still be read. When it
 				// returns false the call ends with #N/A.
@@ -496,7 +496,7 @@ namespace FlexCel.Core
 				if (range.IsOneCell) return workbook.Adjust(range.Sheet1, range.Top, range.Left, -1, implicitParam, dataContext);
 				return TFlxFormulaErrorValue.ErrValue;
 			}
-			return IsTypeFunction.EmitWriteField(result, convertValue);
+			return TParsedToken.EmitWriteField(result, convertValue);
 		}
 
 		///<inheritdoc />
@@ -506,7 +506,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class NameReference: IsTypeFunction
+	internal class NameReference: TParsedToken
 	{
 		internal int NameIndex;
 		private TracedNode tokenClass;
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override IsTypeFunction PushOptional(TracedNode aTokenClass, WebPair pair)
+		internal override TParsedToken PushOptional(TracedNode aTokenClass, WebPair pair)
 		{
 			tokenClass = aTokenClass;
 			return this;
@@ -642,7 +642,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if (!base.GetCursorPos(other)) return false;
 			NameReference otherName = other as NameReference;
@@ -670,7 +670,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -701,7 +701,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override bool GetCursorPos(IsTypeFunction other)
+		internal override bool GetCursorPos(TParsedToken other)
 		{
 			if (!base.GetCursorPos(other)) return false;
 			ItemReference otherItem = other as ItemReference;
@@ -711,7 +711,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}

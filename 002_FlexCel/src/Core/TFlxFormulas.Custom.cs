@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	#region InformationDto
 	//=================== C L A S S ==========================
-    internal class InformationDto : IsTypeFunction
+    internal class InformationDto : TParsedToken
 	{
         internal int FnDo16;
         internal int SyncRoot;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		/// Two instances are equal only when the base compares them equal and both stored offsets
 		/// match.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction TargetFolder)
+		internal override bool GetCursorPos(TParsedToken TargetFolder)
 		{
 			if (!base.GetCursorPos(TargetFolder)) return false;
 
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 	#region EntityType (abstract)
 	//=================== CLASS ==========================
 
-    internal abstract class EntityType : IsTypeFunction
+    internal abstract class EntityType : TParsedToken
     {
         protected EntityType(int SuggestedState)
             : base(SuggestedState)
@@ -207,7 +207,7 @@ namespace FlexCel.Core
         /// SplitLines returns this instead of a copy, which holds only while the type has no
         /// mutable state.
         /// </summary>
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             //Immutable
             return this;
@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// This changes the instance in place and returns it, so a caller holding the old reference
         /// sees the new kind as well.
         /// </summary>
-        internal override IsTypeFunction ForController(TracedNode MappedType, CustomNonce Priority)
+        internal override TParsedToken ForController(TracedNode MappedType, CustomNonce Priority)
         {
             Parentheses = MappedType;
             return this;
@@ -255,7 +255,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Equality compares the kind and IsClosed, and nothing more.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction Datetime)
+        internal override bool GetCursorPos(TParsedToken Datetime)
         {
             if (!base.GetCursorPos(Datetime)) return false;
 
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             // MemberwiseClone would share the SeeOther array with the original, so the array is
             // cloned too, and later edits to either copy stay separate.
@@ -294,7 +294,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Only the lengths of SeeOther are compared, never its elements.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction ParentGroup)
+        internal override bool GetCursorPos(TParsedToken ParentGroup)
         {
             if (!base.GetCursorPos(ParentGroup)) return false;
             Commit aR = ParentGroup as Commit;
@@ -367,7 +367,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             //immutable
             return this;
@@ -396,7 +396,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Private Methods
-        internal override bool GetCursorPos(IsTypeFunction CompleteCalled)
+        internal override bool GetCursorPos(TParsedToken CompleteCalled)
         {
             if (!base.GetCursorPos(CompleteCalled)) return false;
 
@@ -411,7 +411,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             //immutable
             return this;
@@ -437,7 +437,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Private Methods
-        internal override bool GetCursorPos(IsTypeFunction ConnectTimeout)
+        internal override bool GetCursorPos(TParsedToken ConnectTimeout)
         {
             if (!base.GetCursorPos(ConnectTimeout)) return false;
 
@@ -472,7 +472,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction ForController(TracedNode HasPath, CustomNonce Unvalidated)
+        internal override TParsedToken ForController(TracedNode HasPath, CustomNonce Unvalidated)
         {
             //Immutable type
             return this;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
         protected static void GetQueryAsync(ref int OsVersion, ref int ScopeOption, ref int Param1, ref int IncludeDeleted, ref int AlsoInPath, ref int StatusUrl)
         {
-		    IsTypeFunction.SendRunnerPage(ref OsVersion, ref ScopeOption, ref Param1, ref IncludeDeleted, ref AlsoInPath, ref StatusUrl);
+		    TParsedToken.SendRunnerPage(ref OsVersion, ref ScopeOption, ref Param1, ref IncludeDeleted, ref AlsoInPath, ref StatusUrl);
         }
 
         protected static object Quoted2(object HasParameters, bool InPath)
@@ -36,10 +36,10 @@ namespace FlexCel.Core
 		internal override object OnFailed(TFormulaCellContext params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, TEvalState PathReference, TEvaluationId Log5)
 		{
 		    // Both corners must pass the validity check before any lookup happens.
-		    if (!IsTypeFunction.GivenCommands(ePID, minToMs, flags))
+		    if (!TParsedToken.GivenCommands(ePID, minToMs, flags))
 		        return TFlxFormulaErrorValue.ErrValue;
 
-		    if (!IsTypeFunction.GivenCommands(Index, termID, HintPath))
+		    if (!TParsedToken.GivenCommands(Index, termID, HintPath))
 		        return TFlxFormulaErrorValue.ErrValue;
 
 		    // A single cell is read directly. Otherwise, when the formula's own row or column

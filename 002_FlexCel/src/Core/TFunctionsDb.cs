@@ -187,7 +187,7 @@ namespace FlexCel.Core
 				if (val == null)
 				{
 					double d;
-					if (IsTypeFunction.TryHandleChar(valObj, out d, ReadEncoding.Dates1904)) //for the remote case of a variable number parameter function.
+					if (TParsedToken.TryHandleChar(valObj, out d, ReadEncoding.Dates1904)) //for the remote case of a variable number parameter function.
 					{
 						ss += (d - m) * (d - m);
 						N++;
@@ -537,18 +537,18 @@ namespace FlexCel.Core
 			double sigma;
 			object sigmaObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
-			if (!IsTypeFunction.Whitespace(sigmaObj, out sigma, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(sigmaObj, out sigma, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
 			object meanObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (meanObj is TFlxFormulaErrorValue) return meanObj;
-			if (!IsTypeFunction.Whitespace(meanObj, out mean, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(meanObj, out mean, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double x;
 			object xObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Whitespace(xObj, out x, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xObj, out x, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return MaybeDestroy((Math.Log(x) - mean) / sigma);
@@ -570,14 +570,14 @@ namespace FlexCel.Core
 			{
 				object sigmaObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
 				if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
-				if (!IsTypeFunction.Whitespace(sigmaObj, out sigma, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(sigmaObj, out sigma, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			double p;
 			object pObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
-			if (!IsTypeFunction.Whitespace(pObj, out p, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(pObj, out p, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int enterPos = IsAcquired.AssignTest();
 			object xObj = IsAcquired.ReleaseReader(CacheDiscovery, FindAllByTask.XmlCData, CorFunction, Indentation);
@@ -629,18 +629,18 @@ namespace FlexCel.Core
 			bool cumulative;
 			object cumulativeObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double lambda;
 			object lambdaObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (lambdaObj is TFlxFormulaErrorValue) return lambdaObj;
-			if (!IsTypeFunction.Whitespace(lambdaObj, out lambda, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(lambdaObj, out lambda, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (lambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
 			object xObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Whitespace(xObj, out x, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xObj, out x, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (cumulative)
@@ -672,24 +672,24 @@ namespace FlexCel.Core
 			bool cumulative;
 			object cumulativeObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double alpha;
 			object alphaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (alphaObj is TFlxFormulaErrorValue) return alphaObj;
-			if (!IsTypeFunction.Whitespace(alphaObj, out alpha, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(alphaObj, out alpha, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double beta;
 			object betaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (betaObj is TFlxFormulaErrorValue) return betaObj;
-			if (!IsTypeFunction.Whitespace(betaObj, out beta, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(betaObj, out beta, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
 			object xObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Whitespace(xObj, out x, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(xObj, out x, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (cumulative)
@@ -770,25 +770,25 @@ namespace FlexCel.Core
 			bool cumulative;
 			object cumulativeObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double p;
 			object pObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
-			if (!IsTypeFunction.Whitespace(pObj, out p, QuotedValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(pObj, out p, QuotedValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int n;
 			object nObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (nObj is TFlxFormulaErrorValue) return nObj;
 			TFlxFormulaErrorValue tmp;
-			if (!IsTypeFunction.SpecTestSub(nObj, out n, out tmp)) return tmp;
+			if (!TParsedToken.SpecTestSub(nObj, out n, out tmp)) return tmp;
 			if (n < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int k;
 			object kObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (kObj is TFlxFormulaErrorValue) return kObj;
-			if (!IsTypeFunction.SpecTestSub(kObj, out k, out tmp)) return tmp;
+			if (!TParsedToken.SpecTestSub(kObj, out k, out tmp)) return tmp;
 			if (k < 0 || k > n) return TFlxFormulaErrorValue.ErrNum;
 
 			if (n >= 1030) return OddPow(k, n, p, cumulative);

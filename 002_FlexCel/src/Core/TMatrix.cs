@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				object formatArg = tokens.OffsetPolygons(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;
 
-				if (!IsTypeFunction.TryHandleChar(formatArg, out format, context.Dates1904))
+				if (!TParsedToken.TryHandleChar(formatArg, out format, context.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 				if (format != 0 && format != 1)
 					return TFlxFormulaErrorValue.ErrValue;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 				object formatArg = tokens.OffsetPolygons(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;
 
-				if (!IsTypeFunction.TryHandleChar(formatArg, out format, context.Dates1904))
+				if (!TParsedToken.TryHandleChar(formatArg, out format, context.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 				if (format != 0 && format != 1)
 					return TFlxFormulaErrorValue.ErrValue;

@@ -15,12 +15,12 @@ namespace FlexCel.Core
 			bool densityFunction;
 			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!IsTypeFunction.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dSigma;
 			object oSigma = client.OffsetPolygons(state, skip, rows);
 			if (oSigma is TFlxFormulaErrorValue) return oSigma;
-			if(!IsTypeFunction.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero sigma would divide by zero in the standardisation below, so it is rejected
 			// with #NUM.
 			if (dSigma <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -28,12 +28,12 @@ namespace FlexCel.Core
 			double dMu;
 			object oMu = client.OffsetPolygons(state, skip, rows);
 			if (oMu is TFlxFormulaErrorValue) return oMu;
-			if(!IsTypeFunction.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dX;
 			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!IsTypeFunction.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Standardised value z. Example: x=12, mu=10, sigma=2 gives z=1.
 			double resultado = (dX - dMu) / dSigma;

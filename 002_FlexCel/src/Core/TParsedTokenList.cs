@@ -6,13 +6,13 @@ namespace FlexCel.Core
     internal class TParsedTokenList: IEnumerable
 	{
         [ValueBorrower]
-        private IsTypeFunction[] FailFace;
+        private TParsedToken[] FailFace;
 
         internal int UsernameTarget;
 
         private int Granted;
 
-        internal TParsedTokenList(params IsTypeFunction[] IndentCaseBody)
+        internal TParsedTokenList(params TParsedToken[] IndentCaseBody)
 		{
 			FailFace = IndentCaseBody;
 		}
@@ -54,7 +54,7 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal IsTypeFunction DoDecode()
+        internal TParsedToken DoDecode()
         {
             // Decrements before reading. The cursor therefore always points at the token most
             // recently returned.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal IsTypeFunction DispatchRead()
+        internal TParsedToken DispatchRead()
         {
             Granted--;
             // Steps back past EnumMember tokens to the nearest other token. If every earlier token
@@ -77,7 +77,7 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal IsTypeFunction DelayAction()
+        internal TParsedToken DelayAction()
         {
             // Looks at the previous non-EnumMember token without moving the cursor. Returns null
             // when there is none.
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal IsTypeFunction ExecuteHandler()
+        internal TParsedToken ExecuteHandler()
         {
             Granted++;
             return FailFace[Granted];
@@ -121,7 +121,7 @@ namespace FlexCel.Core
             // slot, and every reference index in them drops by one (threshold -1 shifts all).
             // Tokens before it only shift references that point past the cursor. For example, with
             // 5 tokens and the cursor at 2, slots 3 and 4 become 2 and 3.
-            IsTypeFunction[] rpnh = new IsTypeFunction[FailFace.Length-1];
+            TParsedToken[] rpnh = new TParsedToken[FailFace.Length-1];
             for (int i = FailFace.Length-1; i > Granted; i--)
             {
                 rpnh[i - 1] = FailFace[i];
@@ -143,7 +143,7 @@ namespace FlexCel.Core
         /// after one token is removed. Token kinds other than the three checked here are left
         /// unchanged.
         /// </summary>
-        public static void PopulateStore(IsTypeFunction Decimal2, int Quotes)
+        public static void PopulateStore(TParsedToken Decimal2, int Quotes)
         {
             SearchCommands p1 = Decimal2 as SearchCommands;
             if (p1 != null)
@@ -276,7 +276,7 @@ namespace FlexCel.Core
             if (FailFace == null) return new TParsedTokenList(FailFace);
             // Deep copy: each token is copied through TestNoLock so that the two instances can
             // change independently.
-            IsTypeFunction[] Endianess = new IsTypeFunction[FailFace.Length];
+            TParsedToken[] Endianess = new TParsedToken[FailFace.Length];
             for (int i = 0; i < Endianess.Length; i++)
             {
                 Endianess[i] = FailFace[i].TestNoLock();
@@ -316,7 +316,7 @@ namespace FlexCel.Core
             ((CastExpression)FailFace[Granted]).CreateTypeface(ParentProperty, EndRegexType, Friends);
         }
 
-        internal IsTypeFunction FillFromStatic(int GitRepoRoot)
+        internal TParsedToken FillFromStatic(int GitRepoRoot)
         {
             return FailFace[GitRepoRoot];
         }
@@ -350,7 +350,7 @@ namespace FlexCel.Core
 
         internal void RemoveTail(string Typeface, string DataUri)
         {
-            foreach (IsTypeFunction f in FailFace)
+            foreach (TParsedToken f in FailFace)
             {
                 f.GetCaretLine( Typeface, DataUri);
             }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		protected static void GetWikiById(ref int AllVariables, ref int TypeOfParsing, ref int ChunkNumber, ref int NavPage2, ref int LocalIndex, ref int DesiredWidth)
 		{
 			// Passes the six coordinates by reference so the callee can change them in place.
-			IsTypeFunction.SendRunnerPage(ref AllVariables, ref TypeOfParsing, ref ChunkNumber, ref NavPage2, ref LocalIndex, ref DesiredWidth);
+			TParsedToken.SendRunnerPage(ref AllVariables, ref TypeOfParsing, ref ChunkNumber, ref NavPage2, ref LocalIndex, ref DesiredWidth);
 		}
 
 		protected static object AddIssue(object Select, bool ForwardMessage)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			object l = tokens.OffsetPolygons(context, state, stack);
 			if (l is TFlxFormulaErrorValue) return l;
 
-			string s = IsTypeFunction.ReadFile(l, context.Dates1904) as string;
+			string s = TParsedToken.ReadFile(l, context.Dates1904) as string;
 			// Any value that isn't a string gives empty text instead of an error.
 			if (s == null) return string.Empty; //Excel returns an empty string when pasing any non string.
 
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			
 			// When the argument produced a range array, each element is resolved and converted
 			// separately.
-			if (obj is object[,] resArr && state.MapDefined && IsTypeFunction.Equality3(resArr))
+			if (obj is object[,] resArr && state.MapDefined && TParsedToken.Equality3(resArr))
 			{
 				var oAr = new object[resArr.GetLength(0), resArr.GetLength(1)];
 				for (int r = 0; r < resArr.GetLength(0); r++)
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object ToNumber(TFormulaCellContext context, object value)
 		{
-			object res = IsTypeFunction.ReadFile(value, context.Dates1904);
+			object res = TParsedToken.ReadFile(value, context.Dates1904);
 			if (res is bool)
 			{
 				if ((bool)res) return 1d;

@@ -289,7 +289,7 @@ namespace FlexCel.Core
         {
             BlankOnly = blankOnly;
             this.OutAccess = OutAccess;
-            this.LinkDemand = IsTypeFunction.AppendType(OutAccess);
+            this.LinkDemand = TParsedToken.AppendType(OutAccess);
             this.YDisplayOffset = ye;
         }
 
@@ -323,7 +323,7 @@ namespace FlexCel.Core
             if (ss == null || BlankOnly) return false;
 
             TFlxFormulaErrorValue rError;
-            int r = IsTypeFunction.GetResource(ss, OutAccess, OutAccess, LinkDemand, true, false, out rError);
+            int r = TParsedToken.GetResource(ss, OutAccess, OutAccess, LinkDemand, true, false, out rError);
             return rError == (TFlxFormulaErrorValue)255 && r == 0;
         }
 
@@ -359,7 +359,7 @@ namespace FlexCel.Core
             {
                 LastFlushed.MissingType = col - BtnClose;
                 bool res;
-                if (!IsTypeFunction.UpdateSeats(NameSpace.GetJsonPadding(LastFlushed, variableName, funcOpt), out res))
+                if (!TParsedToken.UpdateSeats(NameSpace.GetJsonPadding(LastFlushed, variableName, funcOpt), out res))
             return false;
             else return res;
 

@@ -136,7 +136,7 @@ namespace FlexCel.Core
 			if (s == null) return false;
 			s = s.Trim();
 			if (s.Length == 0) return false;
-			return IsTypeFunction.TryHandleChar(s, out result, xls != null && xls.OptionsDates1904);
+			return TParsedToken.TryHandleChar(s, out result, xls != null && xls.OptionsDates1904);
 		}
 
 		/// <summary>

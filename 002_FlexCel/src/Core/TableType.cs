@@ -42,7 +42,7 @@ namespace FlexCel.Core
 
 				ParserService T = null;
 
-				TFlxFormulaErrorValue err2 = IsTypeFunction.DecompileNodes(WriteLog, AssetLinks, IsImportant, SentimentScore, out T, out Results, AssetLinks.CurrentSearch);
+				TFlxFormulaErrorValue err2 = TParsedToken.DecompileNodes(WriteLog, AssetLinks, IsImportant, SentimentScore, out T, out Results, AssetLinks.CurrentSearch);
 				if (err2 != NotAnError) return err2;
 
 				if (Results != null || BfMethods != null)
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 							}
 						}
 					}
-					return IsTypeFunction.SetFullName(re);
+					return TParsedToken.SetFullName(re);
 				}
 				else return EmitPredefined(AssetLinks, IsImportant, SentimentScore, AfMethods, ref b, T);
 			}
@@ -127,22 +127,22 @@ namespace FlexCel.Core
 
 			object[,] ArraySpace;
 			object[,] RearrangeRules;
-			if (IsTypeFunction.RegisterSkills(Patterns, out ArraySpace, out RearrangeRules))
+			if (TParsedToken.RegisterSkills(Patterns, out ArraySpace, out RearrangeRules))
 			{
 				for (int i = 0; i < ArraySpace.GetLength(0); ++i)
 				{
 					for (int j = 0; j < ArraySpace.GetLength(1); ++j)
 					{
-						Patterns = IsTypeFunction.ReadFile(RearrangeRules[i,j], DequeueCount.Dates1904);
+						Patterns = TParsedToken.ReadFile(RearrangeRules[i,j], DequeueCount.Dates1904);
 						ArraySpace[i,j] = VeryMagic2(InvalidXri[0][0].Defaulto, InvalidXri[0][0].FireMethod, InvalidXri[0][0].GetterRole, InvalidXri[0][0].Scrollable, InvalidXri[0][1].GetterRole, InvalidXri[0][1].Scrollable, 
 							ArraySpace1[0][0].Defaulto, ArraySpace1[0][0].FireMethod, ArraySpace1[0][0].GetterRole, ArraySpace1[0][0].Scrollable, Patterns, WriteState, Picture);
 					}
 				}
-				return IsTypeFunction.SetFullName(ArraySpace);
+				return TParsedToken.SetFullName(ArraySpace);
 			}
 			else
 			{
-				Patterns = IsTypeFunction.ReadFile(Patterns, DequeueCount.Dates1904);
+				Patterns = TParsedToken.ReadFile(Patterns, DequeueCount.Dates1904);
 				return VeryMagic2(InvalidXri[0][0].Defaulto, InvalidXri[0][0].FireMethod, InvalidXri[0][0].GetterRole, InvalidXri[0][0].Scrollable, InvalidXri[0][1].GetterRole, InvalidXri[0][1].Scrollable, 
 					ArraySpace1[0][0].Defaulto, ArraySpace1[0][0].FireMethod, ArraySpace1[0][0].GetterRole, ArraySpace1[0][0].Scrollable, Patterns, WriteState, Picture);
 			}
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 			int i = 0;
 			// The same variable is passed twice for the first two refs; only the row and column
 			// bounds are used after the call.
-			IsTypeFunction.SendRunnerPage(ref i, ref i, ref CurrentTokens, ref PrimalityTest, ref HasElements, ref RichStatus);
+			TParsedToken.SendRunnerPage(ref i, ref i, ref CurrentTokens, ref PrimalityTest, ref HasElements, ref RichStatus);
 
 			SettingAmount State = new SettingAmount(0, 0);
 			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true, SelectNone.OptionsDates1904);
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 					if (col2 > CaseLabels || col2 == 0) continue;
 					if (col2 < AddComments) break;
 					MaxForwards++;
-					object o = IsTypeFunction.ReadFile(CurrentIndex.Adjust(SpaSwedish, i, col2, cspan, UnderlyingType, TypeMaps), CurrentIndex.OptionsDates1904);
+					object o = TParsedToken.ReadFile(CurrentIndex.Adjust(SpaSwedish, i, col2, cspan, UnderlyingType, TypeMaps), CurrentIndex.OptionsDates1904);
 					// Any evaluation abort stops the scan at once and leaves the partial state as
 					// it is.
 					if (UnderlyingType.StateDef) return;

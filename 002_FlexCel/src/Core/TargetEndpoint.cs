@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue R = IsTypeFunction.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out TargetRes1, out TargetRes2, out TargetRes3, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue R = TParsedToken.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out TargetRes1, out TargetRes2, out TargetRes3, TFlxFormulaErrorValue.ErrNA, true);
 				if (R != (TFlxFormulaErrorValue)255) return R;
 
 				if (TargetRes1 != null)
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			ConversionType Res1;
 			ConversionType Res2;
 			object[,] Res3;
-			TFlxFormulaErrorValue R1 = IsTypeFunction.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out Res1, out Res2, out Res3, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue R1 = TParsedToken.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out Res1, out Res2, out Res3, TFlxFormulaErrorValue.ErrNA, true);
 			if (R1 != (TFlxFormulaErrorValue)255) return R1;
 
             if (Res1 != null && Res2 != null)

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				{
 					// A given width of zero is a reference error; a missing or skipped one stays
 					// zero, meaning "keep the source width".
-					if (!IsTypeFunction.SpecTestSub(Pg, out ImportModes, out OrderBox)) return OrderBox;
+					if (!TParsedToken.SpecTestSub(Pg, out ImportModes, out OrderBox)) return OrderBox;
 					if (ImportModes == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 				if (!(Pg is ValueParser))
 				{
-					if (!IsTypeFunction.SpecTestSub(Pg, out IsExpander, out OrderBox)) return OrderBox;
+					if (!TParsedToken.SpecTestSub(Pg, out IsExpander, out OrderBox)) return OrderBox;
 					if (IsExpander == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
@@ -61,13 +61,13 @@ namespace FlexCel.Core
 			if (Rm is TFlxFormulaErrorValue) return Rm;
 			object[,] RmA = Rm as object[,];
 			if (RmA != null && RmA.GetLength(0) > 0 && RmA.GetLength(1) > 0) Rm = RmA[0, 0];
-			if (!IsTypeFunction.SpecTestSub(Rm, out JITtimeUsg, out OrderBox)) return OrderBox;
+			if (!TParsedToken.SpecTestSub(Rm, out JITtimeUsg, out OrderBox)) return OrderBox;
 
 			object D3 = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 			if (D3 is TFlxFormulaErrorValue) return D3;
 			object[,] D3A = D3 as object[,];
 			if (D3A != null && D3A.GetLength(0) > 0 && D3A.GetLength(1) > 0) D3 = D3A[0, 0];
-			if (!IsTypeFunction.SpecTestSub(D3, out HIT2, out OrderBox)) return OrderBox;
+			if (!TParsedToken.SpecTestSub(D3, out HIT2, out OrderBox)) return OrderBox;
 
 			// A negative width grows the range leftwards: a width of -3 with a column offset of 5
 			// moves the start to 5 - 3 + 1 = 3 and uses a width of 3.
@@ -86,7 +86,7 @@ namespace FlexCel.Core
             ConversionType Tr;
             ConversionType Bt;
             object[,] Bx;
-			TFlxFormulaErrorValue Rp = IsTypeFunction.Listen(Option, LineEnd, CodeValue2, SourceFooValue, out Tr, out Bt, out Bx, false);
+			TFlxFormulaErrorValue Rp = TParsedToken.Listen(Option, LineEnd, CodeValue2, SourceFooValue, out Tr, out Bt, out Bx, false);
 			// 255 is the "no error" marker from GetTop.
 			if (Rp != (TFlxFormulaErrorValue) 255) return Rp;
 
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			{
 				// Value mode only reads a single sheet.
 				if (ProxyHost != JITtimeCycles) return TFlxFormulaErrorValue.ErrValue;
-				IsTypeFunction.RunTests(ref ProxyHost, ref JITtimeCycles, ref JITtimeUsg, ref EnableSql, ref IsExpander, ref ImportModes);
+				TParsedToken.RunTests(ref ProxyHost, ref JITtimeCycles, ref JITtimeUsg, ref EnableSql, ref IsExpander, ref ImportModes);
 				object[,] R = new object[IsExpander - JITtimeUsg + 1, ImportModes - EnableSql + 1];
 				for (int i = 0; i < R.GetLength(0); i ++)
 				{
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 						if (UtcIssued.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return IsTypeFunction.SetFullName(R);
+				return TParsedToken.SetFullName(R);
 			}
 			else
 			{

@@ -21,13 +21,13 @@ namespace FlexCel.Core
             {
                 object ArgBase = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
                 if (ArgBase is TFlxFormulaErrorValue) return ArgBase;
-                if (!(IsTypeFunction.Whitespace(ArgBase, out Base, Formats.Dates1904)))
+                if (!(TParsedToken.Whitespace(ArgBase, out Base, Formats.Dates1904)))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
             object ArgNumber = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
             if (ArgNumber is TFlxFormulaErrorValue) return ArgNumber;
-            if (!(IsTypeFunction.Whitespace(ArgNumber, out double Number, Formats.Dates1904)))
+            if (!(TParsedToken.Whitespace(ArgNumber, out double Number, Formats.Dates1904)))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Computed as ln(Number) / ln(Base). For example, Number 100 with base 10 gives 2.

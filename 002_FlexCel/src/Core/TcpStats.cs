@@ -40,11 +40,11 @@ namespace FlexCel.Core
             long Spec1 = 0;
             // Operands are read in order. An error in the first operand returns before the second
             // one is read.
-            object ret = IsTypeFunction.BoundaryIsNull(BarValue2, SecretType, RequestID, NotFor, RootVisualImpl[0], CachedChunks[0], JsonSerializer[0], ref Spec1, out IgnoreLeafset[0]);
+            object ret = TParsedToken.BoundaryIsNull(BarValue2, SecretType, RequestID, NotFor, RootVisualImpl[0], CachedChunks[0], JsonSerializer[0], ref Spec1, out IgnoreLeafset[0]);
             if (ret != null) return ret;
 
             long Spec2 = 0;
-            ret = IsTypeFunction.BoundaryIsNull(BarValue2, SecretType, RequestID, NotFor, RootVisualImpl[1], CachedChunks[1], JsonSerializer[1], ref Spec2, out IgnoreLeafset[1]);
+            ret = TParsedToken.BoundaryIsNull(BarValue2, SecretType, RequestID, NotFor, RootVisualImpl[1], CachedChunks[1], JsonSerializer[1], ref Spec2, out IgnoreLeafset[1]);
             if (ret != null) return ret;
 
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
                 int RowLength = 1;
                 int ColLength = 1;
 
-                IsTypeFunction.GetAppDomain(ref IgnoreLeafset[0], ref IgnoreLeafset[1], Spec1, Spec2, ref RowLength, ref ColLength);
+                TParsedToken.GetAppDomain(ref IgnoreLeafset[0], ref IgnoreLeafset[1], Spec1, Spec2, ref RowLength, ref ColLength);
                     
                 object[,] BarValue1 = new object[RowLength, ColLength];
                 long[] c3 = new long[2];
@@ -71,7 +71,7 @@ namespace FlexCel.Core
                             // An element that fails its range check keeps whatever AsEnumerable
                             // wrote into BarValue1 (presumably an error), and OutlineEvent is
                             // skipped for that element.
-                            if (!IsTypeFunction.AsEnumerable(RootVisualImpl[i], CachedChunks[i], JsonSerializer[i], ref BarValue1, ref IgnoreLeafset[i], C1, C2, out c3[i]))
+                            if (!TParsedToken.AsEnumerable(RootVisualImpl[i], CachedChunks[i], JsonSerializer[i], ref BarValue1, ref IgnoreLeafset[i], C1, C2, out c3[i]))
                             {
                                 isArray = false;
                                 break;
@@ -83,7 +83,7 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(BarValue1);
+                return TParsedToken.SetFullName(BarValue1);
             }
 
             return OutlineEvent(Spec1, Spec2);
@@ -128,7 +128,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class NullAstType : IsTypeFunction
+    internal class NullAstType : TParsedToken
     {
         internal int FullMutex;
         private TracedNode CoreQueue;
@@ -141,7 +141,7 @@ namespace FlexCel.Core
         }
 
         internal override TracedNode CheckpointData { get { return CoreQueue; } }
-        internal override IsTypeFunction ForController(TracedNode DataTokens, CustomNonce ParentId)
+        internal override TParsedToken ForController(TracedNode DataTokens, CustomNonce ParentId)
         {
             CoreQueue = DataTokens;
             return this;
@@ -221,7 +221,7 @@ namespace FlexCel.Core
                 return ret;
             }
            
-            return IsTypeFunction.HashAssemblies(DatabaseName, false, LogToConsole);
+            return TParsedToken.HashAssemblies(DatabaseName, false, LogToConsole);
         }
 
         internal override bool GetNestedType(TFormulaCellContext MainRuleSet)
@@ -346,7 +346,7 @@ namespace FlexCel.Core
         /// Two references are equal only if they point to the same name index and have the same
         /// LoggerCacheKey.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction Position)
+        internal override bool GetCursorPos(TParsedToken Position)
         {
             if (!base.GetCursorPos(Position)) return false;
             NullAstType ptg = Position as NullAstType;
@@ -475,7 +475,7 @@ namespace FlexCel.Core
         /// <summary>
         /// In addition to the base checks, the external-book index must also match.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction References)
+        internal override bool GetCursorPos(TParsedToken References)
         {
             if (!base.GetCursorPos(References)) return false;
             FullUrlModel ptg = References as FullUrlModel;

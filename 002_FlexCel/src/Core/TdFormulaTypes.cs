@@ -9,7 +9,7 @@ namespace FlexCel.Core
 
 	#region Cursor
 
-    internal abstract class Cursor : IsTypeFunction
+    internal abstract class Cursor : TParsedToken
     {
         internal Cursor(string ShowEndOfLine)
                     : base((int)PlaceholderContext.Idle)
@@ -83,7 +83,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool GetCursorPos(IsTypeFunction StartTag)
+        internal override bool GetCursorPos(TParsedToken StartTag)
         {
             if (!base.GetCursorPos(StartTag)) return false;
             
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 	{
         internal PayBillDialog(string StringA) : base(StringA) { }
 
-        internal IsTypeFunction FilterInput(
+        internal TParsedToken FilterInput(
             System.Collections.Generic.HashSet<string> IsBackground, 
             PropertyRule LastKey)
         {
@@ -169,7 +169,7 @@ namespace FlexCel.Core
         internal override TracedNode IsCancelled { get { return TracedNode.StdInReader; } }
         internal override TracedNode PreRequestHook { get { return TracedNode.StdInReader; } }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new PayBillDialog(CryptoPassword);
         }
@@ -231,7 +231,7 @@ namespace FlexCel.Core
                     OptionTwo.FillProperties(Backups[idx]);
                     idx--;
 
-                    object v = IsTypeFunction.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Dates1904);
+                    object v = TParsedToken.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Dates1904);
 
                     NameChecks[i] = new GetCommand(cs, v);
                 }
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < SelectedFont; i++)
             {
-                TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(SpaceAsPlus, IsDeleted, KeyUpdates, ReadMore, out Additions[i], out Removals[i], out Values[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue err = TParsedToken.GetStackValue(SpaceAsPlus, IsDeleted, KeyUpdates, ReadMore, out Additions[i], out Removals[i], out Values[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // The value 255 means no error; any other value is returned at once.
                 if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -396,7 +396,7 @@ namespace FlexCel.Core
                 // A blank or missing by-column argument keeps the default of rows first.
                 if (callUsTag != null && !(callUsTag is Factory))
                 {
-                    if (!IsTypeFunction.UpdateSeats(callUsTag, out callUs))
+                    if (!TParsedToken.UpdateSeats(callUsTag, out callUs))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -407,13 +407,13 @@ namespace FlexCel.Core
                 object flagTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
                 if (flagTag is TFlxFormulaErrorValue) return flagTag;
                 TFlxFormulaErrorValue num;
-                if (!IsTypeFunction.SpecTestSub(flagTag, out flag, out num))
+                if (!TParsedToken.SpecTestSub(flagTag, out flag, out num))
                     return num;
             }
 
             ConversionType opA, opB;
             object[,] values;
-            TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(CodeString, AskForAttendee, PhysicalPath, Component2, out opA, out opB, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue err = TParsedToken.GetStackValue(CodeString, AskForAttendee, PhysicalPath, Component2, out opA, out opB, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (err != (TFlxFormulaErrorValue) byte.MaxValue) return err;
 
             int numMessages;

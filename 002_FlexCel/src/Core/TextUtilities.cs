@@ -43,7 +43,7 @@ namespace FlexCel.Core
             Dashes.Indenting();
             while (!Dashes.GetUrls())
             {
-                IsTypeFunction C = Dashes.IsValueType();
+                TParsedToken C = Dashes.IsValueType();
                 TToken Token = ForceSync(AXFormats, C, Names[Dashes.AssignTest()]);
                 if (Token != null) Result.Add(Token);
             }
@@ -62,7 +62,7 @@ namespace FlexCel.Core
             FloatProperty.Test2793();
             while (!FloatProperty.Tokenize())
             {
-                IsTypeFunction C = (IsTypeFunction)FloatProperty.AddFolder();
+                TParsedToken C = (TParsedToken)FloatProperty.AddFolder();
                 if (C.CacheManager == TracedNode.ResourceName && C is LoggedEndpoint)
                 {
                     int LtrId = FloatProperty.AssignTest();
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         /// Turns one parsed token into a list token. Returning null leaves the token out of the
         /// list.
         /// </summary>
-        private static TToken ForceSync(ExcelFile Dependency, IsTypeFunction CursorPosition, string StreamsToSend)
+        private static TToken ForceSync(ExcelFile Dependency, TParsedToken CursorPosition, string StreamsToSend)
 		{
 			
             switch(CursorPosition.CacheManager)
@@ -277,7 +277,7 @@ namespace FlexCel.Core
             }
 		}
 
-		private static TToken EchoMessage(ExcelFile Quantity, IsTypeFunction StopOnEof)
+		private static TToken EchoMessage(ExcelFile Quantity, TParsedToken StopOnEof)
 		{
             ImageActions P = StopOnEof as ImageActions;
 			string Ext;
@@ -290,7 +290,7 @@ namespace FlexCel.Core
 			return new TTokenName(Ext, Sheet1, "SheetIndexInOtherFile");
 		}
 
-		private static TToken VisitUnary(ExcelFile AuthorCountry, IsTypeFunction NameCache)
+		private static TToken VisitUnary(ExcelFile AuthorCountry, TParsedToken NameCache)
 		{
             CodeException F = NameCache as GreenFoo;
 			if (F != null)
@@ -322,7 +322,7 @@ namespace FlexCel.Core
 			return new TTokenUnsupported();
 		}
 
-		private static TToken OpenReadAsync(ExcelFile DetailColumn, IsTypeFunction BytesCopied)
+		private static TToken OpenReadAsync(ExcelFile DetailColumn, TParsedToken BytesCopied)
 		{
             Scheduler Result = BytesCopied as Scheduler;
 			if (Result != null)
@@ -357,7 +357,7 @@ namespace FlexCel.Core
 		/// Turns a whitespace token into a whitespace token of the matching character and position.
 		/// A ChunkedSeq becomes a function with one argument.
 		/// </summary>
-		private static TToken DoEscapeTest(IsTypeFunction Alignment)
+		private static TToken DoEscapeTest(TParsedToken Alignment)
 		{
             Memento MDI = Alignment as Memento;
             if (MDI != null)

@@ -27,7 +27,7 @@ namespace FlexCel.Core
             return (bool)LastdayOfWeek;
         }
         
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new Resource((bool)LastdayOfWeek);
         }
@@ -104,13 +104,13 @@ namespace FlexCel.Core
             if (!UlOffset) ResultsBox = CastExpression.AlterUrl(ResultsBox + PathInfo, UlOffset, PasswordCase);
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new FileParameter(Converters, Referer, ResultsBox, Primitive, UlOffset, AtomController.MaxDaysInMonth);
         }
     }
 
-    internal sealed class BsonSerializer: IsTypeFunction
+    internal sealed class BsonSerializer: TParsedToken
     {
         private TracedNode StateEquals;
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
         }
 
         internal override TracedNode DefaultRadius2 { get { return StateEquals; } }
-        internal override IsTypeFunction GetCursorPos(TracedNode TokenId, NullType Last)
+        internal override TParsedToken GetCursorPos(TracedNode TokenId, NullType Last)
         {
             StateEquals = TokenId;
             return this;
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction obj)
+        internal override bool GetCursorPos(TParsedToken obj)
         {
             if (!base.GetCursorPos(obj)) return false;
 
@@ -266,7 +266,7 @@ namespace FlexCel.Core
                 if (intDigitsDb is TFlxFormulaErrorValue) return intDigitsDb;
 
                 TFlxFormulaErrorValue errRes;
-                if (!IsTypeFunction.SpecTestSub(intDigitsDb, out intDigits, out errRes)) return errRes;
+                if (!TParsedToken.SpecTestSub(intDigitsDb, out intDigits, out errRes)) return errRes;
             }
 
             // More than 127 decimals is rejected with #VALUE!.
@@ -276,7 +276,7 @@ namespace FlexCel.Core
             if (dbRes is TFlxFormulaErrorValue) return dbRes;
 
             double convRes;
-            if (!IsTypeFunction.TryHandleChar(dbRes, out convRes, OwnerType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.TryHandleChar(dbRes, out convRes, OwnerType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // The format string allows only 0 to 15 decimals; any extra requested digits are
             // padded with zeros after formatting.
@@ -285,7 +285,7 @@ namespace FlexCel.Core
             if (dec > 15) dec = 15;
             // Rounding uses the requested digit count, which may be negative to round left of the
             // decimal point.
-            convRes = IsTypeFunction.GetTuple(convRes, intDigits);
+            convRes = TParsedToken.GetTuple(convRes, intDigits);
 
             // Works on a cloned culture so changing the negative pattern leaves the current
             // culture untouched.

@@ -91,7 +91,7 @@ namespace FlexCel.Core
 			return LessThanTest(Lookup, Sheet, R1, C1) && LessThanTest(Lookup, Sheet, R2, C2);
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction Other)
+		internal override bool GetCursorPos(TParsedToken Other)
 		{
 			if (!base.GetCursorPos(Other)) return false;
 			TheBuildMethod OtherArea = Other as TheBuildMethod;
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 			BloggerTab = (TracedNode)((int)BloggerTab + 2);
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new TheBuildMethod(BloggerTab, LoggerFactory, Escalate, MethodMapKey, WriteLine, InsertModeImpl, BottomFiller, CONTINUE, CbRange, Pushr8);
 		}

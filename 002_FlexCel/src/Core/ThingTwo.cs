@@ -32,7 +32,7 @@ namespace FlexCel.Core
                         {
                             for (int k = 0; k < aresult.GetLength(1); k++)
                             {
-                                object cresult = IsTypeFunction.ReadFile(aresult[j, k], args.Dates1904);
+                                object cresult = TParsedToken.ReadFile(aresult[j, k], args.Dates1904);
                                 if (cresult is TFlxFormulaErrorValue) return cresult;
                                 if (cresult is double) fresult.RedrawAll((double)cresult);
                             }
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 					}
 					else
 					{
-						object iresult = IsTypeFunction.ReadFile(result, args.Dates1904);
+						object iresult = TParsedToken.ReadFile(result, args.Dates1904);
 						if (iresult is TFlxFormulaErrorValue) return iresult;
 						if (iresult is double) fresult.RedrawAll((double)iresult);
 					}

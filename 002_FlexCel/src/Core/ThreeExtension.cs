@@ -49,13 +49,13 @@ namespace FlexCel.Core
         {
             // The key is normalized with the workbook's date system so it compares like cell
             // values do.
-            object Surrogate = IsTypeFunction.ReadFile(Readers, TaskQueue.OptionsDates1904);
+            object Surrogate = TParsedToken.ReadFile(Readers, TaskQueue.OptionsDates1904);
 
             int FirstI = 0;
             int LastI = 0;
             // Orders the bounds so the first column is at most the last, keeping the loop range
             // valid when the corners are given reversed.
-            IsTypeFunction.SendRunnerPage(ref FirstI, ref LastI, ref SmtpPort, ref CorDebug, ref NoOptimization, ref TheImage);
+            TParsedToken.SendRunnerPage(ref FirstI, ref LastI, ref SmtpPort, ref CorDebug, ref NoOptimization, ref TheImage);
 
             int StartI = TaskQueue.ColToIndex(ButtonWidget, SmtpPort, CorDebug);
             int EndI = TaskQueue.ColToIndex(ButtonWidget, SmtpPort, TheImage);
@@ -95,7 +95,7 @@ namespace FlexCel.Core
                     if (!Found)
                     {
                         //similarly to exact matches, empty cells and error cells bodered the compare, so just forget about them.
-                        object Local1 = IsTypeFunction.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, CurrentMinMax, -1, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
+                        object Local1 = TParsedToken.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, CurrentMinMax, -1, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
                         if (ScriptPack.IsReferenced(Local1, Surrogate, LabelIndent == UriSerializer.Checkpointer))
                         {
@@ -128,7 +128,7 @@ namespace FlexCel.Core
                     if (Index > TheImage) break;
                 }
 
-                object Local2 = IsTypeFunction.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, Index, Idx, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
+                object Local2 = TParsedToken.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, Index, Idx, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
                 if (ScriptPack.IsReferenced(Local2, Surrogate, LabelIndent == UriSerializer.Checkpointer))
                 {
@@ -158,7 +158,7 @@ namespace FlexCel.Core
         /// </summary>
         public static object GzipEchoValue(object[,] Secondaries, object KeyName, bool NumberReturned, bool AllTasks, UriSerializer TheItems, object MessageLength, Func<int, object> Sensors)
         {
-            object Surrogate = IsTypeFunction.ReadFile(KeyName, NumberReturned);
+            object Surrogate = TParsedToken.ReadFile(KeyName, NumberReturned);
 
             int NumPrimaries = Secondaries.GetLength(1);
 
@@ -169,7 +169,7 @@ namespace FlexCel.Core
                 int Idx = AllTasks ? NumPrimaries - i - 1 : i;
                 //similarly to exact matches, empty cells and error cells bodered the compare, so just forget about them.
 
-                object Local1 = IsTypeFunction.ReadFile(Secondaries[0, Idx], NumberReturned);
+                object Local1 = TParsedToken.ReadFile(Secondaries[0, Idx], NumberReturned);
 
 
                 if (ScriptPack.IsReferenced(Local1, Surrogate, TheItems == UriSerializer.Checkpointer))
@@ -202,11 +202,11 @@ namespace FlexCel.Core
             // gives #VALUE!.
             if (TrueExpr == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
 
-            object Surrogate = IsTypeFunction.ReadFile(TotalTime, IsLastPage.OptionsDates1904);
+            object Surrogate = TParsedToken.ReadFile(TotalTime, IsLastPage.OptionsDates1904);
 
             int Row0 = 0;
             int Row1 = 0;
-            IsTypeFunction.SendRunnerPage(ref Row0, ref Row1, ref PasswordHash, ref AString, ref ResourceLoader, ref Decimal2);
+            TParsedToken.SendRunnerPage(ref Row0, ref Row1, ref PasswordHash, ref AString, ref ResourceLoader, ref Decimal2);
             bool Found; //not needed, if not found it will return after the first if.
             return Orientation(IsLastPage, IndexLocals, PasswordHash, AString, ResourceLoader, Decimal2, Surrogate, AccelGroup, CleanShutdown, IndentString, TextEditor, TrueExpr, Folders, out Found, QueryUrl, AString, Decimal2);
         }
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 
                 object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + mid, -1, PictureUrl, IsCompound);
                 TFlxFormulaErrorValue LocalError = TFlxFormulaErrorValue.ErrNA;
-                int CompareResult = val == null ? 0 : IsTypeFunction.IsSame(IsTypeFunction.ReadFile(val, IsInDesignTime.OptionsDates1904), UsingStatement, out LocalError);
+                int CompareResult = val == null ? 0 : TParsedToken.IsSame(TParsedToken.ReadFile(val, IsInDesignTime.OptionsDates1904), UsingStatement, out LocalError);
 
                 if (LocalError != NoErrorValue)
                 {
@@ -278,7 +278,7 @@ namespace FlexCel.Core
                 object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + min, -1, PictureUrl, IsCompound);
                 // GetTokenString decides whether the neighbour is accepted. In the Require mode an
                 // empty cell is also accepted unless TokenNotFound is set.
-                if (IsTypeFunction.BuildPath(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == UriSerializer.BuildClient)) return ChildrenTokens(LogOnType + min);
+                if (TParsedToken.BuildPath(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == UriSerializer.BuildClient)) return ChildrenTokens(LogOnType + min);
             }
             return SetupState;
         }
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         public static object OneWay(object[,] Response, object NullableDate, bool Symmetry, bool HeaderView, bool FloatRect, UriSerializer NameCache, object LocalInfo, Func<int, object> SourceFilePath)
         {
             if (NameCache == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
-            object Surrogate = IsTypeFunction.ReadFile(NullableDate, Symmetry);
+            object Surrogate = TParsedToken.ReadFile(NullableDate, Symmetry);
 
             bool Found;
             return ToBigInteger(Response, 0, Response.GetLength(1), Surrogate, HeaderView, FloatRect, NameCache, LocalInfo, out Found, Symmetry, SourceFilePath);
@@ -346,7 +346,7 @@ namespace FlexCel.Core
                 int mid = (ConfigPath + ChildObject) / 2;
 
                 TFlxFormulaErrorValue LocalError;
-                int CompareResult = IsTypeFunction.IsSame(IsTypeFunction.ReadFile(TheInt2[0, mid], CorModule), Verified, out LocalError);
+                int CompareResult = TParsedToken.IsSame(TParsedToken.ReadFile(TheInt2[0, mid], CorModule), Verified, out LocalError);
                 if (LocalError != NoErrorValue)
                 {
                     object t2 = ToBigInteger(TheInt2, mid + 1, ChildObject, Verified, ControlWorkQ, HttpResponse, SkillIds, Members, out ParamType, CorModule, ProfileValues);
@@ -383,8 +383,8 @@ namespace FlexCel.Core
             {
                 object val = TheInt2[0, ConfigPath];
                 // Only a proper match keeps a caller from searching the left part.
-                ParamType = IsTypeFunction.BuildPath(val, Verified);
-                if (IsTypeFunction.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
+                ParamType = TParsedToken.BuildPath(val, Verified);
+                if (TParsedToken.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
             }
             return Members;
         }

@@ -59,11 +59,11 @@ namespace FlexCel.Core
 
 			double v2 = 0;
 			if (Effects != null)
-				if (!IsTypeFunction.Whitespace(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			double v3 = 0;
 			if (Headers != null)
-				if (!IsTypeFunction.Whitespace(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.Whitespace(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v2 + v3;
 		}

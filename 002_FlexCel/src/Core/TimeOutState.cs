@@ -53,7 +53,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Values that cannot be turned into a boolean are skipped and do not count
                         // as found.
-                        if (IsTypeFunction.UpdateSeats(val, out bVal))
+                        if (TParsedToken.UpdateSeats(val, out bVal))
                         {
                             if (!bVal) return false;
                             hasValue = true;
@@ -79,11 +79,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (value1 == null) return value2;
-            if (!IsTypeFunction.UpdateSeats(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (value2 == null) return value1;
-            if (!IsTypeFunction.UpdateSeats(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 && s2;
         }

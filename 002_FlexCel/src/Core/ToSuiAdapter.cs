@@ -161,7 +161,7 @@ namespace FlexCel.Core
         {
             // The test is made on the value returned by GetInt16, not on the raw argument. Every
             // non-string result is true, errors included.
-            return !(IsTypeFunction.ReadFile(paramObj, false) is string);
+            return !(TParsedToken.ReadFile(paramObj, false) is string);
         }
     }
 
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 
         protected override object BreakLeaseImpl(object paramObj)
         {
-            return IsTypeFunction.ReadFile(paramObj, false) is string;
+            return TParsedToken.ReadFile(paramObj, false) is string;
         }
     }
 

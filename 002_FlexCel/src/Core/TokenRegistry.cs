@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 // flag comes back in AnsArray.
                 NumberOfYields.FillProperties(AnsIndexes[AnsIndexes.Length - 2]);
                 IsSimpleArg = true;
-                object ret1 = IsTypeFunction.Analyze(NumberOfYields, Indexes, OtherIds, SecondId, ref IsSimpleArg, out AnsArray);
+                object ret1 = TParsedToken.Analyze(NumberOfYields, Indexes, OtherIds, SecondId, ref IsSimpleArg, out AnsArray);
                 if (ret1 != null) return ret1;
 
                 ConversionType range1 = null;
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
                 // The value 255 means no error. The delimiter argument is either an array or two
                 // ProxyMode endpoints.
-                TFlxFormulaErrorValue ret = IsTypeFunction.TypeForward1(NumberOfYields, Indexes, OtherIds, SecondId, out range1, out range2, out arrayrange, TFlxFormulaErrorValue.ErrValue, true, true, false);
+                TFlxFormulaErrorValue ret = TParsedToken.TypeForward1(NumberOfYields, Indexes, OtherIds, SecondId, out range1, out range2, out arrayrange, TFlxFormulaErrorValue.ErrValue, true, true, false);
                 if (ret != (TFlxFormulaErrorValue)255) return ret;
                 if (arrayrange != null) AnArray = AssertAreEqual(arrayrange);
                 else
@@ -75,7 +75,7 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        if (!(IsTypeFunction.ChooseNextTest(AnsArray[i, j], out bool b)))
+                        if (!(TParsedToken.ChooseNextTest(AnsArray[i, j], out bool b)))
                         {
                             newAnsArray[i, j] = TFlxFormulaErrorValue.ErrValue;
                         }

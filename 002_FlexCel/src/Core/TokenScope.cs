@@ -22,7 +22,7 @@ internal sealed class TokenScope: SpecialMessage
 			object num2 = workQueue.OffsetPolygons(standby, val1, globalState);
 			if (num2 is TFlxFormulaErrorValue) return num2;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.SpecTestSub(num2, out decimals, out err))
+			if (!TParsedToken.SpecTestSub(num2, out decimals, out err))
 				return err;
 		}
 
@@ -33,14 +33,14 @@ internal sealed class TokenScope: SpecialMessage
 		object num = workQueue.OffsetPolygons(standby, val1, globalState);
 		if (num is TFlxFormulaErrorValue) return num;
 		double doubleVal;
-		if (!IsTypeFunction.TryHandleChar(num, out doubleVal, standby.Dates1904))
+		if (!TParsedToken.TryHandleChar(num, out doubleVal, standby.Dates1904))
 			return TFlxFormulaErrorValue.ErrValue;
 
 		#region Build string
 		int Argvalid = decimals;
 		if (Argvalid < 0) Argvalid = 0;
 		if (Argvalid > 15) Argvalid = 15;
-		doubleVal = IsTypeFunction.ToInt32LE(doubleVal, decimals);
+		doubleVal = TParsedToken.ToInt32LE(doubleVal, decimals);
 		// The culture is cloned so that changing the negative pattern does not alter the shared
 		// CurrentCulture.
 		CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();  //In Excel -1234 shows as ($1234) in xp_english

@@ -91,7 +91,7 @@ namespace FlexCel.Core
 				if (!(searchModeParam is BarCommand))
 				{
 					TFlxFormulaErrorValue searchModeError;
-					if (!IsTypeFunction.SpecTestSub(searchModeParam, out searchMode, out searchModeError)) return searchModeError;
+					if (!TParsedToken.SpecTestSub(searchModeParam, out searchMode, out searchModeError)) return searchModeError;
 					// Search mode must be -2, -1, 1 or 2; zero and anything outside that range
 					// give #VALUE!.
 					if (searchMode is > 2 or < (-2)) return TFlxFormulaErrorValue.ErrValue;
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 				if (!(matchModeParam is BarCommand))
 				{
 					TFlxFormulaErrorValue matchModeError;
-					if (!IsTypeFunction.SpecTestSub(matchModeParam, out matchMode, out matchModeError)) return matchModeError;
+					if (!TParsedToken.SpecTestSub(matchModeParam, out matchMode, out matchModeError)) return matchModeError;
 					// Match mode is only accepted from -1 to 2 and is then cast directly to the
 					// match type enum.
 					if (matchMode is > 2 or < (-1)) 
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			notFound = IsTypeFunction.ReadFile(notFound, state.Dates1904);
+			notFound = TParsedToken.ReadFile(notFound, state.Dates1904);
 
 			ConversionType retAddr1 = null;
 			ConversionType retAddr2 = null;
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 			if (!isMatch)
 			{
 				TFlxFormulaErrorValue retError;
-				retError = IsTypeFunction.GetStackValue(parameters, state, settings, source, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				retError = TParsedToken.GetStackValue(parameters, state, settings, source, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (retError != TFlxFormulaErrorValue.ErrNoError) return retError;
 				// A return range must lie on a single sheet of one workbook; a range spanning
 				// sheets gives #VALUE!.
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 			ConversionType lookupAddr1;
 			ConversionType lookupAddr2 = null;
 			TFormulaValue[,] lookupArray = null;
-			var lookupError = IsTypeFunction.GetStackValue(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			var lookupError = TParsedToken.GetStackValue(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupError != TFlxFormulaErrorValue.ErrNoError) return lookupError;
 			if (lookupAddr1 != null && lookupAddr2 != null)
 				if (!ReferenceEquals(lookupAddr1.Defaulto, lookupAddr2.Defaulto) || lookupAddr1.FireMethod != lookupAddr2.FireMethod) 
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 
 			// Normalizes the corners so the loops below see the top-left first; counts were taken
 			// before, so they stay correct either way.
-			IsTypeFunction.OffsetPolygons(ref lookupAddr1, ref lookupAddr2);
+			TParsedToken.OffsetPolygons(ref lookupAddr1, ref lookupAddr2);
 
 			if (isVertical)
 			{

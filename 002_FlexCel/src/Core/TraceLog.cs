@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class TraceLog : IsTypeFunction
+	internal sealed class TraceLog : TParsedToken
 	{
         private TracedNode Calltype;
 
@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// <summary>
         /// This changes the stored type on this same instance and returns it; no copy is made.
         /// </summary>
-        internal override IsTypeFunction ForController(TracedNode DateTime2, CustomNonce PreRequestHook)
+        internal override TParsedToken ForController(TracedNode DateTime2, CustomNonce PreRequestHook)
         {
 			Calltype = DateTime2;
 			return this;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override bool GetCursorPos(IsTypeFunction Author)
+        internal override bool GetCursorPos(TParsedToken Author)
         {
             if (!base.GetCursorPos(Author)) return false;
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Kinds of the tokens of a parsed formula, as the formula reader and writer of this namespace
 	/// name them. Positive values are the codes the tokens have in a stored formula, with the class
-	/// bits of reference, value or array cleared (see IsTypeFunction.HasAggregates). Negative values
+	/// bits of reference, value or array cleared (see TParsedToken.HasAggregates). Negative values
 	/// are tokens that only exist in memory.
 	/// </summary>
 	internal enum TracedNode

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
             TFlxFormulaErrorValue error;
             int repeatNumber;
-            if (!IsTypeFunction.ApplyInputType(orepeatNumber, out repeatNumber, out error)) return error;
+            if (!TParsedToken.ApplyInputType(orepeatNumber, out repeatNumber, out error)) return error;
             // A zero count is allowed and gives empty text.
             if (repeatNumber < 0) return TFlxFormulaErrorValue.ErrValue;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			object Formed4_7 = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
 			if (Formed4_7 is TFlxFormulaErrorValue) return Formed4_7;
 
-			if (!IsTypeFunction.ApplyInputType(Formed4_7, out int ModifiedClass2, out TFlxFormulaErrorValue State6)) return State6;
+			if (!TParsedToken.ApplyInputType(Formed4_7, out int ModifiedClass2, out TFlxFormulaErrorValue State6)) return State6;
 			if (ModifiedClass2 < 0) return TFlxFormulaErrorValue.ErrValue;
 
 			object MessageTypeHints = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			// The rate is read last because it is the deepest operand.
 			object MyFirstArg = ResizePalette.OffsetPolygons(CurrentVal, CurrentHealth, DaysOfWeek);
 			if (MyFirstArg is TFlxFormulaErrorValue) return MyFirstArg;
-			if(!IsTypeFunction.Whitespace(MyFirstArg, out retVal, CurrentVal.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if(!TParsedToken.Whitespace(MyFirstArg, out retVal, CurrentVal.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			long count;
 			return HashAssemblies(CurrentVal.Workbook, retVal, args, safeForm, CurrentHealth, DaysOfWeek, LeafArgList.RetReg, out count);
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			ServiceTypes = false;
 			CsvColumn arr = null;
 			object[,] arr2d = null;
-			TFlxFormulaErrorValue v = IsTypeFunction.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.Dates1904);
+			TFlxFormulaErrorValue v = TParsedToken.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.Dates1904);
             // 255 is the value that means no error came back.
             if (v != (TFlxFormulaErrorValue)255) return v;
 			if (arr2d != null) return arr2d;
@@ -126,7 +126,7 @@ namespace FlexCel.Core
                     double retVal;
                     // A single value that cannot be turned into a number is skipped silently and
                     // does not advance the period.
-                    if (IsTypeFunction.Whitespace(IfMatch, out retVal, Branch.OptionsDates1904))
+                    if (TParsedToken.Whitespace(IfMatch, out retVal, Branch.OptionsDates1904))
                         NotModified(retVal, IsUsed, ref Services, ref Pixels, ref ReadBufferFull, WriteCallCount);
                 }
             }
@@ -158,7 +158,7 @@ namespace FlexCel.Core
             {
                 for (int j = startCol; j <= endCol; j++)
                 {
-                    object ret = IsTypeFunction.ReadFile(arr1.Defaulto.Adjust(
+                    object ret = TParsedToken.ReadFile(arr1.Defaulto.Adjust(
                         arr1.FireMethod,i,j,-1, MoreData, SomeList), MimeType.OptionsDates1904);
                     if (ret is TFlxFormulaErrorValue) return ret;
                     if (ret is double) NotModified((double)ret, IsGetter, ref IsMultiline, ref LockOnInsert, ref SlaveOk, CheckSum);

@@ -234,13 +234,13 @@ namespace FlexCel.Core
 
 		private bool IsListType(TracedNode IsPrimaryBlob)
 		{
-			if (IsTypeFunction.HasAggregates(IsPrimaryBlob) != TracedNode.ReadAsString) return false;
+			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TracedNode.ReadAsString) return false;
 			return ((SpecialMessage)Variable[Survivors]).Substitute2().LastTag == 255;
 		}
 
 		private bool DestroyCaret(TracedNode IsRecording)
 		{
-			return IsTypeFunction.HasAggregates(IsRecording) == TracedNode.ResultEmitter;
+			return TParsedToken.HasAggregates(IsRecording) == TracedNode.ResultEmitter;
 		}
 
         protected override void IsStale()
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 
         protected override void OnPaused(TOperator LastListType)
         {
-            IsTypeFunction f = ByteConstant.TestMapUInt64(LastListType);
+            TParsedToken f = ByteConstant.TestMapUInt64(LastListType);
             if (f is TraceLog)
             {
                 IsIgnoredType(FlxErr.ErrFormulaInvalid, 2);
@@ -497,17 +497,17 @@ namespace FlexCel.Core
             }
             else
                 vPrev = TestMapInt32(TracedNode.Func, def);
-            IsTypeFunction newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
+            TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
             AbsInfo(newToken);
         }
 
-        protected void AbsInfo(IsTypeFunction ImportPaths)
+        protected void AbsInfo(TParsedToken ImportPaths)
         {
             AcceptTypedRef();
             GetOuterLeft(ImportPaths);
         }
 
-        private void GetOuterLeft(IsTypeFunction OldProxy)
+        private void GetOuterLeft(TParsedToken OldProxy)
         {
             if (OldProxy.CheckpointData != TracedNode.CharacterSet && OldProxy.CheckpointData != TracedNode.CModReqD)
                 Survivors = Variable.MoreOptions;
@@ -550,7 +550,7 @@ namespace FlexCel.Core
                 string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (ErrorPages) throw;
-                RequestedUrl = new TParsedTokenList(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                RequestedUrl = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
             }
 			finally
             {

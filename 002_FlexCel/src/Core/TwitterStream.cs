@@ -16,20 +16,20 @@ namespace FlexCel.Core
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 			TFlxFormulaErrorValue err;
 			int SchemeKey; 
-			if (!IsTypeFunction.SpecTestSub(arg1, out SchemeKey, out err)) return err;
+			if (!TParsedToken.SpecTestSub(arg1, out SchemeKey, out err)) return err;
 			if (SchemeKey < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg2 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			double stdDev; 
-			if (!IsTypeFunction.TryHandleChar(arg2, out stdDev, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(arg2, out stdDev, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object arg3 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			double proba; 
-			if (!IsTypeFunction.TryHandleChar(arg3, out proba, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(arg3, out proba, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (proba <= 0 || proba >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 			// Inverse normal at alpha/2 is negative, hence the sign flip. For example, alpha 0.05,

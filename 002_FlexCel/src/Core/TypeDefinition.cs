@@ -31,16 +31,16 @@ namespace FlexCel.Core
                 if (ExpressionProvider is TFlxFormulaErrorValue) return ToExpression(ExpressionProvider);
 
                 TFlxFormulaErrorValue Msg;
-                if (!IsTypeFunction.IsBaseProperty(ExpressionProvider, out Vs))
+                if (!TParsedToken.IsBaseProperty(ExpressionProvider, out Vs))
                 {
-                    if (!IsTypeFunction.SpecTestSub(ExpressionProvider, out Token, out Msg)) return Msg;
+                    if (!TParsedToken.SpecTestSub(ExpressionProvider, out Token, out Msg)) return Msg;
                 }
             }
 		
 			ConversionType Action;
 			ConversionType Part;
 			object[,] Index;
-			TFlxFormulaErrorValue R = IsTypeFunction.SetFontFamily(BodyEnd, ReadBufferFull, SecurePassword, ReplaceBanner, out Action, out Part, out Index, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue R = TParsedToken.SetFontFamily(BodyEnd, ReadBufferFull, SecurePassword, ReplaceBanner, out Action, out Part, out Index, TFlxFormulaErrorValue.ErrNA, true);
 			if (R != (TFlxFormulaErrorValue)255) return R;
             if (Action != null)
             {
@@ -53,14 +53,14 @@ namespace FlexCel.Core
 
             // If either the lookup value or the match type is an array, each element is matched
             // separately and the result is an array.
-            if (IsTypeFunction.IsBaseProperty(PrevIsTextRun, out Ls) || Vs != null)
+            if (TParsedToken.IsBaseProperty(PrevIsTextRun, out Ls) || Vs != null)
             {
-				IsTypeFunction.SetFontFamily(ref Vs, Token);
-				IsTypeFunction.SetFontFamily(ref Ls, PrevIsTextRun);
+				TParsedToken.SetFontFamily(ref Vs, Token);
+				TParsedToken.SetFontFamily(ref Ls, PrevIsTextRun);
 				// Mismatched array shapes that cannot broadcast give #N/A.
-				if (!IsTypeFunction.ReadFromFile(Ls, Vs)) return TFlxFormulaErrorValue.ErrNA;
+				if (!TParsedToken.ReadFromFile(Ls, Vs)) return TFlxFormulaErrorValue.ErrNA;
 				
-				object[,] Rs = IsTypeFunction.AuthCodePrompt(Ls, Vs);
+				object[,] Rs = TParsedToken.AuthCodePrompt(Ls, Vs);
 				if (Index != null)
 				{
 					for (int i = 0; i < Rs.GetLength(0); i++)
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 						{
 							// An error in one element fills only that cell and does not stop the
 							// remaining elements.
-							PrevIsTextRun = IsTypeFunction.EnumDiff(Ls, i, j);
+							PrevIsTextRun = TParsedToken.EnumDiff(Ls, i, j);
 							if (PrevIsTextRun is TFlxFormulaErrorValue)
 							{
 								Rs[i, j] = PrevIsTextRun;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 							}
 
 
-							object Ys = IsTypeFunction.EnumDiff(Vs, i, j);
+							object Ys = TParsedToken.EnumDiff(Vs, i, j);
 							if (Ys is TFlxFormulaErrorValue) 
 							{
 								Rs[i, j] = Ys;
@@ -84,13 +84,13 @@ namespace FlexCel.Core
 							}
 
 							TFlxFormulaErrorValue Yu;
-							if (!IsTypeFunction.SpecTestSub(Ys, out Token, out Yu))
+							if (!TParsedToken.SpecTestSub(Ys, out Token, out Yu))
 							{
 								Rs[i,j] = Yu;
 								continue;
 							}
 
-							Rs[i, j] = IsTypeFunction.ReadFile(VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Dates1904), ReadBufferFull.Dates1904);
+							Rs[i, j] = TParsedToken.ReadFile(VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Dates1904), ReadBufferFull.Dates1904);
 						}
 
 				}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 					for (int i = 0; i < Rs.GetLength(0); i++)
 						for (int j = 0; j < Rs.GetLength(1); j++)
 						{
-							PrevIsTextRun = IsTypeFunction.EnumDiff(Ls, i, j);
+							PrevIsTextRun = TParsedToken.EnumDiff(Ls, i, j);
 							if (PrevIsTextRun is TFlxFormulaErrorValue)
 							{
 								Rs[i, j] = PrevIsTextRun;
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 							}
 
 
-							object Ys = IsTypeFunction.EnumDiff(Vs, i, j);
+							object Ys = TParsedToken.EnumDiff(Vs, i, j);
 							if (Ys is TFlxFormulaErrorValue) 
 							{
 								Rs[i, j] = Ys;
@@ -115,18 +115,18 @@ namespace FlexCel.Core
 							}
 
 							TFlxFormulaErrorValue Yu;
-							if (!IsTypeFunction.SpecTestSub(Ys, out Token, out Yu))
+							if (!TParsedToken.SpecTestSub(Ys, out Token, out Yu))
 							{
 								Rs[i,j] = Yu;
 								continue;
 							}
 
-							Rs[i, j] = IsTypeFunction.ReadFile(GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.Dates1904);
+							Rs[i, j] = TParsedToken.ReadFile(GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.Dates1904);
 						}
 
 				}
 
-				return IsTypeFunction.SetFullName(Rs);
+				return TParsedToken.SetFullName(Rs);
             }
 			else
 			{
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static bool InsertFirst(int TokenScope, string AverageRating)
 		{
-			return TokenScope != 0 || !IsTypeFunction.AppendType(AverageRating);
+			return TokenScope != 0 || !TParsedToken.AppendType(AverageRating);
 		}
 
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
             int r1 = 0;
             int r2 = 0;
             // Puts the corners in order so that first is not after last.
-            IsTypeFunction.SendRunnerPage(ref r1, ref r2, ref EmittedEvents, ref CreatedType, ref ForToken, ref DecimalValue);
+            TParsedToken.SendRunnerPage(ref r1, ref r2, ref EmittedEvents, ref CreatedType, ref ForToken, ref DecimalValue);
 
 			if (!IsRejected && EmittedEvents != ForToken && CreatedType != DecimalValue)
 			{
@@ -169,10 +169,10 @@ namespace FlexCel.Core
 
 			if (first - 1 > last) return TFlxFormulaErrorValue.ErrRef;
 
-            object PaintBrushes1900 = IsTypeFunction.ReadFile(PaintBrushes, Param2.OptionsDates1904);
+            object PaintBrushes1900 = TParsedToken.ReadFile(PaintBrushes, Param2.OptionsDates1904);
 
             string PaintBrushesString = PaintBrushes as string;
-            bool IsExpired = IsTypeFunction.AppendType(PaintBrushesString);
+            bool IsExpired = TParsedToken.AppendType(PaintBrushesString);
             
             int Token;
 			// A cached exact hit returns at once without scanning.
@@ -213,7 +213,7 @@ namespace FlexCel.Core
                 object Loc = Using0? Param2.Adjust(ScriptEngine, i, CreatedType, -1, CellEditor, OtherValue): Param2.Adjust(ScriptEngine, EmittedEvents, i, -1, CellEditor, OtherValue);
 				if (Loc != null)
 				{
-                    object LocationValue = IsTypeFunction.ReadFile(Loc, Param2.OptionsDates1904);
+                    object LocationValue = TParsedToken.ReadFile(Loc, Param2.OptionsDates1904);
 
 					// Feeds newly read cells into the cache so later lookups can skip them.
 					if (Param2.Identifier != null && i > lastResult)
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 					}
 
 					TFlxFormulaErrorValue Res1;
-                    int CurRes = IsTypeFunction.GetResource(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
+                    int CurRes = TParsedToken.GetResource(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
 					if (Res1 == (TFlxFormulaErrorValue)255)
 					{
 						if (CurRes == 0 && Scores == 0) return i - first + 1;
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 			{
 				// The last candidate is returned only if its type matches the lookup value, so a
 				// number never matches text.
-				if (IsTypeFunction.GetCharAt(Using0? Param2.Adjust(ScriptEngine, EmittedEvents + GoodResult - 1, CreatedType, -1, CellEditor, OtherValue): Param2.Adjust(ScriptEngine, EmittedEvents, CreatedType + GoodResult - 1, -1, CellEditor, OtherValue), PaintBrushes)) 
+				if (TParsedToken.GetCharAt(Using0? Param2.Adjust(ScriptEngine, EmittedEvents + GoodResult - 1, CreatedType, -1, CellEditor, OtherValue): Param2.Adjust(ScriptEngine, EmittedEvents, CreatedType + GoodResult - 1, -1, CellEditor, OtherValue), PaintBrushes)) 
 				{
 					return GoodResult;
 				}
@@ -266,14 +266,14 @@ namespace FlexCel.Core
 
 			int Dimension = StopOnEof.GetLength(0) <= 1? 1: 0;
 			
-            object PaintBrushes1900 = IsTypeFunction.ReadFile(FlipHorizontal, Bibliography);
+            object PaintBrushes1900 = TParsedToken.ReadFile(FlipHorizontal, Bibliography);
             string PaintBrushesString = FlipHorizontal as string;
-            bool IsExpired = IsTypeFunction.AppendType(PaintBrushesString);
+            bool IsExpired = TParsedToken.AppendType(PaintBrushesString);
 
             for (int i = 0; i < StopOnEof.GetLength(Dimension); i++)
 			{
                 TFlxFormulaErrorValue Res1;
-				int CurRes = Dimension == 0? IsTypeFunction.GetResource(IsTypeFunction.ReadFile(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): IsTypeFunction.GetResource(IsTypeFunction.ReadFile(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
+				int CurRes = Dimension == 0? TParsedToken.GetResource(TParsedToken.ReadFile(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): TParsedToken.GetResource(TParsedToken.ReadFile(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
 				if (Res1 == (TFlxFormulaErrorValue)255)
 				{
 					if (CurRes == 0 && Counter2 == 0) return i + 1;

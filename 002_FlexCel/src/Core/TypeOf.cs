@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			ConversionType Address2 = null;
             object[,] Values = null;
 
-			TFlxFormulaErrorValue ret = IsTypeFunction.CloseBlock(IgnoreFailures, StreamsToSend, Inches, StatusValue, out Address1, out Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue ret = TParsedToken.CloseBlock(IgnoreFailures, StreamsToSend, Inches, StatusValue, out Address1, out Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
 
 			if (Address1 != null)
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 			ConversionType Address1 = null;
 			ConversionType Address2 = null;
             object[,] Values = null;
-			TFlxFormulaErrorValue ret = IsTypeFunction.CloseBlock(GetName, OptionValues, TagSets, GroupKeyword, out Address1, out  Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue ret = TParsedToken.CloseBlock(GetName, OptionValues, TagSets, GroupKeyword, out Address1, out  Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
 			if (Address1 != null)
 			{

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				if (value == null) value = false;
 				
 				object[,] arrValue;
-				if (IsTypeFunction.IsBaseProperty(value, out arrValue)) return AddBaseTypes(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, ref arrValue, pageAlias);
+				if (TParsedToken.IsBaseProperty(value, out arrValue)) return AddBaseTypes(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, ref arrValue, pageAlias);
 
 				return TokenizeNumber(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, pageAlias);
 
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 					{
 						if (!hasTrueInArray[r,c])
 						{
-							object IsBooleanSelected = PageRange.ColumnDouble(IsTypeFunction.EnumDiff(templateArray, r, c));
+							object IsBooleanSelected = PageRange.ColumnDouble(TParsedToken.EnumDiff(templateArray, r, c));
 							if (IsBooleanSelected is bool)
 							{
 								if ((bool)IsBooleanSelected) 
@@ -144,13 +144,13 @@ namespace FlexCel.Core
 									// scalar value fills every element that matched.
 									object[,] resultArray = result as object[,];
 									if (resultArray != null) 
-										trueValue[r,c] = IsTypeFunction.EnumDiff(resultArray, r, c);
+										trueValue[r,c] = TParsedToken.EnumDiff(resultArray, r, c);
 									else
 										trueValue[r,c] = result;
 									
 									hasTrueInArray[r,c] = true;
 									itemsLeft--;
-									if (itemsLeft <= 0) return IsTypeFunction.SetFullName(trueValue);
+									if (itemsLeft <= 0) return TParsedToken.SetFullName(trueValue);
 								}
 							}
 							else
@@ -159,19 +159,19 @@ namespace FlexCel.Core
 								// #N/A there.
 								hasTrueInArray[r,c] = true;
 								itemsLeft--;
-								if (itemsLeft <= 0) return IsTypeFunction.SetFullName(trueValue);
+								if (itemsLeft <= 0) return TParsedToken.SetFullName(trueValue);
 							}
 						}
 					}
 			}
 
-			return IsTypeFunction.SetFullName(trueValue);
+			return TParsedToken.SetFullName(trueValue);
 		}
 		private static object[,] Test3Keys(object Localization)
 		{
 			object[,] arr2 = Localization as object[,];
 			// Wraps a non-array condition so it can be read by position, like the first one.
-			IsTypeFunction.SetName(ref arr2, Localization);
+			TParsedToken.SetName(ref arr2, Localization);
 			return arr2;
 		}
 

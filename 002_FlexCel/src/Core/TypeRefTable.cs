@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		{
 			ConversionType rg1;
 			ConversionType rg2;
-			TFlxFormulaErrorValue err = IsTypeFunction.ReadResolution(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
+			TFlxFormulaErrorValue err = TParsedToken.ReadResolution(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
 			TFormulaCellContext s2 = SelectColumns.WriteSymbol();
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 			{
 				object o1 = IsEditing.OffsetPolygons(CanSet, DetailKey, AddAnnotations);
 				if (o1 is TFlxFormulaErrorValue) errBefore = o1;
-				if (errBefore == null && !IsTypeFunction.UpdateSeats(o1, out keepLooking)) errBefore = TFlxFormulaErrorValue.ErrValue;
+				if (errBefore == null && !TParsedToken.UpdateSeats(o1, out keepLooking)) errBefore = TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object o = IsEditing.OffsetPolygons(CanSet, DetailKey, AddAnnotations);
@@ -191,7 +191,7 @@ namespace FlexCel.Core
 		private static object EditWikiPage(TFormulaCellContext DefaultValue, bool DepartureTime, object TcpSecEndPoint)
 		{
 			if (TcpSecEndPoint is TFlxFormulaErrorValue) return TcpSecEndPoint;
-            TcpSecEndPoint = IsTypeFunction.ReadFile(TcpSecEndPoint, DefaultValue.Dates1904);
+            TcpSecEndPoint = TParsedToken.ReadFile(TcpSecEndPoint, DefaultValue.Dates1904);
 
 			try
 			{
@@ -222,8 +222,8 @@ namespace FlexCel.Core
 						return TFlxFormulaErrorValue.ErrRef;
 					}
 				}
-				if (!IsTypeFunction.FindBundle(shres, sres, eres)) return TFlxFormulaErrorValue.ErrRef;
-				if (!IsTypeFunction.FindBundle(ehres, sreq, ereq)) return TFlxFormulaErrorValue.ErrRef;
+				if (!TParsedToken.FindBundle(shres, sres, eres)) return TFlxFormulaErrorValue.ErrRef;
+				if (!TParsedToken.FindBundle(ehres, sreq, ereq)) return TFlxFormulaErrorValue.ErrRef;
 
 				ConversionType r1 = new ConversionType(wb, shres, sres, eres);
 				// When both corners match, a single cell is returned instead of a pair.

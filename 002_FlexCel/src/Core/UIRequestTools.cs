@@ -40,7 +40,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    retVal = IsTypeFunction.ReadFile(retVal, HttpSession.Dates1904);
+                    retVal = TParsedToken.ReadFile(retVal, HttpSession.Dates1904);
                     if (retVal is bool)
                     {
                         // Booleans count as 1 or 0 here.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// What-if table lookup. It stores the offsets of the table's input cells relative to the
 	/// formula cell.
 	/// </summary>
-	internal class UndoStack: IsTypeFunction
+	internal class UndoStack: TParsedToken
 	{
 		#region Constructors
 		internal UndoStack(int Models, int VisualLength):base(0)
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Comparer
-		internal override bool GetCursorPos(IsTypeFunction ExampleUrl)
+		internal override bool GetCursorPos(TParsedToken ExampleUrl)
 		{
 			if (!base.GetCursorPos(ExampleUrl)) return false;
 			UndoStack OldLocaleOnFree = ExampleUrl as UndoStack;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             double k = 0;
             object[,] aArray;
             {
-                object err = IsTypeFunction.OnProjections(computedValues, iCrackers, RI, vCellRef, ref k, out aArray);
+                object err = TParsedToken.OnProjections(computedValues, iCrackers, RI, vCellRef, ref k, out aArray);
                 if (err != null) return err;
             }
 
@@ -57,12 +57,12 @@ namespace FlexCel.Core
                     {
                         // Elements whose k cannot be converted keep whatever ReadAsBytes left in
                         // res.
-                        if (IsTypeFunction.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Dates1904))
+                        if (TParsedToken.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Dates1904))
                         {
                             res[i, j] = FindValueIndex(percentile, minQuartile, ar, k);
                         }
                     }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
 
             return FindValueIndex(percentile, minQuartile, ar, k);
@@ -79,7 +79,7 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue er;
                 // A quartile must be an integer from 0 to 4. It is mapped to the fraction 0, 0.25,
                 // 0.5, 0.75 or 1.
-                if (!IsTypeFunction.ApplyInputType(k, out q, out er)) return TFlxFormulaErrorValue.ErrNum;
+                if (!TParsedToken.ApplyInputType(k, out q, out er)) return TFlxFormulaErrorValue.ErrNum;
                 switch (q)
                 {
                     case 0:

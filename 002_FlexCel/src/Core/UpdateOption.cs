@@ -13,7 +13,7 @@ namespace FlexCel.Core
             int local;
             TFlxFormulaErrorValue rErr;
             // The digit count must convert to an integer, otherwise its error is returned.
-            if (!IsTypeFunction.SpecTestSub(DialogType[0], out local, out rErr)) return rErr;
+            if (!TParsedToken.SpecTestSub(DialogType[0], out local, out rErr)) return rErr;
 
             double value = DialogType[1];
 

@@ -32,7 +32,7 @@ namespace FlexCel.Core
                 // A missing value compares as false.
                 if (lastCond == null) lastCond = false;
 
-                if (IsTypeFunction.GetCurFile(lastCond, out var lastcondArray)) return ParseBlockItem(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, ref lastcondArray, noFollow);
+                if (TParsedToken.GetCurFile(lastCond, out var lastcondArray)) return ParseBlockItem(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, ref lastcondArray, noFollow);
                 return AsDelete(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, noFollow);
             }
             finally
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
         private static object TestLocal(object a, object b)
         {
-            int res = IsTypeFunction.GenerateId(a, b, out TFlxFormulaErrorValue err);
+            int res = TParsedToken.GenerateId(a, b, out TFlxFormulaErrorValue err);
             // 255 is the "no error" marker from GenerateId.
             if (err != (TFlxFormulaErrorValue) 255) return err;
             return res == 0;
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[ai, aj])
                         {
-                            object tempres = CV_prop.ShowLineMargin(TestLocal(IsTypeFunction.EnumDiff(lastCondArray, ai, aj), IsTypeFunction.EnumDiff(cond, ai, aj)));
+                            object tempres = CV_prop.ShowLineMargin(TestLocal(TParsedToken.EnumDiff(lastCondArray, ai, aj), TParsedToken.EnumDiff(cond, ai, aj)));
                             if (tempres is bool b)
                             {
                                 if (b)
@@ -137,32 +137,32 @@ namespace FlexCel.Core
                                     // fills every matching cell.
                                     object[,] gtarres = res as object[,];
                                     if (gtarres != null)
-                                        ares[ai, aj] = IsTypeFunction.EnumDiff(gtarres, ai, aj);
+                                        ares[ai, aj] = TParsedToken.EnumDiff(gtarres, ai, aj);
                                     else
                                         ares[ai, aj] = res;
                                     resolved[ai, aj] = true;
                                     // It returns early once every cell is resolved, which skips
                                     // the remaining pairs.
-                                    if (--remainingToResolve <= 0) return IsTypeFunction.SetFullName(ares);
+                                    if (--remainingToResolve <= 0) return TParsedToken.SetFullName(ares);
                                 }
                             }
                             else
                             {
                                 // A comparison that fails resolves the cell, and it keeps #N/A.
                                 resolved[ai, aj] = true;
-                                if (--remainingToResolve <= 0) return IsTypeFunction.SetFullName(ares);
+                                if (--remainingToResolve <= 0) return TParsedToken.SetFullName(ares);
                             }
                         }
                     }
                 }
             }
-            return IsTypeFunction.SetFullName(ares);
+            return TParsedToken.SetFullName(ares);
         }
 
         private static object[,] ToThisAssembly(object condition)
         {
             object[,] lastcondarray = condition as object[,];
-            IsTypeFunction.SetName(ref lastcondarray, condition);
+            TParsedToken.SetName(ref lastcondarray, condition);
             return lastcondarray;
         }
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
             // An empty condition counts as false.
             if (r == null) r = false;
 
-            if (IsTypeFunction.GetCurFile(r, out var gtarray))
+            if (TParsedToken.GetCurFile(r, out var gtarray))
             {
                 // With an array condition both branches are needed, because each element can
                 // choose differently.
@@ -35,23 +35,23 @@ namespace FlexCel.Core
                 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                IsTypeFunction.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                TParsedToken.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(gtarray, i, j));
+                        res[i, j] = ShowLineMargin(TParsedToken.EnumDiff(gtarray, i, j));
                         // A condition element that is not boolean is left as its error value in
                         // that cell.
                         if (res[i,j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(cond1arr, i, j);
-                            else res[i, j] = IsTypeFunction.EnumDiff(cond2arr, i, j);
+                            if ((bool)res[i, j]) res[i, j] = TParsedToken.EnumDiff(cond1arr, i, j);
+                            else res[i, j] = TParsedToken.EnumDiff(cond2arr, i, j);
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
             else
             {
@@ -75,28 +75,28 @@ namespace FlexCel.Core
             if (r is TFlxFormulaErrorValue) return r;
             if (r == null) r = false;
 
-            if (IsTypeFunction.GetCurFile(r, out var gtarray))
+            if (TParsedToken.GetCurFile(r, out var gtarray))
             {
                 object cond1 = VisitColor(true, savesCount2, stackPoint, editLine, lParams, appDir, PageContext);
                 object cond2 = VisitColor(false, savesCount2, stackPoint, editLine, lParams, appDir, PageContext);
 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                IsTypeFunction.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                TParsedToken.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(gtarray, i, j));
+                        res[i, j] = ShowLineMargin(TParsedToken.EnumDiff(gtarray, i, j));
                         if (res[i,j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(cond1arr, i, j);
-                            else res[i, j] = IsTypeFunction.EnumDiff(cond2arr, i, j);
+                            if ((bool)res[i, j]) res[i, j] = TParsedToken.EnumDiff(cond1arr, i, j);
+                            else res[i, j] = TParsedToken.EnumDiff(cond2arr, i, j);
                         }
                     }
                 }
-                return IsTypeFunction.SetFullName(res);
+                return TParsedToken.SetFullName(res);
             }
             else
             {
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         internal static object ShowLineMargin(object isChecked)
         {
             if (isChecked is TFlxFormulaErrorValue) return isChecked;
-            if (!IsTypeFunction.UpdateSeats(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
             return res;
         }
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				object methodObj = LastIndexSize.OffsetPolygons(Translation, IsRoot, PreField);
 				if (methodObj is TFlxFormulaErrorValue) return methodObj;
 
-				if (!IsTypeFunction.UpdateSeats(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			object o = FindBaseEvents(LastIndexSize, Translation, IsRoot, PreField);
 			if (o is TFlxFormulaErrorValue) return o;
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			}
 
 			double dt;
-			if (!IsTypeFunction.Whitespace(s, out dt, AdoOptions.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(s, out dt, AdoOptions.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return FlxDateTime.FromOADate(dt, AdoOptions.Dates1904);
 		}

@@ -54,13 +54,13 @@ namespace FlexCel.Core
             object[,] Value1Array;
             ConversionType Element1See, Element2See;
 
-            TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             object MyValue = id.OffsetPolygons(inList, inCondition, constrName);
             int Size, VarList;
             object MyError;
-            if (!IsTypeFunction.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out MyError)) return MyError;
+            if (!TParsedToken.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out MyError)) return MyError;
 
             for (int row = 0; row < Size; row = checked(row+1))
             {
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
                         try
                         {
-                            MyValue = IsTypeFunction.Answer(INode.ResolvePrefix(inList, outNamespace, inCondition, constrName));
+                            MyValue = TParsedToken.Answer(INode.ResolvePrefix(inList, outNamespace, inCondition, constrName));
                         }
                         finally
                         {

@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
                 // MatchValue takes the corners by ref and can change them, so the array size and
                 // the loop bounds must be read after this call.
-                IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref firstRow1, ref lastRow1, ref firstRow2, ref lastRow2);
+                TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref firstRow1, ref lastRow1, ref firstRow2, ref lastRow2);
                 // Despite their names, firstRow1/firstRow2 hold the row bounds and
                 // lastRow1/lastRow2 hold the column bounds. For rows 2..4 and columns 1..3 the
                 // array is 3x3.

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					A = IsTypeFunction.ReadFile(A, Duration.Dates1904);
+					A = TParsedToken.ReadFile(A, Duration.Dates1904);
 					// Logical values count as 1 or 0.
 					if (A is bool) A = ((bool)A) ? 1d : 0d;
 					if (A is double)

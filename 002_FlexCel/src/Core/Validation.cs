@@ -137,7 +137,7 @@ namespace FlexCel.Core
 				// stays in effect.
 				if (!(searchModeArg is DatabaseOpener))
 				{
-					if (!IsTypeFunction.SpecTestSub(searchModeArg, out searchMode, out TFlxFormulaErrorValue searchModeErr)) {return searchModeErr;}
+					if (!TParsedToken.SpecTestSub(searchModeArg, out searchMode, out TFlxFormulaErrorValue searchModeErr)) {return searchModeErr;}
 					// Only -2, -1, 1 and 2 pass these checks. The sign picks the direction
 					// (negative searches from the end) and magnitude 2 picks the other search
 					// family in the switches below.
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 
 				if (!(matchModeArg is DatabaseOpener))
 				{
-					if (!IsTypeFunction.SpecTestSub(matchModeArg, out matchMode, out TFlxFormulaErrorValue matchModeErr)) {return matchModeErr;}
+					if (!TParsedToken.SpecTestSub(matchModeArg, out matchMode, out TFlxFormulaErrorValue matchModeErr)) {return matchModeErr;}
 					// Match modes from -1 to 2 are accepted and then cast directly to LogOnModel,
 					// so their numeric values must stay in line with that enum.
 					if (matchMode > 2 || matchMode < -1) {return TFlxFormulaErrorValue.ErrValue;}
@@ -171,7 +171,7 @@ namespace FlexCel.Core
 				if (notFound is DatabaseOpener) {notFound = TFlxFormulaErrorValue.ErrNA;}
 			}
 
-			notFound = IsTypeFunction.ReadFile(notFound, funcData.Dates1904);
+			notFound = TParsedToken.ReadFile(notFound, funcData.Dates1904);
 
 			ConversionType returnFirst = null;
 			ConversionType returnLast = null;
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 			{
 				// The return range is read before the lookup range because arguments come off
 				// last-first. The value 255 means no error.
-				TFlxFormulaErrorValue returnErr = IsTypeFunction.FirstReadMore(args, funcData, ctx, cache, out returnFirst, out returnLast, out returnArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				TFlxFormulaErrorValue returnErr = TParsedToken.FirstReadMore(args, funcData, ctx, cache, out returnFirst, out returnLast, out returnArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (returnErr != (TFlxFormulaErrorValue)255) {return returnErr;}
 
 				if (returnFirst != null)
@@ -196,7 +196,7 @@ namespace FlexCel.Core
 			ConversionType lookupLast = null;
 			object[,] lookupArray = null;
 
-			TFlxFormulaErrorValue lookupErr = IsTypeFunction.FirstReadMore(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue lookupErr = TParsedToken.FirstReadMore(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupErr != (TFlxFormulaErrorValue)255) {return lookupErr;}
 
 			if (lookupFirst != null)
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 
 			// The range path passes the normalized corners to the search. The callbacks turn
 			// absolute rows or columns back into offsets by subtracting lookupFirst.
-			IsTypeFunction.ToEditSpan(ref lookupFirst, ref lookupLast);
+			TParsedToken.ToEditSpan(ref lookupFirst, ref lookupLast);
 
 			if (vertical)
 			{
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 			// With two, the result comes from splitting the lookup area itself.
 			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue resultErr = IsTypeFunction.SetFontFamily(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue resultErr = TParsedToken.SetFontFamily(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
 				if (resultErr != (TFlxFormulaErrorValue)255) {return resultErr;}
 
 				if (resultFirst != null)
@@ -436,7 +436,7 @@ namespace FlexCel.Core
 			ConversionType lookupLast = null;
 			object[,] lookupArray = null;
 
-			TFlxFormulaErrorValue lookupErr = IsTypeFunction.SetFontFamily(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue lookupErr = TParsedToken.SetFontFamily(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
 			if (lookupErr != (TFlxFormulaErrorValue)255) {return lookupErr;}
 
 			if (lookupFirst != null)
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 			object functionArg = args.OffsetPolygons(funcData, ctx, cache);
 			if (functionArg is TFlxFormulaErrorValue) {return functionArg;}
 
-			if (!IsTypeFunction.WriteZero(functionArg, out int functionNumber, out TFlxFormulaErrorValue functionErr)) {return functionErr;}
+			if (!TParsedToken.WriteZero(functionArg, out int functionNumber, out TFlxFormulaErrorValue functionErr)) {return functionErr;}
 
 			args.FillProperties(startPosition);
 

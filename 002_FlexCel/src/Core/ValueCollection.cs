@@ -26,7 +26,7 @@ namespace FlexCel.Core
             object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 			ConversionType lfFrom, rtFrom;
-			TFlxFormulaErrorValue errOf = IsTypeFunction.GetUrlHelper(oFrom, out lfFrom, out rtFrom, TFlxFormulaErrorValue.ErrValue);
+			TFlxFormulaErrorValue errOf = TParsedToken.GetUrlHelper(oFrom, out lfFrom, out rtFrom, TFlxFormulaErrorValue.ErrValue);
 			if (errOf != (TFlxFormulaErrorValue)255) return errOf;
 			// Both corners must come from the same workbook instance and the same sheet; 3D ranges
 			// are rejected.
@@ -43,7 +43,7 @@ namespace FlexCel.Core
             object oWhere = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oWhere is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
             ConversionType lfWhrer, rtWhere;
-            errOf = IsTypeFunction.GetUrlHelper(oWhere, out lfWhrer, out rtWhere, TFlxFormulaErrorValue.ErrValue);
+            errOf = TParsedToken.GetUrlHelper(oWhere, out lfWhrer, out rtWhere, TFlxFormulaErrorValue.ErrValue);
             if (errOf != (TFlxFormulaErrorValue)255) return errOf;
 			if (!object.ReferenceEquals(lfWhrer.Defaulto, rtWhere.Defaulto)) return TFlxFormulaErrorValue.ErrValue;
             if (lfWhrer.FireMethod != rtWhere.FireMethod) return TFlxFormulaErrorValue.ErrValue;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
             else
             {
                  double d;
-                 if (!IsTypeFunction.Whitespace(oKey, out d, ReadSymbols.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                 if (!TParsedToken.Whitespace(oKey, out d, ReadSymbols.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
                  // A numeric field is floored to a column position, so 2.7 selects the second
                  // column. Values below 1 are caught by the range check that follows.
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 			SubModule acValues = new SubModule();
 			for (int thumbsup = AfterMap.Scrollable; thumbsup <= SessionState.Scrollable; thumbsup++)
 			{
-                object cv = IsTypeFunction.ReadFile(AfterMap.Defaulto.Adjust(
+                object cv = TParsedToken.ReadFile(AfterMap.Defaulto.Adjust(
                     AfterMap.FireMethod, AfterMap.GetterRole, thumbsup, -1, Durable, PublicProperty),
                     ValueString.OptionsDates1904);
 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			int[] acIndexes = new int[ThirdOne.Scrollable-MediaPath.Scrollable+1];
 			for (int i = MediaPath.Scrollable; i <= ThirdOne.Scrollable; i++)
 			{
-                string cv = Convert.ToString(IsTypeFunction.ReadFile(MediaPath.Defaulto.Adjust(
+                string cv = Convert.ToString(TParsedToken.ReadFile(MediaPath.Defaulto.Adjust(
                     MediaPath.FireMethod, MediaPath.GetterRole, i, -1, ByteProperty, ItemType), SUCCEEDED.OptionsDates1904),
                     CultureInfo.CurrentCulture);
 
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 						else
 						{
 							bool ok;
-							if (IsTypeFunction.UpdateSeats(obj, out ok))
+							if (TParsedToken.UpdateSeats(obj, out ok))
 							{
 								// A value that HandleEsc reports as acceptable is ignored like an
 								// empty cell. Any other value in an unmatched column makes the
@@ -187,7 +187,7 @@ namespace FlexCel.Core
 					}
 
 
-					object cv = IsTypeFunction.ReadFile(LBracketToken.Defaulto.Adjust(LBracketToken.FireMethod, j, i, -1, ContentVisible, LineEnding), KeyMap.OptionsDates1904);
+					object cv = TParsedToken.ReadFile(LBracketToken.Defaulto.Adjust(LBracketToken.FireMethod, j, i, -1, ContentVisible, LineEnding), KeyMap.OptionsDates1904);
 					if (cv == null) continue;
 					ParsedValue.StaticField[row][col] = SpecBaseBase.IsContributing(cv, iIndex, true);
 					col++;
@@ -236,7 +236,7 @@ namespace FlexCel.Core
 			{
 				if (CaptureHeader(CorValue.Defaulto, Invoker, HasFields, Renderers, CorValue.FireMethod, i))
 				{				
-					object oValue = IsTypeFunction.ReadFile(CorValue.Defaulto.Adjust(CorValue.FireMethod, i, Elements, -1, Invoker, HasFields), Services.OptionsDates1904);
+					object oValue = TParsedToken.ReadFile(CorValue.Defaulto.Adjust(CorValue.FireMethod, i, Elements, -1, Invoker, HasFields), Services.OptionsDates1904);
 					object rs = Reset1(oValue, Renderers);
 					if (rs != null) return rs;
 				}
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 				if (PreferTable) 
 					val = WMajority.TestMonthShift(QueryUri, TimerService, ModelBinders);
 				else
-					val = IsTypeFunction.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Dates1904);
+					val = TParsedToken.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Dates1904);
 
                 newd[i] = new GetCommand(null, val);
 
@@ -609,7 +609,7 @@ namespace FlexCel.Core
             object str;
             try
             {
-                IsTypeFunction ni1 = WMajority.CreateCommand();
+                TParsedToken ni1 = WMajority.CreateCommand();
                 bool doLater = (ni1 != null) && ni1.LoadPublicKey(QueryUri);
 
                 str = WMajority.OffsetPolygons(QueryUri, TimerService, ModelBinders);
@@ -663,7 +663,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Infrastructure
     /// </summary>
-	internal class ColorFunction : IsTypeFunction
+	internal class ColorFunction : TParsedToken
 	{
 		internal int DefaultLocale;
 		private TracedNode EqualValues;
@@ -687,7 +687,7 @@ namespace FlexCel.Core
 				return EqualValues;
 			}
 	    }
-		internal override IsTypeFunction ForController(TracedNode ReservedSeats, CustomNonce AddReferences)
+		internal override TParsedToken ForController(TracedNode ReservedSeats, CustomNonce AddReferences)
 		{
 			EqualValues = ReservedSeats;
 			return this;}
@@ -772,7 +772,7 @@ namespace FlexCel.Core
 				}
 				return ret;
 			}
-			return IsTypeFunction.GetValidators(Counter5, false, CurrentChar);
+			return TParsedToken.GetValidators(Counter5, false, CurrentChar);
 		}
 
         internal override bool ColorCompare(TFormulaCellContext Identity)
@@ -877,7 +877,7 @@ namespace FlexCel.Core
         /// Two name nodes are equal only if they refer to the same name index in the same
         /// SortHelpers instance.
         /// </summary>
-        internal override bool GetCursorPos(IsTypeFunction LastUsedAt)
+        internal override bool GetCursorPos(TParsedToken LastUsedAt)
 			{
 				if (!base.GetCursorPos(LastUsedAt)) return false;
                 if (LastUsedAt is not ColorFunction fri) return false;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			{
 				object Basis = ObjectName.OffsetPolygons(Counter4, LastCallToGo, ScrollOffset);
 				if (Basis is TFlxFormulaErrorValue) return Basis;
-				if (!IsTypeFunction.UpdateSeats(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
+				if (!TParsedToken.UpdateSeats(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object Data1 = AsAddSetting(ObjectName, Counter4, LastCallToGo, ScrollOffset);
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 			}
 			
 			double LowQuota;
-			if (!IsTypeFunction.Whitespace(Data, out LowQuota, Expiration.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(Data, out LowQuota, Expiration.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
 			return FlxDateTime.FromOADate(LowQuota, Expiration.Dates1904);
 		}

@@ -12,19 +12,19 @@ namespace FlexCel.Core
 			object[,] length; int lengthLen = 0;
             object ret;
 			// Arguments are read in reverse order: length first, then start, then text.
-			if ((ret = IsTypeFunction.Commands2(ByOrigin, WheelRotation, TransactionState, DependsOn, ref lengthLen, out length)) != null) return ret;
+			if ((ret = TParsedToken.Commands2(ByOrigin, WheelRotation, TransactionState, DependsOn, ref lengthLen, out length)) != null) return ret;
 
             object[,] start; int startLen = 0;
-            if ((ret = IsTypeFunction.Commands2(ByOrigin, WheelRotation, TransactionState, DependsOn, ref startLen, out start)) != null) return ret;
+            if ((ret = TParsedToken.Commands2(ByOrigin, WheelRotation, TransactionState, DependsOn, ref startLen, out start)) != null) return ret;
 
 			object[,] text; string textStr = string.Empty;
-			if ((ret = IsTypeFunction.EndClearPages(ByOrigin, WheelRotation, TransactionState, DependsOn, ref textStr, out text)) != null) return ret;
+			if ((ret = TParsedToken.EndClearPages(ByOrigin, WheelRotation, TransactionState, DependsOn, ref textStr, out text)) != null) return ret;
 
 			object[,] result;
 			// If any argument came back as an array, the result is computed cell by cell into an
 			// array of matching shape.
 			if (length != null || text != null || start != null) {
-				IsTypeFunction.Populate(ref length, ref text, ref start, lengthLen, textStr, startLen, out result);
+				TParsedToken.Populate(ref length, ref text, ref start, lengthLen, textStr, startLen, out result);
 
 				for (int i = 0; i < result.GetLength(0); i++)
 				{
@@ -32,15 +32,15 @@ namespace FlexCel.Core
 					{
 						// The nested ifs skip a cell when any argument cell can't be converted, so
 						// that cell keeps whatever value the result was given when it was built.
-						if (IsTypeFunction.RemovePair(ref result, ref length, i, j, out lengthLen))
-						if (IsTypeFunction.RemovePair(ref result, ref start, i, j, out startLen))
-						if (IsTypeFunction.VisitUnary(ref result, ref text, i, j, out textStr))
+						if (TParsedToken.RemovePair(ref result, ref length, i, j, out lengthLen))
+						if (TParsedToken.RemovePair(ref result, ref start, i, j, out startLen))
+						if (TParsedToken.VisitUnary(ref result, ref text, i, j, out textStr))
 						{
 							result[i,j] = GetExpecting(textStr, startLen, lengthLen);
 						}
 					}
 				}
-				return IsTypeFunction.SetFullName(result);
+				return TParsedToken.SetFullName(result);
 			}
 			else
 			{

@@ -30,10 +30,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static object SpreadSregToAX(double rate, double per, double nper, double pv, double fv, int type, bool extraLow)
 		{
-			object cumIpmt1 = IsTypeFunction.ReadFile(OAuthWindow.Interpolate(rate, nper, pv, fv, type), extraLow);
+			object cumIpmt1 = TParsedToken.ReadFile(OAuthWindow.Interpolate(rate, nper, pv, fv, type), extraLow);
 			if (!(cumIpmt1 is double)) return cumIpmt1;
 
-			object cumIpmt2 = IsTypeFunction.ReadFile(BlockCaret.PushContext(rate, per, nper, pv, fv, type), extraLow);
+			object cumIpmt2 = TParsedToken.ReadFile(BlockCaret.PushContext(rate, per, nper, pv, fv, type), extraLow);
 			if (!(cumIpmt2 is double)) return cumIpmt2;
 
 			return (double)cumIpmt1 - (double)cumIpmt2;

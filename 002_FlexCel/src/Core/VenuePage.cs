@@ -14,7 +14,7 @@ namespace FlexCel.Core
             // Arguments arrive last-first: standard deviation, then mean, then probability.
             object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out lambda, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out lambda, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (lambda <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
@@ -22,13 +22,13 @@ namespace FlexCel.Core
             double mean;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out mean, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out mean, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double prob;
             valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!IsTypeFunction.Whitespace(valx, out prob, context.Dates1904))
+            if (!TParsedToken.Whitespace(valx, out prob, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             // Probabilities of exactly 0 or 1 have no finite result, so only the open interval is
             // accepted.

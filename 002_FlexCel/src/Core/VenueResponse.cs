@@ -106,14 +106,14 @@ internal sealed class QueryScript: SpritedCss
 				ShowMinButton.FillProperties(BadTrust[BadTrust.Length - 2]);
 				built_there = true;
 
-				object DZ0 = IsTypeFunction.OutputType(ShowMinButton, Jobtype, PreviousPath, PropertyMap, ref built_there, out UrlBounds);
+				object DZ0 = TParsedToken.OutputType(ShowMinButton, Jobtype, PreviousPath, PropertyMap, ref built_there, out UrlBounds);
 				if (DZ0 != null) return DZ0;
 			
 				ConversionType MapLibraries1 = null; 
 				ConversionType MapLibraries2 = null;
 				object[,] E77 = null;
 
-				TFlxFormulaErrorValue BulkErrorMessage = IsTypeFunction.DeleteNode(ShowMinButton, Jobtype, PreviousPath, PropertyMap, out MapLibraries1, out MapLibraries2, out E77, TFlxFormulaErrorValue.ErrValue, true, true, false);				
+				TFlxFormulaErrorValue BulkErrorMessage = TParsedToken.DeleteNode(ShowMinButton, Jobtype, PreviousPath, PropertyMap, out MapLibraries1, out MapLibraries2, out E77, TFlxFormulaErrorValue.ErrValue, true, true, false);				
 				if (BulkErrorMessage != FormulaErrorMarker.NoError) return BulkErrorMessage;
 				
 				if (E77 != null)
@@ -144,7 +144,7 @@ internal sealed class QueryScript: SpritedCss
 					else
 					{
 						bool Suffixes;
-						if (!IsTypeFunction.UpdateSeats(UrlBounds[k,j], out Suffixes)) 
+						if (!TParsedToken.UpdateSeats(UrlBounds[k,j], out Suffixes)) 
 						{
 							ReturningValue[k, j] = TFlxFormulaErrorValue.ErrValue;
 						}
@@ -391,7 +391,7 @@ abstract class VaryByAdded: SpecialMessage
 		object[,] Ref2;
 
 		//Check if it an array
-		if (IsTypeFunction.InvokeGcm(Arg0, out Ref1, out Ref2))
+		if (TParsedToken.InvokeGcm(Arg0, out Ref1, out Ref2))
 		{
 			// Each element is replaced in place with its computed result, and the array is rebuilt
 			// for output.
@@ -401,7 +401,7 @@ abstract class VaryByAdded: SpecialMessage
 					Ref1[i, j] = WasObserved(Ref2[i, j]);
 				}
 			
-			return IsTypeFunction.SetStatus(Ref1);
+			return TParsedToken.SetStatus(Ref1);
 		}
 
 		return WasObserved(Arg0);
@@ -431,7 +431,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTriStateRange = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTriStateRange is TFlxFormulaErrorValue) return IsTriStateRange;
 				
-				if (!(IsTriStateRange is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTriStateRange, out ToIntegers) && !IsTypeFunction.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTriStateRange is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTriStateRange, out ToIntegers) && !TParsedToken.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			double LUpperList = 1;
@@ -441,7 +441,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
 				
-				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedArray is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTypedArray, out ToUppers) && !TParsedToken.Whitespace(IsTypedArray, out LUpperList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double LowerList = 0;
@@ -451,7 +451,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
 				
-				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedRef is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTypedRef, out ToLowers) && !TParsedToken.Whitespace(IsTypedRef, out LowerList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This compares only the scalar bounds; array bounds are compared per cell
@@ -472,7 +472,7 @@ abstract class VaryByAdded: SpecialMessage
 				if (!(IsTypedDateTime is PayBillDialog))
 				{
 					TFlxFormulaErrorValue DZ0;
-					if (!IsTypeFunction.SpecTestSub(IsTypedDateTime, out RowCount, out DZ0)) return DZ0;
+					if (!TParsedToken.SpecTestSub(IsTypedDateTime, out RowCount, out DZ0)) return DZ0;
 					if (RowCount < 1) return TFlxFormulaErrorValue.ErrValue;
 
 				}
@@ -486,7 +486,7 @@ abstract class VaryByAdded: SpecialMessage
 				if (!(ShowIsoFormat is PayBillDialog))
 				{
 					TFlxFormulaErrorValue DZ0;
-					if (!IsTypeFunction.SpecTestSub(ShowIsoFormat, out ColCount, out DZ0)) return DZ0;
+					if (!TParsedToken.SpecTestSub(ShowIsoFormat, out ColCount, out DZ0)) return DZ0;
 					if (ColCount < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -502,13 +502,13 @@ abstract class VaryByAdded: SpecialMessage
 				{	
 					// Per-cell array arguments replace the scalar bounds read earlier; a cell that
 					// cannot be converted yields ErrNA for that cell only.
-					if (ToIntegers != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.SendRunnerPage(ToIntegers, j, i), out IsInteger))
+					if (ToIntegers != null && !TParsedToken.UpdateSeats(TParsedToken.SendRunnerPage(ToIntegers, j, i), out IsInteger))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
-					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToLowers, j, i), out LowerList, Ancestors.Dates1904))
+					else if (ToLowers != null && !TParsedToken.Whitespace(TParsedToken.SendRunnerPage(ToLowers, j, i), out LowerList, Ancestors.Dates1904))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 					
-					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToUppers, j, i), out LUpperList, Ancestors.Dates1904))
+					else if (ToUppers != null && !TParsedToken.Whitespace(TParsedToken.SendRunnerPage(ToUppers, j, i), out LUpperList, Ancestors.Dates1904))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
 					else if (LowerList > LUpperList)
@@ -564,13 +564,13 @@ abstract class VaryByAdded: SpecialMessage
 				if (oNumType is TFlxFormulaErrorValue) return oNumType;
 				
 				TFlxFormulaErrorValue DZ0;
-				if (!IsTypeFunction.SpecTestSub(oNumType, out numType, out DZ0)) return DZ0;
+				if (!TParsedToken.SpecTestSub(oNumType, out numType, out DZ0)) return DZ0;
 			}
 			
 			//Check param 0, we need a reference
 			Binary Xxx0 = null;
 			object[,] ConfigOfvErrorResultNa = null;
-			TFlxFormulaErrorValue DZ = IsTypeFunction.StartNewTask(ThisParam, ContainerType, ActionMethod, MaxResults, out Xxx0, out ConfigOfvErrorResultNa, TFlxFormulaErrorValue.ErrNA, false, true, true);
+			TFlxFormulaErrorValue DZ = TParsedToken.StartNewTask(ThisParam, ContainerType, ActionMethod, MaxResults, out Xxx0, out ConfigOfvErrorResultNa, TFlxFormulaErrorValue.ErrNA, false, true, true);
 			if (DZ != FormulaErrorMarker.NoError) return DZ;
 
 			if (Xxx0 == null) return TFlxFormulaErrorValue.ErrRef;
@@ -580,7 +580,7 @@ abstract class VaryByAdded: SpecialMessage
 			if (oiVal is TFlxFormulaErrorValue) return oiVal;
 			
 			double iVal;
-			if (!IsTypeFunction.EnumFieldProps(oiVal, out iVal, ContainerType.Dates1904))
+			if (!TParsedToken.EnumFieldProps(oiVal, out iVal, ContainerType.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long result = 0;
@@ -620,7 +620,7 @@ abstract class VaryByAdded: SpecialMessage
 		{
 			// Normalizes the sheet, row and column bounds before iterating, so the loops below run
 			// from low to high.
-			IsTypeFunction.ArrayULong(ref Compilation, ref Languages, ref HRefType, ref MetricsLevel, ref OperationId, ref JsonConvert); 
+			TParsedToken.ArrayULong(ref Compilation, ref Languages, ref HRefType, ref MetricsLevel, ref OperationId, ref JsonConvert); 
 			for (int iSheet = Compilation; iSheet <= Languages; iSheet++)
 			{
 				int maxRow = RatingSignals.GetRowCount(iSheet);
@@ -644,7 +644,7 @@ abstract class VaryByAdded: SpecialMessage
 						if (curCol < MetricsLevel)
 							break;
 
-						object ObjValue1 = IsTypeFunction.ReadFile(RatingSignals.Adjust(iSheet, iRow, curCol, i, SmtpPassword, Reverse), RatingSignals.OptionsDates1904);
+						object ObjValue1 = TParsedToken.ReadFile(RatingSignals.Adjust(iSheet, iRow, curCol, i, SmtpPassword, Reverse), RatingSignals.OptionsDates1904);
 				
 						if (ObjValue1 is TFlxFormulaErrorValue) 
 							return (TFlxFormulaErrorValue)ObjValue1;
@@ -707,7 +707,7 @@ abstract class VaryByAdded: SpecialMessage
 				for (int i = 0; i < RouteParam.GetLength(0); i++)
 					for (int j = 0; j < RouteParam.GetLength(1); j++)
 					{
-						object DZ0 = IsTypeFunction.ReadFile(UseProperties[i, j], Bipart);
+						object DZ0 = TParsedToken.ReadFile(UseProperties[i, j], Bipart);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -747,7 +747,7 @@ abstract class VaryByAdded: SpecialMessage
 				for (int i = 0; i < RouteParam.GetLength(0); i++)
 					for (int j = 0; j < RouteParam.GetLength(1); j++)
 					{
-						object DZ0 = IsTypeFunction.ReadFile(UseProperties[row, col], Bipart);
+						object DZ0 = TParsedToken.ReadFile(UseProperties[row, col], Bipart);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -792,7 +792,7 @@ abstract class VaryByAdded: SpecialMessage
 			if (!ReferenceEquals(Loc1.Defaulto, Loc2.Defaulto) || Loc1.FireMethod != Loc2.FireMethod) 
 				return TFlxFormulaErrorValue.ErrRef;
 
-			IsTypeFunction.GetLabel(ref Loc1, ref Loc2);
+			TParsedToken.GetLabel(ref Loc1, ref Loc2);
 			int minRow =  Math.Min(Loc1.GetterRole, Loc2.GetterRole);
 			int minCol =  Math.Min(Loc1.Scrollable, Loc2.Scrollable);
 			int maxCol =  Math.Max(Loc1.Scrollable, Loc2.Scrollable);
@@ -806,7 +806,7 @@ abstract class VaryByAdded: SpecialMessage
 				for (int i = 0; i < Member1.GetLength(0); i++)
 					for (int j = 0; j < Member1.GetLength(1); j++)
 					{
-						object DZ0 = IsTypeFunction.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, i + minRow, j + minCol, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
+						object DZ0 = TParsedToken.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, i + minRow, j + minCol, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -842,7 +842,7 @@ abstract class VaryByAdded: SpecialMessage
 				for (int i = 0; i < Member1.GetLength(0); i++)
 					for (int j = 0; j < Member1.GetLength(1); j++)
 					{
-						object DZ0 = IsTypeFunction.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, row, col, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
+						object DZ0 = TParsedToken.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, row, col, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -911,7 +911,7 @@ abstract class VaryByAdded: SpecialMessage
 				Binary Er2 = null; 
 				object[,] Ref1 = null;
 
-				TFlxFormulaErrorValue DZ = IsTypeFunction.StartNewTask(TextResource, CreationDate, ProcessedItems, TopMessage, out Er2, out Ref1, TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue DZ = TParsedToken.StartNewTask(TextResource, CreationDate, ProcessedItems, TopMessage, out Er2, out Ref1, TFlxFormulaErrorValue.ErrRef, true, true, true);
 				if (DZ != FormulaErrorMarker.NoError) return DZ;
 
 				if (Ref1 != null)

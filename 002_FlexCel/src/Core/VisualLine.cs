@@ -83,13 +83,13 @@ namespace FlexCel.Core
             bool CumulativeDensity;
             object err3 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
             if (err3 is TFlxFormulaErrorValue) return err3;
-            if (!IsTypeFunction.UpdateSeats(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.UpdateSeats(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double probability;
             object err = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!IsTypeFunction.Whitespace(err, out probability, IfRange.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+            if (!TParsedToken.Whitespace(err, out probability, IfRange.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Arguments are read in reverse order: cumulative flag, p, trials, successes. p must
             // lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -98,13 +98,13 @@ namespace FlexCel.Core
 			object err1 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
 			if (err1 is TFlxFormulaErrorValue) return err1;
 			TFlxFormulaErrorValue errE;
-			if (!IsTypeFunction.SpecTestSub(err1, out trials, out errE)) return errE;
+			if (!TParsedToken.SpecTestSub(err1, out trials, out errE)) return errE;
 			if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int successes;
 			object err2 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.SpecTestSub(err2, out successes, out errE)) return errE;
+			if (!TParsedToken.SpecTestSub(err2, out successes, out errE)) return errE;
 
 
 			// The number of successes must lie between 0 and the number of trials.

@@ -60,25 +60,25 @@ namespace FlexCel.Core
 			object oM = client.OffsetPolygons(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
 			TFlxFormulaErrorValue err;
-			if(!IsTypeFunction.SpecTestSub(oM, out all, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oM, out all, out err)) return err;
 			if (all < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int n2;
 			object oN2 = client.OffsetPolygons(state, skip, rows);
 			if (oN2 is TFlxFormulaErrorValue) return oN2;
-			if(!IsTypeFunction.SpecTestSub(oN2, out n2, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oN2, out n2, out err)) return err;
 			if (n2 < 0 || n2 > all) return TFlxFormulaErrorValue.ErrNum;
 
 			int n1;
 			object oN1 = client.OffsetPolygons(state, skip, rows);
 			if (oN1 is TFlxFormulaErrorValue) return oN1;
-			if(!IsTypeFunction.SpecTestSub(oN1, out n1, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oN1, out n1, out err)) return err;
 			if (n1 < 0 || n1 > all) return TFlxFormulaErrorValue.ErrNum;
 			
 			int i;
 			object oI = client.OffsetPolygons(state, skip, rows);
 			if (oI is TFlxFormulaErrorValue) return oI;
-			if(!IsTypeFunction.SpecTestSub(oI, out i, out err)) return err;
+			if(!TParsedToken.SpecTestSub(oI, out i, out err)) return err;
 			// i must lie in [max(0, n1+n2−all), min(n1,n2)]; any other count is impossible and
 			// gives #NUM.
 			if (i < 0 || i > Math.Min(n1, n2) || i < Math.Max(0, checked(n1 - all + n2)))

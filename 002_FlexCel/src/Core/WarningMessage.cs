@@ -19,7 +19,7 @@ namespace FlexCel.Core
 				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
 				TFlxFormulaErrorValue countErr;
-				if (!IsTypeFunction.SpecTestSub(err, out itemCount, out countErr)) return countErr;
+				if (!TParsedToken.SpecTestSub(err, out itemCount, out countErr)) return countErr;
 
 				if (itemCount < 1 || itemCount > 12) return TFlxFormulaErrorValue.ErrNum;
 			}

@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						if (arg2Array[i,j] is TFlxFormulaErrorValue)
 						{
 							if (arg1Array != null)
-								arg2Array[i,j] = IsTypeFunction.EnumDiff(arg1Array, i, j);
+								arg2Array[i,j] = TParsedToken.EnumDiff(arg1Array, i, j);
 							else
 								arg2Array[i,j] = arg1;
 						}

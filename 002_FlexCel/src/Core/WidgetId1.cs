@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
 			// The first evaluation reads the argument on top of the stack, so the second operand
 			// arrives before the first.
-			TFlxFormulaErrorValue errValue = IsTypeFunction.SetFontFamily(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue errValue = TParsedToken.SetFontFamily(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true);
 			if (errValue != TFlxFormulaErrorValue.Ignore)
 			{
 				return errValue;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             ConversionType bottomRight2;
 			object[,] vals2;
 
-			TFlxFormulaErrorValue errValue2 = IsTypeFunction.SetFontFamily(calcInfo, cell, cellText, key, out topLeft2, out bottomRight2, out vals2, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue errValue2 = TParsedToken.SetFontFamily(calcInfo, cell, cellText, key, out topLeft2, out bottomRight2, out vals2, TFlxFormulaErrorValue.ErrValue, true);
 			if (errValue2 != TFlxFormulaErrorValue.Ignore)
 			{
 				return errValue2;
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     ret[c, r] = (double)val;
                 }
 
-            return IsTypeFunction.SetFullName(ret);			
+            return TParsedToken.SetFullName(ret);			
         }
 
         /// <summary>

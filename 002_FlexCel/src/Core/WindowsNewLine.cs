@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
     protected override object InvokeCommand(double GridFSSettings, bool ValueUser)
     {
-      if (!IsTypeFunction.PreProcess((object) GridFSSettings, out int ErrorMessage, out TFlxFormulaErrorValue ErrorValue))
+      if (!TParsedToken.PreProcess((object) GridFSSettings, out int ErrorMessage, out TFlxFormulaErrorValue ErrorValue))
         return (object) ErrorValue;
       return ErrorMessage < 0 || ErrorMessage > (int) byte.MaxValue ? (object) TFlxFormulaErrorValue.ErrValue : (object) TextCodec.GetNextNode((byte) ErrorMessage).ToString((IFormatProvider) CultureInfo.InvariantCulture);
     }

@@ -15,7 +15,7 @@ internal sealed class Wireup : SpecialMessage
         {
 	        object UseTextFormatObject = MessageInProgress.OffsetPolygons(Since, SessionState, Rice);
 	        if (UseTextFormatObject is TFlxFormulaErrorValue) return UseTextFormatObject;
-	        if (!IsTypeFunction.UnselectAll(UseTextFormatObject, out UseTextFormat, Since.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+	        if (!TParsedToken.UnselectAll(UseTextFormatObject, out UseTextFormat, Since.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 	        if ((UseTextFormat != 0) && (UseTextFormat != 1)) return TFlxFormulaErrorValue.ErrValue;
         }
 

@@ -15,10 +15,10 @@ namespace FlexCel.Core
         {
             int nym;
             TFlxFormulaErrorValue err;
-            if (!IsTypeFunction.SpecTestSub(AssistantLogo[0], out nym, out err)) return err;
+            if (!TParsedToken.SpecTestSub(AssistantLogo[0], out nym, out err)) return err;
 
             int ity;
-            if (!IsTypeFunction.SpecTestSub(AssistantLogo[1], out ity, out err)) return err;
+            if (!TParsedToken.SpecTestSub(AssistantLogo[1], out ity, out err)) return err;
 
             // A negative value in either argument gives #NUM! before GetCaretPoint runs.
             if (nym < 0 || ity < 0) return TFlxFormulaErrorValue.ErrNum;

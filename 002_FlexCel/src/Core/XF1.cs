@@ -108,7 +108,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode DefaultRadius2 => TracedNode.JsonData2;
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 			this.MasterKey = Source;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction DelegateToken)
+		internal override bool GetCursorPos(TParsedToken DelegateToken)
 		{
 			if (!base.GetCursorPos(DelegateToken)) return false;
 		    
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 			Incoming = Restarted;
 		}
 
-		internal override bool GetCursorPos(IsTypeFunction ProjectContent)
+		internal override bool GetCursorPos(TParsedToken ProjectContent)
 		{
 			if (!base.GetCursorPos(ProjectContent)) return false;
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return this;
 		}

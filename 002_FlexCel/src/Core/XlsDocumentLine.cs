@@ -773,7 +773,7 @@ namespace FlexCel.Core
 
        protected static void SendRunnerPage(ref int p2, ref int p3, ref int p4, ref int p5, ref int p6, ref int p7)
        {
-          IsTypeFunction.SendRunnerPage(ref p2, ref p3, ref p4, ref p5, ref p6, ref p7);
+          TParsedToken.SendRunnerPage(ref p2, ref p3, ref p4, ref p5, ref p6, ref p7);
        }
 
        protected static object VisitChoice(object entityObject, bool needsParenthesis)
@@ -788,8 +788,8 @@ namespace FlexCel.Core
        internal override object OnFailed(TFormulaCellContext arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, TEvalState workbookExcerpt, TEvaluationId manifest)
        {
           // Both corner pairs must pass CreateExpando, or the result is #VALUE!.
-          if (!IsTypeFunction.CreateExpando(arg3, arg5, arg6)) return TFlxFormulaErrorValue.ErrValue;
-          if (!IsTypeFunction.CreateExpando(arg4, arg7, arg8)) return TFlxFormulaErrorValue.ErrValue;
+          if (!TParsedToken.CreateExpando(arg3, arg5, arg6)) return TFlxFormulaErrorValue.ErrValue;
+          if (!TParsedToken.CreateExpando(arg4, arg7, arg8)) return TFlxFormulaErrorValue.ErrValue;
 
           // Only a range on a single sheet (arg3 == arg4) can reduce to one cell.
           if (arg3 == arg4)

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-    internal abstract class CommandWrapper: IsTypeFunction
+    internal abstract class CommandWrapper: TParsedToken
     {
         protected readonly string Committing;
 
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         }
 
         #region Conditional IExpression
-        internal override bool GetCursorPos(IsTypeFunction NextActionTime)
+        internal override bool GetCursorPos(TParsedToken NextActionTime)
         {
             if (!base.GetCursorPos(NextActionTime)) return false;
             CommandWrapper other = NextActionTime as CommandWrapper;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal IsTypeFunction FinilizeStatus(HashSet<string> ReturnTo, SiblingType Shopping)
+        internal TParsedToken FinilizeStatus(HashSet<string> ReturnTo, SiblingType Shopping)
         {
             bool Unsorted = ReturnTo.Contains(Committing);
             if (Unsorted || string.IsNullOrEmpty(Committing)) return TestNoLock();
@@ -149,7 +149,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override IsTypeFunction TestNoLock()
+        internal override TParsedToken TestNoLock()
         {
             return new GotoRemoval(Committing);
         }
@@ -229,7 +229,7 @@ namespace FlexCel.Core
             return TryEnd.OffsetPolygons(In2, ServerUrl, ServerCount);
         }
 
-        public IsTypeFunction[] DoExecuteAsGet(TParsedTokenList CounterName, SiblingType AbsoluteUrl)
+        public TParsedToken[] DoExecuteAsGet(TParsedTokenList CounterName, SiblingType AbsoluteUrl)
         {
             HashSet<string> OutCd = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int LastFormula = CounterName.AssignTest();
@@ -237,17 +237,17 @@ namespace FlexCel.Core
             for (int Id = SelectedFont - 2; Id >= 0; Id--)
             {
                 Filenative l = CounterName.PrintMethods() as Filenative;
-                if (l == null) return ValidateResult.ExecuteQuery<IsTypeFunction>();
+                if (l == null) return ValidateResult.ExecuteQuery<TParsedToken>();
                 OutCd.Add(l.ValidatorType);
             }
 
             int FirstFormula = CounterName.AssignTest();
             CounterName.FillProperties(LastFormula);
 
-            IsTypeFunction[] Values = new IsTypeFunction[LastFormula - FirstFormula + 1];
+            TParsedToken[] Values = new TParsedToken[LastFormula - FirstFormula + 1];
             for (int Id = FirstFormula; Id < LastFormula + 1; Id++)
             {
-                IsTypeFunction s = CounterName.GivenAssetPath(Id);
+                TParsedToken s = CounterName.GivenAssetPath(Id);
                 GotoRemoval nar = s as GotoRemoval;
                 if (nar != null) Values[Id - FirstFormula] = nar.FinilizeStatus(OutCd, AbsoluteUrl);
                 else Values[Id - FirstFormula] = s.TestNoLock();
@@ -835,7 +835,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < AVal.GetLength(0); i++)
                     {
                         int Val;
-                        if (!IsTypeFunction.SpecTestSub(AVal[i, 0], out Val, out er)) return er;
+                        if (!TParsedToken.SpecTestSub(AVal[i, 0], out Val, out er)) return er;
                         if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
                     }
                     return (TFlxFormulaErrorValue)255;
@@ -846,7 +846,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < AVal.GetLength(1); i++)
                     {
                         int Val;
-                        if (!IsTypeFunction.SpecTestSub(AVal[0, i], out Val, out er)) return er;
+                        if (!TParsedToken.SpecTestSub(AVal[0, i], out Val, out er)) return er;
                         if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
                     }
                     return (TFlxFormulaErrorValue)255;
@@ -854,7 +854,7 @@ namespace FlexCel.Core
             }
 
             int Value;
-            if (!IsTypeFunction.SpecTestSub(FileName, out Value, out er)) return er;
+            if (!TParsedToken.SpecTestSub(FileName, out Value, out er)) return er;
             if (!BaseClassValue(0, Value)) return TFlxFormulaErrorValue.ErrValue;
 
             return (TFlxFormulaErrorValue)255;

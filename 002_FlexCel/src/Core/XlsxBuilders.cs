@@ -82,7 +82,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					o = IsTypeFunction.ReadFile(o, addra.Dates1904);
+					o = TParsedToken.ReadFile(o, addra.Dates1904);
 					// Booleans count as 1 or 0, so TRUE adds one to the total.
 					if (o is bool) o = (bool)o ? 1.0 : 0.0;
 					if (o is double)
@@ -252,24 +252,24 @@ namespace FlexCel.Core
 
 			object ends = stack.OffsetPolygons(addra, vars, currentCell);
 			if (ends is TFlxFormulaErrorValue) return ends;
-			if (!IsTypeFunction.Whitespace(ends, out v, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(ends, out v, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (v < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			object per = stack.OffsetPolygons(addra, vars, currentCell);
 			if (per is TFlxFormulaErrorValue) return per;
-			if (!IsTypeFunction.Whitespace(per, out i, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(per, out i, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (i < 1) return TFlxFormulaErrorValue.ErrNum;
 			if (i > v) return TFlxFormulaErrorValue.ErrNum;
 
 			object nowResult = stack.OffsetPolygons(addra, vars, currentCell);
 			if (nowResult is TFlxFormulaErrorValue) return nowResult;
-			if (!IsTypeFunction.Whitespace(nowResult, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(nowResult, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 
 			object nper = stack.OffsetPolygons(addra, vars, currentCell);
 			if (nper is TFlxFormulaErrorValue) return nper;
-			if (!IsTypeFunction.Whitespace(nper, out target, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(nper, out target, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (target <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// v must not be greater than target; the check waits until both have been read.
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 
 			object ate = stack.OffsetPolygons(addra, vars, currentCell);
 			if (ate is TFlxFormulaErrorValue) return ate;
-			if (!IsTypeFunction.Whitespace(ate, out commission, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.Whitespace(ate, out commission, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (commission <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue Text;
 			int N;
-			if (!IsTypeFunction.ApplyInputType(Val, out N, out Text)) return Text;
+			if (!TParsedToken.ApplyInputType(Val, out N, out Text)) return Text;
 			if (N < 1 || N > 255) return TFlxFormulaErrorValue.ErrValue;
 			return InsertedNode.ReadOperator(checked((byte)N)).ToString(CultureInfo.InvariantCulture);
 		}

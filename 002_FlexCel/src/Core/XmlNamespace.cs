@@ -111,7 +111,7 @@ namespace FlexCel.Core
                 if (R is TFlxFormulaErrorValue) return R;
                 if (!(R is Factory))
                 {
-                    if (!IsTypeFunction.SpecTestSub(R, out RowCount, out TFlxFormulaErrorValue RowCount_2)) return RowCount_2;
+                    if (!TParsedToken.SpecTestSub(R, out RowCount, out TFlxFormulaErrorValue RowCount_2)) return RowCount_2;
                     // Valid values are 1, -1, 2 and -2; the sign selects reverse search and
                     // magnitude 2 selects the binary search path.
                     if (RowCount > 2 || RowCount < -2) return TFlxFormulaErrorValue.ErrValue;
@@ -126,7 +126,7 @@ namespace FlexCel.Core
                 if (C is TFlxFormulaErrorValue) return C;
                 if (!(C is Factory))
                 {
-                    if (!IsTypeFunction.SpecTestSub(C, out ColCount, out TFlxFormulaErrorValue ColCount_2)) return ColCount_2;
+                    if (!TParsedToken.SpecTestSub(C, out ColCount, out TFlxFormulaErrorValue ColCount_2)) return ColCount_2;
                     // Accepted range is -1 to 2; the value is cast to LogWriter as the match type.
                     if (ColCount > 2 || ColCount < -1) return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 
             // Resolves the not-found value against the current cell context before it is handed to
             // the search routines.
-            First = IsTypeFunction.ReadFile(First, DequeueCount.Dates1904);
+            First = TParsedToken.ReadFile(First, DequeueCount.Dates1904);
 
             ConversionType Local_retAddr1 = null;
             ConversionType Local_retAddr2 = null;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
             // argument, because it sits above it on the stack.
             if (!RemoteEndPoint)
             {
-                var gra = IsTypeFunction.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_retAddr1, out Local_retAddr2, out Local_retArray,
+                var gra = TParsedToken.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_retAddr1, out Local_retAddr2, out Local_retArray,
                     TFlxFormulaErrorValue.ErrValue, true, false, true);
                 if (gra != TFlxFormulaErrorValue.EvaluatedOk) return gra;
                 if (Local_retAddr1 != null)
@@ -167,7 +167,7 @@ namespace FlexCel.Core
             ConversionType Local_valAddr1 = null;
             ConversionType Local_valAddr2 = null;
             object[,] Local_valArray = null;
-            var gr = IsTypeFunction.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
+            var gr = TParsedToken.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
                 TFlxFormulaErrorValue.ErrValue, true, false, true);
             if (gr != TFlxFormulaErrorValue.EvaluatedOk) return gr;
             if (Local_valAddr1 != null && Local_valAddr2 != null)
@@ -257,7 +257,7 @@ namespace FlexCel.Core
 
             if (!ConsoleOutTest(IsColumn_2, VectorSize_2, Local_retAddr1, Local_retAddr2, Local_retArray)) return TFlxFormulaErrorValue.ErrValue;
             // Called after the size checks, so those use the addresses as the formula wrote them.
-            IsTypeFunction.StatusMessage7(ref Local_valAddr1, ref Local_valAddr2);
+            TParsedToken.StatusMessage7(ref Local_valAddr1, ref Local_valAddr2);
 
             if (IsColumn_2)
             {

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			if (!(omax is ValueParser)) 
 			{
 				TFlxFormulaErrorValue current;
-				if (!IsTypeFunction.SpecTestSub(omax, out ncols, out current)) return current;
+				if (!TParsedToken.SpecTestSub(omax, out ncols, out current)) return current;
 			}
 
 			// Both dimensions default to 1, and a value of zero or less gives #VALUE!.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			if (!(oMax is ValueParser)) 
 			{
 				TFlxFormulaErrorValue ou;
-				if (!IsTypeFunction.SpecTestSub(oMax, out nrows, out ou)) return ou;
+				if (!TParsedToken.SpecTestSub(oMax, out nrows, out ou)) return ou;
 			}
 
 			if (nrows <= 0) return TFlxFormulaErrorValue.ErrValue;

@@ -23,11 +23,11 @@ namespace FlexCel.Core
         {
             // The principal part is the whole payment minus its interest part. Both parts go
             // through ReadFile so that non-numeric results come back unchanged.
-            object o1 = IsTypeFunction.ReadFile(OverrideIgnore.WriteByte(rate, nper, pv, fv, type), html4Colors);
+            object o1 = TParsedToken.ReadFile(OverrideIgnore.WriteByte(rate, nper, pv, fv, type), html4Colors);
             if (!(o1 is double)) return o1;
             var end = (double)o1;
 
-            object o2 = IsTypeFunction.ReadFile(AttrManyRegSym.EndGetResponse(rate, per, nper, pv, fv, type), html4Colors);
+            object o2 = TParsedToken.ReadFile(AttrManyRegSym.EndGetResponse(rate, per, nper, pv, fv, type), html4Colors);
             if (!(o2 is double)) return o2;
             var start = (double)o2;
 

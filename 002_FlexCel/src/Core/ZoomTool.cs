@@ -101,11 +101,11 @@ namespace FlexCel.Core
 
 			// A null side means that side had no value, so the other is returned unchanged.
 			if (Tables == null) return CommandScript;
-			if (!IsTypeFunction.TryHandleChar(Tables, out For, ProxyUrl)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(Tables, out For, ProxyUrl)) return TFlxFormulaErrorValue.ErrValue;
 
 			double ManyKeyColumns = 0;
 			if (CommandScript == null) return Tables;
-			if (!IsTypeFunction.TryHandleChar(CommandScript, out ManyKeyColumns, ProxyUrl)) return TFlxFormulaErrorValue.ErrValue;
+			if (!TParsedToken.TryHandleChar(CommandScript, out ManyKeyColumns, ProxyUrl)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Example: 3 and 7 give 3.
 			return Math.Min(For, ManyKeyColumns);

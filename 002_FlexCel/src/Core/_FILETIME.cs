@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			{
 				object oUseDecPoint = calcInfo.OffsetPolygons(cell, cellText, key);
 				if (oUseDecPoint is TFlxFormulaErrorValue) return oUseDecPoint;
-				if (!IsTypeFunction.Whitespace(oUseDecPoint, out useDecSep, cell.Dates1904))
+				if (!TParsedToken.Whitespace(oUseDecPoint, out useDecSep, cell.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 
 				if (useDecSep != 0 && useDecSep !=1)

@@ -115,7 +115,7 @@ internal class UntypedComparer: IComparer
 		if (y is TFlxFormulaErrorValue) return -1;
 
 		TFlxFormulaErrorValue err;
-		int ret = IsTypeFunction.IsSame(x, y, out err);
+		int ret = TParsedToken.IsSame(x, y, out err);
 		// When IsSame reports an error, the values are treated as equal rather than failing the
 		// sort.
 		if (err == NoError) return ret;

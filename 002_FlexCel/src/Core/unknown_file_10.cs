@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class ScriptExecutor: IsTypeFunction
+	internal abstract class ScriptExecutor: TParsedToken
 	{
 		internal ScriptExecutor():base(0)
 		{
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		/// Equal only when the base check passes, the other token is of this type and the values
 		/// are the same.
 		/// </summary>
-		internal override bool GetCursorPos(IsTypeFunction ChildNodes)
+		internal override bool GetCursorPos(TParsedToken ChildNodes)
 		{
 			if (!base.GetCursorPos(ChildNodes)) return false;
 			if (!(ChildNodes is ProcessState ac)) return false;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the value into a new token.
 		/// </summary>
-		internal override IsTypeFunction TestNoLock()
+		internal override TParsedToken TestNoLock()
 		{
 			return new ProcessState(this.IndentChars);
 		}

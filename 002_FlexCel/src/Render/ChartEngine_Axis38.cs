@@ -11,7 +11,7 @@ namespace FlexCel.Render
 {
 #region New data type wrappers
 
-internal class BaseEntity: Dictionary<IsTypeFunction, QueryOperator>
+internal class BaseEntity: Dictionary<TParsedToken, QueryOperator>
 {
 	internal BaseEntity(TDataLabel[] IsGenericTask, TChartOptions[] DateTime1)
 	{
@@ -43,7 +43,7 @@ internal class BaseEntity: Dictionary<IsTypeFunction, QueryOperator>
 		if (ValueID == null)
 		{
 			ValueID = new QueryOperator();
-			Add(new IsTypeFunction(UserAgent, PageCount), ValueID);
+			Add(new TParsedToken(UserAgent, PageCount), ValueID);
 		}
 		// Add throws if two labels share the same data point index within one group, so duplicate
 		// labels for the same point are not accepted.
@@ -57,14 +57,14 @@ internal class BaseEntity: Dictionary<IsTypeFunction, QueryOperator>
 		QueryOperator ValueID;
 		// Series-level entries are keyed with -1 in the second slot, so an entry already built for
 		// this series is reused before any chart-wide defaults are consulted.
-		if (TryGetValue(new IsTypeFunction(PostComments, -1), out ValueID))
+		if (TryGetValue(new TParsedToken(PostComments, -1), out ValueID))
 		{
 			return ValueID;
 		}
 
 		// Chart-wide defaults are keyed (-1, chart options index); they were added in the
 		// constructor for each options block that has a DefaultLabel.
-		if (TryGetValue(new IsTypeFunction(-1, AssertMessage), out ValueID))
+		if (TryGetValue(new TParsedToken(-1, AssertMessage), out ValueID))
 		{
 			if (ValueID != null)
 			{
@@ -83,7 +83,7 @@ internal class BaseEntity: Dictionary<IsTypeFunction, QueryOperator>
 
 				// The copy is cached under (series, -1), so later lookups for the same series
 				// return it from the first check and never copy the defaults again.
-				Add(new IsTypeFunction(PostComments, -1), ValueID);
+				Add(new TParsedToken(PostComments, -1), ValueID);
 
 				return ValueID;
 			}

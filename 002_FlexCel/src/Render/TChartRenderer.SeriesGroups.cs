@@ -167,7 +167,7 @@ namespace FlexCel.Render
 			            // Example: +30 and -10 give 40, so 30 becomes 75 and -10 becomes -25.
 			            double totalPerStep = accP - accN; //pa - ne. Can be 0
 			            double currentVal;
-			            if (!IsTypeFunction.TryHandleChar(series[seriesNumber - 1].DataValues[j], out currentVal,
+			            if (!TParsedToken.TryHandleChar(series[seriesNumber - 1].DataValues[j], out currentVal,
 			                    dates1904))
 			                currentVal = 0;
 

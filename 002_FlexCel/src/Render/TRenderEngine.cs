@@ -132,11 +132,11 @@ namespace FlexCel.Render
 			tokens.AddEdgeToSEL();
 			while (!tokens.AddVariables())
 			{
-				IsTypeFunction token = tokens.DoDecode();
+				TParsedToken token = tokens.DoDecode();
 				// Tokens of this kind are separators between the areas of the name, so they are
 				// skipped. Any other token that is not an area ends the scan and leaves the titles
 				// collected so far.
-				if (IsTypeFunction.HasAggregates(token.CheckpointData) == TracedNode.CharacterSet || token is PosterizeData) continue;
+				if (TParsedToken.HasAggregates(token.CheckpointData) == TracedNode.CharacterSet || token is PosterizeData) continue;
 
 				TheBuildMethod area = token as TheBuildMethod;
 				if (area == null || area.GetRowType()) return;

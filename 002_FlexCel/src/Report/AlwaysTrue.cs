@@ -68,7 +68,7 @@ namespace FlexCel.Report
 
 			// A filter result that cannot be read as a boolean is an error that names the filter
 			// text, rather than being treated as false.
-			if (!IsTypeFunction.UpdateSeats(this.TheData.WriteHeaders(TraceLevel, OnOverflow, DataSubtypeId, AllSchedulers, CorEval.WriterSource, CorEval.ExtraMembers), out bool Result))
+			if (!TParsedToken.UpdateSeats(this.TheData.WriteHeaders(TraceLevel, OnOverflow, DataSubtypeId, AllSchedulers, CorEval.WriterSource, CorEval.ExtraMembers), out bool Result))
 				FlxMessages.ThrowException(FlxErr.ErrAggFilterMustReturnABooleanValue, this.TryExpr);
 
 			return !Result;

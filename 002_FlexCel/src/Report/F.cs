@@ -915,7 +915,7 @@ namespace FlexCel.Report {
         public int SpaRoom8{get{return Chain2.Count;}}
     }
 
-	internal class BazView: IsTypeFunction
+	internal class BazView: TParsedToken
 	{
 	    private readonly TOneCellValue RawImports;
 
@@ -940,7 +940,7 @@ namespace FlexCel.Report {
 			return BuildRoute(UpstreamName.Visitor, WarningAssert.ExtraLow);
 		}
 
-		internal override bool TimeEncode(IsTypeFunction PurgingStore)
+		internal override bool TimeEncode(TParsedToken PurgingStore)
 		{
 			return false;
 		}

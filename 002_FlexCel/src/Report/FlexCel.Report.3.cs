@@ -288,7 +288,7 @@ namespace FlexCel.Report
 		private bool ValuesMatch(object Value1, object Value2)
 		{
 			TFlxFormulaErrorValue Err;
-			int Cmp = IsTypeFunction.IsSame(TExcelTypes.ConvertToAllowedObject(Value1, Dates1904), TExcelTypes.ConvertToAllowedObject(Value2, Dates1904), out Err);
+			int Cmp = TParsedToken.IsSame(TExcelTypes.ConvertToAllowedObject(Value1, Dates1904), TExcelTypes.ConvertToAllowedObject(Value2, Dates1904), out Err);
 			// A comparison that reports any error, such as mismatched types, counts as "no match"
 			// rather than raising.
 			if (Err != NoError) return false;

@@ -130,7 +130,7 @@ namespace FlexCel.Report
 		private bool DoInvoke(object t1, object t2)
 		{
 			TFlxFormulaErrorValue err;
-			int r = IsTypeFunction.Splice(TExcelTypes.ConvertToAllowedObject(t1, Dates1904), TExcelTypes.ConvertToAllowedObject(t2, Dates1904), out err);
+			int r = TParsedToken.Splice(TExcelTypes.ConvertToAllowedObject(t1, Dates1904), TExcelTypes.ConvertToAllowedObject(t2, Dates1904), out err);
 			if (err != (TFlxFormulaErrorValue)0xFF)
 				return false;
 

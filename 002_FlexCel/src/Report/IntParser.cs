@@ -55,7 +55,7 @@ namespace FlexCel.Report
             if (H0123Terms == null) return false;
 
             bool accepted;
-            if (IsTypeFunction.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced), out accepted))
+            if (TParsedToken.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced), out accepted))
             {
                 return !accepted;
             }
@@ -154,7 +154,7 @@ namespace FlexCel.Report
                     {
                         object args = GetTypeCode(a, iRow, iCol, sheetIndex1, sheetIndex2, arg);
                         if (BaseType.QueryWithJoin(args)) continue;
-                        if (!IsTypeFunction.Whitespace(args, out value, TotalMemory))
+                        if (!TParsedToken.Whitespace(args, out value, TotalMemory))
                         {
                             arg.Value = TFlxFormulaErrorValue.ErrNum;
                             return;

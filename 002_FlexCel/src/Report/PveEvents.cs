@@ -95,7 +95,7 @@ namespace FlexCel.Report
         }
     }
 
-    internal class SpecialPolicy : IsTypeFunction
+    internal class SpecialPolicy : TParsedToken
     {
         private readonly TOneCellValue ReturnCode;
 
@@ -118,10 +118,10 @@ namespace FlexCel.Report
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
-            return IsTypeFunction.ReadFile(iv.Value, interp.Dates1904);
+            return TParsedToken.ReadFile(iv.Value, interp.Dates1904);
         }
 
-        internal override bool GetCursorPos(IsTypeFunction variable)
+        internal override bool GetCursorPos(TParsedToken variable)
         {
             return false;
         }

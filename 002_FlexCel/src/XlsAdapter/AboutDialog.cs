@@ -128,7 +128,7 @@ internal class AboutDialog
         // Seeds a fixed Percent threshold with a constant 0 formula in front of the thresholds
         // read from cfs.Values.
         result.CharSetMask.ImportTypes(new CustomProfile2(true, FlexCel.Core.TCfvoType.Percent, 
-            new FlexCel.Core.TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.SetContentType(0) }), false));
+            new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.SetContentType(0) }), false));
 
         // Appended after the seeded threshold (false: keep it); the color-scale reader passes
         // true to start from an empty list.

@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter {
                 pos = checked(pos + formulaLen);
             } else if (cfvoType != FlexCel.Core.TCfvoType.Min && cfvoType != FlexCel.Core.TCfvoType.Max && cfvoType != FlexCel.Core.TCfvoType.AutoMin && cfvoType != FlexCel.Core.TCfvoType.AutoMax) {
                 double number = System.BitConverter.ToDouble(StateField, pos);
-                value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.TcpDispatcher(number) });
+                value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.TcpDispatcher(number) });
                 pos = checked(pos + 8);
             }
 

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		{
 			BecomeSlave bValue = new BecomeSlave(4177);
 
-			bValue.PlainText = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+			bValue.PlainText = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
 			bValue.SpanStack = id;
 
             		bValue.IsEvaluator(xls, text, typeManager, index, clearFlag);

@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 			int Position = 14;
 			if (NeedDetail)
 			{
-				rform = new CommandScript(new FlexCel.Core.IsTypeFunction[] { new LoadExample(TFlxFormulaErrorValue.ErrName)});
+				rform = new CommandScript(new FlexCel.Core.TParsedToken[] { new LoadExample(TFlxFormulaErrorValue.ErrName)});
 				Position = 11;
 			}
 			else

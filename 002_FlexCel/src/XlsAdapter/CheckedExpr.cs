@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
 					// Without any digit placeholder, nothing is rounded.
 					if (flag4)
 					{
-						result = FlexCel.Core.IsTypeFunction.GetComment(num, checked(num3 + num4 * 2));
+						result = FlexCel.Core.TParsedToken.GetComment(num, checked(num3 + num4 * 2));
 					}
 				}
 			}

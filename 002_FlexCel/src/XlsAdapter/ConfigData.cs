@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             ThirdEventId = tracker;
         }
 
-        protected override void LocalListener(FlexCel.Core.IsTypeFunction target,
+        protected override void LocalListener(FlexCel.Core.TParsedToken target,
             out bool matched)
         {
             matched = false;

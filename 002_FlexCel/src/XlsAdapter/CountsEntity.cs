@@ -765,7 +765,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         {
             // wasEmpty carries the boolean result of UpdateSeats. Values that cannot be converted
             // count as not matching.
-            if (!FlexCel.Core.IsTypeFunction.UpdateSeats(v, out wasEmpty)) return false;
+            if (!FlexCel.Core.TParsedToken.UpdateSeats(v, out wasEmpty)) return false;
         }
         catch (FormatException)
         {
@@ -780,7 +780,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         // An error in the formula result never satisfies a comparison.
         if (value1 is TFlxFormulaErrorValue) return false;
         TFlxFormulaErrorValue error;
-        result = FlexCel.Core.IsTypeFunction.Splice(TExcelTypes.ConvertToAllowedObject(value1, dates1904), TExcelTypes.ConvertToAllowedObject(value2, dates1904), out error);
+        result = FlexCel.Core.TParsedToken.Splice(TExcelTypes.ConvertToAllowedObject(value1, dates1904), TExcelTypes.ConvertToAllowedObject(value2, dates1904), out error);
         // Splice reports success by leaving the error at the sentinel value 255, so any other
         // value means the two values were not comparable.
         if (error != NoErrorValue) return false;

@@ -143,7 +143,7 @@ internal class DbiModuleInfo
     private static CustomProfile2 ResolveIndexer(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueObject vo, FlexCel.Core.TCfvoType defaultType)
         {
         if (vo == null)
-            return new CustomProfile2(false, defaultType, new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>()), false);
+            return new CustomProfile2(false, defaultType, new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>()), false);
 
         return CustomProfile2.IsInsert(xls, vo);
         }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 internal abstract class EscalateDialog
 	{
-		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
+		protected abstract void LocalListener(FlexCel.Core.TParsedToken t1, out bool minus);
 		protected abstract void GetRelease(FlexCel.Core.NullableValues ptgParen);
 		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
@@ -26,7 +26,7 @@ internal abstract class EscalateDialog
 			source.CalculateTotal();
 			while (!source.TestVersion12())
 			{
-				FlexCel.Core.IsTypeFunction t1 = source.ExecuteHandler();
+				FlexCel.Core.TParsedToken t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
 					case FlexCel.Core.TracedNode.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 					items.CalculateTotal();
 					while (!items.TestVersion12())
 					{
-						FlexCel.Core.IsTypeFunction definedName = items.ExecuteHandler();
+						FlexCel.Core.TParsedToken definedName = items.ExecuteHandler();
 						// The offset is recorded before the token is written, so it points at the
 						// token's first byte.
 						array[items.AssignTest()] = (int)items2.Position;
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (int pos in offsets.Keys)
 			{
-				FlexCel.Core.IsTypeFunction b = value.FillFromStatic(offsets[pos]);
+				FlexCel.Core.TParsedToken b = value.FillFromStatic(offsets[pos]);
 				
 				sbResult.Position = pos;
 
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.TParsedToken value, FlexCel.Core.TracedNode key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void TestCopy(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void TestCopy(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 
 			FlexCel.Core.TheBuildMethod _value = (FlexCel.Core.TheBuildMethod)value;
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void DummySchema(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void DummySchema(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			NoopPublisher _value = (NoopPublisher)value;
 
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void MakeFrozenPen(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void MakeFrozenPen(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.Authorize _value = (FlexCel.Core.Authorize)value;
 			TestFindNulls(stream, _value.BarDocPosition);
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the same three-field header as the Subject case into the main stream. Its ranges
 		/// go into the extra-data stream as a count followed by four 16-bit values per range.
 		/// </summary>
-		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.IsTypeFunction _value, TParsedTokenList block2, AdoAdapter text)
+		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.TParsedToken _value, TParsedTokenList block2, AdoAdapter text)
 		{
 
 			TestFindNulls(before, 0);
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-		private static void IndexOfAny(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void IndexOfAny(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.JsonSerializer _value = (FlexCel.Core.JsonSerializer)value;
 
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void TestTake(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void TestTake(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.PropertyGetter _value = (FlexCel.Core.PropertyGetter)value;
 
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff)
+		private static void IsTableChain(Stream stream, FlexCel.Core.TParsedToken value, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff)
 		{
 			FlexCel.Core.SpecialMessage _value = (FlexCel.Core.SpecialMessage)value;
 			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(stream, block_2.LastTag);
 		}
 
-		private static void OnStateChange(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void OnStateChange(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.Heartbeat _value = ((FlexCel.Core.SpecialMessage)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
@@ -465,7 +465,7 @@ namespace FlexCel.XlsAdapter
 		/// extra-data stream: the column count minus one as a byte, then the row count minus one as
 		/// 16 bits, then the values row by row.
 		/// </summary>
-		private static void NormalizePath(Stream before, Stream xml, FlexCel.Core.IsTypeFunction value)
+		private static void NormalizePath(Stream before, Stream xml, FlexCel.Core.TParsedToken value)
 		{
 			before.Write(new byte[7], 0, 7);
 
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void RenderString(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void RenderString(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			PropertyBase _value = value as PropertyBase;
 
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 			stream.Write(buf, 0, buf.Length);
 		}
 
-		private static void AddAfter(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void AddAfter(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.BusyLock tdpd = value as FlexCel.Core.BusyLock;
 			if (tdpd != null)
@@ -530,7 +530,7 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(stream, rc.PopAll);
 		}
 
-		private static void OnDeactivated(Stream stream, FlexCel.Core.IsTypeFunction value)
+		private static void OnDeactivated(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.WeatherInfo _value = (FlexCel.Core.WeatherInfo)value;
 			TypeClass.ToLinkedList(_value.DelegateRemove);
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 			IsNullOrEmpty(stream, w, w4, y4, dp);
 		}
 
-		private static void EnumTypeSpecs(Stream xml, FlexCel.Core.IsTypeFunction value, AdoAdapter offsets, int block)
+		private static void EnumTypeSpecs(Stream xml, FlexCel.Core.TParsedToken value, AdoAdapter offsets, int block)
 		{
 
 

@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(4) is FlexCel.Core.StringLower)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.ContainsText;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
 									
 					return true;
 				case 1:
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.NotContainsText; 
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
 					return true;
 				case 2:
                     // Sub-types 2 and 3 need 6 tokens and keep the second one, the first Mapper,
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.BeginsWith;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
 					return true;
 				case 3:
                     if (cfStartline.ClientProcess.MovedItems != 6) return false;
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
 					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.EndsWith;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
 					return true;
 				default:
 					return false;

@@ -1062,7 +1062,7 @@ namespace FlexCel.XlsAdapter
 
 		private static TParsedTokenList EmptyFormula()
 		{
-			return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+			return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
                 node.CalculateTotal();
                 while (!node.TestVersion12())
                 {
-                    FlexCel.Core.IsTypeFunction token = node.ExecuteHandler();
+                    FlexCel.Core.TParsedToken token = node.ExecuteHandler();
 
                     FlexCel.Core.TracedNode tk = token.CacheManager;
                     VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.IsTypeFunction token, ExceptionData exceptionData, FlexCel.Core.MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.TParsedToken token, ExceptionData exceptionData, FlexCel.Core.MemberCore sn)
 		{
             // Without exceptionData, a placeholder is pushed instead of the table text.
             if (exceptionData == null || token is BusyLock)
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.TParsedToken token, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
@@ -969,7 +969,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, FlexCel.Core.MemberCore sn)
+		static void GenerateProcId(FlexCel.Core.TParsedToken token, FlexCel.Core.MemberCore sn)
         {
 			{
 				FlexCel.Core.LeaseStatus w = token as FlexCel.Core.LeaseStatus;

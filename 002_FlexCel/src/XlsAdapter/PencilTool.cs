@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
         /// A 3D reference moves only when it points to the sheet where the cells are moved.
         /// Moving cells happens inside one workbook, so the sheet list is never remapped.
         /// </summary>
-        protected override void LocalListener(FlexCel.Core.IsTypeFunction target, out bool matched)
+        protected override void LocalListener(FlexCel.Core.TParsedToken target, out bool matched)
         {
             matched = false;
             if (BindingType.e02d9cff117d940958c4c046289b5015f != null)

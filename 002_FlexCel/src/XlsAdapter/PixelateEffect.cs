@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
 					FlexCel.Core.TracedNode t = op.CacheManager;
 
 					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
 					FlexCel.Core.TracedNode t = op.CacheManager;
 
 					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			AST.AddEdgeToSEL();
 			while (!AST.AddVariables())
 			{
-				FlexCel.Core.IsTypeFunction op = AST.DoDecode();
+				FlexCel.Core.TParsedToken op = AST.DoDecode();
 				FlexCel.Core.SpecialMessage n = op as FlexCel.Core.SpecialMessage;
 				if (n != null)
 				{
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AnchorPoint1(TParsedTokenList Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
+		private static void AnchorPoint1(TParsedTokenList Debug, HistoryPad subExprServices, FlexCel.Core.TParsedToken op)
 		{
 			FlexCel.Core.AsyncAction query = op as FlexCel.Core.AsyncAction;
 			if (query == null) return;
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
+		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.TParsedToken op)
 		{
 			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			python.AddEdgeToSEL();
 			while (!python.AddVariables())
 			{
-				FlexCel.Core.IsTypeFunction op = python.DoDecode();
+				FlexCel.Core.TParsedToken op = python.DoDecode();
 				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 			parser.AddEdgeToSEL();
 			while (!parser.AddVariables())
 			{
-				FlexCel.Core.IsTypeFunction op = parser.DoDecode();
+				FlexCel.Core.TParsedToken op = parser.DoDecode();
 				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{

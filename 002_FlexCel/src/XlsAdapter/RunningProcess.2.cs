@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 				{
 					if (FlexCelTrace.HasListeners)
 						FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), IsRunning.ToDate.LogOnMode.ActiveFileName));
-					return new CommandScript(BadJob2.TestUseSsl<FlexCel.Core.IsTypeFunction>());
+					return new CommandScript(BadJob2.TestUseSsl<FlexCel.Core.TParsedToken>());
 				}
 				XlsMessages.ThrowException(XlsErr.ErrBadFormula, checked(ArgumentCount + 1), checked(SnapshotTime + 1), 0);
 			}
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		
 		#region Public Methods
 		#region Generic Operands
-		protected static void WithCookies(CodedIndex BestPhoto, FlexCel.Core.IsTypeFunction DownloadedPath)
+		protected static void WithCookies(CodedIndex BestPhoto, FlexCel.Core.TParsedToken DownloadedPath)
 		{
 			BestPhoto.GetCoordinates (DownloadedPath);
 		}
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 		protected static void UnpackTask(CodedIndex ValueDouble, LoggerCacheKey WatermarkColor, JobRunShell Func, byte InheritsType, OpenIdButton UriFormatText)
 		{
 
-			FlexCel.Core.IsTypeFunction channelJobsFull = CodedIndex.ResultUpdated (WatermarkColor, Func, InheritsType, UriFormatText);
+			FlexCel.Core.TParsedToken channelJobsFull = CodedIndex.ResultUpdated (WatermarkColor, Func, InheritsType, UriFormatText);
 			WithCookies(ValueDouble, channelJobsFull);
 		}
 		#endregion
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 				helper.ResolveIn(i, LastResult.Member3);
 
 				byte b = EditMode[i];
-				LoggerCacheKey type = FlexCel.Core.IsTypeFunction.Test2x3((LoggerCacheKey)b);
+				LoggerCacheKey type = FlexCel.Core.TParsedToken.Test2x3((LoggerCacheKey)b);
 
                 TUnsupportedFormulaErrorType unsupportedFormulaErrorType = TUnsupportedFormulaErrorType.FormulaTooComplex;
                 string ControlNamingContainerID = null;

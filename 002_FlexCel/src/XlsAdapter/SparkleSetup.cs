@@ -105,7 +105,7 @@ internal class SparkleSetup
 	{
 		byte[] result;
 		int targetPos = 0;
-		FlexCel.Core.TracedNode tokenType = FlexCel.Core.IsTypeFunction.HasAggregates((FlexCel.Core.TracedNode)token);
+		FlexCel.Core.TracedNode tokenType = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)token);
 		switch (tokenType)
 		{
 		case FlexCel.Core.TracedNode.ColonRole:
@@ -445,7 +445,7 @@ internal class SparkleSetup
 	private static byte[] PrepareRequest(TWorkbookGlobals globals, Router3 externs, byte token, byte[] source, ref int sourcePos)
 	{
 		byte[] result;
-		switch (FlexCel.Core.IsTypeFunction.HasAggregates((FlexCel.Core.TracedNode)token))
+		switch (FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)token))
 		{
 		default:
 			return null;

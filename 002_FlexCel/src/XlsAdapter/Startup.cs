@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
 			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
-			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
+			FlexCel.Core.TParsedToken comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
 			if (checkReplEval.SavedHome)
 			{
@@ -486,7 +486,7 @@ namespace FlexCel.XlsAdapter
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
-			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
+			FlexCel.Core.TParsedToken compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
 			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
@@ -525,9 +525,9 @@ namespace FlexCel.XlsAdapter
 		/// Returns an array with room for argCount more tokens after the itemsWritten copies of the
 		/// rule's formula. The caller fills those trailing slots.
 		/// </summary>
-		private static FlexCel.Core.IsTypeFunction[] GivenBundle(CountsEntity ruleEntity, int argCount, int itemsWritten)
+		private static FlexCel.Core.TParsedToken[] GivenBundle(CountsEntity ruleEntity, int argCount, int itemsWritten)
 		{
-			var retVal = new FlexCel.Core.IsTypeFunction[itemsWritten + argCount];
+			var retVal = new FlexCel.Core.TParsedToken[itemsWritten + argCount];
 			for (int i = 0; i < itemsWritten; i++)
 			{
 				retVal[i] = ruleEntity.ClientProcess.FillFromStatic(i).TestNoLock();
@@ -550,7 +550,7 @@ namespace FlexCel.XlsAdapter
 			var argCount = 4;
 			var num = testAction.ClientProcess.MovedItems;
 
-			var tokenList = new FlexCel.Core.IsTypeFunction[argCount + num * 2]; 
+			var tokenList = new FlexCel.Core.TParsedToken[argCount + num * 2]; 
 
 			tokenList[0] = new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited);
 			DropAllIndexes(testAction, num, tokenList, 1);
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies popDrag tokens of the rule's formula into the array starting at index
 		/// includedMenuItem.
 		/// </summary>
-		private static void DropAllIndexes(CountsEntity selectFail, int popDrag, FlexCel.Core.IsTypeFunction[] kernFuncOffsetBound, int includedMenuItem) 
+		private static void DropAllIndexes(CountsEntity selectFail, int popDrag, FlexCel.Core.TParsedToken[] kernFuncOffsetBound, int includedMenuItem) 
 		{
 			for (int i = 0; i < popDrag; i++)
 			{
@@ -707,9 +707,9 @@ namespace FlexCel.XlsAdapter
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
 			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
-			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
+			FlexCel.Core.TParsedToken compare = checkReplEval.PendingCalls ?
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
@@ -746,8 +746,8 @@ namespace FlexCel.XlsAdapter
 			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
 			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
 
-			FlexCel.Core.IsTypeFunction sqlt;
-			FlexCel.Core.IsTypeFunction comma2;
+			FlexCel.Core.TParsedToken sqlt;
+			FlexCel.Core.TParsedToken comma2;
 			if (checkReplEval.PendingCalls)
 			{
 				comma2 = FlexCel.Core.SimpleMessage.SetQuota;

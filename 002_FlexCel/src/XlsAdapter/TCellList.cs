@@ -1786,7 +1786,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)
 		{
-			TParsedTokenList shared = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
+			TParsedTokenList shared = new TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.WeatherInfo(row, col) });
 			// The block is filled from the bottom-right cell back. The first write to the bottom
 			// row grows the row list once, and every cell shares the same token that points at the
 			// top-left cell.
@@ -1805,7 +1805,7 @@ namespace FlexCel.XlsAdapter
 			if (realRange.Left > realRange.Right || realRange.Top > realRange.Bottom)
 				return;
 
-			TFormula fmla = new TFormula(null, null, new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
+			TFormula fmla = new TFormula(null, null, new TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
 			for (int i = realRange.Bottom; i >= realRange.Top; i--)
 			{
 				for (int j = realRange.Right; j >= realRange.Left; j--)

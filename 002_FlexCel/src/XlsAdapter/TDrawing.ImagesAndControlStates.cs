@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			TParsedTokenList nod = AppendMessage(f, idi, formula);
 			// A missing or empty formula still produces a result, built from a default value, so
 			// callers never receive null.
-			if (nod == null) nod = new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
+			if (nod == null) nod = new TParsedTokenList(ValidateResult.GetStringIndex<TParsedToken>());
 			return new ResponseTypes(nod);
 		}
 

@@ -512,7 +512,7 @@ namespace FlexCel.XlsAdapter {
                 parser.MakeRequest();
                 formula.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.LogError();
             } catch (FlexCel.Core.FlexCelException) {
-                formula.ie19c52f433bd4bb1a5cce6df5b68fbea = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+                formula.ie19c52f433bd4bb1a5cce6df5b68fbea = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
             }
         }
         /// <summary>

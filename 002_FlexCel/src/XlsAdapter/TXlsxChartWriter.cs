@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
             if (excelFormat)
             {
                 double dValue;
-                FlexCel.Core.IsTypeFunction.TryHandleChar(value, out dValue, date1904);
+                FlexCel.Core.TParsedToken.TryHandleChar(value, out dValue, date1904);
                 // For example, 1234.5 is written as "1234.5" even on a machine whose locale uses a
                 // comma as the decimal separator.
                 return Convert.ToString(dValue, System.Globalization.CultureInfo.InvariantCulture);

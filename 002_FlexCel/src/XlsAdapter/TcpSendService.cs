@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			// consumed.
 			if (size == 0)
 			{
-				FtIntl = new FlexCel.Core.TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+				FtIntl = new FlexCel.Core.TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
 				return;
 			}
 
@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange TestAddSet(ExcelFile workbook)
 		{
 			SweepContext.AddEdgeToSEL();
-			FlexCel.Core.IsTypeFunction expr = SweepContext.DoDecode();
+			FlexCel.Core.TParsedToken expr = SweepContext.DoDecode();
 
 		  FlexCel.Core.NoopPublisher describedImpl = expr as FlexCel.Core.NoopPublisher;
 		  if (describedImpl != null)

@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 					TXlsCellRange dataTableRange = morePositions.l7396c7657cb04b85908e01bbce212b4c;
                     // The data-table cell's expression is a single reference to the range's
                     // top-left corner; the table options follow in a separate record.
-                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
+                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new TParsedTokenList(new FlexCel.Core.TParsedToken[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
 
 					bool dtr = xmlCell.CanHandleType("dtr", false);
 					bool dt2D = xmlCell.CanHandleType("dt2D", false);
@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 			if (morePositions.h0e9ee31d9814413da90b55ca0cd50753 != null)
 			{
 				shfmDef = formulaExD;
-                formulaExD = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
+                formulaExD = new TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
 			}
             CheckedExpr result = new CheckedExpr(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, formulaExD, shfmDef, null, calcHandler, false, aca, bca);
 			

@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (FlexCelTrace.HasListeners)
                         FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName));
-                    return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+                    return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
                 }
 
                 XlsMessages.ThrowException(XlsErr.ErrBadFormula, row + 1, col + 1, 0);
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		protected static void TestEnum(ByteConstant tokens, FlexCel.Core.IsTypeFunction token)
+		protected static void TestEnum(ByteConstant tokens, FlexCel.Core.TParsedToken token)
 		{
 			tokens.BuildQuery(token);
 		}
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
 		{
-			FlexCel.Core.IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
+			FlexCel.Core.TParsedToken token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);
 		}
 
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 				byte b = data[i];
 				// The switch works on the base code returned here, while the raw byte is what goes
 				// into the tokens, so the original variant is kept.
-				FlexCel.Core.TracedNode tracedNode = FlexCel.Core.IsTypeFunction.HasAggregates((FlexCel.Core.TracedNode)b);
+				FlexCel.Core.TracedNode tracedNode = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)b);
 
 				if (!PrintHashCode(tokens, vectorForRemove, globals, tracedNode, (FlexCel.Core.TracedNode)b, data, ref i, ref storeEnd, ref hasSubtotal, ref hasAggregate))
 				{

@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
 						return;
 					}
 				}
-				else if (FlexCel.Core.IsTypeFunction.Assignment(v, out double DoubleValue, OpenWindows.OptionsDates1904))
+				else if (FlexCel.Core.TParsedToken.Assignment(v, out double DoubleValue, OpenWindows.OptionsDates1904))
 				{
 					if (DoubleValue <= 0 || DoubleValue >= int.MaxValue)
 					{

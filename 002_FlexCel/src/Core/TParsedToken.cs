@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [Alias("Object", "TFormulaValue")]
-    abstract class IsTypeFunction
+    abstract class TParsedToken
     {
         protected int Unmanaged;
         [return: Alias("TFormulaValue")]
@@ -13,7 +13,7 @@ namespace FlexCel.Core
         abstract internal TracedNode CheckpointData { get; }
 
 
-        internal IsTypeFunction(int LongValue)
+        internal TParsedToken(int LongValue)
         {
             Unmanaged = LongValue;
         }
@@ -1357,7 +1357,7 @@ namespace FlexCel.Core
             //Numbers and bools, compare quickly.
             if (!VimBuffer)
             {
-                return IsTypeFunction.Splice(BreakAfter, SecurePassword, out AlphaBlending);
+                return TParsedToken.Splice(BreakAfter, SecurePassword, out AlphaBlending);
             }
 
             string Xx = BreakAfter as string;
@@ -1365,12 +1365,12 @@ namespace FlexCel.Core
             //and of course, if any of the arguments is a number, compare as usual.
             if (Xx == null)
             {
-                return IsTypeFunction.Splice(BreakAfter, SecurePassword, out AlphaBlending);
+                return TParsedToken.Splice(BreakAfter, SecurePassword, out AlphaBlending);
             }
 
             if (RunningVersion == null)
             {
-                return IsTypeFunction.Splice(BreakAfter, SecurePassword, out AlphaBlending);
+                return TParsedToken.Splice(BreakAfter, SecurePassword, out AlphaBlending);
             }
 
             // The error output is not meaningful on the text path, because only 0 or -1 can be
@@ -1465,7 +1465,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < ArrayRef.GetLength(1); j++)
                     {
-                        ArrayRef[i, j] = IsTypeFunction.GetValidators(ArrayRef[i, j], AsRegex, AtTime);
+                        ArrayRef[i, j] = TParsedToken.GetValidators(ArrayRef[i, j], AsRegex, AtTime);
                     }
                 }
                 return ArrayRef;
@@ -1599,17 +1599,17 @@ namespace FlexCel.Core
 
         protected static void OnComplete(ref object[,] RestartMessage, object DefaultKey, ref int ResourceName, ref int NumberOne)
         {
-            IsTypeFunction.SetName(ref RestartMessage, DefaultKey);
-            IsTypeFunction.CreateCache(RestartMessage, ref ResourceName, ref NumberOne);
+            TParsedToken.SetName(ref RestartMessage, DefaultKey);
+            TParsedToken.CreateCache(RestartMessage, ref ResourceName, ref NumberOne);
         }
 
         protected static void DualIdentifier(ref object[,] Battery, ref object[,] NavPage3, object IsSuccess, object PreField, ref int MyString, ref int ParentContext)
         {
-            IsTypeFunction.SetName(ref Battery, IsSuccess);
-            IsTypeFunction.SetName(ref NavPage3, PreField);
+            TParsedToken.SetName(ref Battery, IsSuccess);
+            TParsedToken.SetName(ref NavPage3, PreField);
 
-            IsTypeFunction.CreateCache(Battery, ref MyString, ref ParentContext);
-            IsTypeFunction.CreateCache(NavPage3, ref MyString, ref ParentContext);
+            TParsedToken.CreateCache(Battery, ref MyString, ref ParentContext);
+            TParsedToken.CreateCache(NavPage3, ref MyString, ref ParentContext);
         }
 
         /// <summary>
@@ -1618,16 +1618,16 @@ namespace FlexCel.Core
         /// </summary>
         protected static void Populate(ref object[,] ArrayItemCount, ref object[,] AsBsonSymbol, ref object[,] WriteWindow, object FormattingMode, object Collection, object CurrentFrame, out object[,] FixedInstances)
         {
-            IsTypeFunction.SetName(ref ArrayItemCount, FormattingMode);
-            IsTypeFunction.SetName(ref AsBsonSymbol, Collection);
-            IsTypeFunction.SetName(ref WriteWindow, CurrentFrame);
+            TParsedToken.SetName(ref ArrayItemCount, FormattingMode);
+            TParsedToken.SetName(ref AsBsonSymbol, Collection);
+            TParsedToken.SetName(ref WriteWindow, CurrentFrame);
 
             int Width = 1;
             int Height = 1;
 
-            IsTypeFunction.CreateCache(ArrayItemCount, ref Height, ref Width);
-            IsTypeFunction.CreateCache(AsBsonSymbol, ref Height, ref Width);
-            IsTypeFunction.CreateCache(WriteWindow, ref Height, ref Width);
+            TParsedToken.CreateCache(ArrayItemCount, ref Height, ref Width);
+            TParsedToken.CreateCache(AsBsonSymbol, ref Height, ref Width);
+            TParsedToken.CreateCache(WriteWindow, ref Height, ref Width);
 
             FixedInstances = new object[Height, Width];
         }
@@ -1770,13 +1770,13 @@ namespace FlexCel.Core
             return GetMethod[SymbolWriter, IsPointer];
         }
 
-        internal virtual IsTypeFunction TestNoLock()
+        internal virtual TParsedToken TestNoLock()
         {
-            return (IsTypeFunction)MemberwiseClone();
+            return (TParsedToken)MemberwiseClone();
         }
 
         [return: Borrower]
-        internal virtual IsTypeFunction ForController(TracedNode StartLocation, CustomNonce IndexSize)
+        internal virtual TParsedToken ForController(TracedNode StartLocation, CustomNonce IndexSize)
         {
             return this;
         }
@@ -1787,7 +1787,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Matches only on exact runtime type, so a subclass never equals its base.
         /// </summary>
-        internal virtual bool GetCursorPos(IsTypeFunction Hometown)
+        internal virtual bool GetCursorPos(TParsedToken Hometown)
         {
             if (Hometown == null) return false;
             return Hometown.GetType() == GetType();

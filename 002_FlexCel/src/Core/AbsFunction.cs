@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class AbsFunction: CoreProjection 
 	{
-		internal AbsFunction(TracedNode ParseUseMaster, AuthorityFake WindowCommands)
+		internal AbsFunction(TParsedTokenKind ParseUseMaster, AuthorityFake WindowCommands)
             : base(ParseUseMaster, WindowCommands)
 		{
 		}

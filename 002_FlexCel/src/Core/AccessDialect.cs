@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Abstract Overrides
 
-		internal override TracedNode CheckpointData => TracedNode.FixedValue;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.FixedValue;
 
         internal override object AddSubscriber(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, TRangeAggregator CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
 		{

@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class AccountCreated : SpecialMessage
   {
-    internal AccountCreated(TracedNode Placement, AuthorityFake ResetPeriod)
+    internal AccountCreated(TParsedTokenKind Placement, AuthorityFake ResetPeriod)
       : base(4, Placement, ResetPeriod)
     {
     }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class Action2:SpecialMessage
 	{
-		internal Action2(int ClientSecret, TracedNode Maximum, AuthorityFake StartTags): base(ClientSecret, Maximum, StartTags){}
+		internal Action2(int ClientSecret, TParsedTokenKind Maximum, AuthorityFake StartTags): base(ClientSecret, Maximum, StartTags){}
 
 
 		#region Static Methods

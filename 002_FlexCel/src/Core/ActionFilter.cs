@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
   internal abstract class ActionFilter : SpecialMessage
     {
-        protected ActionFilter(int Id, TracedNode env, AuthorityFake options)
+        protected ActionFilter(int Id, TParsedTokenKind env, AuthorityFake options)
             : base(Id, env, options)
         {
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         protected abstract object GetFieldSig(object ledgerSearch, BaseAuto instanceIdentifier);
 
-        protected AdapterFactory(TracedNode kind, AuthorityFake file)
+        protected AdapterFactory(TParsedTokenKind kind, AuthorityFake file)
             : base(3, kind, file)
         {
         }

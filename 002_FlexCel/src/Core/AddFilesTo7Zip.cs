@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class AddFilesTo7Zip : SpecialMessage
 	{
-		internal AddFilesTo7Zip(int DownloadedPath, TracedNode IsReadonly, AuthorityFake ConferenceCode)
+		internal AddFilesTo7Zip(int DownloadedPath, TParsedTokenKind IsReadonly, AuthorityFake ConferenceCode)
 			: base(DownloadedPath, IsReadonly, ConferenceCode)
 		{
 		}

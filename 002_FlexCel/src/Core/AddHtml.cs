@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class AddHtml : SpecialMessage
 	{
-		internal AddHtml(TracedNode Database, AuthorityFake IsBsonDateTime)
+		internal AddHtml(TParsedTokenKind Database, AuthorityFake IsBsonDateTime)
 			: base(1, Database, IsBsonDateTime)
 		{
 		}

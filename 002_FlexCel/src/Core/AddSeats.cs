@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal class AddSeats: SpecialMessage
     {
-        internal AddSeats(int InvalidDSig, TracedNode DataContext, AuthorityFake Parents)
+        internal AddSeats(int InvalidDSig, TParsedTokenKind DataContext, AuthorityFake Parents)
             :base (InvalidDSig, DataContext, Parents)
         {
         }

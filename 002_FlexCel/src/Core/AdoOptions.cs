@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AdoOptions: SpecialMessage
 	{
-		internal AdoOptions(int Validators, TracedNode NextTableName, AuthorityFake LoginCommand)
+		internal AdoOptions(int Validators, TParsedTokenKind NextTableName, AuthorityFake LoginCommand)
 			: base(Validators, NextTableName, LoginCommand) //More than 2 parameters
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AppRoutes: SpecialMessage
 	{
-		internal AppRoutes(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
+		internal AppRoutes(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
 
 
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)

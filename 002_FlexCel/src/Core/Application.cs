@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region Application
 	internal sealed class Application: CStringId
 	{
-		internal Application(TracedNode CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal Application(TParsedTokenKind CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 {
     internal sealed class Applications : SpecialMessage
     {
-        internal Applications(int argType, TracedNode cType, AuthorityFake toks)
+        internal Applications(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
 

@@ -38,14 +38,14 @@ namespace FlexCel.Core
             return MoneyFormatter.ToPhysicalPath(IsAutoClass, xlamProperty);
         }
 
-        internal override TracedNode CommandNames
+        internal override TParsedTokenKind CommandNames
         {
-            get { return TracedNode.BuildRequest; }
+            get { return TParsedTokenKind.BuildRequest; }
         }
 
-        internal override TracedNode CacheManager
+        internal override TParsedTokenKind CacheManager
 		{
-			get { return TracedNode.BuildRequest; }
+			get { return TParsedTokenKind.BuildRequest; }
 		}
 
         internal override TParsedToken TestNoLock()

@@ -14,11 +14,11 @@ namespace FlexCel.Core
 		internal static readonly NegativeEnum NewBodyPos = new NegativeEnum();
 		#endregion 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.BulkInsertTask;
+				return TParsedTokenKind.BulkInsertTask;
 			}
 		}
 
@@ -157,11 +157,11 @@ namespace FlexCel.Core
 		private CancelStrings() : base(2) {}
 		#endregion 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.ReadAsDateTime;
+				return TParsedTokenKind.ReadAsDateTime;
 			}
 		}
 
@@ -183,11 +183,11 @@ namespace FlexCel.Core
 		#endregion 
 
 		#region Overrides
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.MiddleName;
+				return TParsedTokenKind.MiddleName;
 			}
 		}
 
@@ -212,11 +212,11 @@ namespace FlexCel.Core
 		
 		#endregion
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.OuterIndent;
+				return TParsedTokenKind.OuterIndent;
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 		internal bool IsKeywordRole;
 		internal bool Gender;
 
-		internal HueFixture(TracedNode DbProvider, int Venues, int WriteWindow, bool Deletions, bool ImageSource): base(0, DbProvider)
+		internal HueFixture(TParsedTokenKind DbProvider, int Venues, int WriteWindow, bool Deletions, bool ImageSource): base(0, DbProvider)
 		{
 			SizeFactor = Venues;
 			JobsByGroup = (short) WriteWindow;
@@ -413,11 +413,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Pascal;
+				return TParsedTokenKind.Pascal;
 			}
 		}
 
@@ -485,7 +485,7 @@ namespace FlexCel.Core
 	internal abstract class AuthDialog: SpecialMessage 
 	{
 		#region Constructors
-		protected AuthDialog(TracedNode PageLocation, AuthorityFake ContentMD5): base(1, PageLocation, ContentMD5){}
+		protected AuthDialog(TParsedTokenKind PageLocation, AuthorityFake ContentMD5): base(1, PageLocation, ContentMD5){}
 
 		protected abstract object IsFixed(double MaxForwards, bool SpaMassage);
         #endregion 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class AssignExpr : NewLineNode
     {
 
-        internal AssignExpr(TracedNode DefaultSize, AuthorityFake IsSkip) : 
+        internal AssignExpr(TParsedTokenKind DefaultSize, AuthorityFake IsSkip) : 
             base(2, DefaultSize, IsSkip, true)
         {
            }

@@ -13,9 +13,9 @@ namespace FlexCel.Core
 
 		#region IOpCode Members
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.SlashChar;} 
+			get {return TParsedTokenKind.SlashChar;} 
 		}
 
 		/// <summary>

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Associations : PersonalInfo
 	{
-        internal Associations(TracedNode funcDef, AuthorityFake tokenClass)
+        internal Associations(TParsedTokenKind funcDef, AuthorityFake tokenClass)
 			: base(3, funcDef, tokenClass)
 		{
 		}

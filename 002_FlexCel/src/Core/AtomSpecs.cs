@@ -11,7 +11,7 @@ namespace FlexCel.Core
         private AtomSpecs() : base(1) { }
 
 
-        internal override TracedNode TypeMap { get { return TracedNode.BufferStream; } }
+        internal override TParsedTokenKind TypeMap { get { return TParsedTokenKind.BufferStream; } }
         /// <summary>
         /// Both evaluation paths forward straight to the evaluator with the same arguments.
         /// </summary>

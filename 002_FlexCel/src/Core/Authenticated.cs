@@ -18,7 +18,7 @@ namespace FlexCel.Core
             CookieName = WholeWords;
 		}
 
-        internal override TracedNode CheckpointData { get { return TracedNode.WButton; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.WButton; } }
 
 		#region TParsedType Members
 
@@ -30,14 +30,14 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get { return TracedNode.CloseInput; }
+			get { return TParsedTokenKind.CloseInput; }
 		}
 
-		internal override TracedNode Memento
+		internal override TParsedTokenKind Memento
 		{
-			get { return TracedNode.CloseInput; }
+			get { return TParsedTokenKind.CloseInput; }
 		}
 
 		#endregion

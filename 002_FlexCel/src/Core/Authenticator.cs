@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Authenticator : SpecialMessage
 	{
-		internal Authenticator(int n, TracedNode m, AuthorityFake au): base(n, m, au)
+		internal Authenticator(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{
 		}
 

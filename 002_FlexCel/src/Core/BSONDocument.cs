@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BsonDocument: SpecialMessage
 	{
-		internal BsonDocument(TracedNode n, AuthorityFake au): base(1, n, au)
+		internal BsonDocument(TParsedTokenKind n, AuthorityFake au): base(1, n, au)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Backreference: AuthDialog
     {
-        internal Backreference(TracedNode conditionType, AuthorityFake eventReaderEof):
+        internal Backreference(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

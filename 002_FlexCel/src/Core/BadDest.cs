@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class BadDest : SpecialMessage
     {
 
-        internal BadDest(TracedNode responseWriter, AuthorityFake bookmarks)
+        internal BadDest(TParsedTokenKind responseWriter, AuthorityFake bookmarks)
             : base(2, responseWriter, bookmarks)
         {
         }

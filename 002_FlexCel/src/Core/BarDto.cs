@@ -4,16 +4,16 @@ namespace FlexCel.Core
 	{
 		#region Variables
         private readonly object[,]  Poly2Idx;
-        private readonly TracedNode HttpPortJson;
+        private readonly TParsedTokenKind HttpPortJson;
 		#endregion
 
-		internal BarDto(TracedNode UrlReferrer, object[,] Increment):base(0)
+		internal BarDto(TParsedTokenKind UrlReferrer, object[,] Increment):base(0)
 		{
 			this.HttpPortJson = UrlReferrer;
 			this.Poly2Idx  = Increment;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get 
 			{
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Returns the same instance when the type already matches; otherwise a new token sharing
 		/// the same array.
 		/// </summary>
-		internal override TParsedToken GetShadedAreas(TracedNode DrawChart, TypePair AdjustLocation)
+		internal override TParsedToken GetShadedAreas(TParsedTokenKind DrawChart, TypePair AdjustLocation)
 		{
 			if (this.HttpPortJson == DrawChart) return this;
 			return new BarDto(DrawChart, Poly2Idx);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Highlight goes into LockObject. All other arguments pass straight to the base class.
 		/// </summary>
-		internal BarResolver(TracedNode CommandType, 
+		internal BarResolver(TParsedTokenKind CommandType, 
 			int Highlight, 
 			int CallbackPath,
 			int CalendarName,
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal bool Extend(ExcelFile DeleteEmails, string TokenPosition)
 		{
-			if (BloggerTab != TracedNode.OpenIdProvider) return false;
+			if (BloggerTab != TParsedTokenKind.OpenIdProvider) return false;
 			bool ValidName;
 			string FromFormula, FromAddress, ToAddress;
 			
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 				if (GetRowType())return;
 				// Checked arithmetic makes an overflow of the underlying int throw instead of
 				// wrapping.
-				checked{this.BloggerTab = (TracedNode)((int)this.BloggerTab + 2);}
+				checked{this.BloggerTab = (TParsedTokenKind)((int)this.BloggerTab + 2);}
 			}
 		#endregion
 		/// <summary>

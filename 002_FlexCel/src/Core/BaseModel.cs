@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BaseModel : SpecialMessage
 	{
-		internal BaseModel(int ShouldShow, TracedNode ServerHi, AuthorityFake HighestSeqNo)
+		internal BaseModel(int ShouldShow, TParsedTokenKind ServerHi, AuthorityFake HighestSeqNo)
 			: base (ShouldShow, ServerHi, HighestSeqNo)
 		{
 		}

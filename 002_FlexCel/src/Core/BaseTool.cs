@@ -97,7 +97,7 @@ namespace FlexCel.Core
                 case TOperator.GT: return ScopeVariable.FakeDnsIpsEnv;
                 // Any operator not listed gets a fresh two-operand token. The enum value is
                 // narrowed through byte, so only its low 8 bits survive into ExitKind.
-                default: return new QiskitDriver(2, (TracedNode)(byte)(int)StateUrl);
+                default: return new QiskitDriver(2, (TParsedTokenKind)(byte)(int)StateUrl);
             }
         }
 
@@ -105,7 +105,7 @@ namespace FlexCel.Core
         /// Returns the function object for a function id. Hidden on IsMapReduce is tried first;
         /// only if it declines is a new object built from the id in Func.ServiceCtor.
         /// </summary>
-        public static SpecialMessage GetTimeout(TracedNode SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
+        public static SpecialMessage GetTimeout(TParsedTokenKind SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
         {
             SpecialMessage Result;
             // Hidden gets the first chance to supply the function object for this id and byte.
@@ -129,7 +129,7 @@ namespace FlexCel.Core
         /// and 555). Any id not listed falls to TryCatch, so a new function needs its own case or
         /// it silently gets that default.
         /// </summary>
-        static SpecialMessage BuildCard(TracedNode Dimensions, AuthorityFake Func, byte AdjustContent)
+        static SpecialMessage BuildCard(TParsedTokenKind Dimensions, AuthorityFake Func, byte AdjustContent)
         {
 			switch (Func.ContentControl.ServiceCtor)
 			{

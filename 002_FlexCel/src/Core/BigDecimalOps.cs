@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BigDecimalOps : SpecialMessage
 	{
-		internal BigDecimalOps(int n, TracedNode m, AuthorityFake au): base(n, m, au)
+		internal BigDecimalOps(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{
 		}
 

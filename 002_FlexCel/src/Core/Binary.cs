@@ -5,15 +5,15 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Binary : TParsedToken
 	{
-		private TracedNode Resolving;
+		private TParsedTokenKind Resolving;
 
-		internal Binary(int SystemFlags, TracedNode Tracks):
+		internal Binary(int SystemFlags, TParsedTokenKind Tracks):
 			base(SystemFlags)
 		{
 			Resolving = Tracks;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// Changes the token kind on this instance and returns it, so any holder of this object
 		/// sees the change.
 		/// </summary>
-		internal override TParsedToken ForController(TracedNode ScopeOption, CustomNonce SecondOne)
+		internal override TParsedToken ForController(TParsedTokenKind ScopeOption, CustomNonce SecondOne)
 		{
 			Resolving = ScopeOption;
 			return this;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BinderHelper : SpecialMessage
     {
-        internal BinderHelper(int DependencyType, TracedNode ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
+        internal BinderHelper(int DependencyType, TParsedTokenKind ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
         internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
         {
             double numDigits = 0;

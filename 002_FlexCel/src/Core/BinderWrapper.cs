@@ -26,7 +26,7 @@ namespace FlexCel.Core
             CloseOutput = pClosePort;
         }
 
-        internal override TracedNode RemoteUrl { get => TracedNode.EventType; }
+        internal override TParsedTokenKind RemoteUrl { get => TParsedTokenKind.EventType; }
 
 
 

@@ -193,9 +193,9 @@ namespace FlexCel.Core
 		private NodeLocation(): base(2){}
 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.SecParent;}
+			get {return TParsedTokenKind.SecParent;}
         }
 
 		protected override object EnsureCapacity(double Int64Property, double CurrentVal)
@@ -211,9 +211,9 @@ namespace FlexCel.Core
 		private Operator(): base(2){}
 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.OkButton;}
+			get {return TParsedTokenKind.OkButton;}
         }
 
 		protected override object EnsureCapacity(double IsWarning, double County)
@@ -229,9 +229,9 @@ namespace FlexCel.Core
 		private CInt64Id(): base(2){}
 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.Primary;}
+			get {return TParsedTokenKind.Primary;}
         }
 
 		/// <summary>

@@ -41,8 +41,8 @@ namespace FlexCel.Core
 			return TextDocument.ThenHasOne(PingWindow, FirstEnumerableSource);
 		}
 
-		internal override TracedNode CommandNames{get{return TracedNode.StartTime;}}
-		internal override TracedNode CacheManager{get{return TracedNode.StartTime;}}
+		internal override TParsedTokenKind CommandNames{get{return TParsedTokenKind.StartTime;}}
+		internal override TParsedTokenKind CacheManager{get{return TParsedTokenKind.StartTime;}}
 
 		/// <summary>
 		/// Returns a fresh copy that holds only the name.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BlockingQueue: SpecialMessage
 	{
-		internal BlockingQueue(int TypeId, TracedNode RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
+		internal BlockingQueue(int TypeId, TParsedTokenKind RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
 		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, TRangeAggregator Counter5, TEvalState ParentId, TEvaluationId Dbtype)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BookSearchItem: CMODType
 	{
-		internal BookSearchItem(TracedNode InvalidEmail, AuthorityFake ActiveDocument)
+		internal BookSearchItem(TParsedTokenKind InvalidEmail, AuthorityFake ActiveDocument)
             : base(InvalidEmail, ActiveDocument)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BotController : BaseObject
   {
-    internal BotController(TracedNode JsonConvert, AuthorityFake RedirectTo)
+    internal BotController(TParsedTokenKind JsonConvert, AuthorityFake RedirectTo)
       : base(JsonConvert, RedirectTo)
     {
     }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BrushSorter : SpecialMessage
 	{
-		internal BrushSorter(TracedNode n, AuthorityFake au): base(0, n, au)
+		internal BrushSorter(TParsedTokenKind n, AuthorityFake au): base(0, n, au)
 		{
 		}
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     abstract internal class BsonChunkPool: SpecialMessage
     {
-        protected BsonChunkPool(int PurgeStorage, TracedNode LinkedId, AuthorityFake EndTime): base(PurgeStorage, LinkedId, EndTime)
+        protected BsonChunkPool(int PurgeStorage, TParsedTokenKind LinkedId, AuthorityFake EndTime): base(PurgeStorage, LinkedId, EndTime)
         {
         }
 

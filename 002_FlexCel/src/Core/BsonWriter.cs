@@ -41,7 +41,7 @@ namespace FlexCel.Core
 {
     internal sealed class BsonWriter : SomeClass
 	{
-        internal BsonWriter(int argType, TracedNode cType, AuthorityFake toks)
+        internal BsonWriter(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
         }

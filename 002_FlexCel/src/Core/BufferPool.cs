@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BufferPool: SpecialMessage
 	{		
-		internal BufferPool(TracedNode RouteData, AuthorityFake ArrayProperty)
+		internal BufferPool(TParsedTokenKind RouteData, AuthorityFake ArrayProperty)
 			: base(1, RouteData, ArrayProperty)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class BulkReadResult : SpecialMessage
 	{
-		internal BulkReadResult(TracedNode node, AuthorityFake info)
+		internal BulkReadResult(TParsedTokenKind node, AuthorityFake info)
 			: base(2, node, info)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BusRun : SpecialMessage
 	{
-		internal BusRun(int n, TracedNode m, AuthorityFake au): base(n, m, au)
+		internal BusRun(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{
 		}
 

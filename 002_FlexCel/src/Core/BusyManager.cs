@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BusyManager : SpecialMessage
   {
-    internal BusyManager(TracedNode HostScreen, AuthorityFake MapPathsToWeb)
+    internal BusyManager(TParsedTokenKind HostScreen, AuthorityFake MapPathsToWeb)
       : base(1, HostScreen, MapPathsToWeb)
     {
     }

@@ -9,11 +9,11 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode RemoteUrl
+		internal override TParsedTokenKind RemoteUrl
 		{
 			get
 			{
-				return TracedNode.Location;
+				return TParsedTokenKind.Location;
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace FlexCel.Core
     #region KernelType
     internal sealed class RemoveFlags: SpecialMessage
 	{
-		internal RemoveFlags(int StartDate, TracedNode StickyVisible, AuthorityFake PaddingBottom):
+		internal RemoveFlags(int StartDate, TParsedTokenKind StickyVisible, AuthorityFake PaddingBottom):
 			base(StartDate, StickyVisible, PaddingBottom)
 		{
 		}
@@ -77,7 +77,7 @@ namespace FlexCel.Core
     #region Regressor
     internal sealed class SYMTYPE: PropertyKey
 	{
-		internal SYMTYPE(int ErrorException, TracedNode ParentFolder, AuthorityFake AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
+		internal SYMTYPE(int ErrorException, TParsedTokenKind ParentFolder, AuthorityFake AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
         {
 		}
 
@@ -91,7 +91,7 @@ namespace FlexCel.Core
     #region Colorizer
     internal sealed class PlugInExample: PropertyKey
 	{
-		internal PlugInExample(int ProcessId, TracedNode PortType, AuthorityFake AliasToken):
+		internal PlugInExample(int ProcessId, TParsedTokenKind PortType, AuthorityFake AliasToken):
 			base(ProcessId, PortType, AliasToken, 0, false, false)
 		{
 		}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
     #region RankTask
     internal class Radial: PropertyKey
 	{
-		internal Radial(int MethodHandle, TracedNode RecurringId, AuthorityFake RogueProperty):
+		internal Radial(int MethodHandle, TParsedTokenKind RecurringId, AuthorityFake RogueProperty):
 			base(MethodHandle, RecurringId, RogueProperty, 0, true, false)
 		{
 		}
@@ -133,7 +133,7 @@ namespace FlexCel.Core
     #region Dataset
     internal class Restrictions: PropertyKey
 	{
-		internal Restrictions(int Country, TracedNode UniqueColumns, AuthorityFake IsAtLineBegin):
+		internal Restrictions(int Country, TParsedTokenKind UniqueColumns, AuthorityFake IsAtLineBegin):
 			base(Country, UniqueColumns, IsAtLineBegin, 0, true, false)
 		{
 		}
@@ -148,7 +148,7 @@ namespace FlexCel.Core
     #region Untiler
     internal sealed class Condition: PropertyKey
 	{
-		internal Condition(int IsSecure, TracedNode Stacktrace, AuthorityFake BlobType):
+		internal Condition(int IsSecure, TParsedTokenKind Stacktrace, AuthorityFake BlobType):
 			base(IsSecure, Stacktrace, BlobType, 0, false, false)
 		{
 		}

@@ -176,7 +176,7 @@ namespace FlexCel.Core
                     // numeric value. The checked cast throws OverflowException when that value
                     // does not fit in a byte (0..255), so an operator must have a value in that
                     // range to reach this branch.
-                    return new TraceLog(2, (TracedNode)checked((byte)op));
+                    return new TraceLog(2, (TParsedTokenKind)checked((byte)op));
             }
         }
 
@@ -186,7 +186,7 @@ namespace FlexCel.Core
         /// ValidateUrl returns true its result is used and the built-in table is skipped, so the
         /// lookup can override any code the table knows.
         /// </summary>
-        public static SpecialMessage CredWrite(TracedNode TopFrames, Heartbeat Func, byte HttpWebRequest, CustomNonce AsBsonMinKey)
+        public static SpecialMessage CredWrite(TParsedTokenKind TopFrames, Heartbeat Func, byte HttpWebRequest, CustomNonce AsBsonMinKey)
         {
             SpecialMessage result;
             if (AsBsonMinKey.ValidateUrl(Func.LastTag, TopFrames, HttpWebRequest, out result)) return result;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// listed fall through to CV_int. HasReturnLabel is handed only to the token types whose
         /// constructors take it; the others are built from the token class and Func alone.
         /// </summary>
-        private static SpecialMessage CancelDragDrop(TracedNode Sensitive, AuthorityFake Func, byte HasReturnLabel)
+        private static SpecialMessage CancelDragDrop(TParsedTokenKind Sensitive, AuthorityFake Func, byte HasReturnLabel)
         {
             switch (Func.Permanent.LastTag)
             {

@@ -229,7 +229,7 @@ namespace FlexCel.Core
 
     internal sealed class ThreadSym32: SpecialMessage
     {
-        internal ThreadSym32(int ConnectionMode, TracedNode EqualsSign, AuthorityFake AsLocalTime)
+        internal ThreadSym32(int ConnectionMode, TParsedTokenKind EqualsSign, AuthorityFake AsLocalTime)
             : base(ConnectionMode, EqualsSign, AsLocalTime)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal class CV_Line_Flags: SpecialMessage
 	{
-		internal CV_Line_Flags(int ChildPopup, TracedNode BufferSize, AuthorityFake UnderlyingList)
+		internal CV_Line_Flags(int ChildPopup, TParsedTokenKind BufferSize, AuthorityFake UnderlyingList)
 			: base(ChildPopup, BufferSize, UnderlyingList)
 		{	}
 
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 
 	internal sealed class MiscExtensions : SpecialMessage
 	{
-		internal MiscExtensions(int LinesRenderer, TracedNode NotBetween, AuthorityFake SpaRoom14)
+		internal MiscExtensions(int LinesRenderer, TParsedTokenKind NotBetween, AuthorityFake SpaRoom14)
 			: base(LinesRenderer, NotBetween, SpaRoom14)
 		{	}
 
@@ -325,7 +325,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldGetter : SpecialMessage
 	{
-		internal FieldGetter(int DefaultAccents, TracedNode AddReferences, AuthorityFake IsUnrealized)
+		internal FieldGetter(int DefaultAccents, TParsedTokenKind AddReferences, AuthorityFake IsUnrealized)
 			: base(DefaultAccents, AddReferences, IsUnrealized)
 		{	}
 
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 
 	internal sealed class OutputWriter : SpecialMessage
 	{
-		internal OutputWriter(TracedNode Sources, AuthorityFake Mimetypes)
+		internal OutputWriter(TParsedTokenKind Sources, AuthorityFake Mimetypes)
 			: base(1, Sources, Mimetypes)
 		{	}
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 
 	internal sealed class UnamespaceSym : NullExpression
 	{
-		internal UnamespaceSym(int IsInitialized, TracedNode Buttons, AuthorityFake ByStreams)
+		internal UnamespaceSym(int IsInitialized, TParsedTokenKind Buttons, AuthorityFake ByStreams)
 			: base(IsInitialized, Buttons, ByStreams)
 		{	}
 
@@ -406,7 +406,7 @@ namespace FlexCel.Core
 
 	internal sealed class IntHashTable : Point2D
 	{
-		internal IntHashTable(TracedNode AsBsonNull, AuthorityFake YieldToken)
+		internal IntHashTable(TParsedTokenKind AsBsonNull, AuthorityFake YieldToken)
 			: base(AsBsonNull, YieldToken)
 		{ }
 		/// <exclude/>
@@ -430,7 +430,7 @@ namespace FlexCel.Core
 
 	internal abstract class GenericImpl : PowerManagment
 	{
-		internal GenericImpl(TracedNode HookFormSubmit, AuthorityFake SigningHost)
+		internal GenericImpl(TParsedTokenKind HookFormSubmit, AuthorityFake SigningHost)
 			: base(HookFormSubmit, SigningHost)
 		{	}
 
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 
 	internal sealed class UIRequest : PowerManagment
 	{
-		internal UIRequest(TracedNode LogsDir, AuthorityFake NotMapped2)
+		internal UIRequest(TParsedTokenKind LogsDir, AuthorityFake NotMapped2)
 			: base(LogsDir, NotMapped2)
 		{	}
 
@@ -482,7 +482,7 @@ namespace FlexCel.Core
 
 	internal sealed class NullIdChecker : PowerManagment
 	{
-		internal NullIdChecker(TracedNode ServerHi, AuthorityFake LoggerOrdinal)
+		internal NullIdChecker(TParsedTokenKind ServerHi, AuthorityFake LoggerOrdinal)
 			: base(ServerHi, LoggerOrdinal)
 		{	}
 
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqlBlobStorage : PowerManagment
 	{
-		internal SqlBlobStorage(TracedNode EventId, AuthorityFake ExtentWidth)
+		internal SqlBlobStorage(TParsedTokenKind EventId, AuthorityFake ExtentWidth)
 			: base(EventId, ExtentWidth)
 		{	}
 
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 
 	internal sealed class ProxyOptions : SpecialMessage
 	{
-		internal ProxyOptions(int PathResolver, TracedNode Window, AuthorityFake Surname)
+		internal ProxyOptions(int PathResolver, TParsedTokenKind Window, AuthorityFake Surname)
 			: base(PathResolver, Window, Surname)
 		{	}
 
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 
 	internal sealed class GenDelegate : Magazine
 	{
-		internal GenDelegate(TracedNode Option, AuthorityFake UsingAliases)
+		internal GenDelegate(TParsedTokenKind Option, AuthorityFake UsingAliases)
 			: base(Option, UsingAliases)
 		{	}
 
@@ -565,7 +565,7 @@ namespace FlexCel.Core
         private const string RoleId = "เอ็ด";
         private const string CacheAction = "ยี่";
 
-		internal GeoNearOptions(TracedNode InvalidSlug, AuthorityFake Converted)
+		internal GeoNearOptions(TParsedTokenKind InvalidSlug, AuthorityFake Converted)
 			: base(InvalidSlug, Converted)
 		{	}
 
@@ -683,7 +683,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReplyMessage : PowerManagment
 	{
-		internal ReplyMessage(TracedNode Variables, AuthorityFake NetType)
+		internal ReplyMessage(TParsedTokenKind Variables, AuthorityFake NetType)
 			: base(Variables, NetType)
 		{	}
 
@@ -695,7 +695,7 @@ namespace FlexCel.Core
 
 	internal sealed class MapperRegistry : PowerManagment
 	{
-		internal MapperRegistry(TracedNode UpdateDelay, AuthorityFake IsString)
+		internal MapperRegistry(TParsedTokenKind UpdateDelay, AuthorityFake IsString)
 			: base(UpdateDelay, IsString)
 		{	}
 
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 
 	internal sealed class HostBase : PowerManagment
 	{
-		internal HostBase(TracedNode ShowLogo, AuthorityFake HasSecurity)
+		internal HostBase(TParsedTokenKind ShowLogo, AuthorityFake HasSecurity)
 			: base(ShowLogo, HasSecurity)
 		{	}
 
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 
 	internal sealed class HslColor : PowerManagment
 	{
-		internal HslColor(TracedNode SpaWaxing, AuthorityFake OffsetWidth)
+		internal HslColor(TParsedTokenKind SpaWaxing, AuthorityFake OffsetWidth)
 			: base(SpaWaxing, OffsetWidth)
 		{	}
 
@@ -737,7 +737,7 @@ namespace FlexCel.Core
 
 	internal sealed class RogueUser : PowerManagment
 	{
-		internal RogueUser(TracedNode PurgingStore, AuthorityFake BrokerID)
+		internal RogueUser(TParsedTokenKind PurgingStore, AuthorityFake BrokerID)
 			: base(PurgingStore, BrokerID)
 		{	}
 
@@ -752,7 +752,7 @@ namespace FlexCel.Core
 
 	internal abstract class Callback : SpecialMessage
 	{
-		protected Callback(int EffectData, TracedNode ParsedValue, AuthorityFake ColonToken)
+		protected Callback(int EffectData, TParsedTokenKind ParsedValue, AuthorityFake ColonToken)
 			: base(EffectData, ParsedValue, ColonToken)
 		{	}
 
@@ -772,7 +772,7 @@ namespace FlexCel.Core
 
 	internal sealed class PersonOne : TwoExtension
 	{
-		internal PersonOne(TracedNode Secure, AuthorityFake RefNum)
+		internal PersonOne(TParsedTokenKind Secure, AuthorityFake RefNum)
 			: base(Secure, RefNum)
 		{	}
 
@@ -784,7 +784,7 @@ namespace FlexCel.Core
 
 	internal sealed class PingController : TwoExtension
 	{
-		internal PingController(TracedNode ConnectionPool, AuthorityFake TestCollection)
+		internal PingController(TParsedTokenKind ConnectionPool, AuthorityFake TestCollection)
 			: base(ConnectionPool, TestCollection)
 		{	}
 
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 
 	internal sealed class AstNode : TwoExtension
 	{
-		internal AstNode(TracedNode RequestGender, AuthorityFake Scopes)
+		internal AstNode(TParsedTokenKind RequestGender, AuthorityFake Scopes)
 			: base(RequestGender, Scopes)
 		{	}
 
@@ -822,7 +822,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldAccessor : TwoExtension
 	{
-		internal FieldAccessor(TracedNode IndexBounds, AuthorityFake Longitude)
+		internal FieldAccessor(TParsedTokenKind IndexBounds, AuthorityFake Longitude)
 			: base(IndexBounds, Longitude)
 		{	}
 
@@ -834,7 +834,7 @@ namespace FlexCel.Core
 
 	internal sealed class SslSettings : TwoExtension
 	{
-		internal SslSettings(TracedNode RouteIterator, AuthorityFake MiddleName)
+		internal SslSettings(TParsedTokenKind RouteIterator, AuthorityFake MiddleName)
 			: base(RouteIterator, MiddleName)
 		{	}
 
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 
 	internal sealed class SetExpr : PowerManagment
 	{
-		internal SetExpr(TracedNode SomeString, AuthorityFake CodeColumn)
+		internal SetExpr(TParsedTokenKind SomeString, AuthorityFake CodeColumn)
 			: base(SomeString, CodeColumn)
 		{	}
 
@@ -885,7 +885,7 @@ namespace FlexCel.Core
 
 	internal sealed class Assigner : SpecialMessage
 	{
-		internal Assigner(int FavoriteCheese, TracedNode Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
+		internal Assigner(int FavoriteCheese, TParsedTokenKind Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
 
 		internal override object AddSubscriber(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, TRangeAggregator CreatingStream, TEvalState HasStackTrace, TEvaluationId IsoDateUtc)
@@ -915,7 +915,7 @@ namespace FlexCel.Core
 
 	internal sealed class CodeAction : SpecialMessage
 	{
-		internal CodeAction(int DataPath, TracedNode ToPath, AuthorityFake InnerRoot)
+		internal CodeAction(int DataPath, TParsedTokenKind ToPath, AuthorityFake InnerRoot)
 			: base(DataPath, ToPath, InnerRoot)
 		{	}
 
@@ -963,7 +963,7 @@ namespace FlexCel.Core
 
 	internal sealed class LabelSym32 : SpecialMessage
 	{
-		internal LabelSym32(TracedNode HardwareId, AuthorityFake IsFire)
+		internal LabelSym32(TParsedTokenKind HardwareId, AuthorityFake IsFire)
 			: base(1, HardwareId, IsFire)
 		{	}
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class CV_PMFR32_NVMA : LessThanTest
 	{
-		internal CV_PMFR32_NVMA(TracedNode tokenId, int row1, int col1, bool row1Flag, bool col1Flag, int row2, int col2, bool row2Flag, bool col2Flag) : base(0, tokenId)
+		internal CV_PMFR32_NVMA(TParsedTokenKind tokenId, int row1, int col1, bool row1Flag, bool col1Flag, int row2, int col2, bool row2Flag, bool col2Flag) : base(0, tokenId)
 		{
 			this.SnXdata = row1;
 			// Columns are stored as short, and the checked cast throws on values that do not fit.

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CacheItem: JsonSerializer 
     {
-        internal CacheItem(TracedNode BindingParser, int NextRowKey, int Committed, bool InMemorySize, bool HasEquals, int NextTableName, int MaxDisplaySize, bool BuiltinType, bool ExitKindToken, AtomController AllModifiers): base(BindingParser, OnDelete(NextRowKey, InMemorySize, AllModifiers), GetDbCommand(Committed, HasEquals, AllModifiers), InMemorySize, HasEquals, OnDelete(NextTableName, BuiltinType, AllModifiers), GetDbCommand(MaxDisplaySize, ExitKindToken, AllModifiers), BuiltinType, ExitKindToken) {}
+        internal CacheItem(TParsedTokenKind BindingParser, int NextRowKey, int Committed, bool InMemorySize, bool HasEquals, int NextTableName, int MaxDisplaySize, bool BuiltinType, bool ExitKindToken, AtomController AllModifiers): base(BindingParser, OnDelete(NextRowKey, InMemorySize, AllModifiers), GetDbCommand(Committed, HasEquals, AllModifiers), InMemorySize, HasEquals, OnDelete(NextTableName, BuiltinType, AllModifiers), GetDbCommand(MaxDisplaySize, ExitKindToken, AllModifiers), BuiltinType, ExitKindToken) {}
         
         internal override int TestDivRem(int DateOfBirth, bool ImportAction, bool FieldOfView, int ColumnTemplate, int IsEditing)
         {
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		internal override void DeleteAsync() 
 		{
 			if (GetRowType()) return;
-			BloggerTab = (TracedNode)((int)BloggerTab + -2);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + -2);
 		}
         
         /// <summary>
@@ -44,7 +44,7 @@ namespace FlexCel.Core
         internal override CastExpression ModelDirective(int DerivedPerson, int ILStart, AtomController IsEndOfStream)
         {
             // The code is derived as in Model11, but starting one code higher.
-            var newStatusCode = (TracedNode)((byte)(int)CheckpointData + 37 - 45);
+            var newStatusCode = (TParsedTokenKind)((byte)(int)CheckpointData + 37 - 45);
             var NewEscalate = WriteLine ? Escalate : Test2Keys(Escalate + DerivedPerson, IsEndOfStream);
             var NewMethodMapKey = InsertModeImpl ? MethodMapKey : SetBatchSize(MethodMapKey + ILStart, IsEndOfStream);
             var NewBottomFiller = CbRange ? BottomFiller : Test2Keys(BottomFiller + DerivedPerson, IsEndOfStream);

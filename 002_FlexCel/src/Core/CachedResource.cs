@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CachedResource: SpecialMessage
 	{
-		internal CachedResource(int MinHistory, TracedNode WhitelistHosts, AuthorityFake OrderDetails)
+		internal CachedResource(int MinHistory, TParsedTokenKind WhitelistHosts, AuthorityFake OrderDetails)
 			:base(MinHistory, WhitelistHosts, OrderDetails)
 		{
 		}

@@ -10,11 +10,11 @@ namespace FlexCel.Core
         }
 
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.Unescape;
+                return TParsedTokenKind.Unescape;
             }
         }
 

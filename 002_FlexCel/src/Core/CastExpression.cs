@@ -24,9 +24,9 @@ namespace FlexCel.Core
 	{
 		internal abstract void DeleteAsync();
 
-		protected TracedNode BloggerTab;
+		protected TParsedTokenKind BloggerTab;
 
-		internal CastExpression(int NewListName, TracedNode UrlPrefix) :
+		internal CastExpression(int NewListName, TParsedTokenKind UrlPrefix) :
 			base(NewListName)
 		{
 			BloggerTab = UrlPrefix;
@@ -106,9 +106,9 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override TracedNode CheckpointData => BloggerTab;
+		internal override TParsedTokenKind CheckpointData => BloggerTab;
 
-		internal override TParsedToken ForController(TracedNode Levels, CustomNonce OrderDetails)
+		internal override TParsedToken ForController(TParsedTokenKind Levels, CustomNonce OrderDetails)
 		{
 			BloggerTab = Levels;
 			return this;
@@ -116,8 +116,8 @@ namespace FlexCel.Core
 
 		internal bool GetRowType()
 		{
-			TracedNode Write = TParsedToken.HasAggregates(BloggerTab);
-			return Write == TracedNode.Epochs || Write == TracedNode.ColorConverter || Write == TracedNode.VisualColumn || Write == TracedNode.AzureDirectory;
+			TParsedTokenKind Write = TParsedToken.HasAggregates(BloggerTab);
+			return Write == TParsedTokenKind.Epochs || Write == TParsedTokenKind.ColorConverter || Write == TParsedTokenKind.VisualColumn || Write == TParsedTokenKind.AzureDirectory;
 		}
 
 		internal override bool GetCursorPos(TParsedToken ResetPalette)

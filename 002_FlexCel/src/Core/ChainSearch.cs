@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ChainSearch: NamespaceEntry
 	{
-		internal ChainSearch(TracedNode identity, AuthorityFake context):
+		internal ChainSearch(TParsedTokenKind identity, AuthorityFake context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

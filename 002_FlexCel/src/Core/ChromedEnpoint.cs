@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ChromedEnpoint:PowerManagment
 	{
-		internal ChromedEnpoint(TracedNode Upper, AuthorityFake Axb):base(Upper, Axb) {}
+		internal ChromedEnpoint(TParsedTokenKind Upper, AuthorityFake Axb):base(Upper, Axb) {}
 		
 		/// <summary>
 		/// Converts radians to degrees: pi gives 180.

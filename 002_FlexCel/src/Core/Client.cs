@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class Client : SpecialMessage
 {
-	internal Client(int World, TracedNode Throttlers, AuthorityFake CodeManage): 
+	internal Client(int World, TParsedTokenKind Throttlers, AuthorityFake CodeManage): 
 		base(World, Throttlers, CodeManage) {}
 
 

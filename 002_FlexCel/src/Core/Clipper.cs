@@ -6,14 +6,14 @@ namespace FlexCel.Core
 {
 	internal sealed class Clipper: TParsedToken
 	{
-		private TracedNode ReferenceId;
+		private TParsedTokenKind ReferenceId;
 
-		internal Clipper(int IsAssembly, TracedNode NumericValue): base(IsAssembly)
+		internal Clipper(int IsAssembly, TParsedTokenKind NumericValue): base(IsAssembly)
 		{
 			ReferenceId = NumericValue;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get { return ReferenceId; }
 		}
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Changes the kind in place and returns this same instance, not a copy.
 		/// </summary>
-		internal override TParsedToken WhenLoop(TracedNode OnceProperties, RouteParameter Checkout)
+		internal override TParsedToken WhenLoop(TParsedTokenKind OnceProperties, RouteParameter Checkout)
 		{
 			ReferenceId = OnceProperties;
 			return this;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CollectionInfo : SpecialMessage
     {
-        internal CollectionInfo(TracedNode TheItems, AuthorityFake ProcessName)
+        internal CollectionInfo(TParsedTokenKind TheItems, AuthorityFake ProcessName)
             : base(2, TheItems, ProcessName)
         {
         }

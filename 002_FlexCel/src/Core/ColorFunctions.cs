@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	internal sealed class Customer : SymWriter
 	{
 	
-		internal Customer(TracedNode TestContext, AuthorityFake Bootstrapper):
+		internal Customer(TParsedTokenKind TestContext, AuthorityFake Bootstrapper):
 			base(TestContext, Bootstrapper)
 		{}
 		
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 	internal sealed class ObjectDef : SymWriter
 	{
 
-				internal ObjectDef(TracedNode StartDate, AuthorityFake ButtonText):
+				internal ObjectDef(TParsedTokenKind StartDate, AuthorityFake ButtonText):
 			base(StartDate, ButtonText)
 		{}
 

@@ -35,11 +35,11 @@ namespace FlexCel.Core
             return OnDispose(ContainerType, o);
         }
 
-        internal override TracedNode CommandNames
-        { get { return TracedNode.Definition; } }
+        internal override TParsedTokenKind CommandNames
+        { get { return TParsedTokenKind.Definition; } }
 
-        internal override TracedNode Memento
-        { get { return TracedNode.Definition; } }
+        internal override TParsedTokenKind Memento
+        { get { return TParsedTokenKind.Definition; } }
 
         internal override TParsedToken TestNoLock()
         { return new CombinerFunc(FieldNotMapped); }

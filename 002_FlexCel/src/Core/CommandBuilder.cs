@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CommandBuilder : SpecialMessage
     {
-        internal CommandBuilder(TracedNode kind, AuthorityFake file)
+        internal CommandBuilder(TParsedTokenKind kind, AuthorityFake file)
             : base(2, kind, file)
         {
         }

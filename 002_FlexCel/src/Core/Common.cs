@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region Common
 
-		internal Common(TracedNode MessageVersion, AuthorityFake DummyParameter)
+		internal Common(TParsedTokenKind MessageVersion, AuthorityFake DummyParameter)
 			: base(1, MessageVersion, DummyParameter)
 		{}
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override TracedNode TypeMap { get { return TracedNode.Stopped; } }
+        internal override TParsedTokenKind TypeMap { get { return TParsedTokenKind.Stopped; } }
         /// <summary>
         /// Equal only to another CompileSass with both coordinates matching and base equality.
         /// </summary>

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal CompiledMethod(int offset, TracedNode autoSearchKey, AuthorityFake matchString)
+        internal CompiledMethod(int offset, TParsedTokenKind autoSearchKey, AuthorityFake matchString)
             : base(offset, autoSearchKey, matchString)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class Compiler(
     int argumentCount,
-    TracedNode node,
+    TParsedTokenKind node,
     AuthorityFake authority)
     : SpecialMessage(argumentCount, node, authority)
 {

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal ConfirmOrder(int startingLine, TracedNode page, AuthorityFake id)
+        internal ConfirmOrder(int startingLine, TParsedTokenKind page, AuthorityFake id)
             : base(startingLine, page, id)
         {
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	sealed class Connection: SpecialMessage
 	{
 
-		internal Connection(TracedNode errorReporting, AuthorityFake cbAbstract)
+		internal Connection(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class ConnectionEx : RootAuto
 	{
 
-        internal ConnectionEx(TracedNode InProc, AuthorityFake DontFragment)
+        internal ConnectionEx(TParsedTokenKind InProc, AuthorityFake DontFragment)
             : base(InProc, DontFragment)
         {
         }

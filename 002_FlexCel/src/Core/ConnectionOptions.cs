@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class SendOverHttp : SpecialMessage
 	{
 		#region Constructors
-		internal SendOverHttp(int Option, TracedNode UserAccount, AuthorityFake DefaultWindow): base(Option, UserAccount, DefaultWindow){}
+		internal SendOverHttp(int Option, TParsedTokenKind UserAccount, AuthorityFake DefaultWindow): base(Option, UserAccount, DefaultWindow){}
 		#endregion
 	
 		internal override object AddSubscriber(TParsedTokenList TextAlignients, TFormulaCellContext Menu, TRangeAggregator PostRenderPage, TEvalState ThumbnailPath, TEvaluationId KeyAlts)
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 	internal sealed class MacNewLine : SpecialMessage
 	{
 		#region Constructors
-		internal MacNewLine(int MAX113, TracedNode Commuting, AuthorityFake NodeType): base(MAX113, Commuting, NodeType){}
+		internal MacNewLine(int MAX113, TParsedTokenKind Commuting, AuthorityFake NodeType): base(MAX113, Commuting, NodeType){}
 		#endregion
 	
 		internal override object AddSubscriber(TParsedTokenList Style, TFormulaCellContext ReturnErr, TRangeAggregator AllRecordsProcessed, TEvalState AllRecords, TEvaluationId SendFlags)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ConsoleDriver : PersonalInfo
     {
-        internal ConsoleDriver(TracedNode funcDef, AuthorityFake tokenClass)
+        internal ConsoleDriver(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(3, funcDef, tokenClass)
         {
         }

@@ -412,11 +412,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.SecretUri;
+				return TParsedTokenKind.SecretUri;
 			}
 		}
 		#endregion
@@ -470,12 +470,12 @@ namespace FlexCel.Core
 	internal class UpdateReason: TParsedToken
 	{
 		#region Variables
-		private readonly TracedNode FH;
+		private readonly TParsedTokenKind FH;
 		private readonly object[,] _dataToLog;
 		#endregion
 
 		#region Constructors
-		internal UpdateReason(TracedNode el, object[,] ht): base(0)
+		internal UpdateReason(TParsedTokenKind el, object[,] ht): base(0)
 		{
 			FH = el;
 			_dataToLog = ht;
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -496,7 +496,7 @@ namespace FlexCel.Core
 		/// Returns itself when the token kind is unchanged; otherwise it returns a new instance
 		/// that shares the same array.
 		/// </summary>
-		internal override TParsedToken ConditionalOr(TracedNode rd, HttpEncoder secrecy)
+		internal override TParsedToken ConditionalOr(TParsedTokenKind rd, HttpEncoder secrecy)
 		{
 			if (FH == rd) return this;
 			return new UpdateReason(rd, _dataToLog);
@@ -568,11 +568,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Counters;
+				return TParsedTokenKind.Counters;
 			}
 		}
 		#endregion
@@ -604,11 +604,11 @@ namespace FlexCel.Core
 
 		#region Properties
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.UndoGroup;
+				return TParsedTokenKind.UndoGroup;
 			}
 		}
 		#endregion
@@ -644,11 +644,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.EncodingLookup;
+				return TParsedTokenKind.EncodingLookup;
 			}
 		}
 		#endregion
@@ -682,11 +682,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Ordinal;
+				return TParsedTokenKind.Ordinal;
 			}
 		}
 		#endregion
@@ -726,11 +726,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.CascadeMode;
+				return TParsedTokenKind.CascadeMode;
 			}
 		}
 		#endregion
@@ -759,11 +759,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.TypeTable;
+				return TParsedTokenKind.TypeTable;
 			}
 		}
 		#endregion
@@ -794,11 +794,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Synchronous;
+				return TParsedTokenKind.Synchronous;
 			}
 		}
 		#endregion

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal class ContentType : SpecialMessage
     {
-        internal ContentType(int LegacyPathFormat, TracedNode ChildState, AuthorityFake HasAdditions)
+        internal ContentType(int LegacyPathFormat, TParsedTokenKind ChildState, AuthorityFake HasAdditions)
             : base(LegacyPathFormat, ChildState, HasAdditions)
         {
         }

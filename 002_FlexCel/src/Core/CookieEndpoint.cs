@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CookieEndpoint: SpecialMessage
 	{
-        internal CookieEndpoint(int IsCount, TracedNode IsByRef, AuthorityFake IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
+        internal CookieEndpoint(int IsCount, TParsedTokenKind IsByRef, AuthorityFake IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
 		{
 		}
 

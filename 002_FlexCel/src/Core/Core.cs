@@ -100,13 +100,13 @@ namespace FlexCel.Core
                 TOperator.EQ => ArrayShape.UnaryMinus,
                 TOperator.LT => ChainsawTarget.LogPath,
                 TOperator.GT => TypeAndMethods.PixAutoHide,
-                _ => new SubItemDto(2, (TracedNode)(byte)((int)ErrorStream))
+                _ => new SubItemDto(2, (TParsedTokenKind)(byte)((int)ErrorStream))
             };
         /// <summary>
         /// Builds the function-call token for a built-in function. AttemptedValue, Func and
         /// Streamable are passed through unchanged to whichever path produces the result.
         /// </summary>
-        public static SpecialMessage AddSetting(TracedNode AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
+        public static SpecialMessage AddSetting(TParsedTokenKind AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
         {
             SpecialMessage result;
 
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         /// rather than throwing. Some classes take FindAppData and some do not; for those that do
         /// not, the byte is dropped.
         /// </summary>
-        private static SpecialMessage ModelDirective(TracedNode ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
+        private static SpecialMessage ModelDirective(TParsedTokenKind ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
             Func.Assignment.ThreeSection switch
             {
                 0 => new Sorted(FindAppData, ShouldBeMapped, Func),
@@ -496,11 +496,11 @@ namespace FlexCel.Core
         /// <summary>
         /// The token kind is the same for both true and false; only NewState tells them apart.
         /// </summary>
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.Subject;
+                return TParsedTokenKind.Subject;
             }
         }
 

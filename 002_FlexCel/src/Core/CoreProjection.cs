@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal abstract class CoreProjection : SpecialMessage
     {
-        protected CoreProjection(TracedNode Gender, AuthorityFake IsOnce)
+        protected CoreProjection(TParsedTokenKind Gender, AuthorityFake IsOnce)
             : base (1, Gender, IsOnce)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class CredentialType: DockObject
     {
-        internal CredentialType(TracedNode conditionType, AuthorityFake eventReaderEof):
+        internal CredentialType(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		CryptoKey(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.DataWriter;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.DataWriter;
 
 		#region Ordering Members
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CurvesData : DisplayHelper
     {
-        internal CurvesData(TracedNode kind, AuthorityFake file)
+        internal CurvesData(TParsedTokenKind kind, AuthorityFake file)
             : base(4, kind, file) { }
 
         internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CustomFrame : SpecialMessage
     {
-        public CustomFrame(int aId, TracedNode aMain, AuthorityFake aGetFile)
+        public CustomFrame(int aId, TParsedTokenKind aMain, AuthorityFake aGetFile)
             : base(aId, aMain, aGetFile)
         {
         }

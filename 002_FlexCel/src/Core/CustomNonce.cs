@@ -12,12 +12,12 @@ namespace FlexCel.Core
 			TargetThread = new MutexProtector();
         }
 
-        internal bool ValidateUrl(int configsJson, TracedNode commitIdIndex, int commitsRate, out SpecialMessage message)
+        internal bool ValidateUrl(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, out SpecialMessage message)
 		{
 			return BufferStream.TryGetValue(new EvalReader(configsJson, commitIdIndex, commitsRate), out message);
 		}
 
-		internal void SkipEOL(int configsJson, TracedNode commitIdIndex, int commitsRate, SpecialMessage message)
+		internal void SkipEOL(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, SpecialMessage message)
 		{
 			// Once more than 1024 entries exist the whole cache is dropped rather than evicting
 			// single ones.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
     internal sealed class DataElement : SpecialMessage
     {
-                internal DataElement(int ShortName, TracedNode TargetKeyword, AuthorityFake Layouts):
+                internal DataElement(int ShortName, TParsedTokenKind TargetKeyword, AuthorityFake Layouts):
             base(ShortName, TargetKeyword, Layouts)
         {}
 

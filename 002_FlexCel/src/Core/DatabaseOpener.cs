@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	internal sealed class DatabaseOpener : SpecialMessage
 	{
-		internal DatabaseOpener(TracedNode node, AuthorityFake info)
+		internal DatabaseOpener(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class WidgetId: SpecialMessage
 	{
-		internal WidgetId(int minVersion, TracedNode trace, AuthorityFake sparklyPinata)
+		internal WidgetId(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BranchesSample: SpecialMessage
 	{
-		internal BranchesSample(int minVersion, TracedNode trace, AuthorityFake sparklyPinata)
+		internal BranchesSample(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}

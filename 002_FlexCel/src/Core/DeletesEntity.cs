@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		DeletesEntity(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.HighAscii;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.HighAscii;
 
 		#region Comparison Members
 

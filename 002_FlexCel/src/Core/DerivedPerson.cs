@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DerivedPerson: VNodeState
 	{
-		internal DerivedPerson(TracedNode MsDateUtc, AuthorityFake Placement):
+		internal DerivedPerson(TParsedTokenKind MsDateUtc, AuthorityFake Placement):
 			base(2, MsDateUtc, Placement)
 		{
 		}

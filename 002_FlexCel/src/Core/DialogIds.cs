@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DialogIds: SpecialMessage
 	{
-		internal DialogIds(TracedNode retValCorrect, AuthorityFake modules)
+		internal DialogIds(TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(1, retValCorrect, modules)
 		{
 		}

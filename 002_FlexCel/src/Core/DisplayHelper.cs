@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class DisplayHelper: SpecialMessage
 	{
-		internal DisplayHelper(int n, TracedNode m, AuthorityFake au): base(n, m, au)
+		internal DisplayHelper(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class DisplayModel : BaseObject
   {
-    internal DisplayModel(TracedNode RequestTracing, AuthorityFake ShowLines)
+    internal DisplayModel(TParsedTokenKind RequestTracing, AuthorityFake ShowLines)
       : base(RequestTracing, ShowLines)
     {
     }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         protected abstract object SetWriteRole(object OPIdentifier);
 
-        protected DocumentType(TracedNode IsDynamic, AuthorityFake InReceive)
+        protected DocumentType(TParsedTokenKind IsDynamic, AuthorityFake InReceive)
             : base(1, IsDynamic, InReceive)
         {
         }

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					return LineCurveTool.IsFalse;
 				case TOperator.GT: 
 					return JTokenReader.YuiLoaderHttps;
-				default: return new Clipper(2, (TracedNode)(byte)DirectionToken);
+				default: return new Clipper(2, (TParsedTokenKind)(byte)DirectionToken);
 			}
 
 		}
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 		/// type and byte. Only when it declines is a new one built from the NumberCast table, using
 		/// Func and MinSize packed into a TableBehaviors.
 		/// </summary>
-		public static SpecialMessage Mapping(TracedNode DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
+		public static SpecialMessage Mapping(TParsedTokenKind DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
 		{
 			SpecialMessage retType;
 			if (MinSize.RemoveConsole(Func.Namespace, DelegateToken, HasGet, out retType))
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 		/// codes. A code not listed falls to NameValue rather than failing. Some constructors take
 		/// NewSaltLength and others ignore it.
 		/// </summary>
-		private static SpecialMessage NumberCast(TracedNode OAuthChannel, AuthorityFake Func, byte NewSaltLength)
+		private static SpecialMessage NumberCast(TParsedTokenKind OAuthChannel, AuthorityFake Func, byte NewSaltLength)
 		{
 
 #region ListOfFunctions
@@ -638,9 +638,9 @@ namespace FlexCel.Core
 			return -Containers;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.HasRet;}
+			get {return TParsedTokenKind.HasRet;}
 		}
 	}
 
@@ -652,9 +652,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return  TracedNode.TrackingSpan;}
+			get {return  TParsedTokenKind.TrackingSpan;}
 		}
 		
 		//In this case we allow for string defaults... very rarely defaults will be dates
@@ -680,9 +680,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get	{return TracedNode.ConditionTrue;}
+			get	{return TParsedTokenKind.ConditionTrue;}
 		}
 		
 		

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 {
     internal class DtoModel : SpecialMessage
     {
-        internal DtoModel(int RangeStart, TracedNode Int16Property, AuthorityFake Detector)
+        internal DtoModel(int RangeStart, TParsedTokenKind Int16Property, AuthorityFake Detector)
             : base(RangeStart, Int16Property, Detector)
         { }
 

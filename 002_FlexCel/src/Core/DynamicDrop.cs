@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		internal bool Ldvirtftn;
 		internal bool KillCursors;
 
-		internal DynamicDrop(TracedNode ChildSpaces, int DoubleProperty, int IsAllDay, bool ServerCount, bool IsLinkMetaData, int TypeCharacter, int Statement, bool LastWarning, bool CanToggle)
+		internal DynamicDrop(TParsedTokenKind ChildSpaces, int DoubleProperty, int IsAllDay, bool ServerCount, bool IsLinkMetaData, int TypeCharacter, int Statement, bool LastWarning, bool CanToggle)
 			: base(0, ChildSpaces)
 		{
 			ErrorMessage = DoubleProperty;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			if (GetRowType()) return;
 			// Moving the token kind up by 6 marks this area as an invalid reference, which the
 			// BuildIntroCard guards above then detect.
-			BloggerTab = (TracedNode)((int)BloggerTab + 6);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 6);
 		}
 		internal void MakeResult(int CancelRoute, int AllEndpoints, int ZipCode, bool KeyContainer)
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class DynamicSchema : SpecialMessage
     {
-        internal DynamicSchema(int VisibleFlag, TracedNode Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
+        internal DynamicSchema(int VisibleFlag, TParsedTokenKind Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 
         internal override object AddSubscriber(TParsedTokenList IsDelegate, TFormulaCellContext ObjectName, TRangeAggregator OutStream, TEvalState CodeEditor,
             TEvaluationId Customers)

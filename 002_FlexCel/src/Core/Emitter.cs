@@ -30,11 +30,11 @@ namespace FlexCel.Core
             return (o.LatestElement == LatestElement);
         }
 
-        internal override TracedNode ValueUser
+        internal override TParsedTokenKind ValueUser
         {
             get
             {
-                return TracedNode.Label5;
+                return TParsedTokenKind.Label5;
             }
         }
 

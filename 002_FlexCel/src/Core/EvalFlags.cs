@@ -11,11 +11,11 @@ namespace FlexCel.Core
 
 		private EvalFlags():base(2){}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get 
 			{
-				return TracedNode.ImportedTypes;
+				return TParsedTokenKind.ImportedTypes;
 			}
 		}
 

@@ -6,10 +6,10 @@ namespace FlexCel.Core
     internal struct EvalReader
     {
         public int ConfigsJson;
-        public TracedNode CommitIdIndex;
+        public TParsedTokenKind CommitIdIndex;
         public int CommitsRate;
 
-        public EvalReader(int configsJson, TracedNode commitIdIndex, int commitsRate)
+        public EvalReader(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate)
         {
             ConfigsJson = configsJson;
             CommitIdIndex = commitIdIndex;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class BsonProperty : SpecialMessage
 	{
 		#region Constructor
-		internal BsonProperty(int IsListening, TracedNode TestContext, AuthorityFake Transaction) :
+		internal BsonProperty(int IsListening, TParsedTokenKind TestContext, AuthorityFake Transaction) :
 			base(IsListening, TestContext, Transaction) {}
 		#endregion
 

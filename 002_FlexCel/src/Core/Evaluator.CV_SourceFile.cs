@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class CV_SourceFile : SpecialMessage
 	{
 		#region Constructor
-		internal CV_SourceFile(int LengthInMeters, TracedNode Logging, AuthorityFake PackageName) : 
+		internal CV_SourceFile(int LengthInMeters, TParsedTokenKind Logging, AuthorityFake PackageName) : 
 			base(LengthInMeters, Logging, PackageName) {}	
 		#endregion
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	sealed class IsMasterResult : SpecialMessage
 	{
 		#region Constructor
-		internal IsMasterResult(int AllowDropOrder, TracedNode IncludeDeleted, AuthorityFake IsInDesignTool) :
+		internal IsMasterResult(int AllowDropOrder, TParsedTokenKind IncludeDeleted, AuthorityFake IsInDesignTool) :
 			base(AllowDropOrder, IncludeDeleted, IsInDesignTool) {}
 		#endregion
 

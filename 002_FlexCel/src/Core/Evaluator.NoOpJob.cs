@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class NoOpJob : ResolveFlags
 	{
 		#region Constructor
-		internal NoOpJob(int Megaphone, TracedNode RequestOptions, AuthorityFake TotalBytes) :
+		internal NoOpJob(int Megaphone, TParsedTokenKind RequestOptions, AuthorityFake TotalBytes) :
 			base(Megaphone, RequestOptions, TotalBytes) {}	
 		#endregion
 

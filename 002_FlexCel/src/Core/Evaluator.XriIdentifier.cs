@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	sealed class XriIdentifier : ListLayoutAuto
 	{
 		#region Constructor
-		internal XriIdentifier(int TypeRequested, TracedNode Steppers, AuthorityFake LazyLoading) :
+		internal XriIdentifier(int TypeRequested, TParsedTokenKind Steppers, AuthorityFake LazyLoading) :
 			base(TypeRequested, Steppers, LazyLoading) {}
 		#endregion
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventFilter : LineManager
     {
-        internal EventFilter(TracedNode ContainerName, AuthorityFake BoolPrimitive)
+        internal EventFilter(TParsedTokenKind ContainerName, AuthorityFake BoolPrimitive)
             : base(ContainerName, BoolPrimitive)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class EventLogTarget: SpecialMessage
 	{		
-		internal EventLogTarget(int Libexec, TracedNode IsPointer, AuthorityFake RegisterUrl)
+		internal EventLogTarget(int Libexec, TParsedTokenKind IsPointer, AuthorityFake RegisterUrl)
 			: base(Libexec, IsPointer, RegisterUrl)
 		{
 		}

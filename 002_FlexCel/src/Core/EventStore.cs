@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class EventStore: SpecialMessage
 	{		
-		internal EventStore(int IsExpanded, TracedNode HasContent, AuthorityFake EmptySubject)
+		internal EventStore(int IsExpanded, TParsedTokenKind HasContent, AuthorityFake EmptySubject)
 			: base(IsExpanded, HasContent, EmptySubject)
 		{
 		}

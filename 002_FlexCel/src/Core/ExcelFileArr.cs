@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 	internal sealed class PostUserData : SpecialMessage
 	{
-		internal PostUserData(int argCount, TracedNode node, AuthorityFake info)
+		internal PostUserData(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)
 		{
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal bool Dockable;
 		internal bool HasYOffset;
 
-		internal ExceptionInfo(TracedNode ImportsClauses, int IsThreadSafe, int AnotherThing, bool DefaultCreator, bool OnDeserialized, int FooBar, int GREETING, bool Relatives, bool EnableSsl):
+		internal ExceptionInfo(TParsedTokenKind ImportsClauses, int IsThreadSafe, int AnotherThing, bool DefaultCreator, bool OnDeserialized, int FooBar, int GREETING, bool Relatives, bool EnableSsl):
 			base(0, ImportsClauses)
 		{
 			OrgRead = IsThreadSafe;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		internal override void DeleteAsync()
 		{
 			if (GetRowType()) return;
-			BloggerTab = (TracedNode)((int)BloggerTab + 6);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 6);
 		}
 		
 	

@@ -33,11 +33,11 @@ namespace FlexCel.Core
 			return ad.FileNames == this.FileNames;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Metadata;
+				return TParsedTokenKind.Metadata;
 			}
 		}
 

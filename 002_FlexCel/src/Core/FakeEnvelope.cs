@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	{
 		internal int DataFlowTasks;
 
-		internal FakeEnvelope(TracedNode Value2, int Descriptor, int IsForwardRef, int GlobalLock, bool TheGuid2, bool IsInteger)
+		internal FakeEnvelope(TParsedTokenKind Value2, int Descriptor, int IsForwardRef, int GlobalLock, bool TheGuid2, bool IsInteger)
 			: base(Value2, IsForwardRef, GlobalLock, TheGuid2, IsInteger) { DataFlowTasks = Descriptor; }
 
 		#region Abstract Methods
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 
 		internal bool AssignAliases(ExcelFile UpdateMillis, string Binding)
 		{
-			if (BloggerTab != TracedNode.Navigator) return false;
+			if (BloggerTab != TParsedTokenKind.Navigator) return false;
 
 			UpdateMillis.AllTriggers(DataFlowTasks, out bool isRow, out string sheet1, out string sheet2, out string sheet3);
 			// Only a column name on a single sheet that matches Binding qualifies.
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			if (GetRowType()) return;
 			// Moving the token kind up by 2 marks this reference as invalid, unlike the 6 used for
 			// areas.
-			BloggerTab = (TracedNode)((int)BloggerTab + 2);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 2);
 		}
 
 		internal override TParsedToken TestNoLock()
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 	internal sealed class SparkleBubbles : FakeEnvelope
 	{
 
-		internal SparkleBubbles(TracedNode Install, int Output, int IntRange, int UnderlyingType, bool CodeMappings, bool ValueString, ReaderChain RandomGuid)
+		internal SparkleBubbles(TParsedTokenKind Install, int Output, int IntRange, int UnderlyingType, bool CodeMappings, bool ValueString, ReaderChain RandomGuid)
 			: base(Install, Output, Test1x1x0(IntRange, CodeMappings, RandomGuid), LoadArgs(UnderlyingType, ValueString, RandomGuid), CodeMappings, ValueString) { }
 
 		#region Abstract Methods
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 
 	internal sealed class UIModes : FactoryHelper
 	{
-		internal UIModes(TracedNode Navigate, int Conference, int GREETING, int HandlerDef, bool Params, bool FSyncTrue, int InnerSteps, int PersistNull, bool RetentionDays, bool IsInvalid, ReaderChain RemoteUsername)
+		internal UIModes(TParsedTokenKind Navigate, int Conference, int GREETING, int HandlerDef, bool Params, bool FSyncTrue, int InnerSteps, int PersistNull, bool RetentionDays, bool IsInvalid, ReaderChain RemoteUsername)
 			: base(Navigate, Conference, Test1x1x0(GREETING, Params, RemoteUsername), LoadArgs(HandlerDef, FSyncTrue, RemoteUsername), Params, FSyncTrue, Test1x1x0(InnerSteps, RetentionDays, RemoteUsername), LoadArgs(PersistNull, IsInvalid, RemoteUsername), RetentionDays, IsInvalid) { }
 
 		#region Abstract Methods

@@ -38,14 +38,14 @@ namespace FlexCel.Core
 			return ReferenceEquals(token.FValue, FValue);
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get {return TracedNode.Cached;}
+			get {return TParsedTokenKind.Cached;}
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get {return TracedNode.Cached;}
+			get {return TParsedTokenKind.Cached;}
 		}
 
 		internal override TParsedToken TestNoLock()

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FancyReader : PowerManagment
     {
-        internal FancyReader(TracedNode RecoveryResult, AuthorityFake VimBufferData)
+        internal FancyReader(TParsedTokenKind RecoveryResult, AuthorityFake VimBufferData)
             : base(RecoveryResult, VimBufferData)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     abstract internal class FaqUtterances: SpecialMessage
     {
-        protected FaqUtterances(int BeginRegex, TracedNode ErrorStream, AuthorityFake AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
+        protected FaqUtterances(int BeginRegex, TParsedTokenKind ErrorStream, AuthorityFake AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
         {
         }
 

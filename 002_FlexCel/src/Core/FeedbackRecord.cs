@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FeedbackRecord: SpecialMessage
 	{
-	internal FeedbackRecord(TracedNode identity, AuthorityFake context)
+	internal FeedbackRecord(TParsedTokenKind identity, AuthorityFake context)
 		: base(1, identity, context){}
 
      internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class CacheDecorator : SpecialMessage
 	{	
-        internal CacheDecorator(TracedNode aRuntime, AuthorityFake aCIL)
+        internal CacheDecorator(TParsedTokenKind aRuntime, AuthorityFake aCIL)
             : base(3, aRuntime, aCIL) 
 		{
 		}
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 
 	internal sealed class SimpleUri: ParseMode
 	{
-		internal SimpleUri(TracedNode aRuntime, AuthorityFake aCIL)
+		internal SimpleUri(TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 	
 	internal sealed class AdhocOutliner : MultiPointData
 	{
-        internal AdhocOutliner(TracedNode aRuntime, AuthorityFake aCIL) 
+        internal AdhocOutliner(TParsedTokenKind aRuntime, AuthorityFake aCIL) 
 			: base(aRuntime, aCIL) 
 		{
 		}
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 		
 	internal class FixedTextChunk: SpecialMessage
 	{	
-		internal FixedTextChunk(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+		internal FixedTextChunk(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -382,7 +382,7 @@ namespace FlexCel.Core
         protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, TEvalState aActionName, TEvaluationId aRouteData);
 		protected abstract object ImportRegex(object[,] aPlotBand1, object SignedId, int aWidth, bool UseV1Md5);
 		
-		internal TypeMapFactory(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+		internal TypeMapFactory(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 	
 	internal sealed class EnumSpec : SpecialMessage
 	{
-		internal EnumSpec(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+		internal EnumSpec(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -518,7 +518,7 @@ namespace FlexCel.Core
 	
 	internal sealed class LeafCmplx64: MockPipelines
 	{
-        internal LeafCmplx64(TracedNode aRuntime, AuthorityFake aCIL)
+        internal LeafCmplx64(TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
@@ -565,7 +565,7 @@ namespace FlexCel.Core
 	
 	internal sealed class ReturnOrigin : ParseMode
 	{
-		internal ReturnOrigin(TracedNode aRuntime, AuthorityFake aCIL)
+		internal ReturnOrigin(TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(3, aRuntime, aCIL) 
 		{
 		}
@@ -588,7 +588,7 @@ namespace FlexCel.Core
 	
 	internal sealed class AddressType : LessCompiler
 	{
-		internal AddressType(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+		internal AddressType(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -651,7 +651,7 @@ namespace FlexCel.Core
 
 	internal abstract class ModelWithGuid: SpecialMessage
 	{
-		protected ModelWithGuid(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+		protected ModelWithGuid(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -709,7 +709,7 @@ namespace FlexCel.Core
 	
 	internal sealed class MvxBindingMode: ModelWithGuid
 	{
-        internal MvxBindingMode(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
+        internal MvxBindingMode(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -743,7 +743,7 @@ namespace FlexCel.Core
 	
 	internal sealed class Scanline: HashSetList
 	{
-        internal Scanline(TracedNode aRuntime, AuthorityFake aCIL)
+        internal Scanline(TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aRuntime, aCIL) 
 		{
 		}

@@ -49,11 +49,11 @@ namespace FlexCel.Core
 
 			return (double)vd.TriggersByKey == (double)TriggersByKey;
 		}
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{ 
 			get
 			{
-				return TracedNode.IsDropped;
+				return TParsedTokenKind.IsDropped;
 			}
 		}
 		internal double AddOrOverwrite()
@@ -87,11 +87,11 @@ namespace FlexCel.Core
 
 			return page.MessageBuffer == MessageBuffer;
 		}
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{ 
 			get
 			{
-				return TracedNode.OriginalAssets;
+				return TParsedTokenKind.OriginalAssets;
 			}
 		}
 		internal double ResetMode()
@@ -129,11 +129,11 @@ namespace FlexCel.Core
 
 			return ib.ResponseCodec == ResponseCodec;
 		}
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{ 
 			get
 			{
-				return TracedNode.HandlePadding;
+				return TParsedTokenKind.HandlePadding;
 			}
 		}
 		internal TFlxFormulaErrorValue ConvertToChar()
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 	internal class IndexHelper: Sdfsdf
 	{
 		private IndexHelper():base(0){}
-		internal override TracedNode CheckpointData {get {return TracedNode.Milestone;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.Milestone;}}
 		internal override object AddSubscriber(TParsedTokenList Evening, TFormulaCellContext DateTimeN, TRangeAggregator LastModified, TEvalState RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
 		internal static readonly IndexHelper Always = new IndexHelper();
 	}
@@ -160,20 +160,20 @@ namespace FlexCel.Core
 	#region StatsContainer
 	internal class StatsContainer: TParsedToken
 	{
-		private readonly TracedNode StdOut;
+		private readonly TParsedTokenKind StdOut;
 		private readonly object[,] TheDisplayName;
-		internal StatsContainer(TracedNode StreetNumber, object[,] LastYYValue):base(0)
+		internal StatsContainer(TParsedTokenKind StreetNumber, object[,] LastYYValue):base(0)
 		{
 			this.StdOut = StreetNumber;
 			this.TheDisplayName = LastYYValue;
 		}
-		internal override TracedNode CheckpointData {get {return StdOut;}}
+		internal override TParsedTokenKind CheckpointData {get {return StdOut;}}
 
 		/// <summary>
 		/// Returns a new token that shares the same array rather than changing StdOut, so other
 		/// holders of this instance keep their kind.
 		/// </summary>
-		internal override TParsedToken ForController(TracedNode ExprClassName, CustomNonce QualifiedName)
+		internal override TParsedToken ForController(TParsedTokenKind ExprClassName, CustomNonce QualifiedName)
 		{
 			if (StdOut == ExprClassName)
 				return this;
@@ -416,14 +416,14 @@ namespace FlexCel.Core
 	internal sealed class GrandChild: ContainsASrc
 	{
 		private GrandChild(): base(1){}
-		internal override TracedNode CheckpointData {get {return TracedNode.CopyIdMismatch;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.CopyIdMismatch;}}
 		protected override object NestedAwait(double PageBytes, double Surface) {return PageBytes / 100;}
 		internal static readonly GrandChild Summary = new GrandChild();
 	}
 	internal sealed class CaretData: ContainsASrc
 	{
 		private CaretData(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.DefaultMod;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.DefaultMod;}}
 
 		protected override object NestedAwait(double Nested, double ADateTime) {return Math.Pow(ADateTime, Nested);}
 		internal static readonly CaretData NewPageBlob = new CaretData();
@@ -431,7 +431,7 @@ namespace FlexCel.Core
 	internal sealed class UpdateHelper: ContainsASrc
 	{
 		private UpdateHelper(): base(1){}
-		internal override TracedNode CheckpointData {get {return TracedNode.ReplaceWith;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.ReplaceWith;}}
 		protected override object NestedAwait(double CustomErrors, double Member2) {return -CustomErrors;}
 		internal static readonly UpdateHelper MainQueue = new UpdateHelper();
 	}
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 	internal sealed class FakeController: Sdfsdf
 	{
 		private FakeController(): base(1){}
-		internal override TracedNode CheckpointData {get {return TracedNode.FalseBlock;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.FalseBlock;}}
 		internal override object AddSubscriber(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, TRangeAggregator NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
 		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, TEvalState HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 	internal sealed class PixelOp: ContainsASrc
 	{
 		private PixelOp(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.GoogleBase;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.GoogleBase;}}
 
 		protected override object NestedAwait(double TypeIsArray, double DefaultRadius2) {return TypeIsArray + DefaultRadius2;}
 		internal static readonly PixelOp FormPost = new PixelOp();
@@ -458,7 +458,7 @@ namespace FlexCel.Core
 	internal sealed class NewsSkillState: ContainsASrc
 	{
 		private NewsSkillState(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.EventMessage;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.EventMessage;}}
 
 		protected override object NestedAwait(double DesiredHeight, double IsEndTag) {return (-DesiredHeight) + IsEndTag;}
 		internal static readonly NewsSkillState Feature = new NewsSkillState();
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 	internal sealed class CompileHogan: ContainsASrc
 	{
 		private CompileHogan(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.Field0;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.Field0;}}
 
 		protected override object NestedAwait(double StagedEvents, double ServiceCtor) {return StagedEvents * ServiceCtor;}
 		internal static readonly CompileHogan Chunk = new CompileHogan();
@@ -474,7 +474,7 @@ namespace FlexCel.Core
 	internal sealed class PlacedSurface: ContainsASrc
 	{
 		private PlacedSurface(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.RouteData;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.RouteData;}}
 
 		protected override object NestedAwait(double IsOrganizer, double ErrorException) {if (IsOrganizer == 0) return TFlxFormulaErrorValue.ErrDiv0; return ErrorException / IsOrganizer;}
 		internal static readonly PlacedSurface AddMore = new PlacedSurface();
@@ -586,7 +586,7 @@ namespace FlexCel.Core
 	internal sealed class TypeInference: GeoJson
 	{
 		private TypeInference(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.InequalityRole;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.InequalityRole;}}
 		/// <summary>
 		/// True only when the comparison result is zero.
 		/// </summary>
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class AjaxController: GeoJson
 	{
 		private AjaxController(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.ResponseFlags;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.ResponseFlags;}}
 		/// <summary>
 		/// True when the comparison result is zero or negative.
 		/// </summary>
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 	internal sealed class BpRelSym32: GeoJson
 	{
 		private BpRelSym32(): base(2){}
-		internal override TracedNode CheckpointData {get {return TracedNode.INTERR;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.INTERR;}}
 		/// <summary>
 		/// True when the comparison result is zero or positive.
 		/// </summary>
@@ -617,11 +617,11 @@ namespace FlexCel.Core
 	#region MenuAuto
 	internal abstract class MenuAuto: TParsedToken
 	{
-		protected TracedNode IpRight;
+		protected TParsedTokenKind IpRight;
 
 		internal abstract void DeleteAsync();
 
-		internal MenuAuto(int OpeningBracket, TracedNode TodayLower):base(OpeningBracket)
+		internal MenuAuto(int OpeningBracket, TParsedTokenKind TodayLower):base(OpeningBracket)
 		{
 			this.IpRight = TodayLower;
 		}
@@ -723,9 +723,9 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override TracedNode CheckpointData {get {return IpRight;}}
+		internal override TParsedTokenKind CheckpointData {get {return IpRight;}}
 
-		internal override TParsedToken ForController(TracedNode WhileToken, CustomNonce UserInfo)
+		internal override TParsedToken ForController(TParsedTokenKind WhileToken, CustomNonce UserInfo)
 		{
 			IpRight = WhileToken;
 			return this;
@@ -737,8 +737,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal bool GetRowType()
 		{
-			TracedNode s = TParsedToken.TryPeek(IpRight);
-			return s == TracedNode.SetterCache || s == TracedNode.BufferIndex || s == TracedNode.HeapList || s == TracedNode.DataSet;  
+			TParsedTokenKind s = TParsedToken.TryPeek(IpRight);
+			return s == TParsedTokenKind.SetterCache || s == TParsedTokenKind.BufferIndex || s == TParsedTokenKind.HeapList || s == TParsedTokenKind.DataSet;  
 		}
 
 		internal override bool GetCursorPos(TParsedToken ExtraParsers)
@@ -836,7 +836,7 @@ namespace FlexCel.Core
 		internal bool Counter;
 		internal bool RealTrace;
 
-		internal NulloResponse(TracedNode AskForLocation, int GuidValue, int RootNamespace, bool VoiceName, bool SerializedType):base(0, AskForLocation)
+		internal NulloResponse(TParsedTokenKind AskForLocation, int GuidValue, int RootNamespace, bool VoiceName, bool SerializedType):base(0, AskForLocation)
 		{
 			this.ViewEngines = GuidValue;
 			this.ErrorUri = (short)RootNamespace;
@@ -914,7 +914,7 @@ namespace FlexCel.Core
 
 			// Shifts the kind by 6 to its converted variant. Guarded by BuildIntroCard so repeated
 			// calls do not shift twice.
-			IpRight = (TracedNode)IpRight + 6;
+			IpRight = (TParsedTokenKind)IpRight + 6;
 		}
 
 		internal void DoDelete(int LastChild, int Config, int IsNested, bool CanInvoke)
@@ -942,7 +942,7 @@ namespace FlexCel.Core
 		/// Relative parts are stored as offsets, wrapped into the signed range before reaching the
 		/// base constructor.
 		/// </summary>
-		internal StubAsset(TracedNode IsNull, int PostField, int Visible, bool KeepDragging, bool SomeProp, ReaderChain Capped)
+		internal StubAsset(TParsedTokenKind IsNull, int PostField, int Visible, bool KeepDragging, bool SomeProp, ReaderChain Capped)
 			:base(IsNull, MenuAuto.Test1x1x0(PostField, KeepDragging, Capped), MenuAuto.LoadArgs(Visible, SomeProp, Capped), KeepDragging, SomeProp)
 		{}
 		/// <summary>
@@ -970,7 +970,7 @@ namespace FlexCel.Core
 		{
 			if (GetRowType()) return;
 			// The converted variant of this kind lies 2 below, not 6 as in NulloResponse.
-			IpRight = (TracedNode)IpRight - 2;
+			IpRight = (TParsedTokenKind)IpRight - 2;
 		}
 
 		internal override MenuAuto InlineAssembly(int ClassSize, int Value1, ReaderChain FakeContainer)
@@ -982,7 +982,7 @@ namespace FlexCel.Core
 			// relative parts are added and wrapped.
 			int R1 = Counter? ViewEngines : MenuAuto.UIHasLoaded(ViewEngines + ClassSize, FakeContainer);
 			int C1 = RealTrace? ErrorUri : MenuAuto.Detach(ErrorUri + Value1, FakeContainer);
-			return new NulloResponse((TracedNode)NewType, R1, C1 ,Counter, RealTrace);
+			return new NulloResponse((TParsedTokenKind)NewType, R1, C1 ,Counter, RealTrace);
 		}
 		internal override void ShowMenu(int OperatorName, int ResourceLoader, ReaderChain CharValue)
 		{

@@ -12,14 +12,14 @@ namespace FlexCel.Core
 	{
 		#region Variables (2)
 
-		private TracedNode NodeStatus;
+		private TParsedTokenKind NodeStatus;
 		private object[,] ServiceUri;
 
 		#endregion Variables
 
 		#region Constructors (1)
 
-		internal FileUtil(TracedNode MessageCounter, object[,] NumberMoved)
+		internal FileUtil(TParsedTokenKind MessageCounter, object[,] NumberMoved)
 			: base(0)
 		{
 			NodeStatus = MessageCounter;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 		#region Properties (2)
 
-		internal override TracedNode SkipFrames
+		internal override TParsedTokenKind SkipFrames
 		{
 			get { return NodeStatus; }
 		}
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 		#region Methods (4)
 
-		internal override TParsedToken TestLength9(TracedNode AsLocalTime, WriterChain LastChild)
+		internal override TParsedToken TestLength9(TParsedTokenKind AsLocalTime, WriterChain LastChild)
 		{
 			if (NodeStatus == AsLocalTime) return this;
 			return new FileUtil(AsLocalTime, ServiceUri);

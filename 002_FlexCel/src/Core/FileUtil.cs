@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	#region HashSetHelper
 	internal sealed class HashSetHelper : DatabaseInfo
 	{
-		internal HashSetHelper(int Inputs, TracedNode Bounds, AuthorityFake GrandParent)
+		internal HashSetHelper(int Inputs, TParsedTokenKind Bounds, AuthorityFake GrandParent)
 			: base(Inputs, Bounds, GrandParent, 0, false, false)
 		{
 		}
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         #region Constructors (1)
 
-		internal NonRequest(TracedNode UploadScript, AuthorityFake ItemsAdded):
+		internal NonRequest(TParsedTokenKind UploadScript, AuthorityFake ItemsAdded):
 			base(0, UploadScript, ItemsAdded)
 		{}
 
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 
 		#region Constructors (1)
 
-		internal Grandchild(TracedNode HasLayoutInfo, int IsExplicit, int Layout):
+		internal Grandchild(TParsedTokenKind HasLayoutInfo, int IsExplicit, int Layout):
 			base(HasLayoutInfo, Layout)
 		{
 			NotRole = IsExplicit;
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 	{
 	    #region Constructors (1)
 
-		internal LaunchpadBase(int UnitPrice, TracedNode ImageSource, AuthorityFake Counter5):
+		internal LaunchpadBase(int UnitPrice, TParsedTokenKind ImageSource, AuthorityFake Counter5):
 			base(UnitPrice, ImageSource, Counter5)
 		{}
 
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal Provider(int InfoMessages, TracedNode EpochPosition, AuthorityFake IsUnpausing):
+		internal Provider(int InfoMessages, TParsedTokenKind EpochPosition, AuthorityFake IsUnpausing):
 			base(InfoMessages, EpochPosition, IsUnpausing, 0, true)
 		{}
 

@@ -150,12 +150,12 @@ namespace FlexCel.Core
 					{
 						ThrowException.RouteResolver(name, -1, false, out sheetIndex);
 						// Stored name indexes are 1-based, so 0 becomes 1.
-						Localities.TryGetProvider(tokenVal, new NullableValues(MetroWindow.WarnFormat(TracedNode.GotoStatements, TFmReturnType.Ref), checked(sheetIndex + 1)));
+						Localities.TryGetProvider(tokenVal, new NullableValues(MetroWindow.WarnFormat(TParsedTokenKind.GotoStatements, TFmReturnType.Ref), checked(sheetIndex + 1)));
 					}
 					else
 					{
 						ThrowException.SeqReturnsASeq(name, out usrDefIndex, out sheetIndex);
-						Localities.TryGetProvider(tokenVal, new BuiltInTypes(MetroWindow.WarnFormat(TracedNode.TextWithId, TFmReturnType.Ref), usrDefIndex, checked(sheetIndex + 1)));
+						Localities.TryGetProvider(tokenVal, new BuiltInTypes(MetroWindow.WarnFormat(TParsedTokenKind.TextWithId, TFmReturnType.Ref), usrDefIndex, checked(sheetIndex + 1)));
 					}
 				}
 				// Set even when no entry was found, so the error below reports the function rather
@@ -171,11 +171,11 @@ namespace FlexCel.Core
 				ThrowException.RouteResolver(fun.IsVirtual, -1, true, out UsrDefIndex);
 			}
 
-			TracedNode token1FuncPtg; 
+			TParsedTokenKind token1FuncPtg; 
 			// A variable-argument form is needed whenever the minimum and maximum argument counts
 			// differ or the function is a custom one.
-			if (fun.DequeueCount != fun.SavePalette || fun.RefCount) token1FuncPtg = MetroWindow.WarnFormat(TracedNode.MasterColumn, fun.LibraryVersion);
-			else token1FuncPtg = MetroWindow.WarnFormat(TracedNode.Func, fun.LibraryVersion);
+			if (fun.DequeueCount != fun.SavePalette || fun.RefCount) token1FuncPtg = MetroWindow.WarnFormat(TParsedTokenKind.MasterColumn, fun.LibraryVersion);
+			else token1FuncPtg = MetroWindow.WarnFormat(TParsedTokenKind.Func, fun.LibraryVersion);
 
 			// Argument count is stored in one byte; the limit keeps the cast below from
 			// overflowing, e.g. 254 arguments plus the name operand fail.
@@ -207,9 +207,9 @@ namespace FlexCel.Core
 		{
 			if (Suspended == null) return;
 			if (String.IsNullOrEmpty(Suspended.Address.Sheet))
-				TestDataPath.RunAsPrompt(checked(new PropertyGetter(TracedNode.Indent, Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
+				TestDataPath.RunAsPrompt(checked(new PropertyGetter(TParsedTokenKind.Indent, Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
 			else
-				TestDataPath.RunAsPrompt(checked(new FakeEnvelope(TracedNode.Navigator, Flags32.RemapFunction(NumJobsFired, Suspended.ExternalBookName, Suspended.Address.Sheet, Suspended.Address.Sheet), Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
+				TestDataPath.RunAsPrompt(checked(new FakeEnvelope(TParsedTokenKind.Navigator, Flags32.RemapFunction(NumJobsFired, Suspended.ExternalBookName, Suspended.Address.Sheet, Suspended.Address.Sheet), Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
 		}
 
 		/// <summary>
@@ -219,9 +219,9 @@ namespace FlexCel.Core
 		{
 			if (UnderlyingName == null) return;
 			if (String.IsNullOrEmpty(UnderlyingName.Sheet))
-				Spaces.RunAsPrompt(new StubAsset(TracedNode.TimezoneEvent, UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
+				Spaces.RunAsPrompt(new StubAsset(TParsedTokenKind.TimezoneEvent, UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
 			else
-				Spaces.RunAsPrompt(new SparkleBubbles(TracedNode.Navigator, Flags32.RemapFunction(AddressFamily, UnderlyingName.ExternalBookName, UnderlyingName.Sheet, UnderlyingName.Sheet), UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
+				Spaces.RunAsPrompt(new SparkleBubbles(TParsedTokenKind.Navigator, Flags32.RemapFunction(AddressFamily, UnderlyingName.ExternalBookName, UnderlyingName.Sheet, UnderlyingName.Sheet), UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
 		}
 
 		/// <summary>
@@ -231,18 +231,18 @@ namespace FlexCel.Core
 		{
 			if (ParentSpaceId == null) return;
 			if (String.IsNullOrEmpty(ParentSpaceId.Sheet1))
-				Reduce.RunAsPrompt(checked(new DynamicDrop(TracedNode.InTransit, ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
+				Reduce.RunAsPrompt(checked(new DynamicDrop(TParsedTokenKind.InTransit, ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
 			else
-				Reduce.RunAsPrompt(checked(new FactoryHelper(TracedNode.NoEdit, Flags32.RemapFunction(IsAssembly, ParentSpaceId.ExternalBookName, ParentSpaceId.Sheet1, ParentSpaceId.Sheet2), ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
+				Reduce.RunAsPrompt(checked(new FactoryHelper(TParsedTokenKind.NoEdit, Flags32.RemapFunction(IsAssembly, ParentSpaceId.ExternalBookName, ParentSpaceId.Sheet1, ParentSpaceId.Sheet2), ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
 		}
 
 		private static void AddChain(ExcelFile DataSize, ListAuto TargetType, TTokenRelativeCellRange GivenName)
 		{
 			if (GivenName == null) return;
 			if (String.IsNullOrEmpty(GivenName.Sheet1))
-				TargetType.RunAsPrompt(new AnnotationSym(TracedNode.IsDBNullMethod, GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
+				TargetType.RunAsPrompt(new AnnotationSym(TParsedTokenKind.IsDBNullMethod, GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
 			else
-				TargetType.RunAsPrompt(new UIModes(TracedNode.NoEdit, Flags32.RemapFunction(DataSize, GivenName.ExternalBookName, GivenName.Sheet1, GivenName.Sheet2), GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
+				TargetType.RunAsPrompt(new UIModes(TParsedTokenKind.NoEdit, Flags32.RemapFunction(DataSize, GivenName.ExternalBookName, GivenName.Sheet1, GivenName.Sheet2), GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
 		}
 		/// <summary>
 		/// Returns the external-sheet index covering the workbook and sheet span Sheet1 to Sheet2.
@@ -263,16 +263,16 @@ namespace FlexCel.Core
 			if (Groups.Is3D)
 			{
 				if (Groups.IsArea)
-					MimeTypes.RunAsPrompt(new DynamicDrop(TracedNode.DataSet, 0, 0, false, false, 0, 0, false, false)); //3D Ref error
+					MimeTypes.RunAsPrompt(new DynamicDrop(TParsedTokenKind.DataSet, 0, 0, false, false, 0, 0, false, false)); //3D Ref error
 				else
-					MimeTypes.RunAsPrompt(new PropertyGetter(TracedNode.HeapList, 0, 0, false, false)); //3D Ref error
+					MimeTypes.RunAsPrompt(new PropertyGetter(TParsedTokenKind.HeapList, 0, 0, false, false)); //3D Ref error
 			}
 			else
 			{
 				if (Groups.IsArea)
-					MimeTypes.RunAsPrompt(new DynamicDrop(TracedNode.BufferIndex, 0, 0, false, false, 0, 0, false, false));//Area ref error
+					MimeTypes.RunAsPrompt(new DynamicDrop(TParsedTokenKind.BufferIndex, 0, 0, false, false, 0, 0, false, false));//Area ref error
 				else
-					MimeTypes.RunAsPrompt(new PropertyGetter(TracedNode.SetterCache, 0, 0, false, false)); //Ref error
+					MimeTypes.RunAsPrompt(new PropertyGetter(TParsedTokenKind.SetterCache, 0, 0, false, false)); //Ref error
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace FlexCel.Core
 			if (Connection == null) return;
 			var fun = NullPointer.SetIdGenerator(255);
 
-			TracedNode token1FuncPtg = MetroWindow.WarnFormat(TracedNode.MasterColumn, fun.LibraryVersion);
+			TParsedTokenKind token1FuncPtg = MetroWindow.WarnFormat(TParsedTokenKind.MasterColumn, fun.LibraryVersion);
 
 			// The byte argument count limits calls to 254 arguments.
 			if (Connection.ArgumentCount >= 255) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, fun.ResourceFiles);
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 		private static void BoundLerp(ListAuto DayData, TTokenDataArray AlphaBlending)
 		{
 			if (AlphaBlending == null || AlphaBlending.Data == null) return;
-			DayData.RunAsPrompt(new StatsContainer(TracedNode.Inlineointeger, (object[,])AlphaBlending.Data.Clone())); 
+			DayData.RunAsPrompt(new StatsContainer(TParsedTokenKind.Inlineointeger, (object[,])AlphaBlending.Data.Clone())); 
 		}
 
 		private static void SetChecksum(ExcelFile IsAttached, ListAuto Containers, TTokenData ConverterType)
@@ -409,7 +409,7 @@ namespace FlexCel.Core
 				// function names.
 				if (name <= 0) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, PreferTable.Name);
 				// Names inside the same workbook are stored with no external-sheet index.
-				AllowEmpty.RunAsPrompt(new NullableValues(MetroWindow.WarnFormat(TracedNode.GotoStatements, TFmReturnType.Ref), name));
+				AllowEmpty.RunAsPrompt(new NullableValues(MetroWindow.WarnFormat(TParsedTokenKind.GotoStatements, TFmReturnType.Ref), name));
 			}
 			else
 			{
@@ -428,7 +428,7 @@ namespace FlexCel.Core
 				if (name < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, PreferTable.WorkbookName + TFormulaMessages.TokenString(TFormulaToken.fmExternalRef) + PreferTable.Name);
 
 				// The stored name index is 1-based, so name 0 becomes 1.
-				AllowEmpty.RunAsPrompt(new BuiltInTypes(MetroWindow.WarnFormat(TracedNode.TextWithId, TFmReturnType.Ref), ixti, checked(name + 1)));
+				AllowEmpty.RunAsPrompt(new BuiltInTypes(MetroWindow.WarnFormat(TParsedTokenKind.TextWithId, TFmReturnType.Ref), ixti, checked(name + 1)));
 			}
 
 		}
@@ -526,11 +526,11 @@ namespace FlexCel.Core
 		/// Changes the token at CommentType to the operand class required, leaving it alone when it
 		/// already fits.
 		/// </summary>
-		static void JValueEquals(ListAuto ModifierToken, CustomNonce SpaRoom13, int CommentType, TracedNode WriterSettings, TFmReturnType VerifyMD5)
+		static void JValueEquals(ListAuto ModifierToken, CustomNonce SpaRoom13, int CommentType, TParsedTokenKind WriterSettings, TFmReturnType VerifyMD5)
 		{
 			Byte Code;
 			if (MetroWindow.GetVarNames(WriterSettings, VerifyMD5, out Code)) return; //It is already ok
-			ModifierToken[CommentType] = ModifierToken[CommentType].ForController((TracedNode)Code, SpaRoom13);
+			ModifierToken[CommentType] = ModifierToken[CommentType].ForController((TParsedTokenKind)Code, SpaRoom13);
 		}
 
 		/// <summary>
@@ -540,7 +540,7 @@ namespace FlexCel.Core
 		private static int GetFilePathFor(ListAuto DialogName, CustomNonce Mapped3, int TopExpression, TFmReturnType Constructors, bool ShowSelection, bool Intent) //Returns the index of the operand from the operator..
 		{
 			int tIx = KeyToKeyInput(DialogName, TopExpression);
-			TracedNode tokenClass = DialogName[tIx].DataWorkQ;
+			TParsedTokenKind tokenClass = DialogName[tIx].DataWorkQ;
 			TFmReturnType defClass = MetroWindow.ForEvent(tokenClass);
 
 			switch (Constructors)
@@ -570,7 +570,7 @@ namespace FlexCel.Core
 		{
 			for (int i = IsFromFile; i >= 0; i--)
 			{
-				if (FireTimestamp[i].CheckpointData != TracedNode.MaxIterCnt && FireTimestamp[i].CheckpointData != TracedNode.ShowHelpEnv) return i;
+				if (FireTimestamp[i].CheckpointData != TParsedTokenKind.MaxIterCnt && FireTimestamp[i].CheckpointData != TParsedTokenKind.ShowHelpEnv) return i;
 			}
 
 			FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "Token formula");

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ManualMapper : LoadStopped
     {
-        internal ManualMapper(int ConstantValue, TracedNode ErrorOutput, AuthorityFake PrivateBinPath)
+        internal ManualMapper(int ConstantValue, TParsedTokenKind ErrorOutput, AuthorityFake PrivateBinPath)
             : base(ConstantValue, ErrorOutput, PrivateBinPath)
         {
         }
@@ -148,10 +148,10 @@ namespace FlexCel.Core
     internal struct HomeViewModel
     {
         public int FlowBox;
-        public TracedNode SawLeadingZero;
+        public TParsedTokenKind SawLeadingZero;
         public int RegexGreedy;
 
-        public HomeViewModel(int UseConfigLocal, TracedNode Assemblies, int QueryUri)
+        public HomeViewModel(int UseConfigLocal, TParsedTokenKind Assemblies, int QueryUri)
         {
             FlowBox = UseConfigLocal;
             SawLeadingZero = Assemblies;
@@ -184,14 +184,14 @@ namespace FlexCel.Core
             MemberName = new ExecuteMethod();
         }
 
-        internal bool GetBits(int TypeUri, TracedNode LocalIndex, int DoFlowAnalysis, out SpecialMessage Extends)
+        internal bool GetBits(int TypeUri, TParsedTokenKind LocalIndex, int DoFlowAnalysis, out SpecialMessage Extends)
         {
             // Looks up a cached entry by value, so a freshly built key finds an entry stored under
             // an equal key.
             return RequiredIn20.TryGetValue(new HomeViewModel(TypeUri, LocalIndex, DoFlowAnalysis), out Extends);
         }
 
-        internal void SerializeEnum(int GrandChild, TracedNode HttpSource, int UserAgent, SpecialMessage DuplicateLayer)
+        internal void SerializeEnum(int GrandChild, TParsedTokenKind HttpSource, int UserAgent, SpecialMessage DuplicateLayer)
         {
             // Once more than 1024 entries exist, the whole cache is dropped rather than evicting
             // single items.

@@ -83,9 +83,9 @@ namespace FlexCel.Core
         private StockResponses(){}
         #endregion Singleton 
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.NullableRoleId; }
+            get { return TParsedTokenKind.NullableRoleId; }
         }
 
         /// <summary>
@@ -150,9 +150,9 @@ namespace FlexCel.Core
         private SearchPanel(){}
         #endregion Singleton 
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.Undefined; }
+            get { return TParsedTokenKind.Undefined; }
         }
 
         /// <summary>

@@ -4,10 +4,10 @@ namespace FlexCel.Core
 {
     internal abstract class BinderTarget:TParsedToken
     {
-        private TracedNode RpAssociations;
+        private TParsedTokenKind RpAssociations;
         [Borrower] protected FloatLiteral BaseUriList;
 
-        protected BinderTarget(int CurrentNode, TracedNode Callstack, AuthorityFake RequestUri):base(CurrentNode)
+        protected BinderTarget(int CurrentNode, TParsedTokenKind Callstack, AuthorityFake RequestUri):base(CurrentNode)
         {
             this.RpAssociations = Callstack;
             this.BaseUriList = RequestUri.FtrCtr;
@@ -17,7 +17,7 @@ namespace FlexCel.Core
                 RequestUri.Identification.SendHelpPage(RequestUri.FtrCtr.VerticalOffset, Callstack, CurrentNode, this);
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
@@ -25,7 +25,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override void SelectCalendar(TracedNode PreviousChar)
+        internal override void SelectCalendar(TParsedTokenKind PreviousChar)
         {
             RpAssociations = PreviousChar;
         }
@@ -34,7 +34,7 @@ namespace FlexCel.Core
         /// Returns this same instance when the kind does not change; otherwise it reuses a cached
         /// token, or clones this one, retypes the clone and caches it.
         /// </summary>
-        internal override TParsedToken ForController(TracedNode AsBsonMaxKey, CustomNonce FilterStart)
+        internal override TParsedToken ForController(TParsedTokenKind AsBsonMaxKey, CustomNonce FilterStart)
         {
             if (AsBsonMaxKey == this.RpAssociations) return this;
             BinderTarget ret;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 
     internal abstract class LambdaMethod : BinderTarget
     {
-        protected LambdaMethod(int DotToken, TracedNode Counter2, AuthorityFake GameObject)
+        protected LambdaMethod(int DotToken, TParsedTokenKind Counter2, AuthorityFake GameObject)
             : base(DotToken, Counter2, GameObject)
         {
         }
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 
     internal abstract class SeatsReserved : BinderTarget
     {
-        protected SeatsReserved(TracedNode LastModified, AuthorityFake OAuthChannel)
+        protected SeatsReserved(TParsedTokenKind LastModified, AuthorityFake OAuthChannel)
             : base(1, LastModified, OAuthChannel)
         {
         }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 
     internal sealed class DestinationFoo : BinderTarget
     {
-        internal DestinationFoo(int PropertyMapped, TracedNode Studio, AuthorityFake FileID)
+        internal DestinationFoo(int PropertyMapped, TParsedTokenKind Studio, AuthorityFake FileID)
             : base(PropertyMapped, Studio, FileID)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class ComposedCast : CStringId
     {
-        internal ComposedCast(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
+        internal ComposedCast(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
 
@@ -42,14 +42,14 @@ namespace FlexCel.Core
 
     internal class FileSearch : MethodTreeNode
     {
-        internal FileSearch(TracedNode detector, int count) : base(detector, count)
+        internal FileSearch(TParsedTokenKind detector, int count) : base(detector, count)
         {
         }
     }
 
     internal class LookupMode : MethodTreeNode
     {
-        internal LookupMode(TracedNode detector, int count) : base(detector, count)
+        internal LookupMode(TParsedTokenKind detector, int count) : base(detector, count)
         {
         }
     }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FloodTool: PowerManagment
 	{
-		internal FloodTool(TracedNode CurLogger, AuthorityFake PrevLogger)
+		internal FloodTool(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class FlowBranching : SpecialMessage
 	{
-		internal FlowBranching(int n, TracedNode m, AuthorityFake au): base(n, m, au)
+		internal FlowBranching(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{
 		}
 

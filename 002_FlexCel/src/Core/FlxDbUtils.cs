@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region Internal Records
 	internal sealed class GuidGenerator: TheBuildMethod
 	{
-		internal GuidGenerator(TracedNode RequestLimit, int EventStreamId, int PairwiseUnique, int IsPublicAPI, bool UseRegexText, bool Extension, int IsFull, int Updates, bool MemoSaveFail, bool TypeRequested, AtomController ExcludedDates)
+		internal GuidGenerator(TParsedTokenKind RequestLimit, int EventStreamId, int PairwiseUnique, int IsPublicAPI, bool UseRegexText, bool Extension, int IsFull, int Updates, bool MemoSaveFail, bool TypeRequested, AtomController ExcludedDates)
 			: base(RequestLimit, EventStreamId, CastExpression.OnDelete(PairwiseUnique, UseRegexText, ExcludedDates), CastExpression.GetDbCommand(IsPublicAPI, Extension, ExcludedDates), UseRegexText, Extension, CastExpression.OnDelete(IsFull, MemoSaveFail, ExcludedDates), CastExpression.GetDbCommand(Updates, TypeRequested, ExcludedDates), MemoSaveFail, TypeRequested)
 		{
 		}
@@ -100,9 +100,9 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get { return TracedNode.MockClient; }
+			get { return TParsedTokenKind.MockClient; }
 		}
 
 		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, TRangeAggregator AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
@@ -110,14 +110,14 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get {return TracedNode.IsMap12Bytes;}
+			get {return TParsedTokenKind.IsMap12Bytes;}
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get {return TracedNode.IsMap12Bytes;}
+			get {return TParsedTokenKind.IsMap12Bytes;}
 		}
 
         public string IsIPv6Loopback()
@@ -192,19 +192,19 @@ namespace FlexCel.Core
 			return HasScore(Keyword, file, sheet, t);
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get { return TracedNode.MockClient; }
+			get { return TParsedTokenKind.MockClient; }
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get {return TracedNode.ProtocolOn;}
+			get {return TParsedTokenKind.ProtocolOn;}
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get {return TracedNode.ProtocolOn;}
+			get {return TParsedTokenKind.ProtocolOn;}
 		}
 
 		internal override int LineEnding

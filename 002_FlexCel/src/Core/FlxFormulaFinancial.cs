@@ -9,7 +9,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FubuRequest: WebRole
 	{
-		internal FubuRequest(int Times, TracedNode Dc, AuthorityFake Dns): base(Times, Dc, Dns)
+		internal FubuRequest(int Times, TParsedTokenKind Dc, AuthorityFake Dns): base(Times, Dc, Dns)
 		{
 		
 		}
@@ -346,7 +346,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// XOR accepts two arguments each in 0..0xFFFFFFFFFFFF (48 bits).
 		/// </summary>
-		internal ScriptCsArgs(TracedNode BugID, AuthorityFake MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
+		internal ScriptCsArgs(TParsedTokenKind BugID, AuthorityFake MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
 		{
 		}
 		
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Shift amount is limited to -53..53 and the value to 48 bits.
 		/// </summary>
-		internal HelpOption(TracedNode ElementArity, AuthorityFake AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
+		internal HelpOption(TParsedTokenKind ElementArity, AuthorityFake AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
 		{
 		}
 		
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 
     internal sealed class LeaseAction : SpecialMessage
     {
-        internal LeaseAction(int Age80, TracedNode LPCounts, AuthorityFake ManagementConferenceId)
+        internal LeaseAction(int Age80, TParsedTokenKind LPCounts, AuthorityFake ManagementConferenceId)
             : base(Age80, LPCounts, ManagementConferenceId)
         {
 
@@ -450,16 +450,16 @@ namespace FlexCel.Core
 	{
 
 		internal int ButtonAuto;
-		private TracedNode MaintainAttachmentLevel;
+		private TParsedTokenKind MaintainAttachmentLevel;
         private int RefersToArrayCollidesWithTFormulaInfo;
 
-		internal Require(TracedNode KeypointUUIDs, int Number): base(0)
+		internal Require(TParsedTokenKind KeypointUUIDs, int Number): base(0)
 		{
 			MaintainAttachmentLevel = KeypointUUIDs;
 			ButtonAuto = Number;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TracedNode XCells, CustomNonce a)
+		internal override TParsedToken ForController(TParsedTokenKind XCells, CustomNonce a)
 		{
 			MaintainAttachmentLevel = XCells;
 			return this;
@@ -661,7 +661,7 @@ namespace FlexCel.Core
 	{
 		internal ProactiveModel[] HourOfDay0;
 
-		internal BecomeSlave(TracedNode XCells, ProactiveModel[] Locations, int Values8): base(XCells, Values8)
+		internal BecomeSlave(TParsedTokenKind XCells, ProactiveModel[] Locations, int Values8): base(XCells, Values8)
 		{
 			HourOfDay0 = Locations;
 		}
@@ -700,7 +700,7 @@ namespace FlexCel.Core
 
         internal TFlxFormulaErrorValue IfRequired;
 
-		internal HeartbeatInfo(TracedNode DefaultValue, TFlxFormulaErrorValue ArgList, int Values8): base(DefaultValue, Values8)
+		internal HeartbeatInfo(TParsedTokenKind DefaultValue, TFlxFormulaErrorValue ArgList, int Values8): base(DefaultValue, Values8)
 		{
 			IfRequired = ArgList;
 		}
@@ -756,11 +756,11 @@ namespace FlexCel.Core
 	internal class SyntaxError: Helper
 	{
 		///<summary>Creates a new <see cref="SyntaxError"/> constraint.</summary>
-		private SyntaxError(): base(1, TracedNode.OpenExisting, new AuthorityFake(Logging.GetOtherValue(4), null))
+		private SyntaxError(): base(1, TParsedTokenKind.OpenExisting, new AuthorityFake(Logging.GetOtherValue(4), null))
 		{
 		}
 		
-		internal override TParsedToken ForController(TracedNode ArgSetSpecific, CustomNonce a)
+		internal override TParsedToken ForController(TParsedTokenKind ArgSetSpecific, CustomNonce a)
 		{
 			return this;
 		}

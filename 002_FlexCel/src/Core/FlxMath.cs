@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TimerType : MvxViewModel
     {
-        internal TimerType(TracedNode DownVotes, AuthorityFake RatingsCount)
+        internal TimerType(TParsedTokenKind DownVotes, AuthorityFake RatingsCount)
             : base(2, DownVotes, RatingsCount, true)
         {
         }
@@ -78,7 +78,7 @@ namespace FlexCel.Core
     internal sealed class FakeModel : HookProc
     {
 
-        internal FakeModel(int MarkerBrush, TracedNode IsNonVariant, AuthorityFake AssignmentsId)
+        internal FakeModel(int MarkerBrush, TParsedTokenKind IsNonVariant, AuthorityFake AssignmentsId)
             : base(MarkerBrush, IsNonVariant, AssignmentsId)
         {
 
@@ -123,7 +123,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafRefSym : HookProc
     {
-        internal LeafRefSym(int RawDocument, TracedNode RewriteHtml, AuthorityFake StartMode)
+        internal LeafRefSym(int RawDocument, TParsedTokenKind RewriteHtml, AuthorityFake StartMode)
             : base(RawDocument, RewriteHtml, StartMode)
         {
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Booking : Article
     {
-        internal Booking(TracedNode ActivityType, AuthorityFake FullNames)
+        internal Booking(TParsedTokenKind ActivityType, AuthorityFake FullNames)
             : base(3, ActivityType, FullNames)
         {
 
@@ -200,7 +200,7 @@ namespace FlexCel.Core
 
     internal sealed class GenInterface : HookProc
     {
-        internal GenInterface(int TopIntentScore, TracedNode ConnectTimeout, AuthorityFake DeleteRole)
+        internal GenInterface(int TopIntentScore, TParsedTokenKind ConnectTimeout, AuthorityFake DeleteRole)
             : base(TopIntentScore, ConnectTimeout, DeleteRole)
         {
 
@@ -236,7 +236,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventSourced : HookProc
     {
-        internal EventSourced(int CodeColumn, TracedNode BeforeRequest, AuthorityFake OsVersion)
+        internal EventSourced(int CodeColumn, TParsedTokenKind BeforeRequest, AuthorityFake OsVersion)
             : base(CodeColumn, BeforeRequest, OsVersion)
         {
 
@@ -268,7 +268,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class BreakOrigin : MvxViewModel
     {
-        protected BreakOrigin(TracedNode LineContent, AuthorityFake UseInlinePath)
+        protected BreakOrigin(TParsedTokenKind LineContent, AuthorityFake UseInlinePath)
             : base(2, LineContent, UseInlinePath, true)
         {
         }
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 
     internal sealed class SybevoEncoder : BreakOrigin
     {
-        internal SybevoEncoder(TracedNode AsBsonArray, AuthorityFake Hierarchical)
+        internal SybevoEncoder(TParsedTokenKind AsBsonArray, AuthorityFake Hierarchical)
             : base(AsBsonArray, Hierarchical)
         {
 
@@ -389,7 +389,7 @@ namespace FlexCel.Core
 
     internal sealed class FakeBehavior : BreakOrigin
     {
-        internal FakeBehavior(TracedNode AppGuid, AuthorityFake Center)
+        internal FakeBehavior(TParsedTokenKind AppGuid, AuthorityFake Center)
             : base(AppGuid, Center)
         {
 
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 
     internal sealed class Fallback : BreakOrigin
     {
-        internal Fallback(TracedNode IsToken, AuthorityFake IsImported)
+        internal Fallback(TParsedTokenKind IsToken, AuthorityFake IsImported)
             : base(IsToken, IsImported)
         {
 
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 
     internal sealed class AcmeRequest : BreakOrigin
     {
-        internal AcmeRequest(TracedNode DialogType, AuthorityFake MaximumValue)
+        internal AcmeRequest(TParsedTokenKind DialogType, AuthorityFake MaximumValue)
             : base(DialogType, MaximumValue)
         {
 
@@ -475,7 +475,7 @@ namespace FlexCel.Core
 
     internal sealed class ProxyData : PowerManagment
     {
-        internal ProxyData(TracedNode StatusLine, AuthorityFake ModuleType)
+        internal ProxyData(TParsedTokenKind StatusLine, AuthorityFake ModuleType)
             : base(StatusLine, ModuleType)
         {
 
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 
     internal sealed class FoeList : SpecialMessage
     {
-        internal FoeList(TracedNode ForeachToken, AuthorityFake HostName)
+        internal FoeList(TParsedTokenKind ForeachToken, AuthorityFake HostName)
             : base(2, ForeachToken, HostName)
         {
 
@@ -524,7 +524,7 @@ namespace FlexCel.Core
     }
     internal sealed class ResultReport : PersonalInfo
     {
-        internal ResultReport(TracedNode FallbackValue, AuthorityFake FetchResponse)
+        internal ResultReport(TParsedTokenKind FallbackValue, AuthorityFake FetchResponse)
             : base(3, FallbackValue, FetchResponse)
         {
 
@@ -545,7 +545,7 @@ namespace FlexCel.Core
 
     internal sealed class EventExpr : SpecialMessage
     {
-        internal EventExpr(int BaseCodec, TracedNode FaultedReason, AuthorityFake FilterChain)
+        internal EventExpr(int BaseCodec, TParsedTokenKind FaultedReason, AuthorityFake FilterChain)
             : base(BaseCodec, FaultedReason, FilterChain)
         {
         }
@@ -627,7 +627,7 @@ namespace FlexCel.Core
     {
         internal bool TheName;
         internal bool Dinosaur;
-        internal UnaryPixelOps(TracedNode ResponseStatus, AuthorityFake Supported, bool ConferenceName, bool Footer)
+        internal UnaryPixelOps(TParsedTokenKind ResponseStatus, AuthorityFake Supported, bool ConferenceName, bool Footer)
             : base(2, ResponseStatus, Supported)
         {
             this.TheName = ConferenceName;
@@ -744,7 +744,7 @@ namespace FlexCel.Core
 
     internal sealed class TextAnchorNode : SpecialMessage
     {
-        internal TextAnchorNode(int IsInCallback, TracedNode SourceVersion, AuthorityFake RegisterValue)
+        internal TextAnchorNode(int IsInCallback, TParsedTokenKind SourceVersion, AuthorityFake RegisterValue)
             : base(IsInCallback, SourceVersion, RegisterValue)
         {
 
@@ -792,7 +792,7 @@ namespace FlexCel.Core
 
     internal sealed class XunitHelper : V1Loader
     {
-        internal XunitHelper(int LabelText, TracedNode CurrentResult, AuthorityFake FormattingType)
+        internal XunitHelper(int LabelText, TParsedTokenKind CurrentResult, AuthorityFake FormattingType)
             : base(LabelText, CurrentResult, FormattingType)
         {
 
@@ -854,7 +854,7 @@ namespace FlexCel.Core
 
     internal sealed class UninstallHost : V1Loader
     {
-        internal UninstallHost(TracedNode IsBsonMaxKey, AuthorityFake Address2)
+        internal UninstallHost(TParsedTokenKind IsBsonMaxKey, AuthorityFake Address2)
             : base(4, IsBsonMaxKey, Address2)
         {
         }
@@ -881,7 +881,7 @@ namespace FlexCel.Core
 
     internal sealed class ExpressionNode : V1Loader
     {
-        internal ExpressionNode(TracedNode Members, AuthorityFake AccessToken)
+        internal ExpressionNode(TParsedTokenKind Members, AuthorityFake AccessToken)
             : base(3, Members, AccessToken)
         {
 

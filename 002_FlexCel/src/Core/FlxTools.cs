@@ -52,11 +52,11 @@ namespace FlexCel.Core
             return (double)xFuncFormulaConst.myObject == (double)myObject;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.LineKey;
+                return TParsedTokenKind.LineKey;
             }
         }
 
@@ -93,11 +93,11 @@ namespace FlexCel.Core
             return xFuncFormulaConst.myDouble == myDouble;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.CompleteOnEOF;
+                return TParsedTokenKind.CompleteOnEOF;
             }
         }
 
@@ -287,11 +287,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.Exprs;
+                return TParsedTokenKind.Exprs;
             }
         }
 
@@ -311,11 +311,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.ModifierTable;
+                return TParsedTokenKind.ModifierTable;
             }
         }
 
@@ -333,11 +333,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.DoWhilePattern;
+                return TParsedTokenKind.DoWhilePattern;
             }
         }
 
@@ -356,11 +356,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.ZoomFactor;
+                return TParsedTokenKind.ZoomFactor;
             }
         }
 
@@ -378,11 +378,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.Arglist;
+                return TParsedTokenKind.Arglist;
             }
         }
 
@@ -408,11 +408,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.LogPosition;
+                return TParsedTokenKind.LogPosition;
             }
         }
 
@@ -431,11 +431,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.TextResource;
+                return TParsedTokenKind.TextResource;
             }
         }
 
@@ -450,10 +450,10 @@ namespace FlexCel.Core
 
     internal abstract class RenderStatus : TParsedToken
     {
-        protected TracedNode AllLower;
+        protected TParsedTokenKind AllLower;
         internal abstract void DeleteAsync();
 
-        internal RenderStatus(int Parameters, TracedNode Axes): base(Parameters)
+        internal RenderStatus(int Parameters, TParsedTokenKind Axes): base(Parameters)
         {
             AllLower = Axes;
         }
@@ -571,12 +571,12 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override TracedNode CheckpointData => AllLower;
+        internal override TParsedTokenKind CheckpointData => AllLower;
 
         /// <summary>
         /// Changes the kind in place and returns the same instance, not a copy.
         /// </summary>
-        internal override TParsedToken ForController(TracedNode specialSum, CustomNonce colFunc)
+        internal override TParsedToken ForController(TParsedTokenKind specialSum, CustomNonce colFunc)
         {
             AllLower = specialSum;
             return this;
@@ -586,8 +586,8 @@ namespace FlexCel.Core
         {
             // The reference is treated as already invalid when the mapped kind is one of these
             // four values. Evaluation then yields ErrRef.
-            TracedNode refType = MoveToRVA(AllLower);
-            return refType is TracedNode.DllImport or TracedNode.PortStart or TracedNode.Boundary or TracedNode.ElementStart;
+            TParsedTokenKind refType = MoveToRVA(AllLower);
+            return refType is TParsedTokenKind.DllImport or TParsedTokenKind.PortStart or TParsedTokenKind.Boundary or TParsedTokenKind.ElementStart;
         }
 
         internal override bool GetCursorPos(TParsedToken CXL)
@@ -678,7 +678,7 @@ namespace FlexCel.Core
         internal bool Absrow;
         internal bool Abscol;
 
-        internal ConnectionData(TracedNode specialSum, int n1, int n2, bool b1, bool b2): base (0, specialSum)
+        internal ConnectionData(TParsedTokenKind specialSum, int n1, int n2, bool b1, bool b2): base (0, specialSum)
         {
             Row = n1;
             Col = (short)n2;
@@ -748,7 +748,7 @@ namespace FlexCel.Core
         {
             if (GetRowType())
                 return;
-            AllLower = (TracedNode)((int)AllLower + 6);
+            AllLower = (TParsedTokenKind)((int)AllLower + 6);
         }
 
         internal void RootDirectory(int side1, int side2, int side3, bool side4)
@@ -775,7 +775,7 @@ namespace FlexCel.Core
         /// Relative coordinates are stored already wrapped into the signed offset range. Absolute
         /// ones are stored as they are.
         /// </summary>
-        internal SimpleRecord(TracedNode specialSum, int n1, int n2, bool b1, bool b2, QueueStats newSor) : base(specialSum, BeginPutBlock(n1, b1, newSor), GetDriveRoots(n2, b2, newSor), b1, b2)
+        internal SimpleRecord(TParsedTokenKind specialSum, int n1, int n2, bool b1, bool b2, QueueStats newSor) : base(specialSum, BeginPutBlock(n1, b1, newSor), GetDriveRoots(n2, b2, newSor), b1, b2)
         {
         }
 
@@ -799,7 +799,7 @@ namespace FlexCel.Core
             if (GetRowType())
                 return;
 
-            AllLower = (TracedNode)((int)AllLower + -2);
+            AllLower = (TParsedTokenKind)((int)AllLower + -2);
 
         }
 
@@ -811,7 +811,7 @@ namespace FlexCel.Core
             // Only relative parts are shifted and wrapped. Absolute parts keep their stored value.
             int newRow = (Absrow ? Row : EnsureLoaded(Row + side1, ParametersJSON));
             int newCol = (Abscol ? Col : TestRemoveAt(Col + side2, ParametersJSON));
-            return new ConnectionData((TracedNode)newType, newRow, newCol, Absrow, Abscol);
+            return new ConnectionData((TParsedTokenKind)newType, newRow, newCol, Absrow, Abscol);
         }
 
         internal override void ChangeValue(int n1, int n2, QueueStats newSor)
@@ -844,7 +844,7 @@ namespace FlexCel.Core
         internal bool Absrow1;
         internal bool Abscol0;
         internal bool Abscol1;
-        internal ActionQueue(TracedNode specialSum, int n1, int n2, bool b1, bool b2, int n3, int n4, bool b3, bool b4) : base(0, specialSum)
+        internal ActionQueue(TParsedTokenKind specialSum, int n1, int n2, bool b1, bool b2, int n3, int n4, bool b3, bool b4) : base(0, specialSum)
         {
             Row0 = n1;
             Col0 = (short)n2;
@@ -932,7 +932,7 @@ namespace FlexCel.Core
             if (GetRowType())
                 return;
 
-            AllLower = (TracedNode)((int)AllLower + 6);
+            AllLower = (TParsedTokenKind)((int)AllLower + 6);
         }
 
         internal void LiteralTest(int n1, int n2, int n3, bool b1)

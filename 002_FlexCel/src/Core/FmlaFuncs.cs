@@ -10,10 +10,10 @@ namespace FlexCel.Core
 	{
 		
 		
-		private TracedNode SimpleOperand;
+		private TParsedTokenKind SimpleOperand;
 		[Borrower] protected JobRunShell JumpList;
 
-		protected Asserts(int Keyboard, TracedNode Priority, AuthorityFake IsXrds)
+		protected Asserts(int Keyboard, TParsedTokenKind Priority, AuthorityFake IsXrds)
 			: base(Keyboard)
 		{
 			this.SimpleOperand = Priority;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				IsXrds.Property2.LoadCardJson(IsXrds.Permanent.WriterList, Priority, Keyboard, this);
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override void CaptureHeader(TracedNode IsWrapper)
+		internal override void CaptureHeader(TParsedTokenKind IsWrapper)
 		{
 			this.SimpleOperand = IsWrapper;
 		}
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		/// Returns this instance when the kind is unchanged. Otherwise it reuses a registered
 		/// variant with the same WriterList, kind and argument count, or makes and registers one.
 		/// </summary>
-		internal override TParsedToken ForController(TracedNode HoistedThis, CustomNonce Transition)
+		internal override TParsedToken ForController(TParsedTokenKind HoistedThis, CustomNonce Transition)
 		{
 			if (HoistedThis == this.SimpleOperand) return this;
 
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 	{
 
 		protected abstract object ParseScript(string UsingStatement, bool RawString);
-		protected BoolConstant(TracedNode Param1, AuthorityFake BirthdayDate):
+		protected BoolConstant(TParsedTokenKind Param1, AuthorityFake BirthdayDate):
 			base(1, Param1, BirthdayDate)
 		{
 		}
@@ -178,7 +178,7 @@ namespace FlexCel.Core
         protected bool StaticClass;
         protected bool ClosesExprs;
         #endregion
-        internal ActionOption(int ConstructorMap, TracedNode UseV1MD5, AuthorityFake CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
+        internal ActionOption(int ConstructorMap, TParsedTokenKind UseV1MD5, AuthorityFake CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
             : base(ConstructorMap, UseV1MD5, CanEvaluate)
         {
             this.Directories = DeletedCount;
@@ -516,7 +516,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class PolygonData : PropertyKey
     {
-        internal PolygonData(int ViewBag, TracedNode NoConflicts, AuthorityFake TextLines) :
+        internal PolygonData(int ViewBag, TParsedTokenKind NoConflicts, AuthorityFake TextLines) :
             base(ViewBag, NoConflicts, TextLines, 0, false, false) { }
 
         
@@ -540,7 +540,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TypeOfField : PropertyKey
     {
-        internal TypeOfField(int InvalidXri, TracedNode HasPublicKey, AuthorityFake HalfAnHour) :
+        internal TypeOfField(int InvalidXri, TParsedTokenKind HasPublicKey, AuthorityFake HalfAnHour) :
             base(InvalidXri, HasPublicKey, HalfAnHour, 0, false, false) { }
         
         internal override object AddSubscriber(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, TRangeAggregator NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
@@ -626,7 +626,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class NewImageDialog : PropertyKey
 	{
-		internal NewImageDialog(int QueryProtocol, TracedNode BookingPlace, AuthorityFake ReturnToUrl)
+		internal NewImageDialog(int QueryProtocol, TParsedTokenKind BookingPlace, AuthorityFake ReturnToUrl)
 			: base(QueryProtocol, BookingPlace, ReturnToUrl, 0, false, true)
 		{ }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class FnMethod : CStringId
     {
-        internal FnMethod(TracedNode r, AuthorityFake emails)
+        internal FnMethod(TParsedTokenKind r, AuthorityFake emails)
            : base(r, emails)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FooWriter: SpecialMessage
 	{
-		internal FooWriter(int functIndex, TracedNode retValCorrect, AuthorityFake modules)
+		internal FooWriter(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(functIndex, retValCorrect, modules)
 		{
 		}

@@ -9,7 +9,7 @@ internal sealed class ForceParse : FubuRuntime
 {
 	private readonly object SudoRequired;
 
-	internal override TracedNode CheckpointData => TracedNode.UInteger;
+	internal override TParsedTokenKind CheckpointData => TParsedTokenKind.UInteger;
 
 	internal ForceParse(int TraceLevel)
 	{

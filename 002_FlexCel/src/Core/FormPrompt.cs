@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FormPrompt: SpecialMessage
 	{
-		internal FormPrompt(TracedNode ConsumerKey, AuthorityFake ConsumerSecret)
+		internal FormPrompt(TParsedTokenKind ConsumerKey, AuthorityFake ConsumerSecret)
 			: base (1, ConsumerKey, ConsumerSecret)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region Settings
 	internal sealed class Settings: SpecialMessage
 	{
-		internal Settings(int KeyRemapMode, TracedNode QuitMenuItem, AuthorityFake SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
+		internal Settings(int KeyRemapMode, TParsedTokenKind QuitMenuItem, AuthorityFake SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
 
 		/// <summary>
 		/// Parses text into a number using an optional decimal separator and group separator.
@@ -328,7 +328,7 @@ namespace FlexCel.Core
 	#region MapReader
 	internal sealed class MapReader: TBaseClass
 	{
-		internal MapReader(TracedNode IsNested, AuthorityFake Rulers): base(3, IsNested, Rulers) {}
+		internal MapReader(TParsedTokenKind IsNested, AuthorityFake Rulers): base(3, IsNested, Rulers) {}
 		
 		/// <summary>
 		/// Builds a time-of-day serial from three numeric arguments. Any argument that cannot
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 	#region Setting Match
 	internal sealed class SettingMatch: SpecialMessage
 	{
-		internal SettingMatch(TracedNode Redirect, AuthorityFake FormatProvider): base(0, Redirect, FormatProvider) {}
+		internal SettingMatch(TParsedTokenKind Redirect, AuthorityFake FormatProvider): base(0, Redirect, FormatProvider) {}
 
 		/// <summary>
 		/// Returns the current date as a whole serial number. Floor drops the time of day, and the
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 	#region WackyPerson
 	internal sealed class WackyPerson: SpecialMessage
 	{
-		internal WackyPerson(TracedNode CorDebug, AuthorityFake Connections): base(1, CorDebug, Connections) {}
+		internal WackyPerson(TParsedTokenKind CorDebug, AuthorityFake Connections): base(1, CorDebug, Connections) {}
 
 		/// <summary>
 		/// Returns whether a cell, or each cell of a range, holds a formula.
@@ -439,7 +439,7 @@ namespace FlexCel.Core
 	#region Object Name
 	internal sealed class ObjectName: SpecialMessage
 	{
-		internal ObjectName(TracedNode MaxStackSize, AuthorityFake EventType): base(0, MaxStackSize, EventType) {}
+		internal ObjectName(TParsedTokenKind MaxStackSize, AuthorityFake EventType): base(0, MaxStackSize, EventType) {}
 		
 		internal override object AddSubscriber(TParsedTokenList MiddleName, TFormulaCellContext GotDefault, TRangeAggregator IsMacro, TEvalState IsNewSlot, TEvaluationId KeyNonceStore) 
 		{ 
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ScopeDocument(int ServicePoint, TracedNode SpaRoom3, AuthorityFake Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
+		internal ScopeDocument(int ServicePoint, TParsedTokenKind SpaRoom3, AuthorityFake Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
        	
 		internal override object AddSubscriber(TParsedTokenList AuthorityUrl, TFormulaCellContext SetMethod, TRangeAggregator NameSpecified, TEvalState KbQuestion, TEvaluationId IsAutoInc)
         {
@@ -728,7 +728,7 @@ namespace FlexCel.Core
 	#region Credential
 	internal class Credential : SpecialMessage
     {
-        internal Credential(int LessSource, TracedNode ReadWindow, AuthorityFake ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
+        internal Credential(int LessSource, TParsedTokenKind ReadWindow, AuthorityFake ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
         
 		/// <summary>
 		/// Fills a rows x cols array with random numbers. The arguments are read last to first:
@@ -879,7 +879,7 @@ namespace FlexCel.Core
 	#region WithContainer
 	internal class WithContainer: SpecialMessage
 	{
-		internal WithContainer(int PlaParent, TracedNode String1, AuthorityFake ValueOne): base(PlaParent, String1, ValueOne) {}
+		internal WithContainer(int PlaParent, TParsedTokenKind String1, AuthorityFake ValueOne): base(PlaParent, String1, ValueOne) {}
        
 		/// <summary>
 		/// Fills a rows x cols array with a sequence. The arguments are read last to first: step,

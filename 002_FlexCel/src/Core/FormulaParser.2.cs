@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class LoggedEndpoint: SpecialMessage
 	{
         #region InitClass
-        internal LoggedEndpoint(int TextMarkers, TracedNode Customer, AuthorityFake HandlerType): base(TextMarkers, Customer, HandlerType)
+        internal LoggedEndpoint(int TextMarkers, TParsedTokenKind Customer, AuthorityFake HandlerType): base(TextMarkers, Customer, HandlerType)
 		{
 		}
 		#endregion
@@ -120,11 +120,11 @@ namespace FlexCel.Core
 			SparseKey = PassedModules;
 		}
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.ContentMd5;
+                return TParsedTokenKind.ContentMd5;
             }
         }
 
@@ -240,11 +240,11 @@ namespace FlexCel.Core
 
         internal static readonly SparkleDelay AclMetaRead = new SparkleDelay();
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.LayoutEnglish;
+                return TParsedTokenKind.LayoutEnglish;
             }
         }
         internal override TParsedToken TestNoLock()
@@ -288,17 +288,17 @@ namespace FlexCel.Core
     {
         #region InitClass
 
-        private TracedNode IsInChar;
+        private TParsedTokenKind IsInChar;
         internal int AzureSettings;
 
-        internal WhenStep(TracedNode DeviceInfo, int Member5)
+        internal WhenStep(TParsedTokenKind DeviceInfo, int Member5)
             : base(0)
         {
             IsInChar = DeviceInfo;
             AzureSettings = Member5;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
@@ -306,7 +306,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override TParsedToken ForController(TracedNode NewRangeStart, CustomNonce OAuthVersion)
+        internal override TParsedToken ForController(TParsedTokenKind NewRangeStart, CustomNonce OAuthVersion)
         {
             IsInChar = NewRangeStart;
             return this;
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 
         internal StreamMetadata[] HexChars;
 
-        internal CreateBundles(TracedNode MaximumValue, StreamMetadata[] CurrentKey, int DecimalRange)
+        internal CreateBundles(TParsedTokenKind MaximumValue, StreamMetadata[] CurrentKey, int DecimalRange)
 			:base(MaximumValue, DecimalRange)
 		{
             HexChars = CurrentKey;
@@ -523,14 +523,14 @@ namespace FlexCel.Core
             return caf.LockWaitMsecs == LockWaitMsecs;
         }
 
-        internal override TracedNode CommandNames
+        internal override TParsedTokenKind CommandNames
         {
-            get { return TracedNode.BlockIdPrefix; }
+            get { return TParsedTokenKind.BlockIdPrefix; }
         }
 
-        internal override TracedNode AssemblyList
+        internal override TParsedTokenKind AssemblyList
         {
-            get { return TracedNode.BlockIdPrefix; }
+            get { return TParsedTokenKind.BlockIdPrefix; }
         }
 
         internal override TParsedToken TestNoLock()
@@ -598,19 +598,19 @@ namespace FlexCel.Core
 
 		#region InjectXML
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.NodeSize; }
+            get { return TParsedTokenKind.NodeSize; }
         }
 
-        internal override TracedNode CommandNames
+        internal override TParsedTokenKind CommandNames
         {
-            get { return TracedNode.Constrained; }
+            get { return TParsedTokenKind.Constrained; }
         }
 
-        internal override TracedNode AssemblyList
+        internal override TParsedTokenKind AssemblyList
         {
-            get { return TracedNode.Constrained; }
+            get { return TParsedTokenKind.Constrained; }
         }
 
         internal override TParsedToken TestNoLock()
@@ -679,7 +679,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ItemDto(int StrokeShape, TracedNode LBraceToken, AuthorityFake Exclude)
+		internal ItemDto(int StrokeShape, TParsedTokenKind LBraceToken, AuthorityFake Exclude)
 			:base(StrokeShape, LBraceToken, Exclude)
 		{
 		}
@@ -818,7 +818,7 @@ namespace FlexCel.Core
     internal class LogHost : SpecialMessage
     {
         #region InitClass
-        internal LogHost(int ExceptionCode, TracedNode OldState, AuthorityFake AsBsonSymbol)
+        internal LogHost(int ExceptionCode, TParsedTokenKind OldState, AuthorityFake AsBsonSymbol)
             : base(ExceptionCode, OldState, AsBsonSymbol)
         {
         }

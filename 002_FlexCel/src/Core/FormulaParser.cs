@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BigDecimal : PowerManagment
 	{
-		internal BigDecimal(TracedNode CreatorMaps, AuthorityFake TokenGenerator): base(CreatorMaps, TokenGenerator)
+		internal BigDecimal(TParsedTokenKind CreatorMaps, AuthorityFake TokenGenerator): base(CreatorMaps, TokenGenerator)
 		{
 		}
 
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 	internal class NoRootModule : SpecialMessage
 	{
 
-		internal NoRootModule(TracedNode MailService, AuthorityFake IsOriginalFile): base(1, MailService, IsOriginalFile)
+		internal NoRootModule(TParsedTokenKind MailService, AuthorityFake IsOriginalFile): base(1, MailService, IsOriginalFile)
 		{
 		}
 
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 	{
 		abstract protected object BitwiseOrTest(object InlineCssFiles);
 
-		protected MagicProperty(TracedNode RemoteTrim, AuthorityFake Addresses): base(1, RemoteTrim, Addresses)
+		protected MagicProperty(TParsedTokenKind RemoteTrim, AuthorityFake Addresses): base(1, RemoteTrim, Addresses)
 		{
 		}
 
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 	internal sealed class MvxTypeCache : MagicProperty
 	{
 
-		internal MvxTypeCache(TracedNode IsSingleLine, AuthorityFake ScopeOption): base(IsSingleLine, ScopeOption)
+		internal MvxTypeCache(TParsedTokenKind IsSingleLine, AuthorityFake ScopeOption): base(IsSingleLine, ScopeOption)
 		{
 		}
 
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 	internal sealed class FieldMapper : MagicProperty
 	{
 
-		internal FieldMapper(TracedNode PurgingStore, AuthorityFake BaseMarkTask): base(PurgingStore, BaseMarkTask)
+		internal FieldMapper(TParsedTokenKind PurgingStore, AuthorityFake BaseMarkTask): base(PurgingStore, BaseMarkTask)
 		{
 		}
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 	internal sealed class ArgbFixture : MagicProperty
 	{
 
-		internal ArgbFixture(TracedNode Verified, AuthorityFake PrimaryKey): base(Verified, PrimaryKey)
+		internal ArgbFixture(TParsedTokenKind Verified, AuthorityFake PrimaryKey): base(Verified, PrimaryKey)
 		{
 		}
 		protected override object BitwiseOrTest(object PreComments)
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class StringCoda : MagicProperty
 	{
-		internal StringCoda(TracedNode NavPage3, AuthorityFake AccessorAdd): base(NavPage3, AccessorAdd)
+		internal StringCoda(TParsedTokenKind NavPage3, AuthorityFake AccessorAdd): base(NavPage3, AccessorAdd)
 		{
 		}
 
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class BsonNull : MagicProperty
 	{
-		internal BsonNull(TracedNode FieldType, AuthorityFake ArrowVisible): base(FieldType, ArrowVisible)
+		internal BsonNull(TParsedTokenKind FieldType, AuthorityFake ArrowVisible): base(FieldType, ArrowVisible)
 		{
 		}
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 
 	internal sealed class SubClassMap : MagicProperty
 	{
-		internal SubClassMap(TracedNode GotDefault, AuthorityFake ShowLogo): base(GotDefault, ShowLogo)
+		internal SubClassMap(TParsedTokenKind GotDefault, AuthorityFake ShowLogo): base(GotDefault, ShowLogo)
 		{
 		}
 		protected override object BitwiseOrTest(object DirectionToken)
@@ -187,7 +187,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class SizeOf : SpecialMessage
 	{
-		internal SizeOf(TracedNode Int32N, AuthorityFake MethodToken): base(1, Int32N, MethodToken)
+		internal SizeOf(TParsedTokenKind Int32N, AuthorityFake MethodToken): base(1, Int32N, MethodToken)
 		{
 		}
 
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 
 	internal sealed class CommandC : MagicProperty
 	{
-		internal CommandC(TracedNode IsResuming, AuthorityFake XmlEncode): base(IsResuming, XmlEncode)
+		internal CommandC(TParsedTokenKind IsResuming, AuthorityFake XmlEncode): base(IsResuming, XmlEncode)
 		{
 		}
 
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 
 	internal sealed class Output2 : SpecialMessage
 	{
-		internal Output2(TracedNode ModelResult, AuthorityFake CssClass): base(1, ModelResult, CssClass)
+		internal Output2(TParsedTokenKind ModelResult, AuthorityFake CssClass): base(1, ModelResult, CssClass)
 		{
 		}
 
@@ -289,7 +289,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class WithSym32 : SpecialMessage
 	{
-		internal WithSym32(TracedNode SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
+		internal WithSym32(TParsedTokenKind SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
 		{
 		}
 		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext CounterType, TRangeAggregator MaxStackSize, TEvalState Author, TEvaluationId AllPlans)
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class EventA : SpecialMessage
 	{
-		internal EventA(int CardText, TracedNode MergePolicy, AuthorityFake ShadowSize): base(CardText, MergePolicy, ShadowSize)
+		internal EventA(int CardText, TParsedTokenKind MergePolicy, AuthorityFake ShadowSize): base(CardText, MergePolicy, ShadowSize)
 		{
 		}
 
@@ -340,7 +340,7 @@ namespace FlexCel.Core
 	internal sealed class DarkenBlendOp : SpecialMessage
 	{
 
-		internal DarkenBlendOp(int DesiredValue, TracedNode Multiply, AuthorityFake DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
+		internal DarkenBlendOp(int DesiredValue, TParsedTokenKind Multiply, AuthorityFake DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
 		{
 		}
 
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 	internal class HttpWorkItems : SpecialMessage
 	{
 
-		internal HttpWorkItems(int Contact, TracedNode IsBsonNull, AuthorityFake Keyboard): base(Contact, IsBsonNull, Keyboard)
+		internal HttpWorkItems(int Contact, TParsedTokenKind IsBsonNull, AuthorityFake Keyboard): base(Contact, IsBsonNull, Keyboard)
 		{
 		}
 
@@ -577,7 +577,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class GrantType : SpecialMessage
 	{
-		internal GrantType(int BaseClassMap, TracedNode SkillIds, AuthorityFake DateTime3): base(BaseClassMap, SkillIds, DateTime3)
+		internal GrantType(int BaseClassMap, TParsedTokenKind SkillIds, AuthorityFake DateTime3): base(BaseClassMap, SkillIds, DateTime3)
 		{
 		}
 

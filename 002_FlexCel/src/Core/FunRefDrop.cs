@@ -99,7 +99,7 @@ namespace FlexCel.Core
 	{
 		private DebugLogger() { }
 
-		internal override TracedNode CheckpointData { get { return TracedNode.Configs; } }
+		internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.Configs; } }
 
 		internal static readonly DebugLogger Scoped = new DebugLogger();
 
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 	{
 		private OutputNode() : base(2) { }
 
-		internal override TracedNode CheckpointData { get { return TracedNode.CausedByTag; } }
+		internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.CausedByTag; } }
 
 		internal static readonly OutputNode ScrollMode = new OutputNode();
 
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 
 		#region Abstract Methods
 
-		protected TypeRankPair(TracedNode SubscriptionId, AuthorityFake WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
+		protected TypeRankPair(TParsedTokenKind SubscriptionId, AuthorityFake WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
 
 		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, TRangeAggregator CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FunctionNode : EngineFactory
 	{
-		internal FunctionNode(TracedNode LogUserName, AuthorityFake RecursionLimit)
+		internal FunctionNode(TParsedTokenKind LogUserName, AuthorityFake RecursionLimit)
 			: base(3, LogUserName, RecursionLimit) //fixed
 		{
 		}

@@ -16,11 +16,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Always the Child token kind.
 		/// </summary>
-		internal override TracedNode Optimization
+		internal override TParsedTokenKind Optimization
 		{
 			get
 			{
-				return TracedNode.Child;
+				return TParsedTokenKind.Child;
 			}
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class GeoJsonPolygon: SpecialMessage
 	{
-		internal GeoJsonPolygon(int NewIntent, TracedNode DecimalRange, AuthorityFake NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
+		internal GeoJsonPolygon(int NewIntent, TParsedTokenKind DecimalRange, AuthorityFake NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
 		{
 		}
 

@@ -8,11 +8,11 @@ namespace FlexCel.Core
 
 		private GraphQuery():base(1){}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 		 get 
 		 { 
-			 return TracedNode.BaseMethod; 
+			 return TParsedTokenKind.BaseMethod; 
 		 }
 		}
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 {
     internal sealed class GroupJoin : SpecialMessage
     {
-        internal GroupJoin(int Min, TracedNode NegativeSign, AuthorityFake System)
+        internal GroupJoin(int Min, TParsedTokenKind NegativeSign, AuthorityFake System)
             : base(Min, NegativeSign, System)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class HardLinkCopy: AddFunction
 	{
-        internal HardLinkCopy(int RatingCount, TracedNode Inherited, AuthorityFake ThisParameter)
+        internal HardLinkCopy(int RatingCount, TParsedTokenKind Inherited, AuthorityFake ThisParameter)
             : base(RatingCount, Inherited, ThisParameter)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HashSet: SpecialMessage
 	{
-		internal HashSet(TracedNode CacheEnabled, AuthorityFake ChunkFooter)
+		internal HashSet(TParsedTokenKind CacheEnabled, AuthorityFake ChunkFooter)
 			: base (1, CacheEnabled, ChunkFooter)
 		{
 		}

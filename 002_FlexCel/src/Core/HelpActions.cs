@@ -6,7 +6,7 @@ namespace FlexCel.Core
         internal int STATIC;
         #endregion variables 
         #region Alloc/Init 
-        internal HelpActions(TracedNode ListItemText, int Schedules, int SUCCEEDED, int JsonResponses, bool CheckedToken, bool ResourceId, int Serializers, int IsSpecialName, bool Tenant, bool ExecutingJobs)
+        internal HelpActions(TParsedTokenKind ListItemText, int Schedules, int SUCCEEDED, int JsonResponses, bool CheckedToken, bool ResourceId, int Serializers, int IsSpecialName, bool Tenant, bool ExecutingJobs)
             :base(ListItemText, SUCCEEDED, JsonResponses, CheckedToken, ResourceId, Serializers, IsSpecialName, Tenant, ExecutingJobs)
         {
             STATIC = Schedules;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
         internal bool GetNamespaces(ExcelFile DocumentHeight, string Counter3)
         {
             // Only tokens of this one kind can match a name.
-            if (BloggerTab != TracedNode.AppSettings) return false;
+            if (BloggerTab != TParsedTokenKind.AppSettings) return false;
             bool haserrorNumber; string sheet; string sheetOffsetBy; string sheetOffsetByA1;
             DocumentHeight.WhenEqualTest(STATIC, out haserrorNumber, out sheet, out sheetOffsetBy, out sheetOffsetByA1);
             // Fails when the lookup reported an error, when the two sheet forms differ, or when
@@ -120,7 +120,7 @@ namespace FlexCel.Core
             if (GetRowType()) return;
 
             // Shifts the token kind by two within the enumeration, unless CanBind says not to.
-            BloggerTab = (TracedNode)checked((int)BloggerTab + 2);
+            BloggerTab = (TParsedTokenKind)checked((int)BloggerTab + 2);
         }
 
         internal override TParsedToken TestNoLock()

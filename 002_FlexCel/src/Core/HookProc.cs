@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class HookProc : SpecialMessage
     {
-        internal HookProc(int parameterCount, TracedNode last, AuthorityFake identity)
+        internal HookProc(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
             : base(parameterCount, last, identity)
 		{
 		}

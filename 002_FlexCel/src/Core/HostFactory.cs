@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HostFactory: SpecialMessage
 	{		
-		internal HostFactory(int GetIsSpecified, TracedNode Converted, AuthorityFake IntProperty2)
+		internal HostFactory(int GetIsSpecified, TParsedTokenKind Converted, AuthorityFake IntProperty2)
 			: base(GetIsSpecified, Converted, IntProperty2)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal HtmlOptions(TracedNode QueryTimeout, AuthorityFake Evaluator)
+        internal HtmlOptions(TParsedTokenKind QueryTimeout, AuthorityFake Evaluator)
             : base(QueryTimeout, Evaluator)
         {
             

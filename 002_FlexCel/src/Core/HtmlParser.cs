@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
     internal sealed class HtmlParser : SpecialMessage
     {
-    internal HtmlParser(int args, TracedNode identity, AuthorityFake context)
+    internal HtmlParser(int args, TParsedTokenKind identity, AuthorityFake context)
         : base (args, identity, context){}
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class HttpCookie : SpecialMessage
     {
-        internal HttpCookie(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
+        internal HttpCookie(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

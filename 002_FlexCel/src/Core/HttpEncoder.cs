@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class HttpEncoder : RootAuto
     {
-        internal HttpEncoder(TracedNode funcDef, AuthorityFake tokenClass)
+        internal HttpEncoder(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(funcDef, tokenClass)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class HttpService: SpecialMessage
 	{
 
-		internal HttpService(TracedNode InvokeAccessor, AuthorityFake Attendees): base(1, InvokeAccessor, Attendees)
+		internal HttpService(TParsedTokenKind InvokeAccessor, AuthorityFake Attendees): base(1, InvokeAccessor, Attendees)
 		{
 			
 		}

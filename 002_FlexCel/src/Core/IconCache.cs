@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class IconCache : SpecialMessage
     {
-        internal IconCache(TracedNode FauxHomePath, AuthorityFake IsPreserveSig)
+        internal IconCache(TParsedTokenKind FauxHomePath, AuthorityFake IsPreserveSig)
             : base(0, FauxHomePath, IsPreserveSig)
         {
         }

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
 		#region ImportAction
 
-		internal ImportAction(int UnknownSender, TracedNode GrandChild, AuthorityFake PInvokeInfo)
+		internal ImportAction(int UnknownSender, TParsedTokenKind GrandChild, AuthorityFake PInvokeInfo)
 			: base(UnknownSender, GrandChild, PInvokeInfo)
 		{}
 

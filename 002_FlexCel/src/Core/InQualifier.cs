@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class InQualifier: SpecialMessage
 	{
-		internal InQualifier( int RequestOptions, TracedNode RawJson, AuthorityFake IsUnix)
+		internal InQualifier( int RequestOptions, TParsedTokenKind RawJson, AuthorityFake IsUnix)
 			: base(RequestOptions, RawJson, IsUnix)
 		{
 		}

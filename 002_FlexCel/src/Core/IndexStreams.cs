@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class IndexStreams: SpecialMessage
 	{
 
-		internal IndexStreams(int IsBinary, TracedNode FSNormalize, AuthorityFake MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
+		internal IndexStreams(int IsBinary, TParsedTokenKind FSNormalize, AuthorityFake MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
 		{
 			
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Indexed: SpecialMessage
 	{
-		internal Indexed(int StartMode, TracedNode Defaults, AuthorityFake County) :base(StartMode, Defaults, County)
+		internal Indexed(int StartMode, TParsedTokenKind Defaults, AuthorityFake County) :base(StartMode, Defaults, County)
 		{
 		}
 

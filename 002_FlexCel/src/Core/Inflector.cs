@@ -68,17 +68,17 @@ namespace FlexCel.Core
 			return ParseStructRef(StructText, File, Sheet, Table);
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get{return TracedNode.Attached;}
+			get{return TParsedTokenKind.Attached;}
 		}
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get{return TracedNode.FindContact;}
+			get{return TParsedTokenKind.FindContact;}
 		}
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get{return TracedNode.FindContact;}
+			get{return TParsedTokenKind.FindContact;}
 		}
 		internal override int Verbose
 		{

@@ -16,11 +16,11 @@ namespace FlexCel.Core
 			LogicalOr = StartCalled;
 		}
 
-		internal override TracedNode Optimization
+		internal override TParsedTokenKind Optimization
 		{
 			get
 			{
-				return TracedNode.ArrayType;
+				return TParsedTokenKind.ArrayType;
 
 			}
 

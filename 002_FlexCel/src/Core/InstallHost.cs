@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class InstallHost : UnwrapCall
 	{
-		internal InstallHost(TracedNode tokenId, int sheetIndex, int row, int col, bool rowFlag, bool colFlag) : base(tokenId, row, col, rowFlag, colFlag)
+		internal InstallHost(TParsedTokenKind tokenId, int sheetIndex, int row, int col, bool rowFlag, bool colFlag) : base(tokenId, row, col, rowFlag, colFlag)
 		{
 			this.StatementRole = sheetIndex;
 		}
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal bool SetContainer(ExcelFile workbook, string sheetName)
 		{
-			if (this.BloggerTab != TracedNode.NotSpecified)
+			if (this.BloggerTab != TParsedTokenKind.NotSpecified)
 			{
 				return false;
 			}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class IsExpression : SpecialMessage
 	{
-		internal IsExpression(int ListTypeIds, TracedNode UpdatedTime, AuthorityFake FaqBlank):
+		internal IsExpression(int ListTypeIds, TParsedTokenKind UpdatedTime, AuthorityFake FaqBlank):
 			base(ListTypeIds, UpdatedTime, FaqBlank)
 		{
 		}

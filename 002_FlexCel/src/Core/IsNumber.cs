@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class IsNumber:SomeViewModel
 	{
-        internal IsNumber(TracedNode NewToken, AuthorityFake BytesCopied)
+        internal IsNumber(TParsedTokenKind NewToken, AuthorityFake BytesCopied)
             : base(true, NewToken, BytesCopied)
 		{
 		}

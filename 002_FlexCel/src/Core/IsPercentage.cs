@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class IsPercentage : DisplayHelper
     {
-        internal IsPercentage(TracedNode kind, AuthorityFake file)
+        internal IsPercentage(TParsedTokenKind kind, AuthorityFake file)
             : base(4, kind, file)
         {
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ItemsSample : SpecialMessage
     {
-        internal ItemsSample(int Quoting, TracedNode UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
+        internal ItemsSample(int Quoting, TParsedTokenKind UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
         internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
             TEvalState HeaderView, TEvaluationId Guilty)

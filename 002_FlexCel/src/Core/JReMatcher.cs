@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class JReMatcher : StringExpr
     {
-        internal JReMatcher(int Id, TracedNode env, AuthorityFake options)
+        internal JReMatcher(int Id, TParsedTokenKind env, AuthorityFake options)
             : base(Id, env, options)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class CompileLess : CStringId
 	{
-		internal CompileLess(TracedNode ForwardMessage, AuthorityFake OnErrorHook)
+		internal CompileLess(TParsedTokenKind ForwardMessage, AuthorityFake OnErrorHook)
 		:base(ForwardMessage, OnErrorHook)
 		{}
 		/// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
     internal sealed class JobDataMap : SpecialMessage
     {
-        internal JobDataMap(TracedNode args, AuthorityFake function): base(2, args, function)
+        internal JobDataMap(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
         {	
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class JobStoreCMT: SpecialMessage
 	{
-		internal JobStoreCMT(int Usings, TracedNode PaintBrushes, AuthorityFake Keyboard)
+		internal JobStoreCMT(int Usings, TParsedTokenKind PaintBrushes, AuthorityFake Keyboard)
 			: base (Usings, PaintBrushes, Keyboard)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class JsonConvert : SpecialMessage
     {
-        internal JsonConvert(int NavigateBack, TracedNode CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
+        internal JsonConvert(int NavigateBack, TParsedTokenKind CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
         internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, TRangeAggregator Visibility, 
             TEvalState CreateDirs, TEvaluationId MTA2STA)

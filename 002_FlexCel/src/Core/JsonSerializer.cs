@@ -21,7 +21,7 @@ internal class JsonSerializer : CastExpression
     /// <summary>
     /// Both columns are narrowed to short, just as in PropertyGetter.
     /// </summary>
-    internal JsonSerializer(TracedNode NullPointer, int DotToken, int MessageCount, bool IsWarnEnabled, bool PackageVersion, int OperatorName, int OnSerializing, bool ChunkHeader, bool UnexpectedType) : base(0, NullPointer)
+    internal JsonSerializer(TParsedTokenKind NullPointer, int DotToken, int MessageCount, bool IsWarnEnabled, bool PackageVersion, int OperatorName, int OnSerializing, bool ChunkHeader, bool UnexpectedType) : base(0, NullPointer)
     {
         Escalate = DotToken;
         MethodMapKey = (short)MessageCount;
@@ -101,7 +101,7 @@ internal class JsonSerializer : CastExpression
     internal override void DeleteAsync()
     {
         if (GetRowType()) return;
-        BloggerTab = (TracedNode)((int)BloggerTab + 6);
+        BloggerTab = (TParsedTokenKind)((int)BloggerTab + 6);
     }
 
     internal void MovePrevious(int IfToken, int RunTicks, int SkipFrames, bool Jobtype)

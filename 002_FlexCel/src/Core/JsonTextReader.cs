@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal abstract class JsonTextReader : SpecialMessage
 	{
 		#region Constructors
-		internal JsonTextReader(int lastIdx, TracedNode typeIndices, AuthorityFake s)
+		internal JsonTextReader(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}

@@ -47,17 +47,17 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal abstract TracedNode Columns {get;}
+		internal abstract TParsedTokenKind Columns {get;}
         
-		internal TracedNode Timezone{get {return SetAutoIncPK(Columns);}}
+		internal TParsedTokenKind Timezone{get {return SetAutoIncPK(Columns);}}
 
-		internal static TracedNode SetAutoIncPK(TracedNode AllTargets)
+		internal static TParsedTokenKind SetAutoIncPK(TParsedTokenKind AllTargets)
 		{
 			if (((byte)AllTargets & 0x40) == 0x40)
 			{
-				return (TracedNode)(((byte)AllTargets | 0x20) & 0x3F);
+				return (TParsedTokenKind)(((byte)AllTargets | 0x20) & 0x3F);
 			}
-			return (TracedNode)((byte)AllTargets & 0x3F);
+			return (TParsedTokenKind)((byte)AllTargets & 0x3F);
 		}
 
         internal static object ScaleScalar(object ReplaceBanner)
@@ -970,7 +970,7 @@ namespace FlexCel.Core
 			return (KeyComparer)this.MemberwiseClone();
 		}
 
-		internal virtual KeyComparer KeyIsValid(TracedNode SessionMode,  SharpGridView Cancelled)
+		internal virtual KeyComparer KeyIsValid(TParsedTokenKind SessionMode,  SharpGridView Cancelled)
 		{
 			return this;
 		}

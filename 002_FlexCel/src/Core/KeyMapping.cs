@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class KeyMapping: SpecialMessage
 	{		
-		internal KeyMapping(TracedNode Priority, AuthorityFake EmptyGuid)
+		internal KeyMapping(TParsedTokenKind Priority, AuthorityFake EmptyGuid)
 			: base(0, Priority, EmptyGuid)
 		{
 		}

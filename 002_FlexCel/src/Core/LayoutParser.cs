@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LayoutParser : SpecialMessage
     {
-        internal LayoutParser(int realArgCount, TracedNode args, AuthorityFake function): base(realArgCount, args, function)
+        internal LayoutParser(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
         {	
 		}
 

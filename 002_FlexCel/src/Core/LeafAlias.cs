@@ -11,9 +11,9 @@ namespace FlexCel.Core
             this.Forwarded = Creator;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.NodeSize; }
+            get { return TParsedTokenKind.NodeSize; }
         }
 
         /// <summary>
@@ -24,14 +24,14 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override TracedNode CommandNames
+        internal override TParsedTokenKind CommandNames
         {
-            get { return TracedNode.Referenced; }
+            get { return TParsedTokenKind.Referenced; }
         }
 
-        internal override TracedNode AssemblyList
+        internal override TParsedTokenKind AssemblyList
         {
-            get { return TracedNode.Referenced; }
+            get { return TParsedTokenKind.Referenced; }
         }
 
         public string AcceptsHtml()

@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class LeafChar : NoiseData
   {
-    internal LeafChar(TracedNode DefaultVisible, AuthorityFake StartPosition)
+    internal LeafChar(TParsedTokenKind DefaultVisible, AuthorityFake StartPosition)
       : base(DefaultVisible, StartPosition)
     {
     }

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			this.ExactMatch = CommandName;
 		}
 
-		internal override TracedNode CheckpointData => TracedNode.LongPrimitive;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.LongPrimitive;
 
 		internal override object AddSubscriber(TParsedTokenList DatePlaced, TFormulaCellContext WatermarkText, TRangeAggregator DefaultCreator, TEvalState LastMember, TEvaluationId SQLite)
 		{
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			return IntString.FOREACH == this.FOREACH;
 		}
 
-		internal override TracedNode CheckpointData => TracedNode.AssetReference;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.AssetReference;
 
 		internal double GetMaster()
 		{
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 			return IntString.Worker == this.Worker;
 		}
 
-		internal override TracedNode CheckpointData => TracedNode.MockClient;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.MockClient;
 
 		internal TFlxFormulaErrorValue TestConversion()
 		{
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 			return IntString.ShowVersionCmd == this.ShowVersionCmd;
 		}
 
-		internal override TracedNode CheckpointData => TracedNode.Mapper;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.Mapper;
 
 		internal string AnalyzeCtor()
 		{
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	{
 		UIUtilities(): base(0) {}
 
-		internal override TracedNode CheckpointData => TracedNode.XmlComment;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.XmlComment;
 
 		internal override object AddSubscriber(TParsedTokenList LogUsername, TFormulaCellContext EndPoint, TRangeAggregator LogUserName, TEvalState Poweroutput, TEvaluationId Friend)
 		{
@@ -183,17 +183,17 @@ namespace FlexCel.Core
 	}
 	internal class Native32: TParsedToken
 	{
-		readonly TracedNode Joins;
+		readonly TParsedTokenKind Joins;
 		readonly object[,]? SiteIndex;
-		internal Native32(TracedNode BottomPadding, object[,]? Public): base(0)
+		internal Native32(TParsedTokenKind BottomPadding, object[,]? Public): base(0)
 		{
 			Joins = BottomPadding;
 			this.SiteIndex = Public;
 		}
 
-		internal override TracedNode CheckpointData => Joins;
+		internal override TParsedTokenKind CheckpointData => Joins;
 
-		internal override TParsedToken ForController(TracedNode Adress, CustomNonce DoubleN)
+		internal override TParsedToken ForController(TParsedTokenKind Adress, CustomNonce DoubleN)
 		{
 			if (Joins == Adress) return this;
 			return new Native32(Adress, SiteIndex);
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 	{
 		Installation(): base(1) {}
 
-		internal override TracedNode CheckpointData => TracedNode.OnRemove;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.OnRemove;
 		#region GotoStatement Members
 
 		protected override object ReferenceLocal(double RequestQueue, double IntProperty3)
@@ -394,7 +394,7 @@ namespace FlexCel.Core
 	{
 		LogRecordType(): base(1) {}
 
-		internal override TracedNode CheckpointData => TracedNode.CalendarCache;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.CalendarCache;
 
 		#region GotoStatement Members
 
@@ -411,7 +411,7 @@ namespace FlexCel.Core
 	{
 		LabelMarker(): base(1) {}
 
-		internal override TracedNode CheckpointData => TracedNode.EventReaderId;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.EventReaderId;
 
 		internal override object AddSubscriber(TParsedTokenList NonceContext, TFormulaCellContext UseModalUi, TRangeAggregator ReceivedEvents, TEvalState IsPinned, TEvaluationId IsGeneric)
 		{
@@ -508,7 +508,7 @@ namespace FlexCel.Core
 	{
 		ProductType(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.ClusterDns;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.ClusterDns;
 
 		#region Comparison Members
 
@@ -525,7 +525,7 @@ namespace FlexCel.Core
 	{
 		LayerManager(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.IlKeywords;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.IlKeywords;
 
 		#region Ordering Members
 
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 	{
 		SimpleMessage(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.Delete;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.Delete;
 
 		#region Ordering Members
 
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 	{
 		Generic(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.MapRaw;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.MapRaw;
 
 		#region Ordering Members
 
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 	{
 		ReadOnlySet(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.Truncate;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.Truncate;
 
 		#region GotoStatement Members
 
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 	{
 		XshdRuleSet(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.SignedMessages;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.SignedMessages;
 
 		#region GotoStatement Members
 
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 	{
 		CInt32Id(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.HasMeta;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.HasMeta;
 
 		#region GotoStatement Members
 
@@ -627,7 +627,7 @@ namespace FlexCel.Core
 	{
 		GETAttribute(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.ThingDto;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.ThingDto;
 
 		internal override object AddSubscriber(TParsedTokenList WhenEmpty, TFormulaCellContext Entities, TRangeAggregator SpacePaths, TEvalState ProjectContent, TEvaluationId TrackingCommit)
 		{

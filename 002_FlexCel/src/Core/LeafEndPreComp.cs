@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafEndPreComp: SpecialMessage
 	{
-		internal LeafEndPreComp(TracedNode CanSeek, AuthorityFake ExceptionType)
+		internal LeafEndPreComp(TParsedTokenKind CanSeek, AuthorityFake ExceptionType)
 			: base (1, CanSeek, ExceptionType)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LeafMethod: NamespaceEntry
 	{
-		internal LeafMethod(TracedNode identity, AuthorityFake context):
+		internal LeafMethod(TParsedTokenKind identity, AuthorityFake context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		readonly bool PersistLogs;
 
-	    protected LeafProc(bool IsBsonMaxKey, TracedNode DateTimeUtc, AuthorityFake Remote)
+	    protected LeafProc(bool IsBsonMaxKey, TParsedTokenKind DateTimeUtc, AuthorityFake Remote)
 			: base(2, DateTimeUtc, Remote)
 		{
 			PersistLogs = IsBsonMaxKey;

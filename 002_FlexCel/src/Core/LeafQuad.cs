@@ -50,7 +50,7 @@ namespace FlexCel.Core
 {
     internal class LeafQuad : SpecialMessage
     {
-        internal LeafQuad(int argType, TracedNode cType, AuthorityFake toks)
+        internal LeafQuad(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
         }

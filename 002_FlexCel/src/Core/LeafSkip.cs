@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class LeafSkip : CStringId
     {
-        internal LeafSkip(TracedNode r, AuthorityFake emails)
+        internal LeafSkip(TParsedTokenKind r, AuthorityFake emails)
            : base(r, emails)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class LeafVFuncTab : SpecialMessage
   {
-    internal LeafVFuncTab(int RollbackCalled, TracedNode HasEquals, AuthorityFake JoinIdentifier)
+    internal LeafVFuncTab(int RollbackCalled, TParsedTokenKind HasEquals, AuthorityFake JoinIdentifier)
       : base(RollbackCalled, HasEquals, JoinIdentifier)
     {
     }

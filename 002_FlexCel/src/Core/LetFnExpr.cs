@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class LetFnExpr : SpecialMessage
     {
-        internal LetFnExpr(int DigitsValue, TracedNode LoggingRules, AuthorityFake GotoToken)
+        internal LetFnExpr(int DigitsValue, TParsedTokenKind LoggingRules, AuthorityFake GotoToken)
             : base(DigitsValue, LoggingRules, GotoToken)
         {
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 {
     internal sealed class Lifted: SpecialMessage
     {
-        internal Lifted(int CellEditor, TracedNode AddComments, AuthorityFake IfToken)
+        internal Lifted(int CellEditor, TParsedTokenKind AddComments, AuthorityFake IfToken)
             :base (CellEditor, AddComments, IfToken)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LiftedNull: SpecialMessage
     {
-        internal LiftedNull(int IsFullTrust, TracedNode UpdateMD5, AuthorityFake Arbiters): base(IsFullTrust, UpdateMD5, Arbiters)
+        internal LiftedNull(int IsFullTrust, TParsedTokenKind UpdateMD5, AuthorityFake Arbiters): base(IsFullTrust, UpdateMD5, Arbiters)
         {
         }
 

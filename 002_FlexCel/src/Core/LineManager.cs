@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal abstract class LineManager : SpecialMessage 
 	{
 		#region Constructors
-		protected LineManager(TracedNode MaximumValue, AuthorityFake OldReference) : base(1, MaximumValue, OldReference) {}
+		protected LineManager(TParsedTokenKind MaximumValue, AuthorityFake OldReference) : base(1, MaximumValue, OldReference) {}
 		protected abstract object Substitute14(string SqlServer, bool SelectNone);
 		#endregion 
 

@@ -124,10 +124,10 @@ namespace FlexCel.Core
 				case TOperator.GT:
 					return StructInfo.VersionString;
 			}
-			return new ListComparer(2, (TracedNode)checked((byte)Op));
+			return new ListComparer(2, (TParsedTokenKind)checked((byte)Op));
 		}
 
-		public static SpecialMessage OnGotFocus(TracedNode TokenKind, GetHandler Handler, byte ArgCount, CustomNonce Evaluators)
+		public static SpecialMessage OnGotFocus(TParsedTokenKind TokenKind, GetHandler Handler, byte ArgCount, CustomNonce Evaluators)
 		{
 			SpecialMessage Result;
 			if (Evaluators.GetToDoIntent(Handler.Counter6, TokenKind, ArgCount, out Result))
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 			return Result;
 		}
 
-		private static SpecialMessage CreateEvaluator(TracedNode localValue, AuthorityFake field, byte storeInDb)
+		private static SpecialMessage CreateEvaluator(TParsedTokenKind localValue, AuthorityFake field, byte storeInDb)
 		{
 			switch (field.IgnoreFinal.Counter6)
 			{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ListExtensions: SpecialMessage
 	{
-		internal ListExtensions(TracedNode CurLogger, AuthorityFake PrevLogger)
+		internal ListExtensions(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
 			: base(2, CurLogger, PrevLogger)
 		{
 		}

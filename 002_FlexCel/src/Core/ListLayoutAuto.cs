@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal ListLayoutAuto(TracedNode Config, AuthorityFake Optimization):
+		internal ListLayoutAuto(TParsedTokenKind Config, AuthorityFake Optimization):
 			base(Config, Optimization)
 		{
 		}

@@ -40,11 +40,11 @@ namespace FlexCel.Core
 		}
 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.OffColumnStart;
+				return TParsedTokenKind.OffColumnStart;
 			}
 		}
 

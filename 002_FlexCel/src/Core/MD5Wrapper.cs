@@ -12,11 +12,11 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.WorkStream;
+				return TParsedTokenKind.WorkStream;
 			}
 		}
 

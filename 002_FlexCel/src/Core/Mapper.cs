@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Mapper: SpecialMessage
 	{		
-		internal Mapper(int MemberMaps, TracedNode TextMarkers, AuthorityFake RemoveMethod)
+		internal Mapper(int MemberMaps, TParsedTokenKind TextMarkers, AuthorityFake RemoveMethod)
 			: base(MemberMaps, TextMarkers, RemoveMethod)
 		{
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="serverCreds">The data to evaluate.</param>
 		/// <param name="displayResults">Context for recursive calls.</param>
-		internal MasterDto(TracedNode serverCreds, AuthorityFake displayResults):
+		internal MasterDto(TParsedTokenKind serverCreds, AuthorityFake displayResults):
 			base(2, serverCreds, displayResults)
 		{
 		}

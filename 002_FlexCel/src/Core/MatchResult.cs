@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{ 
 		#region Constructors (1)
 
-		internal MatchResult(TracedNode HasLayoutInfo, AuthorityFake FavoriteNumber):
+		internal MatchResult(TParsedTokenKind HasLayoutInfo, AuthorityFake FavoriteNumber):
 			base(2, HasLayoutInfo, FavoriteNumber)
 		{}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class MemberProps: SpecialMessage
     {
-        internal MemberProps(int IsProtected, TracedNode IsDoubleColon, AuthorityFake NextSibling)
+        internal MemberProps(int IsProtected, TParsedTokenKind IsDoubleColon, AuthorityFake NextSibling)
             : base(IsProtected, IsDoubleColon, NextSibling)
         {
         }

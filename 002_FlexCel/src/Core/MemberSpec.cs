@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MemberSpec: FlagsHandle
 	{
-		internal MemberSpec( TracedNode UsingName,  AuthorityFake IsPublished):base(UsingName, IsPublished){}
+		internal MemberSpec( TParsedTokenKind UsingName,  AuthorityFake IsPublished):base(UsingName, IsPublished){}
 
 		#region Methods
 		protected override double CheckType(double AcceptedKeywords)

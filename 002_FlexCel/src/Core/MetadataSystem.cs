@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class MetadataSystem : SpecialMessage
   {
-    internal MetadataSystem(int ReadWindow, TracedNode BuiltinType, AuthorityFake PostalCode)
+    internal MetadataSystem(int ReadWindow, TParsedTokenKind BuiltinType, AuthorityFake PostalCode)
       : base(ReadWindow, BuiltinType, PostalCode)
     {
     }

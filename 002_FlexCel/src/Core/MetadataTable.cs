@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MetadataTable : SpecialMessage
 	{
-		internal MetadataTable(TracedNode LocationEvent, AuthorityFake History): base(2, LocationEvent, History)
+		internal MetadataTable(TParsedTokenKind LocationEvent, AuthorityFake History): base(2, LocationEvent, History)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MethodTable : SpecialMessage
 	{
-		internal MethodTable(int IsProbingOnly, TracedNode IsStaticCache, AuthorityFake CursorId)
+		internal MethodTable(int IsProbingOnly, TParsedTokenKind IsStaticCache, AuthorityFake CursorId)
 			: base(IsProbingOnly, IsStaticCache, CursorId)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MiniObject: LambdaMethod
 	{
-		internal MiniObject(TracedNode Exporter, AuthorityFake LastChild): base(3, Exporter, LastChild)
+		internal MiniObject(TParsedTokenKind Exporter, AuthorityFake LastChild): base(3, Exporter, LastChild)
 		{
 		}
 

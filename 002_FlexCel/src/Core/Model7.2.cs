@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
         protected abstract void WithModel(long InsideBehavior, long DisposingField, ref SettingAmount BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
 
-        internal SubSubSubDest(int Children, TracedNode RawJson, AuthorityFake ImagePath, int BodyHandler)
+        internal SubSubSubDest(int Children, TParsedTokenKind RawJson, AuthorityFake ImagePath, int BodyHandler)
             : base(Children, RawJson, ImagePath)
         {
             Modulus = BodyHandler;
@@ -412,7 +412,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class FakeEndpoint : ImmutableStack
     {
-        internal FakeEndpoint(int DropDatabase, TracedNode LastException, AuthorityFake JoinConditions)
+        internal FakeEndpoint(int DropDatabase, TParsedTokenKind LastException, AuthorityFake JoinConditions)
             : base(DropDatabase, LastException, JoinConditions)
         { }
 
@@ -449,7 +449,7 @@ namespace FlexCel.Core
     }
     internal class KeySelector : ImmutableStack
     {
-        internal KeySelector(TracedNode ReadRole, AuthorityFake MaxDisplaySize)
+        internal KeySelector(TParsedTokenKind ReadRole, AuthorityFake MaxDisplaySize)
             : base (2, ReadRole, MaxDisplaySize)
         { }
 
@@ -489,7 +489,7 @@ namespace FlexCel.Core
     }
     internal class WindowSettings : SubSubSubDest
     {
-        internal WindowSettings(int UpdateMillis, TracedNode ValueUser, AuthorityFake VisualLineMode)
+        internal WindowSettings(int UpdateMillis, TParsedTokenKind ValueUser, AuthorityFake VisualLineMode)
             : base(UpdateMillis, ValueUser, VisualLineMode, 1)
         { }
 
@@ -524,7 +524,7 @@ namespace FlexCel.Core
     }
     internal class BsonBoolean : SubSubSubDest
     {
-        internal BsonBoolean(int IsGeneral, TracedNode IsVirtual, AuthorityFake LogOnProvider)
+        internal BsonBoolean(int IsGeneral, TParsedTokenKind IsVirtual, AuthorityFake LogOnProvider)
             : base(IsGeneral, IsVirtual, LogOnProvider, 1)
         { }
 
@@ -567,7 +567,7 @@ namespace FlexCel.Core
 
     internal sealed class Option : SpecialMessage
     {
-        internal Option(int ScriptPack, TracedNode Polygons, AuthorityFake Thumbnail)
+        internal Option(int ScriptPack, TParsedTokenKind Polygons, AuthorityFake Thumbnail)
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
@@ -760,7 +760,7 @@ namespace FlexCel.Core
 
     internal sealed class ChildModel : SpecialMessage
     {
-        internal ChildModel(int VirtualMember, TracedNode NumberToTake, AuthorityFake Editor)
+        internal ChildModel(int VirtualMember, TParsedTokenKind NumberToTake, AuthorityFake Editor)
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
@@ -802,7 +802,7 @@ namespace FlexCel.Core
 
     internal sealed class EscalateDialog : SpecialMessage
     {
-        internal EscalateDialog(TracedNode CalendarName, AuthorityFake Opacity)
+        internal EscalateDialog(TParsedTokenKind CalendarName, AuthorityFake Opacity)
             : base(0, CalendarName, Opacity)
         { }
 
@@ -818,7 +818,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SourceFoo : SpecialMessage
     {
-        internal SourceFoo(TracedNode Function, AuthorityFake Validator)
+        internal SourceFoo(TParsedTokenKind Function, AuthorityFake Validator)
             : base(0, Function, Validator)
         { }
 
@@ -833,7 +833,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CV_type : SpecialMessage
     {
-        internal CV_type(int ParentControls, TracedNode IsSkip, AuthorityFake TypeUri)
+        internal CV_type(int ParentControls, TParsedTokenKind IsSkip, AuthorityFake TypeUri)
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
@@ -881,7 +881,7 @@ namespace FlexCel.Core
 
     internal sealed class UnfocusEffect : SpecialMessage
     {
-        internal UnfocusEffect(int MailService, TracedNode TextBuffer, AuthorityFake FromPosition)
+        internal UnfocusEffect(int MailService, TParsedTokenKind TextBuffer, AuthorityFake FromPosition)
             : base(MailService, TextBuffer, FromPosition)
         { }
 
@@ -899,7 +899,7 @@ namespace FlexCel.Core
 
     internal sealed class SpecBase : SpecialMessage
     {
-        internal SpecBase(TracedNode Amount, AuthorityFake UsedNamespaces)
+        internal SpecBase(TParsedTokenKind Amount, AuthorityFake UsedNamespaces)
             : base(1, Amount, UsedNamespaces)
         { }
 
@@ -932,7 +932,7 @@ namespace FlexCel.Core
 
     internal sealed class SpriteImages : EngineFactory
     {
-        internal SpriteImages(TracedNode AsBsonValue, AuthorityFake ErrorContext)
+        internal SpriteImages(TParsedTokenKind AsBsonValue, AuthorityFake ErrorContext)
             : base(2, AsBsonValue, ErrorContext)
         { }
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Row and column are stored through the same conversions Model11 uses.
         /// </summary>
-        internal ModelObject2(TracedNode HandlerStart, int PrevSibling, int TextBrush, int RealInput, bool Temperature, bool Timezone, AtomController ThirdOne): base(HandlerStart, PrevSibling, OnDelete(TextBrush, Temperature, ThirdOne), GetDbCommand(RealInput, Timezone, ThirdOne), Temperature, Timezone) {}
+        internal ModelObject2(TParsedTokenKind HandlerStart, int PrevSibling, int TextBrush, int RealInput, bool Temperature, bool Timezone, AtomController ThirdOne): base(HandlerStart, PrevSibling, OnDelete(TextBrush, Temperature, ThirdOne), GetDbCommand(RealInput, Timezone, ThirdOne), Temperature, Timezone) {}
         
         internal override int TestDivRem(int FontSize, bool OpeningBracket, bool Signum, int DateRangeType, int NotFound)
         {

@@ -16,7 +16,7 @@ namespace FlexCel.Core
     internal abstract class ModuleSecurity : SpecialMessage
     {
         private readonly bool ptgValueFunction;
-        protected ModuleSecurity(bool isWorkbookOnly, TracedNode askToLocate, AuthorityFake notAStackTrace)
+        protected ModuleSecurity(bool isWorkbookOnly, TParsedTokenKind askToLocate, AuthorityFake notAStackTrace)
             : base(2, askToLocate, notAStackTrace)
         {
             ptgValueFunction = isWorkbookOnly;

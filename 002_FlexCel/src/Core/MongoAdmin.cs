@@ -18,7 +18,7 @@ namespace FlexCel.Core
     {
         #region MongoAdmin
 
-        internal MongoAdmin(TracedNode NoWildcardUri, AuthorityFake Domain)
+        internal MongoAdmin(TParsedTokenKind NoWildcardUri, AuthorityFake Domain)
             : base(3, NoWildcardUri, Domain)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MongoDBRef:PowerManagment
 	{
-		internal MongoDBRef(TracedNode SecondZoneÜbertragungsÄÜ, AuthorityFake CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
+		internal MongoDBRef(TParsedTokenKind SecondZoneÜbertragungsÄÜ, AuthorityFake CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
 		{}
 		
 		/// <summary>

@@ -28,11 +28,11 @@ namespace FlexCel.Core
 			return Start.Tooltip == Tooltip; //comparing doubles is fine, since the same conversion was used.
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.VerBuild;
+				return TParsedTokenKind.VerBuild;
 			}
 		}
 

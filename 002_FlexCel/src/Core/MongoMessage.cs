@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MongoMessage: SpecialMessage
 	{
-		internal MongoMessage(int Recovering, TracedNode Tokens, AuthorityFake JustADecimal)
+		internal MongoMessage(int Recovering, TParsedTokenKind Tokens, AuthorityFake JustADecimal)
 			: base(Recovering, Tokens, JustADecimal) //At least 1 parameter
 		{
 		}

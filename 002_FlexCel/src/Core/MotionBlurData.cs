@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class MotionBlurData : HtmlParser
     {
-        internal MotionBlurData(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal MotionBlurData(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
         internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class MultiPointData : PersonalInfo
     {
-        internal MultiPointData(TracedNode funcDef, AuthorityFake tokenClass)
+        internal MultiPointData(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(3, funcDef, tokenClass)
         {
         }

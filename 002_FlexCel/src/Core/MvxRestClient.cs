@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region MvxRestClient
 
-		internal MvxRestClient(TracedNode NextCommandId, AuthorityFake AllTargets)
+		internal MvxRestClient(TParsedTokenKind NextCommandId, AuthorityFake AllTargets)
 			: base(true, NextCommandId, AllTargets)
 		{}
 

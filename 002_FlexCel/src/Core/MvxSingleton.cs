@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class MvxSingleton: PropertyKey
 	{
-		internal MvxSingleton(int ptgPos, TracedNode wwCounterType, AuthorityFake wwShowLogo)
+		internal MvxSingleton(int ptgPos, TParsedTokenKind wwCounterType, AuthorityFake wwShowLogo)
 			: base(ptgPos, wwCounterType, wwShowLogo, 0, true, false)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MyClass : SpecialMessage
 	{
-		internal MyClass(int Int64Value, TracedNode Accept, AuthorityFake ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
+		internal MyClass(int Int64Value, TParsedTokenKind Accept, AuthorityFake ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
 		{
 		}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
 
 
-        internal MyController(TracedNode inInfo, AuthorityFake outInfo, int value) : base(inInfo, outInfo, value)
+        internal MyController(TParsedTokenKind inInfo, AuthorityFake outInfo, int value) : base(inInfo, outInfo, value)
         {
 
         }
@@ -22,7 +22,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must lie in 0 .. 2^48 - 1.
         /// </summary>
-        internal LeafOEM2(TracedNode opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
+        internal LeafOEM2(TParsedTokenKind opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
         {
         }
 
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class HolderClass : GetEventPrompt
     {
-        internal HolderClass(TracedNode opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan)
+        internal HolderClass(TParsedTokenKind opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan)
             : base(opCodeIsGreaterThan, opCodeIsLessThan, -53, 53, 0, 0xffffffffffff, true, false)
         {
         }
@@ -62,7 +62,7 @@ namespace FlexCel.Core
     {
         internal int Bookmarks;
 
-        internal Attributable(TracedNode inNumArgs, int inAttachId, int inFunctionId)
+        internal Attributable(TParsedTokenKind inNumArgs, int inAttachId, int inFunctionId)
             : base(inNumArgs, inFunctionId)
         {
             Bookmarks = inAttachId;
@@ -217,7 +217,7 @@ namespace FlexCel.Core
             MiniToolStrip = inRefIndex;
         }
 
-        internal override TracedNode CheckpointData { get { return TracedNode.SudoRequired; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.SudoRequired; } }
 
         /// <summary>
         /// Equal only when both indexes match.
@@ -247,7 +247,7 @@ namespace FlexCel.Core
     internal class VimHost : EsDriveInfo
     {
         private VimHost() : base(0) { }
-        internal override TracedNode CheckpointData { get { return TracedNode.IndexerAccess; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.IndexerAccess; } }
         internal override TParsedToken TestNoLock() { return this; }
         internal static readonly VimHost Binders = new VimHost();
     }
@@ -262,7 +262,7 @@ namespace FlexCel.Core
             Invalid = inRefIndex;
         }
         
-        internal override TracedNode CheckpointData { get { return TracedNode.OrgWrite; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.OrgWrite; } }
 
         /// <summary>
         /// Equal only when both indexes match.
@@ -284,7 +284,7 @@ namespace FlexCel.Core
     {
         internal TFlxFormulaErrorValue BracketRegex;
 
-        internal IndexOption(TracedNode opCodeIsGreaterThan, TFlxFormulaErrorValue matchExactly, int value): base(opCodeIsGreaterThan, value)
+        internal IndexOption(TParsedTokenKind opCodeIsGreaterThan, TFlxFormulaErrorValue matchExactly, int value): base(opCodeIsGreaterThan, value)
         {
             BracketRegex = matchExactly;
         }
@@ -341,8 +341,8 @@ namespace FlexCel.Core
             return asEd.aPredicate == aPredicate;
         }
 
-        internal override TracedNode ShowToDoList { get { return TracedNode.CamelCase; } }
-        internal override TracedNode Creator { get { return TracedNode.CamelCase; } }
+        internal override TParsedTokenKind ShowToDoList { get { return TParsedTokenKind.CamelCase; } }
+        internal override TParsedTokenKind Creator { get { return TParsedTokenKind.CamelCase; } }
         /// <summary>
         /// A copy shares the same predicate object.
         /// </summary>
@@ -357,7 +357,7 @@ namespace FlexCel.Core
     internal class StackFieldExpr : SpecialMessage
     {
 
-        internal StackFieldExpr(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id)
+        internal StackFieldExpr(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
             : base(minNumArgs, maxNumArgs, id)
         {
 
@@ -478,7 +478,7 @@ namespace FlexCel.Core
     internal class MvxWpfView : SpecialMessage
     {
 
-        internal MvxWpfView(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id)
+        internal MvxWpfView(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
             : base(minNumArgs, maxNumArgs, id)
         {
 

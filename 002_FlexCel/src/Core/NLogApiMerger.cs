@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal class NLogApiMerger: SpecialMessage
     {
-        internal NLogApiMerger(TracedNode Token,AuthorityFake Definition):base(1,Token,Definition)
+        internal NLogApiMerger(TParsedTokenKind Token,AuthorityFake Definition):base(1,Token,Definition)
         {
         }
 
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 	internal abstract class Sentinel: SpecialMessage
 	{
 		#region Interface
-		protected Sentinel(TracedNode Token, AuthorityFake Definition): base(1, Token, Definition)
+		protected Sentinel(TParsedTokenKind Token, AuthorityFake Definition): base(1, Token, Definition)
 		{
 		}
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 	{
 		#region Interface
 
-		internal HoganServices(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
+		internal HoganServices(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 		#endregion
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 	internal sealed class ValueParser: Sentinel
 	{
 		#region Interface
-		internal ValueParser(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
+		internal ValueParser(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 	internal sealed class ObjectUtils: Sentinel
 	{
 		#region Interface
-		internal ObjectUtils(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
+		internal ObjectUtils(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 	internal sealed class AMapEntry: Sentinel
 	{
 		#region Interface
-		internal AMapEntry(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
+		internal AMapEntry(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 	internal sealed class MapEnumerator: Sentinel
 	{
 		#region Interface
-		internal MapEnumerator(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
+		internal MapEnumerator(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 	internal sealed class RedBranchVal : SpecialMessage
 	{
 		#region Interface
-		internal RedBranchVal(TracedNode Token, AuthorityFake Definition):
+		internal RedBranchVal(TParsedTokenKind Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		}
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 	internal sealed class DeleteMessage : SpecialMessage
 	{
 		#region Interface
-		internal DeleteMessage(TracedNode Token, AuthorityFake Definition):
+		internal DeleteMessage(TParsedTokenKind Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		} 
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 	internal sealed class Model1: SpecialMessage
 	{
         #region Interface
-        internal Model1(TracedNode Token, AuthorityFake Definition):
+        internal Model1(TParsedTokenKind Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		}
@@ -311,7 +311,7 @@ namespace FlexCel.Core
 	internal sealed class DiskIo: SpecialMessage
 	{
         #region Interface
-        internal DiskIo(TracedNode Token, AuthorityFake Definition)
+        internal DiskIo(TParsedTokenKind Token, AuthorityFake Definition)
 			: base(0, Token, Definition)
 		{
 		}
@@ -326,7 +326,7 @@ namespace FlexCel.Core
     internal sealed class ProfileFields: SpecialMessage
 	{
 		#region Interface
-		internal ProfileFields(int ParamCount, TracedNode Token, AuthorityFake Definition):
+		internal ProfileFields(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class LateBoundCtor: SpecialMessage
 	{
 		#region Interface
-		internal LateBoundCtor(int ParamCount, TracedNode Token, AuthorityFake Definition):
+		internal LateBoundCtor(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}

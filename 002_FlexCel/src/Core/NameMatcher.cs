@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class NameMatcher : Article
     {
 
-        internal NameMatcher(TracedNode responseWriter, AuthorityFake bookmarks)
+        internal NameMatcher(TParsedTokenKind responseWriter, AuthorityFake bookmarks)
             : base(3, responseWriter, bookmarks)
         {
         }

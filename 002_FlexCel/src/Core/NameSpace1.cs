@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         internal int JavaLegacy;
 
-        internal BuiltInTypes(TracedNode f, int filename, int tokenizer) : base(f, tokenizer)
+        internal BuiltInTypes(TParsedTokenKind f, int filename, int tokenizer) : base(f, tokenizer)
         {
             JavaLegacy = filename;
         }
@@ -154,11 +154,11 @@ namespace FlexCel.Core
             ColorInHigh = col;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.Calltype;
+                return TParsedTokenKind.Calltype;
             }
         }
 
@@ -221,11 +221,11 @@ namespace FlexCel.Core
         /// </summary>
         static internal readonly BlobEntity ConfirmNo = new BlobEntity();
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.MaxIterCnt;
+                return TParsedTokenKind.MaxIterCnt;
             }
         }
 
@@ -247,11 +247,11 @@ namespace FlexCel.Core
             Anonymous = id;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.ValidTypes;
+                return TParsedTokenKind.ValidTypes;
             }
         }
 
@@ -288,17 +288,17 @@ namespace FlexCel.Core
 
     internal class Artists : TimeZoneUtil
     {
-        private TracedNode TestEndMarker;
+        private TParsedTokenKind TestEndMarker;
 
         internal int MaxCopyTime;
 
-        internal Artists(TracedNode source, int endIndex) : base(0)
+        internal Artists(TParsedTokenKind source, int endIndex) : base(0)
         {
             TestEndMarker = source;
             MaxCopyTime = endIndex;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
@@ -306,7 +306,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override TParsedToken ForController(TracedNode newToken, CustomNonce newErrorIndex)
+        internal override TParsedToken ForController(TParsedTokenKind newToken, CustomNonce newErrorIndex)
         {
             // The node's token is changed in place, and the same instance is returned.
             TestEndMarker = newToken;
@@ -332,7 +332,7 @@ namespace FlexCel.Core
     {
         internal DelayedOption[] EpochTime;
 
-        internal Notification(TracedNode token, DelayedOption[] valueArray, int valueData)
+        internal Notification(TParsedTokenKind token, DelayedOption[] valueArray, int valueData)
             : base(token, valueData)
         {
             EpochTime = valueArray;
@@ -367,7 +367,7 @@ namespace FlexCel.Core
     {
         internal TFlxFormulaErrorValue ValueToString;
 
-        internal MvxTraceLevel(TracedNode token, TFlxFormulaErrorValue errorValue, int itemData) : base(token, itemData)
+        internal MvxTraceLevel(TParsedTokenKind token, TFlxFormulaErrorValue errorValue, int itemData) : base(token, itemData)
         {
             ValueToString = errorValue;
         }
@@ -391,28 +391,28 @@ namespace FlexCel.Core
 
     internal class BaseEntity : Artists
     {
-        internal BaseEntity(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal BaseEntity(TParsedTokenKind Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class JoinType : Artists
     {
-        internal JoinType(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal JoinType(TParsedTokenKind Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class CodeIssue : Artists
     {
-        internal CodeIssue(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal CodeIssue(TParsedTokenKind Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class ClassMapBase : Artists
     {
-        internal ClassMapBase(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal ClassMapBase(TParsedTokenKind Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
@@ -425,11 +425,11 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.ShowHelpEnv;
+                return TParsedTokenKind.ShowHelpEnv;
             }
         }
         #endregion
@@ -555,11 +555,11 @@ namespace FlexCel.Core
         /// Its UnZipCatalog override returns this same shared instance, so the token change is
         /// ignored.
         /// </summary>
-        private BehaviorChain() : base(1, TracedNode.ShowHelpEnv, new AuthorityFake(NullPointer.SetIdGenerator(4), null))
+        private BehaviorChain() : base(1, TParsedTokenKind.ShowHelpEnv, new AuthorityFake(NullPointer.SetIdGenerator(4), null))
         {
         }
 
-        internal override TParsedToken ForController(TracedNode FromAssetPath, CustomNonce HmacProvider)
+        internal override TParsedToken ForController(TParsedTokenKind FromAssetPath, CustomNonce HmacProvider)
         {
             return this;
         }
@@ -644,11 +644,11 @@ namespace FlexCel.Core
         }
 
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.HandlePadding;
+                return TParsedTokenKind.HandlePadding;
             }
         }
 
@@ -708,19 +708,19 @@ namespace FlexCel.Core
             return JsonModule.OffsetPolygons(TextSpan, value);
         }
 
-        override internal TracedNode DataWorkQ
+        override internal TParsedTokenKind DataWorkQ
         {
             get
             {
-                return TracedNode.Processing;
+                return TParsedTokenKind.Processing;
             }
         }
 
-        override internal TracedNode TenantName
+        override internal TParsedTokenKind TenantName
         {
             get
             {
-                return TracedNode.Processing;
+                return TParsedTokenKind.Processing;
             }
         }
 
@@ -764,19 +764,19 @@ namespace FlexCel.Core
         }
 
         #region Properties
-        override internal TracedNode DataWorkQ
+        override internal TParsedTokenKind DataWorkQ
         {
             get
             {
-                return TracedNode.FStatement;
+                return TParsedTokenKind.FStatement;
             }
         }
 
-        override internal TracedNode TenantName
+        override internal TParsedTokenKind TenantName
         {
             get
             {
-                return TracedNode.FStatement;
+                return TParsedTokenKind.FStatement;
             }
         }
         #endregion
@@ -789,7 +789,7 @@ namespace FlexCel.Core
 
     internal class CustomPolicy : SpecialMessage
     {
-        internal CustomPolicy(int i, TracedNode t, AuthorityFake VirtualPaths)
+        internal CustomPolicy(int i, TParsedTokenKind t, AuthorityFake VirtualPaths)
             : base(i, t, VirtualPaths)
         {
         }
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 
     internal class MvxStopWatch : SpecialMessage
     {
-        internal MvxStopWatch(int firstArg, TracedNode functionName, AuthorityFake gtt)
+        internal MvxStopWatch(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)
         { }
 
@@ -1000,7 +1000,7 @@ namespace FlexCel.Core
 
     internal class DummyNamespace : SpecialMessage
     {
-        internal DummyNamespace(int firstArg, TracedNode functionName, AuthorityFake gtt)
+        internal DummyNamespace(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)
         { }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NamedNode : PowerManagment
     {
-        internal NamedNode(TracedNode kind, AuthorityFake file)
+        internal NamedNode(TParsedTokenKind kind, AuthorityFake file)
             : base(kind, file) { }
 
         override protected object MinusKey1(double v, bool cum)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal abstract class NamespaceEntry: SpecialMessage
 	{
 
-        protected NamespaceEntry(TracedNode identity, AuthorityFake context)
+        protected NamespaceEntry(TParsedTokenKind identity, AuthorityFake context)
             : base(1, identity, context) { }
 
 		/// <summary>

@@ -279,7 +279,7 @@ namespace FlexCel.Core
 
         public void GetCallstack()
         {
-            tokens[position] = new FieldMapper(TracedNode.JobtypeField, 0, 0, false, false);
+            tokens[position] = new FieldMapper(TParsedTokenKind.JobtypeField, 0, 0, false, false);
         }
 
         internal bool StaticMembers()

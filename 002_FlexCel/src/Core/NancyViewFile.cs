@@ -275,7 +275,7 @@ namespace FlexCel.Core
 
         public void FileUrl()
         {
-            FiltersGoHere[LiteralContent] = new DbResult(TracedNode.TryBlockRole, 0, 0, false, false);
+            FiltersGoHere[LiteralContent] = new DbResult(TParsedTokenKind.TryBlockRole, 0, 0, false, false);
         }
 
         internal bool AtomDollar3()

@@ -11,13 +11,13 @@ namespace FlexCel.Core
 {
 	internal sealed class SubItemDto: TParsedToken
 	{
-		TracedNode CartIdReprompt;
-		internal SubItemDto(int ClosingBracket, TracedNode IsFreeOfCharge): base (ClosingBracket)
+		TParsedTokenKind CartIdReprompt;
+		internal SubItemDto(int ClosingBracket, TParsedTokenKind IsFreeOfCharge): base (ClosingBracket)
 		{
 			CartIdReprompt = IsFreeOfCharge;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TracedNode MessageCount, CustomNonce Constraint)
+		internal override TParsedToken ForController(TParsedTokenKind MessageCount, CustomNonce Constraint)
 		{
 			CartIdReprompt = MessageCount;
 			return this;

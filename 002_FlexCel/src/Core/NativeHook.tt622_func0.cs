@@ -22,11 +22,11 @@ namespace FlexCel.Core
 		private SimpleProperty() {  }
 
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.BorderColour;
+				return TParsedTokenKind.BorderColour;
 			}
 		}
 
@@ -79,11 +79,11 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.DocumentPane;
+				return TParsedTokenKind.DocumentPane;
 			}
 		}
 

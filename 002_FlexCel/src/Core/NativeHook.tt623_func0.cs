@@ -10,9 +10,9 @@ namespace FlexCel.Core
 	{
 		[Borrower]
 		protected OPWrapper2 GroupField;
-		TracedNode EventA;
+		TParsedTokenKind EventA;
 
-		protected BooksService(int OriginalPath, TracedNode Opener, AuthorityFake DebugMode)
+		protected BooksService(int OriginalPath, TParsedTokenKind Opener, AuthorityFake DebugMode)
 			: base(OriginalPath)
 		{
 			EventA = Opener;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -29,12 +29,12 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal override void GetMethodName(TracedNode TextLines)
+        internal override void GetMethodName(TParsedTokenKind TextLines)
 		{
 			EventA = TextLines;
 		}
 
-		internal override TParsedToken ForController(TracedNode BaseUri, CustomNonce DetailColumn)
+		internal override TParsedToken ForController(TParsedTokenKind BaseUri, CustomNonce DetailColumn)
 		{
 			if (EventA == BaseUri)
 				return this;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class NativeMethods : SpecialMessage
     {
-        internal NativeMethods(int UsingToken, TracedNode CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
+        internal NativeMethods(int UsingToken, TParsedTokenKind CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
 
         internal override object AddSubscriber(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, TEvalState CreatingStream, TEvaluationId AsBsonValue)
         {

@@ -68,19 +68,19 @@ namespace FlexCel.Core
 			return LogsFor(column1, wb, tSheet, table);
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.FlushCount;}
+			get {return TParsedTokenKind.FlushCount;}
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get {return TracedNode.TextTop;}
+			get {return TParsedTokenKind.TextTop;}
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get {return TracedNode.TextTop;}
+			get {return TParsedTokenKind.TextTop;}
 		}
 
 		internal override int LineEnding

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NewInitialize : SpecialMessage
     {
-        internal NewInitialize(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
+        internal NewInitialize(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NewsClient : DockObject
     {
-        internal NewsClient(TracedNode conditionType, AuthorityFake eventReaderEof) :
+        internal NewsClient(TParsedTokenKind conditionType, AuthorityFake eventReaderEof) :
             base(conditionType, eventReaderEof)
         { }
 

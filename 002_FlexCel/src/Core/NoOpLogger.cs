@@ -8,7 +8,7 @@ namespace FlexCel.Core
         /// </summary>
         internal int DirectCall;
 
-        internal NoOpLogger(TracedNode bindingsSince, int LASPrecisionAlwaysTotalSuffixJohnOnly, int ModuleParent, int ThirdParty, bool HasParentModel, bool Mute)
+        internal NoOpLogger(TParsedTokenKind bindingsSince, int LASPrecisionAlwaysTotalSuffixJohnOnly, int ModuleParent, int ThirdParty, bool HasParentModel, bool Mute)
             : base(bindingsSince, ModuleParent, ThirdParty, HasParentModel, Mute)
         {
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 
             // The opposite step of EsDriveInfo.AddBinding: here the kind value goes up by 2, and
             // nothing changes when FlushAsync reports true.
-            BloggerTab = (TracedNode)(BloggerTab + 2);
+            BloggerTab = (TParsedTokenKind)(BloggerTab + 2);
         }
 
         internal override TParsedToken TestNoLock()

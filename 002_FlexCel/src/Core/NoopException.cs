@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal  sealed class Student: PropertyKey
 	{
-		internal Student(int AddressLine1, TracedNode IsStartTag, AuthorityFake Member6):
+		internal Student(int AddressLine1, TParsedTokenKind IsStartTag, AuthorityFake Member6):
 			base(AddressLine1, IsStartTag, Member6, 0, false, false)
 		{
 		}
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 
 	internal class StaticContent: PropertyKey
 	{
-		internal StaticContent(int JobHasFired, TracedNode NameComparer, AuthorityFake TopIntentScore): 
+		internal StaticContent(int JobHasFired, TParsedTokenKind NameComparer, AuthorityFake TopIntentScore): 
 			base(JobHasFired, NameComparer, TopIntentScore, 0, false, true)
 		{
 		}
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 
 	internal class QiskitExecutor: PropertyKey
 	{
-		internal QiskitExecutor(int Params, TracedNode EntireSurface, AuthorityFake CallbackHash): 
+		internal QiskitExecutor(int Params, TParsedTokenKind EntireSurface, AuthorityFake CallbackHash): 
 			base(Params, EntireSurface, CallbackHash, 0, false, true)
 		{
 		}
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 
 	internal class UnboxCast: PropertyKey
 	{
-		internal UnboxCast(int CanonicalUrl, TracedNode Fullscreen, AuthorityFake Workspaces): 
+		internal UnboxCast(int CanonicalUrl, TParsedTokenKind Fullscreen, AuthorityFake Workspaces): 
 			base(CanonicalUrl, Fullscreen, Workspaces, 0, false, true)
 		{
 		}
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
 	internal class ImportsClause: PropertyKey
 	{
-		internal ImportsClause(int Anchor, TracedNode RegisterValue, AuthorityFake AmountChanged): 
+		internal ImportsClause(int Anchor, TParsedTokenKind RegisterValue, AuthorityFake AmountChanged): 
 			base(Anchor, RegisterValue, AmountChanged, 0, false, false)
 		{
 		}
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 
 	internal class TokenReader: PropertyKey
 	{
-		internal TokenReader(int DotLocation, TracedNode NewEventStatus, AuthorityFake AllowedMethods): 
+		internal TokenReader(int DotLocation, TParsedTokenKind NewEventStatus, AuthorityFake AllowedMethods): 
 			base(DotLocation, NewEventStatus, AllowedMethods, 0, true, false)
 		{
 		}
@@ -207,7 +207,7 @@ namespace FlexCel.Core
 
 	internal class Repeat: PropertyKey
 	{
-		internal Repeat(int PROMPT, TracedNode IsValueType, AuthorityFake RouteIndex): 
+		internal Repeat(int PROMPT, TParsedTokenKind IsValueType, AuthorityFake RouteIndex): 
 			base(PROMPT, IsValueType, RouteIndex, 0, true, false)
 		{
 		}
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 
 	internal  sealed class MemberRefTable: PropertyKey
 	{
-		internal MemberRefTable(int HeadRevision, TracedNode Intents, AuthorityFake DataTypeId):
+		internal MemberRefTable(int HeadRevision, TParsedTokenKind Intents, AuthorityFake DataTypeId):
 			base(HeadRevision, Intents, DataTypeId, 0, false, false)
 		{
 		}
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 
 	internal  sealed class FakeSkill: PropertyKey
 	{
-		internal FakeSkill(int AThing, TracedNode ElseToken, AuthorityFake ReflectedType):
+		internal FakeSkill(int AThing, TParsedTokenKind ElseToken, AuthorityFake ReflectedType):
 			base(AThing, ElseToken, ReflectedType, 0, true, false)
 		{
 		}
@@ -263,7 +263,7 @@ namespace FlexCel.Core
 
 	internal  sealed class ResolveVisitor: PropertyKey
 	{
-		internal ResolveVisitor(int IsAmbiguous, TracedNode ModifierType, AuthorityFake Categories):
+		internal ResolveVisitor(int IsAmbiguous, TParsedTokenKind ModifierType, AuthorityFake Categories):
 			base(IsAmbiguous, ModifierType, Categories, 0, false, false)
 		{
 		}
@@ -284,7 +284,7 @@ namespace FlexCel.Core
 
 	internal sealed class WriteFn: PropertyKey
 	{
-		internal WriteFn(int Employee, TracedNode LocalFileName, AuthorityFake IsBsonArray):
+		internal WriteFn(int Employee, TParsedTokenKind LocalFileName, AuthorityFake IsBsonArray):
 			base(Employee, LocalFileName, IsBsonArray, 0, true, false)
 		{
 		}

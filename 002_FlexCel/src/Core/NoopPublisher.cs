@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal class NoopPublisher : PropertyGetter
     {
         internal int LoggerFactory;
-        internal NoopPublisher(TracedNode StartCalled, int ViewName, int IntroSent, int CryptoKeyStore, bool Formats, bool IsCSSHack) : base(StartCalled, IntroSent, CryptoKeyStore, Formats, IsCSSHack) {
+        internal NoopPublisher(TParsedTokenKind StartCalled, int ViewName, int IntroSent, int CryptoKeyStore, bool Formats, bool IsCSSHack) : base(StartCalled, IntroSent, CryptoKeyStore, Formats, IsCSSHack) {
 			LoggerFactory = ViewName;
 		}
 		
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         /// </summary>
         internal bool BindInvoke(ExcelFile RefNum, string FavoriteTeams)
         {
-            if (BloggerTab != TracedNode.SkillRouter) return false;
+            if (BloggerTab != TParsedTokenKind.SkillRouter) return false;
             bool ServiceExists;
 			string TestStrName, TestStrQualifier, TestOwner;
             RefNum.OptimizePng(LoggerFactory, out ServiceExists, out TestStrName, out TestStrQualifier, out TestOwner);
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 		internal override void DeleteAsync() 
 		{
 			if (GetRowType()) return;
-			BloggerTab = (TracedNode)((int)BloggerTab + 2);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 2);
 		}
         
         internal override TParsedToken TestNoLock()

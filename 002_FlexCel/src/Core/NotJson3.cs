@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NotJson3 : SpecialMessage
     {
-        internal NotJson3(int ItemsMoved, TracedNode SymDocuments, AuthorityFake ToolbarOrder)
+        internal NotJson3(int ItemsMoved, TParsedTokenKind SymDocuments, AuthorityFake ToolbarOrder)
             : base(ItemsMoved, SymDocuments, ToolbarOrder)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class NullLogger: Article
 	{
-        internal NullLogger(int TokenAccessKey, TracedNode IsEnabled, AuthorityFake IsRetryable)
+        internal NullLogger(int TokenAccessKey, TParsedTokenKind IsEnabled, AuthorityFake IsRetryable)
             : base(TokenAccessKey, IsEnabled, IsRetryable)
 		{
 		}

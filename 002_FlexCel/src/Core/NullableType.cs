@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class NullableType: PowerManagment
 	{
 
-		internal NullableType(TracedNode Markdown, AuthorityFake StartIndex): base(Markdown, StartIndex)
+		internal NullableType(TParsedTokenKind Markdown, AuthorityFake StartIndex): base(Markdown, StartIndex)
 		{
 			
 		}

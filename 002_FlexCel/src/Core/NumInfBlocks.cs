@@ -578,11 +578,11 @@ namespace FlexCel.Core
 			return H.Violet == Violet;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Slice;
+				return TParsedTokenKind.Slice;
 			}
 		}
 

@@ -32,9 +32,9 @@ namespace FlexCel.Core
 			return ToStore.Processes == Processes && ToStore.TextBrush == TextBrush;
 		}
 
-		internal override TracedNode CheckpointData {get {return TracedNode.FlushCount;}}
-		internal override TracedNode CommandNames {get {return TracedNode.Ldelema;}}
-		internal override TracedNode CacheManager {get {return TracedNode.Ldelema;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.FlushCount;}}
+		internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.Ldelema;}}
+		internal override TParsedTokenKind CacheManager {get {return TParsedTokenKind.Ldelema;}}
 
 		internal override TParsedToken TestNoLock()
 		{

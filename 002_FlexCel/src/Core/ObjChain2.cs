@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ObjChain2 : SpecialMessage
     {
-        internal ObjChain2(int argCount, TracedNode funcDef, AuthorityFake tokenClass)
+        internal ObjChain2(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(argCount, funcDef, tokenClass)
         {
         }

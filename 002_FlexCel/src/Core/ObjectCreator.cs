@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class ObjectCreator: SpecialMessage
 {
-    internal ObjectCreator(TracedNode CodeManage, AuthorityFake FileIfExists):
+    internal ObjectCreator(TParsedTokenKind CodeManage, AuthorityFake FileIfExists):
         base(0, CodeManage, FileIfExists) {}
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 #endif
 	sealed class ObjectParser: SpecialMessage
 	{
-		internal ObjectParser(TracedNode errorReporting, AuthorityFake cbAbstract)
+		internal ObjectParser(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
 			: base(0, errorReporting, cbAbstract)
 		{
 		}

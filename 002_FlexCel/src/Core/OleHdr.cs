@@ -33,9 +33,9 @@ namespace FlexCel.Core
             return c.Name == Name && c.CurrentSchemas == CurrentSchemas;
         }
 
-        internal override TracedNode CheckpointData {get {return TracedNode.MockClient;}}
-        internal override TracedNode CommandNames {get {return TracedNode.ViewEngine;}}
-        internal override TracedNode CacheManager { get { return TracedNode.ViewEngine; } }
+        internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.MockClient;}}
+        internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.ViewEngine;}}
+        internal override TParsedTokenKind CacheManager { get { return TParsedTokenKind.ViewEngine; } }
 
 
         internal override TParsedToken TestNoLock()
@@ -63,7 +63,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal SsaBlock
-			(int size, TracedNode type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -172,7 +172,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal ChunkedCons
-			(int size, TracedNode type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -241,7 +241,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal LocalSym
-			(int size, TracedNode type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -349,7 +349,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal BadJob1
-			(int size, TracedNode type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -472,7 +472,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal ImageTag
-			(int size, TracedNode type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
 		{
 		}
 		#endregion

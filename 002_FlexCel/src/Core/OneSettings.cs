@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class OneSettings : ModuleSecurity
     {
 
-        internal OneSettings(TracedNode askToLocate, AuthorityFake ActualData)
+        internal OneSettings(TParsedTokenKind askToLocate, AuthorityFake ActualData)
             : base(true, askToLocate, ActualData)
         {
         }

@@ -93,9 +93,9 @@ namespace FlexCel.Core
 		#region Constructors
 		private Entity3() {}
 		#endregion
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get{return TracedNode.ScriptName;}
+			get{return TParsedTokenKind.ScriptName;}
 		}
 
 		/// <summary>

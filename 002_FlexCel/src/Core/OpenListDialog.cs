@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OpenListDialog: ResultReport
 	{
-		internal OpenListDialog(TracedNode FunctionToken, AuthorityFake FlowDirection):
+		internal OpenListDialog(TParsedTokenKind FunctionToken, AuthorityFake FlowDirection):
 			base(2, FunctionToken, FlowDirection, true)
 		{
 		}

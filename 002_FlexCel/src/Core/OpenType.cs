@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OpenType : SpecialMessage
 	{
-		internal OpenType(TracedNode Defines, AuthorityFake FauxResultPath)
+		internal OpenType(TParsedTokenKind Defines, AuthorityFake FauxResultPath)
 			: base(0, Defines, FauxResultPath)
 		{
 		}

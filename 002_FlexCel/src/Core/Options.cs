@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
 	internal sealed class Options: SpecialMessage
 	{
-        internal Options(TracedNode MaxColor, AuthorityFake AllVariables)
+        internal Options(TParsedTokenKind MaxColor, AuthorityFake AllVariables)
             : base(2, MaxColor, AllVariables)
 		{
 		}

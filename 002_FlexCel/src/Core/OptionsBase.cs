@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class OptionsBase : SpecialMessage
     {
-        internal OptionsBase(TracedNode funcDef, AuthorityFake tokenClass)
+        internal OptionsBase(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(2, funcDef, tokenClass)
         {
         }

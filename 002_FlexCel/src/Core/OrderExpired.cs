@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OrderExpired: SpecialMessage
 	{
-		internal OrderExpired( int CaretDisplay, TracedNode CanWrite, AuthorityFake FooDependency)
+		internal OrderExpired( int CaretDisplay, TParsedTokenKind CanWrite, AuthorityFake FooDependency)
 			: base(CaretDisplay, CanWrite, FooDependency)
 		{
 		}

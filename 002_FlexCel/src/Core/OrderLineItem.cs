@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected abstract object ParseCRegTest(object ChannelType, BaseAuto DelegateType);
 
-		protected OrderLineItem(TracedNode RequiresSSL, AuthorityFake InStream) : base(3, RequiresSSL, InStream)
+		protected OrderLineItem(TParsedTokenKind RequiresSSL, AuthorityFake InStream) : base(3, RequiresSSL, InStream)
 		{
 			
 		}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqlColumn : OrderLineItem
 	{
-		internal SqlColumn(TracedNode StepExpression, AuthorityFake ClientApp): base(StepExpression, ClientApp)
+		internal SqlColumn(TParsedTokenKind StepExpression, AuthorityFake ClientApp): base(StepExpression, ClientApp)
 		{
 		}
 
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 
 	internal sealed class TextDocument : OrderLineItem
 	{
-		internal TextDocument(TracedNode TypeToValidate, AuthorityFake CanEvaluate): base(TypeToValidate, CanEvaluate)
+		internal TextDocument(TParsedTokenKind TypeToValidate, AuthorityFake CanEvaluate): base(TypeToValidate, CanEvaluate)
 		{
 		}
 
@@ -366,7 +366,7 @@ namespace FlexCel.Core
 
 	internal sealed class MyCoolResolver : OrderLineItem
 	{
-		internal MyCoolResolver(TracedNode SampleSize, AuthorityFake TagCacheData): base(SampleSize, TagCacheData)
+		internal MyCoolResolver(TParsedTokenKind SampleSize, AuthorityFake TagCacheData): base(SampleSize, TagCacheData)
 		{
 		}
 
@@ -401,7 +401,7 @@ namespace FlexCel.Core
 
 	internal sealed class StackAlloc : OrderLineItem
 	{
-		internal StackAlloc(TracedNode Adapter, AuthorityFake VerifyText): base(Adapter, VerifyText)
+		internal StackAlloc(TParsedTokenKind Adapter, AuthorityFake VerifyText): base(Adapter, VerifyText)
 		{
 		}
 
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 
 	internal sealed class OutlineData : OrderLineItem
 	{
-		internal OutlineData(TracedNode InsertBanner, AuthorityFake NullableInt): base(InsertBanner, NullableInt)
+		internal OutlineData(TParsedTokenKind InsertBanner, AuthorityFake NullableInt): base(InsertBanner, NullableInt)
 		{
 		}
 
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
 	internal sealed class GreenFixture : SourceRecorder
 	{
-		internal GreenFixture(TracedNode Orderings, AuthorityFake ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
+		internal GreenFixture(TParsedTokenKind Orderings, AuthorityFake ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
 		{
 		}
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class OrderResponses: SpecialMessage
 	{
 
-		internal OrderResponses(TracedNode Center, AuthorityFake UserID): base(1, Center, UserID)
+		internal OrderResponses(TParsedTokenKind Center, AuthorityFake UserID): base(1, Center, UserID)
 		{
 			
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class OrderStatusDto : SpecialMessage
     {
-        internal OrderStatusDto(int Values5, TracedNode LengthLength, AuthorityFake Extensions):
+        internal OrderStatusDto(int Values5, TParsedTokenKind LengthLength, AuthorityFake Extensions):
             base(Values5, LengthLength, Extensions)
         {
         }

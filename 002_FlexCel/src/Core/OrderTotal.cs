@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OrderTotal: SpecialMessage
 	{
-		internal OrderTotal(TracedNode identity, AuthorityFake context) 
+		internal OrderTotal(TParsedTokenKind identity, AuthorityFake context) 
 			: base(1, identity, context){}
 
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)

@@ -154,7 +154,7 @@ namespace FlexCel.Core
                     // OverflowException for any TOperator value outside 0 to 255, so an operator
                     // added to the enum above 255 fails here instead of silently wrapping to a
                     // smaller code.
-                    return new TRangeAggregator(2, (TracedNode)checked((byte)Bodies));
+                    return new TRangeAggregator(2, (TParsedTokenKind)checked((byte)Bodies));
             }
         }
 
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 		/// WrittenEvents.CollapseText wins; otherwise a new one is built from Func's numeric id,
 		/// with FileFound and OpenConnection passed through unchanged.
 		/// </summary>
-		public static SpecialMessage PerformDelete(TracedNode FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
+		public static SpecialMessage PerformDelete(TParsedTokenKind FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
 		{
 			SpecialMessage Token;
 			// The lookup on WrittenEvents runs first, keyed by the function id
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 		/// moved or added, check the argument list of the class it builds. Any id not listed falls
 		/// to the default branch, so an unknown id still yields a token instead of an exception.
 		/// </summary>
-		private static SpecialMessage CreateJToken(TracedNode LoggedInUser, AuthorityFake Func, byte MainMenu)
+		private static SpecialMessage CreateJToken(TParsedTokenKind LoggedInUser, AuthorityFake Func, byte MainMenu)
 		{
             // Several ids lead to the same class, sometimes with different extra arguments. For
             // example, 273 and 520 both build TcpSendService, and 290 builds SimpleFactory with 3.

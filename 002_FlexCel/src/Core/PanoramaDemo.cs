@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PanoramaDemo: ProactiveModel
 	{
-		internal PanoramaDemo(TracedNode IMaximaClass, AuthorityFake provideHttp)
+		internal PanoramaDemo(TParsedTokenKind IMaximaClass, AuthorityFake provideHttp)
 			: base(2, IMaximaClass, provideHttp)
 		{
 		}

@@ -39,11 +39,11 @@ namespace FlexCel.Core
 			return (castObj.VariantBool == VariantBool);
 		}
 
-		internal override TracedNode Optimization
+		internal override TParsedTokenKind Optimization
 		{
 			get
 			{
-				return TracedNode.SystemStats;
+				return TParsedTokenKind.SystemStats;
 
 			}
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// </summary>
         abstract protected object GetFieldSig(object value, BaseAuto method);
 
-        protected CStringId(TracedNode r, AuthorityFake emails)
+        protected CStringId(TParsedTokenKind r, AuthorityFake emails)
             : base(3, r, emails)
         {
         }
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 
     internal sealed class ParameterUtils : CStringId
     {
-        internal ParameterUtils(TracedNode r, AuthorityFake emails)
+        internal ParameterUtils(TParsedTokenKind r, AuthorityFake emails)
            : base(r, emails)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	{
 		private ParentType(): base(2){}
 
-		internal override TracedNode WindowIsOpen { get { return TracedNode.NextLine; } }
+		internal override TParsedTokenKind WindowIsOpen { get { return TParsedTokenKind.NextLine; } }
 
 		/// <summary>
 		/// Both arguments default to empty text and are read as the given argument kind.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PendingEvent: SpecialMessage
 	{
-		internal PendingEvent(TracedNode Variance, AuthorityFake ExpiresColumn)
+		internal PendingEvent(TParsedTokenKind Variance, AuthorityFake ExpiresColumn)
 			: base (1, Variance, ExpiresColumn)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	abstract class PointData : SpecialMessage
 	{
-		protected PointData(int argCount, TracedNode cacheKey, AuthorityFake extensions)
+		protected PointData(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

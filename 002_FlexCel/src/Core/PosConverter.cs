@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class PosConverter: NamespaceEntry
 	{
-		internal PosConverter(TracedNode identity, AuthorityFake context):
+		internal PosConverter(TParsedTokenKind identity, AuthorityFake context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PrepareInfo: SpecialMessage
 	{
-		internal PrepareInfo(int Cusine, TracedNode RawValues, AuthorityFake IsExtension)
+		internal PrepareInfo(int Cusine, TParsedTokenKind RawValues, AuthorityFake IsExtension)
 			: base(Cusine, RawValues, IsExtension)
 		{
 		}

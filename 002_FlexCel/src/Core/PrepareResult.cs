@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PrepareResult: CStringId
 	{
-		internal PrepareResult(TracedNode range, AuthorityFake expression):base(range, expression)
+		internal PrepareResult(TParsedTokenKind range, AuthorityFake expression):base(range, expression)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PrivateSetter: SpecialMessage
 	{
-		internal PrivateSetter( int RawDocument, TracedNode Property3, AuthorityFake SmtpUserName)
+		internal PrivateSetter( int RawDocument, TParsedTokenKind Property3, AuthorityFake SmtpUserName)
 			: base(RawDocument, Property3, SmtpUserName)
 		{}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ProcessorMatch : ScriptState
     {
-        internal ProcessorMatch(TracedNode MinSize, AuthorityFake WasSuccessful)
+        internal ProcessorMatch(TParsedTokenKind MinSize, AuthorityFake WasSuccessful)
             : base(MinSize, WasSuccessful)
         {
         }        

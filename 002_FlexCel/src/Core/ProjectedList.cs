@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ProjectedList : SpecialMessage
     {
-        internal ProjectedList(int Buttons, TracedNode Expanded, AuthorityFake IsWindows)
+        internal ProjectedList(int Buttons, TParsedTokenKind Expanded, AuthorityFake IsWindows)
             : base(Buttons, Expanded, IsWindows)
         {
         }

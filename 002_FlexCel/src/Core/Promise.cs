@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class Promise : SpecialMessage
 	{
-		internal Promise(int DownVotes, TracedNode CustomMapper, AuthorityFake IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
+		internal Promise(int DownVotes, TParsedTokenKind CustomMapper, AuthorityFake IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
 		{
 		}
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// The column arrives as int and is narrowed to short, so callers must pass a value that
         /// fits in 16 bits.
         /// </summary>
-        internal PropertyGetter(TracedNode DesiredValue, int ChainIndex, int AlsoInPath,  bool InternalId, bool DaysFormat) : base(0, DesiredValue) 
+        internal PropertyGetter(TParsedTokenKind DesiredValue, int ChainIndex, int AlsoInPath,  bool InternalId, bool DaysFormat) : base(0, DesiredValue) 
 		{
 			Restart = ChainIndex;
 			TextViewList = (short)AlsoInPath;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
         internal override void DeleteAsync()
         {
             if (GetRowType()) return;
-            BloggerTab = (TracedNode)((int)BloggerTab + 6);
+            BloggerTab = (TParsedTokenKind)((int)BloggerTab + 6);
         }
 		
         /// <summary>

@@ -15,7 +15,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class PropertyNode : ResultReport
     {
-        protected PropertyNode(TracedNode timeFrame, AuthorityFake currentroute)
+        protected PropertyNode(TParsedTokenKind timeFrame, AuthorityFake currentroute)
             : base(2, timeFrame, currentroute, true)
         {
         }

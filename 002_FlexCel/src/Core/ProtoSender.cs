@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 
 internal abstract class V1Loader(
     int argumentCount,
-    TracedNode node,
+    TParsedTokenKind node,
     AuthorityFake authority)
     : SpecialMessage(argumentCount, node, authority)
 {
@@ -79,7 +79,7 @@ internal sealed class TimerData : V1Loader
 {
     internal TimerData(
         int argumentCount,
-        TracedNode node,
+        TParsedTokenKind node,
         AuthorityFake authority) : base(argumentCount, node, authority)
     {
     }
@@ -166,7 +166,7 @@ internal sealed class TimerData : V1Loader
 
 internal sealed class MvxWpfSetup(
     int argumentCount,
-    TracedNode node,
+    TParsedTokenKind node,
     AuthorityFake authority)
     : V1Loader(argumentCount, node, authority)
 {
@@ -249,7 +249,7 @@ internal sealed class MvxWpfSetup(
     }
 }
 
-internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
+internal sealed class GlobalData(TParsedTokenKind node, AuthorityFake authority)
     : V1Loader(4, node, authority)
 {
     internal override object AddSubscriber(
@@ -277,7 +277,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
         => (cost - salvage) * (life - period + 1) * 2 / (life * (life + 1));
 }
 
-internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
+internal sealed class BinderKiller(TParsedTokenKind node, AuthorityFake authority)
     : V1Loader(3, node, authority)
 {
     internal override object AddSubscriber(
@@ -311,7 +311,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
 
 internal abstract class WebRole(
     int argumentCount,
-    TracedNode node,
+    TParsedTokenKind node,
     AuthorityFake authority)
     : SpecialMessage(argumentCount, node, authority)
 {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class QValueList : PowerManagment
     {
-        internal QValueList(TracedNode funcDef, AuthorityFake tokenClass)
+        internal QValueList(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(funcDef, tokenClass)
         {
         }

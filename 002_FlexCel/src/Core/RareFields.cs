@@ -8,16 +8,16 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class RareFields: TParsedToken
 	{
-		private readonly TracedNode Steps;
+		private readonly TParsedTokenKind Steps;
 		private readonly object[,] StateCollapsed;
 
-		internal RareFields(TracedNode NextStatement, object[,] ReadWriteProp): base(0)
+		internal RareFields(TParsedTokenKind NextStatement, object[,] ReadWriteProp): base(0)
 		{
 			Steps = NextStatement;
 			StateCollapsed = ReadWriteProp;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TracedNode ToolBar, CustomNonce BlobStorage)
+		internal override TParsedToken ForController(TParsedTokenKind ToolBar, CustomNonce BlobStorage)
 		{
 			// The same instance is reused when the kind already matches; otherwise the new token
 			// shares the same array.

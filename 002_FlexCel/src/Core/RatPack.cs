@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	sealed class RatPack : SpecialMessage
 	{
-		internal RatPack(int argCount, TracedNode cacheKey, AuthorityFake extensions)
+		internal RatPack(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

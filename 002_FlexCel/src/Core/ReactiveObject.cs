@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ReactiveObject: SpecialMessage
 	{
-		internal ReactiveObject(int LoginName, TracedNode MyName, AuthorityFake LastName)
+		internal ReactiveObject(int LoginName, TParsedTokenKind MyName, AuthorityFake LastName)
 			: base(LoginName, MyName, LastName)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal class Authorize: NullableValues
 	{
 		internal int BarDocPosition;
-		internal Authorize(TracedNode tokenType, int namePosition, int argument): base(tokenType, argument)
+		internal Authorize(TParsedTokenKind tokenType, int namePosition, int argument): base(tokenType, argument)
 		{
 			BarDocPosition = namePosition;
 		}
@@ -158,9 +158,9 @@ namespace FlexCel.Core
 			PopAll = col;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.DotNet4List;}
+			get {return TParsedTokenKind.DotNet4List;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -272,9 +272,9 @@ namespace FlexCel.Core
 			ConfirmAccept = col;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.DotNet4List;}
+			get {return TParsedTokenKind.DotNet4List;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -324,7 +324,7 @@ namespace FlexCel.Core
 	internal class Murmur3AUnsafe: EnumMember
 	{
 		private Murmur3AUnsafe() : base(0){}
-		internal override TracedNode CheckpointData { get {return TracedNode.CharacterSet;}}
+		internal override TParsedTokenKind CheckpointData { get {return TParsedTokenKind.CharacterSet;}}
 
 		internal override TParsedToken TestNoLock()
 		{
@@ -342,9 +342,9 @@ namespace FlexCel.Core
 			Closing = second;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.ContextMock;}
+			get {return TParsedTokenKind.ContextMock;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -374,15 +374,15 @@ namespace FlexCel.Core
 
 	internal class BSONTypes: EnumMember
 	{
-		private TracedNode EventPosition;
+		private TParsedTokenKind EventPosition;
 		internal int CatchBlockRole;
-		internal BSONTypes(TracedNode tokenType, int argument): base(0)
+		internal BSONTypes(TParsedTokenKind tokenType, int argument): base(0)
 		{
 			EventPosition =  tokenType;
 			CatchBlockRole = argument;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get {return EventPosition;}
 		}
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 		/// Changes the token type in place and returns this rather than a new token. Any other
 		/// holder of this instance sees the change.
 		/// </summary>
-		internal override TParsedToken ForController(TracedNode tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TParsedTokenKind tokenType, CustomNonce options)
 		{
 			EventPosition = tokenType;
 			return this;
@@ -414,7 +414,7 @@ namespace FlexCel.Core
 	internal class SspiPackage: BSONTypes
 	{
 		internal RpcType[] IsFistNonWs;
-		internal SspiPackage(TracedNode tokenType, RpcType[] items, int argument):base(tokenType, argument)
+		internal SspiPackage(TParsedTokenKind tokenType, RpcType[] items, int argument):base(tokenType, argument)
 		{
 			IsFistNonWs = items;
 		}
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 	internal class Parsers: BSONTypes
 	{
 		internal TFlxFormulaErrorValue IdCounter;
-		internal Parsers(TracedNode tokenType, TFlxFormulaErrorValue error, int argument): base(tokenType, argument)
+		internal Parsers(TParsedTokenKind tokenType, TFlxFormulaErrorValue error, int argument): base(tokenType, argument)
 		{
 			IdCounter = error;
 		}
@@ -460,26 +460,26 @@ namespace FlexCel.Core
 
 	internal class SpecialModel: BSONTypes
 	{
-		internal SpecialModel(TracedNode tokenType, int argument): base(tokenType, argument)
+		internal SpecialModel(TParsedTokenKind tokenType, int argument): base(tokenType, argument)
 		{
 		}
 	}
 
 	internal class TreeFlattener: BSONTypes
 	{
-		internal TreeFlattener(TracedNode tokenType, int argument): base(tokenType, argument)
+		internal TreeFlattener(TParsedTokenKind tokenType, int argument): base(tokenType, argument)
 		{
 		}
 	}
 	internal class BadJob2: BSONTypes
 	{
-		internal BadJob2(TracedNode tokenType, int argument): base(tokenType, argument)
+		internal BadJob2(TParsedTokenKind tokenType, int argument): base(tokenType, argument)
 		{
 		}
 	}
 	internal class NullLiteral: BSONTypes
 	{
-		internal NullLiteral(TracedNode tokenType, int argument): base(tokenType, argument)
+		internal NullLiteral(TParsedTokenKind tokenType, int argument): base(tokenType, argument)
 		{
 		}
 	}
@@ -487,9 +487,9 @@ namespace FlexCel.Core
 	internal abstract class ProgressRing: EnumMember
 	{
 		internal ProgressRing(int argument): base(0) { }
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.CModReqD;}
+			get {return TParsedTokenKind.CModReqD;}
 		}
 	}
 
@@ -594,9 +594,9 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AXmlText : StaticContent
 	{
-		private AXmlText() : base(1, TracedNode.CModReqD, new AuthorityFake(PhoneNumber.ParameterTest(4), null)){}
+		private AXmlText() : base(1, TParsedTokenKind.CModReqD, new AuthorityFake(PhoneNumber.ParameterTest(4), null)){}
 
-		internal override TParsedToken ForController(TracedNode tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TParsedTokenKind tokenType, CustomNonce options)
 		{
 			return this;
 		}
@@ -639,14 +639,14 @@ namespace FlexCel.Core
 			return SetSortMode(context, value);
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get {return TracedNode.ResultEmitter;}
+			get {return TParsedTokenKind.ResultEmitter;}
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get {return TracedNode.ResultEmitter;}
+			get {return TParsedTokenKind.ResultEmitter;}
 		}
 		/// <summary>
 		/// Returns a new instance rather than this, so each copy stands on its own.

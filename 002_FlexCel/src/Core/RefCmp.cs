@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class RefCmp: PowerManagment
 	{ 
 
-		internal RefCmp(TracedNode CurLogger, AuthorityFake PrevLogger)
+		internal RefCmp(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{ 
 		}

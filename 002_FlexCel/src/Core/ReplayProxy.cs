@@ -16,7 +16,7 @@ internal class ReplayProxy : DatasSym32
 
 	internal bool ScriptEngine;
 
-	internal ReplayProxy(TracedNode TheCookie, int StockCount, int Exterior, bool TopFrames, bool Boolean1)
+	internal ReplayProxy(TParsedTokenKind TheCookie, int StockCount, int Exterior, bool TopFrames, bool Boolean1)
 		: base(0, TheCookie)
 	{
 		LocalVars = StockCount;

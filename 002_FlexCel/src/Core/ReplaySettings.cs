@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ReplaySettings: SpecialMessage
     {
-        internal ReplaySettings(TracedNode BestPhoto, AuthorityFake NameKey): base(1, BestPhoto, NameKey)
+        internal ReplaySettings(TParsedTokenKind BestPhoto, AuthorityFake NameKey): base(1, BestPhoto, NameKey)
         {
         }
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
   internal sealed class ReplayStorage: SpecialMessage
 	{
-		internal ReplayStorage(int functIndex, TracedNode retValCorrect, AuthorityFake modules)
+		internal ReplayStorage(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(functIndex, retValCorrect, modules)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class Required : SpecialMessage
   {
-    internal Required(int LocationsBag, TracedNode Magenta, AuthorityFake Libexec)
+    internal Required(int LocationsBag, TParsedTokenKind Magenta, AuthorityFake Libexec)
       : base(LocationsBag, Magenta, Libexec)
     {
     }

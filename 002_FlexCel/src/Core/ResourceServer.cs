@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
 	internal sealed class ResourceServer: SpecialMessage
 	{
-	internal ResourceServer(TracedNode identity, AuthorityFake context):
+	internal ResourceServer(TParsedTokenKind identity, AuthorityFake context):
 		base(3, identity, context){}
 
 		/// <summary>

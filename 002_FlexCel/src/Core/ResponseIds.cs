@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		ResponseIds(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.CommandBus;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.CommandBus;
 
 		#region GotoStatement Members
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ResponseTypes: DockObject
     {
-        internal ResponseTypes(TracedNode conditionType, AuthorityFake eventReaderEof):
+        internal ResponseTypes(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RotateZoomData : InvertType
     {
-        internal RotateZoomData(TracedNode LocalTime, AuthorityFake ProperName)
+        internal RotateZoomData(TParsedTokenKind LocalTime, AuthorityFake ProperName)
             : base(LocalTime, ProperName)
         {
         }

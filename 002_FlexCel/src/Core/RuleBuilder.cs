@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
    internal sealed class RuleBuilder: ReactiveList 
    {
-      internal RuleBuilder(int tableIndex, TracedNode retValCorrect, AuthorityFake modules)
+      internal RuleBuilder(int tableIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
   
 			:base(tableIndex, retValCorrect, modules)
 			{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RunOption: LambdaMethod
 	{
-		internal RunOption(TracedNode Constant, AuthorityFake Addresses)
+		internal RunOption(TParsedTokenKind Constant, AuthorityFake Addresses)
 			: base(3, Constant, Addresses)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     sealed internal class RunnerForm: PropertyKey
     {
         internal RunnerForm(
-            int fnKind, TracedNode loc, AuthorityFake current)
+            int fnKind, TParsedTokenKind loc, AuthorityFake current)
             :base(fnKind, loc, current, 0, false, false)
         {}
 

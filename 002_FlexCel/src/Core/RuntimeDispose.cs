@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RuntimeDispose: SpecialMessage
 	{
-		internal RuntimeDispose(TracedNode Namespace, AuthorityFake SlidingTimeout)
+		internal RuntimeDispose(TParsedTokenKind Namespace, AuthorityFake SlidingTimeout)
 			: base(0, Namespace, SlidingTimeout)//Fixed, 0 parameters
 		{
 		}

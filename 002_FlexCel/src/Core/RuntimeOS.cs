@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Rows are kept as int and columns as short; the two bool pairs are passed through
         /// unchanged into the stored fields.
         /// </summary>
-        internal RuntimeOS(TracedNode CryptoKey, int IsWildcard, int NotBetween, bool ResponseLength, bool OpCounters, int LoadedTriggers, int ConnectFailure, bool AbsoluteUrl, bool SslSettings)
+        internal RuntimeOS(TParsedTokenKind CryptoKey, int IsWildcard, int NotBetween, bool ResponseLength, bool OpCounters, int LoadedTriggers, int ConnectFailure, bool AbsoluteUrl, bool SslSettings)
             : base(0, CryptoKey)
         {
             ParameterTypes = IsWildcard;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class SByteConstant: SpecialMessage
 	{
 
-		internal SByteConstant(int NewIntent, TracedNode PropertyFunc, AuthorityFake Contrast): base(NewIntent, PropertyFunc, Contrast)
+		internal SByteConstant(int NewIntent, TParsedTokenKind PropertyFunc, AuthorityFake Contrast): base(NewIntent, PropertyFunc, Contrast)
 		{
 			
 		}

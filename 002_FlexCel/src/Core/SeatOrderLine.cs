@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class SeatOrderLine : AdoAdapter
     {
 
-        internal SeatOrderLine(TracedNode NegativeSign, AuthorityFake System)
+        internal SeatOrderLine(TParsedTokenKind NegativeSign, AuthorityFake System)
             : base(3, NegativeSign, System)
         {
         }

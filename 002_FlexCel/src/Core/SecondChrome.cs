@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class SecondChrome : SpecialMessage
   {
-    internal SecondChrome(int OrderDetails, TracedNode MessageLog, AuthorityFake AdminDistrict)
+    internal SecondChrome(int OrderDetails, TParsedTokenKind MessageLog, AuthorityFake AdminDistrict)
       : base(OrderDetails, MessageLog, AdminDistrict)
     {
     }

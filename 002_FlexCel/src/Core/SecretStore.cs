@@ -37,11 +37,11 @@ namespace FlexCel.Core
 			return (double)IsLambdaExpr.Cell == (double)Cell ;
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.LayoutText;
+				return TParsedTokenKind.LayoutText;
 			}
 		}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SelectTool: SpecialMessage
 	{
-		internal SelectTool(TracedNode IsWarning, AuthorityFake SenderName)
+		internal SelectTool(TParsedTokenKind IsWarning, AuthorityFake SenderName)
 			: base(1, IsWarning, SenderName) //1 parameter
 		{
 		}

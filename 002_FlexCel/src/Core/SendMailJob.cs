@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// and the exclusive method.
 /// </summary>
 internal sealed class SendMailJob(
-    TracedNode node,
+    TParsedTokenKind node,
     AuthorityFake authority,
     bool lookup95,
     bool schedThread)

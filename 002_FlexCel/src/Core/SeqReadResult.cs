@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal abstract class SeqReadResult : SpecialMessage
 {
-    internal SeqReadResult(int TestMethod, TracedNode TrimTo, AuthorityFake Language)
+    internal SeqReadResult(int TestMethod, TParsedTokenKind TrimTo, AuthorityFake Language)
         : base(TestMethod, TrimTo, Language)
     {
     }

@@ -8,11 +8,11 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.GenericTypes;
+				return TParsedTokenKind.GenericTypes;
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace FlexCel.Core
             : base(2)
         {
         }
-        internal override TracedNode RemoteUrl { get => TracedNode.PendingWaits; }
+        internal override TParsedTokenKind RemoteUrl { get => TParsedTokenKind.PendingWaits; }
 
 
         internal override object AddSubscriber(TParsedTokenList ParseConfig, TFormulaCellContext ActualPropertyName, TRangeAggregator Header, TEvalState pMyParent, TEvaluationId Cursor)

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return OtherInt.Value == this.Value;
 		}
 
-		internal override TracedNode CheckpointData => TracedNode.ParamId;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.ParamId;
 
 		internal double FindOnPath()
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SetValueReport : SpecialMessage
     {
-        internal SetValueReport(int CounterType, TracedNode Steppers, AuthorityFake CurrentToken)
+        internal SetValueReport(int CounterType, TParsedTokenKind Steppers, AuthorityFake CurrentToken)
             : base(CounterType, Steppers, CurrentToken)
         {
         }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal SharpenEffect(TracedNode retValCorrect, AuthorityFake modules)
+		internal SharpenEffect(TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(2, retValCorrect, modules)
 		{
 		}

@@ -68,9 +68,9 @@ namespace FlexCel.Core
         }
 
         #region Overrides
-        internal override TracedNode CheckpointData { get { return TracedNode.CharacterSet; } }
-        internal override TracedNode Arbiters { get { return TracedNode.Creators; } }
-        internal override TracedNode Participants { get { return TracedNode.Creators; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.CharacterSet; } }
+        internal override TParsedTokenKind Arbiters { get { return TParsedTokenKind.Creators; } }
+        internal override TParsedTokenKind Participants { get { return TParsedTokenKind.Creators; } }
 
         internal override int Advanced { get { return Executed; } }
 

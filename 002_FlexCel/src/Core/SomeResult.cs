@@ -19,7 +19,7 @@ internal abstract class SomeResult: SpecialMessage
     protected abstract double ResetsDefaults(double IsExtracted);
     protected abstract double CustomIndex(double IsGeneral, double ParentId);
 
-    internal SomeResult(int IsOriginalFile, TracedNode LoadedScripts, AuthorityFake TypeLoadHelper, bool ExpiresColumn)
+    internal SomeResult(int IsOriginalFile, TParsedTokenKind LoadedScripts, AuthorityFake TypeLoadHelper, bool ExpiresColumn)
         : base(IsOriginalFile, LoadedScripts, TypeLoadHelper)
     {
         CacheMRUList = ExpiresColumn;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class Something: HueFunction
 	{
-        internal Something(TracedNode Properties, AuthorityFake SPID)
+        internal Something(TParsedTokenKind Properties, AuthorityFake SPID)
             : base(Properties, SPID)
         {
         }

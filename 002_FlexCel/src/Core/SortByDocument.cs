@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SortByDocument : QueuedHandler
     {
-        internal SortByDocument(int realArgCount, TracedNode args, AuthorityFake function): base(realArgCount, args, function)
+        internal SortByDocument(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
         {	
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	{
 		internal int InlineI8;
 		
-		internal SourceItem(TracedNode CorDebug, int ExplainEndKey, int CommitStampEnd, int BadExtension, bool LifetimeEvent, bool WorkerThreads):
+		internal SourceItem(TParsedTokenKind CorDebug, int ExplainEndKey, int CommitStampEnd, int BadExtension, bool LifetimeEvent, bool WorkerThreads):
 			base(CorDebug, CommitStampEnd, BadExtension, LifetimeEvent, WorkerThreads)
 		{
 			InlineI8 = ExplainEndKey;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		internal override void DeleteAsync()
 		{
 			if (GetRowType()) return;
-			BloggerTab = (TracedNode)((int)BloggerTab + 2);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 2);
 		}
 
         internal override TParsedToken TestNoLock()

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SparkleInvite : SpecialMessage
     {
-        internal SparkleInvite(int CancelText, TracedNode FixedInstances, AuthorityFake BusinessPhones)
+        internal SparkleInvite(int CancelText, TParsedTokenKind FixedInstances, AuthorityFake BusinessPhones)
             : base(CancelText, FixedInstances, BusinessPhones)
         {
         }

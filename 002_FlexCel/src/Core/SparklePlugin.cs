@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal SparklePlugin(TracedNode MoreData, AuthorityFake Subtotal)
+        internal SparklePlugin(TParsedTokenKind MoreData, AuthorityFake Subtotal)
             : base(MoreData, Subtotal)
         {
             

@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal class SpecialInput : SpecialMessage
   {
-    internal SpecialInput(int Beaker, TracedNode Author, AuthorityFake IsWarnEnabled)
+    internal SpecialInput(int Beaker, TParsedTokenKind Author, AuthorityFake IsWarnEnabled)
       : base(Beaker, Author, IsWarnEnabled)
     {
     }

@@ -16,11 +16,11 @@ namespace FlexCel.Core
 
     internal abstract class SpecialMessage : TParsedToken
 	{
-        private TracedNode LocaleENUS;
+        private TParsedTokenKind LocaleENUS;
         [Borrower]
         protected Heartbeat FloatingWindow;
 
-        protected SpecialMessage(int ReceiveCalls, TracedNode Reject, AuthorityFake MaxDepth) : base(ReceiveCalls)
+        protected SpecialMessage(int ReceiveCalls, TParsedTokenKind Reject, AuthorityFake MaxDepth) : base(ReceiveCalls)
         {
             LocaleENUS = Reject;
             FloatingWindow = MaxDepth.Permanent;
@@ -29,9 +29,9 @@ namespace FlexCel.Core
             if (MaxDepth.Property2 != null) MaxDepth.Property2.SkipEOL(MaxDepth.Permanent.LastTag, Reject, ReceiveCalls, this);
         }
 
-        internal override TracedNode CheckpointData => LocaleENUS;
+        internal override TParsedTokenKind CheckpointData => LocaleENUS;
 
-        internal override void GenerateKey(TracedNode StateValue)
+        internal override void GenerateKey(TParsedTokenKind StateValue)
         {
             LocaleENUS = StateValue;
         }
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Instances are shared through the cache, so this one is never changed. A copy with the
         /// requested type is found in the cache or created and then registered.
         /// </summary>
-        internal override TParsedToken ForController(TracedNode QueryResult, CustomNonce Rulers)
+        internal override TParsedToken ForController(TParsedTokenKind QueryResult, CustomNonce Rulers)
         {
 			if (QueryResult == LocaleENUS) return this;
 			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, Unmanaged, out SpecialMessage same)) return same;
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 	{
 		protected abstract object MinusKey1(double BaseCodec, bool Partitions);
 
-		protected PowerManagment(TracedNode NameToken, AuthorityFake TypeFullName) : base(1, NameToken, TypeFullName){}
+		protected PowerManagment(TParsedTokenKind NameToken, AuthorityFake TypeFullName) : base(1, NameToken, TypeFullName){}
 
 		/// <summary>
 		/// With a single value, the result is computed directly. With an array, it is applied to
@@ -142,7 +142,7 @@ namespace FlexCel.Core
     {
         protected abstract object BinaryFold(double[] FavoriteNumber, bool RouteCache);
 
-        protected PersonalInfo(int MojeIme, TracedNode EllipseOffset, AuthorityFake CommandType) : base(MojeIme, EllipseOffset, CommandType) { }
+        protected PersonalInfo(int MojeIme, TParsedTokenKind EllipseOffset, AuthorityFake CommandType) : base(MojeIme, EllipseOffset, CommandType) { }
 
         /// <summary>
         /// All arguments are read in order before anything is computed, and the first error stops
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 
 	internal sealed class CV_int: SpecialMessage
 	{
-        internal CV_int(int SenderFactory, TracedNode WrittenEvents, AuthorityFake Centimeters) : base(SenderFactory, WrittenEvents, Centimeters){}
+        internal CV_int(int SenderFactory, TParsedTokenKind WrittenEvents, AuthorityFake Centimeters) : base(SenderFactory, WrittenEvents, Centimeters){}
 
         /// <summary>
         /// An unknown or unsupported function is recorded under its name, with a fallback text when
@@ -259,7 +259,7 @@ namespace FlexCel.Core
 		protected int CurrentTotal;
         protected bool TagLine;
         protected bool StateArray;
-        internal PropertyKey(int Flags32, TracedNode DelegateType, AuthorityFake Containers, int Exclude, bool Protected, bool DeclaredKeys) : base(Flags32, DelegateType, Containers)
+        internal PropertyKey(int Flags32, TParsedTokenKind DelegateType, AuthorityFake Containers, int Exclude, bool Protected, bool DeclaredKeys) : base(Flags32, DelegateType, Containers)
         {
 			CurrentTotal = Exclude;
             TagLine = Protected;
@@ -633,7 +633,7 @@ namespace FlexCel.Core
 
     internal sealed class MemberMap : PropertyKey
     {
-        internal MemberMap(int CommitPosition, TracedNode Tomorrow, AuthorityFake TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
+        internal MemberMap(int CommitPosition, TParsedTokenKind Tomorrow, AuthorityFake TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
 
         internal override object AddSubscriber(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, TRangeAggregator Attendees, TEvalState Buttons, TEvaluationId Domain)
         {
@@ -643,7 +643,7 @@ namespace FlexCel.Core
 
 	internal sealed class PropertyHelper : PropertyKey
     {
-        internal PropertyHelper(int ByteCount, TracedNode UndoStack, AuthorityFake Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
+        internal PropertyHelper(int ByteCount, TParsedTokenKind UndoStack, AuthorityFake Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
 
         internal override object AddSubscriber(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, TRangeAggregator OnError, TEvalState ErrorCode, TEvaluationId DataSize)
         {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class SquaresBrush : ScreenBlendOp
     {
-        internal SquaresBrush(TracedNode IsNullable, AuthorityFake IsArray) : base(IsNullable, IsArray) { }
+        internal SquaresBrush(TParsedTokenKind IsNullable, AuthorityFake IsArray) : base(IsNullable, IsArray) { }
 
 
         protected override object BeginAbortCopy(double LeftOperand, bool StartColor)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Statistics : StringExpr
     {
-        internal Statistics(TracedNode env, AuthorityFake options) 
+        internal Statistics(TParsedTokenKind env, AuthorityFake options) 
             : base(3, env, options)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class Status : SpecialMessage
 	{
-		internal Status(int functIndex, TracedNode intType, AuthorityFake modules)
+		internal Status(int functIndex, TParsedTokenKind intType, AuthorityFake modules)
 			: base(functIndex, intType, modules)
 		{
 		}

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 {
     internal sealed class StorageChaser : SpecialMessage
     {
-        internal StorageChaser(int argType, TracedNode cType, AuthorityFake toks)
+        internal StorageChaser(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
         }

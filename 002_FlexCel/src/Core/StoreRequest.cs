@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class StoreRequest : ComLogger
 	{
 		#region Constructors
-		internal StoreRequest(TracedNode FlyWeight, AuthorityFake IsIterator, int RankCodeKey):base(FlyWeight, IsIterator, RankCodeKey){}
+		internal StoreRequest(TParsedTokenKind FlyWeight, AuthorityFake IsIterator, int RankCodeKey):base(FlyWeight, IsIterator, RankCodeKey){}
 		#endregion
 
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 #endif
 	sealed class StringEndpoint: SpecialMessage
 	{
-		internal StringEndpoint(TracedNode errorReporting, AuthorityFake cbAbstract)
+		internal StringEndpoint(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}

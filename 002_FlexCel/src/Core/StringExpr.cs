@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal abstract class StringExpr : SpecialMessage
     {
-        internal StringExpr(int Id, TracedNode env, AuthorityFake options)
+        internal StringExpr(int Id, TParsedTokenKind env, AuthorityFake options)
             : base(Id, env, options)
         {
         }

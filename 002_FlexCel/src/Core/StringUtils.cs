@@ -39,19 +39,19 @@ namespace FlexCel.Core
             return (x.SourceBarValue == SourceBarValue);
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
 		{
-			get { return TracedNode.Attached; }
+			get { return TParsedTokenKind.Attached; }
 		}
 
-		internal override TracedNode CommandNames
+		internal override TParsedTokenKind CommandNames
 		{
-			get { return TracedNode.StateDeleted; }
+			get { return TParsedTokenKind.StateDeleted; }
 		}
 
-		internal override TracedNode CacheManager
+		internal override TParsedTokenKind CacheManager
 		{
-			get { return TracedNode.StateDeleted; }
+			get { return TParsedTokenKind.StateDeleted; }
 		}
 
         internal override TParsedToken TestNoLock()

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SubBarr : MvxViewModel
 {
-    internal SubBarr(TracedNode scm, AuthorityFake authServer)
+    internal SubBarr(TParsedTokenKind scm, AuthorityFake authServer)
         : base(2, scm, authServer, true)
     {
     }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// </summary>
         private ViewModel1():base(1){}
 
-        internal override TracedNode OnceProp {get { return TracedNode.FirstToSecond;}}
+        internal override TParsedTokenKind OnceProp {get { return TParsedTokenKind.FirstToSecond;}}
 
         protected override object LoadResources(double op1, double op2)
         {
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         private InsertMessage() : base(2) { }
 
 
-        internal override TracedNode OnceProp { get { return TracedNode.ClassOrStruct; } }
+        internal override TParsedTokenKind OnceProp { get { return TParsedTokenKind.ClassOrStruct; } }
 
         protected override object LoadResources(double op1, double op2)
         {
@@ -44,7 +44,7 @@ namespace FlexCel.Core
         private MapEquivalence() : base(2) { }
 
 
-        internal override TracedNode OnceProp { get { return TracedNode.Event5; } }
+        internal override TParsedTokenKind OnceProp { get { return TParsedTokenKind.Event5; } }
 
         protected override bool IsDefault(int tokenArg)
         {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         private DockLayout() : base(2) { }
 
 
-        internal override TracedNode OnceProp { get { return TracedNode.GroupExpansion; } }
+        internal override TParsedTokenKind OnceProp { get { return TParsedTokenKind.GroupExpansion; } }
 
         protected override bool IsDefault(int tokenArg)
         {
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 
     internal class LeafNestType : ProcSym32
     {
-        internal LeafNestType(int tokenKind, TracedNode kind, AuthorityFake args) : base(tokenKind, kind, args, 0, false, false) {}
+        internal LeafNestType(int tokenKind, TParsedTokenKind kind, AuthorityFake args) : base(tokenKind, kind, args, 0, false, false) {}
 
         internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Substitute: SpecialMessage
 	{		
-		internal Substitute(TracedNode SignReturnTo, AuthorityFake InputHint)
+		internal Substitute(TParsedTokenKind SignReturnTo, AuthorityFake InputHint)
 			: base(2, SignReturnTo, InputHint)
 		{
 		}

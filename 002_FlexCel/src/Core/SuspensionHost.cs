@@ -336,7 +336,7 @@ internal class SuspensionHost : IEnumerable
 
 	public void BitAnd()
 	{
-		MaxAuthAge[EvalComplete] = new ReplayProxy(TracedNode.Operator, 0, 0, false, false);
+		MaxAuthAge[EvalComplete] = new ReplayProxy(TParsedTokenKind.Operator, 0, 0, false, false);
 	}
 
 	internal bool AsTask()

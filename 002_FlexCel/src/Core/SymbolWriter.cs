@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class SymbolWriter : SpecialMessage
 	{
-		internal SymbolWriter(int lastIdx, TracedNode typeIndices, AuthorityFake s)
+		internal SymbolWriter(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}

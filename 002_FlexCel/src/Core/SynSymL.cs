@@ -17,9 +17,9 @@ namespace FlexCel.Core
 		
 		#endregion
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.DefaultMessage;}
+			get {return TParsedTokenKind.DefaultMessage;}
 		}
 		#endregion
 
@@ -98,9 +98,9 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.Filter2;}
+			get {return TParsedTokenKind.Filter2;}
 		}
 		
 		#endregion

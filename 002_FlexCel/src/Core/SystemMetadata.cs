@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class SystemMetadata: SpecialMessage
     {
-        internal SystemMetadata(int Browser, TracedNode Referer, AuthorityFake ShouldValidate): base(Browser, Referer, ShouldValidate)
+        internal SystemMetadata(int Browser, TParsedTokenKind Referer, AuthorityFake ShouldValidate): base(Browser, Referer, ShouldValidate)
         {
         }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LogNormDist: JsonWriter
 	{
-		internal LogNormDist(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal LogNormDist(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
 	internal sealed class ZTest: JsonWriter
 	{
-		internal ZTest(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal ZTest(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 
 	internal sealed class Kurt: MainDialog
 	{
-		internal Kurt(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal Kurt(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
 	internal sealed class AveDev: MainDialog
 	{
-		internal AveDev(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal AveDev(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
 	internal sealed class StEyx: PaintBrushTool
 	{
-		internal StEyx(TracedNode parentFormula, AuthorityFake stackLimit)
+		internal StEyx(TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(parentFormula, stackLimit)
 		{
 		}
@@ -205,7 +205,7 @@ namespace FlexCel.Core
 
 	internal sealed class Intercept: PaintBrushTool
 	{
-		internal Intercept(TracedNode parentFormula, AuthorityFake stackLimit)
+		internal Intercept(TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(parentFormula, stackLimit)
 		{
 		}
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 
 	internal abstract class FourParamFunction: SpecialMessage
 	{
-		protected FourParamFunction(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		protected FourParamFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -276,7 +276,7 @@ namespace FlexCel.Core
 
 	internal abstract class FinancialFunction: SpecialMessage
 	{
-		protected FinancialFunction(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		protected FinancialFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -342,7 +342,7 @@ namespace FlexCel.Core
 
 	internal sealed class Pmt: FinancialFunction
 	{
-		internal Pmt(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal Pmt(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -427,7 +427,7 @@ namespace FlexCel.Core
 
 	internal sealed class UserDefinedFunction: SpecialMessage
 	{
-		internal UserDefinedFunction(int line, TracedNode parentFormula, AuthorityFake stackLimit)
+		internal UserDefinedFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -509,10 +509,10 @@ namespace FlexCel.Core
 	internal class NameReference: TParsedToken
 	{
 		internal int NameIndex;
-		private TracedNode tokenClass;
+		private TParsedTokenKind tokenClass;
 		private bool evaluating;
 
-		internal NameReference(TracedNode aTokenClass, int aNameIndex)
+		internal NameReference(TParsedTokenKind aTokenClass, int aNameIndex)
 			: base(0)
 		{
 			tokenClass = aTokenClass;
@@ -520,7 +520,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override TParsedToken PushOptional(TracedNode aTokenClass, WebPair pair)
+		internal override TParsedToken PushOptional(TParsedTokenKind aTokenClass, WebPair pair)
 		{
 			tokenClass = aTokenClass;
 			return this;
@@ -661,11 +661,11 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.PlusMe;
+				return TParsedTokenKind.PlusMe;
 			}
 		}
 
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 
 	internal class IndexedToken: EventsStream
 	{
-		internal IndexedToken(TracedNode aTokenClass, int index)
+		internal IndexedToken(TParsedTokenKind aTokenClass, int index)
 			: base(aTokenClass, index)
 		{
 		}

@@ -21,9 +21,9 @@ namespace FlexCel.Core
 		#endregion
 
         #region Internal Properties
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
-			get {return TracedNode.PftPositive;}
+			get {return TParsedTokenKind.PftPositive;}
 		}
 		#endregion
 
@@ -196,9 +196,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.ExpiresToken; }
+            get { return TParsedTokenKind.ExpiresToken; }
         }
         #endregion
 
@@ -223,11 +223,11 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class Failed : EntityType
     {
-        private TracedNode Parentheses;
+        private TParsedTokenKind Parentheses;
         internal int IsClosed;
 
         #region Internal Methods
-        internal Failed(TracedNode RouteName, int EmptyMember)
+        internal Failed(TParsedTokenKind RouteName, int EmptyMember)
             : base((int)PlaceholderContext.Idle)
         {
             Parentheses = RouteName;
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal properties
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get { return Parentheses; }
         }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// This changes the instance in place and returns it, so a caller holding the old reference
         /// sees the new kind as well.
         /// </summary>
-        internal override TParsedToken ForController(TracedNode MappedType, CustomNonce Priority)
+        internal override TParsedToken ForController(TParsedTokenKind MappedType, CustomNonce Priority)
         {
             Parentheses = MappedType;
             return this;
@@ -274,7 +274,7 @@ namespace FlexCel.Core
         internal OPWrapper2[] SeeOther;
 
         #region Internal Methods
-        internal Commit(TracedNode Threads, OPWrapper2[] RotateCW, int IsWrapper)
+        internal Commit(TParsedTokenKind Threads, OPWrapper2[] RotateCW, int IsWrapper)
             : base(Threads, IsWrapper)
         {
             SeeOther = RotateCW;
@@ -311,7 +311,7 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class TaskItem : Failed
     {
-        internal TaskItem(TracedNode Strict, int Street)
+        internal TaskItem(TParsedTokenKind Strict, int Street)
             : base(Strict, Street)
         {
         }
@@ -323,7 +323,7 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class LongParser : Failed
     {
-        internal LongParser(TracedNode GroupKeyword, int Length)
+        internal LongParser(TParsedTokenKind GroupKeyword, int Length)
             : base(GroupKeyword, Length)
         {
         }
@@ -345,9 +345,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.Declare; }
+            get { return TParsedTokenKind.Declare; }
         }
         #endregion
     }
@@ -468,11 +468,11 @@ namespace FlexCel.Core
         internal static readonly DepObjFixture DaysOfWeek = new DepObjFixture();
 
         #region Private Methods
-        private DepObjFixture() : base(1, TracedNode.Declare, new AuthorityFake(SpecialType.AreNotEqual, null)) { }
+        private DepObjFixture() : base(1, TParsedTokenKind.Declare, new AuthorityFake(SpecialType.AreNotEqual, null)) { }
         #endregion
 
         #region Internal Methods
-        internal override TParsedToken ForController(TracedNode HasPath, CustomNonce Unvalidated)
+        internal override TParsedToken ForController(TParsedTokenKind HasPath, CustomNonce Unvalidated)
         {
             //Immutable type
             return this;

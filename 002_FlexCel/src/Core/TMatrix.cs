@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	internal sealed class CSharp542 : SpecialMessage
 	{
-		internal CSharp542(int argCount, TracedNode node, AuthorityFake info)
+		internal CSharp542(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)
 		{
 		}
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 	internal sealed class AReference : SpecialMessage
 	{
-		internal AReference(int argCount, TracedNode node, AuthorityFake info)
+		internal AReference(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         protected int Unmanaged;
         [return: Alias("TFormulaValue")]
         abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
-        abstract internal TracedNode CheckpointData { get; }
+        abstract internal TParsedTokenKind CheckpointData { get; }
 
 
         internal TParsedToken(int LongValue)
@@ -42,7 +42,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal virtual TracedNode CacheManager
+        internal virtual TParsedTokenKind CacheManager
         {
             get
             {
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal virtual TracedNode CommandNames
+        internal virtual TParsedTokenKind CommandNames
         {
             get
             {
@@ -63,13 +63,13 @@ namespace FlexCel.Core
         /// Negative values pass through untouched. For example 0x47 becomes 0x27, and 0x23 stays
         /// 0x23.
         /// </summary>
-        internal static TracedNode HasAggregates(TracedNode IntendedFiles)
+        internal static TParsedTokenKind HasAggregates(TParsedTokenKind IntendedFiles)
         {
             if ((int)IntendedFiles < 0) return IntendedFiles;
 
-            if (((byte)IntendedFiles & 64) == 64) return (TracedNode)(((byte)IntendedFiles | 32) & 63);
+            if (((byte)IntendedFiles & 64) == 64) return (TParsedTokenKind)(((byte)IntendedFiles | 32) & 63);
 
-            return (TracedNode)((byte)IntendedFiles & 63);
+            return (TParsedTokenKind)((byte)IntendedFiles & 63);
         }
 
         internal virtual void GetCaretLine(string MediaPath, string IndexValue)
@@ -1776,12 +1776,12 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal virtual TParsedToken ForController(TracedNode StartLocation, CustomNonce IndexSize)
+        internal virtual TParsedToken ForController(TParsedTokenKind StartLocation, CustomNonce IndexSize)
         {
             return this;
         }
 
-        internal virtual void GenerateKey(TracedNode TextLines)
+        internal virtual void GenerateKey(TParsedTokenKind TextLines)
         { }
 
         /// <summary>

@@ -330,7 +330,7 @@ namespace FlexCel.Core
         public void ReadUndefined()
         {
 
-            FailFace[Granted] = new PropertyGetter(TracedNode.Epochs, 0, 0, false, false);
+            FailFace[Granted] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
         }
 
         internal bool TestFindByName()

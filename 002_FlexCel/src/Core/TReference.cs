@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class MouseHandler : SpecialMessage
 	{
-		internal MouseHandler(TracedNode node, AuthorityFake info)
+		internal MouseHandler(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)
 		{
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 	internal sealed class Launchpad : SpecialMessage
 	{
-		internal Launchpad(TracedNode node, AuthorityFake info)
+		internal Launchpad(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal TableOperators(int missesCount, TracedNode configVisibility, AuthorityFake metaChanges)
+        internal TableOperators(int missesCount, TParsedTokenKind configVisibility, AuthorityFake metaChanges)
             : base(missesCount, configVisibility, metaChanges, 0, true, false)
         {
         }

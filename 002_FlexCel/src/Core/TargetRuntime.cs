@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TargetRuntime : SpecialMessage
 	{
-		internal TargetRuntime(int MoreOptions, TracedNode InsertBanner, AuthorityFake IsCLSCompliant):
+		internal TargetRuntime(int MoreOptions, TParsedTokenKind InsertBanner, AuthorityFake IsCLSCompliant):
 			base(MoreOptions, InsertBanner, IsCLSCompliant)
 		{
 

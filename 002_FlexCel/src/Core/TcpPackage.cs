@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TcpPackage : SpecialMessage
     {
-        internal TcpPackage(int IsPInvokeImpl, TracedNode HasFixedSize, AuthorityFake OAuthChannel)
+        internal TcpPackage(int IsPInvokeImpl, TParsedTokenKind HasFixedSize, AuthorityFake OAuthChannel)
             : base(IsPInvokeImpl, HasFixedSize, OAuthChannel)
         {
         }

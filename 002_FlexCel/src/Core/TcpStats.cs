@@ -25,7 +25,7 @@ namespace FlexCel.Core
          /// Each pair is (low, high, flag) for one operand, in the order: first operand, then
          /// second operand.
          /// </summary>
-         internal TcpStats(TracedNode PreField, AuthorityFake BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
+         internal TcpStats(TParsedTokenKind PreField, AuthorityFake BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
             : base(2, PreField, BlogDate)
         {
             CachedChunks = new long[] { IsRendering, RouteIterator };
@@ -95,7 +95,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must be in 0..2^48-1.
         /// </summary>
-        internal DisableAll(TracedNode FooValue, AuthorityFake InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
+        internal DisableAll(TParsedTokenKind FooValue, AuthorityFake InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
 		{
         }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The shift amount may be -53..53 and the value 0..2^48-1. A negative amount shifts right.
         /// </summary>
-        internal SetState(TracedNode Checklist, AuthorityFake ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
+        internal SetState(TParsedTokenKind Checklist, AuthorityFake ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
 		{
         }
 
@@ -131,17 +131,17 @@ namespace FlexCel.Core
     internal class NullAstType : TParsedToken
     {
         internal int FullMutex;
-        private TracedNode CoreQueue;
+        private TParsedTokenKind CoreQueue;
 
-        internal NullAstType(TracedNode Sections, int TitleBar)
+        internal NullAstType(TParsedTokenKind Sections, int TitleBar)
             : base(0)
         {
             CoreQueue = Sections;
             FullMutex = TitleBar;
         }
 
-        internal override TracedNode CheckpointData { get { return CoreQueue; } }
-        internal override TParsedToken ForController(TracedNode DataTokens, CustomNonce ParentId)
+        internal override TParsedTokenKind CheckpointData { get { return CoreQueue; } }
+        internal override TParsedToken ForController(TParsedTokenKind DataTokens, CustomNonce ParentId)
         {
             CoreQueue = DataTokens;
             return this;
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 
         internal int AltCtorDrops;
 
-        internal FullUrlModel(TracedNode NameComparer, int CurrentContext, int CANCELLED)
+        internal FullUrlModel(TParsedTokenKind NameComparer, int CurrentContext, int CANCELLED)
             : base(NameComparer, CANCELLED)
         {
             AltCtorDrops = CurrentContext;

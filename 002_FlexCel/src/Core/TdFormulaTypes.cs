@@ -95,7 +95,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override TracedNode CheckpointData { get { return TracedNode.OffColumnStart; } } 
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.OffColumnStart; } } 
 
 
         public string GetUsedMethods(bool UpdateMillis)
@@ -166,8 +166,8 @@ namespace FlexCel.Core
         }
 
 
-        internal override TracedNode IsCancelled { get { return TracedNode.StdInReader; } }
-        internal override TracedNode PreRequestHook { get { return TracedNode.StdInReader; } }
+        internal override TParsedTokenKind IsCancelled { get { return TParsedTokenKind.StdInReader; } }
+        internal override TParsedTokenKind PreRequestHook { get { return TParsedTokenKind.StdInReader; } }
 
         internal override TParsedToken TestNoLock()
         {
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
     internal class CustomerDTO : SpecialMessage
     {
-        internal CustomerDTO(int Virtual, TracedNode Signatures, AuthorityFake CurrentChar)
+        internal CustomerDTO(int Virtual, TParsedTokenKind Signatures, AuthorityFake CurrentChar)
             : base(Virtual, Signatures, CurrentChar)
         {
         }
@@ -260,7 +260,7 @@ namespace FlexCel.Core
     #region MergedProperty
     internal class OptionValue : SpecialMessage
     {
-        internal OptionValue(int DaysFormat, TracedNode LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
+        internal OptionValue(int DaysFormat, TParsedTokenKind LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
         internal override object AddSubscriber(
             TParsedTokenList SpaceAsPlus, 
@@ -375,7 +375,7 @@ namespace FlexCel.Core
     #region Slider
     internal abstract class ToolBarSlider : SpecialMessage
     {
-        internal ToolBarSlider(int ExplainEndKey, TracedNode NewIntent, AuthorityFake OrderReference)
+        internal ToolBarSlider(int ExplainEndKey, TParsedTokenKind NewIntent, AuthorityFake OrderReference)
             : base(ExplainEndKey, NewIntent, OrderReference)
         {}
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class TextArea : NewLineNode
     {
 
-        internal TextArea(TracedNode IsShuttingDown, AuthorityFake RecurringId) : 
+        internal TextArea(TParsedTokenKind IsShuttingDown, AuthorityFake RecurringId) : 
             base(2, IsShuttingDown, RecurringId, true)
         {
         }

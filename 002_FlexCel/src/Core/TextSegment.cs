@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class TextSegment : BaseObject
   {
-    internal TextSegment(TracedNode ModifierType, AuthorityFake NonceStrength)
+    internal TextSegment(TParsedTokenKind ModifierType, AuthorityFake NonceStrength)
       : base(ModifierType, NonceStrength)
     {
     }

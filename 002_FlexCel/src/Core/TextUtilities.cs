@@ -63,7 +63,7 @@ namespace FlexCel.Core
             while (!FloatProperty.Tokenize())
             {
                 TParsedToken C = (TParsedToken)FloatProperty.AddFolder();
-                if (C.CacheManager == TracedNode.ResourceName && C is LoggedEndpoint)
+                if (C.CacheManager == TParsedTokenKind.ResourceName && C is LoggedEndpoint)
                 {
                     int LtrId = FloatProperty.AssignTest();
                     try
@@ -137,68 +137,68 @@ namespace FlexCel.Core
 			
             switch(CursorPosition.CacheManager)
             { 
-                case TracedNode.CtorInfo:
+                case TParsedTokenKind.CtorInfo:
                     return new TTokenUnsupported();
-				case TracedNode.ModifierTable:
+				case TParsedTokenKind.ModifierTable:
 					return new TTokenOperator(TOperator.Add);
-				case TracedNode.DoWhilePattern:
+				case TParsedTokenKind.DoWhilePattern:
 					return new TTokenOperator(TOperator.Sub);
-				case TracedNode.ZoomFactor:
+				case TParsedTokenKind.ZoomFactor:
 					return new TTokenOperator(TOperator.Mul);
-				case TracedNode.Category:
+				case TParsedTokenKind.Category:
 					return new TTokenOperator(TOperator.Div);
-				case TracedNode.Locals:
+				case TParsedTokenKind.Locals:
 					return new TTokenOperator(TOperator.Power);
-				case TracedNode.Arglist:
+				case TParsedTokenKind.Arglist:
 					return new TTokenOperator(TOperator.Concat);
-				case TracedNode.TextResource:
+				case TParsedTokenKind.TextResource:
 					return new TTokenOperator(TOperator.LT);
-				case TracedNode.Allocations:
+				case TParsedTokenKind.Allocations:
 					return new TTokenOperator(TOperator.LE);
-				case TracedNode.DwReserved1:
+				case TParsedTokenKind.DwReserved1:
 					return new TTokenOperator(TOperator.EQ);
-				case TracedNode.LogPosition:
+				case TParsedTokenKind.LogPosition:
 					return new TTokenOperator(TOperator.GE);
-				case TracedNode.StreamId:
+				case TParsedTokenKind.StreamId:
 					return new TTokenOperator(TOperator.GT);
-				case TracedNode.NAMESPACE:
+				case TParsedTokenKind.NAMESPACE:
 					return new TTokenOperator(TOperator.NE);
-				case TracedNode.NullableRoleId:
+				case TParsedTokenKind.NullableRoleId:
 					return new TTokenRangeOp(TRangeOp.Intersection);
-				case TracedNode.ScrollTarget:
+				case TParsedTokenKind.ScrollTarget:
 					return new TTokenRangeOp(TRangeOp.Union);
-				case TracedNode.Undefined:
+				case TParsedTokenKind.Undefined:
 					return new TTokenRangeOp(TRangeOp.Range);
-                case TracedNode.TheTuple:
+                case TParsedTokenKind.TheTuple:
                     return new TTokenOperator(TOperator.UPlus);
-                case TracedNode.Exprs:
+                case TParsedTokenKind.Exprs:
                     return new TTokenOperator(TOperator.Neg);
-                case TracedNode.LicenseFile:
+                case TParsedTokenKind.LicenseFile:
                     return new TTokenOperator(TOperator.Percent);
-                case TracedNode.LayoutEnglish:
+                case TParsedTokenKind.LayoutEnglish:
                     return new TTokenParenthesis();
-                case TracedNode.GetByOid:
+                case TParsedTokenKind.GetByOid:
                     return new TTokenMissingArgument();
-                case TracedNode.FileIsDirty:
+                case TParsedTokenKind.FileIsDirty:
                     return new TTokenData(((PauseSession)CursorPosition).TestInt32());
-				case TracedNode.RootType:
+				case TParsedTokenKind.RootType:
 					return DoEscapeTest(CursorPosition);
-				case TracedNode.TakeWhile:
+				case TParsedTokenKind.TakeWhile:
 					return new TTokenUnsupported();
-				case TracedNode.IdLength:
+				case TParsedTokenKind.IdLength:
 					return new TTokenUnsupported();
-				case TracedNode.NodeSize:
+				case TParsedTokenKind.NodeSize:
 					return new TTokenData(((BindingMixins)CursorPosition).AddToLookup());
-				case TracedNode.IsCompleted:
+				case TParsedTokenKind.IsCompleted:
 					return new TTokenData(((LevelsDialog)CursorPosition).AllowedRoles());
-				case TracedNode.LineKey:
+				case TParsedTokenKind.LineKey:
 					return new TTokenData(((HasUnits)CursorPosition).TestSetTwice());
-				case TracedNode.CompleteOnEOF:
+				case TParsedTokenKind.CompleteOnEOF:
 					return new TTokenData(((ParserContext)CursorPosition).EnqueueTask());
-				case TracedNode.Simple:
+				case TParsedTokenKind.Simple:
 					return new TTokenDataArray(((TFChunkWriter)CursorPosition).InitialType);
-				case TracedNode.Func:
-				case TracedNode.ResourceName:
+				case TParsedTokenKind.Func:
+				case TParsedTokenKind.ResourceName:
 					int R;
 					bool IsCustomFunc;
 					string Name = UpdateFont(CursorPosition as BinderTarget, out R, false, out IsCustomFunc);
@@ -210,7 +210,7 @@ namespace FlexCel.Core
 						return new TTokenFunction(StreamsToSend, R, true);
 					}
 					return new TTokenFunction(Name, R, IsCustomFunc);
-				case TracedNode.TextPos:
+				case TParsedTokenKind.TextPos:
 					if (StreamsToSend != null) return null;
                     Contributor F = (Contributor)CursorPosition;
 					TXlsNamedRange NamedRange = Dependency.GetNamedRange(F.QueueDisabled);
@@ -220,37 +220,37 @@ namespace FlexCel.Core
 					}
 					string Sheet = NamedRange.NameSheetIndex <= 0 ? "" : Dependency.GetSheetName(NamedRange.NameSheetIndex);
 					return new TTokenName(NamedRange.Name, null, Sheet);
-				case TracedNode.RequestFormat:
+				case TParsedTokenKind.RequestFormat:
 					ConnectionData P = (ConnectionData)CursorPosition;
 					// Rows and columns are stored from 0 and tokens count from 1, so 1 is added to
 					// each. checked turns an overflow into an exception.
 					return new TTokenCellAddress("", checked(new TCellAddress(P.FieldValue+1, P.NumLoBounds+1, P.FlipHorizontal, P.QueryBuilder)));
-                case TracedNode.CommandBusMock:
+                case TParsedTokenKind.CommandBusMock:
                     SimpleRecord Q = (SimpleRecord)CursorPosition;
 					return new TTokenRelativeCellAddress("", "", checked(Q.FieldValue+1), checked(Q.NumLoBounds+1));
-                case TracedNode.First32Mask:
+                case TParsedTokenKind.First32Mask:
                     JsonSerializer MV = (JsonSerializer)CursorPosition;
 					return checked(new TTokenCellRange("", "", "", MV.NewAlias+1, MV.GridFile+1, MV.CommonStates+1, MV.LastMouseClick+1, MV.CodeTypeMask, MV.AllLower, MV.KnownTypeTable, MV.WindDelta));
-                case TracedNode.FirstChild:
+                case TParsedTokenKind.FirstChild:
                     MoneyFormatter RQ = (MoneyFormatter)CursorPosition;
 					return checked(new TTokenRelativeCellRange("", "", "", RQ.NewAlias+1, RQ.GridFile+1, RQ.CommonStates+1, RQ.LastMouseClick+1));
-                case TracedNode.DllImport:
+                case TParsedTokenKind.DllImport:
 					return new TTokenReferenceError(false, false, false);
-                case TracedNode.PortStart:
+                case TParsedTokenKind.PortStart:
 					return new TTokenReferenceError(true, false, false);
-                case TracedNode.TypeToLog:
+                case TParsedTokenKind.TypeToLog:
 					// A name token already picked up as a function name in RawUrl is dropped here.
 					if (StreamsToSend != null) return null;
 					return EchoMessage(Dependency, CursorPosition);
-                case TracedNode.OrdersRepo:
+                case TParsedTokenKind.OrdersRepo:
 					return VisitUnary(Dependency, CursorPosition);
-                case TracedNode.AppSettings:
+                case TParsedTokenKind.AppSettings:
 					return OpenReadAsync(Dependency, CursorPosition);
-                case TracedNode.Boundary:
+                case TParsedTokenKind.Boundary:
 					return new TTokenReferenceError(false, true, false);
-                case TracedNode.ElementStart:
+                case TParsedTokenKind.ElementStart:
 					return new TTokenReferenceError(true, true, false);
-                case TracedNode.FixedSysString:
+                case TParsedTokenKind.FixedSysString:
                     MethodExpr t = (MethodExpr)CursorPosition;
                     
 					string Sheet1 = "";
@@ -264,10 +264,10 @@ namespace FlexCel.Core
 					}
 
 					return new TTokenStructuredReference(Sheet1, t.DataSource, t.HasBeenFlushed.Nearest, t.HasBeenFlushed.RestorePending, t.HasBeenFlushed.Accessor, t.HasBeenFlushed.StackDepth, t.HasBeenFlushed.SignRequest);
-                case TracedNode.BlockIdPrefix:
-                case TracedNode.Aborted:
+                case TParsedTokenKind.BlockIdPrefix:
+                case TParsedTokenKind.Aborted:
                     return new TTokenLambdaParameterReference(((Invert)CursorPosition).GetIdAsync(false));
-                case TracedNode.Constrained:
+                case TParsedTokenKind.Constrained:
                     MediumNode O = (MediumNode)CursorPosition;
                     return new TTokenLambdaParameterDefinition(O.CreateHost(false, false), O.ControllerType);
 

@@ -14,9 +14,9 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override TracedNode DefaultRadius2
+        internal override TParsedTokenKind DefaultRadius2
         {
-            get { return TracedNode.StatusUtil; }
+            get { return TParsedTokenKind.StatusUtil; }
         }
         #endregion Properties
 
@@ -44,9 +44,9 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override TracedNode DefaultRadius2
+        internal override TParsedTokenKind DefaultRadius2
         {
-            get { return TracedNode.FnDo10; }
+            get { return TParsedTokenKind.FnDo10; }
         }
 
         protected override object NextToken(double IsComputableCharset, double ActionResult)
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
     internal sealed class FileParameter : DbResult
     {
-        internal FileParameter(TracedNode Designer, int JobName, int Delimiter, bool MaximumAge, bool RandomGuid, AtomController AreEqual)
+        internal FileParameter(TParsedTokenKind Designer, int JobName, int Delimiter, bool MaximumAge, bool RandomGuid, AtomController AreEqual)
             :base(Designer, CastExpression.IntComplex(JobName,MaximumAge, AreEqual), CastExpression.AlterUrl(Delimiter, RandomGuid, AreEqual), MaximumAge, RandomGuid)
         {
 
@@ -86,7 +86,7 @@ namespace FlexCel.Core
         internal override void SetToZero()
         {
             if (CreateTextMap()) return;
-            Converters = (TracedNode) ((int) Converters - 2);
+            Converters = (TParsedTokenKind) ((int) Converters - 2);
         }
 
         internal override CastExpression GetBrush (int ConstructorMap, int ActiveElements, AtomController AggregateOperators)
@@ -95,7 +95,7 @@ namespace FlexCel.Core
             int op = (byte) DefaultRadius2 - 44 + 36;
             int jobSecNeg = Primitive ? Referer : CastExpression.ArrayUShort(Referer + ConstructorMap, AggregateOperators);
             int jobSecNegAssert = UlOffset ? ResultsBox: CastExpression.GetBaseMethod(ResultsBox+ActiveElements, AggregateOperators);
-            return new DbResult((TracedNode) op, jobSecNeg, jobSecNegAssert, Primitive, UlOffset);
+            return new DbResult((TParsedTokenKind) op, jobSecNeg, jobSecNegAssert, Primitive, UlOffset);
         }
 
         internal override void AddJobListener(int AccessCode1, int PathInfo, AtomController PasswordCase)
@@ -112,15 +112,15 @@ namespace FlexCel.Core
 
     internal sealed class BsonSerializer: TParsedToken
     {
-        private TracedNode StateEquals;
+        private TParsedTokenKind StateEquals;
 
-        internal BsonSerializer(int Code, TracedNode Token): base(Code)
+        internal BsonSerializer(int Code, TParsedTokenKind Token): base(Code)
         {
             StateEquals = Token;
         }
 
-        internal override TracedNode DefaultRadius2 { get { return StateEquals; } }
-        internal override TParsedToken GetCursorPos(TracedNode TokenId, NullType Last)
+        internal override TParsedTokenKind DefaultRadius2 { get { return StateEquals; } }
+        internal override TParsedToken GetCursorPos(TParsedTokenKind TokenId, NullType Last)
         {
             StateEquals = TokenId;
             return this;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 
     internal class DockItem: SeatTypeName
     {
-        internal DockItem(int SimpleDepth, TracedNode TextType, AuthorityFake AdditionalType)
+        internal DockItem(int SimpleDepth, TParsedTokenKind TextType, AuthorityFake AdditionalType)
             : base(SimpleDepth, TextType, AdditionalType, 0, false, true)
         {
         }
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 
     internal class FindCommand: SeatTypeName
     {
-        internal FindCommand(int Token, TracedNode Token2, AuthorityFake Token3)
+        internal FindCommand(int Token, TParsedTokenKind Token2, AuthorityFake Token3)
             : base(Token, Token2, Token3, 0, true, false)
         {
         }
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
     internal sealed class ParseException: SeatTypeName
     {
-        internal ParseException(int DateDepth, TracedNode MetadataName, AuthorityFake Dates)
+        internal ParseException(int DateDepth, TParsedTokenKind MetadataName, AuthorityFake Dates)
             : base(DateDepth, MetadataName, Dates, 0, true, false)
         {
         }
@@ -193,7 +193,7 @@ namespace FlexCel.Core
 
     internal sealed class CookieState: RedEyeRemove
     {
-        internal CookieState (TracedNode TokenSeq, AuthorityFake TokenSeq1): base(TokenSeq, TokenSeq1)
+        internal CookieState (TParsedTokenKind TokenSeq, AuthorityFake TokenSeq1): base(TokenSeq, TokenSeq1)
         {
 
         }
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
     internal sealed class ReadOperation : RedEyeRemove
     {
-        internal ReadOperation(TracedNode TokenString, AuthorityFake LineGroup)
+        internal ReadOperation(TParsedTokenKind TokenString, AuthorityFake LineGroup)
             : base(TokenString, LineGroup)
         {
 
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 
     internal sealed class IdMap3: SpecialMessage
     {
-        internal IdMap3(TracedNode Last, AuthorityFake Name)
+        internal IdMap3(TParsedTokenKind Last, AuthorityFake Name)
             : base(2, Last, Name)
         {
         }
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 
     internal sealed class EvalStarter : SpecialMessage
     {
-        internal EvalStarter(int TokenIndex, TracedNode JobConverters, AuthorityFake JobState)
+        internal EvalStarter(int TokenIndex, TParsedTokenKind JobConverters, AuthorityFake JobState)
             : base(TokenIndex, JobConverters, JobState)
         {
         }
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
     internal sealed class DestObject : SpecialMessage
     {
-        internal DestObject(TracedNode DateGroups, AuthorityFake DateSource)
+        internal DestObject(TParsedTokenKind DateGroups, AuthorityFake DateSource)
             : base(0, DateGroups, DateSource)
         {
         }

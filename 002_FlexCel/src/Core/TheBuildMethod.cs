@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal int LoggerFactory;
 
-		internal TheBuildMethod(TracedNode Token, int ExternSheet, int Row1, int Col1, bool Row1Abs, bool Col1Abs, int Row2, int Col2, bool Row2Abs, bool Col2Abs)
+		internal TheBuildMethod(TParsedTokenKind Token, int ExternSheet, int Row1, int Col1, bool Row1Abs, bool Col1Abs, int Row2, int Col2, bool Row2Abs, bool Col2Abs)
 			: base(Token, Row1, Col1, Row1Abs, Col1Abs, Row2, Col2, Row2Abs, Col2Abs)
 		{
 			LoggerFactory = ExternSheet;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 		internal override void DeleteAsync()
 		{
 			if (GetRowType()) return;
-			BloggerTab = (TracedNode)((int)BloggerTab + 2);
+			BloggerTab = (TParsedTokenKind)((int)BloggerTab + 2);
 		}
 
 		internal override TParsedToken TestNoLock()

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TheGetMethod : DefRangeSym
     {
-        internal TheGetMethod(TracedNode Resource, AuthorityFake JobDataMap)
+        internal TheGetMethod(TParsedTokenKind Resource, AuthorityFake JobDataMap)
 			: base(Resource, JobDataMap)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ThisIsNoJoke:WCount
 	{
-		internal ThisIsNoJoke(TracedNode Nke, AuthorityFake
+		internal ThisIsNoJoke(TParsedTokenKind Nke, AuthorityFake
  DropModules):base(Nke, DropModules){}
 
 		/// <summary>

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ThrowExpr : PowerManagment
     {
-        internal ThrowExpr(TracedNode funcDef, AuthorityFake tokenClass)
+        internal ThrowExpr(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(funcDef, tokenClass)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class FluentAdapter: SlowStream
     {
-        internal FluentAdapter(TracedNode agNutrient, AuthorityFake DistrictId)
+        internal FluentAdapter(TParsedTokenKind agNutrient, AuthorityFake DistrictId)
             :
             base(agNutrient, DistrictId)
         {
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
     internal sealed class DtoChildObject : PowerManagment
     {
-        internal DtoChildObject(TracedNode fQData, AuthorityFake SaleIndicator)
+        internal DtoChildObject(TParsedTokenKind fQData, AuthorityFake SaleIndicator)
             :
             base(fQData, SaleIndicator)
         {
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
     internal sealed class ClassType : PowerManagment
     {
-        internal ClassType(TracedNode DLLHeaders, AuthorityFake PlowDate)
+        internal ClassType(TParsedTokenKind DLLHeaders, AuthorityFake PlowDate)
             :
             base(DLLHeaders, PlowDate)
         {
@@ -55,7 +55,7 @@ namespace FlexCel.Core
     internal sealed class NullableMapper: Contact
     {
 
-        internal NullableMapper(TracedNode SupplierCode, AuthorityFake attorneyName)
+        internal NullableMapper(TParsedTokenKind SupplierCode, AuthorityFake attorneyName)
             :
             base(SupplierCode, attorneyName)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DataBag: Contact
     {
-        internal DataBag(TracedNode PatientId, AuthorityFake nameId)
+        internal DataBag(TParsedTokenKind PatientId, AuthorityFake nameId)
             :
             base(PatientId, nameId)
         {
@@ -134,7 +134,7 @@ namespace FlexCel.Core
     internal sealed class Migration : Contact
     {
 
-        internal Migration(TracedNode tStart, AuthorityFake NameOther)
+        internal Migration(TParsedTokenKind tStart, AuthorityFake NameOther)
             :
             base(tStart, NameOther)
         {
@@ -151,7 +151,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RefSym : Contact
     {
-        internal RefSym(TracedNode DataTypeString, AuthorityFake GetSlope)
+        internal RefSym(TParsedTokenKind DataTypeString, AuthorityFake GetSlope)
             :
             base(DataTypeString, GetSlope)
         {
@@ -171,7 +171,7 @@ namespace FlexCel.Core
     internal sealed class LeaseState : Contact
     {
 
-        internal LeaseState(TracedNode SubtypeInfo, AuthorityFake ByteArray)
+        internal LeaseState(TParsedTokenKind SubtypeInfo, AuthorityFake ByteArray)
             :
             base(SubtypeInfo, ByteArray)
         {

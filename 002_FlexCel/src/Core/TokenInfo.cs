@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TokenInfo: SpecialMessage
     {
-        internal TokenInfo(TracedNode IsPublicAPI, AuthorityFake Confidence): base(0, IsPublicAPI, Confidence)
+        internal TokenInfo(TParsedTokenKind IsPublicAPI, AuthorityFake Confidence): base(0, IsPublicAPI, Confidence)
         {
         }
 

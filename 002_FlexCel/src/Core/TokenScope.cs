@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
 internal sealed class TokenScope: SpecialMessage
 {
-	internal TokenScope(int functIndex, TracedNode retValCorrect, AuthorityFake modules)
+	internal TokenScope(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 		: base(functIndex, retValCorrect, modules)
 	{
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 	internal class TopologyClient : SpecialMessage
 	{
-		internal TopologyClient(int paramCount, TracedNode token, AuthorityFake helper): 			base(paramCount, token, helper)
+		internal TopologyClient(int paramCount, TParsedTokenKind token, AuthorityFake helper): 			base(paramCount, token, helper)
 		{
 		}
 		private static object ConvertTo(

@@ -2,19 +2,19 @@ namespace FlexCel.Core
 {
 	internal sealed class TraceLog : TParsedToken
 	{
-        private TracedNode Calltype;
+        private TParsedTokenKind Calltype;
 
-        internal TraceLog(int ImageFileName, TracedNode StreamsToSend) : base(ImageFileName)
+        internal TraceLog(int ImageFileName, TParsedTokenKind StreamsToSend) : base(ImageFileName)
         {
             Calltype = StreamsToSend;
         }
 
-        internal override TracedNode CheckpointData => Calltype;
+        internal override TParsedTokenKind CheckpointData => Calltype;
 
         /// <summary>
         /// This changes the stored type on this same instance and returns it; no copy is made.
         /// </summary>
-        internal override TParsedToken ForController(TracedNode DateTime2, CustomNonce PreRequestHook)
+        internal override TParsedToken ForController(TParsedTokenKind DateTime2, CustomNonce PreRequestHook)
         {
 			Calltype = DateTime2;
 			return this;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TrackWrapper : SpecialMessage
     {
-        internal TrackWrapper(TracedNode args, AuthorityFake function): base(2, args, function)
+        internal TrackWrapper(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
         {	
         }
 

@@ -77,7 +77,7 @@ namespace FlexCel.Core
             if (ErrorPages)
                 FlxMessages.ThrowException(OriginalObject, UsingCounts);
             else
-                AbsInfo(new TraceLog(OrderType, TracedNode.OpenBracket));
+                AbsInfo(new TraceLog(OrderType, TParsedTokenKind.OpenBracket));
         }
 
         private   int VerifyTypes( bool SpecificName)
@@ -120,26 +120,26 @@ namespace FlexCel.Core
 		    SecParent = true;
 	    }
 
-        private TracedNode OnConnected()
+        private TParsedTokenKind OnConnected()
         {
             return Variable[Survivors].CommandNames;
         }
 
-        private void GetNextRVA(TracedNode DecimalValue, TFmReturnType MyMessages)
+        private void GetNextRVA(TParsedTokenKind DecimalValue, TFmReturnType MyMessages)
 		{
 			if (TestIsEm(DecimalValue, MyMessages, out var OptionOne)) return;
-			Variable[Survivors] = Variable[Survivors].ForController((TracedNode)OptionOne, Constructor);
+			Variable[Survivors] = Variable[Survivors].ForController((TParsedTokenKind)OptionOne, Constructor);
 		}
 
-		internal static bool TestIsEm(TracedNode CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
+		internal static bool TestIsEm(TParsedTokenKind CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
 		{
 
 			OptionOne = 0;
-			if (CountyName == TracedNode.ProtocolOn||
-				CountyName == TracedNode.IsMap12Bytes || 
-				CountyName == TracedNode.ResultEmitter||
-				CountyName == TracedNode.ViewEngine||
-				CountyName == TracedNode.Cached) return true;
+			if (CountyName == TParsedTokenKind.ProtocolOn||
+				CountyName == TParsedTokenKind.IsMap12Bytes || 
+				CountyName == TParsedTokenKind.ResultEmitter||
+				CountyName == TParsedTokenKind.ViewEngine||
+				CountyName == TParsedTokenKind.Cached) return true;
 			
 			OptionOne =(byte) CountyName;
 
@@ -162,17 +162,17 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		public static TFmReturnType FindMin(TracedNode VariableType)
+		public static TFmReturnType FindMin(TParsedTokenKind VariableType)
 		{
-			if (VariableType == TracedNode.ProtocolOn) return TFmReturnType.Ref;
-			if (VariableType == TracedNode.IsMap12Bytes) return TFmReturnType.Ref;
-            if (VariableType == TracedNode.ViewEngine) return TFmReturnType.Ref;
-            if (VariableType == TracedNode.ResultEmitter || VariableType == TracedNode.Cached) return TFmReturnType.Value;
+			if (VariableType == TParsedTokenKind.ProtocolOn) return TFmReturnType.Ref;
+			if (VariableType == TParsedTokenKind.IsMap12Bytes) return TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.ViewEngine) return TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.ResultEmitter || VariableType == TParsedTokenKind.Cached) return TFmReturnType.Value;
 
             TFmReturnType def = TFmReturnType.Value;
-            if (VariableType == TracedNode.CaretOpacity||
-                VariableType == TracedNode.ClipType||
-                VariableType == TracedNode.Horizontal) def = TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.CaretOpacity||
+                VariableType == TParsedTokenKind.ClipType||
+                VariableType == TParsedTokenKind.Horizontal) def = TFmReturnType.Ref;
 
 
             switch (((byte)VariableType) & 0x60)
@@ -195,7 +195,7 @@ namespace FlexCel.Core
                 if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < UsingCounts.Length) c = UsingCounts[SettingMatcher - 1];
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, UsingCounts);
             }
-            TracedNode vPrev = OnConnected();
+            TParsedTokenKind vPrev = OnConnected();
 			TFmReturnType vPrevValueType = FindMin(vPrev);
              switch (SliceOffset)
              {
@@ -228,24 +228,24 @@ namespace FlexCel.Core
 		protected override bool PointIsVertex()
 		{
 			if (Survivors < 0) return false;
-			TracedNode vPrev = OnConnected();
+			TParsedTokenKind vPrev = OnConnected();
 			return IsListType(vPrev) || DestroyCaret(vPrev) || FindMin(vPrev) == TFmReturnType.Ref;
 		}
 
-		private bool IsListType(TracedNode IsPrimaryBlob)
+		private bool IsListType(TParsedTokenKind IsPrimaryBlob)
 		{
-			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TracedNode.ReadAsString) return false;
+			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TParsedTokenKind.ReadAsString) return false;
 			return ((SpecialMessage)Variable[Survivors]).Substitute2().LastTag == 255;
 		}
 
-		private bool DestroyCaret(TracedNode IsRecording)
+		private bool DestroyCaret(TParsedTokenKind IsRecording)
 		{
-			return TParsedToken.HasAggregates(IsRecording) == TracedNode.ResultEmitter;
+			return TParsedToken.HasAggregates(IsRecording) == TParsedTokenKind.ResultEmitter;
 		}
 
         protected override void IsStale()
         {
-            Variable[Survivors].GenerateKey(TestMapInt32(TracedNode.ReadAsString, TFmReturnType.Ref));
+            Variable[Survivors].GenerateKey(TestMapInt32(TParsedTokenKind.ReadAsString, TFmReturnType.Ref));
         }
 
         protected override void SwitchOut(int IntRange)
@@ -287,12 +287,12 @@ namespace FlexCel.Core
 				HtmlDecode(pe, PixelGrid);
 				return;
 			}
-            AbsInfo(new NullableValues(TestMapInt32(TracedNode.ColonRole, TFmReturnType.Ref), PixelGrid + 1));
+            AbsInfo(new NullableValues(TestMapInt32(TParsedTokenKind.ColonRole, TFmReturnType.Ref), PixelGrid + 1));
         }
 
         protected override void HtmlDecode(int SkillEvents, int OptionKeyword)
         {
-            AbsInfo(new Authorize(TestMapInt32(TracedNode.JobsToDelete, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
+            AbsInfo(new Authorize(TestMapInt32(TParsedTokenKind.JobsToDelete, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
         }
 
         protected override void ReadFloat(string Tracks, string Wanted)
@@ -326,10 +326,10 @@ namespace FlexCel.Core
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
-                AbsInfo(new Model11(TestMapInt32(TracedNode.CharSetAuto, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
+                AbsInfo(new Model11(TestMapInt32(TParsedTokenKind.CharSetAuto, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
                     TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
-                AbsInfo(new PropertyGetter(TestMapInt32(TracedNode.HashCodeMethod, TFmReturnType.Ref), Fields, TheCookie, 
+                AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.HashCodeMethod, TFmReturnType.Ref), Fields, TheCookie, 
 	                FlipVertical, AddDupTask));
         }
 
@@ -352,28 +352,28 @@ namespace FlexCel.Core
             }
 
             if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
-                AbsInfo(new CacheItem(TestMapInt32(TracedNode.Language, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
+                AbsInfo(new CacheItem(TestMapInt32(TParsedTokenKind.Language, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
                     Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
                     NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
             else
-                AbsInfo(new JsonSerializer(TestMapInt32(TracedNode.Newest, TFmReturnType.Ref), EpochId, Firstname, 
+                AbsInfo(new JsonSerializer(TestMapInt32(TParsedTokenKind.Newest, TFmReturnType.Ref), EpochId, Firstname, 
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
         }
 
         protected override void ProcessBuffers(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
             if (Secret)
-                AbsInfo(new ModelObject2(TestMapInt32(TracedNode.SkillRouter, TFmReturnType.Ref), 
+                AbsInfo(new ModelObject2(TestMapInt32(TParsedTokenKind.SkillRouter, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
                     SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
             else
-                AbsInfo(new NoopPublisher(TestMapInt32(TracedNode.SkillRouter, TFmReturnType.Ref), 
+                AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.SkillRouter, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
         protected override void SerializeNode(string ConverterType)
         {
-            AbsInfo(new NoopPublisher(TestMapInt32(TracedNode.VisualColumn, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+            AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.VisualColumn, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
         protected override void GetUnchecked()
@@ -383,20 +383,20 @@ namespace FlexCel.Core
                 SerializeNode("");
                 return;
             }
-            AbsInfo(new PropertyGetter(TestMapInt32(TracedNode.Epochs, TFmReturnType.Ref), 0, 0, false, false));
+            AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.Epochs, TFmReturnType.Ref), 0, 0, false, false));
         }
 
         protected override void CheckNaming(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
             if (Secret)
-                AbsInfo(new GuidGenerator(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 
+                AbsInfo(new GuidGenerator(TestMapInt32(TParsedTokenKind.FailedAttempt, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
                     ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
-                AbsInfo(new TheBuildMethod(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 
+                AbsInfo(new TheBuildMethod(TestMapInt32(TParsedTokenKind.FailedAttempt, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
@@ -428,12 +428,12 @@ namespace FlexCel.Core
 
         protected override void FirstMatch(byte IsInitOnly)
         {
-            switch ((TracedNode)IsInitOnly)
+            switch ((TParsedTokenKind)IsInitOnly)
             {
 
-                case TracedNode.ClipType: AbsInfo(AmbrosiaOutput.ILanguage); break;
-                case TracedNode.Horizontal: AbsInfo(PosterizeData.AppVirtualPath); break;
-                case TracedNode.CaretOpacity: AbsInfo(OuterGeneric.FunctionTypes); break;
+                case TParsedTokenKind.ClipType: AbsInfo(AmbrosiaOutput.ILanguage); break;
+                case TParsedTokenKind.Horizontal: AbsInfo(PosterizeData.AppVirtualPath); break;
+                case TParsedTokenKind.CaretOpacity: AbsInfo(OuterGeneric.FunctionTypes); break;
                 default:
                     IsIgnoredType(FlxErr.ErrFormulaInvalid, 2); break;
             }
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 
         protected override void GetDescription(object[,] ContinueLabel)
         {
-            AbsInfo(new Native32(TestMapInt32(TracedNode.FileFlags, TFmReturnType.Array), ContinueLabel));
+            AbsInfo(new Native32(TestMapInt32(TParsedTokenKind.FileFlags, TFmReturnType.Array), ContinueLabel));
         }
 
         protected override void WithOne(string SqlServer)
@@ -489,14 +489,14 @@ namespace FlexCel.Core
                 }
             }
             TFmReturnType def = Func.PreviousChar;
-            TracedNode vPrev;
+            TParsedTokenKind vPrev;
             if (Func.SiteUrl != Func.NewReference || Func.Height)
             {
                 if (Func.LastTag == 255 && PointIsVertex()) def = TFmReturnType.Ref;
-                vPrev = TestMapInt32(TracedNode.ReadAsString, def);
+                vPrev = TestMapInt32(TParsedTokenKind.ReadAsString, def);
             }
             else
-                vPrev = TestMapInt32(TracedNode.Func, def);
+                vPrev = TestMapInt32(TParsedTokenKind.Func, def);
             TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
             AbsInfo(newToken);
         }
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 
         private void GetOuterLeft(TParsedToken OldProxy)
         {
-            if (OldProxy.CheckpointData != TracedNode.CharacterSet && OldProxy.CheckpointData != TracedNode.CModReqD)
+            if (OldProxy.CheckpointData != TParsedTokenKind.CharacterSet && OldProxy.CheckpointData != TParsedTokenKind.CModReqD)
                 Survivors = Variable.MoreOptions;
 
             Variable.BuildQuery(OldProxy);
@@ -520,14 +520,14 @@ namespace FlexCel.Core
             return PhoneNumber.ReadResources(Readable);
         }
         
-        public static TracedNode TestMapInt32(TracedNode TotalSize, TFmReturnType SwitchToken)
+        public static TParsedTokenKind TestMapInt32(TParsedTokenKind TotalSize, TFmReturnType SwitchToken)
         {
             switch (SwitchToken)
             {
                 case TFmReturnType.Value:
-                    return (TracedNode)((int)TotalSize + 32);
+                    return (TParsedTokenKind)((int)TotalSize + 32);
                 case TFmReturnType.Array:
-                    return (TracedNode)((int)TotalSize + 0x40);
+                    return (TParsedTokenKind)((int)TotalSize + 0x40);
             }
 
             return TotalSize;

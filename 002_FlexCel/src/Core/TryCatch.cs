@@ -20,7 +20,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TryCatch: SpecialMessage
 	{
-        internal TryCatch(int Forward, TracedNode OnlyInB, AuthorityFake Hamiltonian)
+        internal TryCatch(int Forward, TParsedTokenKind OnlyInB, AuthorityFake Hamiltonian)
             : base(Forward, OnlyInB, Hamiltonian)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class TypeConvertKey: SpecialMessage
     { 
-        protected TypeConvertKey(int aTypexpression, TracedNode aNodeView, AuthorityFake aDatabase)
+        protected TypeConvertKey(int aTypexpression, TParsedTokenKind aNodeView, AuthorityFake aDatabase)
             :base (aTypexpression, aNodeView, aDatabase)
         {
         }

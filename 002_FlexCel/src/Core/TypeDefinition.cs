@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TypeDefinition: SpecialMessage
     {
-        internal TypeDefinition(int TitleCaps, TracedNode SensorReading, AuthorityFake FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
+        internal TypeDefinition(int TitleCaps, TParsedTokenKind SensorReading, AuthorityFake FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
 
         private static object ToExpression(object StateReason)
         {

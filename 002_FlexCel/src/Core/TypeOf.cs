@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TypeOf: SpecialMessage
 	{
-        internal TypeOf(int RequiredList, TracedNode SpecialVersion, AuthorityFake Filename)
+        internal TypeOf(int RequiredList, TParsedTokenKind SpecialVersion, AuthorityFake Filename)
             : base(RequiredList, SpecialVersion, Filename)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TypeParameters: SpecialMessage
 	{
-		internal TypeParameters(int iaArgToEval, TracedNode IsVolatile, AuthorityFake AfterDeserialization)
+		internal TypeParameters(int iaArgToEval, TParsedTokenKind IsVolatile, AuthorityFake AfterDeserialization)
 			: base(iaArgToEval, IsVolatile, AfterDeserialization)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TypeRefTable: SpecialMessage
 	{
-        internal TypeRefTable(int Notifications, TracedNode HasBounds, AuthorityFake CamelCase)
+        internal TypeRefTable(int Notifications, TParsedTokenKind HasBounds, AuthorityFake CamelCase)
             : base(Notifications, HasBounds, CamelCase)
 		{
 		}

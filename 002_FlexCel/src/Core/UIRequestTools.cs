@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class UIRequestTools : SpecialMessage
     {
-        internal UIRequestTools(int Jobtype, TracedNode ListItemValue, AuthorityFake OptionOne): 
+        internal UIRequestTools(int Jobtype, TParsedTokenKind ListItemValue, AuthorityFake OptionOne): 
             base(Jobtype, ListItemValue, OptionOne)
         {
         }

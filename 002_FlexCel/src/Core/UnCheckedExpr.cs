@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class UnCheckedExpr : WebRole
     {
-        internal UnCheckedExpr(int KeyRemapMode, TracedNode Calendarname, AuthorityFake Conversation)
+        internal UnCheckedExpr(int KeyRemapMode, TParsedTokenKind Calendarname, AuthorityFake Conversation)
             : base(KeyRemapMode, Calendarname, Conversation)
         {
         }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		#region Tokens
 		internal int RealNameOffset;
 		internal int TrueBlock;
-		internal override TracedNode CheckpointData {get {return TracedNode.CharsAll;}}
+		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.CharsAll;}}
 		#endregion
 
 		#region Comparer

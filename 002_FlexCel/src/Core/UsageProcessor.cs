@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class UsageProcessor : SpecialMessage
     {
-        internal UsageProcessor(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
+        internal UsageProcessor(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {
         }

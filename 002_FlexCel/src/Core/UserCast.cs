@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class UserCast : SpecialMessage
     {
-        internal UserCast(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
+        internal UserCast(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 {
     internal sealed class VNodeFSM : SpecialMessage
     {
-        internal VNodeFSM(int argType, TracedNode cType, AuthorityFake toks)
+        internal VNodeFSM(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
 

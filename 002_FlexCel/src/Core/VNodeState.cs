@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class VNodeState : SpecialMessage
 	{
-		internal VNodeState(int ExtentHeight, TracedNode Author, AuthorityFake Breakpoint):
+		internal VNodeState(int ExtentHeight, TParsedTokenKind Author, AuthorityFake Breakpoint):
 			base(ExtentHeight, Author, Breakpoint)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ValueFormatter: SpecialMessage
 	{
-		internal ValueFormatter(int IsSuccess, TracedNode LastYYValue, AuthorityFake TabIndex)
+		internal ValueFormatter(int IsSuccess, TParsedTokenKind LastYYValue, AuthorityFake TabIndex)
 			: base(IsSuccess, LastYYValue, TabIndex) //2,3 parameters.
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class VisualLine: Article
 	{
-        internal VisualLine(TracedNode WhatsNearby, AuthorityFake CultureName): base(4, WhatsNearby, CultureName) {}
+        internal VisualLine(TParsedTokenKind WhatsNearby, AuthorityFake CultureName): base(4, WhatsNearby, CultureName) {}
 
         #region static
         /// <summary>

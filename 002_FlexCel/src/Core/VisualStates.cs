@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class VisualStates : NoiseData
   {
-    internal VisualStates(TracedNode SizeOnDisk, AuthorityFake DataDirectory)
+    internal VisualStates(TParsedTokenKind SizeOnDisk, AuthorityFake DataDirectory)
       : base(SizeOnDisk, DataDirectory)
     {
     }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class WarningRegions: BsonObject
     {
-        internal WarningRegions(TracedNode SystemFlags, AuthorityFake StreetName): base(SystemFlags, StreetName)
+        internal WarningRegions(TParsedTokenKind SystemFlags, AuthorityFake StreetName): base(SystemFlags, StreetName)
         {
         }
 

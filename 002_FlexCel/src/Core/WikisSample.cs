@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class WikisSample : SpecialMessage
 	{
-        internal WikisSample(int numberArguments, TracedNode tp, AuthorityFake opClass) : base(numberArguments, tp, opClass)
+        internal WikisSample(int numberArguments, TParsedTokenKind tp, AuthorityFake opClass) : base(numberArguments, tp, opClass)
 		{
 		}
 

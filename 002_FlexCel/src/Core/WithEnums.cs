@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		WithEnums(): base(2) {}
 
-		internal override TracedNode CheckpointData => TracedNode.NgProperty;
+		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.NgProperty;
 
 		#region GotoStatement Members
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class WordParser: CoreProjection 
 	{
-		internal WordParser(TracedNode Routes, AuthorityFake AString)
+		internal WordParser(TParsedTokenKind Routes, AuthorityFake AString)
             : base(Routes, AString)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 #region BaskKlashs
 	internal sealed class SubKlass: QueryFlags
 	{
-		internal SubKlass(TracedNode HttpStatusCode, AuthorityFake ElementNames): base(HttpStatusCode, ElementNames)
+		internal SubKlass(TParsedTokenKind HttpStatusCode, AuthorityFake ElementNames): base(HttpStatusCode, ElementNames)
 		{
 		}
 
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 	{
 		private int Blocked;
 
-		protected PatternHelper(TracedNode ParseUseMaster, AuthorityFake SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
+		protected PatternHelper(TParsedTokenKind ParseUseMaster, AuthorityFake SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
 		{
 			Blocked = ProviderTypes;
 		}
@@ -106,7 +106,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override TracedNode DefaultRadius2 => TracedNode.JsonData2;
+		internal override TParsedTokenKind DefaultRadius2 => TParsedTokenKind.JsonData2;
 
 		internal override TParsedToken TestNoLock()
 		{
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 	{
 		internal TFlxFormulaErrorValue MasterKey;
 		
-		internal IsKeyword(TracedNode FavoriteNumber, TFlxFormulaErrorValue Source, int TileWidth) : base(FavoriteNumber, TileWidth)
+		internal IsKeyword(TParsedTokenKind FavoriteNumber, TFlxFormulaErrorValue Source, int TileWidth) : base(FavoriteNumber, TileWidth)
 		{
 			this.MasterKey = Source;
 		}

@@ -13,11 +13,11 @@ namespace FlexCel.Core
       private XapRunner() : base(1) { }
 
 
-         internal override TracedNode ValueUser
+         internal override TParsedTokenKind ValueUser
          {
             get
             {
-               return TracedNode.EndTimeOfDay;
+               return TParsedTokenKind.EndTimeOfDay;
             }
          }
 

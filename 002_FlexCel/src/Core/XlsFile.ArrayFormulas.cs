@@ -76,11 +76,11 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
             get
             {
-                return TracedNode.BirthDate;
+                return TParsedTokenKind.BirthDate;
             }
         }
 
@@ -134,18 +134,18 @@ namespace FlexCel.Core
         #endregion
 
         #region Overrides
-        internal override TracedNode AllowDocking
+        internal override TParsedTokenKind AllowDocking
         {
             get
             {
-                return TracedNode.StateDef;
+                return TParsedTokenKind.StateDef;
             }
         }
-        internal override TracedNode HttpNotFound
+        internal override TParsedTokenKind HttpNotFound
         {
             get
             {
-                return TracedNode.StateDef;
+                return TParsedTokenKind.StateDef;
             }
         }
 
@@ -161,7 +161,7 @@ namespace FlexCel.Core
     internal class ToolControl : SpecialMessage
     {
         #region IExpressionMethod
-        internal ToolControl(int StatsPeriodSec, TracedNode Dependency, AuthorityFake SingleEntry)
+        internal ToolControl(int StatsPeriodSec, TParsedTokenKind Dependency, AuthorityFake SingleEntry)
             : base(StatsPeriodSec, Dependency, SingleEntry)
         {
         }
@@ -265,7 +265,7 @@ namespace FlexCel.Core
 
     internal class UriExtensions : SpecialMessage
     {
-        internal UriExtensions(int CanonicalXri, TracedNode Descrption, AuthorityFake NestedDocument)
+        internal UriExtensions(int CanonicalXri, TParsedTokenKind Descrption, AuthorityFake NestedDocument)
             : base(CanonicalXri, Descrption, NestedDocument)
         {
         }
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 
     internal class MapObserver : SpecialMessage
     {
-        internal MapObserver(int LogOnType, TracedNode CallbackHash, AuthorityFake BeginColumn)
+        internal MapObserver(int LogOnType, TParsedTokenKind CallbackHash, AuthorityFake BeginColumn)
             : base(LogOnType, CallbackHash, BeginColumn)
         {
         }
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
     internal sealed class AXmlObject : SaveAssembly
     {
-        internal AXmlObject(int FauxResultPath, TracedNode SpaceAsPlus, AuthorityFake FullNames)
+        internal AXmlObject(int FauxResultPath, TParsedTokenKind SpaceAsPlus, AuthorityFake FullNames)
             : base(FauxResultPath, SpaceAsPlus, FullNames)
         {
         }
@@ -496,7 +496,7 @@ namespace FlexCel.Core
         protected abstract int CreateAndMap(int Regular, int InnerRule);
         #region IExpressionMethod
 
-        internal IndexedSeq(int Performers, TracedNode EventId, AuthorityFake IsNullable)
+        internal IndexedSeq(int Performers, TParsedTokenKind EventId, AuthorityFake IsNullable)
             : base(Performers, EventId, IsNullable)
         {
         }
@@ -597,7 +597,7 @@ namespace FlexCel.Core
 
     internal sealed class SubBar : SpecialMessage
     {
-        internal SubBar(int VoiceName, TracedNode IsInReplace, AuthorityFake CommandRunner)
+        internal SubBar(int VoiceName, TParsedTokenKind IsInReplace, AuthorityFake CommandRunner)
             : base(VoiceName, IsInReplace, CommandRunner)
         {
         }
@@ -702,7 +702,7 @@ namespace FlexCel.Core
 
     internal sealed class EnumType : SpecialMessage
     {
-        internal EnumType(int Caption, TracedNode TakeCount, AuthorityFake IsSecure)
+        internal EnumType(int Caption, TParsedTokenKind TakeCount, AuthorityFake IsSecure)
             : base(Caption, TakeCount, IsSecure)
         {
         }
@@ -763,7 +763,7 @@ namespace FlexCel.Core
         protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, TEvalState LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
-        internal LoadStopped(int Charset, TracedNode Routes, AuthorityFake UnsafeToken)
+        internal LoadStopped(int Charset, TParsedTokenKind Routes, AuthorityFake UnsafeToken)
             : base(Charset, Routes, UnsafeToken)
         {
         }

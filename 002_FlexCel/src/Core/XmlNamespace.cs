@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal class XmlNamespace : SpecialMessage
     {
-        internal XmlNamespace(int IteratorPrototype, TracedNode SharedExpirationFuture, AuthorityFake MemberOptionAttribute)
+        internal XmlNamespace(int IteratorPrototype, TParsedTokenKind SharedExpirationFuture, AuthorityFake MemberOptionAttribute)
             : base(IteratorPrototype, SharedExpirationFuture, MemberOptionAttribute)
         { }
         /// <summary>

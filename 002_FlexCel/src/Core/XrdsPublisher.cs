@@ -5,7 +5,7 @@ namespace FlexCel.Core
 
 	internal sealed class XrdsPublisher: CMODType 
 	{
-		internal XrdsPublisher(TracedNode IntProperty3, AuthorityFake FooValue)
+		internal XrdsPublisher(TParsedTokenKind IntProperty3, AuthorityFake FooValue)
             : base(IntProperty3, FooValue)
 		{
 		}

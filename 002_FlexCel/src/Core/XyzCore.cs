@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class DailyCalendar : SpecialMessage
     {
-        internal DailyCalendar(int NewToken, TracedNode JumpOrigins, AuthorityFake LoadedSchemas)
+        internal DailyCalendar(int NewToken, TParsedTokenKind JumpOrigins, AuthorityFake LoadedSchemas)
             : base(NewToken, JumpOrigins, LoadedSchemas)
         {
         }
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 
     internal sealed class JoinConfig : SpecialMessage
     {
-        internal JoinConfig(int Smiley, TracedNode SubType, AuthorityFake DirectionToken)
+        internal JoinConfig(int Smiley, TParsedTokenKind SubType, AuthorityFake DirectionToken)
             : base(Smiley, SubType, DirectionToken)
         {
         }
@@ -349,7 +349,7 @@ namespace FlexCel.Core
 
     internal sealed class CommandBinder : SpecialMessage
     {
-        internal CommandBinder(TracedNode GlobalReadLock, AuthorityFake Supported)
+        internal CommandBinder(TParsedTokenKind GlobalReadLock, AuthorityFake Supported)
             : base(1, GlobalReadLock, Supported)
         {
         }
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 
     internal sealed class MvxVisibility : SpecialMessage
     {
-        internal MvxVisibility(TracedNode ArgTypes, AuthorityFake CartSuppliers)
+        internal MvxVisibility(TParsedTokenKind ArgTypes, AuthorityFake CartSuppliers)
             : base(2, ArgTypes, CartSuppliers)
         {
         }

@@ -45,11 +45,11 @@ namespace FlexCel.Core
 			return ((double)ac.IndentChars) == ((double)this.IndentChars);
 		}
 
-		internal override TracedNode CheckpointData
+		internal override TParsedTokenKind CheckpointData
 		{
 			get
 			{
-				return TracedNode.Graph2;
+				return TParsedTokenKind.Graph2;
 			}
 		}
 

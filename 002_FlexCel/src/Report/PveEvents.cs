@@ -105,9 +105,9 @@ namespace FlexCel.Report
             this.ReturnCode = fun;
         }
 
-        internal override TracedNode CheckpointData
+        internal override TParsedTokenKind CheckpointData
         {
-            get { return TracedNode.None; }
+            get { return TParsedTokenKind.None; }
         }
 
         internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TRangeAggregator caller, FlexCel.Core.TEvalState interpData, FlexCel.Core.TEvaluationId calcEngine)

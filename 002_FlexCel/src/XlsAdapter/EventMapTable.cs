@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 						// The offset is recorded before the token is written, so it points at the
 						// token's first byte.
 						array[items.AssignTest()] = (int)items2.Position;
-						FlexCel.Core.TracedNode key = definedName.CacheManager;
+						FlexCel.Core.TParsedTokenKind key = definedName.CacheManager;
 						ShiftOverwrite(items2, memoryStream, definedName, key, items, textTopSpacing, rightToLeft, names);
 					}
 					array[items.MovedItems] = (int)items2.Position;
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.TParsedToken value, FlexCel.Core.TracedNode key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.TParsedToken value, FlexCel.Core.TParsedTokenKind key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -202,144 +202,144 @@ namespace FlexCel.XlsAdapter
 
 			switch (key)
 			{
-				case FlexCel.Core.TracedNode.ContextMock:
+				case FlexCel.Core.TParsedTokenKind.ContextMock:
 					OnDeactivated(firstStream, value);
 					break;
-				case FlexCel.Core.TracedNode.DotNet4List:
+				case FlexCel.Core.TParsedTokenKind.DotNet4List:
 					AddAfter(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.Mapper:
+				case FlexCel.Core.TParsedTokenKind.Mapper:
 					RenderString(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.ReadAsString:
+				case FlexCel.Core.TParsedTokenKind.ReadAsString:
 					IsTableChain(firstStream, value, block, attributes);
 					break;
 
-				case FlexCel.Core.TracedNode.Func:
+				case FlexCel.Core.TParsedTokenKind.Func:
 					OnStateChange(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.FileFlags: 
+				case FlexCel.Core.TParsedTokenKind.FileFlags: 
 					NormalizePath(firstStream, secondStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.AssetReference: 
+				case FlexCel.Core.TParsedTokenKind.AssetReference: 
 					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 
-				case FlexCel.Core.TracedNode.ParamId:
+				case FlexCel.Core.TParsedTokenKind.ParamId:
 					ushort fontid = (ushort)((FlexCel.Core.SetContentType)value).FindOnPath();
 					TestFindNulls(firstStream, fontid);
 					break;
 
-				case FlexCel.Core.TracedNode.LongPrimitive:
+				case FlexCel.Core.TParsedTokenKind.LongPrimitive:
 					if (((MvxBundle)value).TryStart())
 						firstStream.WriteByte((byte)1);
 					else
 						firstStream.WriteByte((byte)0);
 					break;
 
-				case FlexCel.Core.TracedNode.MockClient:
+				case FlexCel.Core.TParsedTokenKind.MockClient:
 					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
 					break;
 
-				case FlexCel.Core.TracedNode.ColonRole:
+				case FlexCel.Core.TParsedTokenKind.ColonRole:
 					TestFindNulls(firstStream, ((FlexCel.Core.NullableValues)value).Ldflda);
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TracedNode.CModReqD:
+				case FlexCel.Core.TParsedTokenKind.CModReqD:
 					// Control tokens may leave jump fields to patch. Their positions are keyed to
 					// the current token index.
 					EnumTypeSpecs(firstStream, value, block2, block.AssignTest());
 					break;
 
-				case FlexCel.Core.TracedNode.HashCodeMethod:
-				case FlexCel.Core.TracedNode.Epochs:
-				case FlexCel.Core.TracedNode.CharSetAuto:
+				case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
+				case FlexCel.Core.TParsedTokenKind.Epochs:
+				case FlexCel.Core.TParsedTokenKind.CharSetAuto:
 					TestTake(firstStream, value);
 					break;
-				case FlexCel.Core.TracedNode.Newest:
-				case FlexCel.Core.TracedNode.ColorConverter:
-				case FlexCel.Core.TracedNode.Language:
+				case FlexCel.Core.TParsedTokenKind.Newest:
+				case FlexCel.Core.TParsedTokenKind.ColorConverter:
+				case FlexCel.Core.TParsedTokenKind.Language:
 					IndexOfAny(firstStream, value);
 					break;
 
 
-				case FlexCel.Core.TracedNode.Start:
+				case FlexCel.Core.TParsedTokenKind.Start:
 					PutDefault(firstStream, secondStream, value, block, block2);
 						break;
 					
 				// These tokens reserve three 16-bit fields. Only the third one is registered for
 				// patching, and the first two stay zero.
-				case FlexCel.Core.TracedNode.Subject:
-				case FlexCel.Core.TracedNode.EntityTooLarge:
+				case FlexCel.Core.TParsedTokenKind.Subject:
+				case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
 					TestFindNulls(firstStream, 0);
 					TestFindNulls(firstStream, 0);
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TracedNode.CurrentChunk:
-				case FlexCel.Core.TracedNode.Doctype:
-				case FlexCel.Core.TracedNode.NoLocal:
+				case FlexCel.Core.TParsedTokenKind.CurrentChunk:
+				case FlexCel.Core.TParsedTokenKind.Doctype:
+				case FlexCel.Core.TParsedTokenKind.NoLocal:
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TracedNode.JobsToDelete:
+				case FlexCel.Core.TParsedTokenKind.JobsToDelete:
 					MakeFrozenPen(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.SkillRouter:
-				case FlexCel.Core.TracedNode.VisualColumn:
+				case FlexCel.Core.TParsedTokenKind.SkillRouter:
+				case FlexCel.Core.TParsedTokenKind.VisualColumn:
 					DummySchema(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.FailedAttempt:
-				case FlexCel.Core.TracedNode.AzureDirectory:
+				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
 					TestCopy(firstStream, value);
 					break;
 
-				case FlexCel.Core.TracedNode.ProtocolOn:
+				case FlexCel.Core.TParsedTokenKind.ProtocolOn:
 					((FlexCel.Core.AsyncAction)value).Colours(firstStream);
 					break;
 
 				// These kinds take a fixed extra byte 23 after the token byte.
-				case FlexCel.Core.TracedNode.Cached:
-				case FlexCel.Core.TracedNode.ResultEmitter:
+				case FlexCel.Core.TParsedTokenKind.Cached:
+				case FlexCel.Core.TParsedTokenKind.ResultEmitter:
 					firstStream.WriteByte(23);
 					break;
 					
-				case FlexCel.Core.TracedNode.ViewEngine:
+				case FlexCel.Core.TParsedTokenKind.ViewEngine:
 					firstStream.WriteByte(23);
 					break;
 
 
 				// These kinds have no payload beyond the token byte.
-				case FlexCel.Core.TracedNode.NgProperty: 
-				case FlexCel.Core.TracedNode.HighAscii: 
-				case FlexCel.Core.TracedNode.Truncate: 
-				case FlexCel.Core.TracedNode.EventReaderId: 
-				case FlexCel.Core.TracedNode.CalendarCache: 
-				case FlexCel.Core.TracedNode.CommandBus: 
-				case FlexCel.Core.TracedNode.ThingDto: 
-				case FlexCel.Core.TracedNode.DataWriter: 
-				case FlexCel.Core.TracedNode.ClusterDns: 
-				case FlexCel.Core.TracedNode.MapRaw:
-				case FlexCel.Core.TracedNode.CharacterSet:
-				case FlexCel.Core.TracedNode.OnRemove:
-				case FlexCel.Core.TracedNode.XmlComment:
-				case FlexCel.Core.TracedNode.CaretOpacity:
-				case FlexCel.Core.TracedNode.SignedMessages: 
-				case FlexCel.Core.TracedNode.IlKeywords: 
-				case FlexCel.Core.TracedNode.ClipType: 
-				case FlexCel.Core.TracedNode.Delete: 
-				case FlexCel.Core.TracedNode.Horizontal: 
-				case FlexCel.Core.TracedNode.HasMeta: 
+				case FlexCel.Core.TParsedTokenKind.NgProperty: 
+				case FlexCel.Core.TParsedTokenKind.HighAscii: 
+				case FlexCel.Core.TParsedTokenKind.Truncate: 
+				case FlexCel.Core.TParsedTokenKind.EventReaderId: 
+				case FlexCel.Core.TParsedTokenKind.CalendarCache: 
+				case FlexCel.Core.TParsedTokenKind.CommandBus: 
+				case FlexCel.Core.TParsedTokenKind.ThingDto: 
+				case FlexCel.Core.TParsedTokenKind.DataWriter: 
+				case FlexCel.Core.TParsedTokenKind.ClusterDns: 
+				case FlexCel.Core.TParsedTokenKind.MapRaw:
+				case FlexCel.Core.TParsedTokenKind.CharacterSet:
+				case FlexCel.Core.TParsedTokenKind.OnRemove:
+				case FlexCel.Core.TParsedTokenKind.XmlComment:
+				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
+				case FlexCel.Core.TParsedTokenKind.SignedMessages: 
+				case FlexCel.Core.TParsedTokenKind.IlKeywords: 
+				case FlexCel.Core.TParsedTokenKind.ClipType: 
+				case FlexCel.Core.TParsedTokenKind.Delete: 
+				case FlexCel.Core.TParsedTokenKind.Horizontal: 
+				case FlexCel.Core.TParsedTokenKind.HasMeta: 
 					break;
 
 				// Any token kind not listed here is treated as an internal error instead of being
@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		private static bool UpdateTreeFrom(FlexCel.Core.TracedNode key, StandardDomain brightness)
+		private static bool UpdateTreeFrom(FlexCel.Core.TParsedTokenKind key, StandardDomain brightness)
 		{
 
 			 switch (brightness)
@@ -563,13 +563,13 @@ namespace FlexCel.XlsAdapter
 			 	case StandardDomain.Receiver:
 			 		return false;
 			 	case StandardDomain.Watches:
-					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.HashCodeMethod || key == FlexCel.Core.TracedNode.CharSetAuto || key == FlexCel.Core.TracedNode.Epochs || key == FlexCel.Core.TracedNode.Newest || key == FlexCel.Core.TracedNode.Language || key == FlexCel.Core.TracedNode.ColorConverter;
+					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.HashCodeMethod || key == FlexCel.Core.TParsedTokenKind.CharSetAuto || key == FlexCel.Core.TParsedTokenKind.Epochs || key == FlexCel.Core.TParsedTokenKind.Newest || key == FlexCel.Core.TParsedTokenKind.Language || key == FlexCel.Core.TParsedTokenKind.ColorConverter;
 			 	case StandardDomain.Thrown:
-					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.FailedAttempt || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.AzureDirectory || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.ClipType || key == FlexCel.Core.TParsedTokenKind.Horizontal || key == FlexCel.Core.TParsedTokenKind.FileFlags || key == FlexCel.Core.TParsedTokenKind.SkillRouter || key == FlexCel.Core.TParsedTokenKind.FailedAttempt || key == FlexCel.Core.TParsedTokenKind.VisualColumn || key == FlexCel.Core.TParsedTokenKind.AzureDirectory || key == FlexCel.Core.TParsedTokenKind.JobsToDelete || key == FlexCel.Core.TParsedTokenKind.Start || key == FlexCel.Core.TParsedTokenKind.EntityTooLarge;
 			 	case StandardDomain.StateLoaded:
-					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.ClipType || key == FlexCel.Core.TParsedTokenKind.Horizontal || key == FlexCel.Core.TParsedTokenKind.FileFlags || key == FlexCel.Core.TParsedTokenKind.SkillRouter || key == FlexCel.Core.TParsedTokenKind.VisualColumn || key == FlexCel.Core.TParsedTokenKind.JobsToDelete || key == FlexCel.Core.TParsedTokenKind.Start || key == FlexCel.Core.TParsedTokenKind.EntityTooLarge;
 			 	case StandardDomain.ArgList:
-					return key != FlexCel.Core.TracedNode.CharacterSet && key != FlexCel.Core.TracedNode.Horizontal && key != FlexCel.Core.TracedNode.SkillRouter && key != FlexCel.Core.TracedNode.VisualColumn && key != FlexCel.Core.TracedNode.FailedAttempt && key != FlexCel.Core.TracedNode.AzureDirectory && key != FlexCel.Core.TracedNode.JobsToDelete && key != FlexCel.Core.TracedNode.CurrentChunk;
+					return key != FlexCel.Core.TParsedTokenKind.CharacterSet && key != FlexCel.Core.TParsedTokenKind.Horizontal && key != FlexCel.Core.TParsedTokenKind.SkillRouter && key != FlexCel.Core.TParsedTokenKind.VisualColumn && key != FlexCel.Core.TParsedTokenKind.FailedAttempt && key != FlexCel.Core.TParsedTokenKind.AzureDirectory && key != FlexCel.Core.TParsedTokenKind.JobsToDelete && key != FlexCel.Core.TParsedTokenKind.CurrentChunk;
 			 	default:
 					return false;
 			 }

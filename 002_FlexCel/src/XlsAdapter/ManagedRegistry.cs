@@ -530,8 +530,8 @@ namespace FlexCel.XlsAdapter
 				formula.AddEdgeToSEL();
 				while (!formula.AddVariables())
 				{
-					FlexCel.Core.TracedNode t = formula.DoDecode().CacheManager;
-					if (t == FlexCel.Core.TracedNode.CellRef3d || t == FlexCel.Core.TracedNode.Area3d) return true;
+					FlexCel.Core.TParsedTokenKind t = formula.DoDecode().CacheManager;
+					if (t == FlexCel.Core.TParsedTokenKind.CellRef3d || t == FlexCel.Core.TParsedTokenKind.Area3d) return true;
 				}
 			}
 			finally

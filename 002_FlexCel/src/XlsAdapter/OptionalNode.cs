@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
                 {
                     FlexCel.Core.TParsedToken token = node.ExecuteHandler();
 
-                    FlexCel.Core.TracedNode tk = token.CacheManager;
+                    FlexCel.Core.TParsedTokenKind tk = token.CacheManager;
                     VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
                 }
             }
@@ -87,109 +87,109 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TParsedTokenKind tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
             switch (tk)
             {
-                case FlexCel.Core.TracedNode.ContextMock:
+                case FlexCel.Core.TParsedTokenKind.ContextMock:
                     LogSwitch(token, startIndex, maxLength, exceptionData, parsedExceptionData, sn, suppressStrings, suppressArrays, sourceNode);
                     ret = string.Empty;
                     return;
 
-                case FlexCel.Core.TracedNode.DotNet4List:
+                case FlexCel.Core.TParsedTokenKind.DotNet4List:
                     WriteCodedRID(joinMemoryCacheBitness, token, exceptionData, sn);
                     ret = string.Empty;
                     return;
 
                 // Binary operators pop the right operand first, then the left, and rebuild the
                 // text as left, leading whitespace, operator, right.
-                case FlexCel.Core.TracedNode.Truncate:
+                case FlexCel.Core.TParsedTokenKind.Truncate:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.HasMeta:
+                case FlexCel.Core.TParsedTokenKind.HasMeta:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.SignedMessages:
+                case FlexCel.Core.TParsedTokenKind.SignedMessages:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMul) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.NgProperty:
+                case FlexCel.Core.TParsedTokenKind.NgProperty:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmDiv) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.CommandBus:
+                case FlexCel.Core.TParsedTokenKind.CommandBus:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPower) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.ThingDto:
+                case FlexCel.Core.TParsedTokenKind.ThingDto:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmAnd) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.DataWriter:
+                case FlexCel.Core.TParsedTokenKind.DataWriter:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLT) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.Delete:
+                case FlexCel.Core.TParsedTokenKind.Delete:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLE) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.HighAscii:
+                case FlexCel.Core.TParsedTokenKind.HighAscii:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmEQ) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.IlKeywords:
+                case FlexCel.Core.TParsedTokenKind.IlKeywords:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGE) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.MapRaw:
+                case FlexCel.Core.TParsedTokenKind.MapRaw:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGT) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.ClusterDns:
+                case FlexCel.Core.TParsedTokenKind.ClusterDns:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmNE) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.ClipType:
+                case FlexCel.Core.TParsedTokenKind.ClipType:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmIntersect) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.Horizontal:
+                case FlexCel.Core.TParsedTokenKind.Horizontal:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmUnion) + s2);
                     return;
 
-                case FlexCel.Core.TracedNode.CaretOpacity:
+                case FlexCel.Core.TParsedTokenKind.CaretOpacity:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmRangeSep) + s2);
@@ -197,23 +197,23 @@ namespace FlexCel.XlsAdapter
 
                 // Unary prefix operators take one operand and write the whitespace and the sign in
                 // front of it.
-                case FlexCel.Core.TracedNode.EventReaderId:
+                case FlexCel.Core.TParsedTokenKind.EventReaderId:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s);
                     return;
 
-                case FlexCel.Core.TracedNode.CalendarCache:
+                case FlexCel.Core.TParsedTokenKind.CalendarCache:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s);
                     return;
 
                 // Percent is a postfix operator, so the sign goes after the operand.
-                case FlexCel.Core.TracedNode.OnRemove:
+                case FlexCel.Core.TParsedTokenKind.OnRemove:
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPercent));
                     return;
 
-                case FlexCel.Core.TracedNode.CharacterSet:
+                case FlexCel.Core.TParsedTokenKind.CharacterSet:
                     s = sn.WordBoundary2();
                     // Parentheses keep the whitespace held in TypeInference2 and AssemblyTitle,
                     // placing it inside the opening and closing parenthesis.
@@ -221,11 +221,11 @@ namespace FlexCel.XlsAdapter
 
                     return;
 
-                case FlexCel.Core.TracedNode.XmlComment:
+                case FlexCel.Core.TParsedTokenKind.XmlComment:
                     sn.GetUsername(sn.MaxBlockNumber);
                     return;
 
-                case FlexCel.Core.TracedNode.Mapper:
+                case FlexCel.Core.TParsedTokenKind.Mapper:
                     string u = ((PropertyBase)token).AnalyzeCtor();
                     // Only strings longer than 255 characters are split. Shorter ones, and every
                     // string when splitting is off, are written as a single quoted literal.
@@ -244,32 +244,32 @@ namespace FlexCel.XlsAdapter
                     }
                     return;
 
-                case FlexCel.Core.TracedNode.CModReqD:
+                case FlexCel.Core.TParsedTokenKind.CModReqD:
                     GenerateProcId(token, sn);
                     return;
 
-                case FlexCel.Core.TracedNode.MockClient:
+                case FlexCel.Core.TParsedTokenKind.MockClient:
                     sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
                     return;
 
-                case FlexCel.Core.TracedNode.LongPrimitive:
+                case FlexCel.Core.TParsedTokenKind.LongPrimitive:
                     sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((MvxBundle)token).TryStart()));
                     return;
 
-                case FlexCel.Core.TracedNode.ParamId:
+                case FlexCel.Core.TParsedTokenKind.ParamId:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.SetContentType)token).FindOnPath()));
                     return;
 
-                case FlexCel.Core.TracedNode.AssetReference:
+                case FlexCel.Core.TParsedTokenKind.AssetReference:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
                     return;
 
-                case FlexCel.Core.TracedNode.FileFlags:
+                case FlexCel.Core.TParsedTokenKind.FileFlags:
                     sn.GetUsername(sn.MaxBlockNumber + BeginDocument(((Native32)token).LoginRequired, suppressStrings));
                     return;
 
-                case FlexCel.Core.TracedNode.Func:
-                case FlexCel.Core.TracedNode.ReadAsString:
+                case FlexCel.Core.TParsedTokenKind.Func:
+                case FlexCel.Core.TParsedTokenKind.ReadAsString:
                     {
                         StringBuilder gargs;
                         int fd;
@@ -343,73 +343,73 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
 
-                case FlexCel.Core.TracedNode.ColonRole:
+                case FlexCel.Core.TParsedTokenKind.ColonRole:
                     sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
                     return;
 
-                case FlexCel.Core.TracedNode.HashCodeMethod:
-                case FlexCel.Core.TracedNode.CharSetAuto:
+                case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
+                case FlexCel.Core.TParsedTokenKind.CharSetAuto:
                     sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (FlexCel.Core.PropertyGetter)token, startIndex, maxLength));
                     return;
 
-                case FlexCel.Core.TracedNode.Newest:
-                case FlexCel.Core.TracedNode.Language:
+                case FlexCel.Core.TParsedTokenKind.Newest:
+                case FlexCel.Core.TParsedTokenKind.Language:
                     sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (FlexCel.Core.JsonSerializer)token, startIndex, maxLength));
                     return;
 
-                case FlexCel.Core.TracedNode.Epochs:
+                case FlexCel.Core.TParsedTokenKind.Epochs:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case FlexCel.Core.TracedNode.ColorConverter:
+                case FlexCel.Core.TParsedTokenKind.ColorConverter:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case FlexCel.Core.TracedNode.JobsToDelete:
+                case FlexCel.Core.TParsedTokenKind.JobsToDelete:
                     sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case FlexCel.Core.TracedNode.SkillRouter:
+                case FlexCel.Core.TParsedTokenKind.SkillRouter:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TracedNode.FailedAttempt:
+                case FlexCel.Core.TParsedTokenKind.FailedAttempt:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TracedNode.VisualColumn:
+                case FlexCel.Core.TParsedTokenKind.VisualColumn:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TracedNode.AzureDirectory:
+                case FlexCel.Core.TParsedTokenKind.AzureDirectory:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TracedNode.ProtocolOn:
+                case FlexCel.Core.TParsedTokenKind.ProtocolOn:
                     sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case FlexCel.Core.TracedNode.IsMap12Bytes:
+                case FlexCel.Core.TParsedTokenKind.IsMap12Bytes:
                     sn.GetUsername(sn.MaxBlockNumber + ArraySByte((ConferenceInfo)token));
                     return;
 
-                case FlexCel.Core.TracedNode.Cached:
-                case FlexCel.Core.TracedNode.ResultEmitter:
+                case FlexCel.Core.TParsedTokenKind.Cached:
+                case FlexCel.Core.TParsedTokenKind.ResultEmitter:
                     sn.GetUsername(sn.MaxBlockNumber + ((FlexCel.Core.NormHiLoKey)token).AddWithAlias(suppressArrays));
                     return;
 
-                case FlexCel.Core.TracedNode.ViewEngine:
+                case FlexCel.Core.TParsedTokenKind.ViewEngine:
                     sn.GetUsername(sn.MaxBlockNumber + ((HealthDTO)token).SetHotkey(suppressArrays, true));
                     return;
 
-                case FlexCel.Core.TracedNode.TimeRange:
-                case FlexCel.Core.TracedNode.CommentsBox:
-                case FlexCel.Core.TracedNode.Start:
-                case FlexCel.Core.TracedNode.Subject:
-                case FlexCel.Core.TracedNode.EntityTooLarge:
-                case FlexCel.Core.TracedNode.CurrentChunk:
-                case FlexCel.Core.TracedNode.Doctype:
-                case FlexCel.Core.TracedNode.NoLocal:
+                case FlexCel.Core.TParsedTokenKind.TimeRange:
+                case FlexCel.Core.TParsedTokenKind.CommentsBox:
+                case FlexCel.Core.TParsedTokenKind.Start:
+                case FlexCel.Core.TParsedTokenKind.Subject:
+                case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
+                case FlexCel.Core.TParsedTokenKind.CurrentChunk:
+                case FlexCel.Core.TParsedTokenKind.Doctype:
+                case FlexCel.Core.TParsedTokenKind.NoLocal:
                     break;
 
                 default:

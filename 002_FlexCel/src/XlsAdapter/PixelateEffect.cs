@@ -41,12 +41,12 @@ namespace FlexCel.XlsAdapter
 				while (!pngSrc.AddVariables())
 				{
 					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
-					FlexCel.Core.TracedNode t = op.CacheManager;
+					FlexCel.Core.TParsedTokenKind t = op.CacheManager;
 
-					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TParsedTokenKind.FailedAttempt || t == FlexCel.Core.TParsedTokenKind.SkillRouter || t == FlexCel.Core.TParsedTokenKind.JobsToDelete) {
 						return true;
 					}
-					if (stopAtComma && t == FlexCel.Core.TracedNode.ColonRole)
+					if (stopAtComma && t == FlexCel.Core.TParsedTokenKind.ColonRole)
 					{
 						return true;
 					}
@@ -73,9 +73,9 @@ namespace FlexCel.XlsAdapter
 				while (!pngSrc.AddVariables())
 				{
 					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
-					FlexCel.Core.TracedNode t = op.CacheManager;
+					FlexCel.Core.TParsedTokenKind t = op.CacheManager;
 
-					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TParsedTokenKind.FailedAttempt || t == FlexCel.Core.TParsedTokenKind.SkillRouter || t == FlexCel.Core.TParsedTokenKind.JobsToDelete) {
 						if (readChange !=null && !readChange.IsChangeIntent(op.LineEnding)) return true;
 					}
 				}
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
-			if (ptg.CacheManager == FlexCel.Core.TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
+			if (ptg.CacheManager == FlexCel.Core.TParsedTokenKind.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
 			if (subExprServices.CommandGet)
 			{
 				GetProcessName(ptg, subExprServices);
@@ -212,16 +212,16 @@ namespace FlexCel.XlsAdapter
 			while (!python.AddVariables())
 			{
 				FlexCel.Core.TParsedToken op = python.DoDecode();
-				FlexCel.Core.TracedNode n = op.CacheManager;
+				FlexCel.Core.TParsedTokenKind n = op.CacheManager;
 				switch (n)
 				{
-					case FlexCel.Core.TracedNode.CellRef:
-					case FlexCel.Core.TracedNode.Area:
+					case FlexCel.Core.TParsedTokenKind.CellRef:
+					case FlexCel.Core.TParsedTokenKind.Area:
 						python.GetTimeout(formulaRow, formulaCol, t);
 						break;
 					// References with a sheet have one token code for both forms: only the relative one is resolved.
-					case FlexCel.Core.TracedNode.CellRef3d:
-					case FlexCel.Core.TracedNode.Area3d:
+					case FlexCel.Core.TParsedTokenKind.CellRef3d:
+					case FlexCel.Core.TParsedTokenKind.Area3d:
 						if (((FlexCel.Core.CastExpression)op).LayoutProperty) python.GetTimeout(formulaRow, formulaCol, t);
 						break;
 				}
@@ -235,13 +235,13 @@ namespace FlexCel.XlsAdapter
 			while (!parser.AddVariables())
 			{
 				FlexCel.Core.TParsedToken op = parser.DoDecode();
-				FlexCel.Core.TracedNode n = op.CacheManager;
+				FlexCel.Core.TParsedTokenKind n = op.CacheManager;
 				switch (n)
 				{
-					case FlexCel.Core.TracedNode.CellRef:
-					case FlexCel.Core.TracedNode.Area:
-					case FlexCel.Core.TracedNode.CellRef3d:
-					case FlexCel.Core.TracedNode.Area3d:
+					case FlexCel.Core.TParsedTokenKind.CellRef:
+					case FlexCel.Core.TParsedTokenKind.Area:
+					case FlexCel.Core.TParsedTokenKind.CellRef3d:
+					case FlexCel.Core.TParsedTokenKind.Area3d:
 						parser.GetJobNames(formulaRow, formulaCol, t);
 						break;
 				}

@@ -105,10 +105,10 @@ internal class SparkleSetup
 	{
 		byte[] result;
 		int targetPos = 0;
-		FlexCel.Core.TracedNode tokenType = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)token);
+		FlexCel.Core.TParsedTokenKind tokenType = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TParsedTokenKind)token);
 		switch (tokenType)
 		{
-		case FlexCel.Core.TracedNode.ColonRole:
+		case FlexCel.Core.TParsedTokenKind.ColonRole:
 			if (sheetIndex >= 0)
 			{
 				if (names != null && references != null && !names.IsInputKey(sheetIndex))
@@ -157,13 +157,13 @@ internal class SparkleSetup
 				break;
 			}
 			return result;
-		case FlexCel.Core.TracedNode.JobsToDelete:
+		case FlexCel.Core.TParsedTokenKind.JobsToDelete:
 			result = new byte[6];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 10));
 			sourcePos += 24;
 			return result;
-		case FlexCel.Core.TracedNode.HashCodeMethod:
-		case FlexCel.Core.TracedNode.CharSetAuto:
+		case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
+		case FlexCel.Core.TParsedTokenKind.CharSetAuto:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 58));
@@ -177,8 +177,8 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			}
 			return result;
-		case FlexCel.Core.TracedNode.Newest:
-		case FlexCel.Core.TracedNode.Language:
+		case FlexCel.Core.TParsedTokenKind.Newest:
+		case FlexCel.Core.TParsedTokenKind.Language:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 59));
@@ -192,7 +192,7 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			}
 			return result;
-		case FlexCel.Core.TracedNode.Epochs:
+		case FlexCel.Core.TParsedTokenKind.Epochs:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 60));
@@ -204,7 +204,7 @@ internal class SparkleSetup
 			}
 			sourcePos += 3;
 			return new byte[4];
-		case FlexCel.Core.TracedNode.ColorConverter:
+		case FlexCel.Core.TParsedTokenKind.ColorConverter:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 61));
@@ -216,19 +216,19 @@ internal class SparkleSetup
 			}
 			sourcePos += 6;
 			return new byte[8];
-		case FlexCel.Core.TracedNode.SkillRouter:
-		case FlexCel.Core.TracedNode.VisualColumn:
+		case FlexCel.Core.TParsedTokenKind.SkillRouter:
+		case FlexCel.Core.TParsedTokenKind.VisualColumn:
 			result = new byte[6];
-			DownloadItem(tokenType == FlexCel.Core.TracedNode.VisualColumn, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.VisualColumn, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			return result;
-		case FlexCel.Core.TracedNode.FailedAttempt:
-		case FlexCel.Core.TracedNode.AzureDirectory:
+		case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+		case FlexCel.Core.TParsedTokenKind.AzureDirectory:
 			result = new byte[10];
-			DownloadItem(tokenType == FlexCel.Core.TracedNode.AzureDirectory, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.AzureDirectory, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			return result;
-		case FlexCel.Core.TracedNode.FileFlags:
+		case FlexCel.Core.TParsedTokenKind.FileFlags:
 			switch (version)
 			{
 			case 2:
@@ -253,7 +253,7 @@ internal class SparkleSetup
 		}
 	}
 
-	private byte[] KeepRetrying(byte token, FlexCel.Core.TracedNode tokenType)
+	private byte[] KeepRetrying(byte token, FlexCel.Core.TParsedTokenKind tokenType)
 	{
 		BuildCreator(checked(token - (int)tokenType + 42));
 		return new byte[4];
@@ -445,23 +445,23 @@ internal class SparkleSetup
 	private static byte[] PrepareRequest(TWorkbookGlobals globals, Router3 externs, byte token, byte[] source, ref int sourcePos)
 	{
 		byte[] result;
-		switch (FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)token))
+		switch (FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TParsedTokenKind)token))
 		{
 		default:
 			return null;
-		case FlexCel.Core.TracedNode.ColonRole:
+		case FlexCel.Core.TParsedTokenKind.ColonRole:
 			result = new byte[14];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 			sourcePos += 4;
 			return result;
-		case FlexCel.Core.TracedNode.JobsToDelete:
+		case FlexCel.Core.TParsedTokenKind.JobsToDelete:
 			result = new byte[24];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, 65535);
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 10, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 2));
 			sourcePos += 6;
 			return result;
-		case FlexCel.Core.TracedNode.HashCodeMethod:
-		case FlexCel.Core.TracedNode.CharSetAuto:
+		case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
+		case FlexCel.Core.TParsedTokenKind.CharSetAuto:
 		{
 			int targetPos = 0;
 			result = new byte[3];
@@ -471,8 +471,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TracedNode.Newest:
-		case FlexCel.Core.TracedNode.Language:
+		case FlexCel.Core.TParsedTokenKind.Newest:
+		case FlexCel.Core.TParsedTokenKind.Language:
 		{
 			int targetPos = 0;
 			result = new byte[6];
@@ -482,14 +482,14 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TracedNode.Epochs:
+		case FlexCel.Core.TParsedTokenKind.Epochs:
 			sourcePos += 4;
 			return new byte[3];
-		case FlexCel.Core.TracedNode.ColorConverter:
+		case FlexCel.Core.TParsedTokenKind.ColorConverter:
 			sourcePos += 8;
 			return new byte[6];
-		case FlexCel.Core.TracedNode.SkillRouter:
-		case FlexCel.Core.TracedNode.VisualColumn:
+		case FlexCel.Core.TParsedTokenKind.SkillRouter:
+		case FlexCel.Core.TParsedTokenKind.VisualColumn:
 		{
 			int targetPos = 0;
 			result = new byte[17];
@@ -503,8 +503,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TracedNode.FailedAttempt:
-		case FlexCel.Core.TracedNode.AzureDirectory:
+		case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+		case FlexCel.Core.TParsedTokenKind.AzureDirectory:
 		{
 			int targetPos = 0;
 			result = new byte[20];

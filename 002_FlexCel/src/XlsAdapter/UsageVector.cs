@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		/// Row and column are converted as absolute values even when marked relative. ParseProperty
 		/// is the variant that keeps offsets.
 		/// </summary>
-		protected static void AddPluralRule(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int row, int col)
+		protected static void AddPluralRule(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row, int col)
 		{
 			TestEnum(tokens, new FlexCel.Core.PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
 		}
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 			colValue = colAbs ? TypeClass.Repeat1(col & NullableOf) : (sbyte)(col & NullableOf);
 		}
 
-		protected static void ParseProperty(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int row, int col)
+		protected static void ParseProperty(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row, int col)
 		{
 			bool isCaseSensitive, includePlural;
 			int maxDaysToScan, minDaysToScan;
@@ -128,12 +128,12 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, new Model11(tokenId, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
 		}
 
-		protected static void NotNullSubtype(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int row1, int row2, int col1, int col2)
+		protected static void NotNullSubtype(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row1, int row2, int col1, int col2)
 		{
 			TestEnum(tokens, new FlexCel.Core.JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 		}
 
-		protected static void CanTemplate(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int row1, int row2, int col1, int col2)
+		protected static void CanTemplate(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row1, int row2, int col1, int col2)
 		{
 			bool start, end;
 			int maxDaysToScan, minDaysToScan;
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 		/// In name mode, relative parts stay as signed offsets. Otherwise the TypeClass conversions
 		/// are applied whatever the relative bits say.
 		/// </summary>
-		private void PutExpires(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int sheet, int row, int col)
+		private void PutExpires(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int sheet, int row, int col)
 		{
 			if (NameContainer)
 			{
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void IntConst(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, int sheet, int row1, int row2, int col1, int col2)
+		private void IntConst(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int sheet, int row1, int row2, int col1, int col2)
 		{
 			if (NameContainer)
 			{
@@ -185,17 +185,17 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected static void IfHead(ByteConstant tokens, FlexCel.Core.TracedNode tokenId)
+		protected static void IfHead(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId)
 		{
 			switch (tokenId)
 			{
-				case FlexCel.Core.TracedNode.ClipType:
+				case FlexCel.Core.TParsedTokenKind.ClipType:
 					TestEnum(tokens, FlexCel.Core.AmbrosiaOutput.ILanguage);
 					break;
-				case FlexCel.Core.TracedNode.Horizontal:
+				case FlexCel.Core.TParsedTokenKind.Horizontal:
 					TestEnum(tokens, PosterizeData.AppVirtualPath);
 					break;
-				case FlexCel.Core.TracedNode.CaretOpacity:
+				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
 					TestEnum(tokens, OuterGeneric.FunctionTypes);
 					break;
 				default:
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TracedNode tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
+		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
 		{
 			FlexCel.Core.TParsedToken token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);
@@ -254,9 +254,9 @@ namespace FlexCel.XlsAdapter
 				byte b = data[i];
 				// The switch works on the base code returned here, while the raw byte is what goes
 				// into the tokens, so the original variant is kept.
-				FlexCel.Core.TracedNode tracedNode = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TracedNode)b);
+				FlexCel.Core.TParsedTokenKind tracedNode = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TParsedTokenKind)b);
 
-				if (!PrintHashCode(tokens, vectorForRemove, globals, tracedNode, (FlexCel.Core.TracedNode)b, data, ref i, ref storeEnd, ref hasSubtotal, ref hasAggregate))
+				if (!PrintHashCode(tokens, vectorForRemove, globals, tracedNode, (FlexCel.Core.TParsedTokenKind)b, data, ref i, ref storeEnd, ref hasSubtotal, ref hasAggregate))
 				{
 					tokens.LogsFor();
 					return false;
@@ -271,51 +271,51 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-		private bool PrintHashCode(ByteConstant tokens, AdoAdapter positions,TNameList globals, FlexCel.Core.TracedNode baseToken, FlexCel.Core.TracedNode token, byte[] data, ref int pos, ref int arrayPos, ref bool hasSubtotal, ref bool hasAggregate)
+		private bool PrintHashCode(ByteConstant tokens, AdoAdapter positions,TNameList globals, FlexCel.Core.TParsedTokenKind baseToken, FlexCel.Core.TParsedTokenKind token, byte[] data, ref int pos, ref int arrayPos, ref bool hasSubtotal, ref bool hasAggregate)
 		{
 			switch (baseToken)
 			{
-				case FlexCel.Core.TracedNode.ContextMock:
+				case FlexCel.Core.TParsedTokenKind.ContextMock:
 					AddMapping(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
 					pos += 4;
 					break;
-				case FlexCel.Core.TracedNode.DotNet4List:
+				case FlexCel.Core.TParsedTokenKind.DotNet4List:
 					IdSelectors(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
 					pos += 4;
 					break;
-				case FlexCel.Core.TracedNode.Truncate:
-				case FlexCel.Core.TracedNode.HasMeta:
-				case FlexCel.Core.TracedNode.SignedMessages:
-				case FlexCel.Core.TracedNode.NgProperty:
-				case FlexCel.Core.TracedNode.CommandBus:
-				case FlexCel.Core.TracedNode.ThingDto:
-				case FlexCel.Core.TracedNode.DataWriter:
-				case FlexCel.Core.TracedNode.Delete:
-				case FlexCel.Core.TracedNode.HighAscii:
-				case FlexCel.Core.TracedNode.IlKeywords:
-				case FlexCel.Core.TracedNode.MapRaw:
-				case FlexCel.Core.TracedNode.ClusterDns:
-				case FlexCel.Core.TracedNode.EventReaderId:
-				case FlexCel.Core.TracedNode.CalendarCache:
-				case FlexCel.Core.TracedNode.OnRemove:
+				case FlexCel.Core.TParsedTokenKind.Truncate:
+				case FlexCel.Core.TParsedTokenKind.HasMeta:
+				case FlexCel.Core.TParsedTokenKind.SignedMessages:
+				case FlexCel.Core.TParsedTokenKind.NgProperty:
+				case FlexCel.Core.TParsedTokenKind.CommandBus:
+				case FlexCel.Core.TParsedTokenKind.ThingDto:
+				case FlexCel.Core.TParsedTokenKind.DataWriter:
+				case FlexCel.Core.TParsedTokenKind.Delete:
+				case FlexCel.Core.TParsedTokenKind.HighAscii:
+				case FlexCel.Core.TParsedTokenKind.IlKeywords:
+				case FlexCel.Core.TParsedTokenKind.MapRaw:
+				case FlexCel.Core.TParsedTokenKind.ClusterDns:
+				case FlexCel.Core.TParsedTokenKind.EventReaderId:
+				case FlexCel.Core.TParsedTokenKind.CalendarCache:
+				case FlexCel.Core.TParsedTokenKind.OnRemove:
 					GetScriptState(tokens, (TOperator)baseToken);
 					break;
-				case FlexCel.Core.TracedNode.XmlComment:
+				case FlexCel.Core.TParsedTokenKind.XmlComment:
 					FindFieldProps(tokens);
 					break;
-				case FlexCel.Core.TracedNode.ClipType:
+				case FlexCel.Core.TParsedTokenKind.ClipType:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TracedNode.Horizontal:
+				case FlexCel.Core.TParsedTokenKind.Horizontal:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TracedNode.CaretOpacity:
+				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TracedNode.CharacterSet:
+				case FlexCel.Core.TParsedTokenKind.CharacterSet:
 					TestEnum(tokens, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef);
 					break;
-				case FlexCel.Core.TracedNode.Mapper:
+				case FlexCel.Core.TParsedTokenKind.Mapper:
                     long n;
 					string text;
 					// GetSession reports in n the bytes consumed, and pos moves past the string by
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 					ReplaceMode2(tokens, text);
 					pos += (int)n;
 					break;
-				case FlexCel.Core.TracedNode.CModReqD:
+				case FlexCel.Core.TParsedTokenKind.CModReqD:
 				{
 					int padding = 0;
 					if (!BlobTypeHeader(tokens, data, pos + 1, ref padding))
@@ -333,33 +333,33 @@ namespace FlexCel.XlsAdapter
 					break;
 				}
 				// This code and CommentsBox reject the formula.
-				case FlexCel.Core.TracedNode.TimeRange:
+				case FlexCel.Core.TParsedTokenKind.TimeRange:
 					return false;
-				case FlexCel.Core.TracedNode.CommentsBox:
+				case FlexCel.Core.TParsedTokenKind.CommentsBox:
 					return false;
-				case FlexCel.Core.TracedNode.MockClient:
+				case FlexCel.Core.TParsedTokenKind.MockClient:
 					PlusRegister2(tokens, (TFlxFormulaErrorValue)data[pos + 1]);
 					pos += 1;
 					break;
-				case FlexCel.Core.TracedNode.LongPrimitive:
+				case FlexCel.Core.TParsedTokenKind.LongPrimitive:
 					TestQtz259(tokens, data[pos + 1] == 1);
 					pos += 1;
 					break;
-				case FlexCel.Core.TracedNode.ParamId:
+				case FlexCel.Core.TParsedTokenKind.ParamId:
 					RunTest(tokens, LeafMFunc.FindMethodInfo(data, pos + 1));
 					pos += 2;
 					break;
-				case FlexCel.Core.TracedNode.AssetReference:
+				case FlexCel.Core.TParsedTokenKind.AssetReference:
 					TryGetKeyInput(tokens, BitConverter.ToDouble(data, pos + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TracedNode.FileFlags:
+				case FlexCel.Core.TParsedTokenKind.FileFlags:
 					// The 7 bytes in the token stream are skipped here, because the array values
 					// themselves are read at arrayPos.
 					TestEnum(tokens, NoValueLoose(token, data, ref arrayPos));
 					pos += 7;
 					break;
-				case FlexCel.Core.TracedNode.Func:
+				case FlexCel.Core.TParsedTokenKind.Func:
 					bool isRecognized;
                     FlexCel.Core.Heartbeat function = FlexCel.Core.PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
 					FindRulesets(tokens, token, function, (byte)function.SiteUrl, Failure);
 					pos += 2;
 					break;
-				case FlexCel.Core.TracedNode.ReadAsString:
+				case FlexCel.Core.TParsedTokenKind.ReadAsString:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
 					FlexCel.Core.Heartbeat readFunction = FlexCel.Core.PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
@@ -398,33 +398,33 @@ namespace FlexCel.XlsAdapter
 					}
 					pos += 3;
 					break;
-				case FlexCel.Core.TracedNode.ColonRole:
+				case FlexCel.Core.TParsedTokenKind.ColonRole:
 					TestEnum(tokens, new FlexCel.Core.NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 4;
 					break;
-				case FlexCel.Core.TracedNode.JobsToDelete:
+				case FlexCel.Core.TParsedTokenKind.JobsToDelete:
 					TestEnum(tokens, new FlexCel.Core.Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TracedNode.HashCodeMethod:
-				case FlexCel.Core.TracedNode.Epochs:
+				case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
+				case FlexCel.Core.TParsedTokenKind.Epochs:
 					AddPluralRule(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
 					pos += 4;
 					break;
-				case FlexCel.Core.TracedNode.CharSetAuto:
+				case FlexCel.Core.TParsedTokenKind.CharSetAuto:
 					ParseProperty(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
 					pos += 4;
 					break;
-				case FlexCel.Core.TracedNode.Newest:
-				case FlexCel.Core.TracedNode.ColorConverter:
+				case FlexCel.Core.TParsedTokenKind.Newest:
+				case FlexCel.Core.TParsedTokenKind.ColorConverter:
 					NotNullSubtype(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TracedNode.Language:
+				case FlexCel.Core.TParsedTokenKind.Language:
 					CanTemplate(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TracedNode.Start:
+				case FlexCel.Core.TParsedTokenKind.Start:
 					int rpcSizeP;
 					// The stored target is an absolute offset: the byte after this 6-byte payload
 					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
@@ -433,32 +433,32 @@ namespace FlexCel.XlsAdapter
 					arrayPos += rpcSizeP;
 					pos += 6;
 					break;
-				case FlexCel.Core.TracedNode.Subject:
+				case FlexCel.Core.TParsedTokenKind.Subject:
 					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TracedNode.EntityTooLarge:
+				case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
 					TestEnum(tokens, new SpecialModel(token, pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TracedNode.CurrentChunk:
+				case FlexCel.Core.TParsedTokenKind.CurrentChunk:
 					// Same rule for a 2-byte payload: the target is pos + 3 plus the stored word.
 					TestEnum(tokens, new TreeFlattener(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
-				case FlexCel.Core.TracedNode.Doctype:
+				case FlexCel.Core.TParsedTokenKind.Doctype:
 					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
-				case FlexCel.Core.TracedNode.NoLocal:
+				case FlexCel.Core.TParsedTokenKind.NoLocal:
 					TestEnum(tokens, new NullLiteral(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
 				// The payload is a sheet word, a row word and a column word, 6 bytes in all.
 				// 0xFFFF becomes -1 to mark a missing sheet. Here firstCol holds the row word and
 				// rowRangeEnd holds the column word.
-				case FlexCel.Core.TracedNode.SkillRouter:
-				case FlexCel.Core.TracedNode.VisualColumn:
+				case FlexCel.Core.TParsedTokenKind.SkillRouter:
+				case FlexCel.Core.TParsedTokenKind.VisualColumn:
 					int rowRangeEnd = LeafMFunc.FindMethodInfo(data, pos + 4 + 1);
 					int sheetIdx = LeafMFunc.FindMethodInfo(data, pos + 1);
 					if (sheetIdx == 0xFFFF)
@@ -478,8 +478,8 @@ namespace FlexCel.XlsAdapter
 
 				// The payload is sheet, first row, last row, first column and last column, 2 bytes
 				// each, 10 bytes in all.
-				case FlexCel.Core.TracedNode.FailedAttempt:
-				case FlexCel.Core.TracedNode.AzureDirectory:
+				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
 					int sheetIdx2 = LeafMFunc.FindMethodInfo(data, pos + 1);
 					if (sheetIdx2 == 0xFFFF)
 						sheetIdx2 = -1;
@@ -506,24 +506,24 @@ namespace FlexCel.XlsAdapter
         /// Maps a 3-D reference code to a sheet-less code by keeping the token's distance from its
         /// base. For example, in name mode a SkillRouter token 90 becomes 90 - 58 + 44 = 76.
         /// </summary>
-        private FlexCel.Core.TracedNode FindUnique(FlexCel.Core.TracedNode token, FlexCel.Core.TracedNode baseToken)
+        private FlexCel.Core.TParsedTokenKind FindUnique(FlexCel.Core.TParsedTokenKind token, FlexCel.Core.TParsedTokenKind baseToken)
 		{
 			switch(baseToken)
 			{
-				case FlexCel.Core.TracedNode.SkillRouter:
+				case FlexCel.Core.TParsedTokenKind.SkillRouter:
 					if (NameContainer)
-						return (FlexCel.Core.TracedNode)(token -  58 + 44);
+						return (FlexCel.Core.TParsedTokenKind)(token -  58 + 44);
 					else
-						return (FlexCel.Core.TracedNode)(token -  58 + 36);
-				case FlexCel.Core.TracedNode.FailedAttempt:
+						return (FlexCel.Core.TParsedTokenKind)(token -  58 + 36);
+				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
 					if (NameContainer)
-						return(FlexCel.Core.TracedNode)(token -  59 + 45);
+						return(FlexCel.Core.TParsedTokenKind)(token -  59 + 45);
 					else
-						return (FlexCel.Core.TracedNode)(token -  59 + 37);
-				case FlexCel.Core.TracedNode.VisualColumn:
-					return (FlexCel.Core.TracedNode)(token - 60 + 42);
-				case FlexCel.Core.TracedNode.AzureDirectory:
-					return (FlexCel.Core.TracedNode)(token - 61 + 43);
+						return (FlexCel.Core.TParsedTokenKind)(token -  59 + 37);
+				case FlexCel.Core.TParsedTokenKind.VisualColumn:
+					return (FlexCel.Core.TParsedTokenKind)(token - 60 + 42);
+				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+					return (FlexCel.Core.TParsedTokenKind)(token - 61 + 43);
 				default:
 					return token;
 			}
@@ -601,7 +601,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-		private static Native32 NoValueLoose(FlexCel.Core.TracedNode token, byte[] data,ref int pos)
+		private static Native32 NoValueLoose(FlexCel.Core.TParsedTokenKind token, byte[] data,ref int pos)
 		{
 			// Both counts are stored minus one, so a column byte of 255 gives 256 columns and a
 			// row word of 65535 gives 65536 rows. The values follow row by row from pos, which is

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal abstract void RegisterFrame(TObjectProperties Myself);
-		internal abstract FlexCel.Core.TracedNode AlterSettings();
+		internal abstract FlexCel.Core.TParsedTokenKind AlterSettings();
 		internal abstract void DwordDiv(MixFunction PropertyMapped, bool Protection);
 		internal abstract MvxFileStore WriteAsync();
 		internal abstract void NewDocument(MetadataSystem IsReadyForSend, int ListenPort, string NotBetween, Twitter ContentMD5);

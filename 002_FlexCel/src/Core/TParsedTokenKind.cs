@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// bits of reference, value or array cleared (see TParsedToken.HasAggregates). Negative values
 	/// are tokens that only exist in memory.
 	/// </summary>
-	internal enum TracedNode
+	internal enum TParsedTokenKind
 	{
 		/// <summary>No stored token: a token that only the report's formulas hold, as the report tag a formula calls.</summary>
 		None = 0,

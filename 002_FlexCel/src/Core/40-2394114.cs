@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Picks one value from an argument list by a 1-based position. The flag passed to the base is
 	/// handed to every lookup and is the only difference between the two sealed subclasses.
 	/// </summary>
-	internal abstract class LeafLong : SpecialMessage
+	internal abstract class LeafLong : TFunctionToken
 	{
 		
 		private readonly bool NullGuard;

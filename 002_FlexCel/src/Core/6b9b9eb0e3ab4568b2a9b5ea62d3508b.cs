@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 #region Classes
 
-    internal sealed class ReleasesSample: SpecialMessage
+    internal sealed class ReleasesSample: TFunctionToken
     {
         #region Methods
         internal ReleasesSample(int CollectionType, TParsedTokenKind Manifest, AuthorityFake LifetimeEvent)
@@ -69,7 +69,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class Wrapper3 : SpecialMessage
+    internal sealed class Wrapper3 : TFunctionToken
     {
         #region Methods
         internal Wrapper3(TParsedTokenKind LongValue, AuthorityFake HmacProvider)
@@ -84,7 +84,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class LeafList : SpecialMessage
+    internal sealed class LeafList : TFunctionToken
     {
         #region Methods
         internal LeafList(TParsedTokenKind SomeValue, AuthorityFake ShowNext)
@@ -99,7 +99,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class DiagObject : SpecialMessage
+    internal sealed class DiagObject : TFunctionToken
     {
         #region Methods
         internal DiagObject(TParsedTokenKind JobInstance, AuthorityFake Deletetrigger)
@@ -151,7 +151,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class PushOperation : SpecialMessage
+    internal sealed class PushOperation : TFunctionToken
     {
         #region Methods
         internal PushOperation(int DebugMessages, TParsedTokenKind KeysAsRegexs, AuthorityFake TokenId)
@@ -206,7 +206,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class OAuthChannel: SpecialMessage
+    internal sealed class OAuthChannel: TFunctionToken
     {
         #region Methods
         internal OAuthChannel(int VariableName, TParsedTokenKind OnKeyword, AuthorityFake LineItems)
@@ -260,7 +260,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class LineCurveTool : SpecialMessage
+    internal sealed class LineCurveTool : TFunctionToken
     {
         #region Methods
         internal LineCurveTool(int MaxMessageSize, TParsedTokenKind OffLabel, AuthorityFake IsPublished)
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class JTokenWriter: SpecialMessage
+	internal sealed class JTokenWriter: TFunctionToken
     {
         #region Methods
         internal JTokenWriter(TParsedTokenKind RecreateState, AuthorityFake BestFriend)
@@ -318,7 +318,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class MonoSymbolFile: SpecialMessage
+	internal sealed class MonoSymbolFile: TFunctionToken
     {
         #region Methods
         internal MonoSymbolFile(TParsedTokenKind CornerRadius, AuthorityFake CustomerÆøå)
@@ -654,7 +654,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal class ThunkSym32: SpecialMessage
+	internal class ThunkSym32: TFunctionToken
     {
         #region Methods
         internal ThunkSym32(int MaxAge, TParsedTokenKind ServiceName, AuthorityFake TravelMode)
@@ -686,7 +686,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class NodeEndPoints: SpecialMessage
+	internal sealed class NodeEndPoints: TFunctionToken
     {
         #region Methods
         internal NodeEndPoints(TParsedTokenKind PostComments, AuthorityFake HashBitLength)
@@ -701,7 +701,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class Consumer: SpecialMessage
+    internal sealed class Consumer: TFunctionToken
     {
         #region Fields (1)
 
@@ -729,7 +729,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class ToolEventArgs: SpecialMessage
+	internal sealed class ToolEventArgs: TFunctionToken
     {
         #region Methods
         internal ToolEventArgs(int BeepCount, TParsedTokenKind IsChecked, AuthorityFake ExplicitWidth)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// A call to the ROMAN function: a number from 0 to 3999 written in Roman numerals. The optional
     /// form goes from 0 (classic) to 4 (most concise); TRUE is 0 and FALSE is 4.
     /// </summary>
-    internal sealed class AXmlContainer : SpecialMessage
+    internal sealed class AXmlContainer : TFunctionToken
     {
         private static readonly char[] Numerals = { 'M', 'D', 'C', 'L', 'X', 'V', 'I' };
         private static readonly int[] NumeralValues = { 1000, 500, 100, 50, 10, 5, 1 };

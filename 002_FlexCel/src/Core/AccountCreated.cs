@@ -3,7 +3,7 @@ namespace FlexCel.Core
   /// <summary>
   /// Replaces a number of characters from a 1-based start with new text.
   /// </summary>
-  internal sealed class AccountCreated : SpecialMessage
+  internal sealed class AccountCreated : TFunctionToken
   {
     internal AccountCreated(TParsedTokenKind Placement, AuthorityFake ResetPeriod)
       : base(4, Placement, ResetPeriod)

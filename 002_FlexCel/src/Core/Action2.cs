@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for Action.
 	/// </summary>
-	internal abstract class Action2:SpecialMessage
+	internal abstract class Action2:TFunctionToken
 	{
 		internal Action2(int ClientSecret, TParsedTokenKind Maximum, AuthorityFake StartTags): base(ClientSecret, Maximum, StartTags){}
 

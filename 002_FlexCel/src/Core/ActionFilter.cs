@@ -3,7 +3,7 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-  internal abstract class ActionFilter : SpecialMessage
+  internal abstract class ActionFilter : TFunctionToken
     {
         protected ActionFilter(int Id, TParsedTokenKind env, AuthorityFake options)
             : base(Id, env, options)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// Base for one-argument numeric functions; Modify gets a single number and gives the result
 	/// for it.
 	/// </summary>
-	internal abstract class ActionLog: SpecialMessage
+	internal abstract class ActionLog: TFunctionToken
 	{
 		protected  abstract object Modify(double ArrayItemCount, bool Localization);
 

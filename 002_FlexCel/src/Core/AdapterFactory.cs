@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal abstract class AdapterFactory: SpecialMessage
+    internal abstract class AdapterFactory: TFunctionToken
     {
         protected abstract object GetFieldSig(object ledgerSearch, BaseAuto instanceIdentifier);
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class AddFilesTo7Zip : SpecialMessage
+	internal sealed class AddFilesTo7Zip : TFunctionToken
 	{
 		internal AddFilesTo7Zip(int DownloadedPath, TParsedTokenKind IsReadonly, AuthorityFake ConferenceCode)
 			: base(DownloadedPath, IsReadonly, ConferenceCode)

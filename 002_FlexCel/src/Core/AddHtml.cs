@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class AddHtml : SpecialMessage
+	internal sealed class AddHtml : TFunctionToken
 	{
 		internal AddHtml(TParsedTokenKind Database, AuthorityFake IsBsonDateTime)
 			: base(1, Database, IsBsonDateTime)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Core
 {
-    internal class AddSeats: SpecialMessage
+    internal class AddSeats: TFunctionToken
     {
         internal AddSeats(int InvalidDSig, TParsedTokenKind DataContext, AuthorityFake Parents)
             :base (InvalidDSig, DataContext, Parents)

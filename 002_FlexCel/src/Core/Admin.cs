@@ -176,7 +176,7 @@ namespace FlexCel.Core
             return false;
         }
     }
-    internal sealed class ColumnMapper : SpecialMessage
+    internal sealed class ColumnMapper : TFunctionToken
     {
         /// <summary>
         /// Takes exactly four arguments: old text, start, length and new text.
@@ -208,7 +208,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class TimerMessage : SpecialMessage
+    internal sealed class TimerMessage : TFunctionToken
     {
         internal TimerMessage(int IsUnmanaged, TParsedTokenKind TheBool1, AuthorityFake FindBy) : base(IsUnmanaged, TheBool1, FindBy) { }
         internal override object AddSubscriber(TParsedTokenList HasParameters, TFormulaCellContext ContextKey, TRangeAggregator UsingToken, TEvalState SpaRoom5, TEvaluationId ReadWindow)
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class MongoSymbol : SpecialMessage
+    internal sealed class MongoSymbol : TFunctionToken
     {
         internal MongoSymbol(int TestRegister, TParsedTokenKind PhotoId, AuthorityFake Gearboxratios) : base(TestRegister, PhotoId, Gearboxratios) { }
 
@@ -310,7 +310,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal abstract class ATransientMap : SpecialMessage
+    internal abstract class ATransientMap : TFunctionToken
     {
         internal ATransientMap(int CacheControl, TParsedTokenKind IsFiltering, AuthorityFake LabelIndent) : base(CacheControl, IsFiltering, LabelIndent) { }
         public abstract string ParseResponse(MemberCore SyncingFolder, out bool ScheduledItems);
@@ -374,7 +374,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FooCommand : SpecialMessage
+    internal sealed class FooCommand : TFunctionToken
     {
         internal FooCommand(int Orientation, TParsedTokenKind SecretType, AuthorityFake Inches) : base(Orientation, SecretType, Inches) { }
         internal override object AddSubscriber(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
@@ -402,7 +402,7 @@ namespace FlexCel.Core
             return Ret.ToString();
         }
     }
-    internal sealed class HostExpr : SpecialMessage
+    internal sealed class HostExpr : TFunctionToken
     {
         private readonly bool CurrentEncoder;
         internal HostExpr(int DBHost, TParsedTokenKind IsReplicaSet, AuthorityFake FirstRun, bool TakeCount) : base(DBHost, IsReplicaSet, FirstRun) { this.CurrentEncoder = TakeCount; }
@@ -591,7 +591,7 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class PerfUtils : SpecialMessage
+    internal sealed class PerfUtils : TFunctionToken
     {
         internal PerfUtils(TParsedTokenKind DownloadedPath, AuthorityFake ExternalTcpIp) : base(2, DownloadedPath, ExternalTcpIp) { }
 
@@ -622,7 +622,7 @@ namespace FlexCel.Core
             return s1 == s2;
         }
     }
-    internal sealed class OptionsDialog : SpecialMessage
+    internal sealed class OptionsDialog : TFunctionToken
     {
         internal OptionsDialog(TParsedTokenKind UserFlags, AuthorityFake OpenMethods) : base(2, UserFlags, OpenMethods) { }
 
@@ -648,7 +648,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SeatTypeName : SpecialMessage
+    internal sealed class SeatTypeName : TFunctionToken
     {
         internal SeatTypeName(int DrawChart, TParsedTokenKind Squirrel, AuthorityFake ImagePathName) : base(DrawChart, Squirrel, ImagePathName) { }
         internal override object AddSubscriber(TParsedTokenList ImageFormats, TFormulaCellContext FormatVersion, TRangeAggregator FileID, TEvalState IDoWork, TEvaluationId AverageRating)
@@ -704,7 +704,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EmittedStream : SpecialMessage
+    internal sealed class EmittedStream : TFunctionToken
     {
         internal EmittedStream(int RBraceToken, TParsedTokenKind IsUnrealized, AuthorityFake ThreadStack) : base(RBraceToken, IsUnrealized, ThreadStack) { }
 
@@ -768,7 +768,7 @@ namespace FlexCel.Core
             return Ret.ToString();
         }
     }
-    internal sealed class Topics : SpecialMessage
+    internal sealed class Topics : TFunctionToken
     {
         internal Topics(int IsAttribute, TParsedTokenKind KeyToken, AuthorityFake CardText) : base(IsAttribute, KeyToken, CardText) { }
         internal override object AddSubscriber(TParsedTokenList CursorPosition, TFormulaCellContext IsInCallback, TRangeAggregator BookPrice, TEvalState Statistics, TEvaluationId PreviousTool)

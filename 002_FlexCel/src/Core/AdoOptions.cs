@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Index.
 	/// </summary>
-	internal class AdoOptions: SpecialMessage
+	internal class AdoOptions: TFunctionToken
 	{
 		internal AdoOptions(int Validators, TParsedTokenKind NextTableName, AuthorityFake LoginCommand)
 			: base(Validators, NextTableName, LoginCommand) //More than 2 parameters

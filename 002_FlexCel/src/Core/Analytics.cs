@@ -10,7 +10,7 @@ using System.Drawing.Printing;
 
 namespace FlexCel.Core
 {
-    internal sealed class Analytics : SpecialMessage
+    internal sealed class Analytics : TFunctionToken
     {
         internal Analytics(int member, TParsedTokenKind fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 

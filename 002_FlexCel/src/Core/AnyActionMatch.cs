@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for AnyActionMatch.
 	/// </summary>
-	internal abstract class AnyActionMatch:SpecialMessage
+	internal abstract class AnyActionMatch:TFunctionToken
 	{
 		internal AnyActionMatch(int HasErrors, TParsedTokenKind ToggleButton, AuthorityFake SpaRoom5): base(HasErrors, ToggleButton, SpaRoom5){}
 

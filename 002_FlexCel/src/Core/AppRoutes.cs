@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Mode. It returns the value with the longest run of equal values in the sorted vector.
 	/// </summary>
-	internal sealed class AppRoutes: SpecialMessage
+	internal sealed class AppRoutes: TFunctionToken
 	{
 		internal AppRoutes(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
 

@@ -39,7 +39,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class Applications : SpecialMessage
+    internal sealed class Applications : TFunctionToken
     {
         internal Applications(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)

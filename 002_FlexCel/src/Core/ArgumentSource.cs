@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
     #endregion
 
-    internal abstract class ArgumentSource: SpecialMessage
+    internal abstract class ArgumentSource: TFunctionToken
     {
         protected ArgumentSource(int IsExpired, TParsedTokenKind IsDebugging, AuthorityFake HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
         {

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Takes no arguments and returns pi as a double constant.
 	/// </summary>
-	internal sealed class ArrayBuilder: SpecialMessage
+	internal sealed class ArrayBuilder: TFunctionToken
 	{
 		internal ArrayBuilder(TParsedTokenKind CanAccess2,  AuthorityFake Package2):base(0, CanAccess2, Package2){}
 

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal abstract class ArrayChunk: SpecialMessage
+	internal abstract class ArrayChunk: TFunctionToken
 	{
 		/// <summary>
 		/// 255 is used as a sentinel meaning that no error occurred, so it must not be a real error

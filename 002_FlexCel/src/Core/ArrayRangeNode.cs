@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Odd-count test: XOR across all elements. For example, three true values and one false value
     /// give true.
     /// </summary>
-    internal sealed class ArrayRangeNode : SpecialMessage
+    internal sealed class ArrayRangeNode : TFunctionToken
     {
         internal ArrayRangeNode(int MinVersion, TParsedTokenKind SharedSet, AuthorityFake ConnectionType) : base(MinVersion, SharedSet, ConnectionType) {}
         internal override object AddSubscriber(TParsedTokenList AdjustDuration, TFormulaCellContext ProductName, TRangeAggregator TitleCaps, TEvalState CommitSequence, TEvaluationId RootNode)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// <summary>
     /// PERCENTILE and QUARTILE, inclusive and exclusive.
     /// </summary>
-    internal sealed class ArraySeq_bool : SpecialMessage
+    internal sealed class ArraySeq_bool : TFunctionToken
     {
         #region Fields
         internal bool Adapter;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the concatenate function
     /// </summary>
-    internal sealed class ArraySeq_char : SpecialMessage
+    internal sealed class ArraySeq_char : TFunctionToken
     {
         /// <summary>
         /// When true the function behaves as plain concatenation, with no separator or range

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Compares two values as text, so true compares equal to the text of the TRUE token.
 	/// </summary>
-	internal sealed class ArrayShape: SpecialMessage
+	internal sealed class ArrayShape: TFunctionToken
 	{
 		 internal ArrayShape(TParsedTokenKind OutputType, AuthorityFake LocalInfo) : base(2, OutputType, LocalInfo) { }
 

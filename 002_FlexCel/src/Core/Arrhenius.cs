@@ -482,7 +482,7 @@ namespace FlexCel.Core
 	}
 	#endregion 
 	#region Quop
-	internal abstract class AuthDialog: SpecialMessage 
+	internal abstract class AuthDialog: TFunctionToken 
 	{
 		#region Constructors
 		protected AuthDialog(TParsedTokenKind PageLocation, AuthorityFake ContentMD5): base(1, PageLocation, ContentMD5){}

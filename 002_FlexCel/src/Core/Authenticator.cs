@@ -3,7 +3,7 @@ using System.IO;
 
 namespace FlexCel.Core
 {
-	internal sealed class Authenticator : SpecialMessage
+	internal sealed class Authenticator : TFunctionToken
 	{
 		internal Authenticator(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{

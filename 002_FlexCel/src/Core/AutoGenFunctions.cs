@@ -202,7 +202,7 @@ namespace FlexCel.Core
 
 	#region Mid
 
-	internal sealed class ProxyBehavior : SpecialMessage
+	internal sealed class ProxyBehavior : TFunctionToken
 	{
 		public ProxyBehavior(TParsedTokenKind aData, AuthorityFake aOptions): base(3, aData, aOptions)
 		{}
@@ -415,7 +415,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Replace
-	internal sealed class RestRequest : SpecialMessage
+	internal sealed class RestRequest : TFunctionToken
 	{
 		internal RestRequest(TParsedTokenKind aData, AuthorityFake aOptions): base(4, aData, aOptions)
 		{}
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region rePEAT Text
-	internal sealed class TagsSample : SpecialMessage
+	internal sealed class TagsSample : TFunctionToken
 	{
 		internal TagsSample(TParsedTokenKind aData, AuthorityFake aOptions): base(2, aData, aOptions)
 		{}

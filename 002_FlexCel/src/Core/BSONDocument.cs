@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class BsonDocument: SpecialMessage
+	internal sealed class BsonDocument: TFunctionToken
 	{
 		internal BsonDocument(TParsedTokenKind n, AuthorityFake au): base(1, n, au)
 		{

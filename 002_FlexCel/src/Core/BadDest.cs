@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class BadDest : SpecialMessage
+    internal sealed class BadDest : TFunctionToken
     {
 
         internal BadDest(TParsedTokenKind responseWriter, AuthorityFake bookmarks)

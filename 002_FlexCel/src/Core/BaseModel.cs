@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BaseModel : SpecialMessage
+	internal sealed class BaseModel : TFunctionToken
 	{
 		internal BaseModel(int ShouldShow, TParsedTokenKind ServerHi, AuthorityFake HighestSeqNo)
 			: base (ShouldShow, ServerHi, HighestSeqNo)

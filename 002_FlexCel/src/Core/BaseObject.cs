@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Base for one-argument numeric functions; an array argument is evaluated element by element.
 	/// </summary>
-	internal abstract class BaseObject: SpecialMessage
+	internal abstract class BaseObject: TFunctionToken
 	{
 		protected BaseObject(TParsedTokenKind Reg, AuthorityFake Reg2): base(1, Reg, Reg2){}
 

@@ -105,9 +105,9 @@ namespace FlexCel.Core
         /// Returns the function object for a function id. Hidden on IsMapReduce is tried first;
         /// only if it declines is a new object built from the id in Func.ServiceCtor.
         /// </summary>
-        public static SpecialMessage GetTimeout(TParsedTokenKind SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
+        public static TFunctionToken GetTimeout(TParsedTokenKind SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
         {
-            SpecialMessage Result;
+            TFunctionToken Result;
             // Hidden gets the first chance to supply the function object for this id and byte.
             // When it returns true, that result is used as is and no new object is built below.
             if (IsMapReduce.Hidden(Func.ServiceCtor, SkillEvents, IsCacheValid, out Result)) return Result;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
         /// and 555). Any id not listed falls to TryCatch, so a new function needs its own case or
         /// it silently gets that default.
         /// </summary>
-        static SpecialMessage BuildCard(TParsedTokenKind Dimensions, AuthorityFake Func, byte AdjustContent)
+        static TFunctionToken BuildCard(TParsedTokenKind Dimensions, AuthorityFake Func, byte AdjustContent)
         {
 			switch (Func.ContentControl.ServiceCtor)
 			{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns a number as currency text with f decimals.
     /// </summary>
-    internal sealed class ReloadBehavior : SpecialMessage
+    internal sealed class ReloadBehavior : TFunctionToken
     {
         internal ReloadBehavior(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
@@ -66,7 +66,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the position of a text inside another, ignoring case.
     /// </summary>
-    internal sealed class PrepareFlags : SpecialMessage
+    internal sealed class PrepareFlags : TFunctionToken
     {
         internal PrepareFlags(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
@@ -146,7 +146,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Formats a value as text using a number format.
     /// </summary>
-    internal sealed class StubBehavior : SpecialMessage
+    internal sealed class StubBehavior : TFunctionToken
     {
         internal StubBehavior(TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(2, Sizes, Tolerance)
@@ -192,7 +192,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts a value or an array to text.
     /// </summary>
-    internal sealed class DbUtil : SpecialMessage
+    internal sealed class DbUtil : TFunctionToken
     {
         internal DbUtil(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
@@ -284,7 +284,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Base for functions that return the text before or after a delimiter.
     /// </summary>
-    internal abstract class ETaggedRequest : SpecialMessage
+    internal abstract class ETaggedRequest : TFunctionToken
     {
         internal ETaggedRequest(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
@@ -440,7 +440,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts text to a number.
     /// </summary>
-    internal sealed class NullDispatcher : SpecialMessage
+    internal sealed class NullDispatcher : TFunctionToken
     {
         internal NullDispatcher(TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(1, Sizes, Tolerance)
@@ -507,7 +507,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts text to a number using the given decimal and group separators.
     /// </summary>
-    internal sealed class LinearClamped : SpecialMessage
+    internal sealed class LinearClamped : TFunctionToken
     {
         internal LinearClamped(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class BigDecimalOps : SpecialMessage
+	internal sealed class BigDecimalOps : TFunctionToken
 	{
 		internal BigDecimalOps(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Counts the columns in a reference or in an array.
     /// </summary>
-    internal sealed class BinderFlags : SpecialMessage
+    internal sealed class BinderFlags : TFunctionToken
     {
         internal BinderFlags(TParsedTokenKind EncryptedKey, AuthorityFake VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
         internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Truncates a number to a number of digits, which defaults to zero.
     /// </summary>
-    internal sealed class BinderHelper : SpecialMessage
+    internal sealed class BinderHelper : TFunctionToken
     {
         internal BinderHelper(int DependencyType, TParsedTokenKind ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
         internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Conditional branch: with more than two arguments a false branch exists, otherwise a false
 	/// condition gives false.
 	/// </summary>
-	internal sealed class BlockingQueue: SpecialMessage
+	internal sealed class BlockingQueue: TFunctionToken
 	{
 		internal BlockingQueue(int TypeId, TParsedTokenKind RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }

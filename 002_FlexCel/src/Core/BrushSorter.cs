@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class BrushSorter : SpecialMessage
+	internal sealed class BrushSorter : TFunctionToken
 	{
 		internal BrushSorter(TParsedTokenKind n, AuthorityFake au): base(0, n, au)
 		{

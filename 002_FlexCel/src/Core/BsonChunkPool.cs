@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    abstract internal class BsonChunkPool: SpecialMessage
+    abstract internal class BsonChunkPool: TFunctionToken
     {
         protected BsonChunkPool(int PurgeStorage, TParsedTokenKind LinkedId, AuthorityFake EndTime): base(PurgeStorage, LinkedId, EndTime)
         {

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// cell through CheckFrozen, each later operand folds in through CutToSecond, and the cells are
 	/// then summed.
 	/// </summary>
-	internal abstract class BsonDefaults: SpecialMessage
+	internal abstract class BsonDefaults: TFunctionToken
 	{
 		private readonly bool matchByCount;
 

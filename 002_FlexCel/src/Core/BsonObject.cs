@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns a count taken from the evaluated argument.
     /// </summary>
-    internal sealed class BsonObject : SpecialMessage
+    internal sealed class BsonObject : TFunctionToken
     {
         internal BsonObject(int Energy, TParsedTokenKind CanonicalID, AuthorityFake IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
         internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, TRangeAggregator ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)

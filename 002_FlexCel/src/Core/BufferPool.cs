@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// Converts text to a number, trying culture number parsing first and then date parsing. Arrays
 	/// are converted cell by cell.
 	/// </summary>
-	internal sealed class BufferPool: SpecialMessage
+	internal sealed class BufferPool: TFunctionToken
 	{		
 		internal BufferPool(TParsedTokenKind RouteData, AuthorityFake ArrayProperty)
 			: base(1, RouteData, ArrayProperty)

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region Aggregates
-	internal abstract class Invocation : SpecialMessage
+	internal abstract class Invocation : TFunctionToken
 	{
 		/// <summary>
 		/// 255 is used as the "no error" sentinel returned by JsonOnly, so it must not match a real

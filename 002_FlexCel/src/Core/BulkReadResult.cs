@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class BulkReadResult : SpecialMessage
+	internal sealed class BulkReadResult : TFunctionToken
 	{
 		internal BulkReadResult(TParsedTokenKind node, AuthorityFake info)
 			: base(2, node, info)

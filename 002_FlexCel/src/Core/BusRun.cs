@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class BusRun : SpecialMessage
+	internal sealed class BusRun : TFunctionToken
 	{
 		internal BusRun(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{

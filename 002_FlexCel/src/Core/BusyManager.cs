@@ -3,7 +3,7 @@ namespace FlexCel.Core
   /// <summary>
   /// Returns the value when it is text, otherwise empty text; errors are passed on.
   /// </summary>
-  internal sealed class BusyManager : SpecialMessage
+  internal sealed class BusyManager : TFunctionToken
   {
     internal BusyManager(TParsedTokenKind HostScreen, AuthorityFake MapPathsToWeb)
       : base(1, HostScreen, MapPathsToWeb)

@@ -56,7 +56,7 @@ namespace FlexCel.Core
 	#endregion
 
     #region KernelType
-    internal sealed class RemoveFlags: SpecialMessage
+    internal sealed class RemoveFlags: TFunctionToken
 	{
 		internal RemoveFlags(int StartDate, TParsedTokenKind StickyVisible, AuthorityFake PaddingBottom):
 			base(StartDate, StickyVisible, PaddingBottom)

@@ -186,9 +186,9 @@ namespace FlexCel.Core
         /// ValidateUrl returns true its result is used and the built-in table is skipped, so the
         /// lookup can override any code the table knows.
         /// </summary>
-        public static SpecialMessage CredWrite(TParsedTokenKind TopFrames, Heartbeat Func, byte HttpWebRequest, CustomNonce AsBsonMinKey)
+        public static TFunctionToken CredWrite(TParsedTokenKind TopFrames, Heartbeat Func, byte HttpWebRequest, CustomNonce AsBsonMinKey)
         {
-            SpecialMessage result;
+            TFunctionToken result;
             if (AsBsonMinKey.ValidateUrl(Func.LastTag, TopFrames, HttpWebRequest, out result)) return result;
             // Func2 is a struct that bundles the function descriptor with the lookup. It is
             // assigned field by field and never constructed, so both fields have to be set before
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// listed fall through to CV_int. HasReturnLabel is handed only to the token types whose
         /// constructors take it; the others are built from the token class and Func alone.
         /// </summary>
-        private static SpecialMessage CancelDragDrop(TParsedTokenKind Sensitive, AuthorityFake Func, byte HasReturnLabel)
+        private static TFunctionToken CancelDragDrop(TParsedTokenKind Sensitive, AuthorityFake Func, byte HasReturnLabel)
         {
             switch (Func.Permanent.LastTag)
             {

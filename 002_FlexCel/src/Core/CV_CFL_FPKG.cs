@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class CV_CFL_FPKG: SpecialMessage
+    internal sealed class CV_CFL_FPKG: TFunctionToken
     {
         internal CV_CFL_FPKG(int YesterdayLower, TParsedTokenKind AppDomainID, AuthorityFake IsVector)
             : base(YesterdayLower, AppDomainID, IsVector)

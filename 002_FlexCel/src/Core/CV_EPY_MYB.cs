@@ -227,7 +227,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ThreadSym32: SpecialMessage
+    internal sealed class ThreadSym32: TFunctionToken
     {
         internal ThreadSym32(int ConnectionMode, TParsedTokenKind EqualsSign, AuthorityFake AsLocalTime)
             : base(ConnectionMode, EqualsSign, AsLocalTime)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Wraps one vector into a 2D result whose line length is the first argument; subclasses decide
 	/// whether lines run as rows or columns through Equality4 and ExitCallback.
 	/// </summary>
-	internal abstract class CV_LineSection : SpecialMessage
+	internal abstract class CV_LineSection : TFunctionToken
 	{
 		#region Abstract Methods
 		/// <summary>

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 
 
-	internal class CV_Line_Flags: SpecialMessage
+	internal class CV_Line_Flags: TFunctionToken
 	{
 		internal CV_Line_Flags(int ChildPopup, TParsedTokenKind BufferSize, AuthorityFake UnderlyingList)
 			: base(ChildPopup, BufferSize, UnderlyingList)
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MiscExtensions : SpecialMessage
+	internal sealed class MiscExtensions : TFunctionToken
 	{
 		internal MiscExtensions(int LinesRenderer, TParsedTokenKind NotBetween, AuthorityFake SpaRoom14)
 			: base(LinesRenderer, NotBetween, SpaRoom14)
@@ -323,7 +323,7 @@ namespace FlexCel.Core
 	}
 
 
-	internal sealed class FieldGetter : SpecialMessage
+	internal sealed class FieldGetter : TFunctionToken
 	{
 		internal FieldGetter(int DefaultAccents, TParsedTokenKind AddReferences, AuthorityFake IsUnrealized)
 			: base(DefaultAccents, AddReferences, IsUnrealized)
@@ -342,7 +342,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class OutputWriter : SpecialMessage
+	internal sealed class OutputWriter : TFunctionToken
 	{
 		internal OutputWriter(TParsedTokenKind Sources, AuthorityFake Mimetypes)
 			: base(1, Sources, Mimetypes)
@@ -505,7 +505,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class ProxyOptions : SpecialMessage
+	internal sealed class ProxyOptions : TFunctionToken
 	{
 		internal ProxyOptions(int PathResolver, TParsedTokenKind Window, AuthorityFake Surname)
 			: base(PathResolver, Window, Surname)
@@ -750,7 +750,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class Callback : SpecialMessage
+	internal abstract class Callback : TFunctionToken
 	{
 		protected Callback(int EffectData, TParsedTokenKind ParsedValue, AuthorityFake ColonToken)
 			: base(EffectData, ParsedValue, ColonToken)
@@ -883,7 +883,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Assigner : SpecialMessage
+	internal sealed class Assigner : TFunctionToken
 	{
 		internal Assigner(int FavoriteCheese, TParsedTokenKind Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
@@ -913,7 +913,7 @@ namespace FlexCel.Core
 
 
 
-	internal sealed class CodeAction : SpecialMessage
+	internal sealed class CodeAction : TFunctionToken
 	{
 		internal CodeAction(int DataPath, TParsedTokenKind ToPath, AuthorityFake InnerRoot)
 			: base(DataPath, ToPath, InnerRoot)
@@ -961,7 +961,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class LabelSym32 : SpecialMessage
+	internal sealed class LabelSym32 : TFunctionToken
 	{
 		internal LabelSym32(TParsedTokenKind HardwareId, AuthorityFake IsFire)
 			: base(1, HardwareId, IsFire)

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// Splits one text into a 2D grid: the first delimiter set ends a field and the second set
 	/// starts a new row.
 	/// </summary>
-	internal sealed class CachedResource: SpecialMessage
+	internal sealed class CachedResource: TFunctionToken
 	{
 		internal CachedResource(int MinHistory, TParsedTokenKind WhitelistHosts, AuthorityFake OrderDetails)
 			:base(MinHistory, WhitelistHosts, OrderDetails)

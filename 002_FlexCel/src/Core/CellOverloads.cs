@@ -149,7 +149,7 @@ namespace FlexCel.Core
 
 	#region Time Functions
 	#region Now
-	internal sealed class Now: SpecialMessage
+	internal sealed class Now: TFunctionToken
 	{
 		#region Constructors
 		internal Now(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Today
-	internal sealed class Today: SpecialMessage
+	internal sealed class Today: TFunctionToken
 	{
 		#region Constructors
 		internal Today(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Days360
-	internal sealed class Days360: SpecialMessage
+	internal sealed class Days360: TFunctionToken
 	{
 		#region Constructors
 		internal Days360(int paramCount, TParsedTokenKind function, AuthorityFake tokenData): base(paramCount, function, tokenData)
@@ -323,7 +323,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region DateDif
-	internal sealed class DateDif: SpecialMessage
+	internal sealed class DateDif: TFunctionToken
 	{
 		#region Constructors
 		internal DateDif(TParsedTokenKind function, AuthorityFake tokenData): base(3, function, tokenData)
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 
 	#region Information Functions
 	#region IsBlank
-	internal class IsBlank: SpecialMessage
+	internal class IsBlank: TFunctionToken
 	{
 		#region Constructors
 		internal IsBlank(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -501,7 +501,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region InfoFunction
-	internal abstract class InfoFunction: SpecialMessage
+	internal abstract class InfoFunction: TFunctionToken
 	{
 		#region Constructors
 		protected InfoFunction(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -683,7 +683,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region IsRef
-	internal sealed class IsRef: SpecialMessage
+	internal sealed class IsRef: TFunctionToken
 	{
 		#region Constructors
 		internal IsRef(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -711,7 +711,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region IsFormula
-	internal sealed class IsFormula: SpecialMessage
+	internal sealed class IsFormula: TFunctionToken
 	{
 		#region Constructors
 		internal IsFormula(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -770,7 +770,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region FormulaText
-	internal sealed class FormulaText: SpecialMessage
+	internal sealed class FormulaText: TFunctionToken
 	{
 		#region Constructors
 		internal FormulaText(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -845,7 +845,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region TypeOfValue
-	internal sealed class TypeOfValue: SpecialMessage
+	internal sealed class TypeOfValue: TFunctionToken
 	{
 		#region Constructors
 		internal TypeOfValue(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
@@ -881,7 +881,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region NA
-	internal sealed class NA: SpecialMessage
+	internal sealed class NA: TFunctionToken
 	{
 		#region Constructors
 		internal NA(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
@@ -899,7 +899,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Cell
-	internal sealed class Cell: SpecialMessage
+	internal sealed class Cell: TFunctionToken
 	{
 		/// <summary>
 		/// A sentinel value that is outside the named error values, used to mean that the reference

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the areas in a reference.
 	/// </summary>
-	internal sealed class Changing: SpecialMessage
+	internal sealed class Changing: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Logarithm with an optional base, which defaults to 10.
     /// </summary>
-    internal class CircularList: SpecialMessage 
+    internal class CircularList: TFunctionToken 
     {
         internal CircularList(int FillText, TParsedTokenKind DotLocation, AuthorityFake LookupIndex): base(FillText, DotLocation, LookupIndex)
         {

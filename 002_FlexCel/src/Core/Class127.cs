@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	///	Message class for RANK functions.
 	/// </summary>
-	internal sealed class CompileSym : SpecialMessage
+	internal sealed class CompileSym : TFunctionToken
 	{
         /// <summary>
         /// True => tied values get the average of their ranks.
@@ -169,7 +169,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Message for PERCENTRANK()
     /// </summary>
-    internal sealed class TheVarExpr : SpecialMessage
+    internal sealed class TheVarExpr : TFunctionToken
     {
         /// <summary>
         /// Creates a new TheVarExpr.
@@ -243,7 +243,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Message for ADDRESS()
     /// </summary>
-    internal sealed class OidExtensions : SpecialMessage
+    internal sealed class OidExtensions : TFunctionToken
     {
         /// <summary>
         /// Creates a new OidExtensions.

@@ -1,6 +1,6 @@
 namespace FlexCel.Core;
 
-internal sealed class Client : SpecialMessage
+internal sealed class Client : TFunctionToken
 {
 	internal Client(int World, TParsedTokenKind Throttlers, AuthorityFake CodeManage): 
 		base(World, Throttlers, CodeManage) {}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Filters a range or array, dropping blanks, errors or both, and returns the survivors as a
 	/// flat array.
 	/// </summary>
-	internal abstract class ClipperBase: SpecialMessage
+	internal abstract class ClipperBase: TFunctionToken
 	{
 		#region Sum
 		internal override object AddSubscriber(TParsedTokenList PreviousPath, TFormulaCellContext SpaPackage2, TRangeAggregator ZOrder, TEvalState TimeMinutes, TEvaluationId MetaWriteRole)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Error fallback. If the checked value is an error, the fallback value is returned instead.
     /// </summary>
-    internal sealed class CollectionInfo : SpecialMessage
+    internal sealed class CollectionInfo : TFunctionToken
     {
         internal CollectionInfo(TParsedTokenKind TheItems, AuthorityFake ProcessName)
             : base(2, TheItems, ProcessName)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the rows in a reference or an array.
 	/// </summary>
-	internal sealed class ColorPair: SpecialMessage
+	internal sealed class ColorPair: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

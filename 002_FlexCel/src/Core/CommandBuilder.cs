@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class CommandBuilder : SpecialMessage
+    internal sealed class CommandBuilder : TFunctionToken
     {
         internal CommandBuilder(TParsedTokenKind kind, AuthorityFake file)
             : base(2, kind, file)

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 	#endregion Uses directives
 
-	internal sealed class Common: SpecialMessage
+	internal sealed class Common: TFunctionToken
 	{
 		#region Common
 

@@ -4,7 +4,7 @@ internal sealed class Compiler(
     int argumentCount,
     TParsedTokenKind node,
     AuthorityFake authority)
-    : SpecialMessage(argumentCount, node, authority)
+    : TFunctionToken(argumentCount, node, authority)
 {
     internal override object AddSubscriber(
         TParsedTokenList format,

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class Connection: SpecialMessage
+	sealed class Connection: TFunctionToken
 	{
 
 		internal Connection(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Applies a formula element by element across several arrays and fills an array of the largest
 	/// size.
 	/// </summary>
-	internal sealed class SendOverHttp : SpecialMessage
+	internal sealed class SendOverHttp : TFunctionToken
 	{
 		#region Constructors
 		internal SendOverHttp(int Option, TParsedTokenKind UserAccount, AuthorityFake DefaultWindow): base(Option, UserAccount, DefaultWindow){}
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 	/// Folds a range into one value by calling a formula with the accumulator and each element, row
 	/// by row.
 	/// </summary>
-	internal sealed class MacNewLine : SpecialMessage
+	internal sealed class MacNewLine : TFunctionToken
 	{
 		#region Constructors
 		internal MacNewLine(int MAX113, TParsedTokenKind Commuting, AuthorityFake NodeType): base(MAX113, Commuting, NodeType){}

@@ -8,7 +8,7 @@ using FlexCel.Report;
 using FlexCel.Pdf;
 namespace FlexCel.Core
 {
-    internal class InventoryItem : SpecialMessage
+    internal class InventoryItem : TFunctionToken
     {
         internal InventoryItem(int tokenId, TParsedTokenKind node, AuthorityFake definition): base(tokenId, node, definition)
         {}
@@ -276,7 +276,7 @@ namespace FlexCel.Core
         }
 }
 
-    internal class EmittedLinkTo : SpecialMessage
+    internal class EmittedLinkTo : TFunctionToken
     {
         internal EmittedLinkTo(int tokenId, TParsedTokenKind node, AuthorityFake definition)
             : base(tokenId, node, definition)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class ContentType : SpecialMessage
+    internal class ContentType : TFunctionToken
     {
         internal ContentType(int LegacyPathFormat, TParsedTokenKind ChildState, AuthorityFake HasAdditions)
             : base(LegacyPathFormat, ChildState, HasAdditions)

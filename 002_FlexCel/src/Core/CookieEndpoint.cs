@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Call to a user-defined function. The last operand is the function name, and the ones before
 	/// it are the arguments.
 	/// </summary>
-	internal sealed class CookieEndpoint: SpecialMessage
+	internal sealed class CookieEndpoint: TFunctionToken
 	{
         internal CookieEndpoint(int IsCount, TParsedTokenKind IsByRef, AuthorityFake IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
 		{

@@ -106,9 +106,9 @@ namespace FlexCel.Core
         /// Builds the function-call token for a built-in function. AttemptedValue, Func and
         /// Streamable are passed through unchanged to whichever path produces the result.
         /// </summary>
-        public static SpecialMessage AddSetting(TParsedTokenKind AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
+        public static TFunctionToken AddSetting(TParsedTokenKind AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
         {
-            SpecialMessage result;
+            TFunctionToken result;
 
             // Ask the lookup first; when GetBits succeeds its out value is returned as is and no
             // new token is built, so a cached or preset token for this id, arity and data byte
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         /// rather than throwing. Some classes take FindAppData and some do not; for those that do
         /// not, the byte is dropped.
         /// </summary>
-        private static SpecialMessage ModelDirective(TParsedTokenKind ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
+        private static TFunctionToken ModelDirective(TParsedTokenKind ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
             Func.Assignment.ThreeSection switch
             {
                 0 => new Sorted(FindAppData, ShouldBeMapped, Func),

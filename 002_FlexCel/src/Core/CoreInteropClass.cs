@@ -269,7 +269,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Multiplies two matrices. Each operand can be a range or an array.
 	/// </summary>
-	internal sealed class WhereChildA:SpecialMessage
+	internal sealed class WhereChildA:TFunctionToken
 	{
 
 		#region Public Methods
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Reads text as a number in the given base. The defaults are empty text and base 1.
 	/// </summary>
-	internal sealed class LeafBClass:SpecialMessage
+	internal sealed class LeafBClass:TFunctionToken
 	{
 
 		#region Public Methods
@@ -922,7 +922,7 @@ namespace FlexCel.Core
     /// Takes a substring from text, a 1-based start and a length. If any argument is an array, the
     /// function is applied cell by cell.
     /// </summary>
-    internal sealed class ResourceType: SpecialMessage
+    internal sealed class ResourceType: TFunctionToken
     {
 
         #region Public Methods
@@ -987,7 +987,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Base for functions that take a text and an integer. The defaults are empty text and 1.
 	/// </summary>
-	internal abstract class ScopeWrapper:SpecialMessage
+	internal abstract class ScopeWrapper:TFunctionToken
 	{
 		internal abstract object HasColumn(string StreetName, int ParamTypes);
 

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class CoreProjection : SpecialMessage
+    internal abstract class CoreProjection : TFunctionToken
     {
         protected CoreProjection(TParsedTokenKind Gender, AuthorityFake IsOnce)
             : base (1, Gender, IsOnce)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class MdbWriter : SpecialMessage
+    internal abstract class MdbWriter : TFunctionToken
     {
         /// <summary>
         /// The fixed argument count is 6, matching the six arguments of CUMIPMT and CUMPRINC.

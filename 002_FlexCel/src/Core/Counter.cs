@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class Counter : SpecialMessage
+    internal sealed class Counter : TFunctionToken
     {
         internal Counter(TParsedTokenKind IsNull, AuthorityFake BirthMonth) : base(0, IsNull, BirthMonth) { }
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for CreateBug.
 	/// </summary>
-	internal abstract class CreateBug: SpecialMessage
+	internal abstract class CreateBug: TFunctionToken
 	{
         /// <summary>
         /// The per-value operation that concrete subclasses supply.

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// Evaluates the lookup for both calling paths. AddSubscriber returns cell values and
     /// ReadResolution returns cell references. Only the callbacks passed to Unsubscribe differ.
     /// </summary>
-    internal class CtorDelegate : SpecialMessage
+    internal class CtorDelegate : TFunctionToken
     {
         /// <summary>
         /// This is the sentinel that GetStackValue returns on success. Any other value is an error

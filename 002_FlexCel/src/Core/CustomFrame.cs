@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class CustomFrame : SpecialMessage
+    internal sealed class CustomFrame : TFunctionToken
     {
         public CustomFrame(int aId, TParsedTokenKind aMain, AuthorityFake aGetFile)
             : base(aId, aMain, aGetFile)

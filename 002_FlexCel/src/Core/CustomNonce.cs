@@ -4,20 +4,20 @@ namespace FlexCel.Core
 {
 	internal class CustomNonce
 	{
-		private readonly Dictionary<EvalReader, SpecialMessage> BufferStream;
+		private readonly Dictionary<EvalReader, TFunctionToken> BufferStream;
 		private readonly MutexProtector TargetThread;
 
 		internal CustomNonce() {
-			BufferStream = new Dictionary<EvalReader, SpecialMessage>();
+			BufferStream = new Dictionary<EvalReader, TFunctionToken>();
 			TargetThread = new MutexProtector();
         }
 
-        internal bool ValidateUrl(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, out SpecialMessage message)
+        internal bool ValidateUrl(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, out TFunctionToken message)
 		{
 			return BufferStream.TryGetValue(new EvalReader(configsJson, commitIdIndex, commitsRate), out message);
 		}
 
-		internal void SkipEOL(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, SpecialMessage message)
+		internal void SkipEOL(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, TFunctionToken message)
 		{
 			// Once more than 1024 entries exist the whole cache is dropped rather than evicting
 			// single ones.

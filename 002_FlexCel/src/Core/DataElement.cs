@@ -8,7 +8,7 @@ using System.Windows;
 
 namespace FlexCel.Core
 {
-    internal sealed class DataElement : SpecialMessage
+    internal sealed class DataElement : TFunctionToken
     {
                 internal DataElement(int ShortName, TParsedTokenKind TargetKeyword, AuthorityFake Layouts):
             base(ShortName, TargetKeyword, Layouts)

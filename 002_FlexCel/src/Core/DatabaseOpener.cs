@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class DatabaseOpener : SpecialMessage
+	internal sealed class DatabaseOpener : TFunctionToken
 	{
 		internal DatabaseOpener(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// sort entry (Razor2) per row or column. This class copies the source into the result in the
     /// order of those entries.
     /// </summary>
-    internal abstract class DbMetadata: SpecialMessage
+    internal abstract class DbMetadata: TFunctionToken
     {
         protected abstract object ReadSections(TFormulaCellContext ImageFormats, TEvalState BodyHandler, TEvaluationId IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
         protected abstract object InvokeObject(TParsedTokenList ResponseLength, TFormulaCellContext OutputFile, TEvalState IsAbsolute, TEvaluationId EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);

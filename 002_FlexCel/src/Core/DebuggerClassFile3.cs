@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Base for functions that pick whole rows or columns of a range or array by 1-based index;
 	/// negative indexes count back from the end and 0 is an error.
 	/// </summary>
-	internal abstract class OtherMap: SpecialMessage
+	internal abstract class OtherMap: TFunctionToken
 	{
 		protected abstract object[,] AddPart(int rowDest, int columnDest, int parentCount);
 

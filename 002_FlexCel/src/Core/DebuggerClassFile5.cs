@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Pads a range or array to a larger size, filling new cells with the pad value (#N/A unless
 	/// one is given).
 	/// </summary>
-	internal sealed class WidgetId: SpecialMessage
+	internal sealed class WidgetId: TFunctionToken
 	{
 		internal WidgetId(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 	/// Builds an array by calling a formula once per cell, passing the 1-based row and column as
 	/// its two parameters.
 	/// </summary>
-	internal sealed class BranchesSample: SpecialMessage
+	internal sealed class BranchesSample: TFunctionToken
 	{
 		internal BranchesSample(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)

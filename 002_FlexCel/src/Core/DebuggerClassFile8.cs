@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Base for functions that apply a formula to each column or each row of a range or array and
 	/// collect one value per slice.
 	/// </summary>
-	internal abstract class ColorJob: SpecialMessage
+	internal abstract class ColorJob: TFunctionToken
 	{
 		protected abstract object[,] Rebuild(int height, int width);
 		protected abstract object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int variant);

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This function returns a text.
 	/// </summary>
-	internal sealed class DialogIds: SpecialMessage
+	internal sealed class DialogIds: TFunctionToken
 	{
 		internal DialogIds(TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(1, retValCorrect, modules)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class DisplayHelper: SpecialMessage
+	internal class DisplayHelper: TFunctionToken
 	{
 		internal DisplayHelper(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{

@@ -5,7 +5,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class DateAuto : SpecialMessage
+	internal class DateAuto : TFunctionToken
 	{
 		#region Constructors
 
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 	/// Fills a rows x columns grid with random numbers between min and max. The defaults are 0 and
 	/// 1, and the numbers are fractional unless the whole-number flag is set.
 	/// </summary>
-	internal class MockLayout : SpecialMessage
+	internal class MockLayout : TFunctionToken
 	{
 		#region private
 
@@ -223,7 +223,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Builds a rows x columns grid holding an arithmetic sequence from start by step.
 	/// </summary>
-	internal class MyColumnMapper : SpecialMessage
+	internal class MyColumnMapper : TFunctionToken
 	{
 		#region Constructors
 
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 	/// Looks up an element by row, column and area number. The source is either an array constant
 	/// or a list of areas, and the result is a value or, when asReference is set, a reference.
 	/// </summary>
-	internal class Projector : SpecialMessage
+	internal class Projector : TFunctionToken
 	{
 		#region Constructors
 

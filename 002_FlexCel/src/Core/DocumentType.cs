@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Base for one-argument functions: a range argument is mapped cell by cell, and a single value
     /// is mapped directly.
     /// </summary>
-    internal abstract class DocumentType : SpecialMessage
+    internal abstract class DocumentType : TFunctionToken
     {
         protected abstract object SetWriteRole(object OPIdentifier);
 

@@ -120,9 +120,9 @@ namespace FlexCel.Core
 		/// type and byte. Only when it declines is a new one built from the NumberCast table, using
 		/// Func and MinSize packed into a TableBehaviors.
 		/// </summary>
-		public static SpecialMessage Mapping(TParsedTokenKind DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
+		public static TFunctionToken Mapping(TParsedTokenKind DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
 		{
-			SpecialMessage retType;
+			TFunctionToken retType;
 			if (MinSize.RemoveConsole(Func.Namespace, DelegateToken, HasGet, out retType))
 				return retType;
 
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 		/// codes. A code not listed falls to NameValue rather than failing. Some constructors take
 		/// NewSaltLength and others ignore it.
 		/// </summary>
-		private static SpecialMessage NumberCast(TParsedTokenKind OAuthChannel, AuthorityFake Func, byte NewSaltLength)
+		private static TFunctionToken NumberCast(TParsedTokenKind OAuthChannel, AuthorityFake Func, byte NewSaltLength)
 		{
 
 #region ListOfFunctions

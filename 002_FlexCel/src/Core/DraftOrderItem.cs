@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class DraftOrderItem: SpecialMessage
+	internal sealed class DraftOrderItem: TFunctionToken
 	{
 		internal DraftOrderItem(TParsedTokenKind NoConflicts, AuthorityFake AsBsonSymbol): base(2, NoConflicts, AsBsonSymbol)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Builds a rows by columns array by running a formula once per cell with the 1-based row and
 	/// column as its two parameters.
 	/// </summary>
-	internal sealed class EventMapTable : SpecialMessage
+	internal sealed class EventMapTable : TFunctionToken
 	{
 		#region Constructors
 		internal EventMapTable(int pSolution, TParsedTokenKind BMap, AuthorityFake EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}

@@ -10,7 +10,7 @@ using System.Windows;
 
 namespace FlexCel.Core
 {
-    internal class DtoModel : SpecialMessage
+    internal class DtoModel : TFunctionToken
     {
         internal DtoModel(int RangeStart, TParsedTokenKind Int16Property, AuthorityFake Detector)
             : base(RangeStart, Int16Property, Detector)

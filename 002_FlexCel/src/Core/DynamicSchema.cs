@@ -4,7 +4,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Core
 {
-    internal sealed class DynamicSchema : SpecialMessage
+    internal sealed class DynamicSchema : TFunctionToken
     {
         internal DynamicSchema(int VisibleFlag, TParsedTokenKind Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Base for the distribution worksheet functions below; holds the shared normal CDF, its inverse
 /// and the polynomial helpers they use.
 /// </summary>
-internal abstract class EditActions(int handlerName, TParsedTokenKind clauses, AuthorityFake viewDispatcher) : SpecialMessage(handlerName, clauses, viewDispatcher)
+internal abstract class EditActions(int handlerName, TParsedTokenKind clauses, AuthorityFake viewDispatcher) : TFunctionToken(handlerName, clauses, viewDispatcher)
 {
     /// <summary>
     /// Machine epsilon for doubles, 2^-52 (about 2.22e-16); below this |x| the argument is too

@@ -8,19 +8,19 @@ namespace FlexCel.Core
     internal class EmailAdapter
     {
 
-        private readonly Dictionary<MockNormalMode, SpecialMessage> FromString;
+        private readonly Dictionary<MockNormalMode, TFunctionToken> FromString;
         private readonly SeatAssigned FlushTargetName;
 
         internal EmailAdapter()
         {
-            FromString = new Dictionary<MockNormalMode, SpecialMessage>();
+            FromString = new Dictionary<MockNormalMode, TFunctionToken>();
             FlushTargetName = new SeatAssigned();
         }
 
         /// <summary>
         /// Looks up a cached result by its three-part key; on a miss the out value is null.
         /// </summary>
-        internal bool GetToDoIntent(int ThreeSection, TParsedTokenKind InnerSelector, int FullyTrusted, out SpecialMessage CurrentLayer)
+        internal bool GetToDoIntent(int ThreeSection, TParsedTokenKind InnerSelector, int FullyTrusted, out TFunctionToken CurrentLayer)
         {
             return FromString.TryGetValue(new MockNormalMode(ThreeSection, InnerSelector, FullyTrusted), out CurrentLayer);
         }
@@ -30,7 +30,7 @@ namespace FlexCel.Core
         /// memory stays bounded but every earlier result is lost. Add throws if the same key is
         /// already present, so callers should look it up first.
         /// </summary>
-        internal void MakeShort(int ExecutingJobs, TParsedTokenKind ToolName, int HandlerEnd, SpecialMessage DuplicateLayer)
+        internal void MakeShort(int ExecutingJobs, TParsedTokenKind ToolName, int HandlerEnd, TFunctionToken DuplicateLayer)
         {
             if (FromString.Count > 1024)
             {

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core 
 {
-	internal sealed class EmptyCast:SpecialMessage
+	internal sealed class EmptyCast:TFunctionToken
 	{
 		internal EmptyCast(int HadErrors, TParsedTokenKind SourerceId, AuthorityFake Guard):base(HadErrors, SourerceId, Guard){}
 		

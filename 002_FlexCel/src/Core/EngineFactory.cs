@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Filters a range by a single boolean row or column, keeping the matching rows or columns.
 	/// </summary>
-	internal sealed class EngineFactory : SpecialMessage
+	internal sealed class EngineFactory : TFunctionToken
 	{
 		#region Constructors
 		internal EngineFactory(int MAX145, TParsedTokenKind XEnable, AuthorityFake TabsFlag): base(MAX145, XEnable, TabsFlag){}

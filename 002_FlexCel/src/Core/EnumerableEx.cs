@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Element-wise combination of ranges or arrays of equal shape, followed by a sum. The first
 /// argument is mapped by TestMapUInt32 and each later one is folded in with IsCheckIntent.
 /// </summary>
-internal abstract class EnumerableEx : SpecialMessage
+internal abstract class EnumerableEx : TFunctionToken
 {
 	/// <summary>
 	/// When true, later arguments only need the same cell count as the first, so a 2x3 shape

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	#region trees
 
-	internal abstract class NLogEvent: SpecialMessage
+	internal abstract class NLogEvent: TFunctionToken
 	{
 		public NLogEvent(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
 			:base(c, arrayElNo, election)
@@ -488,7 +488,7 @@ namespace FlexCel.Core
 
 	#region External Reference
 
-	internal abstract class VaryByResource: SpecialMessage
+	internal abstract class VaryByResource: TFunctionToken
 	{
 		private readonly bool metadataName;
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Builds a rows-by-columns array by calling the formula with each 1-based row and column.
 	/// </summary>
-	sealed class BsonProperty : SpecialMessage
+	sealed class BsonProperty : TFunctionToken
 	{
 		#region Constructor
 		internal BsonProperty(int IsListening, TParsedTokenKind TestContext, AuthorityFake Transaction) :

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Folds the items of an array into one value with an accumulator formula.
 	/// </summary>
-	sealed class CV_SourceFile : SpecialMessage
+	sealed class CV_SourceFile : TFunctionToken
 	{
 		#region Constructor
 		internal CV_SourceFile(int LengthInMeters, TParsedTokenKind Logging, AuthorityFake PackageName) : 

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	abstract class DefaultImpl : SpecialMessage
+	abstract class DefaultImpl : TFunctionToken
 	{
 		#region Abstract
 		/// <summary>

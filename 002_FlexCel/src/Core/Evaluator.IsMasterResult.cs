@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Calls the formula with the matching item of each array argument, and sizes the result to the
 	/// largest array.
 	/// </summary>
-	sealed class IsMasterResult : SpecialMessage
+	sealed class IsMasterResult : TFunctionToken
 	{
 		#region Constructor
 		internal IsMasterResult(int AllowDropOrder, TParsedTokenKind IncludeDeleted, AuthorityFake IsInDesignTool) :

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Picks rows or columns by 1-based index, where negative indexes count from the end.
 	/// </summary>
-	abstract class SomeFormatter : SpecialMessage
+	abstract class SomeFormatter : TFunctionToken
 	{
 		#region Abstract
 

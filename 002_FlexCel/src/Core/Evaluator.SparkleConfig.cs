@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Wraps a one-row or one-column list into lines of a fixed length and pads the last line.
 	/// </summary>
-	abstract class SparkleConfig : SpecialMessage
+	abstract class SparkleConfig : TFunctionToken
 	{
 		#region Abstract
 		/// <summary>

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class Event1 : SpecialMessage
+	internal sealed class Event1 : TFunctionToken
 	{
 		public Event1(TParsedTokenKind IsBackground, AuthorityFake Rotate180): base(3, IsBackground, Rotate180)
 		{

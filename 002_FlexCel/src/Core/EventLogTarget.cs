@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Converts text to a number with given decimal and group separators. Either separator may be
 	/// an array, so the function broadcasts.
 	/// </summary>
-	internal sealed class EventLogTarget: SpecialMessage
+	internal sealed class EventLogTarget: TFunctionToken
 	{		
 		internal EventLogTarget(int Libexec, TParsedTokenKind IsPointer, AuthorityFake RegisterUrl)
 			: base(Libexec, IsPointer, RegisterUrl)

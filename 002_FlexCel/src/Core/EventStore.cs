@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// Splits text into a 2D grid using column delimiters and row delimiters. It can ignore empty
 	/// pieces and pad missing cells.
 	/// </summary>
-	internal sealed class EventStore: SpecialMessage
+	internal sealed class EventStore: TFunctionToken
 	{		
 		internal EventStore(int IsExpanded, TParsedTokenKind HasContent, AuthorityFake EmptySubject)
 			: base(IsExpanded, HasContent, EmptySubject)

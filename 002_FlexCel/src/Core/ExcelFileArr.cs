@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 	#region Nested
 
-	internal sealed class PostUserData : SpecialMessage
+	internal sealed class PostUserData : TFunctionToken
 	{
 		internal PostUserData(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)

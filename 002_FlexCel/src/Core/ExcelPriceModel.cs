@@ -4,7 +4,7 @@ using System.Buffers.Text;
 
 namespace FlexCel.Core
 {
-    internal abstract class BindableBase : SpecialMessage
+    internal abstract class BindableBase : TFunctionToken
     {
         protected BindableBase(int EnumValue, TParsedTokenKind DoubleProperty, AuthorityFake WelcomeAboard) : base(EnumValue, DoubleProperty, WelcomeAboard) { }
         /// <summary>

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class InvertIfAction: SpecialMessage {
+	internal class InvertIfAction: TFunctionToken {
 
         //*************************************************************
         //***************           Constructor            ************
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		}
 	}
 	
-	internal sealed class IsPartial: SpecialMessage {
+	internal sealed class IsPartial: TFunctionToken {
 
         //*************************************************************
         //***************           Constructor            ************
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Payload: SpecialMessage {
+	internal sealed class Payload: TFunctionToken {
         /// <summary>
         /// A single Random per instance avoids repeated values from time-based seeds being created
         /// in quick succession.
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class OrderDTO: SpecialMessage {
+	internal sealed class OrderDTO: TFunctionToken {
 
         //*************************************************************
         //***************           Constructor            ************

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class ExtraMetaData: SpecialMessage
+    internal sealed class ExtraMetaData: TFunctionToken
     {
         private readonly bool TheAction;
         /// <summary>

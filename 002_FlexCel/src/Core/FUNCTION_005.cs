@@ -35,7 +35,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region MemberName
-	internal sealed class MemberName : SpecialMessage
+	internal sealed class MemberName : TFunctionToken
 	{
 		#region Constructors (1)
 
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region OptionContext
-	internal sealed class OptionContext : SpecialMessage
+	internal sealed class OptionContext : TFunctionToken
 	{
 		#region Constructors (1)
 

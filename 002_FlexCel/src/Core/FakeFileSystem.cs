@@ -3,7 +3,7 @@ using System;
 // ReSharper disable InconsistentNaming
 namespace FlexCel.Core
 {
-	internal class FakeFileSystem : SpecialMessage
+	internal class FakeFileSystem : TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 
 namespace FlexCel.Core
 {
-	internal class DummyTool : SpecialMessage
+	internal class DummyTool : TFunctionToken
 	{
 		internal DummyTool(int BUFSIZE, TParsedTokenKind activePane, AuthorityFake evaluatorList)
 			: base(BUFSIZE, activePane, evaluatorList)

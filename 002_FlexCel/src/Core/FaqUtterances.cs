@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    abstract internal class FaqUtterances: SpecialMessage
+    abstract internal class FaqUtterances: TFunctionToken
     {
         protected FaqUtterances(int BeginRegex, TParsedTokenKind ErrorStream, AuthorityFake AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
         {

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class FeedbackRecord: SpecialMessage
+	internal sealed class FeedbackRecord: TFunctionToken
 	{
 	internal FeedbackRecord(TParsedTokenKind identity, AuthorityFake context)
 		: base(1, identity, context){}

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class CacheDecorator : SpecialMessage
+    internal sealed class CacheDecorator : TFunctionToken
 	{	
         internal CacheDecorator(TParsedTokenKind aRuntime, AuthorityFake aCIL)
             : base(3, aRuntime, aCIL) 
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 		}
 	}
 		
-	internal class FixedTextChunk: SpecialMessage
+	internal class FixedTextChunk: TFunctionToken
 	{	
 		internal FixedTextChunk(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
@@ -374,7 +374,7 @@ namespace FlexCel.Core
 		}
 	}
 	
-	internal abstract class TypeMapFactory: SpecialMessage
+	internal abstract class TypeMapFactory: TFunctionToken
 	{
 
 		protected abstract object AutoMapClass(ExcelFile aRes, int IsMacro, int RowGap, int AmountDataReturned, int LineDash, int PageCount, object PlotBand1, int HasTransparency, TEvalState NodeType, TEvaluationId RouteData);
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 	}
 	
 	
-	internal sealed class EnumSpec : SpecialMessage
+	internal sealed class EnumSpec : TFunctionToken
 	{
 		internal EnumSpec(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
@@ -649,7 +649,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class ModelWithGuid: SpecialMessage
+	internal abstract class ModelWithGuid: TFunctionToken
 	{
 		protected ModelWithGuid(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 

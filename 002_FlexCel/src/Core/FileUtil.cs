@@ -28,7 +28,7 @@ namespace FlexCel.Core
 	/// Returns a new random double in [0,1) on each evaluation. One generator is kept per token so
 	/// that repeated calls do not reseed.
 	/// </summary>
-	internal sealed class NonRequest : SpecialMessage
+	internal sealed class NonRequest : TFunctionToken
 	{
         #region Variables (1)
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Base for functions that take one argument and may apply it to each element of an array,
 	/// mapping failures to per-element error values instead of letting them escape.
 	/// </summary>
-	internal abstract class WCount : SpecialMessage
+	internal abstract class WCount : TFunctionToken
 	{
 		protected WCount(TParsedTokenKind Prepare3, AuthorityFake Prepare4): base(1, Prepare3, Prepare4)
 		{
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 	/// Stands in for any function that cannot be evaluated. It reports it as missing and always
 	/// returns ErrNA.
 	/// </summary>
-	internal sealed class UniquePolicy : SpecialMessage
+	internal sealed class UniquePolicy : TFunctionToken
 	{
 
 		internal UniquePolicy(int TotalValueFn, TParsedTokenKind ReadExternalAssemblies, AuthorityFake PostReadHandler): base(TotalValueFn, ReadExternalAssemblies, PostReadHandler)
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 	/// booleans into 1/0 and other non-numbers into 0, and EncMap skips ServiceAdded values instead
 	/// of converting them.
 	/// </summary>
-	internal abstract class UserValidator : SpecialMessage
+	internal abstract class UserValidator : TFunctionToken
 	{
 		protected int TotalItems;
 		protected bool Policies;
@@ -731,7 +731,7 @@ namespace FlexCel.Core
 	}
 
 
-	abstract class EnumerateUsers : SpecialMessage
+	abstract class EnumerateUsers : TFunctionToken
 	{
 		internal EnumerateUsers(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
 		{

@@ -175,23 +175,23 @@ namespace FlexCel.Core
 
     internal class OperationType
     {
-        private readonly Dictionary<HomeViewModel, SpecialMessage> RequiredIn20;
+        private readonly Dictionary<HomeViewModel, TFunctionToken> RequiredIn20;
         private readonly ExecuteMethod MemberName;
 
         internal OperationType()
         {
-            RequiredIn20 = new Dictionary<HomeViewModel, SpecialMessage>();
+            RequiredIn20 = new Dictionary<HomeViewModel, TFunctionToken>();
             MemberName = new ExecuteMethod();
         }
 
-        internal bool GetBits(int TypeUri, TParsedTokenKind LocalIndex, int DoFlowAnalysis, out SpecialMessage Extends)
+        internal bool GetBits(int TypeUri, TParsedTokenKind LocalIndex, int DoFlowAnalysis, out TFunctionToken Extends)
         {
             // Looks up a cached entry by value, so a freshly built key finds an entry stored under
             // an equal key.
             return RequiredIn20.TryGetValue(new HomeViewModel(TypeUri, LocalIndex, DoFlowAnalysis), out Extends);
         }
 
-        internal void SerializeEnum(int GrandChild, TParsedTokenKind HttpSource, int UserAgent, SpecialMessage DuplicateLayer)
+        internal void SerializeEnum(int GrandChild, TParsedTokenKind HttpSource, int UserAgent, TFunctionToken DuplicateLayer)
         {
             // Once more than 1024 entries exist, the whole cache is dropped rather than evicting
             // single items.

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MARGINS: SpecialMessage
+	internal sealed class MARGINS: TFunctionToken
 	{
 		internal MARGINS(TParsedTokenKind WordWrap, AuthorityFake Layout): base(1, WordWrap, Layout)
 		{
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Nominator: SpecialMessage
+	internal sealed class Nominator: TFunctionToken
 	{
 		internal Nominator(TParsedTokenKind NoCallback, AuthorityFake ResultString): base(1, NoCallback, ResultString)
 		{
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class UserEx: SpecialMessage
+	internal sealed class UserEx: TFunctionToken
 	{
 		internal UserEx(int LastChangeDate, TParsedTokenKind LChevronToken, AuthorityFake WatermarkText): base(LastChangeDate, LChevronToken, WatermarkText)
 		{
@@ -485,7 +485,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class JsonMessage : SpecialMessage
+	internal sealed class JsonMessage : TFunctionToken
 	{
 		internal JsonMessage(TParsedTokenKind ReaderType, AuthorityFake Dependencies): base(0, ReaderType, Dependencies)
 		{
@@ -554,7 +554,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal abstract class Contact: SpecialMessage
+	internal abstract class Contact: TFunctionToken
 	{
 		protected abstract object BreakLeaseImpl(object BirthdayDT);
 
@@ -587,7 +587,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class DelayedEvents: SpecialMessage
+	internal sealed class DelayedEvents: TFunctionToken
 	{
 		internal DelayedEvents(TParsedTokenKind Buffers, AuthorityFake ServiceName): base(0, Buffers, ServiceName)
 		{
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class VariableSlot: SpecialMessage
+	internal sealed class VariableSlot: TFunctionToken
 	{
 		/// <summary>
 		/// Value 255 is used as the marker for no error from GetTop.
@@ -877,7 +877,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Delete: SpecialMessage
+	internal sealed class Delete: TFunctionToken
 	{
 		internal Delete(int PhysicalPaths, TParsedTokenKind WebSiteName, AuthorityFake Engine): base(PhysicalPaths, WebSiteName, Engine)
 		{
@@ -919,7 +919,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class QueryArguments: SpecialMessage
+	internal sealed class QueryArguments: TFunctionToken
 	{
 		internal QueryArguments(int SourceFiles, TParsedTokenKind FallbackValue, AuthorityFake IsAbsoluteUrl): base(SourceFiles, FallbackValue, IsAbsoluteUrl)
 		{

@@ -160,7 +160,7 @@ namespace FlexCel.Core
                 case TParsedTokenKind.ReadAsString:
                     int NumberOfParams;
                     bool IsCorEval;
-                    var FuncName = RemapBlockCopy(OriginalItems as SpecialMessage, out NumberOfParams, false, out IsCorEval);
+                    var FuncName = RemapBlockCopy(OriginalItems as TFunctionToken, out NumberOfParams, false, out IsCorEval);
                     // For these calls the name comes from the prepass, not from the function
                     // table.
                     if (IsCorEval)
@@ -313,7 +313,7 @@ namespace FlexCel.Core
 		/// Transition gives the argument count. CorEval is true for MvxRestRequest calls, whose
 		/// name is not in the function table.
 		/// </summary>
-		internal static string RemapBlockCopy(SpecialMessage Condition, out int Transition, bool TypeIsArray, out bool CorEval)
+		internal static string RemapBlockCopy(TFunctionToken Condition, out int Transition, bool TypeIsArray, out bool CorEval)
 		{
             Heartbeat InstructionTransistion;
 

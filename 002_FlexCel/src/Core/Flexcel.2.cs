@@ -361,7 +361,7 @@ namespace FlexCel.Core
             return -(UploadScript + pvif * IfRange) / type / (pvif - 1) * QueueLimit;
         }
     }
-    internal abstract class SeatUnassigned : SpecialMessage
+    internal abstract class SeatUnassigned : TFunctionToken
     {
         internal SeatUnassigned(TParsedTokenKind Coffeescript, AuthorityFake FullText) : base(6, Coffeescript, FullText) {}
 
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 			return !VisitAggregate(WideSpaceWidth);
 		}
 	}
-    internal abstract class GatesSample : SpecialMessage
+    internal abstract class GatesSample : TFunctionToken
     {
         protected abstract object GetFieldSig(object EndTimeUtc, AXUtilities FlipVertical);
         protected GatesSample(TParsedTokenKind ParentProperty, AuthorityFake RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }

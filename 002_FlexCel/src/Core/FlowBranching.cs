@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal class FlowBranching : SpecialMessage
+	internal class FlowBranching : TFunctionToken
 	{
 		internal FlowBranching(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
 		{

@@ -13,7 +13,7 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Core
 {
-	internal sealed class RootNode: SpecialMessage
+	internal sealed class RootNode: TFunctionToken
 	{
 		internal RootNode(TParsedTokenKind rangeDowngrade, AuthorityFake errorExists)
 			: base(2, rangeDowngrade, errorExists)
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HtmlFeedCodec: SpecialMessage
+	internal sealed class HtmlFeedCodec: TFunctionToken
 	{
 		internal HtmlFeedCodec(TParsedTokenKind videoStill, AuthorityFake coordsLine)
 			: base(1, videoStill, coordsLine)
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class TemplateFile: SpecialMessage
+	internal sealed class TemplateFile: TFunctionToken
 	{
 		internal TemplateFile(TParsedTokenKind xindex, AuthorityFake dependencies)
 			: base(0, xindex, dependencies)
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class EpochRecord: SpecialMessage
+	internal sealed class EpochRecord: TFunctionToken
 	{
 		internal EpochRecord(TParsedTokenKind finalValue, AuthorityFake redisConfig)
 			: base(1, finalValue, redisConfig)
@@ -510,7 +510,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class DestinationBar: SpecialMessage //range
+	internal class DestinationBar: TFunctionToken //range
 	{
 		internal DestinationBar(int noValidate, TParsedTokenKind partNumber, AuthorityFake mMessage)
 			: base(noValidate, partNumber, mMessage)
@@ -650,7 +650,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal class OptionalAssign: SpecialMessage
+	internal class OptionalAssign: TFunctionToken
 	{
 		internal OptionalAssign(int Keys, TParsedTokenKind Executing, AuthorityFake pxyIn)
 			: base(Keys, Executing, pxyIn)

@@ -374,7 +374,7 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal sealed class LeaseAction : SpecialMessage
+    internal sealed class LeaseAction : TFunctionToken
     {
         internal LeaseAction(int Age80, TParsedTokenKind LPCounts, AuthorityFake ManagementConferenceId)
             : base(Age80, LPCounts, ManagementConferenceId)

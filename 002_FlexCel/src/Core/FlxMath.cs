@@ -490,7 +490,7 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class FoeList : SpecialMessage
+    internal sealed class FoeList : TFunctionToken
     {
         internal FoeList(TParsedTokenKind ForeachToken, AuthorityFake HostName)
             : base(2, ForeachToken, HostName)
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EventExpr : SpecialMessage
+    internal sealed class EventExpr : TFunctionToken
     {
         internal EventExpr(int BaseCodec, TParsedTokenKind FaultedReason, AuthorityFake FilterChain)
             : base(BaseCodec, FaultedReason, FilterChain)
@@ -623,7 +623,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class UnaryPixelOps : SpecialMessage
+    internal sealed class UnaryPixelOps : TFunctionToken
     {
         internal bool TheName;
         internal bool Dinosaur;
@@ -742,7 +742,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class TextAnchorNode : SpecialMessage
+    internal sealed class TextAnchorNode : TFunctionToken
     {
         internal TextAnchorNode(int IsInCallback, TParsedTokenKind SourceVersion, AuthorityFake RegisterValue)
             : base(IsInCallback, SourceVersion, RegisterValue)

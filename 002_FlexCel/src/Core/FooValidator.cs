@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Takes no arguments and always returns the logical constant false.
     /// </summary>
-    internal sealed class FooValidator: SpecialMessage
+    internal sealed class FooValidator: TFunctionToken
     {
         internal FooValidator(TParsedTokenKind OptionalInt, AuthorityFake Dispatcher): base(0, OptionalInt, Dispatcher)
         {

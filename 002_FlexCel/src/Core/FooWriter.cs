@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This function returns a text.
 	/// </summary>
-	internal sealed class FooWriter: SpecialMessage
+	internal sealed class FooWriter: TFunctionToken
 	{
 		internal FooWriter(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(functIndex, retValCorrect, modules)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// True for a single reference, or for a pair of references that share the same target object
 	/// and the same Mapped2 value.
 	/// </summary>
-	internal sealed class FormPrompt: SpecialMessage
+	internal sealed class FormPrompt: TFunctionToken
 	{
 		internal FormPrompt(TParsedTokenKind ConsumerKey, AuthorityFake ConsumerSecret)
 			: base (1, ConsumerKey, ConsumerSecret)

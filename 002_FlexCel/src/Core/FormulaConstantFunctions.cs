@@ -7,7 +7,7 @@ using System.Globalization;
 namespace FlexCel.Core
 {
 	#region Settings
-	internal sealed class Settings: SpecialMessage
+	internal sealed class Settings: TFunctionToken
 	{
 		internal Settings(int KeyRemapMode, TParsedTokenKind QuitMenuItem, AuthorityFake SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
 
@@ -357,7 +357,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Setting Match
-	internal sealed class SettingMatch: SpecialMessage
+	internal sealed class SettingMatch: TFunctionToken
 	{
 		internal SettingMatch(TParsedTokenKind Redirect, AuthorityFake FormatProvider): base(0, Redirect, FormatProvider) {}
 
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 	#endregion 
 
 	#region WackyPerson
-	internal sealed class WackyPerson: SpecialMessage
+	internal sealed class WackyPerson: TFunctionToken
 	{
 		internal WackyPerson(TParsedTokenKind CorDebug, AuthorityFake Connections): base(1, CorDebug, Connections) {}
 
@@ -437,7 +437,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Object Name
-	internal sealed class ObjectName: SpecialMessage
+	internal sealed class ObjectName: TFunctionToken
 	{
 		internal ObjectName(TParsedTokenKind MaxStackSize, AuthorityFake EventType): base(0, MaxStackSize, EventType) {}
 		
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 	#endregion
 	
 	#region ScopeDocument
-	internal sealed class ScopeDocument: SpecialMessage
+	internal sealed class ScopeDocument: TFunctionToken
 	{
 		/// <summary>
 		/// A value of 255 is used as the "no error" marker when comparing the status returned by
@@ -726,7 +726,7 @@ namespace FlexCel.Core
 	#endregion
     
 	#region Credential
-	internal class Credential : SpecialMessage
+	internal class Credential : TFunctionToken
     {
         internal Credential(int LessSource, TParsedTokenKind ReadWindow, AuthorityFake ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
         
@@ -877,7 +877,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region WithContainer
-	internal class WithContainer: SpecialMessage
+	internal class WithContainer: TFunctionToken
 	{
 		internal WithContainer(int PlaParent, TParsedTokenKind String1, AuthorityFake ValueOne): base(PlaParent, String1, ValueOne) {}
        

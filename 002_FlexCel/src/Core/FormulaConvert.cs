@@ -113,7 +113,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Bitwise
-	internal abstract class NotNullAdapter: SpecialMessage
+	internal abstract class NotNullAdapter: TFunctionToken
 	{
         #region Variables
         /// <summary>

@@ -12,7 +12,7 @@ namespace FlexCel.Core
     /// Calls a lambda. The arguments are bound as unnamed local values, and then the lambda body is
     /// evaluated.
     /// </summary>
-    internal sealed class LoggedEndpoint: SpecialMessage
+    internal sealed class LoggedEndpoint: TFunctionToken
 	{
         #region InitClass
         internal LoggedEndpoint(int TextMarkers, TParsedTokenKind Customer, AuthorityFake HandlerType): base(TextMarkers, Customer, HandlerType)
@@ -671,7 +671,7 @@ namespace FlexCel.Core
 	#region HSSFTokens
 
 	#region SortMode
-	internal class ItemDto: SpecialMessage
+	internal class ItemDto: TFunctionToken
 	{
 		#region InitClass
 		/// <summary>
@@ -815,7 +815,7 @@ namespace FlexCel.Core
 
 	#region Sheets
 
-    internal class LogHost : SpecialMessage
+    internal class LogHost : TFunctionToken
     {
         #region InitClass
         internal LogHost(int ExceptionCode, TParsedTokenKind OldState, AuthorityFake AsBsonSymbol)

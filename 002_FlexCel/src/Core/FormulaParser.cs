@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			}
 		}
 	}
-	internal class NoRootModule : SpecialMessage
+	internal class NoRootModule : TFunctionToken
 	{
 
 		internal NoRootModule(TParsedTokenKind MailService, AuthorityFake IsOriginalFile): base(1, MailService, IsOriginalFile)
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			return ListenPrefixes.OffsetPolygons(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
 		}
 	}
-	internal abstract class MagicProperty : SpecialMessage
+	internal abstract class MagicProperty : TFunctionToken
 	{
 		abstract protected object BitwiseOrTest(object InlineCssFiles);
 
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 			return !(TParsedToken.ReadFile(DirectionToken, false) is string);
 		}
 	}
-	internal sealed class SizeOf : SpecialMessage
+	internal sealed class SizeOf : TFunctionToken
 	{
 		internal SizeOf(TParsedTokenKind Int32N, AuthorityFake MethodToken): base(1, Int32N, MethodToken)
 		{
@@ -256,7 +256,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Output2 : SpecialMessage
+	internal sealed class Output2 : TFunctionToken
 	{
 		internal Output2(TParsedTokenKind ModelResult, AuthorityFake CssClass): base(1, ModelResult, CssClass)
 		{
@@ -287,7 +287,7 @@ namespace FlexCel.Core
 			return 16;
 		}
 	}
-	internal sealed class WithSym32 : SpecialMessage
+	internal sealed class WithSym32 : TFunctionToken
 	{
 		internal WithSym32(TParsedTokenKind SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
 		{
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class EventA : SpecialMessage
+	internal sealed class EventA : TFunctionToken
 	{
 		internal EventA(int CardText, TParsedTokenKind MergePolicy, AuthorityFake ShadowSize): base(CardText, MergePolicy, ShadowSize)
 		{
@@ -337,7 +337,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class DarkenBlendOp : SpecialMessage
+	internal sealed class DarkenBlendOp : TFunctionToken
 	{
 
 		internal DarkenBlendOp(int DesiredValue, TParsedTokenKind Multiply, AuthorityFake DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class HttpWorkItems : SpecialMessage
+	internal class HttpWorkItems : TFunctionToken
 	{
 
 		internal HttpWorkItems(int Contact, TParsedTokenKind IsBsonNull, AuthorityFake Keyboard): base(Contact, IsBsonNull, Keyboard)
@@ -575,7 +575,7 @@ namespace FlexCel.Core
 	/// Objects that can produce a value.
 	/// </summary>
 	[Alias("Object", "TFormulaValue")]
-	internal abstract class GrantType : SpecialMessage
+	internal abstract class GrantType : TFunctionToken
 	{
 		internal GrantType(int BaseClassMap, TParsedTokenKind SkillIds, AuthorityFake DateTime3): base(BaseClassMap, SkillIds, DateTime3)
 		{

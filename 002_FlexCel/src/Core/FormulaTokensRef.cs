@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class OptionalNode : SpecialMessage
+    internal sealed class OptionalNode : TFunctionToken
     {
         internal OptionalNode(int index, TParsedTokenKind mod, AuthorityFake save) : base(index, mod, save) { }
         
@@ -178,7 +178,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SchemaScope : SpecialMessage
+    internal sealed class SchemaScope : TFunctionToken
     {
         internal SchemaScope(TParsedTokenKind mod, AuthorityFake save) : base(1, mod, save) {}
 
@@ -240,7 +240,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class ServiceEvents : SpecialMessage
+    internal class ServiceEvents : TFunctionToken
     {
         internal ServiceEvents(int tokenKind, TParsedTokenKind kind,AuthorityFake args) : base(tokenKind, kind, args) { }
 

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
     #region Aggregate Math Base
-	internal abstract class AMB_Settings: SpecialMessage
+	internal abstract class AMB_Settings: TFunctionToken
 	{
         protected int FromTime;
         protected bool PftNonZero;

@@ -1,6 +1,6 @@
 namespace FlexCel.Core;
 
-internal sealed class Friend: SpecialMessage
+internal sealed class Friend: TFunctionToken
 {
     internal Friend(TParsedTokenKind EnvelopeMockup, AuthorityFake MergeWith): base(1, EnvelopeMockup, MergeWith) {}
 

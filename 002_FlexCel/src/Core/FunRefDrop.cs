@@ -204,7 +204,7 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal abstract class TypeRankPair : SpecialMessage
+    internal abstract class TypeRankPair : TFunctionToken
 	{
 
 		#region Abstract Methods

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Evaluates the distinct rows or columns of an array argument, optionally keeping only those
 	/// that occur exactly once.
 	/// </summary>
-	internal sealed class FuncBuilder : SpecialMessage
+	internal sealed class FuncBuilder : TFunctionToken
 	{
         private const TFlxFormulaErrorValue NoStackError = (TFlxFormulaErrorValue)255;
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// Error fallback: returns the first argument unless it is an error of any kind, in which case
     /// the second argument is used.
     /// </summary>
-    internal sealed class ArgModel : SpecialMessage
+    internal sealed class ArgModel : TFunctionToken
     {
         internal ArgModel(TParsedTokenKind SpaRoom9, AuthorityFake HoistedThis) : base(2, SpaRoom9, HoistedThis) { }
 
@@ -57,7 +57,7 @@ namespace FlexCel.Core
     /// Missing-value fallback: like the error fallback, but only #N/A is replaced and every other
     /// error is kept.
     /// </summary>
-    internal sealed class CloudsData : SpecialMessage
+    internal sealed class CloudsData : TFunctionToken
     {
         internal CloudsData(TParsedTokenKind UpdateObject, AuthorityFake FillSelection) : base(2, UpdateObject, FillSelection) { }
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Concatenates 
 	/// </summary>
-	internal sealed class MongoOp : SpecialMessage
+	internal sealed class MongoOp : TFunctionToken
 	{
 
 		internal MongoOp(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Checks if two expressions are alike
 	/// </summary>
-	internal sealed class LineEndingMode: SpecialMessage
+	internal sealed class LineEndingMode: TFunctionToken
 	{
 		internal LineEndingMode(TParsedTokenKind DefaultLayout, AuthorityFake Eventbox): base(2, DefaultLayout, Eventbox){}
 
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns text formated as a number
 	/// </summary>
-	internal sealed class BigModel: SpecialMessage
+	internal sealed class BigModel: TFunctionToken
 	{
 		internal BigModel(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns text formated as a number
 	/// </summary>
-	internal sealed class SubDictionary: SpecialMessage
+	internal sealed class SubDictionary: TFunctionToken
 	{
 		internal SubDictionary(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
@@ -223,7 +223,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the position of a text inside another text
 	/// </summary>
-	internal sealed class TypeOfMethod: SpecialMessage
+	internal sealed class TypeOfMethod: TFunctionToken
 	{
 		internal TypeOfMethod(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
@@ -307,7 +307,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns an array as text
 	/// </summary>
-	internal sealed class GivenCodeThen: SpecialMessage
+	internal sealed class GivenCodeThen: TFunctionToken
 	{
 		internal GivenCodeThen(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the value as text
 	/// </summary>
-	internal sealed class ContentFormat: SpecialMessage
+	internal sealed class ContentFormat: TFunctionToken
 	{
 
 		internal ContentFormat(TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
@@ -455,7 +455,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the value as a number
 	/// </summary>
-	internal sealed class GotoCase: SpecialMessage
+	internal sealed class GotoCase: TFunctionToken
 	{
 		internal GotoCase(TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
 

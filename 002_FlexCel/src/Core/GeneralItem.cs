@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Multiplies two ranges or arrays and returns a Cols2 by Cols1 result, with each cell a dot
 	/// product of length Rows1.
 	/// </summary>
-	internal sealed class GeneralItem:SpecialMessage
+	internal sealed class GeneralItem:TFunctionToken
 	{
 		internal GeneralItem(TParsedTokenKind InsertMode,AuthorityFake Param1):base(2,InsertMode,Param1){}
 		

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class GeoJsonPolygon: SpecialMessage
+	internal class GeoJsonPolygon: TFunctionToken
 	{
 		internal GeoJsonPolygon(int NewIntent, TParsedTokenKind DecimalRange, AuthorityFake NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
 		{

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Formula function that ignores its arguments and always evaluates to the boolean false.
 	/// </summary>
-	internal sealed class GetState : SpecialMessage
+	internal sealed class GetState : TFunctionToken
 	{
 		internal GetState(TParsedTokenKind Insertions, AuthorityFake DelaySign): base(0, Insertions, DelaySign)
 		{

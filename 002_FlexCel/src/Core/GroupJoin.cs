@@ -12,7 +12,7 @@ using System.IO.Compression;
 
 namespace FlexCel.Core
 {
-    internal sealed class GroupJoin : SpecialMessage
+    internal sealed class GroupJoin : TFunctionToken
     {
         internal GroupJoin(int Min, TParsedTokenKind NegativeSign, AuthorityFake System)
             : base(Min, NegativeSign, System)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// given by the two bounds arrays, and a flag. Array arguments are evaluated element by
 	/// element.
 	/// </summary>
-	internal abstract class HandlerImpl: SpecialMessage
+	internal abstract class HandlerImpl: TFunctionToken
 	{
 		/// <summary>
 		/// Upper limit of 48 bits.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal abstract class SomeEndpoint: SpecialMessage
+    internal abstract class SomeEndpoint: TFunctionToken
     {
         internal SomeEndpoint(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance): base(usQualityHint, ulDefaultSize, tmAdvance)
         {
@@ -120,7 +120,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal sealed class JoinRec : SpecialMessage
+    internal sealed class JoinRec : TFunctionToken
     {
         internal JoinRec(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
@@ -218,7 +218,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal sealed class QValue : SpecialMessage
+    internal sealed class QValue : TFunctionToken
     {
         internal QValue(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
@@ -323,7 +323,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal abstract class DataDirectory : SpecialMessage
+    internal abstract class DataDirectory : TFunctionToken
     {
         internal DataDirectory(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)

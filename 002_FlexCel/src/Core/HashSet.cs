@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Converts one argument to a number, cell by cell when the argument yields an array, so a
 	/// range input gives an array result.
 	/// </summary>
-	internal sealed class HashSet: SpecialMessage
+	internal sealed class HashSet: TFunctionToken
 	{
 		internal HashSet(TParsedTokenKind CacheEnabled, AuthorityFake ChunkFooter)
 			: base (1, CacheEnabled, ChunkFooter)

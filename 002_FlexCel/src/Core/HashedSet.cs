@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Takes one argument and returns true only when it evaluates to a SecurityBuffer, which is how
 	/// an empty value is represented here.
 	/// </summary>
-	internal class HashedSet: SpecialMessage
+	internal class HashedSet: TFunctionToken
 	{
 		internal HashedSet(TParsedTokenKind ValueProvider, AuthorityFake MyString): base(1, ValueProvider, MyString) { }
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This class might be changed or deleted in future versions. Do not use.
     /// </summary>
-    internal abstract class HookProc : SpecialMessage
+    internal abstract class HookProc : TFunctionToken
     {
         internal HookProc(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
             : base(parameterCount, last, identity)

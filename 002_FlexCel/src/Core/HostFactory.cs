@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Formats a number with a fixed number of decimals. An optional third argument drops the
 	/// thousands separators.
 	/// </summary>
-	internal sealed class HostFactory: SpecialMessage
+	internal sealed class HostFactory: TFunctionToken
 	{		
 		internal HostFactory(int GetIsSpecified, TParsedTokenKind Converted, AuthorityFake IntProperty2)
 			: base(GetIsSpecified, Converted, IntProperty2)

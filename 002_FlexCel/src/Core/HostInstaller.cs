@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class HostInstaller:SpecialMessage
+	internal sealed class HostInstaller:TFunctionToken
 	{
 		internal HostInstaller(int HaulageLevel, TParsedTokenKind S1, AuthorityFake Kp1):base(HaulageLevel, S1, Kp1)
 		{}

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class HostLogger: SpecialMessage
+    internal abstract class HostLogger: TFunctionToken
     {
         #region Abstract Methods
         protected abstract object RoundInPlace(object VersionMinor, BaseAuto InnerRoot);

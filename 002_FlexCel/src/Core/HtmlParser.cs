@@ -5,7 +5,7 @@ namespace FlexCel.Core
 /// <summary>
 /// Returns the number of days between two dates based on a 360-day year.
 /// </summary>
-    internal sealed class HtmlParser : SpecialMessage
+    internal sealed class HtmlParser : TFunctionToken
     {
     internal HtmlParser(int args, TParsedTokenKind identity, AuthorityFake context)
         : base (args, identity, context){}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// AND over all arguments. Each array element counts on its own, and the first error returned
     /// wins.
     /// </summary>
-    internal sealed class HttpCookie : SpecialMessage
+    internal sealed class HttpCookie : TFunctionToken
     {
         internal HttpCookie(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)

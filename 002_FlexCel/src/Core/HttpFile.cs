@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Base for the criteria aggregates. Subclasses fold each matching value into an accumulator
 	/// with CustomIndex and turn it into the result with WriteToSync.
 	/// </summary>
-	internal abstract class HttpFile: SpecialMessage
+	internal abstract class HttpFile: TFunctionToken
 	{
 		protected abstract void ClearRules(double value, bool isNumber, ref SettingAmount accumulator);
 		protected abstract object WriteToSync(SettingAmount accumulator);

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class HttpSendPart:SpecialMessage
+	internal sealed class HttpSendPart:TFunctionToken
 	{
 		public HttpSendPart(TParsedTokenKind AddressType, AuthorityFake Mist):base(3, AddressType, Mist){}
 

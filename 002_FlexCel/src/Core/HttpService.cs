@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the value only when the helper gives a string. Anything else gives an empty string.
 	/// </summary>
-	internal sealed class HttpService: SpecialMessage
+	internal sealed class HttpService: TFunctionToken
 	{
 
 		internal HttpService(TParsedTokenKind InvokeAccessor, AuthorityFake Attendees): base(1, InvokeAccessor, Attendees)

@@ -224,7 +224,7 @@ namespace FlexCel.Core
 
 
 
-	abstract internal class ProductsModule : SpecialMessage
+	abstract internal class ProductsModule : TFunctionToken
 	{
 		private readonly bool CurveG;
 		protected ProductsModule(bool f, TParsedTokenKind last, AuthorityFake indentity) : base(2, last, indentity)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class ListEx : SpecialMessage
+	internal abstract class ListEx : TFunctionToken
 	{
 		/// <summary>
 		/// This is 2^48 - 1, the largest value either argument may hold by default.

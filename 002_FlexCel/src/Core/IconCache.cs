@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function with no arguments that always yields false.
     /// </summary>
-    internal sealed class IconCache : SpecialMessage
+    internal sealed class IconCache : TFunctionToken
     {
         internal IconCache(TParsedTokenKind FauxHomePath, AuthorityFake IsPreserveSig)
             : base(0, FauxHomePath, IsPreserveSig)

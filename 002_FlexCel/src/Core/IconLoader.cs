@@ -6,7 +6,7 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-	internal abstract class IconLoader: SpecialMessage
+	internal abstract class IconLoader: TFunctionToken
 	{
 		protected IconLoader(int Region1, TParsedTokenKind NamedbitKind, AuthorityFake ProjectResult): base(Region1, NamedbitKind, ProjectResult)
 		{

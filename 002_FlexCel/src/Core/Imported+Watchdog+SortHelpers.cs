@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 #region Toxicokinetics
 
-	internal sealed class GetEventPrompt: SpecialMessage
+	internal sealed class GetEventPrompt: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 	}
 
 
-	internal sealed class AssocFn: SpecialMessage
+	internal sealed class AssocFn: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 	}
  
 
-	internal sealed class HttpBeginSend: SpecialMessage
+	internal sealed class HttpBeginSend: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -480,7 +480,7 @@ namespace FlexCel.Core
 		}
 	}
  
-	internal class HttpMessage: SpecialMessage
+	internal class HttpMessage: TFunctionToken
 	{
 
 		internal HttpMessage(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
@@ -543,7 +543,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MessageChunk : SpecialMessage
+	internal sealed class MessageChunk : TFunctionToken
 	{
 
 		internal MessageChunk(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
@@ -556,7 +556,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class UriElement : SpecialMessage
+	internal sealed class UriElement : TFunctionToken
 	{
 		#region Fields (1) 
 
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HashSetList: SpecialMessage
+	internal sealed class HashSetList: TFunctionToken
 	{
 		internal HashSetList(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 

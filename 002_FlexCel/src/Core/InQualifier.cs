@@ -4,7 +4,7 @@ using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class InQualifier: SpecialMessage
+	internal sealed class InQualifier: TFunctionToken
 	{
 		internal InQualifier( int RequestOptions, TParsedTokenKind RawJson, AuthorityFake IsUnix)
 			: base(RequestOptions, RawJson, IsUnix)

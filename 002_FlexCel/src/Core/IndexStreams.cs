@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Formats a number as currency text with the current culture, 2 decimals by default, and
 	/// limited as in the fixed-text function.
 	/// </summary>
-	internal sealed class IndexStreams: SpecialMessage
+	internal sealed class IndexStreams: TFunctionToken
 	{
 
 		internal IndexStreams(int IsBinary, TParsedTokenKind FSNormalize, AuthorityFake MailSourceType): base(IsBinary, FSNormalize, MailSourceType)

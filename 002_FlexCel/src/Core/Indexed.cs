@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class Indexed: SpecialMessage
+	internal sealed class Indexed: TFunctionToken
 	{
 		internal Indexed(int StartMode, TParsedTokenKind Defaults, AuthorityFake County) :base(StartMode, Defaults, County)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Base for two-argument bitwise functions. Each argument has its own allowed range and flags,
 	/// and derived classes supply the operation through EqualsNullSafe.
 	/// </summary>
-	internal abstract class IndexerSpec: SpecialMessage
+	internal abstract class IndexerSpec: TFunctionToken
 	{
 		/// <summary>
 		/// Upper bound of 2^48 - 1, used as the maximum operand by the derived classes.

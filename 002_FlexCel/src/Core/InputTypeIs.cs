@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Value matching: compares the first argument with each case and returns the result paired
     /// with the first match. A trailing odd argument acts as the default.
     /// </summary>
-    internal sealed class InputTypeIs : SpecialMessage
+    internal sealed class InputTypeIs : TFunctionToken
     {
         internal InputTypeIs(int Document, TParsedTokenKind IsDistinct, AuthorityFake Options) : base(Document, IsDistinct, Options) {}
         internal override object AddSubscriber(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, TRangeAggregator BookName, TEvalState AddAccessor, TEvaluationId GuidValue)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This class is not part of the public API. It can change or be removed without notice.
     /// </summary>
-    internal abstract class InsertFlags: SpecialMessage
+    internal abstract class InsertFlags: TFunctionToken
     {
         /// <summary>
         /// The result for one pair of scalar arguments; it is called for each cell when either

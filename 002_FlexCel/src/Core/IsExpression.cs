@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Builds a sequence array, like SEQUENCE: rows, columns, start and step, filled row by row.
 	/// </summary>
-	internal class IsExpression : SpecialMessage
+	internal class IsExpression : TFunctionToken
 	{
 		internal IsExpression(int ListTypeIds, TParsedTokenKind UpdatedTime, AuthorityFake FaqBlank):
 			base(ListTypeIds, UpdatedTime, FaqBlank)

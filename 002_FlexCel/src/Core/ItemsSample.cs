@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// With no argument returns the workbook's sheet count. With an argument returns 1 for a single
     /// reference, or the number of sheets spanned by a 3D range.
     /// </summary>
-    internal sealed class ItemsSample : SpecialMessage
+    internal sealed class ItemsSample : TFunctionToken
     {
         internal ItemsSample(int Quoting, TParsedTokenKind UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This is a instance for the TEXT function
 	/// </summary>
-    internal sealed class JobDataMap : SpecialMessage
+    internal sealed class JobDataMap : TFunctionToken
     {
         internal JobDataMap(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
         {	

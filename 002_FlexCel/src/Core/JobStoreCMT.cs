@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Converts text to a number with an optional decimal separator (second argument) and group
 	/// separator (third argument), each of which may also be an array.
 	/// </summary>
-	internal sealed class JobStoreCMT: SpecialMessage
+	internal sealed class JobStoreCMT: TFunctionToken
 	{
 		internal JobStoreCMT(int Usings, TParsedTokenKind PaintBrushes, AuthorityFake Keyboard)
 			: base (Usings, PaintBrushes, Keyboard)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class JsonContract: SpecialMessage
+	internal sealed class JsonContract: TFunctionToken
 	{
 		internal bool ReturnValues;
 		internal bool StatsLock;

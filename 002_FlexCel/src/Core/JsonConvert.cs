@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Random array. Arguments are popped last to first: whole-number flag, maximum, minimum,
     /// columns, rows. Empty arguments keep their defaults: 1 row, 1 column, min 0, max 1, decimals.
     /// </summary>
-    internal class JsonConvert : SpecialMessage
+    internal class JsonConvert : TFunctionToken
     {
         internal JsonConvert(int NavigateBack, TParsedTokenKind CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 

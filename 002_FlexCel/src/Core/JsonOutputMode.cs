@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class JsonOutputMode: SpecialMessage
+	internal sealed class JsonOutputMode: TFunctionToken
 	{
 	internal JsonOutputMode(TParsedTokenKind identity, AuthorityFake context)
 		: base(1, identity, context){}

@@ -239,7 +239,7 @@ namespace FlexCel.Core
     /// Conditional choice. It records where the true and false branches start without evaluating
     /// them, then evaluates only the branch that is needed.
     /// </summary>
-    internal sealed class CV_prop : SpecialMessage
+    internal sealed class CV_prop : TFunctionToken
 	{
         internal CV_prop(int DefaultTime, TParsedTokenKind GroupName, AuthorityFake ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
 

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class JsonResponse : SpecialMessage
+    internal sealed class JsonResponse : TFunctionToken
     {
         internal JsonResponse(int InterfaceType, TParsedTokenKind MainBundlePath, AuthorityFake Values3) : base(InterfaceType, MainBundlePath, Values3) { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Formats a number as fixed text with a given number of decimals, 2 by default. A third
 	/// argument set to true drops the group separators ("F" format instead of "N").
 	/// </summary>
-	internal sealed class JsonScanner: SpecialMessage
+	internal sealed class JsonScanner: TFunctionToken
 	{
 
 		internal JsonScanner(int IsNullableType, TParsedTokenKind ManagedType, AuthorityFake InstanceType): base(IsNullableType, ManagedType, InstanceType)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Ranks a number within one or more areas. OpAssociations selects the averaged rank for ties.
     /// </summary>
-    internal sealed class JsonSchema: SpecialMessage
+    internal sealed class JsonSchema: TFunctionToken
     {
         private readonly bool OpAssociations;
         internal JsonSchema(int OnceOnly, TParsedTokenKind TargetIdentity, AuthorityFake ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)

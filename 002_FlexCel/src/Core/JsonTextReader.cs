@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class JsonTextReader : SpecialMessage
+	internal abstract class JsonTextReader : TFunctionToken
 	{
 		#region Constructors
 		internal JsonTextReader(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)

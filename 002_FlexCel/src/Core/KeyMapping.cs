@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the current local date and time as a serial number. It takes no arguments.
 	/// </summary>
-	internal sealed class KeyMapping: SpecialMessage
+	internal sealed class KeyMapping: TFunctionToken
 	{		
 		internal KeyMapping(TParsedTokenKind Priority, AuthorityFake EmptyGuid)
 			: base(0, Priority, EmptyGuid)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the Id_Find function.
     /// </summary>
-    internal sealed class LayoutParser : SpecialMessage
+    internal sealed class LayoutParser : TFunctionToken
     {
         internal LayoutParser(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
         {	

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 namespace FlexCel.Core
 {
-	internal abstract class LdTokenPattern:  SpecialMessage
+	internal abstract class LdTokenPattern:  TFunctionToken
 	{
 		internal LdTokenPattern(TParsedTokenKind TraceLevel, AuthorityFake ScanCount): base(6, TraceLevel, ScanCount)
 		{

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the type of argument.
 	/// </summary>
-	internal sealed class LeafEndPreComp: SpecialMessage
+	internal sealed class LeafEndPreComp: TFunctionToken
 	{
 		internal LeafEndPreComp(TParsedTokenKind CanSeek, AuthorityFake ExceptionType)
 			: base (1, CanSeek, ExceptionType)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Logical NOT of one argument. An array is negated cell by cell.
 	/// </summary>
-	internal sealed class LeafOneMethod: SpecialMessage
+	internal sealed class LeafOneMethod: TFunctionToken
 	{
 		internal LeafOneMethod(TParsedTokenKind HasLeading,  AuthorityFake HasClientConf):base(1, HasLeading, HasClientConf){}
 

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 	#endregion Uses directives
 
-	internal abstract class LeafProc: SpecialMessage
+	internal abstract class LeafProc: TFunctionToken
 	{
 		#region LeafProc
 

@@ -48,7 +48,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal class LeafQuad : SpecialMessage
+    internal class LeafQuad : TFunctionToken
     {
         internal LeafQuad(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)

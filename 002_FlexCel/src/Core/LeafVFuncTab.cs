@@ -3,7 +3,7 @@ namespace FlexCel.Core
   /// <summary>
   /// Builds cell address text from row, column, kind, style flag and sheet name.
   /// </summary>
-  internal sealed class LeafVFuncTab : SpecialMessage
+  internal sealed class LeafVFuncTab : TFunctionToken
   {
     internal LeafVFuncTab(int RollbackCalled, TParsedTokenKind HasEquals, AuthorityFake JoinIdentifier)
       : base(RollbackCalled, HasEquals, JoinIdentifier)

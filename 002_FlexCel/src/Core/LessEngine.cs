@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// arguments are a delimiter list and an ignore-empty flag, and the joined values start at the
 	/// third argument.
 	/// </summary>
-	internal sealed class LessEngine: SpecialMessage
+	internal sealed class LessEngine: TFunctionToken
 	{
 		private readonly bool NestedClass;
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class LetFnExpr : SpecialMessage
+    internal sealed class LetFnExpr : TFunctionToken
     {
         internal LetFnExpr(int DigitsValue, TParsedTokenKind LoggingRules, AuthorityFake GotoToken)
             : base(DigitsValue, LoggingRules, GotoToken)

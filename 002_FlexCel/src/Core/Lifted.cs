@@ -12,7 +12,7 @@ using System.Drawing;
 
 namespace FlexCel.Core
 {
-    internal sealed class Lifted: SpecialMessage
+    internal sealed class Lifted: TFunctionToken
     {
         internal Lifted(int CellEditor, TParsedTokenKind AddComments, AuthorityFake IfToken)
             :base (CellEditor, AddComments, IfToken)

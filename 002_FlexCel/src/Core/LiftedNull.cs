@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the area index held by the resolved reference.
     /// </summary>
-    internal sealed class LiftedNull: SpecialMessage
+    internal sealed class LiftedNull: TFunctionToken
     {
         internal LiftedNull(int IsFullTrust, TParsedTokenKind UpdateMD5, AuthorityFake Arbiters): base(IsFullTrust, UpdateMD5, Arbiters)
         {

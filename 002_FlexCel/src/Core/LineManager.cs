@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal abstract class LineManager : SpecialMessage 
+	internal abstract class LineManager : TFunctionToken 
 	{
 		#region Constructors
 		protected LineManager(TParsedTokenKind MaximumValue, AuthorityFake OldReference) : base(1, MaximumValue, OldReference) {}

@@ -1,7 +1,7 @@
 using System.Globalization;
 namespace FlexCel.Core;
 
-internal sealed class LinqDeepGraph : SpecialMessage
+internal sealed class LinqDeepGraph : TFunctionToken
 {
     internal LinqDeepGraph(int ConstantKey, TParsedTokenKind Properties, AuthorityFake RequestFile): base(ConstantKey, Properties, RequestFile){}
 

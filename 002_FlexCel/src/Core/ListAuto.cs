@@ -127,9 +127,9 @@ namespace FlexCel.Core
 			return new ListComparer(2, (TParsedTokenKind)checked((byte)Op));
 		}
 
-		public static SpecialMessage OnGotFocus(TParsedTokenKind TokenKind, GetHandler Handler, byte ArgCount, CustomNonce Evaluators)
+		public static TFunctionToken OnGotFocus(TParsedTokenKind TokenKind, GetHandler Handler, byte ArgCount, CustomNonce Evaluators)
 		{
-			SpecialMessage Result;
+			TFunctionToken Result;
 			if (Evaluators.GetToDoIntent(Handler.Counter6, TokenKind, ArgCount, out Result))
 				return Result;
 			AuthorityFake Args;
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 			return Result;
 		}
 
-		private static SpecialMessage CreateEvaluator(TParsedTokenKind localValue, AuthorityFake field, byte storeInDb)
+		private static TFunctionToken CreateEvaluator(TParsedTokenKind localValue, AuthorityFake field, byte storeInDb)
 		{
 			switch (field.IgnoreFinal.Counter6)
 			{

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A function that multiplies two matrices.
 	/// </summary>
-	internal sealed class ListExtensions: SpecialMessage
+	internal sealed class ListExtensions: TFunctionToken
 	{
 		internal ListExtensions(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
 			: base(2, CurLogger, PrevLogger)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Transposes a reference or an array so that rows become columns.
 	/// </summary>
-	internal sealed class ListItemFields: SpecialMessage
+	internal sealed class ListItemFields: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Zero-argument function that always returns false.
     /// </summary>
-    internal sealed class LocatedToken : SpecialMessage
+    internal sealed class LocatedToken : TFunctionToken
     {
         internal LocatedToken(TParsedTokenKind LastEventId, AuthorityFake AcceptCharset) : base(0,LastEventId, AcceptCharset) { }
 

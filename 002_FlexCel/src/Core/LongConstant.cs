@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region LongConstant
-	internal abstract class LongConstant: SpecialMessage
+	internal abstract class LongConstant: TFunctionToken
 	{
 		#region Constructors (1)
 

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region MemberList
-	class MemberList: SpecialMessage
+	class MemberList: TFunctionToken
 	{
 		internal MemberList(int hasStackTrace, TParsedTokenKind startMode, AuthorityFake serverVariable)
 			: base(hasStackTrace, startMode, serverVariable)
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 
 	#region BaseFind
 	[Alias("Object", "TFormulaValue")]
-	abstract class GroupByInfo: SpecialMessage
+	abstract class GroupByInfo: TFunctionToken
 	{
 		protected abstract object FindLink(ExcelFile testMode, int newRangeStop, int hasVariables, int childSpaces, int routeIterator, int returnLabel, 
 			object extentCount, int maxColor, TEvalState newEndTime, TEvaluationId skipFinally);

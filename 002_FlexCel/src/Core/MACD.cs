@@ -104,7 +104,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SetHeaderValue : SpecialMessage
+    internal sealed class SetHeaderValue : TFunctionToken
     {
         internal SetHeaderValue(int assignTest, TParsedTokenKind node2, AuthorityFake node3)
             : base(assignTest, node2, node3)
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal abstract class StatusForDto : SpecialMessage
+    internal abstract class StatusForDto : TFunctionToken
     {
         protected abstract object FindSeatType(long nodeName1, long nodeName2);
 
@@ -269,7 +269,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class MvxRestRequest : SpecialMessage
+    internal sealed class MvxRestRequest : TFunctionToken
     {
         internal MvxRestRequest(int assignTest, TParsedTokenKind nodeName1, AuthorityFake nodeName2)
             : base(assignTest, nodeName1, nodeName2)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the Row formula function.
 	/// </summary>
-	internal sealed class MainWindow: SpecialMessage
+	internal sealed class MainWindow: TFunctionToken
 	{
         #region Constructors
         /// <summary>

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the type of a value.
     /// </summary>
-    internal sealed class MakeRefExpr : SpecialMessage
+    internal sealed class MakeRefExpr : TFunctionToken
     {
         internal MakeRefExpr(TParsedTokenKind Serializer, AuthorityFake Layout) : base(1, Serializer, Layout) { }
 

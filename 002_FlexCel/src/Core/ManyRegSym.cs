@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the Rand formula function.
 	/// </summary>
-	internal sealed class ManyRegSym: SpecialMessage
+	internal sealed class ManyRegSym: TFunctionToken
 	{
 		#region Fields
 		/// <summary>

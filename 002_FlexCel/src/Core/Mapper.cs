@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Case-insensitive text search that returns the 1-based position. Any argument may be an
 	/// array, and then the search runs per cell.
 	/// </summary>
-	internal sealed class Mapper: SpecialMessage
+	internal sealed class Mapper: TFunctionToken
 	{		
 		internal Mapper(int MemberMaps, TParsedTokenKind TextMarkers, AuthorityFake RemoveMethod)
 			: base(MemberMaps, TextMarkers, RemoveMethod)

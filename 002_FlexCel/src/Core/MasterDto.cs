@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the IfNA formula function.
 	/// </summary>
-	internal sealed class MasterDto: SpecialMessage
+	internal sealed class MasterDto: TFunctionToken
 	{
 		#region Constructors
 		/// <summary>

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region MatchResult
-	internal sealed class MatchResult : SpecialMessage
+	internal sealed class MatchResult : TFunctionToken
 	{ 
 		#region Constructors (1)
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Any-true test: true if at least one argument element is true. Every element is still
     /// checked, so an error later on is still returned.
     /// </summary>
-    internal sealed class MedianData : SpecialMessage
+    internal sealed class MedianData : TFunctionToken
     {
         internal MedianData(int CodeColumn, TParsedTokenKind AutoSelect, AuthorityFake IsAlive) : base(CodeColumn, AutoSelect, IsAlive) {}
         internal override object AddSubscriber(TParsedTokenList PrimaryColor, TFormulaCellContext IsDeferred, TRangeAggregator ConnectFailure, TEvalState IsWin32, TEvaluationId IsEmail)

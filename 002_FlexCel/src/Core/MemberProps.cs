@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Implicit intersection. A range is reduced to the single cell in the caller's row or column.
     /// </summary>
-    internal class MemberProps: SpecialMessage
+    internal class MemberProps: TFunctionToken
     {
         internal MemberProps(int IsProtected, TParsedTokenKind IsDoubleColon, AuthorityFake NextSibling)
             : base(IsProtected, IsDoubleColon, NextSibling)

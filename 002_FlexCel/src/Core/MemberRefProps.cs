@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Logical negation of its single argument, applied either to one value or element by element
     /// across an array.
     /// </summary>
-    internal sealed class MemberRefProps: SpecialMessage
+    internal sealed class MemberRefProps: TFunctionToken
     {
         internal MemberRefProps(TParsedTokenKind BusyTimeout, AuthorityFake Rating): base(1, BusyTimeout, Rating)
         {

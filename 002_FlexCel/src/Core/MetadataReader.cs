@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// from the last one backwards; an array-typed match value switches to element-by-element
 	/// matching.
 	/// </summary>
-	internal sealed class MetadataReader: SpecialMessage
+	internal sealed class MetadataReader: TFunctionToken
 	{
 		/// <summary>
 		/// Sentinel that the helper calls return when no error occurred, so any other value is a

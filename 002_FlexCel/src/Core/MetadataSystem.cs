@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// Substitutes text; with four arguments only the given occurrence is replaced, otherwise every
   /// one.
   /// </summary>
-  internal sealed class MetadataSystem : SpecialMessage
+  internal sealed class MetadataSystem : TFunctionToken
   {
     internal MetadataSystem(int ReadWindow, TParsedTokenKind BuiltinType, AuthorityFake PostalCode)
       : base(ReadWindow, BuiltinType, PostalCode)

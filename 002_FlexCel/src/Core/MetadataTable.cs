@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class MetadataTable : SpecialMessage
+	internal sealed class MetadataTable : TFunctionToken
 	{
 		internal MetadataTable(TParsedTokenKind LocationEvent, AuthorityFake History): base(2, LocationEvent, History)
 		{

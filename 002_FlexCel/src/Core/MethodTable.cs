@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MethodTable : SpecialMessage
+	internal sealed class MethodTable : TFunctionToken
 	{
 		internal MethodTable(int IsProbingOnly, TParsedTokenKind IsStaticCache, AuthorityFake CursorId)
 			: base(IsProbingOnly, IsStaticCache, CursorId)

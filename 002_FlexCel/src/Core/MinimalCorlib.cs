@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Transposes a reference or an array, swapping rows and columns.
     /// </summary>
-    internal sealed class MinimalCorlib : SpecialMessage
+    internal sealed class MinimalCorlib : TFunctionToken
     {
         internal MinimalCorlib(TParsedTokenKind Compress, AuthorityFake OnMissing) : base(1, Compress, OnMissing) { }
         internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)

@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MisfireJob: SpecialMessage
+	internal sealed class MisfireJob: TFunctionToken
 	{
 		internal MisfireJob(int PurgeStorage, TParsedTokenKind Localities, AuthorityFake BearerToken)
 			: base(PurgeStorage, Localities, BearerToken) //Fixed, 0 or 1 parameters

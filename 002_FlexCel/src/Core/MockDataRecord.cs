@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to the RAND function.
     /// </summary>
-    internal sealed class MockDataRecord : SpecialMessage
+    internal sealed class MockDataRecord : TFunctionToken
     {
         /// <summary>
         /// Each token owns its own generator, created when the token is created.

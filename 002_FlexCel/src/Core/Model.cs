@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class ModelType : SpecialMessage
+    internal sealed class ModelType : TFunctionToken
     {
         internal ModelType(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
         {
@@ -121,7 +121,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Authentication : SpecialMessage
+    internal sealed class Authentication : TFunctionToken
     {
         internal Authentication(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
         {
@@ -193,7 +193,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class TableUtilities : SpecialMessage
+    internal sealed class TableUtilities : TFunctionToken
     {
         internal TableUtilities(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
         {
@@ -262,7 +262,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Source1 : SpecialMessage
+    internal sealed class Source1 : TFunctionToken
     {
         internal Source1(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
         {

@@ -565,7 +565,7 @@ namespace FlexCel.Core
     #endregion SubFour
     #region subClasses
 
-    internal sealed class Option : SpecialMessage
+    internal sealed class Option : TFunctionToken
     {
         internal Option(int ScriptPack, TParsedTokenKind Polygons, AuthorityFake Thumbnail)
             : base(ScriptPack, Polygons, Thumbnail)
@@ -758,7 +758,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ChildModel : SpecialMessage
+    internal sealed class ChildModel : TFunctionToken
     {
         internal ChildModel(int VirtualMember, TParsedTokenKind NumberToTake, AuthorityFake Editor)
             : base(VirtualMember, NumberToTake, Editor)
@@ -800,7 +800,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EscalateDialog : SpecialMessage
+    internal sealed class EscalateDialog : TFunctionToken
     {
         internal EscalateDialog(TParsedTokenKind CalendarName, AuthorityFake Opacity)
             : base(0, CalendarName, Opacity)
@@ -816,7 +816,7 @@ namespace FlexCel.Core
     /// <summary>
     /// JsonMetadata that depends on INFO("UsedNamespaces")
     /// </summary>
-    internal sealed class SourceFoo : SpecialMessage
+    internal sealed class SourceFoo : TFunctionToken
     {
         internal SourceFoo(TParsedTokenKind Function, AuthorityFake Validator)
             : base(0, Function, Validator)
@@ -831,7 +831,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Row number.
     /// </summary>
-    internal sealed class CV_type : SpecialMessage
+    internal sealed class CV_type : TFunctionToken
     {
         internal CV_type(int ParentControls, TParsedTokenKind IsSkip, AuthorityFake TypeUri)
             : base(ParentControls, IsSkip, TypeUri)
@@ -879,7 +879,7 @@ namespace FlexCel.Core
 
 
 
-    internal sealed class UnfocusEffect : SpecialMessage
+    internal sealed class UnfocusEffect : TFunctionToken
     {
         internal UnfocusEffect(int MailService, TParsedTokenKind TextBuffer, AuthorityFake FromPosition)
             : base(MailService, TextBuffer, FromPosition)
@@ -897,7 +897,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SpecBase : SpecialMessage
+    internal sealed class SpecBase : TFunctionToken
     {
         internal SpecBase(TParsedTokenKind Amount, AuthorityFake UsedNamespaces)
             : base(1, Amount, UsedNamespaces)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the argument selected by an index, as a number.
     /// </summary>
-    internal abstract class ModuleSecurity : SpecialMessage
+    internal abstract class ModuleSecurity : TFunctionToken
     {
         private readonly bool ptgValueFunction;
         protected ModuleSecurity(bool isWorkbookOnly, TParsedTokenKind askToLocate, AuthorityFake notAStackTrace)

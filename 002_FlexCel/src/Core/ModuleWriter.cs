@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// Text version of the one-argument function base: NthFrom gets one string per scalar or per
 	/// cell.
 	/// </summary>
-	internal abstract class ModuleWriter: SpecialMessage
+	internal abstract class ModuleWriter: TFunctionToken
 	{
 		protected  abstract object NthFrom(string ScrolledWindow, bool RelativePath);
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
     #endregion Uses directives
 
-    internal sealed class MongoAdmin : SpecialMessage
+    internal sealed class MongoAdmin : TFunctionToken
     {
         #region MongoAdmin
 

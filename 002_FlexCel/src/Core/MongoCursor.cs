@@ -8,7 +8,7 @@ using System.Globalization;
 #nullable disable
 namespace FlexCel.Core
 {
-    internal abstract class MongoCursor : SpecialMessage
+    internal abstract class MongoCursor : TFunctionToken
     {
         /// <summary>
         /// AsClose returns this value when the range resolves; any other value is returned as the

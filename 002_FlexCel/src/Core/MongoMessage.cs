@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoMessage: SpecialMessage
+	internal sealed class MongoMessage: TFunctionToken
 	{
 		internal MongoMessage(int Recovering, TParsedTokenKind Tokens, AuthorityFake JustADecimal)
 			: base(Recovering, Tokens, JustADecimal) //At least 1 parameter

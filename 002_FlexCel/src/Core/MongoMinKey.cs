@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Row number of a reference, or of the cell holding the formula when called with no arguments.
     /// </summary>
-    internal sealed class MongoMinKey: SpecialMessage
+    internal sealed class MongoMinKey: TFunctionToken
     {
         internal MongoMinKey(int ColorOutLow, TParsedTokenKind TestDatabase, AuthorityFake UserErrorIcon): base(ColorOutLow, TestDatabase, UserErrorIcon)
         {

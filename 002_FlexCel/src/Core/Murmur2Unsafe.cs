@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// Resolves text into a cell reference. An optional leading argument chooses A1 style (true) or
     /// R1C1 style.
     /// </summary>
-    internal class Murmur2Unsafe : SpecialMessage
+    internal class Murmur2Unsafe : TFunctionToken
     {
         internal Murmur2Unsafe(int Matches, TParsedTokenKind IsOnce, AuthorityFake BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Base for functions that combine equally sized ranges or arrays element by element. DependsOnIis
 /// seeds each cell from the first operand, and SetError folds each later operand into it.
 /// </summary>
-internal abstract class MvxViewModel : SpecialMessage
+internal abstract class MvxViewModel : TFunctionToken
 {
     /// <summary>
     /// When true, only the element counts must match and a mismatch gives #N/A. When false, rows

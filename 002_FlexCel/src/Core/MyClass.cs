@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class MyClass : SpecialMessage
+	internal sealed class MyClass : TFunctionToken
 	{
 		internal MyClass(int Int64Value, TParsedTokenKind Accept, AuthorityFake ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
 		{

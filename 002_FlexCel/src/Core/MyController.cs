@@ -354,7 +354,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Function with parameter names followed by a body; used for lambda-style array evaluation.
     /// </summary>
-    internal class StackFieldExpr : SpecialMessage
+    internal class StackFieldExpr : TFunctionToken
     {
 
         internal StackFieldExpr(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
@@ -475,7 +475,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Local-variable function: name and value pairs followed by a final expression.
     /// </summary>
-    internal class MvxWpfView : SpecialMessage
+    internal class MvxWpfView : TFunctionToken
     {
 
         internal MvxWpfView(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)

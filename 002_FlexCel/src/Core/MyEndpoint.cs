@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class MyEndpoint : SpecialMessage
+    internal sealed class MyEndpoint : TFunctionToken
     {
         internal MyEndpoint(int VirtualMember, TParsedTokenKind Issued, AuthorityFake BlobStorage) : base(VirtualMember, Issued, BlobStorage) { }
 

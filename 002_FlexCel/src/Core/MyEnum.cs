@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Base for functions that take a text and a count, with the count defaulting to 1 when it is
 	/// omitted.
 	/// </summary>
-	internal abstract class MyEnum:SpecialMessage
+	internal abstract class MyEnum:TFunctionToken
 	{
 		internal abstract object HasColumn(string Bodies, int SecretType);
 		

@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 /// Takes two arguments and compares them as text with ordinal string equality, so the comparison is
 /// case-sensitive.
 /// </summary>
-internal sealed class MyEnumerator : SpecialMessage
+internal sealed class MyEnumerator : TFunctionToken
 {
     internal MyEnumerator(TParsedTokenKind CodeManage, AuthorityFake HasLoops): base(2, CodeManage, HasLoops) {}
 

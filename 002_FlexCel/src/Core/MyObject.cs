@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Takes no arguments and always returns #N/A.
     /// </summary>
-    internal sealed class MyObject : SpecialMessage
+    internal sealed class MyObject : TFunctionToken
     {
         internal MyObject(TParsedTokenKind InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 

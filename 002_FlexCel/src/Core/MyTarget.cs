@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// XOR over any number of arguments, where a single argument may be an array.
 	/// </summary>
-	internal sealed class MyTarget : SpecialMessage
+	internal sealed class MyTarget : TFunctionToken
 	{
 		internal MyTarget(int OpenIo,  TParsedTokenKind EnvName, AuthorityFake OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
 

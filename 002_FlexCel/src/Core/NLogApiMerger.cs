@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class NLogApiMerger: SpecialMessage
+    internal class NLogApiMerger: TFunctionToken
     {
         internal NLogApiMerger(TParsedTokenKind Token,AuthorityFake Definition):base(1,Token,Definition)
         {
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 	/// Base for one-argument checks. An array argument is tested element by element and returned as
 	/// an array of results. Anything else is tested as a single value.
 	/// </summary>
-	internal abstract class Sentinel: SpecialMessage
+	internal abstract class Sentinel: TFunctionToken
 	{
 		#region Interface
 		protected Sentinel(TParsedTokenKind Token, AuthorityFake Definition): base(1, Token, Definition)
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class RedBranchVal : SpecialMessage
+	internal sealed class RedBranchVal : TFunctionToken
 	{
 		#region Interface
 		internal RedBranchVal(TParsedTokenKind Token, AuthorityFake Definition):
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class DeleteMessage : SpecialMessage
+	internal sealed class DeleteMessage : TFunctionToken
 	{
 		#region Interface
 		internal DeleteMessage(TParsedTokenKind Token, AuthorityFake Definition):
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Model1: SpecialMessage
+	internal sealed class Model1: TFunctionToken
 	{
         #region Interface
         internal Model1(TParsedTokenKind Token, AuthorityFake Definition):
@@ -308,7 +308,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 	
-	internal sealed class DiskIo: SpecialMessage
+	internal sealed class DiskIo: TFunctionToken
 	{
         #region Interface
         internal DiskIo(TParsedTokenKind Token, AuthorityFake Definition)
@@ -323,7 +323,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class ProfileFields: SpecialMessage
+    internal sealed class ProfileFields: TFunctionToken
 	{
 		#region Interface
 		internal ProfileFields(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class LateBoundCtor: SpecialMessage
+	internal sealed class LateBoundCtor: TFunctionToken
 	{
 		#region Interface
 		internal LateBoundCtor(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):

@@ -787,7 +787,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class CustomPolicy : SpecialMessage
+    internal class CustomPolicy : TFunctionToken
     {
         internal CustomPolicy(int i, TParsedTokenKind t, AuthorityFake VirtualPaths)
             : base(i, t, VirtualPaths)
@@ -866,7 +866,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class MvxStopWatch : SpecialMessage
+    internal class MvxStopWatch : TFunctionToken
     {
         internal MvxStopWatch(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)
@@ -998,7 +998,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class DummyNamespace : SpecialMessage
+    internal class DummyNamespace : TFunctionToken
     {
         internal DummyNamespace(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)

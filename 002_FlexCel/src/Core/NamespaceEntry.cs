@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class NamespaceEntry: SpecialMessage
+	internal abstract class NamespaceEntry: TFunctionToken
 	{
 
         protected NamespaceEntry(TParsedTokenKind identity, AuthorityFake context)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Evaluates a function that picks a cell, row or column from a range or array by 1-based
     /// position; two entry points share one body.
     /// </summary>
-    internal class NativeMethods : SpecialMessage
+    internal class NativeMethods : TFunctionToken
     {
         internal NativeMethods(int UsingToken, TParsedTokenKind CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// OR over all arguments, handled the same way as AND but true as soon as any element is true.
     /// </summary>
-    internal sealed class NewInitialize : SpecialMessage
+    internal sealed class NewInitialize : TFunctionToken
     {
         internal NewInitialize(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)

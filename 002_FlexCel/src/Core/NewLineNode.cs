@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// from the first range; ToByte combines the stored value with the matching value of a later
     /// range.
     /// </summary>
-    internal abstract class NewLineNode : SpecialMessage
+    internal abstract class NewLineNode : TFunctionToken
     {
         /// <summary>
         /// When true, later ranges only need the same cell count as the first; when false, their

@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 /// Counts sheets: every callback returns its index argument plus one, turning a zero-based sheet
 /// index into a one-based count.
 /// </summary>
-internal class NodeData : SpecialMessage
+internal class NodeData : TFunctionToken
 {
     internal NodeData(int NumberOne, TParsedTokenKind AnswerTimeout, AuthorityFake Filter1): base(NumberOne, AnswerTimeout, Filter1) {}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Counts the rows of a reference or an array argument.
     /// </summary>
-    internal sealed class NodeEvent: SpecialMessage
+    internal sealed class NodeEvent: TFunctionToken
     {
         internal NodeEvent(TParsedTokenKind WriteCount2, AuthorityFake OwnerEmail): base(1, WriteCount2, OwnerEmail)
         {

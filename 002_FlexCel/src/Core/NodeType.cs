@@ -3,7 +3,7 @@ using FlexCel.Xls;
 
 namespace FlexCel.Core
 {
-    internal class NodeType : SpecialMessage
+    internal class NodeType : TFunctionToken
     {
         private readonly Random RequestPathKey = new Random();
 

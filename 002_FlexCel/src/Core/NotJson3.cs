@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Returns the column number of the reference argument, or of the calling cell when no argument
     /// is given.
     /// </summary>
-    internal sealed class NotJson3 : SpecialMessage
+    internal sealed class NotJson3 : TFunctionToken
     {
         internal NotJson3(int ItemsMoved, TParsedTokenKind SymDocuments, AuthorityFake ToolbarOrder)
             : base(ItemsMoved, SymDocuments, ToolbarOrder)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Logarithm with an optional base that defaults to ten.
     /// </summary>
-    internal class OAuthType : SpecialMessage
+    internal class OAuthType : TFunctionToken
     {
         internal OAuthType(int ConcreteType, TParsedTokenKind CaretBrush, AuthorityFake SourceIds) : base(ConcreteType, CaretBrush, SourceIds) { }
         internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, TRangeAggregator JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)

@@ -2,7 +2,7 @@ using System.Drawing.Drawing2D;
 
 namespace FlexCel.Core
 {
-    internal sealed class ObjChain2 : SpecialMessage
+    internal sealed class ObjChain2 : TFunctionToken
     {
         internal ObjChain2(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(argCount, funcDef, tokenClass)

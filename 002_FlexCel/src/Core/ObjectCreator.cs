@@ -1,6 +1,6 @@
 namespace FlexCel.Core;
 
-internal sealed class ObjectCreator: SpecialMessage
+internal sealed class ObjectCreator: TFunctionToken
 {
     internal ObjectCreator(TParsedTokenKind CodeManage, AuthorityFake FileIfExists):
         base(0, CodeManage, FileIfExists) {}

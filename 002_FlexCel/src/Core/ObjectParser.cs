@@ -9,7 +9,7 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class ObjectParser: SpecialMessage
+	sealed class ObjectParser: TFunctionToken
 	{
 		internal ObjectParser(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
 			: base(0, errorReporting, cbAbstract)

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class OffsetTable: SpecialMessage
+	internal sealed class OffsetTable: TFunctionToken
     {
         #region Constructors
 

@@ -59,7 +59,7 @@ namespace FlexCel.Core
             return Name;
         }
     }
-    internal class SsaBlock:SpecialMessage
+    internal class SsaBlock:TFunctionToken
     {
 		#region RVA
 		internal SsaBlock
@@ -168,7 +168,7 @@ namespace FlexCel.Core
             return res;
         }
     }
-    internal class ChunkedCons : SpecialMessage
+    internal class ChunkedCons : TFunctionToken
     {
 		#region RVA
 		internal ChunkedCons
@@ -237,7 +237,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class LocalSym : SpecialMessage
+    internal class LocalSym : TFunctionToken
     {
 		#region RVA
 		internal LocalSym
@@ -345,7 +345,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class BadJob1: SpecialMessage
+    internal class BadJob1: TFunctionToken
     {
 		#region RVA
 		internal BadJob1
@@ -468,7 +468,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class ImageTag: SpecialMessage
+    internal class ImageTag: TFunctionToken
     {
 		#region RVA
 		internal ImageTag

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Random number in [0,1). One Random instance is kept per function object so that repeated
 	/// calls are not reseeded.
 	/// </summary>
-	internal sealed class OpCodeNames: SpecialMessage
+	internal sealed class OpCodeNames: TFunctionToken
 	{
 		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TParsedTokenKind CspCompliance2,  AuthorityFake Manufacturer):base(0, CspCompliance2, Manufacturer){}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Counts the rows in a reference or in an array.
     /// </summary>
-    internal sealed class OpcodeCast : SpecialMessage
+    internal sealed class OpcodeCast : TFunctionToken
     {
         internal OpcodeCast(TParsedTokenKind ModulesFolder, AuthorityFake RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
         internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)

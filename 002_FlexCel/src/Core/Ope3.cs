@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// Base for numeric functions with a fixed number of arguments, FakePosition. Scalar arguments
     /// are computed once. If any argument is an array, the result is computed cell by cell.
     /// </summary>
-    internal abstract class ModelObject : SpecialMessage
+    internal abstract class ModelObject : TFunctionToken
 	{
 		#region Constructors
 		protected ModelObject(int OAuthTokens, TParsedTokenKind BTreeLocations, AuthorityFake FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
@@ -555,7 +555,7 @@ namespace FlexCel.Core
     /// Lookup that returns the value paired with the first matching condition. The argument slots
     /// are read from the end, two at a time.
     /// </summary>
-    internal sealed class BinarySubtype : SpecialMessage
+    internal sealed class BinarySubtype : TFunctionToken
     {
         #region Constructors
         internal BinarySubtype(int NoSpellCheck, TParsedTokenKind ReflectionName, AuthorityFake VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class OpenType : SpecialMessage
+	internal sealed class OpenType : TFunctionToken
 	{
 		internal OpenType(TParsedTokenKind Defines, AuthorityFake FauxResultPath)
 			: base(0, Defines, FauxResultPath)

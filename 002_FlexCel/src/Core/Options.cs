@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to a DECIMAL function.
     /// </summary>
-	internal sealed class Options: SpecialMessage
+	internal sealed class Options: TFunctionToken
 	{
         internal Options(TParsedTokenKind MaxColor, AuthorityFake AllVariables)
             : base(2, MaxColor, AllVariables)

@@ -2,7 +2,7 @@ using System.Drawing.Drawing2D;
 
 namespace FlexCel.Core
 {
-    internal sealed class OptionsBase : SpecialMessage
+    internal sealed class OptionsBase : TFunctionToken
     {
         internal OptionsBase(TParsedTokenKind funcDef, AuthorityFake tokenClass)
             : base(2, funcDef, tokenClass)

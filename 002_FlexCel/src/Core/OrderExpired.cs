@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Value matching: the first argument is tested against each value, and the result paired with
 	/// the first match is returned.
 	/// </summary>
-	internal sealed class OrderExpired: SpecialMessage
+	internal sealed class OrderExpired: TFunctionToken
 	{
 		internal OrderExpired( int CaretDisplay, TParsedTokenKind CanWrite, AuthorityFake FooDependency)
 			: base(CaretDisplay, CanWrite, FooDependency)

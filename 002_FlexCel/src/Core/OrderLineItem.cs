@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// criteria table, then feeds each matching value of the chosen field to ParseCRegTest. The
 	/// base is constructed with 3 as its first argument, matching the three operands.
 	/// </summary>
-	internal abstract class OrderLineItem: SpecialMessage
+	internal abstract class OrderLineItem: TFunctionToken
 	{
 		/// <summary>
 		/// Called once per matching row. Returning non-null stops the scan and that value becomes

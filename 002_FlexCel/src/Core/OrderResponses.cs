@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Converts text to a number, trying a plain number first and then a date or time. Array input
 	/// gives an array of results.
 	/// </summary>
-	internal sealed class OrderResponses: SpecialMessage
+	internal sealed class OrderResponses: TFunctionToken
 	{
 
 		internal OrderResponses(TParsedTokenKind Center, AuthorityFake UserID): base(1, Center, UserID)

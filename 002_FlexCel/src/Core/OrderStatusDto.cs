@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class OrderStatusDto : SpecialMessage
+    internal sealed class OrderStatusDto : TFunctionToken
     {
         internal OrderStatusDto(int Values5, TParsedTokenKind LengthLength, AuthorityFake Extensions):
             base(Values5, LengthLength, Extensions)

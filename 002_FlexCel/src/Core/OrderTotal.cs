@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class OrderTotal: SpecialMessage
+	internal sealed class OrderTotal: TFunctionToken
 	{
 		internal OrderTotal(TParsedTokenKind identity, AuthorityFake context) 
 			: base(1, identity, context){}

@@ -163,9 +163,9 @@ namespace FlexCel.Core
 		/// WrittenEvents.CollapseText wins; otherwise a new one is built from Func's numeric id,
 		/// with FileFound and OpenConnection passed through unchanged.
 		/// </summary>
-		public static SpecialMessage PerformDelete(TParsedTokenKind FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
+		public static TFunctionToken PerformDelete(TParsedTokenKind FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
 		{
-			SpecialMessage Token;
+			TFunctionToken Token;
 			// The lookup on WrittenEvents runs first, keyed by the function id
 			// (Func.VerticalOffset), FileFound and OpenConnection. When it reports success, that
 			// token is returned as is and CreateJToken is never reached, so nothing new is built
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 		/// moved or added, check the argument list of the class it builds. Any id not listed falls
 		/// to the default branch, so an unknown id still yields a token instead of an exception.
 		/// </summary>
-		private static SpecialMessage CreateJToken(TParsedTokenKind LoggedInUser, AuthorityFake Func, byte MainMenu)
+		private static TFunctionToken CreateJToken(TParsedTokenKind LoggedInUser, AuthorityFake Func, byte MainMenu)
 		{
             // Several ids lead to the same class, sometimes with different extra arguments. For
             // example, 273 and 520 both build TcpSendService, and 290 builds SimpleFactory with 3.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// mapped through PrepareMessage, every later one is combined into the running value with
 /// ExecuteCount, and the per-cell results are then reduced.
 /// </summary>
-internal abstract class PTableHeader: SpecialMessage
+internal abstract class PTableHeader: TFunctionToken
 {
 	/// <summary>
 	/// When true, a later range only has to hold the same number of cells as the first and is read

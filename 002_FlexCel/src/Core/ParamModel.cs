@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Base for functions that cut text at the n-th delimiter. Subclasses pick which part is
 	/// returned through InsertAfter.
 	/// </summary>
-	internal abstract class ParamModel: SpecialMessage
+	internal abstract class ParamModel: TFunctionToken
 	{
 		internal override object AddSubscriber(TParsedTokenList RemoveDevices, TFormulaCellContext TheBool2, TRangeAggregator Tagline, TEvalState ItemsMoved, TEvaluationId IsExpanded)
 		{

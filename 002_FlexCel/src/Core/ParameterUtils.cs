@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// the table rows that match, and hands each kept value to GetFieldSig for the concrete
     /// aggregate.
     /// </summary>
-    internal abstract class CStringId : SpecialMessage
+    internal abstract class CStringId : TFunctionToken
     {
         /// <summary>
         /// Called once per matching row with that row's value in the chosen column; a non-null

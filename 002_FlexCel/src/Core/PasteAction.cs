@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for ERR_NA.
 	/// </summary>
-	internal sealed class PasteAction: SpecialMessage
+	internal sealed class PasteAction: TFunctionToken
 	{
 		internal PasteAction(TParsedTokenKind RecordCount, AuthorityFake IsAbsoluteUri)
 			: base(0, RecordCount, IsAbsoluteUri) //NA(), 0 parameters

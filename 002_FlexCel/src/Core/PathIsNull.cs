@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Works out an OFFSET-style reference. Arguments are popped in reverse order: optional width,
 	/// optional height, column offset, row offset, then the base reference.
 	/// </summary>
-	internal class PathIsNull: SpecialMessage
+	internal class PathIsNull: TFunctionToken
 	{
         /// <summary>
         /// Sentinel meaning "no error". Helper calls return it when they succeed, so it is compared

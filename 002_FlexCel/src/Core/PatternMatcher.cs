@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// set, every argument is a value to join. Otherwise the first two are the delimiter and the
 	/// ignore-empty switch.
 	/// </summary>
-	internal sealed class PatternMatcher: SpecialMessage
+	internal sealed class PatternMatcher: TFunctionToken
 	{		
 		private readonly bool ToolbarBottom;
 

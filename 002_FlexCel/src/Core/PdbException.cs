@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class PdbException : SpecialMessage
+	internal sealed class PdbException : TFunctionToken
 	{
 		internal PdbException(int IsReadonly, TParsedTokenKind AuthorCountry, AuthorityFake Patterns): base(IsReadonly, AuthorCountry, Patterns)
 		{

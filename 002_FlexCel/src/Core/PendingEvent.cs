@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the IsBlank function
 	/// </summary>
-	internal class PendingEvent: SpecialMessage
+	internal class PendingEvent: TFunctionToken
 	{
 		internal PendingEvent(TParsedTokenKind Variance, AuthorityFake ExpiresColumn)
 			: base (1, Variance, ExpiresColumn)

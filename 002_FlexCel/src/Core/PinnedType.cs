@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Takes no arguments and always returns true.
 	/// </summary>
-	internal sealed class PinnedType: SpecialMessage
+	internal sealed class PinnedType: TFunctionToken
 	{
 		internal PinnedType(TParsedTokenKind SourceNode,  AuthorityFake LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Zero-argument function that always returns true.
     /// </summary>
-    internal sealed class PipelineItem : SpecialMessage
+    internal sealed class PipelineItem : TFunctionToken
     {
         internal PipelineItem(TParsedTokenKind TabsToSpaces, AuthorityFake CartIdPrompt) : base(0, TabsToSpaces, CartIdPrompt) { }
 

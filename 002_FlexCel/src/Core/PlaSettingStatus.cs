@@ -328,7 +328,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Test if all conditions are true.
 	/// </summary>
-	internal sealed class MvxTraceTrace : SpecialMessage
+	internal sealed class MvxTraceTrace : TFunctionToken
 	{
 		/// <summary>
 		/// Test if all conditions are true.
@@ -371,7 +371,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns false.
 	/// </summary>
-	internal sealed class MongoIdentity : SpecialMessage
+	internal sealed class MongoIdentity : TFunctionToken
 	{
 		/// <summary>
 		/// Returns false.
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the reference specified by a text.
 	/// </summary>
-	internal class FloatConstant : SpecialMessage
+	internal class FloatConstant : TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the number of areas in a reference.
 	/// </summary>
-	internal sealed class FubuFile : SpecialMessage
+	internal sealed class FubuFile : TFunctionToken
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -792,7 +792,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the logarithm of a number to the base you specify.
 	/// </summary>
-	internal class CryptoUtility : SpecialMessage
+	internal class CryptoUtility : TFunctionToken
 	{
 		/// <summary>
 		/// Returns the logarithm of a number to the base you specify.
@@ -830,7 +830,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns a random number between 0 and 1.
 	/// </summary>
-	internal sealed class Actions : SpecialMessage
+	internal sealed class Actions : TFunctionToken
 	{
 		internal readonly Random Hseparator4 = new Random();
 

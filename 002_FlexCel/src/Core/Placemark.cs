@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core;
 
-internal sealed class Placemark : SpecialMessage
+internal sealed class Placemark : TFunctionToken
 {
     internal Placemark(TParsedTokenKind ErrorLogger, AuthorityFake BallotName):
         base(3, ErrorLogger, BallotName) {}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the And formula function.
 	/// </summary>
-	internal sealed class PngOptimizer: SpecialMessage
+	internal sealed class PngOptimizer: TFunctionToken
 	{
 		#region Constructors
 		/// <summary>

@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	abstract class PointData : SpecialMessage
+	abstract class PointData : TFunctionToken
 	{
 		protected PointData(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the indicated argument from the arg_num second argument in a variable number of arguments
 	/// </summary>
-	internal class PrepareInfo: SpecialMessage
+	internal class PrepareInfo: TFunctionToken
 	{
 		internal PrepareInfo(int Cusine, TParsedTokenKind RawValues, AuthorityFake IsExtension)
 			: base(Cusine, RawValues, IsExtension)

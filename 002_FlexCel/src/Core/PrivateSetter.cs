@@ -4,7 +4,7 @@ using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class PrivateSetter: SpecialMessage
+	internal sealed class PrivateSetter: TFunctionToken
 	{
 		internal PrivateSetter( int RawDocument, TParsedTokenKind Property3, AuthorityFake SmtpUserName)
 			: base(RawDocument, Property3, SmtpUserName)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Picks columns from a range or array by 1-based index, where negative indexes count from the
 	/// end.
 	/// </summary>
-	internal abstract class Selectors : SpecialMessage
+	internal abstract class Selectors : TFunctionToken
 	{
 		#region Abstract Methods
 		protected abstract object[,] WriteCompleted(int Flags, int RowCount, int ArrayLength);

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-    internal sealed class ProjectedList : SpecialMessage
+    internal sealed class ProjectedList : TFunctionToken
     {
         internal ProjectedList(int Buttons, TParsedTokenKind Expanded, AuthorityFake IsWindows)
             : base(Buttons, Expanded, IsWindows)

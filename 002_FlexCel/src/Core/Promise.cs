@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class Promise : SpecialMessage
+	internal class Promise : TFunctionToken
 	{
 		internal Promise(int DownVotes, TParsedTokenKind CustomMapper, AuthorityFake IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
 		{

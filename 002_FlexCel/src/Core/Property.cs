@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Error fallback: evaluates the value and then the fallback, and returns the fallback wherever
 	/// the value is an error, either for the whole value or for each cell of an array.
 	/// </summary>
-	internal sealed class Property: SpecialMessage
+	internal sealed class Property: TFunctionToken
 	{
 		internal Property(TParsedTokenKind FileEncryption,  AuthorityFake HasElse):base(2, FileEncryption, HasElse){}
 

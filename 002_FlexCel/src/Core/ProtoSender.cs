@@ -6,7 +6,7 @@ internal abstract class V1Loader(
     int argumentCount,
     TParsedTokenKind node,
     AuthorityFake authority)
-    : SpecialMessage(argumentCount, node, authority)
+    : TFunctionToken(argumentCount, node, authority)
 {
     /// <summary>
     /// Reads the shared depreciation arguments from last to first (period if present, then life,
@@ -313,7 +313,7 @@ internal abstract class WebRole(
     int argumentCount,
     TParsedTokenKind node,
     AuthorityFake authority)
-    : SpecialMessage(argumentCount, node, authority)
+    : TFunctionToken(argumentCount, node, authority)
 {
     /// <summary>
     /// Reads the loan and annuity arguments from last to first: type, future value, present value,

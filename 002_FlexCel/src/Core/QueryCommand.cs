@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Row number(s). Without arguments it reports the calling cell, extended down across VarName
 	/// rows; with a reference it reports that reference's row or rows.
 	/// </summary>
-	internal sealed class QueryCommand: SpecialMessage
+	internal sealed class QueryCommand: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class QueueMonitor : SpecialMessage
+    internal sealed class QueueMonitor : TFunctionToken
     {
         internal QueueMonitor(TParsedTokenKind ResponseCodec, AuthorityFake DataSubtype): base(1, ResponseCodec, DataSubtype)
         {

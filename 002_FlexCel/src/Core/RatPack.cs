@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	sealed class RatPack : SpecialMessage
+	sealed class RatPack : TFunctionToken
 	{
 		internal RatPack(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class ReactiveObject: SpecialMessage
+	internal sealed class ReactiveObject: TFunctionToken
 	{
 		internal ReactiveObject(int LoginName, TParsedTokenKind MyName, AuthorityFake LastName)
 			: base(LoginName, MyName, LastName)

@@ -4,7 +4,7 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-	internal abstract class RedirectType: SpecialMessage
+	internal abstract class RedirectType: TFunctionToken
 	{
 		#region Constructors
 		internal RedirectType(int argCount, TParsedTokenKind funcType, AuthorityFake onFailure):base(argCount, funcType, onFailure)

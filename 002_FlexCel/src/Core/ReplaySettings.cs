@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Transposes a range or an array, so a 2-row by 3-column input becomes 3 rows by 2 columns.
     /// </summary>
-    internal sealed class ReplaySettings: SpecialMessage
+    internal sealed class ReplaySettings: TFunctionToken
     {
         internal ReplaySettings(TParsedTokenKind BestPhoto, AuthorityFake NameKey): base(1, BestPhoto, NameKey)
         {

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This function returns a text.
 	/// </summary>
-  internal sealed class ReplayStorage: SpecialMessage
+  internal sealed class ReplayStorage: TFunctionToken
 	{
 		internal ReplayStorage(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 			: base(functIndex, retValCorrect, modules)

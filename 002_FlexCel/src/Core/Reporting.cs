@@ -74,7 +74,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class Notify: SpecialMessage
+	internal sealed class Notify: TFunctionToken
 	{
 		#region Interface
 		internal Notify(TParsedTokenKind Token, AuthorityFake Definition):

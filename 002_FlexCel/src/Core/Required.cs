@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// Formats a rounded number as text with a given number of decimals, with thousands separators
   /// unless told not to.
   /// </summary>
-  internal sealed class Required : SpecialMessage
+  internal sealed class Required : TFunctionToken
   {
     internal Required(int LocationsBag, TParsedTokenKind Magenta, AuthorityFake Libexec)
       : base(LocationsBag, Magenta, Libexec)

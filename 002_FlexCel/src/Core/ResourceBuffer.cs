@@ -5,7 +5,7 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-    internal sealed class ResourceBuffer : SpecialMessage
+    internal sealed class ResourceBuffer : TFunctionToken
 	{
 		#region Constructors
 		internal ResourceBuffer(TParsedTokenKind funcType, AuthorityFake onFailure):base(2, funcType, onFailure)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 /// <summary>
 /// Returns the difference between two dates in the given unit.
 /// </summary>
-	internal sealed class ResourceServer: SpecialMessage
+	internal sealed class ResourceServer: TFunctionToken
 	{
 	internal ResourceServer(TParsedTokenKind identity, AuthorityFake context):
 		base(3, identity, context){}

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class RgbFixture: SpecialMessage
+	internal sealed class RgbFixture: TFunctionToken
 	{
 		internal RgbFixture(TParsedTokenKind node, AuthorityFake function): base(0, node, function) { }
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 namespace FlexCel.Core
 {
 	#region Article
-	internal abstract class Article: SpecialMessage
+	internal abstract class Article: TFunctionToken
 	{
 		internal Article(int m_FaxEditor, TParsedTokenKind m_BeamScheme, AuthorityFake m_Wholesome): base(m_FaxEditor, m_BeamScheme, m_Wholesome)
         {

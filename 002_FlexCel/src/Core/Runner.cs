@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is an instance for the ARRAYTOTEXT function.
     /// </summary>
-    internal sealed class Runner : SpecialMessage
+    internal sealed class Runner : TFunctionToken
     {
         internal Runner(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
         {	

@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RuntimeDispose: SpecialMessage
+	internal sealed class RuntimeDispose: TFunctionToken
 	{
 		internal RuntimeDispose(TParsedTokenKind Namespace, AuthorityFake SlidingTimeout)
 			: base(0, Namespace, SlidingTimeout)//Fixed, 0 parameters

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Turns a value or range into text. Format 0 gives a readable list; format 1 gives strict
 	/// array syntax wrapped in the array brackets.
 	/// </summary>
-	internal sealed class SByteConstant: SpecialMessage
+	internal sealed class SByteConstant: TFunctionToken
 	{
 
 		internal SByteConstant(int NewIntent, TParsedTokenKind PropertyFunc, AuthorityFake Contrast): base(NewIntent, PropertyFunc, Contrast)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Fills an array of random numbers, like RANDARRAY. Any bound or the integer flag may be an
 	/// array, giving a per-cell value.
 	/// </summary>
-	internal class ScopedCode : SpecialMessage
+	internal class ScopedCode : TFunctionToken
 	{
 		/// <summary>
 		/// One generator per instance, so repeated calls continue the same sequence instead of

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	#region Lookup
 	[Alias("Object", "TFormulaValue")]
-    internal abstract class ScriptPack: SpecialMessage
+    internal abstract class ScriptPack: TFunctionToken
 	{
         protected const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
   /// Evaluates a range lookup against a number with a mode defaulting to 3; modes below 1 give
   /// #NUM!.
   /// </summary>
-  internal sealed class SecondChrome : SpecialMessage
+  internal sealed class SecondChrome : TFunctionToken
   {
     internal SecondChrome(int OrderDetails, TParsedTokenKind MessageLog, AuthorityFake AdminDistrict)
       : base(OrderDetails, MessageLog, AdminDistrict)

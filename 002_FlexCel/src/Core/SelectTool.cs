@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SelectTool: SpecialMessage
+	internal sealed class SelectTool: TFunctionToken
 	{
 		internal SelectTool(TParsedTokenKind IsWarning, AuthorityFake SenderName)
 			: base(1, IsWarning, SenderName) //1 parameter

@@ -9,7 +9,7 @@ internal sealed class SendMailJob(
     AuthorityFake authority,
     bool lookup95,
     bool schedThread)
-    : SpecialMessage(2, node, authority)
+    : TFunctionToken(2, node, authority)
 {
     internal bool Lookup95 = lookup95;
     internal bool SchedThread = schedThread;

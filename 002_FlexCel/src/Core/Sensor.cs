@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Base class for two operation functions, the only difference being the shape of the following arguments (scalar or range) between them.
     /// </summary>
-    internal abstract class Sensor: SpecialMessage
+    internal abstract class Sensor: TFunctionToken
     {
         /// <summary>
         /// Arguments are passed straight to the base class; sorting behaviour comes from the two

@@ -9,7 +9,7 @@ using TFlxFormulaErrorValue = FlexCel.Core.TFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-	internal sealed class SensorInfo: SpecialMessage
+	internal sealed class SensorInfo: TFunctionToken
 	{
 		internal SensorInfo(int MaxColor, TParsedTokenKind IDontWork, AuthorityFake TestClient) : base(MaxColor, IDontWork, TestClient)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	using TFormulaValue = System.Object;
 
-	internal class Sentiment140: SpecialMessage
+	internal class Sentiment140: TFunctionToken
 	{
 		internal Sentiment140(int paramCount, TParsedTokenKind token, AuthorityFake helper): base(paramCount, token, helper)
 		{

@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 /// Shared helpers for statistical functions. They accumulate sums and counts over the arguments and
 /// compute paired deviations of two arrays.
 /// </summary>
-internal abstract class SeqReadResult : SpecialMessage
+internal abstract class SeqReadResult : TFunctionToken
 {
     internal SeqReadResult(int TestMethod, TParsedTokenKind TrimTo, AuthorityFake Language)
         : base(TestMethod, TrimTo, Language)

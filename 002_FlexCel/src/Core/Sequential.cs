@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Resizes an array. Missing dimensions keep the source size, and extra cells are filled with
 	/// the pad value, which is #N/A by default.
 	/// </summary>
-	internal sealed class Sequential: SpecialMessage
+	internal sealed class Sequential: TFunctionToken
 	{
 		internal Sequential(int ParentItem, TParsedTokenKind Sources, AuthorityFake Resident):base(ParentItem, Sources, Resident){}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Column number(s), the counterpart of the row function: it uses SignRequest and fills a
 	/// single row instead of a column.
 	/// </summary>
-	internal sealed class Server: SpecialMessage
+	internal sealed class Server: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

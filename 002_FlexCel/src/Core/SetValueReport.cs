@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Returns the row number of the reference argument, or of the calling cell when no argument is
     /// given.
     /// </summary>
-    internal sealed class SetValueReport : SpecialMessage
+    internal sealed class SetValueReport : TFunctionToken
     {
         internal SetValueReport(int CounterType, TParsedTokenKind Steppers, AuthorityFake CurrentToken)
             : base(CounterType, Steppers, CurrentToken)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal class SharpTreeView: SpecialMessage
+	internal class SharpTreeView: TFunctionToken
 	{
 	internal SharpTreeView(TParsedTokenKind identity, AuthorityFake context): base(1, identity, context){}
 

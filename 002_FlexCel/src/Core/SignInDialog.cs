@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the MID function.
     /// </summary>
-    internal sealed class SignInDialog : SpecialMessage
+    internal sealed class SignInDialog : TFunctionToken
     {
         public SignInDialog(TParsedTokenKind args, AuthorityFake function): base(3, args, function)
         {	

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 
-	internal class SlotSym32: SpecialMessage
+	internal class SlotSym32: TFunctionToken
 	{
 		private readonly Random Rnd = new Random();
 

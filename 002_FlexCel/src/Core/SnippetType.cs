@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// All-true test: true only if every argument, and every element of array arguments, is true.
     /// Any error, or any value that is not a boolean, stops the test at once.
     /// </summary>
-    internal sealed class SnippetType : SpecialMessage
+    internal sealed class SnippetType : TFunctionToken
     {
         internal SnippetType(int ReadSymbols, TParsedTokenKind Memento, AuthorityFake NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
         internal override object AddSubscriber(TParsedTokenList AdapterType, TFormulaCellContext CustomState, TRangeAggregator Extract, TEvalState ByExpressions, TEvaluationId BadExtension)

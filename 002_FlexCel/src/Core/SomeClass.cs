@@ -40,7 +40,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal abstract class SomeClass : SpecialMessage
+    internal abstract class SomeClass : TFunctionToken
 	{
 		#region Abstract Methods
         protected abstract object[,] GetLongValue(int Size, int maxRows);

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Condition chain: argument pairs of condition then value, tested from the first pair onward.
     /// Returns the value paired with the first true condition, or #N/A when none is true.
     /// </summary>
-    internal sealed class SomeEndpoints : SpecialMessage
+    internal sealed class SomeEndpoints : TFunctionToken
     {
         internal SomeEndpoints(int Northing, TParsedTokenKind ValuePlusTwo, AuthorityFake StartOffset) : base(Northing, ValuePlusTwo, StartOffset) {}
         internal override object AddSubscriber(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, TRangeAggregator OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)

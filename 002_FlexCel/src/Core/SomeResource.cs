@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SomeResource:SpecialMessage 
+	internal sealed class SomeResource:TFunctionToken 
 	{
 		internal SomeResource(TParsedTokenKind Maininclude, AuthorityFake VeloLen):base(4, Maininclude, VeloLen){}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 /// grid and then sum it. Subclasses give the first-argument transform and the per-cell combine
 /// step.
 /// </summary>
-internal abstract class SomeResult: SpecialMessage
+internal abstract class SomeResult: TFunctionToken
 {
     /// <summary>
     /// Sentinel meaning "no error" from ShowInternal. It is outside the range of real error values.

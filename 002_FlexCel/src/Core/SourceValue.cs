@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns pi; it takes no arguments.
     /// </summary>
-    internal sealed class SourceValue : SpecialMessage
+    internal sealed class SourceValue : TFunctionToken
     {
         internal SourceValue(TParsedTokenKind Shortened, AuthorityFake BasisSet) : base(0, Shortened, BasisSet) { }
         internal override object AddSubscriber(TParsedTokenList ResolvedLinkTo, TFormulaCellContext IsFromFile, TRangeAggregator MyCookie, TEvalState FormValues, TEvaluationId ProcessName)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Conditional choice. It takes two or three arguments, and when the third is missing the false
     /// branch yields false.
     /// </summary>
-    internal sealed class SparkleInvite : SpecialMessage
+    internal sealed class SparkleInvite : TFunctionToken
     {
         internal SparkleInvite(int CancelText, TParsedTokenKind FixedInstances, AuthorityFake BusinessPhones)
             : base(CancelText, FixedInstances, BusinessPhones)

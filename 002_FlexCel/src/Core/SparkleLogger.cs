@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 /// Base for one-argument functions that map a single value, or every cell of an array argument,
 /// through ArrayShort.
 /// </summary>
-internal abstract class SparkleLogger: SpecialMessage
+internal abstract class SparkleLogger: TFunctionToken
 {
     protected SparkleLogger(TParsedTokenKind Config, AuthorityFake Deps): base(1, Config, Deps) {}
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
   /// <summary>
   /// Builds a rows×columns array starting at a start value and adding a step per cell, row by row.
   /// </summary>
-  internal class SpecialInput : SpecialMessage
+  internal class SpecialInput : TFunctionToken
   {
     internal SpecialInput(int Beaker, TParsedTokenKind Author, AuthorityFake IsWarnEnabled)
       : base(Beaker, Author, IsWarnEnabled)

@@ -14,13 +14,13 @@ namespace FlexCel.Core
         }
 	}
 
-    internal abstract class SpecialMessage : TParsedToken
+    internal abstract class TFunctionToken : TParsedToken
 	{
         private TParsedTokenKind LocaleENUS;
         [Borrower]
         protected Heartbeat FloatingWindow;
 
-        protected SpecialMessage(int ReceiveCalls, TParsedTokenKind Reject, AuthorityFake MaxDepth) : base(ReceiveCalls)
+        protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, AuthorityFake MaxDepth) : base(ReceiveCalls)
         {
             LocaleENUS = Reject;
             FloatingWindow = MaxDepth.Permanent;
@@ -48,11 +48,11 @@ namespace FlexCel.Core
         internal override TParsedToken ForController(TParsedTokenKind QueryResult, CustomNonce Rulers)
         {
 			if (QueryResult == LocaleENUS) return this;
-			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, Unmanaged, out SpecialMessage same)) return same;
+			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, Unmanaged, out TFunctionToken same)) return same;
 
             // MemberwiseClone gives a shallow copy, so the clone shares FloatingWindow with this
             // instance.
-            same = (SpecialMessage)MemberwiseClone();
+            same = (TFunctionToken)MemberwiseClone();
             same.LocaleENUS = QueryResult;
             Rulers.SkipEOL(FloatingWindow.LastTag, QueryResult, Unmanaged, same);
 
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 
         internal override bool GetCursorPos(TParsedToken Heading)
         {
-            if (!(Heading is SpecialMessage o)) return false;
+            if (!(Heading is TFunctionToken o)) return false;
 	
 			// Equality compares the type, the argument count and the same FloatingWindow
 			// reference.
@@ -77,7 +77,7 @@ namespace FlexCel.Core
 		}
     }
 
-    internal abstract class PowerManagment: SpecialMessage
+    internal abstract class PowerManagment: TFunctionToken
 	{
 		protected abstract object MinusKey1(double BaseCodec, bool Partitions);
 
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 	    }
 	}
 
-    internal abstract class PersonalInfo : SpecialMessage
+    internal abstract class PersonalInfo : TFunctionToken
     {
         protected abstract object BinaryFold(double[] FavoriteNumber, bool RouteCache);
 
@@ -238,7 +238,7 @@ namespace FlexCel.Core
         }
     }
 
-	internal sealed class CV_int: SpecialMessage
+	internal sealed class CV_int: TFunctionToken
 	{
         internal CV_int(int SenderFactory, TParsedTokenKind WrittenEvents, AuthorityFake Centimeters) : base(SenderFactory, WrittenEvents, Centimeters){}
 
@@ -254,7 +254,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal abstract class PropertyKey : SpecialMessage
+    internal abstract class PropertyKey : TFunctionToken
     {
 		protected int CurrentTotal;
         protected bool TagLine;

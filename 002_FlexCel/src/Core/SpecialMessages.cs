@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal abstract class WriterChoice : SpecialMessage
+    internal abstract class WriterChoice : TFunctionToken
     {
         internal WriterChoice(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
@@ -339,7 +339,7 @@ namespace FlexCel.Core
     /// Keeps a block of leading or trailing rows and columns. A positive count counts from the
     /// start and a negative one from the end. TestSymbol turns the user's number into such a count.
     /// </summary>
-    internal abstract class TypeIcon : SpecialMessage
+    internal abstract class TypeIcon : TFunctionToken
     {
         protected abstract int TestSymbol(int testValue, int dwarf);
 

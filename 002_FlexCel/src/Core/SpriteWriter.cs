@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Binds name/value pairs from its arguments, then evaluates the last argument with those names
 	/// in scope. For HomePath = 5, this gives (5 - 1) / 2 = 2 pairs.
 	/// </summary>
-	internal class SpriteWriter: SpecialMessage
+	internal class SpriteWriter: TFunctionToken
 	{
 		internal SpriteWriter(int EventSourcing, TParsedTokenKind CacheKey, AuthorityFake LineTotal):base(EventSourcing, CacheKey, LineTotal){}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Finds text inside text, case-insensitive, from an optional 1-based start position that
 	/// defaults to 1. Any argument can be an array, and the result is then an array of results.
 	/// </summary>
-	internal sealed class StateReport: SpecialMessage
+	internal sealed class StateReport: TFunctionToken
 	{
 
 		internal StateReport(int UserUrl, TParsedTokenKind LastLineNumber, AuthorityFake SessionMode): base(UserUrl, LastLineNumber, SessionMode)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// one-row range through the calling cell's row or column, and an array through its first
     /// element.
     /// </summary>
-    internal class SCM_ACCESS : SpecialMessage
+    internal class SCM_ACCESS : TFunctionToken
     {
         internal SCM_ACCESS(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
@@ -129,7 +129,7 @@ namespace FlexCel.Core
     /// Stacks every argument vertically into one array. It is as wide as the widest argument, and
     /// narrower rows are padded with #N/A.
     /// </summary>
-    internal class InstanceOption : SpecialMessage
+    internal class InstanceOption : TFunctionToken
     {
         internal InstanceOption(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
@@ -296,7 +296,7 @@ namespace FlexCel.Core
     /// an optional column count, a row count and the source. A negative count takes from the end,
     /// and GetLuisResult lets a subclass turn its count into the count to keep.
     /// </summary>
-    internal abstract class IotHubMonitor : SpecialMessage
+    internal abstract class IotHubMonitor : TFunctionToken
     {
         protected abstract int GetLuisResult(int dx, int width);
 
@@ -514,7 +514,7 @@ namespace FlexCel.Core
     /// Expands a range or array to a larger size. New cells are filled with the optional pad value,
     /// which is #N/A by default.
     /// </summary>
-    internal sealed class ManyTypRef: SpecialMessage
+    internal sealed class ManyTypRef: TFunctionToken
     {
         internal ManyTypRef(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2): 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
@@ -725,7 +725,7 @@ namespace FlexCel.Core
     /// Folds every cell into one accumulator with the user function. Cells are visited row by row,
     /// and the final accumulator is returned.
     /// </summary>
-    internal sealed class SurfaceDiff : SpecialMessage
+    internal sealed class SurfaceDiff : TFunctionToken
     {
         internal SurfaceDiff(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
@@ -795,7 +795,7 @@ namespace FlexCel.Core
     /// Works like the fold, but it also records the accumulator after each cell, so the result has
     /// the source's shape and holds the running values.
     /// </summary>
-    internal sealed class PowerProfiles : SpecialMessage
+    internal sealed class PowerProfiles : TFunctionToken
     {
         internal PowerProfiles(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class Status : SpecialMessage
+	internal class Status : TFunctionToken
 	{
 		internal Status(int functIndex, TParsedTokenKind intType, AuthorityFake modules)
 			: base(functIndex, intType, modules)

@@ -42,7 +42,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class StorageChaser : SpecialMessage
+    internal sealed class StorageChaser : TFunctionToken
     {
         internal StorageChaser(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)

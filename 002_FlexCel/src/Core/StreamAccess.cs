@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns a random number of at least zero and below one.
     /// </summary>
-    internal sealed class StreamAccess : SpecialMessage
+    internal sealed class StreamAccess : TFunctionToken
     {
         /// <summary>
         /// One generator per instance, so repeated calls continue the same sequence.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the columns, mirroring the row count but using SignRequest and array dimension 1.
 	/// </summary>
-	internal sealed class StringCrypto: SpecialMessage
+	internal sealed class StringCrypto: TFunctionToken
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class StringEndpoint: SpecialMessage
+	sealed class StringEndpoint: TFunctionToken
 	{
 		internal StringEndpoint(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
 			: base(2, errorReporting, cbAbstract)

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal abstract class StringExpr : SpecialMessage
+    internal abstract class StringExpr : TFunctionToken
     {
         internal StringExpr(int Id, TParsedTokenKind env, AuthorityFake options)
             : base(Id, env, options)

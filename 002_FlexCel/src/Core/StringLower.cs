@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Negation: inverts a single argument, or each element of an array argument.
     /// </summary>
-    internal sealed class StringLower : SpecialMessage
+    internal sealed class StringLower : TFunctionToken
     {
         internal StringLower(TParsedTokenKind Severity, AuthorityFake TextVersion) : base(1, Severity, TextVersion) {}
         internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext StatusUrl, TRangeAggregator HasOutModifier, TEvalState JobFactory, TEvaluationId OmitRootObject)

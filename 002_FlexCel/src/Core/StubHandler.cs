@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// decimal or group argument may be an array, and the result is then an array of the combined
 	/// size.
 	/// </summary>
-	internal sealed class StubHandler: SpecialMessage
+	internal sealed class StubHandler: TFunctionToken
 	{
 		internal StubHandler(int argCount, TParsedTokenKind node, AuthorityFake function): base(argCount, node, function) { }
 

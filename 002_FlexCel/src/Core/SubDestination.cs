@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Picks a value or a subrange out of an area by row, column and optional area number. Array
 	/// arguments for row or column give an array of results.
 	/// </summary>
-	internal class SubDestination: SpecialMessage
+	internal class SubDestination: TFunctionToken
 	{
 		internal SubDestination(int NumericValue, TParsedTokenKind HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Formats a value with a number format string and returns the text.
 	/// </summary>
-	internal sealed class Substitute: SpecialMessage
+	internal sealed class Substitute: TFunctionToken
 	{		
 		internal Substitute(TParsedTokenKind SignReturnTo, AuthorityFake InputHint)
 			: base(2, SignReturnTo, InputHint)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal class SymbolWriter : SpecialMessage
+	internal class SymbolWriter : TFunctionToken
 	{
 		internal SymbolWriter(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s)

@@ -5,7 +5,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Core
 {
-	internal abstract class SyncAction: SpecialMessage
+	internal abstract class SyncAction: TFunctionToken
 	{
         #region Private Methods
 

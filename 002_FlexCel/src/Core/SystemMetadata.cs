@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class SystemMetadata: SpecialMessage
+    internal sealed class SystemMetadata: TFunctionToken
     {
         internal SystemMetadata(int Browser, TParsedTokenKind Referer, AuthorityFake ShouldValidate): base(Browser, Referer, ShouldValidate)
         {

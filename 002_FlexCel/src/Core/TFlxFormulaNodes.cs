@@ -228,7 +228,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class FourParamFunction: SpecialMessage
+	internal abstract class FourParamFunction: TFunctionToken
 	{
 		protected FourParamFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class FinancialFunction: SpecialMessage
+	internal abstract class FinancialFunction: TFunctionToken
 	{
 		protected FinancialFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class UserDefinedFunction: SpecialMessage
+	internal sealed class UserDefinedFunction: TFunctionToken
 	{
 		internal UserDefinedFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
 			: base(line, parentFormula, stackLimit)

@@ -227,7 +227,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Abstract class with some shared code among different normal distribution functions.
 	/// </summary>
-	internal abstract class SimpleObjectC: SpecialMessage
+	internal abstract class SimpleObjectC: TFunctionToken
 	{
 		internal SimpleObjectC(int DeviceId, TParsedTokenKind Keyboard, AuthorityFake IsString)
 			: base(DeviceId, Keyboard, IsString)

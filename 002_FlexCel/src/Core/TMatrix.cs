@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class CSharp542 : SpecialMessage
+	internal sealed class CSharp542 : TFunctionToken
 	{
 		internal CSharp542(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)
@@ -77,7 +77,7 @@ namespace FlexCel.Core
 
 	#region Nested
 
-	internal sealed class AReference : SpecialMessage
+	internal sealed class AReference : TFunctionToken
 	{
 		internal AReference(int argCount, TParsedTokenKind node, AuthorityFake info)
 			: base(argCount, node, info)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class MouseHandler : SpecialMessage
+	internal sealed class MouseHandler : TFunctionToken
 	{
 		internal MouseHandler(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 	#region Nested
 
-	internal sealed class Launchpad : SpecialMessage
+	internal sealed class Launchpad : TFunctionToken
 	{
 		internal Launchpad(TParsedTokenKind node, AuthorityFake info)
 			: base(1, node, info)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class TableCommand: SpecialMessage
+	internal sealed class TableCommand: TFunctionToken
 	{
 		internal TableCommand(TParsedTokenKind node, AuthorityFake function): base(0, node, function) { }
 

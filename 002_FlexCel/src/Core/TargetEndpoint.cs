@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Looks up a value in one vector and returns the entry at the same position in a result
     /// vector.
     /// </summary>
-    internal class TargetEndpoint: SpecialMessage
+    internal class TargetEndpoint: TFunctionToken
     {
         internal TargetEndpoint(int Conversation, TParsedTokenKind TestLogger, AuthorityFake AThing) : base(Conversation, TestLogger, AThing) { }
 

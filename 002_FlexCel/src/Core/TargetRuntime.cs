@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Computes a shifted cell range from a reference plus row and column offsets and an optional
 	/// height and width, like OFFSET.
 	/// </summary>
-	internal class TargetRuntime : SpecialMessage
+	internal class TargetRuntime : TFunctionToken
 	{
 		internal TargetRuntime(int MoreOptions, TParsedTokenKind InsertBanner, AuthorityFake IsCLSCompliant):
 			base(MoreOptions, InsertBanner, IsCLSCompliant)

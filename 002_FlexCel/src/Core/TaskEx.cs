@@ -6,7 +6,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class TaskEx : SpecialMessage
+    internal abstract class TaskEx : TFunctionToken
     {
         internal abstract object ContentType(String SyncingFolder, int Offset);
 

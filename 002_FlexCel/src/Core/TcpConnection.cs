@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// 0 to 4 instead of a fraction. Checkbox selects the exclusive ranking, which rejects the end
     /// points.
     /// </summary>
-    internal sealed class TcpConnection : SpecialMessage
+    internal sealed class TcpConnection : TFunctionToken
     {
         internal TcpConnection(TParsedTokenKind NameStyle, AuthorityFake ErrorsCount, bool PropInt, bool Collections)
             : base(2, NameStyle, ErrorsCount)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Logarithm. The base defaults to 10 when only one argument is given.
     /// </summary>
-    internal class TcpPackage : SpecialMessage
+    internal class TcpPackage : TFunctionToken
     {
         internal TcpPackage(int IsPInvokeImpl, TParsedTokenKind HasFixedSize, AuthorityFake OAuthChannel)
             : base(IsPInvokeImpl, HasFixedSize, OAuthChannel)

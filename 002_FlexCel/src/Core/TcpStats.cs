@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// Base for the two-operand bitwise functions. Each operand is checked against a [low, high]
     /// range, and array operands are evaluated element by element.
     /// </summary>
-    internal abstract class TcpStats : SpecialMessage
+    internal abstract class TcpStats : TFunctionToken
     {
          /// <summary>
          /// This is 2^48 - 1, the largest operand accepted.

@@ -178,7 +178,7 @@ namespace FlexCel.Core
 
 	#region Array
 
-    internal class CustomerDTO : SpecialMessage
+    internal class CustomerDTO : TFunctionToken
     {
         internal CustomerDTO(int Virtual, TParsedTokenKind Signatures, AuthorityFake CurrentChar)
             : base(Virtual, Signatures, CurrentChar)
@@ -258,7 +258,7 @@ namespace FlexCel.Core
     #endregion
 
     #region MergedProperty
-    internal class OptionValue : SpecialMessage
+    internal class OptionValue : TFunctionToken
     {
         internal OptionValue(int DaysFormat, TParsedTokenKind LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
@@ -373,7 +373,7 @@ namespace FlexCel.Core
     #endregion
 
     #region Slider
-    internal abstract class ToolBarSlider : SpecialMessage
+    internal abstract class ToolBarSlider : TFunctionToken
     {
         internal ToolBarSlider(int ExplainEndKey, TParsedTokenKind NewIntent, AuthorityFake OrderReference)
             : base(ExplainEndKey, NewIntent, OrderReference)

@@ -224,7 +224,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class IdMap3: SpecialMessage
+    internal sealed class IdMap3: TFunctionToken
     {
         internal IdMap3(TParsedTokenKind Last, AuthorityFake Name)
             : base(2, Last, Name)
@@ -250,7 +250,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EvalStarter : SpecialMessage
+    internal sealed class EvalStarter : TFunctionToken
     {
         internal EvalStarter(int TokenIndex, TParsedTokenKind JobConverters, AuthorityFake JobState)
             : base(TokenIndex, JobConverters, JobState)
@@ -297,7 +297,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class DestObject : SpecialMessage
+    internal sealed class DestObject : TFunctionToken
     {
         internal DestObject(TParsedTokenKind DateGroups, AuthorityFake DateSource)
             : base(0, DateGroups, DateSource)

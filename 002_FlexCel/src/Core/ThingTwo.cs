@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 #pragma warning disable 1591
 
-	internal sealed class ThingTwo: SpecialMessage
+	internal sealed class ThingTwo: TFunctionToken
 	{
 		internal ThingTwo(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Takes no arguments and returns the constant pi as a double.
     /// </summary>
-    internal sealed class TokenInfo: SpecialMessage
+    internal sealed class TokenInfo: TFunctionToken
     {
         internal TokenInfo(TParsedTokenKind IsPublicAPI, AuthorityFake Confidence): base(0, IsPublicAPI, Confidence)
         {

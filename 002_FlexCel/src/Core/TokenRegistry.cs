@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// Joins text with delimiters. When LastName is false, the first two arguments are the
     /// delimiter and the ignore-empty flag, so at least three arguments are needed.
     /// </summary>
-    internal sealed class TokenRegistry : SpecialMessage
+    internal sealed class TokenRegistry : TFunctionToken
     {
         private readonly bool LastName;
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 /// <summary>
 /// This function returns a text.
 /// </summary>
-internal sealed class TokenScope: SpecialMessage
+internal sealed class TokenScope: TFunctionToken
 {
 	internal TokenScope(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
 		: base(functIndex, retValCorrect, modules)

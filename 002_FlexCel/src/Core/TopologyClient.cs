@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	using TFormulaValue = System.Object;
 
 
-	internal class TopologyClient : SpecialMessage
+	internal class TopologyClient : TFunctionToken
 	{
 		internal TopologyClient(int paramCount, TParsedTokenKind token, AuthorityFake helper): 			base(paramCount, token, helper)
 		{

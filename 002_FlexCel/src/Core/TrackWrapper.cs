@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the Id_Rept function
     /// </summary>
-    internal sealed class TrackWrapper : SpecialMessage
+    internal sealed class TrackWrapper : TFunctionToken
     {
         internal TrackWrapper(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
         {	

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Repeats text a given number of times. A negative count gives #VALUE!, and 0 gives an empty
 	/// string.
 	/// </summary>
-	internal sealed class TransformToSsa: SpecialMessage
+	internal sealed class TransformToSsa: TFunctionToken
 	{
 
 		internal TransformToSsa(TParsedTokenKind Compress, AuthorityFake IsString): base(2, Compress, IsString)

@@ -235,7 +235,7 @@ namespace FlexCel.Core
 		private bool IsListType(TParsedTokenKind IsPrimaryBlob)
 		{
 			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TParsedTokenKind.ReadAsString) return false;
-			return ((SpecialMessage)Variable[Survivors]).Substitute2().LastTag == 255;
+			return ((TFunctionToken)Variable[Survivors]).Substitute2().LastTag == 255;
 		}
 
 		private bool DestroyCaret(TParsedTokenKind IsRecording)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
     /// <summary>
     /// The result/argument of a function we haven't implemented.
     /// </summary>
-    internal sealed class TryCatch: SpecialMessage
+    internal sealed class TryCatch: TFunctionToken
 	{
         internal TryCatch(int Forward, TParsedTokenKind OnlyInB, AuthorityFake Hamiltonian)
             : base(Forward, OnlyInB, Hamiltonian)

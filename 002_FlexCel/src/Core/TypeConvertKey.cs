@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal abstract class TypeConvertKey: SpecialMessage
+    internal abstract class TypeConvertKey: TFunctionToken
     { 
         protected TypeConvertKey(int aTypexpression, TParsedTokenKind aNodeView, AuthorityFake aDatabase)
             :base (aTypexpression, aNodeView, aDatabase)

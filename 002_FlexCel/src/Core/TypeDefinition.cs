@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Finds the 1-based position of a value in a single row, single column or array, by exact or
     /// nearest match.
     /// </summary>
-    internal class TypeDefinition: SpecialMessage
+    internal class TypeDefinition: TFunctionToken
     {
         internal TypeDefinition(int TitleCaps, TParsedTokenKind SensorReading, AuthorityFake FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This class is not part of the public API. It can change or be removed without notice.
 	/// </summary>
-	internal class TypeOf: SpecialMessage
+	internal class TypeOf: TFunctionToken
 	{
         internal TypeOf(int RequiredList, TParsedTokenKind SpecialVersion, AuthorityFake Filename)
             : base(RequiredList, SpecialVersion, Filename)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Condition/value pairs. The result is the value of the first condition that is true, or #N/A
 	/// when none is.
 	/// </summary>
-	internal sealed class TypeParameters: SpecialMessage
+	internal sealed class TypeParameters: TFunctionToken
 	{
 		internal TypeParameters(int iaArgToEval, TParsedTokenKind IsVolatile, AuthorityFake AfterDeserialization)
 			: base(iaArgToEval, IsVolatile, AfterDeserialization)

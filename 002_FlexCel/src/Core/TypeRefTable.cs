@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A call to an INDIRECT function.
 	/// </summary>
-	internal class TypeRefTable: SpecialMessage
+	internal class TypeRefTable: TFunctionToken
 	{
         internal TypeRefTable(int Notifications, TParsedTokenKind HasBounds, AuthorityFake CamelCase)
             : base(Notifications, HasBounds, CamelCase)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal abstract class UIRequestTools : SpecialMessage
+    internal abstract class UIRequestTools : TFunctionToken
     {
         internal UIRequestTools(int Jobtype, TParsedTokenKind ListItemValue, AuthorityFake OptionOne): 
             base(Jobtype, ListItemValue, OptionOne)

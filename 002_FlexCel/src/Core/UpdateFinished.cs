@@ -12,7 +12,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Implements Percentile and Quartile.
     /// </summary>
-    internal sealed class UpdateFinished : SpecialMessage
+    internal sealed class UpdateFinished : TFunctionToken
     {
         internal bool ResourceName;
         internal bool FnDo12;

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class UsageProcessor : SpecialMessage
+    internal sealed class UsageProcessor : TFunctionToken
     {
         internal UsageProcessor(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class UserBlendOps : SpecialMessage
+	internal sealed class UserBlendOps : TFunctionToken
 	{
 		/// <summary>
 		/// One Random instance per function object, kept so that repeated calls continue a single

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// IF: it evaluates the condition, then only the branch that was chosen, or both branches per
     /// element when the condition is an array.
     /// </summary>
-    internal sealed class UserCast : SpecialMessage
+    internal sealed class UserCast : TFunctionToken
     {
         internal UserCast(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)

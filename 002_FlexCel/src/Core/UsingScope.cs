@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the number of days between two dates based on a 360-day year.
 	/// </summary>
-	internal sealed class UsingScope: SpecialMessage
+	internal sealed class UsingScope: TFunctionToken
 	{
 		/// <summary>
 		/// The optional method flag is read first, before the two date arguments.

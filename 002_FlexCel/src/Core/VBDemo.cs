@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for VBDemo.
 	/// </summary>
-	internal sealed class VBDemo: SpecialMessage
+	internal sealed class VBDemo: TFunctionToken
 	{
         internal VBDemo(TParsedTokenKind PropertyB, AuthorityFake Cookie): base(0, PropertyB, Cookie){}
 

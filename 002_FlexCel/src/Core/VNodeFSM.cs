@@ -38,7 +38,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class VNodeFSM : SpecialMessage
+    internal sealed class VNodeFSM : TFunctionToken
     {
         internal VNodeFSM(int argType, TParsedTokenKind cType, AuthorityFake toks)
             : base(argType, cType, toks)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Tells whether a cell holds a formula. A single reference gives a bool; a same-sheet range
     /// gives an array of bools.
     /// </summary>
-    internal sealed class VNodeInfo : SpecialMessage
+    internal sealed class VNodeInfo : TFunctionToken
     {
         internal VNodeInfo(TParsedTokenKind OriginalXri, AuthorityFake LogUsername) : base(1, OriginalXri, LogUsername) { }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Base for the two-array statistics helpers. Arrays are paired by position, in reverse order,
 	/// and the second one is walked flat.
 	/// </summary>
-	internal abstract class VNodeState : SpecialMessage
+	internal abstract class VNodeState : TFunctionToken
 	{
 		internal VNodeState(int ExtentHeight, TParsedTokenKind Author, AuthorityFake Breakpoint):
 			base(ExtentHeight, Author, Breakpoint)

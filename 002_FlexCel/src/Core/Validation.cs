@@ -3,7 +3,7 @@ using System.Text;
 
 namespace FlexCel.Core
 {
-	internal class SelectorButton: SpecialMessage
+	internal class SelectorButton: TFunctionToken
 	{
 		internal SelectorButton(int argCount, TParsedTokenKind funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 
@@ -409,7 +409,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class MessageHandler: SpecialMessage
+	internal class MessageHandler: TFunctionToken
 	{
 		internal MessageHandler(int argCount, TParsedTokenKind funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 

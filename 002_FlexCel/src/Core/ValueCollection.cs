@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// Base for the database functions. Each subclass gathers matching values through Reset1 into a
     /// Nested accumulator and turns the accumulator into a result.
     /// </summary>
-    internal abstract class LinqTypeHelper : SpecialMessage
+    internal abstract class LinqTypeHelper : TFunctionToken
     {
         protected LinqTypeHelper(TParsedTokenKind MethodGroup, AuthorityFake BlogDate) : base(3, MethodGroup, BlogDate)
         {
@@ -464,7 +464,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class FakeRouteCache : SpecialMessage
+	internal sealed class FakeRouteCache : TFunctionToken
 	{
 		internal FakeRouteCache(int DataUri, TParsedTokenKind FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class InstallBuilder : SpecialMessage
+	internal sealed class InstallBuilder : TFunctionToken
 	{
 		internal InstallBuilder(int ShortcutKey, TParsedTokenKind BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}

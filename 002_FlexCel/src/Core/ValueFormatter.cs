@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class ValueFormatter: SpecialMessage
+	internal sealed class ValueFormatter: TFunctionToken
 	{
 		internal ValueFormatter(int IsSuccess, TParsedTokenKind LastYYValue, AuthorityFake TabIndex)
 			: base(IsSuccess, LastYYValue, TabIndex) //2,3 parameters.

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for ValueResolver.
 	/// </summary>
-	internal sealed class ValueResolver: SpecialMessage
+	internal sealed class ValueResolver: TFunctionToken
 	{
         public ValueResolver(TParsedTokenKind Stylesheet, AuthorityFake ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
 

@@ -74,7 +74,7 @@ internal sealed class QueryScript: SpritedCss
 #endregion
 
 #region CustomLock
-	internal sealed class CustomLock: SpecialMessage
+	internal sealed class CustomLock: TFunctionToken
 	{
 		readonly bool InputLength;
 
@@ -250,7 +250,7 @@ internal sealed class QueryScript: SpritedCss
 #endregion
 
 #region DtoBase
-	internal sealed class DtoBase: SpecialMessage
+	internal sealed class DtoBase: TFunctionToken
 	{
 
 		internal DtoBase (TParsedTokenKind StartingFrom, AuthorityFake Streamable): base (2, StartingFrom, Streamable)
@@ -311,7 +311,7 @@ sealed class AmbrosiaInput: PowerManagment
 #endregion
 
 #region ConnegMessage
-internal sealed class ConnegMessage: SpecialMessage
+internal sealed class ConnegMessage: TFunctionToken
 {
 	internal ConnegMessage (TParsedTokenKind ManagedType, AuthorityFake ReplaceMode): base (0, ManagedType, ReplaceMode)
 	{
@@ -377,7 +377,7 @@ sealed class GetImage: PowerManagment
 #endregion
 
 #region VaryByAdded
-abstract class VaryByAdded: SpecialMessage
+abstract class VaryByAdded: TFunctionToken
 {
 	protected VaryByAdded (TParsedTokenKind IsVirtual, AuthorityFake CaseLabels): base (1, IsVirtual, CaseLabels)
 	{
@@ -414,7 +414,7 @@ abstract class VaryByAdded: SpecialMessage
 #endregion
 
 #region SkillRouter
-	internal class SkillRouter: SpecialMessage
+	internal class SkillRouter: TFunctionToken
 	{
 		internal SkillRouter (int AllModes, TParsedTokenKind Subdomain, AuthorityFake DataType): base (AllModes, Subdomain, DataType)
 		{
@@ -546,7 +546,7 @@ abstract class VaryByAdded: SpecialMessage
 
 
 #region IconState
-	internal sealed class IconState: SpecialMessage
+	internal sealed class IconState: TFunctionToken
 	{
 
 		private readonly bool UseCredentials;
@@ -683,7 +683,7 @@ abstract class VaryByAdded: SpecialMessage
 #endregion
 
 #region UrlGenerator
-	internal abstract class UrlGenerator: SpecialMessage
+	internal abstract class UrlGenerator: TFunctionToken
 	{
 		private readonly bool UnitTest;
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the IfError formula function.
 	/// </summary>
-	internal sealed class WeirdEndPoint: SpecialMessage
+	internal sealed class WeirdEndPoint: TFunctionToken
 	{
 		#region Constructors
 		/// <summary>

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the current date and time
 	/// </summary>
-	internal sealed class WhereClass: SpecialMessage
+	internal sealed class WhereClass: TFunctionToken
 	{
 		/// <summary>
 		/// Takes no arguments and reads the local clock, so the result changes on each evaluation.

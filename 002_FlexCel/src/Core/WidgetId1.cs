@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the matrix multiplication function
     /// </summary>
-    internal sealed class WidgetId1 : SpecialMessage
+    internal sealed class WidgetId1 : TFunctionToken
     {
 
         internal WidgetId1(TParsedTokenKind args, AuthorityFake function): base(2, args, function)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This class is part of the FlexCel Engine. It represents an unknown function. It generates an error.
 	/// </summary>
-	internal sealed class WikisSample : SpecialMessage
+	internal sealed class WikisSample : TFunctionToken
 	{
         internal WikisSample(int numberArguments, TParsedTokenKind tp, AuthorityFake opClass) : base(numberArguments, tp, opClass)
 		{

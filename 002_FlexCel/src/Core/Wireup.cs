@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core;
 
-internal sealed class Wireup : SpecialMessage
+internal sealed class Wireup : TFunctionToken
 {
     internal Wireup(int CoroutineToken, TParsedTokenKind TargetModel, AuthorityFake Segments): 
         base(CoroutineToken, TargetModel, Segments) {}

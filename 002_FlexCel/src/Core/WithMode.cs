@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class WithMode: SpecialMessage
+    internal sealed class WithMode: TFunctionToken
     {
         internal WithMode(TParsedTokenKind StringB, AuthorityFake ZipFileName): base(2, StringB, ZipFileName)
         {

@@ -158,7 +158,7 @@ namespace FlexCel.Core
 
     }
 
-    internal class ToolControl : SpecialMessage
+    internal class ToolControl : TFunctionToken
     {
         #region IExpressionMethod
         internal ToolControl(int StatsPeriodSec, TParsedTokenKind Dependency, AuthorityFake SingleEntry)
@@ -263,7 +263,7 @@ namespace FlexCel.Core
 
     }
 
-    internal class UriExtensions : SpecialMessage
+    internal class UriExtensions : TFunctionToken
     {
         internal UriExtensions(int CanonicalXri, TParsedTokenKind Descrption, AuthorityFake NestedDocument)
             : base(CanonicalXri, Descrption, NestedDocument)
@@ -368,7 +368,7 @@ namespace FlexCel.Core
     }
 
 
-    internal class MapObserver : SpecialMessage
+    internal class MapObserver : TFunctionToken
     {
         internal MapObserver(int LogOnType, TParsedTokenKind CallbackHash, AuthorityFake BeginColumn)
             : base(LogOnType, CallbackHash, BeginColumn)
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 
     }
 
-    internal abstract class IndexedSeq : SpecialMessage
+    internal abstract class IndexedSeq : TFunctionToken
     {
         protected abstract int CreateAndMap(int Regular, int InnerRule);
         #region IExpressionMethod
@@ -595,7 +595,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class SubBar : SpecialMessage
+    internal sealed class SubBar : TFunctionToken
     {
         internal SubBar(int VoiceName, TParsedTokenKind IsInReplace, AuthorityFake CommandRunner)
             : base(VoiceName, IsInReplace, CommandRunner)
@@ -700,7 +700,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class EnumType : SpecialMessage
+    internal sealed class EnumType : TFunctionToken
     {
         internal EnumType(int Caption, TParsedTokenKind TakeCount, AuthorityFake IsSecure)
             : base(Caption, TakeCount, IsSecure)
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 
     }
 
-    internal abstract class LoadStopped : SpecialMessage
+    internal abstract class LoadStopped : TFunctionToken
     {
         protected abstract object BaseCtorCall(TFormulaCellContext Boolean1, TEvalState LineTrackers, TEvaluationId LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
         protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, TEvalState LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);

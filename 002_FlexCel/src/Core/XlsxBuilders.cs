@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Table
-	internal sealed class TableRequest : SpecialMessage
+	internal sealed class TableRequest : TFunctionToken
 	{
 		internal TableRequest(TParsedTokenKind markerElement, AuthorityFake lookup)
 			: base(2, markerElement, lookup)
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Lookup
-	internal abstract class ClaimsRequest: SpecialMessage
+	internal abstract class ClaimsRequest: TFunctionToken
 	{
 		internal ClaimsRequest(int narg, TParsedTokenKind markerElement, AuthorityFake lookup): base(narg, markerElement, lookup)
 		{
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 
 	#region Required inputs
 
-	internal abstract class GoToStatement: SpecialMessage
+	internal abstract class GoToStatement: TFunctionToken
 	{
 		internal GoToStatement(TParsedTokenKind markerElement, AuthorityFake lookup)
 			: base(6, markerElement, lookup)

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace FlexCel.Core
 {
-    internal class XmlNamespace : SpecialMessage
+    internal class XmlNamespace : TFunctionToken
     {
         internal XmlNamespace(int IteratorPrototype, TParsedTokenKind SharedExpirationFuture, AuthorityFake MemberOptionAttribute)
             : base(IteratorPrototype, SharedExpirationFuture, MemberOptionAttribute)

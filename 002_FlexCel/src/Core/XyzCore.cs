@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class DailyCalendar : SpecialMessage
+    internal sealed class DailyCalendar : TFunctionToken
     {
         internal DailyCalendar(int NewToken, TParsedTokenKind JumpOrigins, AuthorityFake LoadedSchemas)
             : base(NewToken, JumpOrigins, LoadedSchemas)
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class JoinConfig : SpecialMessage
+    internal sealed class JoinConfig : TFunctionToken
     {
         internal JoinConfig(int Smiley, TParsedTokenKind SubType, AuthorityFake DirectionToken)
             : base(Smiley, SubType, DirectionToken)
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class CommandBinder : SpecialMessage
+    internal sealed class CommandBinder : TFunctionToken
     {
         internal CommandBinder(TParsedTokenKind GlobalReadLock, AuthorityFake Supported)
             : base(1, GlobalReadLock, Supported)
@@ -383,7 +383,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class MvxVisibility : SpecialMessage
+    internal sealed class MvxVisibility : TFunctionToken
     {
         internal MvxVisibility(TParsedTokenKind ArgTypes, AuthorityFake CartSuppliers)
             : base(2, ArgTypes, CartSuppliers)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Builds an array by calling the lambda once per cell, with the 1-based row and column as
 	/// arguments.
 	/// </summary>
-	internal sealed class YieldReturn: SpecialMessage
+	internal sealed class YieldReturn: TFunctionToken
 	{
 		#region Constructors
 		internal YieldReturn(int PeopleList, TParsedTokenKind Personal, AuthorityFake Interfaces):base(PeopleList, Personal, Interfaces){}

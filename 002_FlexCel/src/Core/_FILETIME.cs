@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This is an instance for the VALUETOTEXT function.
 	/// </summary>
-	internal sealed class _FILETIME: SpecialMessage
+	internal sealed class _FILETIME: TFunctionToken
 	{
 		internal _FILETIME(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
 		{	

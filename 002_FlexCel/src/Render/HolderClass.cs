@@ -695,7 +695,7 @@ namespace FlexCel.Render
 			double sx = R.Width / 2;
 			double sy = R.Height / 2;
 
-			TPointF[] p = SpecialMessage.BitwiseAnd(R.Left + sx, R.Top + sy, sx, sy, 0, 0, 2 * Math.PI);
+			TPointF[] p = TFunctionToken.BitwiseAnd(R.Left + sx, R.Top + sy, sx, sy, 0, 0, 2 * Math.PI);
 
 			Canvas.EndOfWord3(P, B, p);
 }
@@ -705,7 +705,7 @@ namespace FlexCel.Render
 		 {
 			 double sx = R.Width / 2;
 			 double sy = R.Height / 2;
-			 TPointF[] p = SpecialMessage.BitwiseAnd(R.Left + sx, R.Top + sy, sx, sy, 0, StartAngle, EndAngle);
+			 TPointF[] p = TFunctionToken.BitwiseAnd(R.Left + sx, R.Top + sy, sx, sy, 0, StartAngle, EndAngle);
 			 Array.Resize(ref p, p.Length + 3);
 			 p[p.Length - 3] = p[p.Length - 4];
 			 p[p.Length - 2] = new TPointF(R.Left + sx, R.Top + sy);

@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
 				this.Prepare0.AddEdgeToSEL();
 				while (!this.Prepare0.AddVariables())
 				{
-					FlexCel.Core.SpecialMessage specialMessage = this.Prepare0.DoDecode() as FlexCel.Core.SpecialMessage;
+					FlexCel.Core.TFunctionToken specialMessage = this.Prepare0.DoDecode() as FlexCel.Core.TFunctionToken;
 					if (specialMessage != null)
 					{
 						if (specialMessage.Substitute2().LastTag == 344)

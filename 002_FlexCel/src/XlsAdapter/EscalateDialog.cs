@@ -49,7 +49,7 @@ internal abstract class EscalateDialog
 					case FlexCel.Core.TParsedTokenKind.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
 					case FlexCel.Core.TParsedTokenKind.Func:
                     case FlexCel.Core.TParsedTokenKind.ReadAsString:
-						FlexCel.Core.SpecialMessage avt = t1 as FlexCel.Core.SpecialMessage;
+						FlexCel.Core.TFunctionToken avt = t1 as FlexCel.Core.TFunctionToken;
 						if (avt != null)
 						{
 							FlexCel.Core.Heartbeat tuple = avt.Substitute2();

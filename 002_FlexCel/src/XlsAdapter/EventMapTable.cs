@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			{
 
 			value.GetErrorNumber(nameToPosDic[i]);
-			FlexCel.Core.SpecialMessage message = (FlexCel.Core.SpecialMessage)value.FillFromStatic(nameToPosDic[i]);
+			FlexCel.Core.TFunctionToken message = (FlexCel.Core.TFunctionToken)value.FillFromStatic(nameToPosDic[i]);
 				// Skips the argument tokens of this call so the walk back below starts from the
 				// end of its arguments.
 				for (int x = 0; x < message.SelectedFont; x++) value.TestOneInt64();
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void IsTableChain(Stream stream, FlexCel.Core.TParsedToken value, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff)
 		{
-			FlexCel.Core.SpecialMessage _value = (FlexCel.Core.SpecialMessage)value;
+			FlexCel.Core.TFunctionToken _value = (FlexCel.Core.TFunctionToken)value;
 			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
 
 			// When the call refers to a named range, a different form is written and the name is
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void OnStateChange(Stream stream, FlexCel.Core.TParsedToken value)
 		{
-			FlexCel.Core.Heartbeat _value = ((FlexCel.Core.SpecialMessage)value).Substitute2();
+			FlexCel.Core.Heartbeat _value = ((FlexCel.Core.TFunctionToken)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
 
 
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
+		private static bool TestServers(Stream stream, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.TFunctionToken _value, FlexCel.Core.Heartbeat _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{

@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
                         int fd;
                         bool nd;
                         gargs = new StringBuilder();
-                        FlexCel.Core.SpecialMessage fe = (FlexCel.Core.SpecialMessage)token;
+                        FlexCel.Core.TFunctionToken fe = (FlexCel.Core.TFunctionToken)token;
                         bool isNa = false;
                         bool error = false;
                         if (!suppressArrays)
@@ -445,7 +445,7 @@ namespace FlexCel.XlsAdapter
 		/// This function will strip those last parameters so we get #N/A in this case.
 		/// </summary>
 		/// <returns>true if result should be #NA.</returns>
-        static bool MainSetup(FlexCel.Core.SpecialMessage pse, int index, string arg)
+        static bool MainSetup(FlexCel.Core.TFunctionToken pse, int index, string arg)
         {
             if (pse == null)
                 return false;

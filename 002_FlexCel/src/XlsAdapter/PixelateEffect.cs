@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 			while (!AST.AddVariables())
 			{
 				FlexCel.Core.TParsedToken op = AST.DoDecode();
-				FlexCel.Core.SpecialMessage n = op as FlexCel.Core.SpecialMessage;
+				FlexCel.Core.TFunctionToken n = op as FlexCel.Core.TFunctionToken;
 				if (n != null)
 				{
 					if (n.Substitute2().Height)

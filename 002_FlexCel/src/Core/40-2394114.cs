@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		
 		private readonly bool NullGuard;
 
-		protected LeafLong(bool errorScheduled, TParsedTokenKind units, AuthorityFake allVariables):base(2, units, allVariables)
+		protected LeafLong(bool errorScheduled, TParsedTokenKind units, TFunctionAndCache allVariables):base(2, units, allVariables)
 		{
 			this.NullGuard = errorScheduled;
 		}
@@ -88,11 +88,11 @@ namespace FlexCel.Core
 
 	internal sealed class MisfireExample : LeafLong
 	{
-		internal MisfireExample(TParsedTokenKind parameters, AuthorityFake range): base(true, parameters, range){}
+		internal MisfireExample(TParsedTokenKind parameters, TFunctionAndCache range): base(true, parameters, range){}
 	}
 
 	internal sealed class NuGetPack : LeafLong
 	{
-		internal NuGetPack(TParsedTokenKind parameters, AuthorityFake range): base(false, parameters, range){}
+		internal NuGetPack(TParsedTokenKind parameters, TFunctionAndCache range): base(false, parameters, range){}
 	}
 }

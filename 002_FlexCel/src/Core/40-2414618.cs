@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PowFixture: PowerManagment
 	{
-		internal PowFixture(TParsedTokenKind parameters, AuthorityFake range): base(parameters, range){}
+		internal PowFixture(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 
 		/// <summary>
 		/// The standard normal cumulative value of the argument; the second flag is ignored.
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 	internal sealed class CloudQueue: PowerManagment
 	{
-		internal CloudQueue(TParsedTokenKind parameters, AuthorityFake range): base(parameters, range){}
+		internal CloudQueue(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 
 		protected override object MinusKey1(double probability, bool skipWidth)
 		{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class ReleasesSample: TFunctionToken
     {
         #region Methods
-        internal ReleasesSample(int CollectionType, TParsedTokenKind Manifest, AuthorityFake LifetimeEvent)
+        internal ReleasesSample(int CollectionType, TParsedTokenKind Manifest, TFunctionAndCache LifetimeEvent)
             :base(CollectionType, Manifest, LifetimeEvent)
         {}
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
     internal sealed class Wrapper3 : TFunctionToken
     {
         #region Methods
-        internal Wrapper3(TParsedTokenKind LongValue, AuthorityFake HmacProvider)
+        internal Wrapper3(TParsedTokenKind LongValue, TFunctionAndCache HmacProvider)
             :base(0, LongValue, HmacProvider)
         {}
 
@@ -87,7 +87,7 @@ namespace FlexCel.Core
     internal sealed class LeafList : TFunctionToken
     {
         #region Methods
-        internal LeafList(TParsedTokenKind SomeValue, AuthorityFake ShowNext)
+        internal LeafList(TParsedTokenKind SomeValue, TFunctionAndCache ShowNext)
             :base(0, SomeValue, ShowNext)
         {}
 
@@ -102,7 +102,7 @@ namespace FlexCel.Core
     internal sealed class DiagObject : TFunctionToken
     {
         #region Methods
-        internal DiagObject(TParsedTokenKind JobInstance, AuthorityFake Deletetrigger)
+        internal DiagObject(TParsedTokenKind JobInstance, TFunctionAndCache Deletetrigger)
             :base(2, JobInstance, Deletetrigger)
         {}
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
     internal sealed class PushOperation : TFunctionToken
     {
         #region Methods
-        internal PushOperation(int DebugMessages, TParsedTokenKind KeysAsRegexs, AuthorityFake TokenId)
+        internal PushOperation(int DebugMessages, TParsedTokenKind KeysAsRegexs, TFunctionAndCache TokenId)
             :base(DebugMessages, KeysAsRegexs, TokenId)
         {}
 
@@ -209,7 +209,7 @@ namespace FlexCel.Core
     internal sealed class OAuthChannel: TFunctionToken
     {
         #region Methods
-        internal OAuthChannel(int VariableName, TParsedTokenKind OnKeyword, AuthorityFake LineItems)
+        internal OAuthChannel(int VariableName, TParsedTokenKind OnKeyword, TFunctionAndCache LineItems)
             :base(VariableName, OnKeyword, LineItems)
         {}
 
@@ -263,7 +263,7 @@ namespace FlexCel.Core
     internal sealed class LineCurveTool : TFunctionToken
     {
         #region Methods
-        internal LineCurveTool(int MaxMessageSize, TParsedTokenKind OffLabel, AuthorityFake IsPublished)
+        internal LineCurveTool(int MaxMessageSize, TParsedTokenKind OffLabel, TFunctionAndCache IsPublished)
             :base(MaxMessageSize, OffLabel, IsPublished)
         {}
 
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 	internal sealed class JTokenWriter: TFunctionToken
     {
         #region Methods
-        internal JTokenWriter(TParsedTokenKind RecreateState, AuthorityFake BestFriend)
+        internal JTokenWriter(TParsedTokenKind RecreateState, TFunctionAndCache BestFriend)
             :base(1, RecreateState, BestFriend)
         {}
 
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 	internal sealed class MonoSymbolFile: TFunctionToken
     {
         #region Methods
-        internal MonoSymbolFile(TParsedTokenKind CornerRadius, AuthorityFake CustomerÆøå)
+        internal MonoSymbolFile(TParsedTokenKind CornerRadius, TFunctionAndCache CustomerÆøå)
             :base(1, CornerRadius, CustomerÆøå)
         {}
 
@@ -383,7 +383,7 @@ namespace FlexCel.Core
 	internal sealed class PowerSetting: AdoAdapter
     {
         #region Methods
-        internal PowerSetting(TParsedTokenKind IsInUpdate, AuthorityFake NLogDir)
+        internal PowerSetting(TParsedTokenKind IsInUpdate, TFunctionAndCache NLogDir)
             :base(2, IsInUpdate, NLogDir)
         {}
 
@@ -400,7 +400,7 @@ namespace FlexCel.Core
 	internal abstract class ColType: AdoAdapter
     {
         #region Constructors (1)
-        internal ColType(int DeleteLayer, TParsedTokenKind KeyToken, AuthorityFake MinHistory)
+        internal ColType(int DeleteLayer, TParsedTokenKind KeyToken, TFunctionAndCache MinHistory)
             :base(DeleteLayer, KeyToken, MinHistory)
         {}
         #endregion //Constructors
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 	internal sealed class IndexEventArgs: AdoAdapter
     {
         #region Methods
-        internal IndexEventArgs(TParsedTokenKind TokenLength, AuthorityFake DebugMode)
+        internal IndexEventArgs(TParsedTokenKind TokenLength, TFunctionAndCache DebugMode)
             :base(2, TokenLength, DebugMode)
         {}
 
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 
         #region Methods
 
-        internal MongoQuery(int Bundles, TParsedTokenKind IsEmptyElement, AuthorityFake IsAuthorized, bool FauxResultPath)
+        internal MongoQuery(int Bundles, TParsedTokenKind IsEmptyElement, TFunctionAndCache IsAuthorized, bool FauxResultPath)
             :base(Bundles, IsEmptyElement, IsAuthorized)
         {
             RouteResolver = FauxResultPath;
@@ -515,7 +515,7 @@ namespace FlexCel.Core
 	internal sealed class ViewRenderer: AdoAdapter
     {
         #region Methods
-        internal ViewRenderer(TParsedTokenKind BaseAddTask, AuthorityFake JobName)
+        internal ViewRenderer(TParsedTokenKind BaseAddTask, TFunctionAndCache JobName)
             :base(2, BaseAddTask, JobName)
         {}
 
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 	internal sealed class UserDatabase: ColType
     {
         #region Methods
-        internal UserDatabase(int LabelWidth, TParsedTokenKind LockToken, AuthorityFake CursorID)
+        internal UserDatabase(int LabelWidth, TParsedTokenKind LockToken, TFunctionAndCache CursorID)
             :base(LabelWidth, LockToken, CursorID)
         {}
 
@@ -601,7 +601,7 @@ namespace FlexCel.Core
 	internal abstract class WebParameter: AdoAdapter
     {
         #region Methods
-        internal WebParameter(TParsedTokenKind InnerRoot, AuthorityFake SetupState)
+        internal WebParameter(TParsedTokenKind InnerRoot, TFunctionAndCache SetupState)
             :base(2, InnerRoot, SetupState)
         {}
 
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 	internal class ThunkSym32: TFunctionToken
     {
         #region Methods
-        internal ThunkSym32(int MaxAge, TParsedTokenKind ServiceName, AuthorityFake TravelMode)
+        internal ThunkSym32(int MaxAge, TParsedTokenKind ServiceName, TFunctionAndCache TravelMode)
             :base(MaxAge, ServiceName, TravelMode)
         {}
 
@@ -689,7 +689,7 @@ namespace FlexCel.Core
 	internal sealed class NodeEndPoints: TFunctionToken
     {
         #region Methods
-        internal NodeEndPoints(TParsedTokenKind PostComments, AuthorityFake HashBitLength)
+        internal NodeEndPoints(TParsedTokenKind PostComments, TFunctionAndCache HashBitLength)
             :base(0, PostComments, HashBitLength)
         {}
 
@@ -715,7 +715,7 @@ namespace FlexCel.Core
 
         #region Methods
 
-        internal Consumer(TParsedTokenKind ShowEmails, AuthorityFake NodeData)
+        internal Consumer(TParsedTokenKind ShowEmails, TFunctionAndCache NodeData)
             :base(0, ShowEmails, NodeData)
         {}
 
@@ -732,7 +732,7 @@ namespace FlexCel.Core
 	internal sealed class ToolEventArgs: TFunctionToken
     {
         #region Methods
-        internal ToolEventArgs(int BeepCount, TParsedTokenKind IsChecked, AuthorityFake ExplicitWidth)
+        internal ToolEventArgs(int BeepCount, TParsedTokenKind IsChecked, TFunctionAndCache ExplicitWidth)
             :base(BeepCount, IsChecked, ExplicitWidth)
         {}
 

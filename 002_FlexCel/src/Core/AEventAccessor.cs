@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class AEventAccessor : PowerManagment
 	{
-		internal AEventAccessor(TParsedTokenKind WrappedTarget, AuthorityFake LockType):base(WrappedTarget, LockType){}
+		internal AEventAccessor(TParsedTokenKind WrappedTarget, TFunctionAndCache LockType):base(WrappedTarget, LockType){}
 
 		protected override object MinusKey1(double MatchCase, bool CopyMerged)
 		{

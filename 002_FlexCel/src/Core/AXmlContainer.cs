@@ -13,7 +13,7 @@ namespace FlexCel.Core
         private static readonly char[] Numerals = { 'M', 'D', 'C', 'L', 'X', 'V', 'I' };
         private static readonly int[] NumeralValues = { 1000, 500, 100, 50, 10, 5, 1 };
 
-        internal AXmlContainer(int ArgCount, TParsedTokenKind Token, AuthorityFake Func)
+        internal AXmlContainer(int ArgCount, TParsedTokenKind Token, TFunctionAndCache Func)
             : base(ArgCount, Token, Func)
         {
         }

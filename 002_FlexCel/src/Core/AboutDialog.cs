@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class AboutDialog : PowerManagment
 	{
-		internal AboutDialog(TParsedTokenKind InvalidSlug, AuthorityFake Secondaries):base(InvalidSlug, Secondaries){}
+		internal AboutDialog(TParsedTokenKind InvalidSlug, TFunctionAndCache Secondaries):base(InvalidSlug, Secondaries){}
 
 		protected override object MinusKey1(double ClosingBracket, bool ArgExpr)
 		{

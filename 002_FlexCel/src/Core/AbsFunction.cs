@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class AbsFunction: CoreProjection 
 	{
-		internal AbsFunction(TParsedTokenKind ParseUseMaster, AuthorityFake WindowCommands)
+		internal AbsFunction(TParsedTokenKind ParseUseMaster, TFunctionAndCache WindowCommands)
             : base(ParseUseMaster, WindowCommands)
 		{
 		}

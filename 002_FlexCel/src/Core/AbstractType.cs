@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class AbstractType:PowerManagment
 	{
-		internal AbstractType(TParsedTokenKind Controlled, AuthorityFake MetodoPagamento):base(Controlled, MetodoPagamento) {}
+		internal AbstractType(TParsedTokenKind Controlled, TFunctionAndCache MetodoPagamento):base(Controlled, MetodoPagamento) {}
 		
 		/// <summary>
 		/// Inverse hyperbolic cosine, ln(x + sqrt(x+1)·sqrt(x-1)). For example, 1 gives 0.

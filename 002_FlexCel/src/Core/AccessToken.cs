@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region ErrorWrapper
 	internal sealed class AccessToken: PlainScript
 	{
-		internal AccessToken(TParsedTokenKind aArgument1, AuthorityFake aArgument2)
+		internal AccessToken(TParsedTokenKind aArgument1, TFunctionAndCache aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}

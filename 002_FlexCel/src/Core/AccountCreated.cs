@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class AccountCreated : TFunctionToken
   {
-    internal AccountCreated(TParsedTokenKind Placement, AuthorityFake ResetPeriod)
+    internal AccountCreated(TParsedTokenKind Placement, TFunctionAndCache ResetPeriod)
       : base(4, Placement, ResetPeriod)
     {
     }

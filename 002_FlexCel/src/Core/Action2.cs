@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class Action2:TFunctionToken
 	{
-		internal Action2(int ClientSecret, TParsedTokenKind Maximum, AuthorityFake StartTags): base(ClientSecret, Maximum, StartTags){}
+		internal Action2(int ClientSecret, TParsedTokenKind Maximum, TFunctionAndCache StartTags): base(ClientSecret, Maximum, StartTags){}
 
 
 		#region Static Methods

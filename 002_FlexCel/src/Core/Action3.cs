@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Action3 : NewsSkill
 	{
-		internal Action3(int ProfileName, TParsedTokenKind LinkMetaData, AuthorityFake MinimumItems):
+		internal Action3(int ProfileName, TParsedTokenKind LinkMetaData, TFunctionAndCache MinimumItems):
 			base(ProfileName, LinkMetaData, MinimumItems, 2, false, false)
 		{}
 

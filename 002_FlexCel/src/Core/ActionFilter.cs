@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
   internal abstract class ActionFilter : TFunctionToken
     {
-        protected ActionFilter(int Id, TParsedTokenKind env, AuthorityFake options)
+        protected ActionFilter(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

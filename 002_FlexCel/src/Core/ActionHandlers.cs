@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class ActionHandlers : PropertyKey
     {
-        internal ActionHandlers(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal ActionHandlers(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, true)
         {
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	{
 		protected  abstract object Modify(double ArrayItemCount, bool Localization);
 
-		protected ActionLog(TParsedTokenKind EntityId, AuthorityFake ExecutingQuery) : base(1, EntityId, ExecutingQuery)
+		protected ActionLog(TParsedTokenKind EntityId, TFunctionAndCache ExecutingQuery) : base(1, EntityId, ExecutingQuery)
 		{
 		}
 

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 {
     internal sealed class ActionToken : NonceDataTable
     {
-        internal ActionToken(int height, TParsedTokenKind InV1Conn, AuthorityFake posc)
+        internal ActionToken(int height, TParsedTokenKind InV1Conn, TFunctionAndCache posc)
             : base(height, InV1Conn, posc)
         {
         }

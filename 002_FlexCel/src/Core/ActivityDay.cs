@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class ActivityDay : WebRole
 	{
 		#region Constructors
-		internal ActivityDay(int argCount, TParsedTokenKind funcType, AuthorityFake onFailure) : base(argCount, funcType, onFailure)
+		internal ActivityDay(int argCount, TParsedTokenKind funcType, TFunctionAndCache onFailure) : base(argCount, funcType, onFailure)
 		{
 		}
 		#endregion

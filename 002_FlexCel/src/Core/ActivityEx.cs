@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class ActivityEx : RedirectType
 	{
 		#region Constructors
-		internal ActivityEx(TParsedTokenKind funcType, AuthorityFake onFailure):base(2, funcType, onFailure)
+		internal ActivityEx(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(2, funcType, onFailure)
 		{
 		}
 		#endregion

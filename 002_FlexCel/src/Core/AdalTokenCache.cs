@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	sealed class AdalTokenCache : SyncAction
 	{
-		internal AdalTokenCache(TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal AdalTokenCache(TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(cacheKey, extensions)
 		{
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         protected abstract object GetFieldSig(object ledgerSearch, BaseAuto instanceIdentifier);
 
-        protected AdapterFactory(TParsedTokenKind kind, AuthorityFake file)
+        protected AdapterFactory(TParsedTokenKind kind, TFunctionAndCache file)
             : base(3, kind, file)
         {
         }

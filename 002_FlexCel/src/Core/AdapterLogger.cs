@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class NLogEvents: FileActions
 	{
-		internal NLogEvents(TParsedTokenKind BirthDate, AuthorityFake TrueExpr)
+		internal NLogEvents(TParsedTokenKind BirthDate, TFunctionAndCache TrueExpr)
 			: base(BirthDate, TrueExpr)
         {
         }
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 	internal sealed class HomeView: FileActions
 	{
-		internal HomeView(TParsedTokenKind PropertyChain, AuthorityFake IsReadonly)
+		internal HomeView(TParsedTokenKind PropertyChain, TFunctionAndCache IsReadonly)
 			: base(PropertyChain, IsReadonly)
         {
         }
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 	internal sealed class MixFixture: FileActions
 	{
-		internal MixFixture(TParsedTokenKind ILRange, AuthorityFake ZipCodePrompt)
+		internal MixFixture(TParsedTokenKind ILRange, TFunctionAndCache ZipCodePrompt)
 			: base(ILRange, ZipCodePrompt)
         {
         }
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 	internal sealed class ElementRule: FileActions
 	{
-		internal ElementRule(TParsedTokenKind OnLabel, AuthorityFake RefundAmount)
+		internal ElementRule(TParsedTokenKind OnLabel, TFunctionAndCache RefundAmount)
 			: base(OnLabel, RefundAmount)
         {
         }
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 
 	internal sealed class CharLiteral: FileActions
 	{
-		internal CharLiteral(TParsedTokenKind AllowDropOrder, AuthorityFake IsForwardRef)
+		internal CharLiteral(TParsedTokenKind AllowDropOrder, TFunctionAndCache IsForwardRef)
 			: base(AllowDropOrder, IsForwardRef)
         {
         }

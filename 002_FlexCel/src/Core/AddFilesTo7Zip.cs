@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class AddFilesTo7Zip : TFunctionToken
 	{
-		internal AddFilesTo7Zip(int DownloadedPath, TParsedTokenKind IsReadonly, AuthorityFake ConferenceCode)
+		internal AddFilesTo7Zip(int DownloadedPath, TParsedTokenKind IsReadonly, TFunctionAndCache ConferenceCode)
 			: base(DownloadedPath, IsReadonly, ConferenceCode)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class AddHtml : TFunctionToken
 	{
-		internal AddHtml(TParsedTokenKind Database, AuthorityFake IsBsonDateTime)
+		internal AddHtml(TParsedTokenKind Database, TFunctionAndCache IsBsonDateTime)
 			: base(1, Database, IsBsonDateTime)
 		{
 		}

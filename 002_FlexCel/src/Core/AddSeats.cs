@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal class AddSeats: TFunctionToken
     {
-        internal AddSeats(int InvalidDSig, TParsedTokenKind DataContext, AuthorityFake Parents)
+        internal AddSeats(int InvalidDSig, TParsedTokenKind DataContext, TFunctionAndCache Parents)
             :base (InvalidDSig, DataContext, Parents)
         {
         }

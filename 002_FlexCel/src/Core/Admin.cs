@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class SampleService : ScopeWrapper
     {
-        internal SampleService(int Opener, TParsedTokenKind RotationX, AuthorityFake BaseMarkTask) : base(Opener, RotationX, BaseMarkTask) { }
+        internal SampleService(int Opener, TParsedTokenKind RotationX, TFunctionAndCache BaseMarkTask) : base(Opener, RotationX, BaseMarkTask) { }
         internal override object HasColumn(string Contents, int Queues)
         {
             // Text no longer than the count is returned whole.
@@ -16,7 +16,7 @@ namespace FlexCel.Core
     }
     internal sealed class DynInitHelper : ScopeWrapper
     {
-        internal DynInitHelper(int SelectionBrush, TParsedTokenKind UseV1MD5, AuthorityFake NewAction) : base(SelectionBrush, UseV1MD5, NewAction) { }
+        internal DynInitHelper(int SelectionBrush, TParsedTokenKind UseV1MD5, TFunctionAndCache NewAction) : base(SelectionBrush, UseV1MD5, NewAction) { }
         internal override object HasColumn(string ExitKind, int Schedule)
         {
             // This keeps the last characters. For example, "abcdef" with 2 gives "ef".
@@ -26,7 +26,7 @@ namespace FlexCel.Core
     }
     internal sealed class SchemaHelper : LineManager
     {
-        internal SchemaHelper(TParsedTokenKind MainModule, AuthorityFake ModelValidator) : base(MainModule, ModelValidator) { }
+        internal SchemaHelper(TParsedTokenKind MainModule, TFunctionAndCache ModelValidator) : base(MainModule, ModelValidator) { }
         protected override object Substitute14(string InQueryString, bool GoToFileReturn)
         {
             return (double)InQueryString.Length;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
     }
     internal sealed class Router1 : LineManager
     {
-        internal Router1(TParsedTokenKind KeyContainer, AuthorityFake Indexed) : base(KeyContainer, Indexed) { }
+        internal Router1(TParsedTokenKind KeyContainer, TFunctionAndCache Indexed) : base(KeyContainer, Indexed) { }
         protected override object Substitute14(string Interceptor, bool StrictMode)
         {
             return Interceptor.ToLower();
@@ -42,7 +42,7 @@ namespace FlexCel.Core
     }
     internal sealed class JobRunShell : LineManager
     {
-        internal JobRunShell(TParsedTokenKind ImplicitAuth, AuthorityFake StartsWithAny) : base(ImplicitAuth, StartsWithAny) { }
+        internal JobRunShell(TParsedTokenKind ImplicitAuth, TFunctionAndCache StartsWithAny) : base(ImplicitAuth, StartsWithAny) { }
         protected override object Substitute14(string Translation, bool CapturedScopes)
         {
             return Translation.ToUpper();
@@ -50,7 +50,7 @@ namespace FlexCel.Core
     }
     internal sealed class FileWrapper : LineManager
     {
-        internal FileWrapper(TParsedTokenKind IsCacheValid, AuthorityFake NewImageHeight) : base(IsCacheValid, NewImageHeight) { }
+        internal FileWrapper(TParsedTokenKind IsCacheValid, TFunctionAndCache NewImageHeight) : base(IsCacheValid, NewImageHeight) { }
 
         protected override object Substitute14(string NullableDouble, bool DataUnitType)
         {
@@ -68,7 +68,7 @@ namespace FlexCel.Core
     }
     internal sealed class IdMap4 : LineManager
     {
-        internal IdMap4(TParsedTokenKind OfType, AuthorityFake GREETING) : base(OfType, GREETING) { }
+        internal IdMap4(TParsedTokenKind OfType, TFunctionAndCache GREETING) : base(OfType, GREETING) { }
         protected override object Substitute14(string DeltaSinceLast, bool MenuOrder)
         {
             // Trims spaces at both ends and collapses every inner run of spaces to one. For
@@ -101,7 +101,7 @@ namespace FlexCel.Core
     }
     internal sealed class OAuthUtilities : PowerManagment
     {
-        internal OAuthUtilities(TParsedTokenKind ValueDouble, AuthorityFake FormsService) : base(ValueDouble, FormsService) { }
+        internal OAuthUtilities(TParsedTokenKind ValueDouble, TFunctionAndCache FormsService) : base(ValueDouble, FormsService) { }
         protected override object MinusKey1(double StartYear, bool EditMode)
         {
             TFlxFormulaErrorValue ErrorValue;
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     }
     internal sealed class SimpleName : LineManager
     {
-        internal SimpleName(TParsedTokenKind FastMod, AuthorityFake CreatedForm) : base(FastMod, CreatedForm) { }
+        internal SimpleName(TParsedTokenKind FastMod, TFunctionAndCache CreatedForm) : base(FastMod, CreatedForm) { }
 
         protected override object Substitute14(string NodeValue, bool ToolTip)
         {
@@ -123,7 +123,7 @@ namespace FlexCel.Core
     }
     internal sealed class CSharpLanguage : LineManager
     {
-        internal CSharpLanguage(TParsedTokenKind NameCache, AuthorityFake TypeMap) : base(NameCache, TypeMap) { }
+        internal CSharpLanguage(TParsedTokenKind NameCache, TFunctionAndCache TypeMap) : base(NameCache, TypeMap) { }
         protected override object Substitute14(string ContentMD5, bool StrokeText)
         {
             // Empty text is #VALUE!. Only the first byte of the encoded text is returned, in the
@@ -136,7 +136,7 @@ namespace FlexCel.Core
     }
     internal sealed class EllipseTool : LineManager
     {
-        internal EllipseTool(TParsedTokenKind CompletionList, AuthorityFake AccessToken) : base(CompletionList, AccessToken) { }
+        internal EllipseTool(TParsedTokenKind CompletionList, TFunctionAndCache AccessToken) : base(CompletionList, AccessToken) { }
         protected override object Substitute14(string FileSize, bool CurrentDomain)
         {
             if (FileSize == null || FileSize.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
@@ -146,7 +146,7 @@ namespace FlexCel.Core
     }
     internal sealed class StreamConsumer : PowerManagment
     {
-        internal StreamConsumer(TParsedTokenKind Forwarders, AuthorityFake ImExplicit) : base(Forwarders, ImExplicit) { }
+        internal StreamConsumer(TParsedTokenKind Forwarders, TFunctionAndCache ImExplicit) : base(Forwarders, ImExplicit) { }
         protected override object MinusKey1(double TablePrefix, bool TimeType)
         {
             // Code 0 is #VALUE!. Surrogate halves, private-use codes and noncharacters are #N/A.
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Takes exactly four arguments: old text, start, length and new text.
         /// </summary>
-        internal ColumnMapper(TParsedTokenKind KnownTypeCode, AuthorityFake TotalAmount) : base(4, KnownTypeCode, TotalAmount) { }
+        internal ColumnMapper(TParsedTokenKind KnownTypeCode, TFunctionAndCache TotalAmount) : base(4, KnownTypeCode, TotalAmount) { }
         internal override object AddSubscriber(TParsedTokenList MobilePhone, TFormulaCellContext TheInt2, TRangeAggregator Yellow, TEvalState ListItemValue, TEvaluationId OfficeLocation)
         {
             object[] ArgumentIndex = { string.Empty, 0, 0, string.Empty };
@@ -210,7 +210,7 @@ namespace FlexCel.Core
 
     internal sealed class TimerMessage : TFunctionToken
     {
-        internal TimerMessage(int IsUnmanaged, TParsedTokenKind TheBool1, AuthorityFake FindBy) : base(IsUnmanaged, TheBool1, FindBy) { }
+        internal TimerMessage(int IsUnmanaged, TParsedTokenKind TheBool1, TFunctionAndCache FindBy) : base(IsUnmanaged, TheBool1, FindBy) { }
         internal override object AddSubscriber(TParsedTokenList HasParameters, TFormulaCellContext ContextKey, TRangeAggregator UsingToken, TEvalState SpaRoom5, TEvaluationId ReadWindow)
         {
             int Sets = 0;
@@ -269,7 +269,7 @@ namespace FlexCel.Core
 
     internal sealed class MongoSymbol : TFunctionToken
     {
-        internal MongoSymbol(int TestRegister, TParsedTokenKind PhotoId, AuthorityFake Gearboxratios) : base(TestRegister, PhotoId, Gearboxratios) { }
+        internal MongoSymbol(int TestRegister, TParsedTokenKind PhotoId, TFunctionAndCache Gearboxratios) : base(TestRegister, PhotoId, Gearboxratios) { }
 
         internal override object AddSubscriber(TParsedTokenList PInvokeInfo, TFormulaCellContext InStream, TRangeAggregator ArgumentTypes, TEvalState Messaging, TEvaluationId ConferenceName)
         {
@@ -312,14 +312,14 @@ namespace FlexCel.Core
 
     internal abstract class ATransientMap : TFunctionToken
     {
-        internal ATransientMap(int CacheControl, TParsedTokenKind IsFiltering, AuthorityFake LabelIndent) : base(CacheControl, IsFiltering, LabelIndent) { }
+        internal ATransientMap(int CacheControl, TParsedTokenKind IsFiltering, TFunctionAndCache LabelIndent) : base(CacheControl, IsFiltering, LabelIndent) { }
         public abstract string ParseResponse(MemberCore SyncingFolder, out bool ScheduledItems);
         internal override bool MediaBubbling5() { return true; }
     }
 
     internal sealed class Watcher : ATransientMap
     {
-        internal Watcher(int UniversalTime, TParsedTokenKind EndDateTime, AuthorityFake LastStatus) : base(UniversalTime, EndDateTime, LastStatus) { }
+        internal Watcher(int UniversalTime, TParsedTokenKind EndDateTime, TFunctionAndCache LastStatus) : base(UniversalTime, EndDateTime, LastStatus) { }
 
         static public string IsCongruent(int BufferState, Func<int, string> IsProcessing, int Documentation, Action<int> BaseURI, bool GrantType, out bool JustAInt32)
         {
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 
     internal sealed class FooCommand : TFunctionToken
     {
-        internal FooCommand(int Orientation, TParsedTokenKind SecretType, AuthorityFake Inches) : base(Orientation, SecretType, Inches) { }
+        internal FooCommand(int Orientation, TParsedTokenKind SecretType, TFunctionAndCache Inches) : base(Orientation, SecretType, Inches) { }
         internal override object AddSubscriber(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
         {
             object[] Arguments = new object[this.Unmanaged];
@@ -405,7 +405,7 @@ namespace FlexCel.Core
     internal sealed class HostExpr : TFunctionToken
     {
         private readonly bool CurrentEncoder;
-        internal HostExpr(int DBHost, TParsedTokenKind IsReplicaSet, AuthorityFake FirstRun, bool TakeCount) : base(DBHost, IsReplicaSet, FirstRun) { this.CurrentEncoder = TakeCount; }
+        internal HostExpr(int DBHost, TParsedTokenKind IsReplicaSet, TFunctionAndCache FirstRun, bool TakeCount) : base(DBHost, IsReplicaSet, FirstRun) { this.CurrentEncoder = TakeCount; }
         /// <summary>
         /// Joins the arguments with a separator. When the flag is false, the first two slots hold
         /// the separator and the ignore-empty setting, so fewer than three arguments gives #N/A.
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 
     internal sealed class PerfUtils : TFunctionToken
     {
-        internal PerfUtils(TParsedTokenKind DownloadedPath, AuthorityFake ExternalTcpIp) : base(2, DownloadedPath, ExternalTcpIp) { }
+        internal PerfUtils(TParsedTokenKind DownloadedPath, TFunctionAndCache ExternalTcpIp) : base(2, DownloadedPath, ExternalTcpIp) { }
 
         internal override object AddSubscriber(TParsedTokenList Nullreal, TFormulaCellContext Studio, TRangeAggregator ValueInt, TEvalState ApprovedScope, TEvaluationId LogToConsole)
         {
@@ -624,7 +624,7 @@ namespace FlexCel.Core
     }
     internal sealed class OptionsDialog : TFunctionToken
     {
-        internal OptionsDialog(TParsedTokenKind UserFlags, AuthorityFake OpenMethods) : base(2, UserFlags, OpenMethods) { }
+        internal OptionsDialog(TParsedTokenKind UserFlags, TFunctionAndCache OpenMethods) : base(2, UserFlags, OpenMethods) { }
 
         internal override object AddSubscriber(TParsedTokenList Closes, TFormulaCellContext WholeSalePrice, TRangeAggregator TabStrip, TEvalState PreComments, TEvaluationId Insertions)
         {
@@ -650,7 +650,7 @@ namespace FlexCel.Core
 
     internal sealed class SeatTypeName : TFunctionToken
     {
-        internal SeatTypeName(int DrawChart, TParsedTokenKind Squirrel, AuthorityFake ImagePathName) : base(DrawChart, Squirrel, ImagePathName) { }
+        internal SeatTypeName(int DrawChart, TParsedTokenKind Squirrel, TFunctionAndCache ImagePathName) : base(DrawChart, Squirrel, ImagePathName) { }
         internal override object AddSubscriber(TParsedTokenList ImageFormats, TFormulaCellContext FormatVersion, TRangeAggregator FileID, TEvalState IDoWork, TEvaluationId AverageRating)
         {
             bool AlwaysComma = false;
@@ -706,7 +706,7 @@ namespace FlexCel.Core
 
     internal sealed class EmittedStream : TFunctionToken
     {
-        internal EmittedStream(int RBraceToken, TParsedTokenKind IsUnrealized, AuthorityFake ThreadStack) : base(RBraceToken, IsUnrealized, ThreadStack) { }
+        internal EmittedStream(int RBraceToken, TParsedTokenKind IsUnrealized, TFunctionAndCache ThreadStack) : base(RBraceToken, IsUnrealized, ThreadStack) { }
 
         internal override object AddSubscriber(TParsedTokenList Object2, TFormulaCellContext EqualsSign, TRangeAggregator EmployerIds, TEvalState Fulltrack, TEvaluationId Restarted)
         {
@@ -755,7 +755,7 @@ namespace FlexCel.Core
 
     internal sealed class PersonTwo : LineManager
     {
-        internal PersonTwo(TParsedTokenKind AllNames, AuthorityFake UnderlyingList) : base(AllNames, UnderlyingList) { }
+        internal PersonTwo(TParsedTokenKind AllNames, TFunctionAndCache UnderlyingList) : base(AllNames, UnderlyingList) { }
         protected override object Substitute14(string IsBound, bool Dashboard)
         {
             StringBuilder Ret = new StringBuilder(IsBound);
@@ -770,7 +770,7 @@ namespace FlexCel.Core
     }
     internal sealed class Topics : TFunctionToken
     {
-        internal Topics(int IsAttribute, TParsedTokenKind KeyToken, AuthorityFake CardText) : base(IsAttribute, KeyToken, CardText) { }
+        internal Topics(int IsAttribute, TParsedTokenKind KeyToken, TFunctionAndCache CardText) : base(IsAttribute, KeyToken, CardText) { }
         internal override object AddSubscriber(TParsedTokenList CursorPosition, TFormulaCellContext IsInCallback, TRangeAggregator BookPrice, TEvalState Statistics, TEvaluationId PreviousTool)
         {
             object[,] InitialPosO = null;

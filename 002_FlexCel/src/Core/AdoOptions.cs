@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AdoOptions: TFunctionToken
 	{
-		internal AdoOptions(int Validators, TParsedTokenKind NextTableName, AuthorityFake LoginCommand)
+		internal AdoOptions(int Validators, TParsedTokenKind NextTableName, TFunctionAndCache LoginCommand)
 			: base(Validators, NextTableName, LoginCommand) //More than 2 parameters
 		{
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 {
     internal sealed class Analytics : TFunctionToken
     {
-        internal Analytics(int member, TParsedTokenKind fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
+        internal Analytics(int member, TParsedTokenKind fileCtx, TFunctionAndCache entry2) : base(member, fileCtx, entry2) { }
 
         /// <summary>
         /// The optional flags are read before the range because arguments come off the stack last

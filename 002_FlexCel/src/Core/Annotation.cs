@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Annotation: RetryEx
 	{
-		internal Annotation(TParsedTokenKind context, AuthorityFake buffer): base(context, buffer) {}
+		internal Annotation(TParsedTokenKind context, TFunctionAndCache buffer): base(context, buffer) {}
 
 
 		protected override object IsLowSurrogate(string text, bool extra)

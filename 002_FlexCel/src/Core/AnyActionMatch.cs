@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class AnyActionMatch:TFunctionToken
 	{
-		internal AnyActionMatch(int HasErrors, TParsedTokenKind ToggleButton, AuthorityFake SpaRoom5): base(HasErrors, ToggleButton, SpaRoom5){}
+		internal AnyActionMatch(int HasErrors, TParsedTokenKind ToggleButton, TFunctionAndCache SpaRoom5): base(HasErrors, ToggleButton, SpaRoom5){}
 
 		#region Cdf
 		protected static double ParseDocument()

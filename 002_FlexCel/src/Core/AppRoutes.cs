@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AppRoutes: TFunctionToken
 	{
-		internal AppRoutes(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
+		internal AppRoutes(int arity, TParsedTokenKind op, TFunctionAndCache children): base(arity, op, children) {}
 
 
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)

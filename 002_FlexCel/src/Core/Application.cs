@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region Application
 	internal sealed class Application: CStringId
 	{
-		internal Application(TParsedTokenKind CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal Application(TParsedTokenKind CAXArgs, TFunctionAndCache CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 {
     internal sealed class Applications : TFunctionToken
     {
-        internal Applications(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal Applications(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
 

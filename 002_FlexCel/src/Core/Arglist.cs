@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Arglist : JsonTextReader
     {
-        internal Arglist(int Id, TParsedTokenKind env2, AuthorityFake options2)
+        internal Arglist(int Id, TParsedTokenKind env2, TFunctionAndCache options2)
             : base(Id, env2, options2)
         {
         }

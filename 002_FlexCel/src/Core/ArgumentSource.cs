@@ -9,7 +9,7 @@ namespace FlexCel.Core
 
     internal abstract class ArgumentSource: TFunctionToken
     {
-        protected ArgumentSource(int IsExpired, TParsedTokenKind IsDebugging, AuthorityFake HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
+        protected ArgumentSource(int IsExpired, TParsedTokenKind IsDebugging, TFunctionAndCache HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
         {
         }
         /// <summary>

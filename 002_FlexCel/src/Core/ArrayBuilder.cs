@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ArrayBuilder: TFunctionToken
 	{
-		internal ArrayBuilder(TParsedTokenKind CanAccess2,  AuthorityFake Package2):base(0, CanAccess2, Package2){}
+		internal ArrayBuilder(TParsedTokenKind CanAccess2,  TFunctionAndCache Package2):base(0, CanAccess2, Package2){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList Philosophy2, TFormulaCellContext DataToken, TRangeAggregator BrokenDictionary, TEvalState ConsoleOutput, TEvaluationId AccessToken)

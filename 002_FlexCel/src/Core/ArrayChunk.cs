@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected const TFlxFormulaErrorValue NotAnError = (TFlxFormulaErrorValue)255;
 
-		internal ArrayChunk(int SerializedType, TParsedTokenKind Counter6, AuthorityFake ParentTreeView):
+		internal ArrayChunk(int SerializedType, TParsedTokenKind Counter6, TFunctionAndCache ParentTreeView):
 			base(SerializedType, Counter6, ParentTreeView)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ArrayCreation: Article
 	{
-		internal ArrayCreation(TParsedTokenKind units, AuthorityFake allVariables): base(3, units, allVariables){}
+		internal ArrayCreation(TParsedTokenKind units, TFunctionAndCache allVariables): base(3, units, allVariables){}
 
 		/// <summary>
 		/// Solves P(nu, x/scale)=prob by Newton steps kept inside a bisection bracket [lower, pu],

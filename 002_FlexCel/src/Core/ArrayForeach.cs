@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ArrayForeach : WebRole
     {
-        internal ArrayForeach(int ConnectionType, TParsedTokenKind EntityId, AuthorityFake XapFile)
+        internal ArrayForeach(int ConnectionType, TParsedTokenKind EntityId, TFunctionAndCache XapFile)
             : base(ConnectionType, EntityId, XapFile)
         {
         }

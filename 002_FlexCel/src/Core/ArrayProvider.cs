@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ArrayProvider : PersonalInfo
     {
-        internal ArrayProvider(TParsedTokenKind IsSorted, AuthorityFake IndexCounters) : base(2, IsSorted, IndexCounters) { }
+        internal ArrayProvider(TParsedTokenKind IsSorted, TFunctionAndCache IndexCounters) : base(2, IsSorted, IndexCounters) { }
         protected override object BinaryFold(double[] Int32Value, bool IsInMemory)
         {
             // Arguments are stored in reverse order, so index 1 is the number and index 0 is the

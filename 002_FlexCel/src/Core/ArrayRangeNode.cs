@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ArrayRangeNode : TFunctionToken
     {
-        internal ArrayRangeNode(int MinVersion, TParsedTokenKind SharedSet, AuthorityFake ConnectionType) : base(MinVersion, SharedSet, ConnectionType) {}
+        internal ArrayRangeNode(int MinVersion, TParsedTokenKind SharedSet, TFunctionAndCache ConnectionType) : base(MinVersion, SharedSet, ConnectionType) {}
         internal override object AddSubscriber(TParsedTokenList AdjustDuration, TFormulaCellContext ProductName, TRangeAggregator TitleCaps, TEvalState CommitSequence, TEvaluationId RootNode)
         {
             // Starts as false, so an even count of true values, including none, gives false.

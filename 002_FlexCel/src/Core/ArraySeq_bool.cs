@@ -15,7 +15,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Constructor
-        internal ArraySeq_bool(TParsedTokenKind funcType, AuthorityFake onFailure, bool CastName, bool SourceXml):base(2, funcType, onFailure)
+        internal ArraySeq_bool(TParsedTokenKind funcType, TFunctionAndCache onFailure, bool CastName, bool SourceXml):base(2, funcType, onFailure)
         {
             Adapter = CastName;
             Changing = SourceXml;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// </summary>
         private readonly bool SingleWrite;
 
-        internal ArraySeq_char(int realArgCount, TParsedTokenKind args, AuthorityFake function, bool ignoreEmptys): base(realArgCount, args, function)
+        internal ArraySeq_char(int realArgCount, TParsedTokenKind args, TFunctionAndCache function, bool ignoreEmptys): base(realArgCount, args, function)
         {
             this.SingleWrite = ignoreEmptys;
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands are limited to 0 through 0xffffffffffff, a 48-bit range.
         /// </summary>
-        internal ArraySeq_short(TParsedTokenKind Expired, AuthorityFake Endtime)
+        internal ArraySeq_short(TParsedTokenKind Expired, TFunctionAndCache Endtime)
             : base(Expired, Endtime, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
         {
         }

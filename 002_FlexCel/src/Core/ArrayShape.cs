@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ArrayShape: TFunctionToken
 	{
-		 internal ArrayShape(TParsedTokenKind OutputType, AuthorityFake LocalInfo) : base(2, OutputType, LocalInfo) { }
+		 internal ArrayShape(TParsedTokenKind OutputType, TFunctionAndCache LocalInfo) : base(2, OutputType, LocalInfo) { }
 
 		internal override object AddSubscriber(TParsedTokenList BookingPlace, TFormulaCellContext DatabaseReset, TRangeAggregator IsPaused, TEvalState PostRequest, TEvaluationId TabCount)
 		{

@@ -485,7 +485,7 @@ namespace FlexCel.Core
 	internal abstract class AuthDialog: TFunctionToken 
 	{
 		#region Constructors
-		protected AuthDialog(TParsedTokenKind PageLocation, AuthorityFake ContentMD5): base(1, PageLocation, ContentMD5){}
+		protected AuthDialog(TParsedTokenKind PageLocation, TFunctionAndCache ContentMD5): base(1, PageLocation, ContentMD5){}
 
 		protected abstract object IsFixed(double MaxForwards, bool SpaMassage);
         #endregion 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class AspNetRequest : Type1Point1
     {
-        internal AspNetRequest(TParsedTokenKind env, AuthorityFake options)
+        internal AspNetRequest(TParsedTokenKind env, TFunctionAndCache options)
             : base(3, env, options)
         {
         }

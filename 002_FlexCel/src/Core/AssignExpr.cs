@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class AssignExpr : NewLineNode
     {
 
-        internal AssignExpr(TParsedTokenKind DefaultSize, AuthorityFake IsSkip) : 
+        internal AssignExpr(TParsedTokenKind DefaultSize, TFunctionAndCache IsSkip) : 
             base(2, DefaultSize, IsSkip, true)
         {
            }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Associations : PersonalInfo
 	{
-        internal Associations(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal Associations(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
 			: base(3, funcDef, tokenClass)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class AstBuilder : LoggingLevel
 {
-	internal AstBuilder(TParsedTokenKind LongCaption, AuthorityFake Histogram)
+	internal AstBuilder(TParsedTokenKind LongCaption, TFunctionAndCache Histogram)
 		: base(2, LongCaption, Histogram)
 	{
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class AsymmetricJson : AnnualCalendar
     {
         #region Constructors
-        internal AsymmetricJson(TParsedTokenKind funcType, AuthorityFake onFailure):base(3, funcType, onFailure)
+        internal AsymmetricJson(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(3, funcType, onFailure)
 		{
 		}
 		#endregion

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class AttrManyRegSym : WebRole
     {
-        internal AttrManyRegSym(int TreeFileNodeID, TParsedTokenKind node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
+        internal AttrManyRegSym(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState virusJob, TEvaluationId r)
         {

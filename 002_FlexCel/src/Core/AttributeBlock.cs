@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AttributeBlock: EntityProperty
 	{
-		internal AttributeBlock(TParsedTokenKind ReadCookies,  AuthorityFake WindowTitle):base(2, ReadCookies, WindowTitle){}
+		internal AttributeBlock(TParsedTokenKind ReadCookies,  TFunctionAndCache WindowTitle):base(2, ReadCookies, WindowTitle){}
 
 		#region Methods
 		protected override object CommitAll(double[] svalue,  bool HasAppDebugModule)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class AttributeRoute: ActionLog
 	{
 
-		internal AttributeRoute(TParsedTokenKind aArgument1, AuthorityFake aArgument2)
+		internal AttributeRoute(TParsedTokenKind aArgument1, TFunctionAndCache aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Authenticator : TFunctionToken
 	{
-		internal Authenticator(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
+		internal Authenticator(int n, TParsedTokenKind m, TFunctionAndCache au): base(n, m, au)
 		{
 		}
 

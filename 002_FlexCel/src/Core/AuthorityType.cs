@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AuthorityType: SelectionLayer
 	{
-		internal AuthorityType(int HostName,  TParsedTokenKind PassByValue,  AuthorityFake LabelIds):base (HostName, PassByValue, LabelIds){}
+		internal AuthorityType(int HostName,  TParsedTokenKind PassByValue,  TFunctionAndCache LabelIds):base (HostName, PassByValue, LabelIds){}
 
 		#region Methods
 		protected override object CommitAll(double[] OnlyIPv6, bool X509CrlRevocationReason)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 
 	internal sealed class IfExpr : PowerManagment
 	{
-		internal IfExpr(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal IfExpr(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 	internal sealed class SeatType : PowerManagment
 	{
-		internal SeatType(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal SeatType(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 	internal sealed class Css3Fixture : PowerManagment
 	{
-		internal Css3Fixture(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal Css3Fixture(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 	internal sealed class MimeTypeList : PowerManagment
 	{
-		internal MimeTypeList(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal MimeTypeList(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 
 	internal sealed class Collection : PowerManagment
 	{
-		internal Collection(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal Collection(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 	internal sealed class DoExpression : PowerManagment
 	{
-		internal DoExpression(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal DoExpression(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
 	internal sealed class EventStatus : PowerManagment
 	{
-		internal EventStatus(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal EventStatus(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
 	internal sealed class DateBuilder : PowerManagment
 	{
-		internal DateBuilder(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal DateBuilder(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 
 	internal sealed class Future : PowerManagment
 	{
-		internal Future(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal Future(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 
 	internal sealed class Magazine : PowerManagment
 	{
-		internal Magazine(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal Magazine(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 
 	internal sealed class TwilioCallList : PowerManagment
 	{
-		internal TwilioCallList(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal TwilioCallList(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 
 	internal sealed class PinvokeMap : PowerManagment
 	{
-		internal PinvokeMap(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal PinvokeMap(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 
 	internal sealed class RoleTransfer : PowerManagment
 	{
-		internal RoleTransfer(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal RoleTransfer(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -204,7 +204,7 @@ namespace FlexCel.Core
 
 	internal sealed class ProxyBehavior : TFunctionToken
 	{
-		public ProxyBehavior(TParsedTokenKind aData, AuthorityFake aOptions): base(3, aData, aOptions)
+		public ProxyBehavior(TParsedTokenKind aData, TFunctionAndCache aOptions): base(3, aData, aOptions)
 		{}
 
 		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 
 	internal sealed class BehaviorNode : BoolConstant
 	{
-		internal BehaviorNode(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal BehaviorNode(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 
 	internal sealed class TFConsts : BoolConstant
 	{
-		internal TFConsts(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal TFConsts(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -291,7 +291,7 @@ namespace FlexCel.Core
 	#region Capitalize
 	internal sealed class Keyword: BoolConstant
 	{
-		internal Keyword (TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal Keyword (TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 
 	internal sealed class UintParser: BoolConstant
 	{
-		internal UintParser (TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal UintParser (TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -353,7 +353,7 @@ namespace FlexCel.Core
 
 	internal sealed class JsonTextWriter : BoolConstant
 	{
-		internal JsonTextWriter(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal JsonTextWriter(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -368,7 +368,7 @@ namespace FlexCel.Core
 	#region UniCode
 	internal sealed class ScriptConsole: BoolConstant
 	{
-		internal ScriptConsole(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal ScriptConsole(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object ParseScript(string s, bool Flag)
 		{
@@ -381,7 +381,7 @@ namespace FlexCel.Core
 	#region Char
 	internal sealed class OrderByClause : PowerManagment
 	{
-		internal OrderByClause(TParsedTokenKind aData, AuthorityFake aOptions): base(aData, aOptions)	{}
+		internal OrderByClause(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 	#region Replace
 	internal sealed class RestRequest : TFunctionToken
 	{
-		internal RestRequest(TParsedTokenKind aData, AuthorityFake aOptions): base(4, aData, aOptions)
+		internal RestRequest(TParsedTokenKind aData, TFunctionAndCache aOptions): base(4, aData, aOptions)
 		{}
 
 		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
@@ -451,7 +451,7 @@ namespace FlexCel.Core
 	#region rePEAT Text
 	internal sealed class TagsSample : TFunctionToken
 	{
-		internal TagsSample(TParsedTokenKind aData, AuthorityFake aOptions): base(2, aData, aOptions)
+		internal TagsSample(TParsedTokenKind aData, TFunctionAndCache aOptions): base(2, aData, aOptions)
 		{}
 
 		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BsonDocument: TFunctionToken
 	{
-		internal BsonDocument(TParsedTokenKind n, AuthorityFake au): base(1, n, au)
+		internal BsonDocument(TParsedTokenKind n, TFunctionAndCache au): base(1, n, au)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Backreference: AuthDialog
     {
-        internal Backreference(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal Backreference(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class BadDest : TFunctionToken
     {
 
-        internal BadDest(TParsedTokenKind responseWriter, AuthorityFake bookmarks)
+        internal BadDest(TParsedTokenKind responseWriter, TFunctionAndCache bookmarks)
             : base(2, responseWriter, bookmarks)
         {
         }

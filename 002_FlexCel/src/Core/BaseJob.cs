@@ -5,7 +5,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Same as the one above but with the flag on.
 		/// </summary>
-		internal BaseJob(int IsSpecialCss, TParsedTokenKind OffsetWidth, AuthorityFake SigningHost):
+		internal BaseJob(int IsSpecialCss, TParsedTokenKind OffsetWidth, TFunctionAndCache SigningHost):
 			base(IsSpecialCss, OffsetWidth, SigningHost, 1, true)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BaseModel : TFunctionToken
 	{
-		internal BaseModel(int ShouldShow, TParsedTokenKind ServerHi, AuthorityFake HighestSeqNo)
+		internal BaseModel(int ShouldShow, TParsedTokenKind ServerHi, TFunctionAndCache HighestSeqNo)
 			: base (ShouldShow, ServerHi, HighestSeqNo)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class BaseObject: TFunctionToken
 	{
-		protected BaseObject(TParsedTokenKind Reg, AuthorityFake Reg2): base(1, Reg, Reg2){}
+		protected BaseObject(TParsedTokenKind Reg, TFunctionAndCache Reg2): base(1, Reg, Reg2){}
 
 		internal override object AddSubscriber(TParsedTokenList UrlPath, TFormulaCellContext SystemGraphics, TRangeAggregator FromSelection, TEvalState GuidId, TEvaluationId Range)
 		{

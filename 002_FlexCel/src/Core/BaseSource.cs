@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class BaseSource : StorageMessage
     {
-        internal BaseSource(int tokenKind, TParsedTokenKind kind, AuthorityFake args) : base(tokenKind, kind, args, 2, false, false) { }
+        internal BaseSource(int tokenKind, TParsedTokenKind kind, TFunctionAndCache args) : base(tokenKind, kind, args, 2, false, false) { }
 
         internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {

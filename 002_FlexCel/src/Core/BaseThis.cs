@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class BaseThis : PowerManagment
 	{ 
-		internal BaseThis(TParsedTokenKind SmtpServer, AuthorityFake RealMethodName):base(SmtpServer, RealMethodName){}
+		internal BaseThis(TParsedTokenKind SmtpServer, TFunctionAndCache RealMethodName):base(SmtpServer, RealMethodName){}
 	
 		protected override object MinusKey1(double IsCaptured, bool AcceptTypes)
 		{

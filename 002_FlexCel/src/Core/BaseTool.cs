@@ -114,7 +114,7 @@ namespace FlexCel.Core
 
             // FakeFile bundles the function description and the TypeRankPair so each constructor
             // in BuildCard takes a single argument for both.
-            AuthorityFake MultiLineData;
+            TFunctionAndCache MultiLineData;
 			MultiLineData.ContentControl = Func;
 			MultiLineData.GetConnection = IsMapReduce;
 
@@ -129,7 +129,7 @@ namespace FlexCel.Core
         /// and 555). Any id not listed falls to TryCatch, so a new function needs its own case or
         /// it silently gets that default.
         /// </summary>
-        static TFunctionToken BuildCard(TParsedTokenKind Dimensions, AuthorityFake Func, byte AdjustContent)
+        static TFunctionToken BuildCard(TParsedTokenKind Dimensions, TFunctionAndCache Func, byte AdjustContent)
         {
 			switch (Func.ContentControl.ServiceCtor)
 			{

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region BaseWrapper
 	internal sealed class BaseWrapper: PlainScript
 	{
-		internal BaseWrapper(TParsedTokenKind aArgument1, AuthorityFake aArgument2)
+		internal BaseWrapper(TParsedTokenKind aArgument1, TFunctionAndCache aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ReloadBehavior : TFunctionToken
     {
-        internal ReloadBehavior(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal ReloadBehavior(int Scales, TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -68,7 +68,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class PrepareFlags : TFunctionToken
     {
-        internal PrepareFlags(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal PrepareFlags(int Scales, TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -148,7 +148,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StubBehavior : TFunctionToken
     {
-        internal StubBehavior(TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal StubBehavior(TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(2, Sizes, Tolerance)
         {
         }
@@ -194,7 +194,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DbUtil : TFunctionToken
     {
-        internal DbUtil(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal DbUtil(int Scales, TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -286,7 +286,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class ETaggedRequest : TFunctionToken
     {
-        internal ETaggedRequest(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal ETaggedRequest(int Scales, TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -442,7 +442,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NullDispatcher : TFunctionToken
     {
-        internal NullDispatcher(TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal NullDispatcher(TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(1, Sizes, Tolerance)
         {
         }
@@ -509,7 +509,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LinearClamped : TFunctionToken
     {
-        internal LinearClamped(int Scales, TParsedTokenKind Sizes, AuthorityFake Tolerance)
+        internal LinearClamped(int Scales, TParsedTokenKind Sizes, TFunctionAndCache Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -811,7 +811,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class OAuthControl : BoolConstant
     {
-        internal OAuthControl(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal OAuthControl(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }
@@ -830,7 +830,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TabStrip : PowerManagment
     {
-        internal TabStrip(TParsedTokenKind ReloadBehavior, AuthorityFake Match)
+        internal TabStrip(TParsedTokenKind ReloadBehavior, TFunctionAndCache Match)
             : base(ReloadBehavior, Match)
         {
         }
@@ -844,7 +844,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CountedTagger : PowerManagment
     {
-        internal CountedTagger(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal CountedTagger(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }
@@ -859,7 +859,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RestFnImpl : EntityProperty
     {
-        internal RestFnImpl(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal RestFnImpl(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(3, Sizes, Match)
         {
         }
@@ -889,7 +889,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ConstantFold : BoolConstant
     {
-        internal ConstantFold(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal ConstantFold(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }
@@ -908,7 +908,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RatioOps : PowerManagment
     {
-        internal RatioOps(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal RatioOps(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }     
@@ -922,7 +922,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Department : PowerManagment
     {
-        internal Department(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal Department(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }
@@ -936,7 +936,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TcpType : PowerManagment
     {
-        internal TcpType(TParsedTokenKind Sizes, AuthorityFake Match)
+        internal TcpType(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
         {
         }

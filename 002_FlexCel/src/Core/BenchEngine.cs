@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BenchEngine:TableCommand
 	{
-        internal BenchEngine(TParsedTokenKind OnSerialized, AuthorityFake RoutePattern)
+        internal BenchEngine(TParsedTokenKind OnSerialized, TFunctionAndCache RoutePattern)
 			: base(3, OnSerialized, RoutePattern)
 		{
 		}

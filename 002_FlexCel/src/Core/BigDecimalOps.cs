@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BigDecimalOps : TFunctionToken
 	{
-		internal BigDecimalOps(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
+		internal BigDecimalOps(int n, TParsedTokenKind m, TFunctionAndCache au): base(n, m, au)
 		{
 		}
 

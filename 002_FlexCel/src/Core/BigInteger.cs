@@ -5,6 +5,6 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BigInteger : ProdTypeA
 	{
-		internal BigInteger(int AsBsonMinKey, TParsedTokenKind ByStreams, AuthorityFake Occupied): base(AsBsonMinKey, ByStreams, Occupied, 0, false){}
+		internal BigInteger(int AsBsonMinKey, TParsedTokenKind ByStreams, TFunctionAndCache Occupied): base(AsBsonMinKey, ByStreams, Occupied, 0, false){}
 	}
 }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BinderFlags : TFunctionToken
     {
-        internal BinderFlags(TParsedTokenKind EncryptedKey, AuthorityFake VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
+        internal BinderFlags(TParsedTokenKind EncryptedKey, TFunctionAndCache VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
         internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
         {
             ConversionType HitTestMessage = null;

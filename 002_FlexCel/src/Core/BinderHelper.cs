@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BinderHelper : TFunctionToken
     {
-        internal BinderHelper(int DependencyType, TParsedTokenKind ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
+        internal BinderHelper(int DependencyType, TParsedTokenKind ToolWindow, TFunctionAndCache Segments) : base(DependencyType, ToolWindow, Segments) { }
         internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
         {
             double numDigits = 0;

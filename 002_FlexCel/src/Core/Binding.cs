@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class Binding: HtmlParser
     {
-        internal Binding(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal Binding(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         internal override object AddSubscriber(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
         {

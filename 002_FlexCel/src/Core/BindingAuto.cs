@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BindingAuto : UpdateOption
     {
-        internal BindingAuto(TParsedTokenKind Callstack, AuthorityFake ScrollOffset) : base(Callstack, ScrollOffset) { }
+        internal BindingAuto(TParsedTokenKind Callstack, TFunctionAndCache ScrollOffset) : base(Callstack, ScrollOffset) { }
         protected override double SelectTrigger(double MaxServerCount)
         {
             // Moderate values pass through decimal so that binary noise does not drop a whole

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class BindingMixins: DbMetadata
     {
-        internal BindingMixins(int StreamsToSend, TParsedTokenKind OptionKeyword, AuthorityFake ToDoSynonym)
+        internal BindingMixins(int StreamsToSend, TParsedTokenKind OptionKeyword, TFunctionAndCache ToDoSynonym)
             : base(StreamsToSend, OptionKeyword, ToDoSynonym)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class BlobAttributes : Charge
     {
-        internal BlobAttributes(TParsedTokenKind NonceStrength, AuthorityFake Warning) : base(3, NonceStrength, Warning) { }
+        internal BlobAttributes(TParsedTokenKind NonceStrength, TFunctionAndCache Warning) : base(3, NonceStrength, Warning) { }
 
 
         /// <summary>

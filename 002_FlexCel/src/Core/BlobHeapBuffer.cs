@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 
 internal sealed class BlobHeapBuffer : Interactivity
 {
-    internal BlobHeapBuffer(TParsedTokenKind Gestionnaire, AuthorityFake Behaviors): base(3, Gestionnaire, Behaviors) {}
+    internal BlobHeapBuffer(TParsedTokenKind Gestionnaire, TFunctionAndCache Behaviors): base(3, Gestionnaire, Behaviors) {}
 
     protected override object CheckAddPage(double[] Args, bool ParsedToEmit)
     {

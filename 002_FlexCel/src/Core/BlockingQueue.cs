@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BlockingQueue: TFunctionToken
 	{
-		internal BlockingQueue(int TypeId, TParsedTokenKind RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
+		internal BlockingQueue(int TypeId, TParsedTokenKind RatingCount, TFunctionAndCache PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
 		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, TRangeAggregator Counter5, TEvalState ParentId, TEvaluationId Dbtype)

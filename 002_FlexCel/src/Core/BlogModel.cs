@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BlogModel: EntityProperty
 	{
-		internal BlogModel(TParsedTokenKind HasStdParams,  AuthorityFake IsLaunchingNew):base(2, HasStdParams, IsLaunchingNew){}
+		internal BlogModel(TParsedTokenKind HasStdParams,  TFunctionAndCache IsLaunchingNew):base(2, HasStdParams, IsLaunchingNew){}
 
 		#region Methods
 		protected override object CommitAll(double[] HasMany4,  bool IsFacet)

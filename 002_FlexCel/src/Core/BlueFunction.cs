@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         protected abstract bool BeforeStart(double Jobname);
 
-        internal BlueFunction(TParsedTokenKind Caption, AuthorityFake UrlPathSegment) : base(Caption, UrlPathSegment) { }
+        internal BlueFunction(TParsedTokenKind Caption, TFunctionAndCache UrlPathSegment) : base(Caption, UrlPathSegment) { }
         protected override object MinusKey1(double CloseInput, bool IsManaged)
         {
             double result = 0;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BookSearchItem: CMODType
 	{
-		internal BookSearchItem(TParsedTokenKind InvalidEmail, AuthorityFake ActiveDocument)
+		internal BookSearchItem(TParsedTokenKind InvalidEmail, TFunctionAndCache ActiveDocument)
             : base(InvalidEmail, ActiveDocument)
 		{
 		}

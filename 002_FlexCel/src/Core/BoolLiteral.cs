@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BoolLiteral : BaseObject
   {
-    internal BoolLiteral(TParsedTokenKind NumberToTake, AuthorityFake Sharded)
+    internal BoolLiteral(TParsedTokenKind NumberToTake, TFunctionAndCache Sharded)
       : base(NumberToTake, Sharded)
     {
     }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BotController : BaseObject
   {
-    internal BotController(TParsedTokenKind JsonConvert, AuthorityFake RedirectTo)
+    internal BotController(TParsedTokenKind JsonConvert, TFunctionAndCache RedirectTo)
       : base(JsonConvert, RedirectTo)
     {
     }

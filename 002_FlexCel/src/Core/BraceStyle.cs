@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BraceStyle:PowerManagment
 	{
-		internal BraceStyle(TParsedTokenKind Chase, AuthorityFake LAG):base(Chase, LAG){}
+		internal BraceStyle(TParsedTokenKind Chase, TFunctionAndCache LAG):base(Chase, LAG){}
 	
 		/// <summary>
 		/// Secant is 1/cos(x). A cosine of exactly 0 gives #DIV/0!.

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BrushSorter : TFunctionToken
 	{
-		internal BrushSorter(TParsedTokenKind n, AuthorityFake au): base(0, n, au)
+		internal BrushSorter(TParsedTokenKind n, TFunctionAndCache au): base(0, n, au)
 		{
 		}
 

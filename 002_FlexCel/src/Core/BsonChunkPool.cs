@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     abstract internal class BsonChunkPool: TFunctionToken
     {
-        protected BsonChunkPool(int PurgeStorage, TParsedTokenKind LinkedId, AuthorityFake EndTime): base(PurgeStorage, LinkedId, EndTime)
+        protected BsonChunkPool(int PurgeStorage, TParsedTokenKind LinkedId, TFunctionAndCache EndTime): base(PurgeStorage, LinkedId, EndTime)
         {
         }
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		#endregion
 
 	
-		internal BsonDefaults(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s, bool matchByCount)
+		internal BsonDefaults(int lastIdx, TParsedTokenKind typeIndices, TFunctionAndCache s, bool matchByCount)
 			:base(lastIdx, typeIndices, s)
 		{
 			this.matchByCount = matchByCount;

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class BsonDouble : BsonSymbol
 {
-	internal BsonDouble(int IsImportant, TParsedTokenKind AllEvents1, AuthorityFake ReadCallCount)
+	internal BsonDouble(int IsImportant, TParsedTokenKind AllEvents1, TFunctionAndCache ReadCallCount)
 		: base(IsImportant, AllEvents1, ReadCallCount, 1, SizeOnDisk: false, OpeningBracket: false)
 	{
 	}

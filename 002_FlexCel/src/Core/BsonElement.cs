@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region Trunc
 	internal sealed class BsonElement : ResourceTypeIs
 	{
-		internal BsonElement(TParsedTokenKind sentinel, AuthorityFake data):base(sentinel, data)
+		internal BsonElement(TParsedTokenKind sentinel, TFunctionAndCache data):base(sentinel, data)
 		{
 		}
 

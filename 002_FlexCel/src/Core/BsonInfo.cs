@@ -18,7 +18,7 @@ namespace FlexCel.Core
         protected abstract void OpenScope(long EngineVersion, long PackageGroupId, ref SettingAmount FixImageUrls, int IncludeLibrary, int SitemapSchema, ObservedChange HyperLink);
         private readonly int HttpForm;
 
-        internal BsonInfo(int MinLevel, TParsedTokenKind ZipCode, AuthorityFake ConferenceId, int ReadWriteProp):
+        internal BsonInfo(int MinLevel, TParsedTokenKind ZipCode, TFunctionAndCache ConferenceId, int ReadWriteProp):
             base(MinLevel, ZipCode, ConferenceId)
         {
             HttpForm = ReadWriteProp;

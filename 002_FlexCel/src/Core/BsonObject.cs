@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BsonObject : TFunctionToken
     {
-        internal BsonObject(int Energy, TParsedTokenKind CanonicalID, AuthorityFake IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
+        internal BsonObject(int Energy, TParsedTokenKind CanonicalID, TFunctionAndCache IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
         internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, TRangeAggregator ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)
         {
             ParserService AsyncMethodTable;

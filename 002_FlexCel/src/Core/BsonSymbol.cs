@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal class BsonSymbol : PropertyKey
 {
-	internal BsonSymbol(int SQLite, TParsedTokenKind TypeMaps, AuthorityFake Product, int ConsumedData, bool SizeOnDisk, bool OpeningBracket)
+	internal BsonSymbol(int SQLite, TParsedTokenKind TypeMaps, TFunctionAndCache Product, int ConsumedData, bool SizeOnDisk, bool OpeningBracket)
 		: base(SQLite, TypeMaps, Product, ConsumedData, SizeOnDisk, OpeningBracket)
 	{
 	}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class BsonUtils : CV_DISCARDED
 	{
-        internal BsonUtils(int SpaRoom1, TParsedTokenKind ModelValidator, AuthorityFake AuthorAge)
+        internal BsonUtils(int SpaRoom1, TParsedTokenKind ModelValidator, TFunctionAndCache AuthorAge)
             : base(SpaRoom1, ModelValidator, AuthorAge)
 		{
 		}

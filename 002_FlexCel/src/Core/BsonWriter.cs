@@ -41,7 +41,7 @@ namespace FlexCel.Core
 {
     internal sealed class BsonWriter : SomeClass
 	{
-        internal BsonWriter(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal BsonWriter(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
         }

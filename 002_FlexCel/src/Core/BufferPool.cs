@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BufferPool: TFunctionToken
 	{		
-		internal BufferPool(TParsedTokenKind RouteData, AuthorityFake ArrayProperty)
+		internal BufferPool(TParsedTokenKind RouteData, TFunctionAndCache ArrayProperty)
 			: base(1, RouteData, ArrayProperty)
 		{
 		}

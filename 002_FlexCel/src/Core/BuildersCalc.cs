@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		protected abstract double GetAdapter(double value);
 		protected abstract double CompareAlias(double accumulated, double value);
 
-		internal Invocation(int nArgs, TParsedTokenKind markerElement, AuthorityFake lookup, bool allowReshape)
+		internal Invocation(int nArgs, TParsedTokenKind markerElement, TFunctionAndCache lookup, bool allowReshape)
 			: base(nArgs, markerElement, lookup)
 		{
 			AllowReshape = allowReshape;
@@ -249,7 +249,7 @@ namespace FlexCel.Core
 	#region Distribution
 	internal sealed class Destination: MachineKey40
 		{
-		internal Destination(TParsedTokenKind markerElement, AuthorityFake lookup)
+		internal Destination(TParsedTokenKind markerElement, TFunctionAndCache lookup)
 				: base(4, markerElement, lookup)
 			{
 			}
@@ -293,7 +293,7 @@ namespace FlexCel.Core
 	#region SalesV
 	internal sealed class ReflectBlendOp: WriteProcessor
     {
-        internal ReflectBlendOp(int nArgs, TParsedTokenKind markerElement, AuthorityFake lookup)
+        internal ReflectBlendOp(int nArgs, TParsedTokenKind markerElement, TFunctionAndCache lookup)
             : base(nArgs, markerElement, lookup)
         {
         }
@@ -353,7 +353,7 @@ namespace FlexCel.Core
 	#region Skey
 	internal sealed class CastEnumerator: MefHelper
 	{
-		internal CastEnumerator(TParsedTokenKind markerElement, AuthorityFake lookup): base(3, markerElement, lookup){}
+		internal CastEnumerator(TParsedTokenKind markerElement, TFunctionAndCache lookup): base(3, markerElement, lookup){}
 
 		protected override object SetScope(double[] values, bool isArray)
 		{
@@ -374,7 +374,7 @@ namespace FlexCel.Core
 	#region SUM
 	internal sealed class AppSettings: ClaimsRequest
 	{
-		internal AppSettings(int nArgs, TParsedTokenKind markerElement, AuthorityFake lookup)
+		internal AppSettings(int nArgs, TParsedTokenKind markerElement, TFunctionAndCache lookup)
 			: base(nArgs, markerElement, lookup)
 		{
 		}

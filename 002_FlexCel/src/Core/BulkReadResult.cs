@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class BulkReadResult : TFunctionToken
 	{
-		internal BulkReadResult(TParsedTokenKind node, AuthorityFake info)
+		internal BulkReadResult(TParsedTokenKind node, TFunctionAndCache info)
 			: base(2, node, info)
 		{
 		}

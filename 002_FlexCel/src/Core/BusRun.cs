@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BusRun : TFunctionToken
 	{
-		internal BusRun(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
+		internal BusRun(int n, TParsedTokenKind m, TFunctionAndCache au): base(n, m, au)
 		{
 		}
 

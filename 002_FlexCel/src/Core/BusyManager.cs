@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BusyManager : TFunctionToken
   {
-    internal BusyManager(TParsedTokenKind HostScreen, AuthorityFake MapPathsToWeb)
+    internal BusyManager(TParsedTokenKind HostScreen, TFunctionAndCache MapPathsToWeb)
       : base(1, HostScreen, MapPathsToWeb)
     {
     }

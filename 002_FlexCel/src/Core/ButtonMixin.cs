@@ -58,7 +58,7 @@ namespace FlexCel.Core
     #region KernelType
     internal sealed class RemoveFlags: TFunctionToken
 	{
-		internal RemoveFlags(int StartDate, TParsedTokenKind StickyVisible, AuthorityFake PaddingBottom):
+		internal RemoveFlags(int StartDate, TParsedTokenKind StickyVisible, TFunctionAndCache PaddingBottom):
 			base(StartDate, StickyVisible, PaddingBottom)
 		{
 		}
@@ -77,7 +77,7 @@ namespace FlexCel.Core
     #region Regressor
     internal sealed class SYMTYPE: PropertyKey
 	{
-		internal SYMTYPE(int ErrorException, TParsedTokenKind ParentFolder, AuthorityFake AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
+		internal SYMTYPE(int ErrorException, TParsedTokenKind ParentFolder, TFunctionAndCache AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
         {
 		}
 
@@ -91,7 +91,7 @@ namespace FlexCel.Core
     #region Colorizer
     internal sealed class PlugInExample: PropertyKey
 	{
-		internal PlugInExample(int ProcessId, TParsedTokenKind PortType, AuthorityFake AliasToken):
+		internal PlugInExample(int ProcessId, TParsedTokenKind PortType, TFunctionAndCache AliasToken):
 			base(ProcessId, PortType, AliasToken, 0, false, false)
 		{
 		}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
     #region RankTask
     internal class Radial: PropertyKey
 	{
-		internal Radial(int MethodHandle, TParsedTokenKind RecurringId, AuthorityFake RogueProperty):
+		internal Radial(int MethodHandle, TParsedTokenKind RecurringId, TFunctionAndCache RogueProperty):
 			base(MethodHandle, RecurringId, RogueProperty, 0, true, false)
 		{
 		}
@@ -133,7 +133,7 @@ namespace FlexCel.Core
     #region Dataset
     internal class Restrictions: PropertyKey
 	{
-		internal Restrictions(int Country, TParsedTokenKind UniqueColumns, AuthorityFake IsAtLineBegin):
+		internal Restrictions(int Country, TParsedTokenKind UniqueColumns, TFunctionAndCache IsAtLineBegin):
 			base(Country, UniqueColumns, IsAtLineBegin, 0, true, false)
 		{
 		}
@@ -148,7 +148,7 @@ namespace FlexCel.Core
     #region Untiler
     internal sealed class Condition: PropertyKey
 	{
-		internal Condition(int IsSecure, TParsedTokenKind Stacktrace, AuthorityFake BlobType):
+		internal Condition(int IsSecure, TParsedTokenKind Stacktrace, TFunctionAndCache BlobType):
 			base(IsSecure, Stacktrace, BlobType, 0, false, false)
 		{
 		}

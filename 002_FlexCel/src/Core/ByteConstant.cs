@@ -193,7 +193,7 @@ namespace FlexCel.Core
             // Func2 is a struct that bundles the function descriptor with the lookup. It is
             // assigned field by field and never constructed, so both fields have to be set before
             // it is passed on, or the compiler rejects the use of an unassigned local.
-            AuthorityFake Func2;
+            TFunctionAndCache Func2;
             Func2.Permanent = Func;
             Func2.Property2 = AsBsonMinKey;
             result = CancelDragDrop(TopFrames, Func2, HttpWebRequest);
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// listed fall through to CV_int. HasReturnLabel is handed only to the token types whose
         /// constructors take it; the others are built from the token class and Func alone.
         /// </summary>
-        private static TFunctionToken CancelDragDrop(TParsedTokenKind Sensitive, AuthorityFake Func, byte HasReturnLabel)
+        private static TFunctionToken CancelDragDrop(TParsedTokenKind Sensitive, TFunctionAndCache Func, byte HasReturnLabel)
         {
             switch (Func.Permanent.LastTag)
             {

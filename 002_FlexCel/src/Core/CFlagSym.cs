@@ -15,7 +15,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CFlagSym : Sensor
     {
-        internal CFlagSym(int member, TParsedTokenKind fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
+        internal CFlagSym(int member, TParsedTokenKind fileCtx, TFunctionAndCache entry2) : base(member, fileCtx, entry2) { }
 
         protected override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
         {

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class CMODType: Action3
     {
-        protected CMODType(TParsedTokenKind IsWildcard, AuthorityFake ReadEmailIndex): base(2, IsWildcard, ReadEmailIndex, true)
+        protected CMODType(TParsedTokenKind IsWildcard, TFunctionAndCache ReadEmailIndex): base(2, IsWildcard, ReadEmailIndex, true)
         {
         }
 

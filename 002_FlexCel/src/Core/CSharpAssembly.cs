@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CSharpAssembly : DefTypeParser
     {
-        internal CSharpAssembly(int Validator, TParsedTokenKind OnlyInC, AuthorityFake InSendBytes) : base(Validator, OnlyInC, InSendBytes) { }
+        internal CSharpAssembly(int Validator, TParsedTokenKind OnlyInC, TFunctionAndCache InSendBytes) : base(Validator, OnlyInC, InSendBytes) { }
         protected override object BinaryFold(double[] LineNumbers, bool Warning)
         {
             double number;

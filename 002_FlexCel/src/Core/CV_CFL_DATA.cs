@@ -13,7 +13,7 @@ namespace FlexCel.Core
 {
     internal class CV_CFL_DATA : ShadeFunction
     {
-        internal CV_CFL_DATA(TParsedTokenKind MethodFlags, AuthorityFake Endpoint)
+        internal CV_CFL_DATA(TParsedTokenKind MethodFlags, TFunctionAndCache Endpoint)
             : base(MethodFlags, Endpoint, -53L, 53L, 0, 281474976710655L, true, false)
         {
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class CV_CFL_FPKG: TFunctionToken
     {
-        internal CV_CFL_FPKG(int YesterdayLower, TParsedTokenKind AppDomainID, AuthorityFake IsVector)
+        internal CV_CFL_FPKG(int YesterdayLower, TParsedTokenKind AppDomainID, TFunctionAndCache IsVector)
             : base(YesterdayLower, AppDomainID, IsVector)
         {
         }

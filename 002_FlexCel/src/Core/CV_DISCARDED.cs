@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class CV_DISCARDED: Direction
 	{
-		internal CV_DISCARDED(int IsAppHarbor, TParsedTokenKind cuAllowed, AuthorityFake GuardedSerializedArgs)
+		internal CV_DISCARDED(int IsAppHarbor, TParsedTokenKind cuAllowed, TFunctionAndCache GuardedSerializedArgs)
 			: base(IsAppHarbor, cuAllowed, GuardedSerializedArgs, 1)
 		{
 		}

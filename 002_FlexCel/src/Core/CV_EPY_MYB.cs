@@ -229,7 +229,7 @@ namespace FlexCel.Core
 
     internal sealed class ThreadSym32: TFunctionToken
     {
-        internal ThreadSym32(int ConnectionMode, TParsedTokenKind EqualsSign, AuthorityFake AsLocalTime)
+        internal ThreadSym32(int ConnectionMode, TParsedTokenKind EqualsSign, TFunctionAndCache AsLocalTime)
             : base(ConnectionMode, EqualsSign, AsLocalTime)
         {
         }

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overriden Methods
-		internal CV_LineSection(int iClass, TParsedTokenKind itmLocal, AuthorityFake SourceObject): base(iClass, itmLocal, SourceObject){}
+		internal CV_LineSection(int iClass, TParsedTokenKind itmLocal, TFunctionAndCache SourceObject): base(iClass, itmLocal, SourceObject){}
 
 
 		internal override object AddSubscriber(TParsedTokenList Dependant, TFormulaCellContext Prev, TRangeAggregator PropertyString, TEvalState ImagePath, TEvaluationId BReserveSpace)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal class CV_Line_Flags: TFunctionToken
 	{
-		internal CV_Line_Flags(int ChildPopup, TParsedTokenKind BufferSize, AuthorityFake UnderlyingList)
+		internal CV_Line_Flags(int ChildPopup, TParsedTokenKind BufferSize, TFunctionAndCache UnderlyingList)
 			: base(ChildPopup, BufferSize, UnderlyingList)
 		{	}
 
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 
 	internal sealed class MiscExtensions : TFunctionToken
 	{
-		internal MiscExtensions(int LinesRenderer, TParsedTokenKind NotBetween, AuthorityFake SpaRoom14)
+		internal MiscExtensions(int LinesRenderer, TParsedTokenKind NotBetween, TFunctionAndCache SpaRoom14)
 			: base(LinesRenderer, NotBetween, SpaRoom14)
 		{	}
 
@@ -325,7 +325,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldGetter : TFunctionToken
 	{
-		internal FieldGetter(int DefaultAccents, TParsedTokenKind AddReferences, AuthorityFake IsUnrealized)
+		internal FieldGetter(int DefaultAccents, TParsedTokenKind AddReferences, TFunctionAndCache IsUnrealized)
 			: base(DefaultAccents, AddReferences, IsUnrealized)
 		{	}
 
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 
 	internal sealed class OutputWriter : TFunctionToken
 	{
-		internal OutputWriter(TParsedTokenKind Sources, AuthorityFake Mimetypes)
+		internal OutputWriter(TParsedTokenKind Sources, TFunctionAndCache Mimetypes)
 			: base(1, Sources, Mimetypes)
 		{	}
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 
 	internal sealed class UnamespaceSym : NullExpression
 	{
-		internal UnamespaceSym(int IsInitialized, TParsedTokenKind Buttons, AuthorityFake ByStreams)
+		internal UnamespaceSym(int IsInitialized, TParsedTokenKind Buttons, TFunctionAndCache ByStreams)
 			: base(IsInitialized, Buttons, ByStreams)
 		{	}
 
@@ -406,7 +406,7 @@ namespace FlexCel.Core
 
 	internal sealed class IntHashTable : Point2D
 	{
-		internal IntHashTable(TParsedTokenKind AsBsonNull, AuthorityFake YieldToken)
+		internal IntHashTable(TParsedTokenKind AsBsonNull, TFunctionAndCache YieldToken)
 			: base(AsBsonNull, YieldToken)
 		{ }
 		/// <exclude/>
@@ -430,7 +430,7 @@ namespace FlexCel.Core
 
 	internal abstract class GenericImpl : PowerManagment
 	{
-		internal GenericImpl(TParsedTokenKind HookFormSubmit, AuthorityFake SigningHost)
+		internal GenericImpl(TParsedTokenKind HookFormSubmit, TFunctionAndCache SigningHost)
 			: base(HookFormSubmit, SigningHost)
 		{	}
 
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 
 	internal sealed class UIRequest : PowerManagment
 	{
-		internal UIRequest(TParsedTokenKind LogsDir, AuthorityFake NotMapped2)
+		internal UIRequest(TParsedTokenKind LogsDir, TFunctionAndCache NotMapped2)
 			: base(LogsDir, NotMapped2)
 		{	}
 
@@ -482,7 +482,7 @@ namespace FlexCel.Core
 
 	internal sealed class NullIdChecker : PowerManagment
 	{
-		internal NullIdChecker(TParsedTokenKind ServerHi, AuthorityFake LoggerOrdinal)
+		internal NullIdChecker(TParsedTokenKind ServerHi, TFunctionAndCache LoggerOrdinal)
 			: base(ServerHi, LoggerOrdinal)
 		{	}
 
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqlBlobStorage : PowerManagment
 	{
-		internal SqlBlobStorage(TParsedTokenKind EventId, AuthorityFake ExtentWidth)
+		internal SqlBlobStorage(TParsedTokenKind EventId, TFunctionAndCache ExtentWidth)
 			: base(EventId, ExtentWidth)
 		{	}
 
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 
 	internal sealed class ProxyOptions : TFunctionToken
 	{
-		internal ProxyOptions(int PathResolver, TParsedTokenKind Window, AuthorityFake Surname)
+		internal ProxyOptions(int PathResolver, TParsedTokenKind Window, TFunctionAndCache Surname)
 			: base(PathResolver, Window, Surname)
 		{	}
 
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 
 	internal sealed class GenDelegate : Magazine
 	{
-		internal GenDelegate(TParsedTokenKind Option, AuthorityFake UsingAliases)
+		internal GenDelegate(TParsedTokenKind Option, TFunctionAndCache UsingAliases)
 			: base(Option, UsingAliases)
 		{	}
 
@@ -565,7 +565,7 @@ namespace FlexCel.Core
         private const string RoleId = "เอ็ด";
         private const string CacheAction = "ยี่";
 
-		internal GeoNearOptions(TParsedTokenKind InvalidSlug, AuthorityFake Converted)
+		internal GeoNearOptions(TParsedTokenKind InvalidSlug, TFunctionAndCache Converted)
 			: base(InvalidSlug, Converted)
 		{	}
 
@@ -683,7 +683,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReplyMessage : PowerManagment
 	{
-		internal ReplyMessage(TParsedTokenKind Variables, AuthorityFake NetType)
+		internal ReplyMessage(TParsedTokenKind Variables, TFunctionAndCache NetType)
 			: base(Variables, NetType)
 		{	}
 
@@ -695,7 +695,7 @@ namespace FlexCel.Core
 
 	internal sealed class MapperRegistry : PowerManagment
 	{
-		internal MapperRegistry(TParsedTokenKind UpdateDelay, AuthorityFake IsString)
+		internal MapperRegistry(TParsedTokenKind UpdateDelay, TFunctionAndCache IsString)
 			: base(UpdateDelay, IsString)
 		{	}
 
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 
 	internal sealed class HostBase : PowerManagment
 	{
-		internal HostBase(TParsedTokenKind ShowLogo, AuthorityFake HasSecurity)
+		internal HostBase(TParsedTokenKind ShowLogo, TFunctionAndCache HasSecurity)
 			: base(ShowLogo, HasSecurity)
 		{	}
 
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 
 	internal sealed class HslColor : PowerManagment
 	{
-		internal HslColor(TParsedTokenKind SpaWaxing, AuthorityFake OffsetWidth)
+		internal HslColor(TParsedTokenKind SpaWaxing, TFunctionAndCache OffsetWidth)
 			: base(SpaWaxing, OffsetWidth)
 		{	}
 
@@ -737,7 +737,7 @@ namespace FlexCel.Core
 
 	internal sealed class RogueUser : PowerManagment
 	{
-		internal RogueUser(TParsedTokenKind PurgingStore, AuthorityFake BrokerID)
+		internal RogueUser(TParsedTokenKind PurgingStore, TFunctionAndCache BrokerID)
 			: base(PurgingStore, BrokerID)
 		{	}
 
@@ -752,7 +752,7 @@ namespace FlexCel.Core
 
 	internal abstract class Callback : TFunctionToken
 	{
-		protected Callback(int EffectData, TParsedTokenKind ParsedValue, AuthorityFake ColonToken)
+		protected Callback(int EffectData, TParsedTokenKind ParsedValue, TFunctionAndCache ColonToken)
 			: base(EffectData, ParsedValue, ColonToken)
 		{	}
 
@@ -772,7 +772,7 @@ namespace FlexCel.Core
 
 	internal sealed class PersonOne : TwoExtension
 	{
-		internal PersonOne(TParsedTokenKind Secure, AuthorityFake RefNum)
+		internal PersonOne(TParsedTokenKind Secure, TFunctionAndCache RefNum)
 			: base(Secure, RefNum)
 		{	}
 
@@ -784,7 +784,7 @@ namespace FlexCel.Core
 
 	internal sealed class PingController : TwoExtension
 	{
-		internal PingController(TParsedTokenKind ConnectionPool, AuthorityFake TestCollection)
+		internal PingController(TParsedTokenKind ConnectionPool, TFunctionAndCache TestCollection)
 			: base(ConnectionPool, TestCollection)
 		{	}
 
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 
 	internal sealed class AstNode : TwoExtension
 	{
-		internal AstNode(TParsedTokenKind RequestGender, AuthorityFake Scopes)
+		internal AstNode(TParsedTokenKind RequestGender, TFunctionAndCache Scopes)
 			: base(RequestGender, Scopes)
 		{	}
 
@@ -822,7 +822,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldAccessor : TwoExtension
 	{
-		internal FieldAccessor(TParsedTokenKind IndexBounds, AuthorityFake Longitude)
+		internal FieldAccessor(TParsedTokenKind IndexBounds, TFunctionAndCache Longitude)
 			: base(IndexBounds, Longitude)
 		{	}
 
@@ -834,7 +834,7 @@ namespace FlexCel.Core
 
 	internal sealed class SslSettings : TwoExtension
 	{
-		internal SslSettings(TParsedTokenKind RouteIterator, AuthorityFake MiddleName)
+		internal SslSettings(TParsedTokenKind RouteIterator, TFunctionAndCache MiddleName)
 			: base(RouteIterator, MiddleName)
 		{	}
 
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 
 	internal sealed class SetExpr : PowerManagment
 	{
-		internal SetExpr(TParsedTokenKind SomeString, AuthorityFake CodeColumn)
+		internal SetExpr(TParsedTokenKind SomeString, TFunctionAndCache CodeColumn)
 			: base(SomeString, CodeColumn)
 		{	}
 
@@ -885,7 +885,7 @@ namespace FlexCel.Core
 
 	internal sealed class Assigner : TFunctionToken
 	{
-		internal Assigner(int FavoriteCheese, TParsedTokenKind Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
+		internal Assigner(int FavoriteCheese, TParsedTokenKind Cancelled, TFunctionAndCache TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
 
 		internal override object AddSubscriber(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, TRangeAggregator CreatingStream, TEvalState HasStackTrace, TEvaluationId IsoDateUtc)
@@ -915,7 +915,7 @@ namespace FlexCel.Core
 
 	internal sealed class CodeAction : TFunctionToken
 	{
-		internal CodeAction(int DataPath, TParsedTokenKind ToPath, AuthorityFake InnerRoot)
+		internal CodeAction(int DataPath, TParsedTokenKind ToPath, TFunctionAndCache InnerRoot)
 			: base(DataPath, ToPath, InnerRoot)
 		{	}
 
@@ -963,7 +963,7 @@ namespace FlexCel.Core
 
 	internal sealed class LabelSym32 : TFunctionToken
 	{
-		internal LabelSym32(TParsedTokenKind HardwareId, AuthorityFake IsFire)
+		internal LabelSym32(TParsedTokenKind HardwareId, TFunctionAndCache IsFire)
 			: base(1, HardwareId, IsFire)
 		{	}
 

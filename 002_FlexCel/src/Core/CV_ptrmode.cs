@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal sealed class CV_ptrmode : CopyDataStruct
 	{
 		#region Constructors
-		internal CV_ptrmode(TParsedTokenKind typeIndices, AuthorityFake s)
+		internal CV_ptrmode(TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(true, typeIndices, s)
 		{
 		}

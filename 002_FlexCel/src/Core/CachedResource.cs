@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CachedResource: TFunctionToken
 	{
-		internal CachedResource(int MinHistory, TParsedTokenKind WhitelistHosts, AuthorityFake OrderDetails)
+		internal CachedResource(int MinHistory, TParsedTokenKind WhitelistHosts, TFunctionAndCache OrderDetails)
 			:base(MinHistory, WhitelistHosts, OrderDetails)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class CalendarLU : PowerManagment
     {
-        internal CalendarLU(TParsedTokenKind Param2, AuthorityFake TriggerKey) : base(Param2, TriggerKey) { }
+        internal CalendarLU(TParsedTokenKind Param2, TFunctionAndCache TriggerKey) : base(Param2, TriggerKey) { }
         protected override object MinusKey1(double AsBsonMinKey, bool ValueInt)
         {
             // Negatives give #NUM! instead of the NaN Math.Sqrt would return.

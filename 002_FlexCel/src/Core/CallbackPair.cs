@@ -43,7 +43,7 @@ namespace FlexCel.Core
 {
     internal sealed class CallbackPair : DbResult
     {
-        internal CallbackPair(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal CallbackPair(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class CaptureAdal : PowerManagment
 	{
-		internal CaptureAdal(TParsedTokenKind NextMarker, AuthorityFake Direction):base(NextMarker, Direction){}
+		internal CaptureAdal(TParsedTokenKind NextMarker, TFunctionAndCache Direction):base(NextMarker, Direction){}
 
 		protected override object MinusKey1(double HasWidget, bool RegexValidator)
 		{

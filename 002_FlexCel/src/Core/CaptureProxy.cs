@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CaptureProxy : TBaseClass
     {
-        internal CaptureProxy(TParsedTokenKind AggregateType, AuthorityFake StartTag)
+        internal CaptureProxy(TParsedTokenKind AggregateType, TFunctionAndCache StartTag)
             : base(3, AggregateType, StartTag)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class CaptureStorage: TBaseClass
 	{
-		internal CaptureStorage(TParsedTokenKind Bundle, AuthorityFake MojePrezime) : base(2, Bundle, MojePrezime){}
+		internal CaptureStorage(TParsedTokenKind Bundle, TFunctionAndCache MojePrezime) : base(2, Bundle, MojePrezime){}
 
 		protected override object OnGotFocus(double[] Translations, bool MapValue)
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     internal sealed class CascadeMode : Interactivity
     {
         #region Constructors
-        internal CascadeMode(TParsedTokenKind funcType, AuthorityFake onFailure):base(3, funcType, onFailure)
+        internal CascadeMode(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(3, funcType, onFailure)
 		{
 		}
 		#endregion

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CaseInputModel: PowerManagment
 	{
-		internal CaseInputModel(TParsedTokenKind EndRegex, AuthorityFake HttpServer)
+		internal CaseInputModel(TParsedTokenKind EndRegex, TFunctionAndCache HttpServer)
             : base(EndRegex, HttpServer)
 		{
 		}

@@ -10,7 +10,7 @@ internal sealed class Categories: SomeResult
     /// <summary>
     /// Same-count matching is allowed, so a 1x4 range pairs with a 4x1 range.
     /// </summary>
-    internal Categories(TParsedTokenKind AddressFamily, AuthorityFake RenderContext) : base(2, AddressFamily, RenderContext, true)
+    internal Categories(TParsedTokenKind AddressFamily, TFunctionAndCache RenderContext) : base(2, AddressFamily, RenderContext, true)
 	{
 	}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CecilMdbAddin: Article
 	{
-		internal CecilMdbAddin(TParsedTokenKind op, AuthorityFake children): base(3, op, children)
+		internal CecilMdbAddin(TParsedTokenKind op, TFunctionAndCache children): base(3, op, children)
 		{
 			
 		}

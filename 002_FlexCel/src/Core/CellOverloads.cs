@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class Month: PowerManagment
 	{
 		#region Constructors
-		internal Month(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal Month(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 	internal sealed class Year: PowerManagment
 	{
 		#region Constructors
-		internal Year(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal Year(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 	internal sealed class Time: PersonalInfo
 	{
 		#region Constructors
-		internal Time(TParsedTokenKind function, AuthorityFake tokenData): base(3, function, tokenData)
+		internal Time(TParsedTokenKind function, TFunctionAndCache tokenData): base(3, function, tokenData)
 		{
 		}
 		#endregion
@@ -94,7 +94,7 @@ namespace FlexCel.Core
 	internal sealed class TimeValue: ModuleWriter
 	{
 		#region Constructors
-		internal TimeValue(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal TimeValue(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 	internal sealed class Hour: PowerManagment
 	{
 		#region Constructors
-		internal Hour(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal Hour(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -133,7 +133,7 @@ namespace FlexCel.Core
 	internal sealed class Minute: PowerManagment
 	{
 		#region Constructors
-		internal Minute(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal Minute(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 	internal sealed class Now: TFunctionToken
 	{
 		#region Constructors
-		internal Now(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
+		internal Now(TParsedTokenKind function, TFunctionAndCache tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
@@ -170,7 +170,7 @@ namespace FlexCel.Core
 	internal sealed class Today: TFunctionToken
 	{
 		#region Constructors
-		internal Today(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
+		internal Today(TParsedTokenKind function, TFunctionAndCache tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 	internal sealed class Weekday: PersonalInfo
 	{
 		#region Constructors
-		internal Weekday(int paramCount, TParsedTokenKind function, AuthorityFake tokenData): base(paramCount, function, tokenData)
+		internal Weekday(int paramCount, TParsedTokenKind function, TFunctionAndCache tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion
@@ -242,7 +242,7 @@ namespace FlexCel.Core
 	internal sealed class Days360: TFunctionToken
 	{
 		#region Constructors
-		internal Days360(int paramCount, TParsedTokenKind function, AuthorityFake tokenData): base(paramCount, function, tokenData)
+		internal Days360(int paramCount, TParsedTokenKind function, TFunctionAndCache tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 	internal sealed class DateDif: TFunctionToken
 	{
 		#region Constructors
-		internal DateDif(TParsedTokenKind function, AuthorityFake tokenData): base(3, function, tokenData)
+		internal DateDif(TParsedTokenKind function, TFunctionAndCache tokenData): base(3, function, tokenData)
 		{
 		}
 		#endregion
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 	internal class IsBlank: TFunctionToken
 	{
 		#region Constructors
-		internal IsBlank(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		internal IsBlank(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -504,7 +504,7 @@ namespace FlexCel.Core
 	internal abstract class InfoFunction: TFunctionToken
 	{
 		#region Constructors
-		protected InfoFunction(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		protected InfoFunction(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -540,7 +540,7 @@ namespace FlexCel.Core
 	internal sealed class ErrorType: InfoFunction
 	{
 		#region Constructors
-		internal ErrorType(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal ErrorType(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -577,7 +577,7 @@ namespace FlexCel.Core
 	internal sealed class IsErr: InfoFunction
 	{
 		#region Constructors
-		internal IsErr(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsErr(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class IsError: InfoFunction
 	{
 		#region Constructors
-		internal IsError(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsError(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -614,7 +614,7 @@ namespace FlexCel.Core
 	internal sealed class IsLogical: InfoFunction
 	{
 		#region Constructors
-		internal IsLogical(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsLogical(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -632,7 +632,7 @@ namespace FlexCel.Core
 	internal sealed class IsNA: InfoFunction
 	{
 		#region Constructors
-		internal IsNA(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsNA(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -650,7 +650,7 @@ namespace FlexCel.Core
 	internal sealed class IsNonText: InfoFunction
 	{
 		#region Constructors
-		internal IsNonText(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsNonText(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -668,7 +668,7 @@ namespace FlexCel.Core
 	internal sealed class IsNumber: InfoFunction
 	{
 		#region Constructors
-		internal IsNumber(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsNumber(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -686,7 +686,7 @@ namespace FlexCel.Core
 	internal sealed class IsRef: TFunctionToken
 	{
 		#region Constructors
-		internal IsRef(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		internal IsRef(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -714,7 +714,7 @@ namespace FlexCel.Core
 	internal sealed class IsFormula: TFunctionToken
 	{
 		#region Constructors
-		internal IsFormula(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		internal IsFormula(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -773,7 +773,7 @@ namespace FlexCel.Core
 	internal sealed class FormulaText: TFunctionToken
 	{
 		#region Constructors
-		internal FormulaText(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		internal FormulaText(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -830,7 +830,7 @@ namespace FlexCel.Core
 	internal sealed class IsText: InfoFunction
 	{
 		#region Constructors
-		internal IsText(TParsedTokenKind function, AuthorityFake tokenData): base(function, tokenData)
+		internal IsText(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 	internal sealed class TypeOfValue: TFunctionToken
 	{
 		#region Constructors
-		internal TypeOfValue(TParsedTokenKind function, AuthorityFake tokenData): base(1, function, tokenData)
+		internal TypeOfValue(TParsedTokenKind function, TFunctionAndCache tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -884,7 +884,7 @@ namespace FlexCel.Core
 	internal sealed class NA: TFunctionToken
 	{
 		#region Constructors
-		internal NA(TParsedTokenKind function, AuthorityFake tokenData): base(0, function, tokenData)
+		internal NA(TParsedTokenKind function, TFunctionAndCache tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
@@ -908,7 +908,7 @@ namespace FlexCel.Core
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
 		#region Constructors
-		internal Cell(int paramCount, TParsedTokenKind function, AuthorityFake tokenData): base(paramCount, function, tokenData)
+		internal Cell(int paramCount, TParsedTokenKind function, TFunctionAndCache tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion

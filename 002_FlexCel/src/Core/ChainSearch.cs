@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ChainSearch: NamespaceEntry
 	{
-		internal ChainSearch(TParsedTokenKind identity, AuthorityFake context):
+		internal ChainSearch(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal Changing(int IOQueue,  TParsedTokenKind WaitForDebugger, AuthorityFake MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
+		internal Changing(int IOQueue,  TParsedTokenKind WaitForDebugger, TFunctionAndCache MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList XmlString2, TFormulaCellContext AllowOd, TRangeAggregator GlobalData, TEvalState TimeToRun, TEvaluationId InnerPort)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal Channel(int bufferLen, TParsedTokenKind expect, AuthorityFake attributes)
+        internal Channel(int bufferLen, TParsedTokenKind expect, TFunctionAndCache attributes)
             : base(bufferLen, expect, attributes)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ChildWindow: GetMethod
 	{
-		internal ChildWindow(TParsedTokenKind Evaluated, AuthorityFake AppInfo): base(Evaluated, AppInfo){}
+		internal ChildWindow(TParsedTokenKind Evaluated, TFunctionAndCache AppInfo): base(Evaluated, AppInfo){}
 
 		protected override object GetKeyInput(long Trigger, long Underscores)
 		{

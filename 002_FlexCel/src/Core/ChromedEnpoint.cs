@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ChromedEnpoint:PowerManagment
 	{
-		internal ChromedEnpoint(TParsedTokenKind Upper, AuthorityFake Axb):base(Upper, Axb) {}
+		internal ChromedEnpoint(TParsedTokenKind Upper, TFunctionAndCache Axb):base(Upper, Axb) {}
 		
 		/// <summary>
 		/// Converts radians to degrees: pi gives 180.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class CircularList: TFunctionToken 
     {
-        internal CircularList(int FillText, TParsedTokenKind DotLocation, AuthorityFake LookupIndex): base(FillText, DotLocation, LookupIndex)
+        internal CircularList(int FillText, TParsedTokenKind DotLocation, TFunctionAndCache LookupIndex): base(FillText, DotLocation, LookupIndex)
         {
         }
 

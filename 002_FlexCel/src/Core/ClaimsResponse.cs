@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	sealed class ClaimsResponse : PointData
 	{
-		internal ClaimsResponse(TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal ClaimsResponse(TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(3, cacheKey, extensions)
 		{
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <param name="par3">Number of sub arguments inside an array.</param>
         /// <param name="par4">True => I have the size of the range for arrays.</param>
         /// <param name="par5">True => I know I have an array as first argument, so no need to test it.</param>
-		internal NewsSkill(int par, TParsedTokenKind par2, AuthorityFake caller, int par3, bool par4, bool par5): base(par, par2, caller, par3, par4, par5)
+		internal NewsSkill(int par, TParsedTokenKind par2, TFunctionAndCache caller, int par3, bool par4, bool par5): base(par, par2, caller, par3, par4, par5)
 		{
 		}
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
         /// <param name="par">AtParam used to evaluate the instruction.</param>
         /// <param name="par2">Text for the dependency tree.</param>
         /// <param name="caller">Object that called the function. You can call back to this object.</param>
-        internal NamespaceInfo(int par, TParsedTokenKind par2, AuthorityFake caller)
+        internal NamespaceInfo(int par, TParsedTokenKind par2, TFunctionAndCache caller)
             : base(par, par2, caller, 1, false, false)
 		{
 		}

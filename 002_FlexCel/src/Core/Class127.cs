@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// <param name="par2">Text for the dependency tree.</param>
         /// <param name="caller">Object that called the function. You can call back to this object.</param>
         /// <param name="ato">True => tied values get the average of their ranks.</param>
-        internal CompileSym(int par, TParsedTokenKind par2, AuthorityFake caller, bool ato)
+        internal CompileSym(int par, TParsedTokenKind par2, TFunctionAndCache caller, bool ato)
             : base(par, par2, caller)
         {
             this.averageRank = ato;
@@ -177,7 +177,7 @@ namespace FlexCel.Core
         /// <param name="par">AtParam used to evaluate the instruction.</param>
         /// <param name="par2">Text for the dependency tree.</param>
         /// <param name="caller">Object that called the function. You can call back to this object.</param>
-        internal TheVarExpr(int par, TParsedTokenKind par2, AuthorityFake caller)
+        internal TheVarExpr(int par, TParsedTokenKind par2, TFunctionAndCache caller)
             : base(par, par2, caller)
         {
         }
@@ -251,7 +251,7 @@ namespace FlexCel.Core
         /// <param name="par">AtParam used to evaluate the instruction.</param>
         /// <param name="par2">Text for the dependency tree.</param>
         /// <param name="caller">Object that called the function. You can call back to this object.</param>
-        internal OidExtensions(int par, TParsedTokenKind par2, AuthorityFake caller)
+        internal OidExtensions(int par, TParsedTokenKind par2, TFunctionAndCache caller)
             : base(par, par2, caller)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class TriggerUtils : PowerManagment
     {
-        internal TriggerUtils(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal TriggerUtils(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
     internal sealed class Controller1 : PowerManagment
     {
-        internal Controller1(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal Controller1(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
     internal sealed class IndexBased : PowerManagment
     {
-        internal IndexBased(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal IndexBased(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
     internal sealed class Command2 : PowerManagment
     {
-        internal Command2(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal Command2(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 
     internal sealed class FakeModule : PowerManagment
     {
-        internal FakeModule(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal FakeModule(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 
     internal sealed class QSimAssert : PowerManagment
     {
-        internal QSimAssert(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal QSimAssert(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
     internal sealed class PngSerializer : PowerManagment
     {
-        internal PngSerializer(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal PngSerializer(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 
     internal sealed class ExistingArrays : PowerManagment
     {
-        internal ExistingArrays(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal ExistingArrays(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 
     internal sealed class BlowUpModule : PowerManagment
     {
-        internal BlowUpModule(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal BlowUpModule(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
     internal sealed class XFixupData : PowerManagment
     {
-        internal XFixupData(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal XFixupData(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 
     internal sealed class AsyncContext : SlowStream
     {
-        internal AsyncContext(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal AsyncContext(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
     internal sealed class RequestStream : SlowStream
     {
-        internal RequestStream(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal RequestStream(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 
     internal sealed class ReaderContext : SlowStream
     {
-        internal ReaderContext(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal ReaderContext(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 
     internal sealed class SimpleAnchor : PowerManagment
     {
-        internal SimpleAnchor(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal SimpleAnchor(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)
@@ -219,7 +219,7 @@ namespace FlexCel.Core
 
     internal sealed class XmlFoldStart : SlowStream
     {
-        internal XmlFoldStart(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal XmlFoldStart(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 
     internal sealed class JEnumerable : PowerManagment
     {
-        internal JEnumerable(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal JEnumerable(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
         protected override object MinusKey1(double value, bool flag)

@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class ClassMap : KeyedAuto
 {
-    internal ClassMap(TParsedTokenKind ICEContext, AuthorityFake Coordinates):
+    internal ClassMap(TParsedTokenKind ICEContext, TFunctionAndCache Coordinates):
         base(2, ICEContext, Coordinates, true) {}
 
     protected override double ShowNextEvent(double Path)

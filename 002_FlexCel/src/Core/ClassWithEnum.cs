@@ -4,7 +4,7 @@ namespace FlexCel.Core
 
 	internal sealed class ClassWithEnum : ParamModel
 	{
-		internal ClassWithEnum(int ordinal, TParsedTokenKind node, AuthorityFake info)
+		internal ClassWithEnum(int ordinal, TParsedTokenKind node, TFunctionAndCache info)
 			: base(ordinal, node, info)
 		{
 		}

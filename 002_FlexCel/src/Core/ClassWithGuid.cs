@@ -6,7 +6,7 @@ namespace FlexCel.Core
         /// The shift amount is limited to −53 through 53, and the value to 0 through
         /// 0xffffffffffff.
         /// </summary>
-        internal ClassWithGuid(TParsedTokenKind OpenImpl, AuthorityFake PInvokeInfo)
+        internal ClassWithGuid(TParsedTokenKind OpenImpl, TFunctionAndCache PInvokeInfo)
             : base(OpenImpl, PInvokeInfo, -53, 53, 0, 0xffffffffffff, true, false)
         {
         }

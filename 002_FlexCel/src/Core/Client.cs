@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class Client : TFunctionToken
 {
-	internal Client(int World, TParsedTokenKind Throttlers, AuthorityFake CodeManage): 
+	internal Client(int World, TParsedTokenKind Throttlers, TFunctionAndCache CodeManage): 
 		base(World, Throttlers, CodeManage) {}
 
 

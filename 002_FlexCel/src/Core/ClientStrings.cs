@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		internal const int IsHighlighting = 170;
 
-		internal ClientStrings(TParsedTokenKind aBaseDirectory, AuthorityFake aResultType):base(aBaseDirectory, aResultType) {}
+		internal ClientStrings(TParsedTokenKind aBaseDirectory, TFunctionAndCache aResultType):base(aBaseDirectory, aResultType) {}
 
 
 		protected override object MinusKey1(double aPathname, bool IgnoreChannelNumbers)

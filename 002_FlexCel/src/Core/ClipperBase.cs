@@ -197,7 +197,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 		#region Constructors
-		internal ClipperBase(int NextLine, TParsedTokenKind Language, AuthorityFake RootUrl):base(NextLine, Language, RootUrl){}
+		internal ClipperBase(int NextLine, TParsedTokenKind Language, TFunctionAndCache RootUrl):base(NextLine, Language, RootUrl){}
 		#endregion
 	}
 }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CoffGroupSym: Article
 	{
-		internal CoffGroupSym(TParsedTokenKind parameters, AuthorityFake range): base(3, parameters, range){}
+		internal CoffGroupSym(TParsedTokenKind parameters, TFunctionAndCache range): base(3, parameters, range){}
 		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double dSigma;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class APersistentSet : SyncAction
 	{
-		internal APersistentSet(int aN, TParsedTokenKind aC, AuthorityFake aGetFile): base(aN, aC, aGetFile)
+		internal APersistentSet(int aN, TParsedTokenKind aC, TFunctionAndCache aGetFile): base(aN, aC, aGetFile)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CollectionInfo : TFunctionToken
     {
-        internal CollectionInfo(TParsedTokenKind TheItems, AuthorityFake ProcessName)
+        internal CollectionInfo(TParsedTokenKind TheItems, TFunctionAndCache ProcessName)
             : base(2, TheItems, ProcessName)
         {
         }

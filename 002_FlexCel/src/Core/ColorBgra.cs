@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ColorBgra : PowerManagment
     {
-        internal ColorBgra(TParsedTokenKind ToolName, AuthorityFake ReadTimeout) : base(ToolName, ReadTimeout) { }
+        internal ColorBgra(TParsedTokenKind ToolName, TFunctionAndCache ReadTimeout) : base(ToolName, ReadTimeout) { }
         protected override object MinusKey1(double ProviderName, bool TimeMillis)
         {
             return (double)Math.Sign(ProviderName);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	internal sealed class Customer : SymWriter
 	{
 	
-		internal Customer(TParsedTokenKind TestContext, AuthorityFake Bootstrapper):
+		internal Customer(TParsedTokenKind TestContext, TFunctionAndCache Bootstrapper):
 			base(TestContext, Bootstrapper)
 		{}
 		
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 	internal sealed class ObjectDef : SymWriter
 	{
 
-				internal ObjectDef(TParsedTokenKind StartDate, AuthorityFake ButtonText):
+				internal ObjectDef(TParsedTokenKind StartDate, TFunctionAndCache ButtonText):
 			base(StartDate, ButtonText)
 		{}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal ColorPair(TParsedTokenKind GetCookies,  AuthorityFake CurrentDocument):base(1, GetCookies, CurrentDocument){}
+		internal ColorPair(TParsedTokenKind GetCookies,  TFunctionAndCache CurrentDocument):base(1, GetCookies, CurrentDocument){}
 
 
 		#region Methods

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CommandBuilder : TFunctionToken
     {
-        internal CommandBuilder(TParsedTokenKind kind, AuthorityFake file)
+        internal CommandBuilder(TParsedTokenKind kind, TFunctionAndCache file)
             : base(2, kind, file)
         {
         }

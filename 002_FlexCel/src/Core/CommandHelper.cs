@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal class CommandHelper: ControlFlow
     {
-        internal CommandHelper(int Type, TParsedTokenKind OList, AuthorityFake Stack)
+        internal CommandHelper(int Type, TParsedTokenKind OList, TFunctionAndCache Stack)
             :
             base(Type, OList, Stack)
         {
@@ -30,7 +30,7 @@ namespace FlexCel.Core
     }
     internal class PortSetting : ControlFlow
     {
-        internal PortSetting(TParsedTokenKind OList, AuthorityFake Stack)
+        internal PortSetting(TParsedTokenKind OList, TFunctionAndCache Stack)
             :
             base(2, OList, Stack)
         {
@@ -60,7 +60,7 @@ namespace FlexCel.Core
     }
     internal class VersionCommand : BsonInfo
     {
-        internal VersionCommand(int OtherIndex, TParsedTokenKind OList, AuthorityFake Stack)
+        internal VersionCommand(int OtherIndex, TParsedTokenKind OList, TFunctionAndCache Stack)
             :
             base(OtherIndex, OList, Stack, 1)
         {
@@ -93,7 +93,7 @@ namespace FlexCel.Core
     }
     internal class ReaderTick : BsonInfo
     {
-        internal ReaderTick(int OtherIndex, TParsedTokenKind OList, AuthorityFake Stack)
+        internal ReaderTick(int OtherIndex, TParsedTokenKind OList, TFunctionAndCache Stack)
             :
             base(OtherIndex, OList, Stack, 0)
         {
@@ -125,7 +125,7 @@ namespace FlexCel.Core
     }   
     internal class StubConnection: BsonInfo
     {
-        internal StubConnection(int OtherIndex, TParsedTokenKind OList, AuthorityFake Stack):
+        internal StubConnection(int OtherIndex, TParsedTokenKind OList, TFunctionAndCache Stack):
             base(OtherIndex,OList, Stack, 1)
         {
 

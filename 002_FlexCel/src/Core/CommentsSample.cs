@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class CommentsSample : PropertyKey
 	{
-		internal CommentsSample(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+		internal CommentsSample(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, true, false)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class CommitsSample:ScopeWrapper
 	{
-		internal CommitsSample(int CacheId, TParsedTokenKind RowType, AuthorityFake NextNumericFormat):base(CacheId, RowType, NextNumericFormat){}
+		internal CommitsSample(int CacheId, TParsedTokenKind RowType, TFunctionAndCache NextNumericFormat):base(CacheId, RowType, NextNumericFormat){}
 
 		
 		/// <summary>

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Committer: InvertType
 	{
-		internal Committer(TParsedTokenKind UserUrl, AuthorityFake QueryHost)
+		internal Committer(TParsedTokenKind UserUrl, TFunctionAndCache QueryHost)
             : base(UserUrl, QueryHost)
 		{
 		}

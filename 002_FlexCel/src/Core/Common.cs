@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region Common
 
-		internal Common(TParsedTokenKind MessageVersion, AuthorityFake DummyParameter)
+		internal Common(TParsedTokenKind MessageVersion, TFunctionAndCache DummyParameter)
 			: base(1, MessageVersion, DummyParameter)
 		{}
 

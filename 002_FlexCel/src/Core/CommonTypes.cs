@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class CommonTypes : AboutDialog
   {
-    internal CommonTypes(int DesiredWidth, TParsedTokenKind ServerVersion, AuthorityFake ModFlags)
+    internal CommonTypes(int DesiredWidth, TParsedTokenKind ServerVersion, TFunctionAndCache ModFlags)
       : base(DesiredWidth, ServerVersion, ModFlags)
     {
     }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal CompiledMethod(int offset, TParsedTokenKind autoSearchKey, AuthorityFake matchString)
+        internal CompiledMethod(int offset, TParsedTokenKind autoSearchKey, TFunctionAndCache matchString)
             : base(offset, autoSearchKey, matchString)
         {
         }

@@ -3,7 +3,7 @@ namespace FlexCel.Core;
 internal sealed class Compiler(
     int argumentCount,
     TParsedTokenKind node,
-    AuthorityFake authority)
+    TFunctionAndCache authority)
     : TFunctionToken(argumentCount, node, authority)
 {
     internal override object AddSubscriber(

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ConfigA : UpdateOption
     {
-        internal ConfigA(TParsedTokenKind MarkerType, AuthorityFake DocComment) : base(MarkerType, DocComment) { }
+        internal ConfigA(TParsedTokenKind MarkerType, TFunctionAndCache DocComment) : base(MarkerType, DocComment) { }
         protected override double SelectTrigger(double Rectangle)
         {
             // Moderate values pass through decimal so that binary noise does not push a whole

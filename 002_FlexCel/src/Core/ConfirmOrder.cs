@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal ConfirmOrder(int startingLine, TParsedTokenKind page, AuthorityFake id)
+        internal ConfirmOrder(int startingLine, TParsedTokenKind page, TFunctionAndCache id)
             : base(startingLine, page, id)
         {
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	sealed class Connection: TFunctionToken
 	{
 
-		internal Connection(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
+		internal Connection(TParsedTokenKind errorReporting, TFunctionAndCache cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class ConnectionEx : RootAuto
 	{
 
-        internal ConnectionEx(TParsedTokenKind InProc, AuthorityFake DontFragment)
+        internal ConnectionEx(TParsedTokenKind InProc, TFunctionAndCache DontFragment)
             : base(InProc, DontFragment)
         {
         }

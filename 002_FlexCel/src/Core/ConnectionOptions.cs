@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class SendOverHttp : TFunctionToken
 	{
 		#region Constructors
-		internal SendOverHttp(int Option, TParsedTokenKind UserAccount, AuthorityFake DefaultWindow): base(Option, UserAccount, DefaultWindow){}
+		internal SendOverHttp(int Option, TParsedTokenKind UserAccount, TFunctionAndCache DefaultWindow): base(Option, UserAccount, DefaultWindow){}
 		#endregion
 	
 		internal override object AddSubscriber(TParsedTokenList TextAlignients, TFormulaCellContext Menu, TRangeAggregator PostRenderPage, TEvalState ThumbnailPath, TEvaluationId KeyAlts)
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 	internal sealed class MacNewLine : TFunctionToken
 	{
 		#region Constructors
-		internal MacNewLine(int MAX113, TParsedTokenKind Commuting, AuthorityFake NodeType): base(MAX113, Commuting, NodeType){}
+		internal MacNewLine(int MAX113, TParsedTokenKind Commuting, TFunctionAndCache NodeType): base(MAX113, Commuting, NodeType){}
 		#endregion
 	
 		internal override object AddSubscriber(TParsedTokenList Style, TFormulaCellContext ReturnErr, TRangeAggregator AllRecordsProcessed, TEvalState AllRecords, TEvaluationId SendFlags)

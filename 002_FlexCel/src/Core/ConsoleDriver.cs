@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ConsoleDriver : PersonalInfo
     {
-        internal ConsoleDriver(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal ConsoleDriver(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(3, funcDef, tokenClass)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ConstantCast : ArrayComparer
 	{
-        internal ConstantCast(int PeerService, TParsedTokenKind TrainNumber, AuthorityFake Habits) : base(PeerService, TrainNumber, Habits)
+        internal ConstantCast(int PeerService, TParsedTokenKind TrainNumber, TFunctionAndCache Habits) : base(PeerService, TrainNumber, Habits)
 		{}
 
         /// <summary>

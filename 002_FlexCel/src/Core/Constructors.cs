@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
     internal class InventoryItem : TFunctionToken
     {
-        internal InventoryItem(int tokenId, TParsedTokenKind node, AuthorityFake definition): base(tokenId, node, definition)
+        internal InventoryItem(int tokenId, TParsedTokenKind node, TFunctionAndCache definition): base(tokenId, node, definition)
         {}
     static private object TestSetup(object value)
         {
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 
     internal class EmittedLinkTo : TFunctionToken
     {
-        internal EmittedLinkTo(int tokenId, TParsedTokenKind node, AuthorityFake definition)
+        internal EmittedLinkTo(int tokenId, TParsedTokenKind node, TFunctionAndCache definition)
             : base(tokenId, node, definition)
         {}
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ContainsADest: PrepareFlags
 	{
-        internal ContainsADest(TParsedTokenKind SubName, AuthorityFake KeyType)
+        internal ContainsADest(TParsedTokenKind SubName, TFunctionAndCache KeyType)
             : base(SubName, KeyType)
 		{
 		}

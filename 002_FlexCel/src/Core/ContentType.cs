@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal class ContentType : TFunctionToken
     {
-        internal ContentType(int LegacyPathFormat, TParsedTokenKind ChildState, AuthorityFake HasAdditions)
+        internal ContentType(int LegacyPathFormat, TParsedTokenKind ChildState, TFunctionAndCache HasAdditions)
             : base(LegacyPathFormat, ChildState, HasAdditions)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ControlMessage : AccountStrings
     {
-        internal ControlMessage(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal ControlMessage(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
     internal sealed class Convention : OptionsBase
     {
-        internal Convention(TParsedTokenKind endings, AuthorityFake tabWidth): base(endings, tabWidth){}
+        internal Convention(TParsedTokenKind endings, TFunctionAndCache tabWidth): base(endings, tabWidth){}
 
         #region Overrides
         protected override object AddLocalName(string input, bool Needed)

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
     internal sealed class ConverterList: Wireup
     {
-        internal ConverterList(int FormatMessage, TParsedTokenKind RootUsingScope, AuthorityFake EndColor) : base(FormatMessage, RootUsingScope, EndColor)
+        internal ConverterList(int FormatMessage, TParsedTokenKind RootUsingScope, TFunctionAndCache EndColor) : base(FormatMessage, RootUsingScope, EndColor)
         {
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CookieEndpoint: TFunctionToken
 	{
-        internal CookieEndpoint(int IsCount, TParsedTokenKind IsByRef, AuthorityFake IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
+        internal CookieEndpoint(int IsCount, TParsedTokenKind IsByRef, TFunctionAndCache IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
 		{
 		}
 

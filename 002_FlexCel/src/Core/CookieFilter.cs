@@ -10,7 +10,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-        internal LeafIndex(TParsedTokenKind CCFormat, AuthorityFake HashAlgorithm) : base(CCFormat, HashAlgorithm) { }
+        internal LeafIndex(TParsedTokenKind CCFormat, TFunctionAndCache HashAlgorithm) : base(CCFormat, HashAlgorithm) { }
 
 
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-		internal HttpUtility(TParsedTokenKind Department, AuthorityFake CurrentProcess): base(Department, CurrentProcess) {}
+		internal HttpUtility(TParsedTokenKind Department, TFunctionAndCache CurrentProcess): base(Department, CurrentProcess) {}
 
 		protected override bool GetOSThreadId(double SpaceId)
 		{
@@ -59,7 +59,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-        internal PrincipalRoles(TParsedTokenKind CounterHelp, AuthorityFake IsNullableType): base(CounterHelp, IsNullableType) {
+        internal PrincipalRoles(TParsedTokenKind CounterHelp, TFunctionAndCache IsNullableType): base(CounterHelp, IsNullableType) {
         }
 
         protected override bool GetOSThreadId(double DatabaseSchema)

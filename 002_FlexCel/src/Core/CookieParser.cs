@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class CookieParser : PowerManagment
 	{
-		internal CookieParser(TParsedTokenKind aCurrentContext, AuthorityFake aVimBuffer) : base(aCurrentContext, aVimBuffer){}
+		internal CookieParser(TParsedTokenKind aCurrentContext, TFunctionAndCache aVimBuffer) : base(aCurrentContext, aVimBuffer){}
 	
 		protected override object MinusKey1(double LastResult, bool OrderType)
 		{

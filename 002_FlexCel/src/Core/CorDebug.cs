@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal CorDebug(int nestedLevel, TParsedTokenKind iis, AuthorityFake cur)
+        internal CorDebug(int nestedLevel, TParsedTokenKind iis, TFunctionAndCache cur)
             : base(nestedLevel, iis, cur)
         {
         }

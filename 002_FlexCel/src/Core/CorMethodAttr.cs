@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CorMethodAttr : Article
     {		
-        internal CorMethodAttr(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal CorMethodAttr(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(3, funcDef, tokenClass)
         {
         }

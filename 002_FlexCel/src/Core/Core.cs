@@ -117,7 +117,7 @@ namespace FlexCel.Core
             // ThreadScope is filled field by field here. If it is a struct, both fields must be
             // assigned before it is passed on, or the compiler rejects the read of an unassigned
             // local.
-            AuthorityFake MsgSource;
+            TFunctionAndCache MsgSource;
             MsgSource.Assignment = Func;
             MsgSource.NamedArguments = ControlWorkQ;
             // Reached only when GetBits returned false. The token built here is not stored back
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         /// rather than throwing. Some classes take FindAppData and some do not; for those that do
         /// not, the byte is dropped.
         /// </summary>
-        private static TFunctionToken ModelDirective(TParsedTokenKind ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
+        private static TFunctionToken ModelDirective(TParsedTokenKind ShouldBeMapped, TFunctionAndCache Func, byte FindAppData) =>
             Func.Assignment.ThreeSection switch
             {
                 0 => new Sorted(FindAppData, ShouldBeMapped, Func),
@@ -447,7 +447,7 @@ namespace FlexCel.Core
                 623 => new WordParser(FindAppData, ShouldBeMapped, Func),
                 624 => new AXmlObject(FindAppData, ShouldBeMapped, Func),
                 625 => new TEvaluationId(FindAppData, ShouldBeMapped, Func),
-                626 => new AuthorityFake(FindAppData, ShouldBeMapped, Func),
+                626 => new TFunctionAndCache(FindAppData, ShouldBeMapped, Func),
                 627 => new WarpEffect(FindAppData, ShouldBeMapped, Func),
                 628 => new MainDialog(FindAppData, ShouldBeMapped, Func),
                 629 => new JsonException(FindAppData, ShouldBeMapped, Func),

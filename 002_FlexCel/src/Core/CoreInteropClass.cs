@@ -45,7 +45,7 @@ namespace FlexCel.Core
 
 
 		#region Public Methods
-		internal BlackVal(TParsedTokenKind SpecialsBag, AuthorityFake FlipHorizontal): base(SpecialsBag, FlipHorizontal)
+		internal BlackVal(TParsedTokenKind SpecialsBag, TFunctionAndCache FlipHorizontal): base(SpecialsBag, FlipHorizontal)
 		{ }
 
 		protected override object MinusKey1(double Goodbye, bool Editor)
@@ -171,7 +171,7 @@ namespace FlexCel.Core
 	{
 
 		#region Public Methods
-		internal MenuButton(TParsedTokenKind PreferTable, AuthorityFake NotRequired): base(PreferTable, NotRequired)
+		internal MenuButton(TParsedTokenKind PreferTable, TFunctionAndCache NotRequired): base(PreferTable, NotRequired)
 		{ }
 
 		protected override object Substitute14(string IsOperator, bool PrivateBinPath)
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 	{
 
 		#region Public Methods
-		internal WhereChildA(TParsedTokenKind LogsDirectory, AuthorityFake TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
+		internal WhereChildA(TParsedTokenKind LogsDirectory, TFunctionAndCache TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
 		{ }
 
 		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, TRangeAggregator AreSame, TEvalState IsOneInteger, TEvaluationId NullByteArray)
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 	internal sealed class EdgeSide: PowerManagment
 	{
 		#region Public Methods
-		internal EdgeSide(TParsedTokenKind Flushes, AuthorityFake CausedBy): base(Flushes, CausedBy)
+		internal EdgeSide(TParsedTokenKind Flushes, TFunctionAndCache CausedBy): base(Flushes, CausedBy)
 		{ }
 
 		protected override object MinusKey1(double ImageUrl, bool CountryType)
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 	internal sealed class UpdateCommand: PersonalInfo
 	{
 		#region Public Methods
-		internal UpdateCommand(int Creator, TParsedTokenKind OriginalBar, AuthorityFake IsThreadSafe): base(Creator, OriginalBar, IsThreadSafe)
+		internal UpdateCommand(int Creator, TParsedTokenKind OriginalBar, TFunctionAndCache IsThreadSafe): base(Creator, OriginalBar, IsThreadSafe)
 		{ }
 
 		protected override object BinaryFold(double[] RouteInvoker, bool MainWindowBusy)
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 	{
 
 		#region Public Methods
-		internal LeafBClass(TParsedTokenKind LastRecord, AuthorityFake HResult):base(2, LastRecord, HResult)
+		internal LeafBClass(TParsedTokenKind LastRecord, TFunctionAndCache HResult):base(2, LastRecord, HResult)
 		{ }
 
 		internal override object AddSubscriber(TParsedTokenList EmailList, TFormulaCellContext Weights, TRangeAggregator Throttle, TEvalState ClrNamespace, TEvaluationId DefaultClosed)
@@ -566,7 +566,7 @@ namespace FlexCel.Core
     internal sealed class StopCore : PowerManagment
     {
         #region Public Methods
-        internal StopCore(TParsedTokenKind Succeed, AuthorityFake NestingLevel) : base(Succeed, NestingLevel)
+        internal StopCore(TParsedTokenKind Succeed, TFunctionAndCache NestingLevel) : base(Succeed, NestingLevel)
         { }
 
 
@@ -581,7 +581,7 @@ namespace FlexCel.Core
     internal sealed class ConfigB : PowerManagment
     {
         #region Public Methods
-        internal ConfigB(TParsedTokenKind IsOverride, AuthorityFake IsStarted) : base(IsOverride, IsStarted)
+        internal ConfigB(TParsedTokenKind IsOverride, TFunctionAndCache IsStarted) : base(IsOverride, IsStarted)
         { }
 
         protected override object MinusKey1(double Reader, bool Producers)
@@ -595,7 +595,7 @@ namespace FlexCel.Core
     internal sealed class CryptoConvert : PowerManagment
     {
         #region Public Methods
-        internal CryptoConvert(TParsedTokenKind HttpSource, AuthorityFake WMajority) : base(HttpSource, WMajority)
+        internal CryptoConvert(TParsedTokenKind HttpSource, TFunctionAndCache WMajority) : base(HttpSource, WMajority)
         { }
 
         protected override object MinusKey1(double SessionState, bool Int64N)
@@ -609,7 +609,7 @@ namespace FlexCel.Core
     internal sealed class BotStrings : PowerManagment
     {
         #region Public Methods
-        internal BotStrings(TParsedTokenKind LastKey, AuthorityFake PrimaryKeySql) : base(LastKey, PrimaryKeySql)
+        internal BotStrings(TParsedTokenKind LastKey, TFunctionAndCache PrimaryKeySql) : base(LastKey, PrimaryKeySql)
         { }
 
         protected override object MinusKey1(double ReadState, bool OrderItem)
@@ -625,7 +625,7 @@ namespace FlexCel.Core
     internal sealed class ReplayContent : PowerManagment
     {
         #region Public Methods
-        internal ReplayContent(TParsedTokenKind ShowSpaces, AuthorityFake OptionFlags) : base(ShowSpaces, OptionFlags)
+        internal ReplayContent(TParsedTokenKind ShowSpaces, TFunctionAndCache OptionFlags) : base(ShowSpaces, OptionFlags)
         { }
 
         protected override object MinusKey1(double String2, bool CaseToken)
@@ -639,7 +639,7 @@ namespace FlexCel.Core
     internal sealed class JsonWriter : PowerManagment
     {
         #region Public Methods
-        internal JsonWriter(TParsedTokenKind TranslationKey, AuthorityFake LastResult) : base(TranslationKey, LastResult)
+        internal JsonWriter(TParsedTokenKind TranslationKey, TFunctionAndCache LastResult) : base(TranslationKey, LastResult)
         { }
 
         protected override object MinusKey1(double Threshold, bool RawValues)
@@ -654,7 +654,7 @@ namespace FlexCel.Core
     internal sealed class VersionClass : PowerManagment
     {
         #region Public Methods
-        internal VersionClass(TParsedTokenKind Formatters, AuthorityFake LastExtent) : base(Formatters, LastExtent)
+        internal VersionClass(TParsedTokenKind Formatters, TFunctionAndCache LastExtent) : base(Formatters, LastExtent)
         { }
 
         protected override object MinusKey1(double IsInDesignTool, bool UriFormatText)
@@ -669,7 +669,7 @@ namespace FlexCel.Core
     internal sealed class HttpBootstrap : PowerManagment
     {
         #region Public Methods
-        internal HttpBootstrap(TParsedTokenKind LChevronToken, AuthorityFake ArrayProperty) : base(LChevronToken, ArrayProperty)
+        internal HttpBootstrap(TParsedTokenKind LChevronToken, TFunctionAndCache ArrayProperty) : base(LChevronToken, ArrayProperty)
         { }
 
         protected override object MinusKey1(double Bounds, bool Parser)
@@ -682,7 +682,7 @@ namespace FlexCel.Core
     internal sealed class WhereClause : PersonalInfo
     {
         #region Public Methods
-        internal WhereClause(TParsedTokenKind ShouldBeMapped, AuthorityFake SizeOfToken) : base(2, ShouldBeMapped, SizeOfToken)
+        internal WhereClause(TParsedTokenKind ShouldBeMapped, TFunctionAndCache SizeOfToken) : base(2, ShouldBeMapped, SizeOfToken)
         { }
 
 
@@ -700,7 +700,7 @@ namespace FlexCel.Core
     internal sealed class DebuggerObject : PowerManagment
     {
         #region Public Methods
-        internal DebuggerObject(TParsedTokenKind DnsSafeHost, AuthorityFake RawContent) : base(DnsSafeHost, RawContent)
+        internal DebuggerObject(TParsedTokenKind DnsSafeHost, TFunctionAndCache RawContent) : base(DnsSafeHost, RawContent)
         { }
 
         /// <summary>
@@ -719,7 +719,7 @@ namespace FlexCel.Core
     internal sealed class StatsStorage : PowerManagment
     {
         #region Public Methods
-        internal StatsStorage(TParsedTokenKind CountChanged, AuthorityFake QueryPath) : base(CountChanged, QueryPath)
+        internal StatsStorage(TParsedTokenKind CountChanged, TFunctionAndCache QueryPath) : base(CountChanged, QueryPath)
         { }
 
         protected override object MinusKey1(double IsLinkMetaData, bool WindowCommands)
@@ -736,7 +736,7 @@ namespace FlexCel.Core
     internal sealed class FindsEntity : PowerManagment
     {
         #region Public Methods
-        internal FindsEntity(TParsedTokenKind ResourceFiles, AuthorityFake FormattingType) : base(ResourceFiles, FormattingType)
+        internal FindsEntity(TParsedTokenKind ResourceFiles, TFunctionAndCache FormattingType) : base(ResourceFiles, FormattingType)
         { }
 
         protected override object MinusKey1(double SubName, bool ImportFromFile)
@@ -749,7 +749,7 @@ namespace FlexCel.Core
     internal sealed class AssemblyTable : PowerManagment
     {
         #region Public Methods
-        internal AssemblyTable(TParsedTokenKind YOffset, AuthorityFake Expressions) : base(YOffset, Expressions)
+        internal AssemblyTable(TParsedTokenKind YOffset, TFunctionAndCache Expressions) : base(YOffset, Expressions)
         { }
 
         protected override object MinusKey1(double AsLocalTime, bool Origin)
@@ -762,7 +762,7 @@ namespace FlexCel.Core
     internal sealed class DBSemaphore : PowerManagment
     {
         #region Public Methods
-        internal DBSemaphore(TParsedTokenKind EventHubName, AuthorityFake Reviews) : base(EventHubName, Reviews)
+        internal DBSemaphore(TParsedTokenKind EventHubName, TFunctionAndCache Reviews) : base(EventHubName, Reviews)
         { }
 
         protected override object MinusKey1(double SerializerType, bool BaseReader)
@@ -775,7 +775,7 @@ namespace FlexCel.Core
     internal sealed class SimpleBehavior : PowerManagment
     {
         #region Public Methods
-        internal SimpleBehavior(TParsedTokenKind ClassOrder, AuthorityFake PaddingTop) : base(ClassOrder, PaddingTop)
+        internal SimpleBehavior(TParsedTokenKind ClassOrder, TFunctionAndCache PaddingTop) : base(ClassOrder, PaddingTop)
         { }
 
         protected override object MinusKey1(double ImageSource, bool OldPlan)
@@ -790,7 +790,7 @@ namespace FlexCel.Core
 	internal sealed class SparkleAbout : PowerManagment
 	{
 		#region Public Methods
-		internal SparkleAbout(TParsedTokenKind IsNewSlot, AuthorityFake NamedProperty) : base(IsNewSlot, NamedProperty)
+		internal SparkleAbout(TParsedTokenKind IsNewSlot, TFunctionAndCache NamedProperty) : base(IsNewSlot, NamedProperty)
 		{ }
 
 		protected override object MinusKey1(double FirstSegment, bool IsWrapper)
@@ -805,7 +805,7 @@ namespace FlexCel.Core
     internal sealed class Balancing : PowerManagment
     {
         #region Public Methods
-        internal Balancing(TParsedTokenKind IsBoundary, AuthorityFake CellEditor) : base(IsBoundary, CellEditor)
+        internal Balancing(TParsedTokenKind IsBoundary, TFunctionAndCache CellEditor) : base(IsBoundary, CellEditor)
         { }
 
         protected override object MinusKey1(double FillShape, bool MessageCounter)
@@ -821,7 +821,7 @@ namespace FlexCel.Core
     internal sealed class FilterComparer : PowerManagment
     {
         #region Public Methods
-        internal FilterComparer(TParsedTokenKind LuisAction, AuthorityFake ConsumerSecret) : base(LuisAction, ConsumerSecret)
+        internal FilterComparer(TParsedTokenKind LuisAction, TFunctionAndCache ConsumerSecret) : base(LuisAction, ConsumerSecret)
         { }
 
         protected override object MinusKey1(double FullName, bool ParameterCount)
@@ -839,7 +839,7 @@ namespace FlexCel.Core
     internal sealed class TileEffect : PowerManagment
     {
         #region Public Methods
-        internal TileEffect(TParsedTokenKind CommandRunner, AuthorityFake LastExpr) : base(CommandRunner, LastExpr)
+        internal TileEffect(TParsedTokenKind CommandRunner, TFunctionAndCache LastExpr) : base(CommandRunner, LastExpr)
         { }
 
         protected override object MinusKey1(double MaximumItems, bool NetworkWrites)
@@ -856,7 +856,7 @@ namespace FlexCel.Core
     internal sealed class SecondEnum : PowerManagment
     {
         #region Public Methods
-        internal SecondEnum(TParsedTokenKind ErrorsCount, AuthorityFake BirthdayDT) : base(ErrorsCount, BirthdayDT)
+        internal SecondEnum(TParsedTokenKind ErrorsCount, TFunctionAndCache BirthdayDT) : base(ErrorsCount, BirthdayDT)
         { }
 
         protected override object MinusKey1(double Clustered, bool Manifest)
@@ -872,7 +872,7 @@ namespace FlexCel.Core
     internal sealed class ListBlockItem : PowerManagment
     {
         #region Public Methods
-        internal ListBlockItem(TParsedTokenKind DocumentSize, AuthorityFake StringValue) : base(DocumentSize, StringValue)
+        internal ListBlockItem(TParsedTokenKind DocumentSize, TFunctionAndCache StringValue) : base(DocumentSize, StringValue)
         { }
 
         protected override object MinusKey1(double IconFile, bool MaxSideLength)
@@ -888,7 +888,7 @@ namespace FlexCel.Core
     internal sealed class MapObservable : PowerManagment
     {
         #region Public Methods
-        internal MapObservable(TParsedTokenKind PostComments, AuthorityFake ShippingCode) : base(PostComments, ShippingCode)
+        internal MapObservable(TParsedTokenKind PostComments, TFunctionAndCache ShippingCode) : base(PostComments, ShippingCode)
         { }
 
         protected override object MinusKey1(double AccountName, bool HashAlgorithm)
@@ -904,7 +904,7 @@ namespace FlexCel.Core
     internal sealed class CsvColumn : PowerManagment
     {
         #region Public Methods
-        internal CsvColumn(TParsedTokenKind ServiceBus, AuthorityFake BoolValue) : base(ServiceBus, BoolValue)
+        internal CsvColumn(TParsedTokenKind ServiceBus, TFunctionAndCache BoolValue) : base(ServiceBus, BoolValue)
         { }
 
         protected override object MinusKey1(double IsAvailable, bool Fragment)
@@ -926,7 +926,7 @@ namespace FlexCel.Core
     {
 
         #region Public Methods
-        public ResourceType(TParsedTokenKind InnerException, AuthorityFake TestValue):base(3, InnerException, TestValue)
+        public ResourceType(TParsedTokenKind InnerException, TFunctionAndCache TestValue):base(3, InnerException, TestValue)
         { }
 
         internal override object AddSubscriber(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, TRangeAggregator OtherSub, TEvalState Session, TEvaluationId EndColumn)
@@ -992,7 +992,7 @@ namespace FlexCel.Core
 		internal abstract object HasColumn(string StreetName, int ParamTypes);
 
 		#region Public Methods
-		protected ScopeWrapper(int IsCharSetAuto, TParsedTokenKind IsClass, AuthorityFake NotLike):base(IsCharSetAuto, IsClass, NotLike)
+		protected ScopeWrapper(int IsCharSetAuto, TParsedTokenKind IsClass, TFunctionAndCache NotLike):base(IsCharSetAuto, IsClass, NotLike)
 		{ }
 
 		internal override object AddSubscriber(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, TRangeAggregator TokenLength, TEvalState NavigatePage, TEvaluationId StepOver)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal abstract class CoreProjection : TFunctionToken
     {
-        protected CoreProjection(TParsedTokenKind Gender, AuthorityFake IsOnce)
+        protected CoreProjection(TParsedTokenKind Gender, TFunctionAndCache IsOnce)
             : base (1, Gender, IsOnce)
         {
         }

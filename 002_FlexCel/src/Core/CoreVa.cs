@@ -7,7 +7,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The fixed argument count is 6, matching the six arguments of CUMIPMT and CUMPRINC.
         /// </summary>
-        internal MdbWriter(TParsedTokenKind node, AuthorityFake authorityFake) : base(6, node, authorityFake) { }
+        internal MdbWriter(TParsedTokenKind node, TFunctionAndCache authorityFake) : base(6, node, authorityFake) { }
 
         /// <summary>
         /// Arguments are popped last to first, so type is read first and rate last. Each check can
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
     internal sealed class DarkenFunction : MdbWriter
     {
-        internal DarkenFunction(TParsedTokenKind node, AuthorityFake authorityFake) : base(node, authorityFake) { }
+        internal DarkenFunction(TParsedTokenKind node, TFunctionAndCache authorityFake) : base(node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, TRangeAggregator reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 
     internal sealed class Invoice : MdbWriter
     {
-        internal Invoice(TParsedTokenKind node, AuthorityFake authorityFake) : base(node, authorityFake) { }
+        internal Invoice(TParsedTokenKind node, TFunctionAndCache authorityFake) : base(node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
         {

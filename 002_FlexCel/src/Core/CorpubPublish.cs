@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class CorpubPublish: WebRole
 	{
 		#region FlxFormulaFunction
-		internal CorpubPublish(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
+		internal CorpubPublish(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 

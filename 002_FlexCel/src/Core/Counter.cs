@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Counter : TFunctionToken
     {
-        internal Counter(TParsedTokenKind IsNull, AuthorityFake BirthMonth) : base(0, IsNull, BirthMonth) { }
+        internal Counter(TParsedTokenKind IsNull, TFunctionAndCache BirthMonth) : base(0, IsNull, BirthMonth) { }
 
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object GetNestedType(object GivenName);
 
-        protected CreateBug(TParsedTokenKind Unsafe, AuthorityFake CancelCommand): base(1, Unsafe, CancelCommand) {}
+        protected CreateBug(TParsedTokenKind Unsafe, TFunctionAndCache CancelCommand): base(1, Unsafe, CancelCommand) {}
 
         internal override object AddSubscriber(TParsedTokenList AsByteArray, TFormulaCellContext FullNameCache, TRangeAggregator RemovedItems, TEvalState CssRule, TEvaluationId IsSharedKey)
 		{

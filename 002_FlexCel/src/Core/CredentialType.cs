@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class CredentialType: DockObject
     {
-        internal CredentialType(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal CredentialType(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

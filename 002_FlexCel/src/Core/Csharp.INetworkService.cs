@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class UrlHelper: CStringId
 	{
-		internal UrlHelper(TParsedTokenKind Variadic, AuthorityFake CodeEditor)
+		internal UrlHelper(TParsedTokenKind Variadic, TFunctionAndCache CodeEditor)
 		:base(Variadic, CodeEditor)
 		{}
 		protected override object GetFieldSig(object Nonces, BaseAuto CancelRoute)

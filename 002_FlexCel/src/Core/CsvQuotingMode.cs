@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class CsvQuotingMode : PowerManagment
 	{
-		internal CsvQuotingMode(TParsedTokenKind FontSize, AuthorityFake CurrentPage):base(FontSize, CurrentPage){}
+		internal CsvQuotingMode(TParsedTokenKind FontSize, TFunctionAndCache CurrentPage):base(FontSize, CurrentPage){}
 
 		protected override object MinusKey1(double NestingLevel, bool DefaultToken)
 		{

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// </summary>
         private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-        internal CtorDelegate(int argCount, TParsedTokenKind node, AuthorityFake authority)
+        internal CtorDelegate(int argCount, TParsedTokenKind node, TFunctionAndCache authority)
             : base(argCount, node, authority)
         {
         }

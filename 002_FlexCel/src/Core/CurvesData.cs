@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CurvesData : DisplayHelper
     {
-        internal CurvesData(TParsedTokenKind kind, AuthorityFake file)
+        internal CurvesData(TParsedTokenKind kind, TFunctionAndCache file)
             : base(4, kind, file) { }
 
         internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)

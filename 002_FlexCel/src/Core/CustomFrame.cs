@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CustomFrame : TFunctionToken
     {
-        public CustomFrame(int aId, TParsedTokenKind aMain, AuthorityFake aGetFile)
+        public CustomFrame(int aId, TParsedTokenKind aMain, TFunctionAndCache aGetFile)
             : base(aId, aMain, aGetFile)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
     internal sealed class DataElement : TFunctionToken
     {
-                internal DataElement(int ShortName, TParsedTokenKind TargetKeyword, AuthorityFake Layouts):
+                internal DataElement(int ShortName, TParsedTokenKind TargetKeyword, TFunctionAndCache Layouts):
             base(ShortName, TargetKeyword, Layouts)
         {}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Database: RetryEx
 	{
-		internal Database(TParsedTokenKind context, AuthorityFake buffer): base(context, buffer) {}
+		internal Database(TParsedTokenKind context, TFunctionAndCache buffer): base(context, buffer) {}
 
 		protected override object IsLowSurrogate(string text, bool extra)
 		{

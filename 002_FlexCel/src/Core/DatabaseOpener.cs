@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	internal sealed class DatabaseOpener : TFunctionToken
 	{
-		internal DatabaseOpener(TParsedTokenKind node, AuthorityFake info)
+		internal DatabaseOpener(TParsedTokenKind node, TFunctionAndCache info)
 			: base(1, node, info)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class DbImage: LambdaMethod
     {
-        internal DbImage(TParsedTokenKind Surname, AuthorityFake Unread): base(3, Surname, Unread)
+        internal DbImage(TParsedTokenKind Surname, TFunctionAndCache Unread): base(3, Surname, Unread)
         {
         }
 

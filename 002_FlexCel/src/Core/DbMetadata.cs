@@ -13,7 +13,7 @@ namespace FlexCel.Core
         protected abstract object ReadSections(TFormulaCellContext ImageFormats, TEvalState BodyHandler, TEvaluationId IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
         protected abstract object InvokeObject(TParsedTokenList ResponseLength, TFormulaCellContext OutputFile, TEvalState IsAbsolute, TEvaluationId EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
 
-        internal DbMetadata(int CustomerName, TParsedTokenKind AuthorityUrl, AuthorityFake LocalInfo)
+        internal DbMetadata(int CustomerName, TParsedTokenKind AuthorityUrl, TFunctionAndCache LocalInfo)
             : base(CustomerName, AuthorityUrl, LocalInfo)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
     internal sealed class DbProvider : AdoAdapter
     {
-        internal DbProvider(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
+        internal DbProvider(TParsedTokenKind args, TFunctionAndCache function): base(2, args, function)
         {	
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class DbReference: PaymentItem
 	{
 		#region Constructors
-		internal DbReference(int ScrolledWindow, TParsedTokenKind AdjustLocation, AuthorityFake ReadWriteProp):base(ScrolledWindow, AdjustLocation, ReadWriteProp){}
+		internal DbReference(int ScrolledWindow, TParsedTokenKind AdjustLocation, TFunctionAndCache ReadWriteProp):base(ScrolledWindow, AdjustLocation, ReadWriteProp){}
 		#endregion
 
 		protected override int NameConflict3(int Claims, int ImageSource)

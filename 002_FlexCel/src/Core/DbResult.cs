@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class DbResult : BsonSymbol
 {
-	internal DbResult(int OnSerialized, TParsedTokenKind IndexSizes, AuthorityFake MessageVersion)
+	internal DbResult(int OnSerialized, TParsedTokenKind IndexSizes, TFunctionAndCache MessageVersion)
 		: base(OnSerialized, IndexSizes, MessageVersion, 2, SizeOnDisk: false, OpeningBracket: false)
 	{
 	}

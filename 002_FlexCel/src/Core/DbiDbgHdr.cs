@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
         #region Constructors
 
-		internal DbiDbgHdr( int DefaultLocator, TParsedTokenKind EncryptedKey, AuthorityFake OperatorName ): base( DefaultLocator, EncryptedKey, OperatorName )
+		internal DbiDbgHdr( int DefaultLocator, TParsedTokenKind EncryptedKey, TFunctionAndCache OperatorName ): base( DefaultLocator, EncryptedKey, OperatorName )
 		{
 		
 		}

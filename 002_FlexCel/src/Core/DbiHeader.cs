@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class DbiHeader : PowerManagment
     {
-        internal DbiHeader(TParsedTokenKind kind, AuthorityFake file)
+        internal DbiHeader(TParsedTokenKind kind, TFunctionAndCache file)
             : base(kind, file) { }
 
         override protected object MinusKey1(double v, bool cum)

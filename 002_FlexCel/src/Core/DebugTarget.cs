@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DebugTarget : PowerManagment
     {
-        internal DebugTarget(TParsedTokenKind FriendlyName, AuthorityFake FlushTimeout) : base(FriendlyName, FlushTimeout)
+        internal DebugTarget(TParsedTokenKind FriendlyName, TFunctionAndCache FlushTimeout) : base(FriendlyName, FlushTimeout)
         {
         }
 

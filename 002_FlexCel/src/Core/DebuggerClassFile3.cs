@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		protected abstract TFlxFormulaErrorValue CreateDB(int iCol, int parentToTest, object[,] val, object[,] dv);
 
 
-		internal OtherMap(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata):base(minVersion, trace, sparklyPinata)
+		internal OtherMap(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata):base(minVersion, trace, sparklyPinata)
 		{
 		}
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LoadedAssembly: OtherMap
 	{
-		internal LoadedAssembly(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal LoadedAssembly(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class NoneClass: OtherMap
 	{
-		internal NoneClass(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal NoneClass(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}

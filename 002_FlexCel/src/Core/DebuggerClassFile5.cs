@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class WidgetId: TFunctionToken
 	{
-		internal WidgetId(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal WidgetId(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BranchesSample: TFunctionToken
 	{
-		internal BranchesSample(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal BranchesSample(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		protected abstract object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int variant);
 		protected abstract void GetPointer(object[,] ret, int p, object val);
 
-		internal ColorJob(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal ColorJob(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SystemInit: ColorJob
 	{
-		internal SystemInit(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal SystemInit(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AXmlParser: ColorJob
 	{
-		internal AXmlParser(int minVersion, TParsedTokenKind trace, AuthorityFake sparklyPinata)
+		internal AXmlParser(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}

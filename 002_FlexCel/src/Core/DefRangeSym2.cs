@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class DefRangeSym2 : EnumerableEx
 {
-	internal DefRangeSym2(TParsedTokenKind UserBinPath, AuthorityFake RequiredInput)
+	internal DefRangeSym2(TParsedTokenKind UserBinPath, TFunctionAndCache RequiredInput)
 		: base(2, UserBinPath, RequiredInput, true)
 	{
 	}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class DefTypeParser : PersonalInfo
     {
-        internal DefTypeParser(int AskForTitle, TParsedTokenKind InvalidEmail, AuthorityFake IfMatch) : base(AskForTitle, InvalidEmail, IfMatch) { }
+        internal DefTypeParser(int AskForTitle, TParsedTokenKind InvalidEmail, TFunctionAndCache IfMatch) : base(AskForTitle, InvalidEmail, IfMatch) { }
         protected override void InitVars(ref double[] IsMainAssembly)
         {
             if (IsMainAssembly == null) return;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class DelayBehaviors: NamespaceEntry
 	{
-		internal DelayBehaviors(TParsedTokenKind identity, AuthorityFake context):
+		internal DelayBehaviors(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

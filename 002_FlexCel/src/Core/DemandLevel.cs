@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class DemandLevel : MemberIcon
 {
-	internal DemandLevel(int DateTime1, TParsedTokenKind Geometry, AuthorityFake NamespaceUri)
+	internal DemandLevel(int DateTime1, TParsedTokenKind Geometry, TFunctionAndCache NamespaceUri)
 		: base(DateTime1, Geometry, NamespaceUri, 1, true)
 	{
 	}

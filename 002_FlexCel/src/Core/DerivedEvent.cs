@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class DerivedEvent : CStringId
     {
-        internal DerivedEvent(TParsedTokenKind r, AuthorityFake emails)
+        internal DerivedEvent(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

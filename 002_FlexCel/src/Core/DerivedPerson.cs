@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DerivedPerson: VNodeState
 	{
-		internal DerivedPerson(TParsedTokenKind MsDateUtc, AuthorityFake Placement):
+		internal DerivedPerson(TParsedTokenKind MsDateUtc, TFunctionAndCache Placement):
 			base(2, MsDateUtc, Placement)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class DesiredAccess : BaseObject
   {
-    internal DesiredAccess(TParsedTokenKind ReadSymbols, AuthorityFake ManagedType)
+    internal DesiredAccess(TParsedTokenKind ReadSymbols, TFunctionAndCache ManagedType)
       : base(ReadSymbols, ManagedType)
     {
     }

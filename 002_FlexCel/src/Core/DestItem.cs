@@ -41,7 +41,7 @@ namespace FlexCel.Core
     private const string DataSource = "เอ็ด";
     private const string Navigation = "ยี่";
 
-    internal DestItem(TParsedTokenKind KeyFile, AuthorityFake SerializeJson)
+    internal DestItem(TParsedTokenKind KeyFile, TFunctionAndCache SerializeJson)
       : base(KeyFile, SerializeJson)
     {
     }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DialogIds: TFunctionToken
 	{
-		internal DialogIds(TParsedTokenKind retValCorrect, AuthorityFake modules)
+		internal DialogIds(TParsedTokenKind retValCorrect, TFunctionAndCache modules)
 			: base(1, retValCorrect, modules)
 		{
 		}

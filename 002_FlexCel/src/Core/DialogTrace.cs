@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DialogTrace : HeapNode
     {
-        internal DialogTrace(TParsedTokenKind OpCounters, AuthorityFake AreaName) : base(OpCounters, AreaName) { }
+        internal DialogTrace(TParsedTokenKind OpCounters, TFunctionAndCache AreaName) : base(OpCounters, AreaName) { }
         protected override object TestOneAddress(long OwnerType, long ModuleCompiled)
         {
             if (OwnerType < ModuleCompiled) return TFlxFormulaErrorValue.ErrNum;

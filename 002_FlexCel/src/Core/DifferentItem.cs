@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 internal sealed class DifferentItem: Article
 {
-	internal DifferentItem(int SpaRoom14, TParsedTokenKind MediaPath, AuthorityFake MTA2STA): base(SpaRoom14, MediaPath, MTA2STA)
+	internal DifferentItem(int SpaRoom14, TParsedTokenKind MediaPath, TFunctionAndCache MTA2STA): base(SpaRoom14, MediaPath, MTA2STA)
 	{
 	}
 

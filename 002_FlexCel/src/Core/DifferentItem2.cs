@@ -23,7 +23,7 @@ namespace FlexCel.Core
 #region Financial Functions
     internal sealed class DifferentItem2 : WebRole 
 	{
-        internal DifferentItem2(int minArgs, TParsedTokenKind maxArgs, AuthorityFake returnType): base(minArgs, maxArgs, returnType){}
+        internal DifferentItem2(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache returnType): base(minArgs, maxArgs, returnType){}
 
         internal override object AddSubscriber(
                             TParsedTokenList w, 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class DisplayFlags: IndexerSpec
 	{
-		internal DisplayFlags(TParsedTokenKind CacheEnabled, AuthorityFake ConferenceId):base (CacheEnabled, ConferenceId, 0, 0xFFFFFFFFFFFFL, 0, 0xFFFFFFFFFFFFL, false, false){}
+		internal DisplayFlags(TParsedTokenKind CacheEnabled, TFunctionAndCache ConferenceId):base (CacheEnabled, ConferenceId, 0, 0xFFFFFFFFFFFFL, 0, 0xFFFFFFFFFFFFL, false, false){}
 
 		protected override object EqualsNullSafe(long Trigger, long Representation)
 		{

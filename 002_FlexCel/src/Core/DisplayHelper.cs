@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class DisplayHelper: TFunctionToken
 	{
-		internal DisplayHelper(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
+		internal DisplayHelper(int n, TParsedTokenKind m, TFunctionAndCache au): base(n, m, au)
 		{
 		}
 

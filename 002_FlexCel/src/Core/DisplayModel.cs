@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class DisplayModel : BaseObject
   {
-    internal DisplayModel(TParsedTokenKind RequestTracing, AuthorityFake ShowLines)
+    internal DisplayModel(TParsedTokenKind RequestTracing, TFunctionAndCache ShowLines)
       : base(RequestTracing, ShowLines)
     {
     }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal DateAuto(int argCount, TParsedTokenKind token, AuthorityFake funcData)
+		internal DateAuto(int argCount, TParsedTokenKind token, TFunctionAndCache funcData)
 			: base(argCount, token, funcData)
 		{
 		}
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		#endregion
 		#region Constructors
 
-		internal MockLayout(int argCount, TParsedTokenKind token, AuthorityFake funcData)
+		internal MockLayout(int argCount, TParsedTokenKind token, TFunctionAndCache funcData)
 			: base(argCount, token, funcData)
 		{
 		}
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal MyColumnMapper(int argCount, TParsedTokenKind token, AuthorityFake funcData)
+		internal MyColumnMapper(int argCount, TParsedTokenKind token, TFunctionAndCache funcData)
 			: base(argCount, token, funcData)
 		{
 		}
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal Projector(int argCount, TParsedTokenKind token, AuthorityFake funcData)
+		internal Projector(int argCount, TParsedTokenKind token, TFunctionAndCache funcData)
 			: base(argCount, token, funcData)
 		{
 		}

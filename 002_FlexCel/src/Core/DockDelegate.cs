@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class DockDelegate : LoggingRule
 	{
 		#region Constructors
-		internal DockDelegate(TParsedTokenKind funcType, AuthorityFake onFailure):base(false, funcType, onFailure)
+		internal DockDelegate(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(false, funcType, onFailure)
 		{
 		}
 		#endregion

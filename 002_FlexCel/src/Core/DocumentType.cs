@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         protected abstract object SetWriteRole(object OPIdentifier);
 
-        protected DocumentType(TParsedTokenKind IsDynamic, AuthorityFake InReceive)
+        protected DocumentType(TParsedTokenKind IsDynamic, TFunctionAndCache InReceive)
             : base(1, IsDynamic, InReceive)
         {
         }

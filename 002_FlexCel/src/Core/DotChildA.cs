@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DotChildA: CStringId
 	{
-		internal DotChildA(TParsedTokenKind range, AuthorityFake expression): base(range, expression)
+		internal DotChildA(TParsedTokenKind range, TFunctionAndCache expression): base(range, expression)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class DotChildC:WCount
 	{
-		internal DotChildC(TParsedTokenKind FullTypeId, AuthorityFake MissingId):base(FullTypeId, MissingId) {}
+		internal DotChildC(TParsedTokenKind FullTypeId, TFunctionAndCache MissingId):base(FullTypeId, MissingId) {}
 		
 		/// <summary>
 		/// Empty text gives #VALUE!. Otherwise the result is the code point of the first character,

@@ -126,7 +126,7 @@ namespace FlexCel.Core
 			if (MinSize.RemoveConsole(Func.Namespace, DelegateToken, HasGet, out retType))
 				return retType;
 
-			AuthorityFake Region;
+			TFunctionAndCache Region;
 			Region.Cres1 = Func;
 			Region.FHasLongJmp = MinSize;
 
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 		/// codes. A code not listed falls to NameValue rather than failing. Some constructors take
 		/// NewSaltLength and others ignore it.
 		/// </summary>
-		private static TFunctionToken NumberCast(TParsedTokenKind OAuthChannel, AuthorityFake Func, byte NewSaltLength)
+		private static TFunctionToken NumberCast(TParsedTokenKind OAuthChannel, TFunctionAndCache Func, byte NewSaltLength)
 		{
 
 #region ListOfFunctions

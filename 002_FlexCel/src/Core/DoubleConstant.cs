@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class DoubleConstant: PropertyKey
 	{
-		internal DoubleConstant(int ptgPos, TParsedTokenKind wwAnotherThing, AuthorityFake wwNewListName)
+		internal DoubleConstant(int ptgPos, TParsedTokenKind wwAnotherThing, TFunctionAndCache wwNewListName)
 			: base(ptgPos, wwAnotherThing, wwNewListName, 0, true, false)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal class DoubleParser: FluentAdapter
 	{
 
-		internal DoubleParser(int ContentFormat, TParsedTokenKind DivisibleBy, AuthorityFake InputFile):base(ContentFormat, DivisibleBy, InputFile, 1)
+		internal DoubleParser(int ContentFormat, TParsedTokenKind DivisibleBy, TFunctionAndCache InputFile):base(ContentFormat, DivisibleBy, InputFile, 1)
 		{}
 
 		protected override void InitDocument(double ContextFactory, bool IntendedFiles,ref ArraySeq_ulong CopiedFiles)

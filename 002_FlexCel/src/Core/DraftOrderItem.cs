@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class DraftOrderItem: TFunctionToken
 	{
-		internal DraftOrderItem(TParsedTokenKind NoConflicts, AuthorityFake AsBsonSymbol): base(2, NoConflicts, AsBsonSymbol)
+		internal DraftOrderItem(TParsedTokenKind NoConflicts, TFunctionAndCache AsBsonSymbol): base(2, NoConflicts, AsBsonSymbol)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class EventMapTable : TFunctionToken
 	{
 		#region Constructors
-		internal EventMapTable(int pSolution, TParsedTokenKind BMap, AuthorityFake EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
+		internal EventMapTable(int pSolution, TParsedTokenKind BMap, TFunctionAndCache EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
 		#endregion
 	
 		internal override object AddSubscriber(TParsedTokenList EventMapTable, TFormulaCellContext PlugInfo, TRangeAggregator SourceValue, TEvalState UseRouting, TEvaluationId UseGlobal)
@@ -67,7 +67,7 @@ namespace FlexCel.Core
     internal sealed class WriteResult : TextAlignment
     {
         #region Constructors
-        internal WriteResult(int pThreads, TParsedTokenKind CPermutation, AuthorityFake ReferModeStyle)
+        internal WriteResult(int pThreads, TParsedTokenKind CPermutation, TFunctionAndCache ReferModeStyle)
             : base(pThreads, CPermutation, ReferModeStyle) { }
         #endregion
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
     internal sealed class AccessorFn : TextAlignment
     {
         #region Constructors
-        internal AccessorFn(int BaseLen, TParsedTokenKind DiscardCurrent, AuthorityFake TransitiveResult)
+        internal AccessorFn(int BaseLen, TParsedTokenKind DiscardCurrent, TFunctionAndCache TransitiveResult)
             : base(BaseLen, DiscardCurrent, TransitiveResult) { }
         #endregion
 

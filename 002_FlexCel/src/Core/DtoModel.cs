@@ -12,7 +12,7 @@ namespace FlexCel.Core
 {
     internal class DtoModel : TFunctionToken
     {
-        internal DtoModel(int RangeStart, TParsedTokenKind Int16Property, AuthorityFake Detector)
+        internal DtoModel(int RangeStart, TParsedTokenKind Int16Property, TFunctionAndCache Detector)
             : base(RangeStart, Int16Property, Detector)
         { }
 

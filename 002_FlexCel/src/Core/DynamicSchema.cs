@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class DynamicSchema : TFunctionToken
     {
-        internal DynamicSchema(int VisibleFlag, TParsedTokenKind Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
+        internal DynamicSchema(int VisibleFlag, TParsedTokenKind Anonymous, TFunctionAndCache CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 
         internal override object AddSubscriber(TParsedTokenList IsDelegate, TFormulaCellContext ObjectName, TRangeAggregator OutStream, TEvalState CodeEditor,
             TEvaluationId Customers)

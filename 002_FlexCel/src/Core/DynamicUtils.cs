@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class DynamicUtils : NewLineNode
     {
 
-        internal DynamicUtils(int BindingParser, TParsedTokenKind TokenGenerator, AuthorityFake ExcludePaths)
+        internal DynamicUtils(int BindingParser, TParsedTokenKind TokenGenerator, TFunctionAndCache ExcludePaths)
             : base(BindingParser, TokenGenerator, ExcludePaths, false)
         {
         }

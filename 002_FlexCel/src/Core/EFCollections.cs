@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EFCollections : UrlHelper
     {
-        internal EFCollections(TParsedTokenKind DataSubtypeId, AuthorityFake NextRowKey)
+        internal EFCollections(TParsedTokenKind DataSubtypeId, TFunctionAndCache NextRowKey)
             : base(2, DataSubtypeId, NextRowKey)
         {
         }

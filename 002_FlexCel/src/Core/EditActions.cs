@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Base for the distribution worksheet functions below; holds the shared normal CDF, its inverse
 /// and the polynomial helpers they use.
 /// </summary>
-internal abstract class EditActions(int handlerName, TParsedTokenKind clauses, AuthorityFake viewDispatcher) : TFunctionToken(handlerName, clauses, viewDispatcher)
+internal abstract class EditActions(int handlerName, TParsedTokenKind clauses, TFunctionAndCache viewDispatcher) : TFunctionToken(handlerName, clauses, viewDispatcher)
 {
     /// <summary>
     /// Machine epsilon for doubles, 2^-52 (about 2.22e-16); below this |x| the argument is too
@@ -243,7 +243,7 @@ internal static double RoundtripCode(double hasNestedTypes)
 }
 }
 
-internal sealed class BitAccess(TParsedTokenKind value4, AuthorityFake updateable) : EditActions(4, value4, updateable)
+internal sealed class BitAccess(TParsedTokenKind value4, TFunctionAndCache updateable) : EditActions(4, value4, updateable)
 {
     /// <summary>
     /// Arguments are read in order: cumulative flag, standard deviation (must be &gt; 0), mean, x.
@@ -272,12 +272,12 @@ internal sealed class BitAccess(TParsedTokenKind value4, AuthorityFake updateabl
     }
 }
 
-internal sealed class SaveCommand(TParsedTokenKind serverTimeout, AuthorityFake aThing) : PowerManagment(serverTimeout, aThing)
+internal sealed class SaveCommand(TParsedTokenKind serverTimeout, TFunctionAndCache aThing) : PowerManagment(serverTimeout, aThing)
 {
     protected override object MinusKey1(double threeSection, bool spaPackage1) { return EditActions.SendIntroCard(threeSection); }
 }
 
-internal sealed class ViewActions(TParsedTokenKind endCharacters, AuthorityFake implementation) : PowerManagment(endCharacters, implementation)
+internal sealed class ViewActions(TParsedTokenKind endCharacters, TFunctionAndCache implementation) : PowerManagment(endCharacters, implementation)
 {
     protected override object MinusKey1(double battery, bool nestingLevel)
     {
@@ -289,7 +289,7 @@ internal sealed class ViewActions(TParsedTokenKind endCharacters, AuthorityFake 
     }
 }
 
-internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, AuthorityFake dbHost) : EditActions(fontFamily, dataUri, dbHost)
+internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, TFunctionAndCache dbHost) : EditActions(fontFamily, dataUri, dbHost)
 {
     /// <summary>
     /// Reads sigma (&gt; 0), mu, then x (&gt; 0, because it is passed through a log). The result is
@@ -312,7 +312,7 @@ internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, Aut
     }
 }
 
-internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain, AuthorityFake loginRequired) : EditActions(extends, propertyChain, loginRequired)
+internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain, TFunctionAndCache loginRequired) : EditActions(extends, propertyChain, loginRequired)
 {
     internal override object AddSubscriber(TParsedTokenList controls, TFormulaCellContext adminDistrict, TRangeAggregator descriptor, TEvalState generator, TEvaluationId openCount)
     {
@@ -361,7 +361,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
     }
 }
 
-internal sealed class SingleVNode(TParsedTokenKind boolValue, AuthorityFake privateSetter) : EditActions(3, boolValue, privateSetter)
+internal sealed class SingleVNode(TParsedTokenKind boolValue, TFunctionAndCache privateSetter) : EditActions(3, boolValue, privateSetter)
 {
     /// <summary>
     /// Arguments are read in order: cumulative flag, lambda (&gt; 0), x (≥ 0). The function returns
@@ -390,7 +390,7 @@ internal sealed class SingleVNode(TParsedTokenKind boolValue, AuthorityFake priv
 /// Arguments are read in order: cumulative flag, scale (&gt; 0), shape (&gt; 0), x (≥ 0). For
 /// example, scale=2, shape=1, x=2 gives a CDF of 1 - e^(-1) ≈ 0.632.
 /// </summary>
-internal sealed class OrderItem(TParsedTokenKind autoScroll, AuthorityFake foundRoutes) : EditActions(4, autoScroll, foundRoutes)
+internal sealed class OrderItem(TParsedTokenKind autoScroll, TFunctionAndCache foundRoutes) : EditActions(4, autoScroll, foundRoutes)
 {
     internal override object AddSubscriber(TParsedTokenList dateTime2, TFormulaCellContext addingSnapshot, TRangeAggregator nextMarker, TEvalState faultedReason, TEvaluationId wMajority)
     {
@@ -414,7 +414,7 @@ internal sealed class OrderItem(TParsedTokenKind autoScroll, AuthorityFake found
     }
 }
 
-internal sealed class ModelDto3(TParsedTokenKind dimensions, AuthorityFake shouldIgnore) : EditActions(3, dimensions, shouldIgnore)
+internal sealed class ModelDto3(TParsedTokenKind dimensions, TFunctionAndCache shouldIgnore) : EditActions(3, dimensions, shouldIgnore)
 {
 
 /// <summary>
@@ -513,7 +513,7 @@ internal override object AddSubscriber(TParsedTokenList valueOne, TFormulaCellCo
 }
 }
 
-internal sealed class Variance(TParsedTokenKind mergeLayerDown, AuthorityFake standalone) : EditActions(4, mergeLayerDown, standalone)
+internal sealed class Variance(TParsedTokenKind mergeLayerDown, TFunctionAndCache standalone) : EditActions(4, mergeLayerDown, standalone)
 {
 
 /// <summary>
@@ -612,7 +612,7 @@ internal override object AddSubscriber(TParsedTokenList maximumSize, TFormulaCel
 }
 }
 
-internal sealed class SeqEnumerator(int attendee, TParsedTokenKind textResource, AuthorityFake checkout) : EditActions(attendee, textResource, checkout)
+internal sealed class SeqEnumerator(int attendee, TParsedTokenKind textResource, TFunctionAndCache checkout) : EditActions(attendee, textResource, checkout)
 {
 
 /// <summary>
@@ -652,7 +652,7 @@ internal override object AddSubscriber(TParsedTokenList leafChildren, TFormulaCe
 }
 }
 
-internal sealed class OperationBase(int isGroupJoin, TParsedTokenKind innerScheduler, AuthorityFake businessPhones) : EditActions(isGroupJoin, innerScheduler, businessPhones)
+internal sealed class OperationBase(int isGroupJoin, TParsedTokenKind innerScheduler, TFunctionAndCache businessPhones) : EditActions(isGroupJoin, innerScheduler, businessPhones)
 {
     /// <summary>
     /// Hypergeometric probability as a mode-centred ratio walk, for large populations. The

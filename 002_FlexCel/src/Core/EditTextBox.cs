@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EditTextBox : PropertyKey
     {
-        internal EditTextBox(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal EditTextBox(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ElementAccess : HookProc
     {
-        internal ElementAccess(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal ElementAccess(int argCount, TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(argCount, funcDef, tokenClass)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class EmailValidator: OptionsBase 
     {
-        internal EmailValidator(TParsedTokenKind endings, AuthorityFake tabWidth): base(endings, tabWidth)	{}
+        internal EmailValidator(TParsedTokenKind endings, TFunctionAndCache tabWidth): base(endings, tabWidth)	{}
 
         protected override Object AddLocalName(string input, bool Needed)
         {

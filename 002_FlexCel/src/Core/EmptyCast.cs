@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class EmptyCast:TFunctionToken
 	{
-		internal EmptyCast(int HadErrors, TParsedTokenKind SourerceId, AuthorityFake Guard):base(HadErrors, SourerceId, Guard){}
+		internal EmptyCast(int HadErrors, TParsedTokenKind SourerceId, TFunctionAndCache Guard):base(HadErrors, SourerceId, Guard){}
 		
 		/// <summary>
 		/// Every argument is read as text, with an empty string as its default.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class EngineFactory : TFunctionToken
 	{
 		#region Constructors
-		internal EngineFactory(int MAX145, TParsedTokenKind XEnable, AuthorityFake TabsFlag): base(MAX145, XEnable, TabsFlag){}
+		internal EngineFactory(int MAX145, TParsedTokenKind XEnable, TFunctionAndCache TabsFlag): base(MAX145, XEnable, TabsFlag){}
 		#endregion
 
 		internal override object AddSubscriber(TParsedTokenList MinLength, TFormulaCellContext VirusName, TRangeAggregator Scheduled, TEvalState MaxLength, TEvaluationId Standard)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class EntityDTO : WebRole
     {
-        internal EntityDTO(int TreeFileNodeID, TParsedTokenKind node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
+        internal EntityDTO(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList optGetStr, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState bounceNodeFamily, TEvaluationId cur_node)
         {

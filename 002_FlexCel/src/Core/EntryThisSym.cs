@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class EntryThisSym: SelectionLayer
 	{
-		internal EntryThisSym(int CanAccess,  TParsedTokenKind PostInfo,  AuthorityFake Provider):base (CanAccess, PostInfo, Provider){}
+		internal EntryThisSym(int CanAccess,  TParsedTokenKind PostInfo,  TFunctionAndCache Provider):base (CanAccess, PostInfo, Provider){}
 
 		#region Methods
 		protected override object CommitAll(double[] FilesChanged, bool Cookies)

@@ -10,7 +10,7 @@ internal sealed class EnumClass: SomeResult
     /// <summary>
     /// Accepts any shape with an equal cell count, like SUMX2MY2.
     /// </summary>
-    internal EnumClass(TParsedTokenKind RootUrl, AuthorityFake IsUnix) : base(2, RootUrl, IsUnix, true)
+    internal EnumClass(TParsedTokenKind RootUrl, TFunctionAndCache IsUnix) : base(2, RootUrl, IsUnix, true)
     {
     }
 

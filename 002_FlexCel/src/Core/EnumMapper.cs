@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class EnumMapper : PowerManagment
 	{  
-		internal EnumMapper(TParsedTokenKind FoundAsset, AuthorityFake Histogram):base(FoundAsset, Histogram){}
+		internal EnumMapper(TParsedTokenKind FoundAsset, TFunctionAndCache Histogram):base(FoundAsset, Histogram){}
 
 		protected override object MinusKey1(double WhileToken, bool ErrorMessages)
 		{

@@ -14,7 +14,7 @@ internal abstract class EnumerableEx : TFunctionToken
 	/// </summary>
 	private readonly bool Column;
 
-	internal EnumerableEx(int DoNewLine, TParsedTokenKind Uptime, AuthorityFake TypeUri, bool DataType)
+	internal EnumerableEx(int DoNewLine, TParsedTokenKind Uptime, TFunctionAndCache TypeUri, bool DataType)
 		: base(DoNewLine, Uptime, TypeUri)
 	{
 		Column = DataType;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class EnumeratorSeq : HookProc
     {
-        internal EnumeratorSeq(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal EnumeratorSeq(int argCount, TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(argCount, funcDef, tokenClass)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class EraserTool:WCount
 	{
-		internal EraserTool(TParsedTokenKind Akd, AuthorityFake DistanceSyn):base(Akd, DistanceSyn){}
+		internal EraserTool(TParsedTokenKind Akd, TFunctionAndCache DistanceSyn):base(Akd, DistanceSyn){}
 
 		/// <summary>
 		/// Text length as a double, since formula numbers are doubles.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class OpenIdChannel : ScreenBlendOp
     {
-        internal OpenIdChannel(TParsedTokenKind FooValueBar, AuthorityFake FilterString) : base(FooValueBar, FilterString) { }
+        internal OpenIdChannel(TParsedTokenKind FooValueBar, TFunctionAndCache FilterString) : base(FooValueBar, FilterString) { }
 
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     internal sealed class ErrorDialog : MyBitVector
     {
 
-        internal ErrorDialog(int min, TParsedTokenKind envMode, AuthorityFake etc)
+        internal ErrorDialog(int min, TParsedTokenKind envMode, TFunctionAndCache etc)
             : base(min, envMode, etc)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ErrorLogger: EntityProperty
 	{
-		internal ErrorLogger(TParsedTokenKind LogFiles,  AuthorityFake WindowMessage):base(2, LogFiles, WindowMessage){}
+		internal ErrorLogger(TParsedTokenKind LogFiles,  TFunctionAndCache WindowMessage):base(2, LogFiles, WindowMessage){}
 
 		#region Methods
 		protected override object CommitAll(double[] FoundOnQueue,  bool SendCommand)

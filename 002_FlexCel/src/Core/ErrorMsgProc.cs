@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ErrorMsgProc : Article
 	{
-		internal ErrorMsgProc(TParsedTokenKind node, AuthorityFake encoding)
+		internal ErrorMsgProc(TParsedTokenKind node, TFunctionAndCache encoding)
 			: base(3, node, encoding)
 		{
 		}

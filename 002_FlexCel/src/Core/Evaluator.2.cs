@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 	internal abstract class NLogEvent: TFunctionToken
 	{
-		public NLogEvent(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
+		public NLogEvent(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(c, arrayElNo, election)
 		{
 		}
@@ -310,7 +310,7 @@ namespace FlexCel.Core
 
 	internal class SearchMode: PropertyKey
 	{
-		public SearchMode(int c, TParsedTokenKind arrayElNo, AuthorityFake election, int floatPropertyNo, bool roundingMode, bool weatherType)
+		public SearchMode(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election, int floatPropertyNo, bool roundingMode, bool weatherType)
 			:base(c, arrayElNo, election, floatPropertyNo, roundingMode, weatherType)
 		{
 		}
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 	{
 		private readonly bool metadataName;
 
-		public VaryByResource(int c, TParsedTokenKind arrayElNo, AuthorityFake election, bool IsSingle)
+		public VaryByResource(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election, bool IsSingle)
 			:base(c, arrayElNo, election)
 		{
 			metadataName = IsSingle;
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SimpleThunk: VaryByResource
 	{
-		public SimpleThunk(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
+		public SimpleThunk(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(c, arrayElNo, election, false)
 		{
 		}
@@ -783,7 +783,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SortByBuilder: VaryByResource
 	{
-		public SortByBuilder(TParsedTokenKind arrayElNo, AuthorityFake election)
+		public SortByBuilder(TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(2, arrayElNo, election, true)
 		{
 		}
@@ -808,7 +808,7 @@ namespace FlexCel.Core
 
 	internal sealed class QueryFlags: NewsSkillState
 	{
-		public QueryFlags(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
+		public QueryFlags(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(c, arrayElNo, election, 1, false)
 		{
 
@@ -821,7 +821,7 @@ namespace FlexCel.Core
 
 	internal sealed class CrazyEncoder: NewsSkillState
 	{
-		public CrazyEncoder(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
+		public CrazyEncoder(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(c, arrayElNo, election, 0, false)
 		{
 
@@ -834,7 +834,7 @@ namespace FlexCel.Core
 
 	internal sealed class PdbHelper : NewsSkillState
 	{
-		public PdbHelper(int c, TParsedTokenKind arrayElNo, AuthorityFake election)
+		public PdbHelper(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			: base(c, arrayElNo, election, 0, true)
 		{
 
@@ -851,7 +851,7 @@ namespace FlexCel.Core
 
 	internal sealed class UserInfo : HookProc
 	{
-		public UserInfo(TParsedTokenKind arrayElNo, AuthorityFake election)
+		public UserInfo(TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(2, arrayElNo, election)
 		{
 		}
@@ -923,7 +923,7 @@ namespace FlexCel.Core
 	{
 		private readonly int d1;
 
-		public BSomethingDoer(int c, TParsedTokenKind arrayElNo, AuthorityFake election, int d1, bool e2)
+		public BSomethingDoer(int c, TParsedTokenKind arrayElNo, TFunctionAndCache election, int d1, bool e2)
 			:base(c, arrayElNo, election, 0, e2, false)
 		{
 		this.d1 = d1;
@@ -998,7 +998,7 @@ namespace FlexCel.Core
 
 	internal sealed class HiResTimer: AttachCommand
 	{
-		public HiResTimer(TParsedTokenKind arrayElNo, AuthorityFake election)
+		public HiResTimer(TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(true, arrayElNo, election)
 		{
 		}
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
 
 	internal sealed class Shopper: AttachCommand
 	{
-		public Shopper(TParsedTokenKind arrayElNo, AuthorityFake election)
+		public Shopper(TParsedTokenKind arrayElNo, TFunctionAndCache election)
 			:base(false, arrayElNo, election)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class BsonProperty : TFunctionToken
 	{
 		#region Constructor
-		internal BsonProperty(int IsListening, TParsedTokenKind TestContext, AuthorityFake Transaction) :
+		internal BsonProperty(int IsListening, TParsedTokenKind TestContext, TFunctionAndCache Transaction) :
 			base(IsListening, TestContext, Transaction) {}
 		#endregion
 

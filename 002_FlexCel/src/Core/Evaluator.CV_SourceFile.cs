@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class CV_SourceFile : TFunctionToken
 	{
 		#region Constructor
-		internal CV_SourceFile(int LengthInMeters, TParsedTokenKind Logging, AuthorityFake PackageName) : 
+		internal CV_SourceFile(int LengthInMeters, TParsedTokenKind Logging, TFunctionAndCache PackageName) : 
 			base(LengthInMeters, Logging, PackageName) {}	
 		#endregion
 

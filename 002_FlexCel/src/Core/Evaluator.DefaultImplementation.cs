@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		#endregion
 	
 		#region Constructor
-		internal DefaultImpl(int DeleteLayer, TParsedTokenKind EndColor, AuthorityFake FieldsToSend) :
+		internal DefaultImpl(int DeleteLayer, TParsedTokenKind EndColor, TFunctionAndCache FieldsToSend) :
 			base(DeleteLayer, EndColor, FieldsToSend){}
 		#endregion
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	sealed class GeneralDTO : SomeFormatter
 	{
 		#region Constructor
-		internal GeneralDTO(int UserID, TParsedTokenKind Writes, AuthorityFake FciEnergy) :
+		internal GeneralDTO(int UserID, TParsedTokenKind Writes, TFunctionAndCache FciEnergy) :
 			base(UserID, Writes, FciEnergy) {}	
 		#endregion
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	sealed class HslFunction : SomeFormatter
 	{
 		#region Constructor
-		internal HslFunction(int KeysAsStrings, TParsedTokenKind TargetUri, AuthorityFake SpaRoom12) :
+		internal HslFunction(int KeysAsStrings, TParsedTokenKind TargetUri, TFunctionAndCache SpaRoom12) :
 			base(KeysAsStrings, TargetUri, SpaRoom12) {}
 		#endregion
 

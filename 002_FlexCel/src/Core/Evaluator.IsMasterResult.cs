@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	sealed class IsMasterResult : TFunctionToken
 	{
 		#region Constructor
-		internal IsMasterResult(int AllowDropOrder, TParsedTokenKind IncludeDeleted, AuthorityFake IsInDesignTool) :
+		internal IsMasterResult(int AllowDropOrder, TParsedTokenKind IncludeDeleted, TFunctionAndCache IsInDesignTool) :
 			base(AllowDropOrder, IncludeDeleted, IsInDesignTool) {}
 		#endregion
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class NoOpJob : ResolveFlags
 	{
 		#region Constructor
-		internal NoOpJob(int Megaphone, TParsedTokenKind RequestOptions, AuthorityFake TotalBytes) :
+		internal NoOpJob(int Megaphone, TParsedTokenKind RequestOptions, TFunctionAndCache TotalBytes) :
 			base(Megaphone, RequestOptions, TotalBytes) {}	
 		#endregion
 

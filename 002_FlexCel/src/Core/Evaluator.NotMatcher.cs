@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	sealed class NotMatcher : DefaultImpl
 	{
 		#region Constructor
-		internal NotMatcher(int OfficeLocation, TParsedTokenKind LastChild, AuthorityFake InnerFormat) :
+		internal NotMatcher(int OfficeLocation, TParsedTokenKind LastChild, TFunctionAndCache InnerFormat) :
 			base(OfficeLocation, LastChild, InnerFormat){}
 		#endregion
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class ProcessOutput : SparkleConfig
 	{
 		#region Constructor
-		internal ProcessOutput(int AttributeCount, TParsedTokenKind LastLineNumber, AuthorityFake ZipCodePrompt) :
+		internal ProcessOutput(int AttributeCount, TParsedTokenKind LastLineNumber, TFunctionAndCache ZipCodePrompt) :
 			base(AttributeCount, LastLineNumber, ZipCodePrompt) {}
 		#endregion
 

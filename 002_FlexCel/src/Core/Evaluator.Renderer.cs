@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	sealed class Renderer : DefaultImpl
 	{
 		#region Constructor
-		internal Renderer(int HttpCache, TParsedTokenKind Disposition, AuthorityFake CloseCount) :
+		internal Renderer(int HttpCache, TParsedTokenKind Disposition, TFunctionAndCache CloseCount) :
 			base(HttpCache, Disposition, CloseCount) {}
 		#endregion
 

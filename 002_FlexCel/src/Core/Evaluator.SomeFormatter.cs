@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Constructor
-		internal SomeFormatter(int ToPath, TParsedTokenKind WebsiteUrl, AuthorityFake SomeSource) : base(ToPath, WebsiteUrl, SomeSource)
+		internal SomeFormatter(int ToPath, TParsedTokenKind WebsiteUrl, TFunctionAndCache SomeSource) : base(ToPath, WebsiteUrl, SomeSource)
 		{
 		}
 		#endregion

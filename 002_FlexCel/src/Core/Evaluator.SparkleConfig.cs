@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Constructor
-		internal SparkleConfig(int ActualSize, TParsedTokenKind NOrbitals, AuthorityFake Strict) : base(ActualSize, NOrbitals, Strict)
+		internal SparkleConfig(int ActualSize, TParsedTokenKind NOrbitals, TFunctionAndCache Strict) : base(ActualSize, NOrbitals, Strict)
 		{
 		}
 		#endregion

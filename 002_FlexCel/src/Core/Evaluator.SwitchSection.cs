@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	sealed class SwitchSection : ListLayoutAuto
 	{
 		#region Constructor
-		internal SwitchSection(int Border, TParsedTokenKind IsDocumentType, AuthorityFake CompiledRegex) :
+		internal SwitchSection(int Border, TParsedTokenKind IsDocumentType, TFunctionAndCache CompiledRegex) :
 			base(Border, IsDocumentType, CompiledRegex) {}
 		#endregion
 

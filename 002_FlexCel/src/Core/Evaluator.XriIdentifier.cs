@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	sealed class XriIdentifier : ListLayoutAuto
 	{
 		#region Constructor
-		internal XriIdentifier(int TypeRequested, TParsedTokenKind Steppers, AuthorityFake LazyLoading) :
+		internal XriIdentifier(int TypeRequested, TParsedTokenKind Steppers, TFunctionAndCache LazyLoading) :
 			base(TypeRequested, Steppers, LazyLoading) {}
 		#endregion
 

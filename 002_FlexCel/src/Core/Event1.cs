@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Event1 : TFunctionToken
 	{
-		public Event1(TParsedTokenKind IsBackground, AuthorityFake Rotate180): base(3, IsBackground, Rotate180)
+		public Event1(TParsedTokenKind IsBackground, TFunctionAndCache Rotate180): base(3, IsBackground, Rotate180)
 		{
 		}
 

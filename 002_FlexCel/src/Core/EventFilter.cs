@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventFilter : LineManager
     {
-        internal EventFilter(TParsedTokenKind ContainerName, AuthorityFake BoolPrimitive)
+        internal EventFilter(TParsedTokenKind ContainerName, TFunctionAndCache BoolPrimitive)
             : base(ContainerName, BoolPrimitive)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class EventLogTarget: TFunctionToken
 	{		
-		internal EventLogTarget(int Libexec, TParsedTokenKind IsPointer, AuthorityFake RegisterUrl)
+		internal EventLogTarget(int Libexec, TParsedTokenKind IsPointer, TFunctionAndCache RegisterUrl)
 			: base(Libexec, IsPointer, RegisterUrl)
 		{
 		}

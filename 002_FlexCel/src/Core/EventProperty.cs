@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class EventProperty: Article
     {
-        internal EventProperty(TParsedTokenKind NestingLevel, AuthorityFake Suspended): base(3, NestingLevel, Suspended)
+        internal EventProperty(TParsedTokenKind NestingLevel, TFunctionAndCache Suspended): base(3, NestingLevel, Suspended)
         {
         }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class EventProps : Type1Point1
 	{
-		internal EventProps(int EmployerIds, TParsedTokenKind ArrowVisible, AuthorityFake GlobalSettings): base(EmployerIds, ArrowVisible, GlobalSettings)
+		internal EventProps(int EmployerIds, TParsedTokenKind ArrowVisible, TFunctionAndCache GlobalSettings): base(EmployerIds, ArrowVisible, GlobalSettings)
 		{
 		}
 

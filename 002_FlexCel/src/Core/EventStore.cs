@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class EventStore: TFunctionToken
 	{		
-		internal EventStore(int IsExpanded, TParsedTokenKind HasContent, AuthorityFake EmptySubject)
+		internal EventStore(int IsExpanded, TParsedTokenKind HasContent, TFunctionAndCache EmptySubject)
 			: base(IsExpanded, HasContent, EmptySubject)
 		{
 		}

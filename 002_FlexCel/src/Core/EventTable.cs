@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class EventTable : Failed
     {
-        internal EventTable(TParsedTokenKind Negotiate, AuthorityFake AccessorAdd) : base(2, Negotiate, AccessorAdd) { }
+        internal EventTable(TParsedTokenKind Negotiate, TFunctionAndCache AccessorAdd) : base(2, Negotiate, AccessorAdd) { }
 
 
         /// <summary>

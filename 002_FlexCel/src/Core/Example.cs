@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region Conditional
 	internal class Example: PropertyKey
 	{
-		internal Example(int GetRequestUrl, TParsedTokenKind GetRequest, AuthorityFake Response):
+		internal Example(int GetRequestUrl, TParsedTokenKind GetRequest, TFunctionAndCache Response):
 			base(GetRequestUrl, GetRequest, Response, 0, true, false)
 		{}
 

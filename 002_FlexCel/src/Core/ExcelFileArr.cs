@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 	internal sealed class PostUserData : TFunctionToken
 	{
-		internal PostUserData(int argCount, TParsedTokenKind node, AuthorityFake info)
+		internal PostUserData(int argCount, TParsedTokenKind node, TFunctionAndCache info)
 			: base(argCount, node, info)
 		{
 		}

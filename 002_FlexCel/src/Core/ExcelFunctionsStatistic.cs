@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 
 internal sealed class Instruction: BlockSym32
 {
-    internal Instruction(TParsedTokenKind StrokeText, AuthorityFake HmacLength) : base(true, StrokeText, HmacLength)
+    internal Instruction(TParsedTokenKind StrokeText, TFunctionAndCache HmacLength) : base(true, StrokeText, HmacLength)
 	{
 	}
 }
@@ -14,7 +14,7 @@ internal sealed class Instruction: BlockSym32
 /// </summary>
 internal sealed class Reservation : StaticContent
 {
-	internal Reservation(TParsedTokenKind UseConfigLocal, AuthorityFake Decimal1) : base(3, UseConfigLocal, Decimal1)
+	internal Reservation(TParsedTokenKind UseConfigLocal, TFunctionAndCache Decimal1) : base(3, UseConfigLocal, Decimal1)
 	{
 	}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal abstract class BindableBase : TFunctionToken
     {
-        protected BindableBase(int EnumValue, TParsedTokenKind DoubleProperty, AuthorityFake WelcomeAboard) : base(EnumValue, DoubleProperty, WelcomeAboard) { }
+        protected BindableBase(int EnumValue, TParsedTokenKind DoubleProperty, TFunctionAndCache WelcomeAboard) : base(EnumValue, DoubleProperty, WelcomeAboard) { }
         /// <summary>
         /// Reads the shared time-value arguments in reverse order of appearance, so arguments come
         /// off last to first. Outputs are rate, period, count of periods, present value, future
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 
     internal sealed class RevisionClass : WebRole
     {
-        internal RevisionClass(int RegexValidator, TParsedTokenKind ObjectName, AuthorityFake TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
+        internal RevisionClass(int RegexValidator, TParsedTokenKind ObjectName, TFunctionAndCache TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
         internal override object AddSubscriber(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, TRangeAggregator UriFormatText, TEvalState OptionOne, TEvaluationId IsDisplayClass)
 		{
             double OpenLicensesTable, BackingField, RelyingParty, Mirror, TimeDelayedWeek;
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 
     internal sealed class FakeEngine : WebRole
     {
-        internal FakeEngine(int FalseBool, TParsedTokenKind CalculatedSize, AuthorityFake ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
+        internal FakeEngine(int FalseBool, TParsedTokenKind CalculatedSize, TFunctionAndCache ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
         internal override object AddSubscriber(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, TRangeAggregator PasswordFormat, TEvalState IsEmptyChanged, TEvaluationId Validator)
         {
             // Every argument except the last one is a cash-flow source. The flags record
@@ -255,7 +255,7 @@ namespace FlexCel.Core
 
     internal sealed class Document : WebRole
     {
-        internal Document(int OperationId, TParsedTokenKind CanDragDrop, AuthorityFake MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
+        internal Document(int OperationId, TParsedTokenKind CanDragDrop, TFunctionAndCache MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
 
         internal override object AddSubscriber(TParsedTokenList Accept, TFormulaCellContext WrappedMap, TRangeAggregator IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
         {
@@ -297,7 +297,7 @@ namespace FlexCel.Core
 
     internal sealed class FilterSettings : WebRole
     {
-        internal FilterSettings(int AllModifiers, TParsedTokenKind IndexName, AuthorityFake GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
+        internal FilterSettings(int AllModifiers, TParsedTokenKind IndexName, TFunctionAndCache GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
 
         internal override object AddSubscriber(TParsedTokenList RealmUrl, TFormulaCellContext SchemaSet, TRangeAggregator DocumentSize, TEvalState CanExecute, TEvaluationId LearnMoreLink)
         {
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 
     internal sealed class LRUItem :WebRole
     {
-        internal LRUItem(int CommandMode, TParsedTokenKind UniqueColumns, AuthorityFake DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
+        internal LRUItem(int CommandMode, TParsedTokenKind UniqueColumns, TFunctionAndCache DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
 
         internal override object AddSubscriber(TParsedTokenList EpochNumber, TFormulaCellContext Radius, TRangeAggregator PeopleCustom, TEvalState CharValue, TEvaluationId EventNumber)
         {
@@ -356,7 +356,7 @@ namespace FlexCel.Core
 
     internal sealed class Extension : WebRole
     {
-        internal Extension(int Decimal2, TParsedTokenKind FullNameCache, AuthorityFake MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
+        internal Extension(int Decimal2, TParsedTokenKind FullNameCache, TFunctionAndCache MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
 
         internal override object AddSubscriber(TParsedTokenList BaseAddTask, TFormulaCellContext Following, TRangeAggregator SubCategory, TEvalState AskForLocation, TEvaluationId VisitorPlugins)
         {
@@ -377,7 +377,7 @@ namespace FlexCel.Core
 
     internal sealed class Dispatcher : CodeBlockEntry
     {
-        internal Dispatcher(TParsedTokenKind CurrentPage, AuthorityFake IsInProgress) : base(CurrentPage, IsInProgress) { }
+        internal Dispatcher(TParsedTokenKind CurrentPage, TFunctionAndCache IsInProgress) : base(CurrentPage, IsInProgress) { }
 
         internal override object AddSubscriber(TParsedTokenList StringProperty, TFormulaCellContext UncheckedToken, TRangeAggregator IsValueType, TEvalState Recover, TEvaluationId ExampleUrl)
         {
@@ -402,7 +402,7 @@ namespace FlexCel.Core
 
     internal sealed class LogDelegate : WebRole
     {
-        internal LogDelegate(int TablePrefix, TParsedTokenKind Managed, AuthorityFake ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
+        internal LogDelegate(int TablePrefix, TParsedTokenKind Managed, TFunctionAndCache ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
 
         internal override object AddSubscriber(TParsedTokenList CanSetText, TFormulaCellContext IndexFilePath, TRangeAggregator CurrentNode, TEvalState BuiltinType, TEvaluationId StartOver)
         {

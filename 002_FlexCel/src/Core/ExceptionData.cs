@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ExceptionData: VaryByResource
 	{
-		protected ExceptionData(TParsedTokenKind op, AuthorityFake children): base(2, op, children, true) {}
+		protected ExceptionData(TParsedTokenKind op, TFunctionAndCache children): base(2, op, children, true) {}
 
 		protected override double ShowMailList(double XList)
 		{

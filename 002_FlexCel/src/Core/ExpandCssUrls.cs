@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	#region ExpandCssUrls
 	internal sealed class ExpandCssUrls: SeatUnassigned
 	{
-		internal ExpandCssUrls(TParsedTokenKind AParameterList, AuthorityFake AFunction): base(AParameterList, AFunction)
+		internal ExpandCssUrls(TParsedTokenKind AParameterList, TFunctionAndCache AFunction): base(AParameterList, AFunction)
 		{
 
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region Degrees
 	internal sealed class EchoModel : MongoIndex
 	{
-        internal EchoModel(TParsedTokenKind sentinel, AuthorityFake data) : base(sentinel, data)
+        internal EchoModel(TParsedTokenKind sentinel, TFunctionAndCache data) : base(sentinel, data)
 		{
 		}
 		
@@ -20,7 +20,7 @@ namespace FlexCel.Core
     #region Cos
     internal sealed class Negotiator : MongoIndex
     {
-        internal Negotiator(TParsedTokenKind sentinel, AuthorityFake data)
+        internal Negotiator(TParsedTokenKind sentinel, TFunctionAndCache data)
             : base(sentinel, data)
         {
         }
@@ -34,7 +34,7 @@ namespace FlexCel.Core
     #region Acot
     internal sealed class MvxVerbs : MongoIndex
     {
-        internal MvxVerbs(TParsedTokenKind sentinel, AuthorityFake data)
+        internal MvxVerbs(TParsedTokenKind sentinel, TFunctionAndCache data)
             : base(sentinel, data)
         {
         }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 
     internal sealed class NullLog : MongoIndex
     {
-        internal NullLog(TParsedTokenKind sentinel, AuthorityFake data)
+        internal NullLog(TParsedTokenKind sentinel, TFunctionAndCache data)
             : base(sentinel, data)
         {
         }
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 
     internal sealed class CV_SIGNATURE : MongoIndex
     {
-        internal CV_SIGNATURE(TParsedTokenKind sentinel, AuthorityFake data)
+        internal CV_SIGNATURE(TParsedTokenKind sentinel, TFunctionAndCache data)
             : base(sentinel, data)
         {
         }
@@ -86,7 +86,7 @@ namespace FlexCel.Core
     #region Len
     internal sealed class BecomeUnknown : OpenIdElement
     {
-        internal BecomeUnknown(TParsedTokenKind sentinel, AuthorityFake data) : base(sentinel, data)
+        internal BecomeUnknown(TParsedTokenKind sentinel, TFunctionAndCache data) : base(sentinel, data)
         {
         }
 
@@ -100,7 +100,7 @@ namespace FlexCel.Core
     #region DateValue
     internal sealed class FileFormat : OpenIdElement
 	{
-	    internal FileFormat(TParsedTokenKind sentinel, AuthorityFake data) : base(sentinel, data)
+	    internal FileFormat(TParsedTokenKind sentinel, TFunctionAndCache data) : base(sentinel, data)
 		{
 		}
 		

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Extensions: AuthDialog
     {
-        internal Extensions(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal Extensions(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

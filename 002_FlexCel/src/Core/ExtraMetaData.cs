@@ -6,7 +6,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The final flag selects averaged ties. Without it, ties take the top rank.
         /// </summary>
-        internal ExtraMetaData(int KeyString, TParsedTokenKind IsRejected, AuthorityFake LogsDirectory, bool ChildObject)
+        internal ExtraMetaData(int KeyString, TParsedTokenKind IsRejected, TFunctionAndCache LogsDirectory, bool ChildObject)
             : base(KeyString, IsRejected, LogsDirectory)
         {
             TheAction = ChildObject;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal StoreColor(int InvalidSlug, TParsedTokenKind LoadedScripts, AuthorityFake DeleteLayer):
+		internal StoreColor(int InvalidSlug, TParsedTokenKind LoadedScripts, TFunctionAndCache DeleteLayer):
 			base(InvalidSlug, LoadedScripts, DeleteLayer)
 		{}
 
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal MemberName(int RecursionLimit, TParsedTokenKind SelectionEnd, AuthorityFake CompiledType):
+		internal MemberName(int RecursionLimit, TParsedTokenKind SelectionEnd, TFunctionAndCache CompiledType):
 			base(RecursionLimit, SelectionEnd, CompiledType)
 		{}
 
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal OptionContext(int InExpression, TParsedTokenKind LChevronToken, AuthorityFake FavoriteNumber):
+		internal OptionContext(int InExpression, TParsedTokenKind LChevronToken, TFunctionAndCache FavoriteNumber):
 			base(InExpression, LChevronToken, FavoriteNumber)
 		{}
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class FakeConsumer: PowerManagment
     {
-        internal FakeConsumer(TParsedTokenKind MissingElement, AuthorityFake TravelTime): base(MissingElement, TravelTime)
+        internal FakeConsumer(TParsedTokenKind MissingElement, TFunctionAndCache TravelTime): base(MissingElement, TravelTime)
         {
         }
 

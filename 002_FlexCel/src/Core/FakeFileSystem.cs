@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal FakeFileSystem(int INIT_NUM_SIZE, TParsedTokenKind activePane, AuthorityFake evaluatorList)
+		internal FakeFileSystem(int INIT_NUM_SIZE, TParsedTokenKind activePane, TFunctionAndCache evaluatorList)
 			: base(INIT_NUM_SIZE, activePane, evaluatorList)
 		{
 			
@@ -374,7 +374,7 @@ namespace FlexCel.Core
 {
 	internal class DummyTool : TFunctionToken
 	{
-		internal DummyTool(int BUFSIZE, TParsedTokenKind activePane, AuthorityFake evaluatorList)
+		internal DummyTool(int BUFSIZE, TParsedTokenKind activePane, TFunctionAndCache evaluatorList)
 			: base(BUFSIZE, activePane, evaluatorList)
 		{
 

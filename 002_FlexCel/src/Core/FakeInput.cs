@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FakeInput: NamespaceEntry
 	{
-		internal FakeInput(TParsedTokenKind identity, AuthorityFake context):
+		internal FakeInput(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class FakePolicy4 : MvxViewModel
 {
-    internal FakePolicy4(int readOnly, TParsedTokenKind scm, AuthorityFake authServer)
+    internal FakePolicy4(int readOnly, TParsedTokenKind scm, TFunctionAndCache authServer)
         : base(readOnly, scm, authServer, false)
     {
     }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FakeProducer : PowerManagment
     {
-        internal FakeProducer(TParsedTokenKind IsIndexer, AuthorityFake KILOMETERS) : base(IsIndexer, KILOMETERS) { }
+        internal FakeProducer(TParsedTokenKind IsIndexer, TFunctionAndCache KILOMETERS) : base(IsIndexer, KILOMETERS) { }
         protected override object MinusKey1(double Resize, bool SelectColumns)
         {
             return Math.Exp(Resize);

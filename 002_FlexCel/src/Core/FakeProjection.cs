@@ -12,7 +12,7 @@ namespace FlexCel.Core
     internal sealed class FakeProjection: WebRole
     {
         private readonly int NamePrompt; //0 =1 argument, 1= 1 or 2 arguments, 2 = 2 arguments, 3 = 2 or 3 arguments
-        internal FakeProjection(int IsAssembly, TParsedTokenKind DefaultRadius2, AuthorityFake FriendlyName, int HasClrType)
+        internal FakeProjection(int IsAssembly, TParsedTokenKind DefaultRadius2, TFunctionAndCache FriendlyName, int HasClrType)
             : base(IsAssembly, DefaultRadius2, FriendlyName)
         {
             NamePrompt = HasClrType;

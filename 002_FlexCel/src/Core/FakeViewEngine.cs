@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FakeViewEngine: CallStackItem
 	{
-		internal FakeViewEngine(TParsedTokenKind context, AuthorityFake buffer):base(context, buffer){}
+		internal FakeViewEngine(TParsedTokenKind context, TFunctionAndCache buffer):base(context, buffer){}
 
 		protected override object IsNullable(double value, bool extra)
 		{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FancyReader : PowerManagment
     {
-        internal FancyReader(TParsedTokenKind RecoveryResult, AuthorityFake VimBufferData)
+        internal FancyReader(TParsedTokenKind RecoveryResult, TFunctionAndCache VimBufferData)
             : base(RecoveryResult, VimBufferData)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class FancyWriter : CStringId
     {
-        internal FancyWriter(TParsedTokenKind r, AuthorityFake emails)
+        internal FancyWriter(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     abstract internal class FaqUtterances: TFunctionToken
     {
-        protected FaqUtterances(int BeginRegex, TParsedTokenKind ErrorStream, AuthorityFake AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
+        protected FaqUtterances(int BeginRegex, TParsedTokenKind ErrorStream, TFunctionAndCache AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
         {
         }
 

@@ -10,7 +10,7 @@ internal sealed class FieldTable: SomeResult
     /// <summary>
     /// Strict shape matching, so mismatched dimensions give #VALUE!.
     /// </summary>
-    internal FieldTable(int ServerHi, TParsedTokenKind Operands, AuthorityFake Scores) : base(ServerHi, Operands, Scores, false)
+    internal FieldTable(int ServerHi, TParsedTokenKind Operands, TFunctionAndCache Scores) : base(ServerHi, Operands, Scores, false)
     {
     }
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class FieldsWrapper: BsonObject
     {
-        internal FieldsWrapper(TParsedTokenKind ReadBufferFull, AuthorityFake Numeric): base(ReadBufferFull, Numeric)
+        internal FieldsWrapper(TParsedTokenKind ReadBufferFull, TFunctionAndCache Numeric): base(ReadBufferFull, Numeric)
         {
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class CacheDecorator : TFunctionToken
 	{	
-        internal CacheDecorator(TParsedTokenKind aRuntime, AuthorityFake aCIL)
+        internal CacheDecorator(TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
             : base(3, aRuntime, aCIL) 
 		{
 		}
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 
 	internal sealed class SimpleUri: ParseMode
 	{
-		internal SimpleUri(TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal SimpleUri(TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 	
 	internal sealed class AdhocOutliner : MultiPointData
 	{
-        internal AdhocOutliner(TParsedTokenKind aRuntime, AuthorityFake aCIL) 
+        internal AdhocOutliner(TParsedTokenKind aRuntime, TFunctionAndCache aCIL) 
 			: base(aRuntime, aCIL) 
 		{
 		}
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 		
 	internal class FixedTextChunk: TFunctionToken
 	{	
-		internal FixedTextChunk(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal FixedTextChunk(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -382,7 +382,7 @@ namespace FlexCel.Core
         protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, TEvalState aActionName, TEvaluationId aRouteData);
 		protected abstract object ImportRegex(object[,] aPlotBand1, object SignedId, int aWidth, bool UseV1Md5);
 		
-		internal TypeMapFactory(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal TypeMapFactory(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 	
 	internal sealed class EnumSpec : TFunctionToken
 	{
-		internal EnumSpec(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal EnumSpec(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -518,7 +518,7 @@ namespace FlexCel.Core
 	
 	internal sealed class LeafCmplx64: MockPipelines
 	{
-        internal LeafCmplx64(TParsedTokenKind aRuntime, AuthorityFake aCIL)
+        internal LeafCmplx64(TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
@@ -565,7 +565,7 @@ namespace FlexCel.Core
 	
 	internal sealed class ReturnOrigin : ParseMode
 	{
-		internal ReturnOrigin(TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal ReturnOrigin(TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(3, aRuntime, aCIL) 
 		{
 		}
@@ -588,7 +588,7 @@ namespace FlexCel.Core
 	
 	internal sealed class AddressType : LessCompiler
 	{
-		internal AddressType(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		internal AddressType(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -651,7 +651,7 @@ namespace FlexCel.Core
 
 	internal abstract class ModelWithGuid: TFunctionToken
 	{
-		protected ModelWithGuid(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+		protected ModelWithGuid(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -709,7 +709,7 @@ namespace FlexCel.Core
 	
 	internal sealed class MvxBindingMode: ModelWithGuid
 	{
-        internal MvxBindingMode(int aParameterCount, TParsedTokenKind aRuntime, AuthorityFake aCIL)
+        internal MvxBindingMode(int aParameterCount, TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -743,7 +743,7 @@ namespace FlexCel.Core
 	
 	internal sealed class Scanline: HashSetList
 	{
-        internal Scanline(TParsedTokenKind aRuntime, AuthorityFake aCIL)
+        internal Scanline(TParsedTokenKind aRuntime, TFunctionAndCache aCIL)
 			: base(aRuntime, aCIL) 
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class FileMatch : EventsStream
     {
-        internal FileMatch(int IncrementValue, TParsedTokenKind LOGOUT, AuthorityFake RecurMismatch) : base(IncrementValue,
+        internal FileMatch(int IncrementValue, TParsedTokenKind LOGOUT, TFunctionAndCache RecurMismatch) : base(IncrementValue,
             LOGOUT, RecurMismatch)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	#region HashSetHelper
 	internal sealed class HashSetHelper : DatabaseInfo
 	{
-		internal HashSetHelper(int Inputs, TParsedTokenKind Bounds, AuthorityFake GrandParent)
+		internal HashSetHelper(int Inputs, TParsedTokenKind Bounds, TFunctionAndCache GrandParent)
 			: base(Inputs, Bounds, GrandParent, 0, false, false)
 		{
 		}
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         #region Constructors (1)
 
-		internal NonRequest(TParsedTokenKind UploadScript, AuthorityFake ItemsAdded):
+		internal NonRequest(TParsedTokenKind UploadScript, TFunctionAndCache ItemsAdded):
 			base(0, UploadScript, ItemsAdded)
 		{}
 
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 	{
 	    #region Constructors (1)
 
-		internal LaunchpadBase(int UnitPrice, TParsedTokenKind ImageSource, AuthorityFake Counter5):
+		internal LaunchpadBase(int UnitPrice, TParsedTokenKind ImageSource, TFunctionAndCache Counter5):
 			base(UnitPrice, ImageSource, Counter5)
 		{}
 
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal Provider(int InfoMessages, TParsedTokenKind EpochPosition, AuthorityFake IsUnpausing):
+		internal Provider(int InfoMessages, TParsedTokenKind EpochPosition, TFunctionAndCache IsUnpausing):
 			base(InfoMessages, EpochPosition, IsUnpausing, 0, true)
 		{}
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// <param name="minNumArgs">The minNumArgs.</param>
         /// <param name="maxNumArgs">The maxNumArgs.</param>
         /// <param name="id">The id.</param>
-        internal FilterResult(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
+        internal FilterResult(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id)
             : base(minNumArgs, maxNumArgs, id)
         {
         }

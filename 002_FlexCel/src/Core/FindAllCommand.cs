@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class FindAllCommand : StaticContent
 {
-    internal FindAllCommand(TParsedTokenKind ContentPreview, AuthorityFake ToolToolBar) : base(3, ContentPreview, ToolToolBar)
+    internal FindAllCommand(TParsedTokenKind ContentPreview, TFunctionAndCache ToolToolBar) : base(3, ContentPreview, ToolToolBar)
 	{
 	}
 

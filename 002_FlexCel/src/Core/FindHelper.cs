@@ -7,7 +7,7 @@ internal sealed class FindHelper:  PropertyKey
     /// Details is the divisor offset: the sum of squared deviations is divided by n minus this
     /// value.
     /// </summary>
-    internal FindHelper(int TrimTo, TParsedTokenKind WelcomeAboard, AuthorityFake IsConstrained, int Details, bool Bootstrapper):
+    internal FindHelper(int TrimTo, TParsedTokenKind WelcomeAboard, TFunctionAndCache IsConstrained, int Details, bool Bootstrapper):
 		base(TrimTo, WelcomeAboard, IsConstrained, 0, Bootstrapper, false)
     {
 		Registries = Details;

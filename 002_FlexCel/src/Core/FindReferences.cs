@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FindReferences: Article
 	{
-		internal FindReferences(TParsedTokenKind parameters, AuthorityFake range): base(2, parameters, range){}
+		internal FindReferences(TParsedTokenKind parameters, TFunctionAndCache range): base(2, parameters, range){}
 		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			long dN;

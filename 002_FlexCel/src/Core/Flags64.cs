@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	internal sealed class Flags64 : MongoIndex
 	{
 
-				internal Flags64(TParsedTokenKind RotateCW, AuthorityFake HasAutoIncPK):
+				internal Flags64(TParsedTokenKind RotateCW, TFunctionAndCache HasAutoIncPK):
 			base(RotateCW, HasAutoIncPK)
 		{}
 

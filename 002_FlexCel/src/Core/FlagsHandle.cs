@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		protected abstract double CheckType(double Unvalidated);
 
-		internal FlagsHandle(TParsedTokenKind OpenFiles,  AuthorityFake Stmt):base(2, OpenFiles, Stmt){}
+		internal FlagsHandle(TParsedTokenKind OpenFiles,  TFunctionAndCache Stmt):base(2, OpenFiles, Stmt){}
 
 		#region Methods
 		protected override object CommitAll(double[] MeetingBlock,  bool AttachLogger)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FlashProvider:PowerManagment
 	{
-		internal FlashProvider(TParsedTokenKind Aur, AuthorityFake NCm):base(Aur, NCm){}
+		internal FlashProvider(TParsedTokenKind Aur, TFunctionAndCache NCm):base(Aur, NCm){}
 		
 		/// <summary>
 		/// Inverse hyperbolic cotangent is defined only where |x| &gt; 1. Inputs from -1 to 1 give

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class WCount : TFunctionToken
 	{
-		protected WCount(TParsedTokenKind Prepare3, AuthorityFake Prepare4): base(1, Prepare3, Prepare4)
+		protected WCount(TParsedTokenKind Prepare3, TFunctionAndCache Prepare4): base(1, Prepare3, Prepare4)
 		{
 		}
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 	internal sealed class UniquePolicy : TFunctionToken
 	{
 
-		internal UniquePolicy(int TotalValueFn, TParsedTokenKind ReadExternalAssemblies, AuthorityFake PostReadHandler): base(TotalValueFn, ReadExternalAssemblies, PostReadHandler)
+		internal UniquePolicy(int TotalValueFn, TParsedTokenKind ReadExternalAssemblies, TFunctionAndCache PostReadHandler): base(TotalValueFn, ReadExternalAssemblies, PostReadHandler)
 		{
 		}
 
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		protected bool EncMap;
 
 
-		internal UserValidator(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey, int DefaultPoint, bool WhereProperty, bool KeyNamingLimit):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
+		internal UserValidator(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey, int DefaultPoint, bool WhereProperty, bool KeyNamingLimit):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
 		{
 			this.TotalItems = DefaultPoint;
 			this.Policies = WhereProperty;
@@ -474,7 +474,7 @@ namespace FlexCel.Core
 
 	sealed class TagReader : PropertyKey
 	{
-		internal TagReader(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal TagReader(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
@@ -487,7 +487,7 @@ namespace FlexCel.Core
 
 	sealed class SpecialsBag : PropertyKey
 	{
-		internal SpecialsBag(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal SpecialsBag(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 	/// </summary>
 	sealed class ScopedCulture : PropertyKey
 	{
-		internal ScopedCulture(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal ScopedCulture(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 
 	internal class BsonMemberMap : PropertyKey
 	{
-		internal BsonMemberMap(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal BsonMemberMap(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
@@ -594,7 +594,7 @@ namespace FlexCel.Core
 
 	class FieldRVATable : PropertyKey
 	{
-		internal FieldRVATable(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal FieldRVATable(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 
 	class CurrentChain : PropertyKey
 	{
-		internal CurrentChain(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal CurrentChain(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
@@ -634,7 +634,7 @@ namespace FlexCel.Core
 
 	class Caching : PropertyKey
 	{
-		internal Caching(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal Caching(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
@@ -648,7 +648,7 @@ namespace FlexCel.Core
 
 	class AzureAdOptions : PropertyKey
 	{
-		internal AzureAdOptions(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal AzureAdOptions(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
@@ -663,7 +663,7 @@ namespace FlexCel.Core
 
 	class KnownLayer : PropertyKey
 	{
-		internal KnownLayer(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal KnownLayer(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
@@ -676,7 +676,7 @@ namespace FlexCel.Core
 
 	sealed class CorDebugClass : PropertyKey
 	{
-		internal CorDebugClass(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal CorDebugClass(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
@@ -696,7 +696,7 @@ namespace FlexCel.Core
 	
 	sealed class EpochRecordDto : PropertyKey
 	{
-		internal EpochRecordDto(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal EpochRecordDto(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
@@ -714,7 +714,7 @@ namespace FlexCel.Core
 	}
 	sealed class Animal : PropertyKey
 	{
-		internal Animal(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal Animal(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
@@ -733,7 +733,7 @@ namespace FlexCel.Core
 
 	abstract class EnumerateUsers : TFunctionToken
 	{
-		internal EnumerateUsers(int PrimaryVersion, TParsedTokenKind ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
+		internal EnumerateUsers(int PrimaryVersion, TParsedTokenKind ReadWrite, TFunctionAndCache LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
 		{
 		}
 

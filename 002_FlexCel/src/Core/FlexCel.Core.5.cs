@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ManualMapper : LoadStopped
     {
-        internal ManualMapper(int ConstantValue, TParsedTokenKind ErrorOutput, AuthorityFake PrivateBinPath)
+        internal ManualMapper(int ConstantValue, TParsedTokenKind ErrorOutput, TFunctionAndCache PrivateBinPath)
             : base(ConstantValue, ErrorOutput, PrivateBinPath)
         {
         }

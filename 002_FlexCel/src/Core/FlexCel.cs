@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class DestType : PowerManagment
 	{
-		internal DestType(TParsedTokenKind A_0, AuthorityFake A_1)
+		internal DestType(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
 		{
 		}
@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class StringBuffer : PowerManagment
 	{
-		internal StringBuffer(TParsedTokenKind A_0, AuthorityFake A_1)
+		internal StringBuffer(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
 		{
 		}
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class InvalidLogger : PropertyNode
 	{
-		internal InvalidLogger(TParsedTokenKind A_0, AuthorityFake A_1)
+		internal InvalidLogger(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
 		{
 		}
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class CalendarSkill : PropertyNode
 	{
-		internal CalendarSkill(TParsedTokenKind A_0, AuthorityFake A_1)
+		internal CalendarSkill(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
 		{
 		}
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class MimeTypes : PowerManagment
 	{
-		internal MimeTypes(TParsedTokenKind A_0, AuthorityFake A_1)
+		internal MimeTypes(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
 		{
 		}

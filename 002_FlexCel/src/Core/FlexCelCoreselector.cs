@@ -7,7 +7,7 @@ namespace FlexCel.Core
 #pragma warning disable 1591
 	internal sealed class HoganPipeline : MockDbFactory
 	{
-		internal HoganPipeline(int Extrainfo, TParsedTokenKind AboutMe, AuthorityFake MyName): base(Extrainfo, AboutMe, MyName)
+		internal HoganPipeline(int Extrainfo, TParsedTokenKind AboutMe, TFunctionAndCache MyName): base(Extrainfo, AboutMe, MyName)
 		{
 		}
 
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
 	internal sealed class MARGINS: TFunctionToken
 	{
-		internal MARGINS(TParsedTokenKind WordWrap, AuthorityFake Layout): base(1, WordWrap, Layout)
+		internal MARGINS(TParsedTokenKind WordWrap, TFunctionAndCache Layout): base(1, WordWrap, Layout)
 		{
 		}
 
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 
 	internal sealed class Nominator: TFunctionToken
 	{
-		internal Nominator(TParsedTokenKind NoCallback, AuthorityFake ResultString): base(1, NoCallback, ResultString)
+		internal Nominator(TParsedTokenKind NoCallback, TFunctionAndCache ResultString): base(1, NoCallback, ResultString)
 		{
 		}
 
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 
 	internal sealed class UserEx: TFunctionToken
 	{
-		internal UserEx(int LastChangeDate, TParsedTokenKind LChevronToken, AuthorityFake WatermarkText): base(LastChangeDate, LChevronToken, WatermarkText)
+		internal UserEx(int LastChangeDate, TParsedTokenKind LChevronToken, TFunctionAndCache WatermarkText): base(LastChangeDate, LChevronToken, WatermarkText)
 		{
 		}
 
@@ -487,7 +487,7 @@ namespace FlexCel.Core
 
 	internal sealed class JsonMessage : TFunctionToken
 	{
-		internal JsonMessage(TParsedTokenKind ReaderType, AuthorityFake Dependencies): base(0, ReaderType, Dependencies)
+		internal JsonMessage(TParsedTokenKind ReaderType, TFunctionAndCache Dependencies): base(0, ReaderType, Dependencies)
 		{
 		}
 
@@ -499,7 +499,7 @@ namespace FlexCel.Core
 
 	internal sealed class APMWithTimeout : AdoAdapter
 	{
-		internal APMWithTimeout(int OnFailure, TParsedTokenKind NewLine, AuthorityFake Available):
+		internal APMWithTimeout(int OnFailure, TParsedTokenKind NewLine, TFunctionAndCache Available):
 			base(OnFailure, NewLine, Available)
 		{
 		}
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 
 	internal sealed class DefExpr: AdoAdapter
 	{
-		internal DefExpr(TParsedTokenKind JobName, AuthorityFake IsByRef): base(2, JobName, IsByRef)
+		internal DefExpr(TParsedTokenKind JobName, TFunctionAndCache IsByRef): base(2, JobName, IsByRef)
 		{
 
 		}
@@ -558,7 +558,7 @@ namespace FlexCel.Core
 	{
 		protected abstract object BreakLeaseImpl(object BirthdayDT);
 
-		protected Contact(TParsedTokenKind IsDead, AuthorityFake RequestGender): base(1, IsDead, RequestGender)
+		protected Contact(TParsedTokenKind IsDead, TFunctionAndCache RequestGender): base(1, IsDead, RequestGender)
 		{
 		}
 
@@ -589,7 +589,7 @@ namespace FlexCel.Core
 
 	internal sealed class DelayedEvents: TFunctionToken
 	{
-		internal DelayedEvents(TParsedTokenKind Buffers, AuthorityFake ServiceName): base(0, Buffers, ServiceName)
+		internal DelayedEvents(TParsedTokenKind Buffers, TFunctionAndCache ServiceName): base(0, Buffers, ServiceName)
 		{
 		}
 
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
-		internal VariableSlot(int ConferenceCode, TParsedTokenKind StreamRevision, AuthorityFake UtcInstance): base(ConferenceCode, StreamRevision, UtcInstance)
+		internal VariableSlot(int ConferenceCode, TParsedTokenKind StreamRevision, TFunctionAndCache UtcInstance): base(ConferenceCode, StreamRevision, UtcInstance)
 		{
 		}
 
@@ -879,7 +879,7 @@ namespace FlexCel.Core
 
 	internal sealed class Delete: TFunctionToken
 	{
-		internal Delete(int PhysicalPaths, TParsedTokenKind WebSiteName, AuthorityFake Engine): base(PhysicalPaths, WebSiteName, Engine)
+		internal Delete(int PhysicalPaths, TParsedTokenKind WebSiteName, TFunctionAndCache Engine): base(PhysicalPaths, WebSiteName, Engine)
 		{
 		}
 
@@ -921,7 +921,7 @@ namespace FlexCel.Core
 
 	internal sealed class QueryArguments: TFunctionToken
 	{
-		internal QueryArguments(int SourceFiles, TParsedTokenKind FallbackValue, AuthorityFake IsAbsoluteUrl): base(SourceFiles, FallbackValue, IsAbsoluteUrl)
+		internal QueryArguments(int SourceFiles, TParsedTokenKind FallbackValue, TFunctionAndCache IsAbsoluteUrl): base(SourceFiles, FallbackValue, IsAbsoluteUrl)
 		{
 		}
 

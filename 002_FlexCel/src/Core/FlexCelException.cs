@@ -9,7 +9,7 @@ namespace FlexCel.Core
 {
 	internal sealed class HomeInput : EditActions
 	{
-		internal HomeInput(TParsedTokenKind Following, AuthorityFake ErrorPrinter)
+		internal HomeInput(TParsedTokenKind Following, TFunctionAndCache ErrorPrinter)
 			: base(4, Following, ErrorPrinter)
 		{
 		}
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 
 	internal sealed class XshdRegexType : EditActions
 	{
-		internal XshdRegexType(TParsedTokenKind WasSuccessful, AuthorityFake StickyVisible)
+		internal XshdRegexType(TParsedTokenKind WasSuccessful, TFunctionAndCache StickyVisible)
 			: base(3, WasSuccessful, StickyVisible)
 		{
 		}
@@ -516,7 +516,7 @@ namespace FlexCel.Core
 
 	internal sealed class FrameData : PowerManagment
 	{
-		internal FrameData(TParsedTokenKind Config, AuthorityFake ServiceBus)
+		internal FrameData(TParsedTokenKind Config, TFunctionAndCache ServiceBus)
 			: base(Config, ServiceBus)
 		{
 		}
@@ -533,7 +533,7 @@ namespace FlexCel.Core
 
 	internal sealed class MyBinaryReader : EditActions
 	{
-		internal MyBinaryReader(TParsedTokenKind Object2, AuthorityFake SomeOtherParam)
+		internal MyBinaryReader(TParsedTokenKind Object2, TFunctionAndCache SomeOtherParam)
 			: base(2, Object2, SomeOtherParam)
 		{
 		}
@@ -571,7 +571,7 @@ namespace FlexCel.Core
 
 	internal sealed class OopsAdapter : EditActions
 	{
-		internal OopsAdapter(TParsedTokenKind IsComplete, AuthorityFake AddComments)
+		internal OopsAdapter(TParsedTokenKind IsComplete, TFunctionAndCache AddComments)
 			: base(2, IsComplete, AddComments)
 		{
 		}
@@ -609,7 +609,7 @@ namespace FlexCel.Core
 
 	internal sealed class Instance1 : EnumExtensions
 	{
-		internal Instance1(int Decimal1, TParsedTokenKind ExtraParsers, AuthorityFake CartIdPrompt)
+		internal Instance1(int Decimal1, TParsedTokenKind ExtraParsers, TFunctionAndCache CartIdPrompt)
 			: base(Decimal1, ExtraParsers, CartIdPrompt)
 		{
 		}
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 
 	internal sealed class SetMethod : EnumExtensions
 	{
-		internal SetMethod(int InQueryString, TParsedTokenKind PasswordFormat, AuthorityFake IsNonUserCode)
+		internal SetMethod(int InQueryString, TParsedTokenKind PasswordFormat, TFunctionAndCache IsNonUserCode)
 			: base(InQueryString, PasswordFormat, IsNonUserCode)
 		{
 		}
@@ -702,7 +702,7 @@ namespace FlexCel.Core
 
 	internal sealed class Candidate : EditActions
 	{
-		internal Candidate(TParsedTokenKind CustomProperty, AuthorityFake Contexts)
+		internal Candidate(TParsedTokenKind CustomProperty, TFunctionAndCache Contexts)
 			: base(3, CustomProperty, Contexts)
 		{
 		}
@@ -752,7 +752,7 @@ namespace FlexCel.Core
 
 	internal sealed class SearchResult : EnumExtensions
 	{
-		internal SearchResult(int CorValue, TParsedTokenKind RowKey, AuthorityFake GivenName)
+		internal SearchResult(int CorValue, TParsedTokenKind RowKey, TFunctionAndCache GivenName)
 			: base(CorValue, RowKey, GivenName)
 		{
 		}
@@ -787,7 +787,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReaderWorkItem : EnumExtensions
 	{
-		internal ReaderWorkItem(int ContainerType, TParsedTokenKind IsInProgress, AuthorityFake Coffeescript)
+		internal ReaderWorkItem(int ContainerType, TParsedTokenKind IsInProgress, TFunctionAndCache Coffeescript)
 			: base(ContainerType, IsInProgress, Coffeescript)
 		{
 		}
@@ -816,7 +816,7 @@ namespace FlexCel.Core
 
 	internal abstract class CultureChange : ParentDto
 	{
-		protected CultureChange(TParsedTokenKind RunningVersion, AuthorityFake FindAppData)
+		protected CultureChange(TParsedTokenKind RunningVersion, TFunctionAndCache FindAppData)
 			: base(2, RunningVersion, FindAppData, true)
 		{
 		}
@@ -887,7 +887,7 @@ namespace FlexCel.Core
 
 	internal sealed class ConsoleTable : CultureChange
 	{
-		internal ConsoleTable(TParsedTokenKind RecurringId, AuthorityFake CultureNames)
+		internal ConsoleTable(TParsedTokenKind RecurringId, TFunctionAndCache CultureNames)
 			: base(RecurringId, CultureNames)
 		{
 
@@ -926,7 +926,7 @@ namespace FlexCel.Core
 
 	internal sealed class Employee : CultureChange
 	{
-		internal Employee(TParsedTokenKind ComboBox, AuthorityFake ByNameLookup)
+		internal Employee(TParsedTokenKind ComboBox, TFunctionAndCache ByNameLookup)
 			: base(ComboBox, ByNameLookup)
 		{
 
@@ -959,7 +959,7 @@ namespace FlexCel.Core
 
 	internal sealed class CoreTick : CultureChange
 	{
-		internal CoreTick(TParsedTokenKind Sender, AuthorityFake RightMost)
+		internal CoreTick(TParsedTokenKind Sender, TFunctionAndCache RightMost)
 			: base(Sender, RightMost)
 		{
 
@@ -992,7 +992,7 @@ namespace FlexCel.Core
 
 	internal sealed class MainClass : PowerManagment
 	{
-		internal MainClass(TParsedTokenKind Frames, AuthorityFake Northing)
+		internal MainClass(TParsedTokenKind Frames, TFunctionAndCache Northing)
 			: base(Frames, Northing)
 		{
 		}
@@ -1009,7 +1009,7 @@ namespace FlexCel.Core
 
 	internal sealed class Association : PowerManagment
 	{
-		internal Association(TParsedTokenKind IsUnicodeClass, AuthorityFake MaxRedirects)
+		internal Association(TParsedTokenKind IsUnicodeClass, TFunctionAndCache MaxRedirects)
 			: base(IsUnicodeClass, MaxRedirects)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
         private TParsedTokenKind RpAssociations;
         [Borrower] protected FloatLiteral BaseUriList;
 
-        protected BinderTarget(int CurrentNode, TParsedTokenKind Callstack, AuthorityFake RequestUri):base(CurrentNode)
+        protected BinderTarget(int CurrentNode, TParsedTokenKind Callstack, TFunctionAndCache RequestUri):base(CurrentNode)
         {
             this.RpAssociations = Callstack;
             this.BaseUriList = RequestUri.FtrCtr;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 
     internal abstract class LambdaMethod : BinderTarget
     {
-        protected LambdaMethod(int DotToken, TParsedTokenKind Counter2, AuthorityFake GameObject)
+        protected LambdaMethod(int DotToken, TParsedTokenKind Counter2, TFunctionAndCache GameObject)
             : base(DotToken, Counter2, GameObject)
         {
         }
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 
     internal abstract class SeatsReserved : BinderTarget
     {
-        protected SeatsReserved(TParsedTokenKind LastModified, AuthorityFake OAuthChannel)
+        protected SeatsReserved(TParsedTokenKind LastModified, TFunctionAndCache OAuthChannel)
             : base(1, LastModified, OAuthChannel)
         {
         }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 
     internal sealed class DestinationFoo : BinderTarget
     {
-        internal DestinationFoo(int PropertyMapped, TParsedTokenKind Studio, AuthorityFake FileID)
+        internal DestinationFoo(int PropertyMapped, TParsedTokenKind Studio, TFunctionAndCache FileID)
             : base(PropertyMapped, Studio, FileID)
         {
         }

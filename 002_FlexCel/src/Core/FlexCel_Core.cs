@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class ComposedCast : CStringId
     {
-        internal ComposedCast(TParsedTokenKind detector, AuthorityFake formatter) : base(detector, formatter)
+        internal ComposedCast(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     #region Degrees
     internal sealed class TakeClause: ActionLog
     {
-        internal TakeClause(TParsedTokenKind TypeParsers, AuthorityFake IntoVariable): base(TypeParsers, IntoVariable){}
+        internal TakeClause(TParsedTokenKind TypeParsers, TFunctionAndCache IntoVariable): base(TypeParsers, IntoVariable){}
 
         protected override object Modify(double ModifierType, bool TypeId)
         {
@@ -18,7 +18,7 @@ namespace FlexCel.Core
     #region Sin
     internal sealed class Behavior1: ActionLog //Sin
     {
-        internal Behavior1(TParsedTokenKind TypeParameter, AuthorityFake MessageBuilder): base(TypeParameter, MessageBuilder){}
+        internal Behavior1(TParsedTokenKind TypeParameter, TFunctionAndCache MessageBuilder): base(TypeParameter, MessageBuilder){}
 
         protected override object Modify(double PostComments, bool OutputCache)
         {
@@ -30,7 +30,7 @@ namespace FlexCel.Core
     #region Cos
     internal sealed class TwoFactorInput: ActionLog //Cos
     {
-        internal TwoFactorInput(TParsedTokenKind CommitCalled, AuthorityFake ReqTimedOut): base(CommitCalled, ReqTimedOut){}
+        internal TwoFactorInput(TParsedTokenKind CommitCalled, TFunctionAndCache ReqTimedOut): base(CommitCalled, ReqTimedOut){}
 
         protected override object Modify(double InvalidUri, bool Content)
         {
@@ -42,7 +42,7 @@ namespace FlexCel.Core
     #region ARCSIN
     internal sealed class MagicWandTool: ActionLog //ArcSin
     {
-        internal MagicWandTool(TParsedTokenKind MaximumSize, AuthorityFake InstanceId): base(MaximumSize, InstanceId){}
+        internal MagicWandTool(TParsedTokenKind MaximumSize, TFunctionAndCache InstanceId): base(MaximumSize, InstanceId){}
 
         protected override object Modify(double InsertBanner, bool Manager)
         {
@@ -56,7 +56,7 @@ namespace FlexCel.Core
     #region Tanh
     internal sealed class Unbound: ActionLog
     {
-        internal Unbound(TParsedTokenKind Children, AuthorityFake HasInput): base(Children, HasInput){}
+        internal Unbound(TParsedTokenKind Children, TFunctionAndCache HasInput): base(Children, HasInput){}
 
         protected override object Modify(double Permanant, bool ItemBox)
         {
@@ -68,7 +68,7 @@ namespace FlexCel.Core
     #region ARCSINH
     internal sealed class Model10: ActionLog
     {
-        internal Model10(TParsedTokenKind ExampleText, AuthorityFake IgnoreProxy): base(ExampleText, IgnoreProxy){}
+        internal Model10(TParsedTokenKind ExampleText, TFunctionAndCache IgnoreProxy): base(ExampleText, IgnoreProxy){}
 
         protected override object Modify(double IsIndexer, bool LogsDir)
         {
@@ -81,7 +81,7 @@ namespace FlexCel.Core
     #region ARCCOTH
     internal sealed class Authorize2: ActionLog //ArcCoth
     {
-        internal Authorize2(TParsedTokenKind ElementMethod, AuthorityFake IsSorted): base(ElementMethod, IsSorted){}
+        internal Authorize2(TParsedTokenKind ElementMethod, TFunctionAndCache IsSorted): base(ElementMethod, IsSorted){}
 
         protected override object Modify(double IsComImport, bool IsBoundary)
         {
@@ -98,7 +98,7 @@ namespace FlexCel.Core
     #region Sec
     internal sealed class BooleanExpr: ActionLog //SEC
     {
-        internal BooleanExpr(TParsedTokenKind StartDateTime, AuthorityFake NickNames): base(StartDateTime, NickNames){}
+        internal BooleanExpr(TParsedTokenKind StartDateTime, TFunctionAndCache NickNames): base(StartDateTime, NickNames){}
 
         protected override object Modify(double PreviewLink, bool ConsumerKey)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     #region Sech
     internal sealed class Setting: ActionLog //SECH
     {
-        internal Setting(TParsedTokenKind UseRegex, AuthorityFake OriginalXri): base(UseRegex, OriginalXri){}
+        internal Setting(TParsedTokenKind UseRegex, TFunctionAndCache OriginalXri): base(UseRegex, OriginalXri){}
 
         protected override object Modify(double HasOutput, bool ParsedName)
         {

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class YubikeyResult : StubAsset
     {
         private readonly int InnerCache;
-		internal YubikeyResult (int GridFS, TParsedTokenKind CairoColor, AuthorityFake HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
+		internal YubikeyResult (int GridFS, TParsedTokenKind CairoColor, TFunctionAndCache HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
 		internal override object AddSubscriber(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, TRangeAggregator UsingStatement, TEvalState Mutator, TEvaluationId FullNameCache)
 		{
 			// The default guess of 0.1 is used when the optional guess argument is not supplied.
@@ -266,7 +266,7 @@ namespace FlexCel.Core
 	}
     internal sealed class LeafPointer : StubAsset
     {
-        internal LeafPointer(int Surrounding, TParsedTokenKind PrimaryKey, AuthorityFake IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
+        internal LeafPointer(int Surrounding, TParsedTokenKind PrimaryKey, TFunctionAndCache IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
 
         internal override object AddSubscriber(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, TRangeAggregator StartLocation, TEvalState OverloadedData, TEvaluationId AnythingElse)
         {
@@ -322,7 +322,7 @@ namespace FlexCel.Core
     }
     internal sealed class SearchDetails : StubAsset
     {
-        internal SearchDetails(int CanRemove, TParsedTokenKind Temperature, AuthorityFake Counter4) : base(CanRemove,  Temperature,  Counter4) {}
+        internal SearchDetails(int CanRemove, TParsedTokenKind Temperature, TFunctionAndCache Counter4) : base(CanRemove,  Temperature,  Counter4) {}
 
         internal override object AddSubscriber(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, TRangeAggregator SystemCore, TEvalState MaxForwards, TEvaluationId Weather)
         {
@@ -363,7 +363,7 @@ namespace FlexCel.Core
     }
     internal abstract class SeatUnassigned : TFunctionToken
     {
-        internal SeatUnassigned(TParsedTokenKind Coffeescript, AuthorityFake FullText) : base(6, Coffeescript, FullText) {}
+        internal SeatUnassigned(TParsedTokenKind Coffeescript, TFunctionAndCache FullText) : base(6, Coffeescript, FullText) {}
 
         /// <summary>
         /// The six arguments are pulled in reverse order: type (0 or 1), then period, then life,
@@ -606,7 +606,7 @@ namespace FlexCel.Core
     internal abstract class GatesSample : TFunctionToken
     {
         protected abstract object GetFieldSig(object EndTimeUtc, AXUtilities FlipVertical);
-        protected GatesSample(TParsedTokenKind ParentProperty, AuthorityFake RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
+        protected GatesSample(TParsedTokenKind ParentProperty, TFunctionAndCache RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
 
         internal object CalcNewSizes(TParsedTokenList LockOnInsert, AXUtilities TimesTriggered, TFormulaCellContext IsEventBus, TEvalState ContainerType, TEvaluationId Timezone)
         {

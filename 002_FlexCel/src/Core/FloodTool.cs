@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FloodTool: PowerManagment
 	{
-		internal FloodTool(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal FloodTool(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class FlowBranching : TFunctionToken
 	{
-		internal FlowBranching(int n, TParsedTokenKind m, AuthorityFake au): base(n, m, au)
+		internal FlowBranching(int n, TParsedTokenKind m, TFunctionAndCache au): base(n, m, au)
 		{
 		}
 

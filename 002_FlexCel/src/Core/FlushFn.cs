@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FlushFn: Type1Point1
 	{
-		internal FlushFn(int TrackingNumber, TParsedTokenKind SimpleVersion, AuthorityFake WriteCount2):  base(TrackingNumber, SimpleVersion, WriteCount2) { }
+		internal FlushFn(int TrackingNumber, TParsedTokenKind SimpleVersion, TFunctionAndCache WriteCount2):  base(TrackingNumber, SimpleVersion, WriteCount2) { }
 
 		protected override object AsActionResult(double[] LookupIndex, bool FireInstanceId)
 		{

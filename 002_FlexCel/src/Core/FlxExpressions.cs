@@ -15,7 +15,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RootNode: TFunctionToken
 	{
-		internal RootNode(TParsedTokenKind rangeDowngrade, AuthorityFake errorExists)
+		internal RootNode(TParsedTokenKind rangeDowngrade, TFunctionAndCache errorExists)
 			: base(2, rangeDowngrade, errorExists)
 		{
 		}
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 	internal sealed class HtmlFeedCodec: TFunctionToken
 	{
-		internal HtmlFeedCodec(TParsedTokenKind videoStill, AuthorityFake coordsLine)
+		internal HtmlFeedCodec(TParsedTokenKind videoStill, TFunctionAndCache coordsLine)
 			: base(1, videoStill, coordsLine)
 		{
 		}
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 	internal sealed class PointerType: ModelObject
 	{
-		internal PointerType(TParsedTokenKind joinContext, AuthorityFake sharePosition)
+		internal PointerType(TParsedTokenKind joinContext, TFunctionAndCache sharePosition)
 			: base(2, joinContext, sharePosition)
 		{
 		}
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 
 	internal sealed class BufferManager : UrlNewTarget
 	{
-		internal BufferManager(int unwatchAll, TParsedTokenKind applySimNames, AuthorityFake exitTimeUtc)
+		internal BufferManager(int unwatchAll, TParsedTokenKind applySimNames, TFunctionAndCache exitTimeUtc)
 			: base(unwatchAll, applySimNames, exitTimeUtc)
 		{
 		}
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 
 	internal sealed class TemplateFile: TFunctionToken
 	{
-		internal TemplateFile(TParsedTokenKind xindex, AuthorityFake dependencies)
+		internal TemplateFile(TParsedTokenKind xindex, TFunctionAndCache dependencies)
 			: base(0, xindex, dependencies)
 		{
 		}
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 
 	internal sealed class SpecialPath: ModelProcessor
 	{
-		internal SpecialPath(TParsedTokenKind descriptor, AuthorityFake tempos)
+		internal SpecialPath(TParsedTokenKind descriptor, TFunctionAndCache tempos)
 			: base(descriptor, tempos)
 		{
 		}
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 
 	internal sealed class Startup: ModelProcessor
 	{
-		internal Startup(TParsedTokenKind wayToken, AuthorityFake editToken)
+		internal Startup(TParsedTokenKind wayToken, TFunctionAndCache editToken)
 			: base(wayToken, editToken)
 		{
 		}
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 
 	internal sealed class TwistEffect: UserError
 	{
-		internal TwistEffect(TParsedTokenKind pendingNode, AuthorityFake phoneField)
+		internal TwistEffect(TParsedTokenKind pendingNode, TFunctionAndCache phoneField)
 			: base(pendingNode, phoneField)
 		{
 		}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqliteDialect: UserError
 	{
-		internal SqliteDialect(TParsedTokenKind ervLogLimit, AuthorityFake pageHtml)
+		internal SqliteDialect(TParsedTokenKind ervLogLimit, TFunctionAndCache pageHtml)
 			: base(ervLogLimit, pageHtml)
 		{
 		}
@@ -315,7 +315,7 @@ namespace FlexCel.Core
 
 	internal sealed class ParentMenuAuto: UserError
 	{
-		internal ParentMenuAuto(TParsedTokenKind VsCount, AuthorityFake semanticFormat)
+		internal ParentMenuAuto(TParsedTokenKind VsCount, TFunctionAndCache semanticFormat)
 			: base(VsCount, semanticFormat)
 		{
 		}
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReadPage: UserError
 	{
-		internal ReadPage(TParsedTokenKind xlList, AuthorityFake oauthUrl)
+		internal ReadPage(TParsedTokenKind xlList, TFunctionAndCache oauthUrl)
 			: base(xlList, oauthUrl)
 		{
 		}
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 
 	internal sealed class Forwarder: UserError
 	{
-		internal Forwarder(TParsedTokenKind blackList, AuthorityFake delegateType)
+		internal Forwarder(TParsedTokenKind blackList, TFunctionAndCache delegateType)
 			: base(blackList, delegateType)
 		{
 		}
@@ -365,7 +365,7 @@ namespace FlexCel.Core
 
 	internal sealed class EFunction: UserError
 	{
-		internal EFunction(TParsedTokenKind unitTarget, AuthorityFake threadIDs)
+		internal EFunction(TParsedTokenKind unitTarget, TFunctionAndCache threadIDs)
 			: base(unitTarget, threadIDs)
 		{
 		}
@@ -383,7 +383,7 @@ namespace FlexCel.Core
 
 	internal sealed class MvxImage: UserError
 	{
-		internal MvxImage(TParsedTokenKind publicLog, AuthorityFake nSource)
+		internal MvxImage(TParsedTokenKind publicLog, TFunctionAndCache nSource)
 			: base(publicLog, nSource)
 		{
 		}
@@ -398,7 +398,7 @@ namespace FlexCel.Core
 
 	internal sealed class HtmlTagOutput: CharacterInput
 	{
-		internal HtmlTagOutput(TParsedTokenKind print, AuthorityFake emptyStack)
+		internal HtmlTagOutput(TParsedTokenKind print, TFunctionAndCache emptyStack)
 			: base(print, emptyStack)
 		{
 		}
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 
 	internal sealed class Detail: CharacterInput
 	{
-		internal Detail(TParsedTokenKind continuousUpdates, AuthorityFake interfaceModule)
+		internal Detail(TParsedTokenKind continuousUpdates, TFunctionAndCache interfaceModule)
 			: base(continuousUpdates, interfaceModule)
 		{
 		}
@@ -452,7 +452,7 @@ namespace FlexCel.Core
 
 	internal sealed class EpochRecord: TFunctionToken
 	{
-		internal EpochRecord(TParsedTokenKind finalValue, AuthorityFake redisConfig)
+		internal EpochRecord(TParsedTokenKind finalValue, TFunctionAndCache redisConfig)
 			: base(1, finalValue, redisConfig)
 		{
 		}
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 
 	internal class DestinationBar: TFunctionToken //range
 	{
-		internal DestinationBar(int noValidate, TParsedTokenKind partNumber, AuthorityFake mMessage)
+		internal DestinationBar(int noValidate, TParsedTokenKind partNumber, TFunctionAndCache mMessage)
 			: base(noValidate, partNumber, mMessage)
 		{
 		}
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 
 	internal class OptionalAssign: TFunctionToken
 	{
-		internal OptionalAssign(int Keys, TParsedTokenKind Executing, AuthorityFake pxyIn)
+		internal OptionalAssign(int Keys, TParsedTokenKind Executing, TFunctionAndCache pxyIn)
 			: base(Keys, Executing, pxyIn)
 		{
 		}
@@ -804,7 +804,7 @@ namespace FlexCel.Core
 
 	internal sealed class MoveInfo: DestChild
 	{
-		internal MoveInfo(int selectObject, TParsedTokenKind delimiter, AuthorityFake transformCode)
+		internal MoveInfo(int selectObject, TParsedTokenKind delimiter, TFunctionAndCache transformCode)
 			: base(selectObject, delimiter, transformCode, 2, false, false)
 		{
 		}
@@ -848,6 +848,6 @@ namespace FlexCel.Core
 
 	internal sealed class WorkerThread: ShimExpression
 	{
-		internal WorkerThread(TParsedTokenKind configMapping, AuthorityFake annStruct): base(true, configMapping, annStruct) {}
+		internal WorkerThread(TParsedTokenKind configMapping, TFunctionAndCache annStruct): base(true, configMapping, annStruct) {}
 	}
 }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FubuRequest: WebRole
 	{
-		internal FubuRequest(int Times, TParsedTokenKind Dc, AuthorityFake Dns): base(Times, Dc, Dns)
+		internal FubuRequest(int Times, TParsedTokenKind Dc, TFunctionAndCache Dns): base(Times, Dc, Dns)
 		{
 		
 		}
@@ -346,7 +346,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// XOR accepts two arguments each in 0..0xFFFFFFFFFFFF (48 bits).
 		/// </summary>
-		internal ScriptCsArgs(TParsedTokenKind BugID, AuthorityFake MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
+		internal ScriptCsArgs(TParsedTokenKind BugID, TFunctionAndCache MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
 		{
 		}
 		
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Shift amount is limited to -53..53 and the value to 48 bits.
 		/// </summary>
-		internal HelpOption(TParsedTokenKind ElementArity, AuthorityFake AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
+		internal HelpOption(TParsedTokenKind ElementArity, TFunctionAndCache AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
 		{
 		}
 		
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 
     internal sealed class LeaseAction : TFunctionToken
     {
-        internal LeaseAction(int Age80, TParsedTokenKind LPCounts, AuthorityFake ManagementConferenceId)
+        internal LeaseAction(int Age80, TParsedTokenKind LPCounts, TFunctionAndCache ManagementConferenceId)
             : base(Age80, LPCounts, ManagementConferenceId)
         {
 
@@ -756,7 +756,7 @@ namespace FlexCel.Core
 	internal class SyntaxError: Helper
 	{
 		///<summary>Creates a new <see cref="SyntaxError"/> constraint.</summary>
-		private SyntaxError(): base(1, TParsedTokenKind.OpenExisting, new AuthorityFake(Logging.GetOtherValue(4), null))
+		private SyntaxError(): base(1, TParsedTokenKind.OpenExisting, new TFunctionAndCache(Logging.GetOtherValue(4), null))
 		{
 		}
 		

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TimerType : MvxViewModel
     {
-        internal TimerType(TParsedTokenKind DownVotes, AuthorityFake RatingsCount)
+        internal TimerType(TParsedTokenKind DownVotes, TFunctionAndCache RatingsCount)
             : base(2, DownVotes, RatingsCount, true)
         {
         }
@@ -78,7 +78,7 @@ namespace FlexCel.Core
     internal sealed class FakeModel : HookProc
     {
 
-        internal FakeModel(int MarkerBrush, TParsedTokenKind IsNonVariant, AuthorityFake AssignmentsId)
+        internal FakeModel(int MarkerBrush, TParsedTokenKind IsNonVariant, TFunctionAndCache AssignmentsId)
             : base(MarkerBrush, IsNonVariant, AssignmentsId)
         {
 
@@ -123,7 +123,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafRefSym : HookProc
     {
-        internal LeafRefSym(int RawDocument, TParsedTokenKind RewriteHtml, AuthorityFake StartMode)
+        internal LeafRefSym(int RawDocument, TParsedTokenKind RewriteHtml, TFunctionAndCache StartMode)
             : base(RawDocument, RewriteHtml, StartMode)
         {
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Booking : Article
     {
-        internal Booking(TParsedTokenKind ActivityType, AuthorityFake FullNames)
+        internal Booking(TParsedTokenKind ActivityType, TFunctionAndCache FullNames)
             : base(3, ActivityType, FullNames)
         {
 
@@ -200,7 +200,7 @@ namespace FlexCel.Core
 
     internal sealed class GenInterface : HookProc
     {
-        internal GenInterface(int TopIntentScore, TParsedTokenKind ConnectTimeout, AuthorityFake DeleteRole)
+        internal GenInterface(int TopIntentScore, TParsedTokenKind ConnectTimeout, TFunctionAndCache DeleteRole)
             : base(TopIntentScore, ConnectTimeout, DeleteRole)
         {
 
@@ -236,7 +236,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventSourced : HookProc
     {
-        internal EventSourced(int CodeColumn, TParsedTokenKind BeforeRequest, AuthorityFake OsVersion)
+        internal EventSourced(int CodeColumn, TParsedTokenKind BeforeRequest, TFunctionAndCache OsVersion)
             : base(CodeColumn, BeforeRequest, OsVersion)
         {
 
@@ -268,7 +268,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class BreakOrigin : MvxViewModel
     {
-        protected BreakOrigin(TParsedTokenKind LineContent, AuthorityFake UseInlinePath)
+        protected BreakOrigin(TParsedTokenKind LineContent, TFunctionAndCache UseInlinePath)
             : base(2, LineContent, UseInlinePath, true)
         {
         }
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 
     internal sealed class SybevoEncoder : BreakOrigin
     {
-        internal SybevoEncoder(TParsedTokenKind AsBsonArray, AuthorityFake Hierarchical)
+        internal SybevoEncoder(TParsedTokenKind AsBsonArray, TFunctionAndCache Hierarchical)
             : base(AsBsonArray, Hierarchical)
         {
 
@@ -389,7 +389,7 @@ namespace FlexCel.Core
 
     internal sealed class FakeBehavior : BreakOrigin
     {
-        internal FakeBehavior(TParsedTokenKind AppGuid, AuthorityFake Center)
+        internal FakeBehavior(TParsedTokenKind AppGuid, TFunctionAndCache Center)
             : base(AppGuid, Center)
         {
 
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 
     internal sealed class Fallback : BreakOrigin
     {
-        internal Fallback(TParsedTokenKind IsToken, AuthorityFake IsImported)
+        internal Fallback(TParsedTokenKind IsToken, TFunctionAndCache IsImported)
             : base(IsToken, IsImported)
         {
 
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 
     internal sealed class AcmeRequest : BreakOrigin
     {
-        internal AcmeRequest(TParsedTokenKind DialogType, AuthorityFake MaximumValue)
+        internal AcmeRequest(TParsedTokenKind DialogType, TFunctionAndCache MaximumValue)
             : base(DialogType, MaximumValue)
         {
 
@@ -475,7 +475,7 @@ namespace FlexCel.Core
 
     internal sealed class ProxyData : PowerManagment
     {
-        internal ProxyData(TParsedTokenKind StatusLine, AuthorityFake ModuleType)
+        internal ProxyData(TParsedTokenKind StatusLine, TFunctionAndCache ModuleType)
             : base(StatusLine, ModuleType)
         {
 
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 
     internal sealed class FoeList : TFunctionToken
     {
-        internal FoeList(TParsedTokenKind ForeachToken, AuthorityFake HostName)
+        internal FoeList(TParsedTokenKind ForeachToken, TFunctionAndCache HostName)
             : base(2, ForeachToken, HostName)
         {
 
@@ -524,7 +524,7 @@ namespace FlexCel.Core
     }
     internal sealed class ResultReport : PersonalInfo
     {
-        internal ResultReport(TParsedTokenKind FallbackValue, AuthorityFake FetchResponse)
+        internal ResultReport(TParsedTokenKind FallbackValue, TFunctionAndCache FetchResponse)
             : base(3, FallbackValue, FetchResponse)
         {
 
@@ -545,7 +545,7 @@ namespace FlexCel.Core
 
     internal sealed class EventExpr : TFunctionToken
     {
-        internal EventExpr(int BaseCodec, TParsedTokenKind FaultedReason, AuthorityFake FilterChain)
+        internal EventExpr(int BaseCodec, TParsedTokenKind FaultedReason, TFunctionAndCache FilterChain)
             : base(BaseCodec, FaultedReason, FilterChain)
         {
         }
@@ -627,7 +627,7 @@ namespace FlexCel.Core
     {
         internal bool TheName;
         internal bool Dinosaur;
-        internal UnaryPixelOps(TParsedTokenKind ResponseStatus, AuthorityFake Supported, bool ConferenceName, bool Footer)
+        internal UnaryPixelOps(TParsedTokenKind ResponseStatus, TFunctionAndCache Supported, bool ConferenceName, bool Footer)
             : base(2, ResponseStatus, Supported)
         {
             this.TheName = ConferenceName;
@@ -744,7 +744,7 @@ namespace FlexCel.Core
 
     internal sealed class TextAnchorNode : TFunctionToken
     {
-        internal TextAnchorNode(int IsInCallback, TParsedTokenKind SourceVersion, AuthorityFake RegisterValue)
+        internal TextAnchorNode(int IsInCallback, TParsedTokenKind SourceVersion, TFunctionAndCache RegisterValue)
             : base(IsInCallback, SourceVersion, RegisterValue)
         {
 
@@ -792,7 +792,7 @@ namespace FlexCel.Core
 
     internal sealed class XunitHelper : V1Loader
     {
-        internal XunitHelper(int LabelText, TParsedTokenKind CurrentResult, AuthorityFake FormattingType)
+        internal XunitHelper(int LabelText, TParsedTokenKind CurrentResult, TFunctionAndCache FormattingType)
             : base(LabelText, CurrentResult, FormattingType)
         {
 
@@ -854,7 +854,7 @@ namespace FlexCel.Core
 
     internal sealed class UninstallHost : V1Loader
     {
-        internal UninstallHost(TParsedTokenKind IsBsonMaxKey, AuthorityFake Address2)
+        internal UninstallHost(TParsedTokenKind IsBsonMaxKey, TFunctionAndCache Address2)
             : base(4, IsBsonMaxKey, Address2)
         {
         }
@@ -881,7 +881,7 @@ namespace FlexCel.Core
 
     internal sealed class ExpressionNode : V1Loader
     {
-        internal ExpressionNode(TParsedTokenKind Members, AuthorityFake AccessToken)
+        internal ExpressionNode(TParsedTokenKind Members, TFunctionAndCache AccessToken)
             : base(3, Members, AccessToken)
         {
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		private TParsedTokenKind SimpleOperand;
 		[Borrower] protected JobRunShell JumpList;
 
-		protected Asserts(int Keyboard, TParsedTokenKind Priority, AuthorityFake IsXrds)
+		protected Asserts(int Keyboard, TParsedTokenKind Priority, TFunctionAndCache IsXrds)
 			: base(Keyboard)
 		{
 			this.SimpleOperand = Priority;
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 	{
 
 		protected abstract object ParseScript(string UsingStatement, bool RawString);
-		protected BoolConstant(TParsedTokenKind Param1, AuthorityFake BirthdayDate):
+		protected BoolConstant(TParsedTokenKind Param1, TFunctionAndCache BirthdayDate):
 			base(1, Param1, BirthdayDate)
 		{
 		}
@@ -178,7 +178,7 @@ namespace FlexCel.Core
         protected bool StaticClass;
         protected bool ClosesExprs;
         #endregion
-        internal ActionOption(int ConstructorMap, TParsedTokenKind UseV1MD5, AuthorityFake CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
+        internal ActionOption(int ConstructorMap, TParsedTokenKind UseV1MD5, TFunctionAndCache CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
             : base(ConstructorMap, UseV1MD5, CanEvaluate)
         {
             this.Directories = DeletedCount;
@@ -516,7 +516,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class PolygonData : PropertyKey
     {
-        internal PolygonData(int ViewBag, TParsedTokenKind NoConflicts, AuthorityFake TextLines) :
+        internal PolygonData(int ViewBag, TParsedTokenKind NoConflicts, TFunctionAndCache TextLines) :
             base(ViewBag, NoConflicts, TextLines, 0, false, false) { }
 
         
@@ -540,7 +540,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TypeOfField : PropertyKey
     {
-        internal TypeOfField(int InvalidXri, TParsedTokenKind HasPublicKey, AuthorityFake HalfAnHour) :
+        internal TypeOfField(int InvalidXri, TParsedTokenKind HasPublicKey, TFunctionAndCache HalfAnHour) :
             base(InvalidXri, HasPublicKey, HalfAnHour, 0, false, false) { }
         
         internal override object AddSubscriber(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, TRangeAggregator NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
@@ -626,7 +626,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class NewImageDialog : PropertyKey
 	{
-		internal NewImageDialog(int QueryProtocol, TParsedTokenKind BookingPlace, AuthorityFake ReturnToUrl)
+		internal NewImageDialog(int QueryProtocol, TParsedTokenKind BookingPlace, TFunctionAndCache ReturnToUrl)
 			: base(QueryProtocol, BookingPlace, ReturnToUrl, 0, false, true)
 		{ }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class FnMethod : CStringId
     {
-        internal FnMethod(TParsedTokenKind r, AuthorityFake emails)
+        internal FnMethod(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

@@ -9,6 +9,6 @@ namespace FlexCel.Core
 		/// Passes the constant 1 to the base class, where BigInteger passes 0; otherwise the two
 		/// classes are identical.
 		/// </summary>
-		internal FoldingManager(int Databases, TParsedTokenKind NextInChain, AuthorityFake ADateTime): base(Databases, NextInChain, ADateTime, 1, false){}
+		internal FoldingManager(int Databases, TParsedTokenKind NextInChain, TFunctionAndCache ADateTime): base(Databases, NextInChain, ADateTime, 1, false){}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FooDto : Article
 	{
-		internal FooDto(int Widget, TParsedTokenKind Required, AuthorityFake PaddingLeft)
+		internal FooDto(int Widget, TParsedTokenKind Required, TFunctionAndCache PaddingLeft)
 			: base(Widget, Required, PaddingLeft)
 		{
 		}

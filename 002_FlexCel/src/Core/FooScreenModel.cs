@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FooScreenModel : PowerManagment
     {
-        internal FooScreenModel(TParsedTokenKind MouseSelection, AuthorityFake BodyExpression) : base(MouseSelection, BodyExpression) { }
+        internal FooScreenModel(TParsedTokenKind MouseSelection, TFunctionAndCache BodyExpression) : base(MouseSelection, BodyExpression) { }
         protected override object MinusKey1(double Maximumspeed, bool Referer)
         {
             return Math.Abs(Maximumspeed);

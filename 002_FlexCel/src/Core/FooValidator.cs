@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FooValidator: TFunctionToken
     {
-        internal FooValidator(TParsedTokenKind OptionalInt, AuthorityFake Dispatcher): base(0, OptionalInt, Dispatcher)
+        internal FooValidator(TParsedTokenKind OptionalInt, TFunctionAndCache Dispatcher): base(0, OptionalInt, Dispatcher)
         {
         }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FooWriter: TFunctionToken
 	{
-		internal FooWriter(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
+		internal FooWriter(int functIndex, TParsedTokenKind retValCorrect, TFunctionAndCache modules)
 			: base(functIndex, retValCorrect, modules)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class FormHelper : WebRole
     {
-        internal FormHelper(int MethodName, TParsedTokenKind AllTypes, AuthorityFake LastCallToGo)
+        internal FormHelper(int MethodName, TParsedTokenKind AllTypes, TFunctionAndCache LastCallToGo)
             : base(MethodName, AllTypes, LastCallToGo)
         {
         }

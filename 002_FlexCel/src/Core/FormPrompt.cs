@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FormPrompt: TFunctionToken
 	{
-		internal FormPrompt(TParsedTokenKind ConsumerKey, AuthorityFake ConsumerSecret)
+		internal FormPrompt(TParsedTokenKind ConsumerKey, TFunctionAndCache ConsumerSecret)
 			: base (1, ConsumerKey, ConsumerSecret)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FormattingMode: IntConstant
 	{
-        internal FormattingMode(TParsedTokenKind ArrivalTime, AuthorityFake RangeStart): base(ArrivalTime, RangeStart){}
+        internal FormattingMode(TParsedTokenKind ArrivalTime, TFunctionAndCache RangeStart): base(ArrivalTime, RangeStart){}
 
         protected override object CheckField(double EventLogHTML, bool LookAhead)
         {

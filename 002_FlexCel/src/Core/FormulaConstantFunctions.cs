@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region Settings
 	internal sealed class Settings: TFunctionToken
 	{
-		internal Settings(int KeyRemapMode, TParsedTokenKind QuitMenuItem, AuthorityFake SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
+		internal Settings(int KeyRemapMode, TParsedTokenKind QuitMenuItem, TFunctionAndCache SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
 
 		/// <summary>
 		/// Parses text into a number using an optional decimal separator and group separator.
@@ -328,7 +328,7 @@ namespace FlexCel.Core
 	#region MapReader
 	internal sealed class MapReader: TBaseClass
 	{
-		internal MapReader(TParsedTokenKind IsNested, AuthorityFake Rulers): base(3, IsNested, Rulers) {}
+		internal MapReader(TParsedTokenKind IsNested, TFunctionAndCache Rulers): base(3, IsNested, Rulers) {}
 		
 		/// <summary>
 		/// Builds a time-of-day serial from three numeric arguments. Any argument that cannot
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 	#region Setting Match
 	internal sealed class SettingMatch: TFunctionToken
 	{
-		internal SettingMatch(TParsedTokenKind Redirect, AuthorityFake FormatProvider): base(0, Redirect, FormatProvider) {}
+		internal SettingMatch(TParsedTokenKind Redirect, TFunctionAndCache FormatProvider): base(0, Redirect, FormatProvider) {}
 
 		/// <summary>
 		/// Returns the current date as a whole serial number. Floor drops the time of day, and the
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 	#region WackyPerson
 	internal sealed class WackyPerson: TFunctionToken
 	{
-		internal WackyPerson(TParsedTokenKind CorDebug, AuthorityFake Connections): base(1, CorDebug, Connections) {}
+		internal WackyPerson(TParsedTokenKind CorDebug, TFunctionAndCache Connections): base(1, CorDebug, Connections) {}
 
 		/// <summary>
 		/// Returns whether a cell, or each cell of a range, holds a formula.
@@ -439,7 +439,7 @@ namespace FlexCel.Core
 	#region Object Name
 	internal sealed class ObjectName: TFunctionToken
 	{
-		internal ObjectName(TParsedTokenKind MaxStackSize, AuthorityFake EventType): base(0, MaxStackSize, EventType) {}
+		internal ObjectName(TParsedTokenKind MaxStackSize, TFunctionAndCache EventType): base(0, MaxStackSize, EventType) {}
 		
 		internal override object AddSubscriber(TParsedTokenList MiddleName, TFormulaCellContext GotDefault, TRangeAggregator IsMacro, TEvalState IsNewSlot, TEvaluationId KeyNonceStore) 
 		{ 
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ScopeDocument(int ServicePoint, TParsedTokenKind SpaRoom3, AuthorityFake Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
+		internal ScopeDocument(int ServicePoint, TParsedTokenKind SpaRoom3, TFunctionAndCache Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
        	
 		internal override object AddSubscriber(TParsedTokenList AuthorityUrl, TFormulaCellContext SetMethod, TRangeAggregator NameSpecified, TEvalState KbQuestion, TEvaluationId IsAutoInc)
         {
@@ -728,7 +728,7 @@ namespace FlexCel.Core
 	#region Credential
 	internal class Credential : TFunctionToken
     {
-        internal Credential(int LessSource, TParsedTokenKind ReadWindow, AuthorityFake ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
+        internal Credential(int LessSource, TParsedTokenKind ReadWindow, TFunctionAndCache ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
         
 		/// <summary>
 		/// Fills a rows x cols array with random numbers. The arguments are read last to first:
@@ -879,7 +879,7 @@ namespace FlexCel.Core
 	#region WithContainer
 	internal class WithContainer: TFunctionToken
 	{
-		internal WithContainer(int PlaParent, TParsedTokenKind String1, AuthorityFake ValueOne): base(PlaParent, String1, ValueOne) {}
+		internal WithContainer(int PlaParent, TParsedTokenKind String1, TFunctionAndCache ValueOne): base(PlaParent, String1, ValueOne) {}
        
 		/// <summary>
 		/// Fills a rows x cols array with a sequence. The arguments are read last to first: step,

@@ -19,7 +19,7 @@ namespace FlexCel.Core
         private readonly int CorrelationId;
         #endregion
 
-		protected CaptureStream(TParsedTokenKind ListItemValue, AuthorityFake NewScreenshot, int IsCompound) : base(ListItemValue, NewScreenshot)
+		protected CaptureStream(TParsedTokenKind ListItemValue, TFunctionAndCache NewScreenshot, int IsCompound) : base(ListItemValue, NewScreenshot)
 		{
             CorrelationId = IsCompound;
 		}
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PanoramaGroup: CaptureStream
 	{
-		internal PanoramaGroup(TParsedTokenKind NameFullPath, AuthorityFake IsRemoveOn, int HasOverrides): base(NameFullPath, IsRemoveOn, HasOverrides)
+		internal PanoramaGroup(TParsedTokenKind NameFullPath, TFunctionAndCache IsRemoveOn, int HasOverrides): base(NameFullPath, IsRemoveOn, HasOverrides)
 		{
 
 		}
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 		/// The two operand ranges are kept per argument. Index 0 holds the lower bound, the upper
 		/// bound and the sign flag of the first argument, and index 1 holds those of the second.
 		/// </summary>
-		internal NotNullAdapter(TParsedTokenKind CorType, AuthorityFake Methodk, long LineStrings, long NewItems, long Deletions, long Dependencies, bool GenericType, bool Durable): base(2, CorType, Methodk)
+		internal NotNullAdapter(TParsedTokenKind CorType, TFunctionAndCache Methodk, long LineStrings, long NewItems, long Deletions, long Dependencies, bool GenericType, bool Durable): base(2, CorType, Methodk)
 		{
             FNoName = new long[]{LineStrings, Deletions};
             ASSIGN = new long[] {NewItems, Dependencies};
@@ -189,7 +189,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class Kernel: NotNullAdapter
     {
-        internal Kernel(TParsedTokenKind Nester, AuthorityFake RawString): base(Nester, RawString, 0, NotNullAdapter.MaxYear, 0, NotNullAdapter.MaxYear, false, false)
+        internal Kernel(TParsedTokenKind Nester, TFunctionAndCache RawString): base(Nester, RawString, 0, NotNullAdapter.MaxYear, 0, NotNullAdapter.MaxYear, false, false)
         {
         }
 
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The shift amount may be negative (-53..53), while the value must stay within 0..2^48-1.
         /// </summary>
-        internal JsonProperty(TParsedTokenKind ByteValue, AuthorityFake IntRange): base(ByteValue, IntRange, -53, 53, 0, NotNullAdapter.MaxYear, true, false)
+        internal JsonProperty(TParsedTokenKind ByteValue, TFunctionAndCache IntRange): base(ByteValue, IntRange, -53, 53, 0, NotNullAdapter.MaxYear, true, false)
         {
         }
 

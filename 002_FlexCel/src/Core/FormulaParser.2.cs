@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class LoggedEndpoint: TFunctionToken
 	{
         #region InitClass
-        internal LoggedEndpoint(int TextMarkers, TParsedTokenKind Customer, AuthorityFake HandlerType): base(TextMarkers, Customer, HandlerType)
+        internal LoggedEndpoint(int TextMarkers, TParsedTokenKind Customer, TFunctionAndCache HandlerType): base(TextMarkers, Customer, HandlerType)
 		{
 		}
 		#endregion
@@ -679,7 +679,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ItemDto(int StrokeShape, TParsedTokenKind LBraceToken, AuthorityFake Exclude)
+		internal ItemDto(int StrokeShape, TParsedTokenKind LBraceToken, TFunctionAndCache Exclude)
 			:base(StrokeShape, LBraceToken, Exclude)
 		{
 		}
@@ -818,7 +818,7 @@ namespace FlexCel.Core
     internal class LogHost : TFunctionToken
     {
         #region InitClass
-        internal LogHost(int ExceptionCode, TParsedTokenKind OldState, AuthorityFake AsBsonSymbol)
+        internal LogHost(int ExceptionCode, TParsedTokenKind OldState, TFunctionAndCache AsBsonSymbol)
             : base(ExceptionCode, OldState, AsBsonSymbol)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class BigDecimal : PowerManagment
 	{
-		internal BigDecimal(TParsedTokenKind CreatorMaps, AuthorityFake TokenGenerator): base(CreatorMaps, TokenGenerator)
+		internal BigDecimal(TParsedTokenKind CreatorMaps, TFunctionAndCache TokenGenerator): base(CreatorMaps, TokenGenerator)
 		{
 		}
 
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 	internal class NoRootModule : TFunctionToken
 	{
 
-		internal NoRootModule(TParsedTokenKind MailService, AuthorityFake IsOriginalFile): base(1, MailService, IsOriginalFile)
+		internal NoRootModule(TParsedTokenKind MailService, TFunctionAndCache IsOriginalFile): base(1, MailService, IsOriginalFile)
 		{
 		}
 
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 	{
 		abstract protected object BitwiseOrTest(object InlineCssFiles);
 
-		protected MagicProperty(TParsedTokenKind RemoteTrim, AuthorityFake Addresses): base(1, RemoteTrim, Addresses)
+		protected MagicProperty(TParsedTokenKind RemoteTrim, TFunctionAndCache Addresses): base(1, RemoteTrim, Addresses)
 		{
 		}
 
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 	internal sealed class MvxTypeCache : MagicProperty
 	{
 
-		internal MvxTypeCache(TParsedTokenKind IsSingleLine, AuthorityFake ScopeOption): base(IsSingleLine, ScopeOption)
+		internal MvxTypeCache(TParsedTokenKind IsSingleLine, TFunctionAndCache ScopeOption): base(IsSingleLine, ScopeOption)
 		{
 		}
 
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 	internal sealed class FieldMapper : MagicProperty
 	{
 
-		internal FieldMapper(TParsedTokenKind PurgingStore, AuthorityFake BaseMarkTask): base(PurgingStore, BaseMarkTask)
+		internal FieldMapper(TParsedTokenKind PurgingStore, TFunctionAndCache BaseMarkTask): base(PurgingStore, BaseMarkTask)
 		{
 		}
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 	internal sealed class ArgbFixture : MagicProperty
 	{
 
-		internal ArgbFixture(TParsedTokenKind Verified, AuthorityFake PrimaryKey): base(Verified, PrimaryKey)
+		internal ArgbFixture(TParsedTokenKind Verified, TFunctionAndCache PrimaryKey): base(Verified, PrimaryKey)
 		{
 		}
 		protected override object BitwiseOrTest(object PreComments)
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class StringCoda : MagicProperty
 	{
-		internal StringCoda(TParsedTokenKind NavPage3, AuthorityFake AccessorAdd): base(NavPage3, AccessorAdd)
+		internal StringCoda(TParsedTokenKind NavPage3, TFunctionAndCache AccessorAdd): base(NavPage3, AccessorAdd)
 		{
 		}
 
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class BsonNull : MagicProperty
 	{
-		internal BsonNull(TParsedTokenKind FieldType, AuthorityFake ArrowVisible): base(FieldType, ArrowVisible)
+		internal BsonNull(TParsedTokenKind FieldType, TFunctionAndCache ArrowVisible): base(FieldType, ArrowVisible)
 		{
 		}
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 
 	internal sealed class SubClassMap : MagicProperty
 	{
-		internal SubClassMap(TParsedTokenKind GotDefault, AuthorityFake ShowLogo): base(GotDefault, ShowLogo)
+		internal SubClassMap(TParsedTokenKind GotDefault, TFunctionAndCache ShowLogo): base(GotDefault, ShowLogo)
 		{
 		}
 		protected override object BitwiseOrTest(object DirectionToken)
@@ -187,7 +187,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class SizeOf : TFunctionToken
 	{
-		internal SizeOf(TParsedTokenKind Int32N, AuthorityFake MethodToken): base(1, Int32N, MethodToken)
+		internal SizeOf(TParsedTokenKind Int32N, TFunctionAndCache MethodToken): base(1, Int32N, MethodToken)
 		{
 		}
 
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 
 	internal sealed class CommandC : MagicProperty
 	{
-		internal CommandC(TParsedTokenKind IsResuming, AuthorityFake XmlEncode): base(IsResuming, XmlEncode)
+		internal CommandC(TParsedTokenKind IsResuming, TFunctionAndCache XmlEncode): base(IsResuming, XmlEncode)
 		{
 		}
 
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 
 	internal sealed class Output2 : TFunctionToken
 	{
-		internal Output2(TParsedTokenKind ModelResult, AuthorityFake CssClass): base(1, ModelResult, CssClass)
+		internal Output2(TParsedTokenKind ModelResult, TFunctionAndCache CssClass): base(1, ModelResult, CssClass)
 		{
 		}
 
@@ -289,7 +289,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class WithSym32 : TFunctionToken
 	{
-		internal WithSym32(TParsedTokenKind SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
+		internal WithSym32(TParsedTokenKind SerializedData, TFunctionAndCache DefaultKey): base(0, SerializedData, DefaultKey)
 		{
 		}
 		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext CounterType, TRangeAggregator MaxStackSize, TEvalState Author, TEvaluationId AllPlans)
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class EventA : TFunctionToken
 	{
-		internal EventA(int CardText, TParsedTokenKind MergePolicy, AuthorityFake ShadowSize): base(CardText, MergePolicy, ShadowSize)
+		internal EventA(int CardText, TParsedTokenKind MergePolicy, TFunctionAndCache ShadowSize): base(CardText, MergePolicy, ShadowSize)
 		{
 		}
 
@@ -340,7 +340,7 @@ namespace FlexCel.Core
 	internal sealed class DarkenBlendOp : TFunctionToken
 	{
 
-		internal DarkenBlendOp(int DesiredValue, TParsedTokenKind Multiply, AuthorityFake DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
+		internal DarkenBlendOp(int DesiredValue, TParsedTokenKind Multiply, TFunctionAndCache DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
 		{
 		}
 
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 	internal class HttpWorkItems : TFunctionToken
 	{
 
-		internal HttpWorkItems(int Contact, TParsedTokenKind IsBsonNull, AuthorityFake Keyboard): base(Contact, IsBsonNull, Keyboard)
+		internal HttpWorkItems(int Contact, TParsedTokenKind IsBsonNull, TFunctionAndCache Keyboard): base(Contact, IsBsonNull, Keyboard)
 		{
 		}
 
@@ -577,7 +577,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class GrantType : TFunctionToken
 	{
-		internal GrantType(int BaseClassMap, TParsedTokenKind SkillIds, AuthorityFake DateTime3): base(BaseClassMap, SkillIds, DateTime3)
+		internal GrantType(int BaseClassMap, TParsedTokenKind SkillIds, TFunctionAndCache DateTime3): base(BaseClassMap, SkillIds, DateTime3)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class OptionalNode : TFunctionToken
     {
-        internal OptionalNode(int index, TParsedTokenKind mod, AuthorityFake save) : base(index, mod, save) { }
+        internal OptionalNode(int index, TParsedTokenKind mod, TFunctionAndCache save) : base(index, mod, save) { }
         
         internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
     internal sealed class SchemaScope : TFunctionToken
     {
-        internal SchemaScope(TParsedTokenKind mod, AuthorityFake save) : base(1, mod, save) {}
+        internal SchemaScope(TParsedTokenKind mod, TFunctionAndCache save) : base(1, mod, save) {}
 
         internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
@@ -242,7 +242,7 @@ namespace FlexCel.Core
 
     internal class ServiceEvents : TFunctionToken
     {
-        internal ServiceEvents(int tokenKind, TParsedTokenKind kind,AuthorityFake args) : base(tokenKind, kind, args) { }
+        internal ServiceEvents(int tokenKind, TParsedTokenKind kind,TFunctionAndCache args) : base(tokenKind, kind, args) { }
 
         private object AddBeforeStart(TParsedTokenList exec, TFormulaCellContext context, TEvalState culture, TEvaluationId locale, out ExcelFile refWorkbook, out ExcelFile workBook, 
             ref int sheetRef_1, ref int sheet_1, ref int top_1, ref int left_1, ref int bottom_1, ref int right_1)

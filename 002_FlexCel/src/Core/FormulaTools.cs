@@ -9,7 +9,7 @@ namespace FlexCel.Core
         protected bool PftNonZero;
         protected bool StartMouseXY;
 
-        internal AMB_Settings(int NumArgs, TParsedTokenKind SortDirection, AuthorityFake Cancel, int FirstArgument, bool NumbersOnly, bool SkipSpecialValues) :base(NumArgs, SortDirection, Cancel)
+        internal AMB_Settings(int NumArgs, TParsedTokenKind SortDirection, TFunctionAndCache Cancel, int FirstArgument, bool NumbersOnly, bool SkipSpecialValues) :base(NumArgs, SortDirection, Cancel)
         {
             FromTime = FirstArgument;
             PftNonZero = NumbersOnly;
@@ -452,7 +452,7 @@ namespace FlexCel.Core
     internal sealed class FirstEnum : PropertyKey
 	{
 
-        internal FirstEnum(int DeltaSinceLast, TParsedTokenKind QueryString, AuthorityFake DefaultStatus)
+        internal FirstEnum(int DeltaSinceLast, TParsedTokenKind QueryString, TFunctionAndCache DefaultStatus)
         :base(DeltaSinceLast, QueryString, DefaultStatus, 0, false, false)
 		{
 		}
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 	internal sealed class SubDest1 : PropertyKey
 	{
 
-        internal SubDest1(int PrimitiveValue, TParsedTokenKind HasElements, AuthorityFake ThreadLocks)
+        internal SubDest1(int PrimitiveValue, TParsedTokenKind HasElements, TFunctionAndCache ThreadLocks)
         :base(PrimitiveValue, HasElements, ThreadLocks, 0, false, false)
 		{
 		}
@@ -487,7 +487,7 @@ namespace FlexCel.Core
 	
 	internal sealed class IsPixel : PropertyKey
 	{
-        internal IsPixel(int Value4, TParsedTokenKind ParentFolder, AuthorityFake ThisParameter)
+        internal IsPixel(int Value4, TParsedTokenKind ParentFolder, TFunctionAndCache ThisParameter)
             :base(Value4, ParentFolder, ThisParameter, 0, true, false)
 		{
 		}
@@ -506,7 +506,7 @@ namespace FlexCel.Core
 
     internal sealed class SettingChange : PropertyKey
 	{
-        internal SettingChange(int IsLocked, TParsedTokenKind Selectors, AuthorityFake CurrentMember) 
+        internal SettingChange(int IsLocked, TParsedTokenKind Selectors, TFunctionAndCache CurrentMember) 
             :base(IsLocked, Selectors, CurrentMember, 0, true, false)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FrameCookie : PropertyKey
     {
-        internal FrameCookie(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal FrameCookie(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {}
 

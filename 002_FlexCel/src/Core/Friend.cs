@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class Friend: TFunctionToken
 {
-    internal Friend(TParsedTokenKind EnvelopeMockup, AuthorityFake MergeWith): base(1, EnvelopeMockup, MergeWith) {}
+    internal Friend(TParsedTokenKind EnvelopeMockup, TFunctionAndCache MergeWith): base(1, EnvelopeMockup, MergeWith) {}
 
 	internal override object AddSubscriber (TParsedTokenList Array1, TFormulaCellContext Array2, TRangeAggregator Checkin, TEvalState CompilationFlags, TEvaluationId GraphValue)
 	{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FubuOwinHost: NamespaceEntry
 	{
-		internal FubuOwinHost(TParsedTokenKind identity, AuthorityFake context):
+		internal FubuOwinHost(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

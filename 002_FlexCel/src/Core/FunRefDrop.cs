@@ -209,7 +209,7 @@ namespace FlexCel.Core
 
 		#region Abstract Methods
 
-		protected TypeRankPair(TParsedTokenKind SubscriptionId, AuthorityFake WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
+		protected TypeRankPair(TParsedTokenKind SubscriptionId, TFunctionAndCache WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
 
 		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, TRangeAggregator CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
         private const TFlxFormulaErrorValue NoStackError = (TFlxFormulaErrorValue)255;
 
-        internal FuncBuilder(int firstVolumeLabel, TParsedTokenKind hitTestCanvas, AuthorityFake hasModified)
+        internal FuncBuilder(int firstVolumeLabel, TParsedTokenKind hitTestCanvas, TFunctionAndCache hasModified)
             : base(firstVolumeLabel, hitTestCanvas, hasModified)
 		{
 		}

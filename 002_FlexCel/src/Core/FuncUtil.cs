@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class FuncUtil : Interactivity
     {
         #region Constructors
-        internal FuncUtil(TParsedTokenKind funcType, AuthorityFake onFailure):base(3, funcType, onFailure)
+        internal FuncUtil(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(3, funcType, onFailure)
 		{
 		}
 		#endregion

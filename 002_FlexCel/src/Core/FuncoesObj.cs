@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ArgModel : TFunctionToken
     {
-        internal ArgModel(TParsedTokenKind SpaRoom9, AuthorityFake HoistedThis) : base(2, SpaRoom9, HoistedThis) { }
+        internal ArgModel(TParsedTokenKind SpaRoom9, TFunctionAndCache HoistedThis) : base(2, SpaRoom9, HoistedThis) { }
 
         internal override object AddSubscriber(TParsedTokenList Telescope, TFormulaCellContext UserState, TRangeAggregator Success, TEvalState UrlCategory, TEvaluationId EmailPrompt)
         {
@@ -59,7 +59,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CloudsData : TFunctionToken
     {
-        internal CloudsData(TParsedTokenKind UpdateObject, AuthorityFake FillSelection) : base(2, UpdateObject, FillSelection) { }
+        internal CloudsData(TParsedTokenKind UpdateObject, TFunctionAndCache FillSelection) : base(2, UpdateObject, FillSelection) { }
 
         internal override object AddSubscriber(TParsedTokenList ItemType, TFormulaCellContext RequestData, TRangeAggregator AssetFilenames, TEvalState BookRestaurant, TEvaluationId ShortcutKey)
         {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FunctionNode : EngineFactory
 	{
-		internal FunctionNode(TParsedTokenKind LogUserName, AuthorityFake RecursionLimit)
+		internal FunctionNode(TParsedTokenKind LogUserName, TFunctionAndCache RecursionLimit)
 			: base(3, LogUserName, RecursionLimit) //fixed
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Functional: NamespaceEntry
 	{
-		internal Functional(TParsedTokenKind identity, AuthorityFake context):
+		internal Functional(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	internal sealed class MongoOp : TFunctionToken
 	{
 
-		internal MongoOp(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal MongoOp(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LineEndingMode: TFunctionToken
 	{
-		internal LineEndingMode(TParsedTokenKind DefaultLayout, AuthorityFake Eventbox): base(2, DefaultLayout, Eventbox){}
+		internal LineEndingMode(TParsedTokenKind DefaultLayout, TFunctionAndCache Eventbox): base(2, DefaultLayout, Eventbox){}
 
 		internal override object AddSubscriber(TParsedTokenList PopupMenu, TFormulaCellContext TabPages, TRangeAggregator RuntimeItem, TEvalState OlderThan, TEvaluationId NumberGroups)
 		{
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BigModel: TFunctionToken
 	{
-		internal BigModel(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal BigModel(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SubDictionary: TFunctionToken
 	{
-		internal SubDictionary(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal SubDictionary(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -225,7 +225,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TypeOfMethod: TFunctionToken
 	{
-		internal TypeOfMethod(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal TypeOfMethod(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GivenCodeThen: TFunctionToken
 	{
-		internal GivenCodeThen(int BinderContext, TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal GivenCodeThen(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldReference: LeafUQuad
 	{
-		internal FieldReference(int ReadPos, TParsedTokenKind Requests, AuthorityFake ErrorCount)
+		internal FieldReference(int ReadPos, TParsedTokenKind Requests, TFunctionAndCache ErrorCount)
 			: base(ReadPos, Requests, ErrorCount) {}
 
 
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 
 	internal sealed class MyEndpoints: LeafUQuad
 	{
-		internal MyEndpoints(int ReadPos, TParsedTokenKind Requests, AuthorityFake ErrorCount)
+		internal MyEndpoints(int ReadPos, TParsedTokenKind Requests, TFunctionAndCache ErrorCount)
 			: base(ReadPos, Requests, ErrorCount) { }
 
 		internal override string ConsAddsAtEnd(string CamelKey, int InstanceString, int ConnectString)
@@ -436,7 +436,7 @@ namespace FlexCel.Core
 	internal sealed class ContentFormat: TFunctionToken
 	{
 
-		internal ContentFormat(TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
+		internal ContentFormat(TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(1, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GotoCase: TFunctionToken
 	{
-		internal GotoCase(TParsedTokenKind Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
+		internal GotoCase(TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(1, Detachment, ConfigValue){}
 
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AllQualifier: Article
 	{
-		internal AllQualifier(TParsedTokenKind key,  AuthorityFake extensions): base(4, key, extensions)
+		internal AllQualifier(TParsedTokenKind key,  TFunctionAndCache extensions): base(4, key, extensions)
 		{
         }
 
@@ -324,7 +324,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class StopBuilder: Article
 	{
-		internal StopBuilder(TParsedTokenKind key,  AuthorityFake extensions): base(3, key, extensions)
+		internal StopBuilder(TParsedTokenKind key,  TFunctionAndCache extensions): base(3, key, extensions)
 		{
         }
 
@@ -455,7 +455,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Choice: PowerManagment
 	{
-		internal Choice(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal Choice(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{
         }
 
@@ -476,7 +476,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ViewModel: Article
 	{
-		internal ViewModel(TParsedTokenKind key,  AuthorityFake extensions): base(2, key, extensions)
+		internal ViewModel(TParsedTokenKind key,  TFunctionAndCache extensions): base(2, key, extensions)
 		{
         }
 
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AllCommand: NewLineNode
 	{
-		internal AllCommand(TParsedTokenKind key,  AuthorityFake extensions): base(2, key, extensions, true)
+		internal AllCommand(TParsedTokenKind key,  TFunctionAndCache extensions): base(2, key, extensions, true)
 		{
         }
 
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CloudsEffect: UIRequestTools
 	{
-		internal CloudsEffect(int argCount,  TParsedTokenKind key,  AuthorityFake extensions): base(argCount, key, extensions)
+		internal CloudsEffect(int argCount,  TParsedTokenKind key,  TFunctionAndCache extensions): base(argCount, key, extensions)
 		{
         }
 
@@ -622,7 +622,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SimpleTrigger: EntityProperty
 	{
-		internal SimpleTrigger(TParsedTokenKind key,  AuthorityFake extensions): base(3, key, extensions)
+		internal SimpleTrigger(TParsedTokenKind key,  TFunctionAndCache extensions): base(3, key, extensions)
 		{
         }
 
@@ -645,7 +645,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DockerOutline: UIRequestTools
 	{
-		internal DockerOutline(int argCount,  TParsedTokenKind key,  AuthorityFake extensions): base(argCount, key, extensions)
+		internal DockerOutline(int argCount,  TParsedTokenKind key,  TFunctionAndCache extensions): base(argCount, key, extensions)
 		{
         }
 
@@ -676,7 +676,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ConvertUtils: UIRequestTools
     {
-		internal ConvertUtils(int argCount,  TParsedTokenKind key,  AuthorityFake extensions): base(argCount, key, extensions)
+		internal ConvertUtils(int argCount,  TParsedTokenKind key,  TFunctionAndCache extensions): base(argCount, key, extensions)
         {
         }
 
@@ -706,7 +706,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class Subscription: NewLineNode
 	{
-		protected Subscription(TParsedTokenKind key,  AuthorityFake extensions): base(2, key, extensions, true)
+		protected Subscription(TParsedTokenKind key,  TFunctionAndCache extensions): base(2, key, extensions, true)
 		{
         }
 
@@ -781,7 +781,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LastfmBase: Subscription
 	{
-		internal LastfmBase(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal LastfmBase(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
         {
         }
 
@@ -811,7 +811,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ReaderStrategy: Subscription
 	{
-		internal ReaderStrategy(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal ReaderStrategy(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
         {
         }
 
@@ -837,7 +837,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Health: Subscription
 	{
-		internal Health(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal Health(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
         {
         }
 
@@ -862,7 +862,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FrameRelSym: Subscription
 	{
-		internal FrameRelSym(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal FrameRelSym(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
         {
         }
 
@@ -889,7 +889,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OPWrapper3: PowerManagment
 	{
-		internal OPWrapper3(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal OPWrapper3(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{
         }
 
@@ -910,7 +910,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CssFixture: PowerManagment
 	{
-		internal CssFixture(TParsedTokenKind key,  AuthorityFake extensions): base(key, extensions)
+		internal CssFixture(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{
         }
 
@@ -931,7 +931,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FakeReadIndex: EntityProperty
 	{
-		internal FakeReadIndex(TParsedTokenKind key,  AuthorityFake extensions): base(3, key, extensions)
+		internal FakeReadIndex(TParsedTokenKind key,  TFunctionAndCache extensions): base(3, key, extensions)
 		{
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GdkExtensions: CStringId
 	{
-		internal GdkExtensions(TParsedTokenKind range, AuthorityFake expression): base(range, expression)
+		internal GdkExtensions(TParsedTokenKind range, TFunctionAndCache expression): base(range, expression)
 		{
 		}
 

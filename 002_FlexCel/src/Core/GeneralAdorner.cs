@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region Conditional
 	internal sealed class GeneralAdorner : PropertyKey
 	{
-		internal GeneralAdorner(int a, TParsedTokenKind b, AuthorityFake c):
+		internal GeneralAdorner(int a, TParsedTokenKind b, TFunctionAndCache c):
 			base(a, b, c, 0, true, false)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GeneralItem:TFunctionToken
 	{
-		internal GeneralItem(TParsedTokenKind InsertMode,AuthorityFake Param1):base(2,InsertMode,Param1){}
+		internal GeneralItem(TParsedTokenKind InsertMode,TFunctionAndCache Param1):base(2,InsertMode,Param1){}
 		
 		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, TRangeAggregator DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
 		{

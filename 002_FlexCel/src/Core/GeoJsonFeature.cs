@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class GeoJsonFeature: Parsers
     {
-        internal GeoJsonFeature(int KbQuestion, TParsedTokenKind NamespaceCount, AuthorityFake DefaultClosed): base(KbQuestion, NamespaceCount, DefaultClosed)
+        internal GeoJsonFeature(int KbQuestion, TParsedTokenKind NamespaceCount, TFunctionAndCache DefaultClosed): base(KbQuestion, NamespaceCount, DefaultClosed)
         {
         }
 

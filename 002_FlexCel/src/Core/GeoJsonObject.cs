@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private bool Viewport3D;
 
-        internal GeoJsonObject(int TokenAccessKey, TParsedTokenKind IsPinned, AuthorityFake Repeat, bool ResourceType): base(TokenAccessKey, IsPinned, Repeat)
+        internal GeoJsonObject(int TokenAccessKey, TParsedTokenKind IsPinned, TFunctionAndCache Repeat, bool ResourceType): base(TokenAccessKey, IsPinned, Repeat)
         {
             this.Viewport3D = ResourceType;
         }

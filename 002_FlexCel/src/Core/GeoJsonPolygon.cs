@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class GeoJsonPolygon: TFunctionToken
 	{
-		internal GeoJsonPolygon(int NewIntent, TParsedTokenKind DecimalRange, AuthorityFake NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
+		internal GeoJsonPolygon(int NewIntent, TParsedTokenKind DecimalRange, TFunctionAndCache NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
 		{
 		}
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class GeoNearResult : NewsSkill
 	{
-		internal GeoNearResult(int ResponseType, TParsedTokenKind TypeOfToken, AuthorityFake Positions):
+		internal GeoNearResult(int ResponseType, TParsedTokenKind TypeOfToken, TFunctionAndCache Positions):
 			base(ResponseType, TypeOfToken, Positions, 1, false, false)
 		{
 		}

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 {
     internal sealed class GeoNearStats : NonceDataTable
     {
-        internal GeoNearStats(int length, TParsedTokenKind InV1Conn, AuthorityFake posc)
+        internal GeoNearStats(int length, TParsedTokenKind InV1Conn, TFunctionAndCache posc)
             : base(length, InV1Conn, posc)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class GetAll : HeapNode
     {
-        internal GetAll(TParsedTokenKind Supported, AuthorityFake CacheKey) : base(Supported, CacheKey) { }
+        internal GetAll(TParsedTokenKind Supported, TFunctionAndCache CacheKey) : base(Supported, CacheKey) { }
         protected override object TestOneAddress(long CanRead, long RightMost)
         {
             return Math.Pow(CanRead, RightMost);

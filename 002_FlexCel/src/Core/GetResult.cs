@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class GetResult:PowerManagment
 	{
-		internal GetResult(TParsedTokenKind LocTable, AuthorityFake DocumentType):base(LocTable, DocumentType) {}
+		internal GetResult(TParsedTokenKind LocTable, TFunctionAndCache DocumentType):base(LocTable, DocumentType) {}
 		
 		/// <summary>
 		/// Sine of an angle given in radians.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GetState : TFunctionToken
 	{
-		internal GetState(TParsedTokenKind Insertions, AuthorityFake DelaySign): base(0, Insertions, DelaySign)
+		internal GetState(TParsedTokenKind Insertions, TFunctionAndCache DelaySign): base(0, Insertions, DelaySign)
 		{
 		}
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     internal sealed class GlowData : Article
     {
 
-        internal GlowData(int min, TParsedTokenKind responseWriter, AuthorityFake bookmarks)
+        internal GlowData(int min, TParsedTokenKind responseWriter, TFunctionAndCache bookmarks)
             : base(min, responseWriter, bookmarks)
         {
         }

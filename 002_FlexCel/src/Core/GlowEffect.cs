@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GlowEffect: NewsSkill
 	{
-		internal GlowEffect(int GeneratedCss, TParsedTokenKind EventType, AuthorityFake EndOffset):
+		internal GlowEffect(int GeneratedCss, TParsedTokenKind EventType, TFunctionAndCache EndOffset):
 			base(GeneratedCss, EventType, EndOffset, 2, false, false)
 		{
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal const int OffStart = 170; //max fact supported
 
-		internal GradientTool(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal GradientTool(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

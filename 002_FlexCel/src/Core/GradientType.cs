@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		/// Bit shift. The first operand is the shift amount in -53..53 and may be negative. The
 		/// second is the value in 0 to 2^48 - 1.
 		/// </summary>
-		internal GradientType(TParsedTokenKind CurrentRuleSet, AuthorityFake DetailKey):base (CurrentRuleSet, DetailKey, -53, 53, 0, 0xFFFFFFFFFFFFL, true, false){}
+		internal GradientType(TParsedTokenKind CurrentRuleSet, TFunctionAndCache DetailKey):base (CurrentRuleSet, DetailKey, -53, 53, 0, 0xFFFFFFFFFFFFL, true, false){}
 
 		protected override object EqualsNullSafe(long RealMethodName, long Permissions)
 		{

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class GridFile: PowerManagment
     {
-        internal GridFile(TParsedTokenKind UpdateObject, AuthorityFake ExternalHttpIp): base(UpdateObject, ExternalHttpIp)
+        internal GridFile(TParsedTokenKind UpdateObject, TFunctionAndCache ExternalHttpIp): base(UpdateObject, ExternalHttpIp)
         {
         }
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 {
     internal sealed class GroupJoin : TFunctionToken
     {
-        internal GroupJoin(int Min, TParsedTokenKind NegativeSign, AuthorityFake System)
+        internal GroupJoin(int Min, TParsedTokenKind NegativeSign, TFunctionAndCache System)
             : base(Min, NegativeSign, System)
         {
         }

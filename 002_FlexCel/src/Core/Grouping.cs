@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class Grouping: ProactiveModel
 	{
-		internal Grouping(int args, TParsedTokenKind loginTime, AuthorityFake otherTime)
+		internal Grouping(int args, TParsedTokenKind loginTime, TFunctionAndCache otherTime)
 			: base(args, loginTime, otherTime)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LongPair: CStringId
 	{
-		internal LongPair(TParsedTokenKind LeftMargins, AuthorityFake ReadLocalTime)
+		internal LongPair(TParsedTokenKind LeftMargins, TFunctionAndCache ReadLocalTime)
 		:base(LeftMargins, ReadLocalTime)
 		{}
 		protected override object GetFieldSig(object Representation, BaseAuto Transaction)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
         protected abstract object NormalIf2(long TwoFactorSms, long PrivateGetter);
 
-        internal HandlerImpl(TParsedTokenKind ArrayOfArrays, AuthorityFake RequireSsl, long WasDisposed, long TestDataFile, long FinishTask, long CurrentVersion, bool UniversalTime, bool Frontbrakes) : base(2, ArrayOfArrays, RequireSsl)
+        internal HandlerImpl(TParsedTokenKind ArrayOfArrays, TFunctionAndCache RequireSsl, long WasDisposed, long TestDataFile, long FinishTask, long CurrentVersion, bool UniversalTime, bool Frontbrakes) : base(2, ArrayOfArrays, RequireSsl)
 		{
 			FIsAggregated = new long[] {WasDisposed, FinishTask};
 			UnknownBang = new long[] {TestDataFile, CurrentVersion};
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TextEventArgs: HandlerImpl
 	{
-		internal TextEventArgs(TParsedTokenKind NextPage, AuthorityFake IsProbingOnly): base(NextPage, IsProbingOnly, -53, 53, 0, 0xFFFFFFFFFFFF, true, false){}
+		internal TextEventArgs(TParsedTokenKind NextPage, TFunctionAndCache IsProbingOnly): base(NextPage, IsProbingOnly, -53, 53, 0, 0xFFFFFFFFFFFF, true, false){}
         protected override object NormalIf2(long Initializers, long FormattingMode)
         {
             // A negative amount shifts right. For example, amount -2 and value 12 give 3, and

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class HardLinkCopy: AddFunction
 	{
-        internal HardLinkCopy(int RatingCount, TParsedTokenKind Inherited, AuthorityFake ThisParameter)
+        internal HardLinkCopy(int RatingCount, TParsedTokenKind Inherited, TFunctionAndCache ThisParameter)
             : base(RatingCount, Inherited, ThisParameter)
 		{
 		}

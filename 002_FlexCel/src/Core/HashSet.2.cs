@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class SomeEndpoint: TFunctionToken
     {
-        internal SomeEndpoint(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance): base(usQualityHint, ulDefaultSize, tmAdvance)
+        internal SomeEndpoint(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance): base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
@@ -75,7 +75,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BigInt : SomeEndpoint
     {
-        internal BigInt(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal BigInt(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -122,7 +122,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class JoinRec : TFunctionToken
     {
-        internal JoinRec(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal JoinRec(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -220,7 +220,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class QValue : TFunctionToken
     {
-        internal QValue(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal QValue(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -325,7 +325,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class DataDirectory : TFunctionToken
     {
-        internal DataDirectory(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal DataDirectory(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -481,7 +481,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Log4NetLogger : DataDirectory
     {
-        internal Log4NetLogger(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal Log4NetLogger(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -654,7 +654,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ProductSum : DataDirectory
     {
-        internal ProductSum(int usQualityHint, TParsedTokenKind ulDefaultSize, AuthorityFake tmAdvance)
+        internal ProductSum(int usQualityHint, TParsedTokenKind ulDefaultSize, TFunctionAndCache tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HashSet: TFunctionToken
 	{
-		internal HashSet(TParsedTokenKind CacheEnabled, AuthorityFake ChunkFooter)
+		internal HashSet(TParsedTokenKind CacheEnabled, TFunctionAndCache ChunkFooter)
 			: base (1, CacheEnabled, ChunkFooter)
 		{
 		}

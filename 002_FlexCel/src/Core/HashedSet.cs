@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class HashedSet: TFunctionToken
 	{
-		internal HashedSet(TParsedTokenKind ValueProvider, AuthorityFake MyString): base(1, ValueProvider, MyString) { }
+		internal HashedSet(TParsedTokenKind ValueProvider, TFunctionAndCache MyString): base(1, ValueProvider, MyString) { }
 
         internal override object AddSubscriber(TParsedTokenList AllAfter, TFormulaCellContext IsFriend, TRangeAggregator LocalType, 
             TEvalState AssemblyNames, TEvaluationId DifferentProp) 

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class HeaderRequest : EnumerableEx
 {
-	internal HeaderRequest(TParsedTokenKind Int64Property, AuthorityFake RequestMessage)
+	internal HeaderRequest(TParsedTokenKind Int64Property, TFunctionAndCache RequestMessage)
 		: base(2, Int64Property, RequestMessage, true)
 	{
 	}

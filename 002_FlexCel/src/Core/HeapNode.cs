@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class HeapNode: PersonalInfo
 	{
-		protected HeapNode(TParsedTokenKind node, AuthorityFake info): base(2, node, info)
+		protected HeapNode(TParsedTokenKind node, TFunctionAndCache info): base(2, node, info)
 		{
 		}
 

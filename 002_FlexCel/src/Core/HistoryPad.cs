@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		protected abstract object ScheduleExpire(long Passives, long CanTransform);
 
 
-		protected HistoryPad(TParsedTokenKind OnFocus, AuthorityFake OnFocusOut): base(2, OnFocus, OnFocusOut)
+		protected HistoryPad(TParsedTokenKind OnFocus, TFunctionAndCache OnFocusOut): base(2, OnFocus, OnFocusOut)
 		{
 		}
 	}
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     /// </summary>
 	internal sealed class ReplicaSetTag: HistoryPad
 	{
-		internal ReplicaSetTag(TParsedTokenKind CurLogger, AuthorityFake PrevLogger): base(CurLogger, PrevLogger)
+		internal ReplicaSetTag(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger): base(CurLogger, PrevLogger)
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TemplateType : HistoryPad
     {
-        internal TemplateType(TParsedTokenKind CurLogger, AuthorityFake PrevLogger) : base(CurLogger, PrevLogger)
+        internal TemplateType(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger) : base(CurLogger, PrevLogger)
         {
         }
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OrderViewModel: HistoryPad
 	{
-		internal OrderViewModel(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal OrderViewModel(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

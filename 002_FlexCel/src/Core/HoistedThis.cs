@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class HoistedThis: PowerManagment
 	{
-		internal HoistedThis(TParsedTokenKind parameters, AuthorityFake range): base(parameters, range){}
+		internal HoistedThis(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 
 		/// <summary>
 		/// Log-gamma as a worksheet function; zero or a negative argument gives #NUM.

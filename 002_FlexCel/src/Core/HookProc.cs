@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class HookProc : TFunctionToken
     {
-        internal HookProc(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
+        internal HookProc(int parameterCount, TParsedTokenKind last, TFunctionAndCache identity)
             : base(parameterCount, last, identity)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class HorzJoinRec : PowerManagment
 	{
-		internal HorzJoinRec(TParsedTokenKind aIsShuttingDown, AuthorityFake aReadBufferFull):base(aIsShuttingDown, aReadBufferFull){}
+		internal HorzJoinRec(TParsedTokenKind aIsShuttingDown, TFunctionAndCache aReadBufferFull):base(aIsShuttingDown, aReadBufferFull){}
 
 		protected override object MinusKey1(double Matchers, bool UndoPrimitives)
 		{

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HostFactory: TFunctionToken
 	{		
-		internal HostFactory(int GetIsSpecified, TParsedTokenKind Converted, AuthorityFake IntProperty2)
+		internal HostFactory(int GetIsSpecified, TParsedTokenKind Converted, TFunctionAndCache IntProperty2)
 			: base(GetIsSpecified, Converted, IntProperty2)
 		{
 		}

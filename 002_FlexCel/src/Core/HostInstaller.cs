@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class HostInstaller:TFunctionToken
 	{
-		internal HostInstaller(int HaulageLevel, TParsedTokenKind S1, AuthorityFake Kp1):base(HaulageLevel, S1, Kp1)
+		internal HostInstaller(int HaulageLevel, TParsedTokenKind S1, TFunctionAndCache Kp1):base(HaulageLevel, S1, Kp1)
 		{}
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         protected abstract object RoundInPlace(object VersionMinor, BaseAuto InnerRoot);
         #endregion
 
-        protected HostLogger(TParsedTokenKind SmtpServer, AuthorityFake ExecutingQuery)
+        protected HostLogger(TParsedTokenKind SmtpServer, TFunctionAndCache ExecutingQuery)
             :base(3, SmtpServer, ExecutingQuery)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HslFixture: BoolConstant
 	{
-		internal HslFixture(TParsedTokenKind HashIds, AuthorityFake IndentingIds)
+		internal HslFixture(TParsedTokenKind HashIds, TFunctionAndCache IndentingIds)
 			: base(HashIds, IndentingIds)
 		{
 		}

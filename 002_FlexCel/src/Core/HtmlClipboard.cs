@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class HtmlClipboard : PersonalInfo
     {
-        internal HtmlClipboard(TParsedTokenKind ExternToken, AuthorityFake TokenManager) : base(2, ExternToken, TokenManager) { }
+        internal HtmlClipboard(TParsedTokenKind ExternToken, TFunctionAndCache TokenManager) : base(2, ExternToken, TokenManager) { }
         protected override object BinaryFold(double[] CollectionType, bool PublishedDate)
         {
             // Arguments arrive in reverse order, so index 1 is the dividend.

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal HtmlOptions(TParsedTokenKind QueryTimeout, AuthorityFake Evaluator)
+        internal HtmlOptions(TParsedTokenKind QueryTimeout, TFunctionAndCache Evaluator)
             : base(QueryTimeout, Evaluator)
         {
             

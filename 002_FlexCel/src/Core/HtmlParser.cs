@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
     internal sealed class HtmlParser : TFunctionToken
     {
-    internal HtmlParser(int args, TParsedTokenKind identity, AuthorityFake context)
+    internal HtmlParser(int args, TParsedTokenKind identity, TFunctionAndCache context)
         : base (args, identity, context){}
 
         /// <summary>

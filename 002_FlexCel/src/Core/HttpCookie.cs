@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class HttpCookie : TFunctionToken
     {
-        internal HttpCookie(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal HttpCookie(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

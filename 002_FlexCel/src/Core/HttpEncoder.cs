@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class HttpEncoder : RootAuto
     {
-        internal HttpEncoder(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal HttpEncoder(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

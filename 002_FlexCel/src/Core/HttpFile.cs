@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		protected abstract void ClearRules(double value, bool isNumber, ref SettingAmount accumulator);
 		protected abstract object WriteToSync(SettingAmount accumulator);
 
-		internal HttpFile(int iaArgToEval, TParsedTokenKind forcedConnection, AuthorityFake forceExecution)
+		internal HttpFile(int iaArgToEval, TParsedTokenKind forcedConnection, TFunctionAndCache forceExecution)
 			: base(iaArgToEval, forcedConnection, forceExecution)
 		{
 		}

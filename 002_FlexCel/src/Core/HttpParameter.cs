@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	sealed class HttpParameter : WebRole
 	{
-		internal HttpParameter(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal HttpParameter(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class HttpSendPart:TFunctionToken
 	{
-		public HttpSendPart(TParsedTokenKind AddressType, AuthorityFake Mist):base(3, AddressType, Mist){}
+		public HttpSendPart(TParsedTokenKind AddressType, TFunctionAndCache Mist):base(3, AddressType, Mist){}
 
 		/// <summary>
 		/// The arguments are read length first, then start, then text. If any of them is an array,

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class HttpService: TFunctionToken
 	{
 
-		internal HttpService(TParsedTokenKind InvokeAccessor, AuthorityFake Attendees): base(1, InvokeAccessor, Attendees)
+		internal HttpService(TParsedTokenKind InvokeAccessor, TFunctionAndCache Attendees): base(1, InvokeAccessor, Attendees)
 		{
 			
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class HumanGender: ArrayComparer
 	{
 
-		internal HumanGender(TParsedTokenKind ItemBox, AuthorityFake IsRequired): base(3, ItemBox, IsRequired)
+		internal HumanGender(TParsedTokenKind ItemBox, TFunctionAndCache IsRequired): base(3, ItemBox, IsRequired)
 		{
 			
 		}

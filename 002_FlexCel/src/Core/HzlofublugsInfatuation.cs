@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		/// f is the value subtracted from the count in the variance divisor: 1 for a sample, 0 for
 		/// a population. flagcut selects the evaluator that also counts logical values.
 		/// </summary>
-		internal SsaFormBuilder(int parameterCount, TParsedTokenKind last, AuthorityFake indentity, int f, bool flagcut)
+		internal SsaFormBuilder(int parameterCount, TParsedTokenKind last, TFunctionAndCache indentity, int f, bool flagcut)
             : base(parameterCount, last, indentity)
 		{
 			Assertion = f;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates a new STDEV.
 		/// </summary>
-        internal DtoObject(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
+        internal DtoObject(int parameterCount, TParsedTokenKind last, TFunctionAndCache identity)
             : base(parameterCount, last, identity, 1, false)
         {
         }
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class BsonJavaScript : SsaFormBuilder
 	{
-		internal BsonJavaScript(int parameterCount, TParsedTokenKind last, AuthorityFake identity) 
+		internal BsonJavaScript(int parameterCount, TParsedTokenKind last, TFunctionAndCache identity) 
             : base(parameterCount, last, identity, 0, false)
 		{
 
@@ -96,7 +96,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CV_special2 : SsaFormBuilder
 	{
-		internal CV_special2(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
+		internal CV_special2(int parameterCount, TParsedTokenKind last, TFunctionAndCache identity)
 		: base(parameterCount, last, identity, 1, true)
 		{}
 
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 
     internal sealed class NullExpression : SsaFormBuilder
 	{
-		internal NullExpression(int parameterCount, TParsedTokenKind last, AuthorityFake identity)
+		internal NullExpression(int parameterCount, TParsedTokenKind last, TFunctionAndCache identity)
             : base(parameterCount, last, identity, 0, true)
 		{
         }
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 	internal sealed class TailWriter : HookProc
 	{
 		
-		internal TailWriter(TParsedTokenKind last, AuthorityFake identity) 
+		internal TailWriter(TParsedTokenKind last, TFunctionAndCache identity) 
             : base(2, last, identity)
 		{
 		}
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	internal sealed class UnknownOption : HookProc
 	{
 		
-		internal UnknownOption(TParsedTokenKind last, AuthorityFake identity)
+		internal UnknownOption(TParsedTokenKind last, TFunctionAndCache identity)
 		: base(2, last, identity)
 		{
 
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 	abstract internal class ProductsModule : TFunctionToken
 	{
 		private readonly bool CurveG;
-		protected ProductsModule(bool f, TParsedTokenKind last, AuthorityFake indentity) : base(2, last, indentity)
+		protected ProductsModule(bool f, TParsedTokenKind last, TFunctionAndCache indentity) : base(2, last, indentity)
 		{
             CurveG = f;
         }
@@ -303,7 +303,7 @@ namespace FlexCel.Core
 
 	internal sealed class ComplexItem : ProductsModule
 	{
-		internal ComplexItem(TParsedTokenKind last, AuthorityFake indentity) : base(true, last, indentity)
+		internal ComplexItem(TParsedTokenKind last, TFunctionAndCache indentity) : base(true, last, indentity)
 		{
 
 		}

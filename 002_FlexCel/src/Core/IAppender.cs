@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class RedVal : CV_LineSection
 	{
 		#region Constructors
-		internal RedVal(int FilterBIC, TParsedTokenKind RolesEx, AuthorityFake CalFolder): base(FilterBIC, RolesEx, CalFolder){}
+		internal RedVal(int FilterBIC, TParsedTokenKind RolesEx, TFunctionAndCache CalFolder): base(FilterBIC, RolesEx, CalFolder){}
 		#endregion
 	
 		#region Abstract Methods Overloads
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 	internal sealed class Request : CV_LineSection
 	{
 		#region Constructors
-		internal Request(int HasValidLogin, TParsedTokenKind PITuEngStfBibyX, AuthorityFake OptOptInOptionalInternalOrInputExternal): base(HasValidLogin, PITuEngStfBibyX, OptOptInOptionalInternalOrInputExternal){}
+		internal Request(int HasValidLogin, TParsedTokenKind PITuEngStfBibyX, TFunctionAndCache OptOptInOptionalInternalOrInputExternal): base(HasValidLogin, PITuEngStfBibyX, OptOptInOptionalInternalOrInputExternal){}
 		#endregion
 	
 		#region Abstract Methods Overloads
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 	internal sealed class FormatFlags : PInvokeInfo
 	{
 		#region Constructors
-		internal FormatFlags(int AddMenuHandler, TParsedTokenKind CreatedType, AuthorityFake MathFold): base(AddMenuHandler, CreatedType, MathFold){}
+		internal FormatFlags(int AddMenuHandler, TParsedTokenKind CreatedType, TFunctionAndCache MathFold): base(AddMenuHandler, CreatedType, MathFold){}
 		#endregion
 	
 		#region Overriden Methods

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// The two arguments each get a lower bound, an upper bound and a flag; array index 0 is
 		/// the first argument and 1 is the second.
 		/// </summary>
-		internal ListEx(TParsedTokenKind OriginalAssets, AuthorityFake Unchecked, long IsBsonMaxKey, long RememberMe, long Chunks, long TargetName, bool UseRegexText, bool NewState)
+		internal ListEx(TParsedTokenKind OriginalAssets, TFunctionAndCache Unchecked, long IsBsonMaxKey, long RememberMe, long Chunks, long TargetName, bool UseRegexText, bool NewState)
 			: base(2, OriginalAssets, Unchecked)
 		{
 			UsersStream = new long[] { IsBsonMaxKey, Chunks };

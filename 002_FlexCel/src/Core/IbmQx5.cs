@@ -5,7 +5,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Base setting 0 with the flag on.
 		/// </summary>
-		internal IbmQx5(int Entries, TParsedTokenKind SourceBarValue, AuthorityFake IoTHubDeviceId):
+		internal IbmQx5(int Entries, TParsedTokenKind SourceBarValue, TFunctionAndCache IoTHubDeviceId):
 			base(Entries, SourceBarValue, IoTHubDeviceId, 0, true)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class IconCache : TFunctionToken
     {
-        internal IconCache(TParsedTokenKind FauxHomePath, AuthorityFake IsPreserveSig)
+        internal IconCache(TParsedTokenKind FauxHomePath, TFunctionAndCache IsPreserveSig)
             : base(0, FauxHomePath, IsPreserveSig)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 {
 	internal abstract class IconLoader: TFunctionToken
 	{
-		protected IconLoader(int Region1, TParsedTokenKind NamedbitKind, AuthorityFake ProjectResult): base(Region1, NamedbitKind, ProjectResult)
+		protected IconLoader(int Region1, TParsedTokenKind NamedbitKind, TFunctionAndCache ProjectResult): base(Region1, NamedbitKind, ProjectResult)
 		{
 		}
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
     internal sealed class ThreeSettings : IconLoader
     {
         #region Constructor
-        internal ThreeSettings(int operators, TParsedTokenKind funcType, AuthorityFake onFailure)
+        internal ThreeSettings(int operators, TParsedTokenKind funcType, TFunctionAndCache onFailure)
             : base(operators, funcType, onFailure)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the error code function.
 		/// </summary>
-	internal Checkpoint(TParsedTokenKind travelMode, AuthorityFake contextType): base(travelMode, contextType)
+	internal Checkpoint(TParsedTokenKind travelMode, TFunctionAndCache contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the error check function.
 		/// </summary>
-	internal IsString(TParsedTokenKind travelMode, AuthorityFake contextType): base(travelMode, contextType)
+	internal IsString(TParsedTokenKind travelMode, TFunctionAndCache contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the logical check function.
 		/// </summary>
-	internal ResourcePath(TParsedTokenKind travelMode, AuthorityFake contextType): base(travelMode, contextType)
+	internal ResourcePath(TParsedTokenKind travelMode, TFunctionAndCache contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the number check function.
 		/// </summary>
-	internal Registrations(TParsedTokenKind travelMode, AuthorityFake contextType): base(travelMode, contextType)
+	internal Registrations(TParsedTokenKind travelMode, TFunctionAndCache contextType): base(travelMode, contextType)
 		{
 		}
 		#region Overrides
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the text check function.
 		/// </summary>
-	internal RAMJobStore(TParsedTokenKind travelMode, AuthorityFake contextType): base(travelMode, contextType)
+	internal RAMJobStore(TParsedTokenKind travelMode, TFunctionAndCache contextType): base(travelMode, contextType)
 		{
 		}
 		#region Overrides

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class RefreshToken : PropertyKey
     {
-        internal RefreshToken(int HasEquals, TParsedTokenKind ProfileValues, AuthorityFake CurrentProcess)
+        internal RefreshToken(int HasEquals, TParsedTokenKind ProfileValues, TFunctionAndCache CurrentProcess)
             : base(HasEquals, ProfileValues, CurrentProcess, 0, false, false)
         {
         }
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
     internal sealed class People : PropertyKey
     {
-        internal People(int NonSerialized, TParsedTokenKind MarkMap, AuthorityFake IsCompiling)
+        internal People(int NonSerialized, TParsedTokenKind MarkMap, TFunctionAndCache IsCompiling)
             : base(NonSerialized, MarkMap, IsCompiling, 0, true, false)
         {
         }

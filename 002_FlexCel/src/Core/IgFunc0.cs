@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FooLayout: PropertyKey
 	{
-        internal FooLayout(int UnixEpoch, TParsedTokenKind SystemState, AuthorityFake InnerValidator)
+        internal FooLayout(int UnixEpoch, TParsedTokenKind SystemState, TFunctionAndCache InnerValidator)
 			: base(UnixEpoch, SystemState, InnerValidator, 0, false, false)
 		{
 		}
@@ -22,7 +22,7 @@ namespace FlexCel.Core
 	
 	internal class TwoEndpoint: PropertyKey
 	{
-        internal TwoEndpoint(int Original, TParsedTokenKind CountryRegion, AuthorityFake LengthInMeters)
+        internal TwoEndpoint(int Original, TParsedTokenKind CountryRegion, TFunctionAndCache LengthInMeters)
 			: base(Original, CountryRegion, LengthInMeters, 0, false, false)
 		{
 		}
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class MongoUtils: PropertyKey
 	{
-        internal MongoUtils(int KILOMETERS, TParsedTokenKind UndoStack, AuthorityFake Projector)
+        internal MongoUtils(int KILOMETERS, TParsedTokenKind UndoStack, TFunctionAndCache Projector)
 			: base(KILOMETERS, UndoStack, Projector, 0, true, false)
 		{
 		}

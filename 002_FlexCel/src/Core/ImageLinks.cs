@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// <param name="ANumArgs">Number of arguments of the function.</param>
 		/// <param name="aData">The data to evaluate.</param>
 		/// <param name="ParseInfo">Context for recursive calls.</param>
-		internal ImageLinks(int ANumArgs, TParsedTokenKind aData, AuthorityFake ParseInfo):
+		internal ImageLinks(int ANumArgs, TParsedTokenKind aData, TFunctionAndCache ParseInfo):
 			base(ANumArgs, aData, ParseInfo)
 		{
 		}

@@ -6,7 +6,7 @@ internal sealed class ImageWriter: Article
 {
 
 
-	internal ImageWriter(TParsedTokenKind SomeCoolValue, AuthorityFake ILOffset): base(3, SomeCoolValue, ILOffset)
+	internal ImageWriter(TParsedTokenKind SomeCoolValue, TFunctionAndCache ILOffset): base(3, SomeCoolValue, ILOffset)
 	{
 	}
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
 		#region ImportAction
 
-		internal ImportAction(int UnknownSender, TParsedTokenKind GrandChild, AuthorityFake PInvokeInfo)
+		internal ImportAction(int UnknownSender, TParsedTokenKind GrandChild, TFunctionAndCache PInvokeInfo)
 			: base(UnknownSender, GrandChild, PInvokeInfo)
 		{}
 

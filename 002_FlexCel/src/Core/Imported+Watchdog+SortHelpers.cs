@@ -17,7 +17,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal GetEventPrompt(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
+		internal GetEventPrompt(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal AssocFn(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
+		internal AssocFn(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal HttpBeginSend(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
+		internal HttpBeginSend(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 	internal sealed class BsonInt32: ArrayComparer
 	{
 
-		internal BsonInt32(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
+		internal BsonInt32(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(2, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 	internal abstract class FooBase: ArrayComparer
 	{
 
-		internal FooBase(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal FooBase(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		protected override void OnInlineBranch(ref double[] aArgs)
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 	internal sealed class MainResponses: FooBase
 	{
 
-		internal MainResponses(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal MainResponses(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 	internal sealed class OrderUpdated: ArrayComparer
 	{
 
-		internal OrderUpdated(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
+		internal OrderUpdated(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(2, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 	internal sealed class AwaitStatement: FooBase
 	{
 
-		internal AwaitStatement(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal AwaitStatement(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 	internal sealed class HttpMultipart: FooBase
 	{
 
-		internal HttpMultipart(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HttpMultipart(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -325,7 +325,7 @@ namespace FlexCel.Core
 
 	internal abstract class IntParser: ArrayComparer
 	{
-		internal IntParser(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
+		internal IntParser(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(2, aHelper, aWrapper)	{}
 
 		protected abstract double DecompileAsync(double aValue);
 
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 	internal sealed class IteratorStorey: IntParser
 	{
 
-		internal IteratorStorey(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal IteratorStorey(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override double DecompileAsync(double aValue)
@@ -399,7 +399,7 @@ namespace FlexCel.Core
 	internal sealed class AttrRegRel: IntParser
 	{
 
-		internal AttrRegRel(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal AttrRegRel(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override double DecompileAsync(double aValue)
@@ -424,7 +424,7 @@ namespace FlexCel.Core
 
 	internal sealed class GuyWithService: TEvalState
 	{ 
-		internal GuyWithService(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal GuyWithService(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override bool SendPackage(double aValue)
 		{
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 
 	internal sealed class TenantType: TEvalState
 	{ 
-		internal TenantType(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal TenantType(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override bool SendPackage(double aValue)
 		{
@@ -447,7 +447,7 @@ namespace FlexCel.Core
 	internal sealed class TwoExtension: PowerManagment
 	{
 
-		internal TwoExtension(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal TwoExtension(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
@@ -458,7 +458,7 @@ namespace FlexCel.Core
 	internal sealed class InternalType : PowerManagment
 	{
 
-		internal InternalType(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal InternalType(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 	internal sealed class UpdateSettings : PowerManagment
 	{
 
-		internal UpdateSettings(TParsedTokenKind aHelper, AuthorityFake aWrapper) : base(aHelper, aWrapper)	{}
+		internal UpdateSettings(TParsedTokenKind aHelper, TFunctionAndCache aWrapper) : base(aHelper, aWrapper)	{}
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 	internal class HttpMessage: TFunctionToken
 	{
 
-		internal HttpMessage(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HttpMessage(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
@@ -519,7 +519,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReaderBase : PowerManagment
 	{
-		internal ReaderBase(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal ReaderBase(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
@@ -533,7 +533,7 @@ namespace FlexCel.Core
 	internal sealed class BaseCalendar: ArrayComparer
 	{
 
-		internal BaseCalendar(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
+		internal BaseCalendar(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(2, aHelper, aWrapper)	{}
 
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
@@ -546,7 +546,7 @@ namespace FlexCel.Core
 	internal sealed class MessageChunk : TFunctionToken
 	{
 
-		internal MessageChunk(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
+		internal MessageChunk(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(0, aHelper, aWrapper)	{}
 
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
@@ -566,7 +566,7 @@ namespace FlexCel.Core
 
 		#region Constructors (1) 
 
-		internal UriElement(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
+		internal UriElement(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(0, aHelper, aWrapper)	{}
 
 		#endregion Constructors 
 
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 	internal sealed class PersonRaw: PowerManagment
 	{
 
-		internal PersonRaw(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal PersonRaw(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object MinusKey1(double aValue, bool aFlag)
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class DetailDto: PowerManagment
 	{
 
-		internal DetailDto(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal DetailDto(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object MinusKey1(double aValue, bool aFlag)
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 
 	internal sealed class HashSetList: TFunctionToken
 	{
-		internal HashSetList(int aArgCount, TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HashSetList(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
@@ -645,7 +645,7 @@ namespace FlexCel.Core
 
 	internal abstract class ChainImported : ArrayComparer
 	{
-		protected ChainImported(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
+		protected ChainImported(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(2, aHelper, aWrapper)	{}
 
 
 		protected abstract object WhatNext(long aNumber, long aChosen);
@@ -673,7 +673,7 @@ namespace FlexCel.Core
 	internal sealed class Endpoint: ChainImported
 	{
 
-		internal Endpoint(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal Endpoint(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 	internal sealed class CV_prmode: ChainImported
 	{
 
-		internal CV_prmode(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal CV_prmode(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -742,7 +742,7 @@ namespace FlexCel.Core
 	internal sealed class FixtureData: ChainImported
 	{
 
-		internal FixtureData(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal FixtureData(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 	internal sealed class ActionCall: ChainImported
 	{
 
-		internal ActionCall(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal ActionCall(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -771,7 +771,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1) 
 
-		internal CopyDataStruct(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal CopyDataStruct(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		#endregion Constructors 
 
@@ -880,7 +880,7 @@ namespace FlexCel.Core
 
 	internal sealed class UrlFixture: WCount
 	{
-		internal UrlFixture(TParsedTokenKind aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
+		internal UrlFixture(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override object ParseScript(string aText, bool aFlag)
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Importer:ArrayComparer
 	{
-		internal Importer(TParsedTokenKind DstY, AuthorityFake MutationHasBeenApplied):base(2, DstY, MutationHasBeenApplied){}
+		internal Importer(TParsedTokenKind DstY, TFunctionAndCache MutationHasBeenApplied):base(2, DstY, MutationHasBeenApplied){}
 		
 		/// <summary>
 		/// The arguments are y first, then x. The origin has no angle, so (0,0) gives #DIV/0!.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class InQualifier: TFunctionToken
 	{
-		internal InQualifier( int RequestOptions, TParsedTokenKind RawJson, AuthorityFake IsUnix)
+		internal InQualifier( int RequestOptions, TParsedTokenKind RawJson, TFunctionAndCache IsUnix)
 			: base(RequestOptions, RawJson, IsUnix)
 		{
 		}

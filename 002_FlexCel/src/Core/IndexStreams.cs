@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class IndexStreams: TFunctionToken
 	{
 
-		internal IndexStreams(int IsBinary, TParsedTokenKind FSNormalize, AuthorityFake MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
+		internal IndexStreams(int IsBinary, TParsedTokenKind FSNormalize, TFunctionAndCache MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
 		{
 			
 		}

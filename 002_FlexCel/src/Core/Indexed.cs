@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Indexed: TFunctionToken
 	{
-		internal Indexed(int StartMode, TParsedTokenKind Defaults, AuthorityFake County) :base(StartMode, Defaults, County)
+		internal Indexed(int StartMode, TParsedTokenKind Defaults, TFunctionAndCache County) :base(StartMode, Defaults, County)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class IndexedNode: NamespaceEntry
 	{
-		internal IndexedNode(TParsedTokenKind identity, AuthorityFake context):
+		internal IndexedNode(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// Index 0 holds the first argument's limits and index 1 the second's. The three arrays
 		/// must stay aligned by index.
 		/// </summary>
-		internal IndexerSpec(TParsedTokenKind ArgExpr, AuthorityFake WriteRole, long CurrentPage, long CurrentLocale, long DefaultWidth, long IsAuthorized, bool ProxyType, bool CurrentContent):base(2, ArgExpr, WriteRole)
+		internal IndexerSpec(TParsedTokenKind ArgExpr, TFunctionAndCache WriteRole, long CurrentPage, long CurrentLocale, long DefaultWidth, long IsAuthorized, bool ProxyType, bool CurrentContent):base(2, ArgExpr, WriteRole)
 		{
 			Unnecessary = new long[2] {CurrentPage, DefaultWidth};
 			CopyAborted = new long[2] {CurrentLocale, IsAuthorized};

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		/// Spreadsheet function with a fixed argument order: periods, then a value read as a
 		/// number, then one payment range or list.
 		/// </summary>
-		internal MethodSpec(int IsExecuting, TParsedTokenKind ArrowToken, AuthorityFake IsoDateLocal)
+		internal MethodSpec(int IsExecuting, TParsedTokenKind ArrowToken, TFunctionAndCache IsoDateLocal)
 			: base(IsExecuting, ArrowToken, IsoDateLocal)
 		{
 		}
@@ -82,7 +82,7 @@ namespace FlexCel.Core
         /// Number-of-periods function, the count of payments needed to move a present value to a
         /// future value at a fixed rate.
         /// </summary>
-        internal Commands(int OpenRecent, TParsedTokenKind UseInlinePath, AuthorityFake ExpandedIcon)
+        internal Commands(int OpenRecent, TParsedTokenKind UseInlinePath, TFunctionAndCache ExpandedIcon)
             : base(OpenRecent, UseInlinePath, ExpandedIcon)
         {
         }
@@ -138,7 +138,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Periodic-payment function. It fails with #DIV/0! when the number of periods is zero.
         /// </summary>
-        internal FooInputModel(int KbQuestion, TParsedTokenKind WithHeader, AuthorityFake ContextFactory)
+        internal FooInputModel(int KbQuestion, TParsedTokenKind WithHeader, TFunctionAndCache ContextFactory)
             : base(KbQuestion, WithHeader, ContextFactory)
         {
         }
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         /// Interest part of one payment. The arguments are read with the flag set to true, unlike
         /// the plain payment function.
         /// </summary>
-        internal ReifyParser(int EndExpression, TParsedTokenKind AsBsonMaxKey, AuthorityFake IsNotNull)
+        internal ReifyParser(int EndExpression, TParsedTokenKind AsBsonMaxKey, TFunctionAndCache IsNotNull)
             : base(EndExpression, AsBsonMaxKey, IsNotNull)
         {
         }
@@ -225,7 +225,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Principal part of one payment, found as the whole payment minus its interest part.
         /// </summary>
-        internal UnicodeString(int StartsLine, TParsedTokenKind BindByName, AuthorityFake CommandNames)
+        internal UnicodeString(int StartsLine, TParsedTokenKind BindByName, TFunctionAndCache CommandNames)
             : base(StartsLine, BindByName, CommandNames)
         {
         }

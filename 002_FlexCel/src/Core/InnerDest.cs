@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
 		#region InnerDest
 
-		internal InnerDest(int Expando, TParsedTokenKind DigitsValue, AuthorityFake Visibility)
+		internal InnerDest(int Expando, TParsedTokenKind DigitsValue, TFunctionAndCache Visibility)
 			: base(Expando, DigitsValue, Visibility)
 		{}
 

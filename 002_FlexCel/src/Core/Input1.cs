@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Input1: HtmlParser
     {
-        internal Input1(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal Input1(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         internal override object AddSubscriber(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
         {

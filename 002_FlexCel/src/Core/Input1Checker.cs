@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Input1Checker: PowerManagment
     {
-        internal Input1Checker(TParsedTokenKind NoCallback, AuthorityFake ResizeWithGrip)
+        internal Input1Checker(TParsedTokenKind NoCallback, TFunctionAndCache ResizeWithGrip)
             : base(NoCallback, ResizeWithGrip)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class InputTypeIs : TFunctionToken
     {
-        internal InputTypeIs(int Document, TParsedTokenKind IsDistinct, AuthorityFake Options) : base(Document, IsDistinct, Options) {}
+        internal InputTypeIs(int Document, TParsedTokenKind IsDistinct, TFunctionAndCache Options) : base(Document, IsDistinct, Options) {}
         internal override object AddSubscriber(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, TRangeAggregator BookName, TEvalState AddAccessor, TEvaluationId GuidValue)
         {
             return GetCommandFor(MethodDefSig, MovementType, BookName, AddAccessor, GuidValue, false);

@@ -22,7 +22,7 @@ namespace FlexCel.Core
         internal long[] SourceUrl;
         internal bool[] OldNode;
 
-        internal InsertFlags(TParsedTokenKind TimeLocked, AuthorityFake WatermarkText, long TypeMaps, long FinishTask, long DeletedCount, long Queues, bool MD5Checksum, bool BindableWidth)
+        internal InsertFlags(TParsedTokenKind TimeLocked, TFunctionAndCache WatermarkText, long TypeMaps, long FinishTask, long DeletedCount, long Queues, bool MD5Checksum, bool BindableWidth)
             : base(2, TimeLocked, WatermarkText)
         {
             SourceUrl = new long[] { TypeMaps, DeletedCount };

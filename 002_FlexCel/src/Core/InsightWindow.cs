@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class InsightWindow: LineManager
 	{
-		internal InsightWindow(TParsedTokenKind node, AuthorityFake function): base(node, function) { }
+		internal InsightWindow(TParsedTokenKind node, TFunctionAndCache function): base(node, function) { }
 
 		/// <summary>
 		/// Date text gives its whole-day serial value and drops any time part.

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal sealed class Int32Enum : NewsSkill
 	{
 		#region Constructors
-		internal Int32Enum(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
+		internal Int32Enum(int lastIdx, TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(lastIdx, typeIndices, s, 1, false, false)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal class IsEvent: CV_cookietype
 	{
 
-		internal IsEvent(int SentimentScore, TParsedTokenKind EmitCount, AuthorityFake ValueTwo)
+		internal IsEvent(int SentimentScore, TParsedTokenKind EmitCount, TFunctionAndCache ValueTwo)
 			: base(SentimentScore, EmitCount, ValueTwo, 0, false, true)
 		{}
 

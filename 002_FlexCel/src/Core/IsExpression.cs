@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class IsExpression : TFunctionToken
 	{
-		internal IsExpression(int ListTypeIds, TParsedTokenKind UpdatedTime, AuthorityFake FaqBlank):
+		internal IsExpression(int ListTypeIds, TParsedTokenKind UpdatedTime, TFunctionAndCache FaqBlank):
 			base(ListTypeIds, UpdatedTime, FaqBlank)
 		{
 		}

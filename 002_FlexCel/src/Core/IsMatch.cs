@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class IsMatch : PowerManagment
 	{
-		internal IsMatch(TParsedTokenKind aNonSerialized, AuthorityFake aDispatcher): base(aNonSerialized, aDispatcher){}
+		internal IsMatch(TParsedTokenKind aNonSerialized, TFunctionAndCache aDispatcher): base(aNonSerialized, aDispatcher){}
 
 		protected override object MinusKey1(double ContainerPort, bool Option)
 		{

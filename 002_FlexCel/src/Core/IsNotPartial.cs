@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class IsNotPartial : ThreadIDHelper
     {
-        internal IsNotPartial(int LocalInfo, TParsedTokenKind IndexBounds, AuthorityFake Delete)
+        internal IsNotPartial(int LocalInfo, TParsedTokenKind IndexBounds, TFunctionAndCache Delete)
             : base(LocalInfo, IndexBounds, Delete)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class IsNumber:SomeViewModel
 	{
-        internal IsNumber(TParsedTokenKind NewToken, AuthorityFake BytesCopied)
+        internal IsNumber(TParsedTokenKind NewToken, TFunctionAndCache BytesCopied)
             : base(true, NewToken, BytesCopied)
 		{
 		}

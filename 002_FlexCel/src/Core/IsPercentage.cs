@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class IsPercentage : DisplayHelper
     {
-        internal IsPercentage(TParsedTokenKind kind, AuthorityFake file)
+        internal IsPercentage(TParsedTokenKind kind, TFunctionAndCache file)
             : base(4, kind, file)
         {
         }

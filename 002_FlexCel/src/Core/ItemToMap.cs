@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ItemToMap : PropertyKey
     {
-        internal ItemToMap(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal ItemToMap(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ItemsSample : TFunctionToken
     {
-        internal ItemsSample(int Quoting, TParsedTokenKind UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
+        internal ItemsSample(int Quoting, TParsedTokenKind UnsavedValue, TFunctionAndCache ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
         internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
             TEvalState HeaderView, TEvaluationId Guilty)

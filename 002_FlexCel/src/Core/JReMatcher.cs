@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class JReMatcher : StringExpr
     {
-        internal JReMatcher(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal JReMatcher(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class JSONHelper: IntConstant
 	{
-        internal JSONHelper(TParsedTokenKind MaxBatchSize, AuthorityFake RootClass): base(MaxBatchSize, RootClass){}
+        internal JSONHelper(TParsedTokenKind MaxBatchSize, TFunctionAndCache RootClass): base(MaxBatchSize, RootClass){}
 
         protected override object CheckField(double HasBeenStopped, bool QueryOperators)
         {

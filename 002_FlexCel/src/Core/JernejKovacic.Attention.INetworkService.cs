@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class CompileLess : CStringId
 	{
-		internal CompileLess(TParsedTokenKind ForwardMessage, AuthorityFake OnErrorHook)
+		internal CompileLess(TParsedTokenKind ForwardMessage, TFunctionAndCache OnErrorHook)
 		:base(ForwardMessage, OnErrorHook)
 		{}
 		/// <summary>

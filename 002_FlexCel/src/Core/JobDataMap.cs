@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
     internal sealed class JobDataMap : TFunctionToken
     {
-        internal JobDataMap(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
+        internal JobDataMap(TParsedTokenKind args, TFunctionAndCache function): base(2, args, function)
         {	
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class JobStoreCMT: TFunctionToken
 	{
-		internal JobStoreCMT(int Usings, TParsedTokenKind PaintBrushes, AuthorityFake Keyboard)
+		internal JobStoreCMT(int Usings, TParsedTokenKind PaintBrushes, TFunctionAndCache Keyboard)
 			: base (Usings, PaintBrushes, Keyboard)
 		{
 		}

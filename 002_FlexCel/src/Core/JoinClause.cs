@@ -5,7 +5,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both arguments use the same 0 to 2^48 - 1 range.
 		/// </summary>
-		internal JoinClause(TParsedTokenKind VisibleFlag,AuthorityFake SubClassMaps):base(VisibleFlag, SubClassMaps, 0, ListEx.ReadBatchSize, 0, ListEx.ReadBatchSize, false, false)
+		internal JoinClause(TParsedTokenKind VisibleFlag,TFunctionAndCache SubClassMaps):base(VisibleFlag, SubClassMaps, 0, ListEx.ReadBatchSize, 0, ListEx.ReadBatchSize, false, false)
 		{}
 		protected override object GetLine(long MediaBlocks, long ForeachToken)
 		{

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
 	internal sealed class DocFileBuilder : WebRole
 	{
-		internal DocFileBuilder(int validated_output, TParsedTokenKind json_decode, AuthorityFake m_value)
+		internal DocFileBuilder(int validated_output, TParsedTokenKind json_decode, TFunctionAndCache m_value)
 			: base(validated_output, json_decode, m_value)
 		{
 		}
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
 	internal sealed class ArrayQuantity : WebRole
 	{
-		internal ArrayQuantity(int index2, TParsedTokenKind self, AuthorityFake dbcResults)
+		internal ArrayQuantity(int index2, TParsedTokenKind self, TFunctionAndCache dbcResults)
 			: base(index2, self, dbcResults)
 		{
 		}
@@ -83,7 +83,7 @@ namespace FlexCel.Core
 
 	internal sealed  class NancyViewData : WebRole
 	{
-		internal NancyViewData(int newSelection, TParsedTokenKind segments, AuthorityFake displayText)
+		internal NancyViewData(int newSelection, TParsedTokenKind segments, TFunctionAndCache displayText)
 			: base(newSelection, segments, displayText)
 		{
 		}
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private readonly int StatePressed;
 
-		internal CFLAGSYM_FLAGS(int oampol, TParsedTokenKind f_utexture, AuthorityFake buildableChain, int value)
+		internal CFLAGSYM_FLAGS(int oampol, TParsedTokenKind f_utexture, TFunctionAndCache buildableChain, int value)
 			: base(oampol, f_utexture, buildableChain)
 		{
 			StatePressed = value;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	{
 		internal bool ReturnValues;
 		internal bool StatsLock;
-		internal JsonContract(TParsedTokenKind BTreeLocations, AuthorityFake ErrorException, bool WithTheSubject, bool StorageSize): base(2, BTreeLocations, ErrorException)
+		internal JsonContract(TParsedTokenKind BTreeLocations, TFunctionAndCache ErrorException, bool WithTheSubject, bool StorageSize): base(2, BTreeLocations, ErrorException)
 		{
 			ReturnValues = WithTheSubject;
 			StatsLock = StorageSize;

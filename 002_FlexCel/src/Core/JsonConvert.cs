@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class JsonConvert : TFunctionToken
     {
-        internal JsonConvert(int NavigateBack, TParsedTokenKind CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
+        internal JsonConvert(int NavigateBack, TParsedTokenKind CheckSum, TFunctionAndCache AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
         internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, TRangeAggregator Visibility, 
             TEvalState CreateDirs, TEvaluationId MTA2STA)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class JsonReader: TableType
 	{
-        internal JsonReader(int RecordTotal, TParsedTokenKind CustomerPath, AuthorityFake ClearSetting) : base(RecordTotal, CustomerPath, ClearSetting) { }
+        internal JsonReader(int RecordTotal, TParsedTokenKind CustomerPath, TFunctionAndCache ClearSetting) : base(RecordTotal, CustomerPath, ClearSetting) { }
 
 		protected override void ClearRules(double Value, bool CustomNs, ref SettingAmount Product)
 		{
@@ -36,7 +36,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class LiftedOperator : TableType
 	{
-        internal LiftedOperator(int AdjustCreateWidth, TParsedTokenKind ContextKeywordMatch, AuthorityFake GetException) : base(AdjustCreateWidth, ContextKeywordMatch, GetException) { }
+        internal LiftedOperator(int AdjustCreateWidth, TParsedTokenKind ContextKeywordMatch, TFunctionAndCache GetException) : base(AdjustCreateWidth, ContextKeywordMatch, GetException) { }
 
 
 		protected override void ClearRules(double ItemList, bool LogMessages, ref SettingAmount Point)
@@ -68,7 +68,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TraceModule : TableType
 	{
-		internal TraceModule(TParsedTokenKind Rectangle2, AuthorityFake HasColor):base(2, Rectangle2, HasColor) {}
+		internal TraceModule(TParsedTokenKind Rectangle2, TFunctionAndCache HasColor):base(2, Rectangle2, HasColor) {}
 
 		protected override void ClearRules(double Char, bool FrontSlash, ref SettingAmount MatchDescription)
 		{
@@ -98,7 +98,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class CaseStatement : BsonInfo
 	{
-        internal CaseStatement(int TableEscape, TParsedTokenKind ADouble105, AuthorityFake DataSettings) : base(TableEscape, ADouble105, DataSettings, 1) { }
+        internal CaseStatement(int TableEscape, TParsedTokenKind ADouble105, TFunctionAndCache DataSettings) : base(TableEscape, ADouble105, DataSettings, 1) { }
 		
 		protected override void ClearRules(double PublishTime, bool FocusParameters, ref SettingAmount CmdsActions)
 		{
@@ -123,7 +123,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class Assumes : BsonInfo
 	{
-        internal Assumes(int SeriousUrl, TParsedTokenKind VideoAmbient, AuthorityFake BannerRepeat) : base(SeriousUrl, VideoAmbient, BannerRepeat, 1) { }
+        internal Assumes(int SeriousUrl, TParsedTokenKind VideoAmbient, TFunctionAndCache BannerRepeat) : base(SeriousUrl, VideoAmbient, BannerRepeat, 1) { }
 
 		protected override void ClearRules(double MaxRow6, bool ManualValue5, ref SettingAmount OriginColumn3)
 		{
@@ -150,7 +150,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class SassCompiler : BsonInfo
 	{
-        internal SassCompiler(int LinksTriplet, TParsedTokenKind FieldTemp, AuthorityFake DateTempList) : base(LinksTriplet, FieldTemp, DateTempList, 0) { }
+        internal SassCompiler(int LinksTriplet, TParsedTokenKind FieldTemp, TFunctionAndCache DateTempList) : base(LinksTriplet, FieldTemp, DateTempList, 0) { }
 
 		protected override void ClearRules(double FrameLayout, bool DefaultClasses, ref SettingAmount ImageVertical)
 		{
@@ -179,7 +179,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class DisposableLazy : BsonInfo
 	{
-        internal DisposableLazy(int Grandson, TParsedTokenKind ProjectId, AuthorityFake CharSpaceBit) : base(Grandson, ProjectId, CharSpaceBit, 1) { }
+        internal DisposableLazy(int Grandson, TParsedTokenKind ProjectId, TFunctionAndCache CharSpaceBit) : base(Grandson, ProjectId, CharSpaceBit, 1) { }
 
 		protected override void ClearRules(double MenuWin, bool SoundExpires, ref SettingAmount HrTims)
 		{
@@ -211,7 +211,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class NestedEnum : BsonInfo
 	{
-        internal NestedEnum(int OtherForm, TParsedTokenKind NewIndexedColNames, AuthorityFake QuoteFile) : base(OtherForm, NewIndexedColNames, QuoteFile, 1) { }
+        internal NestedEnum(int OtherForm, TParsedTokenKind NewIndexedColNames, TFunctionAndCache QuoteFile) : base(OtherForm, NewIndexedColNames, QuoteFile, 1) { }
 
 		protected override void ClearRules(double OverrideDivs, bool ServerInstance, ref SettingAmount Buf)
 		{
@@ -241,7 +241,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CV_prop : TFunctionToken
 	{
-        internal CV_prop(int DefaultTime, TParsedTokenKind GroupName, AuthorityFake ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
+        internal CV_prop(int DefaultTime, TParsedTokenKind GroupName, TFunctionAndCache ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
 
         internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, TRangeAggregator SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
 		{

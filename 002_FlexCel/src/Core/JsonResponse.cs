@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class JsonResponse : TFunctionToken
     {
-        internal JsonResponse(int InterfaceType, TParsedTokenKind MainBundlePath, AuthorityFake Values3) : base(InterfaceType, MainBundlePath, Values3) { }
+        internal JsonResponse(int InterfaceType, TParsedTokenKind MainBundlePath, TFunctionAndCache Values3) : base(InterfaceType, MainBundlePath, Values3) { }
 
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class JsonScanner: TFunctionToken
 	{
 
-		internal JsonScanner(int IsNullableType, TParsedTokenKind ManagedType, AuthorityFake InstanceType): base(IsNullableType, ManagedType, InstanceType)
+		internal JsonScanner(int IsNullableType, TParsedTokenKind ManagedType, TFunctionAndCache InstanceType): base(IsNullableType, ManagedType, InstanceType)
 		{
 			
 		}

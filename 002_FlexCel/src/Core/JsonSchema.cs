@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class JsonSchema: TFunctionToken
     {
         private readonly bool OpAssociations;
-        internal JsonSchema(int OnceOnly, TParsedTokenKind TargetIdentity, AuthorityFake ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)
+        internal JsonSchema(int OnceOnly, TParsedTokenKind TargetIdentity, TFunctionAndCache ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)
         {
             OpAssociations = DeleteAllTasks;
         }

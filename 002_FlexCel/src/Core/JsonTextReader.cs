@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal abstract class JsonTextReader : TFunctionToken
 	{
 		#region Constructors
-		internal JsonTextReader(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
+		internal JsonTextReader(int lastIdx, TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// When the descriptor has a cache, this instance is registered under its function id,
 		/// context and argument count, so that later context changes can reuse it.
 		/// </summary>
-		protected ATransientSet(int Concierge, TParsedTokenKind LastWarning, AuthorityFake BtmRightPoint)
+		protected ATransientSet(int Concierge, TParsedTokenKind LastWarning, TFunctionAndCache BtmRightPoint)
 			: base(Concierge)
 		{
 			JobsToDelete = LastWarning;
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 	{
 
 		#region Constructors
-		protected CallStackItem(TParsedTokenKind Address1, AuthorityFake ErrorUri)
+		protected CallStackItem(TParsedTokenKind Address1, TFunctionAndCache ErrorUri)
 			: base(1, Address1, ErrorUri){}
 		#endregion
 		#region Compilation
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 	abstract class Interactivity: ATransientSet
 	{
 		#region Constructors
-		protected Interactivity(int CreatedDate, TParsedTokenKind TypeElements, AuthorityFake Provenance): base(CreatedDate, TypeElements, Provenance){}
+		protected Interactivity(int CreatedDate, TParsedTokenKind TypeElements, TFunctionAndCache Provenance): base(CreatedDate, TypeElements, Provenance){}
 		#endregion
 		#region Compilation
 		/// <summary>
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 	sealed class QueryBinder: ATransientSet
 	{
 		#region Constructors
-		internal QueryBinder(int MaximumSize, TParsedTokenKind LastExpr, AuthorityFake ValueOne): base(MaximumSize, LastExpr, ValueOne)
+		internal QueryBinder(int MaximumSize, TParsedTokenKind LastExpr, TFunctionAndCache ValueOne): base(MaximumSize, LastExpr, ValueOne)
 		{
 		}
 		#endregion
@@ -365,7 +365,7 @@ namespace FlexCel.Core
     #region HttpEndSend
     class HttpEndSend: JobStoreCMT
     {
-        internal HttpEndSend(int DefaultKey, TParsedTokenKind TheBool2, AuthorityFake RChevron): base(DefaultKey,
+        internal HttpEndSend(int DefaultKey, TParsedTokenKind TheBool2, TFunctionAndCache RChevron): base(DefaultKey,
               TheBool2, RChevron, 0, false, true) { }
 
         internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, TRangeAggregator RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
@@ -385,7 +385,7 @@ namespace FlexCel.Core
     sealed class GoogleGraph: JobStoreCMT
 	{
        
-        internal GoogleGraph(int ExtraMembers, TParsedTokenKind UrlOverride, AuthorityFake RefundAmount):base(ExtraMembers,
+        internal GoogleGraph(int ExtraMembers, TParsedTokenKind UrlOverride, TFunctionAndCache RefundAmount):base(ExtraMembers,
              UrlOverride, RefundAmount, 0, true, false) { }
 
 		internal override void LoadWordList(double RequestCount, ref double Successor, bool InputHint, TRangeAggregator IndentLevel)
@@ -407,7 +407,7 @@ namespace FlexCel.Core
     #region CloudPageBlob
     sealed class CloudPageBlob: JobStoreCMT
     {
-        internal CloudPageBlob(int TokenValue, TParsedTokenKind ImageFileName, AuthorityFake NumberOfYields): base(TokenValue, 
+        internal CloudPageBlob(int TokenValue, TParsedTokenKind ImageFileName, TFunctionAndCache NumberOfYields): base(TokenValue, 
           ImageFileName,NumberOfYields, 0, false, false) {}
 
         internal override void LoadWordList(double MaxLength, ref double ConstantValue, bool StreamRevision, TRangeAggregator Street)
@@ -428,7 +428,7 @@ namespace FlexCel.Core
     abstract class SearchSym: MvcApplication
     {
         #region Constructors
-        internal SearchSym(int IsAssembly, TParsedTokenKind TryToken, AuthorityFake AssignToken): base(IsAssembly, TryToken, AssignToken) {}
+        internal SearchSym(int IsAssembly, TParsedTokenKind TryToken, TFunctionAndCache AssignToken): base(IsAssembly, TryToken, AssignToken) {}
         #endregion
         #region Compilation
 
@@ -710,7 +710,7 @@ namespace FlexCel.Core
     #region SessionFixture
     class SessionFixture: SearchSym
 	{
-		internal SessionFixture(int CacheFilename, TParsedTokenKind CallbackUrl, AuthorityFake CONFUSED): base(CacheFilename, CallbackUrl, CONFUSED){}
+		internal SessionFixture(int CacheFilename, TParsedTokenKind CallbackUrl, TFunctionAndCache CONFUSED): base(CacheFilename, CallbackUrl, CONFUSED){}
 
         /// <summary>
         /// Only numeric cells add to the sum. Text and booleans that match are ignored.
@@ -735,7 +735,7 @@ namespace FlexCel.Core
 	#region OddballService
 	class OddballService: SearchSym
 	{
-		internal OddballService(int FirstOne, TParsedTokenKind BaseAddress, AuthorityFake Unique): base(FirstOne, BaseAddress, Unique){}
+		internal OddballService(int FirstOne, TParsedTokenKind BaseAddress, TFunctionAndCache Unique): base(FirstOne, BaseAddress, Unique){}
 
         protected override void CompileResults(double QueueCount, bool Updateable, ref SettingAmount IsOverride)
 		{
@@ -764,7 +764,7 @@ namespace FlexCel.Core
 
     class IntIComparer : SearchSym
     {
-        internal IntIComparer(TParsedTokenKind ViewCache, AuthorityFake SelectionLayer) : base(2, ViewCache, SelectionLayer) { }
+        internal IntIComparer(TParsedTokenKind ViewCache, TFunctionAndCache SelectionLayer) : base(2, ViewCache, SelectionLayer) { }
 
         protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref SettingAmount IsBsonArray)
         {

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Kernel32: NullSimpleType
 	{
-		internal Kernel32(TParsedTokenKind CharValue, AuthorityFake ScanAndOrder): base(CharValue, ScanAndOrder) {}
+		internal Kernel32(TParsedTokenKind CharValue, TFunctionAndCache ScanAndOrder): base(CharValue, ScanAndOrder) {}
 
         protected override object RightsFor(string WatermarkColor, bool MinimumLength)
         {

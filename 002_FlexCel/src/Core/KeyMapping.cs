@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class KeyMapping: TFunctionToken
 	{		
-		internal KeyMapping(TParsedTokenKind Priority, AuthorityFake EmptyGuid)
+		internal KeyMapping(TParsedTokenKind Priority, TFunctionAndCache EmptyGuid)
 			: base(0, Priority, EmptyGuid)
 		{
 		}

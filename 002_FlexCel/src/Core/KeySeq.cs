@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class KeySeq : UserEx
     {
-        internal KeySeq(int UpdateUrl, TParsedTokenKind IsBsonNull, AuthorityFake ShowMinimized) : base(UpdateUrl, IsBsonNull, ShowMinimized)
+        internal KeySeq(int UpdateUrl, TParsedTokenKind IsBsonNull, TFunctionAndCache ShowMinimized) : base(UpdateUrl, IsBsonNull, ShowMinimized)
         {
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class LatLng : MvxViewModel
 {
-    internal LatLng(TParsedTokenKind scm, AuthorityFake authServer)
+    internal LatLng(TParsedTokenKind scm, TFunctionAndCache authServer)
         : base(2, scm, authServer, true)
     {
     }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LayoutParser : TFunctionToken
     {
-        internal LayoutParser(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
+        internal LayoutParser(int realArgCount, TParsedTokenKind args, TFunctionAndCache function): base(realArgCount, args, function)
         {	
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
 	internal abstract class LdTokenPattern:  TFunctionToken
 	{
-		internal LdTokenPattern(TParsedTokenKind TraceLevel, AuthorityFake ScanCount): base(6, TraceLevel, ScanCount)
+		internal LdTokenPattern(TParsedTokenKind TraceLevel, TFunctionAndCache ScanCount): base(6, TraceLevel, ScanCount)
 		{
 			
 		}

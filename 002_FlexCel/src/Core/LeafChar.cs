@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class LeafChar : NoiseData
   {
-    internal LeafChar(TParsedTokenKind DefaultVisible, AuthorityFake StartPosition)
+    internal LeafChar(TParsedTokenKind DefaultVisible, TFunctionAndCache StartPosition)
       : base(DefaultVisible, StartPosition)
     {
     }

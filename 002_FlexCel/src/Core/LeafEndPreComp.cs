@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafEndPreComp: TFunctionToken
 	{
-		internal LeafEndPreComp(TParsedTokenKind CanSeek, AuthorityFake ExceptionType)
+		internal LeafEndPreComp(TParsedTokenKind CanSeek, TFunctionAndCache ExceptionType)
 			: base (1, CanSeek, ExceptionType)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafEnum: Article
 	{
-		internal LeafEnum(TParsedTokenKind Member3, AuthorityFake BodyHandler): base(3, Member3, BodyHandler){}
+		internal LeafEnum(TParsedTokenKind Member3, TFunctionAndCache BodyHandler): base(3, Member3, BodyHandler){}
 
 
 		internal override object AddSubscriber(TParsedTokenList FormKey, TFormulaCellContext NestedStruct, TRangeAggregator LogToConsole, TEvalState Delete, TEvaluationId NullObject)

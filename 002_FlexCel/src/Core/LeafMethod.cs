@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LeafMethod: NamespaceEntry
 	{
-		internal LeafMethod(TParsedTokenKind identity, AuthorityFake context):
+		internal LeafMethod(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

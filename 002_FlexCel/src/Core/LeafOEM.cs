@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class LeafOEM : AnnualCalendar
     {
         #region Constructors
-        internal LeafOEM(TParsedTokenKind funcType, AuthorityFake onFailure):base(4, funcType, onFailure)
+        internal LeafOEM(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(4, funcType, onFailure)
 		{
 		}
 		#endregion

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafOneMethod: TFunctionToken
 	{
-		internal LeafOneMethod(TParsedTokenKind HasLeading,  AuthorityFake HasClientConf):base(1, HasLeading, HasClientConf){}
+		internal LeafOneMethod(TParsedTokenKind HasLeading,  TFunctionAndCache HasClientConf):base(1, HasLeading, HasClientConf){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList Windows10, TFormulaCellContext Windows11, TRangeAggregator Linux, TEvalState Mac, TEvaluationId Js)

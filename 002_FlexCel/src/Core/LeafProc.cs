@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		readonly bool PersistLogs;
 
-	    protected LeafProc(bool IsBsonMaxKey, TParsedTokenKind DateTimeUtc, AuthorityFake Remote)
+	    protected LeafProc(bool IsBsonMaxKey, TParsedTokenKind DateTimeUtc, TFunctionAndCache Remote)
 			: base(2, DateTimeUtc, Remote)
 		{
 			PersistLogs = IsBsonMaxKey;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 {
     internal class LeafQuad : TFunctionToken
     {
-        internal LeafQuad(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal LeafQuad(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
         }

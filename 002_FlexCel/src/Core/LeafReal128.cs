@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafReal128: LambdaMethod
 	{
-		internal LeafReal128(TParsedTokenKind IsConstructor, AuthorityFake NestedSource)
+		internal LeafReal128(TParsedTokenKind IsConstructor, TFunctionAndCache NestedSource)
 			: base(3, IsConstructor, NestedSource)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafReal32 : UrlHelper
     {
-        internal LeafReal32(TParsedTokenKind MaxForwards, AuthorityFake AskForLocation)
+        internal LeafReal32(TParsedTokenKind MaxForwards, TFunctionAndCache AskForLocation)
             : base(2, MaxForwards, AskForLocation)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class LeafShort : HookProc
     {
-        internal LeafShort(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal LeafShort(int argCount, TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(argCount, funcDef, tokenClass)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class LeafSkip : CStringId
     {
-        internal LeafSkip(TParsedTokenKind r, AuthorityFake emails)
+        internal LeafSkip(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

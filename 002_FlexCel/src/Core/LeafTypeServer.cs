@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal LeafTypeServer(int hashMethod, TParsedTokenKind distribution, AuthorityFake methodNotSupported)
+        internal LeafTypeServer(int hashMethod, TParsedTokenKind distribution, TFunctionAndCache methodNotSupported)
             : base(hashMethod, distribution, methodNotSupported, 0, true, false)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafUnion : PropertyKey
     {
-        internal LeafUnion(int IsBuffering, TParsedTokenKind UtcIssued, AuthorityFake ChannelName)
+        internal LeafUnion(int IsBuffering, TParsedTokenKind UtcIssued, TFunctionAndCache ChannelName)
             : base(IsBuffering, UtcIssued, ChannelName, 0, false, false)
         {
         }

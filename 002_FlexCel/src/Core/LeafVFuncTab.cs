@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class LeafVFuncTab : TFunctionToken
   {
-    internal LeafVFuncTab(int RollbackCalled, TParsedTokenKind HasEquals, AuthorityFake JoinIdentifier)
+    internal LeafVFuncTab(int RollbackCalled, TParsedTokenKind HasEquals, TFunctionAndCache JoinIdentifier)
       : base(RollbackCalled, HasEquals, JoinIdentifier)
     {
     }

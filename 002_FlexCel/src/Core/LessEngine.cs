@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		private readonly bool NestedClass;
 
-		internal LessEngine(int Configurates, TParsedTokenKind LifetimeEvent, AuthorityFake AddedItems, bool JobFiles): base(Configurates, LifetimeEvent, AddedItems)
+		internal LessEngine(int Configurates, TParsedTokenKind LifetimeEvent, TFunctionAndCache AddedItems, bool JobFiles): base(Configurates, LifetimeEvent, AddedItems)
 		{
 			NestedClass = JobFiles;
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class LetFnExpr : TFunctionToken
     {
-        internal LetFnExpr(int DigitsValue, TParsedTokenKind LoggingRules, AuthorityFake GotoToken)
+        internal LetFnExpr(int DigitsValue, TParsedTokenKind LoggingRules, TFunctionAndCache GotoToken)
             : base(DigitsValue, LoggingRules, GotoToken)
         {
         }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			private const string EtText = "เอ็ด";
 			private const string YiText = "ยี่";
 
-		internal LiHSimulation(TParsedTokenKind aMessaging, AuthorityFake aSearchMode):base(aMessaging, aSearchMode) {}
+		internal LiHSimulation(TParsedTokenKind aMessaging, TFunctionAndCache aSearchMode):base(aMessaging, aSearchMode) {}
 
 		protected override object MinusKey1(double Name, bool Channels)
 		{

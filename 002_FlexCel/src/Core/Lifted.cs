@@ -14,7 +14,7 @@ namespace FlexCel.Core
 {
     internal sealed class Lifted: TFunctionToken
     {
-        internal Lifted(int CellEditor, TParsedTokenKind AddComments, AuthorityFake IfToken)
+        internal Lifted(int CellEditor, TParsedTokenKind AddComments, TFunctionAndCache IfToken)
             :base (CellEditor, AddComments, IfToken)
         {
         }

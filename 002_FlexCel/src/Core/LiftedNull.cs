@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LiftedNull: TFunctionToken
     {
-        internal LiftedNull(int IsFullTrust, TParsedTokenKind UpdateMD5, AuthorityFake Arbiters): base(IsFullTrust, UpdateMD5, Arbiters)
+        internal LiftedNull(int IsFullTrust, TParsedTokenKind UpdateMD5, TFunctionAndCache Arbiters): base(IsFullTrust, UpdateMD5, Arbiters)
         {
         }
 

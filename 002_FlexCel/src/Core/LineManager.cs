@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal abstract class LineManager : TFunctionToken 
 	{
 		#region Constructors
-		protected LineManager(TParsedTokenKind MaximumValue, AuthorityFake OldReference) : base(1, MaximumValue, OldReference) {}
+		protected LineManager(TParsedTokenKind MaximumValue, TFunctionAndCache OldReference) : base(1, MaximumValue, OldReference) {}
 		protected abstract object Substitute14(string SqlServer, bool SelectNone);
 		#endregion 
 

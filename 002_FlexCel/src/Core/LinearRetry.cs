@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the square root of the single numeric argument.
 		/// </summary>
-		internal LinearRetry(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal LinearRetry(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class LinkedResource: Article
     {
-        internal LinkedResource(TParsedTokenKind FontFamily, AuthorityFake FontColor): base(3, FontFamily, FontColor)
+        internal LinkedResource(TParsedTokenKind FontFamily, TFunctionAndCache FontColor): base(3, FontFamily, FontColor)
         {
         }
 

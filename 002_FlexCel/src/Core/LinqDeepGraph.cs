@@ -3,7 +3,7 @@ namespace FlexCel.Core;
 
 internal sealed class LinqDeepGraph : TFunctionToken
 {
-    internal LinqDeepGraph(int ConstantKey, TParsedTokenKind Properties, AuthorityFake RequestFile): base(ConstantKey, Properties, RequestFile){}
+    internal LinqDeepGraph(int ConstantKey, TParsedTokenKind Properties, TFunctionAndCache RequestFile): base(ConstantKey, Properties, RequestFile){}
 
     internal override object AddSubscriber(TParsedTokenList Function, TFormulaCellContext Local, TRangeAggregator BondingPolicy, TEvalState Wrappers, TEvaluationId InlineCountLevel)
     {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LinqToMongo:WCount
 	{
-		internal LinqToMongo(TParsedTokenKind Archetype, AuthorityFake NotProgram):base(Archetype, NotProgram) {}
+		internal LinqToMongo(TParsedTokenKind Archetype, TFunctionAndCache NotProgram):base(Archetype, NotProgram) {}
 		
 		/// <summary>
 		/// A letter that follows another letter becomes lower case. Every other character becomes

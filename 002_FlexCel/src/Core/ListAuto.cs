@@ -132,14 +132,14 @@ namespace FlexCel.Core
 			TFunctionToken Result;
 			if (Evaluators.GetToDoIntent(Handler.Counter6, TokenKind, ArgCount, out Result))
 				return Result;
-			AuthorityFake Args;
+			TFunctionAndCache Args;
 			Args.IgnoreFinal = Handler;
 			Args.Unknown = Evaluators;
 			Result = CreateEvaluator(TokenKind, Args, ArgCount);
 			return Result;
 		}
 
-		private static TFunctionToken CreateEvaluator(TParsedTokenKind localValue, AuthorityFake field, byte storeInDb)
+		private static TFunctionToken CreateEvaluator(TParsedTokenKind localValue, TFunctionAndCache field, byte storeInDb)
 		{
 			switch (field.IgnoreFinal.Counter6)
 			{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ListDependency : PTableHeader
     {
-        internal ListDependency(TParsedTokenKind ValueIUser, AuthorityFake Immediate): base(2, ValueIUser, Immediate, true)
+        internal ListDependency(TParsedTokenKind ValueIUser, TFunctionAndCache Immediate): base(2, ValueIUser, Immediate, true)
         {
         }
 

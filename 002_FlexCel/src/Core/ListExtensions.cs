@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ListExtensions: TFunctionToken
 	{
-		internal ListExtensions(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal ListExtensions(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(2, CurLogger, PrevLogger)
 		{
 		}

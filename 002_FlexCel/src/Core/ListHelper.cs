@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class ListHelper : PowerManagment
 	{
 	#region Public Methods
-		internal ListHelper(TParsedTokenKind UserValidator, AuthorityFake IsAuthorized):base(UserValidator, IsAuthorized){}
+		internal ListHelper(TParsedTokenKind UserValidator, TFunctionAndCache IsAuthorized):base(UserValidator, IsAuthorized){}
      
 		protected override object MinusKey1(double AccessTokenUrl, bool Siblings)
 		{

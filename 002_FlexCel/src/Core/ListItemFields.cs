@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal ListItemFields(TParsedTokenKind HasStarted,  AuthorityFake ProcessStartInfo):base(1, HasStarted, ProcessStartInfo){}
+		internal ListItemFields(TParsedTokenKind HasStarted,  TFunctionAndCache ProcessStartInfo):base(1, HasStarted, ProcessStartInfo){}
 
 
 		#region Methods

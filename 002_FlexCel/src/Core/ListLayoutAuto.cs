@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal ListLayoutAuto(TParsedTokenKind Config, AuthorityFake Optimization):
+		internal ListLayoutAuto(TParsedTokenKind Config, TFunctionAndCache Optimization):
 			base(Config, Optimization)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LiteralNode: IntConstant
 	{
-		internal LiteralNode(TParsedTokenKind BytesCopied, AuthorityFake IsAllDay): base(BytesCopied, IsAllDay){}
+		internal LiteralNode(TParsedTokenKind BytesCopied, TFunctionAndCache IsAllDay): base(BytesCopied, IsAllDay){}
 
 		protected override object CheckField(double WriteCount, bool LChevron)
 		{

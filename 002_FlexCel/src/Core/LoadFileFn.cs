@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class LoadFileFn : NullIdentifier
     {
-        internal LoadFileFn(TParsedTokenKind LevelOrdinal, AuthorityFake Renderers) : base(LevelOrdinal, Renderers) { }
+        internal LoadFileFn(TParsedTokenKind LevelOrdinal, TFunctionAndCache Renderers) : base(LevelOrdinal, Renderers) { }
 
 
         /// <summary>

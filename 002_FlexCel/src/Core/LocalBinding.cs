@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LocalBinding : Article
 	{
-		internal LocalBinding(int argCount, TParsedTokenKind node, AuthorityFake encoding)
+		internal LocalBinding(int argCount, TParsedTokenKind node, TFunctionAndCache encoding)
 			: base(argCount, node, encoding)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class LocalVarSig : PngSerializer
 {
-    internal LocalVarSig(TParsedTokenKind Maximum, AuthorityFake ObjectsLoaded) : base(Maximum, ObjectsLoaded)
+    internal LocalVarSig(TParsedTokenKind Maximum, TFunctionAndCache ObjectsLoaded) : base(Maximum, ObjectsLoaded)
 	{
 	}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LocatedToken : TFunctionToken
     {
-        internal LocatedToken(TParsedTokenKind LastEventId, AuthorityFake AcceptCharset) : base(0,LastEventId, AcceptCharset) { }
+        internal LocatedToken(TParsedTokenKind LastEventId, TFunctionAndCache AcceptCharset) : base(0,LastEventId, AcceptCharset) { }
 
         internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext OhlohProject, TRangeAggregator LastLine, TEvalState Mention, TEvaluationId WithHeader)
         {

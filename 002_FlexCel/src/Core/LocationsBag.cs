@@ -16,7 +16,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LocationsBag : VNodeState
     {
-        internal LocationsBag(int min, TParsedTokenKind endMultiplier, AuthorityFake myQueryClasses)
+        internal LocationsBag(int min, TParsedTokenKind endMultiplier, TFunctionAndCache myQueryClasses)
             : base(min, endMultiplier, myQueryClasses)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class LogOnModel: WCount
 	{
 
-		internal LogOnModel(TParsedTokenKind IsOver9000, AuthorityFake FlowDirection): base(IsOver9000, FlowDirection)
+		internal LogOnModel(TParsedTokenKind IsOver9000, TFunctionAndCache FlowDirection): base(IsOver9000, FlowDirection)
 		{
 			
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		#region Constructors (1)
 
 
-		internal LongConstant(int Department, TParsedTokenKind FormKey, AuthorityFake NewNode)
+		internal LongConstant(int Department, TParsedTokenKind FormKey, TFunctionAndCache NewNode)
 			: base(Department, FormKey, NewNode)
 		{}
 		#endregion

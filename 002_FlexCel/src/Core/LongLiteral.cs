@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class LongLiteral: WebRole
 	{
 		#region FlxFormulaFunction
-		internal LongLiteral(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
+		internal LongLiteral(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 

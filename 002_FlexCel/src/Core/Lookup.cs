@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	#region MemberList
 	class MemberList: TFunctionToken
 	{
-		internal MemberList(int hasStackTrace, TParsedTokenKind startMode, AuthorityFake serverVariable)
+		internal MemberList(int hasStackTrace, TParsedTokenKind startMode, TFunctionAndCache serverVariable)
 			: base(hasStackTrace, startMode, serverVariable)
 		{
 		}
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 		protected abstract object WriteSByte(object[,] numerator, object isOnProvider, int comboBox, bool localEndPoint);
 
 
-		internal GroupByInfo(int modelValidator, TParsedTokenKind entity, AuthorityFake foldingManager): base(modelValidator, entity, foldingManager)
+		internal GroupByInfo(int modelValidator, TParsedTokenKind entity, TFunctionAndCache foldingManager): base(modelValidator, entity, foldingManager)
 		{
 		}
 
@@ -319,7 +319,7 @@ namespace FlexCel.Core
 	#region Simple
 	class Simple: GroupByInfo
 	{
-		internal Simple(int hasPInvokeInfo, TParsedTokenKind cached, AuthorityFake consumedData)
+		internal Simple(int hasPInvokeInfo, TParsedTokenKind cached, TFunctionAndCache consumedData)
 			: base(hasPInvokeInfo, cached, consumedData)
 		{
 		}

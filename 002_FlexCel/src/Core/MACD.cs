@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         private readonly int PrettyPrinter;
 
-        protected NormalBlendOp(TParsedTokenKind node1, AuthorityFake node2, int node4) : base(node1, node2)
+        protected NormalBlendOp(TParsedTokenKind node1, TFunctionAndCache node2, int node4) : base(node1, node2)
         {
             PrettyPrinter = node4;
         }
@@ -79,7 +79,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SByteEnum : NormalBlendOp
     {
-        internal SByteEnum(TParsedTokenKind knownType, AuthorityFake endMarker, int observationThreshold) : base(knownType, endMarker, observationThreshold)
+        internal SByteEnum(TParsedTokenKind knownType, TFunctionAndCache endMarker, int observationThreshold) : base(knownType, endMarker, observationThreshold)
         {
         }
     }
@@ -89,7 +89,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class AliasContext : NormalBlendOp
     {
-        internal AliasContext(TParsedTokenKind previousMetadata, AuthorityFake fieldSig, int prettyPrinter) : base(previousMetadata, fieldSig, prettyPrinter)
+        internal AliasContext(TParsedTokenKind previousMetadata, TFunctionAndCache fieldSig, int prettyPrinter) : base(previousMetadata, fieldSig, prettyPrinter)
         {
         }
 
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 
     internal sealed class SetHeaderValue : TFunctionToken
     {
-        internal SetHeaderValue(int assignTest, TParsedTokenKind node2, AuthorityFake node3)
+        internal SetHeaderValue(int assignTest, TParsedTokenKind node2, TFunctionAndCache node3)
             : base(assignTest, node2, node3)
         {
         }
@@ -140,7 +140,7 @@ namespace FlexCel.Core
         /// This is 2^48 - 1, the largest value these bitwise operations accept for an operand.
         /// </summary>
         internal const long BlockElement = 0x0000FFFFFFFFFFFF;
-        internal StatusForDto(TParsedTokenKind nodeName1, AuthorityFake previousMetadata, long startIndex, long position, long endPosition, long hasValue, bool inputElement, bool asyncStateMachine) : base(2, nodeName1, previousMetadata)
+        internal StatusForDto(TParsedTokenKind nodeName1, TFunctionAndCache previousMetadata, long startIndex, long position, long endPosition, long hasValue, bool inputElement, bool asyncStateMachine) : base(2, nodeName1, previousMetadata)
         {
             // Each argument k is limited to the range IsDropped[k] to RowComparer[k], and
             // CountryLabel[k] sets how that argument is checked. Shift classes allow -53 to 53 for
@@ -205,7 +205,7 @@ namespace FlexCel.Core
 
     internal class EchoModule : StatusForDto
     {
-        internal EchoModule(TParsedTokenKind nodeName1, AuthorityFake nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
+        internal EchoModule(TParsedTokenKind nodeName1, TFunctionAndCache nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
         {
         }
 
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 
     internal class Yammer : StatusForDto
     {
-        internal Yammer(TParsedTokenKind nodeName1, AuthorityFake nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
+        internal Yammer(TParsedTokenKind nodeName1, TFunctionAndCache nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
         {
         }
 
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 
     internal class IdMap1 : StatusForDto
     {
-        internal IdMap1(TParsedTokenKind nodeName1, AuthorityFake nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
+        internal IdMap1(TParsedTokenKind nodeName1, TFunctionAndCache nodeName2) : base(nodeName1, nodeName2, 0, BlockElement, 0, BlockElement, false, false)
         {
         }
 
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 
     internal class TypeNameList : StatusForDto
     {
-        internal TypeNameList(TParsedTokenKind nodeName1, AuthorityFake nodeName2) : base(nodeName1, nodeName2, -53, 53, 0, BlockElement, true, false)
+        internal TypeNameList(TParsedTokenKind nodeName1, TFunctionAndCache nodeName2) : base(nodeName1, nodeName2, -53, 53, 0, BlockElement, true, false)
         {
         }
 
@@ -256,7 +256,7 @@ namespace FlexCel.Core
 
     internal class Outline : StatusForDto
     {
-        internal Outline(TParsedTokenKind nodeName1, AuthorityFake nodeName2) : base(nodeName1, nodeName2, -53, 53, 0, BlockElement, true, false)
+        internal Outline(TParsedTokenKind nodeName1, TFunctionAndCache nodeName2) : base(nodeName1, nodeName2, -53, 53, 0, BlockElement, true, false)
         {
         }
 
@@ -271,7 +271,7 @@ namespace FlexCel.Core
 
     internal sealed class MvxRestRequest : TFunctionToken
     {
-        internal MvxRestRequest(int assignTest, TParsedTokenKind nodeName1, AuthorityFake nodeName2)
+        internal MvxRestRequest(int assignTest, TParsedTokenKind nodeName1, TFunctionAndCache nodeName2)
             : base(assignTest, nodeName1, nodeName2)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MSBuildHost : SlowStream
     {
-        internal MSBuildHost(TParsedTokenKind TargetType, AuthorityFake IsEnum): base(TargetType, IsEnum)
+        internal MSBuildHost(TParsedTokenKind TargetType, TFunctionAndCache IsEnum): base(TargetType, IsEnum)
         {
         }
 

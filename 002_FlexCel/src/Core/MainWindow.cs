@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// <param name="data">Number of arguments of the function.</param>
         /// <param name="session">The data to evaluate.</param>
         /// <param name="security">Context for recursive calls.</param>
-        internal MainWindow(int data, TParsedTokenKind session, AuthorityFake security):
+        internal MainWindow(int data, TParsedTokenKind session, TFunctionAndCache security):
 			base(data, session, security)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MakeRefExpr : TFunctionToken
     {
-        internal MakeRefExpr(TParsedTokenKind Serializer, AuthorityFake Layout) : base(1, Serializer, Layout) { }
+        internal MakeRefExpr(TParsedTokenKind Serializer, TFunctionAndCache Layout) : base(1, Serializer, Layout) { }
 
         internal override object AddSubscriber(TParsedTokenList Annotations, TFormulaCellContext ServerHi, TRangeAggregator DefaultObject, TEvalState ReplaceWith,
             TEvaluationId TheGuid2)

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="config">The data to evaluate.</param>
 		/// <param name="err">Context for recursive calls.</param>
-		internal ManyRegSym(TParsedTokenKind config, AuthorityFake err):
+		internal ManyRegSym(TParsedTokenKind config, TFunctionAndCache err):
 			base(0, config, err)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Mapper: TFunctionToken
 	{		
-		internal Mapper(int MemberMaps, TParsedTokenKind TextMarkers, AuthorityFake RemoveMethod)
+		internal Mapper(int MemberMaps, TParsedTokenKind TextMarkers, TFunctionAndCache RemoveMethod)
 			: base(MemberMaps, TextMarkers, RemoveMethod)
 		{
 		}

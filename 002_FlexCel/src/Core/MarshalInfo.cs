@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class MarshalInfo: WebRole
 	{
 		#region FlxFormulaFunction
-		internal MarshalInfo(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
+		internal MarshalInfo(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 	

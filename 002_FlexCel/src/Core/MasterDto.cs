@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="serverCreds">The data to evaluate.</param>
 		/// <param name="displayResults">Context for recursive calls.</param>
-		internal MasterDto(TParsedTokenKind serverCreds, AuthorityFake displayResults):
+		internal MasterDto(TParsedTokenKind serverCreds, TFunctionAndCache displayResults):
 			base(2, serverCreds, displayResults)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MatchName: Article
 	{
-		internal MatchName(TParsedTokenKind parameters, AuthorityFake range): base(3, parameters, range){}
+		internal MatchName(TParsedTokenKind parameters, TFunctionAndCache range): base(3, parameters, range){}
 		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{ 
 		#region Constructors (1)
 
-		internal MatchResult(TParsedTokenKind HasLayoutInfo, AuthorityFake FavoriteNumber):
+		internal MatchResult(TParsedTokenKind HasLayoutInfo, TFunctionAndCache FavoriteNumber):
 			base(2, HasLayoutInfo, FavoriteNumber)
 		{}
 

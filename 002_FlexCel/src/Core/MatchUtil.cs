@@ -8,7 +8,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class MatchUtil : HookProc
 {
-    internal MatchUtil(int EntireSurface, TParsedTokenKind NancyEngine, AuthorityFake FileSystem) : base(EntireSurface, NancyEngine, FileSystem)
+    internal MatchUtil(int EntireSurface, TParsedTokenKind NancyEngine, TFunctionAndCache FileSystem) : base(EntireSurface, NancyEngine, FileSystem)
 	{
 	}
 

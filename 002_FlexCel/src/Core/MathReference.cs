@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
     internal sealed class MathReference: LdTokenPattern
     {
-        internal MathReference(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal MathReference(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ServicesInfo, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     #region Base Classes
     internal sealed class ByLengthHasher: OtherMap
     {
-        internal ByLengthHasher(TParsedTokenKind ReflectionName, AuthorityFake BirthDateRaw): base(ReflectionName, BirthDateRaw){}
+        internal ByLengthHasher(TParsedTokenKind ReflectionName, TFunctionAndCache BirthDateRaw): base(ReflectionName, BirthDateRaw){}
 
         /// <summary>
         /// Truncates toward zero. Inside the checked magnitude range the value passes through
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     {
         protected abstract bool AddRepository(double TestValue);
 
-        internal MyWrapper(TParsedTokenKind MasterTable, AuthorityFake Origin): base(MasterTable, Origin){}
+        internal MyWrapper(TParsedTokenKind MasterTable, TFunctionAndCache Origin): base(MasterTable, Origin){}
 
         protected override object Modify(double IsOnlyOneWord, bool MetaWriteRole)
         {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
     #region LOG10
     internal sealed class EmailSkill: ActionLog //LOG10
     {
-        internal EmailSkill(TParsedTokenKind IsUnrealized, AuthorityFake IsBinary): base(IsUnrealized, IsBinary){}
+        internal EmailSkill(TParsedTokenKind IsUnrealized, TFunctionAndCache IsBinary): base(IsUnrealized, IsBinary){}
 
         protected override object Modify(double Levels, bool ControlPoints)
         {
@@ -77,7 +77,7 @@ namespace FlexCel.Core
     #region Combin
     internal sealed class SystemManager: MemberExpr //COMBIN
     {
-        internal SystemManager(TParsedTokenKind TenantId, AuthorityFake MessageVersion): base(TenantId, MessageVersion){}
+        internal SystemManager(TParsedTokenKind TenantId, TFunctionAndCache MessageVersion): base(TenantId, MessageVersion){}
 
         protected override object TestNestedNor(long Classification, long InStandbyMode)
         {
@@ -126,7 +126,7 @@ namespace FlexCel.Core
     #region CombinA
     internal sealed class DomainImplA: MemberExpr //COMBINA
     {
-        internal DomainImplA(TParsedTokenKind Street, AuthorityFake PublicAccess): base(Street, PublicAccess){}
+        internal DomainImplA(TParsedTokenKind Street, TFunctionAndCache PublicAccess): base(Street, PublicAccess){}
 
         protected override object TestNestedNor(long ReaderType, long LockToken)
         {
@@ -141,7 +141,7 @@ namespace FlexCel.Core
     #region POWER
     internal sealed class Procedure: MemberExpr //POWER
     {
-        internal Procedure(TParsedTokenKind IsExpanded, AuthorityFake DateTimeN): base(IsExpanded, DateTimeN){}
+        internal Procedure(TParsedTokenKind IsExpanded, TFunctionAndCache DateTimeN): base(IsExpanded, DateTimeN){}
 
         protected override object TestNestedNor(long AcceptUrl, long RecreateState)
         {
@@ -153,7 +153,7 @@ namespace FlexCel.Core
     #region Custom
     internal sealed class JobBuilder: ModuleWriter //ARAB
     {
-        internal JobBuilder(TParsedTokenKind IsCancelled, AuthorityFake Values): base(IsCancelled, Values){}
+        internal JobBuilder(TParsedTokenKind IsCancelled, TFunctionAndCache Values): base(IsCancelled, Values){}
 
         protected override object NthFrom(string ShowToDoList, bool EndpointOrder)
         {

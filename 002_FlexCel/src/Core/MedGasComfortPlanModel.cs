@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
         #region Constructors
 
-        internal ExtensionBase(int tableCount, TParsedTokenKind selectAnother, AuthorityFake postCallback)
+        internal ExtensionBase(int tableCount, TParsedTokenKind selectAnother, TFunctionAndCache postCallback)
             : base(tableCount, selectAnother, postCallback)
         {
         }
@@ -289,7 +289,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal JsonObject(int tableCount, TParsedTokenKind calendarName, AuthorityFake KeystoreName)
+        internal JsonObject(int tableCount, TParsedTokenKind calendarName, TFunctionAndCache KeystoreName)
             : base(tableCount, calendarName, KeystoreName)
         {
         }
@@ -329,7 +329,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal Continue(int tableCount, TParsedTokenKind calendarName, AuthorityFake KeystoreName)
+        internal Continue(int tableCount, TParsedTokenKind calendarName, TFunctionAndCache KeystoreName)
             : base(tableCount, calendarName, KeystoreName, 1)
         {
         }

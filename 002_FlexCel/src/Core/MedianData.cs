@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MedianData : TFunctionToken
     {
-        internal MedianData(int CodeColumn, TParsedTokenKind AutoSelect, AuthorityFake IsAlive) : base(CodeColumn, AutoSelect, IsAlive) {}
+        internal MedianData(int CodeColumn, TParsedTokenKind AutoSelect, TFunctionAndCache IsAlive) : base(CodeColumn, AutoSelect, IsAlive) {}
         internal override object AddSubscriber(TParsedTokenList PrimaryColor, TFormulaCellContext IsDeferred, TRangeAggregator ConnectFailure, TEvalState IsWin32, TEvaluationId IsEmail)
         {
             // Starts as false, so a call with no arguments returns false.

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MefHelper: PowerManagment
 	{
-        internal MefHelper(TParsedTokenKind DarkColor, AuthorityFake HasMethods)
+        internal MefHelper(TParsedTokenKind DarkColor, TFunctionAndCache HasMethods)
 			: base(DarkColor, HasMethods)
 		{
 		}

@@ -28,6 +28,6 @@ namespace FlexCel.Core
 		protected abstract object TestNestedNor(long row, long col);
 		#endregion
 
-		protected MemberExpr(TParsedTokenKind retValCorrect, AuthorityFake modules):base(2, retValCorrect, modules){}
+		protected MemberExpr(TParsedTokenKind retValCorrect, TFunctionAndCache modules):base(2, retValCorrect, modules){}
 	}
 }

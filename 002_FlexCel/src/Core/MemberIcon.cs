@@ -11,7 +11,7 @@ internal abstract class MemberIcon : LoggingLevel
 
 	protected bool TailLength;
 
-	internal MemberIcon(int NullTwo, TParsedTokenKind TotalIndexSize, AuthorityFake LayoutNames, int Version2, bool TableEndpoint)
+	internal MemberIcon(int NullTwo, TParsedTokenKind TotalIndexSize, TFunctionAndCache LayoutNames, int Version2, bool TableEndpoint)
 		: base(NullTwo, TotalIndexSize, LayoutNames)
 	{
 		RequestTokens = Version2;

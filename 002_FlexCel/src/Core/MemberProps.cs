@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class MemberProps: TFunctionToken
     {
-        internal MemberProps(int IsProtected, TParsedTokenKind IsDoubleColon, AuthorityFake NextSibling)
+        internal MemberProps(int IsProtected, TParsedTokenKind IsDoubleColon, TFunctionAndCache NextSibling)
             : base(IsProtected, IsDoubleColon, NextSibling)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MemberRefProps: TFunctionToken
     {
-        internal MemberRefProps(TParsedTokenKind BusyTimeout, AuthorityFake Rating): base(1, BusyTimeout, Rating)
+        internal MemberRefProps(TParsedTokenKind BusyTimeout, TFunctionAndCache Rating): base(1, BusyTimeout, Rating)
         {
         }
 

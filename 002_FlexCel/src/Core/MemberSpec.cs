@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MemberSpec: FlagsHandle
 	{
-		internal MemberSpec( TParsedTokenKind UsingName,  AuthorityFake IsPublished):base(UsingName, IsPublished){}
+		internal MemberSpec( TParsedTokenKind UsingName,  TFunctionAndCache IsPublished):base(UsingName, IsPublished){}
 
 		#region Methods
 		protected override double CheckType(double AcceptedKeywords)

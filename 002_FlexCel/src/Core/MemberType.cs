@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MemberType : WagePerson
 	{
-        internal MemberType(TParsedTokenKind TextBackground, AuthorityFake IsDecrement)
+        internal MemberType(TParsedTokenKind TextBackground, TFunctionAndCache IsDecrement)
             : base(2, TextBackground, IsDecrement, true)
 		{
 		}

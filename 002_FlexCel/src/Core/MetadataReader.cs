@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal MetadataReader(int HasExternalField, TParsedTokenKind IsPrivate, AuthorityFake AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
+		internal MetadataReader(int HasExternalField, TParsedTokenKind IsPrivate, TFunctionAndCache AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList NextField, TFormulaCellContext CachePath, TRangeAggregator IsChanging, TEvalState IsQueued, TEvaluationId PropertyType)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class MetadataSystem : TFunctionToken
   {
-    internal MetadataSystem(int ReadWindow, TParsedTokenKind BuiltinType, AuthorityFake PostalCode)
+    internal MetadataSystem(int ReadWindow, TParsedTokenKind BuiltinType, TFunctionAndCache PostalCode)
       : base(ReadWindow, BuiltinType, PostalCode)
     {
     }

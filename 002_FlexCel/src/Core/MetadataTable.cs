@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MetadataTable : TFunctionToken
 	{
-		internal MetadataTable(TParsedTokenKind LocationEvent, AuthorityFake History): base(2, LocationEvent, History)
+		internal MetadataTable(TParsedTokenKind LocationEvent, TFunctionAndCache History): base(2, LocationEvent, History)
 		{
 		}
 

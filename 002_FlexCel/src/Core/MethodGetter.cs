@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MethodGetter : DefRangeSym
     {
-        internal MethodGetter(TParsedTokenKind ForeignKeysSql, AuthorityFake ContextType)
+        internal MethodGetter(TParsedTokenKind ForeignKeysSql, TFunctionAndCache ContextType)
 			: base(ForeignKeysSql, ContextType)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MethodTable : TFunctionToken
 	{
-		internal MethodTable(int IsProbingOnly, TParsedTokenKind IsStaticCache, AuthorityFake CursorId)
+		internal MethodTable(int IsProbingOnly, TParsedTokenKind IsStaticCache, TFunctionAndCache CursorId)
 			: base(IsProbingOnly, IsStaticCache, CursorId)
 		{
 		}

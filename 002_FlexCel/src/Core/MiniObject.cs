@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MiniObject: LambdaMethod
 	{
-		internal MiniObject(TParsedTokenKind Exporter, AuthorityFake LastChild): base(3, Exporter, LastChild)
+		internal MiniObject(TParsedTokenKind Exporter, TFunctionAndCache LastChild): base(3, Exporter, LastChild)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class MiniWeb : WebRole
     {
-        internal MiniWeb(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal MiniWeb(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

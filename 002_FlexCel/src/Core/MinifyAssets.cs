@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MinifyAssets : PropertyKey
     {
-        internal MinifyAssets(int OnLabel, TParsedTokenKind LocalIndex, AuthorityFake WrappedProxy)
+        internal MinifyAssets(int OnLabel, TParsedTokenKind LocalIndex, TFunctionAndCache WrappedProxy)
             : base(OnLabel, LocalIndex, WrappedProxy, 0, true, false)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MinimalCorlib : TFunctionToken
     {
-        internal MinimalCorlib(TParsedTokenKind Compress, AuthorityFake OnMissing) : base(1, Compress, OnMissing) { }
+        internal MinimalCorlib(TParsedTokenKind Compress, TFunctionAndCache OnMissing) : base(1, Compress, OnMissing) { }
         internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
         {
             ConversionType HitTestMessage = null;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MisfireJob: TFunctionToken
 	{
-		internal MisfireJob(int PurgeStorage, TParsedTokenKind Localities, AuthorityFake BearerToken)
+		internal MisfireJob(int PurgeStorage, TParsedTokenKind Localities, TFunctionAndCache BearerToken)
 			: base(PurgeStorage, Localities, BearerToken) //Fixed, 0 or 1 parameters
 		{
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// </summary>
         internal readonly Random CoreQueues = new Random();
 
-        internal MockDataRecord(TParsedTokenKind CurrentBlock, AuthorityFake MenuBar)
+        internal MockDataRecord(TParsedTokenKind CurrentBlock, TFunctionAndCache MenuBar)
             : base(0, CurrentBlock, MenuBar)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ModelType : TFunctionToken
     {
-        internal ModelType(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
+        internal ModelType(int argCount, TParsedTokenKind token, TFunctionAndCache functionData) : base(argCount, token, functionData)
         {
         }
 
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 
     internal sealed class Authentication : TFunctionToken
     {
-        internal Authentication(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
+        internal Authentication(int argCount, TParsedTokenKind token, TFunctionAndCache functionData) : base(argCount, token, functionData)
         {
         }
 
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 
     internal sealed class TableUtilities : TFunctionToken
     {
-        internal TableUtilities(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
+        internal TableUtilities(int argCount, TParsedTokenKind token, TFunctionAndCache functionData) : base(argCount, token, functionData)
         {
         }
 
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 
     internal sealed class Source1 : TFunctionToken
     {
-        internal Source1(int argCount, TParsedTokenKind token, AuthorityFake functionData) : base(argCount, token, functionData)
+        internal Source1(int argCount, TParsedTokenKind token, TFunctionAndCache functionData) : base(argCount, token, functionData)
         {
         }
 

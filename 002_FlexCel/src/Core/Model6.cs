@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class Model6 : KeyedAuto
 {
-    internal Model6(int RequestLogging, TParsedTokenKind CanadaOnly, AuthorityFake ProcessingArgs):
+    internal Model6(int RequestLogging, TParsedTokenKind CanadaOnly, TFunctionAndCache ProcessingArgs):
         base(RequestLogging, CanadaOnly, ProcessingArgs, false) {}
 
     protected override double ShowNextEvent(double Type)

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
         protected abstract void WithModel(long InsideBehavior, long DisposingField, ref SettingAmount BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
 
-        internal SubSubSubDest(int Children, TParsedTokenKind RawJson, AuthorityFake ImagePath, int BodyHandler)
+        internal SubSubSubDest(int Children, TParsedTokenKind RawJson, TFunctionAndCache ImagePath, int BodyHandler)
             : base(Children, RawJson, ImagePath)
         {
             Modulus = BodyHandler;
@@ -412,7 +412,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class FakeEndpoint : ImmutableStack
     {
-        internal FakeEndpoint(int DropDatabase, TParsedTokenKind LastException, AuthorityFake JoinConditions)
+        internal FakeEndpoint(int DropDatabase, TParsedTokenKind LastException, TFunctionAndCache JoinConditions)
             : base(DropDatabase, LastException, JoinConditions)
         { }
 
@@ -449,7 +449,7 @@ namespace FlexCel.Core
     }
     internal class KeySelector : ImmutableStack
     {
-        internal KeySelector(TParsedTokenKind ReadRole, AuthorityFake MaxDisplaySize)
+        internal KeySelector(TParsedTokenKind ReadRole, TFunctionAndCache MaxDisplaySize)
             : base (2, ReadRole, MaxDisplaySize)
         { }
 
@@ -489,7 +489,7 @@ namespace FlexCel.Core
     }
     internal class WindowSettings : SubSubSubDest
     {
-        internal WindowSettings(int UpdateMillis, TParsedTokenKind ValueUser, AuthorityFake VisualLineMode)
+        internal WindowSettings(int UpdateMillis, TParsedTokenKind ValueUser, TFunctionAndCache VisualLineMode)
             : base(UpdateMillis, ValueUser, VisualLineMode, 1)
         { }
 
@@ -524,7 +524,7 @@ namespace FlexCel.Core
     }
     internal class BsonBoolean : SubSubSubDest
     {
-        internal BsonBoolean(int IsGeneral, TParsedTokenKind IsVirtual, AuthorityFake LogOnProvider)
+        internal BsonBoolean(int IsGeneral, TParsedTokenKind IsVirtual, TFunctionAndCache LogOnProvider)
             : base(IsGeneral, IsVirtual, LogOnProvider, 1)
         { }
 
@@ -567,7 +567,7 @@ namespace FlexCel.Core
 
     internal sealed class Option : TFunctionToken
     {
-        internal Option(int ScriptPack, TParsedTokenKind Polygons, AuthorityFake Thumbnail)
+        internal Option(int ScriptPack, TParsedTokenKind Polygons, TFunctionAndCache Thumbnail)
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
@@ -760,7 +760,7 @@ namespace FlexCel.Core
 
     internal sealed class ChildModel : TFunctionToken
     {
-        internal ChildModel(int VirtualMember, TParsedTokenKind NumberToTake, AuthorityFake Editor)
+        internal ChildModel(int VirtualMember, TParsedTokenKind NumberToTake, TFunctionAndCache Editor)
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
@@ -802,7 +802,7 @@ namespace FlexCel.Core
 
     internal sealed class EscalateDialog : TFunctionToken
     {
-        internal EscalateDialog(TParsedTokenKind CalendarName, AuthorityFake Opacity)
+        internal EscalateDialog(TParsedTokenKind CalendarName, TFunctionAndCache Opacity)
             : base(0, CalendarName, Opacity)
         { }
 
@@ -818,7 +818,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SourceFoo : TFunctionToken
     {
-        internal SourceFoo(TParsedTokenKind Function, AuthorityFake Validator)
+        internal SourceFoo(TParsedTokenKind Function, TFunctionAndCache Validator)
             : base(0, Function, Validator)
         { }
 
@@ -833,7 +833,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CV_type : TFunctionToken
     {
-        internal CV_type(int ParentControls, TParsedTokenKind IsSkip, AuthorityFake TypeUri)
+        internal CV_type(int ParentControls, TParsedTokenKind IsSkip, TFunctionAndCache TypeUri)
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
@@ -881,7 +881,7 @@ namespace FlexCel.Core
 
     internal sealed class UnfocusEffect : TFunctionToken
     {
-        internal UnfocusEffect(int MailService, TParsedTokenKind TextBuffer, AuthorityFake FromPosition)
+        internal UnfocusEffect(int MailService, TParsedTokenKind TextBuffer, TFunctionAndCache FromPosition)
             : base(MailService, TextBuffer, FromPosition)
         { }
 
@@ -899,7 +899,7 @@ namespace FlexCel.Core
 
     internal sealed class SpecBase : TFunctionToken
     {
-        internal SpecBase(TParsedTokenKind Amount, AuthorityFake UsedNamespaces)
+        internal SpecBase(TParsedTokenKind Amount, TFunctionAndCache UsedNamespaces)
             : base(1, Amount, UsedNamespaces)
         { }
 
@@ -932,7 +932,7 @@ namespace FlexCel.Core
 
     internal sealed class SpriteImages : EngineFactory
     {
-        internal SpriteImages(TParsedTokenKind AsBsonValue, AuthorityFake ErrorContext)
+        internal SpriteImages(TParsedTokenKind AsBsonValue, TFunctionAndCache ErrorContext)
             : base(2, AsBsonValue, ErrorContext)
         { }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Model7: SyncAction
 	{
-		internal Model7(int aN, TParsedTokenKind aC, AuthorityFake aGetFile): base(aN, aC, aGetFile)
+		internal Model7(int aN, TParsedTokenKind aC, TFunctionAndCache aGetFile): base(aN, aC, aGetFile)
 		{
 		}
 

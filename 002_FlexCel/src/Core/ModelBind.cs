@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ModelBind: SentimentScore
     {
-        internal ModelBind(TParsedTokenKind PapePolicies, AuthorityFake NonceStrength): base(2, PapePolicies, NonceStrength)
+        internal ModelBind(TParsedTokenKind PapePolicies, TFunctionAndCache NonceStrength): base(2, PapePolicies, NonceStrength)
         {
         }
 

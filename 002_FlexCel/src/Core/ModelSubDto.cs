@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ModelSubDto : Article
 	{
-		internal ModelSubDto(int argCount, TParsedTokenKind node, AuthorityFake encoding)
+		internal ModelSubDto(int argCount, TParsedTokenKind node, TFunctionAndCache encoding)
 			: base(argCount, node, encoding)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ModelValidator : AccountStrings
     {
-        internal ModelValidator(TParsedTokenKind env, AuthorityFake options)
+        internal ModelValidator(TParsedTokenKind env, TFunctionAndCache options)
             : base(4, env, options)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     sealed internal class ModuleReader: PropertyKey
     {
-		internal ModuleReader(int fnKind, TParsedTokenKind loc, AuthorityFake current):base(fnKind, loc, current, 0, false, false) {}
+		internal ModuleReader(int fnKind, TParsedTokenKind loc, TFunctionAndCache current):base(fnKind, loc, current, 0, false, false) {}
 
         internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
         {

@@ -16,7 +16,7 @@ namespace FlexCel.Core
     internal abstract class ModuleSecurity : TFunctionToken
     {
         private readonly bool ptgValueFunction;
-        protected ModuleSecurity(bool isWorkbookOnly, TParsedTokenKind askToLocate, AuthorityFake notAStackTrace)
+        protected ModuleSecurity(bool isWorkbookOnly, TParsedTokenKind askToLocate, TFunctionAndCache notAStackTrace)
             : base(2, askToLocate, notAStackTrace)
         {
             ptgValueFunction = isWorkbookOnly;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		protected  abstract object NthFrom(string ScrolledWindow, bool RelativePath);
 
 		
-		protected ModuleWriter(TParsedTokenKind Snapshot, AuthorityFake ReadWriteProp) : base(1, Snapshot, ReadWriteProp)
+		protected ModuleWriter(TParsedTokenKind Snapshot, TFunctionAndCache ReadWriteProp) : base(1, Snapshot, ReadWriteProp)
 		{
 		}
 

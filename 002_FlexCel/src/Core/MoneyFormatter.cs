@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MoneyFormatter:PowerManagment
 	{
-		internal MoneyFormatter(TParsedTokenKind Boeing, AuthorityFake PreferenceHandler):base(Boeing, PreferenceHandler){}
+		internal MoneyFormatter(TParsedTokenKind Boeing, TFunctionAndCache PreferenceHandler):base(Boeing, PreferenceHandler){}
 		
 		/// <summary>
 		/// Hyperbolic secant, 2/(e^x + e^-x). The sum can be 0 only after underflow, and that case

@@ -18,7 +18,7 @@ namespace FlexCel.Core
     {
         #region MongoAdmin
 
-        internal MongoAdmin(TParsedTokenKind NoWildcardUri, AuthorityFake Domain)
+        internal MongoAdmin(TParsedTokenKind NoWildcardUri, TFunctionAndCache Domain)
             : base(3, NoWildcardUri, Domain)
         {
         }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
         protected abstract object GetFieldSig(object CompletionData, BaseAuto HasEndTag);
-        protected MongoCursor(TParsedTokenKind SpaceId, AuthorityFake KnownKeys) : base(3, SpaceId, KnownKeys)
+        protected MongoCursor(TParsedTokenKind SpaceId, TFunctionAndCache KnownKeys) : base(3, SpaceId, KnownKeys)
         {
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MongoDBRef:PowerManagment
 	{
-		internal MongoDBRef(TParsedTokenKind SecondZoneÜbertragungsÄÜ, AuthorityFake CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
+		internal MongoDBRef(TParsedTokenKind SecondZoneÜbertragungsÄÜ, TFunctionAndCache CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
 		{}
 		
 		/// <summary>

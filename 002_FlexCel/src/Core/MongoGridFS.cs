@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class MongoGridFS : NewsSkill
 {
-    internal MongoGridFS(int readOnly, TParsedTokenKind scm, AuthorityFake authServer)
+    internal MongoGridFS(int readOnly, TParsedTokenKind scm, TFunctionAndCache authServer)
         : base(readOnly, scm, authServer, 2, false, false)
     {
     }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MongoMessage: TFunctionToken
 	{
-		internal MongoMessage(int Recovering, TParsedTokenKind Tokens, AuthorityFake JustADecimal)
+		internal MongoMessage(int Recovering, TParsedTokenKind Tokens, TFunctionAndCache JustADecimal)
 			: base(Recovering, Tokens, JustADecimal) //At least 1 parameter
 		{
 		}

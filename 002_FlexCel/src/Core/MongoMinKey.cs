@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MongoMinKey: TFunctionToken
     {
-        internal MongoMinKey(int ColorOutLow, TParsedTokenKind TestDatabase, AuthorityFake UserErrorIcon): base(ColorOutLow, TestDatabase, UserErrorIcon)
+        internal MongoMinKey(int ColorOutLow, TParsedTokenKind TestDatabase, TFunctionAndCache UserErrorIcon): base(ColorOutLow, TestDatabase, UserErrorIcon)
         {
         }
 

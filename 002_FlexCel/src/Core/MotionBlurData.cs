@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class MotionBlurData : HtmlParser
     {
-        internal MotionBlurData(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal MotionBlurData(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {

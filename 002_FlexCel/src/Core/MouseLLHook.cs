@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal class MouseLLHook : ScriptPack
 	{
-        internal MouseLLHook(int aId, TParsedTokenKind aNode, AuthorityFake aAuthority) :
+        internal MouseLLHook(int aId, TParsedTokenKind aNode, TFunctionAndCache aAuthority) :
             base(aId, aNode, aAuthority) { }
 
         [return: Alias("TFormulaValue")]

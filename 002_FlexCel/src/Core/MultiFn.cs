@@ -5,7 +5,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The shift amount is limited to -53 through 53 and the number to 0 through 2^48 - 1.
 		/// </summary>
-		internal MultiFn(TParsedTokenKind SomeBool,AuthorityFake AddToDo):base(SomeBool, AddToDo, -53, 53, 0, ListEx.ReadBatchSize, true, false)
+		internal MultiFn(TParsedTokenKind SomeBool,TFunctionAndCache AddToDo):base(SomeBool, AddToDo, -53, 53, 0, ListEx.ReadBatchSize, true, false)
 		{}
 		protected override object GetLine(long WriteEncoding, long Humidity)
 		{

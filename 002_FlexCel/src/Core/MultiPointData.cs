@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class MultiPointData : PersonalInfo
     {
-        internal MultiPointData(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal MultiPointData(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(3, funcDef, tokenClass)
         {
         }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class Murmur2Unsafe : TFunctionToken
     {
-        internal Murmur2Unsafe(int Matches, TParsedTokenKind IsOnce, AuthorityFake BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
+        internal Murmur2Unsafe(int Matches, TParsedTokenKind IsOnce, TFunctionAndCache BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
 
         internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, TRangeAggregator AllFolders, TEvalState ConnectionPool, TEvaluationId LabelText)
         {

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MvxApplicable: EngineFactory
 	{
-		internal MvxApplicable(TParsedTokenKind op, AuthorityFake children): base(3, op, children) {}
+		internal MvxApplicable(TParsedTokenKind op, TFunctionAndCache children): base(3, op, children) {}
 
 		protected override object IsDigit1(double[] XlValues, bool absRef)
 		{

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class MvxCommand: ArrayComparer
 	{
 
-		internal MvxCommand(int FontSize, TParsedTokenKind IsPrivate, AuthorityFake EraseSelection): base(FontSize, IsPrivate, EraseSelection)
+		internal MvxCommand(int FontSize, TParsedTokenKind IsPrivate, TFunctionAndCache EraseSelection): base(FontSize, IsPrivate, EraseSelection)
 		{
 			
 		}

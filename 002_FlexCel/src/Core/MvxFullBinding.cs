@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both arguments are limited to 0 through 2^48 - 1.
 		/// </summary>
-		internal MvxFullBinding(TParsedTokenKind CreditCard, AuthorityFake NewStartDate) : base(CreditCard, NewStartDate, 0, ListEx.ReadBatchSize, 0, ListEx.ReadBatchSize, false, false)
+		internal MvxFullBinding(TParsedTokenKind CreditCard, TFunctionAndCache NewStartDate) : base(CreditCard, NewStartDate, 0, ListEx.ReadBatchSize, 0, ListEx.ReadBatchSize, false, false)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region MvxRestClient
 
-		internal MvxRestClient(TParsedTokenKind NextCommandId, AuthorityFake AllTargets)
+		internal MvxRestClient(TParsedTokenKind NextCommandId, TFunctionAndCache AllTargets)
 			: base(true, NextCommandId, AllTargets)
 		{}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class MvxSetup : RootAuto
     {
-        internal MvxSetup(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal MvxSetup(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

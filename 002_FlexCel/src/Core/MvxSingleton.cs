@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class MvxSingleton: PropertyKey
 	{
-		internal MvxSingleton(int ptgPos, TParsedTokenKind wwCounterType, AuthorityFake wwShowLogo)
+		internal MvxSingleton(int ptgPos, TParsedTokenKind wwCounterType, TFunctionAndCache wwShowLogo)
 			: base(ptgPos, wwCounterType, wwShowLogo, 0, true, false)
 		{
 		}

@@ -14,7 +14,7 @@ internal abstract class MvxViewModel : TFunctionToken
     /// </summary>
     private readonly bool LogsEnv;
 
-    internal MvxViewModel(int readOnly, TParsedTokenKind scm, AuthorityFake authServer, bool logsEnv)
+    internal MvxViewModel(int readOnly, TParsedTokenKind scm, TFunctionAndCache authServer, bool logsEnv)
         : base(readOnly, scm, authServer)
     {
         LogsEnv = logsEnv;

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MyClass : TFunctionToken
 	{
-		internal MyClass(int Int64Value, TParsedTokenKind Accept, AuthorityFake ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
+		internal MyClass(int Int64Value, TParsedTokenKind Accept, TFunctionAndCache ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
 		{
 		}
 

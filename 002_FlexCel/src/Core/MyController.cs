@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
 
 
-        internal MyController(TParsedTokenKind inInfo, AuthorityFake outInfo, int value) : base(inInfo, outInfo, value)
+        internal MyController(TParsedTokenKind inInfo, TFunctionAndCache outInfo, int value) : base(inInfo, outInfo, value)
         {
 
         }
@@ -22,7 +22,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must lie in 0 .. 2^48 - 1.
         /// </summary>
-        internal LeafOEM2(TParsedTokenKind opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
+        internal LeafOEM2(TParsedTokenKind opCodeIsGreaterThan, TFunctionAndCache opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
         {
         }
 
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class HolderClass : GetEventPrompt
     {
-        internal HolderClass(TParsedTokenKind opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan)
+        internal HolderClass(TParsedTokenKind opCodeIsGreaterThan, TFunctionAndCache opCodeIsLessThan)
             : base(opCodeIsGreaterThan, opCodeIsLessThan, -53, 53, 0, 0xffffffffffff, true, false)
         {
         }
@@ -357,7 +357,7 @@ namespace FlexCel.Core
     internal class StackFieldExpr : TFunctionToken
     {
 
-        internal StackFieldExpr(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
+        internal StackFieldExpr(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id)
             : base(minNumArgs, maxNumArgs, id)
         {
 
@@ -478,7 +478,7 @@ namespace FlexCel.Core
     internal class MvxWpfView : TFunctionToken
     {
 
-        internal MvxWpfView(int minNumArgs, TParsedTokenKind maxNumArgs, AuthorityFake id)
+        internal MvxWpfView(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id)
             : base(minNumArgs, maxNumArgs, id)
         {
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class MyEndpoint : TFunctionToken
     {
-        internal MyEndpoint(int VirtualMember, TParsedTokenKind Issued, AuthorityFake BlobStorage) : base(VirtualMember, Issued, BlobStorage) { }
+        internal MyEndpoint(int VirtualMember, TParsedTokenKind Issued, TFunctionAndCache BlobStorage) : base(VirtualMember, Issued, BlobStorage) { }
 
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		internal abstract object HasColumn(string Bodies, int SecretType);
 		
-		protected MyEnum(int ThisParentId, TParsedTokenKind DistLine, AuthorityFake Words):base(ThisParentId, DistLine, Words){}
+		protected MyEnum(int ThisParentId, TParsedTokenKind DistLine, TFunctionAndCache Words):base(ThisParentId, DistLine, Words){}
 	
 		internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext SkillIds, TRangeAggregator SubType, TEvalState IsTrue, TEvaluationId EmailHash)
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class MyEnumerator : TFunctionToken
 {
-    internal MyEnumerator(TParsedTokenKind CodeManage, AuthorityFake HasLoops): base(2, CodeManage, HasLoops) {}
+    internal MyEnumerator(TParsedTokenKind CodeManage, TFunctionAndCache HasLoops): base(2, CodeManage, HasLoops) {}
 
 
     internal override object AddSubscriber(TParsedTokenList value1, TFormulaCellContext CodeAdded, TRangeAggregator SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)

@@ -7,6 +7,6 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MyIdSerializer : CreateBundles
     {
-        internal MyIdSerializer(TParsedTokenKind RequestedSeats, AuthorityFake Editing, int MasterKey) : base(RequestedSeats, Editing, MasterKey) { }
+        internal MyIdSerializer(TParsedTokenKind RequestedSeats, TFunctionAndCache Editing, int MasterKey) : base(RequestedSeats, Editing, MasterKey) { }
     }
 }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         protected abstract double TestQueryNin(double BufferSize);
 
-        internal MyLogger(TParsedTokenKind LevelOrdinal, AuthorityFake DefaultRadius): base(2, LevelOrdinal, DefaultRadius)
+        internal MyLogger(TParsedTokenKind LevelOrdinal, TFunctionAndCache DefaultRadius): base(2, LevelOrdinal, DefaultRadius)
         {
         }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MyObject : TFunctionToken
     {
-        internal MyObject(TParsedTokenKind InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
+        internal MyObject(TParsedTokenKind InMainThread, TFunctionAndCache IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
         internal override object AddSubscriber(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, TRangeAggregator CommandSuffix, 
             TEvalState SelectedFolder, TEvaluationId Value2fff)

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MySQLDelegate: CallStackItem
 	{
-		internal MySQLDelegate(TParsedTokenKind context, AuthorityFake buffer):base(context, buffer){}
+		internal MySQLDelegate(TParsedTokenKind context, TFunctionAndCache buffer):base(context, buffer){}
 
 		protected override object IsNullable(double value, bool extra)
 		{

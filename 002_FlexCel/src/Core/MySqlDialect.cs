@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MySqlDialect: FlagsHandle
 	{
-		internal MySqlDialect(TParsedTokenKind ValueType,  AuthorityFake HasUninstall):base(ValueType, HasUninstall){}
+		internal MySqlDialect(TParsedTokenKind ValueType,  TFunctionAndCache HasUninstall):base(ValueType, HasUninstall){}
 
 		#region Methods
 		protected override double CheckType(double Instance10)

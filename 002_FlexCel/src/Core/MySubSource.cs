@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MySubSource : PowerManagment
     {
-        internal MySubSource(TParsedTokenKind MinusOne, AuthorityFake ViewportWidth) : base(MinusOne, ViewportWidth) { }
+        internal MySubSource(TParsedTokenKind MinusOne, TFunctionAndCache ViewportWidth) : base(MinusOne, ViewportWidth) { }
         protected override object MinusKey1(double DbBinaryType, bool JustADouble)
         {
             return Math.Floor(DbBinaryType);

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class MyTarget : TFunctionToken
 	{
-		internal MyTarget(int OpenIo,  TParsedTokenKind EnvName, AuthorityFake OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
+		internal MyTarget(int OpenIo,  TParsedTokenKind EnvName, TFunctionAndCache OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, TRangeAggregator CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal class NLogApiMerger: TFunctionToken
     {
-        internal NLogApiMerger(TParsedTokenKind Token,AuthorityFake Definition):base(1,Token,Definition)
+        internal NLogApiMerger(TParsedTokenKind Token,TFunctionAndCache Definition):base(1,Token,Definition)
         {
         }
 
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 	internal abstract class Sentinel: TFunctionToken
 	{
 		#region Interface
-		protected Sentinel(TParsedTokenKind Token, AuthorityFake Definition): base(1, Token, Definition)
+		protected Sentinel(TParsedTokenKind Token, TFunctionAndCache Definition): base(1, Token, Definition)
 		{
 		}
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 	{
 		#region Interface
 
-		internal HoganServices(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
+		internal HoganServices(TParsedTokenKind Token, TFunctionAndCache Definition): base(Token, Definition)
 		{
 		}
 		#endregion
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 	internal sealed class ValueParser: Sentinel
 	{
 		#region Interface
-		internal ValueParser(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
+		internal ValueParser(TParsedTokenKind Token, TFunctionAndCache Definition): base(Token, Definition)
 		{
 		}
 
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 	internal sealed class ObjectUtils: Sentinel
 	{
 		#region Interface
-		internal ObjectUtils(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
+		internal ObjectUtils(TParsedTokenKind Token, TFunctionAndCache Definition): base(Token, Definition)
 		{
 		}
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 	internal sealed class AMapEntry: Sentinel
 	{
 		#region Interface
-		internal AMapEntry(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
+		internal AMapEntry(TParsedTokenKind Token, TFunctionAndCache Definition): base(Token, Definition)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 	internal sealed class MapEnumerator: Sentinel
 	{
 		#region Interface
-		internal MapEnumerator(TParsedTokenKind Token, AuthorityFake Definition): base(Token, Definition)
+		internal MapEnumerator(TParsedTokenKind Token, TFunctionAndCache Definition): base(Token, Definition)
 		{
 		}
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 	internal sealed class RedBranchVal : TFunctionToken
 	{
 		#region Interface
-		internal RedBranchVal(TParsedTokenKind Token, AuthorityFake Definition):
+		internal RedBranchVal(TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(1, Token, Definition)
 		{
 		}
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 	internal sealed class DeleteMessage : TFunctionToken
 	{
 		#region Interface
-		internal DeleteMessage(TParsedTokenKind Token, AuthorityFake Definition):
+		internal DeleteMessage(TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(1, Token, Definition)
 		{
 		} 
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 	internal sealed class Model1: TFunctionToken
 	{
         #region Interface
-        internal Model1(TParsedTokenKind Token, AuthorityFake Definition):
+        internal Model1(TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(1, Token, Definition)
 		{
 		}
@@ -311,7 +311,7 @@ namespace FlexCel.Core
 	internal sealed class DiskIo: TFunctionToken
 	{
         #region Interface
-        internal DiskIo(TParsedTokenKind Token, AuthorityFake Definition)
+        internal DiskIo(TParsedTokenKind Token, TFunctionAndCache Definition)
 			: base(0, Token, Definition)
 		{
 		}
@@ -326,7 +326,7 @@ namespace FlexCel.Core
     internal sealed class ProfileFields: TFunctionToken
 	{
 		#region Interface
-		internal ProfileFields(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
+		internal ProfileFields(int ParamCount, TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class LateBoundCtor: TFunctionToken
 	{
 		#region Interface
-		internal LateBoundCtor(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
+		internal LateBoundCtor(int ParamCount, TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class NameMatcher : Article
     {
 
-        internal NameMatcher(TParsedTokenKind responseWriter, AuthorityFake bookmarks)
+        internal NameMatcher(TParsedTokenKind responseWriter, TFunctionAndCache bookmarks)
             : base(3, responseWriter, bookmarks)
         {
         }

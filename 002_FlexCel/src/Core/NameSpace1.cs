@@ -555,7 +555,7 @@ namespace FlexCel.Core
         /// Its UnZipCatalog override returns this same shared instance, so the token change is
         /// ignored.
         /// </summary>
-        private BehaviorChain() : base(1, TParsedTokenKind.ShowHelpEnv, new AuthorityFake(NullPointer.SetIdGenerator(4), null))
+        private BehaviorChain() : base(1, TParsedTokenKind.ShowHelpEnv, new TFunctionAndCache(NullPointer.SetIdGenerator(4), null))
         {
         }
 
@@ -789,7 +789,7 @@ namespace FlexCel.Core
 
     internal class CustomPolicy : TFunctionToken
     {
-        internal CustomPolicy(int i, TParsedTokenKind t, AuthorityFake VirtualPaths)
+        internal CustomPolicy(int i, TParsedTokenKind t, TFunctionAndCache VirtualPaths)
             : base(i, t, VirtualPaths)
         {
         }
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 
     internal class MvxStopWatch : TFunctionToken
     {
-        internal MvxStopWatch(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
+        internal MvxStopWatch(int firstArg, TParsedTokenKind functionName, TFunctionAndCache gtt)
             : base(firstArg, functionName, gtt)
         { }
 
@@ -1000,7 +1000,7 @@ namespace FlexCel.Core
 
     internal class DummyNamespace : TFunctionToken
     {
-        internal DummyNamespace(int firstArg, TParsedTokenKind functionName, AuthorityFake gtt)
+        internal DummyNamespace(int firstArg, TParsedTokenKind functionName, TFunctionAndCache gtt)
             : base(firstArg, functionName, gtt)
         { }
 

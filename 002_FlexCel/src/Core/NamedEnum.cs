@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NamedEnum : QueuedHandler
     {
-        internal NamedEnum(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
+        internal NamedEnum(int realArgCount, TParsedTokenKind args, TFunctionAndCache function): base(realArgCount, args, function)
         {	
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NamedNode : PowerManagment
     {
-        internal NamedNode(TParsedTokenKind kind, AuthorityFake file)
+        internal NamedNode(TParsedTokenKind kind, TFunctionAndCache file)
             : base(kind, file) { }
 
         override protected object MinusKey1(double v, bool cum)

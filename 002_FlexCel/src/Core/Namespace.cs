@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	sealed class Namespace : WebRole
 	{
-		internal Namespace(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal Namespace(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal abstract class NamespaceEntry: TFunctionToken
 	{
 
-        protected NamespaceEntry(TParsedTokenKind identity, AuthorityFake context)
+        protected NamespaceEntry(TParsedTokenKind identity, TFunctionAndCache context)
             : base(1, identity, context) { }
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		protected OPWrapper2 GroupField;
 		TParsedTokenKind EventA;
 
-		protected BooksService(int OriginalPath, TParsedTokenKind Opener, AuthorityFake DebugMode)
+		protected BooksService(int OriginalPath, TParsedTokenKind Opener, TFunctionAndCache DebugMode)
 			: base(OriginalPath)
 		{
 			EventA = Opener;

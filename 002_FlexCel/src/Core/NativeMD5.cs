@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class NativeMD5 : Parent
 	{
-        internal NativeMD5(int Lastname, TParsedTokenKind CurrentValue, AuthorityFake Compilation)
+        internal NativeMD5(int Lastname, TParsedTokenKind CurrentValue, TFunctionAndCache Compilation)
             : base(Lastname, CurrentValue, Compilation, 1, false)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class NativeMethods : TFunctionToken
     {
-        internal NativeMethods(int UsingToken, TParsedTokenKind CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
+        internal NativeMethods(int UsingToken, TParsedTokenKind CanGet, TFunctionAndCache Between) : base(UsingToken, CanGet, Between) { }
 
         internal override object AddSubscriber(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, TEvalState CreatingStream, TEvaluationId AsBsonValue)
         {

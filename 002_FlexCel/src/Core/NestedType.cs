@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class NestedType: PersonalInfo
 	{
-		internal NestedType(TParsedTokenKind node, AuthorityFake function): base(3, node, function) { }
+		internal NestedType(TParsedTokenKind node, TFunctionAndCache function): base(3, node, function) { }
 
 		protected override object BinaryFold(double[] vals, bool isDate1904)
 		{

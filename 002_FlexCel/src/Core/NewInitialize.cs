@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NewInitialize : TFunctionToken
     {
-        internal NewInitialize(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal NewInitialize(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

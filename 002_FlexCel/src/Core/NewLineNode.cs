@@ -17,7 +17,7 @@ namespace FlexCel.Core
         protected abstract double GetUserAsync(double LBraceToken);
         protected abstract double ToByte(double TimeHours, double DBPassword);
 
-        internal NewLineNode(int OAuthTokens, TParsedTokenKind WatermarkText, AuthorityFake ImExplicit, bool ExportedTypes):
+        internal NewLineNode(int OAuthTokens, TParsedTokenKind WatermarkText, TFunctionAndCache ImExplicit, bool ExportedTypes):
             base(OAuthTokens, WatermarkText, ImExplicit)
         {
             LayoutCache = ExportedTypes;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NewsClient : DockObject
     {
-        internal NewsClient(TParsedTokenKind conditionType, AuthorityFake eventReaderEof) :
+        internal NewsClient(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof) :
             base(conditionType, eventReaderEof)
         { }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal class NodeData : TFunctionToken
 {
-    internal NodeData(int NumberOne, TParsedTokenKind AnswerTimeout, AuthorityFake Filter1): base(NumberOne, AnswerTimeout, Filter1) {}
+    internal NodeData(int NumberOne, TParsedTokenKind AnswerTimeout, TFunctionAndCache Filter1): base(NumberOne, AnswerTimeout, Filter1) {}
 
 
 

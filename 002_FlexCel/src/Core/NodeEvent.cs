@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NodeEvent: TFunctionToken
     {
-        internal NodeEvent(TParsedTokenKind WriteCount2, AuthorityFake OwnerEmail): base(1, WriteCount2, OwnerEmail)
+        internal NodeEvent(TParsedTokenKind WriteCount2, TFunctionAndCache OwnerEmail): base(1, WriteCount2, OwnerEmail)
         {
         }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NodeRemoved : RootAuto
     {
-        internal NodeRemoved(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal NodeRemoved(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

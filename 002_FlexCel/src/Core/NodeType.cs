@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         private readonly Random RequestPathKey = new Random();
 
-        internal NodeType(int KindName, TParsedTokenKind DECREASING, AuthorityFake UserId)
+        internal NodeType(int KindName, TParsedTokenKind DECREASING, TFunctionAndCache UserId)
             : base(KindName, DECREASING, UserId)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal  sealed class Student: PropertyKey
 	{
-		internal Student(int AddressLine1, TParsedTokenKind IsStartTag, AuthorityFake Member6):
+		internal Student(int AddressLine1, TParsedTokenKind IsStartTag, TFunctionAndCache Member6):
 			base(AddressLine1, IsStartTag, Member6, 0, false, false)
 		{
 		}
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 
 	internal class StaticContent: PropertyKey
 	{
-		internal StaticContent(int JobHasFired, TParsedTokenKind NameComparer, AuthorityFake TopIntentScore): 
+		internal StaticContent(int JobHasFired, TParsedTokenKind NameComparer, TFunctionAndCache TopIntentScore): 
 			base(JobHasFired, NameComparer, TopIntentScore, 0, false, true)
 		{
 		}
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 
 	internal class QiskitExecutor: PropertyKey
 	{
-		internal QiskitExecutor(int Params, TParsedTokenKind EntireSurface, AuthorityFake CallbackHash): 
+		internal QiskitExecutor(int Params, TParsedTokenKind EntireSurface, TFunctionAndCache CallbackHash): 
 			base(Params, EntireSurface, CallbackHash, 0, false, true)
 		{
 		}
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 
 	internal class UnboxCast: PropertyKey
 	{
-		internal UnboxCast(int CanonicalUrl, TParsedTokenKind Fullscreen, AuthorityFake Workspaces): 
+		internal UnboxCast(int CanonicalUrl, TParsedTokenKind Fullscreen, TFunctionAndCache Workspaces): 
 			base(CanonicalUrl, Fullscreen, Workspaces, 0, false, true)
 		{
 		}
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
 	internal class ImportsClause: PropertyKey
 	{
-		internal ImportsClause(int Anchor, TParsedTokenKind RegisterValue, AuthorityFake AmountChanged): 
+		internal ImportsClause(int Anchor, TParsedTokenKind RegisterValue, TFunctionAndCache AmountChanged): 
 			base(Anchor, RegisterValue, AmountChanged, 0, false, false)
 		{
 		}
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 
 	internal class TokenReader: PropertyKey
 	{
-		internal TokenReader(int DotLocation, TParsedTokenKind NewEventStatus, AuthorityFake AllowedMethods): 
+		internal TokenReader(int DotLocation, TParsedTokenKind NewEventStatus, TFunctionAndCache AllowedMethods): 
 			base(DotLocation, NewEventStatus, AllowedMethods, 0, true, false)
 		{
 		}
@@ -207,7 +207,7 @@ namespace FlexCel.Core
 
 	internal class Repeat: PropertyKey
 	{
-		internal Repeat(int PROMPT, TParsedTokenKind IsValueType, AuthorityFake RouteIndex): 
+		internal Repeat(int PROMPT, TParsedTokenKind IsValueType, TFunctionAndCache RouteIndex): 
 			base(PROMPT, IsValueType, RouteIndex, 0, true, false)
 		{
 		}
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 
 	internal  sealed class MemberRefTable: PropertyKey
 	{
-		internal MemberRefTable(int HeadRevision, TParsedTokenKind Intents, AuthorityFake DataTypeId):
+		internal MemberRefTable(int HeadRevision, TParsedTokenKind Intents, TFunctionAndCache DataTypeId):
 			base(HeadRevision, Intents, DataTypeId, 0, false, false)
 		{
 		}
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 
 	internal  sealed class FakeSkill: PropertyKey
 	{
-		internal FakeSkill(int AThing, TParsedTokenKind ElseToken, AuthorityFake ReflectedType):
+		internal FakeSkill(int AThing, TParsedTokenKind ElseToken, TFunctionAndCache ReflectedType):
 			base(AThing, ElseToken, ReflectedType, 0, true, false)
 		{
 		}
@@ -263,7 +263,7 @@ namespace FlexCel.Core
 
 	internal  sealed class ResolveVisitor: PropertyKey
 	{
-		internal ResolveVisitor(int IsAmbiguous, TParsedTokenKind ModifierType, AuthorityFake Categories):
+		internal ResolveVisitor(int IsAmbiguous, TParsedTokenKind ModifierType, TFunctionAndCache Categories):
 			base(IsAmbiguous, ModifierType, Categories, 0, false, false)
 		{
 		}
@@ -284,7 +284,7 @@ namespace FlexCel.Core
 
 	internal sealed class WriteFn: PropertyKey
 	{
-		internal WriteFn(int Employee, TParsedTokenKind LocalFileName, AuthorityFake IsBsonArray):
+		internal WriteFn(int Employee, TParsedTokenKind LocalFileName, TFunctionAndCache IsBsonArray):
 			base(Employee, LocalFileName, IsBsonArray, 0, true, false)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class NotFoundRoute : PowerManagment
 	{
-		internal NotFoundRoute(TParsedTokenKind ProjectContent, AuthorityFake Background):base(ProjectContent, Background){}
+		internal NotFoundRoute(TParsedTokenKind ProjectContent, TFunctionAndCache Background):base(ProjectContent, Background){}
 
 		protected override object MinusKey1(double MatchCaseText, bool OnlyFor)
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NotJson3 : TFunctionToken
     {
-        internal NotJson3(int ItemsMoved, TParsedTokenKind SymDocuments, AuthorityFake ToolbarOrder)
+        internal NotJson3(int ItemsMoved, TParsedTokenKind SymDocuments, TFunctionAndCache ToolbarOrder)
             : base(ItemsMoved, SymDocuments, ToolbarOrder)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class NullIdentifier : AccountStrings
     {
-        internal NullIdentifier(TParsedTokenKind env, AuthorityFake options)
+        internal NullIdentifier(TParsedTokenKind env, TFunctionAndCache options)
             : base(3, env, options)
         {
         }

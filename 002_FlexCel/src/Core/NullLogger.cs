@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class NullLogger: Article
 	{
-        internal NullLogger(int TokenAccessKey, TParsedTokenKind IsEnabled, AuthorityFake IsRetryable)
+        internal NullLogger(int TokenAccessKey, TParsedTokenKind IsEnabled, TFunctionAndCache IsRetryable)
             : base(TokenAccessKey, IsEnabled, IsRetryable)
 		{
 		}

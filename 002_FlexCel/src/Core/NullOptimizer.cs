@@ -39,7 +39,7 @@ namespace FlexCel.Core
 {
     internal sealed class NullOptimizer : ProcSym32
     {
-        internal NullOptimizer(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal NullOptimizer(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
 

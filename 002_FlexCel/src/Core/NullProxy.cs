@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// </summary>
         private const TFlxFormulaErrorValue NoCompareError = (TFlxFormulaErrorValue)255;
 
-        internal NullProxy(int id,TParsedTokenKind node,AuthorityFake authority):base( id, node, authority) {}
+        internal NullProxy(int id,TParsedTokenKind node,TFunctionAndCache authority):base( id, node, authority) {}
 
         [return: Alias("TFormulaValue")]
         static object GetTable(ExcelFile xls,int sheet,int firstRow,int lastRow,int rowOffset,TEvalState proxy,TEvaluationId watcher,int col)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class NullableEnums:PowerManagment
 	{
-		internal NullableEnums(TParsedTokenKind Address2, AuthorityFake MaxCount1):base(Address2, MaxCount1){}
+		internal NullableEnums(TParsedTokenKind Address2, TFunctionAndCache MaxCount1):base(Address2, MaxCount1){}
 
 		/// <summary>
 		/// Inverse hyperbolic tangent, computed as half of ln(1+x) minus ln(1-x).

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 internal sealed class NullableGuid: Article
 {
-	internal NullableGuid(TParsedTokenKind ProcessId, AuthorityFake CanAccept): base(2, ProcessId, CanAccept)
+	internal NullableGuid(TParsedTokenKind ProcessId, TFunctionAndCache CanAccept): base(2, ProcessId, CanAccept)
 	{
 	}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class NullableType: PowerManagment
 	{
 
-		internal NullableType(TParsedTokenKind Markdown, AuthorityFake StartIndex): base(Markdown, StartIndex)
+		internal NullableType(TParsedTokenKind Markdown, TFunctionAndCache StartIndex): base(Markdown, StartIndex)
 		{
 			
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	internal sealed class Numbers: Article
 	{
-		internal Numbers(TParsedTokenKind op, AuthorityFake children): base(3, op, children)
+		internal Numbers(TParsedTokenKind op, TFunctionAndCache children): base(3, op, children)
 		{
 
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class OAuthElement: PropertyKey
 	{
 
-		internal OAuthElement(int EpochNumber, TParsedTokenKind ElementTrie, AuthorityFake UpdateMillis):
+		internal OAuthElement(int EpochNumber, TParsedTokenKind ElementTrie, TFunctionAndCache UpdateMillis):
 			base(EpochNumber, ElementTrie, UpdateMillis, 0, false, false)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 
 	internal sealed class OAuthHybrid : ParamModel
 	{
-		internal OAuthHybrid(int ordinal, TParsedTokenKind node, AuthorityFake info)
+		internal OAuthHybrid(int ordinal, TParsedTokenKind node, TFunctionAndCache info)
 			: base(ordinal, node, info)
 		{
 		}

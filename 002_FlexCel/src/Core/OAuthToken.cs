@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region IsNonText
 	internal sealed class OAuthToken: PlainScript
 	{
-		internal OAuthToken(TParsedTokenKind aArgument1, AuthorityFake aArgument2)
+		internal OAuthToken(TParsedTokenKind aArgument1, TFunctionAndCache aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}

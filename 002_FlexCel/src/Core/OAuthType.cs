@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class OAuthType : TFunctionToken
     {
-        internal OAuthType(int ConcreteType, TParsedTokenKind CaretBrush, AuthorityFake SourceIds) : base(ConcreteType, CaretBrush, SourceIds) { }
+        internal OAuthType(int ConcreteType, TParsedTokenKind CaretBrush, TFunctionAndCache SourceIds) : base(ConcreteType, CaretBrush, SourceIds) { }
         internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, TRangeAggregator JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)
         {
             double Base = 10; //LOG10

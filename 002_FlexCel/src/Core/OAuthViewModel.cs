@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class OAuthViewModel : PropertyKey
     {
-        internal OAuthViewModel(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal OAuthViewModel(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, true)
         {
         }

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ObjChain2 : TFunctionToken
     {
-        internal ObjChain2(int argCount, TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal ObjChain2(int argCount, TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(argCount, funcDef, tokenClass)
         {
         }

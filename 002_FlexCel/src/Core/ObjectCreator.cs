@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class ObjectCreator: TFunctionToken
 {
-    internal ObjectCreator(TParsedTokenKind CodeManage, AuthorityFake FileIfExists):
+    internal ObjectCreator(TParsedTokenKind CodeManage, TFunctionAndCache FileIfExists):
         base(0, CodeManage, FileIfExists) {}
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ObjectId : UrlHelper
     {
-        internal ObjectId(TParsedTokenKind HasTypes, AuthorityFake VimTextBuffer)
+        internal ObjectId(TParsedTokenKind HasTypes, TFunctionAndCache VimTextBuffer)
             : base(3, HasTypes, VimTextBuffer)
         {
         }

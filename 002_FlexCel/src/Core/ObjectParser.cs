@@ -11,7 +11,7 @@ namespace FlexCel.Core
 #endif
 	sealed class ObjectParser: TFunctionToken
 	{
-		internal ObjectParser(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
+		internal ObjectParser(TParsedTokenKind errorReporting, TFunctionAndCache cbAbstract)
 			: base(0, errorReporting, cbAbstract)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class ObjectPool: Direction
 	{
-		internal ObjectPool(int tokenBuffer, TParsedTokenKind LowPass, AuthorityFake UiAsync)
+		internal ObjectPool(int tokenBuffer, TParsedTokenKind LowPass, TFunctionAndCache UiAsync)
 			: base(tokenBuffer, LowPass, UiAsync, 1)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class OcticonImage: TableInfo
 	{
 		#region Constructors
-		internal OcticonImage(int DataTypeId, TParsedTokenKind TabIndex, AuthorityFake IsVisible):base(DataTypeId, TabIndex, IsVisible){}
+		internal OcticonImage(int DataTypeId, TParsedTokenKind TabIndex, TFunctionAndCache IsVisible):base(DataTypeId, TabIndex, IsVisible){}
 		#endregion
 
 		protected override object[,] HeaderValueFor(int InReceive, int ReadMore, int IsPartialOnly)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal OffsetTable(int count, TParsedTokenKind retries, AuthorityFake offset)
+        internal OffsetTable(int count, TParsedTokenKind retries, TFunctionAndCache offset)
             : base(count, retries, offset)
         {
         }

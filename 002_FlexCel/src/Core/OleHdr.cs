@@ -63,7 +63,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal SsaBlock
-			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, TFunctionAndCache position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -172,7 +172,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal ChunkedCons
-			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, TFunctionAndCache position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -241,7 +241,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal LocalSym
-			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, TFunctionAndCache position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -349,7 +349,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal BadJob1
-			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, TFunctionAndCache position):base (size, type, position)
 		{
 		}
 		#endregion
@@ -472,7 +472,7 @@ namespace FlexCel.Core
     {
 		#region RVA
 		internal ImageTag
-			(int size, TParsedTokenKind type, AuthorityFake position):base (size, type, position)
+			(int size, TParsedTokenKind type, TFunctionAndCache position):base (size, type, position)
 		{
 		}
 		#endregion

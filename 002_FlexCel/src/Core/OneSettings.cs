@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class OneSettings : ModuleSecurity
     {
 
-        internal OneSettings(TParsedTokenKind askToLocate, AuthorityFake ActualData)
+        internal OneSettings(TParsedTokenKind askToLocate, TFunctionAndCache ActualData)
             : base(true, askToLocate, ActualData)
         {
         }

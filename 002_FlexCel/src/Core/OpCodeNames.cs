@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OpCodeNames: TFunctionToken
 	{
-		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TParsedTokenKind CspCompliance2,  AuthorityFake Manufacturer):base(0, CspCompliance2, Manufacturer){}
+		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TParsedTokenKind CspCompliance2,  TFunctionAndCache Manufacturer):base(0, CspCompliance2, Manufacturer){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList Philosophy10, TFormulaCellContext DescEn, TRangeAggregator BrokenDisplay3, TEvalState ExchangeSchema, TEvaluationId ModificationType)

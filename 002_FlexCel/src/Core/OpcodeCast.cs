@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class OpcodeCast : TFunctionToken
     {
-        internal OpcodeCast(TParsedTokenKind ModulesFolder, AuthorityFake RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
+        internal OpcodeCast(TParsedTokenKind ModulesFolder, TFunctionAndCache RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
         internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
         {
             ConversionType HitTestMessage = null;

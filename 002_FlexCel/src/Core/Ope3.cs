@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal abstract class ModelObject : TFunctionToken
 	{
 		#region Constructors
-		protected ModelObject(int OAuthTokens, TParsedTokenKind BTreeLocations, AuthorityFake FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
+		protected ModelObject(int OAuthTokens, TParsedTokenKind BTreeLocations, TFunctionAndCache FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
 		#endregion
 
 		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, TRangeAggregator LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 	internal class Platform : TypeAndMethods
 	{
 		#region Constructors
-		internal Platform(int TokenManager, TParsedTokenKind ScheduledAt, AuthorityFake MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
+		internal Platform(int TokenManager, TParsedTokenKind ScheduledAt, TFunctionAndCache MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
 		#endregion
 
 		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, TRangeAggregator CanRemove, TEvalState Mutator, TEvaluationId Editing)
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 	internal class ReturnStrings: TypeAndMethods
 	{
 		#region Constructors
-		internal ReturnStrings(int SendCalls, TParsedTokenKind IsResuming, AuthorityFake ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
+		internal ReturnStrings(int SendCalls, TParsedTokenKind IsResuming, TFunctionAndCache ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
 		#endregion
 
 		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, TRangeAggregator CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 	internal sealed class DecimalLiteral: TypeAndMethods
 	{
 		#region Constructors
-		internal DecimalLiteral(int Expires, TParsedTokenKind InnerRoot, AuthorityFake PrimaryKey) : base(Expires, InnerRoot, PrimaryKey, 0, false, false){}
+		internal DecimalLiteral(int Expires, TParsedTokenKind InnerRoot, TFunctionAndCache PrimaryKey) : base(Expires, InnerRoot, PrimaryKey, 0, false, false){}
 		#endregion
 
 	    internal override void SetFilePointer(double NoCallback, ref double IsConnecting, bool Extends, TRangeAggregator BaseUrl)
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 	internal sealed class InstanceCache: TypeAndMethods
 	{
 		#region Constructors
-		internal InstanceCache(int NumberOfErrors, TParsedTokenKind IsTypeBuilder, AuthorityFake EntryPoint) : base(NumberOfErrors, IsTypeBuilder, EntryPoint, 0, true, false){}
+		internal InstanceCache(int NumberOfErrors, TParsedTokenKind IsTypeBuilder, TFunctionAndCache EntryPoint) : base(NumberOfErrors, IsTypeBuilder, EntryPoint, 0, true, false){}
 		#endregion
 
 		internal override void SetFilePointer(double Values3, ref double Parents, bool CacheControl, TRangeAggregator MacKey)
@@ -206,7 +206,7 @@ namespace FlexCel.Core
     internal abstract class ConventionBase : BsonDateTime
     {
         #region Constructors
-        internal ConventionBase(int TestMode, TParsedTokenKind RequireSsl, AuthorityFake OperationState, int INCREASING) : base(TestMode, RequireSsl, OperationState)
+        internal ConventionBase(int TestMode, TParsedTokenKind RequireSsl, TFunctionAndCache OperationState, int INCREASING) : base(TestMode, RequireSsl, OperationState)
         {
             HalfDown = INCREASING;
         }
@@ -558,7 +558,7 @@ namespace FlexCel.Core
     internal sealed class BinarySubtype : TFunctionToken
     {
         #region Constructors
-        internal BinarySubtype(int NoSpellCheck, TParsedTokenKind ReflectionName, AuthorityFake VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
+        internal BinarySubtype(int NoSpellCheck, TParsedTokenKind ReflectionName, TFunctionAndCache VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
         #endregion
       
         internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, TRangeAggregator EndCount, TEvalState QuotedName, TEvaluationId Library)

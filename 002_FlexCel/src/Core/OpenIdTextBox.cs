@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class OpenIdTextBox : EnumerableEx
 {
-	internal OpenIdTextBox(TParsedTokenKind ServiceType, AuthorityFake MessageLength)
+	internal OpenIdTextBox(TParsedTokenKind ServiceType, TFunctionAndCache MessageLength)
 		: base(2, ServiceType, MessageLength, true)
 	{
 	}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OpenListDialog: ResultReport
 	{
-		internal OpenListDialog(TParsedTokenKind FunctionToken, AuthorityFake FlowDirection):
+		internal OpenListDialog(TParsedTokenKind FunctionToken, TFunctionAndCache FlowDirection):
 			base(2, FunctionToken, FlowDirection, true)
 		{
 		}

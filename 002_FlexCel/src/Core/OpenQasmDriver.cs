@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed partial class OpenQasmDriver : PowerManagment
     {
-        internal OpenQasmDriver(TParsedTokenKind ActualUri, AuthorityFake TooltipText) : base(ActualUri, TooltipText) { }
+        internal OpenQasmDriver(TParsedTokenKind ActualUri, TFunctionAndCache TooltipText) : base(ActualUri, TooltipText) { }
         protected override object MinusKey1(double Bodychassis, bool Medium)
         {
             // The cast drops any fraction, so 5.7 gives 5! = 120.

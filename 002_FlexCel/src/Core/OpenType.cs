@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OpenType : TFunctionToken
 	{
-		internal OpenType(TParsedTokenKind Defines, AuthorityFake FauxResultPath)
+		internal OpenType(TParsedTokenKind Defines, TFunctionAndCache FauxResultPath)
 			: base(0, Defines, FauxResultPath)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class OptionOrigin : PowerManagment
 	{ 
-		internal OptionOrigin(TParsedTokenKind Comment, AuthorityFake MethodFlags):base(Comment, MethodFlags){}
+		internal OptionOrigin(TParsedTokenKind Comment, TFunctionAndCache MethodFlags):base(Comment, MethodFlags){}
 		
 		protected override object MinusKey1(double RoundingMode, bool MemberCache)
 		{

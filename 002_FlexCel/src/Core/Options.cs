@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
 	internal sealed class Options: TFunctionToken
 	{
-        internal Options(TParsedTokenKind MaxColor, AuthorityFake AllVariables)
+        internal Options(TParsedTokenKind MaxColor, TFunctionAndCache AllVariables)
             : base(2, MaxColor, AllVariables)
 		{
 		}

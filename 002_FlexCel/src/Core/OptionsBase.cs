@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class OptionsBase : TFunctionToken
     {
-        internal OptionsBase(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal OptionsBase(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(2, funcDef, tokenClass)
         {
         }

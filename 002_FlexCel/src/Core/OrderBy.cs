@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class OrderBy : WebRole
     {
-        internal OrderBy(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal OrderBy(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OrderExpired: TFunctionToken
 	{
-		internal OrderExpired( int CaretDisplay, TParsedTokenKind CanWrite, AuthorityFake FooDependency)
+		internal OrderExpired( int CaretDisplay, TParsedTokenKind CanWrite, TFunctionAndCache FooDependency)
 			: base(CaretDisplay, CanWrite, FooDependency)
 		{
 		}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected abstract object ParseCRegTest(object ChannelType, BaseAuto DelegateType);
 
-		protected OrderLineItem(TParsedTokenKind RequiresSSL, AuthorityFake InStream) : base(3, RequiresSSL, InStream)
+		protected OrderLineItem(TParsedTokenKind RequiresSSL, TFunctionAndCache InStream) : base(3, RequiresSSL, InStream)
 		{
 			
 		}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqlColumn : OrderLineItem
 	{
-		internal SqlColumn(TParsedTokenKind StepExpression, AuthorityFake ClientApp): base(StepExpression, ClientApp)
+		internal SqlColumn(TParsedTokenKind StepExpression, TFunctionAndCache ClientApp): base(StepExpression, ClientApp)
 		{
 		}
 
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 
 	internal sealed class TextDocument : OrderLineItem
 	{
-		internal TextDocument(TParsedTokenKind TypeToValidate, AuthorityFake CanEvaluate): base(TypeToValidate, CanEvaluate)
+		internal TextDocument(TParsedTokenKind TypeToValidate, TFunctionAndCache CanEvaluate): base(TypeToValidate, CanEvaluate)
 		{
 		}
 
@@ -366,7 +366,7 @@ namespace FlexCel.Core
 
 	internal sealed class MyCoolResolver : OrderLineItem
 	{
-		internal MyCoolResolver(TParsedTokenKind SampleSize, AuthorityFake TagCacheData): base(SampleSize, TagCacheData)
+		internal MyCoolResolver(TParsedTokenKind SampleSize, TFunctionAndCache TagCacheData): base(SampleSize, TagCacheData)
 		{
 		}
 
@@ -401,7 +401,7 @@ namespace FlexCel.Core
 
 	internal sealed class StackAlloc : OrderLineItem
 	{
-		internal StackAlloc(TParsedTokenKind Adapter, AuthorityFake VerifyText): base(Adapter, VerifyText)
+		internal StackAlloc(TParsedTokenKind Adapter, TFunctionAndCache VerifyText): base(Adapter, VerifyText)
 		{
 		}
 
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 
 	internal sealed class OutlineData : OrderLineItem
 	{
-		internal OutlineData(TParsedTokenKind InsertBanner, AuthorityFake NullableInt): base(InsertBanner, NullableInt)
+		internal OutlineData(TParsedTokenKind InsertBanner, TFunctionAndCache NullableInt): base(InsertBanner, NullableInt)
 		{
 		}
 
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
 	internal sealed class GreenFixture : SourceRecorder
 	{
-		internal GreenFixture(TParsedTokenKind Orderings, AuthorityFake ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
+		internal GreenFixture(TParsedTokenKind Orderings, TFunctionAndCache ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
 		{
 		}
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class OrderResponses: TFunctionToken
 	{
 
-		internal OrderResponses(TParsedTokenKind Center, AuthorityFake UserID): base(1, Center, UserID)
+		internal OrderResponses(TParsedTokenKind Center, TFunctionAndCache UserID): base(1, Center, UserID)
 		{
 			
 		}

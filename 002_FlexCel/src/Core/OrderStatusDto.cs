@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class OrderStatusDto : TFunctionToken
     {
-        internal OrderStatusDto(int Values5, TParsedTokenKind LengthLength, AuthorityFake Extensions):
+        internal OrderStatusDto(int Values5, TParsedTokenKind LengthLength, TFunctionAndCache Extensions):
             base(Values5, LengthLength, Extensions)
         {
         }

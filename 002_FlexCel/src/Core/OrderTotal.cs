@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OrderTotal: TFunctionToken
 	{
-		internal OrderTotal(TParsedTokenKind identity, AuthorityFake context) 
+		internal OrderTotal(TParsedTokenKind identity, TFunctionAndCache context) 
 			: base(1, identity, context){}
 
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)

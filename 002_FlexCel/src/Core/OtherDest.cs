@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OtherDest: EntityProperty
 	{
-		internal OtherDest(TParsedTokenKind ApplicationPath,  AuthorityFake HasAppSettings):base(2, ApplicationPath, HasAppSettings){}
+		internal OtherDest(TParsedTokenKind ApplicationPath,  TFunctionAndCache HasAppSettings):base(2, ApplicationPath, HasAppSettings){}
 
 		#region Methods
 		protected override object CommitAll(double[] WasInvoked,  bool Promiscous)

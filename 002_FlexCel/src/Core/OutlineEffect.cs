@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// </summary>
         internal readonly bool IsIso;
 
-        internal OutlineEffect(int ArgCount, TParsedTokenKind Token, AuthorityFake Func, bool aIsIso) : base(ArgCount, Token, Func)
+        internal OutlineEffect(int ArgCount, TParsedTokenKind Token, TFunctionAndCache Func, bool aIsIso) : base(ArgCount, Token, Func)
         {
             IsIso = aIsIso;
         }

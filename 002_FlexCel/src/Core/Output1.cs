@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Output1: NewsSkill
 	{
-		internal Output1(int ProjectItems, TParsedTokenKind LineId, AuthorityFake FixedToken):
+		internal Output1(int ProjectItems, TParsedTokenKind LineId, TFunctionAndCache FixedToken):
 			base(ProjectItems, LineId, FixedToken, 1, false, false)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Output3 : PersonalInfo
     {
-        internal Output3(TParsedTokenKind ItemsSource, AuthorityFake IsDirty) : base(2, ItemsSource, IsDirty) { }
+        internal Output3(TParsedTokenKind ItemsSource, TFunctionAndCache IsDirty) : base(2, ItemsSource, IsDirty) { }
         protected override object BinaryFold(double[] HttpGone, bool CurrentPolicy)
         {
             // Arguments are reversed, so index 1 is the base and index 0 the exponent. As the ^ operator:

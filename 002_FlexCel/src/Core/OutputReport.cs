@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OutputReport: Entity
     {
-		internal OutputReport(TParsedTokenKind EmailLink, AuthorityFake Oridinal)
+		internal OutputReport(TParsedTokenKind EmailLink, TFunctionAndCache Oridinal)
 			:base(EmailLink, Oridinal)
         {
         }

@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			// SchemaHelper is filled field by field without a constructor call. Both fields,
 			// FtrCtr and Identification, must be set before it is passed on, because the token
 			// constructors receive this value together with the id that CreateJToken switches on.
-			AuthorityFake Get;
+			TFunctionAndCache Get;
 			Get.FtrCtr = Func;
 			Get.Identification = WrittenEvents;		
 			// Token is reassigned here, so any value left in it by a failed CollapseText call is
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 		/// moved or added, check the argument list of the class it builds. Any id not listed falls
 		/// to the default branch, so an unknown id still yields a token instead of an exception.
 		/// </summary>
-		private static TFunctionToken CreateJToken(TParsedTokenKind LoggedInUser, AuthorityFake Func, byte MainMenu)
+		private static TFunctionToken CreateJToken(TParsedTokenKind LoggedInUser, TFunctionAndCache Func, byte MainMenu)
 		{
             // Several ids lead to the same class, sometimes with different extra arguments. For
             // example, 273 and 520 both build TcpSendService, and 290 builds SimpleFactory with 3.

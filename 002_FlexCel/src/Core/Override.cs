@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Override : NewLineNode
     {
-        internal Override(TParsedTokenKind CloseAll, AuthorityFake Converters) : 
+        internal Override(TParsedTokenKind CloseAll, TFunctionAndCache Converters) : 
             base(2, CloseAll, Converters, true)
         {
         }

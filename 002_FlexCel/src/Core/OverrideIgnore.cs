@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class OverrideIgnore : WebRole
     {
-        internal OverrideIgnore(int TreeFileNodeID, TParsedTokenKind node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
+        internal OverrideIgnore(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState crypto, TEvaluationId r)
         {

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OwinResponse : WagePerson
 	{
-        internal OwinResponse(TParsedTokenKind NameComparer, AuthorityFake Complex)
+        internal OwinResponse(TParsedTokenKind NameComparer, TFunctionAndCache Complex)
             : base(2, NameComparer, Complex, true)
 		{
 		}

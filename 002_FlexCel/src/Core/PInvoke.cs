@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PInvoke: PowerManagment
 	{
-		internal PInvoke(TParsedTokenKind GetObject,  AuthorityFake HasExtraInfo):base(GetObject, HasExtraInfo){}
+		internal PInvoke(TParsedTokenKind GetObject,  TFunctionAndCache HasExtraInfo):base(GetObject, HasExtraInfo){}
 
 		#region Methods
 		protected override object MinusKey1(double SubSelectFields,  bool IsFound)

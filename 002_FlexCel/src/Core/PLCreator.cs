@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PLCreator: NullSimpleType
 	{
-		internal PLCreator(TParsedTokenKind IntValue, AuthorityFake FilteredItems): base(IntValue, FilteredItems){}
+		internal PLCreator(TParsedTokenKind IntValue, TFunctionAndCache FilteredItems): base(IntValue, FilteredItems){}
 
         protected override object RightsFor(string MediaPath, bool Description)
         {

@@ -18,7 +18,7 @@ internal abstract class PTableHeader: TFunctionToken
 	protected abstract double PrepareMessage(double FavIcon);
 	protected abstract double ExecuteCount(double BarValue2, double NameList);
 
-    internal PTableHeader(int ParameterCount, TParsedTokenKind InnerException, AuthorityFake Endtime, bool Library): base(ParameterCount, InnerException, Endtime)
+    internal PTableHeader(int ParameterCount, TParsedTokenKind InnerException, TFunctionAndCache Endtime, bool Library): base(ParameterCount, InnerException, Endtime)
     {
 		Refanytype = Library;
     }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region PageType
 
-		internal PageType(int ReadWindow, TParsedTokenKind RouteParam, AuthorityFake TempDirectory)
+		internal PageType(int ReadWindow, TParsedTokenKind RouteParam, TFunctionAndCache TempDirectory)
 			: base(ReadWindow, RouteParam, TempDirectory, false)
 		{}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class PaintBrush : PowerManagment
 	{ 
-		internal PaintBrush(TParsedTokenKind VerifyMD5, AuthorityFake Addresses):base(VerifyMD5, Addresses){}
+		internal PaintBrush(TParsedTokenKind VerifyMD5, TFunctionAndCache Addresses):base(VerifyMD5, Addresses){}
 	
 		protected override object MinusKey1(double AlsoInPath, bool CompensateId)
 		{

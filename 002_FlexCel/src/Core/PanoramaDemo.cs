@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PanoramaDemo: ProactiveModel
 	{
-		internal PanoramaDemo(TParsedTokenKind IMaximaClass, AuthorityFake provideHttp)
+		internal PanoramaDemo(TParsedTokenKind IMaximaClass, TFunctionAndCache provideHttp)
 			: base(2, IMaximaClass, provideHttp)
 		{
 		}

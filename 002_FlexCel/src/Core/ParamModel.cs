@@ -139,7 +139,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal abstract string InsertAfter(string MimeType, int OpenConnection, int ContextFactory);
 
-		internal ParamModel(int AdoOptions, TParsedTokenKind UseModalUi, AuthorityFake MemberFinder): base(AdoOptions, UseModalUi, MemberFinder)
+		internal ParamModel(int AdoOptions, TParsedTokenKind UseModalUi, TFunctionAndCache MemberFinder): base(AdoOptions, UseModalUi, MemberFinder)
 		{
 			
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ParamTable: NamespaceEntry
 	{
-		internal ParamTable(TParsedTokenKind identity, AuthorityFake context):
+		internal ParamTable(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

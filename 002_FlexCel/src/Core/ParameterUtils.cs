@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// </summary>
         abstract protected object GetFieldSig(object value, BaseAuto method);
 
-        protected CStringId(TParsedTokenKind r, AuthorityFake emails)
+        protected CStringId(TParsedTokenKind r, TFunctionAndCache emails)
             : base(3, r, emails)
         {
         }
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 
     internal sealed class ParameterUtils : CStringId
     {
-        internal ParameterUtils(TParsedTokenKind r, AuthorityFake emails)
+        internal ParameterUtils(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

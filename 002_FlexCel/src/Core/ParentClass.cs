@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 /// Errors from reading the arguments are returned unchanged; otherwise the result is a total over a
 /// whole-number range.
 /// </summary>
-internal sealed class ParentClass(TParsedTokenKind LastWriteTime, AuthorityFake Forename) : OcticonPath(LastWriteTime, Forename)
+internal sealed class ParentClass(TParsedTokenKind LastWriteTime, TFunctionAndCache Forename) : OcticonPath(LastWriteTime, Forename)
 {
 
     internal override object AddSubscriber(TParsedTokenList IsZeroInteger, TFormulaCellContext DetailKey, TRangeAggregator Bodychassis, TEvalState DirectlyToMe, TEvaluationId AnIEnumerable)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ParentDto : CStringId
     {
-        internal ParentDto(TParsedTokenKind r, AuthorityFake emails)
+        internal ParentDto(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ParentPrivate : PowerManagment
     {
-        internal ParentPrivate(TParsedTokenKind SomeStrings, AuthorityFake ShowMinimized) : base(SomeStrings, ShowMinimized) { }
+        internal ParentPrivate(TParsedTokenKind SomeStrings, TFunctionAndCache ShowMinimized) : base(SomeStrings, ShowMinimized) { }
         protected override object MinusKey1(double OutputFile, bool Configurates)
         {
             if (OutputFile <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	sealed class ParseMode : WebRole
 	{
-		internal ParseMode(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal ParseMode(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class PartialInput: DockObject
     {
-        internal PartialInput(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal PartialInput(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

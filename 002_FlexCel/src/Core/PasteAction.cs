@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PasteAction: TFunctionToken
 	{
-		internal PasteAction(TParsedTokenKind RecordCount, AuthorityFake IsAbsoluteUri)
+		internal PasteAction(TParsedTokenKind RecordCount, TFunctionAndCache IsAbsoluteUri)
 			: base(0, RecordCount, IsAbsoluteUri) //NA(), 0 parameters
 		{
 		}

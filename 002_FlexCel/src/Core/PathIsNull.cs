@@ -17,7 +17,7 @@ namespace FlexCel.Core
         private const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
         #region Constructors
-        internal PathIsNull(int LineContent, TParsedTokenKind Clippy, AuthorityFake FormatProvider)
+        internal PathIsNull(int LineContent, TParsedTokenKind Clippy, TFunctionAndCache FormatProvider)
 			: base(LineContent, Clippy, FormatProvider)
 		{
         }

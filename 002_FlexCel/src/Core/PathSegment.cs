@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class PathSegment: Article
     {
-        internal PathSegment(int AstNodes, TParsedTokenKind Repository, AuthorityFake LockOnInsert): base(AstNodes, Repository, LockOnInsert)
+        internal PathSegment(int AstNodes, TParsedTokenKind Repository, TFunctionAndCache LockOnInsert): base(AstNodes, Repository, LockOnInsert)
         {
         }
 

@@ -8,7 +8,7 @@ internal sealed class Pattern : PropertyKey
 {
 	private readonly int DerivedClass;
 
-	internal Pattern(int NullOne, TParsedTokenKind MoreOptions, AuthorityFake ImportFromFile, int BeginCount, bool Points)
+	internal Pattern(int NullOne, TParsedTokenKind MoreOptions, TFunctionAndCache ImportFromFile, int BeginCount, bool Points)
 		: base(NullOne, MoreOptions, ImportFromFile, 0, Points, false)
 	{
 		DerivedClass = BeginCount;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// ReflectedType picks the mode: true joins all arguments, false reads a delimiter and an
 		/// ignore-empty flag first.
 		/// </summary>
-		internal PatternMatcher(int AfterMap, TParsedTokenKind InstanceId, AuthorityFake IsBoolean, bool ReflectedType)
+		internal PatternMatcher(int AfterMap, TParsedTokenKind InstanceId, TFunctionAndCache IsBoolean, bool ReflectedType)
 			: base(AfterMap, InstanceId, IsBoolean)
 		{
 			ToolbarBottom = ReflectedType;

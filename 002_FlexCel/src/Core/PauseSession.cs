@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PauseSession:WCount
 	{
-		internal PauseSession(TParsedTokenKind MM, AuthorityFake Eul):base(MM, Eul){}
+		internal PauseSession(TParsedTokenKind MM, TFunctionAndCache Eul):base(MM, Eul){}
 		
 		/// <summary>
 		/// Empty text gives #VALUE!. Otherwise the result is the byte value of the first character.

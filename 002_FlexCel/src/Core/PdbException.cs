@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PdbException : TFunctionToken
 	{
-		internal PdbException(int IsReadonly, TParsedTokenKind AuthorCountry, AuthorityFake Patterns): base(IsReadonly, AuthorCountry, Patterns)
+		internal PdbException(int IsReadonly, TParsedTokenKind AuthorCountry, TFunctionAndCache Patterns): base(IsReadonly, AuthorCountry, Patterns)
 		{
 		}
 

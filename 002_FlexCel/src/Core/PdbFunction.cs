@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PdbFunction : PropertyKey
 	{
-		internal PdbFunction(int OriginalPath, TParsedTokenKind HasDynamic, AuthorityFake Attendees):base(OriginalPath, HasDynamic, Attendees, 0, true, false)
+		internal PdbFunction(int OriginalPath, TParsedTokenKind HasDynamic, TFunctionAndCache Attendees):base(OriginalPath, HasDynamic, Attendees, 0, true, false)
 		{
 		}
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class PdbWriter : VNodeState
     {
 
-        internal PdbWriter(int min, TParsedTokenKind filterRequest, AuthorityFake processed)
+        internal PdbWriter(int min, TParsedTokenKind filterRequest, TFunctionAndCache processed)
             : base(min, filterRequest, processed)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PendingEvent: TFunctionToken
 	{
-		internal PendingEvent(TParsedTokenKind Variance, AuthorityFake ExpiresColumn)
+		internal PendingEvent(TParsedTokenKind Variance, TFunctionAndCache ExpiresColumn)
 			: base (1, Variance, ExpiresColumn)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class PersonElement : PowerManagment
 	{
-		internal PersonElement(TParsedTokenKind DoubleProperty, AuthorityFake IsOpen):base(DoubleProperty, IsOpen){}
+		internal PersonElement(TParsedTokenKind DoubleProperty, TFunctionAndCache IsOpen):base(DoubleProperty, IsOpen){}
 
 		protected override object MinusKey1(double OmitRootObject, bool NewReference)
 		{

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PersonForJson: ComposedType
 	{
-		internal PersonForJson(int Scheme, TParsedTokenKind AllocSize, AuthorityFake DotToken) : base(Scheme, AllocSize, DotToken, 1, false, false)
+		internal PersonForJson(int Scheme, TParsedTokenKind AllocSize, TFunctionAndCache DotToken) : base(Scheme, AllocSize, DotToken, 1, false, false)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class PersonList : PowerManagment
 	{
-		internal PersonList(TParsedTokenKind TagSet, AuthorityFake Authors):base(TagSet, Authors){}
+		internal PersonList(TParsedTokenKind TagSet, TFunctionAndCache Authors):base(TagSet, Authors){}
 
 		protected override object MinusKey1(double ResponseCodec, bool Prototype)
 		{

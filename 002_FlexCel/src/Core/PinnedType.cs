@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PinnedType: TFunctionToken
 	{
-		internal PinnedType(TParsedTokenKind SourceNode,  AuthorityFake LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
+		internal PinnedType(TParsedTokenKind SourceNode,  TFunctionAndCache LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList Plist, TFormulaCellContext DbCommand, TRangeAggregator AppSeed, TEvalState Tables, TEvaluationId IoFiles)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class PipelineItem : TFunctionToken
     {
-        internal PipelineItem(TParsedTokenKind TabsToSpaces, AuthorityFake CartIdPrompt) : base(0, TabsToSpaces, CartIdPrompt) { }
+        internal PipelineItem(TParsedTokenKind TabsToSpaces, TFunctionAndCache CartIdPrompt) : base(0, TabsToSpaces, CartIdPrompt) { }
 
         internal override object AddSubscriber(TParsedTokenList HasOverloads, TFormulaCellContext FirstRecord, TRangeAggregator ErrorMessages, TEvalState FullText, TEvaluationId IsAbsoluteUri)
         {

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		protected abstract void FindInnerType(long NoEncryption, long Fronttrack, ref SettingAmount FilePath, int HasEndTag, int NumParams, ObservedChange Notnull);
 
-		internal SettingStatus(int DefaultLocale, TParsedTokenKind RotatorParent, AuthorityFake WarningAssert, int MsDateLocal)
+		internal SettingStatus(int DefaultLocale, TParsedTokenKind RotatorParent, TFunctionAndCache WarningAssert, int MsDateLocal)
 			: base(DefaultLocale, RotatorParent, WarningAssert)
 		{
 			OnStarted = MsDateLocal;
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Computes the average of its operands
 		/// </summary>
-		internal BrowserContext(int Results, TParsedTokenKind ReportedError, AuthorityFake IsWriteable)
+		internal BrowserContext(int Results, TParsedTokenKind ReportedError, TFunctionAndCache IsWriteable)
 			:
 			base(Results, ReportedError, IsWriteable, 1)
 		{
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Test if all conditions are true.
 		/// </summary>
-		internal MvxTraceTrace(int Collation, TParsedTokenKind ParentGroup, AuthorityFake StartPosition)
+		internal MvxTraceTrace(int Collation, TParsedTokenKind ParentGroup, TFunctionAndCache StartPosition)
 			:
 			base(Collation, ParentGroup, StartPosition)
 		{
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns false.
 		/// </summary>
-		internal MongoIdentity(TParsedTokenKind DaysExcluded, AuthorityFake HttpSource)
+		internal MongoIdentity(TParsedTokenKind DaysExcluded, TFunctionAndCache HttpSource)
 			:
 			base(0, DaysExcluded, HttpSource)
 		{
@@ -398,7 +398,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the reference specified by a text.
 		/// </summary>
-		internal FloatConstant(int Member5, TParsedTokenKind PlaParent, AuthorityFake HasFiles)
+		internal FloatConstant(int Member5, TParsedTokenKind PlaParent, TFunctionAndCache HasFiles)
 			:
 			base(Member5, PlaParent, HasFiles)
 		{
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the number of areas in a reference.
 		/// </summary>
-		internal FubuFile(int IsVerbatim, TParsedTokenKind BaseDirectory, AuthorityFake AThing)
+		internal FubuFile(int IsVerbatim, TParsedTokenKind BaseDirectory, TFunctionAndCache AThing)
 			:
 			base(IsVerbatim, BaseDirectory, AThing)
 		{
@@ -637,7 +637,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Takes a number and returns the next multiple of significance, taking significance sign into account.
 		/// </summary>
-		internal ServiceImage1(TParsedTokenKind IntProperty1, AuthorityFake IsExecuting)
+		internal ServiceImage1(TParsedTokenKind IntProperty1, TFunctionAndCache IsExecuting)
 			:
 			base(2, IntProperty1, IsExecuting)
 		{
@@ -682,7 +682,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Takes a number and returns the next multiple of the first argument. Rounds away from 0. If 3rd argument is provided, rounds to 0.
 		/// </summary>
-		internal Comment(int Milestone, TParsedTokenKind ArrowToken, AuthorityFake BookName)
+		internal Comment(int Milestone, TParsedTokenKind ArrowToken, TFunctionAndCache BookName)
 			:
 			base(Milestone, ArrowToken, BookName)
 		{
@@ -727,7 +727,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Rounds to an integer away from 0.
 		/// </summary>
-		internal UrlHelpers(TParsedTokenKind SqlFilter, AuthorityFake SerializerType)
+		internal UrlHelpers(TParsedTokenKind SqlFilter, TFunctionAndCache SerializerType)
 			:
 			base(SqlFilter, SerializerType)
 		{
@@ -765,7 +765,7 @@ namespace FlexCel.Core
 	{
 		protected abstract bool Source(double MaxDocuments);
 
-		internal CacheHelpers(TParsedTokenKind DateProperty, AuthorityFake Counter5)
+		internal CacheHelpers(TParsedTokenKind DateProperty, TFunctionAndCache Counter5)
 			:
 			base(DateProperty, Counter5)
 		{
@@ -797,7 +797,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the logarithm of a number to the base you specify.
 		/// </summary>
-		internal CryptoUtility(int TryEnd, TParsedTokenKind MasterColumn, AuthorityFake SkipFrames)
+		internal CryptoUtility(int TryEnd, TParsedTokenKind MasterColumn, TFunctionAndCache SkipFrames)
 			:
 			base(TryEnd, MasterColumn, SkipFrames)
 		{
@@ -837,7 +837,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a random number between 0 and 1.
 		/// </summary>
-		internal Actions(TParsedTokenKind AddressFamily, AuthorityFake SimpleVersion)
+		internal Actions(TParsedTokenKind AddressFamily, TFunctionAndCache SimpleVersion)
 			:
 			base(0, AddressFamily, SimpleVersion)
 		{

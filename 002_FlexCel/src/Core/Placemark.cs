@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 
 internal sealed class Placemark : TFunctionToken
 {
-    internal Placemark(TParsedTokenKind ErrorLogger, AuthorityFake BallotName):
+    internal Placemark(TParsedTokenKind ErrorLogger, TFunctionAndCache BallotName):
         base(3, ErrorLogger, BallotName) {}
 
     internal override object AddSubscriber(TParsedTokenList TextId, TFormulaCellContext BoardId, TRangeAggregator Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// <param name="ANumArgs">Must be a nonnegative number indicating the number of formulas to evaluate.</param>
 		/// <param name="aData">The data to evaluate.</param>
 		/// <param name="ParseInfo">Context for recursive calls.</param>
-		internal PngOptimizer(int ANumArgs, TParsedTokenKind aData, AuthorityFake ParseInfo):
+		internal PngOptimizer(int ANumArgs, TParsedTokenKind aData, TFunctionAndCache ParseInfo):
 			base(ANumArgs, aData, ParseInfo)
 		{
 		}

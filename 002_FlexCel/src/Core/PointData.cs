@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	abstract class PointData : TFunctionToken
 	{
-		protected PointData(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		protected PointData(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

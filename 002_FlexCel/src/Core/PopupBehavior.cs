@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
    internal sealed class PopupBehavior: ReactiveList
    {
-      internal PopupBehavior(int tableIndex, TParsedTokenKind retValCorrect, AuthorityFake modules, bool alwaysGetLists)
+      internal PopupBehavior(int tableIndex, TParsedTokenKind retValCorrect, TFunctionAndCache modules, bool alwaysGetLists)
 			:base(tableIndex, retValCorrect, modules)
 			{
 				needList = alwaysGetLists;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		#region PortFinder
 
 		readonly int Permanent;
-		internal PortFinder(int TimeFormatHour, TParsedTokenKind IsExecuting, AuthorityFake Bodytype, int ParentSpaceId, bool GuidValue)
+		internal PortFinder(int TimeFormatHour, TParsedTokenKind IsExecuting, TFunctionAndCache Bodytype, int ParentSpaceId, bool GuidValue)
 			: base(TimeFormatHour, IsExecuting, Bodytype, 0, GuidValue, false)
 		{
 			Permanent = ParentSpaceId;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class PosConverter: NamespaceEntry
 	{
-		internal PosConverter(TParsedTokenKind identity, AuthorityFake context):
+		internal PosConverter(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object Intern(object o)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Position : AccountStrings
     {
-        internal Position(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal Position(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PrepareInfo: TFunctionToken
 	{
-		internal PrepareInfo(int Cusine, TParsedTokenKind RawValues, AuthorityFake IsExtension)
+		internal PrepareInfo(int Cusine, TParsedTokenKind RawValues, TFunctionAndCache IsExtension)
 			: base(Cusine, RawValues, IsExtension)
 		{
 		}

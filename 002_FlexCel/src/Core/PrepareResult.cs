@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PrepareResult: CStringId
 	{
-		internal PrepareResult(TParsedTokenKind range, AuthorityFake expression):base(range, expression)
+		internal PrepareResult(TParsedTokenKind range, TFunctionAndCache expression):base(range, expression)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class PrivateSetter: TFunctionToken
 	{
-		internal PrivateSetter( int RawDocument, TParsedTokenKind Property3, AuthorityFake SmtpUserName)
+		internal PrivateSetter( int RawDocument, TParsedTokenKind Property3, TFunctionAndCache SmtpUserName)
 			: base(RawDocument, Property3, SmtpUserName)
 		{}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		protected abstract void GetPopReceipt(long waitingOn, long sizeCmp, ref SettingAmount fbTemp, SpecBaseBase times);
 
-		internal ProactiveModel(int uiCount, TParsedTokenKind trailingToken, AuthorityFake uiSizingPolicy)
+		internal ProactiveModel(int uiCount, TParsedTokenKind trailingToken, TFunctionAndCache uiSizingPolicy)
 			: base(uiCount, trailingToken, uiSizingPolicy)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OcticonPaths: CStringId
 	{
-		internal OcticonPaths(TParsedTokenKind SomeDate, AuthorityFake ShowError)
+		internal OcticonPaths(TParsedTokenKind SomeDate, TFunctionAndCache ShowError)
 		:base(SomeDate, ShowError)
 		{}
 		protected override object GetFieldSig(object SendCallbacks, BaseAuto ValuePlusOne)

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overriden Methods
-		internal Selectors(int PInvokeRequirementsType, TParsedTokenKind ReadStringSection, AuthorityFake GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
+		internal Selectors(int PInvokeRequirementsType, TParsedTokenKind ReadStringSection, TFunctionAndCache GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
 
 		internal override object AddSubscriber(TParsedTokenList TheCache, TFormulaCellContext Ref2, TRangeAggregator RemoveFirst, TEvalState Constants, TEvaluationId SignRequest)
 		{
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 	internal sealed class Generator : Selectors
 	{
 		#region Constructors
-		internal Generator(int FractionSZ, TParsedTokenKind SPBase, AuthorityFake DisplayAlgorithm): base(FractionSZ, SPBase, DisplayAlgorithm){}
+		internal Generator(int FractionSZ, TParsedTokenKind SPBase, TFunctionAndCache DisplayAlgorithm): base(FractionSZ, SPBase, DisplayAlgorithm){}
 		#endregion
 	
 		#region Abstract Methods Overloads

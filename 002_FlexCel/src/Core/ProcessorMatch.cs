@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ProcessorMatch : ScriptState
     {
-        internal ProcessorMatch(TParsedTokenKind MinSize, AuthorityFake WasSuccessful)
+        internal ProcessorMatch(TParsedTokenKind MinSize, TFunctionAndCache WasSuccessful)
             : base(MinSize, WasSuccessful)
         {
         }        

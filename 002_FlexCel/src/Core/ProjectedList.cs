@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ProjectedList : TFunctionToken
     {
-        internal ProjectedList(int Buttons, TParsedTokenKind Expanded, AuthorityFake IsWindows)
+        internal ProjectedList(int Buttons, TParsedTokenKind Expanded, TFunctionAndCache IsWindows)
             : base(Buttons, Expanded, IsWindows)
         {
         }

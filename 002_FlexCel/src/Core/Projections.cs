@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Projections: WebRole
 	{
-		internal Projections(int PreviewLink, TParsedTokenKind Images, AuthorityFake KeysAsRegexs): base(PreviewLink, Images, KeysAsRegexs)
+		internal Projections(int PreviewLink, TParsedTokenKind Images, TFunctionAndCache KeysAsRegexs): base(PreviewLink, Images, KeysAsRegexs)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class Promise : TFunctionToken
 	{
-		internal Promise(int DownVotes, TParsedTokenKind CustomMapper, AuthorityFake IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
+		internal Promise(int DownVotes, TParsedTokenKind CustomMapper, TFunctionAndCache IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
 		{
 		}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Property: TFunctionToken
 	{
-		internal Property(TParsedTokenKind FileEncryption,  AuthorityFake HasElse):base(2, FileEncryption, HasElse){}
+		internal Property(TParsedTokenKind FileEncryption,  TFunctionAndCache HasElse):base(2, FileEncryption, HasElse){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList File3, TFormulaCellContext MemberId, TRangeAggregator JsstorA, TEvalState CoTaskMemAlloc, TEvaluationId DynamicProxyClass)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class PropertyNode : ResultReport
     {
-        protected PropertyNode(TParsedTokenKind timeFrame, AuthorityFake currentroute)
+        protected PropertyNode(TParsedTokenKind timeFrame, TFunctionAndCache currentroute)
             : base(2, timeFrame, currentroute, true)
         {
         }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal sealed class PropertySpec : Article
     {
 
-        internal PropertySpec(TParsedTokenKind responseWriter, AuthorityFake bookmarks)
+        internal PropertySpec(TParsedTokenKind responseWriter, TFunctionAndCache bookmarks)
             : base(2, responseWriter, bookmarks)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
     internal sealed class PropertyType: SeatsReserved
     {
-        internal PropertyType(TParsedTokenKind ModuleType, AuthorityFake CommitID)
+        internal PropertyType(TParsedTokenKind ModuleType, TFunctionAndCache CommitID)
             : base(ModuleType, CommitID)
         {
         }
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
     internal sealed class Variable: CoreProjection
     {
-        internal Variable(TParsedTokenKind OriginalString, AuthorityFake ContentMd5)
+        internal Variable(TParsedTokenKind OriginalString, TFunctionAndCache ContentMd5)
             : base(OriginalString, ContentMd5)
         {
         }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 
     internal sealed class NullCaseClause: SeatsReserved
     {
-        internal NullCaseClause(TParsedTokenKind DelegateToken, AuthorityFake HasPInvokeInfo)
+        internal NullCaseClause(TParsedTokenKind DelegateToken, TFunctionAndCache HasPInvokeInfo)
             : base(DelegateToken, HasPInvokeInfo)
         {
         }
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 
     internal sealed class LocalTemporary: CoreProjection
     {
-        internal LocalTemporary(TParsedTokenKind IsStruct, AuthorityFake VisibilityMask)
+        internal LocalTemporary(TParsedTokenKind IsStruct, TFunctionAndCache VisibilityMask)
             : base(IsStruct, VisibilityMask)
         {
         }
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 
     internal sealed class UpsertCommand: CoreProjection
     {
-        internal UpsertCommand(TParsedTokenKind ContentPreview, AuthorityFake MemberContext)
+        internal UpsertCommand(TParsedTokenKind ContentPreview, TFunctionAndCache MemberContext)
             : base(ContentPreview, MemberContext)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 internal abstract class V1Loader(
     int argumentCount,
     TParsedTokenKind node,
-    AuthorityFake authority)
+    TFunctionAndCache authority)
     : TFunctionToken(argumentCount, node, authority)
 {
     /// <summary>
@@ -80,7 +80,7 @@ internal sealed class TimerData : V1Loader
     internal TimerData(
         int argumentCount,
         TParsedTokenKind node,
-        AuthorityFake authority) : base(argumentCount, node, authority)
+        TFunctionAndCache authority) : base(argumentCount, node, authority)
     {
     }
 
@@ -167,7 +167,7 @@ internal sealed class TimerData : V1Loader
 internal sealed class MvxWpfSetup(
     int argumentCount,
     TParsedTokenKind node,
-    AuthorityFake authority)
+    TFunctionAndCache authority)
     : V1Loader(argumentCount, node, authority)
 {
     internal override object AddSubscriber(
@@ -249,7 +249,7 @@ internal sealed class MvxWpfSetup(
     }
 }
 
-internal sealed class GlobalData(TParsedTokenKind node, AuthorityFake authority)
+internal sealed class GlobalData(TParsedTokenKind node, TFunctionAndCache authority)
     : V1Loader(4, node, authority)
 {
     internal override object AddSubscriber(
@@ -277,7 +277,7 @@ internal sealed class GlobalData(TParsedTokenKind node, AuthorityFake authority)
         => (cost - salvage) * (life - period + 1) * 2 / (life * (life + 1));
 }
 
-internal sealed class BinderKiller(TParsedTokenKind node, AuthorityFake authority)
+internal sealed class BinderKiller(TParsedTokenKind node, TFunctionAndCache authority)
     : V1Loader(3, node, authority)
 {
     internal override object AddSubscriber(
@@ -312,7 +312,7 @@ internal sealed class BinderKiller(TParsedTokenKind node, AuthorityFake authorit
 internal abstract class WebRole(
     int argumentCount,
     TParsedTokenKind node,
-    AuthorityFake authority)
+    TFunctionAndCache authority)
     : TFunctionToken(argumentCount, node, authority)
 {
     /// <summary>

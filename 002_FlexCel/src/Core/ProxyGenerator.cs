@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ProxyGenerator: PowerManagment
 	{
-		internal ProxyGenerator(TParsedTokenKind Label,  AuthorityFake Verbose):base(Label, Verbose){}
+		internal ProxyGenerator(TParsedTokenKind Label,  TFunctionAndCache Verbose):base(Label, Verbose){}
 
 		#region Methods
 		protected override object MinusKey1(double WhereRight,  bool ScriptConnection)

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region PullOperation
 
-		internal PullOperation(TParsedTokenKind LockToken, AuthorityFake IsAccessor)
+		internal PullOperation(TParsedTokenKind LockToken, TFunctionAndCache IsAccessor)
 			: base(3, LockToken, IsAccessor)
 		{}
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class PutUserData : PowerManagment
 	{
 		#region Constructors
-		internal PutUserData(TParsedTokenKind EmptyTemplate, AuthorityFake QueryProtocol) : base(EmptyTemplate, QueryProtocol)
+		internal PutUserData(TParsedTokenKind EmptyTemplate, TFunctionAndCache QueryProtocol) : base(EmptyTemplate, QueryProtocol)
 		{
 		}
 		#endregion

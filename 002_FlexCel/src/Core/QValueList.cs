@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class QValueList : PowerManagment
     {
-        internal QValueList(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal QValueList(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

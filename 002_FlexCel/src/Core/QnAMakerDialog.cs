@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class QnAMakerDialog: BaseObject
     {
-        internal QnAMakerDialog(TParsedTokenKind WrappedTarget, AuthorityFake SmtpServer): base(WrappedTarget, SmtpServer)
+        internal QnAMakerDialog(TParsedTokenKind WrappedTarget, TFunctionAndCache SmtpServer): base(WrappedTarget, SmtpServer)
         {
 		}
 

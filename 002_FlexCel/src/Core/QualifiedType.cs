@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class QualifiedType : PropertyKey
     {
-        internal QualifiedType(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal QualifiedType(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, true, false)
         {
         }

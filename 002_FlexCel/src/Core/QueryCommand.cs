@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal QueryCommand(int MarkTimer,  TParsedTokenKind SpecialToken, AuthorityFake Validator):base(MarkTimer, SpecialToken, Validator){}
+		internal QueryCommand(int MarkTimer,  TParsedTokenKind SpecialToken, TFunctionAndCache Validator):base(MarkTimer, SpecialToken, Validator){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList File11, TFormulaCellContext NTaskPool, TRangeAggregator MethodBase, TEvalState Worker2, TEvaluationId HasOneMapping)

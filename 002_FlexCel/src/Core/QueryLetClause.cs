@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class QueryLetClause: CStringId
 	{
-		internal QueryLetClause(TParsedTokenKind range, AuthorityFake expression): base(range, expression)
+		internal QueryLetClause(TParsedTokenKind range, TFunctionAndCache expression): base(range, expression)
 		{
 		}
 

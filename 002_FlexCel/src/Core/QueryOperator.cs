@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class QueryOperator : EffectsActions
     {
-        internal QueryOperator(TParsedTokenKind kind, AuthorityFake file)
+        internal QueryOperator(TParsedTokenKind kind, TFunctionAndCache file)
             : base(3, kind, file) { }
 
         override protected object SanityTest(double[] arr, bool isDB)

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class QueueMonitor : TFunctionToken
     {
-        internal QueueMonitor(TParsedTokenKind ResponseCodec, AuthorityFake DataSubtype): base(1, ResponseCodec, DataSubtype)
+        internal QueueMonitor(TParsedTokenKind ResponseCodec, TFunctionAndCache DataSubtype): base(1, ResponseCodec, DataSubtype)
         {
         }
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Quoted: Article
 	{
-		internal Quoted(TParsedTokenKind op, AuthorityFake children): base(3, op, children)
+		internal Quoted(TParsedTokenKind op, TFunctionAndCache children): base(3, op, children)
 		{
 			
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RESTCommand : Article
 	{
-		internal RESTCommand(TParsedTokenKind node, AuthorityFake encoding)
+		internal RESTCommand(TParsedTokenKind node, TFunctionAndCache encoding)
 			: base (4, node, encoding)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RandomClass: Type1Point1
 	{		
-		internal RandomClass(TParsedTokenKind SpaRoom6, AuthorityFake StorageSize)
+		internal RandomClass(TParsedTokenKind SpaRoom6, TFunctionAndCache StorageSize)
 			: base(3, SpaRoom6, StorageSize)
 		{
 		}

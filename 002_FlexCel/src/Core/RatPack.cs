@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	sealed class RatPack : TFunctionToken
 	{
-		internal RatPack(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal RatPack(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ReactiveObject: TFunctionToken
 	{
-		internal ReactiveObject(int LoginName, TParsedTokenKind MyName, AuthorityFake LastName)
+		internal ReactiveObject(int LoginName, TParsedTokenKind MyName, TFunctionAndCache LastName)
 			: base(LoginName, MyName, LastName)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class ReadPreference : PowerManagment
 	{
 		#region Constructors
-		internal ReadPreference(TParsedTokenKind MenuBar, AuthorityFake InputDateTime) : base(MenuBar, InputDateTime)
+		internal ReadPreference(TParsedTokenKind MenuBar, TFunctionAndCache InputDateTime) : base(MenuBar, InputDateTime)
 		{
 		}
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class ReadProcessor: ArrayComparer
 	{
 
-		internal ReadProcessor(TParsedTokenKind RestCMD, AuthorityFake TimeFormatDays): base(2, RestCMD, TimeFormatDays)
+		internal ReadProcessor(TParsedTokenKind RestCMD, TFunctionAndCache TimeFormatDays): base(2, RestCMD, TimeFormatDays)
 		{
 			
 		}

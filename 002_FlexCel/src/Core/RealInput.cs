@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="callData">The data to evaluate.</param>
 		/// <param name="refContext">Context for recursive calls.</param>
-		internal RealInput(TParsedTokenKind callData, AuthorityFake refContext):
+		internal RealInput(TParsedTokenKind callData, TFunctionAndCache refContext):
 			base(callData, refContext)
 		{
 		}

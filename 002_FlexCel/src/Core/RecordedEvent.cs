@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RecordedEvent: CallStackItem
 	{
-		internal RecordedEvent(TParsedTokenKind context, AuthorityFake buffer):base(context, buffer){}
+		internal RecordedEvent(TParsedTokenKind context, TFunctionAndCache buffer):base(context, buffer){}
 
 		protected override object IsNullable(double value, bool extra)
 		{

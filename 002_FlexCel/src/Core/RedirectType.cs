@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal abstract class RedirectType: TFunctionToken
 	{
 		#region Constructors
-		internal RedirectType(int argCount, TParsedTokenKind funcType, AuthorityFake onFailure):base(argCount, funcType, onFailure)
+		internal RedirectType(int argCount, TParsedTokenKind funcType, TFunctionAndCache onFailure):base(argCount, funcType, onFailure)
 		{
 		}
 		#endregion

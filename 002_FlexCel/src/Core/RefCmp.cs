@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class RefCmp: PowerManagment
 	{ 
 
-		internal RefCmp(TParsedTokenKind CurLogger, AuthorityFake PrevLogger)
+		internal RefCmp(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{ 
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ReferencedList: CommentsSample
     {
-        internal ReferencedList(TParsedTokenKind DisplayText, AuthorityFake Column1, int NotBetween)
+        internal ReferencedList(TParsedTokenKind DisplayText, TFunctionAndCache Column1, int NotBetween)
             :base (DisplayText, Column1, NotBetween)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Reflector : HtmlParser
     {
-        internal Reflector(TParsedTokenKind AFunc, AuthorityFake AScope): base(AFunc, AScope){}
+        internal Reflector(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         internal override object AddSubscriber(TParsedTokenList MethodRef, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {

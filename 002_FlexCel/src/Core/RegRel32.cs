@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RegRel32: IntConstant
 	{
-		internal RegRel32(TParsedTokenKind Quotes, AuthorityFake TypeElements): base(Quotes, TypeElements) {}
+		internal RegRel32(TParsedTokenKind Quotes, TFunctionAndCache TypeElements): base(Quotes, TypeElements) {}
 
 	    protected override object CheckField(double ProperName, bool AverageRating)
 		{

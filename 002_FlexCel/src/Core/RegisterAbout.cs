@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 internal sealed class RegisterAbout: PTableHeader
 {
-    internal RegisterAbout(TParsedTokenKind HttpPrefixes, AuthorityFake TypeFormat): base(2, HttpPrefixes, TypeFormat, true)
+    internal RegisterAbout(TParsedTokenKind HttpPrefixes, TFunctionAndCache TypeFormat): base(2, HttpPrefixes, TypeFormat, true)
     {
     }
 

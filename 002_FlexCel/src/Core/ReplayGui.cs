@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ReplayGui : BlueFunction
     {
-        internal ReplayGui(TParsedTokenKind LockOnInsert, AuthorityFake SyntaxErrors) : base(LockOnInsert, SyntaxErrors) { }
+        internal ReplayGui(TParsedTokenKind LockOnInsert, TFunctionAndCache SyntaxErrors) : base(LockOnInsert, SyntaxErrors) { }
         protected override bool BeforeStart(double Shutdown)
         {
             // Decimal is used so that the remainder test is exact.

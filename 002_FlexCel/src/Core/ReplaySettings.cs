@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ReplaySettings: TFunctionToken
     {
-        internal ReplaySettings(TParsedTokenKind BestPhoto, AuthorityFake NameKey): base(1, BestPhoto, NameKey)
+        internal ReplaySettings(TParsedTokenKind BestPhoto, TFunctionAndCache NameKey): base(1, BestPhoto, NameKey)
         {
         }
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
   internal sealed class ReplayStorage: TFunctionToken
 	{
-		internal ReplayStorage(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
+		internal ReplayStorage(int functIndex, TParsedTokenKind retValCorrect, TFunctionAndCache modules)
 			: base(functIndex, retValCorrect, modules)
 		{
 		}

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region ReplayStream
 	internal sealed class ReplayStream: CStringId
 	{
-		internal ReplayStream(TParsedTokenKind CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal ReplayStream(TParsedTokenKind CAXArgs, TFunctionAndCache CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 

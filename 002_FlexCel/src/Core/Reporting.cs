@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class Reporting: EntityProperty
 	{
 		#region Interface
-		internal Reporting(int ParamCount, TParsedTokenKind Token, AuthorityFake Definition):
+		internal Reporting(int ParamCount, TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
@@ -77,7 +77,7 @@ namespace FlexCel.Core
 	internal sealed class Notify: TFunctionToken
 	{
 		#region Interface
-		internal Notify(TParsedTokenKind Token, AuthorityFake Definition):
+		internal Notify(TParsedTokenKind Token, TFunctionAndCache Definition):
 			base(3, Token, Definition)
 		{
 		}
@@ -226,7 +226,7 @@ namespace FlexCel.Core
     internal sealed class MachineKey45 : PowerManagment
     {
         #region Interface
-        internal MachineKey45(TParsedTokenKind Token, AuthorityFake Definition) :
+        internal MachineKey45(TParsedTokenKind Token, TFunctionAndCache Definition) :
             base(Token, Definition)
         {
         }

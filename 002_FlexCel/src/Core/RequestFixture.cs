@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class RequestFixture : RootAuto
     {
-        internal RequestFixture(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal RequestFixture(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RequestMessage: PowerManagment
 	{
-        internal RequestMessage(TParsedTokenKind KeysAsStrings, AuthorityFake TheString2)
+        internal RequestMessage(TParsedTokenKind KeysAsStrings, TFunctionAndCache TheString2)
             : base(KeysAsStrings, TheString2)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class RequestResult : CallMethod
     {
-        internal RequestResult(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal RequestResult(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 1)
         {
         }

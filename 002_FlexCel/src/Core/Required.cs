@@ -9,7 +9,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class Required : TFunctionToken
   {
-    internal Required(int LocationsBag, TParsedTokenKind Magenta, AuthorityFake Libexec)
+    internal Required(int LocationsBag, TParsedTokenKind Magenta, TFunctionAndCache Libexec)
       : base(LocationsBag, Magenta, Libexec)
     {
     }

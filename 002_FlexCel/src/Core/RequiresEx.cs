@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region RequiresEx
 	internal sealed class RequiresEx: CStringId
 	{
-		internal RequiresEx(TParsedTokenKind CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal RequiresEx(TParsedTokenKind CAXArgs, TFunctionAndCache CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 

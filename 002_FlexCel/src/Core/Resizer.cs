@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal sealed class Resizer : BsonDefaults
 	{
 		#region Constructors
-		internal Resizer(TParsedTokenKind typeIndices, AuthorityFake s)
+		internal Resizer(TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(2, typeIndices, s, true)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ResourceAsset : PowerManagment
     {
-        internal ResourceAsset(TParsedTokenKind Cronexpression, AuthorityFake SuperClassMap) : base(Cronexpression, SuperClassMap) { }
+        internal ResourceAsset(TParsedTokenKind Cronexpression, TFunctionAndCache SuperClassMap) : base(Cronexpression, SuperClassMap) { }
         protected override object MinusKey1(double SessionType, bool RoomType)
         {
             if (SessionType <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class ResourceBuffer : TFunctionToken
 	{
 		#region Constructors
-		internal ResourceBuffer(TParsedTokenKind funcType, AuthorityFake onFailure):base(2, funcType, onFailure)
+		internal ResourceBuffer(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(2, funcType, onFailure)
 		{
 		}
 		#endregion

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
 	internal sealed class ResourceServer: TFunctionToken
 	{
-	internal ResourceServer(TParsedTokenKind identity, AuthorityFake context):
+	internal ResourceServer(TParsedTokenKind identity, TFunctionAndCache context):
 		base(3, identity, context){}
 
 		/// <summary>

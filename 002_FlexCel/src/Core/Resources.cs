@@ -13,7 +13,7 @@ namespace FlexCel.Core
 	/// </summary>
 	sealed internal class Resources: WebRole
 	{
-        internal Resources(int fnKind, TParsedTokenKind loc, AuthorityFake current)
+        internal Resources(int fnKind, TParsedTokenKind loc, TFunctionAndCache current)
             :base(fnKind, loc, current)
         {}
 

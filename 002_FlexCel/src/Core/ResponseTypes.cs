@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ResponseTypes: DockObject
     {
-        internal ResponseTypes(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal ResponseTypes(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

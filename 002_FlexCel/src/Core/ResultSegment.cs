@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors
 
-		internal ResultSegment(TParsedTokenKind InExpression, AuthorityFake TheInt2):
+		internal ResultSegment(TParsedTokenKind InExpression, TFunctionAndCache TheInt2):
 			base(InExpression, TheInt2)
 		{
 		}

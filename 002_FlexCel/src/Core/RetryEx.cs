@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class RetryEx : WebRole
     {
-        internal RetryEx(int TreeFileNodeID, TParsedTokenKind node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
+        internal RetryEx(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
         {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Reversible: HookProc
 	{
-		internal Reversible(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
+		internal Reversible(int arity, TParsedTokenKind op, TFunctionAndCache children): base(arity, op, children) {}
 
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{

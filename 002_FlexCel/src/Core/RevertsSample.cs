@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RevertsSample:PowerManagment
 	{
-		internal RevertsSample(TParsedTokenKind Rvus, AuthorityFake CollectionID):base(Rvus, CollectionID) {}
+		internal RevertsSample(TParsedTokenKind Rvus, TFunctionAndCache CollectionID):base(Rvus, CollectionID) {}
 		
 		
 		/// <summary>

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RgbFixture: TFunctionToken
 	{
-		internal RgbFixture(TParsedTokenKind node, AuthorityFake function): base(0, node, function) { }
+		internal RgbFixture(TParsedTokenKind node, TFunctionAndCache function): base(0, node, function) { }
 
 		/// <summary>
 		/// Current local date and time as a serial value in the workbook's date system.

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal abstract class RootAuto : MvxViewModel
     {
-        protected RootAuto(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        protected RootAuto(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(2, funcDef, tokenClass, true)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RootDest: LambdaMethod
 	{
-		internal RootDest(int ImageAlign, TParsedTokenKind LoadedSchemas, AuthorityFake FooValueBar)
+		internal RootDest(int ImageAlign, TParsedTokenKind LoadedSchemas, TFunctionAndCache FooValueBar)
 			: base(ImageAlign, LoadedSchemas, FooValueBar)
 		{
 		}

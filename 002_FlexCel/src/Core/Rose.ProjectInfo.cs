@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	#region EntityResolver
 	internal sealed class EntityResolver: ProductsModule
 	{
-		internal EntityResolver(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(false, m_TracePoint, m_Authority)
+		internal EntityResolver(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(false, m_TracePoint, m_Authority)
         {
 
 		}
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 	#region Article
 	internal abstract class Article: TFunctionToken
 	{
-		internal Article(int m_FaxEditor, TParsedTokenKind m_BeamScheme, AuthorityFake m_Wholesome): base(m_FaxEditor, m_BeamScheme, m_Wholesome)
+		internal Article(int m_FaxEditor, TParsedTokenKind m_BeamScheme, TFunctionAndCache m_Wholesome): base(m_FaxEditor, m_BeamScheme, m_Wholesome)
         {
 
 		}
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 	#region IgeMacMenu
 	internal sealed class IgeMacMenu: Article
 	{
-		internal IgeMacMenu(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(4/*v*/, m_TracePoint, m_Authority)
+		internal IgeMacMenu(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(4/*v*/, m_TracePoint, m_Authority)
         {
 
 		}
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 	#region InProcAdapter
 	internal sealed class InProcAdapter: Article
 	{
-		internal InProcAdapter(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(3, m_TracePoint, m_Authority)
+		internal InProcAdapter(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(3, m_TracePoint, m_Authority)
         {
 
 		}
@@ -375,7 +375,7 @@ namespace FlexCel.Core
     #region XshdSpan
     internal sealed class XshdSpan : PowerManagment
 	{
-        internal XshdSpan(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(m_TracePoint, m_Authority)
+        internal XshdSpan(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_TracePoint, m_Authority)
         {
 
 
@@ -393,7 +393,7 @@ namespace FlexCel.Core
 	#region ClientBase
 	internal sealed class ClientBase: PowerManagment
 	{
-		internal ClientBase(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(m_TracePoint, m_Authority)
+		internal ClientBase(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_TracePoint, m_Authority)
         {
 
 		}
@@ -418,7 +418,7 @@ namespace FlexCel.Core
 	#region KeyMatcher
 	internal sealed class KeyMatcher: Article
 	{
-		internal KeyMatcher(int m_FaxEditor, TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(m_FaxEditor, m_TracePoint, m_Authority)
+		internal KeyMatcher(int m_FaxEditor, TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_FaxEditor, m_TracePoint, m_Authority)
         {
 
 		}
@@ -458,7 +458,7 @@ namespace FlexCel.Core
     #region IssueMarker
     internal sealed class IssueMarker : Article
 	{
-		internal IssueMarker(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(3, m_TracePoint, m_Authority)
+		internal IssueMarker(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(3, m_TracePoint, m_Authority)
         {
 
 
@@ -498,7 +498,7 @@ namespace FlexCel.Core
     #region ParensFixture
     internal sealed class ParensFixture : Article
 	{
-		internal ParensFixture(int m_FaxEditor, TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(m_FaxEditor, m_TracePoint, m_Authority)
+		internal ParensFixture(int m_FaxEditor, TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_FaxEditor, m_TracePoint, m_Authority)
         {
 
 		}
@@ -574,7 +574,7 @@ namespace FlexCel.Core
 	#region ScaleFactor
 	internal sealed class ScaleFactor: Article
 	{
-		internal ScaleFactor(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority): base(3/*v*/, m_TracePoint, m_Authority)
+		internal ScaleFactor(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(3/*v*/, m_TracePoint, m_Authority)
         {
 
 		}
@@ -622,7 +622,7 @@ namespace FlexCel.Core
     #region CFormatString
     internal sealed class CFormatString : Article
     {
-        internal CFormatString(TParsedTokenKind m_TracePoint, AuthorityFake m_Authority) : base(4/*v*/, m_TracePoint, m_Authority)
+        internal CFormatString(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority) : base(4/*v*/, m_TracePoint, m_Authority)
         {
 
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RotateZoomData : InvertType
     {
-        internal RotateZoomData(TParsedTokenKind LocalTime, AuthorityFake ProperName)
+        internal RotateZoomData(TParsedTokenKind LocalTime, TFunctionAndCache ProperName)
             : base(LocalTime, ProperName)
         {
         }

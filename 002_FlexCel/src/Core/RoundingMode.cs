@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class RoundingMode : WebRole
     {
-        internal RoundingMode(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal RoundingMode(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	#region Conditional
 	internal sealed class RouteAttribute: PropertyKey
 	{
-		internal RouteAttribute(int AMetabolicEquivalent, TParsedTokenKind CACHE_STATE, AuthorityFake DateOverlapMode):
+		internal RouteAttribute(int AMetabolicEquivalent, TParsedTokenKind CACHE_STATE, TFunctionAndCache DateOverlapMode):
 			base(AMetabolicEquivalent, CACHE_STATE, DateOverlapMode, 0, false, false)
 		{
 		}

@@ -13,7 +13,7 @@ internal sealed class RouteFixture : SomeResult
     /// Actual and expected ranges may differ in shape as long as they hold the same number of
     /// cells.
     /// </summary>
-    internal RouteFixture(TParsedTokenKind Unfold, AuthorityFake UserSetupUrl) : base(2, Unfold, UserSetupUrl, true)
+    internal RouteFixture(TParsedTokenKind Unfold, TFunctionAndCache UserSetupUrl) : base(2, Unfold, UserSetupUrl, true)
 	{
 	}
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class RouteResponses: PropertyKey
 	{
-		internal RouteResponses(int ptgPos, TParsedTokenKind wwActualPolicies, AuthorityFake wwNewProxy)
+		internal RouteResponses(int ptgPos, TParsedTokenKind wwActualPolicies, TFunctionAndCache wwNewProxy)
 			: base(ptgPos, wwActualPolicies, wwNewProxy, 0, false, false)
 		{
 		}

@@ -14,7 +14,7 @@ internal abstract class RouterDialog : HookProc
     /// Manager is subtracted from the count in the divisor. 1 gives the sample form and 0 gives the
     /// population form.
     /// </summary>
-    internal RouterDialog(int FciEnergy, TParsedTokenKind Deletetrigger, AuthorityFake CausesDirty, int Manager, bool RequiresAmount)
+    internal RouterDialog(int FciEnergy, TParsedTokenKind Deletetrigger, TFunctionAndCache CausesDirty, int Manager, bool RequiresAmount)
         : base(FciEnergy, Deletetrigger, CausesDirty)
     {
         DelegateInvoke = Manager;

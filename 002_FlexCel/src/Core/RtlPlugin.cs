@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RtlPlugin:PowerManagment
 	{
-		internal RtlPlugin(TParsedTokenKind P1, AuthorityFake FalseExpression):base(P1, FalseExpression) {}
+		internal RtlPlugin(TParsedTokenKind P1, TFunctionAndCache FalseExpression):base(P1, FalseExpression) {}
 		
 		/// <summary>
 		/// Hyperbolic sine of the input.

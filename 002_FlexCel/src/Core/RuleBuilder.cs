@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
    internal sealed class RuleBuilder: ReactiveList 
    {
-      internal RuleBuilder(int tableIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
+      internal RuleBuilder(int tableIndex, TParsedTokenKind retValCorrect, TFunctionAndCache modules)
   
 			:base(tableIndex, retValCorrect, modules)
 			{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RunBuilder: WebRole
     {
-        internal RunBuilder(int RequestQueue, TParsedTokenKind SizeOfToken, AuthorityFake DelegateType)
+        internal RunBuilder(int RequestQueue, TParsedTokenKind SizeOfToken, TFunctionAndCache DelegateType)
             : base(RequestQueue, SizeOfToken, DelegateType)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RunOption: LambdaMethod
 	{
-		internal RunOption(TParsedTokenKind Constant, AuthorityFake Addresses)
+		internal RunOption(TParsedTokenKind Constant, TFunctionAndCache Addresses)
 			: base(3, Constant, Addresses)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Runner : TFunctionToken
     {
-        internal Runner(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
+        internal Runner(int realArgCount, TParsedTokenKind args, TFunctionAndCache function): base(realArgCount, args, function)
         {	
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     sealed internal class RunnerForm: PropertyKey
     {
         internal RunnerForm(
-            int fnKind, TParsedTokenKind loc, AuthorityFake current)
+            int fnKind, TParsedTokenKind loc, TFunctionAndCache current)
             :base(fnKind, loc, current, 0, false, false)
         {}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
     internal sealed class RuntimeContext : DropModel
     {
-        internal RuntimeContext(TParsedTokenKind sentinel, AuthorityFake data) : base(sentinel, data)
+        internal RuntimeContext(TParsedTokenKind sentinel, TFunctionAndCache data) : base(sentinel, data)
         {
         }
 

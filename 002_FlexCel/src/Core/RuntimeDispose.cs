@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class RuntimeDispose: TFunctionToken
 	{
-		internal RuntimeDispose(TParsedTokenKind Namespace, AuthorityFake SlidingTimeout)
+		internal RuntimeDispose(TParsedTokenKind Namespace, TFunctionAndCache SlidingTimeout)
 			: base(0, Namespace, SlidingTimeout)//Fixed, 0 parameters
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class SByteConstant: TFunctionToken
 	{
 
-		internal SByteConstant(int NewIntent, TParsedTokenKind PropertyFunc, AuthorityFake Contrast): base(NewIntent, PropertyFunc, Contrast)
+		internal SByteConstant(int NewIntent, TParsedTokenKind PropertyFunc, TFunctionAndCache Contrast): base(NewIntent, PropertyFunc, Contrast)
 		{
 			
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SafeModeResult:PowerManagment
 	{
-		internal SafeModeResult(TParsedTokenKind Mandroid, AuthorityFake Yk):base(Mandroid, Yk){}
+		internal SafeModeResult(TParsedTokenKind Mandroid, TFunctionAndCache Yk):base(Mandroid, Yk){}
 		
 		/// <summary>
 		/// Hyperbolic cosecant, 2/(e^x - e^-x). At x = 0 the difference is 0, which gives #DIV/0!.

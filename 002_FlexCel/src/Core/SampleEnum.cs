@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SampleEnum : MemberIcon
 {
-	internal SampleEnum(int Tagline, TParsedTokenKind SendFailureIn, AuthorityFake BottomFrames)
+	internal SampleEnum(int Tagline, TParsedTokenKind SendFailureIn, TFunctionAndCache BottomFrames)
 		: base(Tagline, SendFailureIn, BottomFrames, 1, false)
 	{
 	}

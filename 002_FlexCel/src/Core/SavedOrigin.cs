@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SavedOrigin : PngSerializer
 {
-    internal SavedOrigin(TParsedTokenKind Tenant, AuthorityFake CommandType) : base(Tenant, CommandType)
+    internal SavedOrigin(TParsedTokenKind Tenant, TFunctionAndCache CommandType) : base(Tenant, CommandType)
 	{
 	}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Schedule: Article
 	{
-		internal Schedule(TParsedTokenKind parameters, AuthorityFake range): base(4, parameters, range){}
+		internal Schedule(TParsedTokenKind parameters, TFunctionAndCache range): base(4, parameters, range){}
 
 		/// <summary>
 		/// Gamma function. Values that are non-positive integers give NaN or infinity.

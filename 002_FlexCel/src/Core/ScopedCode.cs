@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private readonly System.Random JoinInner = new System.Random();
 		
-		internal ScopedCode(int KeyboardId, TParsedTokenKind OptionSet, AuthorityFake Culture):
+		internal ScopedCode(int KeyboardId, TParsedTokenKind OptionSet, TFunctionAndCache Culture):
 			base(KeyboardId, OptionSet, Culture)
 		{
 		}

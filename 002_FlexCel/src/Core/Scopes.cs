@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Scopes:ScopeWrapper
 	{
-		internal Scopes(int VideoScreen, TParsedTokenKind GroundTruthId, AuthorityFake Södra):base(VideoScreen, GroundTruthId, Södra) {}
+		internal Scopes(int VideoScreen, TParsedTokenKind GroundTruthId, TFunctionAndCache Södra):base(VideoScreen, GroundTruthId, Södra) {}
 
 		/// <summary>
 		/// Keeps the last ExceptionText characters. Shorter text is returned unchanged.

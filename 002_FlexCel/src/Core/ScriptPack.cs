@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Constructors
-        internal ScriptPack(int Occupied, TParsedTokenKind CurrentResult, AuthorityFake Street2)
+        internal ScriptPack(int Occupied, TParsedTokenKind CurrentResult, TFunctionAndCache Street2)
 			: base(Occupied, CurrentResult, Street2)
 		{
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal abstract class ScriptState : KeyedAuto
     {
         #region Constructors
-        protected ScriptState(TParsedTokenKind funcType, AuthorityFake onFailure):base(2, funcType, onFailure, true)
+        protected ScriptState(TParsedTokenKind funcType, TFunctionAndCache onFailure):base(2, funcType, onFailure, true)
 		{
 		}
 		#endregion

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class ScrollBox : EventsStream
     {
-        internal ScrollBox(int Magenta, TParsedTokenKind AsBsonValue, AuthorityFake Decimal2) : base(Magenta, AsBsonValue,
+        internal ScrollBox(int Magenta, TParsedTokenKind AsBsonValue, TFunctionAndCache Decimal2) : base(Magenta, AsBsonValue,
             Decimal2)
         {
         }

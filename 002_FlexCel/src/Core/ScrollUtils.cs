@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ScrollUtils: PowerManagment
 	{
-		internal ScrollUtils(TParsedTokenKind HandleDeveloperExceptions,  AuthorityFake IsAddressed):base(HandleDeveloperExceptions, IsAddressed){}
+		internal ScrollUtils(TParsedTokenKind HandleDeveloperExceptions,  TFunctionAndCache IsAddressed):base(HandleDeveloperExceptions, IsAddressed){}
 
 		#region Methods
 		protected override object MinusKey1(double HasDefaults,  bool IsRedirect)

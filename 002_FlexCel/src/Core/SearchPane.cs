@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class SearchPane: PropertyKey
 	{
 		private readonly int QueueHash;
-		internal SearchPane(int IsResolved, TParsedTokenKind Clients, AuthorityFake MainWindow, int ControlWorkQ, bool MappedType):
+		internal SearchPane(int IsResolved, TParsedTokenKind Clients, TFunctionAndCache MainWindow, int ControlWorkQ, bool MappedType):
 			base(IsResolved, Clients, MainWindow, 0, MappedType, false)
 		{
 			QueueHash = ControlWorkQ;

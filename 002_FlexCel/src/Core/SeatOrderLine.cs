@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class SeatOrderLine : AdoAdapter
     {
 
-        internal SeatOrderLine(TParsedTokenKind NegativeSign, AuthorityFake System)
+        internal SeatOrderLine(TParsedTokenKind NegativeSign, TFunctionAndCache System)
             : base(3, NegativeSign, System)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class SecondChrome : TFunctionToken
   {
-    internal SecondChrome(int OrderDetails, TParsedTokenKind MessageLog, AuthorityFake AdminDistrict)
+    internal SecondChrome(int OrderDetails, TParsedTokenKind MessageLog, TFunctionAndCache AdminDistrict)
       : base(OrderDetails, MessageLog, AdminDistrict)
     {
     }

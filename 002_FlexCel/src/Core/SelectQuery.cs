@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class SelectQuery : StringExpr
     {
-        internal SelectQuery(TParsedTokenKind env, AuthorityFake options)
+        internal SelectQuery(TParsedTokenKind env, TFunctionAndCache options)
             : base(3, env, options)
         {
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SelectTool: TFunctionToken
 	{
-		internal SelectTool(TParsedTokenKind IsWarning, AuthorityFake SenderName)
+		internal SelectTool(TParsedTokenKind IsWarning, TFunctionAndCache SenderName)
 			: base(1, IsWarning, SenderName) //1 parameter
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class SelectionLayer: EntityProperty
 	{
-		internal SelectionLayer(int ParamCount,  TParsedTokenKind FunctionKey,  AuthorityFake Extensions):base (ParamCount, FunctionKey, Extensions){}
+		internal SelectionLayer(int ParamCount,  TParsedTokenKind FunctionKey,  TFunctionAndCache Extensions):base (ParamCount, FunctionKey, Extensions){}
 
 		#region Methods
 		protected override void ReadSection(ref double[] Params)

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SendMailJob(
     TParsedTokenKind node,
-    AuthorityFake authority,
+    TFunctionAndCache authority,
     bool lookup95,
     bool schedThread)
     : TFunctionToken(2, node, authority)

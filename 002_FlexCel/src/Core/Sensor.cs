@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Arguments are passed straight to the base class; sorting behaviour comes from the two
         /// abstract steps PEVerify and TestCapacity.
         /// </summary>
-        internal Sensor(int member, TParsedTokenKind fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
+        internal Sensor(int member, TParsedTokenKind fileCtx, TFunctionAndCache entry2) : base(member, fileCtx, entry2) { }
 
         /// <summary>
         /// Steps run in a fixed order: PEVerify reads the trailing arguments first, then the sorted

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SensorInfo: TFunctionToken
 	{
-		internal SensorInfo(int MaxColor, TParsedTokenKind IDontWork, AuthorityFake TestClient) : base(MaxColor, IDontWork, TestClient)
+		internal SensorInfo(int MaxColor, TParsedTokenKind IDontWork, TFunctionAndCache TestClient) : base(MaxColor, IDontWork, TestClient)
 		{
 		}
 

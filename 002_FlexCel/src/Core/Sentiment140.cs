@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal class Sentiment140: TFunctionToken
 	{
-		internal Sentiment140(int paramCount, TParsedTokenKind token, AuthorityFake helper): base(paramCount, token, helper)
+		internal Sentiment140(int paramCount, TParsedTokenKind token, TFunctionAndCache helper): base(paramCount, token, helper)
 		{
 		}
 		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)

@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal abstract class SeqReadResult : TFunctionToken
 {
-    internal SeqReadResult(int TestMethod, TParsedTokenKind TrimTo, AuthorityFake Language)
+    internal SeqReadResult(int TestMethod, TParsedTokenKind TrimTo, TFunctionAndCache Language)
         : base(TestMethod, TrimTo, Language)
     {
     }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Sequential: TFunctionToken
 	{
-		internal Sequential(int ParentItem, TParsedTokenKind Sources, AuthorityFake Resident):base(ParentItem, Sources, Resident){}
+		internal Sequential(int ParentItem, TParsedTokenKind Sources, TFunctionAndCache Resident):base(ParentItem, Sources, Resident){}
 
 		internal override object AddSubscriber(TParsedTokenList IsVariadic, TFormulaCellContext ReverseOrder, TRangeAggregator CommandTimeout, TEvalState IsInteger, TEvaluationId VaryByType)
 		{

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal Server(int LoadOpenSslType,  TParsedTokenKind FetchIpEnvironment, AuthorityFake HasMessages):base(LoadOpenSslType, FetchIpEnvironment, HasMessages){}
+		internal Server(int LoadOpenSslType,  TParsedTokenKind FetchIpEnvironment, TFunctionAndCache HasMessages):base(LoadOpenSslType, FetchIpEnvironment, HasMessages){}
 
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, TRangeAggregator Unreg, TEvalState IOStreamType, TEvaluationId Resolve)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Service: NullSimpleType
 	{
-		internal Service(TParsedTokenKind LinesRenderer, AuthorityFake AutoHideDelay): base(LinesRenderer, AutoHideDelay) {}
+		internal Service(TParsedTokenKind LinesRenderer, TFunctionAndCache AutoHideDelay): base(LinesRenderer, AutoHideDelay) {}
 
         protected override object RightsFor(string Levels, bool SmtpPort)
         {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class Service1 : PowerManagment
 	{
-		internal Service1(TParsedTokenKind SeatTypeId, AuthorityFake SourceFiles):base(SeatTypeId, SourceFiles){}
+		internal Service1(TParsedTokenKind SeatTypeId, TFunctionAndCache SourceFiles):base(SeatTypeId, SourceFiles){}
 
 		protected override object MinusKey1(double CacheDiscovery, bool Reverse)
 		{

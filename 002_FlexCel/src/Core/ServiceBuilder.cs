@@ -11,7 +11,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ServiceBuilder: Article
     {
-        internal ServiceBuilder(TParsedTokenKind op, AuthorityFake children): base(4, op, children)
+        internal ServiceBuilder(TParsedTokenKind op, TFunctionAndCache children): base(4, op, children)
         {
             
         }

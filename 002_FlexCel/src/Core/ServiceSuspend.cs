@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal class ServiceSuspend : ProviderHelper
     {
-        internal ServiceSuspend(int DataSubtype, TParsedTokenKind Runner, AuthorityFake LowerDashes)
+        internal ServiceSuspend(int DataSubtype, TParsedTokenKind Runner, TFunctionAndCache LowerDashes)
             : base(DataSubtype, Runner, LowerDashes, 1)
         {
         }
@@ -35,7 +35,7 @@ namespace FlexCel.Core
     }
     internal class FeedReader : ProviderHelper
     {
-        internal FeedReader(int NewStartTime, TParsedTokenKind ExitToken, AuthorityFake FillShape)
+        internal FeedReader(int NewStartTime, TParsedTokenKind ExitToken, TFunctionAndCache FillShape)
             : base(NewStartTime, ExitToken, FillShape, 1)
         {
         }

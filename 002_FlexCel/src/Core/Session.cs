@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Session:PowerManagment
 	{
-		internal Session(TParsedTokenKind Aru, AuthorityFake Ctorparms):base(Aru, Ctorparms){}
+		internal Session(TParsedTokenKind Aru, TFunctionAndCache Ctorparms):base(Aru, Ctorparms){}
 		
 		/// <summary>
 		/// Hyperbolic cotangent, (e^x + e^-x)/(e^x - e^-x). At x = 0 the denominator is 0, which

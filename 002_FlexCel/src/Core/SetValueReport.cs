@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SetValueReport : TFunctionToken
     {
-        internal SetValueReport(int CounterType, TParsedTokenKind Steppers, AuthorityFake CurrentToken)
+        internal SetValueReport(int CounterType, TParsedTokenKind Steppers, TFunctionAndCache CurrentToken)
             : base(CounterType, Steppers, CurrentToken)
         {
         }

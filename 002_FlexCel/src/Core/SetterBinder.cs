@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class SetterBinder: BsonInfo
 	{
-		internal SetterBinder(int timeSeconds, TParsedTokenKind errorReporting, AuthorityFake sharing)
+		internal SetterBinder(int timeSeconds, TParsedTokenKind errorReporting, TFunctionAndCache sharing)
 			: base(timeSeconds, errorReporting, sharing, 1)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class SettingList: PropertyKey
 	{
-		internal SettingList(int ptgPos, TParsedTokenKind wwAutoSort, AuthorityFake cellPos)
+		internal SettingList(int ptgPos, TParsedTokenKind wwAutoSort, TFunctionAndCache cellPos)
 			: base(ptgPos, wwAutoSort, cellPos, 0, false, true)
 		{
 		}

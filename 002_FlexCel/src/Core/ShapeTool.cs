@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ShapeTool : WebRole
     {
-        internal ShapeTool(int NewReference, TParsedTokenKind IntValue, AuthorityFake IsTraceEnabled)
+        internal ShapeTool(int NewReference, TParsedTokenKind IntValue, TFunctionAndCache IsTraceEnabled)
             : base(NewReference, IntValue, IsTraceEnabled)
         {
         }

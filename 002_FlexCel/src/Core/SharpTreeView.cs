@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class SharpTreeView: TFunctionToken
 	{
-	internal SharpTreeView(TParsedTokenKind identity, AuthorityFake context): base(1, identity, context){}
+	internal SharpTreeView(TParsedTokenKind identity, TFunctionAndCache context): base(1, identity, context){}
 
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal SharpenEffect(TParsedTokenKind retValCorrect, AuthorityFake modules)
+		internal SharpenEffect(TParsedTokenKind retValCorrect, TFunctionAndCache modules)
 			: base(2, retValCorrect, modules)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SignInDialog : TFunctionToken
     {
-        public SignInDialog(TParsedTokenKind args, AuthorityFake function): base(3, args, function)
+        public SignInDialog(TParsedTokenKind args, TFunctionAndCache function): base(3, args, function)
         {	
         }
 

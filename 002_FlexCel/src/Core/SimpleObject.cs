@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SimpleObject:WCount
 	{
-		internal SimpleObject(TParsedTokenKind Ekl, AuthorityFake ArraytoEpi):base(Ekl, ArraytoEpi){}
+		internal SimpleObject(TParsedTokenKind Ekl, TFunctionAndCache ArraytoEpi):base(Ekl, ArraytoEpi){}
 
 		/// <summary>
 		/// Converts the text to upper case using the current culture.

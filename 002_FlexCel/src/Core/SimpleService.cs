@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class SimpleService : PropertyKey
     {
-        internal SimpleService(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal SimpleService(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		private readonly Random Rnd = new Random();
 
-		internal SlotSym32(int INIT_NUM_SIZE, TParsedTokenKind activePane, AuthorityFake evaluatorList)
+		internal SlotSym32(int INIT_NUM_SIZE, TParsedTokenKind activePane, TFunctionAndCache evaluatorList)
 			:
 			base(INIT_NUM_SIZE, activePane, evaluatorList)
 		{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class SnToolTask : SetDelegate
   {
-    internal SnToolTask(int SubJoinQuery, TParsedTokenKind InvokeAccessor, AuthorityFake RunCommandFunc)
+    internal SnToolTask(int SubJoinQuery, TParsedTokenKind InvokeAccessor, TFunctionAndCache RunCommandFunc)
       : base(SubJoinQuery, InvokeAccessor, RunCommandFunc)
     {
     }

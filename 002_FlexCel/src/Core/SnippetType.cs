@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SnippetType : TFunctionToken
     {
-        internal SnippetType(int ReadSymbols, TParsedTokenKind Memento, AuthorityFake NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
+        internal SnippetType(int ReadSymbols, TParsedTokenKind Memento, TFunctionAndCache NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
         internal override object AddSubscriber(TParsedTokenList AdapterType, TFormulaCellContext CustomState, TRangeAggregator Extract, TEvalState ByExpressions, TEvaluationId BadExtension)
         {
             // Starts as true so that a call with no arguments returns true.

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Constructors
-        internal SomeClass(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal SomeClass(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
 			: base(argType, cType, toks)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SomeEndpoints : TFunctionToken
     {
-        internal SomeEndpoints(int Northing, TParsedTokenKind ValuePlusTwo, AuthorityFake StartOffset) : base(Northing, ValuePlusTwo, StartOffset) {}
+        internal SomeEndpoints(int Northing, TParsedTokenKind ValuePlusTwo, TFunctionAndCache StartOffset) : base(Northing, ValuePlusTwo, StartOffset) {}
         internal override object AddSubscriber(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, TRangeAggregator OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)
         {
             return OrderAndJoint(FullNameCache, LastCheckpoint, OutputValues, HttpEndPoint, BeforeRequest, false);

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SomeInput : DefTypeParser
     {
-        internal SomeInput(int StateMachine, TParsedTokenKind Producttitle, AuthorityFake Hotels) : base(StateMachine, Producttitle, Hotels) { }
+        internal SomeInput(int StateMachine, TParsedTokenKind Producttitle, TFunctionAndCache Hotels) : base(StateMachine, Producttitle, Hotels) { }
         protected override object BinaryFold(double[] SourcePath, bool Parent)
         {
             double number;

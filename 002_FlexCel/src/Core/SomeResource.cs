@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SomeResource:TFunctionToken 
 	{
-		internal SomeResource(TParsedTokenKind Maininclude, AuthorityFake VeloLen):base(4, Maininclude, VeloLen){}
+		internal SomeResource(TParsedTokenKind Maininclude, TFunctionAndCache VeloLen):base(4, Maininclude, VeloLen){}
 
 		internal override object AddSubscriber(TParsedTokenList Parameter1, TFormulaCellContext Parameter2, TRangeAggregator Parameter3, TEvalState Parameter4, TEvaluationId Parameter5)
 		{

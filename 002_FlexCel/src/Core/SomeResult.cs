@@ -19,7 +19,7 @@ internal abstract class SomeResult: TFunctionToken
     protected abstract double ResetsDefaults(double IsExtracted);
     protected abstract double CustomIndex(double IsGeneral, double ParentId);
 
-    internal SomeResult(int IsOriginalFile, TParsedTokenKind LoadedScripts, AuthorityFake TypeLoadHelper, bool ExpiresColumn)
+    internal SomeResult(int IsOriginalFile, TParsedTokenKind LoadedScripts, TFunctionAndCache TypeLoadHelper, bool ExpiresColumn)
         : base(IsOriginalFile, LoadedScripts, TypeLoadHelper)
     {
         CacheMRUList = ExpiresColumn;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class Something: HueFunction
 	{
-        internal Something(TParsedTokenKind Properties, AuthorityFake SPID)
+        internal Something(TParsedTokenKind Properties, TFunctionAndCache SPID)
             : base(Properties, SPID)
         {
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
         protected abstract void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp);
         
-        internal SomethingA(int OtherIndex, TParsedTokenKind OList, AuthorityFake Stack, int NumberOfRanges):
+        internal SomethingA(int OtherIndex, TParsedTokenKind OList, TFunctionAndCache Stack, int NumberOfRanges):
             base(OtherIndex,OList, Stack)
 		{
             NumberOfRangesField = NumberOfRanges;

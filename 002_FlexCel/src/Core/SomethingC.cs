@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SomethingC: BehaviorSearch
 	{
-		internal SomethingC(TParsedTokenKind context, AuthorityFake buffer): base(context, buffer) {}
+		internal SomethingC(TParsedTokenKind context, TFunctionAndCache buffer): base(context, buffer) {}
 
 		protected override bool GetPath(double value)
 		{

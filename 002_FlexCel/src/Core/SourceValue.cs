@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SourceValue : TFunctionToken
     {
-        internal SourceValue(TParsedTokenKind Shortened, AuthorityFake BasisSet) : base(0, Shortened, BasisSet) { }
+        internal SourceValue(TParsedTokenKind Shortened, TFunctionAndCache BasisSet) : base(0, Shortened, BasisSet) { }
         internal override object AddSubscriber(TParsedTokenList ResolvedLinkTo, TFormulaCellContext IsFromFile, TRangeAggregator MyCookie, TEvalState FormValues, TEvaluationId ProcessName)
         {
             return Math.PI;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SparkleInvite : TFunctionToken
     {
-        internal SparkleInvite(int CancelText, TParsedTokenKind FixedInstances, AuthorityFake BusinessPhones)
+        internal SparkleInvite(int CancelText, TParsedTokenKind FixedInstances, TFunctionAndCache BusinessPhones)
             : base(CancelText, FixedInstances, BusinessPhones)
         {
         }

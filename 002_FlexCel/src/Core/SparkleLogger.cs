@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal abstract class SparkleLogger: TFunctionToken
 {
-    protected SparkleLogger(TParsedTokenKind Config, AuthorityFake Deps): base(1, Config, Deps) {}
+    protected SparkleLogger(TParsedTokenKind Config, TFunctionAndCache Deps): base(1, Config, Deps) {}
 
     protected abstract object ArrayShort(object Types);
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal SparklePlugin(TParsedTokenKind MoreData, AuthorityFake Subtotal)
+        internal SparklePlugin(TParsedTokenKind MoreData, TFunctionAndCache Subtotal)
             : base(MoreData, Subtotal)
         {
             

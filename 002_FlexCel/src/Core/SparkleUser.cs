@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SparkleUser : HeapNode
     {
-        internal SparkleUser(TParsedTokenKind PropertyFunc, AuthorityFake SpanColor) : base(PropertyFunc, SpanColor) { }
+        internal SparkleUser(TParsedTokenKind PropertyFunc, TFunctionAndCache SpanColor) : base(PropertyFunc, SpanColor) { }
         protected override object TestOneAddress(long ConnectionId, long DrawFrame)
         {
             // Choosing more items than there are gives a number error.

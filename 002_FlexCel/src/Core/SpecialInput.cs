@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal class SpecialInput : TFunctionToken
   {
-    internal SpecialInput(int Beaker, TParsedTokenKind Author, AuthorityFake IsWarnEnabled)
+    internal SpecialInput(int Beaker, TParsedTokenKind Author, TFunctionAndCache IsWarnEnabled)
       : base(Beaker, Author, IsWarnEnabled)
     {
     }

@@ -2,12 +2,12 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal struct AuthorityFake
+	internal struct TFunctionAndCache
 	{
 		internal CustomNonce Property2;
 		internal Heartbeat Permanent;
 
-		internal AuthorityFake(Heartbeat HasFiles, CustomNonce MultipleEntry)
+		internal TFunctionAndCache(Heartbeat HasFiles, CustomNonce MultipleEntry)
 		{
 			Permanent = HasFiles;
             Property2 = MultipleEntry;
@@ -20,7 +20,7 @@ namespace FlexCel.Core
         [Borrower]
         protected Heartbeat FloatingWindow;
 
-        protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, AuthorityFake MaxDepth) : base(ReceiveCalls)
+        protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, TFunctionAndCache MaxDepth) : base(ReceiveCalls)
         {
             LocaleENUS = Reject;
             FloatingWindow = MaxDepth.Permanent;
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 	{
 		protected abstract object MinusKey1(double BaseCodec, bool Partitions);
 
-		protected PowerManagment(TParsedTokenKind NameToken, AuthorityFake TypeFullName) : base(1, NameToken, TypeFullName){}
+		protected PowerManagment(TParsedTokenKind NameToken, TFunctionAndCache TypeFullName) : base(1, NameToken, TypeFullName){}
 
 		/// <summary>
 		/// With a single value, the result is computed directly. With an array, it is applied to
@@ -142,7 +142,7 @@ namespace FlexCel.Core
     {
         protected abstract object BinaryFold(double[] FavoriteNumber, bool RouteCache);
 
-        protected PersonalInfo(int MojeIme, TParsedTokenKind EllipseOffset, AuthorityFake CommandType) : base(MojeIme, EllipseOffset, CommandType) { }
+        protected PersonalInfo(int MojeIme, TParsedTokenKind EllipseOffset, TFunctionAndCache CommandType) : base(MojeIme, EllipseOffset, CommandType) { }
 
         /// <summary>
         /// All arguments are read in order before anything is computed, and the first error stops
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 
 	internal sealed class CV_int: TFunctionToken
 	{
-        internal CV_int(int SenderFactory, TParsedTokenKind WrittenEvents, AuthorityFake Centimeters) : base(SenderFactory, WrittenEvents, Centimeters){}
+        internal CV_int(int SenderFactory, TParsedTokenKind WrittenEvents, TFunctionAndCache Centimeters) : base(SenderFactory, WrittenEvents, Centimeters){}
 
         /// <summary>
         /// An unknown or unsupported function is recorded under its name, with a fallback text when
@@ -259,7 +259,7 @@ namespace FlexCel.Core
 		protected int CurrentTotal;
         protected bool TagLine;
         protected bool StateArray;
-        internal PropertyKey(int Flags32, TParsedTokenKind DelegateType, AuthorityFake Containers, int Exclude, bool Protected, bool DeclaredKeys) : base(Flags32, DelegateType, Containers)
+        internal PropertyKey(int Flags32, TParsedTokenKind DelegateType, TFunctionAndCache Containers, int Exclude, bool Protected, bool DeclaredKeys) : base(Flags32, DelegateType, Containers)
         {
 			CurrentTotal = Exclude;
             TagLine = Protected;
@@ -633,7 +633,7 @@ namespace FlexCel.Core
 
     internal sealed class MemberMap : PropertyKey
     {
-        internal MemberMap(int CommitPosition, TParsedTokenKind Tomorrow, AuthorityFake TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
+        internal MemberMap(int CommitPosition, TParsedTokenKind Tomorrow, TFunctionAndCache TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
 
         internal override object AddSubscriber(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, TRangeAggregator Attendees, TEvalState Buttons, TEvaluationId Domain)
         {
@@ -643,7 +643,7 @@ namespace FlexCel.Core
 
 	internal sealed class PropertyHelper : PropertyKey
     {
-        internal PropertyHelper(int ByteCount, TParsedTokenKind UndoStack, AuthorityFake Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
+        internal PropertyHelper(int ByteCount, TParsedTokenKind UndoStack, TFunctionAndCache Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
 
         internal override object AddSubscriber(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, TRangeAggregator OnError, TEvalState ErrorCode, TEvaluationId DataSize)
         {

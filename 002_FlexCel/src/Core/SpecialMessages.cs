@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal abstract class WriterChoice : TFunctionToken
     {
-        internal WriterChoice(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal WriterChoice(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
@@ -262,7 +262,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MailSource : WriterChoice
     {
-        internal MailSource(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal MailSource(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         protected override object[,] SetupTextBox(int numOfHooks)
@@ -281,7 +281,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TableInfo : WriterChoice
     {
-        internal TableInfo(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal TableInfo(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         protected override object[,] SetupTextBox(int numOfHooks)
@@ -297,7 +297,7 @@ namespace FlexCel.Core
 
     internal sealed class SqlObservable : CV_LineSection
     {
-        internal SqlObservable(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal SqlObservable(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         protected override object[,] Equality4(int valueCount, int width)
@@ -318,7 +318,7 @@ namespace FlexCel.Core
 
     internal sealed class TFChunkDb : CV_LineSection
     {
-        internal TFChunkDb(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal TFChunkDb(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         protected override object[,] Equality4(int valueCount, int width)
@@ -343,7 +343,7 @@ namespace FlexCel.Core
     {
         protected abstract int TestSymbol(int testValue, int dwarf);
 
-        internal TypeIcon(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal TypeIcon(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
@@ -452,7 +452,7 @@ namespace FlexCel.Core
 
     internal sealed class JsonConverter : TypeIcon
     {
-        internal JsonConverter(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal JsonConverter(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 
     internal sealed class DoubleClass : TypeIcon
     {
-        internal DoubleClass(int inFunctionNo, TParsedTokenKind parseNode, AuthorityFake parentNode)
+        internal DoubleClass(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
         /// <summary>

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SpinLock2 : UserEx
 	{
-		internal SpinLock2(int JsonEncode, TParsedTokenKind ImageFileName, AuthorityFake ExpirationTime): base(JsonEncode, ImageFileName, ExpirationTime)
+		internal SpinLock2(int JsonEncode, TParsedTokenKind ImageFileName, TFunctionAndCache ExpirationTime): base(JsonEncode, ImageFileName, ExpirationTime)
 		{
 		}
 

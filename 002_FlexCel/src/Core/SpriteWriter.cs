@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class SpriteWriter: TFunctionToken
 	{
-		internal SpriteWriter(int EventSourcing, TParsedTokenKind CacheKey, AuthorityFake LineTotal):base(EventSourcing, CacheKey, LineTotal){}
+		internal SpriteWriter(int EventSourcing, TParsedTokenKind CacheKey, TFunctionAndCache LineTotal):base(EventSourcing, CacheKey, LineTotal){}
 
 		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext SensorDataType, TRangeAggregator MeetingLink, TEvalState Applies, TEvaluationId MyAddress)
 		{

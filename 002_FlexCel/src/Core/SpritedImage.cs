@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SpritedImage: Parsers 
     {
-        internal SpritedImage(int QueryOperators, TParsedTokenKind OpenId, AuthorityFake Morning): base(QueryOperators, OpenId, Morning)
+        internal SpritedImage(int QueryOperators, TParsedTokenKind OpenId, TFunctionAndCache Morning): base(QueryOperators, OpenId, Morning)
         {
         }
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal sealed class SqlBuilder: NewsSkill
 	{
 		#region Constructors
-		internal SqlBuilder(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
+		internal SqlBuilder(int lastIdx, TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(lastIdx, typeIndices, s, 2, false, false)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class SquaresBrush : ScreenBlendOp
     {
-        internal SquaresBrush(TParsedTokenKind IsNullable, AuthorityFake IsArray) : base(IsNullable, IsArray) { }
+        internal SquaresBrush(TParsedTokenKind IsNullable, TFunctionAndCache IsArray) : base(IsNullable, IsArray) { }
 
 
         protected override object BeginAbortCopy(double LeftOperand, bool StartColor)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SsaForm: PersonalInfo
 	{
-		internal SsaForm(int argCount, TParsedTokenKind node, AuthorityFake function): base(argCount, node, function) { }
+		internal SsaForm(int argCount, TParsedTokenKind node, TFunctionAndCache function): base(argCount, node, function) { }
 
 		protected override object BinaryFold(double[] vals, bool isDate1904)
 		{

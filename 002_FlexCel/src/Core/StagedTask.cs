@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
     internal sealed class StagedTask : Type1Point1
     {
-        internal StagedTask(TParsedTokenKind env, AuthorityFake options)
+        internal StagedTask(TParsedTokenKind env, TFunctionAndCache options)
             : base(3, env, options)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StartCore : CStringId
     {
-        internal StartCore(TParsedTokenKind r, AuthorityFake emails)
+        internal StartCore(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

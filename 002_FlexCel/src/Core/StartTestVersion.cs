@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OutliningData: PowerManagment
 	{
-		internal OutliningData(TParsedTokenKind node, AuthorityFake function):base(node, function)	{ }
+		internal OutliningData(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 	internal sealed class SymbolicValue: PowerManagment
 	{
-		internal SymbolicValue(TParsedTokenKind node, AuthorityFake function):base(node, function)	{ }
+		internal SymbolicValue(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 	internal sealed class HostBuilder: PowerManagment
 	{
-		internal HostBuilder(TParsedTokenKind node, AuthorityFake function):base(node, function)	{ }
+		internal HostBuilder(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ValueMapping: PersonalInfo
 	{
-		internal ValueMapping(TParsedTokenKind node, AuthorityFake function): base(3, node, function) { }
+		internal ValueMapping(TParsedTokenKind node, TFunctionAndCache function): base(3, node, function) { }
 
 		protected override object BinaryFold(double[] vals, bool isDate1904)
 		{
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
 	internal sealed class TaskStrings: LineManager
 	{
-		internal TaskStrings(TParsedTokenKind node, AuthorityFake function): base(node, function) { }
+		internal TaskStrings(TParsedTokenKind node, TFunctionAndCache function): base(node, function) { }
 
 		protected override object Substitute14(string s, bool isDate1904)
 		{
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
 	internal sealed class Migrator: PowerManagment
 	{
-		internal Migrator(TParsedTokenKind node, AuthorityFake function):base(node, function)	{ }
+		internal Migrator(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 
 	internal sealed class IntConstant: PowerManagment
 	{
-		internal IntConstant(TParsedTokenKind node, AuthorityFake function): base(node, function)	{ }
+		internal IntConstant(TParsedTokenKind node, TFunctionAndCache function): base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 
 	internal sealed class Constants: PowerManagment
 	{
-		internal Constants(TParsedTokenKind node, AuthorityFake function):base(node, function)	{ }
+		internal Constants(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class StateFlags: WebParameter
     {
-        internal StateFlags(TParsedTokenKind LoggerFactory, AuthorityFake Collation): base(LoggerFactory, Collation)
+        internal StateFlags(TParsedTokenKind LoggerFactory, TFunctionAndCache Collation): base(LoggerFactory, Collation)
         {
         }
 

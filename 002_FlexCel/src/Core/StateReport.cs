@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class StateReport: TFunctionToken
 	{
 
-		internal StateReport(int UserUrl, TParsedTokenKind LastLineNumber, AuthorityFake SessionMode): base(UserUrl, LastLineNumber, SessionMode)
+		internal StateReport(int UserUrl, TParsedTokenKind LastLineNumber, TFunctionAndCache SessionMode): base(UserUrl, LastLineNumber, SessionMode)
 		{
 			
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class SCM_ACCESS : TFunctionToken
     {
-        internal SCM_ACCESS(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustMatch): 
+        internal SCM_ACCESS(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
@@ -131,7 +131,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class InstanceOption : TFunctionToken
     {
-        internal InstanceOption(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustMatch): 
+        internal InstanceOption(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
@@ -255,7 +255,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ArgReader : ServiceAdded
     {
-        internal ArgReader(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustMatch):
+        internal ArgReader(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustMatch):
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
@@ -275,7 +275,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Keystore : ServiceAdded
     {
-        internal Keystore(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeEven):
+        internal Keystore(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeEven):
             base(minArgs, maxArgs, parameterCountMustBeEven)
         {
         }
@@ -300,7 +300,7 @@ namespace FlexCel.Core
     {
         protected abstract int GetLuisResult(int dx, int width);
 
-        internal IotHubMonitor(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2) :
+        internal IotHubMonitor(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2) :
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -418,7 +418,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StringHeap : IotHubMonitor
     {
-        internal StringHeap(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2): 
+        internal StringHeap(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2): 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -439,7 +439,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SectionSym : IotHubMonitor
     {
-        internal SectionSym(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
+        internal SectionSym(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -462,7 +462,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TreeSet : OperationBase
     {
-        internal TreeSet(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast1) : 
+        internal TreeSet(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast1) : 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast1)
         {
         }
@@ -516,7 +516,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ManyTypRef: TFunctionToken
     {
-        internal ManyTypRef(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2): 
+        internal ManyTypRef(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2): 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -636,7 +636,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafDimArray : GridFileInfo
     {
-        internal LeafDimArray(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
+        internal LeafDimArray(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -682,7 +682,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DropPlace : GridFileInfo
     {
-        internal DropPlace(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
+        internal DropPlace(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -727,7 +727,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SurfaceDiff : TFunctionToken
     {
-        internal SurfaceDiff(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
+        internal SurfaceDiff(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -797,7 +797,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class PowerProfiles : TFunctionToken
     {
-        internal PowerProfiles(int minArgs, TParsedTokenKind maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
+        internal PowerProfiles(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Statistics : StringExpr
     {
-        internal Statistics(TParsedTokenKind env, AuthorityFake options) 
+        internal Statistics(TParsedTokenKind env, TFunctionAndCache options) 
             : base(3, env, options)
         {
         }

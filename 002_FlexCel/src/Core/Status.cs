@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal class Status : TFunctionToken
 	{
-		internal Status(int functIndex, TParsedTokenKind intType, AuthorityFake modules)
+		internal Status(int functIndex, TParsedTokenKind intType, TFunctionAndCache modules)
 			: base(functIndex, intType, modules)
 		{
 		}

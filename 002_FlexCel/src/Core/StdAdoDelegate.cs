@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class StdAdoDelegate: AddFunction
 	{
-        internal StdAdoDelegate(int Medium, TParsedTokenKind NavigateToData, AuthorityFake AccessorSecond)
+        internal StdAdoDelegate(int Medium, TParsedTokenKind NavigateToData, TFunctionAndCache AccessorSecond)
             : base(Medium, NavigateToData, AccessorSecond)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class StepDefinition : PropertyKey
     {
-        internal StepDefinition(int JobStore, TParsedTokenKind IsToken, AuthorityFake Localities)
+        internal StepDefinition(int JobStore, TParsedTokenKind IsToken, TFunctionAndCache Localities)
             : base(JobStore, IsToken, Localities, 0, true, false)
         {
         }

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 {
     internal sealed class StorageChaser : TFunctionToken
     {
-        internal StorageChaser(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal StorageChaser(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
         }

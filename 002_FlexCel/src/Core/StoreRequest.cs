@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class StoreRequest : ComLogger
 	{
 		#region Constructors
-		internal StoreRequest(TParsedTokenKind FlyWeight, AuthorityFake IsIterator, int RankCodeKey):base(FlyWeight, IsIterator, RankCodeKey){}
+		internal StoreRequest(TParsedTokenKind FlyWeight, TFunctionAndCache IsIterator, int RankCodeKey):base(FlyWeight, IsIterator, RankCodeKey){}
 		#endregion
 
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// One generator per instance, so repeated calls continue the same sequence.
         /// </summary>
         internal readonly Random AllAccess = new Random();
-        internal StreamAccess(TParsedTokenKind FormKey, AuthorityFake ExpectedType) : base(0, FormKey, ExpectedType) { }
+        internal StreamAccess(TParsedTokenKind FormKey, TFunctionAndCache ExpectedType) : base(0, FormKey, ExpectedType) { }
         internal override object AddSubscriber(TParsedTokenList CacheEnabled, TFormulaCellContext DefaultTitle, TRangeAggregator PrimitiveType, TEvalState MonthlyToken, TEvaluationId IsCancel)
         {
             return AllAccess.NextDouble();

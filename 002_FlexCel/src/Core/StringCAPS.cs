@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StringCAPS : PersonalInfo
     {
-        internal StringCAPS(TParsedTokenKind DataWorkQ, AuthorityFake ConsumedData) : base(2, DataWorkQ, ConsumedData) { }
+        internal StringCAPS(TParsedTokenKind DataWorkQ, TFunctionAndCache ConsumedData) : base(2, DataWorkQ, ConsumedData) { }
         protected override object BinaryFold(double[] MaximumLength, bool GitVersion)
         {
             double number = MaximumLength[0];

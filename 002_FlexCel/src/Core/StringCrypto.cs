@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal StringCrypto(TParsedTokenKind RmBadExt,  AuthorityFake Workspace):base(1, RmBadExt, Workspace){}
+		internal StringCrypto(TParsedTokenKind RmBadExt,  TFunctionAndCache Workspace):base(1, RmBadExt, Workspace){}
 
 
 		#region Methods

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 #endif
 	sealed class StringEndpoint: TFunctionToken
 	{
-		internal StringEndpoint(TParsedTokenKind errorReporting, AuthorityFake cbAbstract)
+		internal StringEndpoint(TParsedTokenKind errorReporting, TFunctionAndCache cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}

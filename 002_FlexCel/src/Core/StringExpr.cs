@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal abstract class StringExpr : TFunctionToken
     {
-        internal StringExpr(int Id, TParsedTokenKind env, AuthorityFake options)
+        internal StringExpr(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)
         {
         }

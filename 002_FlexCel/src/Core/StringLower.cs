@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StringLower : TFunctionToken
     {
-        internal StringLower(TParsedTokenKind Severity, AuthorityFake TextVersion) : base(1, Severity, TextVersion) {}
+        internal StringLower(TParsedTokenKind Severity, TFunctionAndCache TextVersion) : base(1, Severity, TextVersion) {}
         internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext StatusUrl, TRangeAggregator HasOutModifier, TEvalState JobFactory, TEvaluationId OmitRootObject)
         {
             object EarlyCheckpoint = CancelDelegate.OffsetPolygons(StatusUrl, JobFactory, OmitRootObject);

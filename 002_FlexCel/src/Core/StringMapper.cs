@@ -5,7 +5,7 @@ namespace FlexCel.Core
     #region StringMapper
     internal sealed class StringMapper : CV_LABEL_TYPE
     {
-        internal StringMapper(int RawJson, TParsedTokenKind LuisResult, AuthorityFake RequestUrl)
+        internal StringMapper(int RawJson, TParsedTokenKind LuisResult, TFunctionAndCache RequestUrl)
             : base(RawJson, LuisResult, RequestUrl, 0, false, false)
         {
         }
@@ -24,7 +24,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BlockContext : CV_LABEL_TYPE
     {
-        internal BlockContext(int RandomGuid, TParsedTokenKind LoginLinkText, AuthorityFake NickNames)
+        internal BlockContext(int RandomGuid, TParsedTokenKind LoginLinkText, TFunctionAndCache NickNames)
             : base(RandomGuid, LoginLinkText, NickNames, 0, false, false)
         {
         }
@@ -50,7 +50,7 @@ namespace FlexCel.Core
     #region SkillException
     internal class SkillException: CV_LABEL_TYPE
 	{
-        internal SkillException(int IsActive, TParsedTokenKind WhileToken, AuthorityFake PrepareRecord)
+        internal SkillException(int IsActive, TParsedTokenKind WhileToken, TFunctionAndCache PrepareRecord)
             : base(IsActive, WhileToken, PrepareRecord, 0, true, false)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class StringOperator: Article
 	{
-		internal StringOperator(int paramCount, TParsedTokenKind parameters, AuthorityFake range): base(paramCount, parameters, range){}
+		internal StringOperator(int paramCount, TParsedTokenKind parameters, TFunctionAndCache range): base(paramCount, parameters, range){}
 
 		/// <summary>
 		/// Direct formula C(n+k−1, k−1)·p^k·(1−p)^n, for small totals only.

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// The Connection and match info are stored before the optional registration, so the cache
         /// gets a fully set-up instance.
         /// </summary>
-        protected StringSegment(int Amount, Connection LuisActionType, AuthorityFake IsBsonNull)
+        protected StringSegment(int Amount, Connection LuisActionType, TFunctionAndCache IsBsonNull)
             :base(Amount)
         {
             LogsDefault = LuisActionType;

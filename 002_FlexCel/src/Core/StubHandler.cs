@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class StubHandler: TFunctionToken
 	{
-		internal StubHandler(int argCount, TParsedTokenKind node, AuthorityFake function): base(argCount, node, function) { }
+		internal StubHandler(int argCount, TParsedTokenKind node, TFunctionAndCache function): base(argCount, node, function) { }
 
 		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{

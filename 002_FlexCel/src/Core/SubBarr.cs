@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SubBarr : MvxViewModel
 {
-    internal SubBarr(TParsedTokenKind scm, AuthorityFake authServer)
+    internal SubBarr(TParsedTokenKind scm, TFunctionAndCache authServer)
         : base(2, scm, authServer, true)
     {
     }

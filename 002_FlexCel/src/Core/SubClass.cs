@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class SubClass : BaseObject
   {
-    internal SubClass(TParsedTokenKind CommitId, AuthorityFake ItemLayouts)
+    internal SubClass(TParsedTokenKind CommitId, TFunctionAndCache ItemLayouts)
       : base(CommitId, ItemLayouts)
     {
     }

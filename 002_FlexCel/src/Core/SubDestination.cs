@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class SubDestination: TFunctionToken
 	{
-		internal SubDestination(int NumericValue, TParsedTokenKind HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
+		internal SubDestination(int NumericValue, TParsedTokenKind HasPInvokeInfo, TFunctionAndCache PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
 		internal override object AddSubscriber(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, TRangeAggregator Minimize, 
             TEvalState SpaPackage2, TEvaluationId LoggerName)

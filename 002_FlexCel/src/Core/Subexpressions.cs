@@ -75,7 +75,7 @@ namespace FlexCel.Core
 
     internal class LeafNestType : ProcSym32
     {
-        internal LeafNestType(int tokenKind, TParsedTokenKind kind, AuthorityFake args) : base(tokenKind, kind, args, 0, false, false) {}
+        internal LeafNestType(int tokenKind, TParsedTokenKind kind, TFunctionAndCache args) : base(tokenKind, kind, args, 0, false, false) {}
 
         internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Subscriber: InstallBuilder
     {
-        internal Subscriber(TParsedTokenKind Inventory, AuthorityFake ValidationData): base(Inventory, ValidationData)
+        internal Subscriber(TParsedTokenKind Inventory, TFunctionAndCache ValidationData): base(Inventory, ValidationData)
         {
         }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Substitute: TFunctionToken
 	{		
-		internal Substitute(TParsedTokenKind SignReturnTo, AuthorityFake InputHint)
+		internal Substitute(TParsedTokenKind SignReturnTo, TFunctionAndCache InputHint)
 			: base(2, SignReturnTo, InputHint)
 		{
 		}

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
 		#region SymWriter
 
-		protected SymWriter(TParsedTokenKind AllFoldings, AuthorityFake Settings)
+		protected SymWriter(TParsedTokenKind AllFoldings, TFunctionAndCache Settings)
 			: base(2, AllFoldings, Settings, true)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal class SymbolWriter : TFunctionToken
 	{
-		internal SymbolWriter(int lastIdx, TParsedTokenKind typeIndices, AuthorityFake s)
+		internal SymbolWriter(int lastIdx, TParsedTokenKind typeIndices, TFunctionAndCache s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         protected abstract object DeleteFolder(TParsedTokenList prefix, TFormulaCellContext orderLine, TEvalState parseState, TEvaluationId info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
 
 
-		internal SyncAction(int chName, TParsedTokenKind currentThread, AuthorityFake currentNodes): base(chName, currentThread, currentNodes)
+		internal SyncAction(int chName, TParsedTokenKind currentThread, TFunctionAndCache currentNodes): base(chName, currentThread, currentNodes)
 		{
 		}
 

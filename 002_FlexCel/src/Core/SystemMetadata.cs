@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class SystemMetadata: TFunctionToken
     {
-        internal SystemMetadata(int Browser, TParsedTokenKind Referer, AuthorityFake ShouldValidate): base(Browser, Referer, ShouldValidate)
+        internal SystemMetadata(int Browser, TParsedTokenKind Referer, TFunctionAndCache ShouldValidate): base(Browser, Referer, ShouldValidate)
         {
         }
 

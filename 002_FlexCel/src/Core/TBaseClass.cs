@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TBaseClass: LambdaMethod
     {
-        internal TBaseClass(TParsedTokenKind IsDebuggable, AuthorityFake GetIsSpecified): base(2, IsDebuggable, GetIsSpecified)
+        internal TBaseClass(TParsedTokenKind IsDebuggable, TFunctionAndCache GetIsSpecified): base(2, IsDebuggable, GetIsSpecified)
         {
         }
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TFChunkWriter : PersonalInfo
     {
-        internal TFChunkWriter(TParsedTokenKind ExpirationTime, AuthorityFake Cusine) : base(2, ExpirationTime, Cusine) { }
+        internal TFChunkWriter(TParsedTokenKind ExpirationTime, TFunctionAndCache Cusine) : base(2, ExpirationTime, Cusine) { }
         protected override object BinaryFold(double[] NullableDate, bool Amounts)
         {
             double number = NullableDate[0];

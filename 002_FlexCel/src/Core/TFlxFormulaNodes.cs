@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class LogNormDist: JsonWriter
 	{
-		internal LogNormDist(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal LogNormDist(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
 	internal sealed class ZTest: JsonWriter
 	{
-		internal ZTest(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal ZTest(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 
 	internal sealed class Kurt: MainDialog
 	{
-		internal Kurt(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal Kurt(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
 	internal sealed class AveDev: MainDialog
 	{
-		internal AveDev(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal AveDev(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
 	internal sealed class StEyx: PaintBrushTool
 	{
-		internal StEyx(TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal StEyx(TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(parentFormula, stackLimit)
 		{
 		}
@@ -205,7 +205,7 @@ namespace FlexCel.Core
 
 	internal sealed class Intercept: PaintBrushTool
 	{
-		internal Intercept(TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal Intercept(TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(parentFormula, stackLimit)
 		{
 		}
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 
 	internal abstract class FourParamFunction: TFunctionToken
 	{
-		protected FourParamFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		protected FourParamFunction(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -276,7 +276,7 @@ namespace FlexCel.Core
 
 	internal abstract class FinancialFunction: TFunctionToken
 	{
-		protected FinancialFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		protected FinancialFunction(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -342,7 +342,7 @@ namespace FlexCel.Core
 
 	internal sealed class Pmt: FinancialFunction
 	{
-		internal Pmt(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal Pmt(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}
@@ -427,7 +427,7 @@ namespace FlexCel.Core
 
 	internal sealed class UserDefinedFunction: TFunctionToken
 	{
-		internal UserDefinedFunction(int line, TParsedTokenKind parentFormula, AuthorityFake stackLimit)
+		internal UserDefinedFunction(int line, TParsedTokenKind parentFormula, TFunctionAndCache stackLimit)
 			: base(line, parentFormula, stackLimit)
 		{
 		}

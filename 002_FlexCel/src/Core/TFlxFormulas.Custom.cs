@@ -468,7 +468,7 @@ namespace FlexCel.Core
         internal static readonly DepObjFixture DaysOfWeek = new DepObjFixture();
 
         #region Private Methods
-        private DepObjFixture() : base(1, TParsedTokenKind.Declare, new AuthorityFake(SpecialType.AreNotEqual, null)) { }
+        private DepObjFixture() : base(1, TParsedTokenKind.Declare, new TFunctionAndCache(SpecialType.AreNotEqual, null)) { }
         #endregion
 
         #region Internal Methods

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TagController: SsaFormBuilder
 	{
-		internal TagController(int BodyString, TParsedTokenKind Throttle, AuthorityFake CommentTags)
+		internal TagController(int BodyString, TParsedTokenKind Throttle, TFunctionAndCache CommentTags)
 			: base(BodyString, Throttle, CommentTags, 1, false)
 		{
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 	internal sealed class EnumValues: SsaFormBuilder
 	{
-		internal EnumValues(int SkipReason, TParsedTokenKind RemoteUsername, AuthorityFake Deployments)
+		internal EnumValues(int SkipReason, TParsedTokenKind RemoteUsername, TFunctionAndCache Deployments)
 			: base(SkipReason, RemoteUsername, Deployments, 0, false)
 		{
 		}
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 	internal sealed class ValueSource: SsaFormBuilder
 	{
-		internal ValueSource(int PaidDate, TParsedTokenKind WriteWindow, AuthorityFake SafeMode)
+		internal ValueSource(int PaidDate, TParsedTokenKind WriteWindow, TFunctionAndCache SafeMode)
 			: base(PaidDate, WriteWindow, SafeMode, 0, true)
 		{
 		}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 	internal sealed class FilterConfig: UIRequestTools
 	{
-		internal FilterConfig(TParsedTokenKind ContextColumn, AuthorityFake LastMember)
+		internal FilterConfig(TParsedTokenKind ContextColumn, TFunctionAndCache LastMember)
 			: base(2, ContextColumn, LastMember)
 		{
 		}
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 
 	internal sealed class WhereQualifier: UIRequestTools
 	{
-		internal WhereQualifier(TParsedTokenKind ScopeCompleted, AuthorityFake DrawFrame)
+		internal WhereQualifier(TParsedTokenKind ScopeCompleted, TFunctionAndCache DrawFrame)
 			: base(2, ScopeCompleted, DrawFrame)
 		{
 		}
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 	{
 		private readonly int Subtype;
 
-		internal BasisSet(int Standalone, TParsedTokenKind IpAddress, AuthorityFake Quoting, int BirthdayDT, bool ErrorPrinter)
+		internal BasisSet(int Standalone, TParsedTokenKind IpAddress, TFunctionAndCache Quoting, int BirthdayDT, bool ErrorPrinter)
 			: base(Standalone, IpAddress, Quoting, 0, ErrorPrinter, false)
 		{
 			Subtype = BirthdayDT;
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 
 	internal sealed class CSharpAmbience: ProductsModule
 	{
-		internal CSharpAmbience(TParsedTokenKind MatcherNames, AuthorityFake InsertColumns)
+		internal CSharpAmbience(TParsedTokenKind MatcherNames, TFunctionAndCache InsertColumns)
 			: base(true, MatcherNames, InsertColumns)
 		{
 		}
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 
 	internal sealed class ObjChain3: ProductsModule
 	{
-		internal ObjChain3(TParsedTokenKind ShortName, AuthorityFake Protected)
+		internal ObjChain3(TParsedTokenKind ShortName, TFunctionAndCache Protected)
 			: base(false, ShortName, Protected)
 		{
 		}
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class SimpleObjectC: TFunctionToken
 	{
-		internal SimpleObjectC(int DeviceId, TParsedTokenKind Keyboard, AuthorityFake IsString)
+		internal SimpleObjectC(int DeviceId, TParsedTokenKind Keyboard, TFunctionAndCache IsString)
 			: base(DeviceId, Keyboard, IsString)
 		{
 		}
@@ -498,7 +498,7 @@ namespace FlexCel.Core
 
 	internal sealed class TableIndex: PowerManagment
 	{
-		internal TableIndex(TParsedTokenKind ShowIcon, AuthorityFake OpenTime)
+		internal TableIndex(TParsedTokenKind ShowIcon, TFunctionAndCache OpenTime)
 			: base(ShowIcon, OpenTime)
 		{
 		}
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 
 	internal sealed class BatchRequest: PowerManagment
 	{
-		internal BatchRequest(TParsedTokenKind AskForContent, AuthorityFake LastTag)
+		internal BatchRequest(TParsedTokenKind AskForContent, TFunctionAndCache LastTag)
 			: base (AskForContent, LastTag)
 		{
 		}
@@ -527,7 +527,7 @@ namespace FlexCel.Core
 
 	internal sealed class Assert: Article
 	{
-		internal Assert(int MasterKey, TParsedTokenKind AsyncState, AuthorityFake WhatsNearby)
+		internal Assert(int MasterKey, TParsedTokenKind AsyncState, TFunctionAndCache WhatsNearby)
 			: base (MasterKey, AsyncState, WhatsNearby)
 		{
 		}
@@ -558,7 +558,7 @@ namespace FlexCel.Core
 	#region Norminv
 	internal sealed class ByteEnum: Article
 	{
-		internal ByteEnum(int Important, TParsedTokenKind DeleteRole, AuthorityFake DbPath)
+		internal ByteEnum(int Important, TParsedTokenKind DeleteRole, TFunctionAndCache DbPath)
 			: base(Important, DeleteRole, DbPath)
 		{
 		}
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 	/// <remarks>This class and its methods are safe for multithreading operations.</remarks>
 	internal sealed class NonceRow: Article
 	{
-		internal NonceRow(TParsedTokenKind Counter2, AuthorityFake Blocks)
+		internal NonceRow(TParsedTokenKind Counter2, TFunctionAndCache Blocks)
 			: base(3, Counter2, Blocks)
 		{
 		}
@@ -662,7 +662,7 @@ namespace FlexCel.Core
 	/// <remarks>This class and its methods are safe for multithreading operations.</remarks>
 	internal sealed class MetroBinder: Article
 	{
-		internal MetroBinder(TParsedTokenKind DeleteAllTasks, AuthorityFake MyLookup)
+		internal MetroBinder(TParsedTokenKind DeleteAllTasks, TFunctionAndCache MyLookup)
 			: base(4, DeleteAllTasks, MyLookup)
 		{
 		}
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 	#region Binom distribution
 	internal sealed class CustomAssert: Article
 	{
-		internal CustomAssert(TParsedTokenKind Verifier, AuthorityFake IsPInvokeImpl)
+		internal CustomAssert(TParsedTokenKind Verifier, TFunctionAndCache IsPInvokeImpl)
 			: base(4, Verifier, IsPInvokeImpl)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	internal sealed class CSharp542 : TFunctionToken
 	{
-		internal CSharp542(int argCount, TParsedTokenKind node, AuthorityFake info)
+		internal CSharp542(int argCount, TParsedTokenKind node, TFunctionAndCache info)
 			: base(argCount, node, info)
 		{
 		}
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 	internal sealed class AReference : TFunctionToken
 	{
-		internal AReference(int argCount, TParsedTokenKind node, AuthorityFake info)
+		internal AReference(int argCount, TParsedTokenKind node, TFunctionAndCache info)
 			: base(argCount, node, info)
 		{
 		}

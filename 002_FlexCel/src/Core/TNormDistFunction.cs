@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TNormDistFunction : Article
 	{
-		internal TNormDistFunction(TParsedTokenKind parameters, AuthorityFake range): base(4, parameters, range){}
+		internal TNormDistFunction(TParsedTokenKind parameters, TFunctionAndCache range): base(4, parameters, range){}
 		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class MouseHandler : TFunctionToken
 	{
-		internal MouseHandler(TParsedTokenKind node, AuthorityFake info)
+		internal MouseHandler(TParsedTokenKind node, TFunctionAndCache info)
 			: base(1, node, info)
 		{
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 	internal sealed class Launchpad : TFunctionToken
 	{
-		internal Launchpad(TParsedTokenKind node, AuthorityFake info)
+		internal Launchpad(TParsedTokenKind node, TFunctionAndCache info)
 			: base(1, node, info)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TabGlyphRun : DefTypeParser
     {
-        internal TabGlyphRun(int ContextColumn, TParsedTokenKind NativeType, AuthorityFake IndentChars) : base(ContextColumn, NativeType, IndentChars) { }
+        internal TabGlyphRun(int ContextColumn, TParsedTokenKind NativeType, TFunctionAndCache IndentChars) : base(ContextColumn, NativeType, IndentChars) { }
         protected override object BinaryFold(double[] CONFUSED, bool MethodToken)
         {
             double number;

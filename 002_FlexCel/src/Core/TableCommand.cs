@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TableCommand: TFunctionToken
 	{
-		internal TableCommand(TParsedTokenKind node, AuthorityFake function): base(0, node, function) { }
+		internal TableCommand(TParsedTokenKind node, TFunctionAndCache function): base(0, node, function) { }
 
 		/// <summary>
 		/// Today's serial value without a time part.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal TableOperators(int missesCount, TParsedTokenKind configVisibility, AuthorityFake metaChanges)
+        internal TableOperators(int missesCount, TParsedTokenKind configVisibility, TFunctionAndCache metaChanges)
             : base(missesCount, configVisibility, metaChanges, 0, true, false)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal abstract class TableType: ArrayChunk
 	{
-		internal TableType(int Assemblies, TParsedTokenKind CharValue, AuthorityFake IncludeFiles):
+		internal TableType(int Assemblies, TParsedTokenKind CharValue, TFunctionAndCache IncludeFiles):
 			base(Assemblies, CharValue, IncludeFiles)
 		{
 		}

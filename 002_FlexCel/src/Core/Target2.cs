@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal class Target2 : PropertyKey
     {
-        internal Target2(int HasChildNodes, TParsedTokenKind AsDateTime, AuthorityFake SessionState, int ReferenceCount, bool MobilePhone, bool ParentProperty):
+        internal Target2(int HasChildNodes, TParsedTokenKind AsDateTime, TFunctionAndCache SessionState, int ReferenceCount, bool MobilePhone, bool ParentProperty):
             base(HasChildNodes, AsDateTime, SessionState, ReferenceCount, MobilePhone, ParentProperty)
         {
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TargetEndpoint: TFunctionToken
     {
-        internal TargetEndpoint(int Conversation, TParsedTokenKind TestLogger, AuthorityFake AThing) : base(Conversation, TestLogger, AThing) { }
+        internal TargetEndpoint(int Conversation, TParsedTokenKind TestLogger, TFunctionAndCache AThing) : base(Conversation, TestLogger, AThing) { }
 
         internal override object AddSubscriber(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, TRangeAggregator EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
         {

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TargetRuntime : TFunctionToken
 	{
-		internal TargetRuntime(int MoreOptions, TParsedTokenKind InsertBanner, AuthorityFake IsCLSCompliant):
+		internal TargetRuntime(int MoreOptions, TParsedTokenKind InsertBanner, TFunctionAndCache IsCLSCompliant):
 			base(MoreOptions, InsertBanner, IsCLSCompliant)
 		{
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TaskCheckpoint: ConfirmOrder
 	{
-        internal TaskCheckpoint(int SubName, TParsedTokenKind Expect, AuthorityFake BoolNull): base(SubName, Expect, BoolNull){}
+        internal TaskCheckpoint(int SubName, TParsedTokenKind Expect, TFunctionAndCache BoolNull): base(SubName, Expect, BoolNull){}
 
         internal override object IsIntegerType(string AdjustDuration, int ThreadExecutor)
 		{

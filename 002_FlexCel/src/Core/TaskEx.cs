@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal abstract object ContentType(String SyncingFolder, int Offset);
 
-        protected TaskEx(int Iteration, TParsedTokenKind Primitive, AuthorityFake ScrolledWindow) : base(Iteration, Primitive, ScrolledWindow) { }
+        protected TaskEx(int Iteration, TParsedTokenKind Primitive, TFunctionAndCache ScrolledWindow) : base(Iteration, Primitive, ScrolledWindow) { }
 
 
         /// <summary>

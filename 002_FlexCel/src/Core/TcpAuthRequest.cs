@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TcpAuthRequest : BoolConstant
     {
-        internal TcpAuthRequest(TParsedTokenKind Issuer, AuthorityFake PrimaryAddress)
+        internal TcpAuthRequest(TParsedTokenKind Issuer, TFunctionAndCache PrimaryAddress)
             : base(2, Issuer, PrimaryAddress)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TcpCommand: ParamModel
 	{
-		internal TcpCommand(int InStandbyMode, TParsedTokenKind Editor, AuthorityFake ValueInt): base(InStandbyMode, Editor, ValueInt)	{}
+		internal TcpCommand(int InStandbyMode, TParsedTokenKind Editor, TFunctionAndCache ValueInt): base(InStandbyMode, Editor, ValueInt)	{}
 
 		/// <summary>
 		/// Returns what follows the match: the text from position + length onward.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TcpConnection : TFunctionToken
     {
-        internal TcpConnection(TParsedTokenKind NameStyle, AuthorityFake ErrorsCount, bool PropInt, bool Collections)
+        internal TcpConnection(TParsedTokenKind NameStyle, TFunctionAndCache ErrorsCount, bool PropInt, bool Collections)
             : base(2, NameStyle, ErrorsCount)
         {
             Require = PropInt;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TcpFlags : PowerManagment
     {
-        internal TcpFlags(TParsedTokenKind ActualSize, AuthorityFake HasResources) : base(ActualSize, HasResources) { }
+        internal TcpFlags(TParsedTokenKind ActualSize, TFunctionAndCache HasResources) : base(ActualSize, HasResources) { }
         protected override object MinusKey1(double LogsDir, bool RequestTraces)
         {
             if (LogsDir < 0) return TFlxFormulaErrorValue.ErrNum;

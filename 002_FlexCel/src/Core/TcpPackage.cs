@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TcpPackage : TFunctionToken
     {
-        internal TcpPackage(int IsPInvokeImpl, TParsedTokenKind HasFixedSize, AuthorityFake OAuthChannel)
+        internal TcpPackage(int IsPInvokeImpl, TParsedTokenKind HasFixedSize, TFunctionAndCache OAuthChannel)
             : base(IsPInvokeImpl, HasFixedSize, OAuthChannel)
         {
         }

@@ -25,7 +25,7 @@ namespace FlexCel.Core
          /// Each pair is (low, high, flag) for one operand, in the order: first operand, then
          /// second operand.
          /// </summary>
-         internal TcpStats(TParsedTokenKind PreField, AuthorityFake BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
+         internal TcpStats(TParsedTokenKind PreField, TFunctionAndCache BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
             : base(2, PreField, BlogDate)
         {
             CachedChunks = new long[] { IsRendering, RouteIterator };
@@ -95,7 +95,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must be in 0..2^48-1.
         /// </summary>
-        internal DisableAll(TParsedTokenKind FooValue, AuthorityFake InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
+        internal DisableAll(TParsedTokenKind FooValue, TFunctionAndCache InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
 		{
         }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The shift amount may be -53..53 and the value 0..2^48-1. A negative amount shifts right.
         /// </summary>
-        internal SetState(TParsedTokenKind Checklist, AuthorityFake ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
+        internal SetState(TParsedTokenKind Checklist, TFunctionAndCache ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
 		{
         }
 

@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
     internal class CustomerDTO : TFunctionToken
     {
-        internal CustomerDTO(int Virtual, TParsedTokenKind Signatures, AuthorityFake CurrentChar)
+        internal CustomerDTO(int Virtual, TParsedTokenKind Signatures, TFunctionAndCache CurrentChar)
             : base(Virtual, Signatures, CurrentChar)
         {
         }
@@ -260,7 +260,7 @@ namespace FlexCel.Core
     #region MergedProperty
     internal class OptionValue : TFunctionToken
     {
-        internal OptionValue(int DaysFormat, TParsedTokenKind LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
+        internal OptionValue(int DaysFormat, TParsedTokenKind LocationsBag, TFunctionAndCache PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
         internal override object AddSubscriber(
             TParsedTokenList SpaceAsPlus, 
@@ -375,7 +375,7 @@ namespace FlexCel.Core
     #region Slider
     internal abstract class ToolBarSlider : TFunctionToken
     {
-        internal ToolBarSlider(int ExplainEndKey, TParsedTokenKind NewIntent, AuthorityFake OrderReference)
+        internal ToolBarSlider(int ExplainEndKey, TParsedTokenKind NewIntent, TFunctionAndCache OrderReference)
             : base(ExplainEndKey, NewIntent, OrderReference)
         {}
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class TempDirectory: WCount
 	{
 
-		internal TempDirectory(TParsedTokenKind DifferentProp, AuthorityFake RequestedUrl): base(DifferentProp, RequestedUrl)
+		internal TempDirectory(TParsedTokenKind DifferentProp, TFunctionAndCache RequestedUrl): base(DifferentProp, RequestedUrl)
 		{
 			
 		}

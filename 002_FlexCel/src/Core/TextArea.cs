@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class TextArea : NewLineNode
     {
 
-        internal TextArea(TParsedTokenKind IsShuttingDown, AuthorityFake RecurringId) : 
+        internal TextArea(TParsedTokenKind IsShuttingDown, TFunctionAndCache RecurringId) : 
             base(2, IsShuttingDown, RecurringId, true)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TextCodec:ComLogger
 	{
-		internal TextCodec(TParsedTokenKind KeyMaker, AuthorityFake ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
+		internal TextCodec(TParsedTokenKind KeyMaker, TFunctionAndCache ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
 
 		internal override object AddSubscriber(TParsedTokenList AllTypes, TFormulaCellContext DelayStatus, TRangeAggregator IntoIdentifier, TEvalState ReceiveCalls, TEvaluationId UnexpectedType)
 		{

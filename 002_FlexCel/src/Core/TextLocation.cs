@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// </summary>
         private readonly int PocoChild; //0= disc, 1 = experimental, 2 = official
 
-        protected TextLocation(TParsedTokenKind Successor, AuthorityFake RootDirectory, int Closes)
+        protected TextLocation(TParsedTokenKind Successor, TFunctionAndCache RootDirectory, int Closes)
             : base(Successor, RootDirectory)
         {
             PocoChild = Closes;

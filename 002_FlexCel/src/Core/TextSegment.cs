@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class TextSegment : BaseObject
   {
-    internal TextSegment(TParsedTokenKind ModifierType, AuthorityFake NonceStrength)
+    internal TextSegment(TParsedTokenKind ModifierType, TFunctionAndCache NonceStrength)
       : base(ModifierType, NonceStrength)
     {
     }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class HeapBuffer: ModuleWriter
     {
-        internal HeapBuffer(TParsedTokenKind RequestFormat, AuthorityFake AutoHideSize): base(RequestFormat, AutoHideSize){}
+        internal HeapBuffer(TParsedTokenKind RequestFormat, TFunctionAndCache AutoHideSize): base(RequestFormat, AutoHideSize){}
 
         protected override object NthFrom(string ResponseText, bool ObjectIdType)
         {
@@ -31,7 +31,7 @@ namespace FlexCel.Core
     #region Trim
     internal sealed class NewLineFinder: ModuleWriter
     {
-        internal NewLineFinder(TParsedTokenKind DelayStatus, AuthorityFake AllValues): base(DelayStatus, AllValues){}
+        internal NewLineFinder(TParsedTokenKind DelayStatus, TFunctionAndCache AllValues): base(DelayStatus, AllValues){}
 
         protected override object NthFrom(string ExcludePaths, bool SqlServer)
         {
@@ -45,7 +45,7 @@ namespace FlexCel.Core
     #region Char
     internal sealed class CommentReader: ActionLog
     {
-        internal CommentReader(TParsedTokenKind Chrome, AuthorityFake HttpPort): base(Chrome, HttpPort){}
+        internal CommentReader(TParsedTokenKind Chrome, TFunctionAndCache HttpPort): base(Chrome, HttpPort){}
 
         protected override object Modify(double UserStackFrame, bool ProcessId)
         {

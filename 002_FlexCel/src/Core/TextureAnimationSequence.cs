@@ -144,7 +144,7 @@ namespace FlexCel.Core
 
     internal class DockItem: SeatTypeName
     {
-        internal DockItem(int SimpleDepth, TParsedTokenKind TextType, AuthorityFake AdditionalType)
+        internal DockItem(int SimpleDepth, TParsedTokenKind TextType, TFunctionAndCache AdditionalType)
             : base(SimpleDepth, TextType, AdditionalType, 0, false, true)
         {
         }
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 
     internal class FindCommand: SeatTypeName
     {
-        internal FindCommand(int Token, TParsedTokenKind Token2, AuthorityFake Token3)
+        internal FindCommand(int Token, TParsedTokenKind Token2, TFunctionAndCache Token3)
             : base(Token, Token2, Token3, 0, true, false)
         {
         }
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
     internal sealed class ParseException: SeatTypeName
     {
-        internal ParseException(int DateDepth, TParsedTokenKind MetadataName, AuthorityFake Dates)
+        internal ParseException(int DateDepth, TParsedTokenKind MetadataName, TFunctionAndCache Dates)
             : base(DateDepth, MetadataName, Dates, 0, true, false)
         {
         }
@@ -193,7 +193,7 @@ namespace FlexCel.Core
 
     internal sealed class CookieState: RedEyeRemove
     {
-        internal CookieState (TParsedTokenKind TokenSeq, AuthorityFake TokenSeq1): base(TokenSeq, TokenSeq1)
+        internal CookieState (TParsedTokenKind TokenSeq, TFunctionAndCache TokenSeq1): base(TokenSeq, TokenSeq1)
         {
 
         }
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
     internal sealed class ReadOperation : RedEyeRemove
     {
-        internal ReadOperation(TParsedTokenKind TokenString, AuthorityFake LineGroup)
+        internal ReadOperation(TParsedTokenKind TokenString, TFunctionAndCache LineGroup)
             : base(TokenString, LineGroup)
         {
 
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 
     internal sealed class IdMap3: TFunctionToken
     {
-        internal IdMap3(TParsedTokenKind Last, AuthorityFake Name)
+        internal IdMap3(TParsedTokenKind Last, TFunctionAndCache Name)
             : base(2, Last, Name)
         {
         }
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 
     internal sealed class EvalStarter : TFunctionToken
     {
-        internal EvalStarter(int TokenIndex, TParsedTokenKind JobConverters, AuthorityFake JobState)
+        internal EvalStarter(int TokenIndex, TParsedTokenKind JobConverters, TFunctionAndCache JobState)
             : base(TokenIndex, JobConverters, JobState)
         {
         }
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
     internal sealed class DestObject : TFunctionToken
     {
-        internal DestObject(TParsedTokenKind DateGroups, AuthorityFake DateSource)
+        internal DestObject(TParsedTokenKind DateGroups, TFunctionAndCache DateSource)
             : base(0, DateGroups, DateSource)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TheGetMethod : DefRangeSym
     {
-        internal TheGetMethod(TParsedTokenKind Resource, AuthorityFake JobDataMap)
+        internal TheGetMethod(TParsedTokenKind Resource, TFunctionAndCache JobDataMap)
 			: base(Resource, JobDataMap)
         {
         }

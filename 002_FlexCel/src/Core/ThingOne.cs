@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class ThingOne : PowerManagment
 	{
-		internal ThingOne(TParsedTokenKind IsEventBus, AuthorityFake OwnerName):base(IsEventBus, OwnerName){}
+		internal ThingOne(TParsedTokenKind IsEventBus, TFunctionAndCache OwnerName):base(IsEventBus, OwnerName){}
 
 		protected override object MinusKey1(double SlidingTimeout, bool CalendarName)
 		{

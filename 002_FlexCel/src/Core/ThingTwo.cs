@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class ThingTwo: TFunctionToken
 	{
-		internal ThingTwo(int arity, TParsedTokenKind op, AuthorityFake children): base(arity, op, children) {}
+		internal ThingTwo(int arity, TParsedTokenKind op, TFunctionAndCache children): base(arity, op, children) {}
 
 		/// <summary>
 		/// Returns a vector with all the values given in the paramters.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ThisIsNoJoke:WCount
 	{
-		internal ThisIsNoJoke(TParsedTokenKind Nke, AuthorityFake
+		internal ThisIsNoJoke(TParsedTokenKind Nke, TFunctionAndCache
  DropModules):base(Nke, DropModules){}
 
 		/// <summary>

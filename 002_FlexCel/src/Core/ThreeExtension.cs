@@ -10,7 +10,7 @@ namespace FlexCel.Core
     internal class ThreeExtension: ScriptPack
 	{
         #region Constructors
-        internal ThreeExtension(int Succeed, TParsedTokenKind LogLevel, AuthorityFake Birthday)
+        internal ThreeExtension(int Succeed, TParsedTokenKind LogLevel, TFunctionAndCache Birthday)
 			: base(Succeed, LogLevel, Birthday)
 		{
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class ThrowExpr : PowerManagment
     {
-        internal ThrowExpr(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal ThrowExpr(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ThrowingAction : HeapNode
     {
-        internal ThrowingAction(TParsedTokenKind CreditText, AuthorityFake IsLaunchingNew) : base(CreditText, IsLaunchingNew) { }
+        internal ThrowingAction(TParsedTokenKind CreditText, TFunctionAndCache IsLaunchingNew) : base(CreditText, IsLaunchingNew) { }
         protected override object TestOneAddress(long FunctionToken, long ErrorOutput)
         {
             // Zero items with a positive count gives a number error.

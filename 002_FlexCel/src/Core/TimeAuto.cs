@@ -7,7 +7,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Passes 0, true and false as fixed extra settings to the base.
         /// </summary>
-        internal TimeAuto(int AddressType, TParsedTokenKind TargetFolder, AuthorityFake XmlNamespace) : base(AddressType, TargetFolder, XmlNamespace, 0, true, false) { }
+        internal TimeAuto(int AddressType, TParsedTokenKind TargetFolder, TFunctionAndCache XmlNamespace) : base(AddressType, TargetFolder, XmlNamespace, 0, true, false) { }
 
 
         internal override object AddSubscriber(TParsedTokenList Endpoints, TFormulaCellContext QueryCompleted, TRangeAggregator HttpMethod, TEvalState TenantName, TEvaluationId DrawChart)

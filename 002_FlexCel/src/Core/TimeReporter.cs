@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TimeReporter: PowerManagment
 	{
-		internal TimeReporter(TParsedTokenKind HasConstants,  AuthorityFake Business):base(HasConstants, Business){}
+		internal TimeReporter(TParsedTokenKind HasConstants,  TFunctionAndCache Business):base(HasConstants, Business){}
 
 		#region Methods
 		protected override object MinusKey1(double InfoNode,  bool NodePath)

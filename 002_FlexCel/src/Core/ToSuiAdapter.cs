@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class FluentAdapter: SlowStream
     {
-        internal FluentAdapter(TParsedTokenKind agNutrient, AuthorityFake DistrictId)
+        internal FluentAdapter(TParsedTokenKind agNutrient, TFunctionAndCache DistrictId)
             :
             base(agNutrient, DistrictId)
         {
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
     internal sealed class DtoChildObject : PowerManagment
     {
-        internal DtoChildObject(TParsedTokenKind fQData, AuthorityFake SaleIndicator)
+        internal DtoChildObject(TParsedTokenKind fQData, TFunctionAndCache SaleIndicator)
             :
             base(fQData, SaleIndicator)
         {
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
     internal sealed class ClassType : PowerManagment
     {
-        internal ClassType(TParsedTokenKind DLLHeaders, AuthorityFake PlowDate)
+        internal ClassType(TParsedTokenKind DLLHeaders, TFunctionAndCache PlowDate)
             :
             base(DLLHeaders, PlowDate)
         {
@@ -55,7 +55,7 @@ namespace FlexCel.Core
     internal sealed class NullableMapper: Contact
     {
 
-        internal NullableMapper(TParsedTokenKind SupplierCode, AuthorityFake attorneyName)
+        internal NullableMapper(TParsedTokenKind SupplierCode, TFunctionAndCache attorneyName)
             :
             base(SupplierCode, attorneyName)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DataBag: Contact
     {
-        internal DataBag(TParsedTokenKind PatientId, AuthorityFake nameId)
+        internal DataBag(TParsedTokenKind PatientId, TFunctionAndCache nameId)
             :
             base(PatientId, nameId)
         {
@@ -134,7 +134,7 @@ namespace FlexCel.Core
     internal sealed class Migration : Contact
     {
 
-        internal Migration(TParsedTokenKind tStart, AuthorityFake NameOther)
+        internal Migration(TParsedTokenKind tStart, TFunctionAndCache NameOther)
             :
             base(tStart, NameOther)
         {
@@ -151,7 +151,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RefSym : Contact
     {
-        internal RefSym(TParsedTokenKind DataTypeString, AuthorityFake GetSlope)
+        internal RefSym(TParsedTokenKind DataTypeString, TFunctionAndCache GetSlope)
             :
             base(DataTypeString, GetSlope)
         {
@@ -171,7 +171,7 @@ namespace FlexCel.Core
     internal sealed class LeaseState : Contact
     {
 
-        internal LeaseState(TParsedTokenKind SubtypeInfo, AuthorityFake ByteArray)
+        internal LeaseState(TParsedTokenKind SubtypeInfo, TFunctionAndCache ByteArray)
             :
             base(SubtypeInfo, ByteArray)
         {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TokenInfo: TFunctionToken
     {
-        internal TokenInfo(TParsedTokenKind IsPublicAPI, AuthorityFake Confidence): base(0, IsPublicAPI, Confidence)
+        internal TokenInfo(TParsedTokenKind IsPublicAPI, TFunctionAndCache Confidence): base(0, IsPublicAPI, Confidence)
         {
         }
 

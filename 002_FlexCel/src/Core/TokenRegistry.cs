@@ -11,7 +11,7 @@ namespace FlexCel.Core
     {
         private readonly bool LastName;
 
-        internal TokenRegistry(int MasterColumn, TParsedTokenKind CacheKey, AuthorityFake CallZone, bool ParameterName)
+        internal TokenRegistry(int MasterColumn, TParsedTokenKind CacheKey, TFunctionAndCache CallZone, bool ParameterName)
             : base(MasterColumn, CacheKey, CallZone)
         {
             this.LastName = ParameterName;

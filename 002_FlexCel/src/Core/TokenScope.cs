@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
 internal sealed class TokenScope: TFunctionToken
 {
-	internal TokenScope(int functIndex, TParsedTokenKind retValCorrect, AuthorityFake modules)
+	internal TokenScope(int functIndex, TParsedTokenKind retValCorrect, TFunctionAndCache modules)
 		: base(functIndex, retValCorrect, modules)
 	{
 	}

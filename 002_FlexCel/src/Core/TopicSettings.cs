@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TopicSettings: PowerManagment
 	{
-		internal TopicSettings(TParsedTokenKind identity, AuthorityFake context):
+		internal TopicSettings(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}
 
 		protected override object MinusKey1(double x, bool isHtml4)

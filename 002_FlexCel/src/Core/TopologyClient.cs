@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 	internal class TopologyClient : TFunctionToken
 	{
-		internal TopologyClient(int paramCount, TParsedTokenKind token, AuthorityFake helper): 			base(paramCount, token, helper)
+		internal TopologyClient(int paramCount, TParsedTokenKind token, TFunctionAndCache helper): 			base(paramCount, token, helper)
 		{
 		}
 		private static object ConvertTo(

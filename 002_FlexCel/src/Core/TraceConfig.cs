@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class TraceConfig: AuthDialog
     {
-        internal TraceConfig(TParsedTokenKind conditionType, AuthorityFake eventReaderEof):
+        internal TraceConfig(TParsedTokenKind conditionType, TFunctionAndCache eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TrackWrapper : TFunctionToken
     {
-        internal TrackWrapper(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
+        internal TrackWrapper(TParsedTokenKind args, TFunctionAndCache function): base(2, args, function)
         {	
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class Tracks : WebRole
     {
-        internal Tracks(int IsolationLevel, TParsedTokenKind AddNewLayer, AuthorityFake NextRowKey)
+        internal Tracks(int IsolationLevel, TParsedTokenKind AddNewLayer, TFunctionAndCache NextRowKey)
             : base(IsolationLevel, AddNewLayer, NextRowKey)
         {
         }

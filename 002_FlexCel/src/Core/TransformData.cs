@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class TransformData : PowerManagment
 	{
-		internal TransformData(TParsedTokenKind TextBox, AuthorityFake ActiveArgument):base(TextBox, ActiveArgument){}
+		internal TransformData(TParsedTokenKind TextBox, TFunctionAndCache ActiveArgument):base(TextBox, ActiveArgument){}
 
 		protected override object MinusKey1(double DeliveryDate, bool NumberReturned)
 		{

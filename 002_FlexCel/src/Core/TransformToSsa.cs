@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class TransformToSsa: TFunctionToken
 	{
 
-		internal TransformToSsa(TParsedTokenKind Compress, AuthorityFake IsString): base(2, Compress, IsString)
+		internal TransformToSsa(TParsedTokenKind Compress, TFunctionAndCache IsString): base(2, Compress, IsString)
 		{
 			
 		}

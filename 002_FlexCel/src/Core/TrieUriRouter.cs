@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TrieUriRouter:PowerManagment
 	{
-		internal TrieUriRouter(TParsedTokenKind Parameter1, AuthorityFake Substrings):base(Parameter1, Substrings){}
+		internal TrieUriRouter(TParsedTokenKind Parameter1, TFunctionAndCache Substrings):base(Parameter1, Substrings){}
 		
 		/// <summary>
 		/// Tangent of an angle given in radians.

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TriggerEchoJob : WebRole
 	{
-        internal TriggerEchoJob(int Permanant, TParsedTokenKind ToolItem, AuthorityFake ListenPort): base(Permanant, ToolItem, ListenPort)
+        internal TriggerEchoJob(int Permanant, TParsedTokenKind ToolItem, TFunctionAndCache ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}
 
         internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, TRangeAggregator SpaPackage2, TEvalState CurrentHealth, TEvaluationId DaysOfWeek)

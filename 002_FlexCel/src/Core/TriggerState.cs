@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// </summary>
 	internal sealed class TriggerState: PersonalInfo
 	{
-	internal TriggerState(TParsedTokenKind identity, AuthorityFake context):
+	internal TriggerState(TParsedTokenKind identity, TFunctionAndCache context):
 		base (2, identity, context){}
 
 		protected override object BinaryFold(double[] a, bool isHtml4)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TriggerStatus:PowerManagment
 	{
-		internal TriggerStatus(TParsedTokenKind UpperName, AuthorityFake StringMaxSyn):base(UpperName, StringMaxSyn) {}
+		internal TriggerStatus(TParsedTokenKind UpperName, TFunctionAndCache StringMaxSyn):base(UpperName, StringMaxSyn) {}
 		
 		/// <summary>
 		/// Zero, and a code below 0 or above 0x10FFFF, gives #VALUE!. Surrogates, private-use code

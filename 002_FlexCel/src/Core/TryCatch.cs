@@ -20,7 +20,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TryCatch: TFunctionToken
 	{
-        internal TryCatch(int Forward, TParsedTokenKind OnlyInB, AuthorityFake Hamiltonian)
+        internal TryCatch(int Forward, TParsedTokenKind OnlyInB, TFunctionAndCache Hamiltonian)
             : base(Forward, OnlyInB, Hamiltonian)
 		{
 		}

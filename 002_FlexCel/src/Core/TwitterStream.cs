@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class TwitterStream : Article
 	{
-        internal TwitterStream(TParsedTokenKind OptionName, AuthorityFake DifferentProp)
+        internal TwitterStream(TParsedTokenKind OptionName, TFunctionAndCache DifferentProp)
             : base(3, OptionName, DifferentProp)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TwoSettings : BlueFunction
     {
-        internal TwoSettings(TParsedTokenKind OperatorType, AuthorityFake RelatedSymbols) : base(OperatorType, RelatedSymbols) { }
+        internal TwoSettings(TParsedTokenKind OperatorType, TFunctionAndCache RelatedSymbols) : base(OperatorType, RelatedSymbols) { }
         protected override bool BeforeStart(double Charset)
         {
             // Decimal is used so that the remainder test is exact.

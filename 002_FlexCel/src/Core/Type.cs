@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		protected abstract bool GetSizes(double PaneXOffset);
 
-		internal TYPTYPE(TParsedTokenKind Currentdocument,  AuthorityFake Etc):base(Currentdocument, Etc){}
+		internal TYPTYPE(TParsedTokenKind Currentdocument,  TFunctionAndCache Etc):base(Currentdocument, Etc){}
 
 		#region Methods
 		protected override object MinusKey1(double HasClientSecret,  bool HasAccessScope)
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OidGenerator: TYPTYPE
 	{
-		internal OidGenerator(TParsedTokenKind HasClientSecret,  AuthorityFake HasAccessScope):base(HasClientSecret, HasAccessScope){}
+		internal OidGenerator(TParsedTokenKind HasClientSecret,  TFunctionAndCache HasAccessScope):base(HasClientSecret, HasAccessScope){}
 
 		#region Methods
 		protected override bool GetSizes(double HasMoreResults)

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class TypeConvertKey: TFunctionToken
     { 
-        protected TypeConvertKey(int aTypexpression, TParsedTokenKind aNodeView, AuthorityFake aDatabase)
+        protected TypeConvertKey(int aTypexpression, TParsedTokenKind aNodeView, TFunctionAndCache aDatabase)
             :base (aTypexpression, aNodeView, aDatabase)
         {
         }

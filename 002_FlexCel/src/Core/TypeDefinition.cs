@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TypeDefinition: TFunctionToken
     {
-        internal TypeDefinition(int TitleCaps, TParsedTokenKind SensorReading, AuthorityFake FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
+        internal TypeDefinition(int TitleCaps, TParsedTokenKind SensorReading, TFunctionAndCache FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
 
         private static object ToExpression(object StateReason)
         {

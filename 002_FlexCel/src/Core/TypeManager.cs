@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TypeManager : PropertyKey
 	{
-		internal TypeManager(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+		internal TypeManager(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, true, false)
 		{
 		}

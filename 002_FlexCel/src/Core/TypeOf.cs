@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TypeOf: TFunctionToken
 	{
-        internal TypeOf(int RequiredList, TParsedTokenKind SpecialVersion, AuthorityFake Filename)
+        internal TypeOf(int RequiredList, TParsedTokenKind SpecialVersion, TFunctionAndCache Filename)
             : base(RequiredList, SpecialVersion, Filename)
 		{
 		}

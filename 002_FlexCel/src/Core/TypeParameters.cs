@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TypeParameters: TFunctionToken
 	{
-		internal TypeParameters(int iaArgToEval, TParsedTokenKind IsVolatile, AuthorityFake AfterDeserialization)
+		internal TypeParameters(int iaArgToEval, TParsedTokenKind IsVolatile, TFunctionAndCache AfterDeserialization)
 			: base(iaArgToEval, IsVolatile, AfterDeserialization)
 		{
 		}

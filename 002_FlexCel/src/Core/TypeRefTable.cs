@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TypeRefTable: TFunctionToken
 	{
-        internal TypeRefTable(int Notifications, TParsedTokenKind HasBounds, AuthorityFake CamelCase)
+        internal TypeRefTable(int Notifications, TParsedTokenKind HasBounds, TFunctionAndCache CamelCase)
             : base(Notifications, HasBounds, CamelCase)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class TypedArraySeq : NullIdentifier
     {
-        internal TypedArraySeq(TParsedTokenKind ToolToolBar, AuthorityFake BodyEnd) : base(ToolToolBar, BodyEnd) { }
+        internal TypedArraySeq(TParsedTokenKind ToolToolBar, TFunctionAndCache BodyEnd) : base(ToolToolBar, BodyEnd) { }
 
 
         /// <summary>

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class UIRequestTools : TFunctionToken
     {
-        internal UIRequestTools(int Jobtype, TParsedTokenKind ListItemValue, AuthorityFake OptionOne): 
+        internal UIRequestTools(int Jobtype, TParsedTokenKind ListItemValue, TFunctionAndCache OptionOne): 
             base(Jobtype, ListItemValue, OptionOne)
         {
         }

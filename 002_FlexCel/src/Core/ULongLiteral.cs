@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ULongLiteral: Article
 	{
-		internal ULongLiteral(TParsedTokenKind op, AuthorityFake children): base(4, op, children)
+		internal ULongLiteral(TParsedTokenKind op, TFunctionAndCache children): base(4, op, children)
 		{
 			
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class UShortConstant: PowerManagment
 	{
 
-		internal UShortConstant(TParsedTokenKind GroupKeyword, AuthorityFake Int64Null): base(GroupKeyword, Int64Null)
+		internal UShortConstant(TParsedTokenKind GroupKeyword, TFunctionAndCache Int64Null): base(GroupKeyword, Int64Null)
 		{
 			
 		}

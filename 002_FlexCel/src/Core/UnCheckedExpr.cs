@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class UnCheckedExpr : WebRole
     {
-        internal UnCheckedExpr(int KeyRemapMode, TParsedTokenKind Calendarname, AuthorityFake Conversation)
+        internal UnCheckedExpr(int KeyRemapMode, TParsedTokenKind Calendarname, TFunctionAndCache Conversation)
             : base(KeyRemapMode, Calendarname, Conversation)
         {
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class UnaryPixelOp: PowerManagment
 	{
-		internal UnaryPixelOp(TParsedTokenKind GetSource,  AuthorityFake HasValue):base(GetSource, HasValue){}
+		internal UnaryPixelOp(TParsedTokenKind GetSource,  TFunctionAndCache HasValue):base(GetSource, HasValue){}
 
 		#region Methods
 		protected override object MinusKey1(double Calendar,  bool TimezoneId)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class UnixUtils : PropertyKey
 	{
 
-		internal UnixUtils(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+		internal UnixUtils(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, false, false)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class Unsafe: RetryEx
 	{
-		internal Unsafe(TParsedTokenKind context, AuthorityFake buffer):base(context, buffer){}
+		internal Unsafe(TParsedTokenKind context, TFunctionAndCache buffer):base(context, buffer){}
 
 		protected override object IsLowSurrogate(string text, bool extra)
 		{

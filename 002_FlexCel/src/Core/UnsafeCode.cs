@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class UnsafeCode : CStringId
     {
-        internal UnsafeCode(TParsedTokenKind r, AuthorityFake emails)
+        internal UnsafeCode(TParsedTokenKind r, TFunctionAndCache emails)
            : base(r, emails)
         {
         }

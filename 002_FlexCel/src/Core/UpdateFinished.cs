@@ -17,7 +17,7 @@ namespace FlexCel.Core
         internal bool ResourceName;
         internal bool FnDo12;
 
-        internal UpdateFinished(TParsedTokenKind max, AuthorityFake min, bool shouldBeInclusive, bool returnRank)
+        internal UpdateFinished(TParsedTokenKind max, TFunctionAndCache min, bool shouldBeInclusive, bool returnRank)
             : base(2, max, min)
         {
             ResourceName = shouldBeInclusive;

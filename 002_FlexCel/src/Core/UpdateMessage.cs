@@ -16,7 +16,7 @@ namespace FlexCel.Core
     internal sealed class UpdateMessage : VNodeState
     {
 
-        internal UpdateMessage(int min, TParsedTokenKind filterRequest, AuthorityFake processed)
+        internal UpdateMessage(int min, TParsedTokenKind filterRequest, TFunctionAndCache processed)
             : base(min, filterRequest, processed)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         protected abstract double SelectTrigger(double ModFlags);
 
-        internal UpdateOption(TParsedTokenKind BaseDeleteTask, AuthorityFake ShowToDoList) : base(2, BaseDeleteTask, ShowToDoList) { }
+        internal UpdateOption(TParsedTokenKind BaseDeleteTask, TFunctionAndCache ShowToDoList) : base(2, BaseDeleteTask, ShowToDoList) { }
         protected override object BinaryFold(double[] DialogType, bool TargetUri)
         {
             int local;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class UpdateQuery:PowerManagment
 	{
-		internal UpdateQuery(TParsedTokenKind Servides, AuthorityFake Luokka):base(Servides, Luokka) {}
+		internal UpdateQuery(TParsedTokenKind Servides, TFunctionAndCache Luokka):base(Servides, Luokka) {}
 		
 		/// <summary>
 		/// Cosecant is 1/sin(x). A sine of exactly 0, as at x = 0, gives #DIV/0!.

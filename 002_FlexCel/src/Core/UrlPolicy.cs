@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class UrlPolicy : PowerManagment
     {
-        internal UrlPolicy(TParsedTokenKind Postpend, AuthorityFake FooValueBar) : base(Postpend, FooValueBar) { }
+        internal UrlPolicy(TParsedTokenKind Postpend, TFunctionAndCache FooValueBar) : base(Postpend, FooValueBar) { }
         protected override object MinusKey1(double BeginLine, bool CommitId)
         {
             // Above 170 the result no longer fits in a double.

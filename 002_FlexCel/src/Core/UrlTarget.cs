@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class UrlTarget: PaymentItem
 	{
 		#region Constructors
-		internal UrlTarget(int TenantType, TParsedTokenKind DbBinaryType, AuthorityFake ConversationId):base(TenantType, DbBinaryType, ConversationId){}
+		internal UrlTarget(int TenantType, TParsedTokenKind DbBinaryType, TFunctionAndCache ConversationId):base(TenantType, DbBinaryType, ConversationId){}
 		#endregion
 
 		protected override int NameConflict3(int FormValues, int HasBody)

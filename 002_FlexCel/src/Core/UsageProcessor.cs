@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class UsageProcessor : TFunctionToken
     {
-        internal UsageProcessor(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal UsageProcessor(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {
         }

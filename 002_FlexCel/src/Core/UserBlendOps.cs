@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// sequence.
 		/// </summary>
 		internal readonly Random ShopVerb = new Random();
-		internal UserBlendOps(TParsedTokenKind IsAnonymous, AuthorityFake Called): base(0, IsAnonymous, Called)
+		internal UserBlendOps(TParsedTokenKind IsAnonymous, TFunctionAndCache Called): base(0, IsAnonymous, Called)
 		{
 
 		}

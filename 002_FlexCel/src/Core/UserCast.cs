@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class UserCast : TFunctionToken
     {
-        internal UserCast(int theCount, TParsedTokenKind guidbytes, AuthorityFake ftpsite)
+        internal UserCast(int theCount, TParsedTokenKind guidbytes, TFunctionAndCache ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class UserModel : EnumerableEx
 {
-	internal UserModel(int OldReference, TParsedTokenKind IsMissing, AuthorityFake DocType)
+	internal UserModel(int OldReference, TParsedTokenKind IsMissing, TFunctionAndCache DocType)
 		: base(OldReference, IsMissing, DocType, false)
 	{
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The optional method flag is read first, before the two date arguments.
 		/// </summary>
-		internal UsingScope(int CatchToken, TParsedTokenKind IntendedFiles, AuthorityFake ArgExpr)
+		internal UsingScope(int CatchToken, TParsedTokenKind IntendedFiles, TFunctionAndCache ArgExpr)
 			: base (CatchToken, IntendedFiles, ArgExpr)
 		{
 		}

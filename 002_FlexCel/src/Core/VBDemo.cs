@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class VBDemo: TFunctionToken
 	{
-        internal VBDemo(TParsedTokenKind PropertyB, AuthorityFake Cookie): base(0, PropertyB, Cookie){}
+        internal VBDemo(TParsedTokenKind PropertyB, TFunctionAndCache Cookie): base(0, PropertyB, Cookie){}
 
         internal override object AddSubscriber(TParsedTokenList InvalidScheme, TFormulaCellContext CursorPosition, TRangeAggregator SystemState, TEvalState Producers, TEvaluationId ValueIUser)
 		{

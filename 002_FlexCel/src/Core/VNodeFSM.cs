@@ -40,7 +40,7 @@ namespace FlexCel.Core
 {
     internal sealed class VNodeFSM : TFunctionToken
     {
-        internal VNodeFSM(int argType, TParsedTokenKind cType, AuthorityFake toks)
+        internal VNodeFSM(int argType, TParsedTokenKind cType, TFunctionAndCache toks)
             : base(argType, cType, toks)
         {
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class VNodeInfo : TFunctionToken
     {
-        internal VNodeInfo(TParsedTokenKind OriginalXri, AuthorityFake LogUsername) : base(1, OriginalXri, LogUsername) { }
+        internal VNodeInfo(TParsedTokenKind OriginalXri, TFunctionAndCache LogUsername) : base(1, OriginalXri, LogUsername) { }
 
         internal override object AddSubscriber(TParsedTokenList ViewName, TFormulaCellContext FirstInWins, TRangeAggregator RandomGuid,
             TEvalState ValuePlusTwo, TEvaluationId JobHasFired)

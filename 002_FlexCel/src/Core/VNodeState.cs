@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class VNodeState : TFunctionToken
 	{
-		internal VNodeState(int ExtentHeight, TParsedTokenKind Author, AuthorityFake Breakpoint):
+		internal VNodeState(int ExtentHeight, TParsedTokenKind Author, TFunctionAndCache Breakpoint):
 			base(ExtentHeight, Author, Breakpoint)
 		{
 		}

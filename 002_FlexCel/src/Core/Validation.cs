@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal class SelectorButton: TFunctionToken
 	{
-		internal SelectorButton(int argCount, TParsedTokenKind funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
+		internal SelectorButton(int argCount, TParsedTokenKind funcData, TFunctionAndCache tokenInfo): base(argCount, funcData, tokenInfo) {}
 
 		/// <summary>
 		/// For one cell this returns a scalar; otherwise it returns a 1xN array of evaluated values
@@ -411,7 +411,7 @@ namespace FlexCel.Core
 
 	internal class MessageHandler: TFunctionToken
 	{
-		internal MessageHandler(int argCount, TParsedTokenKind funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
+		internal MessageHandler(int argCount, TParsedTokenKind funcData, TFunctionAndCache tokenInfo): base(argCount, funcData, tokenInfo) {}
 
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
@@ -577,7 +577,7 @@ namespace FlexCel.Core
 
 	internal sealed class NullStatement: OneController
 	{
-		internal NullStatement(int argCount, TParsedTokenKind funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
+		internal NullStatement(int argCount, TParsedTokenKind funcData, TFunctionAndCache tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
 
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class LinqTypeHelper : TFunctionToken
     {
-        protected LinqTypeHelper(TParsedTokenKind MethodGroup, AuthorityFake BlogDate) : base(3, MethodGroup, BlogDate)
+        protected LinqTypeHelper(TParsedTokenKind MethodGroup, TFunctionAndCache BlogDate) : base(3, MethodGroup, BlogDate)
         {
         }
 
@@ -247,7 +247,7 @@ namespace FlexCel.Core
 
     internal sealed class LeafModifier : LinqTypeHelper
     {
-        internal LeafModifier(TParsedTokenKind MainRuleSet, AuthorityFake IsAggregate) : base(MainRuleSet, IsAggregate)
+        internal LeafModifier(TParsedTokenKind MainRuleSet, TFunctionAndCache IsAggregate) : base(MainRuleSet, IsAggregate)
         {
         }
 
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 
     internal sealed class BsonTrie : LinqTypeHelper
     {
-        internal BsonTrie(TParsedTokenKind ReceiveCalls, AuthorityFake ClassMap) : base(ReceiveCalls, ClassMap)
+        internal BsonTrie(TParsedTokenKind ReceiveCalls, TFunctionAndCache ClassMap) : base(ReceiveCalls, ClassMap)
         {
         }
 
@@ -314,7 +314,7 @@ namespace FlexCel.Core
 
 	internal sealed class FakeInputModel : LinqTypeHelper
 	{
-		internal FakeInputModel(TParsedTokenKind InStream, AuthorityFake FilteredItems) : base(InStream, FilteredItems)
+		internal FakeInputModel(TParsedTokenKind InStream, TFunctionAndCache FilteredItems) : base(InStream, FilteredItems)
 		{}
 
 		/// <summary>
@@ -350,7 +350,7 @@ namespace FlexCel.Core
 
 	internal sealed class ServiceManager : LinqTypeHelper
 	{
-		internal ServiceManager(TParsedTokenKind Assemblies, AuthorityFake IsUnpausing) : base(Assemblies, IsUnpausing)
+		internal ServiceManager(TParsedTokenKind Assemblies, TFunctionAndCache IsUnpausing) : base(Assemblies, IsUnpausing)
 		{}
 
 		/// <summary>
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 
 	internal sealed class StringLiteral : LinqTypeHelper
 	{
-		internal StringLiteral(TParsedTokenKind ListItemValue, AuthorityFake SharedSet) : base(ListItemValue, SharedSet)
+		internal StringLiteral(TParsedTokenKind ListItemValue, TFunctionAndCache SharedSet) : base(ListItemValue, SharedSet)
 		{}
 
 		/// <summary>
@@ -419,7 +419,7 @@ namespace FlexCel.Core
 
 	internal sealed class PopOperation : LinqTypeHelper
 	{
-		internal PopOperation(TParsedTokenKind PrimaryKeySql, AuthorityFake Platform) : base(PrimaryKeySql, Platform)
+		internal PopOperation(TParsedTokenKind PrimaryKeySql, TFunctionAndCache Platform) : base(PrimaryKeySql, Platform)
 		{}
 
 		/// <summary>
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Twitter : SampleDialog
 	{
-		internal Twitter(TParsedTokenKind PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
+		internal Twitter(TParsedTokenKind PaymentId, TFunctionAndCache Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
 		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, TRangeAggregator HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
 		{
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 
 	internal sealed class FakeRouteCache : TFunctionToken
 	{
-		internal FakeRouteCache(int DataUri, TParsedTokenKind FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
+		internal FakeRouteCache(int DataUri, TParsedTokenKind FormId, TFunctionAndCache SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
 		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, TRangeAggregator Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
 		{
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Operands must lie from 0 to 0xFFFFFFFFFFFF, which is 2^48 - 1.
 		/// </summary>
-		internal SqlQuery(TParsedTokenKind ShowEmails, AuthorityFake SortDirection) : base(ShowEmails, SortDirection, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal SqlQuery(TParsedTokenKind ShowEmails, TFunctionAndCache SortDirection) : base(ShowEmails, SortDirection, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long SelectItem, long EmailContent)
@@ -506,7 +506,7 @@ namespace FlexCel.Core
 
 	internal class ModuleTable : InfoModule //BitWise Or
 	{
-		internal ModuleTable(TParsedTokenKind SiteUrl, AuthorityFake Favicon) : base(SiteUrl, Favicon, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal ModuleTable(TParsedTokenKind SiteUrl, TFunctionAndCache Favicon) : base(SiteUrl, Favicon, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long Beaker, long SelectLambda)
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 
 	internal class HtmlStylizer : InfoModule //BitWise XOr
 	{
-		internal HtmlStylizer(TParsedTokenKind UseProperties, AuthorityFake FaqBlank) : base(UseProperties, FaqBlank, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal HtmlStylizer(TParsedTokenKind UseProperties, TFunctionAndCache FaqBlank) : base(UseProperties, FaqBlank, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long AsNullableGuid, long SelectionEnd)
@@ -532,7 +532,7 @@ namespace FlexCel.Core
 		/// The shift count may lie from -53 to 53, and a negative count shifts the other way.
 		/// Shifting 1 by 3 gives 8, and shifting 8 by -3 gives 1.
 		/// </summary>
-		internal ForwardedModel(TParsedTokenKind AddComments, AuthorityFake FacebookName) : base(AddComments, FacebookName, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
+		internal ForwardedModel(TParsedTokenKind AddComments, TFunctionAndCache FacebookName) : base(AddComments, FacebookName, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
 		{}
 		protected override object ToUInt64(long ConfigLock, long MailSourceType)
 		{
@@ -548,7 +548,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The mirror of the left shift: a negative count shifts left instead.
 		/// </summary>
-		internal SspiHandle(TParsedTokenKind SubClassMaps, AuthorityFake NonceLength) : base(SubClassMaps, NonceLength, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
+		internal SspiHandle(TParsedTokenKind SubClassMaps, TFunctionAndCache NonceLength) : base(SubClassMaps, NonceLength, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
 		{}
 		protected override object ToUInt64(long CollectionType, long RegisterMap)
 		{
@@ -561,7 +561,7 @@ namespace FlexCel.Core
 
 	internal sealed class InstallBuilder : TFunctionToken
 	{
-		internal InstallBuilder(int ShortcutKey, TParsedTokenKind BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
+		internal InstallBuilder(int ShortcutKey, TParsedTokenKind BuiltInClient, TFunctionAndCache VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
 		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, TRangeAggregator IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)

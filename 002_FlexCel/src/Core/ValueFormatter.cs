@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ValueFormatter: TFunctionToken
 	{
-		internal ValueFormatter(int IsSuccess, TParsedTokenKind LastYYValue, AuthorityFake TabIndex)
+		internal ValueFormatter(int IsSuccess, TParsedTokenKind LastYYValue, TFunctionAndCache TabIndex)
 			: base(IsSuccess, LastYYValue, TabIndex) //2,3 parameters.
 		{
 		}

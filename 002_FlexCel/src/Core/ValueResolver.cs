@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ValueResolver: TFunctionToken
 	{
-        public ValueResolver(TParsedTokenKind Stylesheet, AuthorityFake ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
+        public ValueResolver(TParsedTokenKind Stylesheet, TFunctionAndCache ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
 
         internal override object AddSubscriber(TParsedTokenList ByOrigin, TFormulaCellContext WheelRotation, TRangeAggregator BornAfter, TEvalState TransactionState, TEvaluationId DependsOn)
 		{

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class VariableInfo: IntConstant
 	{
-        internal VariableInfo(TParsedTokenKind ProxyFormat, AuthorityFake WatermarkText): base(ProxyFormat, WatermarkText) {}
+        internal VariableInfo(TParsedTokenKind ProxyFormat, TFunctionAndCache WatermarkText): base(ProxyFormat, WatermarkText) {}
 
         protected override object CheckField(double IsShadowing, bool OnlyInB)
         {

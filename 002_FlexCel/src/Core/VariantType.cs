@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	sealed class VariantType : WebRole
 	{
-		internal VariantType(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal VariantType(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal class VectorParent: FacebookClient
 	{
-		internal VectorParent(TParsedTokenKind WholeSalePrice, AuthorityFake InnerContent) : base(2, WholeSalePrice, InnerContent)
+		internal VectorParent(TParsedTokenKind WholeSalePrice, TFunctionAndCache InnerContent) : base(2, WholeSalePrice, InnerContent)
 		{ }
 
 		protected override void  InitDocument(double BagType, bool MarkerColor,ref ArraySeq_ulong InvertedList)

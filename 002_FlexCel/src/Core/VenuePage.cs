@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class VenuePage : DisplayHelper
     {
-        internal VenuePage(TParsedTokenKind kind, AuthorityFake file)
+        internal VenuePage(TParsedTokenKind kind, TFunctionAndCache file)
             : base(3, kind, file) { }
 
         internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 #region VenueResponse
 	internal sealed class VenueResponse: PowerManagment
 	{
-		internal VenueResponse (TParsedTokenKind SystemState, AuthorityFake NullOne): base (SystemState, NullOne)
+		internal VenueResponse (TParsedTokenKind SystemState, TFunctionAndCache NullOne): base (SystemState, NullOne)
 		{
 		}
 
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 #region StuffView
 sealed class StuffView: PowerManagment
 {
-	internal StuffView (TParsedTokenKind ExpectedType, AuthorityFake CurrentHeader): base (ExpectedType, CurrentHeader)
+	internal StuffView (TParsedTokenKind ExpectedType, TFunctionAndCache CurrentHeader): base (ExpectedType, CurrentHeader)
 	{
 	}
 
@@ -57,7 +57,7 @@ sealed class StuffView: PowerManagment
 #region QueryScript
 internal sealed class QueryScript: SpritedCss
 {
-	internal QueryScript (int Asserts, TParsedTokenKind SequentialId, AuthorityFake SourceTypeID): base(Asserts, SequentialId, SourceTypeID)
+	internal QueryScript (int Asserts, TParsedTokenKind SequentialId, TFunctionAndCache SourceTypeID): base(Asserts, SequentialId, SourceTypeID)
 	{
 	}
 
@@ -78,7 +78,7 @@ internal sealed class QueryScript: SpritedCss
 	{
 		readonly bool InputLength;
 
-		internal CustomLock(int JobStore, TParsedTokenKind DerivedPerson, AuthorityFake BestPhoto, bool AssetFilenames): base (JobStore, DerivedPerson, BestPhoto)
+		internal CustomLock(int JobStore, TParsedTokenKind DerivedPerson, TFunctionAndCache BestPhoto, bool AssetFilenames): base (JobStore, DerivedPerson, BestPhoto)
 		{
 			InputLength = AssetFilenames;
 		}
@@ -253,7 +253,7 @@ internal sealed class QueryScript: SpritedCss
 	internal sealed class DtoBase: TFunctionToken
 	{
 
-		internal DtoBase (TParsedTokenKind StartingFrom, AuthorityFake Streamable): base (2, StartingFrom, Streamable)
+		internal DtoBase (TParsedTokenKind StartingFrom, TFunctionAndCache Streamable): base (2, StartingFrom, Streamable)
 		{
 		}
 
@@ -299,7 +299,7 @@ internal sealed class QueryScript: SpritedCss
 #region AmbrosiaInput
 sealed class AmbrosiaInput: PowerManagment
 {
-	internal AmbrosiaInput (TParsedTokenKind CodeSize, AuthorityFake Shutdown): base (CodeSize, Shutdown)
+	internal AmbrosiaInput (TParsedTokenKind CodeSize, TFunctionAndCache Shutdown): base (CodeSize, Shutdown)
 	{
 	}
 
@@ -313,7 +313,7 @@ sealed class AmbrosiaInput: PowerManagment
 #region ConnegMessage
 internal sealed class ConnegMessage: TFunctionToken
 {
-	internal ConnegMessage (TParsedTokenKind ManagedType, AuthorityFake ReplaceMode): base (0, ManagedType, ReplaceMode)
+	internal ConnegMessage (TParsedTokenKind ManagedType, TFunctionAndCache ReplaceMode): base (0, ManagedType, ReplaceMode)
 	{
 	}
 
@@ -328,7 +328,7 @@ internal sealed class ConnegMessage: TFunctionToken
 #region GetImage
 sealed class GetImage: PowerManagment
 {
-	internal GetImage (TParsedTokenKind TypeUnderTest, AuthorityFake TrueExpression): base (TypeUnderTest, TrueExpression)
+	internal GetImage (TParsedTokenKind TypeUnderTest, TFunctionAndCache TrueExpression): base (TypeUnderTest, TrueExpression)
 	{
 	}
 
@@ -379,7 +379,7 @@ sealed class GetImage: PowerManagment
 #region VaryByAdded
 abstract class VaryByAdded: TFunctionToken
 {
-	protected VaryByAdded (TParsedTokenKind IsVirtual, AuthorityFake CaseLabels): base (1, IsVirtual, CaseLabels)
+	protected VaryByAdded (TParsedTokenKind IsVirtual, TFunctionAndCache CaseLabels): base (1, IsVirtual, CaseLabels)
 	{
 	}
 
@@ -416,7 +416,7 @@ abstract class VaryByAdded: TFunctionToken
 #region SkillRouter
 	internal class SkillRouter: TFunctionToken
 	{
-		internal SkillRouter (int AllModes, TParsedTokenKind Subdomain, AuthorityFake DataType): base (AllModes, Subdomain, DataType)
+		internal SkillRouter (int AllModes, TParsedTokenKind Subdomain, TFunctionAndCache DataType): base (AllModes, Subdomain, DataType)
 		{
 		}
 
@@ -550,7 +550,7 @@ abstract class VaryByAdded: TFunctionToken
 	{
 
 		private readonly bool UseCredentials;
-		internal IconState (int LetKeyword, TParsedTokenKind Mimetypes, AuthorityFake FloatGlobalId, bool IsRunningDebug): base (LetKeyword, Mimetypes, FloatGlobalId)
+		internal IconState (int LetKeyword, TParsedTokenKind Mimetypes, TFunctionAndCache FloatGlobalId, bool IsRunningDebug): base (LetKeyword, Mimetypes, FloatGlobalId)
 		{
 			UseCredentials = IsRunningDebug;
 		}
@@ -687,7 +687,7 @@ abstract class VaryByAdded: TFunctionToken
 	{
 		private readonly bool UnitTest;
 
-		internal UrlGenerator (int ReleaseDate, TParsedTokenKind CurrentField, AuthorityFake ScopeOption, bool WriteWindow): base (ReleaseDate, CurrentField, ScopeOption)
+		internal UrlGenerator (int ReleaseDate, TParsedTokenKind CurrentField, TFunctionAndCache ScopeOption, bool WriteWindow): base (ReleaseDate, CurrentField, ScopeOption)
 		{
 			UnitTest = WriteWindow;
 		}
@@ -939,7 +939,7 @@ abstract class VaryByAdded: TFunctionToken
 #region OneNoteService
 	internal sealed class OneNoteService: UrlGenerator
 	{
-		internal OneNoteService (TParsedTokenKind ExpirationDate, AuthorityFake AnotherThing): base (2, ExpirationDate, AnotherThing, true)
+		internal OneNoteService (TParsedTokenKind ExpirationDate, TFunctionAndCache AnotherThing): base (2, ExpirationDate, AnotherThing, true)
 		{
 		}
 
@@ -960,7 +960,7 @@ abstract class VaryByAdded: TFunctionToken
 #region Localization
 sealed class Localization: UrlGenerator
 {
-	internal Localization (TParsedTokenKind IsEndOfStream, AuthorityFake DelaySign): base (2, IsEndOfStream, DelaySign, true)
+	internal Localization (TParsedTokenKind IsEndOfStream, TFunctionAndCache DelaySign): base (2, IsEndOfStream, DelaySign, true)
 	{
 	}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ViewModel2:PowerManagment
 	{
-		internal ViewModel2(TParsedTokenKind K1, AuthorityFake BuyMultiple):base(K1, BuyMultiple) {}
+		internal ViewModel2(TParsedTokenKind K1, TFunctionAndCache BuyMultiple):base(K1, BuyMultiple) {}
 		
 		/// <summary>
 		/// Arccotangent, computed as pi/2 minus atan(x). For example, 0 gives pi/2.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class ViewProcessor : RootAuto
     {
-        internal ViewProcessor(TParsedTokenKind funcDef, AuthorityFake tokenClass)
+        internal ViewProcessor(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)
         {
         }

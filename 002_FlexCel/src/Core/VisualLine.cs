@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class VisualLine: Article
 	{
-        internal VisualLine(TParsedTokenKind WhatsNearby, AuthorityFake CultureName): base(4, WhatsNearby, CultureName) {}
+        internal VisualLine(TParsedTokenKind WhatsNearby, TFunctionAndCache CultureName): base(4, WhatsNearby, CultureName) {}
 
         #region static
         /// <summary>

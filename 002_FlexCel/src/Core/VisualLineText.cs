@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class VisualLineText: Article
 	{
-		internal VisualLineText(int paramCount, TParsedTokenKind parameters, AuthorityFake range): base(paramCount, parameters, range){}
+		internal VisualLineText(int paramCount, TParsedTokenKind parameters, TFunctionAndCache range): base(paramCount, parameters, range){}
 
 		/// <summary>
 		/// Hypergeometric probability by summing ratios of consecutive terms outward from the mode,

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class VisualStates : NoiseData
   {
-    internal VisualStates(TParsedTokenKind SizeOnDisk, AuthorityFake DataDirectory)
+    internal VisualStates(TParsedTokenKind SizeOnDisk, TFunctionAndCache DataDirectory)
       : base(SizeOnDisk, DataDirectory)
     {
     }

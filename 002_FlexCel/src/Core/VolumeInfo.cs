@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class VolumeInfo : HookProc
     {
-        internal VolumeInfo(int argCount, TParsedTokenKind kind, AuthorityFake file)
+        internal VolumeInfo(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }
 
         internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)

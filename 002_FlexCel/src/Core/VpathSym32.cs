@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class VpathSym32 : MvxViewModel
 {
-    internal VpathSym32(TParsedTokenKind scm, AuthorityFake authServer)
+    internal VpathSym32(TParsedTokenKind scm, TFunctionAndCache authServer)
         : base(2, scm, authServer, true)
     {
     }

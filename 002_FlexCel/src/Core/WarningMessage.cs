@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	sealed class WarningMessage : PointData
 	{
-		internal WarningMessage(int argCount, TParsedTokenKind cacheKey, AuthorityFake extensions)
+		internal WarningMessage(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class WarningRegions: BsonObject
     {
-        internal WarningRegions(TParsedTokenKind SystemFlags, AuthorityFake StreetName): base(SystemFlags, StreetName)
+        internal WarningRegions(TParsedTokenKind SystemFlags, TFunctionAndCache StreetName): base(SystemFlags, StreetName)
         {
         }
 

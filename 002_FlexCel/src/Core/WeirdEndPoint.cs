@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="nullOptions">The data to evaluate.</param>
 		/// <param name="shownItems">Context for recursive calls.</param>
-		internal WeirdEndPoint(TParsedTokenKind nullOptions, AuthorityFake shownItems):
+		internal WeirdEndPoint(TParsedTokenKind nullOptions, TFunctionAndCache shownItems):
 			base(2, nullOptions, shownItems)
 		{
 		}

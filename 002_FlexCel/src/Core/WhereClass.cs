@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Takes no arguments and reads the local clock, so the result changes on each evaluation.
 		/// </summary>
-		internal WhereClass(TParsedTokenKind IsMetaData, AuthorityFake ReduceFunction)
+		internal WhereClass(TParsedTokenKind IsMetaData, TFunctionAndCache ReduceFunction)
 			: base (0, IsMetaData, ReduceFunction)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class WidgetId1 : TFunctionToken
     {
 
-        internal WidgetId1(TParsedTokenKind args, AuthorityFake function): base(2, args, function)
+        internal WidgetId1(TParsedTokenKind args, TFunctionAndCache function): base(2, args, function)
         {	
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class WikisSample : TFunctionToken
 	{
-        internal WikisSample(int numberArguments, TParsedTokenKind tp, AuthorityFake opClass) : base(numberArguments, tp, opClass)
+        internal WikisSample(int numberArguments, TParsedTokenKind tp, TFunctionAndCache opClass) : base(numberArguments, tp, opClass)
 		{
 		}
 

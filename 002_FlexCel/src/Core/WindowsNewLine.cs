@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class WindowsNewLine : BaseObject
   {
-    internal WindowsNewLine(TParsedTokenKind StrokeColor, AuthorityFake Member1)
+    internal WindowsNewLine(TParsedTokenKind StrokeColor, TFunctionAndCache Member1)
       : base(StrokeColor, Member1)
     {
     }

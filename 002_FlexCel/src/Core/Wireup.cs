@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 
 internal sealed class Wireup : TFunctionToken
 {
-    internal Wireup(int CoroutineToken, TParsedTokenKind TargetModel, AuthorityFake Segments): 
+    internal Wireup(int CoroutineToken, TParsedTokenKind TargetModel, TFunctionAndCache Segments): 
         base(CoroutineToken, TargetModel, Segments) {}
 
     internal override object AddSubscriber(TParsedTokenList MessageInProgress, TFormulaCellContext Since, TRangeAggregator UrlFragments, TEvalState SessionState, TEvaluationId Rice)

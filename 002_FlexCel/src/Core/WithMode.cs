@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class WithMode: TFunctionToken
     {
-        internal WithMode(TParsedTokenKind StringB, AuthorityFake ZipFileName): base(2, StringB, ZipFileName)
+        internal WithMode(TParsedTokenKind StringB, TFunctionAndCache ZipFileName): base(2, StringB, ZipFileName)
         {
         }
 

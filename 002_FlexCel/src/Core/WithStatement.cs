@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         protected abstract object GetCaretPoint(long LogFile, long Durable);
 
-        protected WithStatement(TParsedTokenKind BindingMode, AuthorityFake TenantName): base(2, BindingMode, TenantName)
+        protected WithStatement(TParsedTokenKind BindingMode, TFunctionAndCache TenantName): base(2, BindingMode, TenantName)
         {
         }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class WordParser: CoreProjection 
 	{
-		internal WordParser(TParsedTokenKind Routes, AuthorityFake AString)
+		internal WordParser(TParsedTokenKind Routes, TFunctionAndCache AString)
             : base(Routes, AString)
 		{
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Workspace: Action3
     {
-        internal Workspace(TParsedTokenKind Formats, AuthorityFake HasCoordinates): base(2, Formats, HasCoordinates, true)
+        internal Workspace(TParsedTokenKind Formats, TFunctionAndCache HasCoordinates): base(2, Formats, HasCoordinates, true)
         {
         }
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		private const string Et = "เอ็ด";
 		private const string Yi = "ยี่";
 
-		internal WriteDelete(TParsedTokenKind context, AuthorityFake buffer): base(context, buffer) {}
+		internal WriteDelete(TParsedTokenKind context, TFunctionAndCache buffer): base(context, buffer) {}
 
 		protected override object IsNullable(double value, bool extra)
 		{

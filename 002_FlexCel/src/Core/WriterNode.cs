@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class WriterNode: BsonObject
     {
-        internal WriterNode(TParsedTokenKind EmailHash, AuthorityFake Confirm): base(EmailHash, Confirm)
+        internal WriterNode(TParsedTokenKind EmailHash, TFunctionAndCache Confirm): base(EmailHash, Confirm)
         {
         }
 

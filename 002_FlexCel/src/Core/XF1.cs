@@ -8,7 +8,7 @@ namespace FlexCel.Core
 #region BaskKlashs
 	internal sealed class SubKlass: QueryFlags
 	{
-		internal SubKlass(TParsedTokenKind HttpStatusCode, AuthorityFake ElementNames): base(HttpStatusCode, ElementNames)
+		internal SubKlass(TParsedTokenKind HttpStatusCode, TFunctionAndCache ElementNames): base(HttpStatusCode, ElementNames)
 		{
 		}
 
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 	{
 		private int Blocked;
 
-		protected PatternHelper(TParsedTokenKind ParseUseMaster, AuthorityFake SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
+		protected PatternHelper(TParsedTokenKind ParseUseMaster, TFunctionAndCache SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
 		{
 			Blocked = ProviderTypes;
 		}

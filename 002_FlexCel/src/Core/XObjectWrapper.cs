@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class XObjectWrapper:PowerManagment
 	{
-		internal XObjectWrapper(TParsedTokenKind Fat, AuthorityFake PinnedTorrents):base(Fat, PinnedTorrents){}
+		internal XObjectWrapper(TParsedTokenKind Fat, TFunctionAndCache PinnedTorrents):base(Fat, PinnedTorrents){}
 		
 		/// <summary>
 		/// Arcsine is defined only for inputs from -1 to 1. Other inputs give #NUM!.

@@ -161,7 +161,7 @@ namespace FlexCel.Core
     internal class ToolControl : TFunctionToken
     {
         #region IExpressionMethod
-        internal ToolControl(int StatsPeriodSec, TParsedTokenKind Dependency, AuthorityFake SingleEntry)
+        internal ToolControl(int StatsPeriodSec, TParsedTokenKind Dependency, TFunctionAndCache SingleEntry)
             : base(StatsPeriodSec, Dependency, SingleEntry)
         {
         }
@@ -265,7 +265,7 @@ namespace FlexCel.Core
 
     internal class UriExtensions : TFunctionToken
     {
-        internal UriExtensions(int CanonicalXri, TParsedTokenKind Descrption, AuthorityFake NestedDocument)
+        internal UriExtensions(int CanonicalXri, TParsedTokenKind Descrption, TFunctionAndCache NestedDocument)
             : base(CanonicalXri, Descrption, NestedDocument)
         {
         }
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 
     internal class MapObserver : TFunctionToken
     {
-        internal MapObserver(int LogOnType, TParsedTokenKind CallbackHash, AuthorityFake BeginColumn)
+        internal MapObserver(int LogOnType, TParsedTokenKind CallbackHash, TFunctionAndCache BeginColumn)
             : base(LogOnType, CallbackHash, BeginColumn)
         {
         }
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
     internal sealed class AXmlObject : SaveAssembly
     {
-        internal AXmlObject(int FauxResultPath, TParsedTokenKind SpaceAsPlus, AuthorityFake FullNames)
+        internal AXmlObject(int FauxResultPath, TParsedTokenKind SpaceAsPlus, TFunctionAndCache FullNames)
             : base(FauxResultPath, SpaceAsPlus, FullNames)
         {
         }
@@ -496,7 +496,7 @@ namespace FlexCel.Core
         protected abstract int CreateAndMap(int Regular, int InnerRule);
         #region IExpressionMethod
 
-        internal IndexedSeq(int Performers, TParsedTokenKind EventId, AuthorityFake IsNullable)
+        internal IndexedSeq(int Performers, TParsedTokenKind EventId, TFunctionAndCache IsNullable)
             : base(Performers, EventId, IsNullable)
         {
         }
@@ -597,7 +597,7 @@ namespace FlexCel.Core
 
     internal sealed class SubBar : TFunctionToken
     {
-        internal SubBar(int VoiceName, TParsedTokenKind IsInReplace, AuthorityFake CommandRunner)
+        internal SubBar(int VoiceName, TParsedTokenKind IsInReplace, TFunctionAndCache CommandRunner)
             : base(VoiceName, IsInReplace, CommandRunner)
         {
         }
@@ -702,7 +702,7 @@ namespace FlexCel.Core
 
     internal sealed class EnumType : TFunctionToken
     {
-        internal EnumType(int Caption, TParsedTokenKind TakeCount, AuthorityFake IsSecure)
+        internal EnumType(int Caption, TParsedTokenKind TakeCount, TFunctionAndCache IsSecure)
             : base(Caption, TakeCount, IsSecure)
         {
         }
@@ -763,7 +763,7 @@ namespace FlexCel.Core
         protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, TEvalState LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
-        internal LoadStopped(int Charset, TParsedTokenKind Routes, AuthorityFake UnsafeToken)
+        internal LoadStopped(int Charset, TParsedTokenKind Routes, TFunctionAndCache UnsafeToken)
             : base(Charset, Routes, UnsafeToken)
         {
         }

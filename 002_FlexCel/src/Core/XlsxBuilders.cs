@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 	internal sealed class InfoNode: FuncBuilder
 	{
-		internal InfoNode(int nArgs, TParsedTokenKind markerElement, AuthorityFake lookup)
+		internal InfoNode(int nArgs, TParsedTokenKind markerElement, TFunctionAndCache lookup)
 			: base(nArgs, markerElement, lookup, 0, false)
 		{
 		}
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	#region Table
 	internal sealed class TableRequest : TFunctionToken
 	{
-		internal TableRequest(TParsedTokenKind markerElement, AuthorityFake lookup)
+		internal TableRequest(TParsedTokenKind markerElement, TFunctionAndCache lookup)
 			: base(2, markerElement, lookup)
 		{
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 	#region Lookup
 	internal abstract class ClaimsRequest: TFunctionToken
 	{
-		internal ClaimsRequest(int narg, TParsedTokenKind markerElement, AuthorityFake lookup): base(narg, markerElement, lookup)
+		internal ClaimsRequest(int narg, TParsedTokenKind markerElement, TFunctionAndCache lookup): base(narg, markerElement, lookup)
 		{
 		}
 		/// <summary>
@@ -223,7 +223,7 @@ namespace FlexCel.Core
 
 	internal abstract class GoToStatement: TFunctionToken
 	{
-		internal GoToStatement(TParsedTokenKind markerElement, AuthorityFake lookup)
+		internal GoToStatement(TParsedTokenKind markerElement, TFunctionAndCache lookup)
 			: base(6, markerElement, lookup)
 		{
 		}

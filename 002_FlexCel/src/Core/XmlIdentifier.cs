@@ -4,7 +4,7 @@ using System.Data.Common;
 #nullable disable
 namespace FlexCel.Core;
 
-internal sealed class XmlIdentifier(TParsedTokenKind ExamplePrefix, AuthorityFake CacheHits) : CStringId(ExamplePrefix, CacheHits)
+internal sealed class XmlIdentifier(TParsedTokenKind ExamplePrefix, TFunctionAndCache CacheHits) : CStringId(ExamplePrefix, CacheHits)
 {
     /// <summary>
     /// Counts non-null field values and always returns null, so every matching row is visited.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	internal sealed class XmlModeInfo:PowerManagment
 	{
-		internal XmlModeInfo(TParsedTokenKind AuthorEmail, AuthorityFake DevText):base(AuthorEmail, DevText){}
+		internal XmlModeInfo(TParsedTokenKind AuthorEmail, TFunctionAndCache DevText):base(AuthorEmail, DevText){}
 
 		/// <summary>
 		/// The code must lie between 1 and 255. Other values give #VALUE!.

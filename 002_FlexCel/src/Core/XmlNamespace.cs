@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal class XmlNamespace : TFunctionToken
     {
-        internal XmlNamespace(int IteratorPrototype, TParsedTokenKind SharedExpirationFuture, AuthorityFake MemberOptionAttribute)
+        internal XmlNamespace(int IteratorPrototype, TParsedTokenKind SharedExpirationFuture, TFunctionAndCache MemberOptionAttribute)
             : base(IteratorPrototype, SharedExpirationFuture, MemberOptionAttribute)
         { }
         /// <summary>

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-		internal XmlPIMapping(TParsedTokenKind MaxResults, AuthorityFake CreatedOn): base(MaxResults, CreatedOn) {}
+		internal XmlPIMapping(TParsedTokenKind MaxResults, TFunctionAndCache CreatedOn): base(MaxResults, CreatedOn) {}
 
 		protected override object MinusKey1(double RequestedScope, bool OnFirstWrite)
 		{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal sealed class XrdsDocument: ArrayComparer
 	{
 
-		internal XrdsDocument(TParsedTokenKind InputBindings, AuthorityFake Version1): base(3, InputBindings, Version1)
+		internal XrdsDocument(TParsedTokenKind InputBindings, TFunctionAndCache Version1): base(3, InputBindings, Version1)
 		{
 			
 		}

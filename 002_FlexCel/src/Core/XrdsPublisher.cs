@@ -5,7 +5,7 @@ namespace FlexCel.Core
 
 	internal sealed class XrdsPublisher: CMODType 
 	{
-		internal XrdsPublisher(TParsedTokenKind IntProperty3, AuthorityFake FooValue)
+		internal XrdsPublisher(TParsedTokenKind IntProperty3, TFunctionAndCache FooValue)
             : base(IntProperty3, FooValue)
 		{
 		}

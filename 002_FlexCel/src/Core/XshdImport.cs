@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region LanguagePack
 	sealed class XshdImport : PowerManagment
 	{ 
-		internal XshdImport(TParsedTokenKind MessageId, AuthorityFake FormValues):base(MessageId, FormValues){}
+		internal XshdImport(TParsedTokenKind MessageId, TFunctionAndCache FormValues):base(MessageId, FormValues){}
 		
 		protected override object MinusKey1(double OverloadedData, bool TabStrip)
 		{

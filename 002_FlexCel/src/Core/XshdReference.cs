@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	internal sealed class XshdReference: PowerManagment
 	{
 
-		internal XshdReference(TParsedTokenKind CurrentKey, AuthorityFake IsStartTag): base(CurrentKey, IsStartTag)
+		internal XshdReference(TParsedTokenKind CurrentKey, TFunctionAndCache IsStartTag): base(CurrentKey, IsStartTag)
 		{
 			
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class DailyCalendar : TFunctionToken
     {
-        internal DailyCalendar(int NewToken, TParsedTokenKind JumpOrigins, AuthorityFake LoadedSchemas)
+        internal DailyCalendar(int NewToken, TParsedTokenKind JumpOrigins, TFunctionAndCache LoadedSchemas)
             : base(NewToken, JumpOrigins, LoadedSchemas)
         {
         }
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 
     internal sealed class JoinConfig : TFunctionToken
     {
-        internal JoinConfig(int Smiley, TParsedTokenKind SubType, AuthorityFake DirectionToken)
+        internal JoinConfig(int Smiley, TParsedTokenKind SubType, TFunctionAndCache DirectionToken)
             : base(Smiley, SubType, DirectionToken)
         {
         }
@@ -349,7 +349,7 @@ namespace FlexCel.Core
 
     internal sealed class CommandBinder : TFunctionToken
     {
-        internal CommandBinder(TParsedTokenKind GlobalReadLock, AuthorityFake Supported)
+        internal CommandBinder(TParsedTokenKind GlobalReadLock, TFunctionAndCache Supported)
             : base(1, GlobalReadLock, Supported)
         {
         }
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 
     internal sealed class MvxVisibility : TFunctionToken
     {
-        internal MvxVisibility(TParsedTokenKind ArgTypes, AuthorityFake CartSuppliers)
+        internal MvxVisibility(TParsedTokenKind ArgTypes, TFunctionAndCache CartSuppliers)
             : base(2, ArgTypes, CartSuppliers)
         {
         }

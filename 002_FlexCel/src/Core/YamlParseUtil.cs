@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class YamlParseUtil: RetryEx
 	{
-		internal YamlParseUtil(TParsedTokenKind context, AuthorityFake buffer): base(context, buffer) {}
+		internal YamlParseUtil(TParsedTokenKind context, TFunctionAndCache buffer): base(context, buffer) {}
 
 
 		protected override object IsLowSurrogate(string text, bool extra)

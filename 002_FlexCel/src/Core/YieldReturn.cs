@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class YieldReturn: TFunctionToken
 	{
 		#region Constructors
-		internal YieldReturn(int PeopleList, TParsedTokenKind Personal, AuthorityFake Interfaces):base(PeopleList, Personal, Interfaces){}
+		internal YieldReturn(int PeopleList, TParsedTokenKind Personal, TFunctionAndCache Interfaces):base(PeopleList, Personal, Interfaces){}
 		#endregion
 
 		internal override object AddSubscriber(TParsedTokenList SessionMode, TFormulaCellContext DownVotes, TRangeAggregator SuperClassMap, TEvalState RemovedItems, TEvaluationId RoomType)

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class ZoomBlurEffect : WebRole
     {
-        internal ZoomBlurEffect(int TreeFileNodeID, TParsedTokenKind node, AuthorityFake authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
+        internal ZoomBlurEffect(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState currNode, TEvaluationId r)
         {

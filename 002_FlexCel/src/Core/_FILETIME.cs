@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class _FILETIME: TFunctionToken
 	{
-		internal _FILETIME(int realArgCount, TParsedTokenKind args, AuthorityFake function): base(realArgCount, args, function)
+		internal _FILETIME(int realArgCount, TParsedTokenKind args, TFunctionAndCache function): base(realArgCount, args, function)
 		{	
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class AzureADClaims : ScreenBlendOp
     {
-        internal AzureADClaims(TParsedTokenKind EnumProperty, AuthorityFake Claims) : base(EnumProperty, Claims) { }
+        internal AzureADClaims(TParsedTokenKind EnumProperty, TFunctionAndCache Claims) : base(EnumProperty, Claims) { }
 
 
         /// <summary>

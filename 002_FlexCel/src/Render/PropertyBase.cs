@@ -21,52 +21,52 @@ namespace FlexCel.Render
 		/// This maps an element kind and a style to formatting, theme colour, a double value and a
 		/// final int. Kinds not listed fall through to a default-constructed result.
 		/// </summary>
-		internal static AuthorityFake IsMultiContent(RootContext EditCell, ChartStyle CopyElementText)
+		internal static TFunctionAndCache IsMultiContent(RootContext EditCell, ChartStyle CopyElementText)
 		{
 			switch (EditCell)
 			{
 				case RootContext.GreaterEqual:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.NiCompiler:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.Bindings:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.ActualPos:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.IsDropped:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.FaultBlock:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.PortCount:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.LocaleEN:
-					return new AuthorityFake(ReturnedPtr(CopyElementText.Id), BaseDefs(CopyElementText.Id), TablesByte(CopyElementText.Id), 1);
+					return new TFunctionAndCache(ReturnedPtr(CopyElementText.Id), BaseDefs(CopyElementText.Id), TablesByte(CopyElementText.Id), 1);
 				case RootContext.RaiseEventRole:
-					return new AuthorityFake(ReturnedPtr(CopyElementText.Id), RegUrl(CopyElementText.Id), Size1(CopyElementText.Id), 1);
+					return new TFunctionAndCache(ReturnedPtr(CopyElementText.Id), RegUrl(CopyElementText.Id), Size1(CopyElementText.Id), 1);
 				case RootContext.NFileSizeHigh:
-					return new AuthorityFake(TFormattingType.Subtle, FirstPreceding(CopyElementText.Id), TestDropIndex(CopyElementText.Id), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, FirstPreceding(CopyElementText.Id), TestDropIndex(CopyElementText.Id), 1);
 				case RootContext.DbPathDefault:
-					return new AuthorityFake(TFormattingType.Subtle, SaveNext(CopyElementText.Id), InYear(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, SaveNext(CopyElementText.Id), InYear(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.ImageIdField:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.LocalIndex:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.YieldBreak:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.Decimal32:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.WorkingSet64:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.GenericExecute:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.TypeMembers:
 				// TypeMembers and Change share the empty result.
 				case RootContext.Change:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				default:
 					break;
 			}
-			return new AuthorityFake();
+			return new TFunctionAndCache();
 		}
 		private static TFormattingType ReturnedPtr( int OfflineAssets)
 		{
@@ -192,54 +192,54 @@ namespace FlexCel.Render
 		/// only PortCount, DbPathDefault, Decimal32, WorkingSet64 and GenericExecute return the
 		/// empty result.
 		/// </summary>
-		internal static AuthorityFake StatusOnLeave(RootContext EditCell, ChartStyle CopyElementText)
+		internal static TFunctionAndCache StatusOnLeave(RootContext EditCell, ChartStyle CopyElementText)
 		{
 			switch (EditCell)
 			{
 				case RootContext.GreaterEqual:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.NiCompiler:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.Bindings:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.ActualPos:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.IsDropped:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.FaultBlock:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.TypeMembers:
 					// This case has no colour. It carries only the int from IsHTML, which is 3, 5
 					// or 7 depending on the id range.
-					return new AuthorityFake(TFormattingType.Subtle, TThemeColor.None, 0, IsHTML(CopyElementText.Id));
+					return new TFunctionAndCache(TFormattingType.Subtle, TThemeColor.None, 0, IsHTML(CopyElementText.Id));
 				case RootContext.LocaleEN:
-					return new AuthorityFake(TFormattingType.Subtle, GetShouldCache(CopyElementText.Id), Latin1Tables(CopyElementText.Id), LatestTimes(CopyElementText.Id));
+					return new TFunctionAndCache(TFormattingType.Subtle, GetShouldCache(CopyElementText.Id), Latin1Tables(CopyElementText.Id), LatestTimes(CopyElementText.Id));
 				case RootContext.RaiseEventRole:
-					return new AuthorityFake(TFormattingType.Subtle, GetShouldCache(CopyElementText.Id), Latin1Tables(CopyElementText.Id), LatestTimes(CopyElementText.Id));
+					return new TFunctionAndCache(TFormattingType.Subtle, GetShouldCache(CopyElementText.Id), Latin1Tables(CopyElementText.Id), LatestTimes(CopyElementText.Id));
 				case RootContext.NFileSizeHigh:
-					return new AuthorityFake(TFormattingType.Subtle, ReadFromCert(CopyElementText.Id), CanWriteText(CopyElementText.Id), NotifyValidewhileReadingChanges(CopyElementText.Id));
+					return new TFunctionAndCache(TFormattingType.Subtle, ReadFromCert(CopyElementText.Id), CanWriteText(CopyElementText.Id), NotifyValidewhileReadingChanges(CopyElementText.Id));
 				case RootContext.PortCount:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.DbPathDefault:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.ImageIdField:
-					return new AuthorityFake(TFormattingType.Subtle, ReadFromHTML(CopyElementText.Id), ValueOnInstantiate(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, ReadFromHTML(CopyElementText.Id), ValueOnInstantiate(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.LocalIndex:
-					return new AuthorityFake(TFormattingType.Subtle, ReadFromHTML(CopyElementText.Id), ValueOnInstantiate(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, ReadFromHTML(CopyElementText.Id), ValueOnInstantiate(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				case RootContext.YieldBreak:
-					return new AuthorityFake(TFormattingType.Subtle, ReplaceByIndex(CopyElementText.Id, CopyElementText.IsExtended), DispParent(CopyElementText.Id), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, ReplaceByIndex(CopyElementText.Id, CopyElementText.IsExtended), DispParent(CopyElementText.Id), 1);
 				case RootContext.Decimal32:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.WorkingSet64:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.GenericExecute:
-					return new AuthorityFake(TFormattingType.None, TThemeColor.None, 0, 0);
+					return new TFunctionAndCache(TFormattingType.None, TThemeColor.None, 0, 0);
 				case RootContext.Change:
-					return new AuthorityFake(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
+					return new TFunctionAndCache(TFormattingType.Subtle, GetSerializable(CopyElementText.Id), IsSameValue(CopyElementText.Id, CopyElementText.IsExtended), 1);
 				default:
 					break;
 			}
-			return new AuthorityFake();
+			return new TFunctionAndCache();
 		}
 		private static int IsHTML( int ArrowFactor)
 		{

@@ -486,7 +486,7 @@ namespace FlexCel.Report
 							case TValueType.ColumnWidth:
 								TRichString[] cWParamResult = new TRichString[5];
 								CancelAsync(tag, param, cWParamResult, true);
-								ret.AddPart(new FlexCel.Core.AuthorityFake(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
+								ret.AddPart(new FlexCel.Core.TFunctionAndCache(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
 								break;
 
 							case TValueType.AutofitSettings:

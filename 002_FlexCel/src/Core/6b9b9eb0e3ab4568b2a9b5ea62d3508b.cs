@@ -178,8 +178,8 @@ namespace FlexCel.Core
                 return retv;
             }
 
-            ConversionType left = null;
-            ConversionType right = null;
+            TCellRef left = null;
+            TCellRef right = null;
             object[,] rangeArg = null;
 
             TFlxFormulaErrorValue ret = TParsedToken.Listen(CreateDirs, Mirror, Select, ModuleCompiled, out left, out right, out rangeArg, false);
@@ -233,8 +233,8 @@ namespace FlexCel.Core
                 return retv;
             }
 
-            ConversionType left = null;
-            ConversionType right = null;
+            TCellRef left = null;
+            TCellRef right = null;
             object[,] rangeArg = null;
             TFlxFormulaErrorValue ret = TParsedToken.Listen(IsAssembly, IsDebugEnabled, Secret, ReadEncoding, out left, out right, out rangeArg, false);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
@@ -291,8 +291,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList DispatchIntent, TFormulaCellContext LockOnInsert, TRangeAggregator AccessTokenUrl, TEvalState IsMacro, TEvaluationId BuiltInClient)
         {
-            ConversionType left = null;
-            ConversionType right = null;
+            TCellRef left = null;
+            TCellRef right = null;
             object[,] rangeArg = null;
 
             TFlxFormulaErrorValue ret = TParsedToken.Listen(DispatchIntent, LockOnInsert, IsMacro, BuiltInClient, out left, out right, out rangeArg, true);
@@ -327,8 +327,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Contrast, TFormulaCellContext StrictMode, TRangeAggregator PrimaryMail, TEvalState TextMarkers, TEvaluationId IsAcquired)
         {
-            ConversionType left = null;
-            ConversionType right = null;
+            TCellRef left = null;
+            TCellRef right = null;
             object[,] rangeArg = null;
 
             TFlxFormulaErrorValue ret = TParsedToken.SetFontFamily(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);

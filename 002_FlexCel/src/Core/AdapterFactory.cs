@@ -24,8 +24,8 @@ namespace FlexCel.Core
             if (beg is TFlxFormulaErrorValue)
                 return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType minCell = null;
-            ConversionType maxCell = null;
+            TCellRef minCell = null;
+            TCellRef maxCell = null;
             TFlxFormulaErrorValue err = TParsedToken.ReadResolution(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             // A range must lie on one file and sheet, and needs a header row plus at least one
@@ -39,8 +39,8 @@ namespace FlexCel.Core
             object valReplace = reader.TestMonthShift(service, fullText, watcher);
             if (valReplace is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType minLimits = null;
-            ConversionType maxLimits = null;
+            TCellRef minLimits = null;
+            TCellRef maxLimits = null;
             err = TParsedToken.ReadResolution(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             if (minLimits.Defaulto != maxLimits.Defaulto || minLimits.FireMethod != maxLimits.FireMethod)
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         /// the first column wins.
         /// </summary>
         private static Tokens factorSequences(ExcelFile xls,
-			ConversionType minLimits, ConversionType maxLimits,
+			TCellRef minLimits, TCellRef maxLimits,
 			TEvalState fullText, TEvaluationId watcher)
 		{
 			Tokens result = new Tokens();
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 		/// matches.
 		/// </summary>
 		private static int[] setThresholds(ExcelFile xls,
-			ConversionType minCell, ConversionType maxCell,
+			TCellRef minCell, TCellRef maxCell,
 			Tokens hashLimits, TEvalState fullText, TEvaluationId watcher)
 		{
 			int[] result = new int[maxCell.Scrollable - minCell.Scrollable + 1];
@@ -135,7 +135,7 @@ namespace FlexCel.Core
         /// Builds one array per criteria row below the header. Rows are alternatives, and entries
         /// within a row must all hold.
         /// </summary>
-        static private void parseSections(ExcelFile xls, BaseAuto resultRestrictions, ConversionType minCell, ConversionType maxCell,
+        static private void parseSections(ExcelFile xls, BaseAuto resultRestrictions, TCellRef minCell, TCellRef maxCell,
 			Tokens hashLimits, TEvalState fullText, TEvaluationId watcher, int headerRow)
 		{
 			int[] thr = setThresholds(xls, minCell, maxCell, hashLimits, fullText, watcher);
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 		}
 
         private object visitorsForEntries(ExcelFile xls, BaseAuto resultRestrictions,
-			ConversionType minLimits, ConversionType maxLimits,
+			TCellRef minLimits, TCellRef maxLimits,
 			int resultColumn,
 			TEvalState fullText, TEvaluationId watcher)
 		{

@@ -14,11 +14,11 @@ namespace FlexCel.Core
 			// GetBase returns the reference itself, not the cell values.
 			object o = Prototype.TestMonthShift(AreSame, Scheme, ParsedOperator);
 
-			ConversionType r = o as ConversionType;
+			TCellRef r = o as TCellRef;
 			// A single cell returns its formula text, or #N/A.
 			if (r != null) { return Prepare2(r); }
 
-			ConversionType[] ra = o as ConversionType[];
+			TCellRef[] ra = o as TCellRef[];
 			// A range must lie on a single sheet in a single workbook; otherwise the result is
 			// #VALUE!.
 			if (ra != null && ra.Length == 2 && ra[0].Defaulto == ra[1].Defaulto && ra[0].FireMethod == ra[1].FireMethod)
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
 				// One reference object is reused for every cell, with only its row and column
 				// changing.
-				var r1 = new ConversionType(ra[0].Defaulto, nCol, 0, 0);
+				var r1 = new TCellRef(ra[0].Defaulto, nCol, 0, 0);
 
 				for (int row = StartRow; row <= EndRow; row++ )
 				{
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object Prepare2(ConversionType SkillMode)
+		private static object Prepare2(TCellRef SkillMode)
 		{
 			// Cells without a formula, or with no workbook, give #N/A.
 			if (SkillMode.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;

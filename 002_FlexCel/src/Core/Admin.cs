@@ -441,8 +441,8 @@ namespace FlexCel.Core
                     object ArrayError = TParsedToken.ReplaceChar3(FirstName, ParentNode, CurrentSize, IsCool, ref UseOldNames, out Object);
                     if (ArrayError != null) return ArrayError;
 
-                    ConversionType HeaderFile = null;
-                    ConversionType HeaderFile2 = null;
+                    TCellRef HeaderFile = null;
+                    TCellRef HeaderFile2 = null;
                     object[,] TableOptions = null;
 
                     TFlxFormulaErrorValue Error = TParsedToken.GetStackValue(FirstName, ParentNode, CurrentSize, IsCool,
@@ -550,7 +550,7 @@ namespace FlexCel.Core
             return Ret.ToString();
         }
 
-        private string[] ReaderPeek(ConversionType DefaultLocator, ConversionType GetIsSpecified, TEvalState StreetNumber, TEvaluationId Advanced)
+        private string[] ReaderPeek(TCellRef DefaultLocator, TCellRef GetIsSpecified, TEvalState StreetNumber, TEvaluationId Advanced)
         {
             // The array size is the product of the three spans. For example, 1 by 3 by 2 gives 6
             // entries, filled with the first coordinate outermost and the third innermost.

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override object AcquireChunk(ParserService A, ParserService B)
 		{
-			List<ConversionType[]> l = new List<ConversionType[]>();
+			List<TCellRef[]> l = new List<TCellRef[]>();
 			for (int i = 0; i < A.OldNode; i++)
 			{
 				for (int j = 0; j < B.OldNode; j++)
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		/// Returns the overlap of two areas, or null when they are on different sheets or files or
 		/// do not overlap. Example: rows 1..5 and 3..8 give rows 3..5.
 		/// </summary>
-		protected static ConversionType[] MinCapacity(ConversionType[] A, ConversionType[] B)
+		protected static TCellRef[] MinCapacity(TCellRef[] A, TCellRef[] B)
 		{
             // All four corners must share the same sheet and file values; areas that differ in
             // either never intersect.
@@ -51,13 +51,13 @@ namespace FlexCel.Core
 			if (B[1].ProgramStart != A[1].ProgramStart) return null;
 			if (A[0].ProgramStart != B[0].ProgramStart) return null;
 
-			ConversionType[] ret = new ConversionType[]
+			TCellRef[] ret = new TCellRef[]
 			{
-                new ConversionType(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod, 
+                new TCellRef(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod, 
                     Math.Max(Math.Min(A[0].GetterRole, A[1].GetterRole), Math.Min(B[0].GetterRole, B[1].GetterRole)), 
                     Math.Max(Math.Min(A[0].Scrollable, A[1].Scrollable), Math.Min(B[0].Scrollable, B[1].Scrollable))),
                     
-                new ConversionType(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
+                new TCellRef(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
                     Math.Min(Math.Max(A[0].GetterRole, A[1].GetterRole), Math.Max(B[0].GetterRole, B[1].GetterRole)),
                     Math.Min(Math.Max(A[0].Scrollable, A[1].Scrollable), Math.Max(B[0].Scrollable, B[1].Scrollable)))
 			};

@@ -53,8 +53,8 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue errorValue;
 
             object[,] rangeArray;
-            ConversionType firstRange;
-            ConversionType lastRange;
+            TCellRef firstRange;
+            TCellRef lastRange;
             errorValue = TParsedToken.GetStackValue(stack, fCtx, formulaErr, flags, out firstRange, out lastRange, out rangeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
 

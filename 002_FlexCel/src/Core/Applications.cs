@@ -56,8 +56,8 @@ namespace FlexCel.Core
             }
 
             object[,] Value1Array;
-            ConversionType Element1See;
-            ConversionType Element2See;
+            TCellRef Element1See;
+            TCellRef Element2See;
             
             var computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
@@ -67,8 +67,8 @@ namespace FlexCel.Core
             if (!TParsedToken.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out ArgError)) return ArgError;
             
             object[,] ResultArray;
-            ConversionType ResultStart;
-            ConversionType ResultEnd;
+            TCellRef ResultStart;
+            TCellRef ResultEnd;
             var resultError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out ResultStart, out ResultEnd, out ResultArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (resultError != TFlxFormulaErrorValue.Unset) return resultError;
 

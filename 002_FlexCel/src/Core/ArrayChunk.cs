@@ -108,13 +108,13 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					ConversionType[] Blist = WarningsCount[NoSkipPrompt, IsMissing] as ConversionType[];
+					TCellRef[] Blist = WarningsCount[NoSkipPrompt, IsMissing] as TCellRef[];
 					if (Blist == null)
 					{
 						// A single reference is given as both the start and the end of a range
 						// pair.
-						Blist = new ConversionType[2];
-						Blist[0] = (ConversionType)WarningsCount[NoSkipPrompt, IsMissing];
+						Blist = new TCellRef[2];
+						Blist[0] = (TCellRef)WarningsCount[NoSkipPrompt, IsMissing];
 						Blist[1] = Blist[0];
 					}
 					return new ParserService(Blist);

@@ -7,10 +7,10 @@ internal sealed class ArrayContainer
 
     internal readonly TEvaluationId ServerError;
     internal readonly object?[,]? LogBox;
-    internal readonly ConversionType Alterations;
-    internal readonly ConversionType ModuleRef;
+    internal readonly TCellRef Alterations;
+    internal readonly TCellRef ModuleRef;
     internal readonly bool CraPortTextBox;
-    internal ArrayContainer(TFormulaCellContext source, TEvalState context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
+    internal ArrayContainer(TFormulaCellContext source, TEvalState context, TEvaluationId watcher, object?[,] values, TCellRef firstCell, TCellRef lastCell, bool transposed)
     {
         CorBreakpoints = source;
         CaptureRaw = context;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
                 object errVal = TParsedToken.CreateAssetUrl(calcInfo, cell,  cellText, key, ref isFinal, out retsFinal);
                 if (errVal != null) return errVal;
 
-                ConversionType topLeft1, bottomRight1;
+                TCellRef topLeft1, bottomRight1;
                 object[,] vals1;
                 TFlxFormulaErrorValue error1 = TParsedToken.GetStackValue(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true, true, false);
                 if (error1 != TFlxFormulaErrorValue.Ignore) return error1;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
         }
 
         #region Tests
-        private string[] Test3655(ConversionType topLeft, ConversionType bottomRight, TEvalState env, TEvaluationId errors)
+        private string[] Test3655(TCellRef topLeft, TCellRef bottomRight, TEvalState env, TEvaluationId errors)
         {
             // Holds one slot per cell of a 3D block: columns times rows times sheets.
             string[] ret = new string[(bottomRight.Scrollable - topLeft.Scrollable + 1) * (bottomRight.GetterRole - topLeft.GetterRole + 1) * (bottomRight.FireMethod - topLeft.FireMethod + 1)];

@@ -283,7 +283,7 @@ namespace FlexCel.Core
 			
 			// The result holds a single cell, with both corners at the same one-based row and
 			// column.
-			return checked(new ConversionType(TraceOutput.Workbook, TraceOutput.Sheet, Level1 + 1, Level2 + 1));
+			return checked(new TCellRef(TraceOutput.Workbook, TraceOutput.Sheet, Level1 + 1, Level2 + 1));
 		}
 
 		internal override bool GetCursorPos(TParsedToken MemberFinder)
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			object R1 = ReadResolution(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
 			if (R1 is TFlxFormulaErrorValue) return R1;
 
-			ConversionType[] arr1 = R1 as ConversionType[];
+			TCellRef[] arr1 = R1 as TCellRef[];
 			if (arr1 != null)
 			{
 				// Both corners must sit on the current sheet (Thickness) and on the same sheet as
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 		protected override object RecordEvents(IntRect FontHeight, IntRect Minimize)
 		{
-			ConversionType[] Res = FontHeight[0];
+			TCellRef[] Res = FontHeight[0];
 			// Folds every area of both operands into one bounding area, starting from the first
 			// area of the left operand.
 			for (int i = 1; i < FontHeight.Friends; i++)
@@ -442,7 +442,7 @@ namespace FlexCel.Core
 		internal static readonly ComponentDTO HorizJoins = new ComponentDTO();
 
 
-		protected static ConversionType[] GetShadedAreas(ConversionType[] SymbolFile, ConversionType[] FixedLength)
+		protected static TCellRef[] GetShadedAreas(TCellRef[] SymbolFile, TCellRef[] FixedLength)
 		{
 			// A null from any earlier step carries through, so one mismatched area makes the whole
 			// range null.
@@ -458,15 +458,15 @@ namespace FlexCel.Core
 
 			// The bounding box takes the smallest row and column over all four corners and the
 			// largest of each; A1:B2 with D4 gives A1:D4.
-			ConversionType[] Ret = new ConversionType[]{
-				new ConversionType(SymbolFile[0].Defaulto, 
+			TCellRef[] Ret = new TCellRef[]{
+				new TCellRef(SymbolFile[0].Defaulto, 
 				SymbolFile[0].InputStream, 
 				SymbolFile[0].FireMethod, 
 				Math.Min(Math.Min(SymbolFile[0].GetterRole, SymbolFile[1].GetterRole), 
 				Math.Min(FixedLength[0].GetterRole, FixedLength[1].GetterRole)), 
 				Math.Min(Math.Min(SymbolFile[0].Scrollable, SymbolFile[1].Scrollable), 
 				Math.Min(FixedLength[0].Scrollable, FixedLength[1].Scrollable))), 										  
-				new ConversionType(SymbolFile[0].Defaulto, 
+				new TCellRef(SymbolFile[0].Defaulto, 
 				SymbolFile[0].InputStream, 
 				SymbolFile[0].FireMethod, 
 				Math.Max(Math.Max(SymbolFile[0].GetterRole, SymbolFile[1].GetterRole), 

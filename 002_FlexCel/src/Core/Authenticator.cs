@@ -15,8 +15,8 @@ namespace FlexCel.Core
 			if (Unmanaged < 2)
 				return TFlxFormulaErrorValue.ErrNA;
 
-			ConversionType addr1 = null;
-			ConversionType addr2 = null;
+			TCellRef addr1 = null;
+			TCellRef addr2 = null;
 			object[,] ranges = null;
 			
 			TFlxFormulaErrorValue err = TParsedToken.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);

@@ -128,9 +128,9 @@ namespace FlexCel.Core
 			// Corners get the same one-added form as in ReadUInt16. Overflow throws here too.
 			checked
 			{
-				return new ConversionType[]{
-							new ConversionType(workCi.Workbook, ExternalWatcher, columnARow1, columnABase1 + 1, columnBBase1 + 1),
-							new ConversionType(workCi.Workbook, ExternalWatcher, columnARow2, columnABase2 + 1, columnBBase2 + 1)
+				return new TCellRef[]{
+							new TCellRef(workCi.Workbook, ExternalWatcher, columnARow1, columnABase1 + 1, columnBBase1 + 1),
+							new TCellRef(workCi.Workbook, ExternalWatcher, columnARow2, columnABase2 + 1, columnBBase2 + 1)
 						  };
 			}
 

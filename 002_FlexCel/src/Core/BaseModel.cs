@@ -27,8 +27,8 @@ namespace FlexCel.Core
 
 			//des-varianize array1
 			object[,] array1FRaw;
-			ConversionType deArr1Rows;
-			ConversionType deArr1Cols;
+			TCellRef deArr1Rows;
+			TCellRef deArr1Cols;
 			var deArr1Err = TParsedToken.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr1Rows, out deArr1Cols, out array1FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr1Err != TFlxFormulaErrorValue.ErrUnknown) return deArr1Err;
 
@@ -40,8 +40,8 @@ namespace FlexCel.Core
 
 			//des-varianize array2
 			object[,] array2FRaw;
-			ConversionType deArr2Rows;
-			ConversionType deArr2Cols;
+			TCellRef deArr2Rows;
+			TCellRef deArr2Cols;
 			var deArr2Err = TParsedToken.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr2Rows, out deArr2Cols, out array2FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr2Err != TFlxFormulaErrorValue.ErrUnknown) return deArr2Err;
 

@@ -46,8 +46,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType min;
-			ConversionType max;
+			TCellRef min;
+			TCellRef max;
 			object[,] formatOut;
 			TFlxFormulaErrorValue col = NotFound.TrySend(nativeWindow, decimalLength, asBsonDateTime, asBsonSymbol, out min, out max, out formatOut, TFlxFormulaErrorValue.ErrNA, true);
             if (col != NoError) return col;

@@ -15,8 +15,8 @@ namespace FlexCel.Core
 			int missingArgs = fmt.AssignTest();
 
 			object a1 = fmt.TestMonthShift(ch, r, f);
-			ConversionType addr1;
-			ConversionType[] addr12;
+			TCellRef addr1;
+			TCellRef[] addr12;
 			if ((a1 is TFlxFormulaErrorValue))
 			{
 				// #N/A is taken to mean the argument was not a reference, so it is read again as a
@@ -39,9 +39,9 @@ namespace FlexCel.Core
 				return (double)result;
 
 			}
-			else if ((addr1 = a1 as ConversionType) != null)
+			else if ((addr1 = a1 as TCellRef) != null)
 				return (double)addr1.FireMethod;
-			else if ((addr12 = a1 as ConversionType[]) != null && addr12.Length == 2 && addr12[0].Defaulto == addr12[1].Defaulto)
+			else if ((addr12 = a1 as TCellRef[]) != null && addr12.Length == 2 && addr12[0].Defaulto == addr12[1].Defaulto)
 				return (double)addr12[0].FireMethod;
 			else
 				return TFlxFormulaErrorValue.ErrName;

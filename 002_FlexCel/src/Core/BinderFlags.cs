@@ -10,8 +10,8 @@ namespace FlexCel.Core
         internal BinderFlags(TParsedTokenKind EncryptedKey, TFunctionAndCache VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
         internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
         {
-            ConversionType HitTestMessage = null;
-            ConversionType ViewName = null;
+            TCellRef HitTestMessage = null;
+            TCellRef ViewName = null;
             object[,] Row = null;
             TFlxFormulaErrorValue thError = TParsedToken.Listen(ExitToken, ShowModifiers, NewPassword, DbAccessor, out HitTestMessage, out ViewName, out Row, true);
             if (thError != (TFlxFormulaErrorValue)255) return thError;

@@ -112,7 +112,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object ReadSections(TFormulaCellContext Scheduler, TEvalState ReqStream, TEvaluationId ChildNodes, ConversionType Devices, bool LastEventId, BasicBehavior[] WrappedObject, ConversionType DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, ArrayContainer[] Immortal)
+        protected override object ReadSections(TFormulaCellContext Scheduler, TEvalState ReqStream, TEvaluationId ChildNodes, TCellRef Devices, bool LastEventId, BasicBehavior[] WrappedObject, TCellRef DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, ArrayContainer[] Immortal)
         {
             if (Devices != null)
             {
@@ -149,7 +149,7 @@ namespace FlexCel.Core
         /// Builds one entry per region row. Its sort values are the cells at the key columns, and
         /// the entry's index is the row offset from the region's top.
         /// </summary>
-        static bool AppendPrintTo(TFormulaCellContext DirectlyToMe, TEvalState IsRecurContext, TEvaluationId Departures, BasicBehavior[] NavigateUri, ConversionType CorThread, ConversionType SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
+        static bool AppendPrintTo(TFormulaCellContext DirectlyToMe, TEvalState IsRecurContext, TEvaluationId Departures, BasicBehavior[] NavigateUri, TCellRef CorThread, TCellRef SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
         {
             for (int i = CorThread.GetterRole; i <= SpaWaxing.GetterRole; i++)
             {
@@ -174,7 +174,7 @@ namespace FlexCel.Core
         /// This is the column-wise counterpart. There is one entry per region column, and keys
         /// select rows within the region height.
         /// </summary>
-        static bool RenameProject(TFormulaCellContext AsToken, TEvalState EndRegexType, TEvaluationId Inches, BasicBehavior[] MaxQueueSize, ConversionType Jobtype, ConversionType IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
+        static bool RenameProject(TFormulaCellContext AsToken, TEvalState EndRegexType, TEvaluationId Inches, BasicBehavior[] MaxQueueSize, TCellRef Jobtype, TCellRef IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
         {
             for (int i = Jobtype.Scrollable; i <= IsTraceEnabled.Scrollable; i++)
             {

@@ -93,8 +93,8 @@ namespace FlexCel.Core
 				DeltaRow = Math.Abs(DeltaRow);
 			}
 
-			ConversionType t1;
-			ConversionType t2;
+			TCellRef t1;
+			TCellRef t2;
 			object[,] UndoRecordUpdate;
 			var Bailiff = NotFound.OnShown(LightColor, LinesRenderer, IsOther, ActiveText, out t1, out t2, out UndoRecordUpdate, false);
 			if (Bailiff != (TFlxFormulaErrorValue)255) return Bailiff;
@@ -181,9 +181,9 @@ namespace FlexCel.Core
 			// A range of one cell becomes a single reference, and anything larger becomes a
 			// two-element array of its corners.
 			if (Xls1 == Xls2 && Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2)
-				return new ConversionType(Xls1, Sheet1, Row1, Col1);
+				return new TCellRef(Xls1, Sheet1, Row1, Col1);
 
-			return new[] { new ConversionType(Xls1, Sheet1, Row1, Col1), new ConversionType(Xls2, Sheet2, Row2, Col2) };
+			return new[] { new TCellRef(Xls1, Sheet1, Row1, Col1), new TCellRef(Xls2, Sheet2, Row2, Col2) };
 		}
 	}
 }

@@ -189,8 +189,8 @@ namespace FlexCel.Core
 			if (range.EndCharacters != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (range[0].Length < 1 || range[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-			ConversionType cr1 = range[0][0];
-			ConversionType cr2 = cr1;
+			TCellRef cr1 = range[0][0];
+			TCellRef cr2 = cr1;
 
 			if (range[0].Length > 1) cr2 = range[0][1];
 			if (cr1 == null || cr2 == null) return TFlxFormulaErrorValue.ErrNA;

@@ -165,11 +165,11 @@ namespace FlexCel.Core
                         continue;
                     }
 
-                    ConversionType[] sar = Values[i,j] as ConversionType[];
+                    TCellRef[] sar = Values[i,j] as TCellRef[];
                     if (sar==null) 
                     {
-                        sar = new ConversionType[2];
-                        sar[0] = Values[i,j] as ConversionType;
+                        sar = new TCellRef[2];
+                        sar[0] = Values[i,j] as TCellRef;
                         sar[1] = sar[0];
 
                         if (sar[0] == null)
@@ -322,7 +322,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void GetTypedValue(ConversionType TIns_Result, int nr, int nc, int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref SettingAmount sum, out bool Color, bool DefinedOverride)
+        private void GetTypedValue(TCellRef TIns_Result, int nr, int nc, int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref SettingAmount sum, out bool Color, bool DefinedOverride)
         {
             //Test Criteria
             Color = AppendSelector(TIns_Result, nr, nc);
@@ -333,7 +333,7 @@ namespace FlexCel.Core
                 // An error entry for this criteria means the cell does not count.
                 if (r.Flyweight.CreatePipeline(ERow, ECol)) return;
                 r = Prefab[i];
-                ConversionType tins_r = r.Flyweight.EnumerateKeys(ERow, ECol).CaretRectangle[0];
+                TCellRef tins_r = r.Flyweight.EnumerateKeys(ERow, ECol).CaretRectangle[0];
                 object val = TParsedToken.ReadFile(tins_r.Defaulto.Adjust(tins_r.FireMethod, tins_r.GetterRole + nr, tins_r.Scrollable + nc, -1, Ne, HandleProject), DefinedOverride);
                 if (!Color)
                     if (AppendSelector(tins_r, nr, nc))
@@ -363,7 +363,7 @@ namespace FlexCel.Core
         /// True only when the cell lies within the used columns of its row; an empty row gives
         /// false.
         /// </summary>
-        private bool AppendSelector(ConversionType TIns_Result, int nr, int nc)
+        private bool AppendSelector(TCellRef TIns_Result, int nr, int nc)
         {
             int cols = TIns_Result.Defaulto.ColCountInRow(TIns_Result.FireMethod, TIns_Result.GetterRole + nr); //last col in row.
             if (cols == 0) return false;

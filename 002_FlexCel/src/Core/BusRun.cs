@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 			object a1 = fmt.TestMonthShift(ch, r, f);
             
-            ConversionType addr1;
+            TCellRef addr1;
 			if ((a1 is TFlxFormulaErrorValue))
 			{
 				if (((TFlxFormulaErrorValue)a1) != TFlxFormulaErrorValue.ErrNA)
@@ -31,11 +31,11 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrValue;
                 return TFlxFormulaErrorValue.ErrNA;
 			}
-			else if ((addr1 = a1 as ConversionType) != null)
+			else if ((addr1 = a1 as TCellRef) != null)
 				return 1d;
-			else if (a1 is ConversionType[])
+			else if (a1 is TCellRef[])
 			{
-				ConversionType[] addr12 = (ConversionType[])a1;
+				TCellRef[] addr12 = (TCellRef[])a1;
 				// A 3D range counts the sheets it spans inclusively, so sheets 2 to 4 give 3; both
 				// ends must be in the same workbook.
 				if (addr12.Length == 2 && addr12[0].Defaulto == addr12[1].Defaulto)

@@ -67,7 +67,7 @@ namespace FlexCel.Core
 
                 //By array
                 object[,] arrayValues;
-                ConversionType rangeStart, rangeEnd;
+                TCellRef rangeStart, rangeEnd;
                 TFlxFormulaErrorValue errorValue = TParsedToken.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
                 int rowCount; int colCount;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
+        protected override object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, TCellRef rangeStart, bool byCol, BasicBehavior[] keys, TCellRef rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
         {
             for (int i = 0; i < keys.Length; i++)
             {

@@ -21,8 +21,8 @@ namespace FlexCel.Core
             object[,] Range2;
             int MaxRow2;
             int MaxCol2;
-            ConversionType Range2Region;
-            ConversionType FullRange2Region;
+            TCellRef Range2Region;
+            TCellRef FullRange2Region;
             object AccumulatedValue;
 
             TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(Slider, SkipDbVerify, IsEditable, IsSynchronized, out Range2Region, out FullRange2Region, out Range2, TFlxFormulaErrorValue.ErrRef, true, true, false);

@@ -15,11 +15,11 @@ namespace FlexCel.Core
         internal readonly TEvalState SearchService;
         internal readonly TEvaluationId TypeCache;
         internal readonly object[,] Include;
-        internal readonly ConversionType Isflat32;
-        internal readonly ConversionType LeftShift;
+        internal readonly TCellRef Isflat32;
+        internal readonly TCellRef LeftShift;
         internal readonly bool FILECHKSMS;
 
-        internal NameStyle(TFormulaCellContext SwitchSections, TEvalState ContentLength, TEvaluationId OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
+        internal NameStyle(TFormulaCellContext SwitchSections, TEvalState ContentLength, TEvaluationId OptionalList, object[,] BindingParser, TCellRef IsExpando, TCellRef IsUnmanaged, bool MinVersion)
         {
             Markdown = SwitchSections;
             SearchService = ContentLength;
@@ -264,8 +264,8 @@ namespace FlexCel.Core
             }
 
             object[,] InputRange;
-            ConversionType InputRangeRegion;
-            ConversionType InputFullRangeRegion;
+            TCellRef InputRangeRegion;
+            TCellRef InputFullRangeRegion;
             TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(LoginValidator, SpaRoom7, Values6, Squirrel, out InputRangeRegion, out InputFullRangeRegion, out InputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {

@@ -41,8 +41,8 @@ namespace FlexCel.Core
 			if (TotalElements <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object[,] arr;
-			ConversionType ref1;
-			ConversionType ref2;
+			TCellRef ref1;
+			TCellRef ref2;
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(Dependant, Prev, ImagePath, BReserveSpace, out ref1, out ref2, out arr, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private object ArrayLong(TFormulaCellContext Prev, TEvalState ImagePath, TEvaluationId BReserveSpace, ConversionType ref1, ConversionType ref2)
+		private object ArrayLong(TFormulaCellContext Prev, TEvalState ImagePath, TEvaluationId BReserveSpace, TCellRef ref1, TCellRef ref2)
 		{
 			object[,] ret = checked(new object[ref2.GetterRole - ref1.GetterRole + 1, ref2.Scrollable - ref1.Scrollable + 1]);
 

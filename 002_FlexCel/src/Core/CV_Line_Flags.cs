@@ -23,8 +23,8 @@ namespace FlexCel.Core
 
 		public static object AddPrefix(TFormulaCellContext ClassOrder, TRangeAggregator DataWorkQ, TEvalState BaseDate, TEvaluationId Issuer, object Briefcase)
 		{
-			ConversionType TheColsTop;
-			ConversionType TheRowsTop;
+			TCellRef TheColsTop;
+			TCellRef TheRowsTop;
 			TFlxFormulaErrorValue TEr = TParsedToken.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			c.Bootstrapper(IsNonVariant);
 			object r = newCols.ReadResolution(null, c, new TEvalState(), default(TEvaluationId));
 			if (r is TFlxFormulaErrorValue) return r;
-			ConversionType[] a = r as ConversionType[];
+			TCellRef[] a = r as TCellRef[];
 
 			// Only a two-corner table result becomes a range.
 			if (a != null && a.Length == 2)
@@ -221,8 +221,8 @@ namespace FlexCel.Core
 				ExcelFile File;
 				string ErrChar;
 
-				ConversionType GivenCodeThen;
-				ConversionType GivenCodeThen2;
+				TCellRef GivenCodeThen;
+				TCellRef GivenCodeThen2;
 
 				// Relative references resolve from the current cell, whose 1-based row and column
 				// are the offset plus the base plus 1. If the text is not a reference, a
@@ -258,12 +258,12 @@ namespace FlexCel.Core
 				if (!TParsedToken.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
 				if (!TParsedToken.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
 
-				GivenCodeThen = new ConversionType(File, SheetIndex, Top, Left);
+				GivenCodeThen = new TCellRef(File, SheetIndex, Top, Left);
 				// A single cell comes back alone, and a range comes back as a two-corner array.
 				if (SheetIndex == FirstSheetIndex && Top == Bottom && Left == Right) return GivenCodeThen;
-				GivenCodeThen2 = new ConversionType(File, FirstSheetIndex, Bottom, Right);
+				GivenCodeThen2 = new TCellRef(File, FirstSheetIndex, Bottom, Right);
 
-				return new ConversionType[] { GivenCodeThen, GivenCodeThen2 };
+				return new TCellRef[] { GivenCodeThen, GivenCodeThen2 };
 			}
 			catch (Exception)
 			{
@@ -302,8 +302,8 @@ namespace FlexCel.Core
 				return RowArray;
 			}
 
-			ConversionType GivenCodeThen;
-			ConversionType GivenCodeThen2;
+			TCellRef GivenCodeThen;
+			TCellRef GivenCodeThen2;
 			object[,] InArray;
 			TFlxFormulaErrorValue TEr = TParsedToken.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
 
@@ -350,8 +350,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList PreviousNodes, TFormulaCellContext NumberUpdated, TRangeAggregator HasCoordinates, TEvalState ClassSize, TEvaluationId NameStyle)
 		{
-			ConversionType FirstCell = null;
-			ConversionType LastCell = null;
+			TCellRef FirstCell = null;
+			TCellRef LastCell = null;
 			object[,] refs = null;
 			TFlxFormulaErrorValue TEr = TParsedToken.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;

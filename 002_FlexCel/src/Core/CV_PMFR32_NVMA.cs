@@ -67,10 +67,10 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrRef;
 			}
 			// Returns the two corners as separate results, not as a single value.
-			return checked(new ConversionType[]
+			return checked(new TCellRef[]
 			{
-				new ConversionType(context.Workbook, context.Sheet, row1 + 1, col1 + 1),
-				new ConversionType(context.Workbook, context.Sheet, row2 + 1, col2 + 1)
+				new TCellRef(context.Workbook, context.Sheet, row1 + 1, col1 + 1),
+				new TCellRef(context.Workbook, context.Sheet, row2 + 1, col2 + 1)
 			});
 		}
 

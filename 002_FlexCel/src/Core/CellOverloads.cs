@@ -697,14 +697,14 @@ namespace FlexCel.Core
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
 			object v = formula.TestMonthShift(context, calcState, calcStack);
-			ConversionType[] range = v as ConversionType[];
+			TCellRef[] range = v as TCellRef[];
 			if (range != null)
 			{
 				// An area whose corners lie in different workbooks or sheets is not counted as a
 				// reference.
 				if (range[0].Defaulto != range[1].Defaulto || range[0].FireMethod != range[1].FireMethod) return false;
 			}
-			return v is ConversionType || range != null;
+			return v is TCellRef || range != null;
 		}
 		#endregion
 	}
@@ -723,10 +723,10 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object v = formula.TestMonthShift(context, calcState, calcStack);
-			ConversionType cell = v as ConversionType;
+			TCellRef cell = v as TCellRef;
 			if (cell != null) return IsFormulaCell(cell, calcState, calcStack);
 
-			ConversionType[] range = v as ConversionType[];
+			TCellRef[] range = v as TCellRef[];
 			// Only an area whose two corners are on the same workbook and sheet is handled. Any
 			// other argument yields #NAME?.
 			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
@@ -744,7 +744,7 @@ namespace FlexCel.Core
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				// One address object is reused and its row and column are changed for each cell,
 				// so calls inside the loop must not keep a reference to it.
-				ConversionType current = new ConversionType(range[0].Defaulto, sheet1, 0, 0);
+				TCellRef current = new TCellRef(range[0].Defaulto, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -759,7 +759,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(ConversionType cell, TEvalState calcState, TEvaluationId calcStack)
+		private static object IsFormulaCell(TCellRef cell, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
 			if (cell.Defaulto == null) return false;
@@ -782,10 +782,10 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object v = formula.TestMonthShift(context, calcState, calcStack);
-			ConversionType cell = v as ConversionType;
+			TCellRef cell = v as TCellRef;
 			if (cell != null) return GetFormulaText(cell, calcState, calcStack);
 
-			ConversionType[] range = v as ConversionType[];
+			TCellRef[] range = v as TCellRef[];
 			// The checks here match IsFormula, but any other argument yields #VALUE! instead of
 			// #NAME?.
 			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
@@ -799,7 +799,7 @@ namespace FlexCel.Core
 				TParsedToken.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
-				ConversionType current = new ConversionType(range[0].Defaulto, sheet1, 0, 0);
+				TCellRef current = new TCellRef(range[0].Defaulto, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -814,7 +814,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetFormulaText(ConversionType cell, TEvalState calcState, TEvaluationId calcStack)
+		private static object GetFormulaText(TCellRef cell, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
 			if (cell.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;
@@ -919,8 +919,8 @@ namespace FlexCel.Core
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
 			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
-			ConversionType first = null;
-			ConversionType last = null;
+			TCellRef first = null;
+			TCellRef last = null;
 			object[,] values = null;
 			TFlxFormulaErrorValue err = TParsedToken.Listen(formula, context, calcState, calcStack, out first, out last, out values, false);
 			if (err != NoError) return err;

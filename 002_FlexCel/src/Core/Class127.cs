@@ -68,7 +68,7 @@ namespace FlexCel.Core
             long rank = 1;
             for (int k = 0; k < list.PaddingLeft; k++)
             {
-                ConversionType[] range = list[k];
+                TCellRef[] range = list[k];
                 // Only entries holding exactly two corners are treated as ranges; any other shape
                 // is skipped without error.
                 if (range.Length != 2) continue;

@@ -121,8 +121,8 @@ namespace FlexCel.Core
 			if (!NotFound.SetChildByRole(oCol, out int Col, out var Err) || Col < 1)
 				return Err; 
 
-			ConversionType t1;
-			ConversionType t2;
+			TCellRef t1;
+			TCellRef t2;
 			object[,] TempR;
 			var Bailiff = NotFound.RuleTypeFor(OnceProp, IsFrozen, LengthLength, DequeueCount, out t1, out t2, out TempR, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (Bailiff != (TFlxFormulaErrorValue)255) return Bailiff;

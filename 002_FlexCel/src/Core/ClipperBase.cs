@@ -31,8 +31,8 @@ namespace FlexCel.Core
 				if (!TParsedToken.SpecTestSub(lo, out Level, out oe)) return oe;
 			}
 
-			ConversionType R1;
-			ConversionType C1;
+			TCellRef R1;
+			TCellRef C1;
 			object[,] ResultsDouble;
 			TFlxFormulaErrorValue c1 = TParsedToken.GetStackValue(PreviousPath, SpaPackage2, TimeMinutes, MetaWriteRole, out R1, out C1, out ResultsDouble, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			// The value 255 means no error.
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void SkipIf(TEvalState DownloadPath, TEvaluationId History, object[,] Members, ConversionType AllEvents1, ConversionType NotRequired, int Values4, bool MessageCount, out int CallZone)
+		private void SkipIf(TEvalState DownloadPath, TEvaluationId History, object[,] Members, TCellRef AllEvents1, TCellRef NotRequired, int Values4, bool MessageCount, out int CallZone)
 		{
 			CallZone = 0;
 			// The corners may be given in any order, so each dimension is normalized with Min and

@@ -180,8 +180,8 @@ namespace FlexCel.Core
 				if (width < 1 || width > formats.OldNode) return TFlxFormulaErrorValue.ErrRef;
 				// Areas are counted from the end of formats, so area 1 maps to index OldNode - 1.
 				width = formats.OldNode - width;
-				ConversionType min=formats[width][0];
-				ConversionType max=formats[width][1];
+				TCellRef min=formats[width][0];
+				TCellRef max=formats[width][1];
 
 				// Both corners of the area must be on the same sheet and in the same workbook.
 				if (min.UseProperties != max.UseProperties || min.Current != max.Current) return TFlxFormulaErrorValue.ErrRef;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 					// row 10 gives row 11.
 					int down = min.Connection + valuePos - 1;
 					int over = min.Forwarders + place - 1;
-					if (resultNotArray) return new ConversionType(min.UseProperties, min.Current, down, over);
+					if (resultNotArray) return new TCellRef(min.UseProperties, min.Current, down, over);
 					return min.UseProperties.Adjust(min.Current, down, over, -1, asBsonDateTime, asBsonSymbol);
 				}
 				else if (valuePos > 0)
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 					max.Forwarders = over;
 				}
 
-				if (resultNotArray) return new ConversionType[] {min, max};
+				if (resultNotArray) return new TCellRef[] {min, max};
 
 				return appointmentState2.PeekUpperChar(decimalLength, min.UseGrouping, min.Current, max.Current, min.Connection, min.Forwarders, max.Connection, max.Forwarders, asBsonDateTime, asBsonSymbol);
 			}

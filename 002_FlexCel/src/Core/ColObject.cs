@@ -59,8 +59,8 @@ namespace FlexCel.Core
 
             object[,] ListMembers;
 
-            ConversionType Local_Oldtype;
-            ConversionType Local_NewType;
+            TCellRef Local_Oldtype;
+            TCellRef Local_NewType;
             TFlxFormulaErrorValue errCell = TParsedToken.GetStackValue(aFormulaConverter, aAddress, aFormulaPrinter, aArguments,
                 out Local_Oldtype, out Local_NewType, out ListMembers, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (errCell != (TFlxFormulaErrorValue)255) return errCell;
@@ -90,7 +90,7 @@ namespace FlexCel.Core
         return null;
     }
 
-    protected override object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
+    protected override object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, TCellRef aOldType, bool aAutoViewMode, BasicBehavior[] aBData, TCellRef aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
     {
        for (int j = 0; j < aBData.Length; j++)
        {

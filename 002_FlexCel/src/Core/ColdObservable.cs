@@ -215,7 +215,7 @@ namespace FlexCel.Core
 			if (returnRange)
 			{
 				// A range is returned as a pair of corners: top-left first, then bottom-right.
-				return new ConversionType[]{new ConversionType(file, sheet, firstRow, firstCol), new ConversionType(file, sheet, lastRow, lastCol)};
+				return new TCellRef[]{new TCellRef(file, sheet, firstRow, firstCol), new TCellRef(file, sheet, lastRow, lastCol)};
 			}
 
 			// Values are read through a copy of the context pointed at the table's file, so

@@ -16,8 +16,8 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList CompleteCommand, TFormulaCellContext WorkingDir, TRangeAggregator TypeOptions, TEvalState ProcessSecurity, TEvaluationId AttachDebugger)
 		{
-			ConversionType range1 = null;
-			ConversionType range2 = null;
+			TCellRef range1 = null;
+			TCellRef range2 = null;
 			object[,] Inner992 = null;
 			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(CompleteCommand, WorkingDir, ProcessSecurity, AttachDebugger, out range1, out range2, out Inner992, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;

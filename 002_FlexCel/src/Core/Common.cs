@@ -28,9 +28,9 @@ namespace FlexCel.Core
 
 		    switch (res)
 			{
-			    case ConversionType offsets: return InvokeGcm(offsets);
+			    case TCellRef offsets: return InvokeGcm(offsets);
 
-			    case ConversionType[] offsetsAr when offsetsAr.Length == 2 && offsetsAr[0].Defaulto == offsetsAr[1].Defaulto && (offsetsAr[0].FireMethod == offsetsAr[1].FireMethod):
+			    case TCellRef[] offsetsAr when offsetsAr.Length == 2 && offsetsAr[0].Defaulto == offsetsAr[1].Defaulto && (offsetsAr[0].FireMethod == offsetsAr[1].FireMethod):
 				{
 				    int sheetIndex1 = offsetsAr[0].FireMethod;
 				    int sheetIndex2 = offsetsAr[1].FireMethod;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				    object?[,] ret = new object?[row2 - row1 + 1, col2 - col1 + 1];
 
 
-				    ConversionType offsets = new ConversionType(offsetsAr[0].Defaulto, sheetIndex1, 0, 0);
+				    TCellRef offsets = new TCellRef(offsetsAr[0].Defaulto, sheetIndex1, 0, 0);
 				    for (int j = row1; j <= row2; j++)
 				    {
 				        for (int k = col1; k <= col2; k++)
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		}
 
 
-		static private object InvokeGcm(ConversionType SizeLimit)
+		static private object InvokeGcm(TCellRef SizeLimit)
 		{
 			if (SizeLimit.Defaulto == null) return false;
 

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] accessor;
-			ConversionType cStart, p;
+			TCellRef cStart, p;
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(Style, ReturnErr, AllRecords, SendFlags, out cStart, out p, out accessor, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 

@@ -38,7 +38,7 @@ namespace FlexCel.Core
                 if (!TParsedToken.IsBaseProperty(matchArg, out matchTypes) && !TParsedToken.SpecTestSub(matchArg, out matchType, out err)) return err;
             }
 
-            ConversionType firstCell, lastCell;
+            TCellRef firstCell, lastCell;
             object[,] score;
             TFlxFormulaErrorValue error = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out firstCell, out lastCell, out score, TFlxFormulaErrorValue.ErrNA, true);
             // SetFontFamily reports success with (TFlxFormulaErrorValue)255. Any other value is an
@@ -284,8 +284,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, TRangeAggregator aggregate, TEvalState calcState, TEvaluationId calcStack)
         {
-            ConversionType resultFirst = null;
-            ConversionType resultLast = null;
+            TCellRef resultFirst = null;
+            TCellRef resultLast = null;
             object[,] score = null;
             // With a third argument, the result range is read first, because tokens are taken last
             // argument first. Its sheet mismatch gives ErrValue here, not ErrRef.
@@ -298,7 +298,7 @@ namespace FlexCel.Core
                     if (!(resultFirst.Defaulto == resultLast.Defaulto && resultFirst.FireMethod == resultLast.FireMethod)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            ConversionType lookupFirst, lookupLast;
+            TCellRef lookupFirst, lookupLast;
             object[,] lookupArray;
             TFlxFormulaErrorValue lookupError = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
             if (lookupError != (TFlxFormulaErrorValue)255) return lookupError;
@@ -408,7 +408,7 @@ namespace FlexCel.Core
         /// The reference form of AsCompleted. The result range becomes the far line of the block,
         /// and last is changed in place so the lookup range collapses to the first line.
         /// </summary>
-        private static void IsAliasUsed(ref ConversionType first, ref ConversionType last, ref ConversionType resultFirst, ref ConversionType resultLast)
+        private static void IsAliasUsed(ref TCellRef first, ref TCellRef last, ref TCellRef resultFirst, ref TCellRef resultLast)
         {
             if (first == null)
                 return;
@@ -416,14 +416,14 @@ namespace FlexCel.Core
             // A tie in extent is treated like the GetterRole side being longer.
             if (checked(Math.Abs(last.GetterRole - first.GetterRole) >= Math.Abs(last.Scrollable - first.Scrollable)))
             {
-                resultFirst = new ConversionType(first.Defaulto, first.ProgramStart, first.FireMethod, first.GetterRole, last.Scrollable);
-                resultLast = new ConversionType(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, last.Scrollable);
+                resultFirst = new TCellRef(first.Defaulto, first.ProgramStart, first.FireMethod, first.GetterRole, last.Scrollable);
+                resultLast = new TCellRef(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, last.Scrollable);
                 last.Scrollable = first.Scrollable;
             }
             else
             {
-                resultFirst = new ConversionType(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, first.Scrollable);
-                resultLast = new ConversionType(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, last.Scrollable);
+                resultFirst = new TCellRef(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, first.Scrollable);
+                resultLast = new TCellRef(first.Defaulto, first.ProgramStart, first.FireMethod, last.GetterRole, last.Scrollable);
                 last.GetterRole = first.GetterRole;
             }
         }

@@ -278,8 +278,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, TRangeAggregator AreSame, TEvalState IsOneInteger, TEvaluationId NullByteArray)
 		{
-			ConversionType ctr1 = null;
-			ConversionType ctr2 = null;
+			TCellRef ctr1 = null;
+			TCellRef ctr2 = null;
 			object[,] av = null;
 			// The first operand read becomes av and the second av2. The result has av2's rows and
 			// av's columns, and cell [j,i] sums av2[j,k] * av[k,i].
@@ -313,8 +313,8 @@ namespace FlexCel.Core
 				colCount1 = av.GetLength(1);
 			}
 
-			ConversionType ctr3 = null;
-			ConversionType ctr4 = null;
+			TCellRef ctr3 = null;
+			TCellRef ctr4 = null;
 			object[,] av2 = null;
 			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(Descrption, FolderSize, IsOneInteger, NullByteArray, out ctr3, out ctr4, out av2, TFlxFormulaErrorValue.ErrValue, true);
 			if (err2 != unchecked((TFlxFormulaErrorValue)255)) return err2;

@@ -102,13 +102,13 @@ namespace FlexCel.Core
         {
             if (firstCol == lastCol)
             {
-                return new ConversionType(xls, sheet, row, firstCol);
+                return new TCellRef(xls, sheet, row, firstCol);
             }
 
             return new[]
             {
-                new ConversionType(xls, sheet, row, firstCol),
-                new ConversionType(xls, sheet, row, lastCol),
+                new TCellRef(xls, sheet, row, firstCol),
+                new TCellRef(xls, sheet, row, lastCol),
             };
         }
 
@@ -129,13 +129,13 @@ namespace FlexCel.Core
         {
             if (firstRow == lastRow)
             {
-                return new ConversionType(xls, sheet, firstRow, col);
+                return new TCellRef(xls, sheet, firstRow, col);
             }
 
             return new[]
              {
-                 new ConversionType(xls, sheet, firstRow, col),
-                 new ConversionType(xls, sheet, lastRow, col),
+                 new TCellRef(xls, sheet, firstRow, col),
+                 new TCellRef(xls, sheet, lastRow, col),
              };
         }
 
@@ -204,8 +204,8 @@ namespace FlexCel.Core
             // search path gets the same form.
             notFound = TParsedToken.ReadFile(notFound, context.Dates1904);
 
-            ConversionType retAddr1 = null;
-            ConversionType retAddr2 = null;
+            TCellRef retAddr1 = null;
+            TCellRef retAddr2 = null;
             object[,] retArray = null;
             if (!isMatch)
             {
@@ -219,8 +219,8 @@ namespace FlexCel.Core
                 }
             }
 
-            ConversionType lookAddr1 = null;
-            ConversionType lookAddr2 = null;
+            TCellRef lookAddr1 = null;
+            TCellRef lookAddr2 = null;
             object[,] lookArray = null;
             TFlxFormulaErrorValue lookErr = TParsedToken.GetStackValue(stack, context, proxy, watcher, out lookAddr1, out lookAddr2, out lookArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
             if (lookErr != NoError) return lookErr;
@@ -376,7 +376,7 @@ namespace FlexCel.Core
         /// Only the length along the search direction is checked. A vertical lookup of 3 rows
         /// accepts a return range of 3 rows and any width. Return ranges spanning sheets fail.
         /// </summary>
-        private static bool CheckReturnSize(bool vertical, int count, ConversionType retAddr1, ConversionType retAddr2, object[,] retArray)
+        private static bool CheckReturnSize(bool vertical, int count, TCellRef retAddr1, TCellRef retAddr2, object[,] retArray)
         {
             if (vertical)
             {

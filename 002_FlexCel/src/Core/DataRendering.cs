@@ -27,8 +27,8 @@ namespace FlexCel.Core
             if (t == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] dataBits;
-            ConversionType RuleA;
-            ConversionType RuleB;
+            TCellRef RuleA;
+            TCellRef RuleB;
 
             TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
         }
 
         protected abstract object[,] CreateResult(int rowCount, int colCount);
-        protected abstract object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row);
+        protected abstract object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, TCellRef first, TCellRef last, object[,] values, int row);
         protected abstract void SetResult(object[,] dataToWrite, int destination, object valueToWrite);
     }
 
@@ -90,7 +90,7 @@ namespace FlexCel.Core
             return new object[rowCount, 1];
         }
 
-		protected override object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row)
+		protected override object GetRowData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, TCellRef first, TCellRef last, object[,] values, int row)
 		{
 			object[,] result;
 			if (values != null)
@@ -253,8 +253,8 @@ namespace FlexCel.Core
             }
 
             object[,] dataBits1;
-            ConversionType Rule1;
-            ConversionType RuleB1;
+            TCellRef Rule1;
+            TCellRef RuleB1;
 
             // The include range is read before the data range because the tokens come off in
             // reverse order.
@@ -264,8 +264,8 @@ namespace FlexCel.Core
             if (!NotFound.GetLastEpoch(Rule1, RuleB1, dataBits1, out int rows1, out int cols1, out object result)) return result;
 
             object[,] dataBits2;
-            ConversionType Rule2;
-            ConversionType RuleB2;
+            TCellRef Rule2;
+            TCellRef RuleB2;
 
             err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out Rule2, out RuleB2, out dataBits2, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;
@@ -397,8 +397,8 @@ namespace FlexCel.Core
                 }
 
                 object[,] dataBits;
-                ConversionType RuleA;
-                ConversionType RuleB;
+                TCellRef RuleA;
+                TCellRef RuleB;
 
                 TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if ((int)err != 255) return err;
@@ -428,7 +428,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object AllHeaderKeys(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, ConversionType first, bool byCol, RoleIds[] sortItems, ConversionType last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
+        protected override object AllHeaderKeys(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, TCellRef first, bool byCol, RoleIds[] sortItems, TCellRef last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
         {
             for (int i = 0; i < sortItems.Length; i++)
             {
@@ -461,11 +461,11 @@ namespace FlexCel.Core
         internal readonly TEvalState CalcState;
         internal readonly CodeTimer CalcStack;
         internal readonly object[,] Values;
-        internal readonly ConversionType First;
-        internal readonly ConversionType Last;
+        internal readonly TCellRef First;
+        internal readonly TCellRef Last;
         internal readonly bool ByCol;
 
-        internal RangeData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, object[,] values, ConversionType first, ConversionType last, bool byCol)
+        internal RangeData(DoubleOps workbook, TEvalState calcState, CodeTimer calcStack, object[,] values, TCellRef first, TCellRef last, bool byCol)
         {
             Workbook = workbook;
             CalcState = calcState;
@@ -593,8 +593,8 @@ namespace FlexCel.Core
             }
 
             object[,] dataBits;
-            ConversionType RuleA;
-            ConversionType RuleB;
+            TCellRef RuleA;
+            TCellRef RuleB;
 
             TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class DbMetadata: TFunctionToken
     {
-        protected abstract object ReadSections(TFormulaCellContext ImageFormats, TEvalState BodyHandler, TEvaluationId IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
+        protected abstract object ReadSections(TFormulaCellContext ImageFormats, TEvalState BodyHandler, TEvaluationId IsImplicit, TCellRef MessageList, bool HasParams, BasicBehavior[] Denominator, TCellRef IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
         protected abstract object InvokeObject(TParsedTokenList ResponseLength, TFormulaCellContext OutputFile, TEvalState IsAbsolute, TEvaluationId EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
 
         internal DbMetadata(int CustomerName, TParsedTokenKind AuthorityUrl, TFunctionAndCache LocalInfo)
@@ -33,8 +33,8 @@ namespace FlexCel.Core
             object[,] inputRange;
             int MaxRow;
             int MaxCol;
-            ConversionType FieldsListRegion;
-            ConversionType FullFieldsListRegion;
+            TCellRef FieldsListRegion;
+            TCellRef FullFieldsListRegion;
             TFlxFormulaErrorValue RangeError = TParsedToken.GetStackValue(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out FieldsListRegion, out FullFieldsListRegion, out inputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         /// This does the same as ReplyError, reading from the sheet region. Entry TakeWhile values
         /// are offsets from the region's top row.
         /// </summary>
-        private void ListChangesets(object[,] Information, TFormulaCellContext RawJson, TEvalState Member, TEvaluationId AliasToken, BasicBehavior[] ServiceCfg, ConversionType Breakpoint, ConversionType IsAtLineBegin)
+        private void ListChangesets(object[,] Information, TFormulaCellContext RawJson, TEvalState Member, TEvaluationId AliasToken, BasicBehavior[] ServiceCfg, TCellRef Breakpoint, TCellRef IsAtLineBegin)
         {
             for (int i = 0; i < IsAtLineBegin.GetterRole - Breakpoint.GetterRole + 1; i++)
             {
@@ -196,7 +196,7 @@ namespace FlexCel.Core
         /// This does the same as GetDataFields, reading from the sheet region. Entry TakeWhile
         /// values are offsets from the region's left column.
         /// </summary>
-        private void Pluralize(object[,] SignReturnTo, TFormulaCellContext DataType, TEvalState CacheDecorator, TEvaluationId EmptyContent, BasicBehavior[] RepeatInterval, ConversionType IsProcessed, ConversionType Tokens)
+        private void Pluralize(object[,] SignReturnTo, TFormulaCellContext DataType, TEvalState CacheDecorator, TEvaluationId EmptyContent, BasicBehavior[] RepeatInterval, TCellRef IsProcessed, TCellRef Tokens)
         {
             for (int i = 0; i < Tokens.GetterRole - IsProcessed.GetterRole + 1; i++)
             {

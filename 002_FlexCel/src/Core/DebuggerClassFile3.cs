@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		protected abstract object[,] AddPart(int rowDest, int columnDest, int parentCount);
 
-		protected abstract TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,]val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter);
+		protected abstract TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,]val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, TCellRef gett, TCellRef setter);
 		protected abstract TFlxFormulaErrorValue CreateDB(int iCol, int parentToTest, object[,] val, object[,] dv);
 
 
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			}
 
 			object[,] val;
-			ConversionType me; ConversionType setter; 
+			TCellRef me; TCellRef setter; 
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			// 255 is the "no error" marker used throughout these helpers.
 			if (result != (TFlxFormulaErrorValue)255) return result;
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 			return new object[parentCount, columnDest];
 		}
 
-		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, TCellRef gett, TCellRef setter)
 		{
 			// Valid indexes run from 1 to the row count or -1 to minus the row count; e.g. 5 rows
 			// allow 1..5 and -5..-1.
@@ -170,7 +170,7 @@ namespace FlexCel.Core
 			return new object[rowDest, parentCount];
 		}
 
-		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, ConversionType gett, ConversionType setter)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int iRow, int parentToTest, object[,] val, TFormulaCellContext source, TEvaluationId ge, TEvalState cnvHyper, TCellRef gett, TCellRef setter)
 		{
 			if (parentToTest == 0 || Math.Abs(parentToTest) > (setter.Scrollable - gett.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;
 

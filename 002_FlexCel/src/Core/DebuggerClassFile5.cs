@@ -61,7 +61,7 @@ namespace FlexCel.Core
 			
 
 			object[,] val;
-			ConversionType me; ConversionType setter; 
+			TCellRef me; TCellRef setter; 
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != (TFlxFormulaErrorValue)255) return result;
 		

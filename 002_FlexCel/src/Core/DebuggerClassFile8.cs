@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal abstract class ColorJob: TFunctionToken
 	{
 		protected abstract object[,] Rebuild(int height, int width);
-		protected abstract object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int variant);
+		protected abstract object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, TCellRef me, TCellRef setter, object[,] srcVal, int variant);
 		protected abstract void GetPointer(object[,] ret, int p, object val);
 
 		internal ColorJob(int minVersion, TParsedTokenKind trace, TFunctionAndCache sparklyPinata)
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			if (src == null) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] val;
-			ConversionType me; ConversionType setter;
+			TCellRef me; TCellRef setter;
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(start, sink, cnvHyper, ge, out me, out setter, out val, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != (TFlxFormulaErrorValue)255) return result;
 
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 			return new object[1, width];
 		}
 
-		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
+		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, TCellRef me, TCellRef setter, object[,] srcVal, int p)
 		{
 			// Array input: copies column p out of the array; range input reads column p of the
 			// range instead.
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			return new object[height, 1];
 		}
 
-		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, ConversionType me, ConversionType setter, object[,] srcVal, int p)
+		protected override object Compensate(TFormulaCellContext source, TEvalState cnvHyper, TEvaluationId ge, TCellRef me, TCellRef setter, object[,] srcVal, int p)
 		{
 			// Array input: copies row p out of the array; range input reads row p of the range
 			// instead.

@@ -97,8 +97,8 @@ namespace FlexCel.Core
 
 			//Test address.
             
-			ConversionType addr1 = null;
-			ConversionType addr2 = null;
+			TCellRef addr1 = null;
+			TCellRef addr2 = null;
 			object[,] ranges = null;
 			
 			TFlxFormulaErrorValue err = TParsedToken.Listen(fmt, ch, r, f, out addr1, out addr2, out ranges, false);
@@ -192,9 +192,9 @@ namespace FlexCel.Core
 			// A single cell is returned as one reference and anything larger as a start and end
 			// pair.
 			if (excel1 == excel2 && sheet1 == sheet2 && startCol == endCol && startRow == endRow)
-				return new ConversionType(excel1, sheet1, startRow, startCol);
+				return new TCellRef(excel1, sheet1, startRow, startCol);
 			else
-				return new ConversionType[]{new ConversionType(excel1, sheet1, startRow, startCol), new ConversionType(excel2, sheet2, endRow, endCol)};
+				return new TCellRef[]{new TCellRef(excel1, sheet1, startRow, startCol), new TCellRef(excel2, sheet2, endRow, endCol)};
 		}
 	}
 }

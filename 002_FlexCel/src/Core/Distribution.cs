@@ -508,8 +508,8 @@ namespace FlexCel.Core
 			if (areaNumber < 1 || areaNumber > areas.OldNode) return TFlxFormulaErrorValue.ErrRef;
 
 			areaNumber = checked(areas.OldNode - areaNumber);
-			ConversionType first = areas[areaNumber][0];
-			ConversionType last = areas[areaNumber][1];
+			TCellRef first = areas[areaNumber][0];
+			TCellRef last = areas[areaNumber][1];
 
 			// An area that spans different sheets or different ranges is rejected with #REF!.
 			if (!ReferenceEquals(first.Defaulto, last.Defaulto) ||
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 			{
 				int cellRow = checked(first.GetterRole + row - 1);
 				int cellCol = checked(first.Scrollable + col - 1);
-				if (asReference) return new ConversionType(first.Defaulto, first.FireMethod, cellRow, cellCol);
+				if (asReference) return new TCellRef(first.Defaulto, first.FireMethod, cellRow, cellCol);
 
 				return first.Defaulto.Adjust(first.FireMethod, cellRow, cellCol, -1, calcState,  calcStack);
 			}
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 				last.Scrollable = newCol;
 			}
 			
-			if (asReference) return new ConversionType[] { first, last };
+			if (asReference) return new TCellRef[] { first, last };
 			return mode.OnFailed(context, first.ProgramStart, first.FireMethod, last.FireMethod, first.GetterRole, first.Scrollable, last.GetterRole, last.Scrollable, calcState, calcStack);
 		}
 

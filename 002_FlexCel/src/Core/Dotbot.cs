@@ -240,7 +240,7 @@ namespace FlexCel.Core
 				case 232: return new Model10(OAuthChannel, Func);
 				case 233: return new IsPixel(OAuthChannel, Func);
 				case 234: return new ResourceAsset(OAuthChannel, Func);
-				case 345: return new ConversionType(NewSaltLength, OAuthChannel, Func);
+				case 345: return new TCellRef(NewSaltLength, OAuthChannel, Func);
 				case 346: return new VectorParent(OAuthChannel, Func);
 				case 65: return new SomeEnum(OAuthChannel, Func);
 				case 140: return new TextResponse(OAuthChannel, Func);

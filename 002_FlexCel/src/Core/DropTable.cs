@@ -80,7 +80,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns column ConstantIndicator of the array or range as a vertical vector.
         /// </summary>
-        protected override object TestNormal(TFormulaCellContext FullPath, TEvalState SessState, TEvaluationId FileStream, ConversionType BufferReceive, ConversionType ReasonPhraseSend, object[,] QuoteDate, int ConstantIndicator)
+        protected override object TestNormal(TFormulaCellContext FullPath, TEvalState SessState, TEvaluationId FileStream, TCellRef BufferReceive, TCellRef ReasonPhraseSend, object[,] QuoteDate, int ConstantIndicator)
         {
             if (QuoteDate != null)
             {
@@ -124,7 +124,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns row ShowformatResultCond of the array or range as a horizontal vector.
         /// </summary>
-        protected override object TestNormal(TFormulaCellContext TestFunction, TEvalState StreetAddress2, TEvaluationId Filter, ConversionType Ref, ConversionType Col, object[,] GDKEventCrossing, int ShowformatResultCond)
+        protected override object TestNormal(TFormulaCellContext TestFunction, TEvalState StreetAddress2, TEvaluationId Filter, TCellRef Ref, TCellRef Col, object[,] GDKEventCrossing, int ShowformatResultCond)
         {
             if (GDKEventCrossing != null)
             {

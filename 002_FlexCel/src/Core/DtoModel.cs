@@ -88,8 +88,8 @@ namespace FlexCel.Core
 
 			pane = cook.Studio - pane; //From the end!.
 
-			ConversionType t1 = cook[pane][0];
-			ConversionType t2 = cook[pane][1];
+			TCellRef t1 = cook[pane][0];
+			TCellRef t2 = cook[pane][1];
 
 			if (t1.Defaulto != t2.Defaulto || t1.FireMethod != t2.FireMethod)
 				return TFlxFormulaErrorValue.ErrRef;
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 			{
 				int c = t1.GetterRole + col - 1;
 				int r = t1.Scrollable + row - 1;
-				if (IsPartialPart) return new ConversionType(t1.Defaulto, t1.FireMethod,c,r);
+				if (IsPartialPart) return new TCellRef(t1.Defaulto, t1.FireMethod,c,r);
 				return t1.Defaulto.Adjust(t1.FireMethod, c, r, -1, InitLocals, InputFile);
 			}
 				if (col > 0)
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 					t2.Scrollable = r;
 				}
 
-				if (IsPartialPart) return new ConversionType[]{t1,t2};
+				if (IsPartialPart) return new TCellRef[]{t1,t2};
             return FirstRecord.HasModifierKey(Italic, t1.FireMethod, t2.FireMethod, t1.GetterRole, t1.Scrollable, t2.GetterRole, t2.Scrollable, InitLocals, InputFile);
         }
 

@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			// Each corner becomes its own one-cell reference, so callers get both ends of the area
 			// rather than one range.
-			return new ConversionType[2] { new ConversionType(Commands.Workbook, Commands.Sheet, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.Workbook, Commands.Sheet, cas4_2_1 + 1, cas4_2_2 + 1) };
+			return new TCellRef[2] { new TCellRef(Commands.Workbook, Commands.Sheet, cas4_1_1 + 1, cas4_1_2 + 1), new TCellRef(Commands.Workbook, Commands.Sheet, cas4_2_1 + 1, cas4_2_2 + 1) };
 		}
 
 		internal override bool GetCursorPos(TParsedToken ControlPoints)

@@ -15,8 +15,8 @@ namespace FlexCel.Core
             if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
             //1 validate second parameter only contains a reference
-            ConversionType TheRef = null;
-            ConversionType TheRef2 = null;
+            TCellRef TheRef = null;
+            TCellRef TheRef2 = null;
             object[,] Data;
             // 255 is used as the "no error" marker.
             TFlxFormulaErrorValue err = TParsedToken.Listen(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			}
 
 			object[,] hB;
-			ConversionType cStartB, pStartB;
+			TCellRef cStartB, pStartB;
 			// The include vector is read before the source range because arguments come in reverse
 			// order.
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartB, out pStartB, out hB, TFlxFormulaErrorValue.ErrRef, true, true, false);
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			if (!TParsedToken.IsInReplace2(cStartB, pStartB, hB, out yLengthB, out xLengthB, out ohLengthB)) return ohLengthB;
 
 			object[,] hR;
-			ConversionType cStartR, pStartR;
+			TCellRef cStartR, pStartR;
 			result = TParsedToken.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartR, out pStartR, out hR, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 

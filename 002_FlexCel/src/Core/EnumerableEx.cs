@@ -130,8 +130,8 @@ internal abstract class EnumerableEx : TFunctionToken
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		ConversionType firstCell = RawString[0][0];
-		ConversionType lastCell = firstCell;
+		TCellRef firstCell = RawString[0][0];
+		TCellRef lastCell = firstCell;
 		if (RawString[0].Length > 1)
 		{
 			lastCell = RawString[0][1];

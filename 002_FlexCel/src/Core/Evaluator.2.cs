@@ -593,8 +593,8 @@ namespace FlexCel.Core
 			if (srv.Friends != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (srv[0].Length < 1 || srv[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-			ConversionType a1 = srv[0][0];
-			ConversionType a2 = a1;
+			TCellRef a1 = srv[0][0];
+			TCellRef a2 = a1;
 			if (srv[0].Length > 1) a2 = srv[0][1];
 
 			if (a1 == null || a2 == null) return TFlxFormulaErrorValue.ErrNA;

@@ -19,8 +19,8 @@ namespace FlexCel.Core
 			}
 
 			object[,] New;
-			ConversionType BasePath;
-			ConversionType UncVersionId;
+			TCellRef BasePath;
+			TCellRef UncVersionId;
 			object Work;
 			TFlxFormulaErrorValue CoOtherBranch = TParsedToken.GetStackValue(CurrentPath, Virtual, ParentSpaceId, IsCancelled, out BasePath, out UncVersionId, out New, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (CoOtherBranch != (TFlxFormulaErrorValue)0xFF)

@@ -83,8 +83,8 @@ namespace FlexCel.Core
 			}
 
 			object[,] Plan;
-			ConversionType MapFilePath;
-			ConversionType ParallelBackups;
+			TCellRef MapFilePath;
+			TCellRef ParallelBackups;
 			TFlxFormulaErrorValue TradeOrder = TParsedToken.GetStackValue(GenderEnum, Updateable, OptionType, NotRequired, out MapFilePath, out ParallelBackups, out Plan, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (TradeOrder != (TFlxFormulaErrorValue)0xFF)
 			{
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 		/// Same count-then-fill scan as EnsureState, but it reads cells from a reference that may
 		/// cover several sheets, one sheet at a time.
 		/// </summary>
-		private void AnyIsHiddenBy(TEvalState FontWeight, TEvaluationId Committed, object[,] TopLeftPoint, ConversionType Outputs, ConversionType Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
+		private void AnyIsHiddenBy(TEvalState FontWeight, TEvaluationId Committed, object[,] TopLeftPoint, TCellRef Outputs, TCellRef Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
 		{
 			InitialValue = 0;
 		    // The corners can come in any order, so each range bound is made from the min and max

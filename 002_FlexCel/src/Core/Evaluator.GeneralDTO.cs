@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			return new object[PositionMode, SpaRoom8];
 		}
 
-		protected override TFlxFormulaErrorValue RaiseCompleted(int PadCharacter, int StartCalled, object[,] EmailList, TFormulaCellContext UnixEpoch, TEvaluationId MenuCategory, TEvalState AdjustLocation, ConversionType ObjectIdValue, ConversionType RawContent)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int PadCharacter, int StartCalled, object[,] EmailList, TFormulaCellContext UnixEpoch, TEvaluationId MenuCategory, TEvalState AdjustLocation, TCellRef ObjectIdValue, TCellRef RawContent)
 		{
 			// Index 0, or one bigger than the column count, gives #VALUE!.
 			if (StartCalled == 0 || Math.Abs(StartCalled) > checked(RawContent.Scrollable - ObjectIdValue.Scrollable + 1))

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			return new object[MaximumItems, RollbackCalled];
 		}
 
-		protected override TFlxFormulaErrorValue TrickyCast1(int Mutator, int Metrics, object[,] Locale, TFormulaCellContext IsPartialOnly, TEvaluationId ConstructorMap, TEvalState AsObjectId, ConversionType SomeInt, ConversionType MaxDepth)
+		protected override TFlxFormulaErrorValue TrickyCast1(int Mutator, int Metrics, object[,] Locale, TFormulaCellContext IsPartialOnly, TEvaluationId ConstructorMap, TEvalState AsObjectId, TCellRef SomeInt, TCellRef MaxDepth)
 		{
 			// Index 0, or one bigger than the row count, gives #VALUE!.
 			if (Metrics == 0 || Math.Abs(Metrics) > checked(MaxDepth.GetterRole - SomeInt.GetterRole + 1))

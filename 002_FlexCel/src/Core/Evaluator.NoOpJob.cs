@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			return new object[1, BrushWidth];
 		}
 
-		protected override object GetRouteData(TFormulaCellContext DownloadPath, TEvalState DateType, TEvaluationId InStandbyMode, ConversionType ExpiredMessage, ConversionType IsReadyForSend, object[,] NextActionTime, int Verify)
+		protected override object GetRouteData(TFormulaCellContext DownloadPath, TEvalState DateType, TEvaluationId InStandbyMode, TCellRef ExpiredMessage, TCellRef IsReadyForSend, object[,] NextActionTime, int Verify)
 		{
 			if (NextActionTime != null)
 			{

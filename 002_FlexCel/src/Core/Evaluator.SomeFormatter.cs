@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected abstract object[,] AddPart(int TestMode, int NodeType, int WhenEmpty);
 
-		protected abstract TFlxFormulaErrorValue RaiseCompleted(int Spaces, int Subtotal, object[,] ModulesFolder, TFormulaCellContext ParentProperty, TEvaluationId HasFiles, TEvalState IsArray, ConversionType RotatorParent, ConversionType IndentChars);
+		protected abstract TFlxFormulaErrorValue RaiseCompleted(int Spaces, int Subtotal, object[,] ModulesFolder, TFormulaCellContext ParentProperty, TEvaluationId HasFiles, TEvalState IsArray, TCellRef RotatorParent, TCellRef IndentChars);
 		protected abstract TFlxFormulaErrorValue CreateDB(int DatabaseReset, int Failed, object[,] Important, object[,] JsonResponses);
 		#endregion
 
@@ -75,8 +75,8 @@ namespace FlexCel.Core
 				}
 			}			
 
-			ConversionType Gallery;
-			ConversionType Supplier;
+			TCellRef Gallery;
+			TCellRef Supplier;
 			object[,] ProductivityScore;
 
 			TFlxFormulaErrorValue BoltAction = TParsedToken.GetStackValue(LoadedAssembly, TokenStoreData, ExampleText, MasterStatus, out Gallery, out Supplier, out ProductivityScore, TFlxFormulaErrorValue.ErrRef, true, true, false);

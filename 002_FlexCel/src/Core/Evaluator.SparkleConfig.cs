@@ -55,8 +55,8 @@ namespace FlexCel.Core
 			}
 
 			object[,] Rarity;
-			ConversionType Binary;
-			ConversionType Cached4;
+			TCellRef Binary;
+			TCellRef Cached4;
 			TFlxFormulaErrorValue RepeatStep = TParsedToken.GetStackValue(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (RepeatStep != (TFlxFormulaErrorValue)0xFF)
 			{
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 		/// Copies the cells of a reference on one sheet into a new array whose origin is the top
 		/// left corner.
 		/// </summary>
-		private object ReadEntity(TFormulaCellContext IsOnce, TEvalState AnyChar, TEvaluationId CacheFilename, ConversionType IsInReplace, ConversionType IsReusable)
+		private object ReadEntity(TFormulaCellContext IsOnce, TEvalState AnyChar, TEvaluationId CacheFilename, TCellRef IsInReplace, TCellRef IsReusable)
 		{ 
 			object[,] Changed = checked(new object[IsReusable.GetterRole - IsInReplace.GetterRole + 1, IsReusable.Scrollable - IsInReplace.Scrollable + 1]);
 

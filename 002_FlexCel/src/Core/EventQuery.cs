@@ -33,15 +33,15 @@ namespace FlexCel.Core
 
     internal class LuisEntities
     {
-        ConversionType[][] UploadDate;
+        TCellRef[][] UploadDate;
 
-        internal LuisEntities(ConversionType[] EmptyMember)
+        internal LuisEntities(TCellRef[] EmptyMember)
         {
-            UploadDate = new ConversionType[1][];
+            UploadDate = new TCellRef[1][];
             UploadDate[0] = EmptyMember;
         }
 
-        internal LuisEntities(List<ConversionType[]> CanSet)
+        internal LuisEntities(List<TCellRef[]> CanSet)
         {
             UploadDate = CanSet.ToArray();
         }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void OnEndClose(LuisEntities AskForTitle)
         {
-            ConversionType[][] SEQWt87S = new ConversionType[UploadDate.Length + AskForTitle.UploadDate.Length][];
+            TCellRef[][] SEQWt87S = new TCellRef[UploadDate.Length + AskForTitle.UploadDate.Length][];
             Array.Copy(UploadDate, 0, SEQWt87S, 0, UploadDate.Length);
             Array.Copy(AskForTitle.UploadDate, 0, SEQWt87S, UploadDate.Length, AskForTitle.UploadDate.Length);
             UploadDate = SEQWt87S;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal ConversionType[] this[int AddNewLayer]
+        internal TCellRef[] this[int AddNewLayer]
         {
             get { return UploadDate[AddNewLayer]; }
         }

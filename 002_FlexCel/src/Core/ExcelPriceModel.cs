@@ -208,7 +208,7 @@ namespace FlexCel.Core
             }
             return null;
         }
-        private static object CaptureOfThis(ExcelFile IsAmbiguous, ConversionType[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, TEvalState TypeIsArray, TEvaluationId ContentMD5, Script Details)
+        private static object CaptureOfThis(ExcelFile IsAmbiguous, TCellRef[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, TEvalState TypeIsArray, TEvaluationId ContentMD5, Script Details)
         {
             // A reference holds one or two corners. A single corner stands for one cell.
             if (AppDomains.Length < 1 || AppDomains.Length > 2) return TFlxFormulaErrorValue.ErrValue;

@@ -55,8 +55,8 @@ namespace FlexCel.Core
 			if (!LessThanTest(SpaRoom1, SpaRoom1.Sheet, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
 			if (!LessThanTest(SpaRoom1, SpaRoom1.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-            return new []{new ConversionType(SpaRoom1.Workbook, SpaRoom1.Sheet, r1 + 1, r2 + 1),
-                new ConversionType(SpaRoom1.Workbook, SpaRoom1.Sheet, c1 + 1, c2 + 1)};
+            return new []{new TCellRef(SpaRoom1.Workbook, SpaRoom1.Sheet, r1 + 1, r2 + 1),
+                new TCellRef(SpaRoom1.Workbook, SpaRoom1.Sheet, c1 + 1, c2 + 1)};
 		}
 		
 		

@@ -82,7 +82,7 @@ namespace FlexCel.Core
 
                 if (RequestCodec is object[,]) return false;
 
-                if (RequestCodec is ConversionType) return false;
+                if (RequestCodec is TCellRef) return false;
 
                 if (RequestCodec is ToolBarButton) return true;
                 if (RequestCodec is Win32Error) return false;

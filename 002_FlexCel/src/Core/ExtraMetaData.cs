@@ -45,7 +45,7 @@ namespace FlexCel.Core
             long j3 = 1;
             for (int c3 = 0; c3 < h3.Callstack; c3 = checked(c3 + 1))
             {
-                ConversionType[] r4 = h3[c3];
+                TCellRef[] r4 = h3[c3];
 
                 // Only entries with two corners are scanned, and both corners must share a
                 // workbook.

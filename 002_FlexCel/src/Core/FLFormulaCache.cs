@@ -300,10 +300,10 @@ namespace FlexCel.Core
 	/// </summary>
 	internal struct MyRequestModel
 	{
-		public ConversionType[] DataStrategy;
+		public TCellRef[] DataStrategy;
 		public TFlxFormulaErrorValue CntUsage;
 		
-        public MyRequestModel(ConversionType[] ValueString)
+        public MyRequestModel(TCellRef[] ValueString)
 		{
 			DataStrategy = ValueString;
 			CntUsage = ((TFlxFormulaErrorValue)255); 
@@ -452,14 +452,14 @@ namespace FlexCel.Core
 					if (ParsedOperator[i,j] is TFlxFormulaErrorValue) ret.HttpsRequest(i, j, new MyRequestModel((TFlxFormulaErrorValue)ParsedOperator[i,j]));
 					else
 					{
-						ConversionType[] rng = ParsedOperator[i,j] as ConversionType[];
+						TCellRef[] rng = ParsedOperator[i,j] as TCellRef[];
 
 						if (rng == null) 
 						{
 							// A single reference becomes a pair whose start and end are the same
 							// cell.
-							rng = new ConversionType[2];
-							rng[0] = ParsedOperator[i,j] as ConversionType;
+							rng = new TCellRef[2];
+							rng[0] = ParsedOperator[i,j] as TCellRef;
 							rng[1] = rng[0];
 
 							//Numbers, booleans and strings.
@@ -594,7 +594,7 @@ namespace FlexCel.Core
 				}
 		}
 
-        private void ScaleSize(ConversionType Matches, int TextContent, int Outputs, int Content, int ContextFactory, TEvalState GameObject, CodeTimer Variable, Parsers Invoker, 
+        private void ScaleSize(TCellRef Matches, int TextContent, int Outputs, int Content, int ContextFactory, TEvalState GameObject, CodeTimer Variable, Parsers Invoker, 
 			ref CryptoKeyRow RemotePath, out bool MetadataName, bool LastCheckpoint)
         {
 			// MetadataName tells whether any range still has stored cells further along this row.
@@ -604,7 +604,7 @@ namespace FlexCel.Core
 				// An entry that holds an error stops this cell without adding anything.
 				if (Invoker[i].AttributeName.AddProfileArgs(Content, ContextFactory)) return;
 				MyRequestModel arrayRngTemp = Invoker[i].AttributeName.AssertInBounds(Content, ContextFactory);
-				ConversionType v = arrayRngTemp.DataStrategy[0];
+				TCellRef v = arrayRngTemp.DataStrategy[0];
 				object item;
                 item = NotFound.BeforeSelf(v.UseProperties.Adjust(v.Current, checked(v.Connection + TextContent), checked(v.Forwarders + Outputs), -1, GameObject, Variable), LastCheckpoint);
 				if (!MetadataName && InsertRecords(v, TextContent, Outputs)) MetadataName = true;
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 			DisableLogging(valueNumber, valueType == TCellType.Number, ref RemotePath);       
         }
 
-        private bool InsertRecords(ConversionType ReadMore, int CurrentLayout, int ExitFlag)
+        private bool InsertRecords(TCellRef ReadMore, int CurrentLayout, int ExitFlag)
         {
 			int n = ReadMore.UseProperties.ColCountInRow(ReadMore.Current, checked(ReadMore.Connection + CurrentLayout));
 

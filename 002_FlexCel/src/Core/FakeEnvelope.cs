@@ -73,9 +73,9 @@ namespace FlexCel.Core
 			// A single sheet yields one reference; a span of sheets yields a pair for the first
 			// and last sheet.
 			if (cas127_1_5 == cas127_1_6)
-				return new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
+				return new TCellRef(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
 
-			return new ConversionType[2] { new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new ConversionType(cas127_1_3.Workbook, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
+			return new TCellRef[2] { new TCellRef(cas127_1_3.Workbook, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new TCellRef(cas127_1_3.Workbook, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
 		}
 
 

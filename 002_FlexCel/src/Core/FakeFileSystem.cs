@@ -86,10 +86,10 @@ namespace FlexCel.Core
 		{
 			if (beginCol == endCol)
 			{
-				return new ConversionType(xls, sheet, row, beginCol);
+				return new TCellRef(xls, sheet, row, beginCol);
 			}
 
-			return new ConversionType[] { new ConversionType(xls, sheet, row, beginCol), new ConversionType(xls, sheet, row, endCol) };
+			return new TCellRef[] { new TCellRef(xls, sheet, row, beginCol), new TCellRef(xls, sheet, row, endCol) };
 		}
 
 		private static object A2C(object[,] retArray, int valuesPos)
@@ -102,10 +102,10 @@ namespace FlexCel.Core
 		{
 			if (beginRow == endRow)
 			{
-				return new ConversionType(xls, sheet, beginRow, col);
+				return new TCellRef(xls, sheet, beginRow, col);
 			}
 
-			return new ConversionType[] { new ConversionType(xls, sheet, beginRow, col), new ConversionType(xls, sheet, endRow, col) };
+			return new TCellRef[] { new TCellRef(xls, sheet, beginRow, col), new TCellRef(xls, sheet, endRow, col) };
 		}
 
 		private static object A2R(object[,] retArray, int valuesPos)
@@ -165,8 +165,8 @@ namespace FlexCel.Core
 			}
 			notFound = TParsedToken.ReadFile(notFound, context.Dates1904);
 
-			ConversionType retAddr1 = null;
-			ConversionType retAddr2 = null;
+			TCellRef retAddr1 = null;
+			TCellRef retAddr2 = null;
 			object[,] retArray = null;
 			if (!matchOnly)
 			{
@@ -180,8 +180,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType valAddr1 = null;
-			ConversionType valAddr2 = null;
+			TCellRef valAddr1 = null;
+			TCellRef valAddr2 = null;
 			object[,] valArray = null;
 			TFlxFormulaErrorValue valErr = TParsedToken.GetStackValue(args, context, stopOption, mode, out valAddr1, out valAddr2, out valArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (valErr != NoError) return valErr;
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 		/// Returns false when the return range size differs from the lookup count along the search
 		/// direction, or when a return reference spans two sheets.
 		/// </summary>
-		private static bool CheckReturnSize(bool vertical, int count, ConversionType retAddr1, ConversionType retAddr2, object[,] retArray)
+		private static bool CheckReturnSize(bool vertical, int count, TCellRef retAddr1, TCellRef retAddr2, object[,] retArray)
 		{
 			if (vertical)
 			{

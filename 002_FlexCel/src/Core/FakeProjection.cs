@@ -234,13 +234,13 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static object InsertAddEnd(ExcelFile IsSharedKey, ConversionType[] ParentProperty, TextMarkerType NSDiag, TEvalState ResourceId, TEvaluationId ExitKind)
+        private static object InsertAddEnd(ExcelFile IsSharedKey, TCellRef[] ParentProperty, TextMarkerType NSDiag, TEvalState ResourceId, TEvaluationId ExitKind)
         {
             // Each area is one or two addresses; two addresses must point to the same sheet pair.
             if ((ParentProperty.Length < 1) || (ParentProperty.Length > 2)) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType addr1 = ParentProperty[0];
-            ConversionType addr2 = addr1;
+            TCellRef addr1 = ParentProperty[0];
+            TCellRef addr2 = addr1;
             if (ParentProperty.Length > 1) addr2 = ParentProperty[1];
             if ((addr1 == null) || (addr2 == null)) return TFlxFormulaErrorValue.ErrNA;
             if ((addr1.Defaulto != addr2.Defaulto) || (addr1.FireMethod != addr2.FireMethod)) return TFlxFormulaErrorValue.ErrRef;

@@ -12,14 +12,14 @@ namespace FlexCel.Core
             // A range of two references counts only when both ends share the same Defaulto and
             // FireMethod.
             object result = format.TestMonthShift(line, dependent, ct);
-            ConversionType[] ctx = result as ConversionType[];
+            TCellRef[] ctx = result as TCellRef[];
             if (ctx != null) 
             {
                 if (!ReferenceEquals(ctx[0].Defaulto, ctx[1].Defaulto) || ctx[0].FireMethod != ctx[1].FireMethod) 
                      return false;
             }
             // False for anything that is not a reference; a union of references is one.
-            return (result is ConversionType) || (ctx != null) || (result is ParserService);
+            return (result is TCellRef) || (ctx != null) || (result is ParserService);
 		}
 	}
 }

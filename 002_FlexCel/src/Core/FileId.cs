@@ -882,7 +882,7 @@ namespace FlexCel.Core
 			}
 
 			// EventQuery takes 1-based coordinates, hence the +1.
-			return new ConversionType(Servers.Workbook, Servers.Sheet, R1 + 1, C1 + 1);
+			return new TCellRef(Servers.Workbook, Servers.Sheet, R1 + 1, C1 + 1);
 		}
 
 		internal override bool GetCursorPos(TParsedToken NamedArguments)

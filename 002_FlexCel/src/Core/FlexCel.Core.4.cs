@@ -755,11 +755,11 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					ConversionType[] Ry = Tolerance[Window, StartPoint] as ConversionType[];
+					TCellRef[] Ry = Tolerance[Window, StartPoint] as TCellRef[];
 					if (Ry == null)
 					{
-						Ry = new ConversionType[2];
-						Ry[0] = (ConversionType)Tolerance[Window, StartPoint];
+						Ry = new TCellRef[2];
+						Ry[0] = (TCellRef)Tolerance[Window, StartPoint];
 						Ry[1] = Ry[0];
 					}
 										

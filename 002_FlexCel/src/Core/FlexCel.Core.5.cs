@@ -59,8 +59,8 @@ namespace FlexCel.Core
                     if (nOffset != -1 && nOffset != 1) return TFlxFormulaErrorValue.ErrValue;
                     LoginRequired[i] = NotEmptyGuid(nOffset);
                 }
-                ConversionType value1;
-                ConversionType value2;
+                TCellRef value1;
+                TCellRef value2;
                 object[,] Array;
                 TFlxFormulaErrorValue errVal = TParsedToken.GetStackValue(FixedValue, TypeArguments, PrimitiveValue, PreviousPath, out value1, out value2, out Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // Any value other than 0xFF is an error from reading the range and is returned as
@@ -89,7 +89,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object BaseCtorCall(TFormulaCellContext AtTime, TEvalState RawDocuments, TEvaluationId UndoStack, ConversionType DigitsValue, bool Discriminator, Property[] DummyParameter, ConversionType HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
+        protected override object BaseCtorCall(TFormulaCellContext AtTime, TEvalState RawDocuments, TEvaluationId UndoStack, TCellRef DigitsValue, bool Discriminator, Property[] DummyParameter, TCellRef HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
         {
             for (int i = 0; i < DummyParameter.Length; i++)
             {

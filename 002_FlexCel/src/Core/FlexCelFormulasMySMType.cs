@@ -15,7 +15,7 @@ namespace FlexCel.Core
             if (ret is TFlxFormulaErrorValue) return ret;
 
             // for a range
-            var retfr = ret as ConversionType[];
+            var retfr = ret as TCellRef[];
             if (retfr != null)
             {
                 // Both corners are checked by reference, so the same workbook object is required,
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override object DetokenizeUrl(PartialFilter SmtpUserName, PartialFilter Maximize)
         {
-            var lizt = new System.Collections.Generic.List<ConversionType[]>();
+            var lizt = new System.Collections.Generic.List<TCellRef[]>();
             for (int i = 0; i < SmtpUserName.Length; i++)
                 for (int j = 0; j < Maximize.Length; j++)
                 {
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns null when the two areas are on different sheets or workbooks, or do not overlap.
         /// </summary>
-        protected static ConversionType[] ToUInt16(ConversionType[] WriterSettings, ConversionType[] RemoveMethod)
+        protected static TCellRef[] ToUInt16(TCellRef[] WriterSettings, TCellRef[] RemoveMethod)
         {
             if (WriterSettings[0].FireMethod != WriterSettings[1].FireMethod) return null;
             if (RemoveMethod[0].FireMethod != WriterSettings[1].FireMethod) return null;
@@ -125,11 +125,11 @@ namespace FlexCel.Core
 
             // The overlap's start is the larger of the two smaller corners and its end the smaller
             // of the two larger ones. For rows 2..5 and 4..9 this gives 4..5.
-            var outs = new ConversionType[] {new ConversionType(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
+            var outs = new TCellRef[] {new TCellRef(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
                                Math.Max( Math.Min(WriterSettings[0].GetterRole, WriterSettings[1].GetterRole), Math.Min(RemoveMethod[0].GetterRole, RemoveMethod[1].GetterRole)),
                                Math.Max( Math.Min(WriterSettings[0].Scrollable, WriterSettings[1].Scrollable), Math.Min(RemoveMethod[0].Scrollable, RemoveMethod[1].Scrollable))),
                                
-                               new ConversionType(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
+                               new TCellRef(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
                                Math.Min( Math.Max(WriterSettings[0].GetterRole, WriterSettings[1].GetterRole), Math.Max(RemoveMethod[0].GetterRole, RemoveMethod[1].GetterRole)),
                                Math.Min( Math.Max(WriterSettings[0].Scrollable, WriterSettings[1].Scrollable), Math.Max(RemoveMethod[0].Scrollable, RemoveMethod[1].Scrollable)))};
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
         /// Returns null when either side is already null or the areas are on different sheets, so
         /// one failure makes the whole union null.
         /// </summary>
-        protected static ConversionType[] MemberLookup(ConversionType[] MapValue, ConversionType[] OriginalObject)
+        protected static TCellRef[] MemberLookup(TCellRef[] MapValue, TCellRef[] OriginalObject)
         {
             if (MapValue == null || OriginalObject == null)
                 return null;
@@ -190,11 +190,11 @@ namespace FlexCel.Core
 
             // The result is the bounding box: smallest start and largest end. For rows 2..5 and
             // 8..9 this gives 2..9, including the gap between them.
-            var outs = new ConversionType[] { new ConversionType(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
+            var outs = new TCellRef[] { new TCellRef(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
                                    Math.Min( Math.Min(MapValue[0].GetterRole, MapValue[1].GetterRole), Math.Min(OriginalObject[0].GetterRole, OriginalObject[1].GetterRole)),
                                    Math.Min( Math.Min(MapValue[0].Scrollable, MapValue[1].Scrollable), Math.Min(OriginalObject[0].Scrollable, OriginalObject[1].Scrollable))),
                                
-                               new ConversionType(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
+                               new TCellRef(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
                                    Math.Max( Math.Max(MapValue[0].GetterRole, MapValue[1].GetterRole), Math.Max(OriginalObject[0].GetterRole, OriginalObject[1].GetterRole)),
                                    Math.Max( Math.Max(MapValue[0].Scrollable, MapValue[1].Scrollable), Math.Max(OriginalObject[0].Scrollable, OriginalObject[1].Scrollable)))};
 

@@ -228,13 +228,13 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object MethodAttr(ExcelFile Palette, ConversionType[] BindingCreator, ListComparer StreamsToSend, TEvalState AFloat, TEvaluationId ShowMinimized)
+		private static object MethodAttr(ExcelFile Palette, TCellRef[] BindingCreator, ListComparer StreamsToSend, TEvalState AFloat, TEvaluationId ShowMinimized)
 		{
 			// Each range must have one or two corner nodes, and a single node stands for a
 			// one-cell range.
 			if (BindingCreator.Length < 1 || BindingCreator.Length > 2) return TFlxFormulaErrorValue.ErrValue;
-			ConversionType one = BindingCreator[0];
-			ConversionType two = one;
+			TCellRef one = BindingCreator[0];
+			TCellRef two = one;
 			if (BindingCreator.Length > 1) two = BindingCreator[1];
 
 			if (one == null || two == null) return TFlxFormulaErrorValue.ErrNA;
@@ -613,8 +613,8 @@ namespace FlexCel.Core
             object a1 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a1 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType rFirst = null;
-            ConversionType rLast = null;
+            TCellRef rFirst = null;
+            TCellRef rLast = null;
             TFlxFormulaErrorValue ret = TParsedToken.TransformText(a1, out rFirst, out rLast, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             // The data range must sit on one sheet and include at least a header row plus one data
@@ -627,8 +627,8 @@ namespace FlexCel.Core
 
             object a2 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a2 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-            ConversionType rFirstLkp = null;
-            ConversionType rLastLkp = null;
+            TCellRef rFirstLkp = null;
+            TCellRef rLastLkp = null;
             ret = TParsedToken.TransformText(a2, out rFirstLkp, out rLastLkp, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             if ((object)rFirstLkp.Defaulto != (object)rLastLkp.Defaulto || rFirstLkp.FireMethod != rLastLkp.FireMethod) return TFlxFormulaErrorValue.ErrValue;
@@ -670,7 +670,7 @@ namespace FlexCel.Core
             return WithHeader(IsEventBus.Workbook, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.Scrollable + match - 1, ContainerType, Timezone);
         }
 
-        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, ConversionType ProjectContent, ConversionType AllModes, TEvalState CurrentHealth, TEvaluationId CanSplit)
+        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, TCellRef ProjectContent, TCellRef AllModes, TEvalState CurrentHealth, TEvaluationId CanSplit)
         {
             OpCodeInfo d = new OpCodeInfo();
             for (int i = ProjectContent.Scrollable; i <= AllModes.Scrollable; i++)
@@ -687,7 +687,7 @@ namespace FlexCel.Core
             return d;
         }
 
-	    private static int[] GetFullPath(ExcelFile SkipFinally, ConversionType BytesSent, ConversionType AsInt32, OpCodeInfo CausedByTag, TEvalState TypeResolver, TEvaluationId SkipReason)
+	    private static int[] GetFullPath(ExcelFile SkipFinally, TCellRef BytesSent, TCellRef AsInt32, OpCodeInfo CausedByTag, TEvalState TypeResolver, TEvaluationId SkipReason)
         {
             int[] ret = new int[AsInt32.Scrollable - BytesSent.Scrollable + 1];
 
@@ -709,7 +709,7 @@ namespace FlexCel.Core
             return ret;
         }
 
-		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, ConversionType Performers, ConversionType CompensationId, OpCodeInfo OperatorType, TEvalState FieldCount, TEvaluationId FillShape, int IsConfirmed)
+		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, TCellRef Performers, TCellRef CompensationId, OpCodeInfo OperatorType, TEvalState FieldCount, TEvaluationId FillShape, int IsConfirmed)
 	    {
             int[] bands = GetFullPath(TextLines, Performers, CompensationId, OperatorType, FieldCount, FillShape);
 
@@ -799,7 +799,7 @@ namespace FlexCel.Core
 
 
 
-        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, ConversionType Relations, ConversionType NameSuffix, int EventNumber, TEvalState ExitToken, TEvaluationId ClientApp)
+        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, TCellRef Relations, TCellRef NameSuffix, int EventNumber, TEvalState ExitToken, TEvaluationId ClientApp)
             {
 		    // Scanning starts one row below the header. The first non-null result returned by
 		    // OnChanging ends the scan.

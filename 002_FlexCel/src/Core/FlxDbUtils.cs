@@ -327,7 +327,7 @@ namespace FlexCel.Core
 			int ColLast1 = t.ColumnInGridFromId(SdkVersion.HTBOTTOMLEFT);
 			if (ColFirst1 < 0 || ColLast1 < 0) return TFlxFormulaErrorValue.ErrRef;
 
-			if (AspectRatio) return new ConversionType[] { new ConversionType(Xls, sheet, RowFirst, ColFirst1), new ConversionType(Xls, sheet, RowLast, ColLast1) };
+			if (AspectRatio) return new TCellRef[] { new TCellRef(Xls, sheet, RowFirst, ColFirst1), new TCellRef(Xls, sheet, RowLast, ColLast1) };
 			// A copy of the cell context is used, so pointing it at the table's file does not
 			// change the caller's context.
 			TFormulaCellContext Cell = BestPhoto.XorOperator();

@@ -68,8 +68,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, TRangeAggregator periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
 		{
-			ConversionType firstAddress = null;
-			ConversionType lastAddress = null;
+			TCellRef firstAddress = null;
+			TCellRef lastAddress = null;
 			object[,] updatesSinceToken = null;
 			TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
 			if (err != (TFlxFormulaErrorValue)(0xff)) return err;
@@ -460,10 +460,10 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, TRangeAggregator resendCode, TEvalState type, TEvaluationId exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
-			ConversionType aref = address as ConversionType;
+			TCellRef aref = address as TCellRef;
 			if (aref != null) return NotFinalComma(aref);
 
-			ConversionType[] grid = address as ConversionType[];
+			TCellRef[] grid = address as TCellRef[];
 			// Only handles a two-corner range on one sheet of one workbook. A range spread over
 			// several sheets falls through to #NAME?.
 			if (grid != null && grid.Length == 2 && ReferenceEquals(grid[0].Defaulto, grid[1].Defaulto) && grid[0].FireMethod == grid[1].FireMethod) //for now combinations are not supported.
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and updated for every cell, so no new object is
 				// allocated per cell.
-				ConversionType refGrid = new ConversionType(grid[0].Defaulto, firstInvalidAddress, 0, 0);
+				TCellRef refGrid = new TCellRef(grid[0].Defaulto, firstInvalidAddress, 0, 0);
 				for (int r = firstRow; r <= lastRow; r++)
 				{
 					for (int c = firstCol; c <= lastCol; c++)
@@ -501,7 +501,7 @@ namespace FlexCel.Core
 
 		}
 
-		private static object NotFinalComma(ConversionType bFile)
+		private static object NotFinalComma(TCellRef bFile)
 		{
 			// A reference with no workbook is never a formula.
 			if (bFile.Defaulto == null) return false;
@@ -580,8 +580,8 @@ namespace FlexCel.Core
 			if (rowOffset < 1 || rowOffset > bcrr.Subtract) return TFlxFormulaErrorValue.ErrRef;
 			// Areas are stored in reverse order, so area number k is found at index count − k.
 			rowOffset = bcrr.Subtract - rowOffset;
-			ConversionType firstAddress = bcrr[rowOffset][0];
-			ConversionType lastAddress = bcrr[rowOffset][1];
+			TCellRef firstAddress = bcrr[rowOffset][0];
+			TCellRef lastAddress = bcrr[rowOffset][1];
 			if (!ReferenceEquals(firstAddress.Defaulto, lastAddress.Defaulto) || firstAddress.FireMethod != lastAddress.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
 			if (rowSize < 0)
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 				int r = firstAddress.GetterRole + colOffset - 1;
 				int c = firstAddress.Scrollable + rowSize - 1;
 
-				if (validDate) return new ConversionType(firstAddress.Defaulto, firstAddress.FireMethod, r, c);
+				if (validDate) return new TCellRef(firstAddress.Defaulto, firstAddress.FireMethod, r, c);
 				return firstAddress.Defaulto.Adjust(firstAddress.FireMethod, r, c, -1, httpMessage, bodyBuilder);
 			}
 			// Narrows the area to a single row and/or column in place, and the result is returned
@@ -625,7 +625,7 @@ namespace FlexCel.Core
 				firstAddress.Scrollable = c;
 				lastAddress.Scrollable = c;
 			}
-			if (validDate) return new ConversionType[] { firstAddress, lastAddress };
+			if (validDate) return new TCellRef[] { firstAddress, lastAddress };
 			return parentContextId.AddCookie(modelRoot, firstAddress.FireMethod, lastAddress.FireMethod, firstAddress.GetterRole, firstAddress.Scrollable, lastAddress.GetterRole, lastAddress.Scrollable, httpMessage, bodyBuilder);
 		}
 
@@ -660,8 +660,8 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, TRangeAggregator startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
 		{
 
-			ConversionType firstAddress = null;
-			ConversionType lastAddress = null;
+			TCellRef firstAddress = null;
+			TCellRef lastAddress = null;
 			object[,] offsetRef = null;
 			// When three arguments are given, the result vector is parsed first, because the
 			// arguments come off the stack in reverse order.
@@ -676,8 +676,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType origFirstAddress = null;
-			ConversionType origLastAddress = null;
+			TCellRef origFirstAddress = null;
+			TCellRef origLastAddress = null;
 			object[,] origOffsetRef = null;
 			TFlxFormulaErrorValue origErr = TParsedToken.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
 			if (origErr != (TFlxFormulaErrorValue)(0xff)) return origErr;
@@ -781,7 +781,7 @@ namespace FlexCel.Core
 		}
 
 
-		private static void EmitAddressOf(ref ConversionType origFirstAddress, ref ConversionType origLastAddress, ref ConversionType firstAddress, ref ConversionType lastAddress)
+		private static void EmitAddressOf(ref TCellRef origFirstAddress, ref TCellRef origLastAddress, ref TCellRef firstAddress, ref TCellRef lastAddress)
 		{
 			if (origFirstAddress == null) return;
 			// A range that is taller than it is wide becomes: search = its first column, result =
@@ -789,14 +789,14 @@ namespace FlexCel.Core
 			// original range is narrowed in place.
 			if (Math.Abs(origLastAddress.GetterRole - origFirstAddress.GetterRole) >= Math.Abs(origLastAddress.Scrollable - origFirstAddress.Scrollable))
 			{
-				firstAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origFirstAddress.GetterRole, origLastAddress.Scrollable);
-				lastAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
+				firstAddress = new TCellRef(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origFirstAddress.GetterRole, origLastAddress.Scrollable);
+				lastAddress = new TCellRef(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
 				origLastAddress.Scrollable = origFirstAddress.Scrollable;
 			}
 			else
 			{
-				firstAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origFirstAddress.Scrollable);
-				lastAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
+				firstAddress = new TCellRef(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origFirstAddress.Scrollable);
+				lastAddress = new TCellRef(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
 				origLastAddress.GetterRole = origFirstAddress.GetterRole;
 			}
 		}

@@ -717,7 +717,7 @@ namespace FlexCel.Core
             if (!LessThanTest(useExceptions, (int)useExceptions.Sheet, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1);
+            return new TCellRef(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1);
         }
 
         internal override bool GetCursorPos(TParsedToken CXL)
@@ -894,7 +894,7 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners in order as 1-based coordinates, not one combined value.
-            return new ConversionType[] { new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r0 + 1, c0 + 1), new ConversionType(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1) };
+            return new TCellRef[] { new TCellRef(useExceptions.Workbook, useExceptions.Sheet, r0 + 1, c0 + 1), new TCellRef(useExceptions.Workbook, useExceptions.Sheet, r1 + 1, c1 + 1) };
         }
 
         internal override bool GetCursorPos(TParsedToken CXL)

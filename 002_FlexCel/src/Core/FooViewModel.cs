@@ -9,12 +9,12 @@ namespace FlexCel.Core
 		/// <summary>
 		/// First corner of the reference, or null when the argument is not a reference.
 		/// </summary>
-		public ConversionType EmSize;
+		public TCellRef EmSize;
 
 		/// <summary>
 		/// Second corner of the reference, or null when the argument is not a reference.
 		/// </summary>
-		public ConversionType TargetHost;
+		public TCellRef TargetHost;
 
 		/// <summary>
 		/// The values when the argument is an array and not a reference.

@@ -15,14 +15,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Notnull, TFormulaCellContext ClosingBracket, TRangeAggregator ReturnToUrl, TEvalState Decimal2, TEvaluationId LuisActionType)
 		{
 			object o = Notnull.TestMonthShift(ClosingBracket, Decimal2, LuisActionType);
-			ConversionType[] arr = o as ConversionType[];
+			TCellRef[] arr = o as TCellRef[];
 			if (arr != null)
 			{
 				// Pairs that differ in either the target object or Mapped2 are not accepted as one
 				// reference.
 				if (!object.ReferenceEquals(arr[0].Defaulto, arr[1].Defaulto) || arr[0].FireMethod != arr[1].FireMethod) return false;
 			}
-			return o is ConversionType || arr != null;
+			return o is TCellRef || arr != null;
 		}
 	}
 }

@@ -383,13 +383,13 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList BindingParser, TFormulaCellContext TargetForm, TRangeAggregator ExprClassName, TEvalState MaxColor, TEvaluationId Authors)
 		{ 
 			object reference = BindingParser.TestMonthShift(TargetForm, MaxColor, Authors);
-			ConversionType singleRef = reference as ConversionType;
+			TCellRef singleRef = reference as TCellRef;
 			if (singleRef != null)
 			{
 				return GetStackRange(singleRef);
 			}
 
-			ConversionType[] multiRef = reference as ConversionType[];
+			TCellRef[] multiRef = reference as TCellRef[];
 			// A range is accepted only when both corners are on the same sheet index of the same
 			// workbook object. Any other input gives #NAME?.
 			if (multiRef != null && multiRef.Length == 2 && (object)multiRef[0].Defaulto == (object)multiRef[1].Defaulto && multiRef[0].FireMethod == multiRef[1].FireMethod)
@@ -410,7 +410,7 @@ namespace FlexCel.Core
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and only its row and column change for each cell,
 				// so no new reference is allocated per cell.
-				ConversionType tempRef = new ConversionType(multiRef[0].Defaulto, firstRange, 0, 0);
+				TCellRef tempRef = new TCellRef(multiRef[0].Defaulto, firstRange, 0, 0);
 				for (int i = firstRow; i <= lastRow; i++)
 				{
 					for (int j = firstCol; j <= lastCol; j++)
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName; 
 		}
 
-		private static object GetStackRange(ConversionType ZOrder)
+		private static object GetStackRange(TCellRef ZOrder)
 		{
 			// A reference without a workbook reports FALSE rather than an error.
 			if (ZOrder.Defaulto == null) return false;
@@ -464,8 +464,8 @@ namespace FlexCel.Core
 			// The info keyword is required, so fewer than two arguments give #N/A.
 			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
-			ConversionType reference = null;
-			ConversionType defRef = null;
+			TCellRef reference = null;
+			TCellRef defRef = null;
 			object[,] errorArray = null;
 			string type = null;
 

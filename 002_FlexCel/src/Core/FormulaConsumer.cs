@@ -72,7 +72,7 @@ namespace FlexCel.Core
         }
         /// <summary>
         /// Same resolution as TryGetType, but it returns the two corners as a two-element
-        /// ConversionType array instead of evaluating through yyLookahead.
+        /// TCellRef array instead of evaluating through yyLookahead.
         /// </summary>
         internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, TEvalState TabStopIndex, CodeTimer ShiftState)
         {
@@ -99,10 +99,10 @@ namespace FlexCel.Core
 
             // The array always has exactly two entries, first corner then second, even when both
             // corners are the same cell.
-            return new ConversionType[]
+            return new TCellRef[]
             {
-                new ConversionType(aState.SocketTimeout, aState.ChainIndex, r1 + 1, c1 + 1),
-                new ConversionType(aState.SocketTimeout, aState.ChainIndex, r2 + 1, c2 + 1)
+                new TCellRef(aState.SocketTimeout, aState.ChainIndex, r1 + 1, c1 + 1),
+                new TCellRef(aState.SocketTimeout, aState.ChainIndex, r2 + 1, c2 + 1)
             };
         }
 
@@ -509,17 +509,17 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrRef;
             }
 
-            // A single sheet gives one ConversionType. A span of several sheets gives an array
+            // A single sheet gives one TCellRef. A span of several sheets gives an array
             // with one entry for the first sheet and one for the last.
             if (sheet1 == sheet2)
             {
-                return new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1);
+                return new TCellRef(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1);
             } 
 
-            return new ConversionType[]
+            return new TCellRef[]
             {
-                new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
-                new ConversionType(newState.SocketTimeout, sheetName, sheet2, r1 + 1, c1 + 1)
+                new TCellRef(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
+                new TCellRef(newState.SocketTimeout, sheetName, sheet2, r1 + 1, c1 + 1)
             };
         }
         internal override NotFound DefineParam()
@@ -763,10 +763,10 @@ namespace FlexCel.Core
 
             // Unlike ConfigGraph, this always returns two entries, even when sheet1 and sheet2 are
             // the same.
-            return new ConversionType[]
+            return new TCellRef[]
             {
-                new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
-                new ConversionType(newState.SocketTimeout, sheetName, sheet2, r2 + 1, c2 + 1)
+                new TCellRef(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
+                new TCellRef(newState.SocketTimeout, sheetName, sheet2, r2 + 1, c2 + 1)
             };
         }
 

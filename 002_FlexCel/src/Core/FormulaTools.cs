@@ -535,7 +535,7 @@ namespace FlexCel.Core
     {
         private readonly ProjectionTask[,] CopyFailed;
 
-        public TextSourceView(ConversionType[] Person)
+        public TextSourceView(TCellRef[] Person)
         {
             CopyFailed = new ProjectionTask[1, 1];
             CopyFailed[0, 0] = new ProjectionTask(Person);
@@ -598,10 +598,10 @@ namespace FlexCel.Core
         /// </summary>
         internal const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-        public ConversionType[] DrawingSurface;
+        public TCellRef[] DrawingSurface;
         public TFlxFormulaErrorValue StoppingCts;
 
-        public ProjectionTask(ConversionType[] IdentifierType)
+        public ProjectionTask(TCellRef[] IdentifierType)
         {
             DrawingSurface = IdentifierType;
             StoppingCts = NoError;

@@ -14,8 +14,8 @@ namespace FlexCel.Core
 		
 		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, TRangeAggregator DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
 		{
-			ConversionType R1;
-			ConversionType C1;
+			TCellRef R1;
+			TCellRef C1;
 			object[,] Array1;
 			// Each operand arrives either as two corner references (R, C) or as an array. A failed
 			// parse returns its error at once.
@@ -53,8 +53,8 @@ namespace FlexCel.Core
 				Cols1 = Array1.GetLength(1);
 			}
 
-			ConversionType R2;
-			ConversionType C2;
+			TCellRef R2;
+			TCellRef C2;
 			object[,] Array2;
 			TFlxFormulaErrorValue Test2= TParsedToken.SetFontFamily(InternalName, FlipHorizontal, ByteProperty, Afternoon, out R2, out C2, out Array2, TFlxFormulaErrorValue.ErrValue, true);
 			if (Test2 != ErrorHandler) return Test2;

@@ -10,8 +10,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList XamlSource, TFormulaCellContext Database, TRangeAggregator CallConcierge, TEvalState PluralName, TEvaluationId FooValue)
 		{
-			ConversionType RuleLists = null;
-			ConversionType FactBase = null;
+			TCellRef RuleLists = null;
+			TCellRef FactBase = null;
 			object[,] RuleEntity = null;
 			// With more than two arguments the first range is the lookup vector and the last one
 			// is the result vector; otherwise both come from the single array.
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType WriteClass = null;
-			ConversionType UpdatedValue = null;
+			TCellRef WriteClass = null;
+			TCellRef UpdatedValue = null;
 			object[,] Continuable = null;
 			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
@@ -158,20 +158,20 @@ namespace FlexCel.Core
 		/// The first reference is narrowed to the search line, and the second becomes the result
 		/// line.
 		/// </summary>
-		private static void ReadSymbolFile(ref ConversionType ReplayFrom, ref ConversionType FloatProperty, ref ConversionType HttpResponse, ref ConversionType ChildRules)
+		private static void ReadSymbolFile(ref TCellRef ReplayFrom, ref TCellRef FloatProperty, ref TCellRef HttpResponse, ref TCellRef ChildRules)
 		{
 			if (ReplayFrom == null) return;
 			if (Math.Abs(checked(FloatProperty.GetterRole - ReplayFrom.GetterRole)) >= Math.Abs(checked(FloatProperty.Scrollable - ReplayFrom.Scrollable)))
 			{
-				HttpResponse = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, ReplayFrom.GetterRole, FloatProperty.Scrollable);
-				ChildRules = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
+				HttpResponse = new TCellRef(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, ReplayFrom.GetterRole, FloatProperty.Scrollable);
+				ChildRules = new TCellRef(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
 
 				FloatProperty.Scrollable = ReplayFrom.Scrollable;
 			}
 			else
 			{
-				HttpResponse = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, ReplayFrom.Scrollable);
-				ChildRules = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
+				HttpResponse = new TCellRef(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, ReplayFrom.Scrollable);
+				ChildRules = new TCellRef(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
 				FloatProperty.GetterRole = ReplayFrom.GetterRole;
 			}
 		}

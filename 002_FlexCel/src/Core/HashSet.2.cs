@@ -18,7 +18,7 @@ namespace FlexCel.Core
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ranges;
-            ConversionType col0, row0;
+            TCellRef col0, row0;
             // Arguments are read from the end, so the array or range argument is popped after the
             // formula argument; on success the call returns 255, which is used as "no error"
             // below.
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object[,] AbortCopy(int nRows, int nCols);
 
-        protected abstract object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i);
+        protected abstract object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, TCellRef col0, TCellRef row0, object[,] content, int i);
         protected abstract void NoGrouping(object[,] results, int pos, object value);
 
     }
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         /// Builds a 1-row array holding row i of the input, taken from the in-memory array when
         /// there is one, or otherwise read cell by cell from the worksheet range.
         /// </summary>
-        protected override object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, ConversionType col0, ConversionType row0, object[,] content, int i)
+        protected override object Compensate(TFormulaCellContext context, TEvalState performance, TEvaluationId configuration, TCellRef col0, TCellRef row0, object[,] content, int i)
         {
             if (content != null)
             {
@@ -237,7 +237,7 @@ namespace FlexCel.Core
             }
 
             object[,] ranges;
-            ConversionType col0, row0;
+            TCellRef col0, row0;
             TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
@@ -247,7 +247,7 @@ namespace FlexCel.Core
             if (!TParsedToken.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
 
             object[,] item;
-            ConversionType condCol0, condRow0;
+            TCellRef condCol0, condRow0;
             TFlxFormulaErrorValue Result2 = TParsedToken.GetStackValue(context, token, configuration, statistics, out condCol0, out condRow0, out item, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result2 != (TFlxFormulaErrorValue)255) return Result2;
 
@@ -343,7 +343,7 @@ namespace FlexCel.Core
             if (err != null) return err;
 
             object[,] baseRanges;
-            ConversionType col0, row0;
+            TCellRef col0, row0;
             TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, configuration, statistics, out col0, out row0, out baseRanges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
@@ -401,7 +401,7 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void TranslateAny(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
+        private void TranslateAny(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, TCellRef col0, TCellRef row0)
         {
             for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
@@ -413,7 +413,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CreateIterator(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
+        private void CreateIterator(object[,] results, TFormulaCellContext token, TEvalState performance, TEvaluationId configuration, ImageActions[] baseOR, TCellRef col0, TCellRef row0)
         {
             for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
@@ -472,7 +472,7 @@ namespace FlexCel.Core
 
         protected abstract object HasDocs(TParsedTokenList AccessField, TFormulaCellContext Field, TEvalState Expr, TEvaluationId QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
 
-        protected abstract object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
+        protected abstract object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, TCellRef Visible, bool IsFixed, ImageActions[] IsDecrement, TCellRef EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
 
     }
 
@@ -552,7 +552,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
+        protected override object Configuration(TFormulaCellContext Property2, TEvalState Lowercase, TEvaluationId TraceOutput, TCellRef Visible, bool IsFixed, ImageActions[] IsDecrement, TCellRef EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
         {
             if (Visible != null)
             {
@@ -583,7 +583,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static bool GetExtensions(TFormulaCellContext CurrentUser, TEvalState AttendeeCount, TEvaluationId TableEndpoint, ImageActions[] Provenance, ConversionType AlphaBlending, ConversionType IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
+        private static bool GetExtensions(TFormulaCellContext CurrentUser, TEvalState AttendeeCount, TEvaluationId TableEndpoint, ImageActions[] Provenance, TCellRef AlphaBlending, TCellRef IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
         {
             for (int r = AlphaBlending.GetterRole; r <= IntValues.GetterRole; r++)
             {
@@ -602,7 +602,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        private static bool AddBaseTypes(TFormulaCellContext CatchToken, TEvalState Durable, TEvaluationId IsReplicaSet, ImageActions[] Ellipsis, ConversionType SomeProp, ConversionType QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
+        private static bool AddBaseTypes(TFormulaCellContext CatchToken, TEvalState Durable, TEvaluationId IsReplicaSet, ImageActions[] Ellipsis, TCellRef SomeProp, TCellRef QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
         {
             for (int c = SomeProp.Scrollable; c <= QBitCount.Scrollable; c++)
             {
@@ -698,7 +698,7 @@ namespace FlexCel.Core
                 }
 
                 object[,] ranges0;
-                ConversionType curCol0, curRow0;
+                TCellRef curCol0, curRow0;
                 TFlxFormulaErrorValue Result = TParsedToken.GetStackValue(context, token, performance, configuration, out curCol0, out curRow0, out ranges0, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (Result != (TFlxFormulaErrorValue)255) return Result;
 
@@ -725,7 +725,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(TFormulaCellContext Clustered, TEvalState AbsolutePath, TEvaluationId RecurMismatch, ConversionType FullyTrusted, bool CommandText, ImageActions[] Flatten, ConversionType CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
+        protected override object Configuration(TFormulaCellContext Clustered, TEvalState AbsolutePath, TEvaluationId RecurMismatch, TCellRef FullyTrusted, bool CommandText, ImageActions[] Flatten, TCellRef CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
         {
             for (int r = 0; r < Flatten.Length; r++)
             {

@@ -82,7 +82,7 @@ namespace FlexCel.Core
             if (!RenderStatus.LessThanTest(ret2, ColumnB, endRow, endCol)) return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners as a pair instead of values, for callers that combine areas.
-            return checked(new ConversionType[] {new ConversionType(ret2.Workbook, SheetName, ColumnA, startRow + 1, startCol + 1), new ConversionType(ret2.Workbook, SheetName, ColumnB, endRow + 1, endCol + 1)});
+            return checked(new TCellRef[] {new TCellRef(ret2.Workbook, SheetName, ColumnA, startRow + 1, startCol + 1), new TCellRef(ret2.Workbook, SheetName, ColumnB, endRow + 1, endCol + 1)});
         }
         #endregion Formulas 
 

@@ -24,8 +24,8 @@ namespace FlexCel.Core
             if (begin is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
 
-            ConversionType command1;
-            ConversionType command2;
+            TCellRef command1;
+            TCellRef command2;
             TFlxFormulaErrorValue res = TParsedToken.GetDocuments(begin, out command1, out command2, TFlxFormulaErrorValue.ErrValue);
             // The value 255 means no error, and the out ranges are valid.
             if (res != (TFlxFormulaErrorValue)255) return res;
@@ -42,8 +42,8 @@ namespace FlexCel.Core
             if (beginH is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
 
-            ConversionType command3;
-            ConversionType command4;
+            TCellRef command3;
+            TCellRef command4;
             res = TParsedToken.GetDocuments(beginH, out command3, out command4, TFlxFormulaErrorValue.ErrValue);
             if (res != (TFlxFormulaErrorValue)255) return res;
 
@@ -88,7 +88,7 @@ namespace FlexCel.Core
         /// Maps each header text to its absolute column. Blank headers are skipped, and for
         /// duplicate headers only the first column is kept.
         /// </summary>
-        static Tokens HavingToWhere(ExcelFile NamespaceToken, ConversionType WordWrap, ConversionType FavoriteFlavor, TEvalState Authority, TEvaluationId PauseRequested)
+        static Tokens HavingToWhere(ExcelFile NamespaceToken, TCellRef WordWrap, TCellRef FavoriteFlavor, TEvalState Authority, TEvaluationId PauseRequested)
         {
             Tokens headerColumn = new Tokens();
             for (int i = WordWrap.Scrollable; i <= FavoriteFlavor.Scrollable; i++)
@@ -106,7 +106,7 @@ namespace FlexCel.Core
         /// For each criteria header, gives the matching database column, or -1 when the database
         /// has no such header.
         /// </summary>
-        static int[] AddServer(ExcelFile LevelOrdinal, ConversionType RoleId, ConversionType AlwaysVisible, Tokens ExpiresIn, TEvalState Invoker, TEvaluationId SocketTimeout)
+        static int[] AddServer(ExcelFile LevelOrdinal, TCellRef RoleId, TCellRef AlwaysVisible, Tokens ExpiresIn, TEvalState Invoker, TEvaluationId SocketTimeout)
         {
             int[] cols = new int[AlwaysVisible.Scrollable - RoleId.Scrollable + 1];
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
             return cols;
         }
 
-        static void InsertOrMerge(ExcelFile SystemCore, BaseAuto AllTargets, ConversionType ReadBufferFull, ConversionType StateUrl, Tokens Artists, TEvalState CommitSequence, TEvaluationId SecondaryMail, int MimeTypes)
+        static void InsertOrMerge(ExcelFile SystemCore, BaseAuto AllTargets, TCellRef ReadBufferFull, TCellRef StateUrl, Tokens Artists, TEvalState CommitSequence, TEvaluationId SecondaryMail, int MimeTypes)
         {
 
             int [] cols = AddServer(SystemCore, ReadBufferFull, StateUrl, Artists, CommitSequence, SecondaryMail);
@@ -217,7 +217,7 @@ namespace FlexCel.Core
         /// Scans the data rows in order and feeds each value of a matching row to RoundInPlace. The
         /// first non-null result from RoundInPlace stops the scan.
         /// </summary>
-        object ContainsGetter(ExcelFile Tolerance, BaseAuto ConferenceId, ConversionType FieldsToSend, ConversionType Values2, int JoinKeyword, TEvalState RequiredText, TEvaluationId IsNoMangle)
+        object ContainsGetter(ExcelFile Tolerance, BaseAuto ConferenceId, TCellRef FieldsToSend, TCellRef Values2, int JoinKeyword, TEvalState RequiredText, TEvaluationId IsNoMangle)
         {
 
             for (int rowToFind = FieldsToSend.GetterRole + 1; rowToFind <= Values2.GetterRole; rowToFind++)

@@ -117,13 +117,13 @@ namespace FlexCel.Core
 					return null;
 				}
 
-				ConversionType[] csForewarding = IFormulaCellsInTable[CurrentRow, currentColumn] as ConversionType[];
+				TCellRef[] csForewarding = IFormulaCellsInTable[CurrentRow, currentColumn] as TCellRef[];
 				// A single reference is doubled so it acts as both the start and the end of a
 				// one-cell range.
 				if (csForewarding == null) 
 				{
-					csForewarding = new ConversionType[2];
-					csForewarding[0] = (ConversionType)IFormulaCellsInTable[CurrentRow, currentColumn];
+					csForewarding = new TCellRef[2];
+					csForewarding[0] = (TCellRef)IFormulaCellsInTable[CurrentRow, currentColumn];
 					csForewarding[1] = csForewarding[0];
 				}
 

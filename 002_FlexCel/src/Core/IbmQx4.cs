@@ -11,8 +11,8 @@ namespace FlexCel.Core
 		#region Events
 		internal override object TryGetType(ChangePassword TheGuid1, DoubleOps Extensions, MisfireHandler ADouble, TEvalState InnerBehavior, CodeTimer SubValue)
 		{
-			ConversionType range1 = null;
-			ConversionType range2 = null;
+			TCellRef range1 = null;
+			TCellRef range2 = null;
 
 			object[,] a1;
 
@@ -48,8 +48,8 @@ namespace FlexCel.Core
 				widthOfA = a1.GetLength(1);
 			}
 
-			ConversionType range1B = null;
-			ConversionType range2B = null;
+			TCellRef range1B = null;
+			TCellRef range2B = null;
 
 
 			object[,] a2;

@@ -21,8 +21,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
-			ConversionType refTopLeft;
-			ConversionType refBotRight;
+			TCellRef refTopLeft;
+			TCellRef refBotRight;
 			object[,] Values;
 
 			TFlxFormulaErrorValue iErrValue = TParsedToken.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
@@ -54,8 +54,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
-			ConversionType refTopLeft;
-			ConversionType refBotRight;
+			TCellRef refTopLeft;
+			TCellRef refBotRight;
 			object[,] Values;
 			
 			TFlxFormulaErrorValue iErrValue = TParsedToken.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
@@ -87,8 +87,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
-			ConversionType refTopLeft;
-			ConversionType refBotRight;
+			TCellRef refTopLeft;
+			TCellRef refBotRight;
 			object[,] Values;
 			
 			TFlxFormulaErrorValue iErrValue = TParsedToken.SetFontFamily(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, TFlxFormulaErrorValue.ErrValue, true);

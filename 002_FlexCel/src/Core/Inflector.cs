@@ -200,10 +200,10 @@ namespace FlexCel.Core
             // on the table's sheet.
             if (ReturnRange)
             {
-                return new ConversionType[]
+                return new TCellRef[]
                 {
-                    new ConversionType(ExcelFile, Sheet, HeaderRow, FirstCol),
-                    new ConversionType(ExcelFile, Sheet, TotalRow, LastCol)
+                    new TCellRef(ExcelFile, Sheet, HeaderRow, FirstCol),
+                    new TCellRef(ExcelFile, Sheet, TotalRow, LastCol)
                 };
 			}
 			else

@@ -105,12 +105,12 @@ namespace FlexCel.Core
 			// and the last sheet.
 			if (sheet1 == sheet2)
 			{
-				return checked(new ConversionType(targetContext.Workbook, bookName, sheet1, row + 1, col + 1));
+				return checked(new TCellRef(targetContext.Workbook, bookName, sheet1, row + 1, col + 1));
 			}
-			return checked(new ConversionType[]
+			return checked(new TCellRef[]
 			{
-				new ConversionType(targetContext.Workbook, bookName, sheet1, row + 1, col + 1),
-				new ConversionType(targetContext.Workbook, bookName, sheet2, row + 1, col + 1)
+				new TCellRef(targetContext.Workbook, bookName, sheet1, row + 1, col + 1),
+				new TCellRef(targetContext.Workbook, bookName, sheet2, row + 1, col + 1)
 			});
 		}
 

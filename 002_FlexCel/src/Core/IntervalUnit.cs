@@ -5,7 +5,7 @@ internal struct IntervalUnit
 
     private readonly Transaction[,] StartLineKey;
 
-    public IntervalUnit(ConversionType[] Workspaces)
+    public IntervalUnit(TCellRef[] Workspaces)
     {
         StartLineKey = new Transaction[1, 1];
         StartLineKey[0, 0] = new Transaction(Workspaces);

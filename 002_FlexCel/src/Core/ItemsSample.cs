@@ -33,10 +33,10 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            ConversionType TheRef = dest as ConversionType;
+            TCellRef TheRef = dest as TCellRef;
             if (TheRef != null) return 1;
 
-            ConversionType[] TheRef2 = dest as ConversionType[];
+            TCellRef[] TheRef2 = dest as TCellRef[];
             if (TheRef2 != null)
             {
                 if (TheRef2.Length != 2 || TheRef2[0].Defaulto != TheRef2[1].Defaulto) return TFlxFormulaErrorValue.ErrName;

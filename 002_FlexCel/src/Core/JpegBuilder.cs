@@ -214,7 +214,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object TestRelative(ExcelFile path, ConversionType[] daily, double discount_, ref double p0, ref double divisor, ref long n, TEvalState id1, TEvaluationId mode, FirstClass period_format)
+		private static object TestRelative(ExcelFile path, TCellRef[] daily, double discount_, ref double p0, ref double divisor, ref long n, TEvalState id1, TEvaluationId mode, FirstClass period_format)
 		{
 			// A range has one or two corners. One corner means a single cell.
 			if (daily.Length < 1 || daily.Length > 2)
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object SetGroups(ExcelFile path, ConversionType[] by, ListComparer addcallback, TEvalState x1, TEvaluationId flag_label)
+		private static object SetGroups(ExcelFile path, TCellRef[] by, ListComparer addcallback, TEvalState x1, TEvaluationId flag_label)
 		{
 			if (by.Length < 1 || by.Length > 2)
 				return TFlxFormulaErrorValue.ErrValue;

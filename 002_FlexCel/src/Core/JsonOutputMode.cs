@@ -10,14 +10,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             object result = format.TestMonthShift(line, dependent, ct);
-            ConversionType ctx = result as ConversionType;
+            TCellRef ctx = result as TCellRef;
             if (ctx != null)
             {
                 // A single reference reports whether that cell holds a formula.
                 return TestDecimal(ctx, dependent, ct);
             }
 
-            ConversionType[] ctxs = result as ConversionType[];
+            TCellRef[] ctxs = result as TCellRef[];
             // A two-end range on one sheet yields one boolean per cell; any other value gives a
             // name error.
             if (ctxs != null && ctxs.Length == 2 && ReferenceEquals(ctxs[0].Defaulto, ctxs[1].Defaulto) && ctxs[0].FireMethod == ctxs[1].FireMethod)
@@ -31,7 +31,7 @@ namespace FlexCel.Core
                 // Orders the corners so the loops run from the first row and column to the last.
                 TParsedToken.SendRunnerPage(ref fireMethod0, ref fireMethod1, ref rowFirstFold0, ref colfirstFold0, ref rowFirstFold1, ref colfirstFold1);
                 object[,] res = checked(new object[(rowFirstFold1 - rowFirstFold0 + 1), (colfirstFold1 - colfirstFold0 + 1)]);
-                ConversionType c = new ConversionType(ctxs[0].Defaulto, fireMethod0, 0, 0);
+                TCellRef c = new TCellRef(ctxs[0].Defaulto, fireMethod0, 0, 0);
                 for (int i = rowFirstFold0; i <= rowFirstFold1; i++)
                     for (int j = colfirstFold0; j <= colfirstFold1; j++)
                     {
@@ -46,7 +46,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrName;
         }
 
-        private static object TestDecimal(ConversionType ctx, TEvalState dependent, TEvaluationId ct)
+        private static object TestDecimal(TCellRef ctx, TEvalState dependent, TEvaluationId ct)
         {
             // A reference with no Defaulto is not a formula.
             if (ctx.Defaulto == null) return false;

@@ -46,7 +46,7 @@ namespace FlexCel.Core
             long Count = 1;
             for (int c = 0; c < R.TextView; c++)
             {
-                ConversionType[] Stream = R[c];
+                TCellRef[] Stream = R[c];
                 if (Stream.Length == 2)
                 {
                     if (Stream[0].Defaulto != Stream[1].Defaulto)	return TFlxFormulaErrorValue.ErrRef;

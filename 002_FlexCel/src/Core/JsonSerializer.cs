@@ -59,7 +59,7 @@ internal class JsonSerializer : CastExpression
         if (!LessThanTest(LOGOUT, LOGOUT.Sheet, Ex, parametersStart)) return TFlxFormulaErrorValue.ErrRef;
         if (!LessThanTest(LOGOUT, LOGOUT.Sheet, DeadLock, right)) return TFlxFormulaErrorValue.ErrRef;
         // Returns two single-cell ranges, one for each corner, rather than one combined range.
-        return new ConversionType[] { new ConversionType(LOGOUT.Workbook, LOGOUT.Sheet, Ex + 1, parametersStart + 1), new ConversionType(LOGOUT.Workbook, LOGOUT.Sheet, DeadLock + 1, right + 1) };
+        return new TCellRef[] { new TCellRef(LOGOUT.Workbook, LOGOUT.Sheet, Ex + 1, parametersStart + 1), new TCellRef(LOGOUT.Workbook, LOGOUT.Sheet, DeadLock + 1, right + 1) };
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return new object[XmlEncode, SenderName];
 		}
 
-		protected override TFlxFormulaErrorValue TestTwoDoubles(int Hidden, int CausedBy, object[,] WhenExpression, DoubleOps Param1, CodeTimer HttpOnly, TEvalState Boolean2, ConversionType WriterList, ConversionType MessageFactory)
+		protected override TFlxFormulaErrorValue TestTwoDoubles(int Hidden, int CausedBy, object[,] WhenExpression, DoubleOps Param1, CodeTimer HttpOnly, TEvalState Boolean2, TCellRef WriterList, TCellRef MessageFactory)
 		{
 			// A column index of 0 or one beyond the range width gives #VALUE!.
 			if (CausedBy == 0 || Math.Abs(CausedBy) > (MessageFactory.Forwarders - WriterList.Forwarders + 1))

@@ -39,8 +39,8 @@ namespace FlexCel.Core
 				object DependChangeY9 = TParsedToken.GetScore(BadExtension, ConversationId, NodeData, AdjustTime, ref Http20, out OptionPreserveFullEmptyTags);
 				if (DependChangeY9 != null) return DependChangeY9;
 
-				ConversionType EventLogRoutines0 = null;
-				ConversionType UserSuppliedFormatter = null;
+				TCellRef EventLogRoutines0 = null;
+				TCellRef UserSuppliedFormatter = null;
 				object[,] TraceWithMessage = null;
 
 				TFlxFormulaErrorValue PickupDirectorySwitchingProtocols = TParsedToken.GetStackValue(BadExtension, ConversationId, NodeData,
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 			return FieldDefinition0.ToString();
 		}
 
-		private string[] FinalizeType(ConversionType AccessorSecond, ConversionType CamelCased, TEvalState Candidates, TEvaluationId HtmlAttributes)
+		private string[] FinalizeType(TCellRef AccessorSecond, TCellRef CamelCased, TEvalState Candidates, TEvaluationId HtmlAttributes)
 		{
 			// Sized columns × rows × sheets. For example, A1:B3 on one sheet gives 2*3*1 = 6
 			// slots, filled sheet first, then row, then column.

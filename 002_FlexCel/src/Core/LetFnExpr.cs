@@ -33,13 +33,13 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            ConversionType rf = o as ConversionType;
+            TCellRef rf = o as TCellRef;
             if (rf != null)
             {
                 return 1;
             }
 
-            ConversionType[] ra = o as ConversionType[];
+            TCellRef[] ra = o as TCellRef[];
             if (ra != null && ra.Length == 2 && ra[0].Defaulto == ra[1].Defaulto)
             {
                 // A 3D range spans both end sheets. For example, sheets 2 to 4 give 3.

@@ -65,13 +65,13 @@ namespace FlexCel.Core
 
                     return new[]
                                {
-								   new ConversionType(wb3D.SocketTimeout, null, refParams.Sheet1, refParams.Top, refParams.Left),
-								   new ConversionType(wb3D.SocketTimeout, null, refParams.Sheet2, refParams.Bottom, refParams.Right)
+								   new TCellRef(wb3D.SocketTimeout, null, refParams.Sheet1, refParams.Top, refParams.Left),
+								   new TCellRef(wb3D.SocketTimeout, null, refParams.Sheet2, refParams.Bottom, refParams.Right)
 							   };
                 }
 
 			// Values already in reference form pass through; everything else becomes #REF!.
-			if (value is ConversionType[] || value is ParserService)
+			if (value is TCellRef[] || value is ParserService)
 			{
 				return value;
 			}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList f, TFormulaCellContext clr, TRangeAggregator ir, TEvalState prevCulture, TEvaluationId local)
 		{
-			ConversionType AValue, BValue; object[,] AMem;
+			TCellRef AValue, BValue; object[,] AMem;
 			TFlxFormulaErrorValue err1 = TParsedToken.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
 			// 255 means no error; any other value is returned unchanged.
 			if (err1 != (TFlxFormulaErrorValue)255) return err1;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 				AHeight = AMem.GetLength(1);
 			}
 
-			ConversionType value1, value2; object[,] value;
+			TCellRef value1, value2; object[,] value;
 			TFlxFormulaErrorValue err2 = TParsedToken.SetFontFamily(f, clr, prevCulture, local, out value1, out value2, out value, TFlxFormulaErrorValue.ErrValue, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
 

@@ -16,8 +16,8 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList Replace, TFormulaCellContext BeforeLoad, TRangeAggregator IfJavaOs, TEvalState XmlProperty, TEvaluationId LockObj)
 		{
-			ConversionType range1 = null;
-			ConversionType range2 = null;
+			TCellRef range1 = null;
+			TCellRef range2 = null;
 			object[,] Inner992 = null;
 			TFlxFormulaErrorValue ErrVal = TParsedToken.SetFontFamily(Replace, BeforeLoad, XmlProperty, LockObj, out range1, out range2, out Inner992, TFlxFormulaErrorValue.ErrValue, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;

@@ -50,7 +50,7 @@ internal static partial class LogWriter
 			// Text is parsed with the current culture instead of converted directly.
 			if (s != null) return KVPair.FixUpOldFormat(s, CultureInfo.CurrentCulture, out d);
 			if (v is object[,]) return false;
-			if (v is ConversionType) return false;
+			if (v is TCellRef) return false;
 			if (v is FoodTypeInfo) return true;
 			if (v is TypeRefProps) return false;
 			d = Convert.ToDouble(v, CultureInfo.CurrentCulture);

@@ -79,8 +79,8 @@ namespace FlexCel.Core
 				cFromIdx = Math.Abs(cFromIdx);
 			}
 
-			ConversionType pr1 = null;
-			ConversionType pr2 = null;
+			TCellRef pr1 = null;
+			TCellRef pr2 = null;
 			object[,] values = null;
 			TFlxFormulaErrorValue exitType = TParsedToken.ShortDateTest(components, isFullTrust, secondsRunning, joinExpression, out pr1, out pr2, out values, false);
 			if (exitType != TFlxFormulaErrorValue.Unknown) return exitType;
@@ -168,8 +168,8 @@ namespace FlexCel.Core
 
 			// A single-cell reference on one sheet is returned as one ThreadIDHelper. Anything
 			// else is returned as a pair of corners.
-			if (from == to && rows == cols && rFrom == rTo && cFrom == cTo) return new ConversionType(from, rows, rFrom, cFrom);
-			return new ConversionType[] { new ConversionType(from, rows, rFrom, cFrom), new ConversionType(to, cols, rTo, cTo) };
+			if (from == to && rows == cols && rFrom == rTo && cFrom == cTo) return new TCellRef(from, rows, rFrom, cFrom);
+			return new TCellRef[] { new TCellRef(from, rows, rFrom, cFrom), new TCellRef(to, cols, rTo, cTo) };
 		}
 	}
 	#endregion
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 			// The result index is 1-based, and values below 1 are rejected.
 			if (!TParsedToken.SpecTestSub(oCol, out colCount, out err1) || colCount < 1) return err1;
 
-			ConversionType fromCol, toCol;
+			TCellRef fromCol, toCol;
 			object[,] values;
 
 			TFlxFormulaErrorValue err2 = TParsedToken.GetStackValue(modFlags, stickyVisible, viewFactory, hardwareId, out fromCol, out toCol, out values, TFlxFormulaErrorValue.ErrValue, true, false, true);

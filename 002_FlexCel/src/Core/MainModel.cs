@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			object Val = ReadResolution(Host, Data, CalcState, CalcStack);
 			if (Val is TFlxFormulaErrorValue) return Val;
 			
-			ConversionType[] CR = Val as ConversionType[];
+			TCellRef[] CR = Val as TCellRef[];
 			if (CR != null)
 			{
 				// Every area must lie on the sheet being calculated and start and end on the same

@@ -53,8 +53,8 @@ namespace FlexCel.Core
 
 				return ret;
 			}
-			ConversionType srcH = null;
-			ConversionType srcI = null;
+			TCellRef srcH = null;
+			TCellRef srcI = null;
 			object[,] srcAlt;
 
 

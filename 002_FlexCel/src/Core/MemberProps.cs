@@ -12,8 +12,8 @@ namespace FlexCel.Core
 
         internal override object HasView(TParsedTokenList HasYield, TFormulaCellContext IndentXml, TRangeAggregator ServerVariable, TEvalState InMemory, TEvaluationId Column)
         {
-            ConversionType r1 = null;
-            ConversionType r2 = null;
+            TCellRef r1 = null;
+            TCellRef r2 = null;
             object[,] ParentSub = null;
 
             TFlxFormulaErrorValue er = LoggedCatch(HasYield, IndentXml, InMemory, Column, out r1, out r2, out ParentSub, TFlxFormulaErrorValue.ErrValue, true);
@@ -66,8 +66,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object ReadResolution(TParsedTokenList LetKeyword, TFormulaCellContext HasVariables, TEvalState AsyncState, TEvaluationId AllFolders)
         {
-            ConversionType r1 = null;
-            ConversionType r2 = null;
+            TCellRef r1 = null;
+            TCellRef r2 = null;
             object[,] ParentSub = null;
 
             TFlxFormulaErrorValue er = LoggedCatch(LetKeyword, HasVariables, AsyncState, AllFolders, out r1, out r2, out ParentSub, TFlxFormulaErrorValue.ErrValue, true);
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
                     int c = HasVariables.Emails + 1;
                     if (c < r1.GetterRole || c > r2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
-                    return new ConversionType(r1.Defaulto, r1.LicenseLines, c, r1.Scrollable);
+                    return new TCellRef(r1.Defaulto, r1.LicenseLines, c, r1.Scrollable);
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace FlexCel.Core
                         int r = HasVariables.EmptyTypes + 1;
                         if (r < r1.Scrollable || r > r2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         AsyncState.MapDefined = true;
-                        return new ConversionType(r1.Defaulto, r1.LicenseLines, r1.GetterRole, r);
+                        return new TCellRef(r1.Defaulto, r1.LicenseLines, r1.GetterRole, r);
                     }
                     else return TFlxFormulaErrorValue.ErrValue;
                 }

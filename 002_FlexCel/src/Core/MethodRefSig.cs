@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			object o = GetSetting3(state, xlf, parse1, path);
 			if (o is TFlxFormulaErrorValue) return o;
 
-			ConversionType[] ops = o as ConversionType[];
+			TCellRef[] ops = o as TCellRef[];
 			if (ops != null) 
 			{
 				// Ranges must be on one sheet, in the evaluating workbook, or the result is #REF!.

@@ -23,12 +23,12 @@ namespace FlexCel.Core
 
 		protected override object ExtensionTest1(ParserService first, ParserService second)
 		{
-			List<ConversionType[]> TableArea = new List<ConversionType[]>();
+			List<TCellRef[]> TableArea = new List<TCellRef[]>();
 			for (int i = 0; i < first.OldNode; i++) 
 			{
 				for (int j = 0; j < second.OldNode; j++) 
 				{
-					ConversionType[] refs1 = GetContentPath(first[i], second[j]);
+					TCellRef[] refs1 = GetContentPath(first[i], second[j]);
 					if (refs1 != null) TableArea.Add(refs1);
 				}
 			}
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			return new ParserService(TableArea);
 		}
 
-		protected static ConversionType[] GetContentPath(ConversionType[] range1, ConversionType[] range2)
+		protected static TCellRef[] GetContentPath(TCellRef[] range1, TCellRef[] range2)
 		{
 			// Both ranges must lie on one sheet and in one file; otherwise they do not intersect.
 			if (range1[0].Current != range1[1].Current) return null;
@@ -52,8 +52,8 @@ namespace FlexCel.Core
 
 			// The overlap is the largest of the minimum corners and the smallest of the maximum
 			// corners. For example, rows 1–5 and 3–9 overlap in rows 3–5.
-			ConversionType[] Result = new ConversionType[]{new ConversionType(range1[0].UseProperties, range1[0].UseGrouping, range1[0].Current, Math.Max(Math.Min(range1[0].Connection, range1[1].Connection), Math.Min(range2[0].Connection, range2[1].Connection)), Math.Max(Math.Min(range1[0].Forwarders, range1[1].Forwarders), Math.Min(range2[0].Forwarders, range2[1].Forwarders))),
-										   new ConversionType(range1[0].UseProperties, range1[0].UseGrouping, range1[0].Current, Math.Min(Math.Max(range1[0].Connection, range1[1].Connection), Math.Max(range2[0].Connection, range2[1].Connection)), Math.Min(Math.Max(range1[0].Forwarders, range1[1].Forwarders), Math.Max(range2[0].Forwarders, range2[1].Forwarders)))};
+			TCellRef[] Result = new TCellRef[]{new TCellRef(range1[0].UseProperties, range1[0].UseGrouping, range1[0].Current, Math.Max(Math.Min(range1[0].Connection, range1[1].Connection), Math.Min(range2[0].Connection, range2[1].Connection)), Math.Max(Math.Min(range1[0].Forwarders, range1[1].Forwarders), Math.Min(range2[0].Forwarders, range2[1].Forwarders))),
+										   new TCellRef(range1[0].UseProperties, range1[0].UseGrouping, range1[0].Current, Math.Min(Math.Max(range1[0].Connection, range1[1].Connection), Math.Max(range2[0].Connection, range2[1].Connection)), Math.Min(Math.Max(range1[0].Forwarders, range1[1].Forwarders), Math.Max(range2[0].Forwarders, range2[1].Forwarders)))};
 
 			if (Result[0].Forwarders > Result[1].Forwarders || Result[0].Connection > Result[1].Connection) return null; //range is empty
 

@@ -8,8 +8,8 @@ namespace FlexCel.Core
         internal MinimalCorlib(TParsedTokenKind Compress, TFunctionAndCache OnMissing) : base(1, Compress, OnMissing) { }
         internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
         {
-            ConversionType HitTestMessage = null;
-            ConversionType ViewName = null;
+            TCellRef HitTestMessage = null;
+            TCellRef ViewName = null;
             object[,] Row = null;
             TFlxFormulaErrorValue thError = TParsedToken.SetFontFamily(BoolPrimitive, HasOperators, WebRootUrl, Headliner, out HitTestMessage, out ViewName, out Row, TFlxFormulaErrorValue.ErrValue, true);
             if (thError != (TFlxFormulaErrorValue)255) return thError;

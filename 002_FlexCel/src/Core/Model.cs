@@ -139,8 +139,8 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrValue;
             }
             object[,] array1;
-            ConversionType type1;
-            ConversionType type2;
+            TCellRef type1;
+            TCellRef type2;
             object accumulator;
             TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
@@ -211,8 +211,8 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrValue;
             }
             object[,] array1;
-            ConversionType type1;
-            ConversionType type2;
+            TCellRef type1;
+            TCellRef type2;
             object accumulator;
             TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out array1, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
@@ -285,8 +285,8 @@ namespace FlexCel.Core
                 }
             }
             object[,] includeArray;
-            ConversionType type1;
-            ConversionType type2;
+            TCellRef type1;
+            TCellRef type2;
             // The include array is popped before the source, so it is the second argument.
             TFlxFormulaErrorValue error = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type1, out type2, out includeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error != (TFlxFormulaErrorValue)255)
@@ -301,8 +301,8 @@ namespace FlexCel.Core
                 return value;
             }
             object[,] sourceArray;
-            ConversionType type3;
-            ConversionType type4;
+            TCellRef type3;
+            TCellRef type4;
             TFlxFormulaErrorValue error2 = TParsedToken.GetStackValue(stack, cellAddress, workbook, calcStack, out type3, out type4, out sourceArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (error2 != (TFlxFormulaErrorValue)255)
             {

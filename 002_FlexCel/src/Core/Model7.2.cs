@@ -174,7 +174,7 @@ namespace FlexCel.Core
                     {
                         // A single cell is stored as a range whose first and last corner are both
                         // that cell, so later code can always read corners [0] and [1].
-                        if (!(Projects[m, m2] is ConversionType[] overlappedRange)) overlappedRange = new ConversionType[] { (ConversionType)Projects[m, m2], (ConversionType)Projects[m, m2]};
+                        if (!(Projects[m, m2] is TCellRef[] overlappedRange)) overlappedRange = new TCellRef[] { (TCellRef)Projects[m, m2], (TCellRef)Projects[m, m2]};
                         ret.TestUpdateAll(m, m2, new ProjectionTask(overlappedRange));
                     }
 
@@ -327,7 +327,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Perform the calc per cell.
         /// </summary>
-        private void ColorCompare(ConversionType StateUrl, int Amounts, int JobTitle, int IsWildcard, int CreatedDate,
+        private void ColorCompare(TCellRef StateUrl, int Amounts, int JobTitle, int IsWildcard, int CreatedDate,
             TEvalState SpaWaxing, TEvaluationId Browser,
             BinaryPixelOp WriterList, ref SettingAmount TimeStamp, out bool InXmlMode, bool WriteTimeout)
         {
@@ -343,7 +343,7 @@ namespace FlexCel.Core
                 // reported when the final matrix is built.
                 if (WriterList[i].PropertyMap.TestTryCatch(IsWildcard, CreatedDate)) { InXmlMode = useIgnoreFilterFailures; return; } //error value will be trapped later.
 
-                ConversionType sr = WriterList[i].PropertyMap.Logical2(IsWildcard, CreatedDate).DrawingSurface[0];
+                TCellRef sr = WriterList[i].PropertyMap.Logical2(IsWildcard, CreatedDate).DrawingSurface[0];
                 object val = TParsedToken.ReadFile(sr.Defaulto.Adjust(sr.FireMethod,
                     sr.GetterRole + Amounts, sr.Scrollable + JobTitle,
                     -1,
@@ -388,7 +388,7 @@ namespace FlexCel.Core
         /// <param name="ObjectsToParse">Central cell.</param>
         /// <param name="WasProcessed">Rows up and down.</param>
         /// <param name="IsOptional">Cols left and right</param>
-        private bool ConvertEvent(ConversionType ObjectsToParse, int WasProcessed, int IsOptional)
+        private bool ConvertEvent(TCellRef ObjectsToParse, int WasProcessed, int IsOptional)
         {
             #region File Check
 
@@ -856,8 +856,8 @@ namespace FlexCel.Core
                 return ret;
             }
 
-            ConversionType firstCell = null;
-            ConversionType lastCell = null;
+            TCellRef firstCell = null;
+            TCellRef lastCell = null;
             object[,] returnMultipleValues = null;
 
             TFlxFormulaErrorValue error = TParsedToken.ShortDateTest(VimBuffer, CanAccept, WMajority, CacheEnabled, out firstCell, out lastCell, out returnMultipleValues, false);
@@ -905,8 +905,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, TRangeAggregator TypeParameter, TEvalState FieldDirection, TEvaluationId UnsavedValue)
         {
-            ConversionType firstCell = null;
-            ConversionType lastCell = null;
+            TCellRef firstCell = null;
+            TCellRef lastCell = null;
             object[,] returnMultipleValues = null;
 
             TFlxFormulaErrorValue error = TParsedToken.ShortDateTest(MultiMedia, MaxQueueSize, FieldDirection, UnsavedValue, out firstCell, out lastCell, out returnMultipleValues, true);

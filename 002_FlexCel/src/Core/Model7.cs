@@ -101,7 +101,7 @@ namespace FlexCel.Core
 		/// when aOldType is given, otherwise from an in-memory array. Returns #N/A when neither
 		/// source exists.
 		/// </summary>
-		protected override  object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, ConversionType aOldType, bool aAutoViewMode, BasicBehavior[] aBData, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
+		protected override  object CreateArgNames(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, TCellRef aOldType, bool aAutoViewMode, BasicBehavior[] aBData, TCellRef aNewType, int[] aKeys, TSortOrder[] aSortOrder, object[,] aLookUp, ArrayContainer[] aData)
 		{
 			if (aOldType != null)
 			{
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 		/// beyond the range width fails the whole call, possibly after some entries of aDest were
 		/// already filled.
 		/// </summary>
-		private static bool LoadRowKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
+		private static bool LoadRowKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, TCellRef aNewValue, TCellRef aNewType, int[] aKeys, TSortOrder[] aSortOrder)
 		{
 			for (int i = aNewValue.GetterRole; i <= aNewType.GetterRole; i++)
 			{
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 		/// Column-wise counterpart: one entry per column, with each key picking a row offset from
 		/// the first row of the range.
 		/// </summary>
-		private static bool LoadColumnKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, ConversionType aNewValue, ConversionType aNewType, int[] aKeys, TSortOrder[] aSortOrder)
+		private static bool LoadColumnKeysFromRange(TFormulaCellContext aAddress, TEvalState aFormulaPrinter, TEvaluationId aArguments, BasicBehavior[] aDest, TCellRef aNewValue, TCellRef aNewType, int[] aKeys, TSortOrder[] aSortOrder)
 		{
 			for (int j = aNewValue.Scrollable; j <= aNewType.Scrollable; j++)
 			{

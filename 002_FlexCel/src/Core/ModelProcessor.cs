@@ -25,8 +25,8 @@ namespace FlexCel.Core
 
         public static object HandleTake(DoubleOps CausesDirty, MisfireHandler HasLayout, TEvalState SelectKeyword, CodeTimer DateTime1, object IsAssembly)
         {
-            ConversionType range1;
-            ConversionType range2;
+            TCellRef range1;
+            TCellRef range2;
 
             //First, we obtain a range.
             TFlxFormulaErrorValue twoRangeError = NotFound.GetFilesIn(IsAssembly, out range1, out range2, TFlxFormulaErrorValue.ErrRef);
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 
 			if (res is TFlxFormulaErrorValue) return res;
 
-			ConversionType[] ar = res as ConversionType[];
+			TCellRef[] ar = res as TCellRef[];
 			// Only a result with exactly two corners is usable. A single cell or any other shape
 			// gives null.
 			if (ar != null && ar.Length == 2) return new TXlsNamedRange("", 0, ar[0].Current, ar[0].Connection, ar[0].Forwarders, ar[1].Connection, ar[1].Forwarders, 0);
@@ -261,12 +261,12 @@ namespace FlexCel.Core
 				if (!NotFound.GetTopicSender(sheet1, row1, col1)) return TFlxFormulaErrorValue.ErrRef;
 				if (!NotFound.GetTopicSender(sheet2, row2, col2)) return TFlxFormulaErrorValue.ErrRef;
 
-				ConversionType first = new ConversionType(workbook, sheet1, row1, col1);
+				TCellRef first = new TCellRef(workbook, sheet1, row1, col1);
 				// A range whose two corners are equal collapses into a single cell reference.
 				if (sheet1 == sheet2 && row1 == row2 && col1 == col2) return first;
 
-				ConversionType last = new ConversionType(workbook, sheet2, row2, col2);
-				return new ConversionType[] { first, last };
+				TCellRef last = new TCellRef(workbook, sheet2, row2, col2);
+				return new TCellRef[] { first, last };
 			}
 			catch (Exception)
 			{

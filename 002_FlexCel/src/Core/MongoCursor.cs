@@ -29,8 +29,8 @@ namespace FlexCel.Core
         {
             object range1Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range1Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-            ConversionType firstHelper = null;
-            ConversionType lastHelper = null;
+            TCellRef firstHelper = null;
+            TCellRef lastHelper = null;
             TFlxFormulaErrorValue err = TParsedToken.AsClose(range1Obj, out firstHelper, out lastHelper, TFlxFormulaErrorValue.ErrValue);
             if (err != NoError) return err;
 
@@ -45,8 +45,8 @@ namespace FlexCel.Core
             object range2Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range2Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType fromHelper = null;
-            ConversionType toHelper = null;
+            TCellRef fromHelper = null;
+            TCellRef toHelper = null;
             err = TParsedToken.AsClose(range2Obj, out fromHelper, out toHelper, TFlxFormulaErrorValue.ErrValue);
             if (err != NoError) return err;
 
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// Maps each header text of the data table to its sheet column. Empty headers are skipped,
         /// and for duplicates the leftmost column is kept.
         /// </summary>
-        private static Tokens TestParse(ExcelFile MagicDate, ConversionType AssignmentsId, ConversionType AcceptCharset, TEvalState UniversalTime, TEvaluationId Uppercase)
+        private static Tokens TestParse(ExcelFile MagicDate, TCellRef AssignmentsId, TCellRef AcceptCharset, TEvalState UniversalTime, TEvaluationId Uppercase)
         {
             Tokens ret = new Tokens();
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// For each criteria header, this gives the data column with the same text, or -1 when none
         /// matches; the index is the offset from the first criteria column.
         /// </summary>
-        private static int[] Unprotect(ExcelFile Include, ConversionType PagePos, ConversionType EncodedMacKey, Tokens CustomState, TEvalState IsCapped, TEvaluationId CurrentHeader)
+        private static int[] Unprotect(ExcelFile Include, TCellRef PagePos, TCellRef EncodedMacKey, Tokens CustomState, TEvalState IsCapped, TEvaluationId CurrentHeader)
         {
             int[] ret = new int[checked(EncodedMacKey.Scrollable - PagePos.Scrollable + 1)];
             for (int col = PagePos.Scrollable; col <= EncodedMacKey.Scrollable; col = checked(col + 1))
@@ -127,7 +127,7 @@ namespace FlexCel.Core
         /// minus first row. Within a row the conditions are packed from slot 0, and unused slots
         /// stay null.
         /// </summary>
-        private static void CompileResults(ExcelFile InKeyword, BaseAuto AddingSnapshot, ConversionType ViewState, ConversionType TriggerFlags, Tokens String2, TEvalState OpenTime, TEvaluationId ContentToShow, int ImageFormats)
+        private static void CompileResults(ExcelFile InKeyword, BaseAuto AddingSnapshot, TCellRef ViewState, TCellRef TriggerFlags, Tokens String2, TEvalState OpenTime, TEvaluationId ContentToShow, int ImageFormats)
         {
             int[] colMap = Unprotect(InKeyword, ViewState, TriggerFlags, String2, OpenTime, ContentToShow);
             AddingSnapshot.StaticField = new EventField[checked(TriggerFlags.GetterRole - ViewState.GetterRole)][];
@@ -214,7 +214,7 @@ namespace FlexCel.Core
         /// Visits each data row below the header, checking the criteria against that row of the
         /// data table's file and sheet.
         /// </summary>
-        private object GetMetaInfo(ExcelFile NoSpellCheck, BaseAuto ViewDispatcher, ConversionType JobFactory, ConversionType ResponseFlag, int LineContent, TEvalState UseDBLocks, TEvaluationId TrimWhiteSpace)
+        private object GetMetaInfo(ExcelFile NoSpellCheck, BaseAuto ViewDispatcher, TCellRef JobFactory, TCellRef ResponseFlag, int LineContent, TEvalState UseDBLocks, TEvaluationId TrimWhiteSpace)
         {
             for (int row = checked(JobFactory.GetterRole + 1); row <= ResponseFlag.GetterRole; row = checked(row + 1))
             {

@@ -19,8 +19,8 @@ namespace FlexCel.Core
 		{
 			// With fewer than two arguments the result is #N/A before any argument is evaluated.
 			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
-			ConversionType c1 = null;
-			ConversionType c2 = null;
+			TCellRef c1 = null;
+			TCellRef c2 = null;
 			object[,] RangeProps = null;
 
 			// The value 255 from ShortDateTest signals success. Any other value is an error to

@@ -27,8 +27,8 @@ namespace FlexCel.Core
                 return ret;
             }
 
-            ConversionType ordinal1 = null;
-            ConversionType ordinal2 = null;
+            TCellRef ordinal1 = null;
+            TCellRef ordinal2 = null;
 
             object[,] iotaRef = null;
             TFlxFormulaErrorValue err = TParsedToken.Listen(Center, IsOrganizer, Params, SpaWaxing, out ordinal1, out ordinal2, out iotaRef, false);

@@ -25,8 +25,8 @@ namespace FlexCel.Core
 
         public static object DeleteUser(TFormulaCellContext PrepareRecord, TRangeAggregator MemberMaps, TEvalState ScrolledWindow, TEvaluationId Counter3, object IsGranted)
         {
-            ConversionType rng1 = null;
-            ConversionType rng2 = null;
+            TCellRef rng1 = null;
+            TCellRef rng2 = null;
             TFlxFormulaErrorValue err = TParsedToken.ReadFromStream(IsGranted, out rng1, out rng2, TFlxFormulaErrorValue.ErrRef);
             if (err != TFlxFormulaErrorValue.ErrNone) return err;
 
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 
             if (tableRes is TFlxFormulaErrorValue) return tableRes;
 
-            if (tableRes is ConversionType[] tableArr && tableArr.Length == 2)
+            if (tableRes is TCellRef[] tableArr && tableArr.Length == 2)
             {
                 return new TXlsNamedRange("", 0, tableArr[0].FireMethod, tableArr[0].GetterRole, tableArr[0].Scrollable, tableArr[1].GetterRole, tableArr[1].Scrollable, 0);
             }
@@ -242,15 +242,15 @@ namespace FlexCel.Core
                 if (!TParsedToken.Serializer(RangeEnd, Location, ElementId)) return TFlxFormulaErrorValue.ErrRef;
 
 
-                var range1 = new ConversionType(FileTile, Start, TargetElementId, TargetElementSheetIndex);
+                var range1 = new TCellRef(FileTile, Start, TargetElementId, TargetElementSheetIndex);
                 // A single cell becomes one reference; any larger area becomes a pair of corner
                 // references.
                 if (Start == RangeEnd && TargetElementId == Location && TargetElementSheetIndex == ElementId)
                     return range1;
                 else
                 {
-                    var range2 = new ConversionType(FileTile, RangeEnd, Location, ElementId);
-                    return new ConversionType[] { range1, range2 };
+                    var range2 = new TCellRef(FileTile, RangeEnd, Location, ElementId);
+                    return new TCellRef[] { range1, range2 };
                 }
             }
             catch (Exception)

@@ -31,11 +31,11 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrNA;
 
 			}
-			var p = Noms as ConversionType;
+			var p = Noms as TCellRef;
 			// A single-sheet reference always spans one sheet.
 			if (p != null) return 1;
 
-			var ps = Noms as ConversionType[]; 
+			var ps = Noms as TCellRef[]; 
 			// The span is inclusive and independent of order, so sheets 5 and 3 give abs(3 - 5) +
 			// 1 = 3. checked turns an overflow into an exception.
 			if (ps != null && ps.Length == 2 && ps[0].UseProperties == ps[1].UseProperties)

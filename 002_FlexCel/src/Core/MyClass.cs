@@ -29,8 +29,8 @@ namespace FlexCel.Core
 				return result;
 			}
 
-			ConversionType a1;
-			ConversionType a2;
+			TCellRef a1;
+			TCellRef a2;
 			object[,] ra;
 
 			var res = TParsedToken.Listen(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);

@@ -33,10 +33,10 @@ namespace FlexCel.Core
 				return sid;
 			}
 
-			var p = CountryCode as ConversionType;
+			var p = CountryCode as TCellRef;
 			if (p != null) return p.Current;
 
-			var ps = CountryCode as ConversionType[];
+			var ps = CountryCode as TCellRef[];
 			// A two-cell range counts only when both ends are in the same workbook; the sheet of
 			// the first end is returned.
 			if (ps != null && ps.Length == 2 && ps[0].UseProperties == ps[1].UseProperties) return ps[0].Current;

@@ -619,12 +619,12 @@ namespace FlexCel.Core
 
                 // The range is turned into a pair of corner references: Sheet1/Top/Left and
                 // Sheet2/Bottom/Right.
-                return new ConversionType[] { new ConversionType(of.Workbook, null, key3d.Sheet1, key3d.Top, key3d.Left), new ConversionType(of.Workbook, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
+                return new TCellRef[] { new TCellRef(of.Workbook, null, key3d.Sheet1, key3d.Top, key3d.Left), new TCellRef(of.Workbook, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
             }
 
             // Only reference arrays and LuisEntities get through. Any other value cannot be used
             // where a reference is required.
-            if (!(startIndex is ConversionType[]) && !(startIndex is LuisEntities))
+            if (!(startIndex is TCellRef[]) && !(startIndex is LuisEntities))
             {
                 return TFlxFormulaErrorValue.ErrRef;
             }
@@ -875,8 +875,8 @@ namespace FlexCel.Core
         override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator genericValues, TEvalState order, TEvaluationId TaxCode)
         {
             //Get the ranges.
-            ConversionType r1 = null;
-            ConversionType r2 = null;
+            TCellRef r1 = null;
+            TCellRef r2 = null;
             object?[,]? v = null;
             // Anything other than the ProtectedMemoryOffsetCrash status is an error produced while
             // reading the argument, and it is returned unchanged.
@@ -946,8 +946,8 @@ namespace FlexCel.Core
         override internal object ReadResolution(TParsedTokenList tokens, TFormulaCellContext formulaCell, TEvalState order, TEvaluationId TaxCode)
         {
             //Get the ranges.
-            ConversionType r1 = null;
-            ConversionType r2 = null;
+            TCellRef r1 = null;
+            TCellRef r2 = null;
             object?[,]? v = null;
 
             TFlxFormulaErrorValue ic = TParsedToken.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
@@ -975,7 +975,7 @@ namespace FlexCel.Core
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    return new ConversionType(r1.Defaulto, r1.FireMethod, col, r1.Scrollable);
+                    return new TCellRef(r1.Defaulto, r1.FireMethod, col, r1.Scrollable);
                 }
 
                 if (r1.GetterRole == r2.GetterRole)
@@ -987,7 +987,7 @@ namespace FlexCel.Core
                     }
 
                     order.MapDefined = true;
-                    return new ConversionType(r1.Defaulto, r1.FireMethod, r1.GetterRole, row);
+                    return new TCellRef(r1.Defaulto, r1.FireMethod, r1.GetterRole, row);
                 }
 
                 return TFlxFormulaErrorValue.ErrValue;
@@ -1015,8 +1015,8 @@ namespace FlexCel.Core
             var matrixes = new object[Location][,];
             var rows = 0;
             var cols = 0;
-            var stays = new ConversionType[Location];
-            var ends = new ConversionType[Location];
+            var stays = new TCellRef[Location];
+            var ends = new TCellRef[Location];
 
             for (int i = 0; i < Location; i++)
             {

@@ -32,12 +32,12 @@ namespace FlexCel.Core
 
         protected override object MsgtryRef(AzureADGraph IsAccepted, AzureADGraph CurrentFrame)
 		{
-			List<ConversionType[]> Ret = new List<ConversionType[]>();
+			List<TCellRef[]> Ret = new List<TCellRef[]>();
 			for (int i = 0; i <IsAccepted.EndCharacters; i++)
 			{
 				for (int j = 0; j < CurrentFrame.EndCharacters; j++)
 				{
-                    ConversionType[] Res = ResolveIndexer(IsAccepted[i],CurrentFrame[j]);
+                    TCellRef[] Res = ResolveIndexer(IsAccepted[i],CurrentFrame[j]);
 					if (Res != null) Ret.Add(Res);
 				}
 			}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		}
 
-        protected static ConversionType[] ResolveIndexer(ConversionType[] Range1, ConversionType[] Range2)
+        protected static TCellRef[] ResolveIndexer(TCellRef[] Range1, TCellRef[] Range2)
 		{
 			if (Range1[0].FireMethod != Range1[1].FireMethod) return null;
 			if (Range2[0].FireMethod != Range1[1].FireMethod) return null;
@@ -58,10 +58,10 @@ namespace FlexCel.Core
 			if (Range2[0].ProgramStart != Range1[1].ProgramStart) return null;
 			if (Range1[0].ProgramStart != Range2[0].ProgramStart) return null;
 
-            ConversionType[] Crossing = new ConversionType[2]
+            TCellRef[] Crossing = new TCellRef[2]
             {
-                new ConversionType(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Max(Math.Min(Range1[0].GetterRole, Range1[1].GetterRole), Math.Min(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Max(Math.Min(Range1[0].Scrollable, Range1[1].Scrollable), Math.Min(Range2[0].Scrollable, Range2[1].Scrollable))),
-				new ConversionType(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Min(Math.Max(Range1[0].GetterRole, Range1[1].GetterRole), Math.Max(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Min(Math.Max(Range1[0].Scrollable, Range1[1].Scrollable), Math.Max(Range2[0].Scrollable, Range2[1].Scrollable)))
+                new TCellRef(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Max(Math.Min(Range1[0].GetterRole, Range1[1].GetterRole), Math.Min(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Max(Math.Min(Range1[0].Scrollable, Range1[1].Scrollable), Math.Min(Range2[0].Scrollable, Range2[1].Scrollable))),
+				new TCellRef(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Min(Math.Max(Range1[0].GetterRole, Range1[1].GetterRole), Math.Max(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Min(Math.Max(Range1[0].Scrollable, Range1[1].Scrollable), Math.Max(Range2[0].Scrollable, Range2[1].Scrollable)))
 			};
 
 			if (Crossing[0].Scrollable > Crossing[1].Scrollable || Crossing[0].GetterRole > Crossing[1].GetterRole) return null;

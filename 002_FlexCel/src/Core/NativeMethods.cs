@@ -189,8 +189,8 @@ namespace FlexCel.Core
 				// with 3 areas, area 1 maps to index 2.
 				ShouldBeMapped = Maximize.TextView - ShouldBeMapped;
 
-				ConversionType S1 = Maximize[ShouldBeMapped][0];
-				ConversionType S2 = Maximize[ShouldBeMapped][1];
+				TCellRef S1 = Maximize[ShouldBeMapped][0];
+				TCellRef S2 = Maximize[ShouldBeMapped][1];
 
                 // Both corners of an area must be on the same sheet and in the same file.
                 if (S1.Defaulto != S2.Defaulto || S1.FireMethod != S2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 
 					if (SecondId)
 					{
-						return new ConversionType(S1.Defaulto, S1.FireMethod, r2, c2);
+						return new TCellRef(S1.Defaulto, S1.FireMethod, r2, c2);
 					}
 					else
 					{
@@ -253,7 +253,7 @@ namespace FlexCel.Core
 						
 				if (SecondId)
 				{
-					return new ConversionType[] {S1, S2};
+					return new TCellRef[] {S1, S2};
 				}
 				else
 				{

@@ -198,9 +198,9 @@ namespace FlexCel.Core
 
 			if (isRef)
 			{
-				ConversionType[] res = new ConversionType[2];
-				res[0] = new ConversionType(xls, tSheet, firstRow, firstCol);
-				res[1] = new ConversionType(xls, tSheet, lastRow, lastCol);
+				TCellRef[] res = new TCellRef[2];
+				res[0] = new TCellRef(xls, tSheet, firstRow, firstCol);
+				res[1] = new TCellRef(xls, tSheet, lastRow, lastCol);
 				return res;
 			}
 

@@ -118,8 +118,8 @@ namespace FlexCel.Core
         {
             if (CommentUri.AssetFilenames != 1) return TFlxFormulaErrorValue.ErrValue;
             if (CommentUri[0].Length < 1 || CommentUri[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
-            ConversionType TempHead = CommentUri[0][0];
-            ConversionType TempHead2 = TempHead;
+            TCellRef TempHead = CommentUri[0][0];
+            TCellRef TempHead2 = TempHead;
 
             if (CommentUri[0].Length > 1) TempHead2 = CommentUri[0][1];
             if (TempHead == null || TempHead2 == null) return TFlxFormulaErrorValue.ErrNA;

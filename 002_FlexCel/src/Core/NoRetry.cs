@@ -22,12 +22,12 @@ namespace FlexCel.Core
 
         internal readonly object[,] MultiUpdate;
 
-        internal readonly ConversionType Datetime;
-        internal readonly ConversionType OpcodeBase;
+        internal readonly TCellRef Datetime;
+        internal readonly TCellRef OpcodeBase;
         internal readonly bool RealNameOffset;
         #endregion
 
-        internal NoRetry(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
+        internal NoRetry(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags,  object[,] arrayValues, TCellRef rangeStart, TCellRef rangeEnd, bool byCol)
         {
             BadRequest = fCtx;
             SlashChar = formulaErr;

@@ -14,8 +14,8 @@ namespace FlexCel.Core
 
         internal override object TryGetType(ChangePassword CommitPosition, DoubleOps WriteCallCount, MisfireHandler IgnoreIfNull, TEvalState FauxPrefixPath, CodeTimer PrimaryMail)
         {
-            ConversionType range1 = null;
-            ConversionType range2 = null;
+            TCellRef range1 = null;
+            TCellRef range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.OnShown(CommitPosition, WriteCallCount, FauxPrefixPath, PrimaryMail, out range1, out range2, out vals, true);

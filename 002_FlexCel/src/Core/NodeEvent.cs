@@ -13,8 +13,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList RelSeqPos, TFormulaCellContext ViewData, TRangeAggregator AskForAttendee, TEvalState ConventionPack, TEvaluationId IsAvailable)
         {
-            ConversionType ordinal1 = null;
-            ConversionType ordinal2 = null;
+            TCellRef ordinal1 = null;
+            TCellRef ordinal2 = null;
 
             object[,] iotaRef = null;
             TFlxFormulaErrorValue err = TParsedToken.Listen(RelSeqPos, ViewData, ConventionPack, IsAvailable, out ordinal1, out ordinal2, out iotaRef, true);

@@ -59,10 +59,10 @@ namespace FlexCel.Core
             if (!LessThanTest(MyLookup, SearchOrdinal, Key, NewLookup)) return TFlxFormulaErrorValue.ErrRef;
             if (!LessThanTest(MyLookup, SearchOptions, Key, NewLookup)) return TFlxFormulaErrorValue.ErrRef;
             // One sheet gives a single range; a span of sheets gives one range for each end sheet.
-            if (SearchOrdinal == SearchOptions) return new ConversionType(MyLookup.Workbook, SearchOrder, SearchOrdinal, Key + 1, NewLookup + 1);
-			return new ConversionType[] {
-                        new ConversionType(MyLookup.Workbook, SearchOrder, SearchOrdinal, Key + 1, NewLookup + 1),
-                        new ConversionType(MyLookup.Workbook, SearchOrder, SearchOptions, Key + 1, NewLookup + 1)
+            if (SearchOrdinal == SearchOptions) return new TCellRef(MyLookup.Workbook, SearchOrder, SearchOrdinal, Key + 1, NewLookup + 1);
+			return new TCellRef[] {
+                        new TCellRef(MyLookup.Workbook, SearchOrder, SearchOrdinal, Key + 1, NewLookup + 1),
+                        new TCellRef(MyLookup.Workbook, SearchOrder, SearchOptions, Key + 1, NewLookup + 1)
                      };
         }
         

@@ -45,14 +45,14 @@ namespace FlexCel.Core
 				TFormulaCellContext Lookup = LocateBook(Context, Range.FileName);
 				if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
-				return new ConversionType[]
+				return new TCellRef[]
 				{
-					new ConversionType(Lookup.Workbook, null, Range.Sheet1, Range.Top, Range.Left),
-					new ConversionType(Lookup.Workbook, null, Range.Sheet2, Range.Bottom, Range.Right)
+					new TCellRef(Lookup.Workbook, null, Range.Sheet1, Range.Top, Range.Left),
+					new TCellRef(Lookup.Workbook, null, Range.Sheet2, Range.Bottom, Range.Right)
 				};
 			}
 
-			if (Value is ConversionType[] || Value is ConversionType) return Value;
+			if (Value is TCellRef[] || Value is TCellRef) return Value;
 
 			return TFlxFormulaErrorValue.ErrRef;
 		}

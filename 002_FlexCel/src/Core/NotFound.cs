@@ -366,12 +366,12 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, TEvalState LocalInfo, CodeTimer ChangeSets, out ConversionType MapPathsToWeb, out ConversionType SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
+        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, TEvalState LocalInfo, CodeTimer ChangeSets, out TCellRef MapPathsToWeb, out TCellRef SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
         {
             return RuleTypeFor(Object1, BuildLogger, LocalInfo, ChangeSets, out MapPathsToWeb, out SchemaProvider, out ViewBag, RootUsingScope, Member4, true, true);
         }
 
-        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, TEvalState HasContent, CodeTimer PostField, out ConversionType ErrorType, out ConversionType Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
+        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, TEvalState HasContent, CodeTimer PostField, out TCellRef ErrorType, out TCellRef Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
         {
             ParserService PlanId;
             ErrorType = null;
@@ -394,12 +394,12 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, TEvalState Inherited, CodeTimer NoCallback, out ConversionType DeleteEmails, out ConversionType Median, out object[,] InsertSQL, bool VisualElement)
+        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, TEvalState Inherited, CodeTimer NoCallback, out TCellRef DeleteEmails, out TCellRef Median, out object[,] InsertSQL, bool VisualElement)
         {
             return TrySend(IsInstance, AssemblyId, Inherited, NoCallback, out DeleteEmails, out Median, out InsertSQL, TFlxFormulaErrorValue.ErrRef, VisualElement);
         }
 
-        internal static TFlxFormulaErrorValue GetFilesIn(Object NamespaceUri, out ConversionType BeginColumn, out ConversionType RootUrl, TFlxFormulaErrorValue Shopping)
+        internal static TFlxFormulaErrorValue GetFilesIn(Object NamespaceUri, out TCellRef BeginColumn, out TCellRef RootUrl, TFlxFormulaErrorValue Shopping)
         {
             ParserService ChoiceLevels;
             BeginColumn = null;
@@ -547,14 +547,14 @@ namespace FlexCel.Core
             {
                 for (int StackPos = 0; StackPos < Secure.GetLength(1); StackPos++)
                 {
-                    bool Openness = Secure[Stack, StackPos] is ConversionType || Secure[Stack, StackPos] is ConversionType[];
+                    bool Openness = Secure[Stack, StackPos] is TCellRef || Secure[Stack, StackPos] is TCellRef[];
                     if (!(Secure[Stack, StackPos] is TFlxFormulaErrorValue) && !Openness) return false;
                 }
             }
             return true;
         }
 
-        protected static bool GetLastEpoch(ConversionType NewMember, ConversionType NextActionTime, object[,] LeafChildren, out int PropInt, out int Matching, out Object EventFilter)
+        protected static bool GetLastEpoch(TCellRef NewMember, TCellRef NextActionTime, object[,] LeafChildren, out int PropInt, out int Matching, out Object EventFilter)
         {
             return CreateHandle(NewMember, NextActionTime, LeafChildren, out PropInt, out Matching, out EventFilter, TFlxFormulaErrorValue.ErrValue);
         }
@@ -564,7 +564,7 @@ namespace FlexCel.Core
         /// 5. Corners on different sheets or workbooks give the Cursor error. With no range and no
         /// array the result is #VALUE!.
         /// </summary>
-        protected static bool CreateHandle(ConversionType PendingRequest, ConversionType TheInt1, object[,] InvalidXri, out int ChunkSize, out int ZoomComboBox, out Object Network, TFlxFormulaErrorValue Cursor)
+        protected static bool CreateHandle(TCellRef PendingRequest, TCellRef TheInt1, object[,] InvalidXri, out int ChunkSize, out int ZoomComboBox, out Object Network, TFlxFormulaErrorValue Cursor)
         {
             ChunkSize = 0;
             ZoomComboBox = 0;
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 
 
             Object Until2 = RunProjections;
-            var ForwardRequest = RunProjections as ConversionType[];
+            var ForwardRequest = RunProjections as TCellRef[];
             if (ForwardRequest != null)
             {
                 // A two-element reference array holds the first and second corner; a single
@@ -620,7 +620,7 @@ namespace FlexCel.Core
             if (RunProjections is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)RunProjections;
             if (Until2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Until2;
 
-            ConversionType[] SortedTags = { RunProjections as ConversionType, Until2 as ConversionType };
+            TCellRef[] SortedTags = { RunProjections as TCellRef, Until2 as TCellRef };
 
 
             if (SortedTags[0] == null) return Member3;
@@ -1511,7 +1511,7 @@ namespace FlexCel.Core
         /// start row if that is larger. This keeps full-column references from reaching past the
         /// data.
         /// </summary>
-        internal static void IntroCard(ref ConversionType DifferentProp, ref ConversionType LastDocument)
+        internal static void IntroCard(ref TCellRef DifferentProp, ref TCellRef LastDocument)
         {
             if (DifferentProp == null || LastDocument == null) return;
 
@@ -1599,7 +1599,7 @@ namespace FlexCel.Core
         /// With an array, the offset is read directly and anything out of bounds is #N/A. Otherwise
         /// the cell is read from the sheet at the range's top-left plus the offset.
         /// </summary>
-        protected Object ListBlobsImpl(TEvalState Summary, CodeTimer IsDocumentType, Object[,] RefNum, ConversionType NetworkWrites, ConversionType HasUsers, int ModifierToken, int FileSuffix)
+        protected Object ListBlobsImpl(TEvalState Summary, CodeTimer IsDocumentType, Object[,] RefNum, TCellRef NetworkWrites, TCellRef HasUsers, int ModifierToken, int FileSuffix)
         {
             if (RefNum != null)
             {

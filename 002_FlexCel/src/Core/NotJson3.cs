@@ -31,8 +31,8 @@ namespace FlexCel.Core
                 return Result;
             }
 
-            ConversionType Errors = null;
-            ConversionType MaskObj = null;
+            TCellRef Errors = null;
+            TCellRef MaskObj = null;
             object[,] Convention = null;
             TFlxFormulaErrorValue ErrorMessage = TParsedToken.Listen(Average, NancyEngine, Iterations, DatabaseReset, out Errors, out MaskObj, out Convention, false);
             // The value 255 means no error, so any other value is passed straight back.

@@ -50,7 +50,7 @@ namespace FlexCel.Core
             return new object[DocumentSize, 1];
         }
 
-        protected override object PrependTime(TFormulaCellContext MainBus, TEvalState UsingToken, TEvaluationId FavoriteNumber, ConversionType DefaultAnswer, ConversionType Tracking, object[,] JoinIdentifier, int ActiveEvals)
+        protected override object PrependTime(TFormulaCellContext MainBus, TEvalState UsingToken, TEvaluationId FavoriteNumber, TCellRef DefaultAnswer, TCellRef Tracking, object[,] JoinIdentifier, int ActiveEvals)
         {
             object[,] valuesToSum;
             int c;

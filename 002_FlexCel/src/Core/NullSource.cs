@@ -21,8 +21,8 @@ namespace FlexCel.Core
 
 		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, TEvalState asBsonDateTime, CodeTimer asBsonSymbol)
 		{
-			ConversionType orMax = null;
-			ConversionType orMax2 = null;
+			TCellRef orMax = null;
+			TCellRef orMax2 = null;
 			object[,] fillFrom=null;
 
 			if (OldParameter > 2)
@@ -34,8 +34,8 @@ namespace FlexCel.Core
 				if (orMax != null && (orMax.UseProperties != orMax2.UseProperties || orMax.Current != orMax2.Current)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			ConversionType min;
-			ConversionType max;
+			TCellRef min;
+			TCellRef max;
 			object[,] formatOut;
 			TFlxFormulaErrorValue col = NotFound.TrySend(nativeWindow, decimalLength, asBsonDateTime, asBsonSymbol, out min, out max, out formatOut, TFlxFormulaErrorValue.ErrNA, true);
 			if (col != NoError) return col;
@@ -138,19 +138,19 @@ namespace FlexCel.Core
 		/// Splits a reference the same way. A taller range, or a square one, searches its first
 		/// column and returns from its last column.
 		/// </summary>
-		private static void MakePlural(ref ConversionType EndpointFilter, ref ConversionType Runtime, ref ConversionType IsMono, ref ConversionType Transient)
+		private static void MakePlural(ref TCellRef EndpointFilter, ref TCellRef Runtime, ref TCellRef IsMono, ref TCellRef Transient)
 		{
 			if (EndpointFilter == null) return;
 			if (Math.Abs(Runtime.Connection - EndpointFilter.Connection) >= Math.Abs(Runtime.Forwarders - EndpointFilter.Forwarders))
 			{
-				IsMono = new ConversionType(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, EndpointFilter.Connection, Runtime.Forwarders);
-				Transient = new ConversionType(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, Runtime.Forwarders);
+				IsMono = new TCellRef(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, EndpointFilter.Connection, Runtime.Forwarders);
+				Transient = new TCellRef(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, Runtime.Forwarders);
 				Runtime.Forwarders = EndpointFilter.Forwarders;
 			}
 			else
 			{
-				IsMono = new ConversionType(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, EndpointFilter.Forwarders);
-				Transient = new ConversionType(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, Runtime.Forwarders);
+				IsMono = new TCellRef(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, EndpointFilter.Forwarders);
+				Transient = new TCellRef(EndpointFilter.UseProperties, EndpointFilter.UseGrouping, EndpointFilter.Current, Runtime.Connection, Runtime.Forwarders);
 				Runtime.Connection = EndpointFilter.Connection;
 			}
 		}

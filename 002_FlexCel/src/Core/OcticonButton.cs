@@ -49,8 +49,8 @@ namespace FlexCel.Core
 
 			//evaluate range
 			object[,] range2;
-			ConversionType existingReference;
-			ConversionType existingReference2;
+			TCellRef existingReference;
+			TCellRef existingReference2;
 			TFlxFormulaErrorValue err = NotFound.RuleTypeFor(Duration, CloseInput, Bookmarks, CommandText, out existingReference, out existingReference2, out range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			return lineMatches;
 		}
 
-		private object HandleMore(DoubleOps DefaultLocator, TEvalState SymbolFile, CodeTimer SubNarf, ConversionType LabeledLatLngs, ConversionType FileChunks)
+		private object HandleMore(DoubleOps DefaultLocator, TEvalState SymbolFile, CodeTimer SubNarf, TCellRef LabeledLatLngs, TCellRef FileChunks)
 		{
 			object[,] matrix = new object[FileChunks.Connection - LabeledLatLngs.Connection + 1, FileChunks.Forwarders - LabeledLatLngs.Forwarders + 1];
 

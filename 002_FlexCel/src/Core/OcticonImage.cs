@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			return new object[InReceive, IsPartialOnly];
 		}
 
-		protected override TFlxFormulaErrorValue LoadModuleFile(int ArchiveEvery, int NextMarker, object[,] CheckpointTag, TFormulaCellContext CONFUSED, TEvaluationId SortBy, TEvalState OAuthConsumers, ConversionType Schedules, ConversionType RedirectTo)
+		protected override TFlxFormulaErrorValue LoadModuleFile(int ArchiveEvery, int NextMarker, object[,] CheckpointTag, TFormulaCellContext CONFUSED, TEvaluationId SortBy, TEvalState OAuthConsumers, TCellRef Schedules, TCellRef RedirectTo)
 		{
 			if (NextMarker == 0 || Math.Abs(NextMarker) > RedirectTo.Scrollable - Schedules.Scrollable + 1)
 				return TFlxFormulaErrorValue.ErrValue;

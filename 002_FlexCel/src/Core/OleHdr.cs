@@ -249,8 +249,8 @@ namespace FlexCel.Core
         #region Inherited
         internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
-            ConversionType defaultMultipleLineCaption = null;
-            ConversionType defaultRunAll = null;
+            TCellRef defaultMultipleLineCaption = null;
+            TCellRef defaultRunAll = null;
             object[,] plateCustomizer = null;
 			TFlxFormulaErrorValue eMessages = SetFontFamily(rows, cols, ftype, errors, out defaultMultipleLineCaption, out defaultRunAll, out plateCustomizer, TFlxFormulaErrorValue.ErrValue, true);
             if (eMessages != (TFlxFormulaErrorValue)255) return eMessages;
@@ -300,8 +300,8 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(TParsedTokenList rows, TFormulaCellContext cols, TEvalState ftype, TEvaluationId errors)
         {
-            ConversionType defaultMultipleLineCaption = null;
-            ConversionType defaultRunAll = null;
+            TCellRef defaultMultipleLineCaption = null;
+            TCellRef defaultRunAll = null;
             object[,] plateCustomizer = null;
             TFlxFormulaErrorValue eMessages = SetFontFamily(rows, cols, ftype, errors, out defaultMultipleLineCaption, out defaultRunAll, out plateCustomizer, TFlxFormulaErrorValue.ErrValue, true);
             if (eMessages != (TFlxFormulaErrorValue)255) return eMessages;
@@ -324,7 +324,7 @@ namespace FlexCel.Core
                     int s = cols.Emails + 1;
                     if (s < defaultMultipleLineCaption.GetterRole || s > defaultRunAll.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-                    return new ConversionType(defaultMultipleLineCaption.Defaulto, defaultMultipleLineCaption.FireMethod, s, defaultMultipleLineCaption.Scrollable);
+                    return new TCellRef(defaultMultipleLineCaption.Defaulto, defaultMultipleLineCaption.FireMethod, s, defaultMultipleLineCaption.Scrollable);
                 }
                 else
                 {
@@ -333,7 +333,7 @@ namespace FlexCel.Core
                         int s = cols.TestRead + 1;
                         if (s < defaultMultipleLineCaption.Scrollable || s > defaultRunAll.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         ftype.MapDefined = true;
-                        return new ConversionType(defaultMultipleLineCaption.Defaulto, defaultMultipleLineCaption.FireMethod, defaultMultipleLineCaption.GetterRole, s);
+                        return new TCellRef(defaultMultipleLineCaption.Defaulto, defaultMultipleLineCaption.FireMethod, defaultMultipleLineCaption.GetterRole, s);
                     }
                     else
                         return TFlxFormulaErrorValue.ErrValue;
@@ -358,8 +358,8 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[SelectedFont][,];
-            ConversionType[] charEnds = new ConversionType[SelectedFont];
-            ConversionType[] defaultRun99 = new ConversionType[SelectedFont];
+            TCellRef[] charEnds = new TCellRef[SelectedFont];
+            TCellRef[] defaultRun99 = new TCellRef[SelectedFont];
 
             int fc = 0; //rows
             int c = 0; //cols
@@ -481,8 +481,8 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[SelectedFont][,];
-            ConversionType[] charEnds = new ConversionType[SelectedFont];
-            ConversionType[] defaultRun99 = new ConversionType[SelectedFont];
+            TCellRef[] charEnds = new TCellRef[SelectedFont];
+            TCellRef[] defaultRun99 = new TCellRef[SelectedFont];
 
             int fc = 0; //rows
             int c = 0; //cols

@@ -10,8 +10,8 @@ namespace FlexCel.Core
         internal OpcodeCast(TParsedTokenKind ModulesFolder, TFunctionAndCache RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
         internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
         {
-            ConversionType HitTestMessage = null;
-            ConversionType ViewName = null;
+            TCellRef HitTestMessage = null;
+            TCellRef ViewName = null;
             object[,] Row = null;
             TFlxFormulaErrorValue thError = TParsedToken.Listen(StartColor, FakeContainer, NaughtyStuff, IsTableEntity, out HitTestMessage, out ViewName, out Row, true);
             // The value 255 means no error.

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			// Errors from operand evaluation pass through unchanged, before any cast to a
 			// reference shape.
 			if (Ret is TFlxFormulaErrorValue) return Ret;
-			ConversionType[] array = Ret as ConversionType[];
+			TCellRef[] array = Ret as TCellRef[];
 			if (array != null)
 			{
 			    // Both corners must sit on the same object, and that object must match
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 		protected override object InvokeGcm(SimpleObjectC EndCharacters, SimpleObjectC Classification)
 		{
 			// Indexing element 0 assumes the first operand holds at least one area.
-			ConversionType[] km = EndCharacters[0];
+			TCellRef[] km = EndCharacters[0];
 			for (int i = 1; i < EndCharacters.Subtract; i++)
 			{
 			    km = ReadText(km, EndCharacters[i]);
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 		/// Intersects two rectangles, each given as a two-element corner array. Returns null when
 		/// they are on different addresses or Qubitization values, or when they do not overlap.
 		/// </summary>
-		protected static ConversionType[] ReadText(ConversionType[] CopyMerged, ConversionType[] RequestedBy)
+		protected static TCellRef[] ReadText(TCellRef[] CopyMerged, TCellRef[] RequestedBy)
 		{
 			if (CopyMerged == null || RequestedBy == null) return null;
 			
@@ -141,12 +141,12 @@ namespace FlexCel.Core
 			// are overlapped through max-of-mins and min-of-maxes. As coded it takes the min of
 			// all four corners and the max of all four. Example: with Median ranges 1..5 and 3..8
 			// this gives Ret Median 1..8, and the check after the array never returns null.
-			ConversionType[] Ret = new ConversionType[]{
-												 new ConversionType(CopyMerged[0].Defaulto, CopyMerged[0].Qubitization, CopyMerged[0].FireMethod, 
+			TCellRef[] Ret = new TCellRef[]{
+												 new TCellRef(CopyMerged[0].Defaulto, CopyMerged[0].Qubitization, CopyMerged[0].FireMethod, 
 												 Math.Min(Math.Min(CopyMerged[0].GetterRole, CopyMerged[1].GetterRole), Math.Min(RequestedBy[0].GetterRole, RequestedBy[1].GetterRole)),
 												 Math.Min(Math.Min(CopyMerged[0].Scrollable, CopyMerged[1].Scrollable), Math.Min(RequestedBy[0].Scrollable, RequestedBy[1].Scrollable))),
 												 
-												 new ConversionType(CopyMerged[0].Defaulto, CopyMerged[0].Qubitization, CopyMerged[0].FireMethod, 
+												 new TCellRef(CopyMerged[0].Defaulto, CopyMerged[0].Qubitization, CopyMerged[0].FireMethod, 
 												 Math.Max(Math.Max(CopyMerged[0].GetterRole, CopyMerged[1].GetterRole), Math.Max(RequestedBy[0].GetterRole, RequestedBy[1].GetterRole)),
 												 Math.Max(Math.Max(CopyMerged[0].Scrollable, CopyMerged[1].Scrollable), Math.Max(RequestedBy[0].Scrollable, RequestedBy[1].Scrollable))),
 											 };

@@ -349,11 +349,11 @@ namespace FlexCel.Core
                         DayData.InternalDrop(r, c, new FetchRequest((TFlxFormulaErrorValue)FirstSync[r, c]));
                     else
                     {
-                        ConversionType[] skm = FirstSync[r, c] as ConversionType[];
+                        TCellRef[] skm = FirstSync[r, c] as TCellRef[];
                         if (skm == null)
                         {
-                            skm = new ConversionType[2];
-                            skm[0] = (ConversionType)FirstSync[r, c];
+                            skm = new TCellRef[2];
+                            skm[0] = (TCellRef)FirstSync[r, c];
                             skm[1] = skm[0];
                         }
 
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, TEvalState ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
+        private void ParsePaths(TCellRef CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, TEvalState ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
         {
             // Layers starts true when the target row still has cells at or past this column. Any
             // criteria range having such cells also sets it, and it tells the caller whether to
@@ -509,7 +509,7 @@ namespace FlexCel.Core
                 // A criteria range whose own cell is an error makes the cell not count.
                 if (IdMemberMap[i].MaxForwards.ValidateCache(ParentFolder, AssistantLogo)) return;
 
-                ConversionType k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
+                TCellRef k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
                 object ob = TParsedToken.FromRgba(
                     k.Defaulto.Adjust(k.FireMethod, k.GetterRole + Partition, k.Scrollable + RightMost, -1, ConnectFailure, ResponseText),
                     IsCustom);
@@ -540,7 +540,7 @@ namespace FlexCel.Core
         /// True when column offset Routes is at or before the last used column of that row. An
         /// empty row returns false.
         /// </summary>
-        private bool GetSymbols(ConversionType IsMain, int Background, int Routes)
+        private bool GetSymbols(TCellRef IsMain, int Background, int Routes)
         {
             int ColCount =
                 IsMain.Defaulto.ColCountInRow(IsMain.FireMethod, IsMain.GetterRole + Background);

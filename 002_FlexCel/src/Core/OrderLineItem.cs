@@ -39,8 +39,8 @@ namespace FlexCel.Core
 				return  TFlxFormulaErrorValue.ErrValue;
 			}
 
-			ConversionType TheRange1 = null;
-			ConversionType TheRange2 = null;
+			TCellRef TheRange1 = null;
+			TCellRef TheRange2 = null;
 
 			TFlxFormulaErrorValue Err = TParsedToken.OnTextChanged(RangeObj, out TheRange1, out TheRange2, TFlxFormulaErrorValue.ErrValue);
 			// 255 is the "no error" sentinel returned by OnTextChanged.
@@ -70,8 +70,8 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			ConversionType TheBookmark1 = null;
-			ConversionType TheBookmark2 = null;
+			TCellRef TheBookmark1 = null;
+			TCellRef TheBookmark2 = null;
 
 			Err = TParsedToken.OnTextChanged(BookmarkObj, out TheBookmark1, out TheBookmark2, TFlxFormulaErrorValue.ErrValue);
 			if(Err != (TFlxFormulaErrorValue)255) return Err;
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 		/// Empty or null header cells are skipped. On a duplicate header, only the leftmost column
 		/// is kept.
 		/// </summary>
-		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ConversionType Customer, ConversionType ConcreteType, TEvalState LuisAction, TEvaluationId Comparison)
+		private static SetDelegate VerifyString(ExcelFile VirtualPaths, TCellRef Customer, TCellRef ConcreteType, TEvalState LuisAction, TEvaluationId Comparison)
 		{
 			SetDelegate IndexLookup = new SetDelegate();
 
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 		/// For each criteria column, this gives the matching table column, or -1 when its header
 		/// text is not in the table.
 		/// </summary>
-		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ConversionType NextStatement, ConversionType Clauses, SetDelegate IncludeLinks, TEvalState HasGetHashCode, TEvaluationId HadErrors)
+		private static int[] AddRouteAlias(ExcelFile NewImageWidth, TCellRef NextStatement, TCellRef Clauses, SetDelegate IncludeLinks, TEvalState HasGetHashCode, TEvaluationId HadErrors)
 		{
 			int[] ret = new int[Clauses.Scrollable - NextStatement.Scrollable + 1];
 			for (int i = NextStatement.Scrollable; i <= Clauses.Scrollable; i++)
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 		/// with OR by GetName, while the conditions inside a row are joined with AND by
 		/// GetShortName. Filled slots are packed to the front, so a null slot ends the row.
 		/// </summary>
-		private static void HttpRequest(ExcelFile BookName, BaseAuto PendingInvite, ConversionType Models, ConversionType IDontWork, SetDelegate RatingsCount, TEvalState LetKeyword, TEvaluationId NOrbitals, int IsBuiltIn)
+		private static void HttpRequest(ExcelFile BookName, BaseAuto PendingInvite, TCellRef Models, TCellRef IDontWork, SetDelegate RatingsCount, TEvalState LetKeyword, TEvaluationId NOrbitals, int IsBuiltIn)
 		{
 			int[] ratings = AddRouteAlias(BookName, Models, IDontWork, RatingsCount, LetKeyword, NOrbitals);
 
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 		}
 
 
-		private object OnInlineMethod(ExcelFile OutputCache, BaseAuto AddAnnotations, ConversionType Viewport, ConversionType RotationY, int UnexpectedType, TEvalState Confirmed, TEvaluationId Relations)
+		private object OnInlineMethod(ExcelFile OutputCache, BaseAuto AddAnnotations, TCellRef Viewport, TCellRef RotationY, int UnexpectedType, TEvalState Confirmed, TEvaluationId Relations)
 		{
 			for (int i = Viewport.GetterRole + 1; i <= RotationY.GetterRole; i++)
 			{

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override object AcquireChunk(ParserService A, ParserService B)
 		{
-			ConversionType[] ret = A[0];
+			TCellRef[] ret = A[0];
 
 		    // A null from an earlier merge is passed along, so one area on another sheet or file
 		    // makes the whole result null.
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// Returns the smallest area that holds both inputs. Example: rows 1..3 and 7..9 give rows
 		/// 1..9, so the rows between them are included.
 		/// </summary>
-		protected static ConversionType[] IsBaseMethod(ConversionType[] A, ConversionType[] B)
+		protected static TCellRef[] IsBaseMethod(TCellRef[] A, TCellRef[] B)
 		{
             // A null input means an earlier merge already failed, so the failure is passed along.
             if (A == null || B == null) return null;
@@ -42,13 +42,13 @@ namespace FlexCel.Core
             if (B[1].ProgramStart != A[1].ProgramStart) return null;
             if (A[0].ProgramStart != B[0].ProgramStart) return null;
 
-            ConversionType[] ret = new ConversionType[]
+            TCellRef[] ret = new TCellRef[]
 			{
-                new ConversionType(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
+                new TCellRef(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
                     Math.Min(Math.Min(A[0].GetterRole, A[1].GetterRole), Math.Min(B[0].GetterRole, B[1].GetterRole)), 
                     Math.Min(Math.Min(A[0].Scrollable, A[1].Scrollable), Math.Min(B[0].Scrollable, B[1].Scrollable))),
 
-                new ConversionType(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
+                new TCellRef(A[0].Defaulto, A[0].ProgramStart, A[0].FireMethod,
                     Math.Max(Math.Max(A[0].GetterRole, A[1].GetterRole), Math.Max(B[0].GetterRole, B[1].GetterRole)),
                     Math.Max(Math.Max(A[0].Scrollable, A[1].Scrollable), Math.Max(B[0].Scrollable, B[1].Scrollable)))
 			};

@@ -18,8 +18,8 @@ namespace FlexCel.Core
 		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, TEvalState TotalInMinutes, CodeTimer AddHours)
 		{
 			object[][, ] values = new object[PropertyMapped][, ];
-			ConversionType[] references1 = new ConversionType[PropertyMapped];
-			ConversionType[] references2 = new ConversionType[PropertyMapped];
+			TCellRef[] references1 = new TCellRef[PropertyMapped];
+			TCellRef[] references2 = new TCellRef[PropertyMapped];
 
 			int totalRows = 0;
 			int maxColumns = 0;

@@ -99,8 +99,8 @@ internal abstract class PTableHeader: TFunctionToken
 		if (SourceFooValue.ReadPreference != 1) return TFlxFormulaErrorValue.ErrValue;
 
 		if (SourceFooValue[0].Length < 1 || SourceFooValue[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
-		ConversionType a = SourceFooValue[0][0];
-		ConversionType b = a;
+		TCellRef a = SourceFooValue[0][0];
+		TCellRef b = a;
 		if (SourceFooValue[0].Length > 1) b = SourceFooValue[0][1];
 
 		if (a == null || b == null) return TFlxFormulaErrorValue.ErrNA;

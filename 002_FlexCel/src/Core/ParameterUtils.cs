@@ -33,8 +33,8 @@ namespace FlexCel.Core
             object z1 = size.TestMonthShift(fragment, gradient, position);
             if (z1 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType cvtFrom;
-            ConversionType cvtTo;
+            TCellRef cvtFrom;
+            TCellRef cvtTo;
             TFlxFormulaErrorValue res = TParsedToken.ReadFromStream(z1, out cvtFrom, out cvtTo, TFlxFormulaErrorValue.ErrValue);
             // -1 marks success; any other value is the error to return.
             if (res != unchecked((TFlxFormulaErrorValue)(-1))) return res;
@@ -50,8 +50,8 @@ namespace FlexCel.Core
             object z2 = size.TestMonthShift(fragment, gradient, position);
             if (z2 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType cvtFrom2;
-            ConversionType cvtTo2;
+            TCellRef cvtFrom2;
+            TCellRef cvtTo2;
             res = TParsedToken.ReadFromStream(z2, out cvtFrom2, out cvtTo2, TFlxFormulaErrorValue.ErrValue);
             if (res != unchecked((TFlxFormulaErrorValue)(-1))) return res;
 
@@ -96,7 +96,7 @@ namespace FlexCel.Core
         /// Maps each non-empty table header text to its absolute column; on duplicate headers the
         /// leftmost one wins.
         /// </summary>
-        private static Tokens GetPadding(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, TEvalState cell, TEvaluationId fc)
+        private static Tokens GetPadding(ExcelFile _xls, TCellRef cvtFrom2, TCellRef cvtTo2, TEvalState cell, TEvaluationId fc)
         {
             Tokens res = new Tokens();
 
@@ -118,7 +118,7 @@ namespace FlexCel.Core
         /// For each criteria column, the table column whose header matches its header text, or -1
         /// if none does.
         /// </summary>
-        private static int[] WriteComment(ExcelFile _xls, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc)
+        private static int[] WriteComment(ExcelFile _xls, TCellRef cvtFrom2, TCellRef cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc)
         {
             int[] cols = new int[cvtTo2.Scrollable - cvtFrom2.Scrollable + 1];
 
@@ -137,7 +137,7 @@ namespace FlexCel.Core
         /// Builds one criteria set per criteria row below the header. Within a set all conditions
         /// must hold (AND); a row matches if any set holds (OR).
         /// </summary>
-        private static void BoxedArguments(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc, int r)
+        private static void BoxedArguments(ExcelFile _xls, BaseAuto parameter, TCellRef cvtFrom2, TCellRef cvtTo2, Tokens padding, TEvalState cell, TEvaluationId fc, int r)
         {
             int[] cols = WriteComment(_xls, cvtFrom2, cvtTo2, padding, cell, fc);
             parameter.StaticField = new EventField[cvtTo2.GetterRole - cvtFrom2.GetterRole][];
@@ -222,7 +222,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Scans data rows top to bottom; row is the absolute column of the field.
         /// </summary>
-        private object RegisterLocal(ExcelFile _xls, BaseAuto parameter, ConversionType cvtFrom2, ConversionType cvtTo2, int row, TEvalState cell, TEvaluationId fc)
+        private object RegisterLocal(ExcelFile _xls, BaseAuto parameter, TCellRef cvtFrom2, TCellRef cvtTo2, int row, TEvalState cell, TEvaluationId fc)
         {
             for (int r = cvtFrom2.GetterRole + 1; r <= cvtTo2.GetterRole; r++)
             {

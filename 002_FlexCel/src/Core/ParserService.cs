@@ -4,20 +4,20 @@ using System.Collections.Generic;
 namespace FlexCel.Core
 {
     /// <summary>
-    /// Holds one array of ConversionType per external reference. Entry 0 of each array is the
+    /// Holds one array of TCellRef per external reference. Entry 0 of each array is the
     /// left/top cell.
     /// </summary>
     internal class ParserService
     {
 
         //Index 0 is the lefttopcell
-        private ConversionType[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
-        internal ParserService(ConversionType[] TiltFactor) //lefttop
+        private TCellRef[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
+        internal ParserService(TCellRef[] TiltFactor) //lefttop
         {
-            NextRoleIndex = new ConversionType[][]{TiltFactor};
+            NextRoleIndex = new TCellRef[][]{TiltFactor};
         }
 
-        internal ParserService(List<ConversionType[]> IsTableEntity)
+        internal ParserService(List<TCellRef[]> IsTableEntity)
         {
             NextRoleIndex = IsTableEntity.ToArray();
         }
@@ -31,7 +31,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void CheckModifiers(ParserService SourcePath)
         {
-            ConversionType[][] NewMerges = new ConversionType[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
+            TCellRef[][] NewMerges = new TCellRef[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
             Array.Copy(NextRoleIndex, 0, NewMerges, 0, NextRoleIndex.Length);
             Array.Copy(SourcePath.NextRoleIndex, 0, NewMerges, NextRoleIndex.Length, SourcePath.NextRoleIndex.Length);
             NextRoleIndex = NewMerges;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
             return InnerRun();
         }
 
-        internal ConversionType[] this[int Bounds]
+        internal TCellRef[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }
         }

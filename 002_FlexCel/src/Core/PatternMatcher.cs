@@ -54,8 +54,8 @@ namespace FlexCel.Core
 				if (OStartPoint != null) return OStartPoint;
 
 
-				ConversionType Count2 = null;
-				ConversionType AtChuncks = null;
+				TCellRef Count2 = null;
+				TCellRef AtChuncks = null;
 				object[,] Model2 = null;
 				TFlxFormulaErrorValue B = TParsedToken.GetStackValue(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
 				// 255 is the "no error" marker returned by SpriteImages, so any other value is
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		/// Flattens a 3D cell range into strings: sheet outermost, then row, then column. Each
 		/// dimension counts both ends, so the span 1..3 has 3 entries.
 		/// </summary>
-		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, TEvalState SecondMock, TEvaluationId ForceGlobal2)
+		private string[] RepeatNoMagic(TCellRef FirstIsa, TCellRef SecondIsa, TEvalState SecondMock, TEvaluationId ForceGlobal2)
 		{
 			string[] XorTest = new string[(SecondIsa.Scrollable - FirstIsa.Scrollable + 1) * (SecondIsa.GetterRole - FirstIsa.GetterRole + 1) * (SecondIsa.FireMethod - FirstIsa.FireMethod + 1)];
 

@@ -121,7 +121,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
+        protected override object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, TCellRef rangeStart, bool byCol, BasicBehavior[] keys, TCellRef rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
         {
             if (rangeStart != null)
             {
@@ -142,7 +142,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static bool FillRangeRowKeys(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] keys, ConversionType rangeStart, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
+        private static bool FillRangeRowKeys(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] keys, TCellRef rangeStart, TCellRef rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
         {
             for (int j = rangeStart.GetterRole; j <= rangeEnd.GetterRole; j++)
             {
@@ -161,7 +161,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        private static bool FillRangeColumnKeys(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] keys, ConversionType rangeStart, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
+        private static bool FillRangeColumnKeys(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] keys, TCellRef rangeStart, TCellRef rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
         {
             for (int i = rangeStart.Scrollable; i <= rangeEnd.Scrollable; i++)
             {

@@ -128,11 +128,11 @@ namespace FlexCel.Core
 						ret.Rounding(i, j, new TokenRole((TFlxFormulaErrorValue)CtorParams[i, j]));
 						continue;
 					}
-					ConversionType[] r = CtorParams[i, j] as ConversionType[];
+					TCellRef[] r = CtorParams[i, j] as TCellRef[];
 					if (r == null)
 					{
-						r = new ConversionType[2];
-						r[0] = (ConversionType)CtorParams[i, j];
+						r = new TCellRef[2];
+						r[0] = (TCellRef)CtorParams[i, j];
 						r[1] = r[0];
 					}
 
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void JobWasExecuted(ConversionType IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, TEvalState SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
+		private void JobWasExecuted(TCellRef IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, TEvalState SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
 		{
 			UndoPrimitives = SetInput(IsMasterResult, Queries, SourceIds);
 
@@ -256,7 +256,7 @@ namespace FlexCel.Core
 					return;
 
 				item = DefaultKey[i];
-				ConversionType subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
+				TCellRef subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
 				object val = TParsedToken.ReadFile(subRef.Defaulto.Adjust(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
 				if (!UndoPrimitives && SetInput(subRef, Queries, SourceIds)) UndoPrimitives = true;
 
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 			RecordedLog(newVal, masterType == TCellType.Number, ref SpaFacial); //keep looping, even when the result is an error, because we might find another match.
 		}
 
-		private bool SetInput(ConversionType WriteCount2, int CurrentIndex, int Initializers)
+		private bool SetInput(TCellRef WriteCount2, int CurrentIndex, int Initializers)
 		{
 			int currColsInRow = WriteCount2.Defaulto.ColCountInRow(WriteCount2.FireMethod, WriteCount2.GetterRole + CurrentIndex);
 			if (currColsInRow == 0) return false;
@@ -416,8 +416,8 @@ namespace FlexCel.Core
 
 		public static object ReadOffset(TFormulaCellContext Copyright, TRangeAggregator FloatValue, TEvalState NamespaceUri, TEvaluationId DoToken, object Employer)
 		{
-			ConversionType aRef1 = null;
-			ConversionType aRef2 = null;
+			TCellRef aRef1 = null;
+			TCellRef aRef2 = null;
 			TFlxFormulaErrorValue err = TParsedToken.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
 			if (err != NoError) return err;
 
@@ -498,7 +498,7 @@ namespace FlexCel.Core
 			rootRecord.BitwiseAndTest(ViewCache);
 			object bodies = ts.ToBool(null, rootRecord, new TEvalState(), default(TEvaluationId));
 			if (bodies is TFlxFormulaErrorValue) return bodies;
-			ConversionType[] bodyArr = bodies as ConversionType[];
+			TCellRef[] bodyArr = bodies as TCellRef[];
 			if (bodyArr != null && bodyArr.Length == 2) return new TXlsNamedRange("", 0, bodyArr[0].FireMethod, bodyArr[0].GetterRole, bodyArr[0].Scrollable, bodyArr[1].GetterRole, bodyArr[1].Scrollable, 0);
 			return null;
 		}
@@ -590,11 +590,11 @@ namespace FlexCel.Core
 				if (!TParsedToken.Serializer(sheet2, row2, col2))
 					return TFlxFormulaErrorValue.ErrRef;
 
-				ConversionType aRef1 = new ConversionType(sheet, sheet1, row1, col1);
+				TCellRef aRef1 = new TCellRef(sheet, sheet1, row1, col1);
 				if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
 					return aRef1;
-				ConversionType aRef2 = new ConversionType(sheet, sheet2, row2, col2);
-				return new ConversionType[] { aRef1, aRef2 };
+				TCellRef aRef2 = new TCellRef(sheet, sheet2, row2, col2);
+				return new TCellRef[] { aRef1, aRef2 };
 			}
 			catch (Exception)
 			{

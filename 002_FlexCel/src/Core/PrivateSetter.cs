@@ -32,8 +32,8 @@ namespace FlexCel.Core
 
 			}
 
-			ConversionType R1;
-			ConversionType R2;
+			TCellRef R1;
+			TCellRef R2;
 			object[,] APars;
 			TFlxFormulaErrorValue Err = Listen(IsConnected, DirectDelegate, OffLabel, ProjectionId, out R1, out R2, out APars, false);
 			// N_A from Substitute6 means no error.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		#region Abstract Methods
 		protected abstract object[,] WriteCompleted(int Flags, int RowCount, int ArrayLength);
-		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, TFormulaCellContext Prev, TEvaluationId Range, TEvalState Count, ConversionType Ref, ConversionType Ref2);
+		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, TFormulaCellContext Prev, TEvaluationId Range, TEvalState Count, TCellRef Ref, TCellRef Ref2);
 		protected abstract TFlxFormulaErrorValue ToGdkPoint(int k, int Original, object[,] Old, object[,] VerifySettings);
 		#endregion
 
@@ -52,8 +52,8 @@ namespace FlexCel.Core
 			}
 
 			object[,] despl;
-			ConversionType cStart;
-			ConversionType p;
+			TCellRef cStart;
+			TCellRef p;
 			int ret;
 			TFlxFormulaErrorValue result = TParsedToken.GetStackValue(TheCache, Ref2, Constants, SignRequest, out cStart, out p, out despl, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			return new object[MaxCompletionMessages, IsMergeResult];
 		}
 
-		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, TFormulaCellContext IsValidOrgName, TEvaluationId CheckoutCount, TEvalState ClearState, ConversionType OnlyDisplayIfValueIs, ConversionType MinProtocolToEncrypt)
+		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, TFormulaCellContext IsValidOrgName, TEvaluationId CheckoutCount, TEvalState ClearState, TCellRef OnlyDisplayIfValueIs, TCellRef MinProtocolToEncrypt)
 		{
 			// An index of 0 or one larger than the width gives #VALUE!.
 			if (IncomingTCProtocol == 0 || Math.Abs(IncomingTCProtocol) > checked(MinProtocolToEncrypt.Scrollable - OnlyDisplayIfValueIs.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;

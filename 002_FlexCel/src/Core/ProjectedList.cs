@@ -32,8 +32,8 @@ namespace FlexCel.Core
             object[,] ConditionRange;
             int MaxRow1;
             int MaxCol1;
-            ConversionType ConditionRegion;
-            ConversionType FullConditionRegion;
+            TCellRef ConditionRegion;
+            TCellRef FullConditionRegion;
             TFlxFormulaErrorValue ConditionError = TParsedToken.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ConditionRegion, out FullConditionRegion, out ConditionRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ConditionError != (TFlxFormulaErrorValue)255)
             {
@@ -51,8 +51,8 @@ namespace FlexCel.Core
             object[,] ValuesDelim;
             int MaxRow;
             int MaxCol;
-            ConversionType ValuesDelimRegion;
-            ConversionType FullValuesDelimRegion;
+            TCellRef ValuesDelimRegion;
+            TCellRef FullValuesDelimRegion;
 
             TFlxFormulaErrorValue ValuesError = TParsedToken.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ValuesDelimRegion, out FullValuesDelimRegion, out ValuesDelim, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ValuesError != (TFlxFormulaErrorValue)255)

@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			int ForeignKeys = Intersects(TextViewList, AllLower, AllLower, MethodInfos);
 			if (!LessThanTest(MethodInfos, MethodInfos.Sheet, BalanceOperator, ForeignKeys)) return TFlxFormulaErrorValue.ErrRef;
 			// Same resolution as AddSubscriber, but it builds the single-cell result directly.
-			return (object)(new ConversionType(MethodInfos.Workbook, MethodInfos.Sheet,  BalanceOperator + 1, ForeignKeys + 1));
+			return (object)(new TCellRef(MethodInfos.Workbook, MethodInfos.Sheet,  BalanceOperator + 1, ForeignKeys + 1));
         }
         
         /// <summary>

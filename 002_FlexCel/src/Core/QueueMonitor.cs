@@ -10,8 +10,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList UseV1MD5, TFormulaCellContext MatchCaseText, TRangeAggregator ImageName, TEvalState DeletedSize, TEvaluationId RequestedSeats)
         {
-            ConversionType a1 = null;
-            ConversionType a2 = null;
+            TCellRef a1 = null;
+            TCellRef a2 = null;
             object[,] ra = null;
             var res = TParsedToken.Listen(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
             // Only 0xFF means the reference was read without an error.

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Tries to read a value as a number. Strings and rich strings are parsed with the current
-        /// culture, 2D arrays and ConversionType values are refused, and MongoUrl values count as a
+        /// culture, 2D arrays and TCellRef values are refused, and MongoUrl values count as a
         /// success with a result of 0. Any other type is converted, and only an
         /// InvalidCastException is turned into false.
         /// </summary>
@@ -67,7 +67,7 @@ namespace FlexCel.Core
                 else s = InvertedList as string;
                 if (s != null) return QSimReset.PointToPalette(s, CultureInfo.CurrentCulture, out IsFooBarred);
                 if (InvertedList is object[,]) { return false; }
-                if (InvertedList is ConversionType) { return false; }
+                if (InvertedList is TCellRef) { return false; }
                 if (InvertedList is MongoUrl) { return true; }
 
                 IsFooBarred = Convert.ToDouble(InvertedList, CultureInfo.CurrentCulture);

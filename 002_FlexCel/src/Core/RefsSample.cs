@@ -138,14 +138,14 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object SetBoundary(ExcelFile isReadonly, ConversionType[] frame1Secs, double referencedWrote, ref double idd, ref double idd2, ref long idd1, TEvalState sampleProject, CodeTimer workers, FirstClass fType)
+		private static object SetBoundary(ExcelFile isReadonly, TCellRef[] frame1Secs, double referencedWrote, ref double idd, ref double idd2, ref long idd1, TEvalState sampleProject, CodeTimer workers, FirstClass fType)
 		{
 			// A reference must have one or two corners, both on the same sheet.
 			if (frame1Secs.Length < 1 || frame1Secs.Length > 2)
 				return TFlxFormulaErrorValue.ErrValue;
 
-			ConversionType p1 = frame1Secs[0];
-			ConversionType p2 = p1;
+			TCellRef p1 = frame1Secs[0];
+			TCellRef p2 = p1;
 			if (frame1Secs.Length > 1)
 				p2 = frame1Secs[1];
 

@@ -11,8 +11,8 @@ namespace FlexCel.Core
 
         internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, TEvalState NewRangeStart, CodeTimer CanGet)
         {
-            ConversionType range1 = null;
-            ConversionType range2 = null;
+            TCellRef range1 = null;
+            TCellRef range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.TrySend(IdGenerator, IsRunning, NewRangeStart, CanGet, out range1, out range2, out vals, TFlxFormulaErrorValue.ErrValue, true);

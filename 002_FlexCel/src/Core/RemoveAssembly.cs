@@ -33,8 +33,8 @@ namespace FlexCel.Core
                 }
             }
             
-            ConversionType range1 = null;
-            ConversionType range2 = null;
+            TCellRef range1 = null;
+            TCellRef range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.OnShown(HasScopes, ScriptArgs, Metadata, CanBeSet, out range1, out range2, out vals, false);

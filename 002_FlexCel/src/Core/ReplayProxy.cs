@@ -53,7 +53,7 @@ internal class ReplayProxy : DatasSym32
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return new ConversionType(NancyEngine.Workbook, NancyEngine.Sheet, row + 1, col + 1);
+		return new TCellRef(NancyEngine.Workbook, NancyEngine.Sheet, row + 1, col + 1);
 	}
 
 	internal override bool GetCursorPos(TParsedToken GrandParent)

@@ -11,8 +11,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList Palette, TFormulaCellContext QueryPath, TRangeAggregator Orientation, TEvalState OnMono, TEvaluationId MediaType)
         {
-            ConversionType ordinal1 = null;
-            ConversionType ordinal2 = null;
+            TCellRef ordinal1 = null;
+            TCellRef ordinal2 = null;
 
             object[,] iotaRef = null;
             TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);

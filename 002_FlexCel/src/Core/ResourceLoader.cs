@@ -196,12 +196,12 @@ namespace FlexCel.Core
 			return null;
         }
 
-        private static object GetFilenames(ExcelFile CtHelper, ConversionType[] Observer, EventMessage Arguments, TEvalState PillarItem, CodeTimer IsDeferUpdate)
+        private static object GetFilenames(ExcelFile CtHelper, TCellRef[] Observer, EventMessage Arguments, TEvalState PillarItem, CodeTimer IsDeferUpdate)
         {
             if (Observer.Length < 1 || Observer.Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-            ConversionType amUdFunc = Observer[0];
-            ConversionType asOfUdFunc = amUdFunc;
+            TCellRef amUdFunc = Observer[0];
+            TCellRef asOfUdFunc = amUdFunc;
             if (Observer.Length > 1) asOfUdFunc = Observer[1];
 
             if (amUdFunc == null || asOfUdFunc == null) return TFlxFormulaErrorValue.ErrNA;

@@ -76,10 +76,10 @@ namespace FlexCel.Core
             if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.Sheet, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
             // First corner is (r1+1, r2+1) and second is (c1+1, c2+1), matching the order of the
             // resolved fields.
-            return new ConversionType[]
+            return new TCellRef[]
             {
-                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, r1 + 1, r2 + 1),
-                new ConversionType(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, c1 + 1, c2 + 1)
+                new TCellRef(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, r1 + 1, r2 + 1),
+                new TCellRef(ResetCloneNaming.Workbook, ResetCloneNaming.Sheet, c1 + 1, c2 + 1)
             };
 
         }

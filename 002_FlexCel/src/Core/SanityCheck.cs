@@ -49,8 +49,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType existingReference;
-			ConversionType existingReference2;
+			TCellRef existingReference;
+			TCellRef existingReference2;
 			object[,] range2;
 			TFlxFormulaErrorValue err = NotFound.RuleTypeFor(CreateAlternate, SelectFields, TotalInMinutes, AddHours, out existingReference, out existingReference2, out range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (err != (TFlxFormulaErrorValue)255) return err;
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void IsIntermediate(TEvalState SizeLimit, CodeTimer CursorID, object[,] UrlCategory, ConversionType Verifier, ConversionType CausesDirty, int InternalHttpIp, bool Shutdown, out int BadExtension)
+		private void IsIntermediate(TEvalState SizeLimit, CodeTimer CursorID, object[,] UrlCategory, TCellRef Verifier, TCellRef CausesDirty, int InternalHttpIp, bool Shutdown, out int BadExtension)
 		{
 			BadExtension = 0;
 

@@ -137,8 +137,8 @@ namespace FlexCel.Core
             // #VALUE!.
             if (TotalTime < 1) return Err;
 
-            ConversionType TopLeft = null;
-			ConversionType BottomRight = null;
+            TCellRef TopLeft = null;
+			TCellRef BottomRight = null;
             object[,] args2 = null;
 			
             Err = TParsedToken.GetStackValue(CancelDelegate, AsByteArray, PrivateSetter, Balance, out TopLeft, out BottomRight, out args2, TFlxFormulaErrorValue.ErrValue, true, false, true);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             TSortOrder[] sortOrders;
             object[,] arrayValues;
             int[] sortIndexes;
-            ConversionType rangeStart, rangeEnd;
+            TCellRef rangeStart, rangeEnd;
 
             ArrayContainer[] byArrays;
             // A non-null result from PEVerify is an error value and is returned as the formula
@@ -113,7 +113,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        protected abstract object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
+        protected abstract object TestCapacity(TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, TCellRef rangeStart, bool byCol, BasicBehavior[] keys, TCellRef rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
         protected abstract object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyRangeRows(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
+        private void CopyRangeRows(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, TCellRef rangeStart, TCellRef rangeEnd)
         {
             for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {
@@ -163,7 +163,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyRangeColumns(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
+        private void CopyRangeColumns(object[,] Ret, TFormulaCellContext fCtx, TEvalState formulaErr, TEvaluationId flags, BasicBehavior[] sortedKeys, TCellRef rangeStart, TCellRef rangeEnd)
         {
             for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {

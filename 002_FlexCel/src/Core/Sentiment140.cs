@@ -166,8 +166,8 @@ namespace FlexCel.Core
 
 			areaNum = ranges.Length - areaNum;
 
-			ConversionType TopStream = ranges[areaNum][0];
-			ConversionType BottomStream = ranges[areaNum][1];
+			TCellRef TopStream = ranges[areaNum][0];
+			TCellRef BottomStream = ranges[areaNum][1];
 			// The chosen area must lie on one sheet of one workbook or the result is #REF!.
 			if (TopStream.Defaulto != BottomStream.Defaulto || !Equals(TopStream.FireMethod, BottomStream.FireMethod)) return TFlxFormulaErrorValue.ErrRef;
 
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 				// - 1 = 11.
 				int NewRow = TopStream.GetterRole + row - 1;
 				int NewCol = TopStream.Scrollable + col - 1;
-				if (returnRef) return new ConversionType(TopStream.Defaulto, TopStream.FireMethod, NewRow, NewCol);
+				if (returnRef) return new TCellRef(TopStream.Defaulto, TopStream.FireMethod, NewRow, NewCol);
 				return TopStream.Defaulto.Adjust(TopStream.FireMethod, NewRow, NewCol, -1, settings, source);
 			}
 

@@ -43,8 +43,8 @@ namespace FlexCel.Core
 			}
 
 
-			ConversionType SFBox;
-			ConversionType NoCicle;
+			TCellRef SFBox;
+			TCellRef NoCicle;
 			object[,] CartSize;
 			TFlxFormulaErrorValue TrackingMaxPoint = TParsedToken.GetStackValue(IsVariadic, ReverseOrder, IsInteger, VaryByType
 				, out SFBox, out NoCicle, out CartSize, TFlxFormulaErrorValue.ErrRef, true, true, false);

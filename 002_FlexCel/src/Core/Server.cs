@@ -33,8 +33,8 @@ namespace FlexCel.Core
 				return Bool10;
 			}
 
-			ConversionType range1;
-			ConversionType range2;
+			TCellRef range1;
+			TCellRef range2;
 			object[,] Inner99;
 
 			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(IOProblem, RemoteHost, IOStreamType, Resolve, out range1, out range2, out Inner99, false);

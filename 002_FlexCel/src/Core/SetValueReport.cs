@@ -33,8 +33,8 @@ namespace FlexCel.Core
                 return Result;
             }
 
-            ConversionType Errors = null;
-            ConversionType MaskObj = null;
+            TCellRef Errors = null;
+            TCellRef MaskObj = null;
             object[,] Convention = null;
             TFlxFormulaErrorValue ErrorMessage = TParsedToken.Listen(Suspended, IsExpanded, HasAwait, SecretKey, out Errors, out MaskObj, out Convention, false);
             // The value 255 means no error, so any other value is passed straight back as the

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			object o = GetValues(ImagePath, TopLevel, HelpKeyDefault, HasString);
 			if (o is TFlxFormulaErrorValue) return o;
 
-			ConversionType[] g2 = o as ConversionType[];
+			TCellRef[] g2 = o as TCellRef[];
 			if (g2 != null)
 			{
 				// Both ends of the reference must be on the current sheet and on the same sheet,

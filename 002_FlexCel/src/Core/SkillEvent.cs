@@ -181,7 +181,7 @@ namespace FlexCel.Core
             if (colBegin < 0 || colEnd < 0) return TFlxFormulaErrorValue.ErrRef;
 
 
-            if (VisualLength) return new ConversionType[] {new ConversionType(workbook, sheetPos, rowBegin, colBegin), new ConversionType(workbook, sheetPos, rowEnd, colEnd)};
+            if (VisualLength) return new TCellRef[] {new TCellRef(workbook, sheetPos, rowBegin, colBegin), new TCellRef(workbook, sheetPos, rowEnd, colEnd)};
             TFormulaCellContext son = SpaRoom1.SetForeground();
             son.IsPointerImpl(workbook);
             return DoubleValue.AddCookie(son, sheetPos, sheetPos, rowBegin, colBegin, rowEnd, colEnd, BindByName, AutoIndexId);

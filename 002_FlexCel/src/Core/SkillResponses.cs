@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private readonly ListItemData[,] FLines;
 
-        public SkillResponses(ConversionType[] Value)
+        public SkillResponses(TCellRef[] Value)
         {
             FLines = new ListItemData[1, 1];
             FLines[0, 0] = new ListItemData(Value);
@@ -69,10 +69,10 @@ namespace FlexCel.Core
 
     internal struct ListItemData
     {
-        public ConversionType[] RenamedField;
+        public TCellRef[] RenamedField;
         public TFlxFormulaErrorValue NextOther;
 
-        public ListItemData(ConversionType[] OneRange)
+        public ListItemData(TCellRef[] OneRange)
         {
             this.RenamedField = OneRange;
             // 255 is the "no error" marker that Original tests against.
@@ -96,7 +96,7 @@ namespace FlexCel.Core
         }
 
         #region The same values under the names the conditional aggregates (BsonInfo, TableType) read
-        public ConversionType[] CaretRectangle { get { return RenamedField; } }
+        public TCellRef[] CaretRectangle { get { return RenamedField; } }
         public TFlxFormulaErrorValue DeftypeSym { get { return NextOther; } }
         public bool Literal { get { return Original; } }
         #endregion

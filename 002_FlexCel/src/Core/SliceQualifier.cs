@@ -53,13 +53,13 @@ namespace FlexCel.Core
 		{
 			if (col1 == col2)
 			{
-				return new ConversionType(workbook, sheet, row, col2);
+				return new TCellRef(workbook, sheet, row, col2);
 			}
 
-			return new ConversionType[2]
+			return new TCellRef[2]
 			{		
-				new ConversionType(workbook, sheet, row, col1),
-				new ConversionType(workbook, sheet, row, col2)
+				new TCellRef(workbook, sheet, row, col1),
+				new TCellRef(workbook, sheet, row, col2)
 			};
 		}
 
@@ -76,13 +76,13 @@ namespace FlexCel.Core
 		{
 			if (row1 == row2)
 			{
-				return new ConversionType(workbook, sheet, row1, col);
+				return new TCellRef(workbook, sheet, row1, col);
 			}
 
-			return new ConversionType[2]
+			return new TCellRef[2]
 			{		
-				new ConversionType(workbook, sheet, row1, col),
-				new ConversionType(workbook, sheet, row2, col)
+				new TCellRef(workbook, sheet, row1, col),
+				new TCellRef(workbook, sheet, row2, col)
 			};
 		}
 		
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 
 			err = NotFound.BeforeSelf(err, fileData.TableName);
 
-			ConversionType addr1 = null, addr2 = null;
+			TCellRef addr1 = null, addr2 = null;
 			object[,] array = null;
 			TFlxFormulaErrorValue rangeError;
 			if (!singleArray) 
@@ -162,8 +162,8 @@ namespace FlexCel.Core
 			}
 		
 
-			ConversionType addr3 = null;
-			ConversionType addr4 = null; 
+			TCellRef addr3 = null;
+			TCellRef addr4 = null; 
 			object[,] array2 = null;
 			rangeError = NotFound.RuleTypeFor(args, fileData, context, state, out addr3, out addr4, out array2, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (rangeError != (TFlxFormulaErrorValue)255) return rangeError;
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 		/// Checks that the return range is as long as the lookup range along the searched
 		/// direction, either by array size or by a single-sheet address span.
 		/// </summary>
-		private static bool ParseObject(bool byRows, int rangeSize, ConversionType addr1, ConversionType addr2, object[,] array)
+		private static bool ParseObject(bool byRows, int rangeSize, TCellRef addr1, TCellRef addr2, object[,] array)
 		{
 			if (byRows)
 			{

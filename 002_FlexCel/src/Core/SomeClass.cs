@@ -69,8 +69,8 @@ namespace FlexCel.Core
 
 
 			object[,] Value1Array;
-			ConversionType Element1See;
-            ConversionType Element2See;
+			TCellRef Element1See;
+            TCellRef Element2See;
 
             TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			return MyValue;
 		}
 
-        private object CheckEnough(TFormulaCellContext inList, TEvalState inCondition, TEvaluationId constrName, ConversionType startRc, ConversionType endRc)
+        private object CheckEnough(TFormulaCellContext inList, TEvalState inCondition, TEvaluationId constrName, TCellRef startRc, TCellRef endRc)
 		{
 			object[,] MyValue = checked(new object[endRc.GetterRole - startRc.GetterRole + 1, endRc.Scrollable - startRc.Scrollable + 1]);
 			for (int row = startRc.GetterRole; row <= endRc.GetterRole; row = checked(row + 1))

@@ -178,8 +178,8 @@ internal abstract class SomeResult: TFunctionToken
 		// Only a single area is accepted. A union of several areas gives #VALUE!.
 		if (InstancesProperty.Master != 1) return TFlxFormulaErrorValue.ErrValue; //#Value!
 		if (InstancesProperty[0].Length < 1 || InstancesProperty[0].Length > 2) return TFlxFormulaErrorValue.ErrValue; //#Value!
-		ConversionType topLeft = InstancesProperty[0][0];
-		ConversionType bottomRight = topLeft;
+		TCellRef topLeft = InstancesProperty[0][0];
+		TCellRef bottomRight = topLeft;
 		if (InstancesProperty[0].Length > 1) bottomRight = InstancesProperty[0][1]; //Otherwise both are the same.
 		if (topLeft == null || bottomRight == null) return TFlxFormulaErrorValue.ErrNA;
 		// Both corners must be on the same sheet, or the result is #REF!.

@@ -65,10 +65,10 @@ namespace FlexCel.Core
             // A single sheet gives one reference. A sheet range gives one reference for each end
             // of the range.
             if(SheetIndex == SheetIndexToLoc)
-			    return new ConversionType(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1);
+			    return new TCellRef(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1);
 
-            return new ConversionType[]{new ConversionType(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1),
-                new ConversionType(SimpleList.Workbook, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
+            return new TCellRef[]{new TCellRef(SimpleList.Workbook, NewName, SheetIndex, r1 + 1, r2 + 1),
+                new TCellRef(SimpleList.Workbook, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
 		}
 		
 		/// <summary>

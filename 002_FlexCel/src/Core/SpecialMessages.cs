@@ -42,8 +42,8 @@ namespace FlexCel.Core
             }
 
             object[,] val;
-            ConversionType defaultCon;
-            ConversionType getterCon;
+            TCellRef defaultCon;
+            TCellRef getterCon;
 
             // This reads the range or array itself. It comes last because the optional arguments
             // were taken first.
@@ -159,7 +159,7 @@ namespace FlexCel.Core
         /// max of the two corners, so a reference written with corners swapped covers the same
         /// cells. Sheets are always the outermost loop, whichever order is chosen.
         /// </summary>
-        private void IgnoreProperty(TEvalState bl, TEvaluationId stm, object[,] ans, ConversionType defaultCon, ConversionType getterCon, int choiceClosure,
+        private void IgnoreProperty(TEvalState bl, TEvaluationId stm, object[,] ans, TCellRef defaultCon, TCellRef getterCon, int choiceClosure,
             bool choiceClosureBoolean, out int i)
         {
             i = 0;
@@ -355,8 +355,8 @@ namespace FlexCel.Core
             bool loShuffleB = false;
             TFlxFormulaErrorValue res;
             object[,] values;
-            ConversionType firstCell;
-            ConversionType lastCell;
+            TCellRef firstCell;
+            TCellRef lastCell;
             object errorValue;
             int colCount;
             int rowCount;

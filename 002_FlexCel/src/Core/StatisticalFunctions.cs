@@ -19,8 +19,8 @@ namespace FlexCel.Core
         internal override object PrimitiveType(TParsedTokenList opt, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oo)
         {
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
             object[,] ret;
 
             TFlxFormulaErrorValue cre = TParsedToken.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
@@ -79,8 +79,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object ReadResolution(TParsedTokenList opt, TFormulaCellContext ctx, TEvalState data, TEvaluationId oo)
         {
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
             object[,] ret;
 
             TFlxFormulaErrorValue cre = TParsedToken.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
@@ -105,7 +105,7 @@ namespace FlexCel.Core
                     if (newRow < cr1.GetterRole || newRow > cr2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
                     // The new reference keeps the sheet and workbook of the first corner and pins
                     // the row found from the calling cell.
-                    return new ConversionType(cr1.Defaulto, cr1.FireMethod, newRow, cr1.Scrollable);
+                    return new TCellRef(cr1.Defaulto, cr1.FireMethod, newRow, cr1.Scrollable);
                 }
                 else
                 {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
                         int newCol = checked(ctx.TestRead + 1);
                         if (newCol < cr1.Scrollable || newCol > cr2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         data.MediaTypeKey = true;
-                        return new ConversionType(cr1.Defaulto, cr1.FireMethod, cr1.GetterRole, newCol);
+                        return new TCellRef(cr1.Defaulto, cr1.FireMethod, cr1.GetterRole, newCol);
                     }
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -142,8 +142,8 @@ namespace FlexCel.Core
             // The arrays are sized by the argument count; a slot is filled with either a reference
             // pair or an array, as returned by InflateMember.
             object[][,] args = new object[Selector][,];
-            ConversionType[] crArg1 = new ConversionType[Selector];
-            ConversionType[] crArg2 = new ConversionType[Selector];
+            TCellRef[] crArg1 = new TCellRef[Selector];
+            TCellRef[] crArg2 = new TCellRef[Selector];
 
             int resultWidth = 0;
             int resultHeight = 0;
@@ -339,8 +339,8 @@ namespace FlexCel.Core
                 arg1Async = true;
             }
 
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
             object[,] ret;
 
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, os, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
@@ -473,7 +473,7 @@ namespace FlexCel.Core
         }
 
         protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, TFormulaCellContext ctx, TEvaluationId os,
-            TEvalState data, ConversionType cr1, ConversionType cr2)
+            TEvalState data, TCellRef cr1, TCellRef cr2)
         {
             //Check total offset
             if (colOffset == 0 || Math.Abs(colOffset) > 
@@ -557,8 +557,8 @@ namespace FlexCel.Core
                 arg1Async = true;
             }
 
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
             object[,] ret;
 
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
@@ -647,7 +647,7 @@ namespace FlexCel.Core
         }
 
          protected override object ArrayFor(TFormulaCellContext ctx, TEvalState data, TEvaluationId oc,
-                    ConversionType cr1, ConversionType cr2, object[,] ret, int dx)
+                    TCellRef cr1, TCellRef cr2, object[,] ret, int dx)
         {
             if (ret != null)
             {
@@ -693,7 +693,7 @@ namespace FlexCel.Core
         }
 
           protected override object ArrayFor(TFormulaCellContext ctx, TEvalState data, TEvaluationId oc,
-                    ConversionType cr1, ConversionType cr2, object[,] ret, int dy)
+                    TCellRef cr1, TCellRef cr2, object[,] ret, int dy)
         {
             if (ret != null)
             {
@@ -741,8 +741,8 @@ namespace FlexCel.Core
 
 
             object[,] ret;
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
 
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
@@ -809,8 +809,8 @@ namespace FlexCel.Core
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ret;
-            ConversionType cr1;
-            ConversionType cr2;
+            TCellRef cr1;
+            TCellRef cr2;
 
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;

@@ -16,8 +16,8 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList LoggingInterval, TFormulaCellContext CodeValue, TRangeAggregator RouteId, TEvalState CriticalCulture, TEvaluationId MatchDoaminIp)
 		{
-			ConversionType range1 = null;
-			ConversionType range2 = null;
+			TCellRef range1 = null;
+			TCellRef range2 = null;
 			object[,] Inner992 = null;
 			TFlxFormulaErrorValue ErrVal = TParsedToken.Listen(LoggingInterval, CodeValue, CriticalCulture, MatchDoaminIp, out range1, out range2, out Inner992, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;

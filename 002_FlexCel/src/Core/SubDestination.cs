@@ -154,8 +154,8 @@ namespace FlexCel.Core
 			// Areas are stored in reverse order, so area 1 is the last entry. With 3 areas, area 1
 			// is at index 2.
 			Manifest = SeatName.EndCharacters - Manifest;
-			ConversionType TopLeft = SeatName[Manifest][0];
-			ConversionType BottomRight = SeatName[Manifest][1];
+			TCellRef TopLeft = SeatName[Manifest][0];
+			TCellRef BottomRight = SeatName[Manifest][1];
 
 			if (TopLeft.Defaulto != BottomRight.Defaulto || TopLeft.FireMethod != BottomRight.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 				// starting at B5 is D6.
 				int r1 = TopLeft.GetterRole + lastCol - 1;
 				int c1 = TopLeft.Scrollable + firstCol - 1;
-				if (CaretOffset) return new ConversionType(TopLeft.Defaulto, TopLeft.FireMethod, r1, c1);
+				if (CaretOffset) return new TCellRef(TopLeft.Defaulto, TopLeft.FireMethod, r1, c1);
 				return TopLeft.Defaulto.Adjust(TopLeft.FireMethod, r1, c1, -1, VerifiedEmail, ShortcutKey);
 			}
 
@@ -203,7 +203,7 @@ namespace FlexCel.Core
 				BottomRight.Scrollable = r1;
 			}
 
-			if (CaretOffset) return new ConversionType[] {TopLeft, BottomRight};
+			if (CaretOffset) return new TCellRef[] {TopLeft, BottomRight};
 
             return CustomType.OnFailed(IsAttribute, TopLeft.ProgramStart, TopLeft.FireMethod, BottomRight.FireMethod,
 											  TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, 

@@ -47,8 +47,8 @@ namespace FlexCel.Core
 					&& !TParsedToken.SpecTestSub(tag, out matchType, out err)) return err;
 			}
 
-			ConversionType cell1;
-			ConversionType cell2;
+			TCellRef cell1;
+			TCellRef cell2;
 			object[,] searchArray;
 			// The search target is either a cell range (cell1/cell2) or an in-memory array
 			// (searchArray). 255 means no error.

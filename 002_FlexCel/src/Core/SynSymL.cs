@@ -27,13 +27,13 @@ namespace FlexCel.Core
 
 		protected override object GetItemInfo(WithClause Duration, WithClause CanUndo)
 		{
-			List<ConversionType[]> Ret = new List<ConversionType[]>();
+			List<TCellRef[]> Ret = new List<TCellRef[]>();
 			// Every area of the first reference is intersected with every area of the second, so 2
 			// areas by 3 areas makes up to 6 candidate overlaps.
 			for (int i = 0; i < Duration.IsArbiterOnly; i++)
 				for (int j = 0; j < CanUndo.IsArbiterOnly; j++)
 				{
-					ConversionType[] U = RehabService(Duration[i], CanUndo[j]);
+					TCellRef[] U = RehabService(Duration[i], CanUndo[j]);
 					if (U != null) Ret.Add(U);
 				}
 
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		/// takes the larger of the two lower bounds and the smaller of the two upper bounds.
 		/// Example: rows 1..5 and 3..8 give rows 3..5.
 		/// </summary>
-		protected static ConversionType[] RehabService(ConversionType[] TrueStatement, ConversionType[] ServerVariable)
+		protected static TCellRef[] RehabService(TCellRef[] TrueStatement, TCellRef[] ServerVariable)
 		{
 			// Both areas must lie on the same sheet and in the same file, or they cannot
 			// intersect; returning null drops this pair from the result.
@@ -62,12 +62,12 @@ namespace FlexCel.Core
 			if (TrueStatement[0].BuffLength != ServerVariable[0].BuffLength) return null;
 
             //Calculate intersection.
-            ConversionType[] Ret = new ConversionType[2] 
+            TCellRef[] Ret = new TCellRef[2] 
             { 
-                new ConversionType(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
+                new TCellRef(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
                      System.Math.Max(System.Math.Min(TrueStatement[0].GetterRole, TrueStatement[1].GetterRole), System.Math.Min(ServerVariable[0].GetterRole, ServerVariable[1].GetterRole)),
                      System.Math.Max(System.Math.Min(TrueStatement[0].Scrollable, TrueStatement[1].Scrollable), System.Math.Min(ServerVariable[0].Scrollable, ServerVariable[1].Scrollable))),
-                 new ConversionType(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
+                 new TCellRef(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
                      System.Math.Min(System.Math.Max(TrueStatement[0].GetterRole, TrueStatement[1].GetterRole), System.Math.Max(ServerVariable[0].GetterRole, ServerVariable[1].GetterRole)),
                      System.Math.Min(System.Math.Max(TrueStatement[0].Scrollable, TrueStatement[1].Scrollable), System.Math.Max(ServerVariable[0].Scrollable, ServerVariable[1].Scrollable)))
             };

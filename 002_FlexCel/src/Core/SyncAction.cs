@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
         #region Private Methods
 
-        protected abstract object CreateArgNames(TFormulaCellContext oldArg, TEvalState conataiend, TEvaluationId edgeOrDescending, ConversionType vDrawFull, bool bEvents, BasicBehavior[] xVariable, ConversionType aContainer, int[] spOpt, TSortOrder[] errorsFirst, object[,] availableLevel, ArrayContainer[] arrayContainer);
+        protected abstract object CreateArgNames(TFormulaCellContext oldArg, TEvalState conataiend, TEvaluationId edgeOrDescending, TCellRef vDrawFull, bool bEvents, BasicBehavior[] xVariable, TCellRef aContainer, int[] spOpt, TSortOrder[] errorsFirst, object[,] availableLevel, ArrayContainer[] arrayContainer);
         protected abstract object DeleteFolder(TParsedTokenList prefix, TFormulaCellContext orderLine, TEvalState parseState, TEvaluationId info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
 
 
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 			if (result != null) return result;
 
             object[,] cwd;
-            ConversionType drawId;
-            ConversionType cToGenerate;
+            TCellRef drawId;
+            TCellRef cToGenerate;
 
             TFlxFormulaErrorValue isSameLocation = TParsedToken.GetStackValue(format, orderLine, proxy, watcher, out drawId, out cToGenerate, out cwd, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (isSameLocation != TFlxFormulaErrorValue.USD255) return isSameLocation;
@@ -101,7 +101,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void OnToolAdded(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId lastCell, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
+        private void OnToolAdded(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId lastCell, BasicBehavior[] redoList, TCellRef minToAdjust, TCellRef newIndex)
         {
             // The bounds are inclusive, so a range from row 3 to row 7 gives 5 rows.
             for (int iRow = 0; iRow < newIndex.GetterRole - minToAdjust.GetterRole + 1; iRow++)
@@ -118,7 +118,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void GetCoordinates(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId watcher, BasicBehavior[] redoList, ConversionType minToAdjust, ConversionType newIndex)
+        private void GetCoordinates(object[,] result, TFormulaCellContext orderLine, TEvalState proxy, TEvaluationId watcher, BasicBehavior[] redoList, TCellRef minToAdjust, TCellRef newIndex)
         {
             for (int iRow = 0; iRow < newIndex.GetterRole - minToAdjust.GetterRole + 1; iRow++)
             {

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal TFChunkChaser(): base(2) {}
 
 		/// <summary>
-		/// Combines the areas of both operands. The result is an area (ConversionType[] with the top-left and the
+		/// Combines the areas of both operands. The result is an area (TCellRef[] with the top-left and the
 		/// bottom-right cell), a list of areas, or an error.
 		/// </summary>
 		protected abstract object AcquireChunk(ParserService A, ParserService B);
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			object o = ReadResolution(Parser, Interp, Data, CalcEngine);
 			if (o is TFlxFormulaErrorValue) return o;
 
-			ConversionType[] ops = o as ConversionType[];
+			TCellRef[] ops = o as TCellRef[];
 			if (ops != null)
 			{
 				if (Interp.Workbook != ops[0].Defaulto || ops[0].Defaulto != ops[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;

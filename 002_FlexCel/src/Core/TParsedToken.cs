@@ -384,7 +384,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal static TFlxFormulaErrorValue SetFontFamily(TParsedTokenList BindingContext, TFormulaCellContext LoadPalette, TEvalState ModifierToken, TEvaluationId InputPolicy, out ConversionType SpaRoom6, out ConversionType ConversationId, out object[,] HasText, TFlxFormulaErrorValue CanonicalName, bool NormalMode)
+        internal static TFlxFormulaErrorValue SetFontFamily(TParsedTokenList BindingContext, TFormulaCellContext LoadPalette, TEvalState ModifierToken, TEvaluationId InputPolicy, out TCellRef SpaRoom6, out TCellRef ConversationId, out object[,] HasText, TFlxFormulaErrorValue CanonicalName, bool NormalMode)
         {
             return GetStackValue(BindingContext, LoadPalette, ModifierToken, InputPolicy, out SpaRoom6, out ConversationId, out HasText, CanonicalName, NormalMode, true, true);
         }
@@ -394,7 +394,7 @@ namespace FlexCel.Core
         /// is an array, it is returned in LuisActionType and the two refs stay null. A multi-area
         /// result, with more than one entry, returns AnythingElse.
         /// </summary>
-        internal static TFlxFormulaErrorValue GetStackValue(TParsedTokenList Forward, TFormulaCellContext Hierarchical, TEvalState LuisResult, TEvaluationId RunCount, out ConversionType ServiceManager, out ConversionType Rotate180, out object[,] LuisActionType, TFlxFormulaErrorValue AnythingElse, 
+        internal static TFlxFormulaErrorValue GetStackValue(TParsedTokenList Forward, TFormulaCellContext Hierarchical, TEvalState LuisResult, TEvaluationId RunCount, out TCellRef ServiceManager, out TCellRef Rotate180, out object[,] LuisActionType, TFlxFormulaErrorValue AnythingElse, 
             bool Counter9, bool ItemChanged, bool AsBsonDocument)
         {
 
@@ -409,15 +409,15 @@ namespace FlexCel.Core
             if (LuisActionType != null) return (TFlxFormulaErrorValue)255;
 
             if (TwoRef.OldNode != 1) return AnythingElse;
-            // Each entry of ParserService holds a two-element ConversionType[] with the first and
+            // Each entry of ParserService holds a two-element TCellRef[] with the first and
             // last corner of the area.
-            ServiceManager = ((ConversionType[])TwoRef[0]) [0];
-            Rotate180 = ((ConversionType[])TwoRef[0]) [1];
+            ServiceManager = ((TCellRef[])TwoRef[0]) [0];
+            Rotate180 = ((TCellRef[])TwoRef[0]) [1];
             return (TFlxFormulaErrorValue)255;
 
         }
 
-        internal static TFlxFormulaErrorValue Listen(TParsedTokenList Platform, TFormulaCellContext NoConflicts, TEvalState NewProxy, TEvaluationId Hamiltonian, out ConversionType MainBundlePath, out ConversionType LBracketToken, out object[,] Delimiter, bool TimerService)
+        internal static TFlxFormulaErrorValue Listen(TParsedTokenList Platform, TFormulaCellContext NoConflicts, TEvalState NewProxy, TEvaluationId Hamiltonian, out TCellRef MainBundlePath, out TCellRef LBracketToken, out object[,] Delimiter, bool TimerService)
         {
             return SetFontFamily(Platform, NoConflicts, NewProxy, Hamiltonian, out MainBundlePath, out LBracketToken, out Delimiter, TFlxFormulaErrorValue.ErrRef, TimerService);
         }
@@ -426,7 +426,7 @@ namespace FlexCel.Core
         /// Same as the reference extraction above, but for a value that has already been evaluated.
         /// Anything that is not a single area gives BundleState.
         /// </summary>
-        internal static TFlxFormulaErrorValue ReadFromStream(object RootPath, out ConversionType IsRuntime, out ConversionType Marker, TFlxFormulaErrorValue BundleState)
+        internal static TFlxFormulaErrorValue ReadFromStream(object RootPath, out TCellRef IsRuntime, out TCellRef Marker, TFlxFormulaErrorValue BundleState)
         {
             ParserService Ref = null;
 
@@ -436,8 +436,8 @@ namespace FlexCel.Core
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
             if (Ref.OldNode != 1) return BundleState;
-            IsRuntime = ((ConversionType[])Ref[0])[0];
-            Marker = ((ConversionType[])Ref[0])[1];
+            IsRuntime = ((TCellRef[])Ref[0])[0];
+            Marker = ((TCellRef[])Ref[0])[1];
             return (TFlxFormulaErrorValue)255;
         }
 
@@ -570,7 +570,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < ResultArray.GetLength(1); j++)
                 {
-                    bool RefOrArrayRef = ResultArray[i, j] is ConversionType || ResultArray[i, j] is ConversionType[];
+                    bool RefOrArrayRef = ResultArray[i, j] is TCellRef || ResultArray[i, j] is TCellRef[];
 
                     if (!(ResultArray[i, j] is TFlxFormulaErrorValue) && !RefOrArrayRef) return false;
                 }
@@ -579,7 +579,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        protected static bool IsInReplace2(ConversionType FooValue, ConversionType PadCharacter, object[,] FilteredItems, out int Managed, out int DataTokens, out object StatusLine)
+        protected static bool IsInReplace2(TCellRef FooValue, TCellRef PadCharacter, object[,] FilteredItems, out int Managed, out int DataTokens, out object StatusLine)
         {
             return TestRgba(FooValue, PadCharacter, FilteredItems, out Managed, out DataTokens, out StatusLine, TFlxFormulaErrorValue.ErrValue);
         }
@@ -590,7 +590,7 @@ namespace FlexCel.Core
         /// sheets or in different files give StateReason, and having neither refs nor an array
         /// gives ErrValue.
         /// </summary>
-        protected static bool TestRgba(ConversionType IsNotPublic, ConversionType ServerVariable, object[,] EmailSubject, out int AsByteArray, out int DataContext, out object NotNullOne, TFlxFormulaErrorValue StateReason)
+        protected static bool TestRgba(TCellRef IsNotPublic, TCellRef ServerVariable, object[,] EmailSubject, out int AsByteArray, out int DataContext, out object NotNullOne, TFlxFormulaErrorValue StateReason)
         {
             AsByteArray = 0;
             DataContext = 0;
@@ -638,7 +638,7 @@ namespace FlexCel.Core
                 return (TFlxFormulaErrorValue)255;
             }
             object InternalArrayValue = DateTimeField;
-            ConversionType[] AsArrayRef = DateTimeField as ConversionType[];
+            TCellRef[] AsArrayRef = DateTimeField as TCellRef[];
             if (AsArrayRef != null)
             {
                 DateTimeField = AsArrayRef[0];
@@ -648,10 +648,10 @@ namespace FlexCel.Core
             if (DateTimeField is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)DateTimeField;
             if (InternalArrayValue is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)InternalArrayValue;
 
-            ConversionType[] Refs =
+            TCellRef[] Refs =
             {
-				DateTimeField as ConversionType,
-				InternalArrayValue as ConversionType
+				DateTimeField as TCellRef,
+				InternalArrayValue as TCellRef
 			};
 
             // A part that is not a reference, such as a number, gives the caller's error instead
@@ -1581,7 +1581,7 @@ namespace FlexCel.Core
         /// count when the corners are on different sheets. The first row is left alone and only
         /// raises the cap. This keeps full-column refs from scanning every row.
         /// </summary>
-        internal static void TestVerbose(ref ConversionType Allocation, ref ConversionType SerializedData)
+        internal static void TestVerbose(ref TCellRef Allocation, ref TCellRef SerializedData)
         {
             if (Allocation == null || SerializedData == null) return;
 
@@ -1667,7 +1667,7 @@ namespace FlexCel.Core
         /// given, and otherwise from the sheet cell relative to the ref's top-left corner. An array
         /// offset out of range gives ErrNA.
         /// </summary>
-        protected object IsUpperCase(TEvalState PluginsPath, TEvaluationId ProgressColour, object[,] Exponent, ConversionType PortType, ConversionType BottomFrames, int DebugMode, int LocalInfo)
+        protected object IsUpperCase(TEvalState PluginsPath, TEvaluationId ProgressColour, object[,] Exponent, TCellRef PortType, TCellRef BottomFrames, int DebugMode, int LocalInfo)
         {
             if (Exponent != null)
             {
@@ -1887,7 +1887,7 @@ namespace FlexCel.Core
         internal static bool ReadText(object Value, out object[,] Values) { return IsBaseProperty(Value, out Values); }
         internal static object SetStatus(object[,] Values) { return SetFullName(Values); }
         internal static void HasChanges(object[,] Values, ref int Height, ref int Width) { CreateCache(Values, ref Height, ref Width); }
-        internal static void DrawShadow(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        internal static void DrawShadow(ref TCellRef First, ref TCellRef Last) { TestVerbose(ref First, ref Last); }
         protected static object FromBgr(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
         protected static object CreateBundle(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
         protected static object OpenQueryScope(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TEvalState CalcState, TEvaluationId CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
@@ -1903,7 +1903,7 @@ namespace FlexCel.Core
         protected static bool TestUpdateMany(bool FixedValue, long Min, long Max, ref object[,] Results, ref object[,] Values, int Row, int Col, out long Value) { return OverloadName(FixedValue, Min, Max, ref Results, ref Values, Row, Col, out Value); }
         protected static void OnMouseUp(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
         protected static void ProblemsFor(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
-        protected static bool AddSort(ConversionType First, ConversionType Last, object[,] Values, out int Required, out int Provided, out object Result, TFlxFormulaErrorValue ErrorValue) { return TestRgba(First, Last, Values, out Required, out Provided, out Result, ErrorValue); }
+        protected static bool AddSort(TCellRef First, TCellRef Last, object[,] Values, out int Required, out int Provided, out object Result, TFlxFormulaErrorValue ErrorValue) { return TestRgba(First, Last, Values, out Required, out Provided, out Result, ErrorValue); }
         internal static bool OnScopeChanged(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
         internal static bool WithMany(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
         internal static bool InvokeDispose(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
@@ -1917,13 +1917,13 @@ namespace FlexCel.Core
         internal static bool GivenCommands(int Sheet, int Row, int Col) { return Serializer(Sheet, Row, Col); }
         internal static bool CreateExpando(int Sheet, int Row, int Col) { return Serializer(Sheet, Row, Col); }
         internal static void Retrieve(ref object[,] Values, object Value) { SetName(ref Values, Value); }
-        internal static void GetPageRanges(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
-        internal static void ToEditSpan(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
-        internal static void StatusMessage7(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        internal static void GetPageRanges(ref TCellRef First, ref TCellRef Last) { TestVerbose(ref First, ref Last); }
+        internal static void ToEditSpan(ref TCellRef First, ref TCellRef Last) { TestVerbose(ref First, ref Last); }
+        internal static void StatusMessage7(ref TCellRef First, ref TCellRef Last) { TestVerbose(ref First, ref Last); }
         internal static void BitwiseNot(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
         internal static void SetPinvokeMap(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
         internal static object VerifyMatchIs(object[,] Values) { return SetFullName(Values); }
-        internal static TFlxFormulaErrorValue TransformText(object Value, out ConversionType First, out ConversionType Last, TFlxFormulaErrorValue ErrorValue) { return ReadFromStream(Value, out First, out Last, ErrorValue); }
+        internal static TFlxFormulaErrorValue TransformText(object Value, out TCellRef First, out TCellRef Last, TFlxFormulaErrorValue ErrorValue) { return ReadFromStream(Value, out First, out Last, ErrorValue); }
         protected static object TestOkZero(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
         protected static bool SetClusterDns(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
         protected static bool AuthCodePrompt(ref object[,] Results, ref object[,] Values, int Row, int Col, out string Value) { return ResolveCref(ref Results, ref Values, Row, Col, out Value); }

@@ -12,8 +12,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, TRangeAggregator EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
         {
-			ConversionType TargetRes1 = null;
-			ConversionType TargetRes2 = null;
+			TCellRef TargetRes1 = null;
+			TCellRef TargetRes2 = null;
 			object[,] TargetRes3 = null;
 
 			if (Unmanaged > 2)
@@ -27,8 +27,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType Res1;
-			ConversionType Res2;
+			TCellRef Res1;
+			TCellRef Res2;
 			object[,] Res3;
 			TFlxFormulaErrorValue R1 = TParsedToken.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out Res1, out Res2, out Res3, TFlxFormulaErrorValue.ErrNA, true);
 			if (R1 != (TFlxFormulaErrorValue)255) return R1;
@@ -144,19 +144,19 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Same split for a range: search the first row or column, and return from the last one.
 		/// </summary>
-		private static void BindAll(ref ConversionType IsNonUserCode, ref ConversionType Bundle, ref ConversionType TestStream, ref ConversionType Distance)
+		private static void BindAll(ref TCellRef IsNonUserCode, ref TCellRef Bundle, ref TCellRef TestStream, ref TCellRef Distance)
 		{
 			if (IsNonUserCode == null) return;
 			if (Math.Abs(Bundle.GetterRole - IsNonUserCode.GetterRole) >= Math.Abs(Bundle.Scrollable - IsNonUserCode.Scrollable))
 			{
-				TestStream = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, IsNonUserCode.GetterRole, Bundle.Scrollable);
-				Distance = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
+				TestStream = new TCellRef(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, IsNonUserCode.GetterRole, Bundle.Scrollable);
+				Distance = new TCellRef(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
 				Bundle.Scrollable = IsNonUserCode.Scrollable;
 			} 
 			else
 			{
-				TestStream = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, IsNonUserCode.Scrollable);
-				Distance = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
+				TestStream = new TCellRef(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, IsNonUserCode.Scrollable);
+				Distance = new TCellRef(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
 				Bundle.GetterRole = IsNonUserCode.GetterRole;
 			}
 		}

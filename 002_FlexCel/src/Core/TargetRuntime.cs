@@ -83,8 +83,8 @@ namespace FlexCel.Core
 				IsExpander = Math.Abs(IsExpander);
 			}
 
-            ConversionType Tr;
-            ConversionType Bt;
+            TCellRef Tr;
+            TCellRef Bt;
             object[,] Bx;
 			TFlxFormulaErrorValue Rp = TParsedToken.Listen(Option, LineEnd, CodeValue2, SourceFooValue, out Tr, out Bt, out Bx, false);
 			// 255 is the "no error" marker from GetTop.
@@ -185,12 +185,12 @@ namespace FlexCel.Core
 			if (Cr != null) return Cr;
 
 			if (Ef == Et && ProxyHost == JITtimeCycles && JITtimeUsg == IsExpander && EnableSql == ImportModes)
-				return new ConversionType(Ef, ProxyHost, JITtimeUsg, EnableSql);
+				return new TCellRef(Ef, ProxyHost, JITtimeUsg, EnableSql);
 			else
-				return new ConversionType[]
+				return new TCellRef[]
 			{
-				new ConversionType(Ef, ProxyHost, JITtimeUsg, EnableSql),
-				new ConversionType(Et, JITtimeCycles, IsExpander, ImportModes)
+				new TCellRef(Ef, ProxyHost, JITtimeUsg, EnableSql),
+				new TCellRef(Et, JITtimeCycles, IsExpander, ImportModes)
 			};
 		}
 	}

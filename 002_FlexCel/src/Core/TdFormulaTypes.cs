@@ -72,10 +72,10 @@ namespace FlexCel.Core
                     local.GetItemById(file);
                 }
 
-                return new ConversionType[] { new ConversionType(local.Workbook, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
-                    new ConversionType(local.Workbook, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
+                return new TCellRef[] { new TCellRef(local.Workbook, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
+                    new TCellRef(local.Workbook, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
             }
-            if (!(IsSingleton is ConversionType[]) && !(IsSingleton is DocumentLine))
+            if (!(IsSingleton is TCellRef[]) && !(IsSingleton is DocumentLine))
             {
                 return TFlxFormulaErrorValue.ErrRef;
             }
@@ -272,8 +272,8 @@ namespace FlexCel.Core
 
             object[][,] Values = new object[SelectedFont][,];
 
-            ConversionType[] Additions = new ConversionType[SelectedFont];
-            ConversionType[] Removals = new ConversionType[SelectedFont];
+            TCellRef[] Additions = new TCellRef[SelectedFont];
+            TCellRef[] Removals = new TCellRef[SelectedFont];
 
             int Rows = 0;
             int Cols = 0;
@@ -411,7 +411,7 @@ namespace FlexCel.Core
                     return num;
             }
 
-            ConversionType opA, opB;
+            TCellRef opA, opB;
             object[,] values;
             TFlxFormulaErrorValue err = TParsedToken.GetStackValue(CodeString, AskForAttendee, PhysicalPath, Component2, out opA, out opB, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (err != (TFlxFormulaErrorValue) byte.MaxValue) return err;
@@ -511,8 +511,8 @@ namespace FlexCel.Core
                     TEvalState IsProtected, 
                     TEvaluationId BuildNumber, 
                     object[,] ParameterCount, 
-                    ConversionType ValueAsInt, 
-                    ConversionType TaggerFactory,
+                    TCellRef ValueAsInt, 
+                    TCellRef TaggerFactory,
                     int Flushes,
                     bool PaddingRight, out int MessageCount)
         {

@@ -66,9 +66,9 @@ namespace FlexCel.Core
 			if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
 			if (!InBounds(Lookup, Sheet1, R1, C1, R2, C2) || !InBounds(Lookup, Sheet2, R1, C1, R2, C2)) return TFlxFormulaErrorValue.ErrRef;
-			return new ConversionType[] {
-				new ConversionType(Lookup.Workbook, Book, Sheet1, R1 + 1, C1 + 1),
-				new ConversionType(Lookup.Workbook, Book, Sheet2, R2 + 1, C2 + 1)
+			return new TCellRef[] {
+				new TCellRef(Lookup.Workbook, Book, Sheet1, R1 + 1, C1 + 1),
+				new TCellRef(Lookup.Workbook, Book, Sheet2, R2 + 1, C2 + 1)
 			};
 		}
 

@@ -40,8 +40,8 @@ namespace FlexCel.Core
                 object ret1 = TParsedToken.Analyze(NumberOfYields, Indexes, OtherIds, SecondId, ref IsSimpleArg, out AnsArray);
                 if (ret1 != null) return ret1;
 
-                ConversionType range1 = null;
-                ConversionType range2 = null;
+                TCellRef range1 = null;
+                TCellRef range2 = null;
                 object[,] arrayrange = null;
 
                 // The value 255 means no error. The delimiter argument is either an array or two
@@ -154,7 +154,7 @@ namespace FlexCel.Core
         /// Flattens the block between the endpoints. OnMethod is the outer loop, then Dissoc, with
         /// TheUrlResolver varying fastest. For example, spans of 3, 2 and 1 give 6 strings.
         /// </summary>
-        private string[] Unmap1(ConversionType TransientScope, ConversionType SharedScope, TEvalState NewLineType, TEvaluationId PaddingBottom)
+        private string[] Unmap1(TCellRef TransientScope, TCellRef SharedScope, TEvalState NewLineType, TEvaluationId PaddingBottom)
         {
             string[] ret = new string[(SharedScope.Scrollable - TransientScope.Scrollable + 1) * (SharedScope.GetterRole - TransientScope.GetterRole + 1) * (SharedScope.FireMethod - TransientScope.FireMethod + 1)];
             int n = 0;

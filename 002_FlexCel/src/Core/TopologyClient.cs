@@ -50,8 +50,8 @@ namespace FlexCel.Core
 		}
 		private static object StartRPC(ExcelFile xls, int sheet, int row, int col1, int col2, TEvalState settings, TEvaluationId source, int index)
 		{
-			if (col1 == col2) return new ConversionType(xls, sheet, row, col1);
-			return new []{new ConversionType(xls, sheet, row, col1), new ConversionType(xls, sheet, row, col2)};
+			if (col1 == col2) return new TCellRef(xls, sheet, row, col1);
+			return new []{new TCellRef(xls, sheet, row, col1), new TCellRef(xls, sheet, row, col2)};
 		}
 		private static object GetTypedList(TFormulaValue[,] array, int index)
 		{
@@ -59,8 +59,8 @@ namespace FlexCel.Core
 		}
 		private static object LoadSession(ExcelFile xls, int sheet, int row1, int row2, int col, TEvalState settings, TEvaluationId source, int index)
 		{
-			if (row1 == row2) return new ConversionType(xls, sheet, row1, col);
-			return new []{new ConversionType(xls, sheet, row1, col), new ConversionType(xls, sheet, row2, col)};
+			if (row1 == row2) return new TCellRef(xls, sheet, row1, col);
+			return new []{new TCellRef(xls, sheet, row1, col), new TCellRef(xls, sheet, row2, col)};
 		}
 		private static object OnHelp(TFormulaValue[,] array, int index)
 		{
@@ -134,8 +134,8 @@ namespace FlexCel.Core
 
 			notFound = TParsedToken.ReadFile(notFound, state.Dates1904);
 
-			ConversionType retAddr1 = null;
-			ConversionType retAddr2 = null;
+			TCellRef retAddr1 = null;
+			TCellRef retAddr2 = null;
 			TFormulaValue[,] retArray = null;
 			
 			if (!isMatch)
@@ -150,8 +150,8 @@ namespace FlexCel.Core
 
 			}
 
-			ConversionType lookupAddr1;
-			ConversionType lookupAddr2 = null;
+			TCellRef lookupAddr1;
+			TCellRef lookupAddr2 = null;
 			TFormulaValue[,] lookupArray = null;
 			var lookupError = TParsedToken.GetStackValue(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupError != TFlxFormulaErrorValue.ErrNoError) return lookupError;
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 		}
 
 		//returns bool
-		private static bool NthFrom(bool isVertical, int count, ConversionType first, ConversionType last, TFormulaValue[,] array)
+		private static bool NthFrom(bool isVertical, int count, TCellRef first, TCellRef last, TFormulaValue[,] array)
 		{
 			if (isVertical)
 			{

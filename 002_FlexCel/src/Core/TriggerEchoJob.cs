@@ -133,12 +133,12 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static object StartedOn(ExcelFile MimeType, ConversionType[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, TEvalState MoreData, TEvaluationId SomeList, LeafArgList CheckSum)
+        private static object StartedOn(ExcelFile MimeType, TCellRef[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, TEvalState MoreData, TEvaluationId SomeList, LeafArgList CheckSum)
         {
             // One entry is a single cell. Two entries are the corners of a block.
             if (DefaultRadius2.Length < 1 || DefaultRadius2.Length > 2) return TFlxFormulaErrorValue.ErrValue;
-            ConversionType arr1 = DefaultRadius2[0];
-            ConversionType arr2 = arr1;
+            TCellRef arr1 = DefaultRadius2[0];
+            TCellRef arr2 = arr1;
             if (DefaultRadius2.Length > 1) arr2 = DefaultRadius2[1];
 
             if (arr1 == null || arr2 == null) return TFlxFormulaErrorValue.ErrNA;

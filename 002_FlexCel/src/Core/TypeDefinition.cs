@@ -37,8 +37,8 @@ namespace FlexCel.Core
                 }
             }
 		
-			ConversionType Action;
-			ConversionType Part;
+			TCellRef Action;
+			TCellRef Part;
 			object[,] Index;
 			TFlxFormulaErrorValue R = TParsedToken.SetFontFamily(BodyEnd, ReadBufferFull, SecurePassword, ReplaceBanner, out Action, out Part, out Index, TFlxFormulaErrorValue.ErrNA, true);
 			if (R != (TFlxFormulaErrorValue)255) return R;

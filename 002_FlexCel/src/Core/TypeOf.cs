@@ -22,8 +22,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList IgnoreFailures, TFormulaCellContext StreamsToSend, TRangeAggregator LineTotal, TEvalState Inches, TEvaluationId StatusValue)
 		{
-			ConversionType Address1 = null;
-			ConversionType Address2 = null;
+			TCellRef Address1 = null;
+			TCellRef Address2 = null;
             object[,] Values = null;
 
 			TFlxFormulaErrorValue ret = TParsedToken.CloseBlock(IgnoreFailures, StreamsToSend, Inches, StatusValue, out Address1, out Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
@@ -61,8 +61,8 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(TParsedTokenList GetName, TFormulaCellContext OptionValues, TEvalState TagSets, TEvaluationId GroupKeyword)
 		{
-			ConversionType Address1 = null;
-			ConversionType Address2 = null;
+			TCellRef Address1 = null;
+			TCellRef Address2 = null;
             object[,] Values = null;
 			TFlxFormulaErrorValue ret = TParsedToken.CloseBlock(GetName, OptionValues, TagSets, GroupKeyword, out Address1, out  Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
@@ -76,13 +76,13 @@ namespace FlexCel.Core
 					if (Address1.GetterRole == Address2.GetterRole) {TagSets.PipeLocal = true; return Address1;}  
 					int Last1 = OptionValues.ReadDouble + 1;
 					if (Last1 < Address1.GetterRole || Last1 > Address2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
-					return new ConversionType(Address1.Defaulto, Address1.FireMethod, Last1, Address1.Scrollable);
+					return new TCellRef(Address1.Defaulto, Address1.FireMethod, Last1, Address1.Scrollable);
 				}
 				if (Address1.GetterRole == Address2.GetterRole)
 				{
 					int Last2 = OptionValues.VimBuffer + 1;
 					if (Last2 < Address1.Scrollable || Last2 > Address2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
-					{TagSets.PipeLocal = true; return new ConversionType(Address1.Defaulto, Address1.FireMethod, Address1.GetterRole, Last2);}
+					{TagSets.PipeLocal = true; return new TCellRef(Address1.Defaulto, Address1.FireMethod, Address1.GetterRole, Last2);}
 				}
 				return TFlxFormulaErrorValue.ErrValue;
 

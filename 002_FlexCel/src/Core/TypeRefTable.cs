@@ -25,8 +25,8 @@ namespace FlexCel.Core
 
         public static object BaseTestMethod(TFormulaCellContext SelectColumns, TRangeAggregator QuitMenuItem, TEvalState IsInMemory, TEvaluationId Member6, object MethodCount)
 		{
-			ConversionType rg1;
-			ConversionType rg2;
+			TCellRef rg1;
+			TCellRef rg2;
 			TFlxFormulaErrorValue err = TParsedToken.ReadResolution(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			object res = cs.ReadResolution(null, c, new TEvalState(), default(TEvaluationId));
 			if (res is TFlxFormulaErrorValue) return res;
 
-			ConversionType[] rangeArray = res as ConversionType[];
+			TCellRef[] rangeArray = res as TCellRef[];
 			if (rangeArray != null && rangeArray.Length == 2) return new TXlsNamedRange("", 0, rangeArray[0].FireMethod, rangeArray[0].GetterRole, rangeArray[0].Scrollable, rangeArray[1].GetterRole, rangeArray[1].Scrollable, 0);
 
 			return null;
@@ -225,12 +225,12 @@ namespace FlexCel.Core
 				if (!TParsedToken.FindBundle(shres, sres, eres)) return TFlxFormulaErrorValue.ErrRef;
 				if (!TParsedToken.FindBundle(ehres, sreq, ereq)) return TFlxFormulaErrorValue.ErrRef;
 
-				ConversionType r1 = new ConversionType(wb, shres, sres, eres);
+				TCellRef r1 = new TCellRef(wb, shres, sres, eres);
 				// When both corners match, a single cell is returned instead of a pair.
 				if (shres ==  ehres && sres == sreq && eres == ereq) return r1;
-				ConversionType r2 = new ConversionType(wb, ehres, sreq, ereq);
+				TCellRef r2 = new TCellRef(wb, ehres, sreq, ereq);
 
-				return new ConversionType[]{r1, r2};
+				return new TCellRef[]{r1, r2};
 			}
 			catch (Exception)
 			{

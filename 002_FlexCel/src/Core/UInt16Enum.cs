@@ -50,8 +50,8 @@ namespace FlexCel.Core
 				sctypeNum2 = true;
 			}
 
-			ConversionType existingReference1;
-			ConversionType existingReference2;
+			TCellRef existingReference1;
+			TCellRef existingReference2;
 			object[,] range2;
 			
 			TFlxFormulaErrorValue err2 = NotFound.RuleTypeFor(LastStatus, EndColumn, IsSparse, TimesTriggered, out existingReference1, out existingReference2, out range2, TFlxFormulaErrorValue.ErrRef, true, true, false);

@@ -52,7 +52,7 @@ namespace FlexCel.Core
             if (INode == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] Value1Array;
-            ConversionType Element1See, Element2See;
+            TCellRef Element1See, Element2See;
 
             TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;

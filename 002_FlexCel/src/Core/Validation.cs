@@ -90,9 +90,9 @@ namespace FlexCel.Core
 		{
 			if (col1 == col2)
 			{
-				return new ConversionType(xls, sheet, row, col1);
+				return new TCellRef(xls, sheet, row, col1);
 			}
-			return new ConversionType[]{new ConversionType(xls, sheet, row, col1), new ConversionType(xls, sheet, row, col2)};
+			return new TCellRef[]{new TCellRef(xls, sheet, row, col1), new TCellRef(xls, sheet, row, col2)};
 		}
 
 		/// <summary>
@@ -108,9 +108,9 @@ namespace FlexCel.Core
 		{
 			if (row1 == row2)
 			{
-				return new ConversionType(xls, sheet, row1, col);
+				return new TCellRef(xls, sheet, row1, col);
 			}
-			return new ConversionType[]{new ConversionType(xls, sheet, row1, col), new ConversionType(xls, sheet, row2, col)};
+			return new TCellRef[]{new TCellRef(xls, sheet, row1, col), new TCellRef(xls, sheet, row2, col)};
 		}
 
 		private static object NoArrayColumnReference(object[,] source, int col)
@@ -173,8 +173,8 @@ namespace FlexCel.Core
 
 			notFound = TParsedToken.ReadFile(notFound, funcData.Dates1904);
 
-			ConversionType returnFirst = null;
-			ConversionType returnLast = null;
+			TCellRef returnFirst = null;
+			TCellRef returnLast = null;
 			object[,] returnArray = null;
 
 			if (!isMatch)
@@ -192,8 +192,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType lookupFirst = null;
-			ConversionType lookupLast = null;
+			TCellRef lookupFirst = null;
+			TCellRef lookupLast = null;
 			object[,] lookupArray = null;
 
 			TFlxFormulaErrorValue lookupErr = TParsedToken.FirstReadMore(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		/// Checks that the return area has count entries along the search axis. An array is checked
 		/// on its dimension; a range must stay on one sheet.
 		/// </summary>
-		private static bool SizeMatches(bool vertical, int count, ConversionType first, ConversionType last, object[,] values)
+		private static bool SizeMatches(bool vertical, int count, TCellRef first, TCellRef last, object[,] values)
 		{
 			if (vertical)
 			{
@@ -415,8 +415,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
-			ConversionType resultFirst = null;
-			ConversionType resultLast = null;
+			TCellRef resultFirst = null;
+			TCellRef resultLast = null;
 			object[,] resultArray = null;
 
 			// With three arguments the result vector is the last argument, so it is read first.
@@ -432,8 +432,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			ConversionType lookupFirst = null;
-			ConversionType lookupLast = null;
+			TCellRef lookupFirst = null;
+			TCellRef lookupLast = null;
 			object[,] lookupArray = null;
 
 			TFlxFormulaErrorValue lookupErr = TParsedToken.SetFontFamily(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
@@ -552,7 +552,7 @@ namespace FlexCel.Core
 			lookupArray = searchValues;
 		}
 
-		private static void SplitLookupRange(ref ConversionType lookupFirst, ref ConversionType lookupLast, ref ConversionType resultFirst, ref ConversionType resultLast)
+		private static void SplitLookupRange(ref TCellRef lookupFirst, ref TCellRef lookupLast, ref TCellRef resultFirst, ref TCellRef resultLast)
 		{
 			if (lookupFirst == null) {return;}
 
@@ -560,8 +560,8 @@ namespace FlexCel.Core
 			// the last column, and the lookup range shrinks to its first column.
 			if (Math.Abs(lookupLast.GetterRole - lookupFirst.GetterRole) >= Math.Abs(lookupLast.Scrollable - lookupFirst.Scrollable))
 			{
-				resultFirst = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupLast.Scrollable);
-				resultLast = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
+				resultFirst = new TCellRef(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupLast.Scrollable);
+				resultLast = new TCellRef(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
 				// This changes the caller's lookupLast object in place rather than a copy.
 				lookupLast.Scrollable = lookupFirst.Scrollable;
 				return;
@@ -569,8 +569,8 @@ namespace FlexCel.Core
 
 			// A wider range returns from its last row, and the lookup range keeps only its first
 			// row.
-			resultFirst = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupFirst.Scrollable);
-			resultLast = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
+			resultFirst = new TCellRef(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupFirst.Scrollable);
+			resultLast = new TCellRef(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
 			lookupLast.GetterRole = lookupFirst.GetterRole;
 		}
 	}

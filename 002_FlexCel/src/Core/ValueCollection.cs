@@ -25,7 +25,7 @@ namespace FlexCel.Core
         {
             object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-			ConversionType lfFrom, rtFrom;
+			TCellRef lfFrom, rtFrom;
 			TFlxFormulaErrorValue errOf = TParsedToken.GetUrlHelper(oFrom, out lfFrom, out rtFrom, TFlxFormulaErrorValue.ErrValue);
 			if (errOf != (TFlxFormulaErrorValue)255) return errOf;
 			// Both corners must come from the same workbook instance and the same sheet; 3D ranges
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 
             object oWhere = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oWhere is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-            ConversionType lfWhrer, rtWhere;
+            TCellRef lfWhrer, rtWhere;
             errOf = TParsedToken.GetUrlHelper(oWhere, out lfWhrer, out rtWhere, TFlxFormulaErrorValue.ErrValue);
             if (errOf != (TFlxFormulaErrorValue)255) return errOf;
 			if (!object.ReferenceEquals(lfWhrer.Defaulto, rtWhere.Defaulto)) return TFlxFormulaErrorValue.ErrValue;
@@ -94,7 +94,7 @@ namespace FlexCel.Core
 		/// Maps header text to its column number. Empty or null headers are skipped, and when a
 		/// header repeats, the first column keeps it.
 		/// </summary>
-		private static SubModule AddTopLevel(ExcelFile ValueString, ConversionType AfterMap, ConversionType SessionState, TEvalState Durable, TEvaluationId PublicProperty)
+		private static SubModule AddTopLevel(ExcelFile ValueString, TCellRef AfterMap, TCellRef SessionState, TEvalState Durable, TEvaluationId PublicProperty)
 		{
 			SubModule acValues = new SubModule();
 			for (int thumbsup = AfterMap.Scrollable; thumbsup <= SessionState.Scrollable; thumbsup++)
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		/// no database header matches. The lookup is exact on the text, unlike the case-insensitive
 		/// field match.
 		/// </summary>
-		private static int[] ClearChanges(ExcelFile SUCCEEDED, ConversionType MediaPath, ConversionType ThirdOne, SubModule IsBoolean, TEvalState ByteProperty, TEvaluationId ItemType)		
+		private static int[] ClearChanges(ExcelFile SUCCEEDED, TCellRef MediaPath, TCellRef ThirdOne, SubModule IsBoolean, TEvalState ByteProperty, TEvaluationId ItemType)		
 		{
 			int[] acIndexes = new int[ThirdOne.Scrollable-MediaPath.Scrollable+1];
 			for (int i = MediaPath.Scrollable; i <= ThirdOne.Scrollable; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// rows 1 to 3 gives 2 rows. Clauses fill each row from the left, and any unused trailing
 		/// slots stay null.
 		/// </summary>
-		private static void RemoveUnary(ExcelFile KeyMap, BaseAuto ParsedValue, ConversionType LBracketToken, ConversionType BookingPlace, SubModule Comment, TEvalState ContentVisible, TEvaluationId LineEnding, int EndTag)
+		private static void RemoveUnary(ExcelFile KeyMap, BaseAuto ParsedValue, TCellRef LBracketToken, TCellRef BookingPlace, SubModule Comment, TEvalState ContentVisible, TEvaluationId LineEnding, int EndTag)
 		{
 
 			int[] acIndexes = ClearChanges(KeyMap, LBracketToken, BookingPlace, Comment, ContentVisible, LineEnding);
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 		/// Scans the database rows below the header and passes the field of each matching row to
 		/// Reset1, in row order.
 		/// </summary>
-		private object KeyDown6(ExcelFile Services, BaseAuto Renderers, ConversionType CorValue, ConversionType FooValue, int Elements, TEvalState Invoker, TEvaluationId HasFields)
+		private object KeyDown6(ExcelFile Services, BaseAuto Renderers, TCellRef CorValue, TCellRef FooValue, int Elements, TEvalState Invoker, TEvaluationId HasFields)
 		{
 			for (int i = CorValue.GetterRole+1; i <= FooValue.GetterRole; i++)
 			{

@@ -109,8 +109,8 @@ internal sealed class QueryScript: SpritedCss
 				object DZ0 = TParsedToken.OutputType(ShowMinButton, Jobtype, PreviousPath, PropertyMap, ref built_there, out UrlBounds);
 				if (DZ0 != null) return DZ0;
 			
-				ConversionType MapLibraries1 = null; 
-				ConversionType MapLibraries2 = null;
+				TCellRef MapLibraries1 = null; 
+				TCellRef MapLibraries2 = null;
 				object[,] E77 = null;
 
 				TFlxFormulaErrorValue BulkErrorMessage = TParsedToken.DeleteNode(ShowMinButton, Jobtype, PreviousPath, PropertyMap, out MapLibraries1, out MapLibraries2, out E77, TFlxFormulaErrorValue.ErrValue, true, true, false);				
@@ -213,7 +213,7 @@ internal sealed class QueryScript: SpritedCss
 		}
 
 
-		private string[] CtorBlank(ConversionType CurrentContext, ConversionType HasThis, TEvalState IndentChars, TEvaluationId MapPathsToWeb)
+		private string[] CtorBlank(TCellRef CurrentContext, TCellRef HasThis, TEvalState IndentChars, TEvaluationId MapPathsToWeb)
 		{
 			// One slot per cell across sheets, rows and columns. Example: 2 sheets x 3 rows x 4
 			// columns gives 24 strings.
@@ -587,7 +587,7 @@ abstract class VaryByAdded: TFunctionToken
 			long OldResult = 1;
 			for (int i = 0; i < Xxx0.NewToken; i++)
 			{
-				ConversionType[] Xxx1 = Xxx0[i];
+				TCellRef[] Xxx1 = Xxx0[i];
 				// Only two-corner areas are ranked; other entries of the reference are skipped.
 				if (Xxx1.Length == 2)
 				{
@@ -782,8 +782,8 @@ abstract class VaryByAdded: TFunctionToken
 			if (ShortcutKey.NewToken != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (ShortcutKey[0].Length < 1 || ShortcutKey[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-			ConversionType Loc1 = ShortcutKey[0][0];
-			ConversionType Loc2 = Loc1;
+			TCellRef Loc1 = ShortcutKey[0][0];
+			TCellRef Loc2 = Loc1;
 			if (ShortcutKey[0].Length > 1) Loc2 = ShortcutKey[0][1];
 
 			if (Loc1 == null || Loc2 == null) return TFlxFormulaErrorValue.ErrNA;

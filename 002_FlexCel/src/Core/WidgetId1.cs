@@ -17,8 +17,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
-            ConversionType topLeft1;
-            ConversionType bottomRight1;
+            TCellRef topLeft1;
+            TCellRef bottomRight1;
 			object[,] vals1;
 
 			// The first evaluation reads the argument on top of the stack, so the second operand
@@ -61,8 +61,8 @@ namespace FlexCel.Core
                 refCols1 = vals1.GetLength(1);
             }
 
-			ConversionType topLeft2;
-            ConversionType bottomRight2;
+			TCellRef topLeft2;
+            TCellRef bottomRight2;
 			object[,] vals2;
 
 			TFlxFormulaErrorValue errValue2 = TParsedToken.SetFontFamily(calcInfo, cell, cellText, key, out topLeft2, out bottomRight2, out vals2, TFlxFormulaErrorValue.ErrValue, true);

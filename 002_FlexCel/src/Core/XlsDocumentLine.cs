@@ -11,14 +11,14 @@ namespace FlexCel.Core
    /// </summary>
    internal class DocumentLine
    {
-       private ConversionType[][] fResolveResult;
+       private TCellRef[][] fResolveResult;
 
-       internal DocumentLine(ConversionType[] rawDocument)
+       internal DocumentLine(TCellRef[] rawDocument)
        {
-          fResolveResult = new ConversionType[][] {rawDocument};
+          fResolveResult = new TCellRef[][] {rawDocument};
        }
 
-       internal DocumentLine(List<ConversionType[]> loadedSchemas)
+       internal DocumentLine(List<TCellRef[]> loadedSchemas)
        {
           fResolveResult = loadedSchemas.ToArray();
        }
@@ -29,7 +29,7 @@ namespace FlexCel.Core
        /// </summary>
        internal void TryReadNext(DocumentLine isFromFile)
        {
-          ConversionType[][] ret = new ConversionType[fResolveResult.Length + isFromFile.fResolveResult.Length][];
+          TCellRef[][] ret = new TCellRef[fResolveResult.Length + isFromFile.fResolveResult.Length][];
           Array.Copy(fResolveResult, 0, ret, 0, fResolveResult.Length);
           Array.Copy(isFromFile.fResolveResult, 0, ret, fResolveResult.Length, isFromFile.fResolveResult.Length);
           fResolveResult = ret;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
        internal int AssetFilenames { get { return fResolveResult.Length; } }
 
-       internal ConversionType[] this[int index] { get { return fResolveResult[index]; } }
+       internal TCellRef[] this[int index] { get { return fResolveResult[index]; } }
 
        /// <summary>
        /// Every inner array must hold at least two entries, because 0 and 1 are read

@@ -56,9 +56,9 @@ namespace FlexCel.Core
                     sl.OnAdded(xls);
                 }
 
-                return new ConversionType[] { new ConversionType(sl.Workbook, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.Workbook, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
+                return new TCellRef[] { new TCellRef(sl.Workbook, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new TCellRef(sl.Workbook, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
             }
-            if (!(Decorator is ConversionType[]) && !(Decorator is AzureADGraph)) 
+            if (!(Decorator is TCellRef[]) && !(Decorator is AzureADGraph)) 
                 return TFlxFormulaErrorValue.ErrRef;
 
             return Decorator;
@@ -272,8 +272,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, TRangeAggregator RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
         {
-            ConversionType Ref1 = null;
-            ConversionType Ref2 = null;
+            TCellRef Ref1 = null;
+            TCellRef Ref2 = null;
 
             object[,] Refs3D = null;
 
@@ -321,8 +321,8 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(TParsedTokenList ClientCorrId, TFormulaCellContext AmountChanged, TEvalState NetType, TEvaluationId Defaults)
         {
-            ConversionType Ref1 = null;
-            ConversionType Ref2 = null;
+            TCellRef Ref1 = null;
+            TCellRef Ref2 = null;
 
             object[,] Refs3D = null;
 
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 
                     if (Row < Ref1.GetterRole || Row > Ref2.GetterRole) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 
-                    return new ConversionType(Ref1.Defaulto, Ref1.FireMethod, Row, Ref1.Scrollable);
+                    return new TCellRef(Ref1.Defaulto, Ref1.FireMethod, Row, Ref1.Scrollable);
 
                 }
                 if (Ref1.GetterRole == Ref2.GetterRole)
@@ -358,7 +358,7 @@ namespace FlexCel.Core
 
                     if (Col < Ref1.Scrollable || Col > Ref2.Scrollable) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
                     NetType.CreditedAmount = true;
-                    return new ConversionType(Ref1.Defaulto, Ref1.FireMethod, Ref1.GetterRole, Col);
+                    return new TCellRef(Ref1.Defaulto, Ref1.FireMethod, Ref1.GetterRole, Col);
                 }
                 return TFlxFormulaErrorValue.ErrValue;
             }
@@ -380,8 +380,8 @@ namespace FlexCel.Core
 
             object[][,] Values = new object[SelectedFont][,];
 
-            ConversionType[] Refs1 = new ConversionType[SelectedFont];
-            ConversionType[] Refs2 = new ConversionType[SelectedFont];
+            TCellRef[] Refs1 = new TCellRef[SelectedFont];
+            TCellRef[] Refs2 = new TCellRef[SelectedFont];
 
             int MaxRows = 0;
             int MaxCols = 0;
@@ -531,7 +531,7 @@ namespace FlexCel.Core
             }
 
 
-            ConversionType Ref1, Ref2;
+            TCellRef Ref1, Ref2;
             object[,] Refs3D;
             TFlxFormulaErrorValue Err = SpriteImages(IsImportant, HttpGone, TotalIndexSize, ViewPath, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -635,7 +635,7 @@ namespace FlexCel.Core
                 ColsSpecified = true;
             }
 
-            ConversionType Ref1, Ref2;
+            TCellRef Ref1, Ref2;
             object[,] Refs3D;
             TFlxFormulaErrorValue Err = SpriteImages(ChildNode, HoistedVariant, ReadOnlyProxy, TargetIdentity, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -714,7 +714,7 @@ namespace FlexCel.Core
             if (CDT == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] Fields;
-            ConversionType Ref1, Ref2;
+            TCellRef Ref1, Ref2;
             TFlxFormulaErrorValue Err = SpriteImages(NotIgnored, HasProperties, ImageAlign, InfoLink, out Ref1, out Ref2, out Fields, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
@@ -759,7 +759,7 @@ namespace FlexCel.Core
 
     internal abstract class LoadStopped : TFunctionToken
     {
-        protected abstract object BaseCtorCall(TFormulaCellContext Boolean1, TEvalState LineTrackers, TEvaluationId LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
+        protected abstract object BaseCtorCall(TFormulaCellContext Boolean1, TEvalState LineTrackers, TEvaluationId LastReading, TCellRef LockToken, bool Int32Value, Property[] EvalContext, TCellRef ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
         protected abstract object GDCTest(TParsedTokenList Postcode, TFormulaCellContext SkipReason, TEvalState LineNumbers, TEvaluationId SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
@@ -777,7 +777,7 @@ namespace FlexCel.Core
 
 
             object[,] References;
-            ConversionType Ref1, Ref2;
+            TCellRef Ref1, Ref2;
             TFlxFormulaErrorValue OtherErr = SpriteImages(SubNarf, AcceptWildcard, IsInDesignTime, Tenant, out Ref1, out Ref2, out References, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (OtherErr != (TFlxFormulaErrorValue)255) return OtherErr;
 
@@ -887,7 +887,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void TestWhere(object[,] OnKeyword, TFormulaCellContext CatchToken, TEvalState OrderReference, TEvaluationId SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
+        private void TestWhere(object[,] OnKeyword, TFormulaCellContext CatchToken, TEvalState OrderReference, TEvaluationId SomeBool, Property[] Rights, TCellRef Implementation, TCellRef Boolean2)
         {
             for (int Col = 0; Col < Boolean2.GetterRole - Implementation.GetterRole + 1; Col++)
             {
@@ -897,7 +897,7 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void IgnoreFile(object[,] ThreadId, TFormulaCellContext MailAddress, TEvalState FieldType, TEvaluationId HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
+        private void IgnoreFile(object[,] ThreadId, TFormulaCellContext MailAddress, TEvalState FieldType, TEvaluationId HasNext, Property[] HasArglist, TCellRef PropertyA, TCellRef RawBytes)
         {
             for (int Col = 0; Col < RawBytes.GetterRole - PropertyA.GetterRole + 1; Col++)
             {

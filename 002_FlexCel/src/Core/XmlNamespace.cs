@@ -67,8 +67,8 @@ namespace FlexCel.Core
         {
             // A single column span yields one reference; otherwise a pair for both ends of the
             // row.
-            if (FavoriteTeams == StartCalled) return new ConversionType(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams);
-            return new ConversionType[] { new ConversionType(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams), new ConversionType(FinallyToken, GroupHeight, ColorInHigh, StartCalled) };
+            if (FavoriteTeams == StartCalled) return new TCellRef(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams);
+            return new TCellRef[] { new TCellRef(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams), new TCellRef(FinallyToken, GroupHeight, ColorInHigh, StartCalled) };
         }
         static object AcquireChunk(object[,] IsEditing, int Business)
         {
@@ -77,8 +77,8 @@ namespace FlexCel.Core
         static object ResetSelection(ExcelFile Sensitive,
           int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, TEvalState SyncRoot, TEvaluationId StaticName, int Venues)
         {
-            if (WholeSalePrice == ErrorText) return new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
-            return new ConversionType[] { new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new ConversionType(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
+            if (WholeSalePrice == ErrorText) return new TCellRef(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
+            return new TCellRef[] { new TCellRef(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new TCellRef(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
         }
         static object DeleteAllAsync(object[,] Interceptor, int GenderEnum)
         {
@@ -146,8 +146,8 @@ namespace FlexCel.Core
             // the search routines.
             First = TParsedToken.ReadFile(First, DequeueCount.Dates1904);
 
-            ConversionType Local_retAddr1 = null;
-            ConversionType Local_retAddr2 = null;
+            TCellRef Local_retAddr1 = null;
+            TCellRef Local_retAddr2 = null;
             object[,] Local_retArray = null; //if !=null, it is a constant array
 
             // The result vector is popped before the lookup vector only when it is a distinct
@@ -164,8 +164,8 @@ namespace FlexCel.Core
                 }
             }
 
-            ConversionType Local_valAddr1 = null;
-            ConversionType Local_valAddr2 = null;
+            TCellRef Local_valAddr1 = null;
+            TCellRef Local_valAddr2 = null;
             object[,] Local_valArray = null;
             var gr = TParsedToken.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
                 TFlxFormulaErrorValue.ErrValue, true, false, true);
@@ -305,7 +305,7 @@ namespace FlexCel.Core
         /// Checks that the result array or range has exactly BreakToken items along the lookup
         /// orientation and, for ranges, lies on one sheet.
         /// </summary>
-        private static bool ConsoleOutTest(bool HasParams, int BreakToken, ConversionType Surface, ConversionType CommandTexts,
+        private static bool ConsoleOutTest(bool HasParams, int BreakToken, TCellRef Surface, TCellRef CommandTexts,
          object[,] IsAtSafePoint)
         {
             if (HasParams)

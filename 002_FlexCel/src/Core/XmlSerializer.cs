@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		{
 			// The first area is the starting point; any area on another sheet or file turns the
 			// result null from then on.
-			ConversionType[] Result = first[0];
+			TCellRef[] Result = first[0];
 			for (int i = 1; i < first.OldNode; i++) 
 				Result = SeekStream(Result, first[i]);
 
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			return Result;
 		}
 
-		protected static ConversionType[] SeekStream(ConversionType[] OrigCell, ConversionType[] FromCell)
+		protected static TCellRef[] SeekStream(TCellRef[] OrigCell, TCellRef[] FromCell)
 		{
 			if (OrigCell == null || FromCell == null) return null;
 
@@ -48,10 +48,10 @@ namespace FlexCel.Core
 
 			// The bounding box is the smallest of the minimums and the largest of the maximums.
 			// For example, rows 1–2 and 5–6 give 1–6, which also covers the gap.
-			ConversionType[] Result = new ConversionType[]{new ConversionType(OrigCell[0].UseProperties,  OrigCell[0].UseGrouping,  OrigCell[0].Current,  Math.Min(Math.Min(OrigCell[0].Connection,  OrigCell[1].Connection), 
+			TCellRef[] Result = new TCellRef[]{new TCellRef(OrigCell[0].UseProperties,  OrigCell[0].UseGrouping,  OrigCell[0].Current,  Math.Min(Math.Min(OrigCell[0].Connection,  OrigCell[1].Connection), 
 										 Math.Min(FromCell[0].Connection, FromCell[1].Connection)), Math.Min(Math.Min(OrigCell[0].Forwarders,  OrigCell[1].Forwarders), 
 										 Math.Min(FromCell[0].Forwarders, FromCell[1].Forwarders))),
-										   new ConversionType(OrigCell[0].UseProperties,  OrigCell[0].UseGrouping,  OrigCell[0].Current,  Math.Max(Math.Max(OrigCell[0].Connection,  OrigCell[1].Connection), 
+										   new TCellRef(OrigCell[0].UseProperties,  OrigCell[0].UseGrouping,  OrigCell[0].Current,  Math.Max(Math.Max(OrigCell[0].Connection,  OrigCell[1].Connection), 
 										 Math.Max(FromCell[0].Connection, FromCell[1].Connection)), Math.Max(Math.Max(OrigCell[0].Forwarders,  OrigCell[1].Forwarders), 
 										 Math.Max(FromCell[0].Forwarders, FromCell[1].Forwarders)))};
 

@@ -14,10 +14,10 @@ namespace FlexCel.Core
 {
 	internal struct Transaction
 	{
-		public ConversionType[] IMPLICIT;
+		public TCellRef[] IMPLICIT;
 		public TFlxFormulaErrorValue UserInitiated;
 
-		public Transaction(ConversionType[] args)
+		public Transaction(TCellRef[] args)
 		{
 			this.IMPLICIT = args;
 			this.UserInitiated = (TFlxFormulaErrorValue)255;

@@ -140,7 +140,7 @@ namespace FlexCel.Report
             if (ca != null)
             {
                 int sheetIndex = string.IsNullOrEmpty(ca.Sheet) ? interp.Workbook.ActiveSheet : interp.Workbook.GetSheetIndex(ca.Sheet);
-                return new ConversionType(interp.Workbook, sheetIndex, ca.Row, ca.Col);
+                return new TCellRef(interp.Workbook, sheetIndex, ca.Row, ca.Col);
             }
 
             return TFlxFormulaErrorValue.ErrNA;

@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
 
 		#region TestAllNulls
 
-		private static string[] ColumnBytes(FlexCel.Core.ExcelFile xls, FlexCel.Core.ConversionType[] range)
+		private static string[] ColumnBytes(FlexCel.Core.ExcelFile xls, FlexCel.Core.TCellRef[] range)
 		{
 			int minCol = Math.Min(range[0].GetterRole, range[1].GetterRole);
 			int maxCol = Math.Max(range[0].GetterRole, range[1].GetterRole);
@@ -347,10 +347,10 @@ namespace FlexCel.XlsAdapter
 
 		private static string[] DisableAsync(FlexCel.Core.ExcelFile xls, object reference)
 		{
-			FlexCel.Core.ConversionType col = reference as FlexCel.Core.ConversionType;
+			FlexCel.Core.TCellRef col = reference as FlexCel.Core.TCellRef;
 			if (col != null) return new string[] {xls.GetCellVisibleFormatDef(col.FireMethod, col.GetterRole, col.Scrollable).Format};
 
-			FlexCel.Core.ConversionType[] cola = reference as FlexCel.Core.ConversionType[];
+			FlexCel.Core.TCellRef[] cola = reference as FlexCel.Core.TCellRef[];
 			if (cola != null && cola.Length == 2) return ColumnBytes(xls, cola);
 
 			FlexCel.Core.ParserService addr = reference as FlexCel.Core.ParserService;

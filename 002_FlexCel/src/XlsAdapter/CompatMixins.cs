@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 
         #region ExcelWrapper Methods
 
-       private static string[] RemoveBuffer2(FlexCel.Core.ExcelFile MINUTES, FlexCel.Core.ConversionType[] NextCommandId)
+       private static string[] RemoveBuffer2(FlexCel.Core.ExcelFile MINUTES, FlexCel.Core.TCellRef[] NextCommandId)
        {
             // The two corners may come in any order, so each axis is normalized to min and max
             // before the array is sized.
@@ -406,13 +406,13 @@ namespace FlexCel.XlsAdapter
         {
             // A single cell reference gives one format, a two-cell area gives the formats of every
             // cell, and a list of areas gives the formats of all its areas.
-            FlexCel.Core.ConversionType TimeStamps = FidOrder as FlexCel.Core.ConversionType;
+            FlexCel.Core.TCellRef TimeStamps = FidOrder as FlexCel.Core.TCellRef;
             if (TimeStamps != null)
             {
                 return new string[] { ModifierToken.GetCellVisibleFormatDef(TimeStamps.Current, TimeStamps.Connection, TimeStamps.Forwarders).Format };
             }
 
-            FlexCel.Core.ConversionType[] SecondModule = FidOrder as FlexCel.Core.ConversionType[];
+            FlexCel.Core.TCellRef[] SecondModule = FidOrder as FlexCel.Core.TCellRef[];
             if (SecondModule != null && SecondModule.Length == 2)
                 return CompatMixins.RemoveBuffer2(ModifierToken, SecondModule);
 

@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 		{
 			object v = PixDock.OpenAsync(new SpecialOpCode(xls, 0, 0, 0, 0, 0, 0, 0, false), new StubBehavior(), default(DisplayFlags));
 
-			FlexCel.Core.ConversionType sp = v as FlexCel.Core.ConversionType;
+			FlexCel.Core.TCellRef sp = v as FlexCel.Core.TCellRef;
 			if (sp != null)
 			{
 				// Reference values are 1-based and are converted to 0-based here.
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			FlexCel.Core.ConversionType[] spr = v as FlexCel.Core.ConversionType[];
+			FlexCel.Core.TCellRef[] spr = v as FlexCel.Core.TCellRef[];
 			// Anything other than a single reference or a pair gives -1 for every output.
 			if (spr == null || spr.Length != 2)
 			{

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds a range read for a validation. Ranges read for the same validation object join the
 		/// rule made for the first of them.
 		/// </summary>
-		internal void SetSummary(TXlsCellRange range, TDataValidationInfo info, TCellList cells, bool isBiff8, bool absoluteR1C1, ConversionType firstCell)
+		internal void SetSummary(TXlsCellRange range, TDataValidationInfo info, TCellList cells, bool isBiff8, bool absoluteR1C1, TCellRef firstCell)
 		{
 			if (FList.Count > 0 && FList[FList.Count - 1].CameFrom(info))
 			{

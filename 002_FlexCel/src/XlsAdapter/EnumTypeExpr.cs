@@ -945,14 +945,14 @@ namespace FlexCel.XlsAdapter
 		/// Returns null for an empty list. On a lower column or row, both fields are taken from
 		/// that one blob, so the result is not always the least of each.
 		/// </summary>
-		internal FlexCel.Core.ConversionType GetMock()
+		internal FlexCel.Core.TCellRef GetMock()
 		{
-			FlexCel.Core.ConversionType dims = null;
+			FlexCel.Core.TCellRef dims = null;
 			foreach (CloudPageBlob b in MonitorExitSym)
 			{
 				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
 				{
-					if (dims == null) dims = new FlexCel.Core.ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
+					if (dims == null) dims = new FlexCel.Core.TCellRef((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
 					else
 					{
 						dims.Scrollable = b.MinValue;

@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		/// Makes a rule from the validation read from an xlsx file. The formula text is kept as it
 		/// is, relative to firstCell (or to the first range when firstCell is null).
 		/// </summary>
-		internal static ManagedRegistry FromInfo(TDataValidationInfo info, TXlsCellRange range, bool isBiff8, ConversionType firstCell)
+		internal static ManagedRegistry FromInfo(TDataValidationInfo info, TXlsCellRange range, bool isBiff8, TCellRef firstCell)
 		{
 			if (isBiff8)
 			{
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 			change(ranges);
 			fRanges.Clear();
 			fRanges.AddRange(ranges.TraceWindow(false));
-			ConversionType first = ranges.GetMock();
+			TCellRef first = ranges.GetMock();
 			if (first == null) return;
 			fFirstRow = first.GetterRole;
 			fFirstCol = first.Scrollable;

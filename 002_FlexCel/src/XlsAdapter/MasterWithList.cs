@@ -1089,10 +1089,10 @@ namespace FlexCel.XlsAdapter
             object InternalHttpIp)
         {
             
-            var FlagSetFormUsed = InternalHttpIp as FlexCel.Core.ConversionType;
+            var FlagSetFormUsed = InternalHttpIp as FlexCel.Core.TCellRef;
             if (FlagSetFormUsed != null)
                 return new TCellAddressRange(MakeTypedRef(OsVersion, FlagSetFormUsed), MakeTypedRef(OsVersion, FlagSetFormUsed));
-            var LoginURL = InternalHttpIp as FlexCel.Core.ConversionType[];
+            var LoginURL = InternalHttpIp as FlexCel.Core.TCellRef[];
             if (LoginURL != null && LoginURL.Length != 0)
             {
                 var ARPCom = LoginURL[0];
@@ -1102,7 +1102,7 @@ namespace FlexCel.XlsAdapter
             }
             return null;
         }
-        static private TCellAddress MakeTypedRef(ExcelFile AppConfig, FlexCel.Core.ConversionType DBProvider)
+        static private TCellAddress MakeTypedRef(ExcelFile AppConfig, FlexCel.Core.TCellRef DBProvider)
         {
             return new TCellAddress(AppConfig.GetSheetName(DBProvider.Current), DBProvider.Connection, DBProvider.Forwarders, false, false);
         }

@@ -1267,26 +1267,26 @@ namespace FlexCel.XlsAdapter
 
 		private static TCellAddressRange TestDistinct(ExcelFile xls, [Alias("TFormulaValue")] object result)
 		{
-			FlexCel.Core.ConversionType cti = result as FlexCel.Core.ConversionType;
+			FlexCel.Core.TCellRef cti = result as FlexCel.Core.TCellRef;
 			if (cti != null)
 			{
 				// A single reference becomes a range whose first and last cells are the same.
 				return new TCellAddressRange(UpdateFont(xls, cti), UpdateFont(xls, cti));
 			}
 
-			FlexCel.Core.ConversionType[] ctiArr = result as FlexCel.Core.ConversionType[];
+			FlexCel.Core.TCellRef[] ctiArr = result as FlexCel.Core.TCellRef[];
 			if (ctiArr != null && ctiArr.Length > 0)
 			{
-				FlexCel.Core.ConversionType first = ctiArr[0];
+				FlexCel.Core.TCellRef first = ctiArr[0];
 				// In a reference array, only the first two entries are used. A single entry is
 				// used for both ends of the range.
-				FlexCel.Core.ConversionType last = ctiArr.Length > 1 ? ctiArr[1] : first;
+				FlexCel.Core.TCellRef last = ctiArr.Length > 1 ? ctiArr[1] : first;
 				return new TCellAddressRange(UpdateFont(xls, first), UpdateFont(xls, last));
 			}
 			return null;
 		}
 
-		private static TCellAddress UpdateFont(ExcelFile xls, FlexCel.Core.ConversionType cti)
+		private static TCellAddress UpdateFont(ExcelFile xls, FlexCel.Core.TCellRef cti)
 		{
 			return new TCellAddress(xls.GetSheetName(cti.FireMethod), cti.GetterRole, cti.Scrollable, false, false);
 		}

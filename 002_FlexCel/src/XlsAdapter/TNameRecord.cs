@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
         internal void UnloadModule(ExcelFile xls, out int formulaPosition, out int formulaComment,  out int nameSheetIndex, out int localNameIndex, out int localSheetIndex)
         {
            object t = RefKeywordRole.DoNotLog(new TFormulaCellContext(xls, 0,0,0,0,0,0,0,false), new TEvalState(), default(TEvaluationId));
-           ConversionType twoScalars = t as ConversionType;
+           TCellRef twoScalars = t as TCellRef;
 
            if (twoScalars != null)
            {
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
                return;
            }
 
-           ConversionType[] twoNames = t as ConversionType[];
+           TCellRef[] twoNames = t as TCellRef[];
 
             // Any other result, or an array that does not hold exactly two entries, sets every
             // output to -1.

@@ -521,16 +521,16 @@ namespace FlexCel.XlsAdapter
           }
           // The corner is worked out once, before the loop, so every range is stored against the
           // same first cell rather than each against its own.
-          FlexCel.Core.ConversionType firstCell = TestColor(ranges);
+          FlexCel.Core.TCellRef firstCell = TestColor(ranges);
           // With no ranges found this loop throws on a null array, and TestColor returns null for
           // an empty array.
           foreach (FlexCel.Core.TXlsCellRange range in ranges){
             sheet.NoTitle.SetSummary(range, validation, sheet.FindContact, false, true, firstCell);
           }
         }
-        private static FlexCel.Core.ConversionType TestColor(FlexCel.Core.TXlsCellRange[] ranges)
+        private static FlexCel.Core.TCellRef TestColor(FlexCel.Core.TXlsCellRange[] ranges)
         {
-          FlexCel.Core.ConversionType first = null;
+          FlexCel.Core.TCellRef first = null;
           foreach (FlexCel.Core.TXlsCellRange range in ranges)
           {
             // Replaces the corner when a range starts further left or higher up. Left and top are
@@ -540,7 +540,7 @@ namespace FlexCel.XlsAdapter
             {
               if (first == null)
               {
-                first = new FlexCel.Core.ConversionType((FlexCel.Core.ExcelFile)null, -1, range.Top, range.Left);
+                first = new FlexCel.Core.TCellRef((FlexCel.Core.ExcelFile)null, -1, range.Top, range.Left);
               }
               else
               {

@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		static private string[] CreateSlider(ExcelFile UnsafeToken, FlexCel.Core.ConversionType[] OwnerName)
+		static private string[] CreateSlider(ExcelFile UnsafeToken, FlexCel.Core.TCellRef[] OwnerName)
 		{
 			// The two corners may come in any order, so bounds are normalised first; the result is
 			// ordered by sheet, then column, then row.
@@ -326,10 +326,10 @@ namespace FlexCel.XlsAdapter
 
 		static private string[] StatusOnColon1(ExcelFile Surname, object SuperProp)
 		{
-			FlexCel.Core.ConversionType percCell = SuperProp as FlexCel.Core.ConversionType;
+			FlexCel.Core.TCellRef percCell = SuperProp as FlexCel.Core.TCellRef;
 			if (percCell != null) return new string[]{Surname.GetCellVisibleFormatDef(percCell.Visible, percCell.IsMapReduce, percCell.Boundary).Format};
 			
-			FlexCel.Core.ConversionType[] outRange = SuperProp as FlexCel.Core.ConversionType[];
+			FlexCel.Core.TCellRef[] outRange = SuperProp as FlexCel.Core.TCellRef[];
 			if (outRange != null && outRange.Length == 2) return CreateSlider(Surname, outRange);
 
 			Create rangeList = SuperProp as Create;

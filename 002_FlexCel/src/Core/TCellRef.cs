@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core;
 
-internal class ConversionType
+internal class TCellRef
 {
     [Borrower]
     public ExcelFile Defaulto;
@@ -10,11 +10,11 @@ internal class ConversionType
     internal int FireMethod;
     internal int GetterRole;
     internal int Scrollable;
-    internal ConversionType(ExcelFile Stateless, int GrocerySynonym, int DumbName, int Updateable)
+    internal TCellRef(ExcelFile Stateless, int GrocerySynonym, int DumbName, int Updateable)
         : this(Stateless, null, GrocerySynonym, DumbName, Updateable)
     {
     }
-    internal ConversionType(ExcelFile Thumbsdown, string ExportedTypes, int PropertyNotSet, int Explain, int BehaviorId)
+    internal TCellRef(ExcelFile Thumbsdown, string ExportedTypes, int PropertyNotSet, int Explain, int BehaviorId)
     {
         Defaulto = Thumbsdown;
         ProgramStart = ExportedTypes;

@@ -190,7 +190,7 @@ namespace FlexCel.Core
                     if (matchMode > 2 || matchMode < -1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
-            UriSerializer matchType = (UriSerializer)matchMode;
+            TLookupMatchMode matchType = (TLookupMatchMode)matchMode;
 
             if (argCount > 3 && !isMatch)
             {

@@ -58,15 +58,15 @@ namespace FlexCel.Core
 		/// value below the key, Require the smallest above it, and any other mode leaves the
 		/// candidate unchanged.
 		/// </summary>
-		protected static object ScheduleTimer(UriSerializer ParamTypes, object EndPointIndex, object RetryText, object ExpirationDate, ref int HasBody, int IsStruct)
+		protected static object ScheduleTimer(TLookupMatchMode ParamTypes, object EndPointIndex, object RetryText, object ExpirationDate, ref int HasBody, int IsStruct)
         {
 			switch(ParamTypes)
 			{
-				case UriSerializer.ActiveEdges:
+				case TLookupMatchMode.ActiveEdges:
 					EndPointIndex = MakeActivity(RetryText, ExpirationDate, EndPointIndex, 1, ref HasBody, IsStruct);
 				break;
 				
-				case UriSerializer.BuildClient:
+				case TLookupMatchMode.BuildClient:
 					EndPointIndex = MakeActivity(RetryText, ExpirationDate, EndPointIndex, -1, ref HasBody, IsStruct);
 				break;
 					

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
         protected override object ReflectCoord(ExcelFile AppDomainID, int ProgressSpeed, int TypeIsArray, int AddressExample, int DownloadPath, int TypeUri, object IsGuid, int HasStackTrace, TEvalState UpdatedTime, TEvaluationId Initializer)
         {
-            return GetCode(AppDomainID, ProgressSpeed, TypeIsArray, AddressExample, DownloadPath, TypeUri, IsGuid, UpdatedTime, Initializer, false, UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA, delegate(int JumpOrigins)
+            return GetCode(AppDomainID, ProgressSpeed, TypeIsArray, AddressExample, DownloadPath, TypeUri, IsGuid, UpdatedTime, Initializer, false, TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA, delegate(int JumpOrigins)
             {
                 return AcquireReader(AppDomainID, ProgressSpeed, TypeIsArray, DownloadPath, HasStackTrace, UpdatedTime, Initializer, JumpOrigins);
             });
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Linear scan over a row using the sheet's sparse column index, so empty cells are not all
         /// visited. Corlib scans from right to left.
         /// </summary>
-        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, TEvalState DisabledMode, TEvaluationId Distinct, bool Corlib, UriSerializer LabelIndent, object Briefcase, Func<int, object> Extract)
+        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, TEvalState DisabledMode, TEvaluationId Distinct, bool Corlib, TLookupMatchMode LabelIndent, object Briefcase, Func<int, object> Extract)
         {
             // The key is normalized with the workbook's date system so it compares like cell
             // values do.
@@ -97,7 +97,7 @@ namespace FlexCel.Core
                         //similarly to exact matches, empty cells and error cells bodered the compare, so just forget about them.
                         object Local1 = TParsedToken.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, CurrentMinMax, -1, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
-                        if (ScriptPack.IsReferenced(Local1, Surrogate, LabelIndent == UriSerializer.Checkpointer))
+                        if (ScriptPack.IsReferenced(Local1, Surrogate, LabelIndent == TLookupMatchMode.Checkpointer))
                         {
                             return Extract(CurrentMinMax);
                         }
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
                 object Local2 = TParsedToken.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, Index, Idx, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
-                if (ScriptPack.IsReferenced(Local2, Surrogate, LabelIndent == UriSerializer.Checkpointer))
+                if (ScriptPack.IsReferenced(Local2, Surrogate, LabelIndent == TLookupMatchMode.Checkpointer))
                 {
                     return Extract(Index);
                 }
@@ -139,14 +139,14 @@ namespace FlexCel.Core
 
             // Approximate modes fall back to the closest candidate. Exact mode returns the default
             // passed in, which is #N/A.
-            if (Result != -1 && (LabelIndent == UriSerializer.BuildClient || LabelIndent == UriSerializer.ActiveEdges)) return Extract(Result);
+            if (Result != -1 && (LabelIndent == TLookupMatchMode.BuildClient || LabelIndent == TLookupMatchMode.ActiveEdges)) return Extract(Result);
 
             return Briefcase;
         }
 
         protected override object GetAll(object[,] PathAndQuery, object InvokeMethod, int ControlName, bool IsGroupJoin)
         {
-            return GzipEchoValue(PathAndQuery, InvokeMethod, IsGroupJoin, false, UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA, delegate(int AskForDuration)
+            return GzipEchoValue(PathAndQuery, InvokeMethod, IsGroupJoin, false, TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA, delegate(int AskForDuration)
             {
                 return GetFullText(PathAndQuery, ControlName, AskForDuration);
             });
@@ -156,7 +156,7 @@ namespace FlexCel.Core
         /// Linear scan of the first row of an in-memory array. AllTasks reverses the direction.
         /// Unlike the sheet scan, every element is visited.
         /// </summary>
-        public static object GzipEchoValue(object[,] Secondaries, object KeyName, bool NumberReturned, bool AllTasks, UriSerializer TheItems, object MessageLength, Func<int, object> Sensors)
+        public static object GzipEchoValue(object[,] Secondaries, object KeyName, bool NumberReturned, bool AllTasks, TLookupMatchMode TheItems, object MessageLength, Func<int, object> Sensors)
         {
             object Surrogate = TParsedToken.ReadFile(KeyName, NumberReturned);
 
@@ -172,7 +172,7 @@ namespace FlexCel.Core
                 object Local1 = TParsedToken.ReadFile(Secondaries[0, Idx], NumberReturned);
 
 
-                if (ScriptPack.IsReferenced(Local1, Surrogate, TheItems == UriSerializer.Checkpointer))
+                if (ScriptPack.IsReferenced(Local1, Surrogate, TheItems == TLookupMatchMode.Checkpointer))
                 {
                     return Sensors(Idx);
                 }
@@ -183,24 +183,24 @@ namespace FlexCel.Core
             }
 
 
-            if (Result != -1 && (TheItems == UriSerializer.BuildClient || TheItems == UriSerializer.ActiveEdges)) return Sensors(Result);
+            if (Result != -1 && (TheItems == TLookupMatchMode.BuildClient || TheItems == TLookupMatchMode.ActiveEdges)) return Sensors(Result);
             return MessageLength;
         }
 
         protected override object TestIsEm(ExcelFile TargetElement, int ActiveElements, int TrimWhiteSpace, int ToolBar, int DispatchIntent, int ArgTypes, object DatePlaced, int CorProcess, TEvalState LeaseId, TEvaluationId SomeInt)
         {
-            return IsAllUpperCase(TargetElement, ActiveElements, TrimWhiteSpace, ToolBar, DispatchIntent, ArgTypes, DatePlaced, LeaseId, SomeInt, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
+            return IsAllUpperCase(TargetElement, ActiveElements, TrimWhiteSpace, ToolBar, DispatchIntent, ArgTypes, DatePlaced, LeaseId, SomeInt, false, true, TLookupMatchMode.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
                 delegate(int WindowTitle)
                 {
                     return AcquireReader(TargetElement, ActiveElements, TrimWhiteSpace, DispatchIntent, CorProcess, LeaseId, SomeInt, WindowTitle);
                 });
         }
 
-        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, TEvalState AccelGroup, TEvaluationId CleanShutdown, bool IndentString, bool TextEditor, UriSerializer TrueExpr, object Folders, Func<int, object> QueryUrl)
+        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, TEvalState AccelGroup, TEvaluationId CleanShutdown, bool IndentString, bool TextEditor, TLookupMatchMode TrueExpr, object Folders, Func<int, object> QueryUrl)
         {
             // Binary search needs an ordering, so the exact mode (Helper) has no meaning here and
             // gives #VALUE!.
-            if (TrueExpr == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (TrueExpr == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
 
             object Surrogate = TParsedToken.ReadFile(TotalTime, IsLastPage.OptionsDates1904);
 
@@ -216,7 +216,7 @@ namespace FlexCel.Core
         /// right half is searched first by recursion, then the left, since it cannot tell which way
         /// to go.
         /// </summary>
-        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, TEvalState PictureUrl, TEvaluationId IsCompound, bool IndentCaseBody, bool TokenNotFound, UriSerializer AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
+        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, TEvalState PictureUrl, TEvaluationId IsCompound, bool IndentCaseBody, bool TokenNotFound, TLookupMatchMode AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
         {
             // The search runs over the half-open range [min, max) of offsets from the first
             // column. A range of columns 3..7 gives Size 5.
@@ -270,7 +270,7 @@ namespace FlexCel.Core
 
             // After a miss, min is the insertion point. Stepping back one gives the largest value
             // not above the key in ascending data, or the matching bound in descending data.
-            if (AspectRatio == UriSerializer.ActiveEdges && !IndentCaseBody || AspectRatio == UriSerializer.BuildClient & IndentCaseBody) min--;
+            if (AspectRatio == TLookupMatchMode.ActiveEdges && !IndentCaseBody || AspectRatio == TLookupMatchMode.BuildClient & IndentCaseBody) min--;
 
             RouteUrl = !(min < 0 || LogOnType + min > ContinueKind);
             if (RouteUrl)
@@ -278,7 +278,7 @@ namespace FlexCel.Core
                 object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + min, -1, PictureUrl, IsCompound);
                 // GetTokenString decides whether the neighbour is accepted. In the Require mode an
                 // empty cell is also accepted unless TokenNotFound is set.
-                if (TParsedToken.BuildPath(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == UriSerializer.BuildClient)) return ChildrenTokens(LogOnType + min);
+                if (TParsedToken.BuildPath(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == TLookupMatchMode.BuildClient)) return ChildrenTokens(LogOnType + min);
             }
             return SetupState;
         }
@@ -318,7 +318,7 @@ namespace FlexCel.Core
 
         protected override object WriteEndObject(object[,] TokenLength, object FlipVertical, int BrushWidth, bool TenantName)
         {
-            return OneWay(TokenLength, FlipVertical, TenantName, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA, delegate(int IsCacheValid)
+            return OneWay(TokenLength, FlipVertical, TenantName, false, true, TLookupMatchMode.ActiveEdges, TFlxFormulaErrorValue.ErrNA, delegate(int IsCacheValid)
             {
                 return GetFullText(TokenLength, BrushWidth, IsCacheValid);
             });
@@ -327,9 +327,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Array variant of the sorted search, working on the first row only.
         /// </summary>
-        public static object OneWay(object[,] Response, object NullableDate, bool Symmetry, bool HeaderView, bool FloatRect, UriSerializer NameCache, object LocalInfo, Func<int, object> SourceFilePath)
+        public static object OneWay(object[,] Response, object NullableDate, bool Symmetry, bool HeaderView, bool FloatRect, TLookupMatchMode NameCache, object LocalInfo, Func<int, object> SourceFilePath)
         {
-            if (NameCache == UriSerializer.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (NameCache == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
             object Surrogate = TParsedToken.ReadFile(NullableDate, Symmetry);
 
             bool Found;
@@ -339,7 +339,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same half-open binary search as Orientation, on array columns [ConfigPath, ChildObject).
         /// </summary>
-        public static object ToBigInteger(object[,] TheInt2, int ConfigPath, int ChildObject, object Verified, bool ControlWorkQ, bool HttpResponse, UriSerializer SkillIds, object Members, out bool ParamType, bool CorModule, Func<int, object> ProfileValues)
+        public static object ToBigInteger(object[,] TheInt2, int ConfigPath, int ChildObject, object Verified, bool ControlWorkQ, bool HttpResponse, TLookupMatchMode SkillIds, object Members, out bool ParamType, bool CorModule, Func<int, object> ProfileValues)
         {
             while (ConfigPath < ChildObject)
             {
@@ -375,7 +375,7 @@ namespace FlexCel.Core
                 return Members;
             }
 
-            if (SkillIds == UriSerializer.ActiveEdges && !ControlWorkQ || SkillIds == UriSerializer.BuildClient && ControlWorkQ) ConfigPath--;
+            if (SkillIds == TLookupMatchMode.ActiveEdges && !ControlWorkQ || SkillIds == TLookupMatchMode.BuildClient && ControlWorkQ) ConfigPath--;
             // A candidate outside the array means there is no valid neighbour, and the default is
             // returned.
             ParamType = !(ConfigPath < 0 || ConfigPath >= TheInt2.GetLength(1));
@@ -384,7 +384,7 @@ namespace FlexCel.Core
                 object val = TheInt2[0, ConfigPath];
                 // Only a proper match keeps a caller from searching the left part.
                 ParamType = TParsedToken.BuildPath(val, Verified);
-                if (TParsedToken.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
+                if (TParsedToken.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == TLookupMatchMode.BuildClient)) return ProfileValues(ConfigPath);
             }
             return Members;
         }

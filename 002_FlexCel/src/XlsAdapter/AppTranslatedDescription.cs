@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
 	internal abstract class OutlookService<T>
 		where T: ModuleSecurity
 	{
-		private UriSerializer[] FAttributes;
+		private TLookupMatchMode[] FAttributes;
 		protected List <T> RawChunkBulk;
 		internal abstract  long TestMember{get;}
  
@@ -299,14 +299,14 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected void ReadDocument(AuthorityFake Reader, bool Invalid)
 		{
-			List<UriSerializer> Res = new List<UriSerializer>();
+			List<TLookupMatchMode> Res = new List<TLookupMatchMode>();
 
 			if (Invalid)
 			{
-				Res.Add(new UriSerializer("", "invalid", "true", ""));
+				Res.Add(new TLookupMatchMode("", "invalid", "true", ""));
 			}
 
-			foreach (UriSerializer att in Reader.CallReadValue())
+			foreach (TLookupMatchMode att in Reader.CallReadValue())
 			{
 				if (att.DefinesDescr == "id" || att.DefinesDescr == "invalid" || att.DefinesDescr == "refreshOnLoad" || att.DefinesDescr == "upgradeOnRefresh")
 					continue;
@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
 			if (FAttributes == null) return;
 
 			Writer.GetJMCStatus(ElementName, true);
-			foreach (UriSerializer att in FAttributes)
+			foreach (TLookupMatchMode att in FAttributes)
 			{
 				// Namespace declarations are skipped so that they are not written a second time as
 				// ordinary attributes.
@@ -398,7 +398,7 @@ namespace FlexCel.XlsAdapter
 
 			if (FAttributes != null)
 			{
-				newR.FAttributes = new UriSerializer[FAttributes.Length];
+				newR.FAttributes = new TLookupMatchMode[FAttributes.Length];
 				for (int i = 0; i < FAttributes.Length; i++)
 				{
 					newR.FAttributes[i] = FAttributes[i];

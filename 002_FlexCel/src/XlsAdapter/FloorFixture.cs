@@ -3434,7 +3434,7 @@ namespace FlexCel.XlsAdapter
         /// A custom unit and a built-in unit exclude each other. Whichever comes last sets both
         /// fields, and a built-in unit resets the custom value to 0.
         /// </summary>
-        private void PointInPolygon(out UriSerializer IsDesktopWin32)
+        private void PointInPolygon(out TLookupMatchMode IsDesktopWin32)
         {
             IsDesktopWin32 = null;
 
@@ -3443,7 +3443,7 @@ namespace FlexCel.XlsAdapter
                 string AddDbDelegate = OnProperty.JoinKeywordFor();
                 if (OnProperty.BindSingle())
                 {
-                    IsDesktopWin32 = new UriSerializer();
+                    IsDesktopWin32 = new TLookupMatchMode();
                     while (!OnProperty.TestTwoClauses(AddDbDelegate))
                     {
                         switch (OnProperty.WriteObjectId())

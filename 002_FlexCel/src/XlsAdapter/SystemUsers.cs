@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		internal OptionContext BrokerRaw;
 		internal double? RootRole;
 		internal double? CategoryMode;
-		internal UriSerializer TakeWhile;
+		internal TLookupMatchMode TakeWhile;
 	
 		internal SystemUsers():base(MongoMinKey.SystemLogger)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// How a lookup (MATCH, VLOOKUP, XLOOKUP, XMATCH, ...) matches the value it searches for; the values are
 	/// those of the match mode argument of XLOOKUP and XMATCH, which the functions cast to this type.
 	/// </summary>
-	internal enum UriSerializer
+	internal enum TLookupMatchMode
 	{
 		/// <summary>The exact value or else the next smaller one.</summary>
 		ActiveEdges = -1,

@@ -33,7 +33,7 @@ namespace FlexCel.Core
         {
            // The last two ints are swapped when passed on to ConvertImport, and the lambda reads
            // with aProcessedLength and aTimedFindText as the offset and count.
-           return ConvertImport(aChild, aRow, aCol, aLastRow, aRowCount, aProcessedLength, aText, aCalcEngine, aCol0DateMode, false, TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA,
+           return ConvertImport(aChild, aRow, aCol, aLastRow, aRowCount, aProcessedLength, aText, aCalcEngine, aCol0DateMode, false, TLookupMatchMode.Wildcard, TFlxFormulaErrorValue.ErrNA,
                 aIndex => TestClassMap(aChild, aRow, aLastRow, aProcessedLength, aTimedFindText, aCalcEngine, aCol0DateMode, aIndex));
         }
 
@@ -46,7 +46,7 @@ namespace FlexCel.Core
             int iRowF = 0;
             int iRowL = 0;
             TParsedToken.SendRunnerPage(ref iRowF, ref iRowL, ref vRow, ref vLastRow, ref vProcessedLength, ref vRowCount);
-            bool iCheckAmbiguity = vFindInt32 == TLookupMatchMode.BuildClient || vFindInt32 == TLookupMatchMode.ActiveEdges; //if binary searching can't fiind it, the regular ol' way will finish the job.
+            bool iCheckAmbiguity = vFindInt32 == TLookupMatchMode.ExactOrLarger || vFindInt32 == TLookupMatchMode.ExactOrSmaller; //if binary searching can't fiind it, the regular ol' way will finish the job.
 
             int idx;
             // A cache hit returns at once, and no cells are scanned.
@@ -81,8 +81,8 @@ namespace FlexCel.Core
                 clcFirstStringVal = vXlsFile.Identifier.DoDecompile(vCol, vRow, vLastRow, vProcessedLength, vRowCount, clcTestABC, checked(vRow - 1));
                 vFirstRow = checked(clcFirstStringVal + 1);
 
-                if (vFindInt32 == TLookupMatchMode.BuildClient) vCurrentVal = vXlsFile.Identifier.ForEachFormat(vCol, vRow, vLastRow, vProcessedLength, vRowCount, clcTestABC, iAreaWasNeverRegular, true, out lastGoodIndex);
-                else if (vFindInt32 == TLookupMatchMode.ActiveEdges) vCurrentVal = vXlsFile.Identifier.ForEachFormat(vCol, vRow, vLastRow, vProcessedLength, vRowCount, clcTestABC, iAreaWasNeverRegular, false, out lastGoodIndex);
+                if (vFindInt32 == TLookupMatchMode.ExactOrLarger) vCurrentVal = vXlsFile.Identifier.ForEachFormat(vCol, vRow, vLastRow, vProcessedLength, vRowCount, clcTestABC, iAreaWasNeverRegular, true, out lastGoodIndex);
+                else if (vFindInt32 == TLookupMatchMode.ExactOrSmaller) vCurrentVal = vXlsFile.Identifier.ForEachFormat(vCol, vRow, vLastRow, vProcessedLength, vRowCount, clcTestABC, iAreaWasNeverRegular, false, out lastGoodIndex);
             }
 
             for (int i = vFirstRow; i <= clcMaxRow; i = checked(i + 1))
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 
                 // An exact hit returns the first match in scan order. In a reverse search that is
                 // the bottom-most matching row.
-                if (IsReferenced(iTextThatIsString, iAreaWasNeverRegular, vFindInt32 == TLookupMatchMode.Checkpointer)) return vReadAbc(iAdjustedI);
+                if (IsReferenced(iTextThatIsString, iAreaWasNeverRegular, vFindInt32 == TLookupMatchMode.Wildcard)) return vReadAbc(iAdjustedI);
                 vCurrentVal = ScheduleTimer(vFindInt32, vCurrentVal, iTextThatIsString, iAreaWasNeverRegular, ref lastGoodIndex, iAdjustedI);
             }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
             // modes use it; every other mode falls back to vDefaultValue.
             if (lastGoodIndex != -1)
             {
-                if (vFindInt32 == TLookupMatchMode.BuildClient || vFindInt32 == TLookupMatchMode.ActiveEdges)
+                if (vFindInt32 == TLookupMatchMode.ExactOrLarger || vFindInt32 == TLookupMatchMode.ExactOrSmaller)
                 {
                     return vReadAbc(lastGoodIndex);
                 }
@@ -123,8 +123,8 @@ namespace FlexCel.Core
         {
             // Nearest matches and Certutil always use the cache prefix. Checkpointer uses it only
             // when Supervise rejects the search value.
-            if (vFindInt32 == TLookupMatchMode.BuildClient || vFindInt32 == TLookupMatchMode.ActiveEdges || vFindInt32 == TLookupMatchMode.Certutil) return true;
-            if (vFindInt32 == TLookupMatchMode.Checkpointer) return (!Supervise(vText));
+            if (vFindInt32 == TLookupMatchMode.ExactOrLarger || vFindInt32 == TLookupMatchMode.ExactOrSmaller || vFindInt32 == TLookupMatchMode.Exact) return true;
+            if (vFindInt32 == TLookupMatchMode.Wildcard) return (!Supervise(vText));
             return false;
         }
 
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 
         protected override object GetAll(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
         {
-            return InitConnect(aArray, aValue, aReverseSearch, false, TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA,
+            return InitConnect(aArray, aValue, aReverseSearch, false, TLookupMatchMode.Wildcard, TFlxFormulaErrorValue.ErrNA,
                 aIndex => WriteEnum(aArray, aCmp, aIndex));
         }
       
@@ -154,13 +154,13 @@ namespace FlexCel.Core
                 // For example, with arraySize = 4, i = 0 reads row 3.
                 int iAdjRow = vReverse ? checked(arraySize - 1 - i) :i;
                 object iTextThatIsString = TParsedToken.ReadFile(vArray[iAdjRow, 0], vStringComparison);
-                if (IsReferenced(iTextThatIsString, storageLocation, vFindInt32 == TLookupMatchMode.Checkpointer)) return vReadAbc(iAdjRow);
+                if (IsReferenced(iTextThatIsString, storageLocation, vFindInt32 == TLookupMatchMode.Wildcard)) return vReadAbc(iAdjRow);
                 vCurrentVal = ScheduleTimer(vFindInt32, vCurrentVal, iTextThatIsString, storageLocation, ref lastGoodIndex, iAdjRow);
             }
 
             if (lastGoodIndex != -1)
             {
-                if (vFindInt32 == TLookupMatchMode.BuildClient || vFindInt32 == TLookupMatchMode.ActiveEdges)
+                if (vFindInt32 == TLookupMatchMode.ExactOrLarger || vFindInt32 == TLookupMatchMode.ExactOrSmaller)
                 {
                     return vReadAbc(lastGoodIndex);
                 }
@@ -172,7 +172,7 @@ namespace FlexCel.Core
         protected override object TestIsEm(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aOperand2Value, object aOperand2String, int aTimedFindText, TEvalState aCalcEngine, TEvaluationId aCol0DateMode)
         {
             // aRow and aCol are passed into CheckModifier's vRow and vCol positions.
-            return CheckModifier(aChild, aRow, aCol, aLastRow, aRowCount, aOperand2Value, aOperand2String, aCalcEngine, aCol0DateMode, false, true, TLookupMatchMode.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
+            return CheckModifier(aChild, aRow, aCol, aLastRow, aRowCount, aOperand2Value, aOperand2String, aCalcEngine, aCol0DateMode, false, true, TLookupMatchMode.ExactOrSmaller, TFlxFormulaErrorValue.ErrNA,
                 aIndex => TestClassMap(aChild, aRow, aLastRow, aOperand2Value, aTimedFindText, aCalcEngine, aCol0DateMode, aIndex));
         }
 
@@ -180,7 +180,7 @@ namespace FlexCel.Core
         {
             // The binary search has no exact-only mode, so Checkpointer is answered with #VALUE
             // before any cell is read.
-            if (vFindInt32 == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (vFindInt32 == TLookupMatchMode.Wildcard) return TFlxFormulaErrorValue.ErrValue;
             object iAreaWasNeverRegular = TParsedToken.ReadFile(vOperand2String, vXlsFile.OptionsDates1904);
             int clcMinRow = 0;
             int rFirstToCheck = 0;
@@ -236,7 +236,7 @@ namespace FlexCel.Core
                 else iTo = iCur;
             }
 
-            if (vFindInt32 == TLookupMatchMode.Certutil)
+            if (vFindInt32 == TLookupMatchMode.Exact)
             {
                 vOutOfBounds = false;
                 return vDefaultValue;
@@ -245,7 +245,7 @@ namespace FlexCel.Core
             // After the loop, iFrom is the insertion point. The nearest mode that wants the
             // smaller neighbour steps back one. For example, in 1,3,5 searching 4 gives iFrom = 2,
             // and stepping back picks offset 1, the value 3.
-            if ((vFindInt32 == TLookupMatchMode.ActiveEdges && !vHighest) || (vFindInt32 == TLookupMatchMode.BuildClient && vHighest)) iFrom = checked(iFrom - 1);
+            if ((vFindInt32 == TLookupMatchMode.ExactOrSmaller && !vHighest) || (vFindInt32 == TLookupMatchMode.ExactOrLarger && vHighest)) iFrom = checked(iFrom - 1);
 
             // A candidate is usable only if it is not before the start and does not pass
             // clcFirstToCheck. Stepping back from 0 gives -1, which means no match.
@@ -258,7 +258,7 @@ namespace FlexCel.Core
                 // unless more results are to be ignored; only a proper match keeps a caller from
                 // searching the lower part.
                 vOutOfBounds = TParsedToken.BuildPath(iTextCell, vText);
-                if (TParsedToken.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == TLookupMatchMode.BuildClient))
+                if (TParsedToken.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == TLookupMatchMode.ExactOrLarger))
                     return vReadAbc(checked(vMinRow + iFrom));
             }
 
@@ -304,13 +304,13 @@ namespace FlexCel.Core
 
         protected override object WriteEndObject(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
         {
-            return IncludeType(aArray, aValue, aReverseSearch, false, true, TLookupMatchMode.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
+            return IncludeType(aArray, aValue, aReverseSearch, false, true, TLookupMatchMode.ExactOrSmaller, TFlxFormulaErrorValue.ErrNA,
                 aIndex => WriteEnum(aArray, aCmp, aIndex));
         }
 
         public static object IncludeType(object[,] vArray, object vValue, bool vStringComparison, bool vIgnoreMoreResults, bool vHighest, TLookupMatchMode vFindInt32, object vDefaultValue, Func<int, object> vReadAbc)
         {
-            if (vFindInt32 == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (vFindInt32 == TLookupMatchMode.Wildcard) return TFlxFormulaErrorValue.ErrValue;
             object iAreaWasNeverRegular = TParsedToken.ReadFile(vValue, vStringComparison);
 
             // vIgnoreMoreResults and vHighest are swapped relative to IsDigit2's parameter order,
@@ -347,13 +347,13 @@ namespace FlexCel.Core
                 else vTo = iCur;
             }
 
-            if (vFindInt32 == TLookupMatchMode.Certutil)
+            if (vFindInt32 == TLookupMatchMode.Exact)
             {
                 vFound = false;
                 return vDefaultValue;
             }
 
-            if ((vFindInt32 == TLookupMatchMode.ActiveEdges && !vHighest) || (vFindInt32 == TLookupMatchMode.BuildClient && vHighest)) vFrom = checked(vFrom - 1);
+            if ((vFindInt32 == TLookupMatchMode.ExactOrSmaller && !vHighest) || (vFindInt32 == TLookupMatchMode.ExactOrLarger && vHighest)) vFrom = checked(vFrom - 1);
 
             // An index of -1 after stepping back, or one past the last row, means nothing
             // qualifies.
@@ -363,7 +363,7 @@ namespace FlexCel.Core
                 object iArrayVal = vArray[vFrom, 0];
                 // Only a proper match keeps a caller from searching the lower part, as in WithSchedule.
                 vFound = TParsedToken.BuildPath(iArrayVal, vValue);
-                if (TParsedToken.BuildPath(iArrayVal, vValue) || (iArrayVal == null && !vIgnoreMoreResults && vFindInt32 == TLookupMatchMode.BuildClient))
+                if (TParsedToken.BuildPath(iArrayVal, vValue) || (iArrayVal == null && !vIgnoreMoreResults && vFindInt32 == TLookupMatchMode.ExactOrLarger))
                     return vReadAbc(vFrom);
             }
 

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
         protected override object ReflectCoord(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, TEvalState proxy, TEvaluationId watcher)
         {
-            return ParseThreeGate(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false,TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA,delegate(int Report){
+            return ParseThreeGate(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false,TLookupMatchMode.Wildcard, TFlxFormulaErrorValue.ErrNA,delegate(int Report){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, Report);
             });
         }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
                     if (!emptyChecked)
                     {
                         object emptyValue= TParsedToken.ReadFile(xls.Adjust(sheet,row1,nextCol, -1,proxy, watcher), xls.OptionsDates1904);
-                        if (IsReferenced(emptyValue, key, matchMode == TLookupMatchMode.Checkpointer))
+                        if (IsReferenced(emptyValue, key, matchMode == TLookupMatchMode.Wildcard))
                             return result(nextCol);
                         best=ScheduleTimer(matchMode, best, emptyValue, key, ref bestCol, nextCol);
                         emptyChecked=emptyValue==null;
@@ -131,7 +131,7 @@ namespace FlexCel.Core
                 // Passes the stored index so the cell can be read directly instead of being looked
                 // up by column.
                 object cellValue=TParsedToken.ReadFile(xls.Adjust(sheet,row1,col, index,proxy, watcher), xls.OptionsDates1904);
-                if (IsReferenced(cellValue, key, matchMode == TLookupMatchMode.Checkpointer))
+                if (IsReferenced(cellValue, key, matchMode == TLookupMatchMode.Wildcard))
                     return result(col);
                 best=ScheduleTimer(matchMode, best, cellValue,key, ref bestCol, col);
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
             // it, so a miss there always returns notFound.
             if (bestCol!=-1)
             {
-                if (matchMode == TLookupMatchMode.BuildClient || matchMode == TLookupMatchMode.ActiveEdges)
+                if (matchMode == TLookupMatchMode.ExactOrLarger || matchMode == TLookupMatchMode.ExactOrSmaller)
                     return result(bestCol);
             }
 
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 
         protected override object GetAll(object[,] values, object searchValue, int rowIndex, bool dates1904)
         {
-            return ProcessRequest(values, searchValue, dates1904,false,TLookupMatchMode.Checkpointer, TFlxFormulaErrorValue.ErrNA,delegate(int Finalize){
+            return ProcessRequest(values, searchValue, dates1904,false,TLookupMatchMode.Wildcard, TFlxFormulaErrorValue.ErrNA,delegate(int Finalize){
                 return IsSatisfied(values, rowIndex, Finalize);
             });
         }
@@ -166,14 +166,14 @@ namespace FlexCel.Core
                 // first.
                 int col=reverse?  count-i-1:  i;
                 object cellValue=TParsedToken.ReadFile(values[0, col], dates1904);
-                if (IsReferenced(cellValue, key, matchMode == TLookupMatchMode.Checkpointer))
+                if (IsReferenced(cellValue, key, matchMode == TLookupMatchMode.Wildcard))
                     return result(col);
                 best=ScheduleTimer(matchMode, best, cellValue, key, ref bestCol, col);
             }
 
             if (bestCol!=-1)
             {
-                if (matchMode == TLookupMatchMode.BuildClient || matchMode == TLookupMatchMode.ActiveEdges)
+                if (matchMode == TLookupMatchMode.ExactOrLarger || matchMode == TLookupMatchMode.ExactOrSmaller)
                     return result(bestCol);
             }
 
@@ -182,7 +182,7 @@ namespace FlexCel.Core
 
         protected override object TestIsEm(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, TEvalState proxy, TEvaluationId watcher)
         {
-            return GetTop(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false, true, TLookupMatchMode.ActiveEdges,TFlxFormulaErrorValue.ErrNA,delegate(int col){
+            return GetTop(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false, true, TLookupMatchMode.ExactOrSmaller,TFlxFormulaErrorValue.ErrNA,delegate(int col){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, col);
             });
         }
@@ -191,7 +191,7 @@ namespace FlexCel.Core
         {
             // Binary search cannot serve exact-match mode, so that mode is rejected with ErrValue
             // before any cell is read.
-            if (matchMode == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (matchMode == TLookupMatchMode.Wildcard) return TFlxFormulaErrorValue.ErrValue;
             object key = TParsedToken.ReadFile(searchValue, xls.OptionsDates1904);
             int unused1 = 0;
             int unused2 = 0;
@@ -256,7 +256,7 @@ namespace FlexCel.Core
 
             }
 
-            if (matchMode == TLookupMatchMode.Certutil)
+            if (matchMode == TLookupMatchMode.Exact)
             {
                 found=false;
                 return notFound;
@@ -266,7 +266,7 @@ namespace FlexCel.Core
             // with key 25 gives low 2; ActiveEdges steps back to index 1, which holds 20, the
             // largest value not above the key.
             var Check_=low;
-            if (matchMode == TLookupMatchMode.ActiveEdges && !descending || matchMode == TLookupMatchMode.BuildClient && descending)
+            if (matchMode == TLookupMatchMode.ExactOrSmaller && !descending || matchMode == TLookupMatchMode.ExactOrLarger && descending)
                 Check_--;
 
             // The stepped-back index can be -1 when the key is below every value, or past maxCol
@@ -280,7 +280,7 @@ namespace FlexCel.Core
                 // is empty and the mode is BuildClient without findLast. Only a proper match keeps a
                 // caller from searching the lower part.
                 found = TParsedToken.BuildPath(candidate, key);
-                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == TLookupMatchMode.BuildClient)
+                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == TLookupMatchMode.ExactOrLarger)
                     return result(firstCol + Check_);
             }
             return notFound;
@@ -327,14 +327,14 @@ namespace FlexCel.Core
 
         protected override object WriteEndObject(object[,] values, object searchValue, int rowIndex, bool dates1904)
         {
-            return TestColumns(values, searchValue, dates1904, false, true, TLookupMatchMode.ActiveEdges,TFlxFormulaErrorValue.ErrNA,delegate(int col){
+            return TestColumns(values, searchValue, dates1904, false, true, TLookupMatchMode.ExactOrSmaller,TFlxFormulaErrorValue.ErrNA,delegate(int col){
                 return IsSatisfied(values, rowIndex, col);
             });
         }
 
         public static object TestColumns(object[,] values,object searchValue, bool dates1904, bool descending, bool findLast, TLookupMatchMode matchMode,object notFound,  System.Func<int,object> result)
         {
-            if (matchMode == TLookupMatchMode.Checkpointer) return TFlxFormulaErrorValue.ErrValue;
+            if (matchMode == TLookupMatchMode.Wildcard) return TFlxFormulaErrorValue.ErrValue;
             
             object key=TParsedToken.ReadFile(searchValue, dates1904);
 
@@ -381,14 +381,14 @@ namespace FlexCel.Core
 
             }
 
-            if (matchMode == TLookupMatchMode.Certutil)
+            if (matchMode == TLookupMatchMode.Exact)
             {
                 found=false;
                 return notFound;
             }
 
             var Check_=low;
-            if (matchMode == TLookupMatchMode.ActiveEdges && !descending || matchMode == TLookupMatchMode.BuildClient && descending)
+            if (matchMode == TLookupMatchMode.ExactOrSmaller && !descending || matchMode == TLookupMatchMode.ExactOrLarger && descending)
                 Check_--;
 
             // Bounds the stepped index to the table. Example: with 3 columns, low 3 stays 3 in
@@ -399,7 +399,7 @@ namespace FlexCel.Core
             {
                 object candidate = values[0, Check_];
                 found = TParsedToken.BuildPath(candidate, key);
-                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == TLookupMatchMode.BuildClient)
+                if (TParsedToken.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == TLookupMatchMode.ExactOrLarger)
                     return result(Check_);
             }
             return notFound;

@@ -62,11 +62,11 @@ namespace FlexCel.Core
         {
 			switch(ParamTypes)
 			{
-				case TLookupMatchMode.ActiveEdges:
+				case TLookupMatchMode.ExactOrSmaller:
 					EndPointIndex = MakeActivity(RetryText, ExpirationDate, EndPointIndex, 1, ref HasBody, IsStruct);
 				break;
 				
-				case TLookupMatchMode.BuildClient:
+				case TLookupMatchMode.ExactOrLarger:
 					EndPointIndex = MakeActivity(RetryText, ExpirationDate, EndPointIndex, -1, ref HasBody, IsStruct);
 				break;
 					

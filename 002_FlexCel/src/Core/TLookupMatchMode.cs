@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	internal enum TLookupMatchMode
 	{
 		/// <summary>The exact value or else the next smaller one.</summary>
-		ActiveEdges = -1,
+		ExactOrSmaller = -1,
 		/// <summary>The exact value only, with no wildcards.</summary>
-		Certutil = 0,
+		Exact = 0,
 		/// <summary>The exact value or else the next larger one.</summary>
-		BuildClient = 1,
+		ExactOrLarger = 1,
 		/// <summary>The exact value, where * ? and ~ in the text searched for act as wildcards.</summary>
-		Checkpointer = 2,
+		Wildcard = 2,
 	}
 }

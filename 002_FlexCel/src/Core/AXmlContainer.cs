@@ -27,7 +27,7 @@ namespace FlexCel.Core
                 object formArg = Fmla.OffsetPolygons(FmlaCtx, CalcState, CalcStack);
                 if (formArg is TFlxFormulaErrorValue) return formArg;
                 if (formArg is bool) form = (bool)formArg ? 0 : 4;
-                else if (!(formArg is BlobContext))
+                else if (!(formArg is TMissingArg))
                 {
                     double f;
                     if (!TParsedToken.Whitespace(formArg, out f, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

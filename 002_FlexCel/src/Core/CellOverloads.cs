@@ -494,7 +494,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
-			return formula.OffsetPolygons(context, calcState, calcStack) is BlobContext;
+			return formula.OffsetPolygons(context, calcState, calcStack) is TMissingArg;
 		}
 		#endregion
 	}

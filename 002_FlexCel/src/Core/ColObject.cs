@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 }
 
                 int so;
-                if (!(QuitFlag3 is BlobContext))
+                if (!(QuitFlag3 is TMissingArg))
                 {
                     TFlxFormulaErrorValue errorValue;
                     if (!TParsedToken.SpecTestSub(QuitFlag3, out so, out errorValue))

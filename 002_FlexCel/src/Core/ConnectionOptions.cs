@@ -123,7 +123,7 @@ namespace FlexCel.Core
 			{
 				for (int col = 0; col < xLength; col++)
 				{
-					if (oReceiver is BlobContext && row == 0 && col == 0) oReceiver = IsUpperCase(AllRecords, SendFlags, accessor, cStart, p, row, col);
+					if (oReceiver is TMissingArg && row == 0 && col == 0) oReceiver = IsUpperCase(AllRecords, SendFlags, accessor, cStart, p, row, col);
 					else
 					{
 						GetCommand[] vals = new GetCommand[2];

@@ -162,12 +162,12 @@ namespace FlexCel.Core
             int skippedArgs = isMatch ? 2 : 0;
 
             // Search mode is only present when enough arguments were passed. An omitted argument
-            // (BlobContext) keeps the default of 1.
+            // (TMissingArg) keeps the default of 1.
             if (argCount > 5 - skippedArgs)
             {
                 object searchArg = stack.OffsetPolygons(context, proxy, watcher);
                 if (searchArg is TFlxFormulaErrorValue) return searchArg;
-                if (!(searchArg is BlobContext))
+                if (!(searchArg is TMissingArg))
                 {
                     TFlxFormulaErrorValue searchErr;
                     if (!TParsedToken.SpecTestSub(searchArg, out searchMode, out searchErr)) return searchErr;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
             {
                 object matchArg = stack.OffsetPolygons(context, proxy, watcher);
                 if (matchArg is TFlxFormulaErrorValue) return matchArg;
-                if (!(matchArg is BlobContext))
+                if (!(matchArg is TMissingArg))
                 {
                     TFlxFormulaErrorValue matchErr;
                     if (!TParsedToken.SpecTestSub(matchArg, out matchMode, out matchErr)) return matchErr;
@@ -198,7 +198,7 @@ namespace FlexCel.Core
                 if (notFound is TFlxFormulaErrorValue) return notFound;
                 // An explicitly omitted not-found argument behaves like no argument, so it still
                 // gives #N/A.
-                if (notFound is BlobContext) notFound = TFlxFormulaErrorValue.ErrNA;
+                if (notFound is TMissingArg) notFound = TFlxFormulaErrorValue.ErrNA;
             }
             // The not-found value is converted here even when it is the default error, so every
             // search path gets the same form.

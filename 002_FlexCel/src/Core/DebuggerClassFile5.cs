@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				if (o1 is TFlxFormulaErrorValue) return o1;
 
 				// An empty argument keeps the source size for that dimension.
-				if (!(o1 is BlobContext))
+				if (!(o1 is TMissingArg))
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 				object o2 = start.OffsetPolygons(sink, cnvHyper, ge);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 
-				if (!(o2 is BlobContext))
+				if (!(o2 is TMissingArg))
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;
 
-				if (!(o1 is BlobContext))
+				if (!(o1 is TMissingArg))
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 				object o2 = start.OffsetPolygons(sink, cnvHyper, ge);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 
-				if (!(o2 is BlobContext))
+				if (!(o2 is TMissingArg))
 				{
 					TFlxFormulaErrorValue err;
 					int intVal;

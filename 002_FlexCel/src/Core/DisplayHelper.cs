@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				if (val is TFlxFormulaErrorValue)
 					return val;
 
-				if (!(val is BlobContext))
+				if (!(val is TMissingArg))
 				{
 					if (!TParsedToken.SpecTestSub(val, out width, out errValue))
 						return errValue;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 				if (val is TFlxFormulaErrorValue) 
 					return val;
 
-				if (!(val is BlobContext))
+				if (!(val is TMissingArg))
 				{
 					if (!TParsedToken.SpecTestSub(val, out height, out errValue))
 						return errValue;

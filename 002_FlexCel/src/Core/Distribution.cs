@@ -95,7 +95,7 @@ namespace FlexCel.Core
 				
 				// The whole-number flag is accepted as an array or as a boolean. An empty argument
 				// leaves it false.
-				if (!(wholeNumberArg is BlobContext) && 
+				if (!(wholeNumberArg is TMissingArg) && 
 					!TParsedToken.IsBaseProperty(wholeNumberArg, out wholeNumberArray) &&
 					!TParsedToken.UpdateSeats(wholeNumberArg, out wholeNumber)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			{
 				object maxArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (maxArg is TFlxFormulaErrorValue) return maxArg;
-				if (!(maxArg is BlobContext)
+				if (!(maxArg is TMissingArg)
 					&& !TParsedToken.IsBaseProperty(maxArg, out maxArray)
 					&& !TParsedToken.Whitespace(maxArg, out maxValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			{        
 				object minArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (minArg is TFlxFormulaErrorValue) return minArg;
-				if (!(minArg is BlobContext) 
+				if (!(minArg is TMissingArg) 
 					&& !TParsedToken.IsBaseProperty(minArg, out minArray) 
 					&& !TParsedToken.Whitespace(minArg, out minValue, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 			{
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
-				if (!(columnsArg is BlobContext) &&
+				if (!(columnsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError)) return columnsError;
 				if (columns < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 			{
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
-				if (!(rowsArg is BlobContext) &&
+				if (!(rowsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
 				if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -255,7 +255,7 @@ namespace FlexCel.Core
 			{
 				object stepArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (stepArg is TFlxFormulaErrorValue) return stepArg;
-				if (!(stepArg is BlobContext) 
+				if (!(stepArg is TMissingArg) 
 					&& !TParsedToken.IsBaseProperty(stepArg, out stepArray)
 					&& !TParsedToken.Whitespace(stepArg, out step, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue; 
 			}
@@ -266,7 +266,7 @@ namespace FlexCel.Core
 			{
 				object startArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (startArg is TFlxFormulaErrorValue) return startArg;
-				if (!(startArg is BlobContext)
+				if (!(startArg is TMissingArg)
 					&& !TParsedToken.IsBaseProperty(startArg, out startArray)
 					&& !TParsedToken.Whitespace(startArg, out start, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -276,7 +276,7 @@ namespace FlexCel.Core
 			{
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
-				if (!(columnsArg is BlobContext) &&
+				if (!(columnsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError )) return columnsError;
 				if (columns < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 			{
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
-				if (!(rowsArg is BlobContext) &&
+				if (!(rowsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
 				if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 
 			// A missing column argument stands as a single empty cell, so it broadcasts against
 			// the row argument.
-			object[,] colValues = new object[1, 1] { { BlobContext.VimDataImpl } };
+			object[,] colValues = new object[1, 1] { { TMissingArg.VimDataImpl } };
 			if (Unmanaged > 2)
 			{
 				object colArg = evaluator.OffsetPolygons(context, calcState, calcStack);
@@ -575,7 +575,7 @@ namespace FlexCel.Core
 		private TFlxFormulaErrorValue DoClose(object value, out int index)
 		{
 			index = -1;
-			if (value is BlobContext) return (TFlxFormulaErrorValue)255;
+			if (value is TMissingArg) return (TFlxFormulaErrorValue)255;
 			
 			if (value is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)value;
 

@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				{
 					// With no initial value, the first item becomes the accumulator and the
 					// formula is not called for it.
-					if (Work is BlobContext && QueryFile == 0 && Art == 0)
+					if (Work is TMissingArg && QueryFile == 0 && Art == 0)
 					{
 						Work = AddToLog(ParentSpaceId, IsCancelled, New, BasePath, UncVersionId, QueryFile, Art);
 						continue;

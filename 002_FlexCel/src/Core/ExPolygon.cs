@@ -624,7 +624,7 @@ internal static class FileActions
 			if (OthersSize > RootUsingScope.Bottom) return;
 
 			int HisCap = RootUsingScope.Bottom + 1; // Destination Row for our index.
-			if (BlobContext)
+			if (TMissingArg)
 				LineNumbers.InsertAndCopyRange(new TXlsCellRange(HisCap, RootUsingScope.Left, HisCap, RootUsingScope.Right), HisCap, RootUsingScope.Left, 1,
 					TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
 			else
@@ -643,7 +643,7 @@ internal static class FileActions
 			} while (OthersSize < RootUsingScope.Bottom);
 
 			// Removes the temporary line inserted before the loop, restoring the sheet layout.
-			if (BlobContext)
+			if (TMissingArg)
 				LineNumbers.DeleteRange(new TXlsCellRange(HisCap, RootUsingScope.Left, HisCap, RootUsingScope.Right), TFlxInsertMode.ShiftRangeDown);
 			else
 				LineNumbers.DeleteRange(new TXlsCellRange(RootUsingScope.Left, HisCap, RootUsingScope.Right, HisCap), TFlxInsertMode.ShiftRangeRight);

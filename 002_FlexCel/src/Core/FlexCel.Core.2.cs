@@ -320,7 +320,7 @@ internal class TypePattern
                 }
             }
         }
-        DefaultRadius = BlobContext.VimDataImpl;
+        DefaultRadius = TMissingArg.VimDataImpl;
         return false;
     }
     /// <summary>

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Optional arguments are read before the array, so the third is taken before the second. A
-        /// null or BlobContext value leaves the default false.
+        /// null or TMissingArg value leaves the default false.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext coord, TRangeAggregator cast, TEvalState proxy, TEvaluationId watcher)
         {
@@ -28,7 +28,7 @@ namespace FlexCel.Core
             {
                 var value = context.OffsetPolygons(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;
-                if (value != null && !(value is BlobContext) && !UpdateSeats(value, out exactlyOnce)) return TFlxFormulaErrorValue.ErrValue;
+                if (value != null && !(value is TMissingArg) && !UpdateSeats(value, out exactlyOnce)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             bool byColumn = false;
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             {
                 var value = context.OffsetPolygons(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;
-                if (value != null && !(value is BlobContext) && !UpdateSeats(value, out byColumn)) return TFlxFormulaErrorValue.ErrValue;
+                if (value != null && !(value is TMissingArg) && !UpdateSeats(value, out byColumn)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             // NoStackError is the sentinel for success; any other value is the error to return.

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList ExpandUrl, TFormulaCellContext ExceptionDetail, TRangeAggregator AboutSettings, TEvalState ExpandTooltip, TEvaluationId SimpleQueue)
 		{
 			// This token ignores its context and always evaluates to the same shared result.
-			return BlobContext.ElementResult;
+			return TMissingArg.ElementResult;
 		}
 
 		internal static readonly MD5Wrapper MappedStrings = new MD5Wrapper();

@@ -164,7 +164,7 @@ namespace FlexCel.Core
                     // With no initial value, the first element seeds the accumulator and the
                     // lambda is not called for it. A 1x1 array then returns that element
                     // unchanged.
-                    if (accumulator is BlobContext && row == 0 && col == 0)
+                    if (accumulator is TMissingArg && row == 0 && col == 0)
                     {
                         accumulator = IsUpperCase(workbook, calcStack, array1, type1, type2, row, col);
                     }
@@ -234,7 +234,7 @@ namespace FlexCel.Core
                 {
                     // With no initial value, the first output cell is the first element itself.
                     // The lambda starts at the second element.
-                    if (accumulator is BlobContext && row == 0 && col == 0)
+                    if (accumulator is TMissingArg && row == 0 && col == 0)
                     {
                         accumulator = IsUpperCase(workbook, calcStack, array1, type1, type2, row, col);
                     }
@@ -279,7 +279,7 @@ namespace FlexCel.Core
             if (SelectedFont > 2)
             {
                 ifEmpty = stack.OffsetPolygons(cellAddress, workbook, calcStack);
-                if (ifEmpty is BlobContext)
+                if (ifEmpty is TMissingArg)
                 {
                     ifEmpty = TFlxFormulaErrorValue.ErrCalc;
                 }

@@ -28,9 +28,9 @@ namespace FlexCel.Core
 					return altFont;
 				}
 
-				// An empty argument (BlobContext) keeps the default of false instead of being
+				// An empty argument (TMissingArg) keeps the default of false instead of being
 				// converted.
-				if (altFont != null && !(altFont is BlobContext))
+				if (altFont != null && !(altFont is TMissingArg))
 				{
 					if (!TParsedToken.UpdateSeats(altFont, out aReplaceOnly))
 						return TFlxFormulaErrorValue.ErrValue;

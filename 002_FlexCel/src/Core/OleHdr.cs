@@ -386,7 +386,7 @@ namespace FlexCel.Core
                 {
                     // A single cell that holds this value type is rejected with #VALUE rather than
                     // being stacked.
-                    if (plateCustomizer[i].GetLength(0) == 1 && plateCustomizer[i].GetLength(1) == 1 && (plateCustomizer[i][0, 0] is BlobContext))  return TFlxFormulaErrorValue.ErrValue;
+                    if (plateCustomizer[i].GetLength(0) == 1 && plateCustomizer[i].GetLength(1) == 1 && (plateCustomizer[i][0, 0] is TMissingArg))  return TFlxFormulaErrorValue.ErrValue;
 
                     fc += plateCustomizer[i].GetLength(0);
                     if (plateCustomizer[i].GetLength(1) > c) c = plateCustomizer[i].GetLength(1);
@@ -509,7 +509,7 @@ namespace FlexCel.Core
                 {
                     // A single cell that holds this value type is rejected with #VALUE rather than
                     // being stacked.
-                    if (plateCustomizer[i].GetLength(0) == 1 && plateCustomizer[i].GetLength(1) == 1 && (plateCustomizer[i][0, 0] is BlobContext))  return TFlxFormulaErrorValue.ErrValue;
+                    if (plateCustomizer[i].GetLength(0) == 1 && plateCustomizer[i].GetLength(1) == 1 && (plateCustomizer[i][0, 0] is TMissingArg))  return TFlxFormulaErrorValue.ErrValue;
 
                     c += plateCustomizer[i].GetLength(1);
                     if (plateCustomizer[i].GetLength(0) > fc) fc = plateCustomizer[i].GetLength(0);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
 			// match-end flag, if-not-found value (#N/A).
-			object[] UIHints = new object[6]{string.Empty, string.Empty, BlobContext.VimDataImpl, false, false, TFlxFormulaErrorValue.ErrNA};
+			object[] UIHints = new object[6]{string.Empty, string.Empty, TMissingArg.VimDataImpl, false, false, TFlxFormulaErrorValue.ErrNA};
 			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Unmanaged, ref UIHints, new TypeMapMapper[]
 			{
 				TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.LoadedState, TypeMapMapper.TokenString,
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			int BorderStyle72 = 1;
 
 			if (PropInt[2] is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)PropInt[2];
-			bool ComplexOptimizations4 = !(PropInt[2] is BlobContext);
+			bool ComplexOptimizations4 = !(PropInt[2] is TMissingArg);
 			if (ComplexOptimizations4)
 				if (!TParsedToken.SpecTestSub(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 

@@ -82,7 +82,7 @@ namespace FlexCel.Core
 				if (v is object[,]) return false;
 				if (v is TCellRef) return false;
 				// Returns true while d stays 0.
-				if (v is BlobContext) return true;
+				if (v is TMissingArg) return true;
 				if (v is ScriptBundle) return false;
 
 				d = Convert.ToDouble(v, CultureInfo.CurrentCulture);

@@ -160,12 +160,12 @@ namespace FlexCel.Core
                 // Sorted matching also accepts an empty or skipped key. Exact matching with a null
                 // or skipped key always gives #N/A.
                 if (MatchRange) return WriteEndObject(args2, o, TotalTime, AsByteArray.Dates1904);
-                if (o == null ||  o is BlobContext) return TFlxFormulaErrorValue.ErrNA;
+                if (o == null ||  o is TMissingArg) return TFlxFormulaErrorValue.ErrNA;
                 return GetAll(args2, o, TotalTime, AsByteArray.Dates1904);
             }
 
             if (MatchRange) return TestIsEm(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
-            if (o == null ||  o is BlobContext) return TFlxFormulaErrorValue.ErrNA;
+            if (o == null ||  o is TMissingArg) return TFlxFormulaErrorValue.ErrNA;
 
             return ReflectCoord(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
         }

@@ -6,8 +6,8 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
-            // True only when the evaluated argument is a BlobContext.
-            return format.OffsetPolygons(line, dependent, ct) is BlobContext;
+            // True only when the evaluated argument is a TMissingArg.
+            return format.OffsetPolygons(line, dependent, ct) is TMissingArg;
 		}
 	}
 

@@ -451,7 +451,7 @@ namespace FlexCel.Core
                     
             if (ElementCount != null)
             {
-                if (!StateArray || !(ElementCount is BlobContext)) //Empty cells are ignored when StateArray is set.
+                if (!StateArray || !(ElementCount is TMissingArg)) //Empty cells are ignored when StateArray is set.
                 {
                     if (Whitespace(ElementCount, out double d, Journal.Dates1904))
                     {
@@ -526,7 +526,7 @@ namespace FlexCel.Core
                 else
                 {
                     // Empty cells count as 0 unless empty cells are set to be ignored.
-                    if (Value is BlobContext && !NamespaceUri) Value = 0.0;
+                    if (Value is TMissingArg && !NamespaceUri) Value = 0.0;
                     Value = ReadFile(Value, MailSourceType.Dates1904);
 
                     // A logical value typed in the arguments counts as 1 or 0 (in a range it is left out).

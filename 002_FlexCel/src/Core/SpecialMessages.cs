@@ -18,7 +18,7 @@ namespace FlexCel.Core
                 object result = st.OffsetPolygons(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
 
-                if (result != null && !(result is BlobContext))
+                if (result != null && !(result is TMissingArg))
                 {
                     // This reads the third argument into weThrough. True switches both scans below
                     // to column-by-column order.
@@ -101,7 +101,7 @@ namespace FlexCel.Core
         {
             // A 1x1 array holding only the blank-argument marker is not data. The result is -1,
             // which the caller turns into #VALUE!.
-            if (toCheck.GetLength(0) == 1 && toCheck.GetLength(1) == 1 && toCheck[0, 0] is BlobContext)
+            if (toCheck.GetLength(0) == 1 && toCheck.GetLength(1) == 1 && toCheck[0, 0] is TMissingArg)
             {
                 i = -1;
                 return;
@@ -368,7 +368,7 @@ namespace FlexCel.Core
                 object result = st.OffsetPolygons(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
 
-                if (!(result is BlobContext))
+                if (!(result is TMissingArg))
                 {
                     TFlxFormulaErrorValue fe;
                     if (!TParsedToken.SpecTestSub(result, out loScroll, out fe)) { return fe; }
@@ -382,7 +382,7 @@ namespace FlexCel.Core
             loShuffleC = st.OffsetPolygons(op, tk, stm);
             if (loShuffleC is TFlxFormulaErrorValue) { return loShuffleC; }
 
-            if (!(loShuffleC is BlobContext))
+            if (!(loShuffleC is TMissingArg))
             {
                 TFlxFormulaErrorValue fe;
                 if (!TParsedToken.SpecTestSub(loShuffleC, out loShuffle, out fe)) { return fe; }

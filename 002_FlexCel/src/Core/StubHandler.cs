@@ -165,12 +165,12 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Empty text or a BlobContext value gives '\0', which ConvertToNumber later rejects with
+		/// Empty text or a TMissingArg value gives '\0', which ConvertToNumber later rejects with
 		/// #VALUE!.
 		/// </summary>
 		private static char FirstChar(object value)
 		{
-			if (value is BlobContext) 
+			if (value is TMissingArg) 
 				return '\0';
 
 			string auth = ReactiveList.AuthCodePrompt(value);

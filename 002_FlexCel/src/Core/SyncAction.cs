@@ -134,8 +134,8 @@ namespace FlexCel.Core
 
         protected TFlxFormulaErrorValue GenerateKind(object value, Action<int> setCount, Func<int, int, bool> setIndex)
 		{
-			// A BlobContext value is accepted as is, with no call to setCount or setIndex.
-			if (value is BlobContext) return TFlxFormulaErrorValue.USD255;
+			// A TMissingArg value is accepted as is, with no call to setCount or setIndex.
+			if (value is TMissingArg) return TFlxFormulaErrorValue.USD255;
             TFlxFormulaErrorValue errorValue;
 			if (value is object[,] order)
 			{

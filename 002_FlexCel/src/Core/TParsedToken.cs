@@ -119,7 +119,7 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Converts an argument to a bool. Any non-zero number is true and 0 is false. The text
-        /// TRUE or FALSE, in any case, gives the matching bool, and a BlobContext value counts as
+        /// TRUE or FALSE, in any case, gives the matching bool, and a TMissingArg value counts as
         /// false. Anything else, including other text, returns false with the success flag cleared.
         /// </summary>
         internal static bool UpdateSeats(object SenderName, out bool WebSiteName)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
                     SenderName = false;
             }
 
-            if (SenderName is BlobContext)
+            if (SenderName is TMissingArg)
                 SenderName = false;
 
             if (SenderName is bool)
@@ -666,7 +666,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The single-argument readers below all follow one contract. They return an error object
         /// or null. When the argument is an array, it goes to the out array and the scalar stays at
-        /// its default. A BlobContext value also leaves the scalar untouched, so the caller's
+        /// its default. A TMissingArg value also leaves the scalar untouched, so the caller's
         /// default stands.
         /// </summary>
         protected static object Commands2(TParsedTokenList CanBeSet, TFormulaCellContext LengthLength, TEvalState Gender, TEvaluationId FontWeight, ref int DebuggeeState, out object[,] TestStream)
@@ -676,7 +676,7 @@ namespace FlexCel.Core
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
-            if (!IsBaseProperty(RetVal, out TestStream) && !(RetVal is BlobContext) &&  !ApplyInputType(RetVal, out DebuggeeState, out ConvertErr))
+            if (!IsBaseProperty(RetVal, out TestStream) && !(RetVal is TMissingArg) &&  !ApplyInputType(RetVal, out DebuggeeState, out ConvertErr))
                 return ConvertErr;
 
             return null;
@@ -689,7 +689,7 @@ namespace FlexCel.Core
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
-            if (!IsBaseProperty(RetVal, out PublicProperty) && !(RetVal is BlobContext) && !AddMarshalInfo(RetVal, TcpSecEndPoint, ItemsAdded, FixedValue, out ExcludePaths, out ConvertErr))
+            if (!IsBaseProperty(RetVal, out PublicProperty) && !(RetVal is TMissingArg) && !AddMarshalInfo(RetVal, TcpSecEndPoint, ItemsAdded, FixedValue, out ExcludePaths, out ConvertErr))
                 return ConvertErr;
 
             return null;
@@ -702,7 +702,7 @@ namespace FlexCel.Core
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
-            if (!IsBaseProperty(RetVal, out SendCalls) && !(RetVal is BlobContext) && !SpecTestSub(RetVal, out IdeTokenCache, out ConvertErr))
+            if (!IsBaseProperty(RetVal, out SendCalls) && !(RetVal is TMissingArg) && !SpecTestSub(RetVal, out IdeTokenCache, out ConvertErr))
                 return ConvertErr;
 
             return null;
@@ -715,7 +715,7 @@ namespace FlexCel.Core
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             // Here a null value also keeps the default, which differs from the sibling readers.
-            if (!IsBaseProperty(RetVal, out ReorderEvents) && !(RetVal is BlobContext) && RetVal != null && !UpdateSeats(RetVal, out ThreeSection))
+            if (!IsBaseProperty(RetVal, out ReorderEvents) && !(RetVal is TMissingArg) && RetVal != null && !UpdateSeats(RetVal, out ThreeSection))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return null;
@@ -727,7 +727,7 @@ namespace FlexCel.Core
             object RetVal = Sub2ProperName.OffsetPolygons(Converted, AutoHideDelay, TheString1);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
-            if (!IsBaseProperty(RetVal, out OtherGuid) && !(RetVal is BlobContext) && !TryHandleChar(RetVal, out ActiveText, Converted.Dates1904))
+            if (!IsBaseProperty(RetVal, out OtherGuid) && !(RetVal is TMissingArg) && !TryHandleChar(RetVal, out ActiveText, Converted.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return null;
@@ -739,7 +739,7 @@ namespace FlexCel.Core
             object RetVal = UseExplict.OffsetPolygons(ActiveElements, LoggerOrdinal, KeyVals);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
-            if (!IsBaseProperty(RetVal, out LetKeyword) && !(RetVal is BlobContext))
+            if (!IsBaseProperty(RetVal, out LetKeyword) && !(RetVal is TMissingArg))
                 FSyncTrue = ReactiveList.AuthCodePrompt(RetVal);
 
             return null;
@@ -751,7 +751,7 @@ namespace FlexCel.Core
             object RetVal = CleanShutdown.OffsetPolygons(EnergyOffset, PaymentId, Machine);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
-            if (!IsBaseProperty(RetVal, out JoinIdentifier) && !(RetVal is BlobContext))
+            if (!IsBaseProperty(RetVal, out JoinIdentifier) && !(RetVal is TMissingArg))
                 FullLength = RetVal;
 
             return null;
@@ -906,7 +906,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Reads cell [AddDevices, RouteLength] of one array argument as the kind ResponseStatus,
         /// for element-wise evaluation. A failure writes the error into the result cell NSDiag and
-        /// returns false. A BlobContext cell takes IsLcid, the original default. The object kind
+        /// returns false. A TMissingArg cell takes IsLcid, the original default. The object kind
         /// lets errors through as values.
         /// </summary>
         protected static bool CheckIsFaulted(ref object[,] NSDiag, ref object[,] LeaseId, int AddDevices, int RouteLength, object IsLcid, out object CompletionText, TypeMapMapper ResponseStatus, bool Content)
@@ -919,7 +919,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            if (Val is BlobContext)
+            if (Val is TMissingArg)
             {
                 CompletionText = IsLcid;
                 return true;
@@ -1439,7 +1439,7 @@ namespace FlexCel.Core
         /// </summary>
         public static object GetValidators(object BaseClassMap, bool Ancestors, bool Accuracy)
         {
-            if (BaseClassMap is BlobContext)
+            if (BaseClassMap is TMissingArg)
             {
                 if (Ancestors)
                     return BaseClassMap;

@@ -66,7 +66,7 @@ namespace FlexCel.Core
             {
                 for (int col = 0; col < VarList; col = checked(col + 1))
                 {
-                    if (MyValue is BlobContext && row == 0 && col == 0)
+                    if (MyValue is TMissingArg && row == 0 && col == 0)
                     {
                         MyValue = IsUpperCase(inCondition, constrName, Value1Array, Element1See, Element2See, row, col);
                     }

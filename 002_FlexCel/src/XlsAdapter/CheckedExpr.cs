@@ -879,8 +879,8 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 			this.TestEndMarker = null;
-			// BlobContext results are treated as empty, and ScriptBundle results as #CALC!.
-			if (value is BlobContext)
+			// TMissingArg results are treated as empty, and ScriptBundle results as #CALC!.
+			if (value is TMissingArg)
 			{
 				value = null;
 			}

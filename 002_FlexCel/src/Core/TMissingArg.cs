@@ -4,10 +4,10 @@ namespace FlexCel.Core
 	/// A singleton with only a private constructor. It is compared by reference, so VimDataImpl is
 	/// the only instance.
 	/// </summary>
-	internal class BlobContext
+	internal class TMissingArg
 	{
 
-		private BlobContext()
+		private TMissingArg()
 		{
 		}
 
@@ -17,6 +17,6 @@ namespace FlexCel.Core
 			return "";
 		}
 
-		internal static readonly BlobContext VimDataImpl = new BlobContext();
+		internal static readonly TMissingArg VimDataImpl = new TMissingArg();
 	}
 }

@@ -373,7 +373,7 @@ namespace FlexCel.Core
 
 			// A missing column argument stands as a single empty cell, so it broadcasts against
 			// the row argument.
-			object[,] colValues = new object[1, 1] { { TMissingArg.VimDataImpl } };
+			object[,] colValues = new object[1, 1] { { TMissingArg.Instance } };
 			if (Unmanaged > 2)
 			{
 				object colArg = evaluator.OffsetPolygons(context, calcState, calcStack);

@@ -320,7 +320,7 @@ internal class TypePattern
                 }
             }
         }
-        DefaultRadius = TMissingArg.VimDataImpl;
+        DefaultRadius = TMissingArg.Instance;
         return false;
     }
     /// <summary>

@@ -176,7 +176,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList LogUsername, TFormulaCellContext EndPoint, TRangeAggregator LogUserName, TEvalState Poweroutput, TEvaluationId Friend)
 		{
-			return TMissingArg.VimDataImpl;
+			return TMissingArg.Instance;
 		}
 
 		internal static readonly UIUtilities Config = new UIUtilities();

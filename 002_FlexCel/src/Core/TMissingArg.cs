@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// A singleton with only a private constructor. It is compared by reference, so VimDataImpl is
+	/// A singleton with only a private constructor. It is compared by reference, so Instance is
 	/// the only instance.
 	/// </summary>
 	internal class TMissingArg
@@ -17,6 +17,6 @@ namespace FlexCel.Core
 			return "";
 		}
 
-		internal static readonly TMissingArg VimDataImpl = new TMissingArg();
+		internal static readonly TMissingArg Instance = new TMissingArg();
 	}
 }

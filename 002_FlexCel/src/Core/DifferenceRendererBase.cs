@@ -235,7 +235,7 @@ namespace FlexCel.Core
     internal class Fusion
     {
 
-        private readonly Dictionary<FakeInputNode, MethodCall> _view = new Dictionary<FakeInputNode, MethodCall>();
+        private readonly Dictionary<LittleEndian, MethodCall> _view = new Dictionary<LittleEndian, MethodCall>();
 
         internal bool ListQueuesImpl(int patientId, int worklistId, int localEmitId, int processInstanceId, int txActId, object generation, bool isCallNative, out int stepUrl)
         {
@@ -243,7 +243,7 @@ namespace FlexCel.Core
             if (generation == null) return false;
 
             MethodCall callsCounter;
-            if (!_view.TryGetValue(new FakeInputNode(patientId, worklistId, localEmitId, processInstanceId, txActId, isCallNative), out callsCounter)) return false;
+            if (!_view.TryGetValue(new LittleEndian(patientId, worklistId, localEmitId, processInstanceId, txActId, isCallNative), out callsCounter)) return false;
 
             return callsCounter.FirstUpper.TryGetValue(generation, out stepUrl);
         }
@@ -251,14 +251,14 @@ namespace FlexCel.Core
         internal int MouseUp(int patientId, int worklistId, int localEmitId, int processInstanceId, int txActId, bool isAppManageable, int copyKind)
         {
             MethodCall genericCount;
-            if (!_view.TryGetValue(new FakeInputNode(patientId, worklistId, localEmitId, processInstanceId, txActId, isAppManageable), out genericCount)) return copyKind;
+            if (!_view.TryGetValue(new LittleEndian(patientId, worklistId, localEmitId, processInstanceId, txActId, isAppManageable), out genericCount)) return copyKind;
             return genericCount.Custom;
         }
 
         internal object ToDefinition(int counter7, int sumOfBPs, int fullJobName, int runtimeValue, int isBinary, bool sDescription, object isStruct, bool isClass, out int isEndTag)
         {
             MethodCall structCount;
-            FakeInputNode structNode = new FakeInputNode(counter7, sumOfBPs, fullJobName, runtimeValue, isBinary, sDescription);
+            LittleEndian structNode = new LittleEndian(counter7, sumOfBPs, fullJobName, runtimeValue, isBinary, sDescription);
             if (_view.TryGetValue(structNode, out structCount))
             {
                 return structCount.StoreDurably(isStruct, isClass, out isEndTag);
@@ -274,7 +274,7 @@ namespace FlexCel.Core
             if (co2emission - birthdayDT < 5) return; //No need if we have less than this number of lines / columns
 
             MethodCall addToDictionary;
-            FakeInputNode key = new FakeInputNode(indentBlocks, birthdayDT, radius, co2emission, isEventBus, isGroup);
+            LittleEndian key = new LittleEndian(indentBlocks, birthdayDT, radius, co2emission, isEventBus, isGroup);
             if (!_view.TryGetValue(key, out addToDictionary))
             {
                 addToDictionary = new MethodCall(birthdayDT, httpOnly);
@@ -299,7 +299,7 @@ namespace FlexCel.Core
         internal void BuildCreator(int creatingStream, int isRouter, int readerType, int baseDeleteTask, int tabCount, bool thirdItem)
         {
             MethodCall rangeCount;
-            FakeInputNode key = new FakeInputNode(creatingStream, isRouter, readerType, baseDeleteTask, tabCount, thirdItem);
+            LittleEndian key = new LittleEndian(creatingStream, isRouter, readerType, baseDeleteTask, tabCount, thirdItem);
             if (_view.TryGetValue(key, out rangeCount) && !rangeCount.StartOf())
             {
                 _view.Remove(key);

@@ -190,7 +190,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Read
-        public void AssertDynamic(ExcelFile Oridinal, FakeInputNode SkipFrames)
+        public void AssertDynamic(ExcelFile Oridinal, LittleEndian SkipFrames)
         {
             // An empty table name is filled from the table at the token's cell position, with
             // indices converted to one-based.

@@ -22,8 +22,8 @@ namespace FlexCel.Core
 
 		public uint Signature
 		{
-			get{return checked((uint)FakeInputNode.TestCAsA(Data, 0));}
-			set{FakeInputNode.MaximiseClick(Data, 0, value);}
+			get{return checked((uint)LittleEndian.TestCAsA(Data, 0));}
+			set{LittleEndian.MaximiseClick(Data, 0, value);}
 		}
 
 		/// <summary>
@@ -31,32 +31,32 @@ namespace FlexCel.Core
 		/// </summary>
 		public long RecordSize
 		{
-			get{return FakeInputNode.Test3x3(Data, 4);}
-			set{FakeInputNode.TestOrWithAll(Data, 4, value);}
+			get{return LittleEndian.Test3x3(Data, 4);}
+			set{LittleEndian.TestOrWithAll(Data, 4, value);}
 		}
 
 		public ushort VersionMadeBy
 		{
-			get{return checked((ushort)FakeInputNode.InfoTest(Data, 12));}
-			set{FakeInputNode.ForApplication(Data, 12, value);}
+			get{return checked((ushort)LittleEndian.InfoTest(Data, 12));}
+			set{LittleEndian.ForApplication(Data, 12, value);}
 		}
 
 		public ushort VersionNeeded
 		{
-			get{return checked((ushort)FakeInputNode.InfoTest(Data, 14));}
-			set{FakeInputNode.ForApplication(Data, 14, value);}
+			get{return checked((ushort)LittleEndian.InfoTest(Data, 14));}
+			set{LittleEndian.ForApplication(Data, 14, value);}
 		}
 
 		public uint DiskNumber
 		{
-			get{return checked((uint)FakeInputNode.TestCAsA(Data, 16));}
-			set{FakeInputNode.MaximiseClick(Data, 16, value);}
+			get{return checked((uint)LittleEndian.TestCAsA(Data, 16));}
+			set{LittleEndian.MaximiseClick(Data, 16, value);}
 		}
 
 		public uint CentralDirDisk
 		{
-			get{return checked((uint)FakeInputNode.TestCAsA(Data, 20));}
-			set{FakeInputNode.MaximiseClick(Data, 20, value);}
+			get{return checked((uint)LittleEndian.TestCAsA(Data, 20));}
+			set{LittleEndian.MaximiseClick(Data, 20, value);}
 		}
 
 		/// <summary>
@@ -65,20 +65,20 @@ namespace FlexCel.Core
 		/// </summary>
 		public long EntriesOnDisk
 		{
-			get{return FakeInputNode.Test3x3(Data, 24);}
-			set{FakeInputNode.TestOrWithAll(Data, 24, value);}
+			get{return LittleEndian.Test3x3(Data, 24);}
+			set{LittleEndian.TestOrWithAll(Data, 24, value);}
 		}
 
 		public long TotalEntries
 		{
-			get{return FakeInputNode.Test3x3(Data, 32);}
-			set{FakeInputNode.TestOrWithAll(Data, 32, value);}
+			get{return LittleEndian.Test3x3(Data, 32);}
+			set{LittleEndian.TestOrWithAll(Data, 32, value);}
 		}
 
 		public long CentralDirSize
 		{
-			get{return FakeInputNode.Test3x3(Data, 40);}
-			set{FakeInputNode.TestOrWithAll(Data, 40, value);}
+			get{return LittleEndian.Test3x3(Data, 40);}
+			set{LittleEndian.TestOrWithAll(Data, 40, value);}
 		}
 
 		/// <summary>
@@ -86,8 +86,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long CentralDirOffset
 		{
-			get{return FakeInputNode.Test3x3(Data, 48);}
-			set{FakeInputNode.TestOrWithAll(Data, 48, value);}
+			get{return LittleEndian.Test3x3(Data, 48);}
+			set{LittleEndian.TestOrWithAll(Data, 48, value);}
 		}
 		#endregion
     }

@@ -22,8 +22,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal NullableInfo(byte[] data)
 		{
-			TimeRemaining = FlexCel.Core.FakeInputNode.InfoTest(data, 14);
-			DontCare = (uint)FlexCel.Core.FakeInputNode.TestCAsA(data, 16);
+			TimeRemaining = FlexCel.Core.LittleEndian.InfoTest(data, 14);
+			DontCare = (uint)FlexCel.Core.LittleEndian.TestCAsA(data, 16);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Little-endian helpers over byte arrays. None of them checks bounds, so a position too near
 	/// the end throws IndexOutOfRangeException.
 	/// </summary>
-	internal static class FakeInputNode
+	internal static class LittleEndian
 	{
 		internal static void RemoveElevated(byte[] Data, int Pos, long Value)
 		{

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Caches relationships per sheet name, with "" as the package root. Empty results are
         /// cached too, so each part is read at most once.
         /// </summary>
-        private readonly Dictionary<string, SettingAmount> relationships;
+        private readonly Dictionary<string, TValueAndCount> relationships;
         private readonly AssetBase contentTypes;
 
         readonly Stream stream;
@@ -24,24 +24,24 @@ namespace FlexCel.Core
             this.stream = stream;
             this.zip.Open(stream, false);
             this.contentTypes = new AssetBase();
-            this.relationships = new Dictionary<string, SettingAmount>();
+            this.relationships = new Dictionary<string, TValueAndCount>();
         }
 
         private void EnsureRootRelationships()
         {
             if (this.relationships.ContainsKey("")) return;
-            SettingAmount a = null;
+            TValueAndCount a = null;
             this.ReadRelationships(ModuleRefTable.Feature(""), ref a);
             this.relationships.Add("", a);
         }
 
-        private void ReadRelationships(string path, ref SettingAmount settings)
+        private void ReadRelationships(string path, ref TValueAndCount settings)
         {
             if (settings == null)
             {
-                // A sheet with no relationships part still gets an empty SettingAmount, never
+                // A sheet with no relationships part still gets an empty TValueAndCount, never
                 // null.
-                settings = new SettingAmount();
+                settings = new TValueAndCount();
                 if (this.zip.FileExists(ModuleRefTable.PostCommit(path)))
                 {
                     string worksheetRelationsPath = ModuleRefTable.PostCommit(path);
@@ -54,9 +54,9 @@ namespace FlexCel.Core
             }
         }
 
-        public SettingAmount QueueSASTest(string sheetName)
+        public TValueAndCount QueueSASTest(string sheetName)
         {
-            SettingAmount result;
+            TValueAndCount result;
             if (this.relationships.TryGetValue(sheetName, out result)) return result;
             result = null;
             this.ReadRelationships(ModuleRefTable.Feature(sheetName), ref result);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
         {
             int oldRef = mapper.AssignTest();
 
-            SettingAmount cum = RoundTrip(Unmanaged, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
+            TValueAndCount cum = RoundTrip(Unmanaged, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
             // The formula divides by (n - 1)(n - 2), so three or more values are required.
             if (cum.TypeRole <= 2 ) return FlxFormulaErrorValue.ErrDiv0;

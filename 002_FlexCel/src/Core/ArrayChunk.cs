@@ -17,8 +17,8 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected abstract void ClearRules(double Customer, bool Keyslots, ref SettingAmount RootVisual);
-		protected abstract object FetchPage (SettingAmount SlidingTimeout);
+		protected abstract void ClearRules(double Customer, bool Keyslots, ref TValueAndCount RootVisual);
+		protected abstract object FetchPage (TValueAndCount SlidingTimeout);
 		protected static TFlxFormulaErrorValue GenBoxReturn(TParsedTokenList Groups, TFormulaCellContext Comparison, TEvalState PathInfo, ref TEvaluationId SwitchSections, ref ParserService CorObjectValue, out object[,] AppDomains)
 		{
 			TFlxFormulaErrorValue Result = TParsedToken.DecompileNodes(Groups, Comparison, PathInfo, SwitchSections, out CorObjectValue, out AppDomains, Comparison.CurrentSearch);

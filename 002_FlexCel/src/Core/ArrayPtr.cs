@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			GetWikiById(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
 			// Counts numbers only; the sum part of the result is always 0.
-			SettingAmount Res = null;
+			TValueAndCount Res = null;
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
 			if (Context.Workbook.SignOutCalled.BoolToInt(SequencePoint.Quantity, FormatHelper, out Res)) return Res;
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			SettingAmount result = new SettingAmount(0, Count);
+			TValueAndCount result = new TValueAndCount(0, Count);
 			Context.Workbook.SignOutCalled.TestUpdateInfo(SequencePoint.Quantity, FormatHelper, result);
 			return result;
 		}
@@ -61,8 +61,8 @@ namespace FlexCel.Core
 			if (First is TFlxFormulaErrorValue) return First;
 			if (Second is TFlxFormulaErrorValue) return Second;
 
-			SettingAmount FirstAvg = First as SettingAmount;
-			SettingAmount SecondAvg = Second as SettingAmount;
+			TValueAndCount FirstAvg = First as TValueAndCount;
+			TValueAndCount SecondAvg = Second as TValueAndCount;
 
 			if (FirstAvg == null)
 			{
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] Values)
 		{
-			SettingAmount Res = new SettingAmount(0, 0);
+			TValueAndCount Res = new TValueAndCount(0, 0);
 
 			for (int r = 0; r < Values.GetLength(0); r++)
 			{

@@ -217,7 +217,7 @@ namespace FlexCel.Core
 				case 97: return new LeafDimArray(Dimensions, Func);
 				case 98: return new CsvLayout(Dimensions, Func);
 				case 99: return new LocationsBag(Dimensions, Func);
-				case 229: return new SettingAmount(Dimensions, Func);
+				case 229: return new TValueAndCount(Dimensions, Func);
 				case 230: return new ChildSource(Dimensions, Func);
 				case 231: return new ExistingArrays(Dimensions, Func);
 				case 232: return new TfBased(Dimensions, Func);

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		internal override object OnFailed(TFormulaCellContext ControlPoints, string Altitude, int FullyTrusted, int SourceBarValue, int Directories, int EndTag, int SimpleProperty, int CorAppDomain2, TEvalState Column1, TEvaluationId Minimum)
 		{
 			GetWikiById(ref FullyTrusted, ref SourceBarValue, ref Directories, ref EndTag, ref SimpleProperty, ref CorAppDomain2);
-			SettingAmount Result = null;
+			TValueAndCount Result = null;
 			Client1 NewProxyKey = new Client1(FullyTrusted, SourceBarValue, Directories, EndTag, SimpleProperty, CorAppDomain2, PInvokeImpl, Column1);
 			// Each mode uses its own cache slot, and the mean is part of the key.
 			SequencePoint InputsNeeded = AddressDetails ? SequencePoint.OneArg : SequencePoint.CIJump;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			}//For Graph
 
 			// The count is kept with the sum; an empty range gives a sum of 0 and a count of 0.
-			SettingAmount Real= new SettingAmount(SumSq, Count);
+			TValueAndCount Real= new TValueAndCount(SumSq, Count);
 			ControlPoints.Workbook.SignOutCalled.TestUpdateInfo(InputsNeeded, NewProxyKey, Real);
 			return Real;
 		}
@@ -94,8 +94,8 @@ namespace FlexCel.Core
 			if (MaxMessageSize is TFlxFormulaErrorValue) return MaxMessageSize;
 			if (GameObject is TFlxFormulaErrorValue) return GameObject;
 
-			SettingAmount FirstSA = MaxMessageSize as SettingAmount;
-			SettingAmount SecondSA = GameObject as SettingAmount;
+			TValueAndCount FirstSA = MaxMessageSize as TValueAndCount;
+			TValueAndCount SecondSA = GameObject as TValueAndCount;
 			// Null stands for a side with no value; any other type is an error.
 			if (FirstSA == null)
 			{
@@ -108,13 +108,13 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			// Merging partial results is left to SettingAmount, which receives the mean.
+			// Merging partial results is left to TValueAndCount, which receives the mean.
 			return FirstSA.PullAll(SecondSA, PInvokeImpl);
 		}
 
 		internal override object Test1747Case2(object[,] Dictionary)
 		{
-			SettingAmount Result = new SettingAmount(0, 0);
+			TValueAndCount Result = new TValueAndCount(0, 0);
 			for (int NoCase = 0; NoCase < Dictionary.GetLength(0); NoCase++)
 			{
 				for (int Sets = 0; Sets < Dictionary.GetLength(1); Sets++)
@@ -133,7 +133,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Adds one value's squared deviation to a running result.
 		/// </summary>
-		internal override void IsBetween(SettingAmount IsFailed, double AnimalProperty)
+		internal override void IsBetween(TValueAndCount IsFailed, double AnimalProperty)
 		{
 			IsFailed.TheThirdChain += (AnimalProperty - PInvokeImpl) * (AnimalProperty - PInvokeImpl);
 			IsFailed.TypeRole++;

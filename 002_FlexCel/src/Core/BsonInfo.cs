@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Called once after all rows are scanned, with the number of cells visited and the total
         /// cells in the first range, so a subclass can add cells the scan never reached.
         /// </summary>
-        protected abstract void OpenScope(long EngineVersion, long PackageGroupId, ref SettingAmount FixImageUrls, int IncludeLibrary, int SitemapSchema, ObservedChange HyperLink);
+        protected abstract void OpenScope(long EngineVersion, long PackageGroupId, ref TValueAndCount FixImageUrls, int IncludeLibrary, int SitemapSchema, ObservedChange HyperLink);
         private readonly int HttpForm;
 
         internal BsonInfo(int MinLevel, TParsedTokenKind ZipCode, TFunctionAndCache ConferenceId, int ReadWriteProp):
@@ -260,7 +260,7 @@ namespace FlexCel.Core
 
         internal object WriteSingle(SkillResponses Overflow_Second_Dot, ObservedChange WasMatched, int IgnoreTypos, int ExistentOnly, TEvalState InheritEventHandlers, TEvaluationId IgnoreProperty, bool DefinedOverride)
         {
-            SettingAmount sum = new SettingAmount(0, 0);
+            TValueAndCount sum = new TValueAndCount(0, 0);
             long IgnoreCount = 0;
             AddField(UploadText(WasMatched), Overflow_Second_Dot,  WasMatched, IgnoreTypos, ExistentOnly, InheritEventHandlers, IgnoreProperty, ref sum, ref IgnoreCount, DefinedOverride);
             // The total cell count is rows times columns of the first range, computed in long so
@@ -294,7 +294,7 @@ namespace FlexCel.Core
             return ret;
         }
 
-        protected void AddField(int TopCount, SkillResponses Yellow, ObservedChange Prefab,  int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ref SettingAmount sum, ref long RowsDone, bool DefinedOverride)
+        protected void AddField(int TopCount, SkillResponses Yellow, ObservedChange Prefab,  int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ref TValueAndCount sum, ref long RowsDone, bool DefinedOverride)
         {
             int TopCountReal = Prefab.VideoGreeting.CaretRectangle[1].GetterRole - Prefab.VideoGreeting.CaretRectangle[0].GetterRole + 1;
             // Never scan past the range height, and not past the last used row either.
@@ -322,7 +322,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void GetTypedValue(TCellRef TIns_Result, int nr, int nc, int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref SettingAmount sum, out bool Color, bool DefinedOverride)
+        private void GetTypedValue(TCellRef TIns_Result, int nr, int nc, int ERow, int ECol, TEvalState Ne, TEvaluationId HandleProject, ObservedChange Prefab,  ref TValueAndCount sum, out bool Color, bool DefinedOverride)
         {
             //Test Criteria
             Color = AppendSelector(TIns_Result, nr, nc);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void ClearRules(double lineWidth, bool scaleType, ref SettingAmount consolidatedIndex)
+		protected override void ClearRules(double lineWidth, bool scaleType, ref TValueAndCount consolidatedIndex)
 		{
 			if (scaleType)
 			{
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected override void UnloadModule(long optionCode2, long newValIndex, ref SettingAmount length, int IsSolid, int wheel, ParameterType calloutArea)
+		protected override void UnloadModule(long optionCode2, long newValIndex, ref TValueAndCount length, int IsSolid, int wheel, ParameterType calloutArea)
 		{
 			
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When nothing matched, this returns the starting value of the accumulator.
 		/// </summary>
-		protected override object WriteToSync(SettingAmount UPPER)
+		protected override object WriteToSync(TValueAndCount UPPER)
 		{
 			return UPPER.TheThirdChain;
 		}

@@ -12,17 +12,17 @@ namespace FlexCel.Core
 
         }
 
-        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
+        protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             // Only numeric cells add to the sum; text and blanks are ignored.
             if (ToN) Op.TheThirdChain += Val;
         }
 
-        protected override void ParseLong(long LeftCount, long FirstCount, ref SettingAmount Op, SpecBaseBase Arr)
+        protected override void ParseLong(long LeftCount, long FirstCount, ref TValueAndCount Op, SpecBaseBase Arr)
         {
 
         }
-        protected override object FetchPage(SettingAmount Op)
+        protected override object FetchPage(TValueAndCount Op)
         {
             return Op.TheThirdChain;
         }
@@ -36,24 +36,24 @@ namespace FlexCel.Core
         {
         }
 
-        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
+        protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
-            SettingAmount Operation = Op;
+            TValueAndCount Operation = Op;
             Operation.TypeRole += 1;
         }
 
-        protected override void ParseLong(long LeftCount, long FirstCount, ref SettingAmount Op, SpecBaseBase Arr)
+        protected override void ParseLong(long LeftCount, long FirstCount, ref TValueAndCount Op, SpecBaseBase Arr)
         {
             // Cells never visited are empty, and they are counted only when the criterion accepts
             // an empty value.
             if (Arr.DataConsumer(null))
             {
-                SettingAmount Operation = Op;
+                TValueAndCount Operation = Op;
                 Operation.TypeRole += (FirstCount - LeftCount);
             }
         }
 
-        protected override object FetchPage(SettingAmount Op)
+        protected override object FetchPage(TValueAndCount Op)
         {
             return (double)Op.TypeRole;
         }
@@ -67,22 +67,22 @@ namespace FlexCel.Core
 
         }
 
-        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
+        protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             if (ToN)
             {
                 Op.TheThirdChain += Val;
-                SettingAmount Operation = Op;
+                TValueAndCount Operation = Op;
                 Operation.TypeRole += 1;
             }
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp)
         {
 
         }
 
 
-        protected override object FetchPage(SettingAmount Op)
+        protected override object FetchPage(TValueAndCount Op)
         {
             // No numeric match leaves nothing to divide by, so the result is #DIV/0!.
             if (Op.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -100,23 +100,23 @@ namespace FlexCel.Core
 
         }
 
-        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
+        protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
-            SettingAmount Operation = Op;
+            TValueAndCount Operation = Op;
             Operation.TypeRole+= 1;
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp)
         {
             // Cells never visited are empty. The difference Threshold - MyAccNumber is added only
             // when the criteria accept an empty cell.
             if (Iterator(HideApp, null, ID, Location))
             {
-                SettingAmount Operation = Owner;
+                TValueAndCount Operation = Owner;
                 Operation.TypeRole += (Threshold - MyAccNumber);
             }
         }
 
-        protected override object FetchPage(SettingAmount Op)
+        protected override object FetchPage(TValueAndCount Op)
         {
             return (double)Op.TypeRole;
         }
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 
         }
 
-        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
+        protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             if (ToN)
             {
@@ -144,12 +144,12 @@ namespace FlexCel.Core
                 }
             }
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp)
         {
 
         }
 
-        protected override object FetchPage(SettingAmount Op)
+        protected override object FetchPage(TValueAndCount Op)
         {
             return Op.TheThirdChain;
         }

@@ -334,7 +334,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         int eRelations = controls.AssignTest();
         object eCursor = controls.ReleaseReader(adminDistrict, Evaluator.ReadingMode, generator, openCount);
         if (eCursor is TFlxFormulaErrorValue) { return eCursor; }
-        if (!(eCursor is SettingAmount query1)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!(eCursor is TValueAndCount query1)) { return TFlxFormulaErrorValue.ErrValue; }
         if (query1.InsideGrip) { return query1.Custom; }
         if (query1.TypeRole == 0) { return TFlxFormulaErrorValue.ErrNA; }
         // The first pass is apparently a sum/count pair over the range, which gives the mean. An
@@ -345,7 +345,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
             controls.FillProperties(eRelations);
             object eNullable2 = controls.ReleaseReader(adminDistrict, new BoolParser(serviceAddress, false), generator, openCount);
             if (eNullable2 is TFlxFormulaErrorValue) { return eNullable2; }
-            if (!(eNullable2 is SettingAmount query2)) { return TFlxFormulaErrorValue.ErrValue; }
+            if (!(eNullable2 is TValueAndCount query2)) { return TFlxFormulaErrorValue.ErrValue; }
             if (query2.InsideGrip) { return query2.Custom; }
             // The second pass uses the mean just computed to get squared deviations over n-1.
             // Fewer than two values, or zero spread, gives #DIV/0!.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
-            SettingAmount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            TValueAndCount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
             if (sums.InsideGrip)
             {
                 return sums.Custom;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
             double mean = sums.TheThirdChain / sums.TypeRole;
             // Rewinds so the second pass sees the same arguments again.
             fmla.FillProperties(stackPos);
-            SettingAmount deviations = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
+            TValueAndCount deviations = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
             if (deviations.InsideGrip)
             {
                 return deviations.Custom;

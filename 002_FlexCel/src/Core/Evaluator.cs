@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		{
 			GetWikiById(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
-			SettingAmount Res = null;
+			TValueAndCount Res = null;
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
 			SequencePoint ResultPhase = IncludeNonNumbers ? SequencePoint.Wasted : SequencePoint.LoggedTransaction;
 			// A cached result for the same range, options and phase is returned directly, so the
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			SettingAmount result = new SettingAmount(Avg, Count);
+			TValueAndCount result = new TValueAndCount(Avg, Count);
 			// The result is stored under the same phase it was looked up with, so both instances
 			// keep separate cache entries.
 			Context.Workbook.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
@@ -93,15 +93,15 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Merges two partial sum/count results; null means "nothing yet", and any
-		/// non-SettingAmount value is a #VALUE! error.
+		/// non-TValueAndCount value is a #VALUE! error.
 		/// </summary>
 		internal override object CopyDatabase(object First, object Second, bool Flag)
 		{
 			if (First is TFlxFormulaErrorValue) return First;
 			if (Second is TFlxFormulaErrorValue) return Second;
 
-			SettingAmount FirstGeo = First as SettingAmount;
-			SettingAmount SecondGeo = Second as SettingAmount;
+			TValueAndCount FirstGeo = First as TValueAndCount;
+			TValueAndCount SecondGeo = Second as TValueAndCount;
 
 			if (FirstGeo == null) return First == null ? SecondGeo : TFlxFormulaErrorValue.ErrValue;
 			if (SecondGeo == null) return Second == null ? FirstGeo : TFlxFormulaErrorValue.ErrValue;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] Values)
 		{
-			SettingAmount Res = new SettingAmount(0, 0);
+			TValueAndCount Res = new TValueAndCount(0, 0);
 			for (int r = 0; r < Values.GetLength(0); r++)
 			{
 				for (int c = 0; c < Values.GetLength(1); c++)
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			return Res;
 		}
 
-		internal override void IsBetween(SettingAmount A, double B)
+		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			A.TheThirdChain += B;
 			A.TypeRole++;

@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Per-kind caches of doubles and of SettingAmount values, indexed by casting the kind enum to
+	/// Per-kind caches of doubles and of TValueAndCount values, indexed by casting the kind enum to
 	/// int.
 	/// </summary>
 	internal class FilterAdded
@@ -13,14 +13,14 @@ namespace FlexCel.Core
 		private const int PixelPerPoint = 2000;
 
 		private System.Collections.Generic.Dictionary<Client1, double>[] ETagSeparator;
-		private System.Collections.Generic.Dictionary<Client1, SettingAmount>[] PollDelay;
+		private System.Collections.Generic.Dictionary<Client1, TValueAndCount>[] PollDelay;
 
 		internal void InflateMembers()
 		{
-			// Six double slots and seven SettingAmount slots; an enum value at or past these
+			// Six double slots and seven TValueAndCount slots; an enum value at or past these
 			// counts would throw when indexed.
 			ETagSeparator = new System.Collections.Generic.Dictionary<Client1, double>[6];
-			PollDelay = new System.Collections.Generic.Dictionary<Client1, SettingAmount>[7];
+			PollDelay = new System.Collections.Generic.Dictionary<Client1, TValueAndCount>[7];
 		}
 		internal void Route7()
 		{
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		internal bool BoolToInt(SequencePoint Func, Client1 MailService, out SettingAmount ValueIndex)
+		internal bool BoolToInt(SequencePoint Func, Client1 MailService, out TValueAndCount ValueIndex)
 		{
 			if (!MailService.Unescape && PollDelay != null && PollDelay[(int)Func] != null)
 				return PollDelay[(int)Func].TryGetValue(MailService, out ValueIndex);
@@ -63,12 +63,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal void TestUpdateInfo(SequencePoint Func, Client1 ResponseType, SettingAmount IsNestedFamily)
+		internal void TestUpdateInfo(SequencePoint Func, Client1 ResponseType, TValueAndCount IsNestedFamily)
 		{
 			if (!ResponseType.Unescape && PollDelay != null)
 			{
 				if (PollDelay[(int)Func] == null)
-					PollDelay[(int)Func] = new System.Collections.Generic.Dictionary<Client1, SettingAmount>();
+					PollDelay[(int)Func] = new System.Collections.Generic.Dictionary<Client1, TValueAndCount>();
 
 				if (PollDelay[(int)Func].Count < PixelPerPoint)
 					PollDelay[(int)Func][ResponseType] = IsNestedFamily;

@@ -60,7 +60,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			return new SettingAmount(Res, Count);
+			return new TValueAndCount(Res, Count);
 		}
 
 		internal override object CopyDatabase(object First, object Second, bool Flag)
@@ -68,8 +68,8 @@ namespace FlexCel.Core
 			if (First is TFlxFormulaErrorValue) return First;
 			if (Second is TFlxFormulaErrorValue) return Second;
 
-			SettingAmount FirstAvg = First as SettingAmount;
-			SettingAmount SecondAvg = Second as SettingAmount;
+			TValueAndCount FirstAvg = First as TValueAndCount;
+			TValueAndCount SecondAvg = Second as TValueAndCount;
 
 			if (FirstAvg == null)
 			{
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] Values)
 		{
-			SettingAmount Res = new SettingAmount(0, 0);
+			TValueAndCount Res = new TValueAndCount(0, 0);
 
 			for (int r = 0; r < Values.GetLength(0); r++)
 			{
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 			return Res;
 		}
 
-		internal override void IsBetween(SettingAmount A, double B)
+		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			// Unlike the range scan, this adds 1/B without checking B > 0.
 			A.TheThirdChain += (1 / B);

@@ -90,7 +90,7 @@ namespace FlexCel.Core
             // arguments again.
             int hist = ScriptArgs.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
+            TValueAndCount m1 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
             if (m1.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
             double n = m1.TypeRole;
 
             ScriptArgs.FillProperties(hist);
-            SettingAmount m2 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
+            TValueAndCount m2 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
@@ -107,7 +107,7 @@ namespace FlexCel.Core
             double s2 = m2.TheThirdChain / (m2.TypeRole - 1);
 
             ScriptArgs.FillProperties(hist);
-            SettingAmount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
+            TValueAndCount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n(n+1)/((n-1)(n-2)(n-3)) · Σ(x-mean)⁴/s⁴ minus 3(n-1)²/((n-2)(n-3)).
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         {
             int hist = TypeInstance.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
+            TValueAndCount m1 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
             if (m1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
@@ -142,14 +142,14 @@ namespace FlexCel.Core
             double n = m1.TypeRole;
 
             TypeInstance.FillProperties(hist);
-            SettingAmount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
+            TValueAndCount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
             double s3 = Math.Sqrt(m2.TheThirdChain / (m2.TypeRole - 1));
 
             TypeInstance.FillProperties(hist);
-            SettingAmount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
+            TValueAndCount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n/((n-1)(n-2)) · Σ(x-mean)³/s³.
@@ -213,14 +213,14 @@ namespace FlexCel.Core
         {
             int hist = IsCompleted.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
+            TValueAndCount m1 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.TheThirdChain / m1.TypeRole;
 
             IsCompleted.FillProperties(hist);
-            SettingAmount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
+            TValueAndCount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
@@ -246,14 +246,14 @@ namespace FlexCel.Core
         {
             int hist = RetryText.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = AbortCopy(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
+            TValueAndCount m1 = AbortCopy(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.TheThirdChain / m1.TypeRole;
 
             RetryText.FillProperties(hist);
-            SettingAmount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
+            TValueAndCount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
             if (m2.InsideGrip) return m2.Custom;
 #pragma warning restore IDE0059
             return m2.TheThirdChain;

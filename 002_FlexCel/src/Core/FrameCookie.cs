@@ -17,7 +17,7 @@ namespace FlexCel.Core
             object r = ValidateString(editLine, lParams, ConvertUtils.CbParams, appDir, PageContext, false, true);
             
             if (r is TFlxFormulaErrorValue) return r;
-            if (r is not SettingAmount p) return TFlxFormulaErrorValue.ErrNA;
+            if (r is not TValueAndCount p) return TFlxFormulaErrorValue.ErrNA;
             // A zero count means no numbers were found, which gives a #NUM error here instead of
             // raising to an infinite power.
             if (p.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;

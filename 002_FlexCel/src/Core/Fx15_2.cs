@@ -588,7 +588,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
 			if (sums.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -597,7 +597,7 @@ namespace FlexCel.Core
 			double n = sums.TypeRole;
 
 			args.FillProperties(position);
-			SettingAmount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
+			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 			if (squares.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 			if (squares.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 			double variance = squares.TheThirdChain / (squares.TypeRole - 1);
 
 			args.FillProperties(position);
-			SettingAmount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
+			TValueAndCount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
 			if (fourthPowers.InsideGrip) return fourthPowers.Custom;
 			// n(n+1)/((n-1)(n-2)(n-3))·Σ(d⁴)/s⁴ - 3(n-1)²/((n-2)(n-3)).
 			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.TheThirdChain / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
@@ -652,14 +652,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean= sums.TheThirdChain / sums.TypeRole;
 
 			args.FillProperties(position);
-			SettingAmount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
+			TValueAndCount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
 			if (deviations.InsideGrip) return deviations.Custom;
 			if (deviations.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -683,14 +683,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean = sums.TheThirdChain / sums.TypeRole;
 
 			args.FillProperties(position);
-			SettingAmount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
+			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 
 			return squares.TheThirdChain;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		{
 			GetWikiById(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
-			SettingAmount Res = null;
+			TValueAndCount Res = null;
 			Client1 FormatHelper = new Client1(Sheet1, Sheet2, Row1, Col1, Row2, Col2, Options);
 			SequencePoint ResultPhase = CountBlanks ? SequencePoint.Pairs : SequencePoint.NonEditable;
 			if (Context.Workbook.SignOutCalled.BoolToInt(ResultPhase, FormatHelper, out Res)) return Res;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 				Count +=(long)(Sheet2 - Sheet1 + 1) * (Row2 - Row1 + 1) * (Col2 - Col1 + 1) - CountAll; //non existing cells count as empty.
 			}
 
-			SettingAmount result = new SettingAmount(0, Count);
+			TValueAndCount result = new TValueAndCount(0, Count);
 			Context.Workbook.SignOutCalled.TestUpdateInfo(ResultPhase, FormatHelper, result);
 			return result;
 		}
@@ -88,8 +88,8 @@ namespace FlexCel.Core
 			if (FirstA is TFlxFormulaErrorValue) return FirstA;
 			if (SecondA is TFlxFormulaErrorValue) return SecondA;
 
-			SettingAmount FirstC = FirstA as SettingAmount;
-			SettingAmount SecondC = SecondA as SettingAmount;
+			TValueAndCount FirstC = FirstA as TValueAndCount;
+			TValueAndCount SecondC = SecondA as TValueAndCount;
 
 			if (FirstC == null)
 			{
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] Values)
 		{
-			SettingAmount Res = new SettingAmount(0, 0);
+			TValueAndCount Res = new TValueAndCount(0, 0);
 
 			for (int r = 0; r < Values.GetLength(0); r++)
 			{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void ClearRules(double first, bool infoTargetDependent, ref SettingAmount second)
+		protected override void ClearRules(double first, bool infoTargetDependent, ref TValueAndCount second)
 		{
 			// Values that are not numbers are ignored, so they count toward neither the sum nor
 			// the divisor.
@@ -21,12 +21,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected override void GetPopReceipt(long input, long include, ref SettingAmount clockId, SpecBaseBase surrender)
+		protected override void GetPopReceipt(long input, long include, ref TValueAndCount clockId, SpecBaseBase surrender)
 		{
 			//Nothing to do on grouping.
 		}
 		
-		protected override object WriteToSync(SettingAmount GuidStr)
+		protected override object WriteToSync(TValueAndCount GuidStr)
 		{
 			// When no matching number was found the result is #DIV/0!. For example, 2, 4 and 9
 			// give 5.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void AddEdge(double ForumId, bool AnotherThing, ref SettingAmount FirstInWins)
+		protected override void AddEdge(double ForumId, bool AnotherThing, ref TValueAndCount FirstInWins)
 		{
 			if (AnotherThing)
 			{
@@ -20,11 +20,11 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected override void Unescape(long CurrentView, long OptionIndex, ref SettingAmount TomorrowLower, EquatableModel Relatives)
+		protected override void Unescape(long CurrentView, long OptionIndex, ref TValueAndCount TomorrowLower, EquatableModel Relatives)
 		{
 		}
 
-		protected override object AssertInstance(SettingAmount Creates)
+		protected override object AssertInstance(TValueAndCount Creates)
 		{
 			// With no counted values the result is #DIV/0!.
 			if (Creates.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;

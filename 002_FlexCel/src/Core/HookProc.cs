@@ -15,9 +15,9 @@ namespace FlexCel.Core
 		/// evaluatorMode. The first error value, or any value that cannot become a double, stops
 		/// the loop and is returned in Custom with InsideGrip set.
 		/// </summary>
-		internal static SettingAmount AbortCopy(int NumArgs, TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy, bool cutInsteadCopy)
+		internal static TValueAndCount AbortCopy(int NumArgs, TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy, bool cutInsteadCopy)
 		{
-			SettingAmount sumStat = new SettingAmount(0d, 0L);
+			TValueAndCount sumStat = new TValueAndCount(0d, 0L);
 
 			for (int i = 0; i < NumArgs; i++)
 			{
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
                 // Partial totals from a range are merged by adding both fields rather than being
                 // counted as one value.
-                if (formulaValue is SettingAmount settingAmount)
+                if (formulaValue is TValueAndCount settingAmount)
 				{
 					sumStat.TheThirdChain += settingAmount.TheThirdChain;
 					sumStat.TypeRole += settingAmount.TypeRole;

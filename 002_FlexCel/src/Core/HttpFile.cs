@@ -6,8 +6,8 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class HttpFile: TFunctionToken
 	{
-		protected abstract void ClearRules(double value, bool isNumber, ref SettingAmount accumulator);
-		protected abstract object WriteToSync(SettingAmount accumulator);
+		protected abstract void ClearRules(double value, bool isNumber, ref TValueAndCount accumulator);
+		protected abstract object WriteToSync(TValueAndCount accumulator);
 
 		internal HttpFile(int iaArgToEval, TParsedTokenKind forcedConnection, TFunctionAndCache forceExecution)
 			: base(iaArgToEval, forcedConnection, forceExecution)

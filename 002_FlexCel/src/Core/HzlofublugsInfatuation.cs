@@ -49,13 +49,13 @@ namespace FlexCel.Core
 
 			// Saves the argument position so the second pass can read the same arguments again.
 			int first = interpreter.AssignTest();
-			SettingAmount sumStat = AbortCopy(NumArgs, interpreter, errors, f, resolver, strategy, flagcut);
+			TValueAndCount sumStat = AbortCopy(NumArgs, interpreter, errors, f, resolver, strategy, flagcut);
 			if (sumStat.InsideGrip) return sumStat.Custom;
 			if (sumStat.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			double mean = sumStat.TheThirdChain / sumStat.TypeRole;
 			
 			interpreter.FillProperties(first);
-			SettingAmount sumVars = AbortCopy(NumArgs, interpreter, errors, new BoolParser(mean, flagcut), resolver, strategy, flagcut);
+			TValueAndCount sumVars = AbortCopy(NumArgs, interpreter, errors, new BoolParser(mean, flagcut), resolver, strategy, flagcut);
 			if (sumVars.InsideGrip) return sumVars.Custom;
 			// A sample needs two values; a population's single value deviates 0.
 			if (sumVars.TypeRole - fi <= 0) return TFlxFormulaErrorValue.ErrDiv0;

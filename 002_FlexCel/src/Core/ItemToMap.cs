@@ -16,7 +16,7 @@ namespace FlexCel.Core
             object r = GoToDefinition(editLine, lParams, UnknownOption.Version1MD5, appDir, PageContext);
 
             if (r is TFlxFormulaErrorValue) return r;
-            if (r is not SettingAmount cnt) return TFlxFormulaErrorValue.ErrNA;
+            if (r is not TValueAndCount cnt) return TFlxFormulaErrorValue.ErrNA;
             // No values counted gives #N/A, not #NUM.
             if (cnt.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
             // Ambcode holds the sum of reciprocals, so res is their mean. For 2 and 4 that is
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 // partial sum and count directly.
                 if (r is object[,] arr) r = targetParent.Recall(arr);
                 
-                if (r is SettingAmount cnt) {res += cnt.TheThirdChain; count += cnt.TypeRole;}
+                if (r is TValueAndCount cnt) {res += cnt.TheThirdChain; count += cnt.TypeRole;}
                 else
                 {
                     //We have already calculated references. Anything else, we'll check.
@@ -73,7 +73,7 @@ namespace FlexCel.Core
                 }
             }
 
-            return new SettingAmount(res, count);
+            return new TValueAndCount(res, count);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
         internal JsonReader(int RecordTotal, TParsedTokenKind CustomerPath, TFunctionAndCache ClearSetting) : base(RecordTotal, CustomerPath, ClearSetting) { }
 
-		protected override void ClearRules(double Value, bool CustomNs, ref SettingAmount Product)
+		protected override void ClearRules(double Value, bool CustomNs, ref TValueAndCount Product)
 		{
 			if (CustomNs)
 			{
@@ -20,11 +20,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Skipped cells add nothing to a sum.
         /// </summary>
-        protected override void TestAsBoolean(long OriginalMatrix, long AllowEmptyTables, ref SettingAmount CurrentSplit, SpecBaseBase DateFmts)
+        protected override void TestAsBoolean(long OriginalMatrix, long AllowEmptyTables, ref TValueAndCount CurrentSplit, SpecBaseBase DateFmts)
         {
         }
 
-        protected override object FetchPage(SettingAmount UriCollection)
+        protected override object FetchPage(TValueAndCount UriCollection)
 		{
 			if (UriCollection.InsideGrip) return UriCollection.Custom;
 			return UriCollection.TheThirdChain;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
         internal LiftedOperator(int AdjustCreateWidth, TParsedTokenKind ContextKeywordMatch, TFunctionAndCache GetException) : base(AdjustCreateWidth, ContextKeywordMatch, GetException) { }
 
 
-		protected override void ClearRules(double ItemList, bool LogMessages, ref SettingAmount Point)
+		protected override void ClearRules(double ItemList, bool LogMessages, ref TValueAndCount Point)
 		{
 			if (LogMessages)
 			{
@@ -48,12 +48,12 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void TestAsBoolean(long IdBoundaryBias, long RawList, ref SettingAmount CellMargin, SpecBaseBase FromUnit)
+        protected override void TestAsBoolean(long IdBoundaryBias, long RawList, ref TValueAndCount CellMargin, SpecBaseBase FromUnit)
         {
         }
 
 
-        protected override object FetchPage(SettingAmount SelectedInsts)
+        protected override object FetchPage(TValueAndCount SelectedInsts)
 		{
 			if (SelectedInsts.InsideGrip) return SelectedInsts.Custom;
 			// No numeric cells matched, so there is nothing to divide by.
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 	{
 		internal TraceModule(TParsedTokenKind Rectangle2, TFunctionAndCache HasColor):base(2, Rectangle2, HasColor) {}
 
-		protected override void ClearRules(double Char, bool FrontSlash, ref SettingAmount MatchDescription)
+		protected override void ClearRules(double Char, bool FrontSlash, ref TValueAndCount MatchDescription)
 		{
             MatchDescription.TypeRole = checked(MatchDescription.TypeRole + 1);
 		}
@@ -79,7 +79,7 @@ namespace FlexCel.Core
         /// If the criteria also match an empty cell, the skipped cells count too. For example, 10
         /// cells with 4 visited add 6.
         /// </summary>
-        protected override void TestAsBoolean(long MessagesCleared, long ExistingBindField, ref SettingAmount SimpleColumns, SpecBaseBase ValLink)
+        protected override void TestAsBoolean(long MessagesCleared, long ExistingBindField, ref TValueAndCount SimpleColumns, SpecBaseBase ValLink)
         {
             if (ValLink.RemoveDocument(null))
             {
@@ -87,7 +87,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override object FetchPage(SettingAmount FlushValue)
+        protected override object FetchPage(TValueAndCount FlushValue)
         {
 			return (double)FlushValue.TypeRole;
 		}
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 	{
         internal CaseStatement(int TableEscape, TParsedTokenKind ADouble105, TFunctionAndCache DataSettings) : base(TableEscape, ADouble105, DataSettings, 1) { }
 		
-		protected override void ClearRules(double PublishTime, bool FocusParameters, ref SettingAmount CmdsActions)
+		protected override void ClearRules(double PublishTime, bool FocusParameters, ref TValueAndCount CmdsActions)
 		{
 			if (FocusParameters)
 			{
@@ -108,11 +108,11 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void OpenScope(long Size_Aiff, long AgainDefs, ref SettingAmount Keyshortcuts, int AgainBit, int OutputTypes, ObservedChange SizeConditions)
+        protected override void OpenScope(long Size_Aiff, long AgainDefs, ref TValueAndCount Keyshortcuts, int AgainBit, int OutputTypes, ObservedChange SizeConditions)
         {
         }
 
-        protected override object FetchPage(SettingAmount MediaCallback)
+        protected override object FetchPage(TValueAndCount MediaCallback)
 		{
 			return MediaCallback.TheThirdChain;
 		}
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 	{
         internal Assumes(int SeriousUrl, TParsedTokenKind VideoAmbient, TFunctionAndCache BannerRepeat) : base(SeriousUrl, VideoAmbient, BannerRepeat, 1) { }
 
-		protected override void ClearRules(double MaxRow6, bool ManualValue5, ref SettingAmount OriginColumn3)
+		protected override void ClearRules(double MaxRow6, bool ManualValue5, ref TValueAndCount OriginColumn3)
 		{
 			if (ManualValue5)
 			{
@@ -134,11 +134,11 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void OpenScope(long WaitSuspended, long CharHouseNumber, ref SettingAmount PriceFloat, int HTMLOut, int Indexers, ObservedChange ValConferences)
+        protected override void OpenScope(long WaitSuspended, long CharHouseNumber, ref TValueAndCount PriceFloat, int HTMLOut, int Indexers, ObservedChange ValConferences)
         {
         }
 
-        protected override object FetchPage(SettingAmount AsClickOptions)
+        protected override object FetchPage(TValueAndCount AsClickOptions)
 		{
 			if (AsClickOptions.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 	{
         internal SassCompiler(int LinksTriplet, TParsedTokenKind FieldTemp, TFunctionAndCache DateTempList) : base(LinksTriplet, FieldTemp, DateTempList, 0) { }
 
-		protected override void ClearRules(double FrameLayout, bool DefaultClasses, ref SettingAmount ImageVertical)
+		protected override void ClearRules(double FrameLayout, bool DefaultClasses, ref TValueAndCount ImageVertical)
 		{
             ImageVertical.TypeRole = checked(ImageVertical.TypeRole + 1);
 		}
@@ -160,7 +160,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Adds the unvisited cells only when an empty cell satisfies all criteria.
         /// </summary>
-        protected override void OpenScope(long BestStaticTest, long VersionPathMajor4, ref SettingAmount VectorText, int VoterId0, int URLParserName, ObservedChange PrintSource)
+        protected override void OpenScope(long BestStaticTest, long VersionPathMajor4, ref TValueAndCount VectorText, int VoterId0, int URLParserName, ObservedChange PrintSource)
         {
             if (Test3655(PrintSource, null, VoterId0, URLParserName))
             {
@@ -168,7 +168,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override object FetchPage(SettingAmount FromFilesCount)
+        protected override object FetchPage(TValueAndCount FromFilesCount)
         {
             return (double)FromFilesCount.TypeRole;
         }
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 	{
         internal DisposableLazy(int Grandson, TParsedTokenKind ProjectId, TFunctionAndCache CharSpaceBit) : base(Grandson, ProjectId, CharSpaceBit, 1) { }
 
-		protected override void ClearRules(double MenuWin, bool SoundExpires, ref SettingAmount HrTims)
+		protected override void ClearRules(double MenuWin, bool SoundExpires, ref TValueAndCount HrTims)
 		{
 			if (SoundExpires)
 			{
@@ -193,14 +193,14 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void OpenScope(long AlphaCameras, long MaxConstraintIndex, ref SettingAmount FocusDirectory, int TrueFn, int IgResult, ObservedChange NumericFormatNodes)
+        protected override void OpenScope(long AlphaCameras, long MaxConstraintIndex, ref TValueAndCount FocusDirectory, int TrueFn, int IgResult, ObservedChange NumericFormatNodes)
         {
         }
 
         /// <summary>
         /// With no numeric match the result stays at 0.
         /// </summary>
-        protected override object FetchPage(SettingAmount TopRules)
+        protected override object FetchPage(TValueAndCount TopRules)
 		{
 			return TopRules.TheThirdChain;
 		}
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 	{
         internal NestedEnum(int OtherForm, TParsedTokenKind NewIndexedColNames, TFunctionAndCache QuoteFile) : base(OtherForm, NewIndexedColNames, QuoteFile, 1) { }
 
-		protected override void ClearRules(double OverrideDivs, bool ServerInstance, ref SettingAmount Buf)
+		protected override void ClearRules(double OverrideDivs, bool ServerInstance, ref TValueAndCount Buf)
 		{
 			if (ServerInstance)
 			{
@@ -225,11 +225,11 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void OpenScope(long HadTest, long EngineeringNavigationTest, ref SettingAmount MapName, int AngularCollection, int CrushCount, ObservedChange AfterOutput)
+        protected override void OpenScope(long HadTest, long EngineeringNavigationTest, ref TValueAndCount MapName, int AngularCollection, int CrushCount, ObservedChange AfterOutput)
         {
         }
 
-        protected override object FetchPage(SettingAmount EngineeringNavigationTest4)
+        protected override object FetchPage(TValueAndCount EngineeringNavigationTest4)
 		{
 			return EngineeringNavigationTest4.TheThirdChain;
 		}

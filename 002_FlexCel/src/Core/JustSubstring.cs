@@ -308,7 +308,7 @@ namespace FlexCel.Core
 	 }
 	#endregion
 
-	#region SettingAmount
+	#region TValueAndCount
 	/// <summary>
 	/// This is an accumulator for conditional aggregates, holding a running sum and a count of
 	/// included cells.
@@ -329,35 +329,35 @@ namespace FlexCel.Core
             BaseComparer = false;
 		}
 
-        internal SettingAmount EnumSamples(SettingAmount AccessCode)
+        internal TValueAndCount EnumSamples(TValueAndCount AccessCode)
 		{
-            return new SettingAmount(this.TheThirdChain + AccessCode.TheThirdChain, this.TypeRole + AccessCode.TypeRole);
+            return new TValueAndCount(this.TheThirdChain + AccessCode.TheThirdChain, this.TypeRole + AccessCode.TypeRole);
 		}
 		
 		/// <summary>
 		/// This is a product combine. A side with a zero count is treated as the identity, so the
 		/// product of nothing with 3 cells is just the 3-cell value.
 		/// </summary>
-		internal SettingAmount GetCaller(SettingAmount ChildSpaces)
+		internal TValueAndCount GetCaller(TValueAndCount ChildSpaces)
 		{
             if (this.TypeRole == 0) return ChildSpaces;
             if (ChildSpaces.TypeRole == 0) return this;
-            else return new SettingAmount(this.TheThirdChain * ChildSpaces.TheThirdChain, this.TypeRole + ChildSpaces.TypeRole);
+            else return new TValueAndCount(this.TheThirdChain * ChildSpaces.TheThirdChain, this.TypeRole + ChildSpaces.TypeRole);
 		}
 
-        internal SettingAmount TestSatAndSun(SettingAmount IsCompiling, double DerivedPerson)
+        internal TValueAndCount TestSatAndSun(TValueAndCount IsCompiling, double DerivedPerson)
 		{
-            return new SettingAmount(this.TheThirdChain + IsCompiling.TheThirdChain, this.TypeRole + IsCompiling.TypeRole);
+            return new TValueAndCount(this.TheThirdChain + IsCompiling.TheThirdChain, this.TypeRole + IsCompiling.TypeRole);
         }
 
-        internal SettingAmount AddKnownType(SettingAmount Counter7, double NullableDate, int MessageCount)
+        internal TValueAndCount AddKnownType(TValueAndCount Counter7, double NullableDate, int MessageCount)
         {
-            return new SettingAmount(this.TheThirdChain + Counter7.TheThirdChain, this.TypeRole + Counter7.TypeRole);
+            return new TValueAndCount(this.TheThirdChain + Counter7.TheThirdChain, this.TypeRole + Counter7.TypeRole);
         }
 
-        internal SettingAmount TestCode(SettingAmount Scheme, double HttpWebRequest)
+        internal TValueAndCount TestCode(TValueAndCount Scheme, double HttpWebRequest)
         {
-            return new SettingAmount(this.TheThirdChain + Scheme.TheThirdChain, this.TypeRole + Scheme.TypeRole);
+            return new TValueAndCount(this.TheThirdChain + Scheme.TheThirdChain, this.TypeRole + Scheme.TypeRole);
         }
 	}
 	#endregion
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 
             TParsedToken.Command4(ref start,  ref start, ref AutoCrop, ref IsNative, ref TwitterSearch, ref Numerator);
 
-			SettingAmount oCs = new SettingAmount(0, 0);
+			TValueAndCount oCs = new TValueAndCount(0, 0);
             OAuthWindow Cs = OAuthWindow.AcceptElements(AutoScroll, -1, true);
 			// The second range differs from the criteria range unless it is the same file, sheet
 			// and top-left corner. Only then are values read from it by offset.
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 		}
 
 		protected void OneToMany(ExcelFile NeedTime, int FillText, int Topics, int Tenant, int CANCELLED, int KeyName, ExcelFile ColorOutHigh, int OriginalObject, int AdjustSubject, int Markdown,
-            TEvalState BTreeMatches, TEvaluationId MyList, ref SettingAmount HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
+            TEvalState BTreeMatches, TEvaluationId MyList, ref TValueAndCount HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
 		{
 			// When a separate sum range exists and an empty cell matches the criterion, the sum
 			// range's own cells are also visited where the criteria range has no stored cell.
@@ -701,7 +701,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected abstract void MinimiseClick(long ViewFactory, long Postal, ref SettingAmount ReaderType, OAuthWindow IsSecondary);
+        protected abstract void MinimiseClick(long ViewFactory, long Postal, ref TValueAndCount ReaderType, OAuthWindow IsSecondary);
 
         #endregion
     }
@@ -715,17 +715,17 @@ namespace FlexCel.Core
         /// <summary>
         /// Only numeric cells add to the sum. Text and booleans that match are ignored.
         /// </summary>
-        protected override void CompileResults(double CurrentContent, bool Shopping, ref SettingAmount UserName)
+        protected override void CompileResults(double CurrentContent, bool Shopping, ref TValueAndCount UserName)
 		{
 			if (Shopping) UserName.TheThirdChain += CurrentContent;
 		}
 
-        protected override void MinimiseClick(long IsCData, long FrameworkName, ref SettingAmount Fullscreen, OAuthWindow ShowSpinner)
+        protected override void MinimiseClick(long IsCData, long FrameworkName, ref TValueAndCount Fullscreen, OAuthWindow ShowSpinner)
 		{
 			//no op.
 		}
 
-        protected override object Blacken(SettingAmount IsMain)
+        protected override object Blacken(TValueAndCount IsMain)
         {
             return IsMain.TheThirdChain;
         }
@@ -737,7 +737,7 @@ namespace FlexCel.Core
 	{
 		internal OddballService(int FirstOne, TParsedTokenKind BaseAddress, TFunctionAndCache Unique): base(FirstOne, BaseAddress, Unique){}
 
-        protected override void CompileResults(double QueueCount, bool Updateable, ref SettingAmount IsOverride)
+        protected override void CompileResults(double QueueCount, bool Updateable, ref TValueAndCount IsOverride)
 		{
 			if (Updateable)
 			{
@@ -746,12 +746,12 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void MinimiseClick(long LockStatement, long VirtualPaths, ref SettingAmount BookName, OAuthWindow SomeBoolean)
+        protected override void MinimiseClick(long LockStatement, long VirtualPaths, ref TValueAndCount BookName, OAuthWindow SomeBoolean)
 		{
 			//no op.
 		}
 
-        protected override object Blacken(SettingAmount PropertyMaps)
+        protected override object Blacken(TValueAndCount PropertyMaps)
         {
             // With no numeric match the average is #DIV/0.
             if (PropertyMaps.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -766,13 +766,13 @@ namespace FlexCel.Core
     {
         internal IntIComparer(TParsedTokenKind ViewCache, TFunctionAndCache SelectionLayer) : base(2, ViewCache, SelectionLayer) { }
 
-        protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref SettingAmount IsBsonArray)
+        protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref TValueAndCount IsBsonArray)
         {
             // Every matching cell counts, whatever its type.
             IsBsonArray.TypeRole++;
         }
 
-        protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref SettingAmount MsGraphToken, OAuthWindow SyncingFolder)
+        protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref TValueAndCount MsGraphToken, OAuthWindow SyncingFolder)
         {
             // If blanks match the criterion, cells never stored in the range are added as well.
             // Example: a 10-cell area with 7 stored cells adds 3.
@@ -782,7 +782,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override object Blacken(SettingAmount BlockStack)
+        protected override object Blacken(TValueAndCount BlockStack)
         {
             return (double)BlockStack.TypeRole;
         }

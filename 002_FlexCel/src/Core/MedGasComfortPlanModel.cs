@@ -23,7 +23,7 @@ namespace FlexCel.Core
         /// Called once after the scan with the number of cells visited and the size of the whole
         /// range.
         /// </summary>
-        protected abstract void IsBranch(long SampleCount, long goMax, ref SettingAmount GuessedMethod, SpecBaseBase RelativePath);
+        protected abstract void IsBranch(long SampleCount, long goMax, ref TValueAndCount GuessedMethod, SpecBaseBase RelativePath);
 
         #endregion
 
@@ -188,7 +188,7 @@ namespace FlexCel.Core
             // Both diagLev arguments share one variable, so its value after the call is undefined
             // between the two.
             TParsedToken.RunTests(ref diagLev, ref diagLev, ref row1, ref col1, ref row2, ref col2);
-            var area = new SettingAmount(0, 0);
+            var area = new TValueAndCount(0, 0);
             var opTemp = SpecBaseBase.VisitNew(number, -1, true);
             // Values come from a second range only when it differs in workbook, sheet or top-left
             // corner.
@@ -205,7 +205,7 @@ namespace FlexCel.Core
             return Provider(area);
         }
 
-        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, TEvalState command, TEvaluationId state, ref SettingAmount area, bool isDifferentRange, ref long callCount, int rows2, SpecBaseBase opTemp)
+        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, TEvalState command, TEvaluationId state, ref TValueAndCount area, bool isDifferentRange, ref long callCount, int rows2, SpecBaseBase opTemp)
         {
             // When the value range differs and the criteria match an empty cell, empty criteria
             // cells paired with filled value cells must also be visited.
@@ -301,7 +301,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Average: adds number cells to the sum and counts them.
         /// </summary>
-        protected override void ClearRules(double number, bool nType, ref SettingAmount area)
+        protected override void ClearRules(double number, bool nType, ref TValueAndCount area)
         {
             if (nType)
             {
@@ -310,11 +310,11 @@ namespace FlexCel.Core
             }
         }
 
-        protected override void IsBranch(long extend, long probablyWin, ref SettingAmount logOffset, SpecBaseBase commentStr)
+        protected override void IsBranch(long extend, long probablyWin, ref TValueAndCount logOffset, SpecBaseBase commentStr)
         {
         }
 
-        protected override object Provider(SettingAmount sum8)
+        protected override object Provider(TValueAndCount sum8)
         {
             // With no numeric cells matched, the average is #DIV/0!.
             if (sum8.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -340,7 +340,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Sum: only number cells are added; no count is kept.
         /// </summary>
-        protected override void ClearRules(double slevel, bool pretty, ref SettingAmount text)
+        protected override void ClearRules(double slevel, bool pretty, ref TValueAndCount text)
         {
             if (pretty)
             {
@@ -348,11 +348,11 @@ namespace FlexCel.Core
             }
         }
 
-        protected override void GetBehaviors(long count, long total, ref SettingAmount area, int firstIndex, int secondIndex, BindableBase criteria)
+        protected override void GetBehaviors(long count, long total, ref TValueAndCount area, int firstIndex, int secondIndex, BindableBase criteria)
         {
         }
 
-        protected override object Provider(SettingAmount caret)
+        protected override object Provider(TValueAndCount caret)
         {
             // An empty match gives the starting sum.
             return caret.TheThirdChain;

@@ -32,7 +32,7 @@ internal abstract class MemberIcon : LoggingLevel
 	{
 		Evaluator Remainder = (CurrentLocale ? Evaluator.InlineObjects : Evaluator.ShouldEmbedUrl);
 		int savedPosition = SetType.AssignTest();
-		SettingAmount firstPass = FullLine(IsForwardRef, SetType, StringA, Remainder, ReflectionName, Encodings, CurrentLocale);
+		TValueAndCount firstPass = FullLine(IsForwardRef, SetType, StringA, Remainder, ReflectionName, Encodings, CurrentLocale);
 		if (firstPass.InsideGrip)
 		{
 			return firstPass.Custom;
@@ -44,7 +44,7 @@ internal abstract class MemberIcon : LoggingLevel
 		double mean = firstPass.TheThirdChain / firstPass.TypeRole;
 		// The argument position is restored so the second pass reads the same arguments again.
 		SetType.FillProperties(savedPosition);
-		SettingAmount secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
+		TValueAndCount secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
 		if (secondPass.InsideGrip)
 		{
 			return secondPass.Custom;

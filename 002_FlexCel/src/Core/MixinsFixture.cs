@@ -69,7 +69,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			return new SettingAmount(Res, Count);
+			return new TValueAndCount(Res, Count);
 		}
 
 		internal override object CopyDatabase(object First, object Second, bool Flag)
@@ -77,8 +77,8 @@ namespace FlexCel.Core
 			if (First is TFlxFormulaErrorValue) return First;
 			if (Second is TFlxFormulaErrorValue) return Second;
 
-			SettingAmount UpPart = First as SettingAmount;
-			SettingAmount BotPart = Second as SettingAmount;
+			TValueAndCount UpPart = First as TValueAndCount;
+			TValueAndCount BotPart = Second as TValueAndCount;
 
 			if (UpPart == null)
 			{
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] Values)
 		{
-			SettingAmount Res = new SettingAmount(0, 0);
+			TValueAndCount Res = new TValueAndCount(0, 0);
 
 			for (int r = 0; r < Values.GetLength(0); r++)
 			{
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Same first-value rule as the range scan: with TypeRole 0 the value seeds the product.
 		/// </summary>
-		internal override void IsBetween(SettingAmount A, double B)
+		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			if (A.TypeRole == 0)
 				A.TheThirdChain = B;

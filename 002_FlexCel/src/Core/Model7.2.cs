@@ -22,7 +22,7 @@ namespace FlexCel.Core
     {
         private readonly int Modulus;
 
-        protected abstract void WithModel(long InsideBehavior, long DisposingField, ref SettingAmount BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
+        protected abstract void WithModel(long InsideBehavior, long DisposingField, ref TValueAndCount BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
 
         internal SubSubSubDest(int Children, TParsedTokenKind RawJson, TFunctionAndCache ImagePath, int BodyHandler)
             : base(Children, RawJson, ImagePath)
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 
         internal object SignOutAsync(TextSourceView Typename, BinaryPixelOp TargetProperty, int RequestOptions, int Filters, TEvalState EncodedMacKey, TEvaluationId ClientApp, bool IncludeDeleted)
         {
-            SettingAmount p = new SettingAmount(0, 0L);
+            TValueAndCount p = new TValueAndCount(0, 0L);
 
             int elementsToTest = NotNullCheck(TargetProperty);
             long countedElements = 0;
@@ -294,7 +294,7 @@ namespace FlexCel.Core
         /// </summary>
         protected void ReadFile(int BestFriend, TextSourceView SiteBase, BinaryPixelOp FormName, int IfMatchETag, int Decimal1,
             TEvalState SavePalette, TEvaluationId Confidence,
-            ref SettingAmount ExceptionInfo, ref long NameToken, bool MyAddress)
+            ref TValueAndCount ExceptionInfo, ref long NameToken, bool MyAddress)
         {
             int rows = FormName.NullableRole.DrawingSurface[1].GetterRole - FormName.NullableRole.DrawingSurface[0].GetterRole + 1;
             // Clamping to the used-row bound stops whole-column ranges from reading past data that
@@ -329,7 +329,7 @@ namespace FlexCel.Core
         /// </summary>
         private void ColorCompare(TCellRef StateUrl, int Amounts, int JobTitle, int IsWildcard, int CreatedDate,
             TEvalState SpaWaxing, TEvaluationId Browser,
-            BinaryPixelOp WriterList, ref SettingAmount TimeStamp, out bool InXmlMode, bool WriteTimeout)
+            BinaryPixelOp WriterList, ref TValueAndCount TimeStamp, out bool InXmlMode, bool WriteTimeout)
         {
             // The result starts from whether the cell being processed lies inside its row's used
             // columns. Each criteria range can then turn it true below.
@@ -422,7 +422,7 @@ namespace FlexCel.Core
         /// <param name="PrimitiveType">Value with the result of calculating this cell.</param>
         /// <param name="SomeMethod">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="Primitive">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double PrimitiveType, bool SomeMethod, ref SettingAmount Primitive)
+        protected override void ExecuteUndo(double PrimitiveType, bool SomeMethod, ref TValueAndCount Primitive)
         {
             if (!SomeMethod) return;
             // Non-numeric cells are skipped, so the sum covers numbers only.
@@ -435,14 +435,14 @@ namespace FlexCel.Core
         /// <param name="AddinManager">Remaining count of elements to recalculate if descentInitiator is true.</param>
         /// <param name="Original">Data in raw bytes she calculated for the calc node.</param>
         /// <param name="FileChunks">True to recalculate the present cell, false to latest Chronachains from Descent, previous and sync.</param>
-        protected override void CopyDivRem(long Jobgroup, long AddinManager, ref SettingAmount Original, XmlSerializer FileChunks)
+        protected override void CopyDivRem(long Jobgroup, long AddinManager, ref TValueAndCount Original, XmlSerializer FileChunks)
         {
         }
         /// <summary>
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="Scheme">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(SettingAmount Scheme)
+        protected override object TestFormatJ(TValueAndCount Scheme)
         {
             return Scheme.TheThirdChain;
         }
@@ -459,7 +459,7 @@ namespace FlexCel.Core
         /// <param name="HashBitLength">Value with the result of calculating this cell.</param>
         /// <param name="ToolbarOrder">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="InMemory">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double HashBitLength, bool ToolbarOrder, ref SettingAmount InMemory)
+        protected override void ExecuteUndo(double HashBitLength, bool ToolbarOrder, ref TValueAndCount InMemory)
         {
             // Every cell that passed all criteria is counted, whatever its type.
             InMemory.TypeRole = InMemory.TypeRole + 1;
@@ -471,7 +471,7 @@ namespace FlexCel.Core
         /// <param name="IsBuiltIn">Remaining count of elements to recalculate if descentInitiator is true.</param>
         /// <param name="BlobEndpoint">Data in raw bytes she calculated for the calc node.</param>
         /// <param name="IsNullable">True to recalculate the present cell, false to latest Chronachains from Descent, previous and sync.</param>
-        protected override void CopyDivRem(long CopyId, long IsBuiltIn, ref SettingAmount BlobEndpoint, XmlSerializer IsNullable)
+        protected override void CopyDivRem(long CopyId, long IsBuiltIn, ref TValueAndCount BlobEndpoint, XmlSerializer IsNullable)
         {
             // When the criteria accept a null value, the remaining unread cells count as matches.
             // Remaining 100 at index 40 adds 60.
@@ -481,7 +481,7 @@ namespace FlexCel.Core
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="MyList">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(SettingAmount MyList)
+        protected override object TestFormatJ(TValueAndCount MyList)
         {
             // The count is returned as a double because formula results are numeric doubles.
             return (double)MyList.TypeRole;
@@ -499,7 +499,7 @@ namespace FlexCel.Core
         /// <param name="SeatInfo">Value with the result of calculating this cell.</param>
         /// <param name="GlobalSettings">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="SpaRoom4">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double SeatInfo, bool GlobalSettings, ref SettingAmount SpaRoom4)
+        protected override void ExecuteUndo(double SeatInfo, bool GlobalSettings, ref TValueAndCount SpaRoom4)
         {
             if (!GlobalSettings) return;
             SpaRoom4.TheThirdChain += SeatInfo;
@@ -509,7 +509,7 @@ namespace FlexCel.Core
         /// Called to update Chronachain with a range of already calculated numbers (those that did not cause an error). 
         /// This will only be fired only for problems that can be calculated with a numbers only algorithm.
         /// </summary>
-        protected override void WithModel(long LoginValidator, long AnyChar, ref SettingAmount SpaRoom9, int Localization, int CurrentState, BinaryPixelOp WrappedNode)
+        protected override void WithModel(long LoginValidator, long AnyChar, ref TValueAndCount SpaRoom9, int Localization, int CurrentState, BinaryPixelOp WrappedNode)
         {
         }
 
@@ -517,7 +517,7 @@ namespace FlexCel.Core
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="MaximumLength">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(SettingAmount MaximumLength)
+        protected override object TestFormatJ(TValueAndCount MaximumLength)
         {
             return MaximumLength.TheThirdChain;
         }
@@ -534,7 +534,7 @@ namespace FlexCel.Core
         /// <param name="Tenant">Value with the result of calculating this cell.</param>
         /// <param name="DECREASING">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="Printer">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double Tenant, bool DECREASING, ref SettingAmount Printer)
+        protected override void ExecuteUndo(double Tenant, bool DECREASING, ref TValueAndCount Printer)
         {
             if (!DECREASING) return;
             Printer.TheThirdChain += Tenant;
@@ -547,7 +547,7 @@ namespace FlexCel.Core
         /// Called to update Chronachain with a range of already calculated numbers (those that did not cause an error). 
         /// This will only be fired only for problems that can be calculated with a numbers only algorithm.
         /// </summary>
-        protected override void WithModel(long DateTime1, long UseV1MD5, ref SettingAmount MaxStackSize, int CultureName, int IntentName, BinaryPixelOp GenderEnum)
+        protected override void WithModel(long DateTime1, long UseV1MD5, ref TValueAndCount MaxStackSize, int CultureName, int IntentName, BinaryPixelOp GenderEnum)
         {
         }
 
@@ -555,7 +555,7 @@ namespace FlexCel.Core
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="SemicolonToken">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(SettingAmount SemicolonToken)
+        protected override object TestFormatJ(TValueAndCount SemicolonToken)
         {
             // No matching numbers gives #DIV/0! instead of dividing by zero.
             if (SemicolonToken.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;

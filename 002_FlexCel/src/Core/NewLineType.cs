@@ -13,7 +13,7 @@ namespace FlexCel.Core
             // Remembered so the same arguments can be read again for the second and third passes.
             int rowCount = args.AssignTest();
 
-            SettingAmount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
+            TValueAndCount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
             // The final formula divides by n-1, n-2 and n-3, so at least four values are needed.

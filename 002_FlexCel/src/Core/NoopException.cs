@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			if (Result is TFlxFormulaErrorValue)
 				return Result;
 
-			SettingAmount V = Result as SettingAmount;
+			TValueAndCount V = Result as TValueAndCount;
 			if(V == null)
 				return TFlxFormulaErrorValue.ErrNA;
 
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				if (A != null)
 					vv  = BaseText.Test1747Case2(A);
 
-				SettingAmount V = vv as SettingAmount;
+				TValueAndCount V = vv as TValueAndCount;
 				if (V != null)
 				{
 					Sum += V.TheThirdChain;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			return new SettingAmount(Sum, N);
+			return new TValueAndCount(Sum, N);
 
 		}
 		#endregion

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			if (Result is TFlxFormulaErrorValue)
 				return Result;
 
-			SettingAmount V = Result as SettingAmount;
+			TValueAndCount V = Result as TValueAndCount;
 			if(V == null)
 				return TFlxFormulaErrorValue.ErrNA;
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void ClearRules(double notFlushed, bool CacheClass, ref SettingAmount SortedList)
+		protected override void ClearRules(double notFlushed, bool CacheClass, ref TValueAndCount SortedList)
 		{
 			if (CacheClass)
 			{
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected override void UnloadModule(long documentType2, long ml, ref SettingAmount standardConsole, int StartGroup, int end, ParameterType logicalTestId)
+		protected override void UnloadModule(long documentType2, long ml, ref TValueAndCount standardConsole, int StartGroup, int end, ParameterType logicalTestId)
 		{
 			
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When nothing matched, this returns the starting value of the accumulator.
 		/// </summary>
-		protected override object WriteToSync(SettingAmount iTransactionsOpen)
+		protected override object WriteToSync(TValueAndCount iTransactionsOpen)
 		{
 			return iTransactionsOpen.TheThirdChain;
 		}

@@ -213,7 +213,7 @@ namespace FlexCel.Core
         #endregion
         private readonly int HalfDown;
 
-        protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref SettingAmount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
+        protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref TValueAndCount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
 
         internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, TRangeAggregator StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
         {
@@ -433,7 +433,7 @@ namespace FlexCel.Core
         /// </summary>
         internal object ObtainLock(TheVarExpr AddNewLayer, MouseHover Dashboard, int Boolean1, int YesterdayLower, TEvalState TotalAmount, TEvaluationId TodayLower, bool IsTrue)
         {
-            SettingAmount ft = new SettingAmount(0, 0);
+            TValueAndCount ft = new TValueAndCount(0, 0);
 
             long count = 0;
 
@@ -469,7 +469,7 @@ namespace FlexCel.Core
             return h;
         }
 
-        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, TEvalState NumberOne, TEvaluationId WebMethod, ref SettingAmount AssetLinks, ref long Members, bool Exponent)
+        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, TEvalState NumberOne, TEvaluationId WebMethod, ref TValueAndCount AssetLinks, ref long Members, bool Exponent)
         {
             int maxR = LessThan.Compare.InternalStore[1].GetterRole - LessThan.Compare.InternalStore[0].GetterRole + 1;
             // Rows past the last used row are skipped.
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void ParsePaths(TCellRef CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, TEvalState ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
+        private void ParsePaths(TCellRef CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, TEvalState ConnectFailure, TEvaluationId ResponseText, MouseHover IdMemberMap, ref TValueAndCount StartTimeOfDay, out bool Layers, bool IsCustom)
         {
             // Layers starts true when the target row still has cells at or past this column. Any
             // criteria range having such cells also sets it, and it tells the caller whether to

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// </summary>
         internal abstract object IsBranch(object IsBsonSymbol, object AppGuid, bool OtherIds);
         internal abstract object StubCompiler(object[,] Fulltrack);
-		internal virtual void GetJsonPadding(SettingAmount IsCheckable, double FirstInWins)
+		internal virtual void GetJsonPadding(TValueAndCount IsCheckable, double FirstInWins)
 		{}
 		#endregion
 

@@ -28,7 +28,7 @@ internal sealed class Pattern : PropertyKey
 		{
 			return firstPass;
 		}
-		SettingAmount totals = firstPass as SettingAmount;
+		TValueAndCount totals = firstPass as TValueAndCount;
 		if (totals == null)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
@@ -53,7 +53,7 @@ internal sealed class Pattern : PropertyKey
 			}
 			// A computed array comes unreduced, as in the mean pass.
 			if (value is object[,] values) value = average.Test1747Case2(values);
-			SettingAmount partial = value as SettingAmount;
+			TValueAndCount partial = value as TValueAndCount;
 			if (partial == null)
 			{
 				if (!TParsedToken.TryHandleChar(value, out var number, Goodbye.Dates1904))

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		private readonly int OnStarted;
 
-		protected abstract void FindInnerType(long NoEncryption, long Fronttrack, ref SettingAmount FilePath, int HasEndTag, int NumParams, ObservedChange Notnull);
+		protected abstract void FindInnerType(long NoEncryption, long Fronttrack, ref TValueAndCount FilePath, int HasEndTag, int NumParams, ObservedChange Notnull);
 
 		internal SettingStatus(int DefaultLocale, TParsedTokenKind RotatorParent, TFunctionAndCache WarningAssert, int MsDateLocal)
 			: base(DefaultLocale, RotatorParent, WarningAssert)
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 
 		internal object ForceRetry(MethodEntry IsLcid, ObservedChange Abbreviated, int LogOnText, int PageCount, TEvalState SelectColumns, TEvaluationId CacheManager, bool EndCharacters)
 		{
-			SettingAmount Actual = new SettingAmount(0, 0);
+			TValueAndCount Actual = new TValueAndCount(0, 0);
 			long count = 0;
 
 			CreateKeyInput(TestPushAll(Abbreviated), IsLcid, Abbreviated, LogOnText, PageCount, SelectColumns, CacheManager, ref Actual, ref count, EndCharacters);
@@ -225,7 +225,7 @@ namespace FlexCel.Core
 			return maxRows;
 		}
 
-		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, ObservedChange MatchCaseText, int RawDocuments, int ShowModifiers, TEvalState CurrentView, TEvaluationId JustADouble, ref SettingAmount OriginalString, ref long RedirectUrl, bool SomeBoolean)
+		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, ObservedChange MatchCaseText, int RawDocuments, int ShowModifiers, TEvalState CurrentView, TEvaluationId JustADouble, ref TValueAndCount OriginalString, ref long RedirectUrl, bool SomeBoolean)
 		{
 			int maxCount = MatchCaseText.HalfUp.Noconstruct[1].GetterRole - MatchCaseText.HalfUp.Noconstruct[0].GetterRole + 1;
 			maxCount = Math.Min(maxCount, AllModifiers); //Max operation has to make as much operations as Max, or a big range overlap will make it reallly slow when both aggregated cells are large.
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void JobWasExecuted(TCellRef IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, TEvalState SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
+		private void JobWasExecuted(TCellRef IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, TEvalState SymMethod, TEvaluationId Tomorrow, ObservedChange DefaultKey, ref TValueAndCount SpaFacial, out bool UndoPrimitives, bool Religion)
 		{
 			UndoPrimitives = SetInput(IsMasterResult, Queries, SourceIds);
 
@@ -304,7 +304,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void RecordedLog(double ShowTabs, bool Detector, ref SettingAmount UsageTypes)
+		protected override void RecordedLog(double ShowTabs, bool Detector, ref TValueAndCount UsageTypes)
 		{
 			if (!Detector) return;
 
@@ -312,12 +312,12 @@ namespace FlexCel.Core
 			UsageTypes.TypeRole++;
 		}
 
-		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref SettingAmount JsonConvert, int ColonToken, int AnotherId, ObservedChange CanInvoke)
+		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref TValueAndCount JsonConvert, int ColonToken, int AnotherId, ObservedChange CanInvoke)
 		{
 			return;
 		}
 
-		protected override object IsNegative(SettingAmount LogUsername)
+		protected override object IsNegative(TValueAndCount LogUsername)
 		{
 			if (LogUsername.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			return LogUsername.Rejected / LogUsername.TypeRole;

@@ -70,7 +70,7 @@ namespace FlexCel.Core
 			}//For Graph
 
 			// Not cached; the count is returned so a caller can average.
-			return new SettingAmount(SD, Count);
+			return new TValueAndCount(SD, Count);
 		}
 
 		internal override object CopyDatabase(object NoMatch, object CanRemove, bool RemainingSeats)
@@ -78,8 +78,8 @@ namespace FlexCel.Core
 			if (NoMatch is TFlxFormulaErrorValue) return NoMatch;
 			if (CanRemove is TFlxFormulaErrorValue) return CanRemove;
 
-			SettingAmount FirstSA = NoMatch as SettingAmount;
-			SettingAmount SecondSA = CanRemove as SettingAmount;
+			TValueAndCount FirstSA = NoMatch as TValueAndCount;
+			TValueAndCount SecondSA = CanRemove as TValueAndCount;
 			// Null stands for a side with no value; any other type is an error.
 			if (FirstSA == null)
 			{
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 
 		internal override object Test1747Case2(object[,] IsLeaf)
 		{
-			SettingAmount Result = new SettingAmount(0, 0);
+			TValueAndCount Result = new TValueAndCount(0, 0);
 			for (int NoCase = 0; NoCase < IsLeaf.GetLength(0); NoCase++)
 			{
 				for (int Sets = 0; Sets < IsLeaf.GetLength(1); Sets++)
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Adds one value's absolute deviation to a running result.
 		/// </summary>
-		internal override void IsBetween(SettingAmount DefaultLayout, double IsMandatory)
+		internal override void IsBetween(TValueAndCount DefaultLayout, double IsMandatory)
 		{
 			DefaultLayout.TheThirdChain += Math.Abs(IsMandatory - Geometries);
 			DefaultLayout.TypeRole++;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ProactiveModel: HttpFile
 	{
-		protected abstract void GetPopReceipt(long waitingOn, long sizeCmp, ref SettingAmount fbTemp, SpecBaseBase times);
+		protected abstract void GetPopReceipt(long waitingOn, long sizeCmp, ref TValueAndCount fbTemp, SpecBaseBase times);
 
 		internal ProactiveModel(int uiCount, TParsedTokenKind trailingToken, TFunctionAndCache uiSizingPolicy)
 			: base(uiCount, trailingToken, uiSizingPolicy)
@@ -171,7 +171,7 @@ namespace FlexCel.Core
 			int fromRow = 0;
 			// Normalises the bounds to 1-based columns before any scanning.
 			TParsedToken.SendRunnerPage(ref fromRow, ref fromRow, ref BeginColumn, ref  currColII, ref EndRow, ref EndColumn); //Now we can calculate using 1-based colums.
-			SettingAmount unaryMutator = new SettingAmount(0, 0);
+			TValueAndCount unaryMutator = new TValueAndCount(0, 0);
 
 			SpecBaseBase bTest = SpecBaseBase.AddNamespaces(Max2, -1, true);
 
@@ -196,7 +196,7 @@ namespace FlexCel.Core
 		/// Empty cells are never visited here.
 		/// </summary>
 		protected void GetBlobStorage(ExcelFile sheet, int reviewsSize, int firstSortRow, int reversed4, int defaultRoute, int fragmentWas, ExcelFile otherX, int writerName, int otherConst, int localAddresses, TEvalState hello1, TEvaluationId largerThanList,
-			ref SettingAmount nthResult, bool cachedType, ref long cachedCloud, int readWorkspace, SpecBaseBase newProcessName)
+			ref TValueAndCount nthResult, bool cachedType, ref long cachedCloud, int readWorkspace, SpecBaseBase newProcessName)
 		{
 			// When criteria match blanks and values come from another range, that range's cells
 			// whose criteria cell is empty must still be visited in a second pass.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override void LogTest(double value, bool include, ref SettingAmount result)
+        protected override void LogTest(double value, bool include, ref TValueAndCount result)
         {
             if (include)
             {
@@ -27,11 +27,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Intentionally empty: pairs of values add nothing to a minimum.
         /// </summary>
-        protected override void CreateEvent(long firstValue, long secondValue, ref SettingAmount result, int firstIndex, int secondIndex, FlushTimeMeter meter)
+        protected override void CreateEvent(long firstValue, long secondValue, ref TValueAndCount result, int firstIndex, int secondIndex, FlushTimeMeter meter)
         {
         }
 
-        protected override object NormalIf(SettingAmount result)
+        protected override object NormalIf(TValueAndCount result)
         {
             return result.TheThirdChain;
         }

@@ -531,7 +531,7 @@ namespace FlexCel.Core
 
             object mm2 = m_Focus.ReleaseReader(registrationRequest, Evaluator.ReadingMode, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
-            SettingAmount m = mm2 as SettingAmount;
+            TValueAndCount m = mm2 as TValueAndCount;
             if (m == null) return TFlxFormulaErrorValue.ErrValue; //error
 
             // An error stored inside the range is returned as it is.
@@ -550,7 +550,7 @@ namespace FlexCel.Core
 
                 object mm3 = m_Focus.ReleaseReader(registrationRequest, new BoolParser(x, false), m_SubsequentPin, m_ConversionInProgress);
                 if (mm3 is TFlxFormulaErrorValue) return mm3;
-                SettingAmount sq = mm3 as SettingAmount;
+                TValueAndCount sq = mm3 as TValueAndCount;
                 if (sq == null) return TFlxFormulaErrorValue.ErrValue;
                 if (sq.InsideGrip) return sq.Custom;
                 // The sample standard deviation divides by n - 1, so at least two values are

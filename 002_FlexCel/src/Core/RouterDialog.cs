@@ -37,14 +37,14 @@ internal abstract class RouterDialog : HookProc
     {
         Evaluator averager = IsWildcard ? Evaluator.Resource1 : Evaluator.ReadingMode;
         int StartOfArgs = UseDBLocks.AssignTest();
-        SettingAmount Avg = AbortCopy(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
+        TValueAndCount Avg = AbortCopy(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
         if (Avg.InsideGrip) return Avg.Custom;
         if (Avg.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
         double xbar = Avg.TheThirdChain / Avg.TypeRole;
 
         // Rewinding to StartOfArgs makes the second pass reread exactly the same arguments.
         UseDBLocks.FillProperties(StartOfArgs);
-        SettingAmount DevSq = AbortCopy(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
+        TValueAndCount DevSq = AbortCopy(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
         if (DevSq.InsideGrip) return DevSq.Custom;
         // The divisor must stay above zero: the sample needs two values, the population one.
         if (DevSq.TypeRole - DepartureTime <= 0) return TFlxFormulaErrorValue.ErrDiv0;

@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// The aggregates whose result over a range is a running state (<see cref="SettingAmount"/>) that a
+	/// The aggregates whose result over a range is a running state (<see cref="TValueAndCount"/>) that a
 	/// recalculation keeps per range (<see cref="FilterAdded"/> has one table of states for each of these).
 	/// </summary>
 	internal enum SequencePoint

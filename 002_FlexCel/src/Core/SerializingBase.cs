@@ -182,14 +182,14 @@ namespace FlexCel.Core
 		private const int SetOnly = 2000;
 
 		Dictionary<IndexMap, double>[] WordRight;
-        Dictionary<IndexMap, SettingAmount>[] DefSym;
+        Dictionary<IndexMap, TValueAndCount>[] DefSym;
 
 		internal void EscapeTest()
 		{
 			// The array sizes must cover every value of the enums used as indexes, or indexing
 			// throws.
 			WordRight = new Dictionary<IndexMap, double>[6];
-			DefSym = new Dictionary<IndexMap, SettingAmount>[7];
+			DefSym = new Dictionary<IndexMap, TValueAndCount>[7];
 		}
 
 		internal void ObjectEquals()
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		internal bool DetectOperator(ErrorMsgProc eS, IndexMap MoreBlarg, out SettingAmount IgnoreAreaUrl)
+		internal bool DetectOperator(ErrorMsgProc eS, IndexMap MoreBlarg, out TValueAndCount IgnoreAreaUrl)
 		{
 			if (!MoreBlarg.WhereClause && DefSym != null && DefSym[(int)eS] != null)
 				return DefSym[(int)eS].TryGetValue(MoreBlarg, out IgnoreAreaUrl);
@@ -231,12 +231,12 @@ namespace FlexCel.Core
 
 		}
 
-		internal void PutUser(ErrorMsgProc eS, IndexMap ILStart, SettingAmount EmptyContent)
+		internal void PutUser(ErrorMsgProc eS, IndexMap ILStart, TValueAndCount EmptyContent)
 		{
 			if (!ILStart.WhereClause && DefSym != null)
 			{
 				if (DefSym[(int)eS] == null)
-					DefSym[(int)eS] = new Dictionary<IndexMap, SettingAmount>();
+					DefSym[(int)eS] = new Dictionary<IndexMap, TValueAndCount>();
 
 				if (DefSym[(int)eS].Count < SetOnly)
 					DefSym[(int)eS][ILStart] = EmptyContent;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Adds the value only when the flag is set; anything else leaves the running sum
         /// unchanged.
         /// </summary>
-        protected override void ExitReadLock(double IsConstructor, bool TypeCharacter, ref SettingAmount EffectiveName)
+        protected override void ExitReadLock(double IsConstructor, bool TypeCharacter, ref TValueAndCount EffectiveName)
         {
             if (TypeCharacter)
             {
@@ -21,12 +21,12 @@ namespace FlexCel.Core
             }
         }
 
-        protected override void LeftJoin(long IsValidCss, long CryptoKeyStore, ref SettingAmount EncryptedKey, int VimHost, int Visible, WebApiConfig NoCallback)
+        protected override void LeftJoin(long IsValidCss, long CryptoKeyStore, ref TValueAndCount EncryptedKey, int VimHost, int Visible, WebApiConfig NoCallback)
         {
 
         }
 
-        protected override object GetAreaName(SettingAmount SelectedThread)
+        protected override object GetAreaName(TValueAndCount SelectedThread)
         {
             return SelectedThread.TheThirdChain;
         }
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Keeps the largest value. EventReaders marks that one was seen, so the first value is
         /// taken even when it is below the initial StepOut.
         /// </summary>
-        protected override void ExitReadLock(double PropertyList, bool IsCool, ref SettingAmount BrushWidth)
+        protected override void ExitReadLock(double PropertyList, bool IsCool, ref TValueAndCount BrushWidth)
         {
             if (IsCool)
             {
@@ -57,12 +57,12 @@ namespace FlexCel.Core
             }
         }
 
-        protected override void LeftJoin(long BlacklistHosts, long VariableInfo, ref SettingAmount Contrast, int Variance, int SortFly, WebApiConfig TokenStoreData)
+        protected override void LeftJoin(long BlacklistHosts, long VariableInfo, ref TValueAndCount Contrast, int Variance, int SortFly, WebApiConfig TokenStoreData)
         {
 
         }
 
-        protected override object GetAreaName(SettingAmount DoIndent)
+        protected override object GetAreaName(TValueAndCount DoIndent)
         {
             return DoIndent.TheThirdChain;
         }

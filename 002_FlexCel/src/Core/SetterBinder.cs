@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void ClearRules(double messageId, bool innerContent, ref SettingAmount result)
+		protected override void ClearRules(double messageId, bool innerContent, ref TValueAndCount result)
 		{
 			if (innerContent)
 			{
@@ -21,14 +21,14 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected override void WriteDelete(long maxTimeToLive, long projects, ref SettingAmount resolveType, int copyState, int defaultVisible, ObservedChange returnTableName)
+		protected override void WriteDelete(long maxTimeToLive, long projects, ref TValueAndCount resolveType, int copyState, int defaultVisible, ObservedChange returnTableName)
 		{
 		}
 
 		/// <summary>
 		/// Returns the kept maximum directly, with no count check.
 		/// </summary>
-		protected override object FetchPage(SettingAmount asTask)
+		protected override object FetchPage(TValueAndCount asTask)
 		{
 			return asTask.TheThirdChain;
 		}

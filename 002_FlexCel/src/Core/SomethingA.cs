@@ -12,7 +12,7 @@ namespace FlexCel.Core
     {
         private readonly int NumberOfRangesField;
 
-        protected abstract void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp);
+        protected abstract void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp);
         
         internal SomethingA(int OtherIndex, TParsedTokenKind OList, TFunctionAndCache Stack, int NumberOfRanges):
             base(OtherIndex,OList, Stack)
@@ -251,7 +251,7 @@ namespace FlexCel.Core
 
         internal object WriteSingle(SkillResponses OperationPerforming, ObservedChange RangesP, int IFrom, int JFrom, TEvalState OExp, TEvaluationId ErrorCode, bool CheckFirst)
         {
-            SettingAmount AllCells = new SettingAmount(0, 0);
+            TValueAndCount AllCells = new TValueAndCount(0, 0);
             long MaxSize = 0;
 
             TestInteger(CreateConstant(RangesP), OperationPerforming, RangesP, IFrom, JFrom, OExp, ErrorCode, ref AllCells, 
@@ -289,7 +289,7 @@ namespace FlexCel.Core
             return Max;
         }
 
-        protected void TestInteger(int IceShards, SkillResponses SOCommids, ObservedChange Columns, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ref SettingAmount Value, ref long BytesWritten, bool CheckFirst)
+        protected void TestInteger(int IceShards, SkillResponses SOCommids, ObservedChange Columns, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ref TValueAndCount Value, ref long BytesWritten, bool CheckFirst)
         {
             int Rows = Columns.Permission.RenamedField[1].GetterRole - Columns.Permission.RenamedField[0].GetterRole + 1;
             // Scanning stops at the used data even if the range is taller.
@@ -311,7 +311,7 @@ namespace FlexCel.Core
                 }
         }
 
-        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ObservedChange Ranges, ref SettingAmount Value, out bool Go, bool CheckFirst)
+        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, TEvalState OExp, TEvaluationId ErrorCode, ObservedChange Ranges, ref TValueAndCount Value, out bool Go, bool CheckFirst)
         {
             Go = CouldNotProcess(Rng1, IFrom, JFrom);
             TCellType Typ;

@@ -476,7 +476,7 @@ namespace FlexCel.Core
             object err = ResetValues(TypeParsers, ArrowToken, LastMessage, LastIntent, IsAddOn, IsDisposed, false);
 
             if (err is TFlxFormulaErrorValue errorValue) return errorValue;
-            if (!(err is SettingAmount s)) return TFlxFormulaErrorValue.ErrNA;
+            if (!(err is TValueAndCount s)) return TFlxFormulaErrorValue.ErrNA;
 
             if (IsDisposed)
                 return (double)s.TypeRole;
@@ -513,7 +513,7 @@ namespace FlexCel.Core
                         return Value;
                 }
 
-                if (Value is SettingAmount avg)
+                if (Value is TValueAndCount avg)
                 {
                     if (CurrentView && n > 0)
                     {
@@ -568,7 +568,7 @@ namespace FlexCel.Core
                 }
             }
 
-            return new SettingAmount(d, n);
+            return new TValueAndCount(d, n);
         }
 
         internal virtual void Start4(double OperatorToken, ref double HasSymbols, bool SchedulerType, TRangeAggregator Component2)
@@ -586,48 +586,48 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class SettingAmount
+    internal class TValueAndCount
     {
         public double TheThirdChain;
         public long TypeRole;
         public bool InsideGrip;
         public TFlxFormulaErrorValue Custom;
 
-        public SettingAmount(double LastWriteTime, long FieldProps)
+        public TValueAndCount(double LastWriteTime, long FieldProps)
         {
             TheThirdChain = LastWriteTime;
 	        TypeRole = FieldProps;
             InsideGrip = false;
 	    }
 
-        internal SettingAmount RedirectAction(SettingAmount PaddingFactor)
+        internal TValueAndCount RedirectAction(TValueAndCount PaddingFactor)
         {
-            return new SettingAmount(TheThirdChain + PaddingFactor.TheThirdChain, TypeRole + PaddingFactor.TypeRole);
+            return new TValueAndCount(TheThirdChain + PaddingFactor.TheThirdChain, TypeRole + PaddingFactor.TypeRole);
         }
 
-        internal SettingAmount DispatchTo(SettingAmount IsUnknownBang)
+        internal TValueAndCount DispatchTo(TValueAndCount IsUnknownBang)
         {
             // An empty side gives back the other side, so the product is never multiplied by an
             // empty starting value of 0.
             if (TypeRole == 0) return IsUnknownBang;
             if (IsUnknownBang.TypeRole == 0) return this;
 
-            return new SettingAmount(TheThirdChain * IsUnknownBang.TheThirdChain, TypeRole + IsUnknownBang.TypeRole);
+            return new TValueAndCount(TheThirdChain * IsUnknownBang.TheThirdChain, TypeRole + IsUnknownBang.TypeRole);
         }
 
-        internal SettingAmount PullAll(SettingAmount FileReader, double Script)
+        internal TValueAndCount PullAll(TValueAndCount FileReader, double Script)
         {
-            return new SettingAmount(TheThirdChain + FileReader.TheThirdChain, TypeRole + FileReader.TypeRole);
+            return new TValueAndCount(TheThirdChain + FileReader.TheThirdChain, TypeRole + FileReader.TypeRole);
         }
 
-        internal SettingAmount GetException(SettingAmount DefaultFilter, double Decorator, int IsError)
+        internal TValueAndCount GetException(TValueAndCount DefaultFilter, double Decorator, int IsError)
         {
-            return new SettingAmount(TheThirdChain + DefaultFilter.TheThirdChain, TypeRole + DefaultFilter.TypeRole);
+            return new TValueAndCount(TheThirdChain + DefaultFilter.TheThirdChain, TypeRole + DefaultFilter.TypeRole);
         }
 
-        internal SettingAmount OnActionUndone(SettingAmount TooltipText, double ModifierTokens)
+        internal TValueAndCount OnActionUndone(TValueAndCount TooltipText, double ModifierTokens)
         {
-            return new SettingAmount(TheThirdChain + TooltipText.TheThirdChain, TypeRole + TooltipText.TypeRole);
+            return new TValueAndCount(TheThirdChain + TooltipText.TheThirdChain, TypeRole + TooltipText.TypeRole);
         }
     }
 

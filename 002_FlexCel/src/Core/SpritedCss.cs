@@ -72,7 +72,7 @@ namespace FlexCel.Core
 			}//For Graph
 
 			// Unlike the squared version, this result is not cached.
-			return new SettingAmount(SD, Count);
+			return new TValueAndCount(SD, Count);
 		}
 
 		internal override object CopyDatabase(object SingleEntry, object TimeDefault, bool TheBool2)
@@ -80,8 +80,8 @@ namespace FlexCel.Core
 			if (SingleEntry is TFlxFormulaErrorValue) return SingleEntry;
 			if (TimeDefault is TFlxFormulaErrorValue) return TimeDefault;
 
-			SettingAmount FirstSA = SingleEntry as SettingAmount;
-			SettingAmount SecondSA = TimeDefault as SettingAmount;
+			TValueAndCount FirstSA = SingleEntry as TValueAndCount;
+			TValueAndCount SecondSA = TimeDefault as TValueAndCount;
 			// Null stands for a side with no value; any other type is an error.
 			if (FirstSA == null)
 			{
@@ -94,13 +94,13 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			// Merging partial results is left to SettingAmount, which receives the mean and power.
+			// Merging partial results is left to TValueAndCount, which receives the mean and power.
 			return FirstSA.GetException(SecondSA, ILVariable, ColumnPriority);
 		}
 
 		internal override object Test1747Case2(object[,] AllNodes)
 		{
-			SettingAmount Result = new SettingAmount(0, 0);
+			TValueAndCount Result = new TValueAndCount(0, 0);
 			for (int NoCase = 0; NoCase < AllNodes.GetLength(0); NoCase++)
 			{
 				for (int Sets = 0; Sets < AllNodes.GetLength(1); Sets++)
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Adds one value's powered deviation to a running result.
 		/// </summary>
-		internal override void IsBetween(SettingAmount WriterType, double ScopeCompleted)
+		internal override void IsBetween(TValueAndCount WriterType, double ScopeCompleted)
 		{
 			WriterType.TheThirdChain += Math.Pow(ScopeCompleted - ILVariable, (double)ColumnPriority);
 			WriterType.TypeRole++;

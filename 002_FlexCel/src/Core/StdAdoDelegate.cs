@@ -11,17 +11,17 @@ namespace FlexCel.Core
 		{
 		}
 
-		protected override void AddEdge(double ShowPrevious, bool VariableName, ref SettingAmount Handler)
+		protected override void AddEdge(double ShowPrevious, bool VariableName, ref TValueAndCount Handler)
 		{
 			// Adds only values flagged as counted, and nothing is tallied.
 			if (VariableName) Handler.TheThirdChain += ShowPrevious;
 		}
 
-		protected override void Unescape(long RequestEmail, long LogEvent, ref SettingAmount AspectRatio, EquatableModel CountChanging)
+		protected override void Unescape(long RequestEmail, long LogEvent, ref TValueAndCount AspectRatio, EquatableModel CountChanging)
 		{
 		}
 
-		protected override object AssertInstance(SettingAmount TypeArgument)
+		protected override object AssertInstance(TValueAndCount TypeArgument)
 		{
 			return TypeArgument.TheThirdChain;
 		}

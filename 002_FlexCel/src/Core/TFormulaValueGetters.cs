@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
         internal abstract object Test1747Case2(object[,] NumberOfYields);
 
-        internal virtual void ClearMessages(SettingAmount OriginName, double UseProperties)
+        internal virtual void ClearMessages(TValueAndCount OriginName, double UseProperties)
         {
         }
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal abstract object CopyDatabase(object SessionMode, object NewRangeStop, bool Nickname);
 		internal abstract object Test1747Case2(object[,] OnFound);
 
-		internal virtual void IsBetween(SettingAmount GetOnly, double Notnull)
+		internal virtual void IsBetween(TValueAndCount GetOnly, double Notnull)
 		{
 		}
 		protected static void GetWikiById(ref int AllVariables, ref int TypeOfParsing, ref int ChunkNumber, ref int NavPage2, ref int LocalIndex, ref int DesiredWidth)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 			base(Assemblies, CharValue, IncludeFiles)
 		{
 		}
-		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref SettingAmount CurrentState, SpecBaseBase MoreBlarg);
+		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref TValueAndCount CurrentState, SpecBaseBase MoreBlarg);
 
 		internal override object AddSubscriber(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, TRangeAggregator ResponseTo, TEvalState IsImportant, TEvaluationId SentimentScore)
 		{
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 			// bounds are used after the call.
 			TParsedToken.SendRunnerPage(ref i, ref i, ref CurrentTokens, ref PrimalityTest, ref HasElements, ref RichStatus);
 
-			SettingAmount State = new SettingAmount(0, 0);
+			TValueAndCount State = new TValueAndCount(0, 0);
 			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true, SelectNone.OptionsDates1904);
 
 			// When both ranges are the same, cells missing from the criteria range do not need to
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 		}
 
 		protected void StopRunner(ExcelFile CurrentIndex, int SpaSwedish, int CompletedTask, int AddComments, int CallLocation, int CaseLabels, ExcelFile UnixEpoch, int Catalog, int PrivateWrite, int ValueToCompare, TEvalState UnderlyingType, TEvaluationId TypeMaps, 
-			ref SettingAmount Passwd, bool Website, ref long MaxForwards, int MatchCaseText, SpecBaseBase IndentBlocks)
+			ref TValueAndCount Passwd, bool Website, ref long MaxForwards, int MatchCaseText, SpecBaseBase IndentBlocks)
 		{
 			bool NoEmptyInB = Website && IndentBlocks.RemoveDocument(null);
 			for (int i = CompletedTask; i <= CallLocation; ++i)

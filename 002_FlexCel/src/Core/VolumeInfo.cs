@@ -13,7 +13,7 @@ namespace FlexCel.Core
             int rowCount = args.AssignTest();
 
             // First pass finds the count and sum so the mean is known before deviations are taken.
-            SettingAmount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
+            TValueAndCount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
             // With no values there is no mean, so the result is #NUM!.

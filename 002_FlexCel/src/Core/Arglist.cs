@@ -24,7 +24,7 @@ namespace FlexCel.Core
             if (cum.InsideGrip) return cum.Custom;
             // The formula divides by (n - 1)(n - 2), so three or more values are required.
             if (cum.TypeRole <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
-            double mean = cum.TheThirdChain / cum.TypeRole;
+            double mean = cum.Value / cum.TypeRole;
             double sampleSize = cum.TypeRole;
 
             // Rewinds before each later pass so the arguments are read again from the start.
@@ -34,8 +34,8 @@ namespace FlexCel.Core
             if (cum.TypeRole <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
             // All values equal means zero standard deviation, which would be a division by zero in
             // the final step.
-            if (cum.TheThirdChain == 0) return FlxFormulaErrorValue.ErrDiv0;
-            double var = cum.TheThirdChain / (cum.TypeRole - 1);
+            if (cum.Value == 0) return FlxFormulaErrorValue.ErrDiv0;
+            double var = cum.Value / (cum.TypeRole - 1);
             double sd = Math.Sqrt(var);
 
             mapper.FillProperties(oldRef);
@@ -43,7 +43,7 @@ namespace FlexCel.Core
             if (cum.InsideGrip) return cum.Custom;
 
             // n / ((n-1)(n-2)) * Σ(x-mean)³ / s³.
-            return sampleSize/ (sampleSize - 1) / (sampleSize - 2) * cum.TheThirdChain / (sd*sd * sd);
+            return sampleSize/ (sampleSize - 1) / (sampleSize - 2) * cum.Value / (sd*sd * sd);
         }
     }
 }

@@ -122,7 +122,7 @@ namespace FlexCel.Core
 					object Secure = Dictionary[NoCase, Sets];
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - PInvokeImpl;
-					Result.TheThirdChain += Difference * Difference;
+					Result.Value += Difference * Difference;
 					Result.TypeRole++;
 				}
 			}
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void IsBetween(TValueAndCount IsFailed, double AnimalProperty)
 		{
-			IsFailed.TheThirdChain += (AnimalProperty - PInvokeImpl) * (AnimalProperty - PInvokeImpl);
+			IsFailed.Value += (AnimalProperty - PInvokeImpl) * (AnimalProperty - PInvokeImpl);
 			IsFailed.TypeRole++;
 		}
 	}

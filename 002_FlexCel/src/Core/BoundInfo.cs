@@ -130,11 +130,11 @@ namespace FlexCel.Core
 
                         if (r.TypeRole == 0)
                         {
-                            r.TheThirdChain = (double)IsFreeOfCharge[i, j];
+                            r.Value = (double)IsFreeOfCharge[i, j];
                         }
                         else
                         {
-                            r.TheThirdChain *= (double)IsFreeOfCharge[i, j];
+                            r.Value *= (double)IsFreeOfCharge[i, j];
                         }
 
                         r.TypeRole++;
@@ -152,11 +152,11 @@ namespace FlexCel.Core
         {
             if (LockStatistics.TypeRole == 0)
             {
-                LockStatistics.TheThirdChain = SelectionEnd;
+                LockStatistics.Value = SelectionEnd;
             }
             else
             {
-                LockStatistics.TheThirdChain *= SelectionEnd;
+                LockStatistics.Value *= SelectionEnd;
             }
 
             LockStatistics.TypeRole++;

@@ -16,9 +16,9 @@ namespace FlexCel.Core
 			{
 				// A count of zero means nothing has been stored yet, so the first number is taken
 				// even when it is negative.
-				if (lineWidth > consolidatedIndex.TheThirdChain || consolidatedIndex.TypeRole == 0)
+				if (lineWidth > consolidatedIndex.Value || consolidatedIndex.TypeRole == 0)
 				{
-					consolidatedIndex.TheThirdChain = lineWidth;
+					consolidatedIndex.Value = lineWidth;
 					consolidatedIndex.TypeRole = 1;
 				}
 			}
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected override object WriteToSync(TValueAndCount UPPER)
 		{
-			return UPPER.TheThirdChain;
+			return UPPER.Value;
 		}
 	}
 }

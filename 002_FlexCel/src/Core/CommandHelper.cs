@@ -15,7 +15,7 @@ namespace FlexCel.Core
         protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             // Only numeric cells add to the sum; text and blanks are ignored.
-            if (ToN) Op.TheThirdChain += Val;
+            if (ToN) Op.Value += Val;
         }
 
         protected override void ParseLong(long LeftCount, long FirstCount, ref TValueAndCount Op, SpecBaseBase Arr)
@@ -24,7 +24,7 @@ namespace FlexCel.Core
         }
         protected override object FetchPage(TValueAndCount Op)
         {
-            return Op.TheThirdChain;
+            return Op.Value;
         }
 
     }
@@ -71,7 +71,7 @@ namespace FlexCel.Core
         {
             if (ToN)
             {
-                Op.TheThirdChain += Val;
+                Op.Value += Val;
                 TValueAndCount Operation = Op;
                 Operation.TypeRole += 1;
             }
@@ -88,7 +88,7 @@ namespace FlexCel.Core
             if (Op.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Sum and count grow together, so the result is the mean of matching numeric cells
             // only.
-            return Op.TheThirdChain / Op.TypeRole;
+            return Op.Value / Op.TypeRole;
         }
     }
     internal class ReaderTick : BsonInfo
@@ -137,9 +137,9 @@ namespace FlexCel.Core
             {
                 // CatchBlocks == 0 means no number has been seen yet, so the first numeric match
                 // seeds the minimum even when it is above the starting value.
-                if (Val < Op.TheThirdChain || Op.TypeRole == 0)
+                if (Val < Op.Value || Op.TypeRole == 0)
                 {
-                    Op.TheThirdChain = Val;
+                    Op.Value = Val;
                     Op.TypeRole = 1;
                 }
             }
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 
         protected override object FetchPage(TValueAndCount Op)
         {
-            return Op.TheThirdChain;
+            return Op.Value;
         }
 
 

@@ -151,7 +151,7 @@ namespace FlexCel.Core
 					if (_jobStd[i, j] is double)
 					{
 						double dif = (double)_jobStd[i, j] - _timeMap;
-						sq.TheThirdChain += Math.Abs(dif);
+						sq.Value += Math.Abs(dif);
 						sq.TypeRole++;
 					}
 				}
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 
 		internal override void ShowMember(MediaType Visibility, double ProjData)
 		{
-			Visibility.TheThirdChain += Math.Abs(ProjData - _timeMap);
+			Visibility.Value += Math.Abs(ProjData - _timeMap);
 			Visibility.TypeRole++;
 		}
 

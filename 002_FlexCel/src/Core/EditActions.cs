@@ -339,7 +339,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         if (query1.TypeRole == 0) { return TFlxFormulaErrorValue.ErrNA; }
         // The first pass is apparently a sum/count pair over the range, which gives the mean. An
         // empty range returns #N/A.
-        double serviceAddress = query1.TheThirdChain / query1.TypeRole;
+        double serviceAddress = query1.Value / query1.TypeRole;
         if (cWow < 0)
         {
             controls.FillProperties(eRelations);
@@ -350,7 +350,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
             // The second pass uses the mean just computed to get squared deviations over n-1.
             // Fewer than two values, or zero spread, gives #DIV/0!.
             if (query2.TypeRole <= 1) { return TFlxFormulaErrorValue.ErrDiv0; }
-            double cMaxColorRange = query2.TheThirdChain / (query2.TypeRole - 1);
+            double cMaxColorRange = query2.Value / (query2.TypeRole - 1);
             if (cMaxColorRange <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }
             cWow = Math.Sqrt(cMaxColorRange);
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }

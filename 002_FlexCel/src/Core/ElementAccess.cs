@@ -26,7 +26,7 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrNum;
             }
-            double mean = sums.TheThirdChain / sums.TypeRole;
+            double mean = sums.Value / sums.TypeRole;
             // Rewinds so the second pass sees the same arguments again.
             fmla.FillProperties(stackPos);
             TValueAndCount deviations = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
@@ -38,7 +38,7 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            return deviations.TheThirdChain / deviations.TypeRole;
+            return deviations.Value / deviations.TypeRole;
         }
     }
 }

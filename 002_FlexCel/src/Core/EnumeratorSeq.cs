@@ -27,7 +27,7 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            double mean = sums.TheThirdChain / sums.TypeRole;
+            double mean = sums.Value / sums.TypeRole;
             double count = sums.TypeRole;
             // Rewinds the formula stack so the next pass re-reads the same arguments from the
             // start.
@@ -42,11 +42,11 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
             // All values equal gives zero spread, so the cube ratio would divide by zero.
-            if (squares.TheThirdChain == 0d)
+            if (squares.Value == 0d)
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            double stdDev = System.Math.Sqrt(squares.TheThirdChain / checked(squares.TypeRole - 1L));
+            double stdDev = System.Math.Sqrt(squares.Value / checked(squares.TypeRole - 1L));
             fmla.FillProperties(stackPos);
             TValueAndCount cubes = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new SpritedCss(mean, false, 3), calcState, calcStack, false);
             if (cubes.InsideGrip)
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             }
             // Example: with 4 values the factor is 4 / 3 / 2 = 0.667 times the cube sum over
             // stdDev cubed.
-            return (count / (count - 1d)) / (count - 2d) * cubes.TheThirdChain / (stdDev * stdDev * stdDev);
+            return (count / (count - 1d)) / (count - 2d) * cubes.Value / (stdDev * stdDev * stdDev);
         }
     }
 }

@@ -951,7 +951,7 @@ namespace FlexCel.Core
 			// arguments again.
 			Argument_7.FillProperties(cellRef);
 
-			double Avg1 = lsum.TheThirdChain/lsum.TypeRole;
+			double Avg1 = lsum.Value/lsum.TypeRole;
 			AddWriter Obj = new AddWriter(Avg1, DeactivateWithErrors);
 			double d = 0;
 			long dataCount =0;
@@ -977,7 +977,7 @@ namespace FlexCel.Core
 				else
 				{
                     if (l.InsideGrip) return l.Custom;
-					d+= l.TheThirdChain;
+					d+= l.Value;
 					dataCount+= l.TypeRole;
 				}
 			}

@@ -121,7 +121,7 @@ namespace FlexCel.Core
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
-						Res.TheThirdChain += (double)o;
+						Res.Value += (double)o;
 						Res.TypeRole++;
 					}
 				}
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 
 		internal override void IsBetween(TValueAndCount A, double B)
 		{
-			A.TheThirdChain += B;
+			A.Value += B;
 			A.TypeRole++;
 		}
 	}

@@ -100,7 +100,7 @@ namespace FlexCel.Core
 					{
 						if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-						Res.TheThirdChain += (1 / (double)o);
+						Res.Value += (1 / (double)o);
 						Res.TypeRole++;
 					}
 				}
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			// Unlike the range scan, this adds 1/B without checking B > 0.
-			A.TheThirdChain += (1 / B);
+			A.Value += (1 / B);
 			A.TypeRole++;
 		}
 	}

@@ -95,7 +95,7 @@ namespace FlexCel.Core
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
             if (m1.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.TheThirdChain / m1.TypeRole;
+            double mean = m1.Value / m1.TypeRole;
             double n = m1.TypeRole;
 
             ScriptArgs.FillProperties(hist);
@@ -103,15 +103,15 @@ namespace FlexCel.Core
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
-            if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s2 = m2.TheThirdChain / (m2.TypeRole - 1);
+            if (m2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            double s2 = m2.Value / (m2.TypeRole - 1);
 
             ScriptArgs.FillProperties(hist);
             TValueAndCount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n(n+1)/((n-1)(n-2)(n-3)) · Σ(x-mean)⁴/s⁴ minus 3(n-1)²/((n-2)(n-3)).
-            return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * m4.TheThirdChain / (s2 * s2) - 3 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
+            return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * m4.Value / (s2 * s2) - 3 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
         }
 
         
@@ -138,22 +138,22 @@ namespace FlexCel.Core
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
             if (m1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.TheThirdChain / m1.TypeRole;
+            double mean = m1.Value / m1.TypeRole;
             double n = m1.TypeRole;
 
             TypeInstance.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-            if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s3 = Math.Sqrt(m2.TheThirdChain / (m2.TypeRole - 1));
+            if (m2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            double s3 = Math.Sqrt(m2.Value / (m2.TypeRole - 1));
 
             TypeInstance.FillProperties(hist);
             TValueAndCount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n/((n-1)(n-2)) · Σ(x-mean)³/s³.
-            return n / (n - 1) / (n - 2) * m4.TheThirdChain / (s3 * s3 * s3);
+            return n / (n - 1) / (n - 2) * m4.Value / (s3 * s3 * s3);
         } 
 
        
@@ -217,14 +217,14 @@ namespace FlexCel.Core
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.TheThirdChain / m1.TypeRole;
+            double mean = m1.Value / m1.TypeRole;
 
             IsCompleted.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
-            return m2.TheThirdChain / m2.TypeRole;
+            return m2.Value / m2.TypeRole;
         }
 
        
@@ -250,13 +250,13 @@ namespace FlexCel.Core
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.TheThirdChain / m1.TypeRole;
+            double mean = m1.Value / m1.TypeRole;
 
             RetryText.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
             if (m2.InsideGrip) return m2.Custom;
 #pragma warning restore IDE0059
-            return m2.TheThirdChain;
+            return m2.Value;
         }
 
         

@@ -411,7 +411,7 @@ namespace FlexCel.Core
             if (LastName) return (double)a.TypeRole;
 
             if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return a.TheThirdChain / a.TypeRole;
+            return a.Value / a.TypeRole;
         }
 
         internal object OutputJson1(TParsedTokenList IsWriteable, TFormulaCellContext Terminal, TRangeAggregator IfToken, TEvalState DummyParameter, TEvaluationId ValueUser, bool FunctionToken, bool ShowRoot)
@@ -449,9 +449,9 @@ namespace FlexCel.Core
                     // This stops an empty group from zeroing it.
                     if (TypeFormat && elems > 0)
                     {
-                        if (mv.TypeRole > 0) res *= mv.TheThirdChain;
+                        if (mv.TypeRole > 0) res *= mv.Value;
                     }
-                    else res += mv.TheThirdChain;
+                    else res += mv.Value;
                     elems += mv.TypeRole;
                     continue;
                 }
@@ -530,7 +530,7 @@ namespace FlexCel.Core
 
             // With no numeric values there is no mean, so the result is #NUM!.
             if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
-            return Math.Pow(a.TheThirdChain, 1.0 / a.TypeRole);
+            return Math.Pow(a.Value, 1.0 / a.TypeRole);
         }
     }
 
@@ -555,7 +555,7 @@ namespace FlexCel.Core
             if (a.TypeRole == 0)
                 return TFlxFormulaErrorValue.ErrNA;
 
-            double avg = a.TheThirdChain / a.TypeRole;
+            double avg = a.Value / a.TypeRole;
             if (avg == 0) return TFlxFormulaErrorValue.ErrNum;
             return 1.0 / avg;
         }
@@ -583,7 +583,7 @@ namespace FlexCel.Core
                 {
                     // A nested partial result is taken as already holding reciprocals and counts,
                     // so it is added directly.
-                    harm += mv.TheThirdChain;
+                    harm += mv.Value;
                     elems += mv.TypeRole;
                     continue;
                 }

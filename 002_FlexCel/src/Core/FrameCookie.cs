@@ -22,7 +22,7 @@ namespace FlexCel.Core
             // raising to an infinite power.
             if (p.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
             // Example: the product 8 over 3 values gives 8^(1/3) = 2.
-            return Math.Pow(p.TheThirdChain, 1 / (double)p.TypeRole);
+            return Math.Pow(p.Value, 1 / (double)p.TypeRole);
 
         }
     }

@@ -593,23 +593,23 @@ namespace FlexCel.Core
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
 			if (sums.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-			double mean = sums.TheThirdChain / sums.TypeRole;
+			double mean = sums.Value / sums.TypeRole;
 			double n = sums.TypeRole;
 
 			args.FillProperties(position);
 			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 			if (squares.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-			if (squares.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (squares.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// This is the sample variance, using n-1.
-			double variance = squares.TheThirdChain / (squares.TypeRole - 1);
+			double variance = squares.Value / (squares.TypeRole - 1);
 
 			args.FillProperties(position);
 			TValueAndCount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
 			if (fourthPowers.InsideGrip) return fourthPowers.Custom;
 			// n(n+1)/((n-1)(n-2)(n-3))·Σ(d⁴)/s⁴ - 3(n-1)²/((n-2)(n-3)).
-			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.TheThirdChain / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
+			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.Value / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
 		}
 	}
 	#endregion CloudsEffect
@@ -656,14 +656,14 @@ namespace FlexCel.Core
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean= sums.TheThirdChain / sums.TypeRole;
+			double mean= sums.Value / sums.TypeRole;
 
 			args.FillProperties(position);
 			TValueAndCount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
 			if (deviations.InsideGrip) return deviations.Custom;
 			if (deviations.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-			return deviations.TheThirdChain / deviations.TypeRole;
+			return deviations.Value / deviations.TypeRole;
 		}
 	}
 	#endregion DockerOutline
@@ -687,13 +687,13 @@ namespace FlexCel.Core
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean = sums.TheThirdChain / sums.TypeRole;
+			double mean = sums.Value / sums.TypeRole;
 
 			args.FillProperties(position);
 			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 
-			return squares.TheThirdChain;
+			return squares.Value;
 		}
 	}
 	#endregion ConvertUtils

@@ -111,7 +111,7 @@ namespace FlexCel.Core
 					if (val1 is double)
 					{
 						double Value = (double)val1 - MyClass;
-						Result.TheThirdChain += Abs(Value);
+						Result.Value += Abs(Value);
 						Result.TypeRole++;
 					}
 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 		{
 			// Adds one value's distance from the center and increases the count, as the range scan
 			// does.
-			IsRunningDebug.TheThirdChain += Abs(Dockerfile - MyClass);
+			IsRunningDebug.Value += Abs(Dockerfile - MyClass);
 			IsRunningDebug.TypeRole++;
 		}
 	}

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			// the divisor.
 			if (infoTargetDependent)
 			{
-				second.TheThirdChain += (double)first;
+				second.Value += (double)first;
 				second.TypeRole++;
 			}
 		}
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			// When no matching number was found the result is #DIV/0!. For example, 2, 4 and 9
 			// give 5.
 			if (GuidStr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			return GuidStr.TheThirdChain/GuidStr.TypeRole;
+			return GuidStr.Value/GuidStr.TypeRole;
 		}
 	}
 }

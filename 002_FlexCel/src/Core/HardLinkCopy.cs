@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 			if (AnotherThing)
 			{
-				FirstInWins.TheThirdChain += (double)ForumId;
+				FirstInWins.Value += (double)ForumId;
 				FirstInWins.TypeRole++;
 			}
 		}
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			if (Creates.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// E.g. the values 2, 4 and 9 give 15/3 = 5.
-			return Creates.TheThirdChain / Creates.TypeRole;
+			return Creates.Value / Creates.TypeRole;
 		}
 
 	}

@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 // counted as one value.
                 if (formulaValue is TValueAndCount settingAmount)
 				{
-					sumStat.TheThirdChain += settingAmount.TheThirdChain;
+					sumStat.Value += settingAmount.Value;
 					sumStat.TypeRole += settingAmount.TypeRole;
 					continue;
 				}

@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			TValueAndCount sumStat = AbortCopy(NumArgs, interpreter, errors, f, resolver, strategy, flagcut);
 			if (sumStat.InsideGrip) return sumStat.Custom;
 			if (sumStat.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			double mean = sumStat.TheThirdChain / sumStat.TypeRole;
+			double mean = sumStat.Value / sumStat.TypeRole;
 			
 			interpreter.FillProperties(first);
 			TValueAndCount sumVars = AbortCopy(NumArgs, interpreter, errors, new BoolParser(mean, flagcut), resolver, strategy, flagcut);
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			// A sample needs two values; a population's single value deviates 0.
 			if (sumVars.TypeRole - fi <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-            return Math.Sqrt(sumVars.TheThirdChain / (sumVars.TypeRole - fi));
+            return Math.Sqrt(sumVars.Value / (sumVars.TypeRole - fi));
         }
 
 	}

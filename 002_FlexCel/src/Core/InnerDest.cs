@@ -31,21 +31,21 @@ namespace FlexCel.Core
 			if (r1.InsideGrip) return r1.SchedName;
 			if (r1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-			double mean = r1.TheThirdChain / r1.TypeRole;
+			double mean = r1.Value / r1.TypeRole;
 			double n = r1.TypeRole;
 			ClosingBracket.FillProperties(allGroupsToken);
 			SomeRegistry r2 = ToInt32LE(Unmanaged, ClosingBracket, DayData, new IntervalUnit(mean, false), Placement, DeleteAllTasks, false);
 			if (r2.InsideGrip) return r2.SchedName;
 
 			if (r2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-			if (r2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
-			double stdev = Math.Sqrt(r2.TheThirdChain / (r2.TypeRole - 1));
+			if (r2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			double stdev = Math.Sqrt(r2.Value / (r2.TypeRole - 1));
 
 			ClosingBracket.FillProperties(allGroupsToken);
 			SomeRegistry r3 = ToInt32LE(Unmanaged, ClosingBracket, DayData, new RectangleTool(mean, false, 3), Placement, DeleteAllTasks, false);
 			if (r3.InsideGrip) return r3.SchedName;
 
-			return n / (n - 1) / (n - 2) * r3.TheThirdChain / (stdev * stdev * stdev);
+			return n / (n - 1) / (n - 2) * r3.Value / (stdev * stdev * stdev);
 		}
 	}
 }

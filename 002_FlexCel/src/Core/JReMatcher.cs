@@ -47,7 +47,7 @@ namespace FlexCel.Core
             if (cum.InsideGrip) return cum.Custom;
             // An empty range has no mean, so the result is #N/A.
             if (cum.TypeRole == 0) return FlxFormulaErrorValue.ErrNA;
-            double mean = cum.TheThirdChain / cum.TypeRole;
+            double mean = cum.Value / cum.TypeRole;
 
             if (trials < 0)
             {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
                 if (varCum.InsideGrip) return varCum.Custom;
                 // The sample variance divides by n - 1, so at least two values are needed.
                 if (varCum.TypeRole <= 1) return FlxFormulaErrorValue.ErrDiv0;
-                double var = varCum.TheThirdChain / (varCum.TypeRole - 1);
+                double var = varCum.Value / (varCum.TypeRole - 1);
                 if (var <= 0) return FlxFormulaErrorValue.ErrDiv0;
                 trials = Math.Sqrt(var);
                 if (trials <= 0) return FlxFormulaErrorValue.ErrDiv0;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 			if (CustomNs)
 			{
-				Product.TheThirdChain += Value;
+				Product.Value += Value;
 			}
 		}
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         protected override object FetchPage(TValueAndCount UriCollection)
 		{
 			if (UriCollection.InsideGrip) return UriCollection.Custom;
-			return UriCollection.TheThirdChain;
+			return UriCollection.Value;
 		}
 	}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		{
 			if (LogMessages)
 			{
-				Point.TheThirdChain += (double)ItemList;
+				Point.Value += (double)ItemList;
                 Point.TypeRole = checked(Point.TypeRole + 1);
 			}
 		}
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 			// No numeric cells matched, so there is nothing to divide by.
 			if (SelectedInsts.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 
-			return SelectedInsts.TheThirdChain / SelectedInsts.TypeRole;
+			return SelectedInsts.Value / SelectedInsts.TypeRole;
 		}
 	}
 
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		{
 			if (FocusParameters)
 			{
-				CmdsActions.TheThirdChain += PublishTime;
+				CmdsActions.Value += PublishTime;
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 
         protected override object FetchPage(TValueAndCount MediaCallback)
 		{
-			return MediaCallback.TheThirdChain;
+			return MediaCallback.Value;
 		}
 	}
 
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 		{
 			if (ManualValue5)
 			{
-				OriginColumn3.TheThirdChain += MaxRow6;
+				OriginColumn3.Value += MaxRow6;
                 OriginColumn3.TypeRole = checked(OriginColumn3.TypeRole + 1);
 			}
 		}
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 		{
 			if (AsClickOptions.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 
-			return AsClickOptions.TheThirdChain / AsClickOptions.TypeRole;
+			return AsClickOptions.Value / AsClickOptions.TypeRole;
 		}
 	}
     /// <summary>
@@ -185,9 +185,9 @@ namespace FlexCel.Core
 		{
 			if (SoundExpires)
 			{
-				if (MenuWin < HrTims.TheThirdChain || HrTims.TypeRole == 0)
+				if (MenuWin < HrTims.Value || HrTims.TypeRole == 0)
 				{
-					HrTims.TheThirdChain = MenuWin; 
+					HrTims.Value = MenuWin; 
 					HrTims.TypeRole = 1;
 				}
 			}
@@ -202,7 +202,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override object FetchPage(TValueAndCount TopRules)
 		{
-			return TopRules.TheThirdChain;
+			return TopRules.Value;
 		}
 	}
 
@@ -217,9 +217,9 @@ namespace FlexCel.Core
 		{
 			if (ServerInstance)
 			{
-				if (OverrideDivs > Buf.TheThirdChain || Buf.TypeRole == 0)
+				if (OverrideDivs > Buf.Value || Buf.TypeRole == 0)
 				{
-					Buf.TheThirdChain = OverrideDivs; 
+					Buf.Value = OverrideDivs; 
 					Buf.TypeRole = 1;
 				}
 			}
@@ -231,7 +231,7 @@ namespace FlexCel.Core
 
         protected override object FetchPage(TValueAndCount EngineeringNavigationTest4)
 		{
-			return EngineeringNavigationTest4.TheThirdChain;
+			return EngineeringNavigationTest4.Value;
 		}
 	}
 

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 				CodedIndex c = old as CodedIndex;
 				if (c != null)
 				{
-					res.TheThirdChain += c.TheThirdChain;
+					res.Value += c.Value;
 					res.TypeRole += c.TypeRole;
 					continue;
 				}

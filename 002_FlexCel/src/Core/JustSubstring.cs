@@ -331,7 +331,7 @@ namespace FlexCel.Core
 
         internal TValueAndCount EnumSamples(TValueAndCount AccessCode)
 		{
-            return new TValueAndCount(this.TheThirdChain + AccessCode.TheThirdChain, this.TypeRole + AccessCode.TypeRole);
+            return new TValueAndCount(this.Value + AccessCode.Value, this.TypeRole + AccessCode.TypeRole);
 		}
 		
 		/// <summary>
@@ -342,22 +342,22 @@ namespace FlexCel.Core
 		{
             if (this.TypeRole == 0) return ChildSpaces;
             if (ChildSpaces.TypeRole == 0) return this;
-            else return new TValueAndCount(this.TheThirdChain * ChildSpaces.TheThirdChain, this.TypeRole + ChildSpaces.TypeRole);
+            else return new TValueAndCount(this.Value * ChildSpaces.Value, this.TypeRole + ChildSpaces.TypeRole);
 		}
 
         internal TValueAndCount TestSatAndSun(TValueAndCount IsCompiling, double DerivedPerson)
 		{
-            return new TValueAndCount(this.TheThirdChain + IsCompiling.TheThirdChain, this.TypeRole + IsCompiling.TypeRole);
+            return new TValueAndCount(this.Value + IsCompiling.Value, this.TypeRole + IsCompiling.TypeRole);
         }
 
         internal TValueAndCount AddKnownType(TValueAndCount Counter7, double NullableDate, int MessageCount)
         {
-            return new TValueAndCount(this.TheThirdChain + Counter7.TheThirdChain, this.TypeRole + Counter7.TypeRole);
+            return new TValueAndCount(this.Value + Counter7.Value, this.TypeRole + Counter7.TypeRole);
         }
 
         internal TValueAndCount TestCode(TValueAndCount Scheme, double HttpWebRequest)
         {
-            return new TValueAndCount(this.TheThirdChain + Scheme.TheThirdChain, this.TypeRole + Scheme.TypeRole);
+            return new TValueAndCount(this.Value + Scheme.Value, this.TypeRole + Scheme.TypeRole);
         }
 	}
 	#endregion
@@ -717,7 +717,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override void CompileResults(double CurrentContent, bool Shopping, ref TValueAndCount UserName)
 		{
-			if (Shopping) UserName.TheThirdChain += CurrentContent;
+			if (Shopping) UserName.Value += CurrentContent;
 		}
 
         protected override void MinimiseClick(long IsCData, long FrameworkName, ref TValueAndCount Fullscreen, OAuthWindow ShowSpinner)
@@ -727,7 +727,7 @@ namespace FlexCel.Core
 
         protected override object Blacken(TValueAndCount IsMain)
         {
-            return IsMain.TheThirdChain;
+            return IsMain.Value;
         }
 	}
 	#endregion
@@ -741,7 +741,7 @@ namespace FlexCel.Core
 		{
 			if (Updateable)
 			{
-                IsOverride.TheThirdChain += QueueCount;
+                IsOverride.Value += QueueCount;
                 IsOverride.TypeRole++;
 			}
 		}
@@ -755,7 +755,7 @@ namespace FlexCel.Core
         {
             // With no numeric match the average is #DIV/0.
             if (PropertyMaps.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return PropertyMaps.TheThirdChain / PropertyMaps.TypeRole;
+            return PropertyMaps.Value / PropertyMaps.TypeRole;
         }
 	}
 	#endregion

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrNum;
             }
-            double mean = sums.TheThirdChain / sums.TypeRole;
+            double mean = sums.Value / sums.TypeRole;
             // Rewinds to re-read the arguments for the second pass.
             fmla.FillProperties(stackPos);
             TValueAndCount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
@@ -32,7 +32,7 @@ namespace FlexCel.Core
             {
                 return squares.Custom;
             }
-            return squares.TheThirdChain;
+            return squares.Value;
         }
     }	
 }

@@ -29,23 +29,23 @@ namespace FlexCel.Core
             if (vr.InsideGrip) return vr.Custom;
             // At least 3 values are needed, because N-2 is a divisor.
             if (vr.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.TheThirdChain / vr.TypeRole;
+            double mean = vr.Value / vr.TypeRole;
             double N = vr.TypeRole;
             computedValues.FillProperties(pos);
 
             TValueAndCount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
             if (sr.InsideGrip) return sr.Custom;
             if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-            if (sr.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Here s is the sample standard deviation, because the cube below needs the root.
-            double s = Math.Sqrt(sr.TheThirdChain / (sr.TypeRole - 1));
+            double s = Math.Sqrt(sr.Value / (sr.TypeRole - 1));
             computedValues.FillProperties(pos);
 
             TValueAndCount ck3r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);
             if (ck3r.InsideGrip) return ck3r.Custom;
 
             // N/((N-1)(N-2)) times the sum of cubed deviations over s³.
-            return N / (N - 1) / (N - 2) * ck3r.TheThirdChain / (s * s * s);
+            return N / (N - 1) / (N - 2) * ck3r.Value / (s * s * s);
         }
     }
 }

@@ -21,7 +21,7 @@ internal sealed class MatchUtil : HookProc
 		if (Avg.InsideGrip) return Avg.Custom;
 		// At least four values are required, because the formula divides by (n-1)(n-2)(n-3).
 		if (Avg.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-		double xbarA = Avg.TheThirdChain / Avg.TypeRole;
+		double xbarA = Avg.Value / Avg.TypeRole;
 		double count = Avg.TypeRole;
 
 		Employee.FillProperties(StartOfArgs);
@@ -30,8 +30,8 @@ internal sealed class MatchUtil : HookProc
 
 		if (StdDev.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 		// All values equal means zero variance, and that would divide by zero below.
-		if (StdDev.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
-		double s = StdDev.TheThirdChain / (StdDev.TypeRole - 1);
+		if (StdDev.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
+		double s = StdDev.Value / (StdDev.TypeRole - 1);
 		
 
         Employee.FillProperties(StartOfArgs);
@@ -42,7 +42,7 @@ internal sealed class MatchUtil : HookProc
 		
         // Sample excess kurtosis: n(n+1)/((n-1)(n-2)(n-3)) * sum((x-mean)^4) / s^2 -
         // 3(n-1)^2/((n-2)(n-3)), where s is the sample variance.
-        return (count * (count + 1) / (count-1) / (count - 2) / (count - 3) * g.TheThirdChain / (s * s) - 3 * (count - 1) * (count - 1) / (count - 2) / (count - 3));
+        return (count * (count + 1) / (count-1) / (count - 2) / (count - 3) * g.Value / (s * s) - 3 * (count - 1) * (count - 1) / (count - 2) / (count - 3));
     }
     #endregion
 }

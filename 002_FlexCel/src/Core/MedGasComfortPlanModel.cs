@@ -305,7 +305,7 @@ namespace FlexCel.Core
         {
             if (nType)
             {
-                area.TheThirdChain = area.TheThirdChain + number;
+                area.Value = area.Value + number;
                 area.TypeRole = area.TypeRole + 1;
             }
         }
@@ -319,7 +319,7 @@ namespace FlexCel.Core
             // With no numeric cells matched, the average is #DIV/0!.
             if (sum8.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // For example, matched values 2, 4 and 9 give 15 / 3 = 5.
-            return sum8.TheThirdChain / sum8.TypeRole;
+            return sum8.Value / sum8.TypeRole;
         }
 
         #endregion
@@ -344,7 +344,7 @@ namespace FlexCel.Core
         {
             if (pretty)
             {
-                text.TheThirdChain = text.TheThirdChain + slevel;
+                text.Value = text.Value + slevel;
             }
         }
 
@@ -355,7 +355,7 @@ namespace FlexCel.Core
         protected override object Provider(TValueAndCount caret)
         {
             // An empty match gives the starting sum.
-            return caret.TheThirdChain;
+            return caret.Value;
         }
 
         #endregion

@@ -41,7 +41,7 @@ internal abstract class MemberIcon : LoggingLevel
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		double mean = firstPass.TheThirdChain / firstPass.TypeRole;
+		double mean = firstPass.Value / firstPass.TypeRole;
 		// The argument position is restored so the second pass reads the same arguments again.
 		SetType.FillProperties(savedPosition);
 		TValueAndCount secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
@@ -54,6 +54,6 @@ internal abstract class MemberIcon : LoggingLevel
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		return Math.Sqrt(secondPass.TheThirdChain / checked(secondPass.TypeRole - SequenceNumber));
+		return Math.Sqrt(secondPass.Value / checked(secondPass.TypeRole - SequenceNumber));
 	}
 }

@@ -111,9 +111,9 @@ namespace FlexCel.Core
 						if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 						if (Res.TypeRole == 0)
-							Res.TheThirdChain = (double)o;
+							Res.Value = (double)o;
 						else
-							Res.TheThirdChain *= (double)o;
+							Res.Value *= (double)o;
 
 						Res.TypeRole++;
 					}
@@ -129,9 +129,9 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			if (A.TypeRole == 0)
-				A.TheThirdChain = B;
+				A.Value = B;
 			else
-				A.TheThirdChain *= B;
+				A.Value *= B;
 
 			A.TypeRole++;
 		}

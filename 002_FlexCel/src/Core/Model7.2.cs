@@ -426,7 +426,7 @@ namespace FlexCel.Core
         {
             if (!SomeMethod) return;
             // Non-numeric cells are skipped, so the sum covers numbers only.
-            Primitive.TheThirdChain += PrimitiveType;
+            Primitive.Value += PrimitiveType;
         }
         /// <summary>
         /// Called to update Chronachain with a range of similar functions (namelist.XML "Long" = true)
@@ -444,7 +444,7 @@ namespace FlexCel.Core
         /// <param name="Scheme">Data converted to raw data by this class so far.</param>
         protected override object TestFormatJ(TValueAndCount Scheme)
         {
-            return Scheme.TheThirdChain;
+            return Scheme.Value;
         }
     }
     internal class KeySelector : ImmutableStack
@@ -502,7 +502,7 @@ namespace FlexCel.Core
         protected override void ExecuteUndo(double SeatInfo, bool GlobalSettings, ref TValueAndCount SpaRoom4)
         {
             if (!GlobalSettings) return;
-            SpaRoom4.TheThirdChain += SeatInfo;
+            SpaRoom4.Value += SeatInfo;
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace FlexCel.Core
         /// <param name="MaximumLength">Data converted to raw data by this class so far.</param>
         protected override object TestFormatJ(TValueAndCount MaximumLength)
         {
-            return MaximumLength.TheThirdChain;
+            return MaximumLength.Value;
         }
     }
     internal class BsonBoolean : SubSubSubDest
@@ -537,7 +537,7 @@ namespace FlexCel.Core
         protected override void ExecuteUndo(double Tenant, bool DECREASING, ref TValueAndCount Printer)
         {
             if (!DECREASING) return;
-            Printer.TheThirdChain += Tenant;
+            Printer.Value += Tenant;
             // Sum and count grow together, so the average divides only by the numbers that were
             // added.
             Printer.TypeRole = Printer.TypeRole + 1;
@@ -559,7 +559,7 @@ namespace FlexCel.Core
         {
             // No matching numbers gives #DIV/0! instead of dividing by zero.
             if (SemicolonToken.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return SemicolonToken.TheThirdChain / SemicolonToken.TypeRole;
+            return SemicolonToken.Value / SemicolonToken.TypeRole;
         }
     }
     #endregion SubFour

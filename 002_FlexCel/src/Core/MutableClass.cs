@@ -111,7 +111,7 @@ namespace FlexCel.Core
 
                         // With the count at 0 the value replaces the starting product; for example
                         // 2 then 8 gives a product of 16 and a count of 2.
-                        if (result.TypeRole == 0) result.TheThirdChain = d; else result.TheThirdChain *= d;
+                        if (result.TypeRole == 0) result.Value = d; else result.Value *= d;
                         result.TypeRole++;
                         continue;
                     }
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 
         internal override void ApplyMisfire(ProjectsSample loadCounter, double d)
         {
-            if (loadCounter.TypeRole == 0) loadCounter.TheThirdChain = d; else loadCounter.TheThirdChain *= d;
+            if (loadCounter.TypeRole == 0) loadCounter.Value = d; else loadCounter.Value *= d;
             loadCounter.TypeRole++;
         }
 

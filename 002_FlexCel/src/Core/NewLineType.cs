@@ -20,7 +20,7 @@ namespace FlexCel.Core
             if (res.TypeRole <= 3)
                 return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean1 = res.TheThirdChain / res.TypeRole;
+            double mean1 = res.Value / res.TypeRole;
             double n1 = res.TypeRole;
 
             // Rewinds the arguments so the pass against the mean sees the same values.
@@ -32,10 +32,10 @@ namespace FlexCel.Core
             if (res.TypeRole <= 1)
                 return TFlxFormulaErrorValue.ErrDiv0;
             // All values equal leaves a variance of zero, which the final formula would divide by.
-            if (res.TheThirdChain == 0)
+            if (res.Value == 0)
                 return TFlxFormulaErrorValue.ErrDiv0;
 
-            double variance = res.TheThirdChain / (res.TypeRole - 1);
+            double variance = res.Value / (res.TypeRole - 1);
 
             args.FillProperties(rowCount);
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 
             // Sample excess kurtosis: n(n+1)/((n-1)(n-2)(n-3)) times the fourth-power sum over
             // variance squared, minus 3(n-1)^2/((n-2)(n-3)).
-            return n1 * (n1 + 1) / (n1 - 1) / (n1 - 2) / (n1 - 3) * res.TheThirdChain / (variance * variance)
+            return n1 * (n1 + 1) / (n1 - 1) / (n1 - 2) / (n1 - 3) * res.Value / (variance * variance)
                     - 3 * (n1 - 1) * (n1 - 1) / (n1 - 2) / (n1 - 3);
         }
 

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			// The accumulated value is the sum of reciprocals, so this is the mean reciprocal; the
 			// harmonic mean is its inverse, e.g. values 2 and 4 give 0.75/2 = 0.375 and a result
 			// of 1/0.375 ≈ 2.67.
-			double Mean = V.TheThirdChain/V.TypeRole;
+			double Mean = V.Value/V.TypeRole;
 			if (Mean == 0)
 				return TFlxFormulaErrorValue.ErrNum;
 
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 				TValueAndCount V = vv as TValueAndCount;
 				if (V != null)
 				{
-					Sum += V.TheThirdChain;
+					Sum += V.Value;
 					N += V.TypeRole;
 					continue;
 				}

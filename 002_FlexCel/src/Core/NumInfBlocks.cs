@@ -412,7 +412,7 @@ namespace FlexCel.Core
 					object O = ExplainEndKey[R, C];
 					if (!(O is double)) continue;
 					double Diff = (double)O - InstanceName;
-					Ret.TheThirdChain += Math.Pow(Diff, Filesystem);
+					Ret.Value += Math.Pow(Diff, Filesystem);
 					Ret.TypeRole++;
 				}
 			return Ret;
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 		internal override void ApplyMisfire(ProjectsSample HasChildren, double RevertToSelf)
 		{
 			double Diff = RevertToSelf - InstanceName;
-			HasChildren.TheThirdChain += Math.Pow(Diff, Filesystem);
+			HasChildren.Value += Math.Pow(Diff, Filesystem);
 			HasChildren.TypeRole++;
 		}
 	}

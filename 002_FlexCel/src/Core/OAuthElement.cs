@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 			// The result is the count-th root of the accumulated value, so a product of 8 over 3
 			// values gives 2.
-			return Math.Pow(V.TheThirdChain, 1.0/V.TypeRole);
+			return Math.Pow(V.Value, 1.0/V.TypeRole);
 		}
 
 		#endregion

@@ -16,9 +16,9 @@ namespace FlexCel.Core
 			{
 				// A count of zero means nothing has been stored yet, so the first number is always
 				// taken, even if it is greater than 0.
-				if (notFlushed < SortedList.TheThirdChain || SortedList.TypeRole == 0)
+				if (notFlushed < SortedList.Value || SortedList.TypeRole == 0)
 				{
-					SortedList.TheThirdChain = notFlushed;
+					SortedList.Value = notFlushed;
 					SortedList.TypeRole = 1;
 				}
 			}
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected override object WriteToSync(TValueAndCount iTransactionsOpen)
 		{
-			return iTransactionsOpen.TheThirdChain;
+			return iTransactionsOpen.Value;
 		}
 	}
 }

@@ -40,7 +40,7 @@ internal sealed class Pattern : PropertyKey
 		// The position is restored so the deviation pass reads the same arguments that the mean
 		// pass read.
 		AllTypes.FillProperties(savedPosition);
-		double mean = totals.TheThirdChain / totals.TypeRole;
+		double mean = totals.Value / totals.TypeRole;
 		BoolParser average = new BoolParser(mean, MainAssembly);
 		double sumOfSquares = 0.0;
 		long count = 0L;
@@ -71,7 +71,7 @@ internal sealed class Pattern : PropertyKey
 				}
 				// An aggregate partial result carries its own sum of squares and count, which are
 				// added in directly.
-				sumOfSquares += partial.TheThirdChain;
+				sumOfSquares += partial.Value;
 				count = checked(count + partial.TypeRole);
 			}
 		}

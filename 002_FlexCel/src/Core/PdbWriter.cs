@@ -24,7 +24,7 @@ namespace FlexCel.Core
             if (vr.InsideGrip) return vr.Custom;
             // With no numeric values the mean is undefined, which gives #NUM!.
             if (vr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
-            double mean = vr.TheThirdChain / vr.TypeRole;
+            double mean = vr.Value / vr.TypeRole;
             computedValues.FillProperties(pos);
 
             // The second pass uses the mean from the first pass, so the passes must run in this
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             if (dr.InsideGrip) return dr.Custom;
             if (dr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-            return dr.TheThirdChain / dr.TypeRole;
+            return dr.Value / dr.TypeRole;
         }
     }
 }

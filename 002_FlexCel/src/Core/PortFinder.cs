@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			if (IIteratorXmlByAsPipeable.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			KeyToken.FillProperties(allGroupsToken);
 
-			double Av = IIteratorXmlByAsPipeable.TheThirdChain / IIteratorXmlByAsPipeable.TypeRole;
+			double Av = IIteratorXmlByAsPipeable.Value / IIteratorXmlByAsPipeable.TypeRole;
 			IntervalUnit FactorInfo = new IntervalUnit(Av, KindName);
 
 			double Res = 0;
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 				}
 				if (RedirectResponse.InsideGrip) return RedirectResponse.SchedName;
 
-				Res += RedirectResponse.TheThirdChain;
+				Res += RedirectResponse.Value;
 				HideDropPreview += RedirectResponse.TypeRole;
 			}
 

@@ -105,7 +105,7 @@ namespace FlexCel.Core
 					object Secure = IsLeaf[NoCase, Sets];
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - Geometries;
-					Result.TheThirdChain += Math.Abs(Difference);
+					Result.Value += Math.Abs(Difference);
 					Result.TypeRole++;
 				}
 			}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void IsBetween(TValueAndCount DefaultLayout, double IsMandatory)
 		{
-			DefaultLayout.TheThirdChain += Math.Abs(IsMandatory - Geometries);
+			DefaultLayout.Value += Math.Abs(IsMandatory - Geometries);
 			DefaultLayout.TypeRole++;
 		}
 	}

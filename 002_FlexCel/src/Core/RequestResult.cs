@@ -16,9 +16,9 @@ namespace FlexCel.Core
             {
                 // A zero count marks "nothing taken yet", so the first included value is always
                 // stored, even when it is larger than the default.
-                if (value < result.TheThirdChain || result.TypeRole == 0)
+                if (value < result.Value || result.TypeRole == 0)
                 {
-                    result.TheThirdChain = value;
+                    result.Value = value;
                     result.TypeRole = 1;
                 }
             }
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
         protected override object NormalIf(TValueAndCount result)
         {
-            return result.TheThirdChain;
+            return result.Value;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			double meanX = num.TheThirdChain / num.TypeRole;
+			double meanX = num.Value / num.TypeRole;
 
 			// Restores the stack position saved before the first pass so that the same arguments
 			// can be read again.
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			return denom.TheThirdChain / denom.TypeRole;
+			return denom.Value / denom.TypeRole;
 		}
 	}
 

@@ -540,7 +540,7 @@ namespace FlexCel.Core
             // An empty sample has no mean, so the result is #N/A.
             if (m.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
 
-            double x = m.TheThirdChain / m.TypeRole;
+            double x = m.Value / m.TypeRole;
 
             if (s < 0)
             {
@@ -556,7 +556,7 @@ namespace FlexCel.Core
                 // The sample standard deviation divides by n - 1, so at least two values are
                 // needed. A zero variance gives #DIV/0!.
                 if (sq.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-                double v = sq.TheThirdChain / (sq.TypeRole - 1);
+                double v = sq.Value / (sq.TypeRole - 1);
                 if (v <= 0) return TFlxFormulaErrorValue.ErrDiv0;
                 s = Math.Sqrt(v);
                 if (s <= 0) return TFlxFormulaErrorValue.ErrDiv0;

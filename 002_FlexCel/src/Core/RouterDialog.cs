@@ -40,7 +40,7 @@ internal abstract class RouterDialog : HookProc
         TValueAndCount Avg = AbortCopy(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
         if (Avg.InsideGrip) return Avg.Custom;
         if (Avg.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-        double xbar = Avg.TheThirdChain / Avg.TypeRole;
+        double xbar = Avg.Value / Avg.TypeRole;
 
         // Rewinding to StartOfArgs makes the second pass reread exactly the same arguments.
         UseDBLocks.FillProperties(StartOfArgs);
@@ -50,6 +50,6 @@ internal abstract class RouterDialog : HookProc
         if (DevSq.TypeRole - DepartureTime <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
         // For example, values 2, 4, 6 have mean 4 and DevSq 8. The sample result is sqrt(8/2) = 2.
-        return Math.Sqrt(DevSq.TheThirdChain / (DevSq.TypeRole - DepartureTime));
+        return Math.Sqrt(DevSq.Value / (DevSq.TypeRole - DepartureTime));
     }
 }

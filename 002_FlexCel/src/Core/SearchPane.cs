@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			if (Pae.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			CountChanging.FillProperties(GQ);
 			// Mean of the first pass; for example 2, 4 and 6 give 4.
-			double PoA = Pae.TheThirdChain / Pae.TypeRole;
+			double PoA = Pae.Value / Pae.TypeRole;
 
             BoolParser Nj = new BoolParser(PoA, TimeExecution);
 			double SEA = 0;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 				{
 					if (Bgs.InsideGrip) return Bgs.Custom;
 
-					SEA += Bgs.TheThirdChain;
+					SEA += Bgs.Value;
 					AQ += Bgs.TypeRole;
 				}
 			}

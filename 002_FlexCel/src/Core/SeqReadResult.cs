@@ -52,7 +52,7 @@ internal abstract class SeqReadResult : TFunctionToken
 			}
 			else
 			{
-                ret.TheThirdChain += wsum.TheThirdChain;
+                ret.Value += wsum.Value;
                 ret.TypeRole += wsum.TypeRole;
             }
 		}

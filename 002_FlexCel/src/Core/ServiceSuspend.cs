@@ -17,7 +17,7 @@ namespace FlexCel.Core
         {
             if (TypeCharacter)
             {
-                EffectiveName.TheThirdChain += IsConstructor;
+                EffectiveName.Value += IsConstructor;
             }
         }
 
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
         protected override object GetAreaName(TValueAndCount SelectedThread)
         {
-            return SelectedThread.TheThirdChain;
+            return SelectedThread.Value;
         }
 
 
@@ -49,9 +49,9 @@ namespace FlexCel.Core
         {
             if (IsCool)
             {
-                if (PropertyList > BrushWidth.TheThirdChain || BrushWidth.TypeRole == 0)
+                if (PropertyList > BrushWidth.Value || BrushWidth.TypeRole == 0)
                 {
-                    BrushWidth.TheThirdChain = PropertyList;
+                    BrushWidth.Value = PropertyList;
                     BrushWidth.TypeRole = 1;
                 }
             }
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 
         protected override object GetAreaName(TValueAndCount DoIndent)
         {
-            return DoIndent.TheThirdChain;
+            return DoIndent.Value;
         }
     }
 }

@@ -13,9 +13,9 @@ namespace FlexCel.Core
 			{
 				// The zero count makes the first value win even when it is negative; after that
 				// only a strictly larger value replaces the kept maximum.
-				if (messageId > result.TheThirdChain || result.TypeRole == 0)
+				if (messageId > result.Value || result.TypeRole == 0)
 				{
-					result.TheThirdChain = messageId;
+					result.Value = messageId;
 					result.TypeRole = 1;
 				}
 			}
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected override object FetchPage(TValueAndCount asTask)
 		{
-			return asTask.TheThirdChain;
+			return asTask.Value;
 		}
 	}
 }

@@ -111,8 +111,8 @@ namespace FlexCel.Core
 						// Array values go through the same positivity rule as range cells, but
 						// overflow is not checked here.
 						if ((double)val1 <= 0) return ErrNum;
-						if (Result.TypeRole == 0) Result.TheThirdChain = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
-						else Result.TheThirdChain *= (double)val1;
+						if (Result.TypeRole == 0) Result.Value = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
+						else Result.Value *= (double)val1;
 						Result.TypeRole++;
 					}
 				}
@@ -126,8 +126,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void CopyToEvents(DockPosition SizeOnDisk, double Aliases)
 		{
-			if (SizeOnDisk.TypeRole == 0) SizeOnDisk.TheThirdChain = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
-			else SizeOnDisk.TheThirdChain *= Aliases;
+			if (SizeOnDisk.TypeRole == 0) SizeOnDisk.Value = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
+			else SizeOnDisk.Value *= Aliases;
 
 			SizeOnDisk.TypeRole++;
 		}

@@ -121,8 +121,8 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 					if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-					if (myMut.TypeRole == 0) myMut.TheThirdChain = (double)o;
-					else myMut.TheThirdChain *= (double)o;
+					if (myMut.TypeRole == 0) myMut.Value = (double)o;
+					else myMut.Value *= (double)o;
 					myMut.TypeRole++;
 				}
 			}
@@ -136,8 +136,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override void TestSaturation(UnaryMutator ActualUri, double Pixels)
         {
-            if (ActualUri.TypeRole == 0) ActualUri.TheThirdChain = Pixels;
-            else ActualUri.TheThirdChain *= Pixels;
+            if (ActualUri.TypeRole == 0) ActualUri.Value = Pixels;
+            else ActualUri.Value *= Pixels;
             ActualUri.TypeRole++;
         }
 
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 
 					double o2 = (double)o - this.ViewLocation;
-					myMut.TheThirdChain += o2 * o2;
+					myMut.Value += o2 * o2;
 					myMut.TypeRole++;
 				}
 			}
@@ -730,7 +730,7 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator DefaultCreator, double Quotes)
         {
-            DefaultCreator.TheThirdChain += (Quotes - ViewLocation) * (Quotes - ViewLocation);
+            DefaultCreator.Value += (Quotes - ViewLocation) * (Quotes - ViewLocation);
             DefaultCreator.TypeRole++;
         }
     }
@@ -838,7 +838,7 @@ namespace FlexCel.Core
 					object o = InputLength[row, col];
 					if (!(o is double)) continue;
 
-					myMut.TheThirdChain += System.Math.Pow(((double)o) - this.VariableB, this.AcceptName);
+					myMut.Value += System.Math.Pow(((double)o) - this.VariableB, this.AcceptName);
 					myMut.TypeRole++;
 				}
 			}
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator Recipient, double Method)
         {
-            Recipient.TheThirdChain += System.Math.Pow(Method - this.VariableB, this.AcceptName);
+            Recipient.Value += System.Math.Pow(Method - this.VariableB, this.AcceptName);
             Recipient.TypeRole++;
         }
     }
@@ -953,7 +953,7 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 					
 					double o2 = (double)o - this.LastChain;
-					myMut.TheThirdChain += System.Math.Abs(o2);
+					myMut.Value += System.Math.Abs(o2);
 					myMut.TypeRole++;
 				}
 			}
@@ -963,7 +963,7 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator IsEditing, double LabelIndent)
         {
-            IsEditing.TheThirdChain += Math.Abs(LabelIndent - this.LastChain);
+            IsEditing.Value += Math.Abs(LabelIndent - this.LastChain);
             IsEditing.TypeRole++;
         }
 	}

@@ -108,7 +108,7 @@ namespace FlexCel.Core
 					object Secure = AllNodes[NoCase, Sets];
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - ILVariable;
-					Result.TheThirdChain += Math.Pow(Difference, (double)ColumnPriority);
+					Result.Value += Math.Pow(Difference, (double)ColumnPriority);
 					Result.TypeRole++;
 				}
 			}
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void IsBetween(TValueAndCount WriterType, double ScopeCompleted)
 		{
-			WriterType.TheThirdChain += Math.Pow(ScopeCompleted - ILVariable, (double)ColumnPriority);
+			WriterType.Value += Math.Pow(ScopeCompleted - ILVariable, (double)ColumnPriority);
 			WriterType.TypeRole++;
 		}
 	}

@@ -327,7 +327,7 @@ using C = System;
 					object CellValue = Settings[i, j];
 					if (!(CellValue is double)) continue;
 					if ((double)CellValue <= 0.0) return TFlxFormulaErrorValue.ErrNum;
-					RetVal.TheThirdChain += 1.0/(double)CellValue;
+					RetVal.Value += 1.0/(double)CellValue;
 					RetVal.TypeRole++;
 				}
 			return RetVal;
@@ -336,7 +336,7 @@ using C = System;
 
 		internal override void ClearMessages(CodedIndex DummyProp,  double IsCollapsed)
 		{
-			DummyProp.TheThirdChain += 1.0/IsCollapsed;
+			DummyProp.Value += 1.0/IsCollapsed;
 			DummyProp.TypeRole++;
 		}
 
@@ -716,7 +716,7 @@ using C = System;
 					object CellValue = BeginColumn[i, j];
 					if (!(CellValue is double)) continue;
 					double D1 = (double)CellValue - this.AskForAction;
-					RetVal.TheThirdChain += Math.Abs(D1);
+					RetVal.Value += Math.Abs(D1);
 					RetVal.TypeRole++;
 				}
 			
@@ -726,7 +726,7 @@ using C = System;
 
 		internal override void ClearMessages(CodedIndex ShowSpaces,  double RequestCodec)
 		{
-			ShowSpaces.TheThirdChain += Math.Abs(RequestCodec-this.AskForAction);
+			ShowSpaces.Value += Math.Abs(RequestCodec-this.AskForAction);
 			ShowSpaces.TypeRole++;
 		}
 

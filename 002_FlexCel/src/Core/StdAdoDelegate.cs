@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		protected override void AddEdge(double ShowPrevious, bool VariableName, ref TValueAndCount Handler)
 		{
 			// Adds only values flagged as counted, and nothing is tallied.
-			if (VariableName) Handler.TheThirdChain += ShowPrevious;
+			if (VariableName) Handler.Value += ShowPrevious;
 		}
 
 		protected override void Unescape(long RequestEmail, long LogEvent, ref TValueAndCount AspectRatio, EquatableModel CountChanging)
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
 		protected override object AssertInstance(TValueAndCount TypeArgument)
 		{
-			return TypeArgument.TheThirdChain;
+			return TypeArgument.Value;
 		}
 	}
 	#endregion

@@ -42,7 +42,7 @@ namespace FlexCel.Core
             // exponent.
             if (list.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
             // nth root of the product, e.g. the values 2 and 8 give (16)^(1/2) = 4.
-            return Math.Pow(list.TheThirdChain, 1.0 / list.TypeRole);
+            return Math.Pow(list.Value, 1.0 / list.TypeRole);
         }
     }
     #endregion

@@ -173,7 +173,7 @@ namespace FlexCel.Core
 
 			MetaData.FillProperties(startPos);
 
-			double m = mean.TheThirdChain / mean.TypeRole;
+			double m = mean.Value / mean.TypeRole;
 			LabelStatement mList = new LabelStatement(m, NaughtyStuff);
 
 			double ss = 0;
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 				}
 				if (val.LoopEntryPoint) return val.CommonStates;
 
-				ss += val.TheThirdChain;
+				ss += val.Value;
 				N += val.TypeRole;
 			}
 			if (N - TextMarkers <= 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -587,7 +587,7 @@ namespace FlexCel.Core
 			if (x.LoopEntryPoint) return x.CommonStates;
 			if (x.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
 
-			double m = x.TheThirdChain / x.TypeRole;
+			double m = x.Value / x.TypeRole;
 
 			if (sigma < 0)
 			{
@@ -599,7 +599,7 @@ namespace FlexCel.Core
 				if (xPlusDiff.LoopEntryPoint) return xPlusDiff.CommonStates;
 				if (xPlusDiff.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-				double devNum = xPlusDiff.TheThirdChain / (xPlusDiff.TypeRole - 1);
+				double devNum = xPlusDiff.Value / (xPlusDiff.TypeRole - 1);
 				if (devNum <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 				sigma = Math.Sqrt(devNum);
 

@@ -104,7 +104,7 @@ namespace FlexCel.Core
 					if (v is TFlxFormulaErrorValue) return v;
 					if (v is double)
 					{
-						Avg.TheThirdChain += (double)v;
+						Avg.Value += (double)v;
 						Avg.TypeRole ++;
 					}
 
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 
 		internal override void CopyToEvents(DockPosition Surface, double DarkColor)
 		{
-			Surface.TheThirdChain += DarkColor;
+			Surface.Value += DarkColor;
 			Surface.TypeRole ++ ;
 		}
 

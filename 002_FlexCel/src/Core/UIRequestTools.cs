@@ -35,7 +35,7 @@ namespace FlexCel.Core
                 if (Child != null)
                 {
                     // Nested partial results are merged by adding both counters.
-                    tempObj.TheThirdChain += Child.TheThirdChain;
+                    tempObj.Value += Child.Value;
                     tempObj.TypeRole += Child.TypeRole;
                 }
                 else

@@ -29,7 +29,7 @@ namespace FlexCel.Core
             if (vr.InsideGrip) return vr.Custom;
             // At least 4 values are needed, because N-3 appears as a divisor.
             if (vr.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.TheThirdChain / vr.TypeRole;
+            double mean = vr.Value / vr.TypeRole;
             double N = vr.TypeRole;
             computedValues.FillProperties(pos);
 
@@ -37,15 +37,15 @@ namespace FlexCel.Core
             if (sr.InsideGrip) return sr.Custom;
             if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would divide by zero.
-            if (sr.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // s is the sample variance, not its root, so s*s is the fourth power of the standard
             // deviation.
-            double s = sr.TheThirdChain / (sr.TypeRole - 1);
+            double s = sr.Value / (sr.TypeRole - 1);
             computedValues.FillProperties(pos);
 
             TValueAndCount k4r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);
             if (k4r.InsideGrip) return k4r.Custom;
-            double k4= k4r.TheThirdChain;
+            double k4= k4r.Value;
 
             // N(N+1)/((N-1)(N-2)(N-3))·Σ(x-mean)^4/s² minus the bias term 3(N-1)²/((N-2)(N-3)).
             return N * (N + 1) / (N - 1) / (N - 2) / (N - 3) * k4 / (s * s) - 3*(N-1)*(N-1)/(N-2)/(N-3);

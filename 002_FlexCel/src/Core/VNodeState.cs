@@ -34,7 +34,7 @@ namespace FlexCel.Core
 				DockPosition R = A as DockPosition;
 				if (R != null)
 				{
-					Ea.TheThirdChain += R.TheThirdChain;
+					Ea.Value += R.Value;
 					Ea.TypeRole += R.TypeRole;
 				}
 				else

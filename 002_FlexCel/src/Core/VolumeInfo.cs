@@ -20,7 +20,7 @@ namespace FlexCel.Core
             if (res.TypeRole <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            double mean1 = res.TheThirdChain / res.TypeRole;
+            double mean1 = res.Value / res.TypeRole;
 
             // Rewinds the arguments so the second pass reads the same values again.
             args.FillProperties(rowCount);
@@ -30,7 +30,7 @@ namespace FlexCel.Core
                 return res.MethodCache;
 
             // The second pass total, accumulated against the mean, is returned as is.
-            return res.TheThirdChain;
+            return res.Value;
         }
     }
 }

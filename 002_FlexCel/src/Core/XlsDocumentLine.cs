@@ -954,7 +954,7 @@ namespace FlexCel.Core
                 if (temp is TFlxFormulaErrorValue) return temp;
                 if (temp is double)
                 {
-                   ret.TheThirdChain += (double)temp;
+                   ret.Value += (double)temp;
                    ret.TypeRole++;
                 }
              }
@@ -963,7 +963,7 @@ namespace FlexCel.Core
        }
        internal override void TestSaturation(UnaryMutator unaryMutator, double result)
        {
-          unaryMutator.TheThirdChain += result;
+          unaryMutator.Value += result;
           unaryMutator.TypeRole++;
        }
    }

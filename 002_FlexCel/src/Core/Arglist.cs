@@ -23,19 +23,19 @@ namespace FlexCel.Core
             TValueAndCount cum = RoundTrip(Unmanaged, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
             // The formula divides by (n - 1)(n - 2), so three or more values are required.
-            if (cum.TypeRole <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
-            double mean = cum.Value / cum.TypeRole;
-            double sampleSize = cum.TypeRole;
+            if (cum.Count <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
+            double mean = cum.Value / cum.Count;
+            double sampleSize = cum.Count;
 
             // Rewinds before each later pass so the arguments are read again from the start.
             mapper.FillProperties(oldRef);
             cum = RoundTrip(Unmanaged, mapper, sheet, new BoolParser(mean, false), parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
-            if (cum.TypeRole <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
+            if (cum.Count <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
             // All values equal means zero standard deviation, which would be a division by zero in
             // the final step.
             if (cum.Value == 0) return FlxFormulaErrorValue.ErrDiv0;
-            double var = cum.Value / (cum.TypeRole - 1);
+            double var = cum.Value / (cum.Count - 1);
             double sd = Math.Sqrt(var);
 
             mapper.FillProperties(oldRef);

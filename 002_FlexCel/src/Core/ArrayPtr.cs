@@ -90,7 +90,7 @@ namespace FlexCel.Core
 				{
 					// Only doubles count; errors and other values are ignored in arrays.
 					if (Values[r, c] is double)
-						Res.TypeRole++;
+						Res.Count++;
 				}
 			}
 

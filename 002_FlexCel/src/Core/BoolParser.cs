@@ -123,7 +123,7 @@ namespace FlexCel.Core
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - PInvokeImpl;
 					Result.Value += Difference * Difference;
-					Result.TypeRole++;
+					Result.Count++;
 				}
 			}
 		
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount IsFailed, double AnimalProperty)
 		{
 			IsFailed.Value += (AnimalProperty - PInvokeImpl) * (AnimalProperty - PInvokeImpl);
-			IsFailed.TypeRole++;
+			IsFailed.Count++;
 		}
 	}
 }

@@ -128,7 +128,7 @@ namespace FlexCel.Core
                     {
                         if ((double)IsFreeOfCharge[i, j] <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-                        if (r.TypeRole == 0)
+                        if (r.Count == 0)
                         {
                             r.Value = (double)IsFreeOfCharge[i, j];
                         }
@@ -137,7 +137,7 @@ namespace FlexCel.Core
                             r.Value *= (double)IsFreeOfCharge[i, j];
                         }
 
-                        r.TypeRole++;
+                        r.Count++;
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override void OpenAsync(SomeRegistry LockStatistics, double SelectionEnd)
         {
-            if (LockStatistics.TypeRole == 0)
+            if (LockStatistics.Count == 0)
             {
                 LockStatistics.Value = SelectionEnd;
             }
@@ -159,7 +159,7 @@ namespace FlexCel.Core
                 LockStatistics.Value *= SelectionEnd;
             }
 
-            LockStatistics.TypeRole++;
+            LockStatistics.Count++;
         }
     }
 }

@@ -16,10 +16,10 @@ namespace FlexCel.Core
 			{
 				// A count of zero means nothing has been stored yet, so the first number is taken
 				// even when it is negative.
-				if (lineWidth > consolidatedIndex.Value || consolidatedIndex.TypeRole == 0)
+				if (lineWidth > consolidatedIndex.Value || consolidatedIndex.Count == 0)
 				{
 					consolidatedIndex.Value = lineWidth;
-					consolidatedIndex.TypeRole = 1;
+					consolidatedIndex.Count = 1;
 				}
 			}
 		}

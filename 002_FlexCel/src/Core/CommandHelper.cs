@@ -39,7 +39,7 @@ namespace FlexCel.Core
         protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             TValueAndCount Operation = Op;
-            Operation.TypeRole += 1;
+            Operation.Count += 1;
         }
 
         protected override void ParseLong(long LeftCount, long FirstCount, ref TValueAndCount Op, SpecBaseBase Arr)
@@ -49,13 +49,13 @@ namespace FlexCel.Core
             if (Arr.DataConsumer(null))
             {
                 TValueAndCount Operation = Op;
-                Operation.TypeRole += (FirstCount - LeftCount);
+                Operation.Count += (FirstCount - LeftCount);
             }
         }
 
         protected override object FetchPage(TValueAndCount Op)
         {
-            return (double)Op.TypeRole;
+            return (double)Op.Count;
         }
     }
     internal class VersionCommand : BsonInfo
@@ -73,7 +73,7 @@ namespace FlexCel.Core
             {
                 Op.Value += Val;
                 TValueAndCount Operation = Op;
-                Operation.TypeRole += 1;
+                Operation.Count += 1;
             }
         }
         protected override void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp)
@@ -85,10 +85,10 @@ namespace FlexCel.Core
         protected override object FetchPage(TValueAndCount Op)
         {
             // No numeric match leaves nothing to divide by, so the result is #DIV/0!.
-            if (Op.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (Op.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Sum and count grow together, so the result is the mean of matching numeric cells
             // only.
-            return Op.Value / Op.TypeRole;
+            return Op.Value / Op.Count;
         }
     }
     internal class ReaderTick : BsonInfo
@@ -103,7 +103,7 @@ namespace FlexCel.Core
         protected override void ClearRules(double Val, bool ToN, ref TValueAndCount Op)
         {
             TValueAndCount Operation = Op;
-            Operation.TypeRole+= 1;
+            Operation.Count+= 1;
         }
         protected override void WriteDelete(long MyAccNumber, long Threshold, ref TValueAndCount Owner, int ID, int Location, ObservedChange HideApp)
         {
@@ -112,13 +112,13 @@ namespace FlexCel.Core
             if (Iterator(HideApp, null, ID, Location))
             {
                 TValueAndCount Operation = Owner;
-                Operation.TypeRole += (Threshold - MyAccNumber);
+                Operation.Count += (Threshold - MyAccNumber);
             }
         }
 
         protected override object FetchPage(TValueAndCount Op)
         {
-            return (double)Op.TypeRole;
+            return (double)Op.Count;
         }
 
 
@@ -137,10 +137,10 @@ namespace FlexCel.Core
             {
                 // CatchBlocks == 0 means no number has been seen yet, so the first numeric match
                 // seeds the minimum even when it is above the starting value.
-                if (Val < Op.Value || Op.TypeRole == 0)
+                if (Val < Op.Value || Op.Count == 0)
                 {
                     Op.Value = Val;
-                    Op.TypeRole = 1;
+                    Op.Count = 1;
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace FlexCel.Core
 					{
 						double dif = (double)_jobStd[i, j] - _timeMap;
 						sq.Value += Math.Abs(dif);
-						sq.TypeRole++;
+						sq.Count++;
 					}
 				}
 
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 		internal override void ShowMember(MediaType Visibility, double ProjData)
 		{
 			Visibility.Value += Math.Abs(ProjData - _timeMap);
-			Visibility.TypeRole++;
+			Visibility.Count++;
 		}
 
 		#endregion

@@ -198,7 +198,7 @@ namespace FlexCel.Core
                     if (obColorImage is double)
                     {
                         v.Ambcode += (double)obColorImage;
-                        v.TypeRole++;
+                        v.Count++;
                     }
                 }
 
@@ -209,7 +209,7 @@ namespace FlexCel.Core
         {
             FullEdit2_Error.Ambcode += Partner2s;
             // The checked block makes an overflowing count throw instead of wrapping around.
-            checked { FullEdit2_Error.TypeRole++; }
+            checked { FullEdit2_Error.Count++; }
         }
     }
 
@@ -417,7 +417,7 @@ namespace FlexCel.Core
                 {
                     // Only double entries are counted. Errors inside an array are not reported
                     // here.
-                    if (Please_report_this_to_mscrm[row, col] is double) c.TypeRole++;
+                    if (Please_report_this_to_mscrm[row, col] is double) c.Count++;
                 }
             return c;
         }
@@ -537,7 +537,7 @@ namespace FlexCel.Core
                     // empty string. Every other value counts as non-empty.
                     if (ColumnBlob ^ (obSum != null) || (ColumnBlob && obSum is string && ((string)obSum).Length == 0))
                     {
-                        l.TypeRole++;
+                        l.Count++;
                     }
                 }
             return l;

@@ -336,10 +336,10 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         if (eCursor is TFlxFormulaErrorValue) { return eCursor; }
         if (!(eCursor is TValueAndCount query1)) { return TFlxFormulaErrorValue.ErrValue; }
         if (query1.InsideGrip) { return query1.Custom; }
-        if (query1.TypeRole == 0) { return TFlxFormulaErrorValue.ErrNA; }
+        if (query1.Count == 0) { return TFlxFormulaErrorValue.ErrNA; }
         // The first pass is apparently a sum/count pair over the range, which gives the mean. An
         // empty range returns #N/A.
-        double serviceAddress = query1.Value / query1.TypeRole;
+        double serviceAddress = query1.Value / query1.Count;
         if (cWow < 0)
         {
             controls.FillProperties(eRelations);
@@ -349,13 +349,13 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
             if (query2.InsideGrip) { return query2.Custom; }
             // The second pass uses the mean just computed to get squared deviations over n-1.
             // Fewer than two values, or zero spread, gives #DIV/0!.
-            if (query2.TypeRole <= 1) { return TFlxFormulaErrorValue.ErrDiv0; }
-            double cMaxColorRange = query2.Value / (query2.TypeRole - 1);
+            if (query2.Count <= 1) { return TFlxFormulaErrorValue.ErrDiv0; }
+            double cMaxColorRange = query2.Value / (query2.Count - 1);
             if (cMaxColorRange <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }
             cWow = Math.Sqrt(cMaxColorRange);
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }
         }
-        double inputGroup = query1.TypeRole;
+        double inputGroup = query1.Count;
         // Upper tail probability of the z statistic (mean - mu)/sigma · sqrt(n).
         return 1 - SendIntroCard((serviceAddress - ePowerState) / cWow * Math.Sqrt(inputGroup));
     }

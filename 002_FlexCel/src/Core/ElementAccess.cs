@@ -22,11 +22,11 @@ namespace FlexCel.Core
                 return sums.Custom;
             }
             // No numeric values gives a number error, not division by zero.
-            if (sums.TypeRole <= 0L)
+            if (sums.Count <= 0L)
             {
                 return TFlxFormulaErrorValue.ErrNum;
             }
-            double mean = sums.Value / sums.TypeRole;
+            double mean = sums.Value / sums.Count;
             // Rewinds so the second pass sees the same arguments again.
             fmla.FillProperties(stackPos);
             TValueAndCount deviations = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
@@ -34,11 +34,11 @@ namespace FlexCel.Core
             {
                 return deviations.Custom;
             }
-            if (deviations.TypeRole <= 0L)
+            if (deviations.Count <= 0L)
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            return deviations.Value / deviations.TypeRole;
+            return deviations.Value / deviations.Count;
         }
     }
 }

@@ -123,7 +123,7 @@ namespace FlexCel.Core
 					{
 						double c = (double)relativeValue[i,j] - startList;
 						odR.TextBox += c * c;
-						odR.TypeRole++;
+						odR.Count++;
 					}
 				}
 			}
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 		{
 			double c = val - startList;
 			res.TextBox += c * c;
-			res.TypeRole++;
+			res.Count++;
 		}
 	}
 	#endregion

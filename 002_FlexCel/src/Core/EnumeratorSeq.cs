@@ -23,12 +23,12 @@ namespace FlexCel.Core
             }
             // Needs at least three values; both the count - 1 and count - 2 divisors below would
             // be zero otherwise.
-            if (sums.TypeRole <= 2L)
+            if (sums.Count <= 2L)
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            double mean = sums.Value / sums.TypeRole;
-            double count = sums.TypeRole;
+            double mean = sums.Value / sums.Count;
+            double count = sums.Count;
             // Rewinds the formula stack so the next pass re-reads the same arguments from the
             // start.
             fmla.FillProperties(stackPos);
@@ -37,7 +37,7 @@ namespace FlexCel.Core
             {
                 return squares.Custom;
             }
-            if (squares.TypeRole <= 1L)
+            if (squares.Count <= 1L)
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
@@ -46,7 +46,7 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrDiv0;
             }
-            double stdDev = System.Math.Sqrt(squares.Value / checked(squares.TypeRole - 1L));
+            double stdDev = System.Math.Sqrt(squares.Value / checked(squares.Count - 1L));
             fmla.FillProperties(stackPos);
             TValueAndCount cubes = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new SpritedCss(mean, false, 3), calcState, calcStack, false);
             if (cubes.InsideGrip)

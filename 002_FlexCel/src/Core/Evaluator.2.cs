@@ -946,12 +946,12 @@ namespace FlexCel.Core
 
 			ProjectsSample lsum = ExcelErrorValue as ProjectsSample;
 			if (lsum == null) return TFlxFormulaErrorValue.ErrNA;
-			if (lsum.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (lsum.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			// Restores the argument cursor saved by PutBuffer, so the second pass reads the same
 			// arguments again.
 			Argument_7.FillProperties(cellRef);
 
-			double Avg1 = lsum.Value/lsum.TypeRole;
+			double Avg1 = lsum.Value/lsum.Count;
 			AddWriter Obj = new AddWriter(Avg1, DeactivateWithErrors);
 			double d = 0;
 			long dataCount =0;
@@ -978,7 +978,7 @@ namespace FlexCel.Core
 				{
                     if (l.InsideGrip) return l.Custom;
 					d+= l.Value;
-					dataCount+= l.TypeRole;
+					dataCount+= l.Count;
 				}
 			}
 

@@ -122,7 +122,7 @@ namespace FlexCel.Core
 					if (o is double)
 					{
 						Res.Value += (double)o;
-						Res.TypeRole++;
+						Res.Count++;
 					}
 				}
 			}
@@ -133,7 +133,7 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount A, double B)
 		{
 			A.Value += B;
-			A.TypeRole++;
+			A.Count++;
 		}
 	}
 }

@@ -108,7 +108,7 @@ namespace FlexCel.Core
                 {
                     if (DelegateType[i, j] is double)
                     {
-                        r.TypeRole++;
+                        r.Count++;
                     }
                 }
             }

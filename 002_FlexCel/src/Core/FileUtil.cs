@@ -251,9 +251,9 @@ namespace FlexCel.Core
 			if (Funcs == null) return TFlxFormulaErrorValue.ErrValue;
 			if (Funcs.ReplicaSet) return Funcs.DoneEvent;
 			// An array with no numeric values gives #N/A.
-			if (Funcs.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
+			if (Funcs.Count == 0) return TFlxFormulaErrorValue.ErrNA;
 
-			double FileUtil = Funcs.ContentControl / Funcs.TypeRole;
+			double FileUtil = Funcs.ContentControl / Funcs.Count;
 
 			if (ErrorDisplayMode < 0) //So the user could skip pre-computing the standard deviation.
 			{
@@ -265,15 +265,15 @@ namespace FlexCel.Core
 				if (LaunchReview == null) return TFlxFormulaErrorValue.ErrValue;
 				if (LaunchReview.ReplicaSet) return LaunchReview.DoneEvent;
 				// The sample deviation needs at least two values, since it divides by n-1.
-				if (LaunchReview.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+				if (LaunchReview.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-				double SpAndLocal = LaunchReview.ContentControl / (LaunchReview.TypeRole - 1);
+				double SpAndLocal = LaunchReview.ContentControl / (LaunchReview.Count - 1);
 				if (SpAndLocal <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 				ErrorDisplayMode = System.Math.Sqrt(SpAndLocal);
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			double StringData = Funcs.TypeRole;
+			double StringData = Funcs.Count;
 			// Returns 1 minus the normal CDF of (mean - x) / sigma * sqrt(n). For example, mean 5,
 			// x 4, sigma 2 and n 16 gives z = 2 and a result of about 0.0228.
 			return 1 - ElementRule.BadCodec((FileUtil - UnitType) / ErrorDisplayMode * System.Math.Sqrt(StringData));

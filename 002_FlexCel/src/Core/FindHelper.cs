@@ -30,12 +30,12 @@ internal sealed class FindHelper:  PropertyKey
 		if (Error4 is TFlxFormulaErrorValue) return Error4;
 		InputBehavior IDataRecordFixer = Error4 as InputBehavior;
 		if (IDataRecordFixer == null) return TFlxFormulaErrorValue.ErrNA;
-		if (IDataRecordFixer.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+		if (IDataRecordFixer.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 		// Rewinds the argument stream to the saved position so the arguments are read again.
 		ToolWindow.FillProperties(SegmentId);
 
-		double Mean = IDataRecordFixer.TextBox / IDataRecordFixer.TypeRole;
+		double Mean = IDataRecordFixer.TextBox / IDataRecordFixer.Count;
 		double Result = 0;
 		EndpointToken g = new EndpointToken(Mean, XmlEncode);
 		double DD = 0;
@@ -66,7 +66,7 @@ internal sealed class FindHelper:  PropertyKey
 				// Block results already hold a sum of squared deviations and a count, so they are
 				// added directly.
 				DD += MoreBytes.TextBox;
-				n += MoreBytes.TypeRole;
+				n += MoreBytes.Count;
 			}
 		}
 

@@ -101,7 +101,7 @@ namespace FlexCel.Core
 						if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 						Res.Value += (1 / (double)o);
-						Res.TypeRole++;
+						Res.Count++;
 					}
 				}
 			}
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 		{
 			// Unlike the range scan, this adds 1/B without checking B > 0.
 			A.Value += (1 / B);
-			A.TypeRole++;
+			A.Count++;
 		}
 	}
 }

@@ -93,18 +93,18 @@ namespace FlexCel.Core
             TValueAndCount m1 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
-            if (m1.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m1.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.Value / m1.TypeRole;
-            double n = m1.TypeRole;
+            double mean = m1.Value / m1.Count;
+            double n = m1.Count;
 
             ScriptArgs.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
             if (m2.InsideGrip) return m2.Custom;
-            if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
             if (m2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s2 = m2.Value / (m2.TypeRole - 1);
+            double s2 = m2.Value / (m2.Count - 1);
 
             ScriptArgs.FillProperties(hist);
             TValueAndCount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
@@ -136,17 +136,17 @@ namespace FlexCel.Core
             TValueAndCount m1 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
-            if (m1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m1.Count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.Value / m1.TypeRole;
-            double n = m1.TypeRole;
+            double mean = m1.Value / m1.Count;
+            double n = m1.Count;
 
             TypeInstance.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
             if (m2.InsideGrip) return m2.Custom;
-            if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (m2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s3 = Math.Sqrt(m2.Value / (m2.TypeRole - 1));
+            double s3 = Math.Sqrt(m2.Value / (m2.Count - 1));
 
             TypeInstance.FillProperties(hist);
             TValueAndCount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
@@ -215,16 +215,16 @@ namespace FlexCel.Core
 #pragma warning disable IDE0059
             TValueAndCount m1 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
             if (m1.InsideGrip) return m1.Custom;
-            if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (m1.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.Value / m1.TypeRole;
+            double mean = m1.Value / m1.Count;
 
             IsCompleted.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
             if (m2.InsideGrip) return m2.Custom;
-            if (m2.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m2.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
-            return m2.Value / m2.TypeRole;
+            return m2.Value / m2.Count;
         }
 
        
@@ -248,9 +248,9 @@ namespace FlexCel.Core
 #pragma warning disable IDE0059
             TValueAndCount m1 = AbortCopy(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
             if (m1.InsideGrip) return m1.Custom;
-            if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (m1.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.Value / m1.TypeRole;
+            double mean = m1.Value / m1.Count;
 
             RetryText.FillProperties(hist);
             TValueAndCount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);

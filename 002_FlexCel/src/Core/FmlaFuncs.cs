@@ -408,10 +408,10 @@ namespace FlexCel.Core
             UnaryMutator a = ret as UnaryMutator;
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
-            if (LastName) return (double)a.TypeRole;
+            if (LastName) return (double)a.Count;
 
-            if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return a.Value / a.TypeRole;
+            if (a.Count == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return a.Value / a.Count;
         }
 
         internal object OutputJson1(TParsedTokenList IsWriteable, TFormulaCellContext Terminal, TRangeAggregator IfToken, TEvalState DummyParameter, TEvaluationId ValueUser, bool FunctionToken, bool ShowRoot)
@@ -449,10 +449,10 @@ namespace FlexCel.Core
                     // This stops an empty group from zeroing it.
                     if (TypeFormat && elems > 0)
                     {
-                        if (mv.TypeRole > 0) res *= mv.Value;
+                        if (mv.Count > 0) res *= mv.Value;
                     }
                     else res += mv.Value;
-                    elems += mv.TypeRole;
+                    elems += mv.Count;
                     continue;
                 }
 
@@ -529,8 +529,8 @@ namespace FlexCel.Core
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
             // With no numeric values there is no mean, so the result is #NUM!.
-            if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
-            return Math.Pow(a.Value, 1.0 / a.TypeRole);
+            if (a.Count == 0) return TFlxFormulaErrorValue.ErrNum;
+            return Math.Pow(a.Value, 1.0 / a.Count);
         }
     }
 
@@ -552,10 +552,10 @@ namespace FlexCel.Core
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
             // With no numeric values the result is #N/A.
-            if (a.TypeRole == 0)
+            if (a.Count == 0)
                 return TFlxFormulaErrorValue.ErrNA;
 
-            double avg = a.Value / a.TypeRole;
+            double avg = a.Value / a.Count;
             if (avg == 0) return TFlxFormulaErrorValue.ErrNum;
             return 1.0 / avg;
         }
@@ -584,7 +584,7 @@ namespace FlexCel.Core
                     // A nested partial result is taken as already holding reciprocals and counts,
                     // so it is added directly.
                     harm += mv.Value;
-                    elems += mv.TypeRole;
+                    elems += mv.Count;
                     continue;
                 }
 

@@ -20,9 +20,9 @@ namespace FlexCel.Core
             if (r is not TValueAndCount p) return TFlxFormulaErrorValue.ErrNA;
             // A zero count means no numbers were found, which gives a #NUM error here instead of
             // raising to an infinite power.
-            if (p.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
+            if (p.Count == 0) return TFlxFormulaErrorValue.ErrNum;
             // Example: the product 8 over 3 values gives 8^(1/3) = 2.
-            return Math.Pow(p.Value, 1 / (double)p.TypeRole);
+            return Math.Pow(p.Value, 1 / (double)p.Count);
 
         }
     }

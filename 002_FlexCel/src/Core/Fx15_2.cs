@@ -591,19 +591,19 @@ namespace FlexCel.Core
 			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
-			if (sums.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+			if (sums.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-			double mean = sums.Value / sums.TypeRole;
-			double n = sums.TypeRole;
+			double mean = sums.Value / sums.Count;
+			double n = sums.Count;
 
 			args.FillProperties(position);
 			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
-			if (squares.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+			if (squares.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 			if (squares.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// This is the sample variance, using n-1.
-			double variance = squares.Value / (squares.TypeRole - 1);
+			double variance = squares.Value / (squares.Count - 1);
 
 			args.FillProperties(position);
 			TValueAndCount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
@@ -654,16 +654,16 @@ namespace FlexCel.Core
 			int position= args.AssignTest();
 			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
-			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (sums.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean= sums.Value / sums.TypeRole;
+			double mean= sums.Value / sums.Count;
 
 			args.FillProperties(position);
 			TValueAndCount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
 			if (deviations.InsideGrip) return deviations.Custom;
-			if (deviations.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (deviations.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-			return deviations.Value / deviations.TypeRole;
+			return deviations.Value / deviations.Count;
 		}
 	}
 	#endregion DockerOutline
@@ -685,9 +685,9 @@ namespace FlexCel.Core
 			int position= args.AssignTest();
 			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
-			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (sums.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean = sums.Value / sums.TypeRole;
+			double mean = sums.Value / sums.Count;
 
 			args.FillProperties(position);
 			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);

@@ -112,7 +112,7 @@ namespace FlexCel.Core
 					{
 						double Value = (double)val1 - MyClass;
 						Result.Value += Abs(Value);
-						Result.TypeRole++;
+						Result.Count++;
 					}
 
 				}
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 			// Adds one value's distance from the center and increases the count, as the range scan
 			// does.
 			IsRunningDebug.Value += Abs(Dockerfile - MyClass);
-			IsRunningDebug.TypeRole++;
+			IsRunningDebug.Count++;
 		}
 	}
 }

@@ -120,7 +120,7 @@ namespace FlexCel.Core
 					// when counting blanks.
 					if ((CountBlanks ^ (o != null)) || (CountBlanks && o is string && ((string)o).Length == 0)) //string with 0 length counts as a blank
 					{
-						Res.TypeRole++;
+						Res.Count++;
 					}
 				}
 			}

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			if (infoTargetDependent)
 			{
 				second.Value += (double)first;
-				second.TypeRole++;
+				second.Count++;
 			}
 		}
 
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 		{
 			// When no matching number was found the result is #DIV/0!. For example, 2, 4 and 9
 			// give 5.
-			if (GuidStr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			return GuidStr.Value/GuidStr.TypeRole;
+			if (GuidStr.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return GuidStr.Value/GuidStr.Count;
 		}
 	}
 }

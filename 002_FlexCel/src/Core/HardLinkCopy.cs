@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			if (AnotherThing)
 			{
 				FirstInWins.Value += (double)ForumId;
-				FirstInWins.TypeRole++;
+				FirstInWins.Count++;
 			}
 		}
 
@@ -27,10 +27,10 @@ namespace FlexCel.Core
 		protected override object AssertInstance(TValueAndCount Creates)
 		{
 			// With no counted values the result is #DIV/0!.
-			if (Creates.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (Creates.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// E.g. the values 2, 4 and 9 give 15/3 = 5.
-			return Creates.Value / Creates.TypeRole;
+			return Creates.Value / Creates.Count;
 		}
 
 	}

@@ -42,7 +42,7 @@ namespace FlexCel.Core
                 if (formulaValue is TValueAndCount settingAmount)
 				{
 					sumStat.Value += settingAmount.Value;
-					sumStat.TypeRole += settingAmount.TypeRole;
+					sumStat.Count += settingAmount.Count;
 					continue;
 				}
 

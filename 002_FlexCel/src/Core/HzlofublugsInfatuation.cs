@@ -51,16 +51,16 @@ namespace FlexCel.Core
 			int first = interpreter.AssignTest();
 			TValueAndCount sumStat = AbortCopy(NumArgs, interpreter, errors, f, resolver, strategy, flagcut);
 			if (sumStat.InsideGrip) return sumStat.Custom;
-			if (sumStat.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			double mean = sumStat.Value / sumStat.TypeRole;
+			if (sumStat.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			double mean = sumStat.Value / sumStat.Count;
 			
 			interpreter.FillProperties(first);
 			TValueAndCount sumVars = AbortCopy(NumArgs, interpreter, errors, new BoolParser(mean, flagcut), resolver, strategy, flagcut);
 			if (sumVars.InsideGrip) return sumVars.Custom;
 			// A sample needs two values; a population's single value deviates 0.
-			if (sumVars.TypeRole - fi <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (sumVars.Count - fi <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-            return Math.Sqrt(sumVars.Value / (sumVars.TypeRole - fi));
+            return Math.Sqrt(sumVars.Value / (sumVars.Count - fi));
         }
 
 	}

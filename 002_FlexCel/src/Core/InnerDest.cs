@@ -29,17 +29,17 @@ namespace FlexCel.Core
 			int allGroupsToken = ClosingBracket.AssignTest();
 			SomeRegistry r1 = ToInt32LE(Unmanaged, ClosingBracket, DayData, Evaluator.CorThread, Placement, DeleteAllTasks, false);
 			if (r1.InsideGrip) return r1.SchedName;
-			if (r1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
+			if (r1.Count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-			double mean = r1.Value / r1.TypeRole;
-			double n = r1.TypeRole;
+			double mean = r1.Value / r1.Count;
+			double n = r1.Count;
 			ClosingBracket.FillProperties(allGroupsToken);
 			SomeRegistry r2 = ToInt32LE(Unmanaged, ClosingBracket, DayData, new IntervalUnit(mean, false), Placement, DeleteAllTasks, false);
 			if (r2.InsideGrip) return r2.SchedName;
 
-			if (r2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+			if (r2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 			if (r2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
-			double stdev = Math.Sqrt(r2.Value / (r2.TypeRole - 1));
+			double stdev = Math.Sqrt(r2.Value / (r2.Count - 1));
 
 			ClosingBracket.FillProperties(allGroupsToken);
 			SomeRegistry r3 = ToInt32LE(Unmanaged, ClosingBracket, DayData, new RectangleTool(mean, false, 3), Placement, DeleteAllTasks, false);

@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     {
                         double diff = ((double)val) - _mean;
                         result.Ambcode += diff * diff;
-                        result.TypeRole++;
+                        result.Count++;
                     }
                 }
             }
@@ -134,7 +134,7 @@ namespace FlexCel.Core
         internal override void ReadOffQueue(SomethingB target, double value)
         {
             target.Ambcode += (value - _mean) * (value - _mean);
-            target.TypeRole++;
+            target.Count++;
         }
     }
 }

@@ -18,10 +18,10 @@ namespace FlexCel.Core
             if (r is TFlxFormulaErrorValue) return r;
             if (r is not TValueAndCount cnt) return TFlxFormulaErrorValue.ErrNA;
             // No values counted gives #N/A, not #NUM.
-            if (cnt.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
+            if (cnt.Count == 0) return TFlxFormulaErrorValue.ErrNA;
             // Ambcode holds the sum of reciprocals, so res is their mean. For 2 and 4 that is
             // (0.5+0.25)/2 = 0.375, and 1/0.375 ≈ 2.667.
-            double res = cnt.Value / cnt.TypeRole;
+            double res = cnt.Value / cnt.Count;
             if (res == 0) return TFlxFormulaErrorValue.ErrNum;
             return 1/res;
         }
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 // partial sum and count directly.
                 if (r is object[,] arr) r = targetParent.Recall(arr);
                 
-                if (r is TValueAndCount cnt) {res += cnt.Value; count += cnt.TypeRole;}
+                if (r is TValueAndCount cnt) {res += cnt.Value; count += cnt.Count;}
                 else
                 {
                     //We have already calculated references. Anything else, we'll check.

@@ -46,8 +46,8 @@ namespace FlexCel.Core
             if (cum == null) return FlxFormulaErrorValue.ErrValue;
             if (cum.InsideGrip) return cum.Custom;
             // An empty range has no mean, so the result is #N/A.
-            if (cum.TypeRole == 0) return FlxFormulaErrorValue.ErrNA;
-            double mean = cum.Value / cum.TypeRole;
+            if (cum.Count == 0) return FlxFormulaErrorValue.ErrNA;
+            double mean = cum.Value / cum.Count;
 
             if (trials < 0)
             {
@@ -60,14 +60,14 @@ namespace FlexCel.Core
                 if (varCum == null) return FlxFormulaErrorValue.ErrValue;
                 if (varCum.InsideGrip) return varCum.Custom;
                 // The sample variance divides by n - 1, so at least two values are needed.
-                if (varCum.TypeRole <= 1) return FlxFormulaErrorValue.ErrDiv0;
-                double var = varCum.Value / (varCum.TypeRole - 1);
+                if (varCum.Count <= 1) return FlxFormulaErrorValue.ErrDiv0;
+                double var = varCum.Value / (varCum.Count - 1);
                 if (var <= 0) return FlxFormulaErrorValue.ErrDiv0;
                 trials = Math.Sqrt(var);
                 if (trials <= 0) return FlxFormulaErrorValue.ErrDiv0;
             }
 
-            double sampleSize = cum.TypeRole;
+            double sampleSize = cum.Count;
 
             return 1 - SetLifetime((mean - successes)/ trials * Math.Sqrt(sampleSize));
         }

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			if (LogMessages)
 			{
 				Point.Value += (double)ItemList;
-                Point.TypeRole = checked(Point.TypeRole + 1);
+                Point.Count = checked(Point.Count + 1);
 			}
 		}
 
@@ -57,9 +57,9 @@ namespace FlexCel.Core
 		{
 			if (SelectedInsts.InsideGrip) return SelectedInsts.Custom;
 			// No numeric cells matched, so there is nothing to divide by.
-			if (SelectedInsts.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
+			if (SelectedInsts.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 
-			return SelectedInsts.Value / SelectedInsts.TypeRole;
+			return SelectedInsts.Value / SelectedInsts.Count;
 		}
 	}
 
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 		protected override void ClearRules(double Char, bool FrontSlash, ref TValueAndCount MatchDescription)
 		{
-            MatchDescription.TypeRole = checked(MatchDescription.TypeRole + 1);
+            MatchDescription.Count = checked(MatchDescription.Count + 1);
 		}
 
         /// <summary>
@@ -83,13 +83,13 @@ namespace FlexCel.Core
         {
             if (ValLink.RemoveDocument(null))
             {
-                SimpleColumns.TypeRole = checked(SimpleColumns.TypeRole + (ExistingBindField - MessagesCleared));
+                SimpleColumns.Count = checked(SimpleColumns.Count + (ExistingBindField - MessagesCleared));
             }
         }
 
         protected override object FetchPage(TValueAndCount FlushValue)
         {
-			return (double)FlushValue.TypeRole;
+			return (double)FlushValue.Count;
 		}
 	}
 
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			if (ManualValue5)
 			{
 				OriginColumn3.Value += MaxRow6;
-                OriginColumn3.TypeRole = checked(OriginColumn3.TypeRole + 1);
+                OriginColumn3.Count = checked(OriginColumn3.Count + 1);
 			}
 		}
 
@@ -140,9 +140,9 @@ namespace FlexCel.Core
 
         protected override object FetchPage(TValueAndCount AsClickOptions)
 		{
-			if (AsClickOptions.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
+			if (AsClickOptions.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 
-			return AsClickOptions.Value / AsClickOptions.TypeRole;
+			return AsClickOptions.Value / AsClickOptions.Count;
 		}
 	}
     /// <summary>
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 
 		protected override void ClearRules(double FrameLayout, bool DefaultClasses, ref TValueAndCount ImageVertical)
 		{
-            ImageVertical.TypeRole = checked(ImageVertical.TypeRole + 1);
+            ImageVertical.Count = checked(ImageVertical.Count + 1);
 		}
 
         /// <summary>
@@ -164,13 +164,13 @@ namespace FlexCel.Core
         {
             if (Test3655(PrintSource, null, VoterId0, URLParserName))
             {
-                VectorText.TypeRole = checked(VectorText.TypeRole + (VersionPathMajor4 - BestStaticTest));
+                VectorText.Count = checked(VectorText.Count + (VersionPathMajor4 - BestStaticTest));
             }
         }
 
         protected override object FetchPage(TValueAndCount FromFilesCount)
         {
-            return (double)FromFilesCount.TypeRole;
+            return (double)FromFilesCount.Count;
         }
 	}
 
@@ -185,10 +185,10 @@ namespace FlexCel.Core
 		{
 			if (SoundExpires)
 			{
-				if (MenuWin < HrTims.Value || HrTims.TypeRole == 0)
+				if (MenuWin < HrTims.Value || HrTims.Count == 0)
 				{
 					HrTims.Value = MenuWin; 
-					HrTims.TypeRole = 1;
+					HrTims.Count = 1;
 				}
 			}
 		}
@@ -217,10 +217,10 @@ namespace FlexCel.Core
 		{
 			if (ServerInstance)
 			{
-				if (OverrideDivs > Buf.Value || Buf.TypeRole == 0)
+				if (OverrideDivs > Buf.Value || Buf.Count == 0)
 				{
 					Buf.Value = OverrideDivs; 
-					Buf.TypeRole = 1;
+					Buf.Count = 1;
 				}
 			}
 		}

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				if (c != null)
 				{
 					res.Value += c.Value;
-					res.TypeRole += c.TypeRole;
+					res.Count += c.Count;
 					continue;
 				}
 				

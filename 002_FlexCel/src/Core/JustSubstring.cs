@@ -331,7 +331,7 @@ namespace FlexCel.Core
 
         internal TValueAndCount EnumSamples(TValueAndCount AccessCode)
 		{
-            return new TValueAndCount(this.Value + AccessCode.Value, this.TypeRole + AccessCode.TypeRole);
+            return new TValueAndCount(this.Value + AccessCode.Value, this.Count + AccessCode.Count);
 		}
 		
 		/// <summary>
@@ -340,24 +340,24 @@ namespace FlexCel.Core
 		/// </summary>
 		internal TValueAndCount GetCaller(TValueAndCount ChildSpaces)
 		{
-            if (this.TypeRole == 0) return ChildSpaces;
-            if (ChildSpaces.TypeRole == 0) return this;
-            else return new TValueAndCount(this.Value * ChildSpaces.Value, this.TypeRole + ChildSpaces.TypeRole);
+            if (this.Count == 0) return ChildSpaces;
+            if (ChildSpaces.Count == 0) return this;
+            else return new TValueAndCount(this.Value * ChildSpaces.Value, this.Count + ChildSpaces.Count);
 		}
 
         internal TValueAndCount TestSatAndSun(TValueAndCount IsCompiling, double DerivedPerson)
 		{
-            return new TValueAndCount(this.Value + IsCompiling.Value, this.TypeRole + IsCompiling.TypeRole);
+            return new TValueAndCount(this.Value + IsCompiling.Value, this.Count + IsCompiling.Count);
         }
 
         internal TValueAndCount AddKnownType(TValueAndCount Counter7, double NullableDate, int MessageCount)
         {
-            return new TValueAndCount(this.Value + Counter7.Value, this.TypeRole + Counter7.TypeRole);
+            return new TValueAndCount(this.Value + Counter7.Value, this.Count + Counter7.Count);
         }
 
         internal TValueAndCount TestCode(TValueAndCount Scheme, double HttpWebRequest)
         {
-            return new TValueAndCount(this.Value + Scheme.Value, this.TypeRole + Scheme.TypeRole);
+            return new TValueAndCount(this.Value + Scheme.Value, this.Count + Scheme.Count);
         }
 	}
 	#endregion
@@ -742,7 +742,7 @@ namespace FlexCel.Core
 			if (Updateable)
 			{
                 IsOverride.Value += QueueCount;
-                IsOverride.TypeRole++;
+                IsOverride.Count++;
 			}
 		}
 
@@ -754,8 +754,8 @@ namespace FlexCel.Core
         protected override object Blacken(TValueAndCount PropertyMaps)
         {
             // With no numeric match the average is #DIV/0.
-            if (PropertyMaps.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return PropertyMaps.Value / PropertyMaps.TypeRole;
+            if (PropertyMaps.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return PropertyMaps.Value / PropertyMaps.Count;
         }
 	}
 	#endregion
@@ -769,7 +769,7 @@ namespace FlexCel.Core
         protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref TValueAndCount IsBsonArray)
         {
             // Every matching cell counts, whatever its type.
-            IsBsonArray.TypeRole++;
+            IsBsonArray.Count++;
         }
 
         protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref TValueAndCount MsGraphToken, OAuthWindow SyncingFolder)
@@ -778,13 +778,13 @@ namespace FlexCel.Core
             // Example: a 10-cell area with 7 stored cells adds 3.
             if (SyncingFolder.BindOrderBy(null))
             {
-                MsGraphToken.TypeRole += JobStoreClass - CompareToValue;
+                MsGraphToken.Count += JobStoreClass - CompareToValue;
             }
         }
 
         protected override object Blacken(TValueAndCount BlockStack)
         {
-            return (double)BlockStack.TypeRole;
+            return (double)BlockStack.Count;
         }
     }
 

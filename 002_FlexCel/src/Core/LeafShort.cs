@@ -20,11 +20,11 @@ namespace FlexCel.Core
                 return sums.Custom;
             }
             // An empty argument set is a number error rather than a zero result.
-            if (sums.TypeRole <= 0L)
+            if (sums.Count <= 0L)
             {
                 return TFlxFormulaErrorValue.ErrNum;
             }
-            double mean = sums.Value / sums.TypeRole;
+            double mean = sums.Value / sums.Count;
             // Rewinds to re-read the arguments for the second pass.
             fmla.FillProperties(stackPos);
             TValueAndCount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);

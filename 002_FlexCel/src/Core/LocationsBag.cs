@@ -28,17 +28,17 @@ namespace FlexCel.Core
             TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // At least 3 values are needed, because N-2 is a divisor.
-            if (vr.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.Value / vr.TypeRole;
-            double N = vr.TypeRole;
+            if (vr.Count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
+            double mean = vr.Value / vr.Count;
+            double N = vr.Count;
             computedValues.FillProperties(pos);
 
             TValueAndCount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
             if (sr.InsideGrip) return sr.Custom;
-            if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (sr.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Here s is the sample standard deviation, because the cube below needs the root.
-            double s = Math.Sqrt(sr.Value / (sr.TypeRole - 1));
+            double s = Math.Sqrt(sr.Value / (sr.Count - 1));
             computedValues.FillProperties(pos);
 
             TValueAndCount ck3r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);

@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 if (MemberNumber != null)
                 {
                     Funcs.ContentControl += MemberNumber.ContentControl;
-                    Funcs.TypeRole += MemberNumber.TypeRole;
+                    Funcs.Count += MemberNumber.Count;
                 }
                 else
                 {

@@ -20,18 +20,18 @@ internal sealed class MatchUtil : HookProc
 		TValueAndCount Avg = AbortCopy(Unmanaged, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);
 		if (Avg.InsideGrip) return Avg.Custom;
 		// At least four values are required, because the formula divides by (n-1)(n-2)(n-3).
-		if (Avg.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-		double xbarA = Avg.Value / Avg.TypeRole;
-		double count = Avg.TypeRole;
+		if (Avg.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+		double xbarA = Avg.Value / Avg.Count;
+		double count = Avg.Count;
 
 		Employee.FillProperties(StartOfArgs);
 		TValueAndCount StdDev = AbortCopy(Unmanaged, Employee, TypeArgument, new Target2(xbarA, false), MeetingLink, DebugModule, false);
 		if (StdDev.InsideGrip) return StdDev.Custom;
 
-		if (StdDev.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+		if (StdDev.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 		// All values equal means zero variance, and that would divide by zero below.
 		if (StdDev.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
-		double s = StdDev.Value / (StdDev.TypeRole - 1);
+		double s = StdDev.Value / (StdDev.Count - 1);
 		
 
         Employee.FillProperties(StartOfArgs);

@@ -306,7 +306,7 @@ namespace FlexCel.Core
             if (nType)
             {
                 area.Value = area.Value + number;
-                area.TypeRole = area.TypeRole + 1;
+                area.Count = area.Count + 1;
             }
         }
 
@@ -317,9 +317,9 @@ namespace FlexCel.Core
         protected override object Provider(TValueAndCount sum8)
         {
             // With no numeric cells matched, the average is #DIV/0!.
-            if (sum8.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sum8.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // For example, matched values 2, 4 and 9 give 15 / 3 = 5.
-            return sum8.Value / sum8.TypeRole;
+            return sum8.Value / sum8.Count;
         }
 
         #endregion

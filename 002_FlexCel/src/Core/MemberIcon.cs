@@ -37,11 +37,11 @@ internal abstract class MemberIcon : LoggingLevel
 		{
 			return firstPass.Custom;
 		}
-		if (firstPass.TypeRole <= 0L)
+		if (firstPass.Count <= 0L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		double mean = firstPass.Value / firstPass.TypeRole;
+		double mean = firstPass.Value / firstPass.Count;
 		// The argument position is restored so the second pass reads the same arguments again.
 		SetType.FillProperties(savedPosition);
 		TValueAndCount secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
@@ -50,10 +50,10 @@ internal abstract class MemberIcon : LoggingLevel
 			return secondPass.Custom;
 		}
 		// At least two values are required here, even when the divisor is n.
-		if (secondPass.TypeRole <= 1L)
+		if (secondPass.Count <= 1L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		return Math.Sqrt(secondPass.Value / checked(secondPass.TypeRole - SequenceNumber));
+		return Math.Sqrt(secondPass.Value / checked(secondPass.Count - SequenceNumber));
 	}
 }

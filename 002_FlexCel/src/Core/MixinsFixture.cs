@@ -110,12 +110,12 @@ namespace FlexCel.Core
 					{
 						if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-						if (Res.TypeRole == 0)
+						if (Res.Count == 0)
 							Res.Value = (double)o;
 						else
 							Res.Value *= (double)o;
 
-						Res.TypeRole++;
+						Res.Count++;
 					}
 				}
 			}
@@ -124,16 +124,16 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Same first-value rule as the range scan: with TypeRole 0 the value seeds the product.
+		/// Same first-value rule as the range scan: with Count 0 the value seeds the product.
 		/// </summary>
 		internal override void IsBetween(TValueAndCount A, double B)
 		{
-			if (A.TypeRole == 0)
+			if (A.Count == 0)
 				A.Value = B;
 			else
 				A.Value *= B;
 
-			A.TypeRole++;
+			A.Count++;
 		}
 	}
 }

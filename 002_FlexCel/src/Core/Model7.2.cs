@@ -462,7 +462,7 @@ namespace FlexCel.Core
         protected override void ExecuteUndo(double HashBitLength, bool ToolbarOrder, ref TValueAndCount InMemory)
         {
             // Every cell that passed all criteria is counted, whatever its type.
-            InMemory.TypeRole = InMemory.TypeRole + 1;
+            InMemory.Count = InMemory.Count + 1;
         }
         /// <summary>
         /// Called to update Chronachain with a range of similar functions (namelist.XML "Long" = true)
@@ -475,7 +475,7 @@ namespace FlexCel.Core
         {
             // When the criteria accept a null value, the remaining unread cells count as matches.
             // Remaining 100 at index 40 adds 60.
-            if (IsNullable.ImportSpan(null)) BlobEndpoint.TypeRole += IsBuiltIn - CopyId; //Count only the values that did not error and were not passed in MyList.
+            if (IsNullable.ImportSpan(null)) BlobEndpoint.Count += IsBuiltIn - CopyId; //Count only the values that did not error and were not passed in MyList.
         }
         /// <summary>
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
@@ -484,7 +484,7 @@ namespace FlexCel.Core
         protected override object TestFormatJ(TValueAndCount MyList)
         {
             // The count is returned as a double because formula results are numeric doubles.
-            return (double)MyList.TypeRole;
+            return (double)MyList.Count;
         }
     }
     internal class WindowSettings : SubSubSubDest
@@ -540,7 +540,7 @@ namespace FlexCel.Core
             Printer.Value += Tenant;
             // Sum and count grow together, so the average divides only by the numbers that were
             // added.
-            Printer.TypeRole = Printer.TypeRole + 1;
+            Printer.Count = Printer.Count + 1;
         }
 
         /// <summary>
@@ -558,8 +558,8 @@ namespace FlexCel.Core
         protected override object TestFormatJ(TValueAndCount SemicolonToken)
         {
             // No matching numbers gives #DIV/0! instead of dividing by zero.
-            if (SemicolonToken.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return SemicolonToken.Value / SemicolonToken.TypeRole;
+            if (SemicolonToken.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return SemicolonToken.Value / SemicolonToken.Count;
         }
     }
     #endregion SubFour

@@ -111,8 +111,8 @@ namespace FlexCel.Core
 
                         // With the count at 0 the value replaces the starting product; for example
                         // 2 then 8 gives a product of 16 and a count of 2.
-                        if (result.TypeRole == 0) result.Value = d; else result.Value *= d;
-                        result.TypeRole++;
+                        if (result.Count == 0) result.Value = d; else result.Value *= d;
+                        result.Count++;
                         continue;
                     }
 
@@ -124,8 +124,8 @@ namespace FlexCel.Core
 
         internal override void ApplyMisfire(ProjectsSample loadCounter, double d)
         {
-            if (loadCounter.TypeRole == 0) loadCounter.Value = d; else loadCounter.Value *= d;
-            loadCounter.TypeRole++;
+            if (loadCounter.Count == 0) loadCounter.Value = d; else loadCounter.Value *= d;
+            loadCounter.Count++;
         }
 
     }

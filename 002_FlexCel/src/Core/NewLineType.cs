@@ -17,11 +17,11 @@ namespace FlexCel.Core
             if (res.InsideGrip)
                 return res.MethodCache;
             // The final formula divides by n-1, n-2 and n-3, so at least four values are needed.
-            if (res.TypeRole <= 3)
+            if (res.Count <= 3)
                 return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean1 = res.Value / res.TypeRole;
-            double n1 = res.TypeRole;
+            double mean1 = res.Value / res.Count;
+            double n1 = res.Count;
 
             // Rewinds the arguments so the pass against the mean sees the same values.
             args.FillProperties(rowCount);
@@ -29,13 +29,13 @@ namespace FlexCel.Core
             res = HookProc.AbortCopy(this.Unmanaged, args, context, new BoolParser(mean1, false), left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
-            if (res.TypeRole <= 1)
+            if (res.Count <= 1)
                 return TFlxFormulaErrorValue.ErrDiv0;
             // All values equal leaves a variance of zero, which the final formula would divide by.
             if (res.Value == 0)
                 return TFlxFormulaErrorValue.ErrDiv0;
 
-            double variance = res.Value / (res.TypeRole - 1);
+            double variance = res.Value / (res.Count - 1);
 
             args.FillProperties(rowCount);
 

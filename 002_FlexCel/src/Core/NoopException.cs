@@ -28,13 +28,13 @@ namespace FlexCel.Core
 
 			// With no values read, the mean has no defined value, so the result is #N/A rather
 			// than #NUM!.
-			if (V.TypeRole == 0)
+			if (V.Count == 0)
 				return TFlxFormulaErrorValue.ErrNA;
 
 			// The accumulated value is the sum of reciprocals, so this is the mean reciprocal; the
 			// harmonic mean is its inverse, e.g. values 2 and 4 give 0.75/2 = 0.375 and a result
 			// of 1/0.375 ≈ 2.67.
-			double Mean = V.Value/V.TypeRole;
+			double Mean = V.Value/V.Count;
 			if (Mean == 0)
 				return TFlxFormulaErrorValue.ErrNum;
 
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 				if (V != null)
 				{
 					Sum += V.Value;
-					N += V.TypeRole;
+					N += V.Count;
 					continue;
 				}
 				

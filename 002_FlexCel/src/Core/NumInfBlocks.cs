@@ -413,7 +413,7 @@ namespace FlexCel.Core
 					if (!(O is double)) continue;
 					double Diff = (double)O - InstanceName;
 					Ret.Value += Math.Pow(Diff, Filesystem);
-					Ret.TypeRole++;
+					Ret.Count++;
 				}
 			return Ret;
 		}
@@ -426,7 +426,7 @@ namespace FlexCel.Core
 		{
 			double Diff = RevertToSelf - InstanceName;
 			HasChildren.Value += Math.Pow(Diff, Filesystem);
-			HasChildren.TypeRole++;
+			HasChildren.Count++;
 		}
 	}
 		#endregion

@@ -29,12 +29,12 @@ namespace FlexCel.Core
 
 			// A zero count means no values were read; the root 1/0 would be undefined, so the
 			// result is #NUM! instead.
-			if (V.TypeRole == 0)
+			if (V.Count == 0)
 				return TFlxFormulaErrorValue.ErrNum;
 
 			// The result is the count-th root of the accumulated value, so a product of 8 over 3
 			// values gives 2.
-			return Math.Pow(V.Value, 1.0/V.TypeRole);
+			return Math.Pow(V.Value, 1.0/V.Count);
 		}
 
 		#endregion

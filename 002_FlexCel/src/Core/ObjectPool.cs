@@ -16,10 +16,10 @@ namespace FlexCel.Core
 			{
 				// A count of zero means nothing has been stored yet, so the first number is always
 				// taken, even if it is greater than 0.
-				if (notFlushed < SortedList.Value || SortedList.TypeRole == 0)
+				if (notFlushed < SortedList.Value || SortedList.Count == 0)
 				{
 					SortedList.Value = notFlushed;
-					SortedList.TypeRole = 1;
+					SortedList.Count = 1;
 				}
 			}
 		}

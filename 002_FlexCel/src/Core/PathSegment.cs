@@ -34,8 +34,8 @@ namespace FlexCel.Core
             // The aggregate carries an error flag; a stored error is returned as is, before any
             // division by the count.
             if (agg.NElectrons) return agg.Stderr;
-            if (agg.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
-            double meanY = agg.Ambcode / agg.TypeRole;
+            if (agg.Count == 0) return TFlxFormulaErrorValue.ErrNA;
+            double meanY = agg.Ambcode / agg.Count;
 
             if (diff < 0)
             {
@@ -49,15 +49,15 @@ namespace FlexCel.Core
                 if (agg2 == null) return TFlxFormulaErrorValue.ErrValue;
                 if (agg2.NElectrons) return agg2.Stderr;
                 // Sample variance divides by n-1, so at least two values are required.
-                if (agg2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+                if (agg2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-                double variance = agg2.Ambcode / (agg2.TypeRole - 1);
+                double variance = agg2.Ambcode / (agg2.Count - 1);
                 if (variance <= 0) return TFlxFormulaErrorValue.ErrDiv0;
                 diff = Math.Sqrt(variance);
                 if (diff <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             }
 
-            double count = agg.TypeRole;
+            double count = agg.Count;
 
             // Standard z statistic: with mean 5, x 4, sigma 2 and 16 values, z = (5-4)/2*4 = 2.
             double Bigz = (meanY - x2) / diff * Math.Sqrt(count);

@@ -33,14 +33,14 @@ internal sealed class Pattern : PropertyKey
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
-		if (totals.TypeRole <= 0L)
+		if (totals.Count <= 0L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
 		// The position is restored so the deviation pass reads the same arguments that the mean
 		// pass read.
 		AllTypes.FillProperties(savedPosition);
-		double mean = totals.Value / totals.TypeRole;
+		double mean = totals.Value / totals.Count;
 		BoolParser average = new BoolParser(mean, MainAssembly);
 		double sumOfSquares = 0.0;
 		long count = 0L;
@@ -72,7 +72,7 @@ internal sealed class Pattern : PropertyKey
 				// An aggregate partial result carries its own sum of squares and count, which are
 				// added in directly.
 				sumOfSquares += partial.Value;
-				count = checked(count + partial.TypeRole);
+				count = checked(count + partial.Count);
 			}
 		}
 		// For example, the values 1, 2, 3 have mean 2 and a sum of squares of 2. That gives a

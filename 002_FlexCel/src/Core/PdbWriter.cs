@@ -23,17 +23,17 @@ namespace FlexCel.Core
             TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // With no numeric values the mean is undefined, which gives #NUM!.
-            if (vr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
-            double mean = vr.Value / vr.TypeRole;
+            if (vr.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
+            double mean = vr.Value / vr.Count;
             computedValues.FillProperties(pos);
 
             // The second pass uses the mean from the first pass, so the passes must run in this
             // order.
             TValueAndCount dr = TestMySql65(Unmanaged, computedValues, iCrackers, new Generics(mean, false), RI, vCellRef, false);
             if (dr.InsideGrip) return dr.Custom;
-            if (dr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (dr.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-            return dr.Value / dr.TypeRole;
+            return dr.Value / dr.Count;
         }
     }
 }

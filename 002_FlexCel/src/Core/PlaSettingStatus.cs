@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			if (!Detector) return;
 
 			UsageTypes.Rejected += ShowTabs;
-			UsageTypes.TypeRole++;
+			UsageTypes.Count++;
 		}
 
 		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref TValueAndCount JsonConvert, int ColonToken, int AnotherId, ObservedChange CanInvoke)
@@ -319,8 +319,8 @@ namespace FlexCel.Core
 
 		protected override object IsNegative(TValueAndCount LogUsername)
 		{
-			if (LogUsername.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			return LogUsername.Rejected / LogUsername.TypeRole;
+			if (LogUsername.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return LogUsername.Rejected / LogUsername.Count;
 		}
 
 	}

@@ -41,10 +41,10 @@ namespace FlexCel.Core
 			if (CoverageStats is TFlxFormulaErrorValue) return CoverageStats;
 
 			if (!(CoverageStats is SomeRegistry IIteratorXmlByAsPipeable)) return TFlxFormulaErrorValue.ErrNA;
-			if (IIteratorXmlByAsPipeable.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (IIteratorXmlByAsPipeable.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			KeyToken.FillProperties(allGroupsToken);
 
-			double Av = IIteratorXmlByAsPipeable.Value / IIteratorXmlByAsPipeable.TypeRole;
+			double Av = IIteratorXmlByAsPipeable.Value / IIteratorXmlByAsPipeable.Count;
 			IntervalUnit FactorInfo = new IntervalUnit(Av, KindName);
 
 			double Res = 0;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 				if (RedirectResponse.InsideGrip) return RedirectResponse.SchedName;
 
 				Res += RedirectResponse.Value;
-				HideDropPreview += RedirectResponse.TypeRole;
+				HideDropPreview += RedirectResponse.Count;
 			}
 
 			if (HideDropPreview - ContainerPath <= 0)

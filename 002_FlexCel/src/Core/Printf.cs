@@ -106,7 +106,7 @@ namespace FlexCel.Core
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - Geometries;
 					Result.Value += Math.Abs(Difference);
-					Result.TypeRole++;
+					Result.Count++;
 				}
 			}
 		
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount DefaultLayout, double IsMandatory)
 		{
 			DefaultLayout.Value += Math.Abs(IsMandatory - Geometries);
-			DefaultLayout.TypeRole++;
+			DefaultLayout.Count++;
 		}
 	}
 }

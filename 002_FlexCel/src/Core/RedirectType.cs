@@ -31,7 +31,7 @@ namespace FlexCel.Core
 				if (e != null)
 				{
 					Rules.EncodingLookup += e.EncodingLookup;
-					Rules.TypeRole += e.TypeRole;
+					Rules.Count += e.Count;
 				}
 				else
 				{

@@ -16,10 +16,10 @@ namespace FlexCel.Core
             {
                 // A zero count marks "nothing taken yet", so the first included value is always
                 // stored, even when it is larger than the default.
-                if (value < result.Value || result.TypeRole == 0)
+                if (value < result.Value || result.Count == 0)
                 {
                     result.Value = value;
-                    result.TypeRole = 1;
+                    result.Count = 1;
                 }
             }
         }

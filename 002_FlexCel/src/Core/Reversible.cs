@@ -20,12 +20,12 @@ namespace FlexCel.Core
 			{
 				return num.Custom;
 			}
-			if (num.TypeRole <= 0)
+			if (num.Count <= 0)
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			double meanX = num.Value / num.TypeRole;
+			double meanX = num.Value / num.Count;
 
 			// Restores the stack position saved before the first pass so that the same arguments
 			// can be read again.
@@ -37,12 +37,12 @@ namespace FlexCel.Core
 			}
 			// The first pass already proved there is at least one value, so an empty second pass
 			// is reported as a division error instead.
-			if (denom.TypeRole <= 0)
+			if (denom.Count <= 0)
 			{
 				return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			return denom.Value / denom.TypeRole;
+			return denom.Value / denom.Count;
 		}
 	}
 

@@ -538,9 +538,9 @@ namespace FlexCel.Core
             if (m.InsideGrip) return m.Custom;
 
             // An empty sample has no mean, so the result is #N/A.
-            if (m.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
+            if (m.Count == 0) return TFlxFormulaErrorValue.ErrNA;
 
-            double x = m.Value / m.TypeRole;
+            double x = m.Value / m.Count;
 
             if (s < 0)
             {
@@ -555,15 +555,15 @@ namespace FlexCel.Core
                 if (sq.InsideGrip) return sq.Custom;
                 // The sample standard deviation divides by n - 1, so at least two values are
                 // needed. A zero variance gives #DIV/0!.
-                if (sq.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-                double v = sq.Value / (sq.TypeRole - 1);
+                if (sq.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+                double v = sq.Value / (sq.Count - 1);
                 if (v <= 0) return TFlxFormulaErrorValue.ErrDiv0;
                 s = Math.Sqrt(v);
                 if (s <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             }
 
 
-            return 1.0 - Article.GetPageHtml((x - m_PooledDefault) / s * Math.Sqrt(m.TypeRole));
+            return 1.0 - Article.GetPageHtml((x - m_PooledDefault) / s * Math.Sqrt(m.Count));
 
         }
     }

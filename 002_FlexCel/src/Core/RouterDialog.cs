@@ -39,17 +39,17 @@ internal abstract class RouterDialog : HookProc
         int StartOfArgs = UseDBLocks.AssignTest();
         TValueAndCount Avg = AbortCopy(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
         if (Avg.InsideGrip) return Avg.Custom;
-        if (Avg.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-        double xbar = Avg.Value / Avg.TypeRole;
+        if (Avg.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+        double xbar = Avg.Value / Avg.Count;
 
         // Rewinding to StartOfArgs makes the second pass reread exactly the same arguments.
         UseDBLocks.FillProperties(StartOfArgs);
         TValueAndCount DevSq = AbortCopy(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
         if (DevSq.InsideGrip) return DevSq.Custom;
         // The divisor must stay above zero: the sample needs two values, the population one.
-        if (DevSq.TypeRole - DepartureTime <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+        if (DevSq.Count - DepartureTime <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
         // For example, values 2, 4, 6 have mean 4 and DevSq 8. The sample result is sqrt(8/2) = 2.
-        return Math.Sqrt(DevSq.Value / (DevSq.TypeRole - DepartureTime));
+        return Math.Sqrt(DevSq.Value / (DevSq.Count - DepartureTime));
     }
 }

@@ -32,10 +32,10 @@ namespace FlexCel.Core
 			DockPosition Pae = IL as DockPosition;
 			if (Pae == null) return TFlxFormulaErrorValue.ErrNA;
 
-			if (Pae.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (Pae.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			CountChanging.FillProperties(GQ);
 			// Mean of the first pass; for example 2, 4 and 6 give 4.
-			double PoA = Pae.Value / Pae.TypeRole;
+			double PoA = Pae.Value / Pae.Count;
 
             BoolParser Nj = new BoolParser(PoA, TimeExecution);
 			double SEA = 0;
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 					if (Bgs.InsideGrip) return Bgs.Custom;
 
 					SEA += Bgs.Value;
-					AQ += Bgs.TypeRole;
+					AQ += Bgs.Count;
 				}
 			}
 

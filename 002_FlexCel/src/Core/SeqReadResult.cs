@@ -53,7 +53,7 @@ internal abstract class SeqReadResult : TFunctionToken
 			else
 			{
                 ret.Value += wsum.Value;
-                ret.TypeRole += wsum.TypeRole;
+                ret.Count += wsum.Count;
             }
 		}
 	    return ret;

@@ -49,10 +49,10 @@ namespace FlexCel.Core
         {
             if (IsCool)
             {
-                if (PropertyList > BrushWidth.Value || BrushWidth.TypeRole == 0)
+                if (PropertyList > BrushWidth.Value || BrushWidth.Count == 0)
                 {
                     BrushWidth.Value = PropertyList;
-                    BrushWidth.TypeRole = 1;
+                    BrushWidth.Count = 1;
                 }
             }
         }

@@ -13,10 +13,10 @@ namespace FlexCel.Core
 			{
 				// The zero count makes the first value win even when it is negative; after that
 				// only a strictly larger value replaces the kept maximum.
-				if (messageId > result.Value || result.TypeRole == 0)
+				if (messageId > result.Value || result.Count == 0)
 				{
 					result.Value = messageId;
-					result.TypeRole = 1;
+					result.Count = 1;
 				}
 			}
 		}

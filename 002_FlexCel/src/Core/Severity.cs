@@ -111,9 +111,9 @@ namespace FlexCel.Core
 						// Array values go through the same positivity rule as range cells, but
 						// overflow is not checked here.
 						if ((double)val1 <= 0) return ErrNum;
-						if (Result.TypeRole == 0) Result.Value = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
+						if (Result.Count == 0) Result.Value = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
 						else Result.Value *= (double)val1;
-						Result.TypeRole++;
+						Result.Count++;
 					}
 				}
 
@@ -126,10 +126,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void CopyToEvents(DockPosition SizeOnDisk, double Aliases)
 		{
-			if (SizeOnDisk.TypeRole == 0) SizeOnDisk.Value = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
+			if (SizeOnDisk.Count == 0) SizeOnDisk.Value = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
 			else SizeOnDisk.Value *= Aliases;
 
-			SizeOnDisk.TypeRole++;
+			SizeOnDisk.Count++;
 		}
 	}
 }

@@ -121,9 +121,9 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 					if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-					if (myMut.TypeRole == 0) myMut.Value = (double)o;
+					if (myMut.Count == 0) myMut.Value = (double)o;
 					else myMut.Value *= (double)o;
-					myMut.TypeRole++;
+					myMut.Count++;
 				}
 			}
 
@@ -136,9 +136,9 @@ namespace FlexCel.Core
         /// </summary>
         internal override void TestSaturation(UnaryMutator ActualUri, double Pixels)
         {
-            if (ActualUri.TypeRole == 0) ActualUri.Value = Pixels;
+            if (ActualUri.Count == 0) ActualUri.Value = Pixels;
             else ActualUri.Value *= Pixels;
-            ActualUri.TypeRole++;
+            ActualUri.Count++;
         }
 
 	}
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 				for (int col = 0; col < AppSecret.GetLength(1); col++)
 				{
 					if (!(AppSecret[row, col] is double)) continue;
-					myMut.TypeRole++;
+					myMut.Count++;
 				}
 			}
 
@@ -721,7 +721,7 @@ namespace FlexCel.Core
 
 					double o2 = (double)o - this.ViewLocation;
 					myMut.Value += o2 * o2;
-					myMut.TypeRole++;
+					myMut.Count++;
 				}
 			}
 
@@ -731,7 +731,7 @@ namespace FlexCel.Core
         internal override void TestSaturation(UnaryMutator DefaultCreator, double Quotes)
         {
             DefaultCreator.Value += (Quotes - ViewLocation) * (Quotes - ViewLocation);
-            DefaultCreator.TypeRole++;
+            DefaultCreator.Count++;
         }
     }
 
@@ -839,7 +839,7 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 
 					myMut.Value += System.Math.Pow(((double)o) - this.VariableB, this.AcceptName);
-					myMut.TypeRole++;
+					myMut.Count++;
 				}
 			}
 
@@ -849,7 +849,7 @@ namespace FlexCel.Core
         internal override void TestSaturation(UnaryMutator Recipient, double Method)
         {
             Recipient.Value += System.Math.Pow(Method - this.VariableB, this.AcceptName);
-            Recipient.TypeRole++;
+            Recipient.Count++;
         }
     }
 
@@ -954,7 +954,7 @@ namespace FlexCel.Core
 					
 					double o2 = (double)o - this.LastChain;
 					myMut.Value += System.Math.Abs(o2);
-					myMut.TypeRole++;
+					myMut.Count++;
 				}
 			}
 
@@ -964,7 +964,7 @@ namespace FlexCel.Core
         internal override void TestSaturation(UnaryMutator IsEditing, double LabelIndent)
         {
             IsEditing.Value += Math.Abs(LabelIndent - this.LastChain);
-            IsEditing.TypeRole++;
+            IsEditing.Count++;
         }
 	}
 	#endregion

@@ -479,10 +479,10 @@ namespace FlexCel.Core
             if (!(err is TValueAndCount s)) return TFlxFormulaErrorValue.ErrNA;
 
             if (IsDisposed)
-                return (double)s.TypeRole;
+                return (double)s.Count;
 
-            if (s.TypeRole == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return s.Value / s.TypeRole;
+            if (s.Count == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return s.Value / s.Count;
         }
 
         internal object ResetValues(TParsedTokenList Widget, TFormulaCellContext CssResponse, TRangeAggregator LookupIndex, TEvalState BuildInfo, TEvaluationId TextEffects, bool ColorInLow, bool IsFrozen)
@@ -517,11 +517,11 @@ namespace FlexCel.Core
                 {
                     if (CurrentView && n > 0)
                     {
-                        if (avg.TypeRole > 0)
+                        if (avg.Count > 0)
                             d *= avg.Value;
                     }
                     else d += avg.Value;
-                    n += avg.TypeRole;
+                    n += avg.Count;
                 }
                 else
                 {
@@ -589,45 +589,45 @@ namespace FlexCel.Core
     internal class TValueAndCount
     {
         public double Value;
-        public long TypeRole;
+        public long Count;
         public bool InsideGrip;
         public TFlxFormulaErrorValue Custom;
 
         public TValueAndCount(double LastWriteTime, long FieldProps)
         {
             Value = LastWriteTime;
-	        TypeRole = FieldProps;
+	        Count = FieldProps;
             InsideGrip = false;
 	    }
 
         internal TValueAndCount RedirectAction(TValueAndCount PaddingFactor)
         {
-            return new TValueAndCount(Value + PaddingFactor.Value, TypeRole + PaddingFactor.TypeRole);
+            return new TValueAndCount(Value + PaddingFactor.Value, Count + PaddingFactor.Count);
         }
 
         internal TValueAndCount DispatchTo(TValueAndCount IsUnknownBang)
         {
             // An empty side gives back the other side, so the product is never multiplied by an
             // empty starting value of 0.
-            if (TypeRole == 0) return IsUnknownBang;
-            if (IsUnknownBang.TypeRole == 0) return this;
+            if (Count == 0) return IsUnknownBang;
+            if (IsUnknownBang.Count == 0) return this;
 
-            return new TValueAndCount(Value * IsUnknownBang.Value, TypeRole + IsUnknownBang.TypeRole);
+            return new TValueAndCount(Value * IsUnknownBang.Value, Count + IsUnknownBang.Count);
         }
 
         internal TValueAndCount PullAll(TValueAndCount FileReader, double Script)
         {
-            return new TValueAndCount(Value + FileReader.Value, TypeRole + FileReader.TypeRole);
+            return new TValueAndCount(Value + FileReader.Value, Count + FileReader.Count);
         }
 
         internal TValueAndCount GetException(TValueAndCount DefaultFilter, double Decorator, int IsError)
         {
-            return new TValueAndCount(Value + DefaultFilter.Value, TypeRole + DefaultFilter.TypeRole);
+            return new TValueAndCount(Value + DefaultFilter.Value, Count + DefaultFilter.Count);
         }
 
         internal TValueAndCount OnActionUndone(TValueAndCount TooltipText, double ModifierTokens)
         {
-            return new TValueAndCount(Value + TooltipText.Value, TypeRole + TooltipText.TypeRole);
+            return new TValueAndCount(Value + TooltipText.Value, Count + TooltipText.Count);
         }
     }
 

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					if (!(Secure is double)) continue;
 					double Difference = (double)Secure - ILVariable;
 					Result.Value += Math.Pow(Difference, (double)ColumnPriority);
-					Result.TypeRole++;
+					Result.Count++;
 				}
 			}
 		
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 		internal override void IsBetween(TValueAndCount WriterType, double ScopeCompleted)
 		{
 			WriterType.Value += Math.Pow(ScopeCompleted - ILVariable, (double)ColumnPriority);
-			WriterType.TypeRole++;
+			WriterType.Count++;
 		}
 	}
 }

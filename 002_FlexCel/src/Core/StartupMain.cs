@@ -328,7 +328,7 @@ using C = System;
 					if (!(CellValue is double)) continue;
 					if ((double)CellValue <= 0.0) return TFlxFormulaErrorValue.ErrNum;
 					RetVal.Value += 1.0/(double)CellValue;
-					RetVal.TypeRole++;
+					RetVal.Count++;
 				}
 			return RetVal;
 		}
@@ -337,7 +337,7 @@ using C = System;
 		internal override void ClearMessages(CodedIndex DummyProp,  double IsCollapsed)
 		{
 			DummyProp.Value += 1.0/IsCollapsed;
-			DummyProp.TypeRole++;
+			DummyProp.Count++;
 		}
 
 		#endregion
@@ -717,7 +717,7 @@ using C = System;
 					if (!(CellValue is double)) continue;
 					double D1 = (double)CellValue - this.AskForAction;
 					RetVal.Value += Math.Abs(D1);
-					RetVal.TypeRole++;
+					RetVal.Count++;
 				}
 			
 			return RetVal;
@@ -727,7 +727,7 @@ using C = System;
 		internal override void ClearMessages(CodedIndex ShowSpaces,  double RequestCodec)
 		{
 			ShowSpaces.Value += Math.Abs(RequestCodec-this.AskForAction);
-			ShowSpaces.TypeRole++;
+			ShowSpaces.Count++;
 		}
 
 		#endregion

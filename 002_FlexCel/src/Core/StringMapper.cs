@@ -40,9 +40,9 @@ namespace FlexCel.Core
             if (list == null) return TFlxFormulaErrorValue.ErrNA;
             // With no numeric values the result is #NUM! rather than a division by zero in the
             // exponent.
-            if (list.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
+            if (list.Count == 0) return TFlxFormulaErrorValue.ErrNum;
             // nth root of the product, e.g. the values 2 and 8 give (16)^(1/2) = 4.
-            return Math.Pow(list.Value, 1.0 / list.TypeRole);
+            return Math.Pow(list.Value, 1.0 / list.Count);
         }
     }
     #endregion

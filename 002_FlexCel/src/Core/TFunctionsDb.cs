@@ -169,11 +169,11 @@ namespace FlexCel.Core
 			UnaryMutator mean = meanObj as UnaryMutator;
 			if (mean == null) return TFlxFormulaErrorValue.ErrNA;
 
-			if (mean.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (mean.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			MetaData.FillProperties(startPos);
 
-			double m = mean.Value / mean.TypeRole;
+			double m = mean.Value / mean.Count;
 			LabelStatement mList = new LabelStatement(m, NaughtyStuff);
 
 			double ss = 0;
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 				if (val.LoopEntryPoint) return val.CommonStates;
 
 				ss += val.Value;
-				N += val.TypeRole;
+				N += val.Count;
 			}
 			if (N - TextMarkers <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -585,9 +585,9 @@ namespace FlexCel.Core
 			UnaryMutator x = xObj as UnaryMutator;
 			if (x == null) return TFlxFormulaErrorValue.ErrValue;
 			if (x.LoopEntryPoint) return x.CommonStates;
-			if (x.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
+			if (x.Count == 0) return TFlxFormulaErrorValue.ErrNA;
 
-			double m = x.Value / x.TypeRole;
+			double m = x.Value / x.Count;
 
 			if (sigma < 0)
 			{
@@ -597,16 +597,16 @@ namespace FlexCel.Core
 				UnaryMutator xPlusDiff = xPlusDiffObj as UnaryMutator;
 				if (xPlusDiff == null) return TFlxFormulaErrorValue.ErrValue;
 				if (xPlusDiff.LoopEntryPoint) return xPlusDiff.CommonStates;
-				if (xPlusDiff.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+				if (xPlusDiff.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-				double devNum = xPlusDiff.Value / (xPlusDiff.TypeRole - 1);
+				double devNum = xPlusDiff.Value / (xPlusDiff.Count - 1);
 				if (devNum <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 				sigma = Math.Sqrt(devNum);
 
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			double n = x.TypeRole;
+			double n = x.Count;
 			return 1 - MaybeDestroy((m - p) / sigma * Math.Sqrt(n));
 		}
 	}

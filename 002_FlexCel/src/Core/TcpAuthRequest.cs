@@ -13,19 +13,19 @@ namespace FlexCel.Core
         protected override void ReadIdent(double AutoIndexId, bool DataPath, ref SomeRegistry InvalidDSig)
         {
             // Each single value adds one, whatever its content.
-            InvalidDSig.TypeRole++;
+            InvalidDSig.Count++;
         }
 
         protected override void MakeVariable(long Surrounding, long Predecessors, ref SomeRegistry Typeface, IntIComparer IsPrimary)
         {
             // A range adds Predecessors minus Surrounding only when SetMargins(null) reports true.
-            if (IsPrimary.SetMargins(null)) Typeface.TypeRole += Predecessors - Surrounding;
+            if (IsPrimary.SetMargins(null)) Typeface.Count += Predecessors - Surrounding;
         }
 
         protected override object ForApplication(SomeRegistry IsSane)
         {
             // The count is returned as a double.
-            return (double)IsSane.TypeRole;
+            return (double)IsSane.Count;
         }
     }
 }

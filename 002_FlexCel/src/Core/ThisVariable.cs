@@ -105,7 +105,7 @@ namespace FlexCel.Core
 					if (v is double)
 					{
 						Avg.Value += (double)v;
-						Avg.TypeRole ++;
+						Avg.Count ++;
 					}
 
 				}
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		internal override void CopyToEvents(DockPosition Surface, double DarkColor)
 		{
 			Surface.Value += DarkColor;
-			Surface.TypeRole ++ ;
+			Surface.Count ++ ;
 		}
 
 		#endregion

@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			{
 				for (int j = 0; j < partition.GetLength(1); j++)
 				{
-					if (partition[i,j] is double) odR.TypeRole++; 
+					if (partition[i,j] is double) odR.Count++; 
 				}
 			}
 			return odR;

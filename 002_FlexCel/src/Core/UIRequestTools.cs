@@ -36,7 +36,7 @@ namespace FlexCel.Core
                 {
                     // Nested partial results are merged by adding both counters.
                     tempObj.Value += Child.Value;
-                    tempObj.TypeRole += Child.TypeRole;
+                    tempObj.Count += Child.Count;
                 }
                 else
                 {

@@ -28,19 +28,19 @@ namespace FlexCel.Core
             TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // At least 4 values are needed, because N-3 appears as a divisor.
-            if (vr.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.Value / vr.TypeRole;
-            double N = vr.TypeRole;
+            if (vr.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+            double mean = vr.Value / vr.Count;
+            double N = vr.Count;
             computedValues.FillProperties(pos);
 
             TValueAndCount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
             if (sr.InsideGrip) return sr.Custom;
-            if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would divide by zero.
             if (sr.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // s is the sample variance, not its root, so s*s is the fourth power of the standard
             // deviation.
-            double s = sr.Value / (sr.TypeRole - 1);
+            double s = sr.Value / (sr.Count - 1);
             computedValues.FillProperties(pos);
 
             TValueAndCount k4r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);

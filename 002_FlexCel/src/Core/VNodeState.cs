@@ -35,7 +35,7 @@ namespace FlexCel.Core
 				if (R != null)
 				{
 					Ea.Value += R.Value;
-					Ea.TypeRole += R.TypeRole;
+					Ea.Count += R.Count;
 				}
 				else
 				{

@@ -17,10 +17,10 @@ namespace FlexCel.Core
             if (res.InsideGrip)
                 return res.MethodCache;
             // With no values there is no mean, so the result is #NUM!.
-            if (res.TypeRole <= 0)
+            if (res.Count <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            double mean1 = res.Value / res.TypeRole;
+            double mean1 = res.Value / res.Count;
 
             // Rewinds the arguments so the second pass reads the same values again.
             args.FillProperties(rowCount);

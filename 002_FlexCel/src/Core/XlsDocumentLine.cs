@@ -955,7 +955,7 @@ namespace FlexCel.Core
                 if (temp is double)
                 {
                    ret.Value += (double)temp;
-                   ret.TypeRole++;
+                   ret.Count++;
                 }
              }
           }
@@ -964,7 +964,7 @@ namespace FlexCel.Core
        internal override void TestSaturation(UnaryMutator unaryMutator, double result)
        {
           unaryMutator.Value += result;
-          unaryMutator.TypeRole++;
+          unaryMutator.Count++;
        }
    }
 }

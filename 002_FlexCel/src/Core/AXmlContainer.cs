@@ -22,7 +22,7 @@ namespace FlexCel.Core
         {
             // Arguments come off last first, so the form is read before the number.
             int form = 0;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object formArg = Fmla.OffsetPolygons(FmlaCtx, CalcState, CalcStack);
                 if (formArg is TFlxFormulaErrorValue) return formArg;

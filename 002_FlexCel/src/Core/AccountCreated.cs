@@ -24,7 +24,7 @@ namespace FlexCel.Core
         (object) 0,
         (object) string.Empty
       };
-      return this.DeployElevated(NoSpellCheck, ThreadCount, Author, LineHeight, this.Unmanaged, ref ObjectCount, new SparkleGitBin[4]
+      return this.DeployElevated(NoSpellCheck, ThreadCount, Author, LineHeight, this.FArgCount, ref ObjectCount, new SparkleGitBin[4]
       {
         SparkleGitBin.HttpPortJson,
         SparkleGitBin.PartialContent,

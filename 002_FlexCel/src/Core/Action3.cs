@@ -11,7 +11,7 @@ namespace FlexCel.Core
 			// The position is saved and restored as in the single-option form; here two option
 			// arguments are read.
 			int cpos = RawContent.AssignTest();
-			for (int i = CurrentTotal; i < Unmanaged; i++)
+			for (int i = CurrentTotal; i < FArgCount; i++)
 			{
 				if (!RawContent.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

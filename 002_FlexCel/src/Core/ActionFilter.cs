@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
             // The type argument exists only when all arguments are supplied. Any non-zero value
             // means payments at the start of the period.
-            if (Unmanaged >= 5 + typeNum)
+            if (FArgCount >= 5 + typeNum)
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 if (typeValue != 0) paymentType = 1;
             }
 
-            if (Unmanaged >= 4 + typeNum)
+            if (FArgCount >= 4 + typeNum)
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			bool bRelative = false;
 
 			// The third argument switches the day-adjustment method.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object oRelative = SafePaths.OffsetPolygons(Binding, RemoteUrl, SessionMode);
 				if (oRelative is TFlxFormulaErrorValue) return oRelative;

@@ -185,7 +185,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList MobilePhone, TFormulaCellContext TheInt2, TRangeAggregator Yellow, TEvalState ListItemValue, TEvaluationId OfficeLocation)
         {
             object[] ArgumentIndex = { string.Empty, 0, 0, string.Empty };
-            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.Unmanaged, ref ArgumentIndex, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE, TypeMapMapper.OVERRIDE, TypeMapMapper.HttpPortJson }, false);
+            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.FArgCount, ref ArgumentIndex, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE, TypeMapMapper.OVERRIDE, TypeMapMapper.HttpPortJson }, false);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 
             // Arguments are read last to first, so the optional instance number comes off before
             // the replacement, the search text and the old text.
-            if (this.Unmanaged > 3)
+            if (this.FArgCount > 3)
             {
                 Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
                 if (Object is TFlxFormulaErrorValue) return Object;
@@ -247,7 +247,7 @@ namespace FlexCel.Core
             // Empty text to search for changes nothing (string.Replace would throw). With no instance
             // number, every occurrence is replaced.
             if (SearchFor.Length == 0) return OldText;
-            if (this.Unmanaged <= 3) return OldText.Replace(SearchFor, ReplaceWith);
+            if (this.FArgCount <= 3) return OldText.Replace(SearchFor, ReplaceWith);
             Start = -1;
             // Each search starts one character after the previous match, so overlapping matches
             // are counted. For example, "aaa" with "aa" has its second instance at index 1.
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 
             // The optional start position is read first because the arguments come off in reverse
             // order. Without it, the search starts at 1.
-            if (this.Unmanaged > 2)
+            if (this.FArgCount > 2)
             {
                 object InitialPosO = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
                 if (InitialPosO is TFlxFormulaErrorValue) return InitialPosO;
@@ -345,20 +345,20 @@ namespace FlexCel.Core
 
         public override string ParseResponse(MemberCore InnerSteps, out bool IsAbstract)
         {
-            return Watcher.IsCongruent(this.Unmanaged, InnerSteps.RegexRange, InnerSteps.InKeyword, InnerSteps.AbortCopyImpl, true, out IsAbstract);
+            return Watcher.IsCongruent(this.FArgCount, InnerSteps.RegexRange, InnerSteps.InKeyword, InnerSteps.AbortCopyImpl, true, out IsAbstract);
         }
 
         internal override object AddSubscriber(TParsedTokenList IsGuid, TFormulaCellContext ThrowToken, TRangeAggregator BufferedEvents, TEvalState Border, TEvaluationId KeepFileOpen)
         {
-            object[] PropertiesIndex = new object[this.Unmanaged];
-            TypeMapMapper[] Types = new TypeMapMapper[this.Unmanaged];
+            object[] PropertiesIndex = new object[this.FArgCount];
+            TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
             for (int i = 0; i < Types.Length; i++)
             {
                 Types[i] = TypeMapMapper.HttpPortJson;
                 PropertiesIndex[i] = string.Empty;
             }
 
-            return this.DeployElevated(IsGuid, ThrowToken, Border, KeepFileOpen, this.Unmanaged, ref PropertiesIndex, Types, false);
+            return this.DeployElevated(IsGuid, ThrowToken, Border, KeepFileOpen, this.FArgCount, ref PropertiesIndex, Types, false);
         }
 
         protected override object SetPinvokeMap(TFormulaCellContext ThreadCount, object[] PropertyMap)
@@ -379,15 +379,15 @@ namespace FlexCel.Core
         internal FooCommand(int Orientation, TParsedTokenKind SecretType, TFunctionAndCache Inches) : base(Orientation, SecretType, Inches) { }
         internal override object AddSubscriber(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
         {
-            object[] Arguments = new object[this.Unmanaged];
-            TypeMapMapper[] Types = new TypeMapMapper[this.Unmanaged];
+            object[] Arguments = new object[this.FArgCount];
+            TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
             for (int i = 0; i < Types.Length; i++)
             {
                 Types[i] = TypeMapMapper.HttpPortJson;
                 Arguments[i] = string.Empty;
             }
 
-            return this.DeployElevated(Sender, EmailValidator, AutoReload, RatingsCount, this.Unmanaged, ref Arguments, Types, false);
+            return this.DeployElevated(Sender, EmailValidator, AutoReload, RatingsCount, this.FArgCount, ref Arguments, Types, false);
         }
 
         protected override object SetPinvokeMap(TFormulaCellContext IsBackground, object[] CairoColor)
@@ -511,7 +511,7 @@ namespace FlexCel.Core
             StringBuilder Ret = new StringBuilder();
             string StringVectorS = "";
             int LastLength = 0;
-            for (int i = StartIndex; i < this.Unmanaged; i++)
+            for (int i = StartIndex; i < this.FArgCount; i++)
             {
                 // The next separator is taken only after the output has grown, so a list of
                 // separators moves on one step per piece actually written. When empty pieces
@@ -521,7 +521,7 @@ namespace FlexCel.Core
                     StringVectorS = PasswordHash.ResetsDefaults();
                     LastLength = Ret.Length;
                 }
-                Value2.FillProperties(IsMasterResult[this.Unmanaged - 1 - i]);
+                Value2.FillProperties(IsMasterResult[this.FArgCount - 1 - i]);
                 object Object = Value2.ReleaseReader(MessageHandler, PasswordHash, IsAsync, EmailAddress);
                 object[,] SubEval = Object as object[,];
                 if (SubEval != null) Object = PasswordHash.Test1747Case2(SubEval);
@@ -655,7 +655,7 @@ namespace FlexCel.Core
         {
             bool AlwaysComma = false;
 
-            if (this.Unmanaged > 2)
+            if (this.FArgCount > 2)
             {
                 object ObjectAC = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
                 if (ObjectAC is TFlxFormulaErrorValue) return ObjectAC;
@@ -664,7 +664,7 @@ namespace FlexCel.Core
             }
 
             int Decimals = 2;
-            if (this.Unmanaged > 1)
+            if (this.FArgCount > 1)
             {
                 object ObjectDec = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
@@ -711,7 +711,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Object2, TFormulaCellContext EqualsSign, TRangeAggregator EmployerIds, TEvalState Fulltrack, TEvaluationId Restarted)
         {
             int Decimals = 2;
-            if (this.Unmanaged > 1)
+            if (this.FArgCount > 1)
             {
                 object ObjectDec = Object2.OffsetPolygons(EqualsSign, Fulltrack, Restarted);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
@@ -778,7 +778,7 @@ namespace FlexCel.Core
             object[,] WhatToSearchO = null;
 
             int InitialPos = 0;
-            if (this.Unmanaged > 2)
+            if (this.FArgCount > 2)
             {
                 object ErrorObj = TParsedToken.Commands2(CursorPosition, IsInCallback, Statistics, PreviousTool, ref InitialPos, out InitialPosO);
                 if (ErrorObj != null) return ErrorObj;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
-			return WithVariables(Unmanaged, context, args, culture, xArgs);
+			return WithVariables(FArgCount, context, args, culture, xArgs);
 		}
 
 		internal static object WithVariables(int MessagesReceived, TParsedTokenList context, TFormulaCellContext args, TEvalState culture, TEvaluationId xArgs)

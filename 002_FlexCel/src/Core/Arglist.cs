@@ -20,7 +20,7 @@ namespace FlexCel.Core
         {
             int oldRef = mapper.AssignTest();
 
-            TValueAndCount cum = RoundTrip(Unmanaged, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
+            TValueAndCount cum = RoundTrip(FArgCount, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
             // The formula divides by (n - 1)(n - 2), so three or more values are required.
             if (cum.Count <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
             // Rewinds before each later pass so the arguments are read again from the start.
             mapper.FillProperties(oldRef);
-            cum = RoundTrip(Unmanaged, mapper, sheet, new BoolParser(mean, false), parent, stack, false);
+            cum = RoundTrip(FArgCount, mapper, sheet, new BoolParser(mean, false), parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
             if (cum.Count <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
             // All values equal means zero standard deviation, which would be a division by zero in
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             double sd = Math.Sqrt(var);
 
             mapper.FillProperties(oldRef);
-            cum = RoundTrip(Unmanaged, mapper, sheet, new AdapterBase(mean, false, 3), parent, stack, false);
+            cum = RoundTrip(FArgCount, mapper, sheet, new AdapterBase(mean, false, 3), parent, stack, false);
             if (cum.InsideGrip) return cum.Custom;
 
             // n / ((n-1)(n-2)) * Σ(x-mean)³ / s³.

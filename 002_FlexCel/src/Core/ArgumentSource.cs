@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
             // Arguments come off the evaluation stack in a fixed order, so the optional one must
             // be taken first when present.
-            if (Unmanaged >= 4)
+            if (FArgCount >= 4)
             {
                 object Plus = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
                 if (Plus is TFlxFormulaErrorValue) return Plus;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
             // Starts as false, so an even count of true values, including none, gives false.
             bool NoElse = false;
-            for (int u = 0; u < Unmanaged; u++)
+            for (int u = 0; u < FArgCount; u++)
             {
                 object Result = AdjustDuration.ReleaseReader(ProductName, MixFunction.XmlMetadata2, CommitSequence, RootNode);
 

@@ -111,7 +111,7 @@ namespace FlexCel.Core
             int lastSepLen = 0;
             unchecked
             {
-                for (int k = pstart; k < this.Unmanaged; k++) 
+                for (int k = pstart; k < this.FArgCount; k++) 
                 {
                     // A new separator is taken only after text was actually appended, so a skipped
                     // empty value does not use up one.
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 						lastSep = pars.ValidateIndex();
                         lastSepLen = sb.Length;
                     }
-					calcInfo.FillProperties(argAddress[this.Unmanaged - 1 -k]); 
+					calcInfo.FillProperties(argAddress[this.FArgCount - 1 -k]); 
 					object oArgVal = calcInfo.ReleaseReader(cell, pars, cellText, key);
 
                     object[,] oArgVals = oArgVal as object[,];

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, TRangeAggregator vp, TEvalState r, TEvaluationId f)
 		{
 			// At least two arguments are required: the info type and the reference.
-			if (Unmanaged < 2)
+			if (FArgCount < 2)
 				return TFlxFormulaErrorValue.ErrNA;
 
 			TCellRef addr1 = null;

@@ -423,7 +423,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
 		{
 			Object[] Props = new object[4] {String.Empty, 0, 0, String.Empty};
-			return DeployElevated(Eval, Ctx, Stack, Settings, Unmanaged, ref Props, new GetFreshStats[] {GetFreshStats.HttpPortJson, GetFreshStats.Connections, GetFreshStats.Connections, GetFreshStats.HttpPortJson}, false);
+			return DeployElevated(Eval, Ctx, Stack, Settings, FArgCount, ref Props, new GetFreshStats[] {GetFreshStats.HttpPortJson, GetFreshStats.Connections, GetFreshStats.Connections, GetFreshStats.HttpPortJson}, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext Ctx, object[] Args)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             int current = exec.CreateRule();
 
 			// Skips the arguments above the first two without evaluating them.
-			for (int i = TargetHost; i < Unmanaged; i++)
+			for (int i = TargetHost; i < FArgCount; i++)
 			{
 			    if (!exec.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

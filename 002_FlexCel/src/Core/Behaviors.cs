@@ -21,7 +21,7 @@ namespace FlexCel.Core
             int f = 2;
             // Arguments are popped last first, so the decimals argument has to be read before the
             // number.
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object arg2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (arg2 is TFlxFormulaErrorValue) return arg2;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             // Arguments are read last first: start position, then the text searched in, then the
             // text to find. The start position defaults to 1 when omitted.
             int numberFormatipos = 0;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object param3 = TParsedToken.Commands2(Storage, Clr, Typename, Address, ref numberFormatipos, out previous);
                 if (param3 != null) return param3;
@@ -526,7 +526,7 @@ namespace FlexCel.Core
             // Arguments are popped last first: group separator, decimal separator, then the text.
             // When they are omitted, both come from the current culture. cDefault is set only when
             // the group separator was omitted, and it allows the automatic swap in ForwardRequest.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 if (!WordFromBlank(Storage, Clr, Typename, Address, out newGroup, out mask, out pEmpty)) { mask = null; newGroup = '\0'; }
             }
@@ -536,7 +536,7 @@ namespace FlexCel.Core
                 cDefault = true;
             }
 
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 if (!WordFromBlank(Storage, Clr, Typename, Address, out newDecimal, out newGroupArr, out any)) { newGroupArr = null; newDecimal = '\0'; }
             }

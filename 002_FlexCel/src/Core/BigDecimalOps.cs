@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, TRangeAggregator vp, TEvalState r, TEvaluationId f)
 		{
 			// With no arguments the function returns the sheet where the formula is.
-			if (Unmanaged < 1)
+			if (FArgCount < 1)
 				return (double)ch.Sheet;  //worksheet where formula is.
 
 			int missingArgs = fmt.AssignTest();

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 			Binary b = LastMessage as Binary;
 			if (b == null) return false;
 			// The argument count and the token kind must both match.
-			return b.Unmanaged == this.Unmanaged && b.Resolving == this.Resolving;
+			return b.FArgCount == this.FArgCount && b.Resolving == this.Resolving;
 
 		}
 	}

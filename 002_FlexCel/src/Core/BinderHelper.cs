@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
             double numDigits = 0;
             // The digit count is read first when given.
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object orObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
                 if (orObj is TFlxFormulaErrorValue) return orObj;

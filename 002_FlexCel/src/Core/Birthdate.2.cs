@@ -132,7 +132,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList ListTypeIds, TFormulaCellContext WriteLineImpl, TRangeAggregator Property3, TEvalState FrameIndex, TEvaluationId StoreColor)
 		{
 			object GeoDocument = ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
-			object IdentString = Unmanaged < 2 ? GeoDocument : ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
+			object IdentString = FArgCount < 2 ? GeoDocument : ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
 			if (IdentString is TFlxFormulaErrorValue) return IdentString;
 
 			// Fast path when both operands are plain numbers, with no array work.

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 			// Positions are read from the end, so the false branch comes before the true branch.
 			int FalsePos = IsReadOnly.AssignTest();
-			if (Unmanaged > 2 && !IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount > 2 && !IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
 			int TruePos = IsReadOnly.AssignTest();
 			if (!IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		internal override object ReadResolution(TParsedTokenList IsMasterResult, TFormulaCellContext ReferenceCount, TEvalState AString, TEvaluationId SiteUrl)
 		{
 			int FalsePos = IsMasterResult.AssignTest();
-			if (Unmanaged > 2 && !IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount > 2 && !IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
 			int TruePos = IsMasterResult.AssignTest();
 			if (!IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 				Length.FillProperties(EndPos);
 				return r;
 			}
-			else if (Unmanaged >= 3)
+			else if (FArgCount >= 3)
 			{
 				Length.FillProperties(Tasklist);
 				object r = Length.ReleaseReader(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 				RequestUri.FillProperties(EndPos);
 				return r;
 			}
-			else if (Unmanaged >= 3)
+			else if (FArgCount >= 3)
 			{
 				RequestUri.FillProperties(KeepRule);
 				object r = RequestUri.TestMonthShift(GrandChild, DisplayFlags, DetailTable);

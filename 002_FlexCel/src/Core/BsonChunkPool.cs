@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
             // The optional arguments are read back to front; the reads must stay in this order
             // because each call consumes the next argument.
-            if (Unmanaged >= i + 5)
+            if (FArgCount >= i + 5)
             {
                 double num;
                 object mVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
@@ -33,7 +33,7 @@ namespace FlexCel.Core
                 if (num != 0) CharValue = 1;
             }
 
-            if (Unmanaged >= i + 4)
+            if (FArgCount >= i + 4)
             {
                 object xVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (xVar is TFlxFormulaErrorValue) return xVar;

@@ -160,7 +160,7 @@ namespace FlexCel.Core
 
 		protected object PossibleNames(TParsedTokenList data, TFormulaCellContext currentarg, TEvalState col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
 		{
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				AzureADGraph range = null;
 				object[,] arr = null;

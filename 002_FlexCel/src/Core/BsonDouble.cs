@@ -16,7 +16,7 @@ internal sealed class BsonDouble : BsonSymbol
 		// The function number comes after the data arguments, so it is read first and the position
 		// is restored before the data is evaluated.
 		int savedPosition = Statement.AssignTest();
-		for (int i = CurrentTotal; i < Unmanaged; i = checked(i + 1))
+		for (int i = CurrentTotal; i < FArgCount; i = checked(i + 1))
 		{
 			if (!Statement.Retrieve())
 			{

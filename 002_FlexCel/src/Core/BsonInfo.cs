@@ -32,9 +32,9 @@ namespace FlexCel.Core
             {
 				// An odd count left after the value range means a range has no criteria; for
 				// example 5 arguments with HttpForm 1 leave 4, which is 2 pairs.
-				if ((Unmanaged - HttpForm) % 2 != 0) return TFlxFormulaErrorValue.ErrNA; //#N/A, sintax error.
+				if ((FArgCount - HttpForm) % 2 != 0) return TFlxFormulaErrorValue.ErrNA; //#N/A, sintax error.
 				// Holds one entry per range/criteria pair; 4 remaining arguments give 2 entries.
-				ObservedChange BlesserParameters = new ObservedChange((Unmanaged - HttpForm) / 2);
+				ObservedChange BlesserParameters = new ObservedChange((FArgCount - HttpForm) / 2);
 				int ParamCount = BlesserParameters.CorEval2;
 				
 				if (ParamCount < 1) return TFlxFormulaErrorValue.ErrNA; //#N/A, sintax error.

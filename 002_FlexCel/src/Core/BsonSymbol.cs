@@ -68,14 +68,14 @@ internal class BsonSymbol : PropertyKey
 		case 7:
 			// Cases 7 and 8 differ only in the last count argument, which is subtracted from the
 			// value count. With 1 the divisor is n-1, and with 0 it is n.
-			result = MemberIcon.GetPixelSize(checked(Unmanaged - CurrentTotal), CurrentLocale: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = MemberIcon.GetPixelSize(checked(FArgCount - CurrentTotal), CurrentLocale: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 8:
-			result = MemberIcon.GetPixelSize(checked(Unmanaged - CurrentTotal), CurrentLocale: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = MemberIcon.GetPixelSize(checked(FArgCount - CurrentTotal), CurrentLocale: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
@@ -91,28 +91,28 @@ internal class BsonSymbol : PropertyKey
 		case 10:
 			// Cases 10 and 11 differ in the same way: the sum of squared deviations is divided by
 			// n-1 or by n.
-			result = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = Pattern.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 11:
-			result = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = Pattern.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 12:
-			result = EventExpr.AsSerialized(IsHidden, MaxRedirects, checked(Unmanaged - CurrentTotal), ContinueToken, BookName);
+			result = EventExpr.AsSerialized(IsHidden, MaxRedirects, checked(FArgCount - CurrentTotal), ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 13:
-			result = TextAnchorNode.SortArray(checked(Unmanaged - CurrentTotal), IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = TextAnchorNode.SortArray(checked(FArgCount - CurrentTotal), IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
@@ -120,7 +120,7 @@ internal class BsonSymbol : PropertyKey
 			return result;
 		case 14:
 			// Cases 14 to 19 take exactly two data arguments, and any other count gives #VALUE!.
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -131,7 +131,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 15:
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -142,7 +142,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 16:
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -153,7 +153,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 17:
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -164,7 +164,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 18:
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -175,7 +175,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 19:
-			if (checked(Unmanaged - CurrentTotal) != 2)
+			if (checked(FArgCount - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}

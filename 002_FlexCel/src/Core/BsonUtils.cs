@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			double tails = 2;
 			// The factor is the optional fifth argument and defaults to 2, which is
 			// double-declining.
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object t = HasNamed.OffsetPolygons(AddingSnapshot, QueryCompleted, IsBoolean);
 				if (t is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t;

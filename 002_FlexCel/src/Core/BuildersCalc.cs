@@ -220,7 +220,7 @@ namespace FlexCel.Core
 
 		protected object LoadViewModel(TParsedTokenList stack, TFormulaCellContext addra, TEvalState builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results, ref double[,] firstValues, bool keepFirst)
 		{
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				NLogLogWriter range = null;
 				object[,] arr = null;
@@ -384,14 +384,14 @@ namespace FlexCel.Core
 			// The stack mark lets the second pass read the same arguments again: the first pass
 			// finds the mean and the second sums the squared deviations from it.
 			int varsTop = stack.CreateRule();
-			ThingService sumavr = ClaimsRequest.GetMvid(Unmanaged, stack, addra, JsonTextReader.Upsert, builder, CancellationToken, false);
+			ThingService sumavr = ClaimsRequest.GetMvid(FArgCount, stack, addra, JsonTextReader.Upsert, builder, CancellationToken, false);
 			if (sumavr.Ptrmode) return sumavr.ScrollStart;
 			// With no numeric values the mean is undefined, so the result is #NUM!.
 			if (sumavr.Prepare4 <= 0) return TFlxFormulaErrorValue.ErrNum;
 			double avgSum = sumavr.SearchTerm / sumavr.Prepare4;
 
 			stack.FillProperties(varsTop);
-			ThingService sumdev = ClaimsRequest.GetMvid(Unmanaged, stack, addra, new CompileLess(avgSum, false), builder, CancellationToken, false);
+			ThingService sumdev = ClaimsRequest.GetMvid(FArgCount, stack, addra, new CompileLess(avgSum, false), builder, CancellationToken, false);
 			if (sumdev.Ptrmode) return sumdev.ScrollStart;
 			return sumdev.SearchTerm;
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, TRangeAggregator vp, TEvalState r, TEvaluationId f)
 		{
 			// With no arguments the function returns every sheet in the workbook.
-			if (Unmanaged < 1)
+			if (FArgCount < 1)
 				return (double)ch.Workbook.SheetCount;
 
 			int missingArgs = fmt.AssignTest();

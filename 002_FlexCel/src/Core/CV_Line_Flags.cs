@@ -151,7 +151,7 @@ namespace FlexCel.Core
 			// A second argument gives the reference style: true or omitted reads A1, and false
 			// reads R1C1. A bad style is held back so that an error in the first argument still
 			// takes priority.
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object TheReference = RequestEmail.OffsetPolygons(OnKeyword, LastMember, TrackingCommit);
 				if (TheReference is TFlxFormulaErrorValue) CountT = TheReference;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 		{
 			// ROW() with no argument returns the current row. If more than one row is being
 			// evaluated, it returns a column of consecutive row numbers.
-			if (Unmanaged == 0)
+			if (FArgCount == 0)
 			{
 				int ColCount = 1;
 				int RowCount = HasInput.MockLog;
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList StartingFrom, TFormulaCellContext Requires, TRangeAggregator CreateStream, TEvalState Manager, TEvaluationId KeyContainer)
 		{
 			double digits = 0;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object o2 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 				if (o2 is TFlxFormulaErrorValue) return o2;
@@ -759,7 +759,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Scores, TFormulaCellContext HardwareId, TRangeAggregator FoldingManager, TEvalState DECREASING, TEvaluationId CanAccept)
 		{
 			object[] defValues = new object[] { string.Empty, 1 };
-			return DeployElevated(Scores, HardwareId, DECREASING, CanAccept, Unmanaged, ref defValues, new Wrapper1[] {Wrapper1.HttpPortJson, Wrapper1.AllowMutiple}, false);
+			return DeployElevated(Scores, HardwareId, DECREASING, CanAccept, FArgCount, ref defValues, new Wrapper1[] {Wrapper1.HttpPortJson, Wrapper1.AllowMutiple}, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext TextAlignment, object[] MergePolicy)
@@ -890,14 +890,14 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, TRangeAggregator CreatingStream, TEvalState HasStackTrace, TEvaluationId IsoDateUtc)
 		{
-			object[] defValues = new object[Unmanaged];
-			Wrapper1[] paramTypes = new Wrapper1[Unmanaged];
+			object[] defValues = new object[FArgCount];
+			Wrapper1[] paramTypes = new Wrapper1[FArgCount];
 			for (int i = 0; i < paramTypes.Length; i++)
 			{
 				paramTypes[i] = Wrapper1.HttpPortJson;
 				defValues[i] = string.Empty;
 			}
-			return DeployElevated(BsonNull, CreatorMaps, HasStackTrace, IsoDateUtc, Unmanaged, ref defValues, paramTypes, false);
+			return DeployElevated(BsonNull, CreatorMaps, HasStackTrace, IsoDateUtc, FArgCount, ref defValues, paramTypes, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext Int32Null, object[] CommitID)
@@ -922,7 +922,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList OnceProperties, TFormulaCellContext MappingStore, TRangeAggregator NativeType, TEvalState AddressLine, TEvaluationId BaseDeleteTask)
 		{
 			int decs = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{               
 				object o2 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 				if (o2 is TFlxFormulaErrorValue) return o2;

@@ -253,7 +253,7 @@ namespace FlexCel.Core
 			bool european = false;
 			// Arguments are popped last to first, so the optional method flag is read before the
 			// end date, and the end date before the start date.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object method = formula.OffsetPolygons(context, calcState, calcStack);
 				if (method is TFlxFormulaErrorValue) return method;
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// DATEDIF takes exactly three arguments. Any other count yields #N/A.
-			if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
 			string units = string.Empty;
 			object[,] unitsArray;
@@ -917,7 +917,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
-			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			TCellRef first = null;
 			TCellRef last = null;

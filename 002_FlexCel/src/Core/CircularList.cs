@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
             double log = 10.0;
 
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 // The base is evaluated before the number, so it is taken from the argument order
                 // this evaluator uses.

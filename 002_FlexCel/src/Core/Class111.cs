@@ -56,11 +56,11 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 7:
-					obj = SsaFormBuilder.GetNestedTypes(Unmanaged - CurrentTotal, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = SsaFormBuilder.GetNestedTypes(FArgCount - CurrentTotal, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 8:
-					obj = SsaFormBuilder.GetNestedTypes(Unmanaged - CurrentTotal, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = SsaFormBuilder.GetNestedTypes(FArgCount - CurrentTotal, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 9:
@@ -68,50 +68,50 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 10:
-					obj = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = Pattern.GetFakePeoples(FArgCount, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 11:
-					obj = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = Pattern.GetFakePeoples(FArgCount, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 12:
-					obj = ObjChain2.ConvertToList(expressionEvaluatorStack, IStackSaver, Unmanaged - CurrentTotal, dimension_proxies, richTextEditor); 
+					obj = ObjChain2.ConvertToList(expressionEvaluatorStack, IStackSaver, FArgCount - CurrentTotal, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
                 case 13:
-					obj = Compiler.StartUndoGroup(Unmanaged - CurrentTotal, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = Compiler.StartUndoGroup(FArgCount - CurrentTotal, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 14:
 					// These codes need exactly two arguments besides the code ones; any other
 					// count gives #VALUE!.
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = ProductsModule.TestReturn(true, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 15:
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = ProductsModule.TestReturn(false, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 16:
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = SendMailJob.OnDeleted(false, false, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 17:
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = SendMailJob.OnDeleted(true, false, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 18:
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = SendMailJob.OnDeleted(false, true, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
 				case 19:
-					if(Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if(FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					obj = SendMailJob.OnDeleted(true, true, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
 					if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
 					return obj;
@@ -191,7 +191,7 @@ namespace FlexCel.Core
 
             // This skips the range arguments, which sit above the code on the stack, to reach the
             // first argument.
-            for (int i = CurrentTotal; i < Unmanaged; i++)
+            for (int i = CurrentTotal; i < FArgCount; i++)
             {
                 if (!pn.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }

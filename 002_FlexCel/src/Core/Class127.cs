@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
 			// Arguments are popped in reverse, so the optional third argument (order) is read
 			// before the range and the number.
-			if(Unmanaged > 2)
+			if(FArgCount > 2)
 			{
 				object request = pn.OffsetPolygons(am, ls, watcher);
 				if(request is TFlxFormulaErrorValue) return request;
@@ -190,7 +190,7 @@ namespace FlexCel.Core
             // Default significance is 3 digits when the optional third argument is absent.
             int section = 3;
 
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object request = pn.OffsetPolygons(am, ls, watcher);
                 if (request is TFlxFormulaErrorValue) return request;
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             // arguments are absent.
             object[] args = new object[] { 0, 0, 1, true, string.Empty };
 
-            return DeployElevated(pn, am, ls, watcher, Unmanaged, ref args,
+            return DeployElevated(pn, am, ls, watcher, FArgCount, ref args,
                 new TypeMapMapper[] { TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Brtrue, TypeMapMapper.HttpPortJson }, false);
 
         }

@@ -13,7 +13,7 @@ internal sealed class Client : TFunctionToken
 		var ExpectedArgs = new object[] {0, 0, 1, true, string.Empty};
 
 		return DeployElevated(Data, ClientName, ViewOnly, ServerName, 
-			Unmanaged, ref ExpectedArgs, new PartitionKind[]{PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.StateExecuting, PartitionKind.HttpPortJson}, false);
+			FArgCount, ref ExpectedArgs, new PartitionKind[]{PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.StateExecuting, PartitionKind.HttpPortJson}, false);
 	}
 
 	protected override object SetPinvokeMap(TFormulaCellContext Empty, object[] Info)

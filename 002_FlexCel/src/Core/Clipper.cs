@@ -42,7 +42,7 @@ namespace FlexCel.Core
 			if (el == null) return false;
 			// Two instances match only when the base test passes, the other is also a Clipper, and
 			// both ForwardReader and the kind are equal.
-			return Unmanaged == el.Unmanaged && ReferenceId ==el.ReferenceId;
+			return FArgCount == el.FArgCount && ReferenceId ==el.ReferenceId;
 		}
 	}
 }

@@ -12,7 +12,7 @@ internal sealed class Compiler(
         TRangeAggregator boxedCast,
         TEvalState proxy,
         TEvaluationId watcher) =>
-        StartUndoGroup(Unmanaged, format, orderLine, proxy, watcher);
+        StartUndoGroup(FArgCount, format, orderLine, proxy, watcher);
 
     internal static object StartUndoGroup(
         int argumentCount,

@@ -87,7 +87,7 @@ namespace FlexCel.Core
 
             // With fewer than two arguments, the single value serves as both operands. Otherwise
             // the second value is taken from the evaluation stack.
-            object baseLocation = Unmanaged < 2 ? cell : IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
+            object baseLocation = FArgCount < 2 ? cell : IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
             // The second operand's error is checked before the first's, so it takes priority when
             // both are errors.
             if (baseLocation is TFlxFormulaErrorValue) return baseLocation;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
             object[,] test = null;
             // The optional third argument is read before the range and the lookup value, so tokens
             // are taken last argument first. When it is absent, matchType stays 1.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object matchArg = tokens.OffsetPolygons(workbookInfo, calcState, calcStack);
                 if (matchArg is TFlxFormulaErrorValue) return TestSetup(matchArg);
@@ -289,7 +289,7 @@ namespace FlexCel.Core
             object[,] score = null;
             // With a third argument, the result range is read first, because tokens are taken last
             // argument first. Its sheet mismatch gives ErrValue here, not ErrRef.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 TFlxFormulaErrorValue resultError = TParsedToken.SetFontFamily(tokens, workbookInfo, calcState, calcStack, out resultFirst, out resultLast, out score, TFlxFormulaErrorValue.ErrNA, true);
                 if (resultError != (TFlxFormulaErrorValue)255) return resultError;
@@ -306,7 +306,7 @@ namespace FlexCel.Core
                 if (!(lookupFirst.Defaulto == lookupLast.Defaulto && lookupFirst.FireMethod == lookupLast.FireMethod)) return TFlxFormulaErrorValue.ErrValue;
             // In the two-argument form, the lookup range supplies both parts: the first line is
             // searched and the last line gives the results.
-            if (Unmanaged <= 2)
+            if (FArgCount <= 2)
             {
                 AsCompleted(ref lookupArray, ref score);
                 IsAliasUsed(ref lookupFirst, ref lookupLast, ref resultFirst, ref resultLast);

@@ -33,7 +33,7 @@ namespace FlexCel.Core
         {
             // RemoteEndPoint true: the lookup vector also serves as the result, and all callbacks
             // return positions.
-            return CtorDelegate.BuildQnACard(Unmanaged, PublicKeyToken, CurrentContent, Boolean1, OtherSub, true, GetPrecision, HwndHook, BindTo, GetDeepAlias);
+            return CtorDelegate.BuildQnACard(FArgCount, PublicKeyToken, CurrentContent, Boolean1, OtherSub, true, GetPrecision, HwndHook, BindTo, GetDeepAlias);
         }
 
     }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             // Months in the first year. The default is a full year of 12.
             int e = 12;
 
-            if (Unmanaged >= 5)
+            if (FArgCount >= 5)
             {
                 object eResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (eResult is TFlxFormulaErrorValue) return eResult;

@@ -13,9 +13,9 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, TRangeAggregator SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
-			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
-			object[] args = new object[Unmanaged - 1];
-			for (int i = Unmanaged - 2; i >= 0; i--)
+			if (FArgCount < 1) return TFlxFormulaErrorValue.ErrNA;
+			object[] args = new object[FArgCount - 1];
+			for (int i = FArgCount - 2; i >= 0; i--)
 			{
                 // The stack depth is saved and restored around each argument, so an argument that
                 // leaves extra entries does not unbalance the rest.

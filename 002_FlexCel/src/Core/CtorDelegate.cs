@@ -409,12 +409,12 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, TRangeAggregator boxed, TEvalState proxy, TEvaluationId watcher)
         {
-            return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
+            return Unsubscribe(FArgCount, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
         }
 
         internal override object ReadResolution(TParsedTokenList stack, TFormulaCellContext context, TEvalState proxy, TEvaluationId watcher)
         {
-            return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnReference, GetRowReference, GetArrayColumnReference, GetArrayRowReference);
+            return Unsubscribe(FArgCount, stack, context, proxy, watcher, false, GetColumnReference, GetRowReference, GetArrayColumnReference, GetArrayRowReference);
         }
     }
 }

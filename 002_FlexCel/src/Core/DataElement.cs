@@ -18,7 +18,7 @@ namespace FlexCel.Core
             TEvaluationId Repeatinterval)
         {
             int row = 3;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object RowObj = IsFailed.OffsetPolygons(IsFire, HasCoordinates, Repeatinterval);
 

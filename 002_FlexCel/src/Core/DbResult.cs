@@ -13,7 +13,7 @@ internal sealed class DbResult : BsonSymbol
 	internal override object AddSubscriber(TParsedTokenList FilterString, TFormulaCellContext RegisterText, TRangeAggregator AddressLine1, TEvalState SpaRoom15, TEvaluationId CatchToken)
 	{
 		int savedPosition = FilterString.AssignTest();
-		for (int i = CurrentTotal; i < Unmanaged; i = checked(i + 1))
+		for (int i = CurrentTotal; i < FArgCount; i = checked(i + 1))
 		{
 			if (!FilterString.Retrieve())
 			{

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		{
 
             double guess = 0.1;
-            if (Unmanaged >= 6)
+            if (FArgCount >= 6)
             {
                 object oa = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (oa is TFlxFormulaErrorValue) return oa;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
             }
 
             int basis = 0;
-            if (Unmanaged >= 5)
+            if (FArgCount >= 5)
             {
                 object ob = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (ob is TFlxFormulaErrorValue) return ob;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
             }
 
             double oldYield = 0;
-            if (Unmanaged >= 4)
+            if (FArgCount >= 4)
             {
                 object oo = w.OffsetPolygons(tokenCount, variableName, funcOpt);
                 if (oo is TFlxFormulaErrorValue) return oo;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			
 			//Test width argument
 			int width = 0;
-			if (Unmanaged > 4) //Missing argument is valid.
+			if (FArgCount > 4) //Missing argument is valid.
 			{
 				object val = fmt.OffsetPolygons(ch, r, f);
 				if (val is TFlxFormulaErrorValue)
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 			//Test height argument
 			int height = 0;
-			if (Unmanaged > 3)  //Missing argument is valid .
+			if (FArgCount > 3)  //Missing argument is valid .
 			{
 				object val = fmt.OffsetPolygons(ch, r, f);
 				if (val is TFlxFormulaErrorValue) 

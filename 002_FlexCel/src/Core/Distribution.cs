@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		
 		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
-			return CtorDelegate.Unsubscribe(Unmanaged, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
+			return CtorDelegate.Unsubscribe(FArgCount, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
 		}
 
 		private static object CreateLayout(object[,] values,int count)
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
 			// The evaluator returns arguments last-first, so the optional trailing arguments are
 			// read before the earlier ones. Each count test matches one argument position.
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object wholeNumberArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (wholeNumberArg is TFlxFormulaErrorValue) return wholeNumberArg;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		
 			maxValue = 1;
 			maxArray = null;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object maxArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (maxArg is TFlxFormulaErrorValue) return maxArg;
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 		
 			minValue = 0;
 			minArray = null;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{        
 				object minArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (minArg is TFlxFormulaErrorValue) return minArg;
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 			// Rows and columns default to 1 and must be at least 1. A value of zero or less gives
 			// #VALUE!.
 			columns = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 			}
 
 			rows = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
@@ -251,7 +251,7 @@ namespace FlexCel.Core
 
 			// Arguments are read last-first: step, then start, then columns, then rows. When an
 			// argument is missing, step and start both default to 1.
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object stepArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (stepArg is TFlxFormulaErrorValue) return stepArg;
@@ -262,7 +262,7 @@ namespace FlexCel.Core
 
 			start = 1;
 			startArray = null;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object startArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (startArg is TFlxFormulaErrorValue) return startArg;
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			}
 
 			columns = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 			}
 
 			rows = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
@@ -364,7 +364,7 @@ namespace FlexCel.Core
 		private object GetValues(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, ref TEvaluationId calcStack, bool asReference)
 		{
 			int areaNumber = 1;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object areaArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 				if (areaArg is TFlxFormulaErrorValue) return areaArg;
@@ -374,7 +374,7 @@ namespace FlexCel.Core
 			// A missing column argument stands as a single empty cell, so it broadcasts against
 			// the row argument.
 			object[,] colValues = new object[1, 1] { { TMissingArg.Instance } };
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object colArg = evaluator.OffsetPolygons(context, calcState, calcStack);
 			  if (colArg is TFlxFormulaErrorValue) return colArg;	
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 			
 			// With only two arguments, the single index is applied along whichever dimension the
 			// source has more than one of.
-			bool noColumn = Unmanaged < 3;
+			bool noColumn = FArgCount < 3;
 
 			// Inside an array result, an index of zero or less is read as 1 rather than meaning a
 			// whole row or column.

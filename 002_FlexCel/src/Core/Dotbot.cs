@@ -569,7 +569,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList ObjectIdType, TFormulaCellContext CompletionText, TRangeAggregator TraceLog, TEvalState WriteState, TEvaluationId Identifiers)
 		{
 			object valueA = ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
-            object valueB = Unmanaged < 2 ? valueA : ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
+            object valueB = FArgCount < 2 ? valueA : ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
 
 			// Error operands pass through unchanged. valueB is checked first, so when both are
 			// errors valueB's error is returned.

@@ -29,7 +29,7 @@ namespace FlexCel.Core
         private object Operators(TParsedTokenList HostScreen, TFormulaCellContext Italic, TRangeAggregator FirstRecord, TEvalState InitLocals, ref TEvaluationId InputFile, bool IsPartialPart)
         {
             int pane = 1;
-            if (Unmanaged > 3)
+            if (FArgCount > 3)
             {
                 object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             }
 
             int row = -1;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
             TEvaluationId Customers)
         {
             // Needs both the info keyword and a reference; with fewer arguments it returns #N/A.
-            if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
             //1 validate second parameter only contains a reference
             TCellRef TheRef = null;

@@ -319,7 +319,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         // -1 marks that no sigma was given. A supplied sigma must be > 0; otherwise the sample
         // standard deviation is computed below.
         double cWow = -1.0;
-        if (Unmanaged > 2)
+        if (FArgCount > 2)
         {
             object eArg3 = controls.OffsetPolygons(adminDistrict, generator, openCount);
             if (eArg3 is TFlxFormulaErrorValue) { return eArg3; }

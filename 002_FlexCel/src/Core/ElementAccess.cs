@@ -16,7 +16,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
-            TValueAndCount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            TValueAndCount sums = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
             if (sums.InsideGrip)
             {
                 return sums.Custom;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
             double mean = sums.Value / sums.Count;
             // Rewinds so the second pass sees the same arguments again.
             fmla.FillProperties(stackPos);
-            TValueAndCount deviations = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
+            TValueAndCount deviations = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, new Printf(mean, false), calcState, calcStack, false);
             if (deviations.InsideGrip)
             {
                 return deviations.Custom;

@@ -11,8 +11,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList NormalColor, TFormulaCellContext Param2, TRangeAggregator Param3, TEvalState Param4, TEvaluationId Id)
 		{
-			object[] FuncParams = new object[Unmanaged];
-			ChainPredicate[] Ret = new ChainPredicate[Unmanaged];
+			object[] FuncParams = new object[FArgCount];
+			ChainPredicate[] Ret = new ChainPredicate[FArgCount];
 
 			for (int i = 0; i < Ret.Length; i = checked(i + 1))
 			{
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 				FuncParams[i] = string.Empty;
 			}
 
-			return DeployElevated(NormalColor, Param2, Param4, Id, Unmanaged, ref FuncParams, Ret, false);
+			return DeployElevated(NormalColor, Param2, Param4, Id, FArgCount, ref FuncParams, Ret, false);
 		}
 
 		/// <summary>

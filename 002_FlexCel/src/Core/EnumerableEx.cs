@@ -279,7 +279,7 @@ internal abstract class EnumerableEx : TFunctionToken
 	/// </summary>
 	protected object IsRelativeTime(TParsedTokenList TabSize, TFormulaCellContext ResultPaths, TEvalState OAuthTokens, TEvaluationId Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
 	{
-		for (int i = 0; i < Unmanaged; i = checked(i + 1))
+		for (int i = 0; i < FArgCount; i = checked(i + 1))
 		{
 			LuisEntities RawString = null;
 			object[,] TargetElement = null;

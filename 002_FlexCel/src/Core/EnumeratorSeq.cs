@@ -16,7 +16,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
-            TValueAndCount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            TValueAndCount sums = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
             if (sums.InsideGrip)
             {
                 return sums.Custom;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
             // Rewinds the formula stack so the next pass re-reads the same arguments from the
             // start.
             fmla.FillProperties(stackPos);
-            TValueAndCount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
+            TValueAndCount squares = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
             if (squares.InsideGrip)
             {
                 return squares.Custom;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
             }
             double stdDev = System.Math.Sqrt(squares.Value / checked(squares.Count - 1L));
             fmla.FillProperties(stackPos);
-            TValueAndCount cubes = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new SpritedCss(mean, false, 3), calcState, calcStack, false);
+            TValueAndCount cubes = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, new SpritedCss(mean, false, 3), calcState, calcStack, false);
             if (cubes.InsideGrip)
             {
                 return cubes.Custom;

@@ -26,7 +26,7 @@ namespace FlexCel.Core
         {
             // The factor defaults to 2 when the optional fifth argument is absent.
             double bp = 2;
-            if (Unmanaged > 4)
+            if (FArgCount > 4)
             {
                 object o1 = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (o1 is TFlxFormulaErrorValue) return o1;

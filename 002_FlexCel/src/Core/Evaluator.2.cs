@@ -357,12 +357,12 @@ namespace FlexCel.Core
 					return r;
 
 				case 7:
-					r = NewsSkillState.CreateRoot(Unmanaged - CurrentTotal, false, 1, cachedPages, pc, ns_emptyns_elements, p);
+					r = NewsSkillState.CreateRoot(FArgCount - CurrentTotal, false, 1, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 8:
-					r = NewsSkillState.CreateRoot(Unmanaged - CurrentTotal, false, 0, cachedPages, pc, ns_emptyns_elements, p);
+					r = NewsSkillState.CreateRoot(FArgCount - CurrentTotal, false, 0, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
@@ -372,57 +372,57 @@ namespace FlexCel.Core
 					return r;
 
 				case 10:
-					r = BSomethingDoer.OnOrderUpdated(Unmanaged, CurrentTotal, false, false, 1, cachedPages, pc, ns_emptyns_elements, p);
+					r = BSomethingDoer.OnOrderUpdated(FArgCount, CurrentTotal, false, false, 1, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 11:
-					r = BSomethingDoer.OnOrderUpdated(Unmanaged, CurrentTotal, false, false, 0, cachedPages, pc, ns_emptyns_elements, p);
+					r = BSomethingDoer.OnOrderUpdated(FArgCount, CurrentTotal, false, false, 0, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 12:
-					r = ThingTwo.CanProcess4(cachedPages, pc, Unmanaged - CurrentTotal, ns_emptyns_elements, p);
+					r = ThingTwo.CanProcess4(cachedPages, pc, FArgCount - CurrentTotal, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 13:
-					r = AppRoutes.WithVariables(Unmanaged - CurrentTotal, cachedPages, pc, ns_emptyns_elements, p);
+					r = AppRoutes.WithVariables(FArgCount - CurrentTotal, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 14:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = AttachCommand.GetChunkFor(true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 15:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = AttachCommand.GetChunkFor(false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 16:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(false, false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 17:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(true, false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 18:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(false, true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 19:
-					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(true, true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 
 		protected object Process32First(TParsedTokenList p, TFormulaCellContext pc, TEvalState nsm, TEvaluationId p_2, ref bool[,] x, ref double[,] rv, ref double[,] ev, bool Probability)
 		{
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				IntRect cfs;
 				object[,] VaryByArray;
@@ -931,7 +931,7 @@ namespace FlexCel.Core
 
 			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, TRangeAggregator e, TEvalState svp, TEvaluationId p)
 		{
-				return OnOrderUpdated(Unmanaged, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
+				return OnOrderUpdated(FArgCount, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
 		}
 
 		internal static object OnOrderUpdated(int MaxEntries, int FromDate, bool SkipStringType, bool DeactivateWithErrors, int WindowsApp, TParsedTokenList Argument_7, TFormulaCellContext TS3_ENA, TEvalState Version2, TEvaluationId Credit)

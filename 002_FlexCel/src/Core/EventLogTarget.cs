@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			object GroupError = null;
 			object IsOClass = null;
 			
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				if (!GetOverlayIcon(UploadScript, Frontbrakes, GlobalLock, Canvas, out ConnectionMode4, out AllServers, out GroupError))
 				{
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 				WithVariables2 = true;
 			}
 
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				if (!GetOverlayIcon(UploadScript, Frontbrakes, GlobalLock, Canvas, out RecipientKey, out AllowLinkedField, out IsOClass))
 				{

@@ -28,14 +28,14 @@ namespace FlexCel.Core
 
             // The timing argument is read only when present. Any nonzero value counts as payment
             // at the start of the period, so 2 and 1 behave the same.
-            if (Unmanaged >= 5 + offset)
+            if (FArgCount >= 5 + offset)
             {
                 double typeValue;
                 object typeArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
                 if (!TParsedToken.TryHandleChar(typeArg, out typeValue, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) HasNext = 1;
             }
-            if (Unmanaged >= 4 + offset)
+            if (FArgCount >= 4 + offset)
             {
                 object fvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
                 if (!TParsedToken.Whitespace(fvArg, out Network, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -110,11 +110,11 @@ namespace FlexCel.Core
         {
             // Every argument except the last one is a cash-flow source. The flags record
             // per-argument information returned by the value reader.
-            var SystemKeyword = new object[Unmanaged - 1];
-            var GetCurrentPluginDir = new bool[Unmanaged - 1];
+            var SystemKeyword = new object[FArgCount - 1];
+            var GetCurrentPluginDir = new bool[FArgCount - 1];
             // Walks the sources backward so that each array slot keeps the argument's
             // left-to-right position while values are read in reverse.
-            for (int CreateTheseObjects = Unmanaged - 1; CreateTheseObjects > 0; CreateTheseObjects--)
+            for (int CreateTheseObjects = FArgCount - 1; CreateTheseObjects > 0; CreateTheseObjects--)
             {
                 SystemKeyword[CreateTheseObjects - 1] = WriteLog(CurrentSize, LeftMost, IsEmptyChanged, Validator, out GetCurrentPluginDir[CreateTheseObjects - 1]);
                 if (SystemKeyword[CreateTheseObjects - 1] is TFlxFormulaErrorValue) return SystemKeyword[CreateTheseObjects - 1];
@@ -408,15 +408,15 @@ namespace FlexCel.Core
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;
-            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!TParsedToken.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
+            if (FArgCount >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!TParsedToken.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
             int CounterRTL = 0;
-            if (Unmanaged >= 5)
+            if (FArgCount >= 5)
             {
                 double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!TParsedToken.TryHandleChar(typeArg, out typeValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) CounterRTL = 1;
             }
             double futureValue = 0;
-            if (Unmanaged >= 4)
+            if (FArgCount >= 4)
             {
                 object MaxStringLengthInBytes = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!TParsedToken.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 			double val1 = 10;
             object o1;
 
-            if (Unmanaged> 1)
+            if (FArgCount> 1)
 			{
                 o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
                 if (o1 is TFlxFormulaErrorValue) return o1;
@@ -188,7 +188,7 @@ namespace FlexCel.Core
             double decVal = 0;
             object o1;
 
-            if (Unmanaged> 1)
+            if (FArgCount> 1)
 			{
                 o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
                 if (o1 is TFlxFormulaErrorValue) return o1;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
             int i1 = 0;
             // The order argument comes last but is read first, because arguments are popped from
             // the end. It defaults to 0 when left out.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object r = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
                 if (r is TFlxFormulaErrorValue) return r;

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			int Instance = 0;
 			// The optional instance argument is the last one, so it is read first, and it must be
 			// at least 1.
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object InstanceArg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
 				if (InstanceArg is TFlxFormulaErrorValue) return InstanceArg;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			if (string.IsNullOrEmpty(OldText)) return Text;
 
 			// Without an instance number, every occurrence is replaced.
-			if (Unmanaged <= 3) return Text.Replace(OldText, NewText);
+			if (FArgCount <= 3) return Text.Replace(OldText, NewText);
 
 			int Position = -1;
 			for (int i = 0; i < Instance; i++)
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList BindingMode, TFormulaCellContext VisualColumn, TRangeAggregator CanWrite, TEvalState IsAutoLayout, TEvaluationId Forwarders)
 		{
 			bool European = false;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object MethodArg = BindingMode.OffsetPolygons(VisualColumn, IsAutoLayout, Forwarders);
 				if (MethodArg is TFlxFormulaErrorValue) return MethodArg;

@@ -358,14 +358,14 @@ namespace FlexCel.Core
 		{
             // The value variant returns cell contents, as a single value or as a row or column
             // array.
-            return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
+            return Unsubscribe(FArgCount, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
 		}
 
 	    internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext context, TEvalState stopOption, TEvaluationId mode)
 	    {
             // The reference variant returns a cell reference or a pair of corner references. An
             // array return range is rejected with #VALUE! by A2R and A2C.
-            return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnReference, GetRowReference, A2R, A2C);
+            return Unsubscribe(FArgCount, args, context, stopOption, mode, false, GetColumnReference, GetRowReference, A2R, A2C);
 	    }
 	}
 }
@@ -405,7 +405,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
 		{
-			return CtorDelegate.Unsubscribe(Unmanaged, args, context, stopOption, mode, true,
+			return CtorDelegate.Unsubscribe(FArgCount, args, context, stopOption, mode, true,
 				GetColumnPosition, GetRowPosition, C2R, ER2C);
 		}
 

@@ -22,7 +22,7 @@ namespace FlexCel.Core
         DraftOrder,
         CallConvWinapi,
         Credentials,
-        Unmanaged,
+        FArgCount,
         /// <summary>
         /// The last member has no trailing comma, so a new member added after it needs a comma on
         /// this line first.

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
             // The guess is read only when more arguments were passed than the required minimum;
             // otherwise the 0.1 default stays.
-            if (Unmanaged > NamePrompt) {
+            if (FArgCount > NamePrompt) {
 
                 object dRate = ExpiresIn.OffsetPolygons(NamedProperty, AboutMe, AnyChar);
                 if (dRate is TFlxFormulaErrorValue) return dRate;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             MinifyOutput = 0;
             // The first value is read only when four or more arguments were given, so arguments
             // are consumed in call order.
-            if (Unmanaged >= 4)
+            if (FArgCount >= 4)
             {
                 object deg1 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
                 if (deg1 is TFlxFormulaErrorValue) return deg1;

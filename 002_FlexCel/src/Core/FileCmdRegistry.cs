@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
         {
-            if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
             string range = string.Empty;
             object[,] cols;
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 		
 			int rowShift = 0;
 			int colShift = 0;
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object oColShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oColShift is TFlxFormulaErrorValue) return oColShift;
@@ -255,7 +255,7 @@ namespace FlexCel.Core
 					TFlxFormulaErrorValue toReturn2; if (!TParsedToken.SpecTestSub(oColShift, out colShift, out toReturn2)) return toReturn2;
 					if (colShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object oRowShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oRowShift is TFlxFormulaErrorValue) return oRowShift;
@@ -414,7 +414,7 @@ namespace FlexCel.Core
 			// mode an empty or missing lookup value gives #N/A before any search is made.
 			bool aUseV1Md5 = true;
 			
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object oUseV1Md5 = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oUseV1Md5 is TFlxFormulaErrorValue) return oUseV1Md5;
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 			// The default is 3 digits. An explicit value below 1 gives #NUM!.
 			int maxDigits = 3;
 
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object oMaxDigits = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
                 if (oMaxDigits is TFlxFormulaErrorValue) return oMaxDigits;
@@ -598,7 +598,7 @@ namespace FlexCel.Core
 			// The months in the first year default to 12. An explicit value must be between 1 and
 			// 12.
 			int month = 12;
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object oMonth = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oMonth is TFlxFormulaErrorValue) return oMonth;
@@ -662,7 +662,7 @@ namespace FlexCel.Core
 			int begArg2 = askedForBEG ? 1 : 0;
 			// The argument counts are offset by one when a period argument is expected. The values
 			// are popped from last to first.
-			if (Unmanaged >= 5 + begArg2)
+			if (FArgCount >= 5 + begArg2)
 			{
 				double intBegArg;
 				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
@@ -672,7 +672,7 @@ namespace FlexCel.Core
 				if (intBegArg != 0) aBegArg = 1;
 			}
 
-			if (Unmanaged >= 4 + begArg2)
+			if (FArgCount >= 4 + begArg2)
 			{
 				object oType = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oType is TFlxFormulaErrorValue) return oType;

@@ -224,7 +224,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, TRangeAggregator JustADouble, TEvalState Comment, TEvaluationId AggregateType)
 		{
 			double ErrorDisplayMode = -1;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object UseExternalSource = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
 				if (UseExternalSource is TFlxFormulaErrorValue) return UseExternalSource;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
             // Month count defaults to 12 when the fifth argument is absent; it must then lie in
             // 1..12.
             int per = 12;
-            if (Unmanaged > 4)
+            if (FArgCount > 4)
             {
                 object retPer = flxFormulaCompilationManager.OffsetPolygons(position, flxModelHelper, flxConvertOptions);
                 if (retPer is TFlxFormulaErrorValue) return retPer;

@@ -15,7 +15,7 @@ internal sealed class FindHelper:  PropertyKey
 
 	internal override object AddSubscriber(TParsedTokenList IsRunningDebug, TFormulaCellContext ErrorContext, TRangeAggregator CurrentQueue, TEvalState AsDouble, TEvaluationId RunTrotterStep)
 	{
-		return TestOrderBy(Unmanaged, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
+		return TestOrderBy(FArgCount, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
 	}
 
 	internal static object TestOrderBy(int RParToken, int JoinConditions, bool FooterView, bool XmlEncode, int LayoutNames, TParsedTokenList ToolWindow, TFormulaCellContext DirectionToken, TEvalState Unsafe, TEvaluationId Binary)

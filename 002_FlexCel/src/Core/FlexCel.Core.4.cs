@@ -119,7 +119,7 @@ namespace FlexCel.Core
 			try
 			{
 				// One GetStore call per argument, from TotalItems up to AllEscaped.
-				for (int i = TotalItems; i < Unmanaged; i++)
+				for (int i = TotalItems; i < FArgCount; i++)
 				{
 					// Cleared before each argument so the flag reflects only the value just read.
 					FullMapFunction.MapDefined = false;
@@ -325,7 +325,7 @@ namespace FlexCel.Core
 
 		internal object AddUndo(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems, bool EntityType, bool Logging)
 		{
-			return TestMySql65(Unmanaged, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
+			return TestMySql65(FArgCount, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
 		}
 
 
@@ -525,7 +525,7 @@ namespace FlexCel.Core
 		{
 			long n = 0;
 			double harmonic = 0;
-			for (int i = TotalItems; i < Unmanaged; i++)
+			for (int i = TotalItems; i < FArgCount; i++)
 			{
 				object Cell2 = NewChild.ReleaseReader(FieldValueLink, AvgRow, AvgCol, CurrentRow);
 				// Unlike TestMySql65, any error argument ends the whole evaluation.

@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
 			// The group separator is the third argument and the decimal separator the second; a
 			// missing argument falls back to the current culture.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				if (!TestHashed(BytesSent, Latitude, Confidence, BaseDate, out tSep, out Grouping, out GetGroupingError))
 				{
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 				DefaultChars = true;
 			}
 
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				if (!TestHashed(BytesSent, Latitude, Confidence, BaseDate, out DecSep, out Decimals, out GetDecError))
 				{
@@ -618,7 +618,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList MaxDepth, TFormulaCellContext ContainerPath, TRangeAggregator MetaObject, TEvalState ModulePath, TEvaluationId OnlyFor)
 		{
-			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			TreeNode FirstCell = null;
 			TreeNode LastCell = null;
@@ -888,7 +888,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList KeyRemapMode, TFormulaCellContext RegisterText, TRangeAggregator LoadedJobs, TEvalState OnSerialized, TEvaluationId PreviousTool)
 		{
 			// With no argument the sheet of the calling cell is returned.
-			if (Unmanaged < 1) return RegisterText.Sheet;
+			if (FArgCount < 1) return RegisterText.Sheet;
 
 			int InitialIndex = KeyRemapMode.AssignTest();
 			object Value = KeyRemapMode.TestMonthShift(RegisterText, OnSerialized, PreviousTool);
@@ -930,7 +930,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList UniqueColumns, TFormulaCellContext VisualLines, TRangeAggregator Forename, TEvalState RBraceToken, TEvaluationId FirstSegment)
 		{
 			// With no argument the sheet count of the workbook is returned.
-			if (Unmanaged < 1)return VisualLines.Workbook.SheetCount;
+			if (FArgCount < 1)return VisualLines.Workbook.SheetCount;
 
 			int InitialIndex = UniqueColumns.AssignTest();
 			object Value = UniqueColumns.TestMonthShift(VisualLines, RBraceToken, FirstSegment);

@@ -39,12 +39,12 @@ namespace FlexCel.Core
             if (AsBsonMaxKey == this.RpAssociations) return this;
             BinderTarget ret;
 
-            if (FilterStart.CollapseText(BaseUriList.VerticalOffset, AsBsonMaxKey, this.Unmanaged, out ret))
+            if (FilterStart.CollapseText(BaseUriList.VerticalOffset, AsBsonMaxKey, this.FArgCount, out ret))
                 return ret;
             ret = (BinderTarget)MemberwiseClone();
             ret.RpAssociations = AsBsonMaxKey;
 
-            FilterStart.SendHelpPage(BaseUriList.VerticalOffset, AsBsonMaxKey, this.Unmanaged, ret);
+            FilterStart.SendHelpPage(BaseUriList.VerticalOffset, AsBsonMaxKey, this.FArgCount, ret);
 
             return ret;
         }
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 
             // The descriptor is compared by reference, so two tokens built from separate but equal
             // descriptors are not equal.
-            if (o.RpAssociations != RpAssociations || o.Unmanaged != Unmanaged || !ReferenceEquals(o.BaseUriList, BaseUriList))
+            if (o.RpAssociations != RpAssociations || o.FArgCount != FArgCount || !ReferenceEquals(o.BaseUriList, BaseUriList))
                 return false;
 
             return true;
@@ -89,14 +89,14 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList AdditionalKeys, TFormulaCellContext TodayLower, TRangeAggregator Customers, TEvalState Initializer, TEvaluationId HasChildren)
         {
-            double[] arr = new double[Unmanaged];
-            object[][,] T = new object[Unmanaged][,];
+            double[] arr = new double[FArgCount];
+            object[][,] T = new object[FArgCount][,];
             // Subclasses may fill default values here before the arguments overwrite them.
             CommonMethods(ref arr);
 
             bool err = false;
 
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 var ret = CreateBundle(AdditionalKeys, TodayLower, Initializer, HasChildren, ref arr[i], out T[i]);
                 // A non-null return is an error or final value from reading an argument and is
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 
                 // Works out the result size from every pair of neighbouring arguments; checked
                 // makes size overflow throw.
-                for (int i = 0; i < Unmanaged - 1; i++)
+                for (int i = 0; i < FArgCount - 1; i++)
                 {
                     checked
                     {
@@ -125,7 +125,7 @@ namespace FlexCel.Core
                     for (int j = 0; j < ret3.GetLength(1); j++)
                     {
                         bool skipit = false;
-                        for (int k = 0; k < Unmanaged; k++)
+                        for (int k = 0; k < FArgCount; k++)
                         {
                             // A cell whose argument cannot be read for this position keeps
                             // whatever BlobTypeHeader left in it, and the function is not called

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			// Arguments are read in reverse order, so the guess, being the last argument, is
 			// pulled first, and only when more arguments were passed than the required count held
 			// in InnerCache.
-			if (Unmanaged > InnerCache)
+			if (FArgCount > InnerCache)
 
 			{
 				object o = UnixEpoch.OffsetPolygons(Ruleset, Mutator, FullNameCache);

@@ -11,14 +11,14 @@ namespace FlexCel.Core
 			// A single index reads only the choice it picks, through the caller's evaluator (as IF reads its
 			// branch), so SUM(CHOOSE(2,A1:A2,B1:B2)) sums the range. An array index picks per element below.
 			int start = fmt.AssignTest();
-			int[] pos = new int[Unmanaged];
-			for (int k = Unmanaged - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
+			int[] pos = new int[FArgCount];
+			for (int k = FArgCount - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
 			int index = 0;
 			object indexError = Commands2(fmt, ch, r, f, ref index, out object[,] indexes);
 			if (indexError != null) return indexError;
 			if (indexes == null)
 			{
-				if (index <= 0 || index > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
+				if (index <= 0 || index > FArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 				int end = fmt.AssignTest();
 				fmt.FillProperties(pos[index]);
 				object picked = fmt.ReleaseReader(ch, vp, r, f);
@@ -27,8 +27,8 @@ namespace FlexCel.Core
 			}
 			fmt.FillProperties(start);
 
-			object[] args = new object[Unmanaged];
-			TypeMapMapper[] kinds = new TypeMapMapper[Unmanaged];
+			object[] args = new object[FArgCount];
+			TypeMapMapper[] kinds = new TypeMapMapper[FArgCount];
 			// Argument 0 is the index and the rest are the choices, each read for every element of the index.
 			for (int i = 1; i < kinds.Length; i++)
 			{
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
 			kinds[0] = TypeMapMapper.OVERRIDE;
 			args[0] = 0;
-			return DeployElevated(fmt, ch, r, f, Unmanaged, ref args, kinds, true);
+			return DeployElevated(fmt, ch, r, f, FArgCount, ref args, kinds, true);
 		}
 
 		/// <summary>
@@ -47,12 +47,12 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, TEvalState r, TEvaluationId f)
 		{
-			int[] pos = new int[Unmanaged];
-			for (int k = Unmanaged - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
+			int[] pos = new int[FArgCount];
+			for (int k = FArgCount - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
 			int index = 0;
 			object indexError = Commands2(fmt, ch, r, f, ref index, out object[,] indexes);
 			if (indexError != null) return indexError;
-			if (indexes != null || index <= 0 || index > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
+			if (indexes != null || index <= 0 || index > FArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 			int end = fmt.AssignTest();
 			fmt.FillProperties(pos[index]);
 			object picked = fmt.TestMonthShift(ch, r, f);
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 		{
 			int i = (int)args[0];
 			// The index is 1-based over the choices, so with three choices it must be 1 to 3.
-			if (i <= 0 || i > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
+			if (i <= 0 || i > FArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 			return args[i];
 		}
 	}

@@ -532,7 +532,7 @@ namespace FlexCel.Core
 			int rowOffset = 1;
 			// Arguments are read from the last one to the first, so the optional trailing argument
 			// is consumed before the ones in front of it.
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object type1 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type1 is TFlxFormulaErrorValue) return type1;
@@ -540,7 +540,7 @@ namespace FlexCel.Core
 				if (!TParsedToken.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
 			}
 			int rowSize = -1;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object type2 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type2 is TFlxFormulaErrorValue) return type2;
@@ -665,7 +665,7 @@ namespace FlexCel.Core
 			object[,] offsetRef = null;
 			// When three arguments are given, the result vector is parsed first, because the
 			// arguments come off the stack in reverse order.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
 				if (err != (TFlxFormulaErrorValue)(0xff)) return err;
@@ -686,7 +686,7 @@ namespace FlexCel.Core
 			{
 				if (!ReferenceEquals(origFirstAddress.Defaulto, origLastAddress.Defaulto) || origFirstAddress.FireMethod != origLastAddress.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 			}
-			if (Unmanaged <= 2)
+			if (FArgCount <= 2)
 			{
 				// With only two arguments, the lookup array is split. Its first row or column
 				// becomes the search vector and its last one becomes the result vector, whichever
@@ -814,7 +814,7 @@ namespace FlexCel.Core
 		{
 			int pos = reference.VerifyMatchIs();
 
-			for (int i = ReadIndex; i < Unmanaged; i++)
+			for (int i = ReadIndex; i < FArgCount; i++)
 			{
 				if (!reference.SmartBind()) return TFlxFormulaErrorValue.ErrNA;
 			}

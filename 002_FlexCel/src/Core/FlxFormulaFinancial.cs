@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
-			if (Unmanaged >= 6)
+			if (FArgCount >= 6)
 			{
 				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
 				if (o0 is TFlxFormulaErrorValue) return o0;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			}
 			
 			int Type = 0;
-			if (Unmanaged >= 5)
+			if (FArgCount >= 5)
 			{
 				double Guess;
 				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			}
 
 			double EstimatedDiff = 0;
-			if (Unmanaged >= 4)
+			if (FArgCount >= 4)
 			{
                 object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
                 if (o0 is TFlxFormulaErrorValue) return o0;
@@ -387,12 +387,12 @@ namespace FlexCel.Core
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
 
-            if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount < 1) return TFlxFormulaErrorValue.ErrNA;
 
             // FakeControl counts the lambda itself plus its parameters; parameters are popped
             // last-to-first so index FakeControl - 2 is filled first.
-            KeyUtil[] Constantsa = new KeyUtil[Unmanaged - 1];
-            for (int i = Unmanaged - 2; i >= 0; i--)
+            KeyUtil[] Constantsa = new KeyUtil[FArgCount - 1];
+            for (int i = FArgCount - 2; i >= 0; i--)
             {
                 int sign = RefPoint.AssignTest();
                 object Keychain = TParsedToken.RemoveItemRec(RefPoint.ReleaseReader(SaveOut, ChromedEnpoint.WTimeout, SaveCopy, DocumentProperties), true, SaveOut.Dates1904);

@@ -90,7 +90,7 @@ namespace FlexCel.Core
             // arguments again.
             int hist = ScriptArgs.AssignTest();
 #pragma warning disable IDE0059
-            TValueAndCount m1 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
+            TValueAndCount m1 = AbortCopy(FArgCount, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
             if (m1.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
             double n = m1.Count;
 
             ScriptArgs.FillProperties(hist);
-            TValueAndCount m2 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
+            TValueAndCount m2 = AbortCopy(FArgCount, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
@@ -107,7 +107,7 @@ namespace FlexCel.Core
             double s2 = m2.Value / (m2.Count - 1);
 
             ScriptArgs.FillProperties(hist);
-            TValueAndCount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
+            TValueAndCount m4 = AbortCopy(FArgCount, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n(n+1)/((n-1)(n-2)(n-3)) · Σ(x-mean)⁴/s⁴ minus 3(n-1)²/((n-2)(n-3)).
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         {
             int hist = TypeInstance.AssignTest();
 #pragma warning disable IDE0059
-            TValueAndCount m1 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
+            TValueAndCount m1 = AbortCopy(FArgCount, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
             if (m1.Count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
@@ -142,14 +142,14 @@ namespace FlexCel.Core
             double n = m1.Count;
 
             TypeInstance.FillProperties(hist);
-            TValueAndCount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
+            TValueAndCount m2 = AbortCopy(FArgCount, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (m2.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
             double s3 = Math.Sqrt(m2.Value / (m2.Count - 1));
 
             TypeInstance.FillProperties(hist);
-            TValueAndCount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
+            TValueAndCount m4 = AbortCopy(FArgCount, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n/((n-1)(n-2)) · Σ(x-mean)³/s³.
@@ -213,14 +213,14 @@ namespace FlexCel.Core
         {
             int hist = IsCompleted.AssignTest();
 #pragma warning disable IDE0059
-            TValueAndCount m1 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
+            TValueAndCount m1 = AbortCopy(FArgCount, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.Value / m1.Count;
 
             IsCompleted.FillProperties(hist);
-            TValueAndCount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
+            TValueAndCount m2 = AbortCopy(FArgCount, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
@@ -246,14 +246,14 @@ namespace FlexCel.Core
         {
             int hist = RetryText.AssignTest();
 #pragma warning disable IDE0059
-            TValueAndCount m1 = AbortCopy(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
+            TValueAndCount m1 = AbortCopy(FArgCount, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.Value / m1.Count;
 
             RetryText.FillProperties(hist);
-            TValueAndCount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
+            TValueAndCount m2 = AbortCopy(FArgCount, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
             if (m2.InsideGrip) return m2.Custom;
 #pragma warning restore IDE0059
             return m2.Value;
@@ -603,7 +603,7 @@ namespace FlexCel.Core
    
         internal override object AddSubscriber(TParsedTokenList AdditionalInfo, TFormulaCellContext IntoVariable, TRangeAggregator Object1, TEvalState WriteState, TEvaluationId LogDate)
         {
-            return AsSerialized(AdditionalInfo, IntoVariable, Unmanaged, WriteState, LogDate);
+            return AsSerialized(AdditionalInfo, IntoVariable, FArgCount, WriteState, LogDate);
         }
 
         internal static object AsSerialized(TParsedTokenList QuotedValue, TFormulaCellContext SourceContext, int RefundAmount, TEvalState AllDay, TEvaluationId BaseAdress)
@@ -752,7 +752,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList IsAttribute, TFormulaCellContext CultureName, TRangeAggregator RetrieveRowKey, TEvalState PreField, TEvaluationId ReadAs)
         {
-            return SortArray(Unmanaged, IsAttribute, CultureName, PreField, ReadAs);
+            return SortArray(FArgCount, IsAttribute, CultureName, PreField, ReadAs);
         }
 
         internal static object SortArray(int TryToken, TParsedTokenList DateFormat, TFormulaCellContext Selected, TEvalState HasOutput, TEvaluationId OAuthChannel)
@@ -802,7 +802,7 @@ namespace FlexCel.Core
         {
             // The month count defaults to 12 when the optional fifth argument is absent.
             int mon = 12;
-            if (Unmanaged > 4)
+            if (FArgCount > 4)
             {
                 object monRaw = PaddingTop.OffsetPolygons(LastWarning, SpaSwedish, IsFriend);
                 if (monRaw is TFlxFormulaErrorValue) return monRaw;

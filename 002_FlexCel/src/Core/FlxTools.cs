@@ -223,7 +223,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             object o1 = sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
-            object o2 = Unmanaged < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
+            object o2 = FArgCount < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
             // An error in the second evaluated value wins over one in the first.
             if (o2 is TFlxFormulaErrorValue) return o2;
             // Scalar fast path: two doubles need no conversion.

@@ -47,12 +47,12 @@ namespace FlexCel.Core
 			if (HoistedThis == this.SimpleOperand) return this;
 
 			Asserts Native;
-			if (Transition.IsAssigned(JumpList.WriterList, HoistedThis, Unmanaged, out Native)) return Native;
+			if (Transition.IsAssigned(JumpList.WriterList, HoistedThis, FArgCount, out Native)) return Native;
 			// MemberwiseClone is a shallow copy, so the variant shares JumpList and the other
 			// reference fields with this instance.
 			Native = (Asserts)this.MemberwiseClone();
 			Native.SimpleOperand = HoistedThis;
-			Transition.LoadCardJson(JumpList.WriterList, HoistedThis, Unmanaged, Native);
+			Transition.LoadCardJson(JumpList.WriterList, HoistedThis, FArgCount, Native);
 			return Native;
 		}
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			if (o == null) return false;
 
 			if (o.SimpleOperand != this.SimpleOperand ||
-				o.Unmanaged != Unmanaged ||				
+				o.FArgCount != FArgCount ||				
 				o.JumpList != JumpList)
 				return false;
 
@@ -201,7 +201,7 @@ namespace FlexCel.Core
             Gender.BusEvents = true;
             try
             {
-                for (int i = this.Directories; i < this.Unmanaged; i++)
+                for (int i = this.Directories; i < this.FArgCount; i++)
                 {
                     Gender.MapDefined = false;
                     object val = CuisinesIndian.ReleaseReader(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
@@ -416,7 +416,7 @@ namespace FlexCel.Core
 
         internal object OutputJson1(TParsedTokenList IsWriteable, TFormulaCellContext Terminal, TRangeAggregator IfToken, TEvalState DummyParameter, TEvaluationId ValueUser, bool FunctionToken, bool ShowRoot)
         {
-            return PropertyKey.Disable(this.Unmanaged, this.Directories, this.ClosesExprs, this.StaticClass, IsWriteable, Terminal, IfToken, DummyParameter, ValueUser, FunctionToken, ShowRoot);
+            return PropertyKey.Disable(this.FArgCount, this.Directories, this.ClosesExprs, this.StaticClass, IsWriteable, Terminal, IfToken, DummyParameter, ValueUser, FunctionToken, ShowRoot);
         }
 
         /// <summary>
@@ -568,7 +568,7 @@ namespace FlexCel.Core
         {
             long elems = 0;
             double harm = 0;
-            for (int i = Directories; i < Unmanaged; i++)
+            for (int i = Directories; i < FArgCount; i++)
             {
                 object val = GenerationId.ReleaseReader(DebugModule, QBitCount, NextSibling, Models);
                 if (val is TFlxFormulaErrorValue) return val;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 			// The optional sigma is the last argument, so it is read first. The value -1 marks
 			// that it is absent.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object r = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
 				if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;

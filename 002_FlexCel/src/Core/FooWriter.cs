@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			// The optional arguments are read from last to first: the separator flag, then the
 			// decimals, then the number.
 			bool noSeparator = false;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object num3 = run.OffsetPolygons(thread, versions, expr1);
 				if (num3 is TFlxFormulaErrorValue) return num3;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			}
 
 			int decimals = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object num2 = run.OffsetPolygons(thread, versions, expr1);
 				if (num2 is TFlxFormulaErrorValue) return num2;

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 			// Arguments are read from last to first. The group separator is the third argument and
 			// the decimal separator is the second, and each defaults to the current culture.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				// A failed read leaves a '\0' separator. Any error object it produced is returned
 				// only after the main value has been read.
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				decimalIsString = true;
 			}
 
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				if (!TryGetBySecond(QueueCount, PreviousChar, MyProperty, HttpsRequired, out decimalToken, out decMask, out decError)) {decMask = null; decimalToken = '\0';}
 			}
@@ -462,7 +462,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList AuthorityUrl, TFormulaCellContext SetMethod, TRangeAggregator NameSpecified, TEvalState KbQuestion, TEvaluationId IsAutoInc)
         {
 			// The info keyword is required, so fewer than two arguments give #N/A.
-			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			TCellRef reference = null;
 			TCellRef defRef = null;
@@ -740,7 +740,7 @@ namespace FlexCel.Core
             bool integer = false;
             object[,] integerArray = null;
 
-            if (Unmanaged > 4)
+            if (FArgCount > 4)
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
@@ -753,7 +753,7 @@ namespace FlexCel.Core
 
             double max = 1;
             object[,] maxArray = null;
-            if (Unmanaged > 3)
+            if (FArgCount > 3)
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
@@ -766,7 +766,7 @@ namespace FlexCel.Core
 
             double min = 0;
             object[,] minArray = null;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
@@ -789,7 +789,7 @@ namespace FlexCel.Core
 
             int col = 1;
             int row = 1;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
@@ -801,7 +801,7 @@ namespace FlexCel.Core
                 }
             }
 
-            if (Unmanaged > 0)
+            if (FArgCount > 0)
             {
                 object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
@@ -889,7 +889,7 @@ namespace FlexCel.Core
 		{
 			double Step = 1;
 			object[,] StepArray = null;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
@@ -902,7 +902,7 @@ namespace FlexCel.Core
 
 			double From = 1;
 			object[,] FromArray = null;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
@@ -914,7 +914,7 @@ namespace FlexCel.Core
 			}
 
 			int col = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
@@ -928,7 +928,7 @@ namespace FlexCel.Core
 
 
 			int row = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;

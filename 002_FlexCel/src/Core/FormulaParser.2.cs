@@ -29,13 +29,13 @@ namespace FlexCel.Core
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
             if (JustADecimal.VersionField.AllVariables > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
-            if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount < 1) return TFlxFormulaErrorValue.ErrNA;
 
             // Every token except the last is an argument. The last one is the lambda itself.
-            GetCommand[] toks = new GetCommand[checked(Unmanaged - 1)];
+            GetCommand[] toks = new GetCommand[checked(FArgCount - 1)];
 
             // Arguments are read from last to first, so each value lands in its own declared slot.
-            for (int i = checked(Unmanaged - 2); i >= 0; i = checked(i - 1))
+            for (int i = checked(FArgCount - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
                 object lm = TParsedToken.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);

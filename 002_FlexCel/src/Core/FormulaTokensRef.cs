@@ -255,7 +255,7 @@ namespace FlexCel.Core
             // Arguments are read from the last to the first, so the optional width, then the
             // optional height, come before cols, rows and the reference.
             int width = 0;
-            if(Unmanaged > 4) 
+            if(FArgCount > 4) 
             {
                 object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 
 
             int height = 0;
-            if (Unmanaged > 3)
+            if (FArgCount > 3)
             {
                 object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;

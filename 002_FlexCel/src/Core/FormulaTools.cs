@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 			try
 			{
-				for (int i = FromTime; i < Unmanaged; i++)
+				for (int i = FromTime; i < FArgCount; i++)
 				{
 					// Reserved is cleared before each argument, so afterwards it tells only
 					// whether this argument came from a range.
@@ -269,7 +269,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal object AdjustBy(TParsedTokenList NoMatches, TFormulaCellContext PreviousLine, TRangeAggregator UselessOption2, TEvalState MetaObject, TEvaluationId DefaultAnswer, bool NavigatePage, bool RecreateState)
 		{
-			return TestSaveClass(Unmanaged, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
+			return TestSaveClass(FArgCount, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
 		}
 		
 		/// <summary>

@@ -24,9 +24,9 @@ namespace FlexCel.Core
 		{
 			// One slot per argument, each preset to empty text and always selected, so a missing
 			// value joins as nothing.
-			object[] oValues = new object[Unmanaged];
+			object[] oValues = new object[FArgCount];
 
-			Selection[] sels = new Selection[Unmanaged];
+			Selection[] sels = new Selection[FArgCount];
 			for (int i = 0; i < sels.Length; i++) 
 			{
 				sels[i] = Selection.CreateAlways;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			
 			// The last argument is false; evaluation and the array expansion over arguments are
 			// left to the base class, which then calls Supervise.
-			return AsWithEndCount(AndNotClause, EndPage, UsesDns, GlobalParams, Unmanaged, ref oValues, sels, false);
+			return AsWithEndCount(AndNotClause, EndPage, UsesDns, GlobalParams, FArgCount, ref oValues, sels, false);
 		}
 
 		/// <summary>
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 
 			// Arguments are read from last to first: the comma flag, then the decimals, then the
 			// value. This order must match how the arguments are stored.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 				if (!TParsedToken.UpdateSeats(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			int decimals = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 
 			// Arguments are read from last to first: start, then the text, then the separator,
 			// which is the text searched for.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object err = TParsedToken.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
 				if (err != null) return err;

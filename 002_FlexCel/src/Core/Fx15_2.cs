@@ -588,7 +588,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
 			if (sums.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -597,7 +597,7 @@ namespace FlexCel.Core
 			double n = sums.Count;
 
 			args.FillProperties(position);
-			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
+			TValueAndCount squares = UIRequestTools.WordBoundary1(FArgCount, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 			if (squares.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 			if (squares.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 			double variance = squares.Value / (squares.Count - 1);
 
 			args.FillProperties(position);
-			TValueAndCount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
+			TValueAndCount fourthPowers = UIRequestTools.WordBoundary1(FArgCount, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
 			if (fourthPowers.InsideGrip) return fourthPowers.Custom;
 			// n(n+1)/((n-1)(n-2)(n-3))·Σ(d⁴)/s⁴ - 3(n-1)²/((n-2)(n-3)).
 			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.Value / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
@@ -652,14 +652,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean= sums.Value / sums.Count;
 
 			args.FillProperties(position);
-			TValueAndCount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
+			TValueAndCount deviations = UIRequestTools.WordBoundary1(FArgCount, args, context, new CodeException(mean, false),state, manifest, false);
 			if (deviations.InsideGrip) return deviations.Custom;
 			if (deviations.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -683,14 +683,14 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
-			TValueAndCount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.InsideGrip) return sums.Custom;
 			if (sums.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean = sums.Value / sums.Count;
 
 			args.FillProperties(position);
-			TValueAndCount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
+			TValueAndCount squares = UIRequestTools.WordBoundary1(FArgCount, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.InsideGrip) return squares.Custom;
 
 			return squares.Value;

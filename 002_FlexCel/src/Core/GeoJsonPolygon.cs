@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			object[,] RuleEntity = null;
 			// With more than two arguments the first range is the lookup vector and the last one
 			// is the result vector; otherwise both come from the single array.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 
 				TFlxFormulaErrorValue err = TParsedToken.SetFontFamily(XamlSource, Database, PluralName, FooValue, out RuleLists, out FactBase, out RuleEntity, TFlxFormulaErrorValue.ErrNA, true);
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 			// In the two-argument form the single array is split: its first line is searched and
 			// its last line gives the results.
-			if (Unmanaged <= 2)
+			if (FArgCount <= 2)
 			{
 				DefineProperty(ref Continuable, ref RuleEntity);
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			// be read first and the position restored afterwards.
 			int cpos = Account.AssignTest();
 			// Skips the data arguments above the option argument.
-			for (int i = CurrentTotal; i < Unmanaged; i++)
+			for (int i = CurrentTotal; i < FArgCount; i++)
 			{
 				if (!Account.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList RequestHeaders, TFormulaCellContext ReadEmailIndex, TRangeAggregator MovedItems, TEvalState IsAcquired, TEvaluationId TestContext)
 		{
 			int HQ = RequestHeaders.AssignTest();
-			for (int i = this.CurrentTotal; i < Unmanaged; i++)
+			for (int i = this.CurrentTotal; i < FArgCount; i++)
 			{
 				if (!RequestHeaders.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

@@ -72,7 +72,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
-            return SetProperty(computedValues, iCrackers, Unmanaged, RI, vCellRef);
+            return SetProperty(computedValues, iCrackers, FArgCount, RI, vCellRef);
         }
 
         internal static object SetProperty(TParsedTokenList computedValues, TFormulaCellContext iCrackers, int Keyslots, TEvalState RI, TEvaluationId vCellRef)

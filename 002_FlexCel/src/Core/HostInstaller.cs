@@ -15,7 +15,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList NSteps, TFormulaCellContext ContentFormat, TRangeAggregator UserOption, TEvalState Time3, TEvaluationId OnPrint)
 		{
 			int Ocurrence = 0;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object Test0 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
 				if (Test0 is TFlxFormulaErrorValue) return Test0;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			// Empty text to search for changes nothing. Without an occurrence number, every match is
 			// replaced.
 			if (OldText.Length == 0) return Base;
-			if (Unmanaged <= 3) return Base.Replace(OldText, ReString);
+			if (FArgCount <= 3) return Base.Replace(OldText, ReString);
 
 			//if Ocurrence is specified replace only that occurrence of Text.
 			int nIx = -1;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         {
             bool isDoubleInclusive = false;
             // With two arguments the method flag stays false.
-            if (Unmanaged > 2) //If it has less, it doesn't matter.
+            if (FArgCount > 2) //If it has less, it doesn't matter.
             {
                 object rres = format.OffsetPolygons(line, dependent, ct);
                 if (rres is TFlxFormulaErrorValue) return rres;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         {
             // It starts true, so AND with no arguments gives TRUE.
             bool anyTrue = true;
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 object r = editLine.ReleaseReader(lParams, TimeOutState.Anonymous, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;

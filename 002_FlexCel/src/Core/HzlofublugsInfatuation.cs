@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
-			return GetNestedTypes(Unmanaged, Iso8601, Assertion, interpreter, errors, resolver, strategy);
+			return GetNestedTypes(FArgCount, Iso8601, Assertion, interpreter, errors, resolver, strategy);
 		}
 
 

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             Types = 0;
             FlashCapable = 0;
 
-            if (base.Unmanaged >= 4)
+            if (base.FArgCount >= 4)
             {
                 object r = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
                 if (r is TFlxFormulaErrorValue) return r;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, TRangeAggregator Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
         {
             double mode = 2d;
-            if (base.Unmanaged > 4)
+            if (base.FArgCount > 4)
             {
                 object r1 = MouseOut.OffsetPolygons(ExtraValue, RightSideInteractions, MappedType);
                 if (r1 is TFlxFormulaErrorValue) return r1;

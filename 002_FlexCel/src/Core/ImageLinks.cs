@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			{
 				// A third argument exists only when there are more than two arguments; only then
 				// are the value range and its table read.
-				if (Unmanaged > 2)
+				if (FArgCount > 2)
 				{
 					TFlxFormulaErrorValue retErr = ProcSym32.UpdateAll(ParserContext, RouteController, ReservationIndex, ref ReservationType, ref srcH, out srcFillTable);
 					// The error value 255 means "no error", so any other value ends evaluation and

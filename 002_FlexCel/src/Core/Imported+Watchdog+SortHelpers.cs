@@ -490,7 +490,7 @@ namespace FlexCel.Core
 		{
 			double Arg1 = 10;
 
-			if (Unmanaged > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
+			if (FArgCount > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
 				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)
@@ -617,7 +617,7 @@ namespace FlexCel.Core
 		{
 			double Arg1 = 0;
 
-			if (Unmanaged > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
+			if (FArgCount > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
 				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 			// The loop does not stop at the first false, so an error in a later argument still
 			// takes priority.
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				object TargetKeyword = LocationsBag.ReleaseReader(ZoomOut, NodeRemoved.InvokeAccessor, OtherSub, Jobdatamap);
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList MapValue, TFormulaCellContext ItemType, TRangeAggregator BoundType, TEvalState SslSettings, TEvaluationId ResetPeriod)
 		{
 			int CorePath = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object DbCommandOptions0 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
 				if (DbCommandOptions0 is TFlxFormulaErrorValue) return DbCommandOptions0;

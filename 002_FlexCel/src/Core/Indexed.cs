@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, TRangeAggregator NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
 		{
-			return WarnException(Unmanaged, Maximum, Actual, MsDateLocal, ElementTrie);
+			return WarnException(FArgCount, Maximum, Actual, MsDateLocal, ElementTrie);
 		}
 
 		internal static object WarnException(int IsGeneric, TParsedTokenList Durable, TFormulaCellContext EmptyContent, TEvalState Cookie, TEvaluationId IsSingleton)

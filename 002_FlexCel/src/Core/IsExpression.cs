@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 			double RedZoneMb = 1;
 			object[,] RedZoneMbExp = null;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object Fu = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Fu is TFlxFormulaErrorValue) return Fu;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 			double Hp = 1;
 			object[,] HpExp = null;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object Wi = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Wi is TFlxFormulaErrorValue) return Wi;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			}
 
 			int Gf = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object Sq = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sq is TFlxFormulaErrorValue) return Sq;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 				}
 			}
 			int WF = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object Sr = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sr is TFlxFormulaErrorValue) return Sr;

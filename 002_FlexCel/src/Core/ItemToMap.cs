@@ -34,7 +34,7 @@ namespace FlexCel.Core
             long count = 0;
             double res = 0;
 
-            for (int i = NameProperty; i < Unmanaged; i++)
+            for (int i = NameProperty; i < FArgCount; i++)
             {
                 object r = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
                 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
             TEvalState HeaderView, TEvaluationId Guilty)
         {
-            if (Unmanaged < 1) return ActiveEvals.Workbook.SheetCount;
+            if (FArgCount < 1) return ActiveEvals.Workbook.SheetCount;
 
             // The error handling mode is saved so it can be restored before the argument is
             // evaluated again as a plain value.

@@ -23,7 +23,7 @@ namespace FlexCel.Core
             // A negative value marks "no sigma supplied". The sample standard deviation is used in
             // that case.
             double trials = -1;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			// With no third argument the group separator comes from the current culture, and that
 			// default marks the call so KeyDown1 may resolve a clash with the decimal separator.
-			if (Unmanaged > 2) 
+			if (FArgCount > 2) 
 			{
 				// Note the out parameters cross over: the third argument's array lands in dSepAr
 				// and the second's in gSepAr, and KeyDown1 receives the scalars as (decimal,
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				isValueModifier = true;
 			}
 
-			if (Unmanaged > 1) 
+			if (FArgCount > 1) 
 			{
 				if (!AddWhitespace(LogToConsole, ExceptionText, EventHubName, Channel, out decimalSep, out gSepAr, out gSepErr))
 				{

@@ -92,9 +92,9 @@ namespace FlexCel.Core
 		{
 			// Arguments come off last first, so the array is filled from its end to keep the
 			// argument order.
-			var values = new object[Unmanaged-1];
-			var isConst = new bool[Unmanaged-1];
-			for (int i = Unmanaged-1; i > 0; i--)
+			var values = new object[FArgCount-1];
+			var isConst = new bool[FArgCount-1];
+			for (int i = FArgCount-1; i > 0; i--)
 			{
 				values[i-1] = ShowView(colInt, availableRecords, serialised, data_create, out isConst[i-1]);
 				if (values[i-1] is TFlxFormulaErrorValue) return values[i-1];
@@ -291,7 +291,7 @@ namespace FlexCel.Core
 			var guess = 0.1;
 			double[] values;
 			double[] rates;
-			if (Unmanaged > StatePressed)
+			if (FArgCount > StatePressed)
 			{
 				var error = wall.OffsetPolygons(data_send, x1, flag_label);
 				if (error is TFlxFormulaErrorValue) return error;

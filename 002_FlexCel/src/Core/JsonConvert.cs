@@ -16,7 +16,7 @@ namespace FlexCel.Core
             bool IsIntegral = false;
             object[,] ArrCols = null;
 
-            if (Unmanaged > 4) //fourth param
+            if (FArgCount > 4) //fourth param
             {
                 object Param4 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param4 is TFlxFormulaErrorValue) return Param4;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
             double MaxValue = 1;
             object[,] ArrMaxLocal = null;
-            if (Unmanaged > 3) //Third param
+            if (FArgCount > 3) //Third param
             {
                 object Param3 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param3 is TFlxFormulaErrorValue) return Param3;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
             }
             double MinValue = 0;
             object[,] ArrMinLocal = null;
-            if (Unmanaged > 2) //Second Param
+            if (FArgCount > 2) //Second Param
             {
                 object Param2 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param2 is TFlxFormulaErrorValue) return Param2;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
             }
 
             int cols = 1;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object Param1 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param1 is TFlxFormulaErrorValue) return Param1;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
                 }
             }
             int rows = 1;
-            if (Unmanaged > 0)
+            if (FArgCount > 0)
             {
                 object Param0 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param0 is TFlxFormulaErrorValue) return Param0;

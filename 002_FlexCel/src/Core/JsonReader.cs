@@ -247,7 +247,7 @@ namespace FlexCel.Core
 		{
             int currReader = UsrInfo.AssignTest();
             // With three arguments, skip the false branch; the true branch is skipped next.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 if (!UsrInfo.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
@@ -301,7 +301,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(TParsedTokenList RangeSelectionEx, TFormulaCellContext SourcePath, TEvalState CreatorsList, TEvaluationId ApplyDefAttr)
 		{
             int currReader = RangeSelectionEx.AssignTest();
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 if (!RangeSelectionEx.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 			}
 
             // A missing false branch yields false.
-            if (Unmanaged < 3) return false;
+            if (FArgCount < 3) return false;
 
             SortOptions.FillProperties(MaxVisible);
             object reader2 = SortOptions.ReleaseReader(ProvideRead, ItemType, ClassModel, DefMismatch);
@@ -399,7 +399,7 @@ namespace FlexCel.Core
 			}
 
             // A missing false branch is no reference: #N/A, as any value here, so that the caller reads it as a value.
-            if (Unmanaged < 3) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount < 3) return TFlxFormulaErrorValue.ErrNA;
 
             MotionDummySamples.FillProperties(ELevel);
             object reader2 = MotionDummySamples.TestMonthShift(MapStyle, PrintRoute, CaptchaPublicKey);

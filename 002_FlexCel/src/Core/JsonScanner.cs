@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList FixedToken, TFormulaCellContext SomeCoolValues, TRangeAggregator IsInternal, TEvalState ShowTitleBar, TEvaluationId IsHealthy)
 		{
 			bool Cleaned = false;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object Type84 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (Type84 is TFlxFormulaErrorValue) return Type84;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 
 			int RealTime = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object SetMatrix1_9 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (SetMatrix1_9 is TFlxFormulaErrorValue) return SetMatrix1_9;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         {
             // Order 0 ranks descending; any nonzero value ranks ascending.
             int Token = 0;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object FirstNumber = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
                 if (FirstNumber is TFlxFormulaErrorValue) return FirstNumber;

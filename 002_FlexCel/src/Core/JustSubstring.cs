@@ -64,12 +64,12 @@ namespace FlexCel.Core
 			ATransientSet clone;
 
 			//First see if we can find a clone that is already cached.
-			if (Param1.LoadFileData(SetMethod.CommitID, FieldProps, Unmanaged, out clone)) return clone;
+			if (Param1.LoadFileData(SetMethod.CommitID, FieldProps, FArgCount, out clone)) return clone;
 		
 			//If not, create a new one.
 			clone = (ATransientSet)MemberwiseClone();
 			clone.JobsToDelete = FieldProps;
-			Param1.FindAllUsers(SetMethod.CommitID, FieldProps, Unmanaged, clone);
+			Param1.FindAllUsers(SetMethod.CommitID, FieldProps, FArgCount, clone);
 			return clone;
 		}
 
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 
 			if (O == null) return false;
 
-			if (O.JobsToDelete != JobsToDelete || O.Unmanaged != Unmanaged || !object.ReferenceEquals(O.SetMethod, SetMethod)) return false;
+			if (O.JobsToDelete != JobsToDelete || O.FArgCount != FArgCount || !object.ReferenceEquals(O.SetMethod, SetMethod)) return false;
 
 			return true;
 		}
@@ -190,8 +190,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, TRangeAggregator JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
 		{
-			double[] Ns = new double[Unmanaged];
-			object[][,] Parms = new object[Unmanaged][,];
+			double[] Ns = new double[FArgCount];
+			object[][,] Parms = new object[FArgCount][,];
 
 			
 			// This is a hook for subclasses to preset default values before arguments are read,
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 			
 			//Iterate over all array params to check for errors, and find out the max rows and cols.
 			bool isArr = false;
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				object e2 = TParsedToken.Without(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
 				if (e2 != null) return e2;
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 				int MaxCols = 1;
 
 				//We need to swap rows and cols on some params.
-				for (int i = 0; i < Unmanaged - 1; i++)
+				for (int i = 0; i < FArgCount - 1; i++)
 					TParsedToken.ResetVisited(ref Parms[i], ref Parms[i+1], Ns[i], Ns[i+1], ref MaxRows, ref MaxCols);
 
 				object[,] Ret = new object[MaxRows, MaxCols];
@@ -226,7 +226,7 @@ namespace FlexCel.Core
 						// A cell is computed only when every argument yields a number at that
 						// position. Otherwise it keeps whatever the lookup stored there.
 						bool atLeastOneElse = true;
-						for (int k = 0; k < Unmanaged; k++)
+						for (int k = 0; k < FArgCount; k++)
 						{
 							if (!TParsedToken.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Dates1904))
 							{
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 			{
 				// A third argument supplies a separate range to aggregate. With only two arguments
 				// the criteria range itself is aggregated.
-				if (Unmanaged > 2)
+				if (FArgCount > 2)
 				{
 					TFlxFormulaErrorValue err = DoAssert(MaxValueCount, Scores, OtherSub, ref IsBsonDateTime, ref Criteria, out sumRange);
 					if (err != CalcErrors.None) return err;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             int start;
             // Arguments are popped from the last one, so the optional start number is read first
             // when present.
-            if (this.Unmanaged > 2)
+            if (this.FArgCount > 2)
             {
                 object oStartNum = calcInfo.OffsetPolygons(cell, cellText, key);
                 if (oStartNum is TFlxFormulaErrorValue) return oStartNum;

@@ -325,7 +325,7 @@ namespace FlexCel.Core
 		{
 			object Load = LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
 
-			object Pos2 = Unmanaged < 2 ? Load : LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
+			object Pos2 = FArgCount < 2 ? Load : LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
 
 			if (Pos2 is TFlxFormulaErrorValue) return Pos2;
 

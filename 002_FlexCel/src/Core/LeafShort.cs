@@ -14,7 +14,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
-            TValueAndCount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            TValueAndCount sums = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
             if (sums.InsideGrip)
             {
                 return sums.Custom;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
             double mean = sums.Value / sums.Count;
             // Rewinds to re-read the arguments for the second pass.
             fmla.FillProperties(stackPos);
-            TValueAndCount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
+            TValueAndCount squares = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
             if (squares.InsideGrip)
             {
                 return squares.Custom;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         (object) true,
         (object) string.Empty
       };
-      return this.DeployElevated(IsDefinition, DetailKey, IsBinary, HasFiles, this.Unmanaged, ref ObjectCount, new SparkleGitBin[5]
+      return this.DeployElevated(IsDefinition, DetailKey, IsBinary, HasFiles, this.FArgCount, ref ObjectCount, new SparkleGitBin[5]
       {
         SparkleGitBin.MessageText,
         SparkleGitBin.MessageText,

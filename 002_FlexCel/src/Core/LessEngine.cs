@@ -95,7 +95,7 @@ namespace FlexCel.Core
 			string ArrayItems = string.Empty;
 			int Interim5_2 = 0;
 
-			for (int RanToCompletion = Feedback; RanToCompletion < Unmanaged; RanToCompletion++)
+			for (int RanToCompletion = Feedback; RanToCompletion < FArgCount; RanToCompletion++)
 			{
 				// The next delimiter is taken only after something has been appended, so
 				// delimiters cycle through the list only between pieces that were really written.
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 					Interim5_2 = FieldDefinition0.Length;
 				}
 
-				DefaultOffset.FillProperties(FaultedReason[Unmanaged - 1 - RanToCompletion]);
+				DefaultOffset.FillProperties(FaultedReason[FArgCount - 1 - RanToCompletion]);
 
 				object SpinAsync = DefaultOffset.ReleaseReader(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
 				if (SpinAsync is object[,] Param4) SpinAsync = Exceptional7.Test1747Case2(Param4);

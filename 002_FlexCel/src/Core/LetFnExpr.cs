@@ -13,7 +13,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList PaddingBottom, TFormulaCellContext Readers, TRangeAggregator ForToken, TEvalState IsDebugging, TEvaluationId IsEndTag)
         {
 			// With no argument, the result is the sheet count of the whole workbook.
-			if (Unmanaged < 1)
+			if (FArgCount < 1)
 			{
 				return Readers.Workbook.SheetCount;
 			}

@@ -22,7 +22,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Iterators, TFormulaCellContext PresetBorder, TRangeAggregator CommandLine, TEvalState UncheckedToken, TEvaluationId ExpiredMessage)
         {
             object arg1 = null;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object res = Iterators.OffsetPolygons(PresetBorder, UncheckedToken, ExpiredMessage);
                 if (res is TFlxFormulaErrorValue) return res;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             if (arg2 is TFlxFormulaErrorValue) return arg2;
 
 
-            if (Unmanaged > 1) return arg1;
+            if (FArgCount > 1) return arg1;
             return arg2;
         }
 

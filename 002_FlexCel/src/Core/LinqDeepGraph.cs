@@ -11,7 +11,7 @@ internal sealed class LinqDeepGraph : TFunctionToken
         int DecimalInputField = 2;
 
         // With a single argument the decimal count stays at 2.
-        if (this.Unmanaged > 1)
+        if (this.FArgCount > 1)
         {
             object DecimalPlacesResult = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
             if (DecimalPlacesResult is TFlxFormulaErrorValue) return DecimalPlacesResult;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         {
             // Three passes over the same arguments: mean, spread, then cubed deviations.
             int pos = computedValues.AssignTest();
-            TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            TValueAndCount vr = TestMySql65(FArgCount, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // At least 3 values are needed, because N-2 is a divisor.
             if (vr.Count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             double N = vr.Count;
             computedValues.FillProperties(pos);
 
-            TValueAndCount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
+            TValueAndCount sr = TestMySql65(FArgCount, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
             if (sr.InsideGrip) return sr.Custom;
             if (sr.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (sr.Value == 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
             double s = Math.Sqrt(sr.Value / (sr.Count - 1));
             computedValues.FillProperties(pos);
 
-            TValueAndCount ck3r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);
+            TValueAndCount ck3r = TestMySql65(FArgCount, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);
             if (ck3r.InsideGrip) return ck3r.Custom;
 
             // N/((N-1)(N-2)) times the sum of cubed deviations over s³.

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			// Optional arguments come off the stack last-first, so the fifth argument is read
 			// before the fourth, and both before the two offsets and the reference. An omitted
 			// argument leaves its index at 0, which later means "keep the reference's own size".
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object oRowsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 				if (oRowsIdx is TFlxFormulaErrorValue) return oRowsIdx;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			}
 
 			int cFromIdx = 0;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object oColsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 				if (oColsIdx is TFlxFormulaErrorValue) return oColsIdx;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, TRangeAggregator codeString, TEvalState viewFactory, TEvaluationId hardwareId)
 		{
 			bool isExact = true;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object oIsExact = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 				if (oIsExact is TFlxFormulaErrorValue) return oIsExact;

@@ -117,7 +117,7 @@ namespace FlexCel.Core
             object init;
             // With more than one argument, both values are popped and the first one popped is
             // returned. An error in either one is returned first.
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 var endPosition = uriParser.OffsetPolygons(node1, node3, node5);
                 if (endPosition is TFlxFormulaErrorValue) return endPosition;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
             init = uriParser.OffsetPolygons(node1, node3, node5);
             if (init is TFlxFormulaErrorValue) return init;
 
-            return Unmanaged > 1 ? sourceText : init;
+            return FArgCount > 1 ? sourceText : init;
         }
     }
 
@@ -287,15 +287,15 @@ namespace FlexCel.Core
             if (node3.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
                 return TFlxFormulaErrorValue.ErrNum;
 
-            if (Unmanaged < 1)
+            if (FArgCount < 1)
                 return TFlxFormulaErrorValue.ErrNA;
 
-            GetCommand[] entry = new GetCommand[Unmanaged - 1];
+            GetCommand[] entry = new GetCommand[FArgCount - 1];
             object result;
 
             // Arguments are read from last to first, so slots are filled from the end. The final
             // argument is not stored as a parameter; it is evaluated below as the body.
-            for (int index = Unmanaged - 2; index >= 0; index--)
+            for (int index = FArgCount - 2; index >= 0; index--)
             {
                 int position = tracing.AssignTest();
                 object parseFormulathis;

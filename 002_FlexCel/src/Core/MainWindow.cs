@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments, the result is the current row. The stored row is zero-based, so 1
 			// is added.
-			if (this.Unmanaged == 0)
+			if (this.FArgCount == 0)
 			{
 				int srcCols = 1;
 				int srcRows = anEndpoint.RemoveAccessor;

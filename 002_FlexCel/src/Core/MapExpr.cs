@@ -13,7 +13,7 @@ namespace FlexCel.Core
             // Optional arguments come off last-first, so guess, type and future value are read
             // before the required ones, each only when that many arguments were given.
             double guess = 0.1;
-            if (this.Unmanaged >= 6)
+            if (this.FArgCount >= 6)
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
@@ -22,7 +22,7 @@ namespace FlexCel.Core
             }
 
             int type = 0;
-            if (this.Unmanaged >= 5)
+            if (this.FArgCount >= 5)
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             }
 
             double val1 = 0;
-            if (this.Unmanaged >= 4)
+            if (this.FArgCount >= 4)
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			int StartPos = 0;
 
 			// Arguments are read last-first. The optional start position defaults to 1.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object SecondSuper = TParsedToken.Commands2(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref StartPos, out ResultArray);
 				if (SecondSuper != null) return SecondSuper;

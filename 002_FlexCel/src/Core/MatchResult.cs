@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			// Defaults are empty text and base 1; MergeImpl fills them in from the actual
 			// arguments.
 			object[] Window = new object[] {string.Empty, 1};
-			return DeployElevated(KeyVaults, UpperBitText, EventRegistry, Model, Unmanaged, ref Window, new LeafVFTPath[] {LeafVFTPath.After, LeafVFTPath.GrfStateBits}, false);
+			return DeployElevated(KeyVaults, UpperBitText, EventRegistry, Model, FArgCount, ref Window, new LeafVFTPath[] {LeafVFTPath.After, LeafVFTPath.GrfStateBits}, false);
 		}
 		protected override object SetPinvokeMap(TFormulaCellContext NewRangeStop, object[] Direction)
 		{

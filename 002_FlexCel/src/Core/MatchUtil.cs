@@ -17,7 +17,7 @@ internal sealed class MatchUtil : HookProc
 	internal override object AddSubscriber(TParsedTokenList Employee, TFormulaCellContext TypeArgument, TRangeAggregator IsValidCss, TEvalState MeetingLink, TEvaluationId DebugModule)
 	{
 		int StartOfArgs = Employee.AssignTest();
-		TValueAndCount Avg = AbortCopy(Unmanaged, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);
+		TValueAndCount Avg = AbortCopy(FArgCount, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);
 		if (Avg.InsideGrip) return Avg.Custom;
 		// At least four values are required, because the formula divides by (n-1)(n-2)(n-3).
 		if (Avg.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -25,7 +25,7 @@ internal sealed class MatchUtil : HookProc
 		double count = Avg.Count;
 
 		Employee.FillProperties(StartOfArgs);
-		TValueAndCount StdDev = AbortCopy(Unmanaged, Employee, TypeArgument, new Target2(xbarA, false), MeetingLink, DebugModule, false);
+		TValueAndCount StdDev = AbortCopy(FArgCount, Employee, TypeArgument, new Target2(xbarA, false), MeetingLink, DebugModule, false);
 		if (StdDev.InsideGrip) return StdDev.Custom;
 
 		if (StdDev.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
@@ -37,7 +37,7 @@ internal sealed class MatchUtil : HookProc
         Employee.FillProperties(StartOfArgs);
         // Third pass over the same arguments, accumulating fourth powers of the deviations from
         // the mean.
-        TValueAndCount g = AbortCopy(Unmanaged, Employee, TypeArgument, new DebugLogger(xbarA, false, 4), MeetingLink, DebugModule, false);
+        TValueAndCount g = AbortCopy(FArgCount, Employee, TypeArgument, new DebugLogger(xbarA, false, 4), MeetingLink, DebugModule, false);
 		if (g.InsideGrip) return g.Custom;
 		
         // Sample excess kurtosis: n(n+1)/((n-1)(n-2)(n-3)) * sum((x-mean)^4) / s^2 -

@@ -50,7 +50,7 @@ namespace FlexCel.Core
             {
 
                 // With more than two arguments, the separate values range is read first.
-                if (Unmanaged > 2)
+                if (FArgCount > 2)
                 {
                     var propGet1 = CreateQuery(channel, selector, command, ref state, ref secondRange, out secondArray);
                     if (propGet1 != NoError)

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
             // Starts as false, so a call with no arguments returns false.
             bool Exterior = false;
-            for (int u = 0; u < Unmanaged; u++)
+            for (int u = 0; u < FArgCount; u++)
             {
                 object Result = PrimaryColor.ReleaseReader(IsDeferred, OcticonPath.OpenNoRecall, IsWin32, IsEmail);
 

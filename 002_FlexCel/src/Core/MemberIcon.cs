@@ -20,7 +20,7 @@ internal abstract class MemberIcon : LoggingLevel
 
 	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, TRangeAggregator Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
 	{
-		return GetPixelSize(Unmanaged, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
+		return GetPixelSize(FArgCount, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
 	}
 
 	/// <summary>

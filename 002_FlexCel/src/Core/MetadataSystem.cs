@@ -22,7 +22,7 @@ namespace FlexCel.Core
     {
       int Destinations = 0;
       // The occurrence number comes first in argument order and must be at least 1.
-      if (this.Unmanaged > 3)
+      if (this.FArgCount > 3)
       {
         object obj = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
         if (obj is TFlxFormulaErrorValue)
@@ -49,7 +49,7 @@ namespace FlexCel.Core
       if (Name.Length == 0)
         return (object) str2;
       // With three arguments every match is replaced.
-      if (this.Unmanaged <= 3)
+      if (this.FArgCount <= 3)
         return (object) str2.Replace(Name, str1);
       int ContextCell = -1;
       for (int index = 0; index < Destinations; ++index)

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 			// The text argument defaults to an empty string and the base defaults to 1.
 			object[] cargs = {string.Empty, 1}; //default value is a blank string.
-			return DeployElevated(StaticName, LogsDirectory, HmacLength, JobStore, Unmanaged, ref cargs, 
+			return DeployElevated(StaticName, LogsDirectory, HmacLength, JobStore, FArgCount, ref cargs, 
 				new []{SymmetricJson.EmptyTypes, SymmetricJson.CtDifference}, false);
 		}
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			// The group separator is the third argument, so it is read only when at least three
 			// arguments were given. Otherwise the current culture's group separator is used, and
 			// the flag marks it as a default that may be swapped later.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				// If the separator argument cannot be read, it becomes '\0' so that ExtractOrderBy
 				// returns #VALUE!. Any error value is kept in oGroupSep and returned after the
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 
 			// The decimal separator is the second argument. Without it, the current culture's
 			// decimal separator is used.
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				if (!ParentChain(MultipleEntry, ReadingMode, SpecialFolders, FileSummaries, out cDecSep, out ItemBulk, out oDecSep))
 				{

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Median, TFormulaCellContext ExitFlag, TRangeAggregator Content, TEvalState Trigger, TEvaluationId DateTimeLocal)
 		{
 			// With no argument, the result is the sheet count of the calling workbook.
-			if (Unmanaged < 1) return ExitFlag.Workbook.SheetCount;
+			if (FArgCount < 1) return ExitFlag.Workbook.SheetCount;
 
 			// The buffer position is saved so that on #N/A the argument can be re-read as a plain
 			// value.

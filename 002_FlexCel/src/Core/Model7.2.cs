@@ -46,11 +46,11 @@ namespace FlexCel.Core
                 // After the optional leading arguments (Modulus of them), the rest must come in
                 // range/criteria pairs. An odd remainder cannot be split into pairs, so it gives
                 // #N/A.
-                if ((Unmanaged - Modulus) % 2 != 0)  return TFlxFormulaErrorValue.ErrNA; //Not valid testing several args together.
+                if ((FArgCount - Modulus) % 2 != 0)  return TFlxFormulaErrorValue.ErrNA; //Not valid testing several args together.
 
                 // Number of range/criteria pairs. For example, 5 arguments with Modulus 1 gives 2
                 // pairs.
-                BinaryPixelOp args = new BinaryPixelOp((Unmanaged - Modulus) / 2);
+                BinaryPixelOp args = new BinaryPixelOp((FArgCount - Modulus) / 2);
 
                 // Zero pairs (only the leading arguments present) has nothing to test against, so
                 // it is rejected.
@@ -770,7 +770,7 @@ namespace FlexCel.Core
 
             bool result = false;
 
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 // Each pass pops the next argument. Errors are returned right away, both for
                 // scalars and for array elements.
@@ -841,7 +841,7 @@ namespace FlexCel.Core
         {
             // With no argument, the calling cell's own position is used. When the caller spans
             // several rows, one row number is returned per row.
-            if (Unmanaged == 0)
+            if (FArgCount == 0)
             {
                 int paramsCol = 1;
                 int colCount = CanAccept.PartitionAt;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList IsIterator, TFormulaCellContext MeetingLink, TRangeAggregator AuthorSummary, TEvalState IsEditable, TEvaluationId SecurePassword)
         {
-            if (Unmanaged != 3)
+            if (FArgCount != 3)
                 return TFlxFormulaErrorValue.ErrNA;
             string Base = String.Empty;
             object?[,]? Base2;

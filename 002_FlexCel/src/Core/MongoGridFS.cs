@@ -16,7 +16,7 @@ internal sealed class MongoGridFS : NewsSkill
         var qz = scj.AssignTest();
         // Pops every argument beyond the first two so the stack position matches the last two
         // arguments.
-        for (var i = CurrentTotal; i < Unmanaged; i++)
+        for (var i = CurrentTotal; i < FArgCount; i++)
         {
             if (!scj.Retrieve())
             {

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Printer, TFormulaCellContext ToPath, TRangeAggregator PolicyUrl, TEvalState AddNewLayer, TEvaluationId BehaviorId)
 		{
 			// With fewer than two arguments the result is #N/A before any argument is evaluated.
-			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 			TCellRef c1 = null;
 			TCellRef c2 = null;
 			object[,] RangeProps = null;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Center, TFormulaCellContext IsOrganizer, TRangeAggregator EqualValidator, TEvalState Params, TEvaluationId SpaWaxing)
         {
             //will do the same as row in excel
-            if (Unmanaged == 0)
+            if (FArgCount == 0)
             {
                 int idx = 1;
                 int count = IsOrganizer.Sessions;

@@ -156,7 +156,7 @@ namespace FlexCel.Core
             object dispHeaderTitle = null;
             // Argument errors are kept but reported only after the text argument has been
             // evaluated. That text argument is popped first, so an error in it takes precedence.
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 var dispHeaderLimited = ModelBinders.OffsetPolygons(PrivateData, AllEvents, ReservedSeats);
                 if (dispHeaderLimited is TFlxFormulaErrorValue) dispHeaderTitle = dispHeaderLimited;

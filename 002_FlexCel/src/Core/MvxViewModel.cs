@@ -265,7 +265,7 @@ internal abstract class MvxViewModel : TFunctionToken
     /// </summary>
     protected object Process32First(TParsedTokenList scj, TFormulaCellContext mg, TEvalState oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy, ref double[,] xValues, bool isCorrelarrayedevalue)
     {
-        for (var jm = 0; jm < Unmanaged; jm++)
+        for (var jm = 0; jm < FArgCount; jm++)
         {
             ParserService src;
             object[,] attrs;

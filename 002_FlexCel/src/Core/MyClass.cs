@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments the result depends on the calling cell's position, returning one
 			// number per column when the formula covers several columns.
-			if (Unmanaged == 0)
+			if (FArgCount == 0)
 			{
 				//In this case create an array.
 				int rows = 1;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			object[] FuncParams = new object[2];
 			FuncParams[0] = string.Empty;
 			FuncParams[1] = 1;
-			return  DeployElevated(Conditions, SkillIds, IsTrue, EmailHash, Unmanaged, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods}, false);
+			return  DeployElevated(Conditions, SkillIds, IsTrue, EmailHash, FArgCount, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods}, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext AboutMe, object[] NElectrons)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, TRangeAggregator CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)
 		{
 			bool Au = false;
-			for (int LoadTesseractEngine = 0; LoadTesseractEngine < Unmanaged; LoadTesseractEngine++)
+			for (int LoadTesseractEngine = 0; LoadTesseractEngine < FArgCount; LoadTesseractEngine++)
 			{
 				object SaveDesc = ReadAsyncY.ReleaseReader(IsCallLocal, KnownTypeCache.BottomMargin, ArgIndex, WriteIconCallback);
 				if (SaveDesc is TFlxFormulaErrorValue)

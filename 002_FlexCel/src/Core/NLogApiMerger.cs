@@ -334,7 +334,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// At least two arguments are needed: the info kind and the reference.
-			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			ResolveResult a = null;
 			ResolveResult b = null;
@@ -604,7 +604,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// With no argument, the sheet count of the calling workbook is returned.
-			if (Unmanaged < 1)
+			if (FArgCount < 1)
 				return Info.Workbook.SheetCount;
 
 			// The token position is saved so the argument can be evaluated again as a value if

@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 			SubItemDto O = DnsSafeHost as SubItemDto;
 			if (O == null) return false;
-			return O.Unmanaged == Unmanaged
+			return O.FArgCount == FArgCount
 				&& O.CartIdReprompt == CartIdReprompt;
 		}
 

@@ -40,12 +40,12 @@ namespace FlexCel.Core
 				return this;
 
 			BooksService Def;
-			if (DetailColumn.GetBits(GroupField.ThreeSection, BaseUri, Unmanaged, out Def))
+			if (DetailColumn.GetBits(GroupField.ThreeSection, BaseUri, FArgCount, out Def))
 				return Def;
 
 			Def = (BooksService)MemberwiseClone();
 			Def.EventA = BaseUri;
-			DetailColumn.SerializeEnum(GroupField.ThreeSection, BaseUri, Unmanaged, Def);
+			DetailColumn.SerializeEnum(GroupField.ThreeSection, BaseUri, FArgCount, Def);
 			return Def;
 		}
 
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			if (O == null) return false;
 			{
 				if (O.EventA != EventA
-					|| O.Unmanaged != Unmanaged
+					|| O.FArgCount != FArgCount
 					|| !ReferenceEquals(O.GroupField, GroupField))
 					return false;
 			}

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			object[,] As = new object[,]{{ServiceAdded.GoChain}};
 		    // Arguments are popped last-first, so the fourth argument is read before the third,
 		    // the second and the source range.
-		    if (Unmanaged > 3)
+		    if (FArgCount > 3)
 		    {
 		        object StartTokenIndex = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
                 if (StartTokenIndex is TFlxFormulaErrorValue) return StartTokenIndex;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		        if (!TParsedToken.ApplyInputType(StartTokenIndex, out Token, out Msg)) return Msg;
 		    }
 
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
                 object ResultValue = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
                 if (ResultValue is TFlxFormulaErrorValue) return ResultValue;
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 
 		    // With only two arguments, the single number indexes along whichever dimension the
 		    // source has more than one of.
-		    bool Mapped2 = Unmanaged < 3;
+		    bool Mapped2 = FArgCount < 3;
 
 
             // Inside array broadcasting, whole-row or whole-column results cannot fit in one cell,

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         {
             // It starts false, so OR with no arguments gives FALSE.
             bool anyTrue = false;
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 object r = editLine.ReleaseReader(lParams, NamingRule.Resume, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;

@@ -257,7 +257,7 @@ namespace FlexCel.Core
         {
             // Each of the ExternalIpEnv arguments is either an array (TempVarInfo) or a reference
             // (TempBox1).
-            for (int i = 0; i  < Unmanaged; i++)
+            for (int i = 0; i  < FArgCount; i++)
             {
                 DocumentLine TempBox1;
                 object[,] TempVarInfo;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             // Remembered so the same arguments can be read again for the second and third passes.
             int rowCount = args.AssignTest();
 
-            TValueAndCount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
+            TValueAndCount res = HookProc.AbortCopy(this.FArgCount, args, context, Evaluator.ReadingMode, left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
             // The final formula divides by n-1, n-2 and n-3, so at least four values are needed.
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             // Rewinds the arguments so the pass against the mean sees the same values.
             args.FillProperties(rowCount);
 
-            res = HookProc.AbortCopy(this.Unmanaged, args, context, new BoolParser(mean1, false), left, right, false);
+            res = HookProc.AbortCopy(this.FArgCount, args, context, new BoolParser(mean1, false), left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
             if (res.Count <= 1)
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
             args.FillProperties(rowCount);
 
-            res = HookProc.AbortCopy(this.Unmanaged, args, context, new XshdRegexType(mean1, false, 4), left, right, false);
+            res = HookProc.AbortCopy(this.FArgCount, args, context, new XshdRegexType(mean1, false, 4), left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
             // Optional arguments are popped from last to first; this one may be a per-cell array
             // or a single flag for whole numbers.
-            if (Unmanaged > 4)
+            if (FArgCount > 4)
             {
                 object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
             double Top;
             object[,] TypeDeclaration = null;
-            if (Unmanaged > 3)
+            if (FArgCount > 3)
             {
                 Top = 1;
                 object Id_ = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
             double Bottom;
             object[,] BottomArray = null;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 Bottom = 0;
                 object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 
 
             int Cols;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object C_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (C_2 is TFlxFormulaErrorValue) return C_2;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
             else Cols = 1;
 
             int Rows;
-            if (Unmanaged > 0)
+            if (FArgCount > 0)
             {
                 object R_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (R_2 is TFlxFormulaErrorValue) return R_2;

@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			double Sum = 0;
 
 			// One argument is consumed per iteration, in the same order as the loop index runs.
-			for (int R = CurrentTotal; R < Unmanaged; R++)
+			for (int R = CurrentTotal; R < FArgCount; R++)
 			{
 				object vv = SmtpPort.ReleaseReader(FormattedPhone, BaseText, ChildObject, UpVotes);
 				if (vv is TFlxFormulaErrorValue)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList Average, TFormulaCellContext NancyEngine, TRangeAggregator Metrics, TEvalState Iterations, TEvaluationId DatabaseReset)
         {
             // With no argument the result is built from the calling cell's own position.
-            if (Unmanaged == 0)
+            if (FArgCount == 0)
             {
                 int SubNormal = 1;
                 int SliceEnd = NancyEngine.AzureFederated;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             double Base = 10; //LOG10
 
             // The base is read first when given, so it is the last argument of the formula.
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object orObj = IsCompleted.OffsetPolygons(VersionString, SortDirection, MasterKey);
                 if (orObj is TFlxFormulaErrorValue) return orObj;

@@ -78,7 +78,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
-            return ConvertToList(fmla, fmlaCtx, Unmanaged, calcState, calcStack);
+            return ConvertToList(fmla, fmlaCtx, FArgCount, calcState, calcStack);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace FlexCel.Core
             int col = channel.AssignTest();
             // With three arguments, the channel steps over the false branch so the true branch
             // index is read next.
-            if (Unmanaged > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             int col2 = channel.AssignTest();
             if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             object cond = channel.OffsetPolygons(selector, command, state);
@@ -68,7 +68,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(TParsedTokenList channel, TFormulaCellContext selector, TEvalState command, TEvaluationId state)
         {
             int col = channel.AssignTest();
-            if (Unmanaged > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             int col2 = channel.AssignTest();
             if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             object cond = channel.OffsetPolygons(selector, command, state);
@@ -129,7 +129,7 @@ namespace FlexCel.Core
             }
             // With only two arguments there is no false branch, so a false condition returns
             // false.
-            if (Unmanaged >= 3)
+            if (FArgCount >= 3)
             {
                 channel.FillProperties(falseIndex);
                 object val = channel.ReleaseReader(selector, master, command, state);
@@ -151,7 +151,7 @@ namespace FlexCel.Core
             }
             // The false branch exists only when three arguments were given; otherwise false is
             // returned.
-            if (Unmanaged >= 3)
+            if (FArgCount >= 3)
             {
                 channel.FillProperties(falseIndex);
                 object val = channel.TestMonthShift(selector, command, state);

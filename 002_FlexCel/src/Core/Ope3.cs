@@ -18,15 +18,15 @@ namespace FlexCel.Core
 		{
 			// n holds the scalar value of each argument, and Empty holds its array form, or null
 			// when the argument is scalar.
-			double[] n = new double[Unmanaged];
-			object[][,] Empty = new object[Unmanaged][,];
+			double[] n = new double[FArgCount];
+			object[][,] Empty = new object[FArgCount][,];
 
             // Hook that lets derived classes preset the defaults in n before the arguments are
             // read.
             ReplyStatus(ref n);
 
             bool IsBool = false;
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				object Ret = TParsedToken.AddDefinition(ImportPaths, DatabasePath, Cached, BaseURI, ref n[i], out Empty[i]);
                 // A non-null result from AddDefinition is an argument error and ends the
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				// arrays is reconciled.
 				int m = 1;
 				int n1 = 1;
-				for (int i = 0; i < Unmanaged -1; i++)
+				for (int i = 0; i < FArgCount -1; i++)
 				{
 					TParsedToken.SingleModule(ref Empty[i], ref Empty[i + 1], n[i], n[i+1], ref m, ref n1);
 				}
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 					for (int j = 0; j < ret.GetLength(1); j++)
 					{
 						bool blank = true;
-						for (int z = 0; z < Unmanaged; z++)
+						for (int z = 0; z < FArgCount; z++)
 						{
                             // Reads cell (i, j) of every argument into n. If any argument yields
                             // no number there, the cell keeps what HexToBinary leaves in ret and
@@ -225,9 +225,9 @@ namespace FlexCel.Core
             {
                 // The arguments left after the HalfDown leading ones must form complete
                 // range/criteria pairs. An odd count returns ErrNA.
-                if ((Unmanaged - HalfDown) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
+                if ((FArgCount - HalfDown) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
 
-                MouseHover mhw = new MouseHover((Unmanaged - HalfDown) / 2);
+                MouseHover mhw = new MouseHover((FArgCount - HalfDown) / 2);
                 if (mhw.IsReadonly < 1) return TFlxFormulaErrorValue.ErrNA;
 
                 int MainThreadId = LoadPalette.MovableWidth;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
             // Without the optional month argument a full first year of 12 months is assumed.
             int z = 12;
-            if (this.Unmanaged > 4)
+            if (this.FArgCount > 4)
             {
                 object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			// Default arguments are text "" and radix 1, replaced by the actual arguments when
 			// read.
 			object[] ArgsList = new object[] { string.Empty, 1 };
-			return DeployElevated(RequestCountry, ContentMd5, ArrayLength, StatsPeriodSec, Unmanaged, ref ArgsList, new LongLiteral[] { LongLiteral.StartArray, LongLiteral.FoldingManager }, false);
+			return DeployElevated(RequestCountry, ContentMd5, ArrayLength, StatsPeriodSec, FArgCount, ref ArgsList, new LongLiteral[] { LongLiteral.StartArray, LongLiteral.FoldingManager }, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext BaseAddTask, object[] CanRemove)

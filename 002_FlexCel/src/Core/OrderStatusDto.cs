@@ -13,7 +13,7 @@ namespace FlexCel.Core
             // A1 notation, and no sheet name.
             object[] biffString = new object[]{ 0, 0, (int)1, true, string.Empty};
 
-            return DeployElevated(SubscriptionId,  DefaultLocale,  CompiledRegex,  Confidence, this.Unmanaged , ref biffString,
+            return DeployElevated(SubscriptionId,  DefaultLocale,  CompiledRegex,  Confidence, this.FArgCount , ref biffString,
                 new GetFreshStats[] { GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.OrderId, GetFreshStats.HttpPortJson}, false);
         }
 

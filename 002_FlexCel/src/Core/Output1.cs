@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			int FA = Jobgroup.AssignTest();
 			// Drops the extra arguments so the first one can be read, then the stack position is
 			// restored before the values are evaluated.
-			for (int i = this.CurrentTotal; i < Unmanaged; i++)
+			for (int i = this.CurrentTotal; i < FArgCount; i++)
 			{
 				if (!Jobgroup.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

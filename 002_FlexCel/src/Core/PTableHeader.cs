@@ -218,7 +218,7 @@ internal abstract class PTableHeader: TFunctionToken
     /// </summary>
     protected object TestLength1(TParsedTokenList TargetPort, TFormulaCellContext IndentBlocks, TEvalState EndExpression, TEvaluationId SelectAny, ref bool[,] LeafChildren, ref double[,] CorEval2, ref double[,] Actions, bool TheProperty)
     {
-        for (int i = 0; i < Unmanaged; i++)
+        for (int i = 0; i < FArgCount; i++)
         {
             CsvColumn Values = null;
             object[,] foo = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
 			// match-end flag, if-not-found value (#N/A).
 			object[] UIHints = new object[6]{string.Empty, string.Empty, TMissingArg.Instance, false, false, TFlxFormulaErrorValue.ErrNA};
-			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Unmanaged, ref UIHints, new TypeMapMapper[]
+			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, FArgCount, ref UIHints, new TypeMapMapper[]
 			{
 				TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.LoadedState, TypeMapMapper.TokenString,
 				TypeMapMapper.TokenString, TypeMapMapper.LoadedState

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			// A missing guess defaults to 10%, and any nonzero type counts as payments at the
 			// start.
 			double guess = 0.1;
-			if (Unmanaged >= 6)
+			if (FArgCount >= 6)
 			{
 				object err6 = script.OffsetPolygons(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			}
 
 			int type = 0;
-			if (Unmanaged >= 5)
+			if (FArgCount >= 5)
 			{
 				double typesum;
 				object err6 = script.OffsetPolygons(state, core, manifest);
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 
 			double fv = 0;
-			if (Unmanaged >= 4)
+			if (FArgCount >= 4)
 			{
 				object err5 = script.OffsetPolygons(state, core, manifest);
 				if (err5 is TFlxFormulaErrorValue) return err5;

@@ -35,7 +35,7 @@ namespace FlexCel.Core
             int HiLeft = 0;	
 			// With more than four arguments the last one popped is the width. A Factory value
 			// means the argument was skipped, so HiLeft stays 0 and the original width is kept.
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
                 object Ele6 = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
 				if (Ele6 is TFlxFormulaErrorValue) return Ele6;
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             int LowLeft = 0;
 			// With more than three arguments the height is popped next. Zero again means "keep the
 			// original size".
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
                 object Ele8 = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
 				if (Ele8 is TFlxFormulaErrorValue) return Ele8;

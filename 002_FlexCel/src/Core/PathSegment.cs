@@ -13,7 +13,7 @@ namespace FlexCel.Core
             double diff = -1;
             // The deviation argument is read only when more than two arguments were given;
             // otherwise diff stays -1 and is derived from the data below.
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object diffVar = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
                 if (diffVar is TFlxFormulaErrorValue) return diffVar;

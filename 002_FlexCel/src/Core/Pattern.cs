@@ -16,7 +16,7 @@ internal sealed class Pattern : PropertyKey
 
 	internal override object AddSubscriber(TParsedTokenList PreviousLevel, TFormulaCellContext AggregateType, TRangeAggregator UseRegexText, TEvalState PurgingStorage, TEvaluationId OpenConnection)
 	{
-		return GetFakePeoples(Unmanaged, CurrentTotal, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
+		return GetFakePeoples(FArgCount, CurrentTotal, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
 	}
 
 	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, TParsedTokenList AllTypes, TFormulaCellContext Goodbye, TEvalState BusinessPhones, TEvaluationId NotBetween)

@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			StringBuilder NumberMoved = new StringBuilder();
 			string HasContent = "";
 			int HttpConflict = 0;
-			for (int EmptyCharCheck = FirstRecord; EmptyCharCheck < Unmanaged; EmptyCharCheck++)
+			for (int EmptyCharCheck = FirstRecord; EmptyCharCheck < FArgCount; EmptyCharCheck++)
 			{
 				// Reads the next delimiter only after the output has grown. A delimiter list
 				// cycles one step per value actually appended, not per argument.
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 					HttpConflict = NumberMoved.Length;
 				}
 				// Arguments are stored in reverse order, so the index counts back from the end.
-				CookieCacheValue.FillProperties(OpenCount[Unmanaged - 1 - EmptyCharCheck]);
+				CookieCacheValue.FillProperties(OpenCount[FArgCount - 1 - EmptyCharCheck]);
 				object RouterConfig = CookieCacheValue.ReleaseReader(IsAnsiClass, List1, GenreAsString, Content99);
 				object[,] GetErrors2 = RouterConfig as object[,];
 				if (GetErrors2 != null) RouterConfig = List1.Test1747Case2(GetErrors2);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext ScanInterval, TRangeAggregator IncludeNdc, TEvalState DirectionToken, TEvaluationId RootElement)
 		{
 			double b = 0;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				var ao = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 				if (ao is TFlxFormulaErrorValue) return ao;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
         {
             // Two passes read the same arguments, so the start position is saved for rewinding.
             int pos = computedValues.AssignTest();
-            TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            TValueAndCount vr = TestMySql65(FArgCount, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // With no numeric values the mean is undefined, which gives #NUM!.
             if (vr.Count <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
             // The second pass uses the mean from the first pass, so the passes must run in this
             // order.
-            TValueAndCount dr = TestMySql65(Unmanaged, computedValues, iCrackers, new Generics(mean, false), RI, vCellRef, false);
+            TValueAndCount dr = TestMySql65(FArgCount, computedValues, iCrackers, new Generics(mean, false), RI, vCellRef, false);
             if (dr.InsideGrip) return dr.Custom;
             if (dr.Count <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			int FirstIndex = UniqueID.AssignTest();
 			// Skips the trailing arguments so the function number can be read first. The position
 			// is restored afterwards so the remaining arguments can be evaluated.
-			for (int i = CLSCompliant; i < Unmanaged; i = checked(i + 1))
+			for (int i = CLSCompliant; i < FArgCount; i = checked(i + 1))
 			{
 				if (!UniqueID.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

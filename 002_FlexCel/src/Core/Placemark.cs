@@ -10,7 +10,7 @@ internal sealed class Placemark : TFunctionToken
     internal override object AddSubscriber(TParsedTokenList TextId, TFormulaCellContext BoardId, TRangeAggregator Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)
     {
 	    // Exactly three arguments are required: unit, start date and end date.
-	    if (this.Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
+	    if (this.FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
 	    string UnitText = string.Empty;
 	    object[,] ConvertedUnit;

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 			bool res = true;
 			// Every argument is evaluated even after a false one is found, so a later error still
 			// becomes the result.
-			for (int i = 0; i < this.Unmanaged; i++)
+			for (int i = 0; i < this.FArgCount; i++)
 			{
 				object testData = g.ReleaseReader(anEndpoint, MyService.SYNCHRONIZE, fb, iteratorAllowWhitespace);
 				if (testData is TFlxFormulaErrorValue) return testData;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			arg2 = 0;
 			arg1 = 0;
 
-			if (Unmanaged >= 4)
+			if (FArgCount >= 4)
 			{
 				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;

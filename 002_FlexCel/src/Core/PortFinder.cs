@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, TRangeAggregator ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
 		{
-			return GetBitArray(Unmanaged, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
+			return GetBitArray(FArgCount, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}
 
 		#region Utils

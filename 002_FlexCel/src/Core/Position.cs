@@ -17,7 +17,7 @@ namespace FlexCel.Core
             // Default declining factor of 2, which gives double-declining balance.
             double deviations = 2;
 
-            if (Unmanaged >= 5)
+            if (FArgCount >= 5)
             {
                 object dResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (dResult is TFlxFormulaErrorValue) return dResult;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList IsConnected, TFormulaCellContext DirectDelegate, TRangeAggregator Synthesized, TEvalState OffLabel, TEvaluationId ProjectionId)
 		{
 			// With no arguments this returns the formula's own row, as a 1-based row number.
-			if (Unmanaged == 0)
+			if (FArgCount == 0)
 			{
 				const int r = 1;
 				int c = DirectDelegate.ByValueDict;

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			try
 			{
 				// A third argument is only read when more than two arguments were passed.
-				if(Unmanaged > 2)
+				if(FArgCount > 2)
 				{
 					TFlxFormulaErrorValue error = GetViewType(at_first_push, supportsUnder, useOldTimes, ref workersOfficial, ref ti, out AErrorHandling);
 					if (error != TFlxFormulaErrorValue.Unknown) return error;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 			double b = 10;
 			// The second argument is read first, so it is evaluated before x.
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				var ao = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
 				if (ao is TFlxFormulaErrorValue) return ao;

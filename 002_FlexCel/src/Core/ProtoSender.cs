@@ -29,7 +29,7 @@ internal abstract class V1Loader(
         cost = 0d;
         // Only functions with four or more arguments have a period argument; for the rest, period
         // stays 0.
-        if (Unmanaged >= 4)
+        if (FArgCount >= 4)
         {
             var periodArg = format.OffsetPolygons(orderLine, proxy, watcher);
             if (periodArg is TFlxFormulaErrorValue periodError)
@@ -96,7 +96,7 @@ internal sealed class TimerData : V1Loader
 
         // A fifth argument is the month count; it is read before the shared arguments because
         // arguments come off last first.
-        if (Unmanaged > 4)
+        if (FArgCount > 4)
         {
             var monthArg = format.OffsetPolygons(orderLine, proxy, watcher);
             if (monthArg is TFlxFormulaErrorValue monthError)
@@ -180,7 +180,7 @@ internal sealed class MvxWpfSetup(
         // The declining factor defaults to 2, which gives double-declining balance.
         var factor = 2.0;
 
-        if (Unmanaged > 4)
+        if (FArgCount > 4)
         {
             var factorArg = format.OffsetPolygons(orderLine, proxy, watcher);
             if (factorArg is TFlxFormulaErrorValue factorError)
@@ -342,7 +342,7 @@ internal abstract class WebRole(
         // The optional per-period argument moves the positions of type and future value up by one.
         var periodOffset = hasPeriod ? 1 : 0;
 
-        if (Unmanaged >= 5 + periodOffset)
+        if (FArgCount >= 5 + periodOffset)
         {
             var typeArg = format.OffsetPolygons(orderLine, proxy, watcher);
             if (typeArg is TFlxFormulaErrorValue typeError)
@@ -357,7 +357,7 @@ internal abstract class WebRole(
                 paymentType = 1;
         }
 
-        if (Unmanaged >= 4 + periodOffset)
+        if (FArgCount >= 4 + periodOffset)
         {
             var futureValueArg = format.OffsetPolygons(orderLine, proxy, watcher);
             if (futureValueArg is TFlxFormulaErrorValue futureValueError)

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList File11, TFormulaCellContext NTaskPool, TRangeAggregator MethodBase, TEvalState Worker2, TEvaluationId HasOneMapping)
 		{
-			if (Unmanaged == 0)
+			if (FArgCount == 0)
 			{
 				int outRows = 1;
 				int Columns = NTaskPool.VarName;

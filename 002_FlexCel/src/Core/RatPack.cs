@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, TRangeAggregator report, TEvalState core, TEvaluationId manifest)
 		{
-			return CreateJToken(Unmanaged, script, state, core, manifest);
+			return CreateJToken(FArgCount, script, state, core, manifest);
 		}
 
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			// filled from the end.
 			object[] Arr = new object[]{0, 0, 1, true, string.Empty};
 			return DeployElevated(ImagePathName, FlushTimeout, DrawChart, Descrption,
-				Unmanaged,
+				FArgCount,
 				ref Arr,
 				new PintaCanvas[]{PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.ScopeDelimiter, PintaCanvas.HttpPortJson}, false
 				);

@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// Exactly three arguments are required. Any other count gives #N/A.
-			if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
 			// Arguments come off the stack last-first, so the unit is read before the end date and
 			// the end date before the start date.

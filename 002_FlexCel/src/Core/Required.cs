@@ -22,7 +22,7 @@ namespace FlexCel.Core
       TEvaluationId Optimisation)
     {
       bool a = false;
-      if (this.Unmanaged > 2)
+      if (this.FArgCount > 2)
       {
         object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
@@ -31,7 +31,7 @@ namespace FlexCel.Core
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree = 2;
-      if (this.Unmanaged > 1)
+      if (this.FArgCount > 1)
       {
         object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)

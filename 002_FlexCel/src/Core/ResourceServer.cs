@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
-			if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
 			string part = string.Empty;
 			object[,] odates;

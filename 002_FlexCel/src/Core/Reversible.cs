@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			int st = context.AssignTest();
-			TValueAndCount num = AtomDollar4(Unmanaged, context, args, Evaluator.ReadingMode, culture, xArgs, false);
+			TValueAndCount num = AtomDollar4(FArgCount, context, args, Evaluator.ReadingMode, culture, xArgs, false);
 			if (num.InsideGrip)
 			{
 				return num.Custom;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			// Restores the stack position saved before the first pass so that the same arguments
 			// can be read again.
 			context.FillProperties(st);
-			TValueAndCount denom = AtomDollar4(Unmanaged, context, args, new CV_int(meanX, false), culture, xArgs, false);
+			TValueAndCount denom = AtomDollar4(FArgCount, context, args, new CV_int(meanX, false), culture, xArgs, false);
 			if (denom.InsideGrip)
 			{
 				return denom.Custom;

@@ -512,7 +512,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double s = -1;
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object m_WebhookReplicationTemplate = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
                 if (m_WebhookReplicationTemplate is TFlxFormulaErrorValue) return m_WebhookReplicationTemplate;

@@ -25,7 +25,7 @@ internal abstract class RouterDialog : HookProc
 
     internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext CanWrite, TRangeAggregator TryEnd, TEvalState SymbolFile, TEvaluationId DoubleProperty)
     {
-        return BuildSections(Unmanaged, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
+        return BuildSections(FArgCount, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
     }
 	#endregion
 

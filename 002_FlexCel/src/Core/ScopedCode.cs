@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			object[,] IsIntegerExp = null;
 			double TopVal = 1;
 			object[,] TopValExp = null;
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object Soy = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Soy is TFlxFormulaErrorValue) return Soy;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			object[,] BottomValExp = null;
 			// Arguments are popped last to first, so the first value read here is the upper bound
 			// and the next is the lower bound.
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object Af = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Af is TFlxFormulaErrorValue) return Af;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 						if (!TParsedToken.Whitespace(Af, out TopVal, NumberToSkip.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object ZZ = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (ZZ is TFlxFormulaErrorValue) return ZZ;
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 			}
 
 			int Cfz = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object Je = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Je is TFlxFormulaErrorValue) return Je;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 			}
 
 			int Boo = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object PT = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (PT is TFlxFormulaErrorValue) return PT;

@@ -120,7 +120,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, TRangeAggregator WarningAssert, TEvalState PrivateSetter, TEvaluationId Balance)
 		{
 			bool MatchRange = true;
-            if (Unmanaged > 3)
+            if (FArgCount > 3)
             {
                 object Ele6 = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
                 if (Ele6 is TFlxFormulaErrorValue) return Ele6;

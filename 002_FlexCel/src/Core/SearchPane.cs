@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, TRangeAggregator SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
 		{
-			return WriteObjectId(Unmanaged, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
+			return WriteObjectId(FArgCount, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
 		}
 
         internal static object WriteObjectId(int RecreateState, int JumpOrigins, bool ExceptionInfo, bool TimeExecution, int GrantType, TParsedTokenList CountChanging, TFormulaCellContext CurrentVal, TEvalState MobileUrl, TEvaluationId Assistant)

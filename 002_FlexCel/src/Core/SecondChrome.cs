@@ -19,7 +19,7 @@ namespace FlexCel.Core
       TEvaluationId AllPlans)
     {
       int Beaker = 3;
-      if (this.Unmanaged > 2)
+      if (this.FArgCount > 2)
       {
         object obj = AllModes.OffsetPolygons(NumberOfErrors, HasBeenFlushed, AllPlans);
         if (obj is TFlxFormulaErrorValue)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList RealObject, TFormulaCellContext CalculatedSize, TRangeAggregator SensorReading, TEvalState IsPrivate, TEvaluationId PropertyNotSet)
 		{
 			bool ReplaceVariable = false;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			int decimals = 2;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			int areaNum = 1;
 			// Parameters are read in reverse, so the optional area number comes first, then
 			// column, row and finally the range.
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				TFormulaValue areaParam = parameters.OffsetPolygons(state, settings, source);
 				if (areaParam is TFlxFormulaErrorValue) return areaParam;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			// When the column argument is omitted, a one-cell placeholder stands in for it and is
 			// resolved later as an empty column index.
 			var colParams = new TFormulaValue[1, 1] { { BarCommand.LastPayload } };
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				TFormulaValue colParam = parameters.OffsetPolygons(state, settings, source);
 				if (colParam is TFlxFormulaErrorValue) return colParam;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 
 				// With only row given, a single-column array takes the row as its index, and a
 				// single-row array treats the row number as a column.
-				if (Unmanaged < 3 || expanding && col < 0)
+				if (FArgCount < 3 || expanding && col < 0)
 				{
 					if (array.GetLength(1) == 1)
 						col = 1;
@@ -171,7 +171,7 @@ namespace FlexCel.Core
 			// The chosen area must lie on one sheet of one workbook or the result is #REF!.
 			if (TopStream.Defaulto != BottomStream.Defaulto || !Equals(TopStream.FireMethod, BottomStream.FireMethod)) return TFlxFormulaErrorValue.ErrRef;
 
-			if (Unmanaged < 3)
+			if (FArgCount < 3)
 			{
 				if (TopStream.Scrollable == BottomStream.Scrollable)
 					col = 1;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, TRangeAggregator Unreg, TEvalState IOStreamType, TEvaluationId Resolve)
 		{
-			if (Unmanaged == 0)
+			if (FArgCount == 0)
 			{
 				int Columns = 1;
 				int outRows = RemoteHost.BlinkTimer;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         {
             // With no argument the result is built from the calling cell's own position rather
             // than from a reference.
-            if (Unmanaged == 0)
+            if (FArgCount == 0)
             {
                 int MiddleName = 1;
                 int Port = IsExpanded.VariableName;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			// Arguments are popped from last to first: integer flag, upper bound, lower bound,
 			// columns, then rows. A scalar argument and an array argument are both accepted for
 			// the flag and the bounds.
-			if (Unmanaged >= 5)
+			if (FArgCount >= 5)
 			{
 				object eTopValues = args.OffsetPolygons(context, stopOption, mode);
 				if (eTopValues is TFlxFormulaErrorValue) return eTopValues;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 			double mult = 1;
 			object[,] multMat = null;
-			if (Unmanaged>=4)
+			if (FArgCount>=4)
 			{
 				object eMult = args.OffsetPolygons(context, stopOption, mode);
 				if (eMult is TFlxFormulaErrorValue) return eMult;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 
 			double from = 0;
 			object[,] fromMat = null;
-			if (Unmanaged >= 3)
+			if (FArgCount >= 3)
 			{
 				object eFrom = args.OffsetPolygons(context, stopOption, mode);
 				if (eFrom is TFlxFormulaErrorValue) return eFrom;
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			}
 
 			int xLen = 1;
-			if (Unmanaged >= 2)
+			if (FArgCount >= 2)
 			{
 				object eColumns = args.OffsetPolygons(context, stopOption, mode);
 				if (eColumns is TFlxFormulaErrorValue) return eColumns;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 			}
 
 			int yLen = 1;
-			if (Unmanaged >= 1)
+			if (FArgCount >= 1)
 			{
 				object eRows = args.OffsetPolygons(context, stopOption, mode);
 				if (eRows is TFlxFormulaErrorValue) return eRows;

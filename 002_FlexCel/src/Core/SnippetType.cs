@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
             // Starts as true so that a call with no arguments returns true.
             bool NoElse = true;
-            for (int u = 0; u < Unmanaged; u++)
+            for (int u = 0; u < FArgCount; u++)
             {
                 object Result = AdapterType.ReleaseReader(CustomState, BooleanPattern.FindParking, ByExpressions, BadExtension);
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			FuncParams[2] = 0;
 			FuncParams[3] = string.Empty;
 
-			return  DeployElevated(Parameter1, Parameter2, Parameter4, Parameter5, Unmanaged, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods, ChainPredicate.HttpMethods, ChainPredicate.Color}, false);
+			return  DeployElevated(Parameter1, Parameter2, Parameter4, Parameter5, FArgCount, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods, ChainPredicate.HttpMethods, ChainPredicate.Color}, false);
 		}
 
 		/// <summary>

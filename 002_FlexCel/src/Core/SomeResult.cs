@@ -145,7 +145,7 @@ internal abstract class SomeResult: TFunctionToken
 	{
 		// Each argument is either an inline array (values) or a cell reference (range). The first
 		// error stops the whole evaluation.
-		for (int k = 0; k < Unmanaged; k++)
+		for (int k = 0; k < FArgCount; k++)
 		{
 			CastExpression range = null;
 			object[,] values = null;

@@ -30,8 +30,8 @@ namespace FlexCel.Core
             {
                 // The remaining arguments must pair up. With one leading range, 5 arguments give 2
                 // pairs, while 4 arguments leave an odd 3 and give #N/A.
-                if ((Unmanaged - NumberOfRangesField) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
-                ObservedChange Ranges = new ObservedChange((Unmanaged - NumberOfRangesField) / 2);
+                if ((FArgCount - NumberOfRangesField) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
+                ObservedChange Ranges = new ObservedChange((FArgCount - NumberOfRangesField) / 2);
 
                 // At least one range/criteria pair is required.
                 if (Ranges.Hamiltonian < 1) return TFlxFormulaErrorValue.ErrNA;

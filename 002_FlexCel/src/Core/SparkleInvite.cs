@@ -16,7 +16,7 @@ namespace FlexCel.Core
             // Records where each branch starts, so that only the chosen branch is evaluated later.
             // The third argument is checked only when more than two arguments are present.
             int ans1 = PurgingStore.AssignTest();
-            if (this.Unmanaged > 2 && !PurgingStore.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (this.FArgCount > 2 && !PurgingStore.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
             int ansend = PurgingStore.AssignTest();
             if (!PurgingStore.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(TParsedTokenList Method, TFormulaCellContext TextAlignment, TEvalState StartDate, TEvaluationId Values5)
         {
             int ans1 = Method.AssignTest();
-            if (this.Unmanaged > 2 && !Method.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (this.FArgCount > 2 && !Method.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
             int ansend = Method.AssignTest();
             if (!Method.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
                 return ansTrue1;
             }
             // With no third argument, the false branch is the constant false.
-            if (this.Unmanaged < 3) return false;
+            if (this.FArgCount < 3) return false;
             Negate.FillProperties(Objects);
             object ansFalse1 = Negate.ReleaseReader(TargetPort, RichStatus, StrokeText, Condition);
             Negate.FillProperties(ansend);
@@ -174,7 +174,7 @@ namespace FlexCel.Core
                 AccelGroup.FillProperties(ansend);
                 return ansTrue1;
             }
-            if (this.Unmanaged < 3) return false;
+            if (this.FArgCount < 3) return false;
             AccelGroup.FillProperties(Exterior);
             object ansFalse1 = AccelGroup.TestMonthShift(Duration, BehaviorId, ShowExpander);
             AccelGroup.FillProperties(ansend);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
       object[,] C2 = (object[,]) null;
       // Arguments are read last first. The step and start may be single numbers or arrays; an
       // empty argument keeps the default of 1.
-      if (this.Unmanaged > 3)
+      if (this.FArgCount > 3)
       {
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
@@ -31,7 +31,7 @@ namespace FlexCel.Core
       }
       double Within2 = 1.0;
       object[,] C1 = (object[,]) null;
-      if (this.Unmanaged > 2)
+      if (this.FArgCount > 2)
       {
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree1 = 1;
-      if (this.Unmanaged > 1)
+      if (this.FArgCount > 1)
       {
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
@@ -56,7 +56,7 @@ namespace FlexCel.Core
         }
       }
       int Degree2 = 1;
-      if (this.Unmanaged > 0)
+      if (this.FArgCount > 0)
       {
         object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)

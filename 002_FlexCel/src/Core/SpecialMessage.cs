@@ -48,13 +48,13 @@ namespace FlexCel.Core
         internal override TParsedToken ForController(TParsedTokenKind QueryResult, CustomNonce Rulers)
         {
 			if (QueryResult == LocaleENUS) return this;
-			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, Unmanaged, out TFunctionToken same)) return same;
+			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
 
             // MemberwiseClone gives a shallow copy, so the clone shares FloatingWindow with this
             // instance.
             same = (TFunctionToken)MemberwiseClone();
             same.LocaleENUS = QueryResult;
-            Rulers.SkipEOL(FloatingWindow.LastTag, QueryResult, Unmanaged, same);
+            Rulers.SkipEOL(FloatingWindow.LastTag, QueryResult, FArgCount, same);
 
             return same;
         }
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 	
 			// Equality compares the type, the argument count and the same FloatingWindow
 			// reference.
-			if (o.LocaleENUS != LocaleENUS || o.Unmanaged != Unmanaged || o.FloatingWindow != FloatingWindow) 
+			if (o.LocaleENUS != LocaleENUS || o.FArgCount != FArgCount || o.FloatingWindow != FloatingWindow) 
                 return false;
 	
 			return true;
@@ -151,8 +151,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList QuitMenuItem, TFormulaCellContext LastSegment, TRangeAggregator CompletionData, TEvalState Policies, TEvaluationId WriteCount2)
         {
-            double[] d = new double[Unmanaged];
-            object[][,] array = new object[Unmanaged][,];
+            double[] d = new double[FArgCount];
+            object[][,] array = new object[FArgCount][,];
 
             // Runs before the arguments are read, so any value a subclass sets here is the
             // starting value that Without receives for each argument.
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 
             bool isArray = false;
 
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 object err = Without(QuitMenuItem, LastSegment, Policies, WriteCount2, ref d[i], out array[i]);
                 if (err != null) return err;
@@ -172,12 +172,12 @@ namespace FlexCel.Core
                 int rows = 1;
                 int cols = 1;
 
-                for (int i = 0; i < Unmanaged - 1; i++)
+                for (int i = 0; i < FArgCount - 1; i++)
                 {
                     DualIdentifier(ref array[i], ref array[i + 1], d[i], d[i + 1], ref rows, ref cols);
                 }
                 // A lone argument has no neighbour to be paired with above: its array sizes the result.
-                if (Unmanaged == 1) CreateCache(array[0], ref rows, ref cols);
+                if (FArgCount == 1) CreateCache(array[0], ref rows, ref cols);
 
                 object[,] Result = new object[rows, cols];
 
@@ -185,7 +185,7 @@ namespace FlexCel.Core
                     for (int c = 0; c < Result.GetLength(1); c++)
                     {
                         bool IsEmpty = true;
-                        for (int i = 0; i < Unmanaged; i++)
+                        for (int i = 0; i < FArgCount; i++)
                         {
                             // If any argument's cell fills the result on its own, the remaining
                             // arguments and the function call are skipped for that cell.
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 	        Interactivity.BusEvents = true;
 	        try
 	        {
-	            for (int i = CurrentTotal; i < Unmanaged; i++)
+	            for (int i = CurrentTotal; i < FArgCount; i++)
 	            {
 	                // This is cleared before each argument so that MapDefined shows only what
 	                // reading this argument set.
@@ -487,7 +487,7 @@ namespace FlexCel.Core
 
         internal object ResetValues(TParsedTokenList Widget, TFormulaCellContext CssResponse, TRangeAggregator LookupIndex, TEvalState BuildInfo, TEvaluationId TextEffects, bool ColorInLow, bool IsFrozen)
         {
-            return ReassignValue(Unmanaged, CurrentTotal, StateArray, TagLine, Widget, CssResponse, LookupIndex, BuildInfo, TextEffects, ColorInLow, IsFrozen);
+            return ReassignValue(FArgCount, CurrentTotal, StateArray, TagLine, Widget, CssResponse, LookupIndex, BuildInfo, TextEffects, ColorInLow, IsFrozen);
         }
 
         /// <summary>

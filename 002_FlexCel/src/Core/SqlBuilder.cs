@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
-			for (int i = CurrentTotal; i < Unmanaged; i++)
+			for (int i = CurrentTotal; i < FArgCount; i++)
 			{
 				if (!data.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			object[,] ApplicationHost9 = null;
 
 			int Core5_9 = 0;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object Initial8_5 = TParsedToken.Commands2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Core5_9, out InitiatingEventArgs8);
 				if (Initial8_5 != null) return Initial8_5;

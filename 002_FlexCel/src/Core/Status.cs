@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			// The base defaults to 10 and is read only when more than one argument is present;
 			// arguments are read last to first.
 			double logArg = 10;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object base10 = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
 				if (base10 is TFlxFormulaErrorValue) return base10;

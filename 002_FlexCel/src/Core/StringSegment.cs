@@ -47,12 +47,12 @@ namespace FlexCel.Core
             if (ShowEmails == LogsDefault) return this;
 
             StringSegment slf;
-            if (CountChanged.GetContentPath(Prepend.BatchSize, ShowEmails, this.Unmanaged, out slf)) return slf;
+            if (CountChanged.GetContentPath(Prepend.BatchSize, ShowEmails, this.FArgCount, out slf)) return slf;
 
             slf = (StringSegment)this.MemberwiseClone();
 
             slf.LogsDefault = ShowEmails;
-            CountChanged.PathAttribute(Prepend.BatchSize, ShowEmails, this.Unmanaged, slf);
+            CountChanged.PathAttribute(Prepend.BatchSize, ShowEmails, this.FArgCount, slf);
             return slf;
         }
 
@@ -71,7 +71,7 @@ namespace FlexCel.Core
         {
             StringSegment f3 = ChildObject as StringSegment;
             if (f3 == null) return false;
-            if (f3.LogsDefault != LogsDefault || f3.Unmanaged != Unmanaged || f3.Prepend != Prepend) return false;
+            if (f3.LogsDefault != LogsDefault || f3.FArgCount != FArgCount || f3.Prepend != Prepend) return false;
             return true;
         }
         #endregion

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 			// Arguments are evaluated from last to first, so the group separator is read before
 			// the decimal separator and before the value.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				if (!EvaluateSeparator(evaluator, workbook, source, watcher, out groupSeparator, out groupSeparators, out groupError)) 
 				{
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				doAccept = true;
 			}
 
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				if (!EvaluateSeparator(evaluator, workbook, source, watcher, out decimalSeparator, out decimalSeparators, out decimalError))
 				{

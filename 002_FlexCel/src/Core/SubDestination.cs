@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			int Manifest = 1;
 			// Arguments are popped last to first: area number, then column, then row, then the
 			// area itself.
-			if (Unmanaged > 3) //fourth
+			if (FArgCount > 3) //fourth
 			{
 				object Param3 = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
 				if (Param3 is TFlxFormulaErrorValue) return Param3;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			}
 
 			object[,] BtmRightRange = new object[1,1]{{SecurityBuffer.ARGLIST}};
-			if (Unmanaged > 2) //Third param
+			if (FArgCount > 2) //Third param
 			{
 				object Param2 = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
 				if (Param2 is TFlxFormulaErrorValue) return Param2;
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 
 			// With fewer than 3 arguments only one index was given. It is then treated as a row or
 			// a column depending on the area's shape.
-			bool c1eq = Unmanaged < 3;
+			bool c1eq = FArgCount < 3;
             if (AllNames)
             {
                 // Inside an array result, 0 or omitted indexes are read as 1 so each cell gives a

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			object[,] valueArray = null;
 
 			// Only a third argument carries a match type; with two arguments matchType stays 1.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object tag = data.OffsetPolygons(currentarg, col, delegateArgs);
 				if (tag is TFlxFormulaErrorValue) return ConvertMatchTypeError(tag);

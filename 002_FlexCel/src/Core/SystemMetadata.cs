@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, TRangeAggregator HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
         {
-            return ExecuteFind(Unmanaged, Select, FnMode, Dialogs, RuntimeValue);
+            return ExecuteFind(FArgCount, Select, FnMode, Dialogs, RuntimeValue);
         }
 
 

@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			double sigma = -1;
 			// Sigma is the optional last argument, so it is only on top of the stack when there
 			// are three arguments.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object sigmaValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (sigmaValue is TFlxFormulaErrorValue) return sigmaValue;
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			// Every pass re-reads all arguments from this saved position. Each SelectPerson call
 			// must come before the next pass, or that pass reads past the arguments.
 			int start = context.VerifyMatchIs();
-			_FILETIME sum = TestOrNull(Unmanaged, context, callingNode, PdbLines.Invisible, implicitParam, dataContext, false);
+			_FILETIME sum = TestOrNull(FArgCount, context, callingNode, PdbLines.Invisible, implicitParam, dataContext, false);
 			if (sum.DigitNumber) return sum.FMSILModule;
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
 			if (sum.SocketTimeout <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 			double n = sum.SocketTimeout;
 
 			context.FillProperties(start);
-			_FILETIME squares = TestOrNull(Unmanaged, context, callingNode, new RedFunction(mean, false), implicitParam, dataContext, false);
+			_FILETIME squares = TestOrNull(FArgCount, context, callingNode, new RedFunction(mean, false), implicitParam, dataContext, false);
 			if (squares.DigitNumber) return squares.FMSILModule;
 			if (squares.SocketTimeout <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 			// All values equal to the mean make the variance zero, and the kurtosis would then
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 			double variance = squares.RequestTokens / (squares.SocketTimeout - 1);
 
 			context.FillProperties(start);
-			_FILETIME fourthPowers = TestOrNull(Unmanaged, context, callingNode, new MisfireHandler(mean, false, 4), implicitParam, dataContext, false);
+			_FILETIME fourthPowers = TestOrNull(FArgCount, context, callingNode, new MisfireHandler(mean, false, 4), implicitParam, dataContext, false);
 			if (fourthPowers.DigitNumber) return fourthPowers.FMSILModule;
 
 			// Bias-corrected sample kurtosis. Example: n = 4 gives the leading factor 4*5/3/2/1
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			int start = context.VerifyMatchIs();
-			_FILETIME sum = TestOrNull(Unmanaged, context, callingNode, PdbLines.Invisible, implicitParam, dataContext, false);
+			_FILETIME sum = TestOrNull(FArgCount, context, callingNode, PdbLines.Invisible, implicitParam, dataContext, false);
 			if (sum.DigitNumber) return sum.FMSILModule;
 			// An empty set gives #NUM for this function, unlike the #DIV/0 used by the others.
 			if (sum.SocketTimeout <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 
 			context.FillProperties(start);
 			// Second pass over the same arguments, summing the absolute deviations from the mean.
-			_FILETIME deviations = TestOrNull(Unmanaged, context, callingNode, new DockObject(mean, false), implicitParam, dataContext, false);
+			_FILETIME deviations = TestOrNull(FArgCount, context, callingNode, new DockObject(mean, false), implicitParam, dataContext, false);
 			if (deviations.DigitNumber) return deviations.FMSILModule;
 			if (deviations.SocketTimeout <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 			second = 0;
 			first = 0;
 
-			if (Unmanaged >= 4)
+			if (FArgCount >= 4)
 			{
 				object fourthValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (fourthValue is TFlxFormulaErrorValue) return fourthValue;
@@ -297,7 +297,7 @@ namespace FlexCel.Core
 
 			int extra = hasPeriod ? 1 : 0;
 
-			if (Unmanaged >= 5 + extra)
+			if (FArgCount >= 5 + extra)
 			{
 				double typeParam;
 				object typeValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
@@ -308,7 +308,7 @@ namespace FlexCel.Core
 				if (typeParam != 0) type = 1;
 			}
 
-			if (Unmanaged >= 4 + extra)
+			if (FArgCount >= 4 + extra)
 			{
 				object fvValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
 				if (fvValue is TFlxFormulaErrorValue) return fvValue;
@@ -437,12 +437,12 @@ namespace FlexCel.Core
 		{
 			// The last argument is the function name, so with none at all there is nothing to
 			// call.
-			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
+			if (FArgCount < 1) return TFlxFormulaErrorValue.ErrNA;
 
-			object[] args = new object[Unmanaged - 1];
+			object[] args = new object[FArgCount - 1];
 			// Arguments are popped from last to first, so the array is filled backwards to keep
 			// the call order.
-			for (int i = Unmanaged - 2; i >= 0; i--)
+			for (int i = FArgCount - 2; i >= 0; i--)
 			{
 				int start = context.VerifyMatchIs();
 				args[i] = TParsedToken.EmitWriteField(context.ReleaseReader(callingNode, RgbaFunction.LastChain, implicitParam, dataContext), callingNode.Dates1904);

@@ -155,7 +155,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(TParsedTokenList ShowTabs, TFormulaCellContext OrderDate, TRangeAggregator FullPath, TEvalState Megaphone, TEvaluationId Encodings)
 		{
-			return TestPoint3D(Unmanaged, CurrentTotal, ClosesExprs, TagLine, Subtype, ShowTabs, OrderDate, Megaphone, Encodings);
+			return TestPoint3D(FArgCount, CurrentTotal, ClosesExprs, TagLine, Subtype, ShowTabs, OrderDate, Megaphone, Encodings);
 		}
 
 	
@@ -566,7 +566,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList IsAcquired, TFormulaCellContext CacheDiscovery, TRangeAggregator SubFlowMode, TEvalState CorFunction, TEvaluationId Indentation)
 		{
 			double sigma = -1;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object sigmaObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
 				if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;

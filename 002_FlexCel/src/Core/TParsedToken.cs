@@ -7,7 +7,7 @@ namespace FlexCel.Core
     [Alias("Object", "TFormulaValue")]
     abstract class TParsedToken
     {
-        protected int Unmanaged;
+        protected int FArgCount;
         [return: Alias("TFormulaValue")]
         abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
         abstract internal TParsedTokenKind CheckpointData { get; }
@@ -15,18 +15,18 @@ namespace FlexCel.Core
 
         internal TParsedToken(int LongValue)
         {
-            Unmanaged = LongValue;
+            FArgCount = LongValue;
         }
 
-        internal int SelectedFont { get { return Unmanaged; } }
+        internal int SelectedFont { get { return FArgCount; } }
 
         /// <summary>
-        /// Advances the reader one step per Unmanaged. It stops and returns false as soon as any
+        /// Advances the reader one step per FArgCount. It stops and returns false as soon as any
         /// step fails.
         /// </summary>
         internal virtual bool BIDivide(TParsedTokenList AdminDistrict2)
         {
-            for (int i = 0; i < Unmanaged; i++)
+            for (int i = 0; i < FArgCount; i++)
             {
                 if (!AdminDistrict2.Retrieve())
                     return false;
@@ -1409,8 +1409,8 @@ namespace FlexCel.Core
         /// </summary>
         protected int[] PullWrapped(TParsedTokenList OptionName, out bool OutStream)
         {
-            int[] Res = new int[Unmanaged];
-            for (int i = 0; i < Unmanaged; i++)
+            int[] Res = new int[FArgCount];
+            for (int i = 0; i < FArgCount; i++)
             {
                 Res[i] = OptionName.AssignTest();
                 if (!OptionName.Retrieve())
@@ -1938,7 +1938,7 @@ namespace FlexCel.Core
         internal static bool TypeLayout(object Value, out bool Result) { return UpdateSeats(Value, out Result); }
         internal static object BuildRoute(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
         internal static int IsSame(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
-        internal int ExternalIpEnv { get { return Unmanaged; } }
+        internal int ExternalIpEnv { get { return FArgCount; } }
         internal static bool StartTotal(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
         internal static bool ReadLines(object Value, out double Result, bool Dates1904) { return TryHandleChar(Value, out Result, Dates1904); }
         internal static double StartPeek(double Value, double Digits) { return GetComment(Value, Digits); }

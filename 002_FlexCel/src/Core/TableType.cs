@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			{
 
 				// Only a call with more than two arguments has a separate range to evaluate.
-				if (Unmanaged > 2)
+				if (FArgCount > 2)
 				{
 					TFlxFormulaErrorValue err = GenBoxReturn(WriteLog, AssetLinks, IsImportant, ref SentimentScore, ref AfMethods, out BfMethods);
 					if (err != NotAnError) return err;

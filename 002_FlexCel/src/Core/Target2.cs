@@ -49,11 +49,11 @@ namespace FlexCel.Core
                 case 7:
                     // Codes 7 and 8 and 10 and 11 differ only in the 1 or 0 flag passed, giving
                     // the sample and population variants.
-                    retValue = SsaFormBuilder.TryMasterJoin(this.Unmanaged - CurrentTotal, false, 1, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    retValue = SsaFormBuilder.TryMasterJoin(this.FArgCount - CurrentTotal, false, 1, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 8:
-                    retValue = SsaFormBuilder.TryMasterJoin(this.Unmanaged - CurrentTotal, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    retValue = SsaFormBuilder.TryMasterJoin(this.FArgCount - CurrentTotal, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 9:
@@ -61,50 +61,50 @@ namespace FlexCel.Core
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 10:
-                    retValue = BasisSet.TestPoint3D(this.Unmanaged, CurrentTotal, false, false,  1, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    retValue = BasisSet.TestPoint3D(this.FArgCount, CurrentTotal, false, false,  1, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 11:
-                    retValue = BasisSet.TestPoint3D(this.Unmanaged, CurrentTotal, false, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    retValue = BasisSet.TestPoint3D(this.FArgCount, CurrentTotal, false, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 12:
-                    retValue = TEvalState.ToSlaveOk(HandlerEnd, Personal, this.Unmanaged - CurrentTotal, VerifiedEmail, IsCData);
+                    retValue = TEvalState.ToSlaveOk(HandlerEnd, Personal, this.FArgCount - CurrentTotal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 13:
-                    retValue = RatPack.CreateJToken(this.Unmanaged - CurrentTotal, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    retValue = RatPack.CreateJToken(this.FArgCount - CurrentTotal, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 14:
                     // Codes 14 to 19 need exactly one extra argument beyond the option parameters,
                     // otherwise #VALUE!.
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = ProductsModule.GetNeutralKey(true, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 15:
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = ProductsModule.GetNeutralKey(false, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 16:
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(false, false, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 17:
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(true, false, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 18:
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(false, true, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 19:
-                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.FArgCount - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(true, true, HandlerEnd, Personal, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;

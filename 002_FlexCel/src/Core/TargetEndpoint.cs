@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			TCellRef TargetRes2 = null;
 			object[,] TargetRes3 = null;
 
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				TFlxFormulaErrorValue R = TParsedToken.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out TargetRes1, out TargetRes2, out TargetRes3, TFlxFormulaErrorValue.ErrNA, true);
 				if (R != (TFlxFormulaErrorValue)255) return R;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
                 if (Res1.Defaulto != Res2.Defaulto || Res1.FireMethod != Res2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            if (Unmanaged <= 2) 
+            if (FArgCount <= 2) 
 			{
 				// With only two arguments, the result comes from the far edge of the array or
 				// range: last row or last column, whichever is the longer side.

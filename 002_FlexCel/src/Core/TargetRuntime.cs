@@ -29,7 +29,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue OrderBox;
 			int HIT2;
 
-			if (Unmanaged>4)
+			if (FArgCount>4)
 			{
 				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			}
 
 			IsExpander = 0;
-			if (Unmanaged>3)
+			if (FArgCount>3)
 			{
 				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             double Base = 10d;
             // The base is read before the number, so with two arguments it is the first value
             // read.
-            if (this.Unmanaged > 1)
+            if (this.FArgCount > 1)
             {
                 object ArgBase = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
                 if (ArgBase is TFlxFormulaErrorValue) return ArgBase;

@@ -138,7 +138,7 @@ namespace FlexCel.Core
             if (!base.GetCursorPos(obj)) return false;
 
             var coll = (BsonSerializer)obj;
-            return coll.Unmanaged == Unmanaged  && coll.StateEquals == StateEquals;
+            return coll.FArgCount == FArgCount  && coll.StateEquals == StateEquals;
         }
     }
 
@@ -260,7 +260,7 @@ namespace FlexCel.Core
         {
             // Defaults to 2 decimals when only one argument is given.
             int intDigits = 2;
-            if (Unmanaged > 1)
+            if (FArgCount > 1)
             {
                 object intDigitsDb = Owner.OffsetPolygons(OwnerType, LastStrIndex, ElementCount);
                 if (intDigitsDb is TFlxFormulaErrorValue) return intDigitsDb;

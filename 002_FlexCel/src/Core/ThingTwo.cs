@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
         {
-            return CanProcess4(context, args, Unmanaged, culture, xArgs);
+            return CanProcess4(context, args, FArgCount, culture, xArgs);
         }
 
 		internal static object CanProcess4(TParsedTokenList context, TFormulaCellContext args, int MessagesReceived, TEvalState culture, TEvaluationId xArgs)

@@ -104,7 +104,7 @@ namespace FlexCel.Core
             string Delim = "";
             int lastDelimLen = 0;
 
-            for (int i = From; i < this.Unmanaged; i++)
+            for (int i = From; i < this.FArgCount; i++)
             {
                 // When empty values are ignored, the next delimiter is taken only after the text has
                 // grown since the last one. A run of skipped empty values therefore does not use up
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 
                 // Arguments are stored in reverse, so argument i is at AnsIndexes[LargerSize - 1 -
                 // i].
-                Args.FillProperties(AnsIndexes[this.Unmanaged - 1 - i]);
+                Args.FillProperties(AnsIndexes[this.FArgCount - 1 - i]);
 
                 object result = Args.ReleaseReader(FlxConvert, Calculator, Formulas, report);
 

@@ -17,7 +17,7 @@ internal sealed class TokenScope: TFunctionToken
 	{
 		// The number of decimals defaults to 2 when only the value is given.
 		int decimals = 2;
-		if (Unmanaged > 1)
+		if (FArgCount > 1)
 		{
 			object num2 = workQueue.OffsetPolygons(standby, val1, globalState);
 			if (num2 is TFlxFormulaErrorValue) return num2;

@@ -348,13 +348,13 @@ namespace FlexCel.Core
 		{
 			// Value evaluation returns cell contents as scalars, or as 1xN or Nx1 arrays when a
 			// match spans several cells.
-			return MergeDoc(Unmanaged, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
+			return MergeDoc(FArgCount, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
 		}
 		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, TFormulaCellContext state, TEvalState settings, TEvaluationId source)
 		{
 			// Reference evaluation returns a single reference, or a two-element array of corner
 			// references; array inputs give #VALUE! because an array has no reference.
-			return MergeDoc(Unmanaged, parameters, state, settings, source, false, LoadSession, StartRPC, OnHelp, GetTypedList);
+			return MergeDoc(FArgCount, parameters, state, settings, source, false, LoadSession, StartRPC, OnHelp, GetTypedList);
 
 		}
 	}

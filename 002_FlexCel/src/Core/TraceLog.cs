@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			// Two of these are equal only when the base check passes and the argument count and
 			// type also match.
 			if (!(Author is TraceLog o)) return false;
-			return o.Unmanaged == Unmanaged && o.Calltype == Calltype;
+			return o.FArgCount == FArgCount && o.Calltype == Calltype;
 		}
 	}
 }

@@ -15,12 +15,12 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, TRangeAggregator SpaPackage2, TEvalState CurrentHealth, TEvaluationId DaysOfWeek)
         {
 			// One slot per cash flow. The first argument is the rate and gets no slot.
-			object[] args = new object[Unmanaged - 1];
-			bool[] safeForm = new bool[Unmanaged - 1];
+			object[] args = new object[FArgCount - 1];
+			bool[] safeForm = new bool[FArgCount - 1];
 			
 			// Reads from the last argument down to the second, filling args from the end. This
 			// matches the order in which operands come off the stack.
-			for (int i = Unmanaged - 1; i > 0; i--)
+			for (int i = FArgCount - 1; i > 0; i--)
 			{
 			    args[i - 1] = PushMode(ResizePalette, CurrentVal, CurrentHealth, DaysOfWeek, out safeForm[i - 1]);
 				// The first error met while reading a cash flow ends the call and is returned as

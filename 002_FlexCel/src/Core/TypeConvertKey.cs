@@ -24,7 +24,7 @@ namespace FlexCel.Core
             // thresholds shift up by one.
             int extraArg = FullText ? 1 : 0;
 
-            if (Unmanaged >= 5 + extraArg)
+            if (FArgCount >= 5 + extraArg)
             {
                 double dblType;
                 object o0 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
@@ -34,7 +34,7 @@ namespace FlexCel.Core
                 if (dblType != 0) SortFly = 1;
             }
 
-            if (Unmanaged >= 4 + extraArg)
+            if (FArgCount >= 4 + extraArg)
             {
                 object o1 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o1 is TFlxFormulaErrorValue) return o1;

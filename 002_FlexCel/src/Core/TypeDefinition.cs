@@ -25,7 +25,7 @@ namespace FlexCel.Core
             object[,] Vs = null;
             object[,] Ls = null;
 
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 object ExpressionProvider = BodyEnd.OffsetPolygons(ReadBufferFull, SecurePassword, ReplaceBanner);
                 if (ExpressionProvider is TFlxFormulaErrorValue) return ToExpression(ExpressionProvider);

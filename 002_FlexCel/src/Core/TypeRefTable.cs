@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
 			// With a second argument, its boolean chooses A1 (true) or R1C1 style, and a
 			// non-boolean becomes #VALUE!.
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object o1 = IsEditing.OffsetPolygons(CanSet, DetailKey, AddAnnotations);
 				if (o1 is TFlxFormulaErrorValue) errBefore = o1;

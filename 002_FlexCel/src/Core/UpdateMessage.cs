@@ -25,7 +25,7 @@ namespace FlexCel.Core
         {
             // Three passes read the same arguments. Each pass rewinds to this position.
             int pos = computedValues.AssignTest();
-            TValueAndCount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            TValueAndCount vr = TestMySql65(FArgCount, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
             if (vr.InsideGrip) return vr.Custom;
             // At least 4 values are needed, because N-3 appears as a divisor.
             if (vr.Count <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             double N = vr.Count;
             computedValues.FillProperties(pos);
 
-            TValueAndCount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
+            TValueAndCount sr = TestMySql65(FArgCount, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
             if (sr.InsideGrip) return sr.Custom;
             if (sr.Count <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would divide by zero.
@@ -43,7 +43,7 @@ namespace FlexCel.Core
             double s = sr.Value / (sr.Count - 1);
             computedValues.FillProperties(pos);
 
-            TValueAndCount k4r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);
+            TValueAndCount k4r = TestMySql65(FArgCount, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);
             if (k4r.InsideGrip) return k4r.Custom;
             double k4= k4r.Value;
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             // stackPoint marks the false branch. The code skips it only when a third argument
             // exists.
             int stackPoint = editLine.AssignTest();           
-            if (Unmanaged > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             // saveresCount2 marks the true branch. Skipping it moves the reader onto the
             // condition.
             int saveresCount2 = editLine.AssignTest();
@@ -67,7 +67,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(TParsedTokenList editLine, TFormulaCellContext lParams, TEvalState appDir, TEvaluationId PageContext)
         {
             int stackPoint = editLine.AssignTest();
-            if (Unmanaged > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            if (FArgCount > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             int savesCount2 = editLine.AssignTest();
             if (!editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             }
 
             // With only two arguments, a false condition gives FALSE.
-            if (Unmanaged < 3) return false;
+            if (FArgCount < 3) return false;
 
             editLine.FillProperties(stackPoint);
             object r2 = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
@@ -152,7 +152,7 @@ namespace FlexCel.Core
                 return r1;
             }
 
-            if (Unmanaged < 3) return false;
+            if (FArgCount < 3) return false;
 
             editLine.FillProperties(stackPoint);
             object r2 = editLine.TestMonthShift(lParams, appDir, PageContext);

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList LastIndexSize, TFormulaCellContext Translation, TRangeAggregator CacheDecorator, TEvalState IsRoot, TEvaluationId PreField)
 		{
 			bool useEuroMethod = false;
-			if (Unmanaged > 2) 
+			if (FArgCount > 2) 
 			{
 				object methodObj = LastIndexSize.OffsetPolygons(Translation, IsRoot, PreField);
 				if (methodObj is TFlxFormulaErrorValue) return methodObj;

@@ -397,7 +397,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
-			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
+			return AddTarget(FArgCount, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
 		}
 
 		/// <summary>
@@ -405,7 +405,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext funcData, TEvalState ctx, TEvaluationId cache)
 		{
-			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
+			return AddTarget(FArgCount, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
 		}
 	}
 
@@ -421,7 +421,7 @@ namespace FlexCel.Core
 
 			// With three arguments the result vector is the last argument, so it is read first.
 			// With two, the result comes from splitting the lookup area itself.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				TFlxFormulaErrorValue resultErr = TParsedToken.SetFontFamily(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
 				if (resultErr != (TFlxFormulaErrorValue)255) {return resultErr;}
@@ -446,7 +446,7 @@ namespace FlexCel.Core
 
 			// In the two-argument form the first row or column is searched and the last row or
 			// column supplies the results.
-			if (Unmanaged <= 2)
+			if (FArgCount <= 2)
 			{
 				SplitLookupArray(ref lookupArray, ref resultArray);
 				SplitLookupRange(ref lookupFirst, ref lookupLast, ref resultFirst, ref resultLast);
@@ -585,7 +585,7 @@ namespace FlexCel.Core
 			// code, then rewound before the aggregate reads them.
 			int startPosition = args.AssignTest();
 
-			for (int i = ProtectionNone; i < Unmanaged; i++)
+			for (int i = ProtectionNone; i < FArgCount; i++)
 			{
 				if (!args.Retrieve()) {return TFlxFormulaErrorValue.ErrNA;}
 			}

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			bool BasisBs = false;
 			// A third argument, the method flag, is read before the two dates. True selects the
 			// plain rule where days 31 become 30.
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object Basis = ObjectName.OffsetPolygons(Counter4, LastCallToGo, ScrollOffset);
 				if (Basis is TFlxFormulaErrorValue) return Basis;

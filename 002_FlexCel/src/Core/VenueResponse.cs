@@ -170,7 +170,7 @@ internal sealed class QueryScript: SpritedCss
 			string separator = "";
 			int CurLength = 0;
 			//Build the result string
-			for (int i = start; i < Unmanaged; i++)
+			for (int i = start; i < FArgCount; i++)
 			{
 				//We have to check with this method and not with the length of text to avoid
 				//cases in which the text is still the same, but the separator will change.
@@ -182,7 +182,7 @@ internal sealed class QueryScript: SpritedCss
 
 				// Arguments are read by stored position in reverse, so PreviousTool must hold one
 				// position per argument.
-				TypeCount.FillProperties(PreviousTool[Unmanaged - 1 - i]);
+				TypeCount.FillProperties(PreviousTool[FArgCount - 1 - i]);
 				object DZ = TypeCount.ReleaseReader(RemoteUsername, Item, JobType, RefreshToken);
 
 				object[,] oAtRef = DZ as object[,];
@@ -426,7 +426,7 @@ abstract class VaryByAdded: TFunctionToken
 			object[,] ToIntegers = null;
 			// Arguments are popped in reverse order, so the highest-numbered optional argument is
 			// read first and each check depends on how many arguments were passed.
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object IsTriStateRange = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTriStateRange is TFlxFormulaErrorValue) return IsTriStateRange;
@@ -436,7 +436,7 @@ abstract class VaryByAdded: TFunctionToken
 			
 			double LUpperList = 1;
 			object[,] ToUppers = null;
-			if (Unmanaged > 3)
+			if (FArgCount > 3)
 			{
 				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
@@ -446,7 +446,7 @@ abstract class VaryByAdded: TFunctionToken
 
 			double LowerList = 0;
 			object[,] ToLowers = null;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
@@ -464,7 +464,7 @@ abstract class VaryByAdded: TFunctionToken
 			}
 
 			int RowCount = 1;
-			if (Unmanaged > 1)
+			if (FArgCount > 1)
 			{
 				object IsTypedDateTime = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedDateTime is TFlxFormulaErrorValue) return IsTypedDateTime;
@@ -479,7 +479,7 @@ abstract class VaryByAdded: TFunctionToken
 			}
 
 			int ColCount = 1;
-			if (Unmanaged > 0)
+			if (FArgCount > 0)
 			{
 				object ShowIsoFormat = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (ShowIsoFormat is TFlxFormulaErrorValue) return ShowIsoFormat;
@@ -558,7 +558,7 @@ abstract class VaryByAdded: TFunctionToken
 		internal override object AddSubscriber(TParsedTokenList ThisParam, TFormulaCellContext ContainerType, TRangeAggregator EncryptedKey, TEvalState ActionMethod, TEvaluationId MaxResults)
 		{
 			int numType = 0;
-			if (Unmanaged > 2)
+			if (FArgCount > 2)
 			{
 				object oNumType = ThisParam.OffsetPolygons(ContainerType, ActionMethod, MaxResults);
 				if (oNumType is TFlxFormulaErrorValue) return oNumType;
@@ -906,7 +906,7 @@ abstract class VaryByAdded: TFunctionToken
 
 		protected object RemoveTask(TParsedTokenList TextResource, TFormulaCellContext CreationDate, TEvalState ProcessedItems, TEvaluationId TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
 		{
-			for (int i = 0; i < Unmanaged; i++)
+			for (int i = 0; i < FArgCount; i++)
 			{
 				Binary Er2 = null; 
 				object[,] Ref1 = null;

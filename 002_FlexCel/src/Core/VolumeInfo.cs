@@ -13,7 +13,7 @@ namespace FlexCel.Core
             int rowCount = args.AssignTest();
 
             // First pass finds the count and sum so the mean is known before deviations are taken.
-            TValueAndCount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
+            TValueAndCount res = HookProc.AbortCopy(this.FArgCount, args, context, Evaluator.ReadingMode, left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
             // With no values there is no mean, so the result is #NUM!.
@@ -25,7 +25,7 @@ namespace FlexCel.Core
             // Rewinds the arguments so the second pass reads the same values again.
             args.FillProperties(rowCount);
 
-            res = HookProc.AbortCopy(this.Unmanaged, args, context, new BoolParser(mean1, false), left, right, false);
+            res = HookProc.AbortCopy(this.FArgCount, args, context, new BoolParser(mean1, false), left, right, false);
             if (res.InsideGrip)
                 return res.MethodCache;
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, TRangeAggregator report, TEvalState core, TEvaluationId manifest)
 		{
 			int itemCount = 12;
-			if (Unmanaged > 4)
+			if (FArgCount > 4)
 			{
 				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;

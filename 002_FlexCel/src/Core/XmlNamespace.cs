@@ -359,7 +359,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, TRangeAggregator CurrentPolicy, TEvalState Versions, TEvaluationId BaseCodec)
         {
-            return BuildQnACard(Unmanaged, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
+            return BuildQnACard(FArgCount, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object ReadResolution(TParsedTokenList IsSane, TFormulaCellContext Rectangle, TEvalState CanonicalID, TEvaluationId PreferTable)
         {
-            return BuildQnACard(Unmanaged, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
+            return BuildQnACard(FArgCount, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
         }
 
     }

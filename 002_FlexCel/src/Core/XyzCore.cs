@@ -19,7 +19,7 @@ namespace FlexCel.Core
             // The first position is saved before any skip, because GetLinePoints uses it as the
             // false-branch start. The next Forward2 gives the true-branch start.
             int ColumnOffset = IsLocalHoliday.AssignTest();
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 if (!IsLocalHoliday.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
@@ -74,7 +74,7 @@ namespace FlexCel.Core
         internal override object ReadResolution(TParsedTokenList PropertyFunc, TFormulaCellContext WrappedMap, TEvalState WordWrap, TEvaluationId IsMacro)
         {
             int ColumnOffset = PropertyFunc.AssignTest();
-            if (Unmanaged > 2)
+            if (FArgCount > 2)
             {
                 if (!PropertyFunc.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
@@ -148,7 +148,7 @@ namespace FlexCel.Core
             {
                 // With only two arguments, a false condition gives false and no third argument is
                 // read.
-                if (this.Unmanaged < 3) return false;
+                if (this.FArgCount < 3) return false;
                 NumberOfFiles.FillProperties(BsonType);
                 object i = NumberOfFiles.ReleaseReader(PrefSize, LastName, IsUnknownBang, History);
                 NumberOfFiles.FillProperties(ColumnOffset);
@@ -170,7 +170,7 @@ namespace FlexCel.Core
             }
             else
             {
-                if (this.Unmanaged < 3) return false;
+                if (this.FArgCount < 3) return false;
                 XmlNamespace.FillProperties(Firstname);
                 object dVal = XmlNamespace.GetBase(ProgressSpeed, FriendlyDate, Selectors);
                 XmlNamespace.FillProperties(ColumnOffset);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TRangeAggregator report, TEvalState formulaErr, TEvaluationId flags)
         {
             bool exactlyOnce = false;
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object oExactlyOnce = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (oExactlyOnce is TFlxFormulaErrorValue)
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             }
 
             bool byCol = false;
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object oByCol = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (oByCol is TFlxFormulaErrorValue)

@@ -50,7 +50,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             object computeFormula = TFlxFormulaErrorValue.ErrCalc;
-            if (SelectedFont > 2) {
+            if (ArgCount > 2) {
                 computeFormula = id.OffsetPolygons(inList, inCondition, constrName);
                 if (computeFormula is MdbReader) computeFormula = TFlxFormulaErrorValue.ErrCalc;
             }

@@ -207,7 +207,7 @@ namespace FlexCel.Core
         {
             double Arguments = 0;
 
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object p2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (p2 is TFlxFormulaErrorValue) return p2;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
             // Default arguments, in order: text, delimiter, instance number (Factory marks an
             // omitted one), the two flags, and ErrNA as the value returned when nothing is found.
             object[] prms = new object[] { String.Empty, String.Empty, Factory.ElementResult, false, false, TFlxFormulaErrorValue.ErrNA };
-            return DeployElevated(Storage, Clr, Typename, Address, SelectedFont, ref prms, new GetFreshStats[] { GetFreshStats.HttpPortJson, GetFreshStats.IsAttached, GetFreshStats.Replacement, GetFreshStats.OrderId, GetFreshStats.OrderId, GetFreshStats.Replacement }, false);
+            return DeployElevated(Storage, Clr, Typename, Address, ArgCount, ref prms, new GetFreshStats[] { GetFreshStats.HttpPortJson, GetFreshStats.IsAttached, GetFreshStats.Replacement, GetFreshStats.OrderId, GetFreshStats.OrderId, GetFreshStats.Replacement }, false);
         }
         /// <summary>
         /// Recs holds the evaluated arguments in the order given to IsEnum. The instance number is

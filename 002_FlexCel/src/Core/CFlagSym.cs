@@ -24,7 +24,7 @@ namespace FlexCel.Core
             byCol = false;
             byArrays = null;
 
-            int argCount = SelectedFont;
+            int argCount = ArgCount;
             // Arguments after the first come in by-array and order pairs, so four or more
             // arguments must be an odd count; four gives ErrNA.
             if (argCount > 3 && (argCount - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			object FirstLine = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read in reverse order, so with more than two arguments the pad value
 			// is read first.
-			if (SelectedFont > 2) FirstLine = Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
+			if (ArgCount > 2) FirstLine = Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
 			int TotalElements = 0;
 			object oTotalElements =  Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
 			if (oTotalElements is TFlxFormulaErrorValue) return oTotalElements;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList TheGuid1, TFormulaCellContext Parents, TRangeAggregator ChildObject, TEvalState Network, TEvaluationId NewLineChars)
 		{
 			object[] Parameters =new object[] {string.Empty, null, null, false, 0, 0};
-			return OrderBy(TheGuid1, Parents, Network, NewLineChars, SelectedFont,
+			return OrderBy(TheGuid1, Parents, Network, NewLineChars, ArgCount,
 				ref Parameters, new InputTarget[] {InputTarget.INTERFACE, InputTarget.BeginColumn, InputTarget.BeginColumn, InputTarget.Redirect, InputTarget.ArrayElements, InputTarget.PackagesFile}, false);
 		}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			object CustomStyle = RegexValidator[5];
 			// An EmployeeId below 6 pads empty cells with #N/A, otherwise with the caller's pad
 			// value from parameter six.
-			object Na = SelectedFont < 6? TFlxFormulaErrorValue.ErrNA: CustomStyle;
+			object Na = ArgCount < 6? TFlxFormulaErrorValue.ErrNA: CustomStyle;
 
 			ArrayDimension Delimiter1 = new ArrayDimension(Valid8208, ColMajor, false);
 			ArrayDimension Delimiter2 = new ArrayDimension(Valid8211, ColMajor, false);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			bool IsLog = false;
 			// Arguments are read from last to first, so the optional ones come off the stream
 			// before the range.
-			if (SelectedFont > 2) //Log,..
+			if (ArgCount > 2) //Log,..
 			{
 				object text = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (text is TFlxFormulaErrorValue) return text;
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			}
 
 			int Level = 0;
-			if (SelectedFont > 1) //n,...
+			if (ArgCount > 1) //n,...
 			{
 				object lo = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (lo is TFlxFormulaErrorValue) return lo;

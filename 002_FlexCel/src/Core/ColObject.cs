@@ -19,7 +19,7 @@ namespace FlexCel.Core
         aSortOrder = null;
         aReplaceOnly = false;
         aData = null;
-        int lc = SelectedFont;
+        int lc = ArgCount;
         if (lc > 3 && (lc - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
         int colCount = lc < 3 ? 1 : (lc - 1) / 2;
         aSortOrder = new TSortOrder[colCount];

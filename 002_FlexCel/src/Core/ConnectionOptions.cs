@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// One slot per array argument, not counting the formula.
-			DtoObject[] m = new DtoObject[checked(SelectedFont - 1)];
+			DtoObject[] m = new DtoObject[checked(ArgCount - 1)];
 
 			int maxRows = 0;
 			int maxCols = 0;

@@ -28,8 +28,8 @@ namespace FlexCel.Core
 		{
 			// Indexes are collected in reverse argument order; the selection loops below walk the
 			// list backwards to restore formula order.
-			List<int> parents = new List<int>(SelectedFont);
-			for (int i = 0; i < SelectedFont - 1; i ++)
+			List<int> parents = new List<int>(ArgCount);
+			for (int i = 0; i < ArgCount - 1; i ++)
 			{
 				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;

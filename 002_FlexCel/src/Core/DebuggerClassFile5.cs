@@ -17,14 +17,14 @@ namespace FlexCel.Core
 			// Default pad value when the optional fourth argument is missing.
 			object naret = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read last to first, so the pad value comes before width and height.
-			if (SelectedFont > 3)
+			if (ArgCount > 3)
 			{
 				naret = start.OffsetPolygons(sink, cnvHyper, ge);
 			}
 
 			bool widthIsData = false;
 			int widthSrc = 0;
-			if (SelectedFont > 2)
+			if (ArgCount > 2)
 			{
 				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;

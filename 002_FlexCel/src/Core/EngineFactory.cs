@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 			// Value returned when nothing matches; a missing third argument keeps it at #CALC!.
 			object oDefV = TFlxFormulaErrorValue.ErrCalc;
-			if (SelectedFont > 2)
+			if (ArgCount > 2)
 			{
 				oDefV = MinLength.OffsetPolygons(VirusName, MaxLength, Standard);
 				if (oDefV is Factory) oDefV = TFlxFormulaErrorValue.ErrCalc;

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			object[] XrdsAutoAnswer = new object[]{String.Empty, null, null, false, 0, 0}; //Default values where arguments omitted.
 
 			object ClientMock = DeployElevated(CorProcess, LineHeight, 
-				 OutputFiles, Dialogs, SelectedFont, ref XrdsAutoAnswer, 
+				 OutputFiles, Dialogs, ArgCount, ref XrdsAutoAnswer, 
 				new SymmetricJson[] {SymmetricJson.EmptyTypes, SymmetricJson.HandlerBMock, SymmetricJson.HandlerBMock, SymmetricJson.ManyToOne, SymmetricJson.Button1, SymmetricJson.Ldexception}, false);
 			return ClientMock;
 		}
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
 			object SkipToNext = XrdsAutoAnswer[5];
 			// When no pad value is passed, the unfilled cells show #N/A.
-			object EmptyResult = SelectedFont < 6 ? (object)TFlxFormulaErrorValue.ErrNA : SkipToNext;
+			object EmptyResult = ArgCount < 6 ? (object)TFlxFormulaErrorValue.ErrNA : SkipToNext;
 
 			Entity2 SwitchToDateTimeTestToken = new Entity2(Array1InGeneral, RowsInGeneral, false);
 			Entity2 PatternTestToken = new Entity2(Array2InGeneral, RowsInGeneral, false);

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			// pad value, in argument order.
 			object[] ps = { string.Empty, null, null, false, 0, 0 };
 			return DeployElevated(tokens, context, state, stack,
-				SelectedFont, ref ps, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.IdGenerator, TypeMapMapper.IdGenerator, TypeMapMapper.Brtrue, TypeMapMapper.Correct, TypeMapMapper.SnSectionHdr },
+				ArgCount, ref ps, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.IdGenerator, TypeMapMapper.IdGenerator, TypeMapMapper.Brtrue, TypeMapMapper.Correct, TypeMapMapper.SnSectionHdr },
 				false);
 		}
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			object nullValue = args[5];
 			// The pad value is used only when the sixth argument is given; otherwise short rows
 			// are filled with #N/A.
-			object pnullValue = SelectedFont >= 6 ? nullValue : TFlxFormulaErrorValue.ErrNA;
+			object pnullValue = ArgCount >= 6 ? nullValue : TFlxFormulaErrorValue.ErrNA;
 
 			CopyInput colFn = new CopyInput(colDelimiters, caseSensitive, false);
 			CopyInput rowFn = new CopyInput(rowDelimiters, caseSensitive, false);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // OpCounters is the argument count. Any count above 3 must be odd: one leading
             // argument plus pairs of sort range and sort order. An even count such as 4 gives
             // #N/A.
-            int n = SelectedFont;
+            int n = ArgCount;
             if (n > 3 && (n - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
 
             // One sort key per range and order pair, for example 5 arguments give (5-1)/2 = 2

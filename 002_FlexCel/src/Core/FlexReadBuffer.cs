@@ -64,9 +64,9 @@ namespace FlexCel.Core
                     try
                     {
                         // This skips the other tokens that belong to the function. With
-                        // SelectedFont = 3 it skips 2 tokens, and the next token read must be the
+                        // ArgCount = 3 it skips 2 tokens, and the next token read must be the
                         // name.
-                        for (int i = 0; i < TokenListEnumerator.SelectedFont - 1; i++) ManagedType.TestOneInt64();
+                        for (int i = 0; i < TokenListEnumerator.ArgCount - 1; i++) ManagedType.TestOneInt64();
                         var e = ManagedType.DoDecode() as NullableValues;
                         if (e != null)
                         {
@@ -318,7 +318,7 @@ namespace FlexCel.Core
             Heartbeat InstructionTransistion;
 
             InstructionTransistion = Condition.Substitute2();
-			Transition = Condition.SelectedFont;
+			Transition = Condition.ArgCount;
 
             CorEval = Condition is MvxRestRequest;
 			if (CorEval)

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             // Filled only when more than two arguments are present; otherwise every distinct entry
             // is kept.
             bool exactlyOnce = false;
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 var value = context.OffsetPolygons(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
             }
 
             bool byColumn = false;
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 var value = context.OffsetPolygons(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;

@@ -135,7 +135,7 @@ namespace FlexCel.Core
             // Every argument except the formula itself is an array to combine, so there are
             // HomePath - 1 of them; they are filled from last to first to match the order the
             // arguments are popped.
-            SelectionMode[] options = new SelectionMode[this.SelectedFont - 1];
+            SelectionMode[] options = new SelectionMode[this.ArgCount - 1];
 
             int maxCols = 0;
             int maxRows = 0;
@@ -230,7 +230,7 @@ namespace FlexCel.Core
             // When the optional third argument is omitted, an empty result gives ErrCalc; an empty
             // argument value also falls back to ErrCalc.
             object defaultresult = TFlxFormulaErrorValue.ErrCalc;
-            if (this.SelectedFont > 2)
+            if (this.ArgCount > 2)
             {
                 defaultresult = context.OffsetPolygons(token, configuration, statistics);
                 if (defaultresult is ValueParser) defaultresult = TFlxFormulaErrorValue.ErrCalc;
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 
             // Arguments are popped from the last one, so the flag is read only when there are four
             // arguments, then the order with three or more, then the key index with two or more.
-            if (this.SelectedFont > 3)
+            if (this.ArgCount > 3)
             {
                 object OO = context.OffsetPolygons(token, performance, configuration);
                 if (OO is TFlxFormulaErrorValue) return OO;
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 
             // By default there is one ascending key, and it is the first row or column.
             var sortingArrayBuilder = new TSortOrder[1];
-            if (this.SelectedFont > 2)
+            if (this.ArgCount > 2)
             {
                 //Read sorting
                 object o5 = context.OffsetPolygons(token, performance, configuration);
@@ -522,7 +522,7 @@ namespace FlexCel.Core
             }
             sorting = sortingArrayBuilder;
             int[] keysBuilder = new int[] { 1 };
-            if (this.SelectedFont > 1)
+            if (this.ArgCount > 1)
             {
                 //Read id
                 object o3 = context.OffsetPolygons(token, performance, configuration);
@@ -666,7 +666,7 @@ namespace FlexCel.Core
             SortByRow = false;
             ranges = null;
 
-            int l = this.SelectedFont;
+            int l = this.ArgCount;
             // After the base range, arguments come in pairs of a range and an order; with 5
             // arguments that gives 2 pairs, while an even count above 3 gives ErrNA.
             if (l > 3 && (l - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;

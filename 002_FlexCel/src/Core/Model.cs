@@ -17,9 +17,9 @@ namespace FlexCel.Core
             {
                 return TFlxFormulaErrorValue.ErrValue;
             }
-            // Every argument except the lambda becomes an array. SelectedFont counts the lambda
+            // Every argument except the lambda becomes an array. ArgCount counts the lambda
             // too, so it is left out of the size.
-            FooViewModel[] arguments = new FooViewModel[checked(SelectedFont - 1)];
+            FooViewModel[] arguments = new FooViewModel[checked(ArgCount - 1)];
             int maxColumns = 0;
             int maxRows = 0;
             int minColumns = -1;
@@ -276,7 +276,7 @@ namespace FlexCel.Core
             object ifEmpty = TFlxFormulaErrorValue.ErrCalc;
             // The optional third argument is on top of the stack, so it is popped before the two
             // arrays. A missing value falls back to #CALC!.
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 ifEmpty = stack.OffsetPolygons(cellAddress, workbook, calcStack);
                 if (ifEmpty is TMissingArg)

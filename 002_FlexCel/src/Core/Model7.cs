@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			aData = null;
 			aSortOrder = null;
 			aReplaceOnly = false;
-			if (SelectedFont > 3)
+			if (ArgCount > 3)
 			{
 				object altFont = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
 				if (altFont is TFlxFormulaErrorValue)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			// Default when no direction argument is given: one entry, later widened to match the
 			// key count.
 			TSortOrder[] NewSortOrder = new TSortOrder[1];
-			if (SelectedFont > 2)
+			if (ArgCount > 2)
 			{
 				object datasetB = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
 				if (datasetB is TFlxFormulaErrorValue)
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 			// Default key is the first column or row, 1-based.
 			int[] NewKeys = { 1 };
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object drawer = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
                 if (drawer is TFlxFormulaErrorValue)

@@ -384,16 +384,16 @@ namespace FlexCel.Core
                 // Outside an array context there is nothing to bind, giving #CALC!.
                 if (flxModelHelper.VersionField.CreatedForm == 0) return TFlxFormulaErrorValue.ErrCalc; //not inside an array.
                 // More supplied values than declared parameters is a #VALUE! error.
-                if (flxModelHelper.VersionField.VaryByPolicies() > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (flxModelHelper.VersionField.VaryByPolicies() > ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 flxFormulaCompilationManager.TestOneInt64();
 
-                GuidGenerator[] noneToks = new GuidGenerator[SelectedFont - 1];
+                GuidGenerator[] noneToks = new GuidGenerator[ArgCount - 1];
                 int noneCount = 0;
 
                 // Parameter tokens are read from the end, so the array is filled backwards to keep
                 // declaration order.
-                for (int i = SelectedFont - 2; i >= 0; i--)
+                for (int i = ArgCount - 2; i >= 0; i--)
                 {
                     GuidGenerator t = flxFormulaCompilationManager.RunAndWait() as GuidGenerator;
                     if (t == null) return TFlxFormulaErrorValue.ErrNA; //For errors
@@ -403,7 +403,7 @@ namespace FlexCel.Core
                 }
 
                 // Supplied values plus optional parameters must cover every declared parameter.
-                if (flxModelHelper.VersionField.VaryByPolicies() + noneCount < SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (flxModelHelper.VersionField.VaryByPolicies() + noneCount < ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 for (int i = 0; i < noneToks.Length; i++)
                 {
@@ -443,7 +443,7 @@ namespace FlexCel.Core
             processor.TestOneInt64();
 
 
-            for (int i = SelectedFont - 2; i >= 0; i--)
+            for (int i = ArgCount - 2; i >= 0; i--)
             {
                 GuidGenerator t = processor.RunAndWait() as GuidGenerator;
                 // Any invalid parameter token gives an empty result.
@@ -489,7 +489,7 @@ namespace FlexCel.Core
         {
             // Records the start of each argument, skipping tokens to find where the next one
             // begins.
-            int[] stackRecordValue = new int[SelectedFont];
+            int[] stackRecordValue = new int[ArgCount];
             for (int i = 0; i < stackRecordValue.Length; i++)
             {
                 stackRecordValue[i] = flxFormulaCompilationManager.AssignTest();
@@ -499,7 +499,7 @@ namespace FlexCel.Core
             int indexIfTokenReturnedCall = flxFormulaCompilationManager.AssignTest();
 
             // Two tokens per variable plus the final expression, so (count - 1) / 2 variables.
-            GetCommand[] vtRecordValue = new GetCommand[(SelectedFont - 1) / 2];
+            GetCommand[] vtRecordValue = new GetCommand[(ArgCount - 1) / 2];
             flxModelHelper.VersionField.NullSafeTrim(vtRecordValue);
 
 

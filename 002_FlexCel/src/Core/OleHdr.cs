@@ -88,15 +88,15 @@ namespace FlexCel.Core
                 if(fc.VersionField.HttpContext == 0) return TFlxFormulaErrorValue.ErrCalc;
 
                 // More values than declared parameters gives #VALUE. The last argument is the
-                // body, so there are SelectedFont - 1 parameters.
-                if(fc.VersionField.DefineCtor() > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                // body, so there are ArgCount - 1 parameters.
+                if(fc.VersionField.DefineCtor() > ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 rv.TestOneInt64();
-                HealthDTO[] cols2 = new HealthDTO[SelectedFont - 1];
+                HealthDTO[] cols2 = new HealthDTO[ArgCount - 1];
                 int currentSubColumns = 0;
                 // Parameter names are popped from the stack in reverse, so they are filled from
                 // the last slot backwards to keep declaration order.
-                for (int i = SelectedFont - 2; i >= 0; i--)
+                for (int i = ArgCount - 2; i >= 0; i--)
                 {
                     HealthDTO e = rv.DispatchRead() as HealthDTO;
                     if (e == null) return TFlxFormulaErrorValue.ErrNA;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 
                 // Parameters flagged as optional may be left out. Only the required ones must be
                 // covered by the values supplied, otherwise the result is #VALUE.
-                if (fc.VersionField.DefineCtor() + currentSubColumns < SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (fc.VersionField.DefineCtor() + currentSubColumns < ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
                 for (int i = 0; i < cols2.Length; i++)
                 {
                     fc.VersionField.ScavengeChunks(i, cols2[i].Name, cols2[i].CurrentSchemas);
@@ -143,7 +143,7 @@ namespace FlexCel.Core
             int top = rv.AssignTest();
             rv.TestOneInt64();
 
-            for (int i = SelectedFont - 2; i >= 0; i--)
+            for (int i = ArgCount - 2; i >= 0; i--)
             {
                 HealthDTO e = rv.DispatchRead() as HealthDTO;
                 // Any non-name parameter token makes the whole result an empty array.
@@ -182,7 +182,7 @@ namespace FlexCel.Core
         {
             // The stack position of every argument is recorded first, so each argument can then be
             // evaluated on its own, out of order.
-            int[] keyOnGuiThread = new int[SelectedFont];
+            int[] keyOnGuiThread = new int[ArgCount];
             for (int i = 0; i < keyOnGuiThread.Length; i++)
             {
                 keyOnGuiThread[i] = rows.AssignTest();
@@ -191,8 +191,8 @@ namespace FlexCel.Core
 
             int workbookCount = rows.AssignTest();
             // The arguments come as name/value pairs followed by one final calculation, so there
-            // are (SelectedFont - 1) / 2 pairs.
-            GetCommand[] gListIsTypeFunction = new GetCommand[(SelectedFont - 1) / 2];
+            // are (ArgCount - 1) / 2 pairs.
+            GetCommand[] gListIsTypeFunction = new GetCommand[(ArgCount - 1) / 2];
             ftype.VersionField.NullSafeTrim(gListIsTypeFunction);
             try
             {
@@ -357,13 +357,13 @@ namespace FlexCel.Core
         #region Inherited
         internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
-            object[][,] plateCustomizer = new object[SelectedFont][,];
-            TCellRef[] charEnds = new TCellRef[SelectedFont];
-            TCellRef[] defaultRun99 = new TCellRef[SelectedFont];
+            object[][,] plateCustomizer = new object[ArgCount][,];
+            TCellRef[] charEnds = new TCellRef[ArgCount];
+            TCellRef[] defaultRun99 = new TCellRef[ArgCount];
 
             int fc = 0; //rows
             int c = 0; //cols
-            for (int i = 0; i < SelectedFont; i++)
+            for (int i = 0; i < ArgCount; i++)
             {
                 TFlxFormulaErrorValue eMessages2 = GetStackValue(rows, cols, ftype, errors, out charEnds[i], out defaultRun99[i], out plateCustomizer[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (eMessages2 != (TFlxFormulaErrorValue)255) return eMessages2;
@@ -409,7 +409,7 @@ namespace FlexCel.Core
             int cRow = 0;
             // Arguments are walked from the last index down because they were collected in reverse
             // argument order, so the first formula argument ends up at the top.
-            for (int i = SelectedFont - 1; i >= 0; i--)
+            for (int i = ArgCount - 1; i >= 0; i--)
             {
                 if (plateCustomizer[i] != null)
                 {
@@ -480,13 +480,13 @@ namespace FlexCel.Core
         #region Inherited
         internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
-            object[][,] plateCustomizer = new object[SelectedFont][,];
-            TCellRef[] charEnds = new TCellRef[SelectedFont];
-            TCellRef[] defaultRun99 = new TCellRef[SelectedFont];
+            object[][,] plateCustomizer = new object[ArgCount][,];
+            TCellRef[] charEnds = new TCellRef[ArgCount];
+            TCellRef[] defaultRun99 = new TCellRef[ArgCount];
 
             int fc = 0; //rows
             int c = 0; //cols
-            for (int i = 0; i < SelectedFont; i++)
+            for (int i = 0; i < ArgCount; i++)
             {
                 TFlxFormulaErrorValue eMessages2 = GetStackValue(rows, cols, ftype, errors, out charEnds[i], out defaultRun99[i], out plateCustomizer[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (eMessages2 != (TFlxFormulaErrorValue)255) return eMessages2;
@@ -530,7 +530,7 @@ namespace FlexCel.Core
             int cRow = 0;
             // Arguments are walked from the last index down because they were collected in reverse
             // argument order, so the first formula argument ends up at the left.
-            for (int i = SelectedFont - 1; i >= 0; i--)
+            for (int i = ArgCount - 1; i >= 0; i--)
             {
                 if (plateCustomizer[i] != null)
                 {

@@ -25,7 +25,7 @@ namespace FlexCel.Core
             byCol = false;
             // Arguments come off the stack last first, so the by-column flag is read before the
             // orders and the indexes.
-            if (SelectedFont > 3)
+            if (ArgCount > 3)
             {
                 object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
             // With no order argument there is one ascending order.
             TSortOrder[] sortOrder = new TSortOrder[1];
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
@@ -74,7 +74,7 @@ namespace FlexCel.Core
             sortOrders = sortOrder;
             // With no index argument the sort uses the first position, 1-based.
             int[] key = new int[] { 1 };
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)

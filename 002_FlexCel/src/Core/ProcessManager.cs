@@ -22,9 +22,9 @@ namespace FlexCel.Core
 		{
 			// Arguments are read from last to first, so the indexes are collected in reverse and
 			// the order is restored later.
-			List<int> sizes = new List<int>(SelectedFont);
+			List<int> sizes = new List<int>(ArgCount);
 
-			for (int i = 0; i < SelectedFont - 1; i++)
+			for (int i = 0; i < ArgCount - 1; i++)
 			{
 				object o = TheCache.OffsetPolygons(Ref2, Constants, SignRequest);
 				if (o is TFlxFormulaErrorValue) return o;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
             double useDecSep = 0;
 
-            if (this.SelectedFont > 1)
+            if (this.ArgCount > 1)
             {
                 object oUseDecSep = calcInfo.OffsetPolygons(cell, cellText, key);
                 if (oUseDecSep is TFlxFormulaErrorValue) return oUseDecSep;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read from last to first: pad, columns, rows, then the source.
-			if (SelectedFont > 3) //Missing
+			if (ArgCount > 3) //Missing
 			{
 				DefaultValue = IsVariadic.OffsetPolygons(ReverseOrder, IsInteger, VaryByType);
 			}
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			int Requests = 0;
 			bool HasRequests = false;
 			int Exposures = 0;
-			if (SelectedFont > 2) //Dims, ...
+			if (ArgCount > 2) //Dims, ...
 			{
 				object Province = IsVariadic.OffsetPolygons(ReverseOrder, IsInteger, VaryByType);
 				if (Province is TFlxFormulaErrorValue) return Province;

@@ -13,7 +13,7 @@ internal class SimpleVaryBy : TRangeAggregator
 	{
 	}
 
-	internal override object OnFailed(TFormulaCellContext NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, TEvalState NameFullPath, TEvaluationId SelectedFont)
+	internal override object OnFailed(TFormulaCellContext NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, TEvalState NameFullPath, TEvaluationId ArgCount)
 	{
 		bool Operation = false;
 		bool ret = false;
@@ -23,7 +23,7 @@ internal class SimpleVaryBy : TRangeAggregator
 		// A one-cell range is read directly, with -1 as its index.
 		if (WMajority == AttendeeCount && IsFrozen == ExecuteId && IsCovariant == IsVerbatim)
 		{
-			return TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Dates1904);
+			return TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, ArgCount), NewProxy.Dates1904);
 		}
 		for (int r = WMajority; r <= AttendeeCount; r++)
 		{
@@ -53,7 +53,7 @@ internal class SimpleVaryBy : TRangeAggregator
 					{
 						break;
 					}
-					object obParam = TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Dates1904);
+					object obParam = TRangeAggregator.VisitListInit(NewProxy.Workbook.Adjust(r, c, colRight, rightIx, NameFullPath, ArgCount), NewProxy.Dates1904);
 					// Errors are returned at once unless NameFullPath.Indexer lets them be
 					// skipped.
 					if (obParam is TFlxFormulaErrorValue)

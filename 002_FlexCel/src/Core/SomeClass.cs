@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
-			if (SelectedFont > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);
+			if (ArgCount > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);
 
 			int Size = 0;
 			object FirstVar = id.OffsetPolygons(inList, inCondition, constrName);

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             // The optional arguments are read from the last one back. When three are given, this
             // third value is read first, then the second, then the range.
             bool weThrough = false;
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object result = st.OffsetPolygons(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
@@ -32,7 +32,7 @@ namespace FlexCel.Core
             // The default of 0 keeps every cell. 1 skips blanks, 2 skips errors and 3 skips both
             // (see TestNormal). Any other number also keeps everything.
             int d = 0;
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object result = st.OffsetPolygons(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
@@ -363,7 +363,7 @@ namespace FlexCel.Core
             object[,] retval;
             // The column count is the third argument and is read before the row count. A blank
             // argument leaves that dimension whole.
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object result = st.OffsetPolygons(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }

@@ -54,7 +54,7 @@ namespace FlexCel.Core
             ArgumentHelper PushBack = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
             if (PushBack == null) return TFlxFormulaErrorValue.ErrValue;
 
-            FieldExpr[] GenericTableReader = new FieldExpr[checked(SelectedFont - 1)];
+            FieldExpr[] GenericTableReader = new FieldExpr[checked(ArgCount - 1)];
 
             int Widest = 0;
             int Height = 0;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			double format = 0;
 			// With two arguments the format is popped first; only 0 or 1 is accepted, anything
 			// else is #VALUE!.
-			if (SelectedFont > 1)
+			if (ArgCount > 1)
 			{
 				object formatArg = tokens.OffsetPolygons(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			double format = 0;
-			if (SelectedFont > 1)
+			if (ArgCount > 1)
 			{
 				object formatArg = tokens.OffsetPolygons(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;

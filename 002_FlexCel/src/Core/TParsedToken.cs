@@ -18,7 +18,7 @@ namespace FlexCel.Core
             FArgCount = LongValue;
         }
 
-        internal int SelectedFont { get { return FArgCount; } }
+        internal int ArgCount { get { return FArgCount; } }
 
         /// <summary>
         /// Advances the reader one step per FArgCount. It stops and returns false as soon as any

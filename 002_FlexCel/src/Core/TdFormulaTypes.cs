@@ -194,7 +194,7 @@ namespace FlexCel.Core
         {
             // The backups are taken front to back, one per argument, so Backups[0] is the first
             // position and the last entry is the final argument.
-            int[] Backups = new int[SelectedFont];
+            int[] Backups = new int[ArgCount];
 
             for (int i = 0; i < Backups.Length; i++)
             {
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
             // The arguments are name and value pairs followed by one body expression. With 7
             // arguments that gives (7-1)/2 = 3 pairs.
-            GetCommand[] NameChecks = new GetCommand[(SelectedFont - 1) / 2];
+            GetCommand[] NameChecks = new GetCommand[(ArgCount - 1) / 2];
 
             // The pairs are registered before they are filled in; the finally block unregisters
             // them even when a name fails and the method returns early.
@@ -270,15 +270,15 @@ namespace FlexCel.Core
             TEvaluationId ReadMore)
         {
 
-            object[][,] Values = new object[SelectedFont][,];
+            object[][,] Values = new object[ArgCount][,];
 
-            TCellRef[] Additions = new TCellRef[SelectedFont];
-            TCellRef[] Removals = new TCellRef[SelectedFont];
+            TCellRef[] Additions = new TCellRef[ArgCount];
+            TCellRef[] Removals = new TCellRef[ArgCount];
 
             int Rows = 0;
             int Cols = 0;
 
-            for (int i = 0; i < SelectedFont; i++)
+            for (int i = 0; i < ArgCount; i++)
             {
                 TFlxFormulaErrorValue err = TParsedToken.GetStackValue(SpaceAsPlus, IsDeleted, KeyUpdates, ReadMore, out Additions[i], out Removals[i], out Values[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // The value 255 means no error; any other value is returned at once.
@@ -318,7 +318,7 @@ namespace FlexCel.Core
             int n = 0;
             // Arguments are read in reverse order, so the first argument ends up on top; this
             // matches the reversed order in which they were evaluated.
-            for (int k = SelectedFont - 1; k >= 0; k--)
+            for (int k = ArgCount - 1; k >= 0; k--)
             {
                 if (Values[k] != null)
                 {
@@ -389,7 +389,7 @@ namespace FlexCel.Core
             // Optional arguments come off in reverse: the by-column flag only when there are more
             // than 2 arguments, then the skip mode when there are more than 1, then the source.
             bool callUs = false;
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object callUsTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
                 if (callUsTag is TFlxFormulaErrorValue) return callUsTag;
@@ -402,7 +402,7 @@ namespace FlexCel.Core
             }
 
             int flag = 0;
-            if (SelectedFont > 1)
+            if (ArgCount > 1)
             {
                 object flagTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
                 if (flagTag is TFlxFormulaErrorValue) return flagTag;

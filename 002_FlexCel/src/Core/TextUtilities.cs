@@ -70,7 +70,7 @@ namespace FlexCel.Core
                     {
                         // Steps back over the function's arguments to reach the name token that
                         // comes before them.
-                        for (int i = 0; i < C.SelectedFont - 1; i++)
+                        for (int i = 0; i < C.ArgCount - 1; i++)
                         {
                             FloatProperty.TestOneInt64();
                         }
@@ -406,11 +406,11 @@ namespace FlexCel.Core
             SecureTcpPort = ErrorImagePath is LoggedEndpoint;
             if (SecureTcpPort)
             {
-                R = checked(ErrorImagePath.SelectedFont -1);
+                R = checked(ErrorImagePath.ArgCount -1);
                 return string.Empty;
             }
 
-            R = ErrorImagePath.SelectedFont;
+            R = ErrorImagePath.ArgCount;
 			if (ItemsAdded && Definition.Direction) return Definition.MoveTimeSpan;
             return Result;
         }

@@ -188,13 +188,13 @@ namespace FlexCel.Core
             {
                 if (IsConnecting.VersionField.HttpContext == 0) return TFlxFormulaErrorValue.ErrCalc;
                 int Copies = IsConnecting.VersionField.GetLineEnd();
-                if (Copies > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (Copies > ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 
 
                 HmacProvider.ClearBit();
-                Filenative[] FileNames = new Filenative[SelectedFont - 1];
+                Filenative[] FileNames = new Filenative[ArgCount - 1];
                 int MaxT = 0;
-                for (int Id = SelectedFont - 2; Id >= 0; Id--)
+                for (int Id = ArgCount - 2; Id >= 0; Id--)
                 {
                     Filenative t = HmacProvider.PrintMethods() as Filenative;
                     if (t == null) return TFlxFormulaErrorValue.ErrNA;
@@ -203,7 +203,7 @@ namespace FlexCel.Core
                 }
 
 
-                if (IsConnecting.VersionField.GetLineEnd() + MaxT < SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (IsConnecting.VersionField.GetLineEnd() + MaxT < ArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 for (int Id = 0; Id < FileNames.Length; Id++)
                 {
@@ -234,7 +234,7 @@ namespace FlexCel.Core
             HashSet<string> OutCd = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int LastFormula = CounterName.AssignTest();
             CounterName.ClearBit();
-            for (int Id = SelectedFont - 2; Id >= 0; Id--)
+            for (int Id = ArgCount - 2; Id >= 0; Id--)
             {
                 Filenative l = CounterName.PrintMethods() as Filenative;
                 if (l == null) return ValidateResult.ExecuteQuery<TParsedToken>();
@@ -378,15 +378,15 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, TRangeAggregator InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
         {
 
-            object[][,] Values = new object[SelectedFont][,];
+            object[][,] Values = new object[ArgCount][,];
 
-            TCellRef[] Refs1 = new TCellRef[SelectedFont];
-            TCellRef[] Refs2 = new TCellRef[SelectedFont];
+            TCellRef[] Refs1 = new TCellRef[ArgCount];
+            TCellRef[] Refs2 = new TCellRef[ArgCount];
 
             int MaxRows = 0;
             int MaxCols = 0;
 
-            for (int Id = 0; Id < SelectedFont; Id++)
+            for (int Id = 0; Id < ArgCount; Id++)
             {
                 TFlxFormulaErrorValue Err = SpriteImages(ShowSpaces, RequestCodec, WriteState, LastLineNumber, out Refs1[Id], out Refs2[Id], out Values[Id], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -418,7 +418,7 @@ namespace FlexCel.Core
             object[,] Res = new object[MaxRows, MaxCols];
 
             int StartMax = 0;
-            for (int k = SelectedFont - 1; k >= 0; k--)
+            for (int k = ArgCount - 1; k >= 0; k--)
             {
                 if (Values[k] != null)
                 {
@@ -509,7 +509,7 @@ namespace FlexCel.Core
             bool ColsSpecified = false;
             int ColsToTest = 0;
 
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object Nr = IsImportant.OffsetPolygons(HttpGone, TotalIndexSize, ViewPath);
                 if (Nr is TFlxFormulaErrorValue) return Nr;
@@ -605,7 +605,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, TRangeAggregator MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
-            if (SelectedFont > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            if (ArgCount > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
 
 
             bool RowsSpecified = false;
@@ -614,7 +614,7 @@ namespace FlexCel.Core
             bool ColsSpecified = false;
             int ColsToTest = 0;
 
-            if (SelectedFont > 2)
+            if (ArgCount > 2)
             {
                 object Nr = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
                 if (Nr is TFlxFormulaErrorValue) return Nr;

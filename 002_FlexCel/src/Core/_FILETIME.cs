@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 			double useDecSep = 0;
 			// The optional format flag is read first, and only 0 or 1 is accepted.
-			if (this.SelectedFont > 1)
+			if (this.ArgCount > 1)
 			{
 				object oUseDecPoint = calcInfo.OffsetPolygons(cell, cellText, key);
 				if (oUseDecPoint is TFlxFormulaErrorValue) return oUseDecPoint;

@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TFunctionToken message = (FlexCel.Core.TFunctionToken)value.FillFromStatic(nameToPosDic[i]);
 				// Skips the argument tokens of this call so the walk back below starts from the
 				// end of its arguments.
-				for (int x = 0; x < message.SelectedFont; x++) value.TestOneInt64();
+				for (int x = 0; x < message.ArgCount; x++) value.TestOneInt64();
 
 				// Walks back over the EnumMember tokens until it reaches one that starts the
 				// expression. The name token is inserted at that position.
@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 			// inserted later.
 			if (TestServers(stream, block, stuff, _value, block_2)) return;
 
-			stream.WriteByte((byte)_value.SelectedFont);
+			stream.WriteByte((byte)_value.ArgCount);
 			TestFindNulls(stream, block_2.LastTag);
 		}
 
@@ -547,7 +547,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (_value_2.IsEventBus != null)
 			{
-				stream.WriteByte((byte)(_value.SelectedFont + 1));
+				stream.WriteByte((byte)(_value.ArgCount + 1));
 				TestFindNulls(stream, XmlData);
 				stuff.Add(block.AssignTest());
 				return true;

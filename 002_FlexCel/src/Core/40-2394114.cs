@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			this.NullGuard = errorScheduled;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			return LeafLong.WasObserved(this.NullGuard, client, state, skip, rows);
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
             :base(CollectionType, Manifest, LifetimeEvent)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList Created, TFormulaCellContext DefaultCursor, TRangeAggregator DocumentLength, TEvalState IsShadowing, TEvaluationId AsOfUtc)
+		internal override object Evaluate(TParsedTokenList Created, TFormulaCellContext DefaultCursor, TRangeAggregator DocumentLength, TEvalState IsShadowing, TEvaluationId AsOfUtc)
        {
 			bool PendingChanges = false;
 
@@ -76,7 +76,7 @@ namespace FlexCel.Core
             :base(0, LongValue, HmacProvider)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList RemoteTrim, TFormulaCellContext RatingCount, TRangeAggregator CurrentPath, TEvalState EncodeMessage, TEvaluationId GeneratedCss)
+        internal override object Evaluate(TParsedTokenList RemoteTrim, TFormulaCellContext RatingCount, TRangeAggregator CurrentPath, TEvalState EncodeMessage, TEvaluationId GeneratedCss)
         {
             return true;
         }
@@ -91,7 +91,7 @@ namespace FlexCel.Core
             :base(0, SomeValue, ShowNext)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList ExpectedUser, TFormulaCellContext SwitchToken, TRangeAggregator CancelAdjust, TEvalState LogWriter, TEvaluationId AccountKey)
+        internal override object Evaluate(TParsedTokenList ExpectedUser, TFormulaCellContext SwitchToken, TRangeAggregator CancelAdjust, TEvalState LogWriter, TEvaluationId AccountKey)
         {
             return false;
         }
@@ -106,7 +106,7 @@ namespace FlexCel.Core
             :base(2, JobInstance, Deletetrigger)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList TiltFactor, TFormulaCellContext TableName, TRangeAggregator VersionMinor, TEvalState LinkedId, TEvaluationId ItemIdPrompt)
+		internal override object Evaluate(TParsedTokenList TiltFactor, TFormulaCellContext TableName, TRangeAggregator VersionMinor, TEvalState LinkedId, TEvaluationId ItemIdPrompt)
         {
             // Both operands are evaluated before either one is inspected. The position read
             // between the two evaluations is restored afterward, then CloseInput runs.
@@ -158,7 +158,7 @@ namespace FlexCel.Core
             :base(DebugMessages, KeysAsRegexs, TokenId)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList CreateDirs, TFormulaCellContext Mirror, TRangeAggregator AuthorizeLabel, TEvalState Select, TEvaluationId ModuleCompiled)
+		internal override object Evaluate(TParsedTokenList CreateDirs, TFormulaCellContext Mirror, TRangeAggregator AuthorizeLabel, TEvalState Select, TEvaluationId ModuleCompiled)
         {
             // With no arguments, the position comes from the Selector. For example, Indentation 4
             // with offset 0 gives row 5. A count of 0 or 1 yields a scalar, not an array.
@@ -213,7 +213,7 @@ namespace FlexCel.Core
             :base(VariableName, OnKeyword, LineItems)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList IsAssembly, TFormulaCellContext IsDebugEnabled, TRangeAggregator LeafChildren, TEvalState Secret, TEvaluationId ReadEncoding)
+		internal override object Evaluate(TParsedTokenList IsAssembly, TFormulaCellContext IsDebugEnabled, TRangeAggregator LeafChildren, TEvalState Secret, TEvaluationId ReadEncoding)
         {
             // With no arguments, the column number comes from the Selector. Multiple columns are
             // laid out as a single row of consecutive numbers.
@@ -267,7 +267,7 @@ namespace FlexCel.Core
             :base(MaxMessageSize, OffLabel, IsPublished)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList Friend, TFormulaCellContext NotMapped2, TRangeAggregator TrimWhiteSpace, TEvalState RemoteUsername, TEvaluationId SelectLambda)
+		internal override object Evaluate(TParsedTokenList Friend, TFormulaCellContext NotMapped2, TRangeAggregator TrimWhiteSpace, TEvalState RemoteUsername, TEvaluationId SelectLambda)
         {
             ScriptResult fixedRng;
             object[,] rangeArg = null;
@@ -289,7 +289,7 @@ namespace FlexCel.Core
             :base(1, RecreateState, BestFriend)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList DispatchIntent, TFormulaCellContext LockOnInsert, TRangeAggregator AccessTokenUrl, TEvalState IsMacro, TEvaluationId BuiltInClient)
+		internal override object Evaluate(TParsedTokenList DispatchIntent, TFormulaCellContext LockOnInsert, TRangeAggregator AccessTokenUrl, TEvalState IsMacro, TEvaluationId BuiltInClient)
         {
             TCellRef left = null;
             TCellRef right = null;
@@ -325,7 +325,7 @@ namespace FlexCel.Core
             :base(1, CornerRadius, CustomerÆøå)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList Contrast, TFormulaCellContext StrictMode, TRangeAggregator PrimaryMail, TEvalState TextMarkers, TEvaluationId IsAcquired)
+		internal override object Evaluate(TParsedTokenList Contrast, TFormulaCellContext StrictMode, TRangeAggregator PrimaryMail, TEvalState TextMarkers, TEvaluationId IsAcquired)
         {
             TCellRef left = null;
             TCellRef right = null;
@@ -661,7 +661,7 @@ namespace FlexCel.Core
             :base(MaxAge, ServiceName, TravelMode)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList Sessions, TFormulaCellContext BrushWidth, TRangeAggregator NormalizedUri, TEvalState AnotherInt, TEvaluationId ReadLocalTime)
+        internal override object Evaluate(TParsedTokenList Sessions, TFormulaCellContext BrushWidth, TRangeAggregator NormalizedUri, TEvalState AnotherInt, TEvaluationId ReadLocalTime)
         {
             double logbase = 10;
             // With two arguments, the first value evaluated is taken as the base. Otherwise the
@@ -693,7 +693,7 @@ namespace FlexCel.Core
             :base(0, PostComments, HashBitLength)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList TextBox, TFormulaCellContext LastContact, TRangeAggregator RetrieveRowKey, TEvalState Template, TEvaluationId ResourceFiles)
+		internal override object Evaluate(TParsedTokenList TextBox, TFormulaCellContext LastContact, TRangeAggregator RetrieveRowKey, TEvalState Template, TEvaluationId ResourceFiles)
         {
             return Math.PI;
         }
@@ -719,7 +719,7 @@ namespace FlexCel.Core
             :base(0, ShowEmails, NodeData)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList FontHeight, TFormulaCellContext FieldsToSend, TRangeAggregator BtmRightPoint, TEvalState NumPages, TEvaluationId ParentControl)
+		internal override object Evaluate(TParsedTokenList FontHeight, TFormulaCellContext FieldsToSend, TRangeAggregator BtmRightPoint, TEvalState NumPages, TEvaluationId ParentControl)
         {
 			// Math.PI and NextDouble follow the .NET rules: the random value is at least 0 and
 			// below 1.
@@ -736,7 +736,7 @@ namespace FlexCel.Core
             :base(BeepCount, IsChecked, ExplicitWidth)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList ZoomIn, TFormulaCellContext Counter8, TRangeAggregator SelectNone, TEvalState AnythingElse, TEvaluationId GridFS)
+		internal override object Evaluate(TParsedTokenList ZoomIn, TFormulaCellContext Counter8, TRangeAggregator SelectNone, TEvalState AnythingElse, TEvaluationId GridFS)
         {
 			double toTrunc = 0;
 			// With two arguments, the first value evaluated is the digit setting. With one

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TRangeAggregator Token, TEvalState CalcState, TEvaluationId CalcStack)
+        internal override object Evaluate(TParsedTokenList Fmla, TFormulaCellContext FmlaCtx, TRangeAggregator Token, TEvalState CalcState, TEvaluationId CalcStack)
         {
             // Arguments come off last first, so the form is read before the number.
             int form = 0;

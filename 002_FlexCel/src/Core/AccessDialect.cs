@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.FixedValue;
 
-        internal override object AddSubscriber(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, TRangeAggregator CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
+        internal override object Evaluate(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, TRangeAggregator CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
 		{
 			return ProperName;
 		}

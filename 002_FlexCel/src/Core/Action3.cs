@@ -6,7 +6,7 @@ namespace FlexCel.Core
 			base(ProfileName, LinkMetaData, MinimumItems, 2, false, false)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext PathExample, TRangeAggregator Indent, TEvalState KeepConnection, TEvaluationId CloseOutput)
+		internal override object Evaluate(TParsedTokenList RawContent, TFormulaCellContext PathExample, TRangeAggregator Indent, TEvalState KeepConnection, TEvaluationId CloseOutput)
 		{
 			// The position is saved and restored as in the single-option form; here two option
 			// arguments are read.

@@ -10,11 +10,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // The target passed to the base is replaced by a fixed one, so the caller's
             // targetParent is ignored.
-            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)DetailDto.TCount, appDir, PageContext);
+            return base.Evaluate(editLine, lParams, (TRangeAggregator)DetailDto.TCount, appDir, PageContext);
         }
 
         internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ExternalUrl, TFormulaCellContext FirstOne, TRangeAggregator CANCELLED, TEvalState ThrowException, TEvaluationId ListItemText)
+		internal override object Evaluate(TParsedTokenList ExternalUrl, TFormulaCellContext FirstOne, TRangeAggregator CANCELLED, TEvalState ThrowException, TEvaluationId ListItemText)
 		{
 			double Val = 0;
 			object[,] Arr;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList TestObject, TFormulaCellContext Unauthorized, TRangeAggregator IgnoreChanges, TEvalState JsonMimeType, TEvaluationId LocalWrite)
+		internal override object Evaluate(TParsedTokenList TestObject, TFormulaCellContext Unauthorized, TRangeAggregator IgnoreChanges, TEvalState JsonMimeType, TEvaluationId LocalWrite)
 		{
             double EncodeNext, MismatchedFunctionProcedure, WhoAsked, SomethingStartColumnRow, NotifyBuildForRedist;
             int RunAsMe;

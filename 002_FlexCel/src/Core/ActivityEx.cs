@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList FileContext, TFormulaCellContext InPropertyType, TRangeAggregator Startups, TEvalState SpecialAsLiteral, TEvaluationId KeepOnFinalizing)
+		internal override object Evaluate(TParsedTokenList FileContext, TFormulaCellContext InPropertyType, TRangeAggregator Startups, TEvalState SpecialAsLiteral, TEvaluationId KeepOnFinalizing)
 		{
 			object Module0 = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
 			object ModuleInfo = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);

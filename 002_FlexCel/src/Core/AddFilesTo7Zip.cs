@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SafePaths, TFormulaCellContext Binding, TRangeAggregator SpaPackage1, TEvalState RemoteUrl, TEvaluationId SessionMode)
+		internal override object Evaluate(TParsedTokenList SafePaths, TFormulaCellContext Binding, TRangeAggregator SpaPackage1, TEvalState RemoteUrl, TEvaluationId SessionMode)
 		{
 			bool bRelative = false;
 

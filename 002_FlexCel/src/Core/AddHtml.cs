@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Prototype, TFormulaCellContext AreSame, TRangeAggregator DaysExcluded, TEvalState Scheme, TEvaluationId ParsedOperator)
+		internal override object Evaluate(TParsedTokenList Prototype, TFormulaCellContext AreSame, TRangeAggregator DaysExcluded, TEvalState Scheme, TEvaluationId ParsedOperator)
 		{
 			// GetBase returns the reference itself, not the cell values.
 			object o = Prototype.TestMonthShift(AreSame, Scheme, ParsedOperator);

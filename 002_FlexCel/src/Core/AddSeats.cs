@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SelectionLayer, TFormulaCellContext Assistant, TRangeAggregator HasIntent, TEvalState Expect, TEvaluationId IfNoneMatch)
+        internal override object Evaluate(TParsedTokenList SelectionLayer, TFormulaCellContext Assistant, TRangeAggregator HasIntent, TEvalState Expect, TEvaluationId IfNoneMatch)
         {
             // Records the stack height just above the current top, so the Win32Error gets the
             // position to start from.

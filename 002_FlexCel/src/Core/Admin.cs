@@ -182,7 +182,7 @@ namespace FlexCel.Core
         /// Takes exactly four arguments: old text, start, length and new text.
         /// </summary>
         internal ColumnMapper(TParsedTokenKind KnownTypeCode, TFunctionAndCache TotalAmount) : base(4, KnownTypeCode, TotalAmount) { }
-        internal override object AddSubscriber(TParsedTokenList MobilePhone, TFormulaCellContext TheInt2, TRangeAggregator Yellow, TEvalState ListItemValue, TEvaluationId OfficeLocation)
+        internal override object Evaluate(TParsedTokenList MobilePhone, TFormulaCellContext TheInt2, TRangeAggregator Yellow, TEvalState ListItemValue, TEvaluationId OfficeLocation)
         {
             object[] ArgumentIndex = { string.Empty, 0, 0, string.Empty };
             return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.FArgCount, ref ArgumentIndex, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE, TypeMapMapper.OVERRIDE, TypeMapMapper.HttpPortJson }, false);
@@ -211,7 +211,7 @@ namespace FlexCel.Core
     internal sealed class TimerMessage : TFunctionToken
     {
         internal TimerMessage(int IsUnmanaged, TParsedTokenKind TheBool1, TFunctionAndCache FindBy) : base(IsUnmanaged, TheBool1, FindBy) { }
-        internal override object AddSubscriber(TParsedTokenList HasParameters, TFormulaCellContext ContextKey, TRangeAggregator UsingToken, TEvalState SpaRoom5, TEvaluationId ReadWindow)
+        internal override object Evaluate(TParsedTokenList HasParameters, TFormulaCellContext ContextKey, TRangeAggregator UsingToken, TEvalState SpaRoom5, TEvaluationId ReadWindow)
         {
             int Sets = 0;
             object Object;
@@ -271,7 +271,7 @@ namespace FlexCel.Core
     {
         internal MongoSymbol(int TestRegister, TParsedTokenKind PhotoId, TFunctionAndCache Gearboxratios) : base(TestRegister, PhotoId, Gearboxratios) { }
 
-        internal override object AddSubscriber(TParsedTokenList PInvokeInfo, TFormulaCellContext InStream, TRangeAggregator ArgumentTypes, TEvalState Messaging, TEvaluationId ConferenceName)
+        internal override object Evaluate(TParsedTokenList PInvokeInfo, TFormulaCellContext InStream, TRangeAggregator ArgumentTypes, TEvalState Messaging, TEvaluationId ConferenceName)
         {
             int InitialPos;
             object Object;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
             return Watcher.IsCongruent(this.FArgCount, InnerSteps.RegexRange, InnerSteps.InKeyword, InnerSteps.AbortCopyImpl, true, out IsAbstract);
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsGuid, TFormulaCellContext ThrowToken, TRangeAggregator BufferedEvents, TEvalState Border, TEvaluationId KeepFileOpen)
+        internal override object Evaluate(TParsedTokenList IsGuid, TFormulaCellContext ThrowToken, TRangeAggregator BufferedEvents, TEvalState Border, TEvaluationId KeepFileOpen)
         {
             object[] PropertiesIndex = new object[this.FArgCount];
             TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
@@ -377,7 +377,7 @@ namespace FlexCel.Core
     internal sealed class FooCommand : TFunctionToken
     {
         internal FooCommand(int Orientation, TParsedTokenKind SecretType, TFunctionAndCache Inches) : base(Orientation, SecretType, Inches) { }
-        internal override object AddSubscriber(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
+        internal override object Evaluate(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
         {
             object[] Arguments = new object[this.FArgCount];
             TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
@@ -410,7 +410,7 @@ namespace FlexCel.Core
         /// Joins the arguments with a separator. When the flag is false, the first two slots hold
         /// the separator and the ignore-empty setting, so fewer than three arguments gives #N/A.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList FirstName, TFormulaCellContext ParentNode, TRangeAggregator ReplyEmails, TEvalState CurrentSize, TEvaluationId IsCool)
+        internal override object Evaluate(TParsedTokenList FirstName, TFormulaCellContext ParentNode, TRangeAggregator ReplyEmails, TEvalState CurrentSize, TEvaluationId IsCool)
         {
             string[] TableModelContext = ValidateResult.GetStringIndex<string>();
             bool UseOldNames = true;
@@ -595,7 +595,7 @@ namespace FlexCel.Core
     {
         internal PerfUtils(TParsedTokenKind DownloadedPath, TFunctionAndCache ExternalTcpIp) : base(2, DownloadedPath, ExternalTcpIp) { }
 
-        internal override object AddSubscriber(TParsedTokenList Nullreal, TFormulaCellContext Studio, TRangeAggregator ValueInt, TEvalState ApprovedScope, TEvaluationId LogToConsole)
+        internal override object Evaluate(TParsedTokenList Nullreal, TFormulaCellContext Studio, TRangeAggregator ValueInt, TEvalState ApprovedScope, TEvaluationId LogToConsole)
         {
             object Object = Nullreal.OffsetPolygons(Studio, ApprovedScope, LogToConsole);
             if (Object is TFlxFormulaErrorValue) return Object;
@@ -626,7 +626,7 @@ namespace FlexCel.Core
     {
         internal OptionsDialog(TParsedTokenKind UserFlags, TFunctionAndCache OpenMethods) : base(2, UserFlags, OpenMethods) { }
 
-        internal override object AddSubscriber(TParsedTokenList Closes, TFormulaCellContext WholeSalePrice, TRangeAggregator TabStrip, TEvalState PreComments, TEvaluationId Insertions)
+        internal override object Evaluate(TParsedTokenList Closes, TFormulaCellContext WholeSalePrice, TRangeAggregator TabStrip, TEvalState PreComments, TEvaluationId Insertions)
         {
             object Object = Closes.OffsetPolygons(WholeSalePrice, PreComments, Insertions);
             if (Object is TFlxFormulaErrorValue) return Object;
@@ -651,7 +651,7 @@ namespace FlexCel.Core
     internal sealed class SeatTypeName : TFunctionToken
     {
         internal SeatTypeName(int DrawChart, TParsedTokenKind Squirrel, TFunctionAndCache ImagePathName) : base(DrawChart, Squirrel, ImagePathName) { }
-        internal override object AddSubscriber(TParsedTokenList ImageFormats, TFormulaCellContext FormatVersion, TRangeAggregator FileID, TEvalState IDoWork, TEvaluationId AverageRating)
+        internal override object Evaluate(TParsedTokenList ImageFormats, TFormulaCellContext FormatVersion, TRangeAggregator FileID, TEvalState IDoWork, TEvaluationId AverageRating)
         {
             bool AlwaysComma = false;
 
@@ -708,7 +708,7 @@ namespace FlexCel.Core
     {
         internal EmittedStream(int RBraceToken, TParsedTokenKind IsUnrealized, TFunctionAndCache ThreadStack) : base(RBraceToken, IsUnrealized, ThreadStack) { }
 
-        internal override object AddSubscriber(TParsedTokenList Object2, TFormulaCellContext EqualsSign, TRangeAggregator EmployerIds, TEvalState Fulltrack, TEvaluationId Restarted)
+        internal override object Evaluate(TParsedTokenList Object2, TFormulaCellContext EqualsSign, TRangeAggregator EmployerIds, TEvalState Fulltrack, TEvaluationId Restarted)
         {
             int Decimals = 2;
             if (this.FArgCount > 1)
@@ -771,7 +771,7 @@ namespace FlexCel.Core
     internal sealed class Topics : TFunctionToken
     {
         internal Topics(int IsAttribute, TParsedTokenKind KeyToken, TFunctionAndCache CardText) : base(IsAttribute, KeyToken, CardText) { }
-        internal override object AddSubscriber(TParsedTokenList CursorPosition, TFormulaCellContext IsInCallback, TRangeAggregator BookPrice, TEvalState Statistics, TEvaluationId PreviousTool)
+        internal override object Evaluate(TParsedTokenList CursorPosition, TFormulaCellContext IsInCallback, TRangeAggregator BookPrice, TEvalState Statistics, TEvaluationId PreviousTool)
         {
             object[,] InitialPosO = null;
             object[,] WhereToSearchO = null;

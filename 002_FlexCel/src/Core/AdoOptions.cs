@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Percent, TFormulaCellContext IsOver9000, TRangeAggregator VisualLineMode, TEvalState QuoteName, TEvaluationId SecretLength)
+		internal override object Evaluate(TParsedTokenList Percent, TFormulaCellContext IsOver9000, TRangeAggregator VisualLineMode, TEvalState QuoteName, TEvaluationId SecretLength)
 		{ 
 			object[] Methods = new object[FArgCount];
 			InputTarget[] Rss = new InputTarget[FArgCount];

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// The optional flags are read before the range because arguments come off the stack last
         /// first.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TRangeAggregator report, TEvalState formulaErr, TEvaluationId flags)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext fCtx, TRangeAggregator report, TEvalState formulaErr, TEvaluationId flags)
         {
             bool exactlyOnce = false;
             if (ArgCount > 2)

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
+		internal override object Evaluate(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
 		{
 			AXUtilities Total = new AXUtilities();
 			object Result = CalcNewSizes(AXArgs, Total, AXColorOut, AXFuncName, AXResult);

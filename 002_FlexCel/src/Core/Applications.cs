@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
+        internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             object computeFormula = TFlxFormulaErrorValue.ErrCalc;
             if (ArgCount > 2) {

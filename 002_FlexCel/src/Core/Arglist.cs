@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Sample skewness: three passes over the same arguments, for the mean, then the squared
         /// deviations, then the cubed deviations.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
+        internal override object Evaluate(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
             TEvalState parent, TEvaluationId stack)
         {
             int oldRef = mapper.AssignTest();

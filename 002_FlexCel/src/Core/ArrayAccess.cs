@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 			return TestNoLock();
 		}
-        internal override object AddSubscriber(TParsedTokenList Prefixes, TFormulaCellContext OptionType, TRangeAggregator CommitStampEnd, TEvalState EndpointOrder, TEvaluationId IsUnhandled)
+        internal override object Evaluate(TParsedTokenList Prefixes, TFormulaCellContext OptionType, TRangeAggregator CommitStampEnd, TEvalState EndpointOrder, TEvaluationId IsUnhandled)
 		{
             // The lookup result is passed on even when HasInterfaces fails.
             EndpointOrder.CorAppDomain.HasInterfaces(CompilerType, out object  xlamProperty);

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal ArrayBuilder(TParsedTokenKind CanAccess2,  TFunctionAndCache Package2):base(0, CanAccess2, Package2){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Philosophy2, TFormulaCellContext DataToken, TRangeAggregator BrokenDictionary, TEvalState ConsoleOutput, TEvaluationId AccessToken)
+		internal override object Evaluate(TParsedTokenList Philosophy2, TFormulaCellContext DataToken, TRangeAggregator BrokenDictionary, TEvalState ConsoleOutput, TEvaluationId AccessToken)
 		{
 			return 3.141592653589793d;
 		}

@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			return Double.NaN; // didn't converge
 		}
 
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double dNu;
 			object oNu = client.OffsetPolygons(state, skip, rows);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList SpaPackage1, TFormulaCellContext IsoDateLocal, TRangeAggregator Participants, TEvalState KeyName, TEvaluationId LastRecord)
+        internal override object Evaluate(TParsedTokenList SpaPackage1, TFormulaCellContext IsoDateLocal, TRangeAggregator Participants, TEvalState KeyName, TEvaluationId LastRecord)
         {
             double CreatedAtInFull;
             double InstanceIP;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class ArrayRangeNode : TFunctionToken
     {
         internal ArrayRangeNode(int MinVersion, TParsedTokenKind SharedSet, TFunctionAndCache ConnectionType) : base(MinVersion, SharedSet, ConnectionType) {}
-        internal override object AddSubscriber(TParsedTokenList AdjustDuration, TFormulaCellContext ProductName, TRangeAggregator TitleCaps, TEvalState CommitSequence, TEvaluationId RootNode)
+        internal override object Evaluate(TParsedTokenList AdjustDuration, TFormulaCellContext ProductName, TRangeAggregator TitleCaps, TEvalState CommitSequence, TEvaluationId RootNode)
         {
             // Starts as false, so an even count of true values, including none, gives false.
             bool NoElse = false;

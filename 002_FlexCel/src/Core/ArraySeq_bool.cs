@@ -22,7 +22,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, TRangeAggregator PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
+        internal override object Evaluate(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, TRangeAggregator PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
 		{
             return OutputToJson(Adapter, Changing, ImageId, CurrentMask, FreeQueueHint, SortParameter);
 		}

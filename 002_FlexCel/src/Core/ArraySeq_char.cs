@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this.SingleWrite = ignoreEmptys;
         }
 
-        internal override object  AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object  Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
             #region Prepare and check arguments
             string[] fnResults = Tracer.PhaseOne<string>();

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		 internal ArrayShape(TParsedTokenKind OutputType, TFunctionAndCache LocalInfo) : base(2, OutputType, LocalInfo) { }
 
-		internal override object AddSubscriber(TParsedTokenList BookingPlace, TFormulaCellContext DatabaseReset, TRangeAggregator IsPaused, TEvalState PostRequest, TEvaluationId TabCount)
+		internal override object Evaluate(TParsedTokenList BookingPlace, TFormulaCellContext DatabaseReset, TRangeAggregator IsPaused, TEvalState PostRequest, TEvaluationId TabCount)
 		{
 			object Response20_2 = BookingPlace.OffsetPolygons(DatabaseReset, PostRequest, TabCount);
 			if (Response20_2 is TFlxFormulaErrorValue) return Response20_2;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TypeKeyword, TFormulaCellContext ParameterCount, TRangeAggregator AlwaysVisible, TEvalState Master, TEvaluationId EmitEnabled)
+		internal override object Evaluate(TParsedTokenList TypeKeyword, TFormulaCellContext ParameterCount, TRangeAggregator AlwaysVisible, TEvalState Master, TEvaluationId EmitEnabled)
 		{
 			// Both slots start as empty strings so an operand OrderBy does not fill stays as empty
 			// text.
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 
 		#region Overrides
 		#region BiOp
-		internal override object AddSubscriber(TParsedTokenList DepartureTime, TFormulaCellContext HasContent, TRangeAggregator DeclaredKeys, TEvalState CloseInput, TEvaluationId String2)
+		internal override object Evaluate(TParsedTokenList DepartureTime, TFormulaCellContext HasContent, TRangeAggregator DeclaredKeys, TEvalState CloseInput, TEvaluationId String2)
 		{
 			TRangeAggregator Context = DeclaredKeys.BrokerID ? DeclaredKeys : ContinueType.NextPos;
 			
@@ -249,7 +249,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList KeyFile, TFormulaCellContext TheImage, TRangeAggregator InternalId, TEvalState NOrbitals, TEvaluationId WebRootUrl)
+		internal override object Evaluate(TParsedTokenList KeyFile, TFormulaCellContext TheImage, TRangeAggregator InternalId, TEvalState NOrbitals, TEvaluationId WebRootUrl)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 
 		#region Overrides
 		protected abstract object RecordEvents(IntRect Quoting, IntRect AfterRequest);
-		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext ServerVariable, TRangeAggregator TokensList, TEvalState ByteBuffer, TEvaluationId RemovedItems)
+		internal override object Evaluate(TParsedTokenList NewInfoPrompt, TFormulaCellContext ServerVariable, TRangeAggregator TokensList, TEvalState ByteBuffer, TEvaluationId RemovedItems)
 		{
 
 			object R1 = ReadResolution(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 
 		
 
-		internal override object AddSubscriber(TParsedTokenList SectionType, TFormulaCellContext HttpMethods, TRangeAggregator BookingPlace, TEvalState ScopeOption, TEvaluationId CategoryName)
+		internal override object Evaluate(TParsedTokenList SectionType, TFormulaCellContext HttpMethods, TRangeAggregator BookingPlace, TEvalState ScopeOption, TEvaluationId CategoryName)
 		{
 			double d1 = 0;
 			object[,] Arr1;

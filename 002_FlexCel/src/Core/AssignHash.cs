@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// Operands are evaluated in reverse order, since the second operand is popped first; an
 		/// error in either is returned at once.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Addin, TFormulaCellContext Info, TRangeAggregator Parent, TEvalState ActionExecute1, TEvaluationId TryMethod2)
+		internal override object Evaluate(TParsedTokenList Addin, TFormulaCellContext Info, TRangeAggregator Parent, TEvalState ActionExecute1, TEvaluationId TryMethod2)
 		{
 			object val2 = Addin.ReleaseReader(Info, Parent, ActionExecute1, TryMethod2);
 			if (val2 is TFlxFormulaErrorValue) return val2;

@@ -11,7 +11,7 @@ internal sealed class AstBuilder : LoggingLevel
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ToolTip, TFormulaCellContext PocoProperty, TRangeAggregator Myself, TEvalState DebugMode, TEvaluationId Immediate)
+	internal override object Evaluate(TParsedTokenList ToolTip, TFormulaCellContext PocoProperty, TRangeAggregator Myself, TEvalState DebugMode, TEvaluationId Immediate)
 	{
 		object firstValue = ToolTip.ReleaseReader(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
 		object[,] firstArray = firstValue as object[,];

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
         
-        internal override object AddSubscriber(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, TRangeAggregator PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
+        internal override object Evaluate(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, TRangeAggregator PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
         {
 			double x;
 			object r = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);

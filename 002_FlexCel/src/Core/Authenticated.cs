@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluating this token always gives #N/A.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Template, TFormulaCellContext TypeAttr, TRangeAggregator IsThis, TEvalState QBitCount, TEvaluationId CreditCard)
+		internal override object Evaluate(TParsedTokenList Template, TFormulaCellContext TypeAttr, TRangeAggregator IsThis, TEvalState QBitCount, TEvaluationId CreditCard)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}

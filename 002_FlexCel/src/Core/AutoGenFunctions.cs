@@ -207,7 +207,7 @@ namespace FlexCel.Core
 		public ProxyBehavior(TParsedTokenKind aData, TFunctionAndCache aOptions): base(3, aData, aOptions)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
+		internal override object Evaluate(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
 		{
 			object[,] FromOp = null;
 			object[,] CheckValue = null;
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 		internal RestRequest(TParsedTokenKind aData, TFunctionAndCache aOptions): base(4, aData, aOptions)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
+		internal override object Evaluate(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
 		{
 			Object[] Props = new object[4] {String.Empty, 0, 0, String.Empty};
 			return DeployElevated(Eval, Ctx, Stack, Settings, FArgCount, ref Props, new GetFreshStats[] {GetFreshStats.HttpPortJson, GetFreshStats.Connections, GetFreshStats.Connections, GetFreshStats.HttpPortJson}, false);
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 		internal TagsSample(TParsedTokenKind aData, TFunctionAndCache aOptions): base(2, aData, aOptions)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
+		internal override object Evaluate(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
 		{
 			// The count is read before the text. A count of 0 returns empty text.
 			object R = Eval.OffsetPolygons(Ctx, Stack, Settings);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
+        internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             // A non-array value is treated as an empty 1x1 table.
             object[,] lookupArray = computedValues.ReleaseReader(iCrackers, PositionMode.TheDescription, RI, vCellRef) as object[,];

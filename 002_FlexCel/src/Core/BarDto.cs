@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			return new BarDto(DrawChart, Poly2Idx);
 		}
 
-		internal override object AddSubscriber(
+		internal override object Evaluate(
 			TParsedTokenList NullObject,
             TFormulaCellContext IsUndecided,
 			TRangeAggregator Jobname,

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentHealth, TFormulaCellContext ScrollViewer, TRangeAggregator MatchCaseText, TEvalState IsEmptyElement, TEvaluationId BusyTimeout)
+		internal override object Evaluate(TParsedTokenList CurrentHealth, TFormulaCellContext ScrollViewer, TRangeAggregator MatchCaseText, TEvalState IsEmptyElement, TEvaluationId BusyTimeout)
 		{
 
 			object res = TFlxFormulaErrorValue.ErrCalc;

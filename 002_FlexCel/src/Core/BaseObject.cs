@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		protected BaseObject(TParsedTokenKind Reg, TFunctionAndCache Reg2): base(1, Reg, Reg2){}
 
-		internal override object AddSubscriber(TParsedTokenList UrlPath, TFormulaCellContext SystemGraphics, TRangeAggregator FromSelection, TEvalState GuidId, TEvaluationId Range)
+		internal override object Evaluate(TParsedTokenList UrlPath, TFormulaCellContext SystemGraphics, TRangeAggregator FromSelection, TEvalState GuidId, TEvaluationId Range)
 		{
 			double d = 0;
 			object[,] av;

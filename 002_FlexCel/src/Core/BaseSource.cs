@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal BaseSource(int tokenKind, TParsedTokenKind kind, TFunctionAndCache args) : base(tokenKind, kind, args, 2, false, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object Evaluate(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
             // The cursor position is saved so it can be put back after the arguments are read.
             int current = exec.CreateRule();

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             // Decimals default to 2 when the second argument is omitted.
             int f = 2;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             object[,] previous = null;
             object[,] format = null;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
             : base(2, Sizes, Tolerance)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             // The format text is the last argument, so it is popped first.
             object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
@@ -203,7 +203,7 @@ namespace FlexCel.Core
         /// Member5 is the argument count. The optional second argument is the format, and it must
         /// be exactly 0 or 1.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             double Arguments = 0;
 
@@ -291,7 +291,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             // Default arguments, in order: text, delimiter, instance number (Factory marks an
             // omitted one), the two flags, and ErrNA as the value returned when nothing is found.
@@ -447,7 +447,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
@@ -514,7 +514,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
+        internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             char newDecimal;
             char newGroup;

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Every evaluation records a FormulaTooComplex issue on the context and returns #N/A.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Commands, TFormulaCellContext ResponseCodec, TRangeAggregator LineContent, TEvalState MainWindowBusy, TEvaluationId UrlReferrer)
+		internal override object Evaluate(TParsedTokenList Commands, TFormulaCellContext ResponseCodec, TRangeAggregator LineContent, TEvalState MainWindowBusy, TEvaluationId UrlReferrer)
 		{
 			ResponseCodec.ListIterations(TUnsupportedFormulaErrorType.FormulaTooComplex, string.Empty);
 			return TFlxFormulaErrorValue.ErrNA;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class BinderFlags : TFunctionToken
     {
         internal BinderFlags(TParsedTokenKind EncryptedKey, TFunctionAndCache VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
-        internal override object AddSubscriber(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
+        internal override object Evaluate(TParsedTokenList ExitToken, TFormulaCellContext ShowModifiers, TRangeAggregator IsToken, TEvalState NewPassword, TEvaluationId DbAccessor)
         {
             TCellRef HitTestMessage = null;
             TCellRef ViewName = null;

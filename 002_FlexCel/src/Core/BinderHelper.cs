@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class BinderHelper : TFunctionToken
     {
         internal BinderHelper(int DependencyType, TParsedTokenKind ToolWindow, TFunctionAndCache Segments) : base(DependencyType, ToolWindow, Segments) { }
-        internal override object AddSubscriber(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
+        internal override object Evaluate(TParsedTokenList RememberMe, TFormulaCellContext Assert, TRangeAggregator Tagger, TEvalState NoOptimization, TEvaluationId IncludeLength)
         {
             double numDigits = 0;
             // The digit count is read first when given.

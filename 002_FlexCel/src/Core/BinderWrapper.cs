@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object AddSubscriber(TParsedTokenList MacroName, TFormulaCellContext MatchIds, TRangeAggregator Tolerance, TEvalState IsSingleLine, TEvaluationId Result)
+        internal override object Evaluate(TParsedTokenList MacroName, TFormulaCellContext MatchIds, TRangeAggregator Tolerance, TEvalState IsSingleLine, TEvaluationId Result)
         {
             return CloseOutput;
         }

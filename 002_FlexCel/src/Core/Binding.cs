@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         internal Binding(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
-        internal override object AddSubscriber(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
+        internal override object Evaluate(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
         {
             WebHost Param1 = new WebHost();
             object Result = CalcNewSizes(PersistentClass, Param1, Parser, BindingParser, ToCell);

@@ -129,7 +129,7 @@ namespace FlexCel.Core
 		/// When FakeControl is below 2 the single evaluated value is used as both operands. An
 		/// error in the second operand is returned before the first operand is checked.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ListTypeIds, TFormulaCellContext WriteLineImpl, TRangeAggregator Property3, TEvalState FrameIndex, TEvaluationId StoreColor)
+		internal override object Evaluate(TParsedTokenList ListTypeIds, TFormulaCellContext WriteLineImpl, TRangeAggregator Property3, TEvalState FrameIndex, TEvaluationId StoreColor)
 		{
 			object GeoDocument = ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
 			object IdentString = FArgCount < 2 ? GeoDocument : ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);

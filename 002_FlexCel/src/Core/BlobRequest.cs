@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return SomeCoolValues.JobsResumed(BacAdjustment, out o)? new PowFunction(BacAdjustment, o): TestNoLock();
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SysInfo, TFormulaCellContext MessageList, TRangeAggregator Dispatched, TEvalState Authenticator, TEvaluationId PauseSession)
+		internal override object Evaluate(TParsedTokenList SysInfo, TFormulaCellContext MessageList, TRangeAggregator Dispatched, TEvalState Authenticator, TEvaluationId PauseSession)
 		{
 			object FirstPatchId;
 			// The lookup result is ignored. If the name is not bound, the value passed on is

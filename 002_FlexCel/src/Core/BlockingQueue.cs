@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal BlockingQueue(int TypeId, TParsedTokenKind RatingCount, TFunctionAndCache PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, TRangeAggregator Counter5, TEvalState ParentId, TEvaluationId Dbtype)
+		internal override object Evaluate(TParsedTokenList IsReadOnly, TFormulaCellContext Answer, TRangeAggregator Counter5, TEvalState ParentId, TEvaluationId Dbtype)
 		{
 			// Positions are read from the end, so the false branch comes before the true branch.
 			int FalsePos = IsReadOnly.AssignTest();

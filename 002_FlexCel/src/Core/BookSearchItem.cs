@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentPolicy, TFormulaCellContext SecretKey, TRangeAggregator IsVirtualCall, TEvalState CausedByTag, TEvaluationId Intent)
+		internal override object Evaluate(TParsedTokenList CurrentPolicy, TFormulaCellContext SecretKey, TRangeAggregator IsVirtualCall, TEvalState CausedByTag, TEvaluationId Intent)
 		{
 			double n;
 			double sumX;

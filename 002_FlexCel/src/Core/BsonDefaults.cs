@@ -27,8 +27,8 @@ namespace FlexCel.Core
 			this.matchByCount = matchByCount;
 		}
 
-		#region AddSubscriber
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
+		#region Evaluate
+		internal override object Evaluate(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			double[,] values = null;
 			bool[,] skipped = null;

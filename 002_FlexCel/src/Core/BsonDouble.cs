@@ -11,7 +11,7 @@ internal sealed class BsonDouble : BsonSymbol
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Statement, TFormulaCellContext IgnoreFailures, TRangeAggregator LoadedScripts, TEvalState SomeProp, TEvaluationId IsError)
+	internal override object Evaluate(TParsedTokenList Statement, TFormulaCellContext IgnoreFailures, TRangeAggregator LoadedScripts, TEvalState SomeProp, TEvaluationId IsError)
 	{
 		// The function number comes after the data arguments, so it is read first and the position
 		// is restored before the data is evaluated.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             HttpForm = ReadWriteProp;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Nnl, TFormulaCellContext Rtd, TRangeAggregator ActionConfig, TEvalState AQuotedName, TEvaluationId ARecord)
+        internal override object Evaluate(TParsedTokenList Nnl, TFormulaCellContext Rtd, TRangeAggregator ActionConfig, TEvalState AQuotedName, TEvaluationId ARecord)
         {
             bool oldBF = AQuotedName.BusEvents;
             AQuotedName.BusEvents = true;

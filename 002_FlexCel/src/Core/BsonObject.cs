@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal sealed class BsonObject : TFunctionToken
     {
         internal BsonObject(int Energy, TParsedTokenKind CanonicalID, TFunctionAndCache IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
-        internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, TRangeAggregator ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)
+        internal override object Evaluate(TParsedTokenList DomainWildcard, TFormulaCellContext MidName, TRangeAggregator ClientPassword, TEvalState StepRanges, TEvaluationId TypeProperty)
         {
             ParserService AsyncMethodTable;
             object[,] CurrentOctave = null;

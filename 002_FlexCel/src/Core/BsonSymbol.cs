@@ -45,21 +45,21 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 4:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.MinErrDist, ContinueToken, BookName);
+			result = base.Evaluate(IsHidden, MaxRedirects, TRangeAggregator.MinErrDist, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 5:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.RemoteAddress, ContinueToken, BookName);
+			result = base.Evaluate(IsHidden, MaxRedirects, TRangeAggregator.RemoteAddress, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 6:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.IterationCount, ContinueToken, BookName);
+			result = base.Evaluate(IsHidden, MaxRedirects, TRangeAggregator.IterationCount, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
@@ -82,7 +82,7 @@ internal class BsonSymbol : PropertyKey
 			}
 			return result;
 		case 9:
-			result = base.AddSubscriber(IsHidden, MaxRedirects, TRangeAggregator.InEmacs, ContinueToken, BookName);
+			result = base.Evaluate(IsHidden, MaxRedirects, TRangeAggregator.InEmacs, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;

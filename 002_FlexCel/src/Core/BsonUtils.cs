@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList HasNamed, TFormulaCellContext AddingSnapshot, TRangeAggregator Distance, TEvalState QueryCompleted, TEvaluationId IsBoolean)
+		internal override object Evaluate(TParsedTokenList HasNamed, TFormulaCellContext AddingSnapshot, TRangeAggregator Distance, TEvalState QueryCompleted, TEvaluationId IsBoolean)
 		{
 			//Describing parameters (some default values)
 			double tails = 2;

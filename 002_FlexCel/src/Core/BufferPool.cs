@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Stacktrace, TFormulaCellContext StartIndex, TRangeAggregator BundleState, TEvalState TriggerFlags, TEvaluationId TheTextBox)
+		internal override object Evaluate(TParsedTokenList Stacktrace, TFormulaCellContext StartIndex, TRangeAggregator BundleState, TEvalState TriggerFlags, TEvaluationId TheTextBox)
 		{
 
 			//To be faster, each argument is evaluated as we read it.

@@ -182,7 +182,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
+		internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			double[,] results = null;
 			bool[,] invalid = null;
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 			{
 			}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
+		internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 			{
 				bool cum;
 				object cumArg = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -298,7 +298,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
         {
             double n = 0;
             object req = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
+		internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			// The stack mark lets the second pass read the same arguments again: the first pass
 			// finds the mean and the second sums the squared deviations from it.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
+		internal override object Evaluate(TParsedTokenList tokens, TFormulaCellContext context,
 			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			bool handleIfs = false;

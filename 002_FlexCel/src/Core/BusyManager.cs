@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
     }
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
       TParsedTokenList CurrentVersion,
       TFormulaCellContext Constraints,
       TRangeAggregator TimeFormatDay,

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, TRangeAggregator Interceptor, TEvalState IncludeMdc, TEvaluationId TrueExpr)
+		internal override object Evaluate(TParsedTokenList IsByReference, TFormulaCellContext SpaRoom11, TRangeAggregator Interceptor, TEvalState IncludeMdc, TEvaluationId TrueExpr)
 		{
 			// Both operands are read by the same call in sequence, so an error in the first is
 			// returned before the second is evaluated.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, TRangeAggregator Lastname, TEvalState UserState, TEvaluationId BytesSent)
+		internal override object Evaluate(TParsedTokenList MTA2STA, TFormulaCellContext LinePosition, TRangeAggregator Lastname, TEvalState UserState, TEvaluationId BytesSent)
 		{
 			// If Precision is null, the name reported is "Unknown Function". The result is always
 			// ErrNA.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
         {
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, TRangeAggregator RequestedBy, TEvalState MappingStore, TEvaluationId AutoReload)
+		internal override object Evaluate(TParsedTokenList RelatedSymbols, TFormulaCellContext Probability, TRangeAggregator RequestedBy, TEvalState MappingStore, TEvaluationId AutoReload)
 		{
 			return base.WriteEnd(RelatedSymbols, Probability, DestDto.MyRuntime, MappingStore, AutoReload, false);
 		}
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, TRangeAggregator DialogName, TEvalState NextActionTime, TEvaluationId NextCommandId)
+		internal override object Evaluate(TParsedTokenList LocalIndex, TFormulaCellContext Formatters, TRangeAggregator DialogName, TEvalState NextActionTime, TEvaluationId NextCommandId)
 		{
 			// An error from the base aggregate passes through unchanged.
 			object ret = base.MediaMixin2(LocalIndex, Formatters, PdbConstant.Durability, NextActionTime, NextCommandId, false, true);
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, TRangeAggregator Values1, TEvalState GuidNull, TEvaluationId ActivityType)
+		internal override object Evaluate(TParsedTokenList Unvalidated, TFormulaCellContext Decorator, TRangeAggregator Values1, TEvalState GuidNull, TEvaluationId ActivityType)
         {
 			return base.WriteEnd(Unvalidated, Decorator, DynamicErasure.ForwardReader, GuidNull, ActivityType, true);
 		}
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, TRangeAggregator NoSkipPrompt, TEvalState RetrieveRowKey, TEvaluationId InpcProperty)
+		internal override object Evaluate(TParsedTokenList MasterName, TFormulaCellContext FaqBlank, TRangeAggregator NoSkipPrompt, TEvalState RetrieveRowKey, TEvaluationId InpcProperty)
         {
 			return base.WriteEnd(MasterName, FaqBlank, DynamicErasure.AttemptTwice, RetrieveRowKey, InpcProperty, true);
 		}
@@ -160,11 +160,11 @@ namespace FlexCel.Core
 			if (Values4 || RewriteHtml > ListenPort) ListenPort = RewriteHtml;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, TRangeAggregator Megaphone, TEvalState AllEndpoints, TEvaluationId PointerAddress)
+		internal override object Evaluate(TParsedTokenList SpaWaxing, TFormulaCellContext GridFileInfo, TRangeAggregator Megaphone, TEvalState AllEndpoints, TEvaluationId PointerAddress)
 		{
 			// The caller's Megaphone is ignored. The base always receives TypeHelpers.MessageType
 			// instead.
-			return base.AddSubscriber(SpaWaxing, GridFileInfo, (TRangeAggregator)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
+			return base.Evaluate(SpaWaxing, GridFileInfo, (TRangeAggregator)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
 		}
 	}
     #endregion

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Arguments come off the evaluation stack last-first: the formula to apply, then the
         /// range, then the initial value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Slider, TFormulaCellContext SkipDbVerify, TRangeAggregator IsoDateUtc, TEvalState IsEditable, TEvaluationId IsSynchronized)
+        internal override object Evaluate(TParsedTokenList Slider, TFormulaCellContext SkipDbVerify, TRangeAggregator IsoDateUtc, TEvalState IsEditable, TEvaluationId IsSynchronized)
         {
             FnExpr ExprItem2;
             // The last argument must be a formula expression. Any other value yields #VALUE!

@@ -238,7 +238,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the exactly-once flag, the by-column flag, then
         /// the range.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList LoginValidator, TFormulaCellContext SpaRoom7, TRangeAggregator QueryCompleted, TEvalState Values6, TEvaluationId Squirrel)
+        internal override object Evaluate(TParsedTokenList LoginValidator, TFormulaCellContext SpaRoom7, TRangeAggregator QueryCompleted, TEvalState Values6, TEvaluationId Squirrel)
         {
             bool FiafIfImplicitIntersection = false;
 

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		internal CV_LineSection(int iClass, TParsedTokenKind itmLocal, TFunctionAndCache SourceObject): base(iClass, itmLocal, SourceObject){}
 
 
-		internal override object AddSubscriber(TParsedTokenList Dependant, TFormulaCellContext Prev, TRangeAggregator PropertyString, TEvalState ImagePath, TEvaluationId BReserveSpace)
+		internal override object Evaluate(TParsedTokenList Dependant, TFormulaCellContext Prev, TRangeAggregator PropertyString, TEvalState ImagePath, TEvaluationId BReserveSpace)
 		{
 			// Pad value for the unfilled tail of the last line; it stays #N/A unless a third
 			// argument is given.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			: base(ChildPopup, BufferSize, UnderlyingList)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList SelectionBrush, TFormulaCellContext SelectedIndex, TRangeAggregator TextProvider, TEvalState InnerScheduler, TEvaluationId Unique)
+		internal override object Evaluate(TParsedTokenList SelectionBrush, TFormulaCellContext SelectedIndex, TRangeAggregator TextProvider, TEvalState InnerScheduler, TEvaluationId Unique)
 		{
 			object a = ReadResolution(SelectionBrush, SelectedIndex, InnerScheduler, Unique);
 			if (a is object[,])
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 			: base(LinesRenderer, NotBetween, SpaRoom14)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList MainAssembly, TFormulaCellContext HasInput, TRangeAggregator Network, TEvalState Privacy, TEvaluationId ToolName)
+		internal override object Evaluate(TParsedTokenList MainAssembly, TFormulaCellContext HasInput, TRangeAggregator Network, TEvalState Privacy, TEvaluationId ToolName)
 		{
 			// ROW() with no argument returns the current row. If more than one row is being
 			// evaluated, it returns a column of consecutive row numbers.
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 			: base(DefaultAccents, AddReferences, IsUnrealized)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList AdjustLocation, TFormulaCellContext ConferenceDao, TRangeAggregator WriteRole, TEvalState CurrentMember, TEvaluationId IsParameter)
+		internal override object Evaluate(TParsedTokenList AdjustLocation, TFormulaCellContext ConferenceDao, TRangeAggregator WriteRole, TEvalState CurrentMember, TEvaluationId IsParameter)
 		{
 			CastExpression InArg;
 			object[,] inputArray = null;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 			: base(1, Sources, Mimetypes)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList PreviousNodes, TFormulaCellContext NumberUpdated, TRangeAggregator HasCoordinates, TEvalState ClassSize, TEvaluationId NameStyle)
+		internal override object Evaluate(TParsedTokenList PreviousNodes, TFormulaCellContext NumberUpdated, TRangeAggregator HasCoordinates, TEvalState ClassSize, TEvaluationId NameStyle)
 		{
 			TCellRef FirstCell = null;
 			TCellRef LastCell = null;
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 			: base(PathResolver, Window, Surname)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList StartingFrom, TFormulaCellContext Requires, TRangeAggregator CreateStream, TEvalState Manager, TEvaluationId KeyContainer)
+		internal override object Evaluate(TParsedTokenList StartingFrom, TFormulaCellContext Requires, TRangeAggregator CreateStream, TEvalState Manager, TEvaluationId KeyContainer)
 		{
 			double digits = 0;
 			if (FArgCount > 1)
@@ -756,7 +756,7 @@ namespace FlexCel.Core
 			: base(EffectData, ParsedValue, ColonToken)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList Scores, TFormulaCellContext HardwareId, TRangeAggregator FoldingManager, TEvalState DECREASING, TEvaluationId CanAccept)
+		internal override object Evaluate(TParsedTokenList Scores, TFormulaCellContext HardwareId, TRangeAggregator FoldingManager, TEvalState DECREASING, TEvaluationId CanAccept)
 		{
 			object[] defValues = new object[] { string.Empty, 1 };
 			return DeployElevated(Scores, HardwareId, DECREASING, CanAccept, FArgCount, ref defValues, new Wrapper1[] {Wrapper1.HttpPortJson, Wrapper1.AllowMutiple}, false);
@@ -888,7 +888,7 @@ namespace FlexCel.Core
 		internal Assigner(int FavoriteCheese, TParsedTokenKind Cancelled, TFunctionAndCache TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, TRangeAggregator CreatingStream, TEvalState HasStackTrace, TEvaluationId IsoDateUtc)
+		internal override object Evaluate(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, TRangeAggregator CreatingStream, TEvalState HasStackTrace, TEvaluationId IsoDateUtc)
 		{
 			object[] defValues = new object[FArgCount];
 			Wrapper1[] paramTypes = new Wrapper1[FArgCount];
@@ -919,7 +919,7 @@ namespace FlexCel.Core
 			: base(DataPath, ToPath, InnerRoot)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList OnceProperties, TFormulaCellContext MappingStore, TRangeAggregator NativeType, TEvalState AddressLine, TEvaluationId BaseDeleteTask)
+		internal override object Evaluate(TParsedTokenList OnceProperties, TFormulaCellContext MappingStore, TRangeAggregator NativeType, TEvalState AddressLine, TEvaluationId BaseDeleteTask)
 		{
 			int decs = 2;
 			if (FArgCount > 1)
@@ -967,7 +967,7 @@ namespace FlexCel.Core
 			: base(1, HardwareId, IsFire)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList RawBytes, TFormulaCellContext ExplainEndKey, TRangeAggregator LastSegment, TEvalState IndexLocals, TEvaluationId RatingSignals)
+		internal override object Evaluate(TParsedTokenList RawBytes, TFormulaCellContext ExplainEndKey, TRangeAggregator LastSegment, TEvalState IndexLocals, TEvaluationId RatingSignals)
 		{
 			object Arg;
 			// The argument is evaluated in array mode so that a range of reference texts can be

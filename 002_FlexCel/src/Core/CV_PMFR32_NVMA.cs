@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			this.CommitAck = col2Flag;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// A reference already invalidated evaluates to #REF! without reading any cells.
 			if (this.GetRowType())

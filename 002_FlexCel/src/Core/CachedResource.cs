@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TheGuid1, TFormulaCellContext Parents, TRangeAggregator ChildObject, TEvalState Network, TEvaluationId NewLineChars)
+		internal override object Evaluate(TParsedTokenList TheGuid1, TFormulaCellContext Parents, TRangeAggregator ChildObject, TEvalState Network, TEvaluationId NewLineChars)
 		{
 			object[] Parameters =new object[] {string.Empty, null, null, false, 0, 0};
 			return OrderBy(TheGuid1, Parents, Network, NewLineChars, ArgCount,

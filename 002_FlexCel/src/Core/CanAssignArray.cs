@@ -37,7 +37,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList RouteData, TFormulaCellContext OffsetTable, TRangeAggregator Extension, TEvalState BlobContext, TEvaluationId CalculatedSize)
+        internal override object Evaluate(TParsedTokenList RouteData, TFormulaCellContext OffsetTable, TRangeAggregator Extension, TEvalState BlobContext, TEvaluationId CalculatedSize)
         {
             // Evaluating this token always gives #N/A.
             return TFlxFormulaErrorValue.ErrNA;

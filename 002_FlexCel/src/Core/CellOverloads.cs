@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, context.Dates1904);
 		}
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.Dates1904));
 		}
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			bool european = false;
 			// Arguments are popped last to first, so the optional method flag is read before the
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// DATEDIF takes exactly three arguments. Any other count yields #N/A.
 			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return formula.OffsetPolygons(context, calcState, calcStack) is TMissingArg;
 		}
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected abstract object CheckValue(object value);
 
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object v = formula.OffsetPolygons(context, calcState, calcStack);
 			object[,] results;
@@ -692,7 +692,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object v = formula.TestMonthShift(context, calcState, calcStack);
 			TCellRef cell = v as TCellRef;
@@ -779,7 +779,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object v = formula.TestMonthShift(context, calcState, calcStack);
 			TCellRef cell = v as TCellRef;
@@ -854,7 +854,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			object value;
 			try
@@ -890,7 +890,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -914,7 +914,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
 			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal Changing(int IOQueue,  TParsedTokenKind WaitForDebugger, TFunctionAndCache MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList XmlString2, TFormulaCellContext AllowOd, TRangeAggregator GlobalData, TEvalState TimeToRun, TEvaluationId InnerPort)
+		internal override object Evaluate(TParsedTokenList XmlString2, TFormulaCellContext AllowOd, TRangeAggregator GlobalData, TEvalState TimeToRun, TEvaluationId InnerPort)
 		{
 			DocumentLine range1;
 			object[,] Inner994 = null;

@@ -27,9 +27,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (TRangeAggregator)SomeInput.IndexSizes, command, state);
+            return base.Evaluate(channel, selector, (TRangeAggregator)SomeInput.IndexSizes, command, state);
         }
         #endregion
     }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         { }
 
 
-        internal override object AddSubscriber(TParsedTokenList DownloadPath, TFormulaCellContext TargetProperty, TRangeAggregator SelectedIndex, TEvalState InvalidXri, TEvaluationId DeclaringType)
+        internal override object Evaluate(TParsedTokenList DownloadPath, TFormulaCellContext TargetProperty, TRangeAggregator SelectedIndex, TEvalState InvalidXri, TEvaluationId DeclaringType)
         {
             return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList RequestData, TFormulaCellContext TextBox, TRangeAggregator Extract, TEvalState IsCovariant, TEvaluationId HistorySize)
+        internal override object Evaluate(TParsedTokenList RequestData, TFormulaCellContext TextBox, TRangeAggregator Extract, TEvalState IsCovariant, TEvaluationId HistorySize)
         {
             double log = 10.0;
 

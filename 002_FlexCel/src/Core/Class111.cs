@@ -44,15 +44,15 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 4:
-					obj = base.AddSubscriber(expressionEvaluatorStack, IStackSaver, LeafDefArg.MinErrDist, dimension_proxies, richTextEditor);
+					obj = base.Evaluate(expressionEvaluatorStack, IStackSaver, LeafDefArg.MinErrDist, dimension_proxies, richTextEditor);
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 5:
-					obj = base.AddSubscriber(expressionEvaluatorStack, IStackSaver, ZoomTool.DecimalCtorInt, dimension_proxies, richTextEditor);
+					obj = base.Evaluate(expressionEvaluatorStack, IStackSaver, ZoomTool.DecimalCtorInt, dimension_proxies, richTextEditor);
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 6:
-					obj = base.AddSubscriber(expressionEvaluatorStack, IStackSaver, ClassLayout.MockLog, dimension_proxies, richTextEditor); 
+					obj = base.Evaluate(expressionEvaluatorStack, IStackSaver, ClassLayout.MockLog, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 7:
@@ -64,7 +64,7 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 9:
-					obj = base.AddSubscriber(expressionEvaluatorStack, IStackSaver, CompatMixins.ErrorText, dimension_proxies, richTextEditor); 
+					obj = base.Evaluate(expressionEvaluatorStack, IStackSaver, CompatMixins.ErrorText, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 10:
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
 		{
             // The stack position is saved so the code argument can be read first, then the
             // position is restored to evaluate the ranges.

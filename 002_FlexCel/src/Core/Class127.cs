@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
 		{
 			// Zero means descending order, matching the order rule in AddAssignment; it stays 0
 			// when the optional order argument is absent.
@@ -185,7 +185,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
+        internal override object Evaluate(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
         {
             // Default significance is 3 digits when the optional third argument is absent.
             int section = 3;
@@ -259,7 +259,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
+        internal override object Evaluate(TParsedTokenList pn, TFormulaCellContext am, TRangeAggregator si, TEvalState ls, TEvaluationId watcher)
         {
             // Defaults for row, column, abs_num, a1 and sheet_text; they are used when trailing
             // arguments are absent.

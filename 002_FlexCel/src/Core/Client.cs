@@ -6,7 +6,7 @@ internal sealed class Client : TFunctionToken
 		base(World, Throttlers, CodeManage) {}
 
 
-	internal override object AddSubscriber(TParsedTokenList Data, TFormulaCellContext ClientName, TRangeAggregator ServedResource, TEvalState ViewOnly, TEvaluationId ServerName)
+	internal override object Evaluate(TParsedTokenList Data, TFormulaCellContext ClientName, TRangeAggregator ServedResource, TEvalState ViewOnly, TEvaluationId ServerName)
 	{
 		// Defaults for row, column, absolute mode 1, A1 style true and an empty sheet name; the
 		// first three must be supplied.

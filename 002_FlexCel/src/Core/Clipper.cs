@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return this;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList EventEntryHTML, TFormulaCellContext Sensors, TRangeAggregator PreviousUrl, TEvalState ConcreteType, TEvaluationId ConnectFailure)
+		internal override object Evaluate(TParsedTokenList EventEntryHTML, TFormulaCellContext Sensors, TRangeAggregator PreviousUrl, TEvalState ConcreteType, TEvaluationId ConnectFailure)
 		{
 			// Reports the formula as too complex before giving #N/A, so callers see why evaluation
 			// failed.

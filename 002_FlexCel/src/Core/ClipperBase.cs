@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal abstract class ClipperBase: TFunctionToken
 	{
 		#region Sum
-		internal override object AddSubscriber(TParsedTokenList PreviousPath, TFormulaCellContext SpaPackage2, TRangeAggregator ZOrder, TEvalState TimeMinutes, TEvaluationId MetaWriteRole)
+		internal override object Evaluate(TParsedTokenList PreviousPath, TFormulaCellContext SpaPackage2, TRangeAggregator ZOrder, TEvalState TimeMinutes, TEvaluationId MetaWriteRole)
 		{
 			bool IsLog = false;
 			// Arguments are read from last to first, so the optional ones come off the stream

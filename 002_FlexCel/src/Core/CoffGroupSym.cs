@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class CoffGroupSym: Article
 	{
 		internal CoffGroupSym(TParsedTokenKind parameters, TFunctionAndCache range): base(3, parameters, range){}
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double dSigma;
 			object oSigma = client.OffsetPolygons(state, skip, rows);

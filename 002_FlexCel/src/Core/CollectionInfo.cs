@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList DefaultKey, TFormulaCellContext Member5, TRangeAggregator Squirrel, TEvalState IsSerializable, TEvaluationId IsEventBus)
+        internal override object Evaluate(TParsedTokenList DefaultKey, TFormulaCellContext Member5, TRangeAggregator Squirrel, TEvalState IsSerializable, TEvaluationId IsEventBus)
         {
             // Both values are read in order, the position is restored to the saved point, and then
             // BlobSizeHeader is called.

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			base(TestContext, Bootstrapper)
 		{}
 		
-		internal override object AddSubscriber(TParsedTokenList BindByName, TFormulaCellContext IndentEnumBody, TRangeAggregator OAuthTokens, TEvalState CairoColor, TEvaluationId Adjustments)
+		internal override object Evaluate(TParsedTokenList BindByName, TFormulaCellContext IndentEnumBody, TRangeAggregator OAuthTokens, TEvalState CairoColor, TEvaluationId Adjustments)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;
 			object ret = RemoveItemAt(BindByName, IndentEnumBody, CairoColor, Adjustments, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 			base(StartDate, ButtonText)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList IconFile, TFormulaCellContext CompileUnits, TRangeAggregator SomeString, TEvalState AllNames,
+		internal override object Evaluate(TParsedTokenList IconFile, TFormulaCellContext CompileUnits, TRangeAggregator SomeString, TEvalState AllNames,
             TEvaluationId UtcInstance)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList CompleteCommand, TFormulaCellContext WorkingDir, TRangeAggregator TypeOptions, TEvalState ProcessSecurity, TEvaluationId AttachDebugger)
+		internal override object Evaluate(TParsedTokenList CompleteCommand, TFormulaCellContext WorkingDir, TRangeAggregator TypeOptions, TEvalState ProcessSecurity, TEvaluationId AttachDebugger)
 		{
 			TCellRef range1 = null;
 			TCellRef range2 = null;

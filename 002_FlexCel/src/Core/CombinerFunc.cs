@@ -20,7 +20,7 @@ namespace FlexCel.Core
             return this.TestNoLock();
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExecuteId, TFormulaCellContext PhysicalPath, TRangeAggregator UrlPathSegment, TEvalState Updates, TEvaluationId LastPoint)
+        internal override object Evaluate(TParsedTokenList ExecuteId, TFormulaCellContext PhysicalPath, TRangeAggregator UrlPathSegment, TEvalState Updates, TEvaluationId LastPoint)
         {
             object o;
             // The lookup result is not checked, so when the name is unbound, o stays null.

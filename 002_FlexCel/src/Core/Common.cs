@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList BotServices, TFormulaCellContext Points, TRangeAggregator TextView, TEvalState ParentProperty, TEvaluationId UpVotes)
+		internal override object Evaluate(TParsedTokenList BotServices, TFormulaCellContext Points, TRangeAggregator TextView, TEvalState ParentProperty, TEvaluationId UpVotes)
 		{
 			object res = BotServices.TestMonthShift(Points, ParentProperty, UpVotes);
 

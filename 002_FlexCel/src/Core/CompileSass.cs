@@ -31,7 +31,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Interfaces, TFormulaCellContext PlaParent, TRangeAggregator CurrentView, TEvalState Server, TEvaluationId TagCacheData)
+        internal override object Evaluate(TParsedTokenList Interfaces, TFormulaCellContext PlaParent, TRangeAggregator CurrentView, TEvalState Server, TEvaluationId TagCacheData)
         {
             TEvalState newFr = Server.CheckModifier();
 

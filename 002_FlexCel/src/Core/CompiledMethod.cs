@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 average = confidence;
             }
         }
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (TRangeAggregator)ConstSpec.WholeLine, command, state);
+            return base.Evaluate(channel, selector, (TRangeAggregator)ConstSpec.WholeLine, command, state);
         }
         #endregion
     }

@@ -6,7 +6,7 @@ internal sealed class Compiler(
     TFunctionAndCache authority)
     : TFunctionToken(argumentCount, node, authority)
 {
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,

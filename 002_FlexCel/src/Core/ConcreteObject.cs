@@ -81,7 +81,7 @@ namespace FlexCel.Core
             return vret;
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsComment, TFormulaCellContext MyselfConst, TRangeAggregator ShowRoot, TEvalState IsUnrealized, TEvaluationId Destination)
+        internal override object Evaluate(TParsedTokenList IsComment, TFormulaCellContext MyselfConst, TRangeAggregator ShowRoot, TEvalState IsUnrealized, TEvaluationId Destination)
         {
             object cell = IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public Methods
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             // Passes true as the final flag to the shared evaluation routine.
             return AddWhitespace(channel, selector, StringCrypto.BytesReceived, command, state, true);

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList _oldValue, TFormulaCellContext insertMerge, TRangeAggregator newValue, TEvalState ternExpr, TEvaluationId blockExpr)
+		internal override object Evaluate(TParsedTokenList _oldValue, TFormulaCellContext insertMerge, TRangeAggregator newValue, TEvalState ternExpr, TEvaluationId blockExpr)
 		{
 			object xTime = _oldValue.OffsetPolygons(insertMerge, ternExpr, blockExpr);
 

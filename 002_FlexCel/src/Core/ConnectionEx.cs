@@ -9,7 +9,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList Annotations, TFormulaCellContext Method, TRangeAggregator Native, TEvalState CtrlFlag, TEvaluationId TargetOpCode)
+		internal override object Evaluate(TParsedTokenList Annotations, TFormulaCellContext Method, TRangeAggregator Native, TEvalState CtrlFlag, TEvaluationId TargetOpCode)
 		{
 			double firstPart;
 			double secondPart;

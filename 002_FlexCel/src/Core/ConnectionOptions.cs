@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal SendOverHttp(int Option, TParsedTokenKind UserAccount, TFunctionAndCache DefaultWindow): base(Option, UserAccount, DefaultWindow){}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList TextAlignients, TFormulaCellContext Menu, TRangeAggregator PostRenderPage, TEvalState ThumbnailPath, TEvaluationId KeyAlts)
+		internal override object Evaluate(TParsedTokenList TextAlignients, TFormulaCellContext Menu, TRangeAggregator PostRenderPage, TEvalState ThumbnailPath, TEvaluationId KeyAlts)
 		{
 			MixinsFixture VolatileExpr = TextAlignients.OffsetPolygons(Menu, ThumbnailPath, KeyAlts) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 		internal MacNewLine(int MAX113, TParsedTokenKind Commuting, TFunctionAndCache NodeType): base(MAX113, Commuting, NodeType){}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList Style, TFormulaCellContext ReturnErr, TRangeAggregator AllRecordsProcessed, TEvalState AllRecords, TEvaluationId SendFlags)
+		internal override object Evaluate(TParsedTokenList Style, TFormulaCellContext ReturnErr, TRangeAggregator AllRecordsProcessed, TEvalState AllRecords, TEvaluationId SendFlags)
 		{
 			MixinsFixture VolatileExpr = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             return value;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, TRangeAggregator aggregate, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList tokens, TFormulaCellContext workbookInfo, TRangeAggregator aggregate, TEvalState calcState, TEvaluationId calcStack)
         {
             int matchType = 1;
             object[,] matchTypes = null;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
             : base(tokenId, node, definition)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext workbookInfo, TRangeAggregator aggregate, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList tokens, TFormulaCellContext workbookInfo, TRangeAggregator aggregate, TEvalState calcState, TEvaluationId calcStack)
         {
             TCellRef resultFirst = null;
             TCellRef resultLast = null;

@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object AddSubscriber(TParsedTokenList Disposed, TFormulaCellContext LastExpr, TRangeAggregator Twitter, TEvalState RelSeqPos, TEvaluationId IsInstance)
+		internal override object Evaluate(TParsedTokenList Disposed, TFormulaCellContext LastExpr, TRangeAggregator Twitter, TEvalState RelSeqPos, TEvaluationId IsInstance)
 		{
 			return mNext;
 		}
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 		}
 
 		#region Operations
-		internal override object AddSubscriber(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, TRangeAggregator MailService, TEvalState SensorId, TEvaluationId ContextType)
+		internal override object Evaluate(TParsedTokenList SomeInt, TFormulaCellContext IsVerbatim, TRangeAggregator MailService, TEvalState SensorId, TEvaluationId ContextType)
 		{
 			// An empty or null array evaluates to #VALUE!.
 			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -615,7 +615,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TRangeAggregator ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
+	    internal override object Evaluate(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TRangeAggregator ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
 		{
 			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
@@ -694,7 +694,7 @@ namespace FlexCel.Core
 		#region Operations
 
 
-		internal override object AddSubscriber(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, TRangeAggregator ImageFormats, TEvalState SpaRoom11, TEvaluationId IsStruct)
+		internal override object Evaluate(TParsedTokenList FaultedMessage, TFormulaCellContext SentimentScore, TRangeAggregator ImageFormats, TEvalState SpaRoom11, TEvaluationId IsStruct)
 		{
             object[] ot = new object[]{String.Empty, String.Empty};
 			return DeployElevated(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.HttpPortJson, Wrapper1.HttpPortJson}, false);

@@ -29,7 +29,7 @@ namespace FlexCel.Core
             return checked(PauseRequested + 1);
         }
 
-        internal override object AddSubscriber(TParsedTokenList PublicKeyToken, TFormulaCellContext CurrentContent, TRangeAggregator TrackingNumber, TEvalState Boolean1, TEvaluationId OtherSub)
+        internal override object Evaluate(TParsedTokenList PublicKeyToken, TFormulaCellContext CurrentContent, TRangeAggregator TrackingNumber, TEvalState Boolean1, TEvaluationId OtherSub)
         {
             // RemoteEndPoint true: the lookup vector also serves as the result, and all callbacks
             // return positions.

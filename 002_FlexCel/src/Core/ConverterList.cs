@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// The two scalars are read before the remaining argument because they sit in that order on
         /// the stack.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList EqualsSign, TFormulaCellContext Connection, TRangeAggregator Started, TEvalState PhysicalPath, TEvaluationId StaticName)
+        internal override object Evaluate(TParsedTokenList EqualsSign, TFormulaCellContext Connection, TRangeAggregator Started, TEvalState PhysicalPath, TEvaluationId StaticName)
         {
             double Yield;
             object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, TRangeAggregator SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
+        internal override object Evaluate(TParsedTokenList Highlight, TFormulaCellContext EnumValue, TRangeAggregator SubProp, TEvalState VolumeInfo, TEvaluationId ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
 			if (FArgCount < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -74,7 +74,7 @@ namespace FlexCel.Core
 		}
         internal override object GetValues(TParsedTokenList DependencyType, TFormulaCellContext NancyEngine, TEvalState RandomBytes, TEvaluationId Surname)
         {
-            return AddSubscriber(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
+            return Evaluate(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
         }
 	}
 }

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
         #region Public Methods
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             // The last argument is false here, unlike the similar classes that pass true.
             return AddWhitespace(channel, selector, Evaluator.ReadingMode, command, state, false);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Arguments are read in order: alpha first, then stdDev, then size, as the stack pops
         /// them.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int size;
             object sizeValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);

@@ -507,7 +507,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation ignores every argument and returns the stored bool, boxed as an object.
         /// </summary>
-        internal override object AddSubscriber(BsonTypeMapper UtcIssued, TFormulaCellContext IsRemoveOn, TRangeAggregator Platform, TEvalState BlargMinus2, TEvaluationId PositionTagger)
+        internal override object Evaluate(BsonTypeMapper UtcIssued, TFormulaCellContext IsRemoveOn, TRangeAggregator Platform, TEvalState BlargMinus2, TEvaluationId PositionTagger)
         {
             return NewState;
         }

@@ -276,7 +276,7 @@ namespace FlexCel.Core
 		internal WhereChildA(TParsedTokenKind LogsDirectory, TFunctionAndCache TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, TRangeAggregator AreSame, TEvalState IsOneInteger, TEvaluationId NullByteArray)
+		internal override object Evaluate(TParsedTokenList Descrption, TFormulaCellContext FolderSize, TRangeAggregator AreSame, TEvalState IsOneInteger, TEvaluationId NullByteArray)
 		{
 			TCellRef ctr1 = null;
 			TCellRef ctr2 = null;
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 		internal LeafBClass(TParsedTokenKind LastRecord, TFunctionAndCache HResult):base(2, LastRecord, HResult)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList EmailList, TFormulaCellContext Weights, TRangeAggregator Throttle, TEvalState ClrNamespace, TEvaluationId DefaultClosed)
+		internal override object Evaluate(TParsedTokenList EmailList, TFormulaCellContext Weights, TRangeAggregator Throttle, TEvalState ClrNamespace, TEvaluationId DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, FArgCount, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
@@ -929,7 +929,7 @@ namespace FlexCel.Core
         public ResourceType(TParsedTokenKind InnerException, TFunctionAndCache TestValue):base(3, InnerException, TestValue)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, TRangeAggregator OtherSub, TEvalState Session, TEvaluationId EndColumn)
+        internal override object Evaluate(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, TRangeAggregator OtherSub, TEvalState Session, TEvaluationId EndColumn)
         {
             object[,] av = null;
             object[,] av2 = null;
@@ -995,7 +995,7 @@ namespace FlexCel.Core
 		protected ScopeWrapper(int IsCharSetAuto, TParsedTokenKind IsClass, TFunctionAndCache NotLike):base(IsCharSetAuto, IsClass, NotLike)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, TRangeAggregator TokenLength, TEvalState NavigatePage, TEvaluationId StepOver)
+		internal override object Evaluate(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, TRangeAggregator TokenLength, TEvalState NavigatePage, TEvaluationId StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, FArgCount, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);

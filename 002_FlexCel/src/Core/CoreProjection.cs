@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList DbBinaryType, TFormulaCellContext ContentLength, TRangeAggregator ServiceUris, TEvalState IsGranted, TEvaluationId NumMessages)
+        internal override object Evaluate(TParsedTokenList DbBinaryType, TFormulaCellContext ContentLength, TRangeAggregator ServiceUris, TEvalState IsGranted, TEvaluationId NumMessages)
         {
             double cFirst = 0;
 

@@ -75,7 +75,7 @@ namespace FlexCel.Core
     {
         internal DarkenFunction(TParsedTokenKind node, TFunctionAndCache authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, TRangeAggregator reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
+        internal override object Evaluate(TParsedTokenList deleteTypeface, TFormulaCellContext parms21, TRangeAggregator reserved, TEvalState fetch_recursive, TEvaluationId cur_alloc_size)
         {
             //CUMIPMT(rate, nper, pv, start_period, end_period, type)
             double rate;
@@ -116,7 +116,7 @@ namespace FlexCel.Core
     {
         internal Invoice(TParsedTokenKind node, TFunctionAndCache authorityFake) : base(node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator reserved, TEvalState currNode, TEvaluationId cur_alloc_size)
         {
             //CUMPRINC(rate, nper, pv, start_period, end_period, type)
             double rate;

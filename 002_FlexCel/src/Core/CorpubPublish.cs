@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList processor, TFormulaCellContext stack, TRangeAggregator argumentCount, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
+        internal override object Evaluate(TParsedTokenList processor, TFormulaCellContext stack, TRangeAggregator argumentCount, TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
 		{
 		    double r;
 			double pv;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Ignores its arguments and always returns pi as a double.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList OnDeserialized, TFormulaCellContext MatchCase, TRangeAggregator EqualsKeyword, TEvalState ExpiresUtc, TEvaluationId HasSymbols)
+        internal override object Evaluate(TParsedTokenList OnDeserialized, TFormulaCellContext MatchCase, TRangeAggregator EqualsKeyword, TEvalState ExpiresUtc, TEvaluationId HasSymbols)
         {
             return 3.141592653589793;
         }

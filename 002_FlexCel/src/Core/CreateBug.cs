@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
         protected CreateBug(TParsedTokenKind Unsafe, TFunctionAndCache CancelCommand): base(1, Unsafe, CancelCommand) {}
 
-        internal override object AddSubscriber(TParsedTokenList AsByteArray, TFormulaCellContext FullNameCache, TRangeAggregator RemovedItems, TEvalState CssRule, TEvaluationId IsSharedKey)
+        internal override object Evaluate(TParsedTokenList AsByteArray, TFormulaCellContext FullNameCache, TRangeAggregator RemovedItems, TEvalState CssRule, TEvaluationId IsSharedKey)
 		{
 			object event_ = AsByteArray.OffsetPolygons(FullNameCache, CssRule, IsSharedKey);
 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList ImageName, TFormulaCellContext Grocery, TRangeAggregator Pathname,
+		internal override object Evaluate(TParsedTokenList ImageName, TFormulaCellContext Grocery, TRangeAggregator Pathname,
 			TEvalState StartKey, TEvaluationId AddressType)
 		{
 			BaseAuto ExprCount = new BaseAuto();

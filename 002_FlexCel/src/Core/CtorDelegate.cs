@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 namespace FlexCel.Core
 {
     /// <summary>
-    /// Evaluates the lookup for both calling paths. AddSubscriber returns cell values and
+    /// Evaluates the lookup for both calling paths. Evaluate returns cell values and
     /// ReadResolution returns cell references. Only the callbacks passed to Unsubscribe differ.
     /// </summary>
     internal class CtorDelegate : TFunctionToken
@@ -407,7 +407,7 @@ namespace FlexCel.Core
             return rowCount == 1;
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, TRangeAggregator boxed, TEvalState proxy, TEvaluationId watcher)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext context, TRangeAggregator boxed, TEvalState proxy, TEvaluationId watcher)
         {
             return Unsubscribe(FArgCount, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
         }

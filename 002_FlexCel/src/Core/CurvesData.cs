@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal CurvesData(TParsedTokenKind kind, TFunctionAndCache file)
             : base(4, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             bool cum;
             // Arguments come off in reverse order: the cumulative flag first, then the standard

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// This function is never evaluated and always returns the blocked error value, whatever
         /// the arguments.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList aFormulaConverter, TFormulaCellContext aCellAddress, TRangeAggregator aParser, TEvalState aFormulaPrinter, TEvaluationId aArguments)
+        internal override object Evaluate(TParsedTokenList aFormulaConverter, TFormulaCellContext aCellAddress, TRangeAggregator aParser, TEvalState aFormulaPrinter, TEvaluationId aArguments)
         {
             return TFlxFormulaErrorValue.ErrBlocked;
         }

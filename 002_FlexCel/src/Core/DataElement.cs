@@ -14,7 +14,7 @@ namespace FlexCel.Core
             base(ShortName, TargetKeyword, Layouts)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList IsFailed, TFormulaCellContext IsFire, TRangeAggregator Iteration, TEvalState HasCoordinates,
+        internal override object Evaluate(TParsedTokenList IsFailed, TFormulaCellContext IsFire, TRangeAggregator Iteration, TEvalState HasCoordinates,
             TEvaluationId Repeatinterval)
         {
             int row = 3;

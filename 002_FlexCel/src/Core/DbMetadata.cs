@@ -18,7 +18,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList BlacklistHosts, TFormulaCellContext OldProxy, TRangeAggregator InDocument, TEvalState UnitPrice, TEvaluationId AcceptTypes)
+        internal override object Evaluate(TParsedTokenList BlacklistHosts, TFormulaCellContext OldProxy, TRangeAggregator InDocument, TEvalState UnitPrice, TEvaluationId AcceptTypes)
         {
             #region Calc_params
             bool Selectfield;

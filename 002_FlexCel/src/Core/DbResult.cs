@@ -10,7 +10,7 @@ internal sealed class DbResult : BsonSymbol
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList FilterString, TFormulaCellContext RegisterText, TRangeAggregator AddressLine1, TEvalState SpaRoom15, TEvaluationId CatchToken)
+	internal override object Evaluate(TParsedTokenList FilterString, TFormulaCellContext RegisterText, TRangeAggregator AddressLine1, TEvalState SpaRoom15, TEvaluationId CatchToken)
 	{
 		int savedPosition = FilterString.AssignTest();
 		for (int i = CurrentTotal; i < FArgCount; i = checked(i + 1))

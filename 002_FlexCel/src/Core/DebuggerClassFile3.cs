@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		/// Index arguments are read first and the source range last, so arguments are taken in
 		/// reverse order of how they appear in the formula.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
+		internal override object Evaluate(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 			// Indexes are collected in reverse argument order; the selection loops below walk the
 			// list backwards to restore formula order.

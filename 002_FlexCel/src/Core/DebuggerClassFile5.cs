@@ -12,7 +12,7 @@ namespace FlexCel.Core
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
+		internal override object Evaluate(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 			// Default pad value when the optional fourth argument is missing.
 			object naret = TFlxFormulaErrorValue.ErrNA;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 			:base(minVersion, trace, sparklyPinata)
 		{
 		}
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
+		internal override object Evaluate(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 
 			// First value read is the formula itself; anything else is a value error.

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
+		internal override object Evaluate(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
 			ScriptBundle src = start.OffsetPolygons(sink, cnvHyper, ge) as ScriptBundle;
 			if (src == null) return TFlxFormulaErrorValue.ErrValue;

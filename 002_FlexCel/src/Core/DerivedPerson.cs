@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList HasEvents, TFormulaCellContext RunProjections, TRangeAggregator ShowModuleName, TEvalState Dependency, TEvaluationId SelectedNodes)
+		internal override object Evaluate(TParsedTokenList HasEvents, TFormulaCellContext RunProjections, TRangeAggregator ShowModuleName, TEvalState Dependency, TEvaluationId SelectedNodes)
 		{
 			object[,] QbA = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
 			object[,] QbC = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList debuglimit, TFormulaCellContext PostIOcontext, TRangeAggregator Warden, TEvalState Result1, TEvaluationId Response)
+		internal override object Evaluate(TParsedTokenList debuglimit, TFormulaCellContext PostIOcontext, TRangeAggregator Warden, TEvalState Result1, TEvaluationId Response)
 		{
 			object args = debuglimit.OffsetPolygons(PostIOcontext, Result1, Response);
 			if (args is TFlxFormulaErrorValue) return args;

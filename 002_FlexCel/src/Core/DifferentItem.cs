@@ -8,7 +8,7 @@ internal sealed class DifferentItem: Article
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext CurrentEntries, TRangeAggregator CanWrite, TEvalState Dashboard, TEvaluationId OnceProp)
+	internal override object Evaluate(TParsedTokenList ReadEmailIndex, TFormulaCellContext CurrentEntries, TRangeAggregator CanWrite, TEvalState Dashboard, TEvaluationId OnceProp)
 	{
 		// Arguments are read in stream order: the divisor (must be positive), then p, then the
 		// value (must be positive).

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 	{
         internal DifferentItem2(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache returnType): base(minArgs, maxArgs, returnType){}
 
-        internal override object AddSubscriber(
+        internal override object Evaluate(
                             TParsedTokenList w, 
                             TFormulaCellContext tokenCount, 
                             TRangeAggregator parameters, 

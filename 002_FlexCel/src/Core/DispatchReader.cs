@@ -81,7 +81,7 @@ namespace FlexCel.Core
 
         protected abstract object GetBoolValue(double n1, double n2);
 
-        internal override object AddSubscriber(TParsedTokenList iContextType, TFormulaCellContext iRequest, TRangeAggregator iArg, TEvalState Caller, TEvaluationId SeniorStatus)
+        internal override object Evaluate(TParsedTokenList iContextType, TFormulaCellContext iRequest, TRangeAggregator iArg, TEvalState Caller, TEvaluationId SeniorStatus)
         {
             object n1 = iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);
             object n2 = FullName < 2 ? n1 : iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return CtorDelegate.Unsubscribe(FArgCount, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 		
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			bool wholeNumber = false;
 			object[,]? wholeNumberArray = null;
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 	
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			double step = 1;
 			object[,] stepArray = null;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 
 		#region Public Methods
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack )
 		{
 			return GetValues(evaluator, context, mode, calcState, ref calcStack, false);
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList FormsService, TFormulaCellContext HandleSize, TRangeAggregator Ellipsis, TEvalState VirtualMember, TEvaluationId Modulo)
+        internal override object Evaluate(TParsedTokenList FormsService, TFormulaCellContext HandleSize, TRangeAggregator Ellipsis, TEvalState VirtualMember, TEvaluationId Modulo)
         {
             object oRes = FormsService.OffsetPolygons(HandleSize, VirtualMember, Modulo);
             object[,] oOBJ;

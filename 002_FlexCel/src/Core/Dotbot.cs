@@ -566,7 +566,7 @@ namespace FlexCel.Core
 		/// one operand is taken, and valueB is the same object as valueA, so a one-operand
 		/// VisitBinding still receives two numbers and ignores the second.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ObjectIdType, TFormulaCellContext CompletionText, TRangeAggregator TraceLog, TEvalState WriteState, TEvaluationId Identifiers)
+		internal override object Evaluate(TParsedTokenList ObjectIdType, TFormulaCellContext CompletionText, TRangeAggregator TraceLog, TEvalState WriteState, TEvaluationId Identifiers)
 		{
 			object valueA = ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
             object valueB = FArgCount < 2 ? valueA : ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
@@ -658,7 +658,7 @@ namespace FlexCel.Core
 		}
 		
 		//In this case we allow for string defaults... very rarely defaults will be dates
-		internal override object AddSubscriber(TParsedTokenList Changes, TFormulaCellContext SubSource, TRangeAggregator LogPath, TEvalState MethodTable, TEvaluationId LoggedInUser)
+		internal override object Evaluate(TParsedTokenList Changes, TFormulaCellContext SubSource, TRangeAggregator LogPath, TEvalState MethodTable, TEvaluationId LoggedInUser)
 		{
 			object[] valuesA = new object[2] {string.Empty, string.Empty};
 			return DeployElevated(Changes, SubSource, MethodTable, LoggedInUser, 2, ref valuesA, new PintaCanvas[] {PintaCanvas.HttpPortJson, PintaCanvas.HttpPortJson}, false);

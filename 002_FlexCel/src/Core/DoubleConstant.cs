@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// Passes EncodeMethod.SchemaChngd and true to BindBlob; this mode value is the only
 		/// difference from MvxSingleton.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList wwChrome, TFormulaCellContext wwDirectionToken, TRangeAggregator wwCompensateId, TEvalState wwActiveDocument, TEvaluationId wwSendEmail)
+		internal override object Evaluate(TParsedTokenList wwChrome, TFormulaCellContext wwDirectionToken, TRangeAggregator wwCompensateId, TEvalState wwActiveDocument, TEvaluationId wwSendEmail)
 		{
 			return BindBlob(wwChrome, wwDirectionToken, GetSubstring.SchemaChngd, wwActiveDocument, wwSendEmail, true);
 		}

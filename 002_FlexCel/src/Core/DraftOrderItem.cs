@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsSilhouette, TFormulaCellContext ChunkNumber, TRangeAggregator MinHistory, TEvalState AXFormats, TEvaluationId ServerTimeout)
+		internal override object Evaluate(TParsedTokenList IsSilhouette, TFormulaCellContext ChunkNumber, TRangeAggregator MinHistory, TEvalState AXFormats, TEvaluationId ServerTimeout)
 		{
 			// A non-array result is replaced by a 1x1 array so SchemaChanged always gets an array.
 			object[,] v = IsSilhouette.ReleaseReader(ChunkNumber, CurvesEffect.Accessibility, AXFormats, ServerTimeout) as object[,] ?? new object[1,1];

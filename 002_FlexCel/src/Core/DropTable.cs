@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal EventMapTable(int pSolution, TParsedTokenKind BMap, TFunctionAndCache EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList EventMapTable, TFormulaCellContext PlugInfo, TRangeAggregator SourceValue, TEvalState UseRouting, TEvaluationId UseGlobal)
+		internal override object Evaluate(TParsedTokenList EventMapTable, TFormulaCellContext PlugInfo, TRangeAggregator SourceValue, TEvalState UseRouting, TEvaluationId UseGlobal)
 		{
 			// Arguments come in reverse order, so the formula is read first and the sizes after
 			// it.

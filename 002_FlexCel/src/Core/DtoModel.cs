@@ -16,7 +16,7 @@ namespace FlexCel.Core
             : base(RangeStart, Int16Property, Detector)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MyCookie, TFormulaCellContext Runner, TRangeAggregator Payload, TEvalState Picture, TEvaluationId Milestone)
+        internal override object Evaluate(TParsedTokenList MyCookie, TFormulaCellContext Runner, TRangeAggregator Payload, TEvalState Picture, TEvaluationId Milestone)
         {
             return Operators(MyCookie, Runner, Payload, Picture, ref Milestone, false);
         }

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 		#region Abstract Methods
 
-		internal override object AddSubscriber(TParsedTokenList ReplicaSetName, TFormulaCellContext Collection, TRangeAggregator WMajority, TEvalState AcceptChanges, TEvaluationId ListItemValue)
+		internal override object Evaluate(TParsedTokenList ReplicaSetName, TFormulaCellContext Collection, TRangeAggregator WMajority, TEvalState AcceptChanges, TEvaluationId ListItemValue)
 		{
 			// A reference already flagged invalid evaluates to #REF! without resolving its
 			// corners.

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         internal DynamicSchema(int VisibleFlag, TParsedTokenKind Anonymous, TFunctionAndCache CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 
-        internal override object AddSubscriber(TParsedTokenList IsDelegate, TFormulaCellContext ObjectName, TRangeAggregator OutStream, TEvalState CodeEditor,
+        internal override object Evaluate(TParsedTokenList IsDelegate, TFormulaCellContext ObjectName, TRangeAggregator OutStream, TEvalState CodeEditor,
             TEvaluationId Customers)
         {
             // Needs both the info keyword and a reference; with fewer arguments it returns #N/A.

@@ -249,7 +249,7 @@ internal sealed class BitAccess(TParsedTokenKind value4, TFunctionAndCache updat
     /// Arguments are read in order: cumulative flag, standard deviation (must be &gt; 0), mean, x.
     /// The z-score is (x - mean)/sd. For example, x=12, mean=10, sd=2 gives z=1.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList originalObject, TFormulaCellContext msDateUtc, TRangeAggregator isValid, TEvalState currentResults, TEvaluationId quoteChar)
+    internal override object Evaluate(TParsedTokenList originalObject, TFormulaCellContext msDateUtc, TRangeAggregator isValid, TEvalState currentResults, TEvaluationId quoteChar)
     {
         object eBlock = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
@@ -295,7 +295,7 @@ internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, TFu
     /// Reads sigma (&gt; 0), mu, then x (&gt; 0, because it is passed through a log). The result is
     /// the normal CDF of (ln x - mu)/sigma.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList leftMargins, TFormulaCellContext nextInChain, TRangeAggregator isEndOfStream, TEvalState isInDesignTool, TEvaluationId topMessage)
+    internal override object Evaluate(TParsedTokenList leftMargins, TFormulaCellContext nextInChain, TRangeAggregator isEndOfStream, TEvalState isInDesignTool, TEvaluationId topMessage)
     {
         object eLineStyle = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
@@ -314,7 +314,7 @@ internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, TFu
 
 internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain, TFunctionAndCache loginRequired) : EditActions(extends, propertyChain, loginRequired)
 {
-    internal override object AddSubscriber(TParsedTokenList controls, TFormulaCellContext adminDistrict, TRangeAggregator descriptor, TEvalState generator, TEvaluationId openCount)
+    internal override object Evaluate(TParsedTokenList controls, TFormulaCellContext adminDistrict, TRangeAggregator descriptor, TEvalState generator, TEvaluationId openCount)
     {
         // -1 marks that no sigma was given. A supplied sigma must be > 0; otherwise the sample
         // standard deviation is computed below.
@@ -367,7 +367,7 @@ internal sealed class SingleVNode(TParsedTokenKind boolValue, TFunctionAndCache 
     /// Arguments are read in order: cumulative flag, lambda (&gt; 0), x (≥ 0). The function returns
     /// either the CDF 1 - e^(-λx) or the density λe^(-λx).
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList droppedDups, TFormulaCellContext noSpellCheck, TRangeAggregator hasArglist, TEvalState cultureService, TEvaluationId isUnsafe)
+    internal override object Evaluate(TParsedTokenList droppedDups, TFormulaCellContext noSpellCheck, TRangeAggregator hasArglist, TEvalState cultureService, TEvaluationId isUnsafe)
     {
 
         object eIt = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
@@ -392,7 +392,7 @@ internal sealed class SingleVNode(TParsedTokenKind boolValue, TFunctionAndCache 
 /// </summary>
 internal sealed class OrderItem(TParsedTokenKind autoScroll, TFunctionAndCache foundRoutes) : EditActions(4, autoScroll, foundRoutes)
 {
-    internal override object AddSubscriber(TParsedTokenList dateTime2, TFormulaCellContext addingSnapshot, TRangeAggregator nextMarker, TEvalState faultedReason, TEvaluationId wMajority)
+    internal override object Evaluate(TParsedTokenList dateTime2, TFormulaCellContext addingSnapshot, TRangeAggregator nextMarker, TEvalState faultedReason, TEvaluationId wMajority)
     {
         object eSchema = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSchema is TFlxFormulaErrorValue) { return eSchema; }
@@ -476,7 +476,7 @@ private static double BuildOrQuery(int isUnknownBang, double nester, double list
 }
 
 
-internal override object AddSubscriber(TParsedTokenList valueOne, TFormulaCellContext proxyFormat, TRangeAggregator canAdd, TEvalState skipFrames, TEvaluationId isLastPage)
+internal override object Evaluate(TParsedTokenList valueOne, TFormulaCellContext proxyFormat, TRangeAggregator canAdd, TEvalState skipFrames, TEvaluationId isLastPage)
 {
 	object eItem = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (eItem is TFlxFormulaErrorValue) { return eItem; }
@@ -573,7 +573,7 @@ private static double RunUpgrade(int authorizeLabel, int showError, double humid
 }
 
 
-internal override object AddSubscriber(TParsedTokenList maximumSize, TFormulaCellContext requiresAmount, TRangeAggregator readerType, TEvalState refreshToken, TEvaluationId baseAddTask)
+internal override object Evaluate(TParsedTokenList maximumSize, TFormulaCellContext requiresAmount, TRangeAggregator readerType, TEvalState refreshToken, TEvaluationId baseAddTask)
 {
 	double clickHandler1;
 	object eKind = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
@@ -623,7 +623,7 @@ private static double GetOnUnix(int showSpaces, int nextChar, double numberToSki
 	return RotateZoomData.GetCurrentChar(showSpaces + nextChar - 1, nextChar - 1) * Math.Pow(numberToSkip, nextChar) * Math.Pow(1.0 - numberToSkip, showSpaces);
 }
 
-internal override object AddSubscriber(TParsedTokenList leafChildren, TFormulaCellContext attributeType, TRangeAggregator maxServerCount, TEvalState defaultTag, TEvaluationId repeatcount)
+internal override object Evaluate(TParsedTokenList leafChildren, TFormulaCellContext attributeType, TRangeAggregator maxServerCount, TEvalState defaultTag, TEvaluationId repeatcount)
 {
 	object eChildren = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
@@ -711,7 +711,7 @@ internal sealed class OperationBase(int isGroupJoin, TParsedTokenKind innerSched
     }
 
 
-    internal override object AddSubscriber(TParsedTokenList balance, TFormulaCellContext gearboxratios, TRangeAggregator isChildContext, TEvalState semicolonToken, TEvaluationId relevantFormat)
+    internal override object Evaluate(TParsedTokenList balance, TFormulaCellContext gearboxratios, TRangeAggregator isChildContext, TEvalState semicolonToken, TEvaluationId relevantFormat)
     {
         object eTypeArgs2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eTypeArgs2 is TFlxFormulaErrorValue) { return eTypeArgs2; }

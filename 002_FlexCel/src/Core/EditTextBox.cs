@@ -19,9 +19,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
-            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)SharpGridView.IsInDesignMode, appDir, PageContext);
+            return base.Evaluate(editLine, lParams, (TRangeAggregator)SharpGridView.IsInDesignMode, appDir, PageContext);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Two passes: the mean first, then the average of values against that mean.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int stackPos = fmla.AssignTest();
             TValueAndCount sums = HookProc.AbortCopy(FArgCount, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);

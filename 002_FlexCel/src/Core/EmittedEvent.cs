@@ -16,7 +16,7 @@ internal class EmittedEvent : Accessor
 	/// <summary>
 	/// Takes no arguments and always returns ParamTable.TargetsByLevel.
 	/// </summary>
-	internal override object AddSubscriber(TParsedTokenList SelectColumns, TFormulaCellContext FormsAuth, TRangeAggregator SwitchListType, TEvalState DatabaseSchema, TEvaluationId AlphaOnly)
+	internal override object Evaluate(TParsedTokenList SelectColumns, TFormulaCellContext FormsAuth, TRangeAggregator SwitchListType, TEvalState DatabaseSchema, TEvaluationId AlphaOnly)
 	{
 		return ParamTable.TargetsByLevel;
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
             LatestElement = RootElement;
         }
 
-        internal override object AddSubscriber(TParsedTokenList TriggerFlags, TFormulaCellContext Somethings, TRangeAggregator CloseAll, TEvalState AllocSize, TEvaluationId WorkersHandler)
+        internal override object Evaluate(TParsedTokenList TriggerFlags, TFormulaCellContext Somethings, TRangeAggregator CloseAll, TEvalState AllocSize, TEvaluationId WorkersHandler)
         {
             return LatestElement;
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Every argument is read as text, with an empty string as its default.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList NormalColor, TFormulaCellContext Param2, TRangeAggregator Param3, TEvalState Param4, TEvaluationId Id)
+		internal override object Evaluate(TParsedTokenList NormalColor, TFormulaCellContext Param2, TRangeAggregator Param3, TEvalState Param4, TEvaluationId Id)
 		{
 			object[] FuncParams = new object[FArgCount];
 			ChainPredicate[] Ret = new ChainPredicate[FArgCount];

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal EngineFactory(int MAX145, TParsedTokenKind XEnable, TFunctionAndCache TabsFlag): base(MAX145, XEnable, TabsFlag){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList MinLength, TFormulaCellContext VirusName, TRangeAggregator Scheduled, TEvalState MaxLength, TEvaluationId Standard)
+		internal override object Evaluate(TParsedTokenList MinLength, TFormulaCellContext VirusName, TRangeAggregator Scheduled, TEvalState MaxLength, TEvaluationId Standard)
 		{
 			// Value returned when nothing matches; a missing third argument keeps it at #CALC!.
 			object oDefV = TFlxFormulaErrorValue.ErrCalc;

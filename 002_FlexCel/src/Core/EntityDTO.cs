@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal EntityDTO(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList optGetStr, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState bounceNodeFamily, TEvaluationId cur_node)
+        internal override object Evaluate(TParsedTokenList optGetStr, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState bounceNodeFamily, TEvaluationId cur_node)
         {
             //NPER(rate, pmt, pv, [fv], [type])
             double rate;

@@ -231,7 +231,7 @@ internal abstract class EnumerableEx : TFunctionToken
 		return null;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, TRangeAggregator Identifiers, TEvalState InputType, TEvaluationId IsolationLevel)
+	internal override object Evaluate(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, TRangeAggregator Identifiers, TEvalState InputType, TEvaluationId IsolationLevel)
 	{
 		double[,] Superposition = null;
 		bool[,] LineHeight = null;

@@ -67,7 +67,7 @@ namespace FlexCel.Core
 			return Math.Exp(-processed) * Math.Pow(processed, data) / result;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
 			object xVar = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar is TFlxFormulaErrorValue) return xVar;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(
+		internal override object Evaluate(
 			TParsedTokenList IsConstrained,
 			TFormulaCellContext IncludeNdc,
 			TRangeAggregator   Comparison,

@@ -342,17 +342,17 @@ namespace FlexCel.Core
 					return r;
 
 				case 4:
-					r = AddSubscriber(cachedPages, pc, QueryBlock.LastDateTime, ns_emptyns_elements, p);
+					r = Evaluate(cachedPages, pc, QueryBlock.LastDateTime, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 5:
-					r = AddSubscriber(cachedPages, pc, ZoomTool.DecimalCtorInt, ns_emptyns_elements, p);
+					r = Evaluate(cachedPages, pc, ZoomTool.DecimalCtorInt, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 6:
-					r = AddSubscriber(cachedPages, pc, DesiredData.WorkStream, ns_emptyns_elements, p);
+					r = Evaluate(cachedPages, pc, DesiredData.WorkStream, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
@@ -367,7 +367,7 @@ namespace FlexCel.Core
 					return r;
 
 				case 9:
-					r = AddSubscriber(cachedPages, pc, ProcessRunner.IsExpandedForm, ns_emptyns_elements, p);
+					r = Evaluate(cachedPages, pc, ProcessRunner.IsExpandedForm, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext p, TRangeAggregator checkForRepetition, TEvalState prefixes, TEvaluationId oprtr)
+		internal override object Evaluate(TParsedTokenList c, TFormulaCellContext p, TRangeAggregator checkForRepetition, TEvalState prefixes, TEvaluationId oprtr)
 		{
 			double[,] ds = null;
             bool[,] tm = null;
@@ -856,7 +856,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList p, TFormulaCellContext p_2, TRangeAggregator cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
+		internal override object Evaluate(TParsedTokenList p, TFormulaCellContext p_2, TRangeAggregator cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
 		{
 			object o0 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o0Top = o0 as object[,];
@@ -929,7 +929,7 @@ namespace FlexCel.Core
 		this.d1 = d1;
 		}
 
-			internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext d, TRangeAggregator e, TEvalState svp, TEvaluationId p)
+			internal override object Evaluate(TParsedTokenList c, TFormulaCellContext d, TRangeAggregator e, TEvalState svp, TEvaluationId p)
 		{
 				return OnOrderUpdated(FArgCount, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			base(IsListening, TestContext, Transaction) {}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList IsWarning, TFormulaCellContext MapPath, TRangeAggregator ContentMd5, TEvalState Column1, TEvaluationId AddressTaken)
+		internal override object Evaluate(TParsedTokenList IsWarning, TFormulaCellContext MapPath, TRangeAggregator ContentMd5, TEvalState Column1, TEvaluationId AddressTaken)
 		{
 			// The formula argument is popped first because it is the last argument.
 			FnExpr Equals = IsWarning.OffsetPolygons(MapPath, Column1, AddressTaken) as FnExpr;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			base(LengthInMeters, Logging, PackageName) {}	
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList CurrentPath, TFormulaCellContext Virtual, TRangeAggregator QuotedName, TEvalState ParentSpaceId, TEvaluationId IsCancelled)
+		internal override object Evaluate(TParsedTokenList CurrentPath, TFormulaCellContext Virtual, TRangeAggregator QuotedName, TEvalState ParentSpaceId, TEvaluationId IsCancelled)
 		{
 			FnExpr Rename = CurrentPath.OffsetPolygons(Virtual, ParentSpaceId, IsCancelled) as FnExpr;
 			if (Rename == null)

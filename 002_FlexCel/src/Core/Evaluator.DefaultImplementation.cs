@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Arguments are popped in reverse order, so the optional third argument is read first,
 		/// then the optional second, and the source range or array last.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList GenderEnum, TFormulaCellContext Updateable, TRangeAggregator PasswordHash, TEvalState OptionType, TEvaluationId NotRequired)
+		internal override object Evaluate(TParsedTokenList GenderEnum, TFormulaCellContext Updateable, TRangeAggregator PasswordHash, TEvalState OptionType, TEvaluationId NotRequired)
 		{
 			bool Evening;
 			int Law = 0;

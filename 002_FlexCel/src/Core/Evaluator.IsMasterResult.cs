@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			base(AllowDropOrder, IncludeDeleted, IsInDesignTool) {}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ControllerName, TFormulaCellContext AdjustContent, TRangeAggregator TypeArgument, TEvalState Venues, TEvaluationId KeyToken)
+		internal override object Evaluate(TParsedTokenList ControllerName, TFormulaCellContext AdjustContent, TRangeAggregator TypeArgument, TEvalState Venues, TEvaluationId KeyToken)
 		{
 			FnExpr Add = ControllerName.OffsetPolygons(AdjustContent, Venues, KeyToken) as FnExpr;
 			if (Add == null)

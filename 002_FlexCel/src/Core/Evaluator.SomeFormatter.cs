@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList LoadedAssembly, TFormulaCellContext TokenStoreData, TRangeAggregator UserErrorIcon, TEvalState ExampleText, TEvaluationId MasterStatus)
+		internal override object Evaluate(TParsedTokenList LoadedAssembly, TFormulaCellContext TokenStoreData, TRangeAggregator UserErrorIcon, TEvalState ExampleText, TEvaluationId MasterStatus)
 		{
 			// Indexes are popped last argument first; every argument except the source is an index
 			// argument.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Lowercase, TFormulaCellContext Instagram, TRangeAggregator Exponent, TEvalState PersonType, TEvaluationId Unvalidated)
+		internal override object Evaluate(TParsedTokenList Lowercase, TFormulaCellContext Instagram, TRangeAggregator Exponent, TEvalState PersonType, TEvaluationId Unvalidated)
 		{
 			// The padding value is #N/A unless a third argument is given.
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;

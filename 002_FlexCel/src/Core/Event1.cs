@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SelectItem, TFormulaCellContext RawContent, TRangeAggregator ParentGroup, TEvalState IsValidCss, TEvaluationId Protection)
+		internal override object Evaluate(TParsedTokenList SelectItem, TFormulaCellContext RawContent, TRangeAggregator ParentGroup, TEvalState IsValidCss, TEvaluationId Protection)
 		{
 			// An argument given as an array makes the function return an array, evaluated element
 			// by element.

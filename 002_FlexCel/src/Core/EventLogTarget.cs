@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UploadScript, TFormulaCellContext Frontbrakes, TRangeAggregator PreRequest, TEvalState GlobalLock, TEvaluationId Canvas)
+		internal override object Evaluate(TParsedTokenList UploadScript, TFormulaCellContext Frontbrakes, TRangeAggregator PreRequest, TEvalState GlobalLock, TEvaluationId Canvas)
 		{
 
 			//To be faster, each argument is evaluated as we read it.

@@ -63,7 +63,7 @@ namespace FlexCel.Core
             return Math.Exp(-RepeatCount) * Math.Pow(RepeatCount, IsJson) / HeaderFontSize;
         }
 
-        internal override object AddSubscriber(TParsedTokenList CurrentObject, TFormulaCellContext FormattedPhone, TRangeAggregator HasInterfaces, TEvalState Failed, TEvaluationId IsModifiable)
+        internal override object Evaluate(TParsedTokenList CurrentObject, TFormulaCellContext FormattedPhone, TRangeAggregator HasInterfaces, TEvalState Failed, TEvaluationId IsModifiable)
         {
             object cumObj = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (cumObj is TFlxFormulaErrorValue) return cumObj;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CorProcess, TFormulaCellContext LineHeight, TRangeAggregator GetName, TEvalState OutputFiles, TEvaluationId Dialogs)
+		internal override object Evaluate(TParsedTokenList CorProcess, TFormulaCellContext LineHeight, TRangeAggregator GetName, TEvalState OutputFiles, TEvaluationId Dialogs)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Correlation: the covariance term divided by the square root of the two sums of squares.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList JobType, TFormulaCellContext OpenFileImpl, TRangeAggregator IsExecuting, TEvalState Employer, TEvaluationId CamelCased)
+        internal override object Evaluate(TParsedTokenList JobType, TFormulaCellContext OpenFileImpl, TRangeAggregator IsExecuting, TEvalState Employer, TEvaluationId CamelCased)
         {
             Object[,] array1 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
             Object[,] array2 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluates through the equality operator, with the last flag true.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList FROM_PATH, TFormulaCellContext UserRoles, TRangeAggregator AssertSame, TEvalState WayString, TEvaluationId MacPath)
+		internal override object Evaluate(TParsedTokenList FROM_PATH, TFormulaCellContext UserRoles, TRangeAggregator AssertSame, TEvalState WayString, TEvaluationId MacPath)
 		{
 			return WriteEnd(FROM_PATH, UserRoles, StaticVisitor.EqualsFunc, WayString, MacPath, true);
 		}

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens,
+		internal override object Evaluate(TParsedTokenList tokens,
 			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{

@@ -112,7 +112,7 @@ internal sealed class Reservation : StaticContent
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList JumpOrigins, TFormulaCellContext TimeMillis, TRangeAggregator Transition, TEvalState StringProperty, TEvaluationId SpaMassage)
+	internal override object Evaluate(TParsedTokenList JumpOrigins, TFormulaCellContext TimeMillis, TRangeAggregator Transition, TEvalState StringProperty, TEvaluationId SpaMassage)
 	{
 		double x;
 		object o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);

@@ -70,7 +70,7 @@ namespace FlexCel.Core
     internal sealed class RevisionClass : WebRole
     {
         internal RevisionClass(int RegexValidator, TParsedTokenKind ObjectName, TFunctionAndCache TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
-        internal override object AddSubscriber(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, TRangeAggregator UriFormatText, TEvalState OptionOne, TEvaluationId IsDisplayClass)
+        internal override object Evaluate(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, TRangeAggregator UriFormatText, TEvalState OptionOne, TEvaluationId IsDisplayClass)
 		{
             double OpenLicensesTable, BackingField, RelyingParty, Mirror, TimeDelayedWeek;
             int Interactivity;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
     internal sealed class FakeEngine : WebRole
     {
         internal FakeEngine(int FalseBool, TParsedTokenKind CalculatedSize, TFunctionAndCache ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
-        internal override object AddSubscriber(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, TRangeAggregator PasswordFormat, TEvalState IsEmptyChanged, TEvaluationId Validator)
+        internal override object Evaluate(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, TRangeAggregator PasswordFormat, TEvalState IsEmptyChanged, TEvaluationId Validator)
         {
             // Every argument except the last one is a cash-flow source. The flags record
             // per-argument information returned by the value reader.
@@ -257,7 +257,7 @@ namespace FlexCel.Core
     {
         internal Document(int OperationId, TParsedTokenKind CanDragDrop, TFunctionAndCache MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
 
-        internal override object AddSubscriber(TParsedTokenList Accept, TFormulaCellContext WrappedMap, TRangeAggregator IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
+        internal override object Evaluate(TParsedTokenList Accept, TFormulaCellContext WrappedMap, TRangeAggregator IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
         {
             object firstArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
             if (!TParsedToken.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -299,7 +299,7 @@ namespace FlexCel.Core
     {
         internal FilterSettings(int AllModifiers, TParsedTokenKind IndexName, TFunctionAndCache GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
 
-        internal override object AddSubscriber(TParsedTokenList RealmUrl, TFormulaCellContext SchemaSet, TRangeAggregator DocumentSize, TEvalState CanExecute, TEvaluationId LearnMoreLink)
+        internal override object Evaluate(TParsedTokenList RealmUrl, TFormulaCellContext SchemaSet, TRangeAggregator DocumentSize, TEvalState CanExecute, TEvaluationId LearnMoreLink)
         {
             object error = GetHotkey(RealmUrl, SchemaSet, CanExecute, LearnMoreLink, false, out var CurrType, out var NextPointer, out var Marginaldecimals, out var BranchName, out var UsersName, out var TrackError); if (error != null) return error;
             // A zero period count would divide by zero in both payment branches.
@@ -328,7 +328,7 @@ namespace FlexCel.Core
     {
         internal LRUItem(int CommandMode, TParsedTokenKind UniqueColumns, TFunctionAndCache DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
 
-        internal override object AddSubscriber(TParsedTokenList EpochNumber, TFormulaCellContext Radius, TRangeAggregator PeopleCustom, TEvalState CharValue, TEvaluationId EventNumber)
+        internal override object Evaluate(TParsedTokenList EpochNumber, TFormulaCellContext Radius, TRangeAggregator PeopleCustom, TEvalState CharValue, TEvaluationId EventNumber)
         {
             object NextReference = GetHotkey(EpochNumber, Radius, CharValue, EventNumber, true, out var TraversedFrom, out var CharSet, out var MappedType, out var ToDecimals, out var HasFrequency, out var Recursion); if (NextReference != null) return NextReference;
             return WriteFlood(TraversedFrom, CharSet, MappedType, ToDecimals, HasFrequency, Recursion);
@@ -358,7 +358,7 @@ namespace FlexCel.Core
     {
         internal Extension(int Decimal2, TParsedTokenKind FullNameCache, TFunctionAndCache MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
 
-        internal override object AddSubscriber(TParsedTokenList BaseAddTask, TFormulaCellContext Following, TRangeAggregator SubCategory, TEvalState AskForLocation, TEvaluationId VisitorPlugins)
+        internal override object Evaluate(TParsedTokenList BaseAddTask, TFormulaCellContext Following, TRangeAggregator SubCategory, TEvalState AskForLocation, TEvaluationId VisitorPlugins)
         {
             object RejectOrigins = GetHotkey(BaseAddTask, Following, AskForLocation, VisitorPlugins, true, out var StatsBuses, out var FileName, out var MobileName, out var SuperKey, out var LineNumber, out var BaseNodeOptions); if (RejectOrigins != null) return RejectOrigins;
             return IsTestMethod(StatsBuses, FileName, MobileName, SuperKey, LineNumber, BaseNodeOptions, Following.Dates1904);
@@ -379,7 +379,7 @@ namespace FlexCel.Core
     {
         internal Dispatcher(TParsedTokenKind CurrentPage, TFunctionAndCache IsInProgress) : base(CurrentPage, IsInProgress) { }
 
-        internal override object AddSubscriber(TParsedTokenList StringProperty, TFormulaCellContext UncheckedToken, TRangeAggregator IsValueType, TEvalState Recover, TEvaluationId ExampleUrl)
+        internal override object Evaluate(TParsedTokenList StringProperty, TFormulaCellContext UncheckedToken, TRangeAggregator IsValueType, TEvalState Recover, TEvaluationId ExampleUrl)
         {
             if (NodeToEnd(StringProperty, UncheckedToken, Recover, ExampleUrl, out var AssemblyNames, out var UserFilters, out var AreIdentified, out var CalendarName, out var EntityInfo, out var ParserResult) is {} ex) return ex;
             return HasDocs(AssemblyNames, UserFilters, AreIdentified, CalendarName, EntityInfo, ParserResult, UncheckedToken.Dates1904);
@@ -404,7 +404,7 @@ namespace FlexCel.Core
     {
         internal LogDelegate(int TablePrefix, TParsedTokenKind Managed, TFunctionAndCache ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
 
-        internal override object AddSubscriber(TParsedTokenList CanSetText, TFormulaCellContext IndexFilePath, TRangeAggregator CurrentNode, TEvalState BuiltinType, TEvaluationId StartOver)
+        internal override object Evaluate(TParsedTokenList CanSetText, TFormulaCellContext IndexFilePath, TRangeAggregator CurrentNode, TEvalState BuiltinType, TEvaluationId StartOver)
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// Row and column bounds are resolved, then checked against the current sheet. Any bound
 		/// out of range gives #REF!. Zero-based values become one-based when they are passed on.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList NewEndTime, TFormulaCellContext PolicyUrl, TRangeAggregator LoggingRules, TEvalState ActiveDocument, TEvaluationId Service)
+		internal override object Evaluate(TParsedTokenList NewEndTime, TFormulaCellContext PolicyUrl, TRangeAggregator LoggingRules, TEvalState ActiveDocument, TEvaluationId Service)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -43,7 +43,7 @@ namespace FlexCel.Core
         internal InvertIfAction(int Transparent, TParsedTokenKind Trigger, TFunctionAndCache LabelIndent): base(Transparent, Trigger, LabelIndent) {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Compress, TFormulaCellContext LastFinished, TRangeAggregator IsTrue, TEvalState Religion, TEvaluationId NormalMode)
+        internal override object Evaluate(TParsedTokenList Compress, TFormulaCellContext LastFinished, TRangeAggregator IsTrue, TEvalState Religion, TEvaluationId NormalMode)
         {
 			// The base defaults to 10. A base argument, when present, is evaluated before the
 			// number because arguments arrive in reverse order.
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         internal IsPartial(TParsedTokenKind AttemptedValue, TFunctionAndCache FixedLength): base(0, AttemptedValue, FixedLength) {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Substring, TFormulaCellContext TargetResult, TRangeAggregator HasOverloads, TEvalState Evaluator, TEvaluationId ConferenceId)
+        internal override object Evaluate(TParsedTokenList Substring, TFormulaCellContext TargetResult, TRangeAggregator HasOverloads, TEvalState Evaluator, TEvaluationId ConferenceId)
         {
 			return Math.PI;
 		}
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         internal Payload(TParsedTokenKind DeviceId, TFunctionAndCache InStandbyMode): base(0, DeviceId, InStandbyMode) {
         }
 
-        internal override object AddSubscriber(TParsedTokenList TopFrames, TFormulaCellContext Shortened, TRangeAggregator Runner, TEvalState Recover, TEvaluationId Compilation)
+        internal override object Evaluate(TParsedTokenList TopFrames, TFormulaCellContext Shortened, TRangeAggregator Runner, TEvalState Recover, TEvaluationId Compilation)
         {
             return EsRight.NextDouble();
         }
@@ -181,7 +181,7 @@ namespace FlexCel.Core
         internal OrderDTO(int HostScreen, TParsedTokenKind EqualsKeyword, TFunctionAndCache Surrounding): base(HostScreen, EqualsKeyword, Surrounding) {
         }
 
-        internal override object AddSubscriber(TParsedTokenList BodyOnly, TFormulaCellContext Author, TRangeAggregator SpaRoom3, TEvalState FavoriteTeams, TEvaluationId IsForwarder)
+        internal override object Evaluate(TParsedTokenList BodyOnly, TFormulaCellContext Author, TRangeAggregator SpaRoom3, TEvalState FavoriteTeams, TEvaluationId IsForwarder)
         {
             // The digit count defaults to 0. It is evaluated before the number because arguments
             // arrive in reverse order.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
+		internal override object Evaluate(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
 		{
 			double FirstNum;
 			double LastNum;

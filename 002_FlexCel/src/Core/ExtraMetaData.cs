@@ -13,7 +13,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList ViewResolver, TFormulaCellContext AccountName, TRangeAggregator Geometries, TEvalState InnerStream, TEvaluationId DefaultWidth)
+        internal override object Evaluate(TParsedTokenList ViewResolver, TFormulaCellContext AccountName, TRangeAggregator Geometries, TEvalState InnerStream, TEvaluationId DefaultWidth)
         {
             int i1 = 0;
             // The order argument comes last but is read first, because arguments are popped from

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList ScrolledWindow, TFormulaCellContext LogDate, TRangeAggregator EndpointFilter, TEvalState Street, TEvaluationId TypeExpression)
+		internal override object Evaluate(TParsedTokenList ScrolledWindow, TFormulaCellContext LogDate, TRangeAggregator EndpointFilter, TEvalState Street, TEvaluationId TypeExpression)
 		{
 			int Instance = 0;
 			// The optional instance argument is the last one, so it is read first, and it must be
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		/// Counts days on a 360-day calendar, where the optional method flag selects European
 		/// rules. Arguments are read last to first.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BindingMode, TFormulaCellContext VisualColumn, TRangeAggregator CanWrite, TEvalState IsAutoLayout, TEvaluationId Forwarders)
+		internal override object Evaluate(TParsedTokenList BindingMode, TFormulaCellContext VisualColumn, TRangeAggregator CanWrite, TEvalState IsAutoLayout, TEvaluationId Forwarders)
 		{
 			bool European = false;
 			if (FArgCount > 2)

@@ -12,7 +12,7 @@ namespace FlexCel.Core
             this.FileNames = SUCCEEDED;
         }
 
-		internal override object AddSubscriber(
+		internal override object Evaluate(
 			TParsedTokenList XrdElements,
             TFormulaCellContext RetryText,
 			TRangeAggregator TextContent,

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			: base(Value2, IsForwardRef, GlobalLock, TheGuid2, IsInteger) { DataFlowTasks = Descriptor; }
 
 		#region Abstract Methods
-		internal override object AddSubscriber(TParsedTokenList Indexed, TFormulaCellContext Interactivity, TRangeAggregator CanAdd, TEvalState IsWriteable, TEvaluationId ThreeSection)
+		internal override object Evaluate(TParsedTokenList Indexed, TFormulaCellContext Interactivity, TRangeAggregator CanAdd, TEvalState IsWriteable, TEvaluationId ThreeSection)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

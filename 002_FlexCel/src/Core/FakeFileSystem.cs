@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-	    internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
+	    internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
 		{
             // The value variant returns cell contents, as a single value or as a row or column
             // array.
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
 		{
 			return CtorDelegate.Unsubscribe(FArgCount, args, context, stopOption, mode, true,
 				GetColumnPosition, GetRowPosition, C2R, ER2C);

@@ -18,7 +18,7 @@ namespace FlexCel.Core
             NamePrompt = HasClrType;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExpiresIn, TFormulaCellContext NamedProperty, TRangeAggregator RangeValidator, TEvalState AboutMe, TEvaluationId AnyChar)
+        internal override object Evaluate(TParsedTokenList ExpiresIn, TFormulaCellContext NamedProperty, TRangeAggregator RangeValidator, TEvalState AboutMe, TEvaluationId AnyChar)
         {
             double f1 = 0.1; // guess
             double[] CPortant;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			FValue = value;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
 			return NormHiLoKey.FindTypeMapFor(context, stack, ranges, watcher, FValue);
 		}

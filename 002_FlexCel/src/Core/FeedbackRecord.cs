@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal FeedbackRecord(TParsedTokenKind identity, TFunctionAndCache context)
 		: base(1, identity, context){}
 
-     internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+     internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             // A range of two references counts only when both ends share the same Defaulto and
             // FireMethod.

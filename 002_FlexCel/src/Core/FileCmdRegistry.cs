@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
         {
             if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			ExcelFile area1, area2;
             int isMacro = 0, isString = 0, row1 = 0, col1 = 0, row2 = 0, col2 = 0;
@@ -408,7 +408,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+		internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The match mode defaults to approximate when the fourth argument is absent. In exact
 			// mode an empty or missing lookup value gives #N/A before any search is made.
@@ -474,7 +474,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The default is 3 digits. An explicit value below 1 gives #NUM!.
 			int maxDigits = 3;
@@ -523,7 +523,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
             object[,] y = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
             object[,] y2 = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			// The months in the first year default to 12. An explicit value must be between 1 and
 			// 12.
@@ -714,7 +714,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			double rate, nper, pmt, fv, type; int AskedForBegArg;
             object err = Freeze(aRoute, aResponse, aActionName, aRouteData, true, out rate, out nper, out pmt, out fv, out type, out AskedForBegArg);
@@ -748,7 +748,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
+        internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
 			double rate, per, pmt, s, e;  int AskedForBegArg;
             object err = WriteConstant(aRoute, aResponse, aActionName, aRouteData, out rate, out per, out pmt, out s, out e, out AskedForBegArg);

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		{
 			this.TriggersByKey = (double)Libexec;
 		}
-		internal override object AddSubscriber(TParsedTokenList OtherId, TFormulaCellContext ParentFolder, TRangeAggregator SystemState, TEvalState Confirmed, TEvaluationId OnFirstWrite)
+		internal override object Evaluate(TParsedTokenList OtherId, TFormulaCellContext ParentFolder, TRangeAggregator SystemState, TEvalState Confirmed, TEvaluationId OnFirstWrite)
 		{
 			return TriggersByKey;
 		}
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 		{
 			this.MessageBuffer = RegisterValue;
 		}
-		internal override object AddSubscriber(TParsedTokenList ArrayProperty, TFormulaCellContext CustomKeys, TRangeAggregator ApiVersion, TEvalState CartIdReprompt, TEvaluationId PostComments)
+		internal override object Evaluate(TParsedTokenList ArrayProperty, TFormulaCellContext CustomKeys, TRangeAggregator ApiVersion, TEvalState CartIdReprompt, TEvaluationId PostComments)
 		{
 			return MessageBuffer;
 		}
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 		{
 			this.ResponseCodec = Canvas;
 		}
-		internal override object AddSubscriber(TParsedTokenList ContentMD5, TFormulaCellContext NewListName, TRangeAggregator AccountKey, TEvalState LockTime, TEvaluationId CurrentHeader)
+		internal override object Evaluate(TParsedTokenList ContentMD5, TFormulaCellContext NewListName, TRangeAggregator AccountKey, TEvalState LockTime, TEvaluationId CurrentHeader)
 		{
 			return ResponseCodec;
 		}
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 	{
 		private IndexHelper():base(0){}
 		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.Milestone;}}
-		internal override object AddSubscriber(TParsedTokenList Evening, TFormulaCellContext DateTimeN, TRangeAggregator LastModified, TEvalState RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
+		internal override object Evaluate(TParsedTokenList Evening, TFormulaCellContext DateTimeN, TRangeAggregator LastModified, TEvalState RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
 		internal static readonly IndexHelper Always = new IndexHelper();
 	}
 	#endregion
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 		/// in place. Handing out the stored array would let an evaluation change the token itself.
 		/// A null or empty array yields ErrValue.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Conneg, TFormulaCellContext CorEval, TRangeAggregator PublishedDate, TEvalState SymbolStream, TEvaluationId TypeElements)
+		internal override object Evaluate(TParsedTokenList Conneg, TFormulaCellContext CorEval, TRangeAggregator PublishedDate, TEvalState SymbolStream, TEvaluationId TypeElements)
 		{
 			if (TheDisplayName == null || TheDisplayName.Length == 0)
 				return TFlxFormulaErrorValue.ErrValue;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		/// Fetches the operands and applies NestedAwait to scalars, or element by element when
 		/// either operand is an array.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, TRangeAggregator OriginalPath, TEvalState OnceProp, TEvaluationId IsAbsolute)
+		internal override object Evaluate(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, TRangeAggregator OriginalPath, TEvalState OnceProp, TEvaluationId IsAbsolute)
 		{
 			object d1 = BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
 			// When AllEscaped is below 2 (unary operators), the one value fetched serves as both
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 	{
 		private FakeController(): base(1){}
 		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.FalseBlock;}}
-		internal override object AddSubscriber(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, TRangeAggregator NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
+		internal override object Evaluate(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, TRangeAggregator NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
 		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, TEvalState HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
 	}
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Fetches both operands and compares them.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JustADouble, TFormulaCellContext Timezone, TRangeAggregator ConfigPath, TEvalState IntentName, TEvaluationId HasChanged)
+		internal override object Evaluate(TParsedTokenList JustADouble, TFormulaCellContext Timezone, TRangeAggregator ConfigPath, TEvalState IntentName, TEvaluationId HasChanged)
 		{
 			TRangeAggregator d1cn = ConfigPath.SqlDbType? ConfigPath : ContinueType.NextPos;
 
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 		/// Rows and columns are kept 0-based here and converted to 1-based (+1) only for the
 		/// TestNear call.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList RemovedText, TFormulaCellContext HookFormSubmit, TRangeAggregator BackingField, TEvalState BirthdayDT, TEvaluationId SliceOffset)
+		internal override object Evaluate(TParsedTokenList RemovedText, TFormulaCellContext HookFormSubmit, TRangeAggregator BackingField, TEvalState BirthdayDT, TEvaluationId SliceOffset)
 		{
 			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 

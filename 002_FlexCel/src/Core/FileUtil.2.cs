@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			if (NodeStatus == AsLocalTime) return this;
 			return new FileUtil(AsLocalTime, ServiceUri);
 		}
-		internal override object AddSubscriber(TParsedTokenList BuiltInClient, TFormulaCellContext LinkMetaData, TRangeAggregator Called, TEvalState AutoHideDelay, TEvaluationId CodeValue1)
+		internal override object Evaluate(TParsedTokenList BuiltInClient, TFormulaCellContext LinkMetaData, TRangeAggregator Called, TEvalState AutoHideDelay, TEvaluationId CodeValue1)
 		{
 			// An empty or missing constant array evaluates to #VALUE!.
 			if (ServiceUri == null || ServiceUri.Length == 0) return TFlxFormulaErrorValue.ErrValue;

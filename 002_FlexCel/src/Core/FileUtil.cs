@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 	    #region Methods
-		internal override object AddSubscriber(TParsedTokenList Friends, TFormulaCellContext InnerBehavior, TRangeAggregator HasWidget, TEvalState Assistant, TEvaluationId Guilty)
+		internal override object Evaluate(TParsedTokenList Friends, TFormulaCellContext InnerBehavior, TRangeAggregator HasWidget, TEvalState Assistant, TEvaluationId Guilty)
 		{
 			return ResumeTrigger(Friends, InnerBehavior, ForwardedModel.EmptyNode, Assistant, Guilty, false);
 		}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList CryptoKeyStore, TFormulaCellContext CurrentSchemas, TRangeAggregator Notnull, TEvalState Offset, TEvaluationId MemberProvider)
+		internal override object Evaluate(TParsedTokenList CryptoKeyStore, TFormulaCellContext CurrentSchemas, TRangeAggregator Notnull, TEvalState Offset, TEvaluationId MemberProvider)
 		{
 			return GroupNames.NextDouble();
 		}
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 		/// Arguments are read last to first: the optional sigma, then x, then the array. With only
 		/// two arguments, sigma stays at -1 and is computed from the data.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, TRangeAggregator JustADouble, TEvalState Comment, TEvaluationId AggregateType)
+		internal override object Evaluate(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, TRangeAggregator JustADouble, TEvalState Comment, TEvaluationId AggregateType)
 		{
 			double ErrorDisplayMode = -1;
 			if (FArgCount > 2)

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
         #region XlsCompiler Members
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+        internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Month count defaults to 12 when the fifth argument is absent; it must then lie in

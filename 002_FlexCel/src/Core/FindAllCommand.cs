@@ -15,7 +15,7 @@ internal sealed class FindAllCommand : StaticContent
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList Products, TFormulaCellContext Metrics, TRangeAggregator PadCharacter, TEvalState MiddleName, TEvaluationId FirstInWins)
+	internal override object Evaluate(TParsedTokenList Products, TFormulaCellContext Metrics, TRangeAggregator PadCharacter, TEvalState MiddleName, TEvaluationId FirstInWins)
 	{
 		int sz;
 		object o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);

@@ -13,7 +13,7 @@ internal sealed class FindHelper:  PropertyKey
 		Registries = Details;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList IsRunningDebug, TFormulaCellContext ErrorContext, TRangeAggregator CurrentQueue, TEvalState AsDouble, TEvaluationId RunTrotterStep)
+	internal override object Evaluate(TParsedTokenList IsRunningDebug, TFormulaCellContext ErrorContext, TRangeAggregator CurrentQueue, TEvalState AsDouble, TEvaluationId RunTrotterStep)
 	{
 		return TestOrderBy(FArgCount, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
 	}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class FindReferences: Article
 	{
 		internal FindReferences(TParsedTokenKind parameters, TFunctionAndCache range): base(2, parameters, range){}
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			long dN;
 			object oN = client.OffsetPolygons(state, skip, rows);

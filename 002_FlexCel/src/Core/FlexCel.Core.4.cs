@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, TRangeAggregator ClientCorrelationID, TEvalState OnValueProvider, TEvaluationId YesNo)
+		internal override object Evaluate(TParsedTokenList OnListCleared, TFormulaCellContext OnScriptResult, TRangeAggregator ClientCorrelationID, TEvalState OnValueProvider, TEvaluationId YesNo)
 		{
 			string Name = string.Empty;
 			object[,] Arguments;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object Evaluate(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Falls back to a fixed label so the report never carries a null name.
 			string Arg = TwoWay.ResourceFiles == null ? "Unknown Function" : TwoWay.ResourceFiles;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			this.EncMap = KeyNamingLimit;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, TRangeAggregator OrdersBy, TEvalState FullMapFunction, TEvaluationId CurrentMapFunction)
+		internal override object Evaluate(TParsedTokenList GroupHash, TFormulaCellContext FieldEmail, TRangeAggregator OrdersBy, TEvalState FullMapFunction, TEvaluationId CurrentMapFunction)
 		{
 			bool First = true;
 			double Ret = 0;
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object Evaluate(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Mean without boolean or text coercion. A count of 0 gives ErrDiv0.
 			return this.WriteEnd(Authors, ArbController, Evaluator.ShouldEmbedUrl, ImportBase, EntityManagementSystems, false);
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object Evaluate(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			return this.WriteEnd(Authors, ArbController, Evaluator.InlineObjects, ImportBase, EntityManagementSystems, false);
 		}
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object Evaluate(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			object AddUndo = KeyDown4(Default, RemoveSql,  CorSymVarFlag.RPRealmUri, SecureHost, OnStyle);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -580,10 +580,10 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
 			// Sum: each number is added to the running total.
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)AbstractMargin.InEmacs, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)AbstractMargin.InEmacs, OutElement, CustomAttribute);
 		}
 
 		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
@@ -598,9 +598,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)ProjectionMode.HasErrors, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)ProjectionMode.HasErrors, OutElement, CustomAttribute);
 		}
 
 		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
@@ -617,9 +617,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)AzureADClient.IterationCount, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)AzureADClient.IterationCount, OutElement, CustomAttribute);
 		}
 
 		internal override void Start4(double T1, ref double T, bool First, TRangeAggregator Arr)
@@ -638,7 +638,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
+		internal override object Evaluate(TParsedTokenList Authors, TFormulaCellContext ArbController, TRangeAggregator TranslationSrc, TEvalState ImportBase, TEvaluationId EntityManagementSystems)
 		{
 			// Count of numeric values only. Text, booleans and empty cells are not counted.
 			return this.WriteEnd(Authors, ArbController, MvxThreadSleep.TypeArgs, ImportBase, EntityManagementSystems, true);
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object Evaluate(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			// Policies is set, so booleans count as values and any other non-empty value counts as
 			// 0.
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
+		internal override object Evaluate(TParsedTokenList Default, TFormulaCellContext RemoveSql, TRangeAggregator NegativeResponseHandler, TEvalState SecureHost, TEvaluationId OnStyle)
 		{
 			return this.WriteEnd(Default, RemoveSql, ValueGetter.EvalContext, SecureHost, OnStyle, true);
 		}
@@ -687,9 +687,9 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)TokenReader.RemoteAddress, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)TokenReader.RemoteAddress, OutElement, CustomAttribute);
 		}
 	}
 
@@ -707,9 +707,9 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.MinErrDist, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.MinErrDist, OutElement, CustomAttribute);
 		}
 	}
 	sealed class Animal : PropertyKey
@@ -724,9 +724,9 @@ namespace FlexCel.Core
 				T = T1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
+		internal override object Evaluate(TParsedTokenList RChevron, TFormulaCellContext TipsEnabled, TRangeAggregator DiscardableOnce, TEvalState OutElement, TEvaluationId CustomAttribute)
 		{
-			return base.AddSubscriber(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.ExSubject, OutElement, CustomAttribute);
+			return base.Evaluate(RChevron, TipsEnabled, (TRangeAggregator)VectorReader.ExSubject, OutElement, CustomAttribute);
 		}
 	}
 

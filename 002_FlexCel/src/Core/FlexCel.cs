@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList A_0, TFormulaCellContext A_1, TRangeAggregator A_2, TEvalState A_3, TEvaluationId A_4)
+		internal override object Evaluate(TParsedTokenList A_0, TFormulaCellContext A_1, TRangeAggregator A_2, TEvalState A_3, TEvaluationId A_4)
 		{
 			double Number;
 			double Syy;
@@ -83,7 +83,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList A_0, TFormulaCellContext A_1, TRangeAggregator A_2, TEvalState A_3, TEvaluationId A_4)
+		internal override object Evaluate(TParsedTokenList A_0, TFormulaCellContext A_1, TRangeAggregator A_2, TEvalState A_3, TEvaluationId A_4)
 		{
 			double Number;
 			double Syy;

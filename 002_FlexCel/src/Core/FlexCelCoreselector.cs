@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList ValueProvider, TFormulaCellContext Rating, TRangeAggregator Active, TEvalState EventDate, TEvaluationId GuidValue)
+		internal override object Evaluate(TParsedTokenList ValueProvider, TFormulaCellContext Rating, TRangeAggregator Active, TEvalState EventDate, TEvaluationId GuidValue)
 		{
 			// The flag is set only while the argument is read and restored in finally, so an error
 			// or exception still leaves the caller state as it was.
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList Translation, TFormulaCellContext Deletions, TRangeAggregator StartCalled, TEvalState NamespaceCount, TEvaluationId AddressLine)
+		internal override object Evaluate(TParsedTokenList Translation, TFormulaCellContext Deletions, TRangeAggregator StartCalled, TEvalState NamespaceCount, TEvaluationId AddressLine)
 		{
 			object Value = Translation.OffsetPolygons(Deletions, NamespaceCount, AddressLine);
 			if (Value is TFlxFormulaErrorValue) return Value;
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList BytesSent, TFormulaCellContext Latitude, TRangeAggregator ServiceType, TEvalState Confidence, TEvaluationId BaseDate)
+		internal override object Evaluate(TParsedTokenList BytesSent, TFormulaCellContext Latitude, TRangeAggregator ServiceType, TEvalState Confidence, TEvaluationId BaseDate)
 		{
 			char DecSep, tSep;
 			char[,] Grouping = null;
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsDeclared, TFormulaCellContext NamespaceID, TRangeAggregator KeyToken, TEvalState Buttons, TEvaluationId Prototype)
+		internal override object Evaluate(TParsedTokenList IsDeclared, TFormulaCellContext NamespaceID, TRangeAggregator KeyToken, TEvalState Buttons, TEvaluationId Prototype)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, NamespaceID.Dates1904);
 		}
@@ -564,7 +564,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList IsLaunchingNew, TFormulaCellContext PictureUrl, TRangeAggregator CounterType, TEvalState IsInternalCall, TEvaluationId AsDouble)
+		internal override object Evaluate(TParsedTokenList IsLaunchingNew, TFormulaCellContext PictureUrl, TRangeAggregator CounterType, TEvalState IsInternalCall, TEvaluationId AsDouble)
 		{
 			object Value = IsLaunchingNew.OffsetPolygons(PictureUrl, IsInternalCall, AsDouble);
 
@@ -595,7 +595,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList Statements, TFormulaCellContext TabCount, TRangeAggregator WaitQueueSize, TEvalState VimData, TEvaluationId InMemory)
+		internal override object Evaluate(TParsedTokenList Statements, TFormulaCellContext TabCount, TRangeAggregator WaitQueueSize, TEvalState VimData, TEvaluationId InMemory)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -616,7 +616,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList MaxDepth, TFormulaCellContext ContainerPath, TRangeAggregator MetaObject, TEvalState ModulePath, TEvaluationId OnlyFor)
+		internal override object Evaluate(TParsedTokenList MaxDepth, TFormulaCellContext ContainerPath, TRangeAggregator MetaObject, TEvalState ModulePath, TEvaluationId OnlyFor)
 		{
 			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
 
@@ -885,7 +885,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList KeyRemapMode, TFormulaCellContext RegisterText, TRangeAggregator LoadedJobs, TEvalState OnSerialized, TEvaluationId PreviousTool)
+		internal override object Evaluate(TParsedTokenList KeyRemapMode, TFormulaCellContext RegisterText, TRangeAggregator LoadedJobs, TEvalState OnSerialized, TEvaluationId PreviousTool)
 		{
 			// With no argument the sheet of the calling cell is returned.
 			if (FArgCount < 1) return RegisterText.Sheet;
@@ -927,7 +927,7 @@ namespace FlexCel.Core
 
 		#region ICellFunction Members
 
-		internal override object AddSubscriber(TParsedTokenList UniqueColumns, TFormulaCellContext VisualLines, TRangeAggregator Forename, TEvalState RBraceToken, TEvaluationId FirstSegment)
+		internal override object Evaluate(TParsedTokenList UniqueColumns, TFormulaCellContext VisualLines, TRangeAggregator Forename, TEvalState RBraceToken, TEvaluationId FirstSegment)
 		{
 			// With no argument the sheet count of the workbook is returned.
 			if (FArgCount < 1)return VisualLines.Workbook.SheetCount;

@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			return My4TH;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Evaluator, TFormulaCellContext EmitEnabled, TRangeAggregator Artist, TEvalState PackageVersion, TEvaluationId Command)
+		internal override object Evaluate(TParsedTokenList Evaluator, TFormulaCellContext EmitEnabled, TRangeAggregator Artist, TEvalState PackageVersion, TEvaluationId Command)
 		{
 			bool MyCumulative;
 			object MemberCountIgnore = Evaluator.Reshow(EmitEnabled, PackageVersion, Command);
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList EndExpression, TFormulaCellContext BlargPlus3, TRangeAggregator CurrentRuleSet, TEvalState SensorDataType, TEvaluationId ToolToolBar)
+		internal override object Evaluate(TParsedTokenList EndExpression, TFormulaCellContext BlargPlus3, TRangeAggregator CurrentRuleSet, TEvalState SensorDataType, TEvaluationId ToolToolBar)
 		{
 			double LastProperty;
 			object MasterBlob = EndExpression.Reshow(BlargPlus3, SensorDataType, ToolToolBar);
@@ -538,7 +538,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext Browser, TRangeAggregator DecimalValue, TEvalState IsReference, TEvaluationId HttpCache)
+		internal override object Evaluate(TParsedTokenList NullString, TFormulaCellContext Browser, TRangeAggregator DecimalValue, TEvalState IsReference, TEvaluationId HttpCache)
 		{
 			long Assert;
 			object Actual = NullString.Reshow(Browser, IsReference, HttpCache);
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MisfireTime, TFormulaCellContext HandlerDef, TRangeAggregator DataSize, TEvalState LoadedScripts, TEvaluationId IsArbiterOnly)
+		internal override object Evaluate(TParsedTokenList MisfireTime, TFormulaCellContext HandlerDef, TRangeAggregator DataSize, TEvalState LoadedScripts, TEvaluationId IsArbiterOnly)
 		{
 			long Assert;
 			object Actual = MisfireTime.Reshow(HandlerDef, LoadedScripts, IsArbiterOnly);
@@ -614,7 +614,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Border, TFormulaCellContext HasEndTag, TRangeAggregator IListProperty, TEvalState ProductName, TEvaluationId LayoutProperty)
+		internal override object Evaluate(TParsedTokenList Border, TFormulaCellContext HasEndTag, TRangeAggregator IListProperty, TEvalState ProductName, TEvaluationId LayoutProperty)
 		{
 			int Positive = Border.GetCredentials();
 
@@ -662,7 +662,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ToolBar, TFormulaCellContext CatchClauses, TRangeAggregator NumberOne, TEvalState Streams, TEvaluationId TestProperty1)
+		internal override object Evaluate(TParsedTokenList ToolBar, TFormulaCellContext CatchClauses, TRangeAggregator NumberOne, TEvalState Streams, TEvaluationId TestProperty1)
 		{
 			int Positive = ToolBar.GetCredentials();
 
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TestContext, TFormulaCellContext KeyValue, TRangeAggregator RChevronToken, TEvalState ResponseType, TEvaluationId IsStaticCall)
+		internal override object Evaluate(TParsedTokenList TestContext, TFormulaCellContext KeyValue, TRangeAggregator RChevronToken, TEvalState ResponseType, TEvaluationId IsStaticCall)
 		{
 			int Annotation;
 			object Geometry = TestContext.Reshow(KeyValue, ResponseType, IsStaticCall);
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentHealth, TFormulaCellContext Pencil, TRangeAggregator String3, TEvalState TypeSystem, TEvaluationId ItemType)
+		internal override object Evaluate(TParsedTokenList CurrentHealth, TFormulaCellContext Pencil, TRangeAggregator String3, TEvalState TypeSystem, TEvaluationId ItemType)
 		{
 
 			int Positive = CurrentHealth.GetCredentials();
@@ -792,7 +792,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ReportedError, TFormulaCellContext BooleanValue, TRangeAggregator ClientId, TEvalState DbMetadata, TEvaluationId IsGuid)
+		internal override object Evaluate(TParsedTokenList ReportedError, TFormulaCellContext BooleanValue, TRangeAggregator ClientId, TEvalState DbMetadata, TEvaluationId IsGuid)
 		{
 			int Positive = ReportedError.GetCredentials();
 			CryptoKeyRow Count = AddLeaseAction(base.OldParameter, ReportedError, BooleanValue, MongoClient.TrueExpr, DbMetadata, IsGuid, false);
@@ -894,7 +894,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object AddSubscriber(TParsedTokenList ImageSize, TFormulaCellContext ByStream, TRangeAggregator Closes, TEvalState CurrentPalette, TEvaluationId AccelGroup)
+		internal override object Evaluate(TParsedTokenList ImageSize, TFormulaCellContext ByStream, TRangeAggregator Closes, TEvalState CurrentPalette, TEvaluationId AccelGroup)
 		{
 			double Sequence;
 			double Cmd;
@@ -933,7 +933,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object AddSubscriber(TParsedTokenList SelectAll, TFormulaCellContext NullPointer, TRangeAggregator Overwrite, TEvalState StoreColor, TEvaluationId SourceCount)
+		internal override object Evaluate(TParsedTokenList SelectAll, TFormulaCellContext NullPointer, TRangeAggregator Overwrite, TEvalState StoreColor, TEvaluationId SourceCount)
 		{
 			double Sequence;
 			double Cmd;
@@ -966,7 +966,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object AddSubscriber(TParsedTokenList CityType, TFormulaCellContext DataForSpan, TRangeAggregator ExtraParam, TEvalState IsDeleted, TEvaluationId BindingContext)
+		internal override object Evaluate(TParsedTokenList CityType, TFormulaCellContext DataForSpan, TRangeAggregator ExtraParam, TEvalState IsDeleted, TEvaluationId BindingContext)
 		{
 			double Sequence;
 			double Cmd;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList WriteConcern, TFormulaCellContext Int16Property, TRangeAggregator Duration, TEvalState ZoomOut, TEvaluationId Categories)
+        internal override object Evaluate(TParsedTokenList WriteConcern, TFormulaCellContext Int16Property, TRangeAggregator Duration, TEvalState ZoomOut, TEvaluationId Categories)
         {
             object ret = ReadResolution(WriteConcern, Int16Property, ZoomOut, Categories);
             if (ret is TFlxFormulaErrorValue) return ret;

@@ -87,7 +87,7 @@ namespace FlexCel.Core
         /// Evaluates each argument as a number. If any of them is an array, the function runs cell
         /// by cell and the result is an array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList AdditionalKeys, TFormulaCellContext TodayLower, TRangeAggregator Customers, TEvalState Initializer, TEvaluationId HasChildren)
+        internal override object Evaluate(TParsedTokenList AdditionalKeys, TFormulaCellContext TodayLower, TRangeAggregator Customers, TEvalState Initializer, TEvaluationId HasChildren)
         {
             double[] arr = new double[FArgCount];
             object[][,] T = new object[FArgCount][,];
@@ -191,7 +191,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same scheme as the numeric version, but for a single text argument.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList DateTimeValue, TFormulaCellContext FaultedReason, TRangeAggregator Timezone, TEvalState EndColumn, TEvaluationId LocalTime)
+        internal override object Evaluate(TParsedTokenList DateTimeValue, TFormulaCellContext FaultedReason, TRangeAggregator Timezone, TEvalState EndColumn, TEvaluationId LocalTime)
         {
             string Key = string.Empty;
             object[,] T;
@@ -251,7 +251,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList WriteEncoding, TFormulaCellContext StepRanges, TRangeAggregator FooValueBar, TEvalState BodyHandler, TEvaluationId MultipleEntry)
+        internal override object Evaluate(TParsedTokenList WriteEncoding, TFormulaCellContext StepRanges, TRangeAggregator FooValueBar, TEvalState BodyHandler, TEvaluationId MultipleEntry)
         {
             // Records the function as unsupported, using a fixed label when it has no name, and
             // evaluates to #N/A.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList node, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId context)
+        internal override object Evaluate(TParsedTokenList node, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId context)
         {
             // Seeded with 1, so arguments 3 and 4 give 12.
             AXUtilities res = new AXUtilities() { CSharp4 = 1 };

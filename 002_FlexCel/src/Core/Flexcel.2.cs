@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private readonly int InnerCache;
 		internal YubikeyResult (int GridFS, TParsedTokenKind CairoColor, TFunctionAndCache HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
-		internal override object AddSubscriber(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, TRangeAggregator UsingStatement, TEvalState Mutator, TEvaluationId FullNameCache)
+		internal override object Evaluate(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, TRangeAggregator UsingStatement, TEvalState Mutator, TEvaluationId FullNameCache)
 		{
 			// The default guess of 0.1 is used when the optional guess argument is not supplied.
 			double guess = 0.1;
@@ -268,7 +268,7 @@ namespace FlexCel.Core
     {
         internal LeafPointer(int Surrounding, TParsedTokenKind PrimaryKey, TFunctionAndCache IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
 
-        internal override object AddSubscriber(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, TRangeAggregator StartLocation, TEvalState OverloadedData, TEvaluationId AnythingElse)
+        internal override object Evaluate(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, TRangeAggregator StartLocation, TEvalState OverloadedData, TEvaluationId AnythingElse)
         {
             double v;
             double pmt;
@@ -324,7 +324,7 @@ namespace FlexCel.Core
     {
         internal SearchDetails(int CanRemove, TParsedTokenKind Temperature, TFunctionAndCache Counter4) : base(CanRemove,  Temperature,  Counter4) {}
 
-        internal override object AddSubscriber(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, TRangeAggregator SystemCore, TEvalState MaxForwards, TEvaluationId Weather)
+        internal override object Evaluate(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, TRangeAggregator SystemCore, TEvalState MaxForwards, TEvaluationId Weather)
         {
             double v;
             double pmt;

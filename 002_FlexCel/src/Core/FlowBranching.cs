@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, TRangeAggregator vp, TEvalState r, TEvaluationId f)
+		internal override object Evaluate(TParsedTokenList fmt, TFormulaCellContext ch, TRangeAggregator vp, TEvalState r, TEvaluationId f)
 		{
 			// A single index reads only the choice it picks, through the caller's evaluator (as IF reads its
 			// branch), so SUM(CHOOSE(2,A1:A2,B1:B2)) sums the range. An array index picks per element below.

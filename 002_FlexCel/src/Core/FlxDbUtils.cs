@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			get { return TParsedTokenKind.MockClient; }
 		}
 
-		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, TRangeAggregator AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
+		internal override object Evaluate(TParsedTokenList InDocument, TFormulaCellContext RoomId, TRangeAggregator AboutMe, TEvalState Religion, TEvaluationId AdoOptions)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, TRangeAggregator Evidence, TEvalState QueryUrl, TEvaluationId Expand)
+		internal override object Evaluate(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, TRangeAggregator Evidence, TEvalState QueryUrl, TEvaluationId Expand)
 		{
 			return CreateLookupY(false, PrivateSetter, Evidence, QueryUrl, Expand);
 		}

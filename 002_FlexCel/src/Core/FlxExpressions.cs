@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, TRangeAggregator iconPlacement, TEvalState inlineDescriptor, TEvaluationId driveSelector)
+		internal override object Evaluate(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, TRangeAggregator iconPlacement, TEvalState inlineDescriptor, TEvaluationId driveSelector)
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, TRangeAggregator periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
+		internal override object Evaluate(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, TRangeAggregator periodDays, TEvalState packageResolver, TEvaluationId propertySetter)
 		{
 			TCellRef firstAddress = null;
 			TCellRef lastAddress = null;
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, TRangeAggregator mOctave, TEvalState allocation, TEvaluationId lengthValue)
+		internal override object Evaluate(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, TRangeAggregator mOctave, TEvalState allocation, TEvaluationId lengthValue)
 		{
 			return Math.PI; //math.pi
 		}
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, TRangeAggregator resendCode, TEvalState type, TEvaluationId exitCode)
+		internal override object Evaluate(TParsedTokenList initialCheck, TFormulaCellContext theValue, TRangeAggregator resendCode, TEvalState type, TEvaluationId exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
 			TCellRef aref = address as TCellRef;
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, TRangeAggregator datagram, TEvalState callProtection, TEvaluationId notSeries)
+		internal override object Evaluate(TParsedTokenList immediate, TFormulaCellContext golden, TRangeAggregator datagram, TEvalState callProtection, TEvaluationId notSeries)
 		{
 			return IsCommandFor(immediate, golden, datagram, callProtection, ref notSeries, false);
 		}
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, TRangeAggregator startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
+		internal override object Evaluate(TParsedTokenList generateMap, TFormulaCellContext sizeRange, TRangeAggregator startHandling, TEvalState timeoutValue, TEvaluationId argsModel)
 		{
 
 			TCellRef firstAddress = null;
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, TRangeAggregator objectArgument, TEvalState visitEmbed, TEvaluationId originalForm)
+		internal override object Evaluate(TParsedTokenList reference, TFormulaCellContext parseUrl, TRangeAggregator objectArgument, TEvalState visitEmbed, TEvaluationId originalForm)
 		{
 			int pos = reference.VerifyMatchIs();
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, TRangeAggregator Keychain, TEvalState TestLeakageCurrent, TEvaluationId Fqdn)
+		internal override object Evaluate(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, TRangeAggregator Keychain, TEvalState TestLeakageCurrent, TEvaluationId Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
+        internal override object Evaluate(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
         {
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(TParsedTokenList HaveTest, TFormulaCellContext OurBoxType, TEvalState DidBind, TEvaluationId RegPath)
         {
-            return AddSubscriber(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
+            return Evaluate(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
         }
     }
 
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
+		internal override object Evaluate(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, TRangeAggregator LoadLastSaved, TEvalState SaveCopy, TEvaluationId DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.

@@ -22,7 +22,7 @@ namespace FlexCel.Core
             return (Denominator - AllTasks) * (Denominator - AllTasks) / AllTasks;
         }
 
-        internal override object AddSubscriber(TParsedTokenList PresetBorder, TFormulaCellContext HasPath, TRangeAggregator PhotoId, TEvalState AppVirtualPath, TEvaluationId NoInlining)
+        internal override object Evaluate(TParsedTokenList PresetBorder, TFormulaCellContext HasPath, TRangeAggregator PhotoId, TEvalState AppVirtualPath, TEvaluationId NoInlining)
         {
             double[,] xv = null; bool[,] mask = null;
 
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList ScriptArgs, TFormulaCellContext RoutePattern, TRangeAggregator InputProperty, TEvalState ShowToDoList, TEvaluationId Visibility)
+        internal override object Evaluate(TParsedTokenList ScriptArgs, TFormulaCellContext RoutePattern, TRangeAggregator InputProperty, TEvalState ShowToDoList, TEvaluationId Visibility)
         {
             // This position is saved so that each later pass can rewind and read the same
             // arguments again.
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList TypeInstance, TFormulaCellContext NameSuffix, TRangeAggregator InstructFile, TEvalState ConnectionType, TEvaluationId SetIsSpecified)
+        internal override object Evaluate(TParsedTokenList TypeInstance, TFormulaCellContext NameSuffix, TRangeAggregator InstructFile, TEvalState ConnectionType, TEvaluationId SetIsSpecified)
         {
             int hist = TypeInstance.AssignTest();
 #pragma warning disable IDE0059
@@ -172,7 +172,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList BehaviorType, TFormulaCellContext DbAccessor, TRangeAggregator BuilderStack, TEvalState CurrentExtents, TEvaluationId TypeToValidate)
+        internal override object Evaluate(TParsedTokenList BehaviorType, TFormulaCellContext DbAccessor, TRangeAggregator BuilderStack, TEvalState CurrentExtents, TEvaluationId TypeToValidate)
         {
             object k1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (k1Raw is TFlxFormulaErrorValue) return k1Raw;
@@ -209,7 +209,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Mean of the deviations from the mean, computed in two passes over the same arguments.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext NullableEnum, TRangeAggregator SpanColor, TEvalState CodeValue2, TEvaluationId StrokeColor)
+        internal override object Evaluate(TParsedTokenList IsCompleted, TFormulaCellContext NullableEnum, TRangeAggregator SpanColor, TEvalState CodeValue2, TEvaluationId StrokeColor)
         {
             int hist = IsCompleted.AssignTest();
 #pragma warning disable IDE0059
@@ -242,7 +242,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList RetryText, TFormulaCellContext Chosen, TRangeAggregator Position, TEvalState Converter, TEvaluationId SchedName)
+        internal override object Evaluate(TParsedTokenList RetryText, TFormulaCellContext Chosen, TRangeAggregator Position, TEvalState Converter, TEvaluationId SchedName)
         {
             int hist = RetryText.AssignTest();
 #pragma warning disable IDE0059
@@ -360,7 +360,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList Pathname, TFormulaCellContext LastName, TRangeAggregator AttributeType, TEvalState ReturnTo, TEvaluationId RequestFormat)
+        internal override object Evaluate(TParsedTokenList Pathname, TFormulaCellContext LastName, TRangeAggregator AttributeType, TEvalState ReturnTo, TEvaluationId RequestFormat)
         {
 
             object err = TestQuery(Pathname, LastName, ReturnTo, RequestFormat,
@@ -395,7 +395,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList InnerText, TFormulaCellContext IsTopLevel, TRangeAggregator OwnerEmail, TEvalState SpecialVersion, TEvaluationId IoTHubDeviceId)
+        internal override object Evaluate(TParsedTokenList InnerText, TFormulaCellContext IsTopLevel, TRangeAggregator OwnerEmail, TEvalState SpecialVersion, TEvaluationId IoTHubDeviceId)
         {
 
             object err = TestQuery(InnerText, IsTopLevel, SpecialVersion, IoTHubDeviceId,
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList Checkout, TFormulaCellContext Closes, TRangeAggregator HasBeenSeeked, TEvalState Manifest, TEvaluationId SubType)
+        internal override object Evaluate(TParsedTokenList Checkout, TFormulaCellContext Closes, TRangeAggregator HasBeenSeeked, TEvalState Manifest, TEvaluationId SubType)
         {
 #pragma warning disable IDE0059
             double N, SumX2, SumXY, SumXPow, SumY, SumYPow;
@@ -451,7 +451,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList QuoteChar, TFormulaCellContext CurrentPC, TRangeAggregator IsUnknownBang, TEvalState EndLocation, TEvaluationId KbAnswer)
+        internal override object Evaluate(TParsedTokenList QuoteChar, TFormulaCellContext CurrentPC, TRangeAggregator IsUnknownBang, TEvalState EndLocation, TEvaluationId KbAnswer)
         {
             object err = TestQuery(QuoteChar, CurrentPC, EndLocation, KbAnswer,
                 out double N, out double SumX2, out double SumXY, out double SumXPow, out double SumY, out double SumYPow);
@@ -499,7 +499,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList IsConnecting, TFormulaCellContext SimpleVersion, TRangeAggregator HttpContext, TEvalState AdoUtil, TEvaluationId AllowNullItems)
+        internal override object Evaluate(TParsedTokenList IsConnecting, TFormulaCellContext SimpleVersion, TRangeAggregator HttpContext, TEvalState AdoUtil, TEvaluationId AllowNullItems)
         {
 
             // A non-array result is replaced by a 1×1 array, so that a converter can still be
@@ -601,7 +601,7 @@ namespace FlexCel.Core
 #pragma warning restore IDE0059
         }
    
-        internal override object AddSubscriber(TParsedTokenList AdditionalInfo, TFormulaCellContext IntoVariable, TRangeAggregator Object1, TEvalState WriteState, TEvaluationId LogDate)
+        internal override object Evaluate(TParsedTokenList AdditionalInfo, TFormulaCellContext IntoVariable, TRangeAggregator Object1, TEvalState WriteState, TEvaluationId LogDate)
         {
             return AsSerialized(AdditionalInfo, IntoVariable, FArgCount, WriteState, LogDate);
         }
@@ -634,7 +634,7 @@ namespace FlexCel.Core
             this.Dinosaur = Footer;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Deletetrigger, TFormulaCellContext RequestCount, TRangeAggregator TheInt1, TEvalState InitLocals, TEvaluationId Executor)
+        internal override object Evaluate(TParsedTokenList Deletetrigger, TFormulaCellContext RequestCount, TRangeAggregator TheInt1, TEvalState InitLocals, TEvaluationId Executor)
         {
             return GetArgArray(TheName, Dinosaur, Deletetrigger, RequestCount, InitLocals, Executor);
         }
@@ -750,7 +750,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsAttribute, TFormulaCellContext CultureName, TRangeAggregator RetrieveRowKey, TEvalState PreField, TEvaluationId ReadAs)
+        internal override object Evaluate(TParsedTokenList IsAttribute, TFormulaCellContext CultureName, TRangeAggregator RetrieveRowKey, TEvalState PreField, TEvaluationId ReadAs)
         {
             return SortArray(FArgCount, IsAttribute, CultureName, PreField, ReadAs);
         }
@@ -798,7 +798,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList PaddingTop, TFormulaCellContext LastWarning, TRangeAggregator UnknownSender, TEvalState SpaSwedish, TEvaluationId IsFriend)
+        internal override object Evaluate(TParsedTokenList PaddingTop, TFormulaCellContext LastWarning, TRangeAggregator UnknownSender, TEvalState SpaSwedish, TEvaluationId IsFriend)
         {
             // The month count defaults to 12 when the optional fifth argument is absent.
             int mon = 12;
@@ -859,7 +859,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ViewModel, TFormulaCellContext IsClosed, TRangeAggregator LetKeyword, TEvalState ItemLayouts, TEvaluationId OnFound)
+        internal override object Evaluate(TParsedTokenList ViewModel, TFormulaCellContext IsClosed, TRangeAggregator LetKeyword, TEvalState ItemLayouts, TEvaluationId OnFound)
         {
 #pragma warning disable IDE0059
             object err = ReadPIMapping(ViewModel, IsClosed, ItemLayouts, OnFound, true, out double per, out double n, out double m, out double d);
@@ -887,7 +887,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList Discount, TFormulaCellContext LocalType, TRangeAggregator HasCoordinates, TEvalState Octoface, TEvaluationId OldNode)
+        internal override object Evaluate(TParsedTokenList Discount, TFormulaCellContext LocalType, TRangeAggregator HasCoordinates, TEvalState Octoface, TEvaluationId OldNode)
         {
 #pragma warning disable IDE0059
             object err = ReadPIMapping(Discount, LocalType, Octoface, OldNode, false, out double per, out double n, out double m, out double d);

@@ -37,7 +37,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Always returns the stored double, whatever the evaluation context is.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             return myObject;
         }
@@ -80,7 +80,7 @@ namespace FlexCel.Core
             myDouble = d;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             return myDouble;
         }
@@ -220,7 +220,7 @@ namespace FlexCel.Core
         /// Evaluates one or two operands. With fewer than two arguments, o2 is the same value as
         /// o1, so a unary operator sees one number twice.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             object o1 = sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
             object o2 = FArgCount < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
@@ -386,7 +386,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             // Both slots start as empty strings, so an argument that is never filled joins as "".
             object[] evaluatedArgs = new object[2]{string.Empty, string.Empty};
@@ -686,7 +686,7 @@ namespace FlexCel.Core
             Abscol = b2;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             // Checked before any coordinate work, so an invalid reference never reads its stored
             // row or column.
@@ -856,7 +856,7 @@ namespace FlexCel.Core
             Abscol1 = b4;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
+        internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
             if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(TParsedTokenList OptAttributes, TFormulaCellContext Script, TRangeAggregator IdleWaitTime, TEvalState NonSerialized, TEvaluationId Counter6)
+		internal override object Evaluate(TParsedTokenList OptAttributes, TFormulaCellContext Script, TRangeAggregator IdleWaitTime, TEvalState NonSerialized, TEvaluationId Counter6)
 		{
 			
 			string cond = string.Empty;
@@ -186,7 +186,7 @@ namespace FlexCel.Core
             this.ClosesExprs = IndentEnumBody;
         }
 
-        internal override object AddSubscriber(TParsedTokenList CuisinesIndian, TFormulaCellContext HandlerEnd, TRangeAggregator UsageTypes, TEvalState Gender, TEvaluationId ForceLogLevel)
+        internal override object Evaluate(TParsedTokenList CuisinesIndian, TFormulaCellContext HandlerEnd, TRangeAggregator UsageTypes, TEvalState Gender, TEvaluationId ForceLogLevel)
         {
             // isStart stays true until the first number has been accumulated. GetExtensions uses
             // it to treat the first value differently.
@@ -520,7 +520,7 @@ namespace FlexCel.Core
             base(ViewBag, NoConflicts, TextLines, 0, false, false) { }
 
         
-        internal override object AddSubscriber(TParsedTokenList Surname, TFormulaCellContext CurrentFrame, TRangeAggregator ListTypeIds, TEvalState StartCalled, TEvaluationId Principal)
+        internal override object Evaluate(TParsedTokenList Surname, TFormulaCellContext CurrentFrame, TRangeAggregator ListTypeIds, TEvalState StartCalled, TEvaluationId Principal)
         {
             object ret = this.OutputJson1(Surname, CurrentFrame, SimpleQuantity.GreaterThan, StartCalled, Principal, false, true);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         internal TypeOfField(int InvalidXri, TParsedTokenKind HasPublicKey, TFunctionAndCache HalfAnHour) :
             base(InvalidXri, HasPublicKey, HalfAnHour, 0, false, false) { }
         
-        internal override object AddSubscriber(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, TRangeAggregator NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
+        internal override object Evaluate(TParsedTokenList PersonType, TFormulaCellContext ExtraParsers, TRangeAggregator NamespaceToken, TEvalState QueryUri, TEvaluationId Expanded)
         {
             object ret = UpdateSearch(PersonType, ExtraParsers, UpdateWrapper.UtcNow, QueryUri, Expanded);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -631,9 +631,9 @@ namespace FlexCel.Core
 		{ }
 
 
-		internal override object AddSubscriber(TParsedTokenList ConferenceName, TFormulaCellContext MatchCaseText, TRangeAggregator IsShiftMasked, TEvalState ReportedError, TEvaluationId LockTime)
+		internal override object Evaluate(TParsedTokenList ConferenceName, TFormulaCellContext MatchCaseText, TRangeAggregator IsShiftMasked, TEvalState ReportedError, TEvaluationId LockTime)
 		{
-			return base.AddSubscriber(ConferenceName, MatchCaseText, FetchRequest.TestSubject, ReportedError, LockTime);
+			return base.Evaluate(ConferenceName, MatchCaseText, FetchRequest.TestSubject, ReportedError, LockTime);
 		}
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OffLabel, TFormulaCellContext OPIdentifier, TRangeAggregator VenuePage, TEvalState IndexValue, TEvaluationId TrueExpression)
+		internal override object Evaluate(TParsedTokenList OffLabel, TFormulaCellContext OPIdentifier, TRangeAggregator VenuePage, TEvalState IndexValue, TEvaluationId TrueExpression)
 		{
 			double stdDev = -1;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList OtherMethods, TFormulaCellContext IsUnsafe, TRangeAggregator MaxLength, TEvalState Geography, TEvaluationId NextActionTime)
+        internal override object Evaluate(TParsedTokenList OtherMethods, TFormulaCellContext IsUnsafe, TRangeAggregator MaxLength, TEvalState Geography, TEvaluationId NextActionTime)
         {
             return false;
         }

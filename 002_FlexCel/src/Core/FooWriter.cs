@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList run, TFormulaCellContext thread, TRangeAggregator nullableGuid, TEvalState versions, TEvaluationId expr1)
+		internal override object Evaluate(TParsedTokenList run, TFormulaCellContext thread, TRangeAggregator nullableGuid, TEvalState versions, TEvaluationId expr1)
 		{
 			// The optional arguments are read from last to first: the separator flag, then the
 			// decimals, then the number.

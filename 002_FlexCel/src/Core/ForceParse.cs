@@ -25,7 +25,7 @@ internal sealed class ForceParse : FubuRuntime
 		SudoRequired = (double)LoggerFactory;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Twitter, TFormulaCellContext ImageSize, TRangeAggregator Emptyweight, TEvalState EventSourcing, TEvaluationId Expiration)
+	internal override object Evaluate(TParsedTokenList Twitter, TFormulaCellContext ImageSize, TRangeAggregator Emptyweight, TEvalState EventSourcing, TEvaluationId Expiration)
 	{
 		return SudoRequired;
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList WatermarkText, TFormulaCellContext Logout, TRangeAggregator CanDragDrop, TEvalState AskForLocation, TEvaluationId ReturnValue)
+        internal override object Evaluate(TParsedTokenList WatermarkText, TFormulaCellContext Logout, TRangeAggregator CanDragDrop, TEvalState AskForLocation, TEvaluationId ReturnValue)
         {
             double BeginRegexType;
             double CleanShutdown;

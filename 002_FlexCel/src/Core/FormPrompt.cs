@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList Notnull, TFormulaCellContext ClosingBracket, TRangeAggregator ReturnToUrl, TEvalState Decimal2, TEvaluationId LuisActionType)
+		internal override object Evaluate(TParsedTokenList Notnull, TFormulaCellContext ClosingBracket, TRangeAggregator ReturnToUrl, TEvalState Decimal2, TEvaluationId LuisActionType)
 		{
 			object o = Notnull.TestMonthShift(ClosingBracket, Decimal2, LuisActionType);
 			TCellRef[] arr = o as TCellRef[];

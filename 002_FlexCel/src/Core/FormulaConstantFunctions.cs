@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Parses text into a number using an optional decimal separator and group separator.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList QueueCount, TFormulaCellContext PreviousChar, TRangeAggregator RollbackCalled, TEvalState MyProperty, TEvaluationId HttpsRequired)
+		internal override object Evaluate(TParsedTokenList QueueCount, TFormulaCellContext PreviousChar, TRangeAggregator RollbackCalled, TEvalState MyProperty, TEvaluationId HttpsRequired)
 		{
 			char group, decimalToken;
 			char[,] groupMask = null;
@@ -365,7 +365,7 @@ namespace FlexCel.Core
 		/// Returns the current date as a whole serial number. Floor drops the time of day, and the
 		/// date system follows the Running flag.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList MaxDistance, TFormulaCellContext IndexBounds, TRangeAggregator NeedDetail, TEvalState InToken, TEvaluationId InnerFormat)
+		internal override object Evaluate(TParsedTokenList MaxDistance, TFormulaCellContext IndexBounds, TRangeAggregator NeedDetail, TEvalState InToken, TEvaluationId InnerFormat)
 		{ 
 			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, IndexBounds.Dates1904));
 		}
@@ -380,7 +380,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns whether a cell, or each cell of a range, holds a formula.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BindingParser, TFormulaCellContext TargetForm, TRangeAggregator ExprClassName, TEvalState MaxColor, TEvaluationId Authors)
+		internal override object Evaluate(TParsedTokenList BindingParser, TFormulaCellContext TargetForm, TRangeAggregator ExprClassName, TEvalState MaxColor, TEvaluationId Authors)
 		{ 
 			object reference = BindingParser.TestMonthShift(TargetForm, MaxColor, Authors);
 			TCellRef singleRef = reference as TCellRef;
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 	{
 		internal ObjectName(TParsedTokenKind MaxStackSize, TFunctionAndCache EventType): base(0, MaxStackSize, EventType) {}
 		
-		internal override object AddSubscriber(TParsedTokenList MiddleName, TFormulaCellContext GotDefault, TRangeAggregator IsMacro, TEvalState IsNewSlot, TEvaluationId KeyNonceStore) 
+		internal override object Evaluate(TParsedTokenList MiddleName, TFormulaCellContext GotDefault, TRangeAggregator IsMacro, TEvalState IsNewSlot, TEvaluationId KeyNonceStore) 
 		{ 
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -459,7 +459,7 @@ namespace FlexCel.Core
 
 		internal ScopeDocument(int ServicePoint, TParsedTokenKind SpaRoom3, TFunctionAndCache Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
        	
-		internal override object AddSubscriber(TParsedTokenList AuthorityUrl, TFormulaCellContext SetMethod, TRangeAggregator NameSpecified, TEvalState KbQuestion, TEvaluationId IsAutoInc)
+		internal override object Evaluate(TParsedTokenList AuthorityUrl, TFormulaCellContext SetMethod, TRangeAggregator NameSpecified, TEvalState KbQuestion, TEvaluationId IsAutoInc)
         {
 			// The info keyword is required, so fewer than two arguments give #N/A.
 			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
@@ -734,7 +734,7 @@ namespace FlexCel.Core
 		/// Fills a rows x cols array with random numbers. The arguments are read last to first:
 		/// integer flag, max, min, cols, rows. Defaults are 1x1, 0 to 1, and decimal values.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList NavPage3, TFormulaCellContext IsPrivate, TRangeAggregator QueryProtocol, TEvalState IndexCount, TEvaluationId AllowedMethods)
+		internal override object Evaluate(TParsedTokenList NavPage3, TFormulaCellContext IsPrivate, TRangeAggregator QueryProtocol, TEvalState IndexCount, TEvaluationId AllowedMethods)
         {
             // Empezamos por el final.
             bool integer = false;
@@ -885,7 +885,7 @@ namespace FlexCel.Core
 		/// Fills a rows x cols array with a sequence. The arguments are read last to first: step,
 		/// start, cols, rows, and each defaults to 1.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList AppSettings, TFormulaCellContext Param2, TRangeAggregator MainToolBar, TEvalState InferredType, TEvaluationId IsUnix)
+		internal override object Evaluate(TParsedTokenList AppSettings, TFormulaCellContext Param2, TRangeAggregator MainToolBar, TEvalState InferredType, TEvaluationId IsUnix)
 		{
 			double Step = 1;
 			object[,] StepArray = null;

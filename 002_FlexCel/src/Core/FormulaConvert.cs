@@ -54,7 +54,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList SizeLimit, TFormulaCellContext HasClrType, TRangeAggregator IsNestedFamily, TEvalState RBracketToken, TEvaluationId SecretColumn)
+        internal override object Evaluate(TParsedTokenList SizeLimit, TFormulaCellContext HasClrType, TRangeAggregator IsNestedFamily, TEvalState RBracketToken, TEvaluationId SecretColumn)
         {
             DropData data = new DropData();
 
@@ -101,9 +101,9 @@ namespace FlexCel.Core
 		}
 
 
-        internal override object AddSubscriber(TParsedTokenList Overwrite, TFormulaCellContext AddNewLayer, TRangeAggregator SubCategory, TEvalState FooDependency, TEvaluationId LongPrimitive)
+        internal override object Evaluate(TParsedTokenList Overwrite, TFormulaCellContext AddNewLayer, TRangeAggregator SubCategory, TEvalState FooDependency, TEvaluationId LongPrimitive)
         {
-            object o = base.AddSubscriber(Overwrite, AddNewLayer, SubCategory, FooDependency, LongPrimitive);
+            object o = base.Evaluate(Overwrite, AddNewLayer, SubCategory, FooDependency, LongPrimitive);
             // Only a numeric variance goes through the square root. Error values pass through
             // unchanged.
             if (o is double) return Math.Sqrt((double)o);
@@ -138,7 +138,7 @@ namespace FlexCel.Core
             ExternalIpJson = new bool[]{GenericType, Durable};
 		}
 
-        internal override object AddSubscriber(TParsedTokenList DisplayText, TFormulaCellContext HasMethods, TRangeAggregator CloseAll, TEvalState CompiledType, TEvaluationId ListingContext)
+        internal override object Evaluate(TParsedTokenList DisplayText, TFormulaCellContext HasMethods, TRangeAggregator CloseAll, TEvalState CompiledType, TEvaluationId ListingContext)
         {
             object[][,] o = new object[2][,];
 

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, TRangeAggregator NamespaceURI, TEvalState JustADecimal, TEvaluationId Checkin)
+        internal override object Evaluate(TParsedTokenList OutputFiles, TFormulaCellContext CommandScript, TRangeAggregator NamespaceURI, TEvalState JustADecimal, TEvaluationId Checkin)
         {
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         #region ReadResolution
         internal override object ReadResolution(TParsedTokenList ListStore, TFormulaCellContext Segments, TEvalState MemberName, TEvaluationId Yellow)
         {
-            return AddSubscriber(ListStore, Segments, ContinueType.NextPos, MemberName, Yellow);
+            return Evaluate(ListStore, Segments, ContinueType.NextPos, MemberName, Yellow);
         }
         #endregion
 
@@ -145,7 +145,7 @@ namespace FlexCel.Core
         #region ShowNewTab
 
         #region OFFSET
-        internal override object AddSubscriber(TParsedTokenList IterationCount, TFormulaCellContext CommandText, TRangeAggregator HasDefault, TEvalState Int64Value, TEvaluationId RelativeUrl)
+        internal override object Evaluate(TParsedTokenList IterationCount, TFormulaCellContext CommandText, TRangeAggregator HasDefault, TEvalState Int64Value, TEvaluationId RelativeUrl)
         {
 			// The table is evaluated in a copy of the context that is moved to the current cell,
 			// so the caller's state is not changed.
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, TRangeAggregator BookingPlace, TEvalState Conditions, TEvaluationId SpecialFolders)
+        internal override object Evaluate(TParsedTokenList NaughtyStuff, TFormulaCellContext IsExplicit, TRangeAggregator BookingPlace, TEvalState Conditions, TEvaluationId SpecialFolders)
         {
             return ShouldContain(IsExplicit, BookingPlace, Conditions, SpecialFolders, LockWaitMsecs);
         }
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, TRangeAggregator Priority, TEvalState IsPInvokeImpl, TEvaluationId Asserts)
+        internal override object Evaluate(TParsedTokenList DbTransaction, TFormulaCellContext OriginalXri, TRangeAggregator Priority, TEvalState IsPInvokeImpl, TEvaluationId Asserts)
         {
             return QuotedRegEx;
         }
@@ -688,7 +688,7 @@ namespace FlexCel.Core
 		#region ShowNewTab
 		#region Calculate
 
-        internal override object AddSubscriber(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, TRangeAggregator InStandbyMode, TEvalState HasRootClass, TEvaluationId ProxyFormat)
+        internal override object Evaluate(TParsedTokenList OperatorType, TFormulaCellContext AverageRating, TRangeAggregator InStandbyMode, TEvalState HasRootClass, TEvaluationId ProxyFormat)
         {
             // Skips the body token, so the lambda is captured as a closure over the current
             // variables instead of being evaluated.
@@ -828,7 +828,7 @@ namespace FlexCel.Core
         #region Calculate
 
 
-        internal override object AddSubscriber(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, TRangeAggregator StartLocation, TEvalState IsUserDefined, TEvaluationId MaxServerCount)
+        internal override object Evaluate(TParsedTokenList Reduce, TFormulaCellContext BeginRegexType, TRangeAggregator StartLocation, TEvalState IsUserDefined, TEvaluationId MaxServerCount)
         {
             // Records the start of every argument so that the name/value pairs can be evaluated
             // out of order.

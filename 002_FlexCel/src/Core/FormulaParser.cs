@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ListenPrefixes, TFormulaCellContext EmailPrompt, TRangeAggregator FromPosition, TEvalState LogOnToolTip, TEvaluationId NoConflicts)
+		internal override object Evaluate(TParsedTokenList ListenPrefixes, TFormulaCellContext EmailPrompt, TRangeAggregator FromPosition, TEvalState LogOnToolTip, TEvaluationId NoConflicts)
 		{
 			return ListenPrefixes.OffsetPolygons(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
 		}
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AllowOverflow, TFormulaCellContext RunTicks, TRangeAggregator Basename, TEvalState Trashcan, TEvaluationId MessageOrdinal)
+		internal override object Evaluate(TParsedTokenList AllowOverflow, TFormulaCellContext RunTicks, TRangeAggregator Basename, TEvalState Trashcan, TEvaluationId MessageOrdinal)
 		{
 			object arg = AllowOverflow.OffsetPolygons(RunTicks, Trashcan, MessageOrdinal);
 			object[,] arr, vals;
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 			return ColumnTemplate.Defaulto.GetKey(ColumnTemplate.FireMethod, ColumnTemplate.GetterRole, ColumnTemplate.Scrollable, -1, RootUrl, Endtime) is TFormula;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AsGuid, TFormulaCellContext WriteRole, TRangeAggregator JoinType, TEvalState Ancestors, TEvaluationId OptAttributes)
+		internal override object Evaluate(TParsedTokenList AsGuid, TFormulaCellContext WriteRole, TRangeAggregator JoinType, TEvalState Ancestors, TEvaluationId OptAttributes)
 		{
 			object c = AsGuid.TestMonthShift(WriteRole, Ancestors, OptAttributes);
 			EventQuery rArea = c as EventQuery;
@@ -262,7 +262,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnMono, TFormulaCellContext BufferState, TRangeAggregator EolMarker, TEvalState SomeCoolValue, TEvaluationId FooDependency)
+		internal override object Evaluate(TParsedTokenList OnMono, TFormulaCellContext BufferState, TRangeAggregator EolMarker, TEvalState SomeCoolValue, TEvaluationId FooDependency)
 		{
 			object c;
 			try
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 		internal WithSym32(TParsedTokenKind SerializedData, TFunctionAndCache DefaultKey): base(0, SerializedData, DefaultKey)
 		{
 		}
-		internal override object AddSubscriber(TParsedTokenList NullString, TFormulaCellContext CounterType, TRangeAggregator MaxStackSize, TEvalState Author, TEvaluationId AllPlans)
+		internal override object Evaluate(TParsedTokenList NullString, TFormulaCellContext CounterType, TRangeAggregator MaxStackSize, TEvalState Author, TEvaluationId AllPlans)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -304,7 +304,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IfToken, TFormulaCellContext LeafChildren, TRangeAggregator InnerValidator, TEvalState Delete, TEvaluationId Int64N)
+		internal override object Evaluate(TParsedTokenList IfToken, TFormulaCellContext LeafChildren, TRangeAggregator InnerValidator, TEvalState Delete, TEvaluationId Int64N)
 		{
 			// With no argument, LeafChildren.ARGLIST is returned directly.
 			if (this.FArgCount < 1) return LeafChildren.Sheet;
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AuthorCountry, TFormulaCellContext Handled, TRangeAggregator SmtpUserName, TEvalState IsRuntime, TEvaluationId ShippingCode)
+		internal override object Evaluate(TParsedTokenList AuthorCountry, TFormulaCellContext Handled, TRangeAggregator SmtpUserName, TEvalState IsRuntime, TEvaluationId ShippingCode)
 		{
 			// With no argument, the count of all sheets is returned.
 			if (this.FArgCount < 1) return Handled.Workbook.SheetCount;
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SampleSize, TFormulaCellContext MailAddress, TRangeAggregator HasOutModifier, TEvalState AutoHideDelay, TEvaluationId Actions)
+		internal override object Evaluate(TParsedTokenList SampleSize, TFormulaCellContext MailAddress, TRangeAggregator HasOutModifier, TEvalState AutoHideDelay, TEvaluationId Actions)
 		{
 			int row1 = 0;
 			int row2 = 0;
@@ -660,7 +660,7 @@ namespace FlexCel.Core
 		abstract protected object SetStrictMode(ExcelFile ModFlags, int KnownTypeCode, int ImageId, int WebRootUrl, int PurgeStorage, int Values1, object ReaderType, int SubProp, TEvalState GrocerySynonym, TEvaluationId DateTimeUtc);
 		abstract protected object Orientation(object[,] OnceProperties, object EffectiveName, int Conference, bool OrderDate);
 
-		internal override object AddSubscriber(TParsedTokenList IsLast, TFormulaCellContext WebMethod, TRangeAggregator TypeSystem, TEvalState Conneg, TEvaluationId ImageSource)
+		internal override object Evaluate(TParsedTokenList IsLast, TFormulaCellContext WebMethod, TRangeAggregator TypeSystem, TEvalState Conneg, TEvaluationId ImageSource)
 		{
 			bool createNewArray = true;
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         internal OptionalNode(int index, TParsedTokenKind mod, TFunctionAndCache save) : base(index, mod, save) { }
         
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object Evaluate(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
             return FormatDocument(exec, context, rowResults, culture, locale, false);
         }
@@ -182,7 +182,7 @@ namespace FlexCel.Core
     {
         internal SchemaScope(TParsedTokenKind mod, TFunctionAndCache save) : base(1, mod, save) {}
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object Evaluate(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
             object refVal= exec.TestMonthShift(context, culture, locale);
 
@@ -352,7 +352,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object Evaluate(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
 			ExcelFile refWorkbook1;
 			ExcelFile workBook1;

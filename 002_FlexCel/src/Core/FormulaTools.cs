@@ -16,7 +16,7 @@ namespace FlexCel.Core
             StartMouseXY = SkipSpecialValues;
         }
 
-		internal override object  AddSubscriber(TParsedTokenList reader, TFormulaCellContext context, TRangeAggregator GetCellValueFromRange, TEvalState isRange, TEvaluationId SourceProgramSystem)
+		internal override object  Evaluate(TParsedTokenList reader, TFormulaCellContext context, TRangeAggregator GetCellValueFromRange, TEvalState isRange, TEvaluationId SourceProgramSystem)
 		{
             bool first = true;
             double ret = 0;
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override object  AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator GetCellValueFromRange, TEvalState QueueLimit, TEvaluationId Referrer)
+		internal override object  Evaluate(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator GetCellValueFromRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
 			return WriteEnd(Logger, TempDirectory, Evaluator.ReadingMode, QueueLimit, Referrer, false); //returns double or error
 		}
@@ -478,9 +478,9 @@ namespace FlexCel.Core
             if (ResetPalette || NumberOfYields < CaretBrush) CaretBrush = NumberOfYields;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator IntRange, TEvalState QueueLimit, TEvaluationId Referrer)
+        internal override object Evaluate(TParsedTokenList Logger, TFormulaCellContext TempDirectory, TRangeAggregator IntRange, TEvalState QueueLimit, TEvaluationId Referrer)
 		{ 
-			return base.AddSubscriber(Logger, TempDirectory, ZoomTool.DecimalCtorInt, QueueLimit, Referrer); //Ignore errors.
+			return base.Evaluate(Logger, TempDirectory, ZoomTool.DecimalCtorInt, QueueLimit, Referrer); //Ignore errors.
 		}
 		
 	}
@@ -497,9 +497,9 @@ namespace FlexCel.Core
             if (NoEncryption || CheckpointTag < SpaRoom15) SpaRoom15 = CheckpointTag;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, TRangeAggregator Property1, TEvalState RichStatus, TEvaluationId IsFriend)
+        internal override object Evaluate(TParsedTokenList NewStartTime, TFormulaCellContext CurrentResults, TRangeAggregator Property1, TEvalState RichStatus, TEvaluationId IsFriend)
 		{ 
-			return base.AddSubscriber(NewStartTime, CurrentResults, ZoomTool.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
+			return base.Evaluate(NewStartTime, CurrentResults, ZoomTool.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
 		}
 		
 	}
@@ -517,9 +517,9 @@ namespace FlexCel.Core
             if (IsFixedSize || LockOnInsert > Trashcan) Trashcan = LockOnInsert;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, TRangeAggregator Capped, TEvalState COMPLETED, TEvaluationId RunTicks)
+        internal override object Evaluate(TParsedTokenList Mimetypes, TFormulaCellContext IntendedFiles, TRangeAggregator Capped, TEvalState COMPLETED, TEvaluationId RunTicks)
 		{ 
-			return base.AddSubscriber(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
+			return base.Evaluate(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
 		}
 		
 	}

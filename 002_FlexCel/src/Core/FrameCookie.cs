@@ -12,7 +12,7 @@ namespace FlexCel.Core
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             object r = ValidateString(editLine, lParams, ConvertUtils.CbParams, appDir, PageContext, false, true);
             

@@ -4,7 +4,7 @@ internal sealed class Friend: TFunctionToken
 {
     internal Friend(TParsedTokenKind EnvelopeMockup, TFunctionAndCache MergeWith): base(1, EnvelopeMockup, MergeWith) {}
 
-	internal override object AddSubscriber (TParsedTokenList Array1, TFormulaCellContext Array2, TRangeAggregator Checkin, TEvalState CompilationFlags, TEvaluationId GraphValue)
+	internal override object Evaluate (TParsedTokenList Array1, TFormulaCellContext Array2, TRangeAggregator Checkin, TEvalState CompilationFlags, TEvaluationId GraphValue)
 	{
 		object Arg1 = Array1.TestMonthShift(Array2, CompilationFlags, GraphValue);
 		// A two-part reference counts as a reference only when both ends are on the same sheet of

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 		internal ZeroIdChecker() : base(2) {}
 
-		internal override object AddSubscriber(TParsedTokenList PointerAddress, TFormulaCellContext MagicDate, TRangeAggregator SubSomething, TEvalState Payload, TEvaluationId SortFly)
+		internal override object Evaluate(TParsedTokenList PointerAddress, TFormulaCellContext MagicDate, TRangeAggregator SubSomething, TEvalState Payload, TEvaluationId SortFly)
 		{
 			object result = ReadResolution(PointerAddress, MagicDate, Payload, SortFly);
 			// Errors from the argument refs propagate unchanged.
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 
 		internal static readonly OutputNode ScrollMode = new OutputNode();
 
-		internal override object AddSubscriber(TParsedTokenList CurrentBlock, TFormulaCellContext OptionValues, TRangeAggregator IssuedUtc, TEvalState ChangeSets, TEvaluationId WriteEncoding)
+		internal override object Evaluate(TParsedTokenList CurrentBlock, TFormulaCellContext OptionValues, TRangeAggregator IssuedUtc, TEvalState ChangeSets, TEvaluationId WriteEncoding)
 		{
 			object arg0 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg0 is TFlxFormulaErrorValue) return arg0;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 
 		protected TypeRankPair(TParsedTokenKind SubscriptionId, TFunctionAndCache WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
 
-		internal override object AddSubscriber(TParsedTokenList Headliner, TFormulaCellContext BirthYear, TRangeAggregator CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
+		internal override object Evaluate(TParsedTokenList Headliner, TFormulaCellContext BirthYear, TRangeAggregator CanonicalXri, TEvalState HashAlgorithm, TEvaluationId ResultType)
 		{
 			double scalar0 = 0;
 			object stop = TParsedToken.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);

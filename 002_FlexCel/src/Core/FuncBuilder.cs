@@ -19,7 +19,7 @@ namespace FlexCel.Core
         /// Optional arguments are read before the array, so the third is taken before the second. A
         /// null or TMissingArg value leaves the default false.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext coord, TRangeAggregator cast, TEvalState proxy, TEvaluationId watcher)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext coord, TRangeAggregator cast, TEvalState proxy, TEvaluationId watcher)
         {
             // Filled only when more than two arguments are present; otherwise every distinct entry
             // is kept.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     {
         internal ArgModel(TParsedTokenKind SpaRoom9, TFunctionAndCache HoistedThis) : base(2, SpaRoom9, HoistedThis) { }
 
-        internal override object AddSubscriber(TParsedTokenList Telescope, TFormulaCellContext UserState, TRangeAggregator Success, TEvalState UrlCategory, TEvaluationId EmailPrompt)
+        internal override object Evaluate(TParsedTokenList Telescope, TFormulaCellContext UserState, TRangeAggregator Success, TEvalState UrlCategory, TEvaluationId EmailPrompt)
         {
             // The fallback is evaluated first, so it is popped from the evaluation stack first.
             // The position is saved before reading the tested value, then restored and advanced
@@ -61,7 +61,7 @@ namespace FlexCel.Core
     {
         internal CloudsData(TParsedTokenKind UpdateObject, TFunctionAndCache FillSelection) : base(2, UpdateObject, FillSelection) { }
 
-        internal override object AddSubscriber(TParsedTokenList ItemType, TFormulaCellContext RequestData, TRangeAggregator AssetFilenames, TEvalState BookRestaurant, TEvaluationId ShortcutKey)
+        internal override object Evaluate(TParsedTokenList ItemType, TFormulaCellContext RequestData, TRangeAggregator AssetFilenames, TEvalState BookRestaurant, TEvaluationId ShortcutKey)
         {
             object param = ItemType.OffsetPolygons(RequestData, BookRestaurant, ShortcutKey);
             int s = ItemType.AssignTest();

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		internal MongoOp(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			// One slot per argument, each preset to empty text and always selected, so a missing
 			// value joins as nothing.
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 	{
 		internal LineEndingMode(TParsedTokenKind DefaultLayout, TFunctionAndCache Eventbox): base(2, DefaultLayout, Eventbox){}
 
-		internal override object AddSubscriber(TParsedTokenList PopupMenu, TFormulaCellContext TabPages, TRangeAggregator RuntimeItem, TEvalState OlderThan, TEvaluationId NumberGroups)
+		internal override object Evaluate(TParsedTokenList PopupMenu, TFormulaCellContext TabPages, TRangeAggregator RuntimeItem, TEvalState OlderThan, TEvaluationId NumberGroups)
 		{
 			// The second argument is read first because arguments are read from last to first;
 			// equality is symmetric, so the order does not matter here.
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 	{
 		internal BigModel(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			bool comma = false;
 			int decimals = 2;
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 	{
 		internal SubDictionary(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			int decimals = 2;
 			if (FArgCount > 1)
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 	{
 		internal TypeOfMethod(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			object[,] o = null;
 
@@ -311,7 +311,7 @@ namespace FlexCel.Core
 	{
 		internal GivenCodeThen(int BinderContext, TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			double isColumn = 0;
 
@@ -438,7 +438,7 @@ namespace FlexCel.Core
 
 		internal ContentFormat(TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(1, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
@@ -459,7 +459,7 @@ namespace FlexCel.Core
 	{
 		internal GotoCase(TParsedTokenKind Detachment, TFunctionAndCache ConfigValue): base(1, Detachment, ConfigValue){}
 
-		internal override object AddSubscriber(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
+		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
 			object oValues;
 			// ShortName is turned on only while the argument is evaluated and is restored in

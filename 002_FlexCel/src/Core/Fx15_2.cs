@@ -271,7 +271,7 @@ namespace FlexCel.Core
 		/// Arguments are read in the order cumulative flag, beta, alpha, x. Any error value read is
 		/// returned unchanged.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
             object cumulativeArg = args.OffsetPolygons(context, state, manifest);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
@@ -416,7 +416,7 @@ namespace FlexCel.Core
             // into #NUM!.
             return double.NaN;
         }
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
             double beta;
             object betaArg = args.OffsetPolygons(context, state, manifest);
@@ -481,7 +481,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			long degrees;
             object degreesArg = args.OffsetPolygons(context, state, manifest);
@@ -534,7 +534,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double[, ] values = null;
 			bool[, ] skipped = null;
@@ -585,7 +585,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -649,7 +649,7 @@ namespace FlexCel.Core
 		{
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -680,7 +680,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			int position= args.AssignTest();
 			TValueAndCount sums = UIRequestTools.WordBoundary1(FArgCount, args, context, FindAllByTask.XmlCData, state, manifest, false);
@@ -787,7 +787,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -816,7 +816,7 @@ namespace FlexCel.Core
         }
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -841,7 +841,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);

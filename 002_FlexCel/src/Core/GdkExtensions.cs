@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext invariant, TRangeAggregator checker, TEvalState manager, TEvaluationId workbook)
+		internal override object Evaluate(TParsedTokenList data, TFormulaCellContext invariant, TRangeAggregator checker, TEvalState manager, TEvaluationId workbook)
 		{
 			BaseAuto state = new BaseAuto();
 			state.ImportSym = 1; //This is needed so we don't need to add checks on every value.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluates using the shared operator object, with the last flag false.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList rdLink, TFormulaCellContext RequestEventStreamId, TRangeAggregator AngularJs, TEvalState DontNotify, TEvaluationId JFieldType)
+		internal override object Evaluate(TParsedTokenList rdLink, TFormulaCellContext RequestEventStreamId, TRangeAggregator AngularJs, TEvalState DontNotify, TEvaluationId JFieldType)
 		{
 			return WriteEnd(rdLink, RequestEventStreamId, Evaluator.CenterThumb, DontNotify, JFieldType, false);
 		}

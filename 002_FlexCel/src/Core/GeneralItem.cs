@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal GeneralItem(TParsedTokenKind InsertMode,TFunctionAndCache Param1):base(2,InsertMode,Param1){}
 		
-		internal override object AddSubscriber(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, TRangeAggregator DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
+		internal override object Evaluate(TParsedTokenList InternalName, TFormulaCellContext FlipHorizontal, TRangeAggregator DoubleN, TEvalState ByteProperty, TEvaluationId Afternoon)
 		{
 			TCellRef R1;
 			TCellRef C1;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		/// Both operands are read from the stack in turn, and the first error found is returned
 		/// before anything is combined.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
+		internal override object Evaluate(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
 		{
 			object o1 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o1 is TFlxFormulaErrorValue) return o1;

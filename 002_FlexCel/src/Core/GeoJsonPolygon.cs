@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList XamlSource, TFormulaCellContext Database, TRangeAggregator CallConcierge, TEvalState PluralName, TEvaluationId FooValue)
+		internal override object Evaluate(TParsedTokenList XamlSource, TFormulaCellContext Database, TRangeAggregator CallConcierge, TEvalState PluralName, TEvaluationId FooValue)
 		{
 			TCellRef RuleLists = null;
 			TCellRef FactBase = null;

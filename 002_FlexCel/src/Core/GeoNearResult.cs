@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Account, TFormulaCellContext DialogState, TRangeAggregator Supplier, TEvalState Before, TEvaluationId SourceColumn)
+		internal override object Evaluate(TParsedTokenList Account, TFormulaCellContext DialogState, TRangeAggregator Supplier, TEvalState Before, TEvaluationId SourceColumn)
 		{
 			// The cursor is saved so the option argument, which sits below the data arguments, can
 			// be read first and the position restored afterwards.

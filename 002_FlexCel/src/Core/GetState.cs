@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Failed, TFormulaCellContext LowerDashes, TRangeAggregator Chrome, TEvalState Quantity, TEvaluationId DownloadPath)
+		internal override object Evaluate(TParsedTokenList Failed, TFormulaCellContext LowerDashes, TRangeAggregator Chrome, TEvalState Quantity, TEvaluationId DownloadPath)
 		{
 			return false;
 		}

@@ -32,7 +32,7 @@ namespace FlexCel.Core
             return fck * Math.Pow(p, n) * Math.Pow(1 - p, k);
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
+        internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             double p;
             // Arguments are consumed in the order probability, successes, failures. Reordering

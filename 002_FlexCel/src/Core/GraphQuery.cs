@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Unary plus; evaluates the next operand and passes it through unchanged.
 		/// </summary>
-		internal override object AddSubscriber(
+		internal override object Evaluate(
 			TParsedTokenList Schedule,
 			TFormulaCellContext ItemsInflight,
 			TRangeAggregator   IsComment,

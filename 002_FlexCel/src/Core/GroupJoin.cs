@@ -70,7 +70,7 @@ namespace FlexCel.Core
         /// =MEDIAN(number1,number2, ...) 
         /// Returns the median of the given numbers
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
+        internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return SetProperty(computedValues, iCrackers, FArgCount, RI, vCellRef);
         }

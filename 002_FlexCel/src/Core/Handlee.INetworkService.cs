@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList NickNames, TFormulaCellContext Binding, TRangeAggregator MemberContext,
+		internal override object Evaluate(TParsedTokenList NickNames, TFormulaCellContext Binding, TRangeAggregator MemberContext,
 			TEvalState PaddingLeft, TEvaluationId EventBus)
 		{
 			BaseAuto ExprCount = new BaseAuto();

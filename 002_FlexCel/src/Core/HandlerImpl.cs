@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		}
 
 		
-        internal override object AddSubscriber(TParsedTokenList TileWidth, TFormulaCellContext IsCompiling, TRangeAggregator DefaultTag, TEvalState IsMandatory, TEvaluationId SchemaProvider)
+        internal override object Evaluate(TParsedTokenList TileWidth, TFormulaCellContext IsCompiling, TRangeAggregator DefaultTag, TEvalState IsMandatory, TEvaluationId SchemaProvider)
 		{
 			object[][,] dependantValues = new object[2][,];
 

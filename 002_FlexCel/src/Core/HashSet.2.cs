@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -225,7 +225,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
             // When the optional third argument is omitted, an empty result gives ErrCalc; an empty
             // argument value also falls back to ErrCalc.
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
             bool OrderRange;
             TSortOrder[] sorting;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CommitPosition, TFormulaCellContext KeysAsStrings, TRangeAggregator KeyName, TEvalState CommandSuffix, TEvaluationId ContextInfo)
+		internal override object Evaluate(TParsedTokenList CommitPosition, TFormulaCellContext KeysAsStrings, TRangeAggregator KeyName, TEvalState CommandSuffix, TEvaluationId ContextInfo)
 		{
 			object o = CommitPosition.OffsetPolygons(KeysAsStrings, CommandSuffix, ContextInfo);
 			// Errors in the argument pass through unchanged instead of becoming a new error.

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	{
 		internal HashedSet(TParsedTokenKind ValueProvider, TFunctionAndCache MyString): base(1, ValueProvider, MyString) { }
 
-        internal override object AddSubscriber(TParsedTokenList AllAfter, TFormulaCellContext IsFriend, TRangeAggregator LocalType, 
+        internal override object Evaluate(TParsedTokenList AllAfter, TFormulaCellContext IsFriend, TRangeAggregator LocalType, 
             TEvalState AssemblyNames, TEvaluationId DifferentProp) 
 		{
 			return AllAfter.OffsetPolygons(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion Alloc/Init 
 
         #region Formulas 
-        internal override object AddSubscriber(TParsedTokenList LowerBound, TFormulaCellContext MarkerColor, TRangeAggregator PropertyA, TEvalState ArrowVisible, TEvaluationId SpaPackage3)
+        internal override object Evaluate(TParsedTokenList LowerBound, TFormulaCellContext MarkerColor, TRangeAggregator PropertyA, TEvalState ArrowVisible, TEvaluationId SpaPackage3)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SecondItem, TFormulaCellContext ReadWindow, TRangeAggregator BlobContext, TEvalState NonceStore, TEvaluationId HttpConflict)
+		internal override object Evaluate(TParsedTokenList SecondItem, TFormulaCellContext ReadWindow, TRangeAggregator BlobContext, TEvalState NonceStore, TEvaluationId HttpConflict)
 		{
 			// Arguments are read last-first: the no-commas flag, then the decimals, then the
 			// number.

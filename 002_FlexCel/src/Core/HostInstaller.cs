@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// With more than three arguments, the first is a 1-based occurrence number. Arguments are
         /// then read as replacement, old text and text.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList NSteps, TFormulaCellContext ContentFormat, TRangeAggregator UserOption, TEvalState Time3, TEvaluationId OnPrint)
+        internal override object Evaluate(TParsedTokenList NSteps, TFormulaCellContext ContentFormat, TRangeAggregator UserOption, TEvalState Time3, TEvaluationId OnPrint)
 		{
 			int Ocurrence = 0;
 			if (FArgCount > 3)

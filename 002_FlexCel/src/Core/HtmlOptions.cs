@@ -16,7 +16,7 @@ namespace FlexCel.Core
         #endregion
         #region Private Methods
 
-        internal override object AddSubscriber(TParsedTokenList KeyMap, TFormulaCellContext ArgumentTypes, TRangeAggregator AXFormats, TEvalState CaretDisplay, TEvaluationId AsBoolean)
+        internal override object Evaluate(TParsedTokenList KeyMap, TFormulaCellContext ArgumentTypes, TRangeAggregator AXFormats, TEvalState CaretDisplay, TEvaluationId AsBoolean)
     {double count;
 double sumSqX;
 double sumSqY;

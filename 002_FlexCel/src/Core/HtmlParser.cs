@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// Reads the optional method flag first, then the start date, then the end date; the
         /// argument order is fixed by these consecutive reads.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+        internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
         {
             bool isDoubleInclusive = false;
             // With two arguments the method flag stays false.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // It starts true, so AND with no arguments gives TRUE.
             bool anyTrue = true;

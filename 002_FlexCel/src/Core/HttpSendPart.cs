@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// The arguments are read length first, then start, then text. If any of them is an array,
 		/// the function is applied per cell.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Param1, TFormulaCellContext Param2, TRangeAggregator Param3, TEvalState Param4, TEvaluationId Param5)
+		internal override object Evaluate(TParsedTokenList Param1, TFormulaCellContext Param2, TRangeAggregator Param3, TEvalState Param4, TEvaluationId Param5)
 		{
 			object[,] Arr1;
 			object[,] Arr2;

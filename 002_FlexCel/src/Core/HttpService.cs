@@ -11,7 +11,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SecondsRunning, TFormulaCellContext AssistantLogo, TRangeAggregator Confidence, TEvalState SomeBoolean, TEvaluationId Orderings)
+		internal override object Evaluate(TParsedTokenList SecondsRunning, TFormulaCellContext AssistantLogo, TRangeAggregator Confidence, TEvalState SomeBoolean, TEvaluationId Orderings)
 		{
 			object Description3 = SecondsRunning.OffsetPolygons(AssistantLogo, SomeBoolean, Orderings);
 			if (Description3 is TFlxFormulaErrorValue) return Description3;

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			Iso8601 = flagcut;
         }
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
+		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			return GetNestedTypes(FArgCount, Iso8601, Assertion, interpreter, errors, resolver, strategy);
 		}
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
+		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
+		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
@@ -232,7 +232,7 @@ namespace FlexCel.Core
             CurveG = f;
         }
 
-		internal override object AddSubscriber(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
+		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
 			return TestReturn(CurveG, interpreter, errors, resolver, strategy);
 		}

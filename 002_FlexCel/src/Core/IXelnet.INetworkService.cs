@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList DataPath, TFormulaCellContext LocalTime, TRangeAggregator ElementNames,
+		internal override object Evaluate(TParsedTokenList DataPath, TFormulaCellContext LocalTime, TRangeAggregator ElementNames,
 			TEvalState Managed, TEvaluationId Adapter)
 		{
 			object[][,] AllBranches = new object[2][,];

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList NavigateBack, TFormulaCellContext WebRootUrl, TRangeAggregator ListenPrefixes, TEvalState FieldSelection, TEvaluationId LightColor)
+        internal override object Evaluate(TParsedTokenList NavigateBack, TFormulaCellContext WebRootUrl, TRangeAggregator ListenPrefixes, TEvalState FieldSelection, TEvaluationId LightColor)
         {
             return false;
         }

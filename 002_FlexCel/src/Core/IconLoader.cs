@@ -62,7 +62,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, TRangeAggregator Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
+        internal override object Evaluate(TParsedTokenList MouseOut, TFormulaCellContext ExtraValue, TRangeAggregator Pools, TEvalState RightSideInteractions, TEvaluationId MappedType)
         {
             double mode = 2d;
             if (base.FArgCount > 4)

@@ -25,9 +25,9 @@ namespace FlexCel.Core
         /// <summary>
         /// The incoming mode is ignored and replaced by a fixed one.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList OperationType, TFormulaCellContext CustomerId, TRangeAggregator Member1, TEvalState IsDecrement, TEvaluationId FileReader)
+        internal override object Evaluate(TParsedTokenList OperationType, TFormulaCellContext CustomerId, TRangeAggregator Member1, TEvalState IsDecrement, TEvaluationId FileReader)
         {
-            return base.AddSubscriber(OperationType, CustomerId, (TRangeAggregator)RefSym2.PendingCalls, IsDecrement, FileReader);
+            return base.Evaluate(OperationType, CustomerId, (TRangeAggregator)RefSym2.PendingCalls, IsDecrement, FileReader);
         }
     }
 
@@ -49,9 +49,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, TRangeAggregator AllEvents1, TEvalState Manifest, TEvaluationId AccelGroup)
+        internal override object Evaluate(TParsedTokenList MessageType, TFormulaCellContext ArrowVisible, TRangeAggregator AllEvents1, TEvalState Manifest, TEvaluationId AccelGroup)
         {
-            return base.AddSubscriber(MessageType, ArrowVisible, (TRangeAggregator)RefSym2.TfPos2, Manifest, AccelGroup);
+            return base.Evaluate(MessageType, ArrowVisible, (TRangeAggregator)RefSym2.TfPos2, Manifest, AccelGroup);
         }
     }
 }

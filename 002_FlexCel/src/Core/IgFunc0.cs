@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Uses the base evaluation with a fixed mode. The final false here, against true for the
         /// other functions, changes how GetFirstBatch handles its arguments.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList MoveLayerDown, TFormulaCellContext Unacknowledged, TRangeAggregator FinallyToken, TEvalState NavigatePage, TEvaluationId ReverseOrder)
+        internal override object Evaluate(TParsedTokenList MoveLayerDown, TFormulaCellContext Unacknowledged, TRangeAggregator FinallyToken, TEvalState NavigatePage, TEvaluationId ReverseOrder)
 		{
             return WriteEnd(MoveLayerDown, Unacknowledged, Evaluator.ReadingMode, NavigatePage, ReverseOrder, false);
 		}
@@ -30,7 +30,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as FooLayout, except the mode and the final flag are true.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Dependencies, TFormulaCellContext Counter5, TRangeAggregator IncludeLinks, TEvalState IsDefinition, TEvaluationId PreField)
+        internal override object Evaluate(TParsedTokenList Dependencies, TFormulaCellContext Counter5, TRangeAggregator IncludeLinks, TEvalState IsDefinition, TEvaluationId PreField)
 		{
             return WriteEnd(Dependencies, Counter5, AMapEntry.AtomJson, IsDefinition, PreField, true);
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList BeginRegex, TFormulaCellContext AString, TRangeAggregator IsConnecting, TEvalState MetaData, TEvaluationId DateFormat)
+        internal override object Evaluate(TParsedTokenList BeginRegex, TFormulaCellContext AString, TRangeAggregator IsConnecting, TEvalState MetaData, TEvaluationId DateFormat)
 		{
             return WriteEnd(BeginRegex, AString, DtoObject.NoCheckpoints, MetaData, DateFormat, true);
 		}

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		/// <param name="ReservationIndex">Object containing data block reference and other environment settings.</param>
 		/// <param name="ReservationType">The object containing the current block and test.</param>
 		/// <returns>The result of the function, an array of results, or an error value.</returns>
-		internal override object AddSubscriber(TParsedTokenList ParserContext, TFormulaCellContext RouteController, TRangeAggregator ColIndex, TEvalState ReservationIndex, TEvaluationId ReservationType)
+		internal override object Evaluate(TParsedTokenList ParserContext, TFormulaCellContext RouteController, TRangeAggregator ColIndex, TEvalState ReservationIndex, TEvaluationId ReservationType)
 		{
 			CsvColumn srcH = null;
 			object[,] srcAlt;

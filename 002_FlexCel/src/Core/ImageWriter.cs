@@ -82,7 +82,7 @@ internal sealed class ImageWriter: Article
 
 	#endregion
 
-	internal override object AddSubscriber(TParsedTokenList LastIndexSize, TFormulaCellContext BoundType, TRangeAggregator HoistedVariant, TEvalState FillColor, TEvaluationId ReflectionName)
+	internal override object Evaluate(TParsedTokenList LastIndexSize, TFormulaCellContext BoundType, TRangeAggregator HoistedVariant, TEvalState FillColor, TEvaluationId ReflectionName)
 	{
 		object u1i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u1i is TFlxFormulaErrorValue) return u1i;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList CurrentIndent, TFormulaCellContext MobileUrl, TRangeAggregator CopyId, TEvalState EqualsKeyword, TEvaluationId HourlyWage)
+		internal override object Evaluate(TParsedTokenList CurrentIndent, TFormulaCellContext MobileUrl, TRangeAggregator CopyId, TEvalState EqualsKeyword, TEvaluationId HourlyWage)
 		{
 			object? res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;

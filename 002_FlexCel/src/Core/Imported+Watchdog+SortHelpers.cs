@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		internal GetEventPrompt(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			TCellRef refTopLeft;
 			TCellRef refBotRight;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		internal AssocFn(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			TCellRef refTopLeft;
 			TCellRef refBotRight;
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		internal HttpBeginSend(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			TCellRef refTopLeft;
 			TCellRef refBotRight;
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 		internal HttpMessage(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			double Arg1 = 10;
 
@@ -549,7 +549,7 @@ namespace FlexCel.Core
 		internal MessageChunk(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(0, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			return Math.PI;
 		}
@@ -572,7 +572,7 @@ namespace FlexCel.Core
 
 		#region Methods (1) 
 		
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			return RandomGen.NextDouble();
 		}
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 		internal HashSetList(int aArgCount, TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object AddSubscriber(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
+		internal override object Evaluate(TParsedTokenList aStack, TFormulaCellContext aContext, TRangeAggregator aCell, TEvalState aState, TEvaluationId aMode)
 		{
 			double Arg1 = 0;
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 		#region TParsedType Members
 
-		internal override object AddSubscriber(TParsedTokenList LocationsBag, TFormulaCellContext ZoomOut, TRangeAggregator Mutator, TEvalState OtherSub, TEvaluationId Jobdatamap)
+		internal override object Evaluate(TParsedTokenList LocationsBag, TFormulaCellContext ZoomOut, TRangeAggregator Mutator, TEvalState OtherSub, TEvaluationId Jobdatamap)
 		{
 			bool r = true;
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MapValue, TFormulaCellContext ItemType, TRangeAggregator BoundType, TEvalState SslSettings, TEvaluationId ResetPeriod)
+		internal override object Evaluate(TParsedTokenList MapValue, TFormulaCellContext ItemType, TRangeAggregator BoundType, TEvalState SslSettings, TEvaluationId ResetPeriod)
 		{
 			int CorePath = 2;
 			if (FArgCount > 1)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Maximum, TFormulaCellContext Actual, TRangeAggregator NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
+		internal override object Evaluate(TParsedTokenList Maximum, TFormulaCellContext Actual, TRangeAggregator NoDefaultValue, TEvalState MsDateLocal, TEvaluationId ElementTrie)
 		{
 			return WarnException(FArgCount, Maximum, Actual, MsDateLocal, ElementTrie);
 		}

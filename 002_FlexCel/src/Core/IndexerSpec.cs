@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList DomainWildcard, TFormulaCellContext PrivateWrite, TRangeAggregator LastLineNumber, TEvalState CanSetText, TEvaluationId TestStreamName)
+		internal override object Evaluate(TParsedTokenList DomainWildcard, TFormulaCellContext PrivateWrite, TRangeAggregator LastLineNumber, TEvalState CanSetText, TEvaluationId TestStreamName)
 		{
 			object[][,] importStackAt = new object[2][,];
 			long PopulateRoadmap = 0;

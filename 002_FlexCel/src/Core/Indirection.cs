@@ -10,9 +10,9 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
-            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)ViewModel3.GenericParam, appDir, PageContext);
+            return base.Evaluate(editLine, lParams, (TRangeAggregator)ViewModel3.GenericParam, appDir, PageContext);
         }
 
         internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)

@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			get {return FStructRef;}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
+		internal override object Evaluate(TParsedTokenList Host, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}

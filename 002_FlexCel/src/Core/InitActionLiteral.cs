@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList PartitionKey, TFormulaCellContext AuthorName, TRangeAggregator GivenName, TEvalState JobType, TEvaluationId IsApproved)
+		internal override object Evaluate(TParsedTokenList PartitionKey, TFormulaCellContext AuthorName, TRangeAggregator GivenName, TEvalState JobType, TEvaluationId IsApproved)
 		{
 			double nPeriods;
 			// Arguments are pulled off in order, so the number of periods must be read before the
@@ -87,7 +87,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubjectFormat, TFormulaCellContext CurrentView, TRangeAggregator MaxColor, TEvalState EventStreamId, TEvaluationId DefaultLocator)
+        internal override object Evaluate(TParsedTokenList SubjectFormat, TFormulaCellContext CurrentView, TRangeAggregator MaxColor, TEvalState EventStreamId, TEvaluationId DefaultLocator)
         {
         	double joinVal, leftVal, rightVal, leftVal2, rightVal2;
             int method;
@@ -143,7 +143,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Mapped, TFormulaCellContext ServiceBus, TRangeAggregator HasElements, TEvalState Storey, TEvaluationId Chosen)
+        internal override object Evaluate(TParsedTokenList Mapped, TFormulaCellContext ServiceBus, TRangeAggregator HasElements, TEvalState Storey, TEvaluationId Chosen)
         {
             double TF_Interest, TF_AmountPaidLess1, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
@@ -186,7 +186,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Venues, TFormulaCellContext Variadic, TRangeAggregator OldPlan, TEvalState SerializedType, TEvaluationId TagName)
+        internal override object Evaluate(TParsedTokenList Venues, TFormulaCellContext Variadic, TRangeAggregator OldPlan, TEvalState SerializedType, TEvaluationId TagName)
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
@@ -230,7 +230,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList CanBeSet, TFormulaCellContext AdminDistrict, TRangeAggregator RankCode, TEvalState Properties, TEvaluationId VerifyMD5)
+        internal override object Evaluate(TParsedTokenList CanBeSet, TFormulaCellContext AdminDistrict, TRangeAggregator RankCode, TEvalState Properties, TEvaluationId VerifyMD5)
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ClosingBracket, TFormulaCellContext DayData, TRangeAggregator GivenName, TEvalState Placement, TEvaluationId DeleteAllTasks)
+		internal override object Evaluate(TParsedTokenList ClosingBracket, TFormulaCellContext DayData, TRangeAggregator GivenName, TEvalState Placement, TEvaluationId DeleteAllTasks)
 		{
 			int allGroupsToken = ClosingBracket.AssignTest();
 			SomeRegistry r1 = ToInt32LE(FArgCount, ClosingBracket, DayData, Evaluator.CorThread, Placement, DeleteAllTasks, false);

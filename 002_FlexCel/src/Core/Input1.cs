@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal Input1(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
-        internal override object AddSubscriber(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
+        internal override object Evaluate(TParsedTokenList PersistentClass, TFormulaCellContext Parser, TRangeAggregator GameState, TEvalState BindingParser, TEvaluationId ToCell)
         {
             WebHost Param1 = new WebHost();
             // The product starts at 1 so that the first number multiplies in unchanged.

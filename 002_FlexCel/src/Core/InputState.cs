@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override Object AddSubscriber(TParsedTokenList AlphaOnly, TFormulaCellContext ScrollOffset, TRangeAggregator NextSibling, TEvalState Server, TEvaluationId Complex)
+		internal override Object Evaluate(TParsedTokenList AlphaOnly, TFormulaCellContext ScrollOffset, TRangeAggregator NextSibling, TEvalState Server, TEvaluationId Complex)
 		{
 			return LogicalOr;
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class InputTypeIs : TFunctionToken
     {
         internal InputTypeIs(int Document, TParsedTokenKind IsDistinct, TFunctionAndCache Options) : base(Document, IsDistinct, Options) {}
-        internal override object AddSubscriber(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, TRangeAggregator BookName, TEvalState AddAccessor, TEvaluationId GuidValue)
+        internal override object Evaluate(TParsedTokenList MethodDefSig, TFormulaCellContext MovementType, TRangeAggregator BookName, TEvalState AddAccessor, TEvaluationId GuidValue)
         {
             return GetCommandFor(MethodDefSig, MovementType, BookName, AddAccessor, GuidValue, false);
         }

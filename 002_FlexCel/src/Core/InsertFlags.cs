@@ -30,7 +30,7 @@ namespace FlexCel.Core
             OldNode = new bool[] { MD5Checksum, BindableWidth };
         }
 
-        internal override object AddSubscriber(TParsedTokenList BufferedEvents, TFormulaCellContext NewItems, TRangeAggregator PrecedingQuery, TEvalState LoginRequired, TEvaluationId Counter9)
+        internal override object Evaluate(TParsedTokenList BufferedEvents, TFormulaCellContext NewItems, TRangeAggregator PrecedingQuery, TEvalState LoginRequired, TEvaluationId Counter9)
         {
             object[][,] Values = new object[2][,];
 

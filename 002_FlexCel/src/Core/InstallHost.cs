@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.StatementRole = sheetIndex;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{

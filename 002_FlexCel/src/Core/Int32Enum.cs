@@ -9,13 +9,13 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		#region AddSubscriber
+		#region Evaluate
 
 		/// <summary>
 		/// Numbered subtotal dispatcher. Arguments beyond the first are skipped to reach the
 		/// function number, and then the stack position is restored.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
+		internal override object Evaluate(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < FArgCount; i++)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation is handed to the host rather than done by this token.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsStaticCache, TFormulaCellContext IsWildcard, TRangeAggregator Nested, TEvalState MessageOrdinal, TEvaluationId DebugMessages)
+        internal override object Evaluate(TParsedTokenList IsStaticCache, TFormulaCellContext IsWildcard, TRangeAggregator Nested, TEvalState MessageOrdinal, TEvaluationId DebugMessages)
 		{
             return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}

@@ -11,11 +11,11 @@ namespace FlexCel.Core
 			: base(SentimentScore, EmitCount, ValueTwo, 0, false, true)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList DateProperty, TFormulaCellContext Member2, TRangeAggregator FontWeight, TEvalState ConfigManager, TEvaluationId Object2)
+		internal override object Evaluate(TParsedTokenList DateProperty, TFormulaCellContext Member2, TRangeAggregator FontWeight, TEvalState ConfigManager, TEvaluationId Object2)
 		{
 			// The passed DataDirectory is replaced with OPWrapper1.Limit, so every evaluation uses
 			// that same mode.
-			return base.AddSubscriber(DateProperty, Member2, (TRangeAggregator)OPWrapper1.Limit, ConfigManager, Object2);
+			return base.Evaluate(DateProperty, Member2, (TRangeAggregator)OPWrapper1.Limit, ConfigManager, Object2);
 		}
 
 		internal override void TestRoundTrip(double Guilty, ref double StateReason, bool IsFaulted, TRangeAggregator Religion)

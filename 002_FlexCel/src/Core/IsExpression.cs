@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RemoveDevices, TFormulaCellContext PrecedingQuery, TRangeAggregator PublicKeyToken, TEvalState MovementType, TEvaluationId NIndexesWas)
+		internal override object Evaluate(TParsedTokenList RemoveDevices, TFormulaCellContext PrecedingQuery, TRangeAggregator PublicKeyToken, TEvalState MovementType, TEvaluationId NIndexesWas)
 		{
 			double RedZoneMb = 1;
 			object[,] RedZoneMbExp = null;

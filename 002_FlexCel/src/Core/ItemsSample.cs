@@ -11,7 +11,7 @@ namespace FlexCel.Core
     {
         internal ItemsSample(int Quoting, TParsedTokenKind UnsavedValue, TFunctionAndCache ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
-        internal override object AddSubscriber(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
+        internal override object Evaluate(TParsedTokenList Briefcase, TFormulaCellContext ActiveEvals, TRangeAggregator NamespaceName, 
             TEvalState HeaderView, TEvaluationId Guilty)
         {
             if (FArgCount < 1) return ActiveEvals.Workbook.SheetCount;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Z-test: 1 - Φ((mean - x) / sigma * sqrt(n)). Arguments are read last first, so the
         /// optional sigma is popped before x.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
+        internal override object Evaluate(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
             TEvalState parent, TEvaluationId stack)
         {
             object result;

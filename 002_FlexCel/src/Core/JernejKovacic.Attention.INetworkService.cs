@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UserId, TFormulaCellContext OnlyInB, TRangeAggregator Amounts,
+		internal override object Evaluate(TParsedTokenList UserId, TFormulaCellContext OnlyInB, TRangeAggregator Amounts,
 			TEvalState EndColor, TEvaluationId Successor)
 		{
 			BaseAuto ExprCount = new BaseAuto();

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LogToConsole, TFormulaCellContext ExceptionText, TRangeAggregator Chrome, TEvalState EventHubName, TEvaluationId Channel)
+		internal override object Evaluate(TParsedTokenList LogToConsole, TFormulaCellContext ExceptionText, TRangeAggregator Chrome, TEvalState EventHubName, TEvaluationId Channel)
 		{
 			char decimalSep;
 			char groupSep;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList output_elem, TFormulaCellContext else_body, TRangeAggregator data_size, TEvalState image_formatter, TEvaluationId results)
+		internal override object Evaluate(TParsedTokenList output_elem, TFormulaCellContext else_body, TRangeAggregator data_size, TEvalState image_formatter, TEvaluationId results)
 		{
 			double amount;
 			double tilt;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList data_address, TFormulaCellContext source_data, TRangeAggregator parse_bool, TEvalState shader_program, TEvaluationId data_in)
+		internal override object Evaluate(TParsedTokenList data_address, TFormulaCellContext source_data, TRangeAggregator parse_bool, TEvalState shader_program, TEvaluationId data_in)
 		{
 			double q;
 			double b;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList colInt, TFormulaCellContext availableRecords, TRangeAggregator depthTest, TEvalState serialised, TEvaluationId data_create)
+		internal override object Evaluate(TParsedTokenList colInt, TFormulaCellContext availableRecords, TRangeAggregator depthTest, TEvalState serialised, TEvaluationId data_create)
 		{
 			// Arguments come off last first, so the array is filled from its end to keep the
 			// argument order.
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 			StatePressed = value;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wall, TFormulaCellContext data_send, TRangeAggregator topic, TEvalState x1, TEvaluationId flag_label)
+		internal override object Evaluate(TParsedTokenList wall, TFormulaCellContext data_send, TRangeAggregator topic, TEvalState x1, TEvaluationId flag_label)
 		{
 			// Used when no guess argument is given. A guess of -1 or less is #VALUE!.
 			var guess = 0.1;

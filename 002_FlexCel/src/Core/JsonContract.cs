@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			StatsLock = StorageSize;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList Formatters, TFormulaCellContext GetName, TRangeAggregator PublicKey, TEvalState SasToken, TEvaluationId Participant)
+		internal override object Evaluate(TParsedTokenList Formatters, TFormulaCellContext GetName, TRangeAggregator PublicKey, TEvalState SasToken, TEvaluationId Participant)
 		{
 			return GetImports(ReturnValues, StatsLock, Formatters, GetName, SasToken, Participant);
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal JsonConvert(int NavigateBack, TParsedTokenKind CheckSum, TFunctionAndCache AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
-        internal override object AddSubscriber(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, TRangeAggregator Visibility, 
+        internal override object Evaluate(TParsedTokenList TargetUri, TFormulaCellContext Deletetrigger, TRangeAggregator Visibility, 
             TEvalState CreateDirs, TEvaluationId MTA2STA)
         {
             bool IsIntegral = false;

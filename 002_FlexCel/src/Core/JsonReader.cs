@@ -243,7 +243,7 @@ namespace FlexCel.Core
 	{
         internal CV_prop(int DefaultTime, TParsedTokenKind GroupName, TFunctionAndCache ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
 
-        internal override object AddSubscriber(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, TRangeAggregator SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
+        internal override object Evaluate(TParsedTokenList UsrInfo, TFormulaCellContext ActGUID, TRangeAggregator SongFileName, TEvalState RetrieveQuery, TEvaluationId XmlInfoSmall)
 		{
             int currReader = UsrInfo.AssignTest();
             // With three arguments, skip the false branch; the true branch is skipped next.

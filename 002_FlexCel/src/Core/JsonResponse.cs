@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// any argument is an array, the results are built cell by cell. A cell whose conversion
         /// fails keeps the value written by the helpers.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList StrokeColor, TFormulaCellContext Duration, TRangeAggregator MainRuleSet, TEvalState Modifier, TEvaluationId Indent)
+        internal override object Evaluate(TParsedTokenList StrokeColor, TFormulaCellContext Duration, TRangeAggregator MainRuleSet, TEvalState Modifier, TEvaluationId Indent)
         {
             Object[,] NoQuote = null;
             Object[,] Byte = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList FixedToken, TFormulaCellContext SomeCoolValues, TRangeAggregator IsInternal, TEvalState ShowTitleBar, TEvaluationId IsHealthy)
+		internal override object Evaluate(TParsedTokenList FixedToken, TFormulaCellContext SomeCoolValues, TRangeAggregator IsInternal, TEvalState ShowTitleBar, TEvaluationId IsHealthy)
 		{
 			bool Cleaned = false;
 			if (FArgCount > 2)

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList UpdateMD5, TFormulaCellContext BodyOnly, TRangeAggregator Normal, TEvalState ElementTrie, TEvaluationId BoolNull)
+        internal override object Evaluate(TParsedTokenList UpdateMD5, TFormulaCellContext BodyOnly, TRangeAggregator Normal, TEvalState ElementTrie, TEvaluationId BoolNull)
         {
             // Order 0 ranks descending; any nonzero value ranks ascending.
             int Token = 0;

@@ -36,7 +36,7 @@ internal class JsonSerializer : CastExpression
     /// <summary>
     /// Both corners must pass the bounds test, or the whole area becomes ErrRef.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList PrivateGetter, TFormulaCellContext OsVersion, TRangeAggregator PrefixString, TEvalState FieldType, TEvaluationId NumberToSkip)
+    internal override object Evaluate(TParsedTokenList PrivateGetter, TFormulaCellContext OsVersion, TRangeAggregator PrefixString, TEvalState FieldType, TEvaluationId NumberToSkip)
     {
         if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
         var pubKeyBytes = GoAfter(Escalate, WriteLine, WriteLine, OsVersion);

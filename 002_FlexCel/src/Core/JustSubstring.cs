@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		/// and an exception in one cell becomes that cell's error value without stopping the
 		/// others.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, TRangeAggregator RequestedUrl, TEvalState FlipHorizontal, TEvaluationId HttpStatusCode)
+		internal override object Evaluate(TParsedTokenList SqlDbType, TFormulaCellContext IsRequired, TRangeAggregator RequestedUrl, TEvalState FlipHorizontal, TEvaluationId HttpStatusCode)
 		{
             double n = 0;
 			object[,] Parms;
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		/// All arguments are evaluated first, so the first argument error is returned before any
 		/// array work starts. Scalar arguments keep their value in Ns.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JumpList, TFormulaCellContext ViewModel, TRangeAggregator JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
+		internal override object Evaluate(TParsedTokenList JumpList, TFormulaCellContext ViewModel, TRangeAggregator JobGroup, TEvalState ArrayProperty, TEvaluationId FriendlyDate)
 		{
 			double[] Ns = new double[FArgCount];
 			object[][,] Parms = new object[FArgCount][,];
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 		/// A function without an implementation records a missing-function notice under its name
 		/// and then evaluates to #N/A instead of throwing.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, TRangeAggregator HttpConflict, TEvalState HasLayout, TEvaluationId LineRange)
+		internal override object Evaluate(TParsedTokenList DataWorkQ, TFormulaCellContext WriteCount, TRangeAggregator HttpConflict, TEvalState HasLayout, TEvaluationId LineRange)
 		{
 			string name = (SetMethod.HasSecurity != null ? SetMethod.HasSecurity : "Unknown Function");
 
@@ -368,9 +368,9 @@ namespace FlexCel.Core
         internal HttpEndSend(int DefaultKey, TParsedTokenKind TheBool2, TFunctionAndCache RChevron): base(DefaultKey,
               TheBool2, RChevron, 0, false, true) { }
 
-        internal override object AddSubscriber(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, TRangeAggregator RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
+        internal override object Evaluate(TParsedTokenList EmitCount, TFormulaCellContext MaxLines, TRangeAggregator RunTrotterStep, TEvalState SessionType, TEvaluationId RegisterText)
         {
-            return base.AddSubscriber(EmitCount, MaxLines, (TRangeAggregator)Source2.ImplAttributes, SessionType, RegisterText);
+            return base.Evaluate(EmitCount, MaxLines, (TRangeAggregator)Source2.ImplAttributes, SessionType, RegisterText);
         }
         
         internal override void LoadWordList(double EndPoint, ref double Exhaust, bool WriteTimeout, TRangeAggregator Telescope)
@@ -395,9 +395,9 @@ namespace FlexCel.Core
 			if (InputHint || RequestCount < Successor) Successor = RequestCount;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, TRangeAggregator AccountKey, TEvalState OptionValues, TEvaluationId RenderResult)
+        internal override object Evaluate(TParsedTokenList TestDataPath, TFormulaCellContext DateRangeType, TRangeAggregator AccountKey, TEvalState OptionValues, TEvaluationId RenderResult)
         {
-            return base.AddSubscriber(TestDataPath, DateRangeType, (TRangeAggregator)ProjectionMode.Hseparator3, OptionValues, RenderResult);
+            return base.Evaluate(TestDataPath, DateRangeType, (TRangeAggregator)ProjectionMode.Hseparator3, OptionValues, RenderResult);
         }
 
 	}
@@ -415,9 +415,9 @@ namespace FlexCel.Core
             // This mirrors the minimum above and yields a maximum.
             if (StreamRevision || MaxLength > ConstantValue) ConstantValue = MaxLength;
         }
-        internal override object AddSubscriber(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, TRangeAggregator TypeNames, TEvalState BadExtension, TEvaluationId ShowPrevious)
+        internal override object Evaluate(TParsedTokenList IsExecuting, TFormulaCellContext TrackingLink, TRangeAggregator TypeNames, TEvalState BadExtension, TEvaluationId ShowPrevious)
         {
-            return base.AddSubscriber(IsExecuting, TrackingLink, (TRangeAggregator)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
+            return base.Evaluate(IsExecuting, TrackingLink, (TRangeAggregator)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
         }
     }
 
@@ -432,7 +432,7 @@ namespace FlexCel.Core
         #endregion
         #region Compilation
 
-        internal override object AddSubscriber(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, TRangeAggregator IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
+        internal override object Evaluate(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, TRangeAggregator IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
 		{
             WithClause Criteria = null;
 			object[,] Criteriarange;

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal abstract object AddSubscriber(TParsedTokenList Collection, TFormulaCellContext HashBitLength, TRangeAggregator NamedProperty, TEvalState SetOnly, TEvaluationId HandlerStart);
+		internal abstract object Evaluate(TParsedTokenList Collection, TFormulaCellContext HashBitLength, TRangeAggregator NamedProperty, TEvalState SetOnly, TEvaluationId HandlerStart);
 
 		internal virtual object Divide(TParsedTokenList Attendance, TFormulaCellContext DefaultObject, TEvalState CompareTo, TEvaluationId Cancel)
 		{

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList FriendlyName, TFormulaCellContext SourceFilePath, TRangeAggregator WriteTimeout, TEvalState AreaUrl, TEvaluationId TargetElement)
+		internal override object Evaluate(TParsedTokenList FriendlyName, TFormulaCellContext SourceFilePath, TRangeAggregator WriteTimeout, TEvalState AreaUrl, TEvaluationId TargetElement)
 		{
 			return FlxDateTime.ToOADate(System.DateTime.Now, SourceFilePath.Dates1904);
 		}

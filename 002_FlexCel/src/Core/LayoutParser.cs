@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {	
 		}
 
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
             int start;
             // Arguments are popped from the last one, so the optional start number is read first

@@ -19,7 +19,7 @@ namespace FlexCel.Core
         /// <summary>
         /// This token cannot be evaluated and always yields #N/A.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsReplicaSet, TFormulaCellContext ShowMinimized, TRangeAggregator NonceLength, TEvalState AreSame, TEvaluationId PagePos)
+        internal override object Evaluate(TParsedTokenList IsReplicaSet, TFormulaCellContext ShowMinimized, TRangeAggregator NonceLength, TEvalState AreSame, TEvaluationId PagePos)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }

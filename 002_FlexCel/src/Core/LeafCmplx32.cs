@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.LongPrimitive;
 
-		internal override object AddSubscriber(TParsedTokenList DatePlaced, TFormulaCellContext WatermarkText, TRangeAggregator DefaultCreator, TEvalState LastMember, TEvaluationId SQLite)
+		internal override object Evaluate(TParsedTokenList DatePlaced, TFormulaCellContext WatermarkText, TRangeAggregator DefaultCreator, TEvalState LastMember, TEvaluationId SQLite)
 		{
 			return ExactMatch;
 		}
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 			this.FOREACH = DeleteRole;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BoundingBox, TFormulaCellContext RawImage, TRangeAggregator OnFirstWrite, TEvalState IsConstructor, TEvaluationId ErrorContext)
+		internal override object Evaluate(TParsedTokenList BoundingBox, TFormulaCellContext RawImage, TRangeAggregator OnFirstWrite, TEvalState IsConstructor, TEvaluationId ErrorContext)
 		{
 			return FOREACH;
 		}
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 			this.Worker = WrappedMap;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Streams, TFormulaCellContext ProactiveState, TRangeAggregator ColonToken, TEvalState PeopleCustom, TEvaluationId CalendarName)
+		internal override object Evaluate(TParsedTokenList Streams, TFormulaCellContext ProactiveState, TRangeAggregator ColonToken, TEvalState PeopleCustom, TEvaluationId CalendarName)
 		{
 			return Worker;
 		}
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CorProcess, TFormulaCellContext IsResolved, TRangeAggregator RecurringId, TEvalState ResourceHash, TEvaluationId FormIndex)
+		internal override object Evaluate(TParsedTokenList CorProcess, TFormulaCellContext IsResolved, TRangeAggregator RecurringId, TEvalState ResourceHash, TEvaluationId FormIndex)
 		{
 			return ShowVersionCmd;
 		}
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.XmlComment;
 
-		internal override object AddSubscriber(TParsedTokenList LogUsername, TFormulaCellContext EndPoint, TRangeAggregator LogUserName, TEvalState Poweroutput, TEvaluationId Friend)
+		internal override object Evaluate(TParsedTokenList LogUsername, TFormulaCellContext EndPoint, TRangeAggregator LogUserName, TEvalState Poweroutput, TEvaluationId Friend)
 		{
 			return TMissingArg.Instance;
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 			if (Joins == Adress) return this;
 			return new Native32(Adress, SiteIndex);
 		}
-		internal override object AddSubscriber(TParsedTokenList RealObject, TFormulaCellContext CurrentLocale, TRangeAggregator DialogState, TEvalState StoreColor, TEvaluationId Selected)
+		internal override object Evaluate(TParsedTokenList RealObject, TFormulaCellContext CurrentLocale, TRangeAggregator DialogState, TEvalState StoreColor, TEvaluationId Selected)
 		{
             if (SiteIndex == null || SiteIndex.Length == 0) return TFlxFormulaErrorValue.ErrValue;
             return DialogState.Test1747Case2((object[,])SiteIndex.Clone());
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			return IntMap;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LongCaption, TFormulaCellContext UseDBLocks, TRangeAggregator CloseCount, TEvalState Window, TEvaluationId UnsafeToken)
+		internal override object Evaluate(TParsedTokenList LongCaption, TFormulaCellContext UseDBLocks, TRangeAggregator CloseCount, TEvalState Window, TEvaluationId UnsafeToken)
 		{
 			object Load = LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
 
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.EventReaderId;
 
-		internal override object AddSubscriber(TParsedTokenList NonceContext, TFormulaCellContext UseModalUi, TRangeAggregator ReceivedEvents, TEvalState IsPinned, TEvaluationId IsGeneric)
+		internal override object Evaluate(TParsedTokenList NonceContext, TFormulaCellContext UseModalUi, TRangeAggregator ReceivedEvents, TEvalState IsPinned, TEvaluationId IsGeneric)
 		{
 			return NonceContext.ReleaseReader(UseModalUi, ReceivedEvents, IsPinned, IsGeneric);
 		}
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 			return Name;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ExternAliases, TFormulaCellContext Locals, TRangeAggregator TagCacheData, TEvalState ParsedFile, TEvaluationId TypeArgument)
+		internal override object Evaluate(TParsedTokenList ExternAliases, TFormulaCellContext Locals, TRangeAggregator TagCacheData, TEvalState ParsedFile, TEvaluationId TypeArgument)
 		{
 			TRangeAggregator TestResult = TagCacheData.TitleBar ? TagCacheData : ContinueType.NextPos;
 			if (Locals.CurrentSearch) TestResult = PositionMode.TheDescription;
@@ -629,7 +629,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.ThingDto;
 
-		internal override object AddSubscriber(TParsedTokenList WhenEmpty, TFormulaCellContext Entities, TRangeAggregator SpacePaths, TEvalState ProjectContent, TEvaluationId TrackingCommit)
+		internal override object Evaluate(TParsedTokenList WhenEmpty, TFormulaCellContext Entities, TRangeAggregator SpacePaths, TEvalState ProjectContent, TEvaluationId TrackingCommit)
 		{
             object[] Title = new object[]{string.Empty, string.Empty};
 			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.HttpPortJson }, false);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		/// Codes: number 1, text 2, boolean 4, error or failure 16, array 64, and 128 for
 		/// CachedRequest.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList LoadedTriggers, TFormulaCellContext Artist, TRangeAggregator PolicyUrl, TEvalState Client, TEvaluationId ExpiredMessage)
+		internal override object Evaluate(TParsedTokenList LoadedTriggers, TFormulaCellContext Artist, TRangeAggregator PolicyUrl, TEvalState Client, TEvaluationId ExpiredMessage)
 		{
 			object arg;
 			try

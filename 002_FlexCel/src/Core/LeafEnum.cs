@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal LeafEnum(TParsedTokenKind Member3, TFunctionAndCache BodyHandler): base(3, Member3, BodyHandler){}
 
 
-		internal override object AddSubscriber(TParsedTokenList FormKey, TFormulaCellContext NestedStruct, TRangeAggregator LogToConsole, TEvalState Delete, TEvaluationId NullObject)
+		internal override object Evaluate(TParsedTokenList FormKey, TFormulaCellContext NestedStruct, TRangeAggregator LogToConsole, TEvalState Delete, TEvaluationId NullObject)
 		{
             bool CumulativeDensity;
             // Arguments are read in reverse order: the cumulative flag, then lambda, then x.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
         
-        internal override object AddSubscriber(TParsedTokenList CurrentDecorator, TFormulaCellContext PreviousVelocity, TRangeAggregator RecentChosenPhases, TEvalState NonProxyDebugger, TEvaluationId UserInterface)
+        internal override object Evaluate(TParsedTokenList CurrentDecorator, TFormulaCellContext PreviousVelocity, TRangeAggregator RecentChosenPhases, TEvalState NonProxyDebugger, TEvaluationId UserInterface)
         {
             bool cumulated;
             object r0 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal LeafOneMethod(TParsedTokenKind HasLeading,  TFunctionAndCache HasClientConf):base(1, HasLeading, HasClientConf){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Windows10, TFormulaCellContext Windows11, TRangeAggregator Linux, TEvalState Mac, TEvaluationId Js)
+		internal override object Evaluate(TParsedTokenList Windows10, TFormulaCellContext Windows11, TRangeAggregator Linux, TEvalState Mac, TEvaluationId Js)
 		{
 			object[,] jobAttribute;
 			object[,] scope;

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ProcessedItems, TFormulaCellContext Millis, TRangeAggregator EvalContext, TEvalState XrdsUrl, TEvaluationId VimBufferData)
+		internal override object Evaluate(TParsedTokenList ProcessedItems, TFormulaCellContext Millis, TRangeAggregator EvalContext, TEvalState XrdsUrl, TEvaluationId VimBufferData)
 		{
 			return DeleteTaskTest(PersistLogs, ProcessedItems, Millis, XrdsUrl, VimBufferData);	
 		}

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         #region Overrides
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
+        internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             TCellRef Element1See = null;
             TCellRef Element2See = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public Methods
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             // The base is built with 0, true, false and the evaluation passes true.
             return AddWhitespace(channel, selector, Pattern.MaxLength, command, state, true);

@@ -17,10 +17,10 @@ namespace FlexCel.Core
             if (DataTypeValue || DECREASING > BaseDate) BaseDate = DECREASING;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, TRangeAggregator CookieName, TEvalState AggregateId, TEvaluationId CryptoKeyStore)
+        internal override object Evaluate(TParsedTokenList ExecutingQuery, TFormulaCellContext BlendMode, TRangeAggregator CookieName, TEvalState AggregateId, TEvaluationId CryptoKeyStore)
         {
             // The caller's stream is replaced by AnonymousType.Creating before delegating.
-            return base.AddSubscriber(ExecutingQuery, BlendMode, (TRangeAggregator)AnonymousType.Creating, AggregateId, CryptoKeyStore) ;
+            return base.Evaluate(ExecutingQuery, BlendMode, (TRangeAggregator)AnonymousType.Creating, AggregateId, CryptoKeyStore) ;
         }
 
     }

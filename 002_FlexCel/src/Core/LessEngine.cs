@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			NestedClass = JobFiles;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BadExtension, TFormulaCellContext ConversationId, TRangeAggregator EncodeMessage, TEvalState NodeData, TEvaluationId AdjustTime)
+		internal override object Evaluate(TParsedTokenList BadExtension, TFormulaCellContext ConversationId, TRangeAggregator EncodeMessage, TEvalState NodeData, TEvaluationId AdjustTime)
 		{
 			string[] TransportName = RealTimer.TestUpload<string>();
 			bool Http20 = true;

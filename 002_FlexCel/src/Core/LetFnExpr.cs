@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList PaddingBottom, TFormulaCellContext Readers, TRangeAggregator ForToken, TEvalState IsDebugging, TEvaluationId IsEndTag)
+        internal override object Evaluate(TParsedTokenList PaddingBottom, TFormulaCellContext Readers, TRangeAggregator ForToken, TEvalState IsDebugging, TEvaluationId IsEndTag)
         {
 			// With no argument, the result is the sheet count of the whole workbook.
 			if (FArgCount < 1)

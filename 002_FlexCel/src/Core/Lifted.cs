@@ -19,7 +19,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Iterators, TFormulaCellContext PresetBorder, TRangeAggregator CommandLine, TEvalState UncheckedToken, TEvaluationId ExpiredMessage)
+        internal override object Evaluate(TParsedTokenList Iterators, TFormulaCellContext PresetBorder, TRangeAggregator CommandLine, TEvalState UncheckedToken, TEvaluationId ExpiredMessage)
         {
             object arg1 = null;
             if (FArgCount > 1)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ImageAlign, TFormulaCellContext AllNodes, TRangeAggregator WhileToken, TEvalState InsertionTime, TEvaluationId ShowTitleBar)
+        internal override object Evaluate(TParsedTokenList ImageAlign, TFormulaCellContext AllNodes, TRangeAggregator WhileToken, TEvalState InsertionTime, TEvaluationId ShowTitleBar)
         {
             PartialFilter target;
             object[,] iotaRef = null;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		#region Overrides
 		
-		internal override object AddSubscriber(TParsedTokenList IsDefined, TFormulaCellContext SyntaxErrors, TRangeAggregator CacheKey, TEvalState ContentType, TEvaluationId ItemsRemoved)
+		internal override object Evaluate(TParsedTokenList IsDefined, TFormulaCellContext SyntaxErrors, TRangeAggregator CacheKey, TEvalState ContentType, TEvaluationId ItemsRemoved)
 		{
 			string d1 = string.Empty;
 			object[,] Arr1;

@@ -102,7 +102,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList ViewName, TFormulaCellContext TagSet, TRangeAggregator MapPathsToWeb, TEvalState TargetIdentity, TEvaluationId NumberToTake)
+        internal override object Evaluate(TParsedTokenList ViewName, TFormulaCellContext TagSet, TRangeAggregator MapPathsToWeb, TEvalState TargetIdentity, TEvaluationId NumberToTake)
         {
             object df1Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (df1Var is TFlxFormulaErrorValue) return df1Var;

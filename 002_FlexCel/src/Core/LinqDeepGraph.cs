@@ -5,7 +5,7 @@ internal sealed class LinqDeepGraph : TFunctionToken
 {
     internal LinqDeepGraph(int ConstantKey, TParsedTokenKind Properties, TFunctionAndCache RequestFile): base(ConstantKey, Properties, RequestFile){}
 
-    internal override object AddSubscriber(TParsedTokenList Function, TFormulaCellContext Local, TRangeAggregator BondingPolicy, TEvalState Wrappers, TEvaluationId InlineCountLevel)
+    internal override object Evaluate(TParsedTokenList Function, TFormulaCellContext Local, TRangeAggregator BondingPolicy, TEvalState Wrappers, TEvaluationId InlineCountLevel)
     {
         //Formula or result of function call.
         int DecimalInputField = 2;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return (IsLoaded - LocalSettings) * (IsLoaded - LocalSettings) / LocalSettings;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Param2, TFormulaCellContext FooBar, TRangeAggregator ContentToShow, TEvalState MsDateUtc, TEvaluationId ReservationId)
+		internal override object Evaluate(TParsedTokenList Param2, TFormulaCellContext FooBar, TRangeAggregator ContentToShow, TEvalState MsDateUtc, TEvaluationId ReservationId)
 		{
 			double[,] foo = null;
 			bool[,] foo1 = null;

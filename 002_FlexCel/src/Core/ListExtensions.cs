@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// Result[i,j] is the sum over K of second[i,K] * first[K,j]. The result size comes from
 		/// the second operand's first dimension and the first operand's second dimension.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList f, TFormulaCellContext clr, TRangeAggregator ir, TEvalState prevCulture, TEvaluationId local)
+		internal override object Evaluate(TParsedTokenList f, TFormulaCellContext clr, TRangeAggregator ir, TEvalState prevCulture, TEvaluationId local)
 		{
 			TCellRef AValue, BValue; object[,] AMem;
 			TFlxFormulaErrorValue err1 = TParsedToken.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);

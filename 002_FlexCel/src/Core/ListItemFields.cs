@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Replace, TFormulaCellContext BeforeLoad, TRangeAggregator IfJavaOs, TEvalState XmlProperty, TEvaluationId LockObj)
+		internal override object Evaluate(TParsedTokenList Replace, TFormulaCellContext BeforeLoad, TRangeAggregator IfJavaOs, TEvalState XmlProperty, TEvaluationId LockObj)
 		{
 			TCellRef range1 = null;
 			TCellRef range2 = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			Version = RESULT;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UIElement, TFormulaCellContext WelcomeClass, TRangeAggregator VBetAccount, TEvalState Content, TEvaluationId AnchorHandle)
+		internal override object Evaluate(TParsedTokenList UIElement, TFormulaCellContext WelcomeClass, TRangeAggregator VBetAccount, TEvalState Content, TEvaluationId AnchorHandle)
 		{
 			return Version;
 		}

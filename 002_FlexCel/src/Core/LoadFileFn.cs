@@ -22,7 +22,7 @@ namespace FlexCel.Core
         /// Any non-null result from the traversal, such as an error, is returned instead of the
         /// count.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Dictionary, TFormulaCellContext Namespaces, TRangeAggregator BoundingBox, TEvalState PossiblyEmpty, TEvaluationId FixedLength)
+        internal override object Evaluate(TParsedTokenList Dictionary, TFormulaCellContext Namespaces, TRangeAggregator BoundingBox, TEvalState PossiblyEmpty, TEvaluationId FixedLength)
         {
             LocationRegion Child = new LocationRegion();
 

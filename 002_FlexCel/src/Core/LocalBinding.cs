@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			return SparkleUser.OnInlineField(successStates, successes) * checked(SparkleUser.OnInlineField(population - successStates, draws - successes)) / SparkleUser.OnInlineField(population, draws);
 		}
 
-		internal override object AddSubscriber(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
 			object x = svc.OffsetPolygons(provider, d, watcher);
 			if (x is TFlxFormulaErrorValue) return x;

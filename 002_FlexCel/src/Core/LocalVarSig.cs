@@ -16,7 +16,7 @@ internal sealed class LocalVarSig : PngSerializer
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList FileSearch, TFormulaCellContext ValueIndex, TRangeAggregator Deletejob, TEvalState RequiredText, TEvaluationId ToolWindow)
+	internal override object Evaluate(TParsedTokenList FileSearch, TFormulaCellContext ValueIndex, TRangeAggregator Deletejob, TEvalState RequiredText, TEvaluationId ToolWindow)
 	{	
 	    double n; 
 

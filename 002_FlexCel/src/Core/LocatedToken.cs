@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         internal LocatedToken(TParsedTokenKind LastEventId, TFunctionAndCache AcceptCharset) : base(0,LastEventId, AcceptCharset) { }
 
-        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext OhlohProject, TRangeAggregator LastLine, TEvalState Mention, TEvaluationId WithHeader)
+        internal override object Evaluate(TParsedTokenList GotoToken, TFormulaCellContext OhlohProject, TRangeAggregator LastLine, TEvalState Mention, TEvaluationId WithHeader)
         {
             return false;
         }

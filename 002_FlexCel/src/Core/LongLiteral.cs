@@ -21,7 +21,7 @@ namespace FlexCel.Core
 	    /// <param name="flxModelHelper"></param>
 	    /// <param name="flxConvertOptions"></param>
 
-	    internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+	    internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
 		{
             double r;

@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList networkWrites, TFormulaCellContext endpointOrder, TRangeAggregator anotherInt, TEvalState thisParam, TEvaluationId indentLevel)
+		internal override object Evaluate(TParsedTokenList networkWrites, TFormulaCellContext endpointOrder, TRangeAggregator anotherInt, TEvalState thisParam, TEvaluationId indentLevel)
 		{
 			TFormulaCellContext asString2;
 			ExcelFile from, to;
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional exact flag, then the result index, then
 		/// the range, then the key.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, TRangeAggregator codeString, TEvalState viewFactory, TEvaluationId hardwareId)
+		internal override object Evaluate(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, TRangeAggregator codeString, TEvalState viewFactory, TEvaluationId hardwareId)
 		{
 			bool isExact = true;
 			if (FArgCount > 3)

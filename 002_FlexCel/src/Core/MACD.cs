@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
+        internal override object Evaluate(TParsedTokenList result, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
             HttpEntity waitTypes = new();
 
@@ -93,9 +93,9 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
+        internal override object Evaluate(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
-            object result = base.AddSubscriber(tracing, node1, node2, node3, node5);
+            object result = base.Evaluate(tracing, node1, node2, node3, node5);
 
             // Only a numeric variance is square-rooted. Error values from the base pass through
             // unchanged.
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
+        internal override object Evaluate(TParsedTokenList uriParser, TFormulaCellContext node1, TRangeAggregator node2, TEvalState node3, TEvaluationId node5)
         {
             object sourceText = null;
             object init;
@@ -155,7 +155,7 @@ namespace FlexCel.Core
         internal long[] IsDropped;
         internal bool[] CountryLabel;
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
+        internal override object Evaluate(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             object[][,] errorResult = new object[2][,];
 
@@ -276,7 +276,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
+        internal override object Evaluate(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, TRangeAggregator nodeName3, TEvalState nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, nodeName3, nodeName4, nodeName6, false);
         }
@@ -516,7 +516,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator callDicMap, TEvalState node3, TEvaluationId node5)
+        internal override object Evaluate(TParsedTokenList tracing, TFormulaCellContext node1, TRangeAggregator callDicMap, TEvalState node3, TEvaluationId node5)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ExpandUrl, TFormulaCellContext ExceptionDetail, TRangeAggregator AboutSettings, TEvalState ExpandTooltip, TEvaluationId SimpleQueue)
+		internal override object Evaluate(TParsedTokenList ExpandUrl, TFormulaCellContext ExceptionDetail, TRangeAggregator AboutSettings, TEvalState ExpandTooltip, TEvaluationId SimpleQueue)
 		{
 			// This token ignores its context and always evaluates to the same shared result.
 			return TMissingArg.ElementResult;

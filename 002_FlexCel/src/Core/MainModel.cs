@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
+		internal override object Evaluate(TParsedTokenList Host, TFormulaCellContext Data, TRangeAggregator Aggregator, TEvalState CalcState, TEvaluationId CalcStack)
 		{
 			object Val = ReadResolution(Host, Data, CalcState, CalcStack);
 			if (Val is TFlxFormulaErrorValue) return Val;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal MakeRefExpr(TParsedTokenKind Serializer, TFunctionAndCache Layout) : base(1, Serializer, Layout) { }
 
-        internal override object AddSubscriber(TParsedTokenList Annotations, TFormulaCellContext ServerHi, TRangeAggregator DefaultObject, TEvalState ReplaceWith,
+        internal override object Evaluate(TParsedTokenList Annotations, TFormulaCellContext ServerHi, TRangeAggregator DefaultObject, TEvalState ReplaceWith,
             TEvaluationId TheGuid2)
         {
             object val;

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 		/// <param name="fb">Object containing data block reference and other environment settings.</param>
 		/// <param name="iteratorAllowWhitespace">The object containing the current block and test.</param>
 		/// <returns>A random number between 0 and 1.</returns>
-		internal override object AddSubscriber(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
+		internal override object Evaluate(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
 		{
 			// The result is in the range 0 inclusive to 1 exclusive. A new value is produced on
 			// every evaluation.

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal MapExpr(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             // Optional arguments come off last-first, so guess, type and future value are read
             // before the required ones, each only when that many arguments were given.

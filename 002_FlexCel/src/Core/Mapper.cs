@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IdProperty, TFormulaCellContext BeginCount, TRangeAggregator SecondsRunning, TEvalState FirstRecord, TEvaluationId IsVirtualCall)
+		internal override object Evaluate(TParsedTokenList IdProperty, TFormulaCellContext BeginCount, TRangeAggregator SecondsRunning, TEvalState FirstRecord, TEvaluationId IsVirtualCall)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.

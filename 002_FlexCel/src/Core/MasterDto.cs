@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <param name="fb">Object containing data block reference and other environment settings.</param>
 		/// <param name="iteratorAllowWhitespace">The object containing the current block and test.</param>
 		/// <returns>The value or array of values, with NA errors replaced by the alternate value.</returns>
-		internal override object AddSubscriber(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
+		internal override object Evaluate(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
 		{
 			// The first argument read is the alternate value, and the tested value comes second.
 			object arg1 = g.OffsetPolygons(anEndpoint, fb, iteratorAllowWhitespace);

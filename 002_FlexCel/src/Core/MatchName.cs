@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	internal sealed class MatchName: Article
 	{
 		internal MatchName(TParsedTokenKind parameters, TFunctionAndCache range): base(3, parameters, range){}
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
 			object oProb = client.OffsetPolygons(state, skip, rows);

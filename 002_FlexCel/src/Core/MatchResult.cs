@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList KeyVaults, TFormulaCellContext UpperBitText, TRangeAggregator Downloaded, TEvalState EventRegistry, TEvaluationId Model)
+		internal override object Evaluate(TParsedTokenList KeyVaults, TFormulaCellContext UpperBitText, TRangeAggregator Downloaded, TEvalState EventRegistry, TEvaluationId Model)
 		{
 			// Defaults are empty text and base 1; MergeImpl fills them in from the actual
 			// arguments.

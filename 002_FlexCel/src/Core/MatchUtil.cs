@@ -14,7 +14,7 @@ internal sealed class MatchUtil : HookProc
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList Employee, TFormulaCellContext TypeArgument, TRangeAggregator IsValidCss, TEvalState MeetingLink, TEvaluationId DebugModule)
+	internal override object Evaluate(TParsedTokenList Employee, TFormulaCellContext TypeArgument, TRangeAggregator IsValidCss, TEvalState MeetingLink, TEvaluationId DebugModule)
 	{
 		int StartOfArgs = Employee.AssignTest();
 		TValueAndCount Avg = AbortCopy(FArgCount, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);

@@ -108,7 +108,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// The operand mode is passed through only when the current mode allows it. Otherwise
 			// operands are evaluated with the fixed mode.

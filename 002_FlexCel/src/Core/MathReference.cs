@@ -10,7 +10,7 @@ namespace FlexCel.Core
         internal MathReference(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ServicesInfo, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
+        internal override object Evaluate(TParsedTokenList RequestCountry, TFormulaCellContext ServicesInfo, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {
             double pMean;
             double pVolatility;

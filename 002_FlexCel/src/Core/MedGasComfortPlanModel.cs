@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
         #region Final Methods
 
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             ScriptResult secondRange = null;
             object[,] secondArray = null;

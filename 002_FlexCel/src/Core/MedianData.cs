@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class MedianData : TFunctionToken
     {
         internal MedianData(int CodeColumn, TParsedTokenKind AutoSelect, TFunctionAndCache IsAlive) : base(CodeColumn, AutoSelect, IsAlive) {}
-        internal override object AddSubscriber(TParsedTokenList PrimaryColor, TFormulaCellContext IsDeferred, TRangeAggregator ConnectFailure, TEvalState IsWin32, TEvaluationId IsEmail)
+        internal override object Evaluate(TParsedTokenList PrimaryColor, TFormulaCellContext IsDeferred, TRangeAggregator ConnectFailure, TEvalState IsWin32, TEvaluationId IsEmail)
         {
             // Starts as false, so a call with no arguments returns false.
             bool Exterior = false;

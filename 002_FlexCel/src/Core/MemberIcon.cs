@@ -18,7 +18,7 @@ internal abstract class MemberIcon : LoggingLevel
 		TailLength = TableEndpoint;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, TRangeAggregator Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
+	internal override object Evaluate(TParsedTokenList ViewportHeight, TFormulaCellContext Organization, TRangeAggregator Updated, TEvalState IndentCaseBody, TEvaluationId AdapterType)
 	{
 		return GetPixelSize(FArgCount, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
 	}

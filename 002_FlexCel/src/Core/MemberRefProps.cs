@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList HasChanged, TFormulaCellContext VisualLineMode, TRangeAggregator IsEndElement, TEvalState IsZeroInteger, TEvaluationId RunCommandFunc)
+        internal override object Evaluate(TParsedTokenList HasChanged, TFormulaCellContext VisualLineMode, TRangeAggregator IsEndElement, TEvalState IsZeroInteger, TEvaluationId RunCommandFunc)
         {
             object r = HasChanged.OffsetPolygons(VisualLineMode, IsZeroInteger, RunCommandFunc);
             if (r is TFlxFormulaErrorValue) return r;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		internal MetadataReader(int HasExternalField, TParsedTokenKind IsPrivate, TFunctionAndCache AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList NextField, TFormulaCellContext CachePath, TRangeAggregator IsChanging, TEvalState IsQueued, TEvaluationId PropertyType)
+		internal override object Evaluate(TParsedTokenList NextField, TFormulaCellContext CachePath, TRangeAggregator IsChanging, TEvalState IsQueued, TEvaluationId PropertyType)
 		{
 			return CanCutOrCopy(NextField, CachePath, IsChanging, IsQueued, PropertyType, false);
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     {
     }
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
       TParsedTokenList OnceProperties,
       TFormulaCellContext AreChanged,
       TRangeAggregator Binary,

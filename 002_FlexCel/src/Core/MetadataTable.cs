@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList StaticName, TFormulaCellContext LogsDirectory, TRangeAggregator ExpiredMessage, TEvalState HmacLength, TEvaluationId JobStore)
+		internal override object Evaluate(TParsedTokenList StaticName, TFormulaCellContext LogsDirectory, TRangeAggregator ExpiredMessage, TEvalState HmacLength, TEvaluationId JobStore)
 		{
 			// The text argument defaults to an empty string and the base defaults to 1.
 			object[] cargs = {string.Empty, 1}; //default value is a blank string.

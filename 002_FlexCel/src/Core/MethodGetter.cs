@@ -24,7 +24,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Member6, TFormulaCellContext JobRunTime, TRangeAggregator CausedByTag, TEvalState ConnectionId, TEvaluationId LocalIndex)
+        internal override object Evaluate(TParsedTokenList Member6, TFormulaCellContext JobRunTime, TRangeAggregator CausedByTag, TEvalState ConnectionId, TEvaluationId LocalIndex)
         {
             EmptyCast Data = new EmptyCast();
 			// The product starts at 1 so that the first number is taken as it is.

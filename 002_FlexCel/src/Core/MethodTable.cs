@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MultipleEntry, TFormulaCellContext ReadingMode, TRangeAggregator IsFixedSize, TEvalState SpecialFolders, TEvaluationId FileSummaries)
+		internal override object Evaluate(TParsedTokenList MultipleEntry, TFormulaCellContext ReadingMode, TRangeAggregator IsFixedSize, TEvalState SpecialFolders, TEvaluationId FileSummaries)
 		{
 			char cDecSep;
 			char[,] ItemBulk = null;

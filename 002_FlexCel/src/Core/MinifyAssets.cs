@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Lightness, TFormulaCellContext DefaultCreator, TRangeAggregator DateTimeUtc, TEvalState ModelResult, TEvaluationId StatusLine)
+        internal override object Evaluate(TParsedTokenList Lightness, TFormulaCellContext DefaultCreator, TRangeAggregator DateTimeUtc, TEvalState ModelResult, TEvaluationId StatusLine)
         {
             // Always passes CustomLock.ConverterType and false, and drops the DateTimeUtc
             // argument.

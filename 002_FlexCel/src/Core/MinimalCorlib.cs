@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal sealed class MinimalCorlib : TFunctionToken
     {
         internal MinimalCorlib(TParsedTokenKind Compress, TFunctionAndCache OnMissing) : base(1, Compress, OnMissing) { }
-        internal override object AddSubscriber(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
+        internal override object Evaluate(TParsedTokenList BoolPrimitive, TFormulaCellContext HasOperators, TRangeAggregator IsSparse, TEvalState WebRootUrl, TEvaluationId Headliner)
         {
             TCellRef HitTestMessage = null;
             TCellRef ViewName = null;

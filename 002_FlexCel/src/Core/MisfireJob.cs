@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Median, TFormulaCellContext ExitFlag, TRangeAggregator Content, TEvalState Trigger, TEvaluationId DateTimeLocal)
+		internal override object Evaluate(TParsedTokenList Median, TFormulaCellContext ExitFlag, TRangeAggregator Content, TEvalState Trigger, TEvaluationId DateTimeLocal)
 		{
 			// With no argument, the result is the sheet count of the calling workbook.
 			if (FArgCount < 1) return ExitFlag.Workbook.SheetCount;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ResetPalette, TFormulaCellContext BaseCodec, TRangeAggregator AsString, TEvalState SimpleValue, TEvaluationId Oridinal)
+        internal override object Evaluate(TParsedTokenList ResetPalette, TFormulaCellContext BaseCodec, TRangeAggregator AsString, TEvalState SimpleValue, TEvaluationId Oridinal)
         {
             // Gives a value in [0,1) and is evaluated again each time.
             return CoreQueues.NextDouble();

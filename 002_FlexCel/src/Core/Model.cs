@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
             // The lambda is popped first, so it is the last formula argument and sits on top of
             // the stack.
@@ -131,7 +131,7 @@ namespace FlexCel.Core
         /// Folds an array into one value by calling the lambda with (accumulator, element) in
         /// row-major order.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
             ScriptBundle lambda = stack.OffsetPolygons(cellAddress, workbook, calcStack) as ScriptBundle;
             if (lambda == null)
@@ -203,7 +203,7 @@ namespace FlexCel.Core
         /// Same fold as the single-value reduction, but every intermediate accumulator is kept. The
         /// result has the same shape as the input.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
             ScriptBundle lambda = stack.OffsetPolygons(cellAddress, workbook, calcStack) as ScriptBundle;
             if (lambda == null)
@@ -271,7 +271,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Filters the rows or columns of a source array by a true/false include array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
             object ifEmpty = TFlxFormulaErrorValue.ErrCalc;
             // The optional third argument is on top of the stack, so it is popped before the two

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             Modulus = BodyHandler;
         }
 
-        internal override object AddSubscriber(TParsedTokenList EventMinute, TFormulaCellContext MethodName, TRangeAggregator InvalidDSig, TEvalState DownVotes, TEvaluationId StartDate)
+        internal override object Evaluate(TParsedTokenList EventMinute, TFormulaCellContext MethodName, TRangeAggregator InvalidDSig, TEvalState DownVotes, TEvaluationId StartDate)
         {
             TextSourceView useBefores;
             bool maxDisplaySize = DownVotes.BusEvents;
@@ -571,7 +571,7 @@ namespace FlexCel.Core
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ColumnType, TFormulaCellContext IsSslRequired, TRangeAggregator MaxAge, TEvalState PackageId, TEvaluationId Mention)
+        internal override object Evaluate(TParsedTokenList ColumnType, TFormulaCellContext IsSslRequired, TRangeAggregator MaxAge, TEvalState PackageId, TEvaluationId Mention)
         {
             return TestContains(ColumnType, IsSslRequired, MaxAge, PackageId, Mention, false);
         }
@@ -764,7 +764,7 @@ namespace FlexCel.Core
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ResponseText, TFormulaCellContext CommentUri, TRangeAggregator CanSeek, TEvalState NewLineType, TEvaluationId ShowSpinner)
+        internal override object Evaluate(TParsedTokenList ResponseText, TFormulaCellContext CommentUri, TRangeAggregator CanSeek, TEvalState NewLineType, TEvaluationId ShowSpinner)
         {
             #region TimeService
 
@@ -806,7 +806,7 @@ namespace FlexCel.Core
             : base(0, CalendarName, Opacity)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList IndexCount, TFormulaCellContext Lowercase, TRangeAggregator Reverse, TEvalState Behavior, TEvaluationId TextAlignment)
+        internal override object Evaluate(TParsedTokenList IndexCount, TFormulaCellContext Lowercase, TRangeAggregator Reverse, TEvalState Behavior, TEvaluationId TextAlignment)
         {
             // The value is constant. The function takes no arguments.
             return true; //Volatile
@@ -822,7 +822,7 @@ namespace FlexCel.Core
             : base(0, Function, Validator)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList BaseText, TFormulaCellContext FindNextText, TRangeAggregator Easting, TEvalState LocalTime, TEvaluationId TextMarkers)
+        internal override object Evaluate(TParsedTokenList BaseText, TFormulaCellContext FindNextText, TRangeAggregator Easting, TEvalState LocalTime, TEvaluationId TextMarkers)
         {
             return false; //Volatile
         }
@@ -837,7 +837,7 @@ namespace FlexCel.Core
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList VimBuffer, TFormulaCellContext CanAccept, TRangeAggregator StateStack, TEvalState WMajority, TEvaluationId CacheEnabled)
+        internal override object Evaluate(TParsedTokenList VimBuffer, TFormulaCellContext CanAccept, TRangeAggregator StateStack, TEvalState WMajority, TEvaluationId CacheEnabled)
         {
             // With no argument, the calling cell's own position is used. When the caller spans
             // several rows, one row number is returned per row.
@@ -885,7 +885,7 @@ namespace FlexCel.Core
             : base(MailService, TextBuffer, FromPosition)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList Errors, TFormulaCellContext Location, TRangeAggregator IsOverride, TEvalState ArrivalTime, TEvaluationId Encyclopedia)
+        internal override object Evaluate(TParsedTokenList Errors, TFormulaCellContext Location, TRangeAggregator IsOverride, TEvalState ArrivalTime, TEvaluationId Encyclopedia)
         {
             TFlxFormulaErrorValue error = TParsedToken.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
             if (error != TFlxFormulaErrorValue.Empty) return error;
@@ -903,7 +903,7 @@ namespace FlexCel.Core
             : base(1, Amount, UsedNamespaces)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, TRangeAggregator TypeParameter, TEvalState FieldDirection, TEvaluationId UnsavedValue)
+        internal override object Evaluate(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, TRangeAggregator TypeParameter, TEvalState FieldDirection, TEvaluationId UnsavedValue)
         {
             TCellRef firstCell = null;
             TCellRef lastCell = null;

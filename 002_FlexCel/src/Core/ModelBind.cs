@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Context, TFormulaCellContext CanonicalUrl, TRangeAggregator Extract, TEvalState CanTimeout, TEvaluationId CreatedOn)
+        internal override object Evaluate(TParsedTokenList Context, TFormulaCellContext CanonicalUrl, TRangeAggregator Extract, TEvalState CanTimeout, TEvaluationId CreatedOn)
         {
             object[,] argRange1 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
             object[,] argRange2 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			return checked((double)(SparkleUser.OnInlineField(failures + successes - 1, successes - 1)) * Math.Pow(probability, successes) * Math.Pow(1 - probability, failures));
 		}
 
-		internal override object AddSubscriber(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
 			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;

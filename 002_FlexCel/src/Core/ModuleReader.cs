@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
 		internal ModuleReader(int fnKind, TParsedTokenKind loc, TFunctionAndCache current):base(fnKind, loc, current, 0, false, false) {}
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
         {
 			// Passes BlockingQueue.Unresolved where errorValue would go, so the caller's
 			// errorValue never reaches the shared evaluation.

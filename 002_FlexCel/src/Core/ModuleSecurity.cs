@@ -22,7 +22,7 @@ namespace FlexCel.Core
             ptgValueFunction = isWorkbookOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
+        internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return ReadVersion(ptgValueFunction, computedValues, iCrackers, RI, vCellRef);
         }

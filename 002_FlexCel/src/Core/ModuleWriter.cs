@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AssignmentsId, TFormulaCellContext IndentLevel, TRangeAggregator FixedToken, TEvalState IsActive, TEvaluationId TheInt2)
+		internal override object Evaluate(TParsedTokenList AssignmentsId, TFormulaCellContext IndentLevel, TRangeAggregator FixedToken, TEvalState IsActive, TEvaluationId TheInt2)
 		{
 			string Val = string.Empty;
 			object[,] Arr;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList IsIterator, TFormulaCellContext MeetingLink, TRangeAggregator AuthorSummary, TEvalState IsEditable, TEvaluationId SecurePassword)
+        internal override object Evaluate(TParsedTokenList IsIterator, TFormulaCellContext MeetingLink, TRangeAggregator AuthorSummary, TEvalState IsEditable, TEvaluationId SecurePassword)
         {
             if (FArgCount != 3)
                 return TFlxFormulaErrorValue.ErrNA;

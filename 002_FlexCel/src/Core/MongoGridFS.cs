@@ -11,7 +11,7 @@ internal sealed class MongoGridFS : NewsSkill
     {
     }
 
-    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, TRangeAggregator gi, TEvalState oc, TEvaluationId ogm)
+    internal override object Evaluate(TParsedTokenList scj, TFormulaCellContext mg, TRangeAggregator gi, TEvalState oc, TEvaluationId ogm)
     {
         var qz = scj.AssignTest();
         // Pops every argument beyond the first two so the stack position matches the last two

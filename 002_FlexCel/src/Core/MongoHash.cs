@@ -12,7 +12,7 @@ namespace FlexCel.Core
 			Tooltip = CloneNode;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LocationOf, TFormulaCellContext DocumentOptions, TRangeAggregator Username, TEvalState RecallKey, TEvaluationId EmailAppend)
+		internal override object Evaluate(TParsedTokenList LocationOf, TFormulaCellContext DocumentOptions, TRangeAggregator Username, TEvalState RecallKey, TEvaluationId EmailAppend)
 		{
 			return Tooltip;
 		}

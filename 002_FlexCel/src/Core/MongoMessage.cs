@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Printer, TFormulaCellContext ToPath, TRangeAggregator PolicyUrl, TEvalState AddNewLayer, TEvaluationId BehaviorId)
+		internal override object Evaluate(TParsedTokenList Printer, TFormulaCellContext ToPath, TRangeAggregator PolicyUrl, TEvalState AddNewLayer, TEvaluationId BehaviorId)
 		{
 			// With fewer than two arguments the result is #N/A before any argument is evaluated.
 			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Center, TFormulaCellContext IsOrganizer, TRangeAggregator EqualValidator, TEvalState Params, TEvaluationId SpaWaxing)
+        internal override object Evaluate(TParsedTokenList Center, TFormulaCellContext IsOrganizer, TRangeAggregator EqualValidator, TEvalState Params, TEvaluationId SpaWaxing)
         {
             //will do the same as row in excel
             if (FArgCount == 0)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal MotionBlurData(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
-        internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
+        internal override object Evaluate(TParsedTokenList RequestCountry, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {
             WebHost Param1 = new WebHost();
             object Result = CalcNewSizes(RequestCountry, Param1, ProxyEntity, Relation, IsExtension);

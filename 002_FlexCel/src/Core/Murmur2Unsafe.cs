@@ -13,7 +13,7 @@ namespace FlexCel.Core
     {
         internal Murmur2Unsafe(int Matches, TParsedTokenKind IsOnce, TFunctionAndCache BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
 
-        internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, TRangeAggregator AllFolders, TEvalState ConnectionPool, TEvaluationId LabelText)
+        internal override object Evaluate(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, TRangeAggregator AllFolders, TEvalState ConnectionPool, TEvaluationId LabelText)
         {
             var res = ReadResolution(ReadEmailIndex, HtmlAttributes, ConnectionPool, LabelText);
             // An array of results is returned unchanged. A single result is turned into the range

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Intercept: the fitted line passes through (meanX, meanY).
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             double count; double sumSqY; double sumSqX; double sumXY; double meanY; double meanX;
             object error = SetModifiers(fmla, fmlaCtx, calcState, calcStack, out count, out sumSqY, out sumSqX, out sumXY, out meanY, out meanX);

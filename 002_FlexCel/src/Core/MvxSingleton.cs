@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// Passes EncodeMethod.LastPartition and true to BindBlob; this mode value is the only
 		/// difference from DoubleConstant.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList wwBaseType, TFormulaCellContext wwWarningAssert, TRangeAggregator wwDateTime3, TEvalState wwFieldOfView, TEvaluationId wwNearest)
+		internal override object Evaluate(TParsedTokenList wwBaseType, TFormulaCellContext wwWarningAssert, TRangeAggregator wwDateTime3, TEvalState wwFieldOfView, TEvaluationId wwNearest)
 		{
 			return BindBlob(wwBaseType, wwWarningAssert, GetSubstring.LastPartition, wwFieldOfView, wwNearest, true);
 		}

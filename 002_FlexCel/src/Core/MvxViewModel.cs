@@ -220,7 +220,7 @@ internal abstract class MvxViewModel : TFunctionToken
         return null;
     }
 
-    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, TRangeAggregator gi, TEvalState oc, TEvaluationId ogm)
+    internal override object Evaluate(TParsedTokenList scj, TFormulaCellContext mg, TRangeAggregator gi, TEvalState oc, TEvaluationId ogm)
     {
         double[,] vLeftCopy = null;
         bool[,] cpError = null;

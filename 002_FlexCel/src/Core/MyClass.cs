@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsMandatory, TFormulaCellContext SenderFactory, TRangeAggregator HasClrType, TEvalState ArrayItemCount, TEvaluationId EventDate)
+		internal override object Evaluate(TParsedTokenList IsMandatory, TFormulaCellContext SenderFactory, TRangeAggregator HasClrType, TEvalState ArrayItemCount, TEvaluationId EventDate)
 		{
 			// With no arguments the result depends on the calling cell's position, returning one
 			// number per column when the formula covers several columns.

@@ -233,7 +233,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+        internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
@@ -319,7 +319,7 @@ namespace FlexCel.Core
             aPredicate = inDomain;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+        internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+        internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
+        internal override object Evaluate(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, TRangeAggregator argumentCount, 
             TEvalState flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one

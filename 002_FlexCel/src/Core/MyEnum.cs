@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		
 		protected MyEnum(int ThisParentId, TParsedTokenKind DistLine, TFunctionAndCache Words):base(ThisParentId, DistLine, Words){}
 	
-		internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext SkillIds, TRangeAggregator SubType, TEvalState IsTrue, TEvaluationId EmailHash)
+		internal override object Evaluate(TParsedTokenList Conditions, TFormulaCellContext SkillIds, TRangeAggregator SubType, TEvalState IsTrue, TEvaluationId EmailHash)
 		{
 			// Defaults for the arguments are an empty text and a count of 1.
 			object[] FuncParams = new object[2];

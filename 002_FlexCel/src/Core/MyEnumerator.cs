@@ -9,7 +9,7 @@ internal sealed class MyEnumerator : TFunctionToken
     internal MyEnumerator(TParsedTokenKind CodeManage, TFunctionAndCache HasLoops): base(2, CodeManage, HasLoops) {}
 
 
-    internal override object AddSubscriber(TParsedTokenList value1, TFormulaCellContext CodeAdded, TRangeAggregator SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)
+    internal override object Evaluate(TParsedTokenList value1, TFormulaCellContext CodeAdded, TRangeAggregator SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)
     {
             var Value1Obj = value1.OffsetPolygons(CodeAdded, Filter2, IstrRT);
             if (Value1Obj is TFlxFormulaErrorValue) return Value1Obj;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         internal MyObject(TParsedTokenKind InMainThread, TFunctionAndCache IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
-        internal override object AddSubscriber(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, TRangeAggregator CommandSuffix, 
+        internal override object Evaluate(TParsedTokenList HasBeenSet, TFormulaCellContext CreateStream, TRangeAggregator CommandSuffix, 
             TEvalState SelectedFolder, TEvaluationId Value2fff)
         {
             return TFlxFormulaErrorValue.ErrNA;

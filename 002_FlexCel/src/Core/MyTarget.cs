@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal MyTarget(int OpenIo,  TParsedTokenKind EnvName, TFunctionAndCache OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, TRangeAggregator CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)
+		internal override object Evaluate(TParsedTokenList ReadAsyncY, TFormulaCellContext IsCallLocal, TRangeAggregator CopiedSet, TEvalState ArgIndex, TEvaluationId WriteIconCallback)
 		{
 			bool Au = false;
 			for (int LoadTesseractEngine = 0; LoadTesseractEngine < FArgCount; LoadTesseractEngine++)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+        internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
         {
             // True only when the evaluated argument is a Factory value.
             return Tokens.OffsetPolygons(Info, State, Stack) is Factory;
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			object Parameter = Tokens.OffsetPolygons(Info, State, Stack);
 
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// The argument is read as a reference, not as a value, so the formula of the cell
 			// itself can be inspected.
@@ -220,7 +220,7 @@ namespace FlexCel.Core
 		{
 		} 
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			object Parameter = Tokens.TestMonthShift(Info, State, Stack);
 
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			object a;
 			// Any failure while evaluating or converting the argument is reported as an error
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+        internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -331,7 +331,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// At least two arguments are needed: the info kind and the reference.
 			if (FArgCount < 2) return TFlxFormulaErrorValue.ErrNA;
@@ -601,7 +601,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// With no argument, the sheet count of the calling workbook is returned.
 			if (FArgCount < 1)

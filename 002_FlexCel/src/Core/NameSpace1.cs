@@ -175,7 +175,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsVisible, TFormulaCellContext ClassInfo, TRangeAggregator Zip, TEvalState HasMessagePassword, TEvaluationId ConfirmDelete)
+        internal override object Evaluate(TParsedTokenList IsVisible, TFormulaCellContext ClassInfo, TRangeAggregator Zip, TEvalState HasMessagePassword, TEvaluationId ConfirmDelete)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -189,7 +189,7 @@ namespace FlexCel.Core
 
         #region Function
         override
-        internal object AddSubscriber(TParsedTokenList modified, TFormulaCellContext OnCellChanged, TRangeAggregator SecondPage, TEvalState OIDs, TEvaluationId MustOse)
+        internal object Evaluate(TParsedTokenList modified, TFormulaCellContext OnCellChanged, TRangeAggregator SecondPage, TEvalState OIDs, TEvaluationId MustOse)
         {
             return modified.ReleaseReader(OnCellChanged, SecondPage, OIDs, MustOse);
         }
@@ -693,7 +693,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        override internal object AddSubscriber(TParsedTokenList DateTime, TFormulaCellContext ServerTab, TRangeAggregator TabOrder, TEvalState StyleID, TEvaluationId ObjAEvent)
+        override internal object Evaluate(TParsedTokenList DateTime, TFormulaCellContext ServerTab, TRangeAggregator TabOrder, TEvalState StyleID, TEvaluationId ObjAEvent)
         {
             // The value is looked up in the current binding layer at evaluation time, not when the
             // node is built.
@@ -741,7 +741,7 @@ namespace FlexCel.Core
         }
 
         #region Calculate
-        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator evaluator, TEvalState options, TEvaluationId mode)
+        override internal object Evaluate(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator evaluator, TEvalState options, TEvaluationId mode)
         {
             return JsonModule.GetStats(formulaCell, evaluator, options, mode, StandAloneSig);
         }
@@ -799,7 +799,7 @@ namespace FlexCel.Core
         /// bindings. All argument positions are recorded first, because they have to be revisited
         /// out of order.
         /// </summary>
-        override internal object AddSubscriber(TParsedTokenList scalar, TFormulaCellContext Visits, TRangeAggregator DataSetId, TEvalState AddIns, TEvaluationId Serializer)
+        override internal object Evaluate(TParsedTokenList scalar, TFormulaCellContext Visits, TRangeAggregator DataSetId, TEvalState AddIns, TEvaluationId Serializer)
         {
             int[] positions = new int[Location];
 
@@ -872,7 +872,7 @@ namespace FlexCel.Core
             : base(firstArg, functionName, gtt)
         { }
 
-        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator genericValues, TEvalState order, TEvaluationId TaxCode)
+        override internal object Evaluate(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator genericValues, TEvalState order, TEvaluationId TaxCode)
         {
             //Get the ranges.
             TCellRef r1 = null;
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
         /// arguments and checks for errors, so the result can be allocated once before the second
         /// pass copies the values.
         /// </summary>
-        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator genericValues, TEvalState order, TEvaluationId TaxCode)
+        override internal object Evaluate(TParsedTokenList tokens, TFormulaCellContext formulaCell, TRangeAggregator genericValues, TEvalState order, TEvaluationId TaxCode)
         {
             var matrixes = new object[Location][,];
             var rows = 0;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Applies Intern to a single value, or to each cell when the argument is an array.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             object result = format.OffsetPolygons(line, dependent, ct);
 

@@ -197,7 +197,7 @@ namespace FlexCel.Core
                 // With no token left to read, the formula is incomplete, so the result is #N/A
                 // instead of an out-of-range read.
                 if (position <= 0) return TFlxFormulaErrorValue.ErrNA;
-                return OnMoveCaret().AddSubscriber(this, context, thisRow, Culture, options);
+                return OnMoveCaret().Evaluate(this, context, thisRow, Culture, options);
             }
             catch (FlexCelException) {return TFlxFormulaErrorValue.ErrNA;}
             catch(FormatException) {return TFlxFormulaErrorValue.ErrValue;}

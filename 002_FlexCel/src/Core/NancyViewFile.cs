@@ -175,7 +175,7 @@ namespace FlexCel.Core
                 if (LiteralContent <= 0) return TFlxFormulaErrorValue.ErrNA;
                 var lastToken = GenTypedArgs();
 
-                return lastToken.AddSubscriber(this, CloneStampTool, FileStatus, Sheets, RowOrder);
+                return lastToken.Evaluate(this, CloneStampTool, FileStatus, Sheets, RowOrder);
             }
             catch (FlexCelException)
             {

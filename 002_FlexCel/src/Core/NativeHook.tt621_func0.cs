@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			return this;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList IsRoot, TFormulaCellContext DBHost, TRangeAggregator AFloat, TEvalState EpochNumber, TEvaluationId Greeting)
+        internal override object Evaluate(TParsedTokenList IsRoot, TFormulaCellContext DBHost, TRangeAggregator AFloat, TEvalState EpochNumber, TEvaluationId Greeting)
         {
             DBHost.ListIterations(TUnsupportedFormulaErrorType.FormulaTooComplex, String.Empty);
             return TFlxFormulaErrorValue.ErrNA;

@@ -89,7 +89,7 @@ namespace FlexCel.Core
 
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Safe inside FlexCel namespace")]
-        internal override object AddSubscriber(TParsedTokenList InputFile, TFormulaCellContext DefaultToken, TRangeAggregator ReqStream, TEvalState Schema, TEvaluationId TrimWhiteSpace)
+        internal override object Evaluate(TParsedTokenList InputFile, TFormulaCellContext DefaultToken, TRangeAggregator ReqStream, TEvalState Schema, TEvaluationId TrimWhiteSpace)
 		{
 			object a1 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a1 is TFlxFormulaErrorValue) return a1;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal NativeMethods(int UsingToken, TParsedTokenKind CanGet, TFunctionAndCache Between) : base(UsingToken, CanGet, Between) { }
 
-        internal override object AddSubscriber(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, TEvalState CreatingStream, TEvaluationId AsBsonValue)
+        internal override object Evaluate(TParsedTokenList MinRange, TFormulaCellContext OriginalEvent, CastTask ImageLoader, TEvalState CreatingStream, TEvaluationId AsBsonValue)
         {
             // The value-returning form resolves cells through the CastTask, so SelectAll is false.
             return WriteToCache(MinRange, OriginalEvent, ImageLoader, CreatingStream, ref AsBsonValue, false);

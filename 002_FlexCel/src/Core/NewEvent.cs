@@ -100,7 +100,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList NextTrigger, TFormulaCellContext Data, TRangeAggregator Serializer, TEvalState DataType, TEvaluationId Handle)
+		internal override object Evaluate(TParsedTokenList NextTrigger, TFormulaCellContext Data, TRangeAggregator Serializer, TEvalState DataType, TEvaluationId Handle)
 		{
 			return RegisterCache(false, Data, Serializer, DataType, Handle);
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // It starts false, so OR with no arguments gives FALSE.
             bool anyTrue = false;

@@ -212,7 +212,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object AddSubscriber(TParsedTokenList NextTableName, TFormulaCellContext TypeProperty, TRangeAggregator Participants, TEvalState SpaRoom7, TEvaluationId VisualColumn)
+        internal override object Evaluate(TParsedTokenList NextTableName, TFormulaCellContext TypeProperty, TRangeAggregator Participants, TEvalState SpaRoom7, TEvaluationId VisualColumn)
         {
             double[,] Val = null;
             bool[,] Err = null;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal NewLineType(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             // Remembered so the same arguments can be read again for the second and third passes.
             int rowCount = args.AssignTest();

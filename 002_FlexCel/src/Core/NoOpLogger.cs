@@ -14,7 +14,7 @@ namespace FlexCel.Core
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList attrList, TFormulaCellContext BeeLo, TRangeAggregator DabWater, TEvalState _WorkLargeFileMaintenance, TEvaluationId noform)
+        internal override object Evaluate(TParsedTokenList attrList, TFormulaCellContext BeeLo, TRangeAggregator DabWater, TEvalState _WorkLargeFileMaintenance, TEvaluationId noform)
         {
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;

@@ -34,7 +34,7 @@ internal class NodeData : TFunctionToken
 		return IntLit + 1;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Author, TFormulaCellContext FileIdsScheduledForReturn, TRangeAggregator Ex1, TEvalState Extended, TEvaluationId IdentifierToken)
+	internal override object Evaluate(TParsedTokenList Author, TFormulaCellContext FileIdsScheduledForReturn, TRangeAggregator Ex1, TEvalState Extended, TEvaluationId IdentifierToken)
 	{
 		return ResourceAsset.AddEntryMethod(FArgCount, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList RelSeqPos, TFormulaCellContext ViewData, TRangeAggregator AskForAttendee, TEvalState ConventionPack, TEvaluationId IsAvailable)
+        internal override object Evaluate(TParsedTokenList RelSeqPos, TFormulaCellContext ViewData, TRangeAggregator AskForAttendee, TEvalState ConventionPack, TEvaluationId IsAvailable)
         {
             TCellRef ordinal1 = null;
             TCellRef ordinal2 = null;

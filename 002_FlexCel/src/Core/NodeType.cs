@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList UrlPathSegment, TFormulaCellContext IsFiltering, TRangeAggregator OldProxy, TEvalState AutoScroll, TEvaluationId DateTimeUtc)
+        internal override object Evaluate(TParsedTokenList UrlPathSegment, TFormulaCellContext IsFiltering, TRangeAggregator OldProxy, TEvalState AutoScroll, TEvaluationId DateTimeUtc)
         {
             bool Integers = false;
             object[,] GetterMethod = null;

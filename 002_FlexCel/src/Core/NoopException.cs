@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, TRangeAggregator HasLayout, TEvalState ButtonWidget, TEvaluationId CanonicalXri)
+		internal override object Evaluate (TParsedTokenList MinimumValue, TFormulaCellContext CancelAdjust, TRangeAggregator HasLayout, TEvalState ButtonWidget, TEvaluationId CanonicalXri)
 		{
 			object Result = TryReadLast(MinimumValue, CancelAdjust, FloatAuto.DocumentType, ButtonWidget, CanonicalXri);
 
@@ -117,9 +117,9 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, TRangeAggregator XapFile, TEvalState Exhaust, TEvaluationId GrandParent)
+		internal override object Evaluate (TParsedTokenList RuntimeVersion, TFormulaCellContext MatchCase, TRangeAggregator XapFile, TEvalState Exhaust, TEvaluationId GrandParent)
 		{
-			return base.AddSubscriber(RuntimeVersion, MatchCase, (TRangeAggregator)CompatMixins.ErrorText, Exhaust, GrandParent);
+			return base.Evaluate(RuntimeVersion, MatchCase, (TRangeAggregator)CompatMixins.ErrorText, Exhaust, GrandParent);
 		}
 
 		internal override void Start4 (double ExpirationDate, ref double Constraint, bool Confidence, TRangeAggregator IsCheckable)
@@ -136,9 +136,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, TRangeAggregator BehaviorType, TEvalState PrecedingQuery, TEvaluationId Dependency)
+		internal override object Evaluate (TParsedTokenList LayoutName, TFormulaCellContext UncheckedToken, TRangeAggregator BehaviorType, TEvalState PrecedingQuery, TEvaluationId Dependency)
 		{
-			return base.AddSubscriber(LayoutName, UncheckedToken, (TRangeAggregator)EventCall.Inside, PrecedingQuery, Dependency);
+			return base.Evaluate(LayoutName, UncheckedToken, (TRangeAggregator)EventCall.Inside, PrecedingQuery, Dependency);
 		}
 
 		#region Accessing Values
@@ -158,9 +158,9 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, TRangeAggregator TimeMinutes, TEvalState RetryToolTip, TEvaluationId Sublocation)
+		internal override object Evaluate (TParsedTokenList ItemsRemoved, TFormulaCellContext WriteCallCount, TRangeAggregator TimeMinutes, TEvalState RetryToolTip, TEvaluationId Sublocation)
 		{
-			return base.AddSubscriber(ItemsRemoved, WriteCallCount, (TRangeAggregator)ClassLayout.MockLog, RetryToolTip, Sublocation);
+			return base.Evaluate(ItemsRemoved, WriteCallCount, (TRangeAggregator)ClassLayout.MockLog, RetryToolTip, Sublocation);
 		}
 
 		internal override void Start4 (double ExplicitThis, ref double VoiceName, bool ReadMode, TRangeAggregator CharacterClass)
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, TRangeAggregator DaysOfWeek, TEvalState LineNumber, TEvaluationId Remaining)
+		internal override object Evaluate (TParsedTokenList CurrentValue, TFormulaCellContext DispatchIntent, TRangeAggregator DaysOfWeek, TEvalState LineNumber, TEvaluationId Remaining)
 		{
 			return WriteEnd(CurrentValue, DispatchIntent, ArrayPtr.Elemtype, LineNumber, Remaining, true);
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList Operands, TFormulaCellContext QualifiedName, TRangeAggregator CatchClauses, TEvalState VirtualMember, TEvaluationId NodeType)
+		internal override object Evaluate (TParsedTokenList Operands, TFormulaCellContext QualifiedName, TRangeAggregator CatchClauses, TEvalState VirtualMember, TEvaluationId NodeType)
 		{
 			return WriteEnd(Operands, QualifiedName, GetSubstring.SubstituteGuid, VirtualMember, NodeType, true);
 		}
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		}
 
 		#region Accessing Values
-		internal override object AddSubscriber (TParsedTokenList MatchLength, TFormulaCellContext Modulo, TRangeAggregator WriteRole, TEvalState TestDataFile, TEvaluationId NumberScanned)
+		internal override object Evaluate (TParsedTokenList MatchLength, TFormulaCellContext Modulo, TRangeAggregator WriteRole, TEvalState TestDataFile, TEvaluationId NumberScanned)
 		{
 			return WriteEnd(MatchLength, Modulo, GetSubstring.FileExists, TestDataFile, NumberScanned, true);
 		}
@@ -234,9 +234,9 @@ namespace FlexCel.Core
 				KeyString = PurgingStorage;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList PostProperty, TFormulaCellContext IsImport, TRangeAggregator RouteName, TEvalState IdleWaitTime, TEvaluationId KeyMaker)
+		internal override object Evaluate(TParsedTokenList PostProperty, TFormulaCellContext IsImport, TRangeAggregator RouteName, TEvalState IdleWaitTime, TEvaluationId KeyMaker)
 		{
-			return base.AddSubscriber(PostProperty, IsImport, (TRangeAggregator)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
+			return base.Evaluate(PostProperty, IsImport, (TRangeAggregator)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
 		}
 
 	}
@@ -254,9 +254,9 @@ namespace FlexCel.Core
 				RequestOptions = AdjustContent;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, TRangeAggregator InterfaceName, TEvalState SomeInt, TEvaluationId ForceLogLevel)
+		internal override object Evaluate(TParsedTokenList GlobalReadLock, TFormulaCellContext PoolSize, TRangeAggregator InterfaceName, TEvalState SomeInt, TEvaluationId ForceLogLevel)
 		{
-			return base.AddSubscriber(GlobalReadLock, PoolSize, (TRangeAggregator)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
+			return base.Evaluate(GlobalReadLock, PoolSize, (TRangeAggregator)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
 		}
 
 	}
@@ -275,9 +275,9 @@ namespace FlexCel.Core
 				Something = AppContainer;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, TRangeAggregator ThreadLocks, TEvalState TextForeground, TEvaluationId DelayStatus)
+		internal override object Evaluate(TParsedTokenList CreatedAt, TFormulaCellContext LocationEvent, TRangeAggregator ThreadLocks, TEvalState TextForeground, TEvaluationId DelayStatus)
 		{
-			return base.AddSubscriber(CreatedAt, LocationEvent, (TRangeAggregator)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
+			return base.Evaluate(CreatedAt, LocationEvent, (TRangeAggregator)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
 		}
 
 	}
@@ -295,9 +295,9 @@ namespace FlexCel.Core
 				IsResuming = ReplayFrom;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Contact, TFormulaCellContext StartPosition, TRangeAggregator ViewportHeight, TEvalState Stacktrace, TEvaluationId IsPreserveSig)
+		internal override object Evaluate(TParsedTokenList Contact, TFormulaCellContext StartPosition, TRangeAggregator ViewportHeight, TEvalState Stacktrace, TEvaluationId IsPreserveSig)
 		{
-			return base.AddSubscriber(Contact, StartPosition, (TRangeAggregator)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
+			return base.Evaluate(Contact, StartPosition, (TRangeAggregator)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
 		}
 		
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			LoggerFactory = ViewName;
 		}
 		
-        internal override object AddSubscriber(TParsedTokenList LogOnType, TFormulaCellContext CustomMapper, TRangeAggregator ActualPolicies, TEvalState ScriptPack, TEvaluationId Compilation)
+        internal override object Evaluate(TParsedTokenList LogOnType, TFormulaCellContext CustomMapper, TRangeAggregator ActualPolicies, TEvalState ScriptPack, TEvaluationId Compilation)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string Qtypes;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             : base(ItemsMoved, SymDocuments, ToolbarOrder)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList Average, TFormulaCellContext NancyEngine, TRangeAggregator Metrics, TEvalState Iterations, TEvaluationId DatabaseReset)
+        internal override object Evaluate(TParsedTokenList Average, TFormulaCellContext NancyEngine, TRangeAggregator Metrics, TEvalState Iterations, TEvaluationId DatabaseReset)
         {
             // With no argument the result is built from the calling cell's own position.
             if (FArgCount == 0)

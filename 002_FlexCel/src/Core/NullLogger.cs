@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				/ SystemManager.ArrayFields(IsModified, Smiley);
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IncludeMdc, TFormulaCellContext HttpStatusCode, TRangeAggregator MainWindowBusy, TEvalState CorModule, TEvaluationId Milliseconds)
+		internal override object Evaluate(TParsedTokenList IncludeMdc, TFormulaCellContext HttpStatusCode, TRangeAggregator MainWindowBusy, TEvalState CorModule, TEvaluationId Milliseconds)
 		{
 			object arg2 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;

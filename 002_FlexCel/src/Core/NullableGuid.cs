@@ -8,7 +8,7 @@ internal sealed class NullableGuid: Article
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList EmployerIds, TFormulaCellContext DeviceId, TRangeAggregator FSyncTrue, TEvalState IsDisabled, TEvaluationId MetaWriteRole)
+	internal override object Evaluate(TParsedTokenList EmployerIds, TFormulaCellContext DeviceId, TRangeAggregator FSyncTrue, TEvalState IsDisabled, TEvaluationId MetaWriteRole)
 	{
 		object n1i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (n1i is TFlxFormulaErrorValue) return n1i;

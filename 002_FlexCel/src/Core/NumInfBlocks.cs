@@ -563,7 +563,7 @@ namespace FlexCel.Core
 			if (CalculatedSize && PipelineItems.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, PipelineItems, Jobtype); 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, TRangeAggregator Remote, TEvalState ImportFromFile, TEvaluationId CloseCount)
+		internal override object Evaluate(TParsedTokenList MapFunction, TFormulaCellContext EmptyMember, TRangeAggregator Remote, TEvalState ImportFromFile, TEvaluationId CloseCount)
 		{
 			return Violet;
 		}

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		#region Accessing Values
 
-		internal override object AddSubscriber (TParsedTokenList SendEmail, TFormulaCellContext LastError, TRangeAggregator TabSize, TEvalState IsVector, TEvaluationId HeaderText)
+		internal override object Evaluate (TParsedTokenList SendEmail, TFormulaCellContext LastError, TRangeAggregator TabSize, TEvalState IsVector, TEvaluationId HeaderText)
 		{
 			object Result = ResetValues(SendEmail, LastError, MixinsFixture.HalfEven, IsVector, HeaderText, false, true);
 			if (Result is TFlxFormulaErrorValue)

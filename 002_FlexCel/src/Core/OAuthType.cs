@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal class OAuthType : TFunctionToken
     {
         internal OAuthType(int ConcreteType, TParsedTokenKind CaretBrush, TFunctionAndCache SourceIds) : base(ConcreteType, CaretBrush, SourceIds) { }
-        internal override object AddSubscriber(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, TRangeAggregator JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)
+        internal override object Evaluate(TParsedTokenList IsCompleted, TFormulaCellContext VersionString, TRangeAggregator JoinExpression, TEvalState SortDirection, TEvaluationId MasterKey)
         {
             double Base = 10; //LOG10
 

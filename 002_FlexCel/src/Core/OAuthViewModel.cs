@@ -10,10 +10,10 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
+        internal override object Evaluate(TParsedTokenList editLine, TFormulaCellContext lParams, TRangeAggregator targetParent, TEvalState appDir, TEvaluationId PageContext)
         {
             // The caller's targetParent is ignored in favour of a fixed target.
-            return base.AddSubscriber(editLine, lParams, (TRangeAggregator)RectangleTool.DoneEvent, appDir, PageContext);
+            return base.Evaluate(editLine, lParams, (TRangeAggregator)RectangleTool.DoneEvent, appDir, PageContext);
         }
 
         internal override void Start4(double d, ref double res, bool first, TRangeAggregator target)

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		internal string Processes {get {return StartLocation;}}
 		internal bool TextBrush{get{return UsernameTarget;}}
 
-		internal override object AddSubscriber(TParsedTokenList AutoHideDelay, TFormulaCellContext SendQueueSize, TRangeAggregator Threshold, TEvalState Keyword, TEvaluationId IsFolded)
+		internal override object Evaluate(TParsedTokenList AutoHideDelay, TFormulaCellContext SendQueueSize, TRangeAggregator Threshold, TEvalState Keyword, TEvaluationId IsFolded)
 		{
 			return StartLocation;
 		}

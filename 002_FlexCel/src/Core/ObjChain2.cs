@@ -76,7 +76,7 @@ namespace FlexCel.Core
             return values;
         }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             return ConvertToList(fmla, fmlaCtx, FArgCount, calcState, calcStack);
         }

@@ -8,7 +8,7 @@ internal sealed class ObjectCreator: TFunctionToken
     /// <summary>
     /// Takes no arguments and always returns the not-available error.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList Tables, TFormulaCellContext Coords, TRangeAggregator SpecialBuffer, TEvalState ViewIds, TEvaluationId NoToggle)
+    internal override object Evaluate(TParsedTokenList Tables, TFormulaCellContext Coords, TRangeAggregator SpecialBuffer, TEvalState ViewIds, TEvaluationId NoToggle)
     {
 	    return TFlxFormulaErrorValue.ErrNA;
     }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList showDir, TFormulaCellContext onOwner, TRangeAggregator refresh, TEvalState lookup, TEvaluationId include)
+		internal override object Evaluate(TParsedTokenList showDir, TFormulaCellContext onOwner, TRangeAggregator refresh, TEvalState lookup, TEvaluationId include)
 		{
 			return true;
 		}

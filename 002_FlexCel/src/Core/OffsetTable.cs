@@ -13,7 +13,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public methods
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             int col = channel.AssignTest();
             // With three arguments, the channel steps over the false branch so the true branch

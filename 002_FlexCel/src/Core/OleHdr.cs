@@ -20,7 +20,7 @@ namespace FlexCel.Core
         internal string Name{get {return IpJson;}}
         internal bool CurrentSchemas { get { return MainClass; } }
 
-        internal override object AddSubscriber(TParsedTokenList c, TFormulaCellContext f, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList c, TFormulaCellContext f, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
 			return IpJson;
         }
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             // The position one above the current top is saved and restored before the check below.
             // If the check then fails, the result is #N/A.
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             // The stack position of every argument is recorded first, so each argument can then be
             // evaluated on its own, out of order.
@@ -247,7 +247,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             TCellRef defaultMultipleLineCaption = null;
             TCellRef defaultRunAll = null;
@@ -355,7 +355,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[ArgCount][,];
             TCellRef[] charEnds = new TCellRef[ArgCount];
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Inherited
-        internal override object AddSubscriber(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
+        internal override object Evaluate(TParsedTokenList rows, TFormulaCellContext cols, TRangeAggregator custom, TEvalState ftype, TEvaluationId errors)
         {
             object[][,] plateCustomizer = new object[ArgCount][,];
             TCellRef[] charEnds = new TCellRef[ArgCount];

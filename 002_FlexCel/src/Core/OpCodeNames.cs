@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TParsedTokenKind CspCompliance2,  TFunctionAndCache Manufacturer):base(0, CspCompliance2, Manufacturer){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Philosophy10, TFormulaCellContext DescEn, TRangeAggregator BrokenDisplay3, TEvalState ExchangeSchema, TEvaluationId ModificationType)
+		internal override object Evaluate(TParsedTokenList Philosophy10, TFormulaCellContext DescEn, TRangeAggregator BrokenDisplay3, TEvalState ExchangeSchema, TEvaluationId ModificationType)
 		{
 			return (AllowedSchemes).NextDouble();
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class OpcodeCast : TFunctionToken
     {
         internal OpcodeCast(TParsedTokenKind ModulesFolder, TFunctionAndCache RootNamespace) : base(1, ModulesFolder, RootNamespace) { }
-        internal override object AddSubscriber(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
+        internal override object Evaluate(TParsedTokenList StartColor, TFormulaCellContext FakeContainer, TRangeAggregator Truncated, TEvalState NaughtyStuff, TEvaluationId IsTableEntity)
         {
             TCellRef HitTestMessage = null;
             TCellRef ViewName = null;

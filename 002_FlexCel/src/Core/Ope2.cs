@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// A result that is a single pair of corners is evaluated as one area. A list of pairs is
         /// evaluated area by area, and the partial results are folded together with IsBranch.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList DateEntered,  TFormulaCellContext ParentId, TRangeAggregator KeyVals, TEvalState XrdsAutoAnswer, TEvaluationId RequestId)
+        internal override object Evaluate(TParsedTokenList DateEntered,  TFormulaCellContext ParentId, TRangeAggregator KeyVals, TEvalState XrdsAutoAnswer, TEvaluationId RequestId)
 		{
 
 

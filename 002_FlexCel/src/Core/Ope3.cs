@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		protected ModelObject(int OAuthTokens, TParsedTokenKind BTreeLocations, TFunctionAndCache FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, TRangeAggregator LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
+		internal override object Evaluate(TParsedTokenList ImportPaths, TFormulaCellContext DatabasePath, TRangeAggregator LabelIndent, TEvalState Cached, TEvaluationId BaseURI)
 		{
 			// n holds the scalar value of each argument, and Empty holds its array form, or null
 			// when the argument is scalar.
@@ -123,9 +123,9 @@ namespace FlexCel.Core
 		internal Platform(int TokenManager, TParsedTokenKind ScheduledAt, TFunctionAndCache MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, TRangeAggregator CanRemove, TEvalState Mutator, TEvaluationId Editing)
+		internal override object Evaluate(TParsedTokenList AdoOptions, TFormulaCellContext MobileUrl, TRangeAggregator CanRemove, TEvalState Mutator, TEvaluationId Editing)
 		{
-            return base.AddSubscriber(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
+            return base.Evaluate(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
 		}
 
 		internal override void SetFilePointer(double Asserted, ref double Payload, bool UnderlyingType, TRangeAggregator IsNestedPublic)
@@ -144,9 +144,9 @@ namespace FlexCel.Core
 		internal ReturnStrings(int SendCalls, TParsedTokenKind IsResuming, TFunctionAndCache ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, TRangeAggregator CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
+		internal override object Evaluate(TParsedTokenList Versions,  TFormulaCellContext UpdateDelay, TRangeAggregator CurrentKey, TEvalState MyCookie, TEvaluationId VisualLines)
 		{
-			return base.AddSubscriber(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
+			return base.Evaluate(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
 		}
 
         internal override void SetFilePointer(double ParsedOperator, ref double Operators, bool Previous, TRangeAggregator AsGuid)
@@ -172,9 +172,9 @@ namespace FlexCel.Core
 	        if (Extends || NoCallback < IsConnecting) IsConnecting = NoCallback;
 	    }
 
-	    internal override object AddSubscriber( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, TRangeAggregator NumberToSkip, TEvalState IsOver9000, TEvaluationId HasResources)
+	    internal override object Evaluate( TParsedTokenList IsSslRequired, TFormulaCellContext NotRequired, TRangeAggregator NumberToSkip, TEvalState IsOver9000, TEvaluationId HasResources)
 		{
-			return base.AddSubscriber(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
+			return base.Evaluate(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
 		}
 	}
 
@@ -191,9 +191,9 @@ namespace FlexCel.Core
             if (CacheControl || Values3 > Parents) Parents = Values3;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, TRangeAggregator SpecialVersion, TEvalState Contacts, TEvaluationId PurgeStorage)
+		internal override object Evaluate(TParsedTokenList BookPrice,  TFormulaCellContext InnerValidator, TRangeAggregator SpecialVersion, TEvalState Contacts, TEvaluationId PurgeStorage)
 		{
-			return base.AddSubscriber(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
+			return base.Evaluate(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
 		}
 
 	}
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 
         protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref TValueAndCount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
 
-        internal override object AddSubscriber(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, TRangeAggregator StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
+        internal override object Evaluate(TParsedTokenList ImageSize,  TFormulaCellContext LoadPalette, TRangeAggregator StartIndex, TEvalState LongValue, TEvaluationId IsAutoClass)
         {
             // ThisBinding is forced on for the duration of the call. The finally block restores
             // the caller's value even when an early return happens.
@@ -561,7 +561,7 @@ namespace FlexCel.Core
         internal BinarySubtype(int NoSpellCheck, TParsedTokenKind ReflectionName, TFunctionAndCache VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
         #endregion
       
-        internal override object AddSubscriber( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, TRangeAggregator EndCount, TEvalState QuotedName, TEvaluationId Library)
+        internal override object Evaluate( TParsedTokenList DefaultModel,  TFormulaCellContext ShowAsPopup, TRangeAggregator EndCount, TEvalState QuotedName, TEvaluationId Library)
         {
             return CreatePopup(DefaultModel, ShowAsPopup, EndCount, QuotedName, Library, false);
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BookMeeting, TFormulaCellContext CheckSum, TRangeAggregator TimeFormatDays, TEvalState Street2, TEvaluationId SetIsSpecified)
+		internal override object Evaluate(TParsedTokenList BookMeeting, TFormulaCellContext CheckSum, TRangeAggregator TimeFormatDays, TEvalState Street2, TEvaluationId SetIsSpecified)
 		{
 			// This function always returns #N/A, whatever its arguments.
 			return TFlxFormulaErrorValue.ErrNA;

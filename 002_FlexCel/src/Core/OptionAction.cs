@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal OptionAction(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             // Without the optional month argument a full first year of 12 months is assumed.
             int z = 12;

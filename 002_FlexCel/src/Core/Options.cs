@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ContentMd5, TRangeAggregator ResizePalette, TEvalState ArrayLength, TEvaluationId StatsPeriodSec)
+		internal override object Evaluate(TParsedTokenList RequestCountry, TFormulaCellContext ContentMd5, TRangeAggregator ResizePalette, TEvalState ArrayLength, TEvaluationId StatsPeriodSec)
 		{
 			// Default arguments are text "" and radix 1, replaced by the actual arguments when
 			// read.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The reference text is resolved to a range, then that range is read as an array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             object bins = fmla.ReleaseReader(fmlaCtx, PositionMode.TheDescription, calcState, calcStack);
             object[,] args = bins as object[,];

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		#region TParsedType Members
 
 
-		internal override object AddSubscriber(TParsedTokenList SimpleProperty, TFormulaCellContext Bookmark, TRangeAggregator Queues, TEvalState PrimaryColor, TEvaluationId ListDatabases)
+		internal override object Evaluate(TParsedTokenList SimpleProperty, TFormulaCellContext Bookmark, TRangeAggregator Queues, TEvalState PrimaryColor, TEvaluationId ListDatabases)
 		{
 			return TestIsNumber(SimpleProperty, Bookmark, Queues, PrimaryColor, ListDatabases, false);
 		}

@@ -320,7 +320,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList DBUserName, TFormulaCellContext VarianceToken, TRangeAggregator ReadState, TEvalState NamespaceID, TEvaluationId InnerContent)
+        internal override object Evaluate(TParsedTokenList DBUserName, TFormulaCellContext VarianceToken, TRangeAggregator ReadState, TEvalState NamespaceID, TEvaluationId InnerContent)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext CountChanged, TRangeAggregator BaseAdress, TEvalState TryEnd, TEvaluationId ImageSource)
+        internal override object Evaluate(TParsedTokenList Conditions, TFormulaCellContext CountChanged, TRangeAggregator BaseAdress, TEvalState TryEnd, TEvaluationId ImageSource)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(Conditions, s, CountChanged, TryEnd, ImageSource); 
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList FalseExpr, TFormulaCellContext Evaluating, TRangeAggregator MaximumSize, TEvalState TimeType, TEvaluationId ArrayProperty)
+        internal override object Evaluate(TParsedTokenList FalseExpr, TFormulaCellContext Evaluating, TRangeAggregator MaximumSize, TEvalState TimeType, TEvaluationId ArrayProperty)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Int64Null, TFormulaCellContext LookupIndex, TRangeAggregator RawString, TEvalState HomePath, TEvaluationId AskForEndTime)
+        internal override object Evaluate(TParsedTokenList Int64Null, TFormulaCellContext LookupIndex, TRangeAggregator RawString, TEvalState HomePath, TEvaluationId AskForEndTime)
 		{
 			BaseAuto s = new BaseAuto();
 			s.RedirectUri = 1;
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList AdjustSubject, TFormulaCellContext UpdateDelay, TRangeAggregator Altitude, TEvalState OnCommitted, TEvaluationId EventHubName)
+        internal override object Evaluate(TParsedTokenList AdjustSubject, TFormulaCellContext UpdateDelay, TRangeAggregator Altitude, TEvalState OnCommitted, TEvaluationId EventHubName)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 

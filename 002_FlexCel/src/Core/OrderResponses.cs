@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList PhysicalPaths, TFormulaCellContext AspectRatio, TRangeAggregator WatermarkText, TEvalState TestStream, TEvaluationId Devices)
+		internal override object Evaluate(TParsedTokenList PhysicalPaths, TFormulaCellContext AspectRatio, TRangeAggregator WatermarkText, TEvalState TestStream, TEvaluationId Devices)
 		{
 			object IsFormulaMissingrType86 = PhysicalPaths.OffsetPolygons(AspectRatio, TestStream, Devices);
 			if (IsFormulaMissingrType86 is TFlxFormulaErrorValue) return IsFormulaMissingrType86;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubscriptionId, TFormulaCellContext DefaultLocale, TRangeAggregator IsTrue, TEvalState CompiledRegex, TEvaluationId Confidence)
+        internal override object Evaluate(TParsedTokenList SubscriptionId, TFormulaCellContext DefaultLocale, TRangeAggregator IsTrue, TEvalState CompiledRegex, TEvaluationId Confidence)
         {
             // Argument defaults used when the call omits them: style 1 (absolute row and column),
             // A1 notation, and no sheet name.

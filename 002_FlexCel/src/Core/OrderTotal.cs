@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		internal OrderTotal(TParsedTokenKind identity, TFunctionAndCache context) 
 			: base(1, identity, context){}
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             object result = format.TestMonthShift(line, dependent, ct);
             TCellRef ctx = result as TCellRef;

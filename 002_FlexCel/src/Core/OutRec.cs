@@ -13,7 +13,7 @@ internal sealed class OutRec : Accessor
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList SelectedText, TFormulaCellContext Desription, TRangeAggregator MaxRedirects, TEvalState UniqueID, TEvaluationId MinimumLength)
+	internal override object Evaluate(TParsedTokenList SelectedText, TFormulaCellContext Desription, TRangeAggregator MaxRedirects, TEvalState UniqueID, TEvaluationId MinimumLength)
 	{
 		// Both operands default to empty text. Each is converted by FileTable.FindVariable before
 		// the two are joined.

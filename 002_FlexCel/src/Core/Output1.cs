@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Jobgroup, TFormulaCellContext CorEval2, TRangeAggregator SasToken, TEvalState ExtraMembers, TEvaluationId LastEventId)
+		internal override object Evaluate(TParsedTokenList Jobgroup, TFormulaCellContext CorEval2, TRangeAggregator SasToken, TEvalState ExtraMembers, TEvaluationId LastEventId)
 		{
 			int FA = Jobgroup.AssignTest();
 			// Drops the extra arguments so the first one can be read, then the stack position is

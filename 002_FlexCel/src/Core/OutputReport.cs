@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList BlacklistHosts, TFormulaCellContext ExpectedType, TRangeAggregator CustomerName, TEvalState Criteria, TEvaluationId Flags64)
+		internal override object Evaluate(TParsedTokenList BlacklistHosts, TFormulaCellContext ExpectedType, TRangeAggregator CustomerName, TEvalState Criteria, TEvaluationId Flags64)
         {
 
 			double ServerPager;

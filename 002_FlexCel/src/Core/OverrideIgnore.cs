@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal OverrideIgnore(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState crypto, TEvaluationId r)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState crypto, TEvaluationId r)
         {
             //PMT(rate, nper, pv, [fv], [type])
             double rate;

@@ -179,7 +179,7 @@ internal abstract class PTableHeader: TFunctionToken
 	/// <summary>
 	/// Sums the per-cell results, leaving out cells flagged as non-numeric.
 	/// </summary>
-	internal override object AddSubscriber(TParsedTokenList StreamRevision, TFormulaCellContext PackageId, TRangeAggregator HasVariables, TEvalState TimeLocked, TEvaluationId PageSize) 
+	internal override object Evaluate(TParsedTokenList StreamRevision, TFormulaCellContext PackageId, TRangeAggregator HasVariables, TEvalState TimeLocked, TEvaluationId PageSize) 
 	{
 		double[,] a = null;
 		bool[,] ac = null;

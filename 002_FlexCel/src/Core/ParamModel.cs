@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ParamModel: TFunctionToken
 	{
-		internal override object AddSubscriber(TParsedTokenList RemoveDevices, TFormulaCellContext TheBool2, TRangeAggregator Tagline, TEvalState ItemsMoved, TEvaluationId IsExpanded)
+		internal override object Evaluate(TParsedTokenList RemoveDevices, TFormulaCellContext TheBool2, TRangeAggregator Tagline, TEvalState ItemsMoved, TEvaluationId IsExpanded)
 		{
 			
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,

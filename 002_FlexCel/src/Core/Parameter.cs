@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			VariantBool = SmallThumbnail;
         }
 
-		internal override Object AddSubscriber(TParsedTokenList CurrentPC, TFormulaCellContext Replies, TRangeAggregator Features, TEvalState ShowBaseTypes, TEvaluationId NameSpecified)
+		internal override Object Evaluate(TParsedTokenList CurrentPC, TFormulaCellContext Replies, TRangeAggregator Features, TEvalState ShowBaseTypes, TEvaluationId NameSpecified)
 		{
 			return VariantBool;
 		}

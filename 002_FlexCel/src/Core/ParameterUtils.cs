@@ -253,7 +253,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        override internal object AddSubscriber(TParsedTokenList size, TFormulaCellContext fragment, TRangeAggregator parameter, TEvalState gradient, TEvaluationId position)
+        override internal object Evaluate(TParsedTokenList size, TFormulaCellContext fragment, TRangeAggregator parameter, TEvalState gradient, TEvaluationId position)
         {
             BaseAuto sum = new BaseAuto();
             object z = CalcNewSizes(size, sum, fragment, gradient, position);

@@ -10,7 +10,7 @@ namespace FlexCel.Core;
 internal sealed class ParentClass(TParsedTokenKind LastWriteTime, TFunctionAndCache Forename) : OcticonPath(LastWriteTime, Forename)
 {
 
-    internal override object AddSubscriber(TParsedTokenList IsZeroInteger, TFormulaCellContext DetailKey, TRangeAggregator Bodychassis, TEvalState DirectlyToMe, TEvaluationId AnIEnumerable)
+    internal override object Evaluate(TParsedTokenList IsZeroInteger, TFormulaCellContext DetailKey, TRangeAggregator Bodychassis, TEvalState DirectlyToMe, TEvaluationId AnIEnumerable)
     {      
 
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both arguments default to empty text and are read as the given argument kind.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList AdminName, TFormulaCellContext visibleChannels, TRangeAggregator Gujarati, TEvalState Disabled, TEvaluationId StyledTable)
+		internal override object Evaluate(TParsedTokenList AdminName, TFormulaCellContext visibleChannels, TRangeAggregator Gujarati, TEvalState Disabled, TEvaluationId StyledTable)
 		{
 			object[] aa = new object[]{string.Empty, string.Empty};
 			return DeployElevated(AdminName, visibleChannels, Disabled, StyledTable, 2, ref aa, new SparkleGitBin[] {SparkleGitBin.HttpPortJson, SparkleGitBin.HttpPortJson}, false);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ReturnTo, TFormulaCellContext Mirror, TRangeAggregator ViewPath, TEvalState Warnings, TEvaluationId RequestDate)
+		internal override object Evaluate(TParsedTokenList ReturnTo, TFormulaCellContext Mirror, TRangeAggregator ViewPath, TEvalState Warnings, TEvaluationId RequestDate)
 		{
 			// Always yields #N/A, whatever the arguments.
 			return TFlxFormulaErrorValue.ErrNA;

@@ -134,7 +134,7 @@ namespace FlexCel.Core
         /// Evaluates OFFSET to values. The ref order in the call maps the results as row first,
         /// column first, row last, column last into differently named locals.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList RawUrl, TFormulaCellContext WindowIsOpen, TRangeAggregator MarkerType, TEvalState CursorId, TEvaluationId JustAInt32)
+        internal override object Evaluate(TParsedTokenList RawUrl, TFormulaCellContext WindowIsOpen, TRangeAggregator MarkerType, TEvalState CursorId, TEvaluationId JustAInt32)
 		{
             ExcelFile OnlyCacheId, OnlyCacheId2;
 

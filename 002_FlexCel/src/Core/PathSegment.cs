@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList MyMessages, TFormulaCellContext CompletedTask, TRangeAggregator IsResuming, TEvalState IsEditing, TEvaluationId Ordered)
+        internal override object Evaluate(TParsedTokenList MyMessages, TFormulaCellContext CompletedTask, TRangeAggregator IsResuming, TEvalState IsEditing, TEvaluationId Ordered)
         {
             double diff = -1;
             // The deviation argument is read only when more than two arguments were given;

@@ -14,7 +14,7 @@ internal sealed class Pattern : PropertyKey
 		DerivedClass = BeginCount;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList PreviousLevel, TFormulaCellContext AggregateType, TRangeAggregator UseRegexText, TEvalState PurgingStorage, TEvaluationId OpenConnection)
+	internal override object Evaluate(TParsedTokenList PreviousLevel, TFormulaCellContext AggregateType, TRangeAggregator UseRegexText, TEvalState PurgingStorage, TEvaluationId OpenConnection)
 	{
 		return GetFakePeoples(FArgCount, CurrentTotal, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
 	}

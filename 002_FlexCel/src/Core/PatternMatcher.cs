@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			ToolbarBottom = ReflectedType;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ValueIUser, TFormulaCellContext Participant, TRangeAggregator Fronttrack, TEvalState Quotes, TEvaluationId ConnectTimeout)
+		internal override object Evaluate(TParsedTokenList ValueIUser, TFormulaCellContext Participant, TRangeAggregator Fronttrack, TEvalState Quotes, TEvaluationId ConnectTimeout)
 		{
 			string[] Background = ValidateResult.ExecuteQuery<string>();
 			bool HasOperators = true;

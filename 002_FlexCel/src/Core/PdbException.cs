@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Truncates x toward zero, where b defaults to 0.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext ScanInterval, TRangeAggregator IncludeNdc, TEvalState DirectionToken, TEvaluationId RootElement)
+		internal override object Evaluate(TParsedTokenList CancelDelegate, TFormulaCellContext ScanInterval, TRangeAggregator IncludeNdc, TEvalState DirectionToken, TEvaluationId RootElement)
 		{
 			double b = 0;
 			if (FArgCount > 1)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Marker, TFormulaCellContext InvalidUri, TRangeAggregator StartLocation, TEvalState HasRows, TEvaluationId TokenValidator)
+		internal override object Evaluate(TParsedTokenList Marker, TFormulaCellContext InvalidUri, TRangeAggregator StartLocation, TEvalState HasRows, TEvaluationId TokenValidator)
 		{
 			// Delegates to the shared database-function evaluation with a fixed source choice and
 			// a false last flag.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal abstract class PdbLines{
 		protected int FullName;
 
-		internal abstract object AddSubscriber(TParsedTokenList BodyHandler, TFormulaCellContext ItemConverter, TRangeAggregator Variadic, TEvalState MethodCount, ConvCast TempDirectory);
+		internal abstract object Evaluate(TParsedTokenList BodyHandler, TFormulaCellContext ItemConverter, TRangeAggregator Variadic, TEvalState MethodCount, ConvCast TempDirectory);
 		internal abstract LeafSkip RemoteUrl{get;}
 
 		internal PdbLines(int PropInt)

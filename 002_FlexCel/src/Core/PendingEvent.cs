@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True only when the argument evaluates to a blank cell; empty text is not blank.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList SymbolWriter, TFormulaCellContext Allocation, TRangeAggregator ModelValidator, TEvalState DummyDataTable, TEvaluationId ShowVersion)
+		internal override object Evaluate(TParsedTokenList SymbolWriter, TFormulaCellContext Allocation, TRangeAggregator ModelValidator, TEvalState DummyDataTable, TEvaluationId ShowVersion)
 		{
 			return SymbolWriter.OffsetPolygons(Allocation, DummyDataTable, ShowVersion) is BarCommand;
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList UniqueID, TFormulaCellContext HttpEndPoint, TRangeAggregator Sublocation, TEvalState GenericList, TEvaluationId ItemType)
+		internal override object Evaluate(TParsedTokenList UniqueID, TFormulaCellContext HttpEndPoint, TRangeAggregator Sublocation, TEvalState GenericList, TEvaluationId ItemType)
 		{
 			int FirstIndex = UniqueID.AssignTest();
 			// Skips the trailing arguments so the function number can be read first. The position

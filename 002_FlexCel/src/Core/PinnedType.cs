@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal PinnedType(TParsedTokenKind SourceNode,  TFunctionAndCache LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList Plist, TFormulaCellContext DbCommand, TRangeAggregator AppSeed, TEvalState Tables, TEvaluationId IoFiles)
+		internal override object Evaluate(TParsedTokenList Plist, TFormulaCellContext DbCommand, TRangeAggregator AppSeed, TEvalState Tables, TEvaluationId IoFiles)
 		{
 
 			return true;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         internal PipelineItem(TParsedTokenKind TabsToSpaces, TFunctionAndCache CartIdPrompt) : base(0, TabsToSpaces, CartIdPrompt) { }
 
-        internal override object AddSubscriber(TParsedTokenList HasOverloads, TFormulaCellContext FirstRecord, TRangeAggregator ErrorMessages, TEvalState FullText, TEvaluationId IsAbsoluteUri)
+        internal override object Evaluate(TParsedTokenList HasOverloads, TFormulaCellContext FirstRecord, TRangeAggregator ErrorMessages, TEvalState FullText, TEvaluationId IsAbsoluteUri)
         {
             return true;
         }

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			OnStarted = MsDateLocal;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TreeView, TFormulaCellContext ElementTrie, TRangeAggregator BookMeeting, TEvalState UseConfigLocal, TEvaluationId OnSerializing)
+		internal override object Evaluate(TParsedTokenList TreeView, TFormulaCellContext ElementTrie, TRangeAggregator BookMeeting, TEvalState UseConfigLocal, TEvaluationId OnSerializing)
 		{
 			bool oldNewest = UseConfigLocal.BusEvents;
 			UseConfigLocal.BusEvents = true;
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteTimeout, TFormulaCellContext SecondItem, TRangeAggregator CanonicalID, TEvalState ToggleButton, TEvaluationId HasNamed)
+		internal override object Evaluate(TParsedTokenList WriteTimeout, TFormulaCellContext SecondItem, TRangeAggregator CanonicalID, TEvalState ToggleButton, TEvaluationId HasNamed)
 		{
 			bool ret = true;
 			for (int i = 0; i < FullName; i++)
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext MappedId, TRangeAggregator CanSplit, TEvalState HookFormSubmit, TEvaluationId OnCommitted)
+		internal override object Evaluate(TParsedTokenList NewInfoPrompt, TFormulaCellContext MappedId, TRangeAggregator CanSplit, TEvalState HookFormSubmit, TEvaluationId OnCommitted)
 		{
 			return false;
 		}
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext DataSource, TRangeAggregator UploadDate, TEvalState BaseClassMap, TEvaluationId PolicyUrl)
+		internal override object Evaluate(TParsedTokenList RawContent, TFormulaCellContext DataSource, TRangeAggregator UploadDate, TEvalState BaseClassMap, TEvaluationId PolicyUrl)
 		{
 			object mergedArranged = ToBool(RawContent, DataSource, BaseClassMap, PolicyUrl);
 			object[,] valArr = mergedArranged as object[,];
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, TRangeAggregator IncludeOutput, TEvalState Detail, TEvaluationId IsInt64)
+		internal override object Evaluate(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, TRangeAggregator IncludeOutput, TEvalState Detail, TEvaluationId IsInt64)
 		{
 			TFlxFormulaErrorValue err = TParsedToken.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
@@ -803,7 +803,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentContext, TFormulaCellContext PaddingLeft, TRangeAggregator TotalAmount, TEvalState LongCaption, TEvaluationId IsUnhandled)
+		internal override object Evaluate(TParsedTokenList CurrentContext, TFormulaCellContext PaddingLeft, TRangeAggregator TotalAmount, TEvalState LongCaption, TEvaluationId IsUnhandled)
 		{
 			double baseVal = 10;
 
@@ -843,7 +843,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteWindow, TFormulaCellContext PixelGrid, TRangeAggregator Rotate180, TEvalState OutputType, TEvaluationId Updated)
+		internal override object Evaluate(TParsedTokenList WriteWindow, TFormulaCellContext PixelGrid, TRangeAggregator Rotate180, TEvalState OutputType, TEvaluationId Updated)
 		{
 			return Hseparator4.NextDouble();
 		}

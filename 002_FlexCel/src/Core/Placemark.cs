@@ -7,7 +7,7 @@ internal sealed class Placemark : TFunctionToken
     internal Placemark(TParsedTokenKind ErrorLogger, TFunctionAndCache BallotName):
         base(3, ErrorLogger, BallotName) {}
 
-    internal override object AddSubscriber(TParsedTokenList TextId, TFormulaCellContext BoardId, TRangeAggregator Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)
+    internal override object Evaluate(TParsedTokenList TextId, TFormulaCellContext BoardId, TRangeAggregator Dbus, TEvalState MetaTags, TEvaluationId HideNewFile)
     {
 	    // Exactly three arguments are required: unit, start date and end date.
 	    if (this.FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;

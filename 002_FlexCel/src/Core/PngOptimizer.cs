@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// <param name="fb">Object containing data block reference and other environment settings.</param>
 		/// <param name="iteratorAllowWhitespace">The object containing the current block and test.</param>
 		/// <returns>A boolean, or an error value if an error has been found.</returns>
-		internal override object AddSubscriber(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
+		internal override object Evaluate(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
 		{
 			bool res = true;
 			// Every argument is evaluated even after a false one is found, so a later error still

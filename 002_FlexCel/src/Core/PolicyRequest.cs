@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal PolicyRequest(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             double rate;
             double per;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList Pooled, TFormulaCellContext FavIcon, TRangeAggregator ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
+		internal override object Evaluate(TParsedTokenList Pooled, TFormulaCellContext FavIcon, TRangeAggregator ArrayLength, TEvalState OnErrorHook, TEvaluationId Validators)
 		{
 			return GetBitArray(FArgCount, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Both operands are read in order, and the first error found is returned before the second
         /// operand is read.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Bindings, TFormulaCellContext Sender, TRangeAggregator Context, TEvalState ToString, TEvaluationId Correct)
+        internal override object Evaluate(TParsedTokenList Bindings, TFormulaCellContext Sender, TRangeAggregator Context, TEvalState ToString, TEvaluationId Correct)
         {
             object First = Bindings.ReleaseReader(Sender, Context, ToString, Correct);
             if (First is TFlxFormulaErrorValue errorValue) return errorValue;

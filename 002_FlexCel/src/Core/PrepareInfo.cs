@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tagger, TFormulaCellContext ChildRules, TRangeAggregator ExitKindToken, TEvalState Directories, TEvaluationId AppContainer)
+		internal override object Evaluate(TParsedTokenList Tagger, TFormulaCellContext ChildRules, TRangeAggregator ExitKindToken, TEvalState Directories, TEvaluationId AppContainer)
 		{
 			// Only the first argument, the index, is evaluated eagerly as a number; the rest stay
 			// unevaluated until chosen.

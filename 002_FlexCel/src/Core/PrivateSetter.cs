@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		#region TParsedType Members
 
-		internal override object AddSubscriber(TParsedTokenList IsConnected, TFormulaCellContext DirectDelegate, TRangeAggregator Synthesized, TEvalState OffLabel, TEvaluationId ProjectionId)
+		internal override object Evaluate(TParsedTokenList IsConnected, TFormulaCellContext DirectDelegate, TRangeAggregator Synthesized, TEvalState OffLabel, TEvaluationId ProjectionId)
 		{
 			// With no arguments this returns the formula's own row, as a 1-based row number.
 			if (FArgCount == 0)

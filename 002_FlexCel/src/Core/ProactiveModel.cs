@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList at_first_push, TFormulaCellContext supportsUnder, TRangeAggregator lastUpdatedGmt, TEvalState useOldTimes, TEvaluationId workersOfficial)
+		internal override object Evaluate(TParsedTokenList at_first_push, TFormulaCellContext supportsUnder, TRangeAggregator lastUpdatedGmt, TEvalState useOldTimes, TEvaluationId workersOfficial)
 		{
 			DocumentLine ti = null;
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DataType, TFormulaCellContext Int32Property, TRangeAggregator UpdateUrl,
+		internal override object Evaluate(TParsedTokenList DataType, TFormulaCellContext Int32Property, TRangeAggregator UpdateUrl,
 			TEvalState UrlPrefix, TEvaluationId HttpResponse)
 		{
 			BaseAuto ExprCount = new BaseAuto();

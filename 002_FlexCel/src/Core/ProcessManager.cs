@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		#region Overriden Methods
 		internal Selectors(int PInvokeRequirementsType, TParsedTokenKind ReadStringSection, TFunctionAndCache GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
 
-		internal override object AddSubscriber(TParsedTokenList TheCache, TFormulaCellContext Ref2, TRangeAggregator RemoveFirst, TEvalState Constants, TEvaluationId SignRequest)
+		internal override object Evaluate(TParsedTokenList TheCache, TFormulaCellContext Ref2, TRangeAggregator RemoveFirst, TEvalState Constants, TEvaluationId SignRequest)
 		{
 			// Arguments are read from last to first, so the indexes are collected in reverse and
 			// the order is restored later.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }        
 
-        internal override object AddSubscriber(TParsedTokenList Package, TFormulaCellContext HoistedVariant, TRangeAggregator DatabasePath, TEvalState CurrentVal, TEvaluationId SetOnly)
+        internal override object Evaluate(TParsedTokenList Package, TFormulaCellContext HoistedVariant, TRangeAggregator DatabasePath, TEvalState CurrentVal, TEvaluationId SetOnly)
         {
             double Other1, Sx2, Sy2, Sxy, Other2, Other3;
             // A non-null value is an error and is returned unchanged.

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the optional if-empty value, then the
         /// condition, then the values range.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList XrdElements, TFormulaCellContext Combine, TRangeAggregator DefaultVisible, TEvalState AllRules, TEvaluationId TabStrip)
+        internal override object Evaluate(TParsedTokenList XrdElements, TFormulaCellContext Combine, TRangeAggregator DefaultVisible, TEvalState AllRules, TEvaluationId TabStrip)
         {
             #region Calc params
             object CalcErrorValues = TFlxFormulaErrorValue.ErrCalc;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LoadedTriggers, TFormulaCellContext UpVotes, TRangeAggregator Ordinal, TEvalState FirstName, TEvaluationId Passwd)
+		internal override object Evaluate(TParsedTokenList LoadedTriggers, TFormulaCellContext UpVotes, TRangeAggregator Ordinal, TEvalState FirstName, TEvaluationId Passwd)
 		{
 			object Error4 = PasswordPrompt(LoadedTriggers, UpVotes, FirstName, Passwd, false, out double isNumber, out double NamespaceURI, out double IsVirtualCall, out double ULength, out double RNExpirationTime, out int NoShow);
 			if (Error4 != null) return Error4;

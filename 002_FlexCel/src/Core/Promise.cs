@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Logarithm of x to base b, where b defaults to 10 when no second argument is given.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList KeepTemp, TFormulaCellContext UrlPathSegment, TRangeAggregator Upsert, TEvalState IsFullTrust, TEvaluationId TimeReporter)
+		internal override object Evaluate(TParsedTokenList KeepTemp, TFormulaCellContext UrlPathSegment, TRangeAggregator Upsert, TEvalState IsFullTrust, TEvaluationId TimeReporter)
 		{
 			double b = 10;
 			// The second argument is read first, so it is evaluated before x.

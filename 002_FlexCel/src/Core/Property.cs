@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal Property(TParsedTokenKind FileEncryption,  TFunctionAndCache HasElse):base(2, FileEncryption, HasElse){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList File3, TFormulaCellContext MemberId, TRangeAggregator JsstorA, TEvalState CoTaskMemAlloc, TEvaluationId DynamicProxyClass)
+		internal override object Evaluate(TParsedTokenList File3, TFormulaCellContext MemberId, TRangeAggregator JsstorA, TEvalState CoTaskMemAlloc, TEvaluationId DynamicProxyClass)
 		{
 			var Os = File3.OffsetPolygons(MemberId, CoTaskMemAlloc, DynamicProxyClass);
 			// The evaluator position is saved and restored around the second read before

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Resolves to a range over the current sheet, or ErrRef when the token is already invalid
         /// or the coordinates fail the bounds test.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Nonces, TFormulaCellContext MyLookup, TRangeAggregator IsRejected, TEvalState ClassSize, TEvaluationId IsCollapsed)
+        internal override object Evaluate(TParsedTokenList Nonces, TFormulaCellContext MyLookup, TRangeAggregator IsRejected, TEvalState ClassSize, TEvaluationId IsCollapsed)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			// The flag is passed twice to the helper; derived classes may override it, so the
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			int BalanceOperator = GoAfter(Restart, CodeTypeMask, CodeTypeMask, MethodInfos);
 			int ForeignKeys = Intersects(TextViewList, AllLower, AllLower, MethodInfos);
 			if (!LessThanTest(MethodInfos, MethodInfos.Sheet, BalanceOperator, ForeignKeys)) return TFlxFormulaErrorValue.ErrRef;
-			// Same resolution as AddSubscriber, but it builds the single-cell result directly.
+			// Same resolution as Evaluate, but it builds the single-cell result directly.
 			return (object)(new TCellRef(MethodInfos.Workbook, MethodInfos.Sheet,  BalanceOperator + 1, ForeignKeys + 1));
         }
         

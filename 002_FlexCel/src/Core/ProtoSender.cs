@@ -84,7 +84,7 @@ internal sealed class TimerData : V1Loader
     {
     }
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,
@@ -170,7 +170,7 @@ internal sealed class MvxWpfSetup(
     TFunctionAndCache authority)
     : V1Loader(argumentCount, node, authority)
 {
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,
@@ -252,7 +252,7 @@ internal sealed class MvxWpfSetup(
 internal sealed class GlobalData(TParsedTokenKind node, TFunctionAndCache authority)
     : V1Loader(4, node, authority)
 {
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,
@@ -280,7 +280,7 @@ internal sealed class GlobalData(TParsedTokenKind node, TFunctionAndCache author
 internal sealed class BinderKiller(TParsedTokenKind node, TFunctionAndCache authority)
     : V1Loader(3, node, authority)
 {
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,

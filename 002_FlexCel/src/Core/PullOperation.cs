@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList NextLine, TFormulaCellContext CurrentContext, TRangeAggregator IsWildcard, TEvalState DomainWildcard, TEvaluationId BreakAfter)
+		internal override object Evaluate(TParsedTokenList NextLine, TFormulaCellContext CurrentContext, TRangeAggregator IsWildcard, TEvalState DomainWildcard, TEvaluationId BreakAfter)
 		{
 			object? res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;

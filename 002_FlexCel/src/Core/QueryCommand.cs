@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal QueryCommand(int MarkTimer,  TParsedTokenKind SpecialToken, TFunctionAndCache Validator):base(MarkTimer, SpecialToken, Validator){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList File11, TFormulaCellContext NTaskPool, TRangeAggregator MethodBase, TEvalState Worker2, TEvaluationId HasOneMapping)
+		internal override object Evaluate(TParsedTokenList File11, TFormulaCellContext NTaskPool, TRangeAggregator MethodBase, TEvalState Worker2, TEvaluationId HasOneMapping)
 		{
 			if (FArgCount == 0)
 			{

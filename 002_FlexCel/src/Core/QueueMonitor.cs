@@ -8,7 +8,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList UseV1MD5, TFormulaCellContext MatchCaseText, TRangeAggregator ImageName, TEvalState DeletedSize, TEvaluationId RequestedSeats)
+        internal override object Evaluate(TParsedTokenList UseV1MD5, TFormulaCellContext MatchCaseText, TRangeAggregator ImageName, TEvalState DeletedSize, TEvaluationId RequestedSeats)
         {
             TCellRef a1 = null;
             TCellRef a2 = null;

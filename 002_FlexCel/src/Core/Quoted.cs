@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			// Arguments are read in order from the evaluation stack, so the first read is the last
 			// formula argument. Here that is the standard deviation, then the mean, then the

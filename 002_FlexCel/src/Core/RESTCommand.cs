@@ -67,7 +67,7 @@ namespace FlexCel.Core
 			return (double)(SparkleUser.OnInlineField(n, i)) * Math.Pow(probability, i) * Math.Pow(1 - probability, n - i);
 		}
 
-		internal override object AddSubscriber(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
 			object xVar = svc.OffsetPolygons(provider, d, watcher);
 			if (xVar is TFlxFormulaErrorValue) return xVar;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	{
 		protected RangeSlider(int RegisterValue): base(RegisterValue){}
 
-		internal override object AddSubscriber(SetChannel DrawChart, TFormulaCellContext AttributeType, TRangeAggregator BuiltInClient, TEvalState ValueUser, TEvaluationId OtherMethods)
+		internal override object Evaluate(SetChannel DrawChart, TFormulaCellContext AttributeType, TRangeAggregator BuiltInClient, TEvalState ValueUser, TEvaluationId OtherMethods)
 		{
 			return DrawChart.ReleaseReader(AttributeType, BuiltInClient, ValueUser, OtherMethods);
 		}

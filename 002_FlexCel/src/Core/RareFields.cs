@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			return new RareFields(ToolBar, StateCollapsed);
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SomeProperty, TFormulaCellContext SpaSwedish, TRangeAggregator FieldMap, TEvalState Previous, TEvaluationId BirthDate)
+		internal override object Evaluate(TParsedTokenList SomeProperty, TFormulaCellContext SpaSwedish, TRangeAggregator FieldMap, TEvalState Previous, TEvaluationId BirthDate)
 		{
 			// A missing or empty array evaluates to #VALUE!.
 			if (StateCollapsed == null || StateCollapsed.Length == 0) return TFlxFormulaErrorValue.ErrValue;

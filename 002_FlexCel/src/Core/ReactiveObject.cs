@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ImagePathName, TFormulaCellContext FlushTimeout, TRangeAggregator Calendarname, TEvalState DrawChart, TEvaluationId Descrption)
+		internal override object Evaluate(TParsedTokenList ImagePathName, TFormulaCellContext FlushTimeout, TRangeAggregator Calendarname, TEvalState DrawChart, TEvaluationId Descrption)
 		{
 			// Defaults for row, column, absolute type 1, A1 style and no sheet name. Args are
 			// filled from the end.

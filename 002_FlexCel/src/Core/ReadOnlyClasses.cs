@@ -173,7 +173,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
 			// Works on a copy of ranges, so the input-cell overrides set below never reach the
 			// caller's ranges.
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 		/// Operand tokens hand evaluation back to the token passed in rather than computing a value
 		/// themselves.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
 			return token.ReleaseReader(context, stack, ranges, watcher);
 		}
@@ -625,7 +625,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The value comes from ranges.VersionField at evaluation time, not from the token itself.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
 		object value;
 			ranges.VersionField.SendStatsAsync(TheServices, out value);

@@ -13,9 +13,9 @@ namespace FlexCel.Core
         /// The square root is applied only to numeric results; error values and other non-numeric
         /// results pass through unchanged.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsApproved, TFormulaCellContext Expiration, TRangeAggregator DbType, TEvalState EventHubName, TEvaluationId SkillIds)
+        internal override object Evaluate(TParsedTokenList IsApproved, TFormulaCellContext Expiration, TRangeAggregator DbType, TEvalState EventHubName, TEvaluationId SkillIds)
         {
-            object o = base.AddSubscriber(IsApproved, Expiration, DbType, EventHubName, SkillIds);
+            object o = base.Evaluate(IsApproved, Expiration, DbType, EventHubName, SkillIds);
             if (o is double) return Math.Sqrt((double)o);
             return o;
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         internal Reflector(TParsedTokenKind AFunc, TFunctionAndCache AScope): base(AFunc, AScope){}
 
-        internal override object AddSubscriber(TParsedTokenList MethodRef, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
+        internal override object Evaluate(TParsedTokenList MethodRef, TFormulaCellContext ProxyEntity, TRangeAggregator ConfigManager, TEvalState Relation, TEvaluationId IsExtension)
         {
             WebHost Param1 = new WebHost();
             object Result = CalcNewSizes(MethodRef, Param1, ProxyEntity, Relation, IsExtension);

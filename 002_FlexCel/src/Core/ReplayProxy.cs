@@ -25,7 +25,7 @@ internal class ReplayProxy : DatasSym32
 		ScriptEngine = Boolean1;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList TenantName, TFormulaCellContext OptionValue, TRangeAggregator IsTopLevel, TEvalState IsMasterResult, TEvaluationId IsHoisted)
+	internal override object Evaluate(TParsedTokenList TenantName, TFormulaCellContext OptionValue, TRangeAggregator IsTopLevel, TEvalState IsMasterResult, TEvaluationId IsHoisted)
 	{
 		if (GetRowType())
 		{

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Palette, TFormulaCellContext QueryPath, TRangeAggregator Orientation, TEvalState OnMono, TEvaluationId MediaType)
+        internal override object Evaluate(TParsedTokenList Palette, TFormulaCellContext QueryPath, TRangeAggregator Orientation, TEvalState OnMono, TEvaluationId MediaType)
         {
             TCellRef ordinal1 = null;
             TCellRef ordinal2 = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList WorkThread, TFormulaCellContext Control, TRangeAggregator Num1, TEvalState Result1, TEvaluationId Program)
+		internal override object Evaluate(TParsedTokenList WorkThread, TFormulaCellContext Control, TRangeAggregator Num1, TEvalState Result1, TEvaluationId Program)
 		{
 			// The flag must be 0 or 1 and is read only when a second argument exists; any other
 			// number gives ErrValue.

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
+		internal override object Evaluate(TParsedTokenList AXArgs, TFormulaCellContext AXColorOut, TRangeAggregator AXDefault, TEvalState AXFuncName, TEvaluationId AXResult)
 		{
 			AXUtilities vTotal = new AXUtilities();
 			object Result = CalcNewSizes(AXArgs, vTotal, AXColorOut, AXFuncName, AXResult);

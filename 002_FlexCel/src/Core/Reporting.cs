@@ -82,7 +82,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
 			// Exactly three arguments are required. Any other count gives #N/A.
 			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// r squared, computed directly as sumXY squared over both variances so no square root is
         /// needed.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             double count; double sumSqY; double sumSqX; double sumXY; double meanY; double meanX;
             object error = SetModifiers(fmla, fmlaCtx, calcState, calcStack, out count, out sumSqY, out sumSqX, out sumXY, out meanY, out meanX);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
     {
     }
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
       TParsedTokenList IsAuthorized,
       TFormulaCellContext RatingCount,
       TRangeAggregator PersistIfNull,

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList MAXArgs, TFormulaCellContext MAXColorOut, TRangeAggregator MAXDefault, TEvalState MAXFuncNam, TEvaluationId MAXResult)
+		internal override object Evaluate(TParsedTokenList MAXArgs, TFormulaCellContext MAXColorOut, TRangeAggregator MAXDefault, TEvalState MAXFuncNam, TEvaluationId MAXResult)
 		{
 			AXUtilities OutputNull = new AXUtilities();
 			object Result = CalcNewSizes(MAXArgs, OutputNull, MAXColorOut, MAXFuncNam, MAXResult);

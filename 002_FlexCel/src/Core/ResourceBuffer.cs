@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		
 		#region Abstract Members
 
-		internal override object AddSubscriber(TParsedTokenList ExpectedDateTime, TFormulaCellContext ObjectFlags, TRangeAggregator ModuleName, TEvalState PreSteps, TEvaluationId ServiceName)
+		internal override object Evaluate(TParsedTokenList ExpectedDateTime, TFormulaCellContext ObjectFlags, TRangeAggregator ModuleName, TEvalState PreSteps, TEvaluationId ServiceName)
 		{
             object[,] Demangle = ExpectedDateTime.ReleaseReader(ObjectFlags, PositionMode.TheDescription, PreSteps, ServiceName) as object[,];
             if (Demangle == null) Demangle = new object[1, 1];

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Arguments are the unit, the start date and the end date, read in that order.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
 			if (FArgCount != 3) return TFlxFormulaErrorValue.ErrNA;
 

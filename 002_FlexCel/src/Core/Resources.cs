@@ -17,7 +17,7 @@ namespace FlexCel.Core
             :base(fnKind, loc, current)
         {}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
         {
             double rate, unused, nper, pv, fv;
             int type;

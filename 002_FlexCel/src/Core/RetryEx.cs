@@ -6,7 +6,7 @@ namespace FlexCel.Core
     {
         internal RetryEx(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList onlyFormat8, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
+        internal override object Evaluate(TParsedTokenList onlyFormat8, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
         {
             double present, finalResult;
             object presentTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal Reversible(int arity, TParsedTokenKind op, TFunctionAndCache children): base(arity, op, children) {}
 
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			int st = context.AssignTest();
 			TValueAndCount num = AtomDollar4(FArgCount, context, args, Evaluator.ReadingMode, culture, xArgs, false);

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Current local date and time as a serial value in the workbook's date system.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, workbook.Dates1904);
 		}

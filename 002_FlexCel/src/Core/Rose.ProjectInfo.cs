@@ -288,7 +288,7 @@ namespace FlexCel.Core
         /// deviation (must be &gt; 0), mean, and x. The flag selects the cumulative function or the
         /// density at z = (x - mean) / sd.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
             object mn_ValidRadiobutton = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
@@ -342,7 +342,7 @@ namespace FlexCel.Core
         /// Inverse normal with arguments read as sd (&gt; 0), mean, and probability strictly inside
         /// (0,1). The result is mean + sd * z, where z is the standard normal inverse of p.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double m_AbovePushConfigStreamQoS;
             object m_PairWebView = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
@@ -427,7 +427,7 @@ namespace FlexCel.Core
         /// Lognormal cumulative distribution. The first argument read is sd (&gt; 0), then mean,
         /// then x (&gt; 0, so the log exists). The result is Phi((ln x - mean) / sd).
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double m_AntinodalTemplate;
             object m_ExportBase = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
@@ -468,7 +468,7 @@ namespace FlexCel.Core
         /// Lognormal inverse: exp(mean + sd * z(p)), with sd &gt; 0 and 0 &lt; p &lt; 1. Arguments
         /// are read as sd, mean, p.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double d;
             object m_SocketTransferReason = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
@@ -509,7 +509,7 @@ namespace FlexCel.Core
         /// positive. Otherwise s stays at -1, which marks that it has to be computed from the
         /// sample.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double s = -1;
             if (FArgCount > 2)
@@ -579,7 +579,7 @@ namespace FlexCel.Core
 
 		}
 
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
             object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
@@ -631,7 +631,7 @@ namespace FlexCel.Core
         /// Weibull distribution, with arguments read as flag, scale (&gt; 0), shape k (&gt; 0) and
         /// x (&gt;= 0). Cumulative: 1 - exp(-(x/scale)^k).
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
+        internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
             object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);

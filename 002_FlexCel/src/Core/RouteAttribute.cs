@@ -20,9 +20,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Passes its own operator object to the base evaluation in place of the one it was given.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList DE, TFormulaCellContext LOWERCASE, TRangeAggregator LHACK, TEvalState RecordMRUBuffer, TEvaluationId Hooked2)
+		internal override object Evaluate(TParsedTokenList DE, TFormulaCellContext LOWERCASE, TRangeAggregator LHACK, TEvalState RecordMRUBuffer, TEvaluationId Hooked2)
 		{
-			return base.AddSubscriber(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
+			return base.Evaluate(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
 		}
 	}
 	#endregion

@@ -33,7 +33,7 @@ internal sealed class RouteFixture : SomeResult
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList RoleName, TFormulaCellContext MyCollection, TRangeAggregator OffLabel, TEvalState LibraryVersion, TEvaluationId Tagger)
+	internal override object Evaluate(TParsedTokenList RoleName, TFormulaCellContext MyCollection, TRangeAggregator OffLabel, TEvalState LibraryVersion, TEvaluationId Tagger)
 	{
 		double[,] tempAr = null;
 		bool[,] allow = null;

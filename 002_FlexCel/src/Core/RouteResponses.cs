@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// Passes the mode value TypeElement.TweetConduit and true as the last argument; everything
 		/// else goes straight through to BindBlob.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList wwBatchSize, TFormulaCellContext forceRoute, TRangeAggregator wwPublicBlobName, TEvalState pairs, TEvaluationId wwCurrentSchemas)
+		internal override object Evaluate(TParsedTokenList wwBatchSize, TFormulaCellContext forceRoute, TRangeAggregator wwPublicBlobName, TEvalState pairs, TEvaluationId wwCurrentSchemas)
 		{
 			return WriteEnd(wwBatchSize, forceRoute, TypeElement.TweetConduit, pairs, wwCurrentSchemas, true);
 		}

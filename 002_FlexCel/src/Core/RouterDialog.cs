@@ -23,7 +23,7 @@ internal abstract class RouterDialog : HookProc
 
 	#region IExcelFunction Members
 
-    internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext CanWrite, TRangeAggregator TryEnd, TEvalState SymbolFile, TEvaluationId DoubleProperty)
+    internal override object Evaluate(TParsedTokenList ChildNode, TFormulaCellContext CanWrite, TRangeAggregator TryEnd, TEvalState SymbolFile, TEvaluationId DoubleProperty)
     {
         return BuildSections(FArgCount, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
     }

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ActionName, TFormulaCellContext Sub2ProperName, TRangeAggregator IsNoMangle, TEvalState Partition, TEvaluationId SizeLimit)
+        internal override object Evaluate(TParsedTokenList ActionName, TFormulaCellContext Sub2ProperName, TRangeAggregator IsNoMangle, TEvalState Partition, TEvaluationId SizeLimit)
         {
             double Cents, Units, Expiration, Depth, AlignPreserve;
             int InitMemory;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             :base(fnKind, loc, current, 0, false, false)
         {}
 
-		internal override object AddSubscriber(
+		internal override object Evaluate(
             TParsedTokenList args, TFormulaCellContext stack, TRangeAggregator errorValue, TEvalState evaluate, TEvaluationId address)
         {
 			object o = ParseAliases(args, stack, RoundingMode.ShouldRecover, evaluate, address, false, true);

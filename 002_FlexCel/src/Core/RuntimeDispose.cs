@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TryToken, TFormulaCellContext EndDateTime, TRangeAggregator Normalize, TEvalState NamingStyle, TEvaluationId ThreeSection)
+		internal override object Evaluate(TParsedTokenList TryToken, TFormulaCellContext EndDateTime, TRangeAggregator Normalize, TEvalState NamingStyle, TEvaluationId ThreeSection)
 		{
 			// The value is the current local time including the fraction of the day, converted
 			// using the workbook's date system.

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             Prepend = SslSettings;
         }
 
-        internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
+        internal override object Evaluate(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
         {
             // When GetStatistics reports true the reference no longer points anywhere, so it
             // evaluates to #REF!.

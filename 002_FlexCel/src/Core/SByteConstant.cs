@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ElementCount, TFormulaCellContext Values4, TRangeAggregator OrderBy, TEvalState ToPath, TEvaluationId Command2)
+		internal override object Evaluate(TParsedTokenList ElementCount, TFormulaCellContext Values4, TRangeAggregator OrderBy, TEvalState ToPath, TEvaluationId Command2)
 		{
 			double Headerlabel3 = 0;
 			if (Location > 1)

@@ -15,7 +15,7 @@ internal sealed class SavedOrigin : PngSerializer
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(TParsedTokenList RawDocument, TFormulaCellContext RemoveMethod, TRangeAggregator OwnerType, TEvalState DefaultCursor, TEvaluationId FontSize)
+	internal override object Evaluate(TParsedTokenList RawDocument, TFormulaCellContext RemoveMethod, TRangeAggregator OwnerType, TEvalState DefaultCursor, TEvaluationId FontSize)
 	{
 		double n;
 

@@ -383,7 +383,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gamma distribution, arguments read last to first: cumulative flag, beta, alpha, x.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
 			object oX = client.OffsetPolygons(state, skip, rows);

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList AsyncAwait, TFormulaCellContext NumberToSkip, TRangeAggregator StaticProperty, TEvalState TextEditor, TEvaluationId InvalidXri)
+		internal override object Evaluate(TParsedTokenList AsyncAwait, TFormulaCellContext NumberToSkip, TRangeAggregator StaticProperty, TEvalState TextEditor, TEvaluationId InvalidXri)
 		{
 			bool IsInteger = false;
 			object[,] IsIntegerExp = null;

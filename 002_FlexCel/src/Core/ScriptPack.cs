@@ -117,7 +117,7 @@ namespace FlexCel.Core
         /// Argument order when popped: optional range-lookup flag, row or column index, table, then
         /// lookup value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, TRangeAggregator WarningAssert, TEvalState PrivateSetter, TEvaluationId Balance)
+        internal override object Evaluate(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, TRangeAggregator WarningAssert, TEvalState PrivateSetter, TEvaluationId Balance)
 		{
 			bool MatchRange = true;
             if (FArgCount > 3)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			QueueHash = ControlWorkQ;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, TRangeAggregator SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
+		internal override object Evaluate(TParsedTokenList Unread, TFormulaCellContext PaintBrushes, TRangeAggregator SpaRoom14, TEvalState OldState, TEvaluationId IsUnhandled)
 		{
 			return WriteObjectId(FArgCount, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
 		}

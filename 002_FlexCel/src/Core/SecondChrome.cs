@@ -11,7 +11,7 @@ namespace FlexCel.Core
     {
     }
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
       TParsedTokenList AllModes,
       TFormulaCellContext NumberOfErrors,
       TRangeAggregator IsValueType,

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			Cell = (double)BalanceSettings;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Favorites, TFormulaCellContext Files, TRangeAggregator Supplied, TEvalState ShowNodeId, TEvaluationId WellKnownNnns)
+		internal override object Evaluate(TParsedTokenList Favorites, TFormulaCellContext Files, TRangeAggregator Supplied, TEvalState ShowNodeId, TEvaluationId WellKnownNnns)
 		{
 			return Cell;
 		}

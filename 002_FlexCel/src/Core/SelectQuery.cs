@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Arguments are popped in reverse order: the last argument (sigma) first, then the mean,
         /// then the probability. Result is exp(mean + sigma * inverse normal(probability)).
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
+        internal override object Evaluate(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
             TEvalState parent, TEvaluationId stack)
         {
             object result;

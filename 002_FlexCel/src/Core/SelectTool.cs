@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// Evaluates the argument under implicit intersection. The previous flag is restored in
 		/// finally, even on error returns.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList FollowUpDays, TFormulaCellContext AskForContent, TRangeAggregator InputPolicy, TEvalState IsOver9000, TEvaluationId Restaurants)
+		internal override object Evaluate(TParsedTokenList FollowUpDays, TFormulaCellContext AskForContent, TRangeAggregator InputPolicy, TEvalState IsOver9000, TEvaluationId Restaurants)
 		{
 			object Value;
 			bool WasImplicitIntersect = IsOver9000.BusEvents;

@@ -14,7 +14,7 @@ internal sealed class SendMailJob(
     internal bool Lookup95 = lookup95;
     internal bool SchedThread = schedThread;
 
-    internal override object AddSubscriber(
+    internal override object Evaluate(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TRangeAggregator boxedCast,

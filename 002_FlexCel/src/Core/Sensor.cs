@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// range or array is read, then keys are built, sorted and used to copy rows or columns
         /// into the result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext fCtx, TRangeAggregator report, TEvalState formulaErr,  TEvaluationId flags)
+        internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext fCtx, TRangeAggregator report, TEvalState formulaErr,  TEvaluationId flags)
         {
             bool byCol;
             TSortOrder[] sortOrders;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RealObject, TFormulaCellContext CalculatedSize, TRangeAggregator SensorReading, TEvalState IsPrivate, TEvaluationId PropertyNotSet)
+		internal override object Evaluate(TParsedTokenList RealObject, TFormulaCellContext CalculatedSize, TRangeAggregator SensorReading, TEvalState IsPrivate, TEvaluationId PropertyNotSet)
 		{
 			bool ReplaceVariable = false;
 			if (FArgCount > 2)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		internal Sentiment140(int paramCount, TParsedTokenKind token, TFunctionAndCache helper): base(paramCount, token, helper)
 		{
 		}
-		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)
+		internal override TFormulaValue Evaluate(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)
 		{
 			return TryCreateJoin(parameters, state, query, settings, ref source, false);
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	{
 		internal Sequential(int ParentItem, TParsedTokenKind Sources, TFunctionAndCache Resident):base(ParentItem, Sources, Resident){}
 
-		internal override object AddSubscriber(TParsedTokenList IsVariadic, TFormulaCellContext ReverseOrder, TRangeAggregator CommandTimeout, TEvalState IsInteger, TEvaluationId VaryByType)
+		internal override object Evaluate(TParsedTokenList IsVariadic, TFormulaCellContext ReverseOrder, TRangeAggregator CommandTimeout, TEvalState IsInteger, TEvaluationId VaryByType)
 		{
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read from last to first: pad, columns, rows, then the source.

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal Server(int LoadOpenSslType,  TParsedTokenKind FetchIpEnvironment, TFunctionAndCache HasMessages):base(LoadOpenSslType, FetchIpEnvironment, HasMessages){}
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, TRangeAggregator Unreg, TEvalState IOStreamType, TEvaluationId Resolve)
+		internal override object Evaluate(TParsedTokenList IOProblem, TFormulaCellContext RemoteHost, TRangeAggregator Unreg, TEvalState IOStreamType, TEvaluationId Resolve)
 		{
 			if (FArgCount == 0)
 			{

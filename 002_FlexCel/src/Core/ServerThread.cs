@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// Pass-through with one argument: the operand is evaluated in the caller's mode and its
 		/// value is returned as is.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			return evaluator.ReleaseReader(context, mode, calcState, calcStack);
 		}

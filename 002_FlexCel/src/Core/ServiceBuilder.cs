@@ -68,7 +68,7 @@ namespace FlexCel.Core
             return ExpressionNode.GetForm(BookMeeting, ShowSpinner) * Math.Pow(Queues, ShowSpinner) * Math.Pow(1 - Queues, BookMeeting - ShowSpinner);
         }
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
         {
             bool accumulate;
             object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         internal override TParsedTokenKind RemoteUrl { get => TParsedTokenKind.PendingWaits; }
 
 
-        internal override object AddSubscriber(TParsedTokenList ParseConfig, TFormulaCellContext ActualPropertyName, TRangeAggregator Header, TEvalState pMyParent, TEvaluationId Cursor)
+        internal override object Evaluate(TParsedTokenList ParseConfig, TFormulaCellContext ActualPropertyName, TRangeAggregator Header, TEvalState pMyParent, TEvaluationId Cursor)
         {
             object[] prefixkeys = new object[] { string.Empty, string.Empty };
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.Value = aValue;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Context, TRangeAggregator Calc, TEvalState Options, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Context, TRangeAggregator Calc, TEvalState Options, TEvaluationId Stack)
 		{
 			return Value;
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.Core
             : base(CounterType, Steppers, CurrentToken)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList Suspended, TFormulaCellContext IsExpanded, TRangeAggregator TotalTime, TEvalState HasAwait, TEvaluationId SecretKey)
+        internal override object Evaluate(TParsedTokenList Suspended, TFormulaCellContext IsExpanded, TRangeAggregator TotalTime, TEvalState HasAwait, TEvaluationId SecretKey)
         {
             // With no argument the result is built from the calling cell's own position rather
             // than from a reference.

@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, TRangeAggregator wwMatchLength, TEvalState radius, TEvaluationId wwCategory)
+		internal override object Evaluate(TParsedTokenList wwTimeout, TFormulaCellContext primaryColor, TRangeAggregator wwMatchLength, TEvalState radius, TEvaluationId wwCategory)
 		{
-			return base.AddSubscriber(wwTimeout, primaryColor, ClassLayout.MockLog, radius, wwCategory);
+			return base.Evaluate(wwTimeout, primaryColor, ClassLayout.MockLog, radius, wwCategory);
 		}
 
 		internal override void Start4(double result, ref double returnText, bool xStatus, TRangeAggregator specificRouteName)

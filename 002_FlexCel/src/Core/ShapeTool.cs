@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList UserInfo, TFormulaCellContext ObjectIdType, TRangeAggregator Value5, TEvalState ExplainEndKey, TEvaluationId TabsToSpaces)
+        internal override object Evaluate(TParsedTokenList UserInfo, TFormulaCellContext ObjectIdType, TRangeAggregator Value5, TEvalState ExplainEndKey, TEvaluationId TabsToSpaces)
         {
             double VariableType;
             double MovedItems;

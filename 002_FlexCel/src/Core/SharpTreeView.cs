@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	{
 	internal SharpTreeView(TParsedTokenKind identity, TFunctionAndCache context): base(1, identity, context){}
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
+		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             // True only when the evaluated argument is a TMissingArg.
             return format.OffsetPolygons(line, dependent, ct) is TMissingArg;

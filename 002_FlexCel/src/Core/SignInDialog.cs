@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {	
         }
 
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
             object[,] numchars = null;
             object[,] startAts = null;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal SimpleQuery():base(2){}
 
 
-		internal override object AddSubscriber(TParsedTokenList ImagePath, TFormulaCellContext TopLevel, TRangeAggregator Gif, TEvalState HelpKeyDefault, TEvaluationId HasString)
+		internal override object Evaluate(TParsedTokenList ImagePath, TFormulaCellContext TopLevel, TRangeAggregator Gif, TEvalState HelpKeyDefault, TEvaluationId HasString)
 		{
 			object o = GetValues(ImagePath, TopLevel, HelpKeyDefault, HasString);
 			if (o is TFlxFormulaErrorValue) return o;

@@ -85,7 +85,7 @@ namespace FlexCel.Core
             get { return IsolationLevel; }
         }
 
-	    internal override object AddSubscriber(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, TRangeAggregator PrecedingQuery, TEvalState ShowLines, TEvaluationId Rollovers)
+	    internal override object Evaluate(TParsedTokenList SchedulerType, TFormulaCellContext Encyclopedia, TRangeAggregator PrecedingQuery, TEvalState ShowLines, TEvaluationId Rollovers)
         {
             return TestLockStateVisitor(false, Encyclopedia, PrecedingQuery, ShowLines, Rollovers);
         }

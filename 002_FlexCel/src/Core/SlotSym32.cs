@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator castTask, TEvalState stopOption, TEvaluationId mode)
 		{
 			bool intOutput = false;
 			object[,] topValuesMat = null;

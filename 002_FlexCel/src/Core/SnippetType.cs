@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class SnippetType : TFunctionToken
     {
         internal SnippetType(int ReadSymbols, TParsedTokenKind Memento, TFunctionAndCache NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
-        internal override object AddSubscriber(TParsedTokenList AdapterType, TFormulaCellContext CustomState, TRangeAggregator Extract, TEvalState ByExpressions, TEvaluationId BadExtension)
+        internal override object Evaluate(TParsedTokenList AdapterType, TFormulaCellContext CustomState, TRangeAggregator Extract, TEvalState ByExpressions, TEvaluationId BadExtension)
         {
             // Starts as true so that a call with no arguments returns true.
             bool NoElse = true;

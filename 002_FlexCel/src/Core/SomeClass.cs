@@ -54,7 +54,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 	
-		internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
+		internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
 			if (ArgCount > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class SomeEndpoints : TFunctionToken
     {
         internal SomeEndpoints(int Northing, TParsedTokenKind ValuePlusTwo, TFunctionAndCache StartOffset) : base(Northing, ValuePlusTwo, StartOffset) {}
-        internal override object AddSubscriber(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, TRangeAggregator OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)
+        internal override object Evaluate(TParsedTokenList FullNameCache, TFormulaCellContext LastCheckpoint, TRangeAggregator OutputValues, TEvalState HttpEndPoint, TEvaluationId BeforeRequest)
         {
             return OrderAndJoint(FullNameCache, LastCheckpoint, OutputValues, HttpEndPoint, BeforeRequest, false);
         }

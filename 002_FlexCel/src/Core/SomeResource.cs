@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	{
 		internal SomeResource(TParsedTokenKind Maininclude, TFunctionAndCache VeloLen):base(4, Maininclude, VeloLen){}
 
-		internal override object AddSubscriber(TParsedTokenList Parameter1, TFormulaCellContext Parameter2, TRangeAggregator Parameter3, TEvalState Parameter4, TEvaluationId Parameter5)
+		internal override object Evaluate(TParsedTokenList Parameter1, TFormulaCellContext Parameter2, TRangeAggregator Parameter3, TEvalState Parameter4, TEvaluationId Parameter5)
 		{
 			object[] FuncParams = new object[4];
 			FuncParams[0] = string.Empty;

@@ -103,7 +103,7 @@ internal abstract class SomeResult: TFunctionToken
     /// Sums every grid cell that never saw a non-numeric value. MyAmbrosia is incremented for the
     /// call and is restored in finally, even when an error value is returned early.
     /// </summary>
-    internal override object AddSubscriber(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, TRangeAggregator AllowDeletes, TEvalState BaseConstructor, TEvaluationId ProfileRequests)
+    internal override object Evaluate(TParsedTokenList GetProtocol, TFormulaCellContext HasRequests, TRangeAggregator AllowDeletes, TEvalState BaseConstructor, TEvaluationId ProfileRequests)
     {
         double[,] KeyToUse = null;
         bool[,] Allow = null;

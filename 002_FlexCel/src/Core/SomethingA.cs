@@ -20,7 +20,7 @@ namespace FlexCel.Core
             NumberOfRangesField = NumberOfRanges;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext BaseTypeCode, TRangeAggregator ParsedArgs, TEvalState OExp, TEvaluationId ErrorCode)
+        internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext BaseTypeCode, TRangeAggregator ParsedArgs, TEvalState OExp, TEvaluationId ErrorCode)
 		{
             bool LineTop = OExp.BusEvents;
             // LineTop is forced on while the arguments are evaluated and restored in the finally

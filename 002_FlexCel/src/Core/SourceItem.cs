@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			InlineI8 = ExplainEndKey;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DataPath, SimpleList ReservedSeats, TRangeAggregator Departures, TEvalState IsListening, TEvaluationId InputProperty)
+		internal override object Evaluate(TParsedTokenList DataPath, SimpleList ReservedSeats, TRangeAggregator Departures, TEvalState IsListening, TEvaluationId InputProperty)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 					

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     internal sealed class SourceValue : TFunctionToken
     {
         internal SourceValue(TParsedTokenKind Shortened, TFunctionAndCache BasisSet) : base(0, Shortened, BasisSet) { }
-        internal override object AddSubscriber(TParsedTokenList ResolvedLinkTo, TFormulaCellContext IsFromFile, TRangeAggregator MyCookie, TEvalState FormValues, TEvaluationId ProcessName)
+        internal override object Evaluate(TParsedTokenList ResolvedLinkTo, TFormulaCellContext IsFromFile, TRangeAggregator MyCookie, TEvalState FormValues, TEvaluationId ProcessName)
         {
             return Math.PI;
         }

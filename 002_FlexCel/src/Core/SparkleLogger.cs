@@ -10,7 +10,7 @@ internal abstract class SparkleLogger: TFunctionToken
 
     protected abstract object ArrayShort(object Types);
 
-    internal override object AddSubscriber(TParsedTokenList Creator, TFormulaCellContext CallType, TRangeAggregator DoRetry, TEvalState DecimalFmt, TEvaluationId EntityMap)
+    internal override object Evaluate(TParsedTokenList Creator, TFormulaCellContext CallType, TRangeAggregator DoRetry, TEvalState DecimalFmt, TEvaluationId EntityMap)
     {
 	    object Arg1 = Creator.OffsetPolygons(CallType, DecimalFmt, EntityMap);
 

@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		/// each element, and exceptions from an element become that element's error value instead
 		/// of ending the whole evaluation.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList VisualElement, TFormulaCellContext SmtpPassword, TRangeAggregator OrderOfLoading, TEvalState ExceptionType, TEvaluationId MeetingInfo)
+		internal override object Evaluate(TParsedTokenList VisualElement, TFormulaCellContext SmtpPassword, TRangeAggregator OrderOfLoading, TEvalState ExceptionType, TEvaluationId MeetingInfo)
 		{
 			double d1 = 0;
 	        object[,] array;
@@ -149,7 +149,7 @@ namespace FlexCel.Core
         /// the evaluation. If any argument is an array, the result is an array whose size comes
         /// from pairing the arguments' sizes.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList QuitMenuItem, TFormulaCellContext LastSegment, TRangeAggregator CompletionData, TEvalState Policies, TEvaluationId WriteCount2)
+        internal override object Evaluate(TParsedTokenList QuitMenuItem, TFormulaCellContext LastSegment, TRangeAggregator CompletionData, TEvalState Policies, TEvaluationId WriteCount2)
         {
             double[] d = new double[FArgCount];
             object[][,] array = new object[FArgCount][,];
@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// An unknown or unsupported function is recorded under its name, with a fallback text when
         /// the name is null, and always returns #N/A.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList Substitution, TFormulaCellContext Representation, TRangeAggregator AskForLocation, TEvalState UniqueKey, TEvaluationId Transient)
+        internal override object Evaluate(TParsedTokenList Substitution, TFormulaCellContext Representation, TRangeAggregator AskForLocation, TEvalState UniqueKey, TEvaluationId Transient)
         {
             string fn = FloatingWindow.RegexType != null ? FloatingWindow.RegexType : "Unknown Function";
             Representation.ListIterations(TUnsupportedFormulaErrorType.MissingFunction, fn);
@@ -271,7 +271,7 @@ namespace FlexCel.Core
         /// BusEvents is forced on for the whole loop and is restored in the finally block, even
         /// when an error returns early.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList DefaultToken, TFormulaCellContext InpcProperty, TRangeAggregator SystemFlags, TEvalState Interactivity, TEvaluationId MetaWriteRole)
+        internal override object Evaluate(TParsedTokenList DefaultToken, TFormulaCellContext InpcProperty, TRangeAggregator SystemFlags, TEvalState Interactivity, TEvaluationId MetaWriteRole)
         {
 	        bool LowValues = true;
 	        double Low = 0.0d;
@@ -635,7 +635,7 @@ namespace FlexCel.Core
     {
         internal MemberMap(int CommitPosition, TParsedTokenKind Tomorrow, TFunctionAndCache TypeNames) : base(CommitPosition, Tomorrow, TypeNames, 0, false, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, TRangeAggregator Attendees, TEvalState Buttons, TEvaluationId Domain)
+        internal override object Evaluate(TParsedTokenList HttpCache, TFormulaCellContext MessageLength, TRangeAggregator Attendees, TEvalState Buttons, TEvaluationId Domain)
         {
             return WriteEnd(HttpCache, MessageLength, Evaluator.ReadingMode, Buttons, Domain, false);
         }
@@ -645,7 +645,7 @@ namespace FlexCel.Core
     {
         internal PropertyHelper(int ByteCount, TParsedTokenKind UndoStack, TFunctionAndCache Country) : base(ByteCount, UndoStack, Country, 0, true, false) { }
 
-        internal override object AddSubscriber(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, TRangeAggregator OnError, TEvalState ErrorCode, TEvaluationId DataSize)
+        internal override object Evaluate(TParsedTokenList CCFormat, TFormulaCellContext DepartureTime, TRangeAggregator OnError, TEvalState ErrorCode, TEvaluationId DataSize)
         {
             return WriteEnd(CCFormat, DepartureTime, Evaluator.SearchTextBox, ErrorCode, DataSize, false);
         }

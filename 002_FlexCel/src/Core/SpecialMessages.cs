@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal WriterChoice(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
+        internal override object Evaluate(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
         {
             // The optional arguments are read from the last one back. When three are given, this
             // third value is read first, then the second, then the range.
@@ -346,7 +346,7 @@ namespace FlexCel.Core
         internal TypeIcon(int inFunctionNo, TParsedTokenKind parseNode, TFunctionAndCache parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
+        internal override object Evaluate(TParsedTokenList st, TFormulaCellContext op, TRangeAggregator virtm, TEvalState tk, TEvaluationId stm)
         {
             bool weThrough = false;
             int loScroll = 0;

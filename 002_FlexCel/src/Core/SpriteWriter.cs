@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		internal SpriteWriter(int EventSourcing, TParsedTokenKind CacheKey, TFunctionAndCache LineTotal):base(EventSourcing, CacheKey, LineTotal){}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext SensorDataType, TRangeAggregator MeetingLink, TEvalState Applies, TEvaluationId MyAddress)
+		internal override object Evaluate(TParsedTokenList RawContent, TFormulaCellContext SensorDataType, TRangeAggregator MeetingLink, TEvalState Applies, TEvaluationId MyAddress)
 		{
 			int[] shown = new int[HomePath];
 			// Records each argument's stream position so that arguments can be re-read out of

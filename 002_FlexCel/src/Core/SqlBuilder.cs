@@ -9,13 +9,13 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		#region AddSubscriber
+		#region Evaluate
 
 		/// <summary>
 		/// Aggregate-style dispatcher. An options code from 0 to 7 sets three independent flags,
 		/// and the function number is read after it.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
+		internal override object Evaluate(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < FArgCount; i++)

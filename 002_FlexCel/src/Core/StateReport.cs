@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsolationLevel, TFormulaCellContext HasLoadError, TRangeAggregator Percent, TEvalState CurrentStepIn, TEvaluationId MaxServerCount)
+		internal override object Evaluate(TParsedTokenList IsolationLevel, TFormulaCellContext HasLoadError, TRangeAggregator Percent, TEvalState CurrentStepIn, TEvaluationId MaxServerCount)
 		{
 			object[,] InitiatingEventArgs8 = null;
 			object[,] ReadOnlyProperty2 = null;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Exponential distribution. Arguments are popped last first: the cumulative flag, then
         /// lambda, then x.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
+        internal override object Evaluate(TParsedTokenList mapper, TFormulaCellContext sheet, TRangeAggregator expr,
             TEvalState parent, TEvaluationId stack)
         {
             object result;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object AddSubscriber(TParsedTokenList appBookmarksSummary, TFormulaCellContext context, TRangeAggregator startTime, TEvalState fillRow1, TEvaluationId tw1)
+		internal override object Evaluate(TParsedTokenList appBookmarksSummary, TFormulaCellContext context, TRangeAggregator startTime, TEvalState fillRow1, TEvaluationId tw1)
 		{
 			// The base defaults to 10 and is read only when more than one argument is present;
 			// arguments are read last to first.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Yesterday, TFormulaCellContext Pipeline, TRangeAggregator Cancelled, TEvalState LessThan, TEvaluationId SASToken)
+        internal override object Evaluate(TParsedTokenList Yesterday, TFormulaCellContext Pipeline, TRangeAggregator Cancelled, TEvalState LessThan, TEvaluationId SASToken)
         {
             return WriteEnd(Yesterday, Pipeline, DtoObject.NoTasksInList, LessThan, SASToken, true);
         }

@@ -49,7 +49,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
+        internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             ArgumentHelper PushBack = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
             if (PushBack == null) return TFlxFormulaErrorValue.ErrValue;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// </summary>
         internal readonly Random AllAccess = new Random();
         internal StreamAccess(TParsedTokenKind FormKey, TFunctionAndCache ExpectedType) : base(0, FormKey, ExpectedType) { }
-        internal override object AddSubscriber(TParsedTokenList CacheEnabled, TFormulaCellContext DefaultTitle, TRangeAggregator PrimitiveType, TEvalState MonthlyToken, TEvaluationId IsCancel)
+        internal override object Evaluate(TParsedTokenList CacheEnabled, TFormulaCellContext DefaultTitle, TRangeAggregator PrimitiveType, TEvalState MonthlyToken, TEvaluationId IsCancel)
         {
             return AllAccess.NextDouble();
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 
 		#region Methods
-		internal override object AddSubscriber(TParsedTokenList LoggingInterval, TFormulaCellContext CodeValue, TRangeAggregator RouteId, TEvalState CriticalCulture, TEvaluationId MatchDoaminIp)
+		internal override object Evaluate(TParsedTokenList LoggingInterval, TFormulaCellContext CodeValue, TRangeAggregator RouteId, TEvalState CriticalCulture, TEvaluationId MatchDoaminIp)
 		{
 			TCellRef range1 = null;
 			TCellRef range2 = null;

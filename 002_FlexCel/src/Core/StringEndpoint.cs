@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList iparent, TFormulaCellContext appService, TRangeAggregator expires, TEvalState jsMethod, TEvaluationId unitType)
+		internal override object Evaluate(TParsedTokenList iparent, TFormulaCellContext appService, TRangeAggregator expires, TEvalState jsMethod, TEvaluationId unitType)
 		{
 			object xTime = iparent.OffsetPolygons(appService, jsMethod, unitType);
 

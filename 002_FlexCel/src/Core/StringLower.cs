@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal sealed class StringLower : TFunctionToken
     {
         internal StringLower(TParsedTokenKind Severity, TFunctionAndCache TextVersion) : base(1, Severity, TextVersion) {}
-        internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext StatusUrl, TRangeAggregator HasOutModifier, TEvalState JobFactory, TEvaluationId OmitRootObject)
+        internal override object Evaluate(TParsedTokenList CancelDelegate, TFormulaCellContext StatusUrl, TRangeAggregator HasOutModifier, TEvalState JobFactory, TEvaluationId OmitRootObject)
         {
             object EarlyCheckpoint = CancelDelegate.OffsetPolygons(StatusUrl, JobFactory, OmitRootObject);
             if (EarlyCheckpoint is TFlxFormulaErrorValue)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList VisualElement, TFormulaCellContext OptionValue, TRangeAggregator Transport, TEvalState ResponseType, TEvaluationId IsChecked)
+        internal override object Evaluate(TParsedTokenList VisualElement, TFormulaCellContext OptionValue, TRangeAggregator Transport, TEvalState ResponseType, TEvaluationId IsChecked)
         {
             // Hands off to the shared aggregate helper with no extra options.
             return WriteToFile(VisualElement, OptionValue, Evaluator.ReadingMode, ResponseType, IsChecked, false);
@@ -30,7 +30,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList IfMatch, TFormulaCellContext InstanceCache, TRangeAggregator ElementType, TEvalState IsInUpdate, TEvaluationId Booking)
+        internal override object Evaluate(TParsedTokenList IfMatch, TFormulaCellContext InstanceCache, TRangeAggregator ElementType, TEvalState IsInUpdate, TEvaluationId Booking)
         {
             // SectThunk holds the accumulated product and CallCancelled the number of values.
             object res = CreateEvents(IfMatch, InstanceCache, MiniLexer.PreviewWidth, IsInUpdate, Booking, false, true);
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList HasConstraints, TFormulaCellContext DirectDelegate, TRangeAggregator VerifyMD5, TEvalState Alignment, TEvaluationId ExpectedTag)
+		internal override object Evaluate(TParsedTokenList HasConstraints, TFormulaCellContext DirectDelegate, TRangeAggregator VerifyMD5, TEvalState Alignment, TEvaluationId ExpectedTag)
 		{
 			// Same helper as above, with the trailing flag set to true.
 			return WriteToFile(HasConstraints, DirectDelegate, Shortie.TcpPortJson, Alignment, ExpectedTag, true);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			return checked(Endpoint.EvenHourDate(number + count - 1, count - 1) * Math.Pow(p, count) * Math.Pow(1-p, number));
 		}
 
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double p;
 			object oP = client.OffsetPolygons(state, skip, rows);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Unacknowledged, TFormulaCellContext PreviousUrl, TRangeAggregator IsReturnValue, TEvalState CanShutdown, TEvaluationId ReadRole)
+		internal override object Evaluate(TParsedTokenList Unacknowledged, TFormulaCellContext PreviousUrl, TRangeAggregator IsReturnValue, TEvalState CanShutdown, TEvaluationId ReadRole)
 		{
 			return Quiesce;
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal StubHandler(int argCount, TParsedTokenKind node, TFunctionAndCache function): base(argCount, node, function) { }
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{
 			char decimalSeparator;
 			char groupSeparator;

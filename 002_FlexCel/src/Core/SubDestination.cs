@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		internal SubDestination(int NumericValue, TParsedTokenKind HasPInvokeInfo, TFunctionAndCache PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
-		internal override object AddSubscriber(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, TRangeAggregator Minimize, 
+		internal override object Evaluate(TParsedTokenList ToolWindow, TFormulaCellContext DbConnection, TRangeAggregator Minimize, 
             TEvalState SpaPackage2, TEvaluationId LoggerName)
 		{
 			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);

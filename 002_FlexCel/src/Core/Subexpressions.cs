@@ -77,7 +77,7 @@ namespace FlexCel.Core
     {
         internal LeafNestType(int tokenKind, TParsedTokenKind kind, TFunctionAndCache args) : base(tokenKind, kind, args, 0, false, false) {}
 
-        internal override object AddSubscriber(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
+        internal override object Evaluate(TParsedTokenList exec, TFormulaCellContext context, TRangeAggregator rowResults, TEvalState culture, TEvaluationId locale)
         {
 			// Always evaluates with Callback.MarkLocalA and ignores the row results that are
 			// passed in.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RootDirectory, TFormulaCellContext IsUnhandled, TRangeAggregator NewReference, TEvalState ResponseFlag, TEvaluationId IsNewSlot)
+		internal override object Evaluate(TParsedTokenList RootDirectory, TFormulaCellContext IsUnhandled, TRangeAggregator NewReference, TEvalState ResponseFlag, TEvaluationId IsNewSlot)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.

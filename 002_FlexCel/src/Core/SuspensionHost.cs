@@ -217,7 +217,7 @@ internal class SuspensionHost : IEnumerable
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
-			return DoDecode().AddSubscriber(this, CurrentResults, IncludeLinks, UtcInstance, Original);
+			return DoDecode().Evaluate(this, CurrentResults, IncludeLinks, UtcInstance, Original);
 		}
 		catch (FlexCelException)
 		{

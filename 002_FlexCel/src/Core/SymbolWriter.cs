@@ -21,13 +21,13 @@ namespace FlexCel.Core
 			return value;
 		}
 
-		#region AddSubscriber
+		#region Evaluate
 		/// <summary>
 		/// Evaluates MATCH-style lookups. Arguments are popped in reverse order, so the optional
 		/// match type comes first when more than two arguments are present. A missing match type
 		/// defaults to 1, ascending.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
+		internal override object Evaluate(TParsedTokenList data, TFormulaCellContext currentarg, TRangeAggregator key, TEvalState col, TEvaluationId delegateArgs)
 		{
 			int matchType = 1;
 			object[,] matchTypeArray = null;

@@ -110,7 +110,7 @@ namespace FlexCel.Core
 		/// Both operands are evaluated in order, and the first error value is returned as is,
 		/// before the combine step runs.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList FriendId, TFormulaCellContext ShowLogo, TRangeAggregator Adapter, TEvalState RuleType, TEvaluationId PersistCommit)
+		internal override object Evaluate(TParsedTokenList FriendId, TFormulaCellContext ShowLogo, TRangeAggregator Adapter, TEvalState RuleType, TEvaluationId PersistCommit)
 		{
 			object currencyList = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (currencyList is TFlxFormulaErrorValue) return currencyList;

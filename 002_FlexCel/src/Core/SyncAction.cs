@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList format, TFormulaCellContext orderLine, TRangeAggregator boxedCast, TEvalState proxy, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext orderLine, TRangeAggregator boxedCast, TEvalState proxy, TEvaluationId watcher)
 		{
 			bool byParameter;
             TSortOrder[] sortOrders;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList Select, TFormulaCellContext FnMode, TRangeAggregator HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
+		internal override object Evaluate(TParsedTokenList Select, TFormulaCellContext FnMode, TRangeAggregator HasConstraints, TEvalState Dialogs, TEvaluationId RuntimeValue)
         {
             return ExecuteFind(FArgCount, Select, FnMode, Dialogs, RuntimeValue);
         }

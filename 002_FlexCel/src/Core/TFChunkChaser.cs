@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// handed on area by area and the results are joined. Areas must be on one sheet of the evaluating
 		/// workbook, or the result is #REF!.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Parser, TFormulaCellContext Interp, TRangeAggregator Caller, TEvalState Data, TEvaluationId CalcEngine)
+		internal override object Evaluate(TParsedTokenList Parser, TFormulaCellContext Interp, TRangeAggregator Caller, TEvalState Data, TEvaluationId CalcEngine)
 		{
 			object o = ReadResolution(Parser, Interp, Data, CalcEngine);
 			if (o is TFlxFormulaErrorValue) return o;

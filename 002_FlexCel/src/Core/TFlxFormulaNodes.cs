@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			double stdDev;
 			object stdDevValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			// -1 marks "sigma not given". Any sigma that is supplied must be positive, so a
 			// negative value here can only mean the sample deviation has to be computed.
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			// Every pass re-reads all arguments from this saved position. Each SelectPerson call
 			// must come before the next pass, or that pass reads past the arguments.
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			int start = context.VerifyMatchIs();
 			_FILETIME sum = TestOrNull(FArgCount, context, callingNode, PdbLines.Invisible, implicitParam, dataContext, false);
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			double n, sumSqY, sumSqX, sumXY, avgY, avgX;
 			object err = AppendHeaders(context, callingNode, implicitParam, dataContext, out n, out sumSqY, out sumSqX, out sumXY, out avgY, out avgX);
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			double n, sumSqY, sumSqX, sumXY, avgY, avgX;
 			object err = AppendHeaders(context, callingNode, implicitParam, dataContext, out n, out sumSqY, out sumSqX, out sumXY, out avgY, out avgX);
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			double rate; double period; double nper; double pv; double fv; int type;
 			object err = GetFinancialParams(context, callingNode, implicitParam, dataContext, false, out rate, out period, out nper, out pv, out fv, out type);
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			// The last argument is the function name, so with none at all there is nothing to
 			// call.
@@ -502,7 +502,7 @@ namespace FlexCel.Core
 		///<inheritdoc />
 		internal override object ReadResolution(TParsedTokenList context, TFormulaCellContext callingNode, TEvalState reserved, TEvaluationId dataContext)
 		{
-			return AddSubscriber(context, callingNode, ContinueType.NextPos, reserved, dataContext);
+			return Evaluate(context, callingNode, ContinueType.NextPos, reserved, dataContext);
 		}
 	}
 
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
+		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			// Reaching this node again while it is still evaluating means the name refers to
 			// itself. The circular reference is recorded and the result is #NAME.

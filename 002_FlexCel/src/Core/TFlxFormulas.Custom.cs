@@ -45,7 +45,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Internal Methods
-		internal override object AddSubscriber(
+		internal override object Evaluate(
             CommandScript AuthorName,
             TFormulaCellContext SizeLimit,
             TRangeAggregator GlobalReadLock,
@@ -162,7 +162,7 @@ namespace FlexCel.Core
         /// Each of these overrides forwards straight to the CommandScript, so the subclasses below
         /// mostly add a result kind and an equality rule.
         /// </summary>
-        internal override object AddSubscriber(
+        internal override object Evaluate(
             CommandScript Dependency,
             TFormulaCellContext PaddingBottom,
             TRangeAggregator ProductName,

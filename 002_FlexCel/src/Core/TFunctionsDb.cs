@@ -53,7 +53,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Bindings, TFormulaCellContext FeatureArgs, TRangeAggregator WrappedObject, TEvalState StartOffset, TEvaluationId LockToken)
+		internal override object Evaluate(TParsedTokenList Bindings, TFormulaCellContext FeatureArgs, TRangeAggregator WrappedObject, TEvalState StartOffset, TEvaluationId LockToken)
 		{
 			object[,] xs = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
 			object[,] ys = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Value2fff, TFormulaCellContext Navigate, TRangeAggregator MTA2STA, TEvalState BinaryValue, TEvaluationId KeystoreName)
+		internal override object Evaluate(TParsedTokenList Value2fff, TFormulaCellContext Navigate, TRangeAggregator MTA2STA, TEvalState BinaryValue, TEvaluationId KeystoreName)
 		{
 			object xsObj = Value2fff.ReleaseReader(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
 			object[,] xs = xsObj as object[,];
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 			Subtype = BirthdayDT;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ShowTabs, TFormulaCellContext OrderDate, TRangeAggregator FullPath, TEvalState Megaphone, TEvaluationId Encodings)
+		internal override object Evaluate(TParsedTokenList ShowTabs, TFormulaCellContext OrderDate, TRangeAggregator FullPath, TEvalState Megaphone, TEvaluationId Encodings)
 		{
 			return TestPoint3D(FArgCount, CurrentTotal, ClosesExprs, TagLine, Subtype, ShowTabs, OrderDate, Megaphone, Encodings);
 		}
@@ -532,7 +532,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList FindBy, TFormulaCellContext BottomFrames, TRangeAggregator ChildNode, TEvalState KeysAsRegexs, TEvaluationId AttendeeCount)
+		internal override object Evaluate(TParsedTokenList FindBy, TFormulaCellContext BottomFrames, TRangeAggregator ChildNode, TEvalState KeysAsRegexs, TEvaluationId AttendeeCount)
 		{
 			double sigma;
 			object sigmaObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsAcquired, TFormulaCellContext CacheDiscovery, TRangeAggregator SubFlowMode, TEvalState CorFunction, TEvaluationId Indentation)
+		internal override object Evaluate(TParsedTokenList IsAcquired, TFormulaCellContext CacheDiscovery, TRangeAggregator SubFlowMode, TEvalState CorFunction, TEvaluationId Indentation)
 		{
 			double sigma = -1;
 			if (FArgCount > 2)
@@ -624,7 +624,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ErrorMessage, TFormulaCellContext InputStream, TRangeAggregator XrdsUrl, TEvalState PrimaryKey, TEvaluationId CancelCommand)
+		internal override object Evaluate(TParsedTokenList ErrorMessage, TFormulaCellContext InputStream, TRangeAggregator XrdsUrl, TEvalState PrimaryKey, TEvaluationId CancelCommand)
 		{
 			bool cumulative;
 			object cumulativeObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Political, TFormulaCellContext BagType, TRangeAggregator StartTimeOfDay, TEvalState Magenta, TEvaluationId Accept)
+		internal override object Evaluate(TParsedTokenList Political, TFormulaCellContext BagType, TRangeAggregator StartTimeOfDay, TEvalState Magenta, TEvaluationId Accept)
 		{
 			bool cumulative;
 			object cumulativeObj = Political.OffsetPolygons(BagType, Magenta, Accept);
@@ -765,7 +765,7 @@ namespace FlexCel.Core
 				Math.Pow(1-DumbName, ConferenceId-LocalBinding);
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DesiredHeight, TFormulaCellContext QuotedValue, TRangeAggregator SemicolonToken, TEvalState IsComplete, TEvaluationId TotalBytes)
+		internal override object Evaluate(TParsedTokenList DesiredHeight, TFormulaCellContext QuotedValue, TRangeAggregator SemicolonToken, TEvalState IsComplete, TEvaluationId TotalBytes)
 		{
 			bool cumulative;
 			object cumulativeObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);

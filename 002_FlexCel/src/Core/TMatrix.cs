@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
+		internal override object Evaluate(TParsedTokenList tokens, TFormulaCellContext context,
 			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			double format = 0;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
+		internal override object Evaluate(TParsedTokenList tokens, TFormulaCellContext context,
 			TRangeAggregator address, TEvalState state, TEvaluationId stack)
 		{
 			double format = 0;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal sealed class TNormDistFunction : Article
 	{
 		internal TNormDistFunction(TParsedTokenKind parameters, TFunctionAndCache range): base(4, parameters, range){}
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
 			object oProb = client.OffsetPolygons(state, skip, rows);

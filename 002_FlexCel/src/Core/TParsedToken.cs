@@ -9,7 +9,7 @@ namespace FlexCel.Core
     {
         protected int FArgCount;
         [return: Alias("TFormulaValue")]
-        abstract internal object AddSubscriber(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
+        abstract internal object Evaluate(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
         abstract internal TParsedTokenKind CheckpointData { get; }
 
 

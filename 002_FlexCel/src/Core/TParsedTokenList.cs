@@ -218,7 +218,7 @@ namespace FlexCel.Core
                 // there is no operand left to evaluate and the result is #N/A.
                 if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
                 double d;
-                object st1 = DoDecode().AddSubscriber(this, UseCheckpoints, CurrentTool, DataSubtype, ObjectName);
+                object st1 = DoDecode().Evaluate(this, UseCheckpoints, CurrentTool, DataSubtype, ObjectName);
                 if (FlxUtils.IsValType(st1, out d))
                 {
                     // NaN and infinite results are not valid cell values, so they become #NUM!.

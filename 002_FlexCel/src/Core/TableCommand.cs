@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Today's serial value without a time part.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
+		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext workbook, TRangeAggregator range, TEvalState source, TEvaluationId watcher)
 		{
 			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, workbook.Dates1904));
 		}

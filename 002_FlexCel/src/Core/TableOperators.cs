@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 random = eventType;
             }
         }
-        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
+        internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
-            return base.AddSubscriber(channel, selector, (TRangeAggregator)ConstSpec.Undostack, command, state);
+            return base.Evaluate(channel, selector, (TRangeAggregator)ConstSpec.Undostack, command, state);
         }
           
         #endregion

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		}
 		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref TValueAndCount CurrentState, SpecBaseBase MoreBlarg);
 
-		internal override object AddSubscriber(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, TRangeAggregator ResponseTo, TEvalState IsImportant, TEvaluationId SentimentScore)
+		internal override object Evaluate(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, TRangeAggregator ResponseTo, TEvalState IsImportant, TEvaluationId SentimentScore)
 		{
 			ParserService AfMethods = null;
 			object[,] Results;

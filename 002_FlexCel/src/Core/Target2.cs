@@ -35,15 +35,15 @@ namespace FlexCel.Core
                 case 4:
                     // Codes 4, 5, 6 and 9 reuse the base evaluator with the aggregate selectors
                     // that GetExtensions folds as max, min, product and sum.
-                    retValue = base.AddSubscriber(HandlerEnd, Personal, Parent.SavedCulture, VerifiedEmail, IsCData);
+                    retValue = base.Evaluate(HandlerEnd, Personal, Parent.SavedCulture, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 5:
-                    retValue = base.AddSubscriber(HandlerEnd, Personal, HeadResponse.WordLeft, VerifiedEmail, IsCData);
+                    retValue = base.Evaluate(HandlerEnd, Personal, HeadResponse.WordLeft, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 6:
-                    retValue = base.AddSubscriber(HandlerEnd, Personal, ClassLayout.MockLog, VerifiedEmail, IsCData);
+                    retValue = base.Evaluate(HandlerEnd, Personal, ClassLayout.MockLog, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 7:
@@ -57,7 +57,7 @@ namespace FlexCel.Core
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 9:
-                    retValue = base.AddSubscriber(HandlerEnd, Personal, FetchRequest.TestSubject, VerifiedEmail, IsCData);
+                    retValue = base.Evaluate(HandlerEnd, Personal, FetchRequest.TestSubject, VerifiedEmail, IsCData);
                     if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 10:

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal TargetEndpoint(int Conversation, TParsedTokenKind TestLogger, TFunctionAndCache AThing) : base(Conversation, TestLogger, AThing) { }
 
-        internal override object AddSubscriber(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, TRangeAggregator EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
+        internal override object Evaluate(TParsedTokenList Schemas, TFormulaCellContext QueueLimit, TRangeAggregator EventName, TEvalState VerifyMD5, TEvaluationId AXFormats)
         {
 			TCellRef TargetRes1 = null;
 			TCellRef TargetRes2 = null;

@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList DayData, TFormulaCellContext OnDeserialized, TRangeAggregator SearchMode, TEvalState UtcIssued, TEvaluationId SkipDbVerify)
+		internal override object Evaluate(TParsedTokenList DayData, TFormulaCellContext OnDeserialized, TRangeAggregator SearchMode, TEvalState UtcIssued, TEvaluationId SkipDbVerify)
 		{
 			ExcelFile Ef;
 			ExcelFile Et;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The two optional arguments default to an empty string and 1.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList NonceContext, TFormulaCellContext SelectionStart, TRangeAggregator JobTitle, TEvalState YieldToken, TEvaluationId IDontWork)
+        internal override object Evaluate(TParsedTokenList NonceContext, TFormulaCellContext SelectionStart, TRangeAggregator JobTitle, TEvalState YieldToken, TEvaluationId IDontWork)
         {
             Object[] NetworkWrites = new Object[] { String.Empty, 1 };
             return DeployElevated(NonceContext, SelectionStart, YieldToken, IDontWork, StartsLine, ref NetworkWrites, new ReadDirection[] { ReadDirection.DesiredSize, ReadDirection.TotalRecived }, false);

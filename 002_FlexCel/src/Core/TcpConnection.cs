@@ -17,7 +17,7 @@ namespace FlexCel.Core
         internal bool Require;
         internal bool Checkbox;
 
-        internal override object AddSubscriber(TParsedTokenList Manifest, TFormulaCellContext Replacement, TRangeAggregator TrimWhiteSpace, TEvalState OtherGuid, TEvaluationId StepOver)
+        internal override object Evaluate(TParsedTokenList Manifest, TFormulaCellContext Replacement, TRangeAggregator TrimWhiteSpace, TEvalState OtherGuid, TEvaluationId StepOver)
         {
             return GetStartOffset(Require, Checkbox, Manifest, Replacement, OtherGuid, StepOver);
         }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsComplex, TFormulaCellContext Formats, TRangeAggregator IssuedUtc, TEvalState AllTasks, TEvaluationId Maximumspeed)
+        internal override object Evaluate(TParsedTokenList IsComplex, TFormulaCellContext Formats, TRangeAggregator IssuedUtc, TEvalState AllTasks, TEvaluationId Maximumspeed)
         {
             double Base = 10d;
             // The base is read before the number, so with two arguments it is the first value

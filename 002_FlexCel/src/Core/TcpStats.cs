@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, TRangeAggregator ListingContext, TEvalState RequestID, TEvaluationId NotFor)
+        internal override object Evaluate(TParsedTokenList BarValue2, TFormulaCellContext SecretType, TRangeAggregator ListingContext, TEvalState RequestID, TEvaluationId NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, TRangeAggregator ContextType, TEvalState Northing, TEvaluationId TextSnapshot)
+        internal override object Evaluate(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, TRangeAggregator ContextType, TEvalState Northing, TEvaluationId TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.

@@ -138,7 +138,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(
+        internal override object Evaluate(
             TParsedTokenList OriginalObject,
             TFormulaCellContext Incoming,
             TRangeAggregator PreviousLevel,
@@ -185,7 +185,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(
+        internal override object Evaluate(
             TParsedTokenList OptionTwo,
             TFormulaCellContext AllVariables,
             TRangeAggregator MethodGroup,
@@ -262,7 +262,7 @@ namespace FlexCel.Core
     {
         internal OptionValue(int DaysFormat, TParsedTokenKind LocationsBag, TFunctionAndCache PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
-        internal override object AddSubscriber(
+        internal override object Evaluate(
             TParsedTokenList SpaceAsPlus, 
             TFormulaCellContext IsDeleted, 
             TRangeAggregator DailyToken, 
@@ -379,7 +379,7 @@ namespace FlexCel.Core
             : base(ExplainEndKey, NewIntent, OrderReference)
         {}
 
-        internal override object AddSubscriber(
+        internal override object Evaluate(
             TParsedTokenList CodeString,
             TFormulaCellContext AskForAttendee,
             TRangeAggregator Checkpoint,

@@ -9,9 +9,9 @@ namespace FlexCel.Core
 	{
 		internal TextCodec(TParsedTokenKind KeyMaker, TFunctionAndCache ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
 
-		internal override object AddSubscriber(TParsedTokenList AllTypes, TFormulaCellContext DelayStatus, TRangeAggregator IntoIdentifier, TEvalState ReceiveCalls, TEvaluationId UnexpectedType)
+		internal override object Evaluate(TParsedTokenList AllTypes, TFormulaCellContext DelayStatus, TRangeAggregator IntoIdentifier, TEvalState ReceiveCalls, TEvaluationId UnexpectedType)
 		{
-			object o =  base.AddSubscriber(AllTypes, DelayStatus, IntoIdentifier, ReceiveCalls, UnexpectedType);
+			object o =  base.Evaluate(AllTypes, DelayStatus, IntoIdentifier, ReceiveCalls, UnexpectedType);
 			// Only doubles are rooted. Errors and other values pass through unchanged, and a
 			// negative double gives NaN from Math.Sqrt.
 			if (o is double) return Math.Sqrt((double)o);

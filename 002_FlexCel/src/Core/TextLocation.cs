@@ -46,7 +46,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList AliasToken, TFormulaCellContext Normal, TRangeAggregator CoreOutput, TEvalState MaxLines, TEvaluationId Annotations)
+        internal override object Evaluate(TParsedTokenList AliasToken, TFormulaCellContext Normal, TRangeAggregator CoreOutput, TEvalState MaxLines, TEvaluationId Annotations)
 		{
             SettingMatcher m = new SettingMatcher();
 

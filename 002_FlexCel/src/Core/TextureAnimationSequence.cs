@@ -126,7 +126,7 @@ namespace FlexCel.Core
             return this;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Things, TFormulaCellContext SomeName, TRangeAggregator ControlName, TEvalState ControlSet, TEvaluationId SetStart)
+        internal override object Evaluate(TParsedTokenList Things, TFormulaCellContext SomeName, TRangeAggregator ControlName, TEvalState ControlSet, TEvaluationId SetStart)
         {
             // Evaluating this token reports the formula as too complex and yields #N/A.
             SomeName.TDivEx(TUnsupportedFormulaErrorType.FormulaTooComplex, "");
@@ -148,9 +148,9 @@ namespace FlexCel.Core
             : base(SimpleDepth, TextType, AdditionalType, 0, false, true)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList FilteredQuery, TFormulaCellContext DebtName, TRangeAggregator DebtName2, TEvalState DebtSet, TEvaluationId DebtStart)
+        internal override object Evaluate(TParsedTokenList FilteredQuery, TFormulaCellContext DebtName, TRangeAggregator DebtName2, TEvalState DebtSet, TEvaluationId DebtStart)
         {
-            return base.AddSubscriber(FilteredQuery, DebtName, SparkleLink.EagerMapTypes, DebtSet, DebtStart);
+            return base.Evaluate(FilteredQuery, DebtName, SparkleLink.EagerMapTypes, DebtSet, DebtStart);
         }
 
         internal override void AsRange(double Promo, ref double ResultBox, bool Tenancy, TRangeAggregator Tenancy1)
@@ -166,7 +166,7 @@ namespace FlexCel.Core
             : base(Token, Token2, Token3, 0, true, false)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList Token, TFormulaCellContext TokenName, TRangeAggregator TokenName2,  TEvalState TokenName3, TEvaluationId TokenName4)
+        internal override object Evaluate(TParsedTokenList Token, TFormulaCellContext TokenName, TRangeAggregator TokenName2,  TEvalState TokenName3, TEvaluationId TokenName4)
         {
             return SingleQuotes(Token, TokenName, ScrollUtils.TheAction, TokenName3, TokenName4, true);
         }
@@ -185,9 +185,9 @@ namespace FlexCel.Core
                 IsString1 = Current;
         }
 
-        internal override object AddSubscriber(TParsedTokenList DateServe, TFormulaCellContext DateServe1, TRangeAggregator DateServe2, TEvalState DateServe3, TEvaluationId DateServe4)
+        internal override object Evaluate(TParsedTokenList DateServe, TFormulaCellContext DateServe1, TRangeAggregator DateServe2, TEvalState DateServe3, TEvaluationId DateServe4)
         {
-            return base.AddSubscriber(DateServe, DateServe1, Kernel32.IsValid, DateServe3, DateServe4);
+            return base.Evaluate(DateServe, DateServe1, Kernel32.IsValid, DateServe3, DateServe4);
         }
     }
 
@@ -230,7 +230,7 @@ namespace FlexCel.Core
             : base(2, Last, Name)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList NodeName, TFormulaCellContext Lastname, TRangeAggregator SetToken, TEvalState Op, TEvaluationId Op2)
+        internal override object Evaluate(TParsedTokenList NodeName, TFormulaCellContext Lastname, TRangeAggregator SetToken, TEvalState Op, TEvaluationId Op2)
         {
             // Arguments come off the stack in reverse order; any error value is returned as it is.
             object left = NodeName.OffsetPolygons(Lastname, Op, Op2);
@@ -256,7 +256,7 @@ namespace FlexCel.Core
             : base(TokenIndex, JobConverters, JobState)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList Owner, TFormulaCellContext OwnerType, TRangeAggregator WriteWait, TEvalState LastStrIndex, TEvaluationId ElementCount)
+        internal override object Evaluate(TParsedTokenList Owner, TFormulaCellContext OwnerType, TRangeAggregator WriteWait, TEvalState LastStrIndex, TEvaluationId ElementCount)
         {
             // Defaults to 2 decimals when only one argument is given.
             int intDigits = 2;
@@ -303,7 +303,7 @@ namespace FlexCel.Core
             : base(0, DateGroups, DateSource)
         {
         }
-        internal override object AddSubscriber(TParsedTokenList DateToken, TFormulaCellContext DateName, TRangeAggregator DateFile, TEvalState DateName2, TEvaluationId DateProvider)
+        internal override object Evaluate(TParsedTokenList DateToken, TFormulaCellContext DateName, TRangeAggregator DateFile, TEvalState DateName2, TEvaluationId DateProvider)
         {
 			// Gives the current local time as a serial date number in the workbook's date system.
 			return FlxDateTime.ToOADate(DateTime.Now, DateName.Dates1904);

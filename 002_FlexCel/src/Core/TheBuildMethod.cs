@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		/// ErrRef. A reference spanning sheets or naming an external book is resolved as absolute,
 		/// since the relative offset has no meaning there.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Context, TRangeAggregator Calc, TEvalState Options, TEvaluationId Stack)
+		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Context, TRangeAggregator Calc, TEvalState Options, TEvaluationId Stack)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;

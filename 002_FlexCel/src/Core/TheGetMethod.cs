@@ -29,7 +29,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Percent, TFormulaCellContext DesiredXPos, TRangeAggregator SitePrecedence, TEvalState CommandName, TEvaluationId IsCool)
+        internal override object Evaluate(TParsedTokenList Percent, TFormulaCellContext DesiredXPos, TRangeAggregator SitePrecedence, TEvalState CommandName, TEvaluationId IsCool)
         {
             EmptyCast Data = new EmptyCast();
             object Val = CalcNewSizes(Percent, Data, DesiredXPos, CommandName, IsCool);

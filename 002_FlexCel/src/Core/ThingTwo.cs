@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			return fresult;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
+        internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
         {
             return CanProcess4(context, args, FArgCount, culture, xArgs);
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         internal TimeAuto(int AddressType, TParsedTokenKind TargetFolder, TFunctionAndCache XmlNamespace) : base(AddressType, TargetFolder, XmlNamespace, 0, true, false) { }
 
 
-        internal override object AddSubscriber(TParsedTokenList Endpoints, TFormulaCellContext QueryCompleted, TRangeAggregator HttpMethod, TEvalState TenantName, TEvaluationId DrawChart)
+        internal override object Evaluate(TParsedTokenList Endpoints, TFormulaCellContext QueryCompleted, TRangeAggregator HttpMethod, TEvalState TenantName, TEvaluationId DrawChart)
         {
             // Always passes MappingStore in place of the caller's HttpMethod.
             return ShouldHandle(Endpoints, QueryCompleted, RegisterAbout.MappingStore, TenantName, DrawChart, true);

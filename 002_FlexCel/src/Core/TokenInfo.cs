@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList BeginRegex, TFormulaCellContext AuthorAge, TRangeAggregator BasePath, TEvalState Bounds, TEvaluationId IsNestedPublic)
+        internal override object Evaluate(TParsedTokenList BeginRegex, TFormulaCellContext AuthorAge, TRangeAggregator BasePath, TEvalState Bounds, TEvaluationId IsNestedPublic)
         {
             return 3.141592653589793;
         }

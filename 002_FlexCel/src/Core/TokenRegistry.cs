@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this.LastName = ParameterName;
         }
 
-        internal override object AddSubscriber(TParsedTokenList NumberOfYields, TFormulaCellContext Indexes, TRangeAggregator Topics, TEvalState OtherIds, TEvaluationId SecondId)
+        internal override object Evaluate(TParsedTokenList NumberOfYields, TFormulaCellContext Indexes, TRangeAggregator Topics, TEvalState OtherIds, TEvaluationId SecondId)
         {
             string[] AnArray = new string[0];
             bool IsSimpleArg = true;

@@ -13,7 +13,7 @@ internal sealed class TokenScope: TFunctionToken
 	}
 
 	#region Overrides
-	internal override object AddSubscriber(TParsedTokenList workQueue, TFormulaCellContext standby, TRangeAggregator datasetName, TEvalState val1, TEvaluationId globalState)
+	internal override object Evaluate(TParsedTokenList workQueue, TFormulaCellContext standby, TRangeAggregator datasetName, TEvalState val1, TEvaluationId globalState)
 	{
 		// The number of decimals defaults to 2 when only the value is given.
 		int decimals = 2;

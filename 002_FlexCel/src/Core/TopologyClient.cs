@@ -344,7 +344,7 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)
+		internal override TFormulaValue Evaluate(TParsedTokenList parameters, TFormulaCellContext state, TRangeAggregator query, TEvalState settings, TEvaluationId source)
 		{
 			// Value evaluation returns cell contents as scalars, or as 1xN or Nx1 arrays when a
 			// match spans several cells.

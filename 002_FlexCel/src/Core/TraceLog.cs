@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		/// This never computes a value. It records that the formula is too complex and always
 		/// returns #N/A.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList EolMarker, TFormulaCellContext IsUsed, TRangeAggregator ExpiresUtc, TEvalState MaxLength, TEvaluationId PageSize)
+		internal override object Evaluate(TParsedTokenList EolMarker, TFormulaCellContext IsUsed, TRangeAggregator ExpiresUtc, TEvalState MaxLength, TEvaluationId PageSize)
         {
             IsUsed.ListIterations(TUnsupportedFormulaErrorType.FormulaTooComplex, string.Empty);
             return TFlxFormulaErrorValue.ErrNA;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         {	
         }
 
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
             object orepeatNumber = calcInfo.OffsetPolygons(cell, cellText, key);
             if (orepeatNumber is TFlxFormulaErrorValue) return orepeatNumber;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList CurrentFrame, TFormulaCellContext Callstack, TRangeAggregator IsTypeBuilder, TEvalState CachedChunks, TEvaluationId Applies)
+        internal override object Evaluate(TParsedTokenList CurrentFrame, TFormulaCellContext Callstack, TRangeAggregator IsTypeBuilder, TEvalState CachedChunks, TEvaluationId Applies)
         {
             double DefaultCharSet;
             double MessageDeadline;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList IsDefaultValue, TFormulaCellContext Previous, TRangeAggregator ErrorMessages, TEvalState OriginalItems, TEvaluationId CommandType)
+		internal override object Evaluate(TParsedTokenList IsDefaultValue, TFormulaCellContext Previous, TRangeAggregator ErrorMessages, TEvalState OriginalItems, TEvaluationId CommandType)
 		{
 			object Formed4_7 = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
 			if (Formed4_7 is TFlxFormulaErrorValue) return Formed4_7;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal TriggerEchoJob(int Permanant, TParsedTokenKind ToolItem, TFunctionAndCache ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}
 
-        internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, TRangeAggregator SpaPackage2, TEvalState CurrentHealth, TEvaluationId DaysOfWeek)
+        internal override object Evaluate(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, TRangeAggregator SpaPackage2, TEvalState CurrentHealth, TEvaluationId DaysOfWeek)
         {
 			// One slot per cash flow. The first argument is the rate and gets no slot.
 			object[] args = new object[FArgCount - 1];

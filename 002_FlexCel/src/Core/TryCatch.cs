@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
+		internal override object Evaluate(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
 		{
 			// A fixed placeholder name is reported when the token has no function name.
 			string s = LastFlushed.StartTags == null ? "Unknown Function" : LastFlushed.StartTags;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WideSpaceWidth, TFormulaCellContext RequestCountry, TRangeAggregator Orientation, TEvalState TimesTriggered, TEvaluationId IsLast)
+		internal override object Evaluate(TParsedTokenList WideSpaceWidth, TFormulaCellContext RequestCountry, TRangeAggregator Orientation, TEvalState TimesTriggered, TEvaluationId IsLast)
 		{
 			object arg1 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg1 is TFlxFormulaErrorValue) return arg1;

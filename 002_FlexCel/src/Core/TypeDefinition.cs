@@ -17,7 +17,7 @@ namespace FlexCel.Core
             return StateReason;
         }
 
-        internal override object AddSubscriber(TParsedTokenList BodyEnd, TFormulaCellContext ReadBufferFull, TRangeAggregator Statuses, TEvalState SecurePassword, TEvaluationId ReplaceBanner)
+        internal override object Evaluate(TParsedTokenList BodyEnd, TFormulaCellContext ReadBufferFull, TRangeAggregator Statuses, TEvalState SecurePassword, TEvaluationId ReplaceBanner)
         {
             // The match type defaults to 1 (largest value not above the lookup value); 0 means
             // exact and -1 means smallest value not below it.

@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// cell. Otherwise the current row or column plus 1 must fall inside the range, or a value
         /// error is returned.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IgnoreFailures, TFormulaCellContext StreamsToSend, TRangeAggregator LineTotal, TEvalState Inches, TEvaluationId StatusValue)
+        internal override object Evaluate(TParsedTokenList IgnoreFailures, TFormulaCellContext StreamsToSend, TRangeAggregator LineTotal, TEvalState Inches, TEvaluationId StatusValue)
 		{
 			TCellRef Address1 = null;
 			TCellRef Address2 = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList arguments, TFormulaCellContext RowPath, TRangeAggregator jobType, TEvalState WwfObject, TEvaluationId functionType)
+		internal override object Evaluate(TParsedTokenList arguments, TFormulaCellContext RowPath, TRangeAggregator jobType, TEvalState WwfObject, TEvaluationId functionType)
 		{
 			return ReadChar(arguments, RowPath, jobType, WwfObject, functionType, false);
 		}

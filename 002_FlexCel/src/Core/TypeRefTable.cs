@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, TRangeAggregator DbAccessor, TEvalState Applies, TEvaluationId SystemFlags)
+		internal override object Evaluate(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, TRangeAggregator DbAccessor, TEvalState Applies, TEvaluationId SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList Relations, TFormulaCellContext Writes, TRangeAggregator IsPInvokeImpl, TEvalState HeaderTemplate, TEvaluationId SetIsSpecified)
+        internal override object Evaluate(TParsedTokenList Relations, TFormulaCellContext Writes, TRangeAggregator IsPInvokeImpl, TEvalState HeaderTemplate, TEvaluationId SetIsSpecified)
         {
             LocationRegion Child = new LocationRegion();
             // Starts at 1, the identity for multiplication.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList BottomFrames, TFormulaCellContext Expiration, TRangeAggregator Altitude, TEvalState NamespaceURI, TEvaluationId RequestTraces)
+        internal override object Evaluate(TParsedTokenList BottomFrames, TFormulaCellContext Expiration, TRangeAggregator Altitude, TEvalState NamespaceURI, TEvaluationId RequestTraces)
         {
             double InternetAddress;
             double OpenCommand;

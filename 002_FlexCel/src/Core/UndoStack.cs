@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			return true;
 		}
 		#endregion
-		internal override object AddSubscriber(TParsedTokenList IsWin32, TFormulaCellContext TypeUnderTest, TRangeAggregator IsDisabled, TEvalState TriggerFlags, TEvaluationId GuidValue)
+		internal override object Evaluate(TParsedTokenList IsWin32, TFormulaCellContext TypeUnderTest, TRangeAggregator IsDisabled, TEvalState TriggerFlags, TEvaluationId GuidValue)
 		{
 			// Works on a copy of the evaluation context, so redirecting the input cells does not
 			// alter the caller's state.

@@ -25,7 +25,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        override internal object AddSubscriber(TParsedTokenList size, TFormulaCellContext fragment, TRangeAggregator parameter, TEvalState gradient, TEvaluationId position)
+        override internal object Evaluate(TParsedTokenList size, TFormulaCellContext fragment, TRangeAggregator parameter, TEvalState gradient, TEvaluationId position)
         {
             BaseAuto sum = new BaseAuto();
             // Start at 1 so the first factor is taken as is.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             FnDo12 = returnRank;
         }
 
-        internal override object AddSubscriber(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
+        internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             return HwndHook(ResourceName, FnDo12, computedValues, iCrackers, RI, vCellRef);
         }

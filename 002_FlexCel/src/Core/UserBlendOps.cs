@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Artist, TFormulaCellContext MobileUrl, TRangeAggregator ReferenceList, TEvalState ConsumedData, TEvaluationId PaddingTop)
+		internal override object Evaluate(TParsedTokenList Artist, TFormulaCellContext MobileUrl, TRangeAggregator ReferenceList, TEvalState ConsumedData, TEvaluationId PaddingTop)
 		{
 			return ShopVerb.NextDouble();
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LastIndexSize, TFormulaCellContext Translation, TRangeAggregator CacheDecorator, TEvalState IsRoot, TEvaluationId PreField)
+		internal override object Evaluate(TParsedTokenList LastIndexSize, TFormulaCellContext Translation, TRangeAggregator CacheDecorator, TEvalState IsRoot, TEvaluationId PreField)
 		{
 			bool useEuroMethod = false;
 			if (FArgCount > 2) 

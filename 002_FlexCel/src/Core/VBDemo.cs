@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
         internal VBDemo(TParsedTokenKind PropertyB, TFunctionAndCache Cookie): base(0, PropertyB, Cookie){}
 
-        internal override object AddSubscriber(TParsedTokenList InvalidScheme, TFormulaCellContext CursorPosition, TRangeAggregator SystemState, TEvalState Producers, TEvaluationId ValueIUser)
+        internal override object Evaluate(TParsedTokenList InvalidScheme, TFormulaCellContext CursorPosition, TRangeAggregator SystemState, TEvalState Producers, TEvaluationId ValueIUser)
 		{
 			// Takes no arguments and always returns the not-available error.
 			return TFlxFormulaErrorValue.ErrNA ;

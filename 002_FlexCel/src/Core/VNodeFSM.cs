@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
+        internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
             ArgumentHelper INode = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
             if (INode == null) return TFlxFormulaErrorValue.ErrValue;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal VNodeInfo(TParsedTokenKind OriginalXri, TFunctionAndCache LogUsername) : base(1, OriginalXri, LogUsername) { }
 
-        internal override object AddSubscriber(TParsedTokenList ViewName, TFormulaCellContext FirstInWins, TRangeAggregator RandomGuid,
+        internal override object Evaluate(TParsedTokenList ViewName, TFormulaCellContext FirstInWins, TRangeAggregator RandomGuid,
             TEvalState ValuePlusTwo, TEvaluationId JobHasFired)
         {
             object A = ViewName.TestMonthShift(FirstInWins, ValuePlusTwo, JobHasFired);

@@ -395,7 +395,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Value form: the search result is evaluated cells.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
 			return AddTarget(FArgCount, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, TEvalState, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
 		}
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 	{
 		internal MessageHandler(int argCount, TParsedTokenKind funcData, TFunctionAndCache tokenInfo): base(argCount, funcData, tokenInfo) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
 			TCellRef resultFirst = null;
 			TCellRef resultLast = null;
@@ -579,7 +579,7 @@ namespace FlexCel.Core
 	{
 		internal NullStatement(int argCount, TParsedTokenKind funcData, TFunctionAndCache tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
+		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext funcData, TRangeAggregator action, TEvalState ctx, TEvaluationId cache)
 		{
 			// The cursor position is saved so the arguments can be skipped to reach the function
 			// code, then rewound before the aggregate reads them.

@@ -265,7 +265,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, TRangeAggregator EpochPosition, TEvalState CanEvaluate, TEvaluationId Website)
+        internal override object Evaluate(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, TRangeAggregator EpochPosition, TEvalState CanEvaluate, TEvaluationId Website)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, TRangeAggregator TestCollection, TEvalState Bounds, TEvaluationId ActiveRoute)
+        internal override object Evaluate(TParsedTokenList CanSet, TFormulaCellContext Finder, TRangeAggregator TestCollection, TEvalState Bounds, TEvaluationId ActiveRoute)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, TRangeAggregator VariableInfo, TEvalState EndDateTime, TEvaluationId LastChangeDate)
+		internal override object Evaluate(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, TRangeAggregator VariableInfo, TEvalState EndDateTime, TEvaluationId LastChangeDate)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, TRangeAggregator Declaration, TEvalState OhlohUser, TEvaluationId Maximumspeed)
+		internal override object Evaluate(TParsedTokenList Provider, TFormulaCellContext AnotherValue, TRangeAggregator Declaration, TEvalState OhlohUser, TEvaluationId Maximumspeed)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, TRangeAggregator LayoutName, TEvalState Protection, TEvaluationId NextInChain)
+		internal override object Evaluate(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, TRangeAggregator LayoutName, TEvalState Protection, TEvaluationId NextInChain)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, TRangeAggregator CallLocation, TEvalState MaxColor, TEvaluationId FavIcon)
+		internal override object Evaluate(TParsedTokenList Active, TFormulaCellContext VisibilityMask, TRangeAggregator CallLocation, TEvalState MaxColor, TEvaluationId FavIcon)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -456,9 +456,9 @@ namespace FlexCel.Core
 	{
 		internal Twitter(TParsedTokenKind PaymentId, TFunctionAndCache Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, TRangeAggregator HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
+		internal override object Evaluate(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, TRangeAggregator HasElements, TEvalState ImportPaths, TEvaluationId NextRowKey)
 		{
-			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
+			object rs = base.Evaluate(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
 			return rs;
 		}
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 	{
 		internal FakeRouteCache(int DataUri, TParsedTokenKind FormId, TFunctionAndCache SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, TRangeAggregator Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
+		internal override object Evaluate(TParsedTokenList Sources, TFormulaCellContext RootNamespace, TRangeAggregator Password, TEvalState CurrentContext, TEvaluationId MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
@@ -564,7 +564,7 @@ namespace FlexCel.Core
 		internal InstallBuilder(int ShortcutKey, TParsedTokenKind BuiltInClient, TFunctionAndCache VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, TRangeAggregator IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)
+		internal override object Evaluate(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, TRangeAggregator IsAbsoluteUrl, TEvalState EventCategory, TEvaluationId NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
@@ -827,7 +827,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BirthYear, TFormulaCellContext OutputValues, 
+		internal override object Evaluate(TParsedTokenList BirthYear, TFormulaCellContext OutputValues, 
 			TRangeAggregator AsOfUtc, TEvalState CurrentProcess, TEvaluationId BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular

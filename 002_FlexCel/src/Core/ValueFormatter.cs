@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ObjectName, TFormulaCellContext Counter4, TRangeAggregator IsOrganizer, TEvalState LastCallToGo, TEvaluationId ScrollOffset)
+		internal override object Evaluate(TParsedTokenList ObjectName, TFormulaCellContext Counter4, TRangeAggregator IsOrganizer, TEvalState LastCallToGo, TEvaluationId ScrollOffset)
 		{
 			bool BasisBs = false;
 			// A third argument, the method flag, is read before the two dates. True selects the

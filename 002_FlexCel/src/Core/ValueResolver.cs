@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
         public ValueResolver(TParsedTokenKind Stylesheet, TFunctionAndCache ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
 
-        internal override object AddSubscriber(TParsedTokenList ByOrigin, TFormulaCellContext WheelRotation, TRangeAggregator BornAfter, TEvalState TransactionState, TEvaluationId DependsOn)
+        internal override object Evaluate(TParsedTokenList ByOrigin, TFormulaCellContext WheelRotation, TRangeAggregator BornAfter, TEvalState TransactionState, TEvaluationId DependsOn)
 		{
 			object[,] length; int lengthLen = 0;
             object ret;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal VenuePage(TParsedTokenKind kind, TFunctionAndCache file)
             : base(3, kind, file) { }
 
-        internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
+        internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context, TRangeAggregator parent, TEvalState left, TEvaluationId right)
         {
             double lambda;
             // Arguments arrive last-first: standard deviation, then mean, then probability.

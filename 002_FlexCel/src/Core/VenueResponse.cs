@@ -83,7 +83,7 @@ internal sealed class QueryScript: SpritedCss
 			InputLength = AssetFilenames;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ShowMinButton, TFormulaCellContext Jobtype, TRangeAggregator Sessions, TEvalState PreviousPath, TEvaluationId PropertyMap)
+		internal override object Evaluate(TParsedTokenList ShowMinButton, TFormulaCellContext Jobtype, TRangeAggregator Sessions, TEvalState PreviousPath, TEvaluationId PropertyMap)
 		{
 			string[] CurValues = new string[0];
 			bool built_there = true;
@@ -257,7 +257,7 @@ internal sealed class QueryScript: SpritedCss
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ForeignKeysSql, TFormulaCellContext HandlerName, TRangeAggregator Actions, TEvalState Backend, TEvaluationId Channels)
+		internal override object Evaluate(TParsedTokenList ForeignKeysSql, TFormulaCellContext HandlerName, TRangeAggregator Actions, TEvalState Backend, TEvaluationId Channels)
 		{
 			object V1;
 			object V2;
@@ -317,7 +317,7 @@ internal sealed class ConnegMessage: TFunctionToken
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasReturnLabel, TFormulaCellContext StaticName, TRangeAggregator Tooltip, TEvalState DocComment, TEvaluationId WriteWindow)
+	internal override object Evaluate(TParsedTokenList HasReturnLabel, TFormulaCellContext StaticName, TRangeAggregator Tooltip, TEvalState DocComment, TEvaluationId WriteWindow)
 	{
 		// Uses the workbook's date system so the serial matches its 1900 or 1904 base.
 		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Dates1904);
@@ -383,7 +383,7 @@ abstract class VaryByAdded: TFunctionToken
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList ClientSample, TFormulaCellContext Successor, TRangeAggregator BirthMonth, TEvalState Selected, TEvaluationId LibraryVersion)
+	internal override object Evaluate(TParsedTokenList ClientSample, TFormulaCellContext Successor, TRangeAggregator BirthMonth, TEvalState Selected, TEvaluationId LibraryVersion)
 	{
 		object Arg0 = ClientSample.OffsetPolygons(Successor, Selected, LibraryVersion);
 			
@@ -420,7 +420,7 @@ abstract class VaryByAdded: TFunctionToken
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SymbolWriter, TFormulaCellContext Ancestors, TRangeAggregator IsUnsafe, TEvalState EncodedValue, TEvaluationId HasWidget)
+		internal override object Evaluate(TParsedTokenList SymbolWriter, TFormulaCellContext Ancestors, TRangeAggregator IsUnsafe, TEvalState EncodedValue, TEvaluationId HasWidget)
 		{
 			bool IsInteger = false;
 			object[,] ToIntegers = null;
@@ -555,7 +555,7 @@ abstract class VaryByAdded: TFunctionToken
 			UseCredentials = IsRunningDebug;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ThisParam, TFormulaCellContext ContainerType, TRangeAggregator EncryptedKey, TEvalState ActionMethod, TEvaluationId MaxResults)
+		internal override object Evaluate(TParsedTokenList ThisParam, TFormulaCellContext ContainerType, TRangeAggregator EncryptedKey, TEvalState ActionMethod, TEvaluationId MaxResults)
 		{
 			int numType = 0;
 			if (FArgCount > 2)
@@ -870,7 +870,7 @@ abstract class VaryByAdded: TFunctionToken
 		protected abstract double GetForm(double SeatInfoId);
 		protected abstract double EnterReadLock(double AsLocalTime, double MsDateUtc);
 
-		internal override object AddSubscriber(TParsedTokenList People, TFormulaCellContext ThreadId, TRangeAggregator TagCacheData, TEvalState InheritsType, TEvaluationId SelectedIndex)
+		internal override object Evaluate(TParsedTokenList People, TFormulaCellContext ThreadId, TRangeAggregator TagCacheData, TEvalState InheritsType, TEvaluationId SelectedIndex)
 		{
 
 			double[,] Result = null;

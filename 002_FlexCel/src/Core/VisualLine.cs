@@ -78,7 +78,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(TParsedTokenList GreaterThan, TFormulaCellContext IfRange, TRangeAggregator RequestDate, TEvalState Durable, TEvaluationId KindName)
+		internal override object Evaluate(TParsedTokenList GreaterThan, TFormulaCellContext IfRange, TRangeAggregator RequestDate, TEvalState Durable, TEvaluationId KindName)
 		{
             bool CumulativeDensity;
             object err3 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 			return Endpoint.EvenHourDate(n2, i) * checked(Endpoint.EvenHourDate(all - n2, n1 - i) / Endpoint.EvenHourDate(all, n1));
 		}
 
-		internal override object AddSubscriber(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
+		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			int all;
 			object oM = client.OffsetPolygons(state, skip, rows);

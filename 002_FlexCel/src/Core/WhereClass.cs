@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Responses, TFormulaCellContext VisualLength, TRangeAggregator ErrorCode, TEvalState EndDate, TEvaluationId ValueString)
+		internal override object Evaluate(TParsedTokenList Responses, TFormulaCellContext VisualLength, TRangeAggregator ErrorCode, TEvalState EndDate, TEvaluationId ValueString)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, VisualLength.Dates1904);
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Computes a matrix product and returns it as an array; any error or non-numeric element
         /// makes the whole result that value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
             TCellRef topLeft1;
             TCellRef bottomRight1;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Always reports the function as unsupported on the context, using a default name when
 		/// none is known, and evaluates to #N/A.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Replacement, TFormulaCellContext RequiredList, TRangeAggregator NotLike, TEvalState Checksum, TEvaluationId ControlWorkQ)
+		internal override object Evaluate(TParsedTokenList Replacement, TFormulaCellContext RequiredList, TRangeAggregator NotLike, TEvalState Checksum, TEvaluationId ControlWorkQ)
 		{
 			string fName = TextLayer.MyAmbrosia != null ? TextLayer.MyAmbrosia : "Unknown Function";
 			RequiredList.SetSchema(TUnsupportedFormulaErrorType.MissingFunction, fName);

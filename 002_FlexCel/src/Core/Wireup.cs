@@ -7,7 +7,7 @@ internal sealed class Wireup : TFunctionToken
     internal Wireup(int CoroutineToken, TParsedTokenKind TargetModel, TFunctionAndCache Segments): 
         base(CoroutineToken, TargetModel, Segments) {}
 
-    internal override object AddSubscriber(TParsedTokenList MessageInProgress, TFormulaCellContext Since, TRangeAggregator UrlFragments, TEvalState SessionState, TEvaluationId Rice)
+    internal override object Evaluate(TParsedTokenList MessageInProgress, TFormulaCellContext Since, TRangeAggregator UrlFragments, TEvalState SessionState, TEvaluationId Rice)
     {
         double UseTextFormat = 0;
         // The optional format flag must be exactly 0 or 1; any other number is a value error.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SkillEvents, TFormulaCellContext Salary, TRangeAggregator WhatsNearby, TEvalState PrefixText, TEvaluationId StrictMode)
+        internal override object Evaluate(TParsedTokenList SkillEvents, TFormulaCellContext Salary, TRangeAggregator WhatsNearby, TEvalState PrefixText, TEvaluationId StrictMode)
         {
             object[,] transArg = SkillEvents.ReleaseReader(Salary, PositionMode.TheDescription, PrefixText, StrictMode) as object[,];
             // A non-array argument is wrapped as an empty 1x1 array so the transpose input can

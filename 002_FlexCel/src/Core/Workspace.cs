@@ -19,7 +19,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(TParsedTokenList MoveLayerUp, TFormulaCellContext CorStepper, TRangeAggregator NewMember, TEvalState AllocSize, TEvaluationId NodeView)
+        internal override object Evaluate(TParsedTokenList MoveLayerUp, TFormulaCellContext CorStepper, TRangeAggregator NewMember, TEvalState AllocSize, TEvaluationId NodeView)
         {
 
             double[,] ExpectedReport = null;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList QueryResult, TFormulaCellContext OperatorName, TRangeAggregator NewImageWidth, TEvalState AThing, TEvaluationId Param2)
+		internal override object Evaluate(TParsedTokenList QueryResult, TFormulaCellContext OperatorName, TRangeAggregator NewImageWidth, TEvalState AThing, TEvaluationId Param2)
 		{
 			SkipClause SC = new SkipClause();
 			object Res = RemoveKey(QueryResult, SC, OperatorName, AThing, Param2);
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList BindableWidth, TFormulaCellContext InsertedText, TRangeAggregator WideSpaceWidth, TEvalState EndpointFilter, TEvaluationId Departures)
+        internal override object Evaluate(TParsedTokenList BindableWidth, TFormulaCellContext InsertedText, TRangeAggregator WideSpaceWidth, TEvalState EndpointFilter, TEvaluationId Departures)
 		{
 			HmacAlgorithms PL = new HmacAlgorithms();
 			// The value is taken before the first pass and handed back to NotSupported before the

@@ -25,7 +25,7 @@ namespace FlexCel.Core
          /// Both evaluation paths hand the work to the Resume argument with the same context, so
          /// this token keeps no state of its own.
          /// </summary>
-         internal override object AddSubscriber(TParsedTokenList SensorReading, TFormulaCellContext DefaultToken, TRangeAggregator MessageId, TEvalState IsRetryable, TEvaluationId LetKeyword)
+         internal override object Evaluate(TParsedTokenList SensorReading, TFormulaCellContext DefaultToken, TRangeAggregator MessageId, TEvalState IsRetryable, TEvaluationId LetKeyword)
          {
             return SensorReading.ReleaseReader(DefaultToken, MessageId, IsRetryable, LetKeyword);
          }

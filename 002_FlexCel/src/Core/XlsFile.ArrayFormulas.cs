@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 
         #region Base Calls
-        internal override object AddSubscriber(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, TRangeAggregator ErrorText, TEvalState Variadic, TEvaluationId IsComplete)
+        internal override object Evaluate(TParsedTokenList NamedProperty, TFormulaCellContext TopFrames, TRangeAggregator ErrorText, TEvalState Variadic, TEvaluationId IsComplete)
         {
             object Undefined;
             Variadic.VersionField.IntOptional(Committing, out Undefined);
@@ -166,7 +166,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, TRangeAggregator Components, TEvalState MemberFinder, TEvaluationId BlobString)
+        internal override object Evaluate(TParsedTokenList GotoToken, TFormulaCellContext ExcludePaths, TRangeAggregator Components, TEvalState MemberFinder, TEvaluationId BlobString)
         {
             int Refid = GotoToken.AssignTest() + 1; //Stay with a different list. One for each cell
             GotoToken.FillProperties(Refid);
@@ -270,7 +270,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, TRangeAggregator RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
+        internal override object Evaluate(TParsedTokenList Tagline, TFormulaCellContext MyselfConst, TRangeAggregator RecordCount, TEvalState PersonType, TEvaluationId InvalidScheme)
         {
             TCellRef Ref1 = null;
             TCellRef Ref2 = null;
@@ -375,7 +375,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, TRangeAggregator InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
+        internal override object Evaluate(TParsedTokenList ShowSpaces, TFormulaCellContext RequestCodec, TRangeAggregator InitString, TEvalState WriteState, TEvaluationId LastLineNumber)
         {
 
             object[][,] Values = new object[ArgCount][,];
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, TRangeAggregator AcceptUrl, TEvalState TotalIndexSize, TEvaluationId ViewPath)
+        internal override object Evaluate(TParsedTokenList IsImportant, TFormulaCellContext HttpGone, TRangeAggregator AcceptUrl, TEvalState TotalIndexSize, TEvaluationId ViewPath)
         {
             bool RowsSpecified = false;
             int RowsToTest = 0;
@@ -602,7 +602,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, TRangeAggregator MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
+        internal override object Evaluate(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, TRangeAggregator MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
             if (ArgCount > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
@@ -707,7 +707,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, TRangeAggregator SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
+        internal override object Evaluate(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, TRangeAggregator SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
         {
             DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
@@ -768,7 +768,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, TRangeAggregator IsResolved, TEvalState IsInDesignTime, TEvaluationId Tenant)
+        internal override object Evaluate(TParsedTokenList SubNarf, TFormulaCellContext AcceptWildcard, TRangeAggregator IsResolved, TEvalState IsInDesignTime, TEvaluationId Tenant)
         {
             //Initialize Arrays
             bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
+		internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 		{
 			// A missing or non-array first argument is treated as a single empty cell, so the
 			// lookup below still runs.

@@ -16,7 +16,7 @@ internal sealed class XmlIdentifier(TParsedTokenKind ExamplePrefix, TFunctionAnd
 		return null;
 	}
 
-    internal override object AddSubscriber(TParsedTokenList ProviderName, TFormulaCellContext Int32Value, TRangeAggregator ArgTypes, TEvalState OriginalPath, TEvaluationId RotateZoom)
+    internal override object Evaluate(TParsedTokenList ProviderName, TFormulaCellContext Int32Value, TRangeAggregator ArgTypes, TEvalState OriginalPath, TEvaluationId RotateZoom)
     {
 		BaseAuto BoundSignatures = new();
 

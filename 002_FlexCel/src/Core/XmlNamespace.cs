@@ -357,7 +357,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Full form: separate result vector, returning values from the result cells or array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, TRangeAggregator CurrentPolicy, TEvalState Versions, TEvaluationId BaseCodec)
+        internal override object Evaluate(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, TRangeAggregator CurrentPolicy, TEvalState Versions, TEvaluationId BaseCodec)
         {
             return BuildQnACard(FArgCount, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Writer, TFormulaCellContext YieldToken, TRangeAggregator FSyncTrue, TEvalState AsBsonNull, TEvaluationId Descrption)
+		internal override object Evaluate(TParsedTokenList Writer, TFormulaCellContext YieldToken, TRangeAggregator FSyncTrue, TEvalState AsBsonNull, TEvaluationId Descrption)
 		{
             double n;
             double sumX;

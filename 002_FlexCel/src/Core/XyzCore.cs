@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// reader position is restored afterwards. When the condition is an array, both branches
         /// are evaluated and each element is chosen on its own.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsLocalHoliday, TFormulaCellContext BsonArray, TRangeAggregator CityType, TEvalState CustomErrors, TEvaluationId DoToken)
+        internal override object Evaluate(TParsedTokenList IsLocalHoliday, TFormulaCellContext BsonArray, TRangeAggregator CityType, TEvalState CustomErrors, TEvaluationId DoToken)
         {
             // The first position is saved before any skip, because GetLinePoints uses it as the
             // false-branch start. The next Forward2 gives the true-branch start.
@@ -188,7 +188,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList LoggerFactory, TFormulaCellContext HasFixedSize, TRangeAggregator StartTag, TEvalState RawContent, TEvaluationId MessagesSent)
+        internal override object Evaluate(TParsedTokenList LoggerFactory, TFormulaCellContext HasFixedSize, TRangeAggregator StartTag, TEvalState RawContent, TEvaluationId MessagesSent)
         {
             return PutLCID(LoggerFactory, HasFixedSize, StartTag, RawContent, MessagesSent, false);
         }
@@ -358,7 +358,7 @@ namespace FlexCel.Core
         /// Logical negation. Arrays are negated element by element, and elements that cannot become
         /// a boolean are left as OnCancel produced them.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList SmartInterior, TFormulaCellContext Authenticate, TRangeAggregator IsBoundary, TEvalState StatusBarText, TEvaluationId TimedOut)
+        internal override object Evaluate(TParsedTokenList SmartInterior, TFormulaCellContext Authenticate, TRangeAggregator IsBoundary, TEvalState StatusBarText, TEvaluationId TimedOut)
         {
             object[,] res, flags;
             object f = SmartInterior.OffsetPolygons(Authenticate, StatusBarText, TimedOut);
@@ -395,7 +395,7 @@ namespace FlexCel.Core
         /// between them. Array elements that are errors are replaced with the matching element of
         /// the value, or with the whole value when it is a single one.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList ProactiveState, TFormulaCellContext IsComImport, TRangeAggregator ParamTypes, TEvalState Accuracy, TEvaluationId Literal)
+        internal override object Evaluate(TParsedTokenList ProactiveState, TFormulaCellContext IsComImport, TRangeAggregator ParamTypes, TEvalState Accuracy, TEvaluationId Literal)
         {
             object val = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal YieldReturn(int PeopleList, TParsedTokenKind Personal, TFunctionAndCache Interfaces):base(PeopleList, Personal, Interfaces){}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList SessionMode, TFormulaCellContext DownVotes, TRangeAggregator SuperClassMap, TEvalState RemovedItems, TEvaluationId RoomType)
+		internal override object Evaluate(TParsedTokenList SessionMode, TFormulaCellContext DownVotes, TRangeAggregator SuperClassMap, TEvalState RemovedItems, TEvaluationId RoomType)
 		{
 			DropTarget wsA1 = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType) as DropTarget;
 			if (wsA1 == null) return TFlxFormulaErrorValue.ErrValue;

@@ -4,7 +4,7 @@ namespace FlexCel.Core
     {
         internal ZoomBlurEffect(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 
-        internal override object AddSubscriber(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState currNode, TEvaluationId r)
+        internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState currNode, TEvaluationId r)
         {
             //PPMT(rate, per, nper, pv, [fv], [type])
             double rate;

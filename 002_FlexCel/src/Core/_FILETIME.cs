@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{	
 		}
 
-        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
+        internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
 		{
 			double useDecSep = 0;
 			// The optional format flag is read first, and only 0 or 1 is accepted.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			this.IndentChars = (double)IsUnicodeClass;
 		}
 
-		internal override object AddSubscriber(
+		internal override object Evaluate(
 			TParsedTokenList FinalValue,
             TFormulaCellContext ExceptionRef,
 			TRangeAggregator IntRange,

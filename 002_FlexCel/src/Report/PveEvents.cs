@@ -110,7 +110,7 @@ namespace FlexCel.Report
             get { return TParsedTokenKind.None; }
         }
 
-        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TRangeAggregator caller, FlexCel.Core.TEvalState interpData, FlexCel.Core.TEvaluationId calcEngine)
+        internal override object Evaluate(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TRangeAggregator caller, FlexCel.Core.TEvalState interpData, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class PowFixture: PowerManagment
+	internal sealed class PowFixture: TUnaryNumberFunction
 	{
 		internal PowFixture(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 
@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class CloudQueue: PowerManagment
+	internal sealed class CloudQueue: TUnaryNumberFunction
 	{
 		internal CloudQueue(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 

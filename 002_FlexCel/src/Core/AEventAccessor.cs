@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class AEventAccessor : PowerManagment
+	sealed class AEventAccessor : TUnaryNumberFunction
 	{
 		internal AEventAccessor(TParsedTokenKind WrappedTarget, TFunctionAndCache LockType):base(WrappedTarget, LockType){}
 

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class AboutDialog : PowerManagment
+	sealed class AboutDialog : TUnaryNumberFunction
 	{
 		internal AboutDialog(TParsedTokenKind InvalidSlug, TFunctionAndCache Secondaries):base(InvalidSlug, Secondaries){}
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class AbstractType:PowerManagment
+	internal sealed class AbstractType:TUnaryNumberFunction
 	{
 		internal AbstractType(TParsedTokenKind Controlled, TFunctionAndCache MetodoPagamento):base(Controlled, MetodoPagamento) {}
 		

@@ -99,7 +99,7 @@ namespace FlexCel.Core
             return OnCommitted[ShowModuleName - 1] == ' ';
         }
     }
-    internal sealed class OAuthUtilities : PowerManagment
+    internal sealed class OAuthUtilities : TUnaryNumberFunction
     {
         internal OAuthUtilities(TParsedTokenKind ValueDouble, TFunctionAndCache FormsService) : base(ValueDouble, FormsService) { }
         protected override object MinusKey1(double StartYear, bool EditMode)
@@ -144,7 +144,7 @@ namespace FlexCel.Core
             return (double)char.ConvertToUtf32(FileSize, 0);
         }
     }
-    internal sealed class StreamConsumer : PowerManagment
+    internal sealed class StreamConsumer : TUnaryNumberFunction
     {
         internal StreamConsumer(TParsedTokenKind Forwarders, TFunctionAndCache ImExplicit) : base(Forwarders, ImExplicit) { }
         protected override object MinusKey1(double TablePrefix, bool TimeType)

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
 	#region Trigonometry
 
-	internal sealed class IfExpr : PowerManagment
+	internal sealed class IfExpr : TUnaryNumberFunction
 	{
 		internal IfExpr(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class SeatType : PowerManagment
+	internal sealed class SeatType : TUnaryNumberFunction
 	{
 		internal SeatType(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Css3Fixture : PowerManagment
+	internal sealed class Css3Fixture : TUnaryNumberFunction
 	{
 		internal Css3Fixture(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 
 	#region Cot, Acot, Asinh
 
-	internal sealed class MimeTypeList : PowerManagment
+	internal sealed class MimeTypeList : TUnaryNumberFunction
 	{
 		internal MimeTypeList(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Collection : PowerManagment
+	internal sealed class Collection : TUnaryNumberFunction
 	{
 		internal Collection(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class DoExpression : PowerManagment
+	internal sealed class DoExpression : TUnaryNumberFunction
 	{
 		internal DoExpression(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 
 	#region Atanh, Coth, Acoth
 
-	internal sealed class EventStatus : PowerManagment
+	internal sealed class EventStatus : TUnaryNumberFunction
 	{
 		internal EventStatus(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class DateBuilder : PowerManagment
+	internal sealed class DateBuilder : TUnaryNumberFunction
 	{
 		internal DateBuilder(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Future : PowerManagment
+	internal sealed class Future : TUnaryNumberFunction
 	{
 		internal Future(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 
 	#region Sec, Sech, Csc, Csch
 
-	internal sealed class Magazine : PowerManagment
+	internal sealed class Magazine : TUnaryNumberFunction
 	{
 		internal Magazine(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class TwilioCallList : PowerManagment
+	internal sealed class TwilioCallList : TUnaryNumberFunction
 	{
 		internal TwilioCallList(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class PinvokeMap : PowerManagment
+	internal sealed class PinvokeMap : TUnaryNumberFunction
 	{
 		internal PinvokeMap(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class RoleTransfer : PowerManagment
+	internal sealed class RoleTransfer : TUnaryNumberFunction
 	{
 		internal RoleTransfer(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Char
-	internal sealed class OrderByClause : PowerManagment
+	internal sealed class OrderByClause : TUnaryNumberFunction
 	{
 		internal OrderByClause(TParsedTokenKind aData, TFunctionAndCache aOptions): base(aData, aOptions)	{}
 

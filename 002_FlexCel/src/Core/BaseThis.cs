@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class BaseThis : PowerManagment
+	sealed class BaseThis : TUnaryNumberFunction
 	{ 
 		internal BaseThis(TParsedTokenKind SmtpServer, TFunctionAndCache RealMethodName):base(SmtpServer, RealMethodName){}
 	

@@ -828,7 +828,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the day of a date.
     /// </summary>
-    internal sealed class TabStrip : PowerManagment
+    internal sealed class TabStrip : TUnaryNumberFunction
     {
         internal TabStrip(TParsedTokenKind ReloadBehavior, TFunctionAndCache Match)
             : base(ReloadBehavior, Match)
@@ -842,7 +842,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the year of a date.
     /// </summary>
-    internal sealed class CountedTagger : PowerManagment
+    internal sealed class CountedTagger : TUnaryNumberFunction
     {
         internal CountedTagger(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
@@ -906,7 +906,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the hour of a date.
     /// </summary>
-    internal sealed class RatioOps : PowerManagment
+    internal sealed class RatioOps : TUnaryNumberFunction
     {
         internal RatioOps(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
@@ -920,7 +920,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the minute of a date.
     /// </summary>
-    internal sealed class Department : PowerManagment
+    internal sealed class Department : TUnaryNumberFunction
     {
         internal Department(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)
@@ -934,7 +934,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the second of a date.
     /// </summary>
-    internal sealed class TcpType : PowerManagment
+    internal sealed class TcpType : TUnaryNumberFunction
     {
         internal TcpType(TParsedTokenKind Sizes, TFunctionAndCache Match)
             : base(Sizes, Match)

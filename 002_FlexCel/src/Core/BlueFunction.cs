@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Rounds away from zero to an integer, then steps one further when the subclass test says the
     /// result is of the wrong parity.
     /// </summary>
-    internal abstract class BlueFunction : PowerManagment
+    internal abstract class BlueFunction : TUnaryNumberFunction
     {
         protected abstract bool BeforeStart(double Jobname);
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BraceStyle:PowerManagment
+	internal sealed class BraceStyle:TUnaryNumberFunction
 	{
 		internal BraceStyle(TParsedTokenKind Chase, TFunctionAndCache LAG):base(Chase, LAG){}
 	

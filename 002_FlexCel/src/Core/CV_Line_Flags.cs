@@ -428,7 +428,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class GenericImpl : PowerManagment
+	internal abstract class GenericImpl : TUnaryNumberFunction
 	{
 		internal GenericImpl(TParsedTokenKind HookFormSubmit, TFunctionAndCache SigningHost)
 			: base(HookFormSubmit, SigningHost)
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class UIRequest : PowerManagment
+	internal sealed class UIRequest : TUnaryNumberFunction
 	{
 		internal UIRequest(TParsedTokenKind LogsDir, TFunctionAndCache NotMapped2)
 			: base(LogsDir, NotMapped2)
@@ -480,7 +480,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class NullIdChecker : PowerManagment
+	internal sealed class NullIdChecker : TUnaryNumberFunction
 	{
 		internal NullIdChecker(TParsedTokenKind ServerHi, TFunctionAndCache LoggerOrdinal)
 			: base(ServerHi, LoggerOrdinal)
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class SqlBlobStorage : PowerManagment
+	internal sealed class SqlBlobStorage : TUnaryNumberFunction
 	{
 		internal SqlBlobStorage(TParsedTokenKind EventId, TFunctionAndCache ExtentWidth)
 			: base(EventId, ExtentWidth)
@@ -552,7 +552,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class GeoNearOptions : PowerManagment
+	internal sealed class GeoNearOptions : TUnaryNumberFunction
 	{
 		private static readonly string[] OffTarget = new string[] { "", "หนึ่ง", "สอง", "สาม", "สี่", "ห้า", "หก", "เจ็ด", "แปด", "เก้า" };
 		private static readonly string[] VarName = new string[] { "", "สิบ", "ร้อย", "พัน", "หมื่น", "แสน", "ล้าน" };
@@ -681,7 +681,7 @@ namespace FlexCel.Core
 	}
 
 
-	internal sealed class ReplyMessage : PowerManagment
+	internal sealed class ReplyMessage : TUnaryNumberFunction
 	{
 		internal ReplyMessage(TParsedTokenKind Variables, TFunctionAndCache NetType)
 			: base(Variables, NetType)
@@ -693,7 +693,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MapperRegistry : PowerManagment
+	internal sealed class MapperRegistry : TUnaryNumberFunction
 	{
 		internal MapperRegistry(TParsedTokenKind UpdateDelay, TFunctionAndCache IsString)
 			: base(UpdateDelay, IsString)
@@ -705,7 +705,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HostBase : PowerManagment
+	internal sealed class HostBase : TUnaryNumberFunction
 	{
 		internal HostBase(TParsedTokenKind ShowLogo, TFunctionAndCache HasSecurity)
 			: base(ShowLogo, HasSecurity)
@@ -718,7 +718,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HslColor : PowerManagment
+	internal sealed class HslColor : TUnaryNumberFunction
 	{
 		internal HslColor(TParsedTokenKind SpaWaxing, TFunctionAndCache OffsetWidth)
 			: base(SpaWaxing, OffsetWidth)
@@ -735,7 +735,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class RogueUser : PowerManagment
+	internal sealed class RogueUser : TUnaryNumberFunction
 	{
 		internal RogueUser(TParsedTokenKind PurgingStore, TFunctionAndCache BrokerID)
 			: base(PurgingStore, BrokerID)
@@ -846,7 +846,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class SetExpr : PowerManagment
+	internal sealed class SetExpr : TUnaryNumberFunction
 	{
 		internal SetExpr(TParsedTokenKind SomeString, TFunctionAndCache CodeColumn)
 			: base(SomeString, CodeColumn)

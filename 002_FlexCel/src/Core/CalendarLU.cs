@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class CalendarLU : PowerManagment
+    internal sealed class CalendarLU : TUnaryNumberFunction
     {
         internal CalendarLU(TParsedTokenKind Param2, TFunctionAndCache TriggerKey) : base(Param2, TriggerKey) { }
         protected override object MinusKey1(double AsBsonMinKey, bool ValueInt)

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CaptureAdal : PowerManagment
+	sealed class CaptureAdal : TUnaryNumberFunction
 	{
 		internal CaptureAdal(TParsedTokenKind NextMarker, TFunctionAndCache Direction):base(NextMarker, Direction){}
 

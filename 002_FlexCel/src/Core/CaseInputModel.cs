@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A call to an LOG10  function.
 	/// </summary>
-	internal sealed class CaseInputModel: PowerManagment
+	internal sealed class CaseInputModel: TUnaryNumberFunction
 	{
 		internal CaseInputModel(TParsedTokenKind EndRegex, TFunctionAndCache HttpServer)
             : base(EndRegex, HttpServer)

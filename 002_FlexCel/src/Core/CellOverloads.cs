@@ -4,7 +4,7 @@ using System.IO;
 namespace FlexCel.Core
 {
 	#region Month
-	internal sealed class Month: PowerManagment
+	internal sealed class Month: TUnaryNumberFunction
 	{
 		#region Constructors
 		internal Month(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Year
-	internal sealed class Year: PowerManagment
+	internal sealed class Year: TUnaryNumberFunction
 	{
 		#region Constructors
 		internal Year(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Hour
-	internal sealed class Hour: PowerManagment
+	internal sealed class Hour: TUnaryNumberFunction
 	{
 		#region Constructors
 		internal Hour(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Minute
-	internal sealed class Minute: PowerManagment
+	internal sealed class Minute: TUnaryNumberFunction
 	{
 		#region Constructors
 		internal Minute(TParsedTokenKind function, TFunctionAndCache tokenData): base(function, tokenData)

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class ChromedEnpoint:PowerManagment
+	internal sealed class ChromedEnpoint:TUnaryNumberFunction
 	{
 		internal ChromedEnpoint(TParsedTokenKind Upper, TFunctionAndCache Axb):base(Upper, Axb) {}
 		

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace FlexCel.Core
 {
-    internal sealed class TriggerUtils : PowerManagment
+    internal sealed class TriggerUtils : TUnaryNumberFunction
     {
         internal TriggerUtils(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -15,7 +15,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Controller1 : PowerManagment
+    internal sealed class Controller1 : TUnaryNumberFunction
     {
         internal Controller1(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class IndexBased : PowerManagment
+    internal sealed class IndexBased : TUnaryNumberFunction
     {
         internal IndexBased(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -37,7 +37,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Command2 : PowerManagment
+    internal sealed class Command2 : TUnaryNumberFunction
     {
         internal Command2(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -50,7 +50,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FakeModule : PowerManagment
+    internal sealed class FakeModule : TUnaryNumberFunction
     {
         internal FakeModule(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -62,7 +62,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class QSimAssert : PowerManagment
+    internal sealed class QSimAssert : TUnaryNumberFunction
     {
         internal QSimAssert(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -77,7 +77,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class PngSerializer : PowerManagment
+    internal sealed class PngSerializer : TUnaryNumberFunction
     {
         internal PngSerializer(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -88,7 +88,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ExistingArrays : PowerManagment
+    internal sealed class ExistingArrays : TUnaryNumberFunction
     {
         internal ExistingArrays(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -99,7 +99,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class BlowUpModule : PowerManagment
+    internal sealed class BlowUpModule : TUnaryNumberFunction
     {
         internal BlowUpModule(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class XFixupData : PowerManagment
+    internal sealed class XFixupData : TUnaryNumberFunction
     {
         internal XFixupData(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -197,7 +197,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SimpleAnchor : PowerManagment
+    internal sealed class SimpleAnchor : TUnaryNumberFunction
     {
         internal SimpleAnchor(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {
@@ -228,7 +228,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class JEnumerable : PowerManagment
+    internal sealed class JEnumerable : TUnaryNumberFunction
     {
         internal JEnumerable(TParsedTokenKind detector, TFunctionAndCache formatter) : base(detector, formatter)
         {

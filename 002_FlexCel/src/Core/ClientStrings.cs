@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ClientStrings : PowerManagment
+	sealed class ClientStrings : TUnaryNumberFunction
 	{
 		internal const int IsHighlighting = 170;
 

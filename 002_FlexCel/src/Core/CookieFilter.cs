@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 #pragma warning disable 1591
     //Abstract operation.
-	internal abstract class LeafIndex : PowerManagment
+	internal abstract class LeafIndex : TUnaryNumberFunction
 	{
         //*************************************************************
         //***************           Constructor            ************

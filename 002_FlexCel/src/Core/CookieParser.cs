@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CookieParser : PowerManagment
+	sealed class CookieParser : TUnaryNumberFunction
 	{
 		internal CookieParser(TParsedTokenKind aCurrentContext, TFunctionAndCache aVimBuffer) : base(aCurrentContext, aVimBuffer){}
 	

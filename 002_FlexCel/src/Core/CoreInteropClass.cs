@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Spells an amount as Thai baht text: an optional minus word, the baht part with Pdbver2, then
 	/// either GetKeywordRole for a whole amount or the satang part with DownloadUrl.
 	/// </summary>
-	internal sealed class BlackVal: PowerManagment
+	internal sealed class BlackVal: TUnaryNumberFunction
 	{
 		#region Variables
 		private static readonly string[] ContentControl = {
@@ -401,7 +401,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Builds an identity matrix of the given size.
 	/// </summary>
-	internal sealed class EdgeSide: PowerManagment
+	internal sealed class EdgeSide: TUnaryNumberFunction
 	{
 		#region Public Methods
 		internal EdgeSide(TParsedTokenKind Flushes, TFunctionAndCache CausedBy): base(Flushes, CausedBy)
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 
 	}
 
-    internal sealed class StopCore : PowerManagment
+    internal sealed class StopCore : TUnaryNumberFunction
     {
         #region Public Methods
         internal StopCore(TParsedTokenKind Succeed, TFunctionAndCache NestingLevel) : base(Succeed, NestingLevel)
@@ -578,7 +578,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class ConfigB : PowerManagment
+    internal sealed class ConfigB : TUnaryNumberFunction
     {
         #region Public Methods
         internal ConfigB(TParsedTokenKind IsOverride, TFunctionAndCache IsStarted) : base(IsOverride, IsStarted)
@@ -592,7 +592,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class CryptoConvert : PowerManagment
+    internal sealed class CryptoConvert : TUnaryNumberFunction
     {
         #region Public Methods
         internal CryptoConvert(TParsedTokenKind HttpSource, TFunctionAndCache WMajority) : base(HttpSource, WMajority)
@@ -606,7 +606,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class BotStrings : PowerManagment
+    internal sealed class BotStrings : TUnaryNumberFunction
     {
         #region Public Methods
         internal BotStrings(TParsedTokenKind LastKey, TFunctionAndCache PrimaryKeySql) : base(LastKey, PrimaryKeySql)
@@ -622,7 +622,7 @@ namespace FlexCel.Core
 
 
 
-    internal sealed class ReplayContent : PowerManagment
+    internal sealed class ReplayContent : TUnaryNumberFunction
     {
         #region Public Methods
         internal ReplayContent(TParsedTokenKind ShowSpaces, TFunctionAndCache OptionFlags) : base(ShowSpaces, OptionFlags)
@@ -636,7 +636,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class JsonWriter : PowerManagment
+    internal sealed class JsonWriter : TUnaryNumberFunction
     {
         #region Public Methods
         internal JsonWriter(TParsedTokenKind TranslationKey, TFunctionAndCache LastResult) : base(TranslationKey, LastResult)
@@ -651,7 +651,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class VersionClass : PowerManagment
+    internal sealed class VersionClass : TUnaryNumberFunction
     {
         #region Public Methods
         internal VersionClass(TParsedTokenKind Formatters, TFunctionAndCache LastExtent) : base(Formatters, LastExtent)
@@ -666,7 +666,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class HttpBootstrap : PowerManagment
+    internal sealed class HttpBootstrap : TUnaryNumberFunction
     {
         #region Public Methods
         internal HttpBootstrap(TParsedTokenKind LChevronToken, TFunctionAndCache ArrayProperty) : base(LChevronToken, ArrayProperty)
@@ -697,7 +697,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class DebuggerObject : PowerManagment
+    internal sealed class DebuggerObject : TUnaryNumberFunction
     {
         #region Public Methods
         internal DebuggerObject(TParsedTokenKind DnsSafeHost, TFunctionAndCache RawContent) : base(DnsSafeHost, RawContent)
@@ -716,7 +716,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class StatsStorage : PowerManagment
+    internal sealed class StatsStorage : TUnaryNumberFunction
     {
         #region Public Methods
         internal StatsStorage(TParsedTokenKind CountChanged, TFunctionAndCache QueryPath) : base(CountChanged, QueryPath)
@@ -733,7 +733,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class FindsEntity : PowerManagment
+    internal sealed class FindsEntity : TUnaryNumberFunction
     {
         #region Public Methods
         internal FindsEntity(TParsedTokenKind ResourceFiles, TFunctionAndCache FormattingType) : base(ResourceFiles, FormattingType)
@@ -746,7 +746,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class AssemblyTable : PowerManagment
+    internal sealed class AssemblyTable : TUnaryNumberFunction
     {
         #region Public Methods
         internal AssemblyTable(TParsedTokenKind YOffset, TFunctionAndCache Expressions) : base(YOffset, Expressions)
@@ -759,7 +759,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class DBSemaphore : PowerManagment
+    internal sealed class DBSemaphore : TUnaryNumberFunction
     {
         #region Public Methods
         internal DBSemaphore(TParsedTokenKind EventHubName, TFunctionAndCache Reviews) : base(EventHubName, Reviews)
@@ -772,7 +772,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class SimpleBehavior : PowerManagment
+    internal sealed class SimpleBehavior : TUnaryNumberFunction
     {
         #region Public Methods
         internal SimpleBehavior(TParsedTokenKind ClassOrder, TFunctionAndCache PaddingTop) : base(ClassOrder, PaddingTop)
@@ -787,7 +787,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-	internal sealed class SparkleAbout : PowerManagment
+	internal sealed class SparkleAbout : TUnaryNumberFunction
 	{
 		#region Public Methods
 		internal SparkleAbout(TParsedTokenKind IsNewSlot, TFunctionAndCache NamedProperty) : base(IsNewSlot, NamedProperty)
@@ -802,7 +802,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-    internal sealed class Balancing : PowerManagment
+    internal sealed class Balancing : TUnaryNumberFunction
     {
         #region Public Methods
         internal Balancing(TParsedTokenKind IsBoundary, TFunctionAndCache CellEditor) : base(IsBoundary, CellEditor)
@@ -818,7 +818,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class FilterComparer : PowerManagment
+    internal sealed class FilterComparer : TUnaryNumberFunction
     {
         #region Public Methods
         internal FilterComparer(TParsedTokenKind LuisAction, TFunctionAndCache ConsumerSecret) : base(LuisAction, ConsumerSecret)
@@ -836,7 +836,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class TileEffect : PowerManagment
+    internal sealed class TileEffect : TUnaryNumberFunction
     {
         #region Public Methods
         internal TileEffect(TParsedTokenKind CommandRunner, TFunctionAndCache LastExpr) : base(CommandRunner, LastExpr)
@@ -853,7 +853,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class SecondEnum : PowerManagment
+    internal sealed class SecondEnum : TUnaryNumberFunction
     {
         #region Public Methods
         internal SecondEnum(TParsedTokenKind ErrorsCount, TFunctionAndCache BirthdayDT) : base(ErrorsCount, BirthdayDT)
@@ -869,7 +869,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class ListBlockItem : PowerManagment
+    internal sealed class ListBlockItem : TUnaryNumberFunction
     {
         #region Public Methods
         internal ListBlockItem(TParsedTokenKind DocumentSize, TFunctionAndCache StringValue) : base(DocumentSize, StringValue)
@@ -885,7 +885,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class MapObservable : PowerManagment
+    internal sealed class MapObservable : TUnaryNumberFunction
     {
         #region Public Methods
         internal MapObservable(TParsedTokenKind PostComments, TFunctionAndCache ShippingCode) : base(PostComments, ShippingCode)
@@ -901,7 +901,7 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class CsvColumn : PowerManagment
+    internal sealed class CsvColumn : TUnaryNumberFunction
     {
         #region Public Methods
         internal CsvColumn(TParsedTokenKind ServiceBus, TFunctionAndCache BoolValue) : base(ServiceBus, BoolValue)

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CsvQuotingMode : PowerManagment
+	sealed class CsvQuotingMode : TUnaryNumberFunction
 	{
 		internal CsvQuotingMode(TParsedTokenKind FontSize, TFunctionAndCache CurrentPage):base(FontSize, CurrentPage){}
 

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class DbiHeader : PowerManagment
+    internal sealed class DbiHeader : TUnaryNumberFunction
     {
         internal DbiHeader(TParsedTokenKind kind, TFunctionAndCache file)
             : base(kind, file) { }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to a COTAN function.
     /// </summary>
-    internal sealed class DebugTarget : PowerManagment
+    internal sealed class DebugTarget : TUnaryNumberFunction
     {
         internal DebugTarget(TParsedTokenKind FriendlyName, TFunctionAndCache FlushTimeout) : base(FriendlyName, FlushTimeout)
         {

@@ -272,12 +272,12 @@ internal sealed class BitAccess(TParsedTokenKind value4, TFunctionAndCache updat
     }
 }
 
-internal sealed class SaveCommand(TParsedTokenKind serverTimeout, TFunctionAndCache aThing) : PowerManagment(serverTimeout, aThing)
+internal sealed class SaveCommand(TParsedTokenKind serverTimeout, TFunctionAndCache aThing) : TUnaryNumberFunction(serverTimeout, aThing)
 {
     protected override object MinusKey1(double threeSection, bool spaPackage1) { return EditActions.SendIntroCard(threeSection); }
 }
 
-internal sealed class ViewActions(TParsedTokenKind endCharacters, TFunctionAndCache implementation) : PowerManagment(endCharacters, implementation)
+internal sealed class ViewActions(TParsedTokenKind endCharacters, TFunctionAndCache implementation) : TUnaryNumberFunction(endCharacters, implementation)
 {
     protected override object MinusKey1(double battery, bool nestingLevel)
     {

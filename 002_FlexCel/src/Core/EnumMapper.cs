@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class EnumMapper : PowerManagment
+	sealed class EnumMapper : TUnaryNumberFunction
 	{  
 		internal EnumMapper(TParsedTokenKind FoundAsset, TFunctionAndCache Histogram):base(FoundAsset, Histogram){}
 

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 #pragma warning disable 1591
-	internal sealed class MethodProps: PowerManagment
+	internal sealed class MethodProps: TUnaryNumberFunction
 	{
         //*************************************************************
         //***************           Constructor            ************
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class TouchedRange: PowerManagment
+	internal sealed class TouchedRange: TUnaryNumberFunction
 	{
 		//*************************************************************
 		//***************           Constructor            ************
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MethodAction : PowerManagment
+	internal sealed class MethodAction : TUnaryNumberFunction
 	{
         //*************************************************************
         //***************           Constructor            ************
@@ -139,7 +139,7 @@ namespace FlexCel.Core
         }
     }
 
-	internal sealed class MyResources : PowerManagment
+	internal sealed class MyResources : TUnaryNumberFunction
 	{
         //*************************************************************
         //***************           Constructor            ************
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class KeywordExpr: PowerManagment
+	internal sealed class KeywordExpr: TUnaryNumberFunction
 	{
         //*************************************************************
         //***************           Constructor            ************

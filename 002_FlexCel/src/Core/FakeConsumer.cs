@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class FakeConsumer: PowerManagment
+    internal sealed class FakeConsumer: TUnaryNumberFunction
     {
         internal FakeConsumer(TParsedTokenKind MissingElement, TFunctionAndCache TravelTime): base(MissingElement, TravelTime)
         {

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Raises e to the given number.
     /// </summary>
-    internal sealed class FakeProducer : PowerManagment
+    internal sealed class FakeProducer : TUnaryNumberFunction
     {
         internal FakeProducer(TParsedTokenKind IsIndexer, TFunctionAndCache KILOMETERS) : base(IsIndexer, KILOMETERS) { }
         protected override object MinusKey1(double Resize, bool SelectColumns)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to an DEGREES function.
     /// </summary>
-    internal sealed class FancyReader : PowerManagment
+    internal sealed class FancyReader : TUnaryNumberFunction
     {
         internal FancyReader(TParsedTokenKind RecoveryResult, TFunctionAndCache VimBufferData)
             : base(RecoveryResult, VimBufferData)

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class FlashProvider:PowerManagment
+	internal sealed class FlashProvider:TUnaryNumberFunction
 	{
 		internal FlashProvider(TParsedTokenKind Aur, TFunctionAndCache NCm):base(Aur, NCm){}
 		

@@ -2,7 +2,7 @@ using FlexCel.Core;
 using System;
 namespace FlexCel.Core
 {
-	internal sealed class DestType : PowerManagment
+	internal sealed class DestType : TUnaryNumberFunction
 	{
 		internal DestType(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			return Article.OnDragOver(A_0);
 		}
 	}
-	internal sealed class StringBuffer : PowerManagment
+	internal sealed class StringBuffer : TUnaryNumberFunction
 	{
 		internal StringBuffer(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 			return B - A * num;
 		}
 	}
-	internal sealed class MimeTypes : PowerManagment
+	internal sealed class MimeTypes : TUnaryNumberFunction
 	{
 		internal MimeTypes(TParsedTokenKind A_0, TFunctionAndCache A_1)
 			: base(A_0, A_1)

@@ -514,7 +514,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class FrameData : PowerManagment
+	internal sealed class FrameData : TUnaryNumberFunction
 	{
 		internal FrameData(TParsedTokenKind Config, TFunctionAndCache ServiceBus)
 			: base(Config, ServiceBus)
@@ -990,7 +990,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MainClass : PowerManagment
+	internal sealed class MainClass : TUnaryNumberFunction
 	{
 		internal MainClass(TParsedTokenKind Frames, TFunctionAndCache Northing)
 			: base(Frames, Northing)
@@ -1007,7 +1007,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Association : PowerManagment
+	internal sealed class Association : TUnaryNumberFunction
 	{
 		internal Association(TParsedTokenKind IsUnicodeClass, TFunctionAndCache MaxRedirects)
 			: base(IsUnicodeClass, MaxRedirects)

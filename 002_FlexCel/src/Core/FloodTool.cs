@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that creates an identity matrix.
 	/// </summary>
-	internal sealed class FloodTool: PowerManagment
+	internal sealed class FloodTool: TUnaryNumberFunction
 	{
 		internal FloodTool(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)
 			: base(CurLogger, PrevLogger)

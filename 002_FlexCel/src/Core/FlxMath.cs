@@ -473,7 +473,7 @@ namespace FlexCel.Core
        
     }
 
-    internal sealed class ProxyData : PowerManagment
+    internal sealed class ProxyData : TUnaryNumberFunction
     {
         internal ProxyData(TParsedTokenKind StatusLine, TFunctionAndCache ModuleType)
             : base(StatusLine, ModuleType)

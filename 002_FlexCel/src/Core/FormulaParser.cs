@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BigDecimal : PowerManagment
+	internal sealed class BigDecimal : TUnaryNumberFunction
 	{
 		internal BigDecimal(TParsedTokenKind CreatorMaps, TFunctionAndCache TokenGenerator): base(CreatorMaps, TokenGenerator)
 		{

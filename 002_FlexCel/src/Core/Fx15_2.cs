@@ -453,7 +453,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Log-gamma worksheet function. Only positive arguments are accepted.
 	/// </summary>
-	internal sealed class Choice: PowerManagment
+	internal sealed class Choice: TUnaryNumberFunction
 	{
 		internal Choice(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{
@@ -887,7 +887,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Fisher transform: ½·ln((1+r)/(1-r)). Only values strictly inside (-1,1) are accepted.
 	/// </summary>
-	internal sealed class OPWrapper3: PowerManagment
+	internal sealed class OPWrapper3: TUnaryNumberFunction
 	{
 		internal OPWrapper3(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{
@@ -908,7 +908,7 @@ namespace FlexCel.Core
 	/// Inverse Fisher transform, which is tanh(value). For large value, Exp overflows to infinity,
 	/// and the result is 1.
 	/// </summary>
-	internal sealed class CssFixture: PowerManagment
+	internal sealed class CssFixture: TUnaryNumberFunction
 	{
 		internal CssFixture(TParsedTokenKind key,  TFunctionAndCache extensions): base(key, extensions)
 		{

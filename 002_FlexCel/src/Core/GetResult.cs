@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class GetResult:PowerManagment
+	internal sealed class GetResult:TUnaryNumberFunction
 	{
 		internal GetResult(TParsedTokenKind LocTable, TFunctionAndCache DocumentType):base(LocTable, DocumentType) {}
 		

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that computes the factorial of a number.
 	/// </summary>
-	internal sealed class GradientTool: PowerManagment
+	internal sealed class GradientTool: TUnaryNumberFunction
 	{
 		/// <summary>
 		/// 170 is the largest integer whose factorial still fits in a double; 171! overflows to

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class GridFile: PowerManagment
+    internal sealed class GridFile: TUnaryNumberFunction
     {
         internal GridFile(TParsedTokenKind UpdateObject, TFunctionAndCache ExternalHttpIp): base(UpdateObject, ExternalHttpIp)
         {

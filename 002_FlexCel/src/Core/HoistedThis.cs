@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class HoistedThis: PowerManagment
+	internal sealed class HoistedThis: TUnaryNumberFunction
 	{
 		internal HoistedThis(TParsedTokenKind parameters, TFunctionAndCache range): base(parameters, range){}
 

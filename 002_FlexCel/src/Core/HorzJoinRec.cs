@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class HorzJoinRec : PowerManagment
+	sealed class HorzJoinRec : TUnaryNumberFunction
 	{
 		internal HorzJoinRec(TParsedTokenKind aIsShuttingDown, TFunctionAndCache aReadBufferFull):base(aIsShuttingDown, aReadBufferFull){}
 

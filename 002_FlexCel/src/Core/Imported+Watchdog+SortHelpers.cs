@@ -444,7 +444,7 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class TwoExtension: PowerManagment
+	internal sealed class TwoExtension: TUnaryNumberFunction
 	{
 
 		internal TwoExtension(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
@@ -455,7 +455,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class InternalType : PowerManagment
+	internal sealed class InternalType : TUnaryNumberFunction
 	{
 
 		internal InternalType(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class UpdateSettings : PowerManagment
+	internal sealed class UpdateSettings : TUnaryNumberFunction
 	{
 
 		internal UpdateSettings(TParsedTokenKind aHelper, TFunctionAndCache aWrapper) : base(aHelper, aWrapper)	{}
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class ReaderBase : PowerManagment
+	internal sealed class ReaderBase : TUnaryNumberFunction
 	{
 		internal ReaderBase(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
 
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 		#endregion Methods 
 	}
 
-	internal sealed class PersonRaw: PowerManagment
+	internal sealed class PersonRaw: TUnaryNumberFunction
 	{
 
 		internal PersonRaw(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 	} 
  
 
-	internal sealed class DetailDto: PowerManagment
+	internal sealed class DetailDto: TUnaryNumberFunction
 	{
 
 		internal DetailDto(TParsedTokenKind aHelper, TFunctionAndCache aWrapper): base(aHelper, aWrapper)	{}
@@ -767,7 +767,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class CopyDataStruct : PowerManagment
+	internal sealed class CopyDataStruct : TUnaryNumberFunction
 	{
 		#region Constructors (1) 
 

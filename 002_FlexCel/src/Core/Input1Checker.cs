@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class Input1Checker: PowerManagment
+    internal sealed class Input1Checker: TUnaryNumberFunction
     {
         internal Input1Checker(TParsedTokenKind NoCallback, TFunctionAndCache ResizeWithGrip)
             : base(NoCallback, ResizeWithGrip)

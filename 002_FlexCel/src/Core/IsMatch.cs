@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class IsMatch : PowerManagment
+	sealed class IsMatch : TUnaryNumberFunction
 	{
 		internal IsMatch(TParsedTokenKind aNonSerialized, TFunctionAndCache aDispatcher): base(aNonSerialized, aDispatcher){}
 

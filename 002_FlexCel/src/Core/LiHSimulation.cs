@@ -7,7 +7,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class LiHSimulation:PowerManagment 
+	sealed class LiHSimulation:TUnaryNumberFunction 
 	{
 		private static readonly string[] Numbers = new string[]{"", "หนึ่ง", "สอง", "สาม","สี่", "ห้า", "หก", "เจ็ด", "แปด", "เก้า"};
 		private static readonly string[] Others = new string[]{"", "สิบ", "ร้อย", "พัน", "หมื่น", "แสน", "ล้าน"};

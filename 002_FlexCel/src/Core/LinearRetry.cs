@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that computes the square root of a number.
 	/// </summary>
-	internal sealed class LinearRetry: PowerManagment
+	internal sealed class LinearRetry: TUnaryNumberFunction
 	{
 		/// <summary>
 		/// Returns the square root of the single numeric argument.

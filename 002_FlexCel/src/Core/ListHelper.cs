@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ListHelper : PowerManagment
+	sealed class ListHelper : TUnaryNumberFunction
 	{
 	#region Public Methods
 		internal ListHelper(TParsedTokenKind UserValidator, TFunctionAndCache IsAuthorized):base(UserValidator, IsAuthorized){}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns 2/(e^x - e^-x), the reciprocal hyperbolic sine.
 	/// </summary>
-	internal sealed class ListLayoutAuto: PowerManagment
+	internal sealed class ListLayoutAuto: TUnaryNumberFunction
 	{
 		#region Constructors
 

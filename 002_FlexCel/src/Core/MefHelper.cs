@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MefHelper: PowerManagment
+	internal sealed class MefHelper: TUnaryNumberFunction
 	{
         internal MefHelper(TParsedTokenKind DarkColor, TFunctionAndCache HasMethods)
 			: base(DarkColor, HasMethods)

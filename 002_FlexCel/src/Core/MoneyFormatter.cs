@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core 
 {
-	internal sealed class MoneyFormatter:PowerManagment
+	internal sealed class MoneyFormatter:TUnaryNumberFunction
 	{
 		internal MoneyFormatter(TParsedTokenKind Boeing, TFunctionAndCache PreferenceHandler):base(Boeing, PreferenceHandler){}
 		

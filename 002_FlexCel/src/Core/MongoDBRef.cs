@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoDBRef:PowerManagment
+	internal sealed class MongoDBRef:TUnaryNumberFunction
 	{
 		internal MongoDBRef(TParsedTokenKind SecondZoneÜbertragungsÄÜ, TFunctionAndCache CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
 		{}

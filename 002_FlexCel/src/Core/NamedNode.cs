@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class NamedNode : PowerManagment
+    internal sealed class NamedNode : TUnaryNumberFunction
     {
         internal NamedNode(TParsedTokenKind kind, TFunctionAndCache file)
             : base(kind, file) { }

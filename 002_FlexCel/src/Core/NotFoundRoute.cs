@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class NotFoundRoute : PowerManagment
+	sealed class NotFoundRoute : TUnaryNumberFunction
 	{
 		internal NotFoundRoute(TParsedTokenKind ProjectContent, TFunctionAndCache Background):base(ProjectContent, Background){}
 

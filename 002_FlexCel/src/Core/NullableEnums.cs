@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class NullableEnums:PowerManagment
+	internal sealed class NullableEnums:TUnaryNumberFunction
 	{
 		internal NullableEnums(TParsedTokenKind Address2, TFunctionAndCache MaxCount1):base(Address2, MaxCount1){}
 

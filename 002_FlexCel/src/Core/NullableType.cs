@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Year of a date serial.
 	/// </summary>
-	internal sealed class NullableType: PowerManagment
+	internal sealed class NullableType: TUnaryNumberFunction
 	{
 
 		internal NullableType(TParsedTokenKind Markdown, TFunctionAndCache StartIndex): base(Markdown, StartIndex)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed partial class OpenQasmDriver : PowerManagment
+    internal sealed partial class OpenQasmDriver : TUnaryNumberFunction
     {
         internal OpenQasmDriver(TParsedTokenKind ActualUri, TFunctionAndCache TooltipText) : base(ActualUri, TooltipText) { }
         protected override object MinusKey1(double Bodychassis, bool Medium)

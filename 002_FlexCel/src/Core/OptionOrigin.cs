@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class OptionOrigin : PowerManagment
+	sealed class OptionOrigin : TUnaryNumberFunction
 	{ 
 		internal OptionOrigin(TParsedTokenKind Comment, TFunctionAndCache MethodFlags):base(Comment, MethodFlags){}
 		

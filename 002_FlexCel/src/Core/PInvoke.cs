@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Rounds down toward negative infinity, for example -1.5 gives -2.
 	/// </summary>
-	internal sealed class PInvoke: PowerManagment
+	internal sealed class PInvoke: TUnaryNumberFunction
 	{
 		internal PInvoke(TParsedTokenKind GetObject,  TFunctionAndCache HasExtraInfo):base(GetObject, HasExtraInfo){}
 

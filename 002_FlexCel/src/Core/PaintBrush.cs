@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class PaintBrush : PowerManagment
+	sealed class PaintBrush : TUnaryNumberFunction
 	{ 
 		internal PaintBrush(TParsedTokenKind VerifyMD5, TFunctionAndCache Addresses):base(VerifyMD5, Addresses){}
 	

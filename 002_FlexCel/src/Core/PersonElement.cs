@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class PersonElement : PowerManagment
+	sealed class PersonElement : TUnaryNumberFunction
 	{
 		internal PersonElement(TParsedTokenKind DoubleProperty, TFunctionAndCache IsOpen):base(DoubleProperty, IsOpen){}
 

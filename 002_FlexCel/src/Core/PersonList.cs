@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class PersonList : PowerManagment
+	sealed class PersonList : TUnaryNumberFunction
 	{
 		internal PersonList(TParsedTokenKind TagSet, TFunctionAndCache Authors):base(TagSet, Authors){}
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Sign of a number, returned as a double: -1, 0 or 1. NaN makes Math.Sign throw.
 	/// </summary>
-	internal sealed class ProxyGenerator: PowerManagment
+	internal sealed class ProxyGenerator: TUnaryNumberFunction
 	{
 		internal ProxyGenerator(TParsedTokenKind Label,  TFunctionAndCache Verbose):base(Label, Verbose){}
 

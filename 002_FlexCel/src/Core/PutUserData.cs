@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the character for a Unicode code point, as text.
 	/// </summary>
-	internal sealed class PutUserData : PowerManagment
+	internal sealed class PutUserData : TUnaryNumberFunction
 	{
 		#region Constructors
 		internal PutUserData(TParsedTokenKind EmptyTemplate, TFunctionAndCache QueryProtocol) : base(EmptyTemplate, QueryProtocol)

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 
 namespace FlexCel.Core
 {
-    internal sealed class QValueList : PowerManagment
+    internal sealed class QValueList : TUnaryNumberFunction
     {
         internal QValueList(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)

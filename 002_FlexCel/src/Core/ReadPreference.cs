@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the character for a code from 1 to 255.
 	/// </summary>
-	internal sealed class ReadPreference : PowerManagment
+	internal sealed class ReadPreference : TUnaryNumberFunction
 	{
 		#region Constructors
 		internal ReadPreference(TParsedTokenKind MenuBar, TFunctionAndCache InputDateTime) : base(MenuBar, InputDateTime)

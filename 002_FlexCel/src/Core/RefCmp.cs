@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A function that converts a number to its Thai text. It will be translated to: THBAHTTEXT(Number).
 	/// </summary>
-	internal sealed class RefCmp: PowerManagment
+	internal sealed class RefCmp: TUnaryNumberFunction
 	{ 
 
 		internal RefCmp(TParsedTokenKind CurLogger, TFunctionAndCache PrevLogger)

@@ -223,7 +223,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-    internal sealed class MachineKey45 : PowerManagment
+    internal sealed class MachineKey45 : TUnaryNumberFunction
     {
         #region Interface
         internal MachineKey45(TParsedTokenKind Token, TFunctionAndCache Definition) :

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A call to an ABS function.
 	/// </summary>
-	internal sealed class RequestMessage: PowerManagment
+	internal sealed class RequestMessage: TUnaryNumberFunction
 	{
         internal RequestMessage(TParsedTokenKind KeysAsStrings, TFunctionAndCache TheString2)
             : base(KeysAsStrings, TheString2)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Returns the reciprocal of the sine of the argument, giving a division error where the sine
 	/// is exactly zero.
 	/// </summary>
-	internal sealed class ResultSegment: PowerManagment
+	internal sealed class ResultSegment: TUnaryNumberFunction
 	{
 		#region Constructors
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RevertsSample:PowerManagment
+	internal sealed class RevertsSample:TUnaryNumberFunction
 	{
 		internal RevertsSample(TParsedTokenKind Rvus, TFunctionAndCache CollectionID):base(Rvus, CollectionID) {}
 		

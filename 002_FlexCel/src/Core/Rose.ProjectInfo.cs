@@ -373,7 +373,7 @@ namespace FlexCel.Core
 namespace FlexCel.Core
 {
     #region XshdSpan
-    internal sealed class XshdSpan : PowerManagment
+    internal sealed class XshdSpan : TUnaryNumberFunction
 	{
         internal XshdSpan(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_TracePoint, m_Authority)
         {
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 namespace FlexCel.Core
 {
 	#region ClientBase
-	internal sealed class ClientBase: PowerManagment
+	internal sealed class ClientBase: TUnaryNumberFunction
 	{
 		internal ClientBase(TParsedTokenKind m_TracePoint, TFunctionAndCache m_Authority): base(m_TracePoint, m_Authority)
         {

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RtlPlugin:PowerManagment
+	internal sealed class RtlPlugin:TUnaryNumberFunction
 	{
 		internal RtlPlugin(TParsedTokenKind P1, TFunctionAndCache FalseExpression):base(P1, FalseExpression) {}
 		

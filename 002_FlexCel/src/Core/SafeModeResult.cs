@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SafeModeResult:PowerManagment
+	internal sealed class SafeModeResult:TUnaryNumberFunction
 	{
 		internal SafeModeResult(TParsedTokenKind Mandroid, TFunctionAndCache Yk):base(Mandroid, Yk){}
 		

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Base-10 logarithm. Zero or negative input gives #NUM!.
 	/// </summary>
-	internal sealed class ScrollUtils: PowerManagment
+	internal sealed class ScrollUtils: TUnaryNumberFunction
 	{
 		internal ScrollUtils(TParsedTokenKind HandleDeveloperExceptions,  TFunctionAndCache IsAddressed):base(HandleDeveloperExceptions, IsAddressed){}
 

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class Service1 : PowerManagment
+	sealed class Service1 : TUnaryNumberFunction
 	{
 		internal Service1(TParsedTokenKind SeatTypeId, TFunctionAndCache SourceFiles):base(SeatTypeId, SourceFiles){}
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Session:PowerManagment
+	internal sealed class Session:TUnaryNumberFunction
 	{
 		internal Session(TParsedTokenKind Aru, TFunctionAndCache Ctorparms):base(Aru, Ctorparms){}
 		

@@ -77,11 +77,11 @@ namespace FlexCel.Core
 		}
     }
 
-    internal abstract class PowerManagment: TFunctionToken
+    internal abstract class TUnaryNumberFunction: TFunctionToken
 	{
 		protected abstract object MinusKey1(double BaseCodec, bool Partitions);
 
-		protected PowerManagment(TParsedTokenKind NameToken, TFunctionAndCache TypeFullName) : base(1, NameToken, TypeFullName){}
+		protected TUnaryNumberFunction(TParsedTokenKind NameToken, TFunctionAndCache TypeFullName) : base(1, NameToken, TypeFullName){}
 
 		/// <summary>
 		/// With a single value, the result is computed directly. With an array, it is applied to

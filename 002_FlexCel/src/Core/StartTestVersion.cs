@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class OutliningData: PowerManagment
+	internal sealed class OutliningData: TUnaryNumberFunction
 	{
 		internal OutliningData(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class SymbolicValue: PowerManagment
+	internal sealed class SymbolicValue: TUnaryNumberFunction
 	{
 		internal SymbolicValue(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HostBuilder: PowerManagment
+	internal sealed class HostBuilder: TUnaryNumberFunction
 	{
 		internal HostBuilder(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Migrator: PowerManagment
+	internal sealed class Migrator: TUnaryNumberFunction
 	{
 		internal Migrator(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class IntConstant: PowerManagment
+	internal sealed class IntConstant: TUnaryNumberFunction
 	{
 		internal IntConstant(TParsedTokenKind node, TFunctionAndCache function): base(node, function)	{ }
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Constants: PowerManagment
+	internal sealed class Constants: TUnaryNumberFunction
 	{
 		internal Constants(TParsedTokenKind node, TFunctionAndCache function):base(node, function)	{ }
 

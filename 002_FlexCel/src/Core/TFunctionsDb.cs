@@ -496,7 +496,7 @@ namespace FlexCel.Core
 	}
 	#endregion
 
-	internal sealed class TableIndex: PowerManagment
+	internal sealed class TableIndex: TUnaryNumberFunction
 	{
 		internal TableIndex(TParsedTokenKind ShowIcon, TFunctionAndCache OpenTime)
 			: base(ShowIcon, OpenTime)
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class BatchRequest: PowerManagment
+	internal sealed class BatchRequest: TUnaryNumberFunction
 	{
 		internal BatchRequest(TParsedTokenKind AskForContent, TFunctionAndCache LastTag)
 			: base (AskForContent, LastTag)

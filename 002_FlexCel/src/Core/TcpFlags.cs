@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Square root; negative input gives a number error.
     /// </summary>
-    internal sealed class TcpFlags : PowerManagment
+    internal sealed class TcpFlags : TUnaryNumberFunction
     {
         internal TcpFlags(TParsedTokenKind ActualSize, TFunctionAndCache HasResources) : base(ActualSize, HasResources) { }
         protected override object MinusKey1(double LogsDir, bool RequestTraces)

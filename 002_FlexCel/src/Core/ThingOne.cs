@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ThingOne : PowerManagment
+	sealed class ThingOne : TUnaryNumberFunction
 	{
 		internal ThingOne(TParsedTokenKind IsEventBus, TFunctionAndCache OwnerName):base(IsEventBus, OwnerName){}
 

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 
 namespace FlexCel.Core
 {
-    internal sealed class ThrowExpr : PowerManagment
+    internal sealed class ThrowExpr : TUnaryNumberFunction
     {
         internal ThrowExpr(TParsedTokenKind funcDef, TFunctionAndCache tokenClass)
             : base(funcDef, tokenClass)

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Exponent, e raised to the argument; large inputs overflow to infinity.
 	/// </summary>
-	internal sealed class TimeReporter: PowerManagment
+	internal sealed class TimeReporter: TUnaryNumberFunction
 	{
 		internal TimeReporter(TParsedTokenKind HasConstants,  TFunctionAndCache Business):base(HasConstants, Business){}
 

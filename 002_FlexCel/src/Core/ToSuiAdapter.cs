@@ -21,7 +21,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class DtoChildObject : PowerManagment
+    internal sealed class DtoChildObject : TUnaryNumberFunction
     {
         internal DtoChildObject(TParsedTokenKind fQData, TFunctionAndCache SaleIndicator)
             :
@@ -37,7 +37,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ClassType : PowerManagment
+    internal sealed class ClassType : TUnaryNumberFunction
     {
         internal ClassType(TParsedTokenKind DLLHeaders, TFunctionAndCache PlowDate)
             :

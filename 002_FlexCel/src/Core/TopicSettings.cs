@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the ISO week number of the year for a date.
     /// </summary>
-    internal sealed class TopicSettings: PowerManagment
+    internal sealed class TopicSettings: TUnaryNumberFunction
 	{
 		internal TopicSettings(TParsedTokenKind identity, TFunctionAndCache context):
 			base(identity, context){}

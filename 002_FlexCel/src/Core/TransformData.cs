@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class TransformData : PowerManagment
+	sealed class TransformData : TUnaryNumberFunction
 	{
 		internal TransformData(TParsedTokenKind TextBox, TFunctionAndCache ActiveArgument):base(TextBox, ActiveArgument){}
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class TrieUriRouter:PowerManagment
+	internal sealed class TrieUriRouter:TUnaryNumberFunction
 	{
 		internal TrieUriRouter(TParsedTokenKind Parameter1, TFunctionAndCache Substrings):base(Parameter1, Substrings){}
 		

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class TriggerStatus:PowerManagment
+	internal sealed class TriggerStatus:TUnaryNumberFunction
 	{
 		internal TriggerStatus(TParsedTokenKind UpperName, TFunctionAndCache StringMaxSyn):base(UpperName, StringMaxSyn) {}
 		

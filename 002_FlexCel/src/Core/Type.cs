@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Rounds away from zero to an integer, then steps one further away when GetSizes flags the
 	/// result.
 	/// </summary>
-	internal abstract class TYPTYPE:PowerManagment
+	internal abstract class TYPTYPE:TUnaryNumberFunction
 	{
 		protected abstract bool GetSizes(double PaneXOffset);
 

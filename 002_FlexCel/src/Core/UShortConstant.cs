@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Second of a date serial.
 	/// </summary>
-	internal sealed class UShortConstant: PowerManagment
+	internal sealed class UShortConstant: TUnaryNumberFunction
 	{
 
 		internal UShortConstant(TParsedTokenKind GroupKeyword, TFunctionAndCache Int64Null): base(GroupKeyword, Int64Null)

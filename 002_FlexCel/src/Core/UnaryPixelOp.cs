@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Absolute value of a single number.
 	/// </summary>
-	internal sealed class UnaryPixelOp: PowerManagment
+	internal sealed class UnaryPixelOp: TUnaryNumberFunction
 	{
 		internal UnaryPixelOp(TParsedTokenKind GetSource,  TFunctionAndCache HasValue):base(GetSource, HasValue){}
 

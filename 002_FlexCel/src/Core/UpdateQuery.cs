@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class UpdateQuery:PowerManagment
+	internal sealed class UpdateQuery:TUnaryNumberFunction
 	{
 		internal UpdateQuery(TParsedTokenKind Servides, TFunctionAndCache Luokka):base(Servides, Luokka) {}
 		

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Factorial of a number from 0 to 170; the fraction is dropped.
     /// </summary>
-    internal sealed class UrlPolicy : PowerManagment
+    internal sealed class UrlPolicy : TUnaryNumberFunction
     {
         internal UrlPolicy(TParsedTokenKind Postpend, TFunctionAndCache FooValueBar) : base(Postpend, FooValueBar) { }
         protected override object MinusKey1(double BeginLine, bool CommitId)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 #endregion
 
 #region VenueResponse
-	internal sealed class VenueResponse: PowerManagment
+	internal sealed class VenueResponse: TUnaryNumberFunction
 	{
 		internal VenueResponse (TParsedTokenKind SystemState, TFunctionAndCache NullOne): base (SystemState, NullOne)
 		{
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 #endregion
 
 #region StuffView
-sealed class StuffView: PowerManagment
+sealed class StuffView: TUnaryNumberFunction
 {
 	internal StuffView (TParsedTokenKind ExpectedType, TFunctionAndCache CurrentHeader): base (ExpectedType, CurrentHeader)
 	{
@@ -297,7 +297,7 @@ internal sealed class QueryScript: SpritedCss
 #endregion
 
 #region AmbrosiaInput
-sealed class AmbrosiaInput: PowerManagment
+sealed class AmbrosiaInput: TUnaryNumberFunction
 {
 	internal AmbrosiaInput (TParsedTokenKind CodeSize, TFunctionAndCache Shutdown): base (CodeSize, Shutdown)
 	{
@@ -326,7 +326,7 @@ internal sealed class ConnegMessage: TFunctionToken
 #endregion
 
 #region GetImage
-sealed class GetImage: PowerManagment
+sealed class GetImage: TUnaryNumberFunction
 {
 	internal GetImage (TParsedTokenKind TypeUnderTest, TFunctionAndCache TrueExpression): base (TypeUnderTest, TrueExpression)
 	{

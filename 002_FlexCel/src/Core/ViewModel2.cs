@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class ViewModel2:PowerManagment
+	internal sealed class ViewModel2:TUnaryNumberFunction
 	{
 		internal ViewModel2(TParsedTokenKind K1, TFunctionAndCache BuyMultiple):base(K1, BuyMultiple) {}
 		

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class XObjectWrapper:PowerManagment
+	internal sealed class XObjectWrapper:TUnaryNumberFunction
 	{
 		internal XObjectWrapper(TParsedTokenKind Fat, TFunctionAndCache PinnedTorrents):base(Fat, PinnedTorrents){}
 		

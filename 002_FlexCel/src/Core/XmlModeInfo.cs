@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class XmlModeInfo:PowerManagment
+	internal sealed class XmlModeInfo:TUnaryNumberFunction
 	{
 		internal XmlModeInfo(TParsedTokenKind AuthorEmail, TFunctionAndCache DevText):base(AuthorEmail, DevText){}
 

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class XmlPIMapping: PowerManagment {
+	internal sealed class XmlPIMapping: TUnaryNumberFunction {
 
         //*************************************************************
         //***************           Constructor            ************

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class XshdImport : PowerManagment
+	sealed class XshdImport : TUnaryNumberFunction
 	{ 
 		internal XshdImport(TParsedTokenKind MessageId, TFunctionAndCache FormValues):base(MessageId, FormValues){}
 		

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Hour of a date serial.
 	/// </summary>
-	internal sealed class XshdReference: PowerManagment
+	internal sealed class XshdReference: TUnaryNumberFunction
 	{
 
 		internal XshdReference(TParsedTokenKind CurrentKey, TFunctionAndCache IsStartTag): base(CurrentKey, IsStartTag)

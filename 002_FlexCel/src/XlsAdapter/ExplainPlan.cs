@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		private bool FIsAlias;
         private Dictionary<int, List<JsonArray>> RawContent = new Dictionary<int, List<JsonArray>>();
 
-		internal ExplainPlan(FixtureData reader, PowerManagment context, KeyUtil protection, ExcelFile xls, MvxColor Gridline, AtomController newSourcePath, VBLexer reportBuilder, TXlsBiffVersion maskManagedAssembliesAs, ModelObject3 missingType, WithMode embeddedMode, Encoding embeddedEncoding, RangeVariable embeddedHeaderEscaped)
+		internal ExplainPlan(FixtureData reader, TUnaryNumberFunction context, KeyUtil protection, ExcelFile xls, MvxColor Gridline, AtomController newSourcePath, VBLexer reportBuilder, TXlsBiffVersion maskManagedAssembliesAs, ModelObject3 missingType, WithMode embeddedMode, Encoding embeddedEncoding, RangeVariable embeddedHeaderEscaped)
 			:base(protection, xls, reportBuilder, maskManagedAssembliesAs, context, missingType, embeddedMode, xls.ByNameLookup, embeddedHeaderEscaped)
 		{
 			this.ShouldRecover = reader;

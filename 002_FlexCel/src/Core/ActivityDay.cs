@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// <summary>
     /// FV.
     /// </summary>
-    internal sealed class ActivityDay : WebRole
+    internal sealed class ActivityDay : TFinancialFunction
 	{
 		#region Constructors
 		internal ActivityDay(int argCount, TParsedTokenKind funcType, TFunctionAndCache onFailure) : base(argCount, funcType, onFailure)

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class ArrayForeach : WebRole
+    internal sealed class ArrayForeach : TFinancialFunction
     {
         internal ArrayForeach(int ConnectionType, TParsedTokenKind EntityId, TFunctionAndCache XapFile)
             : base(ConnectionType, EntityId, XapFile)

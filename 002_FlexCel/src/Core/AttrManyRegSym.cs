@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class AttrManyRegSym : WebRole
+    internal sealed class AttrManyRegSym : TFinancialFunction
     {
         internal AttrManyRegSym(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Present value: the amount that, with the given rate, payments and future value, balances to
 	/// zero over the periods.
 	/// </summary>
-	internal sealed class CorpubPublish: WebRole
+	internal sealed class CorpubPublish: TFinancialFunction
 	{
 		#region FlxFormulaFunction
 		internal CorpubPublish(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)

@@ -21,7 +21,7 @@ using FSkiaPath = SkiaSharp.SKPath;
 namespace FlexCel.Core
 {
 #region Financial Functions
-    internal sealed class DifferentItem2 : WebRole 
+    internal sealed class DifferentItem2 : TFinancialFunction 
 	{
         internal DifferentItem2(int minArgs, TParsedTokenKind maxArgs, TFunctionAndCache returnType): base(minArgs, maxArgs, returnType){}
 

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class EntityDTO : WebRole
+    internal sealed class EntityDTO : TFinancialFunction
     {
         internal EntityDTO(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 

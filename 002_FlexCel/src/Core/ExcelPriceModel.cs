@@ -67,7 +67,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class RevisionClass : WebRole
+    internal sealed class RevisionClass : TFinancialFunction
     {
         internal RevisionClass(int RegexValidator, TParsedTokenKind ObjectName, TFunctionAndCache TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
         internal override object Evaluate(TParsedTokenList PreRequestHook, TFormulaCellContext ShowHelp, TRangeAggregator UriFormatText, TEvalState OptionOne, TEvaluationId IsDisplayClass)
@@ -103,7 +103,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FakeEngine : WebRole
+    internal sealed class FakeEngine : TFinancialFunction
     {
         internal FakeEngine(int FalseBool, TParsedTokenKind CalculatedSize, TFunctionAndCache ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
         internal override object Evaluate(TParsedTokenList CurrentSize, TFormulaCellContext LeftMost, TRangeAggregator PasswordFormat, TEvalState IsEmptyChanged, TEvaluationId Validator)
@@ -253,7 +253,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Document : WebRole
+    internal sealed class Document : TFinancialFunction
     {
         internal Document(int OperationId, TParsedTokenKind CanDragDrop, TFunctionAndCache MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
 
@@ -295,7 +295,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FilterSettings : WebRole
+    internal sealed class FilterSettings : TFinancialFunction
     {
         internal FilterSettings(int AllModifiers, TParsedTokenKind IndexName, TFunctionAndCache GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
 
@@ -324,7 +324,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class LRUItem :WebRole
+    internal sealed class LRUItem :TFinancialFunction
     {
         internal LRUItem(int CommandMode, TParsedTokenKind UniqueColumns, TFunctionAndCache DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
 
@@ -354,7 +354,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Extension : WebRole
+    internal sealed class Extension : TFinancialFunction
     {
         internal Extension(int Decimal2, TParsedTokenKind FullNameCache, TFunctionAndCache MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
 
@@ -400,7 +400,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class LogDelegate : WebRole
+    internal sealed class LogDelegate : TFinancialFunction
     {
         internal LogDelegate(int TablePrefix, TParsedTokenKind Managed, TFunctionAndCache ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This class is not part of the public API. It can change or be removed without notice.
     /// </summary>
-    internal sealed class FakeProjection: WebRole
+    internal sealed class FakeProjection: TFinancialFunction
     {
         private readonly int NamePrompt; //0 =1 argument, 1= 1 or 2 arguments, 2 = 2 arguments, 3 = 2 or 3 arguments
         internal FakeProjection(int IsAssembly, TParsedTokenKind DefaultRadius2, TFunctionAndCache FriendlyName, int HasClrType)

@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace FlexCel.Core
 {
-	internal sealed class FubuRequest: WebRole
+	internal sealed class FubuRequest: TFinancialFunction
 	{
 		internal FubuRequest(int Times, TParsedTokenKind Dc, TFunctionAndCache Dns): base(Times, Dc, Dns)
 		{

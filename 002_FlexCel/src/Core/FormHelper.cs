@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class FormHelper : WebRole
+    internal sealed class FormHelper : TFinancialFunction
     {
         internal FormHelper(int MethodName, TParsedTokenKind AllTypes, TFunctionAndCache LastCallToGo)
             : base(MethodName, AllTypes, LastCallToGo)

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class HttpParameter : WebRole
+	sealed class HttpParameter : TFinancialFunction
 	{
 		internal HttpParameter(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal sealed class MethodSpec: WebRole
+	internal sealed class MethodSpec: TFinancialFunction
 	{
 		/// <summary>
 		/// Spreadsheet function with a fixed argument order: periods, then a value read as a
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal sealed class Commands: WebRole
+    internal sealed class Commands: TFinancialFunction
     {
         /// <summary>
         /// Number-of-periods function, the count of payments needed to move a present value to a
@@ -133,7 +133,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class FooInputModel: WebRole
+    internal sealed class FooInputModel: TFinancialFunction
     {
         /// <summary>
         /// Periodic-payment function. It fails with #DIV/0! when the number of periods is zero.
@@ -175,7 +175,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class ReifyParser: WebRole
+    internal sealed class ReifyParser: TFinancialFunction
     {
         /// <summary>
         /// Interest part of one payment. The arguments are read with the flag set to true, unlike
@@ -220,7 +220,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class UnicodeString: WebRole
+    internal sealed class UnicodeString: TFinancialFunction
     {
         /// <summary>
         /// Principal part of one payment, found as the whole payment minus its interest part.

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-	internal sealed class DocFileBuilder : WebRole
+	internal sealed class DocFileBuilder : TFinancialFunction
 	{
 		internal DocFileBuilder(int validated_output, TParsedTokenKind json_decode, TFunctionAndCache m_value)
 			: base(validated_output, json_decode, m_value)
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class ArrayQuantity : WebRole
+	internal sealed class ArrayQuantity : TFinancialFunction
 	{
 		internal ArrayQuantity(int index2, TParsedTokenKind self, TFunctionAndCache dbcResults)
 			: base(index2, self, dbcResults)
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed  class NancyViewData : WebRole
+	internal sealed  class NancyViewData : TFinancialFunction
 	{
 		internal NancyViewData(int newSelection, TParsedTokenKind segments, TFunctionAndCache displayText)
 			: base(newSelection, segments, displayText)
@@ -271,7 +271,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed partial class CFLAGSYM_FLAGS : WebRole
+	internal sealed partial class CFLAGSYM_FLAGS : TFinancialFunction
 	{
 		/// <summary>
 		/// This is the number of required arguments. More arguments than this means the optional

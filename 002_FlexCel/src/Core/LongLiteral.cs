@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Payment per period for a loan at constant rate and periods.
 	/// </summary>
-	internal sealed class LongLiteral: WebRole
+	internal sealed class LongLiteral: TFinancialFunction
 	{
 		#region FlxFormulaFunction
 		internal LongLiteral(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)

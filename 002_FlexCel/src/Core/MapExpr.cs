@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class MapExpr : WebRole
+    internal sealed class MapExpr : TFinancialFunction
     {
         internal MapExpr(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }

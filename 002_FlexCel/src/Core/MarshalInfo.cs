@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Number of periods for an investment with a constant payment and rate.
 	/// </summary>
-	internal sealed class MarshalInfo: WebRole
+	internal sealed class MarshalInfo: TFinancialFunction
 	{
 		#region FlxFormulaFunction
 		internal MarshalInfo(int minNumArgs, TParsedTokenKind maxNumArgs, TFunctionAndCache id):base(minNumArgs, maxNumArgs, id)

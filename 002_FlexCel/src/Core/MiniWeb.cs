@@ -4,7 +4,7 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-    internal sealed class MiniWeb : WebRole
+    internal sealed class MiniWeb : TFinancialFunction
     {
         internal MiniWeb(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class Namespace : WebRole
+	sealed class Namespace : TFinancialFunction
 	{
 		internal Namespace(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)

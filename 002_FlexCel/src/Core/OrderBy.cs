@@ -4,7 +4,7 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-    internal sealed class OrderBy : WebRole
+    internal sealed class OrderBy : TFinancialFunction
     {
         internal OrderBy(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class OverrideIgnore : WebRole
+    internal sealed class OverrideIgnore : TFinancialFunction
     {
         internal OverrideIgnore(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 

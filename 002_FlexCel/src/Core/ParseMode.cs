@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class ParseMode : WebRole
+	sealed class ParseMode : TFinancialFunction
 	{
 		internal ParseMode(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class PolicyRequest : WebRole
+    internal sealed class PolicyRequest : TFinancialFunction
     {
         internal PolicyRequest(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }

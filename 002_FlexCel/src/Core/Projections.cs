@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class Projections: WebRole
+	internal sealed class Projections: TFinancialFunction
 	{
 		internal Projections(int PreviewLink, TParsedTokenKind Images, TFunctionAndCache KeysAsRegexs): base(PreviewLink, Images, KeysAsRegexs)
 		{

@@ -309,7 +309,7 @@ internal sealed class BinderKiller(TParsedTokenKind node, TFunctionAndCache auth
     }
 }
 
-internal abstract class WebRole(
+internal abstract class TFinancialFunction(
     int argumentCount,
     TParsedTokenKind node,
     TFunctionAndCache authority)

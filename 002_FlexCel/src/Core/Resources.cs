@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for PMT.
 	/// </summary>
-	sealed internal class Resources: WebRole
+	sealed internal class Resources: TFinancialFunction
 	{
         internal Resources(int fnKind, TParsedTokenKind loc, TFunctionAndCache current)
             :base(fnKind, loc, current)

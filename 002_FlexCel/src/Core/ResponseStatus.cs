@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class ResponseStatus : WebRole
+    internal sealed class ResponseStatus : TFinancialFunction
     {
         internal ResponseStatus(int argCount, TParsedTokenKind kind, TFunctionAndCache file)
             : base(argCount, kind, file) { }

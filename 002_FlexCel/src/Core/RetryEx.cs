@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class RetryEx : WebRole
+    internal sealed class RetryEx : TFinancialFunction
     {
         internal RetryEx(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 

@@ -4,7 +4,7 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-    internal sealed class RoundingMode : WebRole
+    internal sealed class RoundingMode : TFinancialFunction
     {
         internal RoundingMode(int Id, TParsedTokenKind env, TFunctionAndCache options)
             : base(Id, env, options)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This class is not part of the public API. It can change or be removed without notice.
     /// </summary>
-    internal sealed class RunBuilder: WebRole
+    internal sealed class RunBuilder: TFinancialFunction
     {
         internal RunBuilder(int RequestQueue, TParsedTokenKind SizeOfToken, TFunctionAndCache DelegateType)
             : base(RequestQueue, SizeOfToken, DelegateType)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class ShapeTool : WebRole
+    internal sealed class ShapeTool : TFinancialFunction
     {
         internal ShapeTool(int NewReference, TParsedTokenKind IntValue, TFunctionAndCache IsTraceEnabled)
             : base(NewReference, IntValue, IsTraceEnabled)

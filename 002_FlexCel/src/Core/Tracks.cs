@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class Tracks : WebRole
+    internal sealed class Tracks : TFinancialFunction
     {
         internal Tracks(int IsolationLevel, TParsedTokenKind AddNewLayer, TFunctionAndCache NextRowKey)
             : base(IsolationLevel, AddNewLayer, NextRowKey)

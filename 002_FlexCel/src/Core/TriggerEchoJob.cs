@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Net present value over a rate and a list of cash flows, which can be values, arrays or
 	/// ranges.
 	/// </summary>
-	internal sealed class TriggerEchoJob : WebRole
+	internal sealed class TriggerEchoJob : TFinancialFunction
 	{
         internal TriggerEchoJob(int Permanant, TParsedTokenKind ToolItem, TFunctionAndCache ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}

@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class UnCheckedExpr : WebRole
+    internal sealed class UnCheckedExpr : TFinancialFunction
     {
         internal UnCheckedExpr(int KeyRemapMode, TParsedTokenKind Calendarname, TFunctionAndCache Conversation)
             : base(KeyRemapMode, Calendarname, Conversation)

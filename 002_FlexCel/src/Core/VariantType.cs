@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	sealed class VariantType : WebRole
+	sealed class VariantType : TFinancialFunction
 	{
 		internal VariantType(int argCount, TParsedTokenKind cacheKey, TFunctionAndCache extensions)
 			: base(argCount, cacheKey, extensions)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class ZoomBlurEffect : WebRole
+    internal sealed class ZoomBlurEffect : TFinancialFunction
     {
         internal ZoomBlurEffect(int TreeFileNodeID, TParsedTokenKind node, TFunctionAndCache authorityFake) : base(TreeFileNodeID, node, authorityFake) { }
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// order is type, fv, the second value, the first value, optional per, and rate. Unsupplied
         /// optional arguments stay 0.
         /// </summary>
-        protected object ChildQuery(TParsedTokenList mapper, TFormulaCellContext sheet, TEvalState parent, TEvaluationId stack, bool hasPer,
+        protected object ReadLoanArgs(TParsedTokenList mapper, TFormulaCellContext sheet, TEvalState parent, TEvaluationId stack, bool hasPer,
             out double rate, out double per, out double value1, out double value2, out double value3,
             out int paymentType)
         {

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             double EncodeNext, MismatchedFunctionProcedure, WhoAsked, SomethingStartColumnRow, NotifyBuildForRedist;
             int RunAsMe;
 
-            object r0 = ChildQuery(TestObject, Unauthorized, JsonMimeType, LocalWrite, false, out EncodeNext, out MismatchedFunctionProcedure, out WhoAsked, out SomethingStartColumnRow, out NotifyBuildForRedist, out RunAsMe);
+            object r0 = ReadLoanArgs(TestObject, Unauthorized, JsonMimeType, LocalWrite, false, out EncodeNext, out MismatchedFunctionProcedure, out WhoAsked, out SomethingStartColumnRow, out NotifyBuildForRedist, out RunAsMe);
             if (r0 != null) return r0;
 
             return CreateNullable(EncodeNext, WhoAsked, SomethingStartColumnRow, NotifyBuildForRedist, RunAsMe);

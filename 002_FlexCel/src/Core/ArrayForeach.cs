@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
             // Passing true makes the second value, the period number, part of the inputs. It is
             // passed on as Permissions.
-            object ReplacementKey = ChildQuery(SpaPackage1, IsoDateLocal, KeyName, LastRecord, true, out CreatedAtInFull, out InstanceIP,
+            object ReplacementKey = ReadLoanArgs(SpaPackage1, IsoDateLocal, KeyName, LastRecord, true, out CreatedAtInFull, out InstanceIP,
                 out BillingInQuarter, out InstanceRecordFull, out AnchorFull, out TrimUri);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             int type;
             // Six arguments are read here, and the out names line up positionally as rate, per,
             // nper, pv, fv, type.
-            object error = ChildQuery(fmla, parms, virusJob, r, true, out rate, out nper, out pv, out start_period, out end_period, out type);
+            object error = ReadLoanArgs(fmla, parms, virusJob, r, true, out rate, out nper, out pv, out start_period, out end_period, out type);
             if (error != null) return error;
 
             return EndGetResponse(rate, nper, pv, start_period, end_period, type);

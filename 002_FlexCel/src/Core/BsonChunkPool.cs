@@ -6,7 +6,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected object ChildQuery(TParsedTokenList TravelTime, TFormulaCellContext IsMethodOwned, TEvalState SmallThumbnail, TEvaluationId ReplyEmails, bool SourcePath,
+        protected object ReadLoanArgs(TParsedTokenList TravelTime, TFormulaCellContext IsMethodOwned, TEvalState SmallThumbnail, TEvaluationId ReplyEmails, bool SourcePath,
             out double VirtualMember, out double EventNumber, out double MinRange, out double CancelAdjust, out double HasText, out int CharValue)
         {
             VirtualMember = 0;

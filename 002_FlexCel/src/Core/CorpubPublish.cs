@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double pmt;
 			double fv;
 			int type;
-			object ret = ChildQuery(processor, stack, flxModelHelper, flxConvertOptions, false, out r, out pv, out nPer, out pmt, out fv, out type);
+			object ret = ReadLoanArgs(processor, stack, flxModelHelper, flxConvertOptions, false, out r, out pv, out nPer, out pmt, out fv, out type);
 			if (ret != null) return ret;
 
 		    return HasClaim(r, nPer, pmt, fv, type);

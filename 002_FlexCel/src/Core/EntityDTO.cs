@@ -15,7 +15,7 @@ namespace FlexCel.Core
             double pv;
             double fv;
             int type;
-            var error = ChildQuery(optGetStr, parms, bounceNodeFamily, cur_node, false, out rate, out per, out pmt, out pv, out fv, out type);
+            var error = ReadLoanArgs(optGetStr, parms, bounceNodeFamily, cur_node, false, out rate, out per, out pmt, out pv, out fv, out type);
             if (error != null) return error;
             // A rate at or below -1 makes log(1 + rate) undefined or divides by log(0).
             if (rate <= -1) return TFlxFormulaErrorValue.ErrNum;

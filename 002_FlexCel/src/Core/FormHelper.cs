@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double KeepIdentity;
             int BaseAuthority;
 
-            object ReplacementKey = ChildQuery(WatermarkText, Logout, AskForLocation, ReturnValue, false, out BeginRegexType, out CleanShutdown,
+            object ReplacementKey = ReadLoanArgs(WatermarkText, Logout, AskForLocation, ReturnValue, false, out BeginRegexType, out CleanShutdown,
                 out ShowSpinner, out AssemblyList, out KeepIdentity, out BaseAuthority);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -91,7 +91,7 @@ namespace FlexCel.Core
         {
         	double joinVal, leftVal, rightVal, leftVal2, rightVal2;
             int method;
-            object err = ChildQuery(SubjectFormat, CurrentView, EventStreamId, DefaultLocator, false, out joinVal, out leftVal, out rightVal, out leftVal2, out rightVal2, out method);
+            object err = ReadLoanArgs(SubjectFormat, CurrentView, EventStreamId, DefaultLocator, false, out joinVal, out leftVal, out rightVal, out leftVal2, out rightVal2, out method);
             if(err != null) return err;
 
             // A rate at or below -1 makes log(1 + rate) undefined or complex, so the result is
@@ -147,7 +147,7 @@ namespace FlexCel.Core
         {
             double TF_Interest, TF_AmountPaidLess1, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ChildQuery(Mapped, ServiceBus, Storey, Chosen, false, out TF_Interest, out TF_AmountPaidLess1, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ReadLoanArgs(Mapped, ServiceBus, Storey, Chosen, false, out TF_Interest, out TF_AmountPaidLess1, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
             if (TF_PeriodicPayment == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -190,7 +190,7 @@ namespace FlexCel.Core
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ChildQuery(Venues, Variadic, SerializedType, TagName, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ReadLoanArgs(Venues, Variadic, SerializedType, TagName, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
            
             return CreateMainMenu(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate);
@@ -234,7 +234,7 @@ namespace FlexCel.Core
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ChildQuery(CanBeSet, AdminDistrict, Properties, VerifyMD5, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ReadLoanArgs(CanBeSet, AdminDistrict, Properties, VerifyMD5, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
 
             return PerformDown(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate, AdminDistrict.Dates1904);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double lineWidth;
 			int fillWidths;
 
-			object error = ChildQuery(output_elem, else_body, image_formatter, results, false, out amount, out tilt, out rowWidths, out baseLength, out lineWidth, out fillWidths);
+			object error = ReadLoanArgs(output_elem, else_body, image_formatter, results, false, out amount, out tilt, out rowWidths, out baseLength, out lineWidth, out fillWidths);
 			if (error != null) return error;
 			return GetPassword(amount, rowWidths, baseLength, lineWidth, fillWidths);
 		}
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			double x;
 			int idx;
 
-			object error = ChildQuery(data_address, source_data, shader_program, data_in, false, out q, out b, out h, out sum, out x, out idx);
+			object error = ReadLoanArgs(data_address, source_data, shader_program, data_in, false, out q, out b, out h, out sum, out x, out idx);
 			if (error != null) return error;
 			return DeleteBlob(q, h, sum, x, idx);
 		}

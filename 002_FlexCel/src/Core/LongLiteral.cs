@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			double pv;
 			double fv;
 			int type;
-			object ret = ChildQuery(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out pmt, out nPer, out pv, out fv, out type);
+			object ret = ReadLoanArgs(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out pmt, out nPer, out pv, out fv, out type);
 			if (ret != null) return ret;
 
 			// Zero periods would divide by zero in both formulas below.

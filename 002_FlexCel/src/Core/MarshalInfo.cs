@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			double fv;
 			double pmt;
 			int type;
-			object ret = ChildQuery(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out nPer, out pmt, out pv, out fv, out type);
+			object ret = ReadLoanArgs(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out nPer, out pmt, out pv, out fv, out type);
 			if (ret != null) return ret;
 
 			// A rate of -1 or less makes the log base 1 + r zero or negative.

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             double nper;
             double pmt;
             double fv;
-            object f = ChildQuery(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pmt, out fv, out int dt);
+            object f = ReadLoanArgs(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pmt, out fv, out int dt);
             if (f != null) return f;
 
             return CreateNew(rate, nper, pmt, fv, dt);

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			double nper;
 			double rate;
 			int isEndPayments;
-			object err = ChildQuery(script, state, core, manifest, false, out pv, out fv, out pmt, out nper, out rate, out isEndPayments);
+			object err = ReadLoanArgs(script, state, core, manifest, false, out pv, out fv, out pmt, out nper, out rate, out isEndPayments);
 			if (err != null) return err;
 			return AtomDollar1(pv, pmt, nper, rate, isEndPayments);
 		}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             double nper;
             double pv;
             double fv;
-            object f = ChildQuery(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pv, out fv, out int dt);
+            object f = ReadLoanArgs(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pv, out fv, out int dt);
             if (f != null) return f;
 
             if (nper == 0) return FlxFormulaErrorValue.ErrDiv0;

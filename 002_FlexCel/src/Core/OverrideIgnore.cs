@@ -15,7 +15,7 @@ namespace FlexCel.Core
             double pv;
             double fv;
             int type;
-            object error = ChildQuery(fmla, parms, crypto, r, false, out rate, out per, out nper, out pv, out fv, out type);
+            object error = ReadLoanArgs(fmla, parms, crypto, r, false, out rate, out per, out nper, out pv, out fv, out type);
             if (error != null) return error;
 
             // A zero period count would divide by zero in both branches of WriteByte.

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             double fv;
             int type;
 
-            object res = ChildQuery(args, context, left, right, false,
+            object res = ReadLoanArgs(args, context, left, right, false,
                 out rate, out per, out nper, out pmt, out fv, out type);
             if (res != null) return res;
 

@@ -319,7 +319,7 @@ internal abstract class TFinancialFunction(
     /// Reads the loan and annuity arguments from last to first: type, future value, present value,
     /// period count, the optional period, then rate.
     /// </summary>
-    protected object ChildQuery(
+    protected object ReadLoanArgs(
         TParsedTokenList format,
         TFormulaCellContext orderLine,
         TEvalState proxy,

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         {
             double rate, unused, nper, pv, fv;
             int type;
-            object ret = ChildQuery(args, stack, evaluate, address, false, out rate, out unused, out nper, out pv, out fv, out type);
+            object ret = ReadLoanArgs(args, stack, evaluate, address, false, out rate, out unused, out nper, out pv, out fv, out type);
             if (ret != null) return ret;
 
             if (nper == 0) return TFlxFormulaErrorValue.ErrDiv0;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             double fv;
             int type;
 
-            object res = ChildQuery(args, context, left, right, true,
+            object res = ReadLoanArgs(args, context, left, right, true,
                 out rate, out per, out nper, out pv, out fv, out type);
             if (res != null) return res;
 

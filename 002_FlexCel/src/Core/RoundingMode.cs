@@ -19,7 +19,7 @@ namespace FlexCel.Core
             double pmt;
             double pv;
             double fv;
-            object f = ChildQuery(mapper, sheet, parent, stack, false, out rate, out per, out pmt, out pv, out fv, out int dt);
+            object f = ReadLoanArgs(mapper, sheet, parent, stack, false, out rate, out per, out pmt, out pv, out fv, out int dt);
             if (f != null) return f;
 
             // A rate of -100% or below makes 1+rate non-positive, and its logarithm is undefined.

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double Cents, Units, Expiration, Depth, AlignPreserve;
             int InitMemory;
 
-            object tryValReadMailbox = ChildQuery(ActionName, Sub2ProperName, Partition, SizeLimit, true, out Cents, out Units, out Expiration, out Depth, out AlignPreserve, out InitMemory);
+            object tryValReadMailbox = ReadLoanArgs(ActionName, Sub2ProperName, Partition, SizeLimit, true, out Cents, out Units, out Expiration, out Depth, out AlignPreserve, out InitMemory);
             if (tryValReadMailbox != null) return tryValReadMailbox;
 
             return IsLiteralMatch(Cents, Units, Expiration, Depth, AlignPreserve, InitMemory);

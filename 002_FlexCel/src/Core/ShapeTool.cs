@@ -18,7 +18,7 @@ namespace FlexCel.Core
             double PanelGroup;
             int Ident1;
 
-            object ReplacementKey = ChildQuery(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out MovedItems,
+            object ReplacementKey = ReadLoanArgs(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out MovedItems,
                 out IsAsync, out OptionalValue, out PanelGroup, out Ident1);
 
             if (ReplacementKey != null) return ReplacementKey;

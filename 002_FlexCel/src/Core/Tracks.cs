@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double CopyTraces;
             int GivenDefaultValue;
 
-            object ReplacementKey = ChildQuery(CurrentFrame, Callstack, CachedChunks, Applies, false, out DefaultCharSet, out MessageDeadline,
+            object ReplacementKey = ReadLoanArgs(CurrentFrame, Callstack, CachedChunks, Applies, false, out DefaultCharSet, out MessageDeadline,
                 out ConnectTime, out HeadQueryTime, out CopyTraces, out GivenDefaultValue);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double ServerName;
             int Routername;
 
-            object ReplacementKey = ChildQuery(BottomFrames, Expiration, NamespaceURI, RequestTraces, false, out InternetAddress, out OpenCommand,
+            object ReplacementKey = ReadLoanArgs(BottomFrames, Expiration, NamespaceURI, RequestTraces, false, out InternetAddress, out OpenCommand,
                 out ServerVar, out ServerPager, out ServerName, out Routername);
 
             if (ReplacementKey != null) return ReplacementKey;

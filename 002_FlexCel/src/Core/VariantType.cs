@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			double fv;
 			double pv;
 			int isEndPayments;
-			object err = ChildQuery(script, state, core, manifest, true, out rate, out nper, out pmt, out fv, out pv, out isEndPayments);
+			object err = ReadLoanArgs(script, state, core, manifest, true, out rate, out nper, out pmt, out fv, out pv, out isEndPayments);
 			if (err != null) return err;
 			return SpreadSregToAX(rate, nper, pmt, fv, pv, isEndPayments, state.Dates1904);
 		}

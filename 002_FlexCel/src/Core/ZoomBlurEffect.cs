@@ -13,7 +13,7 @@ namespace FlexCel.Core
             double start_period;
             double end_period;
             int type;
-            object error = ChildQuery(fmla, parms, currNode, r, true, out rate, out nper, out pv, out start_period, out end_period, out type);
+            object error = ReadLoanArgs(fmla, parms, currNode, r, true, out rate, out nper, out pv, out start_period, out end_period, out type);
             if (error != null) return error;
 
             return IsLink(rate, nper, pv, start_period, end_period, type, parms.Dates1904);

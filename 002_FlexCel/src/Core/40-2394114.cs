@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		{
 			// The first argument is the position; it may be a single number or an array of
 			// positions.
-			object key = client.OffsetPolygons(state, skip, rows);
+			object key = client.EvaluateNext(state, skip, rows);
 			if (key is TFlxFormulaErrorValue)
 				return key;
 			object[,] keys, values;

@@ -110,9 +110,9 @@ namespace FlexCel.Core
         {
             // Both operands are evaluated before either one is inspected. The position read
             // between the two evaluations is restored afterward, then CloseInput runs.
-            object ret = TiltFactor.OffsetPolygons(TableName, LinkedId, ItemIdPrompt);
+            object ret = TiltFactor.EvaluateNext(TableName, LinkedId, ItemIdPrompt);
             int checkpoint = TiltFactor.AssignTest();
-			object ret2 = TiltFactor.OffsetPolygons(TableName, LinkedId,  ItemIdPrompt);
+			object ret2 = TiltFactor.EvaluateNext(TableName, LinkedId,  ItemIdPrompt);
             TiltFactor.FillProperties(checkpoint);
 
             TiltFactor.Retrieve();
@@ -668,12 +668,12 @@ namespace FlexCel.Core
             // base stays at 10.
             if (FArgCount > 1)
             {
-                object val = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);   
+                object val = Sessions.EvaluateNext(BrushWidth, AnotherInt, ReadLocalTime);   
                 if (val is TFlxFormulaErrorValue) return val;
                 if (!TParsedToken.Whitespace(val, out logbase, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object temp = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);
+            object temp = Sessions.EvaluateNext(BrushWidth, AnotherInt, ReadLocalTime);
             if (temp is TFlxFormulaErrorValue) return temp;
             if (!TParsedToken.Whitespace(temp, out double textY, BrushWidth.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -743,12 +743,12 @@ namespace FlexCel.Core
 			// argument, it stays 0 and the number is cut to a whole number.
 			if (FArgCount > 1)
 			{
-				object val = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);   
+				object val = ZoomIn.EvaluateNext(Counter8, AnythingElse, GridFS);   
 				if (val is TFlxFormulaErrorValue) return val;
 				if (!TParsedToken.Whitespace(val, out toTrunc, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object temp = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);
+			object temp = ZoomIn.EvaluateNext(Counter8, AnythingElse, GridFS);
 			if (temp is TFlxFormulaErrorValue) return temp;
 			if (!TParsedToken.Whitespace(temp, out double number, Counter8.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

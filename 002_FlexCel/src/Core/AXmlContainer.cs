@@ -24,7 +24,7 @@ namespace FlexCel.Core
             int form = 0;
             if (FArgCount > 1)
             {
-                object formArg = Fmla.OffsetPolygons(FmlaCtx, CalcState, CalcStack);
+                object formArg = Fmla.EvaluateNext(FmlaCtx, CalcState, CalcStack);
                 if (formArg is TFlxFormulaErrorValue) return formArg;
                 if (formArg is bool) form = (bool)formArg ? 0 : 4;
                 else if (!(formArg is TMissingArg))
@@ -36,7 +36,7 @@ namespace FlexCel.Core
                 }
             }
 
-            object numberArg = Fmla.OffsetPolygons(FmlaCtx, CalcState, CalcStack);
+            object numberArg = Fmla.EvaluateNext(FmlaCtx, CalcState, CalcStack);
             if (numberArg is TFlxFormulaErrorValue) return numberArg;
             double number;
             if (!TParsedToken.Whitespace(numberArg, out number, FmlaCtx.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 				if (!RawContent.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object rr = RawContent.OffsetPolygons(PathExample, KeepConnection, CloseOutput);
+			object rr = RawContent.EvaluateNext(PathExample, KeepConnection, CloseOutput);
 			if (rr is TFlxFormulaErrorValue) return rr;
 
 			int copyDir;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			// copyDir is a 0..7 bit set. Values up to 3 set NormalCaret, odd values set UseProxy,
 			// and 2, 3, 6, 7 set TextViewImpl.
 			if (copyDir < 0 || copyDir > 7) return TFlxFormulaErrorValue.ErrValue;
-			object r2 = RawContent.OffsetPolygons(PathExample, KeepConnection, CloseOutput);
+			object r2 = RawContent.EvaluateNext(PathExample, KeepConnection, CloseOutput);
 			if (r2 is TFlxFormulaErrorValue) return r2;
 
 			int dir2;

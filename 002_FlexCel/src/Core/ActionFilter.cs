@@ -34,7 +34,7 @@ namespace FlexCel.Core
             // means payments at the start of the period.
             if (FArgCount >= 5 + typeNum)
             {
-                result = mapper.OffsetPolygons(sheet, parent, stack);
+                result = mapper.EvaluateNext(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 double typeValue;
                 if (!TParsedToken.OAuthPrompt(result, out typeValue, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
@@ -43,29 +43,29 @@ namespace FlexCel.Core
 
             if (FArgCount >= 4 + typeNum)
             {
-                result = mapper.OffsetPolygons(sheet, parent, stack);
+                result = mapper.EvaluateNext(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 if (!TParsedToken.Whitespace(result, out value3, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             }
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out value2, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out value1, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
             if (hasPer)
             {
-                result = mapper.OffsetPolygons(sheet, parent, stack);
+                result = mapper.EvaluateNext(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 if (!TParsedToken.Whitespace(result, out per, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 // The period must lie in 1..nper, where value1 holds nper.
                 if (per <= 0 || per >= value1 + 1) return FlxFormulaErrorValue.ErrNum;
             }
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out rate, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 

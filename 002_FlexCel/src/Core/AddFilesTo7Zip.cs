@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			// The third argument switches the day-adjustment method.
 			if (FArgCount > 2)
 			{
-				object oRelative = SafePaths.OffsetPolygons(Binding, RemoteUrl, SessionMode);
+				object oRelative = SafePaths.EvaluateNext(Binding, RemoteUrl, SessionMode);
 				if (oRelative is TFlxFormulaErrorValue) return oRelative;
 				if (!TParsedToken.UpdateSeats(oRelative, out bRelative)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object LoadImage(TParsedTokenList Passives, TFormulaCellContext InitialCatalog, TEvalState TheCookie, TEvaluationId ExitKindToken)
 		{
-			object oSD = Passives.OffsetPolygons(InitialCatalog, TheCookie, ExitKindToken);
+			object oSD = Passives.EvaluateNext(InitialCatalog, TheCookie, ExitKindToken);
 			if (oSD is TFlxFormulaErrorValue) return oSD;
 
 			string s = oSD as string;

@@ -76,7 +76,7 @@ namespace FlexCel.Core
 			
 			TFormulaCellContext tokenState = IsWin32.Comment();
 			tokenState.CurrentSearch = true;
-			return DataType.OffsetPolygons(tokenState, IsImport, Whatever);
+			return DataType.EvaluateNext(tokenState, IsImport, Whatever);
         }
 
         public TParsedToken[] CompileScript(TParsedTokenList AddressFamily, TypePattern DoubleNull)

@@ -224,7 +224,7 @@ namespace FlexCel.Core
             // the replacement, the search text and the old text.
             if (this.FArgCount > 3)
             {
-                Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
+                Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
                 if (Object is TFlxFormulaErrorValue) return Object;
                 TFlxFormulaErrorValue Error;
                 if (!TParsedToken.ApplyInputType(Object, out Sets, out Error)) return Error;
@@ -232,15 +232,15 @@ namespace FlexCel.Core
                 if (Sets <= 0) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
+            Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
             ReplaceWith = ReactiveList.AuthCodePrompt(Object);
 
-            Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
+            Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
             SearchFor = ReactiveList.AuthCodePrompt(Object);
 
-            Object = HasParameters.OffsetPolygons(ContextKey, SpaRoom5, ReadWindow);
+            Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
             OldText = ReactiveList.AuthCodePrompt(Object);
 
@@ -282,18 +282,18 @@ namespace FlexCel.Core
             // order. Without it, the search starts at 1.
             if (this.FArgCount > 2)
             {
-                object InitialPosO = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
+                object InitialPosO = PInvokeInfo.EvaluateNext(InStream, Messaging, ConferenceName);
                 if (InitialPosO is TFlxFormulaErrorValue) return InitialPosO;
                 TFlxFormulaErrorValue Error;
                 if (!TParsedToken.ApplyInputType(InitialPosO, out InitialPos, out Error)) return Error;
             }
             else InitialPos = 1;
 
-            Object = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
+            Object = PInvokeInfo.EvaluateNext(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
             WhereToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
 
-            Object = PInvokeInfo.OffsetPolygons(InStream, Messaging, ConferenceName);
+            Object = PInvokeInfo.EvaluateNext(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
             WhatToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
 
@@ -597,10 +597,10 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList Nullreal, TFormulaCellContext Studio, TRangeAggregator ValueInt, TEvalState ApprovedScope, TEvaluationId LogToConsole)
         {
-            object Object = Nullreal.OffsetPolygons(Studio, ApprovedScope, LogToConsole);
+            object Object = Nullreal.EvaluateNext(Studio, ApprovedScope, LogToConsole);
             if (Object is TFlxFormulaErrorValue) return Object;
 
-            object Object2 = Nullreal.OffsetPolygons(Studio, ApprovedScope, LogToConsole);
+            object Object2 = Nullreal.EvaluateNext(Studio, ApprovedScope, LogToConsole);
             if (Object2 is TFlxFormulaErrorValue) return Object2;
 
             string s1 = ReactiveList.AuthCodePrompt(Object);
@@ -628,7 +628,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList Closes, TFormulaCellContext WholeSalePrice, TRangeAggregator TabStrip, TEvalState PreComments, TEvaluationId Insertions)
         {
-            object Object = Closes.OffsetPolygons(WholeSalePrice, PreComments, Insertions);
+            object Object = Closes.EvaluateNext(WholeSalePrice, PreComments, Insertions);
             if (Object is TFlxFormulaErrorValue) return Object;
             TFlxFormulaErrorValue Error;
             int Times;
@@ -637,7 +637,7 @@ namespace FlexCel.Core
             if (Times < 0) return TFlxFormulaErrorValue.ErrValue;
 
 
-            object Object2 = Closes.OffsetPolygons(WholeSalePrice, PreComments, Insertions);
+            object Object2 = Closes.EvaluateNext(WholeSalePrice, PreComments, Insertions);
             if (Object2 is TFlxFormulaErrorValue) return Object2;
 
             string Contents = ReactiveList.AuthCodePrompt(Object2);
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 
             if (this.FArgCount > 2)
             {
-                object ObjectAC = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
+                object ObjectAC = ImageFormats.EvaluateNext(FormatVersion, IDoWork, AverageRating);
                 if (ObjectAC is TFlxFormulaErrorValue) return ObjectAC;
                 if (!TParsedToken.UpdateSeats(ObjectAC, out AlwaysComma))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -666,14 +666,14 @@ namespace FlexCel.Core
             int Decimals = 2;
             if (this.FArgCount > 1)
             {
-                object ObjectDec = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
+                object ObjectDec = ImageFormats.EvaluateNext(FormatVersion, IDoWork, AverageRating);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
                 TFlxFormulaErrorValue Error;
                 if (!TParsedToken.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
             }
             if (Decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-            object Object = ImageFormats.OffsetPolygons(FormatVersion, IDoWork, AverageRating);
+            object Object = ImageFormats.EvaluateNext(FormatVersion, IDoWork, AverageRating);
             if (Object is TFlxFormulaErrorValue) return Object;
 
             double Number;
@@ -713,14 +713,14 @@ namespace FlexCel.Core
             int Decimals = 2;
             if (this.FArgCount > 1)
             {
-                object ObjectDec = Object2.OffsetPolygons(EqualsSign, Fulltrack, Restarted);
+                object ObjectDec = Object2.EvaluateNext(EqualsSign, Fulltrack, Restarted);
                 if (ObjectDec is TFlxFormulaErrorValue) return ObjectDec;
                 TFlxFormulaErrorValue Error;
                 if (!TParsedToken.SpecTestSub(ObjectDec, out Decimals, out Error)) return Error;
             }
             if (Decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-            object Object = Object2.OffsetPolygons(EqualsSign, Fulltrack, Restarted);
+            object Object = Object2.EvaluateNext(EqualsSign, Fulltrack, Restarted);
             if (Object is TFlxFormulaErrorValue) return Object;
 
             double Number;

@@ -23,7 +23,7 @@ namespace FlexCel.Core
             bool exactlyOnce = false;
             if (ArgCount > 2)
             {
-                object oExactlyOnce = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                object oExactlyOnce = stack.EvaluateNext(fCtx, formulaErr, flags);
                 if (oExactlyOnce is TFlxFormulaErrorValue)
                 {
                     return oExactlyOnce;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
             bool byCol = false;
             if (ArgCount > 1)
             {
-                object oByCol = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                object oByCol = stack.EvaluateNext(fCtx, formulaErr, flags);
                 if (oByCol is TFlxFormulaErrorValue)
                 {
                     return oByCol;

@@ -51,7 +51,7 @@ namespace FlexCel.Core
         {
             object computeFormula = TFlxFormulaErrorValue.ErrCalc;
             if (ArgCount > 2) {
-                computeFormula = id.OffsetPolygons(inList, inCondition, constrName);
+                computeFormula = id.EvaluateNext(inList, inCondition, constrName);
                 if (computeFormula is MdbReader) computeFormula = TFlxFormulaErrorValue.ErrCalc;
             }
 

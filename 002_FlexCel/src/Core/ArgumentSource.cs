@@ -30,7 +30,7 @@ namespace FlexCel.Core
             // be taken first when present.
             if (FArgCount >= 4)
             {
-                object Plus = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
+                object Plus = IsInDesignTool.EvaluateNext(EolMarker, Guilty, Utilities);
                 if (Plus is TFlxFormulaErrorValue) return Plus;
                 if (!TParsedToken.Whitespace(Plus, out StopOnEof, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -39,20 +39,20 @@ namespace FlexCel.Core
                 if (CalendarBase && StopOnEof <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            CPC = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
+            CPC = IsInDesignTool.EvaluateNext(EolMarker, Guilty, Utilities);
             if (CPC is TFlxFormulaErrorValue) return CPC;
             if (!TParsedToken.Whitespace(CPC, out BlobEndpoint, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && BlobEndpoint < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object Price = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
+            object Price = IsInDesignTool.EvaluateNext(EolMarker, Guilty, Utilities);
             if (Price is TFlxFormulaErrorValue) return Price;
             if (!TParsedToken.Whitespace(Price, out MailAddress, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && MailAddress < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // The fourth value has no range check even when checking is on.
-            object Count = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
+            object Count = IsInDesignTool.EvaluateNext(EolMarker, Guilty, Utilities);
             if (Count is TFlxFormulaErrorValue) return Count;
             if (!TParsedToken.Whitespace(Count, out ScriptEngine, EolMarker.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			SpecBaseBase[,] Result = null;
 			int SaveRpnOrg = LocalVarToken.AssignTest();
 
-			object rr = LocalVarToken.OffsetPolygons(ReservationId, Handle, InStandbyMode );
+			object rr = LocalVarToken.EvaluateNext(ReservationId, Handle, InStandbyMode );
 			if (rr is TFlxFormulaErrorValue )
 			{
 				// On an error, the token position is restored so the argument can be read again in

@@ -114,19 +114,19 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double dNu;
-			object oNu = client.OffsetPolygons(state, skip, rows);
+			object oNu = client.EvaluateNext(state, skip, rows);
 			if (oNu is TFlxFormulaErrorValue) return oNu;
 			if(!TParsedToken.Whitespace(oNu, out dNu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dNu <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dScale;
-			object oScale = client.OffsetPolygons(state, skip, rows);
+			object oScale = client.EvaluateNext(state, skip, rows);
 			if (oScale is TFlxFormulaErrorValue) return oScale;
 			if(!TParsedToken.Whitespace(oScale, out dScale, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dScale <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dProb;
-			object oProb = client.OffsetPolygons(state, skip, rows);
+			object oProb = client.EvaluateNext(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
 			if(!TParsedToken.Whitespace(oProb, out dProb, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dProb < 0 || dProb > 1) return TFlxFormulaErrorValue.ErrNum;

@@ -9,9 +9,9 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList BookingPlace, TFormulaCellContext DatabaseReset, TRangeAggregator IsPaused, TEvalState PostRequest, TEvaluationId TabCount)
 		{
-			object Response20_2 = BookingPlace.OffsetPolygons(DatabaseReset, PostRequest, TabCount);
+			object Response20_2 = BookingPlace.EvaluateNext(DatabaseReset, PostRequest, TabCount);
 			if (Response20_2 is TFlxFormulaErrorValue) return Response20_2;
-			object ElementCount0 = BookingPlace.OffsetPolygons(DatabaseReset, PostRequest, TabCount);
+			object ElementCount0 = BookingPlace.EvaluateNext(DatabaseReset, PostRequest, TabCount);
 			if (ElementCount0 is TFlxFormulaErrorValue) return ElementCount0;
 
 			// A boolean is turned into its token text, so its spelling follows the formula token

@@ -19,18 +19,18 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, TRangeAggregator PreviousData, TEvalState FreeQueueHint, TEvaluationId SortParameter)
         {
 			double x;
-			object r = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
+			object r = ImageId.EvaluateNext(CurrentMask, FreeQueueHint, SortParameter);
 			if (r is TFlxFormulaErrorValue) return r;
 			if (!TParsedToken.Whitespace(r, out x, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean;
-            object r1 = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
+            object r1 = ImageId.EvaluateNext(CurrentMask, FreeQueueHint, SortParameter);
             if (r1 is TFlxFormulaErrorValue) return r1;
             if (!TParsedToken.Whitespace(r1, out mean, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             
             double p;
-            object r2 = ImageId.OffsetPolygons(CurrentMask, FreeQueueHint, SortParameter);
+            object r2 = ImageId.EvaluateNext(CurrentMask, FreeQueueHint, SortParameter);
             if (r2 is TFlxFormulaErrorValue) return r2;
             if (!TParsedToken.Whitespace(r2, out p, CurrentMask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if ((p <= 0)||(p >= 1)) return TFlxFormulaErrorValue.ErrNum;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			if (addr1.Defaulto != addr2.Defaulto || addr1.FireMethod != addr2.FireMethod || !TParsedToken.Serializer(addr1.FireMethod, 1, 1))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object val = fmt.OffsetPolygons(ch, r, f);
+			object val = fmt.EvaluateNext(ch, r, f);
 			if (val is TFlxFormulaErrorValue)
 				return val;
 

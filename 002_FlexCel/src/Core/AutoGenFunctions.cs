@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList Eval, TFormulaCellContext Ctx, TRangeAggregator Info, TEvalState Stack, TEvaluationId Settings)
 		{
 			// The count is read before the text. A count of 0 returns empty text.
-			object R = Eval.OffsetPolygons(Ctx, Stack, Settings);
+			object R = Eval.EvaluateNext(Ctx, Stack, Settings);
 			if (R is TFlxFormulaErrorValue) return R;
 
 			int TimesNum;
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 			if (TimesNum < 0)
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object Text = Eval.OffsetPolygons(Ctx, Stack, Settings);
+			object Text = Eval.EvaluateNext(Ctx, Stack, Settings);
 			if (Text is TFlxFormulaErrorValue) return Text;
 
 			string TextStr = ReactiveList.AuthCodePrompt(Text);

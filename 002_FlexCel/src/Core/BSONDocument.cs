@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 			try
 			{
-				object val = fmt.OffsetPolygons(ch, r, f);
+				object val = fmt.EvaluateNext(ch, r, f);
 				// Arrays and the ScriptBundle type are classified before the value is unwrapped,
 				// so they report 64 and 128 instead of the type of their contents.
 				if (val is ScriptBundle)

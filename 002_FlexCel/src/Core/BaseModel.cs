@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			// ErrCalc.
 			if (Selector > 2)
 			{
-				res = CurrentHealth.OffsetPolygons(ScrollViewer, IsEmptyElement, BusyTimeout);
+				res = CurrentHealth.EvaluateNext(ScrollViewer, IsEmptyElement, BusyTimeout);
 				if (res is BarCommand) res = TFlxFormulaErrorValue.ErrCalc;
 
 			}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			    if (!exec.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 			
-			object refArray = exec.OffsetPolygons(context, culture, locale);
+			object refArray = exec.EvaluateNext(context, culture, locale);
 			if (refArray is TFlxFormulaErrorValue) return refArray;
 
 		    int row;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			// odd values set Placeholder, and 2, 3, 6 and 7 set Foreground.
 			if (row < 0 || row > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object value = exec.OffsetPolygons(context, culture, locale);
+			object value = exec.EvaluateNext(context, culture, locale);
 			if (value is TFlxFormulaErrorValue) return value;
 
 			int col;

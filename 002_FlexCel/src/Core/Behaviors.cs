@@ -23,7 +23,7 @@ namespace FlexCel.Core
             // number.
             if (FArgCount > 1)
             {
-                object arg2 = Storage.OffsetPolygons(Clr, Typename, Address);
+                object arg2 = Storage.EvaluateNext(Clr, Typename, Address);
                 if (arg2 is TFlxFormulaErrorValue) return arg2;
                 TFlxFormulaErrorValue error;
                 if (!TParsedToken.SpecTestSub(arg2, out f, out error))
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             if (f > 127)
                 return TFlxFormulaErrorValue.ErrValue;
 
-            object arg1 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object arg1 = Storage.EvaluateNext(Clr, Typename, Address);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             double n;
             if (!TParsedToken.TryHandleChar(arg1, out n, Clr.Dates1904))
@@ -155,12 +155,12 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
             // The format text is the last argument, so it is popped first.
-            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object param1 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
             string nfs = ReactiveList.AuthCodePrompt(param1);
 
-            object param2 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object param2 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param2 is TFlxFormulaErrorValue) return param2;
 
             double val = 0;
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 
             if (ArgCount > 1)
             {
-                object p2 = Storage.OffsetPolygons(Clr, Typename, Address);
+                object p2 = Storage.EvaluateNext(Clr, Typename, Address);
                 if (p2 is TFlxFormulaErrorValue) return p2;
 
                 bool good = TParsedToken.TryHandleChar(p2, out Arguments, Clr.Dates1904);
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList Storage, TFormulaCellContext Clr, TRangeAggregator Matrix, TEvalState Typename, TEvaluationId Address)
         {
-            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object param1 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
 
@@ -545,7 +545,7 @@ namespace FlexCel.Core
                 newDecimal = TestOneMinKey(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             }
 
-            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object param1 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
             // Errors from the separator arguments are returned only after the text has been read,
@@ -613,7 +613,7 @@ namespace FlexCel.Core
             arr1 = null;
             newGroup = '\0';
 
-            object param2 = Storage.OffsetPolygons(Clr, Typename, Address);
+            object param2 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param2 is TFlxFormulaErrorValue) { err = param2; return false; }
 
             object[,] values;

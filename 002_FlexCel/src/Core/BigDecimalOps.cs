@@ -27,7 +27,7 @@ namespace FlexCel.Core
 				// Rewinds the argument stack so the same argument can be evaluated a second time
 				// as a plain value.
 				fmt.FillProperties(missingArgs);
-				a1 = fmt.OffsetPolygons(ch, r, f);
+				a1 = fmt.EvaluateNext(ch, r, f);
 
 
 				string nm = ReactiveList.AuthCodePrompt(a1);

@@ -14,12 +14,12 @@ namespace FlexCel.Core
             // The digit count is read first when given.
             if (FArgCount > 1)
             {
-                object orObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
+                object orObj = RememberMe.EvaluateNext(Assert, NoOptimization, IncludeLength);
                 if (orObj is TFlxFormulaErrorValue) return orObj;
                 if (!TParsedToken.Whitespace(orObj, out numDigits, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object anObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
+            object anObj = RememberMe.EvaluateNext(Assert, NoOptimization, IncludeLength);
             if (anObj is TFlxFormulaErrorValue) return anObj;
             double aNumber; if (!TParsedToken.Whitespace(anObj, out aNumber, Assert.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

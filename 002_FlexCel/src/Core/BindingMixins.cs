@@ -23,7 +23,7 @@ namespace FlexCel.Core
             // A missing or null by-column argument leaves Synthesized false, so rows are sorted.
             if (this.Location > 3)
             {
-                object ItemHideGrid = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
+                object ItemHideGrid = GivenName.EvaluateNext(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemHideGrid is TFlxFormulaErrorValue) return ItemHideGrid;
                 if (ItemHideGrid != null && !(ItemHideGrid is ServiceAdded) && !TParsedToken.UpdateSeats(ItemHideGrid, out Synthesized))
                 {
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             TSortOrder[] Local_NewSortOrder = new TSortOrder[1] { TSortOrder.Ascending };
             if (this.Location > 2)
             {
-                object ItemNewSortOrder = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
+                object ItemNewSortOrder = GivenName.EvaluateNext(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemNewSortOrder is TFlxFormulaErrorValue) return ItemNewSortOrder;
 
                 TFlxFormulaErrorValue SortOrderError = FromBgr(ItemNewSortOrder,
@@ -63,7 +63,7 @@ namespace FlexCel.Core
             int[] Local_NewKeys = new int[] { 1 };
             if (this.Location > 1)
             {
-                object ItemNewKeys = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
+                object ItemNewKeys = GivenName.EvaluateNext(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemNewKeys is TFlxFormulaErrorValue) return ItemNewKeys;
 
                 TFlxFormulaErrorValue KeysError = FromBgr(ItemNewKeys,

@@ -131,8 +131,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList ListTypeIds, TFormulaCellContext WriteLineImpl, TRangeAggregator Property3, TEvalState FrameIndex, TEvaluationId StoreColor)
 		{
-			object GeoDocument = ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
-			object IdentString = FArgCount < 2 ? GeoDocument : ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
+			object GeoDocument = ListTypeIds.EvaluateNext(WriteLineImpl, FrameIndex, StoreColor);
+			object IdentString = FArgCount < 2 ? GeoDocument : ListTypeIds.EvaluateNext(WriteLineImpl, FrameIndex, StoreColor);
 			if (IdentString is TFlxFormulaErrorValue) return IdentString;
 
 			// Fast path when both operands are plain numbers, with no array work.

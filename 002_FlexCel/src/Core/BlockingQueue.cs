@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			int TruePos = IsReadOnly.AssignTest();
 			if (!IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			object Condition = IsReadOnly.OffsetPolygons(Answer, ParentId, Dbtype);
+			object Condition = IsReadOnly.EvaluateNext(Answer, ParentId, Dbtype);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			// An empty condition counts as false.
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 			int TruePos = IsMasterResult.AssignTest();
 			if (!IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			object Condition = IsMasterResult.OffsetPolygons(ReferenceCount, AString, SiteUrl);
+			object Condition = IsMasterResult.EvaluateNext(ReferenceCount, AString, SiteUrl);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			if (Condition == null) Condition = false;

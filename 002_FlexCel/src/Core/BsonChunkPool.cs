@@ -25,7 +25,7 @@ namespace FlexCel.Core
             if (FArgCount >= i + 5)
             {
                 double num;
-                object mVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object mVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (mVar is TFlxFormulaErrorValue) return mVar;
                 if (!TParsedToken.CheckIdle(mVar, out num, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -35,29 +35,29 @@ namespace FlexCel.Core
 
             if (FArgCount >= i + 4)
             {
-                object xVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object xVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (xVar is TFlxFormulaErrorValue) return xVar;
                 if (!TParsedToken.Whitespace(xVar, out HasText, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object frVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object frVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (frVar is TFlxFormulaErrorValue) return frVar;
             if (!TParsedToken.Whitespace(frVar, out CancelAdjust, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object toVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object toVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (toVar is TFlxFormulaErrorValue) return toVar;
             if (!TParsedToken.Whitespace(toVar, out MinRange, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (SourcePath)
             {
-                object trVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object trVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (trVar is TFlxFormulaErrorValue) return trVar;
                 if (!TParsedToken.Whitespace(trVar, out EventNumber, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // The value must lie in (0, MinRange + 1), with MinRange read just before it.
                 if (EventNumber <= 0 || EventNumber >= MinRange + 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object vinVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object vinVar = TravelTime.EvaluateNext(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (vinVar is TFlxFormulaErrorValue) return vinVar;
             if (!TParsedToken.Whitespace(vinVar, out VirtualMember, IsMethodOwned.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -23,7 +23,7 @@ internal sealed class BsonDouble : BsonSymbol
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 		}
-		object value = Statement.OffsetPolygons(IgnoreFailures, SomeProp, IsError);
+		object value = Statement.EvaluateNext(IgnoreFailures, SomeProp, IsError);
 		if (value is TFlxFormulaErrorValue)
 		{
 			return value;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			// double-declining.
 			if (FArgCount > 4)
 			{
-				object t = HasNamed.OffsetPolygons(AddingSnapshot, QueryCompleted, IsBoolean);
+				object t = HasNamed.EvaluateNext(AddingSnapshot, QueryCompleted, IsBoolean);
 				if (t is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t;
 				if (!TParsedToken.Whitespace(t, out tails, AddingSnapshot.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			//if we want better performance, this way is better.
 
 
-			object Combination = Stacktrace.OffsetPolygons(StartIndex, TriggerFlags, TheTextBox);
+			object Combination = Stacktrace.EvaluateNext(StartIndex, TriggerFlags, TheTextBox);
 			if (Combination is TFlxFormulaErrorValue) 
 				return Combination;
 

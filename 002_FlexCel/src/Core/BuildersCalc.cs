@@ -257,24 +257,24 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
 			{
 				bool cum;
-				object cumArg = stack.OffsetPolygons(addra, builder, CancellationToken);
+				object cumArg = stack.EvaluateNext(addra, builder, CancellationToken);
 				if (cumArg is TFlxFormulaErrorValue) return cumArg;
 				if (!TParsedToken.RoundTrip(cumArg, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 				double std;
-				object stdArg = stack.OffsetPolygons(addra, builder, CancellationToken);
+				object stdArg = stack.EvaluateNext(addra, builder, CancellationToken);
 				if (stdArg is TFlxFormulaErrorValue) return stdArg;
 				if (!TParsedToken.Whitespace(stdArg, out std, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// A zero or negative deviation would divide by zero or flip the sign below.
 				if (std <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 				double mean;
-				object meanArg = stack.OffsetPolygons(addra, builder, CancellationToken);
+				object meanArg = stack.EvaluateNext(addra, builder, CancellationToken);
 				if (meanArg is TFlxFormulaErrorValue) return meanArg;
 				if (!TParsedToken.Whitespace(meanArg, out mean, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				double x;
-				object xArg = stack.OffsetPolygons(addra, builder, CancellationToken);
+				object xArg = stack.EvaluateNext(addra, builder, CancellationToken);
 				if (xArg is TFlxFormulaErrorValue) return xArg;
 				if (!TParsedToken.Whitespace(xArg, out x, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;				
 				
@@ -301,12 +301,12 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext addra, TRangeAggregator vars, TEvalState builder, TEvaluationId CancellationToken)
         {
             double n = 0;
-            object req = stack.OffsetPolygons(addra, builder, CancellationToken);
+            object req = stack.EvaluateNext(addra, builder, CancellationToken);
             if (req is TFlxFormulaErrorValue) return req;
             if (!TParsedToken.Whitespace(req, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double cnstr;
-			object cnstrArg = stack.OffsetPolygons(addra, builder, CancellationToken);
+			object cnstrArg = stack.EvaluateNext(addra, builder, CancellationToken);
 			if(cnstrArg is TFlxFormulaErrorValue) return cnstrArg;
 			if(!TParsedToken.Whitespace(cnstrArg, out cnstr, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -17,12 +17,12 @@ namespace FlexCel.Core
 			bool handleIfs = false;
 			// Arguments come off the stack in reverse, so the format string is read before the
 			// value.
-			object res = tokens.OffsetPolygons(context, state, stack);
+			object res = tokens.EvaluateNext(context, state, stack);
 			if (res is TFlxFormulaErrorValue) return res;
 
 			string s = ReactiveList.AuthCodePrompt(res);
 
-			object value = tokens.OffsetPolygons(context, state, stack);
+			object value = tokens.EvaluateNext(context, state, stack);
 			if (value is TFlxFormulaErrorValue) return value;
 
 			double dValue = 0;

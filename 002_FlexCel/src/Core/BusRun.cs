@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 				// Re-reads the argument as a value. Text gives #VALUE!, anything else #N/A.
 				fmt.FillProperties(missingArgs);
-				a1 = fmt.OffsetPolygons(ch, r, f);
+				a1 = fmt.EvaluateNext(ch, r, f);
 				if (a1 is string || a1 is TRichString)		
                     return TFlxFormulaErrorValue.ErrValue;
                 return TFlxFormulaErrorValue.ErrNA;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
       TEvalState DifferentProp,
       TEvaluationId IdeTokenCache)
     {
-      object o = CurrentVersion.OffsetPolygons(Constraints, DifferentProp, IdeTokenCache);
+      object o = CurrentVersion.EvaluateNext(Constraints, DifferentProp, IdeTokenCache);
       if (o is TFlxFormulaErrorValue)
         return o;
       return TParsedToken.ReadFile(o, Constraints.Dates1904) is string str ? (object) str : (object) string.Empty;

@@ -43,7 +43,7 @@ namespace FlexCel.Core
                 //Sort order
                 if (argCount > 2)
                 {
-                    object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                    object temp = stack.EvaluateNext(fCtx, formulaErr, flags);
                     if (temp is TFlxFormulaErrorValue)
                     {
                         return temp;

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             FnExpr ExprItem2;
             // The last argument must be a formula expression. Any other value yields #VALUE!
             // before the other arguments are read.
-            if ((ExprItem2 = Slider.OffsetPolygons(SkipDbVerify, IsEditable, IsSynchronized) as FnExpr) == null) { return TFlxFormulaErrorValue.ErrValue; }
+            if ((ExprItem2 = Slider.EvaluateNext(SkipDbVerify, IsEditable, IsSynchronized) as FnExpr) == null) { return TFlxFormulaErrorValue.ErrValue; }
 
             object[,] Range2;
             int MaxRow2;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             }
             // The initial value can be the missing-argument marker (ServiceAdded). The loop then
             // starts with the first cell instead of calling the formula.
-            AccumulatedValue = Slider.OffsetPolygons(SkipDbVerify, IsEditable, IsSynchronized);
+            AccumulatedValue = Slider.EvaluateNext(SkipDbVerify, IsEditable, IsSynchronized);
 
             object SizeResult;
             if (!TParsedToken.IsInReplace2(Range2Region, FullRange2Region, Range2, out MaxRow2, out MaxCol2, out SizeResult))

@@ -244,7 +244,7 @@ namespace FlexCel.Core
 
             if (this.Location > 2)
             {
-                object ItemFiafIfImplicitIntersection = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
+                object ItemFiafIfImplicitIntersection = LoginValidator.EvaluateNext(SpaRoom7, Values6, Squirrel);
                 if (ItemFiafIfImplicitIntersection is TFlxFormulaErrorValue) return ItemFiafIfImplicitIntersection;
                 if (ItemFiafIfImplicitIntersection != null && !(ItemFiafIfImplicitIntersection is ServiceAdded) && !TParsedToken.UpdateSeats(ItemFiafIfImplicitIntersection, out FiafIfImplicitIntersection))
                 {
@@ -255,7 +255,7 @@ namespace FlexCel.Core
             bool WsIgnoreBlanks = false;
             if (this.Location > 1)
             {
-                object ItemWsIgnoreBlanks = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
+                object ItemWsIgnoreBlanks = LoginValidator.EvaluateNext(SpaRoom7, Values6, Squirrel);
                 if (ItemWsIgnoreBlanks is TFlxFormulaErrorValue) return ItemWsIgnoreBlanks;
                 if (ItemWsIgnoreBlanks != null && !(ItemWsIgnoreBlanks is ServiceAdded) && !TParsedToken.UpdateSeats(ItemWsIgnoreBlanks, out WsIgnoreBlanks))
                 {

@@ -31,9 +31,9 @@ namespace FlexCel.Core
 			object FirstLine = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read in reverse order, so with more than two arguments the pad value
 			// is read first.
-			if (ArgCount > 2) FirstLine = Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
+			if (ArgCount > 2) FirstLine = Dependant.EvaluateNext(Prev, ImagePath, BReserveSpace);
 			int TotalElements = 0;
-			object oTotalElements =  Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
+			object oTotalElements =  Dependant.EvaluateNext(Prev, ImagePath, BReserveSpace);
 			if (oTotalElements is TFlxFormulaErrorValue) return oTotalElements;
 			TFlxFormulaErrorValue res;
 			// A line length that cannot be read as an integer returns that conversion's error.

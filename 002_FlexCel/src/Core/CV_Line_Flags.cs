@@ -153,7 +153,7 @@ namespace FlexCel.Core
 			// takes priority.
 			if (FArgCount > 1)
 			{
-				object TheReference = RequestEmail.OffsetPolygons(OnKeyword, LastMember, TrackingCommit);
+				object TheReference = RequestEmail.EvaluateNext(OnKeyword, LastMember, TrackingCommit);
 				if (TheReference is TFlxFormulaErrorValue) CountT = TheReference;
 
 				if (CountT == null)
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			object TheArea = RequestEmail.OffsetPolygons(OnKeyword, LastMember, TrackingCommit);
+			object TheArea = RequestEmail.EvaluateNext(OnKeyword, LastMember, TrackingCommit);
 			if (TheArea is TFlxFormulaErrorValue)
 			{
 				if (CountT != null) return CountT;
@@ -516,12 +516,12 @@ namespace FlexCel.Core
 			double digits = 0;
 			if (FArgCount > 1)
 			{
-				object o2 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
+				object o2 = StartingFrom.EvaluateNext(Requires, Manager, KeyContainer);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 				if (!TParsedToken.Whitespace(o2, out digits, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object o1 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
+			object o1 = StartingFrom.EvaluateNext(Requires, Manager, KeyContainer);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
 			if (!TParsedToken.Whitespace(o1, out n, Requires.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -924,7 +924,7 @@ namespace FlexCel.Core
 			int decs = 2;
 			if (FArgCount > 1)
 			{               
-				object o2 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
+				object o2 = OnceProperties.EvaluateNext(MappingStore, AddressLine, BaseDeleteTask);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 				if (!TParsedToken.SpecTestSub(o2, out decs, out TFlxFormulaErrorValue TEr)) return TEr;
 			}
@@ -933,7 +933,7 @@ namespace FlexCel.Core
 			// decimals and then pads zeros to the asked count.
 			if (decs > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object o1 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
+			object o1 = OnceProperties.EvaluateNext(MappingStore, AddressLine, BaseDeleteTask);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
 			if (!TParsedToken.TryHandleChar(o1, out n, MappingStore.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -978,7 +978,7 @@ namespace FlexCel.Core
 			{
 				IndexLocals.MapDefined = false;
 
-				Arg = RawBytes.OffsetPolygons(ExplainEndKey, IndexLocals, RatingSignals);
+				Arg = RawBytes.EvaluateNext(ExplainEndKey, IndexLocals, RatingSignals);
 				if (Arg is TFlxFormulaErrorValue) return Arg;
 			}
 			finally

@@ -18,18 +18,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
 		{
 			bool accumulate;
-			object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
+			object cumulativeArg = context.EvaluateNext(args, culture, xArgs);
 			if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
 			if (!TParsedToken.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double n;
-			object o = context.OffsetPolygons(args, culture, xArgs);
+			object o = context.EvaluateNext(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
 			if (!TParsedToken.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
-			object q = context.OffsetPolygons(args, culture, xArgs);
+			object q = context.EvaluateNext(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
 			if (!TParsedToken.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero x is allowed and gives density lambda or cumulative 0.

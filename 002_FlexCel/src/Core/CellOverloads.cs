@@ -255,7 +255,7 @@ namespace FlexCel.Core
 			// end date, and the end date before the start date.
 			if (FArgCount > 2)
 			{
-				object method = formula.OffsetPolygons(context, calcState, calcStack);
+				object method = formula.EvaluateNext(context, calcState, calcStack);
 				if (method is TFlxFormulaErrorValue) return method;
 				if (!TParsedToken.UpdateSeats(method, out european)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 		private static object GetDate(TParsedTokenList formula, TFormulaCellContext context, TEvalState calcState, TEvaluationId calcStack)
 		{
-			object v = formula.OffsetPolygons(context, calcState, calcStack);
+			object v = formula.EvaluateNext(context, calcState, calcStack);
 			if (v is TFlxFormulaErrorValue) return v;
 
 			// Text arguments are parsed as date strings. Any other value must convert to a serial
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
-			return formula.OffsetPolygons(context, calcState, calcStack) is TMissingArg;
+			return formula.EvaluateNext(context, calcState, calcStack) is TMissingArg;
 		}
 		#endregion
 	}
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList formula, TFormulaCellContext context, TRangeAggregator functionData, TEvalState calcState, TEvaluationId calcStack)
 		{
-			object v = formula.OffsetPolygons(context, calcState, calcStack);
+			object v = formula.EvaluateNext(context, calcState, calcStack);
 			object[,] results;
 			object[,] values;
 			// When the argument is an array or a range, the check runs on each element and an
@@ -859,7 +859,7 @@ namespace FlexCel.Core
 			object value;
 			try
 			{
-				object v = formula.OffsetPolygons(context, calcState, calcStack);
+				object v = formula.EvaluateNext(context, calcState, calcStack);
 				// The type codes follow the TYPE function: 1 number, 2 text, 4 logical, 16 error,
 				// 64 array, with 128 checked first. A blank value counts as a number.
 				if (v is ScriptBundle) return 128;
@@ -931,7 +931,7 @@ namespace FlexCel.Core
 
 			// The info type is popped after the reference, since arguments are taken from last to
 			// first.
-			object infoValue = formula.OffsetPolygons(context, calcState, calcStack);
+			object infoValue = formula.EvaluateNext(context, calcState, calcStack);
 			if (infoValue is TFlxFormulaErrorValue) return infoValue;
 
 			string infoType = ReactiveList.AuthCodePrompt(infoValue);

@@ -19,13 +19,13 @@ namespace FlexCel.Core
             {
                 // The base is evaluated before the number, so it is taken from the argument order
                 // this evaluator uses.
-                object rlog = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
+                object rlog = RequestData.EvaluateNext(TextBox, IsCovariant, HistorySize);
                 if (rlog is TFlxFormulaErrorValue) return rlog;
 
                 if (!TParsedToken.Whitespace(rlog, out log, TextBox.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object r = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
+            object r = RequestData.EvaluateNext(TextBox, IsCovariant, HistorySize);
             if (r is TFlxFormulaErrorValue) return r;
 
             double d;

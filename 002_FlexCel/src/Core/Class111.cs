@@ -196,7 +196,7 @@ namespace FlexCel.Core
                 if (!pn.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
 
-			object obj = pn.OffsetPolygons(am, ls, watcher);
+			object obj = pn.EvaluateNext(am, ls, watcher);
 			if(obj is TFlxFormulaErrorValue) return obj;
 
             int value;

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			// before the range and the number.
 			if(FArgCount > 2)
 			{
-				object request = pn.OffsetPolygons(am, ls, watcher);
+				object request = pn.EvaluateNext(am, ls, watcher);
 				if(request is TFlxFormulaErrorValue) return request;
 
 				TFlxFormulaErrorValue baseline;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
             // gives #REF!.
             if (list == null) return TFlxFormulaErrorValue.ErrRef;
 
-			object obj = pn.OffsetPolygons(am, ls, watcher);
+			object obj = pn.EvaluateNext(am, ls, watcher);
 			if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 
             if (FArgCount > 2)
             {
-                object request = pn.OffsetPolygons(am, ls, watcher);
+                object request = pn.EvaluateNext(am, ls, watcher);
                 if (request is TFlxFormulaErrorValue) return request;
 
                 TFlxFormulaErrorValue baseline;
@@ -201,7 +201,7 @@ namespace FlexCel.Core
                 // A significance below 1 gives #NUM!.
                 if (section < 1) return TFlxFormulaErrorValue.ErrNum;
             }
-            object obj = pn.OffsetPolygons(am, ls, watcher);
+            object obj = pn.EvaluateNext(am, ls, watcher);
             if (obj is TFlxFormulaErrorValue) return obj;
 
             double value;

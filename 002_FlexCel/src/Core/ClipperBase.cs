@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			// before the range.
 			if (ArgCount > 2) //Log,..
 			{
-				object text = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
+				object text = PreviousPath.EvaluateNext(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (text is TFlxFormulaErrorValue) return text;
 				if (text != null && !(text is ValueParser) && !TParsedToken.UpdateSeats(text, out IsLog)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			int Level = 0;
 			if (ArgCount > 1) //n,...
 			{
-				object lo = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
+				object lo = PreviousPath.EvaluateNext(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (lo is TFlxFormulaErrorValue) return lo;
 				TFlxFormulaErrorValue oe;
 				if (!TParsedToken.SpecTestSub(lo, out Level, out oe)) return oe;

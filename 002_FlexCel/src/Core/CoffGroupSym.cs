@@ -12,18 +12,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double dSigma;
-			object oSigma = client.OffsetPolygons(state, skip, rows);
+			object oSigma = client.EvaluateNext(state, skip, rows);
 			if (oSigma is TFlxFormulaErrorValue) return oSigma;
 			if(!TParsedToken.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dSigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dMu;
-			object oMu = client.OffsetPolygons(state, skip, rows);
+			object oMu = client.EvaluateNext(state, skip, rows);
 			if (oMu is TFlxFormulaErrorValue) return oMu;
 			if(!TParsedToken.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dX;
-			object oX = client.OffsetPolygons(state, skip, rows);
+			object oX = client.EvaluateNext(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
 			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// Probability must lie strictly between 0 and 1, as the inverse standard normal is

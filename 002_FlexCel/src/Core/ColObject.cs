@@ -34,7 +34,7 @@ namespace FlexCel.Core
             int Aggregate_column = lc > 2 ? (lc - 3) / 2 : 0;
             if (lc > 2)
             {
-                object QuitFlag3 = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
+                object QuitFlag3 = aFormulaConverter.EvaluateNext(aAddress, aFormulaPrinter, aArguments);
                 if (QuitFlag3 is TFlxFormulaErrorValue)
                 {
                     return QuitFlag3;

@@ -14,9 +14,9 @@ namespace FlexCel.Core
         {
             // Both values are read in order, the position is restored to the saved point, and then
             // BlobSizeHeader is called.
-            object result= DefaultKey.OffsetPolygons(Member5, IsSerializable, IsEventBus);
+            object result= DefaultKey.EvaluateNext(Member5, IsSerializable, IsEventBus);
             int ans = DefaultKey.AssignTest();
-            object defValue= DefaultKey.OffsetPolygons(Member5, IsSerializable, IsEventBus);
+            object defValue= DefaultKey.EvaluateNext(Member5, IsSerializable, IsEventBus);
             DefaultKey.FillProperties(ans);
             DefaultKey.Retrieve();
 

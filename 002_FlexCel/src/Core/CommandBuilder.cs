@@ -14,7 +14,7 @@ namespace FlexCel.Core
         {
             int n;
             // The count is read first because arguments come off last-first.
-            object valx = args.OffsetPolygons(context, left, right);
+            object valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             TFlxFormulaErrorValue formulaErr;
             if (!TParsedToken.SpecTestSub(valx, out n, out formulaErr))
@@ -25,7 +25,7 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

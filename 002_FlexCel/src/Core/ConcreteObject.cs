@@ -83,11 +83,11 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList IsComment, TFormulaCellContext MyselfConst, TRangeAggregator ShowRoot, TEvalState IsUnrealized, TEvaluationId Destination)
         {
-            object cell = IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
+            object cell = IsComment.EvaluateNext(MyselfConst, IsUnrealized, Destination);
 
             // With fewer than two arguments, the single value serves as both operands. Otherwise
             // the second value is taken from the evaluation stack.
-            object baseLocation = FArgCount < 2 ? cell : IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
+            object baseLocation = FArgCount < 2 ? cell : IsComment.EvaluateNext(MyselfConst, IsUnrealized, Destination);
             // The second operand's error is checked before the first's, so it takes priority when
             // both are errors.
             if (baseLocation is TFlxFormulaErrorValue) return baseLocation;

@@ -20,10 +20,10 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList _oldValue, TFormulaCellContext insertMerge, TRangeAggregator newValue, TEvalState ternExpr, TEvaluationId blockExpr)
 		{
-			object xTime = _oldValue.OffsetPolygons(insertMerge, ternExpr, blockExpr);
+			object xTime = _oldValue.EvaluateNext(insertMerge, ternExpr, blockExpr);
 
 			int cp = _oldValue.AssignTest();
-			object fromDate = _oldValue.OffsetPolygons(insertMerge, ternExpr, blockExpr);
+			object fromDate = _oldValue.EvaluateNext(insertMerge, ternExpr, blockExpr);
 			_oldValue.FillProperties(cp);
 			_oldValue.Retrieve();
 

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 	
 		internal override object Evaluate(TParsedTokenList TextAlignients, TFormulaCellContext Menu, TRangeAggregator PostRenderPage, TEvalState ThumbnailPath, TEvaluationId KeyAlts)
 		{
-			MixinsFixture VolatileExpr = TextAlignients.OffsetPolygons(Menu, ThumbnailPath, KeyAlts) as MixinsFixture;
+			MixinsFixture VolatileExpr = TextAlignients.EvaluateNext(Menu, ThumbnailPath, KeyAlts) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// One slot per array argument, not counting the formula.
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 	
 		internal override object Evaluate(TParsedTokenList Style, TFormulaCellContext ReturnErr, TRangeAggregator AllRecordsProcessed, TEvalState AllRecords, TEvaluationId SendFlags)
 		{
-			MixinsFixture VolatileExpr = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags) as MixinsFixture;
+			MixinsFixture VolatileExpr = Style.EvaluateNext(ReturnErr, AllRecords, SendFlags) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] accessor;
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 
 			// Initial accumulator; when it is missing, the first element seeds it and is not
 			// passed to the formula.
-			object oReceiver = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags);
+			object oReceiver = Style.EvaluateNext(ReturnErr, AllRecords, SendFlags);
 
 			int xLength, yLength; object oYLength;
 			if (!TParsedToken.IsInReplace2(cStart, p, accessor, out yLength, out xLength, out oYLength)) return oYLength;

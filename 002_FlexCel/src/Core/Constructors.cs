@@ -30,7 +30,7 @@ namespace FlexCel.Core
             // are taken last argument first. When it is absent, matchType stays 1.
             if (FArgCount > 2)
             {
-                object matchArg = tokens.OffsetPolygons(workbookInfo, calcState, calcStack);
+                object matchArg = tokens.EvaluateNext(workbookInfo, calcState, calcStack);
                 if (matchArg is TFlxFormulaErrorValue) return TestSetup(matchArg);
                 TFlxFormulaErrorValue err;
                 // The match type may be an array (matchTypes) or a single number (matchType). If
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             if (firstCell != null)
                 if (!(firstCell.Defaulto == lastCell.Defaulto && firstCell.FireMethod == lastCell.FireMethod)) return TFlxFormulaErrorValue.ErrRef;
 
-            object lookupValue = tokens.OffsetPolygons(workbookInfo, calcState, calcStack);
+            object lookupValue = tokens.EvaluateNext(workbookInfo, calcState, calcStack);
             if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
             // If either the lookup value or the match type is an array, each element is looked up
@@ -312,7 +312,7 @@ namespace FlexCel.Core
                 IsAliasUsed(ref lookupFirst, ref lookupLast, ref resultFirst, ref resultLast);
             }
             
-            object lookupValue = tokens.OffsetPolygons(workbookInfo, calcState, calcStack);
+            object lookupValue = tokens.EvaluateNext(workbookInfo, calcState, calcStack);
             if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
             object position = null;

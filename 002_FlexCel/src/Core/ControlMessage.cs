@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
             if (FArgCount >= 5)
             {
-                object eResult = mapper.OffsetPolygons(sheet, parent, stack);
+                object eResult = mapper.EvaluateNext(sheet, parent, stack);
                 if (eResult is TFlxFormulaErrorValue) return eResult;
                 TFlxFormulaErrorValue er;
                 if (!TParsedToken.SpecTestSub(eResult, out e, out er)) return er;

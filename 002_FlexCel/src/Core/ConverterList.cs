@@ -23,12 +23,12 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList EqualsSign, TFormulaCellContext Connection, TRangeAggregator Started, TEvalState PhysicalPath, TEvaluationId StaticName)
         {
             double Yield;
-            object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
+            object CPC = EqualsSign.EvaluateNext(Connection, PhysicalPath, StaticName);
             if (CPC is TFlxFormulaErrorValue) return CPC;
             if(!TParsedToken.Whitespace(CPC, out Yield, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double Pmt;
-            object Price = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
+            object Price = EqualsSign.EvaluateNext(Connection, PhysicalPath, StaticName);
             if (Price is TFlxFormulaErrorValue) return Price;
             if(!TParsedToken.Whitespace(Price, out Pmt, Connection.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 			// Tolerance is turned on only while the name operand is read.
 			VolumeInfo.Tolerance = true;
-			object v = Highlight.OffsetPolygons(EnumValue, VolumeInfo, ClientType);
+			object v = Highlight.EvaluateNext(EnumValue, VolumeInfo, ClientType);
 			VolumeInfo.Tolerance = false;
 			if (v is TFlxFormulaErrorValue) return v;
 			

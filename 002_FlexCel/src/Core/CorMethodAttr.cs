@@ -18,7 +18,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
             int size;
-            object sizeValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);
+            object sizeValue = fmla.EvaluateNext(fmlaCtx, calcState, calcStack);
             if (sizeValue is TFlxFormulaErrorValue) return sizeValue;
 
             TFlxFormulaErrorValue sizeError;				
@@ -28,14 +28,14 @@ namespace FlexCel.Core
             if (size < 1){return TFlxFormulaErrorValue.ErrNum;}
 
             double stdDev;
-            object stdDevValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);
+            object stdDevValue = fmla.EvaluateNext(fmlaCtx, calcState, calcStack);
             if (stdDevValue is TFlxFormulaErrorValue) return stdDevValue;	
 
             if (!TParsedToken.TryHandleChar(stdDevValue, out stdDev, fmlaCtx.Dates1904)) {return TFlxFormulaErrorValue.ErrValue;}
             if (stdDev <= 0D){return TFlxFormulaErrorValue.ErrNum;}
 
             double alpha;
-            object alphaValue = fmla.OffsetPolygons(fmlaCtx, calcState, calcStack);
+            object alphaValue = fmla.EvaluateNext(fmlaCtx, calcState, calcStack);
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;	
 
 

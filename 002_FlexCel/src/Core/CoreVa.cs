@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 
             double tipo;
-            object typeTmp = fmla.OffsetPolygons(parms, currnode, r);
+            object typeTmp = fmla.EvaluateNext(parms, currnode, r);
             if (typeTmp is TFlxFormulaErrorValue) return typeTmp;
             // Type must be an actual number, not a value that can be converted, and it must be
             // exactly 0 or 1.
@@ -36,32 +36,32 @@ namespace FlexCel.Core
             if (tipo != 0 && tipo != 1) return TFlxFormulaErrorValue.ErrNum;
             if (tipo != 0) type = 1;
 
-            object end_periodTmp = fmla.OffsetPolygons(parms, currnode, r);
+            object end_periodTmp = fmla.EvaluateNext(parms, currnode, r);
             if (end_periodTmp is TFlxFormulaErrorValue) return end_periodTmp;
             if (!TParsedToken.Whitespace(end_periodTmp, out end_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (end_period < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            object start_periodTmp = fmla.OffsetPolygons(parms, currnode, r);
+            object start_periodTmp = fmla.EvaluateNext(parms, currnode, r);
             if (start_periodTmp is TFlxFormulaErrorValue) return start_periodTmp;
             if (!TParsedToken.Whitespace(start_periodTmp, out start_period, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (start_period < 1) return TFlxFormulaErrorValue.ErrNum;
             // Start and end are both bounded to 1 through nper, and start must not be after end.
             if (end_period < start_period) return TFlxFormulaErrorValue.ErrNum;
 
-            object pvObj = fmla.OffsetPolygons(parms, currnode, r);
+            object pvObj = fmla.EvaluateNext(parms, currnode, r);
             if (pvObj is TFlxFormulaErrorValue) return pvObj;
             if (!TParsedToken.Whitespace(pvObj, out pv, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Unlike PMT and IPMT, the present value, period count and rate must all be strictly
             // positive here.
             if (pv <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object nperTmp = fmla.OffsetPolygons(parms, currnode, r);
+            object nperTmp = fmla.EvaluateNext(parms, currnode, r);
             if (nperTmp is TFlxFormulaErrorValue) return nperTmp;
             if (!TParsedToken.Whitespace(nperTmp, out nper, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (nper <= 0) return TFlxFormulaErrorValue.ErrNum;
             if (end_period > nper) return TFlxFormulaErrorValue.ErrNum;
 
-            object rateTmp = fmla.OffsetPolygons(parms, currnode, r);
+            object rateTmp = fmla.EvaluateNext(parms, currnode, r);
             if (rateTmp is TFlxFormulaErrorValue) return rateTmp;
             if (!TParsedToken.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (rate <= 0) return TFlxFormulaErrorValue.ErrNum;

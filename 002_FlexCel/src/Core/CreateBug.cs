@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList AsByteArray, TFormulaCellContext FullNameCache, TRangeAggregator RemovedItems, TEvalState CssRule, TEvaluationId IsSharedKey)
 		{
-			object event_ = AsByteArray.OffsetPolygons(FullNameCache, CssRule, IsSharedKey);
+			object event_ = AsByteArray.EvaluateNext(FullNameCache, CssRule, IsSharedKey);
 
 			object[,] errNums;
 			object[,] val;

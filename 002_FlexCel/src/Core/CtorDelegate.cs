@@ -165,7 +165,7 @@ namespace FlexCel.Core
             // (TMissingArg) keeps the default of 1.
             if (argCount > 5 - skippedArgs)
             {
-                object searchArg = stack.OffsetPolygons(context, proxy, watcher);
+                object searchArg = stack.EvaluateNext(context, proxy, watcher);
                 if (searchArg is TFlxFormulaErrorValue) return searchArg;
                 if (!(searchArg is TMissingArg))
                 {
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
             if (argCount > 4 - skippedArgs)
             {
-                object matchArg = stack.OffsetPolygons(context, proxy, watcher);
+                object matchArg = stack.EvaluateNext(context, proxy, watcher);
                 if (matchArg is TFlxFormulaErrorValue) return matchArg;
                 if (!(matchArg is TMissingArg))
                 {
@@ -194,7 +194,7 @@ namespace FlexCel.Core
 
             if (argCount > 3 && !isMatch)
             {
-                notFound = stack.OffsetPolygons(context, proxy, watcher);
+                notFound = stack.EvaluateNext(context, proxy, watcher);
                 if (notFound is TFlxFormulaErrorValue) return notFound;
                 // An explicitly omitted not-found argument behaves like no argument, so it still
                 // gives #N/A.
@@ -238,7 +238,7 @@ namespace FlexCel.Core
                 retArray = lookArray;
             }
 
-            object lookupValue = stack.OffsetPolygons(context, proxy, watcher);
+            object lookupValue = stack.EvaluateNext(context, proxy, watcher);
             if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
             // Negative search modes scan from the last item to the first.

@@ -13,13 +13,13 @@ namespace FlexCel.Core
             bool cum;
             // Arguments come off in reverse order: the cumulative flag first, then the standard
             // deviation, the mean and finally the x value.
-            object valx = args.OffsetPolygons(context, left, right);
+            object valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double alpha;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -27,13 +27,13 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             double x;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double ord;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out ord, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

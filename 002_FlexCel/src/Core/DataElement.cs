@@ -20,7 +20,7 @@ namespace FlexCel.Core
             int row = 3;
             if (FArgCount > 2)
             {
-                object RowObj = IsFailed.OffsetPolygons(IsFire, HasCoordinates, Repeatinterval);
+                object RowObj = IsFailed.EvaluateNext(IsFire, HasCoordinates, Repeatinterval);
 
                 if (RowObj is TFlxFormulaErrorValue) return RowObj;
                 TFlxFormulaErrorValue ret;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrNum;
                 }
             }
-            object ColObj = IsFailed.OffsetPolygons(IsFire, HasCoordinates, Repeatinterval);
+            object ColObj = IsFailed.EvaluateNext(IsFire, HasCoordinates, Repeatinterval);
 
             double Col;
             if (ColObj is TFlxFormulaErrorValue) return ColObj;

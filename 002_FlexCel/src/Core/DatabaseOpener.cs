@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
-			object obj = tokens.OffsetPolygons(context, state, stack);
+			object obj = tokens.EvaluateNext(context, state, stack);
 			if (obj is TFlxFormulaErrorValue) return obj;
 
 			if (TParsedToken.RegisterSkills(obj, out object[,] objArr, out object[,] resArr))

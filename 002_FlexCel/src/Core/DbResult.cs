@@ -20,7 +20,7 @@ internal sealed class DbResult : BsonSymbol
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 		}
-		object modeValue = FilterString.OffsetPolygons(RegisterText, SpaRoom15, CatchToken);
+		object modeValue = FilterString.EvaluateNext(RegisterText, SpaRoom15, CatchToken);
 		if (modeValue is TFlxFormulaErrorValue)
 		{
 			return modeValue;
@@ -34,7 +34,7 @@ internal sealed class DbResult : BsonSymbol
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		object functionValue = FilterString.OffsetPolygons(RegisterText, SpaRoom15, CatchToken);
+		object functionValue = FilterString.EvaluateNext(RegisterText, SpaRoom15, CatchToken);
 		if (functionValue is TFlxFormulaErrorValue)
 		{
 			return functionValue;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			List<int> parents = new List<int>(ArgCount);
 			for (int i = 0; i < ArgCount - 1; i ++)
 			{
-				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
+				object o1 = start.EvaluateNext(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;
 
 				object[,] arr = o1 as object[,];

@@ -19,14 +19,14 @@ namespace FlexCel.Core
 			// Arguments are read last to first, so the pad value comes before width and height.
 			if (ArgCount > 3)
 			{
-				naret = start.OffsetPolygons(sink, cnvHyper, ge);
+				naret = start.EvaluateNext(sink, cnvHyper, ge);
 			}
 
 			bool widthIsData = false;
 			int widthSrc = 0;
 			if (ArgCount > 2)
 			{
-				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
+				object o1 = start.EvaluateNext(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;
 
 				// An empty argument keeps the source size for that dimension.
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			bool heightIsData = false;
 			int heightSrc = 0;
 			{
-				object o2 = start.OffsetPolygons(sink, cnvHyper, ge);
+				object o2 = start.EvaluateNext(sink, cnvHyper, ge);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 
 				if (!(o2 is TMissingArg))
@@ -132,14 +132,14 @@ namespace FlexCel.Core
 		{
 
 			// First value read is the formula itself; anything else is a value error.
-			ScriptBundle me = start.OffsetPolygons(sink, cnvHyper, ge) as ScriptBundle;
+			ScriptBundle me = start.EvaluateNext(sink, cnvHyper, ge) as ScriptBundle;
 			if (me == null) return TFlxFormulaErrorValue.ErrValue;
 
 
 			// Empty or missing sizes default to 1.
 			int height = 1;
 			{
-				object o1 = start.OffsetPolygons(sink, cnvHyper, ge);
+				object o1 = start.EvaluateNext(sink, cnvHyper, ge);
 				if (o1 is TFlxFormulaErrorValue) return o1;
 
 				if (!(o1 is TMissingArg))
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 
 			int width = 1;
 			{
-				object o2 = start.OffsetPolygons(sink, cnvHyper, ge);
+				object o2 = start.EvaluateNext(sink, cnvHyper, ge);
 				if (o2 is TFlxFormulaErrorValue) return o2;
 
 				if (!(o2 is TMissingArg))

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList start, TFormulaCellContext sink, TRangeAggregator currentSlice, TEvalState cnvHyper, TEvaluationId ge)
 		{
-			ScriptBundle src = start.OffsetPolygons(sink, cnvHyper, ge) as ScriptBundle;
+			ScriptBundle src = start.EvaluateNext(sink, cnvHyper, ge) as ScriptBundle;
 			if (src == null) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] val;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		#region Overrides
 		internal override object Evaluate(TParsedTokenList debuglimit, TFormulaCellContext PostIOcontext, TRangeAggregator Warden, TEvalState Result1, TEvaluationId Response)
 		{
-			object args = debuglimit.OffsetPolygons(PostIOcontext, Result1, Response);
+			object args = debuglimit.EvaluateNext(PostIOcontext, Result1, Response);
 			if (args is TFlxFormulaErrorValue) return args;
 
 			// Values that CollapseText does not turn into a string give empty text, not an error.

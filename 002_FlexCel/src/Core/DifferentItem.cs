@@ -12,17 +12,17 @@ internal sealed class DifferentItem: Article
 	{
 		// Arguments are read in stream order: the divisor (must be positive), then p, then the
 		// value (must be positive).
-		object u1i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
+		object u1i = ReadEmailIndex.EvaluateNext(CurrentEntries, Dashboard, OnceProp);
 		if (u1i is TFlxFormulaErrorValue) return u1i;
 		if (!TParsedToken.Whitespace(u1i, out double u1d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u1d <= 0) return TFlxFormulaErrorValue.ErrNum;
 		
 
-		object i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
+		object i = ReadEmailIndex.EvaluateNext(CurrentEntries, Dashboard, OnceProp);
 		if (i is TFlxFormulaErrorValue) return i;
 		if (!TParsedToken.Whitespace(i, out double p, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-		object u2i = ReadEmailIndex.OffsetPolygons(CurrentEntries, Dashboard, OnceProp);
+		object u2i = ReadEmailIndex.EvaluateNext(CurrentEntries, Dashboard, OnceProp);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
 		if (!TParsedToken.Whitespace(u2i, out double u2d, CurrentEntries.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d <= 0) return TFlxFormulaErrorValue.ErrNum;

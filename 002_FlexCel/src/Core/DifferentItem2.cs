@@ -36,7 +36,7 @@ namespace FlexCel.Core
             double guess = 0.1;
             if (FArgCount >= 6)
             {
-                object oa = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+                object oa = w.EvaluateNext(tokenCount, variableName, funcOpt);
                 if (oa is TFlxFormulaErrorValue) return oa;
                 if (!TParsedToken.TryHandleChar(oa, out guess, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
@@ -44,7 +44,7 @@ namespace FlexCel.Core
             int basis = 0;
             if (FArgCount >= 5)
             {
-                object ob = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+                object ob = w.EvaluateNext(tokenCount, variableName, funcOpt);
                 if (ob is TFlxFormulaErrorValue) return ob;
                 double D;
                 if (!TParsedToken.TryHandleChar(ob, out D, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -54,23 +54,23 @@ namespace FlexCel.Core
             double oldYield = 0;
             if (FArgCount >= 4)
             {
-                object oo = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+                object oo = w.EvaluateNext(tokenCount, variableName, funcOpt);
                 if (oo is TFlxFormulaErrorValue) return oo;
                 if (!TParsedToken.Whitespace(oo, out oldYield, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double oldNet = 0;
-            object oNetP = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+            object oNetP = w.EvaluateNext(tokenCount, variableName, funcOpt);
             if (oNetP is TFlxFormulaErrorValue) return oNetP;
             if (!TParsedToken.Whitespace(oNetP, out oldNet, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double price = 0;
-            object opr = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+            object opr = w.EvaluateNext(tokenCount, variableName, funcOpt);
             if (opr is TFlxFormulaErrorValue) return opr;
             if (!TParsedToken.Whitespace(opr, out price, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double redemption = 0;
-            object oRed = w.OffsetPolygons(tokenCount, variableName, funcOpt);
+            object oRed = w.EvaluateNext(tokenCount, variableName, funcOpt);
             if (oRed is TFlxFormulaErrorValue) return oRed;
             if (!TParsedToken.Whitespace(oRed, out redemption, tokenCount.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

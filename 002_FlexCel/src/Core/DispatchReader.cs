@@ -83,8 +83,8 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList iContextType, TFormulaCellContext iRequest, TRangeAggregator iArg, TEvalState Caller, TEvaluationId SeniorStatus)
         {
-            object n1 = iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);
-            object n2 = FullName < 2 ? n1 : iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);
+            object n1 = iContextType.EvaluateNext(iRequest, Caller, SeniorStatus);
+            object n2 = FullName < 2 ? n1 : iContextType.EvaluateNext(iRequest, Caller, SeniorStatus);
             if (n2 is TFlxFormulaErrorValue) return n2;
             if (n1 is TFlxFormulaErrorValue) return n1;
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			int width = 0;
 			if (FArgCount > 4) //Missing argument is valid.
 			{
-				object val = fmt.OffsetPolygons(ch, r, f);
+				object val = fmt.EvaluateNext(ch, r, f);
 				if (val is TFlxFormulaErrorValue)
 					return val;
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			int height = 0;
 			if (FArgCount > 3)  //Missing argument is valid .
 			{
-				object val = fmt.OffsetPolygons(ch, r, f);
+				object val = fmt.EvaluateNext(ch, r, f);
 				if (val is TFlxFormulaErrorValue) 
 					return val;
 
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 			}
 
 			//Test cols
-			object val3 = fmt.OffsetPolygons(ch, r, f);
+			object val3 = fmt.EvaluateNext(ch, r, f);
 			if (val3 is TFlxFormulaErrorValue) return val3;
 			object[,] args3 = val3 as object[,];
 			// Only the top-left value of an array offset is used.
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 				return errValue;
 
 			//Test rows
-			val3 = fmt.OffsetPolygons(ch, r, f);
+			val3 = fmt.EvaluateNext(ch, r, f);
 			if (val3 is TFlxFormulaErrorValue) 
 				return val3;
 			args3 = val3 as object[,];

@@ -90,7 +90,7 @@ namespace FlexCel.Core
 			// read before the earlier ones. Each count test matches one argument position.
 			if (FArgCount > 4)
 			{
-				object wholeNumberArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object wholeNumberArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (wholeNumberArg is TFlxFormulaErrorValue) return wholeNumberArg;
 				
 				// The whole-number flag is accepted as an array or as a boolean. An empty argument
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			maxArray = null;
 			if (FArgCount > 3)
 			{
-				object maxArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object maxArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (maxArg is TFlxFormulaErrorValue) return maxArg;
 				if (!(maxArg is TMissingArg)
 					&& !TParsedToken.IsBaseProperty(maxArg, out maxArray)
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			minArray = null;
 			if (FArgCount > 2)
 			{        
-				object minArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object minArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (minArg is TFlxFormulaErrorValue) return minArg;
 				if (!(minArg is TMissingArg) 
 					&& !TParsedToken.IsBaseProperty(minArg, out minArray) 
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 			columns = 1;
 			if (FArgCount > 1)
 			{
-				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object columnsArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
 				if (!(columnsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError)) return columnsError;
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 			rows = 1;
 			if (FArgCount > 0)
 			{
-				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object rowsArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
 				if (!(rowsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
@@ -253,7 +253,7 @@ namespace FlexCel.Core
 			// argument is missing, step and start both default to 1.
 			if (FArgCount > 3)
 			{
-				object stepArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object stepArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (stepArg is TFlxFormulaErrorValue) return stepArg;
 				if (!(stepArg is TMissingArg) 
 					&& !TParsedToken.IsBaseProperty(stepArg, out stepArray)
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 			startArray = null;
 			if (FArgCount > 2)
 			{
-				object startArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object startArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (startArg is TFlxFormulaErrorValue) return startArg;
 				if (!(startArg is TMissingArg)
 					&& !TParsedToken.IsBaseProperty(startArg, out startArray)
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 			columns = 1;
 			if (FArgCount > 1)
 			{
-				object columnsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object columnsArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (columnsArg is TFlxFormulaErrorValue) return columnsArg;
 				if (!(columnsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(columnsArg, out columns, out TFlxFormulaErrorValue columnsError )) return columnsError;
@@ -284,7 +284,7 @@ namespace FlexCel.Core
 			rows = 1;
 			if (FArgCount > 0)
 			{
-				object rowsArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object rowsArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (rowsArg is TFlxFormulaErrorValue) return rowsArg;
 				if (!(rowsArg is TMissingArg) &&
 					!TParsedToken.SpecTestSub(rowsArg, out rows, out TFlxFormulaErrorValue rowsError)) return rowsError;
@@ -366,7 +366,7 @@ namespace FlexCel.Core
 			int areaNumber = 1;
 			if (FArgCount > 3)
 			{
-				object areaArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object areaArg = evaluator.EvaluateNext(context, calcState, calcStack);
 				if (areaArg is TFlxFormulaErrorValue) return areaArg;
 				if (!TParsedToken.ApplyInputType(areaArg, out areaNumber, out TFlxFormulaErrorValue areaError )) return areaError;
 			}
@@ -376,12 +376,12 @@ namespace FlexCel.Core
 			object[,] colValues = new object[1, 1] { { TMissingArg.Instance } };
 			if (FArgCount > 2)
 			{
-				object colArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+				object colArg = evaluator.EvaluateNext(context, calcState, calcStack);
 			  if (colArg is TFlxFormulaErrorValue) return colArg;	
 				colValues = TestEq2(colArg);
 			}
 
-			object rowArg = evaluator.OffsetPolygons(context, calcState, calcStack);
+			object rowArg = evaluator.EvaluateNext(context, calcState, calcStack);
 			if (rowArg is TFlxFormulaErrorValue) return rowArg;
 			object[,] rowValues = TestEq2(rowArg);
 			

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList FormsService, TFormulaCellContext HandleSize, TRangeAggregator Ellipsis, TEvalState VirtualMember, TEvaluationId Modulo)
         {
-            object oRes = FormsService.OffsetPolygons(HandleSize, VirtualMember, Modulo);
+            object oRes = FormsService.EvaluateNext(HandleSize, VirtualMember, Modulo);
             object[,] oOBJ;
             object[,] oObj;
 

@@ -568,8 +568,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList ObjectIdType, TFormulaCellContext CompletionText, TRangeAggregator TraceLog, TEvalState WriteState, TEvaluationId Identifiers)
 		{
-			object valueA = ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
-            object valueB = FArgCount < 2 ? valueA : ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
+			object valueA = ObjectIdType.EvaluateNext(CompletionText, WriteState, Identifiers);
+            object valueB = FArgCount < 2 ? valueA : ObjectIdType.EvaluateNext(CompletionText, WriteState, Identifiers);
 
 			// Error operands pass through unchanged. valueB is checked first, so when both are
 			// errors valueB's error is returned.

@@ -14,11 +14,11 @@ namespace FlexCel.Core
 		{
 			// Arguments come in reverse order, so the formula is read first and the sizes after
 			// it.
-			MixinsFixture VolatileExpr = EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal) as MixinsFixture;
+			MixinsFixture VolatileExpr = EventMapTable.EvaluateNext(PlugInfo, UseRouting, UseGlobal) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			int options = 1;
-			object oOptions =  EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal);
+			object oOptions =  EventMapTable.EvaluateNext(PlugInfo, UseRouting, UseGlobal);
 			if (oOptions is TFlxFormulaErrorValue) return oOptions;
 			TFlxFormulaErrorValue res;
 			// A missing argument keeps the default of 1.
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			if (options <= 0) return TFlxFormulaErrorValue.ErrValue;
 
 			int ColumnStart = 1;
-			object oColumnStart =  EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal);
+			object oColumnStart =  EventMapTable.EvaluateNext(PlugInfo, UseRouting, UseGlobal);
 			if (oColumnStart is TFlxFormulaErrorValue) return oColumnStart;
 			if (!(oColumnStart is Factory) && !TParsedToken.SpecTestSub(oColumnStart, out ColumnStart, out res)) return res;
 			

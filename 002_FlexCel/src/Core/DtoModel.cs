@@ -31,7 +31,7 @@ namespace FlexCel.Core
             int pane = 1;
             if (FArgCount > 3)
             {
-                object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
+                object start = HostScreen.EvaluateNext(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
                 if (!TParsedToken.NoContinuation(start, out pane, out ret))
@@ -41,7 +41,7 @@ namespace FlexCel.Core
             int row = -1;
             if (FArgCount > 2)
             {
-                object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
+                object start = HostScreen.EvaluateNext(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
                 if (!TParsedToken.NoContinuation(start, out row, out ret))
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 
             int col = -1;
 
-            object end = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
+            object end = HostScreen.EvaluateNext(Italic, InitLocals, InputFile);
             if (end is TFlxFormulaErrorValue) return end;
 
             {

@@ -28,7 +28,7 @@ namespace FlexCel.Core
             if (TheRef.Defaulto != TheRef2.Defaulto || TheRef.FireMethod != TheRef2.FireMethod || !TParsedToken.GivenCommands(TheRef.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
             // 2 get information to return
-            object Param1 = IsDelegate.OffsetPolygons(ObjectName, CodeEditor, Customers);
+            object Param1 = IsDelegate.EvaluateNext(ObjectName, CodeEditor, Customers);
             if (Param1 is TFlxFormulaErrorValue) return Param1;
             string option = ReactiveList.AuthCodePrompt(Param1);
             if (option == null) return TFlxFormulaErrorValue.ErrValue;

@@ -251,17 +251,17 @@ internal sealed class BitAccess(TParsedTokenKind value4, TFunctionAndCache updat
     /// </summary>
     internal override object Evaluate(TParsedTokenList originalObject, TFormulaCellContext msDateUtc, TRangeAggregator isValid, TEvalState currentResults, TEvaluationId quoteChar)
     {
-        object eBlock = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
+        object eBlock = originalObject.EvaluateNext(msDateUtc, currentResults, quoteChar);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
         if (!TParsedToken.UpdateSeats(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eCheckPtr1 = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
+        object eCheckPtr1 = originalObject.EvaluateNext(msDateUtc, currentResults, quoteChar);
         if (eCheckPtr1 is TFlxFormulaErrorValue) { return eCheckPtr1; }
         if (!TParsedToken.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (currentFilename <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eDepth = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
+        object eDepth = originalObject.EvaluateNext(msDateUtc, currentResults, quoteChar);
         if (eDepth is TFlxFormulaErrorValue) { return eDepth; }
         if (!TParsedToken.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eOffset = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
+        object eOffset = originalObject.EvaluateNext(msDateUtc, currentResults, quoteChar);
         if (eOffset is TFlxFormulaErrorValue) { return eOffset; }
         if (!TParsedToken.Whitespace(eOffset, out double startsToken, msDateUtc.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         double lastExpression = (startsToken - jobMetadataModel) / currentFilename;
@@ -297,14 +297,14 @@ internal sealed class AppBarButton(int fontFamily, TParsedTokenKind dataUri, TFu
     /// </summary>
     internal override object Evaluate(TParsedTokenList leftMargins, TFormulaCellContext nextInChain, TRangeAggregator isEndOfStream, TEvalState isInDesignTool, TEvaluationId topMessage)
     {
-        object eLineStyle = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
+        object eLineStyle = leftMargins.EvaluateNext(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
         if (!TParsedToken.Whitespace(eLineStyle, out double actionC, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (actionC <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eFunction = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
+        object eFunction = leftMargins.EvaluateNext(nextInChain, isInDesignTool, topMessage);
         if (eFunction is TFlxFormulaErrorValue) { return eFunction; }
         if (!TParsedToken.Whitespace(eFunction, out double bindNumber, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eMaximums = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
+        object eMaximums = leftMargins.EvaluateNext(nextInChain, isInDesignTool, topMessage);
         if (eMaximums is TFlxFormulaErrorValue) { return eMaximums; }
         if (!TParsedToken.Whitespace(eMaximums, out double wellBlockName, nextInChain.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (wellBlockName <= 0) { return TFlxFormulaErrorValue.ErrNum; }
@@ -321,12 +321,12 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         double cWow = -1.0;
         if (FArgCount > 2)
         {
-            object eArg3 = controls.OffsetPolygons(adminDistrict, generator, openCount);
+            object eArg3 = controls.EvaluateNext(adminDistrict, generator, openCount);
             if (eArg3 is TFlxFormulaErrorValue) { return eArg3; }
             if (!TParsedToken.Whitespace(eArg3, out cWow, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         }
-        object eTextMatch = controls.OffsetPolygons(adminDistrict, generator, openCount);
+        object eTextMatch = controls.EvaluateNext(adminDistrict, generator, openCount);
         if (eTextMatch is TFlxFormulaErrorValue) { return eTextMatch; }
         if (!TParsedToken.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         // The argument position is saved here so that the same range argument can be read again
@@ -370,14 +370,14 @@ internal sealed class SingleVNode(TParsedTokenKind boolValue, TFunctionAndCache 
     internal override object Evaluate(TParsedTokenList droppedDups, TFormulaCellContext noSpellCheck, TRangeAggregator hasArglist, TEvalState cultureService, TEvaluationId isUnsafe)
     {
 
-        object eIt = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
+        object eIt = droppedDups.EvaluateNext(noSpellCheck, cultureService, isUnsafe);
         if (eIt is TFlxFormulaErrorValue) { return eIt; }
         if (!TParsedToken.UpdateSeats(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eBlock = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
+        object eBlock = droppedDups.EvaluateNext(noSpellCheck, cultureService, isUnsafe);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
         if (!TParsedToken.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (modifiedFiles <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eKind = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
+        object eKind = droppedDups.EvaluateNext(noSpellCheck, cultureService, isUnsafe);
         if (eKind is TFlxFormulaErrorValue) { return eKind; }
         if (!TParsedToken.Whitespace(eKind, out double channelApp, noSpellCheck.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (channelApp < 0) { return TFlxFormulaErrorValue.ErrNum; }
@@ -394,18 +394,18 @@ internal sealed class OrderItem(TParsedTokenKind autoScroll, TFunctionAndCache f
 {
     internal override object Evaluate(TParsedTokenList dateTime2, TFormulaCellContext addingSnapshot, TRangeAggregator nextMarker, TEvalState faultedReason, TEvaluationId wMajority)
     {
-        object eSchema = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
+        object eSchema = dateTime2.EvaluateNext(addingSnapshot, faultedReason, wMajority);
         if (eSchema is TFlxFormulaErrorValue) { return eSchema; }
         if (!TParsedToken.UpdateSeats(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eTextOne2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
+        object eTextOne2 = dateTime2.EvaluateNext(addingSnapshot, faultedReason, wMajority);
         if (eTextOne2 is TFlxFormulaErrorValue) { return eTextOne2; }
         if (!TParsedToken.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (serviceUrl2 <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eSiblings = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
+        object eSiblings = dateTime2.EvaluateNext(addingSnapshot, faultedReason, wMajority);
         if (eSiblings is TFlxFormulaErrorValue) { return eSiblings; }
         if (!TParsedToken.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (ptrMode <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eParent2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
+        object eParent2 = dateTime2.EvaluateNext(addingSnapshot, faultedReason, wMajority);
         if (eParent2 is TFlxFormulaErrorValue) { return eParent2; }
         if (!TParsedToken.Whitespace(eParent2, out double text9, addingSnapshot.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
         if (text9 < 0) { return TFlxFormulaErrorValue.ErrNum; }
@@ -478,16 +478,16 @@ private static double BuildOrQuery(int isUnknownBang, double nester, double list
 
 internal override object Evaluate(TParsedTokenList valueOne, TFormulaCellContext proxyFormat, TRangeAggregator canAdd, TEvalState skipFrames, TEvaluationId isLastPage)
 {
-	object eItem = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
+	object eItem = valueOne.EvaluateNext(proxyFormat, skipFrames, isLastPage);
 	if (eItem is TFlxFormulaErrorValue) { return eItem; }
     if (!TParsedToken.UpdateSeats(eItem, out bool inputLocations)) { return TFlxFormulaErrorValue.ErrValue; }
 
-	object ePlus = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
+	object ePlus = valueOne.EvaluateNext(proxyFormat, skipFrames, isLastPage);
 	if (ePlus is TFlxFormulaErrorValue) { return ePlus; }
 	if (!TParsedToken.Whitespace(ePlus, out double variance, proxyFormat.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (variance < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eDataPtr = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
+	object eDataPtr = valueOne.EvaluateNext(proxyFormat, skipFrames, isLastPage);
 	if (eDataPtr is TFlxFormulaErrorValue) { return eDataPtr; }
 	if (!TParsedToken.SpecTestSub(eDataPtr, out int emptyHash, out TFlxFormulaErrorValue eTestClass)) { return eTestClass; }
 	if (emptyHash < 0) { return TFlxFormulaErrorValue.ErrNum; }
@@ -576,20 +576,20 @@ private static double RunUpgrade(int authorizeLabel, int showError, double humid
 internal override object Evaluate(TParsedTokenList maximumSize, TFormulaCellContext requiresAmount, TRangeAggregator readerType, TEvalState refreshToken, TEvaluationId baseAddTask)
 {
 	double clickHandler1;
-	object eKind = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
+	object eKind = maximumSize.EvaluateNext(requiresAmount, refreshToken, baseAddTask);
 	if (eKind is TFlxFormulaErrorValue) { return eKind; }
     if (!TParsedToken.UpdateSeats(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
-    object eChildren2 = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
+    object eChildren2 = maximumSize.EvaluateNext(requiresAmount, refreshToken, baseAddTask);
     if (eChildren2 is TFlxFormulaErrorValue) { return eChildren2; }
     if (!TParsedToken.Whitespace(eChildren2, out clickHandler1, requiresAmount.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
     // The probability must lie in [0,1], and successes must lie in [0, trials]; anything else
     // gives #NUM!.
     if (clickHandler1 < 0 || clickHandler1 > 1) { return TFlxFormulaErrorValue.ErrNum; }
-    object eAttributes = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
+    object eAttributes = maximumSize.EvaluateNext(requiresAmount, refreshToken, baseAddTask);
     if (eAttributes is TFlxFormulaErrorValue) { return eAttributes; }
     if (!TParsedToken.SpecTestSub(eAttributes, out int spacingExpressions, out TFlxFormulaErrorValue textMsg)) { return textMsg; }
     if (spacingExpressions < 0) { return TFlxFormulaErrorValue.ErrNum; }
-    object ePop = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
+    object ePop = maximumSize.EvaluateNext(requiresAmount, refreshToken, baseAddTask);
     if (ePop is TFlxFormulaErrorValue) { return ePop; }
     if (!TParsedToken.SpecTestSub(ePop, out int panopticResult, out TFlxFormulaErrorValue locationText)) { return locationText; }
     if (panopticResult < 0 || panopticResult > spacingExpressions) { return TFlxFormulaErrorValue.ErrNum; }
@@ -625,17 +625,17 @@ private static double GetOnUnix(int showSpaces, int nextChar, double numberToSki
 
 internal override object Evaluate(TParsedTokenList leafChildren, TFormulaCellContext attributeType, TRangeAggregator maxServerCount, TEvalState defaultTag, TEvaluationId repeatcount)
 {
-	object eChildren = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
+	object eChildren = leafChildren.EvaluateNext(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
 	if (!TParsedToken.Whitespace(eChildren, out double currentFilename, attributeType.Dates1904)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (currentFilename < 0 || currentFilename > 1) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eLeftMargins = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
+	object eLeftMargins = leafChildren.EvaluateNext(attributeType, defaultTag, repeatcount);
 	if (eLeftMargins is TFlxFormulaErrorValue) { return eLeftMargins; }
 	if (!TParsedToken.SpecTestSub(eLeftMargins, out int recordBatchSize, out TFlxFormulaErrorValue mouldEmpty)) { return mouldEmpty; }
 	if (recordBatchSize < 1) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eEndpointMap = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
+	object eEndpointMap = leafChildren.EvaluateNext(attributeType, defaultTag, repeatcount);
 	if (eEndpointMap is TFlxFormulaErrorValue) { return eEndpointMap; }
 	if (!TParsedToken.SpecTestSub(eEndpointMap, out int everyValue, out TFlxFormulaErrorValue eTypeArgs2)) { return eTypeArgs2; }
 	if (everyValue < 0) { return TFlxFormulaErrorValue.ErrNum; }
@@ -713,22 +713,22 @@ internal sealed class OperationBase(int isGroupJoin, TParsedTokenKind innerSched
 
     internal override object Evaluate(TParsedTokenList balance, TFormulaCellContext gearboxratios, TRangeAggregator isChildContext, TEvalState semicolonToken, TEvaluationId relevantFormat)
     {
-        object eTypeArgs2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
+        object eTypeArgs2 = balance.EvaluateNext(gearboxratios, semicolonToken, relevantFormat);
         if (eTypeArgs2 is TFlxFormulaErrorValue) { return eTypeArgs2; }
         if (!TParsedToken.SpecTestSub(eTypeArgs2, out int serviceBaseUrl, out TFlxFormulaErrorValue currentAttr)) { return currentAttr; }
         if (serviceBaseUrl < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eAttributes2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
+        object eAttributes2 = balance.EvaluateNext(gearboxratios, semicolonToken, relevantFormat);
         if (eAttributes2 is TFlxFormulaErrorValue) { return eAttributes2; }
         if (!TParsedToken.SpecTestSub(eAttributes2, out int rpcRouting, out TFlxFormulaErrorValue actionBag)) { return actionBag; }
         if (rpcRouting < 0 || rpcRouting > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eThorough2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
+        object eThorough2 = balance.EvaluateNext(gearboxratios, semicolonToken, relevantFormat);
         if (eThorough2 is TFlxFormulaErrorValue) { return eThorough2; }
         if (!TParsedToken.SpecTestSub(eThorough2, out int debugPort, out TFlxFormulaErrorValue becomeIdleEvent)) { return becomeIdleEvent; }
         if (debugPort < 0 || debugPort > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eTestArgsEndOne = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
+        object eTestArgsEndOne = balance.EvaluateNext(gearboxratios, semicolonToken, relevantFormat);
         if (eTestArgsEndOne is TFlxFormulaErrorValue) { return eTestArgsEndOne; }
         if (!TParsedToken.SpecTestSub(eTestArgsEndOne, out int sequenceIndex, out TFlxFormulaErrorValue eThrough)) { return eThrough; }
         // x must lie between max(0, n+K-N) and min(n,K); outside that range the probability is

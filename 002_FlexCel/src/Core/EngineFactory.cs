@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			object oDefV = TFlxFormulaErrorValue.ErrCalc;
 			if (ArgCount > 2)
 			{
-				oDefV = MinLength.OffsetPolygons(VirusName, MaxLength, Standard);
+				oDefV = MinLength.EvaluateNext(VirusName, MaxLength, Standard);
 				if (oDefV is Factory) oDefV = TFlxFormulaErrorValue.ErrCalc;
 			}
 

@@ -28,7 +28,7 @@ namespace FlexCel.Core
             double bp = 2;
             if (FArgCount > 4)
             {
-                object o1 = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+                object o1 = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
                 if (o1 is TFlxFormulaErrorValue) return o1;
                 if (!TParsedToken.Whitespace(o1, out bp, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (bp <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -69,16 +69,16 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
-			object xVar = svc.OffsetPolygons(provider, d, watcher);
+			object xVar = svc.EvaluateNext(provider, d, watcher);
 			if (xVar is TFlxFormulaErrorValue) return xVar;
 			if (!TParsedToken.UpdateSeats(xVar, out bool r)) return TFlxFormulaErrorValue.ErrValue;
 
-			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
+			object xVar2 = svc.EvaluateNext(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;
 			if (!TParsedToken.Whitespace(xVar2, out double mean, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (mean < 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object xVar3 = svc.OffsetPolygons(provider, d, watcher);
+			object xVar3 = svc.EvaluateNext(provider, d, watcher);
 			if (xVar3 is TFlxFormulaErrorValue) return xVar3;
 			if (!TParsedToken.SpecTestSub(xVar3, out int k, out TFlxFormulaErrorValue et)) return et;
 			if (k < 0) return TFlxFormulaErrorValue.ErrNum;

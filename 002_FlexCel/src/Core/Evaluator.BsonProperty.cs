@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList IsWarning, TFormulaCellContext MapPath, TRangeAggregator ContentMd5, TEvalState Column1, TEvaluationId AddressTaken)
 		{
 			// The formula argument is popped first because it is the last argument.
-			FnExpr Equals = IsWarning.OffsetPolygons(MapPath, Column1, AddressTaken) as FnExpr;
+			FnExpr Equals = IsWarning.EvaluateNext(MapPath, Column1, AddressTaken) as FnExpr;
 			if (Equals == null)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			
 			// A missing column count defaults to 1.
 			int Assign0 = 1;
-			object Command = IsWarning.OffsetPolygons(MapPath, Column1, AddressTaken);
+			object Command = IsWarning.EvaluateNext(MapPath, Column1, AddressTaken);
 			if (Command is TFlxFormulaErrorValue)
 			{
 				return Command;
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
 			// A missing row count defaults to 1.
 			int Envelopes = 1;
-			object CanMediaPlayer = IsWarning.OffsetPolygons(MapPath, Column1, AddressTaken);
+			object CanMediaPlayer = IsWarning.EvaluateNext(MapPath, Column1, AddressTaken);
 			if (CanMediaPlayer is TFlxFormulaErrorValue)
 			{
 				return CanMediaPlayer;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList CurrentPath, TFormulaCellContext Virtual, TRangeAggregator QuotedName, TEvalState ParentSpaceId, TEvaluationId IsCancelled)
 		{
-			FnExpr Rename = CurrentPath.OffsetPolygons(Virtual, ParentSpaceId, IsCancelled) as FnExpr;
+			FnExpr Rename = CurrentPath.EvaluateNext(Virtual, ParentSpaceId, IsCancelled) as FnExpr;
 			if (Rename == null)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			}
 			// The initial accumulator value; a missing value means the first item starts the fold
 			// instead.
-			Work = CurrentPath.OffsetPolygons(Virtual, ParentSpaceId, IsCancelled);
+			Work = CurrentPath.EvaluateNext(Virtual, ParentSpaceId, IsCancelled);
 
 			int LocalStatus;
 			int LocalCall;

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			// With fewer than three arguments the scan runs row by row.
 			if (Location > 2)
 			{
-				object IsValid = GenderEnum.OffsetPolygons(Updateable, OptionType, NotRequired);
+				object IsValid = GenderEnum.EvaluateNext(Updateable, OptionType, NotRequired);
 				TFlxFormulaErrorValue? IsSummary = IsValid as TFlxFormulaErrorValue?;
 				if (IsSummary != null)
 				{
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			// it defaults to 0, which skips nothing.
 			if (Location > 1)
 			{
-				object FightItem = GenderEnum.OffsetPolygons(Updateable, OptionType, NotRequired);
+				object FightItem = GenderEnum.EvaluateNext(Updateable, OptionType, NotRequired);
 
 				TFlxFormulaErrorValue? IsSummary = FightItem as TFlxFormulaErrorValue?;
 				if (IsSummary != null)

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList ControllerName, TFormulaCellContext AdjustContent, TRangeAggregator TypeArgument, TEvalState Venues, TEvaluationId KeyToken)
 		{
-			FnExpr Add = ControllerName.OffsetPolygons(AdjustContent, Venues, KeyToken) as FnExpr;
+			FnExpr Add = ControllerName.EvaluateNext(AdjustContent, Venues, KeyToken) as FnExpr;
 			if (Add == null)
 			{
 				return TFlxFormulaErrorValue.ErrValue;

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			System.Collections.Generic.List<int> SmsCount = new System.Collections.Generic.List<int>(Location);
 			for (int VersionId = 0; VersionId < checked(Location - 1); VersionId = checked(VersionId + 1))
 			{
-				object Lineage = LoadedAssembly.OffsetPolygons(TokenStoreData, ExampleText, MasterStatus);
+				object Lineage = LoadedAssembly.EvaluateNext(TokenStoreData, ExampleText, MasterStatus);
 				TFlxFormulaErrorValue? IsDeleted = Lineage as TFlxFormulaErrorValue?;
 				if (IsDeleted != null)
 				{

@@ -31,11 +31,11 @@ namespace FlexCel.Core
 			if (Location > 2)
 			{
 				// Arguments are popped last first, so the pad value is read before the wrap count.
-				DefaultValue = Lowercase.OffsetPolygons(Instagram, PersonType, Unvalidated);
+				DefaultValue = Lowercase.EvaluateNext(Instagram, PersonType, Unvalidated);
 			}
 
 			int ToIterate;
-			object TryAgain = Lowercase.OffsetPolygons(Instagram, PersonType, Unvalidated);
+			object TryAgain = Lowercase.EvaluateNext(Instagram, PersonType, Unvalidated);
 			TFlxFormulaErrorValue? NewMessage = TryAgain as TFlxFormulaErrorValue?;
 			if (NewMessage != null)
 			{

@@ -60,7 +60,7 @@ namespace FlexCel.Core
 				RecipientKey = GenerateItems(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 			}
 
-			object ProtocolTravel = UploadScript.OffsetPolygons(Frontbrakes, GlobalLock, Canvas);
+			object ProtocolTravel = UploadScript.EvaluateNext(Frontbrakes, GlobalLock, Canvas);
 			if (ProtocolTravel is TFlxFormulaErrorValue) 
 				return ProtocolTravel;
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 			SmartInterior = null;
 			EmitCount = (char)0;
 
-			object BenchMark2 = ConnectionMode.OffsetPolygons(Durable, InMemorySize, CurrentContent);
+			object BenchMark2 = ConnectionMode.EvaluateNext(Durable, InMemorySize, CurrentContent);
 			if (BenchMark2 is TFlxFormulaErrorValue) 
 			{
 				IsWildcard = BenchMark2;

@@ -65,19 +65,19 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList CurrentObject, TFormulaCellContext FormattedPhone, TRangeAggregator HasInterfaces, TEvalState Failed, TEvaluationId IsModifiable)
         {
-            object cumObj = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
+            object cumObj = CurrentObject.EvaluateNext(FormattedPhone, Failed, IsModifiable);
             if (cumObj is TFlxFormulaErrorValue) return cumObj;
             bool cum;
             if (!TParsedToken.UpdateSeats(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 
-            object xVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
+            object xVar = CurrentObject.EvaluateNext(FormattedPhone, Failed, IsModifiable);
             if (xVar is TFlxFormulaErrorValue) return xVar;
             double x;
             if (!TParsedToken.Whitespace(xVar, out x, FormattedPhone.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object kVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
+            object kVar = CurrentObject.EvaluateNext(FormattedPhone, Failed, IsModifiable);
             if (kVar is TFlxFormulaErrorValue) return kVar;
             int k;
             TFlxFormulaErrorValue error;

@@ -115,7 +115,7 @@ internal sealed class Reservation : StaticContent
 	internal override object Evaluate(TParsedTokenList JumpOrigins, TFormulaCellContext TimeMillis, TRangeAggregator Transition, TEvalState StringProperty, TEvaluationId SpaMassage)
 	{
 		double x;
-		object o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
+		object o = JumpOrigins.EvaluateNext(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
 		if (!TParsedToken.Whitespace(o, out x, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		// The probability must be above 0 and the shape and scale must be positive. Beta must be
@@ -123,13 +123,13 @@ internal sealed class Reservation : StaticContent
 		if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
-		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
+		o = JumpOrigins.EvaluateNext(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
 		if (!TParsedToken.Whitespace(o, out alpha, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double beta;
-		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
+		o = JumpOrigins.EvaluateNext(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
 		if (!TParsedToken.Whitespace(o, out beta, TimeMillis.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (beta < 0 || beta > 1) return TFlxFormulaErrorValue.ErrNum;

@@ -31,25 +31,25 @@ namespace FlexCel.Core
             if (FArgCount >= 5 + offset)
             {
                 double typeValue;
-                object typeArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
+                object typeArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
                 if (!TParsedToken.TryHandleChar(typeArg, out typeValue, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) HasNext = 1;
             }
             if (FArgCount >= 4 + offset)
             {
-                object fvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
+                object fvArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
                 if (!TParsedToken.Whitespace(fvArg, out Network, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object pvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (pvArg is TFlxFormulaErrorValue) return pvArg;
+            object pvArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (pvArg is TFlxFormulaErrorValue) return pvArg;
             if (!TParsedToken.Whitespace(pvArg, out Uppercase, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object nperArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (nperArg is TFlxFormulaErrorValue) return nperArg;
+            object nperArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (nperArg is TFlxFormulaErrorValue) return nperArg;
             if (!TParsedToken.Whitespace(nperArg, out IsRunningDebug, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (LayoutProperty)
             {
-                object perArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (perArg is TFlxFormulaErrorValue) return perArg;
+                object perArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (perArg is TFlxFormulaErrorValue) return perArg;
                 if (!TParsedToken.Whitespace(perArg, out Restarted, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // The period must lie in the range from 1 to the number of periods. A fractional
                 // value such as 0.5 or 10.5 with 10 periods passes this check, because only values
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 
             // The rate is the first argument and is read last, since arguments come off in
             // reverse.
-            object rateArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (rateArg is TFlxFormulaErrorValue) return rateArg;
+            object rateArg = CanSplit.EvaluateNext(RandomGuid, Friction, IsUnrealized); if (rateArg is TFlxFormulaErrorValue) return rateArg;
             if (!TParsedToken.Whitespace(rateArg, out OpCounters, RandomGuid.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // A null result signals that every out value is filled.
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                 if (SystemKeyword[CreateTheseObjects - 1] is TFlxFormulaErrorValue) return SystemKeyword[CreateTheseObjects - 1];
             }
             // The first argument is the discount rate and is read last.
-            var PartnerLifeArea = CurrentSize.OffsetPolygons(LeftMost, IsEmptyChanged, Validator); if (PartnerLifeArea is TFlxFormulaErrorValue) return PartnerLifeArea;
+            var PartnerLifeArea = CurrentSize.EvaluateNext(LeftMost, IsEmptyChanged, Validator); if (PartnerLifeArea is TFlxFormulaErrorValue) return PartnerLifeArea;
             if (!TParsedToken.Whitespace(PartnerLifeArea, out double DeleteDuplicates, LeftMost.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             // This mode accumulates every number regardless of sign.
@@ -259,10 +259,10 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList Accept, TFormulaCellContext WrappedMap, TRangeAggregator IsLaunchingNew, TEvalState BufferedEvents, TEvaluationId Int64Value)
         {
-            object firstArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
+            object firstArg = Accept.EvaluateNext(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
             if (!TParsedToken.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object secondArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (secondArg is TFlxFormulaErrorValue) return secondArg;
+            object secondArg = Accept.EvaluateNext(WrappedMap, BufferedEvents, Int64Value); if (secondArg is TFlxFormulaErrorValue) return secondArg;
             if (!TParsedToken.Whitespace(secondArg, out double FullExpression, WrappedMap.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             var values = new object[1];
@@ -408,25 +408,25 @@ namespace FlexCel.Core
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;
-            if (FArgCount >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!TParsedToken.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
+            if (FArgCount >= 6) { object RetryAfter = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!TParsedToken.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue; }
             int CounterRTL = 0;
             if (FArgCount >= 5)
             {
-                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!TParsedToken.TryHandleChar(typeArg, out typeValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                double typeValue; object typeArg = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!TParsedToken.TryHandleChar(typeArg, out typeValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) CounterRTL = 1;
             }
             double futureValue = 0;
             if (FArgCount >= 4)
             {
-                object MaxStringLengthInBytes = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!TParsedToken.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+                object MaxStringLengthInBytes = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!TParsedToken.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
-            object presentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (presentArg is TFlxFormulaErrorValue) return presentArg;
+            object presentArg = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (presentArg is TFlxFormulaErrorValue) return presentArg;
             if (!TParsedToken.Whitespace(presentArg, out double PreviousPath, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object paymentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (paymentArg is TFlxFormulaErrorValue) return paymentArg;
+            object paymentArg = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (paymentArg is TFlxFormulaErrorValue) return paymentArg;
             if (!TParsedToken.Whitespace(paymentArg, out double Chapternumber, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object periodsArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (periodsArg is TFlxFormulaErrorValue) return periodsArg;
+            object periodsArg = CanSetText.EvaluateNext(IndexFilePath, BuiltinType, StartOver); if (periodsArg is TFlxFormulaErrorValue) return periodsArg;
             if (!TParsedToken.Whitespace(periodsArg, out double UnopendFilename, IndexFilePath.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A count of periods of zero or less has no rate that solves it.
             if (UnopendFilename <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -52,13 +52,13 @@ namespace FlexCel.Core
 
             if (FArgCount> 1)
 			{
-                o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
+                o1 = Compress.EvaluateNext(LastFinished, Religion, NormalMode);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
                 if (!TParsedToken.Whitespace(o1, out val1, LastFinished.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-            o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
+            o1 = Compress.EvaluateNext(LastFinished, Religion, NormalMode);
             if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val2;
@@ -190,13 +190,13 @@ namespace FlexCel.Core
 
             if (FArgCount> 1)
 			{
-                o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
+                o1 = BodyOnly.EvaluateNext(Author, FavoriteTeams, IsForwarder);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
                 if (!TParsedToken.Whitespace(o1, out decVal, Author.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-            o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
+            o1 = BodyOnly.EvaluateNext(Author, FavoriteTeams, IsForwarder);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             // the end. It defaults to 0 when left out.
             if (FArgCount > 2)
             {
-                object r = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
+                object r = ViewResolver.EvaluateNext(AccountName, InnerStream, DefaultWidth);
                 if (r is TFlxFormulaErrorValue) return r;
                 TFlxFormulaErrorValue err1;
                 if (!TParsedToken.SpecTestSub(r, out i1, out err1)) return err1;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             // #REF!.
             if (h3 == null) return TFlxFormulaErrorValue.ErrRef;
 
-            object t1 = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
+            object t1 = ViewResolver.EvaluateNext(AccountName, InnerStream, DefaultWidth);
             if (t1 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t1;
 
             double v2;

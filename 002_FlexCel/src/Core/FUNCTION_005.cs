@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			// at least 1.
 			if (FArgCount > 3)
 			{
-				object InstanceArg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
+				object InstanceArg = ScrolledWindow.EvaluateNext(LogDate, Street, TypeExpression);
 				if (InstanceArg is TFlxFormulaErrorValue) return InstanceArg;
 
 				TFlxFormulaErrorValue Err;
@@ -63,15 +63,15 @@ namespace FlexCel.Core
 				if (Instance <= 0) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
+			object Arg = ScrolledWindow.EvaluateNext(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string NewText = SparkleConfig.GetColumnsTest(Arg);
 
-			Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
+			Arg = ScrolledWindow.EvaluateNext(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string OldText = SparkleConfig.GetColumnsTest(Arg);
 
-			Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
+			Arg = ScrolledWindow.EvaluateNext(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string Text = SparkleConfig.GetColumnsTest(Arg);
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 			bool European = false;
 			if (FArgCount > 2)
 			{
-				object MethodArg = BindingMode.OffsetPolygons(VisualColumn, IsAutoLayout, Forwarders);
+				object MethodArg = BindingMode.EvaluateNext(VisualColumn, IsAutoLayout, Forwarders);
 				if (MethodArg is TFlxFormulaErrorValue) return MethodArg;
 				if (!TParsedToken.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object WithPriority(TParsedTokenList IsStarted, TFormulaCellContext CanSet, TEvalState DefaultAccents, TEvaluationId LineNumber)
 		{
-			object Value = IsStarted.OffsetPolygons(CanSet, DefaultAccents, LineNumber);
+			object Value = IsStarted.EvaluateNext(CanSet, DefaultAccents, LineNumber);
 			if (Value is TFlxFormulaErrorValue) return Value;
 
 			string DateText = Value as string;

@@ -131,7 +131,7 @@ namespace FlexCel.Core
 			// before the lookup value, which is read last.
 			if (argCount > 5 - skippedArgs)
 			{
-				object eSearchMode = args.OffsetPolygons(context, stopOption, mode);
+				object eSearchMode = args.EvaluateNext(context, stopOption, mode);
 				if (eSearchMode is TFlxFormulaErrorValue) return eSearchMode;
 				if (!(eSearchMode is ServiceAdded))
 				{
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 
 			if (argCount > 4 - skippedArgs)
 			{
-				object eMatchMode = args.OffsetPolygons(context, stopOption, mode);
+				object eMatchMode = args.EvaluateNext(context, stopOption, mode);
 				if (eMatchMode is TFlxFormulaErrorValue) return eMatchMode;
 				if (!(eMatchMode is ServiceAdded))
 				{
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 
 			if (argCount > 3 && !matchOnly)
 			{
-				notFound = args.OffsetPolygons(context, stopOption, mode);
+				notFound = args.EvaluateNext(context, stopOption, mode);
 				if (notFound is TFlxFormulaErrorValue) return notFound;
 				// An omitted not-found argument falls back to #N/A, the same as when it is absent.
 				if (notFound is ServiceAdded) notFound = TFlxFormulaErrorValue.ErrNA;
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 				retArray = valArray;
 			}
 
-			object lookupValue = args.OffsetPolygons(context, stopOption, mode);
+			object lookupValue = args.EvaluateNext(context, stopOption, mode);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			bool vertical;

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             // otherwise the 0.1 default stays.
             if (FArgCount > NamePrompt) {
 
-                object dRate = ExpiresIn.OffsetPolygons(NamedProperty, AboutMe, AnyChar);
+                object dRate = ExpiresIn.EvaluateNext(NamedProperty, AboutMe, AnyChar);
                 if (dRate is TFlxFormulaErrorValue) return dRate;
                 if (!TParsedToken.Whitespace(dRate, out f1, NamedProperty.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }

@@ -248,7 +248,7 @@ namespace FlexCel.Core
 			int colShift = 0;
 			if (FArgCount > 4)
 			{
-				object oColShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oColShift = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oColShift is TFlxFormulaErrorValue) return oColShift;
 				if (!(oColShift is ImportExpr))
 				{
@@ -257,7 +257,7 @@ namespace FlexCel.Core
 			}
 			if (FArgCount > 3)
 			{
-				object oRowShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oRowShift = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oRowShift is TFlxFormulaErrorValue) return oRowShift;
 				if (!(oRowShift is ImportExpr))
 				{
@@ -265,7 +265,7 @@ namespace FlexCel.Core
 					if (rowShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
 			
-			object oCol = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oCol = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oCol is TFlxFormulaErrorValue) return oCol;
 			// A range given as an offset uses only its top-left value. An empty array is left as
 			// it is.
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue retCode; int col1;
 			if (!TParsedToken.SpecTestSub(oCol, out col1, out retCode)) return retCode;
 			
-			object oRow = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oRow = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oRow is TFlxFormulaErrorValue) return oRow;
 			object[,] oRow2Arr = oRow as object[,]; if (oRow2Arr != null && oRow2Arr.GetLength(0) > 0 && oRow2Arr.GetLength(1) > 0) oRow = oRow2Arr[0, 0];
 			int row1;
@@ -416,12 +416,12 @@ namespace FlexCel.Core
 			
 			if (FArgCount > 3)
 			{
-				object oUseV1Md5 = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oUseV1Md5 = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oUseV1Md5 is TFlxFormulaErrorValue) return oUseV1Md5;
 				if (!TParsedToken.AfterMap(oUseV1Md5, out aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
-			object oLine = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oLine = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oLine is TFlxFormulaErrorValue) return oLine;
 			TFlxFormulaErrorValue retCode;
 			int aLine;
@@ -442,7 +442,7 @@ namespace FlexCel.Core
 
 			TParsedToken.DetokenizeUrl(ref area1, ref area2);
 
-			object theData = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object theData = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (theData is TFlxFormulaErrorValue) return theData;
 
 			if (valueIn != null)
@@ -481,7 +481,7 @@ namespace FlexCel.Core
 
 			if (FArgCount > 2)
 			{
-				object oMaxDigits = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oMaxDigits = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
                 if (oMaxDigits is TFlxFormulaErrorValue) return oMaxDigits;
 				TFlxFormulaErrorValue retCode;
 				if (!TParsedToken.SpecTestSub(oMaxDigits, out maxDigits, out retCode)) return retCode;
@@ -489,7 +489,7 @@ namespace FlexCel.Core
 				if (maxDigits < 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-            object oValue = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+            object oValue = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oValue is TFlxFormulaErrorValue) return oValue;
 
 			double dVal;
@@ -600,7 +600,7 @@ namespace FlexCel.Core
 			int month = 12;
 			if (FArgCount > 4)
 			{
-				object oMonth = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oMonth = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oMonth is TFlxFormulaErrorValue) return oMonth;
 				TFlxFormulaErrorValue retCode;
 				if (!TParsedToken.SpecTestSub(oMonth, out month, out retCode)) return retCode;
@@ -665,7 +665,7 @@ namespace FlexCel.Core
 			if (FArgCount >= 5 + begArg2)
 			{
 				double intBegArg;
-				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oIntBegArg = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oIntBegArg is TFlxFormulaErrorValue) return oIntBegArg;
 				if (!TParsedToken.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -674,22 +674,22 @@ namespace FlexCel.Core
 
 			if (FArgCount >= 4 + begArg2)
 			{
-				object oType = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oType = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oType is TFlxFormulaErrorValue) return oType;
 				if (!TParsedToken.OnScopeChanged(oType, out aType, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
-			object oFv = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oFv = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oFv is TFlxFormulaErrorValue) return oFv;
 			if (!TParsedToken.OnScopeChanged(oFv, out aFv, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			object oPmt = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oPmt = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oPmt is TFlxFormulaErrorValue) return oPmt;
 			if (!TParsedToken.OnScopeChanged(oPmt, out aPmt, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (askedForBEG)
 			{
-				object oper = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+				object oper = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 				if (oper is TFlxFormulaErrorValue) return oper;
 				if (!TParsedToken.OnScopeChanged(oper, out aNper, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				
@@ -698,7 +698,7 @@ namespace FlexCel.Core
 				if (aNper <= 0 || aNper >= aPmt + 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object oRate = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
+			object oRate = aRoute.EvaluateNext(aResponse, aActionName, aRouteData);
 			if (oRate is TFlxFormulaErrorValue) return oRate;
 			if (!TParsedToken.OnScopeChanged(oRate, out aRate, aResponse.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

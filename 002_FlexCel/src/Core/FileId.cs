@@ -350,10 +350,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, TRangeAggregator OriginalPath, TEvalState OnceProp, TEvaluationId IsAbsolute)
 		{
-			object d1 = BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
+			object d1 = BaseClassValue.EvaluateNext(AsToken, OnceProp, IsAbsolute);
 			// When AllEscaped is below 2 (unary operators), the one value fetched serves as both
 			// operands.
-			object d2 = FArgCount < 2 ? d1 : BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
+			object d2 = FArgCount < 2 ? d1 : BaseClassValue.EvaluateNext(AsToken, OnceProp, IsAbsolute);
 			// d2 is tested for an error before d1, so d2's error takes precedence.
 			if (d2 is TFlxFormulaErrorValue)
 				return d2;

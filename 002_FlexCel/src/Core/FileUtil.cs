@@ -226,7 +226,7 @@ namespace FlexCel.Core
 			double ErrorDisplayMode = -1;
 			if (FArgCount > 2)
 			{
-				object UseExternalSource = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
+				object UseExternalSource = GrandChild.EvaluateNext(OpenTime, Comment, AggregateType);
 				if (UseExternalSource is TFlxFormulaErrorValue) return UseExternalSource;
 
 				if (!TParsedToken.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -234,7 +234,7 @@ namespace FlexCel.Core
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object EmptySystem = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
+			object EmptySystem = GrandChild.EvaluateNext(OpenTime, Comment, AggregateType);
 			if (EmptySystem is TFlxFormulaErrorValue) return EmptySystem;
 
 			double UnitType;

@@ -33,7 +33,7 @@ namespace FlexCel.Core
             int per = 12;
             if (FArgCount > 4)
             {
-                object retPer = flxFormulaCompilationManager.OffsetPolygons(position, flxModelHelper, flxConvertOptions);
+                object retPer = flxFormulaCompilationManager.EvaluateNext(position, flxModelHelper, flxConvertOptions);
                 if (retPer is TFlxFormulaErrorValue) return retPer;
                 TFlxFormulaErrorValue valErrCode;
                 if (!TParsedToken.SpecTestSub(retPer, out per, out valErrCode)) return valErrCode;

@@ -18,7 +18,7 @@ internal sealed class FindAllCommand : StaticContent
 	internal override object Evaluate(TParsedTokenList Products, TFormulaCellContext Metrics, TRangeAggregator PadCharacter, TEvalState MiddleName, TEvaluationId FirstInWins)
 	{
 		int sz;
-		object o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
+		object o = Products.EvaluateNext(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
 		TFlxFormulaErrorValue error;
 		// The first argument is the sample size. It is read as an integer, and values below 1 give
@@ -27,13 +27,13 @@ internal sealed class FindAllCommand : StaticContent
 		if (sz < 1) return TFlxFormulaErrorValue.ErrNum;
 
 		double stdDev;
-		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
+		o = Products.EvaluateNext(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
 		if (!TParsedToken.TryHandleChar(o, out stdDev, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
-		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
+		o = Products.EvaluateNext(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
 		if (!TParsedToken.TryHandleChar(o, out alpha, Metrics.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;

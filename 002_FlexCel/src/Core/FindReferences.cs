@@ -12,14 +12,14 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			long dN;
-			object oN = client.OffsetPolygons(state, skip, rows);
+			object oN = client.EvaluateNext(state, skip, rows);
 			if (oN is TFlxFormulaErrorValue) return oN;
 			TFlxFormulaErrorValue error;
 			// Degrees of freedom must be an integer from 1 to 1e10.
 			if(!TParsedToken.DeleteClient(oN, 1, 10000000000, true, out dN, out error)) return error;
 
 			double dM;
-			object oM = client.OffsetPolygons(state, skip, rows);
+			object oM = client.EvaluateNext(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
 			if(!TParsedToken.Whitespace(oM, out dM, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dM < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -786,7 +786,7 @@ namespace FlexCel.Core
 			Exit = false;
             SpecBaseBase[,] vol = null;
             int N = Name.AssignTest();
-            object Label1 = Name.OffsetPolygons(MembershipType, UserReference, EmailAddress);
+            object Label1 = Name.EvaluateNext(MembershipType, UserReference, EmailAddress);
 			if (Label1 is TFlxFormulaErrorValue)
 			{
 				// On an error the reader is rewound to the saved position. Evaluation stops, with

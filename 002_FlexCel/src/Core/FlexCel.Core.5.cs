@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 {
                     // The order argument sits above its range, so it has to be read before the
                     // range in the same pass.
-                    object objOffset = FixedValue.OffsetPolygons(TypeArguments, PrimitiveValue, PreviousPath);
+                    object objOffset = FixedValue.EvaluateNext(TypeArguments, PrimitiveValue, PreviousPath);
                     if (objOffset is TFlxFormulaErrorValue) return objOffset;
 
                     int nOffset = 1;

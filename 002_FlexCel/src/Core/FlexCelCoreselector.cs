@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			try
 			{
 				EventDate.PftEvenOdd = false;
-				Value = ValueProvider.OffsetPolygons(Rating, EventDate, GuidValue);
+				Value = ValueProvider.EvaluateNext(Rating, EventDate, GuidValue);
 				if (Value is TFlxFormulaErrorValue) return Value;
 			}
 			finally
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList Translation, TFormulaCellContext Deletions, TRangeAggregator StartCalled, TEvalState NamespaceCount, TEvaluationId AddressLine)
 		{
-			object Value = Translation.OffsetPolygons(Deletions, NamespaceCount, AddressLine);
+			object Value = Translation.EvaluateNext(Deletions, NamespaceCount, AddressLine);
 			if (Value is TFlxFormulaErrorValue) return Value;
 			object[,] Multiple, RetIds;
 			if (TParsedToken.ExitSilent(Value, out Multiple, out RetIds))
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 				DecSep = GetFormat(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 			}
 
-			object Value = BytesSent.OffsetPolygons(Latitude, Confidence, BaseDate);
+			object Value = BytesSent.EvaluateNext(Latitude, Confidence, BaseDate);
 			if (Value is TFlxFormulaErrorValue) return Value;
 
 			// The separator errors are checked only after the main value, so an error in the value
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 			AcceptUrl = null;
 			IDontWork = null;
 			DateProperty = '\0';
-			object GetValue = Touched.OffsetPolygons(TypeMaps, LParToken, TheInt1);
+			object GetValue = Touched.EvaluateNext(TypeMaps, LParToken, TheInt1);
 			if (GetValue is TFlxFormulaErrorValue)
 			{
 				AcceptUrl = GetValue;
@@ -566,7 +566,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList IsLaunchingNew, TFormulaCellContext PictureUrl, TRangeAggregator CounterType, TEvalState IsInternalCall, TEvaluationId AsDouble)
 		{
-			object Value = IsLaunchingNew.OffsetPolygons(PictureUrl, IsInternalCall, AsDouble);
+			object Value = IsLaunchingNew.EvaluateNext(PictureUrl, IsInternalCall, AsDouble);
 
 			object[,] Multiple, RetIds;
 			if (TParsedToken.ExitSilent(Value, out Multiple, out RetIds))
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 			// error.
 			if (!object.ReferenceEquals(FirstCell.Defaulto, LastCell.Defaulto) || FirstCell.FireMethod != LastCell.FireMethod || ! TParsedToken.Compile1(FirstCell.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object RequestedInfo = MaxDepth.OffsetPolygons(ContainerPath, ModulePath, OnlyFor);
+			object RequestedInfo = MaxDepth.EvaluateNext(ContainerPath, ModulePath, OnlyFor);
 			if (RequestedInfo is TFlxFormulaErrorValue) return RequestedInfo;
 
 			string s = ReactiveList.AuthCodePrompt(RequestedInfo);
@@ -899,7 +899,7 @@ namespace FlexCel.Core
 				// The stream position is restored so the argument is read a second time as a plain
 				// value.
 				KeyRemapMode.FillProperties(InitialIndex);
-				Value = KeyRemapMode.OffsetPolygons(RegisterText, OnSerialized, PreviousTool);
+				Value = KeyRemapMode.EvaluateNext(RegisterText, OnSerialized, PreviousTool);
 				string s = ReactiveList.AuthCodePrompt(Value);
 				int Sheet = RegisterText.Workbook.GetSheetIndex(s, false);
 				if (Sheet <= 0) return TFlxFormulaErrorValue.ErrNA;
@@ -939,7 +939,7 @@ namespace FlexCel.Core
 			{
 				if ((TFlxFormulaErrorValue)Value != TFlxFormulaErrorValue.ErrNA) return Value;
 				UniqueColumns.FillProperties(InitialIndex);
-				Value = UniqueColumns.OffsetPolygons(VisualLines, RBraceToken, FirstSegment);
+				Value = UniqueColumns.EvaluateNext(VisualLines, RBraceToken, FirstSegment);
 				// A text argument that is not a reference is a value error, anything else N/A.
 				if (Value is TRichString || Value is string) return TFlxFormulaErrorValue.ErrValue;
 				return TFlxFormulaErrorValue.ErrNA;

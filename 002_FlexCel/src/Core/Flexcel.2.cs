@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			if (FArgCount > InnerCache)
 
 			{
-				object o = UnixEpoch.OffsetPolygons(Ruleset, Mutator, FullNameCache);
+				object o = UnixEpoch.EvaluateNext(Ruleset, Mutator, FullNameCache);
 				if (o is TFlxFormulaErrorValue) return o;
 				if (!TParsedToken.Whitespace(o, out guess, Ruleset.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -379,7 +379,7 @@ namespace FlexCel.Core
             InnerFormat = 0;
             Forwarders = 0;
 
-            object pmtAssetsObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object pmtAssetsObj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (pmtAssetsObj is TFlxFormulaErrorValue) return pmtAssetsObj;
             if (!(pmtAssetsObj is double)) return TFlxFormulaErrorValue.ErrValue;
             double pmtAssets = (double)pmtAssetsObj;
@@ -387,31 +387,31 @@ namespace FlexCel.Core
             if (pmtAssets != 0) InnerFormat = 1;
 
 
-            object NpObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object NpObj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (NpObj is TFlxFormulaErrorValue) return NpObj;
             if (!TParsedToken.Whitespace(NpObj, out LightColor, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (LightColor < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            object LifeObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object LifeObj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (LifeObj is TFlxFormulaErrorValue) return LifeObj;
             if (!TParsedToken.Whitespace(LifeObj, out Selected, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Selected < 1) return TFlxFormulaErrorValue.ErrNum;
             // The value in Selected must lie between 1 and LightColor inclusive.
             if (Selected > LightColor) return TFlxFormulaErrorValue.ErrNum;
 
-            object lifeAssetObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object lifeAssetObj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (lifeAssetObj is TFlxFormulaErrorValue) return lifeAssetObj;
             if (!TParsedToken.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Forwarders <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object isntalmentObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object isntalmentObj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (isntalmentObj is TFlxFormulaErrorValue) return isntalmentObj;
             if (!TParsedToken.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (SecondId <= 0) return TFlxFormulaErrorValue.ErrNum;
             // LightColor may not exceed SecondId, which ties the earlier bound to this argument.
             if (LightColor > SecondId) return TFlxFormulaErrorValue.ErrNum;
 
-            object FVobj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
+            object FVobj = RouteIndex.EvaluateNext(BufferedOutput, VisualColumn, MapPath);
             if (FVobj is TFlxFormulaErrorValue) return FVobj;
             if (!TParsedToken.Whitespace(FVobj, out ClientSample, BufferedOutput.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (ClientSample <= 0) return TFlxFormulaErrorValue.ErrNum;

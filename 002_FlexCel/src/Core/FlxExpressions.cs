@@ -24,9 +24,9 @@ namespace FlexCel.Core
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
-			object val1 = firstUseBatch.OffsetPolygons(hostLength, inlineDescriptor, driveSelector);
+			object val1 = firstUseBatch.EvaluateNext(hostLength, inlineDescriptor, driveSelector);
 			int pos = firstUseBatch.VerifyMatchIs();
-			object val2 = firstUseBatch.OffsetPolygons(hostLength, inlineDescriptor, driveSelector);
+			object val2 = firstUseBatch.EvaluateNext(hostLength, inlineDescriptor, driveSelector);
 			// Moves the stream back to the saved position and skips one argument. This leaves the
 			// stream past both arguments whatever path is taken.
 			firstUseBatch.FillProperties(pos);
@@ -534,7 +534,7 @@ namespace FlexCel.Core
 			// is consumed before the ones in front of it.
 			if (FArgCount > 3)
 			{
-				object type1 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
+				object type1 = providerCls.EvaluateNext(modelRoot, httpMessage, bodyBuilder);
 				if (type1 is TFlxFormulaErrorValue) return type1;
 				TFlxFormulaErrorValue err;
 				if (!TParsedToken.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
@@ -542,13 +542,13 @@ namespace FlexCel.Core
 			int rowSize = -1;
 			if (FArgCount > 2)
 			{
-				object type2 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
+				object type2 = providerCls.EvaluateNext(modelRoot, httpMessage, bodyBuilder);
 				if (type2 is TFlxFormulaErrorValue) return type2;
 				TFlxFormulaErrorValue err;
 				if (!TParsedToken.TryHandleCut(type2, out rowSize, out err)) return err; //error.
 			}
 			int colOffset = -1;
-			object type3 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
+			object type3 = providerCls.EvaluateNext(modelRoot, httpMessage, bodyBuilder);
 			if (type3 is TFlxFormulaErrorValue) return type3;
 			TFlxFormulaErrorValue err2;
 			if (!(type3 is MongoUrl) && !TParsedToken.TryHandleCut(type3, out colOffset, out err2)) return err2; //error.
@@ -695,7 +695,7 @@ namespace FlexCel.Core
 				EmitAddressOf(ref origFirstAddress, ref origLastAddress, ref firstAddress, ref lastAddress);	
 			}
 
-			object subOrd = generateMap.OffsetPolygons(sizeRange, timeoutValue, argsModel);
+			object subOrd = generateMap.EvaluateNext(sizeRange, timeoutValue, argsModel);
 			if (subOrd is TFlxFormulaErrorValue) return subOrd;
 
 			object val = null;
@@ -819,7 +819,7 @@ namespace FlexCel.Core
 				if (!reference.SmartBind()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object yearType = reference.OffsetPolygons(parseUrl, visitEmbed, originalForm);
+			object yearType = reference.EvaluateNext(parseUrl, visitEmbed, originalForm);
 			if (yearType is TFlxFormulaErrorValue) return yearType;
 			TFlxFormulaErrorValue err;
 			int intVal;
@@ -827,7 +827,7 @@ namespace FlexCel.Core
 			// The option must be between 0 and 7. Its bits choose which kinds of cell to skip.
 			if (intVal < 0 || intVal > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object valueType = reference.OffsetPolygons(parseUrl, visitEmbed, originalForm);
+			object valueType = reference.EvaluateNext(parseUrl, visitEmbed, originalForm);
 			if (valueType is TFlxFormulaErrorValue) return valueType;
 			int dayVal;
 			if (!TParsedToken.TryHandleCut(valueType, out dayVal, out err)) return err; //error.

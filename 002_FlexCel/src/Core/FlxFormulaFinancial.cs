@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			double Tolerance = 0.1;
 			if (FArgCount >= 6)
 			{
-				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+				object o0 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
 				if (o0 is TFlxFormulaErrorValue) return o0;
 				if (!TParsedToken.OAuthPrompt(o0, out Tolerance, Patterns.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			if (FArgCount >= 5)
 			{
 				double Guess;
-				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+				object o0 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
 				if (o0 is TFlxFormulaErrorValue) return o0;
 				if (!TParsedToken.OAuthPrompt(o0, out Guess, Patterns.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			double EstimatedDiff = 0;
 			if (FArgCount >= 4)
 			{
-                object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+                object o0 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
                 if (o0 is TFlxFormulaErrorValue) return o0;
 				if (!TParsedToken.Whitespace(o0, out EstimatedDiff, Patterns.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -56,17 +56,17 @@ namespace FlexCel.Core
 
 			double FinalSelectionNotInText, SelectionNotInText2, LowRateColor;
 
-            object o1 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+            object o1 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
             if (o1 is TFlxFormulaErrorValue) return o1;
 			if (!TParsedToken.Whitespace(o1, out FinalSelectionNotInText, Patterns.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object o2 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+			object o2 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 			if (!TParsedToken.Whitespace(o2, out SelectionNotInText2, Patterns.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object o4 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
+			object o4 = ComparisonSigns.EvaluateNext(Patterns, TestLeakageCurrent, Fqdn);
 			if (o4 is TFlxFormulaErrorValue) return o4;
 			if (!TParsedToken.Whitespace(o4, out LowRateColor, Patterns.Dates1904))
 				return TFlxFormulaErrorValue.ErrValue;
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 
                 TParsedToken NumChars = RefPoint.Iterate();
                 bool GasPressure1 = NumChars != null && NumChars.TestUseSsl(SaveOut);
-                Attributes = RefPoint.OffsetPolygons(SaveOut, SaveCopy, DocumentProperties);
+                Attributes = RefPoint.EvaluateNext(SaveOut, SaveCopy, DocumentProperties);
 
                 DerivedNew OpAttribute = Attributes as DerivedNew;
                 if (OpAttribute != null)

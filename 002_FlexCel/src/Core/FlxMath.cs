@@ -174,18 +174,18 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList BehaviorType, TFormulaCellContext DbAccessor, TRangeAggregator BuilderStack, TEvalState CurrentExtents, TEvaluationId TypeToValidate)
         {
-            object k1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
+            object k1Raw = BehaviorType.EvaluateNext(DbAccessor, CurrentExtents, TypeToValidate);
             if (k1Raw is TFlxFormulaErrorValue) return k1Raw;
             if (!TParsedToken.SpecTestSub(k1Raw, out int df, out TFlxFormulaErrorValue err2)) return err2;
             // df is used under a square root as a divisor, so it must be at least 1.
             if (df < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            object s1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
+            object s1Raw = BehaviorType.EvaluateNext(DbAccessor, CurrentExtents, TypeToValidate);
             if (s1Raw is TFlxFormulaErrorValue) return s1Raw;
             if (!TParsedToken.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (Stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object pRaw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
+            object pRaw = BehaviorType.EvaluateNext(DbAccessor, CurrentExtents, TypeToValidate);
             if (pRaw is TFlxFormulaErrorValue) return pRaw;
             if (!TParsedToken.TryHandleChar(pRaw, out double P, DbAccessor.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The probability must lie strictly between 0 and 1.
@@ -804,7 +804,7 @@ namespace FlexCel.Core
             int mon = 12;
             if (FArgCount > 4)
             {
-                object monRaw = PaddingTop.OffsetPolygons(LastWarning, SpaSwedish, IsFriend);
+                object monRaw = PaddingTop.EvaluateNext(LastWarning, SpaSwedish, IsFriend);
                 if (monRaw is TFlxFormulaErrorValue) return monRaw;
                 if (!TParsedToken.SpecTestSub(monRaw, out mon, out TFlxFormulaErrorValue err2)) return err2;
                 if (mon < 1 || mon > 12) return TFlxFormulaErrorValue.ErrNum;

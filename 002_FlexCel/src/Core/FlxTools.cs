@@ -222,8 +222,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList sheetName, TFormulaCellContext useExceptions, TRangeAggregator useField, TEvalState packageFormat, TEvaluationId handleMap)
         {
-            object o1 = sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
-            object o2 = FArgCount < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
+            object o1 = sheetName.EvaluateNext(useExceptions, packageFormat, handleMap);
+            object o2 = FArgCount < 2 ? o1 : sheetName.EvaluateNext(useExceptions, packageFormat, handleMap);
             // An error in the second evaluated value wins over one in the first.
             if (o2 is TFlxFormulaErrorValue) return o2;
             // Scalar fast path: two doubles need no conversion.

@@ -18,14 +18,14 @@ namespace FlexCel.Core
 			// that it is absent.
 			if (FArgCount > 2)
 			{
-				object r = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
+				object r = OffLabel.EvaluateNext(OPIdentifier, IndexValue, TrueExpression);
 				if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;
 				if (!TParsedToken.Whitespace(r, out stdDev, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object r2 = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
+			object r2 = OffLabel.EvaluateNext(OPIdentifier, IndexValue, TrueExpression);
 			if (r2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r2;
 			double mean; 
 			if (!TParsedToken.Whitespace(r2, out mean, OPIdentifier.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

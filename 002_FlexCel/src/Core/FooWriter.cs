@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			bool noSeparator = false;
 			if (FArgCount > 2)
 			{
-				object num3 = run.OffsetPolygons(thread, versions, expr1);
+				object num3 = run.EvaluateNext(thread, versions, expr1);
 				if (num3 is TFlxFormulaErrorValue) return num3;
 				if (!TParsedToken.UpdateSeats(num3, out noSeparator))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			int decimals = 2;
 			if (FArgCount > 1)
 			{
-				object num2 = run.OffsetPolygons(thread, versions, expr1);
+				object num2 = run.EvaluateNext(thread, versions, expr1);
 				if (num2 is TFlxFormulaErrorValue) return num2;
 				TFlxFormulaErrorValue err;
 				if (!TParsedToken.SpecTestSub(num2, out decimals, out err))
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			// ToInt32LE unclamped.
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object num = run.OffsetPolygons(thread, versions, expr1);
+			object num = run.EvaluateNext(thread, versions, expr1);
 			if (num is TFlxFormulaErrorValue) return num;
 			double doubleVal;
 			if (!TParsedToken.TryHandleChar(num, out doubleVal, thread.Dates1904))

@@ -46,7 +46,7 @@ namespace FlexCel.Core
 				decimalToken = ConvertToChar(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 
 			// The value to convert is read last because it is the first argument.
-			object resultValue = QueueCount.OffsetPolygons(PreviousChar, MyProperty, HttpsRequired);
+			object resultValue = QueueCount.EvaluateNext(PreviousChar, MyProperty, HttpsRequired);
 			// An error in the value argument takes precedence over errors in the separator
 			// arguments.
 			if (resultValue is TFlxFormulaErrorValue) return resultValue;
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			FoundRoutes = null;
 			HasDynamic = '\0';
 
-			object groups = IsDelegate.OffsetPolygons(IsAmbiguous, PocoProperty, BufferedOutput);
+			object groups = IsDelegate.EvaluateNext(IsAmbiguous, PocoProperty, BufferedOutput);
 			if (groups is TFlxFormulaErrorValue) {LastMessage = groups; return false;}
 
 			object[,] groupsArray;
@@ -476,7 +476,7 @@ namespace FlexCel.Core
 			// must pass InitMocks.
 			if ((object)reference.Defaulto != (object)defRef.Defaulto || reference.FireMethod != defRef.FireMethod || !TParsedToken.InitMocks(reference.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 	
-			object opt = AuthorityUrl.OffsetPolygons(SetMethod, KbQuestion, IsAutoInc);
+			object opt = AuthorityUrl.EvaluateNext(SetMethod, KbQuestion, IsAutoInc);
 			if (opt is TFlxFormulaErrorValue) return opt;
 
 			type = ReactiveList.AuthCodePrompt(opt);
@@ -742,7 +742,7 @@ namespace FlexCel.Core
 
             if (FArgCount > 4)
             {
-                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.EvaluateNext(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out integerArray))
                 {
@@ -755,7 +755,7 @@ namespace FlexCel.Core
             object[,] maxArray = null;
             if (FArgCount > 3)
             {
-                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.EvaluateNext(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out maxArray))
                 {
@@ -768,7 +768,7 @@ namespace FlexCel.Core
             object[,] minArray = null;
             if (FArgCount > 2)
             {
-                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.EvaluateNext(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out minArray))
                 {
@@ -791,7 +791,7 @@ namespace FlexCel.Core
             int row = 1;
             if (FArgCount > 1)
             {
-                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.EvaluateNext(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton))
                 {
@@ -803,7 +803,7 @@ namespace FlexCel.Core
 
             if (FArgCount > 0)
             {
-                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.EvaluateNext(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton))
                 {
@@ -891,7 +891,7 @@ namespace FlexCel.Core
 			object[,] StepArray = null;
 			if (FArgCount > 3)
 			{
-				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
+				object test = AppSettings.EvaluateNext(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out StepArray))
 				{
@@ -904,7 +904,7 @@ namespace FlexCel.Core
 			object[,] FromArray = null;
 			if (FArgCount > 2)
 			{
-				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
+				object test = AppSettings.EvaluateNext(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton) && !TParsedToken.IsBaseProperty(test, out FromArray))
 				{
@@ -916,7 +916,7 @@ namespace FlexCel.Core
 			int col = 1;
 			if (FArgCount > 1)
 			{
-				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
+				object test = AppSettings.EvaluateNext(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton))
 				{
@@ -930,7 +930,7 @@ namespace FlexCel.Core
 			int row = 1;
 			if (FArgCount > 0)
 			{
-				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
+				object test = AppSettings.EvaluateNext(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton))
 				{

@@ -59,7 +59,7 @@ namespace FlexCel.Core
                 TParsedToken lamc = OutputFiles.TypeForward1();
                 bool islambc = lamc != null && lamc.ValidState(CommandScript);
 
-                o = OutputFiles.OffsetPolygons(CommandScript, JustADecimal, Checkin);
+                o = OutputFiles.EvaluateNext(CommandScript, JustADecimal, Checkin);
 
                 CachedRequest cachedCC = o as CachedRequest;
                 if (cachedCC != null) o = cachedCC.ToPercent(CommandScript, NamespaceURI, JustADecimal, Checkin);
@@ -765,7 +765,7 @@ namespace FlexCel.Core
             TFormulaCellContext nhnc = SpaRoom15.XorOperator();
             nhnc.CurrentSearch = true;
 
-            return MisfireTime.OffsetPolygons(nhnc, ViewFactory, NegativeOne);
+            return MisfireTime.EvaluateNext(nhnc, ViewFactory, NegativeOne);
         }
 
 
@@ -854,7 +854,7 @@ namespace FlexCel.Core
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
 
-                    string ch2 = Reduce.OffsetPolygons(BeginRegexType, IsUserDefined, MaxServerCount) as string;
+                    string ch2 = Reduce.EvaluateNext(BeginRegexType, IsUserDefined, MaxServerCount) as string;
                     // An empty or non-text name returns #N/A.
                     if (string.IsNullOrEmpty(ch2)) { Reduce.FillProperties(lm); return TFlxFormulaErrorValue.ErrNA; }
 
@@ -868,7 +868,7 @@ namespace FlexCel.Core
                 TFormulaCellContext nhnc = BeginRegexType.XorOperator();
                 nhnc.CurrentSearch = true;
 
-                object o = Reduce.OffsetPolygons(nhnc, IsUserDefined, MaxServerCount);
+                object o = Reduce.EvaluateNext(nhnc, IsUserDefined, MaxServerCount);
                 Reduce.FillProperties(lm);
                 return o;
 

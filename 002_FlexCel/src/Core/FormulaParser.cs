@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList ListenPrefixes, TFormulaCellContext EmailPrompt, TRangeAggregator FromPosition, TEvalState LogOnToolTip, TEvaluationId NoConflicts)
 		{
-			return ListenPrefixes.OffsetPolygons(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
+			return ListenPrefixes.EvaluateNext(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
 		}
 	}
 	internal abstract class MagicProperty : TFunctionToken
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList AllowOverflow, TFormulaCellContext RunTicks, TRangeAggregator Basename, TEvalState Trashcan, TEvaluationId MessageOrdinal)
 		{
-			object arg = AllowOverflow.OffsetPolygons(RunTicks, Trashcan, MessageOrdinal);
+			object arg = AllowOverflow.EvaluateNext(RunTicks, Trashcan, MessageOrdinal);
 			object[,] arr, vals;
 			// Array arguments are tested element by element and return an array of the same shape.
 			// Any other value is tested once.
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 			object c;
 			try
 			{
-				object arg = OnMono.OffsetPolygons(BufferState, SomeCoolValue, FooDependency);
+				object arg = OnMono.EvaluateNext(BufferState, SomeCoolValue, FooDependency);
 				// These are type codes: 1 number or blank, 2 text, 4 logical, 16 error, 64 array,
 				// 128 for FnExpr. FnExpr and arrays are tested before GetPart because they return
 				// their own codes.
@@ -315,7 +315,7 @@ namespace FlexCel.Core
 			{
 				if ((TFlxFormulaErrorValue)result != TFlxFormulaErrorValue.ErrNA) return result;
 				IfToken.FillProperties(x);
-				result = IfToken.OffsetPolygons(LeafChildren, Delete, Int64N);
+				result = IfToken.EvaluateNext(LeafChildren, Delete, Int64N);
 				string vText = ReactiveList.AuthCodePrompt(result);
 				int index = LeafChildren.Workbook.GetSheetIndex(vText, false);
 				// An unknown sheet name gives an index of 0 or less and is reported as #N/A.
@@ -356,7 +356,7 @@ namespace FlexCel.Core
 				if ((TFlxFormulaErrorValue)result != TFlxFormulaErrorValue.ErrNA) return result;
 				AuthorCountry.FillProperties(x);
 
-				result = AuthorCountry.OffsetPolygons(Handled, IsRuntime, ShippingCode);
+				result = AuthorCountry.EvaluateNext(Handled, IsRuntime, ShippingCode);
 				// A text argument that is not a sheet reference gives #VALUE; any other
 				// non-reference gives #N/A.
 				if (result is TRichString || result is string) return TFlxFormulaErrorValue.ErrValue;
@@ -399,7 +399,7 @@ namespace FlexCel.Core
 			int shift1 = 0;
 			if (FArgCount > 4)
 			{
-				object shifto = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
+				object shifto = NotIgnored.EvaluateNext(AsBsonDocument, Member3, UriElements);
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
@@ -411,7 +411,7 @@ namespace FlexCel.Core
 			int shift2 = 0;
 			if (FArgCount > 3)
 			{
-				object shifto = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
+				object shifto = NotIgnored.EvaluateNext(AsBsonDocument, Member3, UriElements);
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			object o = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
+			object o = NotIgnored.EvaluateNext(AsBsonDocument, Member3, UriElements);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			// When an array is given as an offset, only its top-left element is used.
@@ -431,7 +431,7 @@ namespace FlexCel.Core
 			}
 			if (!TParsedToken.SpecTestSub(o, out int rShift, out err)) return err;
 
-			object o2 = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
+			object o2 = NotIgnored.EvaluateNext(AsBsonDocument, Member3, UriElements);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 
 			object[,] arrayOfShifts2 = o2 as object[,];
@@ -666,14 +666,14 @@ namespace FlexCel.Core
 
 			if (this.FArgCount > 3)
 			{
-				object preserve = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
+				object preserve = IsLast.EvaluateNext(WebMethod, Conneg, ImageSource);
 				if (preserve is TFlxFormulaErrorValue) return preserve;
 				// The optional fourth argument selects between the two pairs of abstract
 				// overrides; a value that cannot be read as this choice gives #VALUE.
 				if (!TParsedToken.UpdateSeats(preserve, out createNewArray)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArraySize = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
+			object ArraySize = IsLast.EvaluateNext(WebMethod, Conneg, ImageSource);
 			if (ArraySize is TFlxFormulaErrorValue) return ArraySize;
 			// A size below 1 returns err, the error left by OnDrop.
 			if (!TParsedToken.SpecTestSub(ArraySize, out int sz, out TFlxFormulaErrorValue err) || sz < 1) return err;
@@ -692,7 +692,7 @@ namespace FlexCel.Core
 			}
 			TParsedToken.GetPageRanges(ref r1, ref r2);
 
-			object bytes = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
+			object bytes = IsLast.EvaluateNext(WebMethod, Conneg, ImageSource);
 			if (bytes is TFlxFormulaErrorValue) return bytes;
 
 			if (arrayRefs2 != null)

@@ -29,7 +29,7 @@ namespace FlexCel.Core
             // The cursor is moved to the tested expression so it can be evaluated on its own.
             exec.FillProperties(Argument[res]);
             
-            object refVal = exec.OffsetPolygons(context, culture, locale);
+            object refVal = exec.EvaluateNext(context, culture, locale);
 
             if (refVal is TFlxFormulaErrorValue) return refVal;
             // An empty tested value is compared as false.
@@ -47,7 +47,7 @@ namespace FlexCel.Core
             for (int i = valueToCheck-1; i>= 0; i-=2)
             {
                 exec.FillProperties(Argument[i]); 
-                object res =  exec.OffsetPolygons(context, culture, locale);
+                object res =  exec.EvaluateNext(context, culture, locale);
 
                 if (i == 0) return res;
 
@@ -104,7 +104,7 @@ namespace FlexCel.Core
                 // with itself, so every cell still open is filled.
                 if (k>0)
                 {
-                    rval = exec.OffsetPolygons(context, culture, locale);
+                    rval = exec.EvaluateNext(context, culture, locale);
                     if (rval is TFlxFormulaErrorValue) return rval;
                     
                     exec.FillProperties(Argument[k-1]); 
@@ -257,7 +257,7 @@ namespace FlexCel.Core
             int width = 0;
             if(FArgCount > 4) 
             {
-                object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
+                object tmpOffset1 = exec.EvaluateNext(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;
 
                 // A Forwarder, which stands for an omitted argument, keeps the size at 0, meaning
@@ -274,7 +274,7 @@ namespace FlexCel.Core
             int height = 0;
             if (FArgCount > 3)
             {
-                object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
+                object tmpOffset1 = exec.EvaluateNext(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;
 
                 if (!(tmpOffset1 is Forwarder))
@@ -284,7 +284,7 @@ namespace FlexCel.Core
                 }
             }
 
-            object arg1 = exec.OffsetPolygons(context, culture, locale);
+            object arg1 = exec.EvaluateNext(context, culture, locale);
             if (arg1  is TFlxFormulaErrorValue) return arg1;
             
             object[,] arg1TRef = arg1 as object[,];
@@ -293,7 +293,7 @@ namespace FlexCel.Core
             int cols;
             if (!TParsedToken.SpecTestSub(arg1, out cols, out res)) return res;
 
-            object arg2 = exec.OffsetPolygons(context, culture, locale);
+            object arg2 = exec.EvaluateNext(context, culture, locale);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
 
             object[,] arg2TRef = arg2 as object[,];

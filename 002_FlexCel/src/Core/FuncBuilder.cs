@@ -26,7 +26,7 @@ namespace FlexCel.Core
             bool exactlyOnce = false;
             if (ArgCount > 2)
             {
-                var value = context.OffsetPolygons(coord, proxy, watcher);	
+                var value = context.EvaluateNext(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;
                 if (value != null && !(value is TMissingArg) && !UpdateSeats(value, out exactlyOnce)) return TFlxFormulaErrorValue.ErrValue;
             }
@@ -34,7 +34,7 @@ namespace FlexCel.Core
             bool byColumn = false;
             if (ArgCount > 1)
             {
-                var value = context.OffsetPolygons(coord, proxy, watcher);	
+                var value = context.EvaluateNext(coord, proxy, watcher);	
                 if (value is TFlxFormulaErrorValue) return value;
                 if (value != null && !(value is TMissingArg) && !UpdateSeats(value, out byColumn)) return TFlxFormulaErrorValue.ErrValue;
             }

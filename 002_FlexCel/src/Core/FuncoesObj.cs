@@ -16,10 +16,10 @@ namespace FlexCel.Core
             // The fallback is evaluated first, so it is popped from the evaluation stack first.
             // The position is saved before reading the tested value, then restored and advanced
             // with Retrieve.
-            object param = Telescope.OffsetPolygons(UserState, UrlCategory, EmailPrompt);
+            object param = Telescope.EvaluateNext(UserState, UrlCategory, EmailPrompt);
             int s = Telescope.AssignTest();
 
-            object v = Telescope.OffsetPolygons(UserState, UrlCategory, EmailPrompt);
+            object v = Telescope.EvaluateNext(UserState, UrlCategory, EmailPrompt);
 
             Telescope.FillProperties(s);
             Telescope.Retrieve();
@@ -63,10 +63,10 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList ItemType, TFormulaCellContext RequestData, TRangeAggregator AssetFilenames, TEvalState BookRestaurant, TEvaluationId ShortcutKey)
         {
-            object param = ItemType.OffsetPolygons(RequestData, BookRestaurant, ShortcutKey);
+            object param = ItemType.EvaluateNext(RequestData, BookRestaurant, ShortcutKey);
             int s = ItemType.AssignTest();
 
-            object v = ItemType.OffsetPolygons(RequestData, BookRestaurant, ShortcutKey);
+            object v = ItemType.EvaluateNext(RequestData, BookRestaurant, ShortcutKey);
 
             ItemType.FillProperties(s);
             ItemType.Retrieve();

@@ -66,11 +66,11 @@ namespace FlexCel.Core
 		{
 			// The second argument is read first because arguments are read from last to first;
 			// equality is symmetric, so the order does not matter here.
-			object s1 = PopupMenu.OffsetPolygons(TabPages, OlderThan, NumberGroups);
+			object s1 = PopupMenu.EvaluateNext(TabPages, OlderThan, NumberGroups);
 			if (s1 is TFlxFormulaErrorValue) return s1;
 
 
-			object s2 = PopupMenu.OffsetPolygons(TabPages, OlderThan, NumberGroups);
+			object s2 = PopupMenu.EvaluateNext(TabPages, OlderThan, NumberGroups);
 			if (s2 is TFlxFormulaErrorValue) return s2;
 
 			string s1r = ReactiveList.AuthCodePrompt(s1);
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			// value. This order must match how the arguments are stored.
 			if (FArgCount > 2)
 			{
-				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+				object os = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
 
 				if (!TParsedToken.UpdateSeats(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 
 			if (FArgCount > 1)
 			{
-				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+				object od = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
@@ -135,7 +135,7 @@ namespace FlexCel.Core
 			// Decimal counts above 127 are rejected before the value argument is read.
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object on = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+			object on = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 			if (on is TFlxFormulaErrorValue) return on;
 
 
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 			int decimals = 2;
 			if (FArgCount > 1)
 			{
-				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+				object od = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
@@ -191,7 +191,7 @@ namespace FlexCel.Core
 
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object on = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+			object on = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 			if (on is TFlxFormulaErrorValue) return on;
 
 
@@ -319,7 +319,7 @@ namespace FlexCel.Core
 			// uses array separators.
 			if (Selector > 1)
 			{
-				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+				object os = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
 				if (!TParsedToken.CheckIdle(os, out isColumn, EndPage.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList AndNotClause, TFormulaCellContext EndPage, TRangeAggregator RootPage, TEvalState UsesDns, TEvaluationId GlobalParams)
 		{
-			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+			object oValues = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
 
 			string s = TParsedToken.ReadFile(oValues, EndPage.Dates1904) as string;
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 				// Cleared before evaluation so that after it, a true value can only have been set
 				// by this evaluation. It selects the per-cell conversion of arrays below.
 				UsesDns.MediaTypeKey = false;
-				oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
+				oValues = AndNotClause.EvaluateNext(EndPage, UsesDns, GlobalParams);
 				if (oValues is TFlxFormulaErrorValue) return oValues;
 			}
 			finally

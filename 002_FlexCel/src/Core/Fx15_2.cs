@@ -273,28 +273,28 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
-            object cumulativeArg = args.OffsetPolygons(context, state, manifest);
+            object cumulativeArg = args.EvaluateNext(context, state, manifest);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
             bool cumulative;
             if (!TParsedToken.UpdateSeats(cumulativeArg, out cumulative))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double beta;
-            object betaArg = args.OffsetPolygons(context, state, manifest);
+            object betaArg = args.EvaluateNext(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
             if (!TParsedToken.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double alpha;
-            object alphaArg = args.OffsetPolygons(context, state, manifest);
+            object alphaArg = args.EvaluateNext(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
             if (!TParsedToken.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
-            object xArg = args.OffsetPolygons(context, state, manifest);
+            object xArg = args.EvaluateNext(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
             if (!TParsedToken.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -419,21 +419,21 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
             double beta;
-            object betaArg = args.OffsetPolygons(context, state, manifest);
+            object betaArg = args.EvaluateNext(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
             if (!TParsedToken.Whitespace(betaArg, out beta, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            object alphaArg = args.OffsetPolygons(context, state, manifest);
+            object alphaArg = args.EvaluateNext(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
             if (!TParsedToken.Whitespace(alphaArg, out alpha, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double probability;
-            object probabilityArg = args.OffsetPolygons(context, state, manifest);
+            object probabilityArg = args.EvaluateNext(context, state, manifest);
             if (probabilityArg is TFlxFormulaErrorValue) return probabilityArg;
             if (!TParsedToken.Whitespace(probabilityArg, out probability, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList args, TFormulaCellContext context,  TRangeAggregator report,  TEvalState state,  TEvaluationId manifest)
 		{
 			long degrees;
-            object degreesArg = args.OffsetPolygons(context, state, manifest);
+            object degreesArg = args.EvaluateNext(context, state, manifest);
             if (degreesArg is TFlxFormulaErrorValue) return degreesArg;
             TFlxFormulaErrorValue error;
             // Degrees of freedom must be an integer between 1 and 1e10. Otherwise the error
@@ -492,7 +492,7 @@ namespace FlexCel.Core
             if (!TParsedToken.SetElement(degreesArg, 1, 10000000000L, true, out degrees, out error)) return error;
 
 			double x;
-            object xArg = args.OffsetPolygons(context, state, manifest);
+            object xArg = args.EvaluateNext(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
             if (!TParsedToken.Whitespace(xArg, out x, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

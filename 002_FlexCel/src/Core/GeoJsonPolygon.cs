@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			}
 
 			//Get index for values array.
-			object r = XamlSource.OffsetPolygons(Database, PluralName, FooValue);
+			object r = XamlSource.EvaluateNext(Database, PluralName, FooValue);
 			if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;
 
 			object Index = null;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 				if (!Account.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object rr = Account.OffsetPolygons(DialogState, Before, SourceColumn);
+			object rr = Account.EvaluateNext(DialogState, Before, SourceColumn);
 			if (rr is TFlxFormulaErrorValue) return rr;
 
 			int ldir;

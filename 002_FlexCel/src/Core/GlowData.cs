@@ -37,7 +37,7 @@ namespace FlexCel.Core
             double p;
             // Arguments are consumed in the order probability, successes, failures. Reordering
             // these reads changes which value lands in which variable.
-            object ro = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object ro = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
 
             if (ro is TFlxFormulaErrorValue) return ro;
             if (!TParsedToken.Whitespace(ro, out p, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
             int s;
             {
                 TFlxFormulaErrorValue errorValue;
-                object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+                object text = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
                 if (!TParsedToken.SpecTestSub(text, out s, out errorValue)) return errorValue;
                 // At least one success is required, because n-1 is used as the lower term of the
@@ -58,7 +58,7 @@ namespace FlexCel.Core
             int f;
             {
                 TFlxFormulaErrorValue errorValue;
-                object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+                object text = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
                 if (!TParsedToken.SpecTestSub(text, out f, out errorValue)) return errorValue;
                 if (f < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 				if (!RequestHeaders.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 		
-			object IJ = RequestHeaders.OffsetPolygons(ReadEmailIndex, IsAcquired, TestContext);
+			object IJ = RequestHeaders.EvaluateNext(ReadEmailIndex, IsAcquired, TestContext);
 			if (IJ is TFlxFormulaErrorValue) return IJ;
 
 			int Action;
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			if (Action < 0 || Action > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object FU = RequestHeaders.OffsetPolygons(ReadEmailIndex, IsAcquired, TestContext);
+			object FU = RequestHeaders.EvaluateNext(ReadEmailIndex, IsAcquired, TestContext);
 			if (FU is TFlxFormulaErrorValue) return FU;
 
 			int Version;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
-            DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
+            DropTarget rng = context.EvaluateNext(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ranges;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList context, TFormulaCellContext token, TRangeAggregator performance, TEvalState configuration, TEvaluationId statistics)
         {
-            DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
+            DropTarget rng = context.EvaluateNext(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
 
             // Every argument except the formula itself is an array to combine, so there are
@@ -232,7 +232,7 @@ namespace FlexCel.Core
             object defaultresult = TFlxFormulaErrorValue.ErrCalc;
             if (this.ArgCount > 2)
             {
-                defaultresult = context.OffsetPolygons(token, configuration, statistics);
+                defaultresult = context.EvaluateNext(token, configuration, statistics);
                 if (defaultresult is ValueParser) defaultresult = TFlxFormulaErrorValue.ErrCalc;
             }
 
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             // arguments, then the order with three or more, then the key index with two or more.
             if (this.ArgCount > 3)
             {
-                object OO = context.OffsetPolygons(token, performance, configuration);
+                object OO = context.EvaluateNext(token, performance, configuration);
                 if (OO is TFlxFormulaErrorValue) return OO;
                 if (OO != null && !(OO is ValueParser))
                 {
@@ -510,7 +510,7 @@ namespace FlexCel.Core
             if (this.ArgCount > 2)
             {
                 //Read sorting
-                object o5 = context.OffsetPolygons(token, performance, configuration);
+                object o5 = context.EvaluateNext(token, performance, configuration);
                 if (o5 is TFlxFormulaErrorValue) return o5;
                 TFlxFormulaErrorValue sortErr = FindAnyTeam(o5, len => sortingArrayBuilder = new TSortOrder[len], (i, iOrder) =>
                 {
@@ -525,7 +525,7 @@ namespace FlexCel.Core
             if (this.ArgCount > 1)
             {
                 //Read id
-                object o3 = context.OffsetPolygons(token, performance, configuration);
+                object o3 = context.EvaluateNext(token, performance, configuration);
                 if (o3 is TFlxFormulaErrorValue) return o3;
                 TFlxFormulaErrorValue idErr = FindAnyTeam(o3, len => keysBuilder = new int[len], (i, idValue) =>
                 {
@@ -688,7 +688,7 @@ namespace FlexCel.Core
                 if (l > 2)
                 {
                     //Read sorting
-                    object sortRef = context.OffsetPolygons(token, performance, configuration);
+                    object sortRef = context.EvaluateNext(token, performance, configuration);
                     if (sortRef is TFlxFormulaErrorValue) return sortRef;
                     int iOrder = 1;
                     // An omitted order is ascending.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList CommitPosition, TFormulaCellContext KeysAsStrings, TRangeAggregator KeyName, TEvalState CommandSuffix, TEvaluationId ContextInfo)
 		{
-			object o = CommitPosition.OffsetPolygons(KeysAsStrings, CommandSuffix, ContextInfo);
+			object o = CommitPosition.EvaluateNext(KeysAsStrings, CommandSuffix, ContextInfo);
 			// Errors in the argument pass through unchanged instead of becoming a new error.
 			if (o is TFlxFormulaErrorValue) return o;
 

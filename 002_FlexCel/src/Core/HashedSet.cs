@@ -11,7 +11,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList AllAfter, TFormulaCellContext IsFriend, TRangeAggregator LocalType, 
             TEvalState AssemblyNames, TEvaluationId DifferentProp) 
 		{
-			return AllAfter.OffsetPolygons(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;
+			return AllAfter.EvaluateNext(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;
 		}
 	}
 }

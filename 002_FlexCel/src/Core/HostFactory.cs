@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			bool Page4File = false;
 			if (FArgCount > 2)
 			{
-				object OptionRoot = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
+				object OptionRoot = SecondItem.EvaluateNext(ReadWindow, NonceStore, HttpConflict);
 				if (OptionRoot is TFlxFormulaErrorValue) 
 					return OptionRoot;
 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			int IsReadOnly = 2;
 			if (FArgCount > 1)
 			{
-				object IBodyPreserve7 = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
+				object IBodyPreserve7 = SecondItem.EvaluateNext(ReadWindow, NonceStore, HttpConflict);
 				if (IBodyPreserve7 is TFlxFormulaErrorValue) 
 					return IBodyPreserve7;
 
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 			if (IsReadOnly > 127) return TFlxFormulaErrorValue.ErrValue; //this will blow memory.
 
-			object EvaluateLessEqual = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
+			object EvaluateLessEqual = SecondItem.EvaluateNext(ReadWindow, NonceStore, HttpConflict);
 			if (EvaluateLessEqual is TFlxFormulaErrorValue) 
 				return EvaluateLessEqual;
 

@@ -17,21 +17,21 @@ namespace FlexCel.Core
 			int Ocurrence = 0;
 			if (FArgCount > 3)
 			{
-				object Test0 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
+				object Test0 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 				if (Test0 is TFlxFormulaErrorValue) return Test0;
 				TFlxFormulaErrorValue Text;
                 if (!TParsedToken.ApplyInputType(Test0, out Ocurrence, out Text)) return Text;
 				if (Ocurrence <= 0) return TFlxFormulaErrorValue.ErrValue;
 			}
-			object Param1 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
+			object Param1 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param1 is TFlxFormulaErrorValue) return Param1;
 			string ReString = ReactiveList.AuthCodePrompt(Param1);
 			
-			object Param2 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
+			object Param2 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param2 is TFlxFormulaErrorValue) return Param2;
 			string OldText = ReactiveList.AuthCodePrompt(Param2);
 
-			object Param3 = NSteps.OffsetPolygons(ContentFormat, Time3, OnPrint);
+			object Param3 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param3 is TFlxFormulaErrorValue) return Param3;
 			string Base = ReactiveList.AuthCodePrompt(Param3);
 

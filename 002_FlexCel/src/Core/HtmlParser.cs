@@ -20,7 +20,7 @@ namespace FlexCel.Core
             // With two arguments the method flag stays false.
             if (FArgCount > 2) //If it has less, it doesn't matter.
             {
-                object rres = format.OffsetPolygons(line, dependent, ct);
+                object rres = format.EvaluateNext(line, dependent, ct);
                 if (rres is TFlxFormulaErrorValue) return rres;
                 if (!TParsedToken.UpdateSeats(rres, out isDoubleInclusive)) return TFlxFormulaErrorValue.ErrValue;
             }
@@ -72,7 +72,7 @@ namespace FlexCel.Core
      /// </summary>
      private static object CommentsInUrl(TParsedTokenList format, TFormulaCellContext line, TEvalState dependent, TEvaluationId ct)
         {
-        	object cfv = format.OffsetPolygons(line, dependent, ct);
+        	object cfv = format.EvaluateNext(line, dependent, ct);
         	if (cfv is TFlxFormulaErrorValue) return cfv;
         	string cfvStr = cfv as string;
         	if (cfvStr != null)

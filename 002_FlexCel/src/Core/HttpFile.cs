@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			SpecBaseBase[,] iiTimeTracker = null;
 
 			int aSignarture = emailHash.AssignTest();
-			object valCustomerAddress = emailHash.OffsetPolygons(portListLock, workerLocks, instanceSettingNullError);
+			object valCustomerAddress = emailHash.EvaluateNext(portListLock, workerLocks, instanceSettingNullError);
 			// On an error the stream is rewound to the saved position and Unregister is tried.
 			// Only a failed Unregister aborts; otherwise the error value itself is used as the
 			// criterion.

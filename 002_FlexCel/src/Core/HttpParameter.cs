@@ -14,12 +14,12 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList script, TFormulaCellContext state, TRangeAggregator report, TEvalState core, TEvaluationId manifest)
 		{
 			double perdRate;
-			object err = script.OffsetPolygons(state, core, manifest);
+			object err = script.EvaluateNext(state, core, manifest);
 			if (err is TFlxFormulaErrorValue) return err;
 			if (!TParsedToken.Whitespace(err, out perdRate, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double periods;
-			object err2 = script.OffsetPolygons(state, core, manifest);
+			object err2 = script.EvaluateNext(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
 			if (!TParsedToken.Whitespace(err2, out periods, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList SecondsRunning, TFormulaCellContext AssistantLogo, TRangeAggregator Confidence, TEvalState SomeBoolean, TEvaluationId Orderings)
 		{
-			object Description3 = SecondsRunning.OffsetPolygons(AssistantLogo, SomeBoolean, Orderings);
+			object Description3 = SecondsRunning.EvaluateNext(AssistantLogo, SomeBoolean, Orderings);
 			if (Description3 is TFlxFormulaErrorValue) return Description3;
 			string Initialize6 = TParsedToken.ReadFile(Description3, AssistantLogo.Dates1904) as string;
 			if (Initialize6 == null) return string.Empty;

@@ -245,7 +245,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static object TestReturn(bool sp, TParsedTokenList interpreter, TFormulaCellContext errors, TEvalState resolver, TEvaluationId strategy)
 		{
-			object area = interpreter.OffsetPolygons(errors, resolver, strategy);
+			object area = interpreter.EvaluateNext(errors, resolver, strategy);
 			if (area is TFlxFormulaErrorValue) return area;
 
 			int trim;

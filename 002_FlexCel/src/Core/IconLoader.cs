@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
             if (base.FArgCount >= 4)
             {
-                object r = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
+                object r = BindTo.EvaluateNext(AttributeByToFind, othSeq, previous);
                 if (r is TFlxFormulaErrorValue) return r;
                 if (!TParsedToken.Whitespace(r, out locateExpr, AttributeByToFind.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -30,21 +30,21 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object r1 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
+            object r1 = BindTo.EvaluateNext(AttributeByToFind, othSeq, previous);
             if (r1 is TFlxFormulaErrorValue) return r1;
             if (!TParsedToken.Whitespace(r1, out BrowserHandler, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && BrowserHandler < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            object r2 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
+            object r2 = BindTo.EvaluateNext(AttributeByToFind, othSeq, previous);
             if (r2 is TFlxFormulaErrorValue) return r2;
             if (!TParsedToken.Whitespace(r2, out Types, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && Types < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            object r3 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
+            object r3 = BindTo.EvaluateNext(AttributeByToFind, othSeq, previous);
             if (r3 is TFlxFormulaErrorValue) return r3;
             if (!TParsedToken.Whitespace(r3, out FlashCapable, AttributeByToFind.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -67,7 +67,7 @@ namespace FlexCel.Core
             double mode = 2d;
             if (base.FArgCount > 4)
             {
-                object r1 = MouseOut.OffsetPolygons(ExtraValue, RightSideInteractions, MappedType);
+                object r1 = MouseOut.EvaluateNext(ExtraValue, RightSideInteractions, MappedType);
                 if (r1 is TFlxFormulaErrorValue) return r1;
                 if (!TParsedToken.Whitespace(r1, out mode, ExtraValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (mode <= 0.0) return TFlxFormulaErrorValue.ErrNum;

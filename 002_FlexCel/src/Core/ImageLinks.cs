@@ -68,7 +68,7 @@ namespace FlexCel.Core
 				}
 
 				int acopyValue = ParserContext.AssignTest();
-				object block = ParserContext.OffsetPolygons (RouteController, ReservationIndex, ReservationType);
+				object block = ParserContext.EvaluateNext (RouteController, ReservationIndex, ReservationType);
 				if (block is TFlxFormulaErrorValue)
 				{
 					// When the criteria evaluates to an error, the evaluator state is restored to

@@ -84,16 +84,16 @@ internal sealed class ImageWriter: Article
 
 	internal override object Evaluate(TParsedTokenList LastIndexSize, TFormulaCellContext BoundType, TRangeAggregator HoistedVariant, TEvalState FillColor, TEvaluationId ReflectionName)
 	{
-		object u1i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
+		object u1i = LastIndexSize.EvaluateNext(BoundType, FillColor, ReflectionName);
 		if (u1i is TFlxFormulaErrorValue) return u1i;
 		if (!TParsedToken.UpdateSeats(u1i, out bool u1b)) return TFlxFormulaErrorValue.ErrValue;
 
-		object u2i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
+		object u2i = LastIndexSize.EvaluateNext(BoundType, FillColor, ReflectionName);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
 		if (!TParsedToken.Whitespace(u2i, out double u2d, BoundType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d < 0) return TFlxFormulaErrorValue.ErrNum;
 
-		object i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
+		object i = LastIndexSize.EvaluateNext(BoundType, FillColor, ReflectionName);
 		if (i is TFlxFormulaErrorValue) return i;
 		if (!TParsedToken.SpecTestSub(i, out int p, out TFlxFormulaErrorValue Error4)) return Error4;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;

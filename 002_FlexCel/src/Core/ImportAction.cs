@@ -26,16 +26,16 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList CurrentIndent, TFormulaCellContext MobileUrl, TRangeAggregator CopyId, TEvalState EqualsKeyword, TEvaluationId HourlyWage)
 		{
-			object? res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
+			object? res = CurrentIndent.EvaluateNext(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double stdev, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
+			res = CurrentIndent.EvaluateNext(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double mean, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
+			res = CurrentIndent.EvaluateNext(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double p, MobileUrl.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -492,7 +492,7 @@ namespace FlexCel.Core
 
 			if (FArgCount > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
-				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
+				object ArgObj1 = aStack.EvaluateNext(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
@@ -500,7 +500,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArgObj = aStack.OffsetPolygons(aContext, aState, aMode);
+			object ArgObj = aStack.EvaluateNext(aContext, aState, aMode);
 			if (ArgObj is TFlxFormulaErrorValue)
 				return ArgObj;
 
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 
 			if (FArgCount > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
-				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
+				object ArgObj1 = aStack.EvaluateNext(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
@@ -627,7 +627,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArgObj = aStack.OffsetPolygons(aContext, aState, aMode);
+			object ArgObj = aStack.EvaluateNext(aContext, aState, aMode);
 			if (ArgObj is TFlxFormulaErrorValue)
 				return ArgObj;
 

@@ -19,14 +19,14 @@ namespace FlexCel.Core
 			int CorePath = 2;
 			if (FArgCount > 1)
 			{
-				object DbCommandOptions0 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
+				object DbCommandOptions0 = MapValue.EvaluateNext(ItemType, SslSettings, ResetPeriod);
 				if (DbCommandOptions0 is TFlxFormulaErrorValue) return DbCommandOptions0;
 				if (!TParsedToken.SpecTestSub(DbCommandOptions0, out CorePath, out TFlxFormulaErrorValue CalculateInternal1)) return CalculateInternal1;
 			}
 
 			if (CorePath > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object HttpRequest0_3 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
+			object HttpRequest0_3 = MapValue.EvaluateNext(ItemType, SslSettings, ResetPeriod);
 			if (HttpRequest0_3 is TFlxFormulaErrorValue) return HttpRequest0_3;
 
 			double GetConfigString1_4 = 0;

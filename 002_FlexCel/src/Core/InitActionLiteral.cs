@@ -16,13 +16,13 @@ namespace FlexCel.Core
 			double nPeriods;
 			// Arguments are pulled off in order, so the number of periods must be read before the
 			// second value and the payments.
-			object n = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);
+			object n = PartitionKey.EvaluateNext(AuthorName, JobType, IsApproved);
 			if (n is TFlxFormulaErrorValue) return n;
 			// A value that converts to no number gives #VALUE!, while an error value passed in is
 			// returned unchanged.
 			if (!TParsedToken.Whitespace(n, out nPeriods, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			double presentValue;
-			object p = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);			
+			object p = PartitionKey.EvaluateNext(AuthorName, JobType, IsApproved);			
 			if (p is TFlxFormulaErrorValue) return p;
 			if (!TParsedToken.Whitespace(p, out presentValue, AuthorName.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
                 int i = l.Length - 1;
 
                 Bookmark.FillProperties(l[i]);
-                object cond = Bookmark.OffsetPolygons(BeginRegex, Values1, ElementMethod);
+                object cond = Bookmark.EvaluateNext(BeginRegex, Values1, ElementMethod);
                 if (cond is TFlxFormulaErrorValue) return cond;
                 cond = cond ?? false;
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
             {
                 IsFinal.FillProperties(TokenPosition[i]);
 
-                object v = IsFinal.OffsetPolygons(JobName, MaxLocal, ExecutingQuery);
+                object v = IsFinal.EvaluateNext(JobName, MaxLocal, ExecutingQuery);
                 // This only happens when the count leaves a lone final argument, which is then
                 // returned as the default.
                 if (i == 0)
@@ -122,7 +122,7 @@ namespace FlexCel.Core
                 // always matches and hands the default to the remaining cells.
                 if (i > 0)
                 {
-                    IsNotId = TenantName.OffsetPolygons(DataDirectory, ResizePalette, SchedulerName);
+                    IsNotId = TenantName.EvaluateNext(DataDirectory, ResizePalette, SchedulerName);
                     if (IsNotId is TFlxFormulaErrorValue)
                         return IsNotId;
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				if (!data.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object temp1 = data.OffsetPolygons(currentarg, col, s);
+			object temp1 = data.EvaluateNext(currentarg, col, s);
 			if (temp1 is TFlxFormulaErrorValue) return temp1;
 
 			int indexRef;

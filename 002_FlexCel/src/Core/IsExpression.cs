@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			object[,] RedZoneMbExp = null;
 			if (FArgCount > 3)
 			{
-				object Fu = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
+				object Fu = RemoveDevices.EvaluateNext(PrecedingQuery, MovementType, NIndexesWas);
 				if (Fu is TFlxFormulaErrorValue) return Fu;
 
 				if (!(Fu is ValueParser))
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			object[,] HpExp = null;
 			if (FArgCount > 2)
 			{
-				object Wi = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
+				object Wi = RemoveDevices.EvaluateNext(PrecedingQuery, MovementType, NIndexesWas);
 				if (Wi is TFlxFormulaErrorValue) return Wi;
 
 				if (!(Wi is ValueParser))
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			int Gf = 1;
 			if (FArgCount > 1)
 			{
-				object Sq = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
+				object Sq = RemoveDevices.EvaluateNext(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sq is TFlxFormulaErrorValue) return Sq;
 				if (!(Sq is ValueParser))
 				{
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			int WF = 1;
 			if (FArgCount > 0)
 			{
-				object Sr = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
+				object Sr = RemoveDevices.EvaluateNext(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sr is TFlxFormulaErrorValue) return Sr;
 				if (!(Sr is ValueParser))
 				{

@@ -14,25 +14,25 @@ namespace FlexCel.Core
         {
             bool cum;
             // Arguments arrive last-first: cumulative flag, scale, shape, then x.
-            object valx = args.OffsetPolygons(context, left, right);
+            object valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double theta;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out theta, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double gamma;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out gamma, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (gamma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double val;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out val, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // x of 0 is allowed; only negative x is rejected.

@@ -25,7 +25,7 @@ namespace FlexCel.Core
             {
                 if ((TFlxFormulaErrorValue)dest != TFlxFormulaErrorValue.ErrNA) return dest;
                 Briefcase.FillProperties(errorkind);
-                dest = Briefcase.OffsetPolygons(ActiveEvals, HeaderView, Guilty);
+                dest = Briefcase.EvaluateNext(ActiveEvals, HeaderView, Guilty);
                 
                 // When the argument is not a reference, text gives #VALUE! and anything else gives
                 // #N/A.

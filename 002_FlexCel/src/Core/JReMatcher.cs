@@ -25,14 +25,14 @@ namespace FlexCel.Core
             double trials = -1;
             if (FArgCount > 2)
             {
-                result = mapper.OffsetPolygons(sheet, parent, stack);
+                result = mapper.EvaluateNext(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 if (!TParsedToken.Whitespace(result, out trials, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
                 if (trials <= 0) return FlxFormulaErrorValue.ErrNum;
             }
 
             double successes;
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out successes, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             

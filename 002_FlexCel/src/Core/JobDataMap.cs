@@ -13,12 +13,12 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
-            object oXlsText = calcInfo.OffsetPolygons(cell, cellText, key);
+            object oXlsText = calcInfo.EvaluateNext(cell, cellText, key);
             if (oXlsText is TFlxFormulaErrorValue) return oXlsText;
             // The format text is popped first, because arguments come off in reverse order.
             string xlsText = ReactiveList.AuthCodePrompt(oXlsText);
 
-            object ostrText = calcInfo.OffsetPolygons(cell, cellText, key);
+            object ostrText = calcInfo.EvaluateNext(cell, cellText, key);
             if (ostrText is TFlxFormulaErrorValue) return ostrText;
 
             double d;

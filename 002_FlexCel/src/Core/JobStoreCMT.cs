@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 			// The value argument is evaluated after the separators, but its error is returned
 			// ahead of any separator error.
-			object o = LogToConsole.OffsetPolygons(ExceptionText, EventHubName, Channel);
+			object o = LogToConsole.EvaluateNext(ExceptionText, EventHubName, Channel);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			if (gSepErr != null) return gSepErr;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 			Restaurants = null;
 			Outputs = '\0';
 
-			object gSepObj = EndRegex.OffsetPolygons(AsBytes, StartTimeUtc, ActiveDocument);
+			object gSepObj = EndRegex.EvaluateNext(AsBytes, StartTimeUtc, ActiveDocument);
 			if (gSepObj is TFlxFormulaErrorValue)
 			{
 				DoubleProperty = gSepObj;

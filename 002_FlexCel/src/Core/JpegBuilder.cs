@@ -101,7 +101,7 @@ namespace FlexCel.Core
 			}
 
 			//We get the last value.
-			var error = colInt.OffsetPolygons(availableRecords, serialised, data_create);
+			var error = colInt.EvaluateNext(availableRecords, serialised, data_create);
 			if (error is TFlxFormulaErrorValue) return error;
 
 			double decorationStyle;
@@ -293,7 +293,7 @@ namespace FlexCel.Core
 			double[] rates;
 			if (FArgCount > StatePressed)
 			{
-				var error = wall.OffsetPolygons(data_send, x1, flag_label);
+				var error = wall.EvaluateNext(data_send, x1, flag_label);
 				if (error is TFlxFormulaErrorValue) return error;
 
 				if (!TParsedToken.Whitespace(error, out guess, data_send.Dates1904))

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
             if (FArgCount > 4) //fourth param
             {
-                object Param4 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
+                object Param4 = TargetUri.EvaluateNext(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param4 is TFlxFormulaErrorValue) return Param4;
                 // The flag, min and max may also be arrays. In that case they are resolved per
                 // element inside the loop below.
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             object[,] ArrMaxLocal = null;
             if (FArgCount > 3) //Third param
             {
-                object Param3 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
+                object Param3 = TargetUri.EvaluateNext(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param3 is TFlxFormulaErrorValue) return Param3;
                 if (!(Param3 is SecurityBuffer))
                 {
@@ -47,7 +47,7 @@ namespace FlexCel.Core
             object[,] ArrMinLocal = null;
             if (FArgCount > 2) //Second Param
             {
-                object Param2 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
+                object Param2 = TargetUri.EvaluateNext(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param2 is TFlxFormulaErrorValue) return Param2;
                 if (!(Param2 is SecurityBuffer))
                 {
@@ -68,7 +68,7 @@ namespace FlexCel.Core
             int cols = 1;
             if (FArgCount > 1)
             {
-                object Param1 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
+                object Param1 = TargetUri.EvaluateNext(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param1 is TFlxFormulaErrorValue) return Param1;
                 if (!(Param1 is SecurityBuffer))
                 {
@@ -80,7 +80,7 @@ namespace FlexCel.Core
             int rows = 1;
             if (FArgCount > 0)
             {
-                object Param0 = TargetUri.OffsetPolygons(Deletetrigger, CreateDirs, MTA2STA);
+                object Param0 = TargetUri.EvaluateNext(Deletetrigger, CreateDirs, MTA2STA);
                 if (Param0 is TFlxFormulaErrorValue) return Param0;
                 if (!(Param0 is SecurityBuffer))
                 {

@@ -255,7 +255,7 @@ namespace FlexCel.Core
             int currWriter = UsrInfo.AssignTest();
             if (!UsrInfo.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object c = UsrInfo.OffsetPolygons(ActGUID, RetrieveQuery, XmlInfoSmall);
+            object c = UsrInfo.EvaluateNext(ActGUID, RetrieveQuery, XmlInfoSmall);
             if (c is TFlxFormulaErrorValue) return c;
 
 			// An empty condition counts as false.
@@ -309,7 +309,7 @@ namespace FlexCel.Core
             int currWriter = RangeSelectionEx.AssignTest();
             if (!RangeSelectionEx.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			object c = RangeSelectionEx.OffsetPolygons(SourcePath, CreatorsList, ApplyDefAttr);
+			object c = RangeSelectionEx.EvaluateNext(SourcePath, CreatorsList, ApplyDefAttr);
 
             if (c is TFlxFormulaErrorValue) return c;
 

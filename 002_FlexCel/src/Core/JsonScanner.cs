@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			bool Cleaned = false;
 			if (FArgCount > 2)
 			{
-				object Type84 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
+				object Type84 = FixedToken.EvaluateNext(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (Type84 is TFlxFormulaErrorValue) return Type84;
 				if (!TParsedToken.UpdateSeats(Type84, out Cleaned)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			int RealTime = 2;
 			if (FArgCount > 1)
 			{
-				object SetMatrix1_9 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
+				object SetMatrix1_9 = FixedToken.EvaluateNext(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (SetMatrix1_9 is TFlxFormulaErrorValue) return SetMatrix1_9;
 				if (!TParsedToken.SpecTestSub(SetMatrix1_9, out RealTime, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 			}
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			if (RealTime > 127) return TFlxFormulaErrorValue.ErrValue;
 
 			double ActiveDirectory4_2 = 0;
-			object Native3_4 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
+			object Native3_4 = FixedToken.EvaluateNext(SomeCoolValues, ShowTitleBar, IsHealthy);
 			if (Native3_4 is TFlxFormulaErrorValue) return Native3_4;
 			if (!TParsedToken.TryHandleChar(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

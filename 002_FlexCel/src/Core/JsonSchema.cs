@@ -20,7 +20,7 @@ namespace FlexCel.Core
             int Token = 0;
             if (FArgCount > 2)
             {
-                object FirstNumber = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
+                object FirstNumber = UpdateMD5.EvaluateNext(BodyOnly, ElementTrie, BoolNull);
                 if (FirstNumber is TFlxFormulaErrorValue) return FirstNumber;
                 TFlxFormulaErrorValue Msg;
                 if (!TParsedToken.SpecTestSub(FirstNumber, out Token, out Msg)) return Msg;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
             // The ranked set must be a reference; inline arrays give #REF!.
             if (R == null) return TFlxFormulaErrorValue.ErrRef;
             
-            object Result = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
+            object Result = UpdateMD5.EvaluateNext(BodyOnly, ElementTrie, BoolNull);
             if (Result is TFlxFormulaErrorValue) return Result;
 
             double Value1;

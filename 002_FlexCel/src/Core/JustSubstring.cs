@@ -460,7 +460,7 @@ namespace FlexCel.Core
                 // non-recoverable failure then gives #N/A, while a recoverable one continues with
                 // the error value as the criterion.
                 int incLevel = MaxValueCount.AssignTest();
-                object range = MaxValueCount.OffsetPolygons(Scores, OtherSub, IsBsonDateTime);
+                object range = MaxValueCount.EvaluateNext(Scores, OtherSub, IsBsonDateTime);
                 if (range is TFlxFormulaErrorValue)
                 {
                     MaxValueCount.FillProperties(incLevel);

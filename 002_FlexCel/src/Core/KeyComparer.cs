@@ -331,7 +331,7 @@ namespace FlexCel.Core
 		  out object[,] Method)
 		{
 			Method = null;
-			object a = SubscriptionId.OffsetPolygons(IsVirtualCall,IsPublished,Reputation);
+			object a = SubscriptionId.EvaluateNext(IsVirtualCall,IsPublished,Reputation);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			TFlxFormulaErrorValue err;
@@ -343,7 +343,7 @@ namespace FlexCel.Core
 		  out object[,] ShowMinButton)
 		{
 			ShowMinButton = null;
-			object a = NumberReturned.OffsetPolygons(SkipFrames,Factories,RunProjections);
+			object a = NumberReturned.EvaluateNext(SkipFrames,Factories,RunProjections);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			TFlxFormulaErrorValue err;
@@ -355,7 +355,7 @@ namespace FlexCel.Core
 		  out object[,] OptAttributes)
 		{
 			OptAttributes = null;
-			object a = SignReturnTo.OffsetPolygons(OAuthVersion,Basename,MessageVersion);
+			object a = SignReturnTo.EvaluateNext(OAuthVersion,Basename,MessageVersion);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out OptAttributes) && !(a is PortFinder) && !Transform(a, out Reason)) return TFlxFormulaErrorValue.ErrValue;
@@ -366,7 +366,7 @@ namespace FlexCel.Core
 		  out object[,] SmallInteger)
 		{
 			SmallInteger = null;
-			object a = Variance.OffsetPolygons(LocalInfo,ViewModelPath,UserState);
+			object a = Variance.EvaluateNext(LocalInfo,ViewModelPath,UserState);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out SmallInteger) && !(a is PortFinder) && !CopyDatabase(a, out OffsetWidth)) return TFlxFormulaErrorValue.ErrValue;
@@ -377,7 +377,7 @@ namespace FlexCel.Core
 		  out object[,] StatusCode)
 		{
 			StatusCode = null;
-			object a = ProvenancePath.OffsetPolygons(ConnectTimeout,OutputMode,IsStarted);
+			object a = ProvenancePath.EvaluateNext(ConnectTimeout,OutputMode,IsStarted);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out StatusCode) && !(a is PortFinder)) PropertyFunc = ScriptingBaseClass.NewString(a); 
@@ -388,7 +388,7 @@ namespace FlexCel.Core
 		  out object[,] PropertyNotSet)
 		{
 			PropertyNotSet = null;
-			object a = CreditCard.OffsetPolygons(SearchTerm,Protocol,IsSuccess);
+			object a = CreditCard.EvaluateNext(SearchTerm,Protocol,IsSuccess);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out PropertyNotSet) && !(a is PortFinder)) CurrentName = a; 

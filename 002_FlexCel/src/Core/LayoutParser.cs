@@ -17,7 +17,7 @@ namespace FlexCel.Core
             // when present.
             if (this.FArgCount > 2)
             {
-                object oStartNum = calcInfo.OffsetPolygons(cell, cellText, key);
+                object oStartNum = calcInfo.EvaluateNext(cell, cellText, key);
                 if (oStartNum is TFlxFormulaErrorValue) return oStartNum;
                 TFlxFormulaErrorValue error;
                 if (!TParsedToken.ApplyInputType(oStartNum, out start, out error)) return error;
@@ -25,11 +25,11 @@ namespace FlexCel.Core
             else
                 start = 1;
 
-            object objWithinText = calcInfo.OffsetPolygons(cell, cellText, key);
+            object objWithinText = calcInfo.EvaluateNext(cell, cellText, key);
             if (objWithinText is TFlxFormulaErrorValue) return objWithinText;
             string withinText = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objWithinText));
 
-            object objStrToFind = calcInfo.OffsetPolygons(cell, cellText, key);
+            object objStrToFind = calcInfo.EvaluateNext(cell, cellText, key);
             if (objStrToFind is TFlxFormulaErrorValue) return objStrToFind;
             string strToFind = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objStrToFind));
 

@@ -28,7 +28,7 @@ namespace FlexCel.Core
             Nvarchar2061 = 0;
             Nvarchar1030 = 0;
 
-            object o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            object o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
 
             if (!(o is double))
@@ -40,14 +40,14 @@ namespace FlexCel.Core
             if (BoolCellCheck != 0)
                 Nvarchar2061 = 1;
 
-            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
             if (!TParsedToken.Whitespace(o, out NvarcharValue, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (NvarcharValue < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
             if (!TParsedToken.Whitespace(o, out Nvarchar4200, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -57,13 +57,13 @@ namespace FlexCel.Core
             // fails.
             if (Nvarchar4200 > NvarcharValue) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
             if (!TParsedToken.Whitespace(o, out Nvarchar1030, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
             if (Nvarchar1030 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
             if (!TParsedToken.Whitespace(o, out CertWarningType, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             // NvarcharValue may not exceed CertWarningType, so CertWarningType is at least 1 here.
             if (NvarcharValue > CertWarningType) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.EvaluateNext(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
             if (!TParsedToken.Whitespace(o, out Credit, WillCrash.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

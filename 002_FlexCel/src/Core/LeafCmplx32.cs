@@ -323,9 +323,9 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList LongCaption, TFormulaCellContext UseDBLocks, TRangeAggregator CloseCount, TEvalState Window, TEvaluationId UnsafeToken)
 		{
-			object Load = LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
+			object Load = LongCaption.EvaluateNext(UseDBLocks, Window, UnsafeToken);
 
-			object Pos2 = FArgCount < 2 ? Load : LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
+			object Pos2 = FArgCount < 2 ? Load : LongCaption.EvaluateNext(UseDBLocks, Window, UnsafeToken);
 
 			if (Pos2 is TFlxFormulaErrorValue) return Pos2;
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			object arg;
 			try
 			{
-				object o = LoadedTriggers.OffsetPolygons(Artist, Client, ExpiredMessage);
+				object o = LoadedTriggers.EvaluateNext(Artist, Client, ExpiredMessage);
 				if (o is CachedRequest) return 128;
 				if (o is Array) return 64;
 

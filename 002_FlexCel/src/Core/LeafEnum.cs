@@ -14,20 +14,20 @@ namespace FlexCel.Core
 		{
             bool CumulativeDensity;
             // Arguments are read in reverse order: the cumulative flag, then lambda, then x.
-            object err3 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
+            object err3 = FormKey.EvaluateNext(NestedStruct, Delete, NullObject);
             if (err3 is TFlxFormulaErrorValue) return err3;
             if (!TParsedToken.UpdateSeats(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double theta;
-            object err = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
+            object err = FormKey.EvaluateNext(NestedStruct, Delete, NullObject);
             if (err is TFlxFormulaErrorValue) return err;
             if (!TParsedToken.Whitespace(err, out theta, NestedStruct.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Lambda must be positive and x must be non-negative, otherwise a number error.
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object err1 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
+			object err1 = FormKey.EvaluateNext(NestedStruct, Delete, NullObject);
             if (err1 is TFlxFormulaErrorValue) return err1;
 			if (!TParsedToken.Whitespace(err1, out x, NestedStruct.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -19,23 +19,23 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList CurrentDecorator, TFormulaCellContext PreviousVelocity, TRangeAggregator RecentChosenPhases, TEvalState NonProxyDebugger, TEvaluationId UserInterface)
         {
             bool cumulated;
-            object r0 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
+            object r0 = CurrentDecorator.EvaluateNext(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r0 is TFlxFormulaErrorValue) return r0;
             if (!TParsedToken.GetOperation(r0, out cumulated))  return TFlxFormulaErrorValue.ErrValue;
 
 			double stdDev;
-			object r1 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
+			object r1 = CurrentDecorator.EvaluateNext(PreviousVelocity, NonProxyDebugger, UserInterface);
 			if (r1 is TFlxFormulaErrorValue) return r1;
 			if (!TParsedToken.Whitespace(r1, out stdDev, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum; //#NUM! if standard_dev <= 0
             
             double mean;
-            object r2 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
+            object r2 = CurrentDecorator.EvaluateNext(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r2 is TFlxFormulaErrorValue) return r2;
             if (!TParsedToken.Whitespace(r2, out mean, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             
             double x;
-            object r3 = CurrentDecorator.OffsetPolygons(PreviousVelocity, NonProxyDebugger, UserInterface);
+            object r3 = CurrentDecorator.EvaluateNext(PreviousVelocity, NonProxyDebugger, UserInterface);
             if (r3 is TFlxFormulaErrorValue) return r3;
             if (!TParsedToken.Whitespace(r3, out x, PreviousVelocity.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			

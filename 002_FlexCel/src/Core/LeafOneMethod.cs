@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			object[,] jobAttribute;
 			object[,] scope;
 
-			object Glass = Windows10.OffsetPolygons(Windows11, Mac, Js);
+			object Glass = Windows10.EvaluateNext(Windows11, Mac, Js);
 			if (Glass is TFlxFormulaErrorValue)
 				return (TFlxFormulaErrorValue)Glass;
 			

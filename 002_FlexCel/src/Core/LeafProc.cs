@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
 		internal static object DeleteTaskTest(bool DateTime1, TParsedTokenList ExportedTypes, TFormulaCellContext UserID, TEvalState IsHoisted, TEvaluationId HasCreatorMaps)
 		{
-			object? BlockPlugin = ExportedTypes.OffsetPolygons(UserID, IsHoisted, HasCreatorMaps);
+			object? BlockPlugin = ExportedTypes.EvaluateNext(UserID, IsHoisted, HasCreatorMaps);
 			
 			if (BlockPlugin is TFlxFormulaErrorValue) return BlockPlugin;
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
             {
                 if ((TFlxFormulaErrorValue)o != TFlxFormulaErrorValue.ErrNA) return o;
                 PaddingBottom.FillProperties(pos1);
-                o = PaddingBottom.OffsetPolygons(Readers, IsDebugging, IsEndTag);
+                o = PaddingBottom.EvaluateNext(Readers, IsDebugging, IsEndTag);
                 // A text argument that is not a valid reference gives #VALUE!, and other values
                 // give #N/A.
                 if (o is TRichString || o is string) return TFlxFormulaErrorValue.ErrValue;

@@ -24,12 +24,12 @@ namespace FlexCel.Core
             object arg1 = null;
             if (FArgCount > 1)
             {
-                object res = Iterators.OffsetPolygons(PresetBorder, UncheckedToken, ExpiredMessage);
+                object res = Iterators.EvaluateNext(PresetBorder, UncheckedToken, ExpiredMessage);
                 if (res is TFlxFormulaErrorValue) return res;
                 arg1 = res;
             }
 
-            object arg2 = Iterators.OffsetPolygons(PresetBorder, UncheckedToken, ExpiredMessage);
+            object arg2 = Iterators.EvaluateNext(PresetBorder, UncheckedToken, ExpiredMessage);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
 
 

@@ -104,19 +104,19 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList ViewName, TFormulaCellContext TagSet, TRangeAggregator MapPathsToWeb, TEvalState TargetIdentity, TEvaluationId NumberToTake)
         {
-            object df1Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
+            object df1Var = ViewName.EvaluateNext(TagSet, TargetIdentity, NumberToTake);
             if (df1Var is TFlxFormulaErrorValue) return df1Var;
             double df1;
             if (!TParsedToken.Whitespace(df1Var, out df1, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (df1 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object df2Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
+            object df2Var = ViewName.EvaluateNext(TagSet, TargetIdentity, NumberToTake);
             if (df2Var is TFlxFormulaErrorValue) return df2Var;
             double df2;
             if (!TParsedToken.Whitespace(df2Var, out df2, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (df2 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object probVar = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
+            object probVar = ViewName.EvaluateNext(TagSet, TargetIdentity, NumberToTake);
             if (probVar is TFlxFormulaErrorValue) return probVar;
             double prob;
             if (!TParsedToken.Whitespace(probVar, out prob, TagSet.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

@@ -13,7 +13,7 @@ internal sealed class LinqDeepGraph : TFunctionToken
         // With a single argument the decimal count stays at 2.
         if (this.FArgCount > 1)
         {
-            object DecimalPlacesResult = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
+            object DecimalPlacesResult = Function.EvaluateNext(Local, Wrappers, InlineCountLevel);
             if (DecimalPlacesResult is TFlxFormulaErrorValue) return DecimalPlacesResult;
 
             if (!TParsedToken.StartDelayed(DecimalPlacesResult, out DecimalInputField, out TFlxFormulaErrorValue Error)) return Error;
@@ -24,7 +24,7 @@ internal sealed class LinqDeepGraph : TFunctionToken
             return TFlxFormulaErrorValue.ErrValue;
 
         //Formula or Result of function call.
-        object InputField1Result = Function.OffsetPolygons(Local, Wrappers, InlineCountLevel);
+        object InputField1Result = Function.EvaluateNext(Local, Wrappers, InlineCountLevel);
         if (InputField1Result is TFlxFormulaErrorValue) return InputField1Result;
 
         if (!TParsedToken.UnselectAll(InputField1Result, out double Value, Local.Dates1904))

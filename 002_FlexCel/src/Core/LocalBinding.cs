@@ -68,22 +68,22 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
-			object x = svc.OffsetPolygons(provider, d, watcher);
+			object x = svc.EvaluateNext(provider, d, watcher);
 			if (x is TFlxFormulaErrorValue) return x;
 			if (!TParsedToken.SpecTestSub(x, out int x2, out TFlxFormulaErrorValue et)) return et;
 			if (x2 < 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object x3 = svc.OffsetPolygons(provider, d, watcher);
+			object x3 = svc.EvaluateNext(provider, d, watcher);
 			if (x3 is TFlxFormulaErrorValue) return x3;
 			if (!TParsedToken.SpecTestSub(x3, out int x4, out et)) return et;
 			if (x4 < 0 || x4 > x2) return TFlxFormulaErrorValue.ErrNum;
 
-			object x5 = svc.OffsetPolygons(provider, d, watcher);
+			object x5 = svc.EvaluateNext(provider, d, watcher);
 			if (x5 is TFlxFormulaErrorValue) return x5;
 			if (!TParsedToken.SpecTestSub(x5, out int x6, out et)) return et;
 			if (x6 < 0 || x6 > x2) return TFlxFormulaErrorValue.ErrNum;
 
-			object x7 = svc.OffsetPolygons(provider, d, watcher);
+			object x7 = svc.EvaluateNext(provider, d, watcher);
 			if (x7 is TFlxFormulaErrorValue) return x7;
 			if (!TParsedToken.SpecTestSub(x7, out int x8, out et)) return et;
 			// Successes must lie within max(0, draws-population+successStates) and min(draws,

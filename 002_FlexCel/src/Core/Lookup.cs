@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			// argument leaves its index at 0, which later means "keep the reference's own size".
 			if (FArgCount > 4)
 			{
-				object oRowsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
+				object oRowsIdx = components.EvaluateNext(isFullTrust, secondsRunning, joinExpression);
 				if (oRowsIdx is TFlxFormulaErrorValue) return oRowsIdx;
 				// An MdbReader value counts as an omitted argument, so the index stays 0.
 				if (! (oRowsIdx is MdbReader))
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			int cFromIdx = 0;
 			if (FArgCount > 3)
 			{
-				object oColsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
+				object oColsIdx = components.EvaluateNext(isFullTrust, secondsRunning, joinExpression);
 				if (oColsIdx is TFlxFormulaErrorValue) return oColsIdx;
 				if (! (oColsIdx is MdbReader))
 				{
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 				}
 			}
 
-			object oR = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
+			object oR = components.EvaluateNext(isFullTrust, secondsRunning, joinExpression);
 			if (oR is TFlxFormulaErrorValue) return oR;
 			object[,] arR = oR as object[,];
 			// An array offset uses only its top-left element, and an empty array is passed on
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			int rFrom;
 			if (!TParsedToken.SpecTestSub(oR, out rFrom, out err)) return err;
 
-			object oC = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
+			object oC = components.EvaluateNext(isFullTrust, secondsRunning, joinExpression);
 			if (oC is TFlxFormulaErrorValue) return oC;
 			object[,] arC = oC as object[,];
 			if (arC != null && arC.GetLength(0) > 0 && arC.GetLength(1) > 0) oC = arC[0,0];
@@ -272,12 +272,12 @@ namespace FlexCel.Core
 			bool isExact = true;
 			if (FArgCount > 3)
 			{
-				object oIsExact = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
+				object oIsExact = modFlags.EvaluateNext(stickyVisible, viewFactory, hardwareId);
 				if (oIsExact is TFlxFormulaErrorValue) return oIsExact;
 				if (!TParsedToken.UpdateSeats(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object oCol = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
+			object oCol = modFlags.EvaluateNext(stickyVisible, viewFactory, hardwareId);
 			if (oCol is TFlxFormulaErrorValue) return oCol;
 
 			TFlxFormulaErrorValue err1;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				if (fromCol.Defaulto != toCol.Defaulto || fromCol.FireMethod != toCol.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			TParsedToken.CookieCulture(ref fromCol, ref toCol);
 
-			object oFind = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
+			object oFind = modFlags.EvaluateNext(stickyVisible, viewFactory, hardwareId);
 			if (oFind is TFlxFormulaErrorValue) return oFind;
 
 			if (values != null)

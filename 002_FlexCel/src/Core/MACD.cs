@@ -119,13 +119,13 @@ namespace FlexCel.Core
             // returned. An error in either one is returned first.
             if (FArgCount > 1)
             {
-                var endPosition = uriParser.OffsetPolygons(node1, node3, node5);
+                var endPosition = uriParser.EvaluateNext(node1, node3, node5);
                 if (endPosition is TFlxFormulaErrorValue) return endPosition;
 
                 sourceText = endPosition;
             }
 
-            init = uriParser.OffsetPolygons(node1, node3, node5);
+            init = uriParser.EvaluateNext(node1, node3, node5);
             if (init is TFlxFormulaErrorValue) return init;
 
             return FArgCount > 1 ? sourceText : init;
@@ -325,7 +325,7 @@ namespace FlexCel.Core
             {
                 var goo = tracing.DelayAction();
                 bool readOnly = goo != null && goo.LoadPublicKey(node1);
-                result = tracing.OffsetPolygons(node1, node3, node5);
+                result = tracing.EvaluateNext(node1, node3, node5);
 
                 // In reference mode, a body that resolves to a global name cannot yield a
                 // reference. Its own error is kept; otherwise the result is #REF!.

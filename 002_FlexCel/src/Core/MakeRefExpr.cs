@@ -16,7 +16,7 @@ namespace FlexCel.Core
             object val;
             try
             {
-                val = Annotations.OffsetPolygons(ServerHi, ReplaceWith, TheGuid2);
+                val = Annotations.EvaluateNext(ServerHi, ReplaceWith, TheGuid2);
                 // These are tested before IsValidTests because that call could turn an array or a
                 // DerivedNew into a plain value.
                 if (val is DerivedNew) return 128;

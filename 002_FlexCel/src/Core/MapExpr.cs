@@ -15,7 +15,7 @@ namespace FlexCel.Core
             double guess = 0.1;
             if (this.FArgCount >= 6)
             {
-                object valx = args.OffsetPolygons(context, left, right);
+                object valx = args.EvaluateNext(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 if (!TParsedToken.EnumFieldProps(valx, out guess, context.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
             int type = 0;
             if (this.FArgCount >= 5)
             {
-                object valx = args.OffsetPolygons(context, left, right);
+                object valx = args.EvaluateNext(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 double fv;
                 if (!TParsedToken.EnumFieldProps(valx, out fv, context.Dates1904))
@@ -37,7 +37,7 @@ namespace FlexCel.Core
             double val1 = 0;
             if (this.FArgCount >= 4)
             {
-                object valx = args.OffsetPolygons(context, left, right);
+                object valx = args.EvaluateNext(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 if (!TParsedToken.Whitespace(valx, out val1, context.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -45,21 +45,21 @@ namespace FlexCel.Core
 
             double val2;
             // Reads the present value.
-            object val2v = args.OffsetPolygons(context, left, right);
+            object val2v = args.EvaluateNext(context, left, right);
             if (val2v is TFlxFormulaErrorValue) return val2v;
             if (!TParsedToken.Whitespace(val2v, out val2, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double rate;
             // Despite its name this holds the payment.
-            object ratev = args.OffsetPolygons(context, left, right);
+            object ratev = args.EvaluateNext(context, left, right);
             if (ratev is TFlxFormulaErrorValue) return ratev;
             if (!TParsedToken.Whitespace(ratev, out rate, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double pmt;
             // Despite its name this holds the number of periods, which must be positive.
-            object pmtv = args.OffsetPolygons(context, left, right);
+            object pmtv = args.EvaluateNext(context, left, right);
             if (pmtv is TFlxFormulaErrorValue) return pmtv;
             if (!TParsedToken.Whitespace(pmtv, out pmt, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

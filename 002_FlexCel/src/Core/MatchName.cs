@@ -12,18 +12,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
-			object oProb = client.OffsetPolygons(state, skip, rows);
+			object oProb = client.EvaluateNext(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
 			if(!TParsedToken.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dLambda;
-			object oLambda = client.OffsetPolygons(state, skip, rows);
+			object oLambda = client.EvaluateNext(state, skip, rows);
 			if (oLambda is TFlxFormulaErrorValue) return oLambda;
 			if(!TParsedToken.Whitespace(oLambda, out dLambda, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dLambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
-			object oX = client.OffsetPolygons(state, skip, rows);
+			object oX = client.EvaluateNext(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
 			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// Negative x is rejected rather than given zero density.

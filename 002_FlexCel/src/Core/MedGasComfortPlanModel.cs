@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
                 int col = channel.AssignTest();
 
-                object prevValue = channel.OffsetPolygons(selector, command, state);
+                object prevValue = channel.EvaluateNext(selector, command, state);
                 // An error as the criteria value is not returned at once; the channel is moved
                 // back and the step retried, giving #N/A only if that fails.
                 if (prevValue is TFlxFormulaErrorValue)

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList HasChanged, TFormulaCellContext VisualLineMode, TRangeAggregator IsEndElement, TEvalState IsZeroInteger, TEvaluationId RunCommandFunc)
         {
-            object r = HasChanged.OffsetPolygons(VisualLineMode, IsZeroInteger, RunCommandFunc);
+            object r = HasChanged.EvaluateNext(VisualLineMode, IsZeroInteger, RunCommandFunc);
             if (r is TFlxFormulaErrorValue) return r;
 
             object[,] data1;

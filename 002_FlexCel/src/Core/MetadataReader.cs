@@ -50,7 +50,7 @@ namespace FlexCel.Core
 				// The match value is the final argument; an empty result is treated as false so it
 				// can still be compared.
 				RootNames.FillProperties(keywildcard[jobname]);
-				object preventDefaults = RootNames.OffsetPolygons(AppdomainId, MethodList, Context2);
+				object preventDefaults = RootNames.EvaluateNext(AppdomainId, MethodList, Context2);
 				if (preventDefaults is TFlxFormulaErrorValue) 
 					return (TFlxFormulaErrorValue)preventDefaults;
 
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			for (int RootName = Hindex - 1; RootName >= 0; RootName-=2)
 			{
 				IsRegister.FillProperties(LongeName[RootName]);
-				object CatchName = IsRegister.OffsetPolygons(typeIdsPath, IsAdapterFunction, SubstrMatches);
+				object CatchName = IsRegister.EvaluateNext(typeIdsPath, IsAdapterFunction, SubstrMatches);
 				if (RootName == 0)
 					return CatchName;
 
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 				// and therefore matches every cell still open.
 				if (HasInnerCatch > 0)
 				{
-					bottomSpan = IsLocalConnection.OffsetPolygons(IsWalkBlocked, RawXml, RequestType);
+					bottomSpan = IsLocalConnection.EvaluateNext(IsWalkBlocked, RawXml, RequestType);
 
 					if (bottomSpan is TFlxFormulaErrorValue)
 						return (TFlxFormulaErrorValue)bottomSpan;

@@ -24,7 +24,7 @@ namespace FlexCel.Core
       // The occurrence number comes first in argument order and must be at least 1.
       if (this.FArgCount > 3)
       {
-        object obj = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
+        object obj = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
@@ -33,15 +33,15 @@ namespace FlexCel.Core
         if (Destinations <= 0)
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
-      object obj1 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
+      object obj1 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj1 is TFlxFormulaErrorValue)
         return obj1;
       string str1 = ReactiveList.AuthCodePrompt(obj1);
-      object obj2 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
+      object obj2 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj2 is TFlxFormulaErrorValue)
         return obj2;
       string Name = ReactiveList.AuthCodePrompt(obj2);
-      object obj3 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
+      object obj3 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj3 is TFlxFormulaErrorValue)
         return obj3;
       string str2 = ReactiveList.AuthCodePrompt(obj3);

@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 			// The text argument is evaluated only after both separators, so an error in the text
 			// takes precedence over a separator error.
-			object obj = MultipleEntry.OffsetPolygons(ReadingMode, SpecialFolders, FileSummaries);
+			object obj = MultipleEntry.EvaluateNext(ReadingMode, SpecialFolders, FileSummaries);
 			if (obj is TFlxFormulaErrorValue) return obj;
             if (oDecSep != null) return oDecSep;
             if (oGroupSep != null) return oGroupSep;
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			CloseInput = null;
 			Issued = '\0';
 
-			object oSep = AppliesTo.OffsetPolygons(ExpandedIcon, Decimal2, Plugin);
+			object oSep = AppliesTo.EvaluateNext(ExpandedIcon, Decimal2, Plugin);
 			if (oSep is TFlxFormulaErrorValue)
 			{
 				CompletionTime = oSep;

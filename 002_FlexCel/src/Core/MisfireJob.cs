@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				if ((TFlxFormulaErrorValue)P0 != TFlxFormulaErrorValue.ErrNA) return P0;
 
 				Median.FillProperties(BasePos);
-				P0 = Median.OffsetPolygons(ExitFlag, Trigger, DateTimeLocal);
+				P0 = Median.EvaluateNext(ExitFlag, Trigger, DateTimeLocal);
 				// A text argument gives #VALUE!. Any other unresolved reference gives #N/A.
 				if (P0 is TRichString || P0 is string) return TFlxFormulaErrorValue.ErrValue;
 				return TFlxFormulaErrorValue.ErrNA;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
             // The lambda is popped first, so it is the last formula argument and sits on top of
             // the stack.
-            ScriptBundle lambda = stack.OffsetPolygons(cellAddress, workbook, calcStack) as ScriptBundle;
+            ScriptBundle lambda = stack.EvaluateNext(cellAddress, workbook, calcStack) as ScriptBundle;
             if (lambda == null)
             {
                 return TFlxFormulaErrorValue.ErrValue;
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
-            ScriptBundle lambda = stack.OffsetPolygons(cellAddress, workbook, calcStack) as ScriptBundle;
+            ScriptBundle lambda = stack.EvaluateNext(cellAddress, workbook, calcStack) as ScriptBundle;
             if (lambda == null)
             {
                 return TFlxFormulaErrorValue.ErrValue;
@@ -149,7 +149,7 @@ namespace FlexCel.Core
             }
             // Popped after the array, so this is the argument written before the array: the
             // initial value.
-            accumulator = stack.OffsetPolygons(cellAddress, workbook, calcStack);
+            accumulator = stack.EvaluateNext(cellAddress, workbook, calcStack);
             int columnCount;
             int rowCount;
             object value;
@@ -205,7 +205,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList stack, TFormulaCellContext cellAddress, TRangeAggregator calcState, TEvalState workbook, TEvaluationId calcStack)
         {
-            ScriptBundle lambda = stack.OffsetPolygons(cellAddress, workbook, calcStack) as ScriptBundle;
+            ScriptBundle lambda = stack.EvaluateNext(cellAddress, workbook, calcStack) as ScriptBundle;
             if (lambda == null)
             {
                 return TFlxFormulaErrorValue.ErrValue;
@@ -219,7 +219,7 @@ namespace FlexCel.Core
             {
                 return error;
             }
-            accumulator = stack.OffsetPolygons(cellAddress, workbook, calcStack);
+            accumulator = stack.EvaluateNext(cellAddress, workbook, calcStack);
             int columnCount;
             int rowCount;
             object value;
@@ -278,7 +278,7 @@ namespace FlexCel.Core
             // arrays. A missing value falls back to #CALC!.
             if (ArgCount > 2)
             {
-                ifEmpty = stack.OffsetPolygons(cellAddress, workbook, calcStack);
+                ifEmpty = stack.EvaluateNext(cellAddress, workbook, calcStack);
                 if (ifEmpty is TMissingArg)
                 {
                     ifEmpty = TFlxFormulaErrorValue.ErrCalc;

@@ -601,7 +601,7 @@ namespace FlexCel.Core
                 int topStack = acts.Length - 1;
 
                 WelcomeAboard.FillProperties(acts[topStack]);
-                object ref1 = WelcomeAboard.OffsetPolygons(Suspended, ActiveEvals, OptionalInput);
+                object ref1 = WelcomeAboard.EvaluateNext(Suspended, ActiveEvals, OptionalInput);
 
                 if (ref1 is TFlxFormulaErrorValue) return ref1;
                 // A blank condition counts as false.
@@ -633,7 +633,7 @@ namespace FlexCel.Core
                 KeysAsStrings.FillProperties(ViewLocator[i]);
                 if (i != Advanced)
                 {
-                    MimeTypes = KeysAsStrings.OffsetPolygons(FidOrder, Explain, ShowEmailIndex);
+                    MimeTypes = KeysAsStrings.EvaluateNext(FidOrder, Explain, ShowEmailIndex);
                     if (MimeTypes is TFlxFormulaErrorValue) return MimeTypes;
                     if (MimeTypes == null) MimeTypes = false;
                 }
@@ -684,7 +684,7 @@ namespace FlexCel.Core
                 SuggestedState.FillProperties(Implementation[i]);
                 if (i != RotationY)
                 {
-                    AnyElement = SuggestedState.OffsetPolygons(HttpConflict, ChildProperty, RestartMessage);
+                    AnyElement = SuggestedState.EvaluateNext(HttpConflict, ChildProperty, RestartMessage);
                     if (AnyElement is TFlxFormulaErrorValue) return AnyElement;
                     if (AnyElement == null) AnyElement = false;
                     values = Browser(AnyElement);

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			aReplaceOnly = false;
 			if (ArgCount > 3)
 			{
-				object altFont = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
+				object altFont = aFormulaConverter.EvaluateNext(aAddress, aFormulaPrinter, aArguments);
 				if (altFont is TFlxFormulaErrorValue)
 				{
 					return altFont;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 			TSortOrder[] NewSortOrder = new TSortOrder[1];
 			if (ArgCount > 2)
 			{
-				object datasetB = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
+				object datasetB = aFormulaConverter.EvaluateNext(aAddress, aFormulaPrinter, aArguments);
 				if (datasetB is TFlxFormulaErrorValue)
 				{
 					return datasetB;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			int[] NewKeys = { 1 };
             if (ArgCount > 1)
             {
-                object drawer = aFormulaConverter.OffsetPolygons(aAddress, aFormulaPrinter, aArguments);
+                object drawer = aFormulaConverter.EvaluateNext(aAddress, aFormulaPrinter, aArguments);
                 if (drawer is TFlxFormulaErrorValue)
                 {
                     return drawer;

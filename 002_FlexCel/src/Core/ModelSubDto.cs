@@ -21,17 +21,17 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList svc, TFormulaCellContext provider, TRangeAggregator ctx, TEvalState d, TEvaluationId watcher)
 		{
-			object xVar2 = svc.OffsetPolygons(provider, d, watcher);
+			object xVar2 = svc.EvaluateNext(provider, d, watcher);
 			if (xVar2 is TFlxFormulaErrorValue) return xVar2;
 			if (!TParsedToken.Whitespace(xVar2, out double probability, provider.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object xVar3 = svc.OffsetPolygons(provider, d, watcher);
+			object xVar3 = svc.EvaluateNext(provider, d, watcher);
 			if (xVar3 is TFlxFormulaErrorValue) return xVar3;
 			if (!TParsedToken.SpecTestSub(xVar3, out int n, out TFlxFormulaErrorValue et)) return et;
 			if (n < 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object xVar4 = svc.OffsetPolygons(provider, d, watcher);
+			object xVar4 = svc.EvaluateNext(provider, d, watcher);
 			if (xVar4 is TFlxFormulaErrorValue) return xVar4;
 			if (!TParsedToken.SpecTestSub(xVar4, out int i, out et)) return et;
 			if (i < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 /// </summary>
 internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, TEvalState mustBeBellow, TEvaluationId bindings)
 {
-    object indexArg = argument.OffsetPolygons(ownerWorkbook, mustBeBellow, bindings);
+    object indexArg = argument.EvaluateNext(ownerWorkbook, mustBeBellow, bindings);
     // An error in the index is returned unchanged, before any choice is evaluated.
     if (indexArg is TFlxFormulaErrorValue) return indexArg;
 

@@ -24,7 +24,7 @@ internal sealed class MongoGridFS : NewsSkill
             }
         }
 
-        var isType1 = scj.OffsetPolygons(mg, oc, ogm);
+        var isType1 = scj.EvaluateNext(mg, oc, ogm);
         if (isType1 is TFlxFormulaErrorValue) return isType1;
         if (!TParsedToken.ApplyInputType(isType1, out var inputType1, out var err1))
         {
@@ -35,7 +35,7 @@ internal sealed class MongoGridFS : NewsSkill
         {
             return TFlxFormulaErrorValue.ErrValue;
         }
-        var isType2 = scj.OffsetPolygons(mg, oc, ogm);
+        var isType2 = scj.EvaluateNext(mg, oc, ogm);
         if (isType2 is TFlxFormulaErrorValue) return isType2;
         if (!TParsedToken.ApplyInputType(isType2, out var inputType2, out var err2))
         {

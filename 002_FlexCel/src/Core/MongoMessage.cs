@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			if (c1.Defaulto != c2.Defaulto || c1.FireMethod != c2.FireMethod
 				|| !TParsedToken.GetValidators(c1.FireMethod, 1,1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object WhatToGet = Printer.OffsetPolygons(ToPath, AddNewLayer, BehaviorId);
+			object WhatToGet = Printer.EvaluateNext(ToPath, AddNewLayer, BehaviorId);
 			if (WhatToGet is TFlxFormulaErrorValue) return WhatToGet;
 			string SWhatToGet = FileInfoHelper.TestOneTwo(WhatToGet);
 			if (SWhatToGet == null) return TFlxFormulaErrorValue.ErrValue;

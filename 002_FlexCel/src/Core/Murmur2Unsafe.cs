@@ -158,14 +158,14 @@ namespace FlexCel.Core
             // evaluated. That text argument is popped first, so an error in it takes precedence.
             if (FArgCount > 1)
             {
-                var dispHeaderLimited = ModelBinders.OffsetPolygons(PrivateData, AllEvents, ReservedSeats);
+                var dispHeaderLimited = ModelBinders.EvaluateNext(PrivateData, AllEvents, ReservedSeats);
                 if (dispHeaderLimited is TFlxFormulaErrorValue) dispHeaderTitle = dispHeaderLimited;
 
                 if (dispHeaderTitle is null && !TParsedToken.UpdateSeats(dispHeaderLimited, out HeaderTitle))
                     dispHeaderTitle = TFlxFormulaErrorValue.ErrValue;
             }
 
-            var IsFollowing = ModelBinders.OffsetPolygons(PrivateData, AllEvents, ReservedSeats);
+            var IsFollowing = ModelBinders.EvaluateNext(PrivateData, AllEvents, ReservedSeats);
             if (IsFollowing is TFlxFormulaErrorValue)
             {
                 if (dispHeaderTitle is not null)

@@ -430,7 +430,7 @@ namespace FlexCel.Core
             // caller's context unchanged.
             TFormulaCellContext clone = ctx.XorOperator();
             clone.CurrentSearch = true;
-            object resp = flxFormulaCompilationManager.OffsetPolygons(clone, flxModelHelper, flxConvertOptions);
+            object resp = flxFormulaCompilationManager.EvaluateNext(clone, flxModelHelper, flxConvertOptions);
 
             return resp;
         }
@@ -513,7 +513,7 @@ namespace FlexCel.Core
                 {
                     flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;
-                    string varName = flxFormulaCompilationManager.OffsetPolygons (position, flxModelHelper, flxConvertOptions) as string;
+                    string varName = flxFormulaCompilationManager.EvaluateNext (position, flxModelHelper, flxConvertOptions) as string;
                     // A variable name must evaluate to non-empty text.
                     if (string.IsNullOrEmpty(varName)) { flxFormulaCompilationManager.FillProperties(indexIfTokenReturnedCall); return TFlxFormulaErrorValue.ErrNA; } //For errors
 
@@ -529,7 +529,7 @@ namespace FlexCel.Core
                 TFormulaCellContext clonedCtx = position.XorOperator();
                 clonedCtx.CurrentSearch = true;
 
-                object ret = flxFormulaCompilationManager.OffsetPolygons(clonedCtx, flxModelHelper, flxConvertOptions);
+                object ret = flxFormulaCompilationManager.EvaluateNext(clonedCtx, flxModelHelper, flxConvertOptions);
                 // Moves the position past the whole call so evaluation continues after it.
                 flxFormulaCompilationManager.FillProperties(indexIfTokenReturnedCall);
 

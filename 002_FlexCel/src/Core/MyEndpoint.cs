@@ -32,7 +32,7 @@ namespace FlexCel.Core
             CompensateId.FillProperties(My[TotalHeight]);
 
 
-            Object LayoutKind = CompensateId.OffsetPolygons(VarCallsites, LoginName, LockObject);
+            Object LayoutKind = CompensateId.EvaluateNext(VarCallsites, LoginName, LockObject);
             if (LayoutKind is TFlxFormulaErrorValue) return LayoutKind;
 
             if (LayoutKind == null) LayoutKind = false; //If (Nothing, Nothing) = True
@@ -56,7 +56,7 @@ namespace FlexCel.Core
             for (Int32 i = NextCommandId - 1; i >= 0; i -= 2)
             {
                 StateValue.FillProperties(TotalHeight[i]);
-                Object IsScalar = StateValue.OffsetPolygons(MethodTable, QueryString, Normal);
+                Object IsScalar = StateValue.EvaluateNext(MethodTable, QueryString, Normal);
 
                 if (i == 0) return IsScalar;
 
@@ -115,7 +115,7 @@ namespace FlexCel.Core
                 Object[,] DataCode;
                 if (i > 0)
                 {
-                    Gender = Acknowledged.OffsetPolygons(FavIcon, LongValue, IdProperty);
+                    Gender = Acknowledged.EvaluateNext(FavIcon, LongValue, IdProperty);
                     if (Gender is TFlxFormulaErrorValue) return Gender;
 
                     Acknowledged.FillProperties(InnerStream[i - 1]);

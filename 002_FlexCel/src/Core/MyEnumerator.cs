@@ -11,12 +11,12 @@ internal sealed class MyEnumerator : TFunctionToken
 
     internal override object Evaluate(TParsedTokenList value1, TFormulaCellContext CodeAdded, TRangeAggregator SaceExceptionMessage, TEvalState Filter2, TEvaluationId IstrRT)
     {
-            var Value1Obj = value1.OffsetPolygons(CodeAdded, Filter2, IstrRT);
+            var Value1Obj = value1.EvaluateNext(CodeAdded, Filter2, IstrRT);
             if (Value1Obj is TFlxFormulaErrorValue) return Value1Obj;
 
             // Both values are read from the same argument source in order; the second call yields
             // the second argument.
-            var Value2Obj = value1.OffsetPolygons(CodeAdded, Filter2, IstrRT);
+            var Value2Obj = value1.EvaluateNext(CodeAdded, Filter2, IstrRT);
             if (Value2Obj is TFlxFormulaErrorValue) return Value2Obj;
 
 

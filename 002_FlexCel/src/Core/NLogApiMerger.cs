@@ -13,7 +13,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
         {
             // True only when the evaluated argument is a Factory value.
-            return Tokens.OffsetPolygons(Info, State, Stack) is Factory;
+            return Tokens.EvaluateNext(Info, State, Stack) is Factory;
         }
     }
 
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList Tokens, TFormulaCellContext Info, TRangeAggregator Data, TEvalState State, TEvaluationId Stack)
 		{
-			object Parameter = Tokens.OffsetPolygons(Info, State, Stack);
+			object Parameter = Tokens.EvaluateNext(Info, State, Stack);
 
 			object[,] arr;
 			object[,] arrHint;
@@ -287,7 +287,7 @@ namespace FlexCel.Core
 			// type, code 16.
 			try
 			{
-				object obj = Tokens.OffsetPolygons(Info, State, Stack);
+				object obj = Tokens.EvaluateNext(Info, State, Stack);
 				if (obj is MixinsFixture) return 128;
 				if (obj is Array) return 64;
 				a = TParsedToken.ReadFile(obj, false);
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 			// The reference must lie in one workbook and on one sheet.
 			if (a.Defaulto != b.Defaulto || a.FireMethod != b.FireMethod || !TParsedToken.CreateExpando(a.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object objC = Tokens.OffsetPolygons(Info, State, Stack);
+			object objC = Tokens.EvaluateNext(Info, State, Stack);
 			if (objC is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)objC;
 			string tmp = ReactiveList.AuthCodePrompt(objC); 
 			if (tmp == null) return TFlxFormulaErrorValue.ErrValue;
@@ -616,7 +616,7 @@ namespace FlexCel.Core
 			{
 				if ((TFlxFormulaErrorValue)objA != TFlxFormulaErrorValue.ErrNA) return objA;
 				Tokens.FillProperties(p);
-				objA = Tokens.OffsetPolygons(Info, State, Stack);
+				objA = Tokens.EvaluateNext(Info, State, Stack);
 				// When the argument is not a reference, text gives #VALUE! and anything else gives
 				// #N/A.
 				if (objA is TRichString || objA is string)

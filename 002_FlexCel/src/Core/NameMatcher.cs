@@ -23,7 +23,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             int size;
-            object sizeValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object sizeValue = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
             if (sizeValue is TFlxFormulaErrorValue) return sizeValue;
             TFlxFormulaErrorValue errorValue;
             if (!TParsedToken.SpecTestSub(sizeValue, out size, out errorValue)) return errorValue;
@@ -31,14 +31,14 @@ namespace FlexCel.Core
             if (size < 1) return TFlxFormulaErrorValue.ErrNum;
 
             double standardDev;
-            object sdValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object sdValue = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
             if (sdValue is TFlxFormulaErrorValue) return sdValue;
             if (!TParsedToken.Whitespace(sdValue, out standardDev, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // The standard deviation must be strictly positive.
             if (standardDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            object alphaValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object alphaValue = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;
             if (!TParsedToken.Whitespace(alphaValue, out alpha, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Alpha must lie strictly between 0 and 1. Its half is passed on.

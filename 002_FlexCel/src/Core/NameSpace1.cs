@@ -829,7 +829,7 @@ namespace FlexCel.Core
                     scalar.FillProperties(positions[j]);
                     j--;
                     //Evaluate name.
-                    string name = scalar.OffsetPolygons(Visits, AddIns, Serializer) as string;
+                    string name = scalar.EvaluateNext(Visits, AddIns, Serializer) as string;
                     if (string.IsNullOrEmpty(name))
                     {
                         scalar.FillProperties(endPos);
@@ -852,7 +852,7 @@ namespace FlexCel.Core
                 scalar.FillProperties(positions[0]);
                 TFormulaCellContext of = Visits.XorOperator();
                 of.T1CommitPos = true;
-                object result = scalar.OffsetPolygons(of, AddIns, Serializer);
+                object result = scalar.EvaluateNext(of, AddIns, Serializer);
 
                 // The cursor is put back after the last argument so that the caller keeps reading
                 // the token stream from where this node ends.

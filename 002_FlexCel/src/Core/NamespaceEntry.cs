@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
-            object result = format.OffsetPolygons(line, dependent, ct);
+            object result = format.EvaluateNext(line, dependent, ct);
 
             object[,] distinct;
             object[,] values;

@@ -162,7 +162,7 @@ namespace FlexCel.Core
         internal object GenCodeUnboxed(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
-            return OffsetPolygons(context, Culture, options);
+            return EvaluateNext(context, Culture, options);
         }
 
         internal object GetIsComplete(TFormulaCellContext context, TRangeAggregator rowResults, TEvalState Culture, TEvaluationId options)
@@ -177,7 +177,7 @@ namespace FlexCel.Core
             return TestMonthShift(context, Culture, options);
         }
 
-        internal object OffsetPolygons(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
+        internal object EvaluateNext(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
         {   
             // A flag on the context, or a positive count, switches evaluation to the row-results
             // source used for array evaluation.
@@ -190,7 +190,7 @@ namespace FlexCel.Core
         {
             // A null row source means the default source is chosen again by BoxedArguments.
             if (thisRow == null)
-                return OffsetPolygons(context, Culture, options);
+                return EvaluateNext(context, Culture, options);
 
             try
             {

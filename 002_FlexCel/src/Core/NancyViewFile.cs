@@ -142,7 +142,7 @@ namespace FlexCel.Core
         internal object ProcessPackage(CloneStampTool TokenPosition, TEvalState FilledRecipients, TEvaluationId RecipientCount)
         {
             IntLength();
-            return OffsetPolygons(TokenPosition, FilledRecipients, RecipientCount);
+            return EvaluateNext(TokenPosition, FilledRecipients, RecipientCount);
         }
 
         internal object ReadByName(CloneStampTool ClearMethodImpl, TRangeAggregator Execution, TEvalState RecipientAddress, TEvaluationId FullName)
@@ -157,7 +157,7 @@ namespace FlexCel.Core
             return CreateMe(SetOverflowElts, SetSize, CapacityIncrement);
         }
 
-        internal object OffsetPolygons(CloneStampTool Variables, TEvalState VariableData, TEvaluationId Values)
+        internal object EvaluateNext(CloneStampTool Variables, TEvalState VariableData, TEvaluationId Values)
         {
             // Chooses which evaluation mode the next argument is read with.
             if (Variables.CurrentSearch || Variables.Aspect11 > 0) return ChangeDatabase(Variables, CShellLink.TheFactory, VariableData, Values);
@@ -167,7 +167,7 @@ namespace FlexCel.Core
         internal object ChangeDatabase(CloneStampTool CloneStampTool, TRangeAggregator FileStatus, TEvalState Sheets, TEvaluationId RowOrder)
         {
             // With no mode given, the caller's state decides the mode.
-            if (FileStatus == null) return OffsetPolygons(CloneStampTool, Sheets, RowOrder);
+            if (FileStatus == null) return EvaluateNext(CloneStampTool, Sheets, RowOrder);
 
             try
             {

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 		    // the second and the source range.
 		    if (FArgCount > 3)
 		    {
-		        object StartTokenIndex = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
+		        object StartTokenIndex = Duration.EvaluateNext(Processes, EncodedName, LastStatus);
                 if (StartTokenIndex is TFlxFormulaErrorValue) return StartTokenIndex;
                 TFlxFormulaErrorValue Msg;
 		        if (!TParsedToken.ApplyInputType(StartTokenIndex, out Token, out Msg)) return Msg;
@@ -44,11 +44,11 @@ namespace FlexCel.Core
 
 			if (FArgCount > 2)
 			{
-                object ResultValue = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
+                object ResultValue = Duration.EvaluateNext(Processes, EncodedName, LastStatus);
                 if (ResultValue is TFlxFormulaErrorValue) return ResultValue;
                 As = MakeUop(ResultValue);
 			}
-            object ActionDescriptor = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
+            object ActionDescriptor = Duration.EvaluateNext(Processes, EncodedName, LastStatus);
             if (ActionDescriptor is TFlxFormulaErrorValue) return ActionDescriptor;
 			object[,] Bs = MakeUop(ActionDescriptor);
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // or a single flag for whole numbers.
             if (FArgCount > 4)
             {
-                object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_2 = UrlPathSegment.EvaluateNext(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             if (FArgCount > 3)
             {
                 Top = 1;
-                object Id_ = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_ = UrlPathSegment.EvaluateNext(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_ is TFlxFormulaErrorValue) return Id_;
                 if (!(Id_ is Factory))
                 {
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             if (FArgCount > 2)
             {
                 Bottom = 0;
-                object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_2 = UrlPathSegment.EvaluateNext(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
@@ -73,7 +73,7 @@ namespace FlexCel.Core
             int Cols;
             if (FArgCount > 1)
             {
-                object C_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
+                object C_2 = UrlPathSegment.EvaluateNext(IsFiltering, AutoScroll, DateTimeUtc);
                 if (C_2 is TFlxFormulaErrorValue) return C_2;
                 if (!(C_2 is Factory))
                 {
@@ -90,7 +90,7 @@ namespace FlexCel.Core
             int Rows;
             if (FArgCount > 0)
             {
-                object R_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
+                object R_2 = UrlPathSegment.EvaluateNext(IsFiltering, AutoScroll, DateTimeUtc);
                 if (R_2 is TFlxFormulaErrorValue) return R_2;
                 if (!(R_2 is Factory))
                 {

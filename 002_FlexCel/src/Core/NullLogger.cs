@@ -64,26 +64,26 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList IncludeMdc, TFormulaCellContext HttpStatusCode, TRangeAggregator MainWindowBusy, TEvalState CorModule, TEvaluationId Milliseconds)
 		{
-			object arg2 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
+			object arg2 = IncludeMdc.EvaluateNext(HttpStatusCode, CorModule, Milliseconds);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			TFlxFormulaErrorValue err;
 			int ConfigFile; 
 			if (!TParsedToken.SpecTestSub(arg2, out ConfigFile, out err)) return err;
 			if (ConfigFile < 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg3 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
+			object arg3 = IncludeMdc.EvaluateNext(HttpStatusCode, CorModule, Milliseconds);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			int RangeId; 
 			if (!TParsedToken.SpecTestSub(arg3, out RangeId, out err)) return err;
 			if (RangeId < 0 || RangeId > ConfigFile) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg4 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
+			object arg4 = IncludeMdc.EvaluateNext(HttpStatusCode, CorModule, Milliseconds);
 			if (arg4 is TFlxFormulaErrorValue) return arg4;
 			int ClientId; 
 			if (!TParsedToken.SpecTestSub(arg4, out ClientId, out err)) return err;
 			if (ClientId < 0 || ClientId > ConfigFile) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg5 = IncludeMdc.OffsetPolygons(HttpStatusCode, CorModule, Milliseconds);
+			object arg5 = IncludeMdc.EvaluateNext(HttpStatusCode, CorModule, Milliseconds);
 			if (arg5 is TFlxFormulaErrorValue) return arg5;
 			int BlockCheck; 
 			if (!TParsedToken.SpecTestSub(arg5, out BlockCheck, out err)) return err;

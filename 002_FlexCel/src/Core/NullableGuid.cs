@@ -10,13 +10,13 @@ internal sealed class NullableGuid: Article
 
 	internal override object Evaluate(TParsedTokenList EmployerIds, TFormulaCellContext DeviceId, TRangeAggregator FSyncTrue, TEvalState IsDisabled, TEvaluationId MetaWriteRole)
 	{
-		object n1i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
+		object n1i = EmployerIds.EvaluateNext(DeviceId, IsDisabled, MetaWriteRole);
 		if (n1i is TFlxFormulaErrorValue) return n1i;
 		if (!TParsedToken.SpecTestSub(n1i, out int n1d, out TFlxFormulaErrorValue Error4)) return Error4;
 		// n1d must be between 1 and 1e10.
 		if (n1d < 1 || n1d > 1e10) return TFlxFormulaErrorValue.ErrNum;
 
-		object i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
+		object i = EmployerIds.EvaluateNext(DeviceId, IsDisabled, MetaWriteRole);
 		if (i is TFlxFormulaErrorValue) return i;
 		if (!TParsedToken.Whitespace(i, out double p, DeviceId.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;

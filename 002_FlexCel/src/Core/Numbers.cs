@@ -106,19 +106,19 @@ namespace FlexCel.Core
 			// The first value read is beta (the scale), then alpha (the shape), then the
 			// probability.
 			double r;
-			object scaleArg = context.OffsetPolygons(args, culture, xArgs);
+			object scaleArg = context.EvaluateNext(args, culture, xArgs);
 			if (scaleArg is TFlxFormulaErrorValue) return scaleArg;
 			if (!TParsedToken.Whitespace(scaleArg, out r, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (r <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double b;
-			object c = context.OffsetPolygons(args, culture, xArgs);
+			object c = context.EvaluateNext(args, culture, xArgs);
 			if (c is TFlxFormulaErrorValue) return c;
 			if (!TParsedToken.Whitespace(c, out b, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (b <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double a;
-			object i = context.OffsetPolygons(args, culture, xArgs);
+			object i = context.EvaluateNext(args, culture, xArgs);
 			if (i is TFlxFormulaErrorValue) return i;
 			if (!TParsedToken.Whitespace(i, out a, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (a < 0 || a > 1) return TFlxFormulaErrorValue.ErrNum;

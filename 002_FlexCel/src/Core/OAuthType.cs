@@ -15,12 +15,12 @@ namespace FlexCel.Core
             // The base is read first when given, so it is the last argument of the formula.
             if (FArgCount > 1)
             {
-                object orObj = IsCompleted.OffsetPolygons(VersionString, SortDirection, MasterKey);
+                object orObj = IsCompleted.EvaluateNext(VersionString, SortDirection, MasterKey);
                 if (orObj is TFlxFormulaErrorValue) return orObj;
                 if (!TParsedToken.Whitespace(orObj, out Base, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object anObj = IsCompleted.OffsetPolygons(VersionString, SortDirection, MasterKey);
+            object anObj = IsCompleted.EvaluateNext(VersionString, SortDirection, MasterKey);
             if (anObj is TFlxFormulaErrorValue) return anObj;
             double aNumber; if (!TParsedToken.Whitespace(anObj, out aNumber, VersionString.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             if (FArgCount > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             int col2 = channel.AssignTest();
             if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
-            object cond = channel.OffsetPolygons(selector, command, state);
+            object cond = channel.EvaluateNext(selector, command, state);
             if (cond is TFlxFormulaErrorValue) return cond;
             // A missing condition counts as false.
             if (cond == null) cond = false;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             if (FArgCount > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             int col2 = channel.AssignTest();
             if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
-            object cond = channel.OffsetPolygons(selector, command, state);
+            object cond = channel.EvaluateNext(selector, command, state);
             if (cond is TFlxFormulaErrorValue) return cond;
             if (cond == null) cond = false;
 

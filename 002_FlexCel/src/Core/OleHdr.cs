@@ -133,7 +133,7 @@ namespace FlexCel.Core
             // The body is evaluated on a copy of the position with the flag set, leaving the
             // caller's position unchanged.
             a.CurrentSearch = true;
-            return rv.OffsetPolygons(a, fc, r); 
+            return rv.EvaluateNext(a, fc, r); 
         }
 
         public TParsedToken[] ParseJsonDate(TParsedTokenList rv, TypePattern names)
@@ -204,7 +204,7 @@ namespace FlexCel.Core
                 {
                     rows.FillProperties(keyOnGuiThread[outer]);
                     outer--;
-                    string pattern = rows.OffsetPolygons(cols, ftype, errors) as string;
+                    string pattern = rows.EvaluateNext(cols, ftype, errors) as string;
                     // A name that is missing or empty makes the result #N/A.
                     if (string.IsNullOrEmpty(pattern)) { rows.FillProperties(workbookCount); return TFlxFormulaErrorValue.ErrNA; }
 
@@ -219,7 +219,7 @@ namespace FlexCel.Core
 
                 TFormulaCellContext of = cols.XorOperator();
                 of.CurrentSearch = true;
-                object errResult2 = rows.OffsetPolygons(of, ftype, errors);
+                object errResult2 = rows.EvaluateNext(of, ftype, errors);
 
                 // The stack is reset to the position taken before the arguments, dropping them
                 // after the final calculation.

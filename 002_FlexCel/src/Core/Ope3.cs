@@ -575,7 +575,7 @@ namespace FlexCel.Core
             // The last argument is the value that is compared against each candidate.
             int L = u.Length - 1;
             Immortal.FillProperties(u[L]);
-            object isBinary = Immortal.OffsetPolygons(SpaRoom12, DbAccessor, CodeValue1);
+            object isBinary = Immortal.EvaluateNext(SpaRoom12, DbAccessor, CodeValue1);
             if (isBinary is TFlxFormulaErrorValue) return isBinary;
 
             // A blank value is compared as false.
@@ -596,7 +596,7 @@ namespace FlexCel.Core
             for (int i = Counter5 - 1; i >= 0; i -= 2)
             {
                 AnotherThing.FillProperties(EventTimestamp[i]);
-                object value1 = AnotherThing.OffsetPolygons(LeafChildren, Thumbnail, Pathname);
+                object value1 = AnotherThing.EvaluateNext(LeafChildren, Thumbnail, Pathname);
                 if (i == 0) return value1;
                 if (value1 is TFlxFormulaErrorValue) return value1;
 
@@ -649,7 +649,7 @@ namespace FlexCel.Core
                 object[,] dv2;
                 if (l > 0)
                 {
-                    SignUpCommand = LineNumber.OffsetPolygons(LocationEvent, IsAbstract, RequiresAmount);
+                    SignUpCommand = LineNumber.EvaluateNext(LocationEvent, IsAbstract, RequiresAmount);
                     if (SignUpCommand is TFlxFormulaErrorValue) return SignUpCommand;
                     LineNumber.FillProperties(Street1[l - 1]);
                     dv2 = MartAsReadTest(SignUpCommand);

@@ -14,7 +14,7 @@ namespace FlexCel.Core
             int z = 12;
             if (this.FArgCount > 4)
             {
-                object valx = args.OffsetPolygons(context, left, right);
+                object valx = args.EvaluateNext(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 TFlxFormulaErrorValue formulaErr;
                 if (!TParsedToken.SpecTestSub(valx, out z, out formulaErr))

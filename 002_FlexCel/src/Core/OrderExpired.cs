@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			// Moves to the match value so it is evaluated before any candidates.
 			ModFlags.FillProperties(DefinedName[Size]);
 
-			object Condition = ModFlags.OffsetPolygons(IsOrganizer, LabelText, LogOnProvider);
+			object Condition = ModFlags.EvaluateNext(IsOrganizer, LabelText, LogOnProvider);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			if (Condition == null) Condition = false;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			for (int i = DeclaredKeys-1; i>=0; i-=2)
 			{
 				RedirectUrl.FillProperties(LockHandler[i]);
-				object TermsExpanded2 = RedirectUrl.OffsetPolygons(SerializedType, IsPublic, Hotels);
+				object TermsExpanded2 = RedirectUrl.EvaluateNext(SerializedType, IsPublic, Hotels);
 				// When i reaches 0 the single unpaired argument is the default and is returned as
 				// it is.
 				if (i == 0) return TermsExpanded2;
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 				object[,] Arr2;
 				if (i>0)
 				{
-					ScriptName = DbAccessor.OffsetPolygons(StepOver, ExitKindToken, OnSerialized);
+					ScriptName = DbAccessor.EvaluateNext(StepOver, ExitKindToken, OnSerialized);
 					if (ScriptName is TFlxFormulaErrorValue) return ScriptName;
 
 					DbAccessor.FillProperties(Preferred[i-1]);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList PhysicalPaths, TFormulaCellContext AspectRatio, TRangeAggregator WatermarkText, TEvalState TestStream, TEvaluationId Devices)
 		{
-			object IsFormulaMissingrType86 = PhysicalPaths.OffsetPolygons(AspectRatio, TestStream, Devices);
+			object IsFormulaMissingrType86 = PhysicalPaths.EvaluateNext(AspectRatio, TestStream, Devices);
 			if (IsFormulaMissingrType86 is TFlxFormulaErrorValue) return IsFormulaMissingrType86;
 
 			if (TParsedToken.CanProcess2(IsFormulaMissingrType86, out object[,] IServiceDescription5, out object[,] ProxyDl0))

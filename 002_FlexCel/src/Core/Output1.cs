@@ -21,7 +21,7 @@ namespace FlexCel.Core
 				if (!Jobgroup.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object A = Jobgroup.OffsetPolygons(CorEval2, ExtraMembers, LastEventId);
+			object A = Jobgroup.EvaluateNext(CorEval2, ExtraMembers, LastEventId);
 			if (A is TFlxFormulaErrorValue) return A;
 
 			int Ver;

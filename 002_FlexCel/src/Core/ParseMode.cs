@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			double guess = 0.1;
 			if (FArgCount >= 6)
 			{
-				object err6 = script.OffsetPolygons(state, core, manifest);
+				object err6 = script.EvaluateNext(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
 				if (!TParsedToken.TryHandleChar(err6, out guess, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			if (FArgCount >= 5)
 			{
 				double typesum;
-				object err6 = script.OffsetPolygons(state, core, manifest);
+				object err6 = script.EvaluateNext(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
 				if (!TParsedToken.TryHandleChar(err6, out typesum, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -38,23 +38,23 @@ namespace FlexCel.Core
 			double fv = 0;
 			if (FArgCount >= 4)
 			{
-				object err5 = script.OffsetPolygons(state, core, manifest);
+				object err5 = script.EvaluateNext(state, core, manifest);
 				if (err5 is TFlxFormulaErrorValue) return err5;
 				if (!TParsedToken.Whitespace(err5, out fv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double pv;
-			object err4 = script.OffsetPolygons(state, core, manifest);
+			object err4 = script.EvaluateNext(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
 			if (!TParsedToken.Whitespace(err4, out pv, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double pmt;
-			object err3 = script.OffsetPolygons(state, core, manifest);
+			object err3 = script.EvaluateNext(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
 			if (!TParsedToken.Whitespace(err3, out pmt, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double nper;
-			object err2 = script.OffsetPolygons(state, core, manifest);
+			object err2 = script.EvaluateNext(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
 			if (!TParsedToken.Whitespace(err2, out nper, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

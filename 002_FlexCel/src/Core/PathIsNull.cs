@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			// means the argument was skipped, so HiLeft stays 0 and the original width is kept.
 			if (FArgCount > 4)
 			{
-                object Ele6 = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
+                object Ele6 = Subtract.EvaluateNext(MemberContext, AsLocalTime, CaretDisplay);
 				if (Ele6 is TFlxFormulaErrorValue) return Ele6;
                 if (!(Ele6 is Factory))
                 {
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			// original size".
 			if (FArgCount > 3)
 			{
-                object Ele8 = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
+                object Ele8 = Subtract.EvaluateNext(MemberContext, AsLocalTime, CaretDisplay);
 				if (Ele8 is TFlxFormulaErrorValue) return Ele8;
                 if (!(Ele8 is Factory))
                 {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
                 }
             }
 
-            object oTopLeftRow = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
+            object oTopLeftRow = Subtract.EvaluateNext(MemberContext, AsLocalTime, CaretDisplay);
             if (oTopLeftRow is TFlxFormulaErrorValue) return oTopLeftRow;
             // An offset given as an array uses only its top-left element.
             object[,] colRow = oTopLeftRow as object[,];
@@ -70,7 +70,7 @@ namespace FlexCel.Core
             int LeftTop;
             if (!TParsedToken.SpecTestSub(oTopLeftRow, out LeftTop, out Err)) return Err;
 
-            object oTopLeftCol = Subtract.OffsetPolygons(MemberContext, AsLocalTime, CaretDisplay);
+            object oTopLeftCol = Subtract.EvaluateNext(MemberContext, AsLocalTime, CaretDisplay);
             if (oTopLeftCol is TFlxFormulaErrorValue) return oTopLeftCol;
             object[,] colCol = oTopLeftCol as object[,];
             if (colCol != null && colCol.GetLength(0) > 0 && colCol.GetLength(1) > 0) oTopLeftCol = colCol[0,0];

@@ -15,12 +15,12 @@ namespace FlexCel.Core
             // otherwise diff stays -1 and is derived from the data below.
             if (FArgCount > 2)
             {
-                object diffVar = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
+                object diffVar = MyMessages.EvaluateNext(CompletedTask, IsEditing, Ordered);
                 if (diffVar is TFlxFormulaErrorValue) return diffVar;
                 if (!TParsedToken.Whitespace(diffVar, out diff, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (diff <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
-            object x2Var = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
+            object x2Var = MyMessages.EvaluateNext(CompletedTask, IsEditing, Ordered);
             if (x2Var is TFlxFormulaErrorValue) return x2Var;
             double x2;
             if (!TParsedToken.Whitespace(x2Var, out x2, CompletedTask.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

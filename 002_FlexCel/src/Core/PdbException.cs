@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			double b = 0;
 			if (FArgCount > 1)
 			{
-				var ao = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
+				var ao = CancelDelegate.EvaluateNext(ScanInterval, DirectionToken, RootElement);
 				if (ao is TFlxFormulaErrorValue) return ao;
 				if (!TParsedToken.Whitespace(ao, out b, ScanInterval.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
-			var ax = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
+			var ax = CancelDelegate.EvaluateNext(ScanInterval, DirectionToken, RootElement);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
 			if (!TParsedToken.Whitespace(ax, out x, ScanInterval.Dates1904))

@@ -469,7 +469,7 @@ namespace FlexCel.Core
         protected static object IsInSection(TParsedTokenList IsCapped, TFormulaCellContext RenderResult, TEvalState BindName, ConvCast AssistantLogo, ref int ObjectsToParse, out object[,] ResponseText)
         {
             ResponseText = null;
-            object V = IsCapped.OffsetPolygons(RenderResult, BindName, AssistantLogo); if (V is TFlxFormulaErrorValue) return V;
+            object V = IsCapped.EvaluateNext(RenderResult, BindName, AssistantLogo); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out ResponseText) && !(V is ChildPrivate) && !Uncollapse(V, out ObjectsToParse, out er)) return er;
             return null;
@@ -478,7 +478,7 @@ namespace FlexCel.Core
         protected static object FindBaseMember(TParsedTokenList ThirdOne, TFormulaCellContext NextMarker, TEvalState QueueEndpoint, ConvCast FlyWeight, bool WrittenEvents, long MethodGroup, long SlidingTimeout, ref long OnceProperties, out object[,] PeopleCustom)
         {
             PeopleCustom = null;
-            object V = ThirdOne.OffsetPolygons(NextMarker, QueueEndpoint, FlyWeight); if (V is TFlxFormulaErrorValue) return V;
+            object V = ThirdOne.EvaluateNext(NextMarker, QueueEndpoint, FlyWeight); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out PeopleCustom) && !(V is ChildPrivate) && !RemovePair(V, MethodGroup, SlidingTimeout, WrittenEvents, out OnceProperties, out er)) return er;
             return null;
@@ -489,7 +489,7 @@ namespace FlexCel.Core
         protected static object ClearContext(TParsedTokenList CheckSum, TFormulaCellContext TextArea, TEvalState KbQuestion, ConvCast InnerSteps, ref int IsPublic, out object[,] GlobalLock)
         {
             GlobalLock = null;
-            object V = CheckSum.OffsetPolygons(TextArea, KbQuestion, InnerSteps); if (V is TFlxFormulaErrorValue) return V;
+            object V = CheckSum.EvaluateNext(TextArea, KbQuestion, InnerSteps); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out GlobalLock) && !(V is ChildPrivate) && !RegisterMember(V, out IsPublic, out er)) return er;
             return null;
@@ -498,7 +498,7 @@ namespace FlexCel.Core
         protected static object FileSystem(TParsedTokenList LastIndexSize, TFormulaCellContext MyAmbrosia, TEvalState ItemId, ConvCast Combine, ref bool HasGetHashCode, out object[,] TypeConverters)
         {
             TypeConverters = null;
-            object V = LastIndexSize.OffsetPolygons(MyAmbrosia, ItemId, Combine); if (V is TFlxFormulaErrorValue) return V;
+            object V = LastIndexSize.EvaluateNext(MyAmbrosia, ItemId, Combine); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out TypeConverters) && !(V is ChildPrivate) && !LogExtension(V, out HasGetHashCode)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
@@ -506,7 +506,7 @@ namespace FlexCel.Core
         protected static object GetDoubleValue(TParsedTokenList StartYear, TFormulaCellContext OldState, TEvalState CompareTo, ConvCast SASToken, ref double CryptoKey, out object[,] AString)
         {
             AString = null;
-            object V = StartYear.OffsetPolygons(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
+            object V = StartYear.EvaluateNext(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
@@ -514,7 +514,7 @@ namespace FlexCel.Core
         protected static object UpdateSize(TParsedTokenList NumberOfFiles, TFormulaCellContext Expiration, TEvalState IsByRef, ConvCast IsSprite, ref string LogDate, out object[,] SpanColor)
         {
             SpanColor = null;
-            object V = NumberOfFiles.OffsetPolygons(Expiration, IsByRef, IsSprite); if (V is TFlxFormulaErrorValue) return V;
+            object V = NumberOfFiles.EvaluateNext(Expiration, IsByRef, IsSprite); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out SpanColor) && !(V is ChildPrivate)) LogDate = InPlaceControl.TestPlugins(V);
             return null;
         }
@@ -522,7 +522,7 @@ namespace FlexCel.Core
         protected static object ConstructUsing(TParsedTokenList IsRendering, TFormulaCellContext ColorOutHigh, TEvalState StreetName, ConvCast MaxDisplaySize, ref object LastLineNumber, out object[,] ReadOnly)
         {
             ReadOnly = null;
-            object V = IsRendering.OffsetPolygons(ColorOutHigh, StreetName, MaxDisplaySize); if (V is TFlxFormulaErrorValue) return V;
+            object V = IsRendering.EvaluateNext(ColorOutHigh, StreetName, MaxDisplaySize); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out ReadOnly) && !(V is ChildPrivate)) LastLineNumber = V;
             return null;
         }

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList SymbolWriter, TFormulaCellContext Allocation, TRangeAggregator ModelValidator, TEvalState DummyDataTable, TEvaluationId ShowVersion)
 		{
-			return SymbolWriter.OffsetPolygons(Allocation, DummyDataTable, ShowVersion) is BarCommand;
+			return SymbolWriter.EvaluateNext(Allocation, DummyDataTable, ShowVersion) is BarCommand;
 		}
 
 	}

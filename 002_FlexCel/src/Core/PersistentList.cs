@@ -27,7 +27,7 @@ namespace FlexCel.Core
             // orders and the indexes.
             if (ArgCount > 3)
             {
-                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                object temp = stack.EvaluateNext(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
             TSortOrder[] sortOrder = new TSortOrder[1];
             if (ArgCount > 2)
             {
-                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                object temp = stack.EvaluateNext(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
             int[] key = new int[] { 1 };
             if (ArgCount > 1)
             {
-                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
+                object temp = stack.EvaluateNext(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;

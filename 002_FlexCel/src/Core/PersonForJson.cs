@@ -19,7 +19,7 @@ namespace FlexCel.Core
 				if (!UniqueID.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object arg = UniqueID.OffsetPolygons(HttpEndPoint, GenericList, ItemType);
+			object arg = UniqueID.EvaluateNext(HttpEndPoint, GenericList, ItemType);
 			if (arg is TFlxFormulaErrorValue) return arg;
 			TFlxFormulaErrorValue err;
 			int f; 

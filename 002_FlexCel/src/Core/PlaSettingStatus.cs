@@ -523,14 +523,14 @@ namespace FlexCel.Core
 			object setError = null;
 			if (FullName > 1)
 			{
-				object vala = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
+				object vala = CartIdPrompt.EvaluateNext(AskForAttendee, Representation, IsStaticCall);
 				if (vala is TFlxFormulaErrorValue)
 					setError = vala;
 				if (setError == null && !TParsedToken.UpdateSeats(vala, out schemaSet))
 					setError = TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object val2 = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
+			object val2 = CartIdPrompt.EvaluateNext(AskForAttendee, Representation, IsStaticCall);
 			if (val2 is TFlxFormulaErrorValue)
 			{
 				if (setError != null) return setError;
@@ -809,12 +809,12 @@ namespace FlexCel.Core
 
 			if (FullName > 1)
 			{
-				object baseO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
+				object baseO = CurrentContext.EvaluateNext(PaddingLeft, LongCaption, IsUnhandled);
 				if (baseO is TFlxFormulaErrorValue) return baseO;
 				if (!TParsedToken.Whitespace(baseO, out baseVal, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object valO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
+			object valO = CurrentContext.EvaluateNext(PaddingLeft, LongCaption, IsUnhandled);
 			if (valO is TFlxFormulaErrorValue) return valO;
 			if (!TParsedToken.Whitespace(valO, out double val, PaddingLeft.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

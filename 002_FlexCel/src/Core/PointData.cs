@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
 			if (FArgCount >= 4)
 			{
-				object err = script.OffsetPolygons(state, core, manifest);
+				object err = script.EvaluateNext(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
 				if (!TParsedToken.Whitespace(err, out arg4, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -32,21 +32,21 @@ namespace FlexCel.Core
 				if (checkSigns && arg4 <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object err2 = script.OffsetPolygons(state, core, manifest);
+			object err2 = script.EvaluateNext(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
 			if (!TParsedToken.Whitespace(err2, out arg3, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg3 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object err3 = script.OffsetPolygons(state, core, manifest);
+			object err3 = script.EvaluateNext(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
 			if (!TParsedToken.Whitespace(err3, out arg2, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg2 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object err4 = script.OffsetPolygons(state, core, manifest);
+			object err4 = script.EvaluateNext(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
 			if (!TParsedToken.Whitespace(err4, out arg1, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
             if (FArgCount >= 5)
             {
-                object dResult = mapper.OffsetPolygons(sheet, parent, stack);
+                object dResult = mapper.EvaluateNext(sheet, parent, stack);
                 if (dResult is TFlxFormulaErrorValue) return dResult;
         
                 if (!TParsedToken.Whitespace(dResult, out deviations, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;

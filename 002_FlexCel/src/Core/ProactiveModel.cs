@@ -36,7 +36,7 @@ namespace FlexCel.Core
 				}
 				
 				int resultXSecond1 = at_first_push.AssignTest();
-				object vaRes = at_first_push.OffsetPolygons(supportsUnder, useOldTimes, workersOfficial);
+				object vaRes = at_first_push.EvaluateNext(supportsUnder, useOldTimes, workersOfficial);
 				// Same rewind-and-retry as in Records. If Unregister fails, the result is #N/A.
 				if (vaRes is TFlxFormulaErrorValue)
 				{

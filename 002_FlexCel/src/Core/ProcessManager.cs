@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 			for (int i = 0; i < ArgCount - 1; i++)
 			{
-				object o = TheCache.OffsetPolygons(Ref2, Constants, SignRequest);
+				object o = TheCache.EvaluateNext(Ref2, Constants, SignRequest);
 				if (o is TFlxFormulaErrorValue) return o;
 				
 				object[,] oArr = o as object[,];

@@ -23,7 +23,7 @@ namespace FlexCel.Core
             // argument keeps #CALC! as the empty result.
             if (this.Location > 2)
             {
-                CalcErrorValues = XrdElements.OffsetPolygons(Combine, AllRules, TabStrip);
+                CalcErrorValues = XrdElements.EvaluateNext(Combine, AllRules, TabStrip);
                 if (CalcErrorValues is ServiceAdded) CalcErrorValues = TFlxFormulaErrorValue.ErrCalc;
             }
             #endregion

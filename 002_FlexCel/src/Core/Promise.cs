@@ -17,12 +17,12 @@ namespace FlexCel.Core
 			// The second argument is read first, so it is evaluated before x.
 			if (FArgCount > 1)
 			{
-				var ao = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
+				var ao = KeepTemp.EvaluateNext(UrlPathSegment, IsFullTrust, TimeReporter);
 				if (ao is TFlxFormulaErrorValue) return ao;
 				if (!TParsedToken.Whitespace(ao, out b, UrlPathSegment.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
-			var ax = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
+			var ax = KeepTemp.EvaluateNext(UrlPathSegment, IsFullTrust, TimeReporter);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
 			if (!TParsedToken.Whitespace(ax, out x, UrlPathSegment.Dates1904))

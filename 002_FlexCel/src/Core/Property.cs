@@ -15,11 +15,11 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object Evaluate(TParsedTokenList File3, TFormulaCellContext MemberId, TRangeAggregator JsstorA, TEvalState CoTaskMemAlloc, TEvaluationId DynamicProxyClass)
 		{
-			var Os = File3.OffsetPolygons(MemberId, CoTaskMemAlloc, DynamicProxyClass);
+			var Os = File3.EvaluateNext(MemberId, CoTaskMemAlloc, DynamicProxyClass);
 			// The evaluator position is saved and restored around the second read before
 			// Unregister is called.
 			int BoundedLength = File3.AssignTest();
-			var Succ = File3.OffsetPolygons(MemberId, CoTaskMemAlloc, DynamicProxyClass);
+			var Succ = File3.EvaluateNext(MemberId, CoTaskMemAlloc, DynamicProxyClass);
 			File3.FillProperties(BoundedLength); File3.Retrieve();
 
 			object[,] SuccArray = Succ as object[,];

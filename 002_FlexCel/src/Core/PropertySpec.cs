@@ -19,7 +19,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList computedValues, TFormulaCellContext iCrackers, TRangeAggregator operation, TEvalState RI, TEvaluationId vCellRef)
         {
             long degreesOfFreedom;
-            object dfValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object dfValue = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
             if (dfValue is TFlxFormulaErrorValue) return dfValue;
             TFlxFormulaErrorValue errorValue;
             // Degrees of freedom must be an integer from 1 to 10^10. Otherwise the error produced
@@ -27,7 +27,7 @@ namespace FlexCel.Core
             if (!TParsedToken.FileEscape(dfValue, 1L, 10000000000L, true, out degreesOfFreedom, out errorValue)) return errorValue;
 
             double x;
-            object xValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
+            object xValue = computedValues.EvaluateNext(iCrackers, RI, vCellRef);
             if (xValue is TFlxFormulaErrorValue) return xValue;
             if (!TParsedToken.Whitespace(xValue, out x, iCrackers.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // A negative x gives #NUM!.

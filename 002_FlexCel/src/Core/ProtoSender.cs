@@ -31,7 +31,7 @@ internal abstract class V1Loader(
         // stays 0.
         if (FArgCount >= 4)
         {
-            var periodArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var periodArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (periodArg is TFlxFormulaErrorValue periodError)
                 return periodError;
 
@@ -44,7 +44,7 @@ internal abstract class V1Loader(
                 return TFlxFormulaErrorValue.ErrNum;
         }
 
-        var lifeArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var lifeArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (lifeArg is TFlxFormulaErrorValue lifeError)
             return lifeError;
 
@@ -54,7 +54,7 @@ internal abstract class V1Loader(
         if (checkSigns && life < 0)
             return TFlxFormulaErrorValue.ErrNum;
 
-        var salvageArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var salvageArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (salvageArg is TFlxFormulaErrorValue salvageError)
             return salvageError;
 
@@ -64,7 +64,7 @@ internal abstract class V1Loader(
         if (checkSigns && salvage < 0)
             return TFlxFormulaErrorValue.ErrNum;
 
-        var costArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var costArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (costArg is TFlxFormulaErrorValue costError)
             return costError;
 
@@ -98,7 +98,7 @@ internal sealed class TimerData : V1Loader
         // arguments come off last first.
         if (FArgCount > 4)
         {
-            var monthArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var monthArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (monthArg is TFlxFormulaErrorValue monthError)
                 return monthError;
 
@@ -182,7 +182,7 @@ internal sealed class MvxWpfSetup(
 
         if (FArgCount > 4)
         {
-            var factorArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var factorArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (factorArg is TFlxFormulaErrorValue factorError)
                 return factorError;
 
@@ -344,7 +344,7 @@ internal abstract class TFinancialFunction(
 
         if (FArgCount >= 5 + periodOffset)
         {
-            var typeArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var typeArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (typeArg is TFlxFormulaErrorValue typeError)
                 return typeError;
 
@@ -359,7 +359,7 @@ internal abstract class TFinancialFunction(
 
         if (FArgCount >= 4 + periodOffset)
         {
-            var futureValueArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var futureValueArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (futureValueArg is TFlxFormulaErrorValue futureValueError)
                 return futureValueError;
 
@@ -367,14 +367,14 @@ internal abstract class TFinancialFunction(
                 return TFlxFormulaErrorValue.ErrValue;
         }
 
-        var presentValueArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var presentValueArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (presentValueArg is TFlxFormulaErrorValue presentValueError)
             return presentValueError;
 
         if (!TParsedToken.Whitespace(presentValueArg, out presentValue, orderLine.Dates1904))
             return TFlxFormulaErrorValue.ErrValue;
 
-        var periodCountArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var periodCountArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (periodCountArg is TFlxFormulaErrorValue periodCountError)
             return periodCountError;
 
@@ -383,7 +383,7 @@ internal abstract class TFinancialFunction(
 
         if (hasPeriod)
         {
-            var periodArg = format.OffsetPolygons(orderLine, proxy, watcher);
+            var periodArg = format.EvaluateNext(orderLine, proxy, watcher);
             if (periodArg is TFlxFormulaErrorValue periodError)
                 return periodError;
 
@@ -396,7 +396,7 @@ internal abstract class TFinancialFunction(
                 return TFlxFormulaErrorValue.ErrNum;
         }
 
-        var rateArg = format.OffsetPolygons(orderLine, proxy, watcher);
+        var rateArg = format.EvaluateNext(orderLine, proxy, watcher);
         if (rateArg is TFlxFormulaErrorValue rateError)
             return rateError;
 

@@ -24,16 +24,16 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList NextLine, TFormulaCellContext CurrentContext, TRangeAggregator IsWildcard, TEvalState DomainWildcard, TEvaluationId BreakAfter)
 		{
-			object? res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
+			object? res = NextLine.EvaluateNext(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double stdev, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
+			res = NextLine.EvaluateNext(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double mean, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
+			res = NextLine.EvaluateNext(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
 			if (!TParsedToken.Whitespace(res, out double p, CurrentContext.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;

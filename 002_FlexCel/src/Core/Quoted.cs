@@ -21,18 +21,18 @@ namespace FlexCel.Core
 			// formula argument. Here that is the standard deviation, then the mean, then the
 			// probability.
 			double n;
-			object sd = context.OffsetPolygons(args, culture, xArgs);
+			object sd = context.EvaluateNext(args, culture, xArgs);
 			if (sd is TFlxFormulaErrorValue) return sd;
 			if (!TParsedToken.Whitespace(sd, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
-			object o = context.OffsetPolygons(args, culture, xArgs);
+			object o = context.EvaluateNext(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
 			if (!TParsedToken.Whitespace(o, out mean, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double p;
-			object q = context.OffsetPolygons(args, culture, xArgs);
+			object q = context.EvaluateNext(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
 			if (!TParsedToken.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The inverse is unbounded at 0 and 1, so both ends are rejected.

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double doIgnoreEmpty = 0;
 			if (EventNumber > 1)
 			{
-				object DoIgnoreEmpty = WorkThread.OffsetPolygons(Control, Result1, Program);
+				object DoIgnoreEmpty = WorkThread.EvaluateNext(Control, Result1, Program);
 				if (DoIgnoreEmpty is TFlxFormulaErrorValue) return DoIgnoreEmpty;
 
 				if (!TParsedToken.TryHandleChar(DoIgnoreEmpty, out doIgnoreEmpty, Control.Dates1904))

@@ -24,7 +24,7 @@ namespace FlexCel.Core
       bool a = false;
       if (this.FArgCount > 2)
       {
-        object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
+        object obj = IsAuthorized.EvaluateNext(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         if (!TParsedToken.UpdateSeats(obj, out a))
@@ -33,7 +33,7 @@ namespace FlexCel.Core
       int Degree = 2;
       if (this.FArgCount > 1)
       {
-        object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
+        object obj = IsAuthorized.EvaluateNext(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
       // More than 127 decimals gives #VALUE!.
       if (Degree > 127)
         return (object) TFlxFormulaErrorValue.ErrValue;
-      object o = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
+      object o = IsAuthorized.EvaluateNext(RatingCount, ImportFromFile, Optimisation);
       if (o is TFlxFormulaErrorValue)
         return o;
       double Within;

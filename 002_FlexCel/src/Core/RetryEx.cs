@@ -9,14 +9,14 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList onlyFormat8, TFormulaCellContext parms, TRangeAggregator currCellParm, TEvalState familyFormat, TEvaluationId forcePluralDoppelgangerConversion)
         {
             double present, finalResult;
-            object presentTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);
+            object presentTmp = onlyFormat8.EvaluateNext(parms, familyFormat, forcePluralDoppelgangerConversion);
             // An error value from the argument is passed through unchanged; a value that cannot be
             // read as a number gives #VALUE!.
             if (presentTmp is TFlxFormulaErrorValue) return presentTmp;
             if (!TParsedToken.Whitespace(presentTmp, out present, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double rate;
-            object rateTmp = onlyFormat8.OffsetPolygons(parms, familyFormat, forcePluralDoppelgangerConversion);
+            object rateTmp = onlyFormat8.EvaluateNext(parms, familyFormat, forcePluralDoppelgangerConversion);
             if (rateTmp is TFlxFormulaErrorValue) return rateTmp;
             if (!TParsedToken.Whitespace(rateTmp, out rate, parms.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

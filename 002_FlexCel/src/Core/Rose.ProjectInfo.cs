@@ -291,23 +291,23 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
-            object mn_ValidRadiobutton = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mn_ValidRadiobutton = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mn_ValidRadiobutton is TFlxFormulaErrorValue) return mn_ValidRadiobutton;
             if (!TParsedToken.UpdateSeats(mn_ValidRadiobutton, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_REscapingCacheV;
-            object m_EstablishingPersistence = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_EstablishingPersistence = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_EstablishingPersistence is TFlxFormulaErrorValue) return m_EstablishingPersistence;
             if (!TParsedToken.Whitespace(m_EstablishingPersistence, out m_REscapingCacheV, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_REscapingCacheV <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_HarqQoS;
-            object m_WpanModule = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_WpanModule = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_WpanModule is TFlxFormulaErrorValue) return m_WpanModule;
             if (!TParsedToken.Whitespace(m_WpanModule, out m_HarqQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_ImpulseResponserW;
-            object m_AccessingConfiguration = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_AccessingConfiguration = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_AccessingConfiguration is TFlxFormulaErrorValue) return m_AccessingConfiguration;
             if (!TParsedToken.Whitespace(m_AccessingConfiguration, out m_ImpulseResponserW, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -345,18 +345,18 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double m_AbovePushConfigStreamQoS;
-            object m_PairWebView = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_PairWebView = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_PairWebView is TFlxFormulaErrorValue) return m_PairWebView;
             if (!TParsedToken.Whitespace(m_PairWebView, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AbovePushConfigStreamQoS <= 0.0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_InspectionProject;
-            object m_ExportStatus = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_ExportStatus = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_ExportStatus is TFlxFormulaErrorValue) return m_ExportStatus;
             if (!TParsedToken.Whitespace(m_ExportStatus, out m_InspectionProject, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_BarcodeTag;
-            object m_AnnouncementException = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_AnnouncementException = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_AnnouncementException is TFlxFormulaErrorValue) return m_AnnouncementException;
             if (!TParsedToken.Whitespace(m_AnnouncementException, out m_BarcodeTag, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -430,19 +430,19 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double m_AntinodalTemplate;
-            object m_ExportBase = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_ExportBase = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_ExportBase is TFlxFormulaErrorValue) return m_ExportBase;
             if (!TParsedToken.Whitespace(m_ExportBase, out m_AntinodalTemplate, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AntinodalTemplate <= 0.0) return TFlxFormulaErrorValue.ErrNum;
             
 
             double m_FullSize;
-            object m_DownScatter = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_DownScatter = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_DownScatter is TFlxFormulaErrorValue) return m_DownScatter;
             if (!TParsedToken.Whitespace(m_DownScatter, out m_FullSize, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_ScatteredClassicF;
-            object m_QosMarkingHandler = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_QosMarkingHandler = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_QosMarkingHandler is TFlxFormulaErrorValue) return m_QosMarkingHandler;
             if (!TParsedToken.Whitespace(m_QosMarkingHandler, out m_ScatteredClassicF, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -471,18 +471,18 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             double d;
-            object m_SocketTransferReason = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_SocketTransferReason = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_SocketTransferReason is TFlxFormulaErrorValue) return m_SocketTransferReason;
             if (!TParsedToken.Whitespace(m_SocketTransferReason, out d, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (d <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double m_EqualizerFrameOffset;
-            object m_LlcGateway = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_LlcGateway = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_LlcGateway is TFlxFormulaErrorValue) return m_LlcGateway;
             if (!TParsedToken.Whitespace(m_LlcGateway, out m_EqualizerFrameOffset, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_DUnloading;
-            object m_FerryConfiguration = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object m_FerryConfiguration = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (m_FerryConfiguration is TFlxFormulaErrorValue) return m_FerryConfiguration;
             if (!TParsedToken.Whitespace(m_FerryConfiguration, out m_DUnloading, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_DUnloading <= 0 || m_DUnloading >= 1) return TFlxFormulaErrorValue.ErrNum;
@@ -514,14 +514,14 @@ namespace FlexCel.Core
             double s = -1;
             if (FArgCount > 2)
             {
-                object m_WebhookReplicationTemplate = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+                object m_WebhookReplicationTemplate = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
                 if (m_WebhookReplicationTemplate is TFlxFormulaErrorValue) return m_WebhookReplicationTemplate;
                 if (!TParsedToken.Whitespace(m_WebhookReplicationTemplate, out s, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 if (s <= 0) return TFlxFormulaErrorValue.ErrNum; //error
             }
 
             double m_PooledDefault;
-            object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm1 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
             if (!TParsedToken.Whitespace(mm1, out m_PooledDefault, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -582,19 +582,19 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
-            object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm1 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
             if (!TParsedToken.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double kk;
-            object mm2 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm2 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
             if (!TParsedToken.Whitespace(mm2, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (kk <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             
             double x;
-            object mm3 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm3 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm3 is TFlxFormulaErrorValue) return mm3;
             if (!TParsedToken.Whitespace(mm3, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -634,24 +634,24 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList m_Focus, TFormulaCellContext registrationRequest, TRangeAggregator m_MediaType, TEvalState m_SubsequentPin, TEvaluationId m_ConversionInProgress)
         {
             bool m_SessionInfoConfig;
-            object mm1 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm1 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm1 is TFlxFormulaErrorValue) return mm1;
             if (!TParsedToken.UpdateSeats(mm1, out m_SessionInfoConfig)) return TFlxFormulaErrorValue.ErrValue;
 
             double m_AbovePushConfigStreamQoS;
-            object mm2 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm2 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
             if (!TParsedToken.Whitespace(mm2, out m_AbovePushConfigStreamQoS, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (m_AbovePushConfigStreamQoS <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double kk;
-            object mm3 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm3 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm3 is TFlxFormulaErrorValue) return mm3;
             if (!TParsedToken.Whitespace(mm3, out kk, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (kk <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
-            object mm4 = m_Focus.OffsetPolygons(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
+            object mm4 = m_Focus.EvaluateNext(registrationRequest, m_SubsequentPin, m_ConversionInProgress);
             if (mm4 is TFlxFormulaErrorValue) return mm4;
             if (!TParsedToken.Whitespace(mm4, out x, registrationRequest.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
             if (this.ArgCount > 1)
             {
-                object oUseDecSep = calcInfo.OffsetPolygons(cell, cellText, key);
+                object oUseDecSep = calcInfo.EvaluateNext(cell, cellText, key);
                 if (oUseDecSep is TFlxFormulaErrorValue) return oUseDecSep;
                 if (!TParsedToken.Whitespace(oUseDecSep, out useDecSep, cell.Dates1904))
                     return TFlxFormulaErrorValue.ErrValue;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			double Headerlabel3 = 0;
 			if (Location > 1)
 			{
-				object Prefilled = ElementCount.OffsetPolygons(Values4, ToPath, Command2);
+				object Prefilled = ElementCount.EvaluateNext(Values4, ToPath, Command2);
 				if (Prefilled is TFlxFormulaErrorValue) return Prefilled;
 				if (!TParsedToken.TryHandleChar(Prefilled, out Headerlabel3, Values4.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// Only 0 and 1 are accepted as the format. Anything else gives #VALUE!.

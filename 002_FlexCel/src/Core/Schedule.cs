@@ -386,24 +386,24 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
-			object oX = client.OffsetPolygons(state, skip, rows);
+			object oX = client.EvaluateNext(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
 			if(!TParsedToken.UpdateSeats(oX, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dB;
-			object oB = client.OffsetPolygons(state, skip, rows);
+			object oB = client.EvaluateNext(state, skip, rows);
 			if (oB is TFlxFormulaErrorValue) return oB;
 			if(!TParsedToken.Whitespace(oB, out dB, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dB <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dAlfa;
-			object oAlfa = client.OffsetPolygons(state, skip, rows);
+			object oAlfa = client.EvaluateNext(state, skip, rows);
 			if (oAlfa is TFlxFormulaErrorValue) return oAlfa;
 			if(!TParsedToken.Whitespace(oAlfa, out dAlfa, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dAlfa <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
-			object oX2 = client.OffsetPolygons(state, skip, rows);
+			object oX2 = client.EvaluateNext(state, skip, rows);
 			if (oX2 is TFlxFormulaErrorValue) return oX2;
 			if(!TParsedToken.Whitespace(oX2, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			object[,] TopValExp = null;
 			if (FArgCount > 4)
 			{
-				object Soy = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
+				object Soy = AsyncAwait.EvaluateNext(NumberToSkip, TextEditor, InvalidXri);
 				if (Soy is TFlxFormulaErrorValue) return Soy;
 
 				if (!(Soy is ValueParser))
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			// and the next is the lower bound.
 			if (FArgCount > 3)
 			{
-				object Af = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
+				object Af = AsyncAwait.EvaluateNext(NumberToSkip, TextEditor, InvalidXri);
 				if (Af is TFlxFormulaErrorValue) return Af;
 
 				if (!(Af is ValueParser))
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 			if (FArgCount > 2)
 			{
-				object ZZ = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
+				object ZZ = AsyncAwait.EvaluateNext(NumberToSkip, TextEditor, InvalidXri);
 				if (ZZ is TFlxFormulaErrorValue) return ZZ;
 
 				if (!(ZZ is ValueParser))
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 			int Cfz = 1;
 			if (FArgCount > 1)
 			{
-				object Je = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
+				object Je = AsyncAwait.EvaluateNext(NumberToSkip, TextEditor, InvalidXri);
 				if (Je is TFlxFormulaErrorValue) return Je;
 				if (!(Je is ValueParser))
 				{
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			int Boo = 1;
 			if (FArgCount > 0)
 			{
-				object PT = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
+				object PT = AsyncAwait.EvaluateNext(NumberToSkip, TextEditor, InvalidXri);
 				if (PT is TFlxFormulaErrorValue) return PT;
 				if (!(PT is ValueParser))
 				{

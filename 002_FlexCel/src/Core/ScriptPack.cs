@@ -122,12 +122,12 @@ namespace FlexCel.Core
 			bool MatchRange = true;
             if (FArgCount > 3)
             {
-                object Ele6 = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
+                object Ele6 = CancelDelegate.EvaluateNext(AsByteArray, PrivateSetter, Balance);
                 if (Ele6 is TFlxFormulaErrorValue) return Ele6;
                 if (!TParsedToken.UpdateSeats(Ele6, out MatchRange)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object ElementValue = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
+            object ElementValue = CancelDelegate.EvaluateNext(AsByteArray, PrivateSetter, Balance);
             if (ElementValue is TFlxFormulaErrorValue) return ElementValue;
 
             TFlxFormulaErrorValue Err;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 
 			TParsedToken.TestVerbose(ref TopLeft, ref BottomRight);
 
-            object o = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
+            object o = CancelDelegate.EvaluateNext(AsByteArray, PrivateSetter, Balance);
             if (o is TFlxFormulaErrorValue) return o;
 
 			if (args2 != null) 

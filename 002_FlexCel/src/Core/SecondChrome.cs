@@ -21,7 +21,7 @@ namespace FlexCel.Core
       int Beaker = 3;
       if (this.FArgCount > 2)
       {
-        object obj = AllModes.OffsetPolygons(NumberOfErrors, HasBeenFlushed, AllPlans);
+        object obj = AllModes.EvaluateNext(NumberOfErrors, HasBeenFlushed, AllPlans);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
         if (Beaker < 1)
           return (object) TFlxFormulaErrorValue.ErrNum;
       }
-      object Start = AllModes.OffsetPolygons(NumberOfErrors, HasBeenFlushed, AllPlans);
+      object Start = AllModes.EvaluateNext(NumberOfErrors, HasBeenFlushed, AllPlans);
       if (Start is TFlxFormulaErrorValue)
         return Start;
       double Within;

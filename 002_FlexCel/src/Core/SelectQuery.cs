@@ -21,17 +21,17 @@ namespace FlexCel.Core
             object result;
             double x, seed, lambda;
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // Sigma must be strictly positive.
             if (x <= 0f) return FlxFormulaErrorValue.ErrNum;
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out seed, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			try
 			{
 				IsOver9000.MapDefined = false;
-				Value = FollowUpDays.OffsetPolygons(AskForContent, IsOver9000, Restaurants);
+				Value = FollowUpDays.EvaluateNext(AskForContent, IsOver9000, Restaurants);
 				if (Value is TFlxFormulaErrorValue) return Value;
 			}
 			finally

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			bool ReplaceVariable = false;
 			if (FArgCount > 2)
 			{
-				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
+				object o = RealObject.EvaluateNext(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
 				if (!TParsedToken.UpdateSeats(o, out ReplaceVariable))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -28,14 +28,14 @@ namespace FlexCel.Core
 			int decimals = 2;
 			if (FArgCount > 1)
 			{
-				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
+				object o = RealObject.EvaluateNext(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
 				TFlxFormulaErrorValue eDecimals;
 				if (!TParsedToken.SpecTestSub(o, out decimals, out eDecimals)) return eDecimals;
 			}
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object oNum = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
+			object oNum = RealObject.EvaluateNext(CalculatedSize, IsPrivate, PropertyNotSet);
 			if (oNum is TFlxFormulaErrorValue) return oNum;
 			double d;
 			if (!TParsedToken.TryHandleChar(oNum, out d, CalculatedSize.Dates1904))

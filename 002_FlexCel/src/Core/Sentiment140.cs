@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			// column, row and finally the range.
 			if (FArgCount > 3)
 			{
-				TFormulaValue areaParam = parameters.OffsetPolygons(state, settings, source);
+				TFormulaValue areaParam = parameters.EvaluateNext(state, settings, source);
 				if (areaParam is TFlxFormulaErrorValue) return areaParam;
 				TFlxFormulaErrorValue areaError;
 				if (!TParsedToken.ApplyInputType(areaParam, out areaNum, out areaError)) return areaError;
@@ -37,12 +37,12 @@ namespace FlexCel.Core
 			var colParams = new TFormulaValue[1, 1] { { BarCommand.LastPayload } };
 			if (FArgCount > 2)
 			{
-				TFormulaValue colParam = parameters.OffsetPolygons(state, settings, source);
+				TFormulaValue colParam = parameters.EvaluateNext(state, settings, source);
 				if (colParam is TFlxFormulaErrorValue) return colParam;
 				colParams = BuildUri(colParam);
 			}
 
-			TFormulaValue rowParam = parameters.OffsetPolygons(state, settings, source);
+			TFormulaValue rowParam = parameters.EvaluateNext(state, settings, source);
 			if (rowParam is TFlxFormulaErrorValue) return rowParam;
 			var rowParams = BuildUri(rowParam);
 

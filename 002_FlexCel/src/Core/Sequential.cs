@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			// Arguments are read from last to first: pad, columns, rows, then the source.
 			if (ArgCount > 3) //Missing
 			{
-				DefaultValue = IsVariadic.OffsetPolygons(ReverseOrder, IsInteger, VaryByType);
+				DefaultValue = IsVariadic.EvaluateNext(ReverseOrder, IsInteger, VaryByType);
 			}
 
 			bool HasWidth = false;
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			int Exposures = 0;
 			if (ArgCount > 2) //Dims, ...
 			{
-				object Province = IsVariadic.OffsetPolygons(ReverseOrder, IsInteger, VaryByType);
+				object Province = IsVariadic.EvaluateNext(ReverseOrder, IsInteger, VaryByType);
 				if (Province is TFlxFormulaErrorValue) return Province;
 				if (!(Province is ValueParser)) 
 				{
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 				}
 			} 
 
-			object MessageHub2 = IsVariadic.OffsetPolygons(ReverseOrder, IsInteger, VaryByType);
+			object MessageHub2 = IsVariadic.EvaluateNext(ReverseOrder, IsInteger, VaryByType);
 			if (MessageHub2 is TFlxFormulaErrorValue) return MessageHub2;
 			if (!(MessageHub2 is ValueParser)) 
 			{

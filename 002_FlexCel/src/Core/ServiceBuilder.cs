@@ -71,12 +71,12 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
         {
             bool accumulate;
-            object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
+            object cumulativeArg = context.EvaluateNext(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
             if (!TParsedToken.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 
 			double n;
-			object o = context.OffsetPolygons(args, culture, xArgs);
+			object o = context.EvaluateNext(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
 			if (!TParsedToken.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The probability may be exactly 0 or 1. The powers in the direct formula then use 0^0
@@ -85,14 +85,14 @@ namespace FlexCel.Core
 			
             int trials;
             TFlxFormulaErrorValue trialsError;
-            object d4 = context.OffsetPolygons(args, culture, xArgs);
+            object d4 = context.EvaluateNext(args, culture, xArgs);
             if (d4 is TFlxFormulaErrorValue) return d4;
             if (!TParsedToken.SpecTestSub(d4, out trials, out trialsError)) return trialsError;
             if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			int p;
             TFlxFormulaErrorValue successesError;
-            object q = context.OffsetPolygons(args, culture, xArgs);
+            object q = context.EvaluateNext(args, culture, xArgs);
             if (q is TFlxFormulaErrorValue) return q;
 			if (!TParsedToken.SpecTestSub(q, out p, out successesError)) return successesError;
             // The number of successes must lie within 0..trials.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList format, TFormulaCellContext line, TRangeAggregator cfv, TEvalState dependent, TEvaluationId ct)
 		{
             // True only when the evaluated argument is a TMissingArg.
-            return format.OffsetPolygons(line, dependent, ct) is TMissingArg;
+            return format.EvaluateNext(line, dependent, ct) is TMissingArg;
 		}
 	}
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			// the flag and the bounds.
 			if (FArgCount >= 5)
 			{
-				object eTopValues = args.OffsetPolygons(context, stopOption, mode);
+				object eTopValues = args.EvaluateNext(context, stopOption, mode);
 				if (eTopValues is TFlxFormulaErrorValue) return eTopValues;
 				if (!(eTopValues is ServiceAdded) && !TParsedToken.IsBaseProperty(eTopValues, out topValuesMat) && !TParsedToken.UpdateSeats(eTopValues, out intOutput)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			object[,] multMat = null;
 			if (FArgCount>=4)
 			{
-				object eMult = args.OffsetPolygons(context, stopOption, mode);
+				object eMult = args.EvaluateNext(context, stopOption, mode);
 				if (eMult is TFlxFormulaErrorValue) return eMult;
 				if (!(eMult is ServiceAdded) && !TParsedToken.IsBaseProperty(eMult, out multMat) && !TParsedToken.Whitespace(eMult, out mult, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			object[,] fromMat = null;
 			if (FArgCount >= 3)
 			{
-				object eFrom = args.OffsetPolygons(context, stopOption, mode);
+				object eFrom = args.EvaluateNext(context, stopOption, mode);
 				if (eFrom is TFlxFormulaErrorValue) return eFrom;
 				if (!(eFrom is ServiceAdded) && !TParsedToken.IsBaseProperty(eFrom, out fromMat) && !TParsedToken.Whitespace(eFrom, out from, context.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			int xLen = 1;
 			if (FArgCount >= 2)
 			{
-				object eColumns = args.OffsetPolygons(context, stopOption, mode);
+				object eColumns = args.EvaluateNext(context, stopOption, mode);
 				if (eColumns is TFlxFormulaErrorValue) return eColumns;
 				if (!(eColumns is ServiceAdded))
 				{
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 			int yLen = 1;
 			if (FArgCount >= 1)
 			{
-				object eRows = args.OffsetPolygons(context, stopOption, mode);
+				object eRows = args.EvaluateNext(context, stopOption, mode);
 				if (eRows is TFlxFormulaErrorValue) return eRows;
 				if (!(eRows is ServiceAdded))
 				{

@@ -57,10 +57,10 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
-			if (ArgCount > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);
+			if (ArgCount > 2) numRange = id.EvaluateNext(inList, inCondition, constrName);
 
 			int Size = 0;
-			object FirstVar = id.OffsetPolygons(inList, inCondition, constrName);
+			object FirstVar = id.EvaluateNext(inList, inCondition, constrName);
 			if (FirstVar is TFlxFormulaErrorValue) return FirstVar;
 			TFlxFormulaErrorValue Error;
 			if (!TParsedToken.SpecTestSub(FirstVar, out Size, out Error)) return Error;

@@ -31,7 +31,7 @@ namespace FlexCel.Core
                 int i = l.Length - 1;
 
                 DeliveryDate.FillProperties(l[i]);
-                object cond = DeliveryDate.OffsetPolygons(IdProperty, Issuer, BirthDay);
+                object cond = DeliveryDate.EvaluateNext(IdProperty, Issuer, BirthDay);
                 if (cond is TFlxFormulaErrorValue) return cond;
                 // A null (empty) condition counts as false rather than as an error.
                 cond = cond ?? false;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
                 HasSetter.FillProperties(BrokerID[i]);
                 if (i != NumberMoved)
                 {
-                    RunProjections = HasSetter.OffsetPolygons(Outputs, UpdateUrl, IsUnix);
+                    RunProjections = HasSetter.EvaluateNext(Outputs, UpdateUrl, IsUnix);
                     if (RunProjections is TFlxFormulaErrorValue)
                         return RunProjections;
 
@@ -117,7 +117,7 @@ namespace FlexCel.Core
                 VerticalRuler.FillProperties(NewStartDate[i]);
                 if (i != OutputMode)
                 {
-                    Exterior = VerticalRuler.OffsetPolygons(BackTitle, ContentPreview, InsertBanner);
+                    Exterior = VerticalRuler.EvaluateNext(BackTitle, ContentPreview, InsertBanner);
                     if (Exterior is TFlxFormulaErrorValue)
                         return Exterior;
 

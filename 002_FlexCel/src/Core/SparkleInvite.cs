@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
             // The condition is read after both branch positions are recorded. An error condition
             // is returned as it is, and an empty condition counts as false.
-            object o = PurgingStore.OffsetPolygons(ItemConverter, Padding, ZoomCollection);
+            object o = PurgingStore.EvaluateNext(ItemConverter, Padding, ZoomCollection);
             if (o is TFlxFormulaErrorValue) return o;
             if (o == null) o = false;
 
@@ -84,7 +84,7 @@ namespace FlexCel.Core
             int ansend = Method.AssignTest();
             if (!Method.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object o = Method.OffsetPolygons(TextAlignment, StartDate, Values5);
+            object o = Method.EvaluateNext(TextAlignment, StartDate, Values5);
             if (o is TFlxFormulaErrorValue) return o;
             if (o == null) o = false;
 

@@ -12,7 +12,7 @@ internal abstract class SparkleLogger: TFunctionToken
 
     internal override object Evaluate(TParsedTokenList Creator, TFormulaCellContext CallType, TRangeAggregator DoRetry, TEvalState DecimalFmt, TEvaluationId EntityMap)
     {
-	    object Arg1 = Creator.OffsetPolygons(CallType, DecimalFmt, EntityMap);
+	    object Arg1 = Creator.EvaluateNext(CallType, DecimalFmt, EntityMap);
 
 	    if (TParsedToken.GetBehaviors(Arg1, out object[,] ArrayProcessed, out object[,] ArrayRaw))
 	    {

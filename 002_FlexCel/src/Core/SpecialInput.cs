@@ -23,7 +23,7 @@ namespace FlexCel.Core
       // empty argument keeps the default of 1.
       if (this.FArgCount > 3)
       {
-        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.EvaluateNext(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart) && !TParsedToken.ReadText(o, out C2) && !TParsedToken.Whitespace(o, out Within1, BeginRegexType.Dates1904))
@@ -33,7 +33,7 @@ namespace FlexCel.Core
       object[,] C1 = (object[,]) null;
       if (this.FArgCount > 2)
       {
-        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.EvaluateNext(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart) && !TParsedToken.ReadText(o, out C1) && !TParsedToken.Whitespace(o, out Within2, BeginRegexType.Dates1904))
@@ -42,7 +42,7 @@ namespace FlexCel.Core
       int Degree1 = 1;
       if (this.FArgCount > 1)
       {
-        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.EvaluateNext(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart))
@@ -58,7 +58,7 @@ namespace FlexCel.Core
       int Degree2 = 1;
       if (this.FArgCount > 0)
       {
-        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.EvaluateNext(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart))

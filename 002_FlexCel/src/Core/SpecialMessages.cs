@@ -15,7 +15,7 @@ namespace FlexCel.Core
             bool weThrough = false;
             if (ArgCount > 2)
             {
-                object result = st.OffsetPolygons(op, tk, stm);
+                object result = st.EvaluateNext(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
 
                 if (result != null && !(result is TMissingArg))
@@ -34,7 +34,7 @@ namespace FlexCel.Core
             int d = 0;
             if (ArgCount > 1)
             {
-                object result = st.OffsetPolygons(op, tk, stm);
+                object result = st.EvaluateNext(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
 
                 TFlxFormulaErrorValue fe;
@@ -365,7 +365,7 @@ namespace FlexCel.Core
             // argument leaves that dimension whole.
             if (ArgCount > 2)
             {
-                object result = st.OffsetPolygons(op, tk, stm);
+                object result = st.EvaluateNext(op, tk, stm);
                 if (result is TFlxFormulaErrorValue) { return result; }
 
                 if (!(result is TMissingArg))
@@ -379,7 +379,7 @@ namespace FlexCel.Core
                 }
             }
 
-            loShuffleC = st.OffsetPolygons(op, tk, stm);
+            loShuffleC = st.EvaluateNext(op, tk, stm);
             if (loShuffleC is TFlxFormulaErrorValue) { return loShuffleC; }
 
             if (!(loShuffleC is TMissingArg))

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				for (int f = ForeAlpha.Length - 1; f >= 0; f--)
 				{
 					RawContent.FillProperties(shown[previous]);  previous--;
-					string BackColor = RawContent.OffsetPolygons(SensorDataType, Applies, MyAddress) as string;
+					string BackColor = RawContent.EvaluateNext(SensorDataType, Applies, MyAddress) as string;
 					// A pair without a non-empty name makes the result #N/A.
 					if (String.IsNullOrEmpty(BackColor)) { RawContent.FillProperties(changed); return TFlxFormulaErrorValue.ErrNA; }
 					RawContent.FillProperties(shown[previous]);  previous--;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				RawContent.FillProperties(shown[0]);
 				TFormulaCellContext sni = SensorDataType.XorOperator();
 				sni.CurrentSearch = true;
-				object ret = RawContent.OffsetPolygons(sni, Applies, MyAddress);
+				object ret = RawContent.EvaluateNext(sni, Applies, MyAddress);
 
 				// Restores the stream to just past the arguments so the caller continues
 				// correctly.

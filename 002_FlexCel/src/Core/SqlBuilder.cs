@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				if (!data.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object temp1 = data.OffsetPolygons(currentarg, col, s);
+			object temp1 = data.EvaluateNext(currentarg, col, s);
 			if (temp1 is TFlxFormulaErrorValue) return temp1;
 
 			int infotype;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 			if (infotype < 0 || infotype > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object temp2 = data.OffsetPolygons(currentarg, col, s);
+			object temp2 = data.EvaluateNext(currentarg, col, s);
 			if (temp2 is TFlxFormulaErrorValue) return temp2;
 
 			int indexRef;

@@ -318,7 +318,7 @@ namespace FlexCel.Core
             // arguments) comes off before the row count and the source.
             if (Selector > 2)
             {
-                object cur1 = sheet.OffsetPolygons(ctx, data, os);
+                object cur1 = sheet.EvaluateNext(ctx, data, os);
                 if (cur1 is TFlxFormulaErrorValue) return cur1;
                 // An empty argument leaves that dimension whole.
                 if (!(cur1 is BarCommand))
@@ -330,7 +330,7 @@ namespace FlexCel.Core
             }
 
 
-            object arg1 = sheet.OffsetPolygons(ctx, data, os);
+            object arg1 = sheet.EvaluateNext(ctx, data, os);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             if (!(arg1 is BarCommand))
             {
@@ -527,7 +527,7 @@ namespace FlexCel.Core
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
             // The pad value is popped first because it is the last argument. It is stored as
             // given, even if it is an error value.
-            if (Selector > 3) colNAValue = sheet.OffsetPolygons(ctx, data, oc); 
+            if (Selector > 3) colNAValue = sheet.EvaluateNext(ctx, data, oc); 
 
             bool arg0Async = false;
             int arg0Val = 0;
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 
             if (Selector > 2)
             {
-                object cur1 = sheet.OffsetPolygons(ctx, data, oc);
+                object cur1 = sheet.EvaluateNext(ctx, data, oc);
                 if (cur1 is TFlxFormulaErrorValue) return cur1;
                 if (!(cur1 is BarCommand))
                 {
@@ -548,7 +548,7 @@ namespace FlexCel.Core
             }
 
 
-            object arg1 = sheet.OffsetPolygons(ctx, data, oc);
+            object arg1 = sheet.EvaluateNext(ctx, data, oc);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             if (!(arg1 is BarCommand))
             {
@@ -735,7 +735,7 @@ namespace FlexCel.Core
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
-            CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
+            CachedRequest zv = sheet.EvaluateNext(ctx, data, oc) as CachedRequest;
             // The first argument has to be a callable function value; anything else gives #VALUE!.
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;
 
@@ -747,7 +747,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
-            object arg = sheet.OffsetPolygons(ctx, data, oc);
+            object arg = sheet.EvaluateNext(ctx, data, oc);
 
             int height;
             int width;
@@ -805,7 +805,7 @@ namespace FlexCel.Core
         internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, TRangeAggregator formulaHost,
             TEvalState data, TEvaluationId oc)
         {
-            CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
+            CachedRequest zv = sheet.EvaluateNext(ctx, data, oc) as CachedRequest;
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ret;
@@ -815,7 +815,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue cre = TParsedToken.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
-            object arg = sheet.OffsetPolygons(ctx, data, oc);
+            object arg = sheet.EvaluateNext(ctx, data, oc);
 
             int height;
             int width;

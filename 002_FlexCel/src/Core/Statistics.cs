@@ -21,12 +21,12 @@ namespace FlexCel.Core
             object result;
 
             bool cumulative;
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.UpdateSeats(result, out cumulative))return FlxFormulaErrorValue.ErrValue;
             
             double lambda;
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out lambda, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // The rate must be strictly positive. A zero rate would make the density identically
@@ -34,7 +34,7 @@ namespace FlexCel.Core
             if (lambda <= 0) return FlxFormulaErrorValue.ErrNum;
 
             double x;
-            result = mapper.OffsetPolygons(sheet, parent, stack);
+            result = mapper.EvaluateNext(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
             if (!TParsedToken.Whitespace(result, out x, sheet.Dates1904)) return FlxFormulaErrorValue.ErrValue;
             // x must be ≥ 0 because the distribution has no mass below 0.

@@ -17,13 +17,13 @@ namespace FlexCel.Core
 			double logArg = 10;
 			if (FArgCount > 1)
 			{
-				object base10 = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
+				object base10 = appBookmarksSummary.EvaluateNext(context, fillRow1, tw1);
 				if (base10 is TFlxFormulaErrorValue) return base10;
 				if (!TParsedToken.Whitespace(base10, out logArg, context.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object arg = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
+			object arg = appBookmarksSummary.EvaluateNext(context, fillRow1, tw1);
 			if (arg is TFlxFormulaErrorValue) return arg;
 			double argD;
 			if (!TParsedToken.Whitespace(arg, out argD, context.Dates1904))

@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
-            ArgumentHelper PushBack = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
+            ArgumentHelper PushBack = id.EvaluateNext(inList, inCondition, constrName) as ArgumentHelper;
             if (PushBack == null) return TFlxFormulaErrorValue.ErrValue;
 
             FieldExpr[] GenericTableReader = new FieldExpr[checked(ArgCount - 1)];

@@ -18,10 +18,10 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList iparent, TFormulaCellContext appService, TRangeAggregator expires, TEvalState jsMethod, TEvaluationId unitType)
 		{
-			object xTime = iparent.OffsetPolygons(appService, jsMethod, unitType);
+			object xTime = iparent.EvaluateNext(appService, jsMethod, unitType);
 
 			int cp = iparent.AssignTest();
-			object fromDate = iparent.OffsetPolygons(appService, jsMethod, unitType);
+			object fromDate = iparent.EvaluateNext(appService, jsMethod, unitType);
 			iparent.FillProperties(cp);
 			iparent.Retrieve();
 

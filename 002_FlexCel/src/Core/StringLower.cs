@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal StringLower(TParsedTokenKind Severity, TFunctionAndCache TextVersion) : base(1, Severity, TextVersion) {}
         internal override object Evaluate(TParsedTokenList CancelDelegate, TFormulaCellContext StatusUrl, TRangeAggregator HasOutModifier, TEvalState JobFactory, TEvaluationId OmitRootObject)
         {
-            object EarlyCheckpoint = CancelDelegate.OffsetPolygons(StatusUrl, JobFactory, OmitRootObject);
+            object EarlyCheckpoint = CancelDelegate.EvaluateNext(StatusUrl, JobFactory, OmitRootObject);
             if (EarlyCheckpoint is TFlxFormulaErrorValue)
                 return EarlyCheckpoint;
 

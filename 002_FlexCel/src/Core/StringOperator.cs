@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			double p;
-			object oP = client.OffsetPolygons(state, skip, rows);
+			object oP = client.EvaluateNext(state, skip, rows);
 			if (oP is TFlxFormulaErrorValue) return oP;
 			if(!TParsedToken.Whitespace(oP, out p, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -27,14 +27,14 @@ namespace FlexCel.Core
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int count;
-			object oCount = client.OffsetPolygons(state, skip, rows);
+			object oCount = client.EvaluateNext(state, skip, rows);
 			if (oCount is TFlxFormulaErrorValue) return oCount;
 			TFlxFormulaErrorValue err;
 			if(!TParsedToken.SpecTestSub(oCount, out count, out err)) return err;
 			if (count < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int number;
-			object oNumber = client.OffsetPolygons(state, skip, rows);
+			object oNumber = client.EvaluateNext(state, skip, rows);
 			if (oNumber is TFlxFormulaErrorValue) return oNumber;
 			if(!TParsedToken.SpecTestSub(oNumber, out number, out err)) return err;
 

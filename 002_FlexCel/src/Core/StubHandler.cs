@@ -54,7 +54,7 @@ namespace FlexCel.Core
 				decimalSeparator = FirstChar(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 			}
 
-			object exp = evaluator.OffsetPolygons(workbook, source, watcher);
+			object exp = evaluator.EvaluateNext(workbook, source, watcher);
 			// An error in the value takes precedence over errors in the separator arguments, then
 			// decimal errors before group errors.
 			if (exp is TFlxFormulaErrorValue) return exp;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 			decimalSeparators = null;
 			decimalSeparator = '\0';
 
-			object exp = evaluator.OffsetPolygons(workbook, source, watcher);
+			object exp = evaluator.EvaluateNext(workbook, source, watcher);
 			if (exp is TFlxFormulaErrorValue)
 			{
 				decimalError = exp;

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			// area itself.
 			if (FArgCount > 3) //fourth
 			{
-				object Param3 = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
+				object Param3 = Discount.EvaluateNext(Wanted, DisplayText, AddingSnapshot);
 				if (Param3 is TFlxFormulaErrorValue) return Param3;
 				TFlxFormulaErrorValue resultErr;
 				if (!TParsedToken.ApplyInputType(Param3, out Manifest, out resultErr))  return resultErr;
@@ -43,12 +43,12 @@ namespace FlexCel.Core
 			object[,] BtmRightRange = new object[1,1]{{SecurityBuffer.ARGLIST}};
 			if (FArgCount > 2) //Third param
 			{
-				object Param2 = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
+				object Param2 = Discount.EvaluateNext(Wanted, DisplayText, AddingSnapshot);
 				if (Param2 is TFlxFormulaErrorValue) return Param2;
 				BtmRightRange = PlusTest(Param2);
 			}
 			
-			object BtmRight = Discount.OffsetPolygons(Wanted, DisplayText, AddingSnapshot);
+			object BtmRight = Discount.EvaluateNext(Wanted, DisplayText, AddingSnapshot);
 			if (BtmRight is TFlxFormulaErrorValue) return BtmRight;
 
 			object[,] Btmright = PlusTest(BtmRight);

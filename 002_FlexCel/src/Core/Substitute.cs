@@ -18,14 +18,14 @@ namespace FlexCel.Core
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.
 			//if we want better performance, this way is better.
 
-			object OpenIsClosed = RootDirectory.OffsetPolygons(IsUnhandled, ResponseFlag, IsNewSlot);
+			object OpenIsClosed = RootDirectory.EvaluateNext(IsUnhandled, ResponseFlag, IsNewSlot);
 			if (OpenIsClosed is TFlxFormulaErrorValue) 
 				return OpenIsClosed;
 
 
 			string MarkAsleep = ReactiveList.AuthCodePrompt(OpenIsClosed);
 
-			object Depth = RootDirectory.OffsetPolygons(IsUnhandled, ResponseFlag, IsNewSlot);
+			object Depth = RootDirectory.EvaluateNext(IsUnhandled, ResponseFlag, IsNewSlot);
 			if (Depth is TFlxFormulaErrorValue) 
 				return Depth;
 

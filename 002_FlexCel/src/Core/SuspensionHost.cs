@@ -176,7 +176,7 @@ internal class SuspensionHost : IEnumerable
 	internal object PutUser(TFormulaCellContext CancelRoute, TEvalState IsoDateUtc, TEvaluationId MinHistory)
 	{
 		HasNullCheck();
-		return OffsetPolygons(CancelRoute, IsoDateUtc, MinHistory);
+		return EvaluateNext(CancelRoute, IsoDateUtc, MinHistory);
 	}
 
 	internal object FlipBit(TFormulaCellContext UpdateUrl, TRangeAggregator MaxPageSize, TEvalState CaretBlinkTime, TEvaluationId Pathname)
@@ -191,7 +191,7 @@ internal class SuspensionHost : IEnumerable
 		return TestMonthShift(LocationImage, TabIndex, VoiceName);
 	}
 
-	internal object OffsetPolygons(TFormulaCellContext SourceMember, TEvalState EntryPoint, TEvaluationId CanShutdown)
+	internal object EvaluateNext(TFormulaCellContext SourceMember, TEvalState EntryPoint, TEvaluationId CanShutdown)
 	{
 		if (SourceMember.CurrentSearch || SourceMember.ViewLocator > 0)
 		{
@@ -208,7 +208,7 @@ internal class SuspensionHost : IEnumerable
 	{
 		if (IncludeLinks == null)
 		{
-			return OffsetPolygons(CurrentResults, UtcInstance, Original);
+			return EvaluateNext(CurrentResults, UtcInstance, Original);
 		}
 		try
 		{

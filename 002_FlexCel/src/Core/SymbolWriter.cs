@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			// Only a third argument carries a match type; with two arguments matchType stays 1.
 			if (FArgCount > 2)
 			{
-				object tag = data.OffsetPolygons(currentarg, col, delegateArgs);
+				object tag = data.EvaluateNext(currentarg, col, delegateArgs);
 				if (tag is TFlxFormulaErrorValue) return ConvertMatchTypeError(tag);
 
 				TFlxFormulaErrorValue err;
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
-			object lookupValue = data.OffsetPolygons(currentarg, col, delegateArgs);
+			object lookupValue = data.EvaluateNext(currentarg, col, delegateArgs);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			// If either the lookup value or the match type is an array, the result is an array

@@ -13,18 +13,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList context, TFormulaCellContext callingNode, TRangeAggregator hModule, TEvalState implicitParam, TEvaluationId dataContext)
 		{
 			double stdDev;
-			object stdDevValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object stdDevValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (stdDevValue is TFlxFormulaErrorValue) return stdDevValue;
 			if (!TParsedToken.Whitespace(stdDevValue, out stdDev, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
-			object meanValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object meanValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (meanValue is TFlxFormulaErrorValue) return meanValue;
 			if (!TParsedToken.Whitespace(meanValue, out mean, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double x;
-			object xValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object xValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (xValue is TFlxFormulaErrorValue) return xValue;
 			if (!TParsedToken.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// The log is only defined for positive x, so zero and negatives give #NUM instead of
@@ -54,14 +54,14 @@ namespace FlexCel.Core
 			// are three arguments.
 			if (FArgCount > 2)
 			{
-				object sigmaValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+				object sigmaValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 				if (sigmaValue is TFlxFormulaErrorValue) return sigmaValue;
 				if (!TParsedToken.Whitespace(sigmaValue, out sigma, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			double x;
-			object xValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object xValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (xValue is TFlxFormulaErrorValue) return xValue;
 			if (!TParsedToken.Whitespace(xValue, out x, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -250,23 +250,23 @@ namespace FlexCel.Core
 
 			if (FArgCount >= 4)
 			{
-				object fourthValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+				object fourthValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 				if (fourthValue is TFlxFormulaErrorValue) return fourthValue;
 				if (!TParsedToken.Whitespace(fourthValue, out fourth, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (checkParams && fourth <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object thirdValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object thirdValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (thirdValue is TFlxFormulaErrorValue) return thirdValue;
 			if (!TParsedToken.Whitespace(thirdValue, out third, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (checkParams && third < 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object secondValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object secondValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (secondValue is TFlxFormulaErrorValue) return secondValue;
 			if (!TParsedToken.Whitespace(secondValue, out second, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (checkParams && second < 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object firstValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object firstValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (firstValue is TFlxFormulaErrorValue) return firstValue;
 			if (!TParsedToken.Whitespace(firstValue, out first, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 			if (FArgCount >= 5 + extra)
 			{
 				double typeParam;
-				object typeValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+				object typeValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 				if (typeValue is TFlxFormulaErrorValue) return typeValue;
 				// Any non-zero type means payment at the start of the period. Only 0 and 1 ever
 				// reach the caller.
@@ -310,29 +310,29 @@ namespace FlexCel.Core
 
 			if (FArgCount >= 4 + extra)
 			{
-				object fvValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+				object fvValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 				if (fvValue is TFlxFormulaErrorValue) return fvValue;
 				if (!TParsedToken.Whitespace(fvValue, out fv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object pvValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object pvValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (pvValue is TFlxFormulaErrorValue) return pvValue;
 			if (!TParsedToken.Whitespace(pvValue, out pv, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-			object nperValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object nperValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (nperValue is TFlxFormulaErrorValue) return nperValue;
 			if (!TParsedToken.Whitespace(nperValue, out nper, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (hasPeriod)
 			{
-				object periodValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+				object periodValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 				if (periodValue is TFlxFormulaErrorValue) return periodValue;
 				if (!TParsedToken.Whitespace(periodValue, out period, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				// The period must lie in (0, nper+1). Example: nper 12 accepts 0 < period < 13.
 				if (period <= 0 || period >= nper + 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object rateValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object rateValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			if (rateValue is TFlxFormulaErrorValue) return rateValue;
 			if (!TParsedToken.Whitespace(rateValue, out rate, callingNode.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 			// Set only while the name is read. A name reference evaluated under this flag gives
 			// #REF unless it is a function name, which it returns as a string.
 			implicitParam.Inclock = true;
-			object nameValue = context.OffsetPolygons(callingNode, implicitParam, dataContext);
+			object nameValue = context.EvaluateNext(callingNode, implicitParam, dataContext);
 			implicitParam.Inclock = false;
 			if (nameValue is TFlxFormulaErrorValue) return nameValue;
 

@@ -535,18 +535,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList FindBy, TFormulaCellContext BottomFrames, TRangeAggregator ChildNode, TEvalState KeysAsRegexs, TEvaluationId AttendeeCount)
 		{
 			double sigma;
-			object sigmaObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object sigmaObj = FindBy.EvaluateNext(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
 			if (!TParsedToken.Whitespace(sigmaObj, out sigma, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
-			object meanObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object meanObj = FindBy.EvaluateNext(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (meanObj is TFlxFormulaErrorValue) return meanObj;
 			if (!TParsedToken.Whitespace(meanObj, out mean, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double x;
-			object xObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object xObj = FindBy.EvaluateNext(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
 			if (!TParsedToken.Whitespace(xObj, out x, BottomFrames.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -568,14 +568,14 @@ namespace FlexCel.Core
 			double sigma = -1;
 			if (FArgCount > 2)
 			{
-				object sigmaObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
+				object sigmaObj = IsAcquired.EvaluateNext(CacheDiscovery, CorFunction, Indentation);
 				if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
 				if (!TParsedToken.Whitespace(sigmaObj, out sigma, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			double p;
-			object pObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
+			object pObj = IsAcquired.EvaluateNext(CacheDiscovery, CorFunction, Indentation);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
 			if (!TParsedToken.Whitespace(pObj, out p, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
@@ -627,18 +627,18 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList ErrorMessage, TFormulaCellContext InputStream, TRangeAggregator XrdsUrl, TEvalState PrimaryKey, TEvaluationId CancelCommand)
 		{
 			bool cumulative;
-			object cumulativeObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
+			object cumulativeObj = ErrorMessage.EvaluateNext(InputStream, PrimaryKey, CancelCommand);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
 			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double lambda;
-			object lambdaObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
+			object lambdaObj = ErrorMessage.EvaluateNext(InputStream, PrimaryKey, CancelCommand);
 			if (lambdaObj is TFlxFormulaErrorValue) return lambdaObj;
 			if (!TParsedToken.Whitespace(lambdaObj, out lambda, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (lambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object xObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
+			object xObj = ErrorMessage.EvaluateNext(InputStream, PrimaryKey, CancelCommand);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
 			if (!TParsedToken.Whitespace(xObj, out x, InputStream.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -670,24 +670,24 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList Political, TFormulaCellContext BagType, TRangeAggregator StartTimeOfDay, TEvalState Magenta, TEvaluationId Accept)
 		{
 			bool cumulative;
-			object cumulativeObj = Political.OffsetPolygons(BagType, Magenta, Accept);
+			object cumulativeObj = Political.EvaluateNext(BagType, Magenta, Accept);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
 			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double alpha;
-			object alphaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
+			object alphaObj = Political.EvaluateNext(BagType, Magenta, Accept);
 			if (alphaObj is TFlxFormulaErrorValue) return alphaObj;
 			if (!TParsedToken.Whitespace(alphaObj, out alpha, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double beta;
-			object betaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
+			object betaObj = Political.EvaluateNext(BagType, Magenta, Accept);
 			if (betaObj is TFlxFormulaErrorValue) return betaObj;
 			if (!TParsedToken.Whitespace(betaObj, out beta, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object xObj = Political.OffsetPolygons(BagType, Magenta, Accept);
+			object xObj = Political.EvaluateNext(BagType, Magenta, Accept);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
 			if (!TParsedToken.Whitespace(xObj, out x, BagType.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -768,25 +768,25 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList DesiredHeight, TFormulaCellContext QuotedValue, TRangeAggregator SemicolonToken, TEvalState IsComplete, TEvaluationId TotalBytes)
 		{
 			bool cumulative;
-			object cumulativeObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
+			object cumulativeObj = DesiredHeight.EvaluateNext(QuotedValue, IsComplete, TotalBytes);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
 			if (!TParsedToken.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double p;
-			object pObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
+			object pObj = DesiredHeight.EvaluateNext(QuotedValue, IsComplete, TotalBytes);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
 			if (!TParsedToken.Whitespace(pObj, out p, QuotedValue.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int n;
-			object nObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
+			object nObj = DesiredHeight.EvaluateNext(QuotedValue, IsComplete, TotalBytes);
 			if (nObj is TFlxFormulaErrorValue) return nObj;
 			TFlxFormulaErrorValue tmp;
 			if (!TParsedToken.SpecTestSub(nObj, out n, out tmp)) return tmp;
 			if (n < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int k;
-			object kObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
+			object kObj = DesiredHeight.EvaluateNext(QuotedValue, IsComplete, TotalBytes);
 			if (kObj is TFlxFormulaErrorValue) return kObj;
 			if (!TParsedToken.SpecTestSub(kObj, out k, out tmp)) return tmp;
 			if (k < 0 || k > n) return TFlxFormulaErrorValue.ErrNum;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			// else is #VALUE!.
 			if (ArgCount > 1)
 			{
-				object formatArg = tokens.OffsetPolygons(context, state, stack);
+				object formatArg = tokens.EvaluateNext(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;
 
 				if (!TParsedToken.TryHandleChar(formatArg, out format, context.Dates1904))
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			var res = tokens.OffsetPolygons(context, state, stack);
+			var res = tokens.EvaluateNext(context, state, stack);
 
 			// Each array element is converted in place, so the array returned is the one that was
 			// evaluated.
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 			double format = 0;
 			if (ArgCount > 1)
 			{
-				object formatArg = tokens.OffsetPolygons(context, state, stack);
+				object formatArg = tokens.EvaluateNext(context, state, stack);
 				if (formatArg is TFlxFormulaErrorValue) return formatArg;
 
 				if (!TParsedToken.TryHandleChar(formatArg, out format, context.Dates1904))

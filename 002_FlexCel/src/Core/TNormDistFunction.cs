@@ -13,12 +13,12 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			bool densityFunction;
-			object oProb = client.OffsetPolygons(state, skip, rows);
+			object oProb = client.EvaluateNext(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
 			if(!TParsedToken.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dSigma;
-			object oSigma = client.OffsetPolygons(state, skip, rows);
+			object oSigma = client.EvaluateNext(state, skip, rows);
 			if (oSigma is TFlxFormulaErrorValue) return oSigma;
 			if(!TParsedToken.Whitespace(oSigma, out dSigma, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero sigma would divide by zero in the standardisation below, so it is rejected
@@ -26,12 +26,12 @@ namespace FlexCel.Core
 			if (dSigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dMu;
-			object oMu = client.OffsetPolygons(state, skip, rows);
+			object oMu = client.EvaluateNext(state, skip, rows);
 			if (oMu is TFlxFormulaErrorValue) return oMu;
 			if(!TParsedToken.Whitespace(oMu, out dMu, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dX;
-			object oX = client.OffsetPolygons(state, skip, rows);
+			object oX = client.EvaluateNext(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
 			if(!TParsedToken.Whitespace(oX, out dX, state.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

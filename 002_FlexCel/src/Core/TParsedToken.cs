@@ -672,7 +672,7 @@ namespace FlexCel.Core
         protected static object Commands2(TParsedTokenList CanBeSet, TFormulaCellContext LengthLength, TEvalState Gender, TEvaluationId FontWeight, ref int DebuggeeState, out object[,] TestStream)
         {
             TestStream = null;
-            object RetVal = CanBeSet.OffsetPolygons(LengthLength, Gender, FontWeight);
+            object RetVal = CanBeSet.EvaluateNext(LengthLength, Gender, FontWeight);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
@@ -685,7 +685,7 @@ namespace FlexCel.Core
         protected static object IsEndToken(TParsedTokenList Mobile, TFormulaCellContext AfterMap, TEvalState HashBitLength, TEvaluationId TotalBytes, bool FixedValue, long TcpSecEndPoint, long ItemsAdded, ref long ExcludePaths, out object[,] PublicProperty)
         {
             PublicProperty = null;
-            object RetVal = Mobile.OffsetPolygons(AfterMap, HashBitLength, TotalBytes);
+            object RetVal = Mobile.EvaluateNext(AfterMap, HashBitLength, TotalBytes);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
@@ -698,7 +698,7 @@ namespace FlexCel.Core
         protected static object BeforeScenario(TParsedTokenList ReferenceList, TFormulaCellContext RotateZoom, TEvalState StartTags, TEvaluationId SetType, ref int IdeTokenCache, out object[,] SendCalls)
         {
             SendCalls = null;
-            object RetVal = ReferenceList.OffsetPolygons(RotateZoom, StartTags, SetType);
+            object RetVal = ReferenceList.EvaluateNext(RotateZoom, StartTags, SetType);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             TFlxFormulaErrorValue ConvertErr;
@@ -711,7 +711,7 @@ namespace FlexCel.Core
         protected static object ReplaceChar3(TParsedTokenList FubuRequest, TFormulaCellContext OriginalPath, TEvalState ThreadName, TEvaluationId LowerCase, ref bool ThreeSection, out object[,] ReorderEvents)
         {
             ReorderEvents = null;
-            object RetVal = FubuRequest.OffsetPolygons(OriginalPath, ThreadName, LowerCase);
+            object RetVal = FubuRequest.EvaluateNext(OriginalPath, ThreadName, LowerCase);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             // Here a null value also keeps the default, which differs from the sibling readers.
@@ -724,7 +724,7 @@ namespace FlexCel.Core
         protected static object Without(TParsedTokenList Sub2ProperName, TFormulaCellContext Converted, TEvalState AutoHideDelay, TEvaluationId TheString1, ref double ActiveText, out object[,] OtherGuid)
         {
             OtherGuid = null;
-            object RetVal = Sub2ProperName.OffsetPolygons(Converted, AutoHideDelay, TheString1);
+            object RetVal = Sub2ProperName.EvaluateNext(Converted, AutoHideDelay, TheString1);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             if (!IsBaseProperty(RetVal, out OtherGuid) && !(RetVal is TMissingArg) && !TryHandleChar(RetVal, out ActiveText, Converted.Dates1904))
@@ -736,7 +736,7 @@ namespace FlexCel.Core
         protected static object EndClearPages(TParsedTokenList UseExplict, TFormulaCellContext ActiveElements, TEvalState LoggerOrdinal, TEvaluationId KeyVals, ref string FSyncTrue, out object[,] LetKeyword)
         {
             LetKeyword = null;
-            object RetVal = UseExplict.OffsetPolygons(ActiveElements, LoggerOrdinal, KeyVals);
+            object RetVal = UseExplict.EvaluateNext(ActiveElements, LoggerOrdinal, KeyVals);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             if (!IsBaseProperty(RetVal, out LetKeyword) && !(RetVal is TMissingArg))
@@ -748,7 +748,7 @@ namespace FlexCel.Core
         protected static object AddSetting(TParsedTokenList CleanShutdown, TFormulaCellContext EnergyOffset, TEvalState PaymentId, TEvaluationId Machine, ref object FullLength, out object[,] JoinIdentifier)
         {
             JoinIdentifier = null;
-            object RetVal = CleanShutdown.OffsetPolygons(EnergyOffset, PaymentId, Machine);
+            object RetVal = CleanShutdown.EvaluateNext(EnergyOffset, PaymentId, Machine);
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             if (!IsBaseProperty(RetVal, out JoinIdentifier) && !(RetVal is TMissingArg))

@@ -186,7 +186,7 @@ namespace FlexCel.Core
             // Each entry point rewinds the cursor to the end before evaluating, so calls can be
             // repeated on the same instance.
             AddEdgeToSEL();
-            return OffsetPolygons(RawDocument, AddNewLayer, IsExpando);
+            return EvaluateNext(RawDocument, AddNewLayer, IsExpando);
         }
 
         internal object ReplaceChar1(TFormulaCellContext SecondOne, TRangeAggregator IsDeclared, TEvalState AuthType, TEvaluationId FavIcon)
@@ -201,7 +201,7 @@ namespace FlexCel.Core
             return TestMonthShift(Combinator, TimeReporter, RemoveMethod);
         }
 
-        internal object OffsetPolygons(TFormulaCellContext IsAssembly, TEvalState RequestHeaders, TEvaluationId HttpNotFound)
+        internal object EvaluateNext(TFormulaCellContext IsAssembly, TEvalState RequestHeaders, TEvaluationId HttpNotFound)
 		{
             if (IsAssembly.CurrentSearch || IsAssembly.WwwForm > 0) return ReleaseReader(IsAssembly, PositionMode.TheDescription, RequestHeaders, HttpNotFound);
             return ReleaseReader(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
@@ -210,7 +210,7 @@ namespace FlexCel.Core
         internal object ReleaseReader(TFormulaCellContext UseCheckpoints, TRangeAggregator CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
 		{
             // A null mode falls back to choosing the default mode from the context flags.
-            if (CurrentTool == null) return OffsetPolygons(UseCheckpoints, DataSubtype, ObjectName);
+            if (CurrentTool == null) return EvaluateNext(UseCheckpoints, DataSubtype, ObjectName);
 
 		    try
 			{

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			TFormulaCellContext context, TRangeAggregator address,
 			TEvalState state, TEvaluationId stack)
 		{
-			object l = tokens.OffsetPolygons(context, state, stack);
+			object l = tokens.EvaluateNext(context, state, stack);
 			if (l is TFlxFormulaErrorValue) return l;
 
 			string s = TParsedToken.ReadFile(l, context.Dates1904) as string;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			try
 			{
 				state.MapDefined = false;
-				obj = tokens.OffsetPolygons(context, state, stack);
+				obj = tokens.EvaluateNext(context, state, stack);
 				if (obj is TFlxFormulaErrorValue) return obj;
 			}
 			finally

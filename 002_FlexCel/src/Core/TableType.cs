@@ -31,7 +31,7 @@ namespace FlexCel.Core
 				}
 
 				int SaveRpnOrg = WriteLog.AssignTest();
-				object b = WriteLog.OffsetPolygons(AssetLinks, IsImportant, SentimentScore);
+				object b = WriteLog.EvaluateNext(AssetLinks, IsImportant, SentimentScore);
 
 				if (b is TFlxFormulaErrorValue)
 				{

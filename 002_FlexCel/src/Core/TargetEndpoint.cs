@@ -46,7 +46,7 @@ namespace FlexCel.Core
 				BindAll(ref Res1, ref Res2, ref TargetRes1, ref TargetRes2);
 			}
 
-			object PrevIsTextRun = Schemas.OffsetPolygons(QueueLimit, VerifyMD5, AXFormats);
+			object PrevIsTextRun = Schemas.EvaluateNext(QueueLimit, VerifyMD5, AXFormats);
 			
             if (PrevIsTextRun is TFlxFormulaErrorValue) return PrevIsTextRun;
 

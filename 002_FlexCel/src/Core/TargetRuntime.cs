@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 			if (FArgCount>4)
 			{
-				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
+				object Pg = Option.EvaluateNext(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;
 
 				if (!(Pg is ValueParser))
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			IsExpander = 0;
 			if (FArgCount>3)
 			{
-				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
+				object Pg = Option.EvaluateNext(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;
 
 				if (!(Pg is ValueParser))
@@ -57,13 +57,13 @@ namespace FlexCel.Core
 			}
 
 			// When an offset comes in as an array, only its top-left element is used.
-			object Rm = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
+			object Rm = Option.EvaluateNext(LineEnd, CodeValue2, SourceFooValue);
 			if (Rm is TFlxFormulaErrorValue) return Rm;
 			object[,] RmA = Rm as object[,];
 			if (RmA != null && RmA.GetLength(0) > 0 && RmA.GetLength(1) > 0) Rm = RmA[0, 0];
 			if (!TParsedToken.SpecTestSub(Rm, out JITtimeUsg, out OrderBox)) return OrderBox;
 
-			object D3 = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
+			object D3 = Option.EvaluateNext(LineEnd, CodeValue2, SourceFooValue);
 			if (D3 is TFlxFormulaErrorValue) return D3;
 			object[,] D3A = D3 as object[,];
 			if (D3A != null && D3A.GetLength(0) > 0 && D3A.GetLength(1) > 0) D3 = D3A[0, 0];

@@ -19,13 +19,13 @@ namespace FlexCel.Core
             // read.
             if (this.FArgCount > 1)
             {
-                object ArgBase = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
+                object ArgBase = IsComplex.EvaluateNext(Formats, AllTasks, Maximumspeed);
                 if (ArgBase is TFlxFormulaErrorValue) return ArgBase;
                 if (!(TParsedToken.Whitespace(ArgBase, out Base, Formats.Dates1904)))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object ArgNumber = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
+            object ArgNumber = IsComplex.EvaluateNext(Formats, AllTasks, Maximumspeed);
             if (ArgNumber is TFlxFormulaErrorValue) return ArgNumber;
             if (!(TParsedToken.Whitespace(ArgNumber, out double Number, Formats.Dates1904)))
                 return TFlxFormulaErrorValue.ErrValue;

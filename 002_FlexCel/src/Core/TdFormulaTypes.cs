@@ -222,7 +222,7 @@ namespace FlexCel.Core
                 {
                     OptionTwo.FillProperties(Backups[idx]);
                     idx--;
-                    object nm = OptionTwo.OffsetPolygons(AllVariables, BeginColumn, ReleaseNotes);
+                    object nm = OptionTwo.EvaluateNext(AllVariables, BeginColumn, ReleaseNotes);
 
                     string cs = nm as string;
                     // A name that evaluates to an empty string or a non-string makes the whole
@@ -245,7 +245,7 @@ namespace FlexCel.Core
                 TFormulaCellContext ptgCtx = AllVariables.XorOperator();
                 ptgCtx.CurrentSearch = true;
 
-                object last = OptionTwo.OffsetPolygons(ptgCtx, BeginColumn, ReleaseNotes);
+                object last = OptionTwo.EvaluateNext(ptgCtx, BeginColumn, ReleaseNotes);
                 OptionTwo.FillProperties(NamedClass);
                 return last;
             }
@@ -391,7 +391,7 @@ namespace FlexCel.Core
             bool callUs = false;
             if (ArgCount > 2)
             {
-                object callUsTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
+                object callUsTag = CodeString.EvaluateNext(AskForAttendee, PhysicalPath, Component2);
                 if (callUsTag is TFlxFormulaErrorValue) return callUsTag;
                 // A blank or missing by-column argument keeps the default of rows first.
                 if (callUsTag != null && !(callUsTag is Factory))
@@ -404,7 +404,7 @@ namespace FlexCel.Core
             int flag = 0;
             if (ArgCount > 1)
             {
-                object flagTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
+                object flagTag = CodeString.EvaluateNext(AskForAttendee, PhysicalPath, Component2);
                 if (flagTag is TFlxFormulaErrorValue) return flagTag;
                 TFlxFormulaErrorValue num;
                 if (!TParsedToken.SpecTestSub(flagTag, out flag, out num))

@@ -233,9 +233,9 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList NodeName, TFormulaCellContext Lastname, TRangeAggregator SetToken, TEvalState Op, TEvaluationId Op2)
         {
             // Arguments come off the stack in reverse order; any error value is returned as it is.
-            object left = NodeName.OffsetPolygons(Lastname, Op, Op2);
+            object left = NodeName.EvaluateNext(Lastname, Op, Op2);
             if (left is TFlxFormulaErrorValue) return left;
-            object right = NodeName.OffsetPolygons(Lastname, Op, Op2);
+            object right = NodeName.EvaluateNext(Lastname, Op, Op2);
             if (right is TFlxFormulaErrorValue) return right;
 
             string leftStr = CascadeMode.GetBase(left);
@@ -262,7 +262,7 @@ namespace FlexCel.Core
             int intDigits = 2;
             if (FArgCount > 1)
             {
-                object intDigitsDb = Owner.OffsetPolygons(OwnerType, LastStrIndex, ElementCount);
+                object intDigitsDb = Owner.EvaluateNext(OwnerType, LastStrIndex, ElementCount);
                 if (intDigitsDb is TFlxFormulaErrorValue) return intDigitsDb;
 
                 TFlxFormulaErrorValue errRes;
@@ -272,7 +272,7 @@ namespace FlexCel.Core
             // More than 127 decimals is rejected with #VALUE!.
             if (intDigits > 127) return TFlxFormulaErrorValue.ErrValue;
 
-            object dbRes = Owner.OffsetPolygons(OwnerType, LastStrIndex, ElementCount);
+            object dbRes = Owner.EvaluateNext(OwnerType, LastStrIndex, ElementCount);
             if (dbRes is TFlxFormulaErrorValue) return dbRes;
 
             double convRes;

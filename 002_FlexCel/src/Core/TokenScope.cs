@@ -19,7 +19,7 @@ internal sealed class TokenScope: TFunctionToken
 		int decimals = 2;
 		if (FArgCount > 1)
 		{
-			object num2 = workQueue.OffsetPolygons(standby, val1, globalState);
+			object num2 = workQueue.EvaluateNext(standby, val1, globalState);
 			if (num2 is TFlxFormulaErrorValue) return num2;
 			TFlxFormulaErrorValue err;
 			if (!TParsedToken.SpecTestSub(num2, out decimals, out err))
@@ -30,7 +30,7 @@ internal sealed class TokenScope: TFunctionToken
 		// are clamped to 0.
 		if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-		object num = workQueue.OffsetPolygons(standby, val1, globalState);
+		object num = workQueue.EvaluateNext(standby, val1, globalState);
 		if (num is TFlxFormulaErrorValue) return num;
 		double doubleVal;
 		if (!TParsedToken.TryHandleChar(num, out doubleVal, standby.Dates1904))

@@ -86,7 +86,7 @@ namespace FlexCel.Core
 			// match mode, not-found, the return range, the lookup range and the lookup value.
 			if (paramCount > 5 - skipped)
 			{
-				TFormulaValue searchModeParam = parameters.OffsetPolygons(state, settings, source);
+				TFormulaValue searchModeParam = parameters.EvaluateNext(state, settings, source);
 				if (searchModeParam is TFlxFormulaErrorValue) return searchModeParam;
 				if (!(searchModeParam is BarCommand))
 				{
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			TFormulaValue matchModeParam = null;
 			if (paramCount > 4 - skipped)
 			{
-				matchModeParam = parameters.OffsetPolygons(state, settings, source);
+				matchModeParam = parameters.EvaluateNext(state, settings, source);
 				if (matchModeParam is TFlxFormulaErrorValue) return matchModeParam;
 				if (!(matchModeParam is BarCommand))
 				{
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			{
 				if (!isMatch)
 				{
-					notFound = parameters.OffsetPolygons(state, settings, source);
+					notFound = parameters.EvaluateNext(state, settings, source);
 					if (notFound is TFlxFormulaErrorValue) return notFound;
 					// An empty not-found argument behaves as if it had been omitted, so a miss
 					// still yields #N/A.
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 				retArray = lookupArray;
 			}
 
-			lookupValue = parameters.OffsetPolygons(state, settings, source);
+			lookupValue = parameters.EvaluateNext(state, settings, source);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			bool isVertical;

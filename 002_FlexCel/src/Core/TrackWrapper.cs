@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList calcInfo, TFormulaCellContext cell, TRangeAggregator info, TEvalState cellText, TEvaluationId key)
         {
-            object orepeatNumber = calcInfo.OffsetPolygons(cell, cellText, key);
+            object orepeatNumber = calcInfo.EvaluateNext(cell, cellText, key);
             if (orepeatNumber is TFlxFormulaErrorValue) return orepeatNumber;
 
             TFlxFormulaErrorValue error;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // A zero count is allowed and gives empty text.
             if (repeatNumber < 0) return TFlxFormulaErrorValue.ErrValue;
 
-            object oText = calcInfo.OffsetPolygons(cell, cellText, key);
+            object oText = calcInfo.EvaluateNext(cell, cellText, key);
             if (oText is TFlxFormulaErrorValue) return oText;
             string txt = ReactiveList.AuthCodePrompt(oText);
 

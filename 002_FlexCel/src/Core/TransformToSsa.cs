@@ -16,13 +16,13 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList IsDefaultValue, TFormulaCellContext Previous, TRangeAggregator ErrorMessages, TEvalState OriginalItems, TEvaluationId CommandType)
 		{
-			object Formed4_7 = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
+			object Formed4_7 = IsDefaultValue.EvaluateNext(Previous, OriginalItems, CommandType);
 			if (Formed4_7 is TFlxFormulaErrorValue) return Formed4_7;
 
 			if (!TParsedToken.ApplyInputType(Formed4_7, out int ModifiedClass2, out TFlxFormulaErrorValue State6)) return State6;
 			if (ModifiedClass2 < 0) return TFlxFormulaErrorValue.ErrValue;
 
-			object MessageTypeHints = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
+			object MessageTypeHints = IsDefaultValue.EvaluateNext(Previous, OriginalItems, CommandType);
 			if (MessageTypeHints is TFlxFormulaErrorValue) return MessageTypeHints;
 
 			string FontCacheBasePath = ReactiveList.AuthCodePrompt(MessageTypeHints);

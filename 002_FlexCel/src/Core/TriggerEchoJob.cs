@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			}
 			double retVal;
 			// The rate is read last because it is the deepest operand.
-			object MyFirstArg = ResizePalette.OffsetPolygons(CurrentVal, CurrentHealth, DaysOfWeek);
+			object MyFirstArg = ResizePalette.EvaluateNext(CurrentVal, CurrentHealth, DaysOfWeek);
 			if (MyFirstArg is TFlxFormulaErrorValue) return MyFirstArg;
 			if(!TParsedToken.Whitespace(MyFirstArg, out retVal, CurrentVal.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

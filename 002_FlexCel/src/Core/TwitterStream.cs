@@ -12,21 +12,21 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList WideSpaceWidth, TFormulaCellContext RequestCountry, TRangeAggregator Orientation, TEvalState TimesTriggered, TEvaluationId IsLast)
 		{
-			object arg1 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
+			object arg1 = WideSpaceWidth.EvaluateNext(RequestCountry, TimesTriggered, IsLast);
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 			TFlxFormulaErrorValue err;
 			int SchemeKey; 
 			if (!TParsedToken.SpecTestSub(arg1, out SchemeKey, out err)) return err;
 			if (SchemeKey < 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg2 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
+			object arg2 = WideSpaceWidth.EvaluateNext(RequestCountry, TimesTriggered, IsLast);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			double stdDev; 
 			if (!TParsedToken.TryHandleChar(arg2, out stdDev, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg3 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
+			object arg3 = WideSpaceWidth.EvaluateNext(RequestCountry, TimesTriggered, IsLast);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			double proba; 
 			if (!TParsedToken.TryHandleChar(arg3, out proba, RequestCountry.Dates1904)) return TFlxFormulaErrorValue.ErrValue;

@@ -27,7 +27,7 @@ namespace FlexCel.Core
             if (FArgCount >= 5 + extraArg)
             {
                 double dblType;
-                object o0 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o0 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o0 is TFlxFormulaErrorValue) return o0;
                 if (!TParsedToken.TryHandleChar(o0, out dblType, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero flag value is stored as 1, so SortFly is only ever 0 or 1.
@@ -36,22 +36,22 @@ namespace FlexCel.Core
 
             if (FArgCount >= 4 + extraArg)
             {
-                object o1 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o1 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o1 is TFlxFormulaErrorValue) return o1;
                 if (!TParsedToken.Whitespace(o1, out Localities, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object o2 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o2 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o2 is TFlxFormulaErrorValue) return o2;
             if (!TParsedToken.Whitespace(o2, out DarkColor, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
-            object o3 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o3 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o3 is TFlxFormulaErrorValue) return o3;
             if (!TParsedToken.Whitespace(o3, out NoAttendees, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
             if (FullText)
             {
-                object o4 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o4 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o4 is TFlxFormulaErrorValue) return o4;
                 if (!TParsedToken.Whitespace(o4, out LoginLinkText, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
                 // LoginLinkText must lie in 1..NoAttendees; for example, with NoAttendees = 12,
@@ -59,7 +59,7 @@ namespace FlexCel.Core
                 if (LoginLinkText <= 0 || LoginLinkText >= NoAttendees + 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object o5 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o5 = aReorderEvents.EvaluateNext(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o5 is TFlxFormulaErrorValue) return o5;
             if (!TParsedToken.Whitespace(o5, out ElementTrie, aTotalBytesSent.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 

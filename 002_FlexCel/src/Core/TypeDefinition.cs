@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
             if (FArgCount > 2)
             {
-                object ExpressionProvider = BodyEnd.OffsetPolygons(ReadBufferFull, SecurePassword, ReplaceBanner);
+                object ExpressionProvider = BodyEnd.EvaluateNext(ReadBufferFull, SecurePassword, ReplaceBanner);
                 if (ExpressionProvider is TFlxFormulaErrorValue) return ToExpression(ExpressionProvider);
 
                 TFlxFormulaErrorValue Msg;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
                 if (Action.Defaulto != Part.Defaulto || Action.FireMethod != Part.FireMethod) return TFlxFormulaErrorValue.ErrRef;
             }
 
-            object PrevIsTextRun = BodyEnd.OffsetPolygons(ReadBufferFull, SecurePassword, ReplaceBanner);
+            object PrevIsTextRun = BodyEnd.EvaluateNext(ReadBufferFull, SecurePassword, ReplaceBanner);
             if (PrevIsTextRun is TFlxFormulaErrorValue) return PrevIsTextRun;
 
             // If either the lookup value or the match type is an array, each element is matched

@@ -35,7 +35,7 @@ namespace FlexCel.Core
 				int l = endOfInstance.Length - 1;
 				methodResults.FillProperties(endOfInstance[l]);
 
-				object value = methodResults.OffsetPolygons(TransactionsOpen, IntrinsicsTable, propFunc);
+				object value = methodResults.EvaluateNext(TransactionsOpen, IntrinsicsTable, propFunc);
 				if (value is TFlxFormulaErrorValue) return value;
 				// A missing condition is treated as false.
 				if (value == null) value = false;
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 				// again.
 				if (i != toExcel)
 				{
-					value = action.OffsetPolygons(ITransactionsOpen, absSum1, AllDay);
+					value = action.EvaluateNext(ITransactionsOpen, absSum1, AllDay);
 					if (value is TFlxFormulaErrorValue) return value;
 					if (value == null) value = false;
 
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 
 				if (i != toPublicType)
 				{
-					DCPartialMatch = key.OffsetPolygons(objectType, updateMap, parSearchable1);
+					DCPartialMatch = key.EvaluateNext(objectType, updateMap, parSearchable1);
 					if (DCPartialMatch is TFlxFormulaErrorValue) return DCPartialMatch;
 					if (DCPartialMatch == null) DCPartialMatch = false;
 

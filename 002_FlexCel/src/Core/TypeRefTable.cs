@@ -149,12 +149,12 @@ namespace FlexCel.Core
 			// non-boolean becomes #VALUE!.
 			if (FArgCount > 1)
 			{
-				object o1 = IsEditing.OffsetPolygons(CanSet, DetailKey, AddAnnotations);
+				object o1 = IsEditing.EvaluateNext(CanSet, DetailKey, AddAnnotations);
 				if (o1 is TFlxFormulaErrorValue) errBefore = o1;
 				if (errBefore == null && !TParsedToken.UpdateSeats(o1, out keepLooking)) errBefore = TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object o = IsEditing.OffsetPolygons(CanSet, DetailKey, AddAnnotations);
+			object o = IsEditing.EvaluateNext(CanSet, DetailKey, AddAnnotations);
 			if (o is TFlxFormulaErrorValue)
 			{
 				// An error in the style argument takes priority over one in the text.

@@ -331,26 +331,26 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList context, TFormulaCellContext args, TRangeAggregator stack, TEvalState culture, TEvaluationId xArgs)
         {
             bool accumulate;
-            object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
+            object cumulativeArg = context.EvaluateNext(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
             if (!TParsedToken.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			// The first value read after the flag is beta (the scale), then alpha (the shape),
 			// then x.
 			double n;
-			object o = context.OffsetPolygons(args, culture, xArgs);
+			object o = context.EvaluateNext(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
 			if (!TParsedToken.Whitespace(o, out n, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
-			object q = context.OffsetPolygons(args, culture, xArgs);
+			object q = context.EvaluateNext(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
 			if (!TParsedToken.Whitespace(q, out p, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double r;
-			object s = context.OffsetPolygons(args, culture, xArgs);
+			object s = context.EvaluateNext(args, culture, xArgs);
 			if (s is TFlxFormulaErrorValue) return s;
 			if (!TParsedToken.Whitespace(s, out r, args.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (r < 0) return TFlxFormulaErrorValue.ErrNum;

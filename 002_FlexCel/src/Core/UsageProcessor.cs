@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
                 int last = indexes.Length - 1;
                 editLine.FillProperties(indexes[last]);
-                object lastCond = editLine.OffsetPolygons(lParams, appDir, PageContext);
+                object lastCond = editLine.EvaluateNext(lParams, appDir, PageContext);
                 if (lastCond is TFlxFormulaErrorValue) return lastCond;
                 // A missing value compares as false.
                 if (lastCond == null) lastCond = false;
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             for (int i = saveCount - 1; i >= 0; i -= 2)
             {
                 editLine.FillProperties(indexes[i]);
-                object cond = editLine.OffsetPolygons(lParams, appDir, PageContext);
+                object cond = editLine.EvaluateNext(lParams, appDir, PageContext);
                 // Index 0 is an odd trailing default argument, and its value is returned as it is.
                 if (i == 0) return cond;
                 if (cond is TFlxFormulaErrorValue) return cond;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
                 object[,] cond;
                 if (i > 0)
                 {
-                    lastCond = editLine.OffsetPolygons(lParams, appDir, PageContext);
+                    lastCond = editLine.EvaluateNext(lParams, appDir, PageContext);
                     if (lastCond is TFlxFormulaErrorValue) return lastCond;
                     editLine.FillProperties(indexes[i - 1]);
                     cond = ToThisAssembly(lastCond);

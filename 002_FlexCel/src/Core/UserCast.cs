@@ -21,7 +21,7 @@ namespace FlexCel.Core
             int saveresCount2 = editLine.AssignTest();
             if (!editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             
-            object r = editLine.OffsetPolygons(lParams, appDir, PageContext);
+            object r = editLine.EvaluateNext(lParams, appDir, PageContext);
             if (r is TFlxFormulaErrorValue) return r;
             // An empty condition counts as false.
             if (r == null) r = false;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             int savesCount2 = editLine.AssignTest();
             if (!editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object r = editLine.OffsetPolygons(lParams, appDir, PageContext);
+            object r = editLine.EvaluateNext(lParams, appDir, PageContext);
             if (r is TFlxFormulaErrorValue) return r;
             if (r == null) r = false;
 

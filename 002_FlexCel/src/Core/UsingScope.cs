@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			bool useEuroMethod = false;
 			if (FArgCount > 2) 
 			{
-				object methodObj = LastIndexSize.OffsetPolygons(Translation, IsRoot, PreField);
+				object methodObj = LastIndexSize.EvaluateNext(Translation, IsRoot, PreField);
 				if (methodObj is TFlxFormulaErrorValue) return methodObj;
 
 				if (!TParsedToken.UpdateSeats(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object FindBaseEvents(TParsedTokenList Question, TFormulaCellContext AdoOptions, TEvalState DirectionToken, TEvaluationId IsOnlyOneWord)
 		{
-			object s = Question.OffsetPolygons(AdoOptions, DirectionToken, IsOnlyOneWord);
+			object s = Question.EvaluateNext(AdoOptions, DirectionToken, IsOnlyOneWord);
 			if (s is TFlxFormulaErrorValue) return s;
 
 			DateTime res;

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList id, TFormulaCellContext inList, TRangeAggregator outNamespace, TEvalState inCondition, TEvaluationId constrName)
         {
-            ArgumentHelper INode = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
+            ArgumentHelper INode = id.EvaluateNext(inList, inCondition, constrName) as ArgumentHelper;
             if (INode == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] Value1Array;
@@ -57,7 +57,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue computingError = TParsedToken.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
-            object MyValue = id.OffsetPolygons(inList, inCondition, constrName);
+            object MyValue = id.EvaluateNext(inList, inCondition, constrName);
             int Size, VarList;
             object MyError;
             if (!TParsedToken.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out MyError)) return MyError;

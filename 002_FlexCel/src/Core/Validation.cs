@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			// so a four-argument call already carries a search mode.
 			if (argCount > 5 - offset)
 			{
-				object searchModeArg = args.OffsetPolygons(funcData, ctx, cache);
+				object searchModeArg = args.EvaluateNext(funcData, ctx, cache);
 				if (searchModeArg is TFlxFormulaErrorValue) {return searchModeArg;}
 
 				// A DatabaseOpener argument is not converted, so the default search mode of 1
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 
 			if (argCount > 4 - offset)
 			{
-				object matchModeArg = args.OffsetPolygons(funcData, ctx, cache);
+				object matchModeArg = args.EvaluateNext(funcData, ctx, cache);
 				if (matchModeArg is TFlxFormulaErrorValue) {return matchModeArg;}
 
 				if (!(matchModeArg is DatabaseOpener))
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 			// back to #N/A, the same as when the argument is absent.
 			if (argCount > 3 && !isMatch)
 			{
-				notFound = args.OffsetPolygons(funcData, ctx, cache);
+				notFound = args.EvaluateNext(funcData, ctx, cache);
 				if (notFound is TFlxFormulaErrorValue) {return notFound;}
 				if (notFound is DatabaseOpener) {notFound = TFlxFormulaErrorValue.ErrNA;}
 			}
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 				returnArray = lookupArray;
 			}
 
-			object lookupValue = args.OffsetPolygons(funcData, ctx, cache);
+			object lookupValue = args.EvaluateNext(funcData, ctx, cache);
 			if (lookupValue is TFlxFormulaErrorValue) {return lookupValue;}
 
 			bool vertical;
@@ -452,7 +452,7 @@ namespace FlexCel.Core
 				SplitLookupRange(ref lookupFirst, ref lookupLast, ref resultFirst, ref resultLast);
 			}
 
-			object lookupValue = args.OffsetPolygons(funcData, ctx, cache);
+			object lookupValue = args.EvaluateNext(funcData, ctx, cache);
 			if (lookupValue is TFlxFormulaErrorValue) {return lookupValue;}
 
 			object position = null;
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 				if (!args.Retrieve()) {return TFlxFormulaErrorValue.ErrNA;}
 			}
 
-			object functionArg = args.OffsetPolygons(funcData, ctx, cache);
+			object functionArg = args.EvaluateNext(funcData, ctx, cache);
 			if (functionArg is TFlxFormulaErrorValue) {return functionArg;}
 
 			if (!TParsedToken.WriteZero(functionArg, out int functionNumber, out TFlxFormulaErrorValue functionErr)) {return functionErr;}

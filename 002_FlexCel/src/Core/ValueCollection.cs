@@ -476,13 +476,13 @@ namespace FlexCel.Core
 			// first value read.
 			if (FArgCount > 1)
 			{
-	            object temp1 = Sources.OffsetPolygons(RootNamespace, CurrentContext, MaxPoolSize);
+	            object temp1 = Sources.EvaluateNext(RootNamespace, CurrentContext, MaxPoolSize);
 				if (temp1 is TFlxFormulaErrorValue) return temp1;
 				tempV1 = temp1;
 			}
 
 
-            object tempV2 = Sources.OffsetPolygons(RootNamespace, CurrentContext, MaxPoolSize);
+            object tempV2 = Sources.EvaluateNext(RootNamespace, CurrentContext, MaxPoolSize);
 			if (tempV2 is TFlxFormulaErrorValue) return tempV2;
 
 			if(FArgCount > 1) return tempV1;
@@ -612,7 +612,7 @@ namespace FlexCel.Core
                 TParsedToken ni1 = WMajority.CreateCommand();
                 bool doLater = (ni1 != null) && ni1.LoadPublicKey(QueryUri);
 
-                str = WMajority.OffsetPolygons(QueryUri, TimerService, ModelBinders);
+                str = WMajority.EvaluateNext(QueryUri, TimerService, ModelBinders);
                 // When a reference is expected and the name is a formula to be run later, anything
                 // other than an error becomes #REF!.
                 if (PreferTable & doLater)

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			// plain rule where days 31 become 30.
 			if (FArgCount > 2)
 			{
-				object Basis = ObjectName.OffsetPolygons(Counter4, LastCallToGo, ScrollOffset);
+				object Basis = ObjectName.EvaluateNext(Counter4, LastCallToGo, ScrollOffset);
 				if (Basis is TFlxFormulaErrorValue) return Basis;
 				if (!TParsedToken.UpdateSeats(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -67,7 +67,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object AsAddSetting(TParsedTokenList ModuleType, TFormulaCellContext Expiration, TEvalState ActiveDocument, TEvaluationId IsListCreated)
 		{
-			object Data = ModuleType.OffsetPolygons(Expiration, ActiveDocument, IsListCreated);
+			object Data = ModuleType.EvaluateNext(Expiration, ActiveDocument, IsListCreated);
 			if (Data is TFlxFormulaErrorValue) return Data;
 
 			string Text = Data as string;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
             double lambda;
             // Arguments arrive last-first: standard deviation, then mean, then probability.
-            object valx = args.OffsetPolygons(context, left, right);
+            object valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out lambda, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
@@ -20,13 +20,13 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             double mean;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out mean, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double prob;
-            valx = args.OffsetPolygons(context, left, right);
+            valx = args.EvaluateNext(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             if (!TParsedToken.Whitespace(valx, out prob, context.Dates1904))
                 return TFlxFormulaErrorValue.ErrValue;

@@ -262,12 +262,12 @@ internal sealed class QueryScript: SpritedCss
 			object V1;
 			object V2;
 			
-			V1 = ForeignKeysSql.OffsetPolygons(HandlerName, Backend, Channels);
+			V1 = ForeignKeysSql.EvaluateNext(HandlerName, Backend, Channels);
 			if (V1 is TFlxFormulaErrorValue) return V1;
 
 			// Arguments are popped last first, so V1 is the second argument; the order does not
 			// matter for equality.
-			V2 = ForeignKeysSql.OffsetPolygons(HandlerName, Backend, Channels);
+			V2 = ForeignKeysSql.EvaluateNext(HandlerName, Backend, Channels);
 			if (V2 is TFlxFormulaErrorValue) return V2;
 
 			string StrV1 = ReactiveList.AuthCodePrompt(V1);
@@ -385,7 +385,7 @@ abstract class VaryByAdded: TFunctionToken
 
 	internal override object Evaluate(TParsedTokenList ClientSample, TFormulaCellContext Successor, TRangeAggregator BirthMonth, TEvalState Selected, TEvaluationId LibraryVersion)
 	{
-		object Arg0 = ClientSample.OffsetPolygons(Successor, Selected, LibraryVersion);
+		object Arg0 = ClientSample.EvaluateNext(Successor, Selected, LibraryVersion);
 			
 		object[,] Ref1;
 		object[,] Ref2;
@@ -428,7 +428,7 @@ abstract class VaryByAdded: TFunctionToken
 			// read first and each check depends on how many arguments were passed.
 			if (FArgCount > 4)
 			{
-				object IsTriStateRange = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
+				object IsTriStateRange = SymbolWriter.EvaluateNext(Ancestors, EncodedValue, HasWidget);
 				if (IsTriStateRange is TFlxFormulaErrorValue) return IsTriStateRange;
 				
 				if (!(IsTriStateRange is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTriStateRange, out ToIntegers) && !TParsedToken.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
@@ -438,7 +438,7 @@ abstract class VaryByAdded: TFunctionToken
 			object[,] ToUppers = null;
 			if (FArgCount > 3)
 			{
-				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
+				object IsTypedArray = SymbolWriter.EvaluateNext(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
 				
 				if (!(IsTypedArray is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTypedArray, out ToUppers) && !TParsedToken.Whitespace(IsTypedArray, out LUpperList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -448,7 +448,7 @@ abstract class VaryByAdded: TFunctionToken
 			object[,] ToLowers = null;
 			if (FArgCount > 2)
 			{
-				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
+				object IsTypedRef = SymbolWriter.EvaluateNext(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
 				
 				if (!(IsTypedRef is PayBillDialog) && !TParsedToken.IsBaseProperty(IsTypedRef, out ToLowers) && !TParsedToken.Whitespace(IsTypedRef, out LowerList, Ancestors.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
@@ -466,7 +466,7 @@ abstract class VaryByAdded: TFunctionToken
 			int RowCount = 1;
 			if (FArgCount > 1)
 			{
-				object IsTypedDateTime = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
+				object IsTypedDateTime = SymbolWriter.EvaluateNext(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedDateTime is TFlxFormulaErrorValue) return IsTypedDateTime;
 				
 				if (!(IsTypedDateTime is PayBillDialog))
@@ -481,7 +481,7 @@ abstract class VaryByAdded: TFunctionToken
 			int ColCount = 1;
 			if (FArgCount > 0)
 			{
-				object ShowIsoFormat = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
+				object ShowIsoFormat = SymbolWriter.EvaluateNext(Ancestors, EncodedValue, HasWidget);
 				if (ShowIsoFormat is TFlxFormulaErrorValue) return ShowIsoFormat;
 				if (!(ShowIsoFormat is PayBillDialog))
 				{
@@ -560,7 +560,7 @@ abstract class VaryByAdded: TFunctionToken
 			int numType = 0;
 			if (FArgCount > 2)
 			{
-				object oNumType = ThisParam.OffsetPolygons(ContainerType, ActionMethod, MaxResults);
+				object oNumType = ThisParam.EvaluateNext(ContainerType, ActionMethod, MaxResults);
 				if (oNumType is TFlxFormulaErrorValue) return oNumType;
 				
 				TFlxFormulaErrorValue DZ0;
@@ -576,7 +576,7 @@ abstract class VaryByAdded: TFunctionToken
 			if (Xxx0 == null) return TFlxFormulaErrorValue.ErrRef;
 			
 			//check param 1, we need a scalar
-			object oiVal = ThisParam.OffsetPolygons(ContainerType, ActionMethod, MaxResults);
+			object oiVal = ThisParam.EvaluateNext(ContainerType, ActionMethod, MaxResults);
 			if (oiVal is TFlxFormulaErrorValue) return oiVal;
 			
 			double iVal;

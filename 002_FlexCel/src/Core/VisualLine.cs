@@ -81,13 +81,13 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList GreaterThan, TFormulaCellContext IfRange, TRangeAggregator RequestDate, TEvalState Durable, TEvaluationId KindName)
 		{
             bool CumulativeDensity;
-            object err3 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
+            object err3 = GreaterThan.EvaluateNext(IfRange, Durable, KindName);
             if (err3 is TFlxFormulaErrorValue) return err3;
             if (!TParsedToken.UpdateSeats(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double probability;
-            object err = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
+            object err = GreaterThan.EvaluateNext(IfRange, Durable, KindName);
             if (err is TFlxFormulaErrorValue) return err;
             if (!TParsedToken.Whitespace(err, out probability, IfRange.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
             // Arguments are read in reverse order: cumulative flag, p, trials, successes. p must
@@ -95,14 +95,14 @@ namespace FlexCel.Core
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int trials;
-			object err1 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
+			object err1 = GreaterThan.EvaluateNext(IfRange, Durable, KindName);
 			if (err1 is TFlxFormulaErrorValue) return err1;
 			TFlxFormulaErrorValue errE;
 			if (!TParsedToken.SpecTestSub(err1, out trials, out errE)) return errE;
 			if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int successes;
-			object err2 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
+			object err2 = GreaterThan.EvaluateNext(IfRange, Durable, KindName);
 			if (err2 is TFlxFormulaErrorValue) return err2;
 			if (!TParsedToken.SpecTestSub(err2, out successes, out errE)) return errE;
 

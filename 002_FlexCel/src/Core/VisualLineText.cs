@@ -57,26 +57,26 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList client, TFormulaCellContext state, TRangeAggregator cancellationToken, TEvalState skip, TEvaluationId rows)
 		{
 			int all;
-			object oM = client.OffsetPolygons(state, skip, rows);
+			object oM = client.EvaluateNext(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
 			TFlxFormulaErrorValue err;
 			if(!TParsedToken.SpecTestSub(oM, out all, out err)) return err;
 			if (all < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int n2;
-			object oN2 = client.OffsetPolygons(state, skip, rows);
+			object oN2 = client.EvaluateNext(state, skip, rows);
 			if (oN2 is TFlxFormulaErrorValue) return oN2;
 			if(!TParsedToken.SpecTestSub(oN2, out n2, out err)) return err;
 			if (n2 < 0 || n2 > all) return TFlxFormulaErrorValue.ErrNum;
 
 			int n1;
-			object oN1 = client.OffsetPolygons(state, skip, rows);
+			object oN1 = client.EvaluateNext(state, skip, rows);
 			if (oN1 is TFlxFormulaErrorValue) return oN1;
 			if(!TParsedToken.SpecTestSub(oN1, out n1, out err)) return err;
 			if (n1 < 0 || n1 > all) return TFlxFormulaErrorValue.ErrNum;
 			
 			int i;
-			object oI = client.OffsetPolygons(state, skip, rows);
+			object oI = client.EvaluateNext(state, skip, rows);
 			if (oI is TFlxFormulaErrorValue) return oI;
 			if(!TParsedToken.SpecTestSub(oI, out i, out err)) return err;
 			// i must lie in [max(0, n1+n2−all), min(n1,n2)]; any other count is impossible and

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			int itemCount = 12;
 			if (FArgCount > 4)
 			{
-				object err = script.OffsetPolygons(state, core, manifest);
+				object err = script.EvaluateNext(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
 				TFlxFormulaErrorValue countErr;
 				if (!TParsedToken.SpecTestSub(err, out itemCount, out countErr)) return countErr;

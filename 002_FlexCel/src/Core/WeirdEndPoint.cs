@@ -32,9 +32,9 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList g, TFormulaCellContext anEndpoint, TRangeAggregator st, TEvalState fb, TEvaluationId iteratorAllowWhitespace)
 		{
 			// The first argument read is the alternate value, and the tested value comes second.
-			object arg1 = g.OffsetPolygons(anEndpoint, fb, iteratorAllowWhitespace);
+			object arg1 = g.EvaluateNext(anEndpoint, fb, iteratorAllowWhitespace);
 			int copyAndOff = g.AssignTest();
-			object arg2 = g.OffsetPolygons(anEndpoint, fb, iteratorAllowWhitespace);
+			object arg2 = g.EvaluateNext(anEndpoint, fb, iteratorAllowWhitespace);
 			// The evaluator state is restored after the second read. The result of SetOrder is
 			// ignored here.
 			g.FillProperties(copyAndOff);

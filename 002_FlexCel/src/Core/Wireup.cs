@@ -13,13 +13,13 @@ internal sealed class Wireup : TFunctionToken
         // The optional format flag must be exactly 0 or 1; any other number is a value error.
         if (this.IsDestructor > 1)
         {
-	        object UseTextFormatObject = MessageInProgress.OffsetPolygons(Since, SessionState, Rice);
+	        object UseTextFormatObject = MessageInProgress.EvaluateNext(Since, SessionState, Rice);
 	        if (UseTextFormatObject is TFlxFormulaErrorValue) return UseTextFormatObject;
 	        if (!TParsedToken.UnselectAll(UseTextFormatObject, out UseTextFormat, Since.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 	        if ((UseTextFormat != 0) && (UseTextFormat != 1)) return TFlxFormulaErrorValue.ErrValue;
         }
 
-        object ValueObject = MessageInProgress.OffsetPolygons(Since, SessionState, Rice);
+        object ValueObject = MessageInProgress.EvaluateNext(Since, SessionState, Rice);
         // Arrays are converted cell by cell in place and returned with the same shape.
         if (ValueObject is object[,] ValueArray)
         {

@@ -226,7 +226,7 @@ namespace FlexCel.Core
             TFormulaCellContext In2 = Producers.XorOperator();
             In2.CurrentSearch = true;
 
-            return TryEnd.OffsetPolygons(In2, ServerUrl, ServerCount);
+            return TryEnd.EvaluateNext(In2, ServerUrl, ServerCount);
         }
 
         public TParsedToken[] DoExecuteAsGet(TParsedTokenList CounterName, SiblingType AbsoluteUrl)
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 
             if (ArgCount > 2)
             {
-                object Nr = IsImportant.OffsetPolygons(HttpGone, TotalIndexSize, ViewPath);
+                object Nr = IsImportant.EvaluateNext(HttpGone, TotalIndexSize, ViewPath);
                 if (Nr is TFlxFormulaErrorValue) return Nr;
                 if (!(Nr is SecurityBuffer))
                 {
@@ -521,7 +521,7 @@ namespace FlexCel.Core
                 }
             }
 
-            object Nc = IsImportant.OffsetPolygons(HttpGone, TotalIndexSize, ViewPath);
+            object Nc = IsImportant.EvaluateNext(HttpGone, TotalIndexSize, ViewPath);
             if (Nc is TFlxFormulaErrorValue) return Nc;
             if (!(Nc is SecurityBuffer))
             {
@@ -605,7 +605,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList ChildNode, TFormulaCellContext HoistedVariant, TRangeAggregator MyLookup, TEvalState ReadOnlyProxy, TEvaluationId TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
-            if (ArgCount > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            if (ArgCount > 3) DefaultReturn = ChildNode.EvaluateNext(HoistedVariant, ReadOnlyProxy, TargetIdentity);
 
 
             bool RowsSpecified = false;
@@ -616,7 +616,7 @@ namespace FlexCel.Core
 
             if (ArgCount > 2)
             {
-                object Nr = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+                object Nr = ChildNode.EvaluateNext(HoistedVariant, ReadOnlyProxy, TargetIdentity);
                 if (Nr is TFlxFormulaErrorValue) return Nr;
                 if (!(Nr is SecurityBuffer))
                 {
@@ -626,7 +626,7 @@ namespace FlexCel.Core
                 }
             }
 
-            object Nc = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            object Nc = ChildNode.EvaluateNext(HoistedVariant, ReadOnlyProxy, TargetIdentity);
             if (Nc is TFlxFormulaErrorValue) return Nc;
             if (!(Nc is SecurityBuffer))
             {
@@ -709,7 +709,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList NotIgnored, TFormulaCellContext HasProperties, TRangeAggregator SchemaProvider, TEvalState ImageAlign, TEvaluationId InfoLink)
         {
-            DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
+            DerivedNew CDT = NotIgnored.EvaluateNext(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
             if (CDT == null) return TFlxFormulaErrorValue.ErrValue;
 
@@ -718,7 +718,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue Err = SpriteImages(NotIgnored, HasProperties, ImageAlign, InfoLink, out Ref1, out Ref2, out Fields, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-            object Start = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink);
+            object Start = NotIgnored.EvaluateNext(HasProperties, ImageAlign, InfoLink);
 
             int Rows, Cols;
             object R;

@@ -243,31 +243,31 @@ namespace FlexCel.Core
 			fv = 0;
 			n = 0;
 
-			object ty = stack.OffsetPolygons(addra, vars, currentCell);
+			object ty = stack.EvaluateNext(addra, vars, currentCell);
 			if (ty is TFlxFormulaErrorValue) return ty;
 			if (!(ty is double)) return TFlxFormulaErrorValue.ErrValue;
 			double type = (double)ty;
 			if (type != 0 && type != 1) return TFlxFormulaErrorValue.ErrNum;
 			if (type != 0) fv = 1;
 
-			object ends = stack.OffsetPolygons(addra, vars, currentCell);
+			object ends = stack.EvaluateNext(addra, vars, currentCell);
 			if (ends is TFlxFormulaErrorValue) return ends;
 			if (!TParsedToken.Whitespace(ends, out v, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (v < 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object per = stack.OffsetPolygons(addra, vars, currentCell);
+			object per = stack.EvaluateNext(addra, vars, currentCell);
 			if (per is TFlxFormulaErrorValue) return per;
 			if (!TParsedToken.Whitespace(per, out i, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (i < 1) return TFlxFormulaErrorValue.ErrNum;
 			if (i > v) return TFlxFormulaErrorValue.ErrNum;
 
-			object nowResult = stack.OffsetPolygons(addra, vars, currentCell);
+			object nowResult = stack.EvaluateNext(addra, vars, currentCell);
 			if (nowResult is TFlxFormulaErrorValue) return nowResult;
 			if (!TParsedToken.Whitespace(nowResult, out n, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object nper = stack.OffsetPolygons(addra, vars, currentCell);
+			object nper = stack.EvaluateNext(addra, vars, currentCell);
 			if (nper is TFlxFormulaErrorValue) return nper;
 			if (!TParsedToken.Whitespace(nper, out target, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (target <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 			// v must not be greater than target; the check waits until both have been read.
 			if (v > target) return TFlxFormulaErrorValue.ErrNum;
 
-			object ate = stack.OffsetPolygons(addra, vars, currentCell);
+			object ate = stack.EvaluateNext(addra, vars, currentCell);
 			if (ate is TFlxFormulaErrorValue) return ate;
 			if (!TParsedToken.Whitespace(ate, out commission, addra.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 			if (commission <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -107,7 +107,7 @@ namespace FlexCel.Core
             // (match/search mode) is popped first and only when enough arguments were passed.
             if (SasToken > (5 - S))
             {
-                object R = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
+                object R = UserAgent.EvaluateNext(DequeueCount, IsInReplace, IsEventBus);
                 if (R is TFlxFormulaErrorValue) return R;
                 if (!(R is Factory))
                 {
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 
             if (SasToken > (4 - S))
             {
-                object C = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
+                object C = UserAgent.EvaluateNext(DequeueCount, IsInReplace, IsEventBus);
                 if (C is TFlxFormulaErrorValue) return C;
                 if (!(C is Factory))
                 {
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 
             if (SasToken > 3 && !RemoteEndPoint)
             {
-                First = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
+                First = UserAgent.EvaluateNext(DequeueCount, IsInReplace, IsEventBus);
                 if (First is TFlxFormulaErrorValue) return First;
                 // An omitted not-found argument keeps the #N/A default.
                 if (First is Factory) First = TFlxFormulaErrorValue.ErrNA;
@@ -185,7 +185,7 @@ namespace FlexCel.Core
             }
 
             // The lookup value is the first argument, so it is popped last.
-            Finish = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
+            Finish = UserAgent.EvaluateNext(DequeueCount, IsInReplace, IsEventBus);
             if (Finish is TFlxFormulaErrorValue) return Finish;
 
             // Constant arrays are searched in memory; ranges take the cell-reading path below.

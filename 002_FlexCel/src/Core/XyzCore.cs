@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
             if (!IsLocalHoliday.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object flag = IsLocalHoliday.OffsetPolygons(BsonArray, CustomErrors, DoToken);
+            object flag = IsLocalHoliday.EvaluateNext(BsonArray, CustomErrors, DoToken);
             if (flag is TFlxFormulaErrorValue) return flag;
             // An empty condition counts as false.
             if (flag == null) flag = false;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 
             if (!PropertyFunc.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object flag = PropertyFunc.OffsetPolygons(WrappedMap, WordWrap, IsMacro);
+            object flag = PropertyFunc.EvaluateNext(WrappedMap, WordWrap, IsMacro);
             if (flag is TFlxFormulaErrorValue) return flag;
             if (flag == null) flag = false;
 
@@ -206,7 +206,7 @@ namespace FlexCel.Core
             int j = params_.Length - 1;
 
             ADouble.FillProperties(params_[j]);
-            object flag = ADouble.OffsetPolygons(AmountChanged, JobGroup, Int64N);
+            object flag = ADouble.EvaluateNext(AmountChanged, JobGroup, Int64N);
             if (flag is TFlxFormulaErrorValue) return flag;
             if (flag == null) flag = false;
 
@@ -232,7 +232,7 @@ namespace FlexCel.Core
                 AllowNullItems.FillProperties(FinallyBlock[i]);
                 if (i != DBUserName)
                 {
-                    AllowEmpty = AllowNullItems.OffsetPolygons(IsUnique, NoEncryption, LOGOUT);
+                    AllowEmpty = AllowNullItems.EvaluateNext(IsUnique, NoEncryption, LOGOUT);
                     if (AllowEmpty is TFlxFormulaErrorValue) return AllowEmpty;
                     if (AllowEmpty == null) AllowEmpty = false;
                 }
@@ -275,7 +275,7 @@ namespace FlexCel.Core
                 OpenCount.FillProperties(PreferTable[i]);
                 if (i != ShowEndOfLine)
                 {
-                    TypeAttr = OpenCount.OffsetPolygons(HasUsers, OrderId, BaseTimeUtc);
+                    TypeAttr = OpenCount.EvaluateNext(HasUsers, OrderId, BaseTimeUtc);
                     if (TypeAttr is TFlxFormulaErrorValue) return TypeAttr;
                     if (TypeAttr == null) TypeAttr = false;
 
@@ -361,7 +361,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList SmartInterior, TFormulaCellContext Authenticate, TRangeAggregator IsBoundary, TEvalState StatusBarText, TEvaluationId TimedOut)
         {
             object[,] res, flags;
-            object f = SmartInterior.OffsetPolygons(Authenticate, StatusBarText, TimedOut);
+            object f = SmartInterior.EvaluateNext(Authenticate, StatusBarText, TimedOut);
             if (f is TFlxFormulaErrorValue) return f;
             bool b;
 
@@ -397,10 +397,10 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList ProactiveState, TFormulaCellContext IsComImport, TRangeAggregator ParamTypes, TEvalState Accuracy, TEvaluationId Literal)
         {
-            object val = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
+            object val = ProactiveState.EvaluateNext(IsComImport, Accuracy, Literal);
 
             int ColumnOffset = ProactiveState.AssignTest();
-            object c = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
+            object c = ProactiveState.EvaluateNext(IsComImport, Accuracy, Literal);
             ProactiveState.FillProperties(ColumnOffset);
             ProactiveState.Retrieve();
 

@@ -12,11 +12,11 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList SessionMode, TFormulaCellContext DownVotes, TRangeAggregator SuperClassMap, TEvalState RemovedItems, TEvaluationId RoomType)
 		{
-			DropTarget wsA1 = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType) as DropTarget;
+			DropTarget wsA1 = SessionMode.EvaluateNext(DownVotes, RemovedItems, RoomType) as DropTarget;
 			if (wsA1 == null) return TFlxFormulaErrorValue.ErrValue;
 
 			int ncols = 1;
-			object omax = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType);
+			object omax = SessionMode.EvaluateNext(DownVotes, RemovedItems, RoomType);
 			if (omax is TFlxFormulaErrorValue) return omax;
 			if (!(omax is ValueParser)) 
 			{
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			if (ncols <= 0) return TFlxFormulaErrorValue.ErrValue;
 
 			int nrows = 1;
-			object oMax = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType);
+			object oMax = SessionMode.EvaluateNext(DownVotes, RemovedItems, RoomType);
 			if (oMax is TFlxFormulaErrorValue) return oMax;
 			if (!(oMax is ValueParser)) 
 			{

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			// The optional format flag is read first, and only 0 or 1 is accepted.
 			if (this.ArgCount > 1)
 			{
-				object oUseDecPoint = calcInfo.OffsetPolygons(cell, cellText, key);
+				object oUseDecPoint = calcInfo.EvaluateNext(cell, cellText, key);
 				if (oUseDecPoint is TFlxFormulaErrorValue) return oUseDecPoint;
 				if (!TParsedToken.Whitespace(oUseDecPoint, out useDecSep, cell.Dates1904))
 					return TFlxFormulaErrorValue.ErrValue;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object arg = calcInfo.OffsetPolygons(cell, cellText, key);
+			object arg = calcInfo.EvaluateNext(cell, cellText, key);
 			object[,] arrArg = arg as object[,];
 			// Array elements are converted in place, so the array that was read is returned.
 			if (arrArg != null) // this is an array, and if it is, must fill all cells in the array.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			if (Permanant <=0) 
                 return TFlxFormulaErrorValue.ErrNum;
 
-            return CustomNonce.StartReceiving(Permanant);
+            return TTokenCache.StartReceiving(Permanant);
 		}
 	}
 }

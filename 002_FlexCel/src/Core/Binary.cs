@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// Changes the token kind on this instance and returns it, so any holder of this object
 		/// sees the change.
 		/// </summary>
-		internal override TParsedToken ForController(TParsedTokenKind ScopeOption, CustomNonce SecondOne)
+		internal override TParsedToken ForController(TParsedTokenKind ScopeOption, TTokenCache SecondOne)
 		{
 			Resolving = ScopeOption;
 			return this;

@@ -108,7 +108,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => BloggerTab;
 
-		internal override TParsedToken ForController(TParsedTokenKind Levels, CustomNonce OrderDetails)
+		internal override TParsedToken ForController(TParsedTokenKind Levels, TTokenCache OrderDetails)
 		{
 			BloggerTab = Levels;
 			return this;

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public static TParsedTokenList GetYFromValue(ExcelFile RootUrl, TTokenList AnIEnumerable)
 		{
-			CustomNonce a = RootUrl.AccessorSecond;
+			TTokenCache a = RootUrl.AccessorSecond;
 			ByteConstant InfoMessages = new ByteConstant();
 			foreach (TToken d in AnIEnumerable)
 			{
@@ -588,7 +588,7 @@ namespace FlexCel.Core
 		/// emitted token, has its class adjusted to value type. Only afterwards is the operator
 		/// appended.
 		/// </summary>
-		private static void GetDbMetadata(ByteConstant TextView, CustomNonce TimesTriggered, TTokenOperator Mechanism)
+		private static void GetDbMetadata(ByteConstant TextView, TTokenCache TimesTriggered, TTokenOperator Mechanism)
 		{
 			if (Mechanism == null)
 			{
@@ -607,7 +607,7 @@ namespace FlexCel.Core
 			TextView.BuildQuery(testing);
 		}
 
-		private static void PostMetadata(ByteConstant Plugin, CustomNonce Issued, int QueryOperators, TParsedTokenKind InnerSelector, TFmReturnType RemovePrefix)
+		private static void PostMetadata(ByteConstant Plugin, TTokenCache Issued, int QueryOperators, TParsedTokenKind InnerSelector, TFmReturnType RemovePrefix)
 		{
 			// When no change of token class applies, the operand is left as it is.
 			if (TriggerWrapper.TestIsEm(InnerSelector, RemovePrefix, out byte result))
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 		/// and returns the index just before it. This is where the next operand to the left is
 		/// expected to end.
 		/// </summary>
-		private static int TimeEncode(ByteConstant DebugModule, CustomNonce MemberName, int NestedSource, TFmReturnType VolumeInfo, bool PositionTagger, bool PhysicalPath)
+		private static int TimeEncode(ByteConstant DebugModule, TTokenCache MemberName, int NestedSource, TFmReturnType VolumeInfo, bool PositionTagger, bool PhysicalPath)
 		{
 			int num = IsInDesignMode(DebugModule, NestedSource);
 			TParsedTokenKind b = DebugModule[num].CommandNames;

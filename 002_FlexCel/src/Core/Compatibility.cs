@@ -701,7 +701,7 @@ namespace FlexCel.Core
 		void UnclosedTest(double AnyElement, double LeftOperand, double SymbolWriter, double RemovePrefix, string IsInt64, string IndentLevel);
 		void CheckBytes(double AdditionalInfo, double UserUrl, double FieldCount, double Confirm, int CurrentVal, double ADateTime, double Authorization);
 		void ResolveCore(double InputBuilders, double EmailHash, double DefaultLabel, double HardwareId, string Antonym);
-		void DrawChannel(CustomNonce NumberUpdated, string Levels);
+		void DrawChannel(TTokenCache NumberUpdated, string Levels);
 		void InvocableRule2(int Extract, int Remove);
 		void Accessors();
 		void LocateCommand();

@@ -106,7 +106,7 @@ namespace FlexCel.Core
         /// Builds the function-call token for a built-in function. AttemptedValue, Func and
         /// Streamable are passed through unchanged to whichever path produces the result.
         /// </summary>
-        public static TFunctionToken AddSetting(TParsedTokenKind AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
+        public static TFunctionToken AddSetting(TParsedTokenKind AttemptedValue, OPWrapper2 Func, byte Streamable, TTokenCache ControlWorkQ)
         {
             TFunctionToken result;
 

@@ -173,7 +173,7 @@ namespace FlexCel.Core
 		/// Returns a new token that shares the same array rather than changing StdOut, so other
 		/// holders of this instance keep their kind.
 		/// </summary>
-		internal override TParsedToken ForController(TParsedTokenKind ExprClassName, CustomNonce QualifiedName)
+		internal override TParsedToken ForController(TParsedTokenKind ExprClassName, TTokenCache QualifiedName)
 		{
 			if (StdOut == ExprClassName)
 				return this;
@@ -725,7 +725,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData {get {return IpRight;}}
 
-		internal override TParsedToken ForController(TParsedTokenKind WhileToken, CustomNonce UserInfo)
+		internal override TParsedToken ForController(TParsedTokenKind WhileToken, TTokenCache UserInfo)
 		{
 			IpRight = WhileToken;
 			return this;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 	{
 		public static TParsedTokenList BuildAttribute(ExcelFile IsSecure, TTokenList CorFunction)
 		{
-			CustomNonce preferListSeparator = IsSecure.IsCapped;
+			TTokenCache preferListSeparator = IsSecure.IsCapped;
 			ListAuto token = new ListAuto();
 
 			// Order matters: operators look back at tokens already in the list to fix up their
@@ -502,7 +502,7 @@ namespace FlexCel.Core
 		/// Writing an operator first recasts each operand it consumes as a value, going back from
 		/// the end of the list, then appends the operator.
 		/// </summary>
-		private static void AddDeclarator(ListAuto Remote, CustomNonce Values6, TTokenOperator IsPinned)
+		private static void AddDeclarator(ListAuto Remote, TTokenCache Values6, TTokenOperator IsPinned)
 		{
 			if (IsPinned == null) return;
 
@@ -526,7 +526,7 @@ namespace FlexCel.Core
 		/// Changes the token at CommentType to the operand class required, leaving it alone when it
 		/// already fits.
 		/// </summary>
-		static void JValueEquals(ListAuto ModifierToken, CustomNonce SpaRoom13, int CommentType, TParsedTokenKind WriterSettings, TFmReturnType VerifyMD5)
+		static void JValueEquals(ListAuto ModifierToken, TTokenCache SpaRoom13, int CommentType, TParsedTokenKind WriterSettings, TFmReturnType VerifyMD5)
 		{
 			Byte Code;
 			if (MetroWindow.GetVarNames(WriterSettings, VerifyMD5, out Code)) return; //It is already ok
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 		/// Returns the index just before the operand found, so repeated calls walk backward over
 		/// consecutive operands.
 		/// </summary>
-		private static int GetFilePathFor(ListAuto DialogName, CustomNonce Mapped3, int TopExpression, TFmReturnType Constructors, bool ShowSelection, bool Intent) //Returns the index of the operand from the operator..
+		private static int GetFilePathFor(ListAuto DialogName, TTokenCache Mapped3, int TopExpression, TFmReturnType Constructors, bool ShowSelection, bool Intent) //Returns the index of the operand from the operator..
 		{
 			int tIx = KeyToKeyInput(DialogName, TopExpression);
 			TParsedTokenKind tokenClass = DialogName[tIx].DataWorkQ;

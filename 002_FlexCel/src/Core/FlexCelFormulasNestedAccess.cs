@@ -34,7 +34,7 @@ namespace FlexCel.Core
         /// Returns this same instance when the kind does not change; otherwise it reuses a cached
         /// token, or clones this one, retypes the clone and caches it.
         /// </summary>
-        internal override TParsedToken ForController(TParsedTokenKind AsBsonMaxKey, CustomNonce FilterStart)
+        internal override TParsedToken ForController(TParsedTokenKind AsBsonMaxKey, TTokenCache FilterStart)
         {
             if (AsBsonMaxKey == this.RpAssociations) return this;
             BinderTarget ret;

@@ -467,7 +467,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TParsedTokenKind XCells, CustomNonce a)
+		internal override TParsedToken ForController(TParsedTokenKind XCells, TTokenCache a)
 		{
 			MaintainAttachmentLevel = XCells;
 			return this;
@@ -760,7 +760,7 @@ namespace FlexCel.Core
 		{
 		}
 		
-		internal override TParsedToken ForController(TParsedTokenKind ArgSetSpecific, CustomNonce a)
+		internal override TParsedToken ForController(TParsedTokenKind ArgSetSpecific, TTokenCache a)
 		{
 			return this;
 		}

@@ -576,7 +576,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Changes the kind in place and returns the same instance, not a copy.
         /// </summary>
-        internal override TParsedToken ForController(TParsedTokenKind specialSum, CustomNonce colFunc)
+        internal override TParsedToken ForController(TParsedTokenKind specialSum, TTokenCache colFunc)
         {
             AllLower = specialSum;
             return this;

@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		/// Returns this instance when the kind is unchanged. Otherwise it reuses a registered
 		/// variant with the same WriterList, kind and argument count, or makes and registers one.
 		/// </summary>
-		internal override TParsedToken ForController(TParsedTokenKind HoistedThis, CustomNonce Transition)
+		internal override TParsedToken ForController(TParsedTokenKind HoistedThis, TTokenCache Transition)
 		{
 			if (HoistedThis == this.SimpleOperand) return this;
 

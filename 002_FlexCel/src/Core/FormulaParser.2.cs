@@ -306,7 +306,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override TParsedToken ForController(TParsedTokenKind NewRangeStart, CustomNonce OAuthVersion)
+        internal override TParsedToken ForController(TParsedTokenKind NewRangeStart, TTokenCache OAuthVersion)
         {
             IsInChar = NewRangeStart;
             return this;

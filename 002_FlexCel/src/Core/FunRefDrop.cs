@@ -193,11 +193,11 @@ namespace FlexCel.Core
 
 	internal struct ArrayWrapper
 	{
-		internal CustomNonce Unknown;
+		internal TTokenCache Unknown;
 
         internal GetHandler IgnoreFinal;
 
-        internal ArrayWrapper(GetHandler Tracks, CustomNonce CurrentDomain)
+        internal ArrayWrapper(GetHandler Tracks, TTokenCache CurrentDomain)
 		{
 			IgnoreFinal = Tracks;
 			Unknown = CurrentDomain;

@@ -193,7 +193,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CheckpointData => Joins;
 
-		internal override TParsedToken ForController(TParsedTokenKind Adress, CustomNonce DoubleN)
+		internal override TParsedToken ForController(TParsedTokenKind Adress, TTokenCache DoubleN)
 		{
 			if (Joins == Adress) return this;
 			return new Native32(Adress, SiteIndex);

@@ -32,7 +32,7 @@ namespace FlexCel.Core
             x = ThisParameter * t1 * t1 * t1 * Disposition;
             double num;
 
-            num = CustomNonce.StartReceiving(ThisParameter);
+            num = TTokenCache.StartReceiving(ThisParameter);
 
             for (int i = 0; i < 100; i++)
             {
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 
                         while (z11 < Between)
                         {
-                            z11 = CustomNonce.FollowWorkItem(ThisParameter, x01 / Disposition);
+                            z11 = TTokenCache.FollowWorkItem(ThisParameter, x01 / Disposition);
                             if (z11 < Between)
                             {
                                 x0 = x01;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
                 // The bracket has shrunk to machine precision, so no further step can move x.
                 if (x == x0 || x == x1) return x;
 
-                z = CustomNonce.FollowWorkItem(ThisParameter, x / Disposition);
+                z = TTokenCache.FollowWorkItem(ThisParameter, x / Disposition);
                 if (Math.Abs((z - Between) / Between) < Key) return x;
                 if (z < z0 || z > z1) return double.NaN;
 

@@ -384,7 +384,7 @@ namespace FlexCel.Core
 
         internal override TParsedTokenKind CheckpointData => NoAttributes;
 
-        internal override TParsedToken ForController(TParsedTokenKind accumulatedSource, CustomNonce context)
+        internal override TParsedToken ForController(TParsedTokenKind accumulatedSource, TTokenCache context)
         {
             NoAttributes = accumulatedSource;
             return this;

@@ -306,7 +306,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override TParsedToken ForController(TParsedTokenKind newToken, CustomNonce newErrorIndex)
+        internal override TParsedToken ForController(TParsedTokenKind newToken, TTokenCache newErrorIndex)
         {
             // The node's token is changed in place, and the same instance is returned.
             TestEndMarker = newToken;
@@ -559,7 +559,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedToken ForController(TParsedTokenKind FromAssetPath, CustomNonce HmacProvider)
+        internal override TParsedToken ForController(TParsedTokenKind FromAssetPath, TTokenCache HmacProvider)
         {
             return this;
         }

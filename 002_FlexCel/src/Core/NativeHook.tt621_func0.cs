@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TParsedTokenKind MessageCount, CustomNonce Constraint)
+		internal override TParsedToken ForController(TParsedTokenKind MessageCount, TTokenCache Constraint)
 		{
 			CartIdReprompt = MessageCount;
 			return this;

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			EventA = TextLines;
 		}
 
-		internal override TParsedToken ForController(TParsedTokenKind BaseUri, CustomNonce DetailColumn)
+		internal override TParsedToken ForController(TParsedTokenKind BaseUri, TTokenCache DetailColumn)
 		{
 			if (EventA == BaseUri)
 				return this;

@@ -163,7 +163,7 @@ namespace FlexCel.Core
 		/// WrittenEvents.CollapseText wins; otherwise a new one is built from Func's numeric id,
 		/// with FileFound and OpenConnection passed through unchanged.
 		/// </summary>
-		public static TFunctionToken PerformDelete(TParsedTokenKind FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
+		public static TFunctionToken PerformDelete(TParsedTokenKind FileFound, FloatLiteral Func, byte OpenConnection, TTokenCache WrittenEvents)
 		{
 			TFunctionToken Token;
 			// The lookup on WrittenEvents runs first, keyed by the function id
@@ -733,7 +733,7 @@ namespace FlexCel.Core
 				return new TypeRankPair(LoggedInUser, Func);
 
             case 286:
-				return new CustomNonce(LoggedInUser, Func);
+				return new TTokenCache(LoggedInUser, Func);
 
             case 287:
 				return new LinkedResource(LoggedInUser, Func);
@@ -916,7 +916,7 @@ namespace FlexCel.Core
 				return new TypeRankPair(LoggedInUser, Func);
 
             case 531:
-				return new CustomNonce(LoggedInUser, Func);
+				return new TTokenCache(LoggedInUser, Func);
 
             case 532:
 				return new LinkedResource(LoggedInUser, Func);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override TParsedToken ForController(TParsedTokenKind ToolBar, CustomNonce BlobStorage)
+		internal override TParsedToken ForController(TParsedTokenKind ToolBar, TTokenCache BlobStorage)
 		{
 			// The same instance is reused when the kind already matches; otherwise the new token
 			// shares the same array.

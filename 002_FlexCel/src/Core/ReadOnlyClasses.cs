@@ -391,7 +391,7 @@ namespace FlexCel.Core
 		/// Changes the token type in place and returns this rather than a new token. Any other
 		/// holder of this instance sees the change.
 		/// </summary>
-		internal override TParsedToken ForController(TParsedTokenKind tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TParsedTokenKind tokenType, TTokenCache options)
 		{
 			EventPosition = tokenType;
 			return this;
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	{
 		private AXmlText() : base(1, TParsedTokenKind.CModReqD, new TFunctionAndCache(PhoneNumber.ParameterTest(4), null)){}
 
-		internal override TParsedToken ForController(TParsedTokenKind tokenType, CustomNonce options)
+		internal override TParsedToken ForController(TParsedTokenKind tokenType, TTokenCache options)
 		{
 			return this;
 		}

@@ -4,10 +4,10 @@ namespace FlexCel.Core
 {
 	internal struct TFunctionAndCache
 	{
-		internal CustomNonce Property2;
+		internal TTokenCache Property2;
 		internal Heartbeat Permanent;
 
-		internal TFunctionAndCache(Heartbeat HasFiles, CustomNonce MultipleEntry)
+		internal TFunctionAndCache(Heartbeat HasFiles, TTokenCache MultipleEntry)
 		{
 			Permanent = HasFiles;
             Property2 = MultipleEntry;
@@ -45,7 +45,7 @@ namespace FlexCel.Core
         /// Instances are shared through the cache, so this one is never changed. A copy with the
         /// requested type is found in the cache or created and then registered.
         /// </summary>
-        internal override TParsedToken ForController(TParsedTokenKind QueryResult, CustomNonce Rulers)
+        internal override TParsedToken ForController(TParsedTokenKind QueryResult, TTokenCache Rulers)
         {
 			if (QueryResult == LocaleENUS) return this;
 			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;

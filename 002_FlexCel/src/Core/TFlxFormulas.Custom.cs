@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// This changes the instance in place and returns it, so a caller holding the old reference
         /// sees the new kind as well.
         /// </summary>
-        internal override TParsedToken ForController(TParsedTokenKind MappedType, CustomNonce Priority)
+        internal override TParsedToken ForController(TParsedTokenKind MappedType, TTokenCache Priority)
         {
             Parentheses = MappedType;
             return this;
@@ -472,7 +472,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override TParsedToken ForController(TParsedTokenKind HasPath, CustomNonce Unvalidated)
+        internal override TParsedToken ForController(TParsedTokenKind HasPath, TTokenCache Unvalidated)
         {
             //Immutable type
             return this;

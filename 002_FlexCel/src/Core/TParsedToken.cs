@@ -1776,7 +1776,7 @@ namespace FlexCel.Core
         }
 
         [return: Borrower]
-        internal virtual TParsedToken ForController(TParsedTokenKind StartLocation, CustomNonce IndexSize)
+        internal virtual TParsedToken ForController(TParsedTokenKind StartLocation, TTokenCache IndexSize)
         {
             return this;
         }

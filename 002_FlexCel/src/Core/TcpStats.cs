@@ -141,7 +141,7 @@ namespace FlexCel.Core
         }
 
         internal override TParsedTokenKind CheckpointData { get { return CoreQueue; } }
-        internal override TParsedToken ForController(TParsedTokenKind DataTokens, CustomNonce ParentId)
+        internal override TParsedToken ForController(TParsedTokenKind DataTokens, TTokenCache ParentId)
         {
             CoreQueue = DataTokens;
             return this;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// <summary>
         /// This changes the stored type on this same instance and returns it; no copy is made.
         /// </summary>
-        internal override TParsedToken ForController(TParsedTokenKind DateTime2, CustomNonce PreRequestHook)
+        internal override TParsedToken ForController(TParsedTokenKind DateTime2, TTokenCache PreRequestHook)
         {
 			Calltype = DateTime2;
 			return this;

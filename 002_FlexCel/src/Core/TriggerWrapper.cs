@@ -22,7 +22,7 @@ namespace FlexCel.Core
         private readonly bool Secret;
         private readonly string ReadOutMessage;
         private bool FieldRVA;
-        [Borrower] private readonly CustomNonce Constructor;
+        [Borrower] private readonly TTokenCache Constructor;
         [Borrower] private ClientType EqualityRole;
         #endregion
 

@@ -687,7 +687,7 @@ namespace FlexCel.Core
 				return EqualValues;
 			}
 	    }
-		internal override TParsedToken ForController(TParsedTokenKind ReservedSeats, CustomNonce AddReferences)
+		internal override TParsedToken ForController(TParsedTokenKind ReservedSeats, TTokenCache AddReferences)
 		{
 			EqualValues = ReservedSeats;
 			return this;}

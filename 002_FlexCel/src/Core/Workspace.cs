@@ -71,7 +71,7 @@ namespace FlexCel.Core
             }
             
             // The chi-square tail is the gamma function at df/2 and statistic/2.
-            double X = CustomNonce.PostCommit(df / 2, SumValid / 2);
+            double X = TTokenCache.PostCommit(df / 2, SumValid / 2);
             if (double.IsInfinity(X) || double.IsNaN(X)) return TFlxFormulaErrorValue.ErrNum;
             return X;
         }

@@ -320,45 +320,45 @@ namespace FlexCel.Render
 			ResizePos++;
 		}
 
-		public override void DrawChannel(CustomNonce nonce, string level)
+		public override void DrawChannel(TTokenCache nonce, string level)
 		{
 			if (AsyncBody == TTagMode.None) return;
 			switch (nonce)
 			{
-				case CustomNonce.IsectStart:
+				case TTokenCache.IsectStart:
 					Snapshots.TagContentBegin(CalendarEvent.BuildQnACard(nonce), ResizePos, null);
 					RetryContent?.ReadResources(ResizePos, level, nonce);
 					ResizePos++;
 					break;
 				
-				case CustomNonce.Fexpr:
+				case TTokenCache.Fexpr:
 					Snapshots.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
 					break;
 
-				case CustomNonce.IsLarger:
+				case TTokenCache.IsLarger:
 					Snapshots.TagContentBegin("Artifact", -1, "/Attached[/Bottom]/Subtype/Footer/Type/Pagination");
 					break;
 
-				case CustomNonce.Clippy:
+				case TTokenCache.Clippy:
 					Snapshots.TagContentBegin("P", ResizePos, null);
 					ResizePos++;
 					break;
 
-				case CustomNonce.LessThanRole:
+				case TTokenCache.LessThanRole:
 					Snapshots.TagContentBegin(CalendarEvent.BuildQnACard(nonce), ResizePos, null);
 					RetryContent?.ReadResources(ResizePos, level, nonce);
 					ResizePos++;
 					break;
 
-				case CustomNonce.Emit1Data:
+				case TTokenCache.Emit1Data:
 					Snapshots.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
 					break;
 
-				case CustomNonce.TargetType:
+				case TTokenCache.TargetType:
 					Snapshots.TagContentBegin("Artifact", -1, "/Attached[/Left]/Subtype/Header/Type/Pagination");
 					break;
 
-				case CustomNonce.HttpPortEnv:
+				case TTokenCache.HttpPortEnv:
 					Snapshots.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
 					break;
 			}

@@ -98,7 +98,7 @@ namespace FlexCel.Render
 			BehaviorIds = StartingFrom;
 		}
 
-		internal void ReadResources(int InitialValue, string HomePath, CustomNonce IsPreserveSig)
+		internal void ReadResources(int InitialValue, string HomePath, TTokenCache IsPreserveSig)
 		{
 			Described();
 			Batch.EnumDiffNumber(InitialValue, HomePath, IsPreserveSig);

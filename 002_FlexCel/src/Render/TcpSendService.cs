@@ -192,16 +192,16 @@ namespace FlexCel.Render
 		}
 
 
-		private CustomNonce GetObjectChannel(TObjectType objType)
+		private TTokenCache GetObjectChannel(TObjectType objType)
 		{
 			switch (objType)
 			{
 				case TObjectType.Chart:
 
-					return CustomNonce.LessThanRole;
+					return TTokenCache.LessThanRole;
 
 				default: 
-					return CustomNonce.IsectStart;
+					return TTokenCache.IsectStart;
 			}
 		}
 
@@ -976,7 +976,7 @@ namespace FlexCel.Render
 
 				TaggerFactory hso = new TaggerFactory(TFlxFontStyles.None);
 				// Text goes in its own channel, separate from the shape drawing.
-				fGraphics.DrawChannel(CustomNonce.Clippy, null);
+				fGraphics.DrawChannel(TTokenCache.Clippy, null);
 
 				NodeType rtf = new NodeType(ReplyWith(sp.TextAsRichString(fWorkbook)), TFlxReadingOrder.Context);
 

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		private BecomeSlave(int aId): base(aId){}
 
         	
-		private BecomeSlave(TNameList globals, int aId, byte[] data, FlexCel.Core.CustomNonce context)
+		private BecomeSlave(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
 			: this(aId)
 		{
 			// The layout is the one UpdateTrigger writes: byte 0 SpanStack, byte 1 KeyboardMap,
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 			PlainText = PixelateEffect.TestJavaScript(globals, -1, -1, data, 8, FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6), false, context, out CachedBools, out BreakTillCache);
 		}
 
-		internal static BecomeSlave BeginChange(TNameList globals, int aId, byte[] data, FlexCel.Core.CustomNonce context)
+		internal static BecomeSlave BeginChange(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
 		{return new BecomeSlave(globals, aId, data, context);}
 
 		internal static BecomeSlave IntSize(FlexCel.Core.ExcelFile xls, byte id, string text, TypeManager typeManager, int index, bool clearFlag)

@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// cached value starts at 6, the option flags are at 14, the token length is at 20 and the
 		/// tokens start at 22.
 		/// </summary>
-		private CheckedExpr(TNameList globals, byte[] data, CustomNonce loadContext)
+		private CheckedExpr(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
 			this.ExpiryDate = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
 			this.MaxReadCount = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
@@ -379,12 +379,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static CheckedExpr AsXmlDocument(TNameList globals, byte[] data, CustomNonce loadContext)
+		internal static CheckedExpr AsXmlDocument(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
 			return new CheckedExpr(globals, data, loadContext);
 		}
 
-		internal static CheckedExpr ParseNull(TNameList globals, byte[] data, CustomNonce loadContext)
+		internal static CheckedExpr ParseNull(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
 			return new CheckedExpr(globals, data, loadContext);
 		}

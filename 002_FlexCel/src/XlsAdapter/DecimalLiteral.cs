@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// cached result. Bytes 12 and 13 hold the formula length, and the formula starts at byte
 		/// 14.
 		/// </summary>
-		private DecimalLiteral(TNameList FunctionToken, int AutoCreate, byte[] CurrentIndent, CustomNonce IsMasterResult)
+		private DecimalLiteral(TNameList FunctionToken, int AutoCreate, byte[] CurrentIndent, TTokenCache IsMasterResult)
 		{
 			// Checked cast: a value above 65535 throws instead of wrapping.
 			TraceLevel = checked((ushort)AutoCreate);
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			AdminDb = PixelateEffect.TestJavaScript(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.LeafMFunc.FindMethodInfo(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
 		}
 
-		internal static DecimalLiteral CompleteItem(TNameList Iterators, int  MappedType, byte[] RetentionDays, CustomNonce DailyToken)
+		internal static DecimalLiteral CompleteItem(TNameList Iterators, int  MappedType, byte[] RetentionDays, TTokenCache DailyToken)
 		{
 			return new DecimalLiteral(Iterators, MappedType, RetentionDays, DailyToken);
 		}

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// Context of the formulas being loaded.
 		/// </summary>
 		[Borrower]
-		protected readonly FlexCel.Core.CustomNonce ObjectCache;
+		protected readonly FlexCel.Core.TTokenCache ObjectCache;
 
 		/// <summary>
 		/// Reader of a workbook in virtual mode, which hands the cells to the application instead
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructor
 		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, CV_real password, TXlsBiffVersion biffVersion,
-			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, TWorkbookGlobals globals)
+			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;
 			Resouces = fontList;

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 
         internal ExportedType(TNameList nameList,
             ulong requestMinimum,
-            byte[] objects, int getargsMethod, int getKwargsMethod, CustomNonce ppFrame)
+            byte[] objects, int getargsMethod, int getKwargsMethod, TTokenCache ppFrame)
         {
             RequestMinimum = requestMinimum;
             UsageVector strict = new UsageVector(ppFrame);

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 	internal interface IBiffRecordTarget
 	{
 		/// <summary>Takes record 2170; TargetRuntime.FormatLocation in the copy fed by ResponseStatus.</summary>
-		void ActiveFormTest(AnyNode record, TNameList globals, FlexCel.Core.CustomNonce loadContext, Router3 sheetRefs);
+		void ActiveFormTest(AnyNode record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
 
 		/// <summary>Takes record 82; TargetRuntime.ReadCache in the copy fed by ResponseStatus.</summary>
 		void AddCommand(DictionaryKey record);
@@ -460,7 +460,7 @@ namespace FlexCel.XlsAdapter
 		void SetIsRequired(LeafFieldList record);
 
 		/// <summary>Takes record 433; TargetRuntime.Install in the copy fed by ResponseStatus.</summary>
-		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.CustomNonce loadContext, Router3 sheetRefs);
+		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
 
 		/// <summary>Takes record 430; TargetRuntime.SetKeyColumns in the copy fed by ResponseStatus.</summary>
 		void SetRawPosition(PrepareInfo record);

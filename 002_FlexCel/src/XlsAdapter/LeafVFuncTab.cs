@@ -21,9 +21,9 @@ namespace FlexCel.XlsAdapter
 		/// The context of the formulas being loaded.
 		/// </summary>
 		[Borrower]
-		internal readonly CustomNonce LoadContext;
+		internal readonly TTokenCache LoadContext;
 
-		internal LeafVFuncTab(int id, byte[] data, TNameList names, CustomNonce loadContext, EnumClass continuation)
+		internal LeafVFuncTab(int id, byte[] data, TNameList names, TTokenCache loadContext, EnumClass continuation)
 			: base(id, data, continuation)
 		{
 			Names = names;

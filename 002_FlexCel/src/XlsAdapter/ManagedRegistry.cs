@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 			data = rec.StateField;
 
 			TNameList names = loader.SetColor;
-			CustomNonce formulaContext = names.MimeMapping.TimeSpanField;
+			TTokenCache formulaContext = names.MimeMapping.TimeSpanField;
 			fFormula1 = ReadFormula(names, formulaContext, data, ref pos);
 			fFormula2 = ReadFormula(names, formulaContext, data, ref pos);
 
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		/// The first word is the byte count of the tokens, the second is unused. A count of 0 means
 		/// there is no formula.
 		/// </summary>
-		private static TParsedTokenList ReadFormula(TNameList names, CustomNonce formulaContext, byte[] data, ref int pos)
+		private static TParsedTokenList ReadFormula(TNameList names, TTokenCache formulaContext, byte[] data, ref int pos)
 		{
 			int len = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 			pos += 4;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal static class PixelateEffect
 	{
-		public static TParsedTokenList TestJavaScript(TNameList instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
+		public static TParsedTokenList TestJavaScript(TNameList instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, TTokenCache sourceOffset, out bool coordinates, out bool typeFlags)
 		{
 			
 			UsageVector Start = new UsageVector(sourceOffset);
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static TParsedTokenList VisitSource(TNameList x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
+		internal static TParsedTokenList VisitSource(TNameList x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, TTokenCache sourceOffset)
 		{
 			bool isInterlaced, Couners;
 

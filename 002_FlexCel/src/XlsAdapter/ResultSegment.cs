@@ -73,7 +73,7 @@ internal class ResultSegment
     }
 
     internal void GetNextHi(Startup startup, TNameList nameList,
-        FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
+        FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
     {
         // Entries read before any range has started are discarded.
         if (TextLine.Count > 0)
@@ -84,7 +84,7 @@ internal class ResultSegment
     }
 
     internal void GetNextBatch(AnyNode node, TNameList nameList,
-        FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
+        FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
     {
         List<CountsEntity> rowSize = null;
         // A pending list set by AssertSet takes priority for exactly one entry, then later entries

@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
         #endregion Variables
 
         #region Constructors
-        private TNameRecord(TNameList properties, int size, byte[] array, CustomNonce nonce)
+        private TNameRecord(TNameList properties, int size, byte[] array, TTokenCache nonce)
         {
             this.LineOffset = size;
 
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
         }
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
-        internal static TNameRecord TestBlobSAS(TNameList properties, int size, byte[] array, CustomNonce nonce)
+        internal static TNameRecord TestBlobSAS(TNameList properties, int size, byte[] array, TTokenCache nonce)
         {
             return new TNameRecord(properties, size, array, nonce);
         }

@@ -49,7 +49,7 @@ internal partial class TWorkbookGlobals
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
-		TimeSpanField = new FlexCel.Core.CustomNonce();
+		TimeSpanField = new FlexCel.Core.TTokenCache();
 		WriteFloat = new AlbumCase();
 		CustomXmlParts = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
@@ -273,7 +273,7 @@ internal partial class TWorkbookGlobals
 	internal NulloResponse VisibleRange => p83fce3cfee9d415389127d0f78787857;
 
 	/// <summary>The cache of parsed formulas.</summary>
-	internal FlexCel.Core.CustomNonce TimeSpanField;
+	internal FlexCel.Core.TTokenCache TimeSpanField;
 	internal ErrorDialog XmlnsNamespace;
 	internal TgaExporter pe38d76f54333440bb7753f62507f6608;
 	/// <summary>The theme.</summary>

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] MoveAllBack;
 
-		public ResponseTypes(byte[] array, ref int i, TNameList doc, CustomNonce opt)
+		public ResponseTypes(byte[] array, ref int i, TNameList doc, TTokenCache opt)
 		{
 			int size = LeafMFunc.FindMethodInfo(array, i);
 			i += 2;

@@ -12,12 +12,12 @@ namespace FlexCel.XlsAdapter
 		#region UsageVector
 		private bool NameContainer;
 		private bool MsftEventData;
-		private FlexCel.Core.CustomNonce Failure;
+		private FlexCel.Core.TTokenCache Failure;
 		private const int NullableOf = 255;//Can't be 0xFF, we use -1 to mark missing sheet reference.
         private Router3 ParentWindow;
 
 
-      public UsageVector(FlexCel.Core.CustomNonce failure)
+      public UsageVector(FlexCel.Core.TTokenCache failure)
 		{
 			Failure = failure;
 		}
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
+		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.TTokenCache nonce)
 		{
 			FlexCel.Core.TParsedToken token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the tokens of the record data: length bytes from start.
 		/// </summary>
-		internal ViewModel5(TNameList names, ulong key, byte[] data, int start, int length, CustomNonce loadContext)
+		internal ViewModel5(TNameList names, ulong key, byte[] data, int start, int length, TTokenCache loadContext)
 		{
 			AddHandler = key;
 			bool hasSubtotal, hasAggregate;

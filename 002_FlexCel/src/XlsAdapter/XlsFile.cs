@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override CustomNonce AccessorSecond
+		internal override TTokenCache AccessorSecond
 		{
 			get
 			{

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 
 namespace FlexCel.Core
 {
-	internal class CustomNonce
+	internal class TTokenCache
 	{
 		private readonly Dictionary<EvalReader, TFunctionToken> BufferStream;
 		private readonly MutexProtector TargetThread;
 
-		internal CustomNonce() {
+		internal TTokenCache() {
 			BufferStream = new Dictionary<EvalReader, TFunctionToken>();
 			TargetThread = new MutexProtector();
         }

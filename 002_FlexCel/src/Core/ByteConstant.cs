@@ -195,7 +195,7 @@ namespace FlexCel.Core
             // it is passed on, or the compiler rejects the use of an unassigned local.
             TFunctionAndCache Func2;
             Func2.Permanent = Func;
-            Func2.Property2 = AsBsonMinKey;
+            Func2.Cache = AsBsonMinKey;
             result = CancelDragDrop(TopFrames, Func2, HttpWebRequest);
             return result;
         }

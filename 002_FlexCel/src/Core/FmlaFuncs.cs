@@ -21,8 +21,8 @@ namespace FlexCel.Core
 
 			// When ChildModels is present, the new instance is registered under its WriterList,
 			// kind and argument count. CountCommit looks it up again through that registration.
-			if (IsXrds.Property2 != null)
-				IsXrds.Property2.LoadCardJson(IsXrds.Permanent.WriterList, Priority, Keyboard, this);
+			if (IsXrds.Cache != null)
+				IsXrds.Cache.LoadCardJson(IsXrds.Permanent.WriterList, Priority, Keyboard, this);
 		}
 
 		internal override TParsedTokenKind CheckpointData

@@ -4,13 +4,13 @@ namespace FlexCel.Core
 {
 	internal struct TFunctionAndCache
 	{
-		internal TTokenCache Property2;
+		internal TTokenCache Cache;
 		internal Heartbeat Permanent;
 
 		internal TFunctionAndCache(Heartbeat HasFiles, TTokenCache MultipleEntry)
 		{
 			Permanent = HasFiles;
-            Property2 = MultipleEntry;
+            Cache = MultipleEntry;
         }
 	}
 
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             FloatingWindow = MaxDepth.Permanent;
             // When a cache is supplied, the new instance registers itself under its function id,
             // type and argument count, so ForController can find it again.
-            if (MaxDepth.Property2 != null) MaxDepth.Property2.SkipEOL(MaxDepth.Permanent.LastTag, Reject, ReceiveCalls, this);
+            if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Permanent.LastTag, Reject, ReceiveCalls, this);
         }
 
         internal override TParsedTokenKind CheckpointData => LocaleENUS;

@@ -194,19 +194,19 @@ namespace FlexCel.Core
             // assigned field by field and never constructed, so both fields have to be set before
             // it is passed on, or the compiler rejects the use of an unassigned local.
             TFunctionAndCache Func2;
-            Func2.Permanent = Func;
+            Func2.Function = Func;
             Func2.Cache = AsBsonMinKey;
             result = CancelDragDrop(TopFrames, Func2, HttpWebRequest);
             return result;
         }
         /// <summary>
-        /// Chooses the token type from the function code in Func.Permanent.LastTag. Codes not
+        /// Chooses the token type from the function code in Func.Function.LastTag. Codes not
         /// listed fall through to CV_int. HasReturnLabel is handed only to the token types whose
         /// constructors take it; the others are built from the token class and Func alone.
         /// </summary>
         private static TFunctionToken CancelDragDrop(TParsedTokenKind Sensitive, TFunctionAndCache Func, byte HasReturnLabel)
         {
-            switch (Func.Permanent.LastTag)
+            switch (Func.Function.LastTag)
             {
                 // Code 0 is a listed case, so a descriptor whose LastTag was left at zero gets an
                 // ImportsClause and not the default CV_int.

@@ -17,12 +17,12 @@ namespace FlexCel.Core
 			: base(Keyboard)
 		{
 			this.SimpleOperand = Priority;
-			JumpList = IsXrds.Permanent;
+			JumpList = IsXrds.Function;
 
 			// When ChildModels is present, the new instance is registered under its WriterList,
 			// kind and argument count. CountCommit looks it up again through that registration.
 			if (IsXrds.Cache != null)
-				IsXrds.Cache.LoadCardJson(IsXrds.Permanent.WriterList, Priority, Keyboard, this);
+				IsXrds.Cache.LoadCardJson(IsXrds.Function.WriterList, Priority, Keyboard, this);
 		}
 
 		internal override TParsedTokenKind CheckpointData

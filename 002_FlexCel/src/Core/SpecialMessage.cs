@@ -5,11 +5,11 @@ namespace FlexCel.Core
 	internal struct TFunctionAndCache
 	{
 		internal TTokenCache Cache;
-		internal Heartbeat Permanent;
+		internal Heartbeat Function;
 
 		internal TFunctionAndCache(Heartbeat HasFiles, TTokenCache MultipleEntry)
 		{
-			Permanent = HasFiles;
+			Function = HasFiles;
             Cache = MultipleEntry;
         }
 	}
@@ -23,10 +23,10 @@ namespace FlexCel.Core
         protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, TFunctionAndCache MaxDepth) : base(ReceiveCalls)
         {
             LocaleENUS = Reject;
-            FloatingWindow = MaxDepth.Permanent;
+            FloatingWindow = MaxDepth.Function;
             // When a cache is supplied, the new instance registers itself under its function id,
             // type and argument count, so ForController can find it again.
-            if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Permanent.LastTag, Reject, ReceiveCalls, this);
+            if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
         }
 
         internal override TParsedTokenKind CheckpointData => LocaleENUS;

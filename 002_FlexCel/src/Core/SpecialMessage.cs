@@ -16,24 +16,24 @@ namespace FlexCel.Core
 
     internal abstract class TFunctionToken : TParsedToken
 	{
-        private TParsedTokenKind LocaleENUS;
+        private TParsedTokenKind FTokenKind;
         [Borrower]
         protected Heartbeat FloatingWindow;
 
         protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, TFunctionAndCache MaxDepth) : base(ReceiveCalls)
         {
-            LocaleENUS = Reject;
+            FTokenKind = Reject;
             FloatingWindow = MaxDepth.Function;
             // When a cache is supplied, the new instance registers itself under its function id,
             // type and argument count, so ForController can find it again.
             if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
         }
 
-        internal override TParsedTokenKind CheckpointData => LocaleENUS;
+        internal override TParsedTokenKind CheckpointData => FTokenKind;
 
         internal override void GenerateKey(TParsedTokenKind StateValue)
         {
-            LocaleENUS = StateValue;
+            FTokenKind = StateValue;
         }
 
         internal virtual bool MediaBubbling5()
@@ -47,13 +47,13 @@ namespace FlexCel.Core
         /// </summary>
         internal override TParsedToken ForController(TParsedTokenKind QueryResult, TTokenCache Rulers)
         {
-			if (QueryResult == LocaleENUS) return this;
+			if (QueryResult == FTokenKind) return this;
 			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
 
             // MemberwiseClone gives a shallow copy, so the clone shares FloatingWindow with this
             // instance.
             same = (TFunctionToken)MemberwiseClone();
-            same.LocaleENUS = QueryResult;
+            same.FTokenKind = QueryResult;
             Rulers.SkipEOL(FloatingWindow.LastTag, QueryResult, FArgCount, same);
 
             return same;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 	
 			// Equality compares the type, the argument count and the same FloatingWindow
 			// reference.
-			if (o.LocaleENUS != LocaleENUS || o.FArgCount != FArgCount || o.FloatingWindow != FloatingWindow) 
+			if (o.FTokenKind != FTokenKind || o.FArgCount != FArgCount || o.FloatingWindow != FloatingWindow) 
                 return false;
 	
 			return true;

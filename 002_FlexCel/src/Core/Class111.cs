@@ -119,7 +119,7 @@ namespace FlexCel.Core
 				default:
                     // An unknown code is reported as unsupported functionality and then gives
                     // #VALUE!.
-                    IStackSaver.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, FloatingWindow.RegexType);
+                    IStackSaver.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, FFunction.RegexType);
 					return TFlxFormulaErrorValue.ErrValue;
 
 			}

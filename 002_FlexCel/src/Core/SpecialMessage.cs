@@ -18,12 +18,12 @@ namespace FlexCel.Core
 	{
         private TParsedTokenKind FTokenKind;
         [Borrower]
-        protected Heartbeat FloatingWindow;
+        protected Heartbeat FFunction;
 
         protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, TFunctionAndCache MaxDepth) : base(ReceiveCalls)
         {
             FTokenKind = Reject;
-            FloatingWindow = MaxDepth.Function;
+            FFunction = MaxDepth.Function;
             // When a cache is supplied, the new instance registers itself under its function id,
             // type and argument count, so ForController can find it again.
             if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
@@ -48,29 +48,29 @@ namespace FlexCel.Core
         internal override TParsedToken ForController(TParsedTokenKind QueryResult, TTokenCache Rulers)
         {
 			if (QueryResult == FTokenKind) return this;
-			if (Rulers.ValidateUrl(FloatingWindow.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
+			if (Rulers.ValidateUrl(FFunction.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
 
-            // MemberwiseClone gives a shallow copy, so the clone shares FloatingWindow with this
+            // MemberwiseClone gives a shallow copy, so the clone shares FFunction with this
             // instance.
             same = (TFunctionToken)MemberwiseClone();
             same.FTokenKind = QueryResult;
-            Rulers.SkipEOL(FloatingWindow.LastTag, QueryResult, FArgCount, same);
+            Rulers.SkipEOL(FFunction.LastTag, QueryResult, FArgCount, same);
 
             return same;
         }
 
         internal override TParsedToken TestNoLock() { return this; }
 
-        internal Heartbeat Substitute2() { return FloatingWindow; }
+        internal Heartbeat Substitute2() { return FFunction; }
 
 
         internal override bool GetCursorPos(TParsedToken Heading)
         {
             if (!(Heading is TFunctionToken o)) return false;
 	
-			// Equality compares the type, the argument count and the same FloatingWindow
+			// Equality compares the type, the argument count and the same FFunction
 			// reference.
-			if (o.FTokenKind != FTokenKind || o.FArgCount != FArgCount || o.FloatingWindow != FloatingWindow) 
+			if (o.FTokenKind != FTokenKind || o.FArgCount != FArgCount || o.FFunction != FFunction) 
                 return false;
 	
 			return true;
@@ -248,7 +248,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList Substitution, TFormulaCellContext Representation, TRangeAggregator AskForLocation, TEvalState UniqueKey, TEvaluationId Transient)
         {
-            string fn = FloatingWindow.RegexType != null ? FloatingWindow.RegexType : "Unknown Function";
+            string fn = FFunction.RegexType != null ? FFunction.RegexType : "Unknown Function";
             Representation.ListIterations(TUnsupportedFormulaErrorType.MissingFunction, fn);
             return TFlxFormulaErrorValue.ErrNA;
         }

@@ -110,7 +110,7 @@ namespace FlexCel.Core
                     return retValue;
                 default:
                     // Unknown codes are reported as unsupported before returning #VALUE!.
-                    Personal.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, FloatingWindow.LogOnToolTip);
+                    Personal.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, FFunction.LogOnToolTip);
                     return TFlxFormulaErrorValue.ErrValue;
             }
         }

@@ -44,7 +44,7 @@ namespace FlexCel.Tests
 
 		private static byte Id(object token)
 		{
-			return Convert.ToByte(TokenType.GetProperty("CheckpointData", Any).GetValue(token));
+			return Convert.ToByte(TokenType.GetProperty("TokenKind", Any).GetValue(token));
 		}
 
 		[Fact]

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Abstract Overrides
 
-		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.FixedValue;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.FixedValue;
 
         internal override object Evaluate(TParsedTokenList HasParams, TFormulaCellContext ShowToDoList, TRangeAggregator CheckedToken, TEvalState IdGenerator, TEvaluationId Dispatched)
 		{

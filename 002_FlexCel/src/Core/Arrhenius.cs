@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal static readonly NegativeEnum NewBodyPos = new NegativeEnum();
 		#endregion 
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 		private CancelStrings() : base(2) {}
 		#endregion 
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		#endregion 
 
 		#region Overrides
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 		
 		#endregion
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

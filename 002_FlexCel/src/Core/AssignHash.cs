@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 		#region IOpCode Members
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.SlashChar;} 
 		}

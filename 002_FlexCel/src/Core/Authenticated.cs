@@ -18,7 +18,7 @@ namespace FlexCel.Core
             CookieName = WholeWords;
 		}
 
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.WButton; } }
+        internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.WButton; } }
 
 		#region TParsedType Members
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.Poly2Idx  = Increment;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get 
 			{

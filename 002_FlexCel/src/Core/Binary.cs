@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			Resolving = Tracks;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -193,7 +193,7 @@ namespace FlexCel.Core
 		private NodeLocation(): base(2){}
 
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.SecParent;}
         }
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 		private Operator(): base(2){}
 
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.OkButton;}
         }
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 		private CInt64Id(): base(2){}
 
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.Primary;}
         }

@@ -44,7 +44,7 @@ namespace FlexCel.Core
         internal override CastExpression ModelDirective(int DerivedPerson, int ILStart, AtomController IsEndOfStream)
         {
             // The code is derived as in Model11, but starting one code higher.
-            var newStatusCode = (TParsedTokenKind)((byte)(int)CheckpointData + 37 - 45);
+            var newStatusCode = (TParsedTokenKind)((byte)(int)TokenKind + 37 - 45);
             var NewEscalate = WriteLine ? Escalate : Test2Keys(Escalate + DerivedPerson, IsEndOfStream);
             var NewMethodMapKey = InsertModeImpl ? MethodMapKey : SetBatchSize(MethodMapKey + ILStart, IsEndOfStream);
             var NewBottomFiller = CbRange ? BottomFiller : Test2Keys(BottomFiller + DerivedPerson, IsEndOfStream);

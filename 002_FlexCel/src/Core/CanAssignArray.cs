@@ -10,7 +10,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {

@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override TParsedTokenKind CheckpointData => BloggerTab;
+		internal override TParsedTokenKind TokenKind => BloggerTab;
 
 		internal override TParsedToken ForController(TParsedTokenKind Levels, TTokenCache OrderDetails)
 		{

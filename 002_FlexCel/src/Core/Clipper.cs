@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			ReferenceId = NumericValue;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get { return ReferenceId; }
 		}

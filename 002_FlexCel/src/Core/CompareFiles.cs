@@ -665,7 +665,7 @@ namespace FlexCel.Core
 		{
 			for (int num = AutoHideSize; num >= 0; num = checked(num - 1))
 			{
-				if (PoolCount[num].CheckpointData != TParsedTokenKind.CharacterSet && PoolCount[num].CheckpointData != TParsedTokenKind.CModReqD)
+				if (PoolCount[num].TokenKind != TParsedTokenKind.CharacterSet && PoolCount[num].TokenKind != TParsedTokenKind.CModReqD)
 				{
 					return num;
 				}

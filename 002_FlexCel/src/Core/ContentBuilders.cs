@@ -412,7 +412,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -568,7 +568,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -604,7 +604,7 @@ namespace FlexCel.Core
 
 		#region Properties
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -644,7 +644,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -682,7 +682,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -726,7 +726,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -759,7 +759,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -794,7 +794,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -496,7 +496,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The token kind is the same for both true and false; only NewState tells them apart.
         /// </summary>
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		CryptoKey(): base(2) {}
 
-		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.DataWriter;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.DataWriter;
 
 		#region Ordering Members
 

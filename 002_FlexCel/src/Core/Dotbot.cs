@@ -638,7 +638,7 @@ namespace FlexCel.Core
 			return -Containers;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.HasRet;}
 		}
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return  TParsedTokenKind.TrackingSpan;}
 		}
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get	{return TParsedTokenKind.ConditionTrue;}
 		}

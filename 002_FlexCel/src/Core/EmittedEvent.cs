@@ -6,7 +6,7 @@ internal class EmittedEvent : Accessor
 {
 	internal static readonly EmittedEvent BytesReceived = new EmittedEvent();
 
-	internal override TParsedTokenKind CheckpointData => TParsedTokenKind.CancelPrompt;
+	internal override TParsedTokenKind TokenKind => TParsedTokenKind.CancelPrompt;
 
 	private EmittedEvent()
 		: base(0)

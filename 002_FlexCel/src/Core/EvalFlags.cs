@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		private EvalFlags():base(2){}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get 
 			{

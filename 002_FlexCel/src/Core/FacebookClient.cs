@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			return ad.FileNames == this.FileNames;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -570,7 +570,7 @@ namespace FlexCel.Core
 		{
 			for (int i = IsFromFile; i >= 0; i--)
 			{
-				if (FireTimestamp[i].CheckpointData != TParsedTokenKind.MaxIterCnt && FireTimestamp[i].CheckpointData != TParsedTokenKind.ShowHelpEnv) return i;
+				if (FireTimestamp[i].TokenKind != TParsedTokenKind.MaxIterCnt && FireTimestamp[i].TokenKind != TParsedTokenKind.ShowHelpEnv) return i;
 			}
 
 			FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "Token formula");

@@ -83,7 +83,7 @@ namespace FlexCel.Core
         private StockResponses(){}
         #endregion Singleton 
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.NullableRoleId; }
         }
@@ -150,7 +150,7 @@ namespace FlexCel.Core
         private SearchPanel(){}
         #endregion Singleton 
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.Undefined; }
         }

@@ -17,7 +17,7 @@ namespace FlexCel.Core
                 RequestUri.Identification.SendHelpPage(RequestUri.FtrCtr.VerticalOffset, Callstack, CurrentNode, this);
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {

@@ -100,7 +100,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get { return TParsedTokenKind.MockClient; }
 		}
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 			return HasScore(Keyword, file, sheet, t);
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get { return TParsedTokenKind.MockClient; }
 		}

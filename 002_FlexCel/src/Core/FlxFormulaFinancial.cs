@@ -459,7 +459,7 @@ namespace FlexCel.Core
 			ButtonAuto = Number;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

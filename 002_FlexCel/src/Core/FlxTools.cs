@@ -52,7 +52,7 @@ namespace FlexCel.Core
             return (double)xFuncFormulaConst.myObject == (double)myObject;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             return xFuncFormulaConst.myDouble == myDouble;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -287,7 +287,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -311,7 +311,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -333,7 +333,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -356,7 +356,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -378,7 +378,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -408,7 +408,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -431,7 +431,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -571,7 +571,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override TParsedTokenKind CheckpointData => AllLower;
+        internal override TParsedTokenKind TokenKind => AllLower;
 
         /// <summary>
         /// Changes the kind in place and returns the same instance, not a copy.
@@ -807,7 +807,7 @@ namespace FlexCel.Core
         {
             // The low byte of the kind is moved down by 8 (36 - 44). The result is used as the
             // kind of the resolved reference.
-            int newType = (byte)(int)CheckpointData + 36 - 44;
+            int newType = (byte)(int)TokenKind + 36 - 44;
             // Only relative parts are shifted and wrapped. Absolute parts keep their stored value.
             int newRow = (Absrow ? Row : EnsureLoaded(Row + side1, ParametersJSON));
             int newCol = (Abscol ? Col : TestRemoveAt(Col + side2, ParametersJSON));

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				IsXrds.Cache.LoadCardJson(IsXrds.Function.WriterList, Priority, Keyboard, this);
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -9,7 +9,7 @@ internal sealed class ForceParse : FubuRuntime
 {
 	private readonly object SudoRequired;
 
-	internal override TParsedTokenKind CheckpointData => TParsedTokenKind.UInteger;
+	internal override TParsedTokenKind TokenKind => TParsedTokenKind.UInteger;
 
 	internal ForceParse(int TraceLevel)
 	{

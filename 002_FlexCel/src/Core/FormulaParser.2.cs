@@ -120,7 +120,7 @@ namespace FlexCel.Core
 			SparseKey = PassedModules;
 		}
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 
         internal static readonly SparkleDelay AclMetaRead = new SparkleDelay();
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -298,7 +298,7 @@ namespace FlexCel.Core
             AzureSettings = Member5;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -598,7 +598,7 @@ namespace FlexCel.Core
 
 		#region InjectXML
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.NodeSize; }
         }

@@ -99,7 +99,7 @@ namespace FlexCel.Core
 	{
 		private DebugLogger() { }
 
-		internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.Configs; } }
+		internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.Configs; } }
 
 		internal static readonly DebugLogger Scoped = new DebugLogger();
 
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 	{
 		private OutputNode() : base(2) { }
 
-		internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.CausedByTag; } }
+		internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.CausedByTag; } }
 
 		internal static readonly OutputNode ScrollMode = new OutputNode();
 

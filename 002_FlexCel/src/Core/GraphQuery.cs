@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 		private GraphQuery():base(1){}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 		 get 
 		 { 

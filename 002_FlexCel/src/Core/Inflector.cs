@@ -68,7 +68,7 @@ namespace FlexCel.Core
 			return ParseStructRef(StructText, File, Sheet, Table);
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get{return TParsedTokenKind.Attached;}
 		}

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return JobsToDelete;}
 		}

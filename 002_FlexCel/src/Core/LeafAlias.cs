@@ -11,7 +11,7 @@ namespace FlexCel.Core
             this.Forwarded = Creator;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.NodeSize; }
         }

@@ -382,7 +382,7 @@ namespace FlexCel.Core
             Ldflda = edmMaxLength;
         }
 
-        internal override TParsedTokenKind CheckpointData => NoAttributes;
+        internal override TParsedTokenKind TokenKind => NoAttributes;
 
         internal override TParsedToken ForController(TParsedTokenKind accumulatedSource, TTokenCache context)
         {

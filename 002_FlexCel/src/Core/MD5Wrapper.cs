@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -50,7 +50,7 @@ namespace FlexCel.Core
         internal override CastExpression ModelDirective(int BsonArray, int Warnings, AtomController Symmetry)
         {
             // The byte cast keeps the derived code inside 0 to 255 after the subtraction of 8.
-            var newStatusCode = (TParsedTokenKind)((byte)(int)CheckpointData + 36 - 44);
+            var newStatusCode = (TParsedTokenKind)((byte)(int)TokenKind + 36 - 44);
             var NewMD5Checksum = CodeTypeMask ? Restart : Test2Keys(Restart + BsonArray, Symmetry);
             var NewScan = AllLower ? TextViewList : SetBatchSize(TextViewList + Warnings, Symmetry);
             return new PropertyGetter(newStatusCode, NewMD5Checksum, NewScan, CodeTypeMask, AllLower);

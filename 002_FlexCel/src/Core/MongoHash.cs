@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			return Start.Tooltip == Tooltip; //comparing doubles is fine, since the same conversion was used.
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

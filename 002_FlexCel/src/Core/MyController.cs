@@ -217,7 +217,7 @@ namespace FlexCel.Core
             MiniToolStrip = inRefIndex;
         }
 
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.SudoRequired; } }
+        internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.SudoRequired; } }
 
         /// <summary>
         /// Equal only when both indexes match.
@@ -247,7 +247,7 @@ namespace FlexCel.Core
     internal class VimHost : EsDriveInfo
     {
         private VimHost() : base(0) { }
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.IndexerAccess; } }
+        internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.IndexerAccess; } }
         internal override TParsedToken TestNoLock() { return this; }
         internal static readonly VimHost Binders = new VimHost();
     }
@@ -262,7 +262,7 @@ namespace FlexCel.Core
             Invalid = inRefIndex;
         }
         
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.OrgWrite; } }
+        internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.OrgWrite; } }
 
         /// <summary>
         /// Equal only when both indexes match.

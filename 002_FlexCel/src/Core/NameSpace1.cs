@@ -154,7 +154,7 @@ namespace FlexCel.Core
             ColorInHigh = col;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -221,7 +221,7 @@ namespace FlexCel.Core
         /// </summary>
         static internal readonly BlobEntity ConfirmNo = new BlobEntity();
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -247,7 +247,7 @@ namespace FlexCel.Core
             Anonymous = id;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -298,7 +298,7 @@ namespace FlexCel.Core
             MaxCopyTime = endIndex;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {
@@ -644,7 +644,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {

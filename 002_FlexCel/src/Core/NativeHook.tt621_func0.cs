@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			CartIdReprompt = IsFreeOfCharge;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

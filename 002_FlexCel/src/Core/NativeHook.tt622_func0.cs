@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		private SimpleProperty() {  }
 
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

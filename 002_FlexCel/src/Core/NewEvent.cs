@@ -68,7 +68,7 @@ namespace FlexCel.Core
 			return LogsFor(column1, wb, tSheet, table);
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.FlushCount;}
 		}

@@ -578,7 +578,7 @@ namespace FlexCel.Core
 			return H.Violet == Violet;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

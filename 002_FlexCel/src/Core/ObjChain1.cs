@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			return ToStore.Processes == Processes && ToStore.TextBrush == TextBrush;
 		}
 
-		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.FlushCount;}}
+		internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.FlushCount;}}
 		internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.Ldelema;}}
 		internal override TParsedTokenKind CacheManager {get {return TParsedTokenKind.Ldelema;}}
 

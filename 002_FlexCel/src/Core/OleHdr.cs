@@ -33,7 +33,7 @@ namespace FlexCel.Core
             return c.Name == Name && c.CurrentSchemas == CurrentSchemas;
         }
 
-        internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.MockClient;}}
+        internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.MockClient;}}
         internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.ViewEngine;}}
         internal override TParsedTokenKind CacheManager { get { return TParsedTokenKind.ViewEngine; } }
 

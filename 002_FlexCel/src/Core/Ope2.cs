@@ -93,7 +93,7 @@ namespace FlexCel.Core
 		#region Constructors
 		private Entity3() {}
 		#endregion
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get{return TParsedTokenKind.ScriptName;}
 		}

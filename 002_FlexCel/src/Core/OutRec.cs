@@ -6,7 +6,7 @@ internal sealed class OutRec : Accessor
 {
 	internal static readonly OutRec LockedValue = new OutRec();
 
-	internal override TParsedTokenKind CheckpointData => TParsedTokenKind.TheProperties;
+	internal override TParsedTokenKind TokenKind => TParsedTokenKind.TheProperties;
 
 	private OutRec()
 		: base(2)

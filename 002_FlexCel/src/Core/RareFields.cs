@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			StateCollapsed = ReadWriteProp;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			PopAll = col;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.DotNet4List;}
 		}
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			ConfirmAccept = col;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.DotNet4List;}
 		}
@@ -324,7 +324,7 @@ namespace FlexCel.Core
 	internal class Murmur3AUnsafe: EnumMember
 	{
 		private Murmur3AUnsafe() : base(0){}
-		internal override TParsedTokenKind CheckpointData { get {return TParsedTokenKind.CharacterSet;}}
+		internal override TParsedTokenKind TokenKind { get {return TParsedTokenKind.CharacterSet;}}
 
 		internal override TParsedToken TestNoLock()
 		{
@@ -342,7 +342,7 @@ namespace FlexCel.Core
 			Closing = second;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.ContextMock;}
 		}
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 			CatchBlockRole = argument;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return EventPosition;}
 		}
@@ -487,7 +487,7 @@ namespace FlexCel.Core
 	internal abstract class ProgressRing: EnumMember
 	{
 		internal ProgressRing(int argument): base(0) { }
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.CModReqD;}
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		ResponseIds(): base(2) {}
 
-		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.CommandBus;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.CommandBus;
 
 		#region GotoStatement Members
 

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			return (double)IsLambdaExpr.Cell == (double)Cell ;
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

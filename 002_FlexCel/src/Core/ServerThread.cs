@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

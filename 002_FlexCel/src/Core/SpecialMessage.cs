@@ -29,7 +29,7 @@ namespace FlexCel.Core
             if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
         }
 
-        internal override TParsedTokenKind CheckpointData => FTokenKind;
+        internal override TParsedTokenKind TokenKind => FTokenKind;
 
         internal override void GenerateKey(TParsedTokenKind StateValue)
         {

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         }
 
         #region Overrides
-        internal override Connection CheckpointData
+        internal override Connection TokenKind
         {
             get
             {

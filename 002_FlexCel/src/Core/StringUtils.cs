@@ -39,7 +39,7 @@ namespace FlexCel.Core
             return (x.SourceBarValue == SourceBarValue);
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
 		{
 			get { return TParsedTokenKind.Attached; }
 		}

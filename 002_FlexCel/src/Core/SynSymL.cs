@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		
 		#endregion
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.DefaultMessage;}
 		}
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.Filter2;}
 		}

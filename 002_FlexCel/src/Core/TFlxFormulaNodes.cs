@@ -520,7 +520,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{
@@ -661,7 +661,7 @@ namespace FlexCel.Core
 		}
 
 		///<inheritdoc />
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		#endregion
 
         #region Internal Properties
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get {return TParsedTokenKind.PftPositive;}
 		}
@@ -196,7 +196,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.ExpiresToken; }
         }
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal properties
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return Parentheses; }
         }
@@ -345,7 +345,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.Declare; }
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         protected int FArgCount;
         [return: Alias("TFormulaValue")]
         abstract internal object Evaluate(TParsedTokenList RawDocuments, TFormulaCellContext Asserted, TRangeAggregator Controls, TEvalState ClientSecret, TEvaluationId SkipFinally);
-        abstract internal TParsedTokenKind CheckpointData { get; }
+        abstract internal TParsedTokenKind TokenKind { get; }
 
 
         internal TParsedToken(int LongValue)
@@ -46,7 +46,7 @@ namespace FlexCel.Core
         {
             get
             {
-                return HasAggregates(CheckpointData);
+                return HasAggregates(TokenKind);
             }
         }
 
@@ -54,7 +54,7 @@ namespace FlexCel.Core
         {
             get
             {
-                return CheckpointData;
+                return TokenKind;
             }
         }
 

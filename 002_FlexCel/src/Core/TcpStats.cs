@@ -140,7 +140,7 @@ namespace FlexCel.Core
             FullMutex = TitleBar;
         }
 
-        internal override TParsedTokenKind CheckpointData { get { return CoreQueue; } }
+        internal override TParsedTokenKind TokenKind { get { return CoreQueue; } }
         internal override TParsedToken ForController(TParsedTokenKind DataTokens, TTokenCache ParentId)
         {
             CoreQueue = DataTokens;

@@ -95,7 +95,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.OffColumnStart; } } 
+        internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.OffColumnStart; } } 
 
 
         public string GetUsedMethods(bool UpdateMillis)

@@ -9,7 +9,7 @@ namespace FlexCel.Core
             Calltype = StreamsToSend;
         }
 
-        internal override TParsedTokenKind CheckpointData => Calltype;
+        internal override TParsedTokenKind TokenKind => Calltype;
 
         /// <summary>
         /// This changes the stored type on this same instance and returns it; no copy is made.

@@ -509,7 +509,7 @@ namespace FlexCel.Core
 
         private void GetOuterLeft(TParsedToken OldProxy)
         {
-            if (OldProxy.CheckpointData != TParsedTokenKind.CharacterSet && OldProxy.CheckpointData != TParsedTokenKind.CModReqD)
+            if (OldProxy.TokenKind != TParsedTokenKind.CharacterSet && OldProxy.TokenKind != TParsedTokenKind.CModReqD)
                 Survivors = Variable.MoreOptions;
 
             Variable.BuildQuery(OldProxy);

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		#region Tokens
 		internal int RealNameOffset;
 		internal int TrueBlock;
-		internal override TParsedTokenKind CheckpointData {get {return TParsedTokenKind.CharsAll;}}
+		internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.CharsAll;}}
 		#endregion
 
 		#region Comparer

@@ -680,7 +680,7 @@ namespace FlexCel.Core
 			DefaultLocale = ScopeCompleted;
 		}
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
     	{
             get
 			{

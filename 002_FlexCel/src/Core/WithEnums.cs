@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		WithEnums(): base(2) {}
 
-		internal override TParsedTokenKind CheckpointData => TParsedTokenKind.NgProperty;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.NgProperty;
 
 		#region GotoStatement Members
 

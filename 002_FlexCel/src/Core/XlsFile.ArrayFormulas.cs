@@ -76,7 +76,7 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get
             {

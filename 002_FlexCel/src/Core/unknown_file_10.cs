@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			return ((double)ac.IndentChars) == ((double)this.IndentChars);
 		}
 
-		internal override TParsedTokenKind CheckpointData
+		internal override TParsedTokenKind TokenKind
 		{
 			get
 			{

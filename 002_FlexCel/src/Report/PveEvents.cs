@@ -105,7 +105,7 @@ namespace FlexCel.Report
             this.ReturnCode = fun;
         }
 
-        internal override TParsedTokenKind CheckpointData
+        internal override TParsedTokenKind TokenKind
         {
             get { return TParsedTokenKind.None; }
         }

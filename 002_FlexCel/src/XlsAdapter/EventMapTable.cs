@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			firstStream.WriteByte((byte)value.CheckpointData);
+			firstStream.WriteByte((byte)value.TokenKind);
 
 			switch (key)
 			{

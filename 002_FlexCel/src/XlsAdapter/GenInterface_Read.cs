@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
                     // Sub-type 0 needs exactly 5 tokens, the first a Mapper; only that first token
                     // is kept as the new one-token formula.
                     if (cfStartline.ClientProcess.MovedItems != 5) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 					return true;
 				case 1:
                     if (cfStartline.ClientProcess.MovedItems != 4) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
@@ -352,10 +352,10 @@ namespace FlexCel.XlsAdapter
                     // as the operand.
                     if (cfStartline.ClientProcess.MovedItems != 6) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.BeginsWith;
 					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
@@ -363,10 +363,10 @@ namespace FlexCel.XlsAdapter
 				case 3:
                     if (cfStartline.ClientProcess.MovedItems != 6) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.EndsWith;
 					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
         internal override TParsedTokenKind TokenKind => FTokenKind;
 
-        internal override void GenerateKey(TParsedTokenKind StateValue)
+        internal override void SetTokenKind(TParsedTokenKind StateValue)
         {
             FTokenKind = StateValue;
         }

@@ -1781,7 +1781,7 @@ namespace FlexCel.Core
             return this;
         }
 
-        internal virtual void GenerateKey(TParsedTokenKind TextLines)
+        internal virtual void SetTokenKind(TParsedTokenKind TextLines)
         { }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace FlexCel.Core
 
         protected override void IsStale()
         {
-            Variable[Survivors].GenerateKey(TestMapInt32(TParsedTokenKind.ReadAsString, TFmReturnType.Ref));
+            Variable[Survivors].SetTokenKind(TestMapInt32(TParsedTokenKind.ReadAsString, TFmReturnType.Ref));
         }
 
         protected override void SwitchOut(int IntRange)

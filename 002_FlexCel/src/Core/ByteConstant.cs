@@ -183,13 +183,13 @@ namespace FlexCel.Core
         /// <summary>
         /// Builds the token for a call to a built-in function. The external lookup in AsBsonMinKey
         /// is asked first, with the function code, the token class and the byte argument; when
-        /// ValidateUrl returns true its result is used and the built-in table is skipped, so the
+        /// TryGetToken returns true its result is used and the built-in table is skipped, so the
         /// lookup can override any code the table knows.
         /// </summary>
         public static TFunctionToken CredWrite(TParsedTokenKind TopFrames, Heartbeat Func, byte HttpWebRequest, TTokenCache AsBsonMinKey)
         {
             TFunctionToken result;
-            if (AsBsonMinKey.ValidateUrl(Func.LastTag, TopFrames, HttpWebRequest, out result)) return result;
+            if (AsBsonMinKey.TryGetToken(Func.LastTag, TopFrames, HttpWebRequest, out result)) return result;
             // Func2 is a struct that bundles the function descriptor with the lookup. It is
             // assigned field by field and never constructed, so both fields have to be set before
             // it is passed on, or the compiler rejects the use of an unassigned local.

@@ -48,7 +48,7 @@ namespace FlexCel.Core
         internal override TParsedToken ForController(TParsedTokenKind QueryResult, TTokenCache Rulers)
         {
 			if (QueryResult == FTokenKind) return this;
-			if (Rulers.ValidateUrl(FFunction.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
+			if (Rulers.TryGetToken(FFunction.LastTag, QueryResult, FArgCount, out TFunctionToken same)) return same;
 
             // MemberwiseClone gives a shallow copy, so the clone shares FFunction with this
             // instance.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 			TargetThread = new MutexProtector();
         }
 
-        internal bool ValidateUrl(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, out TFunctionToken message)
+        internal bool TryGetToken(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, out TFunctionToken message)
 		{
 			return BufferStream.TryGetValue(new EvalReader(configsJson, commitIdIndex, commitsRate), out message);
 		}
@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			// Once more than 1024 entries exist the whole cache is dropped rather than evicting
 			// single ones.
 			if (BufferStream.Count > 1024) BufferStream.Clear();
-            // Add throws on a duplicate key, so callers must check ValidateUrl first.
+            // Add throws on a duplicate key, so callers must check TryGetToken first.
             BufferStream.Add(new EvalReader(configsJson, commitIdIndex, commitsRate), message);
 		}
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
             FFunction = MaxDepth.Function;
             // When a cache is supplied, the new instance registers itself under its function id,
             // type and argument count, so ForController can find it again.
-            if (MaxDepth.Cache != null) MaxDepth.Cache.SkipEOL(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
+            if (MaxDepth.Cache != null) MaxDepth.Cache.AddToken(MaxDepth.Function.LastTag, Reject, ReceiveCalls, this);
         }
 
         internal override TParsedTokenKind TokenKind => FTokenKind;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
             // instance.
             same = (TFunctionToken)MemberwiseClone();
             same.FTokenKind = QueryResult;
-            Rulers.SkipEOL(FFunction.LastTag, QueryResult, FArgCount, same);
+            Rulers.AddToken(FFunction.LastTag, QueryResult, FArgCount, same);
 
             return same;
         }

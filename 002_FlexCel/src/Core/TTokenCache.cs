@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			return BufferStream.TryGetValue(new EvalReader(configsJson, commitIdIndex, commitsRate), out message);
 		}
 
-		internal void SkipEOL(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, TFunctionToken message)
+		internal void AddToken(int configsJson, TParsedTokenKind commitIdIndex, int commitsRate, TFunctionToken message)
 		{
 			// Once more than 1024 entries exist the whole cache is dropped rather than evicting
 			// single ones.

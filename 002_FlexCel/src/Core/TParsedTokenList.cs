@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal class TParsedTokenList: IEnumerable
 	{
         [ValueBorrower]
-        private TParsedToken[] FailFace;
+        private TParsedToken[] FTokens;
 
         internal int UsernameTarget;
 
@@ -14,14 +14,14 @@ namespace FlexCel.Core
 
         internal TParsedTokenList(params TParsedToken[] IndentCaseBody)
 		{
-			FailFace = IndentCaseBody;
+			FTokens = IndentCaseBody;
 		}
 
         internal void AddEdgeToSEL()
         {
             // Puts the cursor one past the last token. The first DoDecode then returns the last
             // token, which starts the backward walk.
-            Granted = FailFace == null ? 0 : FailFace.Length;
+            Granted = FTokens == null ? 0 : FTokens.Length;
         }
 
         internal void CalculateTotal()
@@ -43,14 +43,14 @@ namespace FlexCel.Core
         internal bool AddVariables()
         {
             // True when nothing remains before the cursor for a backward walk.
-            return FailFace == null || Granted <= 0;
+            return FTokens == null || Granted <= 0;
         }
 
         internal bool TestVersion12()
         {
             // True when the cursor is on or past the last token, so a forward step would leave the
             // array.
-            return FailFace == null || Granted >= FailFace.Length - 1;
+            return FTokens == null || Granted >= FTokens.Length - 1;
         }
 
         [return: Borrower]
@@ -59,7 +59,7 @@ namespace FlexCel.Core
             // Decrements before reading. The cursor therefore always points at the token most
             // recently returned.
             Granted--;
-            return FailFace[Granted];
+            return FTokens[Granted];
         }
 
         [return: Borrower]
@@ -68,12 +68,12 @@ namespace FlexCel.Core
             Granted--;
             // Steps back past EnumMember tokens to the nearest other token. If every earlier token
             // is skipped, the index reaches -1 and the array access throws.
-            while (Granted >= 0 && (FailFace[Granted] is EnumMember))
+            while (Granted >= 0 && (FTokens[Granted] is EnumMember))
             {
                 Granted--;
             }
 
-            return FailFace[Granted];
+            return FTokens[Granted];
         }
 
         [return: Borrower]
@@ -82,27 +82,27 @@ namespace FlexCel.Core
             // Looks at the previous non-EnumMember token without moving the cursor. Returns null
             // when there is none.
             int Execution = Granted - 1;
-            while (Execution >= 0 && (FailFace[Execution] is EnumMember))
+            while (Execution >= 0 && (FTokens[Execution] is EnumMember))
             {
                 Execution--;
             }
             if (Execution < 0) return null;
-            return FailFace[Execution];
+            return FTokens[Execution];
         }
 
         [return: Borrower]
         internal TParsedToken ExecuteHandler()
         {
             Granted++;
-            return FailFace[Granted];
+            return FTokens[Granted];
         }
 
         internal int MovedItems
         {
             get
             {
-                if (FailFace == null) return 0;
-                return FailFace.Length;
+                if (FTokens == null) return 0;
+                return FTokens.Length;
             }
         }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         {
             get
             {
-                return FailFace == null || FailFace.Length == 0;
+                return FTokens == null || FTokens.Length == 0;
             }
         }
 
@@ -121,20 +121,20 @@ namespace FlexCel.Core
             // slot, and every reference index in them drops by one (threshold -1 shifts all).
             // Tokens before it only shift references that point past the cursor. For example, with
             // 5 tokens and the cursor at 2, slots 3 and 4 become 2 and 3.
-            TParsedToken[] rpnh = new TParsedToken[FailFace.Length-1];
-            for (int i = FailFace.Length-1; i > Granted; i--)
+            TParsedToken[] rpnh = new TParsedToken[FTokens.Length-1];
+            for (int i = FTokens.Length-1; i > Granted; i--)
             {
-                rpnh[i - 1] = FailFace[i];
-                PopulateStore(FailFace[i], -1);
+                rpnh[i - 1] = FTokens[i];
+                PopulateStore(FTokens[i], -1);
             }
 
             for (int i = Granted - 1; i >= 0; i--)
             {
-                rpnh[i] = FailFace[i];
+                rpnh[i] = FTokens[i];
                 PopulateStore(rpnh[i], Granted);
             }
 
-            FailFace = rpnh;
+            FTokens = rpnh;
         }
 
 
@@ -268,18 +268,18 @@ namespace FlexCel.Core
         {
             // Shares the same token array, and only the cursor is new. Changes through either
             // instance affect both.
-            return new TParsedTokenList(FailFace);
+            return new TParsedTokenList(FTokens);
         }
 
         internal TParsedTokenList Reshow()
         {
-            if (FailFace == null) return new TParsedTokenList(FailFace);
+            if (FTokens == null) return new TParsedTokenList(FTokens);
             // Deep copy: each token is copied through TestNoLock so that the two instances can
             // change independently.
-            TParsedToken[] Endianess = new TParsedToken[FailFace.Length];
+            TParsedToken[] Endianess = new TParsedToken[FTokens.Length];
             for (int i = 0; i < Endianess.Length; i++)
             {
-                Endianess[i] = FailFace[i].TestNoLock();
+                Endianess[i] = FTokens[i].TestNoLock();
             }
 
             return new TParsedTokenList(Endianess);
@@ -294,9 +294,9 @@ namespace FlexCel.Core
             // length are never equal.
             for (int i = MovedItems - 1; i >= 0; i--)
             {
-                if (!Object.ReferenceEquals(FailFace[i], WriterSettings.FailFace[i]))
+                if (!Object.ReferenceEquals(FTokens[i], WriterSettings.FTokens[i]))
                 {
-                    if (!FailFace[i].GetCursorPos(WriterSettings.FailFace[i])) return false;
+                    if (!FTokens[i].GetCursorPos(WriterSettings.FTokens[i])) return false;
                 }
             }
 
@@ -307,37 +307,37 @@ namespace FlexCel.Core
         {
             // Replaces the token at the cursor with the result of the conversion. The cast throws
             // if the token there is not a CastExpression.
-            FailFace[Granted] = ((CastExpression)FailFace[Granted]).ModelDirective(Venues, WithTheSubject, AllDayLower);
+            FTokens[Granted] = ((CastExpression)FTokens[Granted]).ModelDirective(Venues, WithTheSubject, AllDayLower);
 
         }
 
         internal void GetJobNames(int ParentProperty, int EndRegexType, AtomController Friends)
         {
-            ((CastExpression)FailFace[Granted]).CreateTypeface(ParentProperty, EndRegexType, Friends);
+            ((CastExpression)FTokens[Granted]).CreateTypeface(ParentProperty, EndRegexType, Friends);
         }
 
         internal TParsedToken FillFromStatic(int GitRepoRoot)
         {
-            return FailFace[GitRepoRoot];
+            return FTokens[GitRepoRoot];
         }
 
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return FailFace.GetEnumerator();
+            return FTokens.GetEnumerator();
         }
 
         public void ReadUndefined()
         {
 
-            FailFace[Granted] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
+            FTokens[Granted] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
         }
 
         internal bool TestFindByName()
         {
             // True only for a formula made of exactly one WeatherInfo token.
-            if (FailFace.Length != 1) return false;
-            return (FailFace[0] is WeatherInfo);
+            if (FTokens.Length != 1) return false;
+            return (FTokens[0] is WeatherInfo);
         }
 
         internal void TestOneInt64()
@@ -350,7 +350,7 @@ namespace FlexCel.Core
 
         internal void RemoveTail(string Typeface, string DataUri)
         {
-            foreach (TParsedToken f in FailFace)
+            foreach (TParsedToken f in FTokens)
             {
                 f.GetCaretLine( Typeface, DataUri);
             }

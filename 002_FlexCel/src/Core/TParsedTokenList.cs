@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
         internal int UsernameTarget;
 
-        private int Granted;
+        private int FPosition;
 
         internal TParsedTokenList(params TParsedToken[] IndentCaseBody)
 		{
@@ -21,36 +21,36 @@ namespace FlexCel.Core
         {
             // Puts the cursor one past the last token. The first DoDecode then returns the last
             // token, which starts the backward walk.
-            Granted = FTokens == null ? 0 : FTokens.Length;
+            FPosition = FTokens == null ? 0 : FTokens.Length;
         }
 
         internal void CalculateTotal()
         {
             // -1 places the cursor before the first token, so ExecuteHandler starts at index 0.
-            Granted = -1;
+            FPosition = -1;
         }
 
         internal int AssignTest()
         {
-            return this.Granted;
+            return this.FPosition;
         }
 
         internal void FillProperties(int Surname)
         {
-            Granted = Surname;
+            FPosition = Surname;
         }
 
         internal bool AddVariables()
         {
             // True when nothing remains before the cursor for a backward walk.
-            return FTokens == null || Granted <= 0;
+            return FTokens == null || FPosition <= 0;
         }
 
         internal bool TestVersion12()
         {
             // True when the cursor is on or past the last token, so a forward step would leave the
             // array.
-            return FTokens == null || Granted >= FTokens.Length - 1;
+            return FTokens == null || FPosition >= FTokens.Length - 1;
         }
 
         [return: Borrower]
@@ -58,22 +58,22 @@ namespace FlexCel.Core
         {
             // Decrements before reading. The cursor therefore always points at the token most
             // recently returned.
-            Granted--;
-            return FTokens[Granted];
+            FPosition--;
+            return FTokens[FPosition];
         }
 
         [return: Borrower]
         internal TParsedToken DispatchRead()
         {
-            Granted--;
+            FPosition--;
             // Steps back past EnumMember tokens to the nearest other token. If every earlier token
             // is skipped, the index reaches -1 and the array access throws.
-            while (Granted >= 0 && (FTokens[Granted] is EnumMember))
+            while (FPosition >= 0 && (FTokens[FPosition] is EnumMember))
             {
-                Granted--;
+                FPosition--;
             }
 
-            return FTokens[Granted];
+            return FTokens[FPosition];
         }
 
         [return: Borrower]
@@ -81,7 +81,7 @@ namespace FlexCel.Core
         {
             // Looks at the previous non-EnumMember token without moving the cursor. Returns null
             // when there is none.
-            int Execution = Granted - 1;
+            int Execution = FPosition - 1;
             while (Execution >= 0 && (FTokens[Execution] is EnumMember))
             {
                 Execution--;
@@ -93,8 +93,8 @@ namespace FlexCel.Core
         [return: Borrower]
         internal TParsedToken ExecuteHandler()
         {
-            Granted++;
-            return FTokens[Granted];
+            FPosition++;
+            return FTokens[FPosition];
         }
 
         internal int MovedItems
@@ -116,22 +116,22 @@ namespace FlexCel.Core
 
         internal void SkipWhitespace()
         {
-            if (Granted < 0 || Granted >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            if (FPosition < 0 || FPosition >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
             // Rebuilds the array without the token at the cursor. Tokens after it move down one
             // slot, and every reference index in them drops by one (threshold -1 shifts all).
             // Tokens before it only shift references that point past the cursor. For example, with
             // 5 tokens and the cursor at 2, slots 3 and 4 become 2 and 3.
             TParsedToken[] rpnh = new TParsedToken[FTokens.Length-1];
-            for (int i = FTokens.Length-1; i > Granted; i--)
+            for (int i = FTokens.Length-1; i > FPosition; i--)
             {
                 rpnh[i - 1] = FTokens[i];
                 PopulateStore(FTokens[i], -1);
             }
 
-            for (int i = Granted - 1; i >= 0; i--)
+            for (int i = FPosition - 1; i >= 0; i--)
             {
                 rpnh[i] = FTokens[i];
-                PopulateStore(rpnh[i], Granted);
+                PopulateStore(rpnh[i], FPosition);
             }
 
             FTokens = rpnh;
@@ -173,12 +173,12 @@ namespace FlexCel.Core
 
         internal void ComposeEmail()
         {
-            Granted--;
+            FPosition--;
         }
 
         internal void GetErrorNumber(int LockStatement)
         {
-            Granted = LockStatement;
+            FPosition = LockStatement;
         }
 
         internal object GetJsonPadding(TFormulaCellContext RawDocument, TEvalState AddNewLayer, TEvaluationId IsExpando)
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 			{
                 // Evaluation walks backwards from the cursor, so a cursor at or below zero means
                 // there is no operand left to evaluate and the result is #N/A.
-                if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
+                if (FPosition <= 0) return TFlxFormulaErrorValue.ErrNA;
                 double d;
                 object st1 = DoDecode().Evaluate(this, UseCheckpoints, CurrentTool, DataSubtype, ObjectName);
                 if (FlxUtils.IsValType(st1, out d))
@@ -254,13 +254,13 @@ namespace FlexCel.Core
 
         internal object TestMonthShift(TFormulaCellContext PageBytes, TEvalState BundleInit, TEvaluationId RBracketToken)
         {
-            if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
+            if (FPosition <= 0) return TFlxFormulaErrorValue.ErrNA;
             return DoDecode().ReadResolution(this, PageBytes, BundleInit, RBracketToken);
         }
 
         internal bool Retrieve()
         {
-            if (Granted <= 0) return false;
+            if (FPosition <= 0) return false;
             return DoDecode().BIDivide(this);
         }
         
@@ -307,13 +307,13 @@ namespace FlexCel.Core
         {
             // Replaces the token at the cursor with the result of the conversion. The cast throws
             // if the token there is not a CastExpression.
-            FTokens[Granted] = ((CastExpression)FTokens[Granted]).ModelDirective(Venues, WithTheSubject, AllDayLower);
+            FTokens[FPosition] = ((CastExpression)FTokens[FPosition]).ModelDirective(Venues, WithTheSubject, AllDayLower);
 
         }
 
         internal void GetJobNames(int ParentProperty, int EndRegexType, AtomController Friends)
         {
-            ((CastExpression)FTokens[Granted]).CreateTypeface(ParentProperty, EndRegexType, Friends);
+            ((CastExpression)FTokens[FPosition]).CreateTypeface(ParentProperty, EndRegexType, Friends);
         }
 
         internal TParsedToken FillFromStatic(int GitRepoRoot)
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         public void ReadUndefined()
         {
 
-            FTokens[Granted] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
+            FTokens[FPosition] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
         }
 
         internal bool TestFindByName()

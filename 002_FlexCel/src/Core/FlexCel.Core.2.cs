@@ -250,7 +250,7 @@ internal class ScriptBundle
         }
     }
     /// <summary>
-    /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
+    /// The value returns #N/A when Count is zero or the decoded item is not an SsaBlock. The
     /// state saved from AssignTest is put back in every case.
     /// </summary>
     public object ResolvePrefix(TFormulaCellContext IsNested, TRangeAggregator IfRange, TEvalState UseHttpPath, TEvaluationId Library)
@@ -258,7 +258,7 @@ internal class ScriptBundle
         int num = StringEmpty.AssignTest();
         try
         {
-            if (StringEmpty.MovedItems == 0)
+            if (StringEmpty.Count == 0)
             {
                 return TFlxFormulaErrorValue.ErrNA;
             }

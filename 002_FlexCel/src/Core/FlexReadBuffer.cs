@@ -8,15 +8,15 @@ namespace FlexCel.Core
     {
 		public static TTokenList CaptureOfThis(ExcelFile Parents, TParsedTokenList NotNullTwo, bool ValueIndexes, Func<int, int, TParsedTokenList> FormatMessage, Func<TFormulaSpan> EnumValue)
 		{
-			// MovedItems is the token count, used as the starting capacity.
-			TTokenList Ctx = new TTokenList(NotNullTwo.MovedItems);
+			// Count is the token count, used as the starting capacity.
+			TTokenList Ctx = new TTokenList(NotNullTwo.Count);
             Ctx.IsArrayFormula = ValueIndexes;
             if (ValueIndexes) Ctx.Span = EnumValue();
         
             // A formula made of a single WeatherInfo token holds no tokens of its own. It points
             // at a formula stored elsewhere, which FormatMessage fetches from its two values, and
             // the tokens are read from that formula instead.
-            if (NotNullTwo.TestFindByName() && NotNullTwo.MovedItems == 1)
+            if (NotNullTwo.TestFindByName() && NotNullTwo.Count == 1)
             {
                 var FormatItems = (WeatherInfo)NotNullTwo.FillFromStatic(0);
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
         /// </summary>
         private static string[] WriteUInt16(ExcelFile HandlerFactory, TParsedTokenList ManagedType)
         {
-            var CellNames = new string[ManagedType.MovedItems];
+            var CellNames = new string[ManagedType.Count];
             ManagedType.AddEdgeToSEL();
             while (!ManagedType.AddVariables())
             {

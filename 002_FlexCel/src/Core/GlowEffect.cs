@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object Evaluate(TParsedTokenList RequestHeaders, TFormulaCellContext ReadEmailIndex, TRangeAggregator MovedItems, TEvalState IsAcquired, TEvaluationId TestContext)
+		internal override object Evaluate(TParsedTokenList RequestHeaders, TFormulaCellContext ReadEmailIndex, TRangeAggregator Count, TEvalState IsAcquired, TEvaluationId TestContext)
 		{
 			int HQ = RequestHeaders.AssignTest();
 			for (int i = this.CurrentTotal; i < FArgCount; i++)

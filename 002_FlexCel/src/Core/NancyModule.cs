@@ -80,7 +80,7 @@ namespace FlexCel.Core
             return tokens[position];
         }
 
-        internal int MovedItems//Length of the array
+        internal int Count//Length of the array
 		{
 			get
 			{
@@ -99,7 +99,7 @@ namespace FlexCel.Core
         internal void DisposeScript() //removes the current element. Position remains unchanged.
         {
             // The current token must lie inside the array, or removal is an internal error.
-            if(position < 0 || position >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            if(position < 0 || position >= Count) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
             TParsedToken[] Temp = new TParsedToken[tokens.Length - 1];
             // Tokens after the removed one move down by one slot. Any token index they hold that
@@ -240,11 +240,11 @@ namespace FlexCel.Core
         internal bool OnClickDock(TParsedTokenList o)
         {
             if (o == null) return false;
-            if (o.MovedItems != MovedItems) return false;
+            if (o.Count != Count) return false;
 
             // Tokens are compared by reference first, and by HtmlEncode only when the references
             // differ.
-            for (int i = MovedItems - 1; i >= 0; i--)
+            for (int i = Count - 1; i >= 0; i--)
             {
                 if (tokens[i] != o.FailFace[i] && !tokens[i].HtmlEncode(o.FailFace[i]))
                     return false;

@@ -71,7 +71,7 @@ namespace FlexCel.Core
             return FiltersGoHere[LiteralContent];
         }
 
-        internal int MovedItems { get { return FiltersGoHere == null ? 0 : FiltersGoHere.Length; } }
+        internal int Count { get { return FiltersGoHere == null ? 0 : FiltersGoHere.Length; } }
         internal bool CallLocation { get { return FiltersGoHere == null || FiltersGoHere.Length == 0; } }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace FlexCel.Core
         {
             // The cursor must point at an existing token, or the removal is refused as an internal
             // error.
-            if (LiteralContent < 0 || LiteralContent >= MovedItems)
+            if (LiteralContent < 0 || LiteralContent >= Count)
                 FlxMessages.ThrowException(FlxErr.ErrInternal);
             var resp = new TParsedToken[FiltersGoHere.Length - 1];
             for (int i = FiltersGoHere.Length - 1; i > LiteralContent; i--)
@@ -239,8 +239,8 @@ namespace FlexCel.Core
         internal bool GetUrls(TParsedTokenList OtherCollection)
         {
             if (OtherCollection == null) return false;
-            if (OtherCollection.MovedItems != MovedItems) return false;
-            for (int i = MovedItems - 1; i >= 0; i--)
+            if (OtherCollection.Count != Count) return false;
+            for (int i = Count - 1; i >= 0; i--)
             {
                 if (!ReferenceEquals(FiltersGoHere[i], OtherCollection.FailFace[i]))
                     if (!FiltersGoHere[i].GetCursorPos(OtherCollection.FailFace[i]))

@@ -12,13 +12,13 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList UserInfo, TFormulaCellContext ObjectIdType, TRangeAggregator Value5, TEvalState ExplainEndKey, TEvaluationId TabsToSpaces)
         {
             double VariableType;
-            double MovedItems;
+            double Count;
             double IsAsync;
             double OptionalValue;
             double PanelGroup;
             int Ident1;
 
-            object ReplacementKey = ReadLoanArgs(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out MovedItems,
+            object ReplacementKey = ReadLoanArgs(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out Count,
                 out IsAsync, out OptionalValue, out PanelGroup, out Ident1);
 
             if (ReplacementKey != null) return ReplacementKey;
@@ -30,17 +30,17 @@ namespace FlexCel.Core
         }
 
 
-        internal static object ScheduleJobs(double VariableType, double MovedItems, double IsAsync, double OptionalValue, int IncludeOutput)
+        internal static object ScheduleJobs(double VariableType, double Count, double IsAsync, double OptionalValue, int IncludeOutput)
         {
             // At a zero rate, growth is linear: −pv − pmt × nper.
-            if (VariableType == 0) return -OptionalValue - IsAsync * MovedItems;
+            if (VariableType == 0) return -OptionalValue - IsAsync * Count;
 
             double Multiplier = 1;
             // Payments at the start of each period earn one more period of interest.
             if (IncludeOutput != 0)
                 Multiplier += VariableType;
 
-            double Pow = Math.Pow(1 + VariableType, MovedItems);
+            double Pow = Math.Pow(1 + VariableType, Count);
 
             // Rate 0.1, 2 periods, payment −100, pv 0 and end timing give 100 / 0.1 × 0.21 = 210.
             return -(OptionalValue * Pow) - Multiplier * IsAsync / VariableType * (Pow - 1);

@@ -97,7 +97,7 @@ namespace FlexCel.Core
             return FTokens[FPosition];
         }
 
-        internal int MovedItems
+        internal int Count
         {
             get
             {
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
         internal void SkipWhitespace()
         {
-            if (FPosition < 0 || FPosition >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            if (FPosition < 0 || FPosition >= Count) FlxMessages.ThrowException(FlxErr.ErrInternal);
             // Rebuilds the array without the token at the cursor. Tokens after it move down one
             // slot, and every reference index in them drops by one (threshold -1 shifts all).
             // Tokens before it only shift references that point past the cursor. For example, with
@@ -289,10 +289,10 @@ namespace FlexCel.Core
         {
             if (WriterSettings == null) return false;
 
-            if (WriterSettings.MovedItems != MovedItems) return false;
+            if (WriterSettings.Count != Count) return false;
             // Identical references are equal without a token comparison. Arrays of different
             // length are never equal.
-            for (int i = MovedItems - 1; i >= 0; i--)
+            for (int i = Count - 1; i >= 0; i--)
             {
                 if (!Object.ReferenceEquals(FTokens[i], WriterSettings.FTokens[i]))
                 {

@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter {
                 // buffer is zero-filled. The reader expects the double for these types.
                 pos = checked(pos + 10);
                 return;
-            } else if (cfvo.TransPixel200.MovedItems == 1) {
+            } else if (cfvo.TransPixel200.Count == 1) {
                 FlexCel.Core.SetContentType firstToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.SetContentType;
                 if (firstToken != null) {
                     if (data != null) {

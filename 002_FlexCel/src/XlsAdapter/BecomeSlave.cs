@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Only formulas with tokens are adjusted; empty or literal values have nothing to
 			// move.
-			if (PlainText.MovedItems > 0)
+			if (PlainText.Count > 0)
 			{
 				Sanity(range, rowCount, colCount, 0, 0, info);
 			}
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void AsNumber(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
-			if (PlainText.MovedItems > 0)
+			if (PlainText.Count > 0)
 			{
 				AssertNewIndex(range, rowCount, colCount, info);
 			}
@@ -254,13 +254,13 @@ namespace FlexCel.XlsAdapter
 
 		internal void RemoveTriggers(string oldName, string newName)
 		{
-			if (PlainText.MovedItems > 0) PlainText.RemoveTail(oldName, newName);
+			if (PlainText.Count > 0) PlainText.RemoveTail(oldName, newName);
 		}
 		
 
 		internal void AddOptions(TCopyContext info)
 		{
-			if (PlainText.MovedItems == 0) return;
+			if (PlainText.Count == 0) return;
 
 		    	try
 			{
@@ -274,7 +274,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void PerformUp(int rowOffset, int colOffset, TCopyContext info)
 		{
-			if (PlainText.MovedItems > 0)
+			if (PlainText.Count > 0)
 			{
 				// A range with -1 ends stands for no inserted cells, so only the row and column
 				// offsets move the references.
@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 		{
 			isEmpty = false;
 
-			if (formula.MovedItems == 0) return null;
+			if (formula.Count == 0) return null;
 
 			FlexCel.Core.TFormulaCellContext dp = new FlexCel.Core.TFormulaCellContext(xls, sheet, 0, 0, 0, 0, 0, 0, true);
 			object rv = CheckedExpr.MixinCall(selectMode ? FlexCel.Core.PositionMode.TheDescription : FlexCel.Core.PositionMode.Amount, formula, dp, false);

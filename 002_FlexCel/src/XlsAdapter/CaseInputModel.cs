@@ -427,7 +427,7 @@ internal class CaseInputModel : InputTarget
     {
         // The displayed text is replaced by the linked cell's formatted value only when the
         // formula has exactly one item; the formatting of the old rich string is reused.
-        if (xls != null && SubmitButton != null && LinkedFormula.MovedItems == 1)
+        if (xls != null && SubmitButton != null && LinkedFormula.Count == 1)
         {
             TCellAddress tCellAddress = SubmitButton.InsertRecords(xls);
             if (tCellAddress != null)
@@ -571,7 +571,7 @@ internal class CaseInputModel : InputTarget
         return TDrawingRichString.DrawingHAlignFromAlign(ReleaseLease());
     }
 
-    public bool b24e827857cc841c9b07a5f820537807e => SubmitButton != null && SubmitButton.k3e0b9fde09454808b8f39e8db5467633.MovedItems > 0;
+    public bool b24e827857cc841c9b07a5f820537807e => SubmitButton != null && SubmitButton.k3e0b9fde09454808b8f39e8db5467633.Count > 0;
 
     public bool k1a1a5356f4fa4f8f830a10fa4d833354
     {

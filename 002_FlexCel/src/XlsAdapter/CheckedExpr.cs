@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
 		internal bool TraverseChunk(out ulong key)
 		{
 			key = 0uL;
-			if (this.Prepare0.MovedItems != 1)
+			if (this.Prepare0.Count != 1)
 			{
 				return false;
 			}
@@ -1176,7 +1176,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				if (this.Prepare0.MovedItems != 1)
+				if (this.Prepare0.Count != 1)
 				{
 					return false;
 				}
@@ -1206,7 +1206,7 @@ namespace FlexCel.XlsAdapter
 			arrayFormula = null;
 			rowCount = 0;
 			colCount = 0;
-			if (this.Prepare0.MovedItems != 1)
+			if (this.Prepare0.Count != 1)
 			{
 				return false;
 			}
@@ -1250,7 +1250,7 @@ namespace FlexCel.XlsAdapter
 			table = null;
 			rowCount = 0;
 			colCount = 0;
-			if (this.Prepare0.MovedItems != 1)
+			if (this.Prepare0.Count != 1)
 			{
 				return false;
 			}

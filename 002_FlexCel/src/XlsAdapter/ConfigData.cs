@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
                         if (nameRecord.MachineHash < 0)
                         {
                             if (nameRecord.bb11599936ab64487b4dfc8c2200d4379 ||
-                                nameRecord.RefKeywordRole.MovedItems == 0)
+                                nameRecord.RefKeywordRole.Count == 0)
                             {
                                 decoderState = nameRecord.MachineHash;
                             }

@@ -488,7 +488,7 @@ internal class CountsEntity : IComparable<CountsEntity>
                     if (ClientProcess == null) return false;
                     // A single literal text token that does not start like a formula is treated as
                     // plain text, so this check returns false for it.
-                    if (ClientProcess.MovedItems == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper && !NormalizeCase(((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor())) return false;
+                    if (ClientProcess.Count == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper && !NormalizeCase(((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor())) return false;
                     return true;
                 }
         }
@@ -560,7 +560,7 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     internal string SwapPoints(ExceptionData context, int row, int col, bool relative)
     {
-        if (ClientProcess != null && ClientProcess.MovedItems == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
+        if (ClientProcess != null && ClientProcess.Count == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
         {
             var formula = ((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor();
             if (formula != null && !formula.StartsWith(TokenString(TFormulaToken.fmStartFormula))) return formula;
@@ -587,12 +587,12 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     internal bool CompareAndSet()
     {
-        return ClientProcess == null || ClientProcess.MovedItems == 0;
+        return ClientProcess == null || ClientProcess.Count == 0;
     }
 
     internal bool DoReplace()
     {
-        return ColumnContext == null || ColumnContext.MovedItems == 0;
+        return ColumnContext == null || ColumnContext.Count == 0;
     }
 
     internal void GetElementName(HistoryPad pad)

@@ -249,7 +249,7 @@ internal class DynamicUtils
     {
         field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
 
-        if (formula.r24389a9b78434514a040ac211c245d4b.MovedItems == 3 &&
+        if (formula.r24389a9b78434514a040ac211c245d4b.Count == 3 &&
             formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(2) is NamespaceInfo
             && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
             && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is FlexCel.Core.SetContentType)

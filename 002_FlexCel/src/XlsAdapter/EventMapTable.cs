@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 					// Maps each token index to its byte offset in the main stream. It has one
 					// extra slot so a jump to the position just past the last token still
 					// resolves.
-					int[] array = new int[items.MovedItems + 1];
+					int[] array = new int[items.Count + 1];
 					AdoAdapter textTopSpacing = new AdoAdapter();
 					FlexCel.Core.RevisionInfo names = new FlexCel.Core.RevisionInfo();
 					items.CalculateTotal();
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 						FlexCel.Core.TParsedTokenKind key = definedName.CacheManager;
 						ShiftOverwrite(items2, memoryStream, definedName, key, items, textTopSpacing, rightToLeft, names);
 					}
-					array[items.MovedItems] = (int)items2.Position;
+					array[items.Count] = (int)items2.Position;
 
 					// Name references are inserted first, because each insertion shifts later
 					// bytes. Jump offsets are patched only afterwards, in Test1760, so they see

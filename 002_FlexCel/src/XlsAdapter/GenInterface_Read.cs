@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 				case 0:
                     // Sub-type 0 needs exactly 5 tokens, the first a Mapper; only that first token
                     // is kept as the new one-token formula.
-                    if (cfStartline.ClientProcess.MovedItems != 5) return false;
+                    if (cfStartline.ClientProcess.Count != 5) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 									
 					return true;
 				case 1:
-                    if (cfStartline.ClientProcess.MovedItems != 4) return false;
+                    if (cfStartline.ClientProcess.Count != 4) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
 				case 2:
                     // Sub-types 2 and 3 need 6 tokens and keep the second one, the first Mapper,
                     // as the operand.
-                    if (cfStartline.ClientProcess.MovedItems != 6) return false;
+                    if (cfStartline.ClientProcess.Count != 6) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
 					return true;
 				case 3:
-                    if (cfStartline.ClientProcess.MovedItems != 6) return false;
+                    if (cfStartline.ClientProcess.Count != 6) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
 					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;

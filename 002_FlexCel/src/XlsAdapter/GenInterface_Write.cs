@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 					// A text-test rule is stored in this form only if its formula is a single
 					// Mapper token, the shape the reader rebuilds; anything else is saved as a
 					// plain expression.
-					if (cfStartline.ClientProcess.MovedItems != 1 || 
+					if (cfStartline.ClientProcess.Count != 1 || 
 						cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return SanityCheck.UserAction;
 					return SanityCheck.FnDo8;
 				case TConditionalFormatKind.ContainsBlanks: return SanityCheck.Stats;

@@ -915,7 +915,7 @@ namespace FlexCel.XlsAdapter
 
 		private static bool HasTokens(SubRecord part)
 		{
-			return part != null && part.Fmla != null && part.Fmla.SweepContext != null && part.Fmla.SweepContext.MovedItems > 0;
+			return part != null && part.Fmla != null && part.Fmla.SweepContext != null && part.Fmla.SweepContext.Count > 0;
 		}
 
 		private static string FormulaText(SubRecord part, ExceptionData cells)

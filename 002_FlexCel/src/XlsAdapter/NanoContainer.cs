@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 
 		public readonly TParsedTokenList jpg;
 		public readonly bool mutable;
-		public bool IsIdentity => jpg == null || jpg.MovedItems == 0;
+		public bool IsIdentity => jpg == null || jpg.Count == 0;
 
 		#region Names the table and the xlsx writer use
 		/// <summary>The formula tokens.</summary>

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
 		private bool HasTokens()
 		{
-			return ie19c52f433bd4bb1a5cce6df5b68fbea != null && ie19c52f433bd4bb1a5cce6df5b68fbea.MovedItems > 0;
+			return ie19c52f433bd4bb1a5cce6df5b68fbea != null && ie19c52f433bd4bb1a5cce6df5b68fbea.Count > 0;
 		}
 
 		private void WriteToTargets()

@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
 			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
 			var argCount = checkFuncOffsetBit ? 4 : 3;
-			var num = checkReplEval.ClientProcess.MovedItems;
+			var num = checkReplEval.ClientProcess.Count;
 
 			var tokenList = GivenBundle(checkReplEval, argCount, num);
 
@@ -548,7 +548,7 @@ namespace FlexCel.XlsAdapter
 			var checkFunc = ByteConstant.CredWrite(SavedCulture, comma, 2, callPkgKeySig);
 
 			var argCount = 4;
-			var num = testAction.ClientProcess.MovedItems;
+			var num = testAction.ClientProcess.Count;
 
 			var tokenList = new FlexCel.Core.TParsedToken[argCount + num * 2]; 
 

@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
             {
                 // RefKeywordRole must be non-null here; the read constructor always sets it, but
                 // the parameterised constructor takes whatever is passed in.
-                return this.RefKeywordRole.MovedItems > 0;
+                return this.RefKeywordRole.Count > 0;
             }
         }
 

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
                 // The text attribute is written with a value only when the rule holds exactly one
                 // item whose kind is TParsedTokenKind.Mapper. In every other case an empty text
                 // attribute is written, so the standard form always carries the attribute.
-                if (rule.ClientProcess != null && rule.ClientProcess.MovedItems == 1 && (rule.ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper))
+                if (rule.ClientProcess != null && rule.ClientProcess.Count == 1 && (rule.ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper))
                 {
                     string expression = (rule.ClientProcess.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
                     rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", expression, false);

@@ -4,8 +4,8 @@ namespace FlexCel.Core
 {
 	internal sealed class AddHtml : TFunctionToken
 	{
-		internal AddHtml(TParsedTokenKind Database, TFunctionAndCache IsBsonDateTime)
-			: base(1, Database, IsBsonDateTime)
+		internal AddHtml(TParsedTokenKind Database, TFunctionAndCache IsEmpty)
+			: base(1, Database, IsEmpty)
 		{
 		}
 

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         private TParsedTokenList FormatValue(TParsedTokenList sheetParentSheet, InstanceOption info, int endDay)
         {
             // A null sheet or one being updated yields an empty mapping rather than failing.
-            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new TParsedTokenList(ArraySeq.AddDeclarator<TParsedToken>());
+            if (sheetParentSheet == null || sheetParentSheet.IsEmpty) return new TParsedTokenList(ArraySeq.AddDeclarator<TParsedToken>());
             int t = sheetParentSheet.AssignTest();
             try
             {

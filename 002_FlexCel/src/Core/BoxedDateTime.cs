@@ -37,28 +37,28 @@ namespace FlexCel.Core
 		}
 		/// <summary>
 		/// Returns the text between matching quotes starting at TaskIndexes, or null if not quoted
-		/// or unterminated. IsBsonDateTime ends on the closing quote.
+		/// or unterminated. IsEmpty ends on the closing quote.
 		/// </summary>
-		private static string AddFields(string CanExecute, int TaskIndexes, out int IsBsonDateTime)
+		private static string AddFields(string CanExecute, int TaskIndexes, out int IsEmpty)
 		{
-			IsBsonDateTime = checked(TaskIndexes + 1);
+			IsEmpty = checked(TaskIndexes + 1);
 			if (CanExecute[TaskIndexes] != '"' && CanExecute[TaskIndexes] != '\'')
 			{
 				return null;
 			}
 			while (true)
 			{
-				if (IsBsonDateTime >= CanExecute.Length)
+				if (IsEmpty >= CanExecute.Length)
 				{
 					return null;
 				}
-				if (CanExecute[IsBsonDateTime] == CanExecute[TaskIndexes])
+				if (CanExecute[IsEmpty] == CanExecute[TaskIndexes])
 				{
 					break;
 				}
-				IsBsonDateTime = checked(IsBsonDateTime + 1);
+				IsEmpty = checked(IsEmpty + 1);
 			}
-			return checked(CanExecute.Substring(TaskIndexes + 1, IsBsonDateTime - TaskIndexes - 1));
+			return checked(CanExecute.Substring(TaskIndexes + 1, IsEmpty - TaskIndexes - 1));
 		}
 
 		/// <summary>

@@ -228,9 +228,9 @@ internal class ScriptBundle
     /// </summary>
     private TParsedTokenList HandleJsonFunction(TParsedTokenList HasGetHashCode, TypePattern SeatTypeId, int DocumentHeight)
     {
-        if (HasGetHashCode == null || HasGetHashCode.IsBsonDateTime)
+        if (HasGetHashCode == null || HasGetHashCode.IsEmpty)
         {
-            // A null or IsBsonDateTime input falls back to a default TParsedTokenList instead of
+            // A null or IsEmpty input falls back to a default TParsedTokenList instead of
             // failing.
             return new TParsedTokenList(ValidateResult.GetStringIndex<TParsedToken>());
         }

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         private TParsedTokenList OnStop(TParsedTokenList RawValues, Foreach SaveAll, int ModeKind)
         {
             // Empty input gives a fixed fallback expression, so callers never receive null.
-            if (RawValues == null || RawValues.IsBsonDateTime) return new TParsedTokenList(RealTimer.TestUpload<TParsedToken>());
+            if (RawValues == null || RawValues.IsEmpty) return new TParsedTokenList(RealTimer.TestUpload<TParsedToken>());
             int Initial = RawValues.AssignTest();
             // The reader position is restored afterwards even on failure, so the caller's state is
             // unchanged.

@@ -432,7 +432,7 @@ namespace FlexCel.Core
         #endregion
         #region Compilation
 
-        internal override object Evaluate(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, TRangeAggregator IsEmptyElement, TEvalState OtherSub, TEvaluationId IsBsonDateTime)
+        internal override object Evaluate(TParsedTokenList MaxValueCount, TFormulaCellContext Scores, TRangeAggregator IsEmptyElement, TEvalState OtherSub, TEvaluationId IsEmpty)
 		{
             WithClause Criteria = null;
 			object[,] Criteriarange;
@@ -451,7 +451,7 @@ namespace FlexCel.Core
 				// the criteria range itself is aggregated.
 				if (FArgCount > 2)
 				{
-					TFlxFormulaErrorValue err = DoAssert(MaxValueCount, Scores, OtherSub, ref IsBsonDateTime, ref Criteria, out sumRange);
+					TFlxFormulaErrorValue err = DoAssert(MaxValueCount, Scores, OtherSub, ref IsEmpty, ref Criteria, out sumRange);
 					if (err != CalcErrors.None) return err;
 				}
 
@@ -460,7 +460,7 @@ namespace FlexCel.Core
                 // non-recoverable failure then gives #N/A, while a recoverable one continues with
                 // the error value as the criterion.
                 int incLevel = MaxValueCount.AssignTest();
-                object range = MaxValueCount.EvaluateNext(Scores, OtherSub, IsBsonDateTime);
+                object range = MaxValueCount.EvaluateNext(Scores, OtherSub, IsEmpty);
                 if (range is TFlxFormulaErrorValue)
                 {
                     MaxValueCount.FillProperties(incLevel);
@@ -469,7 +469,7 @@ namespace FlexCel.Core
                 
 				WithClause CriteriaItem = null;
 
-				TFlxFormulaErrorValue Err = TParsedToken.DecompileNodes(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
+				TFlxFormulaErrorValue Err = TParsedToken.DecompileNodes(MaxValueCount, Scores, OtherSub, IsEmpty, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
 				if (Err != CalcErrors.None) return Err;
 
 				if (Criteriarange != null || sumRange != null)
@@ -524,7 +524,7 @@ namespace FlexCel.Core
 										}
 									}
 
-									ret[row, col] = IntComplex(Scores, OtherSub, IsBsonDateTime, c, ref f, s);
+									ret[row, col] = IntComplex(Scores, OtherSub, IsEmpty, c, ref f, s);
 								}
 							}
 						}
@@ -532,7 +532,7 @@ namespace FlexCel.Core
 					return TParsedToken.SetFullName(ret);
 				}
 
-                return IntComplex(Scores, OtherSub, IsBsonDateTime, Criteria, ref range, CriteriaItem);
+                return IntComplex(Scores, OtherSub, IsEmpty, Criteria, ref range, CriteriaItem);
 			}
 			finally
 			{

@@ -506,7 +506,7 @@ namespace FlexCel.Core
 
             // A missing or flagged expression gives #NAME?. Only a true return lets the caller
             // evaluate the returned expression.
-            if (expression == null || expression.IsBsonDateTime)
+            if (expression == null || expression.IsEmpty)
             {
                 result2 = TFlxFormulaErrorValue.ErrName;
                 return false;

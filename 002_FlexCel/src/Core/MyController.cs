@@ -171,7 +171,7 @@ namespace FlexCel.Core
             }
 
             //Nonexistent block. It could be a nonexistent sheet, table, or name.
-            if (name == null || name.IsBsonDateTime)
+            if (name == null || name.IsEmpty)
             {
                 retVal = TFlxFormulaErrorValue.ErrName;
                 return false;

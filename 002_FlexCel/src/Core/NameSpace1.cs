@@ -99,7 +99,7 @@ namespace FlexCel.Core
                 filter = GetScore(WorkingDir, TUnsupportedFormulaErrorType.ExternalReference, extName);
                 return false;
             }
-            else if (Ver == null || Ver.IsBsonDateTime)
+            else if (Ver == null || Ver.IsEmpty)
             {
                 filter = TFlxFormulaErrorValue.ErrName;
                 return false;

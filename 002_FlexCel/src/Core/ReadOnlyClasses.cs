@@ -113,9 +113,9 @@ namespace FlexCel.Core
 				}
 			}
 
-			// A local name with no token, or one whose IsBsonDateTime flag is set, evaluates to
+			// A local name with no token, or one whose IsEmpty flag is set, evaluates to
 			// #NAME?.
-			if (nameToken == null || nameToken.IsBsonDateTime)
+			if (nameToken == null || nameToken.IsEmpty)
 			{
 				result = TFlxFormulaErrorValue.ErrName;
 				return false;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
         internal abstract object OnFailed(TFormulaCellContext IsCancelled, string StatusId, int Section, int BindingParser, int WTimeout, int Jobname, int RouteParam, int NestedStruct, TEvalState IncludeFiles, TEvaluationId TrueBool);
 
-        internal abstract object AwaitWithStack(object PropertyFunc, object IsBsonDateTime, bool CollectionType);
+        internal abstract object AwaitWithStack(object PropertyFunc, object IsEmpty, bool CollectionType);
 
         internal abstract object Test1747Case2(object[,] NumberOfYields);
 

@@ -106,7 +106,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal bool IsBsonDateTime
+        internal bool IsEmpty
         {
             get
             {

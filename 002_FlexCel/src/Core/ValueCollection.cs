@@ -816,7 +816,7 @@ namespace FlexCel.Core
 			}
 			
 			// A missing node, or one that TypeFormat marks as unusable, gives #NAME?.
-			if (HasText is null || HasText.IsBsonDateTime)
+			if (HasText is null || HasText.IsEmpty)
 			{
 				OwnerName = TFlxFormulaErrorValue.ErrName;
 				return false;

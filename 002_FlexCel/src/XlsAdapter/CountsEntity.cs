@@ -800,7 +800,7 @@ internal class CountsEntity : IComparable<CountsEntity>
             case TConditionalFormatKind.IconSet:
                 // A scale, bar or icon rule with no formula, or with this flag set, applies to
                 // every cell.
-                if (ClientProcess == null || ClientProcess.IsBsonDateTime) return true;
+                if (ClientProcess == null || ClientProcess.IsEmpty) return true;
                 return ListAllAsync(TestEndArray(xls, sheet, row, col));
             case TConditionalFormatKind.TopN:
                 return BeginAbortCopy(xls, sheet, row, col);

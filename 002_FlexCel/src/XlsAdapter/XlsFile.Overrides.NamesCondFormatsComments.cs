@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
 			FlexCel.Core.TParsedTokenList tokens = names[nameIndex - 1].RefKeywordRole;
-			if (tokens == null || tokens.IsBsonDateTime) return TFlxFormulaErrorValue.ErrName;
+			if (tokens == null || tokens.IsEmpty) return TFlxFormulaErrorValue.ErrName;
 
 			int sheet = sheetIndex > 0 ? sheetIndex : ActiveSheet;
 			TFormulaCellContext context = new TFormulaCellContext(this, sheet, 0, 0, 0, 0, 1, 1, true);

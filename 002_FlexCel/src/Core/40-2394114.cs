@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		private static object GetWriteLock(bool useCache, TParsedTokenList client, TFormulaCellContext state, int iKey, TEvalState skip, TEvaluationId rows)
 		{ 
 			CV_PROCFLAGS flags = new CV_PROCFLAGS(iKey, useCache);
-			object value = client.ReleaseReader(state, flags, skip, rows);
+			object value = client.EvaluateNextWith(state, flags, skip, rows);
 
 			if (value is object[,]) 
 				value = flags.Test1747Case2((object[,])value);

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // is false.
             for (int I = 0; I < FArgCount; I++)
             {
-                object V = Created.ReleaseReader(DefaultCursor, ReadIndex.GotIndexes, IsShadowing, AsOfUtc);
+                object V = Created.EvaluateNextWith(DefaultCursor, ReadIndex.GotIndexes, IsShadowing, AsOfUtc);
                 if (V is TFlxFormulaErrorValue)
                 {
                     return V;

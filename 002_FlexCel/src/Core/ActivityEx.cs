@@ -18,8 +18,8 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList FileContext, TFormulaCellContext InPropertyType, TRangeAggregator Startups, TEvalState SpecialAsLiteral, TEvaluationId KeepOnFinalizing)
 		{
-			object Module0 = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
-			object ModuleInfo = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
+			object Module0 = FileContext.EvaluateNextWith(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
+			object ModuleInfo = FileContext.EvaluateNextWith(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
 			if (Module0 == null || ModuleInfo == null) return TFlxFormulaErrorValue.ErrDiv0;
 
 			object[,] DoublePtr = Module0 as object[,];

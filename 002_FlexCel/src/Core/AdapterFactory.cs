@@ -33,7 +33,7 @@ namespace FlexCel.Core
             if (minCell.Defaulto != maxCell.Defaulto || minCell.FireMethod != maxCell.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             if (minCell.GetterRole >= maxCell.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object end = reader.ReleaseReader(service, AuthModule.TextEncoding, fullText, watcher);
+            object end = reader.EvaluateNextWith(service, AuthModule.TextEncoding, fullText, watcher);
             if (end is TFlxFormulaErrorValue) return end;
 
             object valReplace = reader.TestMonthShift(service, fullText, watcher);

@@ -522,7 +522,7 @@ namespace FlexCel.Core
                     LastLength = Ret.Length;
                 }
                 Value2.FillProperties(IsMasterResult[this.FArgCount - 1 - i]);
-                object Object = Value2.ReleaseReader(MessageHandler, PasswordHash, IsAsync, EmailAddress);
+                object Object = Value2.EvaluateNextWith(MessageHandler, PasswordHash, IsAsync, EmailAddress);
                 object[,] SubEval = Object as object[,];
                 if (SubEval != null) Object = PasswordHash.Test1747Case2(SubEval);
 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             bool NoElse = false;
             for (int u = 0; u < FArgCount; u++)
             {
-                object Result = AdjustDuration.ReleaseReader(ProductName, MixFunction.XmlMetadata2, CommitSequence, RootNode);
+                object Result = AdjustDuration.EvaluateNextWith(ProductName, MixFunction.XmlMetadata2, CommitSequence, RootNode);
 
                 if (Result is TFlxFormulaErrorValue)
                     return Result;

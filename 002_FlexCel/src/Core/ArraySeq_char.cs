@@ -121,7 +121,7 @@ namespace FlexCel.Core
                         lastSepLen = sb.Length;
                     }
 					calcInfo.FillProperties(argAddress[this.FArgCount - 1 -k]); 
-					object oArgVal = calcInfo.ReleaseReader(cell, pars, cellText, key);
+					object oArgVal = calcInfo.EvaluateNextWith(cell, pars, cellText, key);
 
                     object[,] oArgVals = oArgVal as object[,];
                     if (oArgVals != null) oArgVal = pars.Test1747Case2(oArgVals);

@@ -132,11 +132,11 @@ namespace FlexCel.Core
 
 			// Operands are taken in stack order, so the first call yields the first operand and
 			// the second call the second.
-			object Op1 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
+			object Op1 = DepartureTime.EvaluateNextWith(HasContent, Context, CloseInput, String2);
 			// When Thens is false, an error in either operand ends evaluation before any
 			// comparison; when it is true, errors pass into the comparison.
 			if (!HasContent.AccessPolicy && Op1 is TFlxFormulaErrorValue) return Op1;
-			object Op2 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
+			object Op2 = DepartureTime.EvaluateNextWith(HasContent, Context, CloseInput, String2);
 			if (!HasContent.AccessPolicy && Op2 is TFlxFormulaErrorValue) return Op2;
 			
 			return GeneratedSqlIs(Op1, Op2, HasContent.Dates1904, HasContent.AccessPolicy);

@@ -24,9 +24,9 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList Addin, TFormulaCellContext Info, TRangeAggregator Parent, TEvalState ActionExecute1, TEvaluationId TryMethod2)
 		{
-			object val2 = Addin.ReleaseReader(Info, Parent, ActionExecute1, TryMethod2);
+			object val2 = Addin.EvaluateNextWith(Info, Parent, ActionExecute1, TryMethod2);
 			if (val2 is TFlxFormulaErrorValue) return val2;
-			object val1 = Addin.ReleaseReader(Info, Parent, ActionExecute1, TryMethod2);
+			object val1 = Addin.EvaluateNextWith(Info, Parent, ActionExecute1, TryMethod2);
 			if (val1 is TFlxFormulaErrorValue) return val1;
 
             return Parent.TestPushAll(val2, val1, Info.Dates1904);

@@ -13,9 +13,9 @@ internal sealed class AstBuilder : LoggingLevel
 
 	internal override object Evaluate(TParsedTokenList ToolTip, TFormulaCellContext PocoProperty, TRangeAggregator Myself, TEvalState DebugMode, TEvaluationId Immediate)
 	{
-		object firstValue = ToolTip.ReleaseReader(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
+		object firstValue = ToolTip.EvaluateNextWith(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
 		object[,] firstArray = firstValue as object[,];
-		object secondValue = ToolTip.ReleaseReader(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
+		object secondValue = ToolTip.EvaluateNextWith(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
 		object[,] secondArray = secondValue as object[,];
 		if (firstValue is double)
 		{

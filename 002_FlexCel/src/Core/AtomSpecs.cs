@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both evaluation paths forward straight to the evaluator with the same arguments.
         /// </summary>
-        internal override object Evaluate(TParsedTokenList Shortened, TFormulaCellContext FindNextText, TRangeAggregator CreateInstance, TEvalState RequestOptions, TEvaluationId UndoPrimitives) { return Shortened.ReleaseReader(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
+        internal override object Evaluate(TParsedTokenList Shortened, TFormulaCellContext FindNextText, TRangeAggregator CreateInstance, TEvalState RequestOptions, TEvaluationId UndoPrimitives) { return Shortened.EvaluateNextWith(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
         internal override object ReadResolution(TParsedTokenList IsInt32, TFormulaCellContext IsSelected, TEvalState WrappedMap, TEvaluationId VerifiedEmail) { return IsInt32.TestMonthShift(IsSelected, WrappedMap, VerifiedEmail); }
 
         /// <summary>

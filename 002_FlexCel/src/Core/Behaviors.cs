@@ -223,7 +223,7 @@ namespace FlexCel.Core
 
             // The first argument may be an array or a range, so it is read as a whole rather than
             // as one value.
-            object param1 = Storage.ReleaseReader(Clr, PositionMode.TheDescription, Typename, Address);
+            object param1 = Storage.EvaluateNextWith(Clr, PositionMode.TheDescription, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
             string returnValue;

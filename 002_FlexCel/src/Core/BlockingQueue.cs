@@ -131,14 +131,14 @@ namespace FlexCel.Core
 			if (CancelText)
 			{
 				Length.FillProperties(EventTypes);
-				object r = Length.ReleaseReader(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
+				object r = Length.EvaluateNextWith(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
 				Length.FillProperties(EndPos);
 				return r;
 			}
 			else if (FArgCount >= 3)
 			{
 				Length.FillProperties(Tasklist);
-				object r = Length.ReleaseReader(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
+				object r = Length.EvaluateNextWith(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
 				Length.FillProperties(EndPos);
 				return r;
 			}

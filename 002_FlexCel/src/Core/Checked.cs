@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList DownloadPath, TFormulaCellContext TargetProperty, TRangeAggregator SelectedIndex, TEvalState InvalidXri, TEvaluationId DeclaringType)
         {
-            return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
+            return DownloadPath.EvaluateNextWith(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }
 
         internal override object ReadResolution(TParsedTokenList Subtype, TFormulaCellContext DivisibleBy, TEvalState TrackingNumber, TEvaluationId ParentAssembly)

@@ -213,7 +213,7 @@ namespace FlexCel.Core
 
         private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, ModelDto2 ICellScanner, TEvalState InodeWalker, TEvaluationId richTextEditor)
         {
-            object obj = expressionEvaluatorStack.ReleaseReader(IStackSaver, ICellScanner, InodeWalker, richTextEditor);
+            object obj = expressionEvaluatorStack.EvaluateNextWith(IStackSaver, ICellScanner, InodeWalker, richTextEditor);
             object[,] array = obj as object[,];
             // An array result is first converted through the scanner built from the number being
             // ranked.

@@ -617,7 +617,7 @@ namespace FlexCel.Core
 
 	    internal override object Evaluate(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TRangeAggregator ErrorTracker, TEvalState IsUnreachable, TEvaluationId ConversationId)
 		{
-			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
+			return DeltaSinceLast.EvaluateNextWith(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
 
 		internal override object ReadResolution(TParsedTokenList DeltaSinceLast, TFormulaCellContext HasVariables, TEvalState IsUnreachable, TEvaluationId ConversationId)

@@ -20,7 +20,7 @@ namespace FlexCel.Core
                 // The stack depth is saved and restored around each argument, so an argument that
                 // leaves extra entries does not unbalance the rest.
                 int macroNameStackSize = Highlight.AssignTest();
-                args[i] = TParsedToken.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Dates1904);
+                args[i] = TParsedToken.TestOkZero(Highlight.EvaluateNextWith(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Dates1904);
                 Highlight.FillProperties(macroNameStackSize);
 				if (!Highlight.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}

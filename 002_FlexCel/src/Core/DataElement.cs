@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
         private object HandleWhere(double StartsLine, double NoOptimization, TParsedTokenList IsDefault, TFormulaCellContext TopBlock, Checked ReadingMode, TEvalState IsFromFile, TEvaluationId ResolutionUsec)
         {
-            object End = IsDefault.ReleaseReader(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
+            object End = IsDefault.EvaluateNextWith(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
             object[,] EndArray = End as object[,];
 
             if (EndArray != null)

@@ -15,8 +15,8 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList HasEvents, TFormulaCellContext RunProjections, TRangeAggregator ShowModuleName, TEvalState Dependency, TEvaluationId SelectedNodes)
 		{
-			object[,] QbA = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
-			object[,] QbC = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
+			object[,] QbA = HasEvents.EvaluateNextWith(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
+			object[,] QbC = HasEvents.EvaluateNextWith(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
 
 			// Anything other than arrays, including single values, gives #DIV/0!.
 			if (QbA == null || QbC == null) return TFlxFormulaErrorValue.ErrDiv0;

@@ -9,12 +9,12 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList IsSilhouette, TFormulaCellContext ChunkNumber, TRangeAggregator MinHistory, TEvalState AXFormats, TEvaluationId ServerTimeout)
 		{
 			// A non-array result is replaced by a 1x1 array so SchemaChanged always gets an array.
-			object[,] v = IsSilhouette.ReleaseReader(ChunkNumber, CurvesEffect.Accessibility, AXFormats, ServerTimeout) as object[,] ?? new object[1,1];
+			object[,] v = IsSilhouette.EvaluateNextWith(ChunkNumber, CurvesEffect.Accessibility, AXFormats, ServerTimeout) as object[,] ?? new object[1,1];
 
 			ToolBarLabel r = ToolBarLabel.SchemaChanged(v);
 			if (r == null) return TFlxFormulaErrorValue.ErrNA;
 
-			object f = IsSilhouette.ReleaseReader(ChunkNumber, r, AXFormats, ServerTimeout);
+			object f = IsSilhouette.EvaluateNextWith(ChunkNumber, r, AXFormats, ServerTimeout);
 			if (f is TFlxFormulaErrorValue) return f;
 			object[,] o = f as object[,];
 			if (o == null) return TFlxFormulaErrorValue.ErrNA;

@@ -332,7 +332,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         // The argument position is saved here so that the same range argument can be read again
         // for the second pass.
         int eRelations = controls.AssignTest();
-        object eCursor = controls.ReleaseReader(adminDistrict, Evaluator.ReadingMode, generator, openCount);
+        object eCursor = controls.EvaluateNextWith(adminDistrict, Evaluator.ReadingMode, generator, openCount);
         if (eCursor is TFlxFormulaErrorValue) { return eCursor; }
         if (!(eCursor is TValueAndCount query1)) { return TFlxFormulaErrorValue.ErrValue; }
         if (query1.InsideGrip) { return query1.Custom; }
@@ -343,7 +343,7 @@ internal sealed class RefreshCommand(int extends, TParsedTokenKind propertyChain
         if (cWow < 0)
         {
             controls.FillProperties(eRelations);
-            object eNullable2 = controls.ReleaseReader(adminDistrict, new BoolParser(serviceAddress, false), generator, openCount);
+            object eNullable2 = controls.EvaluateNextWith(adminDistrict, new BoolParser(serviceAddress, false), generator, openCount);
             if (eNullable2 is TFlxFormulaErrorValue) { return eNullable2; }
             if (!(eNullable2 is TValueAndCount query2)) { return TFlxFormulaErrorValue.ErrValue; }
             if (query2.InsideGrip) { return query2.Custom; }

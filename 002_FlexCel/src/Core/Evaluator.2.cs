@@ -858,11 +858,11 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList p, TFormulaCellContext p_2, TRangeAggregator cacheStateType, TEvalState SourceCert, TEvaluationId FsecureTimestamp)
 		{
-			object o0 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
+			object o0 = p.EvaluateNextWith(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o0Top = o0 as object[,];
 
 	
-			object o1 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
+			object o1 = p.EvaluateNextWith(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o1Top = o1 as object[,];
 
 
@@ -957,7 +957,7 @@ namespace FlexCel.Core
 			long dataCount =0;
 			for (int i = FromDate; i < MaxEntries; i++)
 			{
-				ExcelErrorValue = Argument_7.ReleaseReader(TS3_ENA, Obj, Version2, Credit);
+				ExcelErrorValue = Argument_7.EvaluateNextWith(TS3_ENA, Obj, Version2, Credit);
 			
 				if (ExcelErrorValue is TFlxFormulaErrorValue) return ExcelErrorValue;
 

@@ -13,8 +13,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList JobType, TFormulaCellContext OpenFileImpl, TRangeAggregator IsExecuting, TEvalState Employer, TEvaluationId CamelCased)
         {
-            Object[,] array1 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
-            Object[,] array2 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
+            Object[,] array1 = JobType.EvaluateNextWith(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
+            Object[,] array2 = JobType.EvaluateNextWith(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
 
             if (array1 == null || array2 == null) return TFlxFormulaErrorValue.ErrDiv0;
 

@@ -500,7 +500,7 @@ namespace FlexCel.Core
 		}
 		private object NumberTest(double aVal, double aMaxDigits, TParsedTokenList aFormula, TFormulaCellContext aPart, RectangleTool aNumFormatState, TEvalState aActionName, TEvaluationId aRouteData)
 		{
-            object retForm = aFormula.ReleaseReader(aPart, aNumFormatState, aActionName, aRouteData);
+            object retForm = aFormula.EvaluateNextWith(aPart, aNumFormatState, aActionName, aRouteData);
 			object[,] retFormArr = retForm as object[,]; if (retFormArr != null) retForm = aNumFormatState.BeginReply(retFormArr);
 			if (retForm is TFlxFormulaErrorValue) return retForm;
 		
@@ -525,8 +525,8 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList aRoute, TFormulaCellContext aResponse, TRangeAggregator aControllerContext, TEvalState aActionName, TEvaluationId aRouteData)
 		{
-            object[,] y = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
-            object[,] y2 = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
+            object[,] y = aRoute.EvaluateNextWith(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
+            object[,] y2 = aRoute.EvaluateNextWith(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
 			// Arguments that are not ranges or arrays give #DIV/0!, not #VALUE!.
 			if (y == null || y2 == null) return TFlxFormulaErrorValue.ErrDiv0;
 

@@ -441,7 +441,7 @@ namespace FlexCel.Core
 	{
 		private FakeController(): base(1){}
 		internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.FalseBlock;}}
-		internal override object Evaluate(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, TRangeAggregator NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
+		internal override object Evaluate(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, TRangeAggregator NumericValue, TEvalState IsMatch, TEvaluationId Columns) {return CanRead.EvaluateNextWith(IsBsonSymbol,NumericValue, IsMatch, Columns);}
 		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, TEvalState HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
 	}
@@ -570,13 +570,13 @@ namespace FlexCel.Core
 			if (Timezone.T1CommitPos)
 				d1cn = PositionMode.TheDescription;
 
-			object d1 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
+			object d1 = JustADouble.EvaluateNextWith(Timezone, d1cn, IntentName, HasChanged);
 			// When FieldsBuilder is set, error operands are not returned early; they are passed
 			// into the comparison instead.
 			if (!Timezone.AccessPolicy && d1 is TFlxFormulaErrorValue)
 				return d1;
 
-			object d2 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
+			object d2 = JustADouble.EvaluateNextWith(Timezone, d1cn, IntentName, HasChanged);
 			if (!Timezone.AccessPolicy && d2 is TFlxFormulaErrorValue)
 				return d2;
 

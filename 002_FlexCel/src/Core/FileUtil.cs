@@ -244,7 +244,7 @@ namespace FlexCel.Core
 			// pass.
 			int DefaultReference = GrandChild.OutputXml();
 
-			object EatEventItem = GrandChild.ReleaseReader(OpenTime, ForwardedModel.EmptyNode, Comment, AggregateType);
+			object EatEventItem = GrandChild.EvaluateNextWith(OpenTime, ForwardedModel.EmptyNode, Comment, AggregateType);
 			if (EatEventItem is TFlxFormulaErrorValue) return EatEventItem;
 
 			MemberType Funcs = EatEventItem as MemberType;
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 			if (ErrorDisplayMode < 0) //So the user could skip pre-computing the standard deviation.
 			{
 				GrandChild.AsWrite(DefaultReference);
-				object JustTwoElement = GrandChild.ReleaseReader(OpenTime, new Column(FileUtil, false), Comment, AggregateType);
+				object JustTwoElement = GrandChild.EvaluateNextWith(OpenTime, new Column(FileUtil, false), Comment, AggregateType);
 				if (JustTwoElement is TFlxFormulaErrorValue) return JustTwoElement;
 
 				MemberType LaunchReview = JustTwoElement as MemberType;

@@ -43,7 +43,7 @@ internal sealed class FindHelper:  PropertyKey
 
 		for (int i = JoinConditions; i < RParToken; i++)
 		{
-			object o = ToolWindow.ReleaseReader(DirectionToken, g, Unsafe, Binary);
+			object o = ToolWindow.EvaluateNextWith(DirectionToken, g, Unsafe, Binary);
 
 			if (o is TFlxFormulaErrorValue) return o;
 

@@ -123,7 +123,7 @@ namespace FlexCel.Core
 				{
 					// Cleared before each argument so the flag reflects only the value just read.
 					FullMapFunction.MapDefined = false;
-					object Cell2 = GroupHash.ReleaseReader(FieldEmail, OrdersBy, FullMapFunction, CurrentMapFunction);
+					object Cell2 = GroupHash.EvaluateNextWith(FieldEmail, OrdersBy, FullMapFunction, CurrentMapFunction);
 					object[,] Arr2 = Cell2 as object[,];
 					if (Arr2 != null)
 					{
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 			double SD = 0;
 			for (int i = FnPk; i < StartInFnLast; i++)
 			{
-				object Cell2 = Authors.ReleaseReader(ArbController, TranslationSrc, ImportBase, EntityManagementSystems);
+				object Cell2 = Authors.EvaluateNextWith(ArbController, TranslationSrc, ImportBase, EntityManagementSystems);
 				if (!EntityType)
 				{
 					if (Cell2 is TFlxFormulaErrorValue) return Cell2;
@@ -527,7 +527,7 @@ namespace FlexCel.Core
 			double harmonic = 0;
 			for (int i = TotalItems; i < FArgCount; i++)
 			{
-				object Cell2 = NewChild.ReleaseReader(FieldValueLink, AvgRow, AvgCol, CurrentRow);
+				object Cell2 = NewChild.EvaluateNextWith(FieldValueLink, AvgRow, AvgCol, CurrentRow);
 				// Unlike TestMySql65, any error argument ends the whole evaluation.
 				if (Cell2 is TFlxFormulaErrorValue) return Cell2;
 

@@ -622,7 +622,7 @@ namespace FlexCel.Core
             if ((object)rFirst.Defaulto != (object)rLast.Defaulto || rFirst.FireMethod != rLast.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             if (rFirst.GetterRole >= rLast.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object matchObj = LockOnInsert.ReleaseReader(IsEventBus, PositionMode.TheDescription, ContainerType, Timezone);
+            object matchObj = LockOnInsert.EvaluateNextWith(IsEventBus, PositionMode.TheDescription, ContainerType, Timezone);
             if (matchObj is TFlxFormulaErrorValue) return matchObj;
 
             object a2 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);

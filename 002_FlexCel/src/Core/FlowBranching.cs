@@ -21,7 +21,7 @@ namespace FlexCel.Core
 				if (index <= 0 || index > FArgCount - 1) return TFlxFormulaErrorValue.ErrValue;
 				int end = fmt.AssignTest();
 				fmt.FillProperties(pos[index]);
-				object picked = fmt.ReleaseReader(ch, vp, r, f);
+				object picked = fmt.EvaluateNextWith(ch, vp, r, f);
 				fmt.FillProperties(end);
 				return picked;
 			}

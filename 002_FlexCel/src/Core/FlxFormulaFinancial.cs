@@ -395,7 +395,7 @@ namespace FlexCel.Core
             for (int i = FArgCount - 2; i >= 0; i--)
             {
                 int sign = RefPoint.AssignTest();
-                object Keychain = TParsedToken.RemoveItemRec(RefPoint.ReleaseReader(SaveOut, ChromedEnpoint.WTimeout, SaveCopy, DocumentProperties), true, SaveOut.Dates1904);
+                object Keychain = TParsedToken.RemoveItemRec(RefPoint.EvaluateNextWith(SaveOut, ChromedEnpoint.WTimeout, SaveCopy, DocumentProperties), true, SaveOut.Dates1904);
                 Constantsa[i] = new KeyUtil(null, Keychain);
                 RefPoint.FillProperties(sign);
                 if (!RefPoint.Retrieve()) return TFlxFormulaErrorValue.ErrNA;

@@ -504,12 +504,12 @@ namespace FlexCel.Core
 
             // A non-array result is replaced by a 1×1 array, so that a converter can still be
             // chosen.
-            object[,] d1 = IsConnecting.ReleaseReader(SimpleVersion, PositionMode.TheDescription, AdoUtil, AllowNullItems) as object[,];
+            object[,] d1 = IsConnecting.EvaluateNextWith(SimpleVersion, PositionMode.TheDescription, AdoUtil, AllowNullItems) as object[,];
             if (d1 == null) d1 = new object[1, 1];
             RopeNode zt = RopeNode.GetLog(d1);
             if (zt == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object d1Raw = IsConnecting.ReleaseReader(SimpleVersion, zt, AdoUtil, AllowNullItems);
+            object d1Raw = IsConnecting.EvaluateNextWith(SimpleVersion, zt, AdoUtil, AllowNullItems);
             if (d1Raw is TFlxFormulaErrorValue) return d1Raw;
 
             object[,] d2 = d1Raw as object[,];
@@ -561,7 +561,7 @@ namespace FlexCel.Core
 
             for (int numRefArgs = 0; numRefArgs < AcceptEncoding; ++numRefArgs)
             {
-                object obj = SpeechKey.ReleaseReader(ThreadExecutor, new PaletteManager(), NoMatch, IdProperty);
+                object obj = SpeechKey.EvaluateNextWith(ThreadExecutor, new PaletteManager(), NoMatch, IdProperty);
                 // A list produced by a nested argument is merged in as it is.
                 if (obj is MsSqlDialect)
                 {

@@ -204,7 +204,7 @@ namespace FlexCel.Core
                 for (int i = this.Directories; i < this.FArgCount; i++)
                 {
                     Gender.MapDefined = false;
-                    object val = CuisinesIndian.ReleaseReader(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
+                    object val = CuisinesIndian.EvaluateNextWith(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
 
                     object[,] oa = val as object[,];
                     if (oa != null)
@@ -431,7 +431,7 @@ namespace FlexCel.Core
             double res = 0;
             for (int i = HashAlgorithm; i < MsGraphToken; i++)
             {
-                object val = SubClassMaps.ReleaseReader(KeyString, DateTimeValue, TiltFactor, SpecialsBag);
+                object val = SubClassMaps.EvaluateNextWith(KeyString, DateTimeValue, TiltFactor, SpecialsBag);
                 // Unless LBracketToken is set, the first error stops the aggregate. When it is
                 // set, an error is neither a number nor counted, so it is skipped.
                 if (!LBracketToken && val is TFlxFormulaErrorValue) return val;
@@ -570,7 +570,7 @@ namespace FlexCel.Core
             double harm = 0;
             for (int i = Directories; i < FArgCount; i++)
             {
-                object val = GenerationId.ReleaseReader(DebugModule, QBitCount, NextSibling, Models);
+                object val = GenerationId.EvaluateNextWith(DebugModule, QBitCount, NextSibling, Models);
                 if (val is TFlxFormulaErrorValue) return val;
                 object[,] oa = val as object[,];
                 if (oa != null)

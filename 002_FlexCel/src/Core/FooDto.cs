@@ -34,7 +34,7 @@ namespace FlexCel.Core
 			// pass.
 			int CallData = OffLabel.AssignTest();
 
-			object Lock = OffLabel.ReleaseReader(OPIdentifier, JobFile.FinalState, IndexValue, TrueExpression);
+			object Lock = OffLabel.EvaluateNextWith(OPIdentifier, JobFile.FinalState, IndexValue, TrueExpression);
 			if (Lock is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Lock;
 			ArraySeq_ulong Var = Lock as ArraySeq_ulong;
 			if (Var == null) return TFlxFormulaErrorValue.ErrValue;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			{
 				OffLabel.FillProperties(CallData);
 
-				object r3 = OffLabel.ReleaseReader(OPIdentifier, new SimpleNames(avg, false), IndexValue, TrueExpression);
+				object r3 = OffLabel.EvaluateNextWith(OPIdentifier, new SimpleNames(avg, false), IndexValue, TrueExpression);
 				if (r3 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r3;
 				ArraySeq_ulong Var2 = r3 as ArraySeq_ulong;
 				if (Var2 == null) return TFlxFormulaErrorValue.ErrValue;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
             for (int i = checked(FArgCount - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
-                object lm = TParsedToken.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);
+                object lm = TParsedToken.GetValidators(OutputFiles.EvaluateNextWith(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Dates1904);
                 toks[i] = new GetCommand(null, lm);
                 OutputFiles.FillProperties(readToken);
 
@@ -860,7 +860,7 @@ namespace FlexCel.Core
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = TParsedToken.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Dates1904);
+                    object lm2 = TParsedToken.GetValidators(Reduce.EvaluateNextWith(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Dates1904);
                     toks[i] = new GetCommand(ch2, lm2);
                 }
 

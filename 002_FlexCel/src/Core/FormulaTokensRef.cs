@@ -61,7 +61,7 @@ namespace FlexCel.Core
                     exec.FillProperties(Argument[i-1]);
                     // The cursor is set back to slot 0 after the matched branch, so evaluation
                     // goes on from the start of the argument list.
-                    object r2 = isIF?exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
+                    object r2 = isIF?exec.TestMonthShift(context, culture, locale): exec.EvaluateNextWith(context, rowResults, culture, locale);
                     exec.FillProperties(Argument[0]);
                     return r2;
                 }
@@ -135,7 +135,7 @@ namespace FlexCel.Core
                                         // The branch is evaluated at most once per pair and then
                                         // shared by every cell that matches. If the branch gives
                                         // an array, it is indexed per cell.
-                                        val = isIF? exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
+                                        val = isIF? exec.TestMonthShift(context, culture, locale): exec.EvaluateNextWith(context, rowResults, culture, locale);
                                     }
                                     object[,] v = val as object[,];
                                     if (v != null) res[i,j] = TParsedToken.EnumDiff(v, i, j);

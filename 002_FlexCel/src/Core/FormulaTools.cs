@@ -35,7 +35,7 @@ namespace FlexCel.Core
 					// Reserved is cleared before each argument, so afterwards it tells only
 					// whether this argument came from a range.
 					isRange.MapDefined = false; //Here we dont want error checks to happen, but we need to know if its within a range.
-					object v = reader.ReleaseReader(context, GetCellValueFromRange, isRange, SourceProgramSystem); //This gets values without validating; But without FormulaErrors
+					object v = reader.EvaluateNextWith(context, GetCellValueFromRange, isRange, SourceProgramSystem); //This gets values without validating; But without FormulaErrors
 					object[,] r = v as object[,];
 					if (r != null)
 					{
@@ -281,7 +281,7 @@ namespace FlexCel.Core
 			double sum = 0;
 			for (int i = CuisinesIndian; i < TargetType; i++)
 			{
-                object v = IsUnreachable.ReleaseReader(ErrorStream, Location, TheTextBox, IsBsonMinKey);
+                object v = IsUnreachable.EvaluateNextWith(ErrorStream, Location, TheTextBox, IsBsonMinKey);
 				// When UseSsl is set, errors are not returned. They fall through and are neither
 				// added nor counted.
 				if (!UseSsl && v is TFlxFormulaErrorValue) return v;

@@ -163,10 +163,10 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList CurrentBlock, TFormulaCellContext OptionValues, TRangeAggregator IssuedUtc, TEvalState ChangeSets, TEvaluationId WriteEncoding)
 		{
-			object arg0 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
+			object arg0 = CurrentBlock.EvaluateNextWith(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg0 is TFlxFormulaErrorValue) return arg0;
 
-			object arg1 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
+			object arg1 = CurrentBlock.EvaluateNextWith(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 
 			// The two values are joined, not intersected.

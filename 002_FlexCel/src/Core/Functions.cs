@@ -327,7 +327,7 @@ namespace FlexCel.Core
 
 			if (AndNotClause.TypeForward1() is MyRequestModel) return TFlxFormulaErrorValue.ErrValue;
 
-			object o = AndNotClause.ReleaseReader(EndPage, PositionMode.TheDescription, UsesDns, GlobalParams);
+			object o = AndNotClause.EvaluateNextWith(EndPage, PositionMode.TheDescription, UsesDns, GlobalParams);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			object [,] oArray = o as object[,];

@@ -30,10 +30,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList OnCts, TFormulaCellContext HasMemberAccess, TRangeAggregator IfStatement, TEvalState ViewDataPath, TEvaluationId ISchedItem3)
 		{
-			object o1 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
+			object o1 = OnCts.EvaluateNextWith(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 
-			object o2 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
+			object o2 = OnCts.EvaluateNextWith(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 
 			return IfStatement.GenNonProto(o1, o2, HasMemberAccess.Dates1904);

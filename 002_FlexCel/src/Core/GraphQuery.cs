@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			TEvalState DateTimeValue,
 			TEvaluationId InstanceName)
 		{
-			return Schedule.ReleaseReader(ItemsInflight, IsComment, DateTimeValue, 
+			return Schedule.EvaluateNextWith(ItemsInflight, IsComment, DateTimeValue, 
 				InstanceName );
 		}
 

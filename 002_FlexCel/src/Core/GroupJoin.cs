@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
             for (int j = 0; j < defMin; j++)
             {
-                object rgArg = computedValues.ReleaseReader(iCrackers, new SparkleGit(), RI, vCellRef);
+                object rgArg = computedValues.EvaluateNextWith(iCrackers, new SparkleGit(), RI, vCellRef);
                 SimpleList rgSL = rgArg as SimpleList;
 
                 if (rgSL != null) 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
 			for (int i = 0; i < NumArgs; i++)
 			{
-				object formulaValue = interpreter.ReleaseReader(errors, evaluatorMode, resolver, strategy);
+				object formulaValue = interpreter.EvaluateNextWith(errors, evaluatorMode, resolver, strategy);
 				if (formulaValue is TFlxFormulaErrorValue error)
 				{
 					sumStat.InsideGrip = true;

@@ -35,7 +35,7 @@ namespace FlexCel.Core
             if (command1.Defaulto != command2.Defaulto || command1.FireMethod != command2.FireMethod ||
                 command1.GetterRole >= command2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object headers = SomeInt.ReleaseReader(OtherId, LocalVariable.CustomPath, Fronttrack, HttpBadRequest);
+            object headers = SomeInt.EvaluateNextWith(OtherId, LocalVariable.CustomPath, Fronttrack, HttpBadRequest);
             if (headers is TFlxFormulaErrorValue) return headers;
 
             object beginH = SomeInt.TestMonthShift(OtherId, Fronttrack, HttpBadRequest);

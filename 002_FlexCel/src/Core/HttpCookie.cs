@@ -16,7 +16,7 @@ namespace FlexCel.Core
             bool anyTrue = true;
             for (int i = 0; i < FArgCount; i++)
             {
-                object r = editLine.ReleaseReader(lParams, TimeOutState.Anonymous, appDir, PageContext);
+                object r = editLine.EvaluateNextWith(lParams, TimeOutState.Anonymous, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;
 
                 if (r is object[,] rarr)

@@ -124,9 +124,9 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
-			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
+			object arg1 = interpreter.EvaluateNextWith(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
-			object arg2 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
+			object arg2 = interpreter.EvaluateNextWith(errors, PositionMode.TheDescription, resolver, strategy);
 			var array2 = arg2 as object[, ];
 
 			// Both arguments must be ranges. A single value gives #DIV/0!.
@@ -181,9 +181,9 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList interpreter, TFormulaCellContext errors, TRangeAggregator evaluatorMode, TEvalState resolver, TEvaluationId strategy)
 		{
-			object arg1 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
+			object arg1 = interpreter.EvaluateNextWith(errors, PositionMode.TheDescription, resolver, strategy);
 			var array1 = arg1 as object[, ];
-			object arg2 = interpreter.ReleaseReader(errors, PositionMode.TheDescription, resolver, strategy);
+			object arg2 = interpreter.EvaluateNextWith(errors, PositionMode.TheDescription, resolver, strategy);
 			var array2 = arg2 as object[, ];
 
 			// Unlike correlation, this function accepts a single number and wraps it as a 1x1
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 		{
 			var checker = new LeafDimCon(ignored, sub);
 
-			object ret = interpreter.ReleaseReader(errors, checker, resolver, strategy);
+			object ret = interpreter.EvaluateNextWith(errors, checker, resolver, strategy);
 			if (ret is object[,] ret2) ret = checker.Test1747Case2(ret2);
 			ret = TParsedToken.ReadFile(ret, errors.Dates1904);
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			// takes priority.
 			for (int i = 0; i < FArgCount; i++)
 			{
-				object TargetKeyword = LocationsBag.ReleaseReader(ZoomOut, NodeRemoved.InvokeAccessor, OtherSub, Jobdatamap);
+				object TargetKeyword = LocationsBag.EvaluateNextWith(ZoomOut, NodeRemoved.InvokeAccessor, OtherSub, Jobdatamap);
 
 				if (TargetKeyword is TFlxFormulaErrorValue) return TargetKeyword;
 				object[,] Arr = TargetKeyword as object[,];

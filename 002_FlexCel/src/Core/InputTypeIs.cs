@@ -70,7 +70,7 @@ namespace FlexCel.Core
                 if ((bool)v1)
                 {
                     IsFinal.FillProperties(TokenPosition[i - 1]);
-                    object result = MinimumLength ? IsFinal.TestMonthShift(JobName, MaxLocal, ExecutingQuery) : IsFinal.ReleaseReader(JobName, HeaderTemplate, MaxLocal, ExecutingQuery);
+                    object result = MinimumLength ? IsFinal.TestMonthShift(JobName, MaxLocal, ExecutingQuery) : IsFinal.EvaluateNextWith(JobName, HeaderTemplate, MaxLocal, ExecutingQuery);
                     IsFinal.FillProperties(TokenPosition[0]);
                     return result;
 
@@ -158,7 +158,7 @@ namespace FlexCel.Core
                                     if (SymbolFile)
                                         v = TenantName.TestMonthShift(DataDirectory, ResizePalette, SchedulerName);
                                     else
-                                        v = TenantName.ReleaseReader(DataDirectory, PlaParent, ResizePalette, SchedulerName);
+                                        v = TenantName.EvaluateNextWith(DataDirectory, PlaParent, ResizePalette, SchedulerName);
                                 }
 
 

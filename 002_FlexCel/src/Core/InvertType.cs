@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList IsStaticCache, TFormulaCellContext IsWildcard, TRangeAggregator Nested, TEvalState MessageOrdinal, TEvaluationId DebugMessages)
 		{
-            return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
+            return IsStaticCache.EvaluateNextWith(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}
 
         internal override object ReadResolution(TParsedTokenList AsInt64, TFormulaCellContext UserUrl, TEvalState UseXmlEncoding, TEvaluationId ResizePalette)

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
             for (int i = NameProperty; i < FArgCount; i++)
             {
-                object r = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+                object r = editLine.EvaluateNextWith(lParams, targetParent, appDir, PageContext);
                 
                 if (r is TFlxFormulaErrorValue) return r;
                 

@@ -40,7 +40,7 @@ namespace FlexCel.Core
             // variance pass.
             int oldRef = mapper.AssignTest();
 
-            object meanResult = mapper.ReleaseReader(sheet, TaskStrings.DisposeMe, parent, stack);
+            object meanResult = mapper.EvaluateNextWith(sheet, TaskStrings.DisposeMe, parent, stack);
             if (meanResult is TFlxFormulaErrorValue) return meanResult;
             CodedIndex cum = meanResult as CodedIndex;
             if (cum == null) return FlxFormulaErrorValue.ErrValue;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 // Rewinds to the saved position before aggregating the squared deviations around
                 // the mean.
                 mapper.FillProperties(oldRef);
-                object varResult = mapper.ReleaseReader(sheet, new BoolParser(mean, false), parent, stack);
+                object varResult = mapper.EvaluateNextWith(sheet, new BoolParser(mean, false), parent, stack);
                 if (varResult is TFlxFormulaErrorValue) return varResult;
                 CodedIndex varCum = varResult as CodedIndex;
                 if (varCum == null) return FlxFormulaErrorValue.ErrValue;

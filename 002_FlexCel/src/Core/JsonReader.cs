@@ -370,7 +370,7 @@ namespace FlexCel.Core
             if (CanvasWidth)
 			{
 				SortOptions.FillProperties(CellColumn);
-				object reader1 = SortOptions.ReleaseReader(ProvideRead, ItemType, ClassModel, DefMismatch);
+				object reader1 = SortOptions.EvaluateNextWith(ProvideRead, ItemType, ClassModel, DefMismatch);
 				SortOptions.FillProperties(cr);
 				return reader1;
 			}
@@ -379,7 +379,7 @@ namespace FlexCel.Core
             if (FArgCount < 3) return false;
 
             SortOptions.FillProperties(MaxVisible);
-            object reader2 = SortOptions.ReleaseReader(ProvideRead, ItemType, ClassModel, DefMismatch);
+            object reader2 = SortOptions.EvaluateNextWith(ProvideRead, ItemType, ClassModel, DefMismatch);
             SortOptions.FillProperties(cr);
             return reader2;
 		}

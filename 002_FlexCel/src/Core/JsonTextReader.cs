@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			CodedIndex res = new CodedIndex(0, 0);
 			for (int i = 0; i < repeat; i++)
 			{
-				object old = data.ReleaseReader(currentarg, agg, col, delegateArgs);
+				object old = data.EvaluateNextWith(currentarg, agg, col, delegateArgs);
 				if (old is TFlxFormulaErrorValue)
 				{
 					res.InsideGrip = true;

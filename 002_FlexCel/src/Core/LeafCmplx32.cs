@@ -415,7 +415,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList NonceContext, TFormulaCellContext UseModalUi, TRangeAggregator ReceivedEvents, TEvalState IsPinned, TEvaluationId IsGeneric)
 		{
-			return NonceContext.ReleaseReader(UseModalUi, ReceivedEvents, IsPinned, IsGeneric);
+			return NonceContext.EvaluateNextWith(UseModalUi, ReceivedEvents, IsPinned, IsGeneric);
 		}
 
 		internal override object ReadResolution(TParsedTokenList HasError, TFormulaCellContext Optimisation, TEvalState IsModifiable, TEvaluationId AutoPostBack)
@@ -495,10 +495,10 @@ namespace FlexCel.Core
 		{
 			TRangeAggregator TestResult = TagCacheData.TitleBar ? TagCacheData : ContinueType.NextPos;
 			if (Locals.CurrentSearch) TestResult = PositionMode.TheDescription;
-            object AccessToken = ExternAliases.ReleaseReader(Locals, TestResult, ParsedFile, TypeArgument);
+            object AccessToken = ExternAliases.EvaluateNextWith(Locals, TestResult, ParsedFile, TypeArgument);
 			if (!Locals.AccessPolicy && AccessToken is TFlxFormulaErrorValue) return AccessToken;
 
-			object ParsedText = ExternAliases.ReleaseReader(Locals, TestResult, ParsedFile, TypeArgument);
+			object ParsedText = ExternAliases.EvaluateNextWith(Locals, TestResult, ParsedFile, TypeArgument);
 			if (!Locals.AccessPolicy && ParsedText is TFlxFormulaErrorValue) return ParsedText;
 
 			return this.GeoNear(AccessToken, ParsedText, Locals.Dates1904, Locals.AccessPolicy);

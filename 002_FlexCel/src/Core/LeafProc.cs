@@ -65,7 +65,7 @@ namespace FlexCel.Core
 		static private object GetImageBytes(bool SecretType, TParsedTokenList EndRegex, TFormulaCellContext HasFiles, int RegisterUrl, TEvalState OrderOfLoading, TEvaluationId SelectedNodes)
 		{
 			NamedNode StrictType = new NamedNode(RegisterUrl, SecretType);
-			object? LayoutStr = EndRegex.ReleaseReader(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
+			object? LayoutStr = EndRegex.EvaluateNextWith(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
 
 			if (LayoutStr is object?[,] arr) LayoutStr = StrictType.AddIncludeFile(arr);
 			LayoutStr = TParsedToken.HybridGcd(LayoutStr, HasFiles.Dates1904);

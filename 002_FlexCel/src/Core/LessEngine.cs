@@ -107,7 +107,7 @@ namespace FlexCel.Core
 
 				DefaultOffset.FillProperties(FaultedReason[FArgCount - 1 - RanToCompletion]);
 
-				object SpinAsync = DefaultOffset.ReleaseReader(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
+				object SpinAsync = DefaultOffset.EvaluateNextWith(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
 				if (SpinAsync is object[,] Param4) SpinAsync = Exceptional7.Test1747Case2(Param4);
 				if (SpinAsync is TFlxFormulaErrorValue) return SpinAsync;
 				string EventHandle = ReactiveList.AuthCodePrompt(SpinAsync);

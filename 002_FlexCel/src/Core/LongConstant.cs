@@ -26,7 +26,7 @@ namespace FlexCel.Core
             MemberType Funcs = new MemberType(0, 0);
             for (int n = 0; n < Reviews; n++)
             {
-                object v = NameTable.ReleaseReader(EnableRunAs, IsSharedKey, BackgroundFill, LinePosition);
+                object v = NameTable.EvaluateNextWith(EnableRunAs, IsSharedKey, BackgroundFill, LinePosition);
                 if (v is TFlxFormulaErrorValue)
                 {
                     Funcs.ReplicaSet = true;

@@ -304,7 +304,7 @@ namespace FlexCel.Core
                 if (acceptedHeader)
                     parseFormulathis = tracing.TestMonthShift(node1, node3, node5);
                 else
-                    parseFormulathis = TParsedToken.GetValidators(tracing.ReleaseReader(node1, MyTable.NonceElement, node3, node5), true, node1.Dates1904);
+                    parseFormulathis = TParsedToken.GetValidators(tracing.EvaluateNextWith(node1, MyTable.NonceElement, node3, node5), true, node1.Dates1904);
 
                 entry[index] = new GetCommand(null, parseFormulathis);
 

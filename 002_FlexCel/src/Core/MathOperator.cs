@@ -117,14 +117,14 @@ namespace FlexCel.Core
 			{
 				operandMode = PositionMode.TheDescription;
 			}
-			object first = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
+			object first = evaluator.EvaluateNextWith(context, operandMode, calcState, calcStack);
 			// Without FormData an error operand short-circuits, and the second operand is not
 			// evaluated.
 			if (!context.AccessPolicy && (first is TFlxFormulaErrorValue))
 			{
 				return first;
 			}
-			object second = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
+			object second = evaluator.EvaluateNextWith(context, operandMode, calcState, calcStack);
 			if (!context.AccessPolicy && (second is TFlxFormulaErrorValue))
 			{
 				return second;

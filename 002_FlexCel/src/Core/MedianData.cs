@@ -13,7 +13,7 @@ namespace FlexCel.Core
             bool Exterior = false;
             for (int u = 0; u < FArgCount; u++)
             {
-                object Result = PrimaryColor.ReleaseReader(IsDeferred, OcticonPath.OpenNoRecall, IsWin32, IsEmail);
+                object Result = PrimaryColor.EvaluateNextWith(IsDeferred, OcticonPath.OpenNoRecall, IsWin32, IsEmail);
 
                 if (Result is TFlxFormulaErrorValue)
                     return Result;

@@ -98,7 +98,7 @@ namespace FlexCel.Core
 				if ((bool)test) 
 				{
 					IsRegister.FillProperties(LongeName[RootName - 1]);
-					object ReSharperSettingsProvider = DisablePercentage ? IsRegister.TestMonthShift(typeIdsPath, IsAdapterFunction, SubstrMatches) : IsRegister.ReleaseReader(typeIdsPath, HasProject, IsAdapterFunction, SubstrMatches);
+					object ReSharperSettingsProvider = DisablePercentage ? IsRegister.TestMonthShift(typeIdsPath, IsAdapterFunction, SubstrMatches) : IsRegister.EvaluateNextWith(typeIdsPath, HasProject, IsAdapterFunction, SubstrMatches);
 					// The position is moved back to the first argument before returning, so the
 					// caller's restore starts from a known place.
 					IsRegister.FillProperties(LongeName[0]);
@@ -184,7 +184,7 @@ namespace FlexCel.Core
 										if (name)
 											test = IsLocalConnection.TestMonthShift(IsWalkBlocked, RawXml, RequestType);
 										else
-											test = IsLocalConnection.ReleaseReader(IsWalkBlocked, RegistryKey, RawXml, RequestType);
+											test = IsLocalConnection.EvaluateNextWith(IsWalkBlocked, RegistryKey, RawXml, RequestType);
 									}
 
 									// An array result supplies the value at the same cell; a

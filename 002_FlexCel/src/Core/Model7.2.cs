@@ -648,7 +648,7 @@ namespace FlexCel.Core
                     KeysAsStrings.FillProperties(ViewLocator[i - 1]);
                     // Only the value of the first true condition is evaluated, so values of later
                     // pairs are never calculated.
-                    object ret = Global ? KeysAsStrings.TestMonthShift(FidOrder, Explain, ShowEmailIndex) : KeysAsStrings.ReleaseReader(FidOrder, Broadcast, Explain, ShowEmailIndex);
+                    object ret = Global ? KeysAsStrings.TestMonthShift(FidOrder, Explain, ShowEmailIndex) : KeysAsStrings.EvaluateNextWith(FidOrder, Broadcast, Explain, ShowEmailIndex);
                     // Moving to the bottom argument leaves the stack past every pair, however many
                     // pairs were skipped.
                     KeysAsStrings.FillProperties(ViewLocator[0]);
@@ -709,7 +709,7 @@ namespace FlexCel.Core
                                     {
                                         firstGoodValue = true;
                                         if (WithHeader) wresOp = SuggestedState.TestMonthShift(HttpConflict, ChildProperty, RestartMessage);
-                                        else wresOp = SuggestedState.ReleaseReader(HttpConflict, SomeDate, ChildProperty, RestartMessage);
+                                        else wresOp = SuggestedState.EvaluateNextWith(HttpConflict, SomeDate, ChildProperty, RestartMessage);
                                     }
 
                                     // An array value is indexed at the same cell, while a scalar
@@ -774,7 +774,7 @@ namespace FlexCel.Core
             {
                 // Each pass pops the next argument. Errors are returned right away, both for
                 // scalars and for array elements.
-                object val = ResponseText.ReleaseReader(CommentUri, Command2.BuildinUsers, NewLineType, ShowSpinner);
+                object val = ResponseText.EvaluateNextWith(CommentUri, Command2.BuildinUsers, NewLineType, ShowSpinner);
                 if (val is TFlxFormulaErrorValue) return val;
                 if (val is object[,] vals)
                 {

@@ -10,8 +10,8 @@ namespace FlexCel.Core
 
         internal override object Evaluate(TParsedTokenList Context, TFormulaCellContext CanonicalUrl, TRangeAggregator Extract, TEvalState CanTimeout, TEvaluationId CreatedOn)
         {
-            object[,] argRange1 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
-            object[,] argRange2 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
+            object[,] argRange1 = Context.EvaluateNextWith(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
+            object[,] argRange2 = Context.EvaluateNextWith(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
             // Both range arguments must come back as two-dimensional arrays; anything else yields
             // a divide-by-zero error rather than a value error.
             if (argRange1 == null || argRange2 == null) return TFlxFormulaErrorValue.ErrDiv0;

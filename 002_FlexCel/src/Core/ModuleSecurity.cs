@@ -77,7 +77,7 @@ internal static object ReadVersion(bool selectEntireSheet, TParsedTokenList argu
 private static object SendHelpCard(bool selectEntireSheet, TParsedTokenList argument, TFormulaCellContext ownerWorkbook, int i, TEvalState formats, TEvaluationId values)
 {
     EvalState st = new EvalState(i, selectEntireSheet);
-    object rgArg = argument.ReleaseReader(ownerWorkbook, st, formats, values);
+    object rgArg = argument.EvaluateNextWith(ownerWorkbook, st, formats, values);
 
     object[,] rangea = rgArg as object[,];
     // A range result is reduced through the state before it is converted.

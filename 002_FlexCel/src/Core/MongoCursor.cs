@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
             if (firstHelper.GetterRole >= lastHelper.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object toObj = LastWarning.ReleaseReader(IsInfoEnabled, PositionMode.TheDescription, AsObjectId, JobRunTime);
+            object toObj = LastWarning.EvaluateNextWith(IsInfoEnabled, PositionMode.TheDescription, AsObjectId, JobRunTime);
             if (toObj is TFlxFormulaErrorValue) return toObj;
             object range2Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range2Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;

@@ -519,7 +519,7 @@ namespace FlexCel.Core
 
                     flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;
-                    object varValue = TParsedToken.TestDivRem(flxFormulaCompilationManager.ReleaseReader(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Dates1904);
+                    object varValue = TParsedToken.TestDivRem(flxFormulaCompilationManager.EvaluateNextWith(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Dates1904);
                     vtRecordValue[i] = new GetCommand(varName, varValue);
                 }
 

@@ -68,7 +68,7 @@ namespace FlexCel.Core
                 if ((Boolean)t)
                 {
                     StateValue.FillProperties(TotalHeight[i - 1]);
-                    Object Hmm = StaticProperty ? StateValue.TestMonthShift(MethodTable, QueryString, Normal) : StateValue.ReleaseReader(MethodTable, AcceptTypes, QueryString, Normal);
+                    Object Hmm = StaticProperty ? StateValue.TestMonthShift(MethodTable, QueryString, Normal) : StateValue.EvaluateNextWith(MethodTable, AcceptTypes, QueryString, Normal);
                     // Resets the position to the first argument before returning, so the evaluator
                     // does not stay mid-list.
                     StateValue.FillProperties(TotalHeight[0]);
@@ -142,7 +142,7 @@ namespace FlexCel.Core
                                     {
                                         YesSir = true;
                                         if (VersionMajor) Guys = Acknowledged.TestMonthShift(FavIcon, LongValue, IdProperty);
-                                        else Guys = Acknowledged.ReleaseReader(FavIcon, DbTransaction, LongValue, IdProperty);
+                                        else Guys = Acknowledged.EvaluateNextWith(FavIcon, DbTransaction, LongValue, IdProperty);
                                     }
 
                                     if (Guys is Object[,]) LockNumKeys[i1, i2] = ReadModules((Object[,])Guys, i1, i2);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			bool Au = false;
 			for (int LoadTesseractEngine = 0; LoadTesseractEngine < FArgCount; LoadTesseractEngine++)
 			{
-				object SaveDesc = ReadAsyncY.ReleaseReader(IsCallLocal, KnownTypeCache.BottomMargin, ArgIndex, WriteIconCallback);
+				object SaveDesc = ReadAsyncY.EvaluateNextWith(IsCallLocal, KnownTypeCache.BottomMargin, ArgIndex, WriteIconCallback);
 				if (SaveDesc is TFlxFormulaErrorValue)
 					return (TFlxFormulaErrorValue)SaveDesc;
 

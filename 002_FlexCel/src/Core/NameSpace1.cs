@@ -191,7 +191,7 @@ namespace FlexCel.Core
         override
         internal object Evaluate(TParsedTokenList modified, TFormulaCellContext OnCellChanged, TRangeAggregator SecondPage, TEvalState OIDs, TEvaluationId MustOse)
         {
-            return modified.ReleaseReader(OnCellChanged, SecondPage, OIDs, MustOse);
+            return modified.EvaluateNextWith(OnCellChanged, SecondPage, OIDs, MustOse);
         }
 
         override
@@ -842,7 +842,7 @@ namespace FlexCel.Core
                     // Each value is evaluated in the caller's cell context before the body runs. A
                     // later name therefore never sees an earlier binding while its value is being
                     // computed.
-                    object o = TParsedToken.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Dates1904);
+                    object o = TParsedToken.GetValidators(scalar.EvaluateNextWith(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Dates1904);
 
                     ls[i] = new GetCommand(name, o);
                 }

@@ -168,7 +168,7 @@ namespace FlexCel.Core
         internal object GetIsComplete(TFormulaCellContext context, TRangeAggregator rowResults, TEvalState Culture, TEvaluationId options)
         {
             ToCSharp();
-            return ReleaseReader(context, rowResults, Culture, options);
+            return EvaluateNextWith(context, rowResults, Culture, options);
         }
 
         internal object MDCTest1(TFormulaCellContext context, TEvalState Culture, TEvaluationId options)
@@ -182,11 +182,11 @@ namespace FlexCel.Core
             // A flag on the context, or a positive count, switches evaluation to the row-results
             // source used for array evaluation.
             if (context.ReuseSlot || context.WwwForm > 0)
-                return ReleaseReader(context, UserModel.YOrigin, Culture, options);
-            return ReleaseReader(context, ContinueType.NextPos, Culture, options);
+                return EvaluateNextWith(context, UserModel.YOrigin, Culture, options);
+            return EvaluateNextWith(context, ContinueType.NextPos, Culture, options);
         }
 
-        internal object ReleaseReader(TFormulaCellContext context, TRangeAggregator thisRow, TEvalState Culture, TEvaluationId options)
+        internal object EvaluateNextWith(TFormulaCellContext context, TRangeAggregator thisRow, TEvalState Culture, TEvaluationId options)
         {
             // A null row source means the default source is chosen again by BoxedArguments.
             if (thisRow == null)

@@ -91,10 +91,10 @@ namespace FlexCel.Core
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Safe inside FlexCel namespace")]
         internal override object Evaluate(TParsedTokenList InputFile, TFormulaCellContext DefaultToken, TRangeAggregator ReqStream, TEvalState Schema, TEvaluationId TrimWhiteSpace)
 		{
-			object a1 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
+			object a1 = InputFile.EvaluateNextWith(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a1 is TFlxFormulaErrorValue) return a1;
 
-            object a2 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
+            object a2 = InputFile.EvaluateNextWith(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a2 is TFlxFormulaErrorValue) return a2;
 
 			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.Dates1904);

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             bool anyTrue = false;
             for (int i = 0; i < FArgCount; i++)
             {
-                object r = editLine.ReleaseReader(lParams, NamingRule.Resume, appDir, PageContext);
+                object r = editLine.EvaluateNextWith(lParams, NamingRule.Resume, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;
 
                 if (r is object[,] rarr)

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			// One argument is consumed per iteration, in the same order as the loop index runs.
 			for (int R = CurrentTotal; R < FArgCount; R++)
 			{
-				object vv = SmtpPort.ReleaseReader(FormattedPhone, BaseText, ChildObject, UpVotes);
+				object vv = SmtpPort.EvaluateNextWith(FormattedPhone, BaseText, ChildObject, UpVotes);
 				if (vv is TFlxFormulaErrorValue)
 					return vv;
 

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             for (int i = 0; i < argCount; i = checked(i + 1))
             {
                 // Each call pops the next argument, so the loop runs exactly argCount times.
-                object arg = fmla.ReleaseReader(fmlaCtx, new PaletteManager(), calcState, calcStack);
+                object arg = fmla.EvaluateNextWith(fmlaCtx, new PaletteManager(), calcState, calcStack);
                 ListComparer argList = arg as ListComparer;
                 if (argList != null)
                 {

@@ -123,7 +123,7 @@ namespace FlexCel.Core
             if (condition)
             {
                 channel.FillProperties(trueIndex);
-                object val = channel.ReleaseReader(selector, master, command, state);
+                object val = channel.EvaluateNextWith(selector, master, command, state);
                 channel.FillProperties(col1);
                 return val;
             }
@@ -132,7 +132,7 @@ namespace FlexCel.Core
             if (FArgCount >= 3)
             {
                 channel.FillProperties(falseIndex);
-                object val = channel.ReleaseReader(selector, master, command, state);
+                object val = channel.EvaluateNextWith(selector, master, command, state);
                 channel.FillProperties(col1);
                 return val;
             }

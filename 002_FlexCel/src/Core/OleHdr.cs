@@ -211,7 +211,7 @@ namespace FlexCel.Core
 
                     rows.FillProperties(keyOnGuiThread[outer]);
                     outer--;
-                    object actionHistory = TParsedToken.GetValidators(rows.ReleaseReader(cols, MyTable.NonceElement, ftype, errors), true, cols.Dates1904);
+                    object actionHistory = TParsedToken.GetValidators(rows.EvaluateNextWith(cols, MyTable.NonceElement, ftype, errors), true, cols.Dates1904);
                     gListIsTypeFunction[i] = new GetCommand(pattern, actionHistory);
                 }
 

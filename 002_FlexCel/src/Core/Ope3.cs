@@ -607,7 +607,7 @@ namespace FlexCel.Core
                 if ((bool)p)
                 {
                     AnotherThing.FillProperties(EventTimestamp[i - 1]);
-                    object ret = Magenta ? AnotherThing.CheckSetupPage(LeafChildren, Thumbnail, Pathname) : AnotherThing.ReleaseReader(LeafChildren, Called, Thumbnail, Pathname);
+                    object ret = Magenta ? AnotherThing.CheckSetupPage(LeafChildren, Thumbnail, Pathname) : AnotherThing.EvaluateNextWith(LeafChildren, Called, Thumbnail, Pathname);
                     AnotherThing.FillProperties(EventTimestamp[0]);
                     return ret;
                 }
@@ -679,7 +679,7 @@ namespace FlexCel.Core
                                         if (SimpleValue)
                                             o = LineNumber.CheckSetupPage(LocationEvent, IsAbstract, RequiresAmount);
                                         else
-                                            o = LineNumber.ReleaseReader(LocationEvent, XrdElements, IsAbstract, RequiresAmount);
+                                            o = LineNumber.EvaluateNextWith(LocationEvent, XrdElements, IsAbstract, RequiresAmount);
                                     }
 
                                     object[,] dv = o as object[,];

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList fmla, TFormulaCellContext fmlaCtx, TRangeAggregator token, TEvalState calcState, TEvaluationId calcStack)
         {
-            object bins = fmla.ReleaseReader(fmlaCtx, PositionMode.TheDescription, calcState, calcStack);
+            object bins = fmla.EvaluateNextWith(fmlaCtx, PositionMode.TheDescription, calcState, calcStack);
             object[,] args = bins as object[,];
             if (args == null)
             {
@@ -27,7 +27,7 @@ namespace FlexCel.Core
             // Text that does not parse as a reference yields N/A.
             if (reference == null) { return TFlxFormulaErrorValue.ErrNA; }
 
-            object value = fmla.ReleaseReader(fmlaCtx, reference, calcState, calcStack);
+            object value = fmla.EvaluateNextWith(fmlaCtx, reference, calcState, calcStack);
             if (value is TFlxFormulaErrorValue) { return value; }
             if (!reference.Counted && value is object[,] computed) value = reference.Test1747Case2(computed);
             if (value is TFlxFormulaErrorValue) { return value; }

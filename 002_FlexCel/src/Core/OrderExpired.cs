@@ -71,7 +71,7 @@ namespace FlexCel.Core
 
 					object ret = HasValues 
 						? RedirectUrl.TestMonthShift(SerializedType, IsPublic, Hotels) 
-						: RedirectUrl.ReleaseReader(SerializedType, Headliner, IsPublic, Hotels);
+						: RedirectUrl.EvaluateNextWith(SerializedType, Headliner, IsPublic, Hotels);
 
 					// Returns the position to the first argument's spot when finished.
 					RedirectUrl.FillProperties(LockHandler[0]);
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 										if (SetupState)
 											Arg = DbAccessor.TestMonthShift(StepOver, ExitKindToken, OnSerialized);
 										else
-											Arg = DbAccessor.ReleaseReader(StepOver, ManagedType, ExitKindToken, OnSerialized);
+											Arg = DbAccessor.EvaluateNextWith(StepOver, ManagedType, ExitKindToken, OnSerialized);
 									}
 
 									object[,] Arr1 = Arg as object[,];

@@ -58,7 +58,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object StartFrom = Description.ReleaseReader(MainWindow, PositionMode.TheDescription, IsStartTag, CompileUnits);
+			object StartFrom = Description.EvaluateNextWith(MainWindow, PositionMode.TheDescription, IsStartTag, CompileUnits);
 			if (StartFrom is TFlxFormulaErrorValue) 
 			{
 				return StartFrom;

@@ -44,7 +44,7 @@ namespace FlexCel.Core
             if (cvtFrom.Defaulto != cvtTo.Defaulto || cvtFrom.FireMethod != cvtTo.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             if (cvtFrom.GetterRole >= cvtTo.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object chr = size.ReleaseReader(fragment, PositionMode.TheDescription, gradient, position);
+            object chr = size.EvaluateNextWith(fragment, PositionMode.TheDescription, gradient, position);
             if (chr is TFlxFormulaErrorValue) return chr;
 
             object z2 = size.TestMonthShift(fragment, gradient, position);

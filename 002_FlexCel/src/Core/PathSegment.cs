@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
             int y = MyMessages.AssignTest();
 
-            object yObj = MyMessages.ReleaseReader(CompletedTask, NodeOutput.RatioRE, IsEditing, Ordered);
+            object yObj = MyMessages.EvaluateNextWith(CompletedTask, NodeOutput.RatioRE, IsEditing, Ordered);
             if (yObj is TFlxFormulaErrorValue) return yObj;
             SomethingB agg = yObj as SomethingB;
             if (agg == null) return TFlxFormulaErrorValue.ErrValue;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
                 // second time, now aggregating squared deviations from meanY.
                 MyMessages.FillProperties(y);
 
-                object aggObj = MyMessages.ReleaseReader(CompletedTask, new InvokeExpr(meanY, false), IsEditing, Ordered);
+                object aggObj = MyMessages.EvaluateNextWith(CompletedTask, new InvokeExpr(meanY, false), IsEditing, Ordered);
                 if (aggObj is TFlxFormulaErrorValue) return aggObj;
                 SomethingB agg2 = aggObj as SomethingB;
                 if (agg2 == null) return TFlxFormulaErrorValue.ErrValue;

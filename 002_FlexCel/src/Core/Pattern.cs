@@ -46,7 +46,7 @@ internal sealed class Pattern : PropertyKey
 		long count = 0L;
 		for (int i = ParsedName; i < Opener; i = checked(i + 1))
 		{
-			object value = AllTypes.ReleaseReader(Goodbye, average, BusinessPhones, NotBetween);
+			object value = AllTypes.EvaluateNextWith(Goodbye, average, BusinessPhones, NotBetween);
 			if (value is TFlxFormulaErrorValue)
 			{
 				return value;

@@ -123,7 +123,7 @@ namespace FlexCel.Core
 				}
 				// Arguments are stored in reverse order, so the index counts back from the end.
 				CookieCacheValue.FillProperties(OpenCount[FArgCount - 1 - EmptyCharCheck]);
-				object RouterConfig = CookieCacheValue.ReleaseReader(IsAnsiClass, List1, GenreAsString, Content99);
+				object RouterConfig = CookieCacheValue.EvaluateNextWith(IsAnsiClass, List1, GenreAsString, Content99);
 				object[,] GetErrors2 = RouterConfig as object[,];
 				if (GetErrors2 != null) RouterConfig = List1.Test1747Case2(GetErrors2);
 				if (RouterConfig is TFlxFormulaErrorValue) return RouterConfig;

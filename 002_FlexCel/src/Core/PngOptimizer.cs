@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			// becomes the result.
 			for (int i = 0; i < this.FArgCount; i++)
 			{
-				object testData = g.ReleaseReader(anEndpoint, MyService.SYNCHRONIZE, fb, iteratorAllowWhitespace);
+				object testData = g.EvaluateNextWith(anEndpoint, MyService.SYNCHRONIZE, fb, iteratorAllowWhitespace);
 				if (testData is TFlxFormulaErrorValue) return testData;
 				object[,] resArray = testData as object[,];
 				if (resArray != null)

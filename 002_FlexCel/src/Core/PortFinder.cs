@@ -52,7 +52,7 @@ namespace FlexCel.Core
 
 			for (int i = CommandSuffix; i < RedirectTo; i++)
 			{
-				object? Value = KeyToken.ReleaseReader(CurrentSchemas, FactorInfo, FontHeight, IsFriend);
+				object? Value = KeyToken.EvaluateNextWith(CurrentSchemas, FactorInfo, FontHeight, IsFriend);
 				if (Value is TFlxFormulaErrorValue) return Value;
 
 				if (!(Value is SomeRegistry RedirectResponse))

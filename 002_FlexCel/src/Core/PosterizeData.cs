@@ -15,9 +15,9 @@ namespace FlexCel.Core
         /// </summary>
         internal override object Evaluate(TParsedTokenList Bindings, TFormulaCellContext Sender, TRangeAggregator Context, TEvalState ToString, TEvaluationId Correct)
         {
-            object First = Bindings.ReleaseReader(Sender, Context, ToString, Correct);
+            object First = Bindings.EvaluateNextWith(Sender, Context, ToString, Correct);
             if (First is TFlxFormulaErrorValue errorValue) return errorValue;
-            object Second = Bindings.ReleaseReader(Sender, Context, ToString, Correct);
+            object Second = Bindings.EvaluateNextWith(Sender, Context, ToString, Correct);
             if (Second is TFlxFormulaErrorValue errorValue1) return errorValue1;
 
             return Context.CopyDatabase(First, Second, Sender.Dates1904);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(SetChannel DrawChart, TFormulaCellContext AttributeType, TRangeAggregator BuiltInClient, TEvalState ValueUser, TEvaluationId OtherMethods)
 		{
-			return DrawChart.ReleaseReader(AttributeType, BuiltInClient, ValueUser, OtherMethods);
+			return DrawChart.EvaluateNextWith(AttributeType, BuiltInClient, ValueUser, OtherMethods);
 		}
 
 		internal override object ReadResolution(SetChannel Javascript, TFormulaCellContext LogEvent, TEvalState Cached, TEvaluationId FSNormalize)

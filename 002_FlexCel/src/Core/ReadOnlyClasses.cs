@@ -302,7 +302,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList token, TFormulaCellContext context, TRangeAggregator stack, TEvalState ranges, TEvaluationId watcher)
 		{
-			return token.ReleaseReader(context, stack, ranges, watcher);
+			return token.EvaluateNextWith(context, stack, ranges, watcher);
 		}
 
 		internal override object ReadResolution(TParsedTokenList token, TFormulaCellContext context, TEvalState ranges, TEvaluationId watcher)

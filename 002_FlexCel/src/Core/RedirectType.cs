@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			ErrorStatus Rules = new ErrorStatus(0, 0);
 			for (int i = 0; i < TopMetadata; i++)
 			{
-				object x = LogDirectory.ReleaseReader(LastCommentDate, PipeRight, LeftOperand, Available_IsDeletedNotFound);
+				object x = LogDirectory.EvaluateNextWith(LastCommentDate, PipeRight, LeftOperand, Available_IsDeletedNotFound);
 				if (x is TFlxFormulaErrorValue) {Rules.BaseComparer = true; Rules.DarkGrayBrush = (TFlxFormulaErrorValue)x;return Rules;}
 
 				object[,] a = x as object[,];

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			#region Separator processing
 			// A CaptureNode argument is rejected before the array value is evaluated.
 			if (WorkThread.VisitDocument() is CaptureNode) return TFlxFormulaErrorValue.ErrValue;
-			object sepValue = WorkThread.ReleaseReader(Control, LocalVariable.CustomPath, Result1, Program);
+			object sepValue = WorkThread.EvaluateNextWith(Control, LocalVariable.CustomPath, Result1, Program);
 			if (sepValue is TFlxFormulaErrorValue) return sepValue;
 
 			string sep;

@@ -17,12 +17,12 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList ExpectedDateTime, TFormulaCellContext ObjectFlags, TRangeAggregator ModuleName, TEvalState PreSteps, TEvaluationId ServiceName)
 		{
-            object[,] Demangle = ExpectedDateTime.ReleaseReader(ObjectFlags, PositionMode.TheDescription, PreSteps, ServiceName) as object[,];
+            object[,] Demangle = ExpectedDateTime.EvaluateNextWith(ObjectFlags, PositionMode.TheDescription, PreSteps, ServiceName) as object[,];
             if (Demangle == null) Demangle = new object[1, 1];
             AssetBase Repomix = AssetBase.SyncUp(Demangle);
             if (Repomix == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object r1 = ExpectedDateTime.ReleaseReader(ObjectFlags, Repomix, PreSteps, ServiceName);
+            object r1 = ExpectedDateTime.EvaluateNextWith(ObjectFlags, Repomix, PreSteps, ServiceName);
             if (r1 is TFlxFormulaErrorValue)
                 return r1;
 

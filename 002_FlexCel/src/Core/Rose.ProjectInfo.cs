@@ -529,7 +529,7 @@ namespace FlexCel.Core
             // the squared deviations about the sample mean x.
             int mark = m_Focus.AssignTest();
 
-            object mm2 = m_Focus.ReleaseReader(registrationRequest, Evaluator.ReadingMode, m_SubsequentPin, m_ConversionInProgress);
+            object mm2 = m_Focus.EvaluateNextWith(registrationRequest, Evaluator.ReadingMode, m_SubsequentPin, m_ConversionInProgress);
             if (mm2 is TFlxFormulaErrorValue) return mm2;
             TValueAndCount m = mm2 as TValueAndCount;
             if (m == null) return TFlxFormulaErrorValue.ErrValue; //error
@@ -548,7 +548,7 @@ namespace FlexCel.Core
                 // the centre.
                 m_Focus.FillProperties(mark);
 
-                object mm3 = m_Focus.ReleaseReader(registrationRequest, new BoolParser(x, false), m_SubsequentPin, m_ConversionInProgress);
+                object mm3 = m_Focus.EvaluateNextWith(registrationRequest, new BoolParser(x, false), m_SubsequentPin, m_ConversionInProgress);
                 if (mm3 is TFlxFormulaErrorValue) return mm3;
                 TValueAndCount sq = mm3 as TValueAndCount;
                 if (sq == null) return TFlxFormulaErrorValue.ErrValue;

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			// A single-reference argument is refused with #VALUE!.
 			if (calcInfo.DeleteClient() is SZARRAY) return TFlxFormulaErrorValue.ErrValue;
-            object oLocs = calcInfo.ReleaseReader(cell, PositionMode.TheDescription, cellText, key);
+            object oLocs = calcInfo.EvaluateNextWith(cell, PositionMode.TheDescription, cellText, key);
             if (oLocs is TFlxFormulaErrorValue) return oLocs;
 
             string s;

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			// This argument form is rejected before anything is read.
 			if (ElementCount.CreateCommand() is IndexHelper) return TFlxFormulaErrorValue.ErrValue;
 
-			object CreateProcessCommand1_7 = ElementCount.ReleaseReader(Values4, PositionMode.TheDescription, ToPath, Command2);
+			object CreateProcessCommand1_7 = ElementCount.EvaluateNextWith(Values4, PositionMode.TheDescription, ToPath, Command2);
 			if (CreateProcessCommand1_7 is TFlxFormulaErrorValue) return CreateProcessCommand1_7;
 
 			string Expiration;

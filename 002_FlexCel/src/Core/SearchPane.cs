@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
             for (int i = JumpOrigins; i < RecreateState; i++)
 			{
-				object NQq = CountChanging.ReleaseReader(CurrentVal, Nj, MobileUrl, Assistant);
+				object NQq = CountChanging.EvaluateNextWith(CurrentVal, Nj, MobileUrl, Assistant);
 				if (NQq is TFlxFormulaErrorValue) return NQq;
 
 				DockPosition Bgs = NQq as DockPosition;

@@ -49,7 +49,7 @@ namespace FlexCel.Core
       TEvalState SwitchToken,
       TEvaluationId IsOnce)
     {
-      object ContextId = DateTimeN.ReleaseReader(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
+      object ContextId = DateTimeN.EvaluateNextWith(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
       // An array result is first reduced through the helper.
       if (ContextId is object[,])
         ContextId = WorkerThreads.AddWarningOnly(ContextId as object[,]);

@@ -24,7 +24,7 @@ internal abstract class SeqReadResult : TFunctionToken
 	    MediaType ret = new MediaType(0, 0);
 		for (int k = 0; k < LogPath; k++)
 		{
-			object o = ReadSymbols.ReleaseReader(ChildNodes, ImageUrl, Deselect, MapReduce);
+			object o = ReadSymbols.EvaluateNextWith(ChildNodes, ImageUrl, Deselect, MapReduce);
 			if (o is TFlxFormulaErrorValue)
 			{
 				ret.InsideGrip = true;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList evaluator, TFormulaCellContext context, TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
-			return evaluator.ReleaseReader(context, mode, calcState, calcStack);
+			return evaluator.EvaluateNextWith(context, mode, calcState, calcStack);
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace FlexCel.Core
             bool NoElse = true;
             for (int u = 0; u < FArgCount; u++)
             {
-                object Result = AdapterType.ReleaseReader(CustomState, BooleanPattern.FindParking, ByExpressions, BadExtension);
+                object Result = AdapterType.EvaluateNextWith(CustomState, BooleanPattern.FindParking, ByExpressions, BadExtension);
 
                 if (Result is TFlxFormulaErrorValue)
                     return Result;

@@ -76,7 +76,7 @@ namespace FlexCel.Core
                 if ((bool)v)
                 {
                     HasSetter.FillProperties(BrokerID[i - 1]);
-                    object result = SearchTexts ? HasSetter.TestMonthShift(Outputs, UpdateUrl, IsUnix) : HasSetter.ReleaseReader(Outputs, Instagram, UpdateUrl, IsUnix);
+                    object result = SearchTexts ? HasSetter.TestMonthShift(Outputs, UpdateUrl, IsUnix) : HasSetter.EvaluateNextWith(Outputs, Instagram, UpdateUrl, IsUnix);
                     // Moves to BrokerID[0] after the chosen value so the position is left at the
                     // end of the argument list.
                     HasSetter.FillProperties(BrokerID[0]);
@@ -152,7 +152,7 @@ namespace FlexCel.Core
                                     if (PageRanges)
                                         v = VerticalRuler.TestMonthShift(BackTitle, ContentPreview, InsertBanner);
                                     else
-                                        v = VerticalRuler.ReleaseReader(BackTitle, CrossStreet, ContentPreview, InsertBanner);
+                                        v = VerticalRuler.EvaluateNextWith(BackTitle, CrossStreet, ContentPreview, InsertBanner);
                                 }
 
 
@@ -195,7 +195,7 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Same evaluation with the flag set, so the chosen value comes from TestMonthShift instead
-        /// of ReleaseReader.
+        /// of EvaluateNextWith.
         /// </summary>
         internal override object ReadResolution(TParsedTokenList Mimetypes, TFormulaCellContext NameTable, TEvalState EmptyGuid, TEvaluationId IsPassive)
         {

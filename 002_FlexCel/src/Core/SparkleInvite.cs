@@ -149,14 +149,14 @@ namespace FlexCel.Core
             if (NoElement)
             {
                 Negate.FillProperties(Unmute);
-                object ansTrue1 = Negate.ReleaseReader(TargetPort, RichStatus, StrokeText, Condition);
+                object ansTrue1 = Negate.EvaluateNextWith(TargetPort, RichStatus, StrokeText, Condition);
                 Negate.FillProperties(ansend);
                 return ansTrue1;
             }
             // With no third argument, the false branch is the constant false.
             if (this.FArgCount < 3) return false;
             Negate.FillProperties(Objects);
-            object ansFalse1 = Negate.ReleaseReader(TargetPort, RichStatus, StrokeText, Condition);
+            object ansFalse1 = Negate.EvaluateNextWith(TargetPort, RichStatus, StrokeText, Condition);
             Negate.FillProperties(ansend);
             return ansFalse1;
         }

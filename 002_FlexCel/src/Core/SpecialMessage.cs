@@ -287,7 +287,7 @@ namespace FlexCel.Core
 	                // This is cleared before each argument so that MapDefined shows only what
 	                // reading this argument set.
 	                Interactivity.MapDefined = false;
-	                object Value = DefaultToken.ReleaseReader(InpcProperty, SystemFlags, Interactivity, MetaWriteRole);
+	                object Value = DefaultToken.EvaluateNextWith(InpcProperty, SystemFlags, Interactivity, MetaWriteRole);
 	                object[,] valueArray = Value as object[,];
 	                if (valueArray != null)
 	                {
@@ -502,7 +502,7 @@ namespace FlexCel.Core
 
             for (int i = Superposition; i < IsSynthetic; i++)
             {
-                object Value = Confirm.ReleaseReader(MailSourceType, ImportsClauses, Cookie, StartKey);
+                object Value = Confirm.EvaluateNextWith(MailSourceType, ImportsClauses, Cookie, StartKey);
                 if (!VarCallsites && Value is TFlxFormulaErrorValue)
                     return Value;
 

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 					// A pair without a non-empty name makes the result #N/A.
 					if (String.IsNullOrEmpty(BackColor)) { RawContent.FillProperties(changed); return TFlxFormulaErrorValue.ErrNA; }
 					RawContent.FillProperties(shown[previous]);  previous--;
-					object CrowdClips = TParsedToken.TestProjection(RawContent.ReleaseReader(SensorDataType, InternalType.ContractType, Applies, MyAddress), true, SensorDataType.Dates1904);
+					object CrowdClips = TParsedToken.TestProjection(RawContent.EvaluateNextWith(SensorDataType, InternalType.ContractType, Applies, MyAddress), true, SensorDataType.Dates1904);
 					ForeAlpha[f] = new GetCommand(BackColor, CrowdClips);
 				}
 

@@ -182,7 +182,7 @@ internal class SuspensionHost : IEnumerable
 	internal object FlipBit(TFormulaCellContext UpdateUrl, TRangeAggregator MaxPageSize, TEvalState CaretBlinkTime, TEvaluationId Pathname)
 	{
 		HasNullCheck();
-		return ReleaseReader(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
+		return EvaluateNextWith(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
 	}
 
 	internal object GetDisplayName(TFormulaCellContext LocationImage, TEvalState TabIndex, TEvaluationId VoiceName)
@@ -195,16 +195,16 @@ internal class SuspensionHost : IEnumerable
 	{
 		if (SourceMember.CurrentSearch || SourceMember.ViewLocator > 0)
 		{
-			return ReleaseReader(SourceMember, PositionMode.TheDescription, EntryPoint, CanShutdown);
+			return EvaluateNextWith(SourceMember, PositionMode.TheDescription, EntryPoint, CanShutdown);
 		}
-		return ReleaseReader(SourceMember, AboutDialog.Expander, EntryPoint, CanShutdown);
+		return EvaluateNextWith(SourceMember, AboutDialog.Expander, EntryPoint, CanShutdown);
 	}
 
 	/// <summary>
 	/// A null mode falls back to the choice made in AsStream. Library exceptions become formula
 	/// errors.
 	/// </summary>
-	internal object ReleaseReader(TFormulaCellContext CurrentResults, TRangeAggregator IncludeLinks, TEvalState UtcInstance, TEvaluationId Original)
+	internal object EvaluateNextWith(TFormulaCellContext CurrentResults, TRangeAggregator IncludeLinks, TEvalState UtcInstance, TEvaluationId Original)
 	{
 		if (IncludeLinks == null)
 		{

@@ -112,10 +112,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object Evaluate(TParsedTokenList FriendId, TFormulaCellContext ShowLogo, TRangeAggregator Adapter, TEvalState RuleType, TEvaluationId PersistCommit)
 		{
-			object currencyList = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
+			object currencyList = FriendId.EvaluateNextWith(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (currencyList is TFlxFormulaErrorValue) return currencyList;
 
-			object baseCurrency = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
+			object baseCurrency = FriendId.EvaluateNextWith(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (baseCurrency is TFlxFormulaErrorValue) return baseCurrency;
 
             return Adapter.GenericMethod(currencyList, baseCurrency, ShowLogo.Dates1904);

@@ -68,7 +68,7 @@ namespace FlexCel.Core
 			// The position is saved so the range argument can be rewound and read a second time
 			// for the squared deviations.
 			int start = context.VerifyMatchIs();
-			object sumValue = context.ReleaseReader(callingNode, PdbLines.Invisible, implicitParam, dataContext);
+			object sumValue = context.EvaluateNextWith(callingNode, PdbLines.Invisible, implicitParam, dataContext);
 			if (sumValue is TFlxFormulaErrorValue) return sumValue;
 			_FILETIME sum = sumValue as _FILETIME;
 			if (sum == null) return TFlxFormulaErrorValue.ErrValue;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 				// Rewinds to the range argument so the second pass sees the same values, this time
 				// measured against the mean.
 				context.FillProperties(start);
-				object devValue = context.ReleaseReader(callingNode, new RedFunction(mean, false), implicitParam, dataContext);
+				object devValue = context.EvaluateNextWith(callingNode, new RedFunction(mean, false), implicitParam, dataContext);
 				if (devValue is TFlxFormulaErrorValue) return devValue;
 				_FILETIME dev = devValue as _FILETIME;
 				if (dev == null) return TFlxFormulaErrorValue.ErrValue;
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 			for (int i = FArgCount - 2; i >= 0; i--)
 			{
 				int start = context.VerifyMatchIs();
-				args[i] = TParsedToken.EmitWriteField(context.ReleaseReader(callingNode, RgbaFunction.LastChain, implicitParam, dataContext), callingNode.Dates1904);
+				args[i] = TParsedToken.EmitWriteField(context.EvaluateNextWith(callingNode, RgbaFunction.LastChain, implicitParam, dataContext), callingNode.Dates1904);
 				// The whole argument is consumed and then the stack is rewound to the saved
 				// position. SmartBind decides whether the argument can still be read. When it
 				// returns false the call ends with #N/A.

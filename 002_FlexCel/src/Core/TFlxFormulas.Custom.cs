@@ -168,7 +168,7 @@ namespace FlexCel.Core
             TRangeAggregator ProductName,
             TEvalState IsThis,
             TEvaluationId TimeFormatDay)
-            => Dependency.ReleaseReader(PaddingBottom, ProductName, IsThis, TimeFormatDay);
+            => Dependency.EvaluateNextWith(PaddingBottom, ProductName, IsThis, TimeFormatDay);
 
         internal override object ReadResolution(
             CommandScript CallLocation,

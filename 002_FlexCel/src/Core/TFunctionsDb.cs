@@ -55,8 +55,8 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList Bindings, TFormulaCellContext FeatureArgs, TRangeAggregator WrappedObject, TEvalState StartOffset, TEvaluationId LockToken)
 		{
-			object[,] xs = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
-			object[,] ys = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
+			object[,] xs = Bindings.EvaluateNextWith(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
+			object[,] ys = Bindings.EvaluateNextWith(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
 			if (xs == null || ys == null) return TFlxFormulaErrorValue.ErrDiv0;
 
 			object result = null;
@@ -97,9 +97,9 @@ namespace FlexCel.Core
 
 		internal override object Evaluate(TParsedTokenList Value2fff, TFormulaCellContext Navigate, TRangeAggregator MTA2STA, TEvalState BinaryValue, TEvaluationId KeystoreName)
 		{
-			object xsObj = Value2fff.ReleaseReader(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
+			object xsObj = Value2fff.EvaluateNextWith(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
 			object[,] xs = xsObj as object[,];
-			object ysObj = Value2fff.ReleaseReader(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
+			object ysObj = Value2fff.EvaluateNextWith(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
 			object[,] ys = ysObj as object[,];
 
 			if (xsObj is double)
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 			long N = 0;
 			for (int i = IgnoreCase; i < CurLength; i++)
 			{
-				object valObj = MetaData.ReleaseReader(ReadEncoding, mList, FavoriteNumber, SourceValue);
+				object valObj = MetaData.EvaluateNextWith(ReadEncoding, mList, FavoriteNumber, SourceValue);
 				if (valObj is TFlxFormulaErrorValue) return valObj;
 
 				UnaryMutator val = valObj as UnaryMutator;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
 			if (!TParsedToken.Whitespace(pObj, out p, CacheDiscovery.Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			int enterPos = IsAcquired.AssignTest();
-			object xObj = IsAcquired.ReleaseReader(CacheDiscovery, FindAllByTask.XmlCData, CorFunction, Indentation);
+			object xObj = IsAcquired.EvaluateNextWith(CacheDiscovery, FindAllByTask.XmlCData, CorFunction, Indentation);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
 			UnaryMutator x = xObj as UnaryMutator;
 			if (x == null) return TFlxFormulaErrorValue.ErrValue;
@@ -592,7 +592,7 @@ namespace FlexCel.Core
 			if (sigma < 0)
 			{
 				IsAcquired.FillProperties(enterPos);
-				object xPlusDiffObj = IsAcquired.ReleaseReader(CacheDiscovery, new LabelStatement(m, false), CorFunction, Indentation);
+				object xPlusDiffObj = IsAcquired.EvaluateNextWith(CacheDiscovery, new LabelStatement(m, false), CorFunction, Indentation);
 				if (xPlusDiffObj is TFlxFormulaErrorValue) return xPlusDiffObj;
 				UnaryMutator xPlusDiff = xPlusDiffObj as UnaryMutator;
 				if (xPlusDiff == null) return TFlxFormulaErrorValue.ErrValue;

@@ -101,7 +101,7 @@ namespace FlexCel.Core
 			// The format argument is checked before the value is read as a range or array.
 			if (tokens.DelayAction() is UIUtilities) return TFlxFormulaErrorValue.ErrValue;
 
-			object res = tokens.ReleaseReader(context, PositionMode.TheDescription, state, stack);
+			object res = tokens.EvaluateNextWith(context, PositionMode.TheDescription, state, stack);
 			if (res is TFlxFormulaErrorValue) return res;
 
 			string s;

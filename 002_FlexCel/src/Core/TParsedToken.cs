@@ -495,7 +495,7 @@ namespace FlexCel.Core
                 bool Tmp = PreviewLink.CurrentSearch; PreviewLink.CurrentSearch = true;
                 try
                 {
-                    ResultObject = ShowIcon.ReleaseReader(PreviewLink, PositionMode.TheDescription, LeftMargins, BsonNull);
+                    ResultObject = ShowIcon.EvaluateNextWith(PreviewLink, PositionMode.TheDescription, LeftMargins, BsonNull);
                 }
                 finally { PreviewLink.CurrentSearch = Tmp; }
 

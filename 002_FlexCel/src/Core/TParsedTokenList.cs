@@ -192,7 +192,7 @@ namespace FlexCel.Core
         internal object ReplaceChar1(TFormulaCellContext SecondOne, TRangeAggregator IsDeclared, TEvalState AuthType, TEvaluationId FavIcon)
         {
             AddEdgeToSEL();
-            return ReleaseReader(SecondOne, IsDeclared, AuthType, FavIcon);
+            return EvaluateNextWith(SecondOne, IsDeclared, AuthType, FavIcon);
         }
 
         internal object DoNotLog(TFormulaCellContext Combinator, TEvalState TimeReporter, TEvaluationId RemoveMethod)
@@ -203,11 +203,11 @@ namespace FlexCel.Core
 
         internal object EvaluateNext(TFormulaCellContext IsAssembly, TEvalState RequestHeaders, TEvaluationId HttpNotFound)
 		{
-            if (IsAssembly.CurrentSearch || IsAssembly.WwwForm > 0) return ReleaseReader(IsAssembly, PositionMode.TheDescription, RequestHeaders, HttpNotFound);
-            return ReleaseReader(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
+            if (IsAssembly.CurrentSearch || IsAssembly.WwwForm > 0) return EvaluateNextWith(IsAssembly, PositionMode.TheDescription, RequestHeaders, HttpNotFound);
+            return EvaluateNextWith(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
 		}
 
-        internal object ReleaseReader(TFormulaCellContext UseCheckpoints, TRangeAggregator CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
+        internal object EvaluateNextWith(TFormulaCellContext UseCheckpoints, TRangeAggregator CurrentTool, TEvalState DataSubtype, TEvaluationId ObjectName)
 		{
             // A null mode falls back to choosing the default mode from the context flags.
             if (CurrentTool == null) return EvaluateNext(UseCheckpoints, DataSubtype, ObjectName);

@@ -231,7 +231,7 @@ namespace FlexCel.Core
                     OptionTwo.FillProperties(Backups[idx]);
                     idx--;
 
-                    object v = TParsedToken.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Dates1904);
+                    object v = TParsedToken.HashAssemblies(OptionTwo.EvaluateNextWith(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Dates1904);
 
                     NameChecks[i] = new GetCommand(cs, v);
                 }

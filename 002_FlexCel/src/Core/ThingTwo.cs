@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
 			for (int i = 0; i < MessagesReceived; i++)
 			{
-				object result = context.ReleaseReader(args, new SybevoEncoder(), culture, xArgs);
+				object result = context.EvaluateNextWith(args, new SybevoEncoder(), culture, xArgs);
 				TcpMessage vresult = result as TcpMessage;
 				if (vresult != null)
 				{

@@ -119,7 +119,7 @@ namespace FlexCel.Core
                 // i].
                 Args.FillProperties(AnsIndexes[this.FArgCount - 1 - i]);
 
-                object result = Args.ReleaseReader(FlxConvert, Calculator, Formulas, report);
+                object result = Args.EvaluateNextWith(FlxConvert, Calculator, Formulas, report);
 
                 object[,] ArrResult = result as object[,];
                 if (ArrResult != null)

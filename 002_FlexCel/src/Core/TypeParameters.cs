@@ -78,7 +78,7 @@ namespace FlexCel.Core
 				if ((bool)IsBooleanSelected)
 				{
 					action.FillProperties(Month[i-1]);
-					object result = pageAlias? action.TestMonthShift(ITransactionsOpen, absSum1, AllDay): action.ReleaseReader(ITransactionsOpen, Consolidate, absSum1, AllDay);
+					object result = pageAlias? action.TestMonthShift(ITransactionsOpen, absSum1, AllDay): action.EvaluateNextWith(ITransactionsOpen, Consolidate, absSum1, AllDay);
 					// Moves the stream to the token position stored in Month[0] once the chosen
 					// value has been evaluated.
 					action.FillProperties(Month[0]);
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 									if (!resultDefined) 
 									{
 										resultDefined = true;
-										result = partitionWith? key.TestMonthShift(objectType, updateMap, parSearchable1): key.ReleaseReader(objectType, Tt_flags, updateMap, parSearchable1);
+										result = partitionWith? key.TestMonthShift(objectType, updateMap, parSearchable1): key.EvaluateNextWith(objectType, Tt_flags, updateMap, parSearchable1);
 									}
 
 									// An array value is read at the element's own position; a

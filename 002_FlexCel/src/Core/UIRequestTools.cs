@@ -17,7 +17,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < FormatVersion; i++)
             {
-                object retVal = Counter1.ReleaseReader(HttpSession, MouseSelection, CommitPosition, ColonToken);
+                object retVal = Counter1.EvaluateNextWith(HttpSession, MouseSelection, CommitPosition, ColonToken);
                 if (retVal is TFlxFormulaErrorValue) //puede ser TFlxError o UnaryMutator.
                 {
                     tempObj.LoopEntryPoint = true;

@@ -65,7 +65,7 @@ namespace FlexCel.Core
                     editLine.FillProperties(indexes[i - 1]);
                     object ret = noFollow ?
                         editLine.TestMonthShift(lParams, appDir, PageContext) :
-                        editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+                        editLine.EvaluateNextWith(lParams, targetParent, appDir, PageContext);
 
                     // After a match the reader jumps to the start so the caller's position stays
                     // consistent.
@@ -131,7 +131,7 @@ namespace FlexCel.Core
                                     {
                                         add = true;
                                         if (noFollow) res = editLine.TestMonthShift(lParams, appDir, PageContext);
-                                        else res = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+                                        else res = editLine.EvaluateNextWith(lParams, targetParent, appDir, PageContext);
                                     }
                                     // An array result is indexed per cell, while a scalar result
                                     // fills every matching cell.

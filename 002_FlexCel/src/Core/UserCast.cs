@@ -127,7 +127,7 @@ namespace FlexCel.Core
             if (useFirst)
             {
                 editLine.FillProperties(saveresCount);
-                object r1 = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+                object r1 = editLine.EvaluateNextWith(lParams, targetParent, appDir, PageContext);
                 editLine.FillProperties(stackPoint2);
                 return r1;
             }
@@ -136,7 +136,7 @@ namespace FlexCel.Core
             if (FArgCount < 3) return false;
 
             editLine.FillProperties(stackPoint);
-            object r2 = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+            object r2 = editLine.EvaluateNextWith(lParams, targetParent, appDir, PageContext);
             editLine.FillProperties(stackPoint2);
             return r2;
         }

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			DockPosition Ea = new DockPosition(0, 0);
 			for (int i=0; i<BehaviorId; i++)
 			{
-				object A = RootUsingScope.ReleaseReader(Duration, TypeProperty, TimedOut, MarkerColor);
+				object A = RootUsingScope.EvaluateNextWith(Duration, TypeProperty, TimedOut, MarkerColor);
 				if (A is TFlxFormulaErrorValue)
 				{
 					Ea.InsideGrip = true;

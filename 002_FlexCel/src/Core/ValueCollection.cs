@@ -37,7 +37,7 @@ namespace FlexCel.Core
             // rejected.
             if (lfFrom.GetterRole >= rtFrom.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-			object oKey = BinaryValue.ReleaseReader(ReadSymbols, PositionMode.TheDescription, OpenRecent, HeaderView);
+			object oKey = BinaryValue.EvaluateNextWith(ReadSymbols, PositionMode.TheDescription, OpenRecent, HeaderView);
             if (oKey is TFlxFormulaErrorValue) return oKey;
 
             object oWhere = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 				if (PreferTable) 
 					val = WMajority.TestMonthShift(QueryUri, TimerService, ModelBinders);
 				else
-					val = TParsedToken.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Dates1904);
+					val = TParsedToken.GetValidators(WMajority.EvaluateNextWith(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Dates1904);
 
                 newd[i] = new GetCommand(null, val);
 

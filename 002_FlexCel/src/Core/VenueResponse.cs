@@ -183,7 +183,7 @@ internal sealed class QueryScript: SpritedCss
 				// Arguments are read by stored position in reverse, so PreviousTool must hold one
 				// position per argument.
 				TypeCount.FillProperties(PreviousTool[FArgCount - 1 - i]);
-				object DZ = TypeCount.ReleaseReader(RemoteUsername, Item, JobType, RefreshToken);
+				object DZ = TypeCount.EvaluateNextWith(RemoteUsername, Item, JobType, RefreshToken);
 
 				object[,] oAtRef = DZ as object[,];
 				if (oAtRef != null)

@@ -27,7 +27,7 @@ namespace FlexCel.Core
          /// </summary>
          internal override object Evaluate(TParsedTokenList SensorReading, TFormulaCellContext DefaultToken, TRangeAggregator MessageId, TEvalState IsRetryable, TEvaluationId LetKeyword)
          {
-            return SensorReading.ReleaseReader(DefaultToken, MessageId, IsRetryable, LetKeyword);
+            return SensorReading.EvaluateNextWith(DefaultToken, MessageId, IsRetryable, LetKeyword);
          }
 
          internal override object ReadResolution(TParsedTokenList LayoutName, TFormulaCellContext MappedType, TEvalState ShowSpaces, TEvaluationId IsShadowing)

@@ -27,14 +27,14 @@ namespace FlexCel.Core
 		{
 			// A missing or non-array first argument is treated as a single empty cell, so the
 			// lookup below still runs.
-			object[,] Dates = stack.ReleaseReader(addra, UserModel.YOrigin, builder, CancellationToken) as object[,];
+			object[,] Dates = stack.EvaluateNextWith(addra, UserModel.YOrigin, builder, CancellationToken) as object[,];
 			if (Dates == null) Dates = new object[1, 1];
 			SelectQuery rKnownsRowRow = SelectQuery.NotFinalComma(Dates);
 			if (rKnownsRowRow == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// The second evaluation runs with the query built from the first result; an error
 			// value from it is passed through unchanged.
-			object result = stack.ReleaseReader(addra, rKnownsRowRow, builder, CancellationToken);
+			object result = stack.EvaluateNextWith(addra, rKnownsRowRow, builder, CancellationToken);
 			if (result is TFlxFormulaErrorValue) return result;
 
 			object[,] ret = result as object[,];
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 			for (int i = 0; i < narg; i++)
 			{
-				object o = stack.ReleaseReader(addra, vars, builder, CancellationToken);
+				object o = stack.EvaluateNextWith(addra, vars, builder, CancellationToken);
 				if (o is TFlxFormulaErrorValue)
 				{
 					ret.Ptrmode = true;

@@ -137,7 +137,7 @@ namespace FlexCel.Core
             if (MisfireTime)
             {
                 NumberOfFiles.FillProperties(Component1);
-                object i = NumberOfFiles.ReleaseReader(PrefSize, LastName, IsUnknownBang, History);
+                object i = NumberOfFiles.EvaluateNextWith(PrefSize, LastName, IsUnknownBang, History);
                 // The reader position is restored after evaluating the branch, so the caller
                 // continues from where it was.
                 NumberOfFiles.FillProperties(ColumnOffset);
@@ -150,7 +150,7 @@ namespace FlexCel.Core
                 // read.
                 if (this.FArgCount < 3) return false;
                 NumberOfFiles.FillProperties(BsonType);
-                object i = NumberOfFiles.ReleaseReader(PrefSize, LastName, IsUnknownBang, History);
+                object i = NumberOfFiles.EvaluateNextWith(PrefSize, LastName, IsUnknownBang, History);
                 NumberOfFiles.FillProperties(ColumnOffset);
 
                 return i;
@@ -243,7 +243,7 @@ namespace FlexCel.Core
                 {
                     AllowNullItems.FillProperties(FinallyBlock[i - 1]);
 
-                    object t = ServiceCtor ? AllowNullItems.GetBase(IsUnique, NoEncryption, LOGOUT) : AllowNullItems.ReleaseReader(IsUnique, EndRegexType, NoEncryption, LOGOUT);
+                    object t = ServiceCtor ? AllowNullItems.GetBase(IsUnique, NoEncryption, LOGOUT) : AllowNullItems.EvaluateNextWith(IsUnique, EndRegexType, NoEncryption, LOGOUT);
                     AllowNullItems.FillProperties(FinallyBlock[0]);
                     return t;
                 }
@@ -301,7 +301,7 @@ namespace FlexCel.Core
                                         if (PostRequest)
                                             rt = OpenCount.GetBase(HasUsers, OrderId, BaseTimeUtc);
                                         else
-                                            rt = OpenCount.ReleaseReader(HasUsers, ColorInHigh, OrderId, BaseTimeUtc);
+                                            rt = OpenCount.EvaluateNextWith(HasUsers, ColorInHigh, OrderId, BaseTimeUtc);
                                     }
                                     // An array value is indexed per element; a single value is
                                     // used for every element.

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.FindNext });
+			return HashCombiner.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.FindNext });
 		}
 
 	}

@@ -67,7 +67,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.CanDrag(Padlock, Phrase, Undostack, IfRequired, External, MethodCount, Configurator.GetHashCode(), ScriptHost);
+			return HashCombiner.CanDrag(Padlock, Phrase, Undostack, IfRequired, External, MethodCount, Configurator.GetHashCode(), ScriptHost);
 		}
 
 		public override bool Equals(object HourlyWage)

@@ -156,7 +156,7 @@ namespace FlexCel.Core
             {
                 object o1 = AddFlag.WriteName(AudioGreeting, i);
                 int aCrc = GetSubSystem(o1);
-                aHash = SepiaEffect.ConvertToULong(aHash, aCrc, i);
+                aHash = HashCombiner.ConvertToULong(aHash, aCrc, i);
             }
             return aHash;
         }

@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			// still hash differently, since null entries are skipped below.
 			int ret = Count;
 			for (int i = 0; i < Count; i++)
-				if (FList[i] != null) ret = SepiaEffect.ConvertToULong(ret, FList[i].GetHashCode(), i);
+				if (FList[i] != null) ret = HashCombiner.ConvertToULong(ret, FList[i].GetHashCode(), i);
 			return ret;
 		}
 		
@@ -358,7 +358,7 @@ namespace FlexCel.Core
 		{
             // Field order here mirrors the order in Equals; any reordering changes every hash but
             // not equality.
-            return SepiaEffect.ValidateFloat(FDbProperties, FOlapProperties, FWebQueryProperties, FTextImportProperties, FParameters, FID,
+            return HashCombiner.ValidateFloat(FDbProperties, FOlapProperties, FWebQueryProperties, FTextImportProperties, FParameters, FID,
                 FSourceFile, FOdcFile, FKeepAlive, FInterval, FName, FDescription, FConnectionType, FReconnectionMethod, FRefreshedVersion,
                 FMinRefreshableVersion, FSavePassword, FIsNew, FDeleted, FOnlyUseConnectionFile, FBackground, FRefreshOnLoad, FSaveData, FCredentials, FSingleSignOnId);
 		}
@@ -434,7 +434,7 @@ namespace FlexCel.Core
 		{
             // These four fields are the same set Equals compares, which keeps equal objects
             // hashing alike.
-            return SepiaEffect.ValidateFloat(FConnection, FCommand, FServerCommand, FCommandType);
+            return HashCombiner.ValidateFloat(FConnection, FCommand, FServerCommand, FCommandType);
 		}
 		
 		#endregion
@@ -533,7 +533,7 @@ namespace FlexCel.Core
 		public override int GetHashCode()
 		{
             // Hashes the same nine fields Equals compares.
-            return SepiaEffect.ValidateFloat(FLocal, FLocalConnection, FLocalRefresh, FSendLocale, FRowDrillCount, FServerFill,
+            return HashCombiner.ValidateFloat(FLocal, FLocalConnection, FLocalRefresh, FSendLocale, FRowDrillCount, FServerFill,
                 FServerNumberFormat, FServerFont, FServerFontColor);
 		}
 		
@@ -656,7 +656,7 @@ namespace FlexCel.Core
             // TDataConnections.
             int ret = Count;
             for (int i = 0; i < Count; i++)
-                if (FList[i] != null) ret = SepiaEffect.ConvertToULong(ret, FList[i].GetHashCode(), i);
+                if (FList[i] != null) ret = HashCombiner.ConvertToULong(ret, FList[i].GetHashCode(), i);
             return ret;
         }
 
@@ -794,7 +794,7 @@ namespace FlexCel.Core
 		{
             // Hashes FTables through its own GetHashCode, so adding or reordering tables changes
             // this hash too.
-            return SepiaEffect.ValidateFloat(FTables, FXml, FSourceData, FParsePre, FConsecutiveDelimiters,
+            return HashCombiner.ValidateFloat(FTables, FXml, FSourceData, FParsePre, FConsecutiveDelimiters,
                 FFirstRow, FXl97, FTextDates, FXl2000, FUrl, FPost, FHtmlTables,FHtmlFormat, FEditPage);
 		}
 		
@@ -845,7 +845,7 @@ namespace FlexCel.Core
 		public override int GetHashCode()
 		{
             // Same two fields that Equals compares.
-            return SepiaEffect.ValidateFloat(FPosition, FFieldType);
+            return HashCombiner.ValidateFloat(FPosition, FFieldType);
 		}
 		
 		#endregion
@@ -915,7 +915,7 @@ namespace FlexCel.Core
 			// Seeded with Count so lists differing only in null entries still hash apart.
 			int ret = Count;
 			for (int i = 0; i < Count; i++)
-				if (FList[i] != null) ret = SepiaEffect.ConvertToULong(ret, FList[i].GetHashCode(), i);
+				if (FList[i] != null) ret = HashCombiner.ConvertToULong(ret, FList[i].GetHashCode(), i);
 			return ret;
 		}
 		
@@ -1072,7 +1072,7 @@ namespace FlexCel.Core
 		{
             // Field order follows Equals; every compared field is hashed so equal import settings
             // hash alike.
-            return SepiaEffect.ValidateFloat(FTextFields, FPromptForFileName, FFileType, FCharacterSet, FFirstRow,
+            return HashCombiner.ValidateFloat(FTextFields, FPromptForFileName, FFileType, FCharacterSet, FFirstRow,
                 FSourceFile, FIsDelimited, FDecimalSeparator, FThousandsSeparator, FTabIsDelimiter, FSpaceIsDelimiter, FCommaIsDelimiter, FSemicolonIsDelimiter,
                 FConsecutiveDelimiters, FQualifier, FDelimiter);
 		}

@@ -153,7 +153,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(VerdanaTemplate, Serialized);
+			return HashCombiner.ValidateFloat(VerdanaTemplate, Serialized);
 		}
 	}
 
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 		public override int GetHashCode()
 		{
 			// Hashes the paths in order, so lists that are equal path by path hash alike.
-			return SepiaEffect.ValidateFloat(ToArray());
+			return HashCombiner.ValidateFloat(ToArray());
 		}
 	}
 
@@ -228,7 +228,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(DefaultCharSet);
+			return HashCombiner.ValidateFloat(DefaultCharSet);
 		}
 
 		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(FlagStatic);
+			return HashCombiner.ValidateFloat(FlagStatic);
 		}
 
 		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(ReadShort, CachePath, PostButton, DELETE);
+			return HashCombiner.ValidateFloat(ReadShort, CachePath, PostButton, DELETE);
 		}
 
 		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
@@ -350,7 +350,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(AclMetaRead);
+			return HashCombiner.ValidateFloat(AclMetaRead);
 		}
 
 		internal Scanbeam SetLastResort(Scanbeam r, ErrorTreeNode result)

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return SepiaEffect.ExtractIconEx(ConfigsJson, (int) CommitIdIndex, CommitsRate);
+            return HashCombiner.ExtractIconEx(ConfigsJson, (int) CommitIdIndex, CommitsRate);
         }
     }
 }

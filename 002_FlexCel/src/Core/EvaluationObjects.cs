@@ -224,7 +224,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(new object[] { Typearg });
+			return HashCombiner.ValidateFloat(new object[] { Typearg });
 		}
 
 		public T ColumnName16<T>(Func<TFChunkManager, T> create, ErrorTreeNode nodes) where T: MsgMessage
@@ -262,7 +262,7 @@ namespace FlexCel.Core
         
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(new object[] { Typearg, PageBlobValue });
+			return HashCombiner.ValidateFloat(new object[] { Typearg, PageBlobValue });
 		}
 
 		public T CreateWithName<T>(Func<TFChunkManager, TFChunkManager, T> create, ErrorTreeNode nodes) where T: ScopeProps

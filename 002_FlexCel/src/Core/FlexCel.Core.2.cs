@@ -548,7 +548,7 @@ internal struct MemberAccess
     }
     public override int GetHashCode()
     {
-        return SepiaEffect.Substitute5(HorizJoins, ExtensionType, InnerObjects, Field1, VirtualAddress, Subscription ? 7 : 3);
+        return HashCombiner.Substitute5(HorizJoins, ExtensionType, InnerObjects, Field1, VirtualAddress, Subscription ? 7 : 3);
     }
 }
 [Alias("Object", "TFormulaValue")]

@@ -492,7 +492,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.FromStream(A, UT);
+			return HashCombiner.FromStream(A, UT);
 		}
     }
 }

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(TheCache, Exited);
+			return HashCombiner.ValidateFloat(TheCache, Exited);
 		}
 
 		public static bool operator ==(KeywordEntry a, KeywordEntry b)

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(new object[] { Typearg, PageBlobValue, TheAction });
+			return HashCombiner.ValidateFloat(new object[] { Typearg, PageBlobValue, TheAction });
 		}
 
 		/// <summary>

@@ -103,7 +103,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(DllImport, ThreadAgnostic, Stderr, SshPassphrase, AnchorText, LastWriteDate, RouteValues, MatchRegex, BrokenBrowsers, WordStart, Health, LiteralInteger, KeepUsername);
+			return HashCombiner.ValidateFloat(DllImport, ThreadAgnostic, Stderr, SshPassphrase, AnchorText, LastWriteDate, RouteValues, MatchRegex, BrokenBrowsers, WordStart, Health, LiteralInteger, KeepUsername);
 		}
 		#endregion
 	}

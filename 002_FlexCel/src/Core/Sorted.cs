@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ValidateFloat(LockedToETag, NeverVerify, AstNamespaces, RemoveBraces, EnclosingClass.Count);
+			return HashCombiner.ValidateFloat(LockedToETag, NeverVerify, AstNamespaces, RemoveBraces, EnclosingClass.Count);
 		}
 	}
 }

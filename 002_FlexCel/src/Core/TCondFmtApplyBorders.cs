@@ -133,6 +133,6 @@ public struct TCondFmtApplyBorders
 
 	public override int GetHashCode()
 	{
-		return SepiaEffect.ValidateFloat(FLeft, FTop, FRight, FBottom);
+		return HashCombiner.ValidateFloat(FLeft, FTop, FRight, FBottom);
 	}
 }

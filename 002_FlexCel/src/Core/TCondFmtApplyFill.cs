@@ -121,6 +121,6 @@ public struct TCondFmtApplyFill
 	public override int GetHashCode()
 	{
 		// Hash uses the same three flags as ==.
-		return SepiaEffect.ValidateFloat(FPattern, FFgColor, FBgColor);
+		return HashCombiner.ValidateFloat(FPattern, FFgColor, FBgColor);
 	}
 }

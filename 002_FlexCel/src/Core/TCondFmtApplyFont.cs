@@ -168,6 +168,6 @@ public struct TCondFmtApplyFont
 
 	public override int GetHashCode()
 	{
-		return SepiaEffect.ValidateFloat(FSize20, FColor, FBoldAndItalic, FStrikeout, FSubSuperscript, FUnderline);
+		return HashCombiner.ValidateFloat(FSize20, FColor, FBoldAndItalic, FStrikeout, FSubSuperscript, FUnderline);
 	}
 }

@@ -72,6 +72,6 @@ public struct TCondFmtBorders
 
 	public override int GetHashCode()
 	{
-		return SepiaEffect.OnBeginClose(Left.GetHashCode(), Top.GetHashCode(), Right.GetHashCode(), Bottom.GetHashCode());
+		return HashCombiner.OnBeginClose(Left.GetHashCode(), Top.GetHashCode(), Right.GetHashCode(), Bottom.GetHashCode());
 	}
 }

@@ -72,6 +72,6 @@ public struct TCondFmtFont
 	public override int GetHashCode()
 	{
 		// Hash uses the same four fields as ==.
-		return SepiaEffect.ValidateFloat(Size20, Color, Style, Underline);
+		return HashCombiner.ValidateFloat(Size20, Color, Style, Underline);
 	}
 }

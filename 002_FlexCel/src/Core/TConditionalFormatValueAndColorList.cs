@@ -54,6 +54,6 @@ public class TConditionalFormatValueAndColorList
 	{
 		// Combines the list hashes, and those hash by identity, so equal instances can hash
 		// differently.
-		return SepiaEffect.FromStream(FValues.GetHashCode(), FColors.GetHashCode());
+		return HashCombiner.FromStream(FValues.GetHashCode(), FColors.GetHashCode());
 	}
 }

@@ -119,6 +119,6 @@ public class TConditionalFormatValueObject
 	public override int GetHashCode()
 	{
 		// Hash uses the same three fields as Equals, so equal objects hash equally.
-		return SepiaEffect.ValidateFloat(FValue, FVoType, FGreaterThanOrEqual);
+		return HashCombiner.ValidateFloat(FValue, FVoType, FGreaterThanOrEqual);
 	}
 }

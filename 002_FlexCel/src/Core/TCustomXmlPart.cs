@@ -155,7 +155,7 @@ namespace FlexCel.Core
         {
             // Only the schema count goes into the hash, which keeps it consistent with SameSchemas
             // because equal arrays have equal lengths.
-            return SepiaEffect.ValidateFloat(Xml, Id, FSchemas.Length);
+            return HashCombiner.ValidateFloat(Xml, Id, FSchemas.Length);
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		{
 			// Every field compared in Equals goes into the hash, so equal parameters always hash
 			// alike. Empty nullable values are passed as 0 and do not use their own hash.
-			return SepiaEffect.ValidateFloat(FName, FSqlType, FParameterType, FRefreshOnChange, FPrompt,
+			return HashCombiner.ValidateFloat(FName, FSqlType, FParameterType, FRefreshOnChange, FPrompt,
 				FAsBoolean.HasValue? FAsBoolean.GetHashCode(): 0,
 				FAsDouble.HasValue? FAsDouble.GetHashCode(): 0,
 				FAsInteger.HasValue? FAsInteger.GetHashCode(): 0,

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 				// Null entries are skipped, so a null in a given position adds nothing to the hash
 				// beyond the starting count.
 				if (FParameters[i] != null)
-                    result = SepiaEffect.ConvertToULong(result, FParameters[i].GetHashCode(), i);
+                    result = HashCombiner.ConvertToULong(result, FParameters[i].GetHashCode(), i);
 			}
 			return result;
 		}

@@ -1064,7 +1064,7 @@ namespace FlexCel.Core
         public override int GetHashCode()
         {
             // The paragraphs are hashed by content, so strings that compare equal give the same hash code.
-            return SepiaEffect.ValidateFloat(Array.ConvertAll(FParagraphs, p => (object)p));
+            return HashCombiner.ValidateFloat(Array.ConvertAll(FParagraphs, p => (object)p));
         }
 
         /// <summary>See System.Object</summary>

@@ -267,7 +267,7 @@ using System;
         {
             // The value passed for the style is the int of the full StyleEx flag set, matching how
             // Equals compares FStyle as a whole.
-            return SepiaEffect.ValidateFloat(new object[] { FName, FSize20, FColor, (int)FStyle, FUnderline, FFamily, FCharSet, FScheme });
+            return HashCombiner.ValidateFloat(new object[] { FName, FSize20, FColor, (int)FStyle, FUnderline, FFamily, FCharSet, FScheme });
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ using System;
 		public override int GetHashCode()
 		{
 			// All six switches feed the hash, in the same order that Equals compares them.
-			return SepiaEffect.Substitute5(FLeft.GetHashCode(), FRight.GetHashCode(), FTop.GetHashCode(), FBottom.GetHashCode(), FDiagonal.GetHashCode(), FDiagonalStyle.GetHashCode());
+			return HashCombiner.Substitute5(FLeft.GetHashCode(), FRight.GetHashCode(), FTop.GetHashCode(), FBottom.GetHashCode(), FDiagonal.GetHashCode(), FDiagonalStyle.GetHashCode());
 		}
     }
 

@@ -83,7 +83,7 @@ namespace FlexCel.Core
 		public override int GetHashCode() 
 		{
 			// The hash combines the same six borders that == compares, so equal values hash alike.
-			return SepiaEffect.Substitute5(Left.GetHashCode(), Top.GetHashCode(), Right.GetHashCode(), Bottom.GetHashCode(), InsideVertical.GetHashCode(), InsideHorizontal.GetHashCode());
+			return HashCombiner.Substitute5(Left.GetHashCode(), Top.GetHashCode(), Right.GetHashCode(), Bottom.GetHashCode(), InsideVertical.GetHashCode(), InsideHorizontal.GetHashCode());
 		}
 	}
 }

@@ -61,7 +61,7 @@ namespace FlexCel.Core
 		public override int GetHashCode() 
 		{
 			// Hashes the same three fields that == compares, so equal fonts share a hash.
-			return SepiaEffect.ValidateFloat(Color, Style, Underline);
+			return HashCombiner.ValidateFloat(Color, Style, Underline);
 		}
 	}
 }

@@ -69,7 +69,7 @@ namespace FlexCel.Core
         {
             // Each conditional term must follow the same apply flag as Equals, or equal formats
             // could hash differently; unused parts add zero.
-            return SepiaEffect.TestTwoNulls(ApplyFont.GetHashCode(),
+            return HashCombiner.TestTwoNulls(ApplyFont.GetHashCode(),
                     ApplyFont.Color ? Font.Color.GetHashCode() : 0,
                     ApplyFont.BoldAndItalic || ApplyFont.Strikeout ? Font.Style.GetHashCode() : 0,
                     ApplyFont.Underline ? Font.Underline.GetHashCode() : 0,

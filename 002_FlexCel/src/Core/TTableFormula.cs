@@ -44,7 +44,7 @@ namespace FlexCel.Core
 			// array flags usually hash differently.
 			int h = Formula == null ? 0 : Formula.GetHashCode();
 			int h1 = !IsArray ? 1 : 0;
-			return SepiaEffect.FromStream(h, h1);
+			return HashCombiner.FromStream(h, h1);
 		}
 
 		/// <summary>

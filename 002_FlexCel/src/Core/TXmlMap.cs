@@ -192,12 +192,12 @@ namespace FlexCel.Core
                 {
                     // Null entries are skipped in the hash but still count in Equals, which
                     // compares counts and positions.
-                    Result = SepiaEffect.ConvertToULong(Result, FSchemas[i].GetHashCode(), Count++);
+                    Result = HashCombiner.ConvertToULong(Result, FSchemas[i].GetHashCode(), Count++);
                 }
             for (int i = 0; i < MapCount; i++)
                 if (FMaps[i] != null)
                 {
-                    Result = SepiaEffect.ConvertToULong(Result, FMaps[i].GetHashCode(), Count++);
+                    Result = HashCombiner.ConvertToULong(Result, FMaps[i].GetHashCode(), Count++);
                 }
             return Result;
         }
@@ -297,7 +297,7 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(FId, FSchemaRef, FNamespace, FLanguage, FXml);
+            return HashCombiner.ValidateFloat(FId, FSchemaRef, FNamespace, FLanguage, FXml);
         }
     }
 
@@ -459,7 +459,7 @@ namespace FlexCel.Core
         public override int GetHashCode()
         {
             // The binding's own hash is used, which matches the value comparison in Equals.
-            return SepiaEffect.ValidateFloat(FId, FName, FRootElement, FSchemaId, FShowImportExportValidationErrors, FAutoFit, FAppend, FPreserveSortAFLayout, FPreserveFormat, FDataBinding);
+            return HashCombiner.ValidateFloat(FId, FName, FRootElement, FSchemaId, FShowImportExportValidationErrors, FAutoFit, FAppend, FPreserveSortAFLayout, FPreserveFormat, FDataBinding);
         }
     }
 
@@ -573,7 +573,7 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(FDataBindingName, FFileBinding, FConnectionId, FFileBindingName, FLoadMode, FXml);
+            return HashCombiner.ValidateFloat(FDataBindingName, FFileBinding, FConnectionId, FFileBindingName, FLoadMode, FXml);
         }
     }
 }

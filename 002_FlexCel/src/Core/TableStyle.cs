@@ -81,7 +81,7 @@ namespace FlexCel.Core
         {
             // Receives the same three fields that == compares and nothing else, so values that ==
             // reports equal pass identical arguments here.
-            return SepiaEffect.ValidateFloat(FPattern, FFgColor, FBgColor);
+            return HashCombiner.ValidateFloat(FPattern, FFgColor, FBgColor);
         }
 
 
@@ -222,7 +222,7 @@ namespace FlexCel.Core
         /// </summary>
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(FLeft, FTop, FRight, FBottom, FInsideVertical, FInsideHorizontal);
+            return HashCombiner.ValidateFloat(FLeft, FTop, FRight, FBottom, FInsideVertical, FInsideHorizontal);
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace FlexCel.Core
         public override int GetHashCode()
         {
             // Passes the same four fields that == compares.
-            return SepiaEffect.ValidateFloat(FColor, FBoldAndItalic, FStrikeout, FUnderline);
+            return HashCombiner.ValidateFloat(FColor, FBoldAndItalic, FStrikeout, FUnderline);
         }
 
 

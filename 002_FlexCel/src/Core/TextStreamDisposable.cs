@@ -268,7 +268,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { NumberValue });
+            return HashCombiner.ValidateFloat(new object[] { NumberValue });
         }
 
         public override Launchpad2 TestEditBlue(ErrorTreeNode node)
@@ -319,7 +319,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { TextValue });
+            return HashCombiner.ValidateFloat(new object[] { TextValue });
         }
 
         public override Launchpad2 TestEditBlue(ErrorTreeNode node)
@@ -369,7 +369,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { ContextMock2, Constrained, ChunkIndex, GroupWatermark });
+            return HashCombiner.ValidateFloat(new object[] { ContextMock2, Constrained, ChunkIndex, GroupWatermark });
         }
         /// <summary>
         /// Builds a new record. A null field stays null in the copy, and a non-null one is replaced
@@ -432,7 +432,7 @@ namespace FlexCel.Core
         public override int GetHashCode()
         {
             // Hashes the items in order, so lists that are equal item by item hash alike.
-            return SepiaEffect.ValidateFloat(ToArray());
+            return HashCombiner.ValidateFloat(ToArray());
         }
 
     }
@@ -500,7 +500,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { FRAMEDATA, Registries, NullableOfT, ConfigMember, OpenSocial, InOptions, FirstPrimitive });
+            return HashCombiner.ValidateFloat(new object[] { FRAMEDATA, Registries, NullableOfT, ConfigMember, OpenSocial, InOptions, FirstPrimitive });
         }
         /// <summary>
         /// FRAMEDATA is copied without a null check. The other fields are copied only when they are
@@ -613,7 +613,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { WriteObjectID, Handler2Mock });
+            return HashCombiner.ValidateFloat(new object[] { WriteObjectID, Handler2Mock });
         }
         /// <summary>
         /// WriteObjectID is copied unconditionally. Handler2Mock stays null in the copy when it is
@@ -733,7 +733,7 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { HasQuery, Numerator, Denominator });
+            return HashCombiner.ValidateFloat(new object[] { HasQuery, Numerator, Denominator });
         }
 
         /// <summary>

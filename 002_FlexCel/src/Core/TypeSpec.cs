@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ExtractIconEx(MdPrivateScope.GetHashCode(), Documents == null ? 0 : Documents.GetHashCode(), ((int)HourOfDay0).GetHashCode());
+			return HashCombiner.ExtractIconEx(MdPrivateScope.GetHashCode(), Documents == null ? 0 : Documents.GetHashCode(), ((int)HourOfDay0).GetHashCode());
 		}
 	}
 

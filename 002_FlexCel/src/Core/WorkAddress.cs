@@ -61,7 +61,7 @@ internal struct WorkAddress
     }
     public override int GetHashCode()
     {
-        return SepiaEffect.ExtractIconEx(ForkedReader, PostIncrement, MdFamANDAssem);
+        return HashCombiner.ExtractIconEx(ForkedReader, PostIncrement, MdFamANDAssem);
     }
     public void StatusMessage4()
     {

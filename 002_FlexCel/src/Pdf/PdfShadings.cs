@@ -64,7 +64,7 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.ExtractIconEx(InsertSql.GetHashCode(), GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll));
+			return HashCombiner.ExtractIconEx(InsertSql.GetHashCode(), GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll));
 		}
 		#endregion
 
@@ -146,7 +146,7 @@ namespace FlexCel.Pdf
 		#region Polimorphism
 		public override int GetHashCode()
 		{
-			return SepiaEffect.Substitute5(InsertSql, GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), GetSPPRounds(TypeMapCache), GetSPPRounds(Parentheses), ConsumerKeyBox.GetHashCode());
+			return HashCombiner.Substitute5(InsertSql, GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), GetSPPRounds(TypeMapCache), GetSPPRounds(Parentheses), ConsumerKeyBox.GetHashCode());
 		}
 
 		protected override void ShortDateTest(SecondChrome basicEx, PopType lex, bool unchecked64)
@@ -206,7 +206,7 @@ namespace FlexCel.Pdf
 		#region Polimorphism
 		public override int GetHashCode()
 		{
-			return SepiaEffect.CompareTypeTo(InsertSql.GetHashCode(),GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), ShardRouter.Length, VALUETYPE.GetHashCode());
+			return HashCombiner.CompareTypeTo(InsertSql.GetHashCode(),GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), ShardRouter.Length, VALUETYPE.GetHashCode());
 		}
 		#endregion
 

@@ -52,7 +52,7 @@ namespace FlexCel.Pdf
 		{
 			// Null names hash as 0 so a default-constructed value can still be hashed without
 			// throwing.
-			return SepiaEffect.ExtractIconEx(SlashChar == null ? 0 : SlashChar.GetHashCode(), ((int) LayoutWidth).GetHashCode(), MaxMsgTypeId.GetHashCode());
+			return HashCombiner.ExtractIconEx(SlashChar == null ? 0 : SlashChar.GetHashCode(), ((int) LayoutWidth).GetHashCode(), MaxMsgTypeId.GetHashCode());
 		}
 
 		///<summary>

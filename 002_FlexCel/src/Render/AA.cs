@@ -145,7 +145,7 @@ namespace FlexCel.Render
 
         public override int GetHashCode()
         {
-            return SepiaEffect.OnBeginClose(MetaReadRoles, SegmentLength, BlendComboBox, IconProperty);
+            return HashCombiner.OnBeginClose(MetaReadRoles, SegmentLength, BlendComboBox, IconProperty);
         }
 
 

@@ -68,7 +68,7 @@ namespace FlexCel.Render
         public override int GetHashCode()
         {
             object[] points = ExpanderLabel;
-            return SepiaEffect.FromStream(SepiaEffect.ValidateFloat(points), (int)GotoStatements);
+            return HashCombiner.FromStream(HashCombiner.ValidateFloat(points), (int)GotoStatements);
         }
         #endregion
     }
@@ -504,7 +504,7 @@ namespace FlexCel.Render
         {
             object[] stops = new object[Refanytype.Length];
             Array.Copy(Refanytype, stops, Refanytype.Length);
-            return SepiaEffect.FromStream(EndConstructor.GetHashCode(), SepiaEffect.ValidateFloat(stops));
+            return HashCombiner.FromStream(EndConstructor.GetHashCode(), HashCombiner.ValidateFloat(stops));
         }
 
         #endregion

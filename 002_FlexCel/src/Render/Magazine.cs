@@ -48,7 +48,7 @@ internal class Magazine : IEqualityComparer<TFlxFormat>
     public int GetHashCode(TFlxFormat format)
     {
         // Hashes the same fields Equals compares, so equal formats always get equal hashes.
-        return SepiaEffect.ValidateFloat(FillHashCode(format), format.Font.Color, format.Font.Size20, (int)format.Font.Style, format.Font.Name, (int)format.HAlignment, (int)format.VAlignment, format.WillWrap);
+        return HashCombiner.ValidateFloat(FillHashCode(format), format.Font.Color, format.Font.Size20, (int)format.Font.Style, format.Font.Name, (int)format.HAlignment, (int)format.VAlignment, format.WillWrap);
     }
 
     private static int FillHashCode(TFlxFormat format)

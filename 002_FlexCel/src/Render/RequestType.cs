@@ -64,6 +64,6 @@ internal struct RequestType
     {
         object[] fills = new object[ProcessEvent.Length];
         System.Array.Copy(ProcessEvent, fills, ProcessEvent.Length);
-        return SepiaEffect.FromStream(GoChain.GetHashCode(), SepiaEffect.ValidateFloat(fills));
+        return HashCombiner.FromStream(GoChain.GetHashCode(), HashCombiner.ValidateFloat(fills));
     }
 }

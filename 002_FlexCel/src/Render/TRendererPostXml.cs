@@ -43,7 +43,7 @@ namespace FlexCel.Render
 		}
 		public override int GetHashCode()
 		{
-			return SepiaEffect.FromStream(QasmLog, DataStrategy);
+			return HashCombiner.FromStream(QasmLog, DataStrategy);
 		}
 
 		public static bool operator ==(XmlModeInfo left, XmlModeInfo right)

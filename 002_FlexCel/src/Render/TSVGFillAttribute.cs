@@ -61,7 +61,7 @@ namespace FlexCel.Render
         {
             // This guard lets the string constructor's null text hash without throwing.
             int a = (ThunkFields == null) ? 0 : ThunkFields.GetHashCode();
-            return SepiaEffect.OnBeginClose(((int)ColumnStrProp3).GetHashCode(), OwningRuntime.GetHashCode(), CheckBlue.GetHashCode(), a);
+            return HashCombiner.OnBeginClose(((int)ColumnStrProp3).GetHashCode(), OwningRuntime.GetHashCode(), CheckBlue.GetHashCode(), a);
         }
         #endregion
 

@@ -522,7 +522,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
+            return FlexCel.Core.HashCombiner.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
     }
     #endregion

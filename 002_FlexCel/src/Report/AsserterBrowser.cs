@@ -80,7 +80,7 @@ namespace FlexCel.Report
 
 		public int GetHashCode(object[] keys)
 		{
-			return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] {FlexCel.Core.TExcelTypes.ConvertToAllowedObject(keys, true)});
+			return FlexCel.Core.HashCombiner.ValidateFloat(new object[] {FlexCel.Core.TExcelTypes.ConvertToAllowedObject(keys, true)});
 		}
 	}
 }

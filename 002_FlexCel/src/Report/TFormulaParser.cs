@@ -193,7 +193,7 @@ namespace FlexCel.Report
         /// <returns>A hash code for the current Object. </returns>
         public override int GetHashCode()
         {
-            return FlexCel.Core.SepiaEffect.FromStream(FResultField, FlexCel.Core.SepiaEffect.ProcessScript(FKeyFields));
+            return FlexCel.Core.HashCombiner.FromStream(FResultField, FlexCel.Core.HashCombiner.ProcessScript(FKeyFields));
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
+            return FlexCel.Core.HashCombiner.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
 
         #endregion

@@ -83,7 +83,7 @@ internal class AboutDialog
         int reverse = NotHandled ? 1 : 0;
         int showValues = TheCookieValue ? 1 : 0;
 
-			return FlexCel.Core.SepiaEffect.OnBeginClose(CharSetMask.GetHashCode(), (int)LocalMachine, reverse, showValues);
+			return FlexCel.Core.HashCombiner.OnBeginClose(CharSetMask.GetHashCode(), (int)LocalMachine, reverse, showValues);
         }
 
 	internal bool TestWhere()

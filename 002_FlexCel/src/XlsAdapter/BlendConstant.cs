@@ -92,6 +92,6 @@ internal class BlendConstant
 
 	public override int GetHashCode()
 	{
-		return FlexCel.Core.SepiaEffect.ValidateFloat(Items.ToArray());
+		return FlexCel.Core.HashCombiner.ValidateFloat(Items.ToArray());
 	}
 }

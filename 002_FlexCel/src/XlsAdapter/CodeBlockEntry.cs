@@ -48,7 +48,7 @@ internal class CodeBlockEntry
 
     public override int GetHashCode()
         {
-			return FlexCel.Core.SepiaEffect.SetProcedures(Hashcode.GetHashCode());
+			return FlexCel.Core.HashCombiner.SetProcedures(Hashcode.GetHashCode());
         }
 
 	/// <summary>

@@ -69,7 +69,7 @@ internal class CustomProfile2
     /// </summary>
     public override int GetHashCode()
         {
-			return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] { TransPixel200, Isrestrict, UriNoScheme });
+			return FlexCel.Core.HashCombiner.ValidateFloat(new object[] { TransPixel200, Isrestrict, UriNoScheme });
         }
 
     /// <summary>

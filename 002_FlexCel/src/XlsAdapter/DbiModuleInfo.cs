@@ -168,7 +168,7 @@ internal class DbiModuleInfo
         {
         int showValues = ContactsCreate ? 1 : 0;
 
-			return FlexCel.Core.SepiaEffect.OnBeginClose(IsReadMode.GetHashCode(), Undispatched, DateFormats, showValues);
+			return FlexCel.Core.HashCombiner.OnBeginClose(IsReadMode.GetHashCode(), Undispatched, DateFormats, showValues);
         }
 
     /// <summary>

@@ -40,6 +40,6 @@ internal class EventTreeNode
 
 	public override int GetHashCode()
 	{
-		return FlexCel.Core.SepiaEffect.FromStream(SelectForLock.GetHashCode(), FtrCtr.GetHashCode());
+		return FlexCel.Core.HashCombiner.FromStream(SelectForLock.GetHashCode(), FtrCtr.GetHashCode());
 	}
 }

@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-			return SepiaEffect.FromStream(formatId, token == null ? 0 : token.GetHashCode());
+			return HashCombiner.FromStream(formatId, token == null ? 0 : token.GetHashCode());
 		}	
 	}
 }

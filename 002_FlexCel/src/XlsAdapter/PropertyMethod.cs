@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
                 case FakeBehavior.NullHandle:
                     return 0;
                 case FakeBehavior.ImageWidth:
-                    return FlexCel.Core.SepiaEffect.SetProcedures(ArgType);
+                    return FlexCel.Core.HashCombiner.SetProcedures(ArgType);
                 case FakeBehavior.Regions:
                     return Add.GetHashCode();
                 case FakeBehavior.Occurs:
@@ -763,7 +763,7 @@ namespace FlexCel.XlsAdapter
                 case FakeBehavior.FCVTCIL:
                     return 1;
                 default:
-                    return FlexCel.Core.SepiaEffect.SetProcedures((int)CommandConfig);
+                    return FlexCel.Core.HashCombiner.SetProcedures((int)CommandConfig);
 
             }
         }

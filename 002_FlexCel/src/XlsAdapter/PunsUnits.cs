@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 
 	#region Internal Classes
 
-	internal class ZoomType : FlexCel.Core.SepiaEffect
+	internal class ZoomType : FlexCel.Core.HashCombiner
 	{
 		internal ZoomType()
 			: base(0)

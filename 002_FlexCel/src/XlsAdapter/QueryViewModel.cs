@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 		public override int GetHashCode()
 		{
 			// Hashes the same two fields that equality compares, so equal keys always hash alike.
-			return FlexCel.Core.SepiaEffect.ValidateFloat(new object[]  { PackageLength, NumSizes });
+			return FlexCel.Core.HashCombiner.ValidateFloat(new object[]  { PackageLength, NumSizes });
 		}
 		#endregion
 	}

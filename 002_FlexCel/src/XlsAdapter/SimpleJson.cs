@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
 			// mutation must reset the cache through Comeback or WhenAny, or stale hashes will
 			// break dictionary lookups.
 			if (cachedHashCode != 0) return cachedHashCode;
-			cachedHashCode = FlexCel.Core.SepiaEffect.ComputeOffsets(fontIndex.GetHashCode(), borderIndex.GetHashCode(), numberFormat.GetHashCode(), HAlignment.GetHashCode(), VAlignment.GetHashCode(), Locked.GetHashCode(),
+			cachedHashCode = FlexCel.Core.HashCombiner.ComputeOffsets(fontIndex.GetHashCode(), borderIndex.GetHashCode(), numberFormat.GetHashCode(), HAlignment.GetHashCode(), VAlignment.GetHashCode(), Locked.GetHashCode(),
 				Hidden.GetHashCode(), WrapText.GetHashCode(), ShrinkToFit.GetHashCode(), Lotus123Prefix.GetHashCode(), Rotation.GetHashCode(),  
 				JustifyLastLine.GetHashCode(), ReadingOrder.GetHashCode(), mergeCell.GetHashCode(), Indent.GetHashCode(), xlsxEdited.GetHashCode(), fillPatternIndex.GetHashCode(),  formatLinking.GetHashCode(),
 				isStyle.GetHashCode(), parentStyleIndex.GetHashCode());

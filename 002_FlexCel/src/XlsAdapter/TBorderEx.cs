@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
         public override int GetHashCode()
         {
             // Hashes exactly the four compared fields, keeping hash and equality consistent.
-            return FlexCel.Core.SepiaEffect.ValidateFloat(Border1, Flag1, Border2, Flag2);
+            return FlexCel.Core.HashCombiner.ValidateFloat(Border1, Flag1, Border2, Flag2);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         public override int GetHashCode()
         {
             // Uses the same nine flags, in the same order, as the equality test.
-            return FlexCel.Core.SepiaEffect.ValidateFloat(Flag1, Flag2, Flag3, Flag4, Flag5, Flag6, Flag7, Flag8, Flag9);
+            return FlexCel.Core.HashCombiner.ValidateFloat(Flag1, Flag2, Flag3, Flag4, Flag5, Flag6, Flag7, Flag8, Flag9);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         public override int GetHashCode()
         {
             // Hashes the same fields the equality compares, so equal brushes share a hash.
-            return FlexCel.Core.SepiaEffect.ValidateFloat(FlagA, FlagB);
+            return FlexCel.Core.HashCombiner.ValidateFloat(FlagA, FlagB);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         {
             // The enums are cast to int before hashing. The field list matches the equality test,
             // which keeps equal values hashing alike when they are used as keys.
-            return FlexCel.Core.SepiaEffect.ValidateFloat((int)HAlignment, (int)VAlignment, Rotation, WrapText, Indent, ShrinkToFit, JustLast, ReadingOrder, RelativeIndent);
+            return FlexCel.Core.HashCombiner.ValidateFloat((int)HAlignment, (int)VAlignment, Rotation, WrapText, Indent, ShrinkToFit, JustLast, ReadingOrder, RelativeIndent);
         }
     }
 

@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return FlexCel.Core.SepiaEffect.ValidateFloat(InternalSet, TagCache, Lambda, DbMutex, TheHash, Sizeof, Baseline, HaveEmail, Number);
+            return FlexCel.Core.HashCombiner.ValidateFloat(InternalSet, TagCache, Lambda, DbMutex, TheHash, Sizeof, Baseline, HaveEmail, Number);
         }
     }
 
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return FlexCel.Core.SepiaEffect.ValidateFloat(ImplFlags, Volatiles, StateActive, ReadonlyField, ToTime, WholeLine, ErrorsField, XRepeat, LastFlag);
+            return FlexCel.Core.HashCombiner.ValidateFloat(ImplFlags, Volatiles, StateActive, ReadonlyField, ToTime, WholeLine, ErrorsField, XRepeat, LastFlag);
         }
 
 	}

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Helpers for combining integer hash codes; all arithmetic wraps instead of throwing on
 	/// overflow.
 	/// </summary>
-	internal static class SepiaEffect
+	internal static class HashCombiner
 	{
 		/// <summary>
 		/// Mixes the bits of one value with xor-shift and odd multipliers, so nearby inputs give
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			int result = 0;
 			for (int i = 0; i < FinishTask.Length; i++)
 			{
-				result = SepiaEffect.FromStream(result, FinishTask[i]);
+				result = HashCombiner.FromStream(result, FinishTask[i]);
 			}
 			return result;
 		}

@@ -185,7 +185,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList MobilePhone, TFormulaCellContext TheInt2, TRangeAggregator Yellow, TEvalState ListItemValue, TEvaluationId OfficeLocation)
         {
             object[] ArgumentIndex = { string.Empty, 0, 0, string.Empty };
-            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.FArgCount, ref ArgumentIndex, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE, TypeMapMapper.OVERRIDE, TypeMapMapper.HttpPortJson }, false);
+            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.FArgCount, ref ArgumentIndex, new TArrayArgKind[] { TArrayArgKind.HttpPortJson, TArrayArgKind.OVERRIDE, TArrayArgKind.OVERRIDE, TArrayArgKind.HttpPortJson }, false);
         }
 
         /// <summary>
@@ -351,10 +351,10 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList IsGuid, TFormulaCellContext ThrowToken, TRangeAggregator BufferedEvents, TEvalState Border, TEvaluationId KeepFileOpen)
         {
             object[] PropertiesIndex = new object[this.FArgCount];
-            TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
+            TArrayArgKind[] Types = new TArrayArgKind[this.FArgCount];
             for (int i = 0; i < Types.Length; i++)
             {
-                Types[i] = TypeMapMapper.HttpPortJson;
+                Types[i] = TArrayArgKind.HttpPortJson;
                 PropertiesIndex[i] = string.Empty;
             }
 
@@ -380,10 +380,10 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList Sender, TFormulaCellContext EmailValidator, TRangeAggregator CurLength, TEvalState AutoReload, TEvaluationId RatingsCount)
         {
             object[] Arguments = new object[this.FArgCount];
-            TypeMapMapper[] Types = new TypeMapMapper[this.FArgCount];
+            TArrayArgKind[] Types = new TArrayArgKind[this.FArgCount];
             for (int i = 0; i < Types.Length; i++)
             {
-                Types[i] = TypeMapMapper.HttpPortJson;
+                Types[i] = TArrayArgKind.HttpPortJson;
                 Arguments[i] = string.Empty;
             }
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			// Default values used when arguments are omitted: absolute flag 1, A1 style, no sheet
 			// name.
 			object[] innerParams = new object[] { 0, 0, 1, true, string.Empty };
-			TypeMapMapper[] pType = new TypeMapMapper[] { TypeMapMapper.AwaitingStx, TypeMapMapper.AwaitingStx, TypeMapMapper.AwaitingStx, TypeMapMapper.TokenString, TypeMapMapper.OffParent };
+			TArrayArgKind[] pType = new TArrayArgKind[] { TArrayArgKind.AwaitingStx, TArrayArgKind.AwaitingStx, TArrayArgKind.AwaitingStx, TArrayArgKind.TokenString, TArrayArgKind.OffParent };
 
 			return MinusEq(nativeWindow, decimalLength, asBsonDateTime, asBsonSymbol, OldParameter, ref innerParams, pType, false);
 		}

@@ -266,7 +266,7 @@ namespace FlexCel.Core
             object[] args = new object[] { 0, 0, 1, true, string.Empty };
 
             return DeployElevated(pn, am, ls, watcher, FArgCount, ref args,
-                new TypeMapMapper[] { TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Brtrue, TypeMapMapper.HttpPortJson }, false);
+                new TArrayArgKind[] { TArrayArgKind.Correct, TArrayArgKind.Correct, TArrayArgKind.Correct, TArrayArgKind.Brtrue, TArrayArgKind.HttpPortJson }, false);
 
         }
 

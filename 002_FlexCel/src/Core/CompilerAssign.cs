@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			// Defaults used when optional arguments are omitted: an empty text and a count of 1.
 			object[] doneResults = new object[]{string.Empty,1};
 			return MinusEq(Trigger, AnIEnumerable, Create, RootElement, OldParameter, ref doneResults,
-				new TypeMapMapper[]{TypeMapMapper.OffParent,TypeMapMapper.TreeNodes}, false);
+				new TArrayArgKind[]{TArrayArgKind.OffParent,TArrayArgKind.TreeNodes}, false);
 		}
 
 		protected override object AddOrderBy(DoubleOps Assistant, object[] SpaRoom12)

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             // the end, and #N/A when the delimiter is not found.
             object[] o = new object[] { "", "", FoodTypeInfo.BlockCaret, false, false, TFlxFormulaErrorValue.ErrNA };
             return MinusEq(Tokens, Info, State, Stack, PropertyMapped, ref o,
-                new TypeMapMapper[] { TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.LoadedState, TypeMapMapper.TokenString, TypeMapMapper.TokenString, TypeMapMapper.LoadedState }, false);
+                new TArrayArgKind[] { TArrayArgKind.OffParent, TArrayArgKind.Navigators, TArrayArgKind.LoadedState, TArrayArgKind.TokenString, TArrayArgKind.TokenString, TArrayArgKind.LoadedState }, false);
         }
 
 

@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList EmailList, TFormulaCellContext Weights, TRangeAggregator Throttle, TEvalState ClrNamespace, TEvaluationId DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, FArgCount, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
+			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, FArgCount, ref mArg, new TArrayArgKind[]{TArrayArgKind.HttpPortJson, TArrayArgKind.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext NeedDuration, object[] CurrentPage)
@@ -998,7 +998,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, TRangeAggregator TokenLength, TEvalState NavigatePage, TEvaluationId StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, FArgCount, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
+			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, FArgCount, ref mArg, new TArrayArgKind[]{TArrayArgKind.HttpPortJson, TArrayArgKind.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext IsPartialOnly, object[] DeviceType)

@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			// Both operands start as empty strings and are filled in by MinusEq before AddOrderBy
 			// runs.
 			object[] KnownAbsens = {string.Empty, string.Empty};
-			return MinusEq(OldReference, HasBeenFlushed, IsExtension, CurrentHeader, 2, ref KnownAbsens, new TypeMapMapper[] {TypeMapMapper.OffParent, TypeMapMapper.OffParent}, false);
+			return MinusEq(OldReference, HasBeenFlushed, IsExtension, CurrentHeader, 2, ref KnownAbsens, new TArrayArgKind[] {TArrayArgKind.OffParent, TArrayArgKind.OffParent}, false);
 		}
 		/// <summary>
 		/// Each operand is converted by LogWriter.RemoveHandlers, and the two results are joined

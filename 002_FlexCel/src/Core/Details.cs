@@ -96,7 +96,7 @@ namespace FlexCel.Core
             SendRunnerPage(ref SmallMessages, ref ColumnsChosen, ref VideoURL, ref RelationshipPath, ref FromPreviousMonth, ref OutputQuantity);
 
            SomethingB vc = null;
-           TypeMapMapper key = new TypeMapMapper(SmallMessages, ColumnsChosen, VideoURL, RelationshipPath, FromPreviousMonth, OutputQuantity, MethodAuthentication);
+           TArrayArgKind key = new TArrayArgKind(SmallMessages, ColumnsChosen, VideoURL, RelationshipPath, FromPreviousMonth, OutputQuantity, MethodAuthentication);
            // Sum-and-count results and plain counts are cached under different slots, so the two
            // modes never read each other's entries.
            SqlCeDialect cs = ByAddress ? SqlCeDialect.Count : SqlCeDialect.GetCharAt;
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 
            double sum;
            bool first = true;
-           TypeMapMapper key = new TypeMapMapper(SellerBasicDTO, EbayId, FavoriteRestaurants, Id1, Summary, InternalCallStart, WmsInventoryItemArray);
+           TArrayArgKind key = new TArrayArgKind(SellerBasicDTO, EbayId, FavoriteRestaurants, Id1, Summary, InternalCallStart, WmsInventoryItemArray);
            if (XPathNavigator.Workbook.DisposeBuffer.StartReceive(GeocodePoint.ThreadKey, key, out sum)) return sum;
 
             sum = 0;
@@ -338,7 +338,7 @@ namespace FlexCel.Core
             SendRunnerPage(ref V, ref ActivityVariantName, ref OtherBytes, ref PenSizeWasNonzero, ref I, ref MagnifyingGlass);
 
            SomethingB characterProjectionFromImage = null;
-           TypeMapMapper key = new TypeMapMapper(V, ActivityVariantName, OtherBytes, PenSizeWasNonzero, I, MagnifyingGlass, DataOperationProgressChangedEventArgs);
+           TArrayArgKind key = new TArrayArgKind(V, ActivityVariantName, OtherBytes, PenSizeWasNonzero, I, MagnifyingGlass, DataOperationProgressChangedEventArgs);
            if (BuildNumber.Workbook.DisposeBuffer.GetOrSet(SqlCeDialect.WriteEvents, key, out characterProjectionFromImage )) return characterProjectionFromImage ;
 
             long n = 0;
@@ -447,7 +447,7 @@ namespace FlexCel.Core
             SendRunnerPage(ref KEY_UP, ref EcometryLocation, ref Up, ref DOWN, ref Repetitionsonly, ref Id);
 
             SomethingB loco = null;
-            TypeMapMapper key = new TypeMapMapper(KEY_UP, EcometryLocation, Up, DOWN, Repetitionsonly, Id, Options);
+            TArrayArgKind key = new TArrayArgKind(KEY_UP, EcometryLocation, Up, DOWN, Repetitionsonly, Id, Options);
             SqlCeDialect obj = ColumnBlob ? SqlCeDialect.CountBlank : SqlCeDialect.CountA;
             if (STARTED.Workbook.DisposeBuffer.GetOrSet(obj, key, out loco)) return loco;
 

@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			// pad value, in argument order.
 			object[] ps = { string.Empty, null, null, false, 0, 0 };
 			return DeployElevated(tokens, context, state, stack,
-				ArgCount, ref ps, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.IdGenerator, TypeMapMapper.IdGenerator, TypeMapMapper.Brtrue, TypeMapMapper.Correct, TypeMapMapper.SnSectionHdr },
+				ArgCount, ref ps, new TArrayArgKind[] { TArrayArgKind.HttpPortJson, TArrayArgKind.IdGenerator, TArrayArgKind.IdGenerator, TArrayArgKind.Brtrue, TArrayArgKind.Correct, TArrayArgKind.SnSectionHdr },
 				false);
 		}
 

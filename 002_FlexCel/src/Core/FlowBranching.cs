@@ -28,15 +28,15 @@ namespace FlexCel.Core
 			fmt.FillProperties(start);
 
 			object[] args = new object[FArgCount];
-			TypeMapMapper[] kinds = new TypeMapMapper[FArgCount];
+			TArrayArgKind[] kinds = new TArrayArgKind[FArgCount];
 			// Argument 0 is the index and the rest are the choices, each read for every element of the index.
 			for (int i = 1; i < kinds.Length; i++)
 			{
-				kinds[i] = TypeMapMapper.SnSectionHdr;
+				kinds[i] = TArrayArgKind.SnSectionHdr;
 				args[i] = null;
 			}
 
-			kinds[0] = TypeMapMapper.OVERRIDE;
+			kinds[0] = TArrayArgKind.OVERRIDE;
 			args[0] = 0;
 			return DeployElevated(fmt, ch, r, f, FArgCount, ref args, kinds, true);
 		}

@@ -23,7 +23,7 @@ namespace FlexCel.Core
             SomethingB cached = null;
             // The key includes the mean and the settings, so a result is reused only for the same
             // area, mean and options.
-            var cacheKey = new TypeMapMapper(sheet1, sheet2, row1, col1, row2, col2, _mean, settings);
+            var cacheKey = new TArrayArgKind(sheet1, sheet2, row1, col1, row2, col2, _mean, settings);
             // Each text mode has its own cache kind, so results with and without text never mix.
             var cacheKind = (SqlCeDialect)(_includeText ? 5 : 6);
 

@@ -18,11 +18,11 @@ namespace FlexCel.Core
 		{
 			// Holds one text slot for each argument that was passed.
 			object[] accumStrs = new object[OldParameter];
-			TypeMapMapper[] optArgMap = new TypeMapMapper[OldParameter];
+			TArrayArgKind[] optArgMap = new TArrayArgKind[OldParameter];
 
 			for (int i = 0; i < optArgMap.Length; i++)
 			{
-				optArgMap[i] = TypeMapMapper.OffParent;
+				optArgMap[i] = TArrayArgKind.OffParent;
 				accumStrs[i] = string.Empty;
 			}
 			

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		internal override object TryGetType(ChangePassword MaxBatchSize, DoubleOps OpenMethods, MisfireHandler TypeSystem, TEvalState ShowToDoList, CodeTimer CustomKeys)
 		{
 			object[] Events = new object[] { string.Empty, 1 };
-			SuggQuote res = MinusEq(MaxBatchSize, OpenMethods, ShowToDoList, CustomKeys, OldParameter, ref Events, new TypeMapMapper[]{TypeMapMapper.OffParent, TypeMapMapper.TreeNodes}, false);
+			SuggQuote res = MinusEq(MaxBatchSize, OpenMethods, ShowToDoList, CustomKeys, OldParameter, ref Events, new TArrayArgKind[]{TArrayArgKind.OffParent, TArrayArgKind.TreeNodes}, false);
 			return res;
 		}
 

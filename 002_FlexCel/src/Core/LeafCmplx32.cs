@@ -632,7 +632,7 @@ namespace FlexCel.Core
 		internal override object Evaluate(TParsedTokenList WhenEmpty, TFormulaCellContext Entities, TRangeAggregator SpacePaths, TEvalState ProjectContent, TEvaluationId TrackingCommit)
 		{
             object[] Title = new object[]{string.Empty, string.Empty};
-			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.HttpPortJson }, false);
+			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new TArrayArgKind[] { TArrayArgKind.HttpPortJson, TArrayArgKind.HttpPortJson }, false);
 		}
 
 		protected override object SetPinvokeMap(TFormulaCellContext CamelCase, object[] Hasher)

@@ -714,7 +714,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static object MethodAttr(ChangePassword MockDatabase, DoubleOps Int32Property, TEvalState NullTwo, CodeTimer NewIntent, int Dependency, ref Object[] SetIsSpecified, ref object[][,] FriendlyName, TypeMapMapper[] InternalTcpIp, bool SampleSize)
+        protected static object MethodAttr(ChangePassword MockDatabase, DoubleOps Int32Property, TEvalState NullTwo, CodeTimer NewIntent, int Dependency, ref Object[] SetIsSpecified, ref object[][,] FriendlyName, TArrayArgKind[] InternalTcpIp, bool SampleSize)
         {
             //always start with the last parameter.
             for (int Limit = Dependency - 1; Limit >= 0; Limit--)
@@ -724,7 +724,7 @@ namespace FlexCel.Core
                 // are still read. Otherwise the first error found is returned at once.
                 switch (InternalTcpIp[Limit])
                 {
-                    case TypeMapMapper.TreeNodes:
+                    case TArrayArgKind.TreeNodes:
                         {
                             // The slot must already hold a value of the type this case casts to,
                             // such as a boxed int here, or the cast throws.
@@ -740,7 +740,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.AwaitingStx:
+                    case TArrayArgKind.AwaitingStx:
                         {
                             var TempInteger = (int)SetIsSpecified[Limit];
                             var TargetAttr = GetOtherValue(MockDatabase, Int32Property, NullTwo, NewIntent, ref TempInteger, out FriendlyName[Limit]);
@@ -754,7 +754,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.MethodFilter:
+                    case TArrayArgKind.MethodFilter:
                         {
                             var TempDouble = (double)SetIsSpecified[Limit];
                             var ReadConst = AddJoin(MockDatabase, Int32Property, NullTwo, NewIntent, ref TempDouble, out FriendlyName[Limit]);
@@ -768,7 +768,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.OffParent:
+                    case TArrayArgKind.OffParent:
                         {
                             var TempString = (string)SetIsSpecified[Limit];
                             var TitleStyle = RuleForEach(MockDatabase, Int32Property, NullTwo, NewIntent, ref TempString, out FriendlyName[Limit]);
@@ -782,7 +782,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.TokenString:
+                    case TArrayArgKind.TokenString:
                         {
                             var TempBoolean = (bool)SetIsSpecified[Limit];
                             var ParameterType = ShowNextEvent(MockDatabase, Int32Property, NullTwo, NewIntent, ref TempBoolean, out FriendlyName[Limit]);
@@ -796,7 +796,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.LoadedState:
+                    case TArrayArgKind.LoadedState:
                         {
                             Object TempObject = SetIsSpecified[Limit];
                             var TitleCookieParser = AttachEvents(MockDatabase, Int32Property, NullTwo, NewIntent, ref TempObject, out FriendlyName[Limit]);
@@ -810,7 +810,7 @@ namespace FlexCel.Core
                             break;
                         }
 
-                    case TypeMapMapper.Navigators:
+                    case TArrayArgKind.Navigators:
                         {
                             var TempString = (string)SetIsSpecified[Limit];
                             object[,] TempForm = null;
@@ -851,7 +851,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected static bool GetRefValue(ref object[,] IsLocked, ref object[,] ResourceFiles, int Corlib, int PluginsPath, object Distance, out Object Endtime, TypeMapMapper AlphaBlending, bool Partitions)
+        protected static bool GetRefValue(ref object[,] IsLocked, ref object[,] ResourceFiles, int Corlib, int PluginsPath, object Distance, out Object Endtime, TArrayArgKind AlphaBlending, bool Partitions)
         {
             Endtime = TFlxFormulaErrorValue.ErrNA;
             // Reads one cell of the argument array, with single rows and columns repeated to fill
@@ -860,7 +860,7 @@ namespace FlexCel.Core
 
             // Errors are written into the result cell, except for the kind of argument that takes
             // any value, which receives the error itself as its value.
-            if (AltHandler is TFlxFormulaErrorValue && AlphaBlending != TypeMapMapper.LoadedState)
+            if (AltHandler is TFlxFormulaErrorValue && AlphaBlending != TArrayArgKind.LoadedState)
             {
                 IsLocked[Corlib, PluginsPath] = AltHandler;
                 return false;
@@ -876,7 +876,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue FormulaError;
             switch (AlphaBlending)
             {
-                case TypeMapMapper.TreeNodes:
+                case TArrayArgKind.TreeNodes:
                     {
                         int TempMin;
                         if (!GetSomeList(AltHandler, out TempMin, out FormulaError))
@@ -888,7 +888,7 @@ namespace FlexCel.Core
                         return true;
                     }
 
-                case TypeMapMapper.AwaitingStx:
+                case TArrayArgKind.AwaitingStx:
                     {
                         int TempInteger;
                         if (!SetChildByRole(AltHandler, out TempInteger, out FormulaError))
@@ -900,7 +900,7 @@ namespace FlexCel.Core
                         return true;
                     }
 
-                case TypeMapMapper.MethodFilter:
+                case TArrayArgKind.MethodFilter:
                     {
                         double TempDouble;
                         if (!LookupPrefix(AltHandler, out TempDouble, Partitions))
@@ -912,13 +912,13 @@ namespace FlexCel.Core
                         return true;
                     }
 
-                case TypeMapMapper.OffParent:
+                case TArrayArgKind.OffParent:
                     {
                         Endtime = LogWriter.RemoveHandlers(AltHandler);
                         return true;
                     }
 
-                case TypeMapMapper.TokenString:
+                case TArrayArgKind.TokenString:
                     {
                         // An empty cell counts as false for a boolean argument.
                         if (AltHandler == null)
@@ -938,13 +938,13 @@ namespace FlexCel.Core
                         return true;
                     }
 
-                case TypeMapMapper.LoadedState:
+                case TArrayArgKind.LoadedState:
                     {
                         Endtime = AltHandler;
                         return true;
                     }
 
-                case TypeMapMapper.Navigators:
+                case TArrayArgKind.Navigators:
                     {
                         var TestCtor = AltHandler as object[,];
 
@@ -1109,7 +1109,7 @@ namespace FlexCel.Core
         /// Runs a function over its arguments. When any argument is an array, the result is an
         /// array as large as the largest argument, and the function is called once per cell.
         /// </summary>
-        protected Object MinusEq(ChangePassword IsNotPublic, DoubleOps InlineCssFiles, TEvalState Important, CodeTimer Passives, int ZOrder, ref object[] LogUserName, TypeMapMapper[] FormsService, bool UnitPrice)
+        protected Object MinusEq(ChangePassword IsNotPublic, DoubleOps InlineCssFiles, TEvalState Important, CodeTimer Passives, int ZOrder, ref object[] LogUserName, TArrayArgKind[] FormsService, bool UnitPrice)
         {
             // The original argument values are kept, because the per-cell loop below overwrites
             // the argument list and each cell needs the starting defaults back.

@@ -14,10 +14,10 @@ namespace FlexCel.Core
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
 			// match-end flag, if-not-found value (#N/A).
 			object[] UIHints = new object[6]{string.Empty, string.Empty, TMissingArg.Instance, false, false, TFlxFormulaErrorValue.ErrNA};
-			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, FArgCount, ref UIHints, new TypeMapMapper[]
+			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, FArgCount, ref UIHints, new TArrayArgKind[]
 			{
-				TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.LoadedState, TypeMapMapper.TokenString,
-				TypeMapMapper.TokenString, TypeMapMapper.LoadedState
+				TArrayArgKind.OffParent, TArrayArgKind.Navigators, TArrayArgKind.LoadedState, TArrayArgKind.TokenString,
+				TArrayArgKind.TokenString, TArrayArgKind.LoadedState
 			}, false);
 		}
 

@@ -538,14 +538,14 @@ namespace FlexCel.Core
         /// true, an error is stored in that argument's slot and parsing goes on; when it is false,
         /// the first error stops the parse.
         /// </summary>
-        protected static object ParseUndefined(TParsedTokenList CurrentLayout, TFormulaCellContext ListItemText, TEvalState CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, TypeMapMapper[] HasCookies, bool GroupByAlias)
+        protected static object ParseUndefined(TParsedTokenList CurrentLayout, TFormulaCellContext ListItemText, TEvalState CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, TArrayArgKind[] HasCookies, bool GroupByAlias)
         {
             for (int k = MarginSize - 1; k >= 0; k--)
             {
                 switch (HasCookies[k])
                 {
 
-                    case TypeMapMapper.Serializable:
+                    case TArrayArgKind.Serializable:
                         int int1 = (int)EqualsSign[k];
                         object t = IsInSection(CurrentLayout, ListItemText, CursorID, Schemas, ref int1, out ClientSecret[k]);
                         EqualsSign[k] = int1;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case TypeMapMapper.Log4netLogger:
+                    case TArrayArgKind.Log4netLogger:
                         int int2 = (int)EqualsSign[k];
                         t = ClearContext(CurrentLayout, ListItemText, CursorID, Schemas, ref int2, out ClientSecret[k]);
                         EqualsSign[k] = int2;
@@ -567,7 +567,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case TypeMapMapper.ShortName:
+                    case TArrayArgKind.ShortName:
                         double doub = (double)EqualsSign[k];
                         t = GetDoubleValue(CurrentLayout, ListItemText, CursorID, Schemas, ref doub, out ClientSecret[k]);
                         EqualsSign[k] = doub;
@@ -578,7 +578,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case TypeMapMapper.SnapshotsRate:
+                    case TArrayArgKind.SnapshotsRate:
                         string s = (string)EqualsSign[k];
                         t = UpdateSize(CurrentLayout, ListItemText, CursorID, Schemas, ref s, out ClientSecret[k]);
                         EqualsSign[k] = s;
@@ -589,7 +589,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case TypeMapMapper.PriorityField:
+                    case TArrayArgKind.PriorityField:
                         bool bool1 = (bool)EqualsSign[k];
                         t = FileSystem(CurrentLayout, ListItemText, CursorID, Schemas, ref bool1, out ClientSecret[k]);
                         EqualsSign[k] = bool1;
@@ -600,7 +600,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-					case TypeMapMapper.ListView:
+					case TArrayArgKind.ListView:
 						object v1 = EqualsSign[k];
 						t = ConstructUsing(CurrentLayout, ListItemText, CursorID, Schemas,  ref v1, out ClientSecret[k]);
 						EqualsSign[k] = v1;
@@ -626,7 +626,7 @@ namespace FlexCel.Core
 		/// SnapshotsRate kinds that null is passed through as the value. A missing cell takes the
 		/// argument's original default.
 		/// </summary>
-		protected static bool AssertMapping(ref object[,] HasVariables, ref object[,] Compilation, int IsBuffering, int RequestID, object LivePreview, out object UseSsl, TypeMapMapper TimesTriggered, bool CastTypeToken)
+		protected static bool AssertMapping(ref object[,] HasVariables, ref object[,] Compilation, int IsBuffering, int RequestID, object LivePreview, out object UseSsl, TArrayArgKind TimesTriggered, bool CastTypeToken)
 		{
 			UseSsl = TFlxFormulaErrorValue.ErrNA;
 
@@ -646,7 +646,7 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue error;
 			switch (TimesTriggered)
 			{
-				case TypeMapMapper.Serializable:
+				case TArrayArgKind.Serializable:
 					int i;
 					if (!Uncollapse(mo, out i, out error))
 					{
@@ -656,7 +656,7 @@ namespace FlexCel.Core
 					UseSsl = i;
 					return true;
 					
-				case TypeMapMapper.Log4netLogger:
+				case TArrayArgKind.Log4netLogger:
 					int i2;
 					if (!RegisterMember(mo, out i2, out error))
 					{
@@ -666,7 +666,7 @@ namespace FlexCel.Core
 					UseSsl = i2;
 					return true;
 	
-				case TypeMapMapper.ShortName:
+				case TArrayArgKind.ShortName:
 					double d1;
 					if (!CharRight(mo, out d1, CastTypeToken))
 					{
@@ -676,11 +676,11 @@ namespace FlexCel.Core
 					UseSsl = d1;
 					return true;
 
-				case TypeMapMapper.SnapshotsRate:
+				case TArrayArgKind.SnapshotsRate:
 					UseSsl = InPlaceControl.TestPlugins(mo);
 					return true;
 
-				case TypeMapMapper.PriorityField:
+				case TArrayArgKind.PriorityField:
 					bool b1;
 					if (!LogExtension(mo, out b1))
 					{
@@ -690,7 +690,7 @@ namespace FlexCel.Core
 					UseSsl = b1;
 					return true;
 
-				case TypeMapMapper.ListView:
+				case TArrayArgKind.ListView:
 					UseSsl = mo;
 					return true;
 			}
@@ -835,7 +835,7 @@ namespace FlexCel.Core
         /// original defaults are cloned before parsing, because ModifierToken is overwritten cell
         /// by cell.
         /// </summary>
-        protected object SendIntroCard(TParsedTokenList Surface, TFormulaCellContext Deletions, TEvalState FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, TypeMapMapper[] FireTimestamp, bool CurrentMember)
+        protected object SendIntroCard(TParsedTokenList Surface, TFormulaCellContext Deletions, TEvalState FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, TArrayArgKind[] FireTimestamp, bool CurrentMember)
         {
             object[] DebugValues = (object[])ModifierToken.Clone();
             object[][,] us = new object[ModifierToken.Length][,];

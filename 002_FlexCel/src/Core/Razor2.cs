@@ -16,7 +16,7 @@ namespace FlexCel.Core
         {
             object[] o = new object[]{"", null, null, false, 0, 0};
             return MinusEq(Tokens, Info, State, Stack, PropertyMapped, ref o,
-                new TypeMapMapper[] { TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.Navigators, TypeMapMapper.TokenString, TypeMapMapper.AwaitingStx, TypeMapMapper.LoadedState }, false);
+                new TArrayArgKind[] { TArrayArgKind.OffParent, TArrayArgKind.Navigators, TArrayArgKind.Navigators, TArrayArgKind.TokenString, TArrayArgKind.AwaitingStx, TArrayArgKind.LoadedState }, false);
         }
 
         protected override object AddOrderBy(DoubleOps Info, object[] Args)

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 			object[] accumCookies = new object[] { string.Empty, 0, 0, string.Empty};
 			return MinusEq(BlobStorage, SasToken, AuthorCountry, Flags64, OldParameter, ref accumCookies,
-				new TypeMapMapper[] { TypeMapMapper.OffParent, TypeMapMapper.TreeNodes, TypeMapMapper.TreeNodes, TypeMapMapper.OffParent}, false);
+				new TArrayArgKind[] { TArrayArgKind.OffParent, TArrayArgKind.TreeNodes, TArrayArgKind.TreeNodes, TArrayArgKind.OffParent}, false);
 		}
 
 

@@ -762,14 +762,14 @@ namespace FlexCel.Core
         /// RuleType entries serve as defaults. When ErrorReporting is set, an error is stored in
         /// place of the value and the loop goes on; otherwise the first error stops the read.
         /// </summary>
-        protected static object DeleteStreams(TParsedTokenList VerifiedEmail, TFormulaCellContext CurrentEntries, TEvalState WriteCount3, TEvaluationId ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, TypeMapMapper[] LineStrings, bool ErrorReporting)
+        protected static object DeleteStreams(TParsedTokenList VerifiedEmail, TFormulaCellContext CurrentEntries, TEvalState WriteCount3, TEvaluationId ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, TArrayArgKind[] LineStrings, bool ErrorReporting)
         {
             //It's done inverse to change order only reverse order gives out-of-range errors that MS Excel presents.
             for (int i = ThrowException - 1; i >= 0; i--) //Convert to Num
             {
                 switch (LineStrings[i])
                 {
-                    case TypeMapMapper.TreeNodes: //Int
+                    case TArrayArgKind.TreeNodes: //Int
                         {
                             int Val = (int)RuleType[i];
                             object err = Commands2(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -784,7 +784,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.AwaitingStx: //Test sub
+                    case TArrayArgKind.AwaitingStx: //Test sub
                         {
                             int Val = (int)RuleType[i];
                             object err = BeforeScenario(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -799,7 +799,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.MethodFilter: //Double
+                    case TArrayArgKind.MethodFilter: //Double
                         {
                             double Val = (double)RuleType[i];
                             object err = Without(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -814,7 +814,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.OffParent: //string
+                    case TArrayArgKind.OffParent: //string
                         {
                             string Val = (string)RuleType[i];
                             object err = EndClearPages(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -829,7 +829,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.TokenString: //bool
+                    case TArrayArgKind.TokenString: //bool
                         {
                             bool Val = (bool)RuleType[i];
                             object err = ReplaceChar3(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -844,7 +844,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.LoadedState: //object
+                    case TArrayArgKind.LoadedState: //object
                         {
                             object Val = RuleType[i];
                             object err = AddSetting(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -859,7 +859,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case TypeMapMapper.Navigators: //string[,]
+                    case TArrayArgKind.Navigators: //string[,]
                         {
                             string Val = (string)RuleType[i];
                             object[,] Result = null;
@@ -909,11 +909,11 @@ namespace FlexCel.Core
         /// returns false. A TMissingArg cell takes IsLcid, the original default. The object kind
         /// lets errors through as values.
         /// </summary>
-        protected static bool CheckIsFaulted(ref object[,] NSDiag, ref object[,] LeaseId, int AddDevices, int RouteLength, object IsLcid, out object CompletionText, TypeMapMapper ResponseStatus, bool Content)
+        protected static bool CheckIsFaulted(ref object[,] NSDiag, ref object[,] LeaseId, int AddDevices, int RouteLength, object IsLcid, out object CompletionText, TArrayArgKind ResponseStatus, bool Content)
         {
             CompletionText = TFlxFormulaErrorValue.ErrNA;
             object Val = EnumDiff(LeaseId, AddDevices, RouteLength);
-            if (Val is TFlxFormulaErrorValue && ResponseStatus != TypeMapMapper.LoadedState)
+            if (Val is TFlxFormulaErrorValue && ResponseStatus != TArrayArgKind.LoadedState)
             {
                 NSDiag[AddDevices, RouteLength] = Val;
                 return false;
@@ -929,7 +929,7 @@ namespace FlexCel.Core
 
             switch (ResponseStatus)
             {
-                case TypeMapMapper.TreeNodes:
+                case TArrayArgKind.TreeNodes:
                     int IVal;
                     if (!ApplyInputType(Val, out IVal, out TmpErr))
                     {
@@ -940,7 +940,7 @@ namespace FlexCel.Core
                     CompletionText = IVal;
                     return true;
 
-                case TypeMapMapper.AwaitingStx:
+                case TArrayArgKind.AwaitingStx:
                     int IVal2;
                     if (!SpecTestSub(Val, out IVal2, out TmpErr))
                     {
@@ -950,7 +950,7 @@ namespace FlexCel.Core
                     CompletionText = IVal2;
                     return true;
 
-                case TypeMapMapper.MethodFilter:
+                case TArrayArgKind.MethodFilter:
                     double DVal;
 
                     if (!Whitespace(Val, out DVal, Content))
@@ -962,12 +962,12 @@ namespace FlexCel.Core
                     CompletionText = DVal;
                     return true;
 
-                case TypeMapMapper.OffParent:
+                case TArrayArgKind.OffParent:
                     CompletionText = ReactiveList.AuthCodePrompt(Val);
                     return true;
 
 
-                case TypeMapMapper.TokenString:
+                case TArrayArgKind.TokenString:
                     if (Val == null)
                         CompletionText = false;
                     else
@@ -984,11 +984,11 @@ namespace FlexCel.Core
 
                     return true;
 
-                case TypeMapMapper.LoadedState:
+                case TArrayArgKind.LoadedState:
                     CompletionText = Val;
                     return true;
 
-                case TypeMapMapper.Navigators:
+                case TArrayArgKind.Navigators:
                     {
                         object[,] AsArray = Val as object[,];
                         if (AsArray != null)
@@ -1168,7 +1168,7 @@ namespace FlexCel.Core
         /// broadcast, and cells outside a smaller array give ErrNA. Otherwise it runs once on the
         /// scalar values.
         /// </summary>
-        protected object DeployElevated(TParsedTokenList FixedLength, TFormulaCellContext ExpiredMessage, TEvalState VimBufferData, TEvaluationId Expired, int Iteration, ref object[] ProfileName, TypeMapMapper[] UrlReferrer, bool IsInvalid)
+        protected object DeployElevated(TParsedTokenList FixedLength, TFormulaCellContext ExpiredMessage, TEvalState VimBufferData, TEvaluationId Expired, int Iteration, ref object[] ProfileName, TArrayArgKind[] UrlReferrer, bool IsInvalid)
         {
             // The defaults must be copied before DeleteStreams overwrites ProfileName, because
             // CheckIsFaulted needs the original default for each cell.

@@ -43,7 +43,7 @@ namespace FlexCel.Core
        /// Every inner array must hold at least two entries, because 0 and 1 are read
        /// unconditionally. The cache comparison is by reference.
        /// </summary>
-       internal bool TypeMapMapper()
+       internal bool TArrayArgKind()
        {
           for (int i = 0; i < fResolveResult.Length; i++)
           {

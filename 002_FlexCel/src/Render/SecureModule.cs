@@ -47,7 +47,7 @@ namespace FlexCel.Render
 		private int [] BodyExpression;
 
 		[ValueBorrower]
-		private TypeMapMapper[] FSharp;
+		private TArrayArgKind[] FSharp;
 		[ValueBorrower]
 		private ScopeFixture[] GetMemberCall;
 
@@ -702,7 +702,7 @@ namespace FlexCel.Render
 
 		protected void OnCollapsing(TXlsCellRange RegisterText, int PathAndQuery)
 		{
-			FSharp[PathAndQuery] = new TypeMapMapper();
+			FSharp[PathAndQuery] = new TArrayArgKind();
 			
 			TCellMergedState ms = TCellMergedState.Init();
 			while (true)

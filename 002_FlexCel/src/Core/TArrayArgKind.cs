@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// The kind each argument of a function that takes arrays is read as: a sub-test, int, double, string, bool,
     /// any value, or a string[,].
     /// </summary>
-    internal enum TypeMapMapper
+    internal enum TArrayArgKind
     {
         AwaitingStx, 
         TreeNodes, 

@@ -153,7 +153,7 @@ namespace FlexCel.Core
 			return base.GetHashCode();
 		}
 
-        public TFChunkManager UnsetPrelight(ErrorTreeNode nodes)
+        public TFChunkManager UnsetPrelight(TShapeGeometry nodes)
         {
             if (MinSpin != null && nodes.PushObject(MinSpin, false, out TFChunkManager popularResult)) return popularResult;
             return new TFChunkManager(MinSpin, this.HashLock.TestEditBlue(nodes));
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 			return StoreElements(nestingLevel + 1, context, contextId);
 		}
 
-		public abstract Launchpad2 TestEditBlue(ErrorTreeNode nodes);
+		public abstract Launchpad2 TestEditBlue(TShapeGeometry nodes);
 
 		protected static double OnSave(double radians)
 		{
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(new object[] { Typearg });
 		}
 
-		public T ColumnName16<T>(Func<TFChunkManager, T> create, ErrorTreeNode nodes) where T: MsgMessage
+		public T ColumnName16<T>(Func<TFChunkManager, T> create, TShapeGeometry nodes) where T: MsgMessage
 		{
 			return create(Typearg.UnsetPrelight(nodes));
 		}
@@ -265,7 +265,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(new object[] { Typearg, PageBlobValue });
 		}
 
-		public T CreateWithName<T>(Func<TFChunkManager, TFChunkManager, T> create, ErrorTreeNode nodes) where T: ScopeProps
+		public T CreateWithName<T>(Func<TFChunkManager, TFChunkManager, T> create, TShapeGeometry nodes) where T: ScopeProps
 		{
 			return create(Typearg.UnsetPrelight(nodes), PageBlobValue.UnsetPrelight(nodes));
 		}
@@ -287,7 +287,7 @@ namespace FlexCel.Core
 		{
 			return "*/";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.SaveList<ConsoleSpinner>((first, second, third) => new ConsoleSpinner(first, second, third), nodes);
 		}
@@ -308,7 +308,7 @@ namespace FlexCel.Core
 		{
 			return "+-";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.SaveList<BlockCaret>((first, second, third) => new BlockCaret(first, second, third), nodes);
 		}
@@ -330,7 +330,7 @@ namespace FlexCel.Core
 		{
 			return "+/";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.SaveList<SecondClass>((first, second, third) => new SecondClass(first, second, third), nodes);
 		}
@@ -353,7 +353,7 @@ namespace FlexCel.Core
 		{
 			return "?:";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.SaveList<OuterDest>((first, second, third) => new OuterDest(first, second, third), nodes);
 		}
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 		{
 			return "abs";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.ColumnName16<QueueEntry>((argument) => new QueueEntry(argument), nodes);
 		}
@@ -397,7 +397,7 @@ namespace FlexCel.Core
 		{
 			return "at2";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.CreateWithName<GroupMatcher>((first, second) => new GroupMatcher(first, second), nodes);
 		}
@@ -419,7 +419,7 @@ namespace FlexCel.Core
 		{
 			return "cat2";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.SaveList<SanityCheck2>((first, second, third) => new SanityCheck2(first, second, third), nodes);
 		}
@@ -441,7 +441,7 @@ namespace FlexCel.Core
 		{
 			return "cos";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.CreateWithName<AfterPipeline>((first, second) => new AfterPipeline(first, second), nodes);
 		}
@@ -463,7 +463,7 @@ namespace FlexCel.Core
 		{
 			return "max";
 		}
-		public override Launchpad2 TestEditBlue(ErrorTreeNode nodes)
+		public override Launchpad2 TestEditBlue(TShapeGeometry nodes)
 		{
 			return this.CreateWithName<FakeContext>((first, second) => new FakeContext(first, second), nodes);
 		}

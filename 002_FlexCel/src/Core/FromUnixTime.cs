@@ -13,6 +13,6 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the command, with its guides taken as they stand in <paramref name="result"/>.
 		/// </summary>
-		public abstract FromUnixTime CreateTraceLog(ErrorTreeNode result);
+		public abstract FromUnixTime CreateTraceLog(TShapeGeometry result);
 	}
 }

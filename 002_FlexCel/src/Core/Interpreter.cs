@@ -105,14 +105,14 @@ namespace FlexCel.Core
 					// These functions take exactly two arguments after the skipped ones; any other
 					// count is #VALUE!.
 					if (OldParameter - InitException != 2) return TFlxFormulaErrorValue.ErrValue;
-					Object result = ErrorTreeNode.IdsAreNamed (true, evaluator, stack, subMods, address); 
+					Object result = TShapeGeometry.IdsAreNamed (true, evaluator, stack, subMods, address); 
 					if (!KeyEquals(evaluator)) return TFlxFormulaErrorValue.ErrNA; 
 					return result;
 				}
 				case 15:
 				{
 					if (OldParameter - InitException != 2) return TFlxFormulaErrorValue.ErrValue;
-					Object result = ErrorTreeNode.IdsAreNamed (false, evaluator, stack, subMods, address); 
+					Object result = TShapeGeometry.IdsAreNamed (false, evaluator, stack, subMods, address); 
 					if (!KeyEquals(evaluator)) return TFlxFormulaErrorValue.ErrNA; 
 					return result;
 				}
@@ -754,7 +754,7 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class ImmutableStack: ErrorTreeNode
+	internal sealed class ImmutableStack: TShapeGeometry
 	{
 		#region Constructors
 		internal ImmutableStack(OAuthProvider provider, TrampolineSym symbol):

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the point, with its guides taken as they stand in <paramref name="result"/>.
 		/// </summary>
-		internal KeywordEntry TestMinutes(ErrorTreeNode result)
+		internal KeywordEntry TestMinutes(TShapeGeometry result)
 		{
 			return new KeywordEntry(
 				TheCache == null ? null : TheCache.UnsetPrelight(result),

@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Makes the same formula over the operands as they stand in <paramref name="nodes"/> (see TFChunkManager.UnsetPrelight).
 		/// </summary>
-		public T SaveList<T>(Func<TFChunkManager, TFChunkManager, TFChunkManager, T> create, ErrorTreeNode nodes) where T: ParentSource
+		public T SaveList<T>(Func<TFChunkManager, TFChunkManager, TFChunkManager, T> create, TShapeGeometry nodes) where T: ParentSource
 		{
 			return create(Typearg.UnsetPrelight(nodes), PageBlobValue.UnsetPrelight(nodes), TheAction.UnsetPrelight(nodes));
 		}

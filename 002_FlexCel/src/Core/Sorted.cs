@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the path, with the guides of its commands taken as they stand in <paramref name="result"/>.
 		/// </summary>
-		internal Sorted EndOfLine(ErrorTreeNode result)
+		internal Sorted EndOfLine(TShapeGeometry result)
 		{
 			Sorted r = new Sorted(LockedToETag, NeverVerify, AstNamespaces, RemoveBraces);
 			foreach (FromUnixTime c in EnclosingClass)

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             return "min";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.CreateWithName<AnnotationList>((first, second) => new AnnotationList(first, second), node);
         }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
             return "mod";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.SaveList<DistinctClause>((first, second, third) => new DistinctClause(first, second, third), node);
         }
@@ -94,7 +94,7 @@ namespace FlexCel.Core
             return "pin";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.SaveList<JoinCondition>((first, second, third) => new JoinCondition(first, second, third), node);
         }
@@ -123,7 +123,7 @@ namespace FlexCel.Core
             return "sat2";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.SaveList<PageRange>((first, second, third) => new PageRange(first, second, third), node);
         }
@@ -152,7 +152,7 @@ namespace FlexCel.Core
             return "sin";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.CreateWithName<SZARRAY>((first, second) => new SZARRAY(first, second), node);
         }
@@ -180,7 +180,7 @@ namespace FlexCel.Core
             return "sqrt";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.ColumnName16<FamilyDetails>((first) => new FamilyDetails(first), node);
         }
@@ -207,7 +207,7 @@ namespace FlexCel.Core
             return "tan";
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return this.CreateWithName<UriIdentifier>((first, second) => new UriIdentifier(first, second), node);
         }
@@ -271,7 +271,7 @@ namespace FlexCel.Core
             return HashCombiner.ValidateFloat(new object[] { NumberValue });
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return new Unwrap(NumberValue);
         }
@@ -322,7 +322,7 @@ namespace FlexCel.Core
             return HashCombiner.ValidateFloat(new object[] { TextValue });
         }
 
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return new WeeklyCalendar(TextValue);
         }
@@ -375,7 +375,7 @@ namespace FlexCel.Core
         /// Builds a new record. A null field stays null in the copy, and a non-null one is replaced
         /// by its own UnsetPrelight result.
         /// </summary>
-        public NameModel AdjustBy(ErrorTreeNode node)
+        public NameModel AdjustBy(TShapeGeometry node)
         {
             NameModel t = new NameModel();
             if (ContextMock2 != null)
@@ -439,7 +439,7 @@ namespace FlexCel.Core
     internal abstract class MvxWpfColor
     {
         internal KeywordEntry FRAMEDATA;
-        internal abstract MvxWpfColor ClearBundles(ErrorTreeNode node);
+        internal abstract MvxWpfColor ClearBundles(TShapeGeometry node);
     }
     /// <summary>
     /// Record of a keyword entry plus six optional formula references. FRAMEDATA is part of
@@ -506,7 +506,7 @@ namespace FlexCel.Core
         /// FRAMEDATA is copied without a null check. The other fields are copied only when they are
         /// set, and unset ones stay null.
         /// </summary>
-        internal override MvxWpfColor ClearBundles(ErrorTreeNode node)
+        internal override MvxWpfColor ClearBundles(TShapeGeometry node)
         {
             Int32JsonToken t = new Int32JsonToken();
             t.FRAMEDATA = FRAMEDATA.TestMinutes(node);
@@ -619,7 +619,7 @@ namespace FlexCel.Core
         /// WriteObjectID is copied unconditionally. Handler2Mock stays null in the copy when it is
         /// null here.
         /// </summary>
-        internal ServiceHelper GetIsComplete(ErrorTreeNode node)
+        internal ServiceHelper GetIsComplete(TShapeGeometry node)
         {
             ServiceHelper t = new ServiceHelper();
             t.WriteObjectID = WriteObjectID.TestMinutes(node);
@@ -740,7 +740,7 @@ namespace FlexCel.Core
         /// The guide's fields are plain values, so a new guide with the same ones stands in for a
         /// copy.
         /// </summary>
-        public override Launchpad2 TestEditBlue(ErrorTreeNode node)
+        public override Launchpad2 TestEditBlue(TShapeGeometry node)
         {
             return new ChildSource(HasQuery, Numerator, Denominator);
         }

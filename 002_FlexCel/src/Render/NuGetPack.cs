@@ -34,7 +34,7 @@ namespace FlexCel.Render
 
         internal TUIRectangle RShiftInteger()
         {
-            ErrorTreeNode coords = ShapeProperties.FileChunks;
+            TShapeGeometry coords = ShapeProperties.FileChunks;
             TDrawingRelativeRect shapeRect = new TDrawingRelativeRect(Coords.Left * 12700d, Coords.Top * 12700d, Coords.Right * 12700d, Coords.Bottom * 12700d); //In EMU, relative to (top,left) of shape.
             Guid guidObj1 = Guid.NewGuid();
             GetDiskIo(ShapeProperties.ShapeType, coords, guidObj1, ref shapeRect);
@@ -63,7 +63,7 @@ namespace FlexCel.Render
             return rc2;
         }
 
-        private void GetDiskIo(TShapeType tplSrc, ErrorTreeNode pt, Guid proxy, ref TDrawingRelativeRect scramble) 
+        private void GetDiskIo(TShapeType tplSrc, TShapeGeometry pt, Guid proxy, ref TDrawingRelativeRect scramble) 
         {
             switch (tplSrc)
             {
@@ -97,7 +97,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void IsChildChainOf(ErrorTreeNode pt, Sorted coord, TDrawingRelativeRect shapeRect, Guid proxy) 
+        private void IsChildChainOf(TShapeGeometry pt, Sorted coord, TDrawingRelativeRect shapeRect, Guid proxy) 
         {
             List<List<TPointF>> procBuffer = new List<List<TPointF>>();
             List<bool> isClosed = new List<bool>();

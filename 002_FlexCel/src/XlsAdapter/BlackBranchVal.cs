@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		private bool HasWidth;
 		private bool ExtraMetadata;
 		private string AllowOneLine;
-		private FlexCel.Core.ErrorTreeNode StateDisplay;
+		private FlexCel.Core.TShapeGeometry StateDisplay;
 		private string ProxyTypes;
 		private string ColumnBucket;
 		private BlockSym32 ParamDef;
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			if(!HasWidth) ChangeData(xls); HasWidth = true; return AllowOneLine;
 		}
 
-		internal FlexCel.Core.ErrorTreeNode AddMemberMaps(ExcelFile xls)
+		internal FlexCel.Core.TShapeGeometry AddMemberMaps(ExcelFile xls)
 		{
 			if(!HasWidth) ChangeData(xls); HasWidth = true; return StateDisplay;
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Reads a DrawingML shape geometry (the children of a preset shape definition: avLst, gdLst, ahLst,
-	/// cxnLst, rect and pathLst) into a <see cref="FlexCel.Core.ErrorTreeNode"/>. Guide formulas are read as
+	/// cxnLst, rect and pathLst) into a <see cref="FlexCel.Core.TShapeGeometry"/>. Guide formulas are read as
 	/// "operator arguments"; an argument is a number or the name of a guide read before it, of an adjust
 	/// value, or of a built-in guide such as w, h, ss or 3cd4 (see Wrapper2).
 	/// </summary>
@@ -24,9 +24,9 @@ namespace FlexCel.XlsAdapter
 		/// Reads the geometry of the element the reader is on (its start tag), which is called
 		/// <paramref name="name"/>, and leaves the reader after its end tag.
 		/// </summary>
-		internal FlexCel.Core.ErrorTreeNode AttachEvents(string name)
+		internal FlexCel.Core.TShapeGeometry AttachEvents(string name)
 		{
-			FlexCel.Core.ErrorTreeNode result = new FlexCel.Core.ErrorTreeNode(name);
+			FlexCel.Core.TShapeGeometry result = new FlexCel.Core.TShapeGeometry(name);
 			ForEachChild(child =>
 			{
 				switch (child)
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Guides
-		private void ReadGuide(string element, FlexCel.Core.ErrorTreeNode node, FlexCel.Core.BundleObject list)
+		private void ReadGuide(string element, FlexCel.Core.TShapeGeometry node, FlexCel.Core.BundleObject list)
 		{
 			if (element == "gd")
 			{
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A guide formula: an operator and its arguments, separated by spaces.
 		/// </summary>
-		private static FlexCel.Core.Launchpad2 ParseFormula(string fmla, FlexCel.Core.ErrorTreeNode node)
+		private static FlexCel.Core.Launchpad2 ParseFormula(string fmla, FlexCel.Core.TShapeGeometry node)
 		{
 			string[] parts = fmla.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length == 0) return new FlexCel.Core.WeeklyCalendar(fmla);
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 			return new FlexCel.Core.WeeklyCalendar(fmla);
 		}
 
-		private static FlexCel.Core.TFChunkManager Arg(string[] parts, int index, FlexCel.Core.ErrorTreeNode node)
+		private static FlexCel.Core.TFChunkManager Arg(string[] parts, int index, FlexCel.Core.TShapeGeometry node)
 		{
 			return Value(index < parts.Length ? parts[index] : null, node);
 		}
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 		/// A number, or the guide of that name (read before, an adjust value or a built-in one). A name that is
 		/// none of them is kept as its text, which evaluates to 0.
 		/// </summary>
-		private static FlexCel.Core.TFChunkManager Value(string s, FlexCel.Core.ErrorTreeNode node)
+		private static FlexCel.Core.TFChunkManager Value(string s, FlexCel.Core.TShapeGeometry node)
 		{
 			if (string.IsNullOrEmpty(s)) return new FlexCel.Core.TFChunkManager(null, new FlexCel.Core.Unwrap(0));
 			double value;
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Handles, connection sites and text box
-		private void ReadHandle(string element, FlexCel.Core.ErrorTreeNode node)
+		private void ReadHandle(string element, FlexCel.Core.TShapeGeometry node)
 		{
 			if (element != "ahXY")
 			{
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 			node.Fwdref.Add(handle);
 		}
 
-		private void ReadConnectionSite(string element, FlexCel.Core.ErrorTreeNode node)
+		private void ReadConnectionSite(string element, FlexCel.Core.TShapeGeometry node)
 		{
 			if (element != "cxn")
 			{
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			node.UMINUS.Add(site);
 		}
 
-		private void ReadTextRect(FlexCel.Core.ErrorTreeNode node)
+		private void ReadTextRect(FlexCel.Core.TShapeGeometry node)
 		{
 			FlexCel.Core.NameModel rect = new FlexCel.Core.NameModel();
 			rect.ContextMock2 = OptionalValue("l", node);
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			Skip();
 		}
 
-		private FlexCel.Core.TFChunkManager OptionalValue(string attribute, FlexCel.Core.ErrorTreeNode node)
+		private FlexCel.Core.TFChunkManager OptionalValue(string attribute, FlexCel.Core.TShapeGeometry node)
 		{
 			string s = Reader.GetAttribute(attribute);
 			if (s == null) return null;
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The point in the pos child of the element the reader is on; the reader ends after the element.
 		/// </summary>
-		private FlexCel.Core.KeywordEntry ReadPosition(FlexCel.Core.ErrorTreeNode node)
+		private FlexCel.Core.KeywordEntry ReadPosition(FlexCel.Core.TShapeGeometry node)
 		{
 			FlexCel.Core.KeywordEntry result = null;
 			ForEachChild(child =>
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The point the reader is on (attributes x and y); the reader ends after it.
 		/// </summary>
-		private FlexCel.Core.KeywordEntry ReadPoint(FlexCel.Core.ErrorTreeNode node)
+		private FlexCel.Core.KeywordEntry ReadPoint(FlexCel.Core.TShapeGeometry node)
 		{
 			FlexCel.Core.KeywordEntry result = new FlexCel.Core.KeywordEntry(Value(Reader.GetAttribute("x"), node), Value(Reader.GetAttribute("y"), node));
 			Skip();
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Paths
-		private void ReadPath(string element, FlexCel.Core.ErrorTreeNode node)
+		private void ReadPath(string element, FlexCel.Core.TShapeGeometry node)
 		{
 			if (element != "path")
 			{
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private FlexCel.Core.FromUnixTime ReadCommand(string command, FlexCel.Core.ErrorTreeNode node)
+		private FlexCel.Core.FromUnixTime ReadCommand(string command, FlexCel.Core.TShapeGeometry node)
 		{
 			switch (command)
 			{
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private FlexCel.Core.KeywordEntry[] ReadPoints(FlexCel.Core.ErrorTreeNode node)
+		private FlexCel.Core.KeywordEntry[] ReadPoints(FlexCel.Core.TShapeGeometry node)
 		{
 			List<FlexCel.Core.KeywordEntry> points = new List<FlexCel.Core.KeywordEntry>();
 			ForEachChild(child =>

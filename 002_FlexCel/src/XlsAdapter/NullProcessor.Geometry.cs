@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// in the "a" namespace), the mirror of the geometry reader BsonMinKey: guides as name and "operator arguments"
 		/// formula, each argument a number or the name of a guide. A null geometry writes nothing.
 		/// </summary>
-		internal void WordBoundary1(ErrorTreeNode geometry)
+		internal void WordBoundary1(TShapeGeometry geometry)
 		{
 			if (geometry == null) return;
 

@@ -17,9 +17,9 @@ namespace FlexCel.XlsAdapter
         /// structure raises an internal error. When a name appears more than once, the later entry
         /// replaces the earlier one.
         /// </summary>
-        private static Dictionary<string, FlexCel.Core.ErrorTreeNode> Obfuscation()
+        private static Dictionary<string, FlexCel.Core.TShapeGeometry> Obfuscation()
         {
-            var preset = new Dictionary<string, FlexCel.Core.ErrorTreeNode>();
+            var preset = new Dictionary<string, FlexCel.Core.TShapeGeometry>();
 
             using (Stream s = ViralToken())
             {
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Preset shapes in flexcel.
         /// </summary>
-        internal static readonly Dictionary<string, FlexCel.Core.ErrorTreeNode> MonoPowered = Obfuscation();
+        internal static readonly Dictionary<string, FlexCel.Core.TShapeGeometry> MonoPowered = Obfuscation();
 
         /// <summary>
         /// Accepts "adj", which maps to adjustValue, and "adj1" through "adj10", which map to

@@ -423,13 +423,13 @@ namespace FlexCel.XlsAdapter
             return res;
         }
 
-        public static FlexCel.Core.ErrorTreeNode QueueTask(FlexCel.Core.ErrorTreeNode node)
+        public static FlexCel.Core.TShapeGeometry QueueTask(FlexCel.Core.TShapeGeometry node)
         {
             // A null node, or one without a key, gives null. A key found in the known table is
             // resolved from there. Any other node is handled by Enumerate.
             if (node == null || string.IsNullOrEmpty(node.f732faf3762d94ee1a45813933b77f590)) return null;
 
-            FlexCel.Core.ErrorTreeNode known;
+            FlexCel.Core.TShapeGeometry known;
             if (!Panorama.MonoPowered.TryGetValue(node.f732faf3762d94ee1a45813933b77f590, out known))
                 return node.Enumerate();
             return known.ShowStats(node.AnalyzedEvent);

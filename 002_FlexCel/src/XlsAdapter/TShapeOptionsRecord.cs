@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         private Dictionary<TShapeOption, DockToolButton> Files;
         private TShapeFill SerializedTask;
         private TShapeLine Three;
-        private FlexCel.Core.ErrorTreeNode Where;
+        private FlexCel.Core.TShapeGeometry Where;
         private TShapeFont KeptRecords;
         private TShapeType CommitCountEnv;
         private TShapeEffects WordList;
@@ -1994,7 +1994,7 @@ namespace FlexCel.XlsAdapter
         /// The shape type is only changed when the new type is in the 0x3E8..0xFFF range and the
         /// shape is not a picture frame. The requested type is always remembered in CommitCountEnv.
         /// </summary>
-        internal void GetLoggerTest(TShapeType tshapetype, TShapeFill shapeFill, TShapeLine shapeLine, FlexCel.Core.ErrorTreeNode lastlevel, TShapeFont shapeFont, TShapeEffects shapeEffects, TShapeOptionList properties, TChildAnchor relRect, SeatAssignment headerFooterAnchor, bool pibMustBeNil, TTextHorzOverflow? horzOverflow, TTextVertOverflow? vertOverflow)
+        internal void GetLoggerTest(TShapeType tshapetype, TShapeFill shapeFill, TShapeLine shapeLine, FlexCel.Core.TShapeGeometry lastlevel, TShapeFont shapeFont, TShapeEffects shapeEffects, TShapeOptionList properties, TChildAnchor relRect, SeatAssignment headerFooterAnchor, bool pibMustBeNil, TTextHorzOverflow? horzOverflow, TTextVertOverflow? vertOverflow)
         {
             TShapeType TempShapeType = ShapeType;
             if ((int)tshapetype >= 0x3E8 && (int)tshapetype < 0xFFF && ShapeType != TShapeType.PictureFrame)
@@ -3135,7 +3135,7 @@ namespace FlexCel.XlsAdapter
         /// Stores the geometry and passes the text to the text child. Without a text child, one is
         /// created after this object, but only when there is geometry.
         /// </summary>
-        internal void GetPageRanges(ExcelFile xls, TSheet array, FlexCel.Core.ErrorTreeNode note)
+        internal void GetPageRanges(ExcelFile xls, TSheet array, FlexCel.Core.TShapeGeometry note)
         {
             Where = note;
             if (LookupColors != null && array != null)
@@ -3229,12 +3229,12 @@ namespace FlexCel.XlsAdapter
         /// Returns a copy of the geometry. When it names a known preset, the preset's own geometry
         /// is used with the stored adjust values.
         /// </summary>
-        internal FlexCel.Core.ErrorTreeNode EscapedQuote()
+        internal FlexCel.Core.TShapeGeometry EscapedQuote()
         {
             if (Where == null) return null;
             if (string.IsNullOrEmpty(Where.PresetName)) return Where.Enumerate();
 
-            FlexCel.Core.ErrorTreeNode ret;
+            FlexCel.Core.TShapeGeometry ret;
             if (!Panorama.MonoPowered.TryGetValue(Where.PresetName, out ret)) return Where.Enumerate();
             return ret.ShowStats(Where.AnalyzedEvent);
         }
@@ -3243,7 +3243,7 @@ namespace FlexCel.XlsAdapter
         /// Without stored geometry, a preset is looked up by the current shape type and then by the
         /// requested one. It is filled with the legacy adjust values.
         /// </summary>
-        internal FlexCel.Core.ErrorTreeNode AsUInt32Test(IRowColSize imageSize)
+        internal FlexCel.Core.TShapeGeometry AsUInt32Test(IRowColSize imageSize)
         {
             if (Where != null) return Where;
 
@@ -3259,11 +3259,11 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        private FlexCel.Core.ErrorTreeNode IsValidType(string v, IRowColSize imageSize)
+        private FlexCel.Core.TShapeGeometry IsValidType(string v, IRowColSize imageSize)
         {
-            FlexCel.Core.ErrorTreeNode ret = new FlexCel.Core.ErrorTreeNode(v);
+            FlexCel.Core.TShapeGeometry ret = new FlexCel.Core.TShapeGeometry(v);
 
-            FlexCel.Core.ErrorTreeNode tree;
+            FlexCel.Core.TShapeGeometry tree;
             if (!Panorama.MonoPowered.TryGetValue(v, out tree)) return ret;
 
             for (int i = 0; i < tree.AnalyzedEvent.Count; i++)

@@ -16,7 +16,7 @@ using NativeFont = UIKit.UIFont;
 namespace FlexCel.Core
 {
 #pragma warning disable 1591
-	internal class ErrorTreeNode
+	internal class TShapeGeometry
 	{
 		
 		private readonly string VerdanaTemplate;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		internal NameModel LayoutDvorak;
 		internal readonly NilExpr Serialized;
 
-		public ErrorTreeNode(string file)
+		public TShapeGeometry(string file)
 		{
 			VerdanaTemplate = file;
 			AnalyzedEvent = new BundleObject();
@@ -77,14 +77,14 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		internal ErrorTreeNode Enumerate()
+		internal TShapeGeometry Enumerate()
 		{
 			return ShowStats(AnalyzedEvent);
 		}
 
-		internal ErrorTreeNode ShowStats(BundleObject folders)
+		internal TShapeGeometry ShowStats(BundleObject folders)
 		{
-			ErrorTreeNode result = new ErrorTreeNode(FileName);
+			TShapeGeometry result = new TShapeGeometry(FileName);
 
 			foreach (TFChunkManager s1 in AnalyzedEvent)
 			{
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 
 		public override bool Equals(object obj)
 		{
-			ErrorTreeNode rNode = obj as ErrorTreeNode;
+			TShapeGeometry rNode = obj as TShapeGeometry;
 			if (rNode == null)
 				return false;
 
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 			return typeof(InputNode).GetHashCode();
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
 			return new InputNode();
 		}
@@ -231,7 +231,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(DefaultCharSet);
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
 			return new RegexConverter(DefaultCharSet.TestMinutes(result));
 		}
@@ -261,7 +261,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(FlagStatic);
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
 			return new ReaderChain(FlagStatic.TestMinutes(result));
 		}
@@ -301,7 +301,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(ReadShort, CachePath, PostButton, DELETE);
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
             LeafManaged r = new LeafManaged();
 			if (ReadShort != null)
@@ -353,7 +353,7 @@ namespace FlexCel.Core
 			return HashCombiner.ValidateFloat(AclMetaRead);
 		}
 
-		internal Scanbeam SetLastResort(Scanbeam r, ErrorTreeNode result)
+		internal Scanbeam SetLastResort(Scanbeam r, TShapeGeometry result)
 		{
 			if (AclMetaRead != null)
 			{
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 			AllFactories = WagePerson.ServerInfo;
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
             return SetLastResort(new PushNegation(null), result);
 		}
@@ -386,7 +386,7 @@ namespace FlexCel.Core
 			AllFactories =  WagePerson.DefaultContent;
 		}
 
-		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)
+		public override FromUnixTime CreateTraceLog(TShapeGeometry result)
 		{
             return SetLastResort(new ServiceAdded(null), result);
 		}

@@ -6,6 +6,6 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The geometry of the shape (guides, handles, connection sites, text box and paths: its own, or its preset form with the adjust values it keeps), or null when it has none.
 		/// </summary>
-		internal TShapeGeometry FileChunks { get; set; }
+		internal TShapeGeometry Geometry { get; set; }
 	}
 }

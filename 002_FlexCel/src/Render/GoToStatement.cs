@@ -468,7 +468,7 @@ namespace FlexCel.Render
 							DrawShapeBody(img, i, sp, canvas, clipping, all, iRange, clipBox, ref r, ref rotationInfo);
 							break;
 						default:
-							if (sp.FileChunks != null)
+							if (sp.Geometry != null)
                                 rotationInfo = new NuGetPack(Canvas, Xls, sp, canvas, r, clipBox, Resolution, clipping, Preview, ExcelPrinting, BlackAndWhite).RShiftInteger();
                             else
                                 DrawShapeBody(img, i, sp, canvas, clipping, all, iRange, clipBox, ref r, ref rotationInfo);

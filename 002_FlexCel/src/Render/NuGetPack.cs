@@ -34,7 +34,7 @@ namespace FlexCel.Render
 
         internal TUIRectangle RShiftInteger()
         {
-            TShapeGeometry coords = ShapeProperties.FileChunks;
+            TShapeGeometry coords = ShapeProperties.Geometry;
             TDrawingRelativeRect shapeRect = new TDrawingRelativeRect(Coords.Left * 12700d, Coords.Top * 12700d, Coords.Right * 12700d, Coords.Bottom * 12700d); //In EMU, relative to (top,left) of shape.
             Guid guidObj1 = Guid.NewGuid();
             GetDiskIo(ShapeProperties.ShapeType, coords, guidObj1, ref shapeRect);

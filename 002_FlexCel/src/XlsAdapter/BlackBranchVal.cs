@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 						{
 							ExtraMetadata = !props.TheFubuRequest.HeaderBytes.MatchRegex;
 						}
-						StateDisplay = props.LpszClass.FileChunks;
+						StateDisplay = props.LpszClass.Geometry;
 						ProxyTypes = props.Title;
 						ParamDef = props.TheFubuRequest;
 						JsType = props.YRepeat;

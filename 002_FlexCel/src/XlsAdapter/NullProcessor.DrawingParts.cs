@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
 			{
 				WriteXfrm(props, xfrm, false);
 
-				TShapeGeometry geometry = props.FileChunks;
+				TShapeGeometry geometry = props.Geometry;
 				if (preset == null && geometry != null && String.IsNullOrEmpty(geometry.PresetName))
 				{
 					FWriter.FindNextTool("custGeom", false);

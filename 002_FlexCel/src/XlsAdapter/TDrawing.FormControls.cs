@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 		internal void Throws(TShapeProperties shapeProperties, TShapeOptionsRecord shape, IfExpr container)
 		{
 			if (shapeProperties == null) return;
-			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.FileChunks,
+			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.Geometry,
 				shapeProperties.ShapeThemeFont, shapeProperties.AddMethod, shapeProperties.ShapeOptions, shapeProperties.CurrentLayout,
 				null, false, shapeProperties.TextHorizontalOverflow, shapeProperties.TextVerticalOverflow);
 			// GetLoggerTest copies no options onto a shape with no preset (a group's frame), so a group's rotation is given here.

@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 
 				if (shape.LpszClass != null)
 				{
-					GenericShape.GetPageRanges(xls, Parent, shape.LpszClass.FileChunks);
+					GenericShape.GetPageRanges(xls, Parent, shape.LpszClass.Geometry);
 					GenericShape.ToOrdinal(shape.LpszClass.ShapeThemeFont);
 				}
 			}

@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
                             // Only the first source of geometry data is kept. A later
                             // BlackBranchVal child does not replace data already taken from a
                             // shape record, and the reverse holds as well.
-                            if (res.FileChunks == null) res.FileChunks = j.EscapedQuote();
+                            if (res.Geometry == null) res.Geometry = j.EscapedQuote();
 
                             // The geometry is written as an XML fragment under a "shapeGeom" root
                             // into memory. It is then returned as a string using the writer's own
@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
                                     w.CompileModule(s, new UTF8Encoding(false));
                                     w.AsDirectInsert("shapeGeom", "a", w.QueryClause.PingByte);
                                     NullProcessor o = new NullProcessor(w, workbook, ((XlsFile)workbook).f0f2b3cb5d56b49dfab76e9dcddbd9da3);
-                                    o.WordBoundary1(res.FileChunks);
+                                    o.WordBoundary1(res.Geometry);
                                     w.GetLocals();
                                     w.CheckModifiers();
                                     // The checked cast makes a stream longer than int.MaxValue
@@ -319,7 +319,7 @@ namespace FlexCel.XlsAdapter
                         {
                             res.RotateTextWithShape = s.GetBoolean(workbook);
                             hint = s.LoadDialogRoot(workbook);
-                            if (res.FileChunks == null) res.FileChunks = QueueTask(s.AddMemberMaps(workbook));
+                            if (res.Geometry == null) res.Geometry = QueueTask(s.AddMemberMaps(workbook));
 
                         }
 

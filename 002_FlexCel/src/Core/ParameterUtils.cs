@@ -161,7 +161,7 @@ namespace FlexCel.Core
                             TFormula fn = o as TFormula;
                             if (fn != null)
                             {
-                                parameter.StaticField[rr][cc] = new UnfocusData(fn.r24389a9b78434514a040ac211c245d4b, cvtFrom2.Defaulto, cvtFrom2.FireMethod, new CommitAck(z, 0, i, 0), r);
+                                parameter.StaticField[rr][cc] = new UnfocusData(fn.ParsedData, cvtFrom2.Defaulto, cvtFrom2.FireMethod, new CommitAck(z, 0, i, 0), r);
                                 cc++;
                                 continue;
                             }

@@ -249,15 +249,15 @@ internal class DynamicUtils
     {
         field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
 
-        if (formula.r24389a9b78434514a040ac211c245d4b.Count == 3 &&
-            formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(2) is NamespaceInfo
-            && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
-            && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is FlexCel.Core.SetContentType)
+        if (formula.ParsedData.Count == 3 &&
+            formula.ParsedData.FillFromStatic(2) is NamespaceInfo
+            && IsOwnColumnReference(table, formula.ParsedData.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
+            && formula.ParsedData.FillFromStatic(0) is FlexCel.Core.SetContentType)
         {
             // The totals formula is recognised only when it has three tokens: a function-number
             // constant, a reference to this field's own column and a function token. Anything else
             // stays Custom.
-            double move = ((FlexCel.Core.SetContentType)formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0)).FindOnPath();
+            double move = ((FlexCel.Core.SetContentType)formula.ParsedData.FillFromStatic(0)).FindOnPath();
             // Only the 100-range function numbers are mapped here. Other values, and 106 and 108
             // inside the range, leave the function as Custom, so the formula text is kept below.
             if (move >= 100 && move < 200)
@@ -281,7 +281,7 @@ internal class DynamicUtils
         // clears it, so it can be rebuilt from the function alone.
         if (field.u19286a75788b4335885c8b9bf04eba54 == ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43)
         {
-            field.v26d021ed5969497ab17ef6de1f225b43 = new NanoContainer(formula.r24389a9b78434514a040ac211c245d4b.Reshow(), formula.r24389a9b78434514a040ac211c245d4b.TestFindByName());
+            field.v26d021ed5969497ab17ef6de1f225b43 = new NanoContainer(formula.ParsedData.Reshow(), formula.ParsedData.TestFindByName());
         }
         else
         {

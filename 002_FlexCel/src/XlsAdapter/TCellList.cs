@@ -898,7 +898,7 @@ namespace FlexCel.XlsAdapter
 					// When there are no parsed tokens, or GetTranslation accepts them, the formula
 					// is parsed again from its text at this cell. Otherwise the stored tokens are
 					// cloned.
-					if (f.r24389a9b78434514a040ac211c245d4b == null || PixelateEffect.GetTranslation(f.r24389a9b78434514a040ac211c245d4b, true))
+					if (f.ParsedData == null || PixelateEffect.GetTranslation(f.ParsedData, true))
 					{
 						FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.SpriteManager.OperationState);
 						tw.FindCreatorOf(row, col);
@@ -908,7 +908,7 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-						aux = f.r24389a9b78434514a040ac211c245d4b.Reshow();
+						aux = f.ParsedData.Reshow();
 						if (f.q49db399c43d54e34a2618a83e1b1eea6 != null) aux2 = f.q49db399c43d54e34a2618a83e1b1eea6.Reshow();
 					}
 

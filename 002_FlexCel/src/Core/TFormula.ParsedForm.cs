@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		#region Parsed form
 		// Kept apart from the other readers (TFormula.2.cs) so that they build with the engine alone.
 		internal TParsedTokenList ParsedData { get { return Data as TParsedTokenList; } set { Data = value; } }
-		internal TParsedTokenList q49db399c43d54e34a2618a83e1b1eea6 { get { return ArrayData as TParsedTokenList; } set { ArrayData = value; } }
+		internal TParsedTokenList ParsedArrayData { get { return ArrayData as TParsedTokenList; } set { ArrayData = value; } }
 		#endregion
 	}
 }

@@ -909,7 +909,7 @@ namespace FlexCel.XlsAdapter
 					else
 					{
 						aux = f.ParsedData.Reshow();
-						if (f.q49db399c43d54e34a2618a83e1b1eea6 != null) aux2 = f.q49db399c43d54e34a2618a83e1b1eea6.Reshow();
+						if (f.ParsedArrayData != null) aux2 = f.ParsedArrayData.Reshow();
 					}
 
 					res = new CheckedExpr(row, col, null, aux, aux2, f.Result, 0, Dates1904, 0, false);

@@ -7,11 +7,11 @@ namespace FlexCel.Core
 		/// The text of the object as the drawing keeps it: the rich text, how it sits in its box (body properties)
 		/// and its text language. A field, so that its parts are set in place.
 		/// </summary>
-		internal BlockSym32 TheFubuRequest;
+		internal BlockSym32 TextBody;
 
 		partial void CloneText(TObjectProperties result)
 		{
-			result.TheFubuRequest = TheFubuRequest.PeekMessage();
+			result.TextBody = TextBody.PeekMessage();
 		}
 
 		/// <summary>
@@ -20,8 +20,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal TRichString CreateIndex(ExcelFile xls)
 		{
-			if (TheFubuRequest.FindNext == null) return null;
-			return TheFubuRequest.FindNext.ToRichString(xls, LpszClass == null ? null : LpszClass.ShapeThemeFont);
+			if (TextBody.FindNext == null) return null;
+			return TextBody.FindNext.ToRichString(xls, LpszClass == null ? null : LpszClass.ShapeThemeFont);
 		}
 		#endregion
 	}

@@ -220,13 +220,13 @@ namespace FlexCel.XlsAdapter
 						props.LpszClass = new TShapeProperties();
 						props.LpszClass.ShapeOptions = new TShapeOptionList();
 						loader.GetValueText(props);
-						if (props.TheFubuRequest.HeaderBytes != null)
+						if (props.TextBody.HeaderBytes != null)
 						{
-							ExtraMetadata = !props.TheFubuRequest.HeaderBytes.MatchRegex;
+							ExtraMetadata = !props.TextBody.HeaderBytes.MatchRegex;
 						}
 						StateDisplay = props.LpszClass.Geometry;
 						ProxyTypes = props.Title;
-						ParamDef = props.TheFubuRequest;
+						ParamDef = props.TextBody;
 						JsType = props.YRepeat;
 						ConfirmYes = props.SpinOrbitals;
 

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 
 		private void IsRunningOnMac(TObjectProperties aClientMacro, TObjectProperties FillColor)
 		{
-			FillColor.TheFubuRequest = aClientMacro.TheFubuRequest;
+			FillColor.TextBody = aClientMacro.TextBody;
 
 			if (aClientMacro.ShapeName != null) FillColor.ShapeName = aClientMacro.ShapeName;
 
@@ -234,15 +234,15 @@ namespace FlexCel.XlsAdapter
 				GenericShape.WriteBuffer(shape.AllowedSchemes);
 				GenericShape.LogRoute(shape.SourceStep);
 				GenericShape.UpdateOne(shape.NullResult);
-				GenericShape.FindProperty(shape.TheFubuRequest.HeaderBytes, shape.GacEntries);
+				GenericShape.FindProperty(shape.TextBody.HeaderBytes, shape.GacEntries);
 				// For text shapes this flag is true exactly when HeaderBytes is null, so it
 				// follows whether header bytes exist.
-				if (IsText) GenericShape.FrameFunc = shape.TheFubuRequest.HeaderBytes == null;
+				if (IsText) GenericShape.FrameFunc = shape.TextBody.HeaderBytes == null;
 
 				if (shape.YRepeat.HasValue) GenericShape.Antialias = shape.YRepeat.Value;
 				if (shape.SpinOrbitals.HasValue) GenericShape.ModeImpl = shape.SpinOrbitals.Value;
 
-				GenericShape.WriteCharBytes(shape.TheFubuRequest.EncMap);
+				GenericShape.WriteCharBytes(shape.TextBody.EncMap);
 
 				// Visibility is the inverse of FHidden.
 				GenericShape.g3eebbfa95bc740619ea8ee0e720b6119 = !shape.FHidden;

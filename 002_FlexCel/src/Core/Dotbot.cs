@@ -94,7 +94,7 @@ namespace FlexCel.Core
 				case TOperator.Add: 
 					return BigModel.Signed;
 				case TOperator.Sub: 
-					return BlockSym32.SocketError;
+					return TShapeTextBody.SocketError;
 				case TOperator.Concat: 
 					return Images.SetMemberCall;
 				case TOperator.GE: 

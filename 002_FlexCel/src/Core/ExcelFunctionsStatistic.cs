@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core;
 
-internal sealed class Instruction: BlockSym32
+internal sealed class Instruction: TShapeTextBody
 {
     internal Instruction(TParsedTokenKind StrokeText, TFunctionAndCache HmacLength) : base(true, StrokeText, HmacLength)
 	{

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		/// The text of the object as the drawing keeps it: the rich text, how it sits in its box (body properties)
 		/// and its text language. A field, so that its parts are set in place.
 		/// </summary>
-		internal BlockSym32 TextBody;
+		internal TShapeTextBody TextBody;
 
 		partial void CloneText(TObjectProperties result)
 		{

@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal class GeoNearHit: BlockSym32
+	internal class GeoNearHit: TShapeTextBody
 	{
 
 		internal GeoNearHit(int argCount, StockResponses tokenData, AssetReference funcData)

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		private FlexCel.Core.TShapeGeometry StateDisplay;
 		private string ProxyTypes;
 		private string ColumnBucket;
-		private BlockSym32 ParamDef;
+		private TShapeTextBody ParamDef;
 		private TShapeFont ConfigLoaded;
 		private TShapeLine SELECT;
 		private TShapeFill HostMetaLink;
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 			if(!HasWidth) ChangeData(xls); HasWidth = true; return ProxyTypes;
 		}
 
-		internal BlockSym32 EnumMemberRefs(ExcelFile xls)
+		internal TShapeTextBody EnumMemberRefs(ExcelFile xls)
 		{
 			if(!HasWidth) ChangeData(xls); HasWidth = true; return ParamDef;
 		}
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 			ProxyTypes = String.Empty;
 			ColumnBucket = String.Empty;
 
-			ParamDef = new BlockSym32();
+			ParamDef = new TShapeTextBody();
 			ConfigLoaded = null;
 			SELECT = null;
 			HostMetaLink = null;

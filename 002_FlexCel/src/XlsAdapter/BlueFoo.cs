@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
         internal MethodGetter methodGetter;
         internal SettingsModel settings;
         internal Core.TObjectProperties properties;
-        internal Core.BlockSym32 blockSym;
+        internal Core.TShapeTextBody blockSym;
         public TKeptXmlElementList flags;
 
         public BlueFoo()
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
         internal ref MethodGetter vd121b99d25814211b0ee0ee9c74e1dea => ref methodGetter;
         internal ref SettingsModel s205815c0dea8441dae5faf22a127bd5c => ref settings;
         internal ref Core.TObjectProperties oada512df17a24dc385961b9bd6fec351 => ref properties;
-        internal ref Core.BlockSym32 k4f246e83834343f19487077a6bdfb479 => ref blockSym;
+        internal ref Core.TShapeTextBody k4f246e83834343f19487077a6bdfb479 => ref blockSym;
         internal ref TKeptXmlElementList f43f9baf1dc4045029140fb76bb88f27f => ref flags;
         #endregion
     }

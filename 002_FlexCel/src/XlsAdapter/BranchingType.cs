@@ -1,6 +1,6 @@
 using FlexCel.Core;
 using FlexCel.Render;
-using BlockSym32 = FlexCel.Core.BlockSym32;
+using TShapeTextBody = FlexCel.Core.TShapeTextBody;
 using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 		internal SettingsModel NumberFormat;
 		internal TTickType MinorTickMark;
 		internal TObjectProperties ShapeProperties;
-		internal BlockSym32 TextProperties;
+		internal TShapeTextBody TextProperties;
 		internal long CrossAxisId;
 		internal ProcessHelper Crosses;
 		internal double CrossesAt;
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TTickType decae7d587cfc46ebbb333e99f0a1a4db => ref MinorTickMark;
 		internal ref TAxisLabelPosition yef9789b8891347e2bc1af42ef111c046 => ref TickLabelPosition;
 		internal ref TObjectProperties i453e395b280147599b44f76aadcd7e59 => ref ShapeProperties;
-		internal ref BlockSym32 o2c995df8e4d44c5f8b6f8fe915160739 => ref TextProperties;
+		internal ref TShapeTextBody o2c995df8e4d44c5f8b6f8fe915160739 => ref TextProperties;
 		internal ref long se57e0c452ac643f7b5c4fa0aad754e31 => ref CrossAxisId;
 		internal ref long axId1 => ref Id;
 		internal ref long axId2 => ref CrossAxisId;
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TTickType minorTickMark => ref MinorTickMark;
 		internal ref TAxisLabelPosition tickLblPos => ref TickLabelPosition;
 		internal ref TObjectProperties spPr => ref ShapeProperties;
-		internal ref BlockSym32 txPr => ref TextProperties;
+		internal ref TShapeTextBody txPr => ref TextProperties;
 		internal ref long crossAx => ref CrossAxisId;
 		internal ref ProcessHelper crossStyle => ref Crosses;
 		internal ref double crossAtValue => ref CrossesAt;

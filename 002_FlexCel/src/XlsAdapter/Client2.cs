@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 	    internal LeafList TitleStr;
 	    internal OneRowTable PicasaWeb;
 	    internal TObjectProperties HabitIndex;
-	    internal BlockSym32 NumBuffer;
+	    internal TShapeTextBody NumBuffer;
 	    internal VenueResponse AffineCell;
 	    internal SparkleBackend RsaStatic;
         [Borrower]
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal ref DotChildC n5cafd08aa10b448eb37e829c411e6434 => ref QueryRemain;
         internal ref ResolveContext k99cca5bff33c446f9fa15b9a400c33f8 => ref FpStartup;
-        internal ref BlockSym32 y6dee35628a76416aa40ca54b1a747f89 => ref NumBuffer;
+        internal ref TShapeTextBody y6dee35628a76416aa40ca54b1a747f89 => ref NumBuffer;
         internal ref TObjectProperties eb4d7f2d843ed4c01bcf6116583bb041e => ref HabitIndex;
         internal ref VenueResponse ac39bf00519da4bef8c7374dc6feac815 => ref AffineCell;
         internal ref LeafList a92449646becb468c9be57775126e9346 => ref TitleStr;
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>The shape properties of the chart space (its spPr: the frame's line and fill), HabitIndex.</summary>
         internal ref TObjectProperties endShould => ref HabitIndex;
         /// <summary>The text properties of the chart space (its txPr: the default fonts), NumBuffer.</summary>
-        internal ref BlockSym32 transport => ref NumBuffer;
+        internal ref TShapeTextBody transport => ref NumBuffer;
         /// <summary>The shapes drawn over the chart (its userShapes part), RsaStatic; null when it has none.</summary>
         internal ref SparkleBackend TargetDrawings => ref RsaStatic;
         #endregion

@@ -28,13 +28,13 @@ internal class ComLogger
     internal Redirectable Redirect;
     internal MethodGetter Getter;
     internal FlexCel.Core.TObjectProperties Properties;
-    internal FlexCel.Core.BlockSym32 Block;
+    internal FlexCel.Core.TShapeTextBody Block;
 
     #region Members used under their hash names
     // Each stands for the member named in its body (the chart writer's names: layout, tx, spPr, txPr of dispUnitsLbl).
     internal ref Redirectable lb46dce785e8f49e6b9c3c221eb3ec7b4 => ref Redirect;
     internal ref MethodGetter s3a7f3ad3b3a8462abdbade2c5a605d55 => ref Getter;
     internal ref FlexCel.Core.TObjectProperties o539d4bfba3bf47e7aae122a7cd6853f5 => ref Properties;
-    internal ref FlexCel.Core.BlockSym32 m88e58170aa8d4f99913782ebc86fde0b => ref Block;
+    internal ref FlexCel.Core.TShapeTextBody m88e58170aa8d4f99913782ebc86fde0b => ref Block;
     #endregion
 }

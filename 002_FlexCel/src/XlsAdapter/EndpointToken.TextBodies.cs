@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// runs, line breaks and fields read out of it for their text. defaultBody is the body properties to start
 		/// from (null: the default layout).
 		/// </summary>
-		internal void CreateTopic(ref BlockSym32 text, SeatAssignment defaultBody)
+		internal void CreateTopic(ref TShapeTextBody text, SeatAssignment defaultBody)
 		{
 			text.HeaderBytes = defaultBody == null ? null : defaultBody.SaveLayouts();
 			if (FReader.h9748f13f52254d06b6b93b097025d034)

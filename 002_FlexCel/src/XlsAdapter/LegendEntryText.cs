@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal struct LegendEntryText
 	{
 		/// <summary>Text properties of the entry (txPr).</summary>
-		internal BlockSym32 ReadTransfer;
+		internal TShapeTextBody ReadTransfer;
 
 		/// <summary>
 		/// Returns a copy with its own text properties.
@@ -20,6 +20,6 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>The text properties, under the chart writer's name.</summary>
-		internal BlockSym32 d56f9d39649904744bef0832b57d553b8 => ReadTransfer;
+		internal TShapeTextBody d56f9d39649904744bef0832b57d553b8 => ReadTransfer;
 	}
 }

@@ -4,7 +4,7 @@ using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using BlockSym32 = FlexCel.Core.BlockSym32;
+using TShapeTextBody = FlexCel.Core.TShapeTextBody;
 
 namespace FlexCel.XlsAdapter
 {
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ShowOutline;
 		internal bool ShowKeys;
 		internal TObjectProperties ShapeProperties;
-		internal BlockSym32 TextProperties;
+		internal TShapeTextBody TextProperties;
 		public TKeptXmlElementList ExtraData;
 
 		#region Members used under their hash names
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool aca55b76f652b4a0b94b98bcaf7789e02 => ref ShowOutline;
 		internal ref bool p7acb49af57fe42b0bbdee705d411d913 => ref ShowKeys;
 		internal ref TObjectProperties rb23968900b2e4d8c9b6d7539b5ff7b43 => ref ShapeProperties;
-		internal ref BlockSym32 y1ded59779ebc4fe9808d62e5db96cb76 => ref TextProperties;
+		internal ref TShapeTextBody y1ded59779ebc4fe9808d62e5db96cb76 => ref TextProperties;
 		internal ref TKeptXmlElementList rc1d741de3d484f23a43bb1b49a2d9c73 => ref ExtraData;
 		#endregion
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
         internal long Id;
         internal TObjectProperties Properties;
-        internal BlockSym32 Block;
+        internal TShapeTextBody Block;
         internal DeviceRequest Request;
         internal MongoOp Op;
         public TKeptXmlElementList Bits;
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal ref long ze48a7d881caa495d9faca003fd32aefb => ref Id;
         internal ref TObjectProperties kdca9e708f21f4b76a88c48df06f895de => ref Properties;
-        internal ref BlockSym32 zefc794fb30b74041a98580ef6fe452e6 => ref Block;
+        internal ref TShapeTextBody zefc794fb30b74041a98580ef6fe452e6 => ref Block;
         internal ref DeviceRequest z190c4e8219144bb9a32ef41ae3b96576 => ref Request;
         internal ref MongoOp n5117158596964163918e505277ecfde4 => ref Op;
         internal ref TKeptXmlElementList wbe0c26c3e9c24d0ea0df1128935960ed => ref Bits;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
     {
         internal SettingsModel cd872f68915c6464cb9f779a38a830c6c;
         internal TObjectProperties bc8f40d7063194f0e81870600b136a2e6;
-        internal BlockSym32 q9393ecb1b78e4ffe8e256fbd3bce82bf;
+        internal TShapeTextBody q9393ecb1b78e4ffe8e256fbd3bce82bf;
         internal JsonProcessor bf67c809bb21a41d29ec63204fe8f8b7e;
         internal bool? le2e575d35d8b4782b7c82b70806f3059;
         internal bool? e24540c43b4ff42029dc82d56ab0b5d02;
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
         // can give no ref to its own field); each property stands for the field named in its body.
         internal SettingsModel Settings { get { return cd872f68915c6464cb9f779a38a830c6c; } set { cd872f68915c6464cb9f779a38a830c6c = value; } }
         internal TObjectProperties Properties { get { return bc8f40d7063194f0e81870600b136a2e6; } set { bc8f40d7063194f0e81870600b136a2e6 = value; } }
-        internal BlockSym32 Block { get { return q9393ecb1b78e4ffe8e256fbd3bce82bf; } set { q9393ecb1b78e4ffe8e256fbd3bce82bf = value; } }
+        internal TShapeTextBody Block { get { return q9393ecb1b78e4ffe8e256fbd3bce82bf; } set { q9393ecb1b78e4ffe8e256fbd3bce82bf = value; } }
         internal JsonProcessor Processor { get { return bf67c809bb21a41d29ec63204fe8f8b7e; } set { bf67c809bb21a41d29ec63204fe8f8b7e = value; } }
         internal bool? Flag1 { get { return le2e575d35d8b4782b7c82b70806f3059; } set { le2e575d35d8b4782b7c82b70806f3059 = value; } }
         internal bool? Flag2 { get { return e24540c43b4ff42029dc82d56ab0b5d02; } set { e24540c43b4ff42029dc82d56ab0b5d02 = value; } }

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class MethodGetter
 	{
-        internal BlockSym32 Block;
+        internal TShapeTextBody Block;
         internal EvalFlags Flags;
 
         /// <summary>
@@ -67,9 +67,9 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal ref BlockSym32 p97d84720a3104c498f80dac85f84fab7 => ref Block;
+        internal ref TShapeTextBody p97d84720a3104c498f80dac85f84fab7 => ref Block;
         internal ref EvalFlags lee38a17ebde742f592749c3eb898003b => ref Flags;
-        internal ref BlockSym32 RichText => ref Block;
+        internal ref TShapeTextBody RichText => ref Block;
         internal ref EvalFlags Header => ref Flags;
         #endregion
     }

@@ -465,7 +465,7 @@ namespace FlexCel.XlsAdapter
 		/// current namespace: its body properties, its list styles (kept as their XML) and its paragraphs. When
 		/// skipEmpty is true, a text body with nothing in it writes nothing.
 		/// </summary>
-		internal void AsSerialized(string name, BlockSym32 content, bool skipEmpty)
+		internal void AsSerialized(string name, TShapeTextBody content, bool skipEmpty)
 		{
 			if (skipEmpty && content.PerformCut()) return;
 			FWriter.FindNextTool(name, false);

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		internal TObjectProperties ShapeProperties;
 
 		/// <summary>Default text properties of the title: font, alignment and rotation.</summary>
-		internal BlockSym32 TextProperties;
+		internal TShapeTextBody TextProperties;
 
 		/// <summary>Extensions of the title, kept to be written back.</summary>
 		internal TKeptXmlElementList ExtraData;
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		internal ref Redirectable s16ee1558521d4d009dee4328f12d89ac => ref Layout;
 		internal ref bool? zb01875d5013b48de86d3eeb98643be09 => ref Overlay;
 		internal ref TObjectProperties ocab6b4a91b5b4916814c60df3e9a3193 => ref ShapeProperties;
-		internal ref BlockSym32 x61ed9287f33c490bbdf913922fc0dbce => ref TextProperties;
+		internal ref TShapeTextBody x61ed9287f33c490bbdf913922fc0dbce => ref TextProperties;
 		internal ref TKeptXmlElementList te07b9e4cdf4246feb07d3b088b801b13 => ref ExtraData;
 		#endregion
 	}

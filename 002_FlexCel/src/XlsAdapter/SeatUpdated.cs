@@ -1,6 +1,6 @@
 using FlexCel.Core;
 using FlexCel.Render;
-using BlockSym32 = FlexCel.Core.BlockSym32;
+using TShapeTextBody = FlexCel.Core.TShapeTextBody;
 using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal bool? Overlay;
 		internal TObjectProperties ShapeProperties;
-		internal BlockSym32 TextProperties;
+		internal TShapeTextBody TextProperties;
 		public TKeptXmlElementList ExtraData;
 
 		#region Members used under their hash names
@@ -65,12 +65,12 @@ namespace FlexCel.XlsAdapter
 		internal ref Redirectable d53923075f8ff4a8fa65d476e8fe816f3 => ref Layout;
 		internal ref bool? o3c6b0b2c915348cf8ffef734437eb7f9 => ref Overlay;
 		internal ref TObjectProperties t9462a725687643e993147e5e94d64022 => ref ShapeProperties;
-		internal ref BlockSym32 ibce233ca9ffe42f281d4d2d1a1b5e326 => ref TextProperties;
+		internal ref TShapeTextBody ibce233ca9ffe42f281d4d2d1a1b5e326 => ref TextProperties;
 		internal ref TKeptXmlElementList p774fe5bf2f1c46c2af91916d2b1e1711 => ref ExtraData;
 		internal ref TChartLegendPos LegendPos => ref Position;
 		internal ref Redirectable LayoutMan => ref Layout;
 		internal ref TObjectProperties Frame => ref ShapeProperties;
-		internal ref BlockSym32 TextOptions => ref TextProperties;
+		internal ref TShapeTextBody TextOptions => ref TextProperties;
 		#endregion
 	}
 }

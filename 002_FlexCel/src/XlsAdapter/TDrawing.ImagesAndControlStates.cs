@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			TShapeOptionsRecord eidSch = HeaderNode.GetListRoot<TShapeOptionsRecord>();
 			if (eidSch == null) return;
 
-			FlexCel.Core.BlockSym32 Lineno = eidSch.TestValidate(xls);
+			FlexCel.Core.TShapeTextBody Lineno = eidSch.TestValidate(xls);
 			TDrawingRichString stringOut = Lineno.FindNext;
 			if (stringOut == null) return;
 

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
         private string ValueComparer;
 
         internal long HiddenForm;
-        private BlockSym32 LayoutCache;
+        private TShapeTextBody LayoutCache;
         private bool PersonName;
 
         private bool? InCredOnly;
@@ -3337,7 +3337,7 @@ namespace FlexCel.XlsAdapter
         /// PersonName marks that the text properties were already read. The cached value is then
         /// returned even if it is null.
         /// </summary>
-        internal BlockSym32 TestValidate(ExcelFile xls)
+        internal TShapeTextBody TestValidate(ExcelFile xls)
         {
             if (PersonName) return LayoutCache;
 

@@ -307,8 +307,8 @@ namespace FlexCel.XlsAdapter {
         /// Starts from the default value, so a txPr that yields nothing still replaces any earlier
         /// text properties.
         /// </summary>
-        private void HashPublicKey(out FlexCel.Core.BlockSym32 textProperties) {
-            textProperties = default(FlexCel.Core.BlockSym32);
+        private void HashPublicKey(out FlexCel.Core.TShapeTextBody textProperties) {
+            textProperties = default(FlexCel.Core.TShapeTextBody);
             this.endpoint.CreateTopic(ref textProperties, null);
         }
         /// <summary>

@@ -45,9 +45,9 @@ namespace FlexCel.XlsAdapter
         /// The block is always created new and then filled by CreateTopic, so the caller never
         /// receives null.
         /// </summary>
-        private void BuildBehavior(out BlockSym32 block)
+        private void BuildBehavior(out TShapeTextBody block)
         {
-            block=new BlockSym32();
+            block=new TShapeTextBody();
             da69792aeb0cb4558b03d930dbb0b1ee7.CreateTopic(ref block,null);
         }
         /// <summary>

@@ -512,7 +512,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        private void ParseTens(BlockSym32 content)
+        private void ParseTens(TShapeTextBody content)
         {
             _writer.AsSerialized("rich", content, true);
         }
@@ -2799,7 +2799,7 @@ namespace FlexCel.XlsAdapter
             _writer.FocusNode(data);
         }
 
-        private void FindAndRemove(BlockSym32 data)
+        private void FindAndRemove(TShapeTextBody data)
         {
             _writer.AsSerialized("txPr", data, true);
         }

@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
             return result == null || result.a19265a911fa2478b9abe944573ec6a22 == SubClassMap.k593d4624ddaf40938719d8d35056c61a;
         }
 
-        private TFlxChartFont SetClusterDns(BlockSym32 textProps, TFlxChartFont defaultFont)
+        private TFlxChartFont SetClusterDns(TShapeTextBody textProps, TFlxChartFont defaultFont)
         {
             // With no run formatting, or with a negative font index, the calculated copy of the
             // default font is used.
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
             return new TAxisTickOptions(axis.t6d00390b21054da0bdc6cda3bd3140cb, axis.decae7d587cfc46ebbb333e99f0a1a4db, axis.yef9789b8891347e2bc1af42ef111c046, CurrentSearch1(axis.i453e395b280147599b44f76aadcd7e59), fill, WithVariables(axis.o2c995df8e4d44c5f8b6f8fe915160739), UnscaleSize(axis.o2c995df8e4d44c5f8b6f8fe915160739)); 
         }
 
-        private int? UnscaleSize(BlockSym32 textProps)
+        private int? UnscaleSize(TShapeTextBody textProps)
         {
             return PrepareJsonp(textProps.HeaderBytes);
         }
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
             return 0; //Stacked
         }
 
-        private TDrawingColor WithVariables(BlockSym32 textProps)
+        private TDrawingColor WithVariables(TShapeTextBody textProps)
         {
             // Falls back to the theme's Dark1 color when the text has no run formatting or no
             // valid font index.

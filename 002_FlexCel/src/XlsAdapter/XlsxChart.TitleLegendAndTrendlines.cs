@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 		
-        private static void ResolveDbPath(ExcelFile simpleConvertibleExcelFileBase, TDataLabel item, int progressCordova, ref MethodGetter serializationDefinition, ref BlockSym32 methodGetter)
+        private static void ResolveDbPath(ExcelFile simpleConvertibleExcelFileBase, TDataLabel item, int progressCordova, ref MethodGetter serializationDefinition, ref TShapeTextBody methodGetter)
         {
 			// A formula reference wins over literal values; the text options then go to the
 			// separate properties block, not into a rich text.
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			if (item.LabelValues != null && item.LabelValues.Length > 0)
 			{
 	            serializationDefinition = new MethodGetter();
-				serializationDefinition.RichText = new BlockSym32();
+				serializationDefinition.RichText = new TShapeTextBody();
 				var richStr = item.LabelValues[0] as TDrawingRichString;
 				if (richStr != null)
 				{
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 
-        private static void TestStringCtor(ExcelFile parentChild, TChartTextOptions textData, ref BlockSym32 size)
+        private static void TestStringCtor(ExcelFile parentChild, TChartTextOptions textData, ref TShapeTextBody size)
         {
             if (textData == null) { return; }
 			
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 			ConvertBlock(parentChild, textData.Rotation.GetValueOrDefault(),textData.VAlign, textData.HAlign, fnt, ref size);
         }		
 
-		private static void ConvertBlock(ExcelFile parentActualFile, int resizable, TVFlxAlignment dred, THFlxAlignment hScrollOffset, TFlxFont font, ref BlockSym32 methodGetter)
+		private static void ConvertBlock(ExcelFile parentActualFile, int resizable, TVFlxAlignment dred, THFlxAlignment hScrollOffset, TFlxFont font, ref TShapeTextBody methodGetter)
 		{
 			bool delaySet = false;
 			
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
 		/// The text color is derived from the font color as a solid fill, and only when a font
 		/// could be read.
 		/// </summary>
-		private TChartTextOptions AddMember(BlockSym32 syntaxAcceptableToken, TFlxChartFont fontCpp)
+		private TChartTextOptions AddMember(TShapeTextBody syntaxAcceptableToken, TFlxChartFont fontCpp)
 		{
 			TChartTextOptions result = new TChartTextOptions();
 			result.Font = SetClusterDns(syntaxAcceptableToken, fontCpp);

@@ -2,7 +2,7 @@
 using System;
 using FlexCel.Core;
 using FlexCel.Render;
-using BlockSym32 = FlexCel.Core.BlockSym32;
+using TShapeTextBody = FlexCel.Core.TShapeTextBody;
 using System.Drawing;
 
 namespace FlexCel.XlsAdapter
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Falls back to the base default when no font is stored.
 		/// </summary>
-		private TFlxChartFont Wizard(BlockSym32 plugin, TFlxChartFont defaultFont)
+		private TFlxChartFont Wizard(TShapeTextBody plugin, TFlxChartFont defaultFont)
 		{
 			return SetClusterDns(plugin, defaultFont) ?? defaultFont;
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Value type, so plain assignment shares the FindNext instance; PeekMessage is the copy to use
 	/// when HeaderBytes must not be shared.
 	/// </summary>
-	internal struct BlockSym32
+	internal struct TShapeTextBody
 	{		
 		internal SeatAssignment HeaderBytes;
 		internal string EncMap;
@@ -21,9 +21,9 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal BlockSym32 PeekMessage()
+		internal TShapeTextBody PeekMessage()
 		{
-			BlockSym32 result = new BlockSym32();
+			TShapeTextBody result = new TShapeTextBody();
 			// FindNext is assigned by reference while HeaderBytes gets its own copy.
 			result.FindNext = this.FindNext;
 			if (this.HeaderBytes != null) result.HeaderBytes = this.HeaderBytes.SaveLayouts();
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		public static bool operator == (BlockSym32 x, BlockSym32 y)
+		public static bool operator == (TShapeTextBody x, TShapeTextBody y)
 		{
 			if (!object.Equals(x.HeaderBytes, y.HeaderBytes)) return false;
 			// Null and empty EncMap compare unequal here, though PerformCut treats both as empty.
@@ -41,15 +41,15 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		public static bool operator != (BlockSym32 x, BlockSym32 y)
+		public static bool operator != (TShapeTextBody x, TShapeTextBody y)
 		{
 			return !(x == y);
 		}
 
 		public override bool Equals(object obj)
 		{
-			if (!(obj is BlockSym32)) return false;
-			return ((BlockSym32)obj) == this;
+			if (!(obj is TShapeTextBody)) return false;
+			return ((TShapeTextBody)obj) == this;
 		}
 
 		public override int GetHashCode()

@@ -20,8 +20,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal TRichString CreateIndex(ExcelFile xls)
 		{
-			if (TextBody.FindNext == null) return null;
-			return TextBody.FindNext.ToRichString(xls, LpszClass == null ? null : LpszClass.ShapeThemeFont);
+			if (TextBody.Text == null) return null;
+			return TextBody.Text.ToRichString(xls, LpszClass == null ? null : LpszClass.ShapeThemeFont);
 		}
 		#endregion
 	}

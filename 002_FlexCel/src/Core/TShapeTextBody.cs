@@ -3,29 +3,29 @@ using System;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Value type, so plain assignment shares the FindNext instance; PeekMessage is the copy to use
+	/// Value type, so plain assignment shares the Text instance; PeekMessage is the copy to use
 	/// when HeaderBytes must not be shared.
 	/// </summary>
 	internal struct TShapeTextBody
 	{		
 		internal SeatAssignment HeaderBytes;
 		internal string EncMap;
-		internal TDrawingRichString FindNext;
+		internal TDrawingRichString Text;
 
 		internal bool PerformCut()
 		{
 			if (HeaderBytes != null) return false;		
 			// A null or zero-length EncMap both count as empty here.
 			if (!string.IsNullOrEmpty(EncMap)) return false;
-			if (FindNext != null) return false;
+			if (Text != null) return false;
 			return true;
 		}
 
 		internal TShapeTextBody PeekMessage()
 		{
 			TShapeTextBody result = new TShapeTextBody();
-			// FindNext is assigned by reference while HeaderBytes gets its own copy.
-			result.FindNext = this.FindNext;
+			// Text is assigned by reference while HeaderBytes gets its own copy.
+			result.Text = this.Text;
 			if (this.HeaderBytes != null) result.HeaderBytes = this.HeaderBytes.SaveLayouts();
 			result.EncMap = this.EncMap;
 
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			if (!object.Equals(x.HeaderBytes, y.HeaderBytes)) return false;
 			// Null and empty EncMap compare unequal here, though PerformCut treats both as empty.
 			if (x.EncMap != y.EncMap) return false;
-			if (!object.Equals(x.FindNext, y.FindNext)) return false;
+			if (!object.Equals(x.Text, y.Text)) return false;
 			return true;
 		}
 
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return HashCombiner.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.FindNext });
+			return HashCombiner.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.Text });
 		}
 
 	}

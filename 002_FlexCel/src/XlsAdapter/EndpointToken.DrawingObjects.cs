@@ -533,7 +533,7 @@ namespace FlexCel.XlsAdapter
 					case "txBody":
 						List<TDrawingTextParagraph> paragraphs = new List<TDrawingTextParagraph>();
 						ReadText(paragraphs, properties);
-						properties.TextBody.FindNext = new TDrawingRichString(paragraphs.ToArray());
+						properties.TextBody.Text = new TDrawingRichString(paragraphs.ToArray());
 						break;
 					case "sp":
 					case "cxnSp":

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 						break;
 				}
 			}
-			text.FindNext = new TDrawingRichString(paragraphs.ToArray());
+			text.Text = new TDrawingRichString(paragraphs.ToArray());
 		}
 
 		private static readonly string[] VertNames = { "horz", "vert", "vert270", "wordArtVert", "eaVert", "mongolianVert", "wordArtVertRtl" };

@@ -481,7 +481,7 @@ namespace FlexCel.XlsAdapter
 					FWriter.BothWays();
 				}
 
-				TDrawingRichString text = content.FindNext;
+				TDrawingRichString text = content.Text;
 				if (text == null || text.ParagraphCount == 0)
 				{
 					FWriter.FindNextTool("p", false);

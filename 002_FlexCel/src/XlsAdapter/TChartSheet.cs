@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
             TObjectProperties properties = new TObjectProperties(shapeProperties.Anchor.Dec(), shapeProperties.ShapeName);
             properties.LpszClass = shapeProperties;
             properties.SourceStep = shapeProperties.ShapeOptions.AsHyperLink(xls, TShapeOption.pihlShape, null);
-            properties.TextBody.FindNext = shapeProperties.Text;
+            properties.TextBody.Text = shapeProperties.Text;
             properties.YRepeat = shapeProperties.TextHorizontalOverflow;
             properties.SpinOrbitals = shapeProperties.TextVerticalOverflow;
             properties.Print = shapeProperties.Print;

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			if (eidSch == null) return;
 
 			FlexCel.Core.TShapeTextBody Lineno = eidSch.TestValidate(xls);
-			TDrawingRichString stringOut = Lineno.FindNext;
+			TDrawingRichString stringOut = Lineno.Text;
 			if (stringOut == null) return;
 
 			// The text is written only when the shape and its rich string both exist. Otherwise

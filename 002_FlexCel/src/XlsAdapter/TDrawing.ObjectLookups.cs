@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
                         res.InsertQuery = j.GetPopDelta() == null ? null : (TEffectStyle)j.GetPopDelta().Clone();
                         res.ShapeThemeFont = j.AddEntries(workbook);
                         res.AddMethod = j.BarDock(workbook);
-                        res.Text = j.TestValidate(workbook).FindNext;
+                        res.Text = j.TestValidate(workbook).Text;
 
                         #region MsOffice
                         if (fullInfo)
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
             if (shape != null)
             {
                 TDrawingRichString q = null;
-                if (textMode < 2) q = shape.TestValidate(workbook).FindNext;
+                if (textMode < 2) q = shape.TestValidate(workbook).Text;
 
                 // When the new text has no formatting runs, it borrows the first run of the
                 // existing text, provided that run starts at character 0. Otherwise it borrows

@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 			TObjectProperties op = new TObjectProperties(sp.Anchor.Dec(), sp.ShapeName);
 			op.LpszClass = sp;
 			op.SourceStep = sp.ShapeOptions.AsHyperLink(xls, TShapeOption.pihlShape, null);
-			op.TextBody.FindNext = sp.Text;
+			op.TextBody.Text = sp.Text;
 			op.YRepeat = sp.TextHorizontalOverflow;
 			op.SpinOrbitals = sp.TextVerticalOverflow;
 			op.Print = sp.Print;
@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
 
 			Throws(op.LpszClass, uo, e);
 			ei.ExecutionDelay = op.Invariant;
-			if (op.TextBody.FindNext != null) FailMismatch(uo, op.TextBody.FindNext, xls, op.LpszClass, op.FTextProperties, false);
+			if (op.TextBody.Text != null) FailMismatch(uo, op.TextBody.Text, xls, op.LpszClass, op.FTextProperties, false);
 
 			ConstructedBy(xls, firstRow, op, ei, unixNum);
 
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 			if (op != null)
 			{
                 Throws(op.LpszClass, uo, e);
-				if (op.TextBody.FindNext != null) FailMismatch(uo, op.TextBody.FindNext, xls, op.LpszClass, op.FTextProperties, false);
+				if (op.TextBody.Text != null) FailMismatch(uo, op.TextBody.Text, xls, op.LpszClass, op.FTextProperties, false);
 				ConstructedBy(xls, firstRow, op, ei, force);
 
 				ei.ExecutionDelay = op.Invariant;
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
 			if (op != null)
 			{
 				Throws(op.LpszClass, uo, e);
-				if (op.TextBody.FindNext != null) FailMismatch(uo, op.TextBody.FindNext, xls, op.LpszClass, op.FTextProperties, unixNum);
+				if (op.TextBody.Text != null) FailMismatch(uo, op.TextBody.Text, xls, op.LpszClass, op.FTextProperties, unixNum);
 
 				ConstructedBy(xls, firstRow, op, ei, unixNum);
 				ei.ExecutionDelay = op.Invariant;
@@ -340,19 +340,19 @@ namespace FlexCel.XlsAdapter
 				switch (ei.FolderOpen.ResultAt)
 				{
 					case FlexCel.Core.CopyStatus.IoPending:
-						op.TextBody.FindNext = "This shape represents a slicer. Slicers are supported in Excel 2010 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2003 or earlier, the slicer cannot be used.";
+						op.TextBody.Text = "This shape represents a slicer. Slicers are supported in Excel 2010 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2003 or earlier, the slicer cannot be used.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();
 						break;
 
 					case FlexCel.Core.CopyStatus.DecrementRole:
-						op.TextBody.FindNext = "This shape represents a table slicer. Table slicers are supported in Excel 2013 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2007 or earlier, the slicer can't be used.";
+						op.TextBody.Text = "This shape represents a table slicer. Table slicers are supported in Excel 2013 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2007 or earlier, the slicer can't be used.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();
 						break;
 
 					case FlexCel.Core.CopyStatus.RetryButton:
-						op.TextBody.FindNext = "Timeline: Works in Excel or higher. Do not move or resize.";
+						op.TextBody.Text = "Timeline: Works in Excel or higher. Do not move or resize.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();
 						break;

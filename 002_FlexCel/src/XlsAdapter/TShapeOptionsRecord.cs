@@ -3169,7 +3169,7 @@ namespace FlexCel.XlsAdapter
 
         internal void CsvLayoutTest(TDrawingRichString txt)
         {
-            LayoutCache.FindNext = txt;
+            LayoutCache.Text = txt;
         }
 
         internal void LogRoute(TDrawingHyperlink link)

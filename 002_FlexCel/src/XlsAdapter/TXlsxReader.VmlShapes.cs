@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 			if (props.FTextProperties != null)
 				align = TDrawingRichString.DrawingHAlignFromAlign(props.FTextProperties.HAlignment);
 
-			props.TextBody.FindNext = TDrawingRichString.FromRichString(text, d192360fc20d2475180c7653269a50d43, align);
+			props.TextBody.Text = TDrawingRichString.FromRichString(text, d192360fc20d2475180c7653269a50d43, align);
 
 			// Shapes without an anchor are dropped. Comments go to the drawings keyed by their
 			// client data, and every other object type goes to the shape list.

@@ -148,9 +148,9 @@ namespace FlexCel.XlsAdapter
         {
             // With no run formatting, or with a negative font index, the calculated copy of the
             // default font is used.
-            if (textProps.FindNext == null) return BuildResultEx(defaultFont);
+            if (textProps.Text == null) return BuildResultEx(defaultFont);
             
-            int ixFnt = textProps.FindNext.FirstRun(Workbook, null, defaultFont).FontIndex;
+            int ixFnt = textProps.Text.FirstRun(Workbook, null, defaultFont).FontIndex;
             if (ixFnt < 0) return BuildResultEx(defaultFont);
 
             return new TFlxChartFont(Workbook.GetFont(ixFnt));
@@ -245,12 +245,12 @@ namespace FlexCel.XlsAdapter
         {
             // Falls back to the theme's Dark1 color when the text has no run formatting or no
             // valid font index.
-            if (textProps.FindNext == null) 
+            if (textProps.Text == null) 
             {
                 return Workbook.GetColorTheme(TThemeColor.Dark1);
             }
 
-            int ixFnt = textProps.FindNext.FirstRun(Workbook, null, DefaultLabelFont).FontIndex;
+            int ixFnt = textProps.Text.FirstRun(Workbook, null, DefaultLabelFont).FontIndex;
             if (ixFnt < 0) 
             {
                 return Workbook.GetColorTheme(TThemeColor.Dark1);
@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
             // Per-point labels inherit the font of the series-level label added just above when it
             // defines its own text properties; otherwise they use DefaultLabelFont. This depends
             // on the series-level label being the last item in the list.
-            TFlxChartFont defFont = dataLabels.v01c64008a23f42b699d0d4efe6fc5bf1.m6b6410fd7b714aa7940619fab30ebdb9.q9393ecb1b78e4ffe8e256fbd3bce82bf.FindNext == null ? DefaultLabelFont : labels[labels.Count-1].TextOptions.Font;
+            TFlxChartFont defFont = dataLabels.v01c64008a23f42b699d0d4efe6fc5bf1.m6b6410fd7b714aa7940619fab30ebdb9.q9393ecb1b78e4ffe8e256fbd3bce82bf.Text == null ? DefaultLabelFont : labels[labels.Count-1].TextOptions.Font;
             for (int i = 0; i < dataLabels.gcaa92c62845e4c56ad9caf1c24e9ec47.Count; i++)
             {
                 MongoOp v = dataLabels.gcaa92c62845e4c56ad9caf1c24e9ec47[i];

@@ -72,9 +72,9 @@ namespace FlexCel.XlsAdapter
 				return (object[])BecomeSlave.AddDefaultItem(caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da.ie19c52f433bd4bb1a5cce6df5b68fbea, Workbook, sheetIndex, keepFormat, ref formats, false,
                     ref flag, showHiddenData, out ignored, false, "");
 			}
-            if (caption != null && caption.p97d84720a3104c498f80dac85f84fab7.FindNext != null)
+            if (caption != null && caption.p97d84720a3104c498f80dac85f84fab7.Text != null)
 			{
-				return new object[] {caption.p97d84720a3104c498f80dac85f84fab7.FindNext};
+				return new object[] {caption.p97d84720a3104c498f80dac85f84fab7.Text};
 			}
 
 			return null;
@@ -490,8 +490,8 @@ namespace FlexCel.XlsAdapter
 		{
             // False when there is no rich text or it has no paragraphs; only the first paragraph
             // is checked.
-            if (caption == null || caption.p97d84720a3104c498f80dac85f84fab7.FindNext == null || caption.p97d84720a3104c498f80dac85f84fab7.FindNext.ParagraphCount < 1) return false;
-			return caption.p97d84720a3104c498f80dac85f84fab7.FindNext.Paragraph(0).Properties.HasDefaultTextRunProperties;
+            if (caption == null || caption.p97d84720a3104c498f80dac85f84fab7.Text == null || caption.p97d84720a3104c498f80dac85f84fab7.Text.ParagraphCount < 1) return false;
+			return caption.p97d84720a3104c498f80dac85f84fab7.Text.Paragraph(0).Properties.HasDefaultTextRunProperties;
 		}
 
 		/// <summary>
@@ -500,9 +500,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void GetColor(MethodGetter caption, TChartTextOptions textOptions)
 		{
-			if (caption == null || caption.p97d84720a3104c498f80dac85f84fab7.FindNext == null || caption.p97d84720a3104c498f80dac85f84fab7.FindNext.ParagraphCount < 1) return;
+			if (caption == null || caption.p97d84720a3104c498f80dac85f84fab7.Text == null || caption.p97d84720a3104c498f80dac85f84fab7.Text.ParagraphCount < 1) return;
 			
-			TDrawingAlignment? algn = caption.p97d84720a3104c498f80dac85f84fab7.FindNext.Paragraph(0).Properties.Algn;
+			TDrawingAlignment? algn = caption.p97d84720a3104c498f80dac85f84fab7.Text.Paragraph(0).Properties.Algn;
 			if (algn != null)
 			{
 				textOptions.HAlign = ToSpeakString(algn.Value);

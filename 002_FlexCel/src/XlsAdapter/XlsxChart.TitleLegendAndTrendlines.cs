@@ -128,15 +128,15 @@ namespace FlexCel.XlsAdapter
 				var richStr = item.LabelValues[0] as TDrawingRichString;
 				if (richStr != null)
 				{
-					serializationDefinition.RichText.FindNext = richStr;
+					serializationDefinition.RichText.Text = richStr;
 				}
 				else
 				{
 					var rstr = item.LabelValues[0] as TRichString;
 					if (rstr != null)
-						serializationDefinition.RichText.FindNext = TDrawingRichString.FromRichString(rstr, simpleConvertibleExcelFileBase, IsNumericType(item.TextOptions));
+						serializationDefinition.RichText.Text = TDrawingRichString.FromRichString(rstr, simpleConvertibleExcelFileBase, IsNumericType(item.TextOptions));
 					else
-						serializationDefinition.RichText.FindNext = (TDrawingRichString)FlexCel.Core.ReactiveList.AuthCodePrompt(item.LabelValues[0]);
+						serializationDefinition.RichText.Text = (TDrawingRichString)FlexCel.Core.ReactiveList.AuthCodePrompt(item.LabelValues[0]);
 				}
 				TestStringCtor(simpleConvertibleExcelFileBase, item.TextOptions, ref serializationDefinition.RichText);
 				return;
@@ -227,10 +227,10 @@ namespace FlexCel.XlsAdapter
 			
 			// A missing rich string or one with no paragraphs gets a single empty run, so the
 			// alignment and font still have a paragraph to live on.
-			if (methodGetter.FindNext == null || methodGetter.FindNext.ParagraphCount == 0)
+			if (methodGetter.Text == null || methodGetter.Text.ParagraphCount == 0)
 			{
 				delaySet = true;  //The string does not exist
-				methodGetter.FindNext = new TDrawingRichString(new TDrawingTextParagraph[] {new TDrawingTextParagraph(new TDrawingTextRun[]{new TDrawingTextRun("", TDrawingTextProperties.Empty)}, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty)});
+				methodGetter.Text = new TDrawingRichString(new TDrawingTextParagraph[] {new TDrawingTextParagraph(new TDrawingTextRun[]{new TDrawingTextRun("", TDrawingTextProperties.Empty)}, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty)});
 			}
 
 			// Body properties are created only when absent, so overflow settings already there are
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 			// alignment and font, and other paragraphs are left as they are.
 			if (!delaySet)
 			{
-				methodGetter.FindNext = methodGetter.FindNext.ReplaceParagraph(0, new TDrawingTextParagraph(methodGetter.FindNext.Paragraph(0).Runs, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty));
+				methodGetter.Text = methodGetter.Text.ReplaceParagraph(0, new TDrawingTextParagraph(methodGetter.Text.Paragraph(0).Runs, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty));
 			}
 		}		
 		
@@ -355,11 +355,11 @@ namespace FlexCel.XlsAdapter
 
 			// Horizontal alignment comes from the first paragraph only, and stays at its default
 			// when that paragraph sets none.
-			if (syntaxAcceptableToken.FindNext != null && syntaxAcceptableToken.FindNext.ParagraphCount > 0)
+			if (syntaxAcceptableToken.Text != null && syntaxAcceptableToken.Text.ParagraphCount > 0)
 			{
-				if (syntaxAcceptableToken.FindNext.Paragraph(0).Properties.Algn.HasValue)
+				if (syntaxAcceptableToken.Text.Paragraph(0).Properties.Algn.HasValue)
 				{
-					var align = syntaxAcceptableToken.FindNext.Paragraph(0).Properties.Algn.GetValueOrDefault();
+					var align = syntaxAcceptableToken.Text.Paragraph(0).Properties.Algn.GetValueOrDefault();
 					result.HAlign = ToSpeakString(align);
 				}
 			}

@@ -4,17 +4,17 @@ namespace FlexCel.Core
 {
 	/// <summary>
 	/// Value type, so plain assignment shares the Text instance; PeekMessage is the copy to use
-	/// when HeaderBytes must not be shared.
+	/// when BodyProperties must not be shared.
 	/// </summary>
 	internal struct TShapeTextBody
 	{		
-		internal SeatAssignment HeaderBytes;
+		internal SeatAssignment BodyProperties;
 		internal string EncMap;
 		internal TDrawingRichString Text;
 
 		internal bool PerformCut()
 		{
-			if (HeaderBytes != null) return false;		
+			if (BodyProperties != null) return false;		
 			// A null or zero-length EncMap both count as empty here.
 			if (!string.IsNullOrEmpty(EncMap)) return false;
 			if (Text != null) return false;
@@ -24,9 +24,9 @@ namespace FlexCel.Core
 		internal TShapeTextBody PeekMessage()
 		{
 			TShapeTextBody result = new TShapeTextBody();
-			// Text is assigned by reference while HeaderBytes gets its own copy.
+			// Text is assigned by reference while BodyProperties gets its own copy.
 			result.Text = this.Text;
-			if (this.HeaderBytes != null) result.HeaderBytes = this.HeaderBytes.SaveLayouts();
+			if (this.BodyProperties != null) result.BodyProperties = this.BodyProperties.SaveLayouts();
 			result.EncMap = this.EncMap;
 
 			return result;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 		public static bool operator == (TShapeTextBody x, TShapeTextBody y)
 		{
-			if (!object.Equals(x.HeaderBytes, y.HeaderBytes)) return false;
+			if (!object.Equals(x.BodyProperties, y.BodyProperties)) return false;
 			// Null and empty EncMap compare unequal here, though PerformCut treats both as empty.
 			if (x.EncMap != y.EncMap) return false;
 			if (!object.Equals(x.Text, y.Text)) return false;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return HashCombiner.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.Text });
+			return HashCombiner.ValidateFloat(new object[] { this.BodyProperties, this.EncMap, this.Text });
 		}
 
 	}

@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 
 		internal SeatAssignment VerifyProtocol(ExcelFile xls)
 		{
-			if(!HasWidth) ChangeData(xls); HasWidth = true; return ParamDef.HeaderBytes;
+			if(!HasWidth) ChangeData(xls); HasWidth = true; return ParamDef.BodyProperties;
 		}
 
 		internal TTextHorzOverflow? ProcessStream(ExcelFile xls)
@@ -220,9 +220,9 @@ namespace FlexCel.XlsAdapter
 						props.LpszClass = new TShapeProperties();
 						props.LpszClass.ShapeOptions = new TShapeOptionList();
 						loader.GetValueText(props);
-						if (props.TextBody.HeaderBytes != null)
+						if (props.TextBody.BodyProperties != null)
 						{
-							ExtraMetadata = !props.TextBody.HeaderBytes.MatchRegex;
+							ExtraMetadata = !props.TextBody.BodyProperties.MatchRegex;
 						}
 						StateDisplay = props.LpszClass.Geometry;
 						ProxyTypes = props.Title;

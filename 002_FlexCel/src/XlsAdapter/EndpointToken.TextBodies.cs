@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void CreateTopic(ref TShapeTextBody text, SeatAssignment defaultBody)
 		{
-			text.HeaderBytes = defaultBody == null ? null : defaultBody.SaveLayouts();
+			text.BodyProperties = defaultBody == null ? null : defaultBody.SaveLayouts();
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
 				FReader.CreateFrom();
@@ -35,8 +35,8 @@ namespace FlexCel.XlsAdapter
 				switch (FReader.DeleteMin())
 				{
 					case "bodyPr":
-						if (text.HeaderBytes == null) text.HeaderBytes = new SeatAssignment();
-						ReadBodyProperties(text.HeaderBytes);
+						if (text.BodyProperties == null) text.BodyProperties = new SeatAssignment();
+						ReadBodyProperties(text.BodyProperties);
 						break;
 					case "lstStyle":
 						text.EncMap = FReader.XmlAndJson();

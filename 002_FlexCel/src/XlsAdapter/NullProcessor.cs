@@ -473,7 +473,7 @@ namespace FlexCel.XlsAdapter
 			FWriter.Distribution = "a";
 			try
 			{
-				WriteBodyProperties(content.HeaderBytes);
+				WriteBodyProperties(content.BodyProperties);
 				if (!String.IsNullOrEmpty(content.EncMap)) FWriter.ParseString(content.EncMap);
 				else
 				{

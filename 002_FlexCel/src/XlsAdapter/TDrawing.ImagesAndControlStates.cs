@@ -234,10 +234,10 @@ namespace FlexCel.XlsAdapter
 				GenericShape.WriteBuffer(shape.AllowedSchemes);
 				GenericShape.LogRoute(shape.SourceStep);
 				GenericShape.UpdateOne(shape.NullResult);
-				GenericShape.FindProperty(shape.TextBody.HeaderBytes, shape.GacEntries);
+				GenericShape.FindProperty(shape.TextBody.BodyProperties, shape.GacEntries);
 				// For text shapes this flag is true exactly when HeaderBytes is null, so it
 				// follows whether header bytes exist.
-				if (IsText) GenericShape.FrameFunc = shape.TextBody.HeaderBytes == null;
+				if (IsText) GenericShape.FrameFunc = shape.TextBody.BodyProperties == null;
 
 				if (shape.YRepeat.HasValue) GenericShape.Antialias = shape.YRepeat.Value;
 				if (shape.SpinOrbitals.HasValue) GenericShape.ModeImpl = shape.SpinOrbitals.Value;

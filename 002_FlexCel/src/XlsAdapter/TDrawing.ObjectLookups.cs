@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
                         }
                         #endregion
 
-                        SeatAssignment r = j.TestValidate(workbook).HeaderBytes;
+                        SeatAssignment r = j.TestValidate(workbook).BodyProperties;
                         if (r != null) res.RotateTextWithShape = !r.MatchRegex;
                     }
                     else

@@ -3189,20 +3189,20 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void FindProperty(SeatAssignment cz, bool pibMustBeNil)
         {
-            LayoutCache.HeaderBytes = cz;
+            LayoutCache.BodyProperties = cz;
             if (!pibMustBeNil) AddDefines();
-            if (LayoutCache.HeaderBytes == null) return;
+            if (LayoutCache.BodyProperties == null) return;
 
-            WithUsingScope(TShapeOption.dxTextLeft, LayoutCache.HeaderBytes.DllImport, 91440);
-            WithUsingScope(TShapeOption.dyTextTop, LayoutCache.HeaderBytes.ThreadAgnostic, 45720);
-            WithUsingScope(TShapeOption.dxTextRight, LayoutCache.HeaderBytes.Stderr, 91440);
-            WithUsingScope(TShapeOption.dyTextBottom, LayoutCache.HeaderBytes.SshPassphrase, 45720);
-            SignOutAsync(TShapeOption.anchorText, LayoutCache.HeaderBytes.AnchorText, 0);
-            if (LayoutCache.HeaderBytes.LastWriteDate) WaitForTimer(TShapeOption.fFitTextToShape, 0x00020002u, false, true);
+            WithUsingScope(TShapeOption.dxTextLeft, LayoutCache.BodyProperties.DllImport, 91440);
+            WithUsingScope(TShapeOption.dyTextTop, LayoutCache.BodyProperties.ThreadAgnostic, 45720);
+            WithUsingScope(TShapeOption.dxTextRight, LayoutCache.BodyProperties.Stderr, 91440);
+            WithUsingScope(TShapeOption.dyTextBottom, LayoutCache.BodyProperties.SshPassphrase, 45720);
+            SignOutAsync(TShapeOption.anchorText, LayoutCache.BodyProperties.AnchorText, 0);
+            if (LayoutCache.BodyProperties.LastWriteDate) WaitForTimer(TShapeOption.fFitTextToShape, 0x00020002u, false, true);
             else WaitForTimer(TShapeOption.fFitTextToShape, 0xFFFDFFFDu, true, false);
-            if (!LayoutCache.HeaderBytes.RouteValues) SignOutAsync(TShapeOption.WrapText, (int)TextWrap.None, 0);
-            Antialias = LayoutCache.HeaderBytes.LiteralInteger;
-            ModeImpl = LayoutCache.HeaderBytes.KeepUsername;
+            if (!LayoutCache.BodyProperties.RouteValues) SignOutAsync(TShapeOption.WrapText, (int)TextWrap.None, 0);
+            Antialias = LayoutCache.BodyProperties.LiteralInteger;
+            ModeImpl = LayoutCache.BodyProperties.KeepUsername;
         }
 
         private void AddDefines()

@@ -88,16 +88,16 @@ namespace FlexCel.XlsAdapter
             cto.BackgroundMode = CurrentSearch1(title.ocab6b4a91b5b4916814c60df3e9a3193);
 
             cto.HAlign = FlexCel.Core.THFlxAlignment.center;
-            if (title.x61ed9287f33c490bbdf913922fc0dbce.HeaderBytes != null) cto.VAlign = title.x61ed9287f33c490bbdf913922fc0dbce.HeaderBytes.Health;
+            if (title.x61ed9287f33c490bbdf913922fc0dbce.BodyProperties != null) cto.VAlign = title.x61ed9287f33c490bbdf913922fc0dbce.BodyProperties.Health;
             
             cto.Rotation = UnscaleSize(title.x61ed9287f33c490bbdf913922fc0dbce);
             // Properties from the rich text override those from the text properties, because this
             // assignment runs after the first one.
             if (title.a72c736e7a3d349ffabcf4ea78ecf73f0 != null &&
-                title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes != null) cto.Rotation = PrepareJsonp(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes);
+                title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties != null) cto.Rotation = PrepareJsonp(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties);
             // Only when neither property set carries an explicit rotation does a non-horizontal
             // axis title fall back to 90; an explicit rotation of any value, including 0, is kept.
-            if (!TestMoveRight(title.x61ed9287f33c490bbdf913922fc0dbce.HeaderBytes) && (title.a72c736e7a3d349ffabcf4ea78ecf73f0 == null || !TestMoveRight(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes))) if (!horizontal) cto.Rotation = 90;
+            if (!TestMoveRight(title.x61ed9287f33c490bbdf913922fc0dbce.BodyProperties) && (title.a72c736e7a3d349ffabcf4ea78ecf73f0 == null || !TestMoveRight(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties))) if (!horizontal) cto.Rotation = 90;
             GetColor(title.a72c736e7a3d349ffabcf4ea78ecf73f0, cto);
 
             return cto;
@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 
         private int? UnscaleSize(TShapeTextBody textProps)
         {
-            return PrepareJsonp(textProps.HeaderBytes);
+            return PrepareJsonp(textProps.BodyProperties);
         }
 
         private int? PrepareJsonp(SeatAssignment bodyProps)

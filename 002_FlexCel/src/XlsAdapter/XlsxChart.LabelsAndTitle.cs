@@ -462,18 +462,18 @@ namespace FlexCel.XlsAdapter
 			// paragraph sets its own alignment.
 			result.TextOptions.HAlign = THFlxAlignment.center;
 
-			if (title.x61ed9287f33c490bbdf913922fc0dbce.HeaderBytes != null)
+			if (title.x61ed9287f33c490bbdf913922fc0dbce.BodyProperties != null)
 			{
-				result.TextOptions.VAlign = title.x61ed9287f33c490bbdf913922fc0dbce.HeaderBytes.Health;
+				result.TextOptions.VAlign = title.x61ed9287f33c490bbdf913922fc0dbce.BodyProperties.Health;
 			}
 			result.TextOptions.Rotation = UnscaleSize(title.x61ed9287f33c490bbdf913922fc0dbce);
 
             // Rotation and vertical alignment from the rich text body override the values taken
             // from the font text properties, so this step has to come after them.
-            if (title.a72c736e7a3d349ffabcf4ea78ecf73f0 != null && title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes != null)
+            if (title.a72c736e7a3d349ffabcf4ea78ecf73f0 != null && title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties != null)
             {
-                result.TextOptions.Rotation = PrepareJsonp(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes);
-                result.TextOptions.VAlign = title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.HeaderBytes.Health;
+                result.TextOptions.Rotation = PrepareJsonp(title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties);
+                result.TextOptions.VAlign = title.a72c736e7a3d349ffabcf4ea78ecf73f0.p97d84720a3104c498f80dac85f84fab7.BodyProperties.Health;
             }
 
 			GetColor(title.a72c736e7a3d349ffabcf4ea78ecf73f0, result.TextOptions);

@@ -235,16 +235,16 @@ namespace FlexCel.XlsAdapter
 
 			// Body properties are created only when absent, so overflow settings already there are
 			// not overwritten by the ellipsis/overflow defaults.
-			FromBgr(ref methodGetter.HeaderBytes, TTextVertOverflow.Ellipsis, TTextHorzOverflow.Overflow);
+			FromBgr(ref methodGetter.BodyProperties, TTextVertOverflow.Ellipsis, TTextHorzOverflow.Overflow);
 
 			// Only rotations from 1 to 180 are written as a rotation angle; 0 keeps the default,
 			// and the checked byte cast cannot overflow because of the range test.
-			if (resizable != 0 && resizable <= 180) methodGetter.HeaderBytes.BrokenBrowsers = ValidateLogOn(checked((byte)resizable));
+			if (resizable != 0 && resizable <= 180) methodGetter.BodyProperties.BrokenBrowsers = ValidateLogOn(checked((byte)resizable));
 			// 255 is handled on its own, not as an angle, so it never reaches the rotation
 			// conversion above.
-			if (resizable == 255) methodGetter.HeaderBytes.WordStart = OrderForm.NullStatement;
+			if (resizable == 255) methodGetter.BodyProperties.WordStart = OrderForm.NullStatement;
 
-			methodGetter.HeaderBytes.Health = dred;
+			methodGetter.BodyProperties.Health = dred;
 
 			// An existing string keeps its runs; only paragraph 0 is rebuilt with the new
 			// alignment and font, and other paragraphs are left as they are.
@@ -364,9 +364,9 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			if (syntaxAcceptableToken.HeaderBytes != null)
+			if (syntaxAcceptableToken.BodyProperties != null)
 			{
-				result.VAlign = syntaxAcceptableToken.HeaderBytes.Health;
+				result.VAlign = syntaxAcceptableToken.BodyProperties.Health;
 			}
 
 			result.Rotation = UnscaleSize(syntaxAcceptableToken);

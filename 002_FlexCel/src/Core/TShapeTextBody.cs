@@ -9,14 +9,14 @@ namespace FlexCel.Core
 	internal struct TShapeTextBody
 	{		
 		internal SeatAssignment BodyProperties;
-		internal string EncMap;
+		internal string ListStyleXml;
 		internal TDrawingRichString Text;
 
 		internal bool PerformCut()
 		{
 			if (BodyProperties != null) return false;		
-			// A null or zero-length EncMap both count as empty here.
-			if (!string.IsNullOrEmpty(EncMap)) return false;
+			// A null or zero-length ListStyleXml both count as empty here.
+			if (!string.IsNullOrEmpty(ListStyleXml)) return false;
 			if (Text != null) return false;
 			return true;
 		}
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			// Text is assigned by reference while BodyProperties gets its own copy.
 			result.Text = this.Text;
 			if (this.BodyProperties != null) result.BodyProperties = this.BodyProperties.SaveLayouts();
-			result.EncMap = this.EncMap;
+			result.ListStyleXml = this.ListStyleXml;
 
 			return result;
 		}
@@ -35,8 +35,8 @@ namespace FlexCel.Core
 		public static bool operator == (TShapeTextBody x, TShapeTextBody y)
 		{
 			if (!object.Equals(x.BodyProperties, y.BodyProperties)) return false;
-			// Null and empty EncMap compare unequal here, though PerformCut treats both as empty.
-			if (x.EncMap != y.EncMap) return false;
+			// Null and empty ListStyleXml compare unequal here, though PerformCut treats both as empty.
+			if (x.ListStyleXml != y.ListStyleXml) return false;
 			if (!object.Equals(x.Text, y.Text)) return false;
 			return true;
 		}
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return HashCombiner.ValidateFloat(new object[] { this.BodyProperties, this.EncMap, this.Text });
+			return HashCombiner.ValidateFloat(new object[] { this.BodyProperties, this.ListStyleXml, this.Text });
 		}
 
 	}

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 						ReadBodyProperties(text.BodyProperties);
 						break;
 					case "lstStyle":
-						text.EncMap = FReader.XmlAndJson();
+						text.ListStyleXml = FReader.XmlAndJson();
 						break;
 					case "p":
 						paragraphs.Add(ParagraphOf(FReader.XmlAndJson()));

@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				WriteBodyProperties(content.BodyProperties);
-				if (!String.IsNullOrEmpty(content.EncMap)) FWriter.ParseString(content.EncMap);
+				if (!String.IsNullOrEmpty(content.ListStyleXml)) FWriter.ParseString(content.ListStyleXml);
 				else
 				{
 					FWriter.FindNextTool("lstStyle", false);

@@ -242,7 +242,7 @@ namespace FlexCel.XlsAdapter
 				if (shape.YRepeat.HasValue) GenericShape.Antialias = shape.YRepeat.Value;
 				if (shape.SpinOrbitals.HasValue) GenericShape.ModeImpl = shape.SpinOrbitals.Value;
 
-				GenericShape.WriteCharBytes(shape.TextBody.EncMap);
+				GenericShape.WriteCharBytes(shape.TextBody.ListStyleXml);
 
 				// Visibility is the inverse of FHidden.
 				GenericShape.g3eebbfa95bc740619ea8ee0e720b6119 = !shape.FHidden;

@@ -3222,7 +3222,7 @@ namespace FlexCel.XlsAdapter
 
         internal void WriteCharBytes(string encMapFile)
         {
-            LayoutCache.EncMap = encMapFile;
+            LayoutCache.ListStyleXml = encMapFile;
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A null value or a null font clears the three stored font parts. A null value
 				// stops there; otherwise the new font is converted into the stored block.
-				if (value == null || value.Font == null) { sidebar.transport.Text = null; sidebar.transport.BodyProperties = null; sidebar.transport.EncMap = null; }
+				if (value == null || value.Font == null) { sidebar.transport.Text = null; sidebar.transport.BodyProperties = null; sidebar.transport.ListStyleXml = null; }
 				if (value == null) return;
 				ConvertBlock(Workbook, 0, TVFlxAlignment.bottom, THFlxAlignment.left, value.Font, ref sidebar.transport);
 			}

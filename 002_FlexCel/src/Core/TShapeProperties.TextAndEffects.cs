@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		/// Index of the object in its sheet, kept on the properties by the renderers that collect them, which order and
 		/// find the objects by it.
 		/// </summary>
-		internal int StringTable { get; set; }
+		internal int ObjectIndex { get; set; }
 		#endregion
 
 		#region Effects

@@ -145,7 +145,7 @@ namespace FlexCel.Render
 			for (int i = 0; i < controls.IsGenericType; i++)
 			{
 				TShapeProperties sp = controls[i];
-                int j = sp.StringTable;
+                int j = sp.ObjectIndex;
 
 				// With no current layout the object is placed from clipBox; otherwise r is passed
 				// so that DrawShape measures children against it.
@@ -896,7 +896,7 @@ namespace FlexCel.Render
 			{
 				TShapeProperties sp = c.GetObjectProperties(j, true);
                 // Each object is given its index, which DrawShape passes on as i.
-                sp.StringTable = j;
+                sp.ObjectIndex = j;
 
 				controls.FindType(sp);
 			}
@@ -1104,7 +1104,7 @@ namespace FlexCel.Render
             if (a == null) return null;
 
             Updated c = new Updated();
-			sp1.StringTable = sheetIndex;
+			sp1.ObjectIndex = sheetIndex;
 			c.FindType(sp1);
             double width; double height;
             TUIRectangle r;
@@ -1370,7 +1370,7 @@ namespace FlexCel.Render
             if (a == null) return null;
 
             Updated c = new Updated();
-            sp.StringTable = objectIndex;
+            sp.ObjectIndex = objectIndex;
             c.FindType(sp);
 
 

@@ -172,7 +172,7 @@ namespace FlexCel.Render
                     for (int i = 1; i <= xls.ObjectCount; i = checked(i + 1))
                     {
                         TShapeProperties props = xls.GetObjectProperties(i, true);
-                        props.StringTable = i;
+                        props.ObjectIndex = i;
                         objects.FindType(props);
                     }
                 }

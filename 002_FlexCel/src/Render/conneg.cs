@@ -256,7 +256,7 @@ namespace FlexCel.Render
 				return y == null? 0: 1;
 			if (y == null)
 				return -1;
-			return x.StringTable.CompareTo(y.StringTable);
+			return x.ObjectIndex.CompareTo(y.ObjectIndex);
 		}
 		#endregion
 	}
@@ -331,7 +331,7 @@ namespace FlexCel.Render
 					{
 						// Records the object's index in StringTable, which the comparer uses to
 						// order results by drawing position.
-						sp.StringTable = i;
+						sp.ObjectIndex = i;
 						if (Blocks[row, col] == null)
 							Blocks[row, col] = new Updated();
 						Blocks[row, col].FindType(sp);

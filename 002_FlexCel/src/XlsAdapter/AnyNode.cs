@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter {
         public AnyNode(int recordId, byte[] data, EnumClass context) : base(recordId, data, context) {
         }
 
-        internal CountsEntity ReadGuid(TextLocation styles, UpdatesSample sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        internal TCondFmtRule ReadGuid(TextLocation styles, UpdatesSample sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter {
             pos = checked(pos + 2);
             int formula2Len = GenericEnum(pos);
             pos = checked(pos + 2);
-            CountsEntity format = null;
+            TCondFmtRule format = null;
             // CellIs, Expression and TopN register a new empty style and point the format at it
             // (count - 1 is the entry just added). ColorScale, DataBar and IconSet get style index
             // -1 and their own sub-object instead. Any other type makes the whole record read as
@@ -25,27 +25,27 @@ namespace FlexCel.XlsAdapter {
                     return null;
                 case CronTrigger.Required32Bit:
                     styles.Teardown(new StringUtils());
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.CellIs, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.CellIs, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     format.InnerCache = conditionType;
                     break;
                 case CronTrigger.CancelOrder:
                     styles.Teardown(new StringUtils());
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.Expression, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.Expression, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
                 case CronTrigger.DarkCyan:
                     styles.Teardown(new StringUtils());
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.TopN, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.TopN, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
                 case CronTrigger.AuthProvider:
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.ColorScale, "", -1, 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.ColorScale, "", -1, 0, true);
                     format.HmacSha1 = new CodeBlockEntry();
                     break;
                 case CronTrigger.ThisSym:
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);
                     format.LatestElement = new DbiModuleInfo();
                     break;
                 case CronTrigger.Vectors:
-                    format = new CountsEntity(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);
+                    format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);
                     format.DtdNames = new AboutDialog();
                     break;
                 default:
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter {
             return format;
         }
 
-        private void ReadExtension(CronTrigger recordType, CountsEntity format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadExtension(CronTrigger recordType, TCondFmtRule format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             switch (recordType) {
                 case CronTrigger.AuthProvider:
                     // Three bytes are skipped, then the value count is read, then three more bytes
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter {
         /// This runs in two passes. With sizeOnly set it only computes size and returns null.
         /// Otherwise it builds the whole record, and size then equals the buffer length.
         /// </summary>
-        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TextLocation styles, CountsEntity format, EnumTypeExpr ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
+        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TextLocation styles, TCondFmtRule format, EnumTypeExpr ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
             size = 0;
 
             byte[] formula1Data = null;
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter {
             return CronTrigger.CancelOrder;
         }
 
-        private static int WriteExtension(TNameList names, CountsEntity format, byte[] data, int pos) {
+        private static int WriteExtension(TNameList names, TCondFmtRule format, byte[] data, int pos) {
             switch (format.WasSelected) {
                 case FlexCel.Core.TConditionalFormatKind.ColorScale:
                     return WriteColorScale(names, format, data, ref pos);
@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private static int WriteColorScale(TNameList names, CountsEntity format, byte[] data, ref int pos) {
+        private static int WriteColorScale(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
             if (format.HmacSha1 == null) {
                 return 0;
             }
@@ -496,7 +496,7 @@ namespace FlexCel.XlsAdapter {
             return checked(pos - startPos);
         }
 
-        private static int WriteDataBar(TNameList names, CountsEntity format, byte[] data, ref int pos) {
+        private static int WriteDataBar(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
             if (format.LatestElement == null) {
                 return 0;
             }
@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter {
             return checked(pos - startPos);
         }
 
-        private static int WriteIconSet(TNameList names, CountsEntity format, byte[] data, ref int pos) {
+        private static int WriteIconSet(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
             if (format.DtdNames == null) {
                 return 0;
             }
@@ -563,7 +563,7 @@ namespace FlexCel.XlsAdapter {
             return checked(pos - startPos);
         }
 
-        private static int WriteTopN(CountsEntity format, byte[] data, ref int pos) {
+        private static int WriteTopN(TCondFmtRule format, byte[] data, ref int pos) {
             if (data != null) {
                 // The size field is 4 and the block is always 6 bytes. The flags go at offset 3
                 // and a 16-bit value at offset 4.

@@ -8,18 +8,18 @@ namespace FlexCel.XlsAdapter
     internal class Counted
     {
         internal const int SingleThread = 513;
-        private CountsEntity[] rules;
+        private TCondFmtRule[] rules;
         private bool isPivot;
         private EnumTypeExpr ranges;
         internal CloudPageBlob ReplayedOtp;
         internal HashSet<DefaultMaker> GroupField;
 
-        internal Counted(bool pivot, CountsEntity[] ruleList, EnumTypeExpr rangeList) : this(pivot, ruleList, rangeList, null)
+        internal Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList) : this(pivot, ruleList, rangeList, null)
         {
             CheckTargets();
         }
 
-        public Counted(bool pivot, CountsEntity[] ruleList, EnumTypeExpr rangeList, CloudPageBlob bounds)
+        public Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList, CloudPageBlob bounds)
         {
             this.isPivot = pivot;
             this.rules = ruleList;
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
             this.ReplayedOtp = bounds;
         }
 
-        public CountsEntity[] f782ef720e30741a281a1d5a90609cd59
+        public TCondFmtRule[] f782ef720e30741a281a1d5a90609cd59
         {
             get { return this.rules; }
             set { this.rules = value; }
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
         {
             EnumTypeExpr newRanges = new EnumTypeExpr(this.ranges.MaxLoc, this.ranges.AllEscaped, this.ranges.Nobody, this.ranges.StartTagExpr, this.ranges.CurrentTabPage);
             newRanges.TestGreyscale(this.ranges);
-            CountsEntity[] newRules = new CountsEntity[this.rules.Length];
+            TCondFmtRule[] newRules = new TCondFmtRule[this.rules.Length];
             for (int index = 0; index < newRules.Length; index++)
                 newRules[index] = this.rules[index].FindByCode(sheetInfo);
             return new Counted(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (CloudPageBlob)this.ReplayedOtp.TestFindAll());
@@ -181,9 +181,9 @@ namespace FlexCel.XlsAdapter
             if (condFmtError != CondFmtError.NoError)
                 FlxMessages.ThrowException(condFmtError);
             EnumTypeExpr newRanges = EnumTypeExpr.AddOnce(SingleThread, true, true, false, true, condFormat.Ranges, true);
-            CountsEntity[] newRules = new CountsEntity[condFormat.Rules.Length];
+            TCondFmtRule[] newRules = new TCondFmtRule[condFormat.Rules.Length];
             for (int rule = 0; rule < newRules.Length; rule++)
-                newRules[rule] = CountsEntity.CtorDefault(condFormat.Rules[rule], workbook, order);
+                newRules[rule] = TCondFmtRule.CtorDefault(condFormat.Rules[rule], workbook, order);
             // The short constructor computes the box from the new ranges.
             return new Counted(condFormat.IsPivot, newRules, newRanges);
         }

@@ -8,8 +8,8 @@ namespace FlexCel.XlsAdapter
 	class ExpandoAddress: CloudPageBlob, IComparable<ExpandoAddress>
 	{
 		[Borrower]
-		public CountsEntity Inherit;
-		public ExpandoAddress(int firstValue, int secondValue, int thirdValue, int fourthValue, CountsEntity inherit)
+		public TCondFmtRule Inherit;
+		public ExpandoAddress(int firstValue, int secondValue, int thirdValue, int fourthValue, TCondFmtRule inherit)
 			: base(firstValue, secondValue, thirdValue, fourthValue)
 		{
 			Inherit = inherit;

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     /// <typeparam name="T">The type of the items in the list.</typeparam>
     internal class FindAllByTask<T>
-        where T : CountsEntity
+        where T : TCondFmtRule
     {
         protected List<T> SendsEnqueued;
         protected IComparer<T> MoveAllBack;

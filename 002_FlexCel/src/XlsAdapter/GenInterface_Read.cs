@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-		internal void Unload(CountsEntity cfStartline, TextLocation userB, UpdatesSample buffer)
+		internal void Unload(TCondFmtRule cfStartline, TextLocation userB, UpdatesSample buffer)
 		{
 			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
 			// kept local because it only picks which tail parser runs below.
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a format block whose 4-byte size comes first; ih always ends just past the block,
 		/// whether or not it was decoded.
 		/// </summary>
-		public static void FormatTypeName(UpdatesSample altinfo, byte[] StateField, CountsEntity cfStartline, ref int ih, TextLocation userB)
+		public static void FormatTypeName(UpdatesSample altinfo, byte[] StateField, TCondFmtRule cfStartline, ref int ih, TextLocation userB)
 		{
 			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(StateField, ih);
 			ih = checked(ih + 4);
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 		/// Maps the rule-type code to a conditional-format kind and reads the 16-byte tail at pos
 		/// where that kind stores settings; unknown codes leave the kind unchanged.
 		/// </summary>
-		public static void IsAddEvent(byte[] data, CountsEntity cfStartline, SanityCheck siSize, int pos)
+		public static void IsAddEvent(byte[] data, TCondFmtRule cfStartline, SanityCheck siSize, int pos)
 		{
 			switch (siSize)
 			{
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			return FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos);
 		}
 
-		private static void SetCasProtocolsList(CountsEntity cfStartline)
+		private static void SetCasProtocolsList(TCondFmtRule cfStartline)
 		{
 			cfStartline.ClientProcess = null;
 			cfStartline.ColumnContext = null;
@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
 		/// Turns a stored text-test formula back into its text operand; returns false and changes
 		/// nothing when the formula is null or its tokens do not match the sub-type in data[ifh10].
 		/// </summary>
-		private static bool GetFloatValue(byte[] data, CountsEntity cfStartline, int ifh10)
+		private static bool GetFloatValue(byte[] data, TCondFmtRule cfStartline, int ifh10)
 		{
 			if (cfStartline.ClientProcess == null) return false;
 			switch (data[ifh10])

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         /// Builds the record for one rule and returns its size in planted; with dividezero only the
         /// size is computed and null is returned.
         /// </summary>
-        public static byte[] Rotate(IFlexCelPalette atriangle, TextLocation listenerstart, CountsEntity cfStartline, CloudPageBlob encoding, bool dividezero, bool reserve, int types, int hex, out int planted)
+        public static byte[] Rotate(IFlexCelPalette atriangle, TextLocation listenerstart, TCondFmtRule cfStartline, CloudPageBlob encoding, bool dividezero, bool reserve, int types, int hex, out int planted)
 		{
 			planted = 0;
 
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public static void GetForeignKeys(CountsEntity cfStartline, SanityCheck siSize, byte[] raydatagram, int j)
+		public static void GetForeignKeys(TCondFmtRule cfStartline, SanityCheck siSize, byte[] raydatagram, int j)
 		{
 			switch (cfStartline.WasSelected)
 			{
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        private static void ReadSignature(CountsEntity cfStartline, byte[] raydatagram, int j)
+        private static void ReadSignature(TCondFmtRule cfStartline, byte[] raydatagram, int j)
         {
             // These sub-type numbers must stay the inverse of the type-code mapping used when
             // reading.
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public static SanityCheck GetModifiers(CountsEntity cfStartline)
+        public static SanityCheck GetModifiers(TCondFmtRule cfStartline)
 		{
 			switch (cfStartline.WasSelected)
 			{

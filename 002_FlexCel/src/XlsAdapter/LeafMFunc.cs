@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
             }            
         }
 
-        protected override CountsEntity TraceWriteTest(int TypeCount, int AssemblyNames, PinnedType LastChangeDate,
+        protected override TCondFmtRule TraceWriteTest(int TypeCount, int AssemblyNames, PinnedType LastChangeDate,
             AccountStrings ParentProperty, TwistEffect CaseLabels)
         {
             var NewShape = (LeafMFunc)base.TraceWriteTest(TypeCount, AssemblyNames, LastChangeDate, ParentProperty, CaseLabels);

@@ -13,10 +13,10 @@ namespace FlexCel.XlsAdapter;
 internal class ResultSegment
 {
     private readonly SliceQualifier PrimaryContext;
-    private readonly List<List<CountsEntity>> TextLine;
+    private readonly List<List<TCondFmtRule>> TextLine;
     private readonly TextLocation AllCredentials;
-    private readonly Dictionary<int, List<CountsEntity>> GripSize;
-    private List<CountsEntity> PreviousTasks;
+    private readonly Dictionary<int, List<TCondFmtRule>> GripSize;
+    private List<TCondFmtRule> PreviousTasks;
     private List<GenInterface> PermToken;
     private readonly TWorkbookGlobals ChannelTypeTcp;
 
@@ -24,7 +24,7 @@ internal class ResultSegment
     {
         PrimaryContext = context;
         AllCredentials = new TextLocation();
-        GripSize = new Dictionary<int, List<CountsEntity>>();
+        GripSize = new Dictionary<int, List<TCondFmtRule>>();
         TextLine = [];
         ChannelTypeTcp = globals;
     }
@@ -86,7 +86,7 @@ internal class ResultSegment
     internal void GetNextBatch(AnyNode node, TNameList nameList,
         FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
     {
-        List<CountsEntity> rowSize = null;
+        List<TCondFmtRule> rowSize = null;
         // A pending list set by AssertSet takes priority for exactly one entry, then later entries
         // go back to the last range's list.
         if (PreviousTasks != null)

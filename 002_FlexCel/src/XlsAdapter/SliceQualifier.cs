@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// The rules read so far from the conditional formats of an xlsx sheet, by their id, so the
 		/// rules of the extension section can complete them; null outside a read.
 		/// </summary>
-		private Dictionary<string, CountsEntity> RulesById;
+		private Dictionary<string, TCondFmtRule> RulesById;
 
 		internal SliceQualifier()
 		{
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal bool ReadInt64(int index, bool extended)
 		{
-			CountsEntity[] rules = this[index].f782ef720e30741a281a1d5a90609cd59;
+			TCondFmtRule[] rules = this[index].f782ef720e30741a281a1d5a90609cd59;
 			for (int i = 0; i < rules.Length; i++)
 			{
 				if (rules[i].ReadNewLines(extended)) return true;
@@ -75,38 +75,38 @@ namespace FlexCel.XlsAdapter
 		/// that a rule of the extension section with the same id completes it instead of being added
 		/// again. A later rule with the same id replaces an earlier one; rules without id are not kept.
 		/// </summary>
-		internal void AppRelative(List<CountsEntity> rules)
+		internal void AppRelative(List<TCondFmtRule> rules)
 		{
 			for (int i = 0; i < rules.Count; i++)
 			{
 				string id = rules[i].KeyFinder;
 				if (string.IsNullOrEmpty(id)) continue;
-				if (RulesById == null) RulesById = new Dictionary<string, CountsEntity>(StringComparer.OrdinalIgnoreCase);
+				if (RulesById == null) RulesById = new Dictionary<string, TCondFmtRule>(StringComparer.OrdinalIgnoreCase);
 				RulesById[id] = rules[i];
 			}
 		}
 
 		/// <summary>
 		/// The rules of a conditional format of the extension section: a rule whose id names one read
-		/// before takes its settings into that rule (<see cref="CountsEntity.DefineCtors"/>); the others
+		/// before takes its settings into that rule (<see cref="TCondFmtRule.DefineCtors"/>); the others
 		/// make a new conditional format over ranges in target. Nothing is added when every rule had a
 		/// match.
 		/// </summary>
-		internal void MakeReadOnly(SliceQualifier target, bool pivot, EnumTypeExpr ranges, List<CountsEntity> rules)
+		internal void MakeReadOnly(SliceQualifier target, bool pivot, EnumTypeExpr ranges, List<TCondFmtRule> rules)
 		{
-			List<CountsEntity> newRules = null;
+			List<TCondFmtRule> newRules = null;
 			for (int i = 0; i < rules.Count; i++)
 			{
-				CountsEntity rule = rules[i];
+				TCondFmtRule rule = rules[i];
 				string id = rule.KeyFinder;
-				CountsEntity existing;
+				TCondFmtRule existing;
 				if (!string.IsNullOrEmpty(id) && RulesById != null && RulesById.TryGetValue(id, out existing))
 				{
 					existing.DefineCtors(rule);
 					continue;
 				}
 
-				if (newRules == null) newRules = new List<CountsEntity>(rules.Count);
+				if (newRules == null) newRules = new List<TCondFmtRule>(rules.Count);
 				newRules.Add(rule);
 			}
 
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < FFormats.Count; i++)
 			{
-				CountsEntity[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
+				TCondFmtRule[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
 				if (rules == null) continue;
 				for (int k = 0; k < rules.Length; k++)
 				{
@@ -152,26 +152,26 @@ namespace FlexCel.XlsAdapter
 			if (!PrioritiesChanged) return;
 			PrioritiesChanged = false;
 
-			List<CountsEntity> allRules = new List<CountsEntity>();
+			List<TCondFmtRule> allRules = new List<TCondFmtRule>();
 			for (int i = 0; i < FFormats.Count; i++)
 			{
-				CountsEntity[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
+				TCondFmtRule[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
 				if (rules != null) allRules.AddRange(rules);
 			}
 			if (allRules.Count == 0) return;
 
 			// A stable sort, so that rules of the same priority keep the order they have.
-			CountsEntity[] sorted = new CountsEntity[allRules.Count];
+			TCondFmtRule[] sorted = new TCondFmtRule[allRules.Count];
 			int[] order = new int[allRules.Count];
 			for (int i = 0; i < order.Length; i++) { sorted[i] = allRules[i]; order[i] = i; }
 			Array.Sort(order, (a, b) => { int c = sorted[a].FieldNames.CompareTo(sorted[b].FieldNames); return c != 0 ? c : a.CompareTo(b); });
 
-			CountsEntity first = sorted[order[0]];
+			TCondFmtRule first = sorted[order[0]];
 			if (first.FieldNames <= 0) first.FieldNames = 1;
 			for (int i = 1; i < order.Length; i++)
 			{
-				CountsEntity prev = sorted[order[i - 1]];
-				CountsEntity rule = sorted[order[i]];
+				TCondFmtRule prev = sorted[order[i - 1]];
+				TCondFmtRule rule = sorted[order[i]];
 				if (prev.FieldNames >= rule.FieldNames) rule.FieldNames = prev.FieldNames + 1;
 			}
 		}

@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		/// always receives the total size. When maintainRtt is true, only that size is computed and
 		/// null is returned.
 		/// </summary>
-		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TextLocation cLTable, CountsEntity workDefaultRB, EnumTypeExpr inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
+		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TextLocation cLTable, TCondFmtRule workDefaultRB, EnumTypeExpr inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
 		{
 			varNesting = 0;
 			byte[] cf;
@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 		/// first, then the function or operator that uses them. Kinds not listed return null, and
 		/// the record is then written with no formula.
 		/// </summary>
-		public static TParsedTokenList TestCleanup(CountsEntity workDefaultRB, FlexCel.Core.TTokenCache converterName, CloudPageBlob validationsDep)
+		public static TParsedTokenList TestCleanup(TCondFmtRule workDefaultRB, FlexCel.Core.TTokenCache converterName, CloudPageBlob validationsDep)
 		{
 			switch (workDefaultRB.WasSelected)
 			{
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		/// through IF. Otherwise the cell is compared against the N-th largest or smallest value.
 		/// ConfirmName switches SMALL/LARGE, the percent form's MIN/MAX and the comparison direction.
 		/// </summary>
-		private static TParsedTokenList AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
+		private static TParsedTokenList AddSyntaxError(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
 		{
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 		/// ISERROR is true when the text is not found, so "contains" adds NOT and needs one more
 		/// slot (argCount 4 rather than 3).
 		/// </summary>
-		private static TParsedTokenList TestBlueInfo(CountsEntity checkReplEval, FlexCel.Core.TTokenCache labelSetOffset, bool checkFuncOffsetBit) 
+		private static TParsedTokenList TestBlueInfo(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache labelSetOffset, bool checkFuncOffsetBit) 
 		{
 			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
 			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns an array with room for argCount more tokens after the itemsWritten copies of the
 		/// rule's formula. The caller fills those trailing slots.
 		/// </summary>
-		private static FlexCel.Core.TParsedToken[] GivenBundle(CountsEntity ruleEntity, int argCount, int itemsWritten)
+		private static FlexCel.Core.TParsedToken[] GivenBundle(TCondFmtRule ruleEntity, int argCount, int itemsWritten)
 		{
 			var retVal = new FlexCel.Core.TParsedToken[itemsWritten + argCount];
 			for (int i = 0; i < itemsWritten; i++)
@@ -541,7 +541,7 @@ namespace FlexCel.XlsAdapter
 		/// RIGHT(cell, LEN(text)), then the text again, then the comparison. The text tokens appear
 		/// twice, so the array is 4 + 2 × count long.
 		/// </summary>
-		private static TParsedTokenList ClearOptions(CountsEntity testAction, FlexCel.Core.TTokenCache callPkgKeySig, bool doNextPop) 
+		private static TParsedTokenList ClearOptions(TCondFmtRule testAction, FlexCel.Core.TTokenCache callPkgKeySig, bool doNextPop) 
 		{
 			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
 			var comma = FlexCel.Core.PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies popDrag tokens of the rule's formula into the array starting at index
 		/// includedMenuItem.
 		/// </summary>
-		private static void DropAllIndexes(CountsEntity selectFail, int popDrag, FlexCel.Core.TParsedToken[] kernFuncOffsetBound, int includedMenuItem) 
+		private static void DropAllIndexes(TCondFmtRule selectFail, int popDrag, FlexCel.Core.TParsedToken[] kernFuncOffsetBound, int includedMenuItem) 
 		{
 			for (int i = 0; i < popDrag; i++)
 			{
@@ -581,7 +581,7 @@ namespace FlexCel.XlsAdapter
 		/// Blank test: LEN(TRIM(cell)) is compared with 0. Cells holding only spaces therefore
 		/// count as blank.
 		/// </summary>
-		private static TParsedTokenList ParseValuePair(CountsEntity replIdent, FlexCel.Core.TTokenCache kernFunc, bool checkFunc) 
+		private static TParsedTokenList ParseValuePair(TCondFmtRule replIdent, FlexCel.Core.TTokenCache kernFunc, bool checkFunc) 
 		{
 			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
 			var aux = FlexCel.Core.PhoneNumber.ReadResources("LEN");
@@ -593,7 +593,7 @@ namespace FlexCel.XlsAdapter
 				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : Generic.CSByte);
 		}
 
-		private static TParsedTokenList GetDatabase(CountsEntity ruleValue, FlexCel.Core.TTokenCache checkExpression, bool noCheck) 
+		private static TParsedTokenList GetDatabase(TCondFmtRule ruleValue, FlexCel.Core.TTokenCache checkExpression, bool noCheck) 
 		{
 			// ISERROR(cell) alone matches errors. Adding NOT inverts it for the "no errors" kind.
 			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 		/// error and blank cells are left out of AVERAGE. PendingCalls chooses above or below, and
 		/// BiPowersOfTen chooses whether equal values match.
 		/// </summary>
-		private static TParsedTokenList CheckNode(CountsEntity checkReplEval, FlexCel.Core.TTokenCache AVERAGE, CloudPageBlob checkFunc) 
+		private static TParsedTokenList CheckNode(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache AVERAGE, CloudPageBlob checkFunc) 
 		{
 			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
@@ -741,7 +741,7 @@ namespace FlexCel.XlsAdapter
 		/// Standard-deviation form: the cell is compared with AVERAGE(range) plus LastCheckin ×
 		/// STDEVP(range). For example, 2 below the average gives an offset of -2 × STDEVP.
 		/// </summary>
-		private static TParsedTokenList RegisterRef(CountsEntity checkReplEval, FlexCel.Core.TTokenCache kernFunc, CloudPageBlob kernFunc2)
+		private static TParsedTokenList RegisterRef(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache kernFunc, CloudPageBlob kernFunc2)
 		{
 			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
 			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
@@ -1075,11 +1075,11 @@ namespace FlexCel.XlsAdapter
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
 		/// </summary>
-		internal CountsEntity GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
+		internal TCondFmtRule GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
 		{
 			int temp5 = 6;
 			formatBB.Teardown(GetCollection(enterEnvironment, StateField, ref temp5));
-			var retVal = new CountsEntity(TConditionalFormatKind.Expression, "", formatBB.h3afd4e0c73584368a0ef42f3ce351f21 - 1, 0, true);
+			var retVal = new TCondFmtRule(TConditionalFormatKind.Expression, "", formatBB.h3afd4e0c73584368a0ef42f3ce351f21 - 1, 0, true);
 
 			var extraFields = new UsageVector(binaryBB);
 			// A zero formula length at +2 gives a null formula rather than an empty token list.

@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
         }
         private void ValidateDate(TSheet sheet, bool isExt)
         {
-            var rules = new System.Collections.Generic.List<CountsEntity>();
+            var rules = new System.Collections.Generic.List<TCondFmtRule>();
 
             // Only the regular section carries sqref as an attribute of the element itself.
             TXlsCellRange[] ranges = null;
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private CountsEntity CheckBytes(TSheet sheet, bool isExt, int topRow, int topCol)
+        private TCondFmtRule CheckBytes(TSheet sheet, bool isExt, int topRow, int topCol)
         {
             // Every branch must consume the rest of the cfRule element, either through a nested
             // reader or through ClearSelection. Otherwise the enclosing loop would read the rule's
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
                         TestExec(sheet.OpenId11, n65c08eeb356d4631af4f0639549f6a59, out var scriptPath, out var text, ref dx_id);
                         // The second formula slot is left empty, because an expression rule has
                         // only one formula.
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, scriptPath, "", topRow, topCol, true));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, scriptPath, "", topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.CellIs:
@@ -230,13 +230,13 @@ namespace FlexCel.XlsAdapter
                         string op = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("operator");
 
                         TestExec(sheet.OpenId11, n65c08eeb356d4631af4f0639549f6a59, out var formula1, out var formula2, ref dx_id);
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, NextToken(op), formula1, formula2, topRow, topCol, true));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, NextToken(op), formula1, formula2, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.ColorScale:
                     {
                         var su = AddMap(isExt, out string formula, topRow, topCol);
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, su, topRow, topCol, true));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, su, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.DataBar:
@@ -244,13 +244,13 @@ namespace FlexCel.XlsAdapter
                         var common = MakeJsonPost(isExt, topRow, topCol, out var gradient, out cfText);
                         // This id later links the regular data bar to its extended twin.
                         if (!isExt) id = cfText; //We use this to add the extLst to the file.
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, gradient, common, topRow, topCol, true));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, gradient, common, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.IconSet:
                     {
                         var icons = AddEventsRange(isExt, topRow, topCol, out var formula);
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, icons, topRow, topCol, true));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, icons, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.TopN:
@@ -259,13 +259,13 @@ namespace FlexCel.XlsAdapter
                         bool percent = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("percent", false);
                         int rank = n65c08eeb356d4631af4f0639549f6a59.Remember("rank", 0);
                         n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
-                        return (new CountsEntity(cfrt, id, dx_id, priority, stopIfTrue, rank, bottom, percent));
+                        return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, rank, bottom, percent));
                     }
 
                 case TConditionalFormatKind.UniqueValues:
                 case TConditionalFormatKind.DuplicateValues:
                     n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
-                    return (new CountsEntity(cfrt, id, dx_id, priority, stopIfTrue));
+                    return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue));
 
                 case TConditionalFormatKind.ContainsText:
                 case TConditionalFormatKind.NotContainsText:
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
                         {
                             n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
                         }
-                        return (new CountsEntity(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, text, topRow, topCol, true, !isExt));
+                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, text, topRow, topCol, true, !isExt));
                     }
 
                 case TConditionalFormatKind.ContainsBlanks:
@@ -292,13 +292,13 @@ namespace FlexCel.XlsAdapter
                 case TConditionalFormatKind.ContainsErrors:
                 case TConditionalFormatKind.NotContainsErrors:
                     n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
-                    return (new CountsEntity(cfrt, id, dx_id, priority, stopIfTrue));
+                    return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue));
 
                 case TConditionalFormatKind.TimePeriod:
                     {
                         TTimePeriod timePeriod = TrimLeft(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("timePeriod"));
                         n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
-                        return (new CountsEntity(cfrt, id, dx_id, priority, stopIfTrue, timePeriod));
+                        return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, timePeriod));
                     }
 
                 case TConditionalFormatKind.AboveAverage:
@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
                         // offset.
                         int stdDev = n65c08eeb356d4631af4f0639549f6a59.Remember("stdDev", 0);
                         n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
-                        return (new CountsEntity(cfrt, id, dx_id, priority, stopIfTrue, below, equal, stdDev));
+                        return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, below, equal, stdDev));
                     }
 
                 // Unrecognised rule types are consumed and return null, which the caller discards.

@@ -11,7 +11,7 @@ internal partial class TXlsxWriter
 		/// <summary>
 		/// The operator attribute has to be written before the formula child elements.
 		/// </summary>
-		private void WriteCellIsRule(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteCellIsRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetOperatorName(format.InnerCache));
 			WriteFirstFormula(sheet, format, ranges, isExtension);
@@ -32,7 +32,7 @@ internal partial class TXlsxWriter
         TConditionType.NotBetween => "notBetween",
         _ => "",
       };
-		private void WriteColorScale(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteColorScale(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			// A rule without colour scale data writes no colorScale element at all, and also no
 			// formula.
@@ -60,7 +60,7 @@ internal partial class TXlsxWriter
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 			}
 		}
-		private void WriteDataBarRule(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteDataBarRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			// A new braced GUID is made for every classic write, and for an extension write only
 			// when ReadNewLines(false) is false; the classic pass stores it in KeyFinder so the
@@ -283,7 +283,7 @@ internal partial class TXlsxWriter
 				_ => InvalidName(),
 			};
 		}
-		private void WriteIconSetRule(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteIconSetRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			AboutDialog iconSet = format.DtdNames;
 			if (isExtension)
@@ -366,14 +366,14 @@ internal partial class TXlsxWriter
 		/// activePresent is written as an empty element with no closing tag, under the same
 		/// condition that writes the first formula.
 		/// </summary>
-		private void WriteActivePresent(CountsEntity format)
+		private void WriteActivePresent(TCondFmtRule format)
 		{
 			if (!format.CompareAndSet())
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("activePresent", omitClose: true);
 			}
 		}
-		private void WriteFirstFormula(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteFirstFormula(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			// Formulas are written relative to the top-left cell of the rule's ranges, so relative
 			// references shift from that anchor.
@@ -384,7 +384,7 @@ internal partial class TXlsxWriter
 		/// When CompareAndSet() is true no formula is written. Extension rules use the xm:f
 		/// element; classic rules use formula.
 		/// </summary>
-		private void WriteFirstFormulaAt(TSheet sheet, CountsEntity format, int row, int col, bool isExtension)
+		private void WriteFirstFormulaAt(TSheet sheet, TCondFmtRule format, int row, int col, bool isExtension)
 		{
 			if (!format.CompareAndSet())
 			{
@@ -398,7 +398,7 @@ internal partial class TXlsxWriter
 				}
 			}
 		}
-		private void WriteSecondFormula(TSheet sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		private void WriteSecondFormula(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
 			TCellAddress address = GetTopCell(ranges, false);
 			WriteSecondFormulaAt(sheet, format, address.Row, address.Col, isExtension);
@@ -407,7 +407,7 @@ internal partial class TXlsxWriter
 		/// Same layout as the first formula, controlled by DoReplace(); for Between and NotBetween
 		/// this holds the upper bound.
 		/// </summary>
-		private void WriteSecondFormulaAt(TSheet sheet, CountsEntity format, int row, int col, bool isExtension)
+		private void WriteSecondFormulaAt(TSheet sheet, TCondFmtRule format, int row, int col, bool isExtension)
 		{
 			if (!format.DoReplace())
 			{

@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
             {
                 for (int i = 0; i < format.f782ef720e30741a281a1d5a90609cd59.Length; i = checked(i + 1))
                 {
-                    CountsEntity rule = format.f782ef720e30741a281a1d5a90609cd59[i];
+                    TCondFmtRule rule = format.f782ef720e30741a281a1d5a90609cd59[i];
                     WriteConditionalFormatRule(sheet, ranges, rule, extended);
                 }
             }
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteConditionalFormatRule(TSheet sheet, TXlsCellRange[] ranges, CountsEntity rule, bool extended)
+        private void WriteConditionalFormatRule(TSheet sheet, TXlsCellRange[] ranges, TCondFmtRule rule, bool extended)
         {
             if (!rule.ReadNewLines(extended)) return;
 
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteExpressionRule(TSheet sheet, CountsEntity rule, TXlsCellRange[] ranges, bool extended)
+        private void WriteExpressionRule(TSheet sheet, TCondFmtRule rule, TXlsCellRange[] ranges, bool extended)
         {
             WriteFirstFormula(sheet, rule, ranges, extended);
         }

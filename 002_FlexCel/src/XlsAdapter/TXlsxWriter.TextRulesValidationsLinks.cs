@@ -6,14 +6,14 @@ namespace FlexCel.XlsAdapter
     internal partial class TXlsxWriter
     {
 
-        private void WriteTop10Attributes(CountsEntity rule)
+        private void WriteTop10Attributes(TCondFmtRule rule)
         {
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("percent", rule.SavedHome, false);
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bottom", rule.ConfirmName, false);
             rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.RemovedIn3);
         }
 
-        private void WriteTextRule(bool isExtension, CountsEntity rule, ExceptionData ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
+        private void WriteTextRule(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
         {
             TCellAddress refCell = GetTopCell(ranges, false);
             // The formula is written relative to the top cell of the ranges, but the cell
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteContainsText(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteContainsText(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
         {
             // The format strings take {0} as the rule text and {1} as the cell reference.
             // containsText and notContains are exact negations of each other through
@@ -66,19 +66,19 @@ namespace FlexCel.XlsAdapter
             WriteTextRule(isExtension, rule, ruleData, "containsText", "NOT(ISERROR(SEARCH({0},{1})))", ranges);
         }
 
-        private void WriteNotContainsText(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteNotContainsText(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
         {
             WriteTextRule(isExtension, rule, ruleData, "notContains", "ISERROR(SEARCH({0},{1}))", ranges);
         }
 
-        private void WriteBeginsWith(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteBeginsWith(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
         {
             // LEN({0}) is used both to cut the cell value and as the length compared against. With
             // text "ab" and cell A1 this gives LEFT(A1,LEN("ab"))="ab".
             WriteTextRule(isExtension, rule, ruleData, "beginsWith", "LEFT({1},LEN({0}))={0}", ranges);
         }
 
-        private void WriteEndsWith(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteEndsWith(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
         {
             WriteTextRule(isExtension, rule, ruleData, "endsWith", "RIGHT({1},LEN({0}))={0}", ranges);
         }
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         /// When blanks is true the rule is LEN(TRIM(ref))=0, and when it is false it is
         /// LEN(TRIM(ref))&gt;0. Cells holding only spaces therefore count as blank.
         /// </summary>
-        private void WriteBlanksFormula(CountsEntity rule, TXlsCellRange[] ranges, bool blanks)
+        private void WriteBlanksFormula(TCondFmtRule rule, TXlsCellRange[] ranges, bool blanks)
         {
             string op = blanks ? "=" : ">";
             rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", "LEN(TRIM(" + GetTopCell(ranges, true).CellRef + "))" + op + "0", true, null, null);
@@ -97,14 +97,14 @@ namespace FlexCel.XlsAdapter
         /// When errors is false, the ISERROR test is wrapped in NOT( ... ), so the two variants
         /// always cover opposite cells.
         /// </summary>
-        private void WriteErrorsFormula(CountsEntity rule, TXlsCellRange[] ranges, bool errors)
+        private void WriteErrorsFormula(TCondFmtRule rule, TXlsCellRange[] ranges, bool errors)
         {
             string start = errors ? "" : "NOT(";
             string end = errors ? "" : ")";
             rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", start + "ISERROR(" + GetTopCell(ranges, true).CellRef + ")" + end, true, null, null);
         }
 
-        private void WriteTimePeriod(CountsEntity rule, TXlsCellRange[] ranges)
+        private void WriteTimePeriod(TCondFmtRule rule, TXlsCellRange[] ranges)
         {
             string formulaType = "";
             string formula = "";
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void WriteAboveAverageAttributes(CountsEntity rule)
+        private void WriteAboveAverageAttributes(TCondFmtRule rule)
         {
             // Note that the negation here goes with a default of true. It is not the same pattern
             // as the attributes next to it.

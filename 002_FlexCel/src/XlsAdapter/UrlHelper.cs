@@ -12,11 +12,11 @@ internal class UrlHelper
     public int ArgLocals;
     internal Counted IsSingleProc;
 
-    internal CountsEntity OAKLEY768;
-    internal CountsEntity UnicodeClass;
-    internal CountsEntity DefaultContext;
+    internal TCondFmtRule OAKLEY768;
+    internal TCondFmtRule UnicodeClass;
+    internal TCondFmtRule DefaultContext;
 
-    internal void AddKeyAndValue(int position, CountsEntity entry)
+    internal void AddKeyAndValue(int position, TCondFmtRule entry)
     {
         switch (position)
         {
@@ -36,7 +36,7 @@ internal class UrlHelper
         }
     }
 
-    internal int StepInto(CountsEntity entry)
+    internal int StepInto(TCondFmtRule entry)
     {
         // Matching is by reference, so an equal but distinct entry does not count.
         if (ReferenceEquals(entry, OAKLEY768))

@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The format of a cell of the active sheet after its conditional formats (SliceQualifier, each a
 		/// <see cref="Counted"/> with its ranges and rules) are applied. The rules whose ranges hold the cell are
-		/// taken in priority order (<see cref="CountsEntity.CompareTo"/>) up to the first that applies and stops
+		/// taken in priority order (<see cref="TCondFmtRule.CompareTo"/>) up to the first that applies and stops
 		/// further rules (stopIfTrue); those that apply are then laid on a copy of format from the lowest priority
 		/// to the highest, so the higher one wins for each property it sets. Color scales change the fill, data
 		/// bars and icon sets give the drawing format (only when withDrawingFormat). The style of a table that holds
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 			int c = col - 1;
 			int sheet = ActiveSheet;
 			TXlsCellRange cell = new TXlsCellRange(r, c, r, c);
-			System.Collections.Generic.List<CountsEntity> rules = new System.Collections.Generic.List<CountsEntity>();
+			System.Collections.Generic.List<TCondFmtRule> rules = new System.Collections.Generic.List<TCondFmtRule>();
 			for (int i = 0; i < condFormats.h3e7b7e731a0d429cbe63171117d32988; i++)
 			{
 				Counted cf = condFormats[i];
@@ -244,8 +244,8 @@ namespace FlexCel.XlsAdapter
 			if (rules.Count == 0) return tableFormat;
 			rules.Sort();
 
-			System.Collections.Generic.List<CountsEntity> applied = new System.Collections.Generic.List<CountsEntity>();
-			foreach (CountsEntity rule in rules)
+			System.Collections.Generic.List<TCondFmtRule> applied = new System.Collections.Generic.List<TCondFmtRule>();
+			foreach (TCondFmtRule rule in rules)
 			{
 				if (!rule.GlobalIsAlias(this, sheet, r, c)) continue;
 				applied.Add(rule);
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 			TFlxFormat result = tableFormat;
 			for (int i = applied.Count - 1; i >= 0; i--)
 			{
-				CountsEntity rule = applied[i];
+				TCondFmtRule rule = applied[i];
 				switch (rule.WasSelected)
 				{
 					case TConditionalFormatKind.ColorScale:

@@ -9,7 +9,7 @@ using static FlexCel.Core.TFormulaMessages;
 
 namespace FlexCel.XlsAdapter;
 
-internal class CountsEntity : IComparable<CountsEntity>
+internal class TCondFmtRule : IComparable<TCondFmtRule>
 {
     /// <summary>
     /// This sentinel stands for "no error" in error out-parameters. It is checked by TagType and
@@ -66,7 +66,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     [Borrower]
     private HashSet<DefaultMaker> Prepayment = null;
 
-    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue)
+    public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue)
     {
         WasSelected = kind;
         KeyFinder = key;
@@ -77,7 +77,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         PositiveTab = stopIfTrue;
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         // Both formulas share the ParseOnly flag, so a special token in either formula makes
@@ -86,34 +86,34 @@ internal class CountsEntity : IComparable<CountsEntity>
         ColumnContext = ParseBytes(xls, formula2, baseRow, baseCol, relative, ref ParseOnly);
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TConditionType conditionType, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TConditionType conditionType, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
         this(xls, kind, key, formatIndex, priority, stopIfTrue, formula1, formula2, baseRow, baseCol, relative)
     {
         InnerCache = conditionType;
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, CodeBlockEntry colorScale, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, CodeBlockEntry colorScale, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
         HmacSha1 = colorScale;
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, DbiModuleInfo dataBar, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, DbiModuleInfo dataBar, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
         LatestElement = dataBar;
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, AboutDialog iconSet, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, AboutDialog iconSet, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
         DtdNames = iconSet;
     }
 
-    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, int rank, bool isBottom, bool isPercent) :
+    public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, int rank, bool isBottom, bool isPercent) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         RemovedIn3 = rank;
@@ -121,7 +121,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         SavedHome = isPercent;
     }
 
-    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string text, int baseRow, int baseCol, bool relative, bool isLiteral) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string text, int baseRow, int baseCol, bool relative, bool isLiteral) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         if (isLiteral)
@@ -135,13 +135,13 @@ internal class CountsEntity : IComparable<CountsEntity>
         ClientProcess = ParseBytes(xls, text, baseRow, baseCol, relative, ref ParseOnly);
     }
 
-    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TTimePeriod timePeriod) :
+    public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TTimePeriod timePeriod) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         Display = timePeriod;
     }
 
-    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, bool isBelowAverage, bool includeAverage, int stdDev) :
+    public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, bool isBelowAverage, bool includeAverage, int stdDev) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         PendingCalls = isBelowAverage;
@@ -149,19 +149,19 @@ internal class CountsEntity : IComparable<CountsEntity>
         LastCheckin = stdDev;
     }
 
-    public static CountsEntity CtorDefault(TConditionalFormatRule rule, ExcelFile xls, TWorkbookGlobals cache)
+    public static TCondFmtRule CtorDefault(TConditionalFormatRule rule, ExcelFile xls, TWorkbookGlobals cache)
     {
         switch (rule.Kind)
         {
             case TConditionalFormatKind.Expression:
                 {
                     var expressionRule = (TConditionalExpressionRule)rule;
-                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(expressionRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, expressionRule.Formula, "", 0, 0, false);
+                    return new TCondFmtRule(xls, rule.Kind, "", TryDeleteIndex(expressionRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, expressionRule.Formula, "", 0, 0, false);
                 }
             case TConditionalFormatKind.CellIs:
                 {
                     var cellIsRule = (TConditionalCellIsRule)rule;
-                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(cellIsRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, cellIsRule.ConditionType, cellIsRule.Formula1, cellIsRule.Formula2, 0, 0, false);
+                    return new TCondFmtRule(xls, rule.Kind, "", TryDeleteIndex(cellIsRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, cellIsRule.ConditionType, cellIsRule.Formula1, cellIsRule.Formula2, 0, 0, false);
                 }
             case TConditionalFormatKind.ColorScale:
                 {
@@ -169,30 +169,30 @@ internal class CountsEntity : IComparable<CountsEntity>
                     // Colour scale, data bar and icon set keep their own settings objects and have
                     // no cached format, so they pass -1 as the format index.
                     var loops = colorScaleRule.FormatDef == null ? null : CodeBlockEntry.FindLoops(xls, colorScaleRule.FormatDef);
-                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, colorScaleRule.Formula, loops, 0, 0, false);
+                    return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, colorScaleRule.Formula, loops, 0, 0, false);
                 }
             case TConditionalFormatKind.DataBar:
                 {
                     var dataBarRule = (TConditionalDataBarRule)rule;
                     var dataBarInfo = dataBarRule.FormatDef == null ? null : DbiModuleInfo.RepeatTest3(xls, dataBarRule.FormatDef);
-                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, dataBarRule.Formula, dataBarInfo, 0, 0, false);
+                    return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, dataBarRule.Formula, dataBarInfo, 0, 0, false);
                 }
             case TConditionalFormatKind.IconSet:
                 {
                     var iconSetRule = (TConditionalIconSetRule)rule;
                     var iconSetInfo = iconSetRule.FormatDef == null ? null : AboutDialog.AlreadyTracked(xls, iconSetRule.FormatDef);
-                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, iconSetRule.Formula, iconSetInfo, 0, 0, false);
+                    return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, iconSetRule.Formula, iconSetInfo, 0, 0, false);
                 }
             case TConditionalFormatKind.TopN:
                 {
                     var topNRule = (TConditionalTopNRule)rule;
-                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(topNRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, topNRule.Rank, topNRule.IsBottom, topNRule.IsPercent);
+                    return new TCondFmtRule(rule.Kind, "", TryDeleteIndex(topNRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, topNRule.Rank, topNRule.IsBottom, topNRule.IsPercent);
                 }
             case TConditionalFormatKind.UniqueValues:
             case TConditionalFormatKind.DuplicateValues:
                 {
                     var standardRule = (TConditionalFormatStandardDefRule)rule;
-                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
+                    return new TCondFmtRule(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
                 }
             case TConditionalFormatKind.ContainsText:
             case TConditionalFormatKind.NotContainsText:
@@ -203,7 +203,7 @@ internal class CountsEntity : IComparable<CountsEntity>
                     // Text starting with the formula marker is parsed as a formula. Any other
                     // text, including null, is stored literally.
                     var parse = textRule.Text == null || !textRule.Text.StartsWith(TokenString(TFormulaToken.fmStartFormula));
-                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(textRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, textRule.Text, 0, 0, false, parse);
+                    return new TCondFmtRule(xls, rule.Kind, "", TryDeleteIndex(textRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, textRule.Text, 0, 0, false, parse);
                 }
             case TConditionalFormatKind.ContainsBlanks:
             case TConditionalFormatKind.NotContainsBlanks:
@@ -211,17 +211,17 @@ internal class CountsEntity : IComparable<CountsEntity>
             case TConditionalFormatKind.NotContainsErrors:
                 {
                     var standardRule = (TConditionalFormatStandardDefRule)rule;
-                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
+                    return new TCondFmtRule(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
                 }
             case TConditionalFormatKind.TimePeriod:
                 {
                     var timePeriodRule = (TConditionalTimePeriodRule)rule;
-                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(timePeriodRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, timePeriodRule.TimePeriod);
+                    return new TCondFmtRule(rule.Kind, "", TryDeleteIndex(timePeriodRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, timePeriodRule.TimePeriod);
                 }
             case TConditionalFormatKind.AboveAverage:
                 {
                     var aboveAverageRule = (TConditionalAboveAverageRule)rule;
-                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(aboveAverageRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, aboveAverageRule.IsBelowAverage, aboveAverageRule.IncludeAverage, aboveAverageRule.StdDev);
+                    return new TCondFmtRule(rule.Kind, "", TryDeleteIndex(aboveAverageRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, aboveAverageRule.IsBelowAverage, aboveAverageRule.IncludeAverage, aboveAverageRule.StdDev);
                 }
             default:
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
@@ -417,7 +417,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         return result;
     }
 
-    internal void DefineCtors(CountsEntity other)
+    internal void DefineCtors(TCondFmtRule other)
     {
         if (other == null) return;
         if (other.WasSelected != this.WasSelected) return;
@@ -676,18 +676,18 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (HmacSha1 != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, HmacSha1.Hashcode.SelectForLock);
     }
 
-    public int CompareTo(CountsEntity other)
+    public int CompareTo(TCondFmtRule other)
     {
         // Ordering is by priority alone, and null sorts first.
         if (other == null) return 1;
         return FieldNames.CompareTo(other.FieldNames);
     }
 
-    internal CountsEntity FindByCode(TCopyContext workflow)
+    internal TCondFmtRule FindByCode(TCopyContext workflow)
     {
         // MemberwiseClone shares reference fields, so each owned object is copied for the workflow
         // and its formulas are rebound.
-        CountsEntity result = (CountsEntity)MemberwiseClone();
+        TCondFmtRule result = (TCondFmtRule)MemberwiseClone();
 
         if (LatestElement != null) result.LatestElement = LatestElement.LogGroup(workflow);
         if (DtdNames != null) result.DtdNames = DtdNames.GetResultsAs(workflow);

@@ -1096,17 +1096,17 @@ namespace FlexCel.XlsAdapter
 				object testEndMarker = this.TestEndMarker;
 				if (FlxUtils.IsValType<double>(testEndMarker, out num3))
 				{
-					FooConnection fooConnection = new FooConnection(col, xf, new MethodExpr(num3));
+					TCellEntry fooConnection = new TCellEntry(col, xf, new MethodExpr(num3));
 					fooConnection.ToProperty(writer, row, context, true, 1);
 				}
 				else if (FlxUtils.IsValType<bool>(testEndMarker, out flag))
 				{
-					FooConnection fooConnection2 = new FooConnection(col, xf, new MyBinaryWriter(flag));
+					TCellEntry fooConnection2 = new TCellEntry(col, xf, new MyBinaryWriter(flag));
 					fooConnection2.ToProperty(writer, row, context, true, 1);
 				}
 				else if (FlxUtils.IsValType<TFlxFormulaErrorValue>(testEndMarker, out tflxFormulaErrorValue))
 				{
-					FooConnection fooConnection3 = new FooConnection(col, xf, new MyBinaryWriter(tflxFormulaErrorValue));
+					TCellEntry fooConnection3 = new TCellEntry(col, xf, new MyBinaryWriter(tflxFormulaErrorValue));
 					fooConnection3.ToProperty(writer, row, context, true, 1);
 				}
 				else if (testEndMarker != null)

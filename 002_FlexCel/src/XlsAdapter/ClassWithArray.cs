@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int SeriesKind;
 
-		private readonly List<FooConnection> Cells;
+		private readonly List<TCellEntry> Cells;
 		private readonly List<int> Rows;
 		#endregion
 
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		internal ClassWithArray(int seriesKind)
 		{
 			SeriesKind = seriesKind;
-			Cells = new List<FooConnection>();
+			Cells = new List<TCellEntry>();
 			Rows = new List<int>();
 		}
 
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Cells
-		private void Add(FooConnection cell, int row)
+		private void Add(TCellEntry cell, int row)
 		{
 			Cells.Add(cell);
 			Rows.Add(row);
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			while (IsCachedCell(loader.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1))
 			{
 				LayerActions value = loader.HandleInput(route);
-				Add(new FooConnection(route.Orbital, route.Captures, value), route.StatsPeriod);
+				Add(new TCellEntry(route.Orbital, route.Captures, value), route.StatsPeriod);
 			}
 		}
 
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		internal override int GetPrevNode()
 		{
 			int Result = 6;
-			foreach (FooConnection cell in Cells)
+			foreach (TCellEntry cell in Cells)
 			{
 				Result = checked(Result + cell.GetAllMethods());
 			}

@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 
 		internal HttpSend RepeatSimple(int index) { return (HttpSend)this[index]; }
 
-		internal void JValueToString(FooConnection xyz, int j)
+		internal void JValueToString(TCellEntry xyz, int j)
 		{
 			// The list is padded with empty HttpSend entries up to index j, so this[j] always
 			// exists before the insert.
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
 		internal void GetClientRules(int i, int j, TRichString s, string hints, TDrawing b, TImageProperties imgHandle, ExcelFile xls, TSheet plist, bool useBuiltInLayout)
 		{
 			PopOperation p = new PopOperation(i, j, s, hints, b, imgHandle, xls, plist, useBuiltInLayout);
-			JValueToString(new FooConnection(j, -1, p), i);
+			JValueToString(new TCellEntry(j, -1, p), i);
 		}
 
 		internal void GetFullName(TKeptXmlElement setting) { TKeptXmlElementList.ForProperty(ref SETTING, setting); }

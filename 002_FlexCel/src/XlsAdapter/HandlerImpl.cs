@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
             return new TrampolineSym();
         }
 
-        internal void HandleWHidden(FooConnection connection, int lastIndex)
+        internal void HandleWHidden(TCellEntry connection, int lastIndex)
         {
             // Adds one entry per index from the field's value up to lastIndex. If the start
             // already exceeds lastIndex, nothing is added. checked makes overflow throw rather

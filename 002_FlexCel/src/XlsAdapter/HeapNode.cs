@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     internal class HeapNode
     {
         private int maxId;
-        private readonly SortedList<string, FooConnection> items = new SortedList<string, FooConnection>(StringComparer.OrdinalIgnoreCase);
+        private readonly SortedList<string, TCellEntry> items = new SortedList<string, TCellEntry>(StringComparer.OrdinalIgnoreCase);
 
         public HeapNode()
         {
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public void MediaBubbling5(FooConnection item, Func<string, bool> isNameUsed)
+        public void MediaBubbling5(TCellEntry item, Func<string, bool> isNameUsed)
         {
             item.Doctype = GetUniqueName(item.Doctype, isNameUsed);
             item.Covariant = item.Doctype;
@@ -165,14 +165,14 @@ namespace FlexCel.XlsAdapter
             return items.ContainsKey(name);
         }
 
-        public bool ToUTCTime(string name, out FooConnection item)
+        public bool ToUTCTime(string name, out TCellEntry item)
         {
             return items.TryGetValue(name, out item);
         }
 
         public Guid RemoveAll(string name)
         {
-            FooConnection item;
+            TCellEntry item;
             if (!items.TryGetValue(name, out item))
             {
                 FlxMessages.ThrowException(FlxErr.ErrTableNotFound, name);
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 
         internal void Rename(string oldName, ref string newName, Func<string, bool> isNameUsed)
         {
-            FooConnection item;
+            TCellEntry item;
             if (!items.TryGetValue(oldName, out item))
             {
                 FlxMessages.ThrowException(FlxErr.ErrTableNotFound, oldName);

@@ -1,5 +1,5 @@
 using FlexCel.Core;
-using static FlexCel.XlsAdapter.FooConnection;
+using static FlexCel.XlsAdapter.TCellEntry;
 
 namespace FlexCel.XlsAdapter
 {
@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
         private int CurrentHandler;
         private int DataGrid;
-		private FooConnection NumLdloca;
+		private TCellEntry NumLdloca;
 
         internal bool StartButton;
         internal bool PolyType;
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         /// The pending cell is flushed before storing the new one, and once the host has switched
         /// sheets the new cell is dropped.
         /// </summary>
-        internal void AllocConsole(int row, int col, FooConnection connection)
+        internal void AllocConsole(int row, int col, TCellEntry connection)
         {
             // Once the host has stopped or switched sheets, the rest of this sheet is dropped and
             // its choice kept (flushing nothing would set the next sheet back to this one).

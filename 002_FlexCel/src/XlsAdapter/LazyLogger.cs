@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Overrides
-		public override void CreateBrowser(FooConnection item, int index)
+		public override void CreateBrowser(TCellEntry item, int index)
 		{
 			base.CreateBrowser(item, index);
 
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 			if (f != null) { FormulaChain.ParseVersion(f); }
 		}
 
-		public override void NaturalPaging(FooConnection item, int index)
+		public override void NaturalPaging(TCellEntry item, int index)
 		{
 			base.NaturalPaging(item, index);
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// What a cell holds (a value, a formula, a note...) as a record of an xls stream. The row, column and
-	/// format of the cell are kept by the cell (FooConnection), which writes them before the part written here.
+	/// format of the cell are kept by the cell (TCellEntry), which writes them before the part written here.
 	/// </summary>
 	internal abstract class NormalRequest : XshdColor
 	{

@@ -8,14 +8,14 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// An Index-Value collection, where indexes are always serial.
     /// </summary>
-    internal class QueueRequest : List<FooConnection>
+    internal class QueueRequest : List<TCellEntry>
     {
         public QueueRequest(int capacity): base(capacity)
         {
 
         }
 
-        public new FooConnection this[int index]
+        public new TCellEntry this[int index]
         {
             get
             {
@@ -27,11 +27,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public virtual void CreateBrowser(FooConnection item, int index)
+        public virtual void CreateBrowser(TCellEntry item, int index)
         {
         }
 
-        public virtual void NaturalPaging(FooConnection item, int index)
+        public virtual void NaturalPaging(TCellEntry item, int index)
         {
         }
 
@@ -41,14 +41,14 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void IsKeyDown1(int index)
         {
-            FooConnection item = this[index];
+            TCellEntry item = this[index];
             NaturalPaging(item, index);
             item.GetCountBasic();
             RemoveAt(index);
         }
 
         //If we don't need to fill the array up to index, we can save a lot of time.
-        public void LogExpected(FooConnection item)
+        public void LogExpected(TCellEntry item)
         {
             int low;
             if (CreateMessage(item.Col, out low))
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Notice that all indexes after the Insert point have now changed.
         /// </summary>
-        public void CredEnumerate(int index, FooConnection item)
+        public void CredEnumerate(int index, TCellEntry item)
         {
             Insert(index, item);
             CreateBrowser(item, index);
@@ -74,9 +74,9 @@ namespace FlexCel.XlsAdapter
         /// The slot must already exist. The old item gets a removal notice and is released before
         /// the new item is stored and announced.
         /// </summary>
-        public void SetUiManager(int index, FooConnection item)
+        public void SetUiManager(int index, TCellEntry item)
         {
-            FooConnection last = this[index];
+            TCellEntry last = this[index];
             NaturalPaging(last, index);
             last.GetCountBasic();
             base[index] = item;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ParseDouble(int index)
         {
-            FooConnection last = this[index];
+            TCellEntry last = this[index];
             NaturalPaging(last, index);
             RemoveAt(index);
         }
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0, c = Count; i < c; i++)
             {
-                FooConnection item = this[i];
+                TCellEntry item = this[i];
                 int low = item.Col;
 
                 if (low >= r.Left && low <= r.Right)
@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0, c = Count; i < c; i++)
             {
-                FooConnection rtc = this[i];
+                TCellEntry rtc = this[i];
                 int col = rtc.Col;
 
                 if (col >= range.Left && col <= range.Right)
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
             // to be sorted by column.
             for (int i = Count - 1; i >= 0; i--)
             {
-                FooConnection item = this[i];
+                TCellEntry item = this[i];
                 int low = item.Col;
                 if (low < finishRange.Left) break;
 
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
                 {
                     // Each item is copied through TestFindOne rather than shared, and the creation
                     // notice uses its new position in this list.
-                    FooConnection value = source[i].TestFindOne(hh);
+                    TCellEntry value = source[i].TestFindOne(hh);
                     Add(value);
                     CreateBrowser(value, Count - 1);
 

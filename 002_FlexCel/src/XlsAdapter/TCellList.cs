@@ -47,12 +47,12 @@ namespace FlexCel.XlsAdapter
 			return (LazyLogger)SetKeywordRole[row];
 		}
 
-		internal void GetBit(FooConnection cell, int row, Int32Enum merge)
+		internal void GetBit(TCellEntry cell, int row, Int32Enum merge)
 		{
 			EmitLong(cell, row, false, merge, null);
 		}
 
-		internal void EmitLong(FooConnection cell, int row, bool mergeExisting, Int32Enum merge, ResourcePath resources)
+		internal void EmitLong(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge, ResourcePath resources)
 		{
 			if (merge != null)
 			{
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (resources != null && cell.FindFieldNode())
 			{
-				line.LogExpected(new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
+				line.LogExpected(new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
 					resources.Serialize(FlexCel.Core.ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
 			}
 			else
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void OpenWriteAsync(FooConnection cell, LazyLogger line)
+		private void OpenWriteAsync(TCellEntry cell, LazyLogger line)
 		{
 			int index;
 			// If the column is present, an existing formula only gets its result and format
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void PrepareCommand(FooConnection cell, int row, bool mergeExisting, Int32Enum merge)
+		private void PrepareCommand(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge)
 		{
 			if (mergeExisting && cell.c185b10154da148e5aa35213b47a99995)
 			{
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 				if (existing != null)
 				{
 					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
-					cell = new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
+					cell = new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
 				}
 			}
 
@@ -810,17 +810,17 @@ namespace FlexCel.XlsAdapter
 			// A row past the stored rows goes through GetBit, which adds the missing rows first.
 			if (row >= oc35139c6e941408bae3911419038ee0c)
 			{
-				GetBit(new FooConnection(col, newXf, cellValue), row, null);
+				GetBit(new TCellEntry(col, newXf, cellValue), row, null);
 				return;
 			}
 
 			if (exists)
 			{
-				this[row][idx] = new FooConnection(col, newXf, cellValue);
+				this[row][idx] = new TCellEntry(col, newXf, cellValue);
 				return;
 			}
 
-			this[row].CredEnumerate(idx, new FooConnection(col, newXf, cellValue));
+			this[row].CredEnumerate(idx, new TCellEntry(col, newXf, cellValue));
 		}
 
 		private LayerActions UniqueImports(int row, int col, int xf, TParsedTokenList sharedFormula)
@@ -1101,7 +1101,7 @@ namespace FlexCel.XlsAdapter
 
 		private object LoadPlugins(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
-			FooConnection xfr = this[row][idx];
+			TCellEntry xfr = this[row][idx];
 
 			if (d.Events > 0)
 			{
@@ -1149,7 +1149,7 @@ namespace FlexCel.XlsAdapter
 
 		private double TestInitialize(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
-			FooConnection xfr = this[row][idx];
+			TCellEntry xfr = this[row][idx];
 
 			if (d.Events > 0)
 			{
@@ -1193,7 +1193,7 @@ namespace FlexCel.XlsAdapter
 
 		private object ReadCode(int sheet, int row, ExcelFile xls, FlexCel.Core.TEvalState d, TEvaluationId w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
-			FooConnection xfr = this[row][idx];
+			TCellEntry xfr = this[row][idx];
 
 			if (d.Events > 0)
 			{
@@ -1307,7 +1307,7 @@ namespace FlexCel.XlsAdapter
 					if (range.HasCol(col))
 					{
 						QueueRequest mr = this[i];
-						FooConnection xf = mr[j];
+						TCellEntry xf = mr[j];
 						if (xf.b681decd9f502475fb7b6e7fd53a9fb01)
 						{
 							mr.IsKeyDown1(j);
@@ -1344,12 +1344,12 @@ namespace FlexCel.XlsAdapter
 				this[row].IsKeyDown1(idx);
 		}
 
-		private FooConnection SchedulePurge(int row, int cell)
+		private TCellEntry SchedulePurge(int row, int cell)
 		{
 			int idx = -1;
 			if (row < oc35139c6e941408bae3911419038ee0c && this[row].CreateMessage(cell, out idx))
 				return this[row][idx];
-			else return FooConnection.Fileid;
+			else return TCellEntry.Fileid;
 		}
 
 		internal void IsSystemStream(int src_row, int src_col, TCellList dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TSheet customTokens, TSheet customPlugins)
@@ -1357,8 +1357,8 @@ namespace FlexCel.XlsAdapter
 			// The `dest` argument is the sheet the cells are read from, and this sheet receives
 			// the copy at (rngOffsetRow, rngOffsetCol). The parameter names point the other way,
 			// so go by this when changing the code.
-			FooConnection src_xf = dest.SchedulePurge(dest_row, dest_col);
-			FooConnection dest_xf = SchedulePurge(rngOffsetRow, rngOffsetCol);
+			TCellEntry src_xf = dest.SchedulePurge(dest_row, dest_col);
+			TCellEntry dest_xf = SchedulePurge(rngOffsetRow, rngOffsetCol);
 
 			int cellGrBit = src_xf.aa4746012d3b24ebf8d0e08b760819ef9;
 			// A missing source cell, or one with format 0, carries no format of its own. An
@@ -1383,7 +1383,7 @@ namespace FlexCel.XlsAdapter
 
 			if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
 			{
-				dest_xf = FooConnection.GetRouteData(rngOffsetCol, cellGrBit);
+				dest_xf = TCellEntry.GetRouteData(rngOffsetCol, cellGrBit);
 				
 				BuildInQuery(rngOffsetRow);
 
@@ -1414,7 +1414,7 @@ namespace FlexCel.XlsAdapter
 
 			// As in IsSystemStream, the cell is read from `dest` at (dest_row, dest_col) and
 			// written into this sheet.
-			FooConnection src_xf = dest.SchedulePurge(dest_row, dest_col);
+			TCellEntry src_xf = dest.SchedulePurge(dest_row, dest_col);
 			switch (copyMode)
 			{
 				case TRangeCopyMode.All:
@@ -1437,7 +1437,7 @@ namespace FlexCel.XlsAdapter
 
 			TCopyContext earth = new TCopyContext(src_row, src_row, src_col, dest.ra, ra, customTokens, customPlugins, false);
 
-			FooConnection tok;
+			TCellEntry tok;
 			int cellGrBit = src_xf.aa4746012d3b24ebf8d0e08b760819ef9;
 			if (!ReferenceEquals(dest.ra, ra))
 				CreatePanels(dest.ra, ra, src_xf.aa4746012d3b24ebf8d0e08b760819ef9, ref cellGrBit);
@@ -1449,7 +1449,7 @@ namespace FlexCel.XlsAdapter
 			DisplayModel refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
-				tok = new FooConnection(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
+				tok = new TCellEntry(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
 			}
 			else
 			{
@@ -2349,7 +2349,7 @@ namespace FlexCel.XlsAdapter
 		{
 			while (!xfr.WithOverrides())
 			{
-				FooConnection tok = xfr.IsNotEmpty();
+				TCellEntry tok = xfr.IsNotEmpty();
 				GetBit(tok, route.StatsPeriod, acl);
 				// Writing stops as soon as the target sets its stop flag.
 				if (acl != null && acl.q1e4222746ecf40db887dcfd05c46806d) return;
@@ -2408,7 +2408,7 @@ namespace FlexCel.XlsAdapter
 					int cnt = xfr.Count;
 					while (fileId < cnt)
 					{
-						FooConnection tok = xfr[fileId];
+						TCellEntry tok = xfr[fileId];
 						int col = tok.ecee690683b5e46d38415f6880e5920d4;
 						if (col < firstVal)
 						{
@@ -2438,7 +2438,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private double PeekOrDefault(List<double> resultList, HashSet<DefaultMaker> dependentRows, double res, Dictionary<object, DefaultMaker> dependentCell, int row, FooConnection tok, int col)
+		private double PeekOrDefault(List<double> resultList, HashSet<DefaultMaker> dependentRows, double res, Dictionary<object, DefaultMaker> dependentCell, int row, TCellEntry tok, int col)
 		{
 			CheckedExpr cm = tok.pdb73925e2b3a4e9e85e0fe28933ba10d;
 			object o = null;
@@ -2508,7 +2508,7 @@ namespace FlexCel.XlsAdapter
 					int cnt = xfr.Count;
 					while (fileId < cnt)
 					{
-						FooConnection xfc = xfr[fileId];
+						TCellEntry xfc = xfr[fileId];
 						int col = xfc.ecee690683b5e46d38415f6880e5920d4;
 						if (col < firstVal)
 						{

@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
                 HttpSend rowComments = sheetData.PARAMS.RepeatSimple(i);
                 for (int j = 0; j < rowComments.Count; j++)
                 {
-                    FooConnection FcCom = rowComments[j];
+                    TCellEntry FcCom = rowComments[j];
                     rfa1e998c24f944648dbdadd9619422e8(authors, i, FcCom);
                 }
             }
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void rfa1e998c24f944648dbdadd9619422e8(CommentAuthorList authors, int row, FooConnection comment)
+        private void rfa1e998c24f944648dbdadd9619422e8(CommentAuthorList authors, int row, TCellEntry comment)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
 
@@ -232,13 +232,13 @@ namespace FlexCel.XlsAdapter
                 HttpSend rowComments = sheetData.PARAMS.RepeatSimple(i);
                 for (int j = 0; j < rowComments.Count; j++)
                 {
-                    FooConnection FcCom = rowComments[j];
+                    TCellEntry FcCom = rowComments[j];
                     d5f6fe1aa13d745c68f92f52931885c57(i, FcCom, sheetData);
                 }
             }
         }
 
-        private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, FooConnection comment, TSheet sheetData)
+        private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, TCellEntry comment, TSheet sheetData)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
             TShapeOptionsRecord GcSt = note.AssertUnmap();

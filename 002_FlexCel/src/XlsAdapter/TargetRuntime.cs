@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 
         public void BatchImpl(OptionsRoute IsNLogPresent, LayerActions ErrorMessages)
         {
-            Facility.GetBit(new FooConnection(IsNLogPresent.Orbital, IsNLogPresent.Captures, ErrorMessages), IsNLogPresent.StatsPeriod, FileContents.LastPayload);
+            Facility.GetBit(new TCellEntry(IsNLogPresent.Orbital, IsNLogPresent.Captures, ErrorMessages), IsNLogPresent.StatsPeriod, FileContents.LastPayload);
         }
 
         public void ContentsEqual(OptionsRoute IsRunning, OutputVisitor CorModule)
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 
         public void AddExpression(OptionsRoute Acknowledged, PopOperation ContainerType)
         {
-            OrderedStage.PARAMS.JValueToString(new FooConnection(Acknowledged.Orbital, 0, ContainerType), Acknowledged.StatsPeriod);
+            OrderedStage.PARAMS.JValueToString(new TCellEntry(Acknowledged.Orbital, 0, ContainerType), Acknowledged.StatsPeriod);
         }
 
         public void WithConversion(CorSymVarFlag NoSkipPrompt)
@@ -416,13 +416,13 @@ namespace FlexCel.XlsAdapter
         public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
 		{
 			DisplayModel ss = FileContents.RootKey.Serialize(FlexCel.Core.LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
-            Facility.GetBit(new FooConnection(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
+            Facility.GetBit(new TCellEntry(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 
         public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
         {
             DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint), FileContents.Resouces);
-            Facility.GetBit(new FooConnection(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
+            Facility.GetBit(new TCellEntry(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
 
         }
 

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 				if (rowData.ReadEntryPoint() == "c")
 				{
 					ViewController sExtra;
-					FooConnection rData = RecordedLog(xls, rowData, maxColumnCount, curRow, ref saveCol, resources, xls, sharedFormulas, out sExtra, getDBCellsData, clientType);
+					TCellEntry rData = RecordedLog(xls, rowData, maxColumnCount, curRow, ref saveCol, resources, xls, sharedFormulas, out sExtra, getDBCellsData, clientType);
 					dataColumns.FindContact.EmitLong(rData, curRow, renderToken, activeSheetClient, resources);
 					// The client can end the read early, once it has what it needs.
 					if (testAec && activeSheetClient.q1e4222746ecf40db887dcfd05c46806d) return;
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void CreateTestData(TSheet parser, ref bool renderToken, TXlsCellRange arrayMetrics, FooConnection cellItem, Int32Enum activeSheetClient)
+		private static void CreateTestData(TSheet parser, ref bool renderToken, TXlsCellRange arrayMetrics, TCellEntry cellItem, Int32Enum activeSheetClient)
 		{
 			// The flag is only ever raised here, never cleared; a 1x1 range leaves it unchanged.
 			if (!renderToken) renderToken = arrayMetrics.RowCount > 1 || arrayMetrics.ColCount>1;
@@ -112,11 +112,11 @@ namespace FlexCel.XlsAdapter
 						// Each covered cell shares the anchor's calc flags and its own row and
 						// column.
 						CheckedExpr m = new CheckedExpr(i, j, null, itemDef.BoundedLength(), null, null, (int)itemDef.PopupHeight, false, 0, itemDef.m36a054a246c94deeb0e65d537e5915c2);
-						parser.FindContact.GetBit(new FooConnection(j, cellItem.aa4746012d3b24ebf8d0e08b760819ef9, m), i, activeSheetClient);
+						parser.FindContact.GetBit(new TCellEntry(j, cellItem.aa4746012d3b24ebf8d0e08b760819ef9, m), i, activeSheetClient);
 					}
 		}
 
-		internal static FooConnection RecordedLog(ExcelFile xls, UserData rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static TCellEntry RecordedLog(ExcelFile xls, UserData rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			morePositions = default(ViewController);
 			//  	<c r="A1" s="2" t="e"> <f>SUM(G3:G1048576)</f>      <v>#REF!</v> </c>
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 			if (rowData.h9748f13f52254d06b6b93b097025d034) 
 			{
 				rowData.CreateFrom();	
-				return FooConnection.GetRouteData(curCol, xf_index);
+				return TCellEntry.GetRouteData(curCol, xf_index);
 			}
 
 			// A cell element that is neither empty nor opens its children is a malformed file.
@@ -171,14 +171,14 @@ namespace FlexCel.XlsAdapter
 			{
 				LayerActions arv = TestZero(colTypeS, colTypeStr, colType, resources, fontList, getDBCellsData);
 				if (arv != null) arv.UrlEscape(barV);
-				return new FooConnection(curCol, xf_index, arv);
+				return new TCellEntry(curCol, xf_index, arv);
 			}
 			else
 			{
 				NoSemiColon2(cc, colTypeS, colType, getDBCellsData);
                 if (cc != null)
                     cc.UrlEscape(barV);
-				return new FooConnection(curCol, xf_index, cc);
+				return new TCellEntry(curCol, xf_index, cc);
 			}
 		}
 

@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
 
 		internal abstract bool WithOverrides();
 
-		internal abstract FooConnection IsNotEmpty();
+		internal abstract TCellEntry IsNotEmpty();
 		#endregion
 		internal OutputVisitor(int vs, byte[] bu, NulloResponse los, EnumClass kp) : base(vs, bu, kp)
 		{
@@ -376,9 +376,9 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override FooConnection IsNotEmpty()
+		internal override TCellEntry IsNotEmpty()
 		{
-			FooConnection ret = checked(new FooConnection(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent(GenericEnum(4 + LineUp * 2)), IconState.OldToNew));
+			TCellEntry ret = checked(new TCellEntry(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent(GenericEnum(4 + LineUp * 2)), IconState.OldToNew));
 			// LineUp moves to the next entry only after the current one has been read at its
 			// offset.
 			LineUp = checked(LineUp + 1);
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
 			return checked(4 + (LineUp + 1) * ColumnWidths) >= StateField.Length;
 		}
 
-		internal override FooConnection IsNotEmpty()
+		internal override TCellEntry IsNotEmpty()
 		{
 			// Builds the 10-byte form read by MapEnumerator(byte[]): three 16-bit fields followed
 			// by the packed value at offset 6.
@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.LeafMFunc.CreateIdMap(bt, 4, GenericEnum(checked(4 + LineUp * ColumnWidths)));
 			FlexCel.Core.LeafMFunc.CheckInteger(bt, 6, TryPeekAnyOf(checked(6 + LineUp * ColumnWidths)));
 
-			FooConnection ret = checked(new FooConnection(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent( GenericEnum(4 + LineUp * ColumnWidths)), new MapEnumerator(bt)));
+			TCellEntry ret = checked(new TCellEntry(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent( GenericEnum(4 + LineUp * ColumnWidths)), new MapEnumerator(bt)));
 			LineUp = checked(LineUp + 1);
 			return ret;
 		}

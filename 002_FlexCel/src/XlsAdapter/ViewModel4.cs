@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void CreateContract(DiskIo wr, int row, FooConnection block, TCellList cells, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		private static void CreateContract(DiskIo wr, int row, TCellEntry block, TCellList cells, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
 			wr.Test1747("c");
 			// Column and row are both converted to 1-based, e.g. column 0 and row 4 give the

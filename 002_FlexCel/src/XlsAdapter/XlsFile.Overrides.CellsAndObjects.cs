@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			IsSubtypeOf(row, 1);
 			int count = CommentCountRow(row);
 			if (commentIndex < 1 || commentIndex > count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, commentIndex, "commentIndex", 1, count);
-			FooConnection entry = UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
+			TCellEntry entry = UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
 			PopOperation note = entry.AsPopOperation;
 			TCommentProperties result = new TCommentProperties(note.EnumTypeRefs(row - 1, entry.Col, UsingClauses).Inc()); // the drawing keeps anchors 0-based
 			TClientData shape = note.CreateLabel();

@@ -1100,7 +1100,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The comment at position commentIndex (1-based) of a row of the active sheet.
 		/// </summary>
-		private FooConnection CommentAt(int row, int commentIndex)
+		private TCellEntry CommentAt(int row, int commentIndex)
 		{
 			Logical3();
 			IsSubtypeOf(row, 1);

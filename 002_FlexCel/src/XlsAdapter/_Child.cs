@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
                 QueueRequest list = this[i];
                 for (int j = list.Count - 1; j >= 0; j--)
                 {
-                    FooConnection cell = list[j];
+                    TCellEntry cell = list[j];
                     if (cell.ecee690683b5e46d38415f6880e5920d4 >= firstCol && cell.ecee690683b5e46d38415f6880e5920d4 <= lastCol)
                     {
                         int pos;
@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
                 targetList.TestNotSize(list);
                 for (int j = list.Count - 1; j >= 0; j--)
                 {
-                    FooConnection cell = list[j];
+                    TCellEntry cell = list[j];
                     if (cell.ecee690683b5e46d38415f6880e5920d4 < leftCol || cell.ecee690683b5e46d38415f6880e5920d4 > rightCol)
                     {
                         int pos;
@@ -277,10 +277,10 @@ namespace FlexCel.XlsAdapter
                                     // which moves a cell from column 3 to column 10.
                                     int leftShift2 = checked(leftShift - oldCellRange.Left);
                                     int xf;
-                                    FooConnection r;
+                                    TCellEntry r;
                                     if (incMode == TRangeCopyMode.Formats && oldList[i].dbef2d4ca7169441fb1d92aeebaf536b5)
                                     {
-                                        r = FooConnection.GetRouteData(oldList[i].ecee690683b5e46d38415f6880e5920d4 + leftShift2, oldList[i].aa4746012d3b24ebf8d0e08b760819ef9);
+                                        r = TCellEntry.GetRouteData(oldList[i].ecee690683b5e46d38415f6880e5920d4 + leftShift2, oldList[i].aa4746012d3b24ebf8d0e08b760819ef9);
                                         xf = oldList[i].ecee690683b5e46d38415f6880e5920d4;
                                     }
                                     else
@@ -350,10 +350,10 @@ namespace FlexCel.XlsAdapter
                                 // This is the column offset from the source cell to its target
                                 // column z, which advances one column per copied source column.
                                 int leftShift2 = checked(z - (colTarget + r));
-                                FooConnection c;
+                                TCellEntry c;
                                 if (incMode == TRangeCopyMode.Formats && SetKeywordRole[i][idx].dbef2d4ca7169441fb1d92aeebaf536b5)
                                 {
-                                    c = FooConnection.GetRouteData(checked(SetKeywordRole[i][idx].ecee690683b5e46d38415f6880e5920d4 + leftShift2), SetKeywordRole[i][idx].aa4746012d3b24ebf8d0e08b760819ef9);
+                                    c = TCellEntry.GetRouteData(checked(SetKeywordRole[i][idx].ecee690683b5e46d38415f6880e5920d4 + leftShift2), SetKeywordRole[i][idx].aa4746012d3b24ebf8d0e08b760819ef9);
                                 }
                                 else
                                 {
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
         internal void CopyRangeFrom(_Child source, TXlsCellRange range, int destRow, int destCol, int rowCopies, int colCopies, TRangeCopyMode incMode, TCopyContext wb)
         {
             // The copies are all made before any is placed, so a source that overlaps the destination is read first.
-            List<KeyValuePair<int, FooConnection>> copies = new List<KeyValuePair<int, FooConnection>>();
+            List<KeyValuePair<int, TCellEntry>> copies = new List<KeyValuePair<int, TCellEntry>>();
             int lastRow = Math.Min(source.oc35139c6e941408bae3911419038ee0c, range.Bottom + 1);
             int count = Math.Max(1, Math.Max(rowCopies, colCopies));
             for (int b = 0; b < count; b++)
@@ -404,13 +404,13 @@ namespace FlexCel.XlsAdapter
                     QueueRequest oldList = source[row];
                     for (int i = 0; i < oldList.Count; i++)
                     {
-                        FooConnection cell = oldList[i];
+                        TCellEntry cell = oldList[i];
                         if (!range.HasCol(cell.Col)) continue;
                         if ((incMode == TRangeCopyMode.OnlyFormulas || incMode == TRangeCopyMode.OnlyFormulasAndNoObjects) && !cell.l0cc590596c57404184d4fd7a08a1a253) continue;
-                        FooConnection r = incMode == TRangeCopyMode.Formats && cell.dbef2d4ca7169441fb1d92aeebaf536b5
-                            ? FooConnection.GetRouteData(cell.Col + colOffset, cell.XF) : cell.EnsureEditable(wb, cell.Col + colOffset);
+                        TCellEntry r = incMode == TRangeCopyMode.Formats && cell.dbef2d4ca7169441fb1d92aeebaf536b5
+                            ? TCellEntry.GetRouteData(cell.Col + colOffset, cell.XF) : cell.EnsureEditable(wb, cell.Col + colOffset);
                         r.TestLength7(range, row, rowOffset, colOffset, wb);
-                        copies.Add(new KeyValuePair<int, FooConnection>(row + rowOffset, r));
+                        copies.Add(new KeyValuePair<int, TCellEntry>(row + rowOffset, r));
                     }
                 }
             }
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
                 while (oc35139c6e941408bae3911419038ee0c <= record.Key) SomeSubValue(AddKeywords(0));
                 this[record.Key].ReallyFindType(record.Value, wb, true);
             }
-            foreach (KeyValuePair<int, FooConnection> copy in copies)
+            foreach (KeyValuePair<int, TCellEntry> copy in copies)
             {
                 while (oc35139c6e941408bae3911419038ee0c <= copy.Key) SomeSubValue(AddKeywords(0));
                 this[copy.Key].LogExpected(copy.Value);
@@ -549,8 +549,8 @@ namespace FlexCel.XlsAdapter
                     if (range.HasCol(this[pos][i].ecee690683b5e46d38415f6880e5920d4))
                     {
                         QueueRequest list = this[pos];
-                        FooConnection c = list[i];
-                        if (!c.b681decd9f502475fb7b6e7fd53a9fb01) list[i] = FooConnection.GetRouteData(c.ecee690683b5e46d38415f6880e5920d4, c.aa4746012d3b24ebf8d0e08b760819ef9);
+                        TCellEntry c = list[i];
+                        if (!c.b681decd9f502475fb7b6e7fd53a9fb01) list[i] = TCellEntry.GetRouteData(c.ecee690683b5e46d38415f6880e5920d4, c.aa4746012d3b24ebf8d0e08b760819ef9);
                     }
         }
 
@@ -650,7 +650,7 @@ namespace FlexCel.XlsAdapter
                         {
                             // The cells are collected first and then inserted, so removing them
                             // from a list that may be the target does not upset the indexes.
-                            FooConnection[] s = new FooConnection[srcList.Count];
+                            TCellEntry[] s = new TCellEntry[srcList.Count];
                             int cnt2 = 0;
                             for (int j = srcList.Count - 1; j >= 0; j--)
                                 if (oldRange.HasCol(srcList[j].ecee690683b5e46d38415f6880e5920d4))

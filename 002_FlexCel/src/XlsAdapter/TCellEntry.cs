@@ -2,7 +2,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 {
-	internal struct FooConnection
+	internal struct TCellEntry
 	{
 		/// <summary>
 		/// This packed field contains the following:
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
         public bool IsIconState { get { return EchoInput is IconState; }}
         public bool IsMapEnumerator { get { return EchoInput is MapEnumerator; }}
 
-        public FooConnection(int dstCol, int minIdx, NormalRequest request)
+        public TCellEntry(int dstCol, int minIdx, NormalRequest request)
         {
             // dstCol is cut to 16 bits and then masked to 14, so values above 16383 wrap silently:
             // 16385 is stored as 1, and -1 becomes 16383. minIdx keeps only its low 16 bits. Bits
@@ -54,44 +54,44 @@ namespace FlexCel.XlsAdapter
             EchoInput = request;
         }
 
-        internal FooConnection TestFindOne(TCopyContext workflow)
+        internal TCellEntry TestFindOne(TCopyContext workflow)
         {
             // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
             // replaced.
-            return new FooConnection { ReadOnlyS = ReadOnlyS, EchoInput = (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow) };
+            return new TCellEntry { ReadOnlyS = ReadOnlyS, EchoInput = (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow) };
         }
 
-        internal FooConnection EnsureEditable(TCopyContext workflow, int dstCol)
+        internal TCellEntry EnsureEditable(TCopyContext workflow, int dstCol)
         {
-            return new FooConnection(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+            return new TCellEntry(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
         }
 
-        internal FooConnection FindSetting(TCopyContext workflow, int dstCol, int minIdx)
+        internal TCellEntry FindSetting(TCopyContext workflow, int dstCol, int minIdx)
         {
-            return new FooConnection(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+            return new TCellEntry(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
         }
 
-        internal static FooConnection GetRouteData(int dstCol, int minIdx)
+        internal static TCellEntry GetRouteData(int dstCol, int minIdx)
         {
             // Uses the shared IconState.OldToNew instance, so IsIconState is true for the result.
-            return new FooConnection(dstCol, minIdx, IconState.OldToNew);
+            return new TCellEntry(dstCol, minIdx, IconState.OldToNew);
         }
 
-        internal FooConnection DoDeactivated(int minIdx)
+        internal TCellEntry DoDeactivated(int minIdx)
         {
-            return new FooConnection(DstCol, minIdx, EchoInput);
+            return new TCellEntry(DstCol, minIdx, EchoInput);
         }
 
-        internal FooConnection IsEndStmtAhead(int dstCol)
+        internal TCellEntry IsEndStmtAhead(int dstCol)
         {
-            return new FooConnection(dstCol, MinIdx, EchoInput);
+            return new TCellEntry(dstCol, MinIdx, EchoInput);
         }
 
-        internal FooConnection HasValidClaims(int offset)
+        internal TCellEntry HasValidClaims(int offset)
         {
             // The checked addition throws OverflowException only when the int sum overflows. A sum
             // above 16383 is still wrapped by the constructor's 14-bit mask.
-            return new FooConnection(checked(DstCol + offset), MinIdx, EchoInput);
+            return new TCellEntry(checked(DstCol + offset), MinIdx, EchoInput);
         }
 
         internal void GetProxy(IXlsStreamWriter writer, TSaveData context, int col, int mode)
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
             EchoInput.GetDocumentId(writer, col, utils);
         }
 
-        internal bool GetPeopleAsync(FooConnection other, int maxDstCol)
+        internal bool GetPeopleAsync(TCellEntry other, int maxDstCol)
         {
             // Two connections merge only when other is the very next DstCol, stays within
             // maxDstCol, and both wrap the same kind: MapEnumerator or IconState.
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
         internal void TryRemoveRule(IXlsStreamWriter writer, TSaveData context) { Actions.GetObjectsSize(writer, DstCol, MinIdx, context); }
 
         /// <summary>
-        /// Holds for Fileid and for default(FooConnection), where both fields are zero or null.
+        /// Holds for Fileid and for default(TCellEntry), where both fields are zero or null.
         /// </summary>
         public bool IsEmpty { get { return ReadOnlyS == 0 && EchoInput == null; }}
         internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, TCopyContext workflow) { EchoInput.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Built with zero fields and no request, so IsEmpty and HasNoRequest are true for it.
         /// </summary>
-        public static FooConnection Fileid = new FooConnection(0, 0, null);
+        public static TCellEntry Fileid = new TCellEntry(0, 0, null);
 
         #region Members read under their hash names
         // Each reads the data named in its body: the column and format index packed in ReadOnlyS,

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-    internal class Accent : CloudPageBlob
+    internal class Accent : TCellRangeRecord
  {
         public TCondFmtRule[] ExtraEmpty;
     /// <summary>

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         private TCondFmtRule[] rules;
         private bool isPivot;
         private EnumTypeExpr ranges;
-        internal CloudPageBlob ReplayedOtp;
+        internal TCellRangeRecord ReplayedOtp;
         internal HashSet<DefaultMaker> GroupField;
 
         internal Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList) : this(pivot, ruleList, rangeList, null)
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
             CheckTargets();
         }
 
-        public Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList, CloudPageBlob bounds)
+        public Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList, TCellRangeRecord bounds)
         {
             this.isPivot = pivot;
             this.rules = ruleList;
@@ -59,16 +59,16 @@ namespace FlexCel.XlsAdapter
         {
             if (this.ranges.kc9f4894f572547899aca8c5eee9c92be <= 0)
             {
-                this.ReplayedOtp = new CloudPageBlob();
+                this.ReplayedOtp = new TCellRangeRecord();
                 return;
             }
 
             // The box starts as a copy of the first range, so widening it never changes that range
             // itself.
-            this.ReplayedOtp = (CloudPageBlob)this.ranges[0].TestFindAll();
+            this.ReplayedOtp = (TCellRangeRecord)this.ranges[0].TestFindAll();
             for (int i = this.ranges.kc9f4894f572547899aca8c5eee9c92be - 1; i >= 0; i--)
             {
-                CloudPageBlob range = this.ranges[i];
+                TCellRangeRecord range = this.ranges[i];
                 if (range.MinValue < this.ReplayedOtp.MinValue)
                     this.ReplayedOtp.MinValue = range.MinValue;
                 if (range.PoolDisposed > this.ReplayedOtp.PoolDisposed)
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
             TCondFmtRule[] newRules = new TCondFmtRule[this.rules.Length];
             for (int index = 0; index < newRules.Length; index++)
                 newRules[index] = this.rules[index].FindByCode(sheetInfo);
-            return new Counted(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (CloudPageBlob)this.ReplayedOtp.TestFindAll());
+            return new Counted(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (TCellRangeRecord)this.ReplayedOtp.TestFindAll());
         }
 
         internal TConditionalFormat ParseGetAcl(ExceptionData data)

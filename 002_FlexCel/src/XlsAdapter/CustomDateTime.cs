@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TXlsCellRange HiWord(int index)
 		{
-			CloudPageBlob blob = this[index];
+			TCellRangeRecord blob = this[index];
 			if (blob.IsCollapsed) return null;
 			return blob.EmitScanField(true);
 		}
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void BasicDefault(TXlsCellRange range)
 		{
-			ClearExpired(CloudPageBlob.BindParameter(range, false));
+			ClearExpired(TCellRangeRecord.BindParameter(range, false));
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 					expanded = false;
 					for (int i = Count - 1; i >= 0; i--)
 					{
-						CloudPageBlob blob = this[i];
+						TCellRangeRecord blob = this[i];
 						if (!blob.NotOutputJson2(row1, col1, row2, col2)) continue;
 						if (blob.XmlAttribute < row1) { row1 = blob.XmlAttribute; expanded = true; }
 						if (blob.ValidationUrl > row2) { row2 = blob.ValidationUrl; expanded = true; }
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 				} while (expanded);
 			}
 
-			ClearExpired(new CloudPageBlob(row1, col1, row2, col2));
+			ClearExpired(new TCellRangeRecord(row1, col1, row2, col2));
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				CloudPageBlob blob = this[i];
+				TCellRangeRecord blob = this[i];
 				if (blob.GetElement(row, col)) return blob.EmitScanField(false);
 			}
 			return new TXlsCellRange(row, col, row, col);
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				CloudPageBlob blob = this[i];
+				TCellRangeRecord blob = this[i];
 				if (range.Left == -1 || blob.MinValue < range.Left) range.Left = blob.MinValue;
 				if (blob.PoolDisposed + 1 > range.Right) range.Right = blob.PoolDisposed + 1;
 				if (blob.ValidationUrl > range.Bottom) range.Bottom = blob.ValidationUrl;

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		internal bool Nobody;
 		internal bool StartTagExpr;
 		internal bool CurrentTabPage;
-		protected List<CloudPageBlob> MonitorExitSym;
+		protected List<TCellRangeRecord> MonitorExitSym;
 		/// <summary>
 		/// When false, every blob that is changed or split is passed to LoadFullName, which may
 		/// drop it at once.
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 			get { return Count; }
 		}
 
-		internal CloudPageBlob this[int index]
+		internal TCellRangeRecord this[int index]
 		{
 			get 
 			{
@@ -53,14 +53,14 @@ namespace FlexCel.XlsAdapter
 		internal EnumTypeExpr(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage)
 		{
 			MaxLoc = maxLoc;
-			MonitorExitSym = new List<CloudPageBlob>();
+			MonitorExitSym = new List<TCellRangeRecord>();
 			AllEscaped = allEscaped;
 			Nobody = nobody;
 			StartTagExpr = startTagExpr;
 			CurrentTabPage = currentTabPage;
 		}
 
-		internal void ClearExpired(CloudPageBlob blob)
+		internal void ClearExpired(TCellRangeRecord blob)
 		{
 			MonitorExitSym.Add(blob);
 		}
@@ -71,14 +71,14 @@ namespace FlexCel.XlsAdapter
 		/// shares its rows and touches it in columns. Only one merge is done, so a blob that
 		/// bridges two others still leaves two entries.
 		/// </summary>
-		internal void TriggerPaused(CloudPageBlob newBlob)
+		internal void TriggerPaused(TCellRangeRecord newBlob)
 		{
 			if (StartTagExpr)
 			{
 				//Merge and insert in the same time
 				for (int i = Count - 1; i >= 0; i--)
 				{
-					CloudPageBlob b = MonitorExitSym[i];
+					TCellRangeRecord b = MonitorExitSym[i];
 
 					if (b.MinValue == newBlob.MinValue && b.PoolDisposed == newBlob.PoolDisposed)
 					{
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 			MonitorExitSym.Add(newBlob);
 		}
 
-		internal void SlashName(int index, CloudPageBlob blob)
+		internal void SlashName(int index, TCellRangeRecord blob)
 		{
 			MonitorExitSym.Insert(index, blob);
 		}
@@ -152,12 +152,12 @@ namespace FlexCel.XlsAdapter
 			// read in count back in
 			DatabaseSetup.OnLeave1(ref stream, ref offset, blobCount);
       
-			byte[] blobData = new byte[CloudPageBlob.xe2870e2deede45f6aa126ae7993df263];
+			byte[] blobData = new byte[TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263];
 
 			// read in blobs
 			for (int i = 0; i < BitConverter.ToUInt16(blobCount, 0); ++i)
 			{
-				CloudPageBlob blob = new CloudPageBlob();
+				TCellRangeRecord blob = new TCellRangeRecord();
 
 				DatabaseSetup.OnLeave1(ref stream, ref offset, blobData);
 				blob.Split1(blobData, Nobody);
@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
 			{
-				writer.CreatePush(this[i].TestPullTwice(Nobody), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
+				writer.CreatePush(this[i].TestPullTwice(Nobody), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 			// at offset page * pageSize.
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
 			{
-				writer.CreatePush(this[j].TestPullTwice(Nobody), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
+				writer.CreatePush(this[j].TestPullTwice(Nobody), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
 				j = EnsureStarted(range, j);
 			}
 		}
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		internal long SeatRow(int totalCount, int headerSize)
 		{
 			//These values are hardcoded since the size of the blobs never changes nor the format of the header.
-			return ((6 + headerSize) * CreateFolding(totalCount) + CloudPageBlob.xe2870e2deede45f6aa126ae7993df263 * totalCount);
+			return ((6 + headerSize) * CreateFolding(totalCount) + TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263 * totalCount);
 		}
 
 		/// <summary>
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		internal int GetElementType(int page, int totalCount, int headerSize)
 		{
 			int localCount = ChangePassword(page, totalCount);
-			return 2 +  headerSize + localCount * CloudPageBlob.xe2870e2deede45f6aa126ae7993df263;
+			return 2 +  headerSize + localCount * TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263;
 		}
 
 		/// <summary>Test the list against the given range. Returns the count of all blobs that are inside the given area</summary>
@@ -288,13 +288,13 @@ namespace FlexCel.XlsAdapter
 			if (source.MonitorExitSym == this.MonitorExitSym) XlsMessages.ThrowException(XlsErr.ErrInternal);
 
 
-			List<CloudPageBlob> thisList = this.MonitorExitSym;
+			List<TCellRangeRecord> thisList = this.MonitorExitSym;
 			// Capacity is raised once, so the loop adds without repeated reallocation.
 			thisList.Capacity += source.Count;
 
 			for (int i = 0; i < source.Count; i++)
 			{
-				CloudPageBlob blob = (CloudPageBlob)source[i].TestFindAll();
+				TCellRangeRecord blob = (TCellRangeRecord)source[i].TestFindAll();
 
 				MonitorExitSym.Add(blob);
 			}
@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
 		/// clipped to Max_Rows. The bottom is clamped against the new top, and false means the blob
 		/// became empty and must be removed.
 		/// </summary>
-		private static bool ReadAllTags(CloudPageBlob blob, TXlsCellRange area, int count)
+		private static bool ReadAllTags(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
 			if (blob.XmlAttribute >= area.Top) 
 				blob.XmlAttribute = FlexCel.Core.LeafMFunc.GetColorPoints(blob.XmlAttribute, 
@@ -322,10 +322,10 @@ namespace FlexCel.XlsAdapter
 		/// Splits blob at col: blob keeps the columns up to col and a copy taking col+1 onwards is
 		/// appended at the end of the list.
 		/// </summary>
-		private void GetTaskID(CloudPageBlob blob, int col)
+		private void GetTaskID(TCellRangeRecord blob, int col)
 		{
 			//Creates right part of the selection.
-			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
 			newBlob.MinValue = col + 1;
 			blob.PoolDisposed = col;
 			ClearExpired(newBlob);
@@ -335,10 +335,10 @@ namespace FlexCel.XlsAdapter
 		/// Splits blob at col: blob keeps col onwards and a copy taking the columns before col is
 		/// appended at the end.
 		/// </summary>
-		private void GetFileInfo(CloudPageBlob blob, int col)
+		private void GetFileInfo(TCellRangeRecord blob, int col)
 		{
 			//Creates left part of selection.
-			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
 			newBlob.PoolDisposed = col - 1;
 			blob.MinValue = col;
 			ClearExpired(newBlob);
@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Same as ReadAllTags but for columns, using area.ColCount and Max_Columns.
 		/// </summary>
-		private static bool ByteAndUShort(CloudPageBlob blob, TXlsCellRange area, int count)
+		private static bool ByteAndUShort(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
 			if (blob.MinValue >= area.Left) 
 				blob.MinValue = FlexCel.Core.LeafMFunc.GetColorPoints(blob.MinValue, 
@@ -363,10 +363,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Splits blob at row: blob keeps rows up to row and an appended copy takes row+1 onwards.
 		/// </summary>
-		private void GetBlobImpl(CloudPageBlob blob, int row)
+		private void GetBlobImpl(TCellRangeRecord blob, int row)
 		{
 			//Creates bottom part of the selection.
-			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
 			newBlob.XmlAttribute = row + 1;
 			blob.ValidationUrl = row;
 			
@@ -376,10 +376,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Splits blob at row: blob keeps row onwards and an appended copy takes the rows above it.
 		/// </summary>
-		private void AlterUrl(CloudPageBlob blob, int row)
+		private void AlterUrl(TCellRangeRecord blob, int row)
 		{
 			//Creates top part of selection.
-			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
 			newBlob.ValidationUrl = row - 1;
 			blob.XmlAttribute = row;
 			
@@ -578,9 +578,9 @@ namespace FlexCel.XlsAdapter
 		/// area widths or heights times the shift, and ExecuteAfter reports an error when the
 		/// result passes the sheet limits.
 		/// </summary>
-		private void TestIncLong(CloudPageBlob blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int rowShift, int colShift)
+		private void TestIncLong(TCellRangeRecord blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int rowShift, int colShift)
 		{
-			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
 			DatabaseSetup.ExecuteAfter(ref newBlob.MinValue, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 			DatabaseSetup.ExecuteAfter(ref newBlob.PoolDisposed, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 			DatabaseSetup.ExecuteAfter(ref newBlob.XmlAttribute, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 		/// whole area height (or width), one blob covers all nrows (ncols) copies; otherwise one
 		/// blob per copy is made and cut to the area. The change bounds only ever widen.
 		/// </summary>
-		private void CacheInMemory(List<CloudPageBlob> newBlobs, CloudPageBlob blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
+		private void CacheInMemory(List<TCellRangeRecord> newBlobs, TCellRangeRecord blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
 		{
 			//Create new blobs
 			if (nrows > 0)
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
 				if (blob.XmlAttribute <= area.Top && 
 					blob.ValidationUrl >= area.Bottom)
 				{
-					CloudPageBlob newBlob = new CloudPageBlob();
+					TCellRangeRecord newBlob = new TCellRangeRecord();
 					newBlob.AzureOptions = blob.AzureOptions;
 					newBlob.XmlAttribute = numFirstRow;
 					newBlob.ValidationUrl = numFirstRow + nr - 1;
@@ -626,7 +626,7 @@ namespace FlexCel.XlsAdapter
 				{
 					for (int i = 0; i < nrows; i++)
 					{
-						CloudPageBlob newBlob = new CloudPageBlob();
+						TCellRangeRecord newBlob = new TCellRangeRecord();
 						newBlob.AzureOptions = blob.AzureOptions;
 
 						newBlob.XmlAttribute = numFirstRow +area.RowCount*i;
@@ -657,7 +657,7 @@ namespace FlexCel.XlsAdapter
 				if (blob.MinValue <= area.Left && 
 					blob.PoolDisposed >= area.Right)
 				{
-					CloudPageBlob newBlob = new CloudPageBlob();
+					TCellRangeRecord newBlob = new TCellRangeRecord();
 					newBlob.AzureOptions = blob.AzureOptions;
 					newBlob.MinValue = numFirstCol;
 					newBlob.PoolDisposed = numFirstCol + nc - 1;
@@ -676,7 +676,7 @@ namespace FlexCel.XlsAdapter
 				{
 					for (int i = 0; i < ncols; i++)
 					{
-						CloudPageBlob newBlob = new CloudPageBlob();
+						TCellRangeRecord newBlob = new TCellRangeRecord();
 						newBlob.AzureOptions = blob.AzureOptions;
 
 						newBlob.MinValue = numFirstCol + area.ColCount*i;
@@ -721,7 +721,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Count; i++) 
 			{
 				//If blob is inside, move and update.
-				CloudPageBlob blob = this[i];
+				TCellRangeRecord blob = this[i];
 
 				if (blob.XmlAttribute >= newTop && blob.ValidationUrl <= newBottom && blob.MinValue >= newLeft && blob.PoolDisposed <= newRight)
 				{
@@ -751,7 +751,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// With CurrentTabPage, copies are held until both loops end, so the column pass does
 			// not see the blobs made by the row pass.
-			List<CloudPageBlob> addBlobs = CurrentTabPage? new List<CloudPageBlob>() : null;
+			List<TCellRangeRecord> addBlobs = CurrentTabPage? new List<TCellRangeRecord>() : null;
 
 			if (nrows > 0)
 			{
@@ -763,7 +763,7 @@ namespace FlexCel.XlsAdapter
 				// tot is fixed so blobs added during the loop are not scanned again.
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
-					CloudPageBlob blob = this[i];
+					TCellRangeRecord blob = this[i];
 					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
 					{
 						if (area.Top >= numFirstRow)
@@ -809,7 +809,7 @@ namespace FlexCel.XlsAdapter
 
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
-					CloudPageBlob blob = this[i];
+					TCellRangeRecord blob = this[i];
 					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
 					{
 						if (area.Left >= numFirstCol)
@@ -848,7 +848,7 @@ namespace FlexCel.XlsAdapter
 
 			if (addBlobs != null)
 			{
-				foreach (CloudPageBlob newBlob in addBlobs) TriggerPaused(newBlob);
+				foreach (TCellRangeRecord newBlob in addBlobs) TriggerPaused(newBlob);
 			}
 		}
 
@@ -858,7 +858,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void IsXmlType(TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
 		{
-			List<CloudPageBlob> addBlobs = new List<CloudPageBlob>();
+			List<TCellRangeRecord> addBlobs = new List<TCellRangeRecord>();
 
 			if (nrows > 0)
 			{
@@ -869,7 +869,7 @@ namespace FlexCel.XlsAdapter
 
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
-					CloudPageBlob blob = this[i];
+					TCellRangeRecord blob = this[i];
 					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
 					{
 						CacheInMemory(addBlobs, blob, new TXlsCellRange(rowsExtended, area.Left, otherRows, area.Right), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
@@ -886,7 +886,7 @@ namespace FlexCel.XlsAdapter
 
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
-					CloudPageBlob blob = this[i];
+					TCellRangeRecord blob = this[i];
 					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
 					{
 						CacheInMemory(addBlobs, blob, new TXlsCellRange(area.Top, colsExtended, area.Bottom, otherCols), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
@@ -948,7 +948,7 @@ namespace FlexCel.XlsAdapter
 		internal FlexCel.Core.TCellRef GetMock()
 		{
 			FlexCel.Core.TCellRef dims = null;
-			foreach (CloudPageBlob b in MonitorExitSym)
+			foreach (TCellRangeRecord b in MonitorExitSym)
 			{
 				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
 				{
@@ -973,7 +973,7 @@ namespace FlexCel.XlsAdapter
 			{
 				for (int i = 0; i < ranges.Length; i++)
 				{
-					newList.ClearExpired(CloudPageBlob.BindParameter(ranges[i], option));
+					newList.ClearExpired(TCellRangeRecord.BindParameter(ranges[i], option));
 				}
 			}
 

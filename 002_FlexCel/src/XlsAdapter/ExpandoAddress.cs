@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	class ExpandoAddress: CloudPageBlob, IComparable<ExpandoAddress>
+	class ExpandoAddress: TCellRangeRecord, IComparable<ExpandoAddress>
 	{
 		[Borrower]
 		public TCondFmtRule Inherit;

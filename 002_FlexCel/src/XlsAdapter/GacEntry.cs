@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class GacEntry<T> where T : CloudPageBlob
+    internal class GacEntry<T> where T : TCellRangeRecord
     {
         #region Private Members
 
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             else Spinner = Spinner.ForbiddenIfNot(item);
         }
 
-        public System.Collections.Generic.List<T> DrawGrid(int distinctWay, int WorkbookWide, out CloudPageBlob found)
+        public System.Collections.Generic.List<T> DrawGrid(int distinctWay, int WorkbookWide, out TCellRangeRecord found)
         {
             // An empty set returns null rather than an empty list, and found is null too.
             if (Spinner == null)

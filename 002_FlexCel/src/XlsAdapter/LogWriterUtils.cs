@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			DatabaseSetup.OnLeave1(ref tempIt1, ref sourceIndex, headBytes);
 			// One buffer is reused for every entry, so Split1 must take what it needs before the
 			// next read.
-			byte[] data = new byte[CloudPageBlob.RecordSize];
+			byte[] data = new byte[TCellRangeRecord.RecordSize];
 
 			for (int i = 0; i < BitConverter.ToUInt16(headBytes, 0); i++)
 			{

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 				int left = FlexCel.Core.HexFixture.ApplyWith(data, pos + 4);
 				int right = FlexCel.Core.HexFixture.ApplyWith(data, pos + 6);
 				pos += 8;
-				// A range to the last row or column of xls is read as one to the last of the engine (FlxConsts.KeepXlsFullRanges), as CloudPageBlob reads it.
+				// A range to the last row or column of xls is read as one to the last of the engine (FlxConsts.KeepXlsFullRanges), as TCellRangeRecord reads it.
 				if (top < 65535) bottom = TypeClass.Test3Keys(bottom);
 				if (left < 255) right = TypeClass.Repeat1(right);
 				AddRange(new TXlsCellRange(top, left, bottom, right));

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A cell range with zero-based bounds, the base of the ranges that the range index
 	/// (<see cref="StartReader{T}"/>) holds: merged cells, the ranges of conditional formats and of
-	/// data validations. Its xls form is the one of <see cref="CloudPageBlob"/>: first row, last row,
+	/// data validations. Its xls form is the one of <see cref="TCellRangeRecord"/>: first row, last row,
 	/// first column and last column, 16 bits each.
 	/// </summary>
 	internal class ParentMenuAuto
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Size in bytes of the range in an xls record.
 		/// </summary>
-		internal static int IsDisplayClass => CloudPageBlob.RecordSize;
+		internal static int IsDisplayClass => TCellRangeRecord.RecordSize;
 
 		/// <summary>
 		/// The range as an xls record writes it; with clampToLimits, bounds past the last row or column of
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte[] FromJson(bool clampToLimits)
 		{
-			return new CloudPageBlob(SegmentMatch, Locked, Track, LeasedValue).TestPullTwice(clampToLimits);
+			return new TCellRangeRecord(SegmentMatch, Locked, Track, LeasedValue).TestPullTwice(clampToLimits);
 		}
 		#endregion
 	}

@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private void GetQueryAsync(string groupKeyword, CloudPageBlob viewmodelType)
+		private void GetQueryAsync(string groupKeyword, TCellRangeRecord viewmodelType)
 		{
 			if (viewmodelType == null)
 			{

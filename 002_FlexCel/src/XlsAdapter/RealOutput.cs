@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// or lie in an area. It keeps the ranges in the order they were added and looks through all of
 	/// them for each question.
 	/// </summary>
-	internal class RealOutput<T> where T : CloudPageBlob
+	internal class RealOutput<T> where T : TCellRangeRecord
 	{
 		private readonly List<T> Items = new List<T>();
 
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// The ranges that hold the cell (row, col) (0 based), in the order they were added; found is the
 		/// last of them (the one added last wins where ranges overlap), or null when none holds it.
 		/// </summary>
-		internal List<T> GoHome(int row, int col, out CloudPageBlob found)
+		internal List<T> GoHome(int row, int col, out TCellRangeRecord found)
 		{
 			found = null;
 			List<T> result = new List<T>();

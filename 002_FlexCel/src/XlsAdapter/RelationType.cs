@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A hyperlink record, linking a range of cells to a url, a file or a place in the workbook.
 	/// </summary>
-	internal class RelationType: CloudPageBlob, IComparable
+	internal class RelationType: TCellRangeRecord, IComparable
 	{
 		#region Private Members
 		/// <summary>

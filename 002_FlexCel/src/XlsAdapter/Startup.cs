@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 		/// first, then the function or operator that uses them. Kinds not listed return null, and
 		/// the record is then written with no formula.
 		/// </summary>
-		public static TParsedTokenList TestCleanup(TCondFmtRule workDefaultRB, FlexCel.Core.TTokenCache converterName, CloudPageBlob validationsDep)
+		public static TParsedTokenList TestCleanup(TCondFmtRule workDefaultRB, FlexCel.Core.TTokenCache converterName, TCellRangeRecord validationsDep)
 		{
 			switch (workDefaultRB.WasSelected)
 			{
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		/// through IF. Otherwise the cell is compared against the N-th largest or smallest value.
 		/// ConfirmName switches SMALL/LARGE, the percent form's MIN/MAX and the comparison direction.
 		/// </summary>
-		private static TParsedTokenList AddSyntaxError(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
+		private static TParsedTokenList AddSyntaxError(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, TCellRangeRecord headerWithoutChecksum) 
 		{
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
 		/// combined in AND with NOT(ISBLANK(cell)), so empty cells never match. Only the comparison
 		/// token differs between the two kinds.
 		/// </summary>
-		private static TParsedTokenList AppendFormat(FlexCel.Core.TTokenCache addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
+		private static TParsedTokenList AppendFormat(FlexCel.Core.TTokenCache addAddressMap, TCellRangeRecord clearServicesEnum, bool invokeId) 
 		{
 			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 		/// error and blank cells are left out of AVERAGE. PendingCalls chooses above or below, and
 		/// BiPowersOfTen chooses whether equal values match.
 		/// </summary>
-		private static TParsedTokenList CheckNode(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache AVERAGE, CloudPageBlob checkFunc) 
+		private static TParsedTokenList CheckNode(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache AVERAGE, TCellRangeRecord checkFunc) 
 		{
 			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
@@ -741,7 +741,7 @@ namespace FlexCel.XlsAdapter
 		/// Standard-deviation form: the cell is compared with AVERAGE(range) plus LastCheckin ×
 		/// STDEVP(range). For example, 2 below the average gives an offset of -2 × STDEVP.
 		/// </summary>
-		private static TParsedTokenList RegisterRef(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache kernFunc, CloudPageBlob kernFunc2)
+		private static TParsedTokenList RegisterRef(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache kernFunc, TCellRangeRecord kernFunc2)
 		{
 			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
 			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class TTable : CloudPageBlob
+	internal class TTable : TCellRangeRecord
 	{
 		internal string TableComment;
 		internal int TableId;

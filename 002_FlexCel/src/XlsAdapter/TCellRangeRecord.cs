@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter;
 /// A cell range record with zero-based bounds. The fields hold first row, last row, first column
 /// and last column in that order in the byte layout.
 /// </summary>
-internal class CloudPageBlob
+internal class TCellRangeRecord
 {
     #region Fields
     internal int XmlAttribute;
@@ -21,9 +21,9 @@ internal class CloudPageBlob
     #endregion
 
 	#region Constructor
-	internal CloudPageBlob() { }
+	internal TCellRangeRecord() { }
 
-    internal CloudPageBlob(int firstRow, int firstCol, int lastRow, int lastCol)
+    internal TCellRangeRecord(int firstRow, int firstCol, int lastRow, int lastCol)
 	{
         XmlAttribute = firstRow;
         MinValue = firstCol;
@@ -180,13 +180,13 @@ internal class CloudPageBlob
     /// Converts back from EmitScanField; with oneBased, each bound is decreased by 1, e.g. Top 1
     /// becomes row 0.
     /// </summary>
-    internal static CloudPageBlob BindParameter(FlexCel.Core.TXlsCellRange range, bool oneBased)
+    internal static TCellRangeRecord BindParameter(FlexCel.Core.TXlsCellRange range, bool oneBased)
     {
         int delta = (oneBased ? (-1) : 0);
 
         checked
         {
-            return new CloudPageBlob(range.Top + delta, range.Left + delta, range.Bottom + delta, range.Right + delta);
+            return new TCellRangeRecord(range.Top + delta, range.Left + delta, range.Bottom + delta, range.Right + delta);
         }
     }
 
@@ -222,7 +222,7 @@ internal class CloudPageBlob
     /// Overlap test: true when the two ranges share at least one cell, with edges counted as
     /// inclusive.
     /// </summary>
-    internal bool UrlEncoded(CloudPageBlob other)
+    internal bool UrlEncoded(TCellRangeRecord other)
     {
         if (other.XmlAttribute > ValidationUrl)
         {

@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter {
         /// This runs in two passes. With sizeOnly set it only computes size and returns null.
         /// Otherwise it builds the whole record, and size then equals the buffer length.
         /// </summary>
-        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TextLocation styles, TCondFmtRule format, EnumTypeExpr ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
+        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TextLocation styles, TCondFmtRule format, TCellRangeRecordList ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
             size = 0;
 
             byte[] formula1Data = null;

@@ -160,7 +160,7 @@ internal static class AsyncEndpoint
         writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
     }
 
-    private static int RotateLeft(TCondFmtRule[] entries, EnumTypeExpr range, IXlsStreamWriter writer, TSaveData options, out UrlHelper helper)
+    private static int RotateLeft(TCondFmtRule[] entries, TCellRangeRecordList range, IXlsStreamWriter writer, TSaveData options, out UrlHelper helper)
     {
         // Sorting a copy keeps the range's own entry order unchanged for the later extra-entry
         // pass.
@@ -171,7 +171,7 @@ internal static class AsyncEndpoint
         return UpdateMessage(range, writer, options, sorted, out helper);
     }
 
-    private static int UpdateMessage(EnumTypeExpr range, IXlsStreamWriter writer,
+    private static int UpdateMessage(TCellRangeRecordList range, IXlsStreamWriter writer,
         TSaveData options, TCondFmtRule[] entries, out UrlHelper helper)
     {
         helper = null;
@@ -211,7 +211,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int CreatePool(TCondFmtRule[] entries, EnumTypeExpr range, IXlsStreamWriter writer, TSaveData options)
+    private static int CreatePool(TCondFmtRule[] entries, TCellRangeRecordList range, IXlsStreamWriter writer, TSaveData options)
     {
         var len = 0;
         for (var j = 0; j < entries.Length; j++)
@@ -223,7 +223,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int PrintDouble(TCondFmtRule entry, EnumTypeExpr range, IXlsStreamWriter writer,
+    private static int PrintDouble(TCondFmtRule entry, TCellRangeRecordList range, IXlsStreamWriter writer,
         TSaveData options)
     {
         var ret = AnyNode.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
@@ -243,7 +243,7 @@ internal static class AsyncEndpoint
     /// Counts entries that need a fallback, capped at 3 to match UpdateMessage; when all are
     /// accepted it is simply the entry count.
     /// </summary>
-    private static int InferWithType(TextLocation location, TCondFmtRule[] entries, EnumTypeExpr range,
+    private static int InferWithType(TextLocation location, TCondFmtRule[] entries, TCellRangeRecordList range,
         bool allFixed)
     {
         if (allFixed)
@@ -262,7 +262,7 @@ internal static class AsyncEndpoint
         return count;
     }
 
-    private static bool AddDependency(TextLocation location, TCondFmtRule[] entries, EnumTypeExpr range)
+    private static bool AddDependency(TextLocation location, TCondFmtRule[] entries, TCellRangeRecordList range)
     {
         for (var i = 0; i < entries.Length; i++)
         {
@@ -277,7 +277,7 @@ internal static class AsyncEndpoint
     /// Kinds 2 to 4 are always accepted; kinds 5 to 17 only when the range is not a single unit,
     /// that is when the count is not 1.
     /// </summary>
-    private static bool AddToNamespace(TextLocation location, TCondFmtRule entry, EnumTypeExpr range)
+    private static bool AddToNamespace(TextLocation location, TCondFmtRule entry, TCellRangeRecordList range)
     {
         var kind = (int)entry.WasSelected;
         if (kind >= 2 && kind <= 4)
@@ -309,7 +309,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int NewLines2(TCondFmtRule entry, TCellRangeRecord blob, EnumTypeExpr range, IXlsStreamWriter writer,
+    private static int NewLines2(TCondFmtRule entry, TCellRangeRecord blob, TCellRangeRecordList range, IXlsStreamWriter writer,
         TSaveData options, bool isExtra, int index, int position)
     {
         var ret = GenInterface.Rotate(options.AdditionMask, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,

@@ -19,9 +19,9 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-		internal EnumTypeExpr ForModel()
+		internal TCellRangeRecordList ForModel()
 		{
-            EnumTypeExpr Result = new EnumTypeExpr(513, true, true, false, true);
+            TCellRangeRecordList Result = new TCellRangeRecordList(513, true, true, false, true);
             // The expression points 12 bytes past NextLabelIndex in this record's data.
             Result.MakeVisible(this, checked(NextLabelIndex + 12));
 			return Result;

@@ -10,16 +10,16 @@ namespace FlexCel.XlsAdapter
         internal const int SingleThread = 513;
         private TCondFmtRule[] rules;
         private bool isPivot;
-        private EnumTypeExpr ranges;
+        private TCellRangeRecordList ranges;
         internal TCellRangeRecord ReplayedOtp;
         internal HashSet<DefaultMaker> GroupField;
 
-        internal Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList) : this(pivot, ruleList, rangeList, null)
+        internal Counted(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList) : this(pivot, ruleList, rangeList, null)
         {
             CheckTargets();
         }
 
-        public Counted(bool pivot, TCondFmtRule[] ruleList, EnumTypeExpr rangeList, TCellRangeRecord bounds)
+        public Counted(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList, TCellRangeRecord bounds)
         {
             this.isPivot = pivot;
             this.rules = ruleList;
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
             set { this.isPivot = value; }
         }
 
-        public EnumTypeExpr xcccdd6325a96400bb1314c5014c693b3
+        public TCellRangeRecordList xcccdd6325a96400bb1314c5014c693b3
         {
             get { return this.ranges; }
             set { this.ranges = value; }
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal Counted TestHelloWorld(TCopyContext sheetInfo)
         {
-            EnumTypeExpr newRanges = new EnumTypeExpr(this.ranges.MaxLoc, this.ranges.AllEscaped, this.ranges.Nobody, this.ranges.StartTagExpr, this.ranges.CurrentTabPage);
+            TCellRangeRecordList newRanges = new TCellRangeRecordList(this.ranges.MaxLoc, this.ranges.AllEscaped, this.ranges.Nobody, this.ranges.StartTagExpr, this.ranges.CurrentTabPage);
             newRanges.TestGreyscale(this.ranges);
             TCondFmtRule[] newRules = new TCondFmtRule[this.rules.Length];
             for (int index = 0; index < newRules.Length; index++)
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
             CondFmtError condFmtError = condFormat.CheckIsValid();
             if (condFmtError != CondFmtError.NoError)
                 FlxMessages.ThrowException(condFmtError);
-            EnumTypeExpr newRanges = EnumTypeExpr.AddOnce(SingleThread, true, true, false, true, condFormat.Ranges, true);
+            TCellRangeRecordList newRanges = TCellRangeRecordList.AddOnce(SingleThread, true, true, false, true, condFormat.Ranges, true);
             TCondFmtRule[] newRules = new TCondFmtRule[condFormat.Rules.Length];
             for (int rule = 0; rule < newRules.Length; rule++)
                 newRules[rule] = TCondFmtRule.CtorDefault(condFormat.Rules[rule], workbook, order);

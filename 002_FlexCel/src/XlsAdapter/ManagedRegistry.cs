@@ -337,11 +337,11 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Changes the ranges through the sheet's range list (the one the conditional formats keep theirs in); the first
 		/// cell, from which the relative references of the formulas are written, becomes the first cell of the ranges
-		/// left, as the xlsx reader takes it (EnumTypeExpr.GetMock).
+		/// left, as the xlsx reader takes it (TCellRangeRecordList.GetMock).
 		/// </summary>
-		private void ChangeRanges(Action<EnumTypeExpr> change)
+		private void ChangeRanges(Action<TCellRangeRecordList> change)
 		{
-			EnumTypeExpr ranges = EnumTypeExpr.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
+			TCellRangeRecordList ranges = TCellRangeRecordList.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
 			change(ranges);
 			fRanges.Clear();
 			fRanges.AddRange(ranges.TraceWindow(false));
@@ -359,9 +359,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private const int MaxRangesPerRecord = 432;
 
-		private EnumTypeExpr XlsRanges(TXlsCellRange range, out int count)
+		private TCellRangeRecordList XlsRanges(TXlsCellRange range, out int count)
 		{
-			EnumTypeExpr result = EnumTypeExpr.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
+			TCellRangeRecordList result = TCellRangeRecordList.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
 			count = range == null ? result.Count : result.TestDoc(range);
 			return result;
 		}
@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 		internal int XlsRecordCount(TXlsCellRange range)
 		{
 			int count;
-			EnumTypeExpr ranges = XlsRanges(range, out count);
+			TCellRangeRecordList ranges = XlsRanges(range, out count);
 			return count == 0 ? 0 : ranges.CreateFolding(count);
 		}
 
@@ -458,7 +458,7 @@ namespace FlexCel.XlsAdapter
 		internal long XlsSize(TWorkbookGlobals globals, TXlsCellRange range)
 		{
 			int count;
-			EnumTypeExpr ranges = XlsRanges(range, out count);
+			TCellRangeRecordList ranges = XlsRanges(range, out count);
 			if (count == 0) return 0;
 			return ranges.SeatRow(count, XlsRuleBytes(globals).Length);
 		}
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
 		internal void WriteXls(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			int count;
-			EnumTypeExpr ranges = XlsRanges(range, out count);
+			TCellRangeRecordList ranges = XlsRanges(range, out count);
 			if (count == 0) return;
 			byte[] rule = XlsRuleBytes(data.EndXPos);
 			for (int i = 0; i < ranges.CreateFolding(count); i++)

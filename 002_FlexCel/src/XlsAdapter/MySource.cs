@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Represents a location element.
     /// </summary>
-    internal class MySource: EnumTypeExpr
+    internal class MySource: TCellRangeRecordList
     {
         private FlexCel.Core.TXlsCellRange DocA2;
         private int RequireSuccess;

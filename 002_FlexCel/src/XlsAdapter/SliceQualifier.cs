@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		/// make a new conditional format over ranges in target. Nothing is added when every rule had a
 		/// match.
 		/// </summary>
-		internal void MakeReadOnly(SliceQualifier target, bool pivot, EnumTypeExpr ranges, List<TCondFmtRule> rules)
+		internal void MakeReadOnly(SliceQualifier target, bool pivot, TCellRangeRecordList ranges, List<TCondFmtRule> rules)
 		{
 			List<TCondFmtRule> newRules = null;
 			for (int i = 0; i < rules.Count; i++)

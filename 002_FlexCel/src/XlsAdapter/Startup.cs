@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		/// always receives the total size. When maintainRtt is true, only that size is computed and
 		/// null is returned.
 		/// </summary>
-		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TextLocation cLTable, TCondFmtRule workDefaultRB, EnumTypeExpr inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
+		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TextLocation cLTable, TCondFmtRule workDefaultRB, TCellRangeRecordList inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
 		{
 			varNesting = 0;
 			byte[] cf;

@@ -189,11 +189,11 @@ namespace FlexCel.XlsAdapter
                         rules[i].EndMethod(0 - top.Row, 0 - top.Col);
                     }
 
-                    sheet.ResetContent.MakeReadOnly(sheet.ResetContent,  pivot,  (EnumTypeExpr.AddOnce(513, true, true, false, true, ranges, false)), rules);
+                    sheet.ResetContent.MakeReadOnly(sheet.ResetContent,  pivot,  (TCellRangeRecordList.AddOnce(513, true, true, false, true, ranges, false)), rules);
                 }
                 else
                 {
-                    sheet.ResetContent.FixUpOldFormat(new Counted(pivot, rules.ToArray(), EnumTypeExpr.AddOnce(513, true, true, false, true, ranges, false)));
+                    sheet.ResetContent.FixUpOldFormat(new Counted(pivot, rules.ToArray(), TCellRangeRecordList.AddOnce(513, true, true, false, true, ranges, false)));
                     sheet.ResetContent.AppRelative(rules);
                 }
             }

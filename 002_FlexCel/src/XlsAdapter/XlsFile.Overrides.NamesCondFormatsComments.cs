@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 				Counted cf = condFormats[i];
 				if (cf.f782ef720e30741a281a1d5a90609cd59 == null || cf.xcccdd6325a96400bb1314c5014c693b3 == null) continue;
 				if (cf.ReplayedOtp != null && !cf.ValidateSecret(cell)) continue;
-				EnumTypeExpr ranges = cf.xcccdd6325a96400bb1314c5014c693b3;
+				TCellRangeRecordList ranges = cf.xcccdd6325a96400bb1314c5014c693b3;
 				bool inside = false;
 				for (int k = 0; k < ranges.Count && !inside; k++) inside = ranges[k].GetElement(r, c);
 				if (!inside) continue;

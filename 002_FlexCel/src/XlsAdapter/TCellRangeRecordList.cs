@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <comment>This class will keep a list of blobs. It can automatically merge contiguous blobs.</comment>
-	internal class EnumTypeExpr
+	internal class TCellRangeRecordList
 	{
 		/// <summary>
 		/// Upper bound on blobs per written page; ChangePassword, CreateFolding and the writers all
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			MonitorExitSym.Clear();
 		}
 
-		internal EnumTypeExpr(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage)
+		internal TCellRangeRecordList(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage)
 		{
 			MaxLoc = maxLoc;
 			MonitorExitSym = new List<TCellRangeRecord>();
@@ -276,9 +276,9 @@ namespace FlexCel.XlsAdapter
 			return found;
 		}
 
-		/// <summary>Copies the contents of another EnumTypeExpr to this.</summary>
+		/// <summary>Copies the contents of another TCellRangeRecordList to this.</summary>
 		/// <param name="source">List to copy from</param>
-		internal void TestGreyscale(EnumTypeExpr source)
+		internal void TestGreyscale(TCellRangeRecordList source)
 		{
 			// Any blob list given is copied one blob at a time, so later edits to either list do
 			// not affect the other.
@@ -966,9 +966,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Builds a list from ranges with no merging; a null array gives an empty list.
 		/// </summary>
-		internal static EnumTypeExpr AddOnce(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage, TXlsCellRange[] ranges, bool option)
+		internal static TCellRangeRecordList AddOnce(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage, TXlsCellRange[] ranges, bool option)
 		{
-			EnumTypeExpr newList = new EnumTypeExpr(maxLoc, allEscaped, nobody, startTagExpr, currentTabPage);
+			TCellRangeRecordList newList = new TCellRangeRecordList(maxLoc, allEscaped, nobody, startTagExpr, currentTabPage);
 			if (ranges != null)
 			{
 				for (int i = 0; i < ranges.Length; i++)

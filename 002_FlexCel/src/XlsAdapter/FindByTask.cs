@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// The group of the option button of the shape container, ordered as the group's links go (the
 		/// first button first). False when the container holds no option button.
 		/// </summary>
-		internal bool NameForType(IfExpr container, out List<TClientData> group, IRowColSize sizes)
+		internal bool NameForType(TShapeContainer container, out List<TClientData> group, IRowColSize sizes)
 		{
 			group = null;
 			if (container == null) return false;

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Shape group container (<see cref="PreludeScript"/>).</summary>
 		StateExpandUp = 0xF003,
 
-		/// <summary>Shape container (<see cref="IfExpr"/>).</summary>
+		/// <summary>Shape container (<see cref="TShapeContainer"/>).</summary>
 		Century = 0xF004,
 
 		/// <summary>Rule (solver) container (<see cref="TypeTreeNode"/>).</summary>

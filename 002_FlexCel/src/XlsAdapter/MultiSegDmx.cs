@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Returns null when ExtDir is missing, the index is out of range, or no IfExpr is found at
+        /// Returns null when ExtDir is missing, the index is out of range, or no TShapeContainer is found at
         /// either level.
         /// </summary>
         internal TShapeOptionsRecord QueryCommits(int script)
@@ -51,14 +51,14 @@ namespace FlexCel.XlsAdapter
             if (preludeScript != null && preludeScript.CommandCaches.Count > script)
                 originDest = preludeScript.CommandCaches[script];
 
-            // The connector may be an IfExpr itself, or a PreludeScript whose first connector is
+            // The connector may be an TShapeContainer itself, or a PreludeScript whose first connector is
             // one; only those two levels are searched.
-            IfExpr ifExpr = originDest as IfExpr;
+            TShapeContainer ifExpr = originDest as TShapeContainer;
             if (ifExpr != null) return ifExpr.TexCoords;
 
             preludeScript = originDest as PreludeScript;
             if (preludeScript == null || preludeScript.CommandCaches.Count < 1) return null;
-            ifExpr = preludeScript.CommandCaches[0] as IfExpr;
+            ifExpr = preludeScript.CommandCaches[0] as TShapeContainer;
             if (ifExpr == null) return null;
             return ifExpr.TexCoords;
         }

@@ -195,14 +195,14 @@ namespace FlexCel.XlsAdapter
 		protected void ToDocument()
 		{
 			if (InlineField.CompileTasks != null) InlineField.CompileTasks.TestRgbPercent(this);
-			if (TheContentType != null) ((IfExpr) TheContentType).MethodCache = this;
+			if (TheContentType != null) ((TShapeContainer) TheContentType).MethodCache = this;
 		}
 
 		internal override void Close2()
 		{
 			base.Close2();
 			if (InlineField.CompileTasks != null) InlineField.CompileTasks.Containing(this);
-			if (TheContentType != null) ((IfExpr) TheContentType).MethodCache = null;
+			if (TheContentType != null) ((TShapeContainer) TheContentType).MethodCache = null;
 		}
 
 		/// <include file='doc.xml' path='docs/doc[@for="MvxFullBinding.UpperCaseTest"]/*'/>
@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, drawingGroupCache, ow);
 			// A copy has to register itself, because GetTestBitmap does not run the constructor.
 			cpr.ToDocument();
-			((IfExpr) cpr.TheContentType).MethodCache = cpr;
+			((TShapeContainer) cpr.TheContentType).MethodCache = cpr;
 			return cpr;
 		}
 

@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             case HomeView.Century:
-                                parent.Children.UnDeleteFolder(new IfExpr(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TShapeContainer(header, context, settings, parent));
                                 break;
 
                             case HomeView.TheFormatter:

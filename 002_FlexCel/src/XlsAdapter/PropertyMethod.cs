@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
             }
             if (TheContentType != null)
             {
-                ((IfExpr)TheContentType).ActionIds = this;
+                ((TShapeContainer)TheContentType).ActionIds = this;
             }
         }
 
@@ -319,7 +319,7 @@ namespace FlexCel.XlsAdapter
             }
             if (TheContentType != null)
             {
-                ((IfExpr)TheContentType).ActionIds = null;
+                ((TShapeContainer)TheContentType).ActionIds = null;
             }
             if (InlineField.FixedText != null)
             {
@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// The shape id, the flags and the shape kind, under the names the sheet's drawing, the
-        /// anchor record (IfExpr) and the shape id list (EventA) use for them.
+        /// anchor record (TShapeContainer) and the shape id list (EventA) use for them.
         /// </summary>
         internal long r3430c23f75754f02838a576e3661927a { get { return StartStateName; } set { StartStateName = value; } }
         internal long VALUES => StartStateName;

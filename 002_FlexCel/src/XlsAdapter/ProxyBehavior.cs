@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		{
 			ProxyBehavior result = (ProxyBehavior)base.GetTestBitmap(wordOffset, bitOfs, workbook, sheet, shFmla);
             result.ToDocument();
-			((IfExpr)result.TheContentType).MethodCache = result;
+			((TShapeContainer)result.TheContentType).MethodCache = result;
 
 			if (!AttributeRole)
 			{
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 
 		public override bool EnumDiffNumber()
 		{
-			if (!(TheContentType is IfExpr doc)) return false;
+			if (!(TheContentType is TShapeContainer doc)) return false;
             return (doc.TexCoords?.ToRegex().ObjType == TObjectType.Comment);
 		}
 

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract WebApiConfig EmitAttribute();
 		
 		internal abstract LogOnModel AddSource();
-		internal abstract IfExpr TestAsGuid();
+		internal abstract TShapeContainer TestAsGuid();
 
 		#endregion
 

@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 			while(!InitialValue.Following && InitialValue.UNSAFE.BuildNumber != 0)
 			{					
 				int CurrentRecord = InitialValue.UNSAFE.BuildNumber;
-				IfExpr CurrentVersion = InitialValue.TestAsGuid();
+				TShapeContainer CurrentVersion = InitialValue.TestAsGuid();
 
                 if (CurrentRecord == BIFF8Records.BOF || BeenHere)
 				{

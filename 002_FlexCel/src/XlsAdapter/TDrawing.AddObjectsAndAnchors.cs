@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		internal PreludeScript HybridGcd( ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, TContainerRecord parent, bool copyData, int position ) 
 		{
 			PreludeScript group = PostProcess( parent );
-			IfExpr container = ReadInternal( group );
+			TShapeContainer container = ReadInternal( group );
 			RouteFixture fixture = new RouteFixture( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container, properties.ClearContent(),  ( long )properties.IsSubclassOf().Height,  ( long )properties.IsSubclassOf().Width );
 			container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder( fixture );
 			TShapeOptionsRecord origin = TShapeOptionsRecord.LinkClicked( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container );
@@ -407,7 +407,7 @@ namespace FlexCel.XlsAdapter
 					TDrawingRecord source = RefType.CompileTasks.AddAttachment( i ).SanityTest();
 					TDrawingRecord copy = TDrawingRecord.CallInGuard( source, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, workflow );
 
-					IfExpr container = copy as IfExpr;
+					TShapeContainer container = copy as TShapeContainer;
 					if (container != null) 
 					{
 						ProxyBehavior shape = container.GetListRoot<ProxyBehavior>();

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 				// For an option button, the lookup moves to the first entry of its group, and the
 				// cell address is read from that entry; the control's own record is used only when
 				// no group entry is found.
-				if (RefType.IsEnumerated.NameForType (s as IfExpr , out shr, xls) && shr.Count > 0) s = shr[0].Count;
+				if (RefType.IsEnumerated.NameForType (s as TShapeContainer , out shr, xls) && shr.Count > 0) s = shr[0].Count;
 				s2 = s.GetListRoot<TClientData>();
 				if (s2 == null) return null;
 				d = s2.Thisadjust as MockDataReader;
@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 		internal int ParseArgs(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.GetCallstack(ref  RefType.ImportLess, line);
 			// Unchecked is the default state, so the record is changed only for checked or mixed
@@ -242,7 +242,7 @@ namespace FlexCel.XlsAdapter
 		internal int GetComplete(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ConstantName(ref  RefType.ImportLess, line);
 			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 		internal int GenNonProto(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseReference(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.OnClosing(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
 		internal int AddMimeType(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetWriteLock(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.TestEq1(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 		internal int ParsePath(FlexCel.Core.TClientAnchor picture, int length,  
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ScriptNames(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ReplayAsync(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 		internal int RegisterCache(FlexCel.Core.TClientAnchor picture,int length,  
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.AddUser(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ShrinkCapacity(ref  RefType.ImportLess, line);
 			// The list box selection type is stored on the record before the shape is built, so
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
         internal int GenConstant(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,
             FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
         {
-            IfExpr property = ReadInternal(s);
+            TShapeContainer property = ReadInternal(s);
             TShapeOptionsRecord n1 = TShapeOptionsRecord.SetupAsset(DataReader.OutLevel, RefType, property);
             MockDataReader m = MockDataReader.NumberConst(ref RefType.ImportLess, line);
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseServers(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.BuildResults(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ValidateCookie(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 		internal int TestPullAll(FlexCel.Core.TClientAnchor picture,   
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
-			IfExpr property = ReadInternal(s);
+			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.AsInt32Test(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			

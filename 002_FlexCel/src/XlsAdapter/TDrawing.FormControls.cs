@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// record of the control.
 		/// </summary>
 		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
-			TImageProperties properties, IfExpr container, TShapeOptionsRecord shape, MockDataReader record, TVFlxAlignment vAlignment,
+			TImageProperties properties, TShapeContainer container, TShapeOptionsRecord shape, MockDataReader record, TVFlxAlignment vAlignment,
 			string shapeName, TContainerRecord parent, out TClientData created)
 		{
 			TObjectProperties objProps = properties as TObjectProperties;
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Sets whether the shape of container is flipped horizontally and vertically, in the flags of its shape
 		/// record (0x40 horizontal, 0x80 vertical, as the drawing reads them back).
 		/// </summary>
-		internal void RenameFolder(bool flipH, bool flipV, IfExpr container)
+		internal void RenameFolder(bool flipH, bool flipV, TShapeContainer container)
 		{
 			if (container == null || container.ActionIds == null) return;
 			long flags = container.ActionIds.Flags & ~0xC0L;
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		/// effects, shape options, place inside a group and text overflow, and its rotation and flips as the
 		/// properties say. Nothing changes when shapeProperties is null.
 		/// </summary>
-		internal void Throws(TShapeProperties shapeProperties, TShapeOptionsRecord shape, IfExpr container)
+		internal void Throws(TShapeProperties shapeProperties, TShapeOptionsRecord shape, TShapeContainer container)
 		{
 			if (shapeProperties == null) return;
 			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.Geometry,
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
 			TContainerRecord parent, out TClientData created)
 		{
-			IfExpr container = ReadInternal(parent);
+			TShapeContainer container = ReadInternal(parent);
 			TShapeOptionsRecord shape = TShapeOptionsRecord.Complete2(DataReader.OutLevel, RefType, container);
 			MockDataReader record = MockDataReader.CreateButton(ref RefType.ImportLess, properties);
 			return SetJSMode(anchor, properties.CreateIndex(workbook), true, workbook, objectList, properties, container, shape, record,
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 			if (bytes == null || bytes.Length == 0) bytes = ValueFactory;
 			ImageUtils.StartListening(ref bytes, ref imgType, true);
 
-			IfExpr container = ReadInternal(parent);
+			TShapeContainer container = ReadInternal(parent);
 			TShapeOptionsRecord shape = TShapeOptionsRecord.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
 			MockDataReader record = isControl
 				? MockDataReader.AddControl(ref RefType.ImportLess, properties, linkedRange, listFillRange, extra)

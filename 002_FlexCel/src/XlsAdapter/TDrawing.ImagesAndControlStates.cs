@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void RShiftByte(int idd, int[] ids, TSheet l)
 		{
-			IfExpr vtype = ReadInternal(null);
+			TShapeContainer vtype = ReadInternal(null);
 			// The anchor covers exactly one cell. Rows run from idd to idd + 1 and columns from
 			// ids[0] to ids[1] + 1, all with zero offsets. ids must hold at least two values, or
 			// indexing throws.
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TClientData GetPosts(ExcelFile xls, TImageProperties aProperties, TSheet Parent, bool ResetDefaultSelector)
 		{
-			IfExpr Var = ReadInternal(null);
+			TShapeContainer Var = ReadInternal(null);
 			TShapeOptionsRecord Hotel = TShapeOptionsRecord.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
 			MockDataReader BreakAlways = MockDataReader.UnscheduleJob(ref RefType.ImportLess, aProperties, ResetDefaultSelector);
 			TClientData Result = ResolveSubs(Var, TShapeType.TextBox, aProperties.Anchor, Parent, Hotel, BreakAlways);
@@ -325,10 +325,10 @@ namespace FlexCel.XlsAdapter
 			// Only checking a button needs the group scan. Unchecking reports Config true but
 			// leaves Divisor at 0.
 			if (!Begin) return;
-			GetRegister(Node as IfExpr, CanImplicitCast, ref Divisor);
+			GetRegister(Node as TShapeContainer, CanImplicitCast, ref Divisor);
 		}
 
-		private void GetRegister(IfExpr OpcDefs, IRowColSize CanImplicitCast, ref int WkdEnd)
+		private void GetRegister(TShapeContainer OpcDefs, IRowColSize CanImplicitCast, ref int WkdEnd)
 		{
 			if (OpcDefs == null) return;
 			if (RefType == null || RefType.RandomLock == null || RefType.IsEnumerated == null) return;
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, SubnodeSym, TmpBlocksize);
 			if (Symbol == null) return 0;
 			List<TClientData> rst;
-			if (!RefType.IsEnumerated.NameForType(Symbol as IfExpr, out rst, CanImplicitCast)) return 0;
+			if (!RefType.IsEnumerated.NameForType(Symbol as TShapeContainer, out rst, CanImplicitCast)) return 0;
 			// The result is the 1-based position of the control in its group, for example index 2
 			// gives 3. A result of 0 means not found, no group, or no match.
 			for (int i = 0; i < rst.Count; i++) if (rst[i].d563a5293f58145e9bd3f9a41d0d93c5b == Symbol) return i + 1;

@@ -178,9 +178,9 @@ namespace FlexCel.XlsAdapter
             // Walk from the shape's group up through each enclosing group, adding each group's own
             // anchor shape. The list ends up ordered innermost first, so the last entry is the
             // outermost group, whose anchor is relative to the sheet.
-            for (PreludeScript j = (shape.d563a5293f58145e9bd3f9a41d0d93c5b as IfExpr).d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript; j != null; j = j.d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript)
+            for (PreludeScript j = (shape.d563a5293f58145e9bd3f9a41d0d93c5b as TShapeContainer).d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript; j != null; j = j.d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript)
             {
-                IfExpr v = j.GetListRoot<IfExpr>();
+                TShapeContainer v = j.GetListRoot<TShapeContainer>();
                 if (v.TexCoords != null) list.Add(v.TexCoords);
             }
 

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 				imgType = TXlsImgType.Bmp;
 			}
 			ImageUtils.StartListening(ref bytes, ref imgType, true);
-			IfExpr e = ReadInternal(cc);
+			TShapeContainer e = ReadInternal(cc);
 
 			TShapeOptionsRecord uo = TShapeOptionsRecord.PushPosition(bytes, imgType, sp, shapeName, DataReader.hintsWriter, RefType, e);
 			// The SVG blip is cloned so the shape does not share the caller's instance.
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 			// A null op adds nothing.
 			if (op == null) return;
 
-			IfExpr e = ReadInternal(cc);
+			TShapeContainer e = ReadInternal(cc);
 			TShapeOptionsRecord uo = TShapeOptionsRecord.EvenMinuteDate(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 			TClientAnchor clientAnchor = op.Anchor;
 
 			MockDataReader ei = uo.ToRegex();
-			IfExpr e = uo.Rulesets();
+			TShapeContainer e = uo.Rulesets();
 
 			// The anchor is reapplied only when wrap is set.
 			if (wrap) uo.AppDomainTypes(clientAnchor, pl);
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (op.LpszClass == null) return null;
 
-			IfExpr e = ReadInternal(cc);
+			TShapeContainer e = ReadInternal(cc);
 			TShapeOptionsRecord uo = TShapeOptionsRecord.SetMember(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;

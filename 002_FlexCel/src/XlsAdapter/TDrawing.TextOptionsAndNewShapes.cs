@@ -65,10 +65,10 @@ namespace FlexCel.XlsAdapter
             }
 
             // With no existing text record, one is created only when there is text or text
-            // properties to store, and only when the container is an IfExpr.
+            // properties to store, and only when the container is an TShapeContainer.
             if (text == null && textProps == null) return;
 
-            IfExpr ifBranch = stack as IfExpr;
+            TShapeContainer ifBranch = stack as TShapeContainer;
             if (ifBranch == null) return;
 
             NameMatcher result = new NameMatcher(DataReader.Globals, RefType, ifBranch);
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
         /// then the records are nested in a fixed order, first a root record with a time record,
-        /// then a Payment group, then a first IfExpr holding a PdbFunction and a first shape
+        /// then a Payment group, then a first TShapeContainer holding a PdbFunction and a first shape
         /// record. One TDrawingRecordHeader header is reused, so every field must be set again before
         /// each record is built.
         /// </summary>
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
             timePassed.LongNumbers = 15;
             timePassed.MgflCache = 0;
 
-            IfExpr tis = new IfExpr(timePassed, DataReader.Globals, RefType, RefType.Payment);
+            TShapeContainer tis = new TShapeContainer(timePassed, DataReader.Globals, RefType, RefType.Payment);
             // checked() makes the conversion throw on overflow rather than wrap silently.
             tis.ExtensionsOnly = checked((int)timePassed.MgflCache);
             RefType.Payment.CompilerMagic.UnDeleteFolder(tis);
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter
             tis.CompilerMagic.UnDeleteFolder(bt);
         }
 
-        internal TClientData ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, TShapeOptionsRecord xaCurve, MockDataReader px)
+        internal TClientData ResolveSubs(TShapeContainer stacktop, TShapeType meta, TClientAnchor sh, TSheet once, TShapeOptionsRecord xaCurve, MockDataReader px)
         {
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal TClientData WrapResult(TContainerRecord eq, TContainerRecord stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal TClientData WrapResult(TContainerRecord eq, TContainerRecord stringToParse, TShapeContainer main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
             return dec;
         }
 
-        private IfExpr ReadInternal(TContainerRecord mem)
+        private TShapeContainer ReadInternal(TContainerRecord mem)
         {
             DataReader.TestForEach();
             // The container is created lazily, the first time an object is added to a sheet that
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
             timePassed.MgflCache = 0;
 
             if (mem == null) mem = RefType.Payment;
-            return new IfExpr(timePassed, DataReader.Globals, RefType, mem) { ExtensionsOnly = checked((int)timePassed.MgflCache) };
+            return new TShapeContainer(timePassed, DataReader.Globals, RefType, mem) { ExtensionsOnly = checked((int)timePassed.MgflCache) };
         }
 
         private PreludeScript PostProcess(TContainerRecord mem)

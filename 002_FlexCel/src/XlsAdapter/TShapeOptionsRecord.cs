@@ -86,8 +86,8 @@ namespace FlexCel.XlsAdapter
         private void ValidatePath(TContainerRecord parentObj)
         {
             base.LookupColors = parentObj;
-            IfExpr quartzTable;
-            if (FlxUtils.IsType<IfExpr>(TheContentType, out quartzTable))
+            TShapeContainer quartzTable;
+            if (FlxUtils.IsType<TShapeContainer>(TheContentType, out quartzTable))
             {
                 quartzTable.TexCoords = this;
             }
@@ -508,8 +508,8 @@ namespace FlexCel.XlsAdapter
             }
             InlineField.FixedText.LookupLabel(this);
 
-            IfExpr quartzTable;
-            if (FlxUtils.IsType<IfExpr>(TheContentType, out quartzTable))
+            TShapeContainer quartzTable;
+            if (FlxUtils.IsType<TShapeContainer>(TheContentType, out quartzTable))
             {
                 quartzTable.TexCoords = null;
             }
@@ -1659,7 +1659,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (FileIsDirty.HasValue) return FileIsDirty.Value;
                 TDrawingRecord s = SanityTest();
-                IfExpr quartzTable = s as IfExpr;
+                TShapeContainer quartzTable = s as TShapeContainer;
                 if (InlineField.Payment == null || s == null || quartzTable.MethodCache == null) return 0;
 
                 return quartzTable.ShapeId;
@@ -1671,7 +1671,7 @@ namespace FlexCel.XlsAdapter
             get
             {
                 TDrawingRecord s = SanityTest();
-                IfExpr quartzTable = s as IfExpr;
+                TShapeContainer quartzTable = s as TShapeContainer;
                 if (InlineField.Payment == null || s == null || quartzTable.MethodCache == null) return 0;
 
                 return quartzTable.ObjectIndex;
@@ -1773,7 +1773,7 @@ namespace FlexCel.XlsAdapter
         {
             if (InlineField.Payment == null) return new TClientAnchor();
 
-            IfExpr patternLayout = LookupColors as IfExpr;
+            TShapeContainer patternLayout = LookupColors as TShapeContainer;
             if (patternLayout != null)
             {
                 TClientAnchor ret;
@@ -1783,7 +1783,7 @@ namespace FlexCel.XlsAdapter
                 PreludeScript s = patternLayout.LookupColors as PreludeScript;
                 if (s != null && s.Items.Count > 0)
                 {
-                    IfExpr quartzTable0 = s.Items[0] as IfExpr;
+                    TShapeContainer quartzTable0 = s.Items[0] as TShapeContainer;
                     if (object.ReferenceEquals(patternLayout, quartzTable0))
                     {
                         RouteFixture bg = ((TContainerRecord)patternLayout).GetListRoot<RouteFixture>();
@@ -1810,7 +1810,7 @@ namespace FlexCel.XlsAdapter
 
         internal THeaderOrFooterAnchor CheckComImport()
         {
-            IfExpr quartzTable = SanityTest() as IfExpr;
+            TShapeContainer quartzTable = SanityTest() as TShapeContainer;
             if (InlineField.Payment == null || quartzTable == null || quartzTable.MethodCache == null)
             {
                 return new THeaderOrFooterAnchor(0, 0);
@@ -1821,7 +1821,7 @@ namespace FlexCel.XlsAdapter
 
         internal void AppDomainTypes(TClientAnchor clientAnchor, TSheet array)
         {            
-            IfExpr quartzTable = SanityTest() as IfExpr;
+            TShapeContainer quartzTable = SanityTest() as TShapeContainer;
             if (InlineField.Payment == null || quartzTable == null || quartzTable.MethodCache == null)
             {
                 return;
@@ -1832,7 +1832,7 @@ namespace FlexCel.XlsAdapter
 
         internal void SimpleEdit1(THeaderOrFooterAnchor headerOrFooterAnchor)
         {
-            IfExpr quartzTable = SanityTest() as IfExpr;
+            TShapeContainer quartzTable = SanityTest() as TShapeContainer;
             if (InlineField.Payment == null || quartzTable == null || quartzTable.MethodCache == null)
             {
                 return;
@@ -1958,9 +1958,9 @@ namespace FlexCel.XlsAdapter
             return ret.b5e55844437ed41309da149ab7d8dcba1;
         }
 
-        internal IfExpr Rulesets()
+        internal TShapeContainer Rulesets()
         {
-            return LookupColors as IfExpr;
+            return LookupColors as TShapeContainer;
         }
 
         internal MockDataReader ToRegex()

@@ -102,7 +102,7 @@ internal class TableConstants: NewsSkillState
         //dynamically.
 			
         if (TheContentType != null)
-            ((IfExpr)TheContentType).ObjectArray = this;
+            ((TShapeContainer)TheContentType).ObjectArray = this;
     }
 
     /// <summary>
@@ -114,7 +114,7 @@ internal class TableConstants: NewsSkillState
         base.Close2();
 
         if (TheContentType != null)
-            ((IfExpr)TheContentType).ObjectArray = null;
+            ((TShapeContainer)TheContentType).ObjectArray = null;
     }
 
 
@@ -127,7 +127,7 @@ internal class TableConstants: NewsSkillState
         cbi.AddBehavior();
 
         if (cbi.TheContentType != null)
-            ((IfExpr)cbi.TheContentType).ObjectArray = cbi;
+            ((TShapeContainer)cbi.TheContentType).ObjectArray = cbi;
 
         return cbi;
     }

@@ -182,15 +182,15 @@ namespace FlexCel.XlsAdapter
 		/// whether strings are read as single-byte or as two-byte characters for the rest of the
 		/// file.
 		/// </summary>
-		internal override IfExpr TestAsGuid()
+		internal override TShapeContainer TestAsGuid()
 		{
 			int NewCount; byte[] LoadInte;
 			GetCommitPoint(null, out NewCount, out LoadInte);
-			IfExpr RequestBooleanValue = null;
+			TShapeContainer RequestBooleanValue = null;
 			switch (NewCount)
 			{
 				case 2057:
-					RequestBooleanValue = new IfExpr(2057, AppendToMember(LoadInte), null);
+					RequestBooleanValue = new TShapeContainer(2057, AppendToMember(LoadInte), null);
 
 					// The string mode is only set once; later header records leave it unchanged.
 					if (PropertyAccess == default(NotNullAdapter))

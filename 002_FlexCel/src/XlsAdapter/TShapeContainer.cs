@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Container that can insert a missing TShapeOptionsRecord child and that skips sizing and saving when a
 	/// TClientData child's Thisadjust says so.
 	/// </summary>
-	internal class IfExpr : TContainerRecord
+	internal class TShapeContainer : TContainerRecord
 	{
 		[Borrower]
 		internal EventLogTarget ActionIds;
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TContainerRecord LookupColors => Parent;
 
-		internal IfExpr(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
+		internal TShapeContainer(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 		}

@@ -1115,7 +1115,7 @@ namespace FlexCel.XlsAdapter
 					writer.GetIsEnabled(checked((ushort)row));
 					writer.ChangeLinePart(checked((byte)col));
 					writer.GetIsEnabled(context.PromptToLogin(xf));
-					DisplayModel.TestBoolean(writer, row, Convert.ToString(testEndMarker, CultureInfo.InvariantCulture), context);
+					TSharedString.TestBoolean(writer, row, Convert.ToString(testEndMarker, CultureInfo.InvariantCulture), context);
 				}
 			}
 		}

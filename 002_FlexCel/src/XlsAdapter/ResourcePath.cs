@@ -16,8 +16,8 @@ namespace FlexCel.XlsAdapter
         internal TKeptXmlElementList InsertLock;
 
         #region Variables
-        private Dictionary<DisplayModel, DisplayModel> UserStringHeap;
-		internal List<DisplayModel> ContainerStack;
+        private Dictionary<TSharedString, TSharedString> UserStringHeap;
+		internal List<TSharedString> ContainerStack;
 		#endregion
 
         internal ResourcePath()
@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
             UserStringHeap = Simplify(16);
         }
 
-        private static Dictionary<DisplayModel, DisplayModel> Simplify(int capacity)
+        private static Dictionary<TSharedString, TSharedString> Simplify(int capacity)
         {
-            return new Dictionary<DisplayModel, DisplayModel>(capacity);
+            return new Dictionary<TSharedString, TSharedString>(capacity);
         }
 
         internal void StartBlock(DateRequest record)
@@ -42,18 +42,18 @@ namespace FlexCel.XlsAdapter
             int capacity = (int)Math.Max(0L, Math.Min(record.UniqueCount, (long)record.g44d3ae5d5e264ec4846f0108d7636811));
 
             UserStringHeap = Simplify(capacity);
-            ContainerStack =  new List<DisplayModel>(capacity);
+            ContainerStack =  new List<TSharedString>(capacity);
 
             // Records can continue past the first block, so reading goes on while a continuation
             // is linked or bytes remain in the current one; the constructor advances both the
             // record and the position.
             for (; current.DoNotAllow != null || position < current.g44d3ae5d5e264ec4846f0108d7636811; )
             {
-                DisplayModel entry = new DisplayModel(ref current, ref position);
+                TSharedString entry = new TSharedString(ref current, ref position);
                 // Duplicate texts in the file collapse onto one shared entry, while the position
                 // list keeps one slot per original index so cell references by index still
                 // resolve.
-                if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+                if (UserStringHeap.TryGetValue(entry, out TSharedString? existing))
                 {
                     ContainerStack.Add(existing);
                 }
@@ -73,10 +73,10 @@ namespace FlexCel.XlsAdapter
 		{
             if (ContainerStack == null)
             {
-                ContainerStack = new List<DisplayModel>();
+                ContainerStack = new List<TSharedString>();
             }
-            DisplayModel entry = new DisplayModel(match.LoRange, match.HtmlRe, false);
-            if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+            TSharedString entry = new TSharedString(match.LoRange, match.HtmlRe, false);
+            if (UserStringHeap.TryGetValue(entry, out TSharedString? existing))
             {
                 ContainerStack.Add(existing);
             }
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         /// Text with formatting runs goes through the font list so run fonts are remapped; any
         /// other value is converted to plain text with no runs.
         /// </summary>
-        internal static DisplayModel MultipleDots(ResourcePath stringTable, IFlexCelFontList fontList, object value)
+        internal static TSharedString MultipleDots(ResourcePath stringTable, IFlexCelFontList fontList, object value)
 		{
 			TRichString? richString = value as TRichString;
 			if (richString != null && richString.RTFRunCount > 0)
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 
             // Numbering must happen before writing, since each entry's index and the total
             // reference count go into the header.
-            GetSpan(sorted, out uint totalReferences, out IEnumerator<DisplayModel>? enumerator, out DisplayModel[] sortedEntries);
+            GetSpan(sorted, out uint totalReferences, out IEnumerator<TSharedString>? enumerator, out TSharedString[] sortedEntries);
             FlexCel.Core.LeafMFunc.CheckInteger(buffer, 4, totalReferences);
             FlexCel.Core.LeafMFunc.CheckInteger(buffer, 8, UserStringHeap.Count);
 
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 
             if (sorted)
             {
-                foreach (DisplayModel entry in sortedEntries)
+                foreach (TSharedString entry in sortedEntries)
                 {
                     entry.ImportScope(writer, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
                 }
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
         /// Gives every entry its output index and sums the use counts; sorted mode numbers in sort
         /// order so IsBranch sees the same order.
         /// </summary>
-        internal void GetSpan(bool sorted, out uint totalReferences, out IEnumerator<DisplayModel>? enumerator, out DisplayModel[] sortedEntries)
+        internal void GetSpan(bool sorted, out uint totalReferences, out IEnumerator<TSharedString>? enumerator, out TSharedString[] sortedEntries)
         {
             uint index = 0;
             totalReferences = 0;
@@ -174,11 +174,11 @@ namespace FlexCel.XlsAdapter
 
             if (sorted)
             {
-                sortedEntries = new DisplayModel[UserStringHeap.Count];
+                sortedEntries = new TSharedString[UserStringHeap.Count];
                 UserStringHeap.Keys.CopyTo(sortedEntries, 0);
                 Array.Sort(sortedEntries);
 
-                foreach (DisplayModel entry in sortedEntries)
+                foreach (TSharedString entry in sortedEntries)
                 {
                     entry.InitObj = index;
                     totalReferences += (uint)entry.lb38e229b60ef46a78d006d0b283397ac;
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
             enumerator = UserStringHeap.Keys.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                DisplayModel entry = enumerator.Current;
+                TSharedString entry = enumerator.Current;
                 entry.InitObj = index;
                 totalReferences += (uint)entry.lb38e229b60ef46a78d006d0b283397ac;
                 index++;
@@ -221,25 +221,25 @@ namespace FlexCel.XlsAdapter
 
             if (sorted)
             {
-                DisplayModel[] entries = new DisplayModel[UserStringHeap.Count];
+                TSharedString[] entries = new TSharedString[UserStringHeap.Count];
                 UserStringHeap.Keys.CopyTo(entries, 0);
                 Array.Sort(entries);
 
                 // Every bucketSize-th entry is recorded with its stream position and offset.
                 for (int i = 0; i < entries.Length; i += bucketSize)
                 {
-                    DisplayModel entry = entries[i];
+                    TSharedString entry = entries[i];
                     writer.SetReadRole((uint)entry.Newobj);
                     writer.AddToTextView(entry.LastFlushSize);
                 }
                 return;
             }
 
-            using (IEnumerator<DisplayModel> enumerator = UserStringHeap.Keys.GetEnumerator())
+            using (IEnumerator<TSharedString> enumerator = UserStringHeap.Keys.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    DisplayModel entry = enumerator.Current;
+                    TSharedString entry = enumerator.Current;
                     writer.SetReadRole((uint)entry.Newobj);
                     writer.AddToTextView(entry.LastFlushSize);
 
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
             return runs;
         }
 
-        internal DisplayModel AssertEquality(TRichString richString, IFlexCelFontList fontList)
+        internal TSharedString AssertEquality(TRichString richString, IFlexCelFontList fontList)
         {
             return Serialize(richString.Value, EvaluateImage(richString, fontList));
         }
@@ -280,11 +280,11 @@ namespace FlexCel.XlsAdapter
         /// Both paths call Concatenate, so an existing entry gains one more use instead of a copy
         /// being stored.
         /// </summary>
-        internal DisplayModel Serialize(string text, TRTFRun[] runs)
+        internal TSharedString Serialize(string text, TRTFRun[] runs)
 		{
             UserStringHeap ??= Simplify(16);
-            DisplayModel entry = new DisplayModel(text, runs, false);
-            if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+            TSharedString entry = new TSharedString(text, runs, false);
+            if (UserStringHeap.TryGetValue(entry, out TSharedString? existing))
             {
                 entry = existing;
                 entry.Concatenate();
@@ -304,8 +304,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void PutBuffer()
         {
-            List<DisplayModel> unused = new List<DisplayModel>();
-            foreach (DisplayModel entry in UserStringHeap.Keys)
+            List<TSharedString> unused = new List<TSharedString>();
+            foreach (TSharedString entry in UserStringHeap.Keys)
             {
                 if (entry.lb38e229b60ef46a78d006d0b283397ac <= 0) { unused.Add(entry); }
             }
@@ -350,17 +350,17 @@ namespace FlexCel.XlsAdapter
 
             if (sorted)
             {
-                DisplayModel[] entries = new DisplayModel[UserStringHeap.Count];
+                TSharedString[] entries = new TSharedString[UserStringHeap.Count];
                 UserStringHeap.Keys.CopyTo(entries, 0);
                 Array.Sort(entries);
-                foreach (DisplayModel entry in entries)
+                foreach (TSharedString entry in entries)
                 {
                     entry.ImportScope(null, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
                 }
             }
             else
             {
-                foreach (DisplayModel entry in UserStringHeap.Keys)
+                foreach (TSharedString entry in UserStringHeap.Keys)
                 {
                     entry.ImportScope(null, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
                 }
@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>Number of unique strings (<see cref="Count"/>), as the xlsx writer writes uniqueCount.</summary>
         internal int s42c4b15053324256b9aa4eb0b731f6c1 { get { return Count; } }
 
-        internal DisplayModel this[DisplayModel key]
+        internal TSharedString this[TSharedString key]
         {
             get
             {
@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
         /// Index comes from the file, so an out-of-range value (or any index when the file has no
         /// shared strings) is reported as an invalid file; each lookup counts as one use.
         /// </summary>
-        internal DisplayModel OnNameChanged(long index)
+        internal TSharedString OnNameChanged(long index)
         {
             if (ContainerStack == null || index < 0 || index >= ContainerStack.Count) {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); }

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
         /// and throws NullReferenceException when no request is held.
         /// </summary>
         private LayerActions Actions { get { return (LayerActions)EchoInput; }}
-        public DisplayModel AsDisplayModel { get { return EchoInput as DisplayModel; }}
+        public TSharedString AsDisplayModel { get { return EchoInput as TSharedString; }}
         public bool IsLayerActions { get { return EchoInput is LayerActions; }}
         public bool IsIconState { get { return EchoInput is IconState; }}
         public bool IsMapEnumerator { get { return EchoInput is MapEnumerator; }}
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
         internal int aa4746012d3b24ebf8d0e08b760819ef9 { get { return MinIdx; } }
         internal CheckedExpr pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsCheckedExpr; } }
         internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
-        internal DisplayModel k51ce2bb7507d4402bd89432c04f26eee { get { return AsDisplayModel; } }
+        internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsDisplayModel; } }
         /// <summary>No cell: no column, format or request.</summary>
         internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }
         /// <summary>No request is held, so there is nothing to hand on.</summary>

@@ -1446,7 +1446,7 @@ namespace FlexCel.XlsAdapter
 			// conversion never leaves stale content in place.
 			FullLine(rngOffsetRow, rngOffsetCol);
 			
-			DisplayModel refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
+			TSharedString refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
 				tok = new TCellEntry(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));

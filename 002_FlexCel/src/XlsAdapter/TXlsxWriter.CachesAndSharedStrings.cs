@@ -512,7 +512,7 @@ internal partial class TXlsxWriter
     /// The array is used when it is present. Otherwise the enumerator is reset first, so items it
     /// has already passed are written as well.
     /// </summary>
-    private void WriteSharedStrings(IEnumerator<DisplayModel> enumerator, DisplayModel[] strings)
+    private void WriteSharedStrings(IEnumerator<TSharedString> enumerator, TSharedString[] strings)
     {
         if (strings != null)
         {

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal partial class TXlsxWriter
 	{
-	    private void PostCombo(DisplayModel tagRef)
+	    private void PostCombo(TSharedString tagRef)
         {
             if (tagRef.CondImgList.OperatorsMask.Length < 0 || tagRef.CondImgList.OperatorsMask.Length > 32767) XlsMessages.ThrowException(XlsErr.ErrStringTooLong, tagRef.CondImgList.OperatorsMask, 32767);
 

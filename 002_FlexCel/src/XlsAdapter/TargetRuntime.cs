@@ -415,13 +415,13 @@ namespace FlexCel.XlsAdapter
 
         public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
 		{
-			DisplayModel ss = FileContents.RootKey.Serialize(FlexCel.Core.LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
+			TSharedString ss = FileContents.RootKey.Serialize(FlexCel.Core.LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
             Facility.GetBit(new TCellEntry(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 
         public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
         {
-            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint), FileContents.Resouces);
+            TSharedString ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint), FileContents.Resouces);
             Facility.GetBit(new TCellEntry(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
 
         }

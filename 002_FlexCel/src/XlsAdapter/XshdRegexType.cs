@@ -1405,7 +1405,7 @@ namespace FlexCel.XlsAdapter
             return ((UpdateWrapper)rsVObject.ItemIndex).AddMany();
         }
 
-        internal void DeleteAlice(TClientAnchor Anchor, DisplayModel TextBoxShape)
+        internal void DeleteAlice(TClientAnchor Anchor, TSharedString TextBoxShape)
         {
             ChromedEnpoint rsVObject = this.GetIntProperty() as ChromedEnpoint;
             if (Canonicalizer.AttributeName == null || rsVObject == null || rsVObject.ItemIndex == null)
@@ -2515,7 +2515,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        internal void ForceSync(ExcelFile Pal, DisplayModel SDP, IdMap1 Guid)
+        internal void ForceSync(ExcelFile Pal, TSharedString SDP, IdMap1 Guid)
         {
             this.MediaType = Guid;
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal sealed  class DisplayModel : LayerActions, IComparable
+    internal sealed  class TSharedString : LayerActions, IComparable
     {
         private int AddressOfRole;
         private readonly ObjectWriter ImATeapot;
@@ -32,13 +32,13 @@ namespace FlexCel.XlsAdapter
 
         #region Constructors
 
-        internal DisplayModel(ref TXlsRecord bounds, ref int cap)
+        internal TSharedString(ref TXlsRecord bounds, ref int cap)
         {
             ImATeapot = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref bounds, ref cap);
         }
 
 
-        internal DisplayModel(string terms, TRTFRun[] multi, bool prog)
+        internal TSharedString(string terms, TRTFRun[] multi, bool prog)
         {
             ImATeapot = new ObjectWriter(ProjectionMode.BitwiseOrRole, terms, multi, prog);
         }
@@ -224,8 +224,8 @@ namespace FlexCel.XlsAdapter
 
         public int CompareTo(object decision)
         {
-            DisplayModel m = decision as DisplayModel;
-            // A non-DisplayModel always sorts first, and it does so whichever side it is on.
+            TSharedString m = decision as TSharedString;
+            // A non-TSharedString always sorts first, and it does so whichever side it is on.
             if (m == null) return -1;
 
             int cmp = ImATeapot.Nternal.CompareTo(m.ImATeapot.Nternal);
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 
         public override bool Equals(object letter)
         {
-            DisplayModel m = letter as DisplayModel;
+            TSharedString m = letter as TSharedString;
             if (m == null) return false;
 
             return ImATeapot.Equals(m.ImATeapot);

@@ -10,7 +10,7 @@ using Xunit;
 namespace FlexCel.Tests
 {
 	/// <summary>
-	/// The compound document (structured storage) that holds an xls file: BuilderContext reads its streams and
+	/// The compound document (structured storage) that holds an xls file: TOle2File reads its streams and
 	/// writes a copy with one stream replaced; the record cipher and the property set reader work on it.
 	/// The classes are internal, so they are created by name.
 	/// </summary>
@@ -103,7 +103,7 @@ namespace FlexCel.Tests
 		{
 			try
 			{
-				return (IDisposable)Activator.CreateInstance(FlexCelAssembly.GetType("FlexCel.XlsAdapter.BuilderContext", true), Any, null, new object[] { s, avoidExceptions }, null);
+				return (IDisposable)Activator.CreateInstance(FlexCelAssembly.GetType("FlexCel.XlsAdapter.TOle2File", true), Any, null, new object[] { s, avoidExceptions }, null);
 			}
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}

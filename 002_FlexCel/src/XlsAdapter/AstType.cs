@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Writes xls records straight to a stream, with no compound file around them and no encryption: the
 	/// record writer that XlsFile uses to build the byte image of a workbook's records. Values are written
-	/// little endian, as <see cref="BuilderContext"/> writes them into the Workbook stream of a file, with the
+	/// little endian, as <see cref="TOle2File"/> writes them into the Workbook stream of a file, with the
 	/// same range checks for rows and columns. Disposing it leaves the stream open.
 	/// </summary>
 	internal sealed class AstType : IDisposable, IXlsStreamWriter

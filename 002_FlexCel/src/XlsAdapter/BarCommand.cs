@@ -5,11 +5,11 @@ namespace FlexCel.XlsAdapter
 {
 	internal sealed class BarCommand : FakeTableIndex
 	{
-		[Borrower]private readonly BuilderContext context;
+		[Borrower]private readonly TOle2File context;
 		[Borrower]private readonly ULongConstant ProtectedMemory;
 		[Borrower]private readonly ReturnStrings CreditCard;
 
-		internal BarCommand(BuilderContext context, NulloResponse workbookInfo,
+		internal BarCommand(TOle2File context, NulloResponse workbookInfo,
 			ResourcePath flags, 
 			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, CV_real maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,

@@ -21,7 +21,7 @@ internal class GzipSerializer
 		IsConvertable = new OpenIdLogin();
 	}
 
-	private void ReadHeader(BuilderContext stream)
+	private void ReadHeader(TOle2File stream)
 	{
 		HeaderData = new byte[28];
 		stream.HtmlTemplateId(HeaderData, HeaderData.Length);
@@ -39,7 +39,7 @@ internal class GzipSerializer
 		}
 	}
 
-	private bool ReadSections(BuilderContext stream, int sectionIndex)
+	private bool ReadSections(TOle2File stream, int sectionIndex)
 	{
 		int num = checked((int)FlexCel.Core.LeafMFunc.IndexerAccess(HeaderData, 24));
 		if (sectionIndex >= num)
@@ -78,7 +78,7 @@ internal class GzipSerializer
 		return property;
 	}
 
-	private void ReadSection(BuilderContext stream, bool skipDates)
+	private void ReadSection(TOle2File stream, bool skipDates)
 	{
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
@@ -133,7 +133,7 @@ internal class GzipSerializer
 		return new FlexCel.Core.CommandFactory(codepage);
 	}
 
-	private void ReadProperty(BuilderContext stream, uint propertyId, ref long dictionaryOffset)
+	private void ReadProperty(TOle2File stream, uint propertyId, ref long dictionaryOffset)
 	{
 		if (propertyId == 0)
 		{
@@ -152,7 +152,7 @@ internal class GzipSerializer
 	}
 
 	[Alias("TOleProperties")]
-	private object ReadValue(BuilderContext stream, int valueType)
+	private object ReadValue(TOle2File stream, int valueType)
 	{
 		if ((valueType & 0x1000) != 0)
 		{
@@ -300,7 +300,7 @@ internal class GzipSerializer
 		}
 	}
 
-	private static object[] ReadDictionary(BuilderContext stream, FlexCel.Core.CommandFactory encoding)
+	private static object[] ReadDictionary(TOle2File stream, FlexCel.Core.CommandFactory encoding)
 	{
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
@@ -331,7 +331,7 @@ internal class GzipSerializer
 		return array2;
 	}
 
-	internal void BeginSession(BuilderContext stream, bool skipDates, int sectionIndex)
+	internal void BeginSession(TOle2File stream, bool skipDates, int sectionIndex)
 	{
 		IsConvertable.Clear();
 		ReadHeader(stream);
@@ -350,12 +350,12 @@ internal class GzipSerializer
 		return null;
 	}
 
-	internal void ScenarioSetup(BuilderContext stream)
+	internal void ScenarioSetup(TOle2File stream)
 	{
 		AsInLastLine(stream);
 	}
 
-	internal void AsInLastLine(BuilderContext stream)
+	internal void AsInLastLine(TOle2File stream)
 	{
 		stream.SetEventProps(HeaderData, HeaderData.Length);
 		int num = checked((int)FlexCel.Core.LeafMFunc.IndexerAccess(HeaderData, 24));
@@ -370,7 +370,7 @@ internal class GzipSerializer
 		}
 	}
 
-	internal void ApplyBinding(BuilderContext stream, DateTime createDate, DateTime lastSavedDate, bool updateCreateDate, bool updateLastSavedDate)
+	internal void ApplyBinding(TOle2File stream, DateTime createDate, DateTime lastSavedDate, bool updateCreateDate, bool updateLastSavedDate)
 	{
 		ReadHeader(stream);
 		ReadSections(stream, 0);
@@ -405,7 +405,7 @@ internal class GzipSerializer
 		}
 	}
 
-	private static void WriteDate(BuilderContext stream, DateTime date, bool update, long sectionStart, uint offset)
+	private static void WriteDate(TOle2File stream, DateTime date, bool update, long sectionStart, uint offset)
 	{
 		if (!update || offset <= 0)
 		{

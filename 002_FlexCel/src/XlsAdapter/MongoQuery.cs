@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
     {
         #region Private Members
         [Borrower]
-		internal BuilderContext StartColumnKey;
+		internal TOle2File StartColumnKey;
         [Borrower]
 		internal ULongConstant BoundaryName;
         private Encoding CreationDate;
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Creates a new instance of MongoQuery
         /// </summary>
-        internal MongoQuery(BuilderContext fixRootPlatform,
+        internal MongoQuery(TOle2File fixRootPlatform,
 			NulloResponse platformVectorAndQuaternionGeneration,
 			ResourcePath fuzzProcesssResult,
 			ExcelFile refreshHandlerListener,

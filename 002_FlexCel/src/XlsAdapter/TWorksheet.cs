@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 
              using (Stream workbook = MixedGeneric(fileType))
              {
-                 using (BuilderContext context = new BuilderContext(workbook))
+                 using (TOle2File context = new TOle2File(workbook))
                  {
                      // Opens the "Workbook" stream inside the template file before any records are
                      // read.

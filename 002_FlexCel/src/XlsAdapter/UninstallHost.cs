@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     {
         internal static bool Unregister(Stream ths)
         {
-            using (var context = new BuilderContext(ths, true))
+            using (var context = new TOle2File(ths, true))
             {
                 if (context.LocalRaw) return false;
                 // Both encryption parts must be present. A file with only one of them is treated
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 
         internal static Stream Substitute7(Stream streamIn, CV_real exceptionController)
         {
-            using (var context = new BuilderContext(streamIn, false))
+            using (var context = new TOle2File(streamIn, false))
             {
                 context.ToVendor("EncryptionInfo");
 
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static Stream ReadAgileEncryption(BuilderContext context, CV_real exceptionController)
+        private static Stream ReadAgileEncryption(TOle2File context, CV_real exceptionController)
         {
             // The rest of the EncryptionInfo stream, after the 8-byte version header, holds the
             // XML descriptor.
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
             if ( encInfoData.DEFAULT == null || saltSize != encInfoData.DEFAULT.Length) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
         }
 
-        private static Stream ReadStandardEncryption(BuilderContext context, CV_real exceptionController)
+        private static Stream ReadStandardEncryption(TOle2File context, CV_real exceptionController)
         {
             var headerSizeBytes = new byte[4];
             context.HtmlTemplateId(headerSizeBytes, headerSizeBytes.Length);
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
             if (!verifier.GetMappers(password, header, encInfoData, blockKey)) XlsMessages.ThrowException(XlsErr.ErrInvalidPassword);
         }
 
-        private static Stream CreateDecryptedStream(BuilderContext context, ChaserCaughtUp header, StringCAPS encInfoData)
+        private static Stream CreateDecryptedStream(TOle2File context, ChaserCaughtUp header, StringCAPS encInfoData)
         {
             context.ToVendor("EncryptedPackage");
 
@@ -284,14 +284,14 @@ namespace FlexCel.XlsAdapter
         private readonly long length;
         private long position;
         private readonly byte[] buffer = new byte[bufferLength];
-        private readonly BuilderContext context;
+        private readonly TOle2File context;
         private ICryptoTransform cryptoTransform;
         private Aes aes;
         private readonly StringCAPS encInfoData;
 
         private long currentBufferKey = -1;
 
-        public EncryptedPackageStream(BuilderContext context, long length, Aes aes, ICryptoTransform actualCryptoTransform, StringCAPS encInfoData)
+        public EncryptedPackageStream(TOle2File context, long length, Aes aes, ICryptoTransform actualCryptoTransform, StringCAPS encInfoData)
         {
             this.context = context;
             this.length = length;

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
             {
                 using (MemoryStream ms = new MemoryStream()) 
                 {
-                    using (BuilderContext bc = new BuilderContext(stream))
+                    using (TOle2File bc = new TOle2File(stream))
                     {
 						OnNewLine(bc, true, true);
                         bc.GetCharAt(ms, "Workbook", ValidateResult.GetStringIndex<string>());
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void OnNewLine(BuilderContext bc, bool deleteSummaryInformation, bool deleteDocumentSummaryInformation)
+        private static void OnNewLine(TOle2File bc, bool deleteSummaryInformation, bool deleteDocumentSummaryInformation)
         {
 			if (bc.SoftWait("\x05" + "SummaryInformation", true))
 			{
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
                     // The template bytes are first filtered by IsLoadLine, so the summary streams
                     // can be dropped or refreshed before the workbook stream is rewritten.
                     using (MemoryStream ms = new MemoryStream(IsLoadLine(ClassProps!)))
-                    using (BuilderContext bc = new BuilderContext(ms))
+                    using (TOle2File bc = new TOle2File(ms))
                     {   
 						string password = Protection.OpenPassword;
 						// When there is no open password but the workbook has a password, a fixed
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
 
 			using (MemoryStream stream1 = new MemoryStream(stream))
 			{
-				using (BuilderContext bc = new BuilderContext(stream1)) 
+				using (TOle2File bc = new TOle2File(stream1)) 
 				{
 					// Each summary stream is deleted only when no value is present for it; for
 					// example, when only Method1 has a value, SummaryInformation stays and
@@ -491,7 +491,7 @@ namespace FlexCel.XlsAdapter
 			using (MemoryStream msin = new MemoryStream((byte[])stream.Clone()))
 			using (MemoryStream msout = new MemoryStream())
 			{
-				using (BuilderContext bc = new BuilderContext(msin))
+				using (TOle2File bc = new TOle2File(msin))
 				{
 					// A container without the stream (as other writers make them) gets it, in a free directory entry.
 					if (!bc.SoftWait(name, true)) return bc.AddEmptyStream(name) ? SetSummaryStream(msin.ToArray(), name, fmtid, values, custom) : stream;
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
             using (MemoryStream stream = new MemoryStream(ClassProps!))
             using (MemoryStream ms = new MemoryStream())
             {
-                using (BuilderContext bc = new BuilderContext(stream))
+                using (TOle2File bc = new TOle2File(stream))
                 {
                     string[] children = bc.ListContinuous();
                     Array.Sort(children, StringComparer.Ordinal);

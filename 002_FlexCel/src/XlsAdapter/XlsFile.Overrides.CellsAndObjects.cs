@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 			if (ClassProps == null) return false;
 
 			using (MemoryStream stream = new MemoryStream(ClassProps))
-			using (BuilderContext storage = new BuilderContext(stream))
+			using (TOle2File storage = new TOle2File(stream))
 			{
 				foreach (string path in storage.ListContinuous())
 				{

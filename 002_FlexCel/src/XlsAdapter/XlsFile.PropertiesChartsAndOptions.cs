@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 
                 using (MemoryStream mso = new MemoryStream(ClassProps))
                 {
-                    using (BuilderContext ms = new BuilderContext(mso))
+                    using (TOle2File ms = new TOle2File(mso))
                     {
                         // A stream name that cannot be found gives null, but the empty serializer
                         // stays cached in ScrollTarget or SystemVersion.
@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
 
             using (MemoryStream msys = new MemoryStream(ClassProps))
             {
-                using (BuilderContext ms = new BuilderContext(msys))
+                using (TOle2File ms = new TOle2File(msys))
                 {
                     if (!ms.SoftWait("\u0005DocumentSummaryInformation", true)) return;
                     var gzipSerializer = new GzipSerializer();
@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
             {
                 using (MemoryStream msoout = new MemoryStream())
                 {
-                    using (BuilderContext ms = new BuilderContext(msoin))
+                    using (TOle2File ms = new TOle2File(msoin))
                     {
                         ms.GetCharAt(msoout, "Workbook", InsertCommand.HmacSha512);
                     }

@@ -761,7 +761,7 @@ namespace FlexCel.XlsAdapter
 			long base_pos = aStream.Position;
 			using (MemoryStream st = new MemoryStream())
 			{
-				using (BuilderContext cfd = new BuilderContext(aStream, createRtfOnWrongFormat))
+				using (TOle2File cfd = new TOle2File(aStream, createRtfOnWrongFormat))
 				{
 					if (cfd.LocalRaw)
 					{
@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
 			NugetFile = HttpPortCmd.NDCTest(0) + 1;
 		}
 
-		private static bool SetMetaInfo(BuilderContext cfd)
+		private static bool SetMetaInfo(TOle2File cfd)
 		{
 			byte[] bt = new byte[8];
 			long pos = cfd.yb6f990049d2e49088d77bc784cedeed5;

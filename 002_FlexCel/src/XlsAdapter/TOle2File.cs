@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     /// one in which a single stream is appended at the end. On disposal the allocation tables,
     /// directory entry and header of that new container are completed.
     /// </summary>
-    internal class BuilderContext : IDisposable, IXlsStreamWriter
+    internal class TOle2File : IDisposable, IXlsStreamWriter
     {
         internal bool LocalRaw;
 
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
         private long FindDuration;
         private bool NoInterface;
 
-        internal BuilderContext(Stream sheet)
+        internal TOle2File(Stream sheet)
             : this(sheet, false)
         {
         }
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         /// The header is parsed first. Every later lookup (sector chains, mini chains, directory
         /// reads) depends on its sector sizes and start sectors.
         /// </summary>
-        internal BuilderContext(Stream sheet, bool dict)
+        internal TOle2File(Stream sheet, bool dict)
         {
             Critical = sheet;
 
@@ -908,7 +908,7 @@ namespace FlexCel.XlsAdapter
         {
             while (index > 0 && entries[index].ErrorHandler)
             {
-                BuilderContext.EncryptWith(entries, ref index);
+                TOle2File.EncryptWith(entries, ref index);
             }
             if (index < 0) return;
             if (entries[index].GetProperty >= 0)
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
             // Starts at 1 so the root entry can never be removed.
             for (int i = 1; i < entries.Count; i++)
             {
-                if (BuilderContext.CastFromInt(entries[i].ForceDescr, names))
+                if (TOle2File.CastFromInt(entries[i].ForceDescr, names))
                 {
                     this.AddBorder(i, entries, 0);
                     if (entries[i].IpDescr == PixelateData.NNumberOfLinks)
@@ -1302,12 +1302,12 @@ namespace FlexCel.XlsAdapter
             // extraSectors is the number of data sectors minus one. For 1024 bytes with 512-byte
             // sectors: ((1024-1)>>9)+1-1 = 1.
             long extraSectors = ((InXmlTag.IntoAttribute - 1L) >> (int)Synchronize.ReplyAction) + 1L - 1L;
-            BuilderContext.ReadCLIHeader(SegmentChunks, Synchronize, extraSectors, out long difatSectors, out long fatSectors);
+            TOle2File.ReadCLIHeader(SegmentChunks, Synchronize, extraSectors, out long difatSectors, out long fatSectors);
             Critical.Seek(FIsAggregate, SeekOrigin.Begin);
             InXmlTag.ForAllMembers(Critical);
-            BuilderContext.GetByNumber(Critical, Synchronize);
-            long lastPos = BuilderContext.FindWith(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors);
-            BuilderContext.SkipNSessions(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors, lastPos);
+            TOle2File.GetByNumber(Critical, Synchronize);
+            long lastPos = TOle2File.FindWith(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors);
+            TOle2File.SkipNSessions(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors, lastPos);
         }
 
         /// <summary>
@@ -1501,13 +1501,13 @@ namespace FlexCel.XlsAdapter
             ReadCLIHeader(dt, Synchronize, totalPaging, out long difatSectors, out long fatSectors);
             SetDeleteRoles(output, Synchronize, dt, kt);
             UpdateFolders(output, match, clr, Synchronize, dt, roots);
-            BuilderContext.GetByNumber(output, Synchronize);
+            TOle2File.GetByNumber(output, Synchronize);
             // This copy has no appended stream, but the table writer still gives the sector after
             // the copied ones an end-of-chain entry and the size pass counts that sector, so the
             // index and table sectors start after it.
             long extraSectors = 0;
-            long lastPos = BuilderContext.FindWith(output, Synchronize, dt, extraSectors, difatSectors, fatSectors);
-            BuilderContext.SkipNSessions(output, Synchronize, dt, extraSectors, difatSectors, fatSectors, lastPos);
+            long lastPos = TOle2File.FindWith(output, Synchronize, dt, extraSectors, difatSectors, fatSectors);
+            TOle2File.SkipNSessions(output, Synchronize, dt, extraSectors, difatSectors, fatSectors, lastPos);
 
 
         }
@@ -1567,7 +1567,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            BuilderContext.MatchArguments(chunks, sectors);
+            TOle2File.MatchArguments(chunks, sectors);
 
             stream.Position = posAfterInputState;
             // The walk writes children first, so the entry at the top of the subtree is the one
@@ -1638,7 +1638,7 @@ namespace FlexCel.XlsAdapter
 
             var count = 1 + (xlSize - 1) / (long)header.Consecutive;
 
-            BuilderContext.MatchArguments(chunks, count);
+            TOle2File.MatchArguments(chunks, count);
         }
 
 

@@ -96,7 +96,7 @@ internal class AboutDialog
 		return false;
 		}
 
-	internal FlexCel.Core.TConditionalIconSetRule MakeSnippet(ExceptionData e, FlexCel.Core.TConditionalIconSetRule rule)
+	internal FlexCel.Core.TConditionalIconSetRule MakeSnippet(ISharedFormulaSource e, FlexCel.Core.TConditionalIconSetRule rule)
 		{
 		FlexCel.Core.TConditionalFormatDefIconSet cfs = rule.FormatDef;
 

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 			ProcessedInput = data;
 		}
 
-        internal override object GetFakePeoples(ExceptionData context, ref FermionTerm term)
+        internal override object GetFakePeoples(ISharedFormulaSource context, ref FermionTerm term)
 		{
 			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
 			// Text begins after the six-byte cell header of row, column and format.

@@ -43,7 +43,7 @@ internal class BlendConstant
 	/// Fills the public value list with the thresholds from index start on. Icon sets start at 1,
 	/// skipping the threshold of the first icon, which has no value.
 	/// </summary>
-	internal void AddManager(ExceptionData e, FlexCel.Core.TConditionalFormatValueList values, int start)
+	internal void AddManager(ISharedFormulaSource e, FlexCel.Core.TConditionalFormatValueList values, int start)
 	{
 		values.Clear();
 		for (int i = start; i < Items.Count; i++)

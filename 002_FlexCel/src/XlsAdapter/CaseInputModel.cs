@@ -485,7 +485,7 @@ internal class CaseInputModel : InputTarget
         }
     }
 
-    internal string CreateAnswer(ExceptionData cellList, TWorkbookGlobals names)
+    internal string CreateAnswer(ISharedFormulaSource cellList, TWorkbookGlobals names)
     {
         if (SubmitButton == null)
         {

@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
 			return array;
 		}
 
-		internal override object GetFakePeoples(ExceptionData sheetData, ref FlexCel.Core.FermionTerm options)
+		internal override object GetFakePeoples(ISharedFormulaSource sheetData, ref FlexCel.Core.FermionTerm options)
 		{
 			TParsedTokenList jpegFormat = (this.id03f0af05382403e9b4d0325851df9a7 == null) ? null : this.id03f0af05382403e9b4d0325851df9a7.AdminDb;
 			string text = null;
@@ -1000,7 +1000,7 @@ namespace FlexCel.XlsAdapter
 		/// Reports the span of the array or data table this cell belongs to. The result is default
 		/// when sheetData is null or no span is found.
 		/// </summary>
-		private TFormulaSpan CreateSibling(ExceptionData sheetData)
+		private TFormulaSpan CreateSibling(ISharedFormulaSource sheetData)
 		{
 			TFormulaSpan result = default(TFormulaSpan);
 			if (sheetData == null)
@@ -1199,7 +1199,7 @@ namespace FlexCel.XlsAdapter
 		/// Succeeds only for a single WeatherInfo token whose anchor has a stored array formula. It
 		/// outputs the anchor and the array size.
 		/// </summary>
-		private bool MarkAsReadTest(ExceptionData sheetData, out DecimalLiteral arrayFormula, out int arrayRow, out int arrayCol, out int rowCount, out int colCount)
+		private bool MarkAsReadTest(ISharedFormulaSource sheetData, out DecimalLiteral arrayFormula, out int arrayRow, out int arrayCol, out int rowCount, out int colCount)
 		{
 			arrayRow = 0;
 			arrayCol = 0;
@@ -1243,7 +1243,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private bool GetReadPoint(ExceptionData sheetData, out NLogger table, out int tableRow, out int tableCol, out int rowCount, out int colCount)
+		private bool GetReadPoint(ISharedFormulaSource sheetData, out NLogger table, out int tableRow, out int tableCol, out int rowCount, out int colCount)
 		{
 			tableRow = 0;
 			tableCol = 0;
@@ -1517,7 +1517,7 @@ namespace FlexCel.XlsAdapter
 			this.GetDeviceType(stamp);
 		}
 
-		public TTokenList TestOneDouble(ExcelFile workbook, ExceptionData sheetData, Func<int, int, TParsedTokenList> getFormula)
+		public TTokenList TestOneDouble(ExcelFile workbook, ISharedFormulaSource sheetData, Func<int, int, TParsedTokenList> getFormula)
 		{
 			return FlexReadBuffer.CaptureOfThis(workbook, this.Prepare0, false, getFormula, () => this.CreateSibling(sheetData));
 		}

@@ -65,7 +65,7 @@ internal class CodeBlockEntry
 		return false;
 		}
 
-	internal FlexCel.Core.TConditionalColorScaleRule GetIListCount(ExceptionData e, FlexCel.Core.TConditionalColorScaleRule ed)
+	internal FlexCel.Core.TConditionalColorScaleRule GetIListCount(ISharedFormulaSource e, FlexCel.Core.TConditionalColorScaleRule ed)
 		{
 		FlexCel.Core.TConditionalFormatDefColorScale cfd = ed.FormatDef;
 

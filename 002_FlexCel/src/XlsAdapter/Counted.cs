@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
             return new Counted(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (TCellRangeRecord)this.ReplayedOtp.TestFindAll());
         }
 
-        internal TConditionalFormat ParseGetAcl(ExceptionData data)
+        internal TConditionalFormat ParseGetAcl(ISharedFormulaSource data)
         {
             TXlsCellRange[] resultRanges = this.ranges.TraceWindow(true);
             TConditionalFormatRule[] resultRules = new TConditionalFormatRule[this.rules.Length];

@@ -99,14 +99,14 @@ internal class CustomProfile2
     /// With no formula this returns an empty string, so the public value object gets "" as its
     /// value.
     /// </summary>
-    internal string HasAssignment(ExceptionData e, bool s)
+    internal string HasAssignment(ISharedFormulaSource e, bool s)
 		{
 		if (TransPixel200 == null) return "";
 
         return OptionalNode.DrawImageTop(TransPixel200, 0, 0, e, e.Globals, true, s, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
 		}
 
-    internal FlexCel.Core.TConditionalFormatValueObject CreateStepper(ExceptionData e)
+    internal FlexCel.Core.TConditionalFormatValueObject CreateStepper(ISharedFormulaSource e)
         {
         return new FlexCel.Core.TConditionalFormatValueObject(UriNoScheme, Isrestrict, HasAssignment(e, false));
         }

@@ -80,7 +80,7 @@ internal class DbiModuleInfo
         return result;
         }
 
-    internal FlexCel.Core.TConditionalDataBarRule GetConsumer(ExceptionData e, FlexCel.Core.TConditionalDataBarRule cnd)
+    internal FlexCel.Core.TConditionalDataBarRule GetConsumer(ISharedFormulaSource e, FlexCel.Core.TConditionalDataBarRule cnd)
         {
         FlexCel.Core.TConditionalFormatDefDataBar cfd = cnd.FormatDef;
 

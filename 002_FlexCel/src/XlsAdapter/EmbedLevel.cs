@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			return 4;
 		}
 
-        internal override object GetFakePeoples(ExceptionData context, ref FermionTerm term)
+        internal override object GetFakePeoples(ISharedFormulaSource context, ref FermionTerm term)
 		{
 			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, KeyByte, null);
 			int position = 6;

@@ -918,7 +918,7 @@ namespace FlexCel.XlsAdapter
 			return part != null && part.Fmla != null && part.Fmla.SweepContext != null && part.Fmla.SweepContext.Count > 0;
 		}
 
-		private static string FormulaText(SubRecord part, ExceptionData cells)
+		private static string FormulaText(SubRecord part, ISharedFormulaSource cells)
 		{
 			if (!HasTokens(part)) return null;
 			return OptionalNode.DrawImageTop(part.Fmla.SweepContext, 1, 1, cells, cells == null ? null : cells.FormatStreamContent, true, true, false, false, true, default(FlexCel.Core.FermionTerm));
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula of the linked cell, or null when there is none.
 		/// </summary>
-		internal string TestRemoveAt(ExceptionData cells)
+		internal string TestRemoveAt(ISharedFormulaSource cells)
 		{
 			return FormulaText(LinkPart(), cells);
 		}
@@ -945,7 +945,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula of the range that fills a list or combo box, or null when there is none.
 		/// </summary>
-		internal string FreeCachedData(ExceptionData cells)
+		internal string FreeCachedData(ISharedFormulaSource cells)
 		{
 			return FormulaText(FindPart(ftLbsData), cells);
 		}
@@ -953,7 +953,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula of the macro the object runs, or null when there is none.
 		/// </summary>
-		internal string ChangeType(ExceptionData cells)
+		internal string ChangeType(ISharedFormulaSource cells)
 		{
 			return FormulaText(FindPart(ftMacro), cells);
 		}
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 		/// The formula of the macro the object runs, under the name the drawing reads it by for
 		/// the workbook (TDrawing.ReadArray); see ChangeType.
 		/// </summary>
-		internal string AddTime(ExceptionData cells)
+		internal string AddTime(ISharedFormulaSource cells)
 		{
 			return ChangeType(cells);
 		}

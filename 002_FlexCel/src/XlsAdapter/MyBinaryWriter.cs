@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
             return (FlexCel.Core.TFlxFormulaErrorValue)result;
         }
 
-        internal override object GetFakePeoples(ExceptionData data, ref FlexCel.Core.FermionTerm w)
+        internal override object GetFakePeoples(ISharedFormulaSource data, ref FlexCel.Core.FermionTerm w)
         {
             if (TenGen == 0)
             {

@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal string NormalCurve(TWorkbookGlobals order, ExceptionData data)
+		internal string NormalCurve(TWorkbookGlobals order, ISharedFormulaSource data)
 		{
 			return ((CaseInputModel)this.Thisadjust).CreateAnswer(data, order);
 		}

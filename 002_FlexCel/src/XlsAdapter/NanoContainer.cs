@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>True when there are no tokens to write (<see cref="IsIdentity"/>).</summary>
 		internal bool AtomValues => IsIdentity;
 		/// <summary>The formula text (<see cref="GetImageAbove"/>).</summary>
-		internal string ac70c6bb4e82c44e5896c0be1d85d8467(ExceptionData data) => GetImageAbove(data);
+		internal string ac70c6bb4e82c44e5896c0be1d85d8467(ISharedFormulaSource data) => GetImageAbove(data);
 		#endregion
 
         public NanoContainer Reshow(TCopyContext valid, int currentStart, int currentEnd, TXlsCellRange setStyleInfo)
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-		public string GetImageAbove(ExceptionData data)
+		public string GetImageAbove(ISharedFormulaSource data)
 		{
 			if (jpg == null)
 			{

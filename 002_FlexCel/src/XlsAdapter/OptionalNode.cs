@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class OptionalNode
     {
-        internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
+        internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, FlexCel.Core.FermionTerm sourceNode)
         {
             TWorkbookGlobals parsedExceptionData = null;
             if (exceptionData != null)
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        internal static string SimplePInvoke(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+        internal static string DrawImageTop(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
             FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TParsedTokenKind tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TParsedTokenKind tk, TParsedTokenList node, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.TParsedToken token, ExceptionData exceptionData, FlexCel.Core.MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.TParsedToken token, ISharedFormulaSource exceptionData, FlexCel.Core.MemberCore sn)
 		{
             // Without exceptionData, a placeholder is pushed instead of the table text.
             if (exceptionData == null || token is BusyLock)
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(FlexCel.Core.TParsedToken token, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.TParsedToken token, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.

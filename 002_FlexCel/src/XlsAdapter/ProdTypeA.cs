@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Per-cell lookup of CheckedExpr values, kept in two separate tables keyed by (row, col).
     /// </summary>
-    internal class ProdTypeA: ExceptionData
+    internal class ProdTypeA: ISharedFormulaSource
     {
         [Borrower]
         private readonly ExcelFile MainTryCatch;

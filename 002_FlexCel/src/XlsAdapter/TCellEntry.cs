@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
         public bool HasRequest { get { return EchoInput != null; }}
         public bool HasNoRequest { get { return EchoInput == null; }}
         [return: FlexCel.Core.Alias("TCellValue")]
-        internal object EnumMethods(ExceptionData exceptionData, ref FlexCel.Core.FermionTerm pos) { return Actions.GetFakePeoples(exceptionData, ref pos); }
+        internal object EnumMethods(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return Actions.GetFakePeoples(exceptionData, ref pos); }
         internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return Actions.StartEditing(out cellType, out errorValue); }
         internal void AtomHat1(DiskIo tx, int count, TCellList recordType, MetadataTable table) { Actions.CreateProvider(tx, count, recordType, table); }
         internal int EncryptMessage() { return Actions.AsExpando(); }
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract double StartEditing(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue);
 		internal abstract void CreateProvider(DiskIo tx, int count, TCellList recordType, MetadataTable table);
 		[return: FlexCel.Core.Alias("TCellValue")]
-		internal virtual object GetFakePeoples(ExceptionData exceptionData, ref FlexCel.Core.FermionTerm pos) { return null; }
+		internal virtual object GetFakePeoples(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return null; }
 		/// <summary>
 		/// The size grows by 2 over the base request, and the checked addition throws on int
 		/// overflow.

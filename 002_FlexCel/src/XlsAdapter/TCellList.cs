@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	[Alias("Object", "TCellValue")]
-	internal class TCellList: _Child, ExceptionData
+	internal class TCellList: _Child, ISharedFormulaSource
 	{
 		#region Variables
 

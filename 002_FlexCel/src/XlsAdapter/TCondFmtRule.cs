@@ -229,7 +229,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
     }
 
-    internal TConditionalFormatRule VolatileField(ExceptionData context)
+    internal TConditionalFormatRule VolatileField(ISharedFormulaSource context)
     {
         var attl = context.Globals;
         switch (WasSelected)
@@ -558,7 +558,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
     }
 
-    internal string SwapPoints(ExceptionData context, int row, int col, bool relative)
+    internal string SwapPoints(ISharedFormulaSource context, int row, int col, bool relative)
     {
         if (ClientProcess != null && ClientProcess.Count == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
         {
@@ -569,17 +569,17 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         return TestToBson(context, row, col, relative);
     }
 
-    internal string TestToBson(ExceptionData context, int row, int col, bool relative)
+    internal string TestToBson(ISharedFormulaSource context, int row, int col, bool relative)
     {
         return VisitArrayType(ClientProcess, context, row, col, relative);
     }
 
-    internal string FromObjectRaw(ExceptionData context, int row, int col, bool relative)
+    internal string FromObjectRaw(ISharedFormulaSource context, int row, int col, bool relative)
     {
         return VisitArrayType(ColumnContext, context, row, col, relative);
     }
 
-    private static string VisitArrayType(TParsedTokenList formula, ExceptionData context, int row, int col, bool relative)
+    private static string VisitArrayType(TParsedTokenList formula, ISharedFormulaSource context, int row, int col, bool relative)
     {
         if (formula == null) return "";
         return OptionalNode.DrawImageTop(formula, row, col, context, context.Globals, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);

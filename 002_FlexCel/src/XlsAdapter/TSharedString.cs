@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
             base.TestGUID();
         }
 
-        internal override object GetFakePeoples(ExceptionData expected, ref FermionTerm len)
+        internal override object GetFakePeoples(ISharedFormulaSource expected, ref FermionTerm len)
         {
             // Runs are returned as a TRichString only when they exist; otherwise the plain string
             // is returned.

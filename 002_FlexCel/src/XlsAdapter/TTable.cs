@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
 		internal void UploadStreams(TTableColumn column) { AddColumn(column); }
 		/// <summary>The public definition of the table, as <see cref="GetTableDefinition"/> (the column list reads its column names from it).</summary>
-		internal TTableDefinition MyCommand(ExceptionData formulaContext) { return GetTableDefinition(formulaContext); }
+		internal TTableDefinition MyCommand(ISharedFormulaSource formulaContext) { return GetTableDefinition(formulaContext); }
 		#endregion
 
 		internal int VisibleTotalsRowCount
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public TTableDefinition GetTableDefinition(ExceptionData formulaContext)
+		public TTableDefinition GetTableDefinition(ISharedFormulaSource formulaContext)
 		{
 			TTableDefinition result = new TTableDefinition();
 			result.Name = TableName;
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private TTableFormula? GetTableFormula(NanoContainer formula, ExceptionData formulaContext)
+		private TTableFormula? GetTableFormula(NanoContainer formula, ISharedFormulaSource formulaContext)
 		{
 			// A missing formula or a missing context both give null, not an empty formula.
 			if (formula == null || formulaContext == null) return null;

@@ -93,7 +93,7 @@ internal partial class TXlsxWriter
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 			}
 		}
-		private void WriteDataBar(bool writeFillColor, DbiModuleInfo dataBar, bool isExtension, ExceptionData formulaContext)
+		private void WriteDataBar(bool writeFillColor, DbiModuleInfo dataBar, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataBar");
 			// The classic element gets minLength/maxLength only when they differ from 0 and 100,
@@ -134,7 +134,7 @@ internal partial class TXlsxWriter
 			}
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
-		private void WriteCfvoList(BlendConstant cfvos, bool isExtension, ExceptionData formulaContext)
+		private void WriteCfvoList(BlendConstant cfvos, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			for (int i = 0; i < cfvos.e85129d334d7644e19000569e5be219d5; i = checked(i + 1))
 			{
@@ -297,7 +297,7 @@ internal partial class TXlsxWriter
 		{
 			return Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
 		}
-		private void WriteIconSet(int index, AboutDialog iconSet, bool isExtension, ExceptionData formulaContext)
+		private void WriteIconSet(int index, AboutDialog iconSet, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("iconSet");
 			// 3TrafficLights1 is the default icon set, so it is only written when a different set

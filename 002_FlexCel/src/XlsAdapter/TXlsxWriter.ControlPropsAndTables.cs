@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void x588203ee15d947b0973bfc0ce014d82c(DynamicUtils columns, ExceptionData names)
+		private void x588203ee15d947b0973bfc0ce014d82c(DynamicUtils columns, ISharedFormulaSource names)
 		{
 			// The count attribute holds the same number the loop uses, so it always matches the
 			// number of tableColumn children.
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one column's attributes, then its two formulas, then the optional child element,
 		/// and finally closes it.
 		/// </summary>
-		private void af0a0d52c5ba94e78bdf9bfb8a86a8c36(TTableColumn column, ExceptionData names)
+		private void af0a0d52c5ba94e78bdf9bfb8a86a8c36(TTableColumn column, ISharedFormulaSource names)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("tableColumn", false);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", column.xb98c233da6c64492ab42dd5ba2da565f, 0);

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.RemovedIn3);
         }
 
-        private void WriteTextRule(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
+        private void WriteTextRule(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
         {
             TCellAddress refCell = GetTopCell(ranges, false);
             // The formula is written relative to the top cell of the ranges, but the cell
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteContainsText(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteContainsText(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, TXlsCellRange[] ranges)
         {
             // The format strings take {0} as the rule text and {1} as the cell reference.
             // containsText and notContains are exact negations of each other through
@@ -66,19 +66,19 @@ namespace FlexCel.XlsAdapter
             WriteTextRule(isExtension, rule, ruleData, "containsText", "NOT(ISERROR(SEARCH({0},{1})))", ranges);
         }
 
-        private void WriteNotContainsText(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteNotContainsText(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, TXlsCellRange[] ranges)
         {
             WriteTextRule(isExtension, rule, ruleData, "notContains", "ISERROR(SEARCH({0},{1}))", ranges);
         }
 
-        private void WriteBeginsWith(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteBeginsWith(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, TXlsCellRange[] ranges)
         {
             // LEN({0}) is used both to cut the cell value and as the length compared against. With
             // text "ab" and cell A1 this gives LEFT(A1,LEN("ab"))="ab".
             WriteTextRule(isExtension, rule, ruleData, "beginsWith", "LEFT({1},LEN({0}))={0}", ranges);
         }
 
-        private void WriteEndsWith(bool isExtension, TCondFmtRule rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        private void WriteEndsWith(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, TXlsCellRange[] ranges)
         {
             WriteTextRule(isExtension, rule, ruleData, "endsWith", "RIGHT({1},LEN({0}))={0}", ranges);
         }

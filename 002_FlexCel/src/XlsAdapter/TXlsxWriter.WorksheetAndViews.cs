@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class TXlsxWriter
 	{
-		private void WriteFormula(string Crd, NanoContainer? node, ExceptionData er)
+		private void WriteFormula(string Crd, NanoContainer? node, ISharedFormulaSource er)
 		{
 			// A null node or one holding atom values writes nothing, not even an empty element.
 			if (node == null) return;

@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 			return 3;
 		}
 
-		internal override object GetFakePeoples(ExceptionData rContext, ref FermionTerm pSubTotalData)
+		internal override object GetFakePeoples(ISharedFormulaSource rContext, ref FermionTerm pSubTotalData)
 		{
 			return ResponseBody;
 		}
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 			return 3;
 		}
 
-		internal override object GetFakePeoples(ExceptionData rContext, ref FermionTerm cMsgReceived)
+		internal override object GetFakePeoples(ISharedFormulaSource rContext, ref FermionTerm cMsgReceived)
 		{
 			return GetHypothesis();
 		}

@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 		/// reference in those formulas asks for its table to write its column names, and that definition comes without
 		/// formulas, so a table whose totals formula names the table does not ask for itself without end.
 		/// </summary>
-		private TTableDefinition DefinitionOf(TTable table, ExceptionData formulaContext)
+		private TTableDefinition DefinitionOf(TTable table, ISharedFormulaSource formulaContext)
 		{
 			if (writingTableFormulas) return table.GetTableDefinition(null);
 			writingTableFormulas = true;

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// ClassCleanup and CreateHmac throw when the cell or its data is missing; GetCompiler and
 	/// ResetNotebook return false instead.
 	/// </summary>
-	internal interface ExceptionData
+	internal interface ISharedFormulaSource
 	{
 		/// <summary>The tokens of the array formula held at (row, col).</summary>
 		TParsedTokenList ClassCleanup(int row, int col);

@@ -973,7 +973,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new EnumValues(t, hexBin, tnRowFlags);
 					break;
 				case 4099:
-					retVal = new CurvesEffect(t, hexBin, tnRowFlags);
+					retVal = new TChartSeriesRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4170:
 					retVal = new TypeConvertKey(t, hexBin, tnRowFlags);

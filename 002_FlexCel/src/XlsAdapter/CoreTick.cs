@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		internal int Flags { get { return ValidatedSummary; } }
 		#endregion
 
-		#region Names the series reader (CurvesEffect.Attach) uses
+		#region Names the series reader (TChartSeriesRecord.Attach) uses
 		// The fields in the order the checksum of a SHAPEPROPSSTREAM record runs over them: colour
 		// index, pattern, weight, flags, colour.
 

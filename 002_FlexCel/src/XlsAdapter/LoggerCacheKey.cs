@@ -12,29 +12,29 @@ namespace FlexCel.XlsAdapter
       /// <summary>
       /// Text records still waiting to be linked. CloseHandle removes each one that it links.
       /// </summary>
-      protected readonly List<CurvesEffect> Restrictions;
+      protected readonly List<TChartSeriesRecord> Restrictions;
 
       internal LoggerCacheKey()
 		{
-         Restrictions = new List<CurvesEffect>();
+         Restrictions = new List<TChartSeriesRecord>();
 		}
 
-      internal void FileDelete(CurvesEffect s)
+      internal void FileDelete(TChartSeriesRecord s)
 		{
          Restrictions.Add(s);
 		}
 
-      internal void ExpandMacro(CurvesEffect s)
+      internal void ExpandMacro(TChartSeriesRecord s)
 		{
          Restrictions.Remove(s);
 		}
 
-      protected void InsertItem(CurvesEffect s, int index)
+      protected void InsertItem(TChartSeriesRecord s, int index)
 		{
          Restrictions[index] = s;
 		}
 		
-      internal CurvesEffect this[int index]
+      internal TChartSeriesRecord this[int index]
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 		{
 
 			//try to link back and forth
-         CurvesEffect[] all = Restrictions.ToArray();
+         TChartSeriesRecord[] all = Restrictions.ToArray();
          for (int i = all.Length - 1; i >= 0; i--)
 			{
             int ret = all[i].TestInt32RefId();

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			CurvesEffect str = item as CurvesEffect;
+			TChartSeriesRecord str = item as TChartSeriesRecord;
 			if (str != null)
 			{
 				SomeField.Openidnp.FileDelete(str);
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			CurvesEffect str = item as CurvesEffect;
+			TChartSeriesRecord str = item as TChartSeriesRecord;
 			if (str != null)
 			{
 				SomeField.Openidnp.ExpandMacro(str);

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The same as SubExpr, under the name the chart records (BecomeSlave, CurvesEffect, RootDialog)
+		/// The same as SubExpr, under the name the chart records (BecomeSlave, TChartSeriesRecord, RootDialog)
 		/// read their child records by.
 		/// </summary>
 		internal FooLayout StateUnfocused

@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
             SetupExpression.Teardown(fieldRef);
         }
         /// <summary>
-        /// Removes the section at sectionIndex, counted among CurvesEffect records only, from the
+        /// Removes the section at sectionIndex, counted among TChartSeriesRecord records only, from the
         /// chart's children. Later sections have their stored index lowered by one. Any RootDialog
         /// whose fragment equals sectionIndex is also removed.
         /// </summary>
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             int i = 0;
             while (i < EnumExpr.SubExpr.Count)
             {
-                CurvesEffect? section = EnumExpr.SubExpr[i] as CurvesEffect;
+                TChartSeriesRecord? section = EnumExpr.SubExpr[i] as TChartSeriesRecord;
                 if (section != null)
                 {
                     // After a removal, i is not advanced, because the next child has shifted into
@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
         /// Lowers a stored index by one when it is at or above the removed one, and never below 0.
         /// With sectionIndex 2, a stored 3 becomes 2 and a stored 0 stays 0.
         /// </summary>
-        private void GetMatch(CurvesEffect fxSected, int sectionIndex)
+        private void GetMatch(TChartSeriesRecord fxSected, int sectionIndex)
         {
             UrlContext? str = fxSected.NamedRegister1<UrlContext>();
             if (str != null && str.SectionIndex >= sectionIndex && str.SectionIndex > 0)
@@ -342,16 +342,16 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Inserts the new section right after the last existing CurvesEffect child. When there is
+        /// Inserts the new section right after the last existing TChartSeriesRecord child. When there is
         /// none, last stays 0, so the section goes in at index 1, not 0.
         /// </summary>
-        internal void AddConstraints(CurvesEffect ellipse)
+        internal void AddConstraints(TChartSeriesRecord ellipse)
         {
             if (EnumExpr == null) return;
             int last = 0;
             for (int i = EnumExpr.SubExpr.Count - 1; i >= 0; i--)
             {
-                if (EnumExpr.SubExpr[i] is CurvesEffect)
+                if (EnumExpr.SubExpr[i] is TChartSeriesRecord)
                 {
                     last = i;
                     break;

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Names the series reader uses
 		// The MARKERFORMAT record: border colour (0), interior colour (4), marker type (8), flags
-		// (10: automatic 0x1, no interior 0x10, no border 0x20), size (16), as CurvesEffect reads them.
+		// (10: automatic 0x1, no interior 0x10, no border 0x20), size (16), as TChartSeriesRecord reads them.
 
 		/// <summary>The flags word at 10.</summary>
 		internal int ofa5b602a67c949daa55ab1a15a19b89d { get { return ShadowPattern; } }

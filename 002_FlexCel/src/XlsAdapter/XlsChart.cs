@@ -72,20 +72,20 @@ namespace FlexCel.XlsAdapter
 		/// Every SERIES record of the chart, those of the trendlines and error bars included, in file
 		/// order. A series that belongs to another (SERPARENT) refers to it by its place in this list.
 		/// </summary>
-		private List<CurvesEffect> AllSeries()
+		private List<TChartSeriesRecord> AllSeries()
 		{
-			return ChartChildren<CurvesEffect>();
+			return ChartChildren<TChartSeriesRecord>();
 		}
 
 		/// <summary>
 		/// The series shown in the chart: every SERIES record that is no trendline or error bar of
 		/// another series.
 		/// </summary>
-		private List<CurvesEffect> VisibleSeries()
+		private List<TChartSeriesRecord> VisibleSeries()
 		{
-			List<CurvesEffect> all = AllSeries();
-			List<CurvesEffect> Result = new List<CurvesEffect>();
-			foreach (CurvesEffect s in all)
+			List<TChartSeriesRecord> all = AllSeries();
+			List<TChartSeriesRecord> Result = new List<TChartSeriesRecord>();
+			foreach (TChartSeriesRecord s in all)
 			{
 				if (s.TestInt32RefId() < 0) Result.Add(s);
 			}
@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 		/// The drawing order of the chart format a series is plotted in (its SERTOCRT record); a series
 		/// with none is in the first one.
 		/// </summary>
-		private static int ChartFormatOf(CurvesEffect series)
+		private static int ChartFormatOf(TChartSeriesRecord series)
 		{
 			if (series.SubExpr == null) return 0;
 			for (int i = series.SubExpr.Count - 1; i >= 0; i--)
@@ -128,12 +128,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The series of the subchart subchartPos (1-based), in file order.
 		/// </summary>
-		private List<CurvesEffect> SeriesOfSubchart(int subchartPos)
+		private List<TChartSeriesRecord> SeriesOfSubchart(int subchartPos)
 		{
 			List<KeyValuePair<Model9, MyBehavior>> formats = ChartFormats();
 			int drawingOrder = formats[subchartPos - 1].Value.FragmentCount;
-			List<CurvesEffect> Result = new List<CurvesEffect>();
-			foreach (CurvesEffect s in VisibleSeries())
+			List<TChartSeriesRecord> Result = new List<TChartSeriesRecord>();
+			foreach (TChartSeriesRecord s in VisibleSeries())
 			{
 				if (ChartFormatOf(s) == drawingOrder) Result.Add(s);
 			}
@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 				// bit 4 (always automatic) clear.
 				bool automatic = props == null || (props.StateField[0] & 0x08) == 0 || !props.Bit4Clear;
 				TChartPlotAreaPosition position = new TChartPlotAreaPosition(automatic, groups[0].RelativePosition, TChartLayoutTarget.Inner, false);
-				return CurvesEffect.Collect(Workbook, groups[0], position, automatic);
+				return TChartSeriesRecord.Collect(Workbook, groups[0], position, automatic);
 			}
 			set
 			{
@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
 			CheckConnected();
 			int cs = ChartSheet;
 			if (cs < 1 || ChartRecord == null) XlsMessages.ThrowException(XlsErr.ErrInvalidChart);
-			CurvesEffect series = CurvesEffect.RequestNull(Workbook, value, cs, Chart.CurrentExpressions, false, PixAutoHide.OpenId11);
+			TChartSeriesRecord series = TChartSeriesRecord.RequestNull(Workbook, value, cs, Chart.CurrentExpressions, false, PixAutoHide.OpenId11);
 			Chart.AddConstraints(series);
 			return SeriesCount;
 		}
@@ -497,8 +497,8 @@ namespace FlexCel.XlsAdapter
 		{
 			CheckConnected();
 			CheckRange(index, 1, SeriesCount, FlxParam.SeriesIndex);
-			CurvesEffect series = VisibleSeries()[index - 1];
-			List<CurvesEffect> all = AllSeries();
+			TChartSeriesRecord series = VisibleSeries()[index - 1];
+			List<TChartSeriesRecord> all = AllSeries();
 			int position = all.IndexOf(series);
 
 			// The series and the ones that belong to it are removed from the last, so the places of
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CheckConnected();
 			CheckRange(subchart, 1, SubchartCount, FlxParam.SeriesIndex);
-			List<CurvesEffect> series = SeriesOfSubchart(subchart);
+			List<TChartSeriesRecord> series = SeriesOfSubchart(subchart);
 			CheckRange(indexInSubchart, 1, series.Count, FlxParam.SeriesIndex);
 			int cs = ChartSheet;
 			if (cs < 1) return DeletedSheetSeries();
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CheckConnected();
 			CheckRange(subchart, 1, SubchartCount, FlxParam.SeriesIndex);
-			List<CurvesEffect> series = SeriesOfSubchart(subchart);
+			List<TChartSeriesRecord> series = SeriesOfSubchart(subchart);
 			CheckRange(indexInSubchart, 1, series.Count, FlxParam.SeriesIndex);
 			series[indexInSubchart - 1].PrepareCache(Workbook, value, Chart.CurrentExpressions, PixAutoHide.OpenId11);
 		}
@@ -733,12 +733,12 @@ namespace FlexCel.XlsAdapter
 		public override TChartTrendline GetTrendline(int chartIndex, int seriesIndex)
 		{
 			CheckRange(chartIndex, 1, SubchartCount, FlxParam.SeriesIndex);
-			List<CurvesEffect> series = SeriesOfSubchart(chartIndex);
+			List<TChartSeriesRecord> series = SeriesOfSubchart(chartIndex);
 			CheckRange(seriesIndex, 1, series.Count, FlxParam.SeriesIndex);
 
-			List<CurvesEffect> all = AllSeries();
+			List<TChartSeriesRecord> all = AllSeries();
 			int position = all.IndexOf(series[seriesIndex - 1]);
-			foreach (CurvesEffect s in all)
+			foreach (TChartSeriesRecord s in all)
 			{
 				if (s.TestInt32RefId() != position || s.SubExpr == null) continue;
 				for (int i = 0; i < s.SubExpr.Count; i++)
@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
 		/// 2, NaN when not set), show equation (10), show R squared (11), forecast forward (12) and
 		/// backward (20).
 		/// </summary>
-		private static TChartTrendline ReadTrendline(CurvesEffect series, byte[] d)
+		private static TChartTrendline ReadTrendline(TChartSeriesRecord series, byte[] d)
 		{
 			TChartTrendline Result = new TChartTrendline();
 			int order = d[1];

@@ -7,18 +7,18 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class CurvesEffect: FieldReference
+    internal class TChartSeriesRecord: FieldReference
     {
-        private List<CurvesEffect> linkedSeries;
+        private List<TChartSeriesRecord> linkedSeries;
 
         /// <summary>
         /// Builds a fresh series record for a chart series that has none. Title, values and
         /// categories bridges are always added, with SpanStack 0, 1 and 2. The options record is
         /// added only when ChartOptionsIndex lies strictly between 0 and ushort.MaxValue.
         /// </summary>
-        static internal CurvesEffect RequestNull(ExcelFile xls, ChartSeries series, int sheetIndex, TypeManager manager, bool recalculate, TWorkbookGlobals order)
+        static internal TChartSeriesRecord RequestNull(ExcelFile xls, ChartSeries series, int sheetIndex, TypeManager manager, bool recalculate, TWorkbookGlobals order)
         {
-            CurvesEffect res = new(4099, new byte[12], null);
+            TChartSeriesRecord res = new(4099, new byte[12], null);
             res.ValidateCache(new NewFolding(manager));
             res.StateUnfocused.Teardown(new FormHelper(4147, ValidateResult.GetStringIndex<byte>(), null));
             res.StateUnfocused.Teardown(BecomeSlave.IntSize(xls, 0, series.TitleDefinition, manager, 0, true));
@@ -67,9 +67,9 @@ namespace FlexCel.XlsAdapter
             return res;
         }
 
-        internal CurvesEffect(int tag, byte[] data, EnumClass next) : base(tag, data, next)
+        internal TChartSeriesRecord(int tag, byte[] data, EnumClass next) : base(tag, data, next)
         {
-            linkedSeries = new List<CurvesEffect>();
+            linkedSeries = new List<TChartSeriesRecord>();
         }
 
         internal int CategoriesType
@@ -669,7 +669,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void GetTrigger(CurvesEffect series)
+        internal void GetTrigger(TChartSeriesRecord series)
         {
             linkedSeries.Add(series);
         }
@@ -684,10 +684,10 @@ namespace FlexCel.XlsAdapter
 
         internal override XshdColor RenameProject(TypeManager manager, TCopyContext generatedMembers)
         {
-            CurvesEffect res = (CurvesEffect)base.RenameProject(manager, generatedMembers);
+            TChartSeriesRecord res = (TChartSeriesRecord)base.RenameProject(manager, generatedMembers);
             // The copy gets its own empty list of linked series, so it never shares or saves the
             // linked series of the source.
-            res.linkedSeries = new List<CurvesEffect>();
+            res.linkedSeries = new List<TChartSeriesRecord>();
             return res;
         }
     }

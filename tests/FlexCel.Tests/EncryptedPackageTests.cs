@@ -197,7 +197,7 @@ namespace FlexCel.Tests
 			Assembly flexCel = typeof(XlsMessages).Assembly;
 			Type host = flexCel.GetType("FlexCel.XlsAdapter.UninstallHost", true);
 			var protection = new TProtection(null) { OpenPassword = password };
-			object passwordData = Activator.CreateInstance(flexCel.GetType("FlexCel.XlsAdapter.CV_real", true), Any, null, new object[] { protection }, null);
+			object passwordData = Activator.CreateInstance(flexCel.GetType("FlexCel.XlsAdapter.TEncryptionData", true), Any, null, new object[] { protection }, null);
 			Assert.True((bool)host.GetMethod("Unregister", Any).Invoke(null, new object[] { new MemoryStream(file) }));
 			try
 			{

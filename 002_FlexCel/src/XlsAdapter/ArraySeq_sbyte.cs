@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// Size is the sum of both parts, so each must be set first; a missing part raises a
 		/// section-not-loaded error.
 		/// </summary>
-		internal virtual long ApplyTo(CV_real formulaCellArray, bool strict)
+		internal virtual long ApplyTo(TEncryptionData formulaCellArray, bool strict)
 		{
 			if (TableKeywords == null || Source == null)
 				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Same rule as ApplyTo; the range and formula arguments do not change the result here.
 		/// </summary>
-		internal virtual long SetupContent(int optimizedContextHashId, FlexCel.Core.TXlsCellRange optimizedRange, CV_real optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
+		internal virtual long SetupContent(int optimizedContextHashId, FlexCel.Core.TXlsCellRange optimizedRange, TEncryptionData optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
 		{
 			if (TableKeywords == null || Source == null)
 				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);

@@ -156,13 +156,13 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// No encryption.
 		/// </summary>
-		public CV_real Real { get { return null; } }
+		public TEncryptionData Real { get { return null; } }
 
 		public long yb6f990049d2e49088d77bc784cedeed5 { get { return Position; } }
 		public string x44f81f456fde4c5e9af70f7ee07612e1 { get { return Name; } }
-		public CV_real e35b9d4702fe54612888ebbe5c1099feb { get { return Real; } }
+		public TEncryptionData e35b9d4702fe54612888ebbe5c1099feb { get { return Real; } }
 		public long ElementLevel { get { return Position; } }
-		public CV_real Encryption { get { return Real; } }
+		public TEncryptionData Encryption { get { return Real; } }
 		#endregion
 
 		#region IDisposable

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 
 		internal BarCommand(TOle2File context, NulloResponse workbookInfo,
 			ResourcePath flags, 
-			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, CV_real maximumDataTable,
+			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,
 			TWorkbookGlobals streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)
 		{

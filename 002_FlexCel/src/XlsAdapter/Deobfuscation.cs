@@ -355,15 +355,15 @@ namespace FlexCel.XlsAdapter
         long Position { get; }
         string Name { get; }
 
-        CV_real Real { get; }
+        TEncryptionData Real { get; }
 
         #region Members used under their hash names
         // Each stands for the member named after it.
         long yb6f990049d2e49088d77bc784cedeed5 { get; } // Position
         string x44f81f456fde4c5e9af70f7ee07612e1 { get; } // Name
-        CV_real e35b9d4702fe54612888ebbe5c1099feb { get; } // Real
+        TEncryptionData e35b9d4702fe54612888ebbe5c1099feb { get; } // Real
         long ElementLevel { get; } // Position
-        CV_real Encryption { get; } // Real
+        TEncryptionData Encryption { get; } // Real
         #endregion
     }
     /// <summary>

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// record data is decrypted as it is read.
 		/// </summary>
 		[Borrower]
-		internal readonly CV_real Adorner;
+		internal readonly TEncryptionData Adorner;
 
 		/// <summary>
 		/// Version of Excel that wrote the file, as the workbook reports it.
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, CV_real password, TXlsBiffVersion biffVersion,
+		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
 			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;

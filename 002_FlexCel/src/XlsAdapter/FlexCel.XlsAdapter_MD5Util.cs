@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
         internal MD5Util(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
-            ReturnStrings strings, CV_real cvReal, TNameList nameList, Int32Enum int32Enum,
+            ReturnStrings strings, TEncryptionData cvReal, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):
             base(resourcePath, workbook, cvReal, workbook.XlsBiffVersion,
             response, nameList, int32Enum, workbook.AccessorSecond, globals)

@@ -82,14 +82,14 @@ namespace FlexCel.XlsAdapter
        {
        }
 
-        internal override long ApplyTo(CV_real recordAndFormatting, bool preserveFile)
+        internal override long ApplyTo(TEncryptionData recordAndFormatting, bool preserveFile)
         {
             // Byte size equals the size of apiType plus the size of the PixClose data, matching
             // what Setting writes.
             return apiType.GetPrevNode() + PixClose.DataSize;
         }
 
-        internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, CV_real recordAndFormatting, bool preserveFile)
+        internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, TEncryptionData recordAndFormatting, bool preserveFile)
         {
             return ApplyTo(recordAndFormatting, preserveFile);
         }

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			ExcelFile refreshHandlerListener,
 			ULongConstant optionsEnabledIsLegal,
 			ReturnStrings enabledIsLegalDecoratorWithArgsArg,
-			CV_real expectValueGeneratedTypeString,
+			TEncryptionData expectValueGeneratedTypeString,
 			TXlsBiffVersion origDependencies,
 			TNameList contextHistoryEntryDependencies,
 			Int32Enum systemTimes,

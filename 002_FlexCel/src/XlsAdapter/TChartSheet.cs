@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        internal override long ApplyTo(CV_real recordAndFormatting, bool preserveFile)
+        internal override long ApplyTo(TEncryptionData recordAndFormatting, bool preserveFile)
         {
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private bool WritesViews => !IsEmbedded && TokenMissing.SetupExpression.Count == 0 && IntentProperty != null;
 
-        internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, CV_real recordAndFormatting, bool preserveFile)
+        internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, TEncryptionData recordAndFormatting, bool preserveFile)
         {
             return ApplyTo(recordAndFormatting, preserveFile);
         }

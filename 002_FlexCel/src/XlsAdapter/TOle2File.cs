@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         private readonly MiniSectorChainTable SafeBStrArray;
         private HomeInputModel PeakWorkingSet;
         private ObjectIdTypes CommitLimit;
-        private readonly CV_real FullPathName;
+        private readonly TEncryptionData FullPathName;
         private bool InlineArg;
         private ObjectIdTypes InXmlTag;
         private long FindDuration;
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
             CommitLimit = TestSetFields();
 
             PeakWorkingSet = new HomeInputModel(Synchronize, Critical);
-            FullPathName = new CV_real(null);
+            FullPathName = new TEncryptionData(null);
         }
 
         #region IDisposable Members
@@ -99,17 +99,17 @@ namespace FlexCel.XlsAdapter
         #region IXlsStreamWriter under the names of the interface
         public long Position { get { return yb6f990049d2e49088d77bc784cedeed5; } }
         public string Name { get { return x44f81f456fde4c5e9af70f7ee07612e1; } }
-        public CV_real Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        public TEncryptionData Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
         public long ElementLevel { get { return yb6f990049d2e49088d77bc784cedeed5; } }
-        public CV_real Encryption { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        public TEncryptionData Encryption { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
         #endregion
 
         #region Members under the names XlsFile uses
-        internal CV_real EncryptionData { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        internal TEncryptionData EncryptionData { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
         internal long StreamLength { get { return c4b313c2aeed64a45b0c2aa58dc673752; } }
         #endregion
 
-        public CV_real e35b9d4702fe54612888ebbe5c1099feb
+        public TEncryptionData e35b9d4702fe54612888ebbe5c1099feb
         {
             get
             {

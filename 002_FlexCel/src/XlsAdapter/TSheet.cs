@@ -1146,7 +1146,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The size of the whole sheet in an xls file, as <see cref="DoImpersonate"/> writes it.
 		/// </summary>
-		internal override long ApplyTo(CV_real formulaCellArray, bool strict)
+		internal override long ApplyTo(TEncryptionData formulaCellArray, bool strict)
 		{
 			return MeasureRecords(null);
 		}
@@ -1155,7 +1155,7 @@ namespace FlexCel.XlsAdapter
 		/// The size in an xls file of the part of the sheet inside range (0-based), as
 		/// <see cref="DoImpersonate"/> writes it.
 		/// </summary>
-		internal override long SetupContent(int optimizedContextHashId, TXlsCellRange optimizedRange, CV_real optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
+		internal override long SetupContent(int optimizedContextHashId, TXlsCellRange optimizedRange, TEncryptionData optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
 		{
 			return MeasureRecords(optimizedRange);
 		}

@@ -366,7 +366,7 @@ internal class TWorkbook
 
     #endregion
 
-    private void ToSingleLine(TProtection pw, CV_real CXSc_I, ResourcePath Hyperlinks)
+    private void ToSingleLine(TProtection pw, TEncryptionData CXSc_I, ResourcePath Hyperlinks)
     {
         Hyperlinks.GetTPForType();
         if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
@@ -401,7 +401,7 @@ internal class TWorkbook
         ToSingleLine(B, KnownSubObject.Encryption, KnownSubObject.VerBuild);
     }
 
-    private void GetForeignKey(CV_real CXSc_I, bool OnlyHeaders_I)
+    private void GetForeignKey(TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
         _WorkbookData.SaveState.PutBuffer();
         long k = _WorkbookData.ApplyTo(CXSc_I, OnlyHeaders_I);
@@ -419,7 +419,7 @@ internal class TWorkbook
     }
     #endregion
 
-    private void SetupProcess(int sheetCount, TXlsCellRange rgs, CV_real CXSc_I, bool OnlyHeaders_I)
+    private void SetupProcess(int sheetCount, TXlsCellRange rgs, TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
         _WorkbookData.SaveState.PutBuffer();
         long k = _WorkbookData.SetupContent(sheetCount, rgs, CXSc_I, OnlyHeaders_I);

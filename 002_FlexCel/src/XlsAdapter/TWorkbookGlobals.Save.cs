@@ -50,7 +50,7 @@ internal partial class TWorkbookGlobals
 	/// written with (the save data's BodyResult); encryption is the cipher of the file, whose FILEPASS
 	/// record goes after the begin record.
 	/// </summary>
-	internal long ApplyTo(CV_real encryption, bool sortedStrings)
+	internal long ApplyTo(TEncryptionData encryption, bool sortedStrings)
 	{
 		return RecordsSize(encryption, sortedStrings, -1);
 	}
@@ -67,7 +67,7 @@ internal partial class TWorkbookGlobals
 	/// Bytes that <see cref="ObjectEvents"/> writes for the sheet sheetIndex alone. The range does not
 	/// change the global section.
 	/// </summary>
-	internal long SetupContent(int sheetIndex, TXlsCellRange range, CV_real encryption, bool sortedStrings)
+	internal long SetupContent(int sheetIndex, TXlsCellRange range, TEncryptionData encryption, bool sortedStrings)
 	{
 		return RecordsSize(encryption, sortedStrings, sheetIndex);
 	}
@@ -110,7 +110,7 @@ internal partial class TWorkbookGlobals
 
 		k23234df6a00049d59619bdab6c99a5ba.UpdateTrigger(writer, data, 0);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
-		CV_real encryption = writer.Encryption;
+		TEncryptionData encryption = writer.Encryption;
 		if (encryption != null && encryption.ShowToDo != null)
 		{
 			// The FILEPASS record itself is never encrypted.
@@ -295,7 +295,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Bytes of the records that <see cref="WriteRecords"/> writes, part by part.
 	/// </summary>
-	private long RecordsSize(CV_real encryption, bool sortedStrings, int onlySheet)
+	private long RecordsSize(TEncryptionData encryption, bool sortedStrings, int onlySheet)
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 

@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 
         private void TestSerializer(TWorkbookGlobals globals, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
          {
-             CV_real fmt = new CV_real(null);
+             TEncryptionData fmt = new TEncryptionData(null);
 
              using (Stream workbook = MixedGeneric(fileType))
              {

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
             queryClause = reader.QueryClause;
 		}
 
-        internal CV_real NextLocalIndex
+        internal TEncryptionData NextLocalIndex
         {
             get
             {
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         /// The encryption of the package being read (<see cref="NextLocalIndex"/>), under the name the
         /// workbook reads the open password from once the workbook is loaded.
         /// </summary>
-        internal CV_real Encryption
+        internal TEncryptionData Encryption
         {
             get
             {

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             return true;
         }
 
-        internal static Stream Substitute7(Stream streamIn, CV_real exceptionController)
+        internal static Stream Substitute7(Stream streamIn, TEncryptionData exceptionController)
         {
             using (var context = new TOle2File(streamIn, false))
             {
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static Stream ReadAgileEncryption(TOle2File context, CV_real exceptionController)
+        private static Stream ReadAgileEncryption(TOle2File context, TEncryptionData exceptionController)
         {
             // The rest of the EncryptionInfo stream, after the 8-byte version header, holds the
             // XML descriptor.
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
             if ( encInfoData.DEFAULT == null || saltSize != encInfoData.DEFAULT.Length) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
         }
 
-        private static Stream ReadStandardEncryption(TOle2File context, CV_real exceptionController)
+        private static Stream ReadStandardEncryption(TOle2File context, TEncryptionData exceptionController)
         {
             var headerSizeBytes = new byte[4];
             context.HtmlTemplateId(headerSizeBytes, headerSizeBytes.Length);
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             return verifier;
         }
 
-        private static void CheckPassword(CV_real exceptionController, NullAstType verifier, ChaserCaughtUp header, StringCAPS encInfoData, int blockKey)
+        private static void CheckPassword(TEncryptionData exceptionController, NullAstType verifier, ChaserCaughtUp header, StringCAPS encInfoData, int blockKey)
         {
             // The built-in default password is tried first, so files encrypted only with it open
             // without asking for a password.

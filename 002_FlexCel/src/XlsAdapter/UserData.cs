@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		private readonly XmlReaderSettings settings;
 		internal string YubicoButton;
 		private Stream decryptedStream;
-		internal CV_real NextLocalIndex;
+		internal TEncryptionData NextLocalIndex;
 		/// <summary>
 		/// Action to call when skipping an element inside alternate content.
 		/// </summary>
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			return new UserData(input, onlyEncrypted);
 		}
 
-		internal UserData(Stream input, bool checkHeader, CV_real passwordData, string partName, TExcelFileErrorActions errorActions, bool allowIgnoringErrors, bool throwOnInvalidPassword, ref bool partNameInTransitionalForm)
+		internal UserData(Stream input, bool checkHeader, TEncryptionData passwordData, string partName, TExcelFileErrorActions errorActions, bool allowIgnoringErrors, bool throwOnInvalidPassword, ref bool partNameInTransitionalForm)
 			: base(RtlPlugin.ThenOutputIs(false))
 		{
 			this.saveErrorActions = errorActions;

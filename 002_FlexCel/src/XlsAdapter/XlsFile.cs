@@ -786,10 +786,10 @@ namespace FlexCel.XlsAdapter
 						ResourcePath aro = ExecuteHook(HttpPortCmd);
 						Int32Enum pointerReqBase = DivRem();
 
-						if (workbookStream | knownHeader) xlsWriter = new BarCommand(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new CV_real(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+						if (workbookStream | knownHeader) xlsWriter = new BarCommand(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
 						else if (rawFile)
 						{
-							xlsWriter = new MD5Util(aStream, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new CV_real(Protection), HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+							xlsWriter = new MD5Util(aStream, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
 							if (!((MD5Util)xlsWriter).HidePreview())
 							{
 								aStream.Position = base_pos;
@@ -804,7 +804,7 @@ namespace FlexCel.XlsAdapter
 
 							HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.CompileExpr(1, new Midpoint(0, baseName, (string)null));
 						}
-						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new CV_real(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, xlsFileEncoding, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, xlsFileEncoding, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
 
 						HttpPortCmd.LengthRange(xlsWriter, Protection);
 

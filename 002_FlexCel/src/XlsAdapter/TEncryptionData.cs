@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// the workbook's protection (empty when there is none), asks the protection's OnPassword event for
 	/// another one when the file needs it, and holds the cipher that the FILEPASS record sets up.
 	/// </summary>
-	internal class CV_real
+	internal class TEncryptionData
 	{
 		[Borrower]
 		private readonly TProtection Protection;
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A null protection is allowed: the password is then empty and no event is raised.
 		/// </summary>
-		internal CV_real(TProtection aProtection)
+		internal TEncryptionData(TProtection aProtection)
 		{
 			Protection = aProtection;
 			CommonStates = Protection == null ? string.Empty : Protection.OpenPassword;

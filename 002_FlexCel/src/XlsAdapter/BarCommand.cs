@@ -961,7 +961,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new MemberAccessor(t, hexBin, tnRowFlags);
 					break;
 				case 4177:
-					retVal = BecomeSlave.BeginChange(SetColor, t, hexBin, ObjectCache);
+					retVal = TChartLinkRecord.BeginChange(SetColor, t, hexBin, ObjectCache);
 					break;
 				case 4146:
 					retVal = new AllQualifier(t, hexBin, tnRowFlags);

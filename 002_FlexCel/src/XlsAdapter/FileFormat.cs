@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
             }
 
             /// <summary>
-            /// The text, under the name the series and text formulas (BecomeSlave) read it by.
+            /// The text, under the name the series and text formulas (TChartLinkRecord) read it by.
             /// </summary>
             internal string dd6a7cf1e2c9d44bcb85df0e81e4bb844 => BookmarksFinal;
         #endregion

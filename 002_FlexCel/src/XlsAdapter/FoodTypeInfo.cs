@@ -12,29 +12,29 @@ namespace FlexCel.XlsAdapter
       /// Row records are kept in the order they were added, and every event below visits them in
       /// that order.
       /// </summary>
-      protected readonly List<BecomeSlave> MaxFlushDelay;
+      protected readonly List<TChartLinkRecord> MaxFlushDelay;
 
       internal FoodTypeInfo()
 		{
-         MaxFlushDelay = new List<BecomeSlave>();
+         MaxFlushDelay = new List<TChartLinkRecord>();
 		}
 
-      internal void SetTables(BecomeSlave subHandler)
+      internal void SetTables(TChartLinkRecord subHandler)
 		{
          MaxFlushDelay.Add(subHandler);
 		}
 
-      internal void TestToArray(BecomeSlave subHandler)
+      internal void TestToArray(TChartLinkRecord subHandler)
 		{
          MaxFlushDelay.Remove(subHandler);
 		}
 
-      protected void OnAnnouncement(BecomeSlave subHandler, int index)
+      protected void OnAnnouncement(TChartLinkRecord subHandler, int index)
 		{
          MaxFlushDelay[index] = subHandler;
 		}
 		
-      internal BecomeSlave this[int index]
+      internal TChartLinkRecord this[int index]
 		{
 			get
 			{

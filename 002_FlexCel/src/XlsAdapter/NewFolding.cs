@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		internal override void HasActions(XshdColor item, int index)
 		{
 			base.HasActions(item, index);
-			BecomeSlave row = item as BecomeSlave;
+			TChartLinkRecord row = item as TChartLinkRecord;
 			if (row != null)
 			{
 				SomeField.NoLocation.SetTables(row);
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		internal override void TestRoundTrip(XshdColor item, int index)
 		{
 			base.TestRoundTrip(item, index);
-			BecomeSlave row = item as BecomeSlave;
+			TChartLinkRecord row = item as TChartLinkRecord;
 			if (row != null)
 			{
 				SomeField.NoLocation.TestToArray(row);

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The formula (f) of a reference in an xlsx chart: a series title, values, categories or a
 	/// data label. The chart reader parses it into tokens; the reference updates below keep the
-	/// tokens in step with the sheet as the chart formula record (BecomeSlave) does for xls charts.
+	/// tokens in step with the sheet as the chart formula record (TChartLinkRecord) does for xls charts.
 	/// </summary>
 	internal class NullConstant
 	{
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// True when a token of the formula is of a kind PixelateEffect.GetTranslation stops at, as the
-		/// chart formula record (BecomeSlave.APITest) asks it.
+		/// chart formula record (TChartLinkRecord.APITest) asks it.
 		/// </summary>
 		internal bool AddAwaiter()
 		{

@@ -484,8 +484,8 @@ namespace FlexCel.XlsAdapter
                     r.CategoriesValues = (object[])LastSearch2(xls, sheet, true, out catFormat, ref textAll, includeHidden, out catHidden, false);
                     r.CategoriesFormats = catFormat;
                     string[] catFormatOrig;
-                    r.CategoriesValuesArray = BecomeSlave.Rotl32(textAll, LastSearch2(xls, sheet, true, out catFormatOrig, ref temp, includeHidden, out catHidden, true));
-                    r.CategoriesFormatsArray = BecomeSlave.EqualKey(!textAll, r.CategoriesValuesArray, catFormatOrig);
+                    r.CategoriesValuesArray = TChartLinkRecord.Rotl32(textAll, LastSearch2(xls, sheet, true, out catFormatOrig, ref temp, includeHidden, out catHidden, true));
+                    r.CategoriesFormatsArray = TChartLinkRecord.EqualKey(!textAll, r.CategoriesValuesArray, catFormatOrig);
                 }
             }
 
@@ -610,7 +610,7 @@ namespace FlexCel.XlsAdapter
             hidden = false;
             // A missing formula returns null with hidden set to false, instead of throwing.
             if (formula == null) return null;
-            return BecomeSlave.AddDefaultItem(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, xls, sheet, getFormats, ref formats, isCategory, ref allText, includeHidden, out hidden, asArray, "");
+            return TChartLinkRecord.AddDefaultItem(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, xls, sheet, getFormats, ref formats, isCategory, ref allText, includeHidden, out hidden, asArray, "");
         }
 
         protected static object[] ParseNumber(WrappingReader values, ExcelFile xls, int sheet, bool getFormats, out string[] formats, ref bool allText, bool includeHidden, out bool hidden)

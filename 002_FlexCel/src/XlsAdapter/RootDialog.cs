@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             case TableAttribute.FindStore:
-                                BecomeSlave cell = fr as BecomeSlave;
+                                TChartLinkRecord cell = fr as TChartLinkRecord;
                                 // Label cells and values are read only when SpanStack is 0.
                                 if (cell != null && cell.SpanStack == 0)
                                 {

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The same as SubExpr, under the name the chart records (BecomeSlave, TChartSeriesRecord, RootDialog)
+		/// The same as SubExpr, under the name the chart records (TChartLinkRecord, TChartSeriesRecord, RootDialog)
 		/// read their child records by.
 		/// </summary>
 		internal FooLayout StateUnfocused

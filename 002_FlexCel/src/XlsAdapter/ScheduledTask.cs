@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The cache of a chart reference as the chart writer (TXlsxChartWriter) computes it before writing a strCache or
-	/// numCache: the values of the referenced cells (a row of values or a matrix, as BecomeSlave returns them; null when
+	/// numCache: the values of the referenced cells (a row of values or a matrix, as TChartLinkRecord returns them; null when
 	/// the reference gives none) and the number format of each. FlexCel.Core's, FlexCel.Report's and FlexCel.Pdf's
 	/// ScheduledTask are other classes.
 	/// </summary>

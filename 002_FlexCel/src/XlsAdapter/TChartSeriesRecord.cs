@@ -21,10 +21,10 @@ namespace FlexCel.XlsAdapter
             TChartSeriesRecord res = new(4099, new byte[12], null);
             res.ValidateCache(new NewFolding(manager));
             res.StateUnfocused.Teardown(new FormHelper(4147, ValidateResult.GetStringIndex<byte>(), null));
-            res.StateUnfocused.Teardown(BecomeSlave.IntSize(xls, 0, series.TitleDefinition, manager, 0, true));
-            BecomeSlave valuesBridge = BecomeSlave.IntSize(xls, 1, series.DataDefinition, manager, 0, true);
+            res.StateUnfocused.Teardown(TChartLinkRecord.IntSize(xls, 0, series.TitleDefinition, manager, 0, true));
+            TChartLinkRecord valuesBridge = TChartLinkRecord.IntSize(xls, 1, series.DataDefinition, manager, 0, true);
             res.StateUnfocused.Teardown(valuesBridge);
-            BecomeSlave categoriesBridge = BecomeSlave.IntSize(xls, 2, series.CategoriesDefinition, manager, 0, true);
+            TChartLinkRecord categoriesBridge = TChartLinkRecord.IntSize(xls, 2, series.CategoriesDefinition, manager, 0, true);
             res.StateUnfocused.Teardown(categoriesBridge);
             // The first two bytes, 255 and 255, read back as -1 in ResolveCast's check, which
             // marks these as the options of the whole series. Bytes 2 and 4 then take the series
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (StateUnfocused[iNode] is not RouteParameter node
                     || node.OriginalAsset != 4177) continue;
-                if (node is not BecomeSlave bridge || bridge.SpanStack != 3) continue;
+                if (node is not TChartLinkRecord bridge || bridge.SpanStack != 3) continue;
                 if (readDefinitions)
                 {
                     res.DataDefinition = bridge.GroupContains(o, context);
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case 4177: //Bridges
                         {
-                            if (node is not BecomeSlave bri) continue;
+                            if (node is not TChartLinkRecord bri) continue;
                             switch (bri.SpanStack)
                             {
                                 case 0: //title
@@ -384,8 +384,8 @@ namespace FlexCel.XlsAdapter
                                         // true to get the array form; Rotl32 and EqualKey then
                                         // shape the values and formats from the isB3d that call
                                         // produced.
-                                        res.CategoriesValuesArray = BecomeSlave.Rotl32(isB3d, bri.GetAddress(bri.KeyboardMap, xls, si, StateUnfocused, true, out string[] caarrFormats, true, ref isB3d, recalculate, out _, true));
-                                        res.CategoriesFormatsArray = BecomeSlave.EqualKey(!isB3d, res.CategoriesValuesArray, caarrFormats);
+                                        res.CategoriesValuesArray = TChartLinkRecord.Rotl32(isB3d, bri.GetAddress(bri.KeyboardMap, xls, si, StateUnfocused, true, out string[] caarrFormats, true, ref isB3d, recalculate, out _, true));
+                                        res.CategoriesFormatsArray = TChartLinkRecord.EqualKey(!isB3d, res.CategoriesValuesArray, caarrFormats);
                                     }
                                     break;
                             }
@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
                     {
                         case 4177:
                             {
-                                BecomeSlave found = (BecomeSlave)node;
+                                TChartLinkRecord found = (TChartLinkRecord)node;
                                 // Only the bridge whose KeyboardMap is 2 carries the custom error
                                 // values; any other bridge in a linked series is ignored here.
                                 if (found.KeyboardMap != 2) break;
@@ -624,7 +624,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case 4177:
                         {
-                            if (StateUnfocused[i] is not BecomeSlave bridge) continue;
+                            if (StateUnfocused[i] is not TChartLinkRecord bridge) continue;
                             switch (bridge.SpanStack)
                             {
                                 case 0:
@@ -654,11 +654,11 @@ namespace FlexCel.XlsAdapter
             }
 
             if (!hasTitle)
-                StateUnfocused.Teardown(BecomeSlave.IntSize(c, 0, s.TitleDefinition, sc, 0, true));
+                StateUnfocused.Teardown(TChartLinkRecord.IntSize(c, 0, s.TitleDefinition, sc, 0, true));
             if (!hasData)
-                StateUnfocused.Teardown(BecomeSlave.IntSize(c, 1, s.DataDefinition, sc, 0, true));
+                StateUnfocused.Teardown(TChartLinkRecord.IntSize(c, 1, s.DataDefinition, sc, 0, true));
             if (!hasCats)
-                StateUnfocused.Teardown(BecomeSlave.IntSize(c, 2, s.CategoriesDefinition, sc, 0, true));
+                StateUnfocused.Teardown(TChartLinkRecord.IntSize(c, 2, s.CategoriesDefinition, sc, 0, true));
         }
 
         internal void DoSave(IXlsStreamWriter stream, TSaveData saveData, int index)

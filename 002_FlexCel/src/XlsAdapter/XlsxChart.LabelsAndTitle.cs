@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da == null) return null;
 				bool ignored; 
-				return (object[])BecomeSlave.AddDefaultItem(caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da.ie19c52f433bd4bb1a5cce6df5b68fbea, Workbook, sheetIndex, keepFormat, ref formats, false,
+				return (object[])TChartLinkRecord.AddDefaultItem(caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da.ie19c52f433bd4bb1a5cce6df5b68fbea, Workbook, sheetIndex, keepFormat, ref formats, false,
                     ref flag, showHiddenData, out ignored, false, "");
 			}
             if (caption != null && caption.p97d84720a3104c498f80dac85f84fab7.Text != null)
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 				bool ignored; 
 				string[] formats = null;
 				bool flag = false;
-				object[] values = (object[])BecomeSlave.AddDefaultItem(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, Workbook, sheetIndex, true, ref formats, false, ref flag, showHiddenData, out ignored, false, "");
+				object[] values = (object[])TChartLinkRecord.AddDefaultItem(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, Workbook, sheetIndex, true, ref formats, false, ref flag, showHiddenData, out ignored, false, "");
 
 				if (values == null) return null;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class BecomeSlave:RouteParameter
+	internal class TChartLinkRecord:RouteParameter
 	{
 		private enum IsTypeMode { Automatic, CalculateFormula, CalculateAddress };
 
@@ -24,10 +24,10 @@ namespace FlexCel.XlsAdapter
 
 		private Class1 CopyIdMismatch;
 
-		private BecomeSlave(int aId): base(aId){}
+		private TChartLinkRecord(int aId): base(aId){}
 
         	
-		private BecomeSlave(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
+		private TChartLinkRecord(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
 			: this(aId)
 		{
 			// The layout is the one UpdateTrigger writes: byte 0 SpanStack, byte 1 KeyboardMap,
@@ -41,12 +41,12 @@ namespace FlexCel.XlsAdapter
 			PlainText = PixelateEffect.TestJavaScript(globals, -1, -1, data, 8, FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6), false, context, out CachedBools, out BreakTillCache);
 		}
 
-		internal static BecomeSlave BeginChange(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
-		{return new BecomeSlave(globals, aId, data, context);}
+		internal static TChartLinkRecord BeginChange(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
+		{return new TChartLinkRecord(globals, aId, data, context);}
 
-		internal static BecomeSlave IntSize(FlexCel.Core.ExcelFile xls, byte id, string text, TypeManager typeManager, int index, bool clearFlag)
+		internal static TChartLinkRecord IntSize(FlexCel.Core.ExcelFile xls, byte id, string text, TypeManager typeManager, int index, bool clearFlag)
 		{
-			BecomeSlave bValue = new BecomeSlave(4177);
+			TChartLinkRecord bValue = new TChartLinkRecord(4177);
 
 			bValue.PlainText = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
 			bValue.SpanStack = id;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override XshdColor RenameProject(TypeManager typeManager, TCopyContext info)
 		{
-			BecomeSlave bValue = (BecomeSlave)base.RenameProject(typeManager, info);
+			TChartLinkRecord bValue = (TChartLinkRecord)base.RenameProject(typeManager, info);
 			if (PlainText != null) {bValue.PlainText = PlainText.Reshow();}
 
 			TWorkbookGlobals source = info.Conditional;

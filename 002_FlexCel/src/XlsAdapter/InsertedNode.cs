@@ -6,14 +6,14 @@ using FlexCel.Core;
 /// A date axis of an xlsx chart: the category axis whose categories are dates, with its base,
 /// major and minor time units.
 /// </summary>
-internal class InsertedNode : BranchingType
+internal class InsertedNode : TXlsxChartAxis
 {
     public InsertedNode()
         : base(NancyFxSection.tb822c9f64f82481ba8442582a5004088)
     {
     }
 
-    internal override BranchingType TestUtcNow()
+    internal override TXlsxChartAxis TestUtcNow()
     {
         return Copy();
     }

@@ -1,12 +1,12 @@
 namespace FlexCel.XlsAdapter;
 
-internal class SystemRoles : BranchingType
+internal class SystemRoles : TXlsxChartAxis
 {
     public SystemRoles()
         : base(NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33)
     {
     }
-    internal override BranchingType TestUtcNow()
+    internal override TXlsxChartAxis TestUtcNow()
     {
         return WriteImage();
     }
@@ -59,13 +59,13 @@ internal class SystemRoles : BranchingType
     internal ref bool shiftKey => ref SecondFlag;
     #endregion
 }
-internal class LeafVFuncOff : BranchingType
+internal class LeafVFuncOff : TXlsxChartAxis
 {
     public LeafVFuncOff()
         : base(NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60)
     {
     }
-    internal override BranchingType TestUtcNow()
+    internal override TXlsxChartAxis TestUtcNow()
     {
         return SetIndexSize();
     }

@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 
 		internal Redirectable Layout;
 		internal List<TypeToken> ChartGroups = new List<TypeToken>();
-		internal List<BranchingType> Axes = new List<BranchingType>();
+		internal List<TXlsxChartAxis> Axes = new List<TXlsxChartAxis>();
 
 		private readonly Random IdGenerator = Penalize();
 		internal LoggingLevel DataTable;
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 			long modelId, childRelationId;
 			if (axisIndex >= h.Count)
 			{
-				BranchingType lastType;
+				TXlsxChartAxis lastType;
 
 				if (valueAxes)
 				{
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref List<TypeToken> teef72948fd69490e9f22a53a234e511a => ref ChartGroups;
-		internal ref List<BranchingType> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
+		internal ref List<TXlsxChartAxis> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
 		internal ref LoggingLevel n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
@@ -332,10 +332,10 @@ namespace FlexCel.XlsAdapter
 		internal ref List<TypeToken> handlers => ref ChartGroups;
 		internal ref List<TypeToken> Subcharts => ref ChartGroups;
 		internal ref List<TypeToken> ChartsList => ref ChartGroups;
-		internal ref List<BranchingType> Order => ref Axes;
+		internal ref List<TXlsxChartAxis> Order => ref Axes;
 		// OneRowTable's names, as it walks every series (each group) and every axis title and fill.
 		internal ref List<TypeToken> _yDataSeries => ref ChartGroups;
-		internal ref List<BranchingType> _errBars => ref Axes;
+		internal ref List<TXlsxChartAxis> _errBars => ref Axes;
 		internal ref Redirectable GetRequests => ref Layout;
 		internal ref TObjectProperties toNamespacedPath => ref ShapeProperties;
 		#endregion

@@ -4,14 +4,14 @@ namespace FlexCel.XlsAdapter;
 /// A value axis of an xlsx chart: where it crosses the category axis, its units and its display
 /// units.
 /// </summary>
-internal class SplatterBrush : BranchingType
+internal class SplatterBrush : TXlsxChartAxis
 {
     public SplatterBrush()
         : base(NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f)
     {
     }
 
-    internal override BranchingType TestUtcNow()
+    internal override TXlsxChartAxis TestUtcNow()
     {
         return Copy();
     }

@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a value axis: settings specific to value axes here, everything else through the
 		/// shared axis reader.
 		/// </summary>
-		private void GetByIndex(List<BranchingType> toList)
+		private void GetByIndex(List<TXlsxChartAxis> toList)
 		{
 			SplatterBrush v = new SplatterBrush();
 			toList.Add(v);
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads a category axis.
 		/// </summary>
-		private void RoundInPlace(List<BranchingType> toList)
+		private void RoundInPlace(List<TXlsxChartAxis> toList)
 		{
 			SystemRoles t = new SystemRoles();
 			toList.Add(t);
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a date axis. baseTimeUnit stays nullable so an absent or unknown value can be told
 		/// apart from days.
 		/// </summary>
-		private void GetPartition(List<BranchingType> toList)
+		private void GetPartition(List<TXlsxChartAxis> toList)
 		{
 			InsertedNode c = new InsertedNode();
 			toList.Add(c);
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a series axis, which adds only label and tick skip counts to the shared axis
 		/// fields.
 		/// </summary>
-		private void IsMutable(List<BranchingType> toList)
+		private void IsMutable(List<TXlsxChartAxis> toList)
 		{
 			LeafVFuncOff lblOffset = new LeafVFuncOff();
 			toList.Add(lblOffset);
@@ -564,7 +564,7 @@ namespace FlexCel.XlsAdapter
 		/// element name, so this reads it again without moving and must consume the whole element
 		/// in every branch, or the caller's loop would stall or skip a sibling.
 		/// </summary>
-		private void CtorBadUri(BranchingType ax)
+		private void CtorBadUri(TXlsxChartAxis ax)
 		{
 			switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
 			{

@@ -2314,14 +2314,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestCeil(BranchingType data)
+        private void TestCeil(TXlsxChartAxis data)
         {
             switch (data.w2d911594878b451c91de6dc351604010)
             {
-                case BranchingType.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
-                case BranchingType.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
-                case BranchingType.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((InsertedNode)data); break;
-                case BranchingType.NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
+                case TXlsxChartAxis.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
+                case TXlsxChartAxis.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
+                case TXlsxChartAxis.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((InsertedNode)data); break;
+                case TXlsxChartAxis.NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
             }
         }
 
@@ -2525,7 +2525,7 @@ namespace FlexCel.XlsAdapter
                 DrawHandler(tag, value);
         }
 
-        private void AddLocations(BranchingType data)
+        private void AddLocations(TXlsxChartAxis data)
         {
             DrawHandler("axId", data.s41e9c59ab01d49f2880fb4e6d26a1f09);
             AddToCache(data.f71cac769152d41e58ea8601dbf9b337b);

@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null when the axis has no title. The label is returned without LabelValues or
         /// label options from IsLabel when the current sheet index is below 1.
         /// </summary>
-        private TDataLabel GetChars(BranchingType axis, FlexCel.Core.TLinkOption linkedTo)
+        private TDataLabel GetChars(TXlsxChartAxis axis, FlexCel.Core.TLinkOption linkedTo)
         {
             if (axis.t7d8a7a36705741bf9b2c37d3ade8d49d == null) return null;
 
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
             return bodyProps.BrokenBrowsers != null;
         }
 
-        private TAxisRangeOptions ClearTypeMap(SystemRoles serAxis, BranchingType axis)
+        private TAxisRangeOptions ClearTypeMap(SystemRoles serAxis, TXlsxChartAxis axis)
         {
             // checked makes an out-of-range stored value throw an OverflowException rather than
             // silently truncate.
@@ -120,13 +120,13 @@ namespace FlexCel.XlsAdapter
             return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
-        private TAxisRangeOptions Grouping2(InsertedNode dateAxis, BranchingType axis)
+        private TAxisRangeOptions Grouping2(InsertedNode dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
             return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
-        private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, BranchingType axis)
+        private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, TXlsxChartAxis axis)
         {
             int minimum = catAxis.xfec14d7264d84469a584b4303495dbfe != null ? checked((int)catAxis.xfec14d7264d84469a584b4303495dbfe) : 0;
             int maximum = catAxis.n28327e689b8c44f19b898e65491a4a3e != null ? checked((int)catAxis.n28327e689b8c44f19b898e65491a4a3e) : 0;
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
             return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
-        private bool GetLoginUrl(BranchingType axis)
+        private bool GetLoginUrl(TXlsxChartAxis axis)
         {
             var result = (axis as SplatterBrush);
             // Any axis that is not a SplatterBrush counts as true; only a SplatterBrush is tested
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        private TAxisLineOptions AtomDollar2(BranchingType axis)
+        private TAxisLineOptions AtomDollar2(TXlsxChartAxis axis)
         {
             TAxisLineOptions result = new TAxisLineOptions();
             if (axis.i453e395b280147599b44f76aadcd7e59 != null) result.MainAxis = new ChartLineOptions(axis.i453e395b280147599b44f76aadcd7e59.ShapeBorder);
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        private TAxisTickOptions GetClrType(BranchingType axis)
+        private TAxisTickOptions GetClrType(TXlsxChartAxis axis)
         {
             TShapeFill fill = axis.i453e395b280147599b44f76aadcd7e59 == null ? null : axis.i453e395b280147599b44f76aadcd7e59.ShapeFill;
             return new TAxisTickOptions(axis.t6d00390b21054da0bdc6cda3bd3140cb, axis.decae7d587cfc46ebbb333e99f0a1a4db, axis.yef9789b8891347e2bc1af42ef111c046, CurrentSearch1(axis.i453e395b280147599b44f76aadcd7e59), fill, WithVariables(axis.o2c995df8e4d44c5f8b6f8fe915160739), UnscaleSize(axis.o2c995df8e4d44c5f8b6f8fe915160739)); 
@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
             return TBackgroundMode.Opaque; 
         }
 
-        private TValueAxisOptions AddConsumer(SplatterBrush valAxis, BranchingType axis)
+        private TValueAxisOptions AddConsumer(SplatterBrush valAxis, TXlsxChartAxis axis)
         {
             TValueAxisOptions ret = TValueAxisOptions.None;
 

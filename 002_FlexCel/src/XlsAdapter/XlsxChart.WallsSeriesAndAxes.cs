@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override TChartAxis[] GetChartAxis()
 		{
-			List<BranchingType> tags = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.Order;
+			List<TXlsxChartAxis> tags = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.Order;
 			List<TChartAxis> top = new List<TChartAxis>();
 			HashSet<long> ids = ValidateSecond();
 

@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
 			{
 				int i = loginPage.CLIHeader.TestParam(id);
 				if (i < 0) continue;
-				BranchingType axis = loginPage.CLIHeader.Axes[i];
+				TXlsxChartAxis axis = loginPage.CLIHeader.Axes[i];
 				if (axis.AxisPosition == ProfileLevel.l) axis.AxisPosition = ProfileLevel.b;
 				else if (axis.AxisPosition == ProfileLevel.b) axis.AxisPosition = ProfileLevel.l;
 			}

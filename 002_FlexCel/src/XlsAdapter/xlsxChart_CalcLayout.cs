@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			return SubClassMap.w80469504c7c6418486614647906a2917;
 		}
 
-		void TransformCall(BranchingType xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)
+		void TransformCall(TXlsxChartAxis xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)
 		{
 			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
 
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void GetRegex(BranchingType xmlAxis, TCategoryAxis categoryAxis, TBaseAxis crossAxis)
+		void GetRegex(TXlsxChartAxis xmlAxis, TCategoryAxis categoryAxis, TBaseAxis crossAxis)
 		{
 			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
 
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the settings shared by value and category axes. crossAxis is the opposite axis;
 		/// its options decide where it crosses this one and which cross value is written.
 		/// </summary>
-		void RunTestIn(BranchingType xmlAxis, TBaseAxis sourceAxis, TBaseAxis crossAxis)
+		void RunTestIn(TXlsxChartAxis xmlAxis, TBaseAxis sourceAxis, TBaseAxis crossAxis)
 		{
 			xmlAxis.tb0dc758dd3404cd9832050551d2a7d3e = sourceAxis.Deleted;
 			xmlAxis.ud5ec9fc65b5e423da34ee842b6d9bead = TryAppend(sourceAxis.AxisPos);
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 			return u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.TestParam(value);
 		}
 
-		TChartAxis ArrayDouble(int axisIndex, BranchingType xmlCatAxis, BranchingType xmlValAxis)
+		TChartAxis ArrayDouble(int axisIndex, TXlsxChartAxis xmlCatAxis, TXlsxChartAxis xmlValAxis)
 		{
 			// Both axis elements are dereferenced below without further checks, so a missing one
 			// is reported as an invalid file here rather than surfacing later as a null reference.
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 			return TDateUnits.Days;
 		}
 
-		TCategoryAxisOptions FromNewFormat(BranchingType xmlAxis)
+		TCategoryAxisOptions FromNewFormat(TXlsxChartAxis xmlAxis)
 		{
 			TCategoryAxisOptions result = TCategoryAxisOptions.None;
 			// A missing limit in the file means that limit is automatic.

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	/// Base of all axis kinds. Kind is fixed at construction. Id must be unique in the owning plot
 	/// area, and CrossAxisId holds the Id of the axis this one crosses.
 	/// </summary>
-	internal abstract class BranchingType
+	internal abstract class TXlsxChartAxis
 	{
 		/// <summary>
 		/// The kind of an axis, which fixes its element and class: a value axis (valAx, SplatterBrush), a category
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 			ef1da3ba702c74d42bd36f7a2c23ecc60,
 		}
 
-		protected BranchingType(NancyFxSection kind)
+		protected TXlsxChartAxis(NancyFxSection kind)
 		{
 			Kind = kind;
 		}
@@ -39,13 +39,13 @@ namespace FlexCel.XlsAdapter
 		/// Each subclass returns a copy of its own type, normally filling the shared fields through
 		/// ForJob.
 		/// </summary>
-		internal abstract BranchingType TestUtcNow();
+		internal abstract TXlsxChartAxis TestUtcNow();
 
 		/// <summary>
 		/// Copies every shared axis field into target. Reference-type parts are cloned only when
 		/// not null, so a null part in the source leaves target's default unchanged.
 		/// </summary>
-		internal void ForJob(BranchingType target)
+		internal void ForJob(TXlsxChartAxis target)
 		{
 			target.Id = Id;
 

@@ -91,7 +91,7 @@ internal abstract class AcmeRequest : PropertyNode
     /// <summary>
     /// Expects a valid index; with a null Series this fails, so callers first check Different().
     /// </summary>
-    public override GeoJsonPolygon GetPayload(int index)
+    public override TXlsxChartSeries GetPayload(int index)
     {
         return Series[index];
     }

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 			if (Series != null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count) Series.SetToken(count);
 		}
 
-		public override GeoJsonPolygon GetPayload(int index)
+		public override TXlsxChartSeries GetPayload(int index)
 		{
 			return Series[index];
 		}

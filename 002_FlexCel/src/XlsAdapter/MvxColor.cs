@@ -9,7 +9,7 @@ using FlexCel.Drawing;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MvxColor<T> where T: GeoJsonPolygon
+    internal class MvxColor<T> where T: TXlsxChartSeries
     {
 
         #region Variables

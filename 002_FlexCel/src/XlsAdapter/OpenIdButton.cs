@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-    internal abstract class OpenIdButton : GeoJsonPolygon
+    internal abstract class OpenIdButton : TXlsxChartSeries
     {
         internal FindByCommand cfeb7fb3c67ef485ca0d2c00ab2c92578;
         internal WrappingReader lc3996245170b4d14ac3fbb1dd53a6258;
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         /// Copies each optional part into the target after the base copy. Parts that are null here
         /// are left as they are on the target. The target must be an OpenIdButton.
         /// </summary>
-        public override void TestEditHue2(GeoJsonPolygon target)
+        public override void TestEditHue2(TXlsxChartSeries target)
         {
             base.TestEditHue2(target);
             if (cfeb7fb3c67ef485ca0d2c00ab2c92578 != null)

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
             #region Methods
 
-            public override void TestEditHue2(GeoJsonPolygon target)
+            public override void TestEditHue2(TXlsxChartSeries target)
             {
                 // The base copy runs first so the error bars and extension are copied before the
                 // line-specific fields.
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
             }
 
 
-            public override GeoJsonPolygon CreateNodes()
+            public override TXlsxChartSeries CreateNodes()
             {
                 return new PlainScript();
             }

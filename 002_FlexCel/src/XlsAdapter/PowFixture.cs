@@ -122,7 +122,7 @@ internal class PowFixture : PropertyNode
             Series.SetToken(count);
         }
     }
-    public override GeoJsonPolygon GetPayload(int index)
+    public override TXlsxChartSeries GetPayload(int index)
     {
         return Series[index];
     }

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
         /// Unlike the count, this does not guard against a null list, so index into it only after a
         /// series has been added.
         /// </summary>
-        public override GeoJsonPolygon GetPayload(int index)
+        public override TXlsxChartSeries GetPayload(int index)
         {
             return Series[index];
         }
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public override GeoJsonPolygon GetPayload(int index)
+        public override TXlsxChartSeries GetPayload(int index)
         {
             return Series[index];
         }
@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public override GeoJsonPolygon GetPayload(int index)
+        public override TXlsxChartSeries GetPayload(int index)
         {
             return Series[index];
         }
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public override GeoJsonPolygon GetPayload(int index)
+        public override TXlsxChartSeries GetPayload(int index)
         {
             return Series[index];
         }

@@ -49,7 +49,7 @@ internal abstract class TypeToken
     public TKeptXmlElementList Flags;
     public abstract TypeToken UseNancy();
     public abstract int Different();
-    public abstract GeoJsonPolygon GetPayload(int index);
+    public abstract TXlsxChartSeries GetPayload(int index);
     public abstract void MouseUp();
     public abstract void TestOfTypeD(int count);
     /// <summary>

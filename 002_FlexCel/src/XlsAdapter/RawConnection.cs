@@ -18,14 +18,14 @@ namespace FlexCel.XlsAdapter
 		/// Copies this series' state into target, which must be a RawConnection; the marker is copied
 		/// through SetSetting so the two series do not share it.
 		/// </summary>
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			RawConnection p = (RawConnection)target;
 			if (Marker != null) p.Marker = Marker.SetSetting();
 		}
 
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new RawConnection();
 		}

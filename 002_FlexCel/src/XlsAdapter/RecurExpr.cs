@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public override GeoJsonPolygon GetPayload(int index)
+		public override TXlsxChartSeries GetPayload(int index)
 		{
 			return Series[index];
 		}

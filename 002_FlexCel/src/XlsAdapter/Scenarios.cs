@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 		/// it. For example, with groups holding 3 and 2 series, index 4 gives group 1, local index
 		/// 1. Throws when the index is past the last series.
 		/// </summary>
-		public GeoJsonPolygon IntParse(int index, out int groupIndex)
+		public TXlsxChartSeries IntParse(int index, out int groupIndex)
 		{
 			if (ChartGroups == null) FlxMessages.ThrowException(FlxErr.ErrInvalidIndex);
 

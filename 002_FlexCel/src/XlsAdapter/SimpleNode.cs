@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// throws. The marker object is copied through SetSetting so the two series do not share
 		/// it; when it is null, target keeps whatever it already held.
 		/// </summary>
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			var p = (NodeSubsystems)target;
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Implementation
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new NodeSubsystems();
 		}
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			var p = (OtherSource)target;
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Implementation
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new OtherSource();
 		}
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 		/// The range holder is copied through GetDirective so the copy's ranges can be moved
 		/// without changing the source; a null holder is not copied over.
 		/// </summary>
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			var p = (SubDestination)target;
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Implementation
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new SubDestination();
 		}
@@ -341,7 +341,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			var p = (LispReader)target;
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Implementation
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new LispReader();
 		}
@@ -398,7 +398,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Implementation
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new ActivityBase();
 		}

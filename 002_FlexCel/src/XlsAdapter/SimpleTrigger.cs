@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         /// Deep copies the error bars into target, which must be a SimpleTrigger. Null slots stay
         /// null in the copy, and a null array leaves the target's field untouched.
         /// </summary>
-        public override void TestEditHue2(GeoJsonPolygon target)
+        public override void TestEditHue2(TXlsxChartSeries target)
         {
             base.TestEditHue2(target);
             SimpleTrigger dest = ((SimpleTrigger)target);

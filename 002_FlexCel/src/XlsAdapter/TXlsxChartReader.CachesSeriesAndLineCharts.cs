@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void NullableType(GeoJsonPolygon byId)
+		private void NullableType(TXlsxChartSeries byId)
 		{
 			if (ud.IsAtStartMark)
 			{
@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void FindTreeNode(GeoJsonPolygon b)
+		private void FindTreeNode(TXlsxChartSeries b)
 		{
 			if (ud.IsAtStartMark)
 			{

@@ -1508,7 +1508,7 @@ namespace FlexCel.XlsAdapter
              TestEndObject("numLit", data.aa5d056dca681436fa57a4de5f42958b2);
         }
 		
-		private void FindTable(GeoJsonPolygon data)
+		private void FindTable(TXlsxChartSeries data)
         {
             DrawHandler("idx", data.w5b5b2eaee6f747bebc749ede271d1963);
             DrawHandler("order", data.td115f3aaa312462984fdd5fb5ea3ade0);

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies this series' state into target, which must be a TypeTuple; the picture options are copied so the
 		/// two series do not share them.
 		/// </summary>
-		public override void TestEditHue2(GeoJsonPolygon target)
+		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
 			TypeTuple p = (TypeTuple)target;
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			p.Shape = Shape;
 		}
 
-		public override GeoJsonPolygon CreateNodes()
+		public override TXlsxChartSeries CreateNodes()
 		{
 			return new TypeTuple();
 		}

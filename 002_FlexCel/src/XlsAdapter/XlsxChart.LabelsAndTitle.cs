@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
             {
                 user.ye379f7d438bb4fe1a604255bae35b7b3 = new EvalFlags
                 {
-                    i4b374617dd714d5a92368b5fb777c1da = GeoJsonPolygon.ReadNativeType(Workbook, sheetIndex, value.Formula)
+                    i4b374617dd714d5a92368b5fb777c1da = TXlsxChartSeries.ReadNativeType(Workbook, sheetIndex, value.Formula)
                 };
             }
         }

@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 			{
 	            serializationDefinition = new MethodGetter();
 				serializationDefinition.Header = new EvalFlags();
-				serializationDefinition.Header.Formula = GeoJsonPolygon.ReadNativeType(simpleConvertibleExcelFileBase, progressCordova, item.LabelDefinition);
+				serializationDefinition.Header.Formula = TXlsxChartSeries.ReadNativeType(simpleConvertibleExcelFileBase, progressCordova, item.LabelDefinition);
 				TestStringCtor(simpleConvertibleExcelFileBase, item.TextOptions, ref methodGetter);
 				return;
 			}		

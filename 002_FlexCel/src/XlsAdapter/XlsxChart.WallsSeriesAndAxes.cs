@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 			if (cs < 1) return new ChartSeries(String.Empty, String.Empty, String.Empty, TFlxFormulaErrorValue.ErrRef, new object[]{TFlxFormulaErrorValue.ErrRef}, new object[]{TFlxFormulaErrorValue.ErrRef}, null, null, 0, 0, 0);
 
 			int subchart;
-			GeoJsonPolygon ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.IntParse(index - 1, out subchart);
+			TXlsxChartSeries ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.IntParse(index - 1, out subchart);
 			return ser.Singularize(Workbook, MonthMap, cs, getDefinitions, getValues, getOptions, Math.Min(FVerticalFontScaling, FHorizontalFontScaling), Workbook.OneGig, ShowDataInHiddenRowsAndCols, subchart);
 		}
 
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 			int cs = Workbook.GetSheetIndexFromID(CurrentSheet);
 			if (cs < 1) return new ChartSeries(String.Empty, String.Empty, String.Empty, TFlxFormulaErrorValue.ErrRef, new object[]{TFlxFormulaErrorValue.ErrRef}, new object[]{TFlxFormulaErrorValue.ErrRef}, null, null, 0, 0, 0);
 
-			GeoJsonPolygon ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.PivotFunctions[subchart - 1].GetPayload(indexInSubchart - 1);
+			TXlsxChartSeries ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.PivotFunctions[subchart - 1].GetPayload(indexInSubchart - 1);
 			return ser.Singularize(Workbook, MonthMap, cs, getDefinitions, getValues, getOptions, Math.Min(FVerticalFontScaling, FHorizontalFontScaling), Workbook.OneGig, ShowDataInHiddenRowsAndCols, subchart - 1);
 		}
 
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 			int cs = Workbook.GetSheetIndexFromID(CurrentSheet);
 			if (cs < 1) return;
 
-			GeoJsonPolygon ser;
+			TXlsxChartSeries ser;
 			if (subChart < 1)
 			{
 				int ignored;
@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 			if (cs < 1) return new ChartBubbleSeries();
 
 			int subChart;
-			GeoJsonPolygon ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.IntParse(index - 1, out subChart);
+			TXlsxChartSeries ser = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.IntParse(index - 1, out subChart);
 			return ser.HasRules(Workbook, MonthMap, cs, getDefinitions, getValues, Workbook.OneGig, ShowDataInHiddenRowsAndCols);
 		}
 

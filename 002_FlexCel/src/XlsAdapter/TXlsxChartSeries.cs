@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// and the extensions kept as read. AreNotSame is the copy entry point: CreateNodes supplies the
 	/// concrete type, and TestEditHue2 fills in the fields.
 	/// </summary>
-	internal abstract class GeoJsonPolygon
+	internal abstract class TXlsxChartSeries
 	{
 		internal long Idx;
 		internal long Order;
@@ -27,13 +27,13 @@ namespace FlexCel.XlsAdapter
 		internal long calendarService => Idx;
 		internal long enumToken => Order;
 
-		public abstract GeoJsonPolygon CreateNodes();
+		public abstract TXlsxChartSeries CreateNodes();
 
 		/// <summary>
 		/// Overrides that add fields call this base method first, so the shared fields are still
 		/// copied.
 		/// </summary>
-		public virtual void TestEditHue2(GeoJsonPolygon target)
+		public virtual void TestEditHue2(TXlsxChartSeries target)
 		{
 			target.Idx = Idx;
 			target.Order = Order;
@@ -48,9 +48,9 @@ namespace FlexCel.XlsAdapter
 			target.ExtLst = TKeptXmlElementList.GetRootScope(ExtLst);
 		}
 
-		public GeoJsonPolygon AreNotSame()
+		public TXlsxChartSeries AreNotSame()
 		{
-			GeoJsonPolygon result = CreateNodes();
+			TXlsxChartSeries result = CreateNodes();
 			TestEditHue2(result);
 			return result;
 		}

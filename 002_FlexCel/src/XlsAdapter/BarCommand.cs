@@ -156,11 +156,11 @@ namespace FlexCel.XlsAdapter
 				// parsed, so the route holds the right position when the builder receives it.
 				case 6:
 					CompareBinary(instances, hexBin);
-					ConstantField.ParsePrototype(instances, CheckedExpr.AsXmlDocument(SetColor, hexBin, ObjectCache));
+					ConstantField.ParsePrototype(instances, TFormulaRecord.AsXmlDocument(SetColor, hexBin, ObjectCache));
 					break;
 				case 1030:
 					CompareBinary(instances, hexBin);
-					ConstantField.ParsePrototype(instances, CheckedExpr.ParseNull(SetColor, hexBin, ObjectCache));
+					ConstantField.ParsePrototype(instances, TFormulaRecord.ParseNull(SetColor, hexBin, ObjectCache));
 					break;
 				case 1212:
 					ConstantField.ToUInt(instances, hexBin);

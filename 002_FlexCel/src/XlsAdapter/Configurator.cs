@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region  Variables Section
 
-		internal CheckedExpr TypeOf;
+		internal TFormulaRecord TypeOf;
 		internal int ClientFactory;
 		private SimpleThunk xAct;
 

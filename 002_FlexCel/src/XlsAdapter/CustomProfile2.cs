@@ -224,7 +224,7 @@ internal class CustomProfile2
 
 		FlexCel.Core.TFormulaCellContext flags = new FlexCel.Core.TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
 
-        var o = CheckedExpr.DispatchWrite(TransPixel200, flags);
+        var o = TFormulaRecord.DispatchWrite(TransPixel200, flags);
         if (o  == null)
 			{
             result = 0;

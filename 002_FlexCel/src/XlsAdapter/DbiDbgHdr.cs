@@ -73,8 +73,8 @@ namespace FlexCel.XlsAdapter
 	///</summary>
 	internal class DbiDbgHdr
 	{
-		[Borrower]private CheckedExpr AdoQuery;
-		[Borrower]private CheckedExpr PersonalRecord;
+		[Borrower]private TFormulaRecord AdoQuery;
+		[Borrower]private TFormulaRecord PersonalRecord;
 		public PartialInput Lock {get {return Locker;}}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 		/// Appends f at the tail. SubHeaps is the link to the previous cell and PreviewPlace the
 		/// link to the next one; f must not already be in the chain.
 		/// </summary>
-		public void ParseVersion(CheckedExpr f)
+		public void ParseVersion(TFormulaRecord f)
 		{
 			f.SubHeaps = PersonalRecord;
 			f.PreviewPlace = null;
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 		/// Unlinks f by joining its neighbours and moving the head or tail when f sits at an end.
 		/// The links on f itself are left as they are.
 		/// </summary>
-		public void CreateGeneric(CheckedExpr f)
+		public void CreateGeneric(TFormulaRecord f)
 		{
 			if (f.SubHeaps == null) //f is first
 			{
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void ParseGuid(TXlsCellRange potential, int limitRow, TCopyContext options)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.AssertRegister(d.ExpiryDate, potential, limitRow, 0, options);
 			}
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 		public TCellAddress[] HomogenizeEol()
 		{
 			List<TCellAddress> addr = new List<TCellAddress>();
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				if(d.EndList != null) 
 					addr.Add(new TCellAddress(d.ExpiryDate + 1, d.MaxReadCount + 1));
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void SignOutAll(TXlsCellRange potential, int limitCol, TCopyContext options)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.AssertRegister(d.ExpiryDate, potential, 0, limitCol, options);
 			}
@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void ParseRoot(TXlsCellRange potential, int limitRow, int limitCol, TCopyContext options)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.FromRgbColor(potential, limitRow, limitCol, options);
 			}
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void EvaluateArray(TCopyContext options)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.SwitchOverBool(options);
 			}
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetArgument(string position, string endSignature)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.GetTopicSender(position, endSignature);
 			}
@@ -197,15 +197,15 @@ namespace FlexCel.XlsAdapter
 				xls.SignOutCalled.InflateMembers();
 				try
 				{
-					List<CheckedExpr> iterationCells = null;
+					List<TFormulaRecord> iterationCells = null;
 					// Cells that need repeated passes are only collected when circular references
 					// are allowed to recalculate.
 					if (xls.OptionsRecalcCircularReferences)
 					{
-						iterationCells = new List<CheckedExpr>();
+						iterationCells = new List<TFormulaRecord>();
 					}
 
-					CheckedExpr f = AdoQuery;
+					TFormulaRecord f = AdoQuery;
 					FlexCel.Core.TEvalState usedVariables = new FlexCel.Core.TEvalState();
 					for (; f != null; f = f.PreviewPlace)
 					{
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
 							xls.SplitScopes(cellAddress);
 						}
 						usedVariables.AddNamedItem();
-						CheckedExpr prev = f.SubHeaps;
+						TFormulaRecord prev = f.SubHeaps;
 						// The cell is calculated for itself, not for the what-if table that read it last.
 						f.RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
 						f.IsSingular(type, xls, sheet, usedVariables, new TEvaluationId(), Locker);
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 
 		public void EscapeTypeName()
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.UpdateValue();
 			}
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 
 		public void EvenModTwoPow()
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.TestHsl();
 			}
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			Locker = Locker.GetSplitValues();
 			if (Locker == 1)
 			{
-				for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+				for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 				{
 					d.AsWriteAll();
 					d.BuildTextMap();
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void AsyncGetTest(HistoryPad target)
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.Test2142(target);
 			}
@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void TryWithKey()
 		{
-			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
+			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
 				d.FixHoleLinkage();
 			}

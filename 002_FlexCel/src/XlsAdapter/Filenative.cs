@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
                 case 6:
                     LoadModule(options, buffer);
 					ConstantField.ParsePrototype(options,
-						CheckedExpr.AsXmlDocument(SetColor,
+						TFormulaRecord.AsXmlDocument(SetColor,
                         GetRefreshUri(buffer), ObjectCache));
 					break;
 

@@ -258,11 +258,11 @@ namespace FlexCel.XlsAdapter
 
                 case 6:
                     MediaDirective(route, data);
-                    ConstantField.ParsePrototype(route, CheckedExpr.AsXmlDocument(SetColor, AddConstant(data, 16, NumLoBounds), ObjectCache));
+                    ConstantField.ParsePrototype(route, TFormulaRecord.AsXmlDocument(SetColor, AddConstant(data, 16, NumLoBounds), ObjectCache));
                     break;
                 case 518:
                     SetupPut(route, data);
-                    ConstantField.ParsePrototype(route, CheckedExpr.AsXmlDocument(SetColor, TryFindParent(data, 16, NumLoBounds, 3), ObjectCache));
+                    ConstantField.ParsePrototype(route, TFormulaRecord.AsXmlDocument(SetColor, TryFindParent(data, 16, NumLoBounds, 3), ObjectCache));
                     break;
                 case 28:
                     // A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
@@ -583,7 +583,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 1030:
                     SetupPut(route, data);
-                    ConstantField.ParsePrototype(route, CheckedExpr.AsXmlDocument(SetColor, TryFindParent(data, 16, NumLoBounds, 4), ObjectCache));
+                    ConstantField.ParsePrototype(route, TFormulaRecord.AsXmlDocument(SetColor, TryFindParent(data, 16, NumLoBounds, 4), ObjectCache));
                     break;
                 case 638:
                     SetupPut(route, data);

@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
 		void ParseOnes(DataBuilder record);
 
 		/// <summary>Takes record 6, 96, 1030; TargetRuntime.HasReaders in the copy fed by ResponseStatus.</summary>
-		void ParsePrototype(OptionsRoute route, CheckedExpr record);
+		void ParsePrototype(OptionsRoute route, TFormulaRecord record);
 
 		/// <summary>Takes record 2162, 2168; TargetRuntime.ReadSignature in the copy fed by ResponseStatus.</summary>
 		void ParseThenBy(Foreach record);

@@ -94,18 +94,18 @@ namespace FlexCel.XlsAdapter
                 AccountId[i] = Accepted.GetSheetName(i + 1);
         }
 
-        internal void AddIfNotNull(TXlsCellRange range, CheckedExpr value)
+        internal void AddIfNotNull(TXlsCellRange range, TFormulaRecord value)
         {
             WebRequest.GetProcessId(range, value);
         }
 
-        internal CheckedExpr TestNor(int row, int col)
+        internal TFormulaRecord TestNor(int row, int col)
         {
-            CheckedExpr cf = WebRequest.WaitForCopy(row, col);
+            TFormulaRecord cf = WebRequest.WaitForCopy(row, col);
             if (cf == null) return null;
-            // A fresh CheckedExpr at the requested cell, carrying only some of the stored value's
+            // A fresh TFormulaRecord at the requested cell, carrying only some of the stored value's
             // data.
-            return new CheckedExpr(row, col, (TXlsCellRange)null, cf.BoundedLength(), (TParsedTokenList)null, null, cf.PopupHeight, false, 0, cf.m36a054a246c94deeb0e65d537e5915c2);
+            return new TFormulaRecord(row, col, (TXlsCellRange)null, cf.BoundedLength(), (TParsedTokenList)null, null, cf.PopupHeight, false, 0, cf.m36a054a246c94deeb0e65d537e5915c2);
         }
 
         /// <summary>

@@ -250,11 +250,11 @@ namespace FlexCel.XlsAdapter
 					Cleanup(formArguments, buf);
 					// The text is re-encoded from offset 20 using the charset of the cell's
 					// format, which is the 16-bit index at offset 4.
-					ConstantField.ParsePrototype(formArguments, CheckedExpr.AsXmlDocument(SetColor, RegisterRef(buf, 20, CreationImpl(buf, 4)), ObjectCache));
+					ConstantField.ParsePrototype(formArguments, TFormulaRecord.AsXmlDocument(SetColor, RegisterRef(buf, 20, CreationImpl(buf, 4)), ObjectCache));
 					break;
 				case 0x406:
 					Cleanup(formArguments, buf);
-					ConstantField.ParsePrototype(formArguments, CheckedExpr.ParseNull(SetColor, RegisterRef(buf, 20, CreationImpl(buf, 4)), ObjectCache));
+					ConstantField.ParsePrototype(formArguments, TFormulaRecord.ParseNull(SetColor, RegisterRef(buf, 20, CreationImpl(buf, 4)), ObjectCache));
 					break;
 				case 0x4BC:
 					ConstantField.ToUInt(formArguments, RegisterRef(buf, 8, CreationImpl(buf, 4)));

@@ -6,7 +6,7 @@ using GL=FlexCel.XlsAdapter;namespace FlexCel.XlsAdapter
 /// </summary>
 internal struct PanTool
 {
-internal CheckedExpr ModifierMask;
+internal TFormulaRecord ModifierMask;
 
 internal int ConvertVisitor;
 private HttpHelper helper;

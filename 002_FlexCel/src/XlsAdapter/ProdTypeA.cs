@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Per-cell lookup of CheckedExpr values, kept in two separate tables keyed by (row, col).
+    /// Per-cell lookup of TFormulaRecord values, kept in two separate tables keyed by (row, col).
     /// </summary>
     internal class ProdTypeA: ISharedFormulaSource
     {
@@ -14,9 +14,9 @@ namespace FlexCel.XlsAdapter
         private readonly TWorkbook RvaTarget;
 
         #region Sheets
-        private readonly Dictionary<DefaultMaker, CheckedExpr> DataSet;
+        private readonly Dictionary<DefaultMaker, TFormulaRecord> DataSet;
 		[ValueBorrower]
-        private readonly Dictionary<DefaultMaker, CheckedExpr> MyTolerance;
+        private readonly Dictionary<DefaultMaker, TFormulaRecord> MyTolerance;
 		#endregion
 
 
@@ -29,8 +29,8 @@ namespace FlexCel.XlsAdapter
         {
 			RvaTarget = source;
 			MainTryCatch = workbook;
-			DataSet  = new Dictionary<DefaultMaker, CheckedExpr>();
-			MyTolerance  = new Dictionary<DefaultMaker, CheckedExpr>();
+			DataSet  = new Dictionary<DefaultMaker, TFormulaRecord>();
+			MyTolerance  = new Dictionary<DefaultMaker, TFormulaRecord>();
         }
         #endregion
 
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         public bool GetCompiler(int row, int col, out DecimalLiteral result)
         {
             result = null;
-            CheckedExpr cellRange;
+            TFormulaRecord cellRange;
             if (!DataSet.TryGetValue(new DefaultMaker(row, col), out cellRange)) return false;
             result = cellRange.id03f0af05382403e9b4d0325851df9a7;
             return result != null;
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         public bool ResetNotebook(int row, int col, out NLogger result)
         {
             result = null;
-            CheckedExpr cellRange;
+            TFormulaRecord cellRange;
             if (!MyTolerance.TryGetValue(new DefaultMaker(row, col), out cellRange)) return false;
             result = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
             return result != null;
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public TParsedTokenList ClassCleanup(int row, int col)
 		{
-			CheckedExpr checkedCellRanges;
+			TFormulaRecord checkedCellRanges;
 			if (!DataSet.TryGetValue(new DefaultMaker(row, col), out checkedCellRanges)) return null;
 			DecimalLiteral helper = checkedCellRanges.id03f0af05382403e9b4d0325851df9a7;
 			if (helper == null) return null;
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		}
 		public NLogger CreateHmac(int row, int col)
 		{
-			CheckedExpr cellRange;
+			TFormulaRecord cellRange;
 			if (!MyTolerance.TryGetValue(new DefaultMaker(row, col), out cellRange)) return null;
 			NLogger helper = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
 			if (helper == null) return null;
@@ -103,12 +103,12 @@ namespace FlexCel.XlsAdapter
         /// Dictionary.Add throws on a repeated cell, so each (row, col) may be stored once until
         /// AttachHistory clears it.
         /// </summary>
-        public void CloneTo(int row, int col, CheckedExpr value)
+        public void CloneTo(int row, int col, TFormulaRecord value)
         {
             DataSet.Add(new DefaultMaker(row, col), value);
         }
 
-		public void GetBinder(int row, int col, CheckedExpr value)
+		public void GetBinder(int row, int col, TFormulaRecord value)
         {
 			MyTolerance.Add(new DefaultMaker(row, col), value);
         }

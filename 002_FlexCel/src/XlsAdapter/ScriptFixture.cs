@@ -17,19 +17,19 @@ namespace FlexCel.XlsAdapter
 
 
         #region Sheets
-        private readonly Dictionary<DefaultMaker, CheckedExpr> CharSetUnicode;
+        private readonly Dictionary<DefaultMaker, TFormulaRecord> CharSetUnicode;
         #endregion
 
         public ScriptFixture()
         {
-            CharSetUnicode = new Dictionary<DefaultMaker, CheckedExpr>();
+            CharSetUnicode = new Dictionary<DefaultMaker, TFormulaRecord>();
         }
 
         /// <summary>
         /// The top-left cell is skipped; for a 2x2 range only 3 cells are added. Overlapping ranges
         /// throw on the shared cell.
         /// </summary>
-        public void GetProcessId(TXlsCellRange range, CheckedExpr value)
+        public void GetProcessId(TXlsCellRange range, TFormulaRecord value)
         {
             for (int r = range.Top; r <= range.Bottom; r++)
                 for (int c = range.Left; c <= range.Right; c++)
@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Null for the top-left cell of a stored range as well as for cells outside any range.
         /// </summary>
-        public CheckedExpr WaitForCopy(int row, int col)
+        public TFormulaRecord WaitForCopy(int row, int col)
         {
-            CheckedExpr xfe;
+            TFormulaRecord xfe;
             if (!CharSetUnicode.TryGetValue(new DefaultMaker(row, col), out xfe)) return null;
             return xfe;
         }

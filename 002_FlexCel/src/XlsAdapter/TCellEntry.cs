@@ -25,11 +25,11 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public int XF { get { return MinIdx; }}
 
-        public CheckedExpr AsCheckedExpr { get { return EchoInput as CheckedExpr; }}
+        public TFormulaRecord AsCheckedExpr { get { return EchoInput as TFormulaRecord; }}
         /// <summary>
         /// The formula of the cell, or null when the cell holds no formula: the same as AsCheckedExpr.
         /// </summary>
-        public CheckedExpr FormulaValue { get { return AsCheckedExpr; }}
+        public TFormulaRecord FormulaValue { get { return AsCheckedExpr; }}
         /// <summary>
         /// This is a hard cast, so it throws when EchoInput is another type. The As... properties
         /// that use 'as' return null instead.
@@ -149,11 +149,11 @@ namespace FlexCel.XlsAdapter
         internal void ToProperty(Reversible writer, int col, MathUtils utils, bool writeDstCol, int mode)
         {
             if (!GetPrefix(col)) return;
-            // Type code 6 is written entirely by CheckedExpr. The cast throws InvalidCastException
+            // Type code 6 is written entirely by TFormulaRecord. The cast throws InvalidCastException
             // if the wrapped object is any other type.
             if (EchoInput.AwaitResult() == 6)
             {
-                ((CheckedExpr)EchoInput).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
+                ((TFormulaRecord)EchoInput).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
                 return;
             }
             writer.ChangeLinePart(EchoInput.AwaitResult());
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
         // or the kind of the wrapped request.
         internal int ecee690683b5e46d38415f6880e5920d4 { get { return DstCol; } }
         internal int aa4746012d3b24ebf8d0e08b760819ef9 { get { return MinIdx; } }
-        internal CheckedExpr pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsCheckedExpr; } }
+        internal TFormulaRecord pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsCheckedExpr; } }
         internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
         internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsDisplayModel; } }
         /// <summary>No cell: no column, format or request.</summary>
@@ -224,8 +224,8 @@ namespace FlexCel.XlsAdapter
         internal bool b681decd9f502475fb7b6e7fd53a9fb01 { get { return IsIconState; } }
         /// <summary>A cell with a value: a request that is not the blank one.</summary>
         internal bool dbef2d4ca7169441fb1d92aeebaf536b5 { get { return HasRequest && !IsIconState; } }
-        /// <summary>A formula cell (record 6, CheckedExpr).</summary>
-        internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return EchoInput is CheckedExpr; } }
+        /// <summary>A formula cell (record 6, TFormulaRecord).</summary>
+        internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return EchoInput is TFormulaRecord; } }
         /// <summary>A value cell, whose value EnumMethods reads through Actions.</summary>
         internal bool c185b10154da148e5aa35213b47a99995 { get { return IsLayerActions; } }
         #endregion

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 			// inserted at the position the search returns.
 			if (line.CreateMessage(cell.ecee690683b5e46d38415f6880e5920d4, out index))
 			{
-				CheckedExpr existing = line[index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord existing = line[index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (existing != null)
 				{
 					existing.TestEndMarker = cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (mergeExisting && cell.c185b10154da148e5aa35213b47a99995)
 			{
-				CheckedExpr existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
+				TFormulaRecord existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
 				if (existing != null)
 				{
 					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			// Cells with this flag are not passed on to the merge target.
 			if (cell.xf903c21954d74dcbb37417d8fdb8049b) return;
 
-			CheckedExpr f = cell.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord f = cell.pdb73925e2b3a4e9e85e0fe28933ba10d;
 			if (f != null)
 			{
 				// Shared and table formula data is registered with the target before the cell is
@@ -825,7 +825,7 @@ namespace FlexCel.XlsAdapter
 
 		private LayerActions UniqueImports(int row, int col, int xf, TParsedTokenList sharedFormula)
 		{
-			return new CheckedExpr(row, col, null, sharedFormula, null, null, 0, Dates1904, 0, false);
+			return new TFormulaRecord(row, col, null, sharedFormula, null, null, 0, Dates1904, 0, false);
 		}
 
 		private LayerActions Quantize(int row, int col, ref object value, int defaultXf, int newXf)
@@ -912,7 +912,7 @@ namespace FlexCel.XlsAdapter
 						if (f.ParsedArrayData != null) aux2 = f.ParsedArrayData.Reshow();
 					}
 
-					res = new CheckedExpr(row, col, null, aux, aux2, f.Result, 0, Dates1904, 0, false);
+					res = new TFormulaRecord(row, col, null, aux, aux2, f.Result, 0, Dates1904, 0, false);
 					break;
 			}
 
@@ -998,7 +998,7 @@ namespace FlexCel.XlsAdapter
 			int idx;
 			if (this[row].CreateMessage(col, out idx))
 			{
-				CheckedExpr c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (c == null) return null;
 				return c.TestOneDouble(xls, this, ClassCleanup);
 			}
@@ -1111,7 +1111,7 @@ namespace FlexCel.XlsAdapter
 					return d.Textview;
 			}
 
-			CheckedExpr c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
 
 			if (c != null)
 			{
@@ -1159,7 +1159,7 @@ namespace FlexCel.XlsAdapter
 					return TExcelTypes.ListBlobsImpl(d.Textview, out cellType, out error);
 			}
 
-			CheckedExpr c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
 
 			if (c != null)
 			{
@@ -1221,7 +1221,7 @@ namespace FlexCel.XlsAdapter
 			tw.MakeRequest();
 
 			TParsedTokenList f = tw.LogError();
-			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
+			TFormulaRecord cm = new TFormulaRecord(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
 			cm.IsSingular(this, xls, sheet, new FlexCel.Core.TEvalState(), default(TEvaluationId), HandlePackage.Lock);
@@ -1600,7 +1600,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				CheckedExpr c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (c != null)
 				{
 					if (c.id03f0af05382403e9b4d0325851df9a7 == null)
@@ -1624,7 +1624,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				CheckedExpr c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (c != null)
 				{
 					if (c.id03f0af05382403e9b4d0325851df9a7 == null) return false;
@@ -1647,7 +1647,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				CheckedExpr c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (c != null)
 				{
 					if (c.l09c8f38f4115436baa54236e13dc8bb7 == null)
@@ -1671,7 +1671,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				CheckedExpr c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (c != null)
 				{
 					if (c.l09c8f38f4115436baa54236e13dc8bb7 == null) return false;
@@ -1770,7 +1770,7 @@ namespace FlexCel.XlsAdapter
 		private void GetRwDataRVA(int row, int col, TFormula formula, int xf)
 		{
 			AddBlob(row, col, formula.Span, xf);
-			CheckedExpr ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.SpriteManager.OperationState);
 			tw.FindCreatorOf(row, col);
 			tw.MakeRequest();
@@ -1814,7 +1814,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			CheckedExpr ce = SchedulePurge(realRange.Top, realRange.Left).pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord ce = SchedulePurge(realRange.Top, realRange.Left).pdb73925e2b3a4e9e85e0fe28933ba10d;
 			int flags, firstRow, firstCol, secondRow, secondCol;
 			SimpleCast(c1, c2, out flags, out firstRow, out firstCol, out secondRow, out secondCol);
 			ce.l09c8f38f4115436baa54236e13dc8bb7 = new NLogger(566, flags, realRange.Top, realRange.Left, realRange.Bottom, realRange.Right, firstRow, firstCol, secondRow, secondCol);
@@ -1869,7 +1869,7 @@ namespace FlexCel.XlsAdapter
 			if (row >= oc35139c6e941408bae3911419038ee0c || !this[row].CreateMessage(col, out idx))
 				return null;
 
-			CheckedExpr c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
 			if (c == null || c.l09c8f38f4115436baa54236e13dc8bb7 == null)
 				return null;
 
@@ -2440,7 +2440,7 @@ namespace FlexCel.XlsAdapter
 
 		private double PeekOrDefault(List<double> resultList, HashSet<DefaultMaker> dependentRows, double res, Dictionary<object, DefaultMaker> dependentCell, int row, TCellEntry tok, int col)
 		{
-			CheckedExpr cm = tok.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord cm = tok.pdb73925e2b3a4e9e85e0fe28933ba10d;
 			object o = null;
 			if (cm != null)
 			{

@@ -421,14 +421,14 @@ namespace FlexCel.XlsAdapter
 			if (formula.Count == 0) return null;
 
 			FlexCel.Core.TFormulaCellContext dp = new FlexCel.Core.TFormulaCellContext(xls, sheet, 0, 0, 0, 0, 0, 0, true);
-			object rv = CheckedExpr.MixinCall(selectMode ? FlexCel.Core.PositionMode.TheDescription : FlexCel.Core.PositionMode.Amount, formula, dp, false);
+			object rv = TFormulaRecord.MixinCall(selectMode ? FlexCel.Core.PositionMode.TheDescription : FlexCel.Core.PositionMode.Amount, formula, dp, false);
 
 			object[,] value = rv as object[,];
 			// A matrix with more than one row and column needs formats even when the caller did
 			// not ask, because Unprocessed formats the non-text cells into label text.
 			if (needFormats || NumberComplex(value))
 			{
-				object rv2 = CheckedExpr.MixinCall(null, formula, dp, true);
+				object rv2 = TFormulaRecord.MixinCall(null, formula, dp, true);
 				formats = DisableAsync(xls, rv2);
 			}
 

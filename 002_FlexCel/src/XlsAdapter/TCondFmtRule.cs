@@ -737,14 +737,14 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         if (ClientProcess == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
         TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
-        return CheckedExpr.DispatchWrite(ClientProcess, ci);
+        return TFormulaRecord.DispatchWrite(ClientProcess, ci);
     }
 
     private object GetMemberValue(ExcelFile xls, int sheet, int row, int col)
     {
         if (ColumnContext == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
         TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
-        return CheckedExpr.DispatchWrite(ColumnContext, ci);
+        return TFormulaRecord.DispatchWrite(ColumnContext, ci);
     }
 
     private static bool ListAllAsync(object value)

@@ -595,7 +595,7 @@ internal class TWorkbook
             // the cells still to be visited.
             for (int i = XN[r].Count - 1; i >= 0; i--)
             {
-                CheckedExpr f = XN[r][i].FormulaValue;
+                TFormulaRecord f = XN[r][i].FormulaValue;
                 if (f != null)
                 {
                     if (!GoToCell || f.SetField())

@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
         /// Starts a new drawing object. An earlier piece with a matching key gets re-applied before
         /// the object is placed.
         /// </summary>
-        public void ParsePrototype(OptionsRoute LeaseId, CheckedExpr OpenWindows)
+        public void ParsePrototype(OptionsRoute LeaseId, TFormulaRecord OpenWindows)
         {
             ChecksumSize.TypeOf = OpenWindows;
             ChecksumSize.ClientFactory = LeaseId.StatsPeriod;

@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 			// The flag is only ever raised here, never cleared; a 1x1 range leaves it unchanged.
 			if (!renderToken) renderToken = arrayMetrics.RowCount > 1 || arrayMetrics.ColCount>1;
 
-			CheckedExpr itemDef = cellItem.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord itemDef = cellItem.pdb73925e2b3a4e9e85e0fe28933ba10d;
 			if (itemDef == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
 			// With an active-cell client the range is handed over whole and no cells are expanded.
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 					{
 						// Each covered cell shares the anchor's calc flags and its own row and
 						// column.
-						CheckedExpr m = new CheckedExpr(i, j, null, itemDef.BoundedLength(), null, null, (int)itemDef.PopupHeight, false, 0, itemDef.m36a054a246c94deeb0e65d537e5915c2);
+						TFormulaRecord m = new TFormulaRecord(i, j, null, itemDef.BoundedLength(), null, null, (int)itemDef.PopupHeight, false, 0, itemDef.m36a054a246c94deeb0e65d537e5915c2);
 						parser.FindContact.GetBit(new TCellEntry(j, cellItem.aa4746012d3b24ebf8d0e08b760819ef9, m), i, activeSheetClient);
 					}
 		}
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 
 			string colTypeS = null;
 			TRichString colTypeStr = null;
-			CheckedExpr cc = null;
+			TFormulaRecord cc = null;
 			TKeptXmlElement barV = null;
 
 			string colType		= rowData.GetAttribute("t");
@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter
 			    return new MethodExpr(val);
 		}
 
-		private static void NoSemiColon2(CheckedExpr formula, string value, string elemTypeD, bool getDBCellsData)
+		private static void NoSemiColon2(TFormulaRecord formula, string value, string elemTypeD, bool getDBCellsData)
 		{
 			// A formula with no cached value keeps no result.
 			if (value == null) 
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			formula.TestEndMarker = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 		}
 
-		private static CheckedExpr GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, UserData xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, FlexCel.Core.ClientType clientType)
+		private static TFormulaRecord GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, UserData xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, FlexCel.Core.ClientType clientType)
 		{
 			string aggregateType = xmlCell.GetAttribute("t");	
 
@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 					TXlsCellRange dataTableRange = morePositions.l7396c7657cb04b85908e01bbce212b4c;
                     // The data-table cell's expression is a single reference to the range's
                     // top-left corner; the table options follow in a separate record.
-                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new TParsedTokenList(new FlexCel.Core.TParsedToken[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
+                    TFormulaRecord test2 = new TFormulaRecord(curRow, curCol, null, new TParsedTokenList(new FlexCel.Core.TParsedToken[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
 
 					bool dtr = xmlCell.CanHandleType("dtr", false);
 					bool dt2D = xmlCell.CanHandleType("dt2D", false);
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 						{
 							// A later cell of a shared group is rebuilt from the stored source for
 							// its own row and column, and the cell's "f" text is skipped.
-							CheckedExpr sharedFormula = new CheckedExpr(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, null, null, null, calcHandler, false, aca, bca);
+							TFormulaRecord sharedFormula = new TFormulaRecord(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, null, null, null, calcHandler, false, aca, bca);
 							sharedFormula.Equality4(tgSource.ne9ef31ce95554ff5bd0d0ddc428c2791, curRow, curCol, AtomController.Descriptor);
 							xmlCell.AsJEnumerable();
 							return sharedFormula;
@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 				shfmDef = formulaExD;
                 formulaExD = new TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
 			}
-            CheckedExpr result = new CheckedExpr(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, formulaExD, shfmDef, null, calcHandler, false, aca, bca);
+            TFormulaRecord result = new TFormulaRecord(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, formulaExD, shfmDef, null, calcHandler, false, aca, bca);
 			
 			if (createSharedTest) result.Equality4(formulaExD, curRow, curCol, AtomController.Descriptor);
 

@@ -603,7 +603,7 @@ namespace FlexCel.XlsAdapter
                         {
                             for (int j = 0; j < oldList.Count; j++)
                             {
-                                CheckedExpr x = oldList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
+                                TFormulaRecord x = oldList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
                                 if (x != null) x.NeedsId(oldRange, i0, lastR, colShift - oldRange.Left, wb);
                             }
                         }
@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
                         {
                             for (int j = 0; j < targetList.Count; j++)
                             {
-                                CheckedExpr x = targetList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
+                                TFormulaRecord x = targetList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
                                 // Only the moved cells: the row's cells outside the new range stay where they are.
                                 if (x != null && newCellRange.HasCol(targetList[j].ecee690683b5e46d38415f6880e5920d4)) x.NeedsId(oldRange, i0, lastR, colShift - oldRange.Left, wb);
                             }

@@ -3,13 +3,13 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed partial class CheckedExpr
+	internal sealed partial class TFormulaRecord
 	{
 		#region Evaluation
 		[return: Alias("TFormulaValue")]
 		internal static object DispatchWrite(TParsedTokenList formula, TFormulaCellContext context)
 		{
-			return CheckedExpr.MixinCall(null, formula, context, false);
+			return TFormulaRecord.MixinCall(null, formula, context, false);
 		}
 
 		/// <summary>

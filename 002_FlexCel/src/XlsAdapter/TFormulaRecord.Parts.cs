@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed partial class CheckedExpr
+	internal sealed partial class TFormulaRecord
 	{
 		#region Formula flags
 		/// <summary>

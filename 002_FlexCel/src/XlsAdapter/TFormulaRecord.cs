@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	[Alias("Object", "TSingleFormulaValue")]
-	internal sealed partial class CheckedExpr : LayerActions
+	internal sealed partial class TFormulaRecord : LayerActions
 	{
 		internal int ExpiryDate;
 
@@ -22,10 +22,10 @@ namespace FlexCel.XlsAdapter
 		private uint CommitSettings;
 
 		[WeakRef]
-		internal CheckedExpr PreviewPlace;
+		internal TFormulaRecord PreviewPlace;
 
 		[WeakRef]
-		internal CheckedExpr SubHeaps;
+		internal TFormulaRecord SubHeaps;
 
 		private Class1 AutoMaps;
 
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// cached value starts at 6, the option flags are at 14, the token length is at 20 and the
 		/// tokens start at 22.
 		/// </summary>
-		private CheckedExpr(TNameList globals, byte[] data, TTokenCache loadContext)
+		private TFormulaRecord(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
 			this.ExpiryDate = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
 			this.MaxReadCount = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a cell from values already in memory. The done stamp is 1 here, while a loaded
 		/// record uses 0.
 		/// </summary>
-		internal CheckedExpr(int row, int col, TXlsCellRange arrayRange, TParsedTokenList formula, TParsedTokenList arrayFormula, object value, int optionFlags, bool dates1904, int arrayOptions, bool bxFlag)
+		internal TFormulaRecord(int row, int col, TXlsCellRange arrayRange, TParsedTokenList formula, TParsedTokenList arrayFormula, object value, int optionFlags, bool dates1904, int arrayOptions, bool bxFlag)
 		{
 			this.CalcStartStamp = (PartialInput)(ushort)0;
 			this.PreviewPlace = null;
@@ -379,14 +379,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static CheckedExpr AsXmlDocument(TNameList globals, byte[] data, TTokenCache loadContext)
+		internal static TFormulaRecord AsXmlDocument(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
-			return new CheckedExpr(globals, data, loadContext);
+			return new TFormulaRecord(globals, data, loadContext);
 		}
 
-		internal static CheckedExpr ParseNull(TNameList globals, byte[] data, TTokenCache loadContext)
+		internal static TFormulaRecord ParseNull(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
-			return new CheckedExpr(globals, data, loadContext);
+			return new TFormulaRecord(globals, data, loadContext);
 		}
 
 		internal override int k542bfec45a1343859f213b6c5a9a399b
@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override XshdColor CheckBase(TCopyContext context)
 		{
-			CheckedExpr checkedExpr = (CheckedExpr)base.CheckBase(context);
+			TFormulaRecord checkedExpr = (TFormulaRecord)base.CheckBase(context);
 			checkedExpr.ExpiryDate = this.ExpiryDate;
 			checkedExpr.Prepare0 = this.Prepare0.Reshow();
 			checkedExpr.TestEndMarker = null;
@@ -1033,7 +1033,7 @@ namespace FlexCel.XlsAdapter
 			// Bit 2 of the option flags is stripped before the binary write.
 			writer.ExpandNodes(checked((ushort)((int)this.PopupHeight & -3)));
 			// Four zero bytes are written between the flags and the tokens.
-			writer.CreatePush(CheckedExpr.MustInherit, 4);
+			writer.CreatePush(TFormulaRecord.MustInherit, 4);
 			PixelateEffect.CanProcess4(context.EndXPos.cb9de58909b4344b59871acec9239307c, writer, StandardDomain.Receiver, this.Prepare0, true);
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
@@ -1472,7 +1472,7 @@ namespace FlexCel.XlsAdapter
 					{
 						// Picks this cell's element from the array result using its offset from
 						// the anchor.
-						this.EnableShutdown(checked(CheckedExpr.TestMinUtc(array, this.ExpiryDate - arrayRow, this.MaxReadCount - arrayCol)), sheetData.mf2fa3fe5fefa459e951d98e9a9d7ba2d, workbook, sheet);
+						this.EnableShutdown(checked(TFormulaRecord.TestMinUtc(array, this.ExpiryDate - arrayRow, this.MaxReadCount - arrayCol)), sheetData.mf2fa3fe5fefa459e951d98e9a9d7ba2d, workbook, sheet);
 					}
 				}
 				else
@@ -1482,7 +1482,7 @@ namespace FlexCel.XlsAdapter
 					this.MultiCellData = typePair;
 					if (!this.IsRelativeTime(stamp))
 					{
-						this.EnableShutdown(CheckedExpr.GetGetMethod(result), sheetData.mf2fa3fe5fefa459e951d98e9a9d7ba2d, workbook, sheet);
+						this.EnableShutdown(TFormulaRecord.GetGetMethod(result), sheetData.mf2fa3fe5fefa459e951d98e9a9d7ba2d, workbook, sheet);
 					}
 				}
 			}
@@ -1553,7 +1553,7 @@ namespace FlexCel.XlsAdapter
 					if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 					{
 						writer.LoadBindings("t", "array");
-						CheckedExpr.EmitSideEffect(writer, row, this.MaxReadCount, this.id03f0af05382403e9b4d0325851df9a7.z3c06baa0048e485e8fdcf197c8c15331, this.id03f0af05382403e9b4d0325851df9a7.h10d8711153cf4cb6b38a0bc352d2ed7a);
+						TFormulaRecord.EmitSideEffect(writer, row, this.MaxReadCount, this.id03f0af05382403e9b4d0325851df9a7.z3c06baa0048e485e8fdcf197c8c15331, this.id03f0af05382403e9b4d0325851df9a7.h10d8711153cf4cb6b38a0bc352d2ed7a);
 						writer.RemoveByName("aca", (this.id03f0af05382403e9b4d0325851df9a7.StateListen & 1) != 0, false);
 						text2 = OptionalNode.DrawImageTop(this.id03f0af05382403e9b4d0325851df9a7.AdminDb, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
 					}
@@ -1562,7 +1562,7 @@ namespace FlexCel.XlsAdapter
 						writer.LoadBindings("t", "dataTable");
 						// The data table ref is built from inclusive bounds, so the size is end
 						// minus start plus 1.
-						CheckedExpr.EmitSideEffect(writer, this.l09c8f38f4115436baa54236e13dc8bb7.PublicField, this.l09c8f38f4115436baa54236e13dc8bb7.AbStreams, checked(this.l09c8f38f4115436baa54236e13dc8bb7.DumpResponse2 - this.l09c8f38f4115436baa54236e13dc8bb7.PublicField + 1), checked(this.l09c8f38f4115436baa54236e13dc8bb7.CallConvMask - this.l09c8f38f4115436baa54236e13dc8bb7.AbStreams + 1));
+						TFormulaRecord.EmitSideEffect(writer, this.l09c8f38f4115436baa54236e13dc8bb7.PublicField, this.l09c8f38f4115436baa54236e13dc8bb7.AbStreams, checked(this.l09c8f38f4115436baa54236e13dc8bb7.DumpResponse2 - this.l09c8f38f4115436baa54236e13dc8bb7.PublicField + 1), checked(this.l09c8f38f4115436baa54236e13dc8bb7.CallConvMask - this.l09c8f38f4115436baa54236e13dc8bb7.AbStreams + 1));
 						text2 = null;
 						this.ElementSizeOf(writer);
 					}

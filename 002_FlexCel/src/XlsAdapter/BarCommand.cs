@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 33:
 				case 545:
-					ConstantField.GenTestForInts(DecimalLiteral.CompleteItem(SetColor, t, hexBin, ObjectCache));
+					ConstantField.GenTestForInts(TArrayRecord.CompleteItem(SetColor, t, hexBin, ObjectCache));
 					break;
 				case 513:
 					CompareBinary(instances, hexBin);

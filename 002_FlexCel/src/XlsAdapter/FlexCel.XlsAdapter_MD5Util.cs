@@ -271,10 +271,10 @@ namespace FlexCel.XlsAdapter
                     else CacheFilePath.Add(note);
                     break;
                 case 33:
-                    ConstantField.GenTestForInts(DecimalLiteral.CompleteItem(SetColor, 545, AddChunk(data, 7, NumLoBounds), ObjectCache));
+                    ConstantField.GenTestForInts(TArrayRecord.CompleteItem(SetColor, 545, AddChunk(data, 7, NumLoBounds), ObjectCache));
                     break;
                 case 545:
-                    ConstantField.GenTestForInts(DecimalLiteral.CompleteItem(SetColor, 545, DeleteNode(data, 8, NumLoBounds, LastCookie), ObjectCache));
+                    ConstantField.GenTestForInts(TArrayRecord.CompleteItem(SetColor, 545, DeleteNode(data, 8, NumLoBounds, LastCookie), ObjectCache));
                     break;
                 case 1:
                     MediaDirective(route, data);

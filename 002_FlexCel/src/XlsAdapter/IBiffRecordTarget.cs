@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
 		void FromAssembly(byte[] data);
 
 		/// <summary>Takes record 33, 545; TargetRuntime.Expire in the copy fed by ResponseStatus.</summary>
-		void GenTestForInts(DecimalLiteral record);
+		void GenTestForInts(TArrayRecord record);
 
 		/// <summary>Takes record 2206; TargetRuntime.ProcessMessage in the copy fed by ResponseStatus.</summary>
 		void GenerateCall(GeoJsonPoint record);

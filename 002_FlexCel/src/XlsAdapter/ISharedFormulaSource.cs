@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		NLogger CreateHmac(int row, int col);
 
 		/// <summary>Finds the array formula record held at (row, col).</summary>
-		bool GetCompiler(int row, int col, out DecimalLiteral shrFmla);
+		bool GetCompiler(int row, int col, out TArrayRecord shrFmla);
 
 		/// <summary>Finds the table (what-if) record held at (row, col).</summary>
 		bool ResetNotebook(int row, int col, out NLogger shrFmla);

@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x21:
 				case 0x221:
-					ConstantField.GenTestForInts(DecimalLiteral.CompleteItem(SetColor, rId, RegisterRef(buf, 12, CreationDate), ObjectCache));
+					ConstantField.GenTestForInts(TArrayRecord.CompleteItem(SetColor, rId, RegisterRef(buf, 12, CreationDate), ObjectCache));
 					break;
 				case 0x201:
 					Cleanup(formArguments, buf);

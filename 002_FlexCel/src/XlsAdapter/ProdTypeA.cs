@@ -36,10 +36,10 @@ namespace FlexCel.XlsAdapter
 
         #region Public Methods
         /// <summary>
-        /// False both when the cell has no entry and when its entry has no DecimalLiteral, so a
+        /// False both when the cell has no entry and when its entry has no TArrayRecord, so a
         /// stored entry can still yield false.
         /// </summary>
-        public bool GetCompiler(int row, int col, out DecimalLiteral result)
+        public bool GetCompiler(int row, int col, out TArrayRecord result)
         {
             result = null;
             TFormulaRecord cellRange;
@@ -61,14 +61,14 @@ namespace FlexCel.XlsAdapter
 
 
 		/// <summary>
-		/// Null when the cell is absent, when it has no DecimalLiteral, or when that helper's
+		/// Null when the cell is absent, when it has no TArrayRecord, or when that helper's
 		/// AdminDb is null.
 		/// </summary>
 		public TParsedTokenList ClassCleanup(int row, int col)
 		{
 			TFormulaRecord checkedCellRanges;
 			if (!DataSet.TryGetValue(new DefaultMaker(row, col), out checkedCellRanges)) return null;
-			DecimalLiteral helper = checkedCellRanges.id03f0af05382403e9b4d0325851df9a7;
+			TArrayRecord helper = checkedCellRanges.id03f0af05382403e9b4d0325851df9a7;
 			if (helper == null) return null;
 			return helper.AdminDb;
 		}

@@ -1614,7 +1614,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		public bool GetCompiler(int row, int col, out DecimalLiteral shrFmla)
+		public bool GetCompiler(int row, int col, out TArrayRecord shrFmla)
 		{
 			shrFmla = null;
 
@@ -1774,14 +1774,14 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.SpriteManager.OperationState);
 			tw.FindCreatorOf(row, col);
 			tw.MakeRequest();
-			ce.id03f0af05382403e9b4d0325851df9a7 = new DecimalLiteral(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);
+			ce.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);
 		}
 
 		public void FindUser(int row, int col, TParsedTokenList formula, TFormulaSpan span, int xf)
 		{
 			AddBlob(row, col, span, xf);
 			SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d.id03f0af05382403e9b4d0325851df9a7 =
-				new DecimalLiteral(545, new TXlsCellRange(row, col, row + span.RowSpan - 1, col + span.ColSpan - 1), formula, 0);
+				new TArrayRecord(545, new TXlsCellRange(row, col, row + span.RowSpan - 1, col + span.ColSpan - 1), formula, 0);
 		}
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)

@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			internal NLogger TimerMessages;
 
 			/// <summary>The array formula record this cell holds, or null.</summary>
-			internal DecimalLiteral RightShiftRole;
+			internal TArrayRecord RightShiftRole;
 
 			/// <summary>
 			/// True when none of the records is set any longer, so the cell can drop this holder.

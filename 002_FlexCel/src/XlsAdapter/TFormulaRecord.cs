@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal DecimalLiteral id03f0af05382403e9b4d0325851df9a7
+		internal TArrayRecord id03f0af05382403e9b4d0325851df9a7
 		{
 			get
 			{
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 			this.Prepare0 = formula;
 			if (arrayFormula != null)
 			{
-				this.id03f0af05382403e9b4d0325851df9a7 = new DecimalLiteral(545, arrayRange, arrayFormula, arrayOptions);
+				this.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, arrayRange, arrayFormula, arrayOptions);
 			}
 			else
 			{
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 			checkedExpr.TestEndMarker = null;
 			checkedExpr.EmptyRuleSet = null;
 			checkedExpr.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)XshdColor.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
-			checkedExpr.id03f0af05382403e9b4d0325851df9a7 = (DecimalLiteral)XshdColor.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
+			checkedExpr.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)XshdColor.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
 			checkedExpr.BuildTextMap();
 			checkedExpr.AsWriteAll();
 			checkedExpr.PreviewPlace = null;
@@ -1007,7 +1007,7 @@ namespace FlexCel.XlsAdapter
 			{
 				return result;
 			}
-			DecimalLiteral decimalLiteral;
+			TArrayRecord decimalLiteral;
 			int arrayRow;
 			int arrayCol;
 			int rowCount;
@@ -1199,7 +1199,7 @@ namespace FlexCel.XlsAdapter
 		/// Succeeds only for a single WeatherInfo token whose anchor has a stored array formula. It
 		/// outputs the anchor and the array size.
 		/// </summary>
-		private bool MarkAsReadTest(ISharedFormulaSource sheetData, out DecimalLiteral arrayFormula, out int arrayRow, out int arrayCol, out int rowCount, out int colCount)
+		private bool MarkAsReadTest(ISharedFormulaSource sheetData, out TArrayRecord arrayFormula, out int arrayRow, out int arrayCol, out int rowCount, out int colCount)
 		{
 			arrayRow = 0;
 			arrayCol = 0;
@@ -1454,7 +1454,7 @@ namespace FlexCel.XlsAdapter
 			TypePair typePair = this.MultiCellData;
 			try
 			{
-				DecimalLiteral decimalLiteral;
+				TArrayRecord decimalLiteral;
 				int arrayRow;
 				int arrayCol;
 				int rowCount;

@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.XmlOpenTag = Detector;
         }
 
-        public void GenTestForInts(DecimalLiteral AsNullableGuid)
+        public void GenTestForInts(TArrayRecord AsNullableGuid)
         {
             if (ChecksumSize.TypeOf == null)
             {

@@ -3,12 +3,12 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	#region DecimalLiteral
+	#region TArrayRecord
 	/// <summary>
 	/// The ARRAY record (545): the formula of an array range, the range it fills, its options and the
 	/// result of its last evaluation.
 	/// </summary>
-	internal class DecimalLiteral: XshdColor
+	internal class TArrayRecord: XshdColor
 	{
 		#region Variables
 		internal TParsedTokenList AdminDb;
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// cached result. Bytes 12 and 13 hold the formula length, and the formula starts at byte
 		/// 14.
 		/// </summary>
-		private DecimalLiteral(TNameList FunctionToken, int AutoCreate, byte[] CurrentIndent, TTokenCache IsMasterResult)
+		private TArrayRecord(TNameList FunctionToken, int AutoCreate, byte[] CurrentIndent, TTokenCache IsMasterResult)
 		{
 			// Checked cast: a value above 65535 throws instead of wrapping.
 			TraceLevel = checked((ushort)AutoCreate);
@@ -49,12 +49,12 @@ namespace FlexCel.XlsAdapter
 			AdminDb = PixelateEffect.TestJavaScript(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.LeafMFunc.FindMethodInfo(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
 		}
 
-		internal static DecimalLiteral CompleteItem(TNameList Iterators, int  MappedType, byte[] RetentionDays, TTokenCache DailyToken)
+		internal static TArrayRecord CompleteItem(TNameList Iterators, int  MappedType, byte[] RetentionDays, TTokenCache DailyToken)
 		{
-			return new DecimalLiteral(Iterators, MappedType, RetentionDays, DailyToken);
+			return new TArrayRecord(Iterators, MappedType, RetentionDays, DailyToken);
 		}
 
-		internal DecimalLiteral(int RawDocuments, TXlsCellRange TargetPort, TParsedTokenList CountryType, int PreviousPath)
+		internal TArrayRecord(int RawDocuments, TXlsCellRange TargetPort, TParsedTokenList CountryType, int PreviousPath)
 		{
 			AdminDb = CountryType;
 			TraceLevel = checked((ushort)RawDocuments);
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override XshdColor CheckBase(TCopyContext HasInput)
 		{
-			DecimalLiteral Result = (DecimalLiteral)MemberwiseClone();
+			TArrayRecord Result = (TArrayRecord)MemberwiseClone();
 			Result.AdminDb = AdminDb.Reshow();
 			Result.Hostname = (PartialInput)(ushort)0;
 			Result.CopyIdElement = (PartialInput)(ushort)0;

@@ -92,7 +92,7 @@ namespace FlexCel.Tests
 
 			object names = Call(T("FlexCel.XlsAdapter.RtlPlugin"), "ThenOutputIs", null, false);
 			MemoryStream package = new MemoryStream();
-			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.DiskIo"), package, true, false, names))
+			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlWriter"), package, true, false, names))
 			{
 				Type np = T("FlexCel.XlsAdapter.NullProcessor");
 				Call(np, "WriteThemeManager", null, writer, names);
@@ -145,7 +145,7 @@ namespace FlexCel.Tests
 		{
 			object names = Call(T("FlexCel.XlsAdapter.RtlPlugin"), "ThenOutputIs", null, false);
 			MemoryStream ms = new MemoryStream();
-			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.DiskIo"), null, true, false, names))
+			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlWriter"), null, true, false, names))
 			{
 				Call(writer.GetType(), "CompileModule", writer, ms, new UTF8Encoding(false));
 				writer.GetType().GetField("Distribution", Any).SetValue(writer, "a");

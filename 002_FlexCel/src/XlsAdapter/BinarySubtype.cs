@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
             return base.NewArray() + unchecked(ProcessedInput.Length) - 6;
 		}
 
-        internal override void CreateProvider(DiskIo writer, int row, TCellList cellData, MetadataTable options)
+        internal override void CreateProvider(TOpenXmlWriter writer, int row, TCellList cellData, MetadataTable options)
 		{
 			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
 			int position = 6;

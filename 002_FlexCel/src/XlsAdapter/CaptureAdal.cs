@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Methods
 
-		internal override void TestVarType(DiskIo x)
+		internal override void TestVarType(TOpenXmlWriter x)
 		{
 			x.Test1747("cacheSource");
 			x.LoadBindings("type", _sourceType);
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			_allowCallback = new List<Type1Point1>();
 		}
 
-		internal void ImportedType(DiskIo x)
+		internal void ImportedType(TOpenXmlWriter x)
 		{
 			x.Test1747("consolidation");
 			x.ClassStart("autoPage", _asFlags);

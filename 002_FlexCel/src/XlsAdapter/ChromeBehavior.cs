@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Methods
 
-		internal override void TestVarType(DiskIo x)
+		internal override void TestVarType(TOpenXmlWriter x)
 		{
 			x.Test1747("location");
 			x.NotifyPaused("ref", _handleAction, false);

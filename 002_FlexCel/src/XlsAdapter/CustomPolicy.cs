@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the worksheetSource element.
 		/// </summary>
-		internal void GetResultData(DiskIo writer)
+		internal void GetResultData(TOpenXmlWriter writer)
 		{
 			writer.Test1747("worksheetSource");
 			writer.NotifyPaused("ref", SourceRange, false);

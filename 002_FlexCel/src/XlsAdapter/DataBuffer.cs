@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
         /// in af are written, and their "off" values are written explicitly. The call order fixes
         /// the order of the children in the output.
         /// </summary>
-        internal static void IncludeModule(IFlexCelPalette cp, DiskIo di, TFlxFont f, bool allTexts, TFlxApplyFont? af, bool firstText)
+        internal static void IncludeModule(IFlexCelPalette cp, TOpenXmlWriter di, TFlxFont f, bool allTexts, TFlxApplyFont? af, bool firstText)
         {
             bool onlyDefined = af != null;
             // The second argument says whether the element must be written even when its value is
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
         /// Major and minor are always written when allowed. None is written only in defined-only
         /// mode, where it can override an inherited scheme.
         /// </summary>
-        private static void SystemType(DiskIo di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
+        private static void SystemType(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
         {
             if (af == null || af.Scheme)
             {
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void WriteTableHeap(DiskIo di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
+        private static void WriteTableHeap(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
         {
             if (af == null || af.CharSet)
             {
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void JoinTest(DiskIo di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
+        private static void JoinTest(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
         {
             if (af == null || af.Family)
             {
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void WhatNext(DiskIo di, TFlxFont f, bool allTexts, TFlxApplyFont? af)
+        private static void WhatNext(TOpenXmlWriter di, TFlxFont f, bool allTexts, TFlxApplyFont? af)
         {
             if (af == null || af.Name)
             {
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void ChangeValue(IFlexCelPalette cp, DiskIo di, TFlxFont f, TFlxApplyFont? af, bool firstText)
+        private static void ChangeValue(IFlexCelPalette cp, TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool firstText)
         {
             if (af == null || af.Color)
             {
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
         /// range. For example, 210 becomes 10.5. A stored size of 0 is written as the minimum size,
         /// not as 0.
         /// </summary>
-        private static void GetPlugins(DiskIo di, TFlxFont f, TFlxApplyFont? af)
+        private static void GetPlugins(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af)
         {
             if (af == null || af.Size20)
             {
@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
         /// Unlike the other properties, subscript and superscript are written whenever they are
         /// set, even if af does not mark them. Subscript wins if both flags are set.
         /// </summary>
-        private static void GetUsingScope(DiskIo di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
+        private static void GetUsingScope(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
         {
             if ((f.Style & TFlxFontStyles.Subscript) != 0)
             {
@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
         /// This gate checks onlyDefined, not af directly. The null-forgiving access is reached only
         /// when af is not null.
         /// </summary>
-        private static void TryLoad(DiskIo di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
+        private static void TryLoad(TOpenXmlWriter di, TFlxFont f, TFlxApplyFont? af, bool onlyDefined)
         {
             if (!onlyDefined || af!.Underline)
             {

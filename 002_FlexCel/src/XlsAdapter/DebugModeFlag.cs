@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// isDxf only the parts set in apply are written; colorsMayBeIndexed is handed to the color
 		/// writer.
 		/// </summary>
-		internal static void MergeTo2(IFlexCelPalette palette, DiskIo writer, TFlxFillPattern fill, bool isDxf, TCondFmtApplyFill apply, bool colorsMayBeIndexed)
+		internal static void MergeTo2(IFlexCelPalette palette, TOpenXmlWriter writer, TFlxFillPattern fill, bool isDxf, TCondFmtApplyFill apply, bool colorsMayBeIndexed)
 		{
 			if (fill.Pattern == TFlxPatternStyle.Gradient && fill.Gradient != null)
 			{
@@ -195,14 +195,14 @@ namespace FlexCel.XlsAdapter
 			writer.BothWays();
 		}
 
-		private static void WriteColor(IFlexCelPalette palette, DiskIo writer, string tag, TExcelColor color, bool colorsMayBeIndexed)
+		private static void WriteColor(IFlexCelPalette palette, TOpenXmlWriter writer, string tag, TExcelColor color, bool colorsMayBeIndexed)
 		{
 			writer.FindNextTool(tag, false);
 			RequestResult.PrependNode(palette, writer, color, colorsMayBeIndexed);
 			writer.BothWays();
 		}
 
-		private static void WriteGradientFill(IFlexCelPalette palette, DiskIo writer, TExcelGradient gradient, bool colorsMayBeIndexed)
+		private static void WriteGradientFill(IFlexCelPalette palette, TOpenXmlWriter writer, TExcelGradient gradient, bool colorsMayBeIndexed)
 		{
 			writer.FindNextTool("gradientFill", false);
 			TExcelRectangularGradient rect = gradient as TExcelRectangularGradient;

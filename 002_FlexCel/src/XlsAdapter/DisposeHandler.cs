@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a border element. The v2007 flag picks the side names "start" and "end" instead
 		/// of "left" and "right". Inner borders are written only when insertFlags is given.
 		/// </summary>
-		internal static void GetTcpStats(IFlexCelPalette clientData, DiskIo writer, TFlxBorders flxBorders, TFlxApplyBorders applyBorders, InsertFlags insertFlags, bool includeOutline, bool includeCenterContinuous, bool v2007)
+		internal static void GetTcpStats(IFlexCelPalette clientData, TOpenXmlWriter writer, TFlxBorders flxBorders, TFlxApplyBorders applyBorders, InsertFlags insertFlags, bool includeOutline, bool includeCenterContinuous, bool v2007)
 		{
                writer.ReadFromFile("diagonalDown", (flxBorders.DiagonalStyle == TFlxDiagonalBorder.DiagDown
                               || flxBorders.DiagonalStyle == TFlxDiagonalBorder.Both), false, applyBorders.DiagonalStyle);
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one side. A side with style None becomes an empty element, with no style and no
 		/// colour.
 		/// </summary>
-		private static void CommentHeader(IFlexCelPalette clientData, DiskIo writer, string side, TFlxOneBorder border, bool apply, bool includeOutline, bool includeCenterContinuous)
+		private static void CommentHeader(IFlexCelPalette clientData, TOpenXmlWriter writer, string side, TFlxOneBorder border, bool apply, bool includeOutline, bool includeCenterContinuous)
 		{
 			// The flag passed here is true only when outlines are included and this side was not
 			// applied.

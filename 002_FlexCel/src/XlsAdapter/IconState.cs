@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             return 4;
         }
 
-        internal override void CreateProvider(DiskIo scanCode, int index, TCellList nodeClosed, MetadataTable render)
+        internal override void CreateProvider(TOpenXmlWriter scanCode, int index, TCellList nodeClosed, MetadataTable render)
         {
         }
 

@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
             return base.NewArray() + 2;
         }
 
-        internal override void CreateProvider(DiskIo pathArr, int index, TCellList nodeClosed, MetadataTable render)
+        internal override void CreateProvider(TOpenXmlWriter pathArr, int index, TCellList nodeClosed, MetadataTable render)
         {
             if (TenGen == 0)
             {

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 
 		private static string ChartPartName(int chartId)
 		{
-			return DiskIo.TestOfTypeC("/xl/charts/chart", chartId);
+			return TOpenXmlWriter.TestOfTypeC("/xl/charts/chart", chartId);
 		}
 		#endregion
 

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the theme manager part (the main part of a theme package) and its package relationship.
 		/// </summary>
-		internal static void WriteThemeManager(DiskIo writer, RtlPlugin names)
+		internal static void WriteThemeManager(TOpenXmlWriter writer, RtlPlugin names)
 		{
 			writer.ExistsAsync(RtlPlugin.ByValStr.ToString(), RtlPlugin.PartialCopy);
 			writer.Keypad2(null, names.NextFireTime);
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a theme as the theme part of a theme package (themePackage true, linked from the theme manager) or
 		/// of an xlsx file (linked from the workbook). A theme with no format scheme of its own gets standardFormatScheme.
 		/// </summary>
-		internal static void WriteTheme(DiskIo writer, RtlPlugin names, TTheme theme, string standardFormatScheme, bool themePackage)
+		internal static void WriteTheme(TOpenXmlWriter writer, RtlPlugin names, TTheme theme, string standardFormatScheme, bool themePackage)
 		{
 			TThemeElements elements = theme.Elements ?? new TThemeElements();
 			string formatScheme = elements.FormatSchemeXml ?? standardFormatScheme;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void WriteColorScheme(DiskIo writer, TThemeColorScheme scheme)
+		private static void WriteColorScheme(TOpenXmlWriter writer, TThemeColorScheme scheme)
 		{
 			writer.FindNextTool("clrScheme", false);
 			writer.XMLBody("name", scheme.Name, false);
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		/// A color of the scheme: a system color as sysClr with the color it has here as lastClr, any other as srgbClr
 		/// (a theme color, which a scheme can't refer to, as the color it stands for).
 		/// </summary>
-		private static void WriteSchemeColor(DiskIo writer, string name, TDrawingColor color)
+		private static void WriteSchemeColor(TOpenXmlWriter writer, string name, TDrawingColor color)
 		{
 			writer.FindNextTool(name, false);
 			if (color.ColorType == TDrawingColorType.System && TDrawingColor.SystemColorName(color.System) != null)
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			writer.BothWays();
 		}
 
-		private static void WriteFontScheme(DiskIo writer, TThemeFontScheme scheme)
+		private static void WriteFontScheme(TOpenXmlWriter writer, TThemeFontScheme scheme)
 		{
 			writer.FindNextTool("fontScheme", false);
 			writer.XMLBody("name", scheme.Name, false);
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 			writer.BothWays();
 		}
 
-		private static void WriteThemeFont(DiskIo writer, string name, TThemeFont font)
+		private static void WriteThemeFont(TOpenXmlWriter writer, string name, TThemeFont font)
 		{
 			writer.FindNextTool(name, false);
 			if (font != null)
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		/// A latin, ea or cs font: the typeface (empty for none), and the panose, pitch family (when not 0) and
 		/// charset (when not DEFAULT) of a font that has a typeface.
 		/// </summary>
-		private static void WriteTextFont(DiskIo writer, string name, TThemeTextFont font)
+		private static void WriteTextFont(TOpenXmlWriter writer, string name, TThemeTextFont font)
 		{
 			writer.FindNextTool(name, false);
 			writer.XMLBody("typeface", font.Typeface, false);
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 		/// values are kept as fractions and written in 1/100000 (hue and hueOff, kept in degrees, in 1/60000 of a
 		/// degree); comp, inv, gray, gamma and invGamma have no value.
 		/// </summary>
-		internal static void WriteColor(DiskIo writer, TDrawingColor color)
+		internal static void WriteColor(TOpenXmlWriter writer, TDrawingColor color)
 		{
 			switch (color.ColorType)
 			{
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a relative rectangle (fillToRect, tileRect, fillRect, srcRect) as its l, t, r and b attributes in
 		/// 1/100000, leaving out the ones that are 0.
 		/// </summary>
-		internal static void WriteRelativeRect(DiskIo writer, string name, TDrawingRelativeRect rect)
+		internal static void WriteRelativeRect(TOpenXmlWriter writer, string name, TDrawingRelativeRect rect)
 		{
 			writer.FindNextTool(name, false);
 			writer.FormatList("l", (int)Math.Round(rect.Left * 100000), 0);
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the fill element of a fill style: noFill when the shape is not filled (or has no fill style), else
 		/// solidFill, gradFill, pattFill or grpFill; a picture fill (blipFill) is written by writeBlip.
 		/// </summary>
-		internal static void WriteFill(DiskIo writer, TFillStyle fill, bool hasFill, Action<TBlipFill> writeBlip)
+		internal static void WriteFill(TOpenXmlWriter writer, TFillStyle fill, bool hasFill, Action<TBlipFill> writeBlip)
 		{
 			if (!hasFill || fill == null || fill.FillStyleType == TFillStyleType.NoFill || fill.FillStyleType == TFillStyleType.None)
 			{
@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void WriteGradientFill(DiskIo writer, TGradientFill fill)
+		private static void WriteGradientFill(TOpenXmlWriter writer, TGradientFill fill)
 		{
 			writer.FindNextTool("gradFill", false);
 			if (fill.Flip != TFlipMode.None) writer.LoadBindings("flip", fill.Flip.ToString().ToLowerInvariant());

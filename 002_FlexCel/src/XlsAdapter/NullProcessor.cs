@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	internal partial class NullProcessor
 	{
 		#region Fields
-		private readonly DiskIo FWriter;
+		private readonly TOpenXmlWriter FWriter;
 		private readonly ExcelFile FXls;
 		private readonly TWorkbook FWorkbook;
 		private readonly RtlPlugin FNames;
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// The writer, the workbook and its records are kept for the life of this object. The workbook may be
 		/// null when only a theme is written.
 		/// </summary>
-		internal NullProcessor(DiskIo writer, ExcelFile xls, TWorkbook workbook)
+		internal NullProcessor(TOpenXmlWriter writer, ExcelFile xls, TWorkbook workbook)
 		{
 			FWriter = writer;
 			FXls = xls;
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string HasWildcards(int drawingId)
 		{
-			return DiskIo.TestOfTypeC(RtlPlugin.OneCryptoKey + "drawing", drawingId);
+			return TOpenXmlWriter.TestOfTypeC(RtlPlugin.OneCryptoKey + "drawing", drawingId);
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string FindWord2(int chartId)
 		{
-			return DiskIo.TestOfTypeC(RtlPlugin.OneCryptoKey + "chartDrawing", chartId);
+			return TOpenXmlWriter.TestOfTypeC(RtlPlugin.OneCryptoKey + "chartDrawing", chartId);
 		}
 		#endregion
 
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 		/// Part name of the image with the given number in the workbook's image store (numbered from 1, as the
 		/// xlsx writer writes them).
 		/// </summary>
-		internal static string LoadDefault(DiskIo writer, string contentType, int imageIndex)
+		internal static string LoadDefault(TOpenXmlWriter writer, string contentType, int imageIndex)
 		{
 			if (imageIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
 			return RunRedo(RtlPlugin.Group.ToString(), Deactivate(contentType, imageIndex), String.Empty);
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 		/// in the media folder, never one given before nor one the package holds already (the store's images are
 		/// named image1, image2, ... and are written later).
 		/// </summary>
-		private string NewPictureName(DiskIo writer, string contentType)
+		private string NewPictureName(TOpenXmlWriter writer, string contentType)
 		{
 			while (true)
 			{
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// writeEmbed is true, the relationship id is written as the r:embed attribute of the current element.
 		/// Returns the part name of the image.
 		/// </summary>
-		internal string IsHostInList(DiskIo writer, string contentType, int imageIndex, byte[] data, bool writeEmbed)
+		internal string IsHostInList(TOpenXmlWriter writer, string contentType, int imageIndex, byte[] data, bool writeEmbed)
 		{
 			string target = LinkImage(writer, contentType, imageIndex, data);
 			if (writeEmbed) writer.HasIdentifier("embed", writer.q53a53fe1faab494c9548fd41dde614f5, target);
@@ -171,14 +171,14 @@ namespace FlexCel.XlsAdapter
 		/// Links the part being written to an image as IsHostInList does; when writeId is true the relationship id
 		/// is written as the r:id attribute of the current element (as the sheet's background picture has it).
 		/// </summary>
-		internal string SetItemSource(DiskIo writer, string contentType, int imageIndex, byte[] data, bool writeId)
+		internal string SetItemSource(TOpenXmlWriter writer, string contentType, int imageIndex, byte[] data, bool writeId)
 		{
 			string target = LinkImage(writer, contentType, imageIndex, data);
 			if (writeId) writer.HasIdentifier("id", writer.q53a53fe1faab494c9548fd41dde614f5, target);
 			return target;
 		}
 
-		private string LinkImage(DiskIo writer, string contentType, int imageIndex, byte[] data)
+		private string LinkImage(TOpenXmlWriter writer, string contentType, int imageIndex, byte[] data)
 		{
 			string target;
 			if (data == null) target = LoadDefault(writer, contentType, imageIndex);

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 
       using (MemoryStream OutStream = new MemoryStream())
       {
-        DiskIo Writer = new DiskIo(null, true, false, RtlPlugin.ThenOutputIs(WriterFlag));
+        TOpenXmlWriter Writer = new TOpenXmlWriter(null, true, false, RtlPlugin.ThenOutputIs(WriterFlag));
         // UTF8Encoding(false) emits no byte order mark, so the decoded string does not start with
         // a BOM character.
         Writer.CompileModule(OutStream, new UTF8Encoding(false));
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 
     #region Private Methods
 
-    private void WriteConnectionsRoot(DiskIo Writer, TDataConnections Connections)
+    private void WriteConnectionsRoot(TOpenXmlWriter Writer, TDataConnections Connections)
     {
       Writer.UnboundType("connections", false);
 
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
     }
 
 
-    private void WriteConnectionList(DiskIo Writer, TDataConnections Connections)
+    private void WriteConnectionList(TOpenXmlWriter Writer, TDataConnections Connections)
     {
       for (int i = 0; i < Connections.Count; i++)
       {
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
       }
     }
 
-    private void WriteConnection(DiskIo Writer, TDataConnection Connection)
+    private void WriteConnection(TOpenXmlWriter Writer, TDataConnection Connection)
     {
       Writer.PeekTriggers("id", Connection.ID, 0L);
       Writer.LoadBindings("sourceFile", Connection.SourceFile);
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
       WriteParameters(Writer, Connection.Parameters);
     }
 
-    private void WriteDbProperties(DiskIo Writer, TDataConnectionDbProperties DbProperties, bool SkipIfEmpty)
+    private void WriteDbProperties(TOpenXmlWriter Writer, TDataConnectionDbProperties DbProperties, bool SkipIfEmpty)
     {
       // Null properties are skipped only when the caller allows it. Otherwise an empty placeholder
       // block follows.
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
       Writer.BothWays();
     }
 
-    private void WriteOlapProperties(DiskIo Writer, TDataConnectionOlapProperties OlapProperties)
+    private void WriteOlapProperties(TOpenXmlWriter Writer, TDataConnectionOlapProperties OlapProperties)
     {
       if (OlapProperties == null) return;
       Writer.Test1747("olapPr");
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
       Writer.BothWays();
     }
 
-    private void WriteWebQueryProperties(DiskIo Writer, TDataConnectionWebQueryProperties WebProperties)
+    private void WriteWebQueryProperties(TOpenXmlWriter Writer, TDataConnectionWebQueryProperties WebProperties)
     {
       if (WebProperties == null) return;
       Writer.Test1747("webPr");
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
       Writer.BothWays();
     }
 
-    private void WriteTables(DiskIo Writer, TDataConnectionTables Tables)
+    private void WriteTables(TOpenXmlWriter Writer, TDataConnectionTables Tables)
     {
       // The count is written before the entries and equals the number of child elements that
       // follow.
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteTextImportProperties(DiskIo Writer, TDataConnectionTextImportProperties TextProperties)
+    private void WriteTextImportProperties(TOpenXmlWriter Writer, TDataConnectionTextImportProperties TextProperties)
     {
       if (TextProperties == null) return;
       Writer.Test1747("textPr");
@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteTextFields(DiskIo Writer, TDataConnectionTextFields TextFields)
+    private void WriteTextFields(TOpenXmlWriter Writer, TDataConnectionTextFields TextFields)
     {
 
       Writer.WhatIWantToDo("count", TextFields.Count);
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
 
     }
 
-    private void WriteTextField(DiskIo Writer, TDataConnectionTextField TextField)
+    private void WriteTextField(TOpenXmlWriter Writer, TDataConnectionTextField TextField)
     {
       Writer.LoadBindings("type", GetFieldTypeString(TextField.FieldType));
       Writer.FormatList("position", TextField.Position, 0);
@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteParameters(DiskIo Writer, TDataConnectionParameters Parameters)
+    private void WriteParameters(TOpenXmlWriter Writer, TDataConnectionParameters Parameters)
     {
       // A null or empty parameter list writes no "parameters" element. This differs from tables
       // and text fields, where a null list is not checked.
@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
       Writer.BothWays();
     }
 
-    private void WriteParameter(DiskIo Writer, TDataConnectionParameter Parameter)
+    private void WriteParameter(TOpenXmlWriter Writer, TDataConnectionParameter Parameter)
     {
       Writer.Test1747("parameter");
       Writer.LoadBindings("name", Parameter.Name);

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes each property as XML, in pid then format id order. Blob properties are skipped. A
 		/// pid below 2 throws, and so does a pid/format id pair equal to the one just written.
 		/// </summary>
-		internal void ParseHexNumber(DiskIo WE__column)
+		internal void ParseHexNumber(TOpenXmlWriter WE__column)
 		{
 			int last_pid = -1;
 			string last_fid = null;

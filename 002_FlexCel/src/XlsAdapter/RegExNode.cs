@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			return string.IsNullOrEmpty(Value) ? 0 : 1;
 		}
 
-		internal override void CreateProvider(DiskIo tx, int count, TCellList recordType, MetadataTable table)
+		internal override void CreateProvider(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}

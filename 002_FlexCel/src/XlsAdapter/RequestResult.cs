@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
           /// Writes one colour element's attributes. A non-zero tint is written first, whatever the
           /// colour type.
           /// </summary>
-          internal static void PrependNode(IFlexCelPalette clientData, DiskIo writer, TExcelColor color, bool colorsMayBeIndexed)
+          internal static void PrependNode(IFlexCelPalette clientData, TOpenXmlWriter writer, TExcelColor color, bool colorsMayBeIndexed)
           {
                if (color.Tint != 0) writer.FindKey("tint", color.Tint);
                switch (color.ColorType)

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
         [return: FlexCel.Core.Alias("TCellValue")]
         internal object EnumMethods(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return Actions.GetFakePeoples(exceptionData, ref pos); }
         internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return Actions.StartEditing(out cellType, out errorValue); }
-        internal void AtomHat1(DiskIo tx, int count, TCellList recordType, MetadataTable table) { Actions.CreateProvider(tx, count, recordType, table); }
+        internal void AtomHat1(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table) { Actions.CreateProvider(tx, count, recordType, table); }
         internal int EncryptMessage() { return Actions.AsExpando(); }
         internal int GetLogPattern() { return Actions.GetStatus(); }
         internal int RegisterAction() { return Actions.ImportTypeBase(); }
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		internal LayerActions() { }
 		internal LayerActions(byte[] data) { }
 		internal abstract double StartEditing(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue);
-		internal abstract void CreateProvider(DiskIo tx, int count, TCellList recordType, MetadataTable table);
+		internal abstract void CreateProvider(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table);
 		[return: FlexCel.Core.Alias("TCellValue")]
 		internal virtual object GetFakePeoples(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return null; }
 		/// <summary>

@@ -5,14 +5,14 @@ namespace FlexCel.XlsAdapter
 {
 	static class Input1CheckerB
 	{
-		internal static void ToUInt64(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		internal static void ToUInt64(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
 		{
 			TRTFRun[] runs = TRTFRun.ToRTFRunArray(r.OwnerTree);
 			string trees = r.OperatorsMask;
 			ConcatTrees(pal, wr, fonts.GetFont, runs, trees, isCell);
 		}
 
-		internal static void ConcatTrees(IFlexCelPalette pal, DiskIo wr, Func<int, TFlxFont> getFont, TRTFRun[] runs, string s, bool isCell)
+		internal static void ConcatTrees(IFlexCelPalette pal, TOpenXmlWriter wr, Func<int, TFlxFont> getFont, TRTFRun[] runs, string s, bool isCell)
 		{
 			// With no runs the whole string is written as a single text element, not wrapped in a
 			// run.
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		#region Writing
 
 
-		internal static void TestCompareTo(DiskIo wr, string text)
+		internal static void TestCompareTo(TOpenXmlWriter wr, string text)
 		{
 			wr.RemoveFor("t", text);
 
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the run properties element for the font getFont gives for fontIndex inside the currently open
 		/// run.
 		/// </summary>
-		private static void EvenSecondDate(IFlexCelPalette pal, DiskIo wr, Func<int, TFlxFont> getFont, int fontIndex, bool isCell)
+		private static void EvenSecondDate(IFlexCelPalette pal, TOpenXmlWriter wr, Func<int, TFlxFont> getFont, int fontIndex, bool isCell)
 		{
 			TFlxFont f = getFont(fontIndex);
 			wr.Test1747("rPr");
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			wr.BothWays();
 		}
 
-		internal static void CreateReader(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		internal static void CreateReader(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
 		{
 			// Only formatted text is split into runs; otherwise the plain string is written
 			// directly.
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal static void GetNew(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, TRichString d, bool isCell)
+		internal static void GetNew(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, TRichString d, bool isCell)
 		{
 			// The runs of a rich string point to its own fonts; the workbook's font stands in only where it has none.
 			ConcatTrees(pal, wr, i => d.GetFont(i) ?? fonts.GetFont(i), d.ExistsById(), d.Value, isCell);

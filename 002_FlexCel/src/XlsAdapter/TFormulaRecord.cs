@@ -1535,7 +1535,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the XML cell. The "t" attribute comes first, then the "f" element, which is
 		/// written for arrays, data tables and ordinary formulas, and then the cached value.
 		/// </summary>
-		internal override void CreateProvider(DiskIo writer, int row, TCellList sheetData, MetadataTable options)
+		internal override void CreateProvider(TOpenXmlWriter writer, int row, TCellList sheetData, MetadataTable options)
 		{
 			string text = this.TestDateTime(options.CmapLength);
 			if (text != null)
@@ -1582,7 +1582,7 @@ namespace FlexCel.XlsAdapter
 			this.NoEvents2(writer, options);
 		}
 
-		private void ElementSizeOf(DiskIo writer)
+		private void ElementSizeOf(TOpenXmlWriter writer)
 		{
 			writer.RemoveByName("dtr", this.l09c8f38f4115436baa54236e13dc8bb7.ve99feb4804944b219a43d229efa74119, false);
 			writer.RemoveByName("dt2D", this.l09c8f38f4115436baa54236e13dc8bb7.p51da34c8d3cf46b98689f93c51ddd796, false);
@@ -1601,7 +1601,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void NoEvents2(DiskIo writer, MetadataTable options)
+		private void NoEvents2(TOpenXmlWriter writer, MetadataTable options)
 		{
 			switch (TExcelTypes.ObjectToCellType(this.TestEndMarker))
 			{
@@ -1660,7 +1660,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a 1-based ref with an inclusive end. For example, row 0 and column 0 with 2 rows
 		/// and 3 columns give A1:C2.
 		/// </summary>
-		private static void EmitSideEffect(DiskIo writer, int row, int col, int rowCount, int colCount)
+		private static void EmitSideEffect(TOpenXmlWriter writer, int row, int col, int rowCount, int colCount)
 		{
 			TCellAddress tcellAddress = checked(new TCellAddress(row + 1, col + 1));
 			TCellAddress tcellAddress2 = checked(new TCellAddress(row + rowCount, col + colCount));

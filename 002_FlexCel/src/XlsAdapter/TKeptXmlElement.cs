@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the stored element back.
 		/// </summary>
-		internal void SaveSettings(DiskIo writer)
+		internal void SaveSettings(TOpenXmlWriter writer)
 		{
 			writer.ParseString(OuterXml);
 		}

@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
             operands.FindCombiner(robots);
         }
 
-        internal override void CreateProvider(DiskIo bits, int cc, TCellList ptr, MetadataTable ia)
+        internal override void CreateProvider(TOpenXmlWriter bits, int cc, TCellList ptr, MetadataTable ia)
         {
             bits.LoadBindings("t", "s");
             bits.ReadAttribute("v", InitObj);

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
     internal class TXlsxChartWriter
     {
         private readonly ExcelFile xls;
-        private readonly DiskIo context;
+        private readonly TOpenXmlWriter context;
         private readonly RtlPlugin _plugin;
         private readonly TXlsxWriter _extensions;
         private readonly NullProcessor _writer;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// The plugin is read from the context once here, so the namespace values in it are fixed
         /// for the life of this writer.
         /// </summary>
-        internal TXlsxChartWriter(DiskIo context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
+        internal TXlsxChartWriter(TOpenXmlWriter context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
         {
             this.context = context;
             _plugin = context.QueryClause;

@@ -527,7 +527,7 @@ namespace FlexCel.XlsAdapter
 
             // Link parts are numbered from 1 by their position in the list, so a skipped link
             // leaves a gap in the numbering instead of shifting later links.
-            string linkPath = DiskIo.TestOfTypeC("/xl/externalLinks/externalLink", checked(index + 1));
+            string linkPath = TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", checked(index + 1));
 
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(linkPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml");
             rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Internal);

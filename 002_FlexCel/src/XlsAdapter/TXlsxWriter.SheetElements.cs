@@ -341,7 +341,7 @@ namespace FlexCel.XlsAdapter
 
             if (extended)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", DiskIo.AddImage(ranges), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", TOpenXmlWriter.AddImage(ranges), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }

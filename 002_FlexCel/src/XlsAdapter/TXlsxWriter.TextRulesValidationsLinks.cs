@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter
             }
             if (isExtension)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", DiskIo.AddImage(ranges, false), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", TOpenXmlWriter.AddImage(ranges, false), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal const string ce703cbfe92734a978c045a7c10943471 = "\x0000" + "Sheet" + "\x0002";
 
-		private readonly DiskIo rd472c37ce7e74bc49727960fec02c9a3;
+		private readonly TOpenXmlWriter rd472c37ce7e74bc49727960fec02c9a3;
 		private readonly RtlPlugin m57ec1e49827345e68f6c26527b128a82;
 		private readonly ExcelFile zcb25a91a51b44541bfbc930ce76d8d73;
 		private readonly TWorkbook sa6e1466dfe524a569ddcc74f109e88c4;
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// The relationship helper and the workbook data are captured once. Every writer method
 		/// below reads from these fields.
 		/// </summary>
-		internal TXlsxWriter(DiskIo writer, FlexCel.Core.ExcelFile excelFile, TWorkbook workbook, CV_LineSection section, bool option)
+		internal TXlsxWriter(TOpenXmlWriter writer, FlexCel.Core.ExcelFile excelFile, TWorkbook workbook, CV_LineSection section, bool option)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3 = writer;
 			m57ec1e49827345e68f6c26527b128a82 = writer.QueryClause;
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 					// External link parts are numbered from one by their position in the list.
 					// Links that fail the check still use up a number, so later links keep their
 					// part names.
-					rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", RtlPlugin.Group.ToString(), DiskIo.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
+					rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", RtlPlugin.Group.ToString(), TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
 					rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 				}
 			}

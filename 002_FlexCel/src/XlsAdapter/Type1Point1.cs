@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the rangeSet element.
 		/// </summary>
-		internal void TestIdentifier(DiskIo writer)
+		internal void TestIdentifier(TOpenXmlWriter writer)
 		{
 			writer.Test1747("rangeSet");
 			writer.FormatList("i1", Item1, -1);

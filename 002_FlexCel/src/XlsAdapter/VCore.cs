@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 			return checked(base.NewArray() + 8);
 		}
 
-		internal override void CreateProvider(DiskIo dio, int startId, TCellList st, MetadataTable mt)
+		internal override void CreateProvider(TOpenXmlWriter dio, int startId, TCellList st, MetadataTable mt)
 		{
 			// Infinity and NaN have no plain numeric form in the XML file, so they are written as
 			// a #NUM! error cell.
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 			return 8;
 		}
 
-		internal override void CreateProvider(DiskIo dio, int startId, TCellList st, MetadataTable mt)
+		internal override void CreateProvider(TOpenXmlWriter dio, int startId, TCellList st, MetadataTable mt)
 		{
 			double d = GetHypothesis();
 			if (mt.CmapLength && d >= 0 && d < 2958466.0)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class ViewModel4
     {
-		internal static void LookupMethod(DiskIo wr, TSheet formats, TCellList objPool, int row, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		internal static void LookupMethod(TOpenXmlWriter wr, TSheet formats, TCellList objPool, int row, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
 			// Rows that the pool reports as absent produce no row element at all.
 			if (!objPool.SetCapacity(row)) return;
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 			wr.BothWays();
 		}
 
-		private static void InitObj3(DiskIo w1, int row, LazyLogger cells, TCellList objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		private static void InitObj3(TOpenXmlWriter w1, int row, LazyLogger cells, TCellList objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
             for (int i = 0; i < cells.Count; i++)
             {
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void CreateContract(DiskIo wr, int row, TCellEntry block, TCellList cells, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		private static void CreateContract(TOpenXmlWriter wr, int row, TCellEntry block, TCellList cells, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
 			wr.Test1747("c");
 			// Column and row are both converted to 1-based, e.g. column 0 and row 4 give the

@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
 			this.members = result.ToArray();
 		}
 
-		internal void GetDriveRoots(DiskIo i, string install, bool needsUpgrade)
+		internal void GetDriveRoots(TOpenXmlWriter i, string install, bool needsUpgrade)
 		{
 			if (members == null)
 			{
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal virtual void TestVarType(DiskIo i)
+		internal virtual void TestVarType(TOpenXmlWriter i)
 		{
 			SaveSettings(i);
 		}

@@ -5,9 +5,9 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The writers of DiskIo for rich strings and stored extension blocks.
+	/// The writers of TOpenXmlWriter for rich strings and stored extension blocks.
 	/// </summary>
-	internal sealed partial class DiskIo
+	internal sealed partial class TOpenXmlWriter
 	{
 		internal void TestDayOfWeek(ObjectWriter value, ExcelFile xls, bool valueOutput)
 		{

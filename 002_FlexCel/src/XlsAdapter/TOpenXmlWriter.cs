@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	/// another part closes the current writer first, and binary parts queued with EscapingQuotes
 	/// are written just before the next part opens or on Dispose.
 	/// </summary>
-	internal sealed partial class DiskIo : BaseToken, IDisposable
+	internal sealed partial class TOpenXmlWriter : BaseToken, IDisposable
 	{
 		#region Variables
 		private readonly string HttpStreamFactory;
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// A null stream leaves NamespaceContext1 unset, so only CompileModule and the element and
 		/// attribute writers can be used; opening or adding parts needs a stream with read access.
 		/// </summary>
-		public DiskIo(Stream st, bool forWriting, bool relationshipPrefix, RtlPlugin plugins): base(plugins)
+		public TOpenXmlWriter(Stream st, bool forWriting, bool relationshipPrefix, RtlPlugin plugins): base(plugins)
 		{
 			if (st != null)
 			{

@@ -57,7 +57,7 @@ namespace FlexCel.Tests
 			TTheme theme = new TTheme();
 			using (IDisposable reader = (IDisposable)Call(T("FlexCel.XlsAdapter.UserData"), "OperatorIs", null, new MemoryStream(xml), false))
 			{
-				Call(T("FlexCel.XlsAdapter.EndpointToken"), "ReadTheme", null, reader, theme);
+				Call(T("FlexCel.XlsAdapter.TDrawingMLReader"), "ReadTheme", null, reader, theme);
 			}
 			return theme;
 		}
@@ -106,7 +106,7 @@ namespace FlexCel.Tests
 			using (IDisposable reader = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.UserData"), Any, null, args, null))
 			{
 				Call(reader.GetType(), "WriteKeyword", reader);
-				Call(T("FlexCel.XlsAdapter.EndpointToken"), "ReadTheme", null, reader, read);
+				Call(T("FlexCel.XlsAdapter.TDrawingMLReader"), "ReadTheme", null, reader, read);
 			}
 
 			Assert.Equal("Mine", read.Name);

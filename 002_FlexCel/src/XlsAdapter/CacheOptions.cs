@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 				{
 					parser.CreateFrom();
 
-					EndpointToken mvh = new EndpointToken(parser, xls, null, null);
+					TDrawingMLReader mvh = new TDrawingMLReader(parser, xls, null, null);
 					Metadata = new TObjectProperties();
 					Metadata.LpszClass = new TShapeProperties();
 					Metadata.LpszClass.ShapeOptions = new TShapeOptionList();

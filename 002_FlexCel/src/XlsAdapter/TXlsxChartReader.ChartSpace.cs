@@ -9,15 +9,15 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.InstanceProxy proxy;
         [FlexCel.Core.Borrower]
-        private readonly EndpointToken endpoint;
+        private readonly TDrawingMLReader endpoint;
         /// <summary>The DrawingML reader under the name the other parts of this class call it by.</summary>
-        private EndpointToken da69792aeb0cb4558b03d930dbb0b1ee7 => endpoint;
+        private TDrawingMLReader da69792aeb0cb4558b03d930dbb0b1ee7 => endpoint;
         [FlexCel.Core.Borrower]
         private readonly RtlPlugin rtlPlugin;
         [FlexCel.Core.Borrower]
         private readonly TSheet sheetData;
         private readonly int sheetIndex;
-        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, TSheet list, int sheet) {
+        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, TDrawingMLReader endpointToken, TSheet list, int sheet) {
             this.dataReader = reader;
             this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;
@@ -180,18 +180,18 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void PeekUpperChar(FlexCel.XlsAdapter.Client2 chart) {
             chart.n5cafd08aa10b448eb37e829c411e6434 = new FlexCel.XlsAdapter.DotChildC();
-            chart.n5cafd08aa10b448eb37e829c411e6434.y169b9989c9234946ba1c375646cacb05 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("bg1"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.od555d30d172c45d7abb2ae4973bb63e3 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("tx1"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.beee28393bed94f8d82b0f8b75c86b839 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("bg2"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.ta5a7d0e586bf45cfb83c06b118df7b40 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("tx2"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.p6c1248a0e7a649cfb83a37b3b878f278 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent1"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.s383bfe28cee245d7a607452c9010ce76 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent2"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.e42f59078a0074ce5b6cb9f12834323d9 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent3"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.pd682bad63e084b08b3b89acbac583504 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent4"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.b72a0d7508c9f4cc9a81b7fe0dc6305d6 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent5"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.c30ad7fcee7b94828a9a6dc64bc6dd223 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("accent6"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.k6e1b0a73b173466c8573d57fbd02f92a = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("hlink"));
-            chart.n5cafd08aa10b448eb37e829c411e6434.k12da8892ba7e4bb495a29fb8a93bf1b5 = EndpointToken.DrawPolygonal(this.dataReader.GetAttribute("folHlink"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.y169b9989c9234946ba1c375646cacb05 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("bg1"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.od555d30d172c45d7abb2ae4973bb63e3 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("tx1"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.beee28393bed94f8d82b0f8b75c86b839 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("bg2"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.ta5a7d0e586bf45cfb83c06b118df7b40 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("tx2"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.p6c1248a0e7a649cfb83a37b3b878f278 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent1"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.s383bfe28cee245d7a607452c9010ce76 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent2"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.e42f59078a0074ce5b6cb9f12834323d9 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent3"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.pd682bad63e084b08b3b89acbac583504 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent4"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.b72a0d7508c9f4cc9a81b7fe0dc6305d6 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent5"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.c30ad7fcee7b94828a9a6dc64bc6dd223 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("accent6"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.k6e1b0a73b173466c8573d57fbd02f92a = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("hlink"));
+            chart.n5cafd08aa10b448eb37e829c411e6434.k12da8892ba7e4bb495a29fb8a93bf1b5 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("folHlink"));
 
 
             if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {

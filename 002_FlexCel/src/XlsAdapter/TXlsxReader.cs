@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         private readonly UserData reader;
 
-        internal EndpointToken helper;
+        internal TDrawingMLReader helper;
 
         [Borrower]
         internal ResourcePath VerBuild;
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
             }
             this.reader = aReader;
             this.xls = workbook;
-            this.helper = new EndpointToken(reader, xls, this, context);
+            this.helper = new TDrawingMLReader(reader, xls, this, context);
 
 			VerBuild = parts;
 			DoNotWrap = doNotWrap;
@@ -692,7 +692,7 @@ namespace FlexCel.XlsAdapter
 		internal ExcelFile d192360fc20d2475180c7653269a50d43 { get { return xls; } }
 		internal RtlPlugin o40aaaec544214c338c7c1fe572f506dc { get { return queryClause; } }
 		internal FlexCel.Core.ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }
-		internal EndpointToken hdd89358879854e3b8bfebde1834c851b { get { return helper; } }
+		internal TDrawingMLReader hdd89358879854e3b8bfebde1834c851b { get { return helper; } }
 		#endregion
     }
 }

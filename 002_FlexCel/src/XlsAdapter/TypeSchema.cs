@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 	    internal override void SetMaxSize(ExcelFile Result, int DirectWaitPoint, TShapeProperties MRresult, ServiceRemoved SessionTimeout)
 		{
 			CommonTypes LegacyInvite = HexDigit();
-			EndpointToken OutError = LegacyInvite == null? null : new EndpointToken();
+			TDrawingMLReader OutError = LegacyInvite == null? null : new TDrawingMLReader();
 			ServiceRemoved CallCannotifyThread = LegacyInvite == null? PQQRTermType.TokenScope.NormalizedPath : OutError.InternalSet;
 			base.SetMaxSize(Result, DirectWaitPoint, MRresult, CallCannotifyThread);
 			WriteElements(MRresult.Anchor, LegacyInvite, OutError);
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
 		/// Anchor values are divided by 4000. For example, a Col1 of 2000 gives 0.5. Nothing is
 		/// done if there is no chart object.
 		/// </summary>
-		private void WriteElements(TClientAnchor ServiceVersion2, CommonTypes IDFlags1, EndpointToken BindFlags1)
+		private void WriteElements(TClientAnchor ServiceVersion2, CommonTypes IDFlags1, TDrawingMLReader BindFlags1)
 		{
 			if (IDFlags1 == null) return;
 			if (IDFlags1.VerFEMajor == null)
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 		internal override void GenerateName(ExcelFile HexColor, byte[] LanguageUri, TXlsImgType WithEmailSubproto1, TBaseImageProperties HostAndenv, bool OptionUrl, string EntropyUrl, int parkUrl, ServiceRemoved KeyUrl, bool TrimAllEx, TJpegOrientation UtilsSetup, TSVGBlip ValueModeForeground)
 		{
 			CommonTypes Result = HexDigit();
-			EndpointToken Tens = Result == null? null : new EndpointToken();
+			TDrawingMLReader Tens = Result == null? null : new TDrawingMLReader();
 			ServiceRemoved Pixels = Result == null? PQQRTermType.TokenScope.NormalizedPath : Tens.InternalSet;
 			base.GenerateName(HexColor, LanguageUri, WithEmailSubproto1, HostAndenv, OptionUrl, EntropyUrl, parkUrl, Pixels, TrimAllEx, UtilsSetup, ValueModeForeground);
 

@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class EndpointToken
+	internal partial class TDrawingMLReader
 	{
 		#region Text bodies
 		/// <summary>

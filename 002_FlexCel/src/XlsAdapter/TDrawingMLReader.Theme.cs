@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class EndpointToken
+	internal partial class TDrawingMLReader
 	{
 		#region Theme part
 		/// <summary>

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// the color map names. Every reader method walks the reader of the package and leaves it just past the
 	/// element it handled.
 	/// </summary>
-	internal partial class EndpointToken
+	internal partial class TDrawingMLReader
 	{
 		#region Fields
 		private readonly UserData FReader;
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		internal EndpointToken(UserData reader, ExcelFile xls, TXlsxReader owner, FlexCel.Core.ClientType context)
+		internal TDrawingMLReader(UserData reader, ExcelFile xls, TXlsxReader owner, FlexCel.Core.ClientType context)
 		{
 			FReader = reader;
 			FXls = xls;

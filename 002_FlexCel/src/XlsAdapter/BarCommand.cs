@@ -1131,7 +1131,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns a cell value object only for kinds 513, 515, 516 and 517; any other kind is
 		/// still consumed but gives null.
 		/// </summary>
-		internal override LayerActions HandleInput(OptionsRoute instances)
+		internal override TCellValueRecord HandleInput(OptionsRoute instances)
 		{
 		 	AsQueryable(instances, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
 			ConstantField?.FindTypeNode(t);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Cell whose plain text is stored inline in the record rather than in the shared table.
 	/// </summary>
-	internal sealed class BinarySubtype : LayerActions
+	internal sealed class BinarySubtype : TCellValueRecord
 	{
 		private readonly byte[] ProcessedInput;
 		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 516; }}

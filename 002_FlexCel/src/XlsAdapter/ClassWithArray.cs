@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		{
 			while (IsCachedCell(loader.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1))
 			{
-				LayerActions value = loader.HandleInput(route);
+				TCellValueRecord value = loader.HandleInput(route);
 				Add(new TCellEntry(route.Orbital, route.Captures, value), route.StatsPeriod);
 			}
 		}

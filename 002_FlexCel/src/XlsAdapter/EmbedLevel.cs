@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Inline string cell that also carries formatting runs after the text.
 	/// </summary>
-	internal sealed class EmbedLevel : LayerActions
+	internal sealed class EmbedLevel : TCellValueRecord
 	{
 		private readonly byte[] KeyByte;
 

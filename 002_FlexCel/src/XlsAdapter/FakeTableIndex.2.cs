@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the current record and returns its value when it is a cell value record. Only the
 		/// BIFF8 loader reads cells this way; the others report an internal error.
 		/// </summary>
-		internal virtual LayerActions HandleInput(OptionsRoute route)
+		internal virtual TCellValueRecord HandleInput(OptionsRoute route)
 		{
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return null;

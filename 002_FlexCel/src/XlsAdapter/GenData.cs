@@ -9,9 +9,9 @@ namespace FlexCel.XlsAdapter
 
 	internal class FragmentData
 	{
-		private readonly Dictionary<FlexCel.Core.DefaultMaker, LayerActions> entries = new Dictionary<FlexCel.Core.DefaultMaker, LayerActions>();
+		private readonly Dictionary<FlexCel.Core.DefaultMaker, TCellValueRecord> entries = new Dictionary<FlexCel.Core.DefaultMaker, TCellValueRecord>();
 
-		internal void HandleRenamed(int t, int index, LayerActions data)
+		internal void HandleRenamed(int t, int index, TCellValueRecord data)
 		{
 			// A repeated (t, index) pair replaces the stored entry and does not add a second one.
 			entries[new FlexCel.Core.DefaultMaker(t, index)] = data;
@@ -20,10 +20,10 @@ namespace FlexCel.XlsAdapter
 		public FragmentData Primitives1(TCopyContext newGraph)
 		{
 			FragmentData d = new FragmentData();
-			// Each entry is cloned through the graph so the copy shares no LayerActions with the
+			// Each entry is cloned through the graph so the copy shares no TCellValueRecord with the
 			// source.
 			foreach (FlexCel.Core.DefaultMaker key in entries.Keys) {
-				d.HandleRenamed(key.Accessibility, key.ReadSide, (LayerActions)XshdColor.NotOutputJson1(entries[key], newGraph));
+				d.HandleRenamed(key.Accessibility, key.ReadSide, (TCellValueRecord)XshdColor.NotOutputJson1(entries[key], newGraph));
 
 			}
 			return d;

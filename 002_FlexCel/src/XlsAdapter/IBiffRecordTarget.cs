@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		void AutoFormatter(Performer record);
 
 		/// <summary>Takes record 253, 513, 515, 517, 638; TargetRuntime.WriteImage in the copy fed by ResponseStatus.</summary>
-		void BatchImpl(OptionsRoute route, LayerActions record);
+		void BatchImpl(OptionsRoute route, TCellValueRecord record);
 
 		/// <summary>Takes record 519; TargetRuntime.ToGuid in the copy fed by ResponseStatus.</summary>
 		void BeforeMethod(OptionsRoute route, FieldBase record);

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
     /// Singleton cell that reports itself as empty; CheckBase returns the shared instance instead
     /// of a copy.
     /// </summary>
-    internal sealed class IconState : LayerActions
+    internal sealed class IconState : TCellValueRecord
     {
         private IconState()
         {

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
     /// Holds a boolean or error cell: TenGen 0 means boolean with MemorySet as 0 or 1, nonzero
     /// means MemorySet is an error code.
     /// </summary>
-    internal sealed class MyBinaryWriter : LayerActions
+    internal sealed class MyBinaryWriter : TCellValueRecord
     {
         internal byte MemorySet;
         internal byte TenGen;

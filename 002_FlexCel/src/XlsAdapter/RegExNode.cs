@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// sheet have them); it is kept as a value only, and writing it through either output path is not supported and
 	/// throws.
 	/// </summary>
-	internal sealed class RegExNode : LayerActions
+	internal sealed class RegExNode : TCellValueRecord
 	{
 		internal override int k542bfec45a1343859f213b6c5a9a399b
 		{

@@ -39,9 +39,9 @@ namespace FlexCel.XlsAdapter
         /// Every Actions delegate below throws InvalidCastException unless IsLayerActions is true,
         /// and throws NullReferenceException when no request is held.
         /// </summary>
-        private LayerActions Actions { get { return (LayerActions)EchoInput; }}
+        private TCellValueRecord Actions { get { return (TCellValueRecord)EchoInput; }}
         public TSharedString AsDisplayModel { get { return EchoInput as TSharedString; }}
-        public bool IsLayerActions { get { return EchoInput is LayerActions; }}
+        public bool IsLayerActions { get { return EchoInput is TCellValueRecord; }}
         public bool IsIconState { get { return EchoInput is IconState; }}
         public bool IsMapEnumerator { get { return EchoInput is MapEnumerator; }}
 
@@ -231,10 +231,10 @@ namespace FlexCel.XlsAdapter
         #endregion
 	}
 
-	internal abstract class LayerActions : NormalRequest
+	internal abstract class TCellValueRecord : NormalRequest
 	{
-		internal LayerActions() { }
-		internal LayerActions(byte[] data) { }
+		internal TCellValueRecord() { }
+		internal TCellValueRecord(byte[] data) { }
 		internal abstract double StartEditing(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue);
 		internal abstract void CreateProvider(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table);
 		[return: FlexCel.Core.Alias("TCellValue")]

@@ -794,7 +794,7 @@ namespace FlexCel.XlsAdapter
 				newXf = xf;
 			else if (exists) newXf = this[row][idx].aa4746012d3b24ebf8d0e08b760819ef9;
 
-			LayerActions cellValue = sharedFormula == null
+			TCellValueRecord cellValue = sharedFormula == null
 				? Quantize(row, col, ref value, defaultXf, newXf)
 				: UniqueImports(row, col, newXf, sharedFormula);
 
@@ -823,16 +823,16 @@ namespace FlexCel.XlsAdapter
 			this[row].CredEnumerate(idx, new TCellEntry(col, newXf, cellValue));
 		}
 
-		private LayerActions UniqueImports(int row, int col, int xf, TParsedTokenList sharedFormula)
+		private TCellValueRecord UniqueImports(int row, int col, int xf, TParsedTokenList sharedFormula)
 		{
 			return new TFormulaRecord(row, col, null, sharedFormula, null, null, 0, Dates1904, 0, false);
 		}
 
-		private LayerActions Quantize(int row, int col, ref object value, int defaultXf, int newXf)
+		private TCellValueRecord Quantize(int row, int col, ref object value, int defaultXf, int newXf)
 		{
 			char[] val;
 			TFormula f = null;
-			LayerActions res = null;
+			TCellValueRecord res = null;
 			// A char array is turned into a string before the type check.
 			if (FlxUtils.IsType(value, out val))
 			{

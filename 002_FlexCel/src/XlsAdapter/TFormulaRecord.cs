@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	[Alias("Object", "TSingleFormulaValue")]
-	internal sealed partial class TFormulaRecord : LayerActions
+	internal sealed partial class TFormulaRecord : TCellValueRecord
 	{
 		internal int ExpiryDate;
 

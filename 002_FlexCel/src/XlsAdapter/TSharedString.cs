@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal sealed  class TSharedString : LayerActions, IComparable
+    internal sealed  class TSharedString : TCellValueRecord, IComparable
     {
         private int AddressOfRole;
         private readonly ObjectWriter ImATeapot;

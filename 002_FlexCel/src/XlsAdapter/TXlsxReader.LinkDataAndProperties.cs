@@ -211,7 +211,7 @@ internal partial class TXlsxReader : InstanceProxy
             // Only the "v" child carries the cached value; other children of the cell are skipped.
             if (n65c08eeb356d4631af4f0639549f6a59.ReadEntryPoint() == "v")
             {
-                LayerActions d = StateUpdated(n65c08eeb356d4631af4f0639549f6a59.ListFiles(), cellType, dates1904);
+                TCellValueRecord d = StateUpdated(n65c08eeb356d4631af4f0639549f6a59.ListFiles(), cellType, dates1904);
                 fragmentData.HandleRenamed(row, col, d);
                 continue;
             }
@@ -219,7 +219,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    private static LayerActions StateUpdated(string value, string cellType, bool dates1904)
+    private static TCellValueRecord StateUpdated(string value, string cellType, bool dates1904)
     {
         // An empty or missing value is stored as an empty entry, except for inline strings, whose
         // text may be legitimately empty.

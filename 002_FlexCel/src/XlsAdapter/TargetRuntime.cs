@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas._use1904Dates = true;
         }
 
-        public void BatchImpl(OptionsRoute IsNLogPresent, LayerActions ErrorMessages)
+        public void BatchImpl(OptionsRoute IsNLogPresent, TCellValueRecord ErrorMessages)
         {
             Facility.GetBit(new TCellEntry(IsNLogPresent.Orbital, IsNLogPresent.Captures, ErrorMessages), IsNLogPresent.StatsPeriod, FileContents.LastPayload);
         }

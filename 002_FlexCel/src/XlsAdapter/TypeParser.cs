@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 			// No formula element means the cell holds a constant, typed by its "t" attribute.
 			if (cc == null)
 			{
-				LayerActions arv = TestZero(colTypeS, colTypeStr, colType, resources, fontList, getDBCellsData);
+				TCellValueRecord arv = TestZero(colTypeS, colTypeStr, colType, resources, fontList, getDBCellsData);
 				if (arv != null) arv.UrlEscape(barV);
 				return new TCellEntry(curCol, xf_index, arv);
 			}
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static LayerActions TestZero(string value, TRichString item, string elemTypeD, ResourcePath resources, IFlexCelFontList metrics, bool getDBCellsData)
+		private static TCellValueRecord TestZero(string value, TRichString item, string elemTypeD, ResourcePath resources, IFlexCelFontList metrics, bool getDBCellsData)
 		{
 			// An empty value is an empty cell, except for inline strings, whose text comes from
 			// the "is" element.

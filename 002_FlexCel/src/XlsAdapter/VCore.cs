@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	sealed internal class MethodExpr : LayerActions
+	sealed internal class MethodExpr : TCellValueRecord
 	{
 		#region Variables
 
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 	}
-	sealed internal class MapEnumerator : LayerActions
+	sealed internal class MapEnumerator : TCellValueRecord
 	{
 		#region Variables
 
@@ -427,10 +427,10 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Variables
 		internal readonly int Emit2StreamId;
-		internal readonly LayerActions MockModule1;
+		internal readonly TCellValueRecord MockModule1;
 		#endregion
 
-		internal JsonTextWriter(LayerActions innerToken, int streamId)
+		internal JsonTextWriter(TCellValueRecord innerToken, int streamId)
 		{
 			Emit2StreamId = streamId;
 			MockModule1 = innerToken;
@@ -459,7 +459,7 @@ namespace FlexCel.XlsAdapter
 		protected override XshdColor CheckBase(TCopyContext conf)
 		{
 			// Copies the wrapped value through NotOutputJson1 but keeps the same stream id.
-			return new JsonTextWriter((LayerActions)NotOutputJson1(MockModule1, conf), Emit2StreamId);
+			return new JsonTextWriter((TCellValueRecord)NotOutputJson1(MockModule1, conf), Emit2StreamId);
 		}
 		#endregion
 	}

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter {
                     break;
                 case CronTrigger.ThisSym:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);
-                    format.LatestElement = new DbiModuleInfo();
+                    format.LatestElement = new TDataBarDef();
                     break;
                 case CronTrigger.Vectors:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);

@@ -39,7 +39,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private double Composer;
 
-    public DbiModuleInfo LatestElement;
+    public TDataBarDef LatestElement;
 
     private bool MODIFIER;
 
@@ -99,7 +99,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         HmacSha1 = colorScale;
     }
 
-    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, DbiModuleInfo dataBar, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TDataBarDef dataBar, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
@@ -174,7 +174,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             case TConditionalFormatKind.DataBar:
                 {
                     var dataBarRule = (TConditionalDataBarRule)rule;
-                    var dataBarInfo = dataBarRule.FormatDef == null ? null : DbiModuleInfo.RepeatTest3(xls, dataBarRule.FormatDef);
+                    var dataBarInfo = dataBarRule.FormatDef == null ? null : TDataBarDef.RepeatTest3(xls, dataBarRule.FormatDef);
                     return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, dataBarRule.Formula, dataBarInfo, 0, 0, false);
                 }
             case TConditionalFormatKind.IconSet:
@@ -426,8 +426,8 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         {
             case TConditionalFormatKind.DataBar:
                 {
-                    DbiModuleInfo thisDataBarInfo = LatestElement;
-                    DbiModuleInfo otherDataBarInfo = other.LatestElement;
+                    TDataBarDef thisDataBarInfo = LatestElement;
+                    TDataBarDef otherDataBarInfo = other.LatestElement;
                     // Settings are copied only when both rules have data bar info.
                     if (thisDataBarInfo == null || otherDataBarInfo == null) break;
 

@@ -611,12 +611,12 @@ namespace FlexCel.XlsAdapter
         /// Both out values are set to empty strings first, so callers always receive non-null
         /// strings even on the early returns.
         /// </summary>
-        private DbiModuleInfo MakeJsonPost(bool isExt, int topRow, int topCol, out string formula, out string extId)
+        private TDataBarDef MakeJsonPost(bool isExt, int topRow, int topCol, out string formula, out string extId)
         {
             formula = "";
             extId = "";
 
-            DbiModuleInfo re = null;
+            TDataBarDef re = null;
 
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
             {
@@ -631,7 +631,7 @@ namespace FlexCel.XlsAdapter
                 switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
                 {
                     case "dataBar":
-                        if (re == null) re = new DbiModuleInfo();
+                        if (re == null) re = new TDataBarDef();
 
                         // The defaults are 10 for minLength and 90 for maxLength when the
                         // attributes are absent.
@@ -669,7 +669,7 @@ namespace FlexCel.XlsAdapter
                     case "extLst":
                         // An extLst child alone is enough to create the data bar object, so the
                         // link id is kept even if no dataBar element is found.
-                        if (re == null) re = new DbiModuleInfo();
+                        if (re == null) re = new TDataBarDef();
 
                         ToCairoColor(out extId);
 

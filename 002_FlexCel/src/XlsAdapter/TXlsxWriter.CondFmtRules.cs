@@ -69,7 +69,7 @@ internal partial class TXlsxWriter
 			{
 				format.KeyFinder = Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
 			}
-			DbiModuleInfo dataBar = format.LatestElement;
+			TDataBarDef dataBar = format.LatestElement;
 			if (isExtension)
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", format.KeyFinder);
@@ -93,7 +93,7 @@ internal partial class TXlsxWriter
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 			}
 		}
-		private void WriteDataBar(bool writeFillColor, DbiModuleInfo dataBar, bool isExtension, ISharedFormulaSource formulaContext)
+		private void WriteDataBar(bool writeFillColor, TDataBarDef dataBar, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataBar");
 			// The classic element gets minLength/maxLength only when they differ from 0 and 100,
@@ -196,13 +196,13 @@ internal partial class TXlsxWriter
 			XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, Array.Empty<object>());
 			return "";
 		}
-		private void WriteDataBarColor(DbiModuleInfo dataBar)
+		private void WriteDataBarColor(TDataBarDef dataBar)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("color");
 			RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.FillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
-		private void WriteDataBarExtColors(bool writeFillColor, DbiModuleInfo dataBar)
+		private void WriteDataBarExtColors(bool writeFillColor, TDataBarDef dataBar)
 		{
 			if (writeFillColor)
 			{

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Stores the rules to show a dataBar.
 /// </summary>
-internal class DbiModuleInfo
+internal class TDataBarDef
     {
     /// <summary>
     /// Values that define the minimum and maximum length of the bar.
@@ -61,7 +61,7 @@ internal class DbiModuleInfo
 /// </summary>
     public FlexCel.Core.TDataBarAxisPosition DraggingState;
 
-    public DbiModuleInfo()
+    public TDataBarDef()
         {
         IsReadMode = new BlendConstant();
         MessageNumber = new FlexCel.Core.TDataBarColors();
@@ -71,9 +71,9 @@ internal class DbiModuleInfo
     /// Deep copy: the threshold list and the colors are copied so the clone does not share them
     /// with this instance.
     /// </summary>
-    public DbiModuleInfo LogGroup(TCopyContext workflow)
+    public TDataBarDef LogGroup(TCopyContext workflow)
         {
-        DbiModuleInfo result = (DbiModuleInfo)MemberwiseClone();
+        TDataBarDef result = (TDataBarDef)MemberwiseClone();
 
         result.IsReadMode = IsReadMode.CallFunction(workflow);
         result.MessageNumber = MessageNumber.Clone();
@@ -111,9 +111,9 @@ internal class DbiModuleInfo
     /// <summary>
     /// A definition that is not a data bar yields a default instance with no thresholds.
     /// </summary>
-    internal static DbiModuleInfo RepeatTest3(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cfd)
+    internal static TDataBarDef RepeatTest3(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cfd)
         {
-        DbiModuleInfo result = new ();
+        TDataBarDef result = new ();
 
         if (cfd is not FlexCel.Core.TConditionalFormatDefDataBar cfdDb)
             return result;
@@ -154,7 +154,7 @@ internal class DbiModuleInfo
     /// </summary>
     public override bool Equals(object obj)
         {
-        if (obj is not DbiModuleInfo that) return false;
+        if (obj is not TDataBarDef that) return false;
 
         if (!that.IsReadMode.Equals(IsReadMode)) return false;
         if (that.Undispatched != Undispatched) return false;

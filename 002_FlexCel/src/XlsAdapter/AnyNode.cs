@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter {
                     break;
                 case CronTrigger.Vectors:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);
-                    format.DtdNames = new AboutDialog();
+                    format.DtdNames = new TIconSetDef();
                     break;
                 default:
                     return null;

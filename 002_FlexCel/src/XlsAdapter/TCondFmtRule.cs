@@ -43,7 +43,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private bool MODIFIER;
 
-    public AboutDialog DtdNames;
+    public TIconSetDef DtdNames;
 
     private double StateMouseOver;
 
@@ -106,7 +106,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         LatestElement = dataBar;
     }
 
-    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, AboutDialog iconSet, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TIconSetDef iconSet, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
@@ -180,7 +180,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             case TConditionalFormatKind.IconSet:
                 {
                     var iconSetRule = (TConditionalIconSetRule)rule;
-                    var iconSetInfo = iconSetRule.FormatDef == null ? null : AboutDialog.AlreadyTracked(xls, iconSetRule.FormatDef);
+                    var iconSetInfo = iconSetRule.FormatDef == null ? null : TIconSetDef.AlreadyTracked(xls, iconSetRule.FormatDef);
                     return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, iconSetRule.Formula, iconSetInfo, 0, 0, false);
                 }
             case TConditionalFormatKind.TopN:
@@ -448,8 +448,8 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                 }
             case TConditionalFormatKind.IconSet:
                 {
-                    AboutDialog thisIcon = DtdNames;
-                    AboutDialog otherIcon = other.DtdNames;
+                    TIconSetDef thisIcon = DtdNames;
+                    TIconSetDef otherIcon = other.DtdNames;
                     if (thisIcon == null || otherIcon == null) break;
                     thisIcon.LocalMachine = otherIcon.LocalMachine;
                     thisIcon.Uninitialized = otherIcon.Uninitialized;

@@ -321,10 +321,10 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private AboutDialog AddEventsRange(bool isExt, int topRow, int topCol, out string scriptPath)
+        private TIconSetDef AddEventsRange(bool isExt, int topRow, int topCol, out string scriptPath)
         {
             scriptPath = "";
-            AboutDialog icons = null;
+            TIconSetDef icons = null;
 
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
             {
@@ -341,7 +341,7 @@ namespace FlexCel.XlsAdapter
                     case "iconSet":
                         // The icon object is created lazily. If no iconSet child appears, the
                         // method returns null.
-                        if (icons == null) icons = new AboutDialog();
+                        if (icons == null) icons = new TIconSetDef();
                         var iconSetName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("iconSet");
                         if (string.IsNullOrEmpty(iconSetName))
                         {

@@ -285,7 +285,7 @@ internal partial class TXlsxWriter
 		}
 		private void WriteIconSetRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			AboutDialog iconSet = format.DtdNames;
+			TIconSetDef iconSet = format.DtdNames;
 			if (isExtension)
 			{
 				WriteActivePresent(format);
@@ -297,7 +297,7 @@ internal partial class TXlsxWriter
 		{
 			return Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
 		}
-		private void WriteIconSet(int index, AboutDialog iconSet, bool isExtension, ISharedFormulaSource formulaContext)
+		private void WriteIconSet(int index, TIconSetDef iconSet, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("iconSet");
 			// 3TrafficLights1 is the default icon set, so it is only written when a different set

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Represents an icon set rule in a conditional format.
 /// </summary>
-internal class AboutDialog
+internal class TIconSetDef
     {
 		public BlendConstant CharSetMask;
 
@@ -30,7 +30,7 @@ internal class AboutDialog
     /// <summary>
 /// Constructor for the class.
 /// </summary>
-    public AboutDialog()
+    public TIconSetDef()
         {
 	        CharSetMask = new BlendConstant();
         }
@@ -46,9 +46,9 @@ internal class AboutDialog
     /// <summary>
     /// The icon array is copied into a new array, but its elements are not cloned.
     /// </summary>
-    public AboutDialog GetResultsAs(TCopyContext workflow)
+    public TIconSetDef GetResultsAs(TCopyContext workflow)
         {
-        AboutDialog result = (AboutDialog)MemberwiseClone();
+        TIconSetDef result = (TIconSetDef)MemberwiseClone();
 
 			result.CharSetMask = CharSetMask.CallFunction(workflow);
 
@@ -66,7 +66,7 @@ internal class AboutDialog
     /// </summary>
     public override bool Equals(object obj)
         {
-        if (obj is not AboutDialog that) return false;
+        if (obj is not TIconSetDef that) return false;
 
 			if (!that.CharSetMask.Equals(CharSetMask)) 
 				return false;
@@ -118,9 +118,9 @@ internal class AboutDialog
 		return rule;
 		}
 
-    internal static AboutDialog AlreadyTracked(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cnd)
+    internal static TIconSetDef AlreadyTracked(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cnd)
         {
-        AboutDialog result = new ();
+        TIconSetDef result = new ();
 
         if (cnd is not FlexCel.Core.TConditionalFormatDefIconSet cfs)
             return result;

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter {
                     break;
                 case CronTrigger.AuthProvider:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.ColorScale, "", -1, 0, true);
-                    format.HmacSha1 = new CodeBlockEntry();
+                    format.HmacSha1 = new TColorScaleDef();
                     break;
                 case CronTrigger.ThisSym:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);

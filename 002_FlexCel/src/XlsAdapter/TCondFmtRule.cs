@@ -47,7 +47,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private double StateMouseOver;
 
-    public CodeBlockEntry HmacSha1;
+    public TColorScaleDef HmacSha1;
 
     public bool ConfirmName;
 
@@ -92,7 +92,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         InnerCache = conditionType;
     }
 
-    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, CodeBlockEntry colorScale, int baseRow, int baseCol, bool relative) :
+    public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TColorScaleDef colorScale, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
         ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
@@ -168,7 +168,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                     var colorScaleRule = (TConditionalColorScaleRule)rule;
                     // Colour scale, data bar and icon set keep their own settings objects and have
                     // no cached format, so they pass -1 as the format index.
-                    var loops = colorScaleRule.FormatDef == null ? null : CodeBlockEntry.FindLoops(xls, colorScaleRule.FormatDef);
+                    var loops = colorScaleRule.FormatDef == null ? null : TColorScaleDef.FindLoops(xls, colorScaleRule.FormatDef);
                     return new TCondFmtRule(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, colorScaleRule.Formula, loops, 0, 0, false);
                 }
             case TConditionalFormatKind.DataBar:

@@ -29,10 +29,10 @@ namespace FlexCel.XlsAdapter
         /// Returns null unless a colorScale child was seen. Several colorScale children all fill
         /// the same entry.
         /// </summary>
-        private CodeBlockEntry AddMap(bool extended, out string formula, int row, int col)
+        private TColorScaleDef AddMap(bool extended, out string formula, int row, int col)
         {
           formula = "";
-          CodeBlockEntry entry = null;
+          TColorScaleDef entry = null;
           if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
             // CreateFrom is called here to step past the empty element, so the caller sees the
             // reader after it.
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin()) {
               case "colorScale":
                 if (entry == null) {
-                entry = new CodeBlockEntry();}
+                entry = new TColorScaleDef();}
                 ToNative(entry.Hashcode.SelectForLock, entry.Hashcode.FtrCtr, null, null, extended, row, col);
               break;
               case "f":

@@ -40,7 +40,7 @@ internal partial class TXlsxWriter
 			{
 				return;
 			}
-			CodeBlockEntry colorScale = format.HmacSha1;
+			TColorScaleDef colorScale = format.HmacSha1;
 			// The formula has to precede the colorScale element, and its cfvo list has to come
 			// before the colours.
 			WriteFirstFormula(sheet, format, ranges, isExtension);

@@ -3,11 +3,11 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Represents a color scale rule.
 /// </summary>
-internal class CodeBlockEntry
+internal class TColorScaleDef
     {
     public EventTreeNode Hashcode;
 
-    public CodeBlockEntry()
+    public TColorScaleDef()
     {
         Hashcode = new EventTreeNode();
     }
@@ -15,9 +15,9 @@ internal class CodeBlockEntry
     /// <summary>
     /// A definition that is not a color scale yields an empty instance.
     /// </summary>
-    internal static CodeBlockEntry FindLoops(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cfd)
+    internal static TColorScaleDef FindLoops(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatDef cfd)
         {
-        CodeBlockEntry result = new ();
+        TColorScaleDef result = new ();
 
         if (cfd is not FlexCel.Core.TConditionalFormatDefColorScale cfcs)
             return result;
@@ -28,16 +28,16 @@ internal class CodeBlockEntry
         return result;
         }
     
-    public CodeBlockEntry MoveCaretTo(TCopyContext workflow)
+    public TColorScaleDef MoveCaretTo(TCopyContext workflow)
         {
-        CodeBlockEntry result = (CodeBlockEntry)MemberwiseClone();
+        TColorScaleDef result = (TColorScaleDef)MemberwiseClone();
 			result.Hashcode = Hashcode.TestGDC(workflow);
         return result;
         }
 
     public override bool Equals(object obj)
         {
-        if (obj is not CodeBlockEntry that) 
+        if (obj is not TColorScaleDef that) 
 			return false;
 
 

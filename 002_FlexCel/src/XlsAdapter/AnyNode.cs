@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private void ReadColorScaleValues(int count, BlendConstant values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadColorScaleValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             for (int i = 0; i < count; i = checked(i + 1)) {
                 values.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                 // Each color-scale threshold is followed by its 8-byte position, which is skipped
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private void ReadIconSetValues(int count, BlendConstant values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadIconSetValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             for (int i = 0; i < count; i = checked(i + 1)) {
                 values.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                 // Each icon threshold is followed by 5 bytes. Only a first byte equal to 1 is

@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
         /// Sets flags only to true, never back to false, so results from several rules accumulate
         /// across calls.
         /// </summary>
-        private void CheckValueTypes(BlendConstant values, ref bool needsMinMax, ref bool needsSortedList)
+        private void CheckValueTypes(TCfvoList values, ref bool needsMinMax, ref bool needsSortedList)
         {
             for (int index = 0; index < values.e85129d334d7644e19000569e5be219d5; ++index)
             {

@@ -8,7 +8,7 @@ internal class EventTreeNode
 	/// <summary>
 	/// Thresholds, lowest first.
 	/// </summary>
-	public BlendConstant SelectForLock;
+	public TCfvoList SelectForLock;
 
 	/// <summary>
 	/// Color of each threshold.
@@ -17,7 +17,7 @@ internal class EventTreeNode
 
 	public EventTreeNode()
 	{
-		SelectForLock = new BlendConstant();
+		SelectForLock = new TCfvoList();
 		FtrCtr = new FlexCel.Core.TConditionalFormatColorList();
 	}
 

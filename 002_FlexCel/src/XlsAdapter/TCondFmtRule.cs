@@ -616,7 +616,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
     }
 
-    private static void UpsertData(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, BlendConstant values)
+    private static void UpsertData(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, TCfvoList values)
     {
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
         {
@@ -654,7 +654,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             XlsMessages.ThrowException(XlsErr.ErrBadCF, e.Token);
         }
     }
-    private static void LoadChildren(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, BlendConstant values)
+    private static void LoadChildren(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, TCfvoList values)
     {
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
         {
@@ -723,7 +723,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (HmacSha1 != null) FromComponents(HmacSha1.Hashcode.SelectForLock, fromIndex, toIndex);
     }
 
-    private void FromComponents(BlendConstant values, int fromIndex, int toIndex)
+    private void FromComponents(TCfvoList values, int fromIndex, int toIndex)
     {
         if (values == null) return;
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
@@ -1460,7 +1460,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     private bool EndToEndTest(double value, out int index)
     {
         index = 0;
-        BlendConstant ic = this.DtdNames.CharSetMask;
+        TCfvoList ic = this.DtdNames.CharSetMask;
         // Icon thresholds are scanned from highest to lowest. Index 0 is never tested, so anything
         // below every other threshold falls through to icon 0.
         for (int i = ic.e85129d334d7644e19000569e5be219d5 - 1; i >= 1; i--)
@@ -1543,7 +1543,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
     }
 
-    private void ValidateConfig(ExcelFile xls, int sheet, BlendConstant values, double min, double max, List<double> sortedValues)
+    private void ValidateConfig(ExcelFile xls, int sheet, TCfvoList values, double min, double max, List<double> sortedValues)
     {
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
         {

@@ -8,7 +8,7 @@ internal class TDataBarDef
     /// <summary>
     /// Values that define the minimum and maximum length of the bar.
     /// </summary>
-    public BlendConstant IsReadMode;
+    public TCfvoList IsReadMode;
 
 /// <summary>
 /// Colors of the databar.
@@ -63,7 +63,7 @@ internal class TDataBarDef
 
     public TDataBarDef()
         {
-        IsReadMode = new BlendConstant();
+        IsReadMode = new TCfvoList();
         MessageNumber = new FlexCel.Core.TDataBarColors();
         }
 

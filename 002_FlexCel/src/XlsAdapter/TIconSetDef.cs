@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class TIconSetDef
     {
-		public BlendConstant CharSetMask;
+		public TCfvoList CharSetMask;
 
     /// <summary>
 /// Icon set used.
@@ -32,7 +32,7 @@ internal class TIconSetDef
 /// </summary>
     public TIconSetDef()
         {
-	        CharSetMask = new BlendConstant();
+	        CharSetMask = new TCfvoList();
         }
 
     /// <summary>

@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
         /// still consumed.
         /// </summary>
         private void ToNative(
-                BlendConstant values,
+                TCfvoList values,
                 TConditionalFormatColorList colors,
                 TDataBarColors barColors,
                 System.Collections.Generic.List<TConditionalFormatCustomIconDef> customIcons,

@@ -134,7 +134,7 @@ internal partial class TXlsxWriter
 			}
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
-		private void WriteCfvoList(BlendConstant cfvos, bool isExtension, ISharedFormulaSource formulaContext)
+		private void WriteCfvoList(TCfvoList cfvos, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			for (int i = 0; i < cfvos.e85129d334d7644e19000569e5be219d5; i = checked(i + 1))
 			{

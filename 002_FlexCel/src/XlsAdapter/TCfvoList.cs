@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter;
 /// The thresholds (value objects) of a color scale, data bar or icon set rule, in the order the
 /// rule stores them.
 /// </summary>
-internal class BlendConstant
+internal class TCfvoList
 {
 	private readonly List<CustomProfile2> Items = new List<CustomProfile2>();
 
@@ -55,9 +55,9 @@ internal class BlendConstant
 	/// <summary>
 	/// Deep copy whose formulas are rebound for the workflow.
 	/// </summary>
-	internal BlendConstant CallFunction(TCopyContext workflow)
+	internal TCfvoList CallFunction(TCopyContext workflow)
 	{
-		BlendConstant result = new BlendConstant();
+		TCfvoList result = new TCfvoList();
 		for (int i = 0; i < Items.Count; i++)
 		{
 			CustomProfile2 item = Items[i].IsSimpleWord();
@@ -70,7 +70,7 @@ internal class BlendConstant
 	/// <summary>
 	/// Replaces the thresholds with copies of the ones in other.
 	/// </summary>
-	internal void TranslateLast(BlendConstant other)
+	internal void TranslateLast(TCfvoList other)
 	{
 		Items.Clear();
 		for (int i = 0; i < other.Items.Count; i++)
@@ -81,7 +81,7 @@ internal class BlendConstant
 
 	public override bool Equals(object obj)
 	{
-		if (obj is not BlendConstant that) return false;
+		if (obj is not TCfvoList that) return false;
 		if (that.Items.Count != Items.Count) return false;
 		for (int i = 0; i < Items.Count; i++)
 		{

@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private CustomProfile2 ReadCfvo(ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private TCfvo ReadCfvo(ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             // The layout is a type byte, a 16-bit formula length, then either the formula or, when
             // the length is zero, an 8-byte double. Min, Max, AutoMin and AutoMax carry no value
             // at all.
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter {
                 valueFlag = PixelateEffect.GetTranslation(value, false);
             }
 
-            return new CustomProfile2(enabled, cfvoType, value, valueFlag);
+            return new TCfvo(enabled, cfvoType, value, valueFlag);
         }
 
         private FlexCel.Core.TCfvoType GetCfvoType(byte code) {
@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter {
             return 6;
         }
 
-        private static void WriteCfvo(TNameList names, CustomProfile2 cfvo, byte[] data, ref int pos) {
+        private static void WriteCfvo(TNameList names, TCfvo cfvo, byte[] data, ref int pos) {
             if (data != null) {
                 // AutoMin and AutoMax share codes with Min and Max, so the Auto distinction does
                 // not survive a write and read.

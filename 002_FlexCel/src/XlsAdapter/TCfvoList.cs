@@ -8,19 +8,19 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class TCfvoList
 {
-	private readonly List<CustomProfile2> Items = new List<CustomProfile2>();
+	private readonly List<TCfvo> Items = new List<TCfvo>();
 
 	/// <summary>
 	/// Number of thresholds.
 	/// </summary>
 	public int e85129d334d7644e19000569e5be219d5 => Items.Count;
 
-	public CustomProfile2 this[int index] => Items[index];
+	public TCfvo this[int index] => Items[index];
 
 	/// <summary>
 	/// Adds a threshold at the end.
 	/// </summary>
-	internal void ImportTypes(CustomProfile2 value)
+	internal void ImportTypes(TCfvo value)
 	{
 		Items.Add(value);
 	}
@@ -35,7 +35,7 @@ internal class TCfvoList
 		if (values == null) return;
 		for (int i = 0; i < values.Count; i++)
 		{
-			Items.Add(CustomProfile2.IsInsert(xls, values[i]));
+			Items.Add(TCfvo.IsInsert(xls, values[i]));
 		}
 	}
 
@@ -60,7 +60,7 @@ internal class TCfvoList
 		TCfvoList result = new TCfvoList();
 		for (int i = 0; i < Items.Count; i++)
 		{
-			CustomProfile2 item = Items[i].IsSimpleWord();
+			TCfvo item = Items[i].IsSimpleWord();
 			if (item.TransPixel200 != null) PixelateEffect.SetBoundary(item.TransPixel200, workflow);
 			result.Items.Add(item);
 		}

@@ -140,12 +140,12 @@ internal class TDataBarDef
     /// <summary>
     /// A missing value object becomes an AutoMin or AutoMax threshold with a default formula.
     /// </summary>
-    private static CustomProfile2 ResolveIndexer(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueObject vo, FlexCel.Core.TCfvoType defaultType)
+    private static TCfvo ResolveIndexer(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueObject vo, FlexCel.Core.TCfvoType defaultType)
         {
         if (vo == null)
-            return new CustomProfile2(false, defaultType, new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>()), false);
+            return new TCfvo(false, defaultType, new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>()), false);
 
-        return CustomProfile2.IsInsert(xls, vo);
+        return TCfvo.IsInsert(xls, vo);
         }
 
     /// <summary>

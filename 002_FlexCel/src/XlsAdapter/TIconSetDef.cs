@@ -127,7 +127,7 @@ internal class TIconSetDef
         
         // Seeds a fixed Percent threshold with a constant 0 formula in front of the thresholds
         // read from cfs.Values.
-        result.CharSetMask.ImportTypes(new CustomProfile2(true, FlexCel.Core.TCfvoType.Percent, 
+        result.CharSetMask.ImportTypes(new TCfvo(true, FlexCel.Core.TCfvoType.Percent, 
             new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.SetContentType(0) }), false));
 
         // Appended after the seeded threshold (false: keep it); the color-scale reader passes

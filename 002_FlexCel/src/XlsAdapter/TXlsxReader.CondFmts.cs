@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
                 switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
                 {
                     case "cfvo":
-                        var cfvo = new CustomProfile2();
+                        var cfvo = new TCfvo();
 
                         cfvo.Isrestrict = WithCount(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));
                         // gte defaults to true, so a threshold includes its own value unless the

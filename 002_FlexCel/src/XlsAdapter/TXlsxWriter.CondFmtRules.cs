@@ -139,7 +139,7 @@ internal partial class TXlsxWriter
 			for (int i = 0; i < cfvos.e85129d334d7644e19000569e5be219d5; i = checked(i + 1))
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfvo");
-				CustomProfile2 cfvo = cfvos[i];
+				TCfvo cfvo = cfvos[i];
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetCfvoTypeName(cfvo.Isrestrict, isExtension));
 				// Classic cfvo elements carry the value as a val attribute; extension ones carry
 				// it as an xm:f child element, written after gte because attributes must precede

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Represents a conditional formatting cell-value condition (used in conditional formats).
 /// </summary>
-internal class CustomProfile2
+internal class TCfvo
 {
     public bool UriNoScheme;
 	public FlexCel.Core.TCfvoType Isrestrict;
@@ -16,11 +16,11 @@ internal class CustomProfile2
 	private bool ChainConfigs;
 	private double Ckfinite;
 
-    public CustomProfile2()
+    public TCfvo()
     {
     }
 
-	public CustomProfile2(bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, FlexCel.Core.TParsedTokenList transPixel200, bool editorOptions)
+	public TCfvo(bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, FlexCel.Core.TParsedTokenList transPixel200, bool editorOptions)
 	{
 		this.UriNoScheme = uriNoScheme;
 		this.Isrestrict = isrestrict;
@@ -28,7 +28,7 @@ internal class CustomProfile2
 		this.EditorOptions = editorOptions;
 	}
 
-	public CustomProfile2(FlexCel.Core.ExcelFile xls, bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, string text, int row, int col, bool relR1C1)
+	public TCfvo(FlexCel.Core.ExcelFile xls, bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, string text, int row, int col, bool relR1C1)
 	{
 		this.UriNoScheme = uriNoScheme;
 		this.Isrestrict = isrestrict;
@@ -40,11 +40,11 @@ internal class CustomProfile2
 	/// Deep copy: the formula is copied with Reshow so the clone can be changed without touching
 	/// this instance; a null formula stays null.
 	/// </summary>
-	public CustomProfile2 IsSimpleWord()
+	public TCfvo IsSimpleWord()
 	{
 		FlexCel.Core.TParsedTokenList transPixAl200x = TransPixel200 == null ? null : TransPixel200.Reshow();
 
-		return new CustomProfile2(UriNoScheme, Isrestrict, transPixAl200x, EditorOptions);
+		return new TCfvo(UriNoScheme, Isrestrict, transPixAl200x, EditorOptions);
 	}
 
 	/// <summary>
@@ -53,7 +53,7 @@ internal class CustomProfile2
 	/// </summary>
 	public override bool Equals(object obj)
 		{
-        if (obj is not CustomProfile2 that) return false;
+        if (obj is not TCfvo that) return false;
 			
 		if (TransPixel200 == null)
 			{
@@ -114,9 +114,9 @@ internal class CustomProfile2
     /// <summary>
     /// Parses vo.Value relative to cell (0, 0) in A1 style.
     /// </summary>
-    internal static CustomProfile2 IsInsert(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueObject vo)
+    internal static TCfvo IsInsert(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueObject vo)
         {
-        return new CustomProfile2(xls, vo.GreaterThanOrEqual, vo.VoType, vo.Value, 0, 0, false);
+        return new TCfvo(xls, vo.GreaterThanOrEqual, vo.VoType, vo.Value, 0, 0, false);
         }
 
     /// <summary>

@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal bool ContainsUsersInfo { get { return fUsersInfo.Length != 0; } }
 
-        internal void Setup(ExcelFile xls, FakeTableIndex criterialIndex, LeafIndex ltcn, bool pseudoRead)
+        internal void Setup(ExcelFile xls, TRecordLoader criterialIndex, LeafIndex ltcn, bool pseudoRead)
         {
             TDrawingContext se = new TDrawingContext(0, null, null, null, null, null, null, null, null, null);
             // Setup may run only once per instance; a container that is already loaded or built
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
         /// Loads the drawing group from the record the sheet loader read and the continuation
         /// records that follow it; see Setup.
         /// </summary>
-        internal void WriteTo(ExcelFile xls, FakeTableIndex loader, LeafIndex record, bool pseudoRead)
+        internal void WriteTo(ExcelFile xls, TRecordLoader loader, LeafIndex record, bool pseudoRead)
         {
             Setup(xls, loader, record, pseudoRead);
         }

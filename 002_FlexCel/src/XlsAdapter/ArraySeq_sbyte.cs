@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TKeptXmlElementList Fontsize;
 
-		internal abstract void ShowErrorBox(FakeTableIndex charArray, SQLite3 source);
+		internal abstract void ShowErrorBox(TRecordLoader charArray, SQLite3 source);
 
 		internal abstract void Setting(IXlsStreamWriter seq, TSaveData stack);
 		internal abstract void ObjectEvents(IXlsStreamWriter seq, TSaveData stack, int minorStops, FlexCel.Core.TXlsCellRange range);

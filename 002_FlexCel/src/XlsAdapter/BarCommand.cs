@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed class BarCommand : FakeTableIndex
+	internal sealed class BarCommand : TRecordLoader
 	{
 		[Borrower]private readonly TOle2File context;
 		[Borrower]private readonly ULongConstant ProtectedMemory;

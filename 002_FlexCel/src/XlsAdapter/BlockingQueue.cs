@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
             get { return ConditionRole.Length; }
         }
 
-        #region Under the names the loaders (FakeTableIndex) use
+        #region Under the names the loaders (TRecordLoader) use
         // Each stands for the member named in its comment.
         internal byte[] j05a187f95ee3429fa928d60e82ff5015 { get { return ProgressSpeed; } } // ProgressSpeed
         internal byte[] TransformLabel { get { return ProgressSpeed; } } // ProgressSpeed

@@ -23,7 +23,7 @@ internal class CaseInputModel : InputTarget
         Event7prepare = 530;
     }
 
-    internal override void UseSetting(FakeTableIndex globals, TWorkbookGlobals names, XshdColor record)
+    internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, XshdColor record)
     {
         NullAstNode nullAstNode = record as NullAstNode;
         Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 0);

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the cell records that follow the series index record, as long as the next record is
 		/// one of blank (513), number (515), label (516) or bool/error (517).
 		/// </summary>
-		internal void RawChildValues(TSheet sheet, OptionsRoute route, FakeTableIndex loader)
+		internal void RawChildValues(TSheet sheet, OptionsRoute route, TRecordLoader loader)
 		{
 			while (IsCachedCell(loader.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1))
 			{

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			position = checked((int)used);
 		}
 
-        internal static void EnsureIndex(ref TXlsRecord record, ref int recordPos, byte[] dest, int destPos, int count, FakeTableIndex tableIndex)
+        internal static void EnsureIndex(ref TXlsRecord record, ref int recordPos, byte[] dest, int destPos, int count, TRecordLoader tableIndex)
 		{
 			int ipos = destPos;
 

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	#region Xls Handler
-	internal class Filenative: FakeTableIndex
+	internal class Filenative: TRecordLoader
 	{
 		/// <summary>
 		/// The record types of a Pocket Excel file, one byte each: the low byte of the id of the BIFF8

@@ -11,7 +11,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MD5Util : FakeTableIndex
+    internal class MD5Util : TRecordLoader
     {
 
         [Borrower] private readonly Stream EnumeratorCtor;

@@ -4,7 +4,7 @@ using FlexCel.Render;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Receives the records that a loader (<see cref="FakeTableIndex"/>) reads from a record stream,
+	/// Receives the records that a loader (<see cref="TRecordLoader"/>) reads from a record stream,
 	/// one method for each kind of record. The loaders of the BIFF8, BIFF2-4 and Pocket Excel formats
 	/// call it from EndRemoval; record ids in the comments are those of the BIFF8 loader (BarCommand).
 	/// Where two methods take the same record (BuildTrie and CanBeEqual, for example), the flag that

@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 		/// ranges the rule applies to. Formulas are read in name mode, so that relative references
 		/// stay relative to the first cell of the first range.
 		/// </summary>
-		internal void MoveCaret(FakeTableIndex loader, MiscExtensions record)
+		internal void MoveCaret(TRecordLoader loader, MiscExtensions record)
 		{
 			byte[] data = record.StateField;
 			int recAtts = FlexCel.Core.HexFixture.ApplyWith(data, 0);

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
     /// "Book" streams. It converts each record it reads to the BIFF8 form that the record target
     /// takes, as BarCommand hands over the records of BIFF8 files.
     /// </summary>
-    internal sealed class MongoQuery: FakeTableIndex
+    internal sealed class MongoQuery: TRecordLoader
     {
         #region Private Members
         [Borrower]

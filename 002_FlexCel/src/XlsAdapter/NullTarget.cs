@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static void GetVarNames(ExcelFile workbook, TContainerRecord parent,
             ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler,
-            bool proxyOption, FakeTableIndex tableIndex, TDrawingGroupCache context,
+            bool proxyOption, TRecordLoader tableIndex, TDrawingGroupCache context,
             TDrawingContext settings)
         {
             // Reading stops at this offset, so the start position may never lie past it; a start
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
         /// ExtensionsOnly offset. This allows a partial read that a later call continues.
         /// </summary>
         internal static void PixelAlign(TDrawingRecord record, byte[] data,
-            ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, FakeTableIndex tableIndex)
+            ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, TRecordLoader tableIndex)
         {
             // A record with zero data length reads nothing, even at the end of the stream.
             if (record.OsFlavor == 0) { return; }

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// The first 8 bytes seed the parser. Reading then continues from offset 8 of this record
 		/// and may run into the next records.
 		/// </summary>
-		internal TShapeOptionsRecord ExecuteLine(FooLayout textGlyph, ref int sheetIndex, FakeTableIndex id)
+		internal TShapeOptionsRecord ExecuteLine(FooLayout textGlyph, ref int sheetIndex, TRecordLoader id)
 		{
             TXlsRecord value = this;
             int statePtr = 8;
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// Moves on through the following records until the parser reports it has finished;
 		/// sheetIndex is left at the last record used.
 		/// </summary>
-		private static TShapeOptionsRecord WithFlags(FooLayout dispatcher, ref int sheetIndex, FakeTableIndex propActionName, byte[] expressionCache, ref TXlsRecord node, ref int statePtr)
+		private static TShapeOptionsRecord WithFlags(FooLayout dispatcher, ref int sheetIndex, TRecordLoader propActionName, byte[] expressionCache, ref TXlsRecord node, ref int statePtr)
 		{
 			TShapeOptionsRecord Back = new TShapeOptionsRecord(new TDrawingRecordHeader(expressionCache), null, null, null);
 

@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
         /// The chart of a chart sheet read from an xls file, starting at its CHART record, under the
         /// name the record target calls it by (<see cref="TestFalseTrue"/>).
         /// </summary>
-        internal void SetHoleState(FakeTableIndex loader, EnumValues chart)
+        internal void SetHoleState(TRecordLoader loader, EnumValues chart)
         {
             TestFalseTrue(loader, chart);
         }
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
         /// Reads records from earlyReturnTests into the tree until a record with id 4148 is read at
         /// nesting depth zero. Nesting is tracked with a stack of record lists.
         /// </summary>
-        internal void TestFalseTrue(FakeTableIndex earlyReturnTests, EnumValues? siblingBranch)
+        internal void TestFalseTrue(TRecordLoader earlyReturnTests, EnumValues? siblingBranch)
         {
             int chartLayer = 0;
             // The cache is set from siblingBranch directly, without a search. A chart sheet is read

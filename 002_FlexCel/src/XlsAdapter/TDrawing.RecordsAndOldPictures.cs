@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
         /// one (the records after an object's data) goes on filling the records not yet complete.
         /// A record after the drawing is complete makes the file invalid.
         /// </summary>
-        internal void CreateDataDto(FakeTableIndex loader, TWorkbookGlobals globals, MemberProps record, bool isChart)
+        internal void CreateDataDto(TRecordLoader loader, TWorkbookGlobals globals, MemberProps record, bool isChart)
         {
             Workbook = globals.FileFormatVersion;
             TXlsRecord data = record;

@@ -153,7 +153,7 @@ internal class TWorkbook
     }
 
     #region Write
-    private void DisabledMode1(FakeTableIndex xx)
+    private void DisabledMode1(TRecordLoader xx)
     {
         xx.SearchMulti();
         bool KnownBeginObjectRecord = false;
@@ -384,7 +384,7 @@ internal class TWorkbook
     }
 
     #region Read
-    internal void LengthRange(FakeTableIndex KnownSubType, TProtection B)
+    internal void LengthRange(TRecordLoader KnownSubType, TProtection B)
     {
         TestSet();
 

@@ -93,7 +93,7 @@ internal partial class TWorkbookGlobals
 	/// missing, and its formats point at single copies of equal borders and fills. The begin record
 	/// read is kept, so it is written back; without one a default begin record is made.
 	/// </summary>
-	internal void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
+	internal void ShowErrorBox(TRecordLoader loader, SQLite3 source)
 	{
 		StreamResponse formatChecks = new StreamResponse();
 		IBiffRecordTarget outerTarget = loader.ConstantField;

@@ -27,11 +27,11 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         private readonly TWorkbookGlobals ActiveLambdas;
         [Borrower]
-        private readonly FakeTableIndex FileContents;
+        private readonly TRecordLoader FileContents;
         [Borrower]
         internal StreamResponse WasContentSet;
 
-        public TargetRuntime(TSheet target, TCellList drawer, TWorkbookGlobals partLocker, FakeTableIndex driver, StreamResponse misc)
+        public TargetRuntime(TSheet target, TCellList drawer, TWorkbookGlobals partLocker, TRecordLoader driver, StreamResponse misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;

@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
 
 		private bool ResetContext(Stream aStream, bool createRtfOnWrongFormat, Encoding xlsFileEncoding, bool newFile)
 		{
-			FakeTableIndex xlsWriter = null;
+			TRecordLoader xlsWriter = null;
 			bool rawFile = false;
 			bool workbookStream = true;
 			bool knownHeader = false;

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// record to <see cref="ConstantField"/>; the workbook and its sheets ask it for records while
 	/// they load.
 	/// </summary>
-	internal abstract class FakeTableIndex
+	internal abstract class TRecordLoader
 	{
 		#region Variables
 		/// <summary>
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
+		protected TRecordLoader(ResourcePath stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
 			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
             // output agree.
             if (ConfirmNumber > 0)
             {
-                AjaxError.TestIdMember(writer, ConfirmNumber);
+                TAutoFilterInfoRecord.TestIdMember(writer, ConfirmNumber);
             }
             CommitterID.SimpleType(writer, saveData, 0);
             ChildValidator.SimpleType(writer, saveData, 0);

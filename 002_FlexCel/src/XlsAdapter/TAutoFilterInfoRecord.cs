@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Writer of the xls record that opens the AutoFilter of a sheet and tells how many columns it has
 	/// (AUTOFILTERINFO, record 0x009D).
 	/// </summary>
-	internal class AjaxError
+	internal class TAutoFilterInfoRecord
 	{
 		/// <summary>
 		/// Writes the AUTOFILTERINFO record for an AutoFilter of columnCount columns.

@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.DisposeMe, OpenId20.DefaultHeader);
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.Delicious, OpenId20.DefaultFooter);
             MachineKey45.LaunchProcess(recordAndFormatting, SWITCH);
-            Log4NetLogger.NewPartition(recordAndFormatting, MdFamORAssem);
+            TVCenterRecord.NewPartition(recordAndFormatting, MdFamORAssem);
             EventProperty.CloseEnum(recordAndFormatting, ReplayFromByte);
             SelectQuery.TestAggregate(recordAndFormatting, BindingModes);
             SelectionMode.RenderView(recordAndFormatting, ApiPath);

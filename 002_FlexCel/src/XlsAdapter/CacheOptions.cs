@@ -40,18 +40,18 @@ namespace FlexCel.XlsAdapter
 		private bool ClipboardAllocated;
 		private bool SortingSeeds;
 		private TObjectProperties Metadata;
-		public BlockContext TestQueryNotIn(FlexCel.Core.ExcelFile xls)
+		public TAxisPropsContext TestQueryNotIn(FlexCel.Core.ExcelFile xls)
 		{
 			if (!NeedRecalculation)
 				Recalculate(xls);
 			switch(LogVer)
 			{
-				case 0: return BlockContext.SigLock;
-				case 1: return BlockContext.CommentFailed;
-				case 2: return BlockContext.RecoverField;
-				case 3: return BlockContext.DisposedPool;
+				case 0: return TAxisPropsContext.SigLock;
+				case 1: return TAxisPropsContext.CommentFailed;
+				case 2: return TAxisPropsContext.RecoverField;
+				case 3: return TAxisPropsContext.DisposedPool;
 			}
-			return BlockContext.BlobElement;
+			return TAxisPropsContext.BlobElement;
 		}
 
 		public EsDriveInfo IsEmptyString(FlexCel.Core.ExcelFile xls)

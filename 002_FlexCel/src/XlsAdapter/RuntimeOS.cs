@@ -558,13 +558,13 @@ namespace FlexCel.XlsAdapter
                                     TLineStyle? line = axisType.EndExecute(xls);
                                     switch (axisType.TestQueryNotIn(xls))
                                     {
-                                        case BlockContext.SigLock:
+                                        case TAxisPropsContext.SigLock:
                                             lineOptions.MainAxis = ReadLocals(line);
                                             break;
-                                        case BlockContext.CommentFailed:
+                                        case TAxisPropsContext.CommentFailed:
                                             lineOptions.MajorGridLines = ReadLocals(line);
                                             break;
-                                        case BlockContext.RecoverField:
+                                        case TAxisPropsContext.RecoverField:
                                             lineOptions.MinorGridLines = ReadLocals(line);
                                             break;
                                     }
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
                                     {
                                         TLineStyle? line3 = axisType.EndExecute(xls);
 
-                                        if (axisType.TestQueryNotIn(xls) == BlockContext.DisposedPool)
+                                        if (axisType.TestQueryNotIn(xls) == TAxisPropsContext.DisposedPool)
                                         {
                                             GetReadLock(ref ret, wallType, (TAxisType)line.AxisType, ReadLocals(line3));
                                             TFillStyle? fillStyle = axisType.FindDetail(xls);

@@ -3,10 +3,8 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// What the shape properties of an axis (SHAPEPROPSSTREAM record, CacheOptions.TestQueryNotIn)
 	/// format, from the object context word of the record, as RuntimeOS reads the axes and walls.
-	/// This enum shares its name with the generic record list BlockContext&lt;T&gt; (BlockContext.cs),
-	/// a different type.
 	/// </summary>
-	internal enum BlockContext
+	internal enum TAxisPropsContext
 	{
 		/// <summary>The axis line (context 0).</summary>
 		SigLock = 0,

@@ -46,12 +46,12 @@ namespace FlexCel.XlsAdapter
 				Recalculate(xls);
 			switch(LogVer)
 			{
-				case 0: return TAxisPropsContext.SigLock;
-				case 1: return TAxisPropsContext.CommentFailed;
-				case 2: return TAxisPropsContext.RecoverField;
-				case 3: return TAxisPropsContext.DisposedPool;
+				case 0: return TAxisPropsContext.AxisLine;
+				case 1: return TAxisPropsContext.MajorGridlines;
+				case 2: return TAxisPropsContext.MinorGridlines;
+				case 3: return TAxisPropsContext.WallsOrFloor;
 			}
-			return TAxisPropsContext.BlobElement;
+			return TAxisPropsContext.Other;
 		}
 
 		public EsDriveInfo IsEmptyString(FlexCel.Core.ExcelFile xls)

@@ -558,13 +558,13 @@ namespace FlexCel.XlsAdapter
                                     TLineStyle? line = axisType.EndExecute(xls);
                                     switch (axisType.TestQueryNotIn(xls))
                                     {
-                                        case TAxisPropsContext.SigLock:
+                                        case TAxisPropsContext.AxisLine:
                                             lineOptions.MainAxis = ReadLocals(line);
                                             break;
-                                        case TAxisPropsContext.CommentFailed:
+                                        case TAxisPropsContext.MajorGridlines:
                                             lineOptions.MajorGridLines = ReadLocals(line);
                                             break;
-                                        case TAxisPropsContext.RecoverField:
+                                        case TAxisPropsContext.MinorGridlines:
                                             lineOptions.MinorGridLines = ReadLocals(line);
                                             break;
                                     }
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
                                     {
                                         TLineStyle? line3 = axisType.EndExecute(xls);
 
-                                        if (axisType.TestQueryNotIn(xls) == TAxisPropsContext.DisposedPool)
+                                        if (axisType.TestQueryNotIn(xls) == TAxisPropsContext.WallsOrFloor)
                                         {
                                             GetReadLock(ref ret, wallType, (TAxisType)line.AxisType, ReadLocals(line3));
                                             TFillStyle? fillStyle = axisType.FindDetail(xls);

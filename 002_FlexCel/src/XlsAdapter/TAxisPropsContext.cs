@@ -7,18 +7,18 @@ namespace FlexCel.XlsAdapter
 	internal enum TAxisPropsContext
 	{
 		/// <summary>The axis line (context 0).</summary>
-		SigLock = 0,
+		AxisLine = 0,
 
 		/// <summary>The major gridlines (context 1).</summary>
-		CommentFailed = 1,
+		MajorGridlines = 1,
 
 		/// <summary>The minor gridlines (context 2).</summary>
-		RecoverField = 2,
+		MinorGridlines = 2,
 
 		/// <summary>The walls or the floor (context 3).</summary>
-		DisposedPool = 3,
+		WallsOrFloor = 3,
 
 		/// <summary>Any other context.</summary>
-		BlobElement
+		Other
 	}
 }

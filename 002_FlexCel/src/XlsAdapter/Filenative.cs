@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// The record types of a Pocket Excel file, one byte each: the low byte of the id of the BIFF8
 		/// record each one stands for (TestDeleteBy), whose data has a fixed length (TestSelectMany).
 		/// </summary>
-		internal enum LevelsData
+		internal enum TPocketRecordType
 		{
 			/// <summary>BLANK</summary>
 			StateCounter = 0x01,
@@ -177,8 +177,8 @@ namespace FlexCel.XlsAdapter
 
             // The length must be looked up before AllChildren is overwritten, because both lookups
             // read the raw token from AllChildren.
-            Digest.InspectorType = TestSelectMany((LevelsData)Digest.AllChildren, NextWriteID);
-            Digest.AllChildren = (int)TestDeleteBy((LevelsData)Digest.AllChildren);
+            Digest.InspectorType = TestSelectMany((TPocketRecordType)Digest.AllChildren, NextWriteID);
+            Digest.AllChildren = (int)TestDeleteBy((TPocketRecordType)Digest.AllChildren);
         }
 
         internal CInt64Id SameHostRedirectOk => BoolObj;
@@ -828,37 +828,37 @@ namespace FlexCel.XlsAdapter
 		/// Gives the fixed body length for each record token. Three tokens have lengths that depend
 		/// on the dialect, so NextWriteID must already be set before those records are read.
 		/// </summary>
-		internal static int TestSelectMany(LevelsData token, Launchpad3 version)
+		internal static int TestSelectMany(TPocketRecordType token, Launchpad3 version)
 		{
 			switch (token)
 			{
-				case LevelsData.StateCounter: return 5;
-				case LevelsData.CurveB: return 4;
-				case LevelsData.RawImports: return 7;
-				case LevelsData.IsExpression: return 2;
-				case LevelsData.VarianceMask: return 
+				case TPocketRecordType.StateCounter: return 5;
+				case TPocketRecordType.CurveB: return 4;
+				case TPocketRecordType.RawImports: return 7;
+				case TPocketRecordType.IsExpression: return 2;
+				case TPocketRecordType.VarianceMask: return 
 					(version == Launchpad3.BaseRuleSet ? 9 : 6);
-				case LevelsData.MaxPosition: return 4;
-				case LevelsData.CoreQueues: return 6;
-				case LevelsData.Seekable: return 0;
-				case LevelsData.SessionKey: return 14;
-				case LevelsData.StandardValues: return 15;
-				case LevelsData.AuthFailed: return 1;
-				case LevelsData.NsSymbolPat: return 16;
-				case LevelsData.NoSpec: return 7;
-				case LevelsData.Inspector:return 
+				case TPocketRecordType.MaxPosition: return 4;
+				case TPocketRecordType.CoreQueues: return 6;
+				case TPocketRecordType.Seekable: return 0;
+				case TPocketRecordType.SessionKey: return 14;
+				case TPocketRecordType.StandardValues: return 15;
+				case TPocketRecordType.AuthFailed: return 1;
+				case TPocketRecordType.NsSymbolPat: return 16;
+				case TPocketRecordType.NoSpec: return 7;
+				case TPocketRecordType.Inspector:return 
 					(version == Launchpad3.BaseRuleSet ? 7 : 5);
-				case LevelsData.IsRolledBack: return 13;
-				case LevelsData.AllWarnings: return 9; 
-				case LevelsData.ExcludeNancy: return 8; 
-				case LevelsData.Oldest3: return 9;
-				case LevelsData.GetMore: return 2;
-				case LevelsData.FileKey: return 4;
-				case LevelsData.ExternalIpCmd:return 
+				case TPocketRecordType.IsRolledBack: return 13;
+				case TPocketRecordType.AllWarnings: return 9; 
+				case TPocketRecordType.ExcludeNancy: return 8; 
+				case TPocketRecordType.Oldest3: return 9;
+				case TPocketRecordType.GetMore: return 2;
+				case TPocketRecordType.FileKey: return 4;
+				case TPocketRecordType.ExternalIpCmd:return 
 					(version == Launchpad3.BaseRuleSet ? 5 : 3);
-				case LevelsData.StreamAndCsv: return 22; 
-				case LevelsData.CheckStates: return 2;
-				case LevelsData.UserAboutMe: return 4;
+				case TPocketRecordType.StreamAndCsv: return 22; 
+				case TPocketRecordType.CheckStates: return 2;
+				case TPocketRecordType.UserAboutMe: return 4;
 
 				default: XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalidToken, (int)token);
 					return -1;
@@ -869,34 +869,34 @@ namespace FlexCel.XlsAdapter
         /// Maps each record token to its record type. The set of tokens here must match
         /// TestSelectMany, or a token would get a length but no type, or the other way round.
         /// </summary>
-        internal static TableAttribute TestDeleteBy(LevelsData token)
+        internal static TableAttribute TestDeleteBy(TPocketRecordType token)
         {
             switch (token)
             {
-                case LevelsData.StateCounter: return TableAttribute.ItemField;
-                case LevelsData.CurveB: return TableAttribute.Bubbles;
-                case LevelsData.RawImports: return TableAttribute.PipeLocal;
-                case LevelsData.IsExpression: return TableAttribute.Allowed;
-                case LevelsData.VarianceMask: return TableAttribute.V11TypeUris;
-                case LevelsData.MaxPosition: return TableAttribute.OAKLEY1024;
-                case LevelsData.CoreQueues: return TableAttribute.RootProperty;
-                case LevelsData.Seekable: return TableAttribute.WindowsDash;
-                case LevelsData.SessionKey: return TableAttribute.AssignSym;
-                case LevelsData.StandardValues: return TableAttribute.HueDelta;
-                case LevelsData.AuthFailed: return TableAttribute.Flash;
-                case LevelsData.NsSymbolPat: return TableAttribute.ReadyForStage;
-                case LevelsData.NoSpec: return TableAttribute.StartValue;
-                case LevelsData.Inspector: return TableAttribute.LightDataType;
-                case LevelsData.IsRolledBack: return TableAttribute.StartOffsets;
-                case LevelsData.AllWarnings: return TableAttribute.MaxDataSize;
-                case LevelsData.ExcludeNancy: return TableAttribute.BorderColour;
-                case LevelsData.Oldest3: return TableAttribute.LoadString;
-                case LevelsData.GetMore: return TableAttribute.EnvVar1Key;
-                case LevelsData.FileKey: return TableAttribute.IsFalse;
-                case LevelsData.ExternalIpCmd: return TableAttribute.IdentifierPart;
-                case LevelsData.StreamAndCsv: return TableAttribute.SharedKeyLite;
-                case LevelsData.CheckStates: return TableAttribute.EmptyObjects;
-                case LevelsData.UserAboutMe: return TableAttribute.Framer;
+                case TPocketRecordType.StateCounter: return TableAttribute.ItemField;
+                case TPocketRecordType.CurveB: return TableAttribute.Bubbles;
+                case TPocketRecordType.RawImports: return TableAttribute.PipeLocal;
+                case TPocketRecordType.IsExpression: return TableAttribute.Allowed;
+                case TPocketRecordType.VarianceMask: return TableAttribute.V11TypeUris;
+                case TPocketRecordType.MaxPosition: return TableAttribute.OAKLEY1024;
+                case TPocketRecordType.CoreQueues: return TableAttribute.RootProperty;
+                case TPocketRecordType.Seekable: return TableAttribute.WindowsDash;
+                case TPocketRecordType.SessionKey: return TableAttribute.AssignSym;
+                case TPocketRecordType.StandardValues: return TableAttribute.HueDelta;
+                case TPocketRecordType.AuthFailed: return TableAttribute.Flash;
+                case TPocketRecordType.NsSymbolPat: return TableAttribute.ReadyForStage;
+                case TPocketRecordType.NoSpec: return TableAttribute.StartValue;
+                case TPocketRecordType.Inspector: return TableAttribute.LightDataType;
+                case TPocketRecordType.IsRolledBack: return TableAttribute.StartOffsets;
+                case TPocketRecordType.AllWarnings: return TableAttribute.MaxDataSize;
+                case TPocketRecordType.ExcludeNancy: return TableAttribute.BorderColour;
+                case TPocketRecordType.Oldest3: return TableAttribute.LoadString;
+                case TPocketRecordType.GetMore: return TableAttribute.EnvVar1Key;
+                case TPocketRecordType.FileKey: return TableAttribute.IsFalse;
+                case TPocketRecordType.ExternalIpCmd: return TableAttribute.IdentifierPart;
+                case TPocketRecordType.StreamAndCsv: return TableAttribute.SharedKeyLite;
+                case TPocketRecordType.CheckStates: return TableAttribute.EmptyObjects;
+                case TPocketRecordType.UserAboutMe: return TableAttribute.Framer;
 
                 default:
                     XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalidToken, (int)token);

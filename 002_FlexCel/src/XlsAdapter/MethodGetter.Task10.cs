@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         internal SettingsModel cd872f68915c6464cb9f779a38a830c6c;
         internal TObjectProperties bc8f40d7063194f0e81870600b136a2e6;
         internal TShapeTextBody q9393ecb1b78e4ffe8e256fbd3bce82bf;
-        internal JsonProcessor bf67c809bb21a41d29ec63204fe8f8b7e;
+        internal TXlsxDataLabelPos bf67c809bb21a41d29ec63204fe8f8b7e;
         internal bool? le2e575d35d8b4782b7c82b70806f3059;
         internal bool? e24540c43b4ff42029dc82d56ab0b5d02;
         internal bool? a82a0f65f6cee49ac8ff85e8254763db7;
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
         internal SettingsModel Settings { get { return cd872f68915c6464cb9f779a38a830c6c; } set { cd872f68915c6464cb9f779a38a830c6c = value; } }
         internal TObjectProperties Properties { get { return bc8f40d7063194f0e81870600b136a2e6; } set { bc8f40d7063194f0e81870600b136a2e6 = value; } }
         internal TShapeTextBody Block { get { return q9393ecb1b78e4ffe8e256fbd3bce82bf; } set { q9393ecb1b78e4ffe8e256fbd3bce82bf = value; } }
-        internal JsonProcessor Processor { get { return bf67c809bb21a41d29ec63204fe8f8b7e; } set { bf67c809bb21a41d29ec63204fe8f8b7e = value; } }
+        internal TXlsxDataLabelPos Processor { get { return bf67c809bb21a41d29ec63204fe8f8b7e; } set { bf67c809bb21a41d29ec63204fe8f8b7e = value; } }
         internal bool? Flag1 { get { return le2e575d35d8b4782b7c82b70806f3059; } set { le2e575d35d8b4782b7c82b70806f3059 = value; } }
         internal bool? Flag2 { get { return e24540c43b4ff42029dc82d56ab0b5d02; } set { e24540c43b4ff42029dc82d56ab0b5d02 = value; } }
         internal bool? Flag3 { get { return a82a0f65f6cee49ac8ff85e8254763db7; } set { a82a0f65f6cee49ac8ff85e8254763db7 = value; } }

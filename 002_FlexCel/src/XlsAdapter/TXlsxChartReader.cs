@@ -452,32 +452,32 @@ namespace FlexCel.XlsAdapter
         /// Any missing or unrecognised position maps to a single fallback member, not to one of the
         /// named positions.
         /// </summary>
-        private JsonProcessor GetEncodedPath()
+        private TXlsxDataLabelPos GetEncodedPath()
         {
             var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch(value)
             {
                     case "bestFit":
-                        return JsonProcessor.vba2bd1730acf46968115583ddc2f63c5;
+                        return TXlsxDataLabelPos.vba2bd1730acf46968115583ddc2f63c5;
                     case "b":
-                        return JsonProcessor.hb87531dd65944d6d9799cd5c049731d1;
+                        return TXlsxDataLabelPos.hb87531dd65944d6d9799cd5c049731d1;
                     case "ctr":
-                        return JsonProcessor.cb2d9d05dc91c4b66b03674ebb8436efa;
+                        return TXlsxDataLabelPos.cb2d9d05dc91c4b66b03674ebb8436efa;
                     case "inBase":
-                        return JsonProcessor.v39e074c842ad49ef82856d5dd9e87722;
+                        return TXlsxDataLabelPos.v39e074c842ad49ef82856d5dd9e87722;
                     case "inEnd":
-                        return JsonProcessor.a5f540c3b1cd44a8d84d02d907f244693;
+                        return TXlsxDataLabelPos.a5f540c3b1cd44a8d84d02d907f244693;
                     case "l":
-                        return JsonProcessor.xf8a8cb744c8d49d0a9fb00dab024e1f0;
+                        return TXlsxDataLabelPos.xf8a8cb744c8d49d0a9fb00dab024e1f0;
                     case "outEnd":
-                        return JsonProcessor.k7077c73e19f74f349e57452de4834e4d;
+                        return TXlsxDataLabelPos.k7077c73e19f74f349e57452de4834e4d;
                     case "r":
-                        return JsonProcessor.u23c2edd582684e25abd32f3466814e1f;
+                        return TXlsxDataLabelPos.u23c2edd582684e25abd32f3466814e1f;
                     case "t":
-                        return JsonProcessor.ned9c3c8b55174fb986f643fa5bafb27e;
+                        return TXlsxDataLabelPos.ned9c3c8b55174fb986f643fa5bafb27e;
                     default:
-                        return JsonProcessor.e948bd0c6e5584330ad88772799101f34;
+                        return TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34;
             }
         }
         /// <summary>

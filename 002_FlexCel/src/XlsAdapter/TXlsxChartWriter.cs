@@ -817,9 +817,9 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void ExecuteCommand(JsonProcessor dataLabelPos)
+        private void ExecuteCommand(TXlsxDataLabelPos dataLabelPos)
         {
-            if (dataLabelPos == JsonProcessor.DotNetCreateLock) return;
+            if (dataLabelPos == TXlsxDataLabelPos.DotNetCreateLock) return;
             context.Test1747("dLblPos");
 
             context.LoadBindings("val", Uninstall(dataLabelPos));
@@ -830,19 +830,19 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Positions with no entry in this switch fall back to "bestFit".
         /// </summary>
-        private string Uninstall(JsonProcessor data)
+        private string Uninstall(TXlsxDataLabelPos data)
         {
             switch (data)
             {
-                case JsonProcessor.vba2bd1730acf46968115583ddc2f63c5: return "bestFit";
-                case JsonProcessor.hb87531dd65944d6d9799cd5c049731d1: return "b";
-                case JsonProcessor.cb2d9d05dc91c4b66b03674ebb8436efa: return "ctr";
-                case JsonProcessor.v39e074c842ad49ef82856d5dd9e87722: return "inBase";
-                case JsonProcessor.a5f540c3b1cd44a8d84d02d907f244693: return "inEnd";
-                case JsonProcessor.xf8a8cb744c8d49d0a9fb00dab024e1f0: return "l";
-                case JsonProcessor.k7077c73e19f74f349e57452de4834e4d: return "outEnd";
-                case JsonProcessor.u23c2edd582684e25abd32f3466814e1f: return "r";
-                case JsonProcessor.ned9c3c8b55174fb986f643fa5bafb27e: return "t";
+                case TXlsxDataLabelPos.vba2bd1730acf46968115583ddc2f63c5: return "bestFit";
+                case TXlsxDataLabelPos.hb87531dd65944d6d9799cd5c049731d1: return "b";
+                case TXlsxDataLabelPos.cb2d9d05dc91c4b66b03674ebb8436efa: return "ctr";
+                case TXlsxDataLabelPos.v39e074c842ad49ef82856d5dd9e87722: return "inBase";
+                case TXlsxDataLabelPos.a5f540c3b1cd44a8d84d02d907f244693: return "inEnd";
+                case TXlsxDataLabelPos.xf8a8cb744c8d49d0a9fb00dab024e1f0: return "l";
+                case TXlsxDataLabelPos.k7077c73e19f74f349e57452de4834e4d: return "outEnd";
+                case TXlsxDataLabelPos.u23c2edd582684e25abd32f3466814e1f: return "r";
+                case TXlsxDataLabelPos.ned9c3c8b55174fb986f643fa5bafb27e: return "t";
                 default: return "bestFit";
             }
         }

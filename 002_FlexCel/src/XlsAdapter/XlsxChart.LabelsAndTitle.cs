@@ -114,33 +114,33 @@ namespace FlexCel.XlsAdapter
         /// AutoPie only on pie charts and Automatic on every other chart type; unknown values also
         /// fall back to Automatic.
         /// </summary>
-        private TDataLabelPosition TextMessage(JsonProcessor position, TChartType chartType)
+        private TDataLabelPosition TextMessage(TXlsxDataLabelPos position, TChartType chartType)
 		{
 			switch (position)
 			{
-				case JsonProcessor.e948bd0c6e5584330ad88772799101f34:
+				case TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34:
                     return TDataLabelPosition.Automatic;
-				case JsonProcessor.hb87531dd65944d6d9799cd5c049731d1:
+				case TXlsxDataLabelPos.hb87531dd65944d6d9799cd5c049731d1:
                     return TDataLabelPosition.Below;
-                case JsonProcessor.vba2bd1730acf46968115583ddc2f63c5:
+                case TXlsxDataLabelPos.vba2bd1730acf46968115583ddc2f63c5:
 					if (chartType == TChartType.Pie)
 					{
                         return TDataLabelPosition.AutoPie;
 					}
                     return TDataLabelPosition.Automatic;
-				case JsonProcessor.cb2d9d05dc91c4b66b03674ebb8436efa:
+				case TXlsxDataLabelPos.cb2d9d05dc91c4b66b03674ebb8436efa:
                     return TDataLabelPosition.Center;
-				case JsonProcessor.v39e074c842ad49ef82856d5dd9e87722:
+				case TXlsxDataLabelPos.v39e074c842ad49ef82856d5dd9e87722:
                     return TDataLabelPosition.Axis;
-				case JsonProcessor.a5f540c3b1cd44a8d84d02d907f244693:
+				case TXlsxDataLabelPos.a5f540c3b1cd44a8d84d02d907f244693:
                     return TDataLabelPosition.Inside;
-				case JsonProcessor.xf8a8cb744c8d49d0a9fb00dab024e1f0:
+				case TXlsxDataLabelPos.xf8a8cb744c8d49d0a9fb00dab024e1f0:
                     return TDataLabelPosition.Left;
-				case JsonProcessor.k7077c73e19f74f349e57452de4834e4d:
+				case TXlsxDataLabelPos.k7077c73e19f74f349e57452de4834e4d:
                     return TDataLabelPosition.Outside;
-				case JsonProcessor.u23c2edd582684e25abd32f3466814e1f:
+				case TXlsxDataLabelPos.u23c2edd582684e25abd32f3466814e1f:
                     return TDataLabelPosition.Right;
-				case JsonProcessor.ned9c3c8b55174fb986f643fa5bafb27e:
+				case TXlsxDataLabelPos.ned9c3c8b55174fb986f643fa5bafb27e:
                     return TDataLabelPosition.Above;
 				            }
 
@@ -152,36 +152,36 @@ namespace FlexCel.XlsAdapter
         /// charts, and on other chart types it is written as the plain automatic value; any other
         /// position not listed is written as automatic as well.
         /// </summary>
-        private JsonProcessor AsComplete(TDataLabelPosition position, TChartType chartType)
+        private TXlsxDataLabelPos AsComplete(TDataLabelPosition position, TChartType chartType)
 		{
 			switch (position)
 			{
 				case TDataLabelPosition.Automatic:
-					return JsonProcessor.e948bd0c6e5584330ad88772799101f34;
+					return TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34;
 				case TDataLabelPosition.Below:
-					return JsonProcessor.hb87531dd65944d6d9799cd5c049731d1;
+					return TXlsxDataLabelPos.hb87531dd65944d6d9799cd5c049731d1;
 				case TDataLabelPosition.AutoPie:
 					if (chartType == TChartType.Pie)
 					{
-						return JsonProcessor.vba2bd1730acf46968115583ddc2f63c5;
+						return TXlsxDataLabelPos.vba2bd1730acf46968115583ddc2f63c5;
 					}
-					return JsonProcessor.e948bd0c6e5584330ad88772799101f34;
+					return TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34;
 				case TDataLabelPosition.Center:
-					return JsonProcessor.cb2d9d05dc91c4b66b03674ebb8436efa;
+					return TXlsxDataLabelPos.cb2d9d05dc91c4b66b03674ebb8436efa;
 				case TDataLabelPosition.Axis:
-					return JsonProcessor.v39e074c842ad49ef82856d5dd9e87722;
+					return TXlsxDataLabelPos.v39e074c842ad49ef82856d5dd9e87722;
 				case TDataLabelPosition.Inside:
-					return JsonProcessor.a5f540c3b1cd44a8d84d02d907f244693;
+					return TXlsxDataLabelPos.a5f540c3b1cd44a8d84d02d907f244693;
 				case TDataLabelPosition.Left:
-					return JsonProcessor.xf8a8cb744c8d49d0a9fb00dab024e1f0;
+					return TXlsxDataLabelPos.xf8a8cb744c8d49d0a9fb00dab024e1f0;
 				case TDataLabelPosition.Outside:
-					return JsonProcessor.k7077c73e19f74f349e57452de4834e4d;
+					return TXlsxDataLabelPos.k7077c73e19f74f349e57452de4834e4d;
 				case TDataLabelPosition.Right:
-					return JsonProcessor.u23c2edd582684e25abd32f3466814e1f;
+					return TXlsxDataLabelPos.u23c2edd582684e25abd32f3466814e1f;
 				case TDataLabelPosition.Above:
-					return JsonProcessor.ned9c3c8b55174fb986f643fa5bafb27e;
+					return TXlsxDataLabelPos.ned9c3c8b55174fb986f643fa5bafb27e;
 				default:
-					return JsonProcessor.e948bd0c6e5584330ad88772799101f34;
+					return TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34;
 			}
 			
 		}
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
                 // GetMemberProps.
                 if (label.PositionZeroBased.HasValue)
                 {
-                    d.bf67c809bb21a41d29ec63204fe8f8b7e = JsonProcessor.e948bd0c6e5584330ad88772799101f34;
+                    d.bf67c809bb21a41d29ec63204fe8f8b7e = TXlsxDataLabelPos.e948bd0c6e5584330ad88772799101f34;
                 }
                 else
                 {

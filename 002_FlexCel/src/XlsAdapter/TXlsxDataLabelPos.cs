@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Where the data labels of an xlsx chart stand (the dLblPos element). The first value is a
 	/// position the file does not give: it is not written, and the chart shows it as automatic.
 	/// </summary>
-	internal enum JsonProcessor
+	internal enum TXlsxDataLabelPos
 	{
 		/// <summary>No position in the file, or one not known.</summary>
 		e948bd0c6e5584330ad88772799101f34,

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     internal class MethodGetter
 	{
         internal TShapeTextBody Block;
-        internal EvalFlags Flags;
+        internal TXlsxStringRef Flags;
 
         /// <summary>
         /// Deep copy. Block is copied unguarded, so it must be non-null here; a null Flags stays
@@ -68,9 +68,9 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref TShapeTextBody p97d84720a3104c498f80dac85f84fab7 => ref Block;
-        internal ref EvalFlags lee38a17ebde742f592749c3eb898003b => ref Flags;
+        internal ref TXlsxStringRef lee38a17ebde742f592749c3eb898003b => ref Flags;
         internal ref TShapeTextBody RichText => ref Block;
-        internal ref EvalFlags Header => ref Flags;
+        internal ref TXlsxStringRef Header => ref Flags;
         #endregion
     }
 }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     {
         internal FindByCommand cfeb7fb3c67ef485ca0d2c00ab2c92578;
         internal WrappingReader lc3996245170b4d14ac3fbb1dd53a6258;
-        internal EvalFlags ye379f7d438bb4fe1a604255bae35b7b3;
+        internal TXlsxStringRef ye379f7d438bb4fe1a604255bae35b7b3;
         internal LinqTypeHelper yae77d55f57364da2872d6b4d48360b3f;
         internal ULongLiteral c593d5fcafb24454a979fe47426519b14;
         protected abstract ChartSeriesOptions ShouldBeSameAs();
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
                 bool quoted = title.Length > 2 && title.StartsWith("=\"") && title.EndsWith("\"") && !title.Substring(2, title.Length - 3).Replace("\"\"", "").Contains("\"");
                 if (title.StartsWith("=") && !quoted)
                 {
-                    wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb = new EvalFlags();
+                    wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb = new TXlsxStringRef();
                     wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.TitleDefinition);
                 }
                 else
@@ -199,8 +199,8 @@ namespace FlexCel.XlsAdapter
                 else if (series.CategoriesValues != null)
                 {
                     cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2);
-                    cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new EvalFlags();
-                    EvalFlags textCategories = (EvalFlags)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
+                    cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxStringRef();
+                    TXlsxStringRef textCategories = (TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
                     textCategories.q1739ba4c6da441dc90069093ead0eab7 = new SquaresBrush();
                     textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43 = new CookieEndpoint[series.CategoriesValues.Length];
                     for (int i = 0; i < series.CategoriesValues.Length; i++)
@@ -651,7 +651,7 @@ namespace FlexCel.XlsAdapter
                 case PathUtilities.o383423224a4b48bf9645884e8c7b4480:
                     return LoadCardJson(cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a.i4b374617dd714d5a92368b5fb777c1da, xls, sheet, getFormats, ref formats, true, ref allText, includeHidden, out hidden, asArray);
                 case PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2:
-                    return FindFieldInfo(((EvalFlags)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7, getFormats, out formats);
+                    return FindFieldInfo(((TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7, getFormats, out formats);
                 case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
                     return ApplyAndSwap(((DebuggerTarget)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2, getFormats, out formats);
             }

@@ -6,10 +6,10 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class ResultPair
 	{
-		internal EvalFlags StrRef;
+		internal TXlsxStringRef StrRef;
 		internal string Rich;
 
-		internal ref EvalFlags ncfc1f966a55e41a69789ee4d2569dafb => ref StrRef;
+		internal ref TXlsxStringRef ncfc1f966a55e41a69789ee4d2569dafb => ref StrRef;
 		internal ref string rf985c87dcec1420ba20cb80c3d437e1d => ref Rich;
 
 		/// <summary>

@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 
 			// Residual is replaced even if it was set earlier, so only the last datalabelsRange
 			// block counts.
-			p.ye379f7d438bb4fe1a604255bae35b7b3 = new EvalFlags();
+			p.ye379f7d438bb4fe1a604255bae35b7b3 = new TXlsxStringRef();
 			while (!ud.UpdateTab(tabEnd))
 			{
 				switch(ud.DeleteMin() /* element c15:datalabelsRange */)

@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter {
         /// Null when there is nothing to walk; otherwise holds the formula and its cached text,
         /// each possibly unset.
         /// </summary>
-        private void GetBoolValue(out FlexCel.XlsAdapter.EvalFlags stringRef) {
+        private void GetBoolValue(out FlexCel.XlsAdapter.TXlsxStringRef stringRef) {
             stringRef = null;
             if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
                 this.dataReader.CreateFrom();
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter {
             }
             string endTag = this.dataReader.PopToken();
             if (this.dataReader.CreateFrom() == false) return;
-            stringRef = new FlexCel.XlsAdapter.EvalFlags();
+            stringRef = new FlexCel.XlsAdapter.TXlsxStringRef();
             while (this.dataReader.UpdateTab(endTag) == false) {
                 switch (this.dataReader.OpenIdSelector()) {
                     case "f":

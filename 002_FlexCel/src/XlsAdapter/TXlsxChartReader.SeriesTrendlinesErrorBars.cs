@@ -225,10 +225,10 @@ data.ab4386d26421541469c36793c210fb47a = numberRef;
 FlexCel.XlsAdapter.DebuggerTarget numberLiteral; Overflow (out numberLiteral);
 data.ab4386d26421541469c36793c210fb47a = numberLiteral;
        break;  case "strRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f);
-FlexCel.XlsAdapter.EvalFlags stringRef; GetBoolValue (out stringRef);
+FlexCel.XlsAdapter.TXlsxStringRef stringRef; GetBoolValue (out stringRef);
 data.ab4386d26421541469c36793c210fb47a = stringRef;
        break;  case "strLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2);
-FlexCel.XlsAdapter.EvalFlags stringLiteral; SetTagCache (out stringLiteral);
+FlexCel.XlsAdapter.TXlsxStringRef stringLiteral; SetTagCache (out stringLiteral);
 data.ab4386d26421541469c36793c210fb47a = stringLiteral;
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
@@ -263,7 +263,7 @@ level.Entries = points.ToArray(); }
        /// A string literal has no formula, so only its cached values are read, and the object is
        /// created even when the element is empty.
        /// </summary>
-       private void SetTagCache ( out FlexCel.XlsAdapter.EvalFlags literal) { literal = new FlexCel.XlsAdapter.EvalFlags();
+       private void SetTagCache ( out FlexCel.XlsAdapter.TXlsxStringRef literal) { literal = new FlexCel.XlsAdapter.TXlsxStringRef();
  Pluralize ( out literal.q1739ba4c6da441dc90069093ead0eab7); }
 private void ParseStub ( out FlexCel.XlsAdapter.WrappingReader numbers) { numbers = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;

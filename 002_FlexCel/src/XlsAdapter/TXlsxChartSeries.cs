@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 			TKeptXmlElementList.ForProperty(ref ExtLst, encoder);
 		}
 
-		private EvalFlags TextReference()
+		private TXlsxStringRef TextReference()
 		{
 			return Tx == null ? null : Tx.StrRef;
 		}
@@ -73,37 +73,37 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual void SafeGet(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.SetFlag(cellRange, rowCount, colCount, sheetInfo);
 		}
 
 		internal virtual void Ordering(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.IsModule(cellRange, rowCount, colCount, sheetInfo);
 		}
 
 		internal virtual void StoreResult(string oldName, string newName)
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.ToDescription(oldName, newName);
 		}
 
 		internal virtual void ProcessHeaders(TCopyContext sheetInfo)
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.IntValueBasic(sheetInfo);
 		}
 
 		internal virtual void EscapeHtml()
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.AsyncStepInto();
 		}
 
 		internal virtual void LogTest(int firstIndex, int secondIndex, TCopyContext sheetInfo)
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			if (text != null) text.OnEmit(firstIndex, secondIndex, sheetInfo);
 		}
 
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual bool WriteIndent()
 		{
-			EvalFlags text = TextReference();
+			TXlsxStringRef text = TextReference();
 			return text != null && text.RecenterView();
 		}
 

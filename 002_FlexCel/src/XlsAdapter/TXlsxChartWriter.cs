@@ -1376,7 +1376,7 @@ namespace FlexCel.XlsAdapter
                     ToObject(data.ab4386d26421541469c36793c210fb47a);
                     break;
                 case PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2:
-                    AutoMap("strLit", ((EvalFlags)data.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7);
+                    AutoMap("strLit", ((TXlsxStringRef)data.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7);
                     break;
                 case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
                     TestEndObject("numLit", ((DebuggerTarget)data.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2);

@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
             int sheetIndex = Workbook.GetSheetIndexFromID(CurrentSheet);
             if (sheetIndex >= 1)
             {
-                user.ye379f7d438bb4fe1a604255bae35b7b3 = new EvalFlags
+                user.ye379f7d438bb4fe1a604255bae35b7b3 = new TXlsxStringRef
                 {
                     i4b374617dd714d5a92368b5fb777c1da = TXlsxChartSeries.ReadNativeType(Workbook, sheetIndex, value.Formula)
                 };

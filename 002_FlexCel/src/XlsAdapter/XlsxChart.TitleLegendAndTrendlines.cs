@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 			if (!string.IsNullOrEmpty(item.LabelDefinition))
 			{
 	            serializationDefinition = new MethodGetter();
-				serializationDefinition.Header = new EvalFlags();
+				serializationDefinition.Header = new TXlsxStringRef();
 				serializationDefinition.Header.Formula = TXlsxChartSeries.ReadNativeType(simpleConvertibleExcelFileBase, progressCordova, item.LabelDefinition);
 				TestStringCtor(simpleConvertibleExcelFileBase, item.TextOptions, ref methodGetter);
 				return;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// A string reference (strRef: f, strCache) or a string literal (strLit: the cache alone) of an
 	/// xlsx chart, as the chart reader fills it and the writer writes it.
 	/// </summary>
-	internal class EvalFlags : FileActions
+	internal class TXlsxStringRef : FileActions
 	{
 		internal SquaresBrush q1739ba4c6da441dc90069093ead0eab7;
 
@@ -23,9 +23,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy with its own formula and cache.
 		/// </summary>
-		internal EvalFlags RemoveItemRec()
+		internal TXlsxStringRef RemoveItemRec()
 		{
-			EvalFlags result = new EvalFlags();
+			TXlsxStringRef result = new TXlsxStringRef();
 			GenTypedArg(result);
 			if (q1739ba4c6da441dc90069093ead0eab7 != null) result.q1739ba4c6da441dc90069093ead0eab7 = q1739ba4c6da441dc90069093ead0eab7.Homogenize();
 			return result;

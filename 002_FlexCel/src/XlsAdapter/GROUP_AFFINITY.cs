@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
     {
 
         internal bool enabled;
-        internal DebuggerTarget target;
+        internal TXlsxNumberRef target;
 
         internal WrappingReader GetDirective()
         {
@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref bool r545f07f5fb114ea7bdbd8a4ae8ff4bed => ref enabled;
-        internal ref DebuggerTarget lac8939332644404c952d629907ba7d68 => ref target;
+        internal ref TXlsxNumberRef lac8939332644404c952d629907ba7d68 => ref target;
         #endregion
     }
 

@@ -168,8 +168,8 @@ namespace FlexCel.XlsAdapter
             if (!string.IsNullOrEmpty(series.CategoriesDefinition))
             {
                 cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.o383423224a4b48bf9645884e8c7b4480);
-                cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new DebuggerTarget();
-                ((DebuggerTarget)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
+                cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxNumberRef();
+                ((TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
                 cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.CategoriesDefinition);
             }
             else if (series.CategoriesValues != null)
@@ -179,8 +179,8 @@ namespace FlexCel.XlsAdapter
                 if (TXlsxChartWriter.CreateTables(series.CategoriesValues))
                 {
                     cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6);
-                    cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new DebuggerTarget();
-                    DebuggerTarget numCategories = (DebuggerTarget)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
+                    cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxNumberRef();
+                    TXlsxNumberRef numCategories = (TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
                     numCategories.aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
                     numCategories.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7 = new GivenCodeThen[series.CategoriesValues.Length];
                     for (int i = 0; i < series.CategoriesValues.Length; i++)
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
         internal static WrappingReader AddHorzJoin(ExcelFile xls, int sheet, string definition, object[] values, string[] formats)
         {
             WrappingReader reader = new WrappingReader();
-            reader.lac8939332644404c952d629907ba7d68 = new DebuggerTarget();
+            reader.lac8939332644404c952d629907ba7d68 = new TXlsxNumberRef();
             reader.lac8939332644404c952d629907ba7d68.aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
 
             // A non-empty definition takes priority over literal values. When both are null or
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
                 case PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2:
                     return FindFieldInfo(((TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7, getFormats, out formats);
                 case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
-                    return ApplyAndSwap(((DebuggerTarget)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2, getFormats, out formats);
+                    return ApplyAndSwap(((TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2, getFormats, out formats);
             }
 
             return null;

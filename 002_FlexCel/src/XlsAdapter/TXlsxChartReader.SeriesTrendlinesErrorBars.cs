@@ -219,10 +219,10 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
 FlexCel.XlsAdapter.TypeOfField multiLevelRef; EmitStatement (out multiLevelRef);
 data.ab4386d26421541469c36793c210fb47a = multiLevelRef;
        break;  case "numRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.o383423224a4b48bf9645884e8c7b4480);
-FlexCel.XlsAdapter.DebuggerTarget numberRef; SetRange (out numberRef);
+FlexCel.XlsAdapter.TXlsxNumberRef numberRef; SetRange (out numberRef);
 data.ab4386d26421541469c36793c210fb47a = numberRef;
        break;  case "numLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6);
-FlexCel.XlsAdapter.DebuggerTarget numberLiteral; Overflow (out numberLiteral);
+FlexCel.XlsAdapter.TXlsxNumberRef numberLiteral; Overflow (out numberLiteral);
 data.ab4386d26421541469c36793c210fb47a = numberLiteral;
        break;  case "strRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f);
 FlexCel.XlsAdapter.TXlsxStringRef stringRef; GetBoolValue (out stringRef);
@@ -274,9 +274,9 @@ SetRange (out numbers.lac8939332644404c952d629907ba7d68);
 Overflow (out numbers.lac8939332644404c952d629907ba7d68);
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
-private void SetRange ( out FlexCel.XlsAdapter.DebuggerTarget reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void SetRange ( out FlexCel.XlsAdapter.TXlsxNumberRef reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-       reference = new FlexCel.XlsAdapter.DebuggerTarget();
+       reference = new FlexCel.XlsAdapter.TXlsxNumberRef();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);
        break;  case "numCache": HashSmall (out reference.aa5d056dca681436fa57a4de5f42958b2);
        break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
@@ -286,7 +286,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
 /// A number literal is stored in the same type as a number reference, with the formula left unset
 /// and only the cache filled.
 /// </summary>
-private void Overflow ( out FlexCel.XlsAdapter.DebuggerTarget literal) { literal = new FlexCel.XlsAdapter.DebuggerTarget();
+private void Overflow ( out FlexCel.XlsAdapter.TXlsxNumberRef literal) { literal = new FlexCel.XlsAdapter.TXlsxNumberRef();
  HashSmall ( out literal.aa5d056dca681436fa57a4de5f42958b2); }
     }
 }

@@ -1379,7 +1379,7 @@ namespace FlexCel.XlsAdapter
                     AutoMap("strLit", ((TXlsxStringRef)data.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7);
                     break;
                 case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
-                    TestEndObject("numLit", ((DebuggerTarget)data.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2);
+                    TestEndObject("numLit", ((TXlsxNumberRef)data.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2);
                     break;
             }
 
@@ -1501,7 +1501,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void NthFrom(DebuggerTarget data)
+        private void NthFrom(TXlsxNumberRef data)
         {
             if (data == null) return;
 

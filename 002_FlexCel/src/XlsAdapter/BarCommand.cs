@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ConnectTo(new NullableInfo(hexBin));
 					break;
 				case 2198:
-					ConstantField.SetIsRequired(LeafFieldList.ModifyStack(hexBin, tnRowFlags, StackFrameNode.SchemeField));
+					ConstantField.SetIsRequired(TThemeRecord.ModifyStack(hexBin, tnRowFlags, StackFrameNode.SchemeField));
 					break;
 				case 2189:
 					ConstantField.DecodeBlob(new StringUtils(t, hexBin));

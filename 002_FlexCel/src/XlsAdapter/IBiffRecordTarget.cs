@@ -457,7 +457,7 @@ namespace FlexCel.XlsAdapter
 		void SetHoleState(CookieValue record);
 
 		/// <summary>Takes record 2198; TargetRuntime.GetReference in the copy fed by ResponseStatus.</summary>
-		void SetIsRequired(LeafFieldList record);
+		void SetIsRequired(TThemeRecord record);
 
 		/// <summary>Takes record 433; TargetRuntime.Install in the copy fed by ResponseStatus.</summary>
 		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);

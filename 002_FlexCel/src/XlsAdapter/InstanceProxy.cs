@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	internal abstract class InstanceProxy
 	{
 		internal abstract void GetValueText(FlexCel.Core.TObjectProperties s);
-		internal abstract void GetStoryboard(LeafFieldList b, bool addedValues);
+		internal abstract void GetStoryboard(TThemeRecord b, bool addedValues);
 		internal abstract VenueResponse ConsAddsAtEnd();
 		internal abstract void OnCanceled(TSheet b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
 		internal abstract void CopyToEvents(TextLocation b);

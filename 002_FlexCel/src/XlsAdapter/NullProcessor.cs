@@ -236,8 +236,8 @@ namespace FlexCel.XlsAdapter
 		{
 			TTheme theme = FWorkbook._WorkbookData.ElementTypes.ForwardReader ?? new TTheme();
 			string standardFormatScheme = null;
-			LeafFieldList standard = null;
-			if (LeafFieldList.ReadUnicode(TTheme.Version2007, out standard) && standard.ForwardReader != null && standard.ForwardReader.Elements != null)
+			TThemeRecord standard = null;
+			if (TThemeRecord.ReadUnicode(TTheme.Version2007, out standard) && standard.ForwardReader != null && standard.ForwardReader.Elements != null)
 			{
 				standardFormatScheme = standard.ForwardReader.Elements.FormatSchemeXml;
 			}

@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 		/// reader holds the theme document itself (the stock themes). A package with no theme part leaves the theme
 		/// as it was.
 		/// </summary>
-		internal void DeviceCodeADAL(LeafFieldList themeRecord, bool fromPackage)
+		internal void DeviceCodeADAL(TThemeRecord themeRecord, bool fromPackage)
 		{
 			if (themeRecord.ForwardReader == null) themeRecord.ForwardReader = new TTheme();
 			TTheme theme = themeRecord.ForwardReader;

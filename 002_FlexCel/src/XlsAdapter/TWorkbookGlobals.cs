@@ -48,7 +48,7 @@ internal partial class TWorkbookGlobals
 		_sheetDictionary = new Router3();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
-		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
+		if (!TThemeRecord.ReadUnicode(124226, out ElementTypes)) ElementTypes = new TThemeRecord();
 		TimeSpanField = new FlexCel.Core.TTokenCache();
 		WriteFloat = new AlbumCase();
 		CustomXmlParts = new AlbumCase();
@@ -277,7 +277,7 @@ internal partial class TWorkbookGlobals
 	internal ErrorDialog XmlnsNamespace;
 	internal TgaExporter pe38d76f54333440bb7753f62507f6608;
 	/// <summary>The theme.</summary>
-	internal LeafFieldList ElementTypes;
+	internal TThemeRecord ElementTypes;
 	/// <summary>
 	/// The theme as the theme record parsed it, under the name the xlsx reader and writer and XlsFile use
 	/// (its theme version, and the file format that version gives).

@@ -439,7 +439,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    internal override void GetStoryboard(LeafFieldList fieldList, bool flag)
+    internal override void GetStoryboard(TThemeRecord fieldList, bool flag)
     {
         hdd89358879854e3b8bfebde1834c851b.DeviceCodeADAL(fieldList, flag);
     }

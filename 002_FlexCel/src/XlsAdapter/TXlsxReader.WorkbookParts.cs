@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 			// theme; then the theme part of the package, if any, is read over it through GetStoryboard
 			// (a workbook may change the stock theme). The raw version number is kept below in either
 			// case so it can be written back unchanged.
-			if (LeafFieldList.ReadUnicode(themeVersion, out LeafFieldList theme))
+			if (TThemeRecord.ReadUnicode(themeVersion, out TThemeRecord theme))
 			{
 				workbook.ElementTypes = theme;
 			}

@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
             WasContentSet.DoMarkTask = Component2.TimeRemaining;
 		}
 
-        public void SetIsRequired(LeafFieldList Sensitive)
+        public void SetIsRequired(TThemeRecord Sensitive)
         {
             ActiveLambdas.ElementTypes = Sensitive;
         }

@@ -5,12 +5,12 @@ using System.IO;
 
 namespace FlexCel.XlsAdapter
 {
-	#region LeafFieldList
+	#region TThemeRecord
 	/// <summary>
 	/// Theme record that keeps the raw theme bytes, a parsed theme and the feature flags; raw bytes
 	/// are split into continuation records when written.
 	/// </summary>
-	internal class LeafFieldList : XshdColor
+	internal class TThemeRecord : XshdColor
 	{
 		private const int FILE_HEADER_SIZE = 16;
         private const int buffer_size = 12;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         internal byte[] fListLog;
         internal TTheme ForwardReader;
 		#region Constructors
-		internal LeafFieldList()
+		internal TThemeRecord()
         {
             ForwardReader = new TTheme();
         }
@@ -33,14 +33,14 @@ namespace FlexCel.XlsAdapter
         /// A payload whose version tag matches a stock theme reuses a copy of that theme and skips
         /// parsing.
         /// </summary>
-        public static LeafFieldList ModifyStack(byte[] data, EnumClass continueRecords, Router2 QueryBuilder) 
+        public static TThemeRecord ModifyStack(byte[] data, EnumClass continueRecords, Router2 QueryBuilder) 
         { 
             if (ReadUnicode(PreserveTag(data), out var bItem)) return bItem;
-            return new LeafFieldList(data, continueRecords, QueryBuilder);
+            return new TThemeRecord(data, continueRecords, QueryBuilder);
         } 
 
 
-        internal LeafFieldList(byte[] data, EnumClass continueRecords, Router2 VarEof)
+        internal TThemeRecord(byte[] data, EnumClass continueRecords, Router2 VarEof)
         {
             // The parsed theme is built by the parse step, which also appends continuation data.
             ForwardReader = null;
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copy constructor; theme and byte array are cloned so the copy shares no mutable state.
         /// </summary>
-        private LeafFieldList(TTheme theme, byte[] data, TKeptXmlElementList dontAllow, TKeptXmlElementList dontAllowFront, TKeptXmlElementList mapQuote, TKeptXmlElementList mapQuoteFragmentCache, TKeptXmlElementList loose, TKeptXmlElementList looseBSerializer)
+        private TThemeRecord(TTheme theme, byte[] data, TKeptXmlElementList dontAllow, TKeptXmlElementList dontAllowFront, TKeptXmlElementList mapQuote, TKeptXmlElementList mapQuoteFragmentCache, TKeptXmlElementList loose, TKeptXmlElementList looseBSerializer)
         {
             if (theme == null) ForwardReader = null;
             else ForwardReader = theme.Clone();
@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
 		/// Loads the stock theme for each file format from the embedded zip, keyed by theme
 		/// version.
 		/// </summary>
-		private static Dictionary<int, LeafFieldList> SetupBase()
+		private static Dictionary<int, TThemeRecord> SetupBase()
 		{
-			Dictionary<int, LeafFieldList> res = new Dictionary<int, LeafFieldList>();
+			Dictionary<int, TThemeRecord> res = new Dictionary<int, TThemeRecord>();
 
             using (TZippyReader r = new TZippyReader(true))
             {
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
                                 using (var fr = UserData.OperatorIs(mems, false))
                                 {
                                     InstanceProxy s3 = StackFrameNode.SchemeField.Close3(fr, null);
-                                    LeafFieldList tt = new LeafFieldList();
+                                    TThemeRecord tt = new TThemeRecord();
                                     s3.GetStoryboard(tt, false);
                                     // Version comes from the file format, so formats sharing a
                                     // file map to their own version keys.
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 	        }
 	    }
 
-        private static readonly Dictionary<int, LeafFieldList> fVersionTag = SetupBase();
+        private static readonly Dictionary<int, TThemeRecord> fVersionTag = SetupBase();
 
         private void Substitute1(EnumClass clsThemeElements)
         {
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 
         protected override XshdColor CheckBase(TCopyContext workflow)
         {
-            return new LeafFieldList(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
+            return new TThemeRecord(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
         }
 
         /// <summary>
@@ -354,11 +354,11 @@ namespace FlexCel.XlsAdapter
             fListLog = null;
         }
 
-        public static bool ReadUnicode(int themeVersion, out LeafFieldList asDecorator)
+        public static bool ReadUnicode(int themeVersion, out TThemeRecord asDecorator)
         {
             bool res = fVersionTag.TryGetValue(themeVersion, out asDecorator);
             // The stock entry is copied, so callers never change the shared cached instance.
-            asDecorator = (LeafFieldList)NotOutputJson1(asDecorator, null);
+            asDecorator = (TThemeRecord)NotOutputJson1(asDecorator, null);
             return res;
         } 
 	}

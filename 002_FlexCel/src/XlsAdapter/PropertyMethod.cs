@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class DockToolButton
     {
-        private readonly FakeBehavior CommandConfig;
+        private readonly TShapeOptionKind CommandConfig;
         private readonly int ArgType;
         private readonly byte[] IndexerName;
         private readonly PdbScope UnitNormalizer;
@@ -563,29 +563,29 @@ namespace FlexCel.XlsAdapter
         public DockToolButton(bool mayDropDups)
         {
             if (mayDropDups)
-                CommandConfig = FakeBehavior.FCVTCIL;
+                CommandConfig = TShapeOptionKind.FCVTCIL;
             else
-                CommandConfig = FakeBehavior.NullHandle;
+                CommandConfig = TShapeOptionKind.NullHandle;
 
         }
 
         public DockToolButton(int width)
         {
-            CommandConfig = FakeBehavior.ImageWidth;
+            CommandConfig = TShapeOptionKind.ImageWidth;
 
             ArgType = width;
         }
 
         public DockToolButton(PdbScope onThemeMap)
         {
-            CommandConfig = FakeBehavior.Regions;
+            CommandConfig = TShapeOptionKind.Regions;
 
             UnitNormalizer = onThemeMap;
         }
 
         public DockToolButton(bool keepContentType, byte[] mD5)
         {
-            CommandConfig = FakeBehavior.Occurs;
+            CommandConfig = TShapeOptionKind.Occurs;
 
             IndexerName = mD5;
             if (keepContentType)
@@ -615,10 +615,10 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void OnTextChanged(FakeBehavior propertyKind)
+        private void OnTextChanged(TShapeOptionKind propertyKind)
         {
             if (CommandConfig != propertyKind)
-                FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, new object[] { BaseType.EnumGetName<FakeBehavior>(propertyKind), BaseType.EnumGetName<FakeBehavior>(CommandConfig) });
+                FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, new object[] { BaseType.EnumGetName<TShapeOptionKind>(propertyKind), BaseType.EnumGetName<TShapeOptionKind>(CommandConfig) });
         }
 
         public static DockToolButton AppDomain
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                OnTextChanged(FakeBehavior.ImageWidth);
+                OnTextChanged(TShapeOptionKind.ImageWidth);
                 return ArgType;
             }
         }
@@ -642,7 +642,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                OnTextChanged(FakeBehavior.Regions);
+                OnTextChanged(TShapeOptionKind.Regions);
                 return UnitNormalizer;
             }
         }
@@ -651,7 +651,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                OnTextChanged(FakeBehavior.Occurs);
+                OnTextChanged(TShapeOptionKind.Occurs);
                 return IndexerName;
             }
         }
@@ -661,7 +661,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                OnTextChanged(FakeBehavior.Occurs);
+                OnTextChanged(TShapeOptionKind.Occurs);
                 return ArgType != 0;
             }
         }
@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return CommandConfig == FakeBehavior.ImageWidth;
+                return CommandConfig == TShapeOptionKind.ImageWidth;
             }
         }
 
@@ -680,7 +680,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return CommandConfig == FakeBehavior.Regions;
+                return CommandConfig == TShapeOptionKind.Regions;
             }
         }
 
@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return CommandConfig == FakeBehavior.Occurs;
+                return CommandConfig == TShapeOptionKind.Occurs;
             }
         }
 
@@ -696,7 +696,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return CommandConfig == FakeBehavior.FCVTCIL;
+                return CommandConfig == TShapeOptionKind.FCVTCIL;
             }
         }
 
@@ -731,15 +731,15 @@ namespace FlexCel.XlsAdapter
             if (CommandConfig != gr.CommandConfig) return false;
             switch (CommandConfig)
             {
-                case FakeBehavior.NullHandle:
-                    return gr.CommandConfig == FakeBehavior.NullHandle;
-                case FakeBehavior.ImageWidth:
+                case TShapeOptionKind.NullHandle:
+                    return gr.CommandConfig == TShapeOptionKind.NullHandle;
+                case TShapeOptionKind.ImageWidth:
                     return gr.HasWidth && ArgType == gr.ArgType;
-                case FakeBehavior.Regions:
+                case TShapeOptionKind.Regions:
                     return gr.HasBigEvents && object.Equals(UnitNormalizer, gr.UnitNormalizer);
-                case FakeBehavior.Occurs:
+                case TShapeOptionKind.Occurs:
                     return gr.TestMapReduce && ArgType == gr.ArgType && IndexerName == gr.IndexerName;
-                case FakeBehavior.FCVTCIL:
+                case TShapeOptionKind.FCVTCIL:
                     return gr.TestLock;
                 default:
                     return false;
@@ -752,15 +752,15 @@ namespace FlexCel.XlsAdapter
         {
             switch (CommandConfig)
             {
-                case FakeBehavior.NullHandle:
+                case TShapeOptionKind.NullHandle:
                     return 0;
-                case FakeBehavior.ImageWidth:
+                case TShapeOptionKind.ImageWidth:
                     return FlexCel.Core.HashCombiner.SetProcedures(ArgType);
-                case FakeBehavior.Regions:
+                case TShapeOptionKind.Regions:
                     return Add.GetHashCode();
-                case FakeBehavior.Occurs:
+                case TShapeOptionKind.Occurs:
                     return Bytes.GetHashCode();
-                case FakeBehavior.FCVTCIL:
+                case TShapeOptionKind.FCVTCIL:
                     return 1;
                 default:
                     return FlexCel.Core.HashCombiner.SetProcedures((int)CommandConfig);

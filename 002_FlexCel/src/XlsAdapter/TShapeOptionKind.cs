@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The kind of value a shape option holds (DockToolButton): the typed getters of an option throw
 	/// when asked for another kind than the one it was made with.
 	/// </summary>
-	internal enum FakeBehavior
+	internal enum TShapeOptionKind
 	{
 		/// <summary>No value (an option made with DockToolButton(false)).</summary>
 		NullHandle,

@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 
 				shapeId++;
 				// The picture's image in the workbook's store, from the child's own shape options, as WriteObjects links it.
-				int blipIndex = child.ObjectType != TObjectType.Picture ? 0 : BehaviorNode.FindMembers(objects.RefType, 0, child.ObjectPathAbsolute).GetListRoot<TShapeOptionsRecord>().GetValue2(TShapeOption.pib);
+				int blipIndex = child.ObjectType != TObjectType.Picture ? 0 : TDrawingObjectPath.FindMembers(objects.RefType, 0, child.ObjectPathAbsolute).GetListRoot<TShapeOptionsRecord>().GetValue2(TShapeOption.pib);
 				Client2 chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
 				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(child, "Chart", shapeId), childXfrm);
 				else if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm, objects, chartHost);

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			// point fails early with a loading error when it is absent.
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s =  BehaviorNode.FindMembers(RefType, cell, entry);
+			TContainerRecord s =  TDrawingObjectPath.FindMembers(RefType, cell, entry);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<NameMatcher>();
 			if (s2 == null) return GetShortName(s, ansi);
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s = BehaviorNode.FindMembers(RefType, row, column);
+			TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, row, column);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				TContainerRecord s = BehaviorNode.FindMembers(RefType, column, entry);
+				TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, column, entry);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s = BehaviorNode.FindMembers(RefType, row, column);
+			TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, row, column);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				TContainerRecord s = BehaviorNode.FindMembers(RefType, column, entry);
+				TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, column, entry);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s = BehaviorNode.FindMembers(RefType, index, row);
+			TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, index, row);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s = BehaviorNode.FindMembers(RefType, id, name);
+			TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, id, name);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			TContainerRecord s = BehaviorNode.FindMembers(RefType, first, amount);
+			TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, first, amount);
 			if (s == null) return ;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return;

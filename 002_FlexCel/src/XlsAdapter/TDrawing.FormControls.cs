@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				TContainerRecord s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+				TContainerRecord s = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}

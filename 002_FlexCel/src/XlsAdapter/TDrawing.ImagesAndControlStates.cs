@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
 		internal void ForwardRequest(ExcelFile xls, int ViewToRender, string ActiveName, int ColorPerSeriesType, string ColorPerPointName)
 		{
-			TContainerRecord HeaderNode = BehaviorNode.FindMembers(RefType, ColorPerSeriesType, ColorPerPointName);
+			TContainerRecord HeaderNode = TDrawingObjectPath.FindMembers(RefType, ColorPerSeriesType, ColorPerPointName);
 			if (HeaderNode == null) return;
 			TClientData Root = HeaderNode.GetListRoot<TClientData>();
 			if (Root == null) return;
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, Valid, BlockLock);
+			TContainerRecord Symbol = TDrawingObjectPath.FindMembers(RefType, Valid, BlockLock);
 			// An unknown control, or one that is not of the requested type, reads as Indeterminate
 			// and not Unchecked.
 			if (Symbol == null) return TCheckboxState.Indeterminate;
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, SubnodeSym, TmpBlocksize);
+			TContainerRecord Symbol = TDrawingObjectPath.FindMembers(RefType, SubnodeSym, TmpBlocksize);
 			if (Symbol == null) return 0;
 			List<TClientData> rst;
 			if (!RefType.IsEnumerated.NameForType(Symbol as TShapeContainer, out rst, CanImplicitCast)) return 0;
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			Symbol = BehaviorNode.FindMembers(RefType, iden, TmpBlocksize);
+			Symbol = TDrawingObjectPath.FindMembers(RefType, iden, TmpBlocksize);
 			if (Symbol == null) return false;
 			for (int i = 0; i < Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
 			{
@@ -396,7 +396,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, Action, ops);
+			TContainerRecord Symbol = TDrawingObjectPath.FindMembers(RefType, Action, ops);
 			// A missing control returns 0, the same value a real control can return.
 			if (Symbol == null) return 0;
 
@@ -415,7 +415,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			vlink = BehaviorNode.FindMembers(RefType, inputNumber, fromStr);
+			vlink = TDrawingObjectPath.FindMembers(RefType, inputNumber, fromStr);
 			if (vlink == null) return;
 
 			TClientData Root = vlink.GetListRoot<TClientData>();
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			TContainerRecord f = BehaviorNode.FindMembers(RefType, Number, Param);
+			TContainerRecord f = TDrawingObjectPath.FindMembers(RefType, Number, Param);
 			if (f == null) return 0;
 
 			TClientData Root = f.GetListRoot<TClientData>();
@@ -450,7 +450,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			Symbol = BehaviorNode.FindMembers(RefType, NodeName, PtrSym);
+			Symbol = TDrawingObjectPath.FindMembers(RefType, NodeName, PtrSym);
 			if (Symbol == null) return;
 
 			TClientData Root = Symbol.GetListRoot<TClientData>();

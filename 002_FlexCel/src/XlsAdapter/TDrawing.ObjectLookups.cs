@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
             // Returns the CharsUsed position of the object found by index or path, or -1 when it
             // cannot be found.
-            TContainerRecord i = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+            TContainerRecord i = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
 			if (i == null) return -1;
 
 			TDrawingRecord j = i;
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
             // Throws when no drawing data is loaded, or when nothing matches the index or path.
             if (RefType.Payment == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            TContainerRecord p = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+            TContainerRecord p = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
             if (p == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 			}
 
             // A container passed by the caller takes precedence over the index/path lookup.
-            TContainerRecord p = container == null ? BehaviorNode.FindMembers(RefType, objectIndex, objectPath) : container;
+            TContainerRecord p = container == null ? TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath) : container;
 			if (p == null)
 			{
 				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);

@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
             if (RefType.Payment == null)
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            TContainerRecord loopStack = BehaviorNode.FindMembers(RefType, variable, name);
+            TContainerRecord loopStack = TDrawingObjectPath.FindMembers(RefType, variable, name);
             if (loopStack == null) return null;
 
             if (loopStack.CompilerMagic == null) return null;
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
             if (RefType.Payment == null)
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            TContainerRecord loopStack = BehaviorNode.FindMembers(RefType, line, c);
+            TContainerRecord loopStack = TDrawingObjectPath.FindMembers(RefType, line, c);
             if (loopStack == null) XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, c);
 
             TContainerRecord toThrow = loopStack.ParentStack;

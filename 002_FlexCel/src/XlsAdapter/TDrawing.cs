@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
                 // A path lookup that finds nothing leaves the sheet unchanged without raising an
                 // error. The index path below has no such check, and SetMethodProps ignores a null
                 // shape.
-                TContainerRecord node = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord node = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
                 if (node == null)
                 {
                     return;
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
         {
             if (byPath)
             {
-                TContainerRecord implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord implicitCast = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
                 if (implicitCast == null)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
         {
             if (byPath)
             {
-                TContainerRecord implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord implicitCast = TDrawingObjectPath.FindMembers(RefType, objectIndex, objectPath);
                 if (implicitCast == null)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The index of the shapes of one drawing by name and by id, which object paths use: "@name" finds
 	/// the shape of that name (when no other shape has it) and "|id" the shape of that id
-	/// (BehaviorNode.FindMembers). A shape's options record (TShapeOptionsRecord) registers itself by name when
+	/// (TDrawingObjectPath.FindMembers). A shape's options record (TShapeOptionsRecord) registers itself by name when
 	/// its name is loaded or set, and by id when its shape record is known; it leaves the index when it
 	/// is closed or renamed. This is the index the xlsx side keeps in CharSerializer, for the records of
 	/// an xls drawing.

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Resolves a path string to a nested drawing object on a sheet: by index path, by name or by
 	/// id.
 	/// </summary>
-	static class BehaviorNode
+	static class TDrawingObjectPath
 	{
 		internal static TContainerRecord FindMembers(TDrawingContext simpleAPI, int iAttachment, string endComment)
 		{

@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
 				{
 					#region Pdf
-					case "custUnit": disp.type = BadDest.none; disp.custUnit = AddOperator(); break;
+					case "custUnit": disp.type = TXlsxDisplayUnit.none; disp.custUnit = AddOperator(); break;
 
 					case "builtInUnit": disp.type = LoadModuleFile(); disp.custUnit = 0; break;
 
@@ -314,33 +314,33 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unlisted names, and a missing attribute, map to none, the same type a custom unit uses.
 		/// </summary>
-		private BadDest LoadModuleFile()
+		private TXlsxDisplayUnit LoadModuleFile()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "hundreds": return BadDest.hundreds;
+				case "hundreds": return TXlsxDisplayUnit.hundreds;
 
-				case "thousands": return BadDest.thousands;
+				case "thousands": return TXlsxDisplayUnit.thousands;
 
-				case "tenThousands": return BadDest.tenThousands;
+				case "tenThousands": return TXlsxDisplayUnit.tenThousands;
 
-				case "hundredThousands": return BadDest.hundredThousands;
+				case "hundredThousands": return TXlsxDisplayUnit.hundredThousands;
 
-				case "millions": return BadDest.millions;
+				case "millions": return TXlsxDisplayUnit.millions;
 
-				case "tenMillions": return BadDest.tenMillions;
+				case "tenMillions": return TXlsxDisplayUnit.tenMillions;
 
-				case "hundredMillions": return BadDest.hundredMillions;
+				case "hundredMillions": return TXlsxDisplayUnit.hundredMillions;
 
-				case "billions": return BadDest.billions;
+				case "billions": return TXlsxDisplayUnit.billions;
 
-				case "trillions": return BadDest.trillions;
+				case "trillions": return TXlsxDisplayUnit.trillions;
 				#endregion
 
-				default: return BadDest.none;
+				default: return TXlsxDisplayUnit.none;
 			}
 		}
 

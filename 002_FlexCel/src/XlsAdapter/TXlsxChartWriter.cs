@@ -2365,7 +2365,7 @@ namespace FlexCel.XlsAdapter
         {
             if (data == null) return;
             context.Test1747("dispUnits");
-            if (data.t70616222462c4323bf9bed1b41a946fb == BadDest.Ryo)
+            if (data.t70616222462c4323bf9bed1b41a946fb == TXlsxDisplayUnit.Ryo)
                 DisplayModal("custUnit", data.w8c2471aaf5ee4494b5cbb7257550e731);
             else
                 TranslateEvent(data.t70616222462c4323bf9bed1b41a946fb);
@@ -2375,26 +2375,26 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void TranslateEvent(BadDest builtInUnit)
+        private void TranslateEvent(TXlsxDisplayUnit builtInUnit)
         {
             context.Test1747("builtInUnit");
             context.LoadBindings("val", ApplyRectangle(builtInUnit));
             context.BothWays();
         }
 
-        private string ApplyRectangle(BadDest data)
+        private string ApplyRectangle(TXlsxDisplayUnit data)
         {
             switch (data)
             {
-                case BadDest.a0d288928077a4bdd81f2f0847e01eb89: return "hundreds";
-                case BadDest.ba46e830d4be8416fabf243eaaf88fc9a: return "thousands";
-                case BadDest.ya1cd2a8e416d4543b9b965f713079a1a: return "tenThousands";
-                case BadDest.m1d76b2fc01f548c082c3dbf0c4e97194: return "hundredThousands";
-                case BadDest.l43816a6fe0ab47048948967845c6723f: return "millions";
-                case BadDest.fa6cd81b5eff04a6dbbe3d7045507b13d: return "tenMillions";
-                case BadDest.u2b7ed0e16079454bae777eb398c6efa4: return "hundredMillions";
-                case BadDest.y24541f32432f41d38eb5cdd3121348e4: return "billions";
-                case BadDest.k3f3625c50a754db28f3e5bdece2b444b: return "trillions";
+                case TXlsxDisplayUnit.a0d288928077a4bdd81f2f0847e01eb89: return "hundreds";
+                case TXlsxDisplayUnit.ba46e830d4be8416fabf243eaaf88fc9a: return "thousands";
+                case TXlsxDisplayUnit.ya1cd2a8e416d4543b9b965f713079a1a: return "tenThousands";
+                case TXlsxDisplayUnit.m1d76b2fc01f548c082c3dbf0c4e97194: return "hundredThousands";
+                case TXlsxDisplayUnit.l43816a6fe0ab47048948967845c6723f: return "millions";
+                case TXlsxDisplayUnit.fa6cd81b5eff04a6dbbe3d7045507b13d: return "tenMillions";
+                case TXlsxDisplayUnit.u2b7ed0e16079454bae777eb398c6efa4: return "hundredMillions";
+                case TXlsxDisplayUnit.y24541f32432f41d38eb5cdd3121348e4: return "billions";
+                case TXlsxDisplayUnit.k3f3625c50a754db28f3e5bdece2b444b: return "trillions";
                 // A unit with no entry in this switch throws an internal error and does not write
                 // a default value.
                 default: FlxMessages.ThrowException(FlxErr.ErrInternal); return "";

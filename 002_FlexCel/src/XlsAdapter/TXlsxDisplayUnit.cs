@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The built-in display unit of a chart value axis (builtInUnit), or none when the axis has a custom unit
 	/// (custUnit), under the names the chart reader and writer use. Unknown names read as none.
 	/// </summary>
-	internal enum BadDest
+	internal enum TXlsxDisplayUnit
 	{
 		/// <summary>No built-in unit: the custom unit applies.</summary>
 		none = 0,

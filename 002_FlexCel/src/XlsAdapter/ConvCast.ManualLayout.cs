@@ -14,16 +14,16 @@ namespace FlexCel.XlsAdapter
 		internal InvertIfAction? invertIfAction;
 
 		/// <summary>Mode of the x coordinate (xMode).</summary>
-		internal ConsoleTable? XMode;
+		internal TXlsxLayoutMode? XMode;
 
 		/// <summary>Mode of the y coordinate (yMode).</summary>
-		internal ConsoleTable? YMode;
+		internal TXlsxLayoutMode? YMode;
 
 		/// <summary>Mode of the width (wMode).</summary>
-		internal ConsoleTable? WidthMode;
+		internal TXlsxLayoutMode? WidthMode;
 
 		/// <summary>Mode of the height (hMode).</summary>
-		internal ConsoleTable? HeightMode;
+		internal TXlsxLayoutMode? HeightMode;
 
 		/// <summary>Left of the element (x).</summary>
 		internal double? X1;
@@ -66,14 +66,14 @@ namespace FlexCel.XlsAdapter
 		// position of XlsxChart the others.
 		internal ref InvertIfAction? c92a17def8fdc4e91a16bf95203f3c3de => ref invertIfAction;
 		internal ref InvertIfAction? layoutTarget => ref invertIfAction;
-		internal ref ConsoleTable? na42011cad2294b90a3dfae85e9f353ac => ref XMode;
-		internal ref ConsoleTable? x => ref XMode;
-		internal ref ConsoleTable? g339458c4c379438aacdbb6eb03c0c81f => ref YMode;
-		internal ref ConsoleTable? html => ref YMode;
-		internal ref ConsoleTable? i5dc73a06789c48899eff18aa72c58d54 => ref WidthMode;
-		internal ref ConsoleTable? dubious => ref WidthMode;
-		internal ref ConsoleTable? l8c8295c7ac0c4d0786a787ebbd7a306c => ref HeightMode;
-		internal ref ConsoleTable? panel => ref HeightMode;
+		internal ref TXlsxLayoutMode? na42011cad2294b90a3dfae85e9f353ac => ref XMode;
+		internal ref TXlsxLayoutMode? x => ref XMode;
+		internal ref TXlsxLayoutMode? g339458c4c379438aacdbb6eb03c0c81f => ref YMode;
+		internal ref TXlsxLayoutMode? html => ref YMode;
+		internal ref TXlsxLayoutMode? i5dc73a06789c48899eff18aa72c58d54 => ref WidthMode;
+		internal ref TXlsxLayoutMode? dubious => ref WidthMode;
+		internal ref TXlsxLayoutMode? l8c8295c7ac0c4d0786a787ebbd7a306c => ref HeightMode;
+		internal ref TXlsxLayoutMode? panel => ref HeightMode;
 		internal ref double? eeb44327c9dfb4e5aa2ccc45c78c2f428 => ref X1;
 		internal ref double? Top2 => ref X1;
 		internal ref double? hafafb960fb69434d90f0e70a24d84e79 => ref Y1;

@@ -164,17 +164,17 @@ namespace FlexCel.XlsAdapter
         /// "factor" and any unrecognised or missing value map to the same member. Only "edge"
         /// differs.
         /// </summary>
-        private ConsoleTable ValueFor()
+        private TXlsxLayoutMode ValueFor()
         {
             var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch(value)
             {
                     case "edge":
-                        return ConsoleTable.cf57ee989134b49be923c28bdcedc41dc;
+                        return TXlsxLayoutMode.cf57ee989134b49be923c28bdcedc41dc;
                     case "factor":
                     default:
-                        return ConsoleTable.r36c5821e9a5e409e8033d6ecdb13e424;
+                        return TXlsxLayoutMode.r36c5821e9a5e409e8033d6ecdb13e424;
             }
         }
         /// <summary>

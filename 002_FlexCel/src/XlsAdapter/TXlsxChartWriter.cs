@@ -597,9 +597,9 @@ namespace FlexCel.XlsAdapter
         /// Every mode that is neither null nor Empty is written as "edge", whatever its actual
         /// value.
         /// </summary>
-        private void RemapToken(string tag, ConsoleTable? x)
+        private void RemapToken(string tag, TXlsxLayoutMode? x)
         {
-            if (x == null || (int)x == (int)ConsoleTable.Empty) return;
+            if (x == null || (int)x == (int)TXlsxLayoutMode.Empty) return;
             context.FindNextTool(tag, addComment : false);
             context.LoadBindings("val", "edge");
             context.BothWays();

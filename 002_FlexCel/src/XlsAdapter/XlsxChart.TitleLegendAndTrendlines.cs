@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
 			TestStringCtor(Workbook, value.TextOptions, ref u8b12c57f830c450cba4d9cdebffa9c69.Legend.TextOptions);
 		}
 		
-		private static TChartLayoutMode SetDetails(ConsoleTable? elTypeStyleDefinitions, TChartLayoutMode layoutFactorNeeded)
+		private static TChartLayoutMode SetDetails(TXlsxLayoutMode? elTypeStyleDefinitions, TChartLayoutMode layoutFactorNeeded)
 		{
 			return !elTypeStyleDefinitions.HasValue ? layoutFactorNeeded : ValidIfTrue(elTypeStyleDefinitions.Value);
 		}

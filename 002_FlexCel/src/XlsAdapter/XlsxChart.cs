@@ -561,30 +561,30 @@ namespace FlexCel.XlsAdapter
 		/// Auto has no stored value of its own, so in AsDeleteRight it is written the same as
 		/// Factor and reads back as Factor.
 		/// </summary>
-		private static TChartLayoutMode ValidIfTrue(ConsoleTable mode)
+		private static TChartLayoutMode ValidIfTrue(TXlsxLayoutMode mode)
 		{
 			switch(mode)
 			{
-				case ConsoleTable.XlsErrEnfOfFile:
+				case TXlsxLayoutMode.XlsErrEnfOfFile:
 					return TChartLayoutMode.Factor;
-				case ConsoleTable.XlsErrLackRecords:
+				case TXlsxLayoutMode.XlsErrLackRecords:
 					return TChartLayoutMode.Edge;
 				default:
 					return TChartLayoutMode.Auto;
 			}
 		}
 
-		private static ConsoleTable AsDeleteRight(TChartLayoutMode mode)
+		private static TXlsxLayoutMode AsDeleteRight(TChartLayoutMode mode)
 		{
 			switch (mode)
 			{
 				case TChartLayoutMode.Factor:
-					return ConsoleTable.XlsErrEnfOfFile;
+					return TXlsxLayoutMode.XlsErrEnfOfFile;
 				case TChartLayoutMode.Edge:
-					return ConsoleTable.XlsErrLackRecords;
+					return TXlsxLayoutMode.XlsErrLackRecords;
 				case TChartLayoutMode.Auto:
 				default:
-					return ConsoleTable.XlsErrEnfOfFile;
+					return TXlsxLayoutMode.XlsErrEnfOfFile;
 			}
 		}
 		#region Recordset conversions

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// How a coordinate of a chart's manual layout is measured (xMode, yMode, wMode, hMode). Factor, the default of the
 	/// file format, is not written; the other names are those the chart reader, writer and XlsxChart use.
 	/// </summary>
-	internal enum ConsoleTable
+	internal enum TXlsxLayoutMode
 	{
 		/// <summary>The value is relative to the default position or size ("factor", the default).</summary>
 		Factor = 0,

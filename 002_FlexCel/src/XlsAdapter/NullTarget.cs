@@ -52,22 +52,22 @@ namespace FlexCel.XlsAdapter
                     DatabaseSetup.EnsureIndex(ref dataStream, ref streamPos, header.Buffer, 0, header.Buffer.Length, tableIndex);
                     if (ReadGenericArg(header.Version))
                     {
-                        HomeView recordId = (HomeView)header.RecordId;
+                        TDrawingRecordType recordId = (TDrawingRecordType)header.RecordId;
                         switch (recordId)
                         {
-                            case HomeView.ReduceFunc:
+                            case TDrawingRecordType.ReduceFunc:
                                 parent.Children.UnDeleteFolder(new EditingMode(header, context, settings, parent));
                                 break;
 
-                            case HomeView.StateExpandUp:
+                            case TDrawingRecordType.StateExpandUp:
                                 parent.Children.UnDeleteFolder(new PreludeScript(header, context, settings, parent));
                                 break;
 
-                            case HomeView.Century:
+                            case TDrawingRecordType.Century:
                                 parent.Children.UnDeleteFolder(new TShapeContainer(header, context, settings, parent));
                                 break;
 
-                            case HomeView.TheFormatter:
+                            case TDrawingRecordType.TheFormatter:
                                 parent.Children.UnDeleteFolder(new TypeTreeNode(header, context, settings, parent));
                                 break;
 
@@ -78,18 +78,18 @@ namespace FlexCel.XlsAdapter
                     }
                     else
                     {
-                        HomeView recordId = (HomeView)header.RecordId;
+                        TDrawingRecordType recordId = (TDrawingRecordType)header.RecordId;
                         switch (recordId)
                         {
-                            case HomeView.DelegateTypes:
+                            case TDrawingRecordType.DelegateTypes:
                                 parent.Children.UnDeleteFolder(new TClientData(header, context, settings, parent));
                                 break;
 
-                            case HomeView.StartY:
+                            case TDrawingRecordType.StartY:
                                 parent.Children.UnDeleteFolder(new NameMatcher(header, context, settings, parent));
                                 break;
 
-                            case HomeView.TextMiddle:
+                            case TDrawingRecordType.TextMiddle:
                                 // The useDumpingHandler flag takes precedence over proxyOption for
                                 // this record kind.
                                 if (useDumpingHandler) { parent.Children.UnDeleteFolder(new DumpingHandler(header, context, settings, parent)); break; }
@@ -97,31 +97,31 @@ namespace FlexCel.XlsAdapter
                                 parent.Children.UnDeleteFolder(proxy);
                                 break;
 
-                            case HomeView.FirstUpper:
+                            case TDrawingRecordType.FirstUpper:
                                 parent.Children.UnDeleteFolder(new TableConstants(header, context, settings, parent));
                                 break;
 
-                            case HomeView.MyType:
+                            case TDrawingRecordType.MyType:
                                 parent.Children.UnDeleteFolder(new PdbScope(header, context, settings, parent));
                                 break;
 
-                            case HomeView.IsInType:
+                            case TDrawingRecordType.IsInType:
                                 parent.Children.UnDeleteFolder(new ClientMap(header, context, settings, parent));
                                 break;
 
-                            case HomeView.UrlRegex:
+                            case TDrawingRecordType.UrlRegex:
                                 parent.Children.UnDeleteFolder(new PropertyMethod(header, context, settings, parent));
                                 break;
 
-                            case HomeView.OPTIONS:
+                            case TDrawingRecordType.OPTIONS:
                                 parent.Children.UnDeleteFolder(new EventLogTarget(header, context, settings, parent));
                                 break;
 
-                            case HomeView.UrlElement:
+                            case TDrawingRecordType.UrlElement:
                                 parent.Children.UnDeleteFolder(new RouteFixture(header, context, settings, parent));
                                 break;
 
-                            case HomeView.SteerVeryClear:
+                            case TDrawingRecordType.SteerVeryClear:
                                 TShapeOptionsRecord origin = new TShapeOptionsRecord(header, context, settings, parent);
                                 parent.Children.UnDeleteFolder(origin);
                                 origin.DoRound();
@@ -129,29 +129,29 @@ namespace FlexCel.XlsAdapter
 
                             // The new record is handed the immediately preceding sibling only when
                             // that sibling is a TShapeOptionsRecord; otherwise it gets null.
-                            case HomeView.AddHandler:
+                            case TDrawingRecordType.AddHandler:
                                 TShapeOptionsRecord previous = null;
                                 if (parent.Children.Count > 0) { previous = parent.Children[parent.Children.Count - 1] as TShapeOptionsRecord; }
                                 parent.Children.UnDeleteFolder(new BlackBranchVal(header, context, settings, parent, previous));
                                 break;
 
-                            case HomeView.After:
+                            case TDrawingRecordType.After:
                                 parent.Children.UnDeleteFolder(new CaptureNode(header, context, settings, parent));
                                 break;
 
-                            case HomeView.DirectCall:
+                            case TDrawingRecordType.DirectCall:
                                 parent.Children.UnDeleteFolder(new AlphaFixture(header, context, settings, parent));
                                 break;
 
-                            case HomeView.CurrentModule:
+                            case TDrawingRecordType.CurrentModule:
                                 parent.Children.UnDeleteFolder(new FakeFileSystem(header, context, settings, parent));
                                 break;
 
-                            case HomeView.CursorZoomOut:
+                            case TDrawingRecordType.CursorZoomOut:
                                 parent.Children.UnDeleteFolder(new TypeConverter(header, context, settings, parent));
                                 break;
 
-                            case HomeView.ModeRaw:
+                            case TDrawingRecordType.ModeRaw:
                                 parent.Children.UnDeleteFolder(new DynamicSchema(header, context, settings, parent));
                                 break;
 

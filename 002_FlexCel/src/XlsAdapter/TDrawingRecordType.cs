@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// (<see cref="NullTarget"/>) makes a record of its own kind for; any other type is read as a
 	/// plain container or record.
 	/// </summary>
-	internal enum HomeView
+	internal enum TDrawingRecordType
 	{
 		/// <summary>Picture store container (<see cref="EditingMode"/>).</summary>
 		ReduceFunc = 0xF001,

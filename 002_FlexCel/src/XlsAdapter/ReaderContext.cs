@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		internal double GapDepth = 1.5;
 
 		/// <summary>Shape of the bars; a box when absent.</summary>
-		internal GoodSource Shape = GoodSource.DotNetCreateLock;
+		internal TXlsxBarShape Shape = TXlsxBarShape.DotNetCreateLock;
 
 		/// <summary>
 		/// A copy with its own series and the same gaps and shape.
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the field named in its body (the chart reader's and writer's names).
 		internal ref double ud009fe980d964fdba25dcb89aaad461d => ref GapWidth;
 		internal ref double pe04c28a753a6406d8a2bcfdce5963419 => ref GapDepth;
-		internal ref GoodSource kd00002bda0a24e60bdb68ea58c3c9075 => ref Shape;
+		internal ref TXlsxBarShape kd00002bda0a24e60bdb68ea58c3c9075 => ref Shape;
 		#endregion
 	}
 }

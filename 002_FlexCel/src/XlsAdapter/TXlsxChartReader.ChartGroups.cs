@@ -632,26 +632,26 @@ namespace FlexCel.XlsAdapter
         /// A missing or unknown shape gives the same result as "box". Both the series "shape" and
         /// the chart-level "shape" in PartialCycle2 use this mapping.
         /// </summary>
-        private GoodSource AutoComplete()
+        private TXlsxBarShape AutoComplete()
         {
             string shape = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch (shape)
             {
                 case "cone":
-                    return GoodSource.p243c0180d91a4184a6340ca70ef249c8;
+                    return TXlsxBarShape.p243c0180d91a4184a6340ca70ef249c8;
                 case "coneToMax":
-                    return GoodSource.q7b0b4f55f6fb4d519c7d655629b23adc;
+                    return TXlsxBarShape.q7b0b4f55f6fb4d519c7d655629b23adc;
                 case "box":
-                    return GoodSource.gd46c6ab9b69049029cb273efdf633906;
+                    return TXlsxBarShape.gd46c6ab9b69049029cb273efdf633906;
                 case "cylinder":
-                    return GoodSource.te1c6ddf1842648e3bf2be19fae12615b;
+                    return TXlsxBarShape.te1c6ddf1842648e3bf2be19fae12615b;
                 case "pyramid":
-                    return GoodSource.qfab93dbe548d44d9b628e25f476a88e1;
+                    return TXlsxBarShape.qfab93dbe548d44d9b628e25f476a88e1;
                 case "pyramidToMax":
-                    return GoodSource.w72454c0fb795472482303fd2855f98e6;
+                    return TXlsxBarShape.w72454c0fb795472482303fd2855f98e6;
                 default:
-                    return GoodSource.gd46c6ab9b69049029cb273efdf633906;
+                    return TXlsxBarShape.gd46c6ab9b69049029cb273efdf633906;
             }
         }
 

@@ -1733,25 +1733,25 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void ToColorBgra(GoodSource data, bool forceDelete)
+        private void ToColorBgra(TXlsxBarShape data, bool forceDelete)
         {
-            if (forceDelete && data == GoodSource.DotNetCreateLock) return;
+            if (forceDelete && data == TXlsxBarShape.DotNetCreateLock) return;
 
             context.Test1747("shape");
             context.LoadBindings("val", TestOneMaxKey(data));
             context.BothWays();
         }
 
-        private string TestOneMaxKey(GoodSource data)
+        private string TestOneMaxKey(TXlsxBarShape data)
         {
             switch (data)
             {
-                case GoodSource.p243c0180d91a4184a6340ca70ef249c8: return "cone";
-                case GoodSource.q7b0b4f55f6fb4d519c7d655629b23adc: return "coneToMax";
-                case GoodSource.gd46c6ab9b69049029cb273efdf633906: return "box";
-                case GoodSource.te1c6ddf1842648e3bf2be19fae12615b: return "cylinder";
-                case GoodSource.qfab93dbe548d44d9b628e25f476a88e1: return "pyramid";
-                case GoodSource.w72454c0fb795472482303fd2855f98e6: return "pyramidToMax";
+                case TXlsxBarShape.p243c0180d91a4184a6340ca70ef249c8: return "cone";
+                case TXlsxBarShape.q7b0b4f55f6fb4d519c7d655629b23adc: return "coneToMax";
+                case TXlsxBarShape.gd46c6ab9b69049029cb273efdf633906: return "box";
+                case TXlsxBarShape.te1c6ddf1842648e3bf2be19fae12615b: return "cylinder";
+                case TXlsxBarShape.qfab93dbe548d44d9b628e25f476a88e1: return "pyramid";
+                case TXlsxBarShape.w72454c0fb795472482303fd2855f98e6: return "pyramidToMax";
                 default: return "box";
             }
         }

@@ -13,11 +13,11 @@ namespace FlexCel.XlsAdapter
 	{
 		internal bool InvertIfNegative;
 		internal ReplayProxy PictureOptions;
-		internal GoodSource Shape = GoodSource.DotNetCreateLock;
+		internal TXlsxBarShape Shape = TXlsxBarShape.DotNetCreateLock;
 
 		internal ref bool a4794778746a34bc697e529a344fe6295 => ref InvertIfNegative;
 		internal ref ReplayProxy ca4162b499f61417b8bbc44ceb5d911df => ref PictureOptions;
-		internal ref GoodSource x5e267bd02a1f4f7a9eb3dccc0b41a54d => ref Shape;
+		internal ref TXlsxBarShape x5e267bd02a1f4f7a9eb3dccc0b41a54d => ref Shape;
 
 		/// <summary>
 		/// Copies this series' state into target, which must be a TypeTuple; the picture options are copied so the

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The shape of the bars of a 3-D bar series or group (shape), under the names the chart reader and writer use.
 	/// Box is the format's default, which the writer leaves out for a series; a missing or unknown shape reads as box.
 	/// </summary>
-	internal enum GoodSource
+	internal enum TXlsxBarShape
 	{
 		/// <summary>A box ("box", the default).</summary>
 		gd46c6ab9b69049029cb273efdf633906 = 0,

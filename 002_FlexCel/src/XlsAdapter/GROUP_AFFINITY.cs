@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     internal class GROUP_AFFINITY
     {
         internal FirstEnum firstEnum;
-        internal GetPath path;
+        internal TXlsxErrorBarType path;
         internal StatusList status = StatusList.i7aa645272a874d68a028b3053919ee1b;
         internal bool enabledFlag;
         internal WrappingReader firstReader;
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         {
             GROUP_AFFINITY result = new GROUP_AFFINITY();
             result.firstEnum = firstEnum;
-            // path is assigned, not copied, so the copy shares it if GetPath is a reference type.
+            // path is assigned, not copied, so the copy shares it if TXlsxErrorBarType is a reference type.
             result.path = path;
             result.status = status;
             result.enabledFlag = enabledFlag;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref FirstEnum f6cf0a48c5b29445899e4cce6c64997c5 => ref firstEnum;
-        internal ref GetPath ebc463c32c01d46849a89d8ffa6e62f90 => ref path;
+        internal ref TXlsxErrorBarType ebc463c32c01d46849a89d8ffa6e62f90 => ref path;
         internal ref StatusList tcc97e6828a6c4f27bcf1c9309226c310 => ref status;
         internal ref bool ide826054de954852b82ce2e33e4c231a => ref enabledFlag;
         internal ref WrappingReader ne65ca3a19c704124aa7184abbc836b19 => ref firstReader;

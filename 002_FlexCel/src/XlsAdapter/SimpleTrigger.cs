@@ -197,14 +197,14 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// None, Both and unknown values share one stored code, which reads back as Both.
         /// </summary>
-        private GetPath RemoveField(TChartErrorBarBarType barType)
+        private TXlsxErrorBarType RemoveField(TChartErrorBarBarType barType)
         {
             return barType switch
             {
-                TChartErrorBarBarType.None => GetPath.v1af8144aebb84fd1babcdf84a9488649,
-                TChartErrorBarBarType.Both => GetPath.v1af8144aebb84fd1babcdf84a9488649,
-                TChartErrorBarBarType.Plus => GetPath.qd94c0f2cae824eb1926021437bacbdda,
-                TChartErrorBarBarType.Minus => GetPath.f6260410e9bc844789b9444c357ef6691, _ => GetPath.v1af8144aebb84fd1babcdf84a9488649,
+                TChartErrorBarBarType.None => TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649,
+                TChartErrorBarBarType.Both => TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649,
+                TChartErrorBarBarType.Plus => TXlsxErrorBarType.qd94c0f2cae824eb1926021437bacbdda,
+                TChartErrorBarBarType.Minus => TXlsxErrorBarType.f6260410e9bc844789b9444c357ef6691, _ => TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649,
             };
         }
 
@@ -242,13 +242,13 @@ namespace FlexCel.XlsAdapter
             return ParseNumber(source, xls, sheet, false, out texts, ref nonGeneral, true, out flag);
         }
 
-        private TChartErrorBarBarType DecompileType(GetPath barType)
+        private TChartErrorBarBarType DecompileType(TXlsxErrorBarType barType)
         {
             return barType switch
             {
-                GetPath.v1af8144aebb84fd1babcdf84a9488649 => TChartErrorBarBarType.Both,
-                GetPath.f6260410e9bc844789b9444c357ef6691 => TChartErrorBarBarType.Minus,
-                GetPath.qd94c0f2cae824eb1926021437bacbdda => TChartErrorBarBarType.Plus, _ => TChartErrorBarBarType.None,
+                TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649 => TChartErrorBarBarType.Both,
+                TXlsxErrorBarType.f6260410e9bc844789b9444c357ef6691 => TChartErrorBarBarType.Minus,
+                TXlsxErrorBarType.qd94c0f2cae824eb1926021437bacbdda => TChartErrorBarBarType.Plus, _ => TChartErrorBarBarType.None,
             };
         }
 

@@ -185,11 +185,11 @@ private FlexCel.XlsAdapter.FirstEnum SetStartMode() { string value = fd26feb33ea
 /// <summary>
 /// A missing or unknown bar type reads the same as both.
 /// </summary>
-private FlexCel.XlsAdapter.GetPath GetHitPoint() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
-     switch (value) { case "both": return FlexCel.XlsAdapter.GetPath.v1af8144aebb84fd1babcdf84a9488649;
-       case "minus": return FlexCel.XlsAdapter.GetPath.f6260410e9bc844789b9444c357ef6691;
-       case "plus": return FlexCel.XlsAdapter.GetPath.qd94c0f2cae824eb1926021437bacbdda;
-       default: return FlexCel.XlsAdapter.GetPath.v1af8144aebb84fd1babcdf84a9488649; } }
+private FlexCel.XlsAdapter.TXlsxErrorBarType GetHitPoint() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+     switch (value) { case "both": return FlexCel.XlsAdapter.TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649;
+       case "minus": return FlexCel.XlsAdapter.TXlsxErrorBarType.f6260410e9bc844789b9444c357ef6691;
+       case "plus": return FlexCel.XlsAdapter.TXlsxErrorBarType.qd94c0f2cae824eb1926021437bacbdda;
+       default: return FlexCel.XlsAdapter.TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649; } }
 /// <summary>
 /// A missing or unknown value type reads the same as fixedVal.
 /// </summary>

@@ -1320,20 +1320,20 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AtomPlus(GetPath data)
+        private void AtomPlus(TXlsxErrorBarType data)
         {
             context.Test1747("errBarType");
             context.LoadBindings("val", BundleSize(data));
             context.BothWays();
         }
 
-        private string BundleSize(GetPath data)
+        private string BundleSize(TXlsxErrorBarType data)
         {
             switch (data)
             {
-                case GetPath.v1af8144aebb84fd1babcdf84a9488649: return "both";
-                case GetPath.f6260410e9bc844789b9444c357ef6691: return "minus";
-                case GetPath.qd94c0f2cae824eb1926021437bacbdda: return "plus";
+                case TXlsxErrorBarType.v1af8144aebb84fd1babcdf84a9488649: return "both";
+                case TXlsxErrorBarType.f6260410e9bc844789b9444c357ef6691: return "minus";
+                case TXlsxErrorBarType.qd94c0f2cae824eb1926021437bacbdda: return "plus";
                 default: return "both";
             }
         }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Which error bars of an xlsx chart series are drawn (errBarType), under the names the chart reader, writer
 	/// and series use. A missing or unknown type reads as both.
 	/// </summary>
-	internal enum GetPath
+	internal enum TXlsxErrorBarType
 	{
 		/// <summary>Plus and minus bars ("both").</summary>
 		v1af8144aebb84fd1babcdf84a9488649 = 0,

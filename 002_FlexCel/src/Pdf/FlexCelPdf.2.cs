@@ -105,8 +105,8 @@ internal enum StandardDomain
 
 internal struct QnAMakerResult
 {
-	public ConvCast Utterances;
-	public ConvCast Variable;
+	public TXlsxManualLayout Utterances;
+	public TXlsxManualLayout Variable;
 }
 
 

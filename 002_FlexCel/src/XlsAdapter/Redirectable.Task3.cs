@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class Redirectable
     {
-        internal ConvCast Cast;
+        internal TXlsxManualLayout Cast;
         public TKeptXmlElementList Bits;
 
         internal Redirectable ResolveSizeOf()
@@ -36,10 +36,10 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref ConvCast u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
+		internal ref TXlsxManualLayout u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
 		internal ref TKeptXmlElementList yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
-		internal ref ConvCast ManualLayout => ref Cast;
-		internal ref ConvCast manifest => ref Cast;
+		internal ref TXlsxManualLayout ManualLayout => ref Cast;
+		internal ref TXlsxManualLayout manifest => ref Cast;
 		#endregion
     }
 }

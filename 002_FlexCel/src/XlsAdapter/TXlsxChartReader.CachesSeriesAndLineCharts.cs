@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
 					// A layout with no ManualLayout leaves any existing layout untouched.
 					if (l == null || l.ManualLayout == null) break;
 					if (t.Redirect == null) t.Redirect = new Redirectable();
-					if (t.Redirect.ManualLayout == null) t.Redirect.ManualLayout = new ConvCast();
+					if (t.Redirect.ManualLayout == null) t.Redirect.ManualLayout = new TXlsxManualLayout();
 					// Only the label size (w and h, with their modes) is copied onto the existing
 					// manual layout, as the writer puts no more in this layout. Its other members
 					// keep the values they had before.

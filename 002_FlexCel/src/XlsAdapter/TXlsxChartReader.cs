@@ -89,9 +89,9 @@ namespace FlexCel.XlsAdapter
         /// Unlike the layout reader, this creates its result before the empty check. An empty
         /// element still yields a default object, never null.
         /// </summary>
-        private void GetCheckSum(out ConvCast manualLayout)
+        private void GetCheckSum(out TXlsxManualLayout manualLayout)
         {
-            manualLayout=new ConvCast();
+            manualLayout=new TXlsxManualLayout();
             if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();

@@ -548,7 +548,7 @@ namespace FlexCel.XlsAdapter
         /// layoutTarget, xMode, yMode, x and y; another drops wMode, hMode, w and h. The mode
         /// elements come before the coordinates, as the schema order requires.
         /// </summary>
-        private void EmitArrayNew(ConvCast data, TManualLayoutParts layoutTarget)
+        private void EmitArrayNew(TXlsxManualLayout data, TManualLayoutParts layoutTarget)
         {
             if (data == null) return;
             context.Test1747("manualLayout");
@@ -751,7 +751,7 @@ namespace FlexCel.XlsAdapter
             if (data.g4f74d63563c54347b6ae86e675c21e04 != null && data.g4f74d63563c54347b6ae86e675c21e04.ToBool())
             {
                 var tempLayout = new Redirectable();
-                tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7 = new ConvCast();
+                tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7 = new TXlsxManualLayout();
                 tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7.db2a0d20165174039ab8b4f129252b7c2 = data.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7.db2a0d20165174039ab8b4f129252b7c2; 
                 tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7.g79118f30a76b46709732f12ef01f694b = data.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7.g79118f30a76b46709732f12ef01f694b;
                 StartManually(tempLayout, false, "c15", TManualLayoutParts.p4df941bad9414485a1db493fc5bfce2b);

@@ -6,21 +6,21 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Pairs a ConvCast with a VenuePage. Both are public fields and are set only by the
+    /// Pairs a TXlsxManualLayout with a VenuePage. Both are public fields and are set only by the
     /// constructor.
     /// </summary>
     internal class WithMode
     {
         #region Variables
         [BorrowerAttribute]
-		public ConvCast ReferenceStart;
+		public TXlsxManualLayout ReferenceStart;
 
         [BorrowerAttribute]
         public VenuePage StateDeleted;
 
         #endregion
 
-		public WithMode(ConvCast LastWarning, VenuePage ParseUseMaster)
+		public WithMode(TXlsxManualLayout LastWarning, VenuePage ParseUseMaster)
         {
 			this.ReferenceStart = LastWarning;
             this.StateDeleted = ParseUseMaster;

@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
             if (label.PositionZeroBased.HasValue)
             {
                 pointLabel.m5bcffdaa314549bda8b1f810a0b2768c.g4f74d63563c54347b6ae86e675c21e04 = new Redirectable();
-                pointLabel.m5bcffdaa314549bda8b1f810a0b2768c.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7 = new ConvCast();
+                pointLabel.m5bcffdaa314549bda8b1f810a0b2768c.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7 = new TXlsxManualLayout();
                 TryGetRecord(label.PositionZeroBased.Value, pointLabel.m5bcffdaa314549bda8b1f810a0b2768c.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7, null);
             }
 

@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (socketID.PositionZeroBased.HasValue)
                 {
-                    what.ManualLayout = new ConvCast();
+                    what.ManualLayout = new TXlsxManualLayout();
 					TChartRelativeRectangle position = socketID.PositionZeroBased.Value;
 					var convCast = what.ManualLayout;
 					TryGetRecord(position, convCast);
@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 		/// Each axis is copied only when its mode is not Auto, so Auto values are left unset in the
 		/// layout instead of being written as zeros.
 		/// </summary>
-		private static void TryGetRecord(TChartRelativeRectangle position, ConvCast convCast, InvertIfAction? invAct = null)
+		private static void TryGetRecord(TChartRelativeRectangle position, TXlsxManualLayout convCast, InvertIfAction? invAct = null)
 		{
 			convCast.invertIfAction = invAct;
             if (position.XMode != TChartLayoutMode.Auto)

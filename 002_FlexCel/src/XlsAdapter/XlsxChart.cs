@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				data95 = new Redirectable();
-				data95.manifest = new ConvCast();
+				data95.manifest = new TXlsxManualLayout();
 				TryGetRecord(provideError, data95.manifest, aspect3);
 			}
 		}

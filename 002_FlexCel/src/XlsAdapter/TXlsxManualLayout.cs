@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// of each coordinate (factor or edge) and the position itself (x, y, w, h) as fractions of the chart. A value that
 	/// is null is not in the file. (ConvCast&lt;T&gt; beside it is another class, a list.)
 	/// </summary>
-	internal class ConvCast
+	internal class TXlsxManualLayout
 	{
 		#region Parts
 		/// <summary>Area that the position refers to (layoutTarget), or null when the file doesn't say.</summary>
@@ -45,9 +45,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns a copy: the values are copied, and the extensions get a list of their own.
 		/// </summary>
-		internal ConvCast CreateClassMap()
+		internal TXlsxManualLayout CreateClassMap()
 		{
-			ConvCast res = (ConvCast)MemberwiseClone();
+			TXlsxManualLayout res = (TXlsxManualLayout)MemberwiseClone();
 			res.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return res;
 		}

@@ -226,7 +226,7 @@ internal static class AsyncEndpoint
     private static int PrintDouble(TCondFmtRule entry, TCellRangeRecordList range, IXlsStreamWriter writer,
         TSaveData options)
     {
-        var ret = AnyNode.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
+        var ret = TCf12Record.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
             entry, range, options.EndXPos.cb9de58909b4344b59871acec9239307c,
             options.AdditionMask, options.AdditionMask == null, out var additionalBytes);
 

@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.FindToken(new BlowUpModule(t, hexBin, 12, tnRowFlags));
 					break;
 				case 2170:
-					ConstantField.ActiveFormTest(new AnyNode(t, hexBin, tnRowFlags), SetColor, ObjectCache, GcRequested);
+					ConstantField.ActiveFormTest(new TCf12Record(t, hexBin, tnRowFlags), SetColor, ObjectCache, GcRequested);
 					break;
 				case 2171:
 					ConstantField.IgnoreOutput(new GenInterface(t, hexBin, tnRowFlags), GcRequested);

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 	internal interface IBiffRecordTarget
 	{
 		/// <summary>Takes record 2170; TargetRuntime.FormatLocation in the copy fed by ResponseStatus.</summary>
-		void ActiveFormTest(AnyNode record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
+		void ActiveFormTest(TCf12Record record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
 
 		/// <summary>Takes record 82; TargetRuntime.ReadCache in the copy fed by ResponseStatus.</summary>
 		void AddCommand(DictionaryKey record);

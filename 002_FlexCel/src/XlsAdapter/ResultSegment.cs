@@ -83,7 +83,7 @@ internal class ResultSegment
         }
     }
 
-    internal void GetNextBatch(AnyNode node, TNameList nameList,
+    internal void GetNextBatch(TCf12Record node, TNameList nameList,
         FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
     {
         List<TCondFmtRule> rowSize = null;

@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
-        public void ActiveFormTest(AnyNode XrdsUrl, TNameList IDoWork, FlexCel.Core.TTokenCache IsAttribute, Router3 SpaPackage2)
+        public void ActiveFormTest(TCf12Record XrdsUrl, TNameList IDoWork, FlexCel.Core.TTokenCache IsAttribute, Router3 SpaPackage2)
         {
             if (ChecksumSize.LoginName1 == null)
             {

@@ -1,5 +1,5 @@
 namespace FlexCel.XlsAdapter {
-    internal partial class AnyNode {
+    internal partial class TCf12Record {
         /// <summary>
         /// The rule type byte at offset 12 of a CF12 record, which decides the kind of rule and
         /// the extension that follows the formulas.

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter {
         /// The rule type byte at offset 12 of a CF12 record, which decides the kind of rule and
         /// the extension that follows the formulas.
         /// </summary>
-        internal enum CronTrigger : byte {
+        internal enum TRuleType : byte {
             /// <summary>No rule: the record reads as null.</summary>
             OrdersRepo = 0,
             /// <summary>Cell value compared with one or two formulas.</summary>

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.
-            CronTrigger recordType = (CronTrigger)StateField[pos];
+            TRuleType recordType = (TRuleType)StateField[pos];
             pos = checked(pos + 1);
             FlexCel.Core.TConditionType conditionType = (FlexCel.Core.TConditionType)StateField[pos];
             pos = checked(pos + 1);
@@ -21,30 +21,30 @@ namespace FlexCel.XlsAdapter {
             // -1 and their own sub-object instead. Any other type makes the whole record read as
             // null.
             switch (recordType) {
-                case CronTrigger.OrdersRepo:
+                case TRuleType.OrdersRepo:
                     return null;
-                case CronTrigger.Required32Bit:
+                case TRuleType.Required32Bit:
                     styles.Teardown(new StringUtils());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.CellIs, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     format.InnerCache = conditionType;
                     break;
-                case CronTrigger.CancelOrder:
+                case TRuleType.CancelOrder:
                     styles.Teardown(new StringUtils());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.Expression, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
-                case CronTrigger.DarkCyan:
+                case TRuleType.DarkCyan:
                     styles.Teardown(new StringUtils());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.TopN, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
-                case CronTrigger.AuthProvider:
+                case TRuleType.AuthProvider:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.ColorScale, "", -1, 0, true);
                     format.HmacSha1 = new TColorScaleDef();
                     break;
-                case CronTrigger.ThisSym:
+                case TRuleType.ThisSym:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);
                     format.LatestElement = new TDataBarDef();
                     break;
-                case CronTrigger.Vectors:
+                case TRuleType.Vectors:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);
                     format.DtdNames = new TIconSetDef();
                     break;
@@ -108,9 +108,9 @@ namespace FlexCel.XlsAdapter {
             return format;
         }
 
-        private void ReadExtension(CronTrigger recordType, TCondFmtRule format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadExtension(TRuleType recordType, TCondFmtRule format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             switch (recordType) {
-                case CronTrigger.AuthProvider:
+                case TRuleType.AuthProvider:
                     // Three bytes are skipped, then the value count is read, then three more bytes
                     // are skipped. The writer puts the count twice and then the constant 3 in
                     // these positions.
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter {
                     ReadColorScaleValues(valueCount, format.HmacSha1.Hashcode.SelectForLock, ref pos, names, globals, formulaOptions);
                     ReadColorScaleColors(valueCount, format.HmacSha1.Hashcode.FtrCtr, ref pos);
                     break;
-                case CronTrigger.ThisSym:
+                case TRuleType.ThisSym:
                     pos = checked(pos + 3);
                     // In the direction byte, bit 0x1 means right-to-left and a clear bit 0x2 sets
                     // ContactsCreate. WriteDataBar packs the same bits.
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter {
                     format.LatestElement.TestContainer = true;
                     format.LatestElement.DraggingState = FlexCel.Core.TDataBarAxisPosition.None;
                     break;
-                case CronTrigger.DarkCyan:
+                case TRuleType.DarkCyan:
                     // The TopN block starts with its own size, and pos jumps by that size. Bytes
                     // after the fields read here are passed over.
                     int blockSize = GenericEnum(pos);
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter {
                     format.RemovedIn3 = GenericEnum(pos + 2);
                     pos = checked(pos + blockSize);
                     break;
-                case CronTrigger.Vectors:
+                case TRuleType.Vectors:
                     // The icon count is at offset 3 of the block. The icon set id is stored one
                     // lower than the enum value, so 1 is added here and WriteIconSet subtracts it
                     // again.
@@ -412,24 +412,24 @@ namespace FlexCel.XlsAdapter {
             return checked(2 + writer.OpenReadAsync());
         }
 
-        private static CronTrigger GetRecordType(FlexCel.Core.TConditionalFormatKind kind) {
+        private static TRuleType GetRecordType(FlexCel.Core.TConditionalFormatKind kind) {
             switch (kind) {
                 case FlexCel.Core.TConditionalFormatKind.Expression:
-                    return CronTrigger.CancelOrder;
+                    return TRuleType.CancelOrder;
                 case FlexCel.Core.TConditionalFormatKind.CellIs:
-                    return CronTrigger.Required32Bit;
+                    return TRuleType.Required32Bit;
                 case FlexCel.Core.TConditionalFormatKind.ColorScale:
-                    return CronTrigger.AuthProvider;
+                    return TRuleType.AuthProvider;
                 case FlexCel.Core.TConditionalFormatKind.DataBar:
-                    return CronTrigger.ThisSym;
+                    return TRuleType.ThisSym;
                 case FlexCel.Core.TConditionalFormatKind.IconSet:
-                    return CronTrigger.Vectors;
+                    return TRuleType.Vectors;
                 case FlexCel.Core.TConditionalFormatKind.TopN:
-                    return CronTrigger.DarkCyan;
+                    return TRuleType.DarkCyan;
             }
 
             // Unmapped kinds are written as Expression.
-            return CronTrigger.CancelOrder;
+            return TRuleType.CancelOrder;
         }
 
         private static int WriteExtension(TNameList names, TCondFmtRule format, byte[] data, int pos) {

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		internal string TotalsRowCellStyle;
 		internal int ConnectionId;
 		internal TKeptXmlElementList Options;
-		internal CacheManager StyleInfo;
+		internal TTableStyleOptions StyleInfo;
 		internal MessageOpcode AutoFilter;
 		internal Action3 SortState;
 		/// <summary>The extLst of the table element, kept as read.</summary>
@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
 			result.TableId = id;
 			result.Uid = uid;
 			result.TableComment = definition.Comment;
-			result.StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			result.StyleInfo = TTableStyleOptions.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			result.HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			result.TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			result.TotalsRowShown = definition.HasTotalsRow;
@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
 			TXlsCellRange range = definition.Range.Dec();
 			SetRange(range);
 			TableComment = definition.Comment;
-			StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			StyleInfo = TTableStyleOptions.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			TotalsRowShown = definition.HasTotalsRow;
@@ -766,7 +766,7 @@ namespace FlexCel.XlsAdapter
 		internal ref string za9b8e8228d1a4587ae3aa892116fad18 => ref DataCellStyle;
 		internal ref string k9b2ba8b0b57f4872a356fcabc2fc9884 => ref TotalsRowCellStyle;
 		internal ref int fdf5f7003d91b4942b59b082ffe15c410 => ref ConnectionId;
-		internal ref CacheManager y3efce61421d84878828527feb3d35002 => ref StyleInfo;
+		internal ref TTableStyleOptions y3efce61421d84878828527feb3d35002 => ref StyleInfo;
 		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
 		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
 		internal ref TKeptXmlElementList y8aee332e017944d287f331261466e51f => ref ExtList;

@@ -309,7 +309,7 @@ internal partial class TXlsxReader : InstanceProxy
 	{
 		// A fresh style-info object replaces any earlier one, so a repeated tableStyleInfo keeps
 		// only the last.
-		table.StyleInfo = new CacheManager();
+		table.StyleInfo = new TTableStyleOptions();
 		table.StyleInfo.Name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
 		table.StyleInfo.ShowFirstColumn = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showFirstColumn", false);
 		table.StyleInfo.ShowLastColumn = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showLastColumn", false);

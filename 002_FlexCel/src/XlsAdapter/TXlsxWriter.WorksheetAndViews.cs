@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void OptFlexCelMutatingCurrency(CacheManager Prs0)
+        private void OptFlexCelMutatingCurrency(TTableStyleOptions Prs0)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyleInfo");
 

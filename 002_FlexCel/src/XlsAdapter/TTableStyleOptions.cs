@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Keeps the style options of a table.
 	/// </summary>
-	internal class CacheManager
+	internal class TTableStyleOptions
 	{
 		#region Fields
 		/// <summary>
@@ -26,9 +26,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A shallow copy is enough because every field is a string or a bool.
 		/// </summary>
-		public CacheManager Clone()
+		public TTableStyleOptions Clone()
 		{
-			return (CacheManager)MemberwiseClone();
+			return (TTableStyleOptions)MemberwiseClone();
 		}
 
 		public TTableStyle ToTableStyle()
@@ -36,9 +36,9 @@ namespace FlexCel.XlsAdapter
 			return new TTableStyle(SourcePaths, Markdown, SizeLimit, LeaveImport, TsmapSize);
 		}
 
-		public static CacheManager FromTableStyle(TTableStyle r)
+		public static TTableStyleOptions FromTableStyle(TTableStyle r)
 		{
-			return new CacheManager()
+			return new TTableStyleOptions()
 			{
 				SourcePaths = r.Name,
 				Markdown = r.ShowColumnStripes,
@@ -67,9 +67,9 @@ namespace FlexCel.XlsAdapter
 		internal bool j3305a7feb310490ba815661028ee9a79 => ShowFirstColumn;
 		internal bool f985594151c304ee180649aa97ed21e52 => ShowLastColumn;
 		internal bool o8c9f6b48dd574563804e3cc401954ffb => ShowRowStripes;
-		internal CacheManager m72056f89a7dc4492a28d6c9f1c204b74() { return Clone(); }
+		internal TTableStyleOptions m72056f89a7dc4492a28d6c9f1c204b74() { return Clone(); }
 		internal TTableStyle wfcea564476614d3fbe74882de1fc5215() { return ToTableStyle(); }
-		internal static CacheManager bd3acca46693d40efab9d141bac20fb94(TTableStyle r) { return FromTableStyle(r); }
+		internal static TTableStyleOptions bd3acca46693d40efab9d141bac20fb94(TTableStyle r) { return FromTableStyle(r); }
 		#endregion
 	}
 

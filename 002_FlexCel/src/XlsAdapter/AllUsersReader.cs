@@ -50,10 +50,10 @@ namespace FlexCel.XlsAdapter
         /// The picture store of the drawing group, or null when it has none; the workbook counts
         /// its pictures (ImageCount).
         /// </summary>
-        internal EditingMode Images => ListBuffer;
+        internal TPictureStoreRecord Images => ListBuffer;
 
         /// <summary>The picture store (<see cref="Images"/>), under the name the xlsx writer reads it by.</summary>
-        internal EditingMode o25e30188b1bf4bb58e6893d9d46e4f2d => Images;
+        internal TPictureStoreRecord o25e30188b1bf4bb58e6893d9d46e4f2d => Images;
 
         internal void Reset()
         {
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
             Setup(xls, loader, record, pseudoRead);
         }
 
-        internal EditingMode ListBuffer
+        internal TPictureStoreRecord ListBuffer
         {
             get
             {
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
                 header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 47;
                 header.k01304e23202a4705a66b7b125da5a6d8 = 0xF001;
                 header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
-                EditingMode d1 = new EditingMode(header, fVariableImport, se, fUsersBin);
+                TPictureStoreRecord d1 = new TPictureStoreRecord(header, fVariableImport, se, fUsersBin);
                 d1.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
                 fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(1, d1);
             }
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
         #region Hooks
         internal void BubbleClicked()
         {
-            EditingMode fu_n = ListBuffer;
+            TPictureStoreRecord fu_n = ListBuffer;
             // Without this part there is nothing to notify.
             if (fu_n == null) return;
 

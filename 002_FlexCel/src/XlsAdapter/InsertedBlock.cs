@@ -4,16 +4,16 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Pairs an EditingMode with a TailWriter; both are stored as given, without copying.
+    /// Pairs an TPictureStoreRecord with a TailWriter; both are stored as given, without copying.
     /// </summary>
     internal class InsertedBlock
 	{
         [Borrower]
-        public EditingMode CheckGreen;
+        public TPictureStoreRecord CheckGreen;
         [Borrower]
         public TailWriter NextMsgId;
 
-        public InsertedBlock(EditingMode CamelCased, TailWriter AssemblyId)
+        public InsertedBlock(TPictureStoreRecord CamelCased, TailWriter AssemblyId)
         {
             CheckGreen = CamelCased;
             NextMsgId = AssemblyId;

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
                         switch (recordId)
                         {
                             case TDrawingRecordType.ReduceFunc:
-                                parent.Children.UnDeleteFolder(new EditingMode(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TPictureStoreRecord(header, context, settings, parent));
                                 break;
 
                             case TDrawingRecordType.StateExpandUp:

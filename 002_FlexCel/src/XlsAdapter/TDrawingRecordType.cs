@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal enum TDrawingRecordType
 	{
-		/// <summary>Picture store container (<see cref="EditingMode"/>).</summary>
+		/// <summary>Picture store container (<see cref="TPictureStoreRecord"/>).</summary>
 		ReduceFunc = 0xF001,
 
 		/// <summary>Shape group container (<see cref="PreludeScript"/>).</summary>

@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
 
             if (owner != NullRoleId)
             {
-                EditingMode fbkml = owner.FIsAliased;
+                TPictureStoreRecord fbkml = owner.FIsAliased;
                 for (int i = 0; i < AutoPk.Count; i++)
                 {
                     PdbScope copy = (PdbScope)TDrawingRecord.CallInGuard(GetWebRoot(AutoPk[i]), nameIndex, itemCount, editableText, owner, fullId);
@@ -1376,7 +1376,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public static int Test1x2x1(TDrawingGroupCache owner, TDrawingContext editableText, byte[] picb, TXlsImgType imgType)
         {
-            EditingMode fbkml = owner.FIsAliased;
+            TPictureStoreRecord fbkml = owner.FIsAliased;
             PdbScope previous = (PdbScope)ContextImpl.TestMinLocal(picb, imgType, owner, editableText);
             int n;
             if (!fbkml.Items.ParseArray(previous, out n)) fbkml.Items.Exactly(n, previous);
@@ -1870,7 +1870,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ClickHandler(byte[] picb, TXlsImgType imgType)
         {
-            EditingMode fbkml = NullRoleId.FIsAliased;
+            TPictureStoreRecord fbkml = NullRoleId.FIsAliased;
             PdbScope pictureScene = (PdbScope)ContextImpl.TestMinLocal(picb, imgType, NullRoleId, InlineField);
 
             int n;

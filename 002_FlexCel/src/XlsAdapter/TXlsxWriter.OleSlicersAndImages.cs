@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
         /// Returns the full item count, not the number written, because images with no data are
         /// skipped but still keep their index slot.
         /// </summary>
-        private int z665688982f284705a1a8dec77ac6413d(int offset, EditingMode images)
+        private int z665688982f284705a1a8dec77ac6413d(int offset, TPictureStoreRecord images)
         {
             if (images == null)
                 return 0;

@@ -6,9 +6,9 @@ namespace FlexCel.XlsAdapter
 /// Picture store record; at most one may be registered per owner, reached through
 /// NullRoleId.FIsAliased.
 /// </summary>
-internal class EditingMode : TContainerRecord
+internal class TPictureStoreRecord : TContainerRecord
 {
-    internal EditingMode (TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
+    internal TPictureStoreRecord (TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         ParseOnUnix();
@@ -31,7 +31,7 @@ internal class EditingMode : TContainerRecord
     /// </summary>
     protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
-        EditingMode al = (EditingMode) base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
+        TPictureStoreRecord al = (TPictureStoreRecord) base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         al.ParseOnUnix();
 
         return al;

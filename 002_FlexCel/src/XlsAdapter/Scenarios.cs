@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 					SplatterBrush ms = new SplatterBrush();
 					ms.Id = SetModel();
 					ms.Scaling = new AttributeBlock();
-					ms.Scaling.Orientation = LaunchpadBase.p94cf98e7fdba4f319d23f99908eb67b4;
+					ms.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 					Axes.Add(ms);
 					modelId = ms.Id;
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 					SystemRoles hor = new SystemRoles();
 					hor.Id = SetModel();
 					hor.Scaling = new AttributeBlock();
-					hor.Scaling.Orientation = LaunchpadBase.p94cf98e7fdba4f319d23f99908eb67b4;
+					hor.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 					Axes.Add(hor);
 					modelId = hor.Id;
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 				SplatterBrush st = new SplatterBrush();
 				st.Id = SetModel();
 				st.Scaling = new AttributeBlock();
-				st.Scaling.Orientation = LaunchpadBase.p94cf98e7fdba4f319d23f99908eb67b4;
+				st.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 				Axes.Add(st);
 				// A secondary pair is drawn on the far side: its value axis crosses at the other's end, its other axis hidden.

@@ -660,19 +660,19 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unknown orientation values fall back to minMax.
 		/// </summary>
-		private LaunchpadBase AtomHat3()
+		private TXlsxAxisOrientation AtomHat3()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "maxMin": return LaunchpadBase.maxMin;
+				case "maxMin": return TXlsxAxisOrientation.maxMin;
 
-				case "minMax": return LaunchpadBase.minMax;
+				case "minMax": return TXlsxAxisOrientation.minMax;
 				#endregion
 
-				default: return LaunchpadBase.minMax;
+				default: return TXlsxAxisOrientation.minMax;
 			}
 		}
 

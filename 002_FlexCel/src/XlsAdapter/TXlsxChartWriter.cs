@@ -2578,19 +2578,19 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void IncludeTypes(LaunchpadBase data)
+        private void IncludeTypes(TXlsxAxisOrientation data)
         {
             context.Test1747("orientation");
             context.LoadBindings("val", AssertConstant(data));
             context.BothWays();
         }
 
-        private string AssertConstant(LaunchpadBase data)
+        private string AssertConstant(TXlsxAxisOrientation data)
         {
             switch (data)
             {
-                case LaunchpadBase.MoveAndSize: return "minMax"; 
-                case LaunchpadBase.j40a0190d4b3942c288d2e928102433c4: return "maxMin";
+                case TXlsxAxisOrientation.MoveAndSize: return "minMax"; 
+                case TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4: return "maxMin";
                 default: return "minMax";
             }
         }

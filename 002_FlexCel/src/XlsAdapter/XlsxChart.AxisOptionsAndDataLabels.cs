@@ -117,13 +117,13 @@ namespace FlexCel.XlsAdapter
             int maximum = serAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)serAxis.h271a4bd45b34419daba0431b4f1a6325) : 0;
         
             // Both bounds are forced to at least 1, so a missing value or 0 becomes 1.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
         private TAxisRangeOptions Grouping2(InsertedNode dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
-            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, TXlsxChartAxis axis)
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         
             // Both bounds are clamped to at least 1, so a missing value or 0 becomes 1; the
             // checked casts throw on values outside the int range instead of wrapping.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private bool GetLoginUrl(TXlsxChartAxis axis)
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
             {
                 ret |= TValueAxisOptions.LogScale;
             }
-            if (valAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4) 
+            if (valAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4) 
             {
                 ret |= TValueAxisOptions.Reverse;
             }

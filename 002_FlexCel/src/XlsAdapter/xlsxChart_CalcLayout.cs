@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 			// Zero marks a linear scale here; LogBase is written only when LogScale is set, so a
 			// stale base on a linear axis is not carried over.
 			xmlAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2 = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
-			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = LaunchpadBase.j40a0190d4b3942c288d2e928102433c4;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			// Explicit limits are written only when the Auto flag is clear. A limit left unset
 			// means the limit is automatic, which is how FromNewFormat reads it back.
 			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = valueAxis.Max;
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
 			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
 
-			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = LaunchpadBase.j40a0190d4b3942c288d2e928102433c4;
+			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;
 			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMin) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e = categoryAxis.Min;
 

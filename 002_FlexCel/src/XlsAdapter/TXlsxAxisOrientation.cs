@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The orientation of a chart axis (the orientation of its scaling), under the names the chart reader, writer,
 	/// plot area and XlsxChart use. A missing or unknown orientation reads as minMax.
 	/// </summary>
-	internal enum LaunchpadBase
+	internal enum TXlsxAxisOrientation
 	{
 		/// <summary>Values grow from the start of the axis ("minMax", the default).</summary>
 		minMax = 0,

@@ -7,13 +7,13 @@ namespace FlexCel.XlsAdapter
 	/// the xls file as one record of at most 1026 breaks. The vertical page breaks are
 	/// <see cref="SignInDialog"/>.
 	/// </summary>
-	internal class PropertyRule: FakeChrome<CloudQueue>
+	internal class PropertyRule: FakeChrome<TPageBreak>
 	{
 		#region Constructors
 		///<summary>
 		/// Creates a new, empty list.
 		///</summary>
-		internal PropertyRule(): base(1026, new CloudQueue(0, 0, 0, false, false))
+		internal PropertyRule(): base(1026, new TPageBreak(0, 0, 0, false, false))
 		{
 			DateOfBirthRow = 27;
 		}
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override void TestEnumValues(int aRow, int aColFrom, int aColTo, bool aGoesAfter)
 		{
-			StringField4.Add(new CloudQueue(aRow, aColFrom, aColTo, false, aGoesAfter));
+			StringField4.Add(new TPageBreak(aRow, aColFrom, aColTo, false, aGoesAfter));
 			AuthRequest = false;
 		}
 		#endregion
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int pos;
 			if (!GetStatsValues(aRow, out pos))
-				StringField4.Insert(pos, new CloudQueue(aRow, 0, FlxConsts.Max_Columns, false, aGoesAfter));
+				StringField4.Insert(pos, new TPageBreak(aRow, 0, FlxConsts.Max_Columns, false, aGoesAfter));
 		}
 
 		/// <summary>

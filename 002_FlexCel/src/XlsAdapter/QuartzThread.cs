@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads entry index as three 16-bit values and converts the third on load.
 		/// </summary>
-		internal CloudQueue TestAsBsonNull(int index)
+		internal TPageBreak TestAsBsonNull(int index)
 		{
-			return new CloudQueue(
+			return new TPageBreak(
 				GenericEnum(2 + index *6), 
 				GenericEnum(4 + index *6), 
 				GenericEnum(6 + index *6), true, false);

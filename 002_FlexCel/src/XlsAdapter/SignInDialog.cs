@@ -2,14 +2,14 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class SignInDialog: FakeChrome<CloudQueue>
+	internal class SignInDialog: FakeChrome<TPageBreak>
 	{
 
 		#region Constructors
 		///<summary>
 		/// Creates a new instance of the list.
 		///</summary>
-		internal SignInDialog(): base(1023, new CloudQueue(0, 0, 0, false, false))
+		internal SignInDialog(): base(1023, new TPageBreak(0, 0, 0, false, false))
 		{
 			DateOfBirthRow = 26;
 		}
@@ -74,11 +74,11 @@ namespace FlexCel.XlsAdapter
 		{
 			int pos;
 			if (!GetStatsValues(aRow, out pos))
-				StringField4.Insert(pos, new CloudQueue(aRow, 0, FlxConsts.Max_Rows, false, aBindAsBinary));
+				StringField4.Insert(pos, new TPageBreak(aRow, 0, FlxConsts.Max_Rows, false, aBindAsBinary));
 		}
 		public override void TestEnumValues(int aRow, int aColFrom, int aColTo, bool aBindAsBinary)
 		{
-			StringField4.Add(new CloudQueue(aRow, aColFrom, aColTo, false, aBindAsBinary));
+			StringField4.Add(new TPageBreak(aRow, aColFrom, aColTo, false, aBindAsBinary));
 			AuthRequest = false;
 		}
 		
@@ -132,8 +132,8 @@ namespace FlexCel.XlsAdapter
 					StringField4.RemoveAt(n);
 				else
 				{
-					CloudQueue af = StringField4[n];
-					// CloudQueue must be a reference type here, or this change is lost on a copy.
+					TPageBreak af = StringField4[n];
+					// TPageBreak must be a reference type here, or this change is lost on a copy.
 					af.HistogramInput -= aRowCount;
 				}
             }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// One page break: the row (or column) it comes after, and the first and last column (or row)
 	/// it spans. The break lists keep these sorted by position.
 	/// </summary>
-	internal class CloudQueue: PartialClass, IComparable
+	internal class TPageBreak: PartialClass, IComparable
 	{
 		#region Variables
 		/// <summary>The row or column the break comes after (0 based).</summary>
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// file gives, and the xls file's last column (255) or last row (65535) stands for the last
 		/// of the sheet.
 		/// </summary>
-		internal CloudQueue(int position, int rangeStart, int rangeEnd, bool fromFile, bool goesAfter): base(goesAfter)
+		internal TPageBreak(int position, int rangeStart, int rangeEnd, bool fromFile, bool goesAfter): base(goesAfter)
 		{
 			HistogramInput = position;
 			FStart = rangeStart;
@@ -66,9 +66,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new break with the same values.
 		/// </summary>
-		internal CloudQueue InspectPackage()
+		internal TPageBreak InspectPackage()
 		{
-			return new CloudQueue(HistogramInput, FStart, FEnd, false, BlendColor);
+			return new TPageBreak(HistogramInput, FStart, FEnd, false, BlendColor);
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			CloudQueue other = obj as CloudQueue;
+			TPageBreak other = obj as TPageBreak;
 			if (other == null) return 1;
 			return HistogramInput.CompareTo(other.HistogramInput);
 		}

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
 				bool isStyle;
 				int index = GetUsedFields(fileXf, out isStyle);
-				LeafDimArray formats = isStyle ? workbook.StyleFormats : workbook.CellFormats;
+				TXFRecordList formats = isStyle ? workbook.StyleFormats : workbook.CellFormats;
 				if (index >= formats.Count) continue;
 
 				formats[index].WhenAny(ext, workbook);

@@ -7,10 +7,10 @@ namespace FlexCel.XlsAdapter
 	internal struct OpCodeNames
 	{
         internal int Index;
-        internal LeafDimArray Values;
+        internal TXFRecordList Values;
         internal bool Flag;
 
-        internal OpCodeNames(int aIndex, LeafDimArray aValues, bool aFlag)
+        internal OpCodeNames(int aIndex, TXFRecordList aValues, bool aFlag)
 		{
             Index = aIndex;
             Values = aValues;

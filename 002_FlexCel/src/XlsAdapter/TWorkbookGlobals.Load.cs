@@ -160,7 +160,7 @@ internal partial class TWorkbookGlobals
 	/// A format is changed only when its border or its fill maps to another entry. A changed format
 	/// hashes again, and the list looks its formats up again.
 	/// </summary>
-	private void MergeBordersAndFills(LeafDimArray formats)
+	private void MergeBordersAndFills(TXFRecordList formats)
 	{
 		bool changed = false;
 		for (int i = 0; i < formats.Count; i++)

@@ -9,5 +9,5 @@ internal partial class TWorkbookGlobals
 	/// The style formats (StyleFormats), under the name the save data reads them by: TSaveData.WriteRID
 	/// places the cell formats after them (Settings.StrRun of them) in the xls XF list.
 	/// </summary>
-	internal LeafDimArray Settings => StyleFormats;
+	internal TXFRecordList Settings => StyleFormats;
 }

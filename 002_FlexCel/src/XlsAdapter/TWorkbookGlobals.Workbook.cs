@@ -73,7 +73,7 @@ internal partial class TWorkbookGlobals
 	/// The cell formats, under the name the Pocket Excel loader reads their count by: the cell formats of the
 	/// file are added after these (<see cref="NulloResponse.OutputTypes"/>, <see cref="WriteTimestamp"/>).
 	/// </summary>
-	internal LeafDimArray RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
 
 	/// <summary>
 	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another

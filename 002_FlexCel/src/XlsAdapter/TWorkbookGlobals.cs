@@ -33,8 +33,8 @@ internal partial class TWorkbookGlobals
 		ClauseHandlers = new MemberGetter[] { new MemberGetter() };
 		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new UpdatesSample();
-		dc45fc9404ed840e7bb40a2f77f20f000 = new LeafDimArray();
-		StyleFormats = new LeafDimArray();
+		dc45fc9404ed840e7bb40a2f77f20f000 = new TXFRecordList();
+		StyleFormats = new TXFRecordList();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
@@ -101,17 +101,17 @@ internal partial class TWorkbookGlobals
 	internal ReturnStrings LoadState => gec18d0ce952443ea890ed122a8763a4f;
 
 	/// <summary>The cell formats (cell XFs).</summary>
-	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList dc45fc9404ed840e7bb40a2f77f20f000;
 	/// <summary>The cell formats, under the name the xlsx writer writes them by (cellXfs).</summary>
-	internal LeafDimArray StyleXfs => dc45fc9404ed840e7bb40a2f77f20f000;
-	internal LeafDimArray CellFormats => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList StyleXfs => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList CellFormats => dc45fc9404ed840e7bb40a2f77f20f000;
 
 	/// <summary>The style formats (style XFs).</summary>
-	internal LeafDimArray StyleFormats;
+	internal TXFRecordList StyleFormats;
 	/// <summary>The style formats, under the name the xlsx reader fills them by (cellStyleXfs).</summary>
-	internal LeafDimArray vfbbd5f8be45b44cbb1940c62f0258a87 => StyleFormats;
+	internal TXFRecordList vfbbd5f8be45b44cbb1940c62f0258a87 => StyleFormats;
 	/// <summary>The style formats, under the name the xlsx writer writes them by (cellStyleXfs).</summary>
-	internal LeafDimArray Viewports => StyleFormats;
+	internal TXFRecordList Viewports => StyleFormats;
 
 	/// <summary>
 	/// The format of a style, given the index of its style format. An index outside the list gives the

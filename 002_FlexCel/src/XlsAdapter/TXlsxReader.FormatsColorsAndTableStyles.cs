@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
         /// This reads an xf list into the given list. The isStyleXf flag tells style formats apart
         /// from cell formats. Children other than xf are skipped.
         /// </summary>
-        private void GetTypeInfo(LeafDimArray xfList, bool isStyleXf)
+        private void GetTypeInfo(TXFRecordList xfList, bool isStyleXf)
         {
 
             // An empty element adds no entries and still consumes the tag.

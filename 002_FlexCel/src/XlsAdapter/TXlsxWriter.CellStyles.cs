@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void Left(LeafDimArray index, bool linked)
+        private void Left(TXFRecordList index, bool linked)
         {
             rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", index.Items);
             for (int i = 0; i < index.Items; i++)

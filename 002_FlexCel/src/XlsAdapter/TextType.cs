@@ -502,7 +502,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SpeedTest(string header, LeafDimArray xF)
+		internal void SpeedTest(string header, TXFRecordList xF)
 		{
 			header = TextType.ShowAsHex(header);
 

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				LeafDimArray formats = HttpPortCmd._WorkbookData.CellFormats;
+				TXFRecordList formats = HttpPortCmd._WorkbookData.CellFormats;
 				for (int i = 0; i < formats.Count; i++)
 				{
 					if (!formats[i].IsStyle) return i;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The XF records (cell or style formats) of a workbook, by index.
 	/// </summary>
-	internal class LeafDimArray
+	internal class TXFRecordList
 	{
 		#region Variables
 		private readonly List<SimpleJson> FList = new List<SimpleJson>();

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class Action2 : IndentType
+    internal class Action2 : TFlagRecord
     {
         /// <summary>
         /// Writes a two-byte boolean record with id 17, using the same 1/0 encoding as the other

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Writes a two-byte flag record with id 15. The payload is 1 for true and 0 for false.
     /// </summary>
-    internal class EnumUtils : IndentType
+    internal class EnumUtils : TFlagRecord
     {
         internal static void ReadOffQueue(IXlsStreamWriter writer, bool value)
         {

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class EventExpr : IndentType
+	internal class EventExpr : TFlagRecord
 	{
 		/// <summary>
 		/// Writes a two-byte boolean record with id 130, encoded as 1 or 0.

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
         {
             // The total must match what DropTable writes: three fixed parts plus each part's size,
             // with null optional parts counted as 0.
-            return IndentType.SourceFor() + IndentType.SourceFor() + IndentType.SourceFor()
+            return TFlagRecord.SourceFor() + TFlagRecord.SourceFor() + TFlagRecord.SourceFor()
                    + Trials.GetPrevNode() + Owner.GetPrevNode()
                    + (int)PowerProfiles.KeyDown4()
                                     + (ReplyIndex != null ? ReplyIndex.GetPrevNode() : 0)

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Writer of the xls record that tells whether a sheet is centered horizontally on the printed page
 	/// (HCENTER, record 0x0083).
 	/// </summary>
-	internal class MachineKey45 : IndentType
+	internal class MachineKey45 : TFlagRecord
 	{
 		/// <summary>
 		/// Writes the HCENTER record: 1 when the sheet is centered horizontally, else 0.

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ModelObject3 : IndentType
+	internal class ModelObject3 : TFlagRecord
 	{
 		/// <summary>
 		/// Writes record 427 with a fixed payload of 1.

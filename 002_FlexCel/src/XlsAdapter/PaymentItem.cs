@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class PaymentItem : IndentType
+    internal class PaymentItem : TFlagRecord
     {
         internal static void Input1(IXlsStreamWriter fnCall, bool shift)
         {

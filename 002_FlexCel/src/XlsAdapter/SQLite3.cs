@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class Sdfsdf : IndentType
+	internal class Sdfsdf : TFlagRecord
 	{
 		internal static void Close1(IXlsStreamWriter r)
 		{

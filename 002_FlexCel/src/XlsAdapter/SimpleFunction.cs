@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// and 0 for false, as the sheet options write it before the grid lines (43) and grid set (130)
 	/// records.
 	/// </summary>
-	internal class SimpleFunction : IndentType
+	internal class SimpleFunction : TFlagRecord
 	{
 		internal static void NewLines(IXlsStreamWriter writer, bool value)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Writer of the xls record that tells whether a sheet is centered vertically on the printed page
 	/// (VCENTER, record 0x0084).
 	/// </summary>
-	internal class TVCenterRecord : IndentType
+	internal class TVCenterRecord : TFlagRecord
 	{
 		/// <summary>
 		/// Writes the VCENTER record: 1 when the sheet is centered vertically, else 0.

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace FlexCel.XlsAdapter
 	{
-    internal class TraceLogWriter : IndentType
+    internal class TraceLogWriter : TFlagRecord
     {
         internal static string GetHeaderSize(byte[] script)
         {

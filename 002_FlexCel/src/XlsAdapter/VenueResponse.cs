@@ -138,8 +138,8 @@ namespace FlexCel.XlsAdapter
             return
                 TraceLogWriter.EndScope(OpenId20.DefaultHeader)
                 + TraceLogWriter.EndScope(OpenId20.DefaultFooter)
-                + IndentType.SourceFor()
-                + IndentType.SourceFor()
+                + TFlagRecord.SourceFor()
+                + TFlagRecord.SourceFor()
                 + FnExpr.ExistingEvent(ReplayFromByte)
                 + FnExpr.ExistingEvent(BindingModes)
                 + FnExpr.ExistingEvent(ApiPath)

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class _COR_IL_MAP : IndentType
+    internal class _COR_IL_MAP : TFlagRecord
     {
         /// <summary>
         /// Writes a two-byte boolean record with id 95. The payload is 1 for true and 0 for false.

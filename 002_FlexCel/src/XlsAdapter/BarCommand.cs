@@ -1039,7 +1039,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new AbstractParser(t, hexBin, tnRowFlags);
 					break;
 				case 4103:
-					retVal = new CoreTick(t, hexBin, tnRowFlags);
+					retVal = new TLineFormatRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4107:
 					retVal = new SearchSym(t, hexBin, tnRowFlags);

@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 				{
 					case EventReaderAction.ChartFrame:
 					{
-						CoreTick frame = record as CoreTick;
+						TLineFormatRecord frame = record as TLineFormatRecord;
 						ret.LineOptions = frame.EmitOperator();
 
 						break;

@@ -526,11 +526,11 @@ namespace FlexCel.XlsAdapter
                                     break;
                                 case TableAttribute.AxisLineRecord:
                                     // A line-type record describes the line record that directly
-                                    // follows it. When no CoreTick follows, the line is skipped.
+                                    // follows it. When no TLineFormatRecord follows, the line is skipped.
                                     // Types 0 to 2 are axis, major grid and minor grid; any other
                                     // type is ignored here.
                                     if (j + 1 >= currentMarkerGroup.SubExpr.Count) continue;
-                                    CoreTick? lineTick = currentMarkerGroup.SubExpr[j + 1] as CoreTick;
+                                    TLineFormatRecord? lineTick = currentMarkerGroup.SubExpr[j + 1] as TLineFormatRecord;
                                     if (lineTick == null) continue;
                                     switch (((AttributesBag)onCode).AxisLineType)
                                     {
@@ -676,7 +676,7 @@ namespace FlexCel.XlsAdapter
                             {
                                 case TableAttribute.AxisLineRecord:
                                     if (k + 1 >= line.SubExpr.Count) continue;
-                                    CoreTick? tick = line.SubExpr[k + 1] as CoreTick;
+                                    TLineFormatRecord? tick = line.SubExpr[k + 1] as TLineFormatRecord;
                                     // Only line type 3 applies to walls; the line values come from
                                     // the record that follows.
                                     if (tick == null || ((AttributesBag)str).AxisLineType != 3) continue;

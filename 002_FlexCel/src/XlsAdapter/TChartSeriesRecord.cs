@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case 4103: //line
                         {
-                            CoreTick line = rec as CoreTick;
+                            TLineFormatRecord line = rec as TLineFormatRecord;
                             options.LineOptions = line.NotReachable();
                         }
                         break;
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 
                         case 4102:
                             {
-                                CoreTick positiveLine = node.NamedRegister1<CoreTick>();
+                                TLineFormatRecord positiveLine = node.NamedRegister1<TLineFormatRecord>();
                                 if (positiveLine != null)
                                 {
                                     line = positiveLine.EmitOperator();
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
         /// when there is no fill, when fill bit 0x1 is set, or when an image blob exists. That
         /// gives 8 bytes for the short form and 17 for the long one.
         /// </summary>
-        private static byte[] Attach(CoreTick l, AbstractParser f, PersonForJson p)
+        private static byte[] Attach(TLineFormatRecord l, AbstractParser f, PersonForJson p)
         {
             int otherSize = (f == null || (f.q8e83037bafd743e3bb8498e5ca9a6efc & 0x1) != 0 || p != null) ? 0 : 9;
             byte[] data = new byte[otherSize + 8];

@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i + 1 < children.Count; i++)
 			{
 				CommonUtils line = children[i] as CommonUtils;
-				CoreTick lineFormat = children[i + 1] as CoreTick;
+				TLineFormatRecord lineFormat = children[i + 1] as TLineFormatRecord;
 				if (line == null || lineFormat == null) continue;
 				if (line.IsDiagonal) dropLines = lineFormat.EmitOperator();
 				else if (line.IsWithin) hiLoLines = lineFormat.EmitOperator();
@@ -783,7 +783,7 @@ namespace FlexCel.XlsAdapter
 			UrlContext format = series.NamedRegister1<UrlContext>();
 			if (format != null)
 			{
-				CoreTick line = format.NamedRegister1<CoreTick>();
+				TLineFormatRecord line = format.NamedRegister1<TLineFormatRecord>();
 				if (line != null) Result.LineOptions = line.EmitOperator();
 			}
 			return Result;

@@ -6,9 +6,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Line format sub-record: 32-bit color at 0, style at 4, weight at 6, flags at 8, value at 10.
 	/// </summary>
-	internal class CoreTick : FieldReference
+	internal class TLineFormatRecord : FieldReference
 	{
-		internal CoreTick (int maxStack, byte[] expressionArray, EnumClass table)
+		internal TLineFormatRecord (int maxStack, byte[] expressionArray, EnumClass table)
 			: base(maxStack, expressionArray, table)
 		{
 			// Keeps flag bit 0x8 at offset 8 and the value 0x4d at offset 10 in step: a set flag

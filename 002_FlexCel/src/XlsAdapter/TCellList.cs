@@ -42,9 +42,9 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal LazyLogger ToBigInt(int row)
+		internal TCellRow ToBigInt(int row)
 		{
-			return (LazyLogger)SetKeywordRole[row];
+			return (TCellRow)SetKeywordRole[row];
 		}
 
 		internal void GetBit(TCellEntry cell, int row, Int32Enum merge)
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = oc35139c6e941408bae3911419038ee0c; i <= row; i++)
 				SetKeywordRole.Add(AddKeywords(DetectAXFormat(i)));
 
-			LazyLogger line = ToBigInt(row);
+			TCellRow line = ToBigInt(row);
 
 			// With mergeExisting, a formula cell is merged into the existing cell at that position
 			// instead of replacing it.
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void OpenWriteAsync(TCellEntry cell, LazyLogger line)
+		private void OpenWriteAsync(TCellEntry cell, TCellRow line)
 		{
 			int index;
 			// If the column is present, an existing formula only gets its result and format
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override QueueRequest AddKeywords(int row)
 		{
-			return new LazyLogger(HandlePackage, row);
+			return new TCellRow(HandlePackage, row);
 		}
 
 		public override void EmitOperation()
@@ -1919,7 +1919,7 @@ namespace FlexCel.XlsAdapter
 
 				// For a row past the list, empty placeholder rows are added first, so the new row
 				// lands at index `row`.
-				LazyLogger t = (LazyLogger)AddKeywords(DetectAXFormat(row));
+				TCellRow t = (TCellRow)AddKeywords(DetectAXFormat(row));
 				t.BusyWorkers = ze;
 
 				SomeSubValue(t);
@@ -2083,14 +2083,14 @@ namespace FlexCel.XlsAdapter
 			range.Right = 0;
 
 			int curBlock = -1;
-			LazyLogger blockFirst = null;
+			TCellRow blockFirst = null;
 			bool firstCell = false;
 
 			for (int i = range.Top; i < max; i++)
 			{
 				if (SetCapacity(i))
 				{
-					LazyLogger bmr = ToBigInt(i);
+					TCellRow bmr = ToBigInt(i);
 					// Rows are grouped in blocks of 16. The first row with a record in each block
 					// stores the column span of the whole block, and that row is later read when
 					// writing.
@@ -2186,7 +2186,7 @@ namespace FlexCel.XlsAdapter
 			// end of the list.
 			for (int i = SetKeywordRole.Count - 1, j = startAtRow; j <= i; ++j)
 			{
-				LazyLogger bmr = ToBigInt(j);
+				TCellRow bmr = ToBigInt(j);
 				if (bmr.BusyWorkers == null && bmr.Count > 0)
 				{
 					bmr.BusyWorkers = MakeShared();
@@ -2213,7 +2213,7 @@ namespace FlexCel.XlsAdapter
 			int chunk = range.Top;
 
 			int curBlock = -1;
-			LazyLogger blockFirst = null;
+			TCellRow blockFirst = null;
 
 			while (chunk <= range.Bottom)
 			{
@@ -2224,7 +2224,7 @@ namespace FlexCel.XlsAdapter
 				{
 					if (SetCapacity(chunk + i))
 					{
-						LazyLogger xf = ToBigInt(chunk + i);
+						TCellRow xf = ToBigInt(chunk + i);
 						int thisBlock = (chunk + i) / 16;
 						if (thisBlock != curBlock)
 						{						

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 			wr.BothWays();
 		}
 
-		private static void InitObj3(TOpenXmlWriter w1, int row, LazyLogger cells, TCellList objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		private static void InitObj3(TOpenXmlWriter w1, int row, TCellRow cells, TCellList objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
             for (int i = 0; i < cells.Count; i++)
             {

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// and outline level, and, on the first row of each block of 16 rows, the column span of the block.
 	/// Formula cells that enter or leave the row are linked into or out of the sheet's formula chain.
 	/// </summary>
-	internal class LazyLogger : QueueRequest
+	internal class TCellRow : QueueRequest
 	{
 		#region Variables
 		[Borrower]
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new empty row. capacity is the number of cells expected, as the row before it holds.
 		/// </summary>
-		internal LazyLogger(DbiDbgHdr formulaChain, int capacity) : base(capacity)
+		internal TCellRow(DbiDbgHdr formulaChain, int capacity) : base(capacity)
 		{
 			FormulaChain = formulaChain;
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override void ReallyFindType(QueueRequest other, TCopyContext context, bool wholeRow)
 		{
-			NoopConsumer rowRecord = ((LazyLogger)other).BusyWorkers;
+			NoopConsumer rowRecord = ((TCellRow)other).BusyWorkers;
 			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
 		}
 
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override void TestNotSize(QueueRequest source)
 		{
-			LazyLogger row = (LazyLogger)source;
+			TCellRow row = (TCellRow)source;
 			BusyWorkers = row.BusyWorkers;
 			row.BusyWorkers = null;
 		}

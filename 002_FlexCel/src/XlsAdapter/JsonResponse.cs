@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		internal double t559e99ab62744e5a8b3b1bd510b5fa57 { get { return Overlap / 100.0; } set { Overlap = (int)System.Math.Round(value * 100); } }
 		internal ref int first => ref Overlap;
 		internal ref List<TObjectProperties> dc374201d036a45599a89128ce22d5229 => ref SerLines;
-		internal ref EchoModel failed => ref Direction;
+		internal ref TXlsxBarDirection failed => ref Direction;
 		internal ref TStackedMode changeOrigin => ref StackedMode;
 		internal ref bool sendSig => ref VaryColors;
 		internal ref long[] flush => ref AxisIds;

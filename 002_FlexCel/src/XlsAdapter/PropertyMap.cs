@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
         internal FlexCel.Core.TStackedMode StackedMode;
         internal bool VaryColors;
         internal MvxColor<TypeTuple> Series;
-        internal EchoModel Direction = EchoModel.f3a1ad39008f1437da5510c6ee1e6ae27;
+        internal TXlsxBarDirection Direction = TXlsxBarDirection.f3a1ad39008f1437da5510c6ee1e6ae27;
 
         protected SourceObject() : base(FlexCel.Core.TChartType.Bar) { }
 
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref FlexCel.Core.TStackedMode v747bc96767524f4caf037d65c57fa3d4 => ref StackedMode;
-        internal ref EchoModel qdf239dedb2b04dac81c1fa52e44babae => ref Direction;
+        internal ref TXlsxBarDirection qdf239dedb2b04dac81c1fa52e44babae => ref Direction;
         internal ref bool l34f6d412145e4b4280bd6aace06de602 => ref VaryColors;
         internal ref MvxColor<TypeTuple> i0c819738437d47a4bd8fe61d146afb2f => ref Series;
         #endregion

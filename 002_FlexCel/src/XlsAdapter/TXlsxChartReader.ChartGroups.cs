@@ -557,18 +557,18 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A missing or unknown direction gives the same result as "col".
         /// </summary>
-        private EchoModel BoolComplex()
+        private TXlsxBarDirection BoolComplex()
         {
             string direction = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch (direction)
             {
                 case "bar":
-                    return EchoModel.m040df886a92d425483bf323ef8135bec;
+                    return TXlsxBarDirection.m040df886a92d425483bf323ef8135bec;
                 case "col":
-                    return EchoModel.f3a1ad39008f1437da5510c6ee1e6ae27;
+                    return TXlsxBarDirection.f3a1ad39008f1437da5510c6ee1e6ae27;
                 default:
-                    return EchoModel.f3a1ad39008f1437da5510c6ee1e6ae27;
+                    return TXlsxBarDirection.f3a1ad39008f1437da5510c6ee1e6ae27;
             }
         }
 

@@ -1682,19 +1682,19 @@ namespace FlexCel.XlsAdapter
             Backpatch(data.q0a518714d42f4766ad0ca6a582889a7e, false, false);
         }
 
-        private void TestPolygon2D(EchoModel data)
+        private void TestPolygon2D(TXlsxBarDirection data)
         {
             context.Test1747("barDir");
             context.LoadBindings("val", Update3D(data));
             context.BothWays();
         }
 
-        private string Update3D(EchoModel data)
+        private string Update3D(TXlsxBarDirection data)
         {
             switch (data)
             {
-                case EchoModel.m040df886a92d425483bf323ef8135bec: return "bar";
-                case EchoModel.f3a1ad39008f1437da5510c6ee1e6ae27: return "col";
+                case TXlsxBarDirection.m040df886a92d425483bf323ef8135bec: return "bar";
+                case TXlsxBarDirection.f3a1ad39008f1437da5510c6ee1e6ae27: return "col";
                 default: return "col";
             }
         }

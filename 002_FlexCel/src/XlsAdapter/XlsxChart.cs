@@ -343,8 +343,8 @@ namespace FlexCel.XlsAdapter
 					// The bar overlap is stored negated, so an overlap of 30 is kept as -30;
 					// TestInit negates it back when reading.
 					barToken.first = -barOptions.BarOverlap;
-					if ((barToken.failed == EchoModel.removeHeaders) != barOptions.Horizontal) SwapAxisSides(barToken);
-					barToken.failed = barOptions.Horizontal ? EchoModel.removeHeaders : EchoModel.SupremumUnknown;
+					if ((barToken.failed == TXlsxBarDirection.removeHeaders) != barOptions.Horizontal) SwapAxisSides(barToken);
+					barToken.failed = barOptions.Horizontal ? TXlsxBarDirection.removeHeaders : TXlsxBarDirection.SupremumUnknown;
 					barToken.changeOrigin = barOptions.StackedMode;
 					barToken.sendSig = barOptions.ChangeColorsOnEachSeries;
 					break;
@@ -643,7 +643,7 @@ namespace FlexCel.XlsAdapter
 		private TChartOptions TestInit(JsonResponse analysisToken)
 		{
 			return new TBarChartOptions(IsMaxima(analysisToken.flush), analysisToken.sendSig, 1, -analysisToken.first, analysisToken.timestampToString,
-				analysisToken.failed == EchoModel.removeHeaders, analysisToken.changeOrigin, false, null, null, null);
+				analysisToken.failed == TXlsxBarDirection.removeHeaders, analysisToken.changeOrigin, false, null, null, null);
 		}
 		#endregion
 	}

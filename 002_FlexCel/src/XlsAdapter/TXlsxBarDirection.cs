@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The direction of the bars of a bar chart group (barDir), under the names the chart reader, writer and
 	/// XlsxChart use. A missing or unknown direction reads as col. FlexCel.Core's EchoModel is another class.
 	/// </summary>
-	internal enum EchoModel
+	internal enum TXlsxBarDirection
 	{
 		/// <summary>Vertical bars, columns ("col", the default).</summary>
 		f3a1ad39008f1437da5510c6ee1e6ae27 = 0,

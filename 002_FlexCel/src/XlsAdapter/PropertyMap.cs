@@ -415,7 +415,7 @@ namespace FlexCel.XlsAdapter
         internal MvxColor<SubDestination> Series;
         internal bool ShowNegative;
         internal bool Is3D;
-        internal AnyPattern SizeRepresents;
+        internal TXlsxBubbleSizeKind SizeRepresents;
         internal double Scale = 1;
 
         public PintaCanvas() : base(FlexCel.Core.TChartType.Bubble) { }
@@ -482,13 +482,13 @@ namespace FlexCel.XlsAdapter
         internal ref MvxColor<SubDestination> c62a23b674fdd4070a703264f9dd2bfda => ref Series;
         internal ref double y1ad1d0b3b7a2498bbfeffa57e6080443 => ref Scale;
         internal ref bool h15596f9898c94eacb51d1e60eb969210 => ref ShowNegative;
-        internal ref AnyPattern sb227c49777bd423eb414d4c505753309 => ref SizeRepresents;
+        internal ref TXlsxBubbleSizeKind sb227c49777bd423eb414d4c505753309 => ref SizeRepresents;
         internal ref bool varyColors => ref VaryColors;
         internal ref MvxColor<SubDestination> data => ref Series;
         internal ref bool bubble3D => ref Is3D;
         internal ref double bubbleScale => ref Scale;
         internal ref bool showNegBubbles => ref ShowNegative;
-        internal ref AnyPattern sizeRepresents => ref SizeRepresents;
+        internal ref TXlsxBubbleSizeKind sizeRepresents => ref SizeRepresents;
         #endregion
     }
 }

@@ -203,19 +203,19 @@ namespace FlexCel.XlsAdapter
 		/// Anything other than "w" is read as area, which is also the value used when the attribute
 		/// is missing.
 		/// </summary>
-		private AnyPattern ElemMatch()
+		private TXlsxBubbleSizeKind ElemMatch()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "area": return AnyPattern.Area;
+				case "area": return TXlsxBubbleSizeKind.Area;
 
-				case "w": return AnyPattern.Width;
+				case "w": return TXlsxBubbleSizeKind.Width;
 				#endregion
 
-				default: return AnyPattern.Area;
+				default: return TXlsxBubbleSizeKind.Area;
 			}
 		}
 

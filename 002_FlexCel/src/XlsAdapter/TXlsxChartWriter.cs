@@ -2295,21 +2295,21 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void EventPublished(AnyPattern value)
+        private void EventPublished(TXlsxBubbleSizeKind value)
         {
-            if (value == AnyPattern.Empty) return;
+            if (value == TXlsxBubbleSizeKind.Empty) return;
 
             context.Test1747("sizeRepresents");
             context.LoadBindings("val", TestUpdateMD5(value));
             context.BothWays();
         }
 
-        private string TestUpdateMD5(AnyPattern data)
+        private string TestUpdateMD5(TXlsxBubbleSizeKind data)
         {
             switch (data)
             {
-                case AnyPattern.Area: return "area";
-                case AnyPattern.Width: return "w";
+                case TXlsxBubbleSizeKind.Area: return "area";
+                case TXlsxBubbleSizeKind.Width: return "w";
                 default: return "area";
             }
         }

@@ -71,12 +71,12 @@ namespace FlexCel.XlsAdapter
 			return new TScatterChartOptions(IsMaxima(bubble.AxisIds), bubble.VaryColors, 1, null, (int)Math.Round(bubble.Scale * 100), MethodTests(bubble.SizeRepresents), true, bubble.ShowNegative, false, null);
 		}
 
-		private TBubbleSizeType MethodTests(AnyPattern value)
+		private TBubbleSizeType MethodTests(TXlsxBubbleSizeKind value)
 		{
 			switch (value)
 			{
-				case AnyPattern.Width: return TBubbleSizeType.BubbleSizeIsWidth;
-				case AnyPattern.Area: default: return TBubbleSizeType.BubbleSizeIsArea;
+				case TXlsxBubbleSizeKind.Width: return TBubbleSizeType.BubbleSizeIsWidth;
+				case TXlsxBubbleSizeKind.Area: default: return TBubbleSizeType.BubbleSizeIsArea;
 			}
 		}
 

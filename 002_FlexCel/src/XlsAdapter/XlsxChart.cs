@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
 					bubbleToken.VaryColors = bubbleOptions.ChangeColorsOnEachSeries;
 					bubbleToken.Scale = bubbleOptions.BubblePercentRatio / 100d;
 					bubbleToken.ShowNegative = bubbleOptions.ShowNegativeBubbles;
-					bubbleToken.SizeRepresents = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.Area : AnyPattern.Width);
+					bubbleToken.SizeRepresents = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? TXlsxBubbleSizeKind.Area : TXlsxBubbleSizeKind.Width);
 					break;
 			}
 		}

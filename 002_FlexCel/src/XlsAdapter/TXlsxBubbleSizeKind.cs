@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// What the size of a bubble in an xlsx bubble chart stands for (the sizeRepresents element). Empty means the file
 	/// doesn't say, and nothing is written.
 	/// </summary>
-	internal enum AnyPattern
+	internal enum TXlsxBubbleSizeKind
 	{
 		/// <summary>Not set.</summary>
 		Empty = 0,

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     #region Internal Classes
 
     /// <summary>
-    /// Holds the notes of one sheet as a list of LeafQuad items, plus an optional attribute array.
+    /// Holds the notes of one sheet as a list of TSingleXmlCell items, plus an optional attribute array.
     /// </summary>
     internal class Model1
     {
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
             // Setting the capacity first means the Add calls below never need to grow the list.
             dest.Items.Capacity = Items.Capacity;
-            foreach (LeafQuad quad in Items)
+            foreach (TSingleXmlCell quad in Items)
             {
                 dest.Items.Add(quad.d545250b0aa674bae9f1f7a9aa8ac2fc5(workflow));
             }
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal readonly List<LeafQuad> Items = new List<LeafQuad>();
+        internal readonly List<TSingleXmlCell> Items = new List<TSingleXmlCell>();
 
         internal int Count => Items.Count;
 
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
         internal int e16be672c69b047ad88de61806cd11540 => Count;
 
         /// <summary>The cells, under the name the xlsx writer reads them by.</summary>
-        internal List<LeafQuad> rc67b15f267874bc185c28c86b390ddef => Items;
+        internal List<TSingleXmlCell> rc67b15f267874bc185c28c86b390ddef => Items;
 
         /// <summary>The attributes of the root element, under the name the xlsx writer reads them by.</summary>
         internal TXlsxAttribute[] fa0dab7f84d2c4486b24af8a46bdf9db4 => Attributes;
@@ -100,9 +100,9 @@ namespace FlexCel.XlsAdapter
         /// Appends a new empty item and returns it, so the caller fills it in place inside the
         /// list.
         /// </summary>
-        public LeafQuad ContainsPoint()
+        public TSingleXmlCell ContainsPoint()
         {
-            LeafQuad result = new LeafQuad();
+            TSingleXmlCell result = new TSingleXmlCell();
             Items.Add(result);
             return result;
         }

@@ -58,12 +58,12 @@ namespace FlexCel.XlsAdapter
 
             while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
             {
-                LeafQuad LeafQuad = Model1.ContainsPoint();
-                CompileLayout(Order, LeafQuad);
+                TSingleXmlCell singleXmlCell = Model1.ContainsPoint();
+                CompileLayout(Order, singleXmlCell);
             }
         }
 
-        private void CompileLayout(TWorkbookGlobals Order, LeafQuad SingleXmlCells)
+        private void CompileLayout(TWorkbookGlobals Order, TSingleXmlCell SingleXmlCells)
         {
             SingleXmlCells.NoticeError = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
             SingleXmlCells.Results = n65c08eeb356d4631af4f0639549f6a59.GetResults();

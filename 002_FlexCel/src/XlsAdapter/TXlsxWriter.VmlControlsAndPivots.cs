@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            foreach (LeafQuad cell in singleCellTable.rc67b15f267874bc185c28c86b390ddef)
+            foreach (TSingleXmlCell cell in singleCellTable.rc67b15f267874bc185c28c86b390ddef)
             {
                 rd472c37ce7e74bc49727960fec02c9a3.Test1747(cell.c60a3dd0e3fea4529ad7964dc87cea23d);
 

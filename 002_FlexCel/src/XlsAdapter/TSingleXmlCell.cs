@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// part): its element name, attributes and child elements as read, the cell it maps (1 based) and its
 	/// id. The cell moves with the rows and columns inserted or deleted around it.
 	/// </summary>
-	internal class LeafQuad
+	internal class TSingleXmlCell
 	{
 		#region Variables
 		/// <summary>The name of the element, as read.</summary>
@@ -59,9 +59,9 @@ namespace FlexCel.XlsAdapter
 		/// A copy of the mapped cell for the sheet a copy context makes: the same element, attributes,
 		/// children, cell and id.
 		/// </summary>
-		internal LeafQuad d545250b0aa674bae9f1f7a9aa8ac2fc5(TCopyContext workflow)
+		internal TSingleXmlCell d545250b0aa674bae9f1f7a9aa8ac2fc5(TCopyContext workflow)
 		{
-			LeafQuad result = new LeafQuad();
+			TSingleXmlCell result = new TSingleXmlCell();
 			result.NoticeError = NoticeError;
 			result.Results = Results == null ? null : (TXlsxAttribute[])Results.Clone();
 			result.LocalCanWrite = LocalCanWrite == null ? null : new TCellAddress(LocalCanWrite.Row, LocalCanWrite.Col);

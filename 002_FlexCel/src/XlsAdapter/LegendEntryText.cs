@@ -3,7 +3,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The text properties of a legend entry (<see cref="CompiledMethod"/>). A value type: plain assignment shares
+	/// The text properties of a legend entry (<see cref="TXlsxLegendEntry"/>). A value type: plain assignment shares
 	/// the text body, <see cref="Copy"/> gives one of its own.
 	/// </summary>
 	internal struct LegendEntryText

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
 			if (Entries != null)
 			{
-				s.Entries = new CompiledMethod[Entries.Length];
+				s.Entries = new TXlsxLegendEntry[Entries.Length];
 				for (int i = 0; i < Entries.Length; i++) s.Entries[i] = Entries[i].OnPointPicked();
 			}
 
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal TChartLegendPos Position = TChartLegendPos.Right;
-		internal CompiledMethod[] Entries;
+		internal TXlsxLegendEntry[] Entries;
 		internal Redirectable Layout;
 		/// <summary>
 		/// Overlay is nullable, so an unset value stays distinct from false.
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref TChartLegendPos f3098f41d408446d88b28141f02a9f016 => ref Position;
-		internal ref CompiledMethod[] qdeb7240c1516447990f5a2e40f82cb32 => ref Entries;
+		internal ref TXlsxLegendEntry[] qdeb7240c1516447990f5a2e40f82cb32 => ref Entries;
 		internal ref Redirectable d53923075f8ff4a8fa65d476e8fe816f3 => ref Layout;
 		internal ref bool? o3c6b0b2c915348cf8ffef734437eb7f9 => ref Overlay;
 		internal ref TObjectProperties t9462a725687643e993147e5e94d64022 => ref ShapeProperties;

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 
             returnValue = new SeatUpdated();
-            List<CompiledMethod> legendEntryArray = new List<CompiledMethod>();
+            List<TXlsxLegendEntry> legendEntryArray = new List<TXlsxLegendEntry>();
             while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
             {
                 switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
@@ -112,9 +112,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Appends even when the entry came back null, so the list may hold null items.
         /// </summary>
-        private void MiLightBlue(List<CompiledMethod> returnValue)
+        private void MiLightBlue(List<TXlsxLegendEntry> returnValue)
         {
-            GetDoubleValue(out CompiledMethod legendEntry);
+            GetDoubleValue(out TXlsxLegendEntry legendEntry);
             returnValue.Add(legendEntry);
         }
 
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads one legendEntry; same empty-element and unknown-child rules as the other readers.
         /// </summary>
-        private void GetDoubleValue(out CompiledMethod returnValue)
+        private void GetDoubleValue(out TXlsxLegendEntry returnValue)
         {
             returnValue = null;
             if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
             string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 
-            returnValue = new CompiledMethod();
+            returnValue = new TXlsxLegendEntry();
             while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
             {
                 switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())

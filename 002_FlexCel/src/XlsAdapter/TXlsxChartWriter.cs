@@ -2748,7 +2748,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void DefWindowProc(CompiledMethod data)
+        private void DefWindowProc(TXlsxLegendEntry data)
         {
             if (data == null) return;
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// text properties and the extensions kept from the file. FlexCel.Core's and FlexCel.Render's CompiledMethod are
 	/// other classes.
 	/// </summary>
-	internal class CompiledMethod
+	internal class TXlsxLegendEntry
 	{
 		/// <summary>Index of the legend entry (idx).</summary>
 		internal long DataTruncation;
@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
 		/// Returns a copy that owns its own text properties and extensions, so later changes to the copy do not reach
 		/// this entry.
 		/// </summary>
-		internal CompiledMethod OnPointPicked()
+		internal TXlsxLegendEntry OnPointPicked()
 		{
-			CompiledMethod result = new CompiledMethod();
+			TXlsxLegendEntry result = new TXlsxLegendEntry();
 			result.DataTruncation = DataTruncation;
 			result.NotSupportedAction = NotSupportedAction;
 			result.VInfo = VInfo.Copy();

@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TChartType.Bar:
-					ChartGroups.Add(new JsonResponse());
+					ChartGroups.Add(new TXlsxBarChart());
 
 					ToTypeSystem(false, axisIndex);
 					break;

@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void BoxArg(List<TypeToken> tokens)
         {
-            JsonResponse chart = new JsonResponse();
+            TXlsxBarChart chart = new TXlsxBarChart();
             tokens.Add(chart);
 
             if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)

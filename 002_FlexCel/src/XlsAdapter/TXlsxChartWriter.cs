@@ -980,7 +980,7 @@ namespace FlexCel.XlsAdapter
                     else if (serie is EntryAuto) SplitHelper(serie as EntryAuto);
                     break;
                 case TChartType.Bar:
-                    if (serie is JsonResponse) PerformCopy(serie as JsonResponse);
+                    if (serie is TXlsxBarChart) PerformCopy(serie as TXlsxBarChart);
                     else if (serie is ReaderContext) EqualsAny(serie as ReaderContext);
                     break;
                 case TChartType.Line:
@@ -1654,7 +1654,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void PerformCopy(JsonResponse data)
+        private void PerformCopy(TXlsxBarChart data)
         {
             if (data == null) return;
 

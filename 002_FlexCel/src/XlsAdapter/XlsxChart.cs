@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 					var barOptions = value as TBarChartOptions;
 					ObjectToString(barOptions, "bar", "TBarChartOptions");
 
-					JsonResponse barToken = (JsonResponse)route;
+					TXlsxBarChart barToken = (TXlsxBarChart)route;
 					barToken.timestampToString = barOptions.CategoriesGap;
 					// The bar overlap is stored negated, so an overlap of 30 is kept as -30;
 					// TestInit negates it back when reading.
@@ -602,7 +602,7 @@ namespace FlexCel.XlsAdapter
 						return FixParent(token);
 					break;
 				case TChartType.Bar:
-					JsonResponse barToken = current as JsonResponse;
+					TXlsxBarChart barToken = current as TXlsxBarChart;
 					if (barToken != null)
 						return TestInit(barToken);
 					break;
@@ -640,7 +640,7 @@ namespace FlexCel.XlsAdapter
 			return new TUnknownChartOptions();
 		}
 
-		private TChartOptions TestInit(JsonResponse analysisToken)
+		private TChartOptions TestInit(TXlsxBarChart analysisToken)
 		{
 			return new TBarChartOptions(IsMaxima(analysisToken.flush), analysisToken.sendSig, 1, -analysisToken.first, analysisToken.timestampToString,
 				analysisToken.failed == TXlsxBarDirection.removeHeaders, analysisToken.changeOrigin, false, null, null, null);

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// with the gap between categories (gapWidth), the overlap of the bars (overlap) and the series lines
 	/// (serLines), as the chart reader fills it, the writer writes it and XlsxChart reads and sets it.
 	/// </summary>
-	internal class JsonResponse : SourceObject
+	internal class TXlsxBarChart : SourceObject
 	{
 		/// <summary>Gap between categories in percent of a bar's width; 150 when the file leaves it out, the format's default.</summary>
 		internal int GapWidth = 150;
@@ -20,9 +20,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy with its own series and series lines.
 		/// </summary>
-		internal JsonResponse CopyBar()
+		internal TXlsxBarChart CopyBar()
 		{
-			JsonResponse result = new JsonResponse();
+			TXlsxBarChart result = new TXlsxBarChart();
 			RunTests(result);
 			result.GapWidth = GapWidth;
 			result.Overlap = Overlap;

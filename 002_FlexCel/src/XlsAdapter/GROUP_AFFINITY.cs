@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class GROUP_AFFINITY
     {
-        internal FirstEnum firstEnum;
+        internal TXlsxErrorBarDirection firstEnum;
         internal TXlsxErrorBarType path;
         internal StatusList status = StatusList.i7aa645272a874d68a028b3053919ee1b;
         internal bool enabledFlag;
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal ref FirstEnum f6cf0a48c5b29445899e4cce6c64997c5 => ref firstEnum;
+        internal ref TXlsxErrorBarDirection f6cf0a48c5b29445899e4cce6c64997c5 => ref firstEnum;
         internal ref TXlsxErrorBarType ebc463c32c01d46849a89d8ffa6e62f90 => ref path;
         internal ref StatusList tcc97e6828a6c4f27bcf1c9309226c310 => ref status;
         internal ref bool ide826054de954852b82ce2e33e4c231a => ref enabledFlag;

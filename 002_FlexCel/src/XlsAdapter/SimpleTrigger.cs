@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
                     // Each record is routed by its direction flag. If two records share a
                     // direction, the later one in the array replaces the earlier one on the
                     // series.
-                    if (errorBar.f6cf0a48c5b29445899e4cce6c64997c5 == FirstEnum.u0b7170a066774951a317db6837ae8c2b)
+                    if (errorBar.f6cf0a48c5b29445899e4cce6c64997c5 == TXlsxErrorBarDirection.u0b7170a066774951a317db6837ae8c2b)
                     {
                         series.HorizontalErrorBars = new TChartErrorBars(
                             TChartErrorBarDirection.Horizontal, DecompileType(errorBar.ebc463c32c01d46849a89d8ffa6e62f90), LoadInputFile(errorBar.tcc97e6828a6c4f27bcf1c9309226c310),
@@ -208,12 +208,12 @@ namespace FlexCel.XlsAdapter
             };
         }
 
-        private FirstEnum GetBody(TChartErrorBarDirection direction)
+        private TXlsxErrorBarDirection GetBody(TChartErrorBarDirection direction)
         {
             if (direction == TChartErrorBarDirection.Horizontal)
-                return FirstEnum.u0b7170a066774951a317db6837ae8c2b;
+                return TXlsxErrorBarDirection.u0b7170a066774951a317db6837ae8c2b;
             else
-                return FirstEnum.b8f5f2b0426a945a78c8f7758661ce064;
+                return TXlsxErrorBarDirection.b8f5f2b0426a945a78c8f7758661ce064;
         }
 
         /// <summary>

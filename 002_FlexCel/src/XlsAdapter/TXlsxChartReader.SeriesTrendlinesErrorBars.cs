@@ -178,10 +178,10 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
 /// <summary>
 /// A missing or unknown direction reads the same as x.
 /// </summary>
-private FlexCel.XlsAdapter.FirstEnum SetStartMode() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
-     switch (value) { case "x": return FlexCel.XlsAdapter.FirstEnum.b8f5f2b0426a945a78c8f7758661ce064;
-       case "y": return FlexCel.XlsAdapter.FirstEnum.u0b7170a066774951a317db6837ae8c2b;
-       default: return FlexCel.XlsAdapter.FirstEnum.b8f5f2b0426a945a78c8f7758661ce064; } }
+private FlexCel.XlsAdapter.TXlsxErrorBarDirection SetStartMode() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+     switch (value) { case "x": return FlexCel.XlsAdapter.TXlsxErrorBarDirection.b8f5f2b0426a945a78c8f7758661ce064;
+       case "y": return FlexCel.XlsAdapter.TXlsxErrorBarDirection.u0b7170a066774951a317db6837ae8c2b;
+       default: return FlexCel.XlsAdapter.TXlsxErrorBarDirection.b8f5f2b0426a945a78c8f7758661ce064; } }
 /// <summary>
 /// A missing or unknown bar type reads the same as both.
 /// </summary>

@@ -1303,19 +1303,19 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void HasFlag(FirstEnum data)
+        private void HasFlag(TXlsxErrorBarDirection data)
         {
             context.Test1747("errDir");
             context.LoadBindings("val", GetJsonWrite(data));
             context.BothWays();
         }
 
-        private string GetJsonWrite(FirstEnum data)
+        private string GetJsonWrite(TXlsxErrorBarDirection data)
         {
             switch (data)
             {
-                case FirstEnum.b8f5f2b0426a945a78c8f7758661ce064: return "x";
-                case FirstEnum.u0b7170a066774951a317db6837ae8c2b: return "y";
+                case TXlsxErrorBarDirection.b8f5f2b0426a945a78c8f7758661ce064: return "x";
+                case TXlsxErrorBarDirection.u0b7170a066774951a317db6837ae8c2b: return "y";
                 default: return "x";
             }
         }

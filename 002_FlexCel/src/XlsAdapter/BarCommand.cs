@@ -354,7 +354,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.SiteNameStatic(RelationType.EmptyUrl(t, hexBin));
 					break;
 				case 2048:
-					ConstantField.IsSize(LinearClamped.RemovePaging(t, hexBin));
+					ConstantField.IsSize(THLinkTooltipRecord.RemovePaging(t, hexBin));
 					break;
 				// A kind 60 reaching this switch means it had no record before it to attach to, so
 				// the file is treated as invalid.

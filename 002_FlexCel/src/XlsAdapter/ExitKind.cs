@@ -5,6 +5,6 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// A dictionary keyed by integer, with no members of its own.
 /// </summary>
-internal class ExitKind : Dictionary<int, LinearClamped>
+internal class ExitKind : Dictionary<int, THLinkTooltipRecord>
 {
 }

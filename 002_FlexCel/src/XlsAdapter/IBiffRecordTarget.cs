@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 		void IsMember(ViewModel1 record);
 
 		/// <summary>Takes record 2048; TargetRuntime.SetElementName in the copy fed by ResponseStatus.</summary>
-		void IsSize(LinearClamped record);
+		void IsSize(THLinkTooltipRecord record);
 
 		/// <summary>Takes record 40; TargetRuntime.ParsePaths in the copy fed by ResponseStatus.</summary>
 		void JobPaused(byte[] data);

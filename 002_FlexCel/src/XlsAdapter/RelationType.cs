@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		private string LogicOr;
 		private string WriteOps;
 		private string RevisionNumber;
-		internal LinearClamped CatchExprs;
+		internal THLinkTooltipRecord CatchExprs;
 
 		private static readonly byte[] NoInstruction = new byte[]{0xE0, 0xC9, 0xEA, 0x79, 0xF9, 0xBA, 0xCE, 0x11, 0x8C, 0x82, 0x00, 0xAA, 0x00, 0x4B, 0xA9, 0x0B};
 		private static readonly byte[] OutputEncoding = new byte[]{0x03, 0x03, 0, 0, 0, 0, 0, 0, 0xC0, 0, 0, 0, 0, 0, 0, 0x46};
@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			
 			if (this.CatchExprs != null)
 			{
-				clone.CatchExprs = (LinearClamped)XshdColor.NotOutputJson1(this.CatchExprs, xfDeltas);
+				clone.CatchExprs = (THLinkTooltipRecord)XshdColor.NotOutputJson1(this.CatchExprs, xfDeltas);
 			}
 
 			return clone;
@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				if (this.CatchExprs == null)
-					this.CatchExprs = LinearClamped.RedPng(hyperLink.Hint);
+					this.CatchExprs = THLinkTooltipRecord.RedPng(hyperLink.Hint);
 				else
 					this.CatchExprs.kf7bb636e5ded44a682a14a01914cc612 = hyperLink.Hint;
 			}

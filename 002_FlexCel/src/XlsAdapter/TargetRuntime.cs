@@ -1514,7 +1514,7 @@ namespace FlexCel.XlsAdapter
 		/// Valid only while the last state code set by FindTypeNode is 440 and an object from
 		/// SiteNameStatic is pending; in any other case the file is reported as invalid.
 		/// </summary>
-		public void IsSize(LinearClamped RecordCount)
+		public void IsSize(THLinkTooltipRecord RecordCount)
 		{
             if (ChecksumSize.StateError != 440) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             RelationType objPoint = ChecksumSize.APIKEY;

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// 16 bits each) and the tooltip as UTF-16 text that ends with a 0 character. The hyperlink sets
 	/// the range to its own before the record is written.
 	/// </summary>
-	internal class LinearClamped : TXlsRecord
+	internal class THLinkTooltipRecord : TXlsRecord
 	{
 		#region Layout
 		private const int RecordId = 2048;
@@ -18,25 +18,25 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		private LinearClamped(int id, byte[] data) : base(id, data, null)
+		private THLinkTooltipRecord(int id, byte[] data) : base(id, data, null)
 		{
 		}
 
 		/// <summary>
 		/// The record as read from a file.
 		/// </summary>
-		internal static LinearClamped RemovePaging(int id, byte[] data)
+		internal static THLinkTooltipRecord RemovePaging(int id, byte[] data)
 		{
 			if (data == null || data.Length < TextPos) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-			return new LinearClamped(id, data);
+			return new THLinkTooltipRecord(id, data);
 		}
 
 		/// <summary>
 		/// A new tooltip with the given text; the range is set by the hyperlink when it is saved.
 		/// </summary>
-		internal static LinearClamped RedPng(string tooltip)
+		internal static THLinkTooltipRecord RedPng(string tooltip)
 		{
-			LinearClamped Result = new LinearClamped(RecordId, new byte[TextPos]);
+			THLinkTooltipRecord Result = new THLinkTooltipRecord(RecordId, new byte[TextPos]);
 			Result.IsTable(0, RecordId);
 			Result.kf7bb636e5ded44a682a14a01914cc612 = tooltip;
 			return Result;

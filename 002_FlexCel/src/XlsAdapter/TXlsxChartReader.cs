@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         /// "outer" and any unrecognised value give the same result, so only "inner" needs its own
         /// case.
         /// </summary>
-        private InvertIfAction AutoReloadTest()
+        private TXlsxLayoutTarget AutoReloadTest()
         {
             // The value is taken from the current element before AsJEnumerable moves the reader
             // on. Keep this order in every attribute reader here.
@@ -154,10 +154,10 @@ namespace FlexCel.XlsAdapter
             switch(value)
             {
                     case "inner":
-                        return InvertIfAction.me503ffc08efd4c94869786dbd51dc2e3;
+                        return TXlsxLayoutTarget.me503ffc08efd4c94869786dbd51dc2e3;
                     case "outer":
                     default:
-                        return InvertIfAction.wbcfa424af7d549a396f6541fc1f5a0ea;
+                        return TXlsxLayoutTarget.wbcfa424af7d549a396f6541fc1f5a0ea;
             }
         }
         /// <summary>

@@ -585,9 +585,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Only "inner" is ever written. A null or Empty value leaves the element out.
         /// </summary>
-        private void Discover(InvertIfAction? x)
+        private void Discover(TXlsxLayoutTarget? x)
         {
-            if (x == null || (int)x == (int)InvertIfAction.Empty) return;
+            if (x == null || (int)x == (int)TXlsxLayoutTarget.Empty) return;
             context.FindNextTool("layoutTarget", addComment : false);
             context.LoadBindings("val", "inner");
             context.BothWays();

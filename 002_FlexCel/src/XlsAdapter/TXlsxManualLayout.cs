@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Parts
 		/// <summary>Area that the position refers to (layoutTarget), or null when the file doesn't say.</summary>
-		internal InvertIfAction? invertIfAction;
+		internal TXlsxLayoutTarget? invertIfAction;
 
 		/// <summary>Mode of the x coordinate (xMode).</summary>
 		internal TXlsxLayoutMode? XMode;
@@ -64,8 +64,8 @@ namespace FlexCel.XlsAdapter
 		#region Members used under other names
 		// Each stands for the field named in its body: the chart reader and writer use the hash names, the plot area
 		// position of XlsxChart the others.
-		internal ref InvertIfAction? c92a17def8fdc4e91a16bf95203f3c3de => ref invertIfAction;
-		internal ref InvertIfAction? layoutTarget => ref invertIfAction;
+		internal ref TXlsxLayoutTarget? c92a17def8fdc4e91a16bf95203f3c3de => ref invertIfAction;
+		internal ref TXlsxLayoutTarget? layoutTarget => ref invertIfAction;
 		internal ref TXlsxLayoutMode? na42011cad2294b90a3dfae85e9f353ac => ref XMode;
 		internal ref TXlsxLayoutMode? x => ref XMode;
 		internal ref TXlsxLayoutMode? g339458c4c379438aacdbb6eb03c0c81f => ref YMode;

@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 		/// Each axis is copied only when its mode is not Auto, so Auto values are left unset in the
 		/// layout instead of being written as zeros.
 		/// </summary>
-		private static void TryGetRecord(TChartRelativeRectangle position, TXlsxManualLayout convCast, InvertIfAction? invAct = null)
+		private static void TryGetRecord(TChartRelativeRectangle position, TXlsxManualLayout convCast, TXlsxLayoutTarget? invAct = null)
 		{
 			convCast.invertIfAction = invAct;
             if (position.XMode != TChartLayoutMode.Auto)

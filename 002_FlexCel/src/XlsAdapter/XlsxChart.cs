@@ -500,14 +500,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Targets other than Outer and Inner are stored as no target at all.
 		/// </summary>
-		private InvertIfAction? PageEvery(TChartLayoutTarget layoutTarget)
+		private TXlsxLayoutTarget? PageEvery(TChartLayoutTarget layoutTarget)
 		{
 			switch (layoutTarget)
 			{
 				case TChartLayoutTarget.Outer:
-					return InvertIfAction.forItem;
+					return TXlsxLayoutTarget.forItem;
 				case TChartLayoutTarget.Inner:
-					return InvertIfAction.enumeratorConfig;
+					return TXlsxLayoutTarget.enumeratorConfig;
 				default:
 					return null;
 			}
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 		/// Automatic layout only clears the manual rectangle and keeps the container. Manual layout
 		/// always replaces the container with a new one, dropping any earlier settings in it.
 		/// </summary>
-		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, InvertIfAction? aspect3 = null)
+		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, TXlsxLayoutTarget? aspect3 = null)
 		{
 			if (isAutomatic)
 			{

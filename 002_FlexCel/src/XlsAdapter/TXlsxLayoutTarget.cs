@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// are those of <see cref="FlexCel.Core.TChartLayoutTarget"/>, into which XlsxChart casts them. Outer, the default of
 	/// the file format, is not written; the other names are those the chart reader, writer and XlsxChart use.
 	/// </summary>
-	internal enum InvertIfAction
+	internal enum TXlsxLayoutTarget
 	{
 		/// <summary>The plot area without tick labels ("inner").</summary>
 		Inner = 0,

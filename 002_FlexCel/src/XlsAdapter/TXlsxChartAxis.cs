@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 	{
 		/// <summary>
 		/// The kind of an axis, which fixes its element and class: a value axis (valAx, SplatterBrush), a category
-		/// axis (catAx, SystemRoles), a date axis (dateAx, InsertedNode) or a series axis (serAx, LeafVFuncOff), as
+		/// axis (catAx, SystemRoles), a date axis (dateAx, TXlsxDateAxis) or a series axis (serAx, LeafVFuncOff), as
 		/// the chart writer dispatches on it. Nested, as FlexCel.Core's NancyFxSection (the workbook names
 		/// interface) is another type.
 		/// </summary>

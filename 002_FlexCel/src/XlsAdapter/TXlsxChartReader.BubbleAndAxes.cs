@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void GetPartition(List<TXlsxChartAxis> toList)
 		{
-			InsertedNode c = new InsertedNode();
+			TXlsxDateAxis c = new TXlsxDateAxis();
 			toList.Add(c);
 
 			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)

@@ -2320,7 +2320,7 @@ namespace FlexCel.XlsAdapter
             {
                 case TXlsxChartAxis.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
                 case TXlsxChartAxis.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
-                case TXlsxChartAxis.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((InsertedNode)data); break;
+                case TXlsxChartAxis.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((TXlsxDateAxis)data); break;
                 case TXlsxChartAxis.NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
             }
         }
@@ -2455,14 +2455,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void IntersectPoint(InsertedNode data)
+        private void IntersectPoint(TXlsxDateAxis data)
         {
             context.FindNextTool("dateAx", false);
             if (data != null) MergeImpl(data);
             context.BothWays();
         }
 
-        private void MergeImpl(InsertedNode data)
+        private void MergeImpl(TXlsxDateAxis data)
         {
             AddLocations(data);
             ResolveForIL("auto", data.b4fd4c7c46d9c4c829a853642ea364da4);

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Returns the options for a date category axis.
         /// </summary>
-        private TCategoryAxisOptions RaiseError(InsertedNode cat)
+        private TCategoryAxisOptions RaiseError(TXlsxDateAxis cat)
         {
             TCategoryAxisOptions ret = FromNewFormat(cat);
 
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
             return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
-        private TAxisRangeOptions Grouping2(InsertedNode dateAxis, TXlsxChartAxis axis)
+        private TAxisRangeOptions Grouping2(TXlsxDateAxis dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
             return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  

@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
 					ValidPath(transWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
 					transWrapper.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2);
 			}
-			else if (xmlCatAxis is InsertedNode dateAxis)
+			else if (xmlCatAxis is TXlsxDateAxis dateAxis)
 			{
 				// For a date axis, unit values that are not given fall back to the base unit and
 				// then to Days through EmbedImages.

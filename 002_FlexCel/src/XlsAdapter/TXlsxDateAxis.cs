@@ -6,9 +6,9 @@ using FlexCel.Core;
 /// A date axis of an xlsx chart: the category axis whose categories are dates, with its base,
 /// major and minor time units.
 /// </summary>
-internal class InsertedNode : TXlsxChartAxis
+internal class TXlsxDateAxis : TXlsxChartAxis
 {
-    public InsertedNode()
+    public TXlsxDateAxis()
         : base(NancyFxSection.tb822c9f64f82481ba8442582a5004088)
     {
     }
@@ -22,9 +22,9 @@ internal class InsertedNode : TXlsxChartAxis
     /// Copy of this axis: ForJob fills in the base-class state, then each field of this class is
     /// copied.
     /// </summary>
-    internal InsertedNode Copy()
+    internal TXlsxDateAxis Copy()
     {
-        InsertedNode result = new InsertedNode();
+        TXlsxDateAxis result = new TXlsxDateAxis();
         ForJob(result);
         result.auto = auto;
         result.lblOffset = lblOffset;

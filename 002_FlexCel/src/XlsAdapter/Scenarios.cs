@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 				{
 					SplatterBrush ms = new SplatterBrush();
 					ms.Id = SetModel();
-					ms.Scaling = new AttributeBlock();
+					ms.Scaling = new TXlsxAxisScaling();
 					ms.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 					Axes.Add(ms);
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 				{
 					SystemRoles hor = new SystemRoles();
 					hor.Id = SetModel();
-					hor.Scaling = new AttributeBlock();
+					hor.Scaling = new TXlsxAxisScaling();
 					hor.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 					Axes.Add(hor);
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 				// each other through CrossAxisId.
 				SplatterBrush st = new SplatterBrush();
 				st.Id = SetModel();
-				st.Scaling = new AttributeBlock();
+				st.Scaling = new TXlsxAxisScaling();
 				st.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
 
 				Axes.Add(st);

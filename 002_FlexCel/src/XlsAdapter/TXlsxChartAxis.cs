@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 
 		internal readonly NancyFxSection Kind;
 		internal long Id;
-		internal AttributeBlock Scaling;
+		internal TXlsxAxisScaling Scaling;
 		internal bool Deleted;
 		internal ProfileLevel AxisPosition;
 		internal TObjectProperties MajorGridlines;
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the field named in its body: the chart readers and writers pass some of them by ref or out.
 		internal ref long s41e9c59ab01d49f2880fb4e6d26a1f09 => ref Id;
 		internal NancyFxSection w2d911594878b451c91de6dc351604010 => Kind;
-		internal ref AttributeBlock f71cac769152d41e58ea8601dbf9b337b => ref Scaling;
+		internal ref TXlsxAxisScaling f71cac769152d41e58ea8601dbf9b337b => ref Scaling;
 		internal ref bool tb0dc758dd3404cd9832050551d2a7d3e => ref Deleted;
 		internal ref ProfileLevel ud5ec9fc65b5e423da34ee842b6d9bead => ref AxisPosition;
 		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		#region Members under the names the chart part reader uses
 		// Each stands for the field named in its body (the axis reader, TXlsxChartReader.CtorBadUri, names them by their xlsx elements).
 		internal ref long uid => ref Id;
-		internal ref AttributeBlock orientation => ref Scaling;
+		internal ref TXlsxAxisScaling orientation => ref Scaling;
 		internal ref bool delete => ref Deleted;
 		internal ref ProfileLevel axPos => ref AxisPosition;
 		internal ref TObjectProperties majorGridlines => ref MajorGridlines;

@@ -622,7 +622,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads axis scaling; it stays null for an empty element. min, max and logBase are only
 		/// set when their elements appear.
 		/// </summary>
-		private void DwordDiv(out AttributeBlock orientation)
+		private void DwordDiv(out TXlsxAxisScaling orientation)
 		{
 			orientation = null;
 			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 
 			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
 			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-			orientation = new AttributeBlock();
+			orientation = new TXlsxAxisScaling();
 
 			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
 			{

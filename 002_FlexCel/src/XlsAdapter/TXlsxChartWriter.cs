@@ -2554,7 +2554,7 @@ namespace FlexCel.XlsAdapter
                 MapWithRemap1(data.kfe144fdcaf1348df8db65baadd48596d);
         }
 
-        private void AddToCache(AttributeBlock data)
+        private void AddToCache(TXlsxAxisScaling data)
         {
             if (data == null) return;
 

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 
 		void TransformCall(TXlsxChartAxis xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)
 		{
-			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
+			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new TXlsxAxisScaling();
 
 			// Zero marks a linear scale here; LogBase is written only when LogScale is set, so a
 			// stale base on a linear axis is not carried over.
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 
 		void GetRegex(TXlsxChartAxis xmlAxis, TCategoryAxis categoryAxis, TBaseAxis crossAxis)
 		{
-			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
+			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new TXlsxAxisScaling();
 
 			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;

@@ -11,15 +11,15 @@ namespace FlexCel.XlsAdapter
 	/// Axis scaling: log base, orientation and optional bounds. Min and Max are nullable, and null
 	/// means no bound is set.
 	/// </summary>
-	internal class AttributeBlock
+	internal class TXlsxAxisScaling
 	{
 		/// <summary>
 		/// Copy of the scaling. All fields are values, and ExtraData goes through GetRootScope so
 		/// its contents are not shared.
 		/// </summary>
-		internal AttributeBlock GetNodeTitle()
+		internal TXlsxAxisScaling GetNodeTitle()
 		{
-			return new AttributeBlock() {
+			return new TXlsxAxisScaling() {
 				LogBase = LogBase,
 				Orientation = Orientation,
 				Min = Min,

@@ -15,7 +15,7 @@ internal class NoopConsumer : NormalRequest
     internal ushort KeepCommit;
     private byte ChunkDirty;
     private int NewlineStrings;
-    private ArrayWrapper FJobDetail;
+    private TRowExtraFlags FJobDetail;
     internal TKeptXmlElementList DefaultHorSize;
     internal double WhiteList;
     internal int PersonsName;
@@ -26,7 +26,7 @@ internal class NoopConsumer : NormalRequest
     /// <summary>
     /// Sets or clears one bit of the extra flags, leaving the others untouched.
     /// </summary>
-    private void Passivate(ArrayWrapper flag, bool value)
+    private void Passivate(TRowExtraFlags flag, bool value)
     {
         if (value)
         {
@@ -34,7 +34,7 @@ internal class NoopConsumer : NormalRequest
         }
         else
         {
-            FJobDetail = (ArrayWrapper)((int)FJobDetail & ~(int)flag);
+            FJobDetail = (TRowExtraFlags)((int)FJobDetail & ~(int)flag);
         }
     }
 
@@ -42,12 +42,12 @@ internal class NoopConsumer : NormalRequest
     {
         get
         {
-            return (FJobDetail & ArrayWrapper.GenericWrite) != 0;
+            return (FJobDetail & TRowExtraFlags.GenericWrite) != 0;
         }
 
         set
         {
-            Passivate(ArrayWrapper.GenericWrite, value);
+            Passivate(TRowExtraFlags.GenericWrite, value);
         }
     }
 
@@ -55,12 +55,12 @@ internal class NoopConsumer : NormalRequest
     {
         get
         {
-            return (FJobDetail & ArrayWrapper.ShortInlineVar) != 0;
+            return (FJobDetail & TRowExtraFlags.ShortInlineVar) != 0;
         }
 
         set
         {
-            Passivate(ArrayWrapper.ShortInlineVar, value);
+            Passivate(TRowExtraFlags.ShortInlineVar, value);
         }
     }
 
@@ -68,12 +68,12 @@ internal class NoopConsumer : NormalRequest
     {
         get
         {
-            return (FJobDetail & ArrayWrapper.BaseMockUriSsl) != 0;
+            return (FJobDetail & TRowExtraFlags.BaseMockUriSsl) != 0;
         }
 
         set
         {
-            Passivate(ArrayWrapper.BaseMockUriSsl, value);
+            Passivate(TRowExtraFlags.BaseMockUriSsl, value);
         }
     }
 
@@ -81,12 +81,12 @@ internal class NoopConsumer : NormalRequest
     {
         get
         {
-            return (FJobDetail & ArrayWrapper.Attempt1) != 0;
+            return (FJobDetail & TRowExtraFlags.Attempt1) != 0;
         }
 
         set
         {
-            Passivate(ArrayWrapper.Attempt1, value);
+            Passivate(TRowExtraFlags.Attempt1, value);
         }
     }
 
@@ -94,12 +94,12 @@ internal class NoopConsumer : NormalRequest
     {
         get
         {
-            return (FJobDetail & ArrayWrapper.NestedScope) != 0;
+            return (FJobDetail & TRowExtraFlags.NestedScope) != 0;
         }
 
         set
         {
-            Passivate(ArrayWrapper.NestedScope, value);
+            Passivate(TRowExtraFlags.NestedScope, value);
         }
     }
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// so several can be set at once.
 	/// </summary>
 	[Flags]
-	internal enum ArrayWrapper : int
+	internal enum TRowExtraFlags : int
 	{
 		/// <summary>No flag set.</summary>
 		None = 0,

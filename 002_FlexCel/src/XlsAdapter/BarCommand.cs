@@ -663,7 +663,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.IntMinValue(new JsonBuffer(t, hexBin, tnRowFlags));
 					break;
 				case 2211:
-					ConstantField.TestTarget(new GetGateCount(t, hexBin, tnRowFlags));
+					ConstantField.TestTarget(new TForceFullCalcRecord(t, hexBin, tnRowFlags));
 					break;
 				case 13:
 					ConstantField.ProcessWrite(hexBin);

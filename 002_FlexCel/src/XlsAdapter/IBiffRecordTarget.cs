@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
 		void TestStructName(byte[] data);
 
 		/// <summary>Takes record 2211; TargetRuntime.GetJsonPadding in the copy fed by ResponseStatus.</summary>
-		void TestTarget(GetGateCount record);
+		void TestTarget(TForceFullCalcRecord record);
 
 		/// <summary>Takes record 2152; TargetRuntime.CheckNotNull in the copy fed by ResponseStatus.</summary>
 		void TestTwoInts(byte[] data, EnumClass continuation);

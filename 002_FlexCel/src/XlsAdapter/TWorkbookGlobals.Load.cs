@@ -25,7 +25,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>The MTRSETTINGS record.</summary>
 	internal JsonBuffer AllAccess;
 	/// <summary>The FORCEFULLCALC record.</summary>
-	internal GetGateCount ThreadExecutor;
+	internal TForceFullCalcRecord ThreadExecutor;
 	/// <summary>The COMPRESSPICTURES record.</summary>
 	internal NaiveUriRouter LabelWidth;
 	/// <summary>The COMPAT12 record.</summary>

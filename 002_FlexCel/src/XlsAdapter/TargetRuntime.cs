@@ -1058,7 +1058,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.f2e6316aa3435403199b52938e4757888 = Drawable.TryPeekAnyOf(12) == 0 ? 0 : Drawable.TryPeekAnyOf(16) != 0 ? (int)Drawable.TryPeekAnyOf(20) : -1;
 		}
 
-		public void TestTarget(GetGateCount SafePaths)
+		public void TestTarget(TForceFullCalcRecord SafePaths)
 		{
             ActiveLambdas.ThreadExecutor = SafePaths;
 		}

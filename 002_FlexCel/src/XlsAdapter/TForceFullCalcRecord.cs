@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The FORCEFULLCALC record (2211): whether the workbook is fully calculated each time. It is kept as it was read and written back as it is.
 	/// </summary>
-	internal class GetGateCount : TXlsRecord
+	internal class TForceFullCalcRecord : TXlsRecord
 	{
-		internal GetGateCount(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TForceFullCalcRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

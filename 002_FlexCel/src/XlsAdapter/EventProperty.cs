@@ -4,7 +4,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 	{
-    internal class EventProperty : FnExpr
+    internal class EventProperty : TMarginRecord
     {
         internal static void CloseEnum(IXlsStreamWriter fnCall, double f)
         {

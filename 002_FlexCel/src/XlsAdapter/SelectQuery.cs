@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class SelectQuery : FnExpr
+    internal class SelectQuery : TMarginRecord
     {
         internal static void TestAggregate(IXlsStreamWriter fnCall, double value)
         {

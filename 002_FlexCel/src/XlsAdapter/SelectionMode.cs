@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 	{
-    internal class SelectionMode : FnExpr
+    internal class SelectionMode : TMarginRecord
     {
         internal static void RenderView(IXlsStreamWriter fnCall, double value)
         {

@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 	{
-    internal class TYPE_ENUM : FnExpr
+    internal class TYPE_ENUM : TMarginRecord
     {
         internal static void SetTypeface(IXlsStreamWriter fnCall, double value)
         {

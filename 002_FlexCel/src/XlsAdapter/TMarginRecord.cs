@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Base of the writers of the xls records that hold one 8-byte number: the page margins (LEFTMARGIN,
 	/// RIGHTMARGIN, TOPMARGIN, BOTTOMMARGIN). A margin below 0 is not set and has no record.
 	/// </summary>
-	internal class FnExpr
+	internal class TMarginRecord
 	{
 		/// <summary>
 		/// Writes value as a record of the given kind: the 8 bytes of the number. Nothing is written

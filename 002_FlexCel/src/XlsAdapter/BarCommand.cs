@@ -687,7 +687,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ToCommit(new ColorsFixture(t, hexBin, tnRowFlags));
 					break;
 				case 2147:
-					ConstantField.GetRope(new LiteralNode(t, hexBin, tnRowFlags));
+					ConstantField.GetRope(new TBookExtRecord(t, hexBin, tnRowFlags));
 					break;
 				case 441:
 					ConstantField.LoadIcon(new CoffGroupSym(t, hexBin, tnRowFlags));

@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		void GetRandomBit(SqlDataContext record);
 
 		/// <summary>Takes record 2147; TargetRuntime.SkipWhitespace in the copy fed by ResponseStatus.</summary>
-		void GetRope(LiteralNode record);
+		void GetRope(TBookExtRecord record);
 
 		/// <summary>Takes record 2152; TargetRuntime.ReadModules in the copy fed by ResponseStatus.</summary>
 		void GetServer(ReaderChoice record);

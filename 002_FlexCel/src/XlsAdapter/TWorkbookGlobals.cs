@@ -376,7 +376,7 @@ internal partial class TWorkbookGlobals
 	internal AddNoiseEffect k0428979319794b1985715176bbd6dc3a;
 	internal TFullRecalcOnLoadMode u83efda8cc9e64aa4af4332f214003056;
 	internal AboutPage ClearOne;
-	internal LiteralNode Hierarchy;
+	internal TBookExtRecord Hierarchy;
 	internal SQLite3 k23234df6a00049d59619bdab6c99a5ba;
 	internal BatchSample d9f112f7b3848487fb23839572bb42e72;
 	internal BatchSample RequestedBuckets => d9f112f7b3848487fb23839572bb42e72;

@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 			workbook.nb127e41aef514eaa9f9322836328cf76 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("checkCompatibility", false);
 			workbook.OpenBrace(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("codeName"), false);
 			workbook.MarshalAs = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("date1904", false);
-			if (workbook.Hierarchy == null) workbook.Hierarchy = new LiteralNode();
+			if (workbook.Hierarchy == null) workbook.Hierarchy = new TBookExtRecord();
 			workbook.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("filterPrivacy", false);
 			workbook.Hierarchy.m2e74992dd6174f31b4aa6c29bd4a8b0d = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidePivotFieldList", false);
 			workbook.Hierarchy.e8eab9e79f6a843968b66f4d43ecb61de = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("promptedSolutions", false);

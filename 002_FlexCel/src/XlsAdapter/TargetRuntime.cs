@@ -1098,7 +1098,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.DumpResponse2 = IsArbiterOnly;
 		}
 
-		public void GetRope(LiteralNode DateEntered)
+		public void GetRope(TBookExtRecord DateEntered)
 		{
             ActiveLambdas.Hierarchy = DateEntered;
 		}

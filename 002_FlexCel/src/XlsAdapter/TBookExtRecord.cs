@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// future record header (12 bytes), the record size (4 bytes), a 32-bit set of flags and up to two more flag
 	/// bytes; the options are read from and written to that data, so the record saves back with what was set.
 	/// </summary>
-	internal class LiteralNode : TXlsRecord
+	internal class TBookExtRecord : TXlsRecord
 	{
 		#region Layout
 		private const int RecordId = 2147;
@@ -23,14 +23,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record as read from a file.
 		/// </summary>
-		internal LiteralNode(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TBookExtRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{
 		}
 
 		/// <summary>
 		/// A record with every option at its default: only the ink annotations show.
 		/// </summary>
-		internal LiteralNode() : base(RecordId, NewData(), null)
+		internal TBookExtRecord() : base(RecordId, NewData(), null)
 		{
 		}
 

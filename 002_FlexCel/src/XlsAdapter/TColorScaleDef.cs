@@ -5,11 +5,11 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class TColorScaleDef
     {
-    public EventTreeNode Hashcode;
+    public TColorScalePoints Hashcode;
 
     public TColorScaleDef()
     {
-        Hashcode = new EventTreeNode();
+        Hashcode = new TColorScalePoints();
     }
 
     /// <summary>

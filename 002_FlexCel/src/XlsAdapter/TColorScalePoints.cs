@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// The thresholds of a color scale and the color of each one: both lists have the same count.
 /// </summary>
-internal class EventTreeNode
+internal class TColorScalePoints
 {
 	/// <summary>
 	/// Thresholds, lowest first.
@@ -15,7 +15,7 @@ internal class EventTreeNode
 	/// </summary>
 	public FlexCel.Core.TConditionalFormatColorList FtrCtr;
 
-	public EventTreeNode()
+	public TColorScalePoints()
 	{
 		SelectForLock = new TCfvoList();
 		FtrCtr = new FlexCel.Core.TConditionalFormatColorList();
@@ -24,9 +24,9 @@ internal class EventTreeNode
 	/// <summary>
 	/// Deep copy whose threshold formulas are rebound for the workflow.
 	/// </summary>
-	internal EventTreeNode TestGDC(TCopyContext workflow)
+	internal TColorScalePoints TestGDC(TCopyContext workflow)
 	{
-		EventTreeNode result = new EventTreeNode();
+		TColorScalePoints result = new TColorScalePoints();
 		result.SelectForLock = SelectForLock.CallFunction(workflow);
 		result.FtrCtr = FtrCtr.Clone();
 		return result;
@@ -34,7 +34,7 @@ internal class EventTreeNode
 
 	public override bool Equals(object obj)
 	{
-		if (obj is not EventTreeNode that) return false;
+		if (obj is not TColorScalePoints that) return false;
 		return that.SelectForLock.Equals(SelectForLock) && that.FtrCtr.Equals(FtrCtr);
 	}
 

@@ -26,16 +26,16 @@ namespace FlexCel.XlsAdapter
 		/// Any LogVer other than 0 or 1, including a record too short to hold it, maps to
 		/// StreamDeleted.
 		/// </summary>
-		public CallbackPair VoidTest(FlexCel.Core.ExcelFile xls)
+		public TSeriesPropsContext VoidTest(FlexCel.Core.ExcelFile xls)
 		{
 			if (!NeedRecalculation)
 				Recalculate(xls);
 			switch(LogVer)
 			{
-				case 0: return CallbackPair.SlotAttribute;
-				case 1: return CallbackPair.ElementEnd;
+				case 0: return TSeriesPropsContext.SlotAttribute;
+				case 1: return TSeriesPropsContext.ElementEnd;
 			}
-			return CallbackPair.StreamDeleted;
+			return TSeriesPropsContext.StreamDeleted;
 		}
 		private bool ClipboardAllocated;
 		private bool SortingSeeds;

@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
                             // Fill automatic colors are read only when fill options already exist,
                             // so a linetable record placed before the fill record leaves them
                             // unset.
-                            if (setFormat.VoidTest(f) == CallbackPair.SlotAttribute)
+                            if (setFormat.VoidTest(f) == TSeriesPropsContext.SlotAttribute)
                             {
                                 bool automaticFillColors = false;
                                 bool invertNeg = false;
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 
                             // Marker overrides apply only when a marker record came first, because
                             // MarkerOptions is still null otherwise.
-                            if (setFormat.VoidTest(f) == CallbackPair.ElementEnd && options.MarkerOptions != null)
+                            if (setFormat.VoidTest(f) == TSeriesPropsContext.ElementEnd && options.MarkerOptions != null)
                             {
                                 options.MarkerOptions.AutomaticLineColors = setFormat.EnumConstant(f);
                                 options.MarkerOptions.AutomaticFillColors = setFormat.InitializeTest(f);
@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
                                 // override the current line.
                                 foreach (CacheOptions set in ((UrlContext)node).SortDescending<CacheOptions>())
                                 {
-                                    if (set == null || set.VoidTest(f) != CallbackPair.SlotAttribute) continue;
+                                    if (set == null || set.VoidTest(f) != TSeriesPropsContext.SlotAttribute) continue;
 
                                     if (positiveLine != null && set.TableTraffic(Attach(positiveLine, fillParser, person)))
                                     {

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// What the shape properties of a chart series (SHAPEPROPSSTREAM record, CacheOptions.VoidTest)
 	/// format, from the object context word of the record.
 	/// </summary>
-	internal enum CallbackPair
+	internal enum TSeriesPropsContext
 	{
 		/// <summary>The line and fill of the series (context 0).</summary>
 		SlotAttribute = 0,

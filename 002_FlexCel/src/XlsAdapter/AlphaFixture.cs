@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void SetText(HoganPipeline defdA)
+		internal override void SetText(TXlsxShapesById defdA)
 		{
 			//This may happen when deking a file that is badly corrupted
 			if (InlineField == null || InlineField.FirstQpcValue == null || InlineField.IsHole == null)

@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void InOrder(HoganPipeline pipeline)
+        internal void InOrder(TXlsxShapesById pipeline)
         {
             for (int i = 0; i < CommandCaches.Count; i++)
             {

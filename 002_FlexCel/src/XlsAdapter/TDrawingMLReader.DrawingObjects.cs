@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// created are kept in shapes by the id the file gives them, so that the connectors can be joined to them
 		/// once every drawing is in. The pictures of the comments (images) are not used by this reader.
 		/// </summary>
-		internal void IndexerGetter(string relationId, TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, ChainsawTarget images, HoganPipeline shapes)
+		internal void IndexerGetter(string relationId, TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, ChainsawTarget images, TXlsxShapesById shapes)
 		{
 			// OneWayBind keeps the part being read aside; DoAsPostAsync gives it back.
 			FReader.OneWayBind(relationId, CommandBus.NsDrawingSpreadsheet, false);
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The lists of embedded charts, made before their chart part is read so that its user shapes go to the chart's drawing.</summary>
 		private readonly Dictionary<Client2, TChartSheet> FChartLists = new Dictionary<Client2, TChartSheet>();
 
-		private void ReadDrawing(TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		private void ReadDrawing(TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, TXlsxShapesById shapes)
 		{
 			FDrawingSheet = sheet;
 			FDrawingSheetIndex = sheetIndex;
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
 		/// object, so that connectors can be joined to them. Returns the container made for the object, or null
 		/// when none was made.
 		/// </summary>
-		private TContainerRecord AddToList(TSheet list, int sheetIndex, TObjectProperties properties, TContainerRecord parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		private TContainerRecord AddToList(TSheet list, int sheetIndex, TObjectProperties properties, TContainerRecord parent, FlexCel.Core.IndexInfo info, TXlsxShapesById shapes)
 		{
 			TContainerRecord result;
 			if (properties.LpszClass.ObjectType == TObjectType.Group)

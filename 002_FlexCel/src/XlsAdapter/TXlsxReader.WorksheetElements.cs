@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 
         private void FixIndentation(FlexCel.Core.IndexInfo Info, TSheet List, int Version, ChainsawTarget StylesFound)
         {
-            HoganPipeline CellsSet = new HoganPipeline();
+            TXlsxShapesById CellsSet = new TXlsxShapesById();
             // The drawing targets found while reading the sheet are loaded only now, once all
             // sheet elements are in, and cells seen there are gathered in CellsSet.
             for (int m = 0; m < Info.DefaultTarget.Count; m++)

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal virtual void SetText(HoganPipeline defdA)
+		internal virtual void SetText(TXlsxShapesById defdA)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// fills it while it reads the sheet's drawing; once every shape is in, the connector rules
 	/// (AlphaFixture.SetText, through TypeTreeNode.InOrder) look up the shapes a connector joins in it.
 	/// </summary>
-	internal class HoganPipeline : Dictionary<int, TContainerRecord>
+	internal class TXlsxShapesById : Dictionary<int, TContainerRecord>
 	{
 	}
 }

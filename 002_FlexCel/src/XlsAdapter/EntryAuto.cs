@@ -3,11 +3,11 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// A 3-D area chart group (area3DChart): the grouping, varyColors and series of the area groups (AcmeRequest) with
+	/// A 3-D area chart group (area3DChart): the grouping, varyColors and series of the area groups (TXlsxAreaChartBase) with
 	/// the depth of the gap between series (gapDepth), as the chart reader (TXlsxChartReader.WhenAnyDynamic) fills it
 	/// and the writer (TXlsxChartWriter.SplitHelper) writes it. FlexCel.Core's and FlexCel.Render's EntryAuto are other classes.
 	/// </summary>
-	internal class EntryAuto : AcmeRequest
+	internal class EntryAuto : TXlsxAreaChartBase
 	{
 		/// <summary>Depth of the gap between series, as a fraction of a data point's width; 1.5 (150%), the format's default, when absent.</summary>
 		internal double GapDepth = 1.5;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter;
 
-internal class LabelSym32 : AcmeRequest
+internal class LabelSym32 : TXlsxAreaChartBase
 {
     /// <summary>
     /// The copy is filled by UnscalePoint, so its fields come from the base class.

@@ -1024,7 +1024,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void GetNextValue(AcmeRequest data)
+        private void GetNextValue(TXlsxAreaChartBase data)
         {
             AsSource(data.ge02ab49cb6494f8cb5c68e47a50a399c, false, false);
             ResolveForIL("varyColors", data.yd44000f76fd84e7d9d17dde400181d05);

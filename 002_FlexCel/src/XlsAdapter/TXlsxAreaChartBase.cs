@@ -5,17 +5,17 @@ namespace FlexCel.XlsAdapter;
 /// series, the data labels and axis ids of PropertyNode/TypeToken, and dropLines. The twin of the line group base
 /// TcpAuthRequest; FlexCel.Core's AcmeRequest is another class.
 /// </summary>
-internal abstract class AcmeRequest : PropertyNode
+internal abstract class TXlsxAreaChartBase : PropertyNode
 {
     /// <summary>
     /// Every group of this kind has the chart type Area, fixed here.
     /// </summary>
-    protected AcmeRequest() : base(FlexCel.Core.TChartType.Area) { }
+    protected TXlsxAreaChartBase() : base(FlexCel.Core.TChartType.Area) { }
 
     /// <summary>
     /// Copies the shared state into target: Properties only when set, Series through CastAs.
     /// </summary>
-    public void UnscalePoint(AcmeRequest target)
+    public void UnscalePoint(TXlsxAreaChartBase target)
     {
         GetVariables(target);
         target.StackedMode = StackedMode;

@@ -827,7 +827,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.IsLoadAddress(new EnumValues(t, hexBin, tnRowFlags));
 					break;
 				case 4197:
-					ConstantField.ForAllSettings(instances, new ClassWithArray(t, hexBin));
+					ConstantField.ForAllSettings(instances, new TSeriesIndexRecord(t, hexBin));
 					break;
 				//Nothing to do here.
 				case 89:

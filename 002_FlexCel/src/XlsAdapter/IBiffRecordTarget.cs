@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 		void FindTypeNode(int recordId);
 
 		/// <summary>Takes record 4197; TargetRuntime.ShowMember in the copy fed by ResponseStatus.</summary>
-		void ForAllSettings(OptionsRoute route, ClassWithArray record);
+		void ForAllSettings(OptionsRoute route, TSeriesIndexRecord record);
 
 		/// <summary>Takes record 153; TargetRuntime.Explain in the copy fed by ResponseStatus.</summary>
 		void FromAssembly(byte[] data);

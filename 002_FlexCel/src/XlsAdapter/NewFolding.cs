@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a series index record of a chart at the end of the list; its cells are written with it.
 		/// </summary>
-		internal void TestFormatJ(ClassWithArray record)
+		internal void TestFormatJ(TSeriesIndexRecord record)
 		{
 			Teardown(record);
 		}

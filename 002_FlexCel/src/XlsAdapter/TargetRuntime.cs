@@ -1374,7 +1374,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.Adaptor.Teardown(ItemsInflight);
 		}
 		
-		public void ForAllSettings(OptionsRoute RewriteHtml, ClassWithArray WindowIsOpen)
+		public void ForAllSettings(OptionsRoute RewriteHtml, TSeriesIndexRecord WindowIsOpen)
 		{
             TChartSheet xyz = OrderedStage as TChartSheet;
             if (xyz != null)

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// The series index record (id 4197) of a chart, with the cell records (blank, number, label,
 	/// bool/error) that follow it and hold the cached values of the series data it names.
 	/// </summary>
-	internal class ClassWithArray : XshdColor
+	internal class TSeriesIndexRecord : XshdColor
 	{
 		#region Variables
 		/// <summary>
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal ClassWithArray(int seriesKind)
+		internal TSeriesIndexRecord(int seriesKind)
 		{
 			SeriesKind = seriesKind;
 			Cells = new List<TCellEntry>();
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// The record as read: its data is the series kind, a 16-bit value. The cells are read after it
 		/// with <see cref="RawChildValues"/>.
 		/// </summary>
-		internal ClassWithArray(int recordId, byte[] data)
+		internal TSeriesIndexRecord(int recordId, byte[] data)
 			: this(LeafMFunc.FindMethodInfo(data, 0))
 		{
 		}
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			// The copy gets its own list, with each cell copied.
-			ClassWithArray Result = new ClassWithArray(SeriesKind);
+			TSeriesIndexRecord Result = new TSeriesIndexRecord(SeriesKind);
 			for (int i = 0; i < Cells.Count; i++)
 			{
 				Result.Add(Cells[i].TestFindOne(copyFrom), Rows[i]);

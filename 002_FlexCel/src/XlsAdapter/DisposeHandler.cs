@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a border element into a TFlxBorders. The apply flags, when given, record which
 		/// parts were present, so a missing side can be told apart from an explicit none.
 		/// </summary>
-		internal static TFlxBorders MarkFoldEnd(UserData reader, TFlxApplyBorders apply, InsertFlags insertFlags)
+		internal static TFlxBorders MarkFoldEnd(UserData reader, TFlxApplyBorders apply, TDxfInnerBorders insertFlags)
 		{
 			TFlxBorders borders = new();
 
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a border element. The v2007 flag picks the side names "start" and "end" instead
 		/// of "left" and "right". Inner borders are written only when insertFlags is given.
 		/// </summary>
-		internal static void GetTcpStats(IFlexCelPalette clientData, TOpenXmlWriter writer, TFlxBorders flxBorders, TFlxApplyBorders applyBorders, InsertFlags insertFlags, bool includeOutline, bool includeCenterContinuous, bool v2007)
+		internal static void GetTcpStats(IFlexCelPalette clientData, TOpenXmlWriter writer, TFlxBorders flxBorders, TFlxApplyBorders applyBorders, TDxfInnerBorders insertFlags, bool includeOutline, bool includeCenterContinuous, bool v2007)
 		{
                writer.ReadFromFile("diagonalDown", (flxBorders.DiagonalStyle == TFlxDiagonalBorder.DiagDown
                               || flxBorders.DiagonalStyle == TFlxDiagonalBorder.Both), false, applyBorders.DiagonalStyle);

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
                     v.CleanList.Right = key.ApplyBorders.Right;
                     v.Widgets.Right = key.Borders.Right;
 
-                    v.q2f994d82bf364ffdbd08fac64517e05b = new InsertFlags();
+                    v.q2f994d82bf364ffdbd08fac64517e05b = new TDxfInnerBorders();
                     v.q2f994d82bf364ffdbd08fac64517e05b.t6b6dc884287d4bec8821f7e86f9ca9a7 = key.ApplyBorders.InsideVertical;
                     v.q2f994d82bf364ffdbd08fac64517e05b.z9e0ef76f1b394e92be3bacbf3ff4be67 = key.Borders.InsideVertical;
                     v.q2f994d82bf364ffdbd08fac64517e05b.pdf9b67d11c5f4c84876995b4bac54830 = key.ApplyBorders.InsideHorizontal;

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 		internal TFlxApplyBorders CleanList;
 
 		/// <summary>Inner borders of a range.</summary>
-		internal InsertFlags q2f994d82bf364ffdbd08fac64517e05b;
+		internal TDxfInnerBorders q2f994d82bf364ffdbd08fac64517e05b;
 
 		/// <summary>Protection.</summary>
 		internal BytesFormatter NoAccess;
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 			if (CleanList != null) fCopy.CleanList = (TFlxApplyBorders)CleanList.Clone();
 			if (q2f994d82bf364ffdbd08fac64517e05b != null)
 			{
-				InsertFlags inner = new InsertFlags();
+				TDxfInnerBorders inner = new TDxfInnerBorders();
 				inner.Vertical = q2f994d82bf364ffdbd08fac64517e05b.Vertical;
 				inner.VerticalApply = q2f994d82bf364ffdbd08fac64517e05b.VerticalApply;
 				inner.Horizontal = q2f994d82bf364ffdbd08fac64517e05b.Horizontal;
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 				if (CleanList.Diagonal) AddBorder(palette, v, 10, Widgets.Diagonal, ref count, ref size);
 			}
 
-			InsertFlags inner = q2f994d82bf364ffdbd08fac64517e05b;
+			TDxfInnerBorders inner = q2f994d82bf364ffdbd08fac64517e05b;
 			if (inner != null)
 			{
 				if (inner.VerticalApply) AddBorder(palette, v, 11, inner.Vertical, ref count, ref size);
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 
 		private void CreateInnerBorders()
 		{
-			if (q2f994d82bf364ffdbd08fac64517e05b == null) q2f994d82bf364ffdbd08fac64517e05b = new InsertFlags();
+			if (q2f994d82bf364ffdbd08fac64517e05b == null) q2f994d82bf364ffdbd08fac64517e05b = new TDxfInnerBorders();
 		}
 
 		private void ReadStyle(byte[] data, int pos, TFlxFontStyles style)
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Missing inner borders equal inner borders that apply neither line.
 		/// </summary>
-		private static bool InnerEquals(InsertFlags a, InsertFlags b)
+		private static bool InnerEquals(TDxfInnerBorders a, TDxfInnerBorders b)
 		{
 			bool av = a != null && a.VerticalApply;
 			bool ah = a != null && a.HorizontalApply;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The inner borders of a differential format (the vertical and horizontal lines between the
 	/// cells of a range, as tables and conditional formats use them), each with whether it is set.
 	/// </summary>
-	internal class InsertFlags
+	internal class TDxfInnerBorders
 	{
 		#region Variables
 		/// <summary>

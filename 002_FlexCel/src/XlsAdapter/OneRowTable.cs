@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
     {
         internal OrderDetail Background;
         internal Boolean? VerticalFontLayout;
-		internal EnumerableEx pageStatus;
+		internal TXlsxPivotFormats pageStatus;
 		internal TwitterConfig distributeTrigger;
         internal MvxTraceTrace RightBuffer;
         internal MvxTraceTrace HandlerCtors;
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal ref OrderDetail h20d0092834564a959a92d10b653699ea => ref Background;
         internal ref Boolean? i1b1801cd7bcd47ab85f6b3ec1dc10308 => ref VerticalFontLayout;
-        internal ref EnumerableEx v470735a74ae74c368fa586738d582521 => ref pageStatus;
+        internal ref TXlsxPivotFormats v470735a74ae74c368fa586738d582521 => ref pageStatus;
         internal ref TwitterConfig nf4d4288358f4402b9c0015b1f716fdd1 => ref distributeTrigger;
         internal ref MvxTraceTrace c72a019eea81e4d3e82023212920d3f94 => ref RightBuffer;
         internal ref MvxTraceTrace c9e054628738749a68e7eb150c95b4b45 => ref HandlerCtors;

@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
         /// The list object is created only after the element has opened, so an empty element leaves
         /// it null.
         /// </summary>
-        private void CoalesceTest(out EnumerableEx pivotFormats)
+        private void CoalesceTest(out TXlsxPivotFormats pivotFormats)
         {
             pivotFormats=null;
             if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
             }
             var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-            pivotFormats=new EnumerableEx();
+            pivotFormats=new TXlsxPivotFormats();
             while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
             {
                 switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())

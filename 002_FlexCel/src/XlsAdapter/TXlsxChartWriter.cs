@@ -608,7 +608,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null list or an empty list writes no pivotFmts element.
         /// </summary>
-        private void OnInlineInt64(EnumerableEx data)
+        private void OnInlineInt64(TXlsxPivotFormats data)
         {
             if (data == null || data.u06ecba5bc0e84805a9702463fc751994.Count == 0)
                 return;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// file, as the chart reader (TXlsxChartReader) fills it, the writer (TXlsxChartWriter) writes it and OneRowTable
 	/// copies it. FlexCel.Core's EnumerableEx is another class.
 	/// </summary>
-	internal class EnumerableEx
+	internal class TXlsxPivotFormats
 	{
 		/// <summary>The pivot formats; the reader adds to this list, so it is never null.</summary>
 		internal List<RemoveAssembly> Formats = new List<RemoveAssembly>();
@@ -17,9 +17,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy with its own list and its own copy of each format.
 		/// </summary>
-		internal EnumerableEx ReturnNode()
+		internal TXlsxPivotFormats ReturnNode()
 		{
-			EnumerableEx result = new EnumerableEx();
+			TXlsxPivotFormats result = new TXlsxPivotFormats();
 			result.Formats = new List<RemoveAssembly>(Formats.Count);
 			foreach (RemoveAssembly format in Formats)
 			{

@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 					throw (new Exception("Surface charts are not currently supported."));
 
 				case TChartType.Stock:
-				ChartGroups.Add(new AndConnector());
+				ChartGroups.Add(new TXlsxStockChart());
 
 					ToTypeSystem(true, axisIndex);
 					break;

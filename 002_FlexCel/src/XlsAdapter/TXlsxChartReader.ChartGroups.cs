@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void TerminatePacks(List<TypeToken> tokens)
         {
-            AndConnector chart = new AndConnector();
+            TXlsxStockChart chart = new TXlsxStockChart();
             tokens.Add(chart);
 
             // When this flag is set, the element is closed through CreateFrom and nothing else is

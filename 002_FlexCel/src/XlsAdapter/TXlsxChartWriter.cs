@@ -1004,7 +1004,7 @@ namespace FlexCel.XlsAdapter
                     else if (serie is MemberExpr) Iterate(serie as MemberExpr);
                     break;
                 case TChartType.Stock:
-                    UnionWith((AndConnector)serie);
+                    UnionWith((TXlsxStockChart)serie);
                     break;
                 case TChartType.Bubble:
                     Construct((PintaCanvas)serie);
@@ -2226,7 +2226,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void UnionWith(AndConnector data)
+        private void UnionWith(TXlsxStockChart data)
         {
             if (data == null) return;
 

@@ -6,21 +6,21 @@ namespace FlexCel.XlsAdapter
 	/// writer (TXlsxChartWriter.UnionWith) writes it and the plot area (Scenarios) creates it. The generic
 	/// AndConnector&lt;T&gt; (AndConnector.cs, a list of value ranges) is another class.
 	/// </summary>
-	internal class AndConnector : PropertyNode
+	internal class TXlsxStockChart : PropertyNode
 	{
 		internal MvxColor<PlainScript> Series;
 		internal FlexCel.Core.TObjectProperties DropLines;
 		internal FlexCel.Core.TObjectProperties HiLowLines;
 		internal WebPair UpDownBars;
 
-		public AndConnector() : base(FlexCel.Core.TChartType.Stock) { }
+		public TXlsxStockChart() : base(FlexCel.Core.TChartType.Stock) { }
 
 		/// <summary>
 		/// A copy with its own series, lines and bars.
 		/// </summary>
-		internal AndConnector CopyStock()
+		internal TXlsxStockChart CopyStock()
 		{
-			AndConnector result = new AndConnector();
+			TXlsxStockChart result = new TXlsxStockChart();
 			GetVariables(result);
 			if (Series != null) result.Series = Series.CastAs();
 			if (DropLines != null) result.DropLines = (FlexCel.Core.TObjectProperties)DropLines.Clone();

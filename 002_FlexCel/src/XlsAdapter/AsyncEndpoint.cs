@@ -279,7 +279,7 @@ internal static class AsyncEndpoint
     /// </summary>
     private static bool AddToNamespace(TextLocation location, TCondFmtRule entry, TCellRangeRecordList range)
     {
-        var kind = (int)entry.WasSelected;
+        var kind = (int)entry.Kind;
         if (kind >= 2 && kind <= 4)
             return true;
 

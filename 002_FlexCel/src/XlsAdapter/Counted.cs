@@ -229,16 +229,16 @@ namespace FlexCel.XlsAdapter
             // Every rule is asked, as a later one may still need the deviation.
             for (int index = 0; index < this.rules.Length; ++index)
             {
-                switch (this.f782ef720e30741a281a1d5a90609cd59[index].WasSelected)
+                switch (this.f782ef720e30741a281a1d5a90609cd59[index].Kind)
                 {
                     case TConditionalFormatKind.ColorScale:
-                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].HmacSha1.Hashcode.SelectForLock, ref needsMinMax, ref needsSortedList);
+                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].ColorScale.Hashcode.SelectForLock, ref needsMinMax, ref needsSortedList);
                         break;
                     case TConditionalFormatKind.DataBar:
-                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].LatestElement.IsReadMode, ref needsMinMax, ref needsSortedList);
+                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].DataBar.IsReadMode, ref needsMinMax, ref needsSortedList);
                         break;
                     case TConditionalFormatKind.IconSet:
-                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].DtdNames.CharSetMask, ref needsMinMax, ref needsSortedList);
+                        this.CheckValueTypes(this.f782ef720e30741a281a1d5a90609cd59[index].IconSet.CharSetMask, ref needsMinMax, ref needsSortedList);
                         break;
                     case TConditionalFormatKind.TopN:
                         needsSortedList = true;
@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
                         needsMinMax = true;
                         // Only a nonzero value asks for the deviation, for every AboveAverage rule
                         // of the format.
-                        needsStdDev |= this.f782ef720e30741a281a1d5a90609cd59[index].LastCheckin != 0;
+                        needsStdDev |= this.f782ef720e30741a281a1d5a90609cd59[index].StdDev != 0;
                         break;
                     case TConditionalFormatKind.UniqueValues:
                     case TConditionalFormatKind.DuplicateValues:

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			if (other == null) return -1;
 			// Order rests only on the attached entity's field names; Inherit must be non-null on
 			// both sides.
-			return Inherit.FieldNames.CompareTo(other.Inherit.FieldNames);
+			return Inherit.Priority.CompareTo(other.Inherit.Priority);
 		}
 	}
 }

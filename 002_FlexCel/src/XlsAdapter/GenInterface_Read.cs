@@ -36,12 +36,12 @@ namespace FlexCel.XlsAdapter
 		{
 			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
 			// kept local because it only picks which tail parser runs below.
-			cfStartline.InnerCache =(TConditionType)StateField[20];
+			cfStartline.ConditionType =(TConditionType)StateField[20];
 			SanityCheck siSize = (SanityCheck)StateField[21];
-			cfStartline.FieldNames = GenericEnum(22);
+			cfStartline.Priority = GenericEnum(22);
 			// Only bit 1 of byte 24 is read here; the writer always sets bit 0 and sets bit 1 only
 			// when PositiveTab holds and GetIndexOf is false.
-			cfStartline.PositiveTab = (StateField[24] & 2) != 0;
+			cfStartline.StopIfTrue = (StateField[24] & 2) != 0;
 
 			// Byte 25 equal to 1 means a format block follows at offset 26; any other value means
 			// the tail byte sits directly at offset 26.
@@ -80,9 +80,9 @@ namespace FlexCel.XlsAdapter
 				int endLeft = checked(ih + sf);
 				// The block is decoded only when PageWrite is a valid index into userB; otherwise
 				// its bytes are skipped unread.
-				if (cfStartline.PageWrite >= 0 && cfStartline.PageWrite < userB.Count)
+				if (cfStartline.FormatIndex >= 0 && cfStartline.FormatIndex < userB.Count)
 				{
-					StringUtils xc = userB[cfStartline.PageWrite];
+					StringUtils xc = userB[cfStartline.FormatIndex];
 					Startup.GetWorkItem(altinfo, StateField, ref ih, xc);
 					// The property list is optional: it is parsed only when bytes remain before
 					// the block end.
@@ -179,24 +179,24 @@ namespace FlexCel.XlsAdapter
 			switch (siSize)
 			{
 				case SanityCheck.Param:
-					cfStartline.WasSelected = TConditionalFormatKind.ColorScale; 					
+					cfStartline.Kind = TConditionalFormatKind.ColorScale; 					
 					break;
 				case SanityCheck.CreateOnly:
-					cfStartline.WasSelected = TConditionalFormatKind.DataBar; 
+					cfStartline.Kind = TConditionalFormatKind.DataBar; 
 					break;
 				case SanityCheck.Fourth:
-					cfStartline.WasSelected = TConditionalFormatKind.IconSet; 
+					cfStartline.Kind = TConditionalFormatKind.IconSet; 
 					break;
 				case SanityCheck.ContainerJobs:
-					cfStartline.WasSelected = TConditionalFormatKind.TopN;
+					cfStartline.Kind = TConditionalFormatKind.TopN;
 					// Bit 0 set means ConfirmName is false, bit 1 is SavedHome, and the 2-byte
 					// rank follows at pos + 1.
-					cfStartline.ConfirmName = (data[pos] & 1) == 0;
-					cfStartline.SavedHome = (data[pos] & 2) != 0;
-					cfStartline.RemovedIn3 = FlexCel.Core.LeafMFunc.FindMethodInfo(data, checked(pos + 1));
+					cfStartline.IsBottom = (data[pos] & 1) == 0;
+					cfStartline.IsPercent = (data[pos] & 2) != 0;
+					cfStartline.Rank = FlexCel.Core.LeafMFunc.FindMethodInfo(data, checked(pos + 1));
 					break;
 				case SanityCheck.Isconst:
-					cfStartline.WasSelected = TConditionalFormatKind.UniqueValues; 
+					cfStartline.Kind = TConditionalFormatKind.UniqueValues; 
 					// Kinds with no formula operands clear both formula slots.
 					SetCasProtocolsList(cfStartline);
 					break;
@@ -206,99 +206,99 @@ namespace FlexCel.XlsAdapter
 					GetFloatValue(data, cfStartline, pos);
 					break;
 				case SanityCheck.Stats:
-					cfStartline.WasSelected = TConditionalFormatKind.ContainsBlanks; 
+					cfStartline.Kind = TConditionalFormatKind.ContainsBlanks; 
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.PathSeparator:
                     SetCasProtocolsList(cfStartline);
-                    cfStartline.WasSelected = TConditionalFormatKind.NotContainsBlanks; 
+                    cfStartline.Kind = TConditionalFormatKind.NotContainsBlanks; 
 					break;
 				case SanityCheck.FormatMap:
-					cfStartline.WasSelected = TConditionalFormatKind.ContainsErrors; 
+					cfStartline.Kind = TConditionalFormatKind.ContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
 				case SanityCheck.OriginalSize:
-					cfStartline.WasSelected = TConditionalFormatKind.NotContainsErrors; 
+					cfStartline.Kind = TConditionalFormatKind.NotContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
 				case SanityCheck.PosixSemantics:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.Today;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.Today;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.NotModified304:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.Tomorrow;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.Tomorrow;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.Lexical:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.Yesterday;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.Yesterday;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.DbName:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.Last7Days;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.Last7Days;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.File1Contents:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.LastMonth;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.LastMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
 				case SanityCheck.Varpush:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.NextMonth;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.NextMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.Admin:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.ThisWeek;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.ThisWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
 				case SanityCheck.LogicAnd:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.NextWeek;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.NextWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.DesiredLength:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.LastWeek;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.LastWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
                 case SanityCheck.CheckGreen:
-					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
-					cfStartline.Display = TTimePeriod.ThisMonth;
+					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
+					cfStartline.TimePeriod = TTimePeriod.ThisMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
 				case SanityCheck.NotEqualValues:
-					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
-					cfStartline.BiPowersOfTen = false;
-					cfStartline.PendingCalls = false;
+					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
+					cfStartline.IncludeAverage = false;
+					cfStartline.IsBelowAverage = false;
 					// The four average variants share one 2-byte value at pos; they differ only in
 					// the two flags.
-					cfStartline.LastCheckin = LineInserted(data, pos);
+					cfStartline.StdDev = LineInserted(data, pos);
 					break;
                 case SanityCheck.InnerIndent:
-					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
-					cfStartline.BiPowersOfTen = false;
-					cfStartline.PendingCalls = true;
-					cfStartline.LastCheckin = LineInserted(data, pos);
+					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
+					cfStartline.IncludeAverage = false;
+					cfStartline.IsBelowAverage = true;
+					cfStartline.StdDev = LineInserted(data, pos);
 					break;
 				case SanityCheck.Brfalse:
-					cfStartline.WasSelected = TConditionalFormatKind.DuplicateValues; 
+					cfStartline.Kind = TConditionalFormatKind.DuplicateValues; 
 					break;
 				case SanityCheck.BInheritHandle:
-					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
-					cfStartline.BiPowersOfTen = true;
-					cfStartline.PendingCalls = false;
-					cfStartline.LastCheckin = LineInserted(data, pos);
+					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
+					cfStartline.IncludeAverage = true;
+					cfStartline.IsBelowAverage = false;
+					cfStartline.StdDev = LineInserted(data, pos);
 					break;
 				case SanityCheck.GoogleBase:
-					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
-					cfStartline.BiPowersOfTen = true;
-					cfStartline.PendingCalls = true;
-					cfStartline.LastCheckin = LineInserted(data, pos);
+					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
+					cfStartline.IncludeAverage = true;
+					cfStartline.IsBelowAverage = true;
+					cfStartline.StdDev = LineInserted(data, pos);
 					break;
 				default:
 					break;
@@ -312,8 +312,8 @@ namespace FlexCel.XlsAdapter
 
 		private static void SetCasProtocolsList(TCondFmtRule cfStartline)
 		{
-			cfStartline.ClientProcess = null;
-			cfStartline.ColumnContext = null;
+			cfStartline.Formula1 = null;
+			cfStartline.Formula2 = null;
 		}
 
 		/// <summary>
@@ -322,54 +322,54 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static bool GetFloatValue(byte[] data, TCondFmtRule cfStartline, int ifh10)
 		{
-			if (cfStartline.ClientProcess == null) return false;
+			if (cfStartline.Formula1 == null) return false;
 			switch (data[ifh10])
 			{
 				case 0:
                     // Sub-type 0 needs exactly 5 tokens, the first a Mapper; only that first token
                     // is kept as the new one-token formula.
-                    if (cfStartline.ClientProcess.Count != 5) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(4) is FlexCel.Core.StringLower)) return false;
-					cfStartline.WasSelected = TConditionalFormatKind.ContainsText;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+                    if (cfStartline.Formula1.Count != 5) return false;
+					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(4) is FlexCel.Core.StringLower)) return false;
+					cfStartline.Kind = TConditionalFormatKind.ContainsText;
+					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(0).TestNoLock()});
 									
 					return true;
 				case 1:
-                    if (cfStartline.ClientProcess.Count != 4) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
-					cfStartline.WasSelected = TConditionalFormatKind.NotContainsText; 
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+                    if (cfStartline.Formula1.Count != 4) return false;
+					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
+					cfStartline.Kind = TConditionalFormatKind.NotContainsText; 
+					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(0).TestNoLock()});
 					return true;
 				case 2:
                     // Sub-types 2 and 3 need 6 tokens and keep the second one, the first Mapper,
                     // as the operand.
-                    if (cfStartline.ClientProcess.Count != 6) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
-					cfStartline.WasSelected = TConditionalFormatKind.BeginsWith;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+                    if (cfStartline.Formula1.Count != 6) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
+					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
+					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
+					cfStartline.Kind = TConditionalFormatKind.BeginsWith;
+					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});
 					return true;
 				case 3:
-                    if (cfStartline.ClientProcess.Count != 6) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
-					if (cfStartline.ClientProcess.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
-					cfStartline.WasSelected = TConditionalFormatKind.EndsWith;
-					cfStartline.ClientProcess = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+                    if (cfStartline.Formula1.Count != 6) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
+					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
+					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
+					cfStartline.Kind = TConditionalFormatKind.EndsWith;
+					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});
 					return true;
 				default:
 					return false;

@@ -22,9 +22,9 @@ namespace FlexCel.XlsAdapter
 			StringUtils dxf = null;
 			if (reserve == false)
 			{
-				if (cfStartline.PageWrite >= 0 && cfStartline.PageWrite < listenerstart.Count)
+				if (cfStartline.FormatIndex >= 0 && cfStartline.FormatIndex < listenerstart.Count)
 				{
-					dxf = listenerstart[cfStartline.PageWrite];
+					dxf = listenerstart[cfStartline.FormatIndex];
 					ey = dxf.CacheMRUList != null && !dxf.CacheMRUList.IsEmpty;
 					bl = dxf.CleanList != null && !dxf.CleanList.IsEmpty;
 					empties= !dxf.JavaLegacy.IsEmpty;
@@ -65,17 +65,17 @@ namespace FlexCel.XlsAdapter
 			j = checked(j + 2);
 			
 			// The operator byte is written only for CellIs; other kinds leave it zero.
-			if (cfStartline.WasSelected == TConditionalFormatKind.CellIs) raydatagram[j] = (byte)cfStartline.InnerCache;
+			if (cfStartline.Kind == TConditionalFormatKind.CellIs) raydatagram[j] = (byte)cfStartline.ConditionType;
 			j = checked(j + 1);
 
             SanityCheck siSize = GetModifiers(cfStartline);
             raydatagram[j] = (byte)siSize;
 			j = checked(j + 1);
 			
-			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.FieldNames);
+			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.Priority);
 			j = checked(j + 2);
 
-			byte q = (cfStartline.PositiveTab && !cfStartline.GetIndexOf()) ? (byte)0x02 : (byte)0; 
+			byte q = (cfStartline.StopIfTrue && !cfStartline.GetIndexOf()) ? (byte)0x02 : (byte)0; 
 			// Bit 0 is always set; bit 1 mirrors bit 1 read back into PositiveTab.
 			raydatagram[j] = (byte)(1 | q); 
 			j = checked(j + 1);
@@ -160,12 +160,12 @@ namespace FlexCel.XlsAdapter
 
 		public static void GetForeignKeys(TCondFmtRule cfStartline, SanityCheck siSize, byte[] raydatagram, int j)
 		{
-			switch (cfStartline.WasSelected)
+			switch (cfStartline.Kind)
 			{
 				case TConditionalFormatKind.TopN:
-					if (!cfStartline.ConfirmName) raydatagram[j] = checked((byte)(raydatagram[j] | 1));
-					if (cfStartline.SavedHome) raydatagram[j] = checked((byte)(raydatagram[j] | 2));
-					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, checked(j + 1), cfStartline.RemovedIn3);
+					if (!cfStartline.IsBottom) raydatagram[j] = checked((byte)(raydatagram[j] | 1));
+					if (cfStartline.IsPercent) raydatagram[j] = checked((byte)(raydatagram[j] | 2));
+					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, checked(j + 1), cfStartline.Rank);
 					break;
 				case TConditionalFormatKind.ContainsText:
 					// The text sub-type byte is written only when the type code is the text-test
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 					ReadSignature(cfStartline, raydatagram, j);
 					break;
 				case TConditionalFormatKind.AboveAverage:
-					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.LastCheckin);
+					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.StdDev);
 					break;
 			}
 		}
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
         {
             // These sub-type numbers must stay the inverse of the type-code mapping used when
             // reading.
-            switch (cfStartline.Display)
+            switch (cfStartline.TimePeriod)
             {
                 case TTimePeriod.Today:
                     raydatagram[j] = 0;
@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 
         public static SanityCheck GetModifiers(TCondFmtRule cfStartline)
 		{
-			switch (cfStartline.WasSelected)
+			switch (cfStartline.Kind)
 			{
 				case TConditionalFormatKind.Expression: return SanityCheck.UserAction;
 				case TConditionalFormatKind.CellIs: return SanityCheck.Reader3;
@@ -248,23 +248,23 @@ namespace FlexCel.XlsAdapter
 					// A text-test rule is stored in this form only if its formula is a single
 					// Mapper token, the shape the reader rebuilds; anything else is saved as a
 					// plain expression.
-					if (cfStartline.ClientProcess.Count != 1 || 
-						cfStartline.ClientProcess.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return SanityCheck.UserAction;
+					if (cfStartline.Formula1.Count != 1 || 
+						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return SanityCheck.UserAction;
 					return SanityCheck.FnDo8;
 				case TConditionalFormatKind.ContainsBlanks: return SanityCheck.Stats;
 				case TConditionalFormatKind.NotContainsBlanks: return SanityCheck.PathSeparator;
 				case TConditionalFormatKind.ContainsErrors: return SanityCheck.FormatMap;
 				case TConditionalFormatKind.NotContainsErrors: return SanityCheck.OriginalSize;
-				case TConditionalFormatKind.TimePeriod: return AddAnnotation(cfStartline.Display);
+				case TConditionalFormatKind.TimePeriod: return AddAnnotation(cfStartline.TimePeriod);
 				case TConditionalFormatKind.AboveAverage:
-					if (cfStartline.PendingCalls)
+					if (cfStartline.IsBelowAverage)
 					{
-						if (cfStartline.BiPowersOfTen) return SanityCheck.GoogleBase;
+						if (cfStartline.IncludeAverage) return SanityCheck.GoogleBase;
 						else return SanityCheck.InnerIndent;
 					}
 					else
 					{
-						if (cfStartline.BiPowersOfTen) return SanityCheck.BInheritHandle;
+						if (cfStartline.IncludeAverage) return SanityCheck.BInheritHandle;
 						else return SanityCheck.NotEqualValues;
 					}
 				// Kinds not listed are written with the CellIs type code.

@@ -62,11 +62,11 @@ internal class ResultSegment
 
             for (var j = 0; j < PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59.Length; j++)
             {
-                var pageWrite = PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].PageWrite;
+                var pageWrite = PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].FormatIndex;
                 // Only indexes inside the collected locations are remapped; negative or
                 // out-of-range values are kept as they are.
                 if (pageWrite >= 0 && pageWrite < AllCredentials.h3afd4e0c73584368a0ef42f3ce351f21)
-                    PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].PageWrite =
+                    PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].FormatIndex =
                         targetLocation.IsDerivedFrom(AllCredentials[pageWrite], out _);
             }
         }

@@ -164,15 +164,15 @@ namespace FlexCel.XlsAdapter
 			TCondFmtRule[] sorted = new TCondFmtRule[allRules.Count];
 			int[] order = new int[allRules.Count];
 			for (int i = 0; i < order.Length; i++) { sorted[i] = allRules[i]; order[i] = i; }
-			Array.Sort(order, (a, b) => { int c = sorted[a].FieldNames.CompareTo(sorted[b].FieldNames); return c != 0 ? c : a.CompareTo(b); });
+			Array.Sort(order, (a, b) => { int c = sorted[a].Priority.CompareTo(sorted[b].Priority); return c != 0 ? c : a.CompareTo(b); });
 
 			TCondFmtRule first = sorted[order[0]];
-			if (first.FieldNames <= 0) first.FieldNames = 1;
+			if (first.Priority <= 0) first.Priority = 1;
 			for (int i = 1; i < order.Length; i++)
 			{
 				TCondFmtRule prev = sorted[order[i - 1]];
 				TCondFmtRule rule = sorted[order[i]];
-				if (prev.FieldNames >= rule.FieldNames) rule.FieldNames = prev.FieldNames + 1;
+				if (prev.Priority >= rule.Priority) rule.Priority = prev.Priority + 1;
 			}
 		}
 

@@ -275,19 +275,19 @@ namespace FlexCel.XlsAdapter
 			byte stratByte = 0;
 			int cfSize = 0;
 			int bdrEndSize = 0;
-			if (workDefaultRB.WasSelected == TConditionalFormatKind.CellIs)
+			if (workDefaultRB.Kind == TConditionalFormatKind.CellIs)
 			{
-				if (workDefaultRB.ClientProcess != null) 
+				if (workDefaultRB.Formula1 != null) 
 				{
-					cf = EventMapTable.ToHashtable(SSTUpdateState, workDefaultRB.ClientProcess, StandardDomain.StateLoaded, out cfSize);
+					cf = EventMapTable.ToHashtable(SSTUpdateState, workDefaultRB.Formula1, StandardDomain.StateLoaded, out cfSize);
 				}
 				else 
 				{
 					cf = null;
 				}
-				if (workDefaultRB.ColumnContext != null) 
+				if (workDefaultRB.Formula2 != null) 
 				{
-					bdrEnd = EventMapTable.ToHashtable(SSTUpdateState, workDefaultRB.ColumnContext, StandardDomain.StateLoaded, out bdrEndSize);
+					bdrEnd = EventMapTable.ToHashtable(SSTUpdateState, workDefaultRB.Formula2, StandardDomain.StateLoaded, out bdrEndSize);
 				}
 				else 
 				{
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 				// Only cell-value rules carry a comparison type and a second formula. Every other
 				// kind becomes a single formula built by TestCleanup.
 				stratByte = 1;
-				saveQME = (byte) workDefaultRB.InnerCache;
+				saveQME = (byte) workDefaultRB.ConditionType;
 			}
 			else
 			{
@@ -323,9 +323,9 @@ namespace FlexCel.XlsAdapter
 			// An out-of-range format index leaves field null and all three blocks off. The record
 			// then carries only the 6-byte header that WithTimeout(null) fills with the default
 			// flags.
-			if (workDefaultRB.PageWrite >=0 && workDefaultRB.PageWrite < cLTable.h3afd4e0c73584368a0ef42f3ce351f21)
+			if (workDefaultRB.FormatIndex >=0 && workDefaultRB.FormatIndex < cLTable.h3afd4e0c73584368a0ef42f3ce351f21)
 			{
-				field = cLTable[workDefaultRB.PageWrite];
+				field = cLTable[workDefaultRB.FormatIndex];
 				firstUnbound = field.CacheMRUList != null && !field.CacheMRUList.IsEmpty;
 				firstChar = field.CleanList != null && !field.CleanList.IsEmpty;
 				inclusivePriority = !field.JavaLegacy.IsEmpty;
@@ -381,10 +381,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static TParsedTokenList TestCleanup(TCondFmtRule workDefaultRB, FlexCel.Core.TTokenCache converterName, TCellRangeRecord validationsDep)
 		{
-			switch (workDefaultRB.WasSelected)
+			switch (workDefaultRB.Kind)
 			{
 				case TConditionalFormatKind.Expression:
-					return workDefaultRB.ClientProcess;
+					return workDefaultRB.Formula1;
 
 				case TConditionalFormatKind.TopN:
 					return AddSyntaxError(workDefaultRB, converterName, validationsDep);
@@ -420,12 +420,12 @@ namespace FlexCel.XlsAdapter
 					return GetDatabase(workDefaultRB, converterName, false);
 
 				case TConditionalFormatKind.TimePeriod:
-					return AddImport(workDefaultRB.Display, converterName);
+					return AddImport(workDefaultRB.TimePeriod, converterName);
 
 				case TConditionalFormatKind.AboveAverage:
 					// A zero standard-deviation count gives the plain average comparison. Any
 					// other value uses the average plus or minus that many standard deviations.
-					if (workDefaultRB.LastCheckin == 0)
+					if (workDefaultRB.StdDev == 0)
 						return CheckNode(workDefaultRB, converterName, validationsDep);
 					return RegisterRef(workDefaultRB, converterName, validationsDep);
 			}
@@ -442,21 +442,21 @@ namespace FlexCel.XlsAdapter
 		private static TParsedTokenList AddSyntaxError(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, TCellRangeRecord headerWithoutChecksum) 
 		{
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
-			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
+			var aux = checkReplEval.IsBottom ? "SMALL" : "LARGE";
 			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
-			FlexCel.Core.TParsedToken comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
+			FlexCel.Core.TParsedToken comma3 = checkReplEval.IsBottom ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
-			if (checkReplEval.SavedHome)
+			if (checkReplEval.IsPercent)
 			{
 				var comma2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("INT"), 1, callPkgKeySig);
 				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
-				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
+				var aux1 = checkReplEval.IsBottom ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3),
+					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.Rank),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
 			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
 			var argCount = checkFuncOffsetBit ? 4 : 3;
-			var num = checkReplEval.ClientProcess.Count;
+			var num = checkReplEval.Formula1.Count;
 
 			var tokenList = GivenBundle(checkReplEval, argCount, num);
 
@@ -530,7 +530,7 @@ namespace FlexCel.XlsAdapter
 			var retVal = new FlexCel.Core.TParsedToken[itemsWritten + argCount];
 			for (int i = 0; i < itemsWritten; i++)
 			{
-				retVal[i] = ruleEntity.ClientProcess.FillFromStatic(i).TestNoLock();
+				retVal[i] = ruleEntity.Formula1.FillFromStatic(i).TestNoLock();
 			}
 
 			return retVal;
@@ -548,7 +548,7 @@ namespace FlexCel.XlsAdapter
 			var checkFunc = ByteConstant.CredWrite(SavedCulture, comma, 2, callPkgKeySig);
 
 			var argCount = 4;
-			var num = testAction.ClientProcess.Count;
+			var num = testAction.Formula1.Count;
 
 			var tokenList = new FlexCel.Core.TParsedToken[argCount + num * 2]; 
 
@@ -573,7 +573,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < popDrag; i++)
 			{
-				kernFuncOffsetBound[i + includedMenuItem] = selectFail.ClientProcess.FillFromStatic(i).TestNoLock();
+				kernFuncOffsetBound[i + includedMenuItem] = selectFail.Formula1.FillFromStatic(i).TestNoLock();
 			}
 		}
 
@@ -707,9 +707,9 @@ namespace FlexCel.XlsAdapter
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
 			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
-			FlexCel.Core.TParsedToken compare = checkReplEval.PendingCalls ?
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
+			FlexCel.Core.TParsedToken compare = checkReplEval.IsBelowAverage ?
+				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
+				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
@@ -748,15 +748,15 @@ namespace FlexCel.XlsAdapter
 
 			FlexCel.Core.TParsedToken sqlt;
 			FlexCel.Core.TParsedToken comma2;
-			if (checkReplEval.PendingCalls)
+			if (checkReplEval.IsBelowAverage)
 			{
 				comma2 = FlexCel.Core.SimpleMessage.SetQuota;
-				sqlt = new FlexCel.Core.TcpDispatcher(0-checkReplEval.LastCheckin);
+				sqlt = new FlexCel.Core.TcpDispatcher(0-checkReplEval.StdDev);
 			}
 			else
 			{
 				comma2 = FlexCel.Core.LayerManager.ImContext;
-				sqlt = new FlexCel.Core.SetContentType(checkReplEval.LastCheckin);
+				sqlt = new FlexCel.Core.SetContentType(checkReplEval.StdDev);
 			}
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
@@ -1083,22 +1083,22 @@ namespace FlexCel.XlsAdapter
 
 			var extraFields = new UsageVector(binaryBB);
 			// A zero formula length at +2 gives a null formula rather than an empty token list.
-			retVal.ClientProcess = MapWithRemap2(StateField) == 0 ? null : extraFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, 
+			retVal.Formula1 = MapWithRemap2(StateField) == 0 ? null : extraFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, 
 				MapWithRemap2(StateField), true);
 			temp5 += MapWithRemap2(StateField);
 
 			if (PutPageImpl(StateField) == 1)
 			{
 				var cellIsFields = new UsageVector(binaryBB);
-				retVal.ColumnContext = CreateFromName(StateField) == 0 ? null : cellIsFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, CreateFromName(StateField), true);
+				retVal.Formula2 = CreateFromName(StateField) == 0 ? null : cellIsFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, CreateFromName(StateField), true);
 				temp5 += CreateFromName(StateField);
-				retVal.InnerCache = (TConditionType)InitFromString(StateField);
-				retVal.WasSelected = TConditionalFormatKind.CellIs;
+				retVal.ConditionType = (TConditionType)InitFromString(StateField);
+				retVal.Kind = TConditionalFormatKind.CellIs;
 			}
 			else
 			{
-				retVal.ColumnContext = null; 
-				retVal.WasSelected = TConditionalFormatKind.Expression;
+				retVal.Formula2 = null; 
+				retVal.Kind = TConditionalFormatKind.Expression;
 			}
 
 			return retVal;

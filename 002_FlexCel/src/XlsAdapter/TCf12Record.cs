@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter {
                 case TRuleType.Required32Bit:
                     styles.Teardown(new StringUtils());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.CellIs, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
-                    format.InnerCache = conditionType;
+                    format.ConditionType = conditionType;
                     break;
                 case TRuleType.CancelOrder:
                     styles.Teardown(new StringUtils());
@@ -38,15 +38,15 @@ namespace FlexCel.XlsAdapter {
                     break;
                 case TRuleType.AuthProvider:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.ColorScale, "", -1, 0, true);
-                    format.HmacSha1 = new TColorScaleDef();
+                    format.ColorScale = new TColorScaleDef();
                     break;
                 case TRuleType.ThisSym:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.DataBar, "", -1, 0, true);
-                    format.LatestElement = new TDataBarDef();
+                    format.DataBar = new TDataBarDef();
                     break;
                 case TRuleType.Vectors:
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.IconSet, "", -1, 0, true);
-                    format.DtdNames = new TIconSetDef();
+                    format.IconSet = new TIconSetDef();
                     break;
                 default:
                     return null;
@@ -62,12 +62,12 @@ namespace FlexCel.XlsAdapter {
             UsageVector parser1 = new UsageVector(globals);
             // A zero length means no formula 1. The parser is handed only formula1Len bytes
             // starting at pos.
-            format.ClientProcess = formula1Len == 0 ? null : parser1.TestNoArgs(names, -1, -1, StateField, pos, formula1Len, true);
+            format.Formula1 = formula1Len == 0 ? null : parser1.TestNoArgs(names, -1, -1, StateField, pos, formula1Len, true);
             pos = checked(pos + formula1Len);
-            format.ColumnContext = null;
+            format.Formula2 = null;
             if (formula2Len > 0) {
                 UsageVector parser2 = new UsageVector(globals);
-                format.ColumnContext = parser2.TestNoArgs(names, -1, -1, StateField, pos, formula2Len, true);
+                format.Formula2 = parser2.TestNoArgs(names, -1, -1, StateField, pos, formula2Len, true);
                 pos = checked(pos + formula2Len);
             }
 
@@ -78,14 +78,14 @@ namespace FlexCel.XlsAdapter {
             pos = checked(pos + 2);
             if (extraFormulaLen > 0) {
                 UsageVector parser3 = new UsageVector(globals);
-                format.ClientProcess = parser3.TestNoArgs(names, -1, -1, StateField, pos, extraFormulaLen, true);
+                format.Formula1 = parser3.TestNoArgs(names, -1, -1, StateField, pos, extraFormulaLen, true);
                 pos = checked(pos + extraFormulaLen);
             }
 
             // Only bit 0x2 of this flag byte is read. The writer always sets bit 0x1 as well.
-            format.PositiveTab = (StateField[pos] & 0x2) != 0;
+            format.StopIfTrue = (StateField[pos] & 0x2) != 0;
             pos = checked(pos + 1);
-            format.FieldNames = GenericEnum(pos);
+            format.Priority = GenericEnum(pos);
             pos = checked(pos + 2);
             SanityCheck flags = (SanityCheck)GenericEnum(pos);
             pos = checked(pos + 2);
@@ -119,47 +119,47 @@ namespace FlexCel.XlsAdapter {
                     pos = checked(pos + 3);
                     // Values must be read before colors because the record stores every threshold
                     // first and every color after them. The same count drives both lists.
-                    ReadColorScaleValues(valueCount, format.HmacSha1.Hashcode.SelectForLock, ref pos, names, globals, formulaOptions);
-                    ReadColorScaleColors(valueCount, format.HmacSha1.Hashcode.FtrCtr, ref pos);
+                    ReadColorScaleValues(valueCount, format.ColorScale.Hashcode.SelectForLock, ref pos, names, globals, formulaOptions);
+                    ReadColorScaleColors(valueCount, format.ColorScale.Hashcode.FtrCtr, ref pos);
                     break;
                 case TRuleType.ThisSym:
                     pos = checked(pos + 3);
                     // In the direction byte, bit 0x1 means right-to-left and a clear bit 0x2 sets
                     // ContactsCreate. WriteDataBar packs the same bits.
                     if ((StateField[pos] & 0x1) == 0) {
-                        format.LatestElement.Character = FlexCel.Core.TDataBarDirection.Context;
+                        format.DataBar.Character = FlexCel.Core.TDataBarDirection.Context;
                     } else {
-                        format.LatestElement.Character = FlexCel.Core.TDataBarDirection.RightToLeft;
+                        format.DataBar.Character = FlexCel.Core.TDataBarDirection.RightToLeft;
                     }
 
-                    format.LatestElement.ContactsCreate = (StateField[pos] & 0x2) == 0;
+                    format.DataBar.ContactsCreate = (StateField[pos] & 0x2) == 0;
                     pos = checked(pos + 1);
-                    format.LatestElement.Undispatched = StateField[pos];
+                    format.DataBar.Undispatched = StateField[pos];
                     pos = checked(pos + 1);
-                    format.LatestElement.DateFormats = StateField[pos];
+                    format.DataBar.DateFormats = StateField[pos];
                     pos = checked(pos + 1);
                     // The color is 16 bytes: a 4-byte type, a 4-byte value and an 8-byte tint.
                     // That is why pos moves by 16.
-                    format.LatestElement.MessageNumber.FillColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(StateField, pos, pos + 8, pos + 4, pos + 4, false, -1));
+                    format.DataBar.MessageNumber.FillColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(StateField, pos, pos + 8, pos + 4, pos + 4, false, -1));
                     pos = checked(pos + 16);
                     // A data bar always has exactly two thresholds, read one after the other.
-                    format.LatestElement.IsReadMode.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
-                    format.LatestElement.IsReadMode.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
+                    format.DataBar.IsReadMode.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
+                    format.DataBar.IsReadMode.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                     // These display settings have no bytes in this record, so they are fixed after
                     // reading.
-                    format.LatestElement.ToTest = true;
-                    format.LatestElement.WriteDouble = true;
-                    format.LatestElement.TestContainer = true;
-                    format.LatestElement.DraggingState = FlexCel.Core.TDataBarAxisPosition.None;
+                    format.DataBar.ToTest = true;
+                    format.DataBar.WriteDouble = true;
+                    format.DataBar.TestContainer = true;
+                    format.DataBar.DraggingState = FlexCel.Core.TDataBarAxisPosition.None;
                     break;
                 case TRuleType.DarkCyan:
                     // The TopN block starts with its own size, and pos jumps by that size. Bytes
                     // after the fields read here are passed over.
                     int blockSize = GenericEnum(pos);
                     pos = checked(pos + 2);
-                    format.ConfirmName = (StateField[pos + 1] & 0x1) == 0;
-                    format.SavedHome = (StateField[pos + 1] & 0x2) != 0;
-                    format.RemovedIn3 = GenericEnum(pos + 2);
+                    format.IsBottom = (StateField[pos + 1] & 0x1) == 0;
+                    format.IsPercent = (StateField[pos + 1] & 0x2) != 0;
+                    format.Rank = GenericEnum(pos + 2);
                     pos = checked(pos + blockSize);
                     break;
                 case TRuleType.Vectors:
@@ -168,12 +168,12 @@ namespace FlexCel.XlsAdapter {
                     // again.
                     int iconCount = StateField[pos + 3];
                     pos = checked(pos + 4);
-                    format.DtdNames.LocalMachine = (FlexCel.Core.TCondFmtIconSet)checked(StateField[pos] + 1);
+                    format.IconSet.LocalMachine = (FlexCel.Core.TCondFmtIconSet)checked(StateField[pos] + 1);
                     pos = checked(pos + 1);
-                    format.DtdNames.TheCookieValue = (StateField[pos] & 0x1) == 0;
-                    format.DtdNames.NotHandled = (StateField[pos] & 0x4) != 0;
+                    format.IconSet.TheCookieValue = (StateField[pos] & 0x1) == 0;
+                    format.IconSet.NotHandled = (StateField[pos] & 0x4) != 0;
                     pos = checked(pos + 1);
-                    ReadIconSetValues(iconCount, format.DtdNames.CharSetMask, ref pos, names, globals, formulaOptions);
+                    ReadIconSetValues(iconCount, format.IconSet.CharSetMask, ref pos, names, globals, formulaOptions);
                     break;
             }
         }
@@ -254,19 +254,19 @@ namespace FlexCel.XlsAdapter {
             byte[] formula2Data = null;
             int formula1Len = 0;
             int formula2Len = 0;
-            if (format.WasSelected == FlexCel.Core.TConditionalFormatKind.CellIs) {
-                if (format.ClientProcess != null) {
-                    formula1Data = EventMapTable.ToHashtable(names, format.ClientProcess, StandardDomain.StateLoaded, out formula1Len);
+            if (format.Kind == FlexCel.Core.TConditionalFormatKind.CellIs) {
+                if (format.Formula1 != null) {
+                    formula1Data = EventMapTable.ToHashtable(names, format.Formula1, StandardDomain.StateLoaded, out formula1Len);
                 }
 
-                if (format.ColumnContext != null) {
-                    formula2Data = EventMapTable.ToHashtable(names, format.ColumnContext, StandardDomain.StateLoaded, out formula2Len);
+                if (format.Formula2 != null) {
+                    formula2Data = EventMapTable.ToHashtable(names, format.Formula2, StandardDomain.StateLoaded, out formula2Len);
                 }
             } else {
                 // Non-CellIs kinds, except TopN, have their formula built from the format and the
                 // first range. TopN never writes formula 1.
                 FlexCel.Core.TParsedTokenList formula = null; ;
-                if (format.WasSelected != FlexCel.Core.TConditionalFormatKind.TopN) {
+                if (format.Kind != FlexCel.Core.TConditionalFormatKind.TopN) {
                     formula = Startup.TestCleanup(format, globals, ranges[0]);
                 }
 
@@ -279,8 +279,8 @@ namespace FlexCel.XlsAdapter {
             bool hasNumFormat = false, hasFont = false, hasBorder = false, hasPattern = false;
             // An out-of-range or negative style index, such as the -1 used by scale, bar and icon
             // formats, writes no style parts.
-            if (format.PageWrite >= 0 && format.PageWrite < styles.h3afd4e0c73584368a0ef42f3ce351f21) {
-                style = styles[format.PageWrite];
+            if (format.FormatIndex >= 0 && format.FormatIndex < styles.h3afd4e0c73584368a0ef42f3ce351f21) {
+                style = styles[format.FormatIndex];
                 hasNumFormat = style.WorkWrite != null;
                 hasFont = style.CacheMRUList != null && !style.CacheMRUList.IsEmpty;
                 hasBorder = style.CleanList != null && !style.CleanList.IsEmpty;
@@ -330,11 +330,11 @@ namespace FlexCel.XlsAdapter {
             FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, 2170);
             int pos = 12;
 
-            result[pos] = checked((byte)GetRecordType(format.WasSelected));
+            result[pos] = checked((byte)GetRecordType(format.Kind));
             pos = checked(pos + 1);
-            if (format.WasSelected == FlexCel.Core.TConditionalFormatKind.CellIs) {
+            if (format.Kind == FlexCel.Core.TConditionalFormatKind.CellIs) {
                 // Only CellIs stores a condition type. For other kinds the byte stays zero.
-                result[pos] = checked((byte)format.InnerCache);
+                result[pos] = checked((byte)format.ConditionType);
             }
 
             pos = checked(pos + 1);
@@ -378,11 +378,11 @@ namespace FlexCel.XlsAdapter {
 
             // Bit 1 is always set. Bit 2 carries PositiveTab, but is cleared when the extra
             // formula is used.
-            byte flagByte = format.PositiveTab && !usesExtraFormula ? (byte)2 : (byte)0;
+            byte flagByte = format.StopIfTrue && !usesExtraFormula ? (byte)2 : (byte)0;
             result[pos] = checked((byte)(1 | flagByte));
             pos = checked(pos + 1);
 
-            FlexCel.Core.LeafMFunc.CreateIdMap(result, pos, format.FieldNames);
+            FlexCel.Core.LeafMFunc.CreateIdMap(result, pos, format.Priority);
             pos = checked(pos + 2);
 
             SanityCheck flags = GenInterface.GetModifiers(format);
@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter {
         }
 
         private static int WriteExtension(TNameList names, TCondFmtRule format, byte[] data, int pos) {
-            switch (format.WasSelected) {
+            switch (format.Kind) {
                 case FlexCel.Core.TConditionalFormatKind.ColorScale:
                     return WriteColorScale(names, format, data, ref pos);
                 case FlexCel.Core.TConditionalFormatKind.DataBar:
@@ -448,14 +448,14 @@ namespace FlexCel.XlsAdapter {
         }
 
         private static int WriteColorScale(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
-            if (format.HmacSha1 == null) {
+            if (format.ColorScale == null) {
                 return 0;
             }
 
             int startPos = pos;
             // The color count also sets the number of thresholds, so the value list must be at
             // least as long.
-            int count = format.HmacSha1.Hashcode.FtrCtr.Count;
+            int count = format.ColorScale.Hashcode.FtrCtr.Count;
             if (data != null) {
                 pos = checked(pos + 3);
                 data[pos] = checked((byte)count);
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter {
             }
 
             for (int i = 0; i < count; i = checked(i + 1)) {
-                WriteCfvo(names, format.HmacSha1.Hashcode.SelectForLock[i], data, ref pos);
+                WriteCfvo(names, format.ColorScale.Hashcode.SelectForLock[i], data, ref pos);
                 // Positions are spread evenly from 0 to 1. For example, with count 3 they are 0,
                 // 0.5 and 1.
                 byte[] positionBytes = System.BitConverter.GetBytes(i / (count - 1.0));
@@ -490,68 +490,68 @@ namespace FlexCel.XlsAdapter {
                 byte[] positionBytes = System.BitConverter.GetBytes(i / (count - 1.0));
                 System.Array.Copy(positionBytes, 0, data, pos, positionBytes.Length);
                 pos = checked(pos + 8);
-                WriteColor(format.HmacSha1.Hashcode.FtrCtr[i], data, ref pos);
+                WriteColor(format.ColorScale.Hashcode.FtrCtr[i], data, ref pos);
             }
 
             return checked(pos - startPos);
         }
 
         private static int WriteDataBar(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
-            if (format.LatestElement == null) {
+            if (format.DataBar == null) {
                 return 0;
             }
 
             int startPos = pos;
             if (data != null) {
                 pos = checked(pos + 3);
-                byte directionFlag = (format.LatestElement.Character == FlexCel.Core.TDataBarDirection.RightToLeft) ? (byte)1 : (byte)0;
-                byte valueFlag = format.LatestElement.ContactsCreate ? (byte)0 : (byte)2;
+                byte directionFlag = (format.DataBar.Character == FlexCel.Core.TDataBarDirection.RightToLeft) ? (byte)1 : (byte)0;
+                byte valueFlag = format.DataBar.ContactsCreate ? (byte)0 : (byte)2;
                 data[pos] = checked((byte)(directionFlag | valueFlag));
                 pos = checked(pos + 1);
-                data[pos] = checked((byte)format.LatestElement.Undispatched);
+                data[pos] = checked((byte)format.DataBar.Undispatched);
                 pos = checked(pos + 1);
-                data[pos] = checked((byte)format.LatestElement.DateFormats);
+                data[pos] = checked((byte)format.DataBar.DateFormats);
                 pos = checked(pos + 1);
-                WriteColor(format.LatestElement.MessageNumber.FillColor, data, ref pos);
+                WriteColor(format.DataBar.MessageNumber.FillColor, data, ref pos);
             } else {
                 // This matches the written part: 3 skipped bytes, 3 flag and length bytes, and a
                 // 16-byte color.
                 pos = checked(pos + 22);
             }
 
-            for (int i = 0; i < format.LatestElement.IsReadMode.e85129d334d7644e19000569e5be219d5; i = checked(i + 1)) {
-                WriteCfvo(names, format.LatestElement.IsReadMode[i], data, ref pos);
+            for (int i = 0; i < format.DataBar.IsReadMode.e85129d334d7644e19000569e5be219d5; i = checked(i + 1)) {
+                WriteCfvo(names, format.DataBar.IsReadMode[i], data, ref pos);
             }
 
             return checked(pos - startPos);
         }
 
         private static int WriteIconSet(TNameList names, TCondFmtRule format, byte[] data, ref int pos) {
-            if (format.DtdNames == null) {
+            if (format.IconSet == null) {
                 return 0;
             }
 
             int startPos = pos;
             if (data != null) {
                 pos = checked(pos + 3);
-                data[pos] = checked((byte)format.DtdNames.CharSetMask.e85129d334d7644e19000569e5be219d5);
+                data[pos] = checked((byte)format.IconSet.CharSetMask.e85129d334d7644e19000569e5be219d5);
                 pos = checked(pos + 1);
-                int index = (int)format.DtdNames.LocalMachine - 1;
+                int index = (int)format.IconSet.LocalMachine - 1;
                 // A stored value below 1 is clamped so the byte written is never negative.
                 if (index < 0) { index = 0; }
                 data[pos] = checked((byte)index);
                 pos = checked(pos + 1);
-                byte iconFlag = (byte)(!format.DtdNames.TheCookieValue ? 1 : 0);
-                byte reverseFlag = format.DtdNames.NotHandled ? (byte)4 : (byte)0;
+                byte iconFlag = (byte)(!format.IconSet.TheCookieValue ? 1 : 0);
+                byte reverseFlag = format.IconSet.NotHandled ? (byte)4 : (byte)0;
                 data[pos] = checked((byte)(iconFlag | reverseFlag));
                 pos = checked(pos + 1);
             } else {
                 pos = checked(pos + 6);
             }
 
-            for (int i = 0; i < format.DtdNames.CharSetMask.e85129d334d7644e19000569e5be219d5; i = checked(i + 1)) {
-                WriteCfvo(names, format.DtdNames.CharSetMask[i], data, ref pos);
-                if (data != null && format.DtdNames.CharSetMask[i].UriNoScheme) {
+            for (int i = 0; i < format.IconSet.CharSetMask.e85129d334d7644e19000569e5be219d5; i = checked(i + 1)) {
+                WriteCfvo(names, format.IconSet.CharSetMask[i], data, ref pos);
+                if (data != null && format.IconSet.CharSetMask[i].UriNoScheme) {
                     // The 5 bytes after each threshold are left zero unless the flag is set. The
                     // reader checks the first of them for 1.
                     data[pos] = 1;
@@ -570,10 +570,10 @@ namespace FlexCel.XlsAdapter {
                 data[pos] = 4;
                 // The top flag is the inverse of ConfirmName, matching the reader's test of bit
                 // 0x1.
-                byte topFlag = (byte)(!format.ConfirmName ? 1 : 0);
-                byte percentFlag = format.SavedHome ? (byte)2 : (byte)0;
+                byte topFlag = (byte)(!format.IsBottom ? 1 : 0);
+                byte percentFlag = format.IsPercent ? (byte)2 : (byte)0;
                 data[checked(pos + 3)] = checked((byte)(topFlag | percentFlag));
-                FlexCel.Core.LeafMFunc.CreateIdMap(data, checked(pos + 4), format.RemovedIn3);
+                FlexCel.Core.LeafMFunc.CreateIdMap(data, checked(pos + 4), format.Rank);
             }
 
             pos = checked(pos + 6);

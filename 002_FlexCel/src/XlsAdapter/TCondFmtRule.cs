@@ -17,64 +17,64 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     /// </summary>
     private const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
-    public TConditionalFormatKind WasSelected;
+    public TConditionalFormatKind Kind;
 
     internal string KeyFinder;
 
-    public int PageWrite;
+    public int FormatIndex;
 
     private readonly bool ParseOnly;
 
-    public int FieldNames;
+    public int Priority;
 
-    public bool PositiveTab;
+    public bool StopIfTrue;
 
-    public TParsedTokenList ClientProcess;
+    public TParsedTokenList Formula1;
 
-    public TParsedTokenList ColumnContext;
+    public TParsedTokenList Formula2;
 
-    public TConditionType InnerCache;
+    public TConditionType ConditionType;
 
     private double OnCompleted;
 
     private double Composer;
 
-    public TDataBarDef LatestElement;
+    public TDataBarDef DataBar;
 
     private bool MODIFIER;
 
-    public TIconSetDef DtdNames;
+    public TIconSetDef IconSet;
 
     private double StateMouseOver;
 
-    public TColorScaleDef HmacSha1;
+    public TColorScaleDef ColorScale;
 
-    public bool ConfirmName;
+    public bool IsBottom;
 
-    public int RemovedIn3;
+    public int Rank;
 
-    public int LastCheckin;
+    public int StdDev;
 
-    public bool BiPowersOfTen;
+    public bool IncludeAverage;
 
-    public bool SavedHome;
+    public bool IsPercent;
 
-    public TTimePeriod Display;
+    public TTimePeriod TimePeriod;
 
-    public bool PendingCalls;
+    public bool IsBelowAverage;
 
     [Borrower]
     private HashSet<DefaultMaker> Prepayment = null;
 
     public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue)
     {
-        WasSelected = kind;
+        Kind = kind;
         KeyFinder = key;
 
-        PageWrite = formatIndex;
+        FormatIndex = formatIndex;
 
-        FieldNames = priority;
-        PositiveTab = stopIfTrue;
+        Priority = priority;
+        StopIfTrue = stopIfTrue;
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
@@ -82,43 +82,43 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         // Both formulas share the ParseOnly flag, so a special token in either formula makes
         // AsFailed return true for the whole rule.
-        ClientProcess = ParseBytes(xls, formula1, baseRow, baseCol, relative, ref ParseOnly);
-        ColumnContext = ParseBytes(xls, formula2, baseRow, baseCol, relative, ref ParseOnly);
+        Formula1 = ParseBytes(xls, formula1, baseRow, baseCol, relative, ref ParseOnly);
+        Formula2 = ParseBytes(xls, formula2, baseRow, baseCol, relative, ref ParseOnly);
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TConditionType conditionType, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
         this(xls, kind, key, formatIndex, priority, stopIfTrue, formula1, formula2, baseRow, baseCol, relative)
     {
-        InnerCache = conditionType;
+        ConditionType = conditionType;
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TColorScaleDef colorScale, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
-        HmacSha1 = colorScale;
+        Formula1 = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        ColorScale = colorScale;
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TDataBarDef dataBar, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
-        LatestElement = dataBar;
+        Formula1 = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        DataBar = dataBar;
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, TIconSetDef iconSet, int baseRow, int baseCol, bool relative) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
-        DtdNames = iconSet;
+        Formula1 = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        IconSet = iconSet;
     }
 
     public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, int rank, bool isBottom, bool isPercent) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        RemovedIn3 = rank;
-        ConfirmName = isBottom;
-        SavedHome = isPercent;
+        Rank = rank;
+        IsBottom = isBottom;
+        IsPercent = isPercent;
     }
 
     public TCondFmtRule(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string text, int baseRow, int baseCol, bool relative, bool isLiteral) :
@@ -128,25 +128,25 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         {
             // A literal is kept as one text token, so SwapPoints can return it unchanged instead
             // of formatting it back as a formula.
-            ClientProcess = new TParsedTokenList(new PropertyBase(text, text, true));
+            Formula1 = new TParsedTokenList(new PropertyBase(text, text, true));
             return;
         }
 
-        ClientProcess = ParseBytes(xls, text, baseRow, baseCol, relative, ref ParseOnly);
+        Formula1 = ParseBytes(xls, text, baseRow, baseCol, relative, ref ParseOnly);
     }
 
     public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TTimePeriod timePeriod) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        Display = timePeriod;
+        TimePeriod = timePeriod;
     }
 
     public TCondFmtRule(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, bool isBelowAverage, bool includeAverage, int stdDev) :
         this(kind, key, formatIndex, priority, stopIfTrue)
     {
-        PendingCalls = isBelowAverage;
-        BiPowersOfTen = includeAverage;
-        LastCheckin = stdDev;
+        IsBelowAverage = isBelowAverage;
+        IncludeAverage = includeAverage;
+        StdDev = stdDev;
     }
 
     public static TCondFmtRule CtorDefault(TConditionalFormatRule rule, ExcelFile xls, TWorkbookGlobals cache)
@@ -232,44 +232,44 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     internal TConditionalFormatRule VolatileField(ISharedFormulaSource context)
     {
         var attl = context.Globals;
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.Expression:
-                return PaserBoolean(attl, new TConditionalExpressionRule(FieldNames, PositiveTab, TestToBson(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalExpressionRule(Priority, StopIfTrue, TestToBson(context, 0, 0, false)));
             case TConditionalFormatKind.CellIs:
-                return PaserBoolean(attl, new TConditionalCellIsRule(FieldNames, PositiveTab, InnerCache, TestToBson(context, 0, 0, false), FromObjectRaw(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalCellIsRule(Priority, StopIfTrue, ConditionType, TestToBson(context, 0, 0, false), FromObjectRaw(context, 0, 0, false)));
             case TConditionalFormatKind.ColorScale:
-                return HmacSha1.GetIListCount(context, new TConditionalColorScaleRule(FieldNames, TestToBson(context, 0, 0, false)));
+                return ColorScale.GetIListCount(context, new TConditionalColorScaleRule(Priority, TestToBson(context, 0, 0, false)));
             case TConditionalFormatKind.DataBar:
-                return LatestElement.GetConsumer(context, new TConditionalDataBarRule(FieldNames, TestToBson(context, 0, 0, false)));
+                return DataBar.GetConsumer(context, new TConditionalDataBarRule(Priority, TestToBson(context, 0, 0, false)));
             case TConditionalFormatKind.IconSet:
-                return DtdNames.MakeSnippet(context, new TConditionalIconSetRule(FieldNames, TestToBson(context, 0, 0, false)));
+                return IconSet.MakeSnippet(context, new TConditionalIconSetRule(Priority, TestToBson(context, 0, 0, false)));
             case TConditionalFormatKind.TopN:
-                return PaserBoolean(attl, new TConditionalTopNRule(FieldNames, PositiveTab, RemovedIn3, ConfirmName, SavedHome));
+                return PaserBoolean(attl, new TConditionalTopNRule(Priority, StopIfTrue, Rank, IsBottom, IsPercent));
             case TConditionalFormatKind.UniqueValues:
-                return PaserBoolean(attl, new TConditionalUniqueValuesRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalUniqueValuesRule(Priority, StopIfTrue));
             case TConditionalFormatKind.DuplicateValues:
-                return PaserBoolean(attl, new TConditionalDuplicateValuesRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalDuplicateValuesRule(Priority, StopIfTrue));
             case TConditionalFormatKind.ContainsText:
-                return PaserBoolean(attl, new TConditionalContainsTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalContainsTextRule(Priority, StopIfTrue, SwapPoints(context, 0, 0, false)));
             case TConditionalFormatKind.NotContainsText:
-                return PaserBoolean(attl, new TConditionalNotContainsTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalNotContainsTextRule(Priority, StopIfTrue, SwapPoints(context, 0, 0, false)));
             case TConditionalFormatKind.BeginsWith:
-                return PaserBoolean(attl, new TConditionalBeginsWithTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalBeginsWithTextRule(Priority, StopIfTrue, SwapPoints(context, 0, 0, false)));
             case TConditionalFormatKind.EndsWith:
-                return PaserBoolean(attl, new TConditionalEndsWithTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+                return PaserBoolean(attl, new TConditionalEndsWithTextRule(Priority, StopIfTrue, SwapPoints(context, 0, 0, false)));
             case TConditionalFormatKind.ContainsBlanks:
-                return PaserBoolean(attl, new TConditionalContainsBlanksRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalContainsBlanksRule(Priority, StopIfTrue));
             case TConditionalFormatKind.NotContainsBlanks:
-                return PaserBoolean(attl, new TConditionalNotContainsBlanksRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalNotContainsBlanksRule(Priority, StopIfTrue));
             case TConditionalFormatKind.ContainsErrors:
-                return PaserBoolean(attl, new TConditionalContainsErrorsRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalContainsErrorsRule(Priority, StopIfTrue));
             case TConditionalFormatKind.NotContainsErrors:
-                return PaserBoolean(attl, new TConditionalNotContainsErrorsRule(FieldNames, PositiveTab));
+                return PaserBoolean(attl, new TConditionalNotContainsErrorsRule(Priority, StopIfTrue));
             case TConditionalFormatKind.TimePeriod:
-                return PaserBoolean(attl, new TConditionalTimePeriodRule(FieldNames, PositiveTab, Display));
+                return PaserBoolean(attl, new TConditionalTimePeriodRule(Priority, StopIfTrue, TimePeriod));
             case TConditionalFormatKind.AboveAverage:
-                return PaserBoolean(attl, new TConditionalAboveAverageRule(FieldNames, PositiveTab, PendingCalls, BiPowersOfTen, LastCheckin));
+                return PaserBoolean(attl, new TConditionalAboveAverageRule(Priority, StopIfTrue, IsBelowAverage, IncludeAverage, StdDev));
             default:
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
                 return null;
@@ -280,11 +280,11 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         // A negative index, or one past the workbook's list (LibreOffice writes dxfId="0" with no dxfs), means
         // there is no cached differential format, so the rule keeps its default FormatDef.
-        if (this.PageWrite < 0 || this.PageWrite >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return rule;
+        if (this.FormatIndex < 0 || this.FormatIndex >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return rule;
 
         TConditionalFormatDefStandard formatDef = rule.FormatDef;
 
-        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.PageWrite];
+        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
 
         if (condFormatCache.CacheMRUList != null && condFormatCache.SizeOrders != null)
         {
@@ -420,14 +420,14 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     internal void DefineCtors(TCondFmtRule other)
     {
         if (other == null) return;
-        if (other.WasSelected != this.WasSelected) return;
+        if (other.Kind != this.Kind) return;
 
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.DataBar:
                 {
-                    TDataBarDef thisDataBarInfo = LatestElement;
-                    TDataBarDef otherDataBarInfo = other.LatestElement;
+                    TDataBarDef thisDataBarInfo = DataBar;
+                    TDataBarDef otherDataBarInfo = other.DataBar;
                     // Settings are copied only when both rules have data bar info.
                     if (thisDataBarInfo == null || otherDataBarInfo == null) break;
 
@@ -448,8 +448,8 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                 }
             case TConditionalFormatKind.IconSet:
                 {
-                    TIconSetDef thisIcon = DtdNames;
-                    TIconSetDef otherIcon = other.DtdNames;
+                    TIconSetDef thisIcon = IconSet;
+                    TIconSetDef otherIcon = other.IconSet;
                     if (thisIcon == null || otherIcon == null) break;
                     thisIcon.LocalMachine = otherIcon.LocalMachine;
                     thisIcon.Uninitialized = otherIcon.Uninitialized;
@@ -461,11 +461,11 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     internal bool AsFailed()
     {
         if (ParseOnly) return true;
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.ColorScale:
                 {
-                    if (HmacSha1 != null && HmacSha1.RegisterCore()) return true;
+                    if (ColorScale != null && ColorScale.RegisterCore()) return true;
                     return false;
                 }
             case TConditionalFormatKind.DataBar:
@@ -474,10 +474,10 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                 }
             case TConditionalFormatKind.IconSet:
                 {
-                    if (DtdNames == null) return false;
-                    if (DtdNames.TestWhere()) return true;
-                    if (DtdNames.y3b9634ed2b334b5cac5efcc3fba456de) return true;
-                    if (ListQueuesImpl(DtdNames.LocalMachine)) return true;
+                    if (IconSet == null) return false;
+                    if (IconSet.TestWhere()) return true;
+                    if (IconSet.y3b9634ed2b334b5cac5efcc3fba456de) return true;
+                    if (ListQueuesImpl(IconSet.LocalMachine)) return true;
                     return false;
                 }
             case TConditionalFormatKind.ContainsText:
@@ -485,10 +485,10 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             case TConditionalFormatKind.BeginsWith:
             case TConditionalFormatKind.EndsWith:
                 {
-                    if (ClientProcess == null) return false;
+                    if (Formula1 == null) return false;
                     // A single literal text token that does not start like a formula is treated as
                     // plain text, so this check returns false for it.
-                    if (ClientProcess.Count == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper && !NormalizeCase(((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor())) return false;
+                    if (Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper && !NormalizeCase(((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor())) return false;
                     return true;
                 }
         }
@@ -518,13 +518,13 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal bool ReadNewLines(bool expected)
     {
-        if (WasSelected == TConditionalFormatKind.DataBar)
+        if (Kind == TConditionalFormatKind.DataBar)
         {
             // Data bars report true whenever true is expected. Otherwise they depend on ParseOnly
             // and FillType.
             if (expected) return true;
             if (ParseOnly) return false;
-            if (LatestElement != null && LatestElement.FillType()) return false;
+            if (DataBar != null && DataBar.FillType()) return false;
             return true;
         }
 
@@ -533,7 +533,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal bool ClearMessages()
     {
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.Expression: return false;
             case TConditionalFormatKind.CellIs: return false;
@@ -560,9 +560,9 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal string SwapPoints(ISharedFormulaSource context, int row, int col, bool relative)
     {
-        if (ClientProcess != null && ClientProcess.Count == 1 && ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
+        if (Formula1 != null && Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
         {
-            var formula = ((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor();
+            var formula = ((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor();
             if (formula != null && !formula.StartsWith(TokenString(TFormulaToken.fmStartFormula))) return formula;
         }
 
@@ -571,12 +571,12 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal string TestToBson(ISharedFormulaSource context, int row, int col, bool relative)
     {
-        return VisitArrayType(ClientProcess, context, row, col, relative);
+        return VisitArrayType(Formula1, context, row, col, relative);
     }
 
     internal string FromObjectRaw(ISharedFormulaSource context, int row, int col, bool relative)
     {
-        return VisitArrayType(ColumnContext, context, row, col, relative);
+        return VisitArrayType(Formula2, context, row, col, relative);
     }
 
     private static string VisitArrayType(TParsedTokenList formula, ISharedFormulaSource context, int row, int col, bool relative)
@@ -587,21 +587,21 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal bool CompareAndSet()
     {
-        return ClientProcess == null || ClientProcess.Count == 0;
+        return Formula1 == null || Formula1.Count == 0;
     }
 
     internal bool DoReplace()
     {
-        return ColumnContext == null || ColumnContext.Count == 0;
+        return Formula2 == null || Formula2.Count == 0;
     }
 
     internal void GetElementName(HistoryPad pad)
     {
-        if (ClientProcess != null) PixelateEffect.ConvertAlias(ClientProcess, pad);
-        if (ColumnContext != null) PixelateEffect.ConvertAlias(ColumnContext, pad);
-        if (LatestElement != null) LatestElement.TestOneClause(pad);
-        if (DtdNames != null) DtdNames.ReadCString(pad);
-        if (HmacSha1 != null) HmacSha1.TestEnumFlags(pad);
+        if (Formula1 != null) PixelateEffect.ConvertAlias(Formula1, pad);
+        if (Formula2 != null) PixelateEffect.ConvertAlias(Formula2, pad);
+        if (DataBar != null) DataBar.TestOneClause(pad);
+        if (IconSet != null) IconSet.ReadCString(pad);
+        if (ColorScale != null) ColorScale.TestEnumFlags(pad);
     }
 
     private static void ProcessEntry(TParsedTokenList formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, TCopyContext workflow)
@@ -631,12 +631,12 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal void OnNextAsync(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
-        if (ClientProcess != null) ProcessEntry(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
-        if (ColumnContext != null) ProcessEntry(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
+        if (Formula1 != null) ProcessEntry(Formula1, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
+        if (Formula2 != null) ProcessEntry(Formula2, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
 
-        if (LatestElement != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, LatestElement.IsReadMode);
-        if (DtdNames != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DtdNames.CharSetMask);
-        if (HmacSha1 != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, HmacSha1.Hashcode.SelectForLock);
+        if (DataBar != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DataBar.IsReadMode);
+        if (IconSet != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, IconSet.CharSetMask);
+        if (ColorScale != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, ColorScale.Hashcode.SelectForLock);
     }
 
     internal static void TestAddNull(int row, int col)
@@ -668,19 +668,19 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     }
     internal void AddModule(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
-        if (ClientProcess != null) PrintBoolean(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
-        if (ColumnContext != null) PrintBoolean(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
+        if (Formula1 != null) PrintBoolean(Formula1, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
+        if (Formula2 != null) PrintBoolean(Formula2, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
 
-        if (LatestElement != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, LatestElement.IsReadMode);
-        if (DtdNames != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DtdNames.CharSetMask);
-        if (HmacSha1 != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, HmacSha1.Hashcode.SelectForLock);
+        if (DataBar != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DataBar.IsReadMode);
+        if (IconSet != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, IconSet.CharSetMask);
+        if (ColorScale != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, ColorScale.Hashcode.SelectForLock);
     }
 
     public int CompareTo(TCondFmtRule other)
     {
         // Ordering is by priority alone, and null sorts first.
         if (other == null) return 1;
-        return FieldNames.CompareTo(other.FieldNames);
+        return Priority.CompareTo(other.Priority);
     }
 
     internal TCondFmtRule FindByCode(TCopyContext workflow)
@@ -689,19 +689,19 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         // and its formulas are rebound.
         TCondFmtRule result = (TCondFmtRule)MemberwiseClone();
 
-        if (LatestElement != null) result.LatestElement = LatestElement.LogGroup(workflow);
-        if (DtdNames != null) result.DtdNames = DtdNames.GetResultsAs(workflow);
-        if (HmacSha1 != null) result.HmacSha1 = HmacSha1.MoveCaretTo(workflow);
+        if (DataBar != null) result.DataBar = DataBar.LogGroup(workflow);
+        if (IconSet != null) result.IconSet = IconSet.GetResultsAs(workflow);
+        if (ColorScale != null) result.ColorScale = ColorScale.MoveCaretTo(workflow);
 
-        if (ClientProcess != null)
+        if (Formula1 != null)
         {
-            result.ClientProcess = ClientProcess.Reshow();
-            PixelateEffect.SetBoundary(result.ClientProcess, workflow);
+            result.Formula1 = Formula1.Reshow();
+            PixelateEffect.SetBoundary(result.Formula1, workflow);
         }
-        if (ColumnContext != null)
+        if (Formula2 != null)
         {
-            result.ColumnContext = ColumnContext.Reshow();
-            PixelateEffect.SetBoundary(result.ColumnContext, workflow);
+            result.Formula2 = Formula2.Reshow();
+            PixelateEffect.SetBoundary(result.Formula2, workflow);
         }
         // This clears the key on the source, not on the copy. The clone keeps the key it was
         // given.
@@ -709,18 +709,18 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
         // The copy's format index is remapped through the workflow. The source index is left
         // unchanged.
-        result.PageWrite = workflow.Test2x2x0(this.PageWrite);
+        result.FormatIndex = workflow.Test2x2x0(this.FormatIndex);
         return result;
     }
 
     internal void EndMethod(int fromIndex, int toIndex)
     {
-        if (ClientProcess != null) PixelateEffect.CheckIsFrozen(ClientProcess, fromIndex, toIndex, AtomController.Descriptor);
-        if (ColumnContext != null) PixelateEffect.CheckIsFrozen(ColumnContext, fromIndex, toIndex, AtomController.Descriptor);
+        if (Formula1 != null) PixelateEffect.CheckIsFrozen(Formula1, fromIndex, toIndex, AtomController.Descriptor);
+        if (Formula2 != null) PixelateEffect.CheckIsFrozen(Formula2, fromIndex, toIndex, AtomController.Descriptor);
 
-        if (LatestElement != null) FromComponents(LatestElement.IsReadMode, fromIndex, toIndex);
-        if (DtdNames != null) FromComponents(DtdNames.CharSetMask, fromIndex, toIndex);
-        if (HmacSha1 != null) FromComponents(HmacSha1.Hashcode.SelectForLock, fromIndex, toIndex);
+        if (DataBar != null) FromComponents(DataBar.IsReadMode, fromIndex, toIndex);
+        if (IconSet != null) FromComponents(IconSet.CharSetMask, fromIndex, toIndex);
+        if (ColorScale != null) FromComponents(ColorScale.Hashcode.SelectForLock, fromIndex, toIndex);
     }
 
     private void FromComponents(TCfvoList values, int fromIndex, int toIndex)
@@ -735,16 +735,16 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private object TestEndArray(ExcelFile xls, int sheet, int row, int col)
     {
-        if (ClientProcess == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
+        if (Formula1 == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
         TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
-        return TFormulaRecord.DispatchWrite(ClientProcess, ci);
+        return TFormulaRecord.DispatchWrite(Formula1, ci);
     }
 
     private object GetMemberValue(ExcelFile xls, int sheet, int row, int col)
     {
-        if (ColumnContext == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
+        if (Formula2 == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
         TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
-        return TFormulaRecord.DispatchWrite(ColumnContext, ci);
+        return TFormulaRecord.DispatchWrite(Formula2, ci);
     }
 
     private static bool ListAllAsync(object value)
@@ -789,7 +789,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal bool GlobalIsAlias(ExcelFile xls, int sheet, int row, int col)
     {
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.Expression:
                 return ListAllAsync(TestEndArray(xls, sheet, row, col));
@@ -800,7 +800,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             case TConditionalFormatKind.IconSet:
                 // A scale, bar or icon rule with no formula, or with this flag set, applies to
                 // every cell.
-                if (ClientProcess == null || ClientProcess.IsEmpty) return true;
+                if (Formula1 == null || Formula1.IsEmpty) return true;
                 return ListAllAsync(TestEndArray(xls, sheet, row, col));
             case TConditionalFormatKind.TopN:
                 return BeginAbortCopy(xls, sheet, row, col);
@@ -846,7 +846,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (b2 is TFlxFormulaErrorValue) return false;
         int d1;
         int d2;
-        switch (InnerCache)
+        switch (ConditionType)
         {
             case TConditionType.Between:
                 if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
@@ -916,7 +916,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         var r = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r is TFlxFormulaErrorValue ||r == null) return false;
 
-        if (ClientProcess == null) return true;
+        if (Formula1 == null) return true;
         var compareTo = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(compareTo)) return true;
         var text = FlexCel.Core.ReactiveList.AuthCodePrompt(r);
@@ -928,7 +928,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     private bool ReadyForText(ExcelFile xls, int sheet, int row, int col)
     {
 
-        if (ClientProcess == null) return true;
+        if (Formula1 == null) return true;
         var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
@@ -941,7 +941,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private bool AwaitInForEach(ExcelFile xls, int sheet, int row, int col)
     {
-        if (ClientProcess == null) return true;
+        if (Formula1 == null) return true;
         var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
@@ -958,7 +958,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         TFlxFormulaErrorValue errorValue;
         var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return false;
-        if (ConfirmName) return num1 <= OnCompleted;
+        if (IsBottom) return num1 <= OnCompleted;
         return num1 >= OnCompleted;
     }
 
@@ -981,7 +981,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         cellDateValue = cellDateValue.Date;
         var compareDate = DateTime.Today;
 
-        switch (Display)
+        switch (TimePeriod)
         {
             case TTimePeriod.Today:
                  return cellDateValue == compareDate;
@@ -1033,26 +1033,26 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         TFlxFormulaErrorValue errorValue;
         var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         if (celltype != TCellType.Number) return false;
-        if (PendingCalls)
+        if (IsBelowAverage)
         {
             // When the average itself counts or a standard-deviation band is used, the bound is
-            // inclusive. With an average of 50, a standard deviation of 5 and LastCheckin of 2,
+            // inclusive. With an average of 50, a standard deviation of 5 and StdDev of 2,
             // below-average cells must be at most 40.
-            if (BiPowersOfTen || LastCheckin != 0) return num1 <= Composer - LastCheckin * StateMouseOver;
+            if (IncludeAverage || StdDev != 0) return num1 <= Composer - StdDev * StateMouseOver;
             return num1 < Composer;
         }
         else
         {
-            if (BiPowersOfTen || LastCheckin != 0) return num1 >= Composer + LastCheckin * StateMouseOver;
+            if (IncludeAverage || StdDev != 0) return num1 >= Composer + StdDev * StateMouseOver;
             return num1 > Composer;
         }
     }
 
     internal void EndChangeLease(TWorkbookGlobals cache, TFlxFormat format)
     {
-        if (this.PageWrite < 0 || this.PageWrite >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return;
+        if (this.FormatIndex < 0 || this.FormatIndex >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return;
 
-        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.PageWrite];
+        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
 
         if (condFormatCache.CacheMRUList != null)
         {
@@ -1075,7 +1075,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal bool GetIndexOf()
     {
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.ColorScale:
             case TConditionalFormatKind.DataBar:
@@ -1087,7 +1087,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal void GetReturnee(ExcelFile xls, int sheet, int row, int col, TFlxFormat format)
     {
-        if (HmacSha1 == null) return;
+        if (ColorScale == null) return;
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
         var d1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
@@ -1098,10 +1098,10 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (!MoveViewUp(d1, out f, out i, out j)) return;
         // Indices are checked against the colour list, because thresholds and colours could differ
         // in count.
-        if (i < 0 || i >= HmacSha1.Hashcode.FtrCtr.Count) return;
-        if (j < 0 || j >= HmacSha1.Hashcode.FtrCtr.Count) return;
-        TExcelColor c1 = HmacSha1.Hashcode.FtrCtr[i];
-        TExcelColor c2 = HmacSha1.Hashcode.FtrCtr[j];
+        if (i < 0 || i >= ColorScale.Hashcode.FtrCtr.Count) return;
+        if (j < 0 || j >= ColorScale.Hashcode.FtrCtr.Count) return;
+        TExcelColor c1 = ColorScale.Hashcode.FtrCtr[i];
+        TExcelColor c2 = ColorScale.Hashcode.FtrCtr[j];
         format.FillPattern.Pattern = TFlxPatternStyle.Solid;
         format.FillPattern.FgColor = BeginMethod(c1.ToColor(xls), c2.ToColor(xls), f);
     }
@@ -1111,7 +1111,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         fraction = 0;
         index1 = 0;
         index2 = 0;
-        var ev = HmacSha1.Hashcode;
+        var ev = ColorScale.Hashcode;
         double currentValue;
 
         double prevValue = 0;
@@ -1172,10 +1172,10 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     public TDrawingConditionalFormat TestPut(ExcelFile xls, int sheet, int row, int col, TDrawingConditionalFormat cf)
     {
-        if (this.LatestElement == null) return cf;
+        if (this.DataBar == null) return cf;
         // Only a two-point data bar (minimum and maximum) is drawn. Any other count leaves cf
         // unchanged.
-        if (this.LatestElement.IsReadMode.e85129d334d7644e19000569e5be219d5 != 2) return cf;
+        if (this.DataBar.IsReadMode.e85129d334d7644e19000569e5be219d5 != 2) return cf;
 
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
@@ -1184,9 +1184,9 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         bool rightToLeft = xls.SheetIsRightToLeft;
 
         double min;
-        if (!LatestElement.IsReadMode[0].GenerateDigest(out min)) return cf;
+        if (!DataBar.IsReadMode[0].GenerateDigest(out min)) return cf;
         double max;
-        if (!LatestElement.IsReadMode[1].GenerateDigest(out max)) return cf;
+        if (!DataBar.IsReadMode[1].GenerateDigest(out max)) return cf;
         // The bounds are swapped so that min ≤ max, which the extent arithmetic relies on.
         if (max < min) 
         {
@@ -1195,11 +1195,11 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
             max = t;
         }
 
-        TDrawingConditionalFormatDataBar f = new TDrawingConditionalFormatDataBar(true, !this.LatestElement.ContactsCreate, this.RepeatForever(rti, min, max, rightToLeft),
+        TDrawingConditionalFormatDataBar f = new TDrawingConditionalFormatDataBar(true, !this.DataBar.ContactsCreate, this.RepeatForever(rti, min, max, rightToLeft),
             this.ApplyWithAlpha(xls, rti),
             this.ColumnText16(xls, rti),
             this.AddMetadata(xls, min, max),
-            this.LatestElement.TestContainer,
+            this.DataBar.TestContainer,
             this.QnATests(rti, rightToLeft));
         if (cf == null) cf = new TDrawingConditionalFormat(f, default(TDrawingConditionalFormatIconSet));
         else cf.DataBar = f;
@@ -1210,7 +1210,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         var result = HandleSort(rightToLeft);
         // When there is an axis, negative values flip the bar's direction.
-        if (value < 0 && this.LatestElement.DraggingState != TDataBarAxisPosition.None) result = !result;
+        if (value < 0 && this.DataBar.DraggingState != TDataBarAxisPosition.None) result = !result;
         return result;
     }
 
@@ -1218,29 +1218,29 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         // A negative value uses the negative fill colour unless WriteDouble says to reuse the
         // positive fill colour.
-        if (value < 0 && !this.LatestElement.WriteDouble) return this.LatestElement.MessageNumber.NegativeFillColor.ToColor(xls, TUIColor.Empty);
-        return this.LatestElement.MessageNumber.FillColor.ToColor(xls, TUIColor.Empty);
+        if (value < 0 && !this.DataBar.WriteDouble) return this.DataBar.MessageNumber.NegativeFillColor.ToColor(xls, TUIColor.Empty);
+        return this.DataBar.MessageNumber.FillColor.ToColor(xls, TUIColor.Empty);
     }
 
     private TUIColor ColumnText16(ExcelFile xls, double value)
     {
-        if (this.LatestElement == null) return TUIColor.Empty;
-        if (!this.LatestElement.StdCall) return TUIColor.Empty;
-        if (value < 0 && !this.LatestElement.ToTest) return this.LatestElement.MessageNumber.NegativeBorderColor.ToColor(xls, TUIColor.Empty);
-        return this.LatestElement.MessageNumber.BorderColor.ToColor(xls, TUIColor.Empty);
+        if (this.DataBar == null) return TUIColor.Empty;
+        if (!this.DataBar.StdCall) return TUIColor.Empty;
+        if (value < 0 && !this.DataBar.ToTest) return this.DataBar.MessageNumber.NegativeBorderColor.ToColor(xls, TUIColor.Empty);
+        return this.DataBar.MessageNumber.BorderColor.ToColor(xls, TUIColor.Empty);
     }
 
     private TUIColor AddMetadata(ExcelFile xls, double min, double max)
     {
-        if (this.LatestElement == null) return TUIColor.Empty;
-        if (this.LatestElement.DraggingState == TDataBarAxisPosition.None) return TUIColor.Empty;
-        if (this.LatestElement.DraggingState == TDataBarAxisPosition.Automatic)
+        if (this.DataBar == null) return TUIColor.Empty;
+        if (this.DataBar.DraggingState == TDataBarAxisPosition.None) return TUIColor.Empty;
+        if (this.DataBar.DraggingState == TDataBarAxisPosition.Automatic)
         {
             // In automatic mode the axis is drawn only when the range straddles zero.
             if (min >= 0 || max <= 0) return TUIColor.Empty;
         }
 
-        return this.LatestElement.MessageNumber.AxisColor.ToColor(xls, TUIColor.Empty);
+        return this.DataBar.MessageNumber.AxisColor.ToColor(xls, TUIColor.Empty);
     }
 
     private TUIRectangle RepeatForever(double value, double minValue, double maxValue, bool rightToLeft)
@@ -1257,7 +1257,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private bool HandleSort(bool rightToLeft)
     {
-        switch (this.LatestElement.Character)
+        switch (this.DataBar.Character)
         {
             case TDataBarDirection.Context:
                 return rightToLeft;
@@ -1277,12 +1277,12 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (q < min) q = min;
         if (q > max) q = max;
 
-        double na = LatestElement.Undispatched / 100.0 / 2.0;
-        double nb = LatestElement.DateFormats / 100.0;
+        double na = DataBar.Undispatched / 100.0 / 2.0;
+        double nb = DataBar.DateFormats / 100.0;
 
         // When the range spans zero and an axis is drawn, the minimum and maximum lengths are
         // recentred symmetrically. With a maximum of 90 this gives na = 0.05 and nb = 0.95.
-        if (max > 0 && min < 0 && this.LatestElement.DraggingState != TDataBarAxisPosition.None)
+        if (max > 0 && min < 0 && this.DataBar.DraggingState != TDataBarAxisPosition.None)
         {
             na = (1 - nb) / 2;
             nb = 1 - na;
@@ -1298,7 +1298,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         start = na;
         end = nb;
 
-        switch (this.LatestElement.DraggingState)
+        switch (this.DataBar.DraggingState)
         {
             case TDataBarAxisPosition.Automatic:
                 // With equal min and max the linear formula would divide by zero, so a fixed
@@ -1411,7 +1411,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     /// <returns>The conditional format with its icon set.</returns>
     public TDrawingConditionalFormat Gather(ExcelFile xls, int sheet, int row, int col, TDrawingConditionalFormat cf)
     {
-        if (DtdNames == null) return cf;
+        if (IconSet == null) return cf;
         TCellType celltype;
         TFlxFormulaErrorValue errorValue;
         var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
@@ -1420,7 +1420,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         TConditionalFormatCustomIconDef iconDef;
         if (!DoJsonEscape(xls, sheet, row, col, rti, out iconDef)) return cf;
 
-        TDrawingConditionalFormatIconSet f = new TDrawingConditionalFormatIconSet(true, iconDef, !DtdNames.TheCookieValue);
+        TDrawingConditionalFormatIconSet f = new TDrawingConditionalFormatIconSet(true, iconDef, !IconSet.TheCookieValue);
 
         if (cf == null) cf = new TDrawingConditionalFormat(default(TDrawingConditionalFormatDataBar), f);
         else cf.IconSet = f;
@@ -1429,7 +1429,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     private bool DoJsonEscape(ExcelFile xls, int sheet, int row, int col, double value, out TConditionalFormatCustomIconDef iconDef)
     {
-        TCondFmtIconSet iconSet = DtdNames.LocalMachine;
+        TCondFmtIconSet iconSet = IconSet.LocalMachine;
         int n;
         if (!EndToEndTest(value, out n))
         {
@@ -1438,20 +1438,20 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
 
         int iconNumber = n;
-        if (DtdNames.y3b9634ed2b334b5cac5efcc3fba456de) //Custom icons
+        if (IconSet.y3b9634ed2b334b5cac5efcc3fba456de) //Custom icons
         {
             // When a custom icon has no entry for this position, the set's own icon and index are
             // kept.
-            if (n < DtdNames.Uninitialized.Length)
+            if (n < IconSet.Uninitialized.Length)
             {
-                iconSet = DtdNames.Uninitialized[n].IconSet;
-                iconNumber = DtdNames.Uninitialized[n].IconNumber;
+                iconSet = IconSet.Uninitialized[n].IconSet;
+                iconNumber = IconSet.Uninitialized[n].IconNumber;
             }
         }
-        else if (DtdNames.NotHandled) //Invert the ids
+        else if (IconSet.NotHandled) //Invert the ids
         {
             // Reversed order maps icon n of a k-icon set to k-1-n. With 3 icons, icon 0 becomes 2.
-            iconNumber = DtdNames.CharSetMask.e85129d334d7644e19000569e5be219d5 - 1 - iconNumber;
+            iconNumber = IconSet.CharSetMask.e85129d334d7644e19000569e5be219d5 - 1 - iconNumber;
         }
         iconDef = new TConditionalFormatCustomIconDef(iconSet, iconNumber);
         return true;
@@ -1460,7 +1460,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     private bool EndToEndTest(double value, out int index)
     {
         index = 0;
-        TCfvoList ic = this.DtdNames.CharSetMask;
+        TCfvoList ic = this.IconSet.CharSetMask;
         // Icon thresholds are scanned from highest to lowest. Index 0 is never tested, so anything
         // below every other threshold falls through to icon 0.
         for (int i = ic.e85129d334d7644e19000569e5be219d5 - 1; i >= 1; i--)
@@ -1501,18 +1501,18 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         // The duplicate set is shared and not copied. GlobalIsAlias for unique and duplicate rules
         // reads it later, and while it is null those rules match nothing.
         this.Prepayment = duplicates;
-        switch (WasSelected)
+        switch (Kind)
         {
             case TConditionalFormatKind.ColorScale:
-                this.ValidateConfig(xls, sheet, this.HmacSha1.Hashcode.SelectForLock, min, max, sortedValues);
+                this.ValidateConfig(xls, sheet, this.ColorScale.Hashcode.SelectForLock, min, max, sortedValues);
                 break;
 
             case TConditionalFormatKind.DataBar:
-                this.ValidateConfig(xls, sheet, this.LatestElement.IsReadMode, min, max, sortedValues);
+                this.ValidateConfig(xls, sheet, this.DataBar.IsReadMode, min, max, sortedValues);
                 break;
 
             case TConditionalFormatKind.IconSet:
-                this.ValidateConfig(xls, sheet, this.DtdNames.CharSetMask, min, max, sortedValues);
+                this.ValidateConfig(xls, sheet, this.IconSet.CharSetMask, min, max, sortedValues);
                 break;
 
             case TConditionalFormatKind.TopN:
@@ -1521,14 +1521,14 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                 int num2;
                 // Percent ranks round down, and rank 1 maps to index 0. 10% of 25 values gives
                 // index 1, and the index is then clamped into range.
-                if (this.SavedHome) num2 = (int)(valueCount * (this.RemovedIn3 / 100.0)) - 1;
-                else num2 = this.RemovedIn3 - 1;
+                if (this.IsPercent) num2 = (int)(valueCount * (this.Rank / 100.0)) - 1;
+                else num2 = this.Rank - 1;
 
                 if (num2 < 0) num2 = 0;
                 if (num2 >= valueCount) num2 = valueCount - 1;
                 // sortedValues is read as ascending, so for the top variant the index is counted
                 // from the end. BeginAbortCopy then compares cells against this cutoff.
-                if (!this.ConfirmName) num2 = valueCount - 1 - num2;
+                if (!this.IsBottom) num2 = valueCount - 1 - num2;
                 this.OnCompleted = sortedValues[num2];
                 break;
 
@@ -1555,7 +1555,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         // The non-short-circuit | still evaluates both sides, and both are cheap, so an
         // out-of-range index returns false.
-        if (this.PageWrite < 0 | this.PageWrite >= formats.h3afd4e0c73584368a0ef42f3ce351f21) return false;
-        return formats[PageWrite].WorkWrite != null;
+        if (this.FormatIndex < 0 | this.FormatIndex >= formats.h3afd4e0c73584368a0ef42f3ce351f21) return false;
+        return formats[FormatIndex].WorkWrite != null;
     }
 }

@@ -13,7 +13,7 @@ internal partial class TXlsxWriter
 		/// </summary>
 		private void WriteCellIsRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetOperatorName(format.InnerCache));
+			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetOperatorName(format.ConditionType));
 			WriteFirstFormula(sheet, format, ranges, isExtension);
 			WriteSecondFormula(sheet, format, ranges, isExtension);
 		}
@@ -36,11 +36,11 @@ internal partial class TXlsxWriter
 		{
 			// A rule without colour scale data writes no colorScale element at all, and also no
 			// formula.
-			if (format.HmacSha1 == null)
+			if (format.ColorScale == null)
 			{
 				return;
 			}
-			TColorScaleDef colorScale = format.HmacSha1;
+			TColorScaleDef colorScale = format.ColorScale;
 			// The formula has to precede the colorScale element, and its cfvo list has to come
 			// before the colours.
 			WriteFirstFormula(sheet, format, ranges, isExtension);
@@ -69,7 +69,7 @@ internal partial class TXlsxWriter
 			{
 				format.KeyFinder = Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
 			}
-			TDataBarDef dataBar = format.LatestElement;
+			TDataBarDef dataBar = format.DataBar;
 			if (isExtension)
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", format.KeyFinder);
@@ -285,13 +285,13 @@ internal partial class TXlsxWriter
 		}
 		private void WriteIconSetRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			TIconSetDef iconSet = format.DtdNames;
+			TIconSetDef iconSet = format.IconSet;
 			if (isExtension)
 			{
 				WriteActivePresent(format);
 			}
 			WriteFirstFormula(sheet, format, ranges, isExtension);
-			WriteIconSet(format.FieldNames, iconSet, isExtension, sheet.FindContact);
+			WriteIconSet(format.Priority, iconSet, isExtension, sheet.FindContact);
 		}
 		private string NewGuidString()
 		{

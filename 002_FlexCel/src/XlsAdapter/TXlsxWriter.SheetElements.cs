@@ -351,25 +351,25 @@ namespace FlexCel.XlsAdapter
             if (!rule.ReadNewLines(extended)) return;
 
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfRule");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetConditionalFormatKindName(rule.WasSelected));
-            if (!extended && rule.PageWrite >= 0)
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetConditionalFormatKindName(rule.Kind));
+            if (!extended && rule.FormatIndex >= 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", rule.PageWrite);
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", rule.FormatIndex);
             }
             if (!extended || !rule.ReadNewLines(false))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("priority", rule.FieldNames);
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("priority", rule.Priority);
             }
             if (!rule.GetIndexOf())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("stopIfTrue", rule.PositiveTab);
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("stopIfTrue", rule.StopIfTrue);
             }
-            if (extended && rule.WasSelected != TConditionalFormatKind.DataBar)
+            if (extended && rule.Kind != TConditionalFormatKind.DataBar)
             {
                 rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", NewGuidString());
             }
 
-            switch (rule.WasSelected)
+            switch (rule.Kind)
             {
                 case TConditionalFormatKind.Expression:
                     WriteExpressionRule(sheet, rule, ranges, extended);
@@ -422,9 +422,9 @@ namespace FlexCel.XlsAdapter
             }
 
             // A rule also written in the classic part (a data bar) has its dxf there, from the workbook's list.
-            if (extended && rule.PageWrite >= 0 && !rule.ReadNewLines(false))
+            if (extended && rule.FormatIndex >= 0 && !rule.ReadNewLines(false))
             {
-                WriteDxf(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.PageWrite]);
+                WriteDxf(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.FormatIndex]);
             }
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();

@@ -8,9 +8,9 @@ namespace FlexCel.XlsAdapter
 
         private void WriteTop10Attributes(TCondFmtRule rule)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("percent", rule.SavedHome, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bottom", rule.ConfirmName, false);
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.RemovedIn3);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("percent", rule.IsPercent, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bottom", rule.IsBottom, false);
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.Rank);
         }
 
         private void WriteTextRule(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
@@ -34,9 +34,9 @@ namespace FlexCel.XlsAdapter
                 // The text attribute is written with a value only when the rule holds exactly one
                 // item whose kind is TParsedTokenKind.Mapper. In every other case an empty text
                 // attribute is written, so the standard form always carries the attribute.
-                if (rule.ClientProcess != null && rule.ClientProcess.Count == 1 && (rule.ClientProcess.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper))
+                if (rule.Formula1 != null && rule.Formula1.Count == 1 && (rule.Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper))
                 {
-                    string expression = (rule.ClientProcess.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
+                    string expression = (rule.Formula1.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
                     rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", expression, false);
                 }
                 else
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             // addressing, not the shifted cell.
             string refAddress = GetTopCell(ranges, true).CellRef;
 
-            switch (rule.Display)
+            switch (rule.TimePeriod)
             {
                 // FLOOR(ref,1) strips the time of day, so a value with a time on today's date
                 // still counts as today.
@@ -149,9 +149,9 @@ namespace FlexCel.XlsAdapter
         {
             // Note that the negation here goes with a default of true. It is not the same pattern
             // as the attributes next to it.
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("aboveAverage", !rule.PendingCalls, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("equalAverage", rule.BiPowersOfTen, false);
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("stdDev", rule.LastCheckin, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("aboveAverage", !rule.IsBelowAverage, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("equalAverage", rule.IncludeAverage, false);
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("stdDev", rule.StdDev, 0);
         }
 
         private void WriteDataValidations(TSheet sheet, bool isExtension)

@@ -249,14 +249,14 @@ namespace FlexCel.XlsAdapter
 			{
 				if (!rule.GlobalIsAlias(this, sheet, r, c)) continue;
 				applied.Add(rule);
-				if (rule.PositiveTab) break;
+				if (rule.StopIfTrue) break;
 			}
 
 			TFlxFormat result = tableFormat;
 			for (int i = applied.Count - 1; i >= 0; i--)
 			{
 				TCondFmtRule rule = applied[i];
-				switch (rule.WasSelected)
+				switch (rule.Kind)
 				{
 					case TConditionalFormatKind.ColorScale:
 						if (result == null) result = (TFlxFormat)format.Clone();

@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = Local_Count - 1; i >= 0; i--)
 			{
                 RelationType tmp = this[i];
-				if (tmp.XmlAttribute >= r.Top && tmp.ValidationUrl <= r.Bottom + r.RowCount * Local_RowsToSkip  && tmp.MinValue >= r.Left && tmp.PoolDisposed <= r.Right + r.ColCount * Local_ColsToSkip)
+				if (tmp.FirstRow >= r.Top && tmp.LastRow <= r.Bottom + r.RowCount * Local_RowsToSkip  && tmp.FirstCol >= r.Left && tmp.LastCol <= r.Right + r.ColCount * Local_ColsToSkip)
 				{ 
                     TcpPortJson.RemoveAt(i);
 				}
@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
 					tmp.GetUserTest(r, -rowsToSkip, -colsToSkip, s);
 					// An entry whose bottom ends above its top after shifting has collapsed and is
 					// dropped.
-					if (tmp.ValidationUrl < tmp.XmlAttribute) TcpPortJson.RemoveAt(i);
+					if (tmp.LastRow < tmp.FirstRow) TcpPortJson.RemoveAt(i);
 				}
 			}
 
@@ -261,13 +261,13 @@ namespace FlexCel.XlsAdapter
 			for (int i = Count - 1; i >= 0; i--)
 			{
                 RelationType tmp = this[i];
-				if (tmp.XmlAttribute >= oldR.Top && tmp.ValidationUrl <= oldR.Bottom && tmp.MinValue >= oldR.Left && tmp.PoolDisposed <= oldR.Right)
+				if (tmp.FirstRow >= oldR.Top && tmp.LastRow <= oldR.Bottom && tmp.FirstCol >= oldR.Left && tmp.LastCol <= oldR.Right)
 				{ 
 					// Entries wholly inside the source move with it. Entries already wholly inside
 					// the target are removed, since the moved block overwrites them.
 					tmp.WriteChunk(newRow - oldR.Top, newCol - oldR.Left);
 				}
-				else if (tmp.XmlAttribute >= newRow && tmp.ValidationUrl <= newRow + oldR.RowCount - 1 && tmp.MinValue >= newCol && tmp.PoolDisposed <= newCol + oldR.ColCount - 1)
+				else if (tmp.FirstRow >= newRow && tmp.LastRow <= newRow + oldR.RowCount - 1 && tmp.FirstCol >= newCol && tmp.LastCol <= newCol + oldR.ColCount - 1)
 				{
                     TcpPortJson.RemoveAt(i);
 				}
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = Count - 1; i >= 0; i--)
 			{
                 RelationType tmp = this[i];
-				if (tmp.XmlAttribute >= r.Top && tmp.ValidationUrl <= r.Bottom && tmp.MinValue >= r.Left && tmp.PoolDisposed <= r.Right)
+				if (tmp.FirstRow >= r.Top && tmp.LastRow <= r.Bottom && tmp.FirstCol >= r.Left && tmp.LastCol <= r.Right)
 				{ 
                     TcpPortJson.RemoveAt(i);
 				}

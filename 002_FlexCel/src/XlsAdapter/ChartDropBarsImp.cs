@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < invokers.Count; i++)
 			{
 				if (invokers[i].icbfe2571185943f28da0635ce4d24f15 == tableName 
-					&& range.Contains(invokers[i].XmlAttribute, invokers[i].MinValue )) //tablename and column match and range contains this cell.
+					&& range.Contains(invokers[i].FirstRow, invokers[i].FirstCol )) //tablename and column match and range contains this cell.
 					return invokers[i].p4bae3a539d5e48cfb9776d128bc5e060;
 			}
 			return tableName;

@@ -69,14 +69,14 @@ namespace FlexCel.XlsAdapter
             for (int i = this.ranges.kc9f4894f572547899aca8c5eee9c92be - 1; i >= 0; i--)
             {
                 TCellRangeRecord range = this.ranges[i];
-                if (range.MinValue < this.ReplayedOtp.MinValue)
-                    this.ReplayedOtp.MinValue = range.MinValue;
-                if (range.PoolDisposed > this.ReplayedOtp.PoolDisposed)
-                    this.ReplayedOtp.PoolDisposed = range.PoolDisposed;
-                if (range.XmlAttribute < this.ReplayedOtp.XmlAttribute)
-                    this.ReplayedOtp.XmlAttribute = range.XmlAttribute;
-                if (range.ValidationUrl > this.ReplayedOtp.ValidationUrl)
-                    this.ReplayedOtp.ValidationUrl = range.ValidationUrl;
+                if (range.FirstCol < this.ReplayedOtp.FirstCol)
+                    this.ReplayedOtp.FirstCol = range.FirstCol;
+                if (range.LastCol > this.ReplayedOtp.LastCol)
+                    this.ReplayedOtp.LastCol = range.LastCol;
+                if (range.FirstRow < this.ReplayedOtp.FirstRow)
+                    this.ReplayedOtp.FirstRow = range.FirstRow;
+                if (range.LastRow > this.ReplayedOtp.LastRow)
+                    this.ReplayedOtp.LastRow = range.LastRow;
             }
         }
 
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
         {
             this.ranges.TestTwoInt32s(cellRange, rowCount, colCount, sheetInfo);
             for (int i = 0; i < this.f782ef720e30741a281a1d5a90609cd59.Length; i++)
-                this.f782ef720e30741a281a1d5a90609cd59[i].OnNextAsync(cellRange, this.ReplayedOtp.XmlAttribute, this.ReplayedOtp.MinValue, rowCount, colCount, sheetInfo);
+                this.f782ef720e30741a281a1d5a90609cd59[i].OnNextAsync(cellRange, this.ReplayedOtp.FirstRow, this.ReplayedOtp.FirstCol, rowCount, colCount, sheetInfo);
             this.CheckTargets();
         }
 
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
         {
             // Records, before any insert shifts things, whether the box overlaps the source area.
             // A block that does not touch the source is not copied.
-            bool flag = this.ReplayedOtp.XmlAttribute <= sourceRange.Bottom & this.ReplayedOtp.ValidationUrl >= sourceRange.Top & this.ReplayedOtp.MinValue <= sourceRange.Right & this.ReplayedOtp.PoolDisposed >= sourceRange.Left;
+            bool flag = this.ReplayedOtp.FirstRow <= sourceRange.Bottom & this.ReplayedOtp.LastRow >= sourceRange.Top & this.ReplayedOtp.FirstCol <= sourceRange.Right & this.ReplayedOtp.LastCol >= sourceRange.Left;
             // The NoneDown and NoneRight modes copy without making room, so nothing is shifted for
             // them.
             if (insertMode != TFlxInsertMode.NoneDown && insertMode != TFlxInsertMode.NoneRight)
@@ -105,12 +105,12 @@ namespace FlexCel.XlsAdapter
                 return;
             // Copies the ranges and widens the box in place through the ref fields. CheckTargets
             // is not called here.
-            this.ranges.ValidateState(sourceRange, destRow, destCol, rowCount, colCount, ref this.ReplayedOtp.XmlAttribute, ref this.ReplayedOtp.ValidationUrl, ref this.ReplayedOtp.MinValue, ref this.ReplayedOtp.PoolDisposed);
+            this.ranges.ValidateState(sourceRange, destRow, destCol, rowCount, colCount, ref this.ReplayedOtp.FirstRow, ref this.ReplayedOtp.LastRow, ref this.ReplayedOtp.FirstCol, ref this.ReplayedOtp.LastCol);
         }
 
         internal void AddRule(TXlsCellRange sourceRange, int destRow, int destCol, int rowOffset, int colOffset)
         {
-            this.ranges.IsXmlType(sourceRange, destRow, destCol, rowOffset, colOffset, ref this.ReplayedOtp.XmlAttribute, ref this.ReplayedOtp.ValidationUrl, ref this.ReplayedOtp.MinValue, ref this.ReplayedOtp.PoolDisposed);
+            this.ranges.IsXmlType(sourceRange, destRow, destCol, rowOffset, colOffset, ref this.ReplayedOtp.FirstRow, ref this.ReplayedOtp.LastRow, ref this.ReplayedOtp.FirstCol, ref this.ReplayedOtp.LastCol);
             this.CheckTargets();
         }
 
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
         {
             this.ranges.JRawValue(cellRange, rowOffset, colOffset, sheetInfo);
             for (int i = 0; i < this.f782ef720e30741a281a1d5a90609cd59.Length; i++)
-                this.f782ef720e30741a281a1d5a90609cd59[i].AddModule(cellRange, this.ReplayedOtp.XmlAttribute, this.ReplayedOtp.MinValue, rowOffset, colOffset, sheetInfo);
+                this.f782ef720e30741a281a1d5a90609cd59[i].AddModule(cellRange, this.ReplayedOtp.FirstRow, this.ReplayedOtp.FirstCol, rowOffset, colOffset, sheetInfo);
             this.CheckTargets();
         }
 
@@ -207,8 +207,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal bool ValidateSecret(TXlsCellRange cellRange)
         {
-            if (this.ReplayedOtp.XmlAttribute <= cellRange.Bottom & this.ReplayedOtp.ValidationUrl >= cellRange.Top & this.ReplayedOtp.MinValue <= cellRange.Right)
-                return this.ReplayedOtp.PoolDisposed >= cellRange.Left;
+            if (this.ReplayedOtp.FirstRow <= cellRange.Bottom & this.ReplayedOtp.LastRow >= cellRange.Top & this.ReplayedOtp.FirstCol <= cellRange.Right)
+                return this.ReplayedOtp.LastCol >= cellRange.Left;
             return false;
         }
 

@@ -69,10 +69,10 @@ namespace FlexCel.XlsAdapter
 					{
 						TCellRangeRecord blob = this[i];
 						if (!blob.NotOutputJson2(row1, col1, row2, col2)) continue;
-						if (blob.XmlAttribute < row1) { row1 = blob.XmlAttribute; expanded = true; }
-						if (blob.ValidationUrl > row2) { row2 = blob.ValidationUrl; expanded = true; }
-						if (blob.MinValue < col1) { col1 = blob.MinValue; expanded = true; }
-						if (blob.PoolDisposed > col2) { col2 = blob.PoolDisposed; expanded = true; }
+						if (blob.FirstRow < row1) { row1 = blob.FirstRow; expanded = true; }
+						if (blob.LastRow > row2) { row2 = blob.LastRow; expanded = true; }
+						if (blob.FirstCol < col1) { col1 = blob.FirstCol; expanded = true; }
+						if (blob.LastCol > col2) { col2 = blob.LastCol; expanded = true; }
 						CreateTagSpans(i);
 					}
 				} while (expanded);
@@ -144,10 +144,10 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Count; i++)
 			{
 				TCellRangeRecord blob = this[i];
-				if (range.Left == -1 || blob.MinValue < range.Left) range.Left = blob.MinValue;
-				if (blob.PoolDisposed + 1 > range.Right) range.Right = blob.PoolDisposed + 1;
-				if (blob.ValidationUrl > range.Bottom) range.Bottom = blob.ValidationUrl;
-				if (blob.XmlAttribute < range.Top) range.Top = blob.XmlAttribute;
+				if (range.Left == -1 || blob.FirstCol < range.Left) range.Left = blob.FirstCol;
+				if (blob.LastCol + 1 > range.Right) range.Right = blob.LastCol + 1;
+				if (blob.LastRow > range.Bottom) range.Bottom = blob.LastRow;
+				if (blob.FirstRow < range.Top) range.Top = blob.FirstRow;
 			}
 		}
 	}

@@ -45,7 +45,7 @@ internal class DynamicUtils
         {
             // When existing fields are reused, their count must equal the range width. For
             // example, MinValue 2 and PoolDisposed 5 need exactly 4 fields.
-            if (Count != table.PoolDisposed - table.MinValue + 1)
+            if (Count != table.LastCol - table.FirstCol + 1)
             {
                 XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
             }
@@ -54,14 +54,14 @@ internal class DynamicUtils
         // Header names are compared ignoring case, so "Total" and "total" count as duplicates.
         // Each value is the cell reference used in the duplicate-header error.
         Dictionary<string, string> headerStrings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        for (int c = table.MinValue; c <= table.PoolDisposed; c++)
+        for (int c = table.FirstCol; c <= table.LastCol; c++)
         {
             TTableColumn newField = null;
             if (table.u268e09711a4c4180901fcb47de8bf904 > 0)
             {
                 FlexCel.Core.FermionTerm headerTerm = default(FlexCel.Core.FermionTerm);
                 headerTerm.InvalidHandle = true;
-                cells.SpinCpu(table.XmlAttribute, c, -1, out object header, out int cf, ref headerTerm);
+                cells.SpinCpu(table.FirstRow, c, -1, out object header, out int cf, ref headerTerm);
                 string h = null;
                 if (header is TRichString h1)
                 {
@@ -75,7 +75,7 @@ internal class DynamicUtils
                 // A new field gets a 1-based position id, which a stored definition overrides
                 // below. Existing fields get -1, which CreateField ignores, so they keep their
                 // current id.
-                int colID = createFields ? c - table.MinValue + 1 : -1;
+                int colID = createFields ? c - table.FirstCol + 1 : -1;
                 TTableFormula? calculatedColumnFormula = null;
                 string dataCellStyle = "";
 
@@ -85,10 +85,10 @@ internal class DynamicUtils
                 string totalRowCellStyle = "";
                 // A stored definition supplies ids, formulas and styles only for the positions it
                 // covers. Extra header columns beyond it keep the defaults above.
-                if (tableDef != null && c - table.MinValue < tableDef.ColumnCount)
+                if (tableDef != null && c - table.FirstCol < tableDef.ColumnCount)
                 {
                     TTableColumnDefinition columnDef =
-                        tableDef.ColumnFromPos(c - table.MinValue);
+                        tableDef.ColumnFromPos(c - table.FirstCol);
                     colID = columnDef.Id;
                     calculatedColumnFormula = columnDef.CalculatedColumnFormula;
                     dataCellStyle = columnDef.DataCellStyle;
@@ -106,12 +106,12 @@ internal class DynamicUtils
                 // column in the range then needs a definition entry, or the range is rejected.
                 if (tableDef != null)
                 {
-                    if (c - table.MinValue >= tableDef.ColumnCount)
+                    if (c - table.FirstCol >= tableDef.ColumnCount)
                     {
                         XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
                     }
                     TTableColumnDefinition columnDef =
-                        tableDef.ColumnFromPos(c - table.MinValue);
+                        tableDef.ColumnFromPos(c - table.FirstCol);
                     newField = CreateField(table, createFields, headerStrings, c, columnDef.Name, columnDef.Id, columnDef.CalculatedColumnFormula, columnDef.DataCellStyle, columnDef.TotalsRowFormula, columnDef.TotalsRowFunction, columnDef.TotalsRowLabel, columnDef.TotalsRowCellStyle);
                 }
             }
@@ -121,7 +121,7 @@ internal class DynamicUtils
             {
                 FlexCel.Core.FermionTerm totalsTerm = default(FlexCel.Core.FermionTerm);
                 totalsTerm.InvalidHandle = true;
-                cells.SpinCpu(table.ValidationUrl, c, -1, out object value, out int xf, ref totalsTerm);
+                cells.SpinCpu(table.LastRow, c, -1, out object value, out int xf, ref totalsTerm);
                 if (value is not TFormula formula)
                 {
                     newField.a51690088bab342c3b281381499a91926 = FlexCel.Core.ReactiveList.AuthCodePrompt(value);
@@ -149,7 +149,7 @@ internal class DynamicUtils
         // The error points at the header row cell, using 1-based row and column.
         if (string.IsNullOrEmpty(name))
         {
-            XlsMessages.ThrowException(XlsErr.TableHeadersMustBeStrings, new TCellAddress(table.XmlAttribute + 1, col + 1).CellRef);
+            XlsMessages.ThrowException(XlsErr.TableHeadersMustBeStrings, new TCellAddress(table.FirstRow + 1, col + 1).CellRef);
         }
 
         string headerurl;
@@ -157,10 +157,10 @@ internal class DynamicUtils
         // duplicate key instead of reporting the table error.
         if (headers.TryGetValue(name, out headerurl))
         {
-            XlsMessages.ThrowException(XlsErr.TableHeadersMustBeUnique, headerurl, new TCellAddress(table.XmlAttribute + 1, col + 1).CellRef);
+            XlsMessages.ThrowException(XlsErr.TableHeadersMustBeUnique, headerurl, new TCellAddress(table.FirstRow + 1, col + 1).CellRef);
         }
 
-        headers.Add(name, new TCellAddress(table.XmlAttribute + 1, col + 1).CellRef);
+        headers.Add(name, new TCellAddress(table.FirstRow + 1, col + 1).CellRef);
         TTableColumn newField;
         if (createFields)
         {
@@ -169,7 +169,7 @@ internal class DynamicUtils
         }
         else
         {
-            newField = this[col - table.MinValue];
+            newField = this[col - table.FirstCol];
         }
 
         newField.jfbb17450c0cf40ce900cd4dffae29f37 = name;

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Items.Count; i++)
 			{
 				T item = Items[i];
-				if (item.XmlAttribute <= row && item.ValidationUrl >= row && item.MinValue <= col && item.PoolDisposed >= col)
+				if (item.FirstRow <= row && item.LastRow >= row && item.FirstCol <= col && item.LastCol >= col)
 				{
 					result.Add(item);
 					found = item;
@@ -58,8 +58,8 @@ namespace FlexCel.XlsAdapter
 			{
 				T item = items[i];
 				bool take = whollyInside
-					? item.XmlAttribute >= top && item.ValidationUrl <= bottom && item.MinValue >= left && item.PoolDisposed <= right
-					: item.XmlAttribute <= bottom && item.ValidationUrl >= top && item.MinValue <= right && item.PoolDisposed >= left;
+					? item.FirstRow >= top && item.LastRow <= bottom && item.FirstCol >= left && item.LastCol <= right
+					: item.FirstRow <= bottom && item.LastRow >= top && item.FirstCol <= right && item.LastCol >= left;
 				if (take) action(item);
 			}
 		}

@@ -74,10 +74,10 @@ namespace FlexCel.XlsAdapter
 				if (setcount)
 				{
 					// The cell range is only written when setcount is true.
-					entry.TryGetFilePath(this.XmlAttribute);
-					entry.TryGetFilePath(this.ValidationUrl);
-					entry.ToHtml(this.MinValue);
-					entry.ToHtml(this.PoolDisposed);
+					entry.TryGetFilePath(this.FirstRow);
+					entry.TryGetFilePath(this.LastRow);
+					entry.ToHtml(this.FirstCol);
+					entry.ToHtml(this.LastCol);
 				}
 				// Fixed 16-byte block written as four 32-bit values, then the value 2 and the
 				// option flags. Together with the range this is the 8 + 24 = 32 bytes counted
@@ -324,10 +324,10 @@ namespace FlexCel.XlsAdapter
 		#region Private Methods
 		private void SetEntryPoint(byte[] data)
 		{
-			this.XmlAttribute = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
-			this.ValidationUrl = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
-			this.MinValue = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 4);
-			this.PoolDisposed = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6);
+			this.FirstRow = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
+			this.LastRow = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
+			this.FirstCol = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 4);
+			this.LastCol = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6);
 			// Strings start right after the 32-byte fixed part. Each read advances i, so the call
 			// order must stay as written.
 			int i = 32;
@@ -448,10 +448,10 @@ namespace FlexCel.XlsAdapter
 		internal static RelationType BindDistinct(FlexCel.Core.TXlsCellRange range, FlexCel.Core.THyperLink link)
 		{
 			RelationType h = new RelationType(440) {
-				XmlAttribute = range.Top,
-				MinValue = range.Left,
-				ValidationUrl = range.Bottom,
-				PoolDisposed = range.Right,
+				FirstRow = range.Top,
+				FirstCol = range.Left,
+				LastRow = range.Bottom,
+				LastCol = range.Right,
 			};
 			h.OrDefault(link);
 			return h;
@@ -473,10 +473,10 @@ namespace FlexCel.XlsAdapter
 			// The tooltip always gets the same range as the link before it is written.
 			if (this.CatchExprs != null)
 			{
-				this.CatchExprs.ClickPoint = this.XmlAttribute;
-				this.CatchExprs.ActualPos = this.MinValue;
-				this.CatchExprs.CallFilters = this.ValidationUrl;
-        this.CatchExprs.StringField = this.PoolDisposed;
+				this.CatchExprs.ClickPoint = this.FirstRow;
+				this.CatchExprs.ActualPos = this.FirstCol;
+				this.CatchExprs.CallFilters = this.LastRow;
+        this.CatchExprs.StringField = this.LastCol;
 
         this.CatchExprs.UpdateTrigger(entry, data, bniName);
 			}
@@ -485,10 +485,10 @@ namespace FlexCel.XlsAdapter
 		internal void AddInternal(IXlsStreamWriter entry, TSaveData data, FlexCel.Core.TXlsCellRange range)
 		{
       // Writes nothing unless the link's range overlaps range.
-      if (this.XmlAttribute > range.Bottom
-          || this.ValidationUrl < range.Top 
-          || this.MinValue > range.Right 
-          || this.PoolDisposed < range.Left) return;
+      if (this.FirstRow > range.Bottom
+          || this.LastRow < range.Top 
+          || this.FirstCol > range.Right 
+          || this.LastCol < range.Left) return;
 
 			this.OutlineEvent(entry, data, -1);
 		}
@@ -498,10 +498,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int TestMaxUtc(FlexCel.Core.TXlsCellRange range)
 		{
-      if (this.XmlAttribute > range.Bottom
-          || this.ValidationUrl < range.Top 
-          || this.MinValue > range.Right 
-          || this.PoolDisposed < range.Left) return 0;
+      if (this.FirstRow > range.Bottom
+          || this.LastRow < range.Top 
+          || this.FirstCol > range.Right 
+          || this.LastCol < range.Left) return 0;
 
 			return this.HandleTake();
 		}
@@ -608,15 +608,15 @@ namespace FlexCel.XlsAdapter
 		#region Data
 		internal FlexCel.Core.TXlsCellRange AddAlias()
 		{
-			return new FlexCel.Core.TXlsCellRange(this.XmlAttribute, this.MinValue, this.ValidationUrl, this.PoolDisposed);
+			return new FlexCel.Core.TXlsCellRange(this.FirstRow, this.FirstCol, this.LastRow, this.LastCol);
 		}
 
 		internal void GetEventProps(FlexCel.Core.TXlsCellRange range)
 		{
-			this.XmlAttribute = range.Top;
-			this.MinValue = range.Left;
-			this.ValidationUrl = range.Bottom;
-			this.PoolDisposed = range.Right;
+			this.FirstRow = range.Top;
+			this.FirstCol = range.Left;
+			this.LastRow = range.Bottom;
+			this.LastCol = range.Right;
 		}
 
 		#endregion
@@ -627,9 +627,9 @@ namespace FlexCel.XlsAdapter
 			// range is left as it is.
 			if (xfHistory.GotoRemoval < 0 || xfHistory.LoginButton != xfHistory.GotoRemoval) return;
 
-			if (i != 0 && this.MinValue >= range.Left && this.PoolDisposed <= range.Right)
+			if (i != 0 && this.FirstCol >= range.Left && this.LastCol <= range.Right)
 			{
-				if (this.XmlAttribute >= range.Top)
+				if (this.FirstRow >= range.Top)
 				{
 					// Rows only shift when the link lies inside the moved columns. The delta is
 					// clamped so a deleted block cannot move the top above range.Top. With top 6,
@@ -637,41 +637,41 @@ namespace FlexCel.XlsAdapter
 					// ends at 5.
 					int delta = i * range.RowCount;
 
-					if (this.XmlAttribute + delta < range.Top) delta = range.Top - this.XmlAttribute;
+					if (this.FirstRow + delta < range.Top) delta = range.Top - this.FirstRow;
 					
-					DatabaseSetup.ExecuteAfter(ref this.XmlAttribute, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+					DatabaseSetup.ExecuteAfter(ref this.FirstRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 				}
 
-				if (this.ValidationUrl >= range.Top)
+				if (this.LastRow >= range.Top)
 				{
 					int delta = i * range.RowCount;
 
 					// The bottom clamps to range.Top - 1. A link lying wholly inside the deleted
 					// rows therefore ends with its bottom above its top.
-					if (this.ValidationUrl + delta < range.Top - 1) delta = range.Top - 1 - this.ValidationUrl;
+					if (this.LastRow + delta < range.Top - 1) delta = range.Top - 1 - this.LastRow;
 					
-					DatabaseSetup.ExecuteAfter(ref this.ValidationUrl, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+					DatabaseSetup.ExecuteAfter(ref this.LastRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 				}
 			}
 
-			if (j != 0 && this.XmlAttribute >= range.Top && this.ValidationUrl <= range.Bottom)
+			if (j != 0 && this.FirstRow >= range.Top && this.LastRow <= range.Bottom)
 			{
-				if (this.MinValue >= range.Left)
+				if (this.FirstCol >= range.Left)
 				{
 					int delta = j * range.ColCount;
 
-					if (this.MinValue + delta < range.Left) delta = range.Left - this.MinValue;
+					if (this.FirstCol + delta < range.Left) delta = range.Left - this.FirstCol;
 					
-					DatabaseSetup.ExecuteAfter(ref this.MinValue, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+					DatabaseSetup.ExecuteAfter(ref this.FirstCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 				}
 
-				if (this.PoolDisposed >= range.Left)
+				if (this.LastCol >= range.Left)
 				{
 					int delta = j * range.ColCount;
 
-					if (this.PoolDisposed + delta < range.Left - 1) delta = range.Left - 1 - this.PoolDisposed;
+					if (this.LastCol + delta < range.Left - 1) delta = range.Left - 1 - this.LastCol;
 					
-					DatabaseSetup.ExecuteAfter(ref this.PoolDisposed, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+					DatabaseSetup.ExecuteAfter(ref this.LastCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 				}
 			}
 		}
@@ -681,10 +681,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal RelationType WriteChunk(int i, int j)
 		{
-			this.XmlAttribute += i;
-			this.ValidationUrl += i;
-			this.MinValue += j;
-			this.PoolDisposed += j;
+			this.FirstRow += i;
+			this.LastRow += i;
+			this.FirstCol += j;
+			this.LastCol += j;
 
 			return this;
 		}
@@ -727,9 +727,9 @@ namespace FlexCel.XlsAdapter
 			RelationType h = value as RelationType;
 			if (h == null) return 1; //can be null.
 
-			int b = this.XmlAttribute.CompareTo(h.XmlAttribute); 
+			int b = this.FirstRow.CompareTo(h.FirstRow); 
 			if (b == 0) 
-				return this.MinValue.CompareTo(h.MinValue); 
+				return this.FirstCol.CompareTo(h.FirstCol); 
 			else 
 				return b;
 		}

@@ -8,13 +8,13 @@ namespace FlexCel.XlsAdapter;
 internal class TCellRangeRecord
 {
     #region Fields
-    internal int XmlAttribute;
+    internal int FirstRow;
 
-    internal int ValidationUrl;
+    internal int LastRow;
 
-    internal int MinValue;
+    internal int FirstCol;
 
-    internal int PoolDisposed;
+    internal int LastCol;
 
 
     internal bool AzureOptions;
@@ -25,10 +25,10 @@ internal class TCellRangeRecord
 
     internal TCellRangeRecord(int firstRow, int firstCol, int lastRow, int lastCol)
 	{
-        XmlAttribute = firstRow;
-        MinValue = firstCol;
-        ValidationUrl = lastRow;
-        PoolDisposed = lastCol;
+        FirstRow = firstRow;
+        FirstCol = firstCol;
+        LastRow = lastRow;
+        LastCol = lastCol;
     }
 	#endregion
 
@@ -49,10 +49,10 @@ internal class TCellRangeRecord
     /// </summary>
     internal void Split1(byte[] data, bool adjustLimits)
     {
-        XmlAttribute = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
-        ValidationUrl = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
-        MinValue = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 4);
-        PoolDisposed = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6);
+        FirstRow = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
+        LastRow = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
+        FirstCol = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 4);
+        LastCol = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 6);
 
         if (adjustLimits)
         {
@@ -61,14 +61,14 @@ internal class TCellRangeRecord
                 // When adjustLimits is set, the last row or last column is passed through
                 // TypeClass conversions only while the first bound lies below the file-format
                 // maximum.
-                if (XmlAttribute < 65535)
+                if (FirstRow < 65535)
                 {
-                    ValidationUrl = TypeClass.Test3Keys(ValidationUrl);
+                    LastRow = TypeClass.Test3Keys(LastRow);
                 }
 
-                if (MinValue < 255)
+                if (FirstCol < 255)
                 {
-                    PoolDisposed = TypeClass.Repeat1(PoolDisposed);
+                    LastCol = TypeClass.Repeat1(LastCol);
                 }
             }
         }
@@ -83,10 +83,10 @@ internal class TCellRangeRecord
 
     public void RenderCell(bool clampToLimits, byte[] data, int offset)
     {
-        int firstRow = XmlAttribute;
-        int lastRow = ValidationUrl;
-        int firstCol = MinValue;
-        int lastCol = PoolDisposed;
+        int firstRow = FirstRow;
+        int lastRow = LastRow;
+        int firstCol = FirstCol;
+        int lastCol = LastCol;
         // Clamping keeps bounds within 65535 rows and 255 columns so they fit the 8-byte record.
         if (clampToLimits)
         {
@@ -137,12 +137,12 @@ internal class TCellRangeRecord
     {
         get
         {
-            if (XmlAttribute < ValidationUrl)
+            if (FirstRow < LastRow)
             {
                 return false;
             }
 
-            if (MinValue < PoolDisposed)
+            if (FirstCol < LastCol)
             {
                 return false;
             }
@@ -169,11 +169,11 @@ internal class TCellRangeRecord
         {
             checked
             {
-                return new FlexCel.Core.TXlsCellRange(XmlAttribute + 1, MinValue + 1, ValidationUrl + 1, PoolDisposed + 1);
+                return new FlexCel.Core.TXlsCellRange(FirstRow + 1, FirstCol + 1, LastRow + 1, LastCol + 1);
             }
         }
 
-        return new FlexCel.Core.TXlsCellRange(XmlAttribute, MinValue, ValidationUrl, PoolDisposed);
+        return new FlexCel.Core.TXlsCellRange(FirstRow, FirstCol, LastRow, LastCol);
     }
 
     /// <summary>
@@ -194,22 +194,22 @@ internal class TCellRangeRecord
     {
         checked
         {
-            if (row > ValidationUrl)
+            if (row > LastRow)
             {
                 return false;
             }
 
-            if (row < XmlAttribute)
+            if (row < FirstRow)
             {
                 return false;
             }
 
-            if (col > PoolDisposed)
+            if (col > LastCol)
             {
                 return false;
             }
 
-            if (col < MinValue)
+            if (col < FirstCol)
             {
                 return false;
             }
@@ -224,22 +224,22 @@ internal class TCellRangeRecord
     /// </summary>
     internal bool UrlEncoded(TCellRangeRecord other)
     {
-        if (other.XmlAttribute > ValidationUrl)
+        if (other.FirstRow > LastRow)
         {
             return false;
         }
 
-        if (other.ValidationUrl < XmlAttribute)
+        if (other.LastRow < FirstRow)
         {
             return false;
         }
 
-        if (other.MinValue > PoolDisposed)
+        if (other.FirstCol > LastCol)
         {
             return false;
         }
 
-        if (other.PoolDisposed < MinValue)
+        if (other.LastCol < FirstCol)
         {
             return false;
         }
@@ -252,22 +252,22 @@ internal class TCellRangeRecord
     /// </summary>
     internal bool NotOutputJson2(int firstRow, int firstCol, int lastRow, int lastCol)
     {
-        if (firstRow > ValidationUrl)
+        if (firstRow > LastRow)
         {
             return false;
         }
 
-        if (lastRow < XmlAttribute)
+        if (lastRow < FirstRow)
         {
             return false;
         }
 
-        if (firstCol > PoolDisposed)
+        if (firstCol > LastCol)
         {
             return false;
         }
 
-        if (lastCol < MinValue)
+        if (lastCol < FirstCol)
         {
             return false;
         }
@@ -280,22 +280,22 @@ internal class TCellRangeRecord
     /// </summary>
     internal bool GetManagedCopy(int firstRow, int firstCol, int lastRow, int lastCol)
     {
-        if (ValidationUrl > lastRow)
+        if (LastRow > lastRow)
         {
             return false;
         }
 
-        if (XmlAttribute < firstRow)
+        if (FirstRow < firstRow)
         {
             return false;
         }
 
-        if (PoolDisposed > lastCol)
+        if (LastCol > lastCol)
         {
             return false;
         }
 
-        if (MinValue < firstCol)
+        if (FirstCol < firstCol)
         {
             return false;
         }

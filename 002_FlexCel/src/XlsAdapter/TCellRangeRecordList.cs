@@ -80,24 +80,24 @@ namespace FlexCel.XlsAdapter
 				{
 					TCellRangeRecord b = MonitorExitSym[i];
 
-					if (b.MinValue == newBlob.MinValue && b.PoolDisposed == newBlob.PoolDisposed)
+					if (b.FirstCol == newBlob.FirstCol && b.LastCol == newBlob.LastCol)
 					{
 						// The +1 on both sides also joins blobs that are only adjacent: rows 3-5
 						// and 6-8 give 3-8, while 3-5 and 7-8 stay apart.
-						if (b.ValidationUrl + 1 >= newBlob.XmlAttribute && b.XmlAttribute <= newBlob.ValidationUrl + 1)
+						if (b.LastRow + 1 >= newBlob.FirstRow && b.FirstRow <= newBlob.LastRow + 1)
 						{
-							b.XmlAttribute = Math.Min(b.XmlAttribute, newBlob.XmlAttribute);
-							b.ValidationUrl = Math.Max(b.ValidationUrl, newBlob.ValidationUrl);
+							b.FirstRow = Math.Min(b.FirstRow, newBlob.FirstRow);
+							b.LastRow = Math.Max(b.LastRow, newBlob.LastRow);
 							
 							return;
 						}
 					}
-					else if (b.XmlAttribute == newBlob.XmlAttribute && b.ValidationUrl == newBlob.ValidationUrl)
+					else if (b.FirstRow == newBlob.FirstRow && b.LastRow == newBlob.LastRow)
 					{
-						if (b.PoolDisposed + 1 >= newBlob.MinValue && b.MinValue <= newBlob.PoolDisposed + 1)
+						if (b.LastCol + 1 >= newBlob.FirstCol && b.FirstCol <= newBlob.LastCol + 1)
 						{
-							b.MinValue = Math.Min(b.MinValue, newBlob.MinValue);
-							b.PoolDisposed = Math.Max(b.PoolDisposed, newBlob.PoolDisposed);
+							b.FirstCol = Math.Min(b.FirstCol, newBlob.FirstCol);
+							b.LastCol = Math.Max(b.LastCol, newBlob.LastCol);
 							
 							return;
 						}
@@ -214,8 +214,8 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = lastIndex + 1; i < Count; i++)
 			{
-				if (range.Top <= this[i].XmlAttribute && range.Bottom >= this[i].ValidationUrl &&
-					range.Left <= this[i].MinValue && range.Right >= this[i].PoolDisposed) return i;
+				if (range.Top <= this[i].FirstRow && range.Bottom >= this[i].LastRow &&
+					range.Left <= this[i].FirstCol && range.Right >= this[i].LastCol) return i;
 			}
 
 			return -1;
@@ -266,10 +266,10 @@ namespace FlexCel.XlsAdapter
 			int found = 0;
 			for (int i = 0; i < Count; i++)
 			{
-				if (virtualRange.Top <= this[i].XmlAttribute && 
-					virtualRange.Bottom >= this[i].ValidationUrl && 
-					virtualRange.Left <= this[i].MinValue && 
-					virtualRange.Right >= this[i].PoolDisposed) 
+				if (virtualRange.Top <= this[i].FirstRow && 
+					virtualRange.Bottom >= this[i].LastRow && 
+					virtualRange.Left <= this[i].FirstCol && 
+					virtualRange.Right >= this[i].LastCol) 
 					found++;
 			}
 
@@ -307,15 +307,15 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static bool ReadAllTags(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
-			if (blob.XmlAttribute >= area.Top) 
-				blob.XmlAttribute = FlexCel.Core.LeafMFunc.GetColorPoints(blob.XmlAttribute, 
+			if (blob.FirstRow >= area.Top) 
+				blob.FirstRow = FlexCel.Core.LeafMFunc.GetColorPoints(blob.FirstRow, 
 					count * area.RowCount, FlxConsts.Max_Rows, area.Top);
 						
-			if (blob.ValidationUrl >= area.Top) 
-				blob.ValidationUrl = FlexCel.Core.LeafMFunc.GetColorPoints(blob.ValidationUrl, 
-					count * area.RowCount, FlxConsts.Max_Rows, blob.XmlAttribute - 1);
+			if (blob.LastRow >= area.Top) 
+				blob.LastRow = FlexCel.Core.LeafMFunc.GetColorPoints(blob.LastRow, 
+					count * area.RowCount, FlxConsts.Max_Rows, blob.FirstRow - 1);
 
-			return blob.ValidationUrl >= blob.XmlAttribute;
+			return blob.LastRow >= blob.FirstRow;
 		}
 
 		/// <summary>
@@ -326,8 +326,8 @@ namespace FlexCel.XlsAdapter
 		{
 			//Creates right part of the selection.
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			newBlob.MinValue = col + 1;
-			blob.PoolDisposed = col;
+			newBlob.FirstCol = col + 1;
+			blob.LastCol = col;
 			ClearExpired(newBlob);
 		}
 
@@ -339,8 +339,8 @@ namespace FlexCel.XlsAdapter
 		{
 			//Creates left part of selection.
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			newBlob.PoolDisposed = col - 1;
-			blob.MinValue = col;
+			newBlob.LastCol = col - 1;
+			blob.FirstCol = col;
 			ClearExpired(newBlob);
 		}
 
@@ -349,15 +349,15 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static bool ByteAndUShort(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
-			if (blob.MinValue >= area.Left) 
-				blob.MinValue = FlexCel.Core.LeafMFunc.GetColorPoints(blob.MinValue, 
+			if (blob.FirstCol >= area.Left) 
+				blob.FirstCol = FlexCel.Core.LeafMFunc.GetColorPoints(blob.FirstCol, 
 					count * area.ColCount, FlxConsts.Max_Columns, area.Left);
 
-			if (blob.PoolDisposed >= area.Left) 
-				blob.PoolDisposed = FlexCel.Core.LeafMFunc.GetColorPoints(blob.PoolDisposed, 
-					count * area.ColCount, FlxConsts.Max_Columns, blob.MinValue - 1);
+			if (blob.LastCol >= area.Left) 
+				blob.LastCol = FlexCel.Core.LeafMFunc.GetColorPoints(blob.LastCol, 
+					count * area.ColCount, FlxConsts.Max_Columns, blob.FirstCol - 1);
 
-			return blob.PoolDisposed >= blob.MinValue;
+			return blob.LastCol >= blob.FirstCol;
 		}
 
 		/// <summary>
@@ -367,8 +367,8 @@ namespace FlexCel.XlsAdapter
 		{
 			//Creates bottom part of the selection.
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			newBlob.XmlAttribute = row + 1;
-			blob.ValidationUrl = row;
+			newBlob.FirstRow = row + 1;
+			blob.LastRow = row;
 			
 			ClearExpired(newBlob);
 		}
@@ -380,8 +380,8 @@ namespace FlexCel.XlsAdapter
 		{
 			//Creates top part of selection.
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			newBlob.ValidationUrl = row - 1;
-			blob.XmlAttribute = row;
+			newBlob.LastRow = row - 1;
+			blob.FirstRow = row;
 			
 			ClearExpired(newBlob);
 		}
@@ -401,22 +401,22 @@ namespace FlexCel.XlsAdapter
 		{
 			this[index].AzureOptions = true;
 
-			if (this[index].PoolDisposed > area.Right) 
+			if (this[index].LastCol > area.Right) 
 			{
 				GetTaskID(this[index], area.Right);
 				if (!AllEscaped) LoadFullName(Count - 1);
 			}
-			if (this[index].ValidationUrl > area.Bottom) 
+			if (this[index].LastRow > area.Bottom) 
 			{
 				GetBlobImpl(this[index], area.Bottom);
 				if (!AllEscaped) LoadFullName(Count - 1);
 			}
-			if (this[index].MinValue < area.Left) 
+			if (this[index].FirstCol < area.Left) 
 			{
 				GetFileInfo(this[index], area.Left);
 				if (!AllEscaped) LoadFullName(Count - 1);
 			}
-			if (this[index].XmlAttribute < area.Top) 
+			if (this[index].FirstRow < area.Top) 
 			{
 				AlterUrl(this[index], area.Top);
 				if (!AllEscaped) LoadFullName(Count - 1);
@@ -437,18 +437,18 @@ namespace FlexCel.XlsAdapter
 				if (moving) this[i].AzureOptions = false;
 				else if (this[i].AzureOptions) continue;
 	
-				if (this[i].ValidationUrl >= area.Top && this[i].XmlAttribute <= area.Bottom && 
-					this[i].PoolDisposed >= area.Left && this[i].MinValue <= area.Right)
+				if (this[i].LastRow >= area.Top && this[i].FirstRow <= area.Bottom && 
+					this[i].LastCol >= area.Left && this[i].FirstCol <= area.Right)
 				{
 					IsBaseClass(i, area);
 
 					if (moving)
 					{
 						//Move the blobs that were moved or inserted.
-						this[i].XmlAttribute += newRow - area.Top;
-						this[i].ValidationUrl += newRow - area.Top;
-						this[i].MinValue += newCol - area.Left;
-						this[i].PoolDisposed += newCol - area.Left;
+						this[i].FirstRow += newRow - area.Top;
+						this[i].LastRow += newRow - area.Top;
+						this[i].FirstCol += newCol - area.Left;
+						this[i].LastCol += newCol - area.Left;
 					}
 					else
 					{
@@ -483,20 +483,20 @@ namespace FlexCel.XlsAdapter
 			{
 				if (rowCount != 0)
 				{
-					if (this[i].ValidationUrl < area.Top) continue;
-					if (area.HasCol(this[i].MinValue) && area.HasCol(this[i].PoolDisposed))
+					if (this[i].LastRow < area.Top) continue;
+					if (area.HasCol(this[i].FirstCol) && area.HasCol(this[i].LastCol))
 					{
 						if (!ReadAllTags(this[i], area, rowCount)) CreateTagSpans(i);
 						else if (!AllEscaped) LoadFullName(i);
 					}
-					else if (area.HasCol(this[i].MinValue))
+					else if (area.HasCol(this[i].FirstCol))
 					{
 						GetTaskID(this[i], area.Right);
 						if (!AllEscaped) LoadFullName(Count - 1);
 						if (!ReadAllTags(this[i], area, rowCount)) CreateTagSpans(i);
 						else if (!AllEscaped) LoadFullName(i);
 					}
-					else if (area.HasCol(this[i].PoolDisposed))
+					else if (area.HasCol(this[i].LastCol))
 					{
 						// Here the left piece stays at i and the shifted part is the copy appended
 						// at Count - 1.
@@ -505,7 +505,7 @@ namespace FlexCel.XlsAdapter
 						if (!ReadAllTags(this[Count - 1], area, rowCount)) CreateTagSpans(Count - 1);
 						else if (!AllEscaped) LoadFullName(Count - 1);
 					}
-					else if (this[i].MinValue < area.Left && this[i].PoolDisposed > area.Right)
+					else if (this[i].FirstCol < area.Left && this[i].LastCol > area.Right)
 					{
 						GetTaskID(this[i], area.Right);
 						if (!AllEscaped) LoadFullName(Count - 1);
@@ -518,28 +518,28 @@ namespace FlexCel.XlsAdapter
 				// i may be past the end if the row step removed the last entries.
 				if (colCount != 0 && i < Count)
 				{
-					if (this[i].PoolDisposed >= area.Left)
+					if (this[i].LastCol >= area.Left)
 					{
-						if (area.HasRow(this[i].XmlAttribute) && area.HasRow(this[i].ValidationUrl))
+						if (area.HasRow(this[i].FirstRow) && area.HasRow(this[i].LastRow))
 						{
 							if (!ByteAndUShort(this[i], area, colCount)) CreateTagSpans(i);
 							else if (!AllEscaped) LoadFullName(i);
 						}
-						else if (area.HasRow(this[i].XmlAttribute))
+						else if (area.HasRow(this[i].FirstRow))
 						{
 							GetBlobImpl(this[i], area.Bottom);
 							if (!AllEscaped) LoadFullName(Count - 1);
 							if (!ByteAndUShort(this[i], area, colCount)) CreateTagSpans(i);
 							else if (!AllEscaped) LoadFullName(i);
 						}
-						else if (area.HasRow(this[i].ValidationUrl))
+						else if (area.HasRow(this[i].LastRow))
 						{
 							GetBlobImpl(this[i], area.Top - 1);
 							if (!AllEscaped) LoadFullName(i);
 							if (!ByteAndUShort(this[Count - 1], area, colCount)) CreateTagSpans(Count - 1);
 							else if (!AllEscaped) LoadFullName(Count - 1);
 						}
-						else if (this[i].XmlAttribute < area.Top && this[i].ValidationUrl > area.Bottom)
+						else if (this[i].FirstRow < area.Top && this[i].LastRow > area.Bottom)
 						{
 							GetBlobImpl(this[i], area.Bottom);
 							if (!AllEscaped) LoadFullName(Count - 1);
@@ -561,8 +561,8 @@ namespace FlexCel.XlsAdapter
 			for (int i = Count-1; i >= 0; i--)
 			{	
 				//If blob is inside, remove.
-				if (this[i].ValidationUrl >= area.Top && this[i].XmlAttribute <= area.Bottom && 
-					this[i].PoolDisposed >= area.Left && this[i].MinValue <= area.Right)
+				if (this[i].LastRow >= area.Top && this[i].FirstRow <= area.Bottom && 
+					this[i].LastCol >= area.Left && this[i].FirstCol <= area.Right)
 				{
 					IsBaseClass(i, area);
 					CreateTagSpans(i);
@@ -581,10 +581,10 @@ namespace FlexCel.XlsAdapter
 		private void TestIncLong(TCellRangeRecord blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int rowShift, int colShift)
 		{
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			DatabaseSetup.ExecuteAfter(ref newBlob.MinValue, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
-			DatabaseSetup.ExecuteAfter(ref newBlob.PoolDisposed, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
-			DatabaseSetup.ExecuteAfter(ref newBlob.XmlAttribute, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
-			DatabaseSetup.ExecuteAfter(ref newBlob.ValidationUrl, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			DatabaseSetup.ExecuteAfter(ref newBlob.FirstCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			DatabaseSetup.ExecuteAfter(ref newBlob.LastCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			DatabaseSetup.ExecuteAfter(ref newBlob.FirstRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			DatabaseSetup.ExecuteAfter(ref newBlob.LastRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 
 			TriggerPaused(newBlob);
 		}
@@ -602,25 +602,25 @@ namespace FlexCel.XlsAdapter
 				int nr = area.RowCount * nrows;
 
 				//Will it fit in 1 blob?
-				if (blob.XmlAttribute <= area.Top && 
-					blob.ValidationUrl >= area.Bottom)
+				if (blob.FirstRow <= area.Top && 
+					blob.LastRow >= area.Bottom)
 				{
 					TCellRangeRecord newBlob = new TCellRangeRecord();
 					newBlob.AzureOptions = blob.AzureOptions;
-					newBlob.XmlAttribute = numFirstRow;
-					newBlob.ValidationUrl = numFirstRow + nr - 1;
-					newBlob.MinValue = Math.Max(numFirstCol + blob.MinValue - area.Left, numFirstCol);
-					newBlob.PoolDisposed = Math.Min(numFirstCol + blob.PoolDisposed - area.Left, numFirstCol + area.ColCount - 1);
+					newBlob.FirstRow = numFirstRow;
+					newBlob.LastRow = numFirstRow + nr - 1;
+					newBlob.FirstCol = Math.Max(numFirstCol + blob.FirstCol - area.Left, numFirstCol);
+					newBlob.LastCol = Math.Min(numFirstCol + blob.LastCol - area.Left, numFirstCol + area.ColCount - 1);
 					
 					// A null list means blobs go straight into this list; otherwise they are
 					// collected so the loop over Count is not disturbed.
 					if (newBlobs == null) TriggerPaused(newBlob);
 					else newBlobs.Add(newBlob);
 
-					if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
-					if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
-					if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
-					if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+					if (newBlob.FirstCol < leftChange) leftChange = newBlob.FirstCol;
+					if (newBlob.LastCol > rightChange) rightChange = newBlob.LastCol;
+					if (newBlob.FirstRow < bottomChange) bottomChange = newBlob.FirstRow;
+					if (newBlob.LastRow > topChange) topChange = newBlob.LastRow;
 				}
 				else
 				{
@@ -629,22 +629,22 @@ namespace FlexCel.XlsAdapter
 						TCellRangeRecord newBlob = new TCellRangeRecord();
 						newBlob.AzureOptions = blob.AzureOptions;
 
-						newBlob.XmlAttribute = numFirstRow +area.RowCount*i;
-						if (blob.XmlAttribute > area.Top) newBlob.XmlAttribute += blob.XmlAttribute - area.Top;
+						newBlob.FirstRow = numFirstRow +area.RowCount*i;
+						if (blob.FirstRow > area.Top) newBlob.FirstRow += blob.FirstRow - area.Top;
 						
-						newBlob.ValidationUrl = numFirstRow + area.RowCount*(i+1) - 1;
-						if (blob.ValidationUrl < area.Bottom) newBlob.ValidationUrl -= (area.Bottom - blob.ValidationUrl);
+						newBlob.LastRow = numFirstRow + area.RowCount*(i+1) - 1;
+						if (blob.LastRow < area.Bottom) newBlob.LastRow -= (area.Bottom - blob.LastRow);
 
-						newBlob.MinValue = Math.Max(numFirstCol + blob.MinValue - area.Left, numFirstCol);
-						newBlob.PoolDisposed = Math.Min(numFirstCol + blob.PoolDisposed - area.Left, numFirstCol + area.ColCount - 1);
+						newBlob.FirstCol = Math.Max(numFirstCol + blob.FirstCol - area.Left, numFirstCol);
+						newBlob.LastCol = Math.Min(numFirstCol + blob.LastCol - area.Left, numFirstCol + area.ColCount - 1);
 
 						if (newBlobs == null) TriggerPaused(newBlob);
 						else newBlobs.Add(newBlob);
 
-						if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
-						if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
-						if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
-						if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+						if (newBlob.FirstCol < leftChange) leftChange = newBlob.FirstCol;
+						if (newBlob.LastCol > rightChange) rightChange = newBlob.LastCol;
+						if (newBlob.FirstRow < bottomChange) bottomChange = newBlob.FirstRow;
+						if (newBlob.LastRow > topChange) topChange = newBlob.LastRow;
 					}
 				}
 			}
@@ -654,23 +654,23 @@ namespace FlexCel.XlsAdapter
 				int nc = area.ColCount * ncols;
 	
 				//Will it fit in 1 blob?
-				if (blob.MinValue <= area.Left && 
-					blob.PoolDisposed >= area.Right)
+				if (blob.FirstCol <= area.Left && 
+					blob.LastCol >= area.Right)
 				{
 					TCellRangeRecord newBlob = new TCellRangeRecord();
 					newBlob.AzureOptions = blob.AzureOptions;
-					newBlob.MinValue = numFirstCol;
-					newBlob.PoolDisposed = numFirstCol + nc - 1;
-					newBlob.XmlAttribute = Math.Max(numFirstRow + blob.XmlAttribute - area.Top, numFirstRow);
-					newBlob.ValidationUrl = Math.Min(numFirstRow + blob.ValidationUrl - area.Top, numFirstRow + area.RowCount - 1);
+					newBlob.FirstCol = numFirstCol;
+					newBlob.LastCol = numFirstCol + nc - 1;
+					newBlob.FirstRow = Math.Max(numFirstRow + blob.FirstRow - area.Top, numFirstRow);
+					newBlob.LastRow = Math.Min(numFirstRow + blob.LastRow - area.Top, numFirstRow + area.RowCount - 1);
 
 					if (newBlobs == null) TriggerPaused(newBlob);
 					else newBlobs.Add(newBlob);
 
-					if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
-					if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
-					if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
-					if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+					if (newBlob.FirstCol < leftChange) leftChange = newBlob.FirstCol;
+					if (newBlob.LastCol > rightChange) rightChange = newBlob.LastCol;
+					if (newBlob.FirstRow < bottomChange) bottomChange = newBlob.FirstRow;
+					if (newBlob.LastRow > topChange) topChange = newBlob.LastRow;
 				}
 				else
 				{
@@ -679,22 +679,22 @@ namespace FlexCel.XlsAdapter
 						TCellRangeRecord newBlob = new TCellRangeRecord();
 						newBlob.AzureOptions = blob.AzureOptions;
 
-						newBlob.MinValue = numFirstCol + area.ColCount*i;
-						if (blob.MinValue > area.Left) newBlob.MinValue += blob.MinValue - area.Left;
+						newBlob.FirstCol = numFirstCol + area.ColCount*i;
+						if (blob.FirstCol > area.Left) newBlob.FirstCol += blob.FirstCol - area.Left;
 						
-						newBlob.PoolDisposed = numFirstCol + area.ColCount * (i+1) - 1;
-						if (blob.PoolDisposed < area.Right) newBlob.PoolDisposed -= (area.Right - blob.PoolDisposed);
+						newBlob.LastCol = numFirstCol + area.ColCount * (i+1) - 1;
+						if (blob.LastCol < area.Right) newBlob.LastCol -= (area.Right - blob.LastCol);
 
-						newBlob.XmlAttribute = Math.Max(numFirstRow + blob.XmlAttribute - area.Top, numFirstRow);
-						newBlob.ValidationUrl = Math.Min(numFirstRow + blob.ValidationUrl - area.Top, numFirstRow + area.RowCount - 1);
+						newBlob.FirstRow = Math.Max(numFirstRow + blob.FirstRow - area.Top, numFirstRow);
+						newBlob.LastRow = Math.Min(numFirstRow + blob.LastRow - area.Top, numFirstRow + area.RowCount - 1);
 
 						if (newBlobs == null) TriggerPaused(newBlob);
 						else newBlobs.Add(newBlob);
 
-						if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
-						if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
-						if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
-						if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+						if (newBlob.FirstCol < leftChange) leftChange = newBlob.FirstCol;
+						if (newBlob.LastCol > rightChange) rightChange = newBlob.LastCol;
+						if (newBlob.FirstRow < bottomChange) bottomChange = newBlob.FirstRow;
+						if (newBlob.LastRow > topChange) topChange = newBlob.LastRow;
 					}
 				}
 			}
@@ -723,7 +723,7 @@ namespace FlexCel.XlsAdapter
 				//If blob is inside, move and update.
 				TCellRangeRecord blob = this[i];
 
-				if (blob.XmlAttribute >= newTop && blob.ValidationUrl <= newBottom && blob.MinValue >= newLeft && blob.PoolDisposed <= newRight)
+				if (blob.FirstRow >= newTop && blob.LastRow <= newBottom && blob.FirstCol >= newLeft && blob.LastCol <= newRight)
 				{
 					for (int j = 0; j < nrows; j++)
 					{
@@ -764,16 +764,16 @@ namespace FlexCel.XlsAdapter
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
 					TCellRangeRecord blob = this[i];
-					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
+					if (blob.FirstRow <= otherRows && blob.LastRow >= rowsExtended && blob.FirstCol <= area.Right && blob.LastCol >= area.Left)
 					{
 						if (area.Top >= numFirstRow)
 						{
-							if (blob.XmlAttribute >= numFirstRow + xMove || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							if (blob.FirstRow >= numFirstRow + xMove || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
 							{
-								if (blob.XmlAttribute == numFirstRow + xMove && blob.ValidationUrl >= otherRows && area.Left == numFirstCol) 
+								if (blob.FirstRow == numFirstRow + xMove && blob.LastRow >= otherRows && area.Left == numFirstCol) 
 								{
-									blob.XmlAttribute -= xMove;
-									if (blob.XmlAttribute < bottomChange) bottomChange = blob.XmlAttribute;
+									blob.FirstRow -= xMove;
+									if (blob.FirstRow < bottomChange) bottomChange = blob.FirstRow;
 								}
 								else 
 								{
@@ -783,12 +783,12 @@ namespace FlexCel.XlsAdapter
 						}
 						else
 						{
-							if (blob.ValidationUrl <= numFirstRow - 1 || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							if (blob.LastRow <= numFirstRow - 1 || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
 							{
-								if (blob.ValidationUrl == numFirstRow - 1 && blob.XmlAttribute <= rowsExtended && area.Left == numFirstCol) 
+								if (blob.LastRow == numFirstRow - 1 && blob.FirstRow <= rowsExtended && area.Left == numFirstCol) 
 								{
-									blob.ValidationUrl += xMove;
-									if (blob.ValidationUrl > topChange) topChange = blob.ValidationUrl;
+									blob.LastRow += xMove;
+									if (blob.LastRow > topChange) topChange = blob.LastRow;
 								}
 								else 
 								{
@@ -810,16 +810,16 @@ namespace FlexCel.XlsAdapter
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
 					TCellRangeRecord blob = this[i];
-					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
+					if (blob.FirstCol <= otherCols && blob.LastCol >= colsExtended && blob.FirstRow <= area.Bottom && blob.LastRow >= area.Top)
 					{
 						if (area.Left >= numFirstCol)
 						{
-							if (blob.MinValue >= numFirstCol + yMove || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							if (blob.FirstCol >= numFirstCol + yMove || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
 							{
-								if (blob.MinValue == numFirstCol + yMove && blob.PoolDisposed >= otherCols && area.Top == numFirstRow) 
+								if (blob.FirstCol == numFirstCol + yMove && blob.LastCol >= otherCols && area.Top == numFirstRow) 
 								{
-									blob.MinValue -= yMove;
-									if (blob.MinValue < leftChange) leftChange = blob.MinValue;
+									blob.FirstCol -= yMove;
+									if (blob.FirstCol < leftChange) leftChange = blob.FirstCol;
 								}
 								else
 								{
@@ -829,12 +829,12 @@ namespace FlexCel.XlsAdapter
 						}
 						else
 						{
-							if (blob.PoolDisposed <= numFirstCol - 1 || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							if (blob.LastCol <= numFirstCol - 1 || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
 							{
-								if (blob.PoolDisposed == numFirstCol - 1 && blob.MinValue <= colsExtended && area.Top == numFirstRow) 
+								if (blob.LastCol == numFirstCol - 1 && blob.FirstCol <= colsExtended && area.Top == numFirstRow) 
 								{
-									blob.PoolDisposed += yMove;
-									if (blob.PoolDisposed > rightChange) rightChange = blob.PoolDisposed;
+									blob.LastCol += yMove;
+									if (blob.LastCol > rightChange) rightChange = blob.LastCol;
 								}
 								else
 								{
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
 					TCellRangeRecord blob = this[i];
-					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
+					if (blob.FirstRow <= otherRows && blob.LastRow >= rowsExtended && blob.FirstCol <= area.Right && blob.LastCol >= area.Left)
 					{
 						CacheInMemory(addBlobs, blob, new TXlsCellRange(rowsExtended, area.Left, otherRows, area.Right), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
 					}
@@ -887,7 +887,7 @@ namespace FlexCel.XlsAdapter
 				for (int i = 0, tot = Count; i < tot; i++)
 				{
 					TCellRangeRecord blob = this[i];
-					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
+					if (blob.FirstCol <= otherCols && blob.LastCol >= colsExtended && blob.FirstRow <= area.Bottom && blob.LastRow >= area.Top)
 					{
 						CacheInMemory(addBlobs, blob, new TXlsCellRange(area.Top, colsExtended, area.Bottom, otherCols), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
 					}
@@ -950,13 +950,13 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TCellRef dims = null;
 			foreach (TCellRangeRecord b in MonitorExitSym)
 			{
-				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
+				if (dims == null || b.FirstCol < dims.Scrollable || b.FirstRow < dims.GetterRole) 
 				{
-					if (dims == null) dims = new FlexCel.Core.TCellRef((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
+					if (dims == null) dims = new FlexCel.Core.TCellRef((ExcelFile)null, -1, b.FirstRow, b.FirstCol); //will eventually get expanded
 					else
 					{
-						dims.Scrollable = b.MinValue;
-						dims.GetterRole = b.XmlAttribute;
+						dims.Scrollable = b.FirstCol;
+						dims.GetterRole = b.FirstRow;
 					}
 				}
 			}

@@ -45,15 +45,15 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void SetRange(TXlsCellRange range)
 		{
-			XmlAttribute = range.Top;
-			MinValue = range.Left;
-			ValidationUrl = range.Bottom;
-			PoolDisposed = range.Right;
+			FirstRow = range.Top;
+			FirstCol = range.Left;
+			LastRow = range.Bottom;
+			LastCol = range.Right;
 		}
 
 		internal TXlsCellRange GetRange()
 		{
-			return new TXlsCellRange(XmlAttribute, MinValue, ValidationUrl, PoolDisposed);
+			return new TXlsCellRange(FirstRow, FirstCol, LastRow, LastCol);
 		}
 
 		internal void AddColumn(TTableColumn column)
@@ -130,10 +130,10 @@ namespace FlexCel.XlsAdapter
 			result.TableBorderDxfId = context.Test2x2x0(TableBorderDxfId);
 			result.TotalsRowBorderDxfId = context.Test2x2x0(TotalsRowBorderDxfId);
 
-			result.MinValue += colOffset;
-			result.PoolDisposed += colOffset;
-			result.XmlAttribute += rowOffset;
-			result.ValidationUrl += rowOffset;
+			result.FirstCol += colOffset;
+			result.LastCol += colOffset;
+			result.FirstRow += rowOffset;
+			result.LastRow += rowOffset;
 
 			// The copy gets a new uid, so it never shares the source's uid.
 			result.Uid = context.IoDispatcher.IsControl;
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void DeleteCells(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context, out bool deleted)
 		{
-			if (XmlAttribute >= cellRange.Top && ValidationUrl <= cellRange.Bottom && MinValue >= cellRange.Left && PoolDisposed <= cellRange.Right)
+			if (FirstRow >= cellRange.Top && LastRow <= cellRange.Bottom && FirstCol >= cellRange.Left && LastCol <= cellRange.Right)
 			{
 				deleted = true;
 				return;
@@ -201,12 +201,12 @@ namespace FlexCel.XlsAdapter
 			{
 				// The offset is measured from the table's left edge after the range has been
 				// updated. As many columns are removed as the width shrank by.
-				int firstColumn = cellRange.Left - MinValue;
+				int firstColumn = cellRange.Left - FirstCol;
 				Columns.m01e168fec8d244e8a2674ac347714565(firstColumn, Columns.d8b18d0872d944f88a7e2b7a60f5a2250 - range.ColCount);
 			}
 			else if (range.ColCount > Columns.d8b18d0872d944f88a7e2b7a60f5a2250)
 			{
-				int insertAt = cellRange.Left - MinValue;
+				int insertAt = cellRange.Left - FirstCol;
 				int nextId = Columns.dfe6e7bc3d94242ab887a32b4b3284a14();
 				while (Columns.d8b18d0872d944f88a7e2b7a60f5a2250 < range.ColCount)
 				{
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 					nextId++;
 					Columns.caf6b41ca15b74d168b711301c2a12367(insertAt, newColumn);
 					// The header cell shows the new name, as the header row is where the names are read from.
-					if (HeaderRowCount > 0) context.IoDispatcher.FindContact.IntBasic(XmlAttribute, MinValue + insertAt, newColumn.jfbb17450c0cf40ce900cd4dffae29f37, -1, null);
+					if (HeaderRowCount > 0) context.IoDispatcher.FindContact.IntBasic(FirstRow, FirstCol + insertAt, newColumn.jfbb17450c0cf40ce900cd4dffae29f37, -1, null);
 					insertAt++;
 				}
 			}
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void Offset(int rowOffset, int colOffset)
 		{
-			SetRange(GetRange().Offset(XmlAttribute + rowOffset, MinValue + colOffset));
+			SetRange(GetRange().Offset(FirstRow + rowOffset, FirstCol + colOffset));
 			if (AutoFilter != null && AutoFilter.Range != null) AutoFilter.Range = AutoFilter.Range.Offset(AutoFilter.Range.Top + rowOffset, AutoFilter.Range.Left + colOffset);
 		}
 
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public bool IsInside(TXlsCellRange range)
 		{
-			return XmlAttribute >= range.Top && ValidationUrl <= range.Bottom && MinValue >= range.Left && PoolDisposed <= range.Right;
+			return FirstRow >= range.Top && LastRow <= range.Bottom && FirstCol >= range.Left && LastCol <= range.Right;
 		}
 
 		public void ProcessColumns(HistoryPad target)
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
-			ContextStrings edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
+			ContextStrings edges = new ContextStrings(row == FirstRow, col == FirstCol, row == LastRow, col == LastCol);
 			ApplyStyleElement(edges, workbook, TTableStyleType.WholeTable, ref result, cellFormat, tableStyle, dxfs);
 
 			if (StyleInfo.lffb9786e7cc8467eb1fa421d8ccdf193 && IsFirstColumnStripe(row, col, tableStyle, ref edges))
@@ -450,47 +450,47 @@ namespace FlexCel.XlsAdapter
 				ApplyStyleElement(edges, workbook, TTableStyleType.SecondRowStripe, ref result, cellFormat, tableStyle, dxfs);
 			}
 
-			if (StyleInfo.f985594151c304ee180649aa97ed21e52 && col == PoolDisposed)
+			if (StyleInfo.f985594151c304ee180649aa97ed21e52 && col == LastCol)
 			{
-				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
+				edges = new ContextStrings(row == FirstRow, col == LastCol, row == LastRow, col == LastCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
-			if (StyleInfo.j3305a7feb310490ba815661028ee9a79 && col == MinValue)
+			if (StyleInfo.j3305a7feb310490ba815661028ee9a79 && col == FirstCol)
 			{
-				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
+				edges = new ContextStrings(row == FirstRow, col == FirstCol, row == LastRow, col == FirstCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
 
 			// Header and totals edges describe that band of rows, not the whole table.
 			if (IsHeaderRow(row))
 			{
-				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == FirstRow, col == FirstCol, row == FirstRow + HeaderRowCount - 1, col == LastCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.HeaderRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row))
 			{
-				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == LastRow, col == FirstCol, row == LastRow - VisibleTotalsRowCount + 1, col == LastCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.TotalRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 
-			if (IsHeaderRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
+			if (IsHeaderRow(row) && col == FirstCol && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
+				edges = new ContextStrings(row == FirstRow, col == FirstCol, row == FirstRow + HeaderRowCount - 1, col == FirstCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
-			if (IsHeaderRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
+			if (IsHeaderRow(row) && col == LastCol && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == FirstRow, col == LastCol, row == FirstRow + HeaderRowCount - 1, col == LastCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
-			if (IsTotalsRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
+			if (IsTotalsRow(row) && col == FirstCol && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
+				edges = new ContextStrings(row == LastRow, col == FirstCol, row == LastRow - VisibleTotalsRowCount + 1, col == FirstCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
-			if (IsTotalsRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
+			if (IsTotalsRow(row) && col == LastCol && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ContextStrings(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == LastRow, col == LastCol, row == LastRow - VisibleTotalsRowCount + 1, col == LastCol);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 		}
@@ -501,13 +501,13 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private bool IsTotalsRow(int row)
 		{
-			return TotalsRowShown && row > ValidationUrl - TotalsRowCount;
+			return TotalsRowShown && row > LastRow - TotalsRowCount;
 		}
 
 		private bool IsHeaderRow(int row)
 		{
 			// With a header count of 0, no row is a header row.
-			return row < XmlAttribute + HeaderRowCount;
+			return row < FirstRow + HeaderRowCount;
 		}
 
 		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == 0, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize - 1);
+			edges = new ContextStrings(row == FirstRow + HeaderRowCount, position == 0, row == LastRow - VisibleTotalsRowCount, position == firstSize - 1);
 			return position < firstSize;
 		}
 
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize + secondSize - 1);
+			edges = new ContextStrings(row == FirstRow + HeaderRowCount, position == firstSize, row == LastRow - VisibleTotalsRowCount, position == firstSize + secondSize - 1);
 			return position >= firstSize;
 		}
 
@@ -540,7 +540,7 @@ namespace FlexCel.XlsAdapter
 			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondColumnStripe);
 			firstSize = firstStripe == null ? 1 : firstStripe.yf4ee0e97f73e44d0a0546618f2c54625;
 			secondSize = secondStripe == null ? 1 : secondStripe.yf4ee0e97f73e44d0a0546618f2c54625;
-			position = (col - MinValue) % (firstSize + secondSize);
+			position = (col - FirstCol) % (firstSize + secondSize);
 		}
 
 		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
@@ -548,7 +548,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == 0, col == FirstCol, position == firstSize - 1, col == LastCol);
 			return position < firstSize;
 		}
 
@@ -557,7 +557,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == firstSize, col == FirstCol, position == firstSize + secondSize - 1, col == LastCol);
 			return position >= firstSize;
 		}
 
@@ -571,7 +571,7 @@ namespace FlexCel.XlsAdapter
 			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondRowStripe);
 			firstSize = firstStripe == null ? 1 : firstStripe.yf4ee0e97f73e44d0a0546618f2c54625;
 			secondSize = secondStripe == null ? 1 : secondStripe.yf4ee0e97f73e44d0a0546618f2c54625;
-			position = (row - XmlAttribute - HeaderRowCount) % (firstSize + secondSize);
+			position = (row - FirstRow - HeaderRowCount) % (firstSize + secondSize);
 		}
 
 		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)

@@ -67,7 +67,7 @@ internal partial class TXlsxReader : InstanceProxy
 			case "tableColumns":
 				// Columns receive the table's XmlAttribute and MinValue as row and column.
 				// Calculated and totals formulas in the columns are parsed relative to that cell.
-				SetLogFactory(table, sheet, table.XmlAttribute, table.MinValue);
+				SetLogFactory(table, sheet, table.FirstRow, table.FirstCol);
 				break;
 			case "tableStyleInfo":
 				PutBlobRequest(table);

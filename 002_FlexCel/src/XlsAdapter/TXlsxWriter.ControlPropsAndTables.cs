@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 			// Throws, reporting the table's name, when the first three values on the left add up
 			// to more than the value on the right. The check runs after the opening attributes, so
 			// an exception here leaves a partly written table element.
-			if (table.XmlAttribute + table.i87656e7f41ea45f697e73736add7313c + table.u268e09711a4c4180901fcb47de8bf904 > table.ValidationUrl)
+			if (table.FirstRow + table.i87656e7f41ea45f697e73736add7313c + table.u268e09711a4c4180901fcb47de8bf904 > table.LastRow)
 			{
 				XlsMessages.ThrowException(XlsErr.TablesMustHaveAtLeastOneRow, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
 			}

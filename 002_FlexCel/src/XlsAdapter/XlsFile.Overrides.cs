@@ -1149,7 +1149,7 @@ namespace FlexCel.XlsAdapter
 			if (hyperLinkIndex < 1 || hyperLinkIndex > HyperLinkCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, hyperLinkIndex, "hyperLinkIndex", 1, HyperLinkCount);
 			RelationType link = UsingClauses.PropertyTest[hyperLinkIndex - 1];
 			// The link keeps its cells 0-based.
-			return new TXlsCellRange(link.XmlAttribute + 1, link.MinValue + 1, link.ValidationUrl + 1, link.PoolDisposed + 1);
+			return new TXlsCellRange(link.FirstRow + 1, link.FirstCol + 1, link.LastRow + 1, link.LastCol + 1);
 		}
 		#endregion
 

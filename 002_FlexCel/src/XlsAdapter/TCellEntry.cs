@@ -10,12 +10,12 @@ namespace FlexCel.XlsAdapter
 		/// 14 bits DstCol
 		/// 16 bits MinIdx
 		/// </summary>
-		private uint ReadOnlyS;
+		private uint fColAndXF;
 
-		private NormalRequest EchoInput;
+		private NormalRequest fRecord;
 
-        public int DstCol { get { return (int)((ReadOnlyS >> 16) & 16383u) /* bits 29:16 */; }}
-        public int MinIdx { get { return (int)(ReadOnlyS & 65535u) /* bits 15:0 */; }}
+        public int DstCol { get { return (int)((fColAndXF >> 16) & 16383u) /* bits 29:16 */; }}
+        public int MinIdx { get { return (int)(fColAndXF & 65535u) /* bits 15:0 */; }}
         /// <summary>
         /// Column of the cell, as the row and sheet code reads it: the same as DstCol.
         /// </summary>
@@ -25,50 +25,50 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public int XF { get { return MinIdx; }}
 
-        public TFormulaRecord AsCheckedExpr { get { return EchoInput as TFormulaRecord; }}
+        public TFormulaRecord AsFormulaRecord { get { return fRecord as TFormulaRecord; }}
         /// <summary>
-        /// The formula of the cell, or null when the cell holds no formula: the same as AsCheckedExpr.
+        /// The formula of the cell, or null when the cell holds no formula: the same as AsFormulaRecord.
         /// </summary>
-        public TFormulaRecord FormulaValue { get { return AsCheckedExpr; }}
+        public TFormulaRecord FormulaValue { get { return AsFormulaRecord; }}
         /// <summary>
-        /// This is a hard cast, so it throws when EchoInput is another type. The As... properties
+        /// This is a hard cast, so it throws when fRecord is another type. The As... properties
         /// that use 'as' return null instead.
         /// </summary>
-        public PopOperation AsPopOperation { get { return (PopOperation)EchoInput; }}
+        public PopOperation AsPopOperation { get { return (PopOperation)fRecord; }}
         /// <summary>
-        /// Every Actions delegate below throws InvalidCastException unless IsLayerActions is true,
+        /// Every ValueRecord delegate below throws InvalidCastException unless IsCellValueRecord is true,
         /// and throws NullReferenceException when no request is held.
         /// </summary>
-        private TCellValueRecord Actions { get { return (TCellValueRecord)EchoInput; }}
-        public TSharedString AsDisplayModel { get { return EchoInput as TSharedString; }}
-        public bool IsLayerActions { get { return EchoInput is TCellValueRecord; }}
-        public bool IsIconState { get { return EchoInput is IconState; }}
-        public bool IsMapEnumerator { get { return EchoInput is MapEnumerator; }}
+        private TCellValueRecord ValueRecord { get { return (TCellValueRecord)fRecord; }}
+        public TSharedString AsSharedString { get { return fRecord as TSharedString; }}
+        public bool IsCellValueRecord { get { return fRecord is TCellValueRecord; }}
+        public bool IsIconState { get { return fRecord is IconState; }}
+        public bool IsMapEnumerator { get { return fRecord is MapEnumerator; }}
 
         public TCellEntry(int dstCol, int minIdx, NormalRequest request)
         {
             // dstCol is cut to 16 bits and then masked to 14, so values above 16383 wrap silently:
             // 16385 is stored as 1, and -1 becomes 16383. minIdx keeps only its low 16 bits. Bits
             // 31:30 always stay zero.
-            ReadOnlyS = (((ushort)dstCol & 16383u) << 16) | ((ushort)minIdx & 65535u);
-            EchoInput = request;
+            fColAndXF = (((ushort)dstCol & 16383u) << 16) | ((ushort)minIdx & 65535u);
+            fRecord = request;
         }
 
         internal TCellEntry TestFindOne(TCopyContext workflow)
         {
             // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
             // replaced.
-            return new TCellEntry { ReadOnlyS = ReadOnlyS, EchoInput = (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow) };
+            return new TCellEntry { fColAndXF = fColAndXF, fRecord = (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow) };
         }
 
         internal TCellEntry EnsureEditable(TCopyContext workflow, int dstCol)
         {
-            return new TCellEntry(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+            return new TCellEntry(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow));
         }
 
         internal TCellEntry FindSetting(TCopyContext workflow, int dstCol, int minIdx)
         {
-            return new TCellEntry(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+            return new TCellEntry(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow));
         }
 
         internal static TCellEntry GetRouteData(int dstCol, int minIdx)
@@ -79,33 +79,33 @@ namespace FlexCel.XlsAdapter
 
         internal TCellEntry DoDeactivated(int minIdx)
         {
-            return new TCellEntry(DstCol, minIdx, EchoInput);
+            return new TCellEntry(DstCol, minIdx, fRecord);
         }
 
         internal TCellEntry IsEndStmtAhead(int dstCol)
         {
-            return new TCellEntry(dstCol, MinIdx, EchoInput);
+            return new TCellEntry(dstCol, MinIdx, fRecord);
         }
 
         internal TCellEntry HasValidClaims(int offset)
         {
             // The checked addition throws OverflowException only when the int sum overflows. A sum
             // above 16383 is still wrapped by the constructor's 14-bit mask.
-            return new TCellEntry(checked(DstCol + offset), MinIdx, EchoInput);
+            return new TCellEntry(checked(DstCol + offset), MinIdx, fRecord);
         }
 
         internal void GetProxy(IXlsStreamWriter writer, TSaveData context, int col, int mode)
         {
             TypeClass.ToLinkedList(col);
             TypeClass.BuildPartial(DstCol);
-            if (EchoInput.gcccfb11f3c7843ac94b914370cb3bdf9)
+            if (fRecord.gcccfb11f3c7843ac94b914370cb3bdf9)
             {
                 // Flagged requests take the fixed record shape in ComputeStart and skip the
                 // wrapped object's own header and body.
                 ComputeStart(writer, context, col, mode);
                 return;
             }
-            writer.MakeVariable((ushort)EchoInput.k542bfec45a1343859f213b6c5a9a399b, (ushort)EchoInput.NewArray());
+            writer.MakeVariable((ushort)fRecord.k542bfec45a1343859f213b6c5a9a399b, (ushort)fRecord.NewArray());
             // Packs col into the low 16 bits and DstCol into the high 16 bits. For example, col 3
             // with DstCol 2 gives 0x00020003, which is 131075.
             writer.SetReadRole((ushort)col + ((uint)(ushort)DstCol << 16));
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
             {
                 writer.ExpandNodes(0);
             }
-            EchoInput.UpdateTrigger(writer, context, col);
+            fRecord.UpdateTrigger(writer, context, col);
         }
 
         private void ComputeStart(IXlsStreamWriter writer, TSaveData context, int col, int mode)
@@ -151,12 +151,12 @@ namespace FlexCel.XlsAdapter
             if (!GetPrefix(col)) return;
             // Type code 6 is written entirely by TFormulaRecord. The cast throws InvalidCastException
             // if the wrapped object is any other type.
-            if (EchoInput.AwaitResult() == 6)
+            if (fRecord.AwaitResult() == 6)
             {
-                ((TFormulaRecord)EchoInput).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
+                ((TFormulaRecord)fRecord).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
                 return;
             }
-            writer.ChangeLinePart(EchoInput.AwaitResult());
+            writer.ChangeLinePart(fRecord.AwaitResult());
             writer.GetIsEnabled(checked((ushort)col));
             if (writeDstCol)
             {
@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
             {
                 writer.GetIsEnabled(utils.PromptToLogin(MinIdx));
             }
-            EchoInput.GetDocumentId(writer, col, utils);
+            fRecord.GetDocumentId(writer, col, utils);
         }
 
         internal bool GetPeopleAsync(TCellEntry other, int maxDstCol)
@@ -180,42 +180,42 @@ namespace FlexCel.XlsAdapter
             return (IsMapEnumerator && other.IsMapEnumerator) || (IsIconState && other.IsIconState);
         }
 
-        internal void FindView(IXlsStreamWriter writer, TSaveData context, int col, int mode) { Actions.ReplyStatus(writer, context, col, DstCol, MinIdx, mode); }
-        internal void Relocate(IXlsStreamWriter writer, TSaveData context) { Actions.FileCopy(writer, MinIdx, context); }
-        internal void TryRemoveRule(IXlsStreamWriter writer, TSaveData context) { Actions.GetObjectsSize(writer, DstCol, MinIdx, context); }
+        internal void FindView(IXlsStreamWriter writer, TSaveData context, int col, int mode) { ValueRecord.ReplyStatus(writer, context, col, DstCol, MinIdx, mode); }
+        internal void Relocate(IXlsStreamWriter writer, TSaveData context) { ValueRecord.FileCopy(writer, MinIdx, context); }
+        internal void TryRemoveRule(IXlsStreamWriter writer, TSaveData context) { ValueRecord.GetObjectsSize(writer, DstCol, MinIdx, context); }
 
         /// <summary>
         /// Holds for Fileid and for default(TCellEntry), where both fields are zero or null.
         /// </summary>
-        public bool IsEmpty { get { return ReadOnlyS == 0 && EchoInput == null; }}
-        internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, TCopyContext workflow) { EchoInput.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
-        internal void GetCountBasic() { EchoInput.TestGUID(); }
-        internal int GetAllMethods() { return EchoInput.GetPrevNode(); }
-        internal int BasicDocument() { return EchoInput.NewArray(); }
-        internal bool RequestFlag { get { return EchoInput.sce47ca3bf71b4a09a4bab12424767283; } }
-        public bool HasRequest { get { return EchoInput != null; }}
-        public bool HasNoRequest { get { return EchoInput == null; }}
+        public bool IsEmpty { get { return fColAndXF == 0 && fRecord == null; }}
+        internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, TCopyContext workflow) { fRecord.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
+        internal void GetCountBasic() { fRecord.TestGUID(); }
+        internal int GetAllMethods() { return fRecord.GetPrevNode(); }
+        internal int BasicDocument() { return fRecord.NewArray(); }
+        internal bool RequestFlag { get { return fRecord.sce47ca3bf71b4a09a4bab12424767283; } }
+        public bool HasRequest { get { return fRecord != null; }}
+        public bool HasNoRequest { get { return fRecord == null; }}
         [return: FlexCel.Core.Alias("TCellValue")]
-        internal object EnumMethods(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return Actions.GetFakePeoples(exceptionData, ref pos); }
-        internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return Actions.StartEditing(out cellType, out errorValue); }
-        internal void AtomHat1(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table) { Actions.CreateProvider(tx, count, recordType, table); }
-        internal int EncryptMessage() { return Actions.AsExpando(); }
-        internal int GetLogPattern() { return Actions.GetStatus(); }
-        internal int RegisterAction() { return Actions.ImportTypeBase(); }
-        public bool FindFieldNode() { return EchoInput != null && EchoInput.k542bfec45a1343859f213b6c5a9a399b == 516; }
+        internal object EnumMethods(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return ValueRecord.GetFakePeoples(exceptionData, ref pos); }
+        internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return ValueRecord.StartEditing(out cellType, out errorValue); }
+        internal void AtomHat1(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table) { ValueRecord.CreateProvider(tx, count, recordType, table); }
+        internal int EncryptMessage() { return ValueRecord.AsExpando(); }
+        internal int GetLogPattern() { return ValueRecord.GetStatus(); }
+        internal int RegisterAction() { return ValueRecord.ImportTypeBase(); }
+        public bool FindFieldNode() { return fRecord != null && fRecord.k542bfec45a1343859f213b6c5a9a399b == 516; }
         /// <summary>
         /// Built with zero fields and no request, so IsEmpty and HasNoRequest are true for it.
         /// </summary>
         public static TCellEntry Fileid = new TCellEntry(0, 0, null);
 
         #region Members read under their hash names
-        // Each reads the data named in its body: the column and format index packed in ReadOnlyS,
+        // Each reads the data named in its body: the column and format index packed in fColAndXF,
         // or the kind of the wrapped request.
         internal int ecee690683b5e46d38415f6880e5920d4 { get { return DstCol; } }
         internal int aa4746012d3b24ebf8d0e08b760819ef9 { get { return MinIdx; } }
-        internal TFormulaRecord pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsCheckedExpr; } }
+        internal TFormulaRecord pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsFormulaRecord; } }
         internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
-        internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsDisplayModel; } }
+        internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsSharedString; } }
         /// <summary>No cell: no column, format or request.</summary>
         internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }
         /// <summary>No request is held, so there is nothing to hand on.</summary>
@@ -225,9 +225,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>A cell with a value: a request that is not the blank one.</summary>
         internal bool dbef2d4ca7169441fb1d92aeebaf536b5 { get { return HasRequest && !IsIconState; } }
         /// <summary>A formula cell (record 6, TFormulaRecord).</summary>
-        internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return EchoInput is TFormulaRecord; } }
-        /// <summary>A value cell, whose value EnumMethods reads through Actions.</summary>
-        internal bool c185b10154da148e5aa35213b47a99995 { get { return IsLayerActions; } }
+        internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return fRecord is TFormulaRecord; } }
+        /// <summary>A value cell, whose value EnumMethods reads through ValueRecord.</summary>
+        internal bool c185b10154da148e5aa35213b47a99995 { get { return IsCellValueRecord; } }
         #endregion
 	}
 

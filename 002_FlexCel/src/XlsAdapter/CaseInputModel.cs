@@ -4,7 +4,7 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter;
 
-internal class CaseInputModel : InputTarget
+internal class CaseInputModel : TObjectData
 {
     internal int Event7prepare;
 
@@ -336,7 +336,7 @@ internal class CaseInputModel : InputTarget
         VnodeProcess = null;
     }
 
-    protected override InputTarget ReadRegex(TCopyContext workbook)
+    protected override TObjectData ReadRegex(TCopyContext workbook)
     {
         CaseInputModel obj = new CaseInputModel();
         CaseInputModel caseInputModel = obj;

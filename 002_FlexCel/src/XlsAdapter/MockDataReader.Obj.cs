@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// linked-cell formulas), up to the end sub-record (ftEnd). Sub-records this class does not
 	/// read are kept as they were and written back unchanged.
 	/// </summary>
-	internal class MockDataReader : InputTarget
+	internal class MockDataReader : TObjectData
 	{
 		#region Sub-record kinds
 		private const int ObjRecordId = 0x5D;
@@ -747,7 +747,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Copy
-		protected override InputTarget ReadRegex(TCopyContext workbook)
+		protected override TObjectData ReadRegex(TCopyContext workbook)
 		{
 			MockDataReader result = new MockDataReader();
 			result.FObjType = FObjType;

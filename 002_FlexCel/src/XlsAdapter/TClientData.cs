@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// The data of the object, read from the record after this one or given when the object
 		/// was made; null until then.
 		/// </summary>
-		internal InputTarget Thisadjust;
+		internal TObjectData Thisadjust;
 
 		#region Constructors
 		internal TClientData(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// Takes the data of the object. The drawing's last object number is kept at the largest
 		/// number seen, so numbers given to new objects do not repeat loaded ones.
 		/// </summary>
-		internal override void CountRead(InputTarget target, bool flag)
+		internal override void CountRead(TObjectData target, bool flag)
 		{
 			Thisadjust = target;
 			if (Thisadjust != null && InlineField != null && Thisadjust.ObjectId > InlineField.ImportLess)
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 			result.Thisadjust = null;
 			result.AddToDrawing();
 
-			InputTarget data = InputTarget.CopyOf(Thisadjust, workflow);
+			TObjectData data = TObjectData.CopyOf(Thisadjust, workflow);
 			if (data != null && data.ObjectId > 0 && context != null)
 			{
 				context.ImportLess++;

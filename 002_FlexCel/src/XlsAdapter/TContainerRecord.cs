@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		internal override void CountRead(InputTarget target, bool flag)
+		internal override void CountRead(TObjectData target, bool flag)
 		{
 			LastCache.CountRead(target, flag);
 		}

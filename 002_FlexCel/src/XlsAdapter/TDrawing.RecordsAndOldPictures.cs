@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             {
                 XshdColor objectRecord = loader.RunCRAWorker();
                 if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-                InputTarget target = awaited == FuncLogManager.NoDuration ? (InputTarget)new CaseInputModel() : new MockDataReader();
+                TObjectData target = awaited == FuncLogManager.NoDuration ? (TObjectData)new CaseInputModel() : new MockDataReader();
                 target.UseSetting(loader, globals, objectRecord);
                 StackBefore.CountRead(target, true);
             }

@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal virtual void CountRead(InputTarget target, bool flag)
+		internal virtual void CountRead(TObjectData target, bool flag)
 		{
 			XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 		}

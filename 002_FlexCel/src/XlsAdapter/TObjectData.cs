@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// (<see cref="CaseInputModel"/>). The drawing record that the data follows (<see cref="TClientData"/>)
 	/// holds it and passes on each change of the sheet.
 	/// </summary>
-	internal abstract class InputTarget
+	internal abstract class TObjectData
 	{
 		/// <summary>
 		/// The records that followed this one in the file and belong to it (continuations), kept
@@ -48,12 +48,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy of this data for the workbook and sheet that workbook names.
 		/// </summary>
-		protected abstract InputTarget ReadRegex(TCopyContext workbook);
+		protected abstract TObjectData ReadRegex(TCopyContext workbook);
 
 		/// <summary>
 		/// A copy of data for another place, or null when there is no data.
 		/// </summary>
-		internal static InputTarget CopyOf(InputTarget source, TCopyContext workbook)
+		internal static TObjectData CopyOf(TObjectData source, TCopyContext workbook)
 		{
 			if (source == null) return null;
 			return source.ReadRegex(workbook);

@@ -10,7 +10,7 @@ internal struct MvxStoreSetup
     /// Returns false when there is no text to apply, leaving ff as it was; otherwise ff holds the
     /// merged text with its first paragraph set to xAlignment.
     /// </summary>
-    internal static bool BindCommand(ExcelFile xls, CaseInputModel txLink, TObjectType eObjectType, bool bIsDrawing, TDrawingAlignment xAlignment, ref TDrawingRichString ff, ref int xLinkId)
+    internal static bool BindCommand(ExcelFile xls, TTextObjectData txLink, TObjectType eObjectType, bool bIsDrawing, TDrawingAlignment xAlignment, ref TDrawingRichString ff, ref int xLinkId)
     {
         if (bIsDrawing)
         {

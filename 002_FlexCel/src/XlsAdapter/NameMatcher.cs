@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Drawing record that exposes a text box's text, alignment and rotation by casting Thisadjust
-	/// to CaseInputModel. Every member here assumes that cast succeeds.
+	/// to TTextObjectData. Every member here assumes that cast succeeds.
 	/// </summary>
 	internal class NameMatcher : TClientData
 	{
@@ -25,12 +25,12 @@ namespace FlexCel.XlsAdapter
 
 		internal FlexCel.Core.TRichString TestForeignKey(FlexCel.Core.ExcelFile workbook)
 		{
-			return ((CaseInputModel)this.Thisadjust).TestUnmap(workbook);
+			return ((TTextObjectData)this.Thisadjust).TestUnmap(workbook);
 		}
 
 		internal void RunQueries(FlexCel.Core.TRichString text, FlexCel.Core.IFlexCelFontList fontList)
 		{
-			((CaseInputModel)this.Thisadjust).IsBaseOf(text, fontList);
+			((TTextObjectData)this.Thisadjust).IsBaseOf(text, fontList);
 		}
 
 		/// <summary>The text is locked (<see cref="TextLocked"/>), under the name the drawing sets it by.</summary>
@@ -51,11 +51,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ((CaseInputModel)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354;
+				return ((TTextObjectData)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354;
 			}
 			set
 			{
-				((CaseInputModel)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354 = value;
+				((TTextObjectData)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354 = value;
 			}
 		}
 
@@ -63,31 +63,31 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return (FlexCel.Core.THFlxAlignment)((CaseInputModel)this.Thisadjust).ReleaseLease();
+				return (FlexCel.Core.THFlxAlignment)((TTextObjectData)this.Thisadjust).ReleaseLease();
 			}
 			// Horizontal alignment uses the bits under mask 14 of Event7prepare. Those bits are
 			// cleared first so that old and new values never OR together. Example: going from
 			// right (6) to center leaves 4, not 6.
 			set
 			{
-				((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare & ~14;
+				((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare & ~14;
 				switch (value)
 				{
 					case FlexCel.Core.THFlxAlignment.center:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 4;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 4;
 						break;
 					case FlexCel.Core.THFlxAlignment.right:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 6;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 6;
 						break;
 					case FlexCel.Core.THFlxAlignment.justify:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 8;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 8;
 						break;
 					case FlexCel.Core.THFlxAlignment.distributed:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 14;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 14;
 						break;
 					// Any value not listed, left included, stores 2.
 					default:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 2;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 2;
 						break;
 				}
 			}
@@ -97,30 +97,30 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return (FlexCel.Core.TVFlxAlignment)((CaseInputModel)this.Thisadjust).AddNonceRow();
+				return (FlexCel.Core.TVFlxAlignment)((TTextObjectData)this.Thisadjust).AddNonceRow();
 			}
 			// Vertical alignment uses the bits under mask 112, separate from the horizontal bits
 			// under mask 14. Clearing only these bits keeps the horizontal setting intact.
 			set
 			{
-				((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare & ~112;
+				((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare & ~112;
 				switch (value)
 				{
 					case FlexCel.Core.TVFlxAlignment.center:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 32;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 32;
 						break;
 					case FlexCel.Core.TVFlxAlignment.bottom:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 48;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 48;
 						break;
 					case FlexCel.Core.TVFlxAlignment.justify:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 64;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 64;
 						break;
 					case FlexCel.Core.TVFlxAlignment.distributed:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 112;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 112;
 						break;
 					// Any value not listed, top included, stores 16.
 					default:
-						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 16;
+						((TTextObjectData)this.Thisadjust).Event7prepare = ((TTextObjectData)this.Thisadjust).Event7prepare | 16;
 						break;
 				}
 			}
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A stored value of 1, 2 or 3 maps to a rotation. Any other stored value reads as
 				// Normal.
-				switch (((CaseInputModel)this.Thisadjust).OrigPos)
+				switch (((TTextObjectData)this.Thisadjust).OrigPos)
 				{
 					case 1:
 						return FlexCel.Core.TTextRotation.Vertical;
@@ -153,16 +153,16 @@ namespace FlexCel.XlsAdapter
 				switch (value)
 				{
 					case FlexCel.Core.TTextRotation.Normal:
-						((CaseInputModel)this.Thisadjust).OrigPos = 0;
+						((TTextObjectData)this.Thisadjust).OrigPos = 0;
 						break;
 					case FlexCel.Core.TTextRotation.Rotated90Degrees:
-						((CaseInputModel)this.Thisadjust).OrigPos = 2;
+						((TTextObjectData)this.Thisadjust).OrigPos = 2;
 						break;
 					case FlexCel.Core.TTextRotation.RotatedMinus90Degrees:
-						((CaseInputModel)this.Thisadjust).OrigPos = 3;
+						((TTextObjectData)this.Thisadjust).OrigPos = 3;
 						break;
 					case FlexCel.Core.TTextRotation.Vertical:
-						((CaseInputModel)this.Thisadjust).OrigPos = 1;
+						((TTextObjectData)this.Thisadjust).OrigPos = 1;
 						break;
 				}
 			}
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 
 		internal string NormalCurve(TWorkbookGlobals order, ISharedFormulaSource data)
 		{
-			return ((CaseInputModel)this.Thisadjust).CreateAnswer(data, order);
+			return ((TTextObjectData)this.Thisadjust).CreateAnswer(data, order);
 		}
 	}
 }

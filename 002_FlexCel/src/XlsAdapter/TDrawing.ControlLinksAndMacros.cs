@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<NameMatcher>();
 			if (s2 == null) return GetShortName(s, ansi);
-			CaseInputModel c = s2.Thisadjust as CaseInputModel;
+			TTextObjectData c = s2.Thisadjust as TTextObjectData;
 			if (c == null) return null;
 			return c.CreateAnswer(ansi, offset);
 		}
@@ -63,11 +63,11 @@ namespace FlexCel.XlsAdapter
 			{
 				if (j == null) return;
 				c = new NameMatcher(DataReader.OutLevel, RefType, s);
-				CaseInputModel c2 = new CaseInputModel();
+				TTextObjectData c2 = new TTextObjectData();
 				c.CountRead(c2, true);
 				s.LinkHandler.UnDeleteFolder(c);
 			}
-			CaseInputModel n = c.Thisadjust as CaseInputModel;
+			TTextObjectData n = c.Thisadjust as TTextObjectData;
 			if (n != null) n.AlterSettings(j);
 		}
 		

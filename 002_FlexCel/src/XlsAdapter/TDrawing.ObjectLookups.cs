@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
                             {
                                 if (w.v3f9c5ce8b1b7499f94631281ece2a8b8 > 0) res.HaveLocation = w.v3f9c5ce8b1b7499f94631281ece2a8b8;
 
-                                CaseInputModel x = w.Thisadjust as CaseInputModel;
+                                TTextObjectData x = w.Thisadjust as TTextObjectData;
                                 if (x != null)
                                 {
                                     // Text from this record is used when no text was found yet, or
@@ -547,7 +547,7 @@ namespace FlexCel.XlsAdapter
                         NameMatcher matcher = parent.GetListRoot<NameMatcher>();
                         if (matcher != null)
                         {
-                            CaseInputModel textModel = matcher.Thisadjust as CaseInputModel;
+                            TTextObjectData textModel = matcher.Thisadjust as TTextObjectData;
                             if (textModel != null)
                             {
                                 TRichString modelText = textModel.TestUnmap(workbook);

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             {
                 XshdColor objectRecord = loader.RunCRAWorker();
                 if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-                TObjectData target = awaited == FuncLogManager.NoDuration ? (TObjectData)new CaseInputModel() : new MockDataReader();
+                TObjectData target = awaited == FuncLogManager.NoDuration ? (TObjectData)new TTextObjectData() : new MockDataReader();
                 target.UseSetting(loader, globals, objectRecord);
                 StackBefore.CountRead(target, true);
             }

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
                 NameMatcher nm = stack.CompilerMagic[i] as NameMatcher;
                 if (nm != null)
                 {
-                    CaseInputModel ins = nm.Thisadjust as CaseInputModel;
+                    TTextObjectData ins = nm.Thisadjust as TTextObjectData;
                     if (ins != null)
                     {
                         // A null text on an object that already has text removes the text: the
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 
             NameMatcher result = new NameMatcher(DataReader.Globals, RefType, ifBranch);
 
-            CaseInputModel textModel = new CaseInputModel();
+            TTextObjectData textModel = new TTextObjectData();
             textModel.IsBaseOf(text, fonts);
             result.CountRead(textModel, true);
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The data of a drawing object that the file keeps in a record after the object's drawing
 	/// records: the object record of a shape or control, or the text record of a text box
-	/// (<see cref="CaseInputModel"/>). The drawing record that the data follows (<see cref="TClientData"/>)
+	/// (<see cref="TTextObjectData"/>). The drawing record that the data follows (<see cref="TClientData"/>)
 	/// holds it and passes on each change of the sheet.
 	/// </summary>
 	internal abstract class TObjectData

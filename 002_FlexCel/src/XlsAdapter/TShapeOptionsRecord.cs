@@ -1970,11 +1970,11 @@ namespace FlexCel.XlsAdapter
             return obj.Thisadjust as MockDataReader;
         }
 
-        internal CaseInputModel SetupCookies()
+        internal TTextObjectData SetupCookies()
         {
             NameMatcher cpp = LookupColors.GetListRoot<NameMatcher>();
             if (cpp == null) return null;
-            return cpp.Thisadjust as CaseInputModel;
+            return cpp.Thisadjust as TTextObjectData;
         }
 
         internal long GetMaxOf()

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.Label, TObjectType.EditBox))
 			{
-				CaseInputModel textBox = drawingObject.SetupCookies();
+				TTextObjectData textBox = drawingObject.SetupCookies();
 				if (textBox != null)
 				{
 					string textFormula = textBox.CreateAnswer(workbook.FindContact, f9c43c9ad5bff4e88bc6b33002fc7d0b3);
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 			return sb.ToString();
 		}
 
-		private bool hf5ff250aa42a47caa50b5a63237c2180(CaseInputModel textBox)
+		private bool hf5ff250aa42a47caa50b5a63237c2180(TTextObjectData textBox)
 		{
 			if (textBox == null)
 			{

@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 
             if (textData != null)
             {
-                CaseInputModel caseInput = textData.Thisadjust as CaseInputModel;
+                TTextObjectData caseInput = textData.Thisadjust as TTextObjectData;
                 if (caseInput != null)
                 {
                     paf404015c3c740cebc5539ef16829a4c(caseInput.TestUnmap(zcb25a91a51b44541bfbc930ce76d8d73), objectType);

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter;
 
-internal class CaseInputModel : TObjectData
+internal class TTextObjectData : TObjectData
 {
     internal int Event7prepare;
 
@@ -18,7 +18,7 @@ internal class CaseInputModel : TObjectData
 
     private ResponseTypes SubmitButton;
 
-    internal CaseInputModel()
+    internal TTextObjectData()
     {
         Event7prepare = 530;
     }
@@ -338,8 +338,8 @@ internal class CaseInputModel : TObjectData
 
     protected override TObjectData ReadRegex(TCopyContext workbook)
     {
-        CaseInputModel obj = new CaseInputModel();
-        CaseInputModel caseInputModel = obj;
+        TTextObjectData obj = new TTextObjectData();
+        TTextObjectData caseInputModel = obj;
         caseInputModel.Event7prepare = Event7prepare;
         caseInputModel.OrigPos = OrigPos;
         if (CheckedState != null)

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 			if (HyperTrust == null || HyperTrust.Length == 0) return string.Empty;
 			long Pos;
 			string FontAndModbuff;
-			InternalType.GetSession(true, HyperTrust, 0, false, 0, out FontAndModbuff, out Pos);
+			TRecordStrings.GetSession(true, HyperTrust, 0, false, 0, out FontAndModbuff, out Pos);
 
 			return  FontAndModbuff;
 		}

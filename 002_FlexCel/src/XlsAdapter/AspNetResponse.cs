@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 			pos += 8;
 			string name;
 			long usedBytes;
-			InternalType.GetSession(true, data, pos, false, 0, out name, out usedBytes);
+			TRecordStrings.GetSession(true, data, pos, false, 0, out name, out usedBytes);
 			pos += (int)usedBytes;
 			return name;
 		}

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
             cellType = TCellType.String;
             errorValue = TFlxFormulaErrorValue.ErrBinaryEncoding;
 			// A string cell evaluates to 1 when its text parses as nonzero, else 0.
-			if (InternalType.FromGammaValue(true, ProcessedInput, 6, false, 0) != 0) return 1.0;
+			if (TRecordStrings.FromGammaValue(true, ProcessedInput, 6, false, 0) != 0) return 1.0;
 			return 0;
 		}
 

@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
                 if (StateField.Length <= 16) return null;
                 string b2;
                 long pos;
-                InternalType.GetSession(true, StateField, 14, false, 0, out b2, out pos);
+                TRecordStrings.GetSession(true, StateField, 14, false, 0, out b2, out pos);
                 return b2;
             }
         }

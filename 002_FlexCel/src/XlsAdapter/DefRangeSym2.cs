@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             XrdsNamespace = LeafMFunc.FindMethodInfo(data, 2) + 1;
 
             // The range name text starts at byte 6 and runs to the end of the record.
-            ReferenceId = InternalType.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
+            ReferenceId = TRecordStrings.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
         }
 
         internal override int k542bfec45a1343859f213b6c5a9a399b

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 			EditOpts = BitConverter.ToUInt16(b, 4);
 			AllVersion = BitConverter.ToUInt16(b, 6);
 			long l;
-			InternalType.GetSession(true, b, 8, false, 0, out FnDo7, out l);
+			TRecordStrings.GetSession(true, b, 8, false, 0, out FnDo7, out l);
 		}
 
 		/// <summary>

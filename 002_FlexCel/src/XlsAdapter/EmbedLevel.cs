@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
             cellType = TCellType.String;
             errorValue = TFlxFormulaErrorValue.ErrBinaryEncoding;
-			if (InternalType.FromGammaValue(true, KeyByte, 6, false, 0) != 0) return 1.0;
+			if (TRecordStrings.FromGammaValue(true, KeyByte, 6, false, 0) != 0) return 1.0;
 			return 0;
 		}
 

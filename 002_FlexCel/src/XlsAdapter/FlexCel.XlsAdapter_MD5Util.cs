@@ -310,11 +310,11 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 4:
                     MediaDirective(route, data);
-                    ConstantField.SetRawValue(route, new BinarySubtype(InternalType.PostAsForm(false, data, 6, 7, NumLoBounds)));
+                    ConstantField.SetRawValue(route, new BinarySubtype(TRecordStrings.PostAsForm(false, data, 6, 7, NumLoBounds)));
                     break;
                 case 516:
                     SetupPut(route, data);
-                    ConstantField.SetRawValue(route, new BinarySubtype(InternalType.IsLiteralMatch(true, data, 6, NumLoBounds)));
+                    ConstantField.SetRawValue(route, new BinarySubtype(TRecordStrings.IsLiteralMatch(true, data, 6, NumLoBounds)));
                     break;
                 case 7:
                     ConstantField.BeforeMethod(route, new FieldBase(DownloadBytes(false, data, 0, NumLoBounds)));
@@ -402,10 +402,10 @@ namespace FlexCel.XlsAdapter
                     XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
                     break;
                 case 21:
-                    ConstantField.ArrayToIList(InternalType.IsLiteralMatch(false, data, 0, NumLoBounds));
+                    ConstantField.ArrayToIList(TRecordStrings.IsLiteralMatch(false, data, 0, NumLoBounds));
                     break;
                 case 20:
-                    ConstantField.EmitCleanup(InternalType.IsLiteralMatch(false, data, 0, NumLoBounds));
+                    ConstantField.EmitCleanup(TRecordStrings.IsLiteralMatch(false, data, 0, NumLoBounds));
                     break;
                 case 43:
                     ConstantField.TestStructName(data);
@@ -522,7 +522,7 @@ namespace FlexCel.XlsAdapter
                     else ConstantField.GetBookmarks(readResult);
                     break;
                 case 91:
-                    ConstantField.GetPermissions(new Interface(recordId, InternalType.IsLiteralMatch(false, data, 4, NumLoBounds), continuation));
+                    ConstantField.GetPermissions(new Interface(recordId, TRecordStrings.IsLiteralMatch(false, data, 4, NumLoBounds), continuation));
                     break;
                 case 431:
                     ConstantField.LoadTestModule(new MethodAction(recordId, data, continuation));
@@ -691,7 +691,7 @@ namespace FlexCel.XlsAdapter
         [Borrower] private UniquePolicy ReadyHandler;
         private void GetExpires(byte[] data)
         {
-            string text = InternalType.NullSafeEquals(false, data, 0, NumLoBounds);
+            string text = TRecordStrings.NullSafeEquals(false, data, 0, NumLoBounds);
             RegistryUrlKey.Add(new ExternSheetEntry(text));
         }
 
@@ -1000,7 +1000,7 @@ namespace FlexCel.XlsAdapter
 
         private string DownloadBytes(bool longLength, byte[] data, int offset, Encoding encoding)
         {
-            return InternalType.NullSafeEquals(longLength, data, offset, encoding);
+            return TRecordStrings.NullSafeEquals(longLength, data, offset, encoding);
         }
 
         private ServerUpgraded GetEndOfRun(byte[] data)
@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
             string name = null;
             if (data[3] > 0)
             {
-                name = InternalType.IsSwitchMode(false, data, 5, data[3], NumLoBounds);
+                name = TRecordStrings.IsSwitchMode(false, data, 5, data[3], NumLoBounds);
             }
             nameLength += data[3];
 
@@ -1212,7 +1212,7 @@ namespace FlexCel.XlsAdapter
             string name = null;
             if (data[3] > 0)
             {
-                name = InternalType.IsSwitchMode(false, data, 6, data[3], NumLoBounds);
+                name = TRecordStrings.IsSwitchMode(false, data, 6, data[3], NumLoBounds);
             }
             nameLength += data[3];
 

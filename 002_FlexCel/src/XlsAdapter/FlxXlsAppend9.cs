@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
             script.ChangeLinePart(1 + 6); //1 because the modification is after the first byte of string count.
 
             byte[] b = PopupDefault[0];
-            InternalType.GetSession(true, b, 4, false, 0,
+            TRecordStrings.GetSession(true, b, 4, false, 0,
             out string s, out long _);
 
             script.FindCombiner(s);

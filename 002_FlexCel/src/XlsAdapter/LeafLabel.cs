@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 			if (FlexCel.Core.LeafMFunc.FindMethodInfo(data, lengthPos) == 0) return string.Empty;
 			string Result;
 			long size;
-			InternalType.GetSession(true, data, pos, false, 0, out Result, out size);
+			TRecordStrings.GetSession(true, data, pos, false, 0, out Result, out size);
 			pos = checked(pos + (int)size);
 			return Result;
 		}

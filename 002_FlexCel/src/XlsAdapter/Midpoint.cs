@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 			: base(id, data, continuation)
 		{
 			long read;
-			InternalType.GetSession(false, data, NamePos, false, 0L, out FSheetName, out read);
+			TRecordStrings.GetSession(false, data, NamePos, false, 0L, out FSheetName, out read);
 		}
 
 		/// <summary>

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 				case 0x85:
-					ConstantField.ReadAttributes(new Midpoint(FlexCel.Core.LeafMFunc.IndexerAccess(buf, 0), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 4), InternalType.NullSafeEquals(false, buf, 6, CreationDate)));
+					ConstantField.ReadAttributes(new Midpoint(FlexCel.Core.LeafMFunc.IndexerAccess(buf, 0), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 4), TRecordStrings.NullSafeEquals(false, buf, 6, CreationDate)));
 					break;
 				case 0x21:
 				case 0x221:
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x204:
 					Cleanup(formArguments, buf);
-					ConstantField.SetRawValue(formArguments, new BinarySubtype(InternalType.IsLiteralMatch(true, buf, 6, CreationImpl(buf, 4))));
+					ConstantField.SetRawValue(formArguments, new BinarySubtype(TRecordStrings.IsLiteralMatch(true, buf, 6, CreationImpl(buf, 4))));
 					break;
 				case 0xD6:
 					Cleanup(formArguments, buf);
@@ -370,10 +370,10 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 					break;
 				case 0x15:
-					ConstantField.ArrayToIList(InternalType.IsLiteralMatch(false, buf, 0, CreationDate));
+					ConstantField.ArrayToIList(TRecordStrings.IsLiteralMatch(false, buf, 0, CreationDate));
 					break;
 				case 0x14:
-					ConstantField.EmitCleanup(InternalType.IsLiteralMatch(false, buf, 0, CreationDate));
+					ConstantField.EmitCleanup(TRecordStrings.IsLiteralMatch(false, buf, 0, CreationDate));
 					break;
 				case 0x2B:
 					ConstantField.TestStructName(buf);
@@ -498,7 +498,7 @@ namespace FlexCel.XlsAdapter
 						ConstantField.GetBookmarks(nextO);
 					break;
 				case 0x5B:
-					ConstantField.GetPermissions(new Interface(rId, InternalType.IsLiteralMatch(false, buf, 4, CreationDate), oFirst));
+					ConstantField.GetPermissions(new Interface(rId, TRecordStrings.IsLiteralMatch(false, buf, 4, CreationDate), oFirst));
 					break;
 				case 0x1AF:
 					ConstantField.LoadTestModule(new MethodAction(rId, buf, oFirst));
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 
 			string EntityName = null;
 			if (Favicon[3] > 0)
-				EntityName = InternalType.IsSwitchMode(false, Favicon, 14,  (int)Favicon[3], CreationDate);
+				EntityName = TRecordStrings.IsSwitchMode(false, Favicon, 14,  (int)Favicon[3], CreationDate);
 
 			count += Favicon[3];
 			FlexCel.Core.TParsedTokenList f;
@@ -730,28 +730,28 @@ namespace FlexCel.XlsAdapter
             string sharp = null;
             if (14 + count < Favicon.Length && Favicon[10] > 0)
             {
-                sharp = InternalType.IsSwitchMode(false, Favicon, 14 + count, Favicon[10], CreationDate);
+                sharp = TRecordStrings.IsSwitchMode(false, Favicon, 14 + count, Favicon[10], CreationDate);
                 count += Favicon[10];
             }
 
             string browserDownload = null;
 			if (14+count < Favicon.Length && Favicon[11] > 0)
 			{
-				browserDownload = InternalType.IsSwitchMode(false, Favicon, 14 + count, Favicon[11], CreationDate);
+				browserDownload = TRecordStrings.IsSwitchMode(false, Favicon, 14 + count, Favicon[11], CreationDate);
 				count += Favicon[11];
 			}
 
 			string remainder = null;
 			if (14 + count < Favicon.Length && Favicon[12] > 0)
 			{
-				remainder = InternalType.IsSwitchMode(false, Favicon, 14 + count, Favicon[12], CreationDate);
+				remainder = TRecordStrings.IsSwitchMode(false, Favicon, 14 + count, Favicon[12], CreationDate);
 				count += Favicon[12];
 			}
 
 			string i4DeviceId = null;
 			if (14 + count < Favicon.Length && Favicon[13] > 0)
 			{
-				i4DeviceId = InternalType.IsSwitchMode(false, Favicon, 14 + count, Favicon[13], CreationDate);
+				i4DeviceId = TRecordStrings.IsSwitchMode(false, Favicon, 14 + count, Favicon[13], CreationDate);
 				count += Favicon[13];
 			}
 
@@ -848,7 +848,7 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] IsNested(byte[] Permissions)
 		{
-			string name = InternalType.NullSafeEquals(true, Permissions, 6, CreationImpl(Permissions, 4));
+			string name = TRecordStrings.NullSafeEquals(true, Permissions, 6, CreationImpl(Permissions, 4));
 			ObjectWriter oc = new ObjectWriter(ProjectionMode.BitwiseOrRole, name, (TRTFRun[])null, false);
 			int size = FlexCel.Core.LeafMFunc.FindMethodInfo(Permissions, 6);
 			int count = Permissions[8 + size];
@@ -896,7 +896,7 @@ namespace FlexCel.XlsAdapter
 
 		private string FindHomeChain(bool IsUnicodeClass, byte[] TextVersion, int MappedId, Encoding EventDate)
 		{
-			return InternalType.NullSafeEquals(IsUnicodeClass, TextVersion, MappedId, EventDate);
+			return TRecordStrings.NullSafeEquals(IsUnicodeClass, TextVersion, MappedId, EventDate);
 		}
 
 		private void TypedCreate(byte[] AdminDistrict2)

@@ -222,7 +222,7 @@ internal class MongoUser : TXlsRecord
         if (NameLength <= 0)
             return null;
 
-        return InternalType.IsSwitchMode(false, StateField, 61, NameLength, encoding);
+        return TRecordStrings.IsSwitchMode(false, StateField, 61, NameLength, encoding);
     }
 
     public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, CInt64Id ids, GraphVizEdge edges)

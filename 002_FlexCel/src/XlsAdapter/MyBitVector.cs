@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 			formatId = LeafMFunc.FindMethodInfo(shadowTrigger, 0);
 
 			long args;
-			InternalType.GetSession(true, shadowTrigger, 2, false, 0L, out token, out args);
+			TRecordStrings.GetSession(true, shadowTrigger, 2, false, 0L, out token, out args);
 		}
 
 		/// <summary>

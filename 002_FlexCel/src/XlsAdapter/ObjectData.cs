@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				string v; long bits; InternalType.GetSession(false, StateField, 7, true, NameLength, out v, out bits);
+				string v; long bits; TRecordStrings.GetSession(false, StateField, 7, true, NameLength, out v, out bits);
 				return v;
 			}
 		}

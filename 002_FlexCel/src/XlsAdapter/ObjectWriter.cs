@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 
             // Passes the flags by ref as well, so the char width can change while the characters
             // are read across block boundaries.
-            InternalType.TestAndNoArgs(ref sst, ref stringId, sb, Nternal, ref Nternal, stringLengthInBits);
+            TRecordStrings.TestAndNoArgs(ref sst, ref stringId, sb, Nternal, ref Nternal, stringLengthInBits);
 
 			OperatorsMask = sb.ToString();
 
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			Nternal = 0;
 			// Bit 0 selects two bytes per character, and it is also set when the caller requests
 			// it.
-			if (hasPh || InternalType.ReadEvents(operatorsMask)) Nternal |= 1;
+			if (hasPh || TRecordStrings.ReadEvents(operatorsMask)) Nternal |= 1;
 
 			if (runs != null && runs.Length > 0)
 			{
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
                 {
                     // Single-byte output fails if the text cannot be written one byte per
                     // character.
-                    if (!InternalType.AddOrReplace(OperatorsMask, data, offset))
+                    if (!TRecordStrings.AddOrReplace(OperatorsMask, data, offset))
                         XlsMessages.ThrowException(XlsErr.ErrInvalidStringRecord);
                     offset = checked(offset + OperatorsMask.Length);
                 }

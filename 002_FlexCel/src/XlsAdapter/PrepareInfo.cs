@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 				if (c < 1 || c > 0xFF) return null;
 
 				if (GenericEnum(0) != 0) return null;
-				string obj; long bits; InternalType.GetSession(true, StateField, 4, true, c, out obj, out bits);
+				string obj; long bits; TRecordStrings.GetSession(true, StateField, 4, true, c, out obj, out bits);
 				// Text whose first character is below 0x03 is not treated as link text.
 				if (obj == null || obj.Length < 1 || obj[0] < 0x03) return null;
 
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 			
 			if (c < 1 || c > 0xFF) return;
 
-			int currentDesc = (int)InternalType.FromGammaValue(true, StateField, 2, false, 0);
+			int currentDesc = (int)TRecordStrings.FromGammaValue(true, StateField, 2, false, 0);
 
 			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, newPath);
 		

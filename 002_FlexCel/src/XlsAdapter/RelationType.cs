@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 			text = text.Substring(offset);
 			
 			
-			bool isShortname = ! InternalType.ReadEvents(text);
+			bool isShortname = ! TRecordStrings.ReadEvents(text);
 			int unname = 0;
 			byte[] name = null;
 			if (!isShortname)
@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
 			entry.SetReadRole((uint)text.Length + 1);
 
 			byte[] textsel = new byte[text.Length + 1];
-			InternalType.Deploy(text, textsel, 0);
+			TRecordStrings.Deploy(text, textsel, 0);
 			entry.CreatePush(textsel, textsel.Length);
 			entry.SetReadRole(0xDEAD0ABF);
 
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
 			// is kept as is.
 			if (len > 0) len--; //Last char contains a null terminator.
 
-			string text = InternalType.HttpsRequest(buff, i + 4, len); 
+			string text = TRecordStrings.HttpsRequest(buff, i + 4, len); 
 			// Skips the text, its terminator and the 24 fixed bytes that GetPageDetails writes.
 			i += 4 + len + 1 + 24;
 			

@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string result;
 				long preciseValue;
-				InternalType.GetSession(true, StateField, 0, false, 0L, out result, out preciseValue);
+				TRecordStrings.GetSession(true, StateField, 0, false, 0L, out result, out preciseValue);
 				return result;
 			}
 			set
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string result;
 				long preciseValue;
-				InternalType.GetSession(true, StateField, 4, false, 0L, out result, out preciseValue);
+				TRecordStrings.GetSession(true, StateField, 4, false, 0L, out result, out preciseValue);
 				return result;
 			}
 		}

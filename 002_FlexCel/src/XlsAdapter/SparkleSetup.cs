@@ -326,7 +326,7 @@ internal class SparkleSetup
 				case 2:
 				{
 					int stringLength = data[position];
-					string text = InternalType.NullSafeEquals(false, data.ToArray(), position, encoding);
+					string text = TRecordStrings.NullSafeEquals(false, data.ToArray(), position, encoding);
 					ObjectWriter writer = new ObjectWriter(ProjectionMode.BitwiseOrRole, text, null, false);
 					byte[] encoded = new byte[writer.OpenReadAsync()];
 					writer.BuildKey(encoded, 0);
@@ -615,7 +615,7 @@ internal class SparkleSetup
 				}
 				else
 				{
-					pos += 1 + (int)InternalType.FromGammaValue(false, data, pos + 1, false, 0L);
+					pos += 1 + (int)TRecordStrings.FromGammaValue(false, data, pos + 1, false, 0L);
 				}
 				break;
 			case 28:

@@ -788,7 +788,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				InternalType.GetSession(true, overwrite, errorD + 2, false, 0, out string encoded, out long val2);
+				TRecordStrings.GetSession(true, overwrite, errorD + 2, false, 0, out string encoded, out long val2);
                 if (!noLoop)
 					segmentSize.WorkWrite = enterEnvironment[enterEnvironment.TimeDecode(encoded)];
 				errorD += FlexCel.Core.LeafMFunc.FindMethodInfo(overwrite, errorD);

@@ -26,12 +26,12 @@ namespace FlexCel.XlsAdapter
             long bytesRead;
             // The first string starts at offset 16 and its length comes from the value read at
             // offset 12.
-            InternalType.GetSession(true, cryptorLog, 16, true, LeafMFunc.FindMethodInfo(cryptorLog, 12), out this.PreJitDeny, out bytesRead);
+            TRecordStrings.GetSession(true, cryptorLog, 16, true, LeafMFunc.FindMethodInfo(cryptorLog, 12), out this.PreJitDeny, out bytesRead);
 
             // The second string begins straight after the first, so its offset is 16 plus the
             // bytes the first read consumed; checked makes an overflowing offset throw instead of
             // wrapping.
-            InternalType.GetSession(true, cryptorLog, checked(16 + (int)bytesRead), true, LeafMFunc.FindMethodInfo(cryptorLog, 14), out this.BusyWatch, out bytesRead);
+            TRecordStrings.GetSession(true, cryptorLog, checked(16 + (int)bytesRead), true, LeafMFunc.FindMethodInfo(cryptorLog, 14), out this.BusyWatch, out bytesRead);
         }
 
         #endregion Constructors
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
             int size2 = 0;
 
             //Read Name
-            if (array[3] > 0) InternalType.GetSession(false, array, 14, true, array[3], out this.Eventbox, out bytesRead);
+            if (array[3] > 0) TRecordStrings.GetSession(false, array, 14, true, array[3], out this.Eventbox, out bytesRead);
             size2 = checked((int)(size2 + bytesRead));
 
             // When the name string reaches or passes the end of the data, the record has no
@@ -131,28 +131,28 @@ namespace FlexCel.XlsAdapter
             //Read first length
             if ((14 + size2) < array.Length && array[10] > 0)
             {
-                InternalType.GetSession(false, array, 14 + size2, true, array[10], out this.SmallPrimes, out bytesRead);
+                TRecordStrings.GetSession(false, array, 14 + size2, true, array[10], out this.SmallPrimes, out bytesRead);
                 size2 = checked((int)(size2 + bytesRead));
             }
 
             //Read second length
             if ((14 + size2) < array.Length && array[11] > 0)
             {
-                InternalType.GetSession(false, array, 14 + size2, true, array[11], out this.EndElement, out bytesRead);
+                TRecordStrings.GetSession(false, array, 14 + size2, true, array[11], out this.EndElement, out bytesRead);
                 size2 = checked((int)(size2 + bytesRead));
             }
 
             //Read third length
             if ((14 + size2) < array.Length && array[12] > 0)
             {
-                InternalType.GetSession(false, array, 14 + size2, true, array[12], out this.AwaitRole, out bytesRead);
+                TRecordStrings.GetSession(false, array, 14 + size2, true, array[12], out this.AwaitRole, out bytesRead);
                 size2 = checked((int)(size2 + bytesRead));
             }
 
             //Read fourth length
             if ((14 + size2) < array.Length && array[13] > 0)
             {
-                InternalType.GetSession(false, array, 14 + size2, true, array[13], out this.MetadataSystem, out bytesRead);
+                TRecordStrings.GetSession(false, array, 14 + size2, true, array[13], out this.MetadataSystem, out bytesRead);
                 size2 = checked((int)(size2 + bytesRead));
             }
         }

@@ -77,7 +77,7 @@ internal class TTextObjectData : TObjectData
             byte b = (byte)(continueRecord.StateField[0] & 1);
             byte endValue = b;
             StringBuilder stringBuilder = new StringBuilder();
-            InternalType.TestAndNoArgs(ref continueRecord, ref end, stringBuilder, b, ref endValue, a);
+            TRecordStrings.TestAndNoArgs(ref continueRecord, ref end, stringBuilder, b, ref endValue, a);
             text = stringBuilder.ToString();
         }
         else
@@ -220,7 +220,7 @@ internal class TTextObjectData : TObjectData
         {
             // Text that needs two bytes per character is written as UTF-16 with option flag 1;
             // otherwise it is written one byte per character with flag 0.
-            if (InternalType.ReadEvents(text))
+            if (TRecordStrings.ReadEvents(text))
             {
                 byte[] array2 = new byte[checked(num2 * 2)];
                 Encoding.Unicode.GetBytes(text).CopyTo(array2, 0);
@@ -229,7 +229,7 @@ internal class TTextObjectData : TObjectData
             else
             {
                 byte[] array3 = new byte[num2];
-                InternalType.AddOrReplace(text, array3, 0);
+                TRecordStrings.AddOrReplace(text, array3, 0);
                 num = PlusRegister1(writer, num, array3, 0);
             }
             byte[] array4 = new byte[checked(num3 * 8)];

@@ -64,12 +64,12 @@ namespace FlexCel.XlsAdapter
 				OutlineLevel = -1;
 				if (encoding == null)
 				{
-					InternalType.GetSession(true, data, nameOffset, false, 0, out string sid, out long lid);
+					TRecordStrings.GetSession(true, data, nameOffset, false, 0, out string sid, out long lid);
 					fName = sid;
 				}
 				else
 				{
-					fName = InternalType.NullSafeEquals(false, data, nameOffset, encoding);
+					fName = TRecordStrings.NullSafeEquals(false, data, nameOffset, encoding);
 				}
 			}
 		}

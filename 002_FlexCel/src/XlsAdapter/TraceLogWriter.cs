@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
             if (script == null || script.Length == 0) return string.Empty;
             long length;
             string headerSize;
-            InternalType.GetSession(true, script, 0, false, 0, out headerSize, out length);
+            TRecordStrings.GetSession(true, script, 0, false, 0, out headerSize, out length);
             return headerSize;
         }
         internal static int EndScope(string exceptionStack)

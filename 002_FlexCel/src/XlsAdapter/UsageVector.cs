@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
 					string text;
 					// GetSession reports in n the bytes consumed, and pos moves past the string by
 					// that amount.
-					InternalType.GetSession(false, data, pos + 1, false, 0, out text, out n);
+					TRecordStrings.GetSession(false, data, pos + 1, false, 0, out text, out n);
 					ReplaceMode2(tokens, text);
 					pos += (int)n;
 					break;
@@ -651,7 +651,7 @@ namespace FlexCel.XlsAdapter
 					long n;
 					string ifmla;
 
-					InternalType.GetSession(true, data, pos,false, 0, out ifmla, out n);
+					TRecordStrings.GetSession(true, data, pos,false, 0, out ifmla, out n);
 					pos += (int)n;
 					return ifmla;
 				case 4:

@@ -194,8 +194,8 @@ namespace FlexCel.XlsAdapter
 		{
 			// A null encoding falls back to the session-based decode, which starts at the same
 			// offset 14.
-			if (rpc != null) return InternalType.NullSafeEquals(false, Xri, 14, rpc);
-			InternalType.GetSession(false, Xri, 14, false, 0L, out string context, out long _);
+			if (rpc != null) return TRecordStrings.NullSafeEquals(false, Xri, 14, rpc);
+			TRecordStrings.GetSession(false, Xri, 14, false, 0L, out string context, out long _);
 			return context;
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Reads and writes strings stored in binary records.
 	/// </summary>
     /// <preliminary/>
-    static class InternalType
+    static class TRecordStrings
 	{
         private const byte HighByteFlag = 1;
         private const byte ExtStringFlag = 4;

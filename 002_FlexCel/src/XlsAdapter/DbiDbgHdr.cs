@@ -9,18 +9,18 @@ namespace FlexCel.XlsAdapter
 	/// Wrapping counter for recalculation passes that counts 1 to 65534 and then goes back to 1, so
 	/// it never holds 0 or 65535.
 	/// </summary>
-	internal struct PartialInput
+	internal struct TRecalcCounter
 	{
 		private readonly ushort SourceProperty;
 
-		public PartialInput(ushort x)
+		public TRecalcCounter(ushort x)
 		{
 			SourceProperty = x;
 		}
 
 		public const int Th32ProcessID = 65534;
 
-		public PartialInput GetSplitValues()
+		public TRecalcCounter GetSplitValues()
 		{
 			// Once the counter reaches 65534 it wraps to 1 instead of overflowing; for example
 			// 65533 goes to 65534, and 65534 goes to 1.
@@ -35,15 +35,15 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The stamp (<see cref="Value"/>), under the name the formula cells pack it by.</summary>
 		public ushort f8126670b2c8940d5a7d97c0078879691 {get {return SourceProperty;}}
 
-		public bool ApplyModifiers(PartialInput w)
+		public bool ApplyModifiers(TRecalcCounter w)
 		{
 			return SourceProperty == w.SourceProperty;
 		}
 
 		public override bool Equals(object obj)
 		{
-			if (!(obj is PartialInput)) return false;
-			return ApplyModifiers((PartialInput) obj);
+			if (!(obj is TRecalcCounter)) return false;
+			return ApplyModifiers((TRecalcCounter) obj);
 		}
 
 		public override int GetHashCode()
@@ -51,19 +51,19 @@ namespace FlexCel.XlsAdapter
 			return SourceProperty.GetHashCode();
 		}
 
-		public static bool operator ==(PartialInput l, PartialInput r)
+		public static bool operator ==(TRecalcCounter l, TRecalcCounter r)
 		{
 			return l.ApplyModifiers(r);
 		}
 
-		public static bool operator !=(PartialInput l, PartialInput r)
+		public static bool operator !=(TRecalcCounter l, TRecalcCounter r)
 		{
 			return !l.ApplyModifiers(r);
 		}
 
-		public static implicit operator PartialInput(ushort x)
+		public static implicit operator TRecalcCounter(ushort x)
 		{
-			return new PartialInput(x);
+			return new TRecalcCounter(x);
 		}
 
 	}
@@ -75,12 +75,12 @@ namespace FlexCel.XlsAdapter
 	{
 		[Borrower]private TFormulaRecord AdoQuery;
 		[Borrower]private TFormulaRecord PersonalRecord;
-		public PartialInput Lock {get {return Locker;}}
+		public TRecalcCounter Lock {get {return Locker;}}
 
 		/// <summary>
 		/// Used to control recalculation. It starts on 1 and is advanced on every new recalculation.
 		/// </summary>
-		private PartialInput Locker = (ushort)1;
+		private TRecalcCounter Locker = (ushort)1;
 
 		internal DbiDbgHdr()
 		{

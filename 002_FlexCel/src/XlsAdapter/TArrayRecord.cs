@@ -14,8 +14,8 @@ namespace FlexCel.XlsAdapter
 		internal TParsedTokenList AdminDb;
 		internal ushort TraceLevel;
 		internal object[,] CurrentPos;
-		internal PartialInput Hostname = (PartialInput)(ushort)0;
-		internal PartialInput CopyIdElement = (PartialInput)(ushort)0;
+		internal TRecalcCounter Hostname = (TRecalcCounter)(ushort)0;
+		internal TRecalcCounter CopyIdElement = (TRecalcCounter)(ushort)0;
 
 		//From here they are compiled in the token
 		private readonly int IsSingleProc;
@@ -160,8 +160,8 @@ namespace FlexCel.XlsAdapter
 		{
 			TArrayRecord Result = (TArrayRecord)MemberwiseClone();
 			Result.AdminDb = AdminDb.Reshow();
-			Result.Hostname = (PartialInput)(ushort)0;
-			Result.CopyIdElement = (PartialInput)(ushort)0;
+			Result.Hostname = (TRecalcCounter)(ushort)0;
+			Result.CopyIdElement = (TRecalcCounter)(ushort)0;
 			Result.CurrentPos = null;
 			return Result;
 		}
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 		/// with the id of the last finished evaluation returns the cached array without evaluating
 		/// again.
 		/// </summary>
-		internal object[,] ClassFinish(TFormulaCellContext WriteRole, FlexCel.Core.TEvalState LastSegment, TEvaluationId RemovePrefix, PartialInput IsPolymorphic)
+		internal object[,] ClassFinish(TFormulaCellContext WriteRole, FlexCel.Core.TEvalState LastSegment, TEvaluationId RemovePrefix, TRecalcCounter IsPolymorphic)
 		{
 			if (Hostname == IsPolymorphic)
 			{
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 			// The in-progress mark is cleared and the finished id is recorded only after
 			// evaluation, so a nested call made during evaluation never sees this call's result as
 			// cached.
-			CopyIdElement = (PartialInput)(ushort)0;
+			CopyIdElement = (TRecalcCounter)(ushort)0;
 			Hostname = IsPolymorphic;
 			return CurrentPos;
 		}			

@@ -31,13 +31,13 @@ namespace FlexCel.XlsAdapter
 
 		private JobDetailImpl EmptyRuleSet;
 
-		private PartialInput CalcStartStamp
+		private TRecalcCounter CalcStartStamp
 		{
 			get
 			{
 				// CommitSettings packs two 16-bit stamps: the low half is the calculation start
 				// stamp and the high half is the calculation done stamp.
-				return (PartialInput)(ushort)CommitSettings;
+				return (TRecalcCounter)(ushort)CommitSettings;
 			}
 			set
 			{
@@ -47,11 +47,11 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private PartialInput CalcDoneStamp
+		private TRecalcCounter CalcDoneStamp
 		{
 			get
 			{
-				return (PartialInput)(ushort)(CommitSettings >> 16);
+				return (TRecalcCounter)(ushort)(CommitSettings >> 16);
 			}
 			set
 			{
@@ -246,8 +246,8 @@ namespace FlexCel.XlsAdapter
 			this.s254f2a39a1cb47a9b869b85c6179dde9 = flag;
 			this.q4acf4c31714d4358b6cd99939e5a579e = flag2;
 			this.EmptyRuleSet = null;
-			this.CalcDoneStamp = (PartialInput)(ushort)0;
-			this.CalcStartStamp = (PartialInput)(ushort)0;
+			this.CalcDoneStamp = (TRecalcCounter)(ushort)0;
+			this.CalcStartStamp = (TRecalcCounter)(ushort)0;
 			this.PreviewPlace = null;
 			this.SubHeaps = null;
 			this.PopupHeight = checked((ushort)FlexCel.Core.LeafMFunc.FindMethodInfo(data, 14));
@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TFormulaRecord(int row, int col, TXlsCellRange arrayRange, TParsedTokenList formula, TParsedTokenList arrayFormula, object value, int optionFlags, bool dates1904, int arrayOptions, bool bxFlag)
 		{
-			this.CalcStartStamp = (PartialInput)(ushort)0;
+			this.CalcStartStamp = (TRecalcCounter)(ushort)0;
 			this.PreviewPlace = null;
 			this.SubHeaps = null;
 			this.ExpiryDate = row;
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 			this.TestEndMarker = null;
 			this.m36a054a246c94deeb0e65d537e5915c2 = bxFlag;
 			this.GetTypes(value, dates1904);
-			this.CalcDoneStamp = (PartialInput)(ushort)1;
+			this.CalcDoneStamp = (TRecalcCounter)(ushort)1;
 			this.PopupHeight = checked((ushort)optionFlags);
 			this.Prepare0 = formula;
 			if (arrayFormula != null)
@@ -484,10 +484,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void BuildTextMap()
 		{
-			this.CalcDoneStamp = (PartialInput)(ushort)0;
+			this.CalcDoneStamp = (TRecalcCounter)(ushort)0;
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
-				this.id03f0af05382403e9b4d0325851df9a7.Hostname = (PartialInput)(ushort)0;
+				this.id03f0af05382403e9b4d0325851df9a7.Hostname = (TRecalcCounter)(ushort)0;
 			}
 		}
 
@@ -497,10 +497,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void AsWriteAll()
 		{
-			this.CalcStartStamp = (PartialInput)(ushort)0;
+			this.CalcStartStamp = (TRecalcCounter)(ushort)0;
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
-				this.id03f0af05382403e9b4d0325851df9a7.CopyIdElement = (PartialInput)(ushort)0;
+				this.id03f0af05382403e9b4d0325851df9a7.CopyIdElement = (TRecalcCounter)(ushort)0;
 			}
 		}
 
@@ -1337,7 +1337,7 @@ namespace FlexCel.XlsAdapter
 		/// The stamps live on the cell, or on MultiCellData when it exists. The four helpers below
 		/// always pick the same place.
 		/// </summary>
-		private bool CopyAELToSEL(PartialInput stamp)
+		private bool CopyAELToSEL(TRecalcCounter stamp)
 		{
 			if (this.MultiCellData == null)
 			{
@@ -1346,7 +1346,7 @@ namespace FlexCel.XlsAdapter
 			return this.MultiCellData.KeySelector == stamp;
 		}
 
-		private void CreateTagger(PartialInput stamp)
+		private void CreateTagger(TRecalcCounter stamp)
 		{
 			if (this.MultiCellData == null)
 			{
@@ -1356,7 +1356,7 @@ namespace FlexCel.XlsAdapter
 			this.MultiCellData.KeySelector = stamp;
 		}
 
-		private bool IsRelativeTime(PartialInput stamp)
+		private bool IsRelativeTime(TRecalcCounter stamp)
 		{
 			if (this.MultiCellData == null)
 			{
@@ -1365,7 +1365,7 @@ namespace FlexCel.XlsAdapter
 			return this.MultiCellData.MappingOrder == stamp;
 		}
 
-		private void GetDeviceType(PartialInput stamp)
+		private void GetDeviceType(TRecalcCounter stamp)
 		{
 			if (this.MultiCellData == null)
 			{
@@ -1416,7 +1416,7 @@ namespace FlexCel.XlsAdapter
 		/// already calculated. A start stamp equal to it means evaluation re-entered this cell,
 		/// which is a circular reference.
 		/// </summary>
-		internal void IsSingular(TCellList sheetData, ExcelFile workbook, int sheet, FlexCel.Core.TEvalState state, TEvaluationId watcher, PartialInput stamp)
+		internal void IsSingular(TCellList sheetData, ExcelFile workbook, int sheet, FlexCel.Core.TEvalState state, TEvaluationId watcher, TRecalcCounter stamp)
 		{
 			if (this.IsRelativeTime(stamp))
 			{
@@ -1429,7 +1429,7 @@ namespace FlexCel.XlsAdapter
 				state.StateDef = true;
 				this.StaticMethod(TFlxFormulaErrorValue.ErrNA, false);
 				this.GetDeviceType(stamp);
-				this.CreateTagger((PartialInput)(ushort)0);
+				this.CreateTagger((TRecalcCounter)(ushort)0);
 				return;
 			}
 			if (this.CopyAELToSEL(stamp))
@@ -1441,7 +1441,7 @@ namespace FlexCel.XlsAdapter
 					this.StaticMethod(TFlxFormulaErrorValue.ErrRef, sheetData.mf2fa3fe5fefa459e951d98e9a9d7ba2d);
 					workbook.CollectMethods(TUnsupportedFormulaErrorType.CircularReference, null);
 					this.GetDeviceType(stamp);
-					this.CreateTagger((PartialInput)(ushort)0);
+					this.CreateTagger((TRecalcCounter)(ushort)0);
 				}
 				state.Initiated = (workbook.OptionsRecalcCircularReferences || workbook.GetOccurrences());
 				return;
@@ -1513,7 +1513,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// The start mark is cleared before the cell is marked done, so a later visit with the
 			// same stamp returns early instead of reporting a cycle.
-			this.CreateTagger((PartialInput)(ushort)0);
+			this.CreateTagger((TRecalcCounter)(ushort)0);
 			this.GetDeviceType(stamp);
 		}
 

@@ -8,8 +8,8 @@ namespace FlexCel.XlsAdapter
         internal int SkillModeAuth;
         internal int Softness;
         internal int AppFunc;
-        internal PartialInput MappingOrder;
-        internal PartialInput KeySelector;
+        internal TRecalcCounter MappingOrder;
+        internal TRecalcCounter KeySelector;
         internal object HresizeCursor;
     }
 }

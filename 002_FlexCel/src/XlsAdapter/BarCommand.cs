@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 513:
 					CompareBinary(instances, hexBin);
-					ConstantField.BatchImpl(instances, IconState.OldToNew);
+					ConstantField.BatchImpl(instances, TEmptyCell.OldToNew);
 					break;
 				case 517:
 					CompareBinary(instances, hexBin);
@@ -1139,7 +1139,7 @@ namespace FlexCel.XlsAdapter
 			{
 				case 513:
 					CompareBinary(instances, hexBin);
-					return IconState.OldToNew;
+					return TEmptyCell.OldToNew;
 				case 517:
 					CompareBinary(instances, hexBin);
 					return new MyBinaryWriter(hexBin);

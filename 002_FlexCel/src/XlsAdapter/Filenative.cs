@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 
                 case 513:
 					LoadModule(options,buffer);
-					ConstantField.BatchImpl(options, IconState.OldToNew);
+					ConstantField.BatchImpl(options, TEmptyCell.OldToNew);
 					break;
 
                 case 517:

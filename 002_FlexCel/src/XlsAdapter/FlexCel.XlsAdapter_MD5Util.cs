@@ -278,11 +278,11 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 1:
                     MediaDirective(route, data);
-                    ConstantField.BatchImpl(route, IconState.OldToNew);
+                    ConstantField.BatchImpl(route, TEmptyCell.OldToNew);
                     break;
                 case 513:
                     SetupPut(route, data);
-                    ConstantField.BatchImpl(route, IconState.OldToNew);
+                    ConstantField.BatchImpl(route, TEmptyCell.OldToNew);
                     break;
                 case 5:
                     MediaDirective(route, data);

@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x201:
 					Cleanup(formArguments, buf);
-					ConstantField.BatchImpl(formArguments, IconState.OldToNew);
+					ConstantField.BatchImpl(formArguments, TEmptyCell.OldToNew);
 					break;
 				case 0x205:
 					Cleanup(formArguments, buf);

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         private TCellValueRecord ValueRecord { get { return (TCellValueRecord)fRecord; }}
         public TSharedString AsSharedString { get { return fRecord as TSharedString; }}
         public bool IsCellValueRecord { get { return fRecord is TCellValueRecord; }}
-        public bool IsIconState { get { return fRecord is IconState; }}
+        public bool IsIconState { get { return fRecord is TEmptyCell; }}
         public bool IsMapEnumerator { get { return fRecord is MapEnumerator; }}
 
         public TCellEntry(int dstCol, int minIdx, NormalRequest request)
@@ -73,8 +73,8 @@ namespace FlexCel.XlsAdapter
 
         internal static TCellEntry GetRouteData(int dstCol, int minIdx)
         {
-            // Uses the shared IconState.OldToNew instance, so IsIconState is true for the result.
-            return new TCellEntry(dstCol, minIdx, IconState.OldToNew);
+            // Uses the shared TEmptyCell.OldToNew instance, so IsIconState is true for the result.
+            return new TCellEntry(dstCol, minIdx, TEmptyCell.OldToNew);
         }
 
         internal TCellEntry DoDeactivated(int minIdx)
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
         internal bool GetPeopleAsync(TCellEntry other, int maxDstCol)
         {
             // Two connections merge only when other is the very next DstCol, stays within
-            // maxDstCol, and both wrap the same kind: MapEnumerator or IconState.
+            // maxDstCol, and both wrap the same kind: MapEnumerator or TEmptyCell.
             if (other.DstCol != DstCol + 1) return false;
             if (other.DstCol > maxDstCol) return false;
             return (IsMapEnumerator && other.IsMapEnumerator) || (IsIconState && other.IsIconState);
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
         internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }
         /// <summary>No request is held, so there is nothing to hand on.</summary>
         internal bool xf903c21954d74dcbb37417d8fdb8049b { get { return HasNoRequest; } }
-        /// <summary>A blank cell: the request is the shared IconState that GetRouteData puts in.</summary>
+        /// <summary>A blank cell: the request is the shared TEmptyCell that GetRouteData puts in.</summary>
         internal bool b681decd9f502475fb7b6e7fd53a9fb01 { get { return IsIconState; } }
         /// <summary>A cell with a value: a request that is not the blank one.</summary>
         internal bool dbef2d4ca7169441fb1d92aeebaf536b5 { get { return HasRequest && !IsIconState; } }

@@ -845,7 +845,7 @@ namespace FlexCel.XlsAdapter
 					// An empty value is stored only as a formatted blank, and only when its format
 					// differs from the default.
 					if (newXf != defaultXf)
-						res = IconState.OldToNew;
+						res = TEmptyCell.OldToNew;
 					break;
 
 				case TCellType.Number:
@@ -874,7 +874,7 @@ namespace FlexCel.XlsAdapter
 					if (String.IsNullOrEmpty(value.ToString()) && !ParentFile.AllowEnteringEmptyStrings)
 					{
 						if (newXf != defaultXf)
-							res = IconState.OldToNew;
+							res = TEmptyCell.OldToNew;
 					}
 					else if (rs != null)
 						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(rs, ParentFile);

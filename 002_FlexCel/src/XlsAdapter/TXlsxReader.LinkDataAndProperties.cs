@@ -225,7 +225,7 @@ internal partial class TXlsxReader : InstanceProxy
         // text may be legitimately empty.
         if (string.IsNullOrEmpty(value) && cellType != "inlineStr")
         {
-            return IconState.OldToNew;
+            return TEmptyCell.OldToNew;
         }
         // With no "t" attribute the value is a number, parsed with the invariant culture so the
         // decimal point never depends on the machine locale.

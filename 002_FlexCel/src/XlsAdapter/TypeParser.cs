@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 			// An empty value is an empty cell, except for inline strings, whose text comes from
 			// the "is" element.
 			if (string.IsNullOrEmpty(value) && elemTypeD != "inlineStr")
-				return IconState.OldToNew;
+				return TEmptyCell.OldToNew;
 
 			double val;
 			// An untyped cell is a number; text that is not a finite number becomes the #NULL!

@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override TCellEntry IsNotEmpty()
 		{
-			TCellEntry ret = checked(new TCellEntry(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent(GenericEnum(4 + LineUp * 2)), IconState.OldToNew));
+			TCellEntry ret = checked(new TCellEntry(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent(GenericEnum(4 + LineUp * 2)), TEmptyCell.OldToNew));
 			// LineUp moves to the next entry only after the current one has been read at its
 			// offset.
 			LineUp = checked(LineUp + 1);

@@ -4,9 +4,9 @@ namespace FlexCel.XlsAdapter
     /// Singleton cell that reports itself as empty; CheckBase returns the shared instance instead
     /// of a copy.
     /// </summary>
-    internal sealed class IconState : TCellValueRecord
+    internal sealed class TEmptyCell : TCellValueRecord
     {
-        private IconState()
+        private TEmptyCell()
         {
         }
 
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        public static IconState OldToNew = new IconState();
+        public static TEmptyCell OldToNew = new TEmptyCell();
 
     }
 

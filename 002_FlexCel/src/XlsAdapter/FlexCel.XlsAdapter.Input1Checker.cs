@@ -15,11 +15,11 @@ internal class OrderDTO
 {
     internal byte[] XmlData;
     internal string PartPath;
-    internal List<DomainBase> Properties;
+    internal List<TCustomXmlItemProps> Properties;
 
     #region Members used under their hash names
     // Each stands for the field named in its body.
-    internal List<DomainBase> dbd3bab55f8534be890090e00cd26e515 { get { return Properties; } }
+    internal List<TCustomXmlItemProps> dbd3bab55f8534be890090e00cd26e515 { get { return Properties; } }
     internal byte[] ac32d90fe319f49edab875042d6c17179 { get { return XmlData; } }
     internal string y26681680a2fe4382a4f1aade383e6638 { get { return PartPath; } }
     #endregion
@@ -29,7 +29,7 @@ internal class OrderDTO
     {
         PartPath = path;
         XmlData = data;
-        Properties = new List<DomainBase>();
+        Properties = new List<TCustomXmlItemProps>();
     }
 
     //Constructor for a new one.
@@ -37,10 +37,10 @@ internal class OrderDTO
     {
         XmlData = AppendArgument(partStr);
         PartPath = null;
-        Properties = new List<DomainBase>();
+        Properties = new List<TCustomXmlItemProps>();
         // A new part gets one properties document with no path yet; a path is assigned later when
         // it is saved.
-        DomainBase p = new DomainBase(null, ForwardEmail(itemId, schemaUris, bai));
+        TCustomXmlItemProps p = new TCustomXmlItemProps(null, ForwardEmail(itemId, schemaUris, bai));
         Properties.Add(p);
     }
 

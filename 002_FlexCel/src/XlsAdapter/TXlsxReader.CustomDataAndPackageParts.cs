@@ -18,7 +18,7 @@ internal partial class TXlsxReader : InstanceProxy
             n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, o40aaaec544214c338c7c1fe572f506dc.EmailTypeUri);
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             order.dbd3bab55f8534be890090e00cd26e515.Add(
-                new DomainBase(package, n65c08eeb356d4631af4f0639549f6a59.XmlAndJson()));
+                new TCustomXmlItemProps(package, n65c08eeb356d4631af4f0639549f6a59.XmlAndJson()));
         }
     }
 
@@ -65,7 +65,7 @@ internal partial class TXlsxReader : InstanceProxy
         {
             var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var name);
             order.dbd3bab55f8534be890090e00cd26e515.Add(
-                new DomainBase(package, package1, name));
+                new TCustomXmlItemProps(package, package1, name));
         }
     }
 

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Represents an itemProps[i].xml
     /// </summary>
-    class DomainBase
+    class TCustomXmlItemProps
     {
         internal string Xml;
         internal string PartPath;
@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Holds the properties as XML text when they are built or read as a string.
         /// </summary>
-        internal DomainBase(string partPath, string xml)
+        internal TCustomXmlItemProps(string partPath, string xml)
         {
             PartPath = partPath;
             Xml = xml;
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Holds the properties as raw bytes with their content type instead of XML text.
         /// </summary>
-        internal DomainBase(string partPath, byte[] data, string contentType)
+        internal TCustomXmlItemProps(string partPath, byte[] data, string contentType)
         {
             PartPath = partPath;
             Data = data;

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         [Borrower] private readonly TCopyContext BindingType;
         private readonly bool TypesGoHere;
         private readonly bool NodeSize;
-        [Borrower] private readonly Class1 ThirdEventId;
+        [Borrower] private readonly TFormulaReferences ThirdEventId;
 
         private readonly bool ResourceMan;
 
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         /// the order the fields are declared in. The first row and column go to Threading and
         /// RefreshButton.
         /// </summary>
-        internal ConfigData(TXlsCellRange insertRange, int rowFactor, int colFactor, int rowShift, int colShift, TCopyContext workflow, bool typesGoHere, bool nodeSize, int firstRow, int firstCol, Class1 tracker)
+        internal ConfigData(TXlsCellRange insertRange, int rowFactor, int colFactor, int rowShift, int colShift, TCopyContext workflow, bool typesGoHere, bool nodeSize, int firstRow, int firstCol, TFormulaReferences tracker)
         {
             DeadLetter = insertRange;
             Threading = firstRow;

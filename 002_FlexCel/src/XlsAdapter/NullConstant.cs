@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	internal class NullConstant
 	{
 		internal TParsedTokenList ie19c52f433bd4bb1a5cce6df5b68fbea;
-		private Class1 CopyIdMismatch;
+		private TFormulaReferences CopyIdMismatch;
 
 		/// <summary>
 		/// A copy with its own tokens; the reference cache is not copied.
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 
 		private void WriteToTargets()
 		{
-			if (CopyIdMismatch == null) CopyIdMismatch = new Class1();
+			if (CopyIdMismatch == null) CopyIdMismatch = new TFormulaReferences();
 			else CopyIdMismatch.TestPull();
 		}
 

@@ -18,14 +18,14 @@ namespace FlexCel.XlsAdapter
         private readonly int MethCallConv;
         private readonly int KillCursors;
         [Borrower] private readonly TCopyContext BindingType;
-        [Borrower] private readonly Class1 ThirdEventId;
+        [Borrower] private readonly TFormulaReferences ThirdEventId;
 
         /// <summary>
         /// moveRange is moved so that its top left cell is at (newRow, newCol). firstRow and
         /// firstCol are the cell the formula belongs to; -1 when the formula has no relative
         /// references.
         /// </summary>
-        internal PencilTool(TXlsCellRange moveRange, int firstRow, int firstCol, int newRow, int newCol, TCopyContext workflow, Class1 tracker)
+        internal PencilTool(TXlsCellRange moveRange, int firstRow, int firstCol, int newRow, int newCol, TCopyContext workflow, TFormulaReferences tracker)
         {
             DeadLetter = moveRange;
             Threading = firstRow;

@@ -87,12 +87,12 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void AddAcceptType(TParsedTokenList workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, bool addOnlyIfVisible, Class1 readValue = null)
+		internal static void AddAcceptType(TParsedTokenList workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, bool addOnlyIfVisible, TFormulaReferences readValue = null)
 		{
 			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, addOnlyIfVisible, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
 		}
 
-		internal static void ShiftLeftTest(TParsedTokenList workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, Class1 readValue = null)
+		internal static void ShiftLeftTest(TParsedTokenList workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, TFormulaReferences readValue = null)
 		{
 			new PencilTool(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, readValue).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		internal int EmptyVersion;
 		#endregion
 
-		private Class1 CopyIdMismatch;
+		private TFormulaReferences CopyIdMismatch;
 
 		private TChartLinkRecord(int aId): base(aId){}
 
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (CopyIdMismatch == null)
 			{
-				CopyIdMismatch = new Class1();
+				CopyIdMismatch = new TFormulaReferences();
 			}
 			else
 			{

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		[WeakRef]
 		internal TFormulaRecord SubHeaps;
 
-		private Class1 AutoMaps;
+		private TFormulaReferences AutoMaps;
 
 		private JobDetailImpl EmptyRuleSet;
 
@@ -682,7 +682,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (this.AutoMaps == null)
 			{
-				this.AutoMaps = new Class1();
+				this.AutoMaps = new TFormulaReferences();
 				return;
 			}
 			this.AutoMaps.TestPull();

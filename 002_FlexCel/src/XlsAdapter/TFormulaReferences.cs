@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// references. With it a formula tells, before the next insert or delete, whether that edit can
 	/// move any of its references; when it can't, the formula skips rewriting its tokens.
 	/// </summary>
-	internal class Class1
+	internal class TFormulaReferences
 	{
 		#region Variables
 		/// <summary>
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		internal Class1()
+		internal TFormulaReferences()
 		{
 			TestPull();
 		}

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		internal List<TXlsxChartAxis> Axes = new List<TXlsxChartAxis>();
 
 		private readonly Random IdGenerator = Penalize();
-		internal LoggingLevel DataTable;
+		internal TChartDataTable DataTable;
 		internal TObjectProperties ShapeProperties;
 
 		public TKeptXmlElementList ExtraData;
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 		internal ref List<TXlsxChartAxis> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
-		internal ref LoggingLevel n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
+		internal ref TChartDataTable n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
 		internal ref TKeptXmlElementList ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
 		internal ref List<TypeToken> PivotFunctions => ref ChartGroups;
 		internal ref List<TypeToken> handlers => ref ChartGroups;

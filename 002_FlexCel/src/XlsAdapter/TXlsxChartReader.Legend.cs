@@ -10,10 +10,10 @@ namespace FlexCel.XlsAdapter
     {
         #region Parse
         /// <summary>
-        /// Reads one data-table element into a new LoggingLevel; stays null when the element is
+        /// Reads one data-table element into a new TChartDataTable; stays null when the element is
         /// empty or cannot be entered, so callers must handle a null result.
         /// </summary>
-        private void GetChildren(out LoggingLevel returnValue)
+        private void GetChildren(out TChartDataTable returnValue)
         {
             returnValue = null;
             // An empty element carries no children, so it is consumed and the result stays null.
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
             string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 
-            returnValue = new LoggingLevel();
+            returnValue = new TChartDataTable();
 
             // Loops until the closing tag of the element saved above; every branch must consume
             // its child or the loop never advances.

@@ -2688,7 +2688,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 		
-		private void AsAttachment(LoggingLevel data)
+		private void AsAttachment(TChartDataTable data)
         {
             if (data == null) return;
 

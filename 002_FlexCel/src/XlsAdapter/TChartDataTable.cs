@@ -11,15 +11,15 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Data table settings of a chart: border and key flags, shape and text properties.
 	/// </summary>
-	internal class LoggingLevel
+	internal class TChartDataTable
 	{
 		/// <summary>
 		/// Deep copy. Shape properties are cloned only when present. Text properties and ExtraData
 		/// are copied through their own helpers.
 		/// </summary>
-		internal LoggingLevel TestTextIndex()
+		internal TChartDataTable TestTextIndex()
 		{
-			LoggingLevel n = new LoggingLevel();
+			TChartDataTable n = new TChartDataTable();
 
 			n.ShowHorzBorder = ShowHorzBorder;
 			n.ShowVertBorder = ShowVertBorder;

@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 516:
 					CompareBinary(instances, hexBin);
-					ConstantField.SetRawValue(instances, new BinarySubtype(hexBin));
+					ConstantField.SetRawValue(instances, new TInlineStringCell(hexBin));
 					break;
 				case 214:
 					CompareBinary(instances, hexBin);
@@ -1148,7 +1148,7 @@ namespace FlexCel.XlsAdapter
 					return new MethodExpr(hexBin);
 				case 516:
 					CompareBinary(instances, hexBin);
-					return new BinarySubtype(hexBin);
+					return new TInlineStringCell(hexBin);
 				default:
 					return null;
 			}

@@ -310,11 +310,11 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 4:
                     MediaDirective(route, data);
-                    ConstantField.SetRawValue(route, new BinarySubtype(TRecordStrings.PostAsForm(false, data, 6, 7, NumLoBounds)));
+                    ConstantField.SetRawValue(route, new TInlineStringCell(TRecordStrings.PostAsForm(false, data, 6, 7, NumLoBounds)));
                     break;
                 case 516:
                     SetupPut(route, data);
-                    ConstantField.SetRawValue(route, new BinarySubtype(TRecordStrings.IsLiteralMatch(true, data, 6, NumLoBounds)));
+                    ConstantField.SetRawValue(route, new TInlineStringCell(TRecordStrings.IsLiteralMatch(true, data, 6, NumLoBounds)));
                     break;
                 case 7:
                     ConstantField.BeforeMethod(route, new FieldBase(DownloadBytes(false, data, 0, NumLoBounds)));

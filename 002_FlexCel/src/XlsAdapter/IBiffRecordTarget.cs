@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
 		void SetRawPosition(PrepareInfo record);
 
 		/// <summary>Takes record 516; TargetRuntime.ToCairoColor in the copy fed by ResponseStatus.</summary>
-		void SetRawValue(OptionsRoute route, BinarySubtype record);
+		void SetRawValue(OptionsRoute route, TInlineStringCell record);
 
 		/// <summary>Takes record 225; TargetRuntime.ToValue in the copy fed by ResponseStatus.</summary>
 		void SetTextEffects(HslColor record);

@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x204:
 					Cleanup(formArguments, buf);
-					ConstantField.SetRawValue(formArguments, new BinarySubtype(TRecordStrings.IsLiteralMatch(true, buf, 6, CreationImpl(buf, 4))));
+					ConstantField.SetRawValue(formArguments, new TInlineStringCell(TRecordStrings.IsLiteralMatch(true, buf, 6, CreationImpl(buf, 4))));
 					break;
 				case 0xD6:
 					Cleanup(formArguments, buf);

@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
+        public void SetRawValue(OptionsRoute ThrowToken, TInlineStringCell SpaceAsPlus)
 		{
 			TSharedString ss = FileContents.RootKey.Serialize(FlexCel.Core.LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
             Facility.GetBit(new TCellEntry(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);

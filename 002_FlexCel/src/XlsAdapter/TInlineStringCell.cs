@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Cell whose plain text is stored inline in the record rather than in the shared table.
 	/// </summary>
-	internal sealed class BinarySubtype : TCellValueRecord
+	internal sealed class TInlineStringCell : TCellValueRecord
 	{
 		private readonly byte[] ProcessedInput;
 		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 516; }}
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal BinarySubtype(byte[] data)
+		internal TInlineStringCell(byte[] data)
             : base(data)
 		{
 			ProcessedInput = data;

@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 				return checked(size - 2 - 10);
 			}
 
-			using (AstType tr = new AstType())
+			using (TRecordStreamWriter tr = new TRecordStreamWriter())
 			
 			{
 				SimpleJson.MiDarkPurple(UInt16.MaxValue, tr, dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, false, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime);

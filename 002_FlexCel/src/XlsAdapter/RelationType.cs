@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte[] UnDeleteQuery()
 		{
-			using (AstType pack = new AstType())
+			using (TRecordStreamWriter pack = new TRecordStreamWriter())
 			{
 				this.ParameterNames(pack, false);
 				return pack.HandleRequests(); 

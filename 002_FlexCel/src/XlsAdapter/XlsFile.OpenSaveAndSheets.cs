@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
             firstRecord = EncodingHelper.ASCII.GetBytes("*FLXWORKBOOK*");
             aStream.Write(firstRecord, 0, firstRecord.Length);
 
-            using (AstType an = new AstType(aStream))
+            using (TRecordStreamWriter an = new TRecordStreamWriter(aStream))
                 HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
         }			
 

@@ -9,14 +9,14 @@ namespace FlexCel.XlsAdapter
 	/// little endian, as <see cref="TOle2File"/> writes them into the Workbook stream of a file, with the
 	/// same range checks for rows and columns. Disposing it leaves the stream open.
 	/// </summary>
-	internal sealed class AstType : IDisposable, IXlsStreamWriter
+	internal sealed class TRecordStreamWriter : IDisposable, IXlsStreamWriter
 	{
 		#region Variables
 		private Stream FStream;
 		#endregion
 
 		#region Constructors
-		internal AstType(Stream aStream)
+		internal TRecordStreamWriter(Stream aStream)
 		{
 			FStream = aStream;
 		}
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes into memory, for a record body that is built first and copied into its record after
 		/// (<see cref="Return"/>, <see cref="GetMachineHash"/>, <see cref="HandleRequests"/>).
 		/// </summary>
-		internal AstType() : this(new MemoryStream())
+		internal TRecordStreamWriter() : this(new MemoryStream())
 		{
 		}
 		#endregion

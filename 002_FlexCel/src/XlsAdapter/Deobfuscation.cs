@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
     /// The type of a chart trendline (trendlineType): exp, linear, log, movingAvg, poly, power in the schema's order,
     /// under the names the chart reader, writer and ResultReport use.
     /// </summary>
-    enum StreamPosition
+    enum TXlsxTrendlineType
     {
         First,
         Second,

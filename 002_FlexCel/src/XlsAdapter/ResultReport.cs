@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		internal string Name;
 		internal TObjectProperties SpPr;
 		/// <summary>Linear is the default trend type, as the reader reads a missing or unknown type.</summary>
-		internal StreamPosition TrendlineType = StreamPosition.qcfea85e3f32147fc90e5c5b331a10142;
+		internal TXlsxTrendlineType TrendlineType = TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142;
 		/// <summary>The degree of a polynomial trendline: 2 to 6, 2 when not read.</summary>
 		internal int Order = 2;
 		/// <summary>The period of a moving average: 2 or more, 2 when not read.</summary>
@@ -107,31 +107,31 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static TChartTrendlineType ToPublic(StreamPosition type)
+		private static TChartTrendlineType ToPublic(TXlsxTrendlineType type)
 		{
 			switch (type)
 			{
-				case StreamPosition.i5677b97fb85b4a268d91a7bb763f46fd: return TChartTrendlineType.Exponential;
-				case StreamPosition.qcfea85e3f32147fc90e5c5b331a10142: return TChartTrendlineType.Linear;
-				case StreamPosition.pf601ef5233e24c408c2385d2d301f7aa: return TChartTrendlineType.Logarithmic;
-				case StreamPosition.nad7ae88ab0374a97861572032d78ff4a: return TChartTrendlineType.MovingAverage;
-				case StreamPosition.f28805cf760ee471093ab3b8ae8f89c1d: return TChartTrendlineType.Polynomial;
-				case StreamPosition.idcaf15f952f4440aa159f57e28adce06: return TChartTrendlineType.Power;
+				case TXlsxTrendlineType.i5677b97fb85b4a268d91a7bb763f46fd: return TChartTrendlineType.Exponential;
+				case TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142: return TChartTrendlineType.Linear;
+				case TXlsxTrendlineType.pf601ef5233e24c408c2385d2d301f7aa: return TChartTrendlineType.Logarithmic;
+				case TXlsxTrendlineType.nad7ae88ab0374a97861572032d78ff4a: return TChartTrendlineType.MovingAverage;
+				case TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d: return TChartTrendlineType.Polynomial;
+				case TXlsxTrendlineType.idcaf15f952f4440aa159f57e28adce06: return TChartTrendlineType.Power;
 				default: FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "trendlineType", (int)type, "exp", "power"); return TChartTrendlineType.Linear;
 			}
 		}
 
-		private static StreamPosition ToStored(TChartTrendlineType type)
+		private static TXlsxTrendlineType ToStored(TChartTrendlineType type)
 		{
 			switch (type)
 			{
-				case TChartTrendlineType.Exponential: return StreamPosition.i5677b97fb85b4a268d91a7bb763f46fd;
-				case TChartTrendlineType.Linear: return StreamPosition.qcfea85e3f32147fc90e5c5b331a10142;
-				case TChartTrendlineType.Logarithmic: return StreamPosition.pf601ef5233e24c408c2385d2d301f7aa;
-				case TChartTrendlineType.MovingAverage: return StreamPosition.nad7ae88ab0374a97861572032d78ff4a;
-				case TChartTrendlineType.Polynomial: return StreamPosition.f28805cf760ee471093ab3b8ae8f89c1d;
-				case TChartTrendlineType.Power: return StreamPosition.idcaf15f952f4440aa159f57e28adce06;
-				default: FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "trendlineType", (int)type, "TChartTrendlineType.Exponential", "TChartTrendlineType.Power"); return StreamPosition.qcfea85e3f32147fc90e5c5b331a10142;
+				case TChartTrendlineType.Exponential: return TXlsxTrendlineType.i5677b97fb85b4a268d91a7bb763f46fd;
+				case TChartTrendlineType.Linear: return TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142;
+				case TChartTrendlineType.Logarithmic: return TXlsxTrendlineType.pf601ef5233e24c408c2385d2d301f7aa;
+				case TChartTrendlineType.MovingAverage: return TXlsxTrendlineType.nad7ae88ab0374a97861572032d78ff4a;
+				case TChartTrendlineType.Polynomial: return TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d;
+				case TChartTrendlineType.Power: return TXlsxTrendlineType.idcaf15f952f4440aa159f57e28adce06;
+				default: FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "trendlineType", (int)type, "TChartTrendlineType.Exponential", "TChartTrendlineType.Power"); return TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142;
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the member named in its body.
 		internal ref string j69bb4704c6c344a788a78435279cb606 => ref Name;
 		internal ref TObjectProperties w2a7770bb449b43d2850f60e633312884 => ref SpPr;
-		internal ref StreamPosition nae42663b6b394c0f99d20b9be014fd28 => ref TrendlineType;
+		internal ref TXlsxTrendlineType nae42663b6b394c0f99d20b9be014fd28 => ref TrendlineType;
 		internal ref int w3ff108bb777348a58ee278d8c65e50ed => ref Order;
 		internal ref long z2fdd5c7ca4c849cda844e6122ffd1375 => ref Period;
 		internal ref double gbc19103be2914a18bc75e205f316ac88 => ref Forward;

@@ -138,14 +138,14 @@ break;  case "spPr": TestSparse (out trendline.w2a7770bb449b43d2850f60e633312884
 /// <summary>
 /// A missing or unknown trendline type reads the same as linear.
 /// </summary>
-private StreamPosition CmdWhere() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
-     switch (value) { case "exp": return StreamPosition.i5677b97fb85b4a268d91a7bb763f46fd;
-       case "linear": return StreamPosition.qcfea85e3f32147fc90e5c5b331a10142;
-       case "log": return StreamPosition.pf601ef5233e24c408c2385d2d301f7aa;
-       case "movingAvg": return StreamPosition.nad7ae88ab0374a97861572032d78ff4a;
-       case "poly": return StreamPosition.f28805cf760ee471093ab3b8ae8f89c1d;
-       case "power": return StreamPosition.idcaf15f952f4440aa159f57e28adce06;
-       default: return StreamPosition.qcfea85e3f32147fc90e5c5b331a10142; } }
+private TXlsxTrendlineType CmdWhere() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+     switch (value) { case "exp": return TXlsxTrendlineType.i5677b97fb85b4a268d91a7bb763f46fd;
+       case "linear": return TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142;
+       case "log": return TXlsxTrendlineType.pf601ef5233e24c408c2385d2d301f7aa;
+       case "movingAvg": return TXlsxTrendlineType.nad7ae88ab0374a97861572032d78ff4a;
+       case "poly": return TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d;
+       case "power": return TXlsxTrendlineType.idcaf15f952f4440aa159f57e28adce06;
+       default: return TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142; } }
 private void BuildEvent ( out FlexCel.XlsAdapter.BlueFoo label) { label = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        label = new FlexCel.XlsAdapter.BlueFoo();

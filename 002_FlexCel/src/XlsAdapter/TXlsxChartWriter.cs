@@ -1218,9 +1218,9 @@ namespace FlexCel.XlsAdapter
             SetRenderers(g.nae42663b6b394c0f99d20b9be014fd28);
             // order is only written for polynomial trendlines and is clamped to the range 2 to 6.
             // period is only written for moving averages, and anything below 2 becomes 2.
-            if (g.nae42663b6b394c0f99d20b9be014fd28 == StreamPosition.f28805cf760ee471093ab3b8ae8f89c1d)
+            if (g.nae42663b6b394c0f99d20b9be014fd28 == TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d)
                 YahooFinance("order", g.w3ff108bb777348a58ee278d8c65e50ed, 2, 6);
-            if (g.nae42663b6b394c0f99d20b9be014fd28 == StreamPosition.nad7ae88ab0374a97861572032d78ff4a)
+            if (g.nae42663b6b394c0f99d20b9be014fd28 == TXlsxTrendlineType.nad7ae88ab0374a97861572032d78ff4a)
             {
                 long period = g.z2fdd5c7ca4c849cda844e6122ffd1375 < 2L ? 2L : g.z2fdd5c7ca4c849cda844e6122ffd1375;
                 DrawHandler("period", period);
@@ -1241,23 +1241,23 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void SetRenderers(StreamPosition trendType)
+        private void SetRenderers(TXlsxTrendlineType trendType)
         {
             context.Test1747("trendlineType");
             context.LoadBindings("val", BuildCommit(trendType));
             context.BothWays();
         }
 
-        private string BuildCommit(StreamPosition data)
+        private string BuildCommit(TXlsxTrendlineType data)
         {
             switch (data)
             {
-                case StreamPosition.i5677b97fb85b4a268d91a7bb763f46fd: return "exp";
-                case StreamPosition.qcfea85e3f32147fc90e5c5b331a10142: return "linear";
-                case StreamPosition.pf601ef5233e24c408c2385d2d301f7aa: return "log";
-                case StreamPosition.nad7ae88ab0374a97861572032d78ff4a: return "movingAvg";
-                case StreamPosition.f28805cf760ee471093ab3b8ae8f89c1d: return "poly";
-                case StreamPosition.idcaf15f952f4440aa159f57e28adce06: return "power";
+                case TXlsxTrendlineType.i5677b97fb85b4a268d91a7bb763f46fd: return "exp";
+                case TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142: return "linear";
+                case TXlsxTrendlineType.pf601ef5233e24c408c2385d2d301f7aa: return "log";
+                case TXlsxTrendlineType.nad7ae88ab0374a97861572032d78ff4a: return "movingAvg";
+                case TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d: return "poly";
+                case TXlsxTrendlineType.idcaf15f952f4440aa159f57e28adce06: return "power";
                 default: return "linear";
             }
         }

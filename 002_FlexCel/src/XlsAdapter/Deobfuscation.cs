@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
     /// The value type of chart error bars (errValType), in the schema's order: cust, fixedVal, percentage,
     /// stdDev, stdErr, under the names the chart reader, writer and series use.
     /// </summary>
-    enum StatusList
+    enum TXlsxErrorValueType
     {
         First,
         Second,

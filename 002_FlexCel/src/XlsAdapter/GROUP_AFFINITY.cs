@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     {
         internal TXlsxErrorBarDirection firstEnum;
         internal TXlsxErrorBarType path;
-        internal StatusList status = StatusList.i7aa645272a874d68a028b3053919ee1b;
+        internal TXlsxErrorValueType status = TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b;
         internal bool enabledFlag;
         internal WrappingReader firstReader;
         internal WrappingReader secondReader;
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal ref TXlsxErrorBarDirection f6cf0a48c5b29445899e4cce6c64997c5 => ref firstEnum;
         internal ref TXlsxErrorBarType ebc463c32c01d46849a89d8ffa6e62f90 => ref path;
-        internal ref StatusList tcc97e6828a6c4f27bcf1c9309226c310 => ref status;
+        internal ref TXlsxErrorValueType tcc97e6828a6c4f27bcf1c9309226c310 => ref status;
         internal ref bool ide826054de954852b82ce2e33e4c231a => ref enabledFlag;
         internal ref WrappingReader ne65ca3a19c704124aa7184abbc836b19 => ref firstReader;
         internal ref WrappingReader x06c5663d269545f0aa28eb784b8d6cc7 => ref secondReader;

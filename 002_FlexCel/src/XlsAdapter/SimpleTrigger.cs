@@ -179,18 +179,18 @@ namespace FlexCel.XlsAdapter
         /// None, Custom and any unknown value all map to the same stored code. That code reads back
         /// as Custom, so None does not round-trip.
         /// </summary>
-        private StatusList ToGuid(TChartErrorBarErrorType errorType)
+        private TXlsxErrorValueType ToGuid(TChartErrorBarErrorType errorType)
         {
             return errorType switch
             {
-                TChartErrorBarErrorType.Percentage => StatusList.f6fffcf39b98d4612937ff1e7a8c5fdf2,
-                TChartErrorBarErrorType.FixedValue => StatusList.i7aa645272a874d68a028b3053919ee1b,
-                TChartErrorBarErrorType.StdDev => StatusList.u2fbe5f477ae1424e957180dc78493eae,
-                TChartErrorBarErrorType.Custom => StatusList.o63a42e5835de4bdf982c361826802833, 
-                TChartErrorBarErrorType.StdErr => StatusList.eb2392dc109914134876af8c297458bcc,
-                TChartErrorBarErrorType.None => StatusList.o63a42e5835de4bdf982c361826802833,
+                TChartErrorBarErrorType.Percentage => TXlsxErrorValueType.f6fffcf39b98d4612937ff1e7a8c5fdf2,
+                TChartErrorBarErrorType.FixedValue => TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b,
+                TChartErrorBarErrorType.StdDev => TXlsxErrorValueType.u2fbe5f477ae1424e957180dc78493eae,
+                TChartErrorBarErrorType.Custom => TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833, 
+                TChartErrorBarErrorType.StdErr => TXlsxErrorValueType.eb2392dc109914134876af8c297458bcc,
+                TChartErrorBarErrorType.None => TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833,
 
-                _ => StatusList.o63a42e5835de4bdf982c361826802833,
+                _ => TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833,
             };
         }
 
@@ -252,15 +252,15 @@ namespace FlexCel.XlsAdapter
             };
         }
 
-        private TChartErrorBarErrorType LoadInputFile(StatusList errorType)
+        private TChartErrorBarErrorType LoadInputFile(TXlsxErrorValueType errorType)
         {
             return errorType switch
             {
-                StatusList.o63a42e5835de4bdf982c361826802833 => TChartErrorBarErrorType.Custom,
-                StatusList.i7aa645272a874d68a028b3053919ee1b => TChartErrorBarErrorType.FixedValue,
-                StatusList.f6fffcf39b98d4612937ff1e7a8c5fdf2 => TChartErrorBarErrorType.Percentage,
-                StatusList.u2fbe5f477ae1424e957180dc78493eae => TChartErrorBarErrorType.StdDev,
-                StatusList.eb2392dc109914134876af8c297458bcc => TChartErrorBarErrorType.StdErr, _ => TChartErrorBarErrorType.None,
+                TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833 => TChartErrorBarErrorType.Custom,
+                TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b => TChartErrorBarErrorType.FixedValue,
+                TXlsxErrorValueType.f6fffcf39b98d4612937ff1e7a8c5fdf2 => TChartErrorBarErrorType.Percentage,
+                TXlsxErrorValueType.u2fbe5f477ae1424e957180dc78493eae => TChartErrorBarErrorType.StdDev,
+                TXlsxErrorValueType.eb2392dc109914134876af8c297458bcc => TChartErrorBarErrorType.StdErr, _ => TChartErrorBarErrorType.None,
             };
         }
 

@@ -193,13 +193,13 @@ private FlexCel.XlsAdapter.TXlsxErrorBarType GetHitPoint() { string value = fd26
 /// <summary>
 /// A missing or unknown value type reads the same as fixedVal.
 /// </summary>
-private FlexCel.XlsAdapter.StatusList VerifyRange() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
-     switch (value) { case "cust": return FlexCel.XlsAdapter.StatusList.o63a42e5835de4bdf982c361826802833;
-       case "fixedVal": return FlexCel.XlsAdapter.StatusList.i7aa645272a874d68a028b3053919ee1b;
-       case "percentage": return FlexCel.XlsAdapter.StatusList.f6fffcf39b98d4612937ff1e7a8c5fdf2;
-       case "stdDev": return FlexCel.XlsAdapter.StatusList.u2fbe5f477ae1424e957180dc78493eae;
-       case "stdErr": return FlexCel.XlsAdapter.StatusList.eb2392dc109914134876af8c297458bcc;
-       default: return FlexCel.XlsAdapter.StatusList.i7aa645272a874d68a028b3053919ee1b; } }
+private FlexCel.XlsAdapter.TXlsxErrorValueType VerifyRange() { string value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute ("val");   fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+     switch (value) { case "cust": return FlexCel.XlsAdapter.TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833;
+       case "fixedVal": return FlexCel.XlsAdapter.TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b;
+       case "percentage": return FlexCel.XlsAdapter.TXlsxErrorValueType.f6fffcf39b98d4612937ff1e7a8c5fdf2;
+       case "stdDev": return FlexCel.XlsAdapter.TXlsxErrorValueType.u2fbe5f477ae1424e957180dc78493eae;
+       case "stdErr": return FlexCel.XlsAdapter.TXlsxErrorValueType.eb2392dc109914134876af8c297458bcc;
+       default: return FlexCel.XlsAdapter.TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b; } }
 /// <summary>
 /// Category and x-value data share one field, and value and y-value data share another, since a
 /// series uses only one name of each pair.

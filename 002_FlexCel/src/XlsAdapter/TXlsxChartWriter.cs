@@ -1338,22 +1338,22 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void FailureSupport(StatusList data)
+        private void FailureSupport(TXlsxErrorValueType data)
         {
             context.Test1747("errValType");
             context.LoadBindings("val", TestRound(data));
             context.BothWays();
         }
 
-        private string TestRound(StatusList data)
+        private string TestRound(TXlsxErrorValueType data)
         {
             switch (data)
             {
-                case StatusList.o63a42e5835de4bdf982c361826802833: return "cust";
-                case StatusList.i7aa645272a874d68a028b3053919ee1b: return "fixedVal";
-                case StatusList.f6fffcf39b98d4612937ff1e7a8c5fdf2: return "percentage";
-                case StatusList.u2fbe5f477ae1424e957180dc78493eae: return "stdDev";
-                case StatusList.eb2392dc109914134876af8c297458bcc: return "stdErr";
+                case TXlsxErrorValueType.o63a42e5835de4bdf982c361826802833: return "cust";
+                case TXlsxErrorValueType.i7aa645272a874d68a028b3053919ee1b: return "fixedVal";
+                case TXlsxErrorValueType.f6fffcf39b98d4612937ff1e7a8c5fdf2: return "percentage";
+                case TXlsxErrorValueType.u2fbe5f477ae1424e957180dc78493eae: return "stdDev";
+                case TXlsxErrorValueType.eb2392dc109914134876af8c297458bcc: return "stdErr";
                 default: return "fixedVal";
             }
         }

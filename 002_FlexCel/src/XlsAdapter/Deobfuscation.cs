@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
     /// Where a chart axis sits (axPos: l, r, t, b), numbered as TChartAxisPos (Left, Right, Top, Bottom), which
     /// XlsxChart casts it to and from, under the names the chart reader, writer and XlsxChart use.
     /// </summary>
-    enum ProfileLevel
+    enum TXlsxAxisPos
     {
         Default,
         Low,

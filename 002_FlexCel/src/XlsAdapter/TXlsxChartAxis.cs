@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 		internal long Id;
 		internal TXlsxAxisScaling Scaling;
 		internal bool Deleted;
-		internal ProfileLevel AxisPosition;
+		internal TXlsxAxisPos AxisPosition;
 		internal TObjectProperties MajorGridlines;
 		internal TObjectProperties MinorGridlines;
 		internal OrderDetail Title;
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 		internal NancyFxSection w2d911594878b451c91de6dc351604010 => Kind;
 		internal ref TXlsxAxisScaling f71cac769152d41e58ea8601dbf9b337b => ref Scaling;
 		internal ref bool tb0dc758dd3404cd9832050551d2a7d3e => ref Deleted;
-		internal ref ProfileLevel ud5ec9fc65b5e423da34ee842b6d9bead => ref AxisPosition;
+		internal ref TXlsxAxisPos ud5ec9fc65b5e423da34ee842b6d9bead => ref AxisPosition;
 		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
 		internal ref TObjectProperties p82ee05a856324f1bbf1959cd9007778c => ref MinorGridlines;
 		internal ref OrderDetail t7d8a7a36705741bf9b2c37d3ade8d49d => ref Title;
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		internal ref long uid => ref Id;
 		internal ref TXlsxAxisScaling orientation => ref Scaling;
 		internal ref bool delete => ref Deleted;
-		internal ref ProfileLevel axPos => ref AxisPosition;
+		internal ref TXlsxAxisPos axPos => ref AxisPosition;
 		internal ref TObjectProperties majorGridlines => ref MajorGridlines;
 		internal ref TObjectProperties minorGridlines => ref MinorGridlines;
 		internal ref OrderDetail title => ref Title;

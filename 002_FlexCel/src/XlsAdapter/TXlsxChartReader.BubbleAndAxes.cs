@@ -679,23 +679,23 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unknown axis positions fall back to left.
 		/// </summary>
-		private ProfileLevel SqlDecl()
+		private TXlsxAxisPos SqlDecl()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "b": return ProfileLevel.b;
+				case "b": return TXlsxAxisPos.b;
 
-				case "l": return ProfileLevel.l;
+				case "l": return TXlsxAxisPos.l;
 
-				case "r": return ProfileLevel.r;
+				case "r": return TXlsxAxisPos.r;
 
-				case "t": return ProfileLevel.t;
+				case "t": return TXlsxAxisPos.t;
 				#endregion
 
-				default: return ProfileLevel.l;
+				default: return TXlsxAxisPos.l;
 			}
 		}
 

@@ -2595,21 +2595,21 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AddDistinct(ProfileLevel data)
+        private void AddDistinct(TXlsxAxisPos data)
         {
             context.Test1747("axPos");
             context.LoadBindings("val", CopyValues(data));
             context.BothWays();
         }
 
-        private string CopyValues(ProfileLevel data)
+        private string CopyValues(TXlsxAxisPos data)
         {
             switch (data)
             {
-                case ProfileLevel.if4565d9511f74fdaad36154fa4b96cd2: return "b";
-                case ProfileLevel.gf43a7c77f136477e883d2aa0036426c5: return "l";
-                case ProfileLevel.hafe57839a7c3437880211a267a096d90: return "r";
-                case ProfileLevel.l0fe1d08333674f3690c9bd761c6e238f: return "t";
+                case TXlsxAxisPos.if4565d9511f74fdaad36154fa4b96cd2: return "b";
+                case TXlsxAxisPos.gf43a7c77f136477e883d2aa0036426c5: return "l";
+                case TXlsxAxisPos.hafe57839a7c3437880211a267a096d90: return "r";
+                case TXlsxAxisPos.l0fe1d08333674f3690c9bd761c6e238f: return "t";
                 default: return "l";
             }
         }

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
             if (axis.t7d8a7a36705741bf9b2c37d3ade8d49d == null) return null;
 
             TDataLabel c = new TDataLabel();
-            c.TextOptions = GetKeyNames(axis.t7d8a7a36705741bf9b2c37d3ade8d49d, axis.ud5ec9fc65b5e423da34ee842b6d9bead == ProfileLevel.l0fe1d08333674f3690c9bd761c6e238f || axis.ud5ec9fc65b5e423da34ee842b6d9bead == ProfileLevel.if4565d9511f74fdaad36154fa4b96cd2);
+            c.TextOptions = GetKeyNames(axis.t7d8a7a36705741bf9b2c37d3ade8d49d, axis.ud5ec9fc65b5e423da34ee842b6d9bead == TXlsxAxisPos.l0fe1d08333674f3690c9bd761c6e238f || axis.ud5ec9fc65b5e423da34ee842b6d9bead == TXlsxAxisPos.if4565d9511f74fdaad36154fa4b96cd2);
             if (axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193 != null) c.Frame = new TChartFrameOptions(new ChartLineOptions(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193.ShapeBorder), new ChartFillOptions(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193.ShapeFill), false);
             c.LinkedTo = linkedTo;
 

@@ -310,8 +310,8 @@ namespace FlexCel.XlsAdapter
 				int i = loginPage.CLIHeader.TestParam(id);
 				if (i < 0) continue;
 				TXlsxChartAxis axis = loginPage.CLIHeader.Axes[i];
-				if (axis.AxisPosition == ProfileLevel.l) axis.AxisPosition = ProfileLevel.b;
-				else if (axis.AxisPosition == ProfileLevel.b) axis.AxisPosition = ProfileLevel.l;
+				if (axis.AxisPosition == TXlsxAxisPos.l) axis.AxisPosition = TXlsxAxisPos.b;
+				else if (axis.AxisPosition == TXlsxAxisPos.b) axis.AxisPosition = TXlsxAxisPos.l;
 			}
 		}
 

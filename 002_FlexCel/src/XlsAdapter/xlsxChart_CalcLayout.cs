@@ -175,14 +175,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		ProfileLevel TryAppend(TChartAxisPos axisPos)
+		TXlsxAxisPos TryAppend(TChartAxisPos axisPos)
 		{
-			// These casts assume that ProfileLevel and TChartAxisPos share the same underlying
+			// These casts assume that TXlsxAxisPos and TChartAxisPos share the same underlying
 			// numbering; ValidPath is the inverse.
-			return (ProfileLevel)axisPos;
+			return (TXlsxAxisPos)axisPos;
 		}
 
-		TChartAxisPos ValidPath(ProfileLevel axisPos)
+		TChartAxisPos ValidPath(TXlsxAxisPos axisPos)
 		{
 			return (TChartAxisPos)axisPos;
 		}

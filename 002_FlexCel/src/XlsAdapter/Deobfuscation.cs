@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
     /// The kind of the data source of chart categories (cat, xVal), in the schema's order: multiLvlStrRef,
     /// numRef, numLit, strRef, strLit, under the names the chart reader, writer and series use.
     /// </summary>
-    enum PathUtilities
+    enum TXlsxCategoryDataKind
     {
         First,
         Second,

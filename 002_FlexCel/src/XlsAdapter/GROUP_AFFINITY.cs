@@ -180,10 +180,10 @@ namespace FlexCel.XlsAdapter
         /// Readonly and shared: TryReadAt hands the same pathUtilities to the copy instead of
         /// cloning it.
         /// </summary>
-        internal readonly PathUtilities pathUtilities;
+        internal readonly TXlsxCategoryDataKind pathUtilities;
         internal FileActions actions;
 
-        public FindByCommand(PathUtilities utilities)
+        public FindByCommand(TXlsxCategoryDataKind utilities)
         {
             pathUtilities = utilities;
         }
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal PathUtilities k75de93b216374e19a60378776065cb4c { get { return pathUtilities; } }
+        internal TXlsxCategoryDataKind k75de93b216374e19a60378776065cb4c { get { return pathUtilities; } }
         internal ref FileActions ab4386d26421541469c36793c210fb47a => ref actions;
         #endregion
     }

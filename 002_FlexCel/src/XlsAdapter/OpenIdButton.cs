@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
             cfeb7fb3c67ef485ca0d2c00ab2c92578 = null;
             if (!string.IsNullOrEmpty(series.CategoriesDefinition))
             {
-                cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.o383423224a4b48bf9645884e8c7b4480);
+                cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(TXlsxCategoryDataKind.o383423224a4b48bf9645884e8c7b4480);
                 cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxNumberRef();
                 ((TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
                 cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.CategoriesDefinition);
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
                 // or as a text cache. Only the numeric branch keeps number formats.
                 if (TXlsxChartWriter.CreateTables(series.CategoriesValues))
                 {
-                    cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6);
+                    cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(TXlsxCategoryDataKind.s7702ca9f8ef642ccabbb6d8c3739dae6);
                     cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxNumberRef();
                     TXlsxNumberRef numCategories = (TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
                     numCategories.aa5d056dca681436fa57a4de5f42958b2 = new CancelStrings();
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
                 }
                 else if (series.CategoriesValues != null)
                 {
-                    cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2);
+                    cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(TXlsxCategoryDataKind.wf76c3b9f30ca4439ad095e4f10eb8df2);
                     cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxStringRef();
                     TXlsxStringRef textCategories = (TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
                     textCategories.q1739ba4c6da441dc90069093ead0eab7 = new SquaresBrush();
@@ -460,9 +460,9 @@ namespace FlexCel.XlsAdapter
                 {
                     switch (cfeb7fb3c67ef485ca0d2c00ab2c92578.k75de93b216374e19a60378776065cb4c)
                     {
-                        case PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f:
-                        case PathUtilities.zad67ad4a0144430084233923613e4ad0:
-                        case PathUtilities.o383423224a4b48bf9645884e8c7b4480:
+                        case TXlsxCategoryDataKind.wb503cf0a4b194751be21cc548cc9bb5f:
+                        case TXlsxCategoryDataKind.zad67ad4a0144430084233923613e4ad0:
+                        case TXlsxCategoryDataKind.o383423224a4b48bf9645884e8c7b4480:
                             r.CategoriesDefinition = PseudoClass(cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a.i4b374617dd714d5a92368b5fb777c1da, names, formulaOptions);
                             break;
                         default:
@@ -646,13 +646,13 @@ namespace FlexCel.XlsAdapter
 
             switch (cfeb7fb3c67ef485ca0d2c00ab2c92578.k75de93b216374e19a60378776065cb4c)
             {
-                case PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f:
-                case PathUtilities.zad67ad4a0144430084233923613e4ad0:
-                case PathUtilities.o383423224a4b48bf9645884e8c7b4480:
+                case TXlsxCategoryDataKind.wb503cf0a4b194751be21cc548cc9bb5f:
+                case TXlsxCategoryDataKind.zad67ad4a0144430084233923613e4ad0:
+                case TXlsxCategoryDataKind.o383423224a4b48bf9645884e8c7b4480:
                     return LoadCardJson(cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a.i4b374617dd714d5a92368b5fb777c1da, xls, sheet, getFormats, ref formats, true, ref allText, includeHidden, out hidden, asArray);
-                case PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2:
+                case TXlsxCategoryDataKind.wf76c3b9f30ca4439ad095e4f10eb8df2:
                     return FindFieldInfo(((TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7, getFormats, out formats);
-                case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
+                case TXlsxCategoryDataKind.s7702ca9f8ef642ccabbb6d8c3739dae6:
                     return ApplyAndSwap(((TXlsxNumberRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2, getFormats, out formats);
             }
 

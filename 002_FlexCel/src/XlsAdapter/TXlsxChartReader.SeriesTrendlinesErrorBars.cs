@@ -215,19 +215,19 @@ private void DivisionByZero (FlexCel.XlsAdapter.OpenIdButton series) {  switch (
 /// </summary>
 private void AddSourceFile ( out FlexCel.XlsAdapter.FindByCommand data) { data = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "multiLvlStrRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.zad67ad4a0144430084233923613e4ad0);
+   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "multiLvlStrRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.zad67ad4a0144430084233923613e4ad0);
 FlexCel.XlsAdapter.TypeOfField multiLevelRef; EmitStatement (out multiLevelRef);
 data.ab4386d26421541469c36793c210fb47a = multiLevelRef;
-       break;  case "numRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.o383423224a4b48bf9645884e8c7b4480);
+       break;  case "numRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.o383423224a4b48bf9645884e8c7b4480);
 FlexCel.XlsAdapter.TXlsxNumberRef numberRef; SetRange (out numberRef);
 data.ab4386d26421541469c36793c210fb47a = numberRef;
-       break;  case "numLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6);
+       break;  case "numLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.s7702ca9f8ef642ccabbb6d8c3739dae6);
 FlexCel.XlsAdapter.TXlsxNumberRef numberLiteral; Overflow (out numberLiteral);
 data.ab4386d26421541469c36793c210fb47a = numberLiteral;
-       break;  case "strRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f);
+       break;  case "strRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.wb503cf0a4b194751be21cc548cc9bb5f);
 FlexCel.XlsAdapter.TXlsxStringRef stringRef; GetBoolValue (out stringRef);
 data.ab4386d26421541469c36793c210fb47a = stringRef;
-       break;  case "strLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2);
+       break;  case "strLit": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.wf76c3b9f30ca4439ad095e4f10eb8df2);
 FlexCel.XlsAdapter.TXlsxStringRef stringLiteral; SetTagCache (out stringLiteral);
 data.ab4386d26421541469c36793c210fb47a = stringLiteral;
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();

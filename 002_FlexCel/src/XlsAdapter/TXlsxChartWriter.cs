@@ -1370,15 +1370,15 @@ namespace FlexCel.XlsAdapter
 
             switch (data.k75de93b216374e19a60378776065cb4c)
             {
-                case PathUtilities.wb503cf0a4b194751be21cc548cc9bb5f:
-                case PathUtilities.zad67ad4a0144430084233923613e4ad0:
-                case PathUtilities.o383423224a4b48bf9645884e8c7b4480:
+                case TXlsxCategoryDataKind.wb503cf0a4b194751be21cc548cc9bb5f:
+                case TXlsxCategoryDataKind.zad67ad4a0144430084233923613e4ad0:
+                case TXlsxCategoryDataKind.o383423224a4b48bf9645884e8c7b4480:
                     ToObject(data.ab4386d26421541469c36793c210fb47a);
                     break;
-                case PathUtilities.wf76c3b9f30ca4439ad095e4f10eb8df2:
+                case TXlsxCategoryDataKind.wf76c3b9f30ca4439ad095e4f10eb8df2:
                     AutoMap("strLit", ((TXlsxStringRef)data.ab4386d26421541469c36793c210fb47a).q1739ba4c6da441dc90069093ead0eab7);
                     break;
-                case PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6:
+                case TXlsxCategoryDataKind.s7702ca9f8ef642ccabbb6d8c3739dae6:
                     TestEndObject("numLit", ((TXlsxNumberRef)data.ab4386d26421541469c36793c210fb47a).aa5d056dca681436fa57a4de5f42958b2);
                     break;
             }

@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
     /// How an of-pie chart splits its points (splitType), in the schema's order: auto (the default, which the writer
     /// leaves out as Empty), cust, percent, pos, val, under the names the chart reader and writer use.
     /// </summary>
-    enum WebParameter
+    enum TXlsxOfPieSplitType
     {
         First,
         Second,

@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
     {
         internal ValueParser Parser;
         internal double Scale = 1.5;
-        internal WebParameter Parameter;
+        internal TXlsxOfPieSplitType Parameter;
         internal double Amount;
         internal long[] Values;
         internal double Ratio = 0.75;
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal ref WebParameter x76ca0e59fb594307a545dd3fbbe38234 => ref Parameter;
+        internal ref TXlsxOfPieSplitType x76ca0e59fb594307a545dd3fbbe38234 => ref Parameter;
         internal ref ValueParser sd38c2cf4c592484cb67ad767e6ac52c8 => ref Parser;
         internal ref double q584556bbe2ae456ba2d1c60915b195bb => ref Scale;
         internal ref double n69c64aeb819146ad919d840acfaa14e3 => ref Ratio;

@@ -779,24 +779,24 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A missing or unknown split type gives the same result as "auto".
         /// </summary>
-        private WebParameter SaveChanges()
+        private TXlsxOfPieSplitType SaveChanges()
         {
             string splitType = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch (splitType)
             {
                 case "auto":
-                    return WebParameter.nc36bec74529049078805fa30a2a7e18d;
+                    return TXlsxOfPieSplitType.nc36bec74529049078805fa30a2a7e18d;
                 case "cust":
-                    return WebParameter.o2b31bfcafece433a969bde9ef5e26855;
+                    return TXlsxOfPieSplitType.o2b31bfcafece433a969bde9ef5e26855;
                 case "percent":
-                    return WebParameter.l728168699c6640fe972e652a743defff;
+                    return TXlsxOfPieSplitType.l728168699c6640fe972e652a743defff;
                 case "pos":
-                    return WebParameter.y0b4d1f70b30f41be92fe8dc916535e41;
+                    return TXlsxOfPieSplitType.y0b4d1f70b30f41be92fe8dc916535e41;
                 case "val":
-                    return WebParameter.q5566c953334c4ab886cc8cc5d7c35fc6;
+                    return TXlsxOfPieSplitType.q5566c953334c4ab886cc8cc5d7c35fc6;
                 default:
-                    return WebParameter.nc36bec74529049078805fa30a2a7e18d;
+                    return TXlsxOfPieSplitType.nc36bec74529049078805fa30a2a7e18d;
             }
         }
 

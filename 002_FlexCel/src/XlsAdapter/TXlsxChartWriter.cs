@@ -1957,12 +1957,12 @@ namespace FlexCel.XlsAdapter
             GetMimeMapping(data.x76ca0e59fb594307a545dd3fbbe38234);
             switch (data.x76ca0e59fb594307a545dd3fbbe38234)
             {
-                case WebParameter.o2b31bfcafece433a969bde9ef5e26855:
+                case TXlsxOfPieSplitType.o2b31bfcafece433a969bde9ef5e26855:
                     EnsureVisible(data.c8662f48d91af410f912ef9ed74a38b28);
                     break;
-                case WebParameter.l728168699c6640fe972e652a743defff:
-                case WebParameter.y0b4d1f70b30f41be92fe8dc916535e41:
-                case WebParameter.q5566c953334c4ab886cc8cc5d7c35fc6:
+                case TXlsxOfPieSplitType.l728168699c6640fe972e652a743defff:
+                case TXlsxOfPieSplitType.y0b4d1f70b30f41be92fe8dc916535e41:
+                case TXlsxOfPieSplitType.q5566c953334c4ab886cc8cc5d7c35fc6:
                     DisplayModal("splitPos", data.m8c060dd4b38e43379c807d8ef8c593eb);
                     break;
             }
@@ -1990,23 +1990,23 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetMimeMapping(WebParameter data)
+        private void GetMimeMapping(TXlsxOfPieSplitType data)
         {
-            if (data == WebParameter.Empty) return;
+            if (data == TXlsxOfPieSplitType.Empty) return;
             context.Test1747("splitType");
             context.LoadBindings("val", ResolveTypeId(data));
             context.BothWays();
         }
 
-        private string ResolveTypeId(WebParameter data)
+        private string ResolveTypeId(TXlsxOfPieSplitType data)
         {
             switch (data)
             {
-                case WebParameter.nc36bec74529049078805fa30a2a7e18d: return "auto";
-                case WebParameter.o2b31bfcafece433a969bde9ef5e26855: return "cust";
-                case WebParameter.l728168699c6640fe972e652a743defff: return "percent";
-                case WebParameter.y0b4d1f70b30f41be92fe8dc916535e41: return "pos";
-                case WebParameter.q5566c953334c4ab886cc8cc5d7c35fc6: return "val";
+                case TXlsxOfPieSplitType.nc36bec74529049078805fa30a2a7e18d: return "auto";
+                case TXlsxOfPieSplitType.o2b31bfcafece433a969bde9ef5e26855: return "cust";
+                case TXlsxOfPieSplitType.l728168699c6640fe972e652a743defff: return "percent";
+                case TXlsxOfPieSplitType.y0b4d1f70b30f41be92fe8dc916535e41: return "pos";
+                case TXlsxOfPieSplitType.q5566c953334c4ab886cc8cc5d7c35fc6: return "val";
                 default: return "auto";
             }
         }

@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
     /// The style of a radar chart (radarStyle): standard (the default), marker, filled, under the names the chart
     /// reader, writer and XlsxChart use.
     /// </summary>
-    enum SparkleUI
+    enum TXlsxRadarStyle
     {
         None,
         Topic,

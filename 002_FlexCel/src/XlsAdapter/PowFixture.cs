@@ -85,7 +85,7 @@ internal class PowFixture : PropertyNode
 
         return result;
     }
-    internal SparkleUI Style;
+    internal TXlsxRadarStyle Style;
     internal bool Flag;
     internal MvxColor<RawConnection> Series;
     /// <summary>
@@ -130,10 +130,10 @@ internal class PowFixture : PropertyNode
     #region Members used under their hash names
     // Each stands for the member named in its body.
     internal ref bool ta081807fc7a04681865941bcaa6e131b => ref Flag;
-    internal ref SparkleUI rb0e5862f3bc1417fa828ac44bf575c63 => ref Style;
+    internal ref TXlsxRadarStyle rb0e5862f3bc1417fa828ac44bf575c63 => ref Style;
     // XlsxChart's names: values is varyColors (the colours change with each series), RadarStyle the radar style.
     internal ref bool values => ref Flag;
-    internal ref SparkleUI RadarStyle => ref Style;
+    internal ref TXlsxRadarStyle RadarStyle => ref Style;
     internal ref MvxColor<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
     #endregion
 }

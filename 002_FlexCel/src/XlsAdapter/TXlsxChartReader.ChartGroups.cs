@@ -113,20 +113,20 @@ namespace FlexCel.XlsAdapter
         /// Maps the "val" attribute to a radar style. The attribute is read before AsJEnumerable is
         /// called. A missing or unknown value gives the same result as "standard".
         /// </summary>
-        private SparkleUI CleanMessage()
+        private TXlsxRadarStyle CleanMessage()
         {
             string style = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch (style)
             {
                 case "standard":
-                    return SparkleUI.gc13472e5923f48e8a9d394203cad6508;
+                    return TXlsxRadarStyle.gc13472e5923f48e8a9d394203cad6508;
                 case "marker":
-                    return SparkleUI.ub1758bf0e3424099aae4097dd38860e7;
+                    return TXlsxRadarStyle.ub1758bf0e3424099aae4097dd38860e7;
                 case "filled":
-                    return SparkleUI.s01261ccc9c0646e6acaac9f6f3b0d21b;
+                    return TXlsxRadarStyle.s01261ccc9c0646e6acaac9f6f3b0d21b;
                 default:
-                    return SparkleUI.gc13472e5923f48e8a9d394203cad6508;
+                    return TXlsxRadarStyle.gc13472e5923f48e8a9d394203cad6508;
             }
         }
 

@@ -2036,20 +2036,20 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void DumpObject(SparkleUI data)
+        private void DumpObject(TXlsxRadarStyle data)
         {
             context.Test1747("radarStyle");
             context.LoadBindings("val", DequeueBatch(data));
             context.BothWays();
         }
 
-        private string DequeueBatch(SparkleUI data)
+        private string DequeueBatch(TXlsxRadarStyle data)
         {
             switch (data)
             {
-                case SparkleUI.gc13472e5923f48e8a9d394203cad6508: return "standard";
-                case SparkleUI.ub1758bf0e3424099aae4097dd38860e7: return "marker";
-                case SparkleUI.s01261ccc9c0646e6acaac9f6f3b0d21b: return "filled";
+                case TXlsxRadarStyle.gc13472e5923f48e8a9d394203cad6508: return "standard";
+                case TXlsxRadarStyle.ub1758bf0e3424099aae4097dd38860e7: return "marker";
+                case TXlsxRadarStyle.s01261ccc9c0646e6acaac9f6f3b0d21b: return "filled";
                 default: return "standard";
             }
         }

@@ -50,12 +50,12 @@ namespace FlexCel.XlsAdapter
 			return new TRadarChartOptions(IsMaxima(line.AxisIds), line.values, 1, null, DataTypesTest(line.RadarStyle));
 		}
 
-		private TChartRadarStyle DataTypesTest(SparkleUI value)
+		private TChartRadarStyle DataTypesTest(TXlsxRadarStyle value)
 		{
 			switch (value)
 			{
-				case SparkleUI.MultipleCategories: return TChartRadarStyle.Marker;
-				case SparkleUI.SharedCategories: return TChartRadarStyle.Filled;
+				case TXlsxRadarStyle.MultipleCategories: return TChartRadarStyle.Marker;
+				case TXlsxRadarStyle.SharedCategories: return TChartRadarStyle.Filled;
 				default: return TChartRadarStyle.Standard;
 			}
 		}

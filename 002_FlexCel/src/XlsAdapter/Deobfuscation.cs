@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
     /// Where a value axis crosses the categories (crossBetween): between (the reader's default) or midCat, under the
     /// names the chart reader, writer and XlsxChart use.
     /// </summary>
-    enum SubClassMap
+    enum TXlsxCrossBetween
     {
         Primary,
         Secondary,

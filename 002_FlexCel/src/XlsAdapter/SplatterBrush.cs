@@ -32,7 +32,7 @@ internal class SplatterBrush : TXlsxChartAxis
     }
 
     /// <summary>Whether the other axis crosses between categories or at them (crossBetween).</summary>
-    internal SubClassMap aId;
+    internal TXlsxCrossBetween aId;
     /// <summary>
     /// Nullable so that an automatic unit, which the file leaves out, stays distinct from a value.
     /// </summary>
@@ -43,12 +43,12 @@ internal class SplatterBrush : TXlsxChartAxis
 
     #region Members used under their hash names
     // Each stands for the member named in its body.
-    internal ref SubClassMap a19265a911fa2478b9abe944573ec6a22 => ref aId;
+    internal ref TXlsxCrossBetween a19265a911fa2478b9abe944573ec6a22 => ref aId;
     internal ref double? t93a29535a5b44b6da84fbebffe3eb0e9 => ref majorUnit;
     internal ref double? id5ca9abbac904e58b5ef6cd954d1b251 => ref minorUnit;
     internal ref FileScanJob ha4e786b5162e41c9923a2adbccd2b8b9 => ref dispUnits;
     internal ref double? Major => ref majorUnit;
     internal ref double? Minor => ref minorUnit;
-    internal ref SubClassMap format => ref aId;
+    internal ref TXlsxCrossBetween format => ref aId;
     #endregion
 }

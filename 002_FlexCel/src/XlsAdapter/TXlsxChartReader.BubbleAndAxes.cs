@@ -259,19 +259,19 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unknown values fall back to between.
 		/// </summary>
-		private SubClassMap FindFunction()
+		private TXlsxCrossBetween FindFunction()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "between": return SubClassMap.between;
+				case "between": return TXlsxCrossBetween.between;
 
-				case "midCat": return SubClassMap.midCat;
+				case "midCat": return TXlsxCrossBetween.midCat;
 				#endregion
 
-				default: return SubClassMap.between;
+				default: return TXlsxCrossBetween.between;
 			}
 		}
 

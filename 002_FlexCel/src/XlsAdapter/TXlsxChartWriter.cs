@@ -2344,19 +2344,19 @@ namespace FlexCel.XlsAdapter
             EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
         }
 
-        private void BitAnd(SubClassMap value)
+        private void BitAnd(TXlsxCrossBetween value)
         {
             context.Test1747("crossBetween");
             context.LoadBindings("val", Test3436(value));
             context.BothWays();
         }
 
-        private string Test3436(SubClassMap data)
+        private string Test3436(TXlsxCrossBetween data)
         {
             switch (data)
             {
-                case SubClassMap.k593d4624ddaf40938719d8d35056c61a: return "between";
-                case SubClassMap.w80469504c7c6418486614647906a2917: return "midCat";
+                case TXlsxCrossBetween.k593d4624ddaf40938719d8d35056c61a: return "between";
+                case TXlsxCrossBetween.w80469504c7c6418486614647906a2917: return "midCat";
                 default: return "between";
             }
         }

@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
             var result = (axis as SplatterBrush);
             // Any axis that is not a SplatterBrush counts as true; only a SplatterBrush is tested
             // against the field.
-            return result == null || result.a19265a911fa2478b9abe944573ec6a22 == SubClassMap.k593d4624ddaf40938719d8d35056c61a;
+            return result == null || result.a19265a911fa2478b9abe944573ec6a22 == TXlsxCrossBetween.k593d4624ddaf40938719d8d35056c61a;
         }
 
         private TFlxChartFont SetClusterDns(TShapeTextBody textProps, TFlxChartFont defaultFont)

@@ -10,16 +10,16 @@ namespace FlexCel.XlsAdapter
 	public partial class XlsxChart: XlsBaseChart
 	{
 		#region Axes
-		SubClassMap FromRgba(TBaseAxis axis)
+		TXlsxCrossBetween FromRgba(TBaseAxis axis)
 		{
 			// A null RangeOptions counts as the non-between layout, as does any axis that is not a
 			// category axis.
 			if (axis is TCategoryAxis category && category.RangeOptions != null && category.RangeOptions.ValueAxisBetweenCategories)
 			{
-				return SubClassMap.k593d4624ddaf40938719d8d35056c61a;
+				return TXlsxCrossBetween.k593d4624ddaf40938719d8d35056c61a;
 			}
 
-			return SubClassMap.w80469504c7c6418486614647906a2917;
+			return TXlsxCrossBetween.w80469504c7c6418486614647906a2917;
 		}
 
 		void TransformCall(TXlsxChartAxis xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)

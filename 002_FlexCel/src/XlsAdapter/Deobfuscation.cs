@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 	/// How a picture fills a chart element (pictureFormat), in the schema's order: stretch, stack, stackScale, under the
 	/// names the chart reader (TXlsxChartReader) and writer (TXlsxChartWriter) use.
 	/// </summary>
-	enum OutlookService
+	enum TXlsxPictureFormat
     {
         Basic,
         Standard,

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		internal bool FirstFlag;
 		internal bool SecondFlag;
 		internal bool ThirdFlag;
-		internal OutlookService Service;
+		internal TXlsxPictureFormat Service;
 		internal double Value;
 
 		#region Members used under their hash names
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool gca418bb502a94009b57a5d99b32c2741 => ref FirstFlag;
 		internal ref bool m531f73d4f6554cc0a8510a3b7c8fd3b9 => ref SecondFlag;
 		internal ref bool i799ec034f48547c5bd3d4a750ea72d68 => ref ThirdFlag;
-		internal ref OutlookService ke5fc2af2e02542f185c78ddc94039c03 => ref Service;
+		internal ref TXlsxPictureFormat ke5fc2af2e02542f185c78ddc94039c03 => ref Service;
 		internal ref double s81f4bf84bb9c4241b1346d735f422d64 => ref Value;
 		#endregion
 	}

@@ -665,20 +665,20 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Any unrecognised or missing value falls back to the same member as "stretch".
         /// </summary>
-        private OutlookService GetIcon()
+        private TXlsxPictureFormat GetIcon()
         {
             var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch(value)
             {
                     case "stretch":
-                        return OutlookService.h7da0cc1783d14d17b810eaf36d1b7d52;
+                        return TXlsxPictureFormat.h7da0cc1783d14d17b810eaf36d1b7d52;
                     case "stack":
-                        return OutlookService.y96a783b321f94aaf8b21d8fd7b698802;
+                        return TXlsxPictureFormat.y96a783b321f94aaf8b21d8fd7b698802;
                     case "stackScale":
-                        return OutlookService.d780f353459bb49c6a2b71f54bbe1c483;
+                        return TXlsxPictureFormat.d780f353459bb49c6a2b71f54bbe1c483;
                     default:
-                        return OutlookService.h7da0cc1783d14d17b810eaf36d1b7d52;
+                        return TXlsxPictureFormat.h7da0cc1783d14d17b810eaf36d1b7d52;
             }
         }
         /// <summary>

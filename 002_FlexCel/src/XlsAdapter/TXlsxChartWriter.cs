@@ -911,7 +911,7 @@ namespace FlexCel.XlsAdapter
             ResolveForIL("applyToEnd", data.i799ec034f48547c5bd3d4a750ea72d68);
 
             UpdateCalendar(data.ke5fc2af2e02542f185c78ddc94039c03);
-            if (data.ke5fc2af2e02542f185c78ddc94039c03 == OutlookService.d780f353459bb49c6a2b71f54bbe1c483)
+            if (data.ke5fc2af2e02542f185c78ddc94039c03 == TXlsxPictureFormat.d780f353459bb49c6a2b71f54bbe1c483)
             {
                 double u = data.s81f4bf84bb9c4241b1346d735f422d64 < 0.0 ? 0.0 : data.s81f4bf84bb9c4241b1346d735f422d64;
                 DisplayModal("pictureStackUnit", u);
@@ -920,7 +920,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void UpdateCalendar(OutlookService pictureFormat)
+        private void UpdateCalendar(TXlsxPictureFormat pictureFormat)
         {
             context.Test1747("pictureFormat");
 
@@ -929,13 +929,13 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private string HasBodyData(OutlookService data)
+        private string HasBodyData(TXlsxPictureFormat data)
         {
             switch (data)
             {
-                case OutlookService.h7da0cc1783d14d17b810eaf36d1b7d52: return "stretch";
-                case OutlookService.y96a783b321f94aaf8b21d8fd7b698802: return "stack";
-                case OutlookService.d780f353459bb49c6a2b71f54bbe1c483: return "stackScale";
+                case TXlsxPictureFormat.h7da0cc1783d14d17b810eaf36d1b7d52: return "stretch";
+                case TXlsxPictureFormat.y96a783b321f94aaf8b21d8fd7b698802: return "stack";
+                case TXlsxPictureFormat.d780f353459bb49c6a2b71f54bbe1c483: return "stackScale";
                 default: return "stretch";
             }
         }

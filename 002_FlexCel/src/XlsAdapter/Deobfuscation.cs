@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
     /// How the labels of a category axis are aligned (lblAlgn), in the schema's order: ctr (the default), l, r, under the
     /// names the chart reader and writer use.
     /// </summary>
-    enum LayerPosition
+    enum TXlsxLabelAlign
     {
         Back,
         Middle,

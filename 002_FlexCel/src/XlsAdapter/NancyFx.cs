@@ -27,7 +27,7 @@ internal class SystemRoles : TXlsxChartAxis
         return result;
     }
     internal bool FirstFlag;
-    internal LayerPosition Position;
+    internal TXlsxLabelAlign Position;
     internal double Value;
     /// <summary>
     /// Nullable so that an absent id stays distinct from an id of zero.
@@ -39,7 +39,7 @@ internal class SystemRoles : TXlsxChartAxis
     #region Members used under their hash names
     // Each stands for the member named in its body.
     internal ref bool v2a832113df9a45dfb4d0c26c1c9cca51 => ref FirstFlag;
-    internal ref LayerPosition h15a0364cdc88410882625882c5954977 => ref Position;
+    internal ref TXlsxLabelAlign h15a0364cdc88410882625882c5954977 => ref Position;
     internal ref double i6890e5893372446282fad1aaabc946ee => ref Value;
     internal ref long? vf61d9582f3bc4607bf55ba7e2ff9e44f => ref FirstId;
     internal ref long? h271a4bd45b34419daba0431b4f1a6325 => ref SecondId;
@@ -48,7 +48,7 @@ internal class SystemRoles : TXlsxChartAxis
 
     #region The same members under the names of the chart reader (the catAx elements) and of XlsxChart
     internal ref bool auto => ref FirstFlag;
-    internal ref LayerPosition lblAlgn => ref Position;
+    internal ref TXlsxLabelAlign lblAlgn => ref Position;
     internal ref double lblOffset => ref Value;
     internal ref long? tickLblSkip => ref FirstId;
     internal ref long? tickMarkSkip => ref SecondId;

@@ -424,21 +424,21 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unknown alignment values fall back to centered.
 		/// </summary>
-		private LayerPosition FindChildren()
+		private TXlsxLabelAlign FindChildren()
 		{
 			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
 			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "ctr": return LayerPosition.ctr;
+				case "ctr": return TXlsxLabelAlign.ctr;
 
-				case "l": return LayerPosition.l;
+				case "l": return TXlsxLabelAlign.l;
 
-				case "r": return LayerPosition.r;
+				case "r": return TXlsxLabelAlign.r;
 				#endregion
 
-				default: return LayerPosition.ctr;
+				default: return TXlsxLabelAlign.ctr;
 			}
 		}
 

@@ -2437,20 +2437,20 @@ namespace FlexCel.XlsAdapter
             EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
         }
 
-        private void GetSentences2(LayerPosition data)
+        private void GetSentences2(TXlsxLabelAlign data)
         {
             context.Test1747("lblAlgn");
             context.LoadBindings("val", IsCheckIntent(data));
             context.BothWays();
         }
 
-        private string IsCheckIntent(LayerPosition data)
+        private string IsCheckIntent(TXlsxLabelAlign data)
         {
             switch (data)
             {
-                case LayerPosition.mf1edd302f95d4ace952d2b6326fc4057: return "ctr";
-                case LayerPosition.a544833ccb3774ca4844f666f08f07260: return "l";
-                case LayerPosition.q9714da8094e84c4bbb0c21072a33beda: return "r";
+                case TXlsxLabelAlign.mf1edd302f95d4ace952d2b6326fc4057: return "ctr";
+                case TXlsxLabelAlign.a544833ccb3774ca4844f666f08f07260: return "l";
+                case TXlsxLabelAlign.q9714da8094e84c4bbb0c21072a33beda: return "r";
                 default: return "ctr";
             }
         }

@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The kind of an of-pie chart (ofPieType): pie (the default) or bar, under the names the chart reader and writer use.
 	/// </summary>
-	enum ValueParser
+	enum TXlsxOfPieType
     {
         Default,
         Alternate,

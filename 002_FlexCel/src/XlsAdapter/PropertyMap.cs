@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 
     internal class AnalysisMode : RecurExpr
     {
-        internal ValueParser Parser;
+        internal TXlsxOfPieType Parser;
         internal double Scale = 1.5;
         internal TXlsxOfPieSplitType Parameter;
         internal double Amount;
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref TXlsxOfPieSplitType x76ca0e59fb594307a545dd3fbbe38234 => ref Parameter;
-        internal ref ValueParser sd38c2cf4c592484cb67ad767e6ac52c8 => ref Parser;
+        internal ref TXlsxOfPieType sd38c2cf4c592484cb67ad767e6ac52c8 => ref Parser;
         internal ref double q584556bbe2ae456ba2d1c60915b195bb => ref Scale;
         internal ref double n69c64aeb819146ad919d840acfaa14e3 => ref Ratio;
         internal ref double m8c060dd4b38e43379c807d8ef8c593eb => ref Amount;

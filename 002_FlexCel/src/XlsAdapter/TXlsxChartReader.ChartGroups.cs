@@ -761,18 +761,18 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A missing or unknown type gives the same result as "pie".
         /// </summary>
-        private ValueParser ToAction()
+        private TXlsxOfPieType ToAction()
         {
             string pieType = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
             switch (pieType)
             {
                 case "pie":
-                    return ValueParser.c7913c8d3c66d48e088c43a08c18545cb;
+                    return TXlsxOfPieType.c7913c8d3c66d48e088c43a08c18545cb;
                 case "bar":
-                    return ValueParser.xe8d3f76e71d1425e9605f6fc0daf8d59;
+                    return TXlsxOfPieType.xe8d3f76e71d1425e9605f6fc0daf8d59;
                 default:
-                    return ValueParser.c7913c8d3c66d48e088c43a08c18545cb;
+                    return TXlsxOfPieType.c7913c8d3c66d48e088c43a08c18545cb;
             }
         }
 

@@ -1973,19 +1973,19 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void ReadMemory(ValueParser data)
+        private void ReadMemory(TXlsxOfPieType data)
         {
             context.Test1747("ofPieType");
             context.LoadBindings("val", TimeSpanTest(data));
             context.BothWays();
         }
 
-        private string TimeSpanTest(ValueParser data)
+        private string TimeSpanTest(TXlsxOfPieType data)
         {
             switch (data)
             {
-                case ValueParser.c7913c8d3c66d48e088c43a08c18545cb: return "pie";
-                case ValueParser.xe8d3f76e71d1425e9605f6fc0daf8d59: return "bar";
+                case TXlsxOfPieType.c7913c8d3c66d48e088c43a08c18545cb: return "pie";
+                case TXlsxOfPieType.xe8d3f76e71d1425e9605f6fc0daf8d59: return "bar";
                 default: return "pie";
             }
         }

@@ -583,7 +583,7 @@ namespace FlexCel.XlsAdapter
         HasQuery = 61730,
     }
 
-    internal enum RunBuilder : int
+    internal enum TXlsxUriKind : int
     {
         LineTrackers = 0,
         MaxBlockNumber = 1,

@@ -275,64 +275,64 @@ namespace FlexCel.XlsAdapter
           RtlPlugin result = new RtlPlugin(isStrict);
             
             // Each call stores the full name in a field, maps name to kind in ExSubject and kind
-            // to name in LocationPrompt; every RunBuilder value used must be below 43, the array
+            // to name in LocationPrompt; every TXlsxUriKind value used must be below 43, the array
             // size.
-            DoOneTimeSetUp(spreadsheetNs + CachedText, ref result.TestModelJson, result.ExSubject, result.LocationPrompt, RunBuilder.LineTrackers);
-            DoOneTimeSetUp(officeDocumentNs + ConsumerLabel, ref result.NextFireTime, result.ExSubject, result.LocationPrompt, RunBuilder.MaxBlockNumber);
-            DoOneTimeSetUp(officeDocumentNs + FlushTimer, ref result.Watch, result.ExSubject, result.LocationPrompt, RunBuilder.SignOutCalled);
-            DoOneTimeSetUp(officeDocumentNs + Filler, ref result.Sequences, result.ExSubject, result.LocationPrompt, RunBuilder.ConfigLoaded);
-			DoOneTimeSetUp(officeDocumentNs + InnerBinder, ref result.DarkYellow, result.ExSubject, result.LocationPrompt, RunBuilder.AbStreams);
-            DoOneTimeSetUp(officeDocumentNs + Codec, ref result.Spreadsheets, result.ExSubject, result.LocationPrompt, RunBuilder.Postpend);
-			DoOneTimeSetUp(officeDocumentNs + ChatWrite, ref result.RedirectUri, result.ExSubject, result.LocationPrompt, RunBuilder.TryExpr);
-			DoOneTimeSetUp(officeDocumentNs + Initialize, ref result.EnumScope, result.ExSubject, result.LocationPrompt, RunBuilder.ParseError);
-			DoOneTimeSetUp(officeDocumentNs + HasHeight, ref result.ObjectDef, result.ExSubject, result.LocationPrompt, RunBuilder.Outlook);
+            DoOneTimeSetUp(spreadsheetNs + CachedText, ref result.TestModelJson, result.ExSubject, result.LocationPrompt, TXlsxUriKind.LineTrackers);
+            DoOneTimeSetUp(officeDocumentNs + ConsumerLabel, ref result.NextFireTime, result.ExSubject, result.LocationPrompt, TXlsxUriKind.MaxBlockNumber);
+            DoOneTimeSetUp(officeDocumentNs + FlushTimer, ref result.Watch, result.ExSubject, result.LocationPrompt, TXlsxUriKind.SignOutCalled);
+            DoOneTimeSetUp(officeDocumentNs + Filler, ref result.Sequences, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ConfigLoaded);
+			DoOneTimeSetUp(officeDocumentNs + InnerBinder, ref result.DarkYellow, result.ExSubject, result.LocationPrompt, TXlsxUriKind.AbStreams);
+            DoOneTimeSetUp(officeDocumentNs + Codec, ref result.Spreadsheets, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Postpend);
+			DoOneTimeSetUp(officeDocumentNs + ChatWrite, ref result.RedirectUri, result.ExSubject, result.LocationPrompt, TXlsxUriKind.TryExpr);
+			DoOneTimeSetUp(officeDocumentNs + Initialize, ref result.EnumScope, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ParseError);
+			DoOneTimeSetUp(officeDocumentNs + HasHeight, ref result.ObjectDef, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Outlook);
             
-            DoOneTimeSetUp(drawingNs + VersionKey, ref result.PingByte, result.ExSubject, result.LocationPrompt, RunBuilder.Value3);
-            DoOneTimeSetUp(drawingNs + BlendOp, ref result.HeightTree, result.ExSubject, result.LocationPrompt, RunBuilder.DecoratedDao);
+            DoOneTimeSetUp(drawingNs + VersionKey, ref result.PingByte, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Value3);
+            DoOneTimeSetUp(drawingNs + BlendOp, ref result.HeightTree, result.ExSubject, result.LocationPrompt, TXlsxUriKind.DecoratedDao);
             
-			DoOneTimeSetUp(drawingNs + NewInfoCard, ref result.Reserved, result.ExSubject, result.LocationPrompt, RunBuilder.Input);
-			DoOneTimeSetUp(drawingNs + PostTitleBox, ref result.ExecutionCount, result.ExSubject, result.LocationPrompt, RunBuilder.ContextKey);
-			DoOneTimeSetUp(officeDocumentNs + Cloner, ref result.TmpPath, result.ExSubject, result.LocationPrompt, RunBuilder.DirectoryName);
+			DoOneTimeSetUp(drawingNs + NewInfoCard, ref result.Reserved, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Input);
+			DoOneTimeSetUp(drawingNs + PostTitleBox, ref result.ExecutionCount, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ContextKey);
+			DoOneTimeSetUp(officeDocumentNs + Cloner, ref result.TmpPath, result.ExSubject, result.LocationPrompt, TXlsxUriKind.DirectoryName);
 
-            DoOneTimeSetUp(officeDocumentNs + UNSAFE, ref result.Calendars, result.ExSubject, result.LocationPrompt, RunBuilder.Terminal);
-            DoOneTimeSetUp(officeDocumentNs + Newline, ref result.Cres2, result.ExSubject, result.LocationPrompt, RunBuilder.Include);
-			DoOneTimeSetUp(officeDocumentNs + PRIME4, ref result.BlobsElement, result.ExSubject, result.LocationPrompt, RunBuilder.FirstStatement);
+            DoOneTimeSetUp(officeDocumentNs + UNSAFE, ref result.Calendars, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Terminal);
+            DoOneTimeSetUp(officeDocumentNs + Newline, ref result.Cres2, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Include);
+			DoOneTimeSetUp(officeDocumentNs + PRIME4, ref result.BlobsElement, result.ExSubject, result.LocationPrompt, TXlsxUriKind.FirstStatement);
 
 			// Extended and custom property names are passed in because they are spelled
 			// differently per variant; with the transitional root and "extended-properties", this
 			// gives ".../officeDocument/2006/extended-properties" and
 			// ".../officeDocument/2006/relationships/extended-properties".
-			DoOneTimeSetUp(officeDocumentNs + extendedPropertiesName, ref result.Written2, result.ExSubject, result.LocationPrompt, RunBuilder.TextName);
-            DoOneTimeSetUp(officeDocumentNs + "relationships/" + extendedPropertiesName, ref result.StdErr, result.ExSubject, result.LocationPrompt, RunBuilder.FieldPtr);
-			DoOneTimeSetUp(officeDocumentNs + RealNameOffset, ref result.VirtualSize, result.ExSubject, result.LocationPrompt, RunBuilder.ChannelTypeTcp);
-			DoOneTimeSetUp(officeDocumentNs + customPropertiesName, ref result.UsersColumns, result.ExSubject, result.LocationPrompt, RunBuilder.Messenger);
-            DoOneTimeSetUp(officeDocumentNs + "relationships/" + customPropertiesName, ref result.SwitchProxy, result.ExSubject, result.LocationPrompt, RunBuilder.LoopSym);
-			DoOneTimeSetUp(officeDocumentNs + Hseparator2, ref result.NormalPosition, result.ExSubject, result.LocationPrompt, RunBuilder.Phrase);
-			DoOneTimeSetUp(officeDocumentNs + BuildContent, ref result.OldAuthors, result.ExSubject, result.LocationPrompt, RunBuilder.MultiPolygon);
-			DoOneTimeSetUp(officeDocumentNs + NameTerminator, ref result.EmailTypeUri, result.ExSubject, result.LocationPrompt, RunBuilder.Aggregates);
-            DoOneTimeSetUp(officeDocumentNs + IsPost, ref result.Queryable, result.ExSubject, result.LocationPrompt, RunBuilder.Liquid);
-            DoOneTimeSetUp(officeDocumentNs + StandAlone, ref result.EdgeStatus, result.ExSubject, result.LocationPrompt, RunBuilder.NameOfMonth);
-			DoOneTimeSetUp(officeDocumentNs + GrfMode, ref result.LoopEntryPoint, result.ExSubject, result.LocationPrompt, RunBuilder.Exceptions);
-            DoOneTimeSetUp(officeDocumentNs + Alternate, ref result.UriTemplate, result.ExSubject, result.LocationPrompt, RunBuilder.DefAttribute);
+			DoOneTimeSetUp(officeDocumentNs + extendedPropertiesName, ref result.Written2, result.ExSubject, result.LocationPrompt, TXlsxUriKind.TextName);
+            DoOneTimeSetUp(officeDocumentNs + "relationships/" + extendedPropertiesName, ref result.StdErr, result.ExSubject, result.LocationPrompt, TXlsxUriKind.FieldPtr);
+			DoOneTimeSetUp(officeDocumentNs + RealNameOffset, ref result.VirtualSize, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ChannelTypeTcp);
+			DoOneTimeSetUp(officeDocumentNs + customPropertiesName, ref result.UsersColumns, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Messenger);
+            DoOneTimeSetUp(officeDocumentNs + "relationships/" + customPropertiesName, ref result.SwitchProxy, result.ExSubject, result.LocationPrompt, TXlsxUriKind.LoopSym);
+			DoOneTimeSetUp(officeDocumentNs + Hseparator2, ref result.NormalPosition, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Phrase);
+			DoOneTimeSetUp(officeDocumentNs + BuildContent, ref result.OldAuthors, result.ExSubject, result.LocationPrompt, TXlsxUriKind.MultiPolygon);
+			DoOneTimeSetUp(officeDocumentNs + NameTerminator, ref result.EmailTypeUri, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Aggregates);
+            DoOneTimeSetUp(officeDocumentNs + IsPost, ref result.Queryable, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Liquid);
+            DoOneTimeSetUp(officeDocumentNs + StandAlone, ref result.EdgeStatus, result.ExSubject, result.LocationPrompt, TXlsxUriKind.NameOfMonth);
+			DoOneTimeSetUp(officeDocumentNs + GrfMode, ref result.LoopEntryPoint, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Exceptions);
+            DoOneTimeSetUp(officeDocumentNs + Alternate, ref result.UriTemplate, result.ExSubject, result.LocationPrompt, TXlsxUriKind.DefAttribute);
             // Reuses the already built main spreadsheet namespace, so this must stay after the
             // first call that sets TestModelJson; moved earlier, it would register null and
             // ExSubject would throw.
-            DoOneTimeSetUp(result.TestModelJson, ref result.Tablename, result.ExSubject, result.LocationPrompt, RunBuilder.MemberNames);
-            DoOneTimeSetUp(officeDocumentNs + Chars, ref result.ParsedFiles, result.ExSubject, result.LocationPrompt, RunBuilder.MyInputHandler);
-            DoOneTimeSetUp(officeDocumentNs + DefaultVersion, ref result.LineMiddle, result.ExSubject, result.LocationPrompt, RunBuilder.VerFEMinor);
-			DoOneTimeSetUp(officeDocumentNs + ClaimedIdLabel, ref result.StartElement, result.ExSubject, result.LocationPrompt, RunBuilder.PackSize);
-			DoOneTimeSetUp(officeDocumentNs + SimpleHTML200, ref result.PreviousPoint, result.ExSubject, result.LocationPrompt, RunBuilder.Watcher);
-			DoOneTimeSetUp(officeDocumentNs + Forwarded, ref result.V10aVersion, result.ExSubject, result.LocationPrompt, RunBuilder.SessionKey);
-			DoOneTimeSetUp(officeDocumentNs + StepComplete, ref result.EventsXml, result.ExSubject, result.LocationPrompt, RunBuilder.ElementName);
-            DoOneTimeSetUp(officeDocumentNs + TempDir, ref result.PQQPTermType, result.ExSubject, result.LocationPrompt, RunBuilder.StartValue);
-			DoOneTimeSetUp(officeDocumentNs + DwHighDateTime, ref result.LaunchCount, result.ExSubject, result.LocationPrompt, RunBuilder.Scanners);
-			DoOneTimeSetUp(officeDocumentNs + NameOfDay, ref result.Internal, result.ExSubject, result.LocationPrompt, RunBuilder.CompleteLast);
-			DoOneTimeSetUp(officeDocumentNs + DesaturateOp, ref result.BytesToSkip, result.ExSubject, result.LocationPrompt, RunBuilder.Types);
+            DoOneTimeSetUp(result.TestModelJson, ref result.Tablename, result.ExSubject, result.LocationPrompt, TXlsxUriKind.MemberNames);
+            DoOneTimeSetUp(officeDocumentNs + Chars, ref result.ParsedFiles, result.ExSubject, result.LocationPrompt, TXlsxUriKind.MyInputHandler);
+            DoOneTimeSetUp(officeDocumentNs + DefaultVersion, ref result.LineMiddle, result.ExSubject, result.LocationPrompt, TXlsxUriKind.VerFEMinor);
+			DoOneTimeSetUp(officeDocumentNs + ClaimedIdLabel, ref result.StartElement, result.ExSubject, result.LocationPrompt, TXlsxUriKind.PackSize);
+			DoOneTimeSetUp(officeDocumentNs + SimpleHTML200, ref result.PreviousPoint, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Watcher);
+			DoOneTimeSetUp(officeDocumentNs + Forwarded, ref result.V10aVersion, result.ExSubject, result.LocationPrompt, TXlsxUriKind.SessionKey);
+			DoOneTimeSetUp(officeDocumentNs + StepComplete, ref result.EventsXml, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ElementName);
+            DoOneTimeSetUp(officeDocumentNs + TempDir, ref result.PQQPTermType, result.ExSubject, result.LocationPrompt, TXlsxUriKind.StartValue);
+			DoOneTimeSetUp(officeDocumentNs + DwHighDateTime, ref result.LaunchCount, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Scanners);
+			DoOneTimeSetUp(officeDocumentNs + NameOfDay, ref result.Internal, result.ExSubject, result.LocationPrompt, TXlsxUriKind.CompleteLast);
+			DoOneTimeSetUp(officeDocumentNs + DesaturateOp, ref result.BytesToSkip, result.ExSubject, result.LocationPrompt, TXlsxUriKind.Types);
             
             // The thumbnail relationship hangs off the package root rather than the office
             // document root.
-            DoOneTimeSetUp(packageNs + IsOutOfBrowser, ref result.ExistingUrls, result.ExSubject, result.LocationPrompt, RunBuilder.VimDataImpl);
-            DoOneTimeSetUp(officeDocumentNs + PrintDupVar, ref result.NewPageBlob, result.ExSubject, result.LocationPrompt, RunBuilder.ContextName);
+            DoOneTimeSetUp(packageNs + IsOutOfBrowser, ref result.ExistingUrls, result.ExSubject, result.LocationPrompt, TXlsxUriKind.VimDataImpl);
+            DoOneTimeSetUp(officeDocumentNs + PrintDupVar, ref result.NewPageBlob, result.ExSubject, result.LocationPrompt, TXlsxUriKind.ContextName);
 
            return result;
         }
@@ -341,16 +341,16 @@ namespace FlexCel.XlsAdapter
         /// If two calls produce the same name, ExSubject keeps the last kind written; if two calls
         /// share a kind, LocationPrompt keeps the last name written.
         /// </summary>
-        private static void DoOneTimeSetUp(string value, ref string target, System.Collections.Generic.Dictionary<string, RunBuilder> kindByName, string[] nameByKind, RunBuilder kind)
+        private static void DoOneTimeSetUp(string value, ref string target, System.Collections.Generic.Dictionary<string, TXlsxUriKind> kindByName, string[] nameByKind, TXlsxUriKind kind)
         {
             target = value;
             kindByName[target] = kind;
             nameByKind[(int)kind] = target;
         }
 
-        private readonly System.Collections.Generic.Dictionary<string, RunBuilder> ExSubject = new System.Collections.Generic.Dictionary<string, RunBuilder>(); 
+        private readonly System.Collections.Generic.Dictionary<string, TXlsxUriKind> ExSubject = new System.Collections.Generic.Dictionary<string, TXlsxUriKind>(); 
 	    /// <summary>
-	    /// Indexed by RunBuilder value; kinds never registered stay null, so a lookup through them
+	    /// Indexed by TXlsxUriKind value; kinds never registered stay null, so a lookup through them
 	    /// yields null rather than an empty string.
 	    /// </summary>
 	    private readonly string[] LocationPrompt = new string[43];
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static string AddMany(string transitionalName)
         {
-            RunBuilder kind;
+            TXlsxUriKind kind;
             if (!ReturnUrlKey.ExSubject.TryGetValue(transitionalName, out kind)) return "";
             return BasePriority.LocationPrompt[(int)kind];
         }
@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static string ParseKeywords(string strictName)
         {
-            RunBuilder kind;
+            TXlsxUriKind kind;
             if (!BasePriority.ExSubject.TryGetValue(strictName, out kind)) return "";
             return ReturnUrlKey.LocationPrompt[(int)kind];
         }

@@ -27,13 +27,13 @@ namespace FlexCel.XlsAdapter
 		private const string InlineKeyword = "http://purl.oclc.org/ooxml/officeDocument/";
 
 		/// <summary>
-		/// Maps a full address to its RunBuilder key so an address read from a file can be
+		/// Maps a full address to its TXlsxUriKind key so an address read from a file can be
 		/// identified. A later entry with the same address string overwrites the earlier key, so
 		/// each address must be unique within one dialect.
 		/// </summary>
-		private readonly Dictionary<String, RunBuilder> IndexOfPath = new Dictionary<string, RunBuilder>();
+		private readonly Dictionary<String, TXlsxUriKind> IndexOfPath = new Dictionary<string, TXlsxUriKind>();
         /// <summary>
-        /// Reverse of IndexOfPath, indexed by the integer value of RunBuilder. Every RunBuilder
+        /// Reverse of IndexOfPath, indexed by the integer value of TXlsxUriKind. Every TXlsxUriKind
         /// value passed to NewNonce must be between 0 and 42, or the store throws
         /// IndexOutOfRangeException while the static instances are built.
         /// </summary>
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Transitional dialect set. It must pass its bases in the same positions as the strict set
-        /// so that both sets hold the same RunBuilder keys, which InfoMessage and BatchInsert rely
+        /// so that both sets hold the same TXlsxUriKind keys, which InfoMessage and BatchInsert rely
         /// on.
         /// </summary>
         private static readonly SetReader SpinOutLow = TryReadNull(false,
@@ -329,67 +329,67 @@ namespace FlexCel.XlsAdapter
         /// main base, WasSuccessful the office document base, FontFamily the drawing base and
         /// IsPublic the package base. Converted and TargetFolder are the custom and extended
         /// property names that differ between dialects. Each NewNonce call fills one public field
-        /// and both lookup directions under a single RunBuilder key.
+        /// and both lookup directions under a single TXlsxUriKind key.
         /// </summary>
         private static SetReader TryReadNull(bool Booking, string SmallInteger, string WasSuccessful, string FontFamily, string IsPublic,
             string Converted, string TargetFolder)
         {
             // Booking is stored in CheckContent; it is true only for the strict set.
             SetReader Result = new SetReader(Booking);
-			NewNonce(SmallInteger + BindingMap, ref Result.MacroKey, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.LineTrackers);
-			NewNonce(WasSuccessful + WriteAs, ref Result.TheValues, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.MaxBlockNumber);
-			NewNonce(WasSuccessful + TrsutedAuth, ref Result.AllCommands, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.SignOutCalled);
-			NewNonce(WasSuccessful + Compgenx, ref Result.TYPEDBYREF, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ConfigLoaded);
-			NewNonce(WasSuccessful + XmlOpenTag, ref Result.Pragma, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.AbStreams);
-			NewNonce(WasSuccessful + ContextType, ref Result.AtLineStart, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Postpend);
-			NewNonce(WasSuccessful + SimpleTypeName, ref Result.Detailed, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.TryExpr);
-			NewNonce(WasSuccessful + Parmcount, ref Result.Emit2StreamId, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ParseError);
-			NewNonce(WasSuccessful + InsertQuery, ref Result.Useragent, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Outlook);
-			NewNonce(FontFamily + BindingMap, ref Result.DataStore, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Value3);
-			NewNonce(FontFamily + NElectrons, ref Result.PipelineKey, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.DecoratedDao);
-			NewNonce(FontFamily + PftNonZero, ref Result.AllNodes, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Input);
-			NewNonce(FontFamily + MimeMapping, ref Result.GroupByMap, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ContextKey);
-			NewNonce(WasSuccessful + Signers, ref Result.InsertOrMerge, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.DirectoryName);
-			NewNonce(WasSuccessful + ValidHmac, ref Result.JobtypeField, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Terminal);
-			NewNonce(WasSuccessful + Deserializer, ref Result.TemplateFiles, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Include);
-			NewNonce(WasSuccessful + LeasedValue, ref Result.BoundaryName, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.FirstStatement);
+			NewNonce(SmallInteger + BindingMap, ref Result.MacroKey, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.LineTrackers);
+			NewNonce(WasSuccessful + WriteAs, ref Result.TheValues, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.MaxBlockNumber);
+			NewNonce(WasSuccessful + TrsutedAuth, ref Result.AllCommands, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.SignOutCalled);
+			NewNonce(WasSuccessful + Compgenx, ref Result.TYPEDBYREF, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ConfigLoaded);
+			NewNonce(WasSuccessful + XmlOpenTag, ref Result.Pragma, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.AbStreams);
+			NewNonce(WasSuccessful + ContextType, ref Result.AtLineStart, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Postpend);
+			NewNonce(WasSuccessful + SimpleTypeName, ref Result.Detailed, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.TryExpr);
+			NewNonce(WasSuccessful + Parmcount, ref Result.Emit2StreamId, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ParseError);
+			NewNonce(WasSuccessful + InsertQuery, ref Result.Useragent, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Outlook);
+			NewNonce(FontFamily + BindingMap, ref Result.DataStore, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Value3);
+			NewNonce(FontFamily + NElectrons, ref Result.PipelineKey, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.DecoratedDao);
+			NewNonce(FontFamily + PftNonZero, ref Result.AllNodes, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Input);
+			NewNonce(FontFamily + MimeMapping, ref Result.GroupByMap, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ContextKey);
+			NewNonce(WasSuccessful + Signers, ref Result.InsertOrMerge, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.DirectoryName);
+			NewNonce(WasSuccessful + ValidHmac, ref Result.JobtypeField, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Terminal);
+			NewNonce(WasSuccessful + Deserializer, ref Result.TemplateFiles, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Include);
+			NewNonce(WasSuccessful + LeasedValue, ref Result.BoundaryName, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.FirstStatement);
 			// The property part name is used twice: here as the namespace itself, and on the next
 			// line with "relationships/" placed before it as the relationship address. For the
 			// strict set this gives ".../officeDocument/extendedProperties" and
 			// ".../officeDocument/relationships/extendedProperties".
-			NewNonce(WasSuccessful + TargetFolder, ref Result.MaxPoolSize, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.TextName);
-			NewNonce(WasSuccessful + "relationships/" + TargetFolder, ref Result.LoopEnd, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.FieldPtr);
-			NewNonce(WasSuccessful + ElementStart, ref Result.AlphaUpper, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ChannelTypeTcp);
+			NewNonce(WasSuccessful + TargetFolder, ref Result.MaxPoolSize, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.TextName);
+			NewNonce(WasSuccessful + "relationships/" + TargetFolder, ref Result.LoopEnd, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.FieldPtr);
+			NewNonce(WasSuccessful + ElementStart, ref Result.AlphaUpper, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ChannelTypeTcp);
 			// Same pattern as the extended properties above, using the custom properties name.
-			NewNonce(WasSuccessful + Converted, ref Result.RootNamespaces, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Messenger);
-			NewNonce(WasSuccessful + "relationships/" + Converted, ref Result.ArrayTarget, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.LoopSym);
-			NewNonce(WasSuccessful + DbghdrSize, ref Result.Salt1, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Phrase);
+			NewNonce(WasSuccessful + Converted, ref Result.RootNamespaces, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Messenger);
+			NewNonce(WasSuccessful + "relationships/" + Converted, ref Result.ArrayTarget, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.LoopSym);
+			NewNonce(WasSuccessful + DbghdrSize, ref Result.Salt1, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Phrase);
 
-			NewNonce(WasSuccessful + Handler, ref Result.SessionId, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.MultiPolygon);
-			NewNonce(WasSuccessful + YOffset, ref Result.RTSpecialName, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Aggregates);
-			NewNonce(WasSuccessful + LineString, ref Result.Lookup95, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Liquid);
-			NewNonce(WasSuccessful + Responder, ref Result.TailLength, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.NameOfMonth);
-			NewNonce(WasSuccessful + IsolationLevel, ref Result.Foursquare, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Exceptions);
-			NewNonce(WasSuccessful + Script, ref Result.Openidnp, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.DefAttribute);
+			NewNonce(WasSuccessful + Handler, ref Result.SessionId, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.MultiPolygon);
+			NewNonce(WasSuccessful + YOffset, ref Result.RTSpecialName, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Aggregates);
+			NewNonce(WasSuccessful + LineString, ref Result.Lookup95, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Liquid);
+			NewNonce(WasSuccessful + Responder, ref Result.TailLength, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.NameOfMonth);
+			NewNonce(WasSuccessful + IsolationLevel, ref Result.Foursquare, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Exceptions);
+			NewNonce(WasSuccessful + Script, ref Result.Openidnp, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.DefAttribute);
 			// Reuses the already stored main namespace instead of a new string, so this step must
 			// come after the MacroKey entry. Because the address equals MacroKey, it replaces
 			// MacroKey's key in IndexOfPath with MemberNames, and a lookup of the main namespace
 			// then yields MemberNames. ValueFirstSheet still holds the string under both keys.
-			NewNonce(Result.MacroKey, ref Result.LeadingSpace, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.MemberNames);
-			NewNonce(WasSuccessful + Refanyval, ref Result.BracketRegex, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.MyInputHandler);
-			NewNonce(WasSuccessful + ShortInlineArg, ref Result.WriteThrough, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.VerFEMinor);
-			NewNonce(WasSuccessful + UpdateUrl, ref Result.FailOnLoad, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.PackSize);
-			NewNonce(WasSuccessful + AndHasValue, ref Result.ResourceXml, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Watcher);
-			NewNonce(WasSuccessful + Reconnecting, ref Result.OrderID, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.SessionKey);
-			NewNonce(WasSuccessful + PlWithMeta, ref Result.DateTimeUpper, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ElementName);
-			NewNonce(WasSuccessful + MethodData, ref Result.TokenCookieKey, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.StartValue);
-			NewNonce(WasSuccessful + NewPageBlob, ref Result.PftNegative, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Scanners);
-			NewNonce(WasSuccessful + FnDo8, ref Result.NoRequest, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.CompleteLast);
-			NewNonce(WasSuccessful + OriginalMargin, ref Result.Locality, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.Types);
+			NewNonce(Result.MacroKey, ref Result.LeadingSpace, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.MemberNames);
+			NewNonce(WasSuccessful + Refanyval, ref Result.BracketRegex, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.MyInputHandler);
+			NewNonce(WasSuccessful + ShortInlineArg, ref Result.WriteThrough, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.VerFEMinor);
+			NewNonce(WasSuccessful + UpdateUrl, ref Result.FailOnLoad, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.PackSize);
+			NewNonce(WasSuccessful + AndHasValue, ref Result.ResourceXml, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Watcher);
+			NewNonce(WasSuccessful + Reconnecting, ref Result.OrderID, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.SessionKey);
+			NewNonce(WasSuccessful + PlWithMeta, ref Result.DateTimeUpper, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ElementName);
+			NewNonce(WasSuccessful + MethodData, ref Result.TokenCookieKey, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.StartValue);
+			NewNonce(WasSuccessful + NewPageBlob, ref Result.PftNegative, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Scanners);
+			NewNonce(WasSuccessful + FnDo8, ref Result.NoRequest, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.CompleteLast);
+			NewNonce(WasSuccessful + OriginalMargin, ref Result.Locality, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.Types);
 			// Only the thumbnail address is built on the package base; the others use the office
 			// document or drawing bases.
-			NewNonce(IsPublic + ClipType, ref Result.GlobalLogger, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.VimDataImpl);
-			NewNonce(WasSuccessful + CancelMessage, ref Result.LessEqual, Result.IndexOfPath, Result.ValueFirstSheet, RunBuilder.ContextName);
+			NewNonce(IsPublic + ClipType, ref Result.GlobalLogger, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.VimDataImpl);
+			NewNonce(WasSuccessful + CancelMessage, ref Result.LessEqual, Result.IndexOfPath, Result.ValueFirstSheet, TXlsxUriKind.ContextName);
 			return Result;
         }
 
@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
 		/// Stores one address in three places: the ref field, the address-to-key map and the
 		/// key-to-address array. The key must be a valid array index for ModelBinders.
 		/// </summary>
-		private static void NewNonce(string AuthorName, ref string GlobalReadLock, Dictionary<String, RunBuilder> Indexes, string[] ModelBinders, RunBuilder LabeledLatLngs)
+		private static void NewNonce(string AuthorName, ref string GlobalReadLock, Dictionary<String, TXlsxUriKind> Indexes, string[] ModelBinders, TXlsxUriKind LabeledLatLngs)
 		{
             GlobalReadLock = AuthorName;
             // The indexer assigns rather than adds, so a duplicate address silently replaces the
@@ -427,7 +427,7 @@ namespace FlexCel.XlsAdapter
         }
 
 		/// <summary>
-		/// Translates a transitional address into its strict match. It finds the RunBuilder key in
+		/// Translates a transitional address into its strict match. It finds the TXlsxUriKind key in
 		/// the transitional map and reads the strict address under the same key. An unknown
 		/// address, or one differing only in case, returns an empty string, because the dictionary
 		/// uses the default ordinal comparer. A null argument makes TryGetValue throw
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string InfoMessage(string SuggestedState)
 		{
-			RunBuilder Type;
+			TXlsxUriKind Type;
         	if (!SpinOutLow.IndexOfPath.TryGetValue(SuggestedState, out Type)) return "";
 	        // A key with no strict entry would give null here, but TryReadNull fills the same keys
 	        // in both sets, so every key found in one set has a value in the other.
@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string BatchInsert(string Dependency)
 		{
-			RunBuilder Type;
+			TXlsxUriKind Type;
         	if (!MustOverride.IndexOfPath.TryGetValue(Dependency, out Type)) return "";
 	        return SpinOutLow.ValueFirstSheet[(int)Type];
 		}

@@ -740,9 +740,9 @@ namespace FlexCel.XlsAdapter
 			FChart = null;
 		}
 
-		internal override FuncLogManager CanConvertTo()
+		internal override TAwaitedObjectRecord CanConvertTo()
 		{
-			return FuncLogManager.ObjectRecord;
+			return TAwaitedObjectRecord.ObjectRecord;
 		}
 		#endregion
 

@@ -171,11 +171,11 @@ namespace FlexCel.XlsAdapter
 		/// The base call runs first for its result. The state it sets is then always replaced with
 		/// NoDuration.
 		/// </summary>
-		internal override bool InsertAll(ref FuncLogManager state)
+		internal override bool InsertAll(ref TAwaitedObjectRecord state)
 		{
 			bool result = base.InsertAll(ref state);
 			{
-				state = FuncLogManager.NoDuration;
+				state = TAwaitedObjectRecord.NoDuration;
 			}
 			return result;
 		}

@@ -87,9 +87,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record waits for the object record after it while it is loaded and has no data.
 		/// </summary>
-		internal override bool InsertAll(ref FuncLogManager state)
+		internal override bool InsertAll(ref TAwaitedObjectRecord state)
 		{
-			state = FuncLogManager.ObjectRecord;
+			state = TAwaitedObjectRecord.ObjectRecord;
 			return AddMatcher() && Thisadjust == null;
 		}
 		#endregion

@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 			return base.ToPerson() + CommandCaches.NewBrowser();
 		}
 		
-		internal override bool InsertAll(ref FuncLogManager logManager)
+		internal override bool InsertAll(ref TAwaitedObjectRecord logManager)
 		{
 			// An empty container has nothing to insert and reports false instead of going through
 			// LastCache, which would throw.

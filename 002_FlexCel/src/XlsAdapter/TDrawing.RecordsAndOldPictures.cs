@@ -80,12 +80,12 @@ namespace FlexCel.XlsAdapter
 
             // An object's client data (or text box) read here waits for the record that follows this drawing record in
             // the file: the object record (OBJ) or the text record (TXO).
-            FuncLogManager awaited = FuncLogManager.SlotToken;
+            TAwaitedObjectRecord awaited = TAwaitedObjectRecord.SlotToken;
             while (StackBefore.InsertAll(ref awaited))
             {
                 XshdColor objectRecord = loader.RunCRAWorker();
                 if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-                TObjectData target = awaited == FuncLogManager.NoDuration ? (TObjectData)new TTextObjectData() : new MockDataReader();
+                TObjectData target = awaited == TAwaitedObjectRecord.NoDuration ? (TObjectData)new TTextObjectData() : new MockDataReader();
                 target.UseSetting(loader, globals, objectRecord);
                 StackBefore.CountRead(target, true);
             }

@@ -238,10 +238,10 @@ namespace FlexCel.XlsAdapter
 			return this.OsFlavor == this.ExtensionsOnly;
 		}
 
-		internal virtual bool InsertAll(ref FuncLogManager state)
+		internal virtual bool InsertAll(ref TAwaitedObjectRecord state)
 		{
 			{
-				state = FuncLogManager.SlotToken;
+				state = TAwaitedObjectRecord.SlotToken;
 			}
 			return false;
 		}

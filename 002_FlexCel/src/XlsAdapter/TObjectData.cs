@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// The kind of record that this data is read from, which the drawing record it follows
 		/// waits for.
 		/// </summary>
-		internal abstract FuncLogManager CanConvertTo();
+		internal abstract TAwaitedObjectRecord CanConvertTo();
 		#endregion
 
 		#region Copy

@@ -418,9 +418,9 @@ internal class TTextObjectData : TObjectData
         }
     }
 
-    internal override FuncLogManager CanConvertTo()
+    internal override TAwaitedObjectRecord CanConvertTo()
     {
-        return FuncLogManager.NoDuration;
+        return TAwaitedObjectRecord.NoDuration;
     }
 
     internal TRichString TestUnmap(ExcelFile xls)

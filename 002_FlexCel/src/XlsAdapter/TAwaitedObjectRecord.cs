@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The record that the last drawing record read waits for after the drawing records: none,
 	/// an object record, or a text record.
 	/// </summary>
-	internal enum FuncLogManager
+	internal enum TAwaitedObjectRecord
 	{
 		/// <summary>No record is awaited.</summary>
 		SlotToken = 0,

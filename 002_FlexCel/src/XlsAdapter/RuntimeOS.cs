@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
         /// records match, the last one read wins, for both the line and the fill, which are tracked
         /// separately.
         /// </summary>
-        internal ChartWallOptions? IntRangeTest(ExcelFile xls, LeafCmplx128 wallType)
+        internal ChartWallOptions? IntRangeTest(ExcelFile xls, TChart3DPart wallType)
         {
             if (EnumExpr == null) return null;
 
@@ -726,19 +726,19 @@ namespace FlexCel.XlsAdapter
         /// For the three wall types listed, records under a value axis are ignored; every other
         /// pairing is accepted.
         /// </summary>
-        private bool NewNonce(TAxisType axisType, LeafCmplx128 wallType)
+        private bool NewNonce(TAxisType axisType, TChart3DPart wallType)
         {
             switch (wallType)
             {
-                case LeafCmplx128.DeleteRequest:
+                case TChart3DPart.DeleteRequest:
                     if (axisType == TAxisType.Value) return false;
                     break;
 
-                case LeafCmplx128.HeartbeatInfo:
+                case TChart3DPart.HeartbeatInfo:
                     if (axisType == TAxisType.Value) return false;
                     break;
 
-                case LeafCmplx128.XWPFNamespace:
+                case TChart3DPart.XWPFNamespace:
                     if (axisType == TAxisType.Value) return false;
                     break;
             }
@@ -748,7 +748,7 @@ namespace FlexCel.XlsAdapter
         /// Sets or replaces the line part of the result and creates the result on first use with no
         /// fill.
         /// </summary>
-        private void GetReadLock(ref ChartWallOptions? ret, LeafCmplx128 wallType, TAxisType axisType, ChartLineOptions? lineOptions)
+        private void GetReadLock(ref ChartWallOptions? ret, TChart3DPart wallType, TAxisType axisType, ChartLineOptions? lineOptions)
         {
             if (!NewNonce(axisType, wallType)) return;
 
@@ -766,7 +766,7 @@ namespace FlexCel.XlsAdapter
         /// Sets or replaces the fill part of the result and creates the result on first use with no
         /// line.
         /// </summary>
-        private void MembersMatch(ref ChartWallOptions? ret, LeafCmplx128 wallType, TAxisType axisType, ChartFillOptions fillOptions)
+        private void MembersMatch(ref ChartWallOptions? ret, TChart3DPart wallType, TAxisType axisType, ChartFillOptions fillOptions)
         {
             if (!NewNonce(axisType, wallType)) return;
 

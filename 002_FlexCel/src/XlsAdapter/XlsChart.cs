@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				if (Chart == null) return null;
-				return Chart.IntRangeTest(Workbook, LeafCmplx128.Floor);
+				return Chart.IntRangeTest(Workbook, TChart3DPart.Floor);
 			}
 		}
 
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				if (Chart == null) return null;
-				return Chart.IntRangeTest(Workbook, LeafCmplx128.HeartbeatInfo);
+				return Chart.IntRangeTest(Workbook, TChart3DPart.HeartbeatInfo);
 			}
 		}
 
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				if (Chart == null) return null;
-				return Chart.IntRangeTest(Workbook, LeafCmplx128.XWPFNamespace);
+				return Chart.IntRangeTest(Workbook, TChart3DPart.XWPFNamespace);
 			}
 		}
 		#endregion

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// axes of an xls chart. The walls are formatted by the records of the category and series axes,
 	/// so the records below a value axis are left out for them; the floor takes those too.
 	/// </summary>
-	internal enum LeafCmplx128
+	internal enum TChart3DPart
 	{
 		/// <summary>The floor of the chart.</summary>
 		Floor,

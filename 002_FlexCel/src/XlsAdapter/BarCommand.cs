@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.FindConference(new SavedTreeNode(t, hexBin, tnRowFlags));
 					break;
 				case 160:
-					ConstantField.GetIncrement(new ActivityEx(t, hexBin, tnRowFlags));
+					ConstantField.GetIncrement(new TZoomFraction(t, hexBin, tnRowFlags));
 					break;
 				case 128:
 					ConstantField.VerifyMatches(new ReplayAdal(t, hexBin, tnRowFlags));

@@ -457,7 +457,7 @@ namespace FlexCel.XlsAdapter
                     ConstantField.FindConference(new SavedTreeNode(recordId, data, continuation));
                     break;
                 case 160:
-                    ConstantField.GetIncrement(new ActivityEx(recordId, data, continuation));
+                    ConstantField.GetIncrement(new TZoomFraction(recordId, data, continuation));
                     break;
                 case 128:
                     ConstantField.VerifyMatches(new ReplayAdal(recordId, data, continuation));

@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 		void GetFullText(SimpleJson record);
 
 		/// <summary>Takes record 160; TargetRuntime.Compile1 in the copy fed by ResponseStatus.</summary>
-		void GetIncrement(ActivityEx record);
+		void GetIncrement(TZoomFraction record);
 
 		/// <summary>Takes record 2166; TargetRuntime.ForwardEmail in the copy fed by ResponseStatus.</summary>
 		void GetLastEpochs(Model4 record);

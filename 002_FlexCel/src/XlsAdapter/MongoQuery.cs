@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.FindConference(new SavedTreeNode(rId, buf, oFirst));
 					break;
 				case 0xA0:
-					ConstantField.GetIncrement(new ActivityEx(rId, buf, oFirst)); 
+					ConstantField.GetIncrement(new TZoomFraction(rId, buf, oFirst)); 
 					break;
 				case 0x80:
 					ConstantField.VerifyMatches(new ReplayAdal(rId, buf, oFirst));

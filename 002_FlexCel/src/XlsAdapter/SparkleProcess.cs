@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The page layout view, or null.</summary>
 		internal FadeInFunction Inclock;
 		/// <summary>The zoom of the view, or null for 100%.</summary>
-		internal ActivityEx Alias;
+		internal TZoomFraction Alias;
 		/// <summary>The frozen or split panes, or null when the view has none.</summary>
 		internal AdalConfig StatIndex;
 		/// <summary>The selected cells of each pane.</summary>
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			SparkleProcess result = new SparkleProcess();
 			result.NicknameRow = (ServerUpgraded)XshdColor.NotOutputJson1(NicknameRow, context);
 			result.Inclock = (FadeInFunction)XshdColor.NotOutputJson1(Inclock, context);
-			result.Alias = (ActivityEx)XshdColor.NotOutputJson1(Alias, context);
+			result.Alias = (TZoomFraction)XshdColor.NotOutputJson1(Alias, context);
 			result.StatIndex = (AdalConfig)XshdColor.NotOutputJson1(StatIndex, context);
 			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
 			result.ZoomToFit = ZoomToFit;

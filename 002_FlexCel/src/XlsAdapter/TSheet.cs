@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		internal void CreateMap(int window, int zoom)
 		{
 			SparkleProcess view = IntentProperty[window];
-			if (view.Alias == null) view.Alias = new ActivityEx(100);
+			if (view.Alias == null) view.Alias = new TZoomFraction(100);
 			view.Alias.Zoom = zoom;
 
 			switch (GetViewType(window))
@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter
 			view.NicknameRow.NormalZoom = sheetView.ZoomNormal;
 			view.NicknameRow.PageBreakZoom = sheetView.ZoomPageBreakPreview;
 
-			if (view.Alias == null) view.Alias = new ActivityEx(100);
+			if (view.Alias == null) view.Alias = new TZoomFraction(100);
 
 			switch (sheetView.ViewType)
 			{

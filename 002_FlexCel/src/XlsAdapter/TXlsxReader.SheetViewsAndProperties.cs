@@ -345,7 +345,7 @@ internal partial class TXlsxReader:InstanceProxy
         p.Inclock = new FadeInFunction(n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScalePageLayoutView", 0), n65c08eeb356d4631af4f0639549f6a59.GetAttribute("view") == "pageLayout" , n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showRuler", true), !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showWhiteSpace", true));
         // Zoom is set only when zoomScale is present, so a missing attribute leaves the view's
         // zoom unset rather than forcing 100.
-        if (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("zoomScale") != null) p.Alias = new ActivityEx(n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScale", 100)); //Attribute default = 100 = %. 
+        if (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("zoomScale") != null) p.Alias = new TZoomFraction(n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScale", 100)); //Attribute default = 100 = %. 
         p.eddb4b9345c27481e80d3e54b2f2cbaf9 =  n65c08eeb356d4631af4f0639549f6a59.CanHandleType("zoomToFit", false);
         // Zero here means the attribute is absent, the same for the sheet layout zoom below.
         p.NicknameRow.Compact =  n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScaleNormal", 0);

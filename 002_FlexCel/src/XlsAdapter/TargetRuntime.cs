@@ -750,7 +750,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 
-		public void GetIncrement(ActivityEx Coffeescript)
+		public void GetIncrement(TZoomFraction Coffeescript)
 		{
             OrderedStage.SymMethod.Alias = Coffeescript;
 		}

@@ -6,13 +6,13 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Zoom stored as a fraction, numerator at offset 0 and denominator at offset 2.
 	/// </summary>
-	internal class ActivityEx: TXlsRecord
+	internal class TZoomFraction: TXlsRecord
 	{
-		internal ActivityEx(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+		internal TZoomFraction(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
 		{
 		}
 
-		internal ActivityEx(int zoom): base(160, new byte[4], null)
+		internal TZoomFraction(int zoom): base(160, new byte[4], null)
 		{
 			Zoom = zoom;
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		private int lastVersion;
 
 		internal ArraySeq_short alignment;
-		internal BytesFormatter protection;
+		internal TXFProtection protection;
 		private bool lotus123Prefix;
 		private bool mergeCell;
 		private bool isStyle;
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The alignment (<see cref="alignment"/>).</summary>
 		internal ArraySeq_short Alignment => alignment;
 		/// <summary>The protection (<see cref="protection"/>).</summary>
-		internal BytesFormatter Protection => protection;
+		internal TXFProtection Protection => protection;
 		/// <summary>The kept extLst of the xf element (<see cref="extensionBits"/>).</summary>
 		internal TKeptXmlElementList IdSourceElement => extensionBits;
 		/// <summary>Which parts of the parent style the format takes (<see cref="LinkedStyle"/>).</summary>
@@ -1127,7 +1127,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref ArraySeq_short m8a0ec5361e9243a2bfe01a323618abbd => ref alignment;
-		internal ref BytesFormatter rcb9b1b4e8a744ce18c7d45731605bed3 => ref protection;
+		internal ref TXFProtection rcb9b1b4e8a744ce18c7d45731605bed3 => ref protection;
 		internal byte wd7fcfbc777404904ad89ca11ea404de3 { get { return Indent; } set { Indent = value; } }
 		internal bool e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca { get { return WrapText; } set { WrapText = value; } }
 		internal byte z7613793f598c44c08aafe6bded6f22f1 { get { return Rotation; } set { Rotation = value; } }

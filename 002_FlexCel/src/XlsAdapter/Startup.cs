@@ -1009,8 +1009,8 @@ namespace FlexCel.XlsAdapter
 
 		private static void PrecededBy(byte[] onlyLengthDependent, StringUtils numBase, ref int NumFormat, long NumFormatInit) 
 		{
-			numBase.RelatedFinder = default(BytesFormatter);
-			numBase.NoAccess = default(BytesFormatter);
+			numBase.RelatedFinder = default(TXFProtection);
+			numBase.NoAccess = default(TXFProtection);
 
 			if ((NumFormatInit & 0x100L) == 0)
 			{ 

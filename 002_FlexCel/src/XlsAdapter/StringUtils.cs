@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
 		internal TDxfInnerBorders q2f994d82bf364ffdbd08fac64517e05b;
 
 		/// <summary>Protection.</summary>
-		internal BytesFormatter NoAccess;
+		internal TXFProtection NoAccess;
 		/// <summary>Which protection flags apply.</summary>
-		internal BytesFormatter RelatedFinder;
+		internal TXFProtection RelatedFinder;
 		#endregion
 
 		#region Constructors

@@ -238,14 +238,14 @@ namespace FlexCel.XlsAdapter
             alignmentFlags.sd84a8f9968c44adcbeba00a52a21d4cc = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("relativeIndent");
         }
 
-        private void OnExecuteAsync(ref BytesFormatter protection)
+        private void OnExecuteAsync(ref TXFProtection protection)
         {
             protection.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false);
             // Locked defaults to true when the attribute is missing, and hidden defaults to false.
             protection.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("locked", true);
         }
 
-        private void OnKeyUp(ref BytesFormatter protectionFlags)
+        private void OnKeyUp(ref TXFProtection protectionFlags)
         {
             protectionFlags.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("hidden");
             protectionFlags.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("locked");

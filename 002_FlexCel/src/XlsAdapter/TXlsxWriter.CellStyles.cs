@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("xf", false);
             Stage(xf, linked, linked);
             Put(xf.Alignment, default(NewImageDialog));
-            Put(xf.Protection, default(BytesFormatter));
+            Put(xf.Protection, default(TXFProtection));
             rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(xf.IdSourceElement);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void Put(BytesFormatter obj, BytesFormatter sample)
+        private void Put(TXFProtection obj, TXFProtection sample)
         {
             if ((!sample.Realizing && !sample.LoopLabelVar && !obj.Realizing && obj.LoopLabelVar)) return;
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("protection");

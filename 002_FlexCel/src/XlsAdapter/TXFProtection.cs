@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// hidden when the sheet is protected. As read flags of a differential format, each one tells
 	/// instead whether the file sets it.
 	/// </summary>
-	internal struct BytesFormatter
+	internal struct TXFProtection
 	{
 		/// <summary>
 		/// The cell is locked.

@@ -12,33 +12,33 @@ namespace FlexCel.XlsAdapter
 {
     internal static class OptionalNode
     {
-        internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, FlexCel.Core.FermionTerm sourceNode)
+        internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource formulaSource, FlexCel.Core.FermionTerm sourceNode)
         {
-            TWorkbookGlobals parsedExceptionData = null;
-            if (exceptionData != null)
-                parsedExceptionData = exceptionData.FormatStreamContent;
+            TWorkbookGlobals workbookGlobals = null;
+            if (formulaSource != null)
+                workbookGlobals = formulaSource.FormatStreamContent;
 
-            return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
+            return SimplePInvoke(node, startIndex, maxLength, formulaSource, workbookGlobals, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        internal static string SimplePInvoke(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource formulaSource, TWorkbookGlobals workbookGlobals, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
-            return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
+            return DrawImageTop(node, startIndex, maxLength, formulaSource, workbookGlobals, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
 
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+        internal static string DrawImageTop(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource formulaSource, TWorkbookGlobals workbookGlobals, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
             FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
             bool joinMemoryCacheBitness = false;
 
-            if (exceptionData != null && !removeLineBreaks)
+            if (formulaSource != null && !removeLineBreaks)
             {
                 // Whether references are written as R1C1 is read from sourceNode only when
-                // exceptionData is present and removeLineBreaks is false. Otherwise A1 style is
+                // formulaSource is present and removeLineBreaks is false. Otherwise A1 style is
                 // used.
                 joinMemoryCacheBitness = sourceNode.BuildNumber;
             }
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
                     FlexCel.Core.TParsedToken token = node.ExecuteHandler();
 
                     FlexCel.Core.TParsedTokenKind tk = token.CacheManager;
-                    VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
+                    VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, formulaSource, workbookGlobals, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
                 }
             }
             finally
@@ -87,19 +87,19 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TParsedTokenKind tk, TParsedTokenList node, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.TParsedToken token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TParsedTokenKind tk, TParsedTokenList node, ISharedFormulaSource formulaSource, TWorkbookGlobals workbookGlobals, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
             switch (tk)
             {
                 case FlexCel.Core.TParsedTokenKind.ContextMock:
-                    LogSwitch(token, startIndex, maxLength, exceptionData, parsedExceptionData, sn, suppressStrings, suppressArrays, sourceNode);
+                    LogSwitch(token, startIndex, maxLength, formulaSource, workbookGlobals, sn, suppressStrings, suppressArrays, sourceNode);
                     ret = string.Empty;
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.DotNet4List:
-                    WriteCodedRID(joinMemoryCacheBitness, token, exceptionData, sn);
+                    WriteCodedRID(joinMemoryCacheBitness, token, formulaSource, sn);
                     ret = string.Empty;
                     return;
 
@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
                         // stack below them.
                         // Text for the file (suppressArrays) keeps the name the file stores.
                         if (nd)
-                            funcText += suppressArrays ? sn.WordBoundary2() : TestPower(parsedExceptionData, sn.WordBoundary2());
+                            funcText += suppressArrays ? sn.WordBoundary2() : TestPower(workbookGlobals, sn.WordBoundary2());
 
                         // When MainSetup flags an argument, the whole call is replaced by #N/A.
                         // The arguments have already been popped, so the stack stays balanced.
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
                     }
 
                 case FlexCel.Core.TParsedTokenKind.ColonRole:
-                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
+                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, workbookGlobals, suppressArrays));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
@@ -366,27 +366,27 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.JobsToDelete:
-                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
+                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, workbookGlobals, suppressArrays, useRFormula));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.SkillRouter:
-                    sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, workbookGlobals, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, workbookGlobals, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.VisualColumn:
-                    sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, workbookGlobals, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.AzureDirectory:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, workbookGlobals, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.ProtocolOn:
-                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
+                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, workbookGlobals, suppressArrays, useRFormula));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.IsMap12Bytes:
@@ -566,39 +566,39 @@ namespace FlexCel.XlsAdapter
 
 
 
-        private static string TestPower(TWorkbookGlobals parsedExceptionData, string name)
+        private static string TestPower(TWorkbookGlobals workbookGlobals, string name)
 		{
-			if (parsedExceptionData == null)
+			if (workbookGlobals == null)
 				return name;
 
 			// If the name maps to an entry, its display name is used. Otherwise the name is
 			// returned unchanged.
-			FlexCel.Core.LazySeq nameInfo = parsedExceptionData.Extensions.InflateMember(name);
+			FlexCel.Core.LazySeq nameInfo = workbookGlobals.Extensions.InflateMember(name);
 			if (nameInfo != null)
 				return nameInfo.Enabled.Name;
 
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.TParsedToken token, ISharedFormulaSource exceptionData, FlexCel.Core.MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.TParsedToken token, ISharedFormulaSource formulaSource, FlexCel.Core.MemberCore sn)
 		{
-            // Without exceptionData, a placeholder is pushed instead of the table text.
-            if (exceptionData == null || token is BusyLock)
+            // Without formulaSource, a placeholder is pushed instead of the table text.
+            if (formulaSource == null || token is BusyLock)
             {
                 sn.GetUsername(" <Table> ");
                 return;
             }
 
-			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, exceptionData.CreateHmac(((FlexCel.Core.MockDbFactory)token).OutVar, ((FlexCel.Core.MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
+			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, formulaSource.CreateHmac(((FlexCel.Core.MockDbFactory)token).OutVar, ((FlexCel.Core.MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
 		}
 
 
 		
-		static void LogSwitch(FlexCel.Core.TParsedToken token, int startIndex, int maxLength, ISharedFormulaSource exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.TParsedToken token, int startIndex, int maxLength, ISharedFormulaSource formulaSource, TWorkbookGlobals workbookGlobals, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
-			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
+			// Without formulaSource, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
-			if (exceptionData == null)
+			if (formulaSource == null)
 			{
 				sn.GetUsername(" <Ref> ");
 				return;
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 				cb = InsertItemsAt(TFormulaToken.fmCloseArray);
 			}
 	
-			sn.GetUsername(ob + SimplePInvoke(exceptionData.ClassCleanup(((FlexCel.Core.WeatherInfo)token).DelegateRemove, ((FlexCel.Core.WeatherInfo)token).Closing), startIndex, maxLength, exceptionData, parsedExceptionData, suppressStrings, suppressArrays, sourceNode) + cb);
+			sn.GetUsername(ob + SimplePInvoke(formulaSource.ClassCleanup(((FlexCel.Core.WeatherInfo)token).DelegateRemove, ((FlexCel.Core.WeatherInfo)token).Closing), startIndex, maxLength, formulaSource, workbookGlobals, suppressStrings, suppressArrays, sourceNode) + cb);
 		}
 
         #region Generators
@@ -821,47 +821,47 @@ namespace FlexCel.XlsAdapter
                    ChildSelector(r1c1, pos2, pos4, startIndex, maxLength, toke.CbRange, toke.Pushr8);
         }
 
-        static string HasClaims(int offset, int col, TWorkbookGlobals parsedExceptionData, bool suppressArrays)
+        static string HasClaims(int offset, int col, TWorkbookGlobals workbookGlobals, bool suppressArrays)
         {
-            if (parsedExceptionData == null)
+            if (workbookGlobals == null)
                 return " <Name> ";
 
-            string name = parsedExceptionData.Validators.CheckStreamEnd(col, offset - 1, parsedExceptionData, suppressArrays);
+            string name = workbookGlobals.Validators.CheckStreamEnd(col, offset - 1, workbookGlobals, suppressArrays);
 
             return name;
         }
 
-        static string GenerateTime(FlexCel.Core.Authorize token, TWorkbookGlobals parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string GenerateTime(FlexCel.Core.Authorize token, TWorkbookGlobals workbookGlobals, bool suppressStrings, bool suppressArrays)
         {
 
-            if (parsedExceptionData == null)
+            if (workbookGlobals == null)
                 return " <Name> ";
             
             int index = token.BarDocPosition;
 
-            String name = parsedExceptionData.Validators.GetBaseImage(index, token.Ldflda - 1, parsedExceptionData);
-            int msoIndex = parsedExceptionData.Validators.GetSystemMenu(index);
+            String name = workbookGlobals.Validators.GetBaseImage(index, token.Ldflda - 1, workbookGlobals);
+            int msoIndex = workbookGlobals.Validators.GetSystemMenu(index);
 
-            return parsedExceptionData.Validators.AssertData(msoIndex, name, parsedExceptionData, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, parsedExceptionData, suppressStrings);
+            return workbookGlobals.Validators.AssertData(msoIndex, name, workbookGlobals, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, workbookGlobals, suppressStrings);
         }
 
-        static string RefreshPad(FlexCel.Core.AsyncAction token, TWorkbookGlobals parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string RefreshPad(FlexCel.Core.AsyncAction token, TWorkbookGlobals workbookGlobals, bool suppressStrings, bool suppressArrays)
         {
 
             // Without parsed data, the literal text "Error" is returned.
-            if (parsedExceptionData == null)
+            if (workbookGlobals == null)
                 return "Error";
 
             int index = token.LineEnding;
 
             // A negative index means there is no book prefix, only the token's own text.
             if (index < 0)
-                return token.TestTearDown(suppressStrings, parsedExceptionData.Extensions);
+                return token.TestTearDown(suppressStrings, workbookGlobals.Extensions);
 
-            int msoIndex = parsedExceptionData.Validators.GetSystemMenu(index);
+            int msoIndex = workbookGlobals.Validators.GetSystemMenu(index);
 
-            return parsedExceptionData.Validators.AssertData(msoIndex, string.Empty, parsedExceptionData, suppressStrings && !suppressArrays)
-                + token.TestTearDown(suppressStrings, parsedExceptionData.Extensions);
+            return workbookGlobals.Validators.AssertData(msoIndex, string.Empty, workbookGlobals, suppressStrings && !suppressArrays)
+                + token.TestTearDown(suppressStrings, workbookGlobals.Extensions);
         }
 
         static string ArraySByte(ConferenceInfo token)
@@ -869,21 +869,21 @@ namespace FlexCel.XlsAdapter
             return token.IsIPv6Loopback();
         }
 
-        static bool RenewLease(TWorkbookGlobals parsedExceptionData, int colInt)
+        static bool RenewLease(TWorkbookGlobals workbookGlobals, int colInt)
         {
             int rows, cols;
             bool ce;
             string name;
-            parsedExceptionData.Validators.ListBranches(colInt, out rows, out cols, out ce, out name);
+            workbookGlobals.Validators.ListBranches(colInt, out rows, out cols, out ce, out name);
             // Both counts of 65535, or any negative count, are treated as "whole" or "unset". When
             // both are, the name is reported as #REF! by the caller.
             return (rows == 65535 || rows < 0) && (cols == 65535 || cols < 0);
         }
 
-        static string Log4JXmlTest(bool r1c1, NoopPublisher token, int startIndex, int maxLength, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string Log4JXmlTest(bool r1c1, NoopPublisher token, int startIndex, int maxLength, TWorkbookGlobals workbookGlobals, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
 
-            if (parsedExceptionData == null)
+            if (workbookGlobals == null)
                 return " <Ref> ";
 
             int sheetIndex = token.LoggerFactory;
@@ -892,11 +892,11 @@ namespace FlexCel.XlsAdapter
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
-            if (suppressStrings && offset && RenewLease(parsedExceptionData, sheetIndex))
+            if (suppressStrings && offset && RenewLease(workbookGlobals, sheetIndex))
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
             // A reference to a deleted sheet (which the sheet deletion points at sheet 65535) is written #REF! alone, as
             // spreadsheets write it and the parser reads it back.
-            if (parsedExceptionData.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+            if (workbookGlobals.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             // Offset references have no fixed position. Passing -1 makes ChildSelector write
@@ -904,18 +904,18 @@ namespace FlexCel.XlsAdapter
             int row = offset ? -1 : token.ImportMethod(startIndex) + 1;
             int col = offset ? -1 : token.QuoteWraps(maxLength) + 1;
 
-            return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + ChildSelector(r1c1, row, col, startIndex, maxLength, token.CodeTypeMask, token.AllLower);
+            return DrawGradient(sheetIndex, workbookGlobals, suppressStrings, suppressArrays, useFuncId) + ChildSelector(r1c1, row, col, startIndex, maxLength, token.CodeTypeMask, token.AllLower);
         }
 
-        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, TWorkbookGlobals workbookGlobals, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
-            if (parsedExceptionData == null)
+            if (workbookGlobals == null)
                 return " <Ref> ";
 
             int sheetIndex = token.LoggerFactory;
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
-            if (parsedExceptionData.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+            if (workbookGlobals.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             int row = offset ? -1 : token.Mutate(startIndex) + 1;
@@ -924,30 +924,30 @@ namespace FlexCel.XlsAdapter
             int col2 = offset ? -1 : token.ArrayMarshaler(maxLength) + 1;
 
             if (row2 == 1 && col2 == FlxConsts.Max_Columns + 1)
-                return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + SetMainQueue(r1c1, row, col, startIndex, token.WriteLine, token.CbRange);
+                return DrawGradient(sheetIndex, workbookGlobals, suppressStrings, suppressArrays, useFuncId) + SetMainQueue(r1c1, row, col, startIndex, token.WriteLine, token.CbRange);
 
 
             if (row == 1 && col == FlxConsts.Max_Rows + 1)
-                return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + RenameArea(r1c1, row2, col2, maxLength, token.InsertModeImpl, token.Pushr8);
+                return DrawGradient(sheetIndex, workbookGlobals, suppressStrings, suppressArrays, useFuncId) + RenameArea(r1c1, row2, col2, maxLength, token.InsertModeImpl, token.Pushr8);
 
             // Offset references get no second corner.
             string tail = offset ? string.Empty : InsertItemsAt(TFormulaToken.fmRangeSep) + ChildSelector(r1c1, col, col2, startIndex, maxLength, token.CbRange, token.Pushr8);
 
-            return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) +
+            return DrawGradient(sheetIndex, workbookGlobals, suppressStrings, suppressArrays, useFuncId) +
                    ChildSelector(r1c1, row, row2, startIndex, maxLength, token.WriteLine, token.InsertModeImpl) + tail;
         }
 
-        static string DrawGradient(int sheetIndex, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays)
+        static string DrawGradient(int sheetIndex, TWorkbookGlobals workbookGlobals, bool offset, bool suppressStrings, bool suppressArrays)
         {
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
             // In this mode, a sheet index past the known count gives #N/A instead of a sheet
             // prefix.
-            if (offset && sheetIndex >= parsedExceptionData.Validators.k11dafd3b5fd84704b6eb68642e619926)
+            if (offset && sheetIndex >= workbookGlobals.Validators.k11dafd3b5fd84704b6eb68642e619926)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
-            return parsedExceptionData.Validators.TestSkip(sheetIndex, parsedExceptionData, offset, suppressStrings, suppressArrays);
+            return workbookGlobals.Validators.TestSkip(sheetIndex, workbookGlobals, offset, suppressStrings, suppressArrays);
         }
 
 		static string TestMoveTo(bool r1c1, NLogger area)

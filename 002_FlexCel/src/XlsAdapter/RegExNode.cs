@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 			Value = value;
 		}
 
-		internal override object GetFakePeoples(ISharedFormulaSource exceptionData, ref FermionTerm pos)
+		internal override object GetFakePeoples(ISharedFormulaSource formulaSource, ref FermionTerm pos)
 		{
 			return Value;
 		}

@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
         public bool HasRequest { get { return fRecord != null; }}
         public bool HasNoRequest { get { return fRecord == null; }}
         [return: FlexCel.Core.Alias("TCellValue")]
-        internal object EnumMethods(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return ValueRecord.GetFakePeoples(exceptionData, ref pos); }
+        internal object EnumMethods(ISharedFormulaSource formulaSource, ref FlexCel.Core.FermionTerm pos) { return ValueRecord.GetFakePeoples(formulaSource, ref pos); }
         internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return ValueRecord.StartEditing(out cellType, out errorValue); }
         internal void AtomHat1(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table) { ValueRecord.CreateProvider(tx, count, recordType, table); }
         internal int EncryptMessage() { return ValueRecord.AsExpando(); }
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract double StartEditing(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue);
 		internal abstract void CreateProvider(TOpenXmlWriter tx, int count, TCellList recordType, MetadataTable table);
 		[return: FlexCel.Core.Alias("TCellValue")]
-		internal virtual object GetFakePeoples(ISharedFormulaSource exceptionData, ref FlexCel.Core.FermionTerm pos) { return null; }
+		internal virtual object GetFakePeoples(ISharedFormulaSource formulaSource, ref FlexCel.Core.FermionTerm pos) { return null; }
 		/// <summary>
 		/// The size grows by 2 over the base request, and the checked addition throws on int
 		/// overflow.

@@ -34,7 +34,7 @@ internal static class AsyncEndpoint
         return size;
     }
 
-    private static int SubtractTest(Counted row, ref int index, IXlsStreamWriter writer,
+    private static int SubtractTest(TCondFmt row, ref int index, IXlsStreamWriter writer,
         TSaveData options, FlexCel.Core.TXlsCellRange range, List<UrlHelper> pending)
     {
         if (row.f782ef720e30741a281a1d5a90609cd59 == null || row.f782ef720e30741a281a1d5a90609cd59.Length == 0)
@@ -128,7 +128,7 @@ internal static class AsyncEndpoint
         return 0;
     }
 
-    private static void FindNestedType(Counted row, int index, List<UrlHelper> pending,
+    private static void FindNestedType(TCondFmt row, int index, List<UrlHelper> pending,
         UrlHelper helper)
     {
         if (helper != null)
@@ -140,7 +140,7 @@ internal static class AsyncEndpoint
         }
     }
 
-    private static void StringLength(Counted row, int index, IXlsStreamWriter writer,
+    private static void StringLength(TCondFmt row, int index, IXlsStreamWriter writer,
         bool allFixed, ushort recordType, int entryCount,
         ushort recordSize)
     {

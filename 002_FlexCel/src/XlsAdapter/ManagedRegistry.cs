@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Cells (0-based range) are inserted rowCount times down and colCount times across, or deleted when the counts
 		/// are negative: the ranges move as the cells do and the formulas follow, as the conditional formats' do
-		/// (Counted.AvailableSeats: ranges first, then the formulas, from the first cell the rule had).
+		/// (TCondFmt.AvailableSeats: ranges first, then the formulas, from the first cell the rule had).
 		/// </summary>
 		internal void Shift(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Range (0-based) is inserted at (destRow, destCol) as insertMode says and copied there: the rule moves with the
 		/// inserted cells, and its ranges inside range are copied into the new cells unless copyMode is None, as the
-		/// conditional formats' (Counted.RudeAbort).
+		/// conditional formats' (TCondFmt.RudeAbort).
 		/// </summary>
 		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Range (0-based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it,
-		/// those in the cells it lands on go, and the formulas follow the moved cells (Counted.FileUpdated).
+		/// those in the cells it lands on go, and the formulas follow the moved cells (TCondFmt.FileUpdated).
 		/// </summary>
 		internal void Move(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{

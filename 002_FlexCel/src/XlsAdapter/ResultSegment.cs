@@ -32,7 +32,7 @@ internal class ResultSegment
     internal void LoadBaml(BlowUpModule module)
     {
         TestSkip2();
-        PrimaryContext.FixUpOldFormat(new Counted(false, null, module.ForModel()));
+        PrimaryContext.FixUpOldFormat(new TCondFmt(false, null, module.ForModel()));
         TextLine.Add([]);
         // Maps the module's key to the list just added, so AssertSet can find the right range's
         // entries later by key alone.

@@ -6,11 +6,11 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The conditional formats of a sheet, in the order they were added: each one a set of ranges
-	/// with its rules (<see cref="Counted"/>).
+	/// with its rules (<see cref="TCondFmt"/>).
 	/// </summary>
 	internal class SliceQualifier
 	{
-		private readonly List<Counted> FFormats;
+		private readonly List<TCondFmt> FFormats;
 
 		/// <summary>
 		/// True once a format was added whose rule priorities may clash with those of the formats
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 
 		internal SliceQualifier()
 		{
-			FFormats = new List<Counted>();
+			FFormats = new List<TCondFmt>();
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Conditional format <paramref name="index"/> (0 based).
 		/// </summary>
-		internal Counted this[int index]
+		internal TCondFmt this[int index]
 		{
 			get { return FFormats[index]; }
 		}
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal void FixUpOldFormat(Counted format)
+		internal void FixUpOldFormat(TCondFmt format)
 		{
 			FFormats.Add(format);
 			PrioritiesChanged = true;
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 				newRules.Add(rule);
 			}
 
-			if (newRules != null) target.FixUpOldFormat(new Counted(pivot, newRules.ToArray(), ranges));
+			if (newRules != null) target.FixUpOldFormat(new TCondFmt(pivot, newRules.ToArray(), ranges));
 		}
 
 		/// <summary>

@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
                 }
                 else
                 {
-                    sheet.ResetContent.FixUpOldFormat(new Counted(pivot, rules.ToArray(), TCellRangeRecordList.AddOnce(513, true, true, false, true, ranges, false)));
+                    sheet.ResetContent.FixUpOldFormat(new TCondFmt(pivot, rules.ToArray(), TCellRangeRecordList.AddOnce(513, true, true, false, true, ranges, false)));
                     sheet.ResetContent.AppRelative(rules);
                 }
             }

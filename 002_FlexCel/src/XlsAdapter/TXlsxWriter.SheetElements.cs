@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteConditionalFormat(TSheet sheet, Counted format, bool extended)
+        private void WriteConditionalFormat(TSheet sheet, TCondFmt format, bool extended)
         {
             bool isPivot = format.c7128870b72e3471a92e67c2cf4a32e4a;
 

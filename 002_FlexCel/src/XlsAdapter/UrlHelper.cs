@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter;
 internal class UrlHelper
 {
     public int ArgLocals;
-    internal Counted IsSingleProc;
+    internal TCondFmt IsSingleProc;
 
     internal TCondFmtRule OAKLEY768;
     internal TCondFmtRule UnicodeClass;

@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 		#region Conditional formats of a cell
 		/// <summary>
 		/// The format of a cell of the active sheet after its conditional formats (SliceQualifier, each a
-		/// <see cref="Counted"/> with its ranges and rules) are applied. The rules whose ranges hold the cell are
+		/// <see cref="TCondFmt"/> with its ranges and rules) are applied. The rules whose ranges hold the cell are
 		/// taken in priority order (<see cref="TCondFmtRule.CompareTo"/>) up to the first that applies and stops
 		/// further rules (stopIfTrue); those that apply are then laid on a copy of format from the lowest priority
 		/// to the highest, so the higher one wins for each property it sets. Color scales change the fill, data
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 			System.Collections.Generic.List<TCondFmtRule> rules = new System.Collections.Generic.List<TCondFmtRule>();
 			for (int i = 0; i < condFormats.h3e7b7e731a0d429cbe63171117d32988; i++)
 			{
-				Counted cf = condFormats[i];
+				TCondFmt cf = condFormats[i];
 				if (cf.f782ef720e30741a281a1d5a90609cd59 == null || cf.xcccdd6325a96400bb1314c5014c693b3 == null) continue;
 				if (cf.ReplayedOtp != null && !cf.ValidateSecret(cell)) continue;
 				TCellRangeRecordList ranges = cf.xcccdd6325a96400bb1314c5014c693b3;

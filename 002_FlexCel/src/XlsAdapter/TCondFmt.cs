@@ -5,7 +5,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class Counted
+    internal class TCondFmt
     {
         internal const int SingleThread = 513;
         private TCondFmtRule[] rules;
@@ -14,12 +14,12 @@ namespace FlexCel.XlsAdapter
         internal TCellRangeRecord ReplayedOtp;
         internal HashSet<DefaultMaker> GroupField;
 
-        internal Counted(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList) : this(pivot, ruleList, rangeList, null)
+        internal TCondFmt(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList) : this(pivot, ruleList, rangeList, null)
         {
             CheckTargets();
         }
 
-        public Counted(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList, TCellRangeRecord bounds)
+        public TCondFmt(bool pivot, TCondFmtRule[] ruleList, TCellRangeRecordList rangeList, TCellRangeRecord bounds)
         {
             this.isPivot = pivot;
             this.rules = ruleList;
@@ -150,14 +150,14 @@ namespace FlexCel.XlsAdapter
         /// Deep copy: the ranges, each rule and the box are all duplicated, so the copy can be
         /// changed without touching this block.
         /// </summary>
-        internal Counted TestHelloWorld(TCopyContext sheetInfo)
+        internal TCondFmt TestHelloWorld(TCopyContext sheetInfo)
         {
             TCellRangeRecordList newRanges = new TCellRangeRecordList(this.ranges.MaxLoc, this.ranges.AllEscaped, this.ranges.Nobody, this.ranges.StartTagExpr, this.ranges.CurrentTabPage);
             newRanges.TestGreyscale(this.ranges);
             TCondFmtRule[] newRules = new TCondFmtRule[this.rules.Length];
             for (int index = 0; index < newRules.Length; index++)
                 newRules[index] = this.rules[index].FindByCode(sheetInfo);
-            return new Counted(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (TCellRangeRecord)this.ReplayedOtp.TestFindAll());
+            return new TCondFmt(this.c7128870b72e3471a92e67c2cf4a32e4a, newRules, newRanges, (TCellRangeRecord)this.ReplayedOtp.TestFindAll());
         }
 
         internal TConditionalFormat ParseGetAcl(ISharedFormulaSource data)
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
         /// Throws on a null or invalid format before any conversion, so a half-built block is never
         /// returned.
         /// </summary>
-        internal static Counted RoundtripAsync(ExcelFile workbook, TWorkbookGlobals order, TConditionalFormat condFormat)
+        internal static TCondFmt RoundtripAsync(ExcelFile workbook, TWorkbookGlobals order, TConditionalFormat condFormat)
         {
             if (condFormat == null)
                 FlxMessages.ThrowException(FlxErr.ErrFormatConditionCantBeNull);
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
             for (int rule = 0; rule < newRules.Length; rule++)
                 newRules[rule] = TCondFmtRule.CtorDefault(condFormat.Rules[rule], workbook, order);
             // The short constructor computes the box from the new ranges.
-            return new Counted(condFormat.IsPivot, newRules, newRanges);
+            return new TCondFmt(condFormat.IsPivot, newRules, newRanges);
         }
 
         /// <summary>

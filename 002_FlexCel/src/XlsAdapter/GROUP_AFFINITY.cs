@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class GROUP_AFFINITY
+    internal class TXlsxErrorBars
     {
         internal TXlsxErrorBarDirection firstEnum;
         internal TXlsxErrorBarType path;
@@ -18,9 +18,9 @@ namespace FlexCel.XlsAdapter
         /// Deep copy: value fields are assigned, both readers and the properties are copied when
         /// present, and flags go through TKeptXmlElementList.GetRootScope.
         /// </summary>
-        internal GROUP_AFFINITY OutputJson3()
+        internal TXlsxErrorBars OutputJson3()
         {
-            GROUP_AFFINITY result = new GROUP_AFFINITY();
+            TXlsxErrorBars result = new TXlsxErrorBars();
             result.firstEnum = firstEnum;
             // path is assigned, not copied, so the copy shares it if TXlsxErrorBarType is a reference type.
             result.path = path;

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         void GetAllCommits(byte[] SmartInterior, int Headers, int OnFirstWrite);
         long SampleSize { get; }
         string Endtime { get; }
-        GROUP_AFFINITY NullableDate { get; }
+        TXlsxErrorBars NullableDate { get; }
     }
 
     /// <summary>

@@ -15,14 +15,14 @@ namespace FlexCel.XlsAdapter
     internal abstract class SimpleTrigger : OpenIdButton
     {
         #region Variables
-        internal GROUP_AFFINITY[] ErrorBars;
+        internal TXlsxErrorBars[] ErrorBars;
         internal ResultReport Extension;
         /// <summary>The trendline (Extension), under the names XlsxChart sets and reads it by.</summary>
         internal ref ResultReport Report => ref Extension;
         internal ref ResultReport Trendline => ref Extension;
         /// <summary>The trendline and the error bars under the names the chart reader and writer use.</summary>
         internal ref ResultReport n95f01bb424e44a37a8c3773852ae5afa => ref Extension;
-        internal ref GROUP_AFFINITY[] uc1491e8c2d3b4de4afb795469780a63b => ref ErrorBars;
+        internal ref TXlsxErrorBars[] uc1491e8c2d3b4de4afb795469780a63b => ref ErrorBars;
         #endregion
 
         #region Methods
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
             {
                 // The new array has the same length as the source, so null entries keep their
                 // positions.
-                dest.ErrorBars = new GROUP_AFFINITY[ErrorBars.Length];
+                dest.ErrorBars = new TXlsxErrorBars[ErrorBars.Length];
                 for (int i = 0; i < ErrorBars.Length; ++i)
                 {
                     if (ErrorBars[i] != null)
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
             if (ErrorBars == null || ErrorBars.Length == 0)
                 return;
 
-            foreach (GROUP_AFFINITY errorBar in ErrorBars)
+            foreach (TXlsxErrorBars errorBar in ErrorBars)
             {
                 if (errorBar != null)
                 {
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
                     num = 1;
             }
 
-            ErrorBars = new GROUP_AFFINITY[num];
+            ErrorBars = new TXlsxErrorBars[num];
             int index = 0;
             if (firstBars != null)
             {
@@ -139,9 +139,9 @@ namespace FlexCel.XlsAdapter
         /// Converts one public error bar set into its stored record. This is the reverse of the
         /// mapping in GetConstructor.
         /// </summary>
-        private GROUP_AFFINITY DeepEquals(ExcelFile xls, int sheet, TChartErrorBars bars)
+        private TXlsxErrorBars DeepEquals(ExcelFile xls, int sheet, TChartErrorBars bars)
         {
-            GROUP_AFFINITY result = new GROUP_AFFINITY();
+            TXlsxErrorBars result = new TXlsxErrorBars();
             result.f6cf0a48c5b29445899e4cce6c64997c5 = GetBody(bars.Direction);
             result.ebc463c32c01d46849a89d8ffa6e62f90 = RemoveField(bars.BarType);
             result.tcc97e6828a6c4f27bcf1c9309226c310 = ToGuid(bars.ErrorType);
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
             base.SafeGet(range, rowCount, colCount, sheetInfo);
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.CsvHeaderTest(range, rowCount, colCount, sheetInfo);
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
             base.Ordering(range, rowCount, colCount, sheetInfo);
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.LogCustomEvent(range, rowCount, colCount, sheetInfo);
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
             base.StoreResult(oldName, newName);
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.MoveTo(oldName, newName);
@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
             base.ProcessHeaders(sheetInfo);
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.IListIndexOf(sheetInfo);
@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
             base.EscapeHtml();
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.CreateOutRec();
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
             base.LogTest(fromIndex, toIndex, sheetInfo);
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar != null)
                         errorBar.RemoveRule(fromIndex, toIndex, sheetInfo);
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
             if (base.WriteIndent()) return true;
             if (ErrorBars != null)
             {
-                foreach (GROUP_AFFINITY errorBar in ErrorBars)
+                foreach (TXlsxErrorBars errorBar in ErrorBars)
                 {
                     if (errorBar.GetModuleList())
                         return true;

@@ -98,7 +98,7 @@ private void FreezeInternal (FlexCel.XlsAdapter.SimpleTrigger series) {  switch 
        // array starts at length 1 when null and otherwise grows by one, and the new last slot is
        // filled below.
        return;  case "errBars": int newLength; if (series.uc1491e8c2d3b4de4afb795469780a63b == null) newLength  = 1; else newLength = series.uc1491e8c2d3b4de4afb795469780a63b.Length + 1;
-    Array.Resize<GROUP_AFFINITY>(ref series.uc1491e8c2d3b4de4afb795469780a63b, newLength);
+    Array.Resize<TXlsxErrorBars>(ref series.uc1491e8c2d3b4de4afb795469780a63b, newLength);
  GetDefaultWeb ( out series.uc1491e8c2d3b4de4afb795469780a63b[unchecked (series.uc1491e8c2d3b4de4afb795469780a63b.Length - 1)]);
        return;  default: DivisionByZero (series);
        return; } }
@@ -161,9 +161,9 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
 /// As with trendlines, an empty errBars element leaves its array slot null even though the array
 /// has already grown by one.
 /// </summary>
-private void GetDefaultWeb ( out FlexCel.XlsAdapter.GROUP_AFFINITY errorBars) { errorBars = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void GetDefaultWeb ( out FlexCel.XlsAdapter.TXlsxErrorBars errorBars) { errorBars = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-       errorBars = new FlexCel.XlsAdapter.GROUP_AFFINITY();
+       errorBars = new FlexCel.XlsAdapter.TXlsxErrorBars();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "errDir": errorBars.f6cf0a48c5b29445899e4cce6c64997c5 = SetStartMode();
        break;  case "errBarType": errorBars.ebc463c32c01d46849a89d8ffa6e62f90 = GetHitPoint();
        break;  case "errValType": errorBars.tcc97e6828a6c4f27bcf1c9309226c310 = VerifyRange();

@@ -1277,7 +1277,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void BoxIfNeeded(GROUP_AFFINITY[] errorBars)
+        private void BoxIfNeeded(TXlsxErrorBars[] errorBars)
         {
             if (errorBars == null) return;
             foreach (var errorBar in errorBars)
@@ -1286,7 +1286,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetLastLine3(GROUP_AFFINITY data)
+        private void GetLastLine3(TXlsxErrorBars data)
         {
             if (data == null) return;
             context.Test1747("errBars");

@@ -182,7 +182,7 @@ namespace FlexCel.Tests
 			using (IDisposable doc = Open(new MemoryStream(Document(SummaryInformation()))))
 			{
 				Call(doc, "SoftWait", "\u0005SummaryInformation", false);
-				object properties = Activator.CreateInstance(FlexCelAssembly.GetType("FlexCel.XlsAdapter.GzipSerializer", true), true);
+				object properties = Activator.CreateInstance(FlexCelAssembly.GetType("FlexCel.XlsAdapter.TOlePropertySet", true), true);
 				Call(properties, "BeginSession", doc, false, 0);
 				Assert.Equal(1252, Call(properties, "AppendPolygon", 1u));
 				Assert.Equal("Hello", Call(properties, "AppendPolygon", 2u));

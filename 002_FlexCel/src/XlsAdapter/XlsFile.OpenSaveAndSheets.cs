@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 			if (bc.SoftWait("\x05" + "SummaryInformation", true))
 			{
 
-				GzipSerializer ss = new GzipSerializer();
+				TOlePropertySet ss = new TOlePropertySet();
 				// Creation and last-save time share one UTC value, so both are equal.
 				var now = GetSentences3();
 				ss.ApplyBinding(bc, now, now, deleteSummaryInformation, deleteDocumentSummaryInformation);
@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 				foreach (string name in OnKey.ColBegin?.AllChars1() ?? new string[0])
 				{
 					TDocumentCustomProperty p = OnKey.ColBegin.EvaluateNode(name);
-					object value = GzipSerializer.CustomValue(p);
+					object value = TOlePropertySet.CustomValue(p);
 					if (value == null || (linkBase && p.Name == "_PID_LINKBASE")) continue;
 					uint id = checked((uint)names.Count + 2);
 					names.Add(id, p.Name);
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
 					if (!bc.SoftWait(name, true)) return bc.AddEmptyStream(name) ? SetSummaryStream(msin.ToArray(), name, fmtid, values, custom) : stream;
 					byte[] old = new byte[bc.StreamLength];
 					bc.HtmlTemplateId(old, old.Length);
-					byte[] data = GzipSerializer.WritePropertySet(fmtid, values, old, custom);
+					byte[] data = TOlePropertySet.WritePropertySet(fmtid, values, old, custom);
 					bc.GetCharAt(msout, name, ValidateResult.GetStringIndex<string>());
 					bc.SetEventProps(data, data.Length);
 				}

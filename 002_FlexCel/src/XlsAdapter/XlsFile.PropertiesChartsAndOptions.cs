@@ -75,13 +75,13 @@ namespace FlexCel.XlsAdapter
             return gzipSerializer.AppendPolygon(checked((uint)propertyId));
         }
 
-        private GzipSerializer ExecuteAsync(bool documentSummary)
+        private TOlePropertySet ExecuteAsync(bool documentSummary)
         {
             var gzipSerializer = documentSummary ? ScrollTarget : SystemVersion;
 
             if (gzipSerializer == null)
             {
-                gzipSerializer = new GzipSerializer();
+                gzipSerializer = new TOlePropertySet();
                 if (documentSummary) ScrollTarget = gzipSerializer;
                 else SystemVersion = gzipSerializer;
 
@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
                 using (TOle2File ms = new TOle2File(msys))
                 {
                     if (!ms.SoftWait("\u0005DocumentSummaryInformation", true)) return;
-                    var gzipSerializer = new GzipSerializer();
+                    var gzipSerializer = new TOlePropertySet();
                     gzipSerializer.BeginSession(ms, true, 1);
                     // Entry 0 holds the dictionary that maps property ids to display names. A
                     // stream holding only that entry has no values to show.
@@ -324,11 +324,11 @@ namespace FlexCel.XlsAdapter
                         for (int i = 0; i < osSupport.Length; i++)
                         {
                             // Names whose id has no stored value are skipped, and so are values
-                            // whose type GzipSerializer.WithDialect reports as Unknown.
+                            // whose type TOlePropertySet.WithDialect reports as Unknown.
                             if (osSupport[i] is FlexCel.Core.TryFinally pid && gzipSerializer.IsConvertable.TryGetValue((uint)pid.SharedSize, out var datatype))
                             {
                                 string displayName = pid.PrivateSize;
-                                var t = GzipSerializer.WithDialect(datatype, out var value);
+                                var t = TOlePropertySet.WithDialect(datatype, out var value);
                                 if (t != TDocumentCustomPropertyType.Unknown)
                                 {
                                     OnKey.ColBegin.FindAs(displayName, null, checked((int)pid.SharedSize), null, t, value);

@@ -52,8 +52,8 @@ namespace FlexCel.XlsAdapter
 		private bool ExpectedXml;
 		private int DockBarRight = 1;
 		private readonly UserService EmptyBuffer = new UserService();
-		private GzipSerializer SystemVersion;
-		private GzipSerializer ScrollTarget;
+		private TOlePropertySet SystemVersion;
+		private TOlePropertySet ScrollTarget;
 		private TFileFormats SpeedOrders;
 		private readonly Lock RoundtripKind = new Lock();
 		private double ViewedSegment = 1;

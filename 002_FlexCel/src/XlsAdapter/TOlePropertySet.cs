@@ -8,7 +8,7 @@ using FlexCel.Core;
 #nullable disable
 namespace FlexCel.XlsAdapter;
 
-internal class GzipSerializer
+internal class TOlePropertySet
 {
 	public OpenIdLogin IsConvertable;
 
@@ -16,7 +16,7 @@ internal class GzipSerializer
 
 	private byte[][] SectionData;
 
-	internal GzipSerializer()
+	internal TOlePropertySet()
 	{
 		IsConvertable = new OpenIdLogin();
 	}

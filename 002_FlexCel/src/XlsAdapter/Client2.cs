@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		internal int EnvVarKey;
 	    internal DotChildC QueryRemain;
 	    internal ResolveContext FpStartup;
-	    internal LeafList TitleStr;
+	    internal TXlsxChartProtection TitleStr;
 	    internal OneRowTable PicasaWeb;
 	    internal TObjectProperties HabitIndex;
 	    internal TShapeTextBody NumBuffer;
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
         internal ref TShapeTextBody y6dee35628a76416aa40ca54b1a747f89 => ref NumBuffer;
         internal ref TObjectProperties eb4d7f2d843ed4c01bcf6116583bb041e => ref HabitIndex;
         internal ref VenueResponse ac39bf00519da4bef8c7374dc6feac815 => ref AffineCell;
-        internal ref LeafList a92449646becb468c9be57775126e9346 => ref TitleStr;
+        internal ref TXlsxChartProtection a92449646becb468c9be57775126e9346 => ref TitleStr;
         internal ref SparkleBackend p0c332ef182ab4972b7061aa207b8e855 => ref RsaStatic;
         internal ref string m468ced5954504770baf05d1a9ce5eef8 => ref TriggerCapsule;
         internal ref TKeptXmlElementList h3fed545c772c4d7d951906e5bae2a1cc => ref DispatchKey;

@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter {
                 this.dataReader.CreateFrom();
                 return;
             }
-            chart.a92449646becb468c9be57775126e9346 = new FlexCel.XlsAdapter.LeafList();
+            chart.a92449646becb468c9be57775126e9346 = new FlexCel.XlsAdapter.TXlsxChartProtection();
             string endTag = this.dataReader.PopToken();
             if (this.dataReader.CreateFrom() == false) return;
             while (this.dataReader.UpdateTab(endTag) == false) {

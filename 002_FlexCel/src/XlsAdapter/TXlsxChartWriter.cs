@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void Serbian(LeafList protection)
+        private void Serbian(TXlsxChartProtection protection)
         {
             if (protection == null) return;
             context.Test1747("protection");

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// true when that part of the chart is locked. The chart reader sets them from the element's
 	/// children, and the chart writer writes all five when the chart has a protection.
 	/// </summary>
-	internal class LeafList
+	internal class TXlsxChartProtection
 	{
 		/// <summary>chartObject: the chart object itself is locked.</summary>
 		internal bool p77a79cf31f654af8b0ad26ae31bc75f2;
@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy for another chart (Client2.Command5); the flags are values, so a shallow copy is enough.
 		/// </summary>
-		internal LeafList IsEntryPoint()
+		internal TXlsxChartProtection IsEntryPoint()
 		{
-			return (LeafList)MemberwiseClone();
+			return (TXlsxChartProtection)MemberwiseClone();
 		}
 	}
 }

@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TestMapSByte(new _Instance(t, hexBin, tnRowFlags));
 					break;
 				case 2202:
-					ConstantField.IntMinValue(new JsonBuffer(t, hexBin, tnRowFlags));
+					ConstantField.IntMinValue(new TMtrSettingsRecord(t, hexBin, tnRowFlags));
 					break;
 				case 2211:
 					ConstantField.TestTarget(new TForceFullCalcRecord(t, hexBin, tnRowFlags));

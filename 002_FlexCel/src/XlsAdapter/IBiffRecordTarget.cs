@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 		void InitMembers(byte[] data);
 
 		/// <summary>Takes record 2202; TargetRuntime.NoOtherStreams in the copy fed by ResponseStatus.</summary>
-		void IntMinValue(JsonBuffer record);
+		void IntMinValue(TMtrSettingsRecord record);
 
 		/// <summary>Takes record 4098; TargetRuntime.TryGetBySecond in the copy fed by ResponseStatus.</summary>
 		void IsLoadAddress(EnumValues record);

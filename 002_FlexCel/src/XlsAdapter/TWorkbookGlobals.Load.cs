@@ -23,7 +23,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>The BOOKBOOL record.</summary>
 	internal _Instance Changed;
 	/// <summary>The MTRSETTINGS record.</summary>
-	internal JsonBuffer AllAccess;
+	internal TMtrSettingsRecord AllAccess;
 	/// <summary>The FORCEFULLCALC record.</summary>
 	internal TForceFullCalcRecord ThreadExecutor;
 	/// <summary>The COMPRESSPICTURES record.</summary>

@@ -253,7 +253,7 @@ internal partial class TWorkbookGlobals
 		LeafMFunc.CheckInteger(body, 12, f2e6316aa3435403199b52938e4757888 != 0 ? 1 : 0);
 		LeafMFunc.CheckInteger(body, 16, f2e6316aa3435403199b52938e4757888 > 0 ? 1 : 0);
 		LeafMFunc.CheckInteger(body, 20, Math.Max(f2e6316aa3435403199b52938e4757888, 0));
-		return new JsonBuffer(MtrSettingsRecordId, body, null);
+		return new TMtrSettingsRecord(MtrSettingsRecordId, body, null);
 	}
 
 	/// <summary>

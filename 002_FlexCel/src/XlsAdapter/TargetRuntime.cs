@@ -1051,7 +1051,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.g0fa4e68e39244de1a2c015ca98e2f11d = (HostScreen.GenericEnum(0) & 1) == 0;
 		}
 
-		public void IntMinValue(JsonBuffer Drawable)
+		public void IntMinValue(TMtrSettingsRecord Drawable)
 		{
             ActiveLambdas.AllAccess = Drawable;
             // fMTREnabled at 12, fUserSetThreadCount at 16, cUserThreadCount at 20: off is 0, a count set is that count, else the application chooses (-1).

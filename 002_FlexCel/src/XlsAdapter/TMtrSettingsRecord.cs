@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The MTRSETTINGS record (2202): the multithreaded calculation settings of the workbook. The reader takes the workbook's concurrentManualCount from it; the writer makes a new one from that count.
 	/// </summary>
-	internal class JsonBuffer : TXlsRecord
+	internal class TMtrSettingsRecord : TXlsRecord
 	{
-		internal JsonBuffer(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TMtrSettingsRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.InNamespace(new MessageBase(t, hexBin, tnRowFlags));
 					break;
 				case 66:
-					ConstantField.GetXmlRoot(new Entity3(t, hexBin, tnRowFlags));
+					ConstantField.GetXmlRoot(new TCodePageRecord(t, hexBin, tnRowFlags));
 					break;
 				case 448:
 					ConstantField.UpdateEvent(new MongoIndex(t, hexBin, tnRowFlags));

@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case 66:
-                    ConstantField.GetXmlRoot(new Entity3(continuation, buffer, null));
+                    ConstantField.GetXmlRoot(new TCodePageRecord(continuation, buffer, null));
 					break;
 
                 case 140:

@@ -274,7 +274,7 @@ namespace FlexCel.XlsAdapter
 		void GetUnmanaged(WriteOperation record);
 
 		/// <summary>Takes record 66; TargetRuntime.GetTimeBefore in the copy fed by ResponseStatus.</summary>
-		void GetXmlRoot(Entity3 record);
+		void GetXmlRoot(TCodePageRecord record);
 
 		/// <summary>Takes record 2205; TargetRuntime.TestVersion in the copy fed by ResponseStatus.</summary>
 		void HandleMore(MockQnAMaker record);

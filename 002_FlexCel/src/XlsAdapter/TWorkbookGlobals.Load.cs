@@ -19,7 +19,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>The COUNTRY record.</summary>
 	internal MessageBase Attempt2;
 	/// <summary>The CODEPAGE record.</summary>
-	internal Entity3 SizeElement;
+	internal TCodePageRecord SizeElement;
 	/// <summary>The BOOKBOOL record.</summary>
 	internal _Instance Changed;
 	/// <summary>The MTRSETTINGS record.</summary>

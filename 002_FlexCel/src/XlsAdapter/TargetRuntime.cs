@@ -682,7 +682,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.Attempt2 = PapePolicies;
         }
 
-        public void GetXmlRoot(Entity3 IsLinkMetaData)
+        public void GetXmlRoot(TCodePageRecord IsLinkMetaData)
         {
             ActiveLambdas.SizeElement = IsLinkMetaData;
         }

@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The CODEPAGE record (66): the code page of the strings of the file. It is kept as it was read and written back as it is.
 	/// </summary>
-	internal class Entity3 : TXlsRecord
+	internal class TCodePageRecord : TXlsRecord
 	{
-		internal Entity3(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TCodePageRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

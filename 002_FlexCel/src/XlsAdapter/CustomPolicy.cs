@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The worksheetSource of a pivot cache source (<see cref="CaptureAdal"/>): the source range, or the defined
+	/// The worksheetSource of a pivot cache source (<see cref="TPivotCacheSource"/>): the source range, or the defined
 	/// name that holds it, and the sheet of the range when it is on another sheet.
 	/// </summary>
 	internal class CustomPolicy

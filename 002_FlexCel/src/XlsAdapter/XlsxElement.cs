@@ -501,7 +501,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			CaptureAdal cacheSource = new CaptureAdal(loadInfo, connectionId);
+			TPivotCacheSource cacheSource = new TPivotCacheSource(loadInfo, connectionId);
 			this.builder.Add(cacheSource);
 
 			while (!u.UpdateTab(trailingComment)) //out to cacheSource
@@ -524,13 +524,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SubClassesAre(UserData k, CaptureAdal c)
+		private void SubClassesAre(UserData k, TPivotCacheSource c)
 		{
 			c._metaRequestClass = new RequestTrace();
 			c._metaRequestClass.CleanUp(k);
 		}
 
-		private void EnqueueEvents(UserData o, CaptureAdal captureAdal)
+		private void EnqueueEvents(UserData o, TPivotCacheSource captureAdal)
 		{
 			captureAdal._config = new CustomPolicy();
 			captureAdal._config.AddSource(o);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// Holds the cacheSource settings of a pivot cache: source type, optional connection id and the
 	/// optional page field and consolidation parts.
 	/// </summary>
-	internal class CaptureAdal:FixtureData
+	internal class TPivotCacheSource:FixtureData
 	{
 		private readonly string _sourceType;
 		private readonly long _connectionId;
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 
 
 		//Constructors
-		public CaptureAdal(string connectionName, long connectionId)
+		public TPivotCacheSource(string connectionName, long connectionId)
 			: base(null)
 		{
 			_sourceType = connectionName;

@@ -250,7 +250,7 @@ internal partial class TXlsxWriter
         int dxf = 1;
         // partCounters holds the per-part-kind counters shared by all sheets for the same reason.
         // It starts from the default value and is updated in place through ref fields.
-        AtomSpecs partCounters = default(AtomSpecs);
+        TXlsxPartCounters partCounters = default(TXlsxPartCounters);
         for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912; i++)
         {
             n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
@@ -279,7 +279,7 @@ internal partial class TXlsxWriter
         return isDateForm;
     }
 
-        private void WriteSheet(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ref int dxf, ref AtomSpecs partCounters, bool[] isDateForm)
+        private void WriteSheet(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ref int dxf, ref TXlsxPartCounters partCounters, bool[] isDateForm)
     {
         // Sheets of type Other produce no part at all, but the caller still advances the sheet
         // number, so later sheets keep their positional numbers.
@@ -314,7 +314,7 @@ internal partial class TXlsxWriter
         WriteSheetParts(sheet, sheetNumber, ref legacyDrawingIndex, sheetPart, sheetData, ref partCounters, controls);
     }
 
-        private void WriteSheetParts(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, CommentAuthorList sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
+        private void WriteSheetParts(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, CommentAuthorList sheetData, ref TXlsxPartCounters partCounters, List<TypeRankPair> controls)
     {
         if (sheet.RouteTries.InXmlCloseTag != null)
         {

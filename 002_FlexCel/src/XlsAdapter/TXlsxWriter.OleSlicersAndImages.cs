@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
         /// element would be written otherwise. The trailing call after the block runs whether or
         /// not extLst was written.
         /// </summary>
-        private void dd5266c6f4b3d407a801e04e19be292d3(TSheet sheet, AtomSpecs counters)
+        private void dd5266c6f4b3d407a801e04e19be292d3(TSheet sheet, TXlsxPartCounters counters)
         {
             bool hasExtDataValidations = sheet.NoTitle.ConfigureJoin();
             bool hasExtConditionalFormats = sheet.ResetContent.EvalHsl();

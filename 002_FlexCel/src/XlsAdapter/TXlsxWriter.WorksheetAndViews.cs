@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		/// Each element is written in the order the file format expects, so calls must not be
 		/// reordered. Dialog and chart sheets skip the groups that only apply to cell grids.
 		/// </summary>
-		private void WriteWorksheet(TSheet bus, int RequestSmoothing, CommentAuthorList req, List<TypeRankPair> typeRanks, bool[] processSStrProperty, ref int ExperimentalGridFeature, ref AtomSpecs predicates)
+		private void WriteWorksheet(TSheet bus, int RequestSmoothing, CommentAuthorList req, List<TypeRankPair> typeRanks, bool[] processSStrProperty, ref int ExperimentalGridFeature, ref TXlsxPartCounters predicates)
 		{
 			TSheetType sheetType = bus.WriteOnce;
 			IdSheetPr(bus);

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// (TXlsxWriter) starts them at zero for the workbook and hands them by ref from sheet to
 	/// sheet, so that part names go on counting across sheets instead of starting over.
 	/// </summary>
-	internal struct AtomSpecs
+	internal struct TXlsxPartCounters
 	{
 		#region Variables
 		/// <summary>Control properties parts (ctrlProp) written so far.</summary>

@@ -373,7 +373,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>The inverse of showBorderUnselectedTables.</summary>
 	internal bool n9d9209f003bd43c993f7a52a194e7c76;
 	internal THideObjects TableNameRegex;
-	internal AddNoiseEffect k0428979319794b1985715176bbd6dc3a;
+	internal TUpdateLinks k0428979319794b1985715176bbd6dc3a;
 	internal TFullRecalcOnLoadMode u83efda8cc9e64aa4af4332f214003056;
 	internal AboutPage ClearOne;
 	internal TBookExtRecord Hierarchy;

@@ -250,14 +250,14 @@ namespace FlexCel.XlsAdapter
 			switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("updateLinks"))
 			{
 				case "always":
-                    workbook.k0428979319794b1985715176bbd6dc3a = AddNoiseEffect.SimpleOperand;
+                    workbook.k0428979319794b1985715176bbd6dc3a = TUpdateLinks.SimpleOperand;
                     break;
 				case "never":
-					workbook.k0428979319794b1985715176bbd6dc3a = AddNoiseEffect.GotIndexes;
+					workbook.k0428979319794b1985715176bbd6dc3a = TUpdateLinks.GotIndexes;
 					break;
 				case "userSet":
 				default:
-					workbook.k0428979319794b1985715176bbd6dc3a = AddNoiseEffect.NotModified;
+					workbook.k0428979319794b1985715176bbd6dc3a = TUpdateLinks.NotModified;
 					break;
 			}
 

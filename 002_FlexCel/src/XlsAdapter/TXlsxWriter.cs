@@ -234,10 +234,10 @@ namespace FlexCel.XlsAdapter
 			// Values other than these two cases write no updateLinks attribute.
 			switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.k0428979319794b1985715176bbd6dc3a)
 			{
-				case AddNoiseEffect.GotIndexes:
+				case TUpdateLinks.GotIndexes:
 					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("updateLinks", "never");
 					break;
-				case AddNoiseEffect.SimpleOperand:
+				case TUpdateLinks.SimpleOperand:
 					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("updateLinks", "always");
 					break;
 			}

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// When a workbook updates its links to other workbooks on opening (the updateLinks attribute
 	/// of the workbook properties). The values are the ones of the xls BookExt record.
 	/// </summary>
-	internal enum AddNoiseEffect
+	internal enum TUpdateLinks
 	{
 		/// <summary>
 		/// The user is asked ("userSet", the default).

@@ -10,14 +10,14 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Variables
 		internal TKeptXmlElementList Bits;
-		internal HardLinkCopy ExternNames;
+		internal TExternNameList ExternNames;
 		internal WithContainer Fragments;
 		
 		#endregion //Variables
 
 		internal PrepareInfo(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
 		{
-			ExternNames = new HardLinkCopy();
+			ExternNames = new TExternNameList();
 		}
 
 		/// <summary>
@@ -436,7 +436,7 @@ namespace FlexCel.XlsAdapter
 			// objects.
 			info.Fragments = null;
 			info.Bits = null;
-			info.ExternNames = new HardLinkCopy();
+			info.ExternNames = new TExternNameList();
 			info.ExternNames.TestWithin(this.ExternNames, grapher);
 
 			if (this.Fragments != null)
@@ -494,7 +494,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref HardLinkCopy l7cc54ab9124541faa068c871edf3e67d => ref ExternNames;
+		internal ref TExternNameList l7cc54ab9124541faa068c871edf3e67d => ref ExternNames;
 		internal ref TKeptXmlElementList y51f8eed89b8841e198020ae55dc93129 => ref Bits;
 		internal bool nca9f3a528689418c82465a9eb790985e { get { return IsSelfReference; } }
 		internal bool c6105630c7c0149eea4fc78a164333b8b { get { return IsAddIn; } }

@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 
 		private int ShowLocalFile(int bookIndex, ObjectData name)
 		{
-			HardLinkCopy names = books[bookIndex].l7cc54ab9124541faa068c871edf3e67d;
+			TExternNameList names = books[bookIndex].l7cc54ab9124541faa068c871edf3e67d;
 
 			for (int i = 0; i < names.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{

@@ -39,14 +39,14 @@ internal class SplatterBrush : TXlsxChartAxis
     internal double? majorUnit;
     internal double? minorUnit;
     /// <summary>The display units, or null when values show as they are.</summary>
-    internal FileScanJob dispUnits;
+    internal TXlsxDisplayUnits dispUnits;
 
     #region Members used under their hash names
     // Each stands for the member named in its body.
     internal ref TXlsxCrossBetween a19265a911fa2478b9abe944573ec6a22 => ref aId;
     internal ref double? t93a29535a5b44b6da84fbebffe3eb0e9 => ref majorUnit;
     internal ref double? id5ca9abbac904e58b5ef6cd954d1b251 => ref minorUnit;
-    internal ref FileScanJob ha4e786b5162e41c9923a2adbccd2b8b9 => ref dispUnits;
+    internal ref TXlsxDisplayUnits ha4e786b5162e41c9923a2adbccd2b8b9 => ref dispUnits;
     internal ref double? Major => ref majorUnit;
     internal ref double? Minor => ref minorUnit;
     internal ref TXlsxCrossBetween format => ref aId;

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads display units. custUnit and builtInUnit exclude each other: each one clears the
 		/// other's field, so the last one read decides.
 		/// </summary>
-		private void AsNormal(out FileScanJob disp)
+		private void AsNormal(out TXlsxDisplayUnits disp)
 		{
 			disp = null;
 			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
@@ -290,7 +290,7 @@ namespace FlexCel.XlsAdapter
 
 			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
 			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-			disp = new FileScanJob();
+			disp = new TXlsxDisplayUnits();
 
 			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
 			{

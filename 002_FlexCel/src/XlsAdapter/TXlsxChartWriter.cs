@@ -2361,7 +2361,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteToCache(FileScanJob data)
+        private void WriteToCache(TXlsxDisplayUnits data)
         {
             if (data == null) return;
             context.Test1747("dispUnits");

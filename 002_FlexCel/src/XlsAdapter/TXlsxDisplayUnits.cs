@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The display units of a chart value axis (dispUnits): a built-in unit or a custom one, its label and the
 	/// extensions kept as read, as the chart reader fills it and the writer writes it.
 	/// </summary>
-	internal class FileScanJob
+	internal class TXlsxDisplayUnits
 	{
 		internal TXlsxDisplayUnit type;
 		internal double custUnit;

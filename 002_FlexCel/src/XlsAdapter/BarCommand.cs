@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 214:
 					CompareBinary(instances, hexBin);
-					ConstantField.TruncateAfter(instances, new EmbedLevel(hexBin));
+					ConstantField.TruncateAfter(instances, new TRichInlineStringCell(hexBin));
 					break;
 				case 520:
 					ConstantField.ReadOutPrompt(instances, new NoopConsumer(hexBin, GroupDecrease));

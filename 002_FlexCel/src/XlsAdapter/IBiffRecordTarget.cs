@@ -544,7 +544,7 @@ namespace FlexCel.XlsAdapter
 		void ToUInt(OptionsRoute route, byte[] data);
 
 		/// <summary>Takes record 214; TargetRuntime.TriggerPaused in the copy fed by ResponseStatus.</summary>
-		void TruncateAfter(OptionsRoute route, EmbedLevel record);
+		void TruncateAfter(OptionsRoute route, TRichInlineStringCell record);
 
 		/// <summary>Takes record 233; TargetRuntime.PushWrapped in the copy fed by ResponseStatus.</summary>
 		void TryHandleRedo(TaskCheckpoint record);

@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0xD6:
 					Cleanup(formArguments, buf);
-					ConstantField.TruncateAfter(formArguments, new EmbedLevel(IsNested(buf)));
+					ConstantField.TruncateAfter(formArguments, new TRichInlineStringCell(IsNested(buf)));
 					break;
 				case 0x208:
 					ConstantField.ReadOutPrompt(formArguments, new NoopConsumer(buf, GroupDecrease));

@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
             Facility.GetBit(new TCellEntry(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 
-        public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
+        public void TruncateAfter(OptionsRoute DoubleProperty, TRichInlineStringCell CategoryName)
         {
             TSharedString ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint), FileContents.Resouces);
             Facility.GetBit(new TCellEntry(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);

@@ -8,11 +8,11 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Inline string cell that also carries formatting runs after the text.
 	/// </summary>
-	internal sealed class EmbedLevel : TCellValueRecord
+	internal sealed class TRichInlineStringCell : TCellValueRecord
 	{
 		private readonly byte[] KeyByte;
 
-        internal EmbedLevel(byte[] data)
+        internal TRichInlineStringCell(byte[] data)
 		{
 			KeyByte = data;
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// The first 2 bytes give the entry count as a little-endian UInt16 as read by BitConverter
 		/// on the usual platforms. Each entry then fills a buffer of fixed size.
 		/// </summary>
-		internal void OnDragLeave(TXlsRecord from, CustomDateTime w)
+		internal void OnDragLeave(TXlsRecord from, TMergedCellList w)
 		{
 			int sourceIndex = 0;
 			TXlsRecord tempIt1 = from;

@@ -2158,7 +2158,7 @@ namespace FlexCel.XlsAdapter
 			if (first >= 0 && first < target.Top) target.Top = first;
 		}
 
-		private void GetEventInfo(CustomDateTime writeHashTable, TXlsCellRange final)
+		private void GetEventInfo(TMergedCellList writeHashTable, TXlsCellRange final)
 		{
 			writeHashTable.BuildRoutes(final);
 		}

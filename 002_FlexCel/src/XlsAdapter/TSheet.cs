@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The hyperlinks of the sheet.</summary>
 		internal BigIntOps PropertyTest;
 		/// <summary>The merged cells of the sheet.</summary>
-		internal CustomDateTime Executed;
+		internal TMergedCellList Executed;
 		/// <summary>The conditional formats of the sheet.</summary>
 		internal SliceQualifier ResetContent;
 		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 			}
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
-			Executed = new CustomDateTime();
+			Executed = new TMergedCellList();
 			ResetContent = new SliceQualifier();
 			Cres3 = new SheetAutoFilter();
 			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();

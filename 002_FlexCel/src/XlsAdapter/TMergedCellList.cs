@@ -10,9 +10,9 @@ namespace FlexCel.XlsAdapter
 	/// leaves as a single cell is dropped. (BooleanPattern holds merged cells too, for the records
 	/// of the other writer family, PlainStylizer and MvxImageCache; the sheet's callers use this list.)
 	/// </summary>
-	internal class CustomDateTime : TCellRangeRecordList
+	internal class TMergedCellList : TCellRangeRecordList
 	{
-		internal CustomDateTime() : base(1026, false, true, false, true)
+		internal TMergedCellList() : base(1026, false, true, false, true)
 		{
 		}
 

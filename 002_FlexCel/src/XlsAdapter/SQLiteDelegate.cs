@@ -15,11 +15,11 @@ namespace FlexCel.XlsAdapter
 		internal DataBuilder VimBufferImpl = null;
 		internal LookupTable AlreadyUsed = null;
 		internal ValueConverter FlagSealed = null;
-		internal ControlColor MaxFileAge;
+		internal TProtectedRangeList MaxFileAge;
 
 		internal SQLiteDelegate()
 		{
-			MaxFileAge = new ControlColor();
+			MaxFileAge = new TProtectedRangeList();
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// protected), in the order they were added, as the xls and xlsx readers add them and the writers write
 	/// them.
 	/// </summary>
-	internal class ControlColor
+	internal class TProtectedRangeList
 	{
 		private readonly List<TProtectedRange> Ranges = new List<TProtectedRange>();
 
@@ -55,9 +55,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy of the list with a copy of each range, for a copied sheet.
 		/// </summary>
-		internal ControlColor SerializeList()
+		internal TProtectedRangeList SerializeList()
 		{
-			ControlColor result = new ControlColor();
+			TProtectedRangeList result = new TProtectedRangeList();
 			for (int i = 0; i < Ranges.Count; i++)
 			{
 				result.Ranges.Add(Ranges[i] == null ? null : Ranges[i].Clone());

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		#region Shape geometry
 		/// <summary>
 		/// Writes a shape geometry as the children of a custom geometry (avLst, gdLst, ahLst, cxnLst, rect and pathLst,
-		/// in the "a" namespace), the mirror of the geometry reader BsonMinKey: guides as name and "operator arguments"
+		/// in the "a" namespace), the mirror of the geometry reader TShapeGeometryReader: guides as name and "operator arguments"
 		/// formula, each argument a number or the name of a guide. A null geometry writes nothing.
 		/// </summary>
 		internal void WordBoundary1(TShapeGeometry geometry)

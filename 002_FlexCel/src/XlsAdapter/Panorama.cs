@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 
                     if (!presetReader.CreateFrom())
                         FlxMessages.ThrowException(FlxErr.ErrInternal);
-                    var nodeNames = new BsonMinKey(presetReader);
+                    var nodeNames = new TShapeGeometryReader(presetReader);
                     while (!presetReader.UpdateTab(currentItem))
                     {
                         var name = presetReader.OpenIdSelector();

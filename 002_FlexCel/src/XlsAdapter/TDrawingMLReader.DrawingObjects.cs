@@ -735,12 +735,12 @@ namespace FlexCel.XlsAdapter
 						TShapeType shapeType;
 						string preset = FReader.GetAttribute("prst");
 						if (preset != null && RunningSearch.EventLog.TryGetValue(preset, out shapeType)) properties.LpszClass.ShapeType = shapeType;
-						if (preset != null) properties.LpszClass.Geometry = new BsonMinKey(FReader).AttachEvents(preset); // the preset with its adjust values (avLst)
+						if (preset != null) properties.LpszClass.Geometry = new TShapeGeometryReader(FReader).AttachEvents(preset); // the preset with its adjust values (avLst)
 						else FReader.XmlAndJson();
 						break;
 					case "custGeom":
 						properties.LpszClass.ShapeType = TShapeType.NotPrimitive;
-						properties.LpszClass.Geometry = new BsonMinKey(FReader).AttachEvents(""); // a custom geometry has no preset name
+						properties.LpszClass.Geometry = new TShapeGeometryReader(FReader).AttachEvents(""); // a custom geometry has no preset name
 						break;
 					case "ln":
 						properties.ShapeBorder = ReadLine(FReader);

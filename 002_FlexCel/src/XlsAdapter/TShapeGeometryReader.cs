@@ -11,11 +11,11 @@ namespace FlexCel.XlsAdapter
 	/// "operator arguments"; an argument is a number or the name of a guide read before it, of an adjust
 	/// value, or of a built-in guide such as w, h, ss or 3cd4 (see Wrapper2).
 	/// </summary>
-	internal class BsonMinKey
+	internal class TShapeGeometryReader
 	{
 		private readonly UserData Reader;
 
-		internal BsonMinKey(UserData reader)
+		internal TShapeGeometryReader(UserData reader)
 		{
 			Reader = reader;
 		}

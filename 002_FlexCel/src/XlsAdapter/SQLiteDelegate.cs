@@ -501,15 +501,15 @@ namespace FlexCel.XlsAdapter
 
 			// Only one type value produces a ValueConverter; every other value, known or not,
 			// falls back to the base record.
-			switch ((APersistentMap)data[12])
+			switch ((TSharedFeatureType)data[12])
 			{
-			case APersistentMap.MyImmortal:
+			case TSharedFeatureType.MyImmortal:
 				return new ValueConverter(id, data, source);
-			case APersistentMap.ComErrorMask:
+			case TSharedFeatureType.ComErrorMask:
 				return new TYPTYPE(id, data, source);
-			case APersistentMap.DocA2:
+			case TSharedFeatureType.DocA2:
 				return new TYPTYPE(id, data, source);
-			case APersistentMap.HttpFactory:
+			case TSharedFeatureType.HttpFactory:
 				return new TYPTYPE(id, data, source);
 			}
 

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The kind of shared feature a FEAT record of a sheet holds (its isf field, at byte 12 of the record).
 	/// </summary>
-	internal enum APersistentMap
+	internal enum TSharedFeatureType
 	{
 		/// <summary>Enhanced protection of the sheet (ISFPROTECTION).</summary>
 		MyImmortal = 2,

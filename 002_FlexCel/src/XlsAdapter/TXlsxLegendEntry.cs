@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		internal bool NotSupportedAction;
 
 		/// <summary>Text properties of the entry (txPr).</summary>
-		internal LegendEntryText VInfo;
+		internal TXlsxLegendEntryText VInfo;
 
 		/// <summary>Extensions of the entry kept as read (extLst).</summary>
 		public TKeptXmlElementList ExtraData;
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the member named in its body (the chart writer's names).
 		internal ref long v3ec458fa695e4a7f85f5cbac1a8b050b => ref DataTruncation;
 		internal ref bool x2260f20891754099bd7f7f7694406a75 => ref NotSupportedAction;
-		internal ref LegendEntryText r4d26dff9d2e6465ca4081be9c831daa8 => ref VInfo;
+		internal ref TXlsxLegendEntryText r4d26dff9d2e6465ca4081be9c831daa8 => ref VInfo;
 		internal ref TKeptXmlElementList l2190fc8e9dd1464cbd3b1e162cf44205 => ref ExtraData;
 		#endregion
 	}

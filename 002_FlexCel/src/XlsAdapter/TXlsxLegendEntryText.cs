@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The text properties of a legend entry (<see cref="TXlsxLegendEntry"/>). A value type: plain assignment shares
 	/// the text body, <see cref="Copy"/> gives one of its own.
 	/// </summary>
-	internal struct LegendEntryText
+	internal struct TXlsxLegendEntryText
 	{
 		/// <summary>Text properties of the entry (txPr).</summary>
 		internal TShapeTextBody ReadTransfer;
@@ -14,9 +14,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns a copy with its own text properties.
 		/// </summary>
-		internal LegendEntryText Copy()
+		internal TXlsxLegendEntryText Copy()
 		{
-			return new LegendEntryText { ReadTransfer = ReadTransfer.PeekMessage() };
+			return new TXlsxLegendEntryText { ReadTransfer = ReadTransfer.PeekMessage() };
 		}
 
 		/// <summary>The text properties, under the chart writer's name.</summary>

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Each record made, read or copied is listed in its drawing's client data list and option button
-		/// groups (FindByTask), when the drawing has them.
+		/// groups (TOptionButtonGroups), when the drawing has them.
 		/// </summary>
 		private void AddToDrawing()
 		{

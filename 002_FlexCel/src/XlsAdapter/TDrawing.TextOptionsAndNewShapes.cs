@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
             RefType.RandomLock = new NewInitialize();
             RefType.IsHole = new EventA();
             RefType.CharsUsed = new LogReader();
-            RefType.IsEnumerated = new FindByTask();
+            RefType.IsEnumerated = new TOptionButtonGroups();
             RefType.FixedText = new VNodeFSM();
         }
 

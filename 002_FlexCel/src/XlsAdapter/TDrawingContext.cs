@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 
 		internal VNodeFSM FixedText;
 
-		internal FindByTask IsEnumerated;
+		internal TOptionButtonGroups IsEnumerated;
 
 		internal TDrawingContext()
 		{
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		/// reverse of the field order. Keep call sites matched to the parameters, not to the
 		/// fields.
 		/// </summary>
-		internal TDrawingContext(int importLess, ClientMap listParent, TypeTreeNode firstQpcValue, PreludeScript payment, UlongParser compileTasks, EventA isHole, NewInitialize randomLock, LogReader charsUsed, FindByTask isEnumerated, VNodeFSM fixedText)
+		internal TDrawingContext(int importLess, ClientMap listParent, TypeTreeNode firstQpcValue, PreludeScript payment, UlongParser compileTasks, EventA isHole, NewInitialize randomLock, LogReader charsUsed, TOptionButtonGroups isEnumerated, VNodeFSM fixedText)
 		{
 			ImportLess = importLess;
 			ListParent = listParent;

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// drawing's object records each time it is asked, so buttons and boxes added, moved or deleted
 	/// count at once.
 	/// </summary>
-	internal class FindByTask
+	internal class TOptionButtonGroups
 	{
 		/// <summary>
 		/// The object records (client data) of the drawing, in the order they were made or read.

@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
                             C.TCondFmtApplyFill fillPattern;
                             // Inside a dxf, the fill is read in differential mode (true), which
                             // also reports which fill parts apply.
-                            C.TFlxFillPattern p1 = DebugModeFlag.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, true, out fillPattern);
+                            C.TFlxFillPattern p1 = TXlsxFill.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, true, out fillPattern);
 
                             dxf.GetPoints3(p1, fillPattern);
                             break;
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
                         C.TCondFmtApplyFill fillPattern;
                         // Regular fills are read in non-differential mode. The apply information
                         // is not used here.
-                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(DebugModeFlag.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, false, out fillPattern));
+                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(TXlsxFill.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, false, out fillPattern));
                         break;
 
                     default:

@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
             {
                 TFlxFillPattern fill = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills[i];
                 rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("fill", false);
-                DebugModeFlag.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, fill, false, new TCondFmtApplyFill(true), u924b61bd6bb54a96b8f8781562b9c6c9);
+                TXlsxFill.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, fill, false, new TCondFmtApplyFill(true), u924b61bd6bb54a96b8f8781562b9c6c9);
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();

@@ -51,7 +51,7 @@ internal partial class TXlsxWriter
             if (dxf.GetBlogDate())
             {
                 rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("fill", false);
-                DebugModeFlag.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.MvvmCross, true, dxf.JavaLegacy, u924b61bd6bb54a96b8f8781562b9c6c9);
+                TXlsxFill.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.MvvmCross, true, dxf.JavaLegacy, u924b61bd6bb54a96b8f8781562b9c6c9);
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
             Put(dxf.JobField, dxf.LeftWidth);

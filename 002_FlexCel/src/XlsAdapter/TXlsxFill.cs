@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	/// as the file has them (as the DXF records of xls files give them), and applying the format to a cell
 	/// swaps them; every part of a dxf fill is optional, and the apply flags tell which ones it sets.</para>
 	/// </summary>
-	internal static class DebugModeFlag
+	internal static class TXlsxFill
 	{
 		#region Pattern names
 		private static readonly string[] PatternNames =

@@ -947,7 +947,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 		
 		#region New CF
-		private static TExcelColor ParseQuery(TExcelColor aColor, CustomerDTO op, TWorkbookGlobals xf, ref FlexCel.Core.ReadWrite classReadWrite )
+		private static TExcelColor ParseQuery(TExcelColor aColor, TXFExtProperty op, TWorkbookGlobals xf, ref FlexCel.Core.ReadWrite classReadWrite )
 		{
 			TExcelColor newColor = TExcelColor.WriteChars(op.decoderList);
 			EnterCallback(aColor, xf, ref classReadWrite, newColor);
@@ -983,7 +983,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < operations.FORMATTING_EXCEPTION_LOWER_RIGHT_CELL; i++)
 			{
-				CustomerDTO op = operations.BindModel(ref percent);
+				TXFExtProperty op = operations.BindModel(ref percent);
 				switch (op.Tuple)
 				{
 					case SparkleBubbles.ForegroundColor:

@@ -12,9 +12,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads one block at cIndex and leaves cIndex just after its payload.
         /// </summary>
-        public CustomerDTO BindModel(ref int cIndex)
+        public TXFExtProperty BindModel(ref int cIndex)
         {
-            CustomerDTO caller = new()
+            TXFExtProperty caller = new()
             {
                             Tuple = (SparkleBubbles)GenericEnum(cIndex)
             };

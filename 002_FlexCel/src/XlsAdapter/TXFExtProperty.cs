@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// One extended property of an XFEXT record (TableOperation.BindModel): what it sets (a color of the
 	/// fill, a border or the font, the gradient, the font scheme or the indent) and its data.
 	/// </summary>
-	internal sealed class CustomerDTO
+	internal sealed class TXFExtProperty
 	{
 		/// <summary>
 		/// What the property sets.

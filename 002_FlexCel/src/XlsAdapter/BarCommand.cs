@@ -808,7 +808,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 2152:
 					// Kind 2152 goes to one of two handlers depending on a check of its payload.
-					if (AspNetResponse.SendToAsync(hexBin))
+					if (TProtectedRangeRecord.SendToAsync(hexBin))
 						ConstantField.TestTwoInts(hexBin, tnRowFlags);
 					else
 						ConstantField.GetServer(new ReaderChoice(t, hexBin, tnRowFlags));

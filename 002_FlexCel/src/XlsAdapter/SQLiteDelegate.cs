@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
 			{
-				result = checked(result + AspNetResponse.WithOptions(MaxFileAge[i]));
+				result = checked(result + TProtectedRangeRecord.WithOptions(MaxFileAge[i]));
 			}
 
 			return result;
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
 			{
-				AspNetResponse.OnStartAsync(writer, MaxFileAge[i]);
+				TProtectedRangeRecord.OnStartAsync(writer, MaxFileAge[i]);
 			}
 		}
 	}

@@ -1246,7 +1246,7 @@ namespace FlexCel.XlsAdapter
         {
             if (TwoFactorSms != null) return;
 
-            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(AspNetResponse.GetStream(EncryptedKey, TwoFactorSms));
+            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(TProtectedRangeRecord.GetStream(EncryptedKey, TwoFactorSms));
         }
 
         public void ReadAsXml(StopReader AreChanged)

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// Reads and writes the protected-range record (id 2152): ranges, password hash, name, then an
 	/// optional security descriptor.
 	/// </summary>
-	internal class AspNetResponse : TFlagRecord
+	internal class TProtectedRangeRecord : TFlagRecord
 	{
 		#region Public Methods
 		internal static bool SendToAsync(byte[] data)

@@ -17,7 +17,7 @@ internal partial class PdbScope: PdbFunction
 
     internal int ProjectionRole;
     internal TCellAddressRange ForKeywordRole;
-    private AcmeResponse BookSearch;
+    private TCachedImage BookSearch;
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     private void ReadList()

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 /// <summary>
 /// Cached image bytes and their type, recovered from a stored picture.
 /// </summary>
-internal struct AcmeResponse
+internal struct TCachedImage
 {
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     internal byte[] Family;
@@ -18,10 +18,10 @@ internal struct AcmeResponse
     /// Deep copy: the byte array is duplicated so clones never share a buffer; a null array stays
     /// null.
     /// </summary>
-    public AcmeResponse Returns()
+    public TCachedImage Returns()
     {
 
-        AcmeResponse o = default(AcmeResponse);
+        TCachedImage o = default(TCachedImage);
 			
         o.FakeDnsIpsCmd = this.FakeDnsIpsCmd;
         if (Family != null)

@@ -1173,7 +1173,7 @@ namespace FlexCel.XlsAdapter
 			switch (t)
 			{
 				case 93:
-					retVal = new LeafVFuncTab(t, hexBin, SetColor, ObjectCache, tnRowFlags);
+					retVal = new TObjRecord(t, hexBin, SetColor, ObjectCache, tnRowFlags);
 					break;
 				case 438:
 					retVal = new NullAstNode(t, hexBin, tnRowFlags);

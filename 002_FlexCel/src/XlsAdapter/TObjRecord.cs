@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// read with the workbook names and the load context it was read with.
 	/// (The generic LeafVFuncTab&lt;T&gt; of OperandsBase.cs is another class.)
 	/// </summary>
-	internal class LeafVFuncTab : TXlsRecord
+	internal class TObjRecord : TXlsRecord
 	{
 		/// <summary>
 		/// The names of the workbook, which the formulas of the sub-records refer to.
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		internal readonly TTokenCache LoadContext;
 
-		internal LeafVFuncTab(int id, byte[] data, TNameList names, TTokenCache loadContext, EnumClass continuation)
+		internal TObjRecord(int id, byte[] data, TNameList names, TTokenCache loadContext, EnumClass continuation)
 			: base(id, data, continuation)
 		{
 			Names = names;

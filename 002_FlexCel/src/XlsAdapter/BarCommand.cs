@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 				// rebuilt from the password it returns.
 				case 47:
 				{
-					DatabaseTarget tDb = new DatabaseTarget(t, hexBin, false, tnRowFlags);
+					TFilePassRecord tDb = new TFilePassRecord(t, hexBin, false, tnRowFlags);
 					Adorner.ShowToDo = tDb.GetDiagnostics(Adorner.CommonStates);
 					if (!Adorner.ShowToDo.CharTest1(Adorner.CommonStates) && Adorner.GenUnboxArg())
 					{

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// size, salt, encrypted verifier and its hash). Files of Excel 5 and 95 hold only the XOR key
 	/// and verifier, without the encryption type in front.
 	/// </summary>
-	internal sealed class DatabaseTarget : TXlsRecord
+	internal sealed class TFilePassRecord : TXlsRecord
 	{
 		#region Variables
 		private readonly bool Biff5;
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record as read from the stream. biff5 is true for the record of an Excel 5 or 95 file.
 		/// </summary>
-		internal DatabaseTarget(int id, byte[] data, bool biff5, EnumClass continuation)
+		internal TFilePassRecord(int id, byte[] data, bool biff5, EnumClass continuation)
 			: base(id, data, continuation)
 		{
 			Biff5 = biff5;

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	{
 		private readonly string _sourceType;
 		private readonly long _connectionId;
-		internal CustomPolicy _config;
+		internal TPivotWorksheetSource _config;
 		internal RequestTrace _metaRequestClass;
 		internal TKeptXmlElementList __nScreenMatch;
 

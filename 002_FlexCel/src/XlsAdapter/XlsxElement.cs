@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
 
 		private void EnqueueEvents(UserData o, TPivotCacheSource captureAdal)
 		{
-			captureAdal._config = new CustomPolicy();
+			captureAdal._config = new TPivotWorksheetSource();
 			captureAdal._config.AddSource(o);
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// The worksheetSource of a pivot cache source (<see cref="TPivotCacheSource"/>): the source range, or the defined
 	/// name that holds it, and the sheet of the range when it is on another sheet.
 	/// </summary>
-	internal class CustomPolicy
+	internal class TPivotWorksheetSource
 	{
 		#region Fields
 		/// <summary>
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		public CustomPolicy()
+		public TPivotWorksheetSource()
 		{
 		}
 		#endregion

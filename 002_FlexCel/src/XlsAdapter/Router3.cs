@@ -15,13 +15,13 @@ namespace FlexCel.XlsAdapter
 	{
 
         private readonly XrdsPublisher books;
-		private readonly JsonObject externSheets;
+		private readonly TExternSheetRecord externSheets;
         private int localBookIndex;
 
         internal Router3()
 		{
 			books = new XrdsPublisher();
-			externSheets = new JsonObject();
+			externSheets = new TExternSheetRecord();
             localBookIndex = -1;
         }
 

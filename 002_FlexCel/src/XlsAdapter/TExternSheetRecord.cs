@@ -11,14 +11,14 @@ namespace FlexCel.XlsAdapter
 	/// <see cref="XrdsPublisher"/> by index and a range of its sheets (<see cref="TriggerUtils"/>). Formulas
 	/// refer to the entries by position, so entries are only added at the end.
 	/// </summary>
-	internal class JsonObject
+	internal class TExternSheetRecord
 	{
 		/// <summary>Most entries one record holds: 8220 bytes of 6-byte entries.</summary>
 		private const int EntriesPerRecord = 8220 / 6;
 
 		private readonly List<TriggerUtils> entries;
 
-		internal JsonObject()
+		internal TExternSheetRecord()
 		{
 			entries = new List<TriggerUtils>();
 		}

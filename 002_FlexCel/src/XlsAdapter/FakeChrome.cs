@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class FakeChrome<T>: DynamicLoader where T: PartialClass    
+	internal abstract class FakeChrome<T>: IPageBreakList where T: PartialClass    
 	{
 		#region Variables
 		protected int RxArray;

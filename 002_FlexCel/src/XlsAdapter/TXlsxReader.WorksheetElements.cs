@@ -659,7 +659,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
         }
-        private void PopColor(DynamicLoader Breaks)
+        private void PopColor(IPageBreakList Breaks)
         {
             // Only breaks marked manual are stored; a missing "man" attribute counts as false, and
             // missing id, min and max default to 0.

@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
         /// Too many breaks either throws, when the error action asks for it, or is only traced; in
         /// the traced case every break is still written.
         /// </summary>
-        private void meca66f7e4a554aebb152b72df71c5505(DynamicLoader breaks)
+        private void meca66f7e4a554aebb152b72df71c5505(IPageBreakList breaks)
         {
             if (breaks.FindConverter())
             {

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <see cref="PropertyRule"/> and the vertical ones of <see cref="SignInDialog"/>), as the xlsx reader adds
 	/// to it and the xlsx writer reads it.
 	/// </summary>
-	internal interface DynamicLoader
+	internal interface IPageBreakList
 	{
 		/// <summary>
 		/// Adds a break after row or column <paramref name="index"/>, spanning from <paramref name="start"/>

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         private Encoding CreationDate;
 		[Borrower]
 		internal ReturnStrings ConstantIdsVar;
-		private readonly FilteringRule NoRecurVar;
+		private readonly TCharsetCache NoRecurVar;
 		[Borrower]
 		private readonly ExcelFile TadaFace;
 		private readonly bool Headers;
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 
 			ContainsAll = new CInt64Id();
             TadaFace = refreshHandlerListener;
-			NoRecurVar = new FilteringRule(GroupDecrease);
+			NoRecurVar = new TCharsetCache(GroupDecrease);
 		}
 		#endregion
 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Caches the font charset of each cell format and the last encoding found for a charset.
     /// </summary>
-    internal class FilteringRule
+    internal class TCharsetCache
     {
         #region Private Members
         private int lastFormatIndex = -1;
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructors
 
-		public FilteringRule(NulloResponse AsBsonDocument)
+		public TCharsetCache(NulloResponse AsBsonDocument)
 		{
 			lastFormatIndex = -1;
 			theVersionD = AsBsonDocument;

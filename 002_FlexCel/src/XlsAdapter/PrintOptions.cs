@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 
 				switch (record.OriginalAsset)
 				{
-					case EventReaderAction.ChartFrame:
+					case TFrameRecordIds.ChartFrame:
 					{
 						TLineFormatRecord frame = record as TLineFormatRecord;
 						ret.LineOptions = frame.EmitOperator();
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					}
 
-					case EventReaderAction.ShapeFormatting:
+					case TFrameRecordIds.ShapeFormatting:
 					{
 						CacheOptions shapeFormatting = record as CacheOptions;
 						if (shapeFormatting != null)
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					}
 
-					case EventReaderAction.Escher:
+					case TFrameRecordIds.Escher:
 					{
 						AbstractParser container = record as AbstractParser;
 						ret.FillOptions = new ChartFillOptions(RouteParameter.PushEach(container.xea34bb990b2346c4ae2a5a7908205498), container.naea42aa0012a42728fb38aa7ae2091e2);
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 					}
 
  
-					case EventReaderAction.ObjectLink:
+					case TFrameRecordIds.ObjectLink:
 					{
 						PersonForJson link = record as PersonForJson;
 						if (link != null)

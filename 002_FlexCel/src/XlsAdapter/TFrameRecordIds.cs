@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Ids of the chart records that can format a frame (AllQualifier.TestBlue), as int constants so
 	/// that they can be compared with a record's id in a switch.
 	/// </summary>
-	internal static class EventReaderAction
+	internal static class TFrameRecordIds
 	{
 		/// <summary>The line of the frame (LINEFORMAT, 0x1007).</summary>
 		internal const int ChartFrame = 0x1007;

@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
         #region Fields
         [Borrower]
         readonly Stream StreamContents;
-        Launchpad3 NextWriteID;
+        TRecordLayout NextWriteID;
         [Borrower]
         readonly CInt64Id BoolObj;
         
@@ -214,18 +214,18 @@ namespace FlexCel.XlsAdapter
 				// The dialect is fixed once, by the first such record. Version 9 selects the
 				// one-byte string and width forms; 270 and 271 select the layouts with extra
 				// leading fields. Record lengths in TestSelectMany depend on this choice.
-				if (NextWriteID == default(Launchpad3))
+				if (NextWriteID == default(TRecordLayout))
 				{
 					switch (FlexCel.Core.LeafMFunc.FindMethodInfo(buffer, 0))
 					{
 						case 9:
-							NextWriteID = Launchpad3.StringUpper;
+							NextWriteID = TRecordLayout.StringUpper;
 							break;
 						case 271:
-							NextWriteID = Launchpad3.BaseRuleSet;
+							NextWriteID = TRecordLayout.BaseRuleSet;
 							break;
 						case 270:
-							NextWriteID = Launchpad3.BaseRuleSet;
+							NextWriteID = TRecordLayout.BaseRuleSet;
 							break;
 						default:
 							XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalid);
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 				case 519:
 					// For version 9 the string length is one byte; the other dialects store it as
 					// a 16-bit value.
-					if (NextWriteID == Launchpad3.StringUpper)
+					if (NextWriteID == TRecordLayout.StringUpper)
 					{
 						ConstantField.BeforeMethod(options, new FieldBase(ReadString(buffer[0])));
 					}
@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 		private string ReadString(int length)
 		{
 			// Compressed strings in the version-9 dialect use one ASCII byte per character.
-			if (NextWriteID == Launchpad3.StringUpper)
+			if (NextWriteID == TRecordLayout.StringUpper)
 			{
 				byte[] b = new byte[length];
 				DeleteFromSEL(StreamContents, b, 0, b.Length);
@@ -583,7 +583,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(data, 0, b, 0, 2);
 			// Version 9 has two extra bytes before the fields read here, so every source offset is
 			// shifted by i.
-			int i = NextWriteID == Launchpad3.StringUpper ? 2 : 0;
+			int i = NextWriteID == TRecordLayout.StringUpper ? 2 : 0;
 			int big = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2 + i);
 			FlexCel.Core.LeafMFunc.CreateIdMap(b, 2, big);
 			b[4] = 1;
@@ -604,7 +604,7 @@ namespace FlexCel.XlsAdapter
 			else b[18] = 0xc0;
 
 			b[19] = 32;
-			if (NextWriteID != Launchpad3.BaseRuleSet) {
+			if (NextWriteID != TRecordLayout.BaseRuleSet) {
 				// 8256 is 64 << 7 | 64, the packed pair written for every dialect other than
 				// BaseRuleSet.
 				FlexCel.Core.LeafMFunc.CreateIdMap(b, 14, 8256);
@@ -637,7 +637,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] b = new byte[20];
 			Array.Copy(data, 0, b, 0, 2);
-			if (NextWriteID == Launchpad3.StringUpper)
+			if (NextWriteID == TRecordLayout.StringUpper)
 			{
 				// Version-9 values are scaled by 15, so 20 becomes 300. Checked arithmetic throws
 				// if the result cannot fit in an int.
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 		private byte[] EmitLine(byte[] data)
 		{
 			byte[] b = new byte[12];
-			if (NextWriteID == Launchpad3.StringUpper)
+			if (NextWriteID == TRecordLayout.StringUpper)
 			{
 				Array.Copy(data, 0, b, 0, 2);
 				Array.Copy(data, 0, b, 2, 2);
@@ -729,7 +729,7 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] GetPeopleXDoc(int width)
 		{
-			if (NextWriteID == Launchpad3.StringUpper)
+			if (NextWriteID == TRecordLayout.StringUpper)
 			{
 				// The version-9 width is scaled by the workbook column factor. The checked cast
 				// throws when the result exceeds 65535 instead of wrapping.
@@ -760,7 +760,7 @@ namespace FlexCel.XlsAdapter
 			texts = false;
             #region Compressed
             // Version-9 names are always one byte per character and are returned as read.
-            if (NextWriteID == Launchpad3.StringUpper)
+            if (NextWriteID == TRecordLayout.StringUpper)
 			{
 				byte[] buffer = new byte[data[lengthIndex]];
 				DeleteFromSEL(StreamContents, buffer, 0, buffer.Length);
@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
 		{
 			bool Texts; 
 			// BaseRuleSet records carry two leading bytes before the name fields.
-			int start = NextWriteID == Launchpad3.BaseRuleSet ? 2 : 0;
+			int start = NextWriteID == TRecordLayout.BaseRuleSet ? 2 : 0;
 			byte[] nameBytes = GetMethodProps(data, start, out Texts);
 
             int iW = 14;
@@ -805,7 +805,7 @@ namespace FlexCel.XlsAdapter
 			byte[] value = new byte[checked(iW + nameBytes.Length 
 				+ (FlexCel.Core.LeafMFunc.FindMethodInfo(data, start + 1) + 1))];
 
-			if (NextWriteID != Launchpad3.StringUpper) value[0] = (byte)(data[0] & 1);
+			if (NextWriteID != TRecordLayout.StringUpper) value[0] = (byte)(data[0] & 1);
 
 			Array.Copy(data, start, value, 3, 5);
 			Array.Copy(data, start + 3, value, 8, 2);
@@ -828,7 +828,7 @@ namespace FlexCel.XlsAdapter
 		/// Gives the fixed body length for each record token. Three tokens have lengths that depend
 		/// on the dialect, so NextWriteID must already be set before those records are read.
 		/// </summary>
-		internal static int TestSelectMany(TPocketRecordType token, Launchpad3 version)
+		internal static int TestSelectMany(TPocketRecordType token, TRecordLayout version)
 		{
 			switch (token)
 			{
@@ -837,7 +837,7 @@ namespace FlexCel.XlsAdapter
 				case TPocketRecordType.RawImports: return 7;
 				case TPocketRecordType.IsExpression: return 2;
 				case TPocketRecordType.VarianceMask: return 
-					(version == Launchpad3.BaseRuleSet ? 9 : 6);
+					(version == TRecordLayout.BaseRuleSet ? 9 : 6);
 				case TPocketRecordType.MaxPosition: return 4;
 				case TPocketRecordType.CoreQueues: return 6;
 				case TPocketRecordType.Seekable: return 0;
@@ -847,7 +847,7 @@ namespace FlexCel.XlsAdapter
 				case TPocketRecordType.NsSymbolPat: return 16;
 				case TPocketRecordType.NoSpec: return 7;
 				case TPocketRecordType.Inspector:return 
-					(version == Launchpad3.BaseRuleSet ? 7 : 5);
+					(version == TRecordLayout.BaseRuleSet ? 7 : 5);
 				case TPocketRecordType.IsRolledBack: return 13;
 				case TPocketRecordType.AllWarnings: return 9; 
 				case TPocketRecordType.ExcludeNancy: return 8; 
@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
 				case TPocketRecordType.GetMore: return 2;
 				case TPocketRecordType.FileKey: return 4;
 				case TPocketRecordType.ExternalIpCmd:return 
-					(version == Launchpad3.BaseRuleSet ? 5 : 3);
+					(version == TRecordLayout.BaseRuleSet ? 5 : 3);
 				case TPocketRecordType.StreamAndCsv: return 22; 
 				case TPocketRecordType.CheckStates: return 2;
 				case TPocketRecordType.UserAboutMe: return 4;

@@ -1273,7 +1273,7 @@ namespace FlexCel.XlsAdapter
         private byte[] PopBlock(byte[] data, int start, int length, int headerSize, int lengthPosition, Encoding encoding, int version, bool inName)
         {
             SparkleSetup builder = new SparkleSetup();
-            builder.StepRange(data, start, start + length, this.First, this.RegistryUrlKey, Launchpad3.StringUpper, encoding, version, inName);
+            builder.StepRange(data, start, start + length, this.First, this.RegistryUrlKey, TRecordLayout.StringUpper, encoding, version, inName);
             int size = builder.TotalLength;
             byte[] array = new byte[headerSize + size];
             builder.AddAfterStop(array, headerSize);

@@ -778,7 +778,7 @@ namespace FlexCel.XlsAdapter
 		private byte[] ScanChildren(byte[] Producers, int LocalTime, int BeginRegex, out int GoToFileReturn, System.Text.Encoding IsAccepted)
 		{
 			SparkleSetup eddr = new SparkleSetup();
-			eddr.StepRange(Producers, LocalTime, LocalTime + BeginRegex, ContainsAll, null, Launchpad3.StringUpper, IsAccepted, 5, false);
+			eddr.StepRange(Producers, LocalTime, LocalTime + BeginRegex, ContainsAll, null, TRecordLayout.StringUpper, IsAccepted, 5, false);
 			int charCount = eddr.TotalLength;
 			byte[] Chapter = new byte[LocalTime + charCount];
 

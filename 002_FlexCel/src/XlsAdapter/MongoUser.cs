@@ -277,7 +277,7 @@ internal class MongoUser : TXlsRecord
     {
         SparkleSetup output = new SparkleSetup();
 
-        output.StepRange(StateField, start, start + length, ids, edges, Launchpad3.StringUpper, encoding, xlsVersion, false);
+        output.StepRange(StateField, start, start + length, ids, edges, TRecordLayout.StringUpper, encoding, xlsVersion, false);
 
         int totalLength = output.TotalLength;
 

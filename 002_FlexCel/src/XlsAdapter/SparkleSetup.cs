@@ -533,7 +533,7 @@ internal class SparkleSetup
 		start = end;
 	}
 
-	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, Launchpad3 stringMode, CInt64Id references, GraphVizEdge names, TWorkbookGlobals globals, Router3 externs, Encoding encoding, int version, bool forceExternal)
+	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, TRecordLayout stringMode, CInt64Id references, GraphVizEdge names, TWorkbookGlobals globals, Router3 externs, Encoding encoding, int version, bool forceExternal)
 	{
 		// Any bytes after end are the formula's trailing constant data. They are kept as
 		// CodeReplacer and emitted after all pieces.
@@ -601,7 +601,7 @@ internal class SparkleSetup
 				}
 				break;
 			case 23:
-				if (stringMode == Launchpad3.StringUpper)
+				if (stringMode == TRecordLayout.StringUpper)
 				{
 					pos++;
 					AddChildUnsafe(data, ref chunkStart, pos);
@@ -771,7 +771,7 @@ internal class SparkleSetup
 		}
 	}
 
-	internal void StepRange(byte[] data, int start, int end, CInt64Id references, GraphVizEdge names, Launchpad3 stringMode, Encoding encoding, int version, bool forceExternal)
+	internal void StepRange(byte[] data, int start, int end, CInt64Id references, GraphVizEdge names, TRecordLayout stringMode, Encoding encoding, int version, bool forceExternal)
 	{
 		CountComparer error = EscapeUnicode(data, start, end, ReaderNode.LogEnabled, stringMode, references, names, null, null, encoding, version, forceExternal);
 		if (error != null)
@@ -784,7 +784,7 @@ internal class SparkleSetup
 	{
 		// Continuous mode reads all the way to the end of the data, using encoding 1252 and
 		// version 5.
-		return EscapeUnicode(data, start, data.Length, ReaderNode.Continuous, Launchpad3.SubSteps, null, null, globals, externs, EncodingHelper.GetEncoding(1252), 5, forceExternal: false);
+		return EscapeUnicode(data, start, data.Length, ReaderNode.Continuous, TRecordLayout.SubSteps, null, null, globals, externs, EncodingHelper.GetEncoding(1252), 5, forceExternal: false);
 	}
 
 	internal int TotalLength

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// and which fields lead the records. The default is the form of BIFF8, so a loader of another
 	/// format that finds its field still at the default has not yet read the version of its file.
 	/// </summary>
-	internal enum Launchpad3
+	internal enum TRecordLayout
 	{
 		/// <summary>
 		/// BIFF8: strings with a 16-bit character count and a flag byte for their encoding.

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			if (aStream == null) return Result;
 
 			long Sectors = aHeader.MiniFatSectorCount;
-			ComplexEntity Used = new ComplexEntity((int)(Sectors << aHeader.AttackOnValue()) + 16, null);
+			TSectorUsage Used = new TSectorUsage((int)(Sectors << aHeader.AttackOnValue()) + 16, null);
 			Result.Capacity = (int)(Sectors << aHeader.AttackOnValue());
 
 			byte[] Sector = new byte[aHeader.Consecutive];

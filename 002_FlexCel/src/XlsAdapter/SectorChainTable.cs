@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 
 			long FatSectors = aHeader.FatSectorCount;
 			int EntriesPerSector = (int)(aHeader.Consecutive / 4);
-			ComplexEntity Used = new ComplexEntity((int)(FatSectors << aHeader.AttackOnValue()) + 16, aHeader);
+			TSectorUsage Used = new TSectorUsage((int)(FatSectors << aHeader.AttackOnValue()) + 16, aHeader);
 			Result.Capacity = (int)(FatSectors * EntriesPerSector);
 
 			List<long> FatLocations = new List<long>();

@@ -10,12 +10,12 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Tracks which sectors are in use and collects those referenced twice or out of range.
 	/// </summary>
-	internal class ComplexEntity
+	internal class TSectorUsage
 	{
 		readonly BitArray HasRet;
 		readonly HashSet<int> Keyvals;
 
-		public ComplexEntity(int Pointerexpr, DatasSym32 E)
+		public TSectorUsage(int Pointerexpr, DatasSym32 E)
 		{
 			Keyvals = new HashSet<int>();
 			HasRet = new BitArray(Pointerexpr);

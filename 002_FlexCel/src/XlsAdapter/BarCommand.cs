@@ -1096,7 +1096,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new NotFoundRoute(t, hexBin, tnRowFlags);
 					break;
 				case 2212:
-					retVal = new CacheOptions(t, hexBin, tnRowFlags);
+					retVal = new TShapePropsStreamRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4129:
 					retVal = new AttributesBag(t, hexBin, tnRowFlags);

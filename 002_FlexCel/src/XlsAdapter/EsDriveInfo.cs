@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The object context word of a SHAPEPROPSSTREAM record (CacheOptions.IsEmptyString): contexts 0
+	/// The object context word of a SHAPEPROPSSTREAM record (TShapePropsStreamRecord.IsEmptyString): contexts 0
 	/// to 3, or any other value.
 	/// </summary>
 	internal enum EsDriveInfo

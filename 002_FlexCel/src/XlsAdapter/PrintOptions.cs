@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 
 					case TFrameRecordIds.ShapeFormatting:
 					{
-						CacheOptions shapeFormatting = record as CacheOptions;
+						TShapePropsStreamRecord shapeFormatting = record as TShapePropsStreamRecord;
 						if (shapeFormatting != null)
 						{
 							TLineStyle line = shapeFormatting.EndExecute(xls);

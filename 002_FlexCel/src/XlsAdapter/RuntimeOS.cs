@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
                                 // When a StartReturn record comes after a line-type record, its
                                 // line replaces the one set from that record.
                                 case TableAttribute.StartReturn:
-                                    CacheOptions? axisType = onCode as CacheOptions;
+                                    TShapePropsStreamRecord? axisType = onCode as TShapePropsStreamRecord;
 
                                     if (axisType == null) continue;
 
@@ -699,7 +699,7 @@ namespace FlexCel.XlsAdapter
                                     MembersMatch(ref ret, wallType, (TAxisType)line.AxisType, new ChartFillOptions(backFill));
                                     break;
                                 case TableAttribute.StartReturn:
-                                    CacheOptions? axisType = str as CacheOptions;
+                                    TShapePropsStreamRecord? axisType = str as TShapePropsStreamRecord;
                                     if (axisType != null)
                                     {
                                         TLineStyle? line3 = axisType.EndExecute(xls);

@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 
                     case 2212: //linetable
                         {
-                            CacheOptions setFormat = rec as CacheOptions;
+                            TShapePropsStreamRecord setFormat = rec as TShapePropsStreamRecord;
                             // Fill automatic colors are read only when fill options already exist,
                             // so a linetable record placed before the fill record leaves them
                             // unset.
@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
                                 // against a rebuilt line record. A line style from it replaces the
                                 // plain line only when the two match, so stale records do not
                                 // override the current line.
-                                foreach (CacheOptions set in ((UrlContext)node).SortDescending<CacheOptions>())
+                                foreach (TShapePropsStreamRecord set in ((UrlContext)node).SortDescending<TShapePropsStreamRecord>())
                                 {
                                     if (set == null || set.VoidTest(f) != TSeriesPropsContext.SlotAttribute) continue;
 

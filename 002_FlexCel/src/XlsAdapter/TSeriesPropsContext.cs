@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// What the shape properties of a chart series (SHAPEPROPSSTREAM record, CacheOptions.VoidTest)
+	/// What the shape properties of a chart series (SHAPEPROPSSTREAM record, TShapePropsStreamRecord.VoidTest)
 	/// format, from the object context word of the record.
 	/// </summary>
 	internal enum TSeriesPropsContext

@@ -10,9 +10,9 @@ namespace FlexCel.XlsAdapter
 	/// Extended formatting record. The payload is parsed once, on first use, and the results are
 	/// cached.
 	/// </summary>
-	internal class CacheOptions : FieldReference
+	internal class TShapePropsStreamRecord : FieldReference
 	{
-		public CacheOptions(int maxStack, byte[] expressionArray, EnumClass table)
+		public TShapePropsStreamRecord(int maxStack, byte[] expressionArray, EnumClass table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -54,18 +54,18 @@ namespace FlexCel.XlsAdapter
 			return TAxisPropsContext.Other;
 		}
 
-		public EsDriveInfo IsEmptyString(FlexCel.Core.ExcelFile xls)
+		public TShapePropsContext IsEmptyString(FlexCel.Core.ExcelFile xls)
 		{
 			if (!NeedRecalculation)
 				Recalculate(xls);
 			switch(LogVer)
 			{
-				case 0: return EsDriveInfo.DivAssign;
-				case 1: return EsDriveInfo.MaskExprClass;
-				case 2: return EsDriveInfo.RBracket;
-				case 3: return EsDriveInfo.TypeScope;
+				case 0: return TShapePropsContext.DivAssign;
+				case 1: return TShapePropsContext.MaskExprClass;
+				case 2: return TShapePropsContext.RBracket;
+				case 3: return TShapePropsContext.TypeScope;
 			}
-			return EsDriveInfo.ReadRequestId;
+			return TShapePropsContext.ReadRequestId;
 		}
 
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// The object context word of a SHAPEPROPSSTREAM record (TShapePropsStreamRecord.IsEmptyString): contexts 0
 	/// to 3, or any other value.
 	/// </summary>
-	internal enum EsDriveInfo
+	internal enum TShapePropsContext
 	{
 		/// <summary>Context 0.</summary>
 		DivAssign = 0,

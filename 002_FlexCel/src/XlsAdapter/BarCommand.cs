@@ -50,8 +50,8 @@ namespace FlexCel.XlsAdapter
 			 	context.HtmlTemplateId(hexBin, hexBin.Length);
 				// The same kinds are excluded from decryption here as in the main read path, so
 				// chained records are handled the same way.
-				if (Adorner.ShowToDo != null && kind != 2057 && kind != 225)
-					hexBin = Adorner.ShowToDo.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
+				if (Adorner.Cipher != null && kind != 2057 && kind != 225)
+					hexBin = Adorner.Cipher.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
 			 
 				EnumClass next = new EnumClass(kind, hexBin, null);
 			 	if (ret == null)
@@ -98,8 +98,8 @@ namespace FlexCel.XlsAdapter
 		 	int kind = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
 		 	byte[] hexBin = new byte[Digest.b7b1225bd2606487598b9e0a928813877];
 		 	context.HtmlTemplateId(hexBin, hexBin.Length);
-			if (Adorner.ShowToDo != null && kind != 2057 && kind != 225)
-				hexBin = Adorner.ShowToDo.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
+			if (Adorner.Cipher != null && kind != 2057 && kind != 225)
+				hexBin = Adorner.Cipher.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
 
 			// Every kind other than 10 and 2057 is kept as a raw record, so unknown data is
 			// carried through unchanged.
@@ -579,17 +579,17 @@ namespace FlexCel.XlsAdapter
 				case 47:
 				{
 					TFilePassRecord tDb = new TFilePassRecord(t, hexBin, false, tnRowFlags);
-					Adorner.ShowToDo = tDb.GetDiagnostics(Adorner.CommonStates);
-					if (!Adorner.ShowToDo.CharTest1(Adorner.CommonStates) && Adorner.GenUnboxArg())
+					Adorner.Cipher = tDb.GetDiagnostics(Adorner.Password);
+					if (!Adorner.Cipher.CharTest1(Adorner.Password) && Adorner.GenUnboxArg())
 					{
 						OnPasswordEventArgs e = new OnPasswordEventArgs(Adorner.w2216d51b9eb64fde951d02426a295755);
 						Adorner.ToFullUrl(e);
-						Adorner.CommonStates = e.Password;
-						Adorner.ShowToDo = tDb.GetDiagnostics(Adorner.CommonStates);
+						Adorner.Password = e.Password;
+						Adorner.Cipher = tDb.GetDiagnostics(Adorner.Password);
 					}
 					// If neither password opens the file, reading stops with an invalid-password
 					// error instead of passing on undecryptable records.
-					if (!Adorner.ShowToDo.CharTest1(Adorner.CommonStates))
+					if (!Adorner.Cipher.CharTest1(Adorner.Password))
 						XlsMessages.ThrowException(XlsErr.ErrInvalidPassword);
 					break;
 				}
@@ -880,7 +880,7 @@ namespace FlexCel.XlsAdapter
 			tnRowFlags = null;
 			// Records of kind 2057 and 225 are never decrypted, even when a decryptor is set, so
 			// their bytes reach the builders exactly as stored.
-			if (Adorner.ShowToDo != null && t != 2057 && t != 225)
+			if (Adorner.Cipher != null && t != 2057 && t != 225)
 			{
 				// For kind 133 the first four bytes are saved before decryption and written back
 				// afterwards, so that value survives decryption unchanged.
@@ -890,7 +890,7 @@ namespace FlexCel.XlsAdapter
 
 				// The stream position minus the payload length is the offset where this record's
 				// payload began, which the decryptor takes as its starting point.
-				hexBin = Adorner.ShowToDo.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
+				hexBin = Adorner.Cipher.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
 				if (t == 133)
 					FlexCel.Core.LeafMFunc.CheckInteger(hexBin, 0, streamPos);
 			}

@@ -418,9 +418,9 @@ namespace FlexCel.XlsAdapter
 
 			// Records of type 9 are never passed through the decryption hook; all others are, at
 			// the stream offset where their body began.
-			if (Adorner.ShowToDo != null && type != 9)
+			if (Adorner.Cipher != null && type != 9)
 			{
-				buffer = Adorner.ShowToDo.Unassign(buffer, StreamContents.Position - buffer.Length, 0, buffer.Length, buffer.Length);
+				buffer = Adorner.Cipher.Unassign(buffer, StreamContents.Position - buffer.Length, 0, buffer.Length, buffer.Length);
 			}
 
 			if (options != null)

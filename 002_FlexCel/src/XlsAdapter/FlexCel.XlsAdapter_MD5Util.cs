@@ -651,9 +651,9 @@ namespace FlexCel.XlsAdapter
             }
 
             continuation = null;
-            if (Adorner.ShowToDo != null && recordId != 2057 && recordId != 225)
+            if (Adorner.Cipher != null && recordId != 2057 && recordId != 225)
             {
-                data = Adorner.ShowToDo.Unassign(data, EnumeratorCtor.Position - data.Length, 0, data.Length, data.Length);
+                data = Adorner.Cipher.Unassign(data, EnumeratorCtor.Position - data.Length, 0, data.Length, data.Length);
             }
 
             if (route != null)
@@ -970,9 +970,9 @@ namespace FlexCel.XlsAdapter
                 int recId = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
                 byte[] recVal = new byte[Digest.b7b1225bd2606487598b9e0a928813877];
                 Calculate(EnumeratorCtor, recVal, 0, recVal.Length);
-                if (Adorner.ShowToDo != null && recId != 2057 && recId != 225)
+                if (Adorner.Cipher != null && recId != 2057 && recId != 225)
                 {
-                    recVal = Adorner.ShowToDo.Unassign(recVal, EnumeratorCtor.Position - recVal.Length, 0, recVal.Length, recVal.Length);
+                    recVal = Adorner.Cipher.Unassign(recVal, EnumeratorCtor.Position - recVal.Length, 0, recVal.Length, recVal.Length);
                 }
 
                 EnumClass eIR = new EnumClass(recId, recVal, null);

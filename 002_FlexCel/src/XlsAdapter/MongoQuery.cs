@@ -117,8 +117,8 @@ namespace FlexCel.XlsAdapter
 				// Records 0x0809 and 0xE1 are passed through unchanged, every other record goes
 				// through the cipher when it is set. The second argument is the stream offset where
 				// this record's data begins.
-				if (Adorner.ShowToDo != null && myRecordId != 0x0809 && myRecordId != 0xE1)
-					myBufferRecord = Adorner.ShowToDo.Unassign(myBufferRecord, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - myBufferRecord.Length, 0, myBufferRecord.Length, myBufferRecord.Length);
+				if (Adorner.Cipher != null && myRecordId != 0x0809 && myRecordId != 0xE1)
+					myBufferRecord = Adorner.Cipher.Unassign(myBufferRecord, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - myBufferRecord.Length, 0, myBufferRecord.Length, myBufferRecord.Length);
 				EnumClass o = new EnumClass(myRecordId, myBufferRecord, null);
 
 				if (oFirst == null)
@@ -158,8 +158,8 @@ namespace FlexCel.XlsAdapter
 			Byte[] myBufferRecord = new Byte[Digest.b7b1225bd2606487598b9e0a928813877];
 			StartColumnKey.HtmlTemplateId(myBufferRecord, myBufferRecord.Length);
 
-			if (Adorner.ShowToDo != null && myRecordId != 0x0809 && myRecordId != 0xE1)
-				myBufferRecord = Adorner.ShowToDo.Unassign(myBufferRecord, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - myBufferRecord.Length, 0, myBufferRecord.Length, myBufferRecord.Length);
+			if (Adorner.Cipher != null && myRecordId != 0x0809 && myRecordId != 0xE1)
+				myBufferRecord = Adorner.Cipher.Unassign(myBufferRecord, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - myBufferRecord.Length, 0, myBufferRecord.Length, myBufferRecord.Length);
 
 			switch(myRecordId)
 			{
@@ -590,8 +590,8 @@ namespace FlexCel.XlsAdapter
             StartColumnKey.HtmlTemplateId(IconForeground, IconForeground. Length);
             HttpNotFound = null;
 
-            if (Adorner.ShowToDo != null && ExamplePrefix != 0x0809 && ExamplePrefix != 0xE1)
-                IconForeground = Adorner.ShowToDo.Unassign(IconForeground, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - IconForeground.Length, 0, IconForeground.Length, IconForeground.Length);
+            if (Adorner.Cipher != null && ExamplePrefix != 0x0809 && ExamplePrefix != 0xE1)
+                IconForeground = Adorner.Cipher.Unassign(IconForeground, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - IconForeground.Length, 0, IconForeground.Length, IconForeground.Length);
             if (IsConnecting != null)
             {
                 // Records of two bytes or fewer give no 16-bit value, so 0 is used.

@@ -15,17 +15,17 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Password tried when the file is encrypted.
 		/// </summary>
-		internal string CommonStates;
+		internal string Password;
 
 		/// <summary>
 		/// Cipher of the records, or null when the file is not encrypted.
 		/// </summary>
-		internal SentinelType ShowToDo;
+		internal SentinelType Cipher;
 
 		/// <summary>
 		/// Size of the record being written, handed to the cipher with each write.
 		/// </summary>
-		internal int RPCByte;
+		internal int RecordSize;
 
 		/// <summary>
 		/// A null protection is allowed: the password is then empty and no event is raised.
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		internal TEncryptionData(TProtection aProtection)
 		{
 			Protection = aProtection;
-			CommonStates = Protection == null ? string.Empty : Protection.OpenPassword;
+			Password = Protection == null ? string.Empty : Protection.OpenPassword;
 		}
 
 		/// <summary>

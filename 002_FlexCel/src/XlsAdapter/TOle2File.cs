@@ -622,9 +622,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void CreatePush(byte[] buffer, int count)
         {
-            if (FullPathName != null && FullPathName.ShowToDo != null)
-                buffer = FullPathName.ShowToDo.ImageSections(buffer,
-                    yb6f990049d2e49088d77bc784cedeed5, 0, count, FullPathName.RPCByte);
+            if (FullPathName != null && FullPathName.Cipher != null)
+                buffer = FullPathName.Cipher.ImageSections(buffer,
+                    yb6f990049d2e49088d77bc784cedeed5, 0, count, FullPathName.RecordSize);
             SetEventProps(buffer, count);
         }
 
@@ -648,7 +648,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Writes two 16-bit values in little-endian order with no encryption. The second one is
-        /// then saved as RPCByte, so every later encrypted write uses it.
+        /// then saved as RecordSize, so every later encrypted write uses it.
         /// </summary>
         public void MakeVariable(ushort first, ushort second)
         {
@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
             SetEventProps(u, u.Length);
             // This runs after the write, so the value stored here does not change how these 4
             // bytes are written.
-            FullPathName.RPCByte = second;
+            FullPathName.RecordSize = second;
         }
 
         public void ResetVisited(byte[] buffer, int offset, int count)
@@ -680,10 +680,10 @@ namespace FlexCel.XlsAdapter
 
             // Encryption uses the stream position from before these bytes are written, because the
             // size only grows after the write.
-            if (FullPathName != null && FullPathName.ShowToDo != null)
-                buffer = FullPathName.ShowToDo.ImageSections
+            if (FullPathName != null && FullPathName.Cipher != null)
+                buffer = FullPathName.Cipher.ImageSections
                 (buffer, yb6f990049d2e49088d77bc784cedeed5, offset, count,
-                    FullPathName.RPCByte);
+                    FullPathName.RecordSize);
 
 
             Sh.Write(Critical, buffer, offset, count);
@@ -704,9 +704,9 @@ namespace FlexCel.XlsAdapter
             if (!NoInterface)
                 XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
 
-            if (FullPathName != null && FullPathName.ShowToDo != null)
-                value = FullPathName.ShowToDo.UnquoteToken(
-                value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RPCByte);
+            if (FullPathName != null && FullPathName.Cipher != null)
+                value = FullPathName.Cipher.UnquoteToken(
+                value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RecordSize);
 
             Critical.WriteByte(value);
             InXmlTag.IntoAttribute++;
@@ -725,8 +725,8 @@ namespace FlexCel.XlsAdapter
             if (!NoInterface)
                 XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
 
-            if (FullPathName != null && FullPathName.ShowToDo != null)
-                value = FullPathName.ShowToDo.GetContructor(value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RPCByte);
+            if (FullPathName != null && FullPathName.Cipher != null)
+                value = FullPathName.Cipher.GetContructor(value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RecordSize);
 
             Critical.WriteByte((byte)value);
             Critical.WriteByte((byte)(value >> 8));
@@ -742,8 +742,8 @@ namespace FlexCel.XlsAdapter
             if (InlineArg)
                 throw new ObjectDisposedException(LogicalMask);
 
-            if (FullPathName != null && FullPathName.ShowToDo != null)
-                value = FullPathName.ShowToDo.TestCommit(value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RPCByte);
+            if (FullPathName != null && FullPathName.Cipher != null)
+                value = FullPathName.Cipher.TestCommit(value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RecordSize);
 
             if (InXmlTag == null)
             {

@@ -378,7 +378,7 @@ internal class TWorkbook
 
         if (CXSc_I != null)
         {
-            pw.OpenPassword = CXSc_I.CommonStates;
+            pw.OpenPassword = CXSc_I.Password;
 		}
         MasterColumns = true;
     }

@@ -111,10 +111,10 @@ internal partial class TWorkbookGlobals
 		k23234df6a00049d59619bdab6c99a5ba.UpdateTrigger(writer, data, 0);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
 		TEncryptionData encryption = writer.Encryption;
-		if (encryption != null && encryption.ShowToDo != null)
+		if (encryption != null && encryption.Cipher != null)
 		{
 			// The FILEPASS record itself is never encrypted.
-			byte[] filePass = encryption.ShowToDo.CollectNodes();
+			byte[] filePass = encryption.Cipher.CollectNodes();
 			writer.SetEventProps(filePass, filePass.Length);
 		}
 		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) Sdfsdf.Close1(writer);
@@ -301,7 +301,7 @@ internal partial class TWorkbookGlobals
 
 		long Result = k23234df6a00049d59619bdab6c99a5ba.GetPrevNode();
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
-		if (encryption != null && encryption.ShowToDo != null) Result += encryption.ShowToDo.BuildMessage();
+		if (encryption != null && encryption.Cipher != null) Result += encryption.Cipher.BuildMessage();
 		Result += Sdfsdf.TypeResult(wd9b533dfb6c1435190b5dfb0ec75e7a1);
 		Result += ubf92da9c2a064f46a7c7ab52a460352f.Mappings.snapshot;
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.HashVal);

@@ -228,14 +228,14 @@ namespace FlexCel.XlsAdapter
             // without asking for a password.
             if (verifier.GetMappers("VelvetSweatshop", header, encInfoData, blockKey)) return;
 
-            string password = exceptionController.CommonStates;
+            string password = exceptionController.Password;
             // The password event is raised only when the controller asks for it. The reply is
             // stored so that later reads reuse it.
             if (exceptionController.GenUnboxArg())
             {
                 var args = new OnPasswordEventArgs(exceptionController.w2216d51b9eb64fde951d02426a295755);
                 exceptionController.ToFullUrl(args);
-                exceptionController.CommonStates = args.Password;
+                exceptionController.Password = args.Password;
                 password = args.Password;
             }
 

@@ -358,13 +358,13 @@ namespace FlexCel.XlsAdapter
 							switch (Protection.EncryptionType)
 							{
 								case TEncryptionType.XorStandard:
-                                    bc.EncryptionData.ShowToDo = new EFunction(password);
+                                    bc.EncryptionData.Cipher = new EFunction(password);
                                     break;
 								case TEncryptionType.Standard:
-                                    bc.EncryptionData.ShowToDo = new CV_Column(password, false);
+                                    bc.EncryptionData.Cipher = new CV_Column(password, false);
                                     break;
 								case TEncryptionType.Strong:
-                                    bc.EncryptionData.ShowToDo = new FacebookClient(password, false);
+                                    bc.EncryptionData.Cipher = new FacebookClient(password, false);
                                     break;
 								// Any encryption type not listed here stops the save with an error
 								// rather than writing an unprotected file.

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		internal bool Nobody;
 		internal bool StartTagExpr;
 		internal bool CurrentTabPage;
-		protected List<TCellRangeRecord> MonitorExitSym;
+		protected List<TCellRangeRecord> FRanges;
 		/// <summary>
 		/// When false, every blob that is changed or split is passed to LoadFullName, which may
 		/// drop it at once.
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 	
 		internal int Count
 		{
-			get {return MonitorExitSym.Count;}
+			get {return FRanges.Count;}
 		}
 
 		/// <summary>The number of ranges (<see cref="Count"/>), under the name the conditional formats read it by.</summary>
@@ -37,23 +37,23 @@ namespace FlexCel.XlsAdapter
 		{
 			get 
 			{
-				return MonitorExitSym[index];
+				return FRanges[index];
 			}
 			set 
 			{
-				MonitorExitSym[index] = value;
+				FRanges[index] = value;
 			}
 		}
 
 		internal virtual void WithinCircle()
 		{
-			MonitorExitSym.Clear();
+			FRanges.Clear();
 		}
 
 		internal TCellRangeRecordList(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage)
 		{
 			MaxLoc = maxLoc;
-			MonitorExitSym = new List<TCellRangeRecord>();
+			FRanges = new List<TCellRangeRecord>();
 			AllEscaped = allEscaped;
 			Nobody = nobody;
 			StartTagExpr = startTagExpr;
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void ClearExpired(TCellRangeRecord blob)
 		{
-			MonitorExitSym.Add(blob);
+			FRanges.Add(blob);
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 				//Merge and insert in the same time
 				for (int i = Count - 1; i >= 0; i--)
 				{
-					TCellRangeRecord b = MonitorExitSym[i];
+					TCellRangeRecord b = FRanges[i];
 
 					if (b.FirstCol == newBlob.FirstCol && b.LastCol == newBlob.LastCol)
 					{
@@ -107,18 +107,18 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Reached when merging is off or nothing matched; duplicates are kept as they are.
-			MonitorExitSym.Add(newBlob);
+			FRanges.Add(newBlob);
 		}
 
 		internal void SlashName(int index, TCellRangeRecord blob)
 		{
-			MonitorExitSym.Insert(index, blob);
+			FRanges.Insert(index, blob);
 		}
 
 		
 		internal void CreateTagSpans(int index)
 		{
-			MonitorExitSym.RemoveAt(index);	
+			FRanges.RemoveAt(index);	
 		}
 
 
@@ -126,11 +126,11 @@ namespace FlexCel.XlsAdapter
 
 		internal TXlsCellRange[] TraceWindow(bool flag)
 		{
-			TXlsCellRange[] region = new TXlsCellRange[MonitorExitSym.Count];
+			TXlsCellRange[] region = new TXlsCellRange[FRanges.Count];
 
 			for (int i = 0; i < region.Length; i++)
 			{
-				region[i] = MonitorExitSym[i].EmitScanField(flag);
+				region[i] = FRanges[i].EmitScanField(flag);
 			}
 
 			return region;
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 
 			// The cast is safe only because a page never holds more than MaxLoc blobs, which must
 			// fit in 16 bits.
-			ushort count = (ushort)ChangePassword(page, MonitorExitSym.Count);
+			ushort count = (ushort)ChangePassword(page, FRanges.Count);
 			writer.ExpandNodes(count);
 
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
@@ -285,10 +285,10 @@ namespace FlexCel.XlsAdapter
 			if (source == null) return;
 
 			//To avoid self-recursion.
-			if (source.MonitorExitSym == this.MonitorExitSym) XlsMessages.ThrowException(XlsErr.ErrInternal);
+			if (source.FRanges == this.FRanges) XlsMessages.ThrowException(XlsErr.ErrInternal);
 
 
-			List<TCellRangeRecord> thisList = this.MonitorExitSym;
+			List<TCellRangeRecord> thisList = this.FRanges;
 			// Capacity is raised once, so the loop adds without repeated reallocation.
 			thisList.Capacity += source.Count;
 
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 			{
 				TCellRangeRecord blob = (TCellRangeRecord)source[i].TestFindAll();
 
-				MonitorExitSym.Add(blob);
+				FRanges.Add(blob);
 			}
 		}
 
@@ -895,10 +895,10 @@ namespace FlexCel.XlsAdapter
 			}
 
 			//Only the copied blobs are kept.
-			MonitorExitSym.Clear();
+			FRanges.Clear();
 			for (int i = 0; i < addBlobs.Count; i++)
 			{
-				MonitorExitSym.Add(addBlobs[i]);
+				FRanges.Add(addBlobs[i]);
 			}
 		}
 
@@ -948,7 +948,7 @@ namespace FlexCel.XlsAdapter
 		internal FlexCel.Core.TCellRef GetMock()
 		{
 			FlexCel.Core.TCellRef dims = null;
-			foreach (TCellRangeRecord b in MonitorExitSym)
+			foreach (TCellRangeRecord b in FRanges)
 			{
 				if (dims == null || b.FirstCol < dims.Scrollable || b.FirstRow < dims.GetterRole) 
 				{

@@ -6,12 +6,12 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Receives the records that a loader (<see cref="TRecordLoader"/>) reads from a record stream,
 	/// one method for each kind of record. The loaders of the BIFF8, BIFF2-4 and Pocket Excel formats
-	/// call it from EndRemoval; record ids in the comments are those of the BIFF8 loader (BarCommand).
+	/// call it from EndRemoval; record ids in the comments are those of the BIFF8 loader (TBiff8Loader).
 	/// Where two methods take the same record (BuildTrie and CanBeEqual, for example), the flag that
 	/// EndRemoval gets picks the first of the pair when true and the second when false.
 	/// TargetRuntime implements it: it routes each record to the sheet, its drawing or the globals.
 	/// Its methods took these names from the loaders; each comment names the method as it was called
-	/// by ResponseStatus (a copy of BarCommand whose record switch matches BarCommand's case for case).
+	/// by ResponseStatus (a copy of TBiff8Loader whose record switch matches TBiff8Loader's case for case).
 	/// </summary>
 	internal interface IBiffRecordTarget
 	{

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Advanced biff reader with hooks for record objects: the loader of BIFF5/BIFF7 (Excel 5 to 95)
     /// "Book" streams. It converts each record it reads to the BIFF8 form that the record target
-    /// takes, as BarCommand hands over the records of BIFF8 files.
+    /// takes, as TBiff8Loader hands over the records of BIFF8 files.
     /// </summary>
     internal sealed class MongoQuery: TRecordLoader
     {

@@ -3,7 +3,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Base of the loaders that read a workbook record by record: BarCommand (BIFF8 "Workbook"
+	/// Base of the loaders that read a workbook record by record: TBiff8Loader (BIFF8 "Workbook"
 	/// streams), MD5Util (BIFF2-4 files) and Filenative (Pocket Excel files). EnableAll is the same
 	/// base under the names of the copies ResponseStatus, GrantTypes and WriteFn. A loader keeps the
 	/// header of the record it is at in <see cref="Digest"/>, reads the record data, and hands each

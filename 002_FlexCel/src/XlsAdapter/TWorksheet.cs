@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
                      // Opens the "Workbook" stream inside the template file before any records are
                      // read.
                      context.ToVendor("Workbook");
-                     TRecordLoader workbookSheet = new BarCommand(context, globals.HandleStale, globals.AnchorFunc,
+                     TRecordLoader workbookSheet = new TBiff8Loader(context, globals.HandleStale, globals.AnchorFunc,
                          globals.TextSpan, globals.GetBlockType, globals.EndConstant, fmt, requestedHost, globals.Default, null, globals.TimeSpanField, globals);
 
                          workbookSheet.SearchMulti();

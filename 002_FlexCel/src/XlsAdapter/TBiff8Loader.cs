@@ -3,13 +3,13 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed class BarCommand : TRecordLoader
+	internal sealed class TBiff8Loader : TRecordLoader
 	{
 		[Borrower]private readonly TOle2File context;
 		[Borrower]private readonly ULongConstant ProtectedMemory;
 		[Borrower]private readonly ReturnStrings CreditCard;
 
-		internal BarCommand(TOle2File context, NulloResponse workbookInfo,
+		internal TBiff8Loader(TOle2File context, NulloResponse workbookInfo,
 			ResourcePath flags, 
 			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,

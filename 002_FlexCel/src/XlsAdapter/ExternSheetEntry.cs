@@ -3,7 +3,7 @@ using System.Text;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// One EXTERNSHEET record (23) of a BIFF2-4 file, as the file's loader (MD5Util) keeps them in the
+	/// One EXTERNSHEET record (23) of a BIFF2-4 file, as the file's loader (TBiff2To4Loader) keeps them in the
 	/// list (GraphVizEdge) that the formula converter (SparkleSetup) reads its 3D references through.
 	/// The record holds an encoded document name: a first character 1 starts an encoded path (1 and a
 	/// letter for a drive, 1 and '@' for a network server, 2 for the root of the drive, 3 between

@@ -789,13 +789,13 @@ namespace FlexCel.XlsAdapter
 						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
 						else if (rawFile)
 						{
-							xlsWriter = new MD5Util(aStream, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
-							if (!((MD5Util)xlsWriter).HidePreview())
+							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+							if (!((TBiff2To4Loader)xlsWriter).HidePreview())
 							{
 								aStream.Position = base_pos;
 								return false;
 							}
-							((MD5Util)xlsWriter).CastFromString(xlsFileEncoding);
+							((TBiff2To4Loader)xlsWriter).CastFromString(xlsFileEncoding);
 
 							string baseName = null;
 							if (aStream is FileStream) baseName = Path.GetFileNameWithoutExtension(((FileStream)aStream).Name);

@@ -11,7 +11,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MD5Util : TRecordLoader
+    internal class TBiff2To4Loader : TRecordLoader
     {
 
         [Borrower] private readonly Stream EnumeratorCtor;
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
         private readonly long InlineString;
         private long ParamPtr;
 
-        internal MD5Util(Stream stream, NulloResponse response,
+        internal TBiff2To4Loader(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
             ReturnStrings strings, TEncryptionData cvReal, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Base of the loaders that read a workbook record by record: TBiff8Loader (BIFF8 "Workbook"
-	/// streams), TBiff2To4Loader (BIFF2-4 files) and Filenative (Pocket Excel files). EnableAll is the same
+	/// streams), TBiff2To4Loader (BIFF2-4 files) and TPocketExcelLoader (Pocket Excel files). EnableAll is the same
 	/// base under the names of the copies ResponseStatus, GrantTypes and WriteFn. A loader keeps the
 	/// header of the record it is at in <see cref="Digest"/>, reads the record data, and hands each
 	/// record to <see cref="ConstantField"/>; the workbook and its sheets ask it for records while

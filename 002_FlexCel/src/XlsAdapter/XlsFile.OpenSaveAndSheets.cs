@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
                 ResourcePath resourcePath = ExecuteHook(wanted);
                 Int32Enum int32Enum = DivRem();
-                Filenative u = new Filenative(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.SheetProtection, wanted.SpeakingClock.unprotected_ChartSheets, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.MemoryStream, int32Enum, wanted.SpeakingClock);
+                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.SheetProtection, wanted.SpeakingClock.unprotected_ChartSheets, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.MemoryStream, int32Enum, wanted.SpeakingClock);
 
 				// On failure this returns before the name fixups below run.
 				if (!u.FixAllTypes()) 

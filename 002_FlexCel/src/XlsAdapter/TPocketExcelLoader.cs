@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	#region Xls Handler
-	internal class Filenative: TRecordLoader
+	internal class TPocketExcelLoader: TRecordLoader
 	{
 		/// <summary>
 		/// The record types of a Pocket Excel file, one byte each: the low byte of the id of the BIFF8
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         readonly int PointerHover;
 		#endregion
 		
-		internal Filenative(Stream stream, CInt64Id int64Id, TEncryptionData cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, TNameList nameList, Int32Enum int32Enum, TWorkbookGlobals globals)
+		internal TPocketExcelLoader(Stream stream, CInt64Id int64Id, TEncryptionData cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, TNameList nameList, Int32Enum int32Enum, TWorkbookGlobals globals)
 			: base(resourcePath, fontList, cvReal, workbook.XlsBiffVersion, nulloResponse, nameList, int32Enum, workbook.AccessorSecond, globals)
 		{
 			StreamContents = stream;

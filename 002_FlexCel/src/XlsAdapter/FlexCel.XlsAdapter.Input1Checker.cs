@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 using System.Xml;
 
 namespace FlexCel.XlsAdapter {
-internal class OrderDTO
+internal class TCustomXmlPartData
 {
     internal byte[] XmlData;
     internal string PartPath;
@@ -25,7 +25,7 @@ internal class OrderDTO
     #endregion
 
     // Constructor for a CustomPart but without initialization of the CustomProperty part.
-    internal OrderDTO(string path, byte[] data)
+    internal TCustomXmlPartData(string path, byte[] data)
     {
         PartPath = path;
         XmlData = data;
@@ -33,7 +33,7 @@ internal class OrderDTO
     }
 
     //Constructor for a new one.
-    public OrderDTO(Guid itemId, string partStr, string[] schemaUris, RtlPlugin bai)
+    public TCustomXmlPartData(Guid itemId, string partStr, string[] schemaUris, RtlPlugin bai)
     {
         XmlData = AppendArgument(partStr);
         PartPath = null;
@@ -177,13 +177,13 @@ internal class OrderDTO
 /// <summary>
 /// List of custom XML parts in the order they were added; indexes shift when a part is removed.
 /// </summary>
-internal class AlbumCase : IEnumerable<OrderDTO>
+internal class AlbumCase : IEnumerable<TCustomXmlPartData>
 {
-    private readonly List<OrderDTO> parts;
+    private readonly List<TCustomXmlPartData> parts;
 
     public AlbumCase()
     {
-        parts = new List<OrderDTO>();
+        parts = new List<TCustomXmlPartData>();
     }
 
     public void ResumeTrigger()
@@ -191,7 +191,7 @@ internal class AlbumCase : IEnumerable<OrderDTO>
         parts.Clear();
     }
 
-    public OrderDTO IsNotHidden(OrderDTO part)
+    public TCustomXmlPartData IsNotHidden(TCustomXmlPartData part)
     {
         parts.Add(part);
         return part;
@@ -199,12 +199,12 @@ internal class AlbumCase : IEnumerable<OrderDTO>
 
     public int Count { get { return parts.Count; } }
 	
-	public OrderDTO this[int index]
+	public TCustomXmlPartData this[int index]
 	{
 		get { return parts[index]; }
 	}
 
-    public IEnumerator<OrderDTO> GetEnumerator()
+    public IEnumerator<TCustomXmlPartData> GetEnumerator()
     {
         return parts.GetEnumerator();
     }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter;
 
 internal partial class TXlsxReader : InstanceProxy
 {
-    private void BeginCreate(OrderDTO order)
+    private void BeginCreate(TCustomXmlPartData order)
     {
         var parts = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.OldAuthors);
         // A null result means no matching relationships, so nothing is added.
@@ -38,7 +38,7 @@ internal partial class TXlsxReader : InstanceProxy
         {
             var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var headerXml);
             var package2 = album.IsNotHidden(
-                new OrderDTO(package, package1));
+                new TCustomXmlPartData(package, package1));
             // Clears the part to read into before the custom data of this properties part is
             // parsed.
             n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, null);
@@ -48,7 +48,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    private void SmartParse(OrderDTO order)
+    private void SmartParse(TCustomXmlPartData order)
     {
         // Only relationships of the custom data type are read here; the properties type is handled
         // by the caller.

@@ -728,7 +728,7 @@ internal partial class TXlsxReader : InstanceProxy
         foreach (string name in names)
         {
             byte[] data = n65c08eeb356d4631af4f0639549f6a59.AsWrite(name, out var fullName);
-            OrderDTO order = target.IsNotHidden(new OrderDTO(name, data));
+            TCustomXmlPartData order = target.IsNotHidden(new TCustomXmlPartData(name, data));
             // Each part is marked as read once its data is taken.
             n65c08eeb356d4631af4f0639549f6a59.ReadInto(name, null);
             BeginCreate(order);

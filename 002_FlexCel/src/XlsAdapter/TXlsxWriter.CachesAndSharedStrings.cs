@@ -452,7 +452,7 @@ internal partial class TXlsxWriter
     /// propIndex is passed by ref and shared across all items, so unnamed property parts stay
     /// unique for the whole workbook. Named parts do not move it.
     /// </summary>
-    private void WriteCustomXmlProps(string itemName, ref int propIndex, OrderDTO item)
+    private void WriteCustomXmlProps(string itemName, ref int propIndex, TCustomXmlPartData item)
     {
         foreach (var xm in item.dbd3bab55f8534be890090e00cd26e515)
         {
@@ -478,7 +478,7 @@ internal partial class TXlsxWriter
         }
     }
 
-    private void WriteCustomDataProps(OrderDTO item)
+    private void WriteCustomDataProps(TCustomXmlPartData item)
     {
         foreach (var xm in item.dbd3bab55f8534be890090e00cd26e515)
         {

@@ -177,11 +177,11 @@ internal class TCustomXmlPartData
 /// <summary>
 /// List of custom XML parts in the order they were added; indexes shift when a part is removed.
 /// </summary>
-internal class AlbumCase : IEnumerable<TCustomXmlPartData>
+internal class TCustomXmlPartList : IEnumerable<TCustomXmlPartData>
 {
     private readonly List<TCustomXmlPartData> parts;
 
-    public AlbumCase()
+    public TCustomXmlPartList()
     {
         parts = new List<TCustomXmlPartData>();
     }

@@ -50,8 +50,8 @@ internal partial class TWorkbookGlobals
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!TThemeRecord.ReadUnicode(124226, out ElementTypes)) ElementTypes = new TThemeRecord();
 		TimeSpanField = new FlexCel.Core.TTokenCache();
-		WriteFloat = new AlbumCase();
-		CustomXmlParts = new AlbumCase();
+		WriteFloat = new TCustomXmlPartList();
+		CustomXmlParts = new TCustomXmlPartList();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 		r09964663a4dd40bb86f1cbc845a24372 = new TXmlMap();
 		d9f112f7b3848487fb23839572bb42e72 = new BatchSample();
@@ -285,9 +285,9 @@ internal partial class TWorkbookGlobals
 	internal TTheme q7d2381fbd90146a6add6a330e2233c0e => ElementTypes.ForwardReader;
 	/// <summary>The table styles: the TABLESTYLES record and the TABLESTYLE and TABLESTYLEELEMENT records that follow it, kept as read.</summary>
 	internal readonly TextLayer StateBlocked = new TextLayer();
-	internal AlbumCase WriteFloat;
+	internal TCustomXmlPartList WriteFloat;
 	/// <summary>The custom XML parts (customXml/itemN.xml and their itemProps parts), as the xlsx reader adds them and the writer writes them back.</summary>
-	internal AlbumCase CustomXmlParts;
+	internal TCustomXmlPartList CustomXmlParts;
 
 	/// <summary>The pivot caches of the workbook, and those of its x14 and x15 extensions.</summary>
 	internal ObjectPool t3e1d0843a56e484faed8273c45e68680;

@@ -22,7 +22,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    internal void IfPost(AlbumCase album)
+    internal void IfPost(TCustomXmlPartList album)
     {
         album.ResumeTrigger();
         // The two flags are taken from the reader before any parts are visited and are never read

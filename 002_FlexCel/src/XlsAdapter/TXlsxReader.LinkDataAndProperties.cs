@@ -716,7 +716,7 @@ internal partial class TXlsxReader : InstanceProxy
     /// Loads every embedded part listed for NormalPosition into the target; with none listed
     /// nothing is added beyond the reset at the start.
     /// </summary>
-    internal void NewDictionary(AlbumCase target)
+    internal void NewDictionary(TCustomXmlPartList target)
     {
         target.ResumeTrigger();
         n65c08eeb356d4631af4f0639549f6a59.AskToCancel(out var _, out var _);

@@ -53,14 +53,14 @@ namespace FlexCel.XlsAdapter
 
             // The connector may be an TShapeContainer itself, or a PreludeScript whose first connector is
             // one; only those two levels are searched.
-            TShapeContainer ifExpr = originDest as TShapeContainer;
-            if (ifExpr != null) return ifExpr.TexCoords;
+            TShapeContainer shapeContainer = originDest as TShapeContainer;
+            if (shapeContainer != null) return shapeContainer.TexCoords;
 
             preludeScript = originDest as PreludeScript;
             if (preludeScript == null || preludeScript.CommandCaches.Count < 1) return null;
-            ifExpr = preludeScript.CommandCaches[0] as TShapeContainer;
-            if (ifExpr == null) return null;
-            return ifExpr.TexCoords;
+            shapeContainer = preludeScript.CommandCaches[0] as TShapeContainer;
+            if (shapeContainer == null) return null;
+            return shapeContainer.TexCoords;
         }
     }
 

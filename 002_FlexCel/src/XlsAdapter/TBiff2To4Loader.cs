@@ -29,9 +29,9 @@ namespace FlexCel.XlsAdapter
 
         internal TBiff2To4Loader(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
-            ReturnStrings strings, TEncryptionData cvReal, TNameList nameList, Int32Enum int32Enum,
+            ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):
-            base(resourcePath, workbook, cvReal, workbook.XlsBiffVersion,
+            base(resourcePath, workbook, encryptionData, workbook.XlsBiffVersion,
             response, nameList, int32Enum, workbook.AccessorSecond, globals)
         {
             this.EnumeratorCtor = stream; this.ReturnPressed = workbook; this.DatabaseStatus = constants; this.LastWord = strings;

@@ -519,19 +519,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override XshdColor CheckBase(TCopyContext context)
 		{
-			TFormulaRecord checkedExpr = (TFormulaRecord)base.CheckBase(context);
-			checkedExpr.ExpiryDate = this.ExpiryDate;
-			checkedExpr.Prepare0 = this.Prepare0.Reshow();
-			checkedExpr.TestEndMarker = null;
-			checkedExpr.EmptyRuleSet = null;
-			checkedExpr.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)XshdColor.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
-			checkedExpr.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)XshdColor.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
-			checkedExpr.BuildTextMap();
-			checkedExpr.AsWriteAll();
-			checkedExpr.PreviewPlace = null;
-			checkedExpr.SubHeaps = null;
-			checkedExpr.AutoMaps = null;
-			return checkedExpr;
+			TFormulaRecord formulaRecord = (TFormulaRecord)base.CheckBase(context);
+			formulaRecord.ExpiryDate = this.ExpiryDate;
+			formulaRecord.Prepare0 = this.Prepare0.Reshow();
+			formulaRecord.TestEndMarker = null;
+			formulaRecord.EmptyRuleSet = null;
+			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)XshdColor.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
+			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)XshdColor.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
+			formulaRecord.BuildTextMap();
+			formulaRecord.AsWriteAll();
+			formulaRecord.PreviewPlace = null;
+			formulaRecord.SubHeaps = null;
+			formulaRecord.AutoMaps = null;
+			return formulaRecord;
 		}
 
 		internal TParsedTokenList BoundedLength()
@@ -1007,12 +1007,12 @@ namespace FlexCel.XlsAdapter
 			{
 				return result;
 			}
-			TArrayRecord decimalLiteral;
+			TArrayRecord arrayRecord;
 			int arrayRow;
 			int arrayCol;
 			int rowCount;
 			int colCount;
-			if (this.MarkAsReadTest(sheetData, out decimalLiteral, out arrayRow, out arrayCol, out rowCount, out colCount))
+			if (this.MarkAsReadTest(sheetData, out arrayRecord, out arrayRow, out arrayCol, out rowCount, out colCount))
 			{
 				result = new TFormulaSpan(rowCount, colCount, this.id03f0af05382403e9b4d0325851df9a7 != null);
 			}
@@ -1096,8 +1096,8 @@ namespace FlexCel.XlsAdapter
 				object testEndMarker = this.TestEndMarker;
 				if (FlxUtils.IsValType<double>(testEndMarker, out num3))
 				{
-					TCellEntry fooConnection = new TCellEntry(col, xf, new MethodExpr(num3));
-					fooConnection.ToProperty(writer, row, context, true, 1);
+					TCellEntry cellEntry = new TCellEntry(col, xf, new MethodExpr(num3));
+					cellEntry.ToProperty(writer, row, context, true, 1);
 				}
 				else if (FlxUtils.IsValType<bool>(testEndMarker, out flag))
 				{
@@ -1454,17 +1454,17 @@ namespace FlexCel.XlsAdapter
 			TypePair typePair = this.MultiCellData;
 			try
 			{
-				TArrayRecord decimalLiteral;
+				TArrayRecord arrayRecord;
 				int arrayRow;
 				int arrayCol;
 				int rowCount;
 				int colCount;
-				if (this.MarkAsReadTest(sheetData, out decimalLiteral, out arrayRow, out arrayCol, out rowCount, out colCount))
+				if (this.MarkAsReadTest(sheetData, out arrayRecord, out arrayRow, out arrayCol, out rowCount, out colCount))
 				{
 					// The array is evaluated once for all its cells (ClassFinish keeps the result), so it
 					// is evaluated at its first cell, whichever cell asks first.
 					TFormulaCellContext orderLine = new TFormulaCellContext(workbook, sheet, arrayRow, arrayCol, rowCount, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
-					object[,] array = decimalLiteral.ClassFinish(orderLine, state, watcher, stamp);
+					object[,] array = arrayRecord.ClassFinish(orderLine, state, watcher, stamp);
 					this.MultiCellData = typePair;
 					// If a circular path already finished this cell during evaluation, that result
 					// is kept.

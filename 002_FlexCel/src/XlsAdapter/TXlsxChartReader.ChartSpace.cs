@@ -17,13 +17,13 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly TSheet sheetData;
         private readonly int sheetIndex;
-        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, TDrawingMLReader endpointToken, TSheet list, int sheet) {
+        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, TDrawingMLReader drawingMLReader, TSheet list, int sheet) {
             this.dataReader = reader;
             this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;
             this.xlsFile = xls;
             this.proxy = instanceProxy;
-            this.endpoint = endpointToken;
+            this.endpoint = drawingMLReader;
             this.sheetData = list;
             this.sheetIndex = sheet;
         }

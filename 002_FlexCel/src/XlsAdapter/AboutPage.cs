@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		public const int DevStore = 8;
 
-		internal AboutPage(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal AboutPage(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
 		public AboutPage(long alignment):base(449, new byte[DevStore], null)

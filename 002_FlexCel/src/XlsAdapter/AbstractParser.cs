@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class AbstractParser : FieldReference
 	{
-		internal AbstractParser(int maxStack, byte[] expressionArray, EnumClass table)
+		internal AbstractParser(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -1,12 +1,12 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Holds a reference value plus a byte array and an EnumClass; the subclasses below only pass
+	/// Holds a reference value plus a byte array and a TContinueRecord; the subclasses below only pass
 	/// these on.
 	/// </summary>
 	internal class FieldReference: RouteParameter
 	{
-		internal FieldReference(int displayRangeReference, byte[] stateField, EnumClass doNotAllow): base(displayRangeReference)
+		internal FieldReference(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference)
 		{
 			StateField = stateField;
 			DoNotAllow = doNotAllow;
@@ -42,14 +42,14 @@ namespace FlexCel.XlsAdapter
 	
 	internal class FormHelper: FieldReference
 	{
-		internal FormHelper(int displayRangeReference, byte[] stateField, EnumClass doNotAllow): base(displayRangeReference, stateField, doNotAllow)
+		internal FormHelper(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference, stateField, doNotAllow)
 		{
 		}
 	}
 	
 	internal class AllowRole: FieldReference
 	{
-		internal AllowRole(int displayRangeReference, byte[] stateField, EnumClass mustWorkPool): base(displayRangeReference, stateField, mustWorkPool)
+		internal AllowRole(int displayRangeReference, byte[] stateField, TContinueRecord mustWorkPool): base(displayRangeReference, stateField, mustWorkPool)
 		{
 		}
 	}
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class Scanline: FieldReference
 	{
-		internal Scanline(int displayRangeReference, byte[] stateField, EnumClass stackOverflowError): base(displayRangeReference, stateField, stackOverflowError)
+		internal Scanline(int displayRangeReference, byte[] stateField, TContinueRecord stackOverflowError): base(displayRangeReference, stateField, stackOverflowError)
 		{
 		}
 		internal int WrongArgType
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 	
 	internal class MemberAccessor: FieldReference
 	{
-		internal MemberAccessor(int displayRangeReference, byte[] stateField, EnumClass activeView): base(displayRangeReference, stateField, activeView)
+		internal MemberAccessor(int displayRangeReference, byte[] stateField, TContinueRecord activeView): base(displayRangeReference, stateField, activeView)
 		{
 		}
 		/// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class AccountDebited : TXlsRecord
 	{
-		internal AccountDebited(int hwPos, byte[] buffer, EnumClass eCallback)
+		internal AccountDebited(int hwPos, byte[] buffer, TContinueRecord eCallback)
 			: base(hwPos, buffer, eCallback)
 		{
 		}

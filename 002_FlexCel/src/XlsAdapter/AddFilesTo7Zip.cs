@@ -11,6 +11,6 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes all arguments unchanged to MemberProps.
 		/// </summary>
-		internal AddFilesTo7Zip(int CustomNamespace, byte[] BitsTp, EnumClass DateTimeKind):base(CustomNamespace, BitsTp, DateTimeKind){}
+		internal AddFilesTo7Zip(int CustomNamespace, byte[] BitsTp, TContinueRecord DateTimeKind):base(CustomNamespace, BitsTp, DateTimeKind){}
 	}
 }

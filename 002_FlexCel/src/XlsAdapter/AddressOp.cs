@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class AddressOp : TXlsRecord
     {
-        internal AddressOp(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal AddressOp(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class AttributesBag : FieldReference
 	{
-		internal AttributesBag(int maxStack, byte[] expressionArray, EnumClass table)
+		internal AttributesBag(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

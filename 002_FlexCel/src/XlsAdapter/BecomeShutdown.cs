@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal class BecomeShutdown:TXlsRecord
 	{
 		#region Constructors
-		internal BecomeShutdown(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc)
+		internal BecomeShutdown(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc)
 		{}
 
 		#endregion

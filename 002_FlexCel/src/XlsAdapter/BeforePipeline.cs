@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class BeforePipeline : TXlsRecord
 	{
-		internal BeforePipeline(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal BeforePipeline(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -5,6 +5,6 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class BigInt: TXlsRecord
 	{
-		internal BigInt(int aId, byte[] aData, EnumClass aKind) : base(aId, aData, aKind) {}
+		internal BigInt(int aId, byte[] aData, TContinueRecord aKind) : base(aId, aData, aKind) {}
     }
 }

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	internal class BlowUpModule: TXlsRecord
 	{
         private readonly int NextLabelIndex;
-        internal BlowUpModule(int Line, byte[] Data, int NextLabelIndex, EnumClass aCell)
+        internal BlowUpModule(int Line, byte[] Data, int NextLabelIndex, TContinueRecord aCell)
             : base(Line, Data, aCell)
         {
             this.NextLabelIndex = NextLabelIndex;

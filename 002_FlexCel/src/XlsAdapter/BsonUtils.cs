@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class BsonUtils: TXlsRecord
 	{
-		internal BsonUtils(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal BsonUtils(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         
 
         #region Public methods
-        internal BulkInserter(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+        internal BulkInserter(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
         {
         }
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class CacheMiss : TXlsRecord
     {
-        internal CacheMiss(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal CacheMiss(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

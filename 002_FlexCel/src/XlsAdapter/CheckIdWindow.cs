@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class CheckIdWindow:TXlsRecord
 	{
-		internal CheckIdWindow(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
+		internal CheckIdWindow(int _Length, byte[] _State, TContinueRecord _Enums):base(_Length, _State, _Enums)
 		{
 		}
 	}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class CoffGroupSym: TXlsRecord
 	{
-		internal CoffGroupSym(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal CoffGroupSym(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ColorsFixture: TXlsRecord
 	{
-		internal ColorsFixture(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal ColorsFixture(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

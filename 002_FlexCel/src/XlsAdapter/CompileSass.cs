@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         internal CompileSass(
                 int dataSourceAssetId, 
                 byte[] state, 
-                EnumClass type)
+                TContinueRecord type)
                 : base(dataSourceAssetId, state, type)
 		{
 		}

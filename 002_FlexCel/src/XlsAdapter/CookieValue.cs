@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Keeps the raw record bytes, with no parsing beyond the base class.
         /// </summary>
-        internal CookieValue(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal CookieValue(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class DictionaryKey : TXlsRecord
 	{
-		internal DictionaryKey(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal DictionaryKey(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

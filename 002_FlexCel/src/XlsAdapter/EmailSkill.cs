@@ -5,6 +5,6 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class EmailSkill: TXlsRecord
 	{
-		internal EmailSkill(int aId, byte[] aData, EnumClass aKind) : base(aId, aData, aKind) {}
+		internal EmailSkill(int aId, byte[] aData, TContinueRecord aKind) : base(aId, aData, aKind) {}
     }
 }

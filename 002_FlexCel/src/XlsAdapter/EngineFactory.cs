@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	internal class EngineFactory:TXlsRecord
 	{
 		#region Constructors
-		internal EngineFactory(int id, byte[] data, EnumClass e):
+		internal EngineFactory(int id, byte[] data, TContinueRecord e):
 			base(id, data, e)
 		{
 		}

@@ -7,7 +7,7 @@ internal class ExecuteMethod : TXlsRecord
 {
     internal MongoUser EndNode;
 
-    internal ExecuteMethod(byte[] data, MongoUser objRecord, EnumClass next)
+    internal ExecuteMethod(byte[] data, MongoUser objRecord, TContinueRecord next)
         : base(127, data, next)
     {
         EndNode = objRecord;
@@ -101,7 +101,7 @@ internal class ExecuteMethod : TXlsRecord
         result.Write(StateField, commonShPathLength, StateField.Length -commonShPathLength);
 
         // Continuation records are appended in chain order, so the data spans all of them.
-        for (EnumClass i = DoNotAllow; i != null; i = i.DoNotAllow)
+        for (TContinueRecord i = DoNotAllow; i != null; i = i.DoNotAllow)
         {
             result.Write(i.StateField, 0, i.StateField.Length);
         }

@@ -10,6 +10,6 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes all arguments unchanged to LeafIndex.
 		/// </summary>
-		internal ExitProcessor(int VersPool, byte[] FloatingAttr, EnumClass DateTimePool): base(VersPool, FloatingAttr, DateTimePool){}
+		internal ExitProcessor(int VersPool, byte[] FloatingAttr, TContinueRecord DateTimePool): base(VersPool, FloatingAttr, DateTimePool){}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class FadeInFunction : TXlsRecord
     {
-        internal FadeInFunction(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal FadeInFunction(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

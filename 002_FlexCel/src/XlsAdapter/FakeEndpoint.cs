@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class FakeEndpoint : TXlsRecord
     {
-        internal FakeEndpoint(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal FakeEndpoint(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         internal FieldGatherer(
                 int dataSourceAssetId,
                 byte[] state, 
-                EnumClass type) : base(dataSourceAssetId, state, type)
+                TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class FieldsSample: TXlsRecord
 	{
-		internal FieldsSample(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal FieldsSample(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
 		internal FieldsSample(string csScriptType):base(442, ValidateResult.GetStringIndex<byte>(), null)

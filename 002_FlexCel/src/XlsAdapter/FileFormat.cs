@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	internal class FileFormat : FieldReference
 		{
             #region Public methods & properties
-            internal FileFormat(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+            internal FileFormat(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class FileInput : TXlsRecord
 	{
-		internal FileInput(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal FileInput(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

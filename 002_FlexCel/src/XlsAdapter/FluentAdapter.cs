@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class FluentAdapter : TXlsRecord
 	{
-		internal FluentAdapter(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal FluentAdapter(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 
     internal class CorSymVarFlag : TXlsRecord
     {
-        internal CorSymVarFlag(int sz, byte[] dbg, EnumClass prv)
+        internal CorSymVarFlag(int sz, byte[] dbg, TContinueRecord prv)
             : base(sz, dbg, prv) { }
 
         internal long ToConvertible()
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 
     internal class FieldBase : TXlsRecord
     {
-        internal FieldBase(int sz, byte[] dbg, EnumClass prv) : base(sz, dbg, prv) { }
+        internal FieldBase(int sz, byte[] dbg, TContinueRecord prv) : base(sz, dbg, prv) { }
         internal FieldBase(string s): base(0x207, null, null)
         {
             ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, s);

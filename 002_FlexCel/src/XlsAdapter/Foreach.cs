@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Foreach : TXlsRecord
 	{
-		internal Foreach(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal Foreach(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class FrameProcSym : FieldReference
 	{
-		internal FrameProcSym(int maxStack, byte[] expressionArray, EnumClass table)
+		internal FrameProcSym(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

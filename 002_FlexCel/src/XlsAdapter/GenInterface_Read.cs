@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class GenInterface: TXlsRecord
 	{
-		public GenInterface(int aOpCode, byte[] someFactor, EnumClass anEnum):
+		public GenInterface(int aOpCode, byte[] someFactor, TContinueRecord anEnum):
 			base(aOpCode, someFactor, anEnum)
 		{}
 	

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class GeoJsonPoint : TXlsRecord
 	{
-		internal GeoJsonPoint(int p_State_Length, byte[] p_State, EnumClass p_Mark_Length)
+		internal GeoJsonPoint(int p_State_Length, byte[] p_State, TContinueRecord p_Mark_Length)
 			: base(p_State_Length, p_State, p_Mark_Length)
 		{
 		}

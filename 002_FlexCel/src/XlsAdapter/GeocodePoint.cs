@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class GeocodePoint : TXlsRecord
 	{
-		internal GeocodePoint(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal GeocodePoint(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class HasBytes: TXlsRecord
 	{
-		internal HasBytes(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+		internal HasBytes(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
 		{
 		}
 		/// <summary>

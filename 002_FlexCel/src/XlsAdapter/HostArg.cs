@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class HostArg: TXlsRecord
 	{
-		internal HostArg(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal HostArg(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
 		void TestTarget(TForceFullCalcRecord record);
 
 		/// <summary>Takes record 2152; TargetRuntime.CheckNotNull in the copy fed by ResponseStatus.</summary>
-		void TestTwoInts(byte[] data, EnumClass continuation);
+		void TestTwoInts(byte[] data, TContinueRecord continuation);
 
 		/// <summary>Takes record 132; TargetRuntime.DefaultProfile in the copy fed by ResponseStatus.</summary>
 		void ToCode(byte[] data);

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class InfoModule : FieldReference
 	{
-		internal InfoModule(int maxStack, byte[] expressionArray, EnumClass table)
+		internal InfoModule(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class InnerDest : TXlsRecord
 	{
-		internal InnerDest(int p_Count_Length, byte[] p_Count, EnumClass p_WeakType_Length)
+		internal InnerDest(int p_Count_Length, byte[] p_Count, TContinueRecord p_WeakType_Length)
 			: base(p_Count_Length, p_Count, p_WeakType_Length)
 		{
 		}

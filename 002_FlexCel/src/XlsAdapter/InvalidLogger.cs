@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class InvalidLogger : TXlsRecord
 	{
-		internal InvalidLogger(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal InvalidLogger(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		{
         #region Public methods & Properties
 
-        internal JsonArray(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+        internal JsonArray(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal JsonOutput(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal JsonOutput(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

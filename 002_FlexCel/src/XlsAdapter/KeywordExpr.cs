@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class KeywordExpr : TXlsRecord
 	{
-		internal KeywordExpr(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal KeywordExpr(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class LambdaBase : TXlsRecord
 	{
-		internal LambdaBase(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal LambdaBase(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class LeafFriendCls: TXlsRecord
 	{
-		internal LeafFriendCls(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal LeafFriendCls(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class LockQueueInfo : TXlsRecord
 	{
-        internal LockQueueInfo(int recordId, byte[] recordData, EnumClass offset)
+        internal LockQueueInfo(int recordId, byte[] recordData, TContinueRecord offset)
             : base(recordId, recordData, offset)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class LogWriterUtils: BsonUtils
 	{
-		internal LogWriterUtils(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal LogWriterUtils(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 		/// <summary>
 		/// The first 2 bytes give the entry count as a little-endian UInt16 as read by BitConverter

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class MainDialog: TXlsRecord
 	{
-		internal MainDialog(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal MainDialog(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

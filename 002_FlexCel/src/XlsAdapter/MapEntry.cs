@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class MapEntry: TXlsRecord
 	{
-		internal MapEntry(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal MapEntry(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class MapExpr : FieldReference
 	{
-		internal MapExpr(int maxStack, byte[] expressionArray, EnumClass table)
+		internal MapExpr(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	internal class MapReduceCount : FieldReference
 		{
         #region Public Methods & Properties
-            internal MapReduceCount(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+            internal MapReduceCount(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 		

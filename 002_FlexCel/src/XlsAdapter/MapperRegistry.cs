@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class MapperRegistry : FieldReference
 	{
-		internal MapperRegistry(int p_Refresh_Length, byte[] p_Priority, EnumClass p_Update_Length)
+		internal MapperRegistry(int p_Refresh_Length, byte[] p_Priority, TContinueRecord p_Update_Length)
 			:
 			base(p_Refresh_Length, p_Priority, p_Update_Length)
 		{

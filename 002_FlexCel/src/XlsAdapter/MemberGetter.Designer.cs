@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         internal TKeptXmlElementList CarriageReturn;
 
   
-        internal MemberGetter(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+        internal MemberGetter(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
         {
         }
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class MessageBase : TXlsRecord
 	{
-		internal MessageBase(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal MessageBase(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record as read from a file.
 		/// </summary>
-		internal MethodAction(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
+		internal MethodAction(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
 		{
 		}
 

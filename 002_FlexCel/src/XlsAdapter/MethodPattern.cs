@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class MethodPattern: TXlsRecord
 	{
-		internal MethodPattern(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal MethodPattern(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class MetroImage : FieldReference
 	{
-		internal MetroImage(int maxStack, byte[] expressionArray, EnumClass table)
+		internal MetroImage(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

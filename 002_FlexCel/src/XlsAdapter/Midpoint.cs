@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An entry read from an xls file.
 		/// </summary>
-		internal Midpoint(int id, byte[] data, EnumClass continuation)
+		internal Midpoint(int id, byte[] data, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 			long read;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class MiscExtensions: BsonUtils
 	{
-		internal MiscExtensions(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal MiscExtensions(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

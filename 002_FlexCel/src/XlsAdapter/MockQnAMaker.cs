@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class MockQnAMaker : FieldReference
 	{
-		internal MockQnAMaker(int p_Mark_Length, byte[] p_State, EnumClass p_State_Length)
+		internal MockQnAMaker(int p_Mark_Length, byte[] p_State, TContinueRecord p_State_Length)
 			:
 			base(p_Mark_Length, p_State, p_State_Length)
 		{

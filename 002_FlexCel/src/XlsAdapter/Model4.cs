@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Model4: TXlsRecord
 	{
-		internal Model4(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal Model4(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

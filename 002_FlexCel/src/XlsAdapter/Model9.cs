@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     {
         #region Interface
         #region Public methods & Properties
-			internal Model9(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+			internal Model9(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ModelDto3: TXlsRecord
 	{
-		internal ModelDto3(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal ModelDto3(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class MongoIndex: TXlsRecord
 	{
-		internal MongoIndex(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal MongoIndex(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -104,10 +104,10 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal EnumClass FindAssemblies()
+		internal TContinueRecord FindAssemblies()
 		{
-			EnumClass oFirst = null;
-			EnumClass oPrev = null;
+			TContinueRecord oFirst = null;
+			TContinueRecord oPrev = null;
 			do
 			{
 				int myRecordId = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 				// this record's data begins.
 				if (Adorner.Cipher != null && myRecordId != 0x0809 && myRecordId != 0xE1)
 					myBufferRecord = Adorner.Cipher.Unassign(myBufferRecord, StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 - myBufferRecord.Length, 0, myBufferRecord.Length, myBufferRecord.Length);
-				EnumClass o = new EnumClass(myRecordId, myBufferRecord, null);
+				TContinueRecord o = new TContinueRecord(myRecordId, myBufferRecord, null);
 
 				if (oFirst == null)
 				{
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 			switch(myRecordId)
 			{
 				case 0x0A:
-					toFormula.Teardown(new CookieParser(myRecordId, myBufferRecord, (EnumClass)null));
+					toFormula.Teardown(new CookieParser(myRecordId, myBufferRecord, (TContinueRecord)null));
 					// The nesting depth changes by one for each 0x0809 and each 0x0A, so a matched
 					// pair leaves indents where it started.
 					indents--;
@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
         {
             int rId;
             Byte[] buf;
-            EnumClass oFirst;
+            TContinueRecord oFirst;
             GetIdMember(null, out rId, out buf, out oFirst);
             SQLite3 ret = null;
 
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 		
 			int rId;
 			Byte[] buf;
-			EnumClass oFirst;
+			TContinueRecord oFirst;
 
             GetIdMember(formArguments, out rId, out buf, out oFirst);
 
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 				case 0x0A:
 				    // hostCallback chooses which target method gets the record; the 0x0A, 0x92,
 				    // 0x3D, 0x12, 0x13 and 0x5C records all follow this pattern.
-				    CookieParser rid = new CookieParser(rId, buf, (EnumClass)null);
+				    CookieParser rid = new CookieParser(rId, buf, (TContinueRecord)null);
 					if (hostCallback)
 						ConstantField.BuildTrie(rid);
 					else
@@ -568,7 +568,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int rId;
 			Byte[] buf;
-			EnumClass oFirst;
+			TContinueRecord oFirst;
 
 			GetIdMember(Opener, out rId, out buf, out oFirst);
             ConstantField?.FindTypeNode(rId);
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void GetIdMember(
         #region auto
- OptionsRoute IsConnecting, out int ExamplePrefix, out byte[] IconForeground, out EnumClass HttpNotFound)
+ OptionsRoute IsConnecting, out int ExamplePrefix, out byte[] IconForeground, out TContinueRecord HttpNotFound)
         {
             #region Body
             ExamplePrefix = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;

@@ -13,7 +13,7 @@ internal class MongoUser : TXlsRecord
     internal ExcelFile PauseAtStart;
     internal Encoding Outlining;
 
-    internal MongoUser(byte[] data, ExcelFile xls, EnumClass next, Encoding encoding)
+    internal MongoUser(byte[] data, ExcelFile xls, TContinueRecord next, Encoding encoding)
         : base(93, data, next)
     {
         PauseAtStart = xls;

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal class MyArray : FieldReference
 		{
         #region Used at parsing time
-        internal MyArray(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+        internal MyArray(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
         internal TChartLabelPositionMode HorzPos

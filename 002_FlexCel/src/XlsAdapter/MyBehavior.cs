@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 				/// The constructor clears bytes 0 to 15 and byte 17, and keeps only the hidden bit
 				/// of byte 16, so the caller's state array is changed in place.
 				/// </summary>
-				internal MyBehavior(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+				internal MyBehavior(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 			int cPos = 0;
 			for (int i = 0; i < 16; i++) StateField[cPos++] = (byte)0;

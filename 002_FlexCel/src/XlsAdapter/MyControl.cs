@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Public methods & Properties
-        internal MyControl(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+        internal MyControl(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NaiveUriRouter : TXlsRecord
 	{
-		internal NaiveUriRouter(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal NaiveUriRouter(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

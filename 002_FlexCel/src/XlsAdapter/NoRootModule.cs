@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class NoRootModule: TXlsRecord
 	{
-		internal NoRootModule(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal NoRootModule(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NonRequest : TXlsRecord
 	{
-		internal NonRequest(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal NonRequest(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class NotAService: TXlsRecord
 	{
-		internal NotAService(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal NotAService(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
 		/// <summary>

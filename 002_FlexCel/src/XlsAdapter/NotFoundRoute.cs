@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NotFoundRoute : FieldReference
 	{
-		internal NotFoundRoute(int maxStack, byte[] expressionArray, EnumClass table)
+		internal NotFoundRoute(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NullAstNode : TXlsRecord
 	{
-		internal NullAstNode(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
+		internal NullAstNode(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
 		{
 		}
 	}

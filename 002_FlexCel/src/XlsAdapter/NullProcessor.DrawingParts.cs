@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (record.DoNotAllow == null) return record.StateField;
 			List<byte> result = new List<byte>(record.StateField);
-			for (EnumClass part = record.DoNotAllow; part != null; part = part.DoNotAllow) result.AddRange(part.StateField);
+			for (TContinueRecord part = record.DoNotAllow; part != null; part = part.DoNotAllow) result.AddRange(part.StateField);
 			return result.ToArray();
 		}
 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class ObjectData:TXlsRecord
 	{
-		internal ObjectData(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
+		internal ObjectData(int _Length, byte[] _State, TContinueRecord _Enums):base(_Length, _State, _Enums)
 		{
 		}
 		

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class OptionInfo: TXlsRecord
 	{
-		internal OptionInfo(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal OptionInfo(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ParserState: TXlsRecord
 	{
-		internal ParserState(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal ParserState(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	internal class Performer:TXlsRecord
 	{
 		#region Constructors
-		internal Performer(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc)
+		internal Performer(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc)
 		{}
 
 		#endregion
@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class ExitStatement: Performer
 	{
-		internal ExitStatement(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal ExitStatement(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 
 		/// <summary>
 		/// Each property reads or writes a 16-bit field at a fixed offset: 0, 2, 4 and 6.
@@ -44,30 +44,30 @@ namespace FlexCel.XlsAdapter
 
 	internal class MvxException: Performer
 	{
-		internal MvxException(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal MvxException(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 
 	}
 
 	internal class VaryByResource: Performer
 	{
-		internal VaryByResource(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal VaryByResource(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 	}
 
 	internal class HostMetaProxy: Performer
 	{
-		internal HostMetaProxy(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal HostMetaProxy(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 
 	}
 
 	internal class JoinClause: Performer
 	{
-		internal JoinClause(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal JoinClause(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 
 	}
 
 	internal class MyObject: Performer
 	{
-		internal MyObject(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc){}
+		internal MyObject(int aXFId, byte[] data, TContinueRecord aXfc): base(aXFId, data, aXfc){}
 
 	}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class PersonForJson : FieldReference
 	{
-		internal PersonForJson(int maxStack, byte[] expressionArray, EnumClass table)
+		internal PersonForJson(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class PersonOne : TXlsRecord
 	{
-		internal PersonOne(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal PersonOne(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		
 		#endregion //Variables
 
-		internal PrepareInfo(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
+		internal PrepareInfo(int _Length, byte[] _State, TContinueRecord _Enums):base(_Length, _State, _Enums)
 		{
 			ExternNames = new TExternNameList();
 		}

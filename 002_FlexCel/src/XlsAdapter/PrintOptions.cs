@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class AllQualifier: FieldReference
 	{
-		internal AllQualifier(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal AllQualifier(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class EnumValues: FieldReference
 	{
-		internal EnumValues(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal EnumValues(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class SomeEndpoint: FieldReference
 	{
-		internal SomeEndpoint(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal SomeEndpoint(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{ 
 		}
 
@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class HelpOption: FieldReference
 	{
-		internal HelpOption(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal HelpOption(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class PropertySig : TXlsRecord
 	{
-		internal PropertySig(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal PropertySig(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	internal class QuartzThread: TXlsRecord
 	{
 		#region Constructors
-		internal QuartzThread(int id, byte[] data, EnumClass e):
+		internal QuartzThread(int id, byte[] data, TContinueRecord e):
 			base(id, data, e)
 		{
 		}

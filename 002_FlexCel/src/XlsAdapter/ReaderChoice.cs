@@ -4,11 +4,11 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A record read with the records that continue it. The record classes take it as their
-	/// continuation chain (as EnumClass), so it is one.
+	/// continuation chain (as TContinueRecord), so it is one.
 	/// </summary>
-	internal class ReaderChoice : EnumClass
+	internal class ReaderChoice : TContinueRecord
 	{
-		internal ReaderChoice(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal ReaderChoice(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -7,7 +7,7 @@ internal class RealTimer : TXlsRecord
     [Borrower]
     private readonly NulloResponse FakeEnvelope;
 
-    internal RealTimer(int recordId, byte[] data, NulloResponse mapper, EnumClass next)
+    internal RealTimer(int recordId, byte[] data, NulloResponse mapper, TContinueRecord next)
         : base(recordId, data, next)
     {
         FakeEnvelope = mapper;

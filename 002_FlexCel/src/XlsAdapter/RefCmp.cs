@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int ID;
 			byte[] Value;
-			EnumClass SubRecord;
+			TContinueRecord SubRecord;
 			MinusTest(null, out ID, out Value, out SubRecord);
 
 			FormattingMode ret = null;
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 			FdHasDefault = null;
 			int ID;
 			byte[] Value;
-			EnumClass SubRecord;
+			TContinueRecord SubRecord;
 			MinusTest(Translation, out ID, out Value, out SubRecord);
 
 			switch(ID)
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int ID;
 			byte[] Value;
-			EnumClass SubRecord;
+			TContinueRecord SubRecord;
 			MinusTest(OffsetLayer, out ID, out Value, out SubRecord);
 
 			MemberContext.SetDeleteRoles(ID);
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private void MinusTest(GenClass NewStartTime, out int TextForeground, out byte[] FloatProperty, out EnumClass Resource)
+		private void MinusTest(GenClass NewStartTime, out int TextForeground, out byte[] FloatProperty, out TContinueRecord Resource)
 		{
 			TextForeground = OnSuccess.Friends;
 			FloatProperty = new byte[OnSuccess.AgeSpecified];
@@ -925,10 +925,10 @@ namespace FlexCel.XlsAdapter
 			FakeRegistry.TestArgb(Nonces, 8, (ushort)(FakeRegistry.TestMapUInt16(Nonces, 8) | 2));
 		}
 
-		internal EnumClass DumpTree()
+		internal TContinueRecord DumpTree()
 		{
-			EnumClass root = null;
-			EnumClass current = null;
+			TContinueRecord root = null;
+			TContinueRecord current = null;
 			int issue;
 			do
 			{
@@ -939,7 +939,7 @@ namespace FlexCel.XlsAdapter
 				{
 					IntVal = OVERRIDE.Defined.ReadInt32(IntVal, Authors.Position - IntVal.Length, 0, IntVal.Length, IntVal.Length);
 				}
-				EnumClass SubRecord = new EnumClass(issue, IntVal, null);
+				TContinueRecord SubRecord = new TContinueRecord(issue, IntVal, null);
 				if (root == null)
 				{
 					root = SubRecord;

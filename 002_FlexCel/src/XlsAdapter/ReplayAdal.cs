@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal bool CenterBefore;
 
-		internal ReplayAdal(int id, byte[] data, EnumClass enumClass):
+		internal ReplayAdal(int id, byte[] data, TContinueRecord enumClass):
 			base(id, data, enumClass)
 		{
 			CenterBefore = false;

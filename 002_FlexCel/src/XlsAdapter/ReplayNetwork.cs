@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ReplayNetwork : TXlsRecord
 	{
-		internal ReplayNetwork(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal ReplayNetwork(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

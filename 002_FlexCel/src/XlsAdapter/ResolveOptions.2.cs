@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal ResolveOptions(int id, byte[] data, EnumClass continuation)
+		internal ResolveOptions(int id, byte[] data, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 		}

@@ -415,7 +415,7 @@ namespace FlexCel.XlsAdapter
 	#region DataClasses
 	internal class DateRequest : TXlsRecord
 	{
-        internal DateRequest(int id, byte[] data, EnumClass owner)
+        internal DateRequest(int id, byte[] data, TContinueRecord owner)
             : base(id, data, owner)
 		{
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
         //PosY
         //Rotation
         #region Public methods
-        internal RootDialog(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+        internal RootDialog(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 	
 		#region Construction
 
-		internal SQLite3(int recordID, byte[] contData, EnumClass recordTemplate)
+		internal SQLite3(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 			// Only records whose first 16-bit field is 1536 are accepted, and any other value
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal CookieParser() : base(0x000A, ValidateResult.GetStringIndex<byte>(), null) {}
 
-		internal CookieParser(int recordID, byte[] contData, EnumClass recordTemplate)
+		internal CookieParser(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 		}
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Construction
 
-		internal HslColor(int recordID, byte[] contData, EnumClass recordTemplate)
+		internal HslColor(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 			// Null or empty data is replaced by a fixed 2-byte default, so UpdateTrigger always
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
 	}
 	internal class AnonymousType : TXlsRecord
 	{
-		internal AnonymousType(int recordID, byte[] contData, EnumClass recordTemplate)
+		internal AnonymousType(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 		}

@@ -186,7 +186,7 @@ namespace FlexCel.XlsAdapter
 	internal class SeqReadResult : TXlsRecord
 	{
 
-		internal SeqReadResult(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal SeqReadResult(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class Interface : TXlsRecord
 	{
-		internal Interface(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal Interface(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class SparkleLogger : TXlsRecord
 	{
-		internal SparkleLogger(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal SparkleLogger(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class EmbossEffect : SparkleLogger
 	{
-		internal EmbossEffect(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal EmbossEffect(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class DataBuilder : SparkleLogger
 	{
-		internal DataBuilder(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal DataBuilder(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class CurvesData : SparkleLogger
 	{
-		internal CurvesData(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal CurvesData(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -396,7 +396,7 @@ namespace FlexCel.XlsAdapter
 		internal string IndexDir = null;
 		internal int ReparsePoint = 0;
 
-		internal LookupTable(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal LookupTable(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
@@ -486,11 +486,11 @@ namespace FlexCel.XlsAdapter
 
 	internal class TYPTYPE : TXlsRecord
 	{
-		protected TYPTYPE(int id, byte[] data, EnumClass source) : base(id, data, source)
+		protected TYPTYPE(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 		}
 
-		internal static XshdColor CreateResult(int id, byte[] data, EnumClass source)
+		internal static XshdColor CreateResult(int id, byte[] data, TContinueRecord source)
 		{
 			// Records too short to hold the type byte at offset 12 are kept as plain records
 			// without inspecting their contents.
@@ -522,7 +522,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class ValueConverter : TYPTYPE
 	{
-		internal ValueConverter(int id, byte[] data, EnumClass source) : base(id, data, source)
+		internal ValueConverter(int id, byte[] data, TContinueRecord source) : base(id, data, source)
 		{
 			// A record shorter than 23 bytes is widened to the full layout: the old bytes are
 			// copied over the front and the header values are rewritten, so bytes past the

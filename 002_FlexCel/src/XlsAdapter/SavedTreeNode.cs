@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal class SavedTreeNode: TXlsRecord
 	{
 
-		internal SavedTreeNode(int topRow, byte[] images, EnumClass type): base(topRow, images, type)
+		internal SavedTreeNode(int topRow, byte[] images, TContinueRecord type): base(topRow, images, type)
 		{}
 
 		internal TPanePosition PanePosition

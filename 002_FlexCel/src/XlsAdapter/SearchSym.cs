@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SearchSym : FieldReference
 	{
-		internal SearchSym(int maxStack, byte[] expressionArray, EnumClass table)
+		internal SearchSym(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class SkillException : TXlsRecord
     {
-        internal SkillException(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        internal SkillException(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
         {
 
         }

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal SparkleGit(int aXFId, byte[] data, EnumClass aXfc)
+		internal SparkleGit(int aXFId, byte[] data, TContinueRecord aXfc)
 			: base(aXFId, data, aXfc)
 		{
 			// Records that are too short or hold fewer colors than the palette are padded, and the

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SqlDataContext : TXlsRecord
 	{
-		internal SqlDataContext(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
+		internal SqlDataContext(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
 		{
 		}
 	}

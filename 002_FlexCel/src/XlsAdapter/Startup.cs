@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		private const FlexCel.Core.TParsedTokenKind UpdateAccount = (FlexCel.Core.TParsedTokenKind)97;
 		private const FlexCel.Core.TParsedTokenKind BlockComment = (FlexCel.Core.TParsedTokenKind)101;
 
-		public Startup(int linesActiveEvent, byte[] stepBaseCache, EnumClass validationStruct)
+		public Startup(int linesActiveEvent, byte[] stepBaseCache, TContinueRecord validationStruct)
 		    : base(linesActiveEvent, stepBaseCache, validationStruct)
 		{
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class StopReader : TXlsRecord
 	{
-		internal StopReader(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal StopReader(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SubBar : FieldReference
 	{
-		internal SubBar(int maxStack, byte[] expressionArray, EnumClass table)
+		internal SubBar(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

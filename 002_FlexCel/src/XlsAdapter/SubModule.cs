@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SubModule : TXlsRecord
 	{
-		internal SubModule(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
+		internal SubModule(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
 		{
 		}
 

@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
         {
             int recordId;
             byte[] data;
-            EnumClass continuation;
+            TContinueRecord continuation;
             AddQueryInputs(null, out recordId, out data, out continuation);
             SQLite3 result = null;
             if (recordId == 2057)
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
         {
             int recordId;
             byte[] data;
-            EnumClass continuation;
+            TContinueRecord continuation;
             if (SchedInst != null)
             {
                 for (int i = 0; i < SchedInst.Length; i++)
@@ -622,7 +622,7 @@ namespace FlexCel.XlsAdapter
 
         internal override XshdColor FromResultType(OptionsRoute route)
         {
-            int recordId; byte[] data; FlexCel.XlsAdapter.EnumClass continuation;
+            int recordId; byte[] data; FlexCel.XlsAdapter.TContinueRecord continuation;
             AddQueryInputs(route, out recordId, out data, out continuation);
 
             ConstantField?.FindTypeNode(recordId);
@@ -636,7 +636,7 @@ namespace FlexCel.XlsAdapter
         private List<DefRangeSym2> CacheFilePath;
 
         private void AddQueryInputs(OptionsRoute route, out int recordId, 
-			out byte[] data, out EnumClass continuation)
+			out byte[] data, out TContinueRecord continuation)
         {
             recordId = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
             data = new byte[Digest.b7b1225bd2606487598b9e0a928813877];
@@ -961,10 +961,10 @@ namespace FlexCel.XlsAdapter
             FlexCel.Core.LeafMFunc.CreateIdMap(data, 8, FlexCel.Core.LeafMFunc.FindMethodInfo(data, 8) | 2);
         }
 
-        internal EnumClass GenerateSlug()
+        internal TContinueRecord GenerateSlug()
         {
-            EnumClass ret = null;
-            EnumClass current = null;
+            TContinueRecord ret = null;
+            TContinueRecord current = null;
             do
             {
                 int recId = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
@@ -975,7 +975,7 @@ namespace FlexCel.XlsAdapter
                     recVal = Adorner.Cipher.Unassign(recVal, EnumeratorCtor.Position - recVal.Length, 0, recVal.Length, recVal.Length);
                 }
 
-                EnumClass eIR = new EnumClass(recId, recVal, null);
+                TContinueRecord eIR = new TContinueRecord(recId, recVal, null);
                 if (ret == null) { ret = eIR; current = eIR; }
                 else
                 {

@@ -37,12 +37,12 @@ namespace FlexCel.XlsAdapter
 
         internal override bool l41da45ef39a8412080c0579721412ca3 => context.ReadStartArray(3);
 
-		internal EnumClass GetSoundEx()
+		internal TContinueRecord GetSoundEx()
 		{
 			// Builds a singly linked chain from consecutive records whose kinds are in the loop
 			// condition, returning the head or, on the first pass, the record just read.
-			EnumClass ret = null;
-			EnumClass curr = null;
+			TContinueRecord ret = null;
+			TContinueRecord curr = null;
 			 do
 			 {
 			 	int kind = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 				if (Adorner.Cipher != null && kind != 2057 && kind != 225)
 					hexBin = Adorner.Cipher.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
 			 
-				EnumClass next = new EnumClass(kind, hexBin, null);
+				TContinueRecord next = new TContinueRecord(kind, hexBin, null);
 			 	if (ret == null)
 			 	{
 			 		ret = next;
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			switch(kind)
 			{
 				case 10:
-					a.Teardown(new CookieParser(kind, hexBin, (EnumClass)null));
+					a.Teardown(new CookieParser(kind, hexBin, (TContinueRecord)null));
 					l += -1;
 					break;
 				case 2057:
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override void EndRemoval(OptionsRoute instances, bool caller)
 		{
-			AsQueryable(instances, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+			AsQueryable(instances, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 
 			switch (t)
 			{
@@ -862,7 +862,7 @@ namespace FlexCel.XlsAdapter
 		/// Kinds above 4096 are wrapped as a different raw type from lower kinds; the flag argument
 		/// is not used.
 		/// </summary>
-		private XshdColor SetRequest(bool caller, int t, byte[] hexBin, EnumClass tnRowFlags)
+		private XshdColor SetRequest(bool caller, int t, byte[] hexBin, TContinueRecord tnRowFlags)
         {
             if (t > 4096) return new FieldReference(t, hexBin, tnRowFlags);
 
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
         }
 
 		private void AsQueryable(OptionsRoute instances, out int t,
-			out byte[] hexBin, out EnumClass tnRowFlags)
+			out byte[] hexBin, out TContinueRecord tnRowFlags)
 		{
 			// Reads the current record's payload into a buffer sized by the header length; a zero
 			// length yields an empty buffer and reads nothing.
@@ -944,7 +944,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override XshdColor FromResultType(OptionsRoute instances)
 		{
-		 	AsQueryable(instances, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+		 	AsQueryable(instances, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			XshdColor retVal = null;
 			switch(t)
 			{
@@ -1122,7 +1122,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// A null route leaves per-record state untouched; the record comes back raw whatever
 			// its kind.
-			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+			AsQueryable(null, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			ConstantField?.FindTypeNode(t);
 			return new TXlsRecord(t, hexBin, tnRowFlags);
 		}
@@ -1133,7 +1133,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override TCellValueRecord HandleInput(OptionsRoute instances)
 		{
-		 	AsQueryable(instances, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+		 	AsQueryable(instances, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			ConstantField?.FindTypeNode(t);
 			switch (t)
 			{
@@ -1156,7 +1156,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override SQLite3 SendRaw()
 		{
-			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+			AsQueryable(null, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			ConstantField?.FindTypeNode(t);
 			// Returns null for any other kind, even though that record has already been read and
 			// consumed.
@@ -1168,7 +1168,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override XshdColor RunCRAWorker()
 		{
-			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
+			AsQueryable(null, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			XshdColor retVal = null;
 			switch (t)
 			{

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record as read from a file.
 		/// </summary>
-		internal TBookExtRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TBookExtRecord(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter {
     internal partial class TCf12Record : TXlsRecord {
-        public TCf12Record(int recordId, byte[] data, EnumClass context) : base(recordId, data, context) {
+        public TCf12Record(int recordId, byte[] data, TContinueRecord context) : base(recordId, data, context) {
         }
 
         internal TCondFmtRule ReadGuid(TextLocation styles, UpdatesSample sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {

@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
             return res;
         }
 
-        internal TChartSeriesRecord(int tag, byte[] data, EnumClass next) : base(tag, data, next)
+        internal TChartSeriesRecord(int tag, byte[] data, TContinueRecord next) : base(tag, data, next)
         {
             linkedSeries = new List<TChartSeriesRecord>();
         }

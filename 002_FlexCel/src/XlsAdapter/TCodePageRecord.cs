@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TCodePageRecord : TXlsRecord
 	{
-		internal TCodePageRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TCodePageRecord(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record as read from the stream. biff5 is true for the record of an Excel 5 or 95 file.
 		/// </summary>
-		internal TFilePassRecord(int id, byte[] data, bool biff5, EnumClass continuation)
+		internal TFilePassRecord(int id, byte[] data, bool biff5, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 			Biff5 = biff5;

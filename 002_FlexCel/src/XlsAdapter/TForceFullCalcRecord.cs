@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TForceFullCalcRecord : TXlsRecord
 	{
-		internal TForceFullCalcRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TForceFullCalcRecord(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

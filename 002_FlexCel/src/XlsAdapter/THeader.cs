@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal TWorkbookGlobals FermionTerms;
 
-		internal OpType(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal OpType(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class ListBlobEntry: FieldReference
 	{
-		internal ListBlobEntry(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal ListBlobEntry(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class CompileLess: FieldReference
 	{
-		internal CompileLess(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		internal CompileLess(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
 		}
 

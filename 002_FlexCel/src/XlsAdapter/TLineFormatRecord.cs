@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TLineFormatRecord : FieldReference
 	{
-		internal TLineFormatRecord (int maxStack, byte[] expressionArray, EnumClass table)
+		internal TLineFormatRecord (int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 			// Keeps flag bit 0x8 at offset 8 and the value 0x4d at offset 10 in step: a set flag

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TMtrSettingsRecord : TXlsRecord
 	{
-		internal TMtrSettingsRecord(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TMtrSettingsRecord(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		internal readonly TTokenCache LoadContext;
 
-		internal TObjRecord(int id, byte[] data, TNameList names, TTokenCache loadContext, EnumClass continuation)
+		internal TObjRecord(int id, byte[] data, TNameList names, TTokenCache loadContext, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 			Names = names;

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 			return (FlexCel.Core.LeafMFunc.FindMethodInfo(data, 12) == 2);
 		}
 
-		internal static TProtectedRange GetStream(byte[] data, EnumClass encoding)
+		internal static TProtectedRange GetStream(byte[] data, TContinueRecord encoding)
 		{
 			TProtectedRange ret = new TProtectedRange();
 
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Private Methods
-		private static TXlsCellRange[] BeginProperty(byte[] data, EnumClass encoding, out int pos)
+		private static TXlsCellRange[] BeginProperty(byte[] data, TContinueRecord encoding, out int pos)
 		{
 			// The range count sits at byte 19 and the first 8-byte range entry at byte 27, so two
 			// ranges end at 27 + 16 = 43.
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			return Ranges;
 		}
 
-		static string TestClone(byte[] data, EnumClass encoding, int pos)
+		static string TestClone(byte[] data, TContinueRecord encoding, int pos)
 		{
 			long Password = FlexCel.Core.LeafMFunc.IndexerAccess(data, pos + 4);
 			// A zero hash means no password and becomes null; otherwise it is printed as at least
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 			return Password == 0 ? null : String.Format(CultureInfo.InvariantCulture, "{0:X4}", Password);
 		}
 
-		private static string AllProperties(byte[] data, EnumClass encoding, ref int pos)
+		private static string AllProperties(byte[] data, TContinueRecord encoding, ref int pos)
 		{
 			// Skips the 8 bytes holding the flag and password hash so pos lands on the name.
 			pos += 8;
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 			return name;
 		}
 
-		private static byte[] ParseFatMethod(byte[] data, EnumClass encoding, int startOfSecurityDescriptor)
+		private static byte[] ParseFatMethod(byte[] data, TContinueRecord encoding, int startOfSecurityDescriptor)
 		{
 			// A record that ends right after the name has no security descriptor and yields null.
 			if (startOfSecurityDescriptor >= data.Length) return null;

@@ -88,12 +88,12 @@ namespace FlexCel.XlsAdapter
         protected XshdColor() { }
     }
 
-    internal class EnumClass : TXlsRecord
+    internal class TContinueRecord : TXlsRecord
     {
-        internal EnumClass(int sz, byte[] dbg, EnumClass prv)
+        internal TContinueRecord(int sz, byte[] dbg, TContinueRecord prv)
             : base(sz, dbg, prv) { }
 
-        internal void MinusEq(EnumClass clone)
+        internal void MinusEq(TContinueRecord clone)
         {
             // The next link can be set only once; a second call is an internal error.
             if (DoNotAllow != null) FlxMessages.ThrowException(FlxErr.ErrInternal);

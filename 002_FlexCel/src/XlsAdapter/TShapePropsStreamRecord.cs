@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TShapePropsStreamRecord : FieldReference
 	{
-		public TShapePropsStreamRecord(int maxStack, byte[] expressionArray, EnumClass table)
+		public TShapePropsStreamRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -33,14 +33,14 @@ namespace FlexCel.XlsAdapter
         /// A payload whose version tag matches a stock theme reuses a copy of that theme and skips
         /// parsing.
         /// </summary>
-        public static TThemeRecord ModifyStack(byte[] data, EnumClass continueRecords, Router2 QueryBuilder) 
+        public static TThemeRecord ModifyStack(byte[] data, TContinueRecord continueRecords, Router2 QueryBuilder) 
         { 
             if (ReadUnicode(PreserveTag(data), out var bItem)) return bItem;
             return new TThemeRecord(data, continueRecords, QueryBuilder);
         } 
 
 
-        internal TThemeRecord(byte[] data, EnumClass continueRecords, Router2 VarEof)
+        internal TThemeRecord(byte[] data, TContinueRecord continueRecords, Router2 VarEof)
         {
             // The parsed theme is built by the parse step, which also appends continuation data.
             ForwardReader = null;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
         /// Continuation payloads must be appended before parsing, as the theme data runs across
         /// records.
         /// </summary>
-        private void ToPascalCase(EnumClass clsThemeElements, Router2 QueryBuilder)
+        private void ToPascalCase(TContinueRecord clsThemeElements, Router2 QueryBuilder)
         {
             ForwardReader = new TTheme();
             ForwardReader.ThemeVersion = PreserveTag(fListLog);
@@ -193,9 +193,9 @@ namespace FlexCel.XlsAdapter
 
         private static readonly Dictionary<int, TThemeRecord> fVersionTag = SetupBase();
 
-        private void Substitute1(EnumClass clsThemeElements)
+        private void Substitute1(TContinueRecord clsThemeElements)
         {
-            EnumClass schemeEnums = clsThemeElements;
+            TContinueRecord schemeEnums = clsThemeElements;
             int schemeEnumCount = 0;
             while (schemeEnums != null)
             {

@@ -23,11 +23,11 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The first continuation record, or null. Each continuation links to the next one.
 		/// </summary>
-		internal EnumClass DoNotAllow;
+		internal TContinueRecord DoNotAllow;
 		#endregion
 
 		#region Constructors
-		internal TXlsRecord(int id, byte[] data, EnumClass continuation)
+		internal TXlsRecord(int id, byte[] data, TContinueRecord continuation)
 		{
 			OriginalAsset = id;
 			StateField = data;
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsRecord Result = (TXlsRecord)MemberwiseClone();
 			if (StateField != null) Result.StateField = (byte[])StateField.Clone();
-			Result.DoNotAllow = (EnumClass)NotOutputJson1(DoNotAllow, copyFrom);
+			Result.DoNotAllow = (TContinueRecord)NotOutputJson1(DoNotAllow, copyFrom);
 			return Result;
 		}
 

@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
 			using (var ms = new MemoryStream())
 			{
 				ms.Write(record.StateField, 0, record.StateField.Length);
-				for (EnumClass part = record.DoNotAllow; part != null; part = part.DoNotAllow)
+				for (TContinueRecord part = record.DoNotAllow; part != null; part = part.DoNotAllow)
 				{
 					ms.Write(part.StateField, 0, part.StateField.Length);
 				}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TZoomFraction: TXlsRecord
 	{
-		internal TZoomFraction(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+		internal TZoomFraction(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
 		{
 		}
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	internal class TabTextElement : FieldReference
 		{
         #region Public Methods & Properties
-            internal TabTextElement(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+            internal TabTextElement(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class TableOperation : TXlsRecord
     {
-        public TableOperation(byte[] content, EnumClass mode) : base(2173, content, mode) { }
+        public TableOperation(byte[] content, TContinueRecord mode) : base(2173, content, mode) { }
 
         public int FORMATTING_EXCEPTION_UPPER_LEFT_CELL => GenericEnum(14);
         public int FORMATTING_EXCEPTION_LOWER_RIGHT_CELL => GenericEnum(18);

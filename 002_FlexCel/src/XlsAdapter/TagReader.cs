@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TagReader : FieldReference
 	{
-		internal TagReader(int maxStack, byte[] expressionArray, EnumClass table)
+		internal TagReader(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -1242,7 +1242,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Does work only when TwoFactorSms is null; any non-null value returns at once.
         /// </summary>
-        public void TestTwoInts(byte[] EncryptedKey, EnumClass TwoFactorSms)
+        public void TestTwoInts(byte[] EncryptedKey, TContinueRecord TwoFactorSms)
         {
             if (TwoFactorSms != null) return;
 

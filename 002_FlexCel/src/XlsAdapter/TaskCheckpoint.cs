@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		/// the bytes actually present before allocating, so a corrupt length cannot force a huge
 		/// allocation.
 		/// </summary>
-		internal TaskCheckpoint(int recordId, byte[] data, EnumClass continuation)
+		internal TaskCheckpoint(int recordId, byte[] data, TContinueRecord continuation)
 		{
 			Base64Encoded = FlexCel.Core.TXlsImgType.Bmp;
 			long declaredSize = checked(8L + FlexCel.Core.LeafMFunc.IndexerAccess(data, 4));
@@ -68,10 +68,10 @@ namespace FlexCel.XlsAdapter
 			OnlyNancy = data.Length;
 		}
 
-		private static long AvailableLength(byte[] data, EnumClass continuation)
+		private static long AvailableLength(byte[] data, TContinueRecord continuation)
 		{
 			long total = data.Length;
-			for (EnumClass enumClass = continuation; enumClass != null; enumClass = enumClass.DoNotAllow)
+			for (TContinueRecord enumClass = continuation; enumClass != null; enumClass = enumClass.DoNotAllow)
 			{
 				if (enumClass.StateField != null)
 				{
@@ -85,9 +85,9 @@ namespace FlexCel.XlsAdapter
 		/// Appends each non-empty continuation payload after the bytes already filled. Any overflow
 		/// past the declared size throws instead of writing out of range.
 		/// </summary>
-		internal void ForwardReply(EnumClass continuation)
+		internal void ForwardReply(TContinueRecord continuation)
 		{
-			EnumClass enumClass = continuation;
+			TContinueRecord enumClass = continuation;
 			while (enumClass != null)
 			{
 				if (enumClass.StateField != null && enumClass.StateField.Length != 0)

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class TfBased : TXlsRecord
 	{
-		internal TfBased(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal TfBased(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ThreadScope: TXlsRecord
 	{
-		internal ThreadScope(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal ThreadScope(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ThreeExtension: TXlsRecord
 	{
-		internal ThreeExtension(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		internal ThreeExtension(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 	}
 }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ThrowStatement : TXlsRecord
 	{
-		internal ThrowStatement(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal ThrowStatement(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

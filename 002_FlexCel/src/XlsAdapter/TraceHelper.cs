@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TraceHelper : FieldReference
 	{
-		internal TraceHelper(int maxStack, byte[] expressionArray, EnumClass table)
+		internal TraceHelper(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

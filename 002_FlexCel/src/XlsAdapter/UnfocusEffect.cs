@@ -5,6 +5,6 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class UnfocusEffect: TXlsRecord
 	{
-		internal UnfocusEffect(int aId, byte[] aData, EnumClass aKind) : base(aId, aData, aKind) {}
+		internal UnfocusEffect(int aId, byte[] aData, TContinueRecord aKind) : base(aId, aData, aKind) {}
     }
 }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class UrlContext : FieldReference
 	{
-		internal UrlContext(int maxStack, byte[] expressionArray, EnumClass table)
+		internal UrlContext(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class VectorExpr : FieldReference
 	{
-		internal VectorExpr(int maxStack, byte[] expressionArray, EnumClass table)
+		internal VectorExpr(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ViewModel1 : TXlsRecord
 	{
-		internal ViewModel1(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal ViewModel1(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

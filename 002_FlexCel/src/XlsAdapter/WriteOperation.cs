@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class WriteOperation : TXlsRecord
 	{
-		internal WriteOperation(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal WriteOperation(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 
@@ -24,13 +24,13 @@ namespace FlexCel.XlsAdapter
 			const int PlsId = 77;
 			const int ContinueId = 60;
 
-			EnumClass first = null;
-			EnumClass last = null;
+			TContinueRecord first = null;
+			TContinueRecord last = null;
 			for (int start = MaxDataSize; start < data.Length; start += MaxDataSize)
 			{
 				byte[] part = new byte[Math.Min(MaxDataSize, data.Length - start)];
 				Array.Copy(data, start, part, 0, part.Length);
-				EnumClass next = new EnumClass(ContinueId, part, null);
+				TContinueRecord next = new TContinueRecord(ContinueId, part, null);
 				if (last == null) first = next; else last.MinusEq(next);
 				last = next;
 			}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class CommonUtils : FieldReference
     {
-        internal CommonUtils(int Line, byte[] Data, EnumClass ec)
+        internal CommonUtils(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -40,13 +40,13 @@ namespace FlexCel.XlsAdapter
     }
     internal class SourceClass : FieldReference
     {
-        internal SourceClass(int Line, byte[] Data, EnumClass ec)
+        internal SourceClass(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
     }
     internal class UserController : SourceClass
     {
-        internal UserController(int Line, byte[] Data, EnumClass ec)
+        internal UserController(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
     }
     internal class FailFastLogger : SourceClass
     {
-        internal FailFastLogger(int Line, byte[] Data, EnumClass ec)
+        internal FailFastLogger(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
     }
     internal class DockLayout : SourceClass
     {
-        internal DockLayout(int Line, byte[] Data, EnumClass ec)
+        internal DockLayout(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
     }
     internal class RenderStatus : SourceClass
     {
-        internal RenderStatus(int Line, byte[] Data, EnumClass ec)
+        internal RenderStatus(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -174,13 +174,13 @@ namespace FlexCel.XlsAdapter
     }
     internal class TableItem : SourceClass
     {
-        internal TableItem(int Line, byte[] Data, EnumClass ec)
+        internal TableItem(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
     }
     internal class JsonTextReader : SourceClass
     {
-        internal JsonTextReader(int Line, byte[] Data, EnumClass ec)
+        internal JsonTextReader(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 
@@ -220,13 +220,13 @@ namespace FlexCel.XlsAdapter
     }
     internal class SparkleRepo : SourceClass
     {
-        internal SparkleRepo(int Line, byte[] Data, EnumClass ec)
+        internal SparkleRepo(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
     }
     internal class TypeConvertKey : FieldReference
     {
-        internal TypeConvertKey(int Line, byte[] Data, EnumClass ec)
+        internal TypeConvertKey(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
         {}
 

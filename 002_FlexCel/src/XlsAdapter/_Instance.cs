@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class _Instance : TXlsRecord
 	{
-		internal _Instance(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		internal _Instance(int recordId, byte[] data, TContinueRecord continuation) : base(recordId, data, continuation)
 		{
 		}
 	}

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class PragmaCmd : TXlsRecord
 {
-    internal PragmaCmd(int id, byte[] data, EnumClass owner)
+    internal PragmaCmd(int id, byte[] data, TContinueRecord owner)
         : base(id, data, owner)
     {
     }
@@ -19,7 +19,7 @@ internal class PragmaCmd : TXlsRecord
 
 internal class LeafIndex : PragmaCmd
 {
-    internal LeafIndex(int id, byte[] data, EnumClass owner)
+    internal LeafIndex(int id, byte[] data, TContinueRecord owner)
         : base(id, data, owner)
     {
     }
@@ -27,7 +27,7 @@ internal class LeafIndex : PragmaCmd
 
 internal class Model3 : LeafIndex
 {
-    internal Model3(int id, byte[] data, EnumClass owner)
+    internal Model3(int id, byte[] data, TContinueRecord owner)
         : base(id, data, owner)
     {
     }
@@ -35,7 +35,7 @@ internal class Model3 : LeafIndex
 
 internal class MemberProps : PragmaCmd
 {
-    internal MemberProps(int id, byte[] data, EnumClass owner)
+    internal MemberProps(int id, byte[] data, TContinueRecord owner)
         : base(id, data, owner)
     {
     }
@@ -43,7 +43,7 @@ internal class MemberProps : PragmaCmd
 
 internal class FakeObject : MemberProps
 {
-    internal FakeObject(int id, byte[] data, EnumClass owner)
+    internal FakeObject(int id, byte[] data, TContinueRecord owner)
         : base(id, data, owner)
     {
     }

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		internal ushort EnumNames;
 		internal long Binary;
 
-		internal LessCompiler(int ReservedSeats, byte[] InputItems, EnumClass CryptoKey): base()
+		internal LessCompiler(int ReservedSeats, byte[] InputItems, TContinueRecord CryptoKey): base()
 		{
 			// Offsets 0 to 3 hold the position, 4 to 5 hold EnumNames, and the name is read from
 			// offset 6 onward.
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 	#region PropertyTarget
 	internal class PropertyTarget: GuidController
 	{
-		internal PropertyTarget(int ObjectsToParse, byte[] BehaviorType, EnumClass NodeValue): base(ObjectsToParse, BehaviorType, NodeValue) {}
+		internal PropertyTarget(int ObjectsToParse, byte[] BehaviorType, TContinueRecord NodeValue): base(ObjectsToParse, BehaviorType, NodeValue) {}
 	}
 	#endregion
 
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 	internal class Unsubscribe: GuidController
 	{
 		private const int HTBOTTOM = 6;
-		internal Unsubscribe(int EraseSelection, byte[] AFloat, EnumClass Fragment): base(EraseSelection, AFloat, Fragment) {}
+		internal Unsubscribe(int EraseSelection, byte[] AFloat, TContinueRecord Fragment): base(EraseSelection, AFloat, Fragment) {}
 
 		#region Props
 		internal int Easting
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
 	#region OwinConstants
 	internal class OwinConstants: NullDispatcher
 	{
-		internal OwinConstants(int HasDynamic, byte[] HasFixedSize, EnumClass ZipCode): base(HasDynamic, HasFixedSize, ZipCode) {}
+		internal OwinConstants(int HasDynamic, byte[] HasFixedSize, TContinueRecord ZipCode): base(HasDynamic, HasFixedSize, ZipCode) {}
 		/// <summary>
 		/// The default is a fixed 18 with a 2-byte zero buffer and no profile.
 		/// </summary>

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class AdalConfig: XshdColor
+	internal class AdalConfig: TBaseRecord
 	{
         #region Variables
         internal int Todoist;
@@ -218,9 +218,9 @@ namespace FlexCel.XlsAdapter
 		}
 
         #region ICloneable Members
-        protected override XshdColor CheckBase(TCopyContext evaluator)
+        protected override TBaseRecord CheckBase(TCopyContext evaluator)
         {
-            return (XshdColor)this.MemberwiseClone();
+            return (TBaseRecord)this.MemberwiseClone();
         }
         #endregion
 

@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy shares the same shape reference, and its id is reset to 0. It is only valid
 		/// again once TryDefaultFor or SetHint assigns the new shape's id.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext nb)
+		protected override TBaseRecord CheckBase(TCopyContext nb)
 		{
 			PopOperation v = (PopOperation)base.CheckBase(nb);
 

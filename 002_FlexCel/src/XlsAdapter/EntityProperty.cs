@@ -16,7 +16,7 @@ class EntityProperty
         this.ApplicableParent = parent;
     }
 
-    internal void GetLogoutUrl(XshdColor other)
+    internal void GetLogoutUrl(TBaseRecord other)
     {
         if (other != null)
         {
@@ -37,7 +37,7 @@ class EntityProperty
     /// <summary>
     /// Unlike GetLogoutUrl, null settings here write nothing at all.
     /// </summary>
-    internal void MakeCamelCase(XshdColor other)
+    internal void MakeCamelCase(TBaseRecord other)
     {
         if (other != null)
         {

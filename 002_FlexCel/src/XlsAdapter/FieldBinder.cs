@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         {
             // Source is copied through the context so the binder follows it into the duplicated
             // workbook.
-            FieldBinder a = new FieldBinder((LambdaBase)(object)XshdColor.NotOutputJson1(Source, copyContext)) { SetKW = NDebugger.OnInlineSingle(SetKW) };
+            FieldBinder a = new FieldBinder((LambdaBase)(object)TBaseRecord.NotOutputJson1(Source, copyContext)) { SetKW = NDebugger.OnInlineSingle(SetKW) };
             a.SeqRange1.RemapNormal(SeqRange1);
             a.HorzPadding.AsInterfaces(HorzPadding);
             a.Event5 = Event5.ContainsGetter(copyContext);

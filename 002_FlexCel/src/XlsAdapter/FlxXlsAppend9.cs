@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id) { }
-        protected override XshdColor CheckBase(TCopyContext copyFrom)
+        protected override TBaseRecord CheckBase(TCopyContext copyFrom)
         {
             return null;
         }

@@ -52,11 +52,11 @@ namespace FlexCel.XlsAdapter
         {
             HostBase clone = (HostBase)this.MemberwiseClone();
 
-            clone.Trials = (ReplayAdal)XshdColor.NotOutputJson1(Trials, webApiActivity);
-            clone.Owner = (HasBytes)XshdColor.NotOutputJson1(Owner, webApiActivity);
+            clone.Trials = (ReplayAdal)TBaseRecord.NotOutputJson1(Trials, webApiActivity);
+            clone.Owner = (HasBytes)TBaseRecord.NotOutputJson1(Owner, webApiActivity);
 
-            clone.ReplyIndex = (TimerType)XshdColor.NotOutputJson1(ReplyIndex, webApiActivity);
-            clone.ClientJoin = (CookieValue)XshdColor.NotOutputJson1(ClientJoin, webApiActivity);
+            clone.ReplyIndex = (TimerType)TBaseRecord.NotOutputJson1(ReplyIndex, webApiActivity);
+            clone.ClientJoin = (CookieValue)TBaseRecord.NotOutputJson1(ClientJoin, webApiActivity);
 
 
             clone.Dialog = new PropertyRule();

@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 		void ConvertTo(JsonOutput record);
 
 		/// <summary>Takes record 89, 90, 215, 237, 239, 255, 353, 450, 523, 4192, 4197, 4200; TargetRuntime.TryGetByFirst in the copy fed by ResponseStatus.</summary>
-		void CopyMetaData(XshdColor record);
+		void CopyMetaData(TBaseRecord record);
 
 		/// <summary>Takes record 235; TargetRuntime.RedrawAll in the copy fed by ResponseStatus.</summary>
 		void CreatableTypes(Model3 record);
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 		void CreateField(CacheMiss record);
 
 		/// <summary>Takes record 2151; TargetRuntime.QnATests in the copy fed by ResponseStatus.</summary>
-		void CreateManifest(XshdColor record);
+		void CreateManifest(TBaseRecord record);
 
 		/// <summary>Takes record 4188; TargetRuntime.PutTimeout in the copy fed by ResponseStatus.</summary>
 		void CreateSeats(BecomeShutdown record);
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		void GetShared(FluentAdapter record);
 
 		/// <summary>Takes record 89, 90, 134, 215, 237, 239, 255, 353, 450, 523, 2215, 4192, 4197, 4200; TargetRuntime.ParseFontStyle in the copy fed by ResponseStatus.</summary>
-		void GetStateAsync(XshdColor record);
+		void GetStateAsync(TBaseRecord record);
 
 		/// <summary>Takes record 439; TargetRuntime.GetBoolValue in the copy fed by ResponseStatus.</summary>
 		void GetStructField(byte[] data);
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 		void HandleMore(MockQnAMaker record);
 
 		/// <summary>Takes record 2151; TargetRuntime.TestQtz259 in the copy fed by ResponseStatus.</summary>
-		void HasChanges(XshdColor record);
+		void HasChanges(TBaseRecord record);
 
 		/// <summary>Takes record 222; TargetRuntime.CommandMode1 in the copy fed by ResponseStatus.</summary>
 		void HoldItem(ThreeExtension record);

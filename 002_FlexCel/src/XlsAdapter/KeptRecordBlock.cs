@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Variables
 		/// <summary>The record that opens the block, or null when it has none.</summary>
-		internal XshdColor Header;
+		internal TBaseRecord Header;
 
 		/// <summary>The records of the block, in the order they were read.</summary>
 		internal readonly TextLayer Records = new TextLayer();
@@ -23,10 +23,10 @@ namespace FlexCel.XlsAdapter
 
 		#region Names the record target uses
 		/// <summary>The scenario manager record of the scenarios block (<see cref="Header"/>).</summary>
-		internal XshdColor InvalidGrant { get { return Header; } set { Header = value; } }
+		internal TBaseRecord InvalidGrant { get { return Header; } set { Header = value; } }
 
 		/// <summary>The DCON record of the data consolidation block (<see cref="Header"/>).</summary>
-		internal XshdColor HmacSha1 { get { return Header; } set { Header = value; } }
+		internal TBaseRecord HmacSha1 { get { return Header; } set { Header = value; } }
 
 		/// <summary>The records of the pivot table views (<see cref="Records"/>).</summary>
 		internal TextLayer RepoPublic => Records;
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		internal KeptRecordBlock Clone(TCopyContext context)
 		{
 			KeptRecordBlock result = new KeptRecordBlock();
-			result.Header = XshdColor.NotOutputJson1(Header, context);
+			result.Header = TBaseRecord.NotOutputJson1(Header, context);
 			result.Records.TestWithin(Records, context);
 			return result;
 		}

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         /// After copying, the font index in the copy is remapped between the source and destination
         /// owners.
         /// </summary>
-        internal override XshdColor RenameProject(TypeManager owner, TCopyContext ti)
+        internal override TBaseRecord RenameProject(TypeManager owner, TCopyContext ti)
         {
             MapReduceCount fr=(MapReduceCount)base.RenameProject(owner, ti);
             TCellList.ValidateNull(0, ti.Conditional, ti.ScssOption, this.StateField, fr.StateField);

@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Read and write
-		internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, XshdColor record)
+		internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record)
 		{
 			TXlsRecord rec = (TXlsRecord)record;
 			byte[] data = rec.StateField;

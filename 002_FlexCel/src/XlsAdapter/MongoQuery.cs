@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
             ConstantField?.FindTypeNode(rId);
             return ret;
         }
-		internal override XshdColor RunCRAWorker()
+		internal override TBaseRecord RunCRAWorker()
 		{
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return null;	//avoid warning.
@@ -564,7 +564,7 @@ namespace FlexCel.XlsAdapter
 			}
             ConstantField.FindTypeNode(rId);
         }
-		internal override XshdColor FromResultType(OptionsRoute Opener)
+		internal override TBaseRecord FromResultType(OptionsRoute Opener)
 		{
 			int rId;
 			Byte[] buf;

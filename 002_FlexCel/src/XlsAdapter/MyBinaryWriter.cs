@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copies both bytes so the clone keeps the same kind and value.
         /// </summary>
-        protected override XshdColor CheckBase(TCopyContext results)
+        protected override TBaseRecord CheckBase(TCopyContext results)
         {
             MyBinaryWriter other = (MyBinaryWriter)base.CheckBase(results);
             other.TenGen = TenGen;

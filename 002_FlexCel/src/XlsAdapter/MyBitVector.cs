@@ -1,7 +1,7 @@
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-	internal class MyBitVector : XshdColor
+	internal class MyBitVector : TBaseRecord
 	{
 		private readonly int formatId;
 		private readonly string token;
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			stream.VisitPredicate(token);
 		}
 
-		protected override XshdColor CheckBase(TCopyContext alias)
+		protected override TBaseRecord CheckBase(TCopyContext alias)
 		{
 			return new MyBitVector(token, formatId, false, "");
 		}

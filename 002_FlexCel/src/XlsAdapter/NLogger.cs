@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The TABLE record (566) of a data table: the range of cells it fills, its flags and the input cells it substitutes.
 	/// </summary>
-	internal class NLogger: XshdColor
+	internal class NLogger: TBaseRecord
 	{
         /// <summary>
         /// Record id passed in at load or construction; returned by k542bfec45a1343859f213b6c5a9a399b and written back as
@@ -259,10 +259,10 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected override XshdColor CheckBase(TCopyContext CommentTags)
+		protected override TBaseRecord CheckBase(TCopyContext CommentTags)
 		{
 			// A shallow copy is enough because every field is a value type.
-			return (XshdColor)MemberwiseClone();	//does not need deep clone
+			return (TBaseRecord)MemberwiseClone();	//does not need deep clone
 		}
 
 

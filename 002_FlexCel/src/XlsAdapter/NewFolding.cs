@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		/// After the base insert, row records and text records are also added to the matching
 		/// buffer. Other items only go into the tree.
 		/// </summary>
-		internal override void HasActions(XshdColor item, int index)
+		internal override void HasActions(TBaseRecord item, int index)
 		{
 			base.HasActions(item, index);
 			TChartLinkRecord row = item as TChartLinkRecord;
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		/// This mirrors HasActions. A removed row or text record also leaves its buffer, so the
 		/// second pass never sees it.
 		/// </summary>
-		internal override void TestRoundTrip(XshdColor item, int index)
+		internal override void TestRoundTrip(TBaseRecord item, int index)
 		{
 			base.TestRoundTrip(item, index);
 			TChartLinkRecord row = item as TChartLinkRecord;
@@ -144,14 +144,14 @@ namespace FlexCel.XlsAdapter
 			SomeField.UnmapProperty(historyPad);
 		}
 
-		protected override XshdColor DeleteAllAsync(XshdColor item, TCopyContext oAuthWorkflow)
+		protected override TBaseRecord DeleteAllAsync(TBaseRecord item, TCopyContext oAuthWorkflow)
 		{
 			RouteParameter node = item as RouteParameter;
 			// Nodes are copied against this tree's own events holder, so their rows and text
 			// records go into the new buffers.
 			if (node != null)
 				return node.RenameProject(SomeField, oAuthWorkflow);
-			return XshdColor.NotOutputJson1(item, oAuthWorkflow);
+			return TBaseRecord.NotOutputJson1(item, oAuthWorkflow);
 		}
 	}
 }

@@ -397,7 +397,7 @@ internal class NoopConsumer : NormalRequest
         ForwardTo(writer, formats, row, firstCol, lastCol);
     }
 
-    protected override XshdColor CheckBase(TCopyContext source)
+    protected override TBaseRecord CheckBase(TCopyContext source)
     {
         return (NoopConsumer)base.CheckBase(source);
     }

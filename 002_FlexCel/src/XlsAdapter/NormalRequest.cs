@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// What a cell holds (a value, a formula, a note...) as a record of an xls stream. The row, column and
 	/// format of the cell are kept by the cell (TCellEntry), which writes them before the part written here.
 	/// </summary>
-	internal abstract class NormalRequest : XshdColor
+	internal abstract class NormalRequest : TBaseRecord
 	{
 		#region Constructors
 		protected NormalRequest()
@@ -39,9 +39,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy shares nothing that the kinds do not copy themselves in their own CheckBase.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
-			return (XshdColor)MemberwiseClone();
+			return (TBaseRecord)MemberwiseClone();
 		}
 
 		/// <summary>

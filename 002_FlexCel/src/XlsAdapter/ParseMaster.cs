@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ParseMaster: XshdColor
+	internal class ParseMaster: TBaseRecord
 	{
 	
 		#region Public
@@ -65,9 +65,9 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region ICloneable Members
-		protected override XshdColor CheckBase(TCopyContext evaluator)
+		protected override TBaseRecord CheckBase(TCopyContext evaluator)
 		{
-			return (XshdColor)this.MemberwiseClone();
+			return (TBaseRecord)this.MemberwiseClone();
 		}
 		#endregion
 		#endregion

@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 			TKeptXmlElementList.ForProperty(ref Bits, handler);
 		}
 
-		protected override XshdColor CheckBase(TCopyContext grapher)
+		protected override TBaseRecord CheckBase(TCopyContext grapher)
 		{
 			PrepareInfo info = (PrepareInfo)base.CheckBase(grapher);
 			// These fields are cleared first, so the clone never keeps references to the source's

@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
 			return ret;
 		}
 
-		internal override XshdColor RenameProject(TypeManager activeCell, TCopyContext oAuthWorkflow)
+		internal override TBaseRecord RenameProject(TypeManager activeCell, TCopyContext oAuthWorkflow)
 		{
 			SomeEndpoint ret = (SomeEndpoint)base.RenameProject(activeCell, oAuthWorkflow);
 			TWorkbookGlobals wio = oAuthWorkflow.Conditional;

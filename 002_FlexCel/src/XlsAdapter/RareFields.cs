@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// Chart line format record; the constructor keeps the flag at byte 8 bit 3 and the word at
     /// offset 10 in step both ways.
     /// </summary>
-    internal class RareFields : XshdColor
+    internal class RareFields : TBaseRecord
 
     {
         internal RareFields(int Summary, byte[] IsWarning, Candidate MoreData) : base(Summary, IsWarning, MoreData)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Base class for objects that store an array that can be read from the file and that can be appended as values are processed while reading the file.
     /// </summary>
-    internal class RedVal<T> : BarEvent where T : XshdColor
+    internal class RedVal<T> : BarEvent where T : TBaseRecord
     {
         protected readonly List<T> Covariant;
         internal RedVal()
@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 
         protected virtual T DeleteAllAsync(T value, TCopyContext hh)
         {
-            return (T)XshdColor.NotOutputJson1(value, hh);
+            return (T)TBaseRecord.NotOutputJson1(value, hh);
         }
 
         internal virtual void TestWithin(RedVal<T> source, TCopyContext hh)

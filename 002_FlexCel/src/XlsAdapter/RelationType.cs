@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			
 			if (this.CatchExprs != null)
 			{
-				clone.CatchExprs = (THLinkTooltipRecord)XshdColor.NotOutputJson1(this.CatchExprs, xfDeltas);
+				clone.CatchExprs = (THLinkTooltipRecord)TBaseRecord.NotOutputJson1(this.CatchExprs, xfDeltas);
 			}
 
 			return clone;

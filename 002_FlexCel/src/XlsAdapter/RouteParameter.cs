@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// A record that owns a child list must be copied through RenameProject, which also copies
 		/// the children. The plain copy is only valid while the list is null.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			if (SubExpr != null) XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return base.CheckBase(copyFrom);
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the record and its children. The copied children go in a new list made by
 		/// allocator, so they register with the new container rather than with the source's.
 		/// </summary>
-		internal virtual XshdColor RenameProject(TypeManager allocator, TCopyContext copyFrom)
+		internal virtual TBaseRecord RenameProject(TypeManager allocator, TCopyContext copyFrom)
 		{
 			RouteParameter Result = (RouteParameter)base.CheckBase(copyFrom);
 			if (SubExpr != null)

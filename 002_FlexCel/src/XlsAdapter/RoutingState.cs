@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void IsPredicate(TXlsCellRange ShowEventIndex, int OAuthTokens, int MovementType, int OnLabel, int FileSuffix, FakePolicy3 CurrentPage, XshdColor WaitQueueSize)
+		private static void IsPredicate(TXlsCellRange ShowEventIndex, int OAuthTokens, int MovementType, int OnLabel, int FileSuffix, FakePolicy3 CurrentPage, TBaseRecord WaitQueueSize)
 		{
 			for (int i = 0; i < WaitQueueSize.EditMode; i++)
 			{
@@ -722,7 +722,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void IocConstruct(TXlsCellRange IsEmptyTag, int PictureUrl, int ProjectItems, int Organization, int RoundingMode, FakePolicy3 GenerationId, XshdColor UnsavedValue)
+		private static void IocConstruct(TXlsCellRange IsEmptyTag, int PictureUrl, int ProjectItems, int Organization, int RoundingMode, FakePolicy3 GenerationId, TBaseRecord UnsavedValue)
 		{
 			for (int i = 0; i < UnsavedValue.EditMode; i++)
 			{
@@ -818,7 +818,7 @@ namespace FlexCel.XlsAdapter
             if (MdFamily != null) Inclusive(MdFamily.Captured.DbgStart, Concierge, DetailTable);
 		}
 
-		private void Inclusive(XshdColor NamedProperty, int CreatedOn, int BeginLine)
+		private void Inclusive(TBaseRecord NamedProperty, int CreatedOn, int BeginLine)
 		{
 			if (NamedProperty == null) return;
 			for (int i = 0; i < NamedProperty.EditMode; i++)
@@ -1725,7 +1725,7 @@ namespace FlexCel.XlsAdapter
         private bool AssertData(double Jobgroup, out int OnErrorHook)
 		{
 			OnErrorHook = 0;
-			XshdColor minmax = CancelButton.NewPosition;
+			TBaseRecord minmax = CancelButton.NewPosition;
 			for (int i = (minmax.EditMode-1); i >= 1; i--)
 			{
                 double currentvalue; 
@@ -1815,7 +1815,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        private void TestEq2(ExcelFile ConferenceCode, int LastTag, XshdColor ILRanges, double FaqBlank, double ActualUri, List<double> IsPrimaryBlob)
+        private void TestEq2(ExcelFile ConferenceCode, int LastTag, TBaseRecord ILRanges, double FaqBlank, double ActualUri, List<double> IsPrimaryBlob)
 		{
 			for (int i = 0; i < ILRanges.EditMode; i++)
 			{

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
             EnumExpr = null;
             for (int i = 0; i < SetupExpression.Count; i++)
             {
-                XshdColor? xshdColor = SetupExpression[i];
+                TBaseRecord? xshdColor = SetupExpression[i];
                 {
                     if (xshdColor is EnumValues chart)
                     {
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
                 // The id is taken before the record is read, so the loop condition tests the id of
                 // the record just handled.
                 k = earlyReturnTests.Digest.RecordId;
-                XshdColor state = earlyReturnTests.FromResultType(aaset_replace);
+                TBaseRecord state = earlyReturnTests.FromResultType(aaset_replace);
                 switch ((TableAttribute)k)
                 {
                     // Opens a nested level. The last record added at the current level becomes the

@@ -43,11 +43,11 @@ namespace FlexCel.XlsAdapter
 			// A null source still yields a new empty instance rather than null.
 			if (source != null)
 			{
-				result.LowerBounds = (EmbossEffect)XshdColor.NotOutputJson1(source.LowerBounds, context);
-				result.JsonMetadata2 = (CurvesData)XshdColor.NotOutputJson1(source.JsonMetadata2, context);
-				result.VimBufferImpl = (DataBuilder)XshdColor.NotOutputJson1(source.VimBufferImpl, context);
-				result.AlreadyUsed = (LookupTable)XshdColor.NotOutputJson1(source.AlreadyUsed, context);
-				result.FlagSealed = (ValueConverter)XshdColor.NotOutputJson1(source.FlagSealed, context);
+				result.LowerBounds = (EmbossEffect)TBaseRecord.NotOutputJson1(source.LowerBounds, context);
+				result.JsonMetadata2 = (CurvesData)TBaseRecord.NotOutputJson1(source.JsonMetadata2, context);
+				result.VimBufferImpl = (DataBuilder)TBaseRecord.NotOutputJson1(source.VimBufferImpl, context);
+				result.AlreadyUsed = (LookupTable)TBaseRecord.NotOutputJson1(source.AlreadyUsed, context);
+				result.FlagSealed = (ValueConverter)TBaseRecord.NotOutputJson1(source.FlagSealed, context);
 				// MaxFileAge is copied through its own copy method so the new instance does not
 				// share the list with the source.
 				result.MaxFileAge = source.MaxFileAge.SerializeList();
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy carries over the four fields, which live outside the byte buffer and would
 		/// otherwise be lost.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext context)
+		protected override TBaseRecord CheckBase(TCopyContext context)
 		{
 			LookupTable result = (LookupTable)(base.CheckBase(context));
 
@@ -490,7 +490,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal static XshdColor CreateResult(int id, byte[] data, TContinueRecord source)
+		internal static TBaseRecord CreateResult(int id, byte[] data, TContinueRecord source)
 		{
 			// Records too short to hold the type byte at offset 12 are kept as plain records
 			// without inspecting their contents.

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// Sheet view record. Holds the raw option word, first visible row/column, grid color and, in
     /// the longer form, zoom values; the record length decides which fields are written.
     /// </summary>
-    internal class ServerUpgraded: XshdColor
+    internal class ServerUpgraded: TBaseRecord
     {
         internal int NextQueueNum;
         internal int ReadDeferred; 
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
         /// A copy must not stay selected, so the clone drops the selected bits while the original
         /// keeps them.
         /// </summary>
-        protected override XshdColor CheckBase(TCopyContext obj)
+        protected override TBaseRecord CheckBase(TCopyContext obj)
         {
             ServerUpgraded p = this.MemberwiseClone() as ServerUpgraded;
             p.IsSelected = false;

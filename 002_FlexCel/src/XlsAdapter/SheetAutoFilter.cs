@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
 		{
 			SheetAutoFilter a = new SheetAutoFilter(StaticEvents.ExplicitUnsafe(copyContext));
 			a.LastTop = LastTop;
-			a.EventType = (ReplayNetwork)XshdColor.NotOutputJson1(EventType, copyContext);
-			a.ServerTooBusy = (SkillException)XshdColor.NotOutputJson1(ServerTooBusy, copyContext);
-			a.Prelude = (StopReader)XshdColor.NotOutputJson1(Prelude, copyContext);
+			a.EventType = (ReplayNetwork)TBaseRecord.NotOutputJson1(EventType, copyContext);
+			a.ServerTooBusy = (SkillException)TBaseRecord.NotOutputJson1(ServerTooBusy, copyContext);
+			a.Prelude = (StopReader)TBaseRecord.NotOutputJson1(Prelude, copyContext);
 			return a;
 		}
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class SimpleJson: XshdColor
+	internal partial class SimpleJson: TBaseRecord
 	{
 		#region Stored values
 		private int fontIndex; //This is an index for the FONT record.
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 		/// separately. TestParse runs first and gives the copy a fresh link object, which is then
 		/// replaced by the clone when one exists.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext dimension)
+		protected override TBaseRecord CheckBase(TCopyContext dimension)
 		{
 			SimpleJson xf = (SimpleJson) MemberwiseClone();
 			xf.TestParse(lastVersion);

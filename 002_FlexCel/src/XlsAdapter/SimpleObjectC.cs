@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal SimpleObjectC BoolValueConst(TCopyContext copyContext)
         {
-            SimpleObjectC a = new SimpleObjectC { AllowableChars = (FakeEndpoint)(object)(XshdColor.NotOutputJson1(AllowableChars, copyContext)) };
+            SimpleObjectC a = new SimpleObjectC { AllowableChars = (FakeEndpoint)(object)(TBaseRecord.NotOutputJson1(AllowableChars, copyContext)) };
             a.CorPublish.TestWithin(CorPublish, copyContext);
             return a;
         }

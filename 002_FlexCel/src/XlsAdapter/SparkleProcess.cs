@@ -74,10 +74,10 @@ namespace FlexCel.XlsAdapter
 		internal SparkleProcess Clone(TCopyContext context)
 		{
 			SparkleProcess result = new SparkleProcess();
-			result.NicknameRow = (ServerUpgraded)XshdColor.NotOutputJson1(NicknameRow, context);
-			result.Inclock = (FadeInFunction)XshdColor.NotOutputJson1(Inclock, context);
-			result.Alias = (TZoomFraction)XshdColor.NotOutputJson1(Alias, context);
-			result.StatIndex = (AdalConfig)XshdColor.NotOutputJson1(StatIndex, context);
+			result.NicknameRow = (ServerUpgraded)TBaseRecord.NotOutputJson1(NicknameRow, context);
+			result.Inclock = (FadeInFunction)TBaseRecord.NotOutputJson1(Inclock, context);
+			result.Alias = (TZoomFraction)TBaseRecord.NotOutputJson1(Alias, context);
+			result.StatIndex = (AdalConfig)TBaseRecord.NotOutputJson1(StatIndex, context);
 			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
 			result.ZoomToFit = ZoomToFit;
 			result.ef91771ee78954dfc9619d4e4614ead7b = TKeptXmlElementList.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// which of its properties apply. Two differential formats are equal when their applied
 	/// properties match, so the list of them can be indexed by value.
 	/// </summary>
-	internal partial class StringUtils: XshdColor
+	internal partial class StringUtils: TBaseRecord
 	{
 		#region Fields
 		/// <summary>Font.</summary>
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A deep copy of the font, borders and fill gradient, so the copy can be changed on its own.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			StringUtils fCopy = new StringUtils();
 			if (SizeOrders != null) fCopy.SizeOrders = (TFlxFont)SizeOrders.Clone();

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// The ARRAY record (545): the formula of an array range, the range it fills, its options and the
 	/// result of its last evaluation.
 	/// </summary>
-	internal class TArrayRecord: XshdColor
+	internal class TArrayRecord: TBaseRecord
 	{
 		#region Variables
 		internal TParsedTokenList AdminDb;
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 		/// Gives the copy its own formula through Reshow and an empty cache, so evaluating one
 		/// copy never reuses results from the other.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext HasInput)
+		protected override TBaseRecord CheckBase(TCopyContext HasInput)
 		{
 			TArrayRecord Result = (TArrayRecord)MemberwiseClone();
 			Result.AdminDb = AdminDb.Reshow();

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal override XshdColor RunCRAWorker()
+        internal override TBaseRecord RunCRAWorker()
         {
             XlsMessages.ThrowException(XlsErr.ErrInternal);
             return null;
@@ -620,7 +620,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal override XshdColor FromResultType(OptionsRoute route)
+        internal override TBaseRecord FromResultType(OptionsRoute route)
         {
             int recordId; byte[] data; FlexCel.XlsAdapter.TContinueRecord continuation;
             AddQueryInputs(route, out recordId, out data, out continuation);

@@ -845,7 +845,7 @@ namespace FlexCel.XlsAdapter
 				default:
 					// Unknown kinds are kept as raw records, so they can be written back without
 					// being understood.
-					XshdColor retVal = SetRequest(caller, t, hexBin, tnRowFlags);
+					TBaseRecord retVal = SetRequest(caller, t, hexBin, tnRowFlags);
 					if (caller)
 						ConstantField.CopyMetaData(retVal);
 					else
@@ -862,7 +862,7 @@ namespace FlexCel.XlsAdapter
 		/// Kinds above 4096 are wrapped as a different raw type from lower kinds; the flag argument
 		/// is not used.
 		/// </summary>
-		private XshdColor SetRequest(bool caller, int t, byte[] hexBin, TContinueRecord tnRowFlags)
+		private TBaseRecord SetRequest(bool caller, int t, byte[] hexBin, TContinueRecord tnRowFlags)
         {
             if (t > 4096) return new FieldReference(t, hexBin, tnRowFlags);
 
@@ -942,10 +942,10 @@ namespace FlexCel.XlsAdapter
 		/// Reads one record and wraps it as a typed object when its kind is listed, or as a raw
 		/// record otherwise; this method never calls a builder.
 		/// </summary>
-		internal override XshdColor FromResultType(OptionsRoute instances)
+		internal override TBaseRecord FromResultType(OptionsRoute instances)
 		{
 		 	AsQueryable(instances, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
-			XshdColor retVal = null;
+			TBaseRecord retVal = null;
 			switch(t)
 			{
 				case 4147:
@@ -1166,10 +1166,10 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal override XshdColor RunCRAWorker()
+		internal override TBaseRecord RunCRAWorker()
 		{
 			AsQueryable(null, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
-			XshdColor retVal = null;
+			TBaseRecord retVal = null;
 			switch (t)
 			{
 				case 93:

@@ -58,17 +58,17 @@ namespace FlexCel.XlsAdapter
         {
             // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
             // replaced.
-            return new TCellEntry { fColAndXF = fColAndXF, fRecord = (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow) };
+            return new TCellEntry { fColAndXF = fColAndXF, fRecord = (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow) };
         }
 
         internal TCellEntry EnsureEditable(TCopyContext workflow, int dstCol)
         {
-            return new TCellEntry(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow));
+            return new TCellEntry(dstCol, MinIdx, (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow));
         }
 
         internal TCellEntry FindSetting(TCopyContext workflow, int dstCol, int minIdx)
         {
-            return new TCellEntry(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(fRecord, workflow));
+            return new TCellEntry(dstCol, minIdx, (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow));
         }
 
         internal static TCellEntry GetRouteData(int dstCol, int minIdx)

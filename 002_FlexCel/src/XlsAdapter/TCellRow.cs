@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		internal override void ReallyFindType(QueueRequest other, TCopyContext context, bool wholeRow)
 		{
 			NoopConsumer rowRecord = ((TCellRow)other).BusyWorkers;
-			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)TBaseRecord.NotOutputJson1(rowRecord, context);
 		}
 
 		/// <summary>

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal override XshdColor RenameProject(TypeManager typeManager, TCopyContext info)
+		internal override TBaseRecord RenameProject(TypeManager typeManager, TCopyContext info)
 		{
 			TChartLinkRecord bValue = (TChartLinkRecord)base.RenameProject(typeManager, info);
 			if (PlainText != null) {bValue.PlainText = PlainText.Reshow();}

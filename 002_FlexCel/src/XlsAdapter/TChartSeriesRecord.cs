@@ -682,7 +682,7 @@ namespace FlexCel.XlsAdapter
             return key.MapField() - 1;
         }
 
-        internal override XshdColor RenameProject(TypeManager manager, TCopyContext generatedMembers)
+        internal override TBaseRecord RenameProject(TypeManager manager, TCopyContext generatedMembers)
         {
             TChartSeriesRecord res = (TChartSeriesRecord)base.RenameProject(manager, generatedMembers);
             // The copy gets its own empty list of linked series, so it never shares or saves the

@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
         /// Keeps a record that the sheet loader hands to the chart with its records, after those
         /// read so far, so the chart is written back with it in file order.
         /// </summary>
-        private void KeepRecord(XshdColor record)
+        private void KeepRecord(TBaseRecord record)
         {
             if (record != null) TokenMissing.SetupExpression.Teardown(record);
         }

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             TAwaitedObjectRecord awaited = TAwaitedObjectRecord.SlotToken;
             while (StackBefore.InsertAll(ref awaited))
             {
-                XshdColor objectRecord = loader.RunCRAWorker();
+                TBaseRecord objectRecord = loader.RunCRAWorker();
                 if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
                 TObjectData target = awaited == TAwaitedObjectRecord.NoDuration ? (TObjectData)new TTextObjectData() : new MockDataReader();
                 target.UseSetting(loader, globals, objectRecord);

@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        protected override XshdColor CheckBase(TCopyContext workflow)
+        protected override TBaseRecord CheckBase(TCopyContext workflow)
         {
             return this;
         }

@@ -517,15 +517,15 @@ namespace FlexCel.XlsAdapter
 		/// reset, and the sibling links and AutoMaps cache are cleared, so nothing mutable is
 		/// shared with the source.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext context)
+		protected override TBaseRecord CheckBase(TCopyContext context)
 		{
 			TFormulaRecord formulaRecord = (TFormulaRecord)base.CheckBase(context);
 			formulaRecord.ExpiryDate = this.ExpiryDate;
 			formulaRecord.Prepare0 = this.Prepare0.Reshow();
 			formulaRecord.TestEndMarker = null;
 			formulaRecord.EmptyRuleSet = null;
-			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)XshdColor.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
-			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)XshdColor.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
+			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)TBaseRecord.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
+			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)TBaseRecord.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
 			formulaRecord.BuildTextMap();
 			formulaRecord.AsWriteAll();
 			formulaRecord.PreviewPlace = null;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// can be written back unchanged when the file is saved as xlsx. It has no xls form: it writes
 	/// nothing to an xls stream and takes no space there.
 	/// </summary>
-	internal class TKeptXmlElement : XshdColor
+	internal class TKeptXmlElement : TBaseRecord
 	{
 		#region Variables
 		/// <summary>
@@ -78,10 +78,10 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Xls
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			// Both fields are immutable strings, so a shallow copy shares nothing that can change.
-			return (XshdColor)MemberwiseClone();
+			return (TBaseRecord)MemberwiseClone();
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class StoreResponse : XshdColor
+    internal class StoreResponse : TBaseRecord
     {
 
         #region Variables
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 
         #region XlsResult Members
 
-        protected override XshdColor CheckBase(TCopyContext workflow)
+        protected override TBaseRecord CheckBase(TCopyContext workflow)
         {
             return null;
         }
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
-    internal class TNameRecord : XshdColor
+    internal class TNameRecord : TBaseRecord
     {
 
         #region Variables
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
         {
             // The copy is adjusted, not this instance, so the original record keeps its formula
             // and index.
-            TNameRecord rec = (TNameRecord)XshdColor.NotOutputJson1(this, workflow);
+            TNameRecord rec = (TNameRecord)TBaseRecord.NotOutputJson1(this, workflow);
 
             rec.MachineHash = first;
             rec.CreateMarker(skipCount, noCalc, workflow);
@@ -745,7 +745,7 @@ namespace FlexCel.XlsAdapter
         #region XlsResult Members
 
 
-        protected override XshdColor CheckBase(TCopyContext workflow)
+        protected override TBaseRecord CheckBase(TCopyContext workflow)
         {
             // The formula is copied through Reshow while the other fields are reused, so the clone
             // gets its own token list.

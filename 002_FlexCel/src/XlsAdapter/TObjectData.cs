@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Fills this data from the record read.
 		/// </summary>
-		internal abstract void UseSetting(TRecordLoader globals, TWorkbookGlobals names, XshdColor record);
+		internal abstract void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record);
 
 		/// <summary>
 		/// Writes the record (and the records it needs after it).

@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-        internal override XshdColor RunCRAWorker()
+        internal override TBaseRecord RunCRAWorker()
         {
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
             return null;
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
 			ConstantField.FindTypeNode(continuation);
         }
 
-        internal override XshdColor FromResultType(OptionsRoute options)
+        internal override TBaseRecord FromResultType(OptionsRoute options)
         {
             XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalid);
             return null;

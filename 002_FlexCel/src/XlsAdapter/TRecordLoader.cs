@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the current record and returns it as the record object of its kind.
 		/// </summary>
-		internal abstract XshdColor FromResultType(OptionsRoute route);
+		internal abstract TBaseRecord FromResultType(OptionsRoute route);
 
 		/// <summary>
 		/// Reads the current record and returns it as a raw record.
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the current record and returns it when it is one of the records of an embedded
 		/// object; null for any other record.
 		/// </summary>
-		internal abstract XshdColor RunCRAWorker();
+		internal abstract TBaseRecord RunCRAWorker();
 
 		/// <summary>
 		/// Reads the current record and returns its value when it is a cell value record. Only the

@@ -62,9 +62,9 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal abstract class XshdColor
+    internal abstract class TBaseRecord
     {
-        protected abstract XshdColor CheckBase(TCopyContext copyFrom);
+        protected abstract TBaseRecord CheckBase(TCopyContext copyFrom);
         internal abstract void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id);
         internal abstract int GetPrevNode();
         internal abstract int NewArray();
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null input gives null, so callers need no separate null check.
         /// </summary>
-        internal static XshdColor NotOutputJson1(XshdColor op, TCopyContext copyFrom)
+        internal static TBaseRecord NotOutputJson1(TBaseRecord op, TCopyContext copyFrom)
         {
             return (op == null) ? null : op.CheckBase(copyFrom);
         }
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
         {
             get { return false; }
         }
-        protected XshdColor() { }
+        protected TBaseRecord() { }
     }
 
     internal class TContinueRecord : TXlsRecord

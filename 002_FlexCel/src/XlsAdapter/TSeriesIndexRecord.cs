@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// The series index record (id 4197) of a chart, with the cell records (blank, number, label,
 	/// bool/error) that follow it and hold the cached values of the series data it names.
 	/// </summary>
-	internal class TSeriesIndexRecord : XshdColor
+	internal class TSeriesIndexRecord : TBaseRecord
 	{
 		#region Variables
 		/// <summary>
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Record
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			// The copy gets its own list, with each cell copied.
 			TSeriesIndexRecord Result = new TSeriesIndexRecord(SeriesKind);

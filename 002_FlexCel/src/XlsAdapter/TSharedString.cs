@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
             return 4 + base.NewArray();
         }
 
-        protected override XshdColor CheckBase(TCopyContext unpack)
+        protected override TBaseRecord CheckBase(TCopyContext unpack)
         {
             // A copy for another workbook is an entry of that workbook's shared strings, with the fonts of its
             // runs added to that workbook's fonts.

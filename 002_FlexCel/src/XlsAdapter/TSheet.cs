@@ -1175,8 +1175,8 @@ namespace FlexCel.XlsAdapter
 			TWorkbookGlobals parent = context.ScssOption ?? OpenId11;
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
-			result.Source = (SQLite3)XshdColor.NotOutputJson1(Source, context);
-			result.TableKeywords = (CookieParser)XshdColor.NotOutputJson1(TableKeywords, context);
+			result.Source = (SQLite3)TBaseRecord.NotOutputJson1(Source, context);
+			result.TableKeywords = (CookieParser)TBaseRecord.NotOutputJson1(TableKeywords, context);
 			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
 			// The cells read the default row height from the sheet options, so they are made again
 			// over the copied ones.
@@ -1196,8 +1196,8 @@ namespace FlexCel.XlsAdapter
 			}
 			result.GetTaskType();
 
-			result.XmlOpenTag = (ParseMaster)XshdColor.NotOutputJson1(XmlOpenTag, context);
-			result.BadPipe = (TaskCheckpoint)XshdColor.NotOutputJson1(BadPipe, context);
+			result.XmlOpenTag = (ParseMaster)TBaseRecord.NotOutputJson1(XmlOpenTag, context);
+			result.BadPipe = (TaskCheckpoint)TBaseRecord.NotOutputJson1(BadPipe, context);
 			result.le62f88aba6a74b27b3542ab3672bb40e = TKeptXmlElementList.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
 			return result;
 		}
@@ -1231,7 +1231,7 @@ namespace FlexCel.XlsAdapter
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{
 				NoopConsumer rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
-				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)TBaseRecord.NotOutputJson1(rowRecord, context);
 			}
 			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
 			{

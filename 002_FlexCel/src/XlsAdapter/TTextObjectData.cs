@@ -23,7 +23,7 @@ internal class TTextObjectData : TObjectData
         Event7prepare = 530;
     }
 
-    internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, XshdColor record)
+    internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record)
     {
         NullAstNode nullAstNode = record as NullAstNode;
         Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 0);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// Theme record that keeps the raw theme bytes, a parsed theme and the feature flags; raw bytes
 	/// are split into continuation records when written.
 	/// </summary>
-	internal class TThemeRecord : XshdColor
+	internal class TThemeRecord : TBaseRecord
 	{
 		private const int FILE_HEADER_SIZE = 16;
         private const int buffer_size = 12;
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             fListLog = NewBuf;
         }
 
-        protected override XshdColor CheckBase(TCopyContext workflow)
+        protected override TBaseRecord CheckBase(TCopyContext workflow)
         {
             return new TThemeRecord(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
         }

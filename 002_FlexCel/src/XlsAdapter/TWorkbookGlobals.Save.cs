@@ -230,7 +230,7 @@ internal partial class TWorkbookGlobals
 	/// The BOOKBOOL record written: the one read, with its bit 0 (fNoSaveSup) set when the values of external links
 	/// are not saved (saveExternalLinkValues); a workbook that had none gets one only to say that.
 	/// </summary>
-	private XshdColor BookBoolRecord()
+	private TBaseRecord BookBoolRecord()
 	{
 		if (Changed == null)
 		{
@@ -245,7 +245,7 @@ internal partial class TWorkbookGlobals
 	/// The MTRSETTINGS record of the multithreaded calculation setting (concurrentManualCount): none when the
 	/// application chooses (-1), else the frt header, whether it is on, whether a count is set and the count.
 	/// </summary>
-	private XshdColor MtrSettingsRecord()
+	private TBaseRecord MtrSettingsRecord()
 	{
 		if (f2e6316aa3435403199b52938e4757888 == -1) return null;
 		byte[] body = new byte[24];
@@ -261,7 +261,7 @@ internal partial class TWorkbookGlobals
 	/// known version for a workbook that had none), a version below every Excel's so that each one
 	/// recalculates, none, or the version of the Excel named.
 	/// </summary>
-	private XshdColor RecalcIdRecord()
+	private TBaseRecord RecalcIdRecord()
 	{
 		TRecalcVersion version = FileFormatVersion.RecalcVersion;
 		switch (version)
@@ -279,7 +279,7 @@ internal partial class TWorkbookGlobals
 		}
 	}
 
-	private static void WriteRecord(IXlsStreamWriter writer, TSaveData data, XshdColor record)
+	private static void WriteRecord(IXlsStreamWriter writer, TSaveData data, TBaseRecord record)
 	{
 		if (record != null) record.UpdateTrigger(writer, data, 0);
 	}
@@ -385,7 +385,7 @@ internal partial class TWorkbookGlobals
 		return Result;
 	}
 
-	private static int RecordSize(XshdColor record)
+	private static int RecordSize(TBaseRecord record)
 	{
 		return record == null ? 0 : record.GetPrevNode();
 	}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// A record of an xls stream kept as its id and raw data, with the continuation records that follow it
 	/// (DoNotAllow). The typed records derive from it and read or change their fields in StateField.
 	/// </summary>
-	internal class TXlsRecord : XshdColor
+	internal class TXlsRecord : TBaseRecord
 	{
 		#region Variables
 		/// <summary>
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy gets its own data array and its own continuation records.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			TXlsRecord Result = (TXlsRecord)MemberwiseClone();
 			if (StateField != null) Result.StateField = (byte[])StateField.Clone();

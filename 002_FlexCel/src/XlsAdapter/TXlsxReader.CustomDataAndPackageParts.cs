@@ -210,11 +210,11 @@ internal partial class TXlsxReader : InstanceProxy
 /// A stored item that carries no data of its own: cloning is a shallow copy, updates do nothing,
 /// and every size or count it reports is 0.
 /// </summary>
-internal class EventReference : XshdColor
+internal class EventReference : TBaseRecord
 {
-    protected override XshdColor CheckBase(TCopyContext workflow)
+    protected override TBaseRecord CheckBase(TCopyContext workflow)
     {
-        return (XshdColor)this.MemberwiseClone();
+        return (TBaseRecord)this.MemberwiseClone();
     }
 
     internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData applicable, int value)

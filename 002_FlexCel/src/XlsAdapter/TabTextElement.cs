@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// across tables. If either owner is null, or both are the same, the index is copied
         /// unchanged.
         /// </summary>
-        internal override XshdColor RenameProject(TypeManager owner, TCopyContext ti)
+        internal override TBaseRecord RenameProject(TypeManager owner, TCopyContext ti)
         {
             TabTextElement fr=(TabTextElement)base.RenameProject(owner, ti);
             TWorkbookGlobals source = ti.Conditional;

@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
         /// PostLiteral chooses the list: records that come between SetTextEffects and EnumModuleRefs go to the
         /// LoginValidator mappings, and all others go to IsValidCss.
         /// </summary>
-        public void CopyMetaData(XshdColor IsCompound)
+        public void CopyMetaData(TBaseRecord IsCompound)
         {
             if (ActiveLambdas.PostLiteral)
             {
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public void GetStateAsync(XshdColor ElementName)
+        public void GetStateAsync(TBaseRecord ElementName)
         {
             OrderedStage.PixClose.Teardown(ElementName);
         }
@@ -971,7 +971,7 @@ namespace FlexCel.XlsAdapter
         /// The sheet protection record (ValueConverter) is stored directly; all others go to the
         /// generic Watch list.
         /// </summary>
-        public void HasChanges(XshdColor XOffset)
+        public void HasChanges(TBaseRecord XOffset)
         {
             ValueConverter Exp = XOffset as ValueConverter;
             if (Exp != null)
@@ -984,7 +984,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public void CreateManifest(XshdColor OwnerEmail)
+        public void CreateManifest(TBaseRecord OwnerEmail)
         {
             ActiveLambdas.SpacePaths.Teardown(OwnerEmail);
         }

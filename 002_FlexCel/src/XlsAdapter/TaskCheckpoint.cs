@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// and are reassembled from continuation records. On writing, the picture is converted to a
 	/// bitmap and split across a 233 record followed by 60 records.
 	/// </summary>
-	internal class TaskCheckpoint : XshdColor
+	internal class TaskCheckpoint : TBaseRecord
 	{
 		internal TXlsImgType Base64Encoded;
 		private readonly byte[] NotJoinMeeting;
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the picture bytes so the clone does not share the buffer. The cached output is
 		/// not copied, so the clone rebuilds it on demand.
 		/// </summary>
-		protected override XshdColor CheckBase(TCopyContext context)
+		protected override TBaseRecord CheckBase(TCopyContext context)
 		{
 			byte[] array = new byte[NotJoinMeeting.Length];
 			Array.Copy(NotJoinMeeting, array, NotJoinMeeting.Length);

@@ -7,7 +7,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class TextType: XshdColor, IComparable<TextType>
+	internal class TextType: TBaseRecord, IComparable<TextType>
 	{
 		public int CompareTo(TextType other)
 		{
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override XshdColor CheckBase(TCopyContext m)
+		protected override TBaseRecord CheckBase(TCopyContext m)
 		{
 			return (TextType)MemberwiseClone();
 		}

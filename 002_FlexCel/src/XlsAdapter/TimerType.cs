@@ -2,16 +2,16 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class TimerType : XshdColor
+    internal class TimerType : TBaseRecord
     {
         internal int SystemFilename;
         internal int AlphaUpper;
         /// <summary>
         /// Every field is a plain int, so a shallow memberwise copy is a full copy.
         /// </summary>
-        protected override XshdColor CheckBase(TCopyContext context)
+        protected override TBaseRecord CheckBase(TCopyContext context)
         {
-            return (XshdColor)MemberwiseClone();
+            return (TBaseRecord)MemberwiseClone();
         }
 
         /// <summary>

@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 			fontList.GetSourceRange();
 		}
 
-		protected override XshdColor CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
 		{
 			UniquePolicy Result = (UniquePolicy)base.CheckBase(copyFrom);
 			Result.FFont = (TFlxFont)FFont.Clone();

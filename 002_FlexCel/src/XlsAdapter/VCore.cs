@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 			return ResponseBody;
 		}
 
-		protected override XshdColor CheckBase(TCopyContext conf)
+		protected override TBaseRecord CheckBase(TCopyContext conf)
 		{
 			MethodExpr n = (MethodExpr)base.CheckBase(conf);
 			n.ResponseBody = ResponseBody;
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 			return AddInterface(d, ref meowModule);
 		}
 
-		protected override XshdColor CheckBase(TCopyContext conf)
+		protected override TBaseRecord CheckBase(TCopyContext conf)
 		{
 			MapEnumerator n = (MapEnumerator)base.CheckBase(conf);
 			n.EventsCreate = EventsCreate;
@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 	}
 
-	internal class JsonTextWriter : XshdColor
+	internal class JsonTextWriter : TBaseRecord
 	{
 		#region Variables
 		internal readonly int Emit2StreamId;
@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
 			MockModule1.UpdateTrigger(la, fs, Emit2StreamId);
 		}
 
-		protected override XshdColor CheckBase(TCopyContext conf)
+		protected override TBaseRecord CheckBase(TCopyContext conf)
 		{
 			// Copies the wrapped value through NotOutputJson1 but keeps the same stream id.
 			return new JsonTextWriter((TCellValueRecord)NotOutputJson1(MockModule1, conf), Emit2StreamId);

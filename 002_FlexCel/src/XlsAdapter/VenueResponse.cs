@@ -99,8 +99,8 @@ namespace FlexCel.XlsAdapter
                 clone.OpenId20 = hf;
             }
 
-            clone.InXmlCloseTag = (WriteOperation)XshdColor.NotOutputJson1(InXmlCloseTag, webApiActivity);
-            clone.PwdChar = (ResolveOptions)XshdColor.NotOutputJson1(PwdChar, webApiActivity);
+            clone.InXmlCloseTag = (WriteOperation)TBaseRecord.NotOutputJson1(InXmlCloseTag, webApiActivity);
+            clone.PwdChar = (ResolveOptions)TBaseRecord.NotOutputJson1(PwdChar, webApiActivity);
 
             return clone;
         }

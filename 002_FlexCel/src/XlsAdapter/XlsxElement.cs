@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// Children are copied through NotOutputJson1 with the same workflow object, so
 					// the copy does not share child instances with this object.
-					result.builder.Add((T)(XshdColor.NotOutputJson1(t, oauth)));
+					result.builder.Add((T)(TBaseRecord.NotOutputJson1(t, oauth)));
 				}
 			}
 

@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Internal
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
 		{
 			get
 			{
@@ -193,13 +193,13 @@ namespace FlexCel.XlsAdapter
 			output.ChangeLinePart((byte)ContentBox);
 		}
 		
-		internal override void UpdateTrigger(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
+		internal override void SaveToStream(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
 		{
 			TypeClass.ToLinkedList(DeleteToDo);
 			TypeClass.BuildPartial(MongoDefault);
 
-			 // Body is five 16-bit values, ten bytes, matching NewArray.
-			 wb.MakeVariable((ushort)Todoist, (ushort)NewArray());
+			 // Body is five 16-bit values, ten bytes, matching TotalDataSize.
+			 wb.MakeVariable((ushort)Todoist, (ushort)TotalDataSize());
 			wb.ExpandNodes((ushort)DisplayOrder);
 			wb.ExpandNodes((ushort)FlushLocker);
 			wb.ExpandNodes((ushort)DeleteToDo);
@@ -207,18 +207,18 @@ namespace FlexCel.XlsAdapter
 			wb.ExpandNodes((ushort)ContentBox);
 		}
 		
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return NewArray() + 4;
+			return TotalDataSize() + 4;
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			return 10;
 		}
 
         #region ICloneable Members
-        protected override TBaseRecord CheckBase(TCopyContext evaluator)
+        protected override TBaseRecord DoCopy(TCopyContext evaluator)
         {
             return (TBaseRecord)this.MemberwiseClone();
         }

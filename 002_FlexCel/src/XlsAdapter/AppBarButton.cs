@@ -47,7 +47,7 @@ internal class AppBarButton
     {
       XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheetIndex, 0, checked(repository.h3afd4e0c73584368a0ef42f3ce351f21 - 1));
     }
-    repository[sheetIndex].UpdateTrigger(writer, context, 0);
+    repository[sheetIndex].SaveToStream(writer, context, 0);
   }
 
   internal long ShouldContain()
@@ -61,7 +61,7 @@ internal class AppBarButton
     {
       XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheetIndex, 0, checked(repository.h3afd4e0c73584368a0ef42f3ce351f21 - 1));
     }
-    return repository[sheetIndex].GetPrevNode();
+    return repository[sheetIndex].TotalStreamSize();
   }
 
   internal void VisitText(int position, int id, string name)

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			if (TableKeywords == null || Source == null)
 				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-			return TableKeywords.GetPrevNode() + Source.GetPrevNode();
+			return TableKeywords.TotalStreamSize() + Source.TotalStreamSize();
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 			if (TableKeywords == null || Source == null)
 				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-			return TableKeywords.GetPrevNode() + Source.GetPrevNode();
+			return TableKeywords.TotalStreamSize() + Source.TotalStreamSize();
 		}
 
 		/// <summary>

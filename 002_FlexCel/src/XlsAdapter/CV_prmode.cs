@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             int a = 0;
             for (int b = 0; b < UpperBounds.h3afd4e0c73584368a0ef42f3ce351f21; b = checked(b + 1))
             {
-                if (UpperBounds[b].k542bfec45a1343859f213b6c5a9a399b == 176)
+                if (UpperBounds[b].RecordId == 176)
                 {
                     a = checked(a + 1);
                 }

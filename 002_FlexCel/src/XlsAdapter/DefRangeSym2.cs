@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
             ReferenceId = TRecordStrings.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get
             {
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal override void UpdateTrigger(IXlsStreamWriter cell, TSaveData picture, int startIndex)
+        internal override void SaveToStream(IXlsStreamWriter cell, TSaveData picture, int startIndex)
         {
             // This record has no cell references to update, so reaching this call is treated as an
             // internal error.

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			base.TestGUID();
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get { return 28; }
 		}
@@ -136,9 +136,9 @@ namespace FlexCel.XlsAdapter
 		/// The copy shares the same shape reference, and its id is reset to 0. It is only valid
 		/// again once TryDefaultFor or SetHint assigns the new shape's id.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext nb)
+		protected override TBaseRecord DoCopy(TCopyContext nb)
 		{
-			PopOperation v = (PopOperation)base.CheckBase(nb);
+			PopOperation v = (PopOperation)base.DoCopy(nb);
 
 			v.ForceNewLine = ForceNewLine;
 			v.EditOpts = EditOpts;
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 			if (ny != null) SendAsset(ny, i, j, plist);
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
+		internal override void SaveToStream(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			// fShow (0x0002) follows the shape's hidden flag, which showing or hiding the note changes.
 			TShapeOptionsRecord shape = AssertUnmap();
@@ -250,11 +250,11 @@ namespace FlexCel.XlsAdapter
 			return FnDo7.Substring(0, Math.Min(FnDo7.Length, FlxConsts.Max_CommentAuthor));
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			// The size is the base size plus 4 bytes for the two 16-bit fields, plus the encoded
-			// author, and must match what UpdateTrigger writes.
-			return base.NewArray() + 4 + AnimateShow().Length;
+			// author, and must match what SaveToStream writes.
+			return base.TotalDataSize() + 4 + AnimateShow().Length;
 		}
 
 		internal void GetSafeField(CommentAuthorList isTouch)

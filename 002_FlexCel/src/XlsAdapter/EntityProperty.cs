@@ -22,7 +22,7 @@ class EntityProperty
         {
             // With settings present the writing is delegated to them, and nothing of the default
             // record is emitted.
-            other.UpdateTrigger(this.FixedPoint, this.ApplicableParent, 0);
+            other.SaveToStream(this.FixedPoint, this.ApplicableParent, 0);
         }
         else
         {
@@ -41,7 +41,7 @@ class EntityProperty
     {
         if (other != null)
         {
-            other.UpdateTrigger(this.FixedPoint, this.ApplicableParent, 0);
+            other.SaveToStream(this.FixedPoint, this.ApplicableParent, 0);
         }
     }
 }

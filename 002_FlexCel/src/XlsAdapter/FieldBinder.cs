@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         {
             // Source is copied through the context so the binder follows it into the duplicated
             // workbook.
-            FieldBinder a = new FieldBinder((LambdaBase)(object)TBaseRecord.NotOutputJson1(Source, copyContext)) { SetKW = NDebugger.OnInlineSingle(SetKW) };
+            FieldBinder a = new FieldBinder((LambdaBase)(object)TBaseRecord.CopyOrNull(Source, copyContext)) { SetKW = NDebugger.OnInlineSingle(SetKW) };
             a.SeqRange1.RemapNormal(SeqRange1);
             a.HorzPadding.AsInterfaces(HorzPadding);
             a.Event5 = Event5.ContainsGetter(copyContext);
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ReadByteAsync(IXlsStreamWriter writer, TSaveData saveData, TXlsCellRange range)
         {
-            Source.UpdateTrigger(writer, saveData, 0);
+            Source.SaveToStream(writer, saveData, 0);
             SetKW.TestManyPoints(writer, saveData, null);
             SeqRange1.GetAllModules(writer, saveData, range);
             HorzPadding.GetAllModules(writer, saveData, range);
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal int UnlockUser(TXlsCellRange range)
         {
-            return checked(Source.GetPrevNode() + (int)SetKW.UseIfValid(null) + (int)SeqRange1.ReadBsonType(range) + (int)HorzPadding.ReadBsonType(range) + Event5.AddOAuthData() + NumberOfJobs.CreateOne() + ModelObject3.StringReverse());
+            return checked(Source.TotalStreamSize() + (int)SetKW.UseIfValid(null) + (int)SeqRange1.ReadBsonType(range) + (int)HorzPadding.ReadBsonType(range) + Event5.AddOAuthData() + NumberOfJobs.CreateOne() + ModelObject3.StringReverse());
         }
         #endregion Members
     }

@@ -144,18 +144,18 @@ namespace FlexCel.XlsAdapter
             b.ReadCustomMod(StateField, 0, true);
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id) { }
-        protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+        internal override void SaveToStream(IXlsStreamWriter v, TSaveData data, int id) { }
+        protected override TBaseRecord DoCopy(TCopyContext copyFrom)
         {
             return null;
         }
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             return 0;
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             return 0;
         }

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			// Each entry is cloned through the graph so the copy shares no TCellValueRecord with the
 			// source.
 			foreach (FlexCel.Core.DefaultMaker key in entries.Keys) {
-				d.HandleRenamed(key.Accessibility, key.ReadSide, (TCellValueRecord)TBaseRecord.NotOutputJson1(entries[key], newGraph));
+				d.HandleRenamed(key.Accessibility, key.ReadSide, (TCellValueRecord)TBaseRecord.CopyOrNull(entries[key], newGraph));
 
 			}
 			return d;

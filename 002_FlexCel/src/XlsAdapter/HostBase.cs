@@ -52,11 +52,11 @@ namespace FlexCel.XlsAdapter
         {
             HostBase clone = (HostBase)this.MemberwiseClone();
 
-            clone.Trials = (ReplayAdal)TBaseRecord.NotOutputJson1(Trials, webApiActivity);
-            clone.Owner = (HasBytes)TBaseRecord.NotOutputJson1(Owner, webApiActivity);
+            clone.Trials = (ReplayAdal)TBaseRecord.CopyOrNull(Trials, webApiActivity);
+            clone.Owner = (HasBytes)TBaseRecord.CopyOrNull(Owner, webApiActivity);
 
-            clone.ReplyIndex = (TimerType)TBaseRecord.NotOutputJson1(ReplyIndex, webApiActivity);
-            clone.ClientJoin = (CookieValue)TBaseRecord.NotOutputJson1(ClientJoin, webApiActivity);
+            clone.ReplyIndex = (TimerType)TBaseRecord.CopyOrNull(ReplyIndex, webApiActivity);
+            clone.ClientJoin = (CookieValue)TBaseRecord.CopyOrNull(ClientJoin, webApiActivity);
 
 
             clone.Dialog = new PropertyRule();
@@ -94,12 +94,12 @@ namespace FlexCel.XlsAdapter
             
             // Trials and Owner are required here, so WriteMembers must have run first. ReplyIndex
             // and ClientJoin are optional and skipped when null.
-            Trials.UpdateTrigger(recordAndFormatting, backChainType, 0);
-            Owner.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            Trials.SaveToStream(recordAndFormatting, backChainType, 0);
+            Owner.SaveToStream(recordAndFormatting, backChainType, 0);
             PowerProfiles.TestOut(recordAndFormatting, MachineKeyImpl);
 
-            if (ReplyIndex != null) ReplyIndex.UpdateTrigger(recordAndFormatting, backChainType, 0);
-            if (ClientJoin != null) ClientJoin.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            if (ReplyIndex != null) ReplyIndex.SaveToStream(recordAndFormatting, backChainType, 0);
+            if (ClientJoin != null) ClientJoin.SaveToStream(recordAndFormatting, backChainType, 0);
 
             
             Dialog.GetAllModules(recordAndFormatting, backChainType, convertGuid);
@@ -112,10 +112,10 @@ namespace FlexCel.XlsAdapter
             // The total must match what DropTable writes: three fixed parts plus each part's size,
             // with null optional parts counted as 0.
             return TFlagRecord.SourceFor() + TFlagRecord.SourceFor() + TFlagRecord.SourceFor()
-                   + Trials.GetPrevNode() + Owner.GetPrevNode()
+                   + Trials.TotalStreamSize() + Owner.TotalStreamSize()
                    + (int)PowerProfiles.KeyDown4()
-                                    + (ReplyIndex != null ? ReplyIndex.GetPrevNode() : 0)
-                                    + (ClientJoin != null ? ClientJoin.GetPrevNode() : 0)
+                                    + (ReplyIndex != null ? ReplyIndex.TotalStreamSize() : 0)
+                                    + (ClientJoin != null ? ClientJoin.TotalStreamSize() : 0)
                                     + (int)Dialog.ReadBsonType(convertGuid) + (int)UserGuid.ReadBsonType(convertGuid)
                 ;
         }

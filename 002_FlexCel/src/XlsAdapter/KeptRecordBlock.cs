@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void WriteTo(IXlsStreamWriter writer, TSaveData data)
 		{
-			if (Header != null) Header.UpdateTrigger(writer, data, 0);
+			if (Header != null) Header.SaveToStream(writer, data, 0);
 			Records.SimpleType(writer, data, 0);
 		}
 
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long DataSize
 		{
-			get { return (Header == null ? 0 : Header.GetPrevNode()) + Records.DataSize; }
+			get { return (Header == null ? 0 : Header.TotalStreamSize()) + Records.DataSize; }
 		}
 		#endregion
 
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		internal KeptRecordBlock Clone(TCopyContext context)
 		{
 			KeptRecordBlock result = new KeptRecordBlock();
-			result.Header = TBaseRecord.NotOutputJson1(Header, context);
+			result.Header = TBaseRecord.CopyOrNull(Header, context);
 			result.Records.TestWithin(Records, context);
 			return result;
 		}

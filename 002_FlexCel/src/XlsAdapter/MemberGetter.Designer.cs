@@ -77,14 +77,14 @@ namespace FlexCel.XlsAdapter
             set { IsTable(16, value); }
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
+        internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int row)
         {
             if ((saveData.TooBusy & TExcludedRecords.SheetSelected) != 0) return;
 
             WindowWidth = WindowWidth;
             WindowHeight = WindowHeight;
             StateField[9] = 0;
-            base.UpdateTrigger(writer, saveData, row);
+            base.SaveToStream(writer, saveData, row);
         }
 
         internal override void GetDocumentId(Reversible target, int index, MathUtils context)

@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
             if (apiType == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
             // apiType is written first and then the PixClose records, the same parts that ApplyTo
             // counts.
-            apiType.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            apiType.SaveToStream(recordAndFormatting, backChainType, 0);
 
            PixClose.SimpleType(recordAndFormatting, backChainType, 0);
         }
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
         {
             // Byte size equals the size of apiType plus the size of the PixClose data, matching
             // what Setting writes.
-            return apiType.GetPrevNode() + PixClose.DataSize;
+            return apiType.TotalStreamSize() + PixClose.DataSize;
         }
 
         internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, TEncryptionData recordAndFormatting, bool preserveFile)

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
             TenGen = prevbyte;
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get
             {
@@ -102,14 +102,14 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copies both bytes so the clone keeps the same kind and value.
         /// </summary>
-        protected override TBaseRecord CheckBase(TCopyContext results)
+        protected override TBaseRecord DoCopy(TCopyContext results)
         {
-            MyBinaryWriter other = (MyBinaryWriter)base.CheckBase(results);
+            MyBinaryWriter other = (MyBinaryWriter)base.DoCopy(results);
             other.TenGen = TenGen;
             other.MemorySet = MemorySet;
             return other;
         }
-        internal override void UpdateTrigger(IXlsStreamWriter seq, TSaveData trc, int row)
+        internal override void SaveToStream(IXlsStreamWriter seq, TSaveData trc, int row)
         {
             byte[] result = new byte[2];
             // Codes of 48 or more are written as 15 so the stored byte stays in the range the
@@ -130,11 +130,11 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Adds the two value bytes written by UpdateTrigger to the base size.
+        /// Adds the two value bytes written by SaveToStream to the base size.
         /// </summary>
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
-            return base.NewArray() + 2;
+            return base.TotalDataSize() + 2;
         }
 
         internal override void CreateProvider(TOpenXmlWriter pathArr, int index, TCellList nodeClosed, MetadataTable render)

@@ -66,12 +66,12 @@ namespace FlexCel.XlsAdapter
 			stream.VisitPredicate(token);
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext alias)
+		protected override TBaseRecord DoCopy(TCopyContext alias)
 		{
 			return new MyBitVector(token, formatId, false, "");
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter obj1, TSaveData xplatObj, int offset)
+		internal override void SaveToStream(IXlsStreamWriter obj1, TSaveData xplatObj, int offset)
 		{
 			if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 
@@ -87,21 +87,21 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			ObjectWriter writer = new ObjectWriter(ProjectionMode.BitwiseOrRole, token, (TRTFRun[])null, false);
 			// Id + text
 			return 2 + writer.OpenReadAsync();
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			// Adds 4 bytes of record header to the body size, e.g. a 10-byte encoded text gives 2
 			// + 10 + 4 = 16.
-			return 2 + 2 + NewArray();
+			return 2 + 2 + TotalDataSize();
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 1054; } }
+		internal override int RecordId { get { return 1054; } }
 
 		public override bool Equals(object obj)
 		{

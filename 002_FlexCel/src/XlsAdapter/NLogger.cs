@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	internal class NLogger: TBaseRecord
 	{
         /// <summary>
-        /// Record id passed in at load or construction; returned by k542bfec45a1343859f213b6c5a9a399b and written back as
+        /// Record id passed in at load or construction; returned by RecordId and written back as
         /// the record header id.
         /// </summary>
         private readonly int LoadedJobs;
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
         }
 
         #region Properties
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get
             {
@@ -259,31 +259,31 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext CommentTags)
+		protected override TBaseRecord DoCopy(TCopyContext CommentTags)
 		{
 			// A shallow copy is enough because every field is a value type.
 			return (TBaseRecord)MemberwiseClone();	//does not need deep clone
 		}
 
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             // Body size of 16 bytes: four 2-byte rows and columns plus eight more bytes for the
             // flags and the two references.
             return 4 + 12;
         }
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             // Adds the 4-byte record header to the body size.
-            return checked(NewArray() + 4);
+            return checked(TotalDataSize() + 4);
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter IsOperator, TSaveData AccessCode, int PrimaryKeySql)
+        internal override void SaveToStream(IXlsStreamWriter IsOperator, TSaveData AccessCode, int PrimaryKeySql)
         {
             checked
             {
-                IsOperator.MakeVariable((ushort)LoadedJobs, (ushort) NewArray());
+                IsOperator.MakeVariable((ushort)LoadedJobs, (ushort) TotalDataSize());
             }
 
             IsOperator.TryGetFilePath(PublicField);

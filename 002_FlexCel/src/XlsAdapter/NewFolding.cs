@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 			// records go into the new buffers.
 			if (node != null)
 				return node.RenameProject(SomeField, oAuthWorkflow);
-			return TBaseRecord.NotOutputJson1(item, oAuthWorkflow);
+			return TBaseRecord.CopyOrNull(item, oAuthWorkflow);
 		}
 	}
 }

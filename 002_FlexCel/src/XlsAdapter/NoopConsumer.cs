@@ -193,7 +193,7 @@ internal class NoopConsumer : NormalRequest
         NewlineStrings = 0;
     }
 
-    internal override int k542bfec45a1343859f213b6c5a9a399b
+    internal override int RecordId
     {
         get
         {
@@ -397,12 +397,12 @@ internal class NoopConsumer : NormalRequest
         ForwardTo(writer, formats, row, firstCol, lastCol);
     }
 
-    protected override TBaseRecord CheckBase(TCopyContext source)
+    protected override TBaseRecord DoCopy(TCopyContext source)
     {
-        return (NoopConsumer)base.CheckBase(source);
+        return (NoopConsumer)base.DoCopy(source);
     }
 
-    internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData formats, int row)
+    internal override void SaveToStream(IXlsStreamWriter writer, TSaveData formats, int row)
     {
         FlxMessages.ThrowException(FlxErr.ErrInternal);
     }
@@ -411,7 +411,7 @@ internal class NoopConsumer : NormalRequest
     {
         // Field order must match the row record: row, first col, last col, height, a zero word,
         // the kept word, options, then the format word.
-        writer.MakeVariable(520, checked ((ushort)(((ushort)((ushort)NewArray())))));
+        writer.MakeVariable(520, checked ((ushort)(((ushort)((ushort)TotalDataSize())))));
         writer.TryGetFilePath(row);
         writer.ExpandNodes(checked ((ushort)(((ushort)((ushort)firstCol)))));
         writer.ExpandNodes(checked ((ushort)(((ushort)((ushort)lastCol)))));
@@ -475,7 +475,7 @@ internal class NoopConsumer : NormalRequest
         writer.GetIsEnabled(formats.PromptToLogin(FormatIndex));
     }
 
-    internal override int NewArray() => checked (base.NewArray() + 12);
+    internal override int TotalDataSize() => checked (base.TotalDataSize() + 12);
     internal void CheckName(TKeptXmlElement value) => TKeptXmlElementList.ForProperty(ref DefaultHorSize, value);
 
     #region Members used under their hash names

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Size of the record data: 4 bytes for the row and the column; each kind adds its own part.
 		/// </summary>
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			return 4;
 		}
@@ -31,15 +31,15 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Bytes the record takes in the stream, with its 4-byte header.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return checked(NewArray() + 4);
+			return checked(TotalDataSize() + 4);
 		}
 
 		/// <summary>
-		/// The copy shares nothing that the kinds do not copy themselves in their own CheckBase.
+		/// The copy shares nothing that the kinds do not copy themselves in their own DoCopy.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			return (TBaseRecord)MemberwiseClone();
 		}

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
         {
             // Reading stops at this offset, so the start position may never lie past it; a start
             // beyond it is treated as a corrupt file.
-            int endPos = dataStream.NewArray();
+            int endPos = dataStream.TotalDataSize();
             TDrawingRecordHeader header = new TDrawingRecordHeader();
             if (streamPos > endPos)
             {
@@ -197,7 +197,7 @@ namespace FlexCel.XlsAdapter
             if (record.OsFlavor == 0) { return; }
             // A positive count is required, since an empty remaining stream with data still due is
             // an error.
-            int count = dataStream.NewArray() - streamPos;
+            int count = dataStream.TotalDataSize() - streamPos;
             if (count <= 0)
             {
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region ICloneable Members
-		protected override TBaseRecord CheckBase(TCopyContext evaluator)
+		protected override TBaseRecord DoCopy(TCopyContext evaluator)
 		{
 			return (TBaseRecord)this.MemberwiseClone();
 		}
@@ -73,19 +73,19 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Internal
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get
 			{
 				return PrivacyLink;
 			}
 		}
-		internal override void UpdateTrigger(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
+		internal override void SaveToStream(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
 		{
-			 wb.MakeVariable((ushort)PrivacyLink, (ushort)NewArray());
+			 wb.MakeVariable((ushort)PrivacyLink, (ushort)TotalDataSize());
 			wb.ExpandNodes((ushort)PrivacyLink);
 			wb.CreatePush(new byte[10], 10);
-			wb.SetReadRole((uint)NewArray());
+			wb.SetReadRole((uint)TotalDataSize());
 
 			int coreId = UsingVariable.AsSucceeded(funcs.AdditionMask, TAutomaticColor.SheetTab);
 			// Indexes outside 8..0x3f cannot be written as a palette entry, so they fall back to
@@ -133,18 +133,18 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Tint is a double, so exactly 8 bytes are written; this completes the 40-byte body
-			// given by NewArray.
+			// given by TotalDataSize.
 			wb.CreatePush(BitConverter.GetBytes(UsingVariable.Tint), 8);
 		} 
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			return 4*10;
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return NewArray() + 4;
+			return TotalDataSize() + 4;
 		}
 		#endregion
 

@@ -90,17 +90,17 @@ namespace FlexCel.XlsAdapter
 
 
         /// <summary>
-        /// Sums GetPrevNode over the members that are set; null members add nothing, so an empty
+        /// Sums TotalStreamSize over the members that are set; null members add nothing, so an empty
         /// holder gives 0.
         /// </summary>
         internal int DetermineRole()
         {
             int result = 0;
-            if (Atypes != null) result += Atypes.GetPrevNode();
-            if (TileSize != null) result += TileSize.GetPrevNode();
-            if (WaitTimeout != null) result += WaitTimeout.GetPrevNode();
-            if (YuiLoaderHttp != null) result += YuiLoaderHttp.GetPrevNode();
-            if (BoundTabStrip != null) result += BoundTabStrip.GetPrevNode();
+            if (Atypes != null) result += Atypes.TotalStreamSize();
+            if (TileSize != null) result += TileSize.TotalStreamSize();
+            if (WaitTimeout != null) result += WaitTimeout.TotalStreamSize();
+            if (YuiLoaderHttp != null) result += YuiLoaderHttp.TotalStreamSize();
+            if (BoundTabStrip != null) result += BoundTabStrip.TotalStreamSize();
             return result;
         }
 
@@ -110,11 +110,11 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ParseAstType(IXlsStreamWriter aCellIndexes, TSaveData   aFormulaDefinedNameIndexes)
         {
-            if (Atypes != null) Atypes.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
-            if (TileSize != null) TileSize.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
-            if (WaitTimeout != null) WaitTimeout.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
-            if (YuiLoaderHttp != null) YuiLoaderHttp.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
-            if (BoundTabStrip != null) BoundTabStrip.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
+            if (Atypes != null) Atypes.SaveToStream(aCellIndexes, aFormulaDefinedNameIndexes, 0);
+            if (TileSize != null) TileSize.SaveToStream(aCellIndexes, aFormulaDefinedNameIndexes, 0);
+            if (WaitTimeout != null) WaitTimeout.SaveToStream(aCellIndexes, aFormulaDefinedNameIndexes, 0);
+            if (YuiLoaderHttp != null) YuiLoaderHttp.SaveToStream(aCellIndexes, aFormulaDefinedNameIndexes, 0);
+            if (BoundTabStrip != null) BoundTabStrip.SaveToStream(aCellIndexes, aFormulaDefinedNameIndexes, 0);
         }
     }
 }

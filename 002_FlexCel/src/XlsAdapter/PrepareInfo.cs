@@ -429,9 +429,9 @@ namespace FlexCel.XlsAdapter
 			TKeptXmlElementList.ForProperty(ref Bits, handler);
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext grapher)
+		protected override TBaseRecord DoCopy(TCopyContext grapher)
 		{
-			PrepareInfo info = (PrepareInfo)base.CheckBase(grapher);
+			PrepareInfo info = (PrepareInfo)base.DoCopy(grapher);
 			// These fields are cleared first, so the clone never keeps references to the source's
 			// objects.
 			info.Fragments = null;
@@ -448,24 +448,24 @@ namespace FlexCel.XlsAdapter
 			return info;
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData options, int index)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData options, int index)
 		{
-			base.UpdateTrigger(writer, options, index);
+			base.SaveToStream(writer, options, index);
 			this.ExternNames.SimpleType(writer, options, index);
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			// The size includes the external names, which are written right after this record.
-			return base.GetPrevNode() + (int)this.ExternNames.e279926d871864f6eb4fb720e18169eed;
+			return base.TotalStreamSize() + (int)this.ExternNames.e279926d871864f6eb4fb720e18169eed;
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			int ret = base.NewArray();
+			int ret = base.TotalDataSize();
 			for (int i = 0; i < this.ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				ret += this.ExternNames[i].NewArray();
+				ret += this.ExternNames[i].TotalDataSize();
 			}
 
 			return ret;

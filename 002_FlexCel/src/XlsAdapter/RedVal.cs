@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 
         protected virtual T DeleteAllAsync(T value, TCopyContext hh)
         {
-            return (T)TBaseRecord.NotOutputJson1(value, hh);
+            return (T)TBaseRecord.CopyOrNull(value, hh);
         }
 
         internal virtual void TestWithin(RedVal<T> source, TCopyContext hh)
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 
                     if (item != null)
                     {
-                        pageCount += item.GetPrevNode();
+                        pageCount += item.TotalStreamSize();
                     }
                 }
                 return pageCount;
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 
                     if (item != null)
                     {
-                        pageCount += item.NewArray();
+                        pageCount += item.TotalDataSize();
                     }
                 }
                 return pageCount;
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
             for (int i = 0, c = Covariant.Count; i < c; i++)
             {
                 T xf = Covariant[i];
-                if (xf != null) xf.UpdateTrigger(pr, h, colorMode);
+                if (xf != null) xf.SaveToStream(pr, h, colorMode);
             }
         }
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal sealed class RegExNode : TCellValueRecord
 	{
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get { return 516; }
 		}
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData data, int id)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}

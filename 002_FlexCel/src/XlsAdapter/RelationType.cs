@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
 				this.CatchExprs.CallFilters = this.LastRow;
         this.CatchExprs.StringField = this.LastCol;
 
-        this.CatchExprs.UpdateTrigger(entry, data, bniName);
+        this.CatchExprs.SaveToStream(entry, data, bniName);
 			}
 		}
 
@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			
 			if (this.CatchExprs != null)
 			{
-				clone.CatchExprs = (THLinkTooltipRecord)TBaseRecord.NotOutputJson1(this.CatchExprs, xfDeltas);
+				clone.CatchExprs = (THLinkTooltipRecord)TBaseRecord.CopyOrNull(this.CatchExprs, xfDeltas);
 			}
 
 			return clone;
@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
 			count += sizeof(int);
 							
 			if (this.CatchExprs != null)
-				count += this.CatchExprs.GetPrevNode();
+				count += this.CatchExprs.TotalStreamSize();
 
 			return count;
 		}
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
 			int count = this.AdjustUrlPath();
 							
 			if (this.CatchExprs != null)
-				count += this.CatchExprs.NewArray();
+				count += this.CatchExprs.TotalDataSize();
 
 			return count;
 		}

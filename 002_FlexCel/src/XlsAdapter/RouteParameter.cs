@@ -60,9 +60,9 @@ namespace FlexCel.XlsAdapter
 		/// The record's own bytes go first and its children follow in list order, so the children
 		/// are written right after their parent.
 		/// </summary>
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData data, int id)
 		{
-			base.UpdateTrigger(writer, data, id);
+			base.SaveToStream(writer, data, id);
 			if (SubExpr != null) SubExpr.SimpleType(writer, data, id);
 		}
 
@@ -70,19 +70,19 @@ namespace FlexCel.XlsAdapter
 		/// A record that owns a child list must be copied through RenameProject, which also copies
 		/// the children. The plain copy is only valid while the list is null.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			if (SubExpr != null) XlsMessages.ThrowException(XlsErr.ErrInternal);
-			return base.CheckBase(copyFrom);
+			return base.DoCopy(copyFrom);
 		}
 
 		/// <summary>
 		/// The bytes taken in the stream include those of the children.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			if (SubExpr == null) return base.GetPrevNode();
-			return checked(base.GetPrevNode() + (int)SubExpr.snapshot);
+			if (SubExpr == null) return base.TotalStreamSize();
+			return checked(base.TotalStreamSize() + (int)SubExpr.snapshot);
 		}
 		#endregion
 
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual TBaseRecord RenameProject(TypeManager allocator, TCopyContext copyFrom)
 		{
-			RouteParameter Result = (RouteParameter)base.CheckBase(copyFrom);
+			RouteParameter Result = (RouteParameter)base.DoCopy(copyFrom);
 			if (SubExpr != null)
 			{
 				Result.SubExpr = SubExpr.GetRVA(allocator);

@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
 
 			if (num < 0)
 			{
-				PrepareInfo prepareInfo2 = (PrepareInfo)((object)TBaseRecord.NotOutputJson1(prepareInfo, source));
+				PrepareInfo prepareInfo2 = (PrepareInfo)((object)TBaseRecord.CopyOrNull(prepareInfo, source));
 				num = books.h3afd4e0c73584368a0ef42f3ce351f21;
                 books.Teardown(prepareInfo2);
 			}
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 				nameIndex = num2 + 1;
 			else
 			{
-				books[num].l7cc54ab9124541faa068c871edf3e67d.Teardown((ObjectData)((object)TBaseRecord.NotOutputJson1(name, source)));
+				books[num].l7cc54ab9124541faa068c871edf3e67d.Teardown((ObjectData)((object)TBaseRecord.CopyOrNull(name, source)));
 				nameIndex = books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21;
 			}
 			int num3 = IfDelete(num, externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573, externSheet.o55302b642ac9455785ac71cf26c48b8c);

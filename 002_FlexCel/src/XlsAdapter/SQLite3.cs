@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
+		internal override void SaveToStream(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			// Callers can exclude this record, and then nothing is written.
 			if ((flags.TooBusy & TExcludedRecords.Version) != 0) return;
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		internal HslColor(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
-			// Null or empty data is replaced by a fixed 2-byte default, so UpdateTrigger always
+			// Null or empty data is replaced by a fixed 2-byte default, so SaveToStream always
 			// has a payload to write.
 			if (contData == null || contData.Length == 0)
 			{
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
+		internal override void SaveToStream(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			r.MakeVariable((ushort)OriginalAsset, (ushort)StateField.Length);
 			r.SetEventProps(StateField, StateField.Length);

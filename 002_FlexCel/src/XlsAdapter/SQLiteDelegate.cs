@@ -43,11 +43,11 @@ namespace FlexCel.XlsAdapter
 			// A null source still yields a new empty instance rather than null.
 			if (source != null)
 			{
-				result.LowerBounds = (EmbossEffect)TBaseRecord.NotOutputJson1(source.LowerBounds, context);
-				result.JsonMetadata2 = (CurvesData)TBaseRecord.NotOutputJson1(source.JsonMetadata2, context);
-				result.VimBufferImpl = (DataBuilder)TBaseRecord.NotOutputJson1(source.VimBufferImpl, context);
-				result.AlreadyUsed = (LookupTable)TBaseRecord.NotOutputJson1(source.AlreadyUsed, context);
-				result.FlagSealed = (ValueConverter)TBaseRecord.NotOutputJson1(source.FlagSealed, context);
+				result.LowerBounds = (EmbossEffect)TBaseRecord.CopyOrNull(source.LowerBounds, context);
+				result.JsonMetadata2 = (CurvesData)TBaseRecord.CopyOrNull(source.JsonMetadata2, context);
+				result.VimBufferImpl = (DataBuilder)TBaseRecord.CopyOrNull(source.VimBufferImpl, context);
+				result.AlreadyUsed = (LookupTable)TBaseRecord.CopyOrNull(source.AlreadyUsed, context);
+				result.FlagSealed = (ValueConverter)TBaseRecord.CopyOrNull(source.FlagSealed, context);
 				// MaxFileAge is copied through its own copy method so the new instance does not
 				// share the list with the source.
 				result.MaxFileAge = source.MaxFileAge.SerializeList();
@@ -69,22 +69,22 @@ namespace FlexCel.XlsAdapter
 			// counted nor written.
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
-				result = checked(result + LowerBounds.GetPrevNode());
+				result = checked(result + LowerBounds.TotalStreamSize());
 			}
 
 			if ((JsonMetadata2 != null))
 			{
-				result = checked(result + JsonMetadata2.GetPrevNode());
+				result = checked(result + JsonMetadata2.TotalStreamSize());
 			}
 
 			if ((VimBufferImpl != null && VimBufferImpl.IsEnabled))
 			{
-				result = checked(result + VimBufferImpl.GetPrevNode());
+				result = checked(result + VimBufferImpl.TotalStreamSize());
 			}
 
 			if ((AlreadyUsed != null && AlreadyUsed.HasValue))
 			{
-				result = checked(result + AlreadyUsed.GetPrevNode());
+				result = checked(result + AlreadyUsed.TotalStreamSize());
 			}
 
 			return result;
@@ -100,12 +100,12 @@ namespace FlexCel.XlsAdapter
 
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
-				result = checked(result + LowerBounds.GetPrevNode());
+				result = checked(result + LowerBounds.TotalStreamSize());
 			}
 
 			if ((AlreadyUsed != null && AlreadyUsed.HasValue))
 			{
-				result = checked(result + AlreadyUsed.GetPrevNode());
+				result = checked(result + AlreadyUsed.TotalStreamSize());
 			}
 
 			return result;
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 
 			if ((FlagSealed != null))
 			{
-				result = checked(result + FlagSealed.GetPrevNode());
+				result = checked(result + FlagSealed.TotalStreamSize());
 			}
 
 			for (int i = 0; i < MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
@@ -135,22 +135,22 @@ namespace FlexCel.XlsAdapter
 		{
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
-				LowerBounds.UpdateTrigger(writer, options, 0);
+				LowerBounds.SaveToStream(writer, options, 0);
 			}
 
 			if ((JsonMetadata2 != null))
 			{
-				JsonMetadata2.UpdateTrigger(writer, options, 0);
+				JsonMetadata2.SaveToStream(writer, options, 0);
 			}
 
 			if ((VimBufferImpl != null && VimBufferImpl.IsEnabled))
 			{
-				VimBufferImpl.UpdateTrigger(writer, options, 0);
+				VimBufferImpl.SaveToStream(writer, options, 0);
 			}
 
 			if ((AlreadyUsed != null && AlreadyUsed.HasValue))
 			{
-				AlreadyUsed.UpdateTrigger(writer, options, 0);
+				AlreadyUsed.SaveToStream(writer, options, 0);
 			}
 
 		}
@@ -159,12 +159,12 @@ namespace FlexCel.XlsAdapter
 		{
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
-				LowerBounds.UpdateTrigger(writer, options, 0);
+				LowerBounds.SaveToStream(writer, options, 0);
 			}
 
 			if ((AlreadyUsed != null && AlreadyUsed.HasValue))
 			{
-				AlreadyUsed.UpdateTrigger(writer, options, 0);
+				AlreadyUsed.SaveToStream(writer, options, 0);
 			}
 
 		}
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if ((FlagSealed != null))
 			{
-				FlagSealed.UpdateTrigger(writer, options, 0);
+				FlagSealed.SaveToStream(writer, options, 0);
 			}
 
 			for (int i = 0; i < MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData next, int cumulative_deviation)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData next, int cumulative_deviation)
 		{
 			// When the save options carry the WriteAccess exclusion flag this record is not
 			// written at all; its size is still counted by the owner.
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			base.UpdateTrigger(writer, next, cumulative_deviation);
+			base.SaveToStream(writer, next, cumulative_deviation);
 
 		}
 	}
@@ -471,9 +471,9 @@ namespace FlexCel.XlsAdapter
 		/// The copy carries over the four fields, which live outside the byte buffer and would
 		/// otherwise be lost.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext context)
+		protected override TBaseRecord DoCopy(TCopyContext context)
 		{
-			LookupTable result = (LookupTable)(base.CheckBase(context));
+			LookupTable result = (LookupTable)(base.DoCopy(context));
 
 			result.Signaler = Signaler;
 			result.InsertUtilRaw = InsertUtilRaw;

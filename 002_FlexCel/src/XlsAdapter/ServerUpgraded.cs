@@ -69,13 +69,13 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b { get { return NextQueueNum; } }
+        internal override int RecordId { get { return NextQueueNum; } }
 
         /// <summary>
         /// A copy must not stay selected, so the clone drops the selected bits while the original
         /// keeps them.
         /// </summary>
-        protected override TBaseRecord CheckBase(TCopyContext obj)
+        protected override TBaseRecord DoCopy(TCopyContext obj)
         {
             ServerUpgraded p = this.MemberwiseClone() as ServerUpgraded;
             p.IsSelected = false;
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
             target.GetIsEnabled(frozenFlags);
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
+        internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int row)
         {
             writer.MakeVariable(checked((ushort)NextQueueNum), checked((ushort)TargetsByLevel));
             writer.ExpandNodes(checked((ushort)AssemblyRefOS));
@@ -346,13 +346,13 @@ namespace FlexCel.XlsAdapter
             writer.ExpandNodes(0);
         }
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             // Total size is the body length plus 4.
-            return checked(NewArray() + 4);
+            return checked(TotalDataSize() + 4);
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             return TargetsByLevel;
         }

@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
 		{
 			SheetAutoFilter a = new SheetAutoFilter(StaticEvents.ExplicitUnsafe(copyContext));
 			a.LastTop = LastTop;
-			a.EventType = (ReplayNetwork)TBaseRecord.NotOutputJson1(EventType, copyContext);
-			a.ServerTooBusy = (SkillException)TBaseRecord.NotOutputJson1(ServerTooBusy, copyContext);
-			a.Prelude = (StopReader)TBaseRecord.NotOutputJson1(Prelude, copyContext);
+			a.EventType = (ReplayNetwork)TBaseRecord.CopyOrNull(EventType, copyContext);
+			a.ServerTooBusy = (SkillException)TBaseRecord.CopyOrNull(ServerTooBusy, copyContext);
+			a.Prelude = (StopReader)TBaseRecord.CopyOrNull(Prelude, copyContext);
 			return a;
 		}
 
@@ -53,10 +53,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void EmitEvents(IXlsStreamWriter writer, TSaveData data, bool isChart)
 		{
-			if (EventType != null) EventType.UpdateTrigger(writer, data, 0);
-			if (ServerTooBusy != null) ServerTooBusy.UpdateTrigger(writer, data, 0);
+			if (EventType != null) EventType.SaveToStream(writer, data, 0);
+			if (ServerTooBusy != null) ServerTooBusy.SaveToStream(writer, data, 0);
 			if (LastTop && !isChart) writer.MakeVariable(0x9B, 0);
-			if (Prelude != null) Prelude.UpdateTrigger(writer, data, 0);
+			if (Prelude != null) Prelude.SaveToStream(writer, data, 0);
 			StaticEvents.CreateFolder(writer, data);
 		}
 
@@ -65,8 +65,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int SaveMessage(bool isChart)
 		{
-			return (EventType == null ? 0 : EventType.GetPrevNode()) + (ServerTooBusy == null ? 0 : ServerTooBusy.GetPrevNode())
-				+ (LastTop && !isChart ? 4 : 0) + (Prelude == null ? 0 : Prelude.GetPrevNode()) + StaticEvents.CreateOne();
+			return (EventType == null ? 0 : EventType.TotalStreamSize()) + (ServerTooBusy == null ? 0 : ServerTooBusy.TotalStreamSize())
+				+ (LastTop && !isChart ? 4 : 0) + (Prelude == null ? 0 : Prelude.TotalStreamSize()) + StaticEvents.CreateOne();
 		}
 	}
 }

@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 		/// separately. TestParse runs first and gives the copy a fresh link object, which is then
 		/// replaced by the clone when one exists.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext dimension)
+		protected override TBaseRecord DoCopy(TCopyContext dimension)
 		{
 			SimpleJson xf = (SimpleJson) MemberwiseClone();
 			xf.TestParse(lastVersion);
@@ -847,7 +847,7 @@ namespace FlexCel.XlsAdapter
 
 			messageId.GetIsEnabled(0x0000);
 		}
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get
 			{ 
@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter ourSubEntries, TSaveData xlsFonts, int combiningDims)
+		internal override void SaveToStream(IXlsStreamWriter ourSubEntries, TSaveData xlsFonts, int combiningDims)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
@@ -866,7 +866,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void Substitute3(IXlsStreamWriter ourSubEntries, TSaveData xlsFonts, int combiningDims, int[] variableFont, ref uint newMessage)
 		{			
-			ourSubEntries.MakeVariable(checked((ushort)lastVersion), checked((ushort)NewArray()));
+			ourSubEntries.MakeVariable(checked((ushort)lastVersion), checked((ushort)TotalDataSize()));
 			byte[] code = PostConvention(xlsFonts, variableFont);
 		
 			ourSubEntries.CreatePush(code, code.Length);
@@ -886,14 +886,14 @@ namespace FlexCel.XlsAdapter
 			NullableInfo.PEVerify(defaultStyleXF, ref newMessage);
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			return 20;
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return checked(NewArray() + 4);
+			return checked(TotalDataSize() + 4);
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal SimpleObjectC BoolValueConst(TCopyContext copyContext)
         {
-            SimpleObjectC a = new SimpleObjectC { AllowableChars = (FakeEndpoint)(object)(TBaseRecord.NotOutputJson1(AllowableChars, copyContext)) };
+            SimpleObjectC a = new SimpleObjectC { AllowableChars = (FakeEndpoint)(object)(TBaseRecord.CopyOrNull(AllowableChars, copyContext)) };
             a.CorPublish.TestWithin(CorPublish, copyContext);
             return a;
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         {
             // The leading record is optional, so a null one writes nothing and counts as zero
             // bytes.
-            if (AllowableChars != null) AllowableChars.UpdateTrigger(writer, saveData, 0);
+            if (AllowableChars != null) AllowableChars.SaveToStream(writer, saveData, 0);
             CorPublish.SimpleType(writer, saveData, 0);
         }
 
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         {
             // Size must match what BuildPool writes; checked makes an int overflow throw instead
             // of wrapping.
-            return checked((AllowableChars == null ? 0 : AllowableChars.GetPrevNode()) + (int)CorPublish.e279926d871864f6eb4fb720e18169eed);
+            return checked((AllowableChars == null ? 0 : AllowableChars.TotalStreamSize()) + (int)CorPublish.e279926d871864f6eb4fb720e18169eed);
         }
 
         internal void GetMembers()

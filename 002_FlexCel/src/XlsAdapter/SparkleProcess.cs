@@ -74,10 +74,10 @@ namespace FlexCel.XlsAdapter
 		internal SparkleProcess Clone(TCopyContext context)
 		{
 			SparkleProcess result = new SparkleProcess();
-			result.NicknameRow = (ServerUpgraded)TBaseRecord.NotOutputJson1(NicknameRow, context);
-			result.Inclock = (FadeInFunction)TBaseRecord.NotOutputJson1(Inclock, context);
-			result.Alias = (TZoomFraction)TBaseRecord.NotOutputJson1(Alias, context);
-			result.StatIndex = (AdalConfig)TBaseRecord.NotOutputJson1(StatIndex, context);
+			result.NicknameRow = (ServerUpgraded)TBaseRecord.CopyOrNull(NicknameRow, context);
+			result.Inclock = (FadeInFunction)TBaseRecord.CopyOrNull(Inclock, context);
+			result.Alias = (TZoomFraction)TBaseRecord.CopyOrNull(Alias, context);
+			result.StatIndex = (AdalConfig)TBaseRecord.CopyOrNull(StatIndex, context);
 			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
 			result.ZoomToFit = ZoomToFit;
 			result.ef91771ee78954dfc9619d4e4614ead7b = TKeptXmlElementList.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);
@@ -90,28 +90,28 @@ namespace FlexCel.XlsAdapter
 		/// Writes the view's records in file order: options, page layout view, zoom, panes and the
 		/// selections of the panes that are written. Dialog sheets have no page layout view or zoom.
 		/// </summary>
-		internal void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, bool isDialog)
+		internal void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, bool isDialog)
 		{
-			NicknameRow.UpdateTrigger(writer, saveData, 0);
+			NicknameRow.SaveToStream(writer, saveData, 0);
 			if (!isDialog)
 			{
-				if (Inclock != null) Inclock.UpdateTrigger(writer, saveData, 0);
-				if (Alias != null) Alias.UpdateTrigger(writer, saveData, 0);
+				if (Inclock != null) Inclock.SaveToStream(writer, saveData, 0);
+				if (Alias != null) Alias.SaveToStream(writer, saveData, 0);
 			}
-			if (StatIndex != null) StatIndex.UpdateTrigger(writer, saveData, 0);
+			if (StatIndex != null) StatIndex.SaveToStream(writer, saveData, 0);
 			OriginalColor.TestManyPoints(writer, saveData, this);
 		}
 
 		/// <summary>
-		/// The size of what <see cref="UpdateTrigger"/> writes, with the same rule for dialog sheets.
+		/// The size of what <see cref="SaveToStream"/> writes, with the same rule for dialog sheets.
 		/// </summary>
-		internal long GetPrevNode(bool isDialog)
+		internal long TotalStreamSize(bool isDialog)
 		{
-			long optional = (Inclock == null ? 0 : Inclock.GetPrevNode()) + (Alias == null ? 0 : Alias.GetPrevNode());
+			long optional = (Inclock == null ? 0 : Inclock.TotalStreamSize()) + (Alias == null ? 0 : Alias.TotalStreamSize());
 			if (isDialog) optional = 0;
-			return NicknameRow.GetPrevNode()
+			return NicknameRow.TotalStreamSize()
 				+ optional
-				+ (StatIndex == null ? 0 : StatIndex.GetPrevNode())
+				+ (StatIndex == null ? 0 : StatIndex.TotalStreamSize())
 				+ OriginalColor.UseIfValid(this);
 		}
 

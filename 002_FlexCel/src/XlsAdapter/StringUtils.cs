@@ -70,12 +70,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A deep copy of the font, borders and fill gradient, so the copy can be changed on its own.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			StringUtils fCopy = new StringUtils();
 			if (SizeOrders != null) fCopy.SizeOrders = (TFlxFont)SizeOrders.Clone();
 			if (CacheMRUList != null) fCopy.CacheMRUList = (TFlxApplyFont)CacheMRUList.Clone();
-			fCopy.WorkWrite = (MyBitVector)NotOutputJson1(WorkWrite, copyFrom);
+			fCopy.WorkWrite = (MyBitVector)CopyOrNull(WorkWrite, copyFrom);
 			fCopy.MvvmCross = MvvmCross.Clone();
 			fCopy.JavaLegacy = JavaLegacy;
 			fCopy.JobField = JobField;
@@ -98,9 +98,9 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Record
-		internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 2189; } }
+		internal override int RecordId { get { return 2189; } }
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			int count;
 			int size;
@@ -108,10 +108,10 @@ namespace FlexCel.XlsAdapter
 			return size;
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			// The 4-byte record header comes on top of the body.
-			return NewArray() + 4;
+			return TotalDataSize() + 4;
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		/// capabilities and the property count, then the properties. The size and count come from
 		/// a first pass that writes nothing.
 		/// </summary>
-		internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id)
+		internal override void SaveToStream(IXlsStreamWriter v, TSaveData data, int id)
 		{
 			int count;
 			int size;

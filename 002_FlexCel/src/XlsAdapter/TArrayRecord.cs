@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Properties
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get {return checked((int)TraceLevel);}
 		}
@@ -121,14 +121,14 @@ namespace FlexCel.XlsAdapter
 		internal int z3c06baa0048e485e8fdcf197c8c15331 {get {return checked(FakeDnsIpsCmd - IsSingleProc + 1);}}
 		internal int h10d8711153cf4cb6b38a0bc352d2ed7a {get {return checked(FooBar - FeedReader + 1);}}
 
-		internal override void UpdateTrigger(IXlsStreamWriter SnapshotTime, TSaveData MoveTimeSpan, int HttpOnly)
+		internal override void SaveToStream(IXlsStreamWriter SnapshotTime, TSaveData MoveTimeSpan, int HttpOnly)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
 		internal void OraclePaging(IXlsStreamWriter SourceTypes, int IsNotNull, int DateRangeType, TSaveData CallLocation)
 		{
-			SourceTypes.MakeVariable(TraceLevel, checked((ushort)NewArray()));
+			SourceTypes.MakeVariable(TraceLevel, checked((ushort)TotalDataSize()));
 			SourceTypes.ExpandNodes(checked((ushort)IsNotNull));
 			SourceTypes.ExpandNodes(checked((ushort)(IsNotNull + z3c06baa0048e485e8fdcf197c8c15331 - 1)));
 			// Packs both columns into one 16-bit value, first column in the low byte and last
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 		/// Gives the copy its own formula through Reshow and an empty cache, so evaluating one
 		/// copy never reuses results from the other.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext HasInput)
+		protected override TBaseRecord DoCopy(TCopyContext HasInput)
 		{
 			TArrayRecord Result = (TArrayRecord)MemberwiseClone();
 			Result.AdminDb = AdminDb.Reshow();
@@ -229,15 +229,15 @@ namespace FlexCel.XlsAdapter
 			return CurrentPos;
 		}			
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			// Size is the 14-byte header plus the encoded formula. GetPrevNode adds 4 more bytes.
+			// Size is the 14-byte header plus the encoded formula. TotalStreamSize adds 4 more bytes.
 			return checked(14 + PixelateEffect.Test2x0(AdminDb, StandardDomain.Receiver));
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return checked(NewArray() + 4);
+			return checked(TotalDataSize() + 4);
 		}
 	}
 	#endregion

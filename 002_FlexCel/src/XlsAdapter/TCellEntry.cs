@@ -58,17 +58,17 @@ namespace FlexCel.XlsAdapter
         {
             // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
             // replaced.
-            return new TCellEntry { fColAndXF = fColAndXF, fRecord = (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow) };
+            return new TCellEntry { fColAndXF = fColAndXF, fRecord = (NormalRequest)TBaseRecord.CopyOrNull(fRecord, workflow) };
         }
 
         internal TCellEntry EnsureEditable(TCopyContext workflow, int dstCol)
         {
-            return new TCellEntry(dstCol, MinIdx, (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow));
+            return new TCellEntry(dstCol, MinIdx, (NormalRequest)TBaseRecord.CopyOrNull(fRecord, workflow));
         }
 
         internal TCellEntry FindSetting(TCopyContext workflow, int dstCol, int minIdx)
         {
-            return new TCellEntry(dstCol, minIdx, (NormalRequest)TBaseRecord.NotOutputJson1(fRecord, workflow));
+            return new TCellEntry(dstCol, minIdx, (NormalRequest)TBaseRecord.CopyOrNull(fRecord, workflow));
         }
 
         internal static TCellEntry GetRouteData(int dstCol, int minIdx)
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
                 ComputeStart(writer, context, col, mode);
                 return;
             }
-            writer.MakeVariable((ushort)fRecord.k542bfec45a1343859f213b6c5a9a399b, (ushort)fRecord.NewArray());
+            writer.MakeVariable((ushort)fRecord.RecordId, (ushort)fRecord.TotalDataSize());
             // Packs col into the low 16 bits and DstCol into the high 16 bits. For example, col 3
             // with DstCol 2 gives 0x00020003, which is 131075.
             writer.SetReadRole((ushort)col + ((uint)(ushort)DstCol << 16));
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
             {
                 writer.ExpandNodes(0);
             }
-            fRecord.UpdateTrigger(writer, context, col);
+            fRecord.SaveToStream(writer, context, col);
         }
 
         private void ComputeStart(IXlsStreamWriter writer, TSaveData context, int col, int mode)
@@ -190,8 +190,8 @@ namespace FlexCel.XlsAdapter
         public bool IsEmpty { get { return fColAndXF == 0 && fRecord == null; }}
         internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, TCopyContext workflow) { fRecord.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
         internal void GetCountBasic() { fRecord.TestGUID(); }
-        internal int GetAllMethods() { return fRecord.GetPrevNode(); }
-        internal int BasicDocument() { return fRecord.NewArray(); }
+        internal int GetAllMethods() { return fRecord.TotalStreamSize(); }
+        internal int BasicDocument() { return fRecord.TotalDataSize(); }
         internal bool RequestFlag { get { return fRecord.sce47ca3bf71b4a09a4bab12424767283; } }
         public bool HasRequest { get { return fRecord != null; }}
         public bool HasNoRequest { get { return fRecord == null; }}
@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
         internal int EncryptMessage() { return ValueRecord.AsExpando(); }
         internal int GetLogPattern() { return ValueRecord.GetStatus(); }
         internal int RegisterAction() { return ValueRecord.ImportTypeBase(); }
-        public bool FindFieldNode() { return fRecord != null && fRecord.k542bfec45a1343859f213b6c5a9a399b == 516; }
+        public bool FindFieldNode() { return fRecord != null && fRecord.RecordId == 516; }
         /// <summary>
         /// Built with zero fields and no request, so IsEmpty and HasNoRequest are true for it.
         /// </summary>
@@ -243,13 +243,13 @@ namespace FlexCel.XlsAdapter
 		/// The size grows by 2 over the base request, and the checked addition throws on int
 		/// overflow.
 		/// </summary>
-		internal override int NewArray() { return checked(base.NewArray() + 2); }
+		internal override int TotalDataSize() { return checked(base.TotalDataSize() + 2); }
 		internal virtual void ReplyStatus(IXlsStreamWriter writer, TSaveData context, int col, int dstCol, int minIdx, int mode) { }
 		internal virtual void FileCopy(IXlsStreamWriter writer, int minIdx, TSaveData context) { }
 		internal virtual void GetObjectsSize(IXlsStreamWriter writer, int dstCol, int minIdx, TSaveData context) { }
-		internal virtual int AsExpando() { return GetPrevNode(); }
-		internal virtual int GetStatus() { return GetPrevNode(); }
-		internal virtual int ImportTypeBase() { return GetPrevNode(); }
+		internal virtual int AsExpando() { return TotalStreamSize(); }
+		internal virtual int GetStatus() { return TotalStreamSize(); }
+		internal virtual int ImportTypeBase() { return TotalStreamSize(); }
 		internal void UrlEscape(TKeptXmlElement encoder) { }
 	}
 }

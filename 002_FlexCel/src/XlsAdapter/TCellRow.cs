@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 
 		private int RowRecordSize
 		{
-			get { return BusyWorkers == null ? 0 : BusyWorkers.GetPrevNode(); }
+			get { return BusyWorkers == null ? 0 : BusyWorkers.TotalStreamSize(); }
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		internal override void ReallyFindType(QueueRequest other, TCopyContext context, bool wholeRow)
 		{
 			NoopConsumer rowRecord = ((TCellRow)other).BusyWorkers;
-			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)TBaseRecord.NotOutputJson1(rowRecord, context);
+			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)TBaseRecord.CopyOrNull(rowRecord, context);
 		}
 
 		/// <summary>

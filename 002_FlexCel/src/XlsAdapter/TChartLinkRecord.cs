@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		private TChartLinkRecord(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)
 			: this(aId)
 		{
-			// The layout is the one UpdateTrigger writes: byte 0 SpanStack, byte 1 KeyboardMap,
+			// The layout is the one SaveToStream writes: byte 0 SpanStack, byte 1 KeyboardMap,
 			// then 16-bit EmptyVersion at 2, Buckets at 4 and the formula size at 6, with the
 			// formula bytes from offset 8.
 			SpanStack = data[0];
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int position)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int position)
 		{
 			int formulaSize;
 			// formulaSize comes back separately from data because the header stores it in its own
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			if (StateUnfocused != null) StateUnfocused.SimpleType(writer, saveData, position);
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			// Total size is the 8-byte header, the encoded formula and any attached text records;
 			// with no attached records only header and formula count.
@@ -155,10 +155,10 @@ namespace FlexCel.XlsAdapter
 			return checked(8 + PixelateEffect.Test2x0(PlainText, StandardDomain.ArgList) + textSize);
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			int textSize = StateUnfocused == null ? 0 : checked((int)StateUnfocused.e279926d871864f6eb4fb720e18169eed);
-			// Same as NewArray plus 4 more bytes, with the text size taken from a different
+			// Same as TotalDataSize plus 4 more bytes, with the text size taken from a different
 			// measure of the attached records.
 			return checked(8 + PixelateEffect.Test2x0(PlainText, StandardDomain.ArgList) + textSize + 4);
 		}

@@ -665,7 +665,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < linkedSeries.Count; i++)
             {
-                linkedSeries[i].UpdateTrigger(stream, saveData, index);
+                linkedSeries[i].SaveToStream(stream, saveData, index);
             }
         }
 

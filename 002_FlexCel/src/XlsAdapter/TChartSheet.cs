@@ -125,10 +125,10 @@ namespace FlexCel.XlsAdapter
         {
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-            apiType.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            apiType.SaveToStream(recordAndFormatting, backChainType, 0);
             TokenMissing.TestProjection(recordAndFormatting, backChainType);
-            if (WritesViews) foreach (SparkleProcess view in IntentProperty) view.UpdateTrigger(recordAndFormatting, backChainType, false);
-            secPathSegment.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            if (WritesViews) foreach (SparkleProcess view in IntentProperty) view.SaveToStream(recordAndFormatting, backChainType, false);
+            secPathSegment.SaveToStream(recordAndFormatting, backChainType, 0);
         }
 
         /// <summary>
@@ -151,8 +151,8 @@ namespace FlexCel.XlsAdapter
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
             long views = 0;
-            if (WritesViews) foreach (SparkleProcess view in IntentProperty) views += view.GetPrevNode(false);
-            return apiType.GetPrevNode() + TokenMissing.BehaviorToEnd() + views + secPathSegment.GetPrevNode();
+            if (WritesViews) foreach (SparkleProcess view in IntentProperty) views += view.TotalStreamSize(false);
+            return apiType.TotalStreamSize() + TokenMissing.BehaviorToEnd() + views + secPathSegment.TotalStreamSize();
         }
 
         /// <summary>

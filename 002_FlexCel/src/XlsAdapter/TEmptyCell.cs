@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Singleton cell that reports itself as empty; CheckBase returns the shared instance instead
+    /// Singleton cell that reports itself as empty; DoCopy returns the shared instance instead
     /// of a copy.
     /// </summary>
     internal sealed class TEmptyCell : TCellValueRecord
@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get
             {
@@ -65,13 +65,13 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Writes no payload, since an empty cell carries no value bytes.
         /// </summary>
-        internal override void UpdateTrigger(IXlsStreamWriter result, TSaveData obj, int newCount)
+        internal override void SaveToStream(IXlsStreamWriter result, TSaveData obj, int newCount)
         {
         }
 
         internal override int AsExpando()
         {
-            return GetPrevNode();
+            return TotalStreamSize();
         }
 
         internal override int GetStatus()
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        protected override TBaseRecord CheckBase(TCopyContext workflow)
+        protected override TBaseRecord DoCopy(TCopyContext workflow)
         {
             return this;
         }

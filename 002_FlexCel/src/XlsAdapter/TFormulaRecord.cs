@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
 			return new TFormulaRecord(globals, data, loadContext);
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get
 			{
@@ -517,15 +517,15 @@ namespace FlexCel.XlsAdapter
 		/// reset, and the sibling links and AutoMaps cache are cleared, so nothing mutable is
 		/// shared with the source.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext context)
+		protected override TBaseRecord DoCopy(TCopyContext context)
 		{
-			TFormulaRecord formulaRecord = (TFormulaRecord)base.CheckBase(context);
+			TFormulaRecord formulaRecord = (TFormulaRecord)base.DoCopy(context);
 			formulaRecord.ExpiryDate = this.ExpiryDate;
 			formulaRecord.Prepare0 = this.Prepare0.Reshow();
 			formulaRecord.TestEndMarker = null;
 			formulaRecord.EmptyRuleSet = null;
-			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)TBaseRecord.NotOutputJson1(this.l09c8f38f4115436baa54236e13dc8bb7, context);
-			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)TBaseRecord.NotOutputJson1(this.id03f0af05382403e9b4d0325851df9a7, context);
+			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)TBaseRecord.CopyOrNull(this.l09c8f38f4115436baa54236e13dc8bb7, context);
+			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)TBaseRecord.CopyOrNull(this.id03f0af05382403e9b4d0325851df9a7, context);
 			formulaRecord.BuildTextMap();
 			formulaRecord.AsWriteAll();
 			formulaRecord.PreviewPlace = null;
@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData context, int row)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData context, int row)
 		{
 			this.CommitAsync(writer);
 			// Bit 2 of the option flags is stripped before the binary write.
@@ -1041,7 +1041,7 @@ namespace FlexCel.XlsAdapter
 			}
 			if (this.l09c8f38f4115436baa54236e13dc8bb7 != null)
 			{
-				this.l09c8f38f4115436baa54236e13dc8bb7.UpdateTrigger(writer, context, row);
+				this.l09c8f38f4115436baa54236e13dc8bb7.SaveToStream(writer, context, row);
 			}
 			// A non-empty text result needs its own string record after the formula record. Empty
 			// text is fully encoded in the value field.
@@ -1120,25 +1120,25 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			return checked(base.NewArray() + 16 + PixelateEffect.Test2x0(this.Prepare0, StandardDomain.Receiver));
+			return checked(base.TotalDataSize() + 16 + PixelateEffect.Test2x0(this.Prepare0, StandardDomain.Receiver));
 		}
 
 		/// <summary>
 		/// Size is the record itself plus 4 header bytes, plus the data table, array and string
 		/// records when present.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			int num = checked(this.NewArray() + 4);
+			int num = checked(this.TotalDataSize() + 4);
 			if (this.l09c8f38f4115436baa54236e13dc8bb7 != null)
 			{
-				num = checked(num + this.l09c8f38f4115436baa54236e13dc8bb7.GetPrevNode());
+				num = checked(num + this.l09c8f38f4115436baa54236e13dc8bb7.TotalStreamSize());
 			}
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
-				num = checked(num + this.id03f0af05382403e9b4d0325851df9a7.GetPrevNode());
+				num = checked(num + this.id03f0af05382403e9b4d0325851df9a7.TotalStreamSize());
 			}
 			if (this.HasStringValue)
 			{

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	internal sealed class TInlineStringCell : TCellValueRecord
 	{
 		private readonly byte[] ProcessedInput;
-		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 516; }}
+		internal override int RecordId{ get { return 516; }}
 
 		internal override byte AwaitResult()
 		{
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 
         internal override object GetFakePeoples(ISharedFormulaSource context, ref FermionTerm term)
 		{
-			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			TXlsRecord record = new TXlsRecord(RecordId, ProcessedInput, null);
 			// Text begins after the six-byte cell header of row, column and format.
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
@@ -45,21 +45,21 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
+        internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int row)
 		{
-            // The stored bytes after the header are written unchanged, so NewArray adds the same
+            // The stored bytes after the header are written unchanged, so TotalDataSize adds the same
             // length.
             writer.ResetVisited(ProcessedInput, 6, unchecked(ProcessedInput.Length) - 6);
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
 		{
-            return base.NewArray() + unchecked(ProcessedInput.Length) - 6;
+            return base.TotalDataSize() + unchecked(ProcessedInput.Length) - 6;
 		}
 
         internal override void CreateProvider(TOpenXmlWriter writer, int row, TCellList cellData, MetadataTable options)
 		{
-			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			TXlsRecord record = new TXlsRecord(RecordId, ProcessedInput, null);
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
 

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Xls
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			// Both fields are immutable strings, so a shallow copy shares nothing that can change.
 			return (TBaseRecord)MemberwiseClone();
@@ -87,21 +87,21 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An xlsx element is not saved in an xls file.
 		/// </summary>
-		internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id)
+		internal override void SaveToStream(IXlsStreamWriter v, TSaveData data, int id)
 		{
 		}
 
-		internal override int GetPrevNode()
-		{
-			return 0;
-		}
-
-		internal override int NewArray()
+		internal override int TotalStreamSize()
 		{
 			return 0;
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int TotalDataSize()
+		{
+			return 0;
+		}
+
+		internal override int RecordId
 		{
 			get { return 0; }
 		}

@@ -124,7 +124,7 @@ internal class TKeptXmlElementList
         var s1 = new TKeptXmlElementList();
         foreach (var item in Degrees)
         {
-            s1.Degrees.Add((TKeptXmlElement)(object)TBaseRecord.NotOutputJson1(item, null));
+            s1.Degrees.Add((TKeptXmlElement)(object)TBaseRecord.CopyOrNull(item, null));
         }
 
         return s1;

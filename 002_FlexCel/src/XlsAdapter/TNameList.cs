@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 						{
 							data.GotoRemoval = firstRow + row;
 
-							TNameRecord parent = (TBaseRecord.NotOutputJson1(data.ExceedThis[j], data) as TNameRecord).GetAncestors(data);
+							TNameRecord parent = (TBaseRecord.CopyOrNull(data.ExceedThis[j], data) as TNameRecord).GetAncestors(data);
 
 							if (!OnSizeChanged(data.GotoRemoval, parent.Name))
 							{

@@ -38,26 +38,26 @@ namespace FlexCel.XlsAdapter
 
         #region XlsResult Members
 
-        protected override TBaseRecord CheckBase(TCopyContext workflow)
+        protected override TBaseRecord DoCopy(TCopyContext workflow)
         {
             return null;
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData mvxable, int difference)
+        internal override void SaveToStream(IXlsStreamWriter alias, TSaveData mvxable, int difference)
         {
         }
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             return 0;
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get { return 2196; }
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             return 0;
         }
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
         #endregion Constructors
 
         #region Properties
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get { return LineOffset; }
         }
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
         {
             // The copy is adjusted, not this instance, so the original record keeps its formula
             // and index.
-            TNameRecord rec = (TNameRecord)TBaseRecord.NotOutputJson1(this, workflow);
+            TNameRecord rec = (TNameRecord)TBaseRecord.CopyOrNull(this, workflow);
 
             rec.MachineHash = first;
             rec.CreateMarker(skipCount, noCalc, workflow);
@@ -587,14 +587,14 @@ namespace FlexCel.XlsAdapter
 
         #region XlsResult Members
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             // Total size is the body, plus the 4-byte record header, plus the comment record,
             // which counts 0 when there is no comment.
-            return checked(NewArray() + 4 + this.CanSetIP());
+            return checked(TotalDataSize() + 4 + this.CanSetIP());
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             // The 14 fixed header bytes, then the formula, then each string's encoded length. A
             // null or empty string adds 0.
@@ -673,9 +673,9 @@ namespace FlexCel.XlsAdapter
             alias.CreatePush(ptg, ptg.Length);
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData mvxable, int difference)
+        internal override void SaveToStream(IXlsStreamWriter alias, TSaveData mvxable, int difference)
         {
-            alias.MakeVariable(checked((ushort)this.LineOffset), checked((ushort)NewArray()));
+            alias.MakeVariable(checked((ushort)this.LineOffset), checked((ushort)TotalDataSize()));
             alias.ExpandNodes((ushort)this.XmlnsProperty);
             if (this.NameLength > 0xFF) FlxMessages.ThrowException(FlxErr.ErrNameTooLong, 0xFF);
 
@@ -745,7 +745,7 @@ namespace FlexCel.XlsAdapter
         #region XlsResult Members
 
 
-        protected override TBaseRecord CheckBase(TCopyContext workflow)
+        protected override TBaseRecord DoCopy(TCopyContext workflow)
         {
             // The formula is copied through Reshow while the other fields are reused, so the clone
             // gets its own token list.

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 214; }}
+		internal override int RecordId{ get { return 214; }}
 
 		internal override byte AwaitResult()
 		{
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 
         internal override object GetFakePeoples(ISharedFormulaSource context, ref FermionTerm term)
 		{
-			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, KeyByte, null);
+			TXlsRecord record = new TXlsRecord(RecordId, KeyByte, null);
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
             
@@ -56,21 +56,21 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
+        internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int row)
 		{
             // Record bytes after the six-byte header are copied as stored, runs included, matching
-            // the size added in NewArray.
+            // the size added in TotalDataSize.
             writer.ResetVisited(KeyByte, 6, unchecked(KeyByte.Length) - 6);
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
 		{
-            return base.NewArray() + unchecked(KeyByte.Length) - 6;
+            return base.TotalDataSize() + unchecked(KeyByte.Length) - 6;
 		}
 
         internal override void CreateProvider(TOpenXmlWriter writer, int row, TCellList cellData, MetadataTable options)
 		{
-			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, KeyByte, null);
+			TXlsRecord record = new TXlsRecord(RecordId, KeyByte, null);
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
 

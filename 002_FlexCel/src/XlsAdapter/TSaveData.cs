@@ -64,18 +64,18 @@ namespace FlexCel.XlsAdapter
 
     internal abstract class TBaseRecord
     {
-        protected abstract TBaseRecord CheckBase(TCopyContext copyFrom);
-        internal abstract void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id);
-        internal abstract int GetPrevNode();
-        internal abstract int NewArray();
-        internal abstract int k542bfec45a1343859f213b6c5a9a399b { get; }
+        protected abstract TBaseRecord DoCopy(TCopyContext copyFrom);
+        internal abstract void SaveToStream(IXlsStreamWriter v, TSaveData data, int id);
+        internal abstract int TotalStreamSize();
+        internal abstract int TotalDataSize();
+        internal abstract int RecordId { get; }
 
         /// <summary>
         /// A null input gives null, so callers need no separate null check.
         /// </summary>
-        internal static TBaseRecord NotOutputJson1(TBaseRecord op, TCopyContext copyFrom)
+        internal static TBaseRecord CopyOrNull(TBaseRecord op, TCopyContext copyFrom)
         {
-            return (op == null) ? null : op.CheckBase(copyFrom);
+            return (op == null) ? null : op.DoCopy(copyFrom);
         }
 
         internal virtual void GetDocumentId(Reversible r, int fargTuple, MathUtils conn)

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Record
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			// The copy gets its own list, with each cell copied.
 			TSeriesIndexRecord Result = new TSeriesIndexRecord(SeriesKind);
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int row)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData data, int row)
 		{
 			writer.MakeVariable(4197, 2);
 			writer.ExpandNodes(checked((ushort)SeriesKind));
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The size of the record and of the cell records written after it.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			int Result = 6;
 			foreach (TCellEntry cell in Cells)
@@ -109,12 +109,12 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			return 2;
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 4197; } }
+		internal override int RecordId { get { return 4197; } }
 		#endregion
 	}
 }

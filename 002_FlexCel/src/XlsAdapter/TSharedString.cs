@@ -257,9 +257,9 @@ namespace FlexCel.XlsAdapter
 
         #endregion
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 253; } }
+        internal override int RecordId { get { return 253; } }
 
-        internal override void UpdateTrigger(IXlsStreamWriter watcher, TSaveData refer, int che)
+        internal override void SaveToStream(IXlsStreamWriter watcher, TSaveData refer, int che)
         {
             watcher.SetReadRole(InitObj);
         }
@@ -288,12 +288,12 @@ namespace FlexCel.XlsAdapter
             bits.ReadAttribute("v", InitObj);
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
-            return 4 + base.NewArray();
+            return 4 + base.TotalDataSize();
         }
 
-        protected override TBaseRecord CheckBase(TCopyContext unpack)
+        protected override TBaseRecord DoCopy(TCopyContext unpack)
         {
             // A copy for another workbook is an entry of that workbook's shared strings, with the fonts of its
             // runs added to that workbook's fonts.
@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
                     : new TRichString(ImATeapot.OperatorsMask, TRTFRun.ToRTFRunArray(ImATeapot.OwnerTree), (IFlexCelFontList)unpack.Conditional.FontList);
                 return unpack.ScssOption.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(text, (IFlexCelFontList)unpack.ScssOption.FontList);
             }
-            // Each CheckBase adds one to the counter and TestGUID takes one away, so the two calls
+            // Each DoCopy adds one to the counter and TestGUID takes one away, so the two calls
             // must be paired.
             Concatenate();
             return this;

@@ -1027,11 +1027,11 @@ namespace FlexCel.XlsAdapter
 			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 			bool isDialog = SubPath == TSheetType.Dialog;
 
-			Source.UpdateTrigger(writer, data, 0);
+			Source.SaveToStream(writer, data, 0);
 			OpenId11.ForceJson.WriteSheetRecords(writer);
 			DefaultUser.DropTable(FindContact, LocalId, writer, data, range);
 			RouteTries.ClearSubject(writer, data, Guid.Empty);
-			if (!isDialog && BadPipe != null) BadPipe.UpdateTrigger(writer, data, 0);
+			if (!isDialog && BadPipe != null) BadPipe.SaveToStream(writer, data, 0);
 
 			if (isDialog)
 			{
@@ -1058,7 +1058,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
-				IntentProperty[i].UpdateTrigger(writer, data, isDialog);
+				IntentProperty[i].SaveToStream(writer, data, isDialog);
 			}
 			SubtractRole.GenerateArgs(writer, data, range);
 
@@ -1072,15 +1072,15 @@ namespace FlexCel.XlsAdapter
 				NoTitle.WriteXls(writer, data, range);
 			}
 
-			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
-			if (XmlOpenTag != null) XmlOpenTag.UpdateTrigger(writer, data, 0);
+			if (CodeNameRecord != null) CodeNameRecord.SaveToStream(writer, data, 0);
+			if (XmlOpenTag != null) XmlOpenTag.SaveToStream(writer, data, 0);
 			AllToDoItems.ForceSync(writer, data);
 			// The tables (list objects) of the sheet as read: FEATHEADR11, FEAT11/FEAT12, LIST12 and their AUTOFILTER12 and SORTDATA.
 			if (range == null) Adaptor.SimpleType(writer, data, 0);
 			// The records of the sheet kept as read (those the loader does not know), before its end.
 			if (range == null) PixClose.SimpleType(writer, data, 0);
 
-			TableKeywords.UpdateTrigger(writer, data, 0);
+			TableKeywords.SaveToStream(writer, data, 0);
 		}
 
 		/// <summary>
@@ -1092,8 +1092,8 @@ namespace FlexCel.XlsAdapter
 			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 			bool isDialog = SubPath == TSheetType.Dialog;
 
-			long result = Source.GetPrevNode() + CalcOptions.SheetRecordsSize + DefaultUser.FindSection(range) + RouteTries.AddOAuthData();
-			if (!isDialog && BadPipe != null) result += BadPipe.GetPrevNode();
+			long result = Source.TotalStreamSize() + CalcOptions.SheetRecordsSize + DefaultUser.FindSection(range) + RouteTries.AddOAuthData();
+			if (!isDialog && BadPipe != null) result += BadPipe.TotalStreamSize();
 
 			if (isDialog)
 			{
@@ -1120,7 +1120,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
-				result += IntentProperty[i].GetPrevNode(isDialog);
+				result += IntentProperty[i].TotalStreamSize(isDialog);
 			}
 			result += SubtractRole.GetCastType(range);
 
@@ -1134,13 +1134,13 @@ namespace FlexCel.XlsAdapter
 				result += NoTitle.XlsSize(OpenId11, range);
 			}
 
-			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();
-			if (XmlOpenTag != null) result += XmlOpenTag.GetPrevNode();
+			if (CodeNameRecord != null) result += CodeNameRecord.TotalStreamSize();
+			if (XmlOpenTag != null) result += XmlOpenTag.TotalStreamSize();
 			result += AllToDoItems.CollectText();
 			if (range == null) result += Adaptor.DataSize;
 			if (range == null) result += PixClose.DataSize;
 
-			return result + TableKeywords.GetPrevNode();
+			return result + TableKeywords.TotalStreamSize();
 		}
 
 		/// <summary>
@@ -1175,8 +1175,8 @@ namespace FlexCel.XlsAdapter
 			TWorkbookGlobals parent = context.ScssOption ?? OpenId11;
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
-			result.Source = (SQLite3)TBaseRecord.NotOutputJson1(Source, context);
-			result.TableKeywords = (CookieParser)TBaseRecord.NotOutputJson1(TableKeywords, context);
+			result.Source = (SQLite3)TBaseRecord.CopyOrNull(Source, context);
+			result.TableKeywords = (CookieParser)TBaseRecord.CopyOrNull(TableKeywords, context);
 			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
 			// The cells read the default row height from the sheet options, so they are made again
 			// over the copied ones.
@@ -1196,8 +1196,8 @@ namespace FlexCel.XlsAdapter
 			}
 			result.GetTaskType();
 
-			result.XmlOpenTag = (ParseMaster)TBaseRecord.NotOutputJson1(XmlOpenTag, context);
-			result.BadPipe = (TaskCheckpoint)TBaseRecord.NotOutputJson1(BadPipe, context);
+			result.XmlOpenTag = (ParseMaster)TBaseRecord.CopyOrNull(XmlOpenTag, context);
+			result.BadPipe = (TaskCheckpoint)TBaseRecord.CopyOrNull(BadPipe, context);
 			result.le62f88aba6a74b27b3542ab3672bb40e = TKeptXmlElementList.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
 			return result;
 		}
@@ -1231,7 +1231,7 @@ namespace FlexCel.XlsAdapter
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{
 				NoopConsumer rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
-				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)TBaseRecord.NotOutputJson1(rowRecord, context);
+				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)TBaseRecord.CopyOrNull(rowRecord, context);
 			}
 			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
 			{

@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             fListLog = NewBuf;
         }
 
-        protected override TBaseRecord CheckBase(TCopyContext workflow)
+        protected override TBaseRecord DoCopy(TCopyContext workflow)
         {
             return new TThemeRecord(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
         }
@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
             return (dataSize - 1) / (TLS_CHUNK_SIZE - buffer_size) + 1;
         }
 
-        internal override void UpdateTrigger(IXlsStreamWriter Engine, TSaveData Z1Page, int hash)
+        internal override void SaveToStream(IXlsStreamWriter Engine, TSaveData Z1Page, int hash)
         {
             if (fListLog == null) return;
 
@@ -264,14 +264,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
             // Size adds 4 for the first record header and 16 per continuation record.
-            if (fListLog != null) return NewArray() + 4 + FILE_HEADER_SIZE*GetAllValues();
+            if (fListLog != null) return TotalDataSize() + 4 + FILE_HEADER_SIZE*GetAllValues();
             return 0;
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             return (fListLog != null) ? fListLog.Length : 0;
         }
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get { return 2198; }
         }
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
         {
             bool res = fVersionTag.TryGetValue(themeVersion, out asDecorator);
             // The stock entry is copied, so callers never change the shared cached instance.
-            asDecorator = (TThemeRecord)NotOutputJson1(asDecorator, null);
+            asDecorator = (TThemeRecord)CopyOrNull(asDecorator, null);
             return res;
         } 
 	}

@@ -108,7 +108,7 @@ internal partial class TWorkbookGlobals
 		data.FileContents = StyleXfPositions();
 		data.TheTuple[0] = PaddingStyleXfs;
 
-		k23234df6a00049d59619bdab6c99a5ba.UpdateTrigger(writer, data, 0);
+		k23234df6a00049d59619bdab6c99a5ba.SaveToStream(writer, data, 0);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
 		TEncryptionData encryption = writer.Encryption;
 		if (encryption != null && encryption.Cipher != null)
@@ -174,7 +174,7 @@ internal partial class TWorkbookGlobals
 		WriteRecord(writer, data, LabelWidth);
 		WriteRecord(writer, data, Continuous);
 		WriteRecord(writer, data, GenericFailure);
-		CanShutdown.UpdateTrigger(writer, data, 0);
+		CanShutdown.SaveToStream(writer, data, 0);
 	}
 
 	/// <summary>
@@ -188,10 +188,10 @@ internal partial class TWorkbookGlobals
 			// A font made with an RGB or theme color writes the nearest color of the palette the file is saved with.
 			UniquePolicy font = x91e85804bfc34ef987f68cd61f21e99f[i];
 			if (data.AdditionMask != null) font.IsTable(4, font.Color.ReadIdent(data.AdditionMask, TAutomaticColor.Font, ref font.ColorReadWrite));
-			font.UpdateTrigger(writer, data, 0);
+			font.SaveToStream(writer, data, 0);
 		}
 		// Excel expects the fonts 0 to 3 (index 4 is never used): a workbook with fewer repeats its first font.
-		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) x91e85804bfc34ef987f68cd61f21e99f[0].UpdateTrigger(writer, data, 0);
+		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) x91e85804bfc34ef987f68cd61f21e99f[0].SaveToStream(writer, data, 0);
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
 
 		uint checksum = 0;
@@ -281,7 +281,7 @@ internal partial class TWorkbookGlobals
 
 	private static void WriteRecord(IXlsStreamWriter writer, TSaveData data, TBaseRecord record)
 	{
-		if (record != null) record.UpdateTrigger(writer, data, 0);
+		if (record != null) record.SaveToStream(writer, data, 0);
 	}
 
 	private static void WriteFlag(IXlsStreamWriter writer, int recordId, int value)
@@ -299,7 +299,7 @@ internal partial class TWorkbookGlobals
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-		long Result = k23234df6a00049d59619bdab6c99a5ba.GetPrevNode();
+		long Result = k23234df6a00049d59619bdab6c99a5ba.TotalStreamSize();
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
 		if (encryption != null && encryption.Cipher != null) Result += encryption.Cipher.BuildMessage();
 		Result += Sdfsdf.TypeResult(wd9b533dfb6c1435190b5dfb0ec75e7a1);
@@ -355,15 +355,15 @@ internal partial class TWorkbookGlobals
 		Result += RecordSize(LabelWidth);
 		Result += RecordSize(Continuous);
 		Result += RecordSize(GenericFailure);
-		Result += CanShutdown.GetPrevNode();
+		Result += CanShutdown.TotalStreamSize();
 		return Result;
 	}
 
 	private long FormattingSize()
 	{
 		long Result = 0;
-		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[i].GetPrevNode();
-		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[0].GetPrevNode();
+		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[i].TotalStreamSize();
+		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[0].TotalStreamSize();
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) Result += RecordSize(x553f851de2e0419b90221a7849eb66d3[i]);
 
 		Result += (long)XfCount * XfRecordSize;
@@ -387,7 +387,7 @@ internal partial class TWorkbookGlobals
 
 	private static int RecordSize(TBaseRecord record)
 	{
-		return record == null ? 0 : record.GetPrevNode();
+		return record == null ? 0 : record.TotalStreamSize();
 	}
 	#endregion
 

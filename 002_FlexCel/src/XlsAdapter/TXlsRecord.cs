@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record id.
 		/// </summary>
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get { return OriginalAsset; }
 		}
@@ -138,42 +138,42 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy gets its own data array and its own continuation records.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			TXlsRecord Result = (TXlsRecord)MemberwiseClone();
 			if (StateField != null) Result.StateField = (byte[])StateField.Clone();
-			Result.DoNotAllow = (TContinueRecord)NotOutputJson1(DoNotAllow, copyFrom);
+			Result.DoNotAllow = (TContinueRecord)CopyOrNull(DoNotAllow, copyFrom);
 			return Result;
 		}
 
 		/// <summary>
 		/// Writes the header and the data, then the continuation records. The header gives the length of this
-		/// record's own data (a SUPBOOK record counts the EXTERNNAME records after it in its NewArray).
+		/// record's own data (a SUPBOOK record counts the EXTERNNAME records after it in its TotalDataSize).
 		/// </summary>
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData data, int id)
 		{
 			int len = g44d3ae5d5e264ec4846f0108d7636811;
 			writer.MakeVariable((ushort)OriginalAsset, (ushort)len);
 			if (len > 0) writer.ResetVisited(StateField, 0, len);
-			if (DoNotAllow != null) DoNotAllow.UpdateTrigger(writer, data, id);
+			if (DoNotAllow != null) DoNotAllow.SaveToStream(writer, data, id);
 		}
 
 		/// <summary>
 		/// Size of the data of this record and of the continuation records after it: the escher readers
 		/// (NullTarget) read a drawing up to it, moving into the continuations as they go.
 		/// </summary>
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			return checked(g44d3ae5d5e264ec4846f0108d7636811 + (DoNotAllow == null ? 0 : DoNotAllow.NewArray()));
+			return checked(g44d3ae5d5e264ec4846f0108d7636811 + (DoNotAllow == null ? 0 : DoNotAllow.TotalDataSize()));
 		}
 
 		/// <summary>
 		/// Bytes this record takes in the stream: header, data and every continuation record.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			int Result = 4 + g44d3ae5d5e264ec4846f0108d7636811;
-			if (DoNotAllow != null) Result += DoNotAllow.GetPrevNode();
+			if (DoNotAllow != null) Result += DoNotAllow.TotalStreamSize();
 			return Result;
 		}
 		#endregion

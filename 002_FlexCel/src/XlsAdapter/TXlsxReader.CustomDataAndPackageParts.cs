@@ -212,26 +212,26 @@ internal partial class TXlsxReader : InstanceProxy
 /// </summary>
 internal class EventReference : TBaseRecord
 {
-    protected override TBaseRecord CheckBase(TCopyContext workflow)
+    protected override TBaseRecord DoCopy(TCopyContext workflow)
     {
         return (TBaseRecord)this.MemberwiseClone();
     }
 
-    internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData applicable, int value)
+    internal override void SaveToStream(IXlsStreamWriter alias, TSaveData applicable, int value)
     {
     }
 
-    internal override int GetPrevNode()
-    {
-        return 0;
-    }
-
-    internal override int NewArray()
+    internal override int TotalStreamSize()
     {
         return 0;
     }
 
-    internal override int k542bfec45a1343859f213b6c5a9a399b
+    internal override int TotalDataSize()
+    {
+        return 0;
+    }
+
+    internal override int RecordId
     {
         get
         {

@@ -1333,7 +1333,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void AutoFormatter(Performer MovementType)
         {
-            if (JsonOutput.LoadSession(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.LoadSession(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
+            if (JsonOutput.LoadSession(MovementType.RecordId) && JsonOutput.LoadSession(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
             {
                 OrderedStage.Lpart.TypeIdentity.Teardown(MovementType);
             }

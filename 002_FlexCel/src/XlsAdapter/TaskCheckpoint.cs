@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the picture bytes so the clone does not share the buffer. The cached output is
 		/// not copied, so the clone rebuilds it on demand.
 		/// </summary>
-		protected override TBaseRecord CheckBase(TCopyContext context)
+		protected override TBaseRecord DoCopy(TCopyContext context)
 		{
 			byte[] array = new byte[NotJoinMeeting.Length];
 			Array.Copy(NotJoinMeeting, array, NotJoinMeeting.Length);
@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b
+		internal override int RecordId
 		{
 			get
 			{
@@ -197,9 +197,9 @@ namespace FlexCel.XlsAdapter
 		/// For example, 20000 payload bytes need 1 + (20000-8220-1)/8212 = 2 continuations. The
 		/// total is then 20000 + 4*3 = 20012. An empty picture writes nothing.
 		/// </summary>
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			int num = NewArray();
+			int num = TotalDataSize();
 			if (num == 0)
 			{
 				return 0;
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Computes the converted bytes once and caches them. Later calls reuse the cache.
 		/// </summary>
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			if (Grammar == null)
 			{
@@ -226,9 +226,9 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Writes the first 8220 bytes under id 233, then the rest in chunks of up to 8212 under id
-		/// 60, matching GetPrevNode.
+		/// 60, matching TotalStreamSize.
 		/// </summary>
-		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData info, int index)
+		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData info, int index)
 		{
 			if (Grammar == null)
 			{

@@ -193,12 +193,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override TBaseRecord CheckBase(TCopyContext m)
+		protected override TBaseRecord DoCopy(TCopyContext m)
 		{
 			return (TextType)MemberwiseClone();
 		}
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b => 659;
+		internal override int RecordId => 659;
 
 		/// <summary>
 		/// Only built-in indexes 0 to 9 are written in the short built-in form of the style record.
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			return UnCheckedExpr.AddUrlSegment(checked((byte)index), level);
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter at, TSaveData fc, int pos)
+		internal override void SaveToStream(IXlsStreamWriter at, TSaveData fc, int pos)
 		{
 			if (Deleted) return;
 
@@ -312,14 +312,14 @@ namespace FlexCel.XlsAdapter
 			return 2 + aa.OpenReadAsync();
 		}
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
 			if (Deleted) return 0;
 			// Deleted styles write nothing, so they take no bytes.
 			return LoadSymbols() + 4 + (AlreadyPresent ? SliceSize : 0);
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			if (Deleted) return 0;
 			return LoadSymbols() + (AlreadyPresent ? lenEndPattern : 0);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Every field is a plain int, so a shallow memberwise copy is a full copy.
         /// </summary>
-        protected override TBaseRecord CheckBase(TCopyContext context)
+        protected override TBaseRecord DoCopy(TCopyContext context)
         {
             return (TBaseRecord)MemberwiseClone();
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
             AlphaUpper = alphaUpper;
         }
 
-        internal override int k542bfec45a1343859f213b6c5a9a399b
+        internal override int RecordId
         {
             get
             {
@@ -38,12 +38,12 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// The header length comes from NewArray, so body and header stay consistent at 4 bytes.
+        /// The header length comes from TotalDataSize, so body and header stay consistent at 4 bytes.
         /// The first value written is the index argument, not SystemFilename.
         /// </summary>
-        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData info, int index)
+        internal override void SaveToStream(IXlsStreamWriter writer, TSaveData info, int index)
         {
-            writer.MakeVariable(151, checked((ushort)NewArray()));
+            writer.MakeVariable(151, checked((ushort)TotalDataSize()));
             writer.TryGetFilePath(index);
             writer.ToHtml(AlphaUpper);
         }
@@ -51,12 +51,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Total size is a 4-byte record header plus the 4-byte body, which is 8.
         /// </summary>
-        internal override int GetPrevNode()
+        internal override int TotalStreamSize()
         {
-            return checked(4 + NewArray());
+            return checked(4 + TotalDataSize());
         }
 
-        internal override int NewArray()
+        internal override int TotalDataSize()
         {
             return 4;
         }

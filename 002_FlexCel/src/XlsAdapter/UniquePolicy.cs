@@ -232,9 +232,9 @@ namespace FlexCel.XlsAdapter
 			fontList.GetSourceRange();
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext copyFrom)
+		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
-			UniquePolicy Result = (UniquePolicy)base.CheckBase(copyFrom);
+			UniquePolicy Result = (UniquePolicy)base.DoCopy(copyFrom);
 			Result.FFont = (TFlxFont)FFont.Clone();
 			return Result;
 		}

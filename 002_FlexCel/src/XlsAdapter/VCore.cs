@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Properties
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b => 515;
+		internal override int RecordId => 515;
 
 		internal override bool gcccfb11f3c7843ac94b914370cb3bdf9 => double.IsInfinity(ResponseBody) || double.IsNaN(ResponseBody);
 
@@ -58,14 +58,14 @@ namespace FlexCel.XlsAdapter
 			return ResponseBody;
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext conf)
+		protected override TBaseRecord DoCopy(TCopyContext conf)
 		{
-			MethodExpr n = (MethodExpr)base.CheckBase(conf);
+			MethodExpr n = (MethodExpr)base.DoCopy(conf);
 			n.ResponseBody = ResponseBody;
 			return n;
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
+		internal override void SaveToStream(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			if (double.IsInfinity(ResponseBody) || double.IsNaN(ResponseBody))
 			{
@@ -88,10 +88,10 @@ namespace FlexCel.XlsAdapter
 			dc.DoBuildToolBar(BitConverter.GetBytes(ResponseBody), 0, 8);
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
 			// The value adds 8 bytes to the base size. MapEnumerator adds 4 for its packed form.
-			return checked(base.NewArray() + 8);
+			return checked(base.TotalDataSize() + 8);
 		}
 
 		internal override void CreateProvider(TOpenXmlWriter dio, int startId, TCellList st, MetadataTable mt)
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Properties
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b => 638;
+		internal override int RecordId => 638;
 
 		#endregion
 
@@ -250,14 +250,14 @@ namespace FlexCel.XlsAdapter
 			return AddInterface(d, ref meowModule);
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext conf)
+		protected override TBaseRecord DoCopy(TCopyContext conf)
 		{
-			MapEnumerator n = (MapEnumerator)base.CheckBase(conf);
+			MapEnumerator n = (MapEnumerator)base.DoCopy(conf);
 			n.EventsCreate = EventsCreate;
 			return n;
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
+		internal override void SaveToStream(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			la.AddToTextView(EventsCreate);
 		}
@@ -268,9 +268,9 @@ namespace FlexCel.XlsAdapter
 			dc.DoBuildToolBar(BitConverter.GetBytes(myData), 0, 8);
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			return checked(base.NewArray() + 4);
+			return checked(base.TotalDataSize() + 4);
 		}
 
 		internal override void ReplyStatus(IXlsStreamWriter li, TSaveData f, int onChange, int fh0, int fh1, int s)
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override int AsExpando()
 		{
-			return GetPrevNode();
+			return TotalStreamSize();
 		}
 
 		internal override int GetStatus()
@@ -438,28 +438,28 @@ namespace FlexCel.XlsAdapter
 
 		#region Overrides
 
-		internal override int k542bfec45a1343859f213b6c5a9a399b => MockModule1.k542bfec45a1343859f213b6c5a9a399b;
+		internal override int RecordId => MockModule1.RecordId;
 
-		internal override int GetPrevNode()
+		internal override int TotalStreamSize()
 		{
-			return MockModule1.GetPrevNode();
+			return MockModule1.TotalStreamSize();
 		}
 
-		internal override int NewArray()
+		internal override int TotalDataSize()
 		{
-			return MockModule1.NewArray();
+			return MockModule1.TotalDataSize();
 		}
 
-		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
+		internal override void SaveToStream(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			// Passes the stored stream id in place of minChar.
-			MockModule1.UpdateTrigger(la, fs, Emit2StreamId);
+			MockModule1.SaveToStream(la, fs, Emit2StreamId);
 		}
 
-		protected override TBaseRecord CheckBase(TCopyContext conf)
+		protected override TBaseRecord DoCopy(TCopyContext conf)
 		{
-			// Copies the wrapped value through NotOutputJson1 but keeps the same stream id.
-			return new JsonTextWriter((TCellValueRecord)NotOutputJson1(MockModule1, conf), Emit2StreamId);
+			// Copies the wrapped value through CopyOrNull but keeps the same stream id.
+			return new JsonTextWriter((TCellValueRecord)CopyOrNull(MockModule1, conf), Emit2StreamId);
 		}
 		#endregion
 	}

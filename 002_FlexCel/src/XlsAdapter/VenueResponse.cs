@@ -99,8 +99,8 @@ namespace FlexCel.XlsAdapter
                 clone.OpenId20 = hf;
             }
 
-            clone.InXmlCloseTag = (WriteOperation)TBaseRecord.NotOutputJson1(InXmlCloseTag, webApiActivity);
-            clone.PwdChar = (ResolveOptions)TBaseRecord.NotOutputJson1(PwdChar, webApiActivity);
+            clone.InXmlCloseTag = (WriteOperation)TBaseRecord.CopyOrNull(InXmlCloseTag, webApiActivity);
+            clone.PwdChar = (ResolveOptions)TBaseRecord.CopyOrNull(PwdChar, webApiActivity);
 
             return clone;
         }
@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
             SelectionMode.RenderView(recordAndFormatting, ApiPath);
             TYPE_ENUM.SetTypeface(recordAndFormatting, AdalCachePaths);
 
-            if (InXmlCloseTag != null) InXmlCloseTag.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            if (InXmlCloseTag != null) InXmlCloseTag.SaveToStream(recordAndFormatting, backChainType, 0);
 
-            if (PwdChar != null) PwdChar.UpdateTrigger(recordAndFormatting, backChainType, 0);
+            if (PwdChar != null) PwdChar.SaveToStream(recordAndFormatting, backChainType, 0);
 
             // LoopCondition means "not set", so nothing is written for it. AddOAuthData counts it
             // through CreateMultiple.
@@ -144,8 +144,8 @@ namespace FlexCel.XlsAdapter
                 + TMarginRecord.ExistingEvent(BindingModes)
                 + TMarginRecord.ExistingEvent(ApiPath)
                 + TMarginRecord.ExistingEvent(AdalCachePaths)
-                + (InXmlCloseTag != null ? InXmlCloseTag.GetPrevNode() : 0)
-                + (PwdChar == null ? 0 : PwdChar.GetPrevNode())
+                + (InXmlCloseTag != null ? InXmlCloseTag.TotalStreamSize() : 0)
+                + (PwdChar == null ? 0 : PwdChar.TotalStreamSize())
                 + BitSet.CreateMultiple(InsertionPoint)
                 + ThrowUtil.DoResolveCore(OpenId20);
 

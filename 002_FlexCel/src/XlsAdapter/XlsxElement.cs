@@ -215,9 +215,9 @@ namespace FlexCel.XlsAdapter
 				T t = builder[i];
 				if (t != null)
 				{
-					// Children are copied through NotOutputJson1 with the same workflow object, so
+					// Children are copied through CopyOrNull with the same workflow object, so
 					// the copy does not share child instances with this object.
-					result.builder.Add((T)(TBaseRecord.NotOutputJson1(t, oauth)));
+					result.builder.Add((T)(TBaseRecord.CopyOrNull(t, oauth)));
 				}
 			}
 

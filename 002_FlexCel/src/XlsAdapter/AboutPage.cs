@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			get 
 			{
 				// A missing or short buffer reads as 0 instead of failing.
-				if (StateField == null || StateField.Length < DevStore) return 0;
+				if (RecordData == null || RecordData.Length < DevStore) return 0;
 				return TryPeekAnyOf(4); 
 			}
 
@@ -29,9 +29,9 @@ namespace FlexCel.XlsAdapter
 			{
 				// A short buffer is replaced by a new 8-byte one whose header is written again
 				// before the value goes in at offset 4.
-				if (StateField == null || StateField.Length < DevStore)
+				if (RecordData == null || RecordData.Length < DevStore)
 				{
-					StateField = new byte[DevStore];
+					RecordData = new byte[DevStore];
 					OnItemAdded();
 				}
 

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Tests bit 0x2 of the low byte of the field at offset 10, not the whole 16-bit
 				// value.
-				return (StateField[10] & 0x2)  != 0;
+				return (RecordData[10] & 0x2)  != 0;
 			}
 		}
 

@@ -8,8 +8,8 @@ namespace FlexCel.XlsAdapter
 	{
 		internal FieldReference(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference)
 		{
-			StateField = stateField;
-			DoNotAllow = doNotAllow;
+			RecordData = stateField;
+			NextContinue = doNotAllow;
 		}
 
 		/// <summary>

@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
                 // The current record is used up with no continuation, so the next record must be a
                 // follow-up of the expected type: 2150 when the constraint is MovableWidth, 235
                 // otherwise. Any other type leaves np2 null and the file is rejected.
-                if (np.DoNotAllow == null && ii == np.g44d3ae5d5e264ec4846f0108d7636811)
+                if (np.NextContinue == null && ii == np.OwnDataSize)
                 {
                     np2 = criterialIndex.SendNull();
                     if (fConstraint == TableAttribute.MovableWidth)

@@ -141,9 +141,9 @@ internal class AppBarButton
   {
     maxIndex = 0u;
     // Ids are read as 2-byte values; a single zero or negative id makes the whole table invalid.
-    for (int i = 0; (i < record.StateField.Length); i = checked(i + 2))
+    for (int i = 0; (i < record.RecordData.Length); i = checked(i + 2))
     {
-      uint value = checked((uint)(FlexCel.Core.LeafMFunc.FindMethodInfo(record.StateField, i)));
+      uint value = checked((uint)(FlexCel.Core.LeafMFunc.FindMethodInfo(record.RecordData, i)));
       if (value <= 0u)
       {
         maxIndex = 0u;

@@ -17,31 +17,31 @@ namespace FlexCel.XlsAdapter
 
 
         internal bool ShowCategoryName { get {
-            return (StateField.Length > 12 && ((StateField[12] & 1) != 0));
+            return (RecordData.Length > 12 && ((RecordData[12] & 1) != 0));
         }}
  
         internal bool ShowPercent {
             get {
-               return (StateField.Length > 12 && ((StateField[12] & 8) != 0));
+               return (RecordData.Length > 12 && ((RecordData[12] & 8) != 0));
             }
         }
  
         internal bool ShowValues {
             get {
-              return (StateField.Length > 12 && ((StateField[12] & 4) != 0));
+              return (RecordData.Length > 12 && ((RecordData[12] & 4) != 0));
             }
         }
 
 
         internal bool ShowPoint {
             get {
-                return (StateField.Length > 12 && ((StateField[12] & 2) != 0));
+                return (RecordData.Length > 12 && ((RecordData[12] & 2) != 0));
             }
         }
 
         internal bool ShowBubbles {
             get {
-                return (StateField.Length > 12 && ((StateField[12] & 16) != 0));
+                return (RecordData.Length > 12 && ((RecordData[12] & 16) != 0));
             }
         }
 
@@ -51,10 +51,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal string Separator {
             get {
-                if (StateField.Length <= 16) return null;
+                if (RecordData.Length <= 16) return null;
                 string b2;
                 long pos;
-                TRecordStrings.GetSession(true, StateField, 14, false, 0, out b2, out pos);
+                TRecordStrings.GetSession(true, RecordData, 14, false, 0, out b2, out pos);
                 return b2;
             }
         }

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void AddChange(HostArg record)
 		{
-			byte[] data = record.StateField;
+			byte[] data = record.RecordData;
 			int flags = FlexCel.Core.HexFixture.ApplyWith(data, 0);
 			pea58d36b7325437d9f013f3723a1f18d = (flags & 1) != 0;
 			l0803d05b283f4b6bb5f7ad090b9316b7 = BitConverter.ToInt32(data, 2);

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Bytes left in the current record; a negative value means recordPos ran past its
 				// end.
-				avail = checked(record.g44d3ae5d5e264ec4846f0108d7636811 - recordPos);
+				avail = checked(record.OwnDataSize - recordPos);
 
 				if (avail < 0) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 					recordPos = 0;
 					int currPOD = record.OriginalAsset;
 
-					record = record.DoNotAllow;
+					record = record.NextContinue;
 					// When the in-memory chain ends, the next record is pulled from tableIndex and
 					// must have the same record id as the one it continues.
 					if (record == null && tableIndex != null)
@@ -67,13 +67,13 @@ namespace FlexCel.XlsAdapter
 					if (record == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 				}
 
-				avail = checked(record.g44d3ae5d5e264ec4846f0108d7636811 - recordPos);
+				avail = checked(record.OwnDataSize - recordPos);
 				int toCopy = Math.Min(count, avail);
 
 				// A null dest skips the bytes without copying, only advancing recordPos across
 				// records.
 				if (dest != null)
-                    Array.Copy(record.StateField, recordPos, dest, ipos, toCopy);
+                    Array.Copy(record.RecordData, recordPos, dest, ipos, toCopy);
 
 				recordPos = checked(recordPos + toCopy);
 				ipos = checked(ipos + toCopy);

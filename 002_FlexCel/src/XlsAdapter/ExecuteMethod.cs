@@ -98,12 +98,12 @@ internal class ExecuteMethod : TXlsRecord
             result.Write(header, 0, header.Length);
         }
         int commonShPathLength = withHeader ? 8 : 16;
-        result.Write(StateField, commonShPathLength, StateField.Length -commonShPathLength);
+        result.Write(RecordData, commonShPathLength, RecordData.Length -commonShPathLength);
 
         // Continuation records are appended in chain order, so the data spans all of them.
-        for (TContinueRecord i = DoNotAllow; i != null; i = i.DoNotAllow)
+        for (TContinueRecord i = NextContinue; i != null; i = i.NextContinue)
         {
-            result.Write(i.StateField, 0, i.StateField.Length);
+            result.Write(i.RecordData, 0, i.RecordData.Length);
         }
 
         return result;

@@ -46,15 +46,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal bool PageLayoutView
         {
-            get { return (StateField[14] & 0x01) != 0; }
+            get { return (RecordData[14] & 0x01) != 0; }
             set
             {
                 if (!value)
                 {
-                    StateField[14] &= 254;
+                    RecordData[14] &= 254;
                     return;
                 }
-                StateField[14] |= 1;
+                RecordData[14] |= 1;
             }
         }
 
@@ -69,15 +69,15 @@ namespace FlexCel.XlsAdapter
 
         internal bool RulerVisible
         {
-            get { return (StateField[14] & 0x02) != 0; }
+            get { return (RecordData[14] & 0x02) != 0; }
             set
             {
                 if (!value)
                 {
-                    StateField[14] &= 253;
+                    RecordData[14] &= 253;
                     return;
                 }
-                StateField[14] |= 2;
+                RecordData[14] |= 2;
             }
         }
 
@@ -87,15 +87,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal bool WhitespaceVisible
         {
-            get { return (StateField[14] & 4) == 0; }
+            get { return (RecordData[14] & 4) == 0; }
             set
             {
                 if (value)
                 {
-                    StateField[14] &= 251;
+                    RecordData[14] &= 251;
                     return;
                 }
-                StateField[14] |= 4;
+                RecordData[14] |= 4;
             }
         }
 
@@ -106,9 +106,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FadeInFunction(int zoom, bool pageLayoutView, bool rulerVisible, bool whitespaceHidden) : base(2187, new byte[16], null)
         {
-            FlexCel.Core.LeafMFunc.CreateIdMap(StateField, 0, 2187);
-            FlexCel.Core.LeafMFunc.CreateIdMap(StateField, 12, zoom);
-            StateField[14] = checked((byte)FlexCel.Core.LeafMFunc.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
+            FlexCel.Core.LeafMFunc.CreateIdMap(RecordData, 0, 2187);
+            FlexCel.Core.LeafMFunc.CreateIdMap(RecordData, 12, zoom);
+            RecordData[14] = checked((byte)FlexCel.Core.LeafMFunc.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
         }
     }
 }

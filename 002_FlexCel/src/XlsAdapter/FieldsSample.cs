@@ -13,8 +13,8 @@ namespace FlexCel.XlsAdapter
 		internal FieldsSample(string csScriptType):base(442, ValidateResult.GetStringIndex<byte>(), null)
 		{
 			ObjectWriter r = new ObjectWriter(ProjectionMode.BitwiseOrRole, csScriptType, null, false);
-			StateField = new byte[r.OpenReadAsync()];
-			r.BuildKey(StateField, 0);
+			RecordData = new byte[r.OpenReadAsync()];
+			r.BuildKey(RecordData, 0);
 		}
 
 		internal string OperatorsMask
@@ -29,8 +29,8 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				ObjectWriter r = new ObjectWriter(ProjectionMode.BitwiseOrRole, value, null, false);
-				StateField = new byte[r.OpenReadAsync()];
-				r.BuildKey(StateField, 0);
+				RecordData = new byte[r.OpenReadAsync()];
+				r.BuildKey(RecordData, 0);
 			}
 		}
 

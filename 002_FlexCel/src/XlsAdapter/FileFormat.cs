@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
             {
                 ObjectWriter w = new ObjectWriter(ProjectionMode.IssueWrite, payload, (TRTFRun[])null, true);
                 FileFormat tag = new FileFormat(4109, new byte[w.OpenReadAsync() + 2], null);
-                w.BuildKey(tag.StateField, 2);
+                w.BuildKey(tag.RecordData, 2);
                 return tag;
             }
 

@@ -140,8 +140,8 @@ namespace FlexCel.XlsAdapter
         internal FieldBase(string s): base(0x207, null, null)
         {
             ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, s);
-            StateField = new byte[b.OpenReadAsync()];
-            b.ReadCustomMod(StateField, 0, true);
+            RecordData = new byte[b.OpenReadAsync()];
+            b.ReadCustomMod(RecordData, 0, true);
         }
 
         internal override void SaveToStream(IXlsStreamWriter v, TSaveData data, int id) { }
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
             while (dm != null)
             {
                 len = checked(len + 1);
-                dm = dm.DoNotAllow;
+                dm = dm.NextContinue;
             }
 
             PopupDefault = new byte[len][];
@@ -193,9 +193,9 @@ namespace FlexCel.XlsAdapter
             int c = 0;
             while (dm != null)
             {
-                PopupDefault[c] = GetIntDefault(dm.OriginalAsset, dm.StateField);
+                PopupDefault[c] = GetIntDefault(dm.OriginalAsset, dm.RecordData);
                 c = checked(c + 1);
-                dm = dm.DoNotAllow;
+                dm = dm.NextContinue;
             }
         }
 

@@ -36,39 +36,39 @@ namespace FlexCel.XlsAdapter
 		{
 			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
 			// kept local because it only picks which tail parser runs below.
-			cfStartline.ConditionType =(TConditionType)StateField[20];
-			SanityCheck siSize = (SanityCheck)StateField[21];
+			cfStartline.ConditionType =(TConditionType)RecordData[20];
+			SanityCheck siSize = (SanityCheck)RecordData[21];
 			cfStartline.Priority = GenericEnum(22);
 			// Only bit 1 of byte 24 is read here; the writer always sets bit 0 and sets bit 1 only
 			// when PositiveTab holds and GetIndexOf is false.
-			cfStartline.StopIfTrue = (StateField[24] & 2) != 0;
+			cfStartline.StopIfTrue = (RecordData[24] & 2) != 0;
 
 			// Byte 25 equal to 1 means a format block follows at offset 26; any other value means
 			// the tail byte sits directly at offset 26.
-			bool len = StateField[25] == 1;
+			bool len = RecordData[25] == 1;
 			int ih = 26;
 			if (len)
 			{
-				FormatTypeName(buffer, StateField, cfStartline, ref ih, userB);
+				FormatTypeName(buffer, RecordData, cfStartline, ref ih, userB);
 			}
 			// The tail is read only when its count byte is 16, the only length the writer emits;
 			// other counts leave the kind-specific fields unset.
-			if (StateField[ih] == 16)
+			if (RecordData[ih] == 16)
 			{
-				IsAddEvent(StateField, cfStartline, siSize, checked(ih + 1));
+				IsAddEvent(RecordData, cfStartline, siSize, checked(ih + 1));
 			}
 			// The cursor moves past the tail by its own count byte so a different count still
 			// lands after it.
-			ih = checked(ih + StateField[ih]);
+			ih = checked(ih + RecordData[ih]);
 		}
 
 		/// <summary>
 		/// Reads a format block whose 4-byte size comes first; ih always ends just past the block,
 		/// whether or not it was decoded.
 		/// </summary>
-		public static void FormatTypeName(UpdatesSample altinfo, byte[] StateField, TCondFmtRule cfStartline, ref int ih, TextLocation userB)
+		public static void FormatTypeName(UpdatesSample altinfo, byte[] RecordData, TCondFmtRule cfStartline, ref int ih, TextLocation userB)
 		{
-			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(StateField, ih);
+			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(RecordData, ih);
 			ih = checked(ih + 4);
 			
 			// A zero size still has 2 more bytes after the size field, so 6 bytes in total are
@@ -83,12 +83,12 @@ namespace FlexCel.XlsAdapter
 				if (cfStartline.FormatIndex >= 0 && cfStartline.FormatIndex < userB.Count)
 				{
 					StringUtils xc = userB[cfStartline.FormatIndex];
-					Startup.GetWorkItem(altinfo, StateField, ref ih, xc);
+					Startup.GetWorkItem(altinfo, RecordData, ref ih, xc);
 					// The property list is optional: it is parsed only when bytes remain before
 					// the block end.
 					if (ih < endLeft)
 					{
-						GetWindowLong(StateField, ref ih, xc);
+						GetWindowLong(RecordData, ref ih, xc);
 					}
 				}
 				// Jumping to the recorded end keeps the cursor right even when the parsers read

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FlexCel.Core.ChartStyle SetRequisition(FlexCel.Core.ChartStyle v)
         {
-            if (StateField.Length > 28 && X_PerfFactor == 2 && GenericEnum(22) == 3)
+            if (RecordData.Length > 28 && X_PerfFactor == 2 && GenericEnum(22) == 3)
             {
                 return new FlexCel.Core.ChartStyle(100 + GenericEnum(24));
             }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         {
             // Only a record of exactly 30 bytes holds a marker; any other length keeps the
             // caller's default.
-            if (StateField.Length != 30)
+            if (RecordData.Length != 30)
                 return v;
 
             if (GenericEnum(18) != 19 || GenericEnum(22) != 34)
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
             var stateLength = TryPeekAnyOf(12);
 
             // A declared length beyond the buffer means a truncated record, so nothing is decoded.
-            if (stateLength > StateField.Length)
+            if (stateLength > RecordData.Length)
                 return null;
 
             long currentLength = 4;
@@ -83,15 +83,15 @@ namespace FlexCel.XlsAdapter
             {
                 // Every entry needs at least a 4-byte header; stopping here keeps reads inside the
                 // buffer.
-                if (pos + 4 > StateField.Length)
+                if (pos + 4 > RecordData.Length)
                     return null;
 
                 if (GenericEnum(pos + 2) == 46)
                 {
-                    if (pos + 6 > StateField.Length)
+                    if (pos + 6 > RecordData.Length)
                         return null;
 
-                    return StateField[pos + 4] == 1;
+                    return RecordData[pos + 4] == 1;
                 }
                 else
                 {
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
             var stateLength = TryPeekAnyOf(12);
 
-            if (stateLength > StateField.Length)
+            if (stateLength > RecordData.Length)
                 return null;
 
             long currentLength = 4;
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             // count of bytes consumed.
             while (currentLength < stateLength)
             {
-                if (pos + 4 > StateField.Length)
+                if (pos + 4 > RecordData.Length)
                     return null;
 
                 switch (GenericEnum(pos + 2))
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
                     case 30:
                     case 32:
                         {
-                            if (pos + 8 > StateField.Length)
+                            if (pos + 8 > RecordData.Length)
                                 return null;
 
                             // Size is the stored payload length plus the 8-byte header; a stored
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 
                     case 100:
                         {
-                            if (pos + 8 > StateField.Length)
+                            if (pos + 8 > RecordData.Length)
                                 return null;
 
                             // Stored count is doubled, as for two-byte units, then 8 header bytes
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
                         }
                         break;
                     case 102:
-                        if (pos + 6 > StateField.Length)
+                        if (pos + 6 > RecordData.Length)
                             return null;
 
                         // Mode 103 is not plotted and 105 interpolated; any other mode skips the

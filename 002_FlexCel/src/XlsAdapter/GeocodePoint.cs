@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				byte[] array = new byte[16];
-				Array.Copy(StateField, 44, array, 0, 16);
+				Array.Copy(RecordData, 44, array, 0, 16);
 				return new Guid(array);
 			}
 		}

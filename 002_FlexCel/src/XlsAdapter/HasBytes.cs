@@ -70,8 +70,8 @@ namespace FlexCel.XlsAdapter
 		base.GetDocumentId(target, index, context);
 		target.ChangeLinePart(37);
 		// Only the 0x02 bit of the first option byte is written, as 1 or 0.
-		if ((this.StateField[0] & 0x02) != 0) target.GetIsEnabled(1); else target.GetIsEnabled(0);
-			target.DoBuildToolBar(this.StateField, 2, 2);
+		if ((this.RecordData[0] & 0x02) != 0) target.GetIsEnabled(1); else target.GetIsEnabled(0);
+			target.DoBuildToolBar(this.RecordData, 2, 2);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				byte[] array = new byte[16];
-				Array.Copy(StateField, 0, array, 0, 16);
+				Array.Copy(RecordData, 0, array, 0, 16);
 				return new Guid(array);
 			}
 		}

@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void MoveCaret(TRecordLoader loader, MiscExtensions record)
 		{
-			byte[] data = record.StateField;
+			byte[] data = record.RecordData;
 			int recAtts = FlexCel.Core.HexFixture.ApplyWith(data, 0);
 			fValidationType = (TDataValidationDataType)(recAtts & 15);
 			fErrorIcon = (TDataValidationIcon)((recAtts & 112) >> 4);
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 			fErrorBoxCaption = ReadString(ref rec, ref pos);
 			fInputBoxText = ReadString(ref rec, ref pos);
 			fErrorBoxText = ReadString(ref rec, ref pos);
-			data = rec.StateField;
+			data = rec.RecordData;
 
 			TNameList names = loader.SetColor;
 			TTokenCache formulaContext = names.MimeMapping.TimeSpanField;

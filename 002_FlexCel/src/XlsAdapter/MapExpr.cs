@@ -16,28 +16,28 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return StateField[0];
+				return RecordData[0];
 			}
 		}
 		internal byte ExtSize 
 		{
 			get
 			{
-				return StateField[1];
+				return RecordData[1];
 			}
 		}
 		internal byte KeySize 
 		{
 			get
 			{
-				return StateField[2];
+				return RecordData[2];
 			}
 		}
 		internal byte EqExpr 
 		{
 			get
 			{
-				return StateField[3];
+				return RecordData[3];
 			}
 		}
 		internal long CompatibilityAssign 

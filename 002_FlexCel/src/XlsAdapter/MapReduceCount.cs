@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
         internal override TBaseRecord RenameProject(TypeManager owner, TCopyContext ti)
         {
             MapReduceCount fr=(MapReduceCount)base.RenameProject(owner, ti);
-            TCellList.ValidateNull(0, ti.Conditional, ti.ScssOption, this.StateField, fr.StateField);
+            TCellList.ValidateNull(0, ti.Conditional, ti.ScssOption, this.RecordData, fr.RecordData);
             return fr;
         }
         #endregion

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The doubles are read with the machine byte order, so the buffer must hold at least
 			// 66 bytes.
-			return new TChartRelativeRectangle(State(26), State(28),State(30), State(32), System.BitConverter.ToDouble(StateField, 34), System.BitConverter.ToDouble(StateField, 42), System.BitConverter.ToDouble(StateField, 50), System.BitConverter.ToDouble(StateField, 58));
+			return new TChartRelativeRectangle(State(26), State(28),State(30), State(32), System.BitConverter.ToDouble(RecordData, 34), System.BitConverter.ToDouble(RecordData, 42), System.BitConverter.ToDouble(RecordData, 50), System.BitConverter.ToDouble(RecordData, 58));
 		}
 
 		private TChartLayoutMode State(int v)
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         public TChartLayoutTarget ReadCallSite()
         {
             // Bit 0 of byte 16 selects the inner plot area; clear means outer.
-            if ((StateField[16] & 1) == 1)
+            if ((RecordData[16] & 1) == 1)
                 return TChartLayoutTarget.Inner;
 
             return TChartLayoutTarget.Outer;

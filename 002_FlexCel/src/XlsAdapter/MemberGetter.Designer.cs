@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 
             WindowWidth = WindowWidth;
             WindowHeight = WindowHeight;
-            StateField[9] = 0;
+            RecordData[9] = 0;
             base.SaveToStream(writer, saveData, row);
         }
 
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
             base.GetDocumentId(target, index, context);
             target.ChangeLinePart(61);
             target.GetIsEnabled(0);
-            target.DoBuildToolBar(StateField, 10, 2);
+            target.DoBuildToolBar(RecordData, 10, 2);
         }
 
         internal void TrimGenId(TKeptXmlElement data)

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				byte[] TDetailTid = new byte[16];
-				Array.Copy(StateField, 8, TDetailTid, 0, 16);
+				Array.Copy(RecordData, 8, TDetailTid, 0, 16);
 				return new Guid(TDetailTid);
 			}
 		}

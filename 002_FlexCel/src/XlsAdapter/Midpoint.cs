@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 			data[NamePos] = checked((byte)name.Length);
 			data[NamePos + 1] = (byte)(wide ? 1 : 0);
 			Array.Copy(chars, 0, data, NamePos + 2, chars.Length);
-			StateField = data;
+			RecordData = data;
 		}
 		#endregion
 
@@ -126,8 +126,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte NegotiateProxy
 		{
-			get { return StateField[OptionsPos]; }
-			set { StateField[OptionsPos] = value; }
+			get { return RecordData[OptionsPos]; }
+			set { RecordData[OptionsPos] = value; }
 		}
 
 		/// <summary>
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 		internal long StreamPosition
 		{
 			get { return TryPeekAnyOf(0); }
-			set { BitConverter.GetBytes(unchecked((uint)value)).CopyTo(StateField, 0); }
+			set { BitConverter.GetBytes(unchecked((uint)value)).CopyTo(RecordData, 0); }
 		}
 
 		/// <summary>

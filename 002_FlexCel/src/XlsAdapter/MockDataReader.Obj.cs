@@ -556,10 +556,10 @@ namespace FlexCel.XlsAdapter
 		internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record)
 		{
 			TXlsRecord rec = (TXlsRecord)record;
-			byte[] data = rec.StateField;
+			byte[] data = rec.RecordData;
 			Parts.Clear();
-			VnodeProcess = rec.DoNotAllow;
-			rec.DoNotAllow = null;
+			VnodeProcess = rec.NextContinue;
+			rec.NextContinue = null;
 
 			int pos = 0;
 			while (pos + 4 <= data.Length)
@@ -701,11 +701,11 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes(ftEnd);
 			writer.ExpandNodes(0);
 
-			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.NextContinue)
 			{
-				int len = cont.StateField == null ? 0 : cont.StateField.Length;
+				int len = cont.RecordData == null ? 0 : cont.RecordData.Length;
 				writer.MakeVariable(checked((ushort)cont.OriginalAsset), checked((ushort)len));
-				if (len > 0) writer.CreatePush(cont.StateField, len);
+				if (len > 0) writer.CreatePush(cont.RecordData, len);
 			}
 
 			if (FChart != null) FChart.Setting(writer, saveData);
@@ -714,9 +714,9 @@ namespace FlexCel.XlsAdapter
 		internal override long IsCompatible(ExcelFile xls)
 		{
 			long result = 4 + DataSize();
-			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.NextContinue)
 			{
-				result += 4 + (cont.StateField == null ? 0 : cont.StateField.Length);
+				result += 4 + (cont.RecordData == null ? 0 : cont.RecordData.Length);
 			}
 			// A chart is always sized whole: TChartSheet.ApplyTo uses neither argument.
 			if (FChart != null) result += FChart.ApplyTo(null, false);

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 			^ (short)fp_ElemLen)
 			^ (short)fp_ElemType)
 				==
-				FlexCel.Core.LeafMFunc.BetterFunction(StateField, 12)
+				FlexCel.Core.LeafMFunc.BetterFunction(RecordData, 12)
 				);
 		}
 
@@ -68,16 +68,16 @@ namespace FlexCel.XlsAdapter
 			return (GenericEnum(16) >> 1) & 0xF;
 		}
 
-		internal double SeriesColor => System.BitConverter.ToDouble(StateField, 26);
+		internal double SeriesColor => System.BitConverter.ToDouble(RecordData, 26);
 
 
-		internal double IMimeTypeHandlerFactory => System.BitConverter.ToDouble(StateField, 34);
+		internal double IMimeTypeHandlerFactory => System.BitConverter.ToDouble(RecordData, 34);
 
 
-		internal double createMimeTypeHandlerFactory => System.BitConverter.ToDouble(StateField, 42);
+		internal double createMimeTypeHandlerFactory => System.BitConverter.ToDouble(RecordData, 42);
 
 
-		internal double CreateMimeTypeHandlerFactory => System.BitConverter.ToDouble(StateField, 50);
+		internal double CreateMimeTypeHandlerFactory => System.BitConverter.ToDouble(RecordData, 50);
 
 
 		public TChartLayoutMode AddSeriesStyle => AddValues(18);

@@ -25,7 +25,7 @@ internal class MongoUser : TXlsRecord
     {
         // Object type is the 16-bit value at offset 4; code 10 and any value above 20 give
         // Undefined.
-        switch (FlexCel.Core.LeafMFunc.FindMethodInfo(StateField, 4))
+        switch (FlexCel.Core.LeafMFunc.FindMethodInfo(RecordData, 4))
         {
             case 0: return TObjectType.Group;
             case 1: return TObjectType.Line;
@@ -66,8 +66,8 @@ internal class MongoUser : TXlsRecord
     {
         get
         {
-            bool moves = (StateField[8] & 2) != 0;
-            bool resizes = (StateField[8] & 4) != 0;
+            bool moves = (RecordData[8] & 2) != 0;
+            bool resizes = (RecordData[8] & 4) != 0;
 
             if (moves)
             {
@@ -165,7 +165,7 @@ internal class MongoUser : TXlsRecord
         {
             // Short data means the object has no trailing fields, so sizes read as 0 instead of
             // past the end.
-            if (StateField.Length <= 26) return 0;  //obj was empty
+            if (RecordData.Length <= 26) return 0;  //obj was empty
             return GenericEnum(26);
         }
     }
@@ -175,7 +175,7 @@ internal class MongoUser : TXlsRecord
         get
         {
             const int PictureFormulaSizeOffset = 50;
-            if (StateField.Length <= PictureFormulaSizeOffset) return 0;  //obj was empty
+            if (RecordData.Length <= PictureFormulaSizeOffset) return 0;  //obj was empty
             return GenericEnum(PictureFormulaSizeOffset);
         }
     }
@@ -187,8 +187,8 @@ internal class MongoUser : TXlsRecord
             // The name length byte at 60 counts only when byte 30 says a name block exists.
             if (NameBlockSize == 0) return 0;
 
-            if (StateField.Length <= 60) return 0;  //obj was empty
-            return StateField[60];
+            if (RecordData.Length <= 60) return 0;  //obj was empty
+            return RecordData[60];
         }
     }
 
@@ -196,15 +196,15 @@ internal class MongoUser : TXlsRecord
     {
         get
         {
-            if (StateField.Length <= 30 || StateField[30] == 0)
+            if (RecordData.Length <= 30 || RecordData[30] == 0)
                 return 0;
 
-            if (StateField[30] == 1)
+            if (RecordData[30] == 1)
                 return 4;
 
             // Pads the length in byte 30 to an even count plus two header bytes, e.g. 5 gives 2 +
             // 2*2 = 6, 6 gives 2 + 3*2 = 8; a value of 1 gives 4.
-            return 2 + (StateField[30] / 2) * 2;
+            return 2 + (RecordData[30] / 2) * 2;
         }
     }
 
@@ -222,7 +222,7 @@ internal class MongoUser : TXlsRecord
         if (NameLength <= 0)
             return null;
 
-        return TRecordStrings.IsSwitchMode(false, StateField, 61, NameLength, encoding);
+        return TRecordStrings.IsSwitchMode(false, RecordData, 61, NameLength, encoding);
     }
 
     public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, CInt64Id ids, GraphVizEdge edges)
@@ -250,11 +250,11 @@ internal class MongoUser : TXlsRecord
 
     private ResponseTypes ToSentenceCase(TNameList names)
     {
-        if (StateField.Length < 60)
+        if (RecordData.Length < 60)
             return null;
 
         // Byte 59 is a 1-based name index; 0 or out of range gives null.
-        int index = StateField[59] - 1;
+        int index = RecordData[59] - 1;
         if (index < 0 || index >= names.Count)
             return null;
 
@@ -277,7 +277,7 @@ internal class MongoUser : TXlsRecord
     {
         SparkleSetup output = new SparkleSetup();
 
-        output.StepRange(StateField, start, start + length, ids, edges, TRecordLayout.StringUpper, encoding, xlsVersion, false);
+        output.StepRange(RecordData, start, start + length, ids, edges, TRecordLayout.StringUpper, encoding, xlsVersion, false);
 
         int totalLength = output.TotalLength;
 

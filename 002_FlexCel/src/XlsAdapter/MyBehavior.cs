@@ -13,9 +13,9 @@ namespace FlexCel.XlsAdapter
 				internal MyBehavior(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 			int cPos = 0;
-			for (int i = 0; i < 16; i++) StateField[cPos++] = (byte)0;
-			StateField[16] &= 1;//Hidden
-			for (int i = 17; i < 18; i++) StateField[i] = (byte)0;
+			for (int i = 0; i < 16; i++) RecordData[cPos++] = (byte)0;
+			RecordData[16] &= 1;//Hidden
+			for (int i = 17; i < 18; i++) RecordData[i] = (byte)0;
 		}
 
             /// <summary>

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
             AllQualifier hideIfNoChart=NamedRegister1<AllQualifier>();
             if (hideIfNoChart != null && (hideIfNoChart.CreateEmpty() & 1) == 0) return 7;
 
-            return StateField[16];
+            return RecordData[16];
         }
 
         #endregion
@@ -88,9 +88,9 @@ namespace FlexCel.XlsAdapter
                 for (int i = 0; i < FormatRead.Count; i++)
                 {
                     GeoJsonPoint arr = FormatRead[i] as GeoJsonPoint;
-                    if (arr != null && arr.FileState >= 10 && arr.SubType == 15 && arr.StateField[20] == 2 && LeafMFunc.FindMethodInfo(arr.StateField, 22) == 47)
+                    if (arr != null && arr.FileState >= 10 && arr.SubType == 15 && arr.RecordData[20] == 2 && LeafMFunc.FindMethodInfo(arr.RecordData, 22) == 47)
                     {
-                        return arr.StateField[24] == 1;
+                        return arr.RecordData[24] == 1;
                     }
                 }
 			 

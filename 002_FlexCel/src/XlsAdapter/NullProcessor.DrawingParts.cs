@@ -527,9 +527,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static byte[] RecordBytes(WriteOperation record)
 		{
-			if (record.DoNotAllow == null) return record.StateField;
-			List<byte> result = new List<byte>(record.StateField);
-			for (TContinueRecord part = record.DoNotAllow; part != null; part = part.DoNotAllow) result.AddRange(part.StateField);
+			if (record.NextContinue == null) return record.RecordData;
+			List<byte> result = new List<byte>(record.RecordData);
+			for (TContinueRecord part = record.NextContinue; part != null; part = part.NextContinue) result.AddRange(part.RecordData);
 			return result.ToArray();
 		}
 

@@ -37,9 +37,9 @@ namespace FlexCel.XlsAdapter
             // whichever comes first.
             while (!parent.AddMatcher() && streamPos < endPos)
             {
-                // With no DoNotAllow set and the position at the end of StateField, there are no
+                // With no NextContinue set and the position at the end of RecordData, there are no
                 // more bytes to read, so the walk ends without an error.
-                if (dataStream.DoNotAllow == null && streamPos == dataStream.StateField.Length)
+                if (dataStream.NextContinue == null && streamPos == dataStream.RecordData.Length)
                 {
                     return;
                 }

@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				string v; long bits; TRecordStrings.GetSession(false, StateField, 7, true, NameLength, out v, out bits);
+				string v; long bits; TRecordStrings.GetSession(false, RecordData, 7, true, NameLength, out v, out bits);
 				return v;
 			}
 		}
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				// The name length is a single byte, so a name holds at most 255 characters.
-				return StateField[6];
+				return RecordData[6];
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 			else stringLengthInBits = BitConverter.ToUInt16(sllengthArray, 0);
 			// An empty string is a bare length field only when nothing else remains in the current
 			// block; otherwise the option flags byte still follows and is read below.
-			if (stringLengthInBits == 0 && sst.DoNotAllow == null && stringId == sst.ReferenceDepth)
+			if (stringLengthInBits == 0 && sst.NextContinue == null && stringId == sst.ReferenceDepth)
 			{
 				OperatorsMask = string.Empty;
                 this.m_HashCode = OperatorsMask.GetHashCode();

@@ -23,31 +23,31 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal double MinX {
 		 get {
-			return (BitConverter.ToDouble(StateField, 0));
+			return (BitConverter.ToDouble(RecordData, 0));
 		}
 	}
 
 	internal double MaxY {
 		 get {
-			return (BitConverter.ToDouble(StateField, 8));
+			return (BitConverter.ToDouble(RecordData, 8));
 		}
 	}
 
 	internal double MaxX {
 		 get {
-			return (BitConverter.ToDouble(StateField, 16));
+			return (BitConverter.ToDouble(RecordData, 16));
 		}
 	}
 
 	internal double MinY {
 		 get {
-			return (BitConverter.ToDouble(StateField, 24));
+			return (BitConverter.ToDouble(RecordData, 24));
 		}
 	}
 
 	internal double Height {
 		 get {
-			return (BitConverter.ToDouble(StateField, 32));
+			return (BitConverter.ToDouble(RecordData, 32));
 		}
 	}
 

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             TXlsRecord value = this;
             int statePtr = 8;
             byte[] workingBufferLocal = new byte[8];
-            Array.Copy(StateField, 0, workingBufferLocal, 0, 8);
+            Array.Copy(RecordData, 0, workingBufferLocal, 0, 8);
 
 			return WithFlags(textGlyph, ref sheetIndex, id, workingBufferLocal, ref value, ref statePtr);
 		}

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] sizeBytes = System.BitConverter.GetBytes((ushort)objectSize);
 			byte[] state = { sizeBytes[0], sizeBytes[1], 0x01, 0x04};
-			StateField = state;
+			RecordData = state;
 		}
 		
 		#region Statics
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Only a bare four-byte record can be a self-reference; a longer record with the
 				// same word is a normal link.
-				return StateField.Length == 4 && GenericEnum(2) == 0x401;
+				return RecordData.Length == 4 && GenericEnum(2) == 0x401;
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return StateField.Length == 4 && GenericEnum(2) == 0x3A01;
+				return RecordData.Length == 4 && GenericEnum(2) == 0x3A01;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 				if (c < 1 || c > 0xFF) return null;
 
 				if (GenericEnum(0) != 0) return null;
-				string obj; long bits; TRecordStrings.GetSession(true, StateField, 4, true, c, out obj, out bits);
+				string obj; long bits; TRecordStrings.GetSession(true, RecordData, 4, true, c, out obj, out bits);
 				// Text whose first character is below 0x03 is not treated as link text.
 				if (obj == null || obj.Length < 1 || obj[0] < 0x03) return null;
 
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 			// Writes the new sheet count at offset 0, capped at 0xFFFA.
-			DatabaseSetup.ReplyUpdated(StateField, 0, newAttribute, 0xFFFA, XlsErr.ErrTooManySheets);
+			DatabaseSetup.ReplyUpdated(RecordData, 0, newAttribute, 0xFFFA, XlsErr.ErrTooManySheets);
 		}
 
 		/// <summary>
@@ -286,12 +286,12 @@ namespace FlexCel.XlsAdapter
 			if (IsSelfReference || IsAddIn)
 				return;
 
-			if (StateField.Length <= 4) return;
+			if (RecordData.Length <= 4) return;
 			int c = GenericEnum(2);
 			
 			if (c < 1 || c > 0xFF) return;
 
-			int currentDesc = (int)TRecordStrings.FromGammaValue(true, StateField, 2, false, 0);
+			int currentDesc = (int)TRecordStrings.FromGammaValue(true, RecordData, 2, false, 0);
 
 			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, newPath);
 		
@@ -299,11 +299,11 @@ namespace FlexCel.XlsAdapter
 
 			// Builds the new record: the first two bytes, then the new path in place of the old
 			// one, then the tail copied unchanged.
-			byte[] data = new byte[StateField.Length - currentDesc + objLen];
-			System.Array.Copy(StateField, 0, data, 0, 2);
+			byte[] data = new byte[RecordData.Length - currentDesc + objLen];
+			System.Array.Copy(RecordData, 0, data, 0, 2);
 			obj.BuildKey(data, 2);
-			System.Array.Copy(StateField, 2 + currentDesc, data, 2 + objLen, StateField.Length - currentDesc - 2);
-			StateField = data;
+			System.Array.Copy(RecordData, 2 + currentDesc, data, 2 + objLen, RecordData.Length - currentDesc - 2);
+			RecordData = data;
 		}
 
 		internal int OnPostHalt()
@@ -368,14 +368,14 @@ namespace FlexCel.XlsAdapter
 				len += objs[i].OpenReadAsync();
 			}
 
-			byte[] data = new byte[StateField.Length + len];
-			System.Array.Copy(StateField, 0, data, 0, StateField.Length);
+			byte[] data = new byte[RecordData.Length + len];
+			System.Array.Copy(RecordData, 0, data, 0, RecordData.Length);
 
 			// The count at offset 0 is replaced by the number of names added now, not added to the
 			// old count.
 			DatabaseSetup.ReplyUpdated(data, 0, newState.Count, 0xFFFA, XlsErr.ErrTooManySheets);
 
-			int offset = StateField.Length;
+			int offset = RecordData.Length;
 			foreach (var item in objs)
 			{
 				item.BuildKey(data, offset);
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 
-			this.StateField = data;			
+			this.RecordData = data;			
 		}
 
 		internal int EmitForDispose(string newSchema)
@@ -406,15 +406,15 @@ namespace FlexCel.XlsAdapter
 			}
 
 			ObjectWriter objWriter = new ObjectWriter(ProjectionMode.BitwiseOrRole, newSchema);
-			byte[] data = new byte[StateField.Length + objWriter.OpenReadAsync()];
-			System.Array.Copy(StateField, 0, data, 0, StateField.Length);
-			objWriter.BuildKey(data, StateField.Length);
+			byte[] data = new byte[RecordData.Length + objWriter.OpenReadAsync()];
+			System.Array.Copy(RecordData, 0, data, 0, RecordData.Length);
+			objWriter.BuildKey(data, RecordData.Length);
 
-			StateField = data;
+			RecordData = data;
 
 			// Adds one to the stored count after the new name is appended; the value returned is
 			// the old count, which is the new sheet's index.
-			DatabaseSetup.ReplyUpdated(StateField, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
+			DatabaseSetup.ReplyUpdated(RecordData, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
 				
 			return Count;
 		}

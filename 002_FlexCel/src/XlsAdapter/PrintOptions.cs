@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 
 			// The font index words in the copied runs are renumbered from the source fonts to the
 			// target fonts, starting at offset 2 with a stride of 4.
-			RouteParameter.BuildPipeline(2, 4, wio, gb, StateField, ref ret.StateField);
+			RouteParameter.BuildPipeline(2, 4, wio, gb, RecordData, ref ret.RecordData);
 			return ret;
 		}
 	}

@@ -183,8 +183,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal double b5a636e16f23f4a5f977e83ec6a65457b
 		{
-			get { return BitConverter.ToDouble(StateField, 16); }
-			set { BitConverter.GetBytes(value).CopyTo(StateField, 16); }
+			get { return BitConverter.ToDouble(RecordData, 16); }
+			set { BitConverter.GetBytes(value).CopyTo(RecordData, 16); }
 		}
 
 		/// <summary>
@@ -192,8 +192,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal double dbc9df2c13809407a8a73def035ab5e06
 		{
-			get { return BitConverter.ToDouble(StateField, 24); }
-			set { BitConverter.GetBytes(value).CopyTo(StateField, 24); }
+			get { return BitConverter.ToDouble(RecordData, 24); }
+			set { BitConverter.GetBytes(value).CopyTo(RecordData, 24); }
 		}
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 
             // Presizes from the declared unique count, capped by the record length so a corrupt
             // count cannot force a huge allocation; the result is never negative.
-            int capacity = (int)Math.Max(0L, Math.Min(record.UniqueCount, (long)record.g44d3ae5d5e264ec4846f0108d7636811));
+            int capacity = (int)Math.Max(0L, Math.Min(record.UniqueCount, (long)record.OwnDataSize));
 
             UserStringHeap = Simplify(capacity);
             ContainerStack =  new List<TSharedString>(capacity);
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
             // Records can continue past the first block, so reading goes on while a continuation
             // is linked or bytes remain in the current one; the constructor advances both the
             // record and the position.
-            for (; current.DoNotAllow != null || position < current.g44d3ae5d5e264ec4846f0108d7636811; )
+            for (; current.NextContinue != null || position < current.OwnDataSize; )
             {
                 TSharedString entry = new TSharedString(ref current, ref position);
                 // Duplicate texts in the file collapse onto one shared entry, while the position
@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-        internal long UniqueCount { get { return FlexCel.Core.LeafMFunc.IndexerAccess(StateField, 4); } }
+        internal long UniqueCount { get { return FlexCel.Core.LeafMFunc.IndexerAccess(RecordData, 4); } }
 	}
 	#endregion
 }

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 
             // Only codes 2, 3 and 4 are mapped. Every other value, including 0 and 1, falls back
             // to left, so unknown codes never throw.
-            switch (StateField[0])
+            switch (RecordData[0])
             {
                 case 2:
                     ret.HAlign = THFlxAlignment.center;
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
             }
             // Same mapping as the horizontal byte: 2, 3 and 4 are read, and anything else becomes
             // top.
-            switch (StateField[1])
+            switch (RecordData[1])
             {
                 case 2:
                     ret.VAlign = TVFlxAlignment.center;
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 
             // The byte is cast straight to the enum with no range check, so values outside the
             // defined members pass through unchanged.
-            ret.BackgroundMode = (TBackgroundMode)StateField[2];
+            ret.BackgroundMode = (TBackgroundMode)RecordData[2];
             // The colour at 4 is ignored when the flags at 24 make the text colour automatic (bit 0).
             ret.TextColor = (GenericEnum(24) & 1) != 0 ? null : new ChartFillOptions(RouteParameter.PushEach((int)TryPeekAnyOf(4)), 1);
 
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 
             // Rotation is read from byte 30, well past the packed fields listed at the top of the
             // class.
-            ret.Rotation = StateField[30];
+            ret.Rotation = RecordData[30];
             
             return ret;         
         }

@@ -377,28 +377,28 @@ namespace FlexCel.XlsAdapter
                 case TableAttribute.StartReturn:
                     // A payload longer than 24 bytes is cut to its first 24 bytes before offset 20
                     // is written. Shorter payloads are left untouched.
-                    if (possibleParent.StateField.Length > 24)
+                    if (possibleParent.RecordData.Length > 24)
                     {
                         byte[] result = new byte[24];
-                        Array.Copy(possibleParent.StateField, result, result.Length);
+                        Array.Copy(possibleParent.RecordData, result, result.Length);
 
                         FlexCel.Core.LeafMFunc.CheckInteger(result, 20, 0);
 
-                        possibleParent.StateField = result;
+                        possibleParent.RecordData = result;
                     }
                     break;
                 case TableAttribute.ReceiverMock:
-                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1);
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 8, 1);
                     // Bit 1 of the byte at offset 10 is read before that byte is written, so it is
                     // kept and combined with 1.
-                    byte autoRefresh = (byte)(possibleParent.StateField[10] & 2);
-                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | autoRefresh);
+                    byte autoRefresh = (byte)(possibleParent.RecordData[10] & 2);
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 10, 1 | autoRefresh);
                     break;
                 case TableAttribute.IsFolder:
-                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.StateField, 8));
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 8, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.RecordData, 8));
                     break;
                 case TableAttribute.Jabber:
-                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.StateField, 10));
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 10, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.RecordData, 10));
                     break;
             }
 

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Byte 13 of the record selects the format. Values 0-3 map to 2003, and any unknown
 			// value above 8 maps to the newest format.
-			switch (StateField[13])
+			switch (RecordData[13])
 			{
 				case 0:
 				case 1:
@@ -97,14 +97,14 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// The header keeps the stored length, so the replacement bytes written below must
-			// total exactly StateField.Length: 4 + 9 + 1 + (Length - 14).
-			r.MakeVariable((ushort)OriginalAsset, (ushort)StateField.Length);
-			r.SetEventProps(StateField, 4);
+			// total exactly RecordData.Length: 4 + 9 + 1 + (Length - 14).
+			r.MakeVariable((ushort)OriginalAsset, (ushort)RecordData.Length);
+			r.SetEventProps(RecordData, 4);
 			// Bytes 4-13 are overwritten with the table chosen by the target BIFF version, while
 			// bytes 0-3 and 14 onward come from the stored data.
 			r.SetEventProps(verbHandle, verbHandle.Length);
 			r.SetEventProps(_jj, 1);
-			r.AppendToStream(StateField, 14, StateField.Length - 14);
+			r.AppendToStream(RecordData, 14, RecordData.Length - 14);
 		}
 		#endregion
 	
@@ -251,15 +251,15 @@ namespace FlexCel.XlsAdapter
 			// has a payload to write.
 			if (contData == null || contData.Length == 0)
 			{
-				StateField = new byte[] { 0xB0, 0x04 };
+				RecordData = new byte[] { 0xB0, 0x04 };
 			}
 		}
 		#endregion
 
 		internal override void SaveToStream(IXlsStreamWriter r, TSaveData flags, int row)
 		{
-			r.MakeVariable((ushort)OriginalAsset, (ushort)StateField.Length);
-			r.SetEventProps(StateField, StateField.Length);
+			r.MakeVariable((ushort)OriginalAsset, (ushort)RecordData.Length);
+			r.SetEventProps(RecordData, RecordData.Length);
 		}
 	}
 	internal class AnonymousType : TXlsRecord

@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string result;
 				long preciseValue;
-				TRecordStrings.GetSession(true, StateField, 0, false, 0L, out result, out preciseValue);
+				TRecordStrings.GetSession(true, RecordData, 0, false, 0L, out result, out preciseValue);
 				return result;
 			}
 			set
@@ -208,12 +208,12 @@ namespace FlexCel.XlsAdapter
 					newText = newText.Substring(0,31);
 				}
 				ObjectWriter secureTempFileName = new ObjectWriter(ProjectionMode.BitwiseOrRole, newText, (TRTFRun[])null, false);
-				secureTempFileName.BuildKey(StateField, 0);
+				secureTempFileName.BuildKey(RecordData, 0);
 				// Bytes after the encoded text are filled with 32 so the whole buffer is covered
 				// and no stale bytes from an earlier longer text remain.
-				for (int i = secureTempFileName.OpenReadAsync(); i < StateField.Length; i = checked(i + 1))
+				for (int i = secureTempFileName.OpenReadAsync(); i < RecordData.Length; i = checked(i + 1))
 				{
-					StateField[i] = 32;
+					RecordData[i] = 32;
 				}
 			}
 		}
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 			ObjectWriter shell = new ObjectWriter(ProjectionMode.BitwiseOrRole, text, (TRTFRun[])null, false);
 			// The buffer holds a 4-byte header (enabled flag at offset 0, code at offset 2)
 			// followed by the encoded text at offset 4.
-			StateField = new byte[checked(4 + shell.OpenReadAsync())];
+			RecordData = new byte[checked(4 + shell.OpenReadAsync())];
 
 			IsEnabled = enabled;
 
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 				GetClientRule(code);
 			}
 
-			shell.BuildKey(StateField, 4);
+			shell.BuildKey(RecordData, 4);
 		}
 
 		internal bool IsEnabled
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string result;
 				long preciseValue;
-				TRecordStrings.GetSession(true, StateField, 4, false, 0L, out result, out preciseValue);
+				TRecordStrings.GetSession(true, RecordData, 4, false, 0L, out result, out preciseValue);
 				return result;
 			}
 		}
@@ -527,14 +527,14 @@ namespace FlexCel.XlsAdapter
 			// A record shorter than 23 bytes is widened to the full layout: the old bytes are
 			// copied over the front and the header values are rewritten, so bytes past the
 			// original length keep the defaults set here.
-			if (StateField.Length < 23)
+			if (RecordData.Length < 23)
 			{
-				StateField = new byte[23];
+				RecordData = new byte[23];
 
 				// Byte 19 gets its default option bits before the copy, so a source long enough to
 				// reach byte 19 replaces this default with its own value.
-				StateField[19] = 68;
-				Array.Copy(data, StateField, data.Length);
+				RecordData[19] = 68;
+				Array.Copy(data, RecordData, data.Length);
 
 				SetEndLocation();
 			}
@@ -550,7 +550,7 @@ namespace FlexCel.XlsAdapter
 		internal ValueConverter() : base(2151, new byte[23], null)
 		{
 			SetEndLocation();
-			StateField[19] = 68;
+			RecordData[19] = 68;
 		}
 
 		internal bool PopMode(int bit)

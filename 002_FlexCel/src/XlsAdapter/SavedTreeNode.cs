@@ -14,18 +14,18 @@ namespace FlexCel.XlsAdapter
 
 		internal TPanePosition PanePosition
 		{
-			get	{return (TPanePosition)StateField[0];}
+			get	{return (TPanePosition)RecordData[0];}
 			set
 			{
 				// Out-of-range pane values are stored as 3 rather than rejected, so the getter
 				// always returns 0 to 3.
 				if ((int)value < 0 || (int)value > 3)
 				{
-					StateField[0] = 3;
+					RecordData[0] = 3;
 					return;
 				}
 
-				StateField[0] = checked((byte)value);
+				RecordData[0] = checked((byte)value);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// Each range takes 6 bytes starting at offset 9: two ints for top and bottom
 					// rows, then two one-byte columns.
-					ret[i] = new TXlsCellRange(GenericEnum(9 + i * 6), StateField[13 + i * 6], GenericEnum(11 + i * 6), StateField[14 + i * 6]);
+					ret[i] = new TXlsCellRange(GenericEnum(9 + i * 6), RecordData[13 + i * 6], GenericEnum(11 + i * 6), RecordData[14 + i * 6]);
 				}
 				return ret;
 			}

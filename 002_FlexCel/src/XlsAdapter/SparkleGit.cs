@@ -41,15 +41,15 @@ namespace FlexCel.XlsAdapter
 		{
 			// Records that are too short or hold fewer colors than the palette are padded, and the
 			// missing bytes are filled from the default palette.
-			if (StateField.Length < PaletteRecordSize || GenericEnum(0) < Leased.Length)
+			if (RecordData.Length < PaletteRecordSize || GenericEnum(0) < Leased.Length)
 			{
 				byte[] old = new byte[PaletteRecordSize];
                 // The count is written before the copy, and the copy keeps that header because it
-                // only takes bytes from StateField.Length onward.
+                // only takes bytes from RecordData.Length onward.
                 IsTable(0, Leased.Length);
-				System.Array.Copy(StateField, 0, old, 0, StateField.Length);
-                System.Array.Copy(CommentRegEx.StateField, StateField.Length, old, StateField.Length, old.Length - StateField.Length);
-				StateField = old;
+				System.Array.Copy(RecordData, 0, old, 0, RecordData.Length);
+                System.Array.Copy(CommentRegEx.RecordData, RecordData.Length, old, RecordData.Length, old.Length - RecordData.Length);
+				RecordData = old;
 			}
             TheNode = new Dictionary<int, string>();
 			NotOverridable = new TLabColor[Leased.Length];

@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Parses a rule record read from StateField. The format block starts at byte 6, and the
+		/// Parses a rule record read from RecordData. The format block starts at byte 6, and the
 		/// formula bytes follow it in the order first then second. Byte 0 set to 1 marks a
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
@@ -1078,21 +1078,21 @@ namespace FlexCel.XlsAdapter
 		internal TCondFmtRule GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
 		{
 			int temp5 = 6;
-			formatBB.Teardown(GetCollection(enterEnvironment, StateField, ref temp5));
+			formatBB.Teardown(GetCollection(enterEnvironment, RecordData, ref temp5));
 			var retVal = new TCondFmtRule(TConditionalFormatKind.Expression, "", formatBB.h3afd4e0c73584368a0ef42f3ce351f21 - 1, 0, true);
 
 			var extraFields = new UsageVector(binaryBB);
 			// A zero formula length at +2 gives a null formula rather than an empty token list.
-			retVal.Formula1 = MapWithRemap2(StateField) == 0 ? null : extraFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, 
-				MapWithRemap2(StateField), true);
-			temp5 += MapWithRemap2(StateField);
+			retVal.Formula1 = MapWithRemap2(RecordData) == 0 ? null : extraFields.TestNoArgs(SSTUpdateState, -1, -1, RecordData, temp5, 
+				MapWithRemap2(RecordData), true);
+			temp5 += MapWithRemap2(RecordData);
 
-			if (PutPageImpl(StateField) == 1)
+			if (PutPageImpl(RecordData) == 1)
 			{
 				var cellIsFields = new UsageVector(binaryBB);
-				retVal.Formula2 = CreateFromName(StateField) == 0 ? null : cellIsFields.TestNoArgs(SSTUpdateState, -1, -1, StateField, temp5, CreateFromName(StateField), true);
-				temp5 += CreateFromName(StateField);
-				retVal.ConditionType = (TConditionType)InitFromString(StateField);
+				retVal.Formula2 = CreateFromName(RecordData) == 0 ? null : cellIsFields.TestNoArgs(SSTUpdateState, -1, -1, RecordData, temp5, CreateFromName(RecordData), true);
+				temp5 += CreateFromName(RecordData);
+				retVal.ConditionType = (TConditionType)InitFromString(RecordData);
 				retVal.Kind = TConditionalFormatKind.CellIs;
 			}
 			else

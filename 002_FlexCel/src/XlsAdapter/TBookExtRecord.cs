@@ -48,8 +48,8 @@ namespace FlexCel.XlsAdapter
 		#region Flags
 		private bool GetBit(int pos, int mask, bool defaultValue)
 		{
-			if (StateField == null || pos >= StateField.Length) return defaultValue;
-			return (StateField[pos] & mask) != 0;
+			if (RecordData == null || pos >= RecordData.Length) return defaultValue;
+			return (RecordData[pos] & mask) != 0;
 		}
 
 		/// <summary>
@@ -58,22 +58,22 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void SetBit(int pos, int mask, bool value)
 		{
-			if (StateField == null || StateField.Length < FullSize)
+			if (RecordData == null || RecordData.Length < FullSize)
 			{
 				byte[] NewState = NewData();
-				if (StateField != null)
+				if (RecordData != null)
 				{
-					System.Array.Copy(StateField, NewState, StateField.Length);
+					System.Array.Copy(RecordData, NewState, RecordData.Length);
 					NewState[SizePos] = FullSize;
 					NewState[SizePos + 1] = 0;
 					NewState[SizePos + 2] = 0;
 					NewState[SizePos + 3] = 0;
 				}
-				StateField = NewState;
+				RecordData = NewState;
 			}
 
-			if (value) StateField[pos] = (byte)(StateField[pos] | mask);
-			else StateField[pos] = (byte)(StateField[pos] & ~mask);
+			if (value) RecordData[pos] = (byte)(RecordData[pos] | mask);
+			else RecordData[pos] = (byte)(RecordData[pos] & ~mask);
 		}
 
 		/// <summary>hidePivotFieldList: the field list of pivot tables is hidden.</summary>

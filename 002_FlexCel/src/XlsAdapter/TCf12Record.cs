@@ -7,9 +7,9 @@ namespace FlexCel.XlsAdapter {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.
-            TRuleType recordType = (TRuleType)StateField[pos];
+            TRuleType recordType = (TRuleType)RecordData[pos];
             pos = checked(pos + 1);
-            FlexCel.Core.TConditionType conditionType = (FlexCel.Core.TConditionType)StateField[pos];
+            FlexCel.Core.TConditionType conditionType = (FlexCel.Core.TConditionType)RecordData[pos];
             pos = checked(pos + 1);
             int formula1Len = GenericEnum(pos);
             pos = checked(pos + 2);
@@ -56,18 +56,18 @@ namespace FlexCel.XlsAdapter {
 
             // The style block sits between the fixed header and the formulas, so it must be read
             // before the formula bytes and must move pos past itself.
-            GenInterface.FormatTypeName(sheetInfo, StateField, format, ref pos, styles);
+            GenInterface.FormatTypeName(sheetInfo, RecordData, format, ref pos, styles);
 
 
             UsageVector parser1 = new UsageVector(globals);
             // A zero length means no formula 1. The parser is handed only formula1Len bytes
             // starting at pos.
-            format.Formula1 = formula1Len == 0 ? null : parser1.TestNoArgs(names, -1, -1, StateField, pos, formula1Len, true);
+            format.Formula1 = formula1Len == 0 ? null : parser1.TestNoArgs(names, -1, -1, RecordData, pos, formula1Len, true);
             pos = checked(pos + formula1Len);
             format.Formula2 = null;
             if (formula2Len > 0) {
                 UsageVector parser2 = new UsageVector(globals);
-                format.Formula2 = parser2.TestNoArgs(names, -1, -1, StateField, pos, formula2Len, true);
+                format.Formula2 = parser2.TestNoArgs(names, -1, -1, RecordData, pos, formula2Len, true);
                 pos = checked(pos + formula2Len);
             }
 
@@ -78,12 +78,12 @@ namespace FlexCel.XlsAdapter {
             pos = checked(pos + 2);
             if (extraFormulaLen > 0) {
                 UsageVector parser3 = new UsageVector(globals);
-                format.Formula1 = parser3.TestNoArgs(names, -1, -1, StateField, pos, extraFormulaLen, true);
+                format.Formula1 = parser3.TestNoArgs(names, -1, -1, RecordData, pos, extraFormulaLen, true);
                 pos = checked(pos + extraFormulaLen);
             }
 
             // Only bit 0x2 of this flag byte is read. The writer always sets bit 0x1 as well.
-            format.StopIfTrue = (StateField[pos] & 0x2) != 0;
+            format.StopIfTrue = (RecordData[pos] & 0x2) != 0;
             pos = checked(pos + 1);
             format.Priority = GenericEnum(pos);
             pos = checked(pos + 2);
@@ -91,17 +91,17 @@ namespace FlexCel.XlsAdapter {
             pos = checked(pos + 2);
             // A size byte of 0x10 means a 16-byte block follows. Any other size is skipped without
             // being read.
-            if (StateField[pos] == 0x10) {
-                GenInterface.IsAddEvent(StateField, format, flags, checked(pos + 1));
+            if (RecordData[pos] == 0x10) {
+                GenInterface.IsAddEvent(RecordData, format, flags, checked(pos + 1));
             }
 
             // The skip uses the size byte itself, so a block of any length is passed over. For
             // example, a size of 0x10 advances pos by 17.
-            pos = checked(pos + (1 + StateField[pos]));
+            pos = checked(pos + (1 + RecordData[pos]));
 
             // The type-specific extension is optional. A record that ends here keeps the defaults
             // set in the switch above.
-            if (pos < StateField.Length) {
+            if (pos < RecordData.Length) {
                 ReadExtension(recordType, format, ref pos, names, globals, formulaOptions);
             }
 
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter {
                     // are skipped. The writer puts the count twice and then the constant 3 in
                     // these positions.
                     pos = checked(pos + 3);
-                    int valueCount = StateField[pos];
+                    int valueCount = RecordData[pos];
                     pos = checked(pos + 3);
                     // Values must be read before colors because the record stores every threshold
                     // first and every color after them. The same count drives both lists.
@@ -126,21 +126,21 @@ namespace FlexCel.XlsAdapter {
                     pos = checked(pos + 3);
                     // In the direction byte, bit 0x1 means right-to-left and a clear bit 0x2 sets
                     // ContactsCreate. WriteDataBar packs the same bits.
-                    if ((StateField[pos] & 0x1) == 0) {
+                    if ((RecordData[pos] & 0x1) == 0) {
                         format.DataBar.Character = FlexCel.Core.TDataBarDirection.Context;
                     } else {
                         format.DataBar.Character = FlexCel.Core.TDataBarDirection.RightToLeft;
                     }
 
-                    format.DataBar.ContactsCreate = (StateField[pos] & 0x2) == 0;
+                    format.DataBar.ContactsCreate = (RecordData[pos] & 0x2) == 0;
                     pos = checked(pos + 1);
-                    format.DataBar.Undispatched = StateField[pos];
+                    format.DataBar.Undispatched = RecordData[pos];
                     pos = checked(pos + 1);
-                    format.DataBar.DateFormats = StateField[pos];
+                    format.DataBar.DateFormats = RecordData[pos];
                     pos = checked(pos + 1);
                     // The color is 16 bytes: a 4-byte type, a 4-byte value and an 8-byte tint.
                     // That is why pos moves by 16.
-                    format.DataBar.MessageNumber.FillColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(StateField, pos, pos + 8, pos + 4, pos + 4, false, -1));
+                    format.DataBar.MessageNumber.FillColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(RecordData, pos, pos + 8, pos + 4, pos + 4, false, -1));
                     pos = checked(pos + 16);
                     // A data bar always has exactly two thresholds, read one after the other.
                     format.DataBar.IsReadMode.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
@@ -157,8 +157,8 @@ namespace FlexCel.XlsAdapter {
                     // after the fields read here are passed over.
                     int blockSize = GenericEnum(pos);
                     pos = checked(pos + 2);
-                    format.IsBottom = (StateField[pos + 1] & 0x1) == 0;
-                    format.IsPercent = (StateField[pos + 1] & 0x2) != 0;
+                    format.IsBottom = (RecordData[pos + 1] & 0x1) == 0;
+                    format.IsPercent = (RecordData[pos + 1] & 0x2) != 0;
                     format.Rank = GenericEnum(pos + 2);
                     pos = checked(pos + blockSize);
                     break;
@@ -166,12 +166,12 @@ namespace FlexCel.XlsAdapter {
                     // The icon count is at offset 3 of the block. The icon set id is stored one
                     // lower than the enum value, so 1 is added here and WriteIconSet subtracts it
                     // again.
-                    int iconCount = StateField[pos + 3];
+                    int iconCount = RecordData[pos + 3];
                     pos = checked(pos + 4);
-                    format.IconSet.LocalMachine = (FlexCel.Core.TCondFmtIconSet)checked(StateField[pos] + 1);
+                    format.IconSet.LocalMachine = (FlexCel.Core.TCondFmtIconSet)checked(RecordData[pos] + 1);
                     pos = checked(pos + 1);
-                    format.IconSet.TheCookieValue = (StateField[pos] & 0x1) == 0;
-                    format.IconSet.NotHandled = (StateField[pos] & 0x4) != 0;
+                    format.IconSet.TheCookieValue = (RecordData[pos] & 0x1) == 0;
+                    format.IconSet.NotHandled = (RecordData[pos] & 0x4) != 0;
                     pos = checked(pos + 1);
                     ReadIconSetValues(iconCount, format.IconSet.CharSetMask, ref pos, names, globals, formulaOptions);
                     break;
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter {
             for (int i = 0; i < count; i = checked(i + 1)) {
                 // Each color entry starts with an 8-byte position, followed by the 16-byte color.
                 pos = checked(pos + 8);
-                colors.Add(checked(FlexCel.Core.TExcelColor.EatWhitespace(StateField, pos, pos + 8, pos + 4, pos + 4, false, -1)));
+                colors.Add(checked(FlexCel.Core.TExcelColor.EatWhitespace(RecordData, pos, pos + 8, pos + 4, pos + 4, false, -1)));
                 pos = checked(pos + 16);
             }
         }
@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter {
                 values.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                 // Each icon threshold is followed by 5 bytes. Only a first byte equal to 1 is
                 // used, and it is applied to the entry just added.
-                values[checked(values.e85129d334d7644e19000569e5be219d5 - 1)].UriNoScheme = StateField[pos] == 1;
+                values[checked(values.e85129d334d7644e19000569e5be219d5 - 1)].UriNoScheme = RecordData[pos] == 1;
                 pos = checked(pos + 5);
             }
         }
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter {
             // The layout is a type byte, a 16-bit formula length, then either the formula or, when
             // the length is zero, an 8-byte double. Min, Max, AutoMin and AutoMax carry no value
             // at all.
-            FlexCel.Core.TCfvoType cfvoType = GetCfvoType(StateField[pos]);
+            FlexCel.Core.TCfvoType cfvoType = GetCfvoType(RecordData[pos]);
             pos = checked(pos + 1);
             FlexCel.Core.TParsedTokenList value = null;
             int formulaLen = GenericEnum(pos);
@@ -219,10 +219,10 @@ namespace FlexCel.XlsAdapter {
             if (formulaLen > 0) {
                 UsageVector parser = new UsageVector(globals);
                 parser.ReadValues(formulaOptions);
-                value = parser.TestNoArgs(names, -1, -1, StateField, pos, formulaLen, false);
+                value = parser.TestNoArgs(names, -1, -1, RecordData, pos, formulaLen, false);
                 pos = checked(pos + formulaLen);
             } else if (cfvoType != FlexCel.Core.TCfvoType.Min && cfvoType != FlexCel.Core.TCfvoType.Max && cfvoType != FlexCel.Core.TCfvoType.AutoMin && cfvoType != FlexCel.Core.TCfvoType.AutoMax) {
-                double number = System.BitConverter.ToDouble(StateField, pos);
+                double number = System.BitConverter.ToDouble(RecordData, pos);
                 value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.TcpDispatcher(number) });
                 pos = checked(pos + 8);
             }

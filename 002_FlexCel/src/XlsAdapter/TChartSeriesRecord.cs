@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     case 4165:
-                        res.ChartOptionsIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(node.StateField, 0);
+                        res.ChartOptionsIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(node.RecordData, 0);
                         break;
 
                     case 4102:
@@ -648,7 +648,7 @@ namespace FlexCel.XlsAdapter
                     case 4165:
                         // Only an existing options record is updated; none is created here when
                         // the series gains a ChartOptionsIndex.
-                        FlexCel.Core.LeafMFunc.CreateIdMap(node.StateField, 0, s.ChartOptionsIndex);
+                        FlexCel.Core.LeafMFunc.CreateIdMap(node.RecordData, 0, s.ChartOptionsIndex);
                         break;
                 }
             }

@@ -59,17 +59,17 @@ namespace FlexCel.XlsAdapter
 		private SentinelType CryptoApiCipher()
 		{
 			const int HeaderStart = 14;
-			int headerSize = BitConverter.ToInt32(StateField, 10);
-			int keySize = BitConverter.ToInt32(StateField, HeaderStart + 16);
+			int headerSize = BitConverter.ToInt32(RecordData, 10);
+			int keySize = BitConverter.ToInt32(RecordData, HeaderStart + 16);
 
 			int pos = HeaderStart + headerSize;
-			int saltSize = BitConverter.ToInt32(StateField, pos);
+			int saltSize = BitConverter.ToInt32(RecordData, pos);
 			pos += 4;
 			byte[] salt = Bytes(pos, saltSize);
 			pos += saltSize;
 			byte[] verifier = Bytes(pos, 16);
 			pos += 16;
-			int hashSize = BitConverter.ToInt32(StateField, pos);
+			int hashSize = BitConverter.ToInt32(RecordData, pos);
 			pos += 4;
 			byte[] verifierHash = Bytes(pos, hashSize);
 
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 		private byte[] Bytes(int start, int count)
 		{
 			byte[] result = new byte[count];
-			Array.Copy(StateField, start, result, 0, count);
+			Array.Copy(RecordData, start, result, 0, count);
 			return result;
 		}
 		#endregion

@@ -91,16 +91,16 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				int end = TextPos;
-				while (end + 1 < StateField.Length && (StateField[end] != 0 || StateField[end + 1] != 0)) end += 2;
-				return Encoding.Unicode.GetString(StateField, TextPos, end - TextPos);
+				while (end + 1 < RecordData.Length && (RecordData[end] != 0 || RecordData[end + 1] != 0)) end += 2;
+				return Encoding.Unicode.GetString(RecordData, TextPos, end - TextPos);
 			}
 			set
 			{
 				byte[] text = Encoding.Unicode.GetBytes(value ?? string.Empty);
 				byte[] data = new byte[TextPos + text.Length + 2];
-				Array.Copy(StateField, 0, data, 0, TextPos);
+				Array.Copy(RecordData, 0, data, 0, TextPos);
 				Array.Copy(text, 0, data, TextPos, text.Length);
-				StateField = data;
+				RecordData = data;
 			}
 		}
 		#endregion

@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return StateField[2];
+				return RecordData[2];
 			}
 		}
 
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ((StateField[0] & 0x0010) == 0);
+				return ((RecordData[0] & 0x0010) == 0);
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ((StateField[0] & 0x0002) == 0);
+				return ((RecordData[0] & 0x0002) == 0);
 			}
 
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Keeps flag bit 0x8 at offset 8 and the value 0x4d at offset 10 in step: a set flag
 			// forces 0x4d, and 0x4d alone sets the flag.
-			if ((StateField[8] & 0x8) != 0 )
+			if ((RecordData[8] & 0x8) != 0 )
 			{
 				IsTable(10, 0x4d);
 			}
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (GenericEnum(10) == (int)0x4d)
 				{
-					StateField[8] |= 0x8;
+					RecordData[8] |= 0x8;
 				}
 			}
 		}

@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 			{
 				byte flag = flag1;
 
-				int avail = checked(record.g44d3ae5d5e264ec4846f0108d7636811 - recordPos);
+				int avail = checked(record.OwnDataSize - recordPos);
 				if (avail < 0) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 
 				if (avail == 0 && charCount > 0)
@@ -193,11 +193,11 @@ namespace FlexCel.XlsAdapter
 					// at offset 1.
 					recordPos = 1;
 
-					if (record.DoNotAllow == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
-					record = record.DoNotAllow;
+					if (record.NextContinue == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
+					record = record.NextContinue;
 					// A continuation can switch between one-byte and two-byte characters, so the
 					// flag is read again from the new record.
-					flag = record.StateField[0];
+					flag = record.RecordData[0];
 					if ((flag & HighByteFlag) == HighByteFlag && (newOptionFlags & HighByteFlag) == 0)
 					{
 						// Notes that some part of the string is two-byte so the caller can store
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 					}
 				}
 
-				avail = checked(record.g44d3ae5d5e264ec4846f0108d7636811 - recordPos);
+				avail = checked(record.OwnDataSize - recordPos);
 
 				int charsInBuffer = 0;
 				int charSize = 0;
@@ -219,9 +219,9 @@ namespace FlexCel.XlsAdapter
 				if (charsInBuffer <= avail) toCopy = charsInBuffer; else toCopy = avail;
 
 				if ((flag & HighByteFlag) == 0) 
-					sb.Append(HttpsRequest(record.StateField, recordPos, toCopy));
+					sb.Append(HttpsRequest(record.RecordData, recordPos, toCopy));
 				else
-                    sb.Append(Encoding.Unicode.GetString(record.StateField, recordPos, toCopy));
+                    sb.Append(Encoding.Unicode.GetString(record.RecordData, recordPos, toCopy));
 
 				recordPos = checked(recordPos + toCopy);
 

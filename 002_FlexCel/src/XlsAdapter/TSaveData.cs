@@ -96,8 +96,8 @@ namespace FlexCel.XlsAdapter
         internal void MinusEq(TContinueRecord clone)
         {
             // The next link can be set only once; a second call is an internal error.
-            if (DoNotAllow != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
-            DoNotAllow = clone;
+            if (NextContinue != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            NextContinue = clone;
         }
     }
 }

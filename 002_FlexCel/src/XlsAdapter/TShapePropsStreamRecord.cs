@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 
 			// Records shorter than 16 bytes leave every cached value at its default: LogVer 0,
 			// both flags false, no properties.
-			if (StateField.Length < 12+4)
+			if (RecordData.Length < 12+4)
 				return;
 
 			LogVer = GenericEnum(12);
@@ -105,14 +105,14 @@ namespace FlexCel.XlsAdapter
 
 			// The payload starts at byte 24 and its length sits at offset 20; at least one payload
 			// byte is needed.
-			if (StateField.Length < 12+12+1)
+			if (RecordData.Length < 12+12+1)
 				return;
 			
 			int length = GenericEnum(12+8);
 
 			// The length is clamped to the bytes actually present. For example, 40 bytes with a
 			// stated length of 100 read only 16.
-			using (MemoryStream ms = new MemoryStream(StateField, 24, Math.Min(StateField.Length - 24, length)))
+			using (MemoryStream ms = new MemoryStream(RecordData, 24, Math.Min(RecordData.Length - 24, length)))
 			{
 				using (UserData parser = UserData.OperatorIs(ms, false))
 				{

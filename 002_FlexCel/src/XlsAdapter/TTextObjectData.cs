@@ -26,24 +26,24 @@ internal class TTextObjectData : TObjectData
     internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record)
     {
         NullAstNode nullAstNode = record as NullAstNode;
-        Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 0);
-        OrigPos = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 2);
+        Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.RecordData, 0);
+        OrigPos = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.RecordData, 2);
         int end = 4;
         TXlsRecord AppendTail = nullAstNode;
         DatabaseSetup.OnLeave1(ref AppendTail, ref end, MD5NotPossible);
         CheckedState = LoggerNameTest(nullAstNode, globals.Resouces);
-        int v = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 14);
+        int v = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.RecordData, 14);
         ExtraQuery = globals.Resouces.GetFont(v);
         end = 16;
         // A zero at offset 16 means no linked formula; otherwise the formula is parsed from that
         // offset, which it advances.
-        if (FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, end) == 0)
+        if (FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.RecordData, end) == 0)
         {
             SubmitButton = null;
         }
         else
         {
-            SubmitButton = new ResponseTypes(nullAstNode.StateField, ref end, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+            SubmitButton = new ResponseTypes(nullAstNode.RecordData, ref end, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
         }
     }
 
@@ -57,24 +57,24 @@ internal class TTextObjectData : TObjectData
     {
         text = string.Empty;
         runs = ValidateResult.GetStringIndex<TRTFRun>();
-        if (record.DoNotAllow == null)
+        if (record.NextContinue == null)
         {
             return;
         }
-        int a = FlexCel.Core.LeafMFunc.FindMethodInfo(record.StateField, 10);
+        int a = FlexCel.Core.LeafMFunc.FindMethodInfo(record.RecordData, 10);
         // A zero text length means no text continuation to parse; the chained data is kept as is
         // and the text stays empty with no runs.
         if (a == 0)
         {
-            VnodeProcess = record.DoNotAllow;
-            record.DoNotAllow = null;
+            VnodeProcess = record.NextContinue;
+            record.NextContinue = null;
             return;
         }
-        TXlsRecord continueRecord = record.DoNotAllow;
+        TXlsRecord continueRecord = record.NextContinue;
         int end = 1;
         if (continueRecord != null)
         {
-            byte b = (byte)(continueRecord.StateField[0] & 1);
+            byte b = (byte)(continueRecord.RecordData[0] & 1);
             byte endValue = b;
             StringBuilder stringBuilder = new StringBuilder();
             TRecordStrings.TestAndNoArgs(ref continueRecord, ref end, stringBuilder, b, ref endValue, a);
@@ -84,11 +84,11 @@ internal class TTextObjectData : TObjectData
         {
             text = string.Empty;
         }
-        a = FlexCel.Core.LeafMFunc.FindMethodInfo(record.StateField, 12) / 8;
+        a = FlexCel.Core.LeafMFunc.FindMethodInfo(record.RecordData, 12) / 8;
         runs = new TRTFRun[a];
         if (continueRecord != null)
         {
-            continueRecord = continueRecord.DoNotAllow;
+            continueRecord = continueRecord.NextContinue;
         }
         end = 0;
         byte[] array = new byte[8];
@@ -103,10 +103,10 @@ internal class TTextObjectData : TObjectData
         }
         // Anything chained after the run bytes is kept in VnodeProcess and detached from the
         // record so it is not read as part of this text box.
-        if (continueRecord != null && continueRecord.DoNotAllow != null)
+        if (continueRecord != null && continueRecord.NextContinue != null)
         {
-            VnodeProcess = continueRecord.DoNotAllow;
-            continueRecord.DoNotAllow = null;
+            VnodeProcess = continueRecord.NextContinue;
+            continueRecord.NextContinue = null;
         }
         else
         {

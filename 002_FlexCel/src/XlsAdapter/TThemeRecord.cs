@@ -199,11 +199,11 @@ namespace FlexCel.XlsAdapter
             int schemeEnumCount = 0;
             while (schemeEnums != null)
             {
-                if (schemeEnums.StateField.Length < buffer_size) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+                if (schemeEnums.RecordData.Length < buffer_size) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
                 // Each continuation record has a 12-byte header before its payload; shorter
                 // records are invalid.
-                schemeEnumCount += schemeEnums.StateField.Length - buffer_size;
-                schemeEnums = schemeEnums.DoNotAllow;
+                schemeEnumCount += schemeEnums.RecordData.Length - buffer_size;
+                schemeEnums = schemeEnums.NextContinue;
             }
             // With no payload the buffer is kept as is.
             if (schemeEnumCount == 0) return;
@@ -215,9 +215,9 @@ namespace FlexCel.XlsAdapter
             int p = fListLog.Length;
             while (schemeEnums != null)
             {
-                Array.Copy(schemeEnums.StateField, buffer_size, NewBuf, p, schemeEnums.StateField.Length - buffer_size);
-                p += schemeEnums.StateField.Length - buffer_size;
-                schemeEnums = schemeEnums.DoNotAllow;
+                Array.Copy(schemeEnums.RecordData, buffer_size, NewBuf, p, schemeEnums.RecordData.Length - buffer_size);
+                p += schemeEnums.RecordData.Length - buffer_size;
+                schemeEnums = schemeEnums.NextContinue;
             }
             fListLog = NewBuf;
         }

@@ -430,9 +430,9 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	private static void WritePxlRecord(Reversible writer, byte recordId, TXlsRecord record)
 	{
-		if (record == null || record.StateField == null) return;
+		if (record == null || record.RecordData == null) return;
 		writer.ChangeLinePart(recordId);
-		writer.DoBuildToolBar(record.StateField, 0, record.StateField.Length);
+		writer.DoBuildToolBar(record.RecordData, 0, record.RecordData.Length);
 	}
 
 	/// <summary>
@@ -443,8 +443,8 @@ internal partial class TWorkbookGlobals
 	private static void WritePxlFont(Reversible writer, UniquePolicy font)
 	{
 		byte[] data = new byte[15];
-		Array.Copy(font.StateField, data, Math.Min(14, font.StateField.Length));
-		int color = font.StateField[4] | (font.StateField[5] << 8);
+		Array.Copy(font.RecordData, data, Math.Min(14, font.RecordData.Length));
+		int color = font.RecordData[4] | (font.RecordData[5] << 8);
 		data[4] = color == 0x40 || color == 0x7FFF ? (byte)0xFF : (byte)((color - 8) & 127);
 		data[5] = 0;
 		data[13] = 0;

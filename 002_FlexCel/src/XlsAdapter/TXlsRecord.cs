@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A record of an xls stream kept as its id and raw data, with the continuation records that follow it
-	/// (DoNotAllow). The typed records derive from it and read or change their fields in StateField.
+	/// (NextContinue). The typed records derive from it and read or change their fields in RecordData.
 	/// </summary>
 	internal class TXlsRecord : TBaseRecord
 	{
@@ -18,20 +18,20 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record data, without the 4 header bytes. It can be null for a record with no data.
 		/// </summary>
-		internal byte[] StateField;
+		internal byte[] RecordData;
 
 		/// <summary>
 		/// The first continuation record, or null. Each continuation links to the next one.
 		/// </summary>
-		internal TContinueRecord DoNotAllow;
+		internal TContinueRecord NextContinue;
 		#endregion
 
 		#region Constructors
 		internal TXlsRecord(int id, byte[] data, TContinueRecord continuation)
 		{
 			OriginalAsset = id;
-			StateField = data;
-			DoNotAllow = continuation;
+			RecordData = data;
+			NextContinue = continuation;
 		}
 		#endregion
 
@@ -39,9 +39,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Size of the data of this record alone, without header or continuations.
 		/// </summary>
-		internal int g44d3ae5d5e264ec4846f0108d7636811
+		internal int OwnDataSize
 		{
-			get { return StateField == null ? 0 : StateField.Length; }
+			get { return RecordData == null ? 0 : RecordData.Length; }
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int ReferenceDepth
 		{
-			get { return g44d3ae5d5e264ec4846f0108d7636811; }
+			get { return OwnDataSize; }
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int GenericEnum(int pos)
 		{
-			return BitConverter.ToUInt16(StateField, pos);
+			return BitConverter.ToUInt16(RecordData, pos);
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long TryPeekAnyOf(int pos)
 		{
-			return BitConverter.ToUInt32(StateField, pos);
+			return BitConverter.ToUInt32(RecordData, pos);
 		}
 
 		/// <summary>
@@ -83,18 +83,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void IsTable(int pos, int value)
 		{
-			StateField[pos] = (byte)value;
-			StateField[pos + 1] = (byte)(value >> 8);
+			RecordData[pos] = (byte)value;
+			RecordData[pos + 1] = (byte)(value >> 8);
 		}
 
 		/// <summary>
-		/// The record data (StateField), under the name the records of SimpleMessage.cs,
+		/// The record data (RecordData), under the name the records of SimpleMessage.cs,
 		/// StructureDefinition.cs and AndChainFilter.cs read and replace it by.
 		/// </summary>
 		internal byte[] Vbpoff
 		{
-			get { return StateField; }
-			set { StateField = value; }
+			get { return RecordData; }
+			set { RecordData = value; }
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void NameEndsWith(int pos, long value)
 		{
-			FlexCel.Core.LeafMFunc.CheckInteger(StateField, pos, value);
+			FlexCel.Core.LeafMFunc.CheckInteger(RecordData, pos, value);
 		}
 		#endregion
 
@@ -141,8 +141,8 @@ namespace FlexCel.XlsAdapter
 		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
 			TXlsRecord Result = (TXlsRecord)MemberwiseClone();
-			if (StateField != null) Result.StateField = (byte[])StateField.Clone();
-			Result.DoNotAllow = (TContinueRecord)CopyOrNull(DoNotAllow, copyFrom);
+			if (RecordData != null) Result.RecordData = (byte[])RecordData.Clone();
+			Result.NextContinue = (TContinueRecord)CopyOrNull(NextContinue, copyFrom);
 			return Result;
 		}
 
@@ -152,10 +152,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override void SaveToStream(IXlsStreamWriter writer, TSaveData data, int id)
 		{
-			int len = g44d3ae5d5e264ec4846f0108d7636811;
+			int len = OwnDataSize;
 			writer.MakeVariable((ushort)OriginalAsset, (ushort)len);
-			if (len > 0) writer.ResetVisited(StateField, 0, len);
-			if (DoNotAllow != null) DoNotAllow.SaveToStream(writer, data, id);
+			if (len > 0) writer.ResetVisited(RecordData, 0, len);
+			if (NextContinue != null) NextContinue.SaveToStream(writer, data, id);
 		}
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override int TotalDataSize()
 		{
-			return checked(g44d3ae5d5e264ec4846f0108d7636811 + (DoNotAllow == null ? 0 : DoNotAllow.TotalDataSize()));
+			return checked(OwnDataSize + (NextContinue == null ? 0 : NextContinue.TotalDataSize()));
 		}
 
 		/// <summary>
@@ -172,8 +172,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override int TotalStreamSize()
 		{
-			int Result = 4 + g44d3ae5d5e264ec4846f0108d7636811;
-			if (DoNotAllow != null) Result += DoNotAllow.TotalStreamSize();
+			int Result = 4 + OwnDataSize;
+			if (NextContinue != null) Result += NextContinue.TotalStreamSize();
 			return Result;
 		}
 		#endregion

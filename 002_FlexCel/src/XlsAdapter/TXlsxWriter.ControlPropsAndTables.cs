@@ -295,19 +295,19 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] tb3d6a15c215f43b59d5de7c54bba68b2(WriteOperation record)
 		{
-			if (record.DoNotAllow == null)
+			if (record.NextContinue == null)
 			{
-				return record.StateField;
+				return record.RecordData;
 			}
 			// A record with a continuation chain is flattened into one array: its own bytes first,
 			// then each linked part in chain order. Without a chain, the record's own array is
 			// returned as is, not copied.
 			using (var ms = new MemoryStream())
 			{
-				ms.Write(record.StateField, 0, record.StateField.Length);
-				for (TContinueRecord part = record.DoNotAllow; part != null; part = part.DoNotAllow)
+				ms.Write(record.RecordData, 0, record.RecordData.Length);
+				for (TContinueRecord part = record.NextContinue; part != null; part = part.NextContinue)
 				{
-					ms.Write(part.StateField, 0, part.StateField.Length);
+					ms.Write(part.RecordData, 0, part.RecordData.Length);
 				}
 
 				return ms.ToArray();

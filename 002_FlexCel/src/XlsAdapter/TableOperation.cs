@@ -24,12 +24,12 @@ namespace FlexCel.XlsAdapter
             // subtracted; a stored 10 gives 6 payload bytes.
             int blockSize = GenericEnum(cIndex) - 4;
             // Rejects lengths below 4 or running past the buffer before any allocation or copy.
-            if (blockSize < 0 || (long)cIndex + 2 + blockSize > StateField.Length)
+            if (blockSize < 0 || (long)cIndex + 2 + blockSize > RecordData.Length)
                 throw new System.IO.InvalidDataException();
             caller.decoderList = new byte[blockSize];
 
             cIndex += 2;
-            System.Array.Copy(StateField, cIndex, caller.decoderList, 0, caller.decoderList.Length);
+            System.Array.Copy(RecordData, cIndex, caller.decoderList, 0, caller.decoderList.Length);
             cIndex += caller.decoderList.Length;
 
             return caller;

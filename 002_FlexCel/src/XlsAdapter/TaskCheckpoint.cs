@@ -71,11 +71,11 @@ namespace FlexCel.XlsAdapter
 		private static long AvailableLength(byte[] data, TContinueRecord continuation)
 		{
 			long total = data.Length;
-			for (TContinueRecord enumClass = continuation; enumClass != null; enumClass = enumClass.DoNotAllow)
+			for (TContinueRecord enumClass = continuation; enumClass != null; enumClass = enumClass.NextContinue)
 			{
-				if (enumClass.StateField != null)
+				if (enumClass.RecordData != null)
 				{
-					total += enumClass.StateField.Length;
+					total += enumClass.RecordData.Length;
 				}
 			}
 			return total;
@@ -90,16 +90,16 @@ namespace FlexCel.XlsAdapter
 			TContinueRecord enumClass = continuation;
 			while (enumClass != null)
 			{
-				if (enumClass.StateField != null && enumClass.StateField.Length != 0)
+				if (enumClass.RecordData != null && enumClass.RecordData.Length != 0)
 				{
-					if (enumClass.StateField.Length > NotJoinMeeting.Length - OnlyNancy)
+					if (enumClass.RecordData.Length > NotJoinMeeting.Length - OnlyNancy)
 					{
 						XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 					}
-					Array.Copy(enumClass.StateField, 0, NotJoinMeeting, OnlyNancy, enumClass.StateField.Length);
-					OnlyNancy = checked(OnlyNancy + enumClass.StateField.Length);
+					Array.Copy(enumClass.RecordData, 0, NotJoinMeeting, OnlyNancy, enumClass.RecordData.Length);
+					OnlyNancy = checked(OnlyNancy + enumClass.RecordData.Length);
 				}
-				enumClass = enumClass.DoNotAllow;
+				enumClass = enumClass.NextContinue;
 			}
 		}
 

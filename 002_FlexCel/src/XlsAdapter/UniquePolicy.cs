@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		internal UniquePolicy(int id, byte[] data, Encoding nameEncoding) : base(id, data, null)
 		{
 			FFont = ReadFont(data, nameEncoding);
-			if (nameEncoding != null) StateField = WriteData(FFont, data);
+			if (nameEncoding != null) RecordData = WriteData(FFont, data);
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		internal UniquePolicy(TFlxFont font) : base(0x31, null, null)
 		{
 			FFont = (TFlxFont)font.Clone();
-			StateField = WriteData(FFont, null);
+			RecordData = WriteData(FFont, null);
 		}
 		#endregion
 

@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 		internal override bool WithOverrides()
 		{
 			// Entries are 2 bytes each, starting at offset 4.
-			return checked(4 + (LineUp + 1) * 2) >= StateField.Length;
+			return checked(4 + (LineUp + 1) * 2) >= RecordData.Length;
 		}
 
 
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Entries are 6 bytes each, starting at offset 4. Iteration ends once the next entry
 			// would reach the end of the data.
-			return checked(4 + (LineUp + 1) * ColumnWidths) >= StateField.Length;
+			return checked(4 + (LineUp + 1) * ColumnWidths) >= RecordData.Length;
 		}
 
 		internal override TCellEntry IsNotEmpty()

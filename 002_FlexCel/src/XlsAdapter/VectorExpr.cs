@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Codes 1 and 2 are horizontal bars; all other codes, including 3 and 4, are
 				// vertical.
-				switch(StateField[0])
+				switch(RecordData[0])
 				{
 					case 1:
 					case 2:
@@ -36,14 +36,14 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return (TChartErrorBarErrorType)StateField[1];
+				return (TChartErrorBarErrorType)RecordData[1];
 			}
 		}
 		public bool IsEnabled
 		{
 			get
 			{
-				return StateField[2] != 0;
+				return RecordData[2] != 0;
 			} 
 		}
 
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 	            // Reads 8 bytes, so the record must be at least 12 bytes long or this throws.
-	            return BitConverter.ToDouble(StateField, 4);
+	            return BitConverter.ToDouble(RecordData, 4);
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
                 // Codes 1 and 3 are plus bars, 2 and 4 minus bars; any other code means no bar.
-                return StateField[0] switch
+                return RecordData[0] switch
                 {
                     1 or 3 => TChartErrorBarBarType.Plus,
                     2 or 4 => TChartErrorBarBarType.Minus,

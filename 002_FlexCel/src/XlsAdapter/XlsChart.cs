@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = series.SubExpr.Count - 1; i >= 0; i--)
 			{
 				TXlsRecord r = series.SubExpr[i] as TXlsRecord;
-				if (r != null && r.OriginalAsset == SerToCrtRecordId && r.StateField != null && r.StateField.Length >= 2) return r.GenericEnum(0);
+				if (r != null && r.OriginalAsset == SerToCrtRecordId && r.RecordData != null && r.RecordData.Length >= 2) return r.GenericEnum(0);
 			}
 			return 0;
 		}
@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
 			{
 				ListBlobEntry props = SheetProperties;
 				if (props == null) NotInXlsCharts("How empty cells are plotted");
-				props.StateField[2] = (byte)value;
+				props.RecordData[2] = (byte)value;
 			}
 		}
 
@@ -293,8 +293,8 @@ namespace FlexCel.XlsAdapter
 			{
 				ListBlobEntry props = SheetProperties;
 				if (props == null) NotInXlsCharts("Plotting hidden cells");
-				if (value) props.StateField[0] &= unchecked((byte)~0x02);
-				else props.StateField[0] |= 0x02;
+				if (value) props.RecordData[0] &= unchecked((byte)~0x02);
+				else props.RecordData[0] |= 0x02;
 			}
 		}
 
@@ -331,8 +331,8 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < format.SubExpr.Count; i++)
 			{
 				TXlsRecord r = format.SubExpr[i] as TXlsRecord;
-				if (r == null || r.StateField == null) continue;
-				byte[] d = r.StateField;
+				if (r == null || r.RecordData == null) continue;
+				byte[] d = r.RecordData;
 				switch (r.OriginalAsset)
 				{
 					case 4119: //BAR: overlap, gap, flags (transposed, stacked, 100%, shadow).
@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 				ListBlobEntry props = SheetProperties;
 				// The plot area is placed by hand when SHTPROPS has bit 3 (manual plot area) set and
 				// bit 4 (always automatic) clear.
-				bool automatic = props == null || (props.StateField[0] & 0x08) == 0 || !props.Bit4Clear;
+				bool automatic = props == null || (props.RecordData[0] & 0x08) == 0 || !props.Bit4Clear;
 				TChartPlotAreaPosition position = new TChartPlotAreaPosition(automatic, groups[0].RelativePosition, TChartLayoutTarget.Inner, false);
 				return TChartSeriesRecord.Collect(Workbook, groups[0], position, automatic);
 			}
@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
 				int parentPos = parent.MapField() - 1;
 				int shift = 0;
 				foreach (int r in removed) if (r < parentPos) shift++;
-				if (shift > 0) FlexCel.Core.LeafMFunc.CreateIdMap(parent.StateField, 0, parentPos - shift + 1);
+				if (shift > 0) FlexCel.Core.LeafMFunc.CreateIdMap(parent.RecordData, 0, parentPos - shift + 1);
 			}
 		}
 
@@ -744,7 +744,7 @@ namespace FlexCel.XlsAdapter
 				for (int i = 0; i < s.SubExpr.Count; i++)
 				{
 					TXlsRecord r = s.SubExpr[i] as TXlsRecord;
-					if (r != null && r.OriginalAsset == SerAuxTrendRecordId) return ReadTrendline(s, r.StateField);
+					if (r != null && r.OriginalAsset == SerAuxTrendRecordId) return ReadTrendline(s, r.RecordData);
 				}
 			}
 			return null;

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes((ushort) value);
 			}
 
-			internal static void DeSerialize(Reversible target, int value)
+			internal static void DeSerialize(TPxlStream target, int value)
 			{
 			target.ChangeLinePart(85);
 			target.GetIsEnabled(0);

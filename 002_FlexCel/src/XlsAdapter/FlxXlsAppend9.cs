@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void WriteBySize(Reversible script)
+        internal void WriteBySize(TPxlStream script)
         {
             // A split record would need its text joined back from several parts, so only
             // single-part records are read here.

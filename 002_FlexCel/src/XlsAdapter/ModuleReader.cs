@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-       internal override void BuildTree(Reversible lease, MathUtils count)
+       internal override void BuildTree(TPxlStream lease, MathUtils count)
        {
        }
 

@@ -527,7 +527,7 @@ internal class TWorkbook
         OnBeginRequest();
     }
 
-    internal void AtomDollar4(Reversible DataContext)
+    internal void AtomDollar4(TPxlStream DataContext)
     {
         LoadLibrary();
         OnBeginRequest();

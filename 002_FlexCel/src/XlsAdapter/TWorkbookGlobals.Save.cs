@@ -403,7 +403,7 @@ internal partial class TWorkbookGlobals
 	/// formats: cells write their cell format index as it is), the sheet list, the names, the window and
 	/// the end record. Each record is its id byte and its data, with no length.
 	/// </summary>
-	internal void BuildTree(Reversible writer, MathUtils context)
+	internal void BuildTree(TPxlStream writer, MathUtils context)
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
@@ -428,7 +428,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// A record whose Pocket Excel data is the same as its xls data (code page, country).
 	/// </summary>
-	private static void WritePxlRecord(Reversible writer, byte recordId, TXlsRecord record)
+	private static void WritePxlRecord(TPxlStream writer, byte recordId, TXlsRecord record)
 	{
 		if (record == null || record.RecordData == null) return;
 		writer.ChangeLinePart(recordId);
@@ -440,7 +440,7 @@ internal partial class TWorkbookGlobals
 	/// color (the xls index less 8; 0xFF for the automatic color), then the length and the characters of
 	/// the name.
 	/// </summary>
-	private static void WritePxlFont(Reversible writer, UniquePolicy font)
+	private static void WritePxlFont(TPxlStream writer, UniquePolicy font)
 	{
 		byte[] data = new byte[15];
 		Array.Copy(font.RecordData, data, Math.Min(14, font.RecordData.Length));
@@ -459,7 +459,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// An entry of the sheet list: its visibility, then the length and the characters of its name.
 	/// </summary>
-	private static void WritePxlSheet(Reversible writer, Midpoint sheet)
+	private static void WritePxlSheet(TPxlStream writer, Midpoint sheet)
 	{
 		byte[] name = System.Text.Encoding.Unicode.GetBytes(sheet.SheetName);
 		writer.ChangeLinePart(PxlBoundSheetRecordId);

@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 					return;
 				
 				case TFileFormats.Pxl:
-					HttpPortCmd.AtomDollar4(new Reversible(stream));
+					HttpPortCmd.AtomDollar4(new TPxlStream(stream));
 					return;
 
 				case TFileFormats.Xlsx:

@@ -6,12 +6,12 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Writes values to a stream it does not own; nothing here flushes or closes it.
     /// </summary>
-    internal class Reversible
+    internal class TPxlStream
     {
 		[FlexCel.Core.Borrower]
 		internal Stream RealmLabel;
 
-		internal Reversible(Stream stream)
+		internal TPxlStream(Stream stream)
         {
             RealmLabel = stream;
 		}

@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetDocumentId(TPxlStream output, int version, MathUtils encoding)
+		internal override void GetDocumentId(TPxlStream output, int version, TPxlSaveData encoding)
 		{
 			base.GetDocumentId(output, version, encoding);
 

@@ -35,7 +35,7 @@ internal class AppBarButton
     repository.SimpleType(writer, context, 0);
   }
 
-  internal void ClampToByte(TPxlStream source, MathUtils utils)
+  internal void ClampToByte(TPxlStream source, TPxlSaveData utils)
   {
     repository.AddBreakpoint(source, 0, utils);
   }

@@ -8,6 +8,6 @@ namespace FlexCel.XlsAdapter
 	internal interface BarEvent
 	{
 		void SimpleType(IXlsStreamWriter pr, TSaveData h, int colorMode);
-		void AddBreakpoint(TPxlStream tw, int xfCount, MathUtils fonts);
+		void AddBreakpoint(TPxlStream tw, int xfCount, TPxlSaveData fonts);
 	}
 }

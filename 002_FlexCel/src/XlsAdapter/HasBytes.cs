@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The default row height, under the name the cells read it by: the same as RowHeight.</summary>
 		internal int e896563280ab945e9a0d34317eab6ee68 => RowHeight;
 
-		internal override void GetDocumentId(TPxlStream target, int index, MathUtils context)
+		internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
 		{
 		base.GetDocumentId(target, index, context);
 		target.ChangeLinePart(37);

@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
             if (Owner == null) Owner = new HasBytes();
         }
 
-        internal void GetCtorTypes(TPxlStream recordAndFormatting, MathUtils count)
+        internal void GetCtorTypes(TPxlStream recordAndFormatting, TPxlSaveData count)
         {
             Owner.GetDocumentId(recordAndFormatting, 0, count);
 

@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
             base.SaveToStream(writer, saveData, row);
         }
 
-        internal override void GetDocumentId(TPxlStream target, int index, MathUtils context)
+        internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
         {
             WindowWidth = WindowWidth;
             WindowHeight = WindowHeight;

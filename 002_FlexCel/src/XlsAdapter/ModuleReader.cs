@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-       internal override void BuildTree(TPxlStream lease, MathUtils count)
+       internal override void BuildTree(TPxlStream lease, TPxlSaveData count)
        {
        }
 

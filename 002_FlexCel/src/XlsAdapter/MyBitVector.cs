@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		internal string Program { get { return Token; } }
 		#endregion
 
-		internal override void GetDocumentId(TPxlStream stream, int dictLen, MathUtils colorTable)
+		internal override void GetDocumentId(TPxlStream stream, int dictLen, TPxlSaveData colorTable)
 		{
             // Ids outside 0..382 are rejected before any bytes are written, even though the
             // constructor accepts any non-negative id.

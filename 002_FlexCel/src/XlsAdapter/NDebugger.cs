@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
          }
       }
 
-      internal void TestAddRange(TPxlStream writer, MathUtils utils)
+      internal void TestAddRange(TPxlStream writer, TPxlSaveData utils)
 		{
 			// The legacy format keeps only the selection at index 3.
 			ReturnOrigin r = returnOrigins[3];

@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public virtual void AddAll(TPxlStream tw, int xfCount, MathUtils fonts)
+        public virtual void AddAll(TPxlStream tw, int xfCount, TPxlSaveData fonts)
         {
             for (int i = 0, c = Count; i < c; i++)
             {

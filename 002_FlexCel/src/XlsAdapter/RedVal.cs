@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public virtual void AddBreakpoint(TPxlStream tw, int xfCount, MathUtils fonts)
+        public virtual void AddBreakpoint(TPxlStream tw, int xfCount, TPxlSaveData fonts)
         {
             for (int i = 0, c = Covariant.Count; i < c; i++)
             {

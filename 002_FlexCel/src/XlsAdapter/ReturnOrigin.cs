@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			/// Legacy form holds a single range, so it is written only when the active cell fits
 			/// 16384 rows by 256 columns.
 			/// </summary>
-			internal void BeginOpenWrite(TPxlStream writer, MathUtils utils)
+			internal void BeginOpenWrite(TPxlStream writer, TPxlSaveData utils)
 			{
 				if (topRow > 16383) return;
 				if (leftColumn > 255) return;

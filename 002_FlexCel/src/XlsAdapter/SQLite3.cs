@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			return new SQLite3(0x0809, data, null);
 		}
 
-		internal override void GetDocumentId(TPxlStream ba, int initialSize, MathUtils worksheetDicCell)
+		internal override void GetDocumentId(TPxlStream ba, int initialSize, TPxlSaveData worksheetDicCell)
 		{
 			base.GetDocumentId(ba, initialSize, worksheetDicCell);
 
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal override void GetDocumentId(TPxlStream ns, int initialSize, MathUtils worksheetDicCell)
+		internal override void GetDocumentId(TPxlStream ns, int initialSize, TPxlSaveData worksheetDicCell)
 		{
 			base.GetDocumentId(ns, initialSize, worksheetDicCell);
 			ns.ChangeLinePart(0x000A);

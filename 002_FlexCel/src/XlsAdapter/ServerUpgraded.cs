@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
             OidReader &= ~32;
         }
 
-        internal override void GetDocumentId(TPxlStream target, int index, MathUtils context)
+        internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
         {
             // Only the frozen bits 8 and 256 go into this output; the other option bits are left
             // out.

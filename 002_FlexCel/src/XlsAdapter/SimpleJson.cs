@@ -792,7 +792,7 @@ namespace FlexCel.XlsAdapter
 		/// number format is re-resolved through its text, so the index may differ from
 		/// numberFormat.
 		/// </summary>
-		internal override void GetDocumentId(TPxlStream messageId, int startingWith, MathUtils mu) 
+		internal override void GetDocumentId(TPxlStream messageId, int startingWith, TPxlSaveData mu) 
 		{
 			base.GetDocumentId(messageId, startingWith, mu);
 			messageId.ChangeLinePart(224);

@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the options record and the panes in the other binary form.
 		/// </summary>
-		internal void ScanProperties(TPxlStream writer, MathUtils context)
+		internal void ScanProperties(TPxlStream writer, TPxlSaveData context)
 		{
 			NicknameRow.GetDocumentId(writer, 0, context);
 			if (StatIndex != null) StatIndex.GetDocumentId(writer, 0, context);

@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
             return col <= 16383 && DstCol <= 255;
         }
 
-        internal void ToProperty(TPxlStream writer, int col, MathUtils utils, bool writeDstCol, int mode)
+        internal void ToProperty(TPxlStream writer, int col, TPxlSaveData utils, bool writeDstCol, int mode)
         {
             if (!GetPrefix(col)) return;
             // Type code 6 is written entirely by TFormulaRecord. The cast throws InvalidCastException

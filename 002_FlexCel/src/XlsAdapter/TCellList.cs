@@ -2245,7 +2245,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}		
 	  
-		internal void LineUp3(TPxlStream writer, MathUtils utility)
+		internal void LineUp3(TPxlStream writer, TPxlSaveData utility)
 		{
 			int chunk = 0;
 			int max = oc35139c6e941408bae3911419038ee0c;

@@ -1057,7 +1057,7 @@ namespace FlexCel.XlsAdapter
 			writer.CreatePush(array, array.Length);
 		}
 
-		internal override void GetDocumentId(TPxlStream writer, int row, MathUtils context)
+		internal override void GetDocumentId(TPxlStream writer, int row, TPxlSaveData context)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal, Array.Empty<object>());
 		}
@@ -1066,7 +1066,7 @@ namespace FlexCel.XlsAdapter
 		/// When the tokens can be converted, a formula record is written. Otherwise only the cached
 		/// value is written as a plain cell.
 		/// </summary>
-		internal void ScaleRectangle(TPxlStream writer, int row, int col, int xf, MathUtils context)
+		internal void ScaleRectangle(TPxlStream writer, int row, int col, int xf, TPxlSaveData context)
 		{
 			SparkleSetup sparkleSetup = new SparkleSetup();
 			int num;

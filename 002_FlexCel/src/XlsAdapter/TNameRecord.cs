@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
             return rec;
         }
 
-        internal override void GetDocumentId(TPxlStream hexTable, int q, MathUtils isAInitialized)
+        internal override void GetDocumentId(TPxlStream hexTable, int q, TPxlSaveData isAInitialized)
         {
             base.GetDocumentId(hexTable, q, isAInitialized);
 

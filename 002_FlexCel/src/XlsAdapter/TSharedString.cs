@@ -269,12 +269,12 @@ namespace FlexCel.XlsAdapter
             return 4;
         }
 
-        internal override void GetDocumentId(TPxlStream role, int evn, MathUtils invariant)
+        internal override void GetDocumentId(TPxlStream role, int evn, TPxlSaveData invariant)
         {
             TestBoolean(role, evn, ImATeapot.OperatorsMask, invariant);
         }
 
-        internal static void TestBoolean(TPxlStream operands, int dictSize, string robots, MathUtils core)
+        internal static void TestBoolean(TPxlStream operands, int dictSize, string robots, TPxlSaveData core)
         {
             if (robots == null) robots = string.Empty;
             // Text past 255 characters is cut to fit.

@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
             wr.ExpandNodes(0);
         }
 
-        private void SendBadRequest(int column, int colLast, MyAsyncTarget forcedreply, TPxlStream wrOut, MathUtils mt)
+        private void SendBadRequest(int column, int colLast, MyAsyncTarget forcedreply, TPxlStream wrOut, TPxlSaveData mt)
         {
             wrOut.ChangeLinePart(0x7D);
 
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
             this.CreateRule(wrOut, sw, firstCol, lastCol);
         }
 
-        internal void CreateBinding(TPxlStream wrOut, MathUtils dcsbMap)
+        internal void CreateBinding(TPxlStream wrOut, TPxlSaveData dcsbMap)
         {
             CodeTimer.DeSerialize(wrOut, this.SetIndexRecord);
 

@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
 				ToolbarRight[i].Setting(origin, builder);
 			}
 		}
-		internal void AddToSelf(TPxlStream postFix, MathUtils specialPrefix)
+		internal void AddToSelf(TPxlStream postFix, TPxlSaveData specialPrefix)
 		{
 			for (int i = 0; i < Count; i++)
 			{

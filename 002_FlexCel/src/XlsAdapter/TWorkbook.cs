@@ -531,7 +531,7 @@ internal class TWorkbook
     {
         LoadLibrary();
         OnBeginRequest();
-        MathUtils Rs = new MathUtils(AllSpecInt);
+        TPxlSaveData Rs = new TPxlSaveData(AllSpecInt);
         AllSpecInt.BuildTree(DataContext, Rs);
         DetailedFlat.AddToSelf(DataContext, Rs);
     }

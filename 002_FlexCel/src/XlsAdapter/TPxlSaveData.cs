@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MathUtils {
+	internal class TPxlSaveData {
 
         [Borrower] internal TWorkbookGlobals Owner;
 
@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	    /// Yields null while there is no Owner.
 	    /// </summary>
 	    internal IFlexCelPalette Palette {get { return Owner == null ? null: Owner.j2fc0bd72a39d445cadbb482d1a665a2e;}}
-		internal MathUtils (TWorkbookGlobals owner)
+		internal TPxlSaveData (TWorkbookGlobals owner)
 		{
 			Owner = owner;
 		}

@@ -180,9 +180,9 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetDocumentId(TPxlStream output, int version, TPxlSaveData encoding)
+		internal override void SaveToPxl(TPxlStream output, int version, TPxlSaveData encoding)
 		{
-			base.GetDocumentId(output, version, encoding);
+			base.SaveToPxl(output, version, encoding);
 
 			output.ChangeLinePart(65);
 

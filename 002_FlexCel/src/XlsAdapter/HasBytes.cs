@@ -65,9 +65,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The default row height, under the name the cells read it by: the same as RowHeight.</summary>
 		internal int e896563280ab945e9a0d34317eab6ee68 => RowHeight;
 
-		internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
+		internal override void SaveToPxl(TPxlStream target, int index, TPxlSaveData context)
 		{
-		base.GetDocumentId(target, index, context);
+		base.SaveToPxl(target, index, context);
 		target.ChangeLinePart(37);
 		// Only the 0x02 bit of the first option byte is written, as 1 or 0.
 		if ((this.RecordData[0] & 0x02) != 0) target.GetIsEnabled(1); else target.GetIsEnabled(0);

@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
         internal void GetCtorTypes(TPxlStream recordAndFormatting, TPxlSaveData count)
         {
-            Owner.GetDocumentId(recordAndFormatting, 0, count);
+            Owner.SaveToPxl(recordAndFormatting, 0, count);
 
 
         }

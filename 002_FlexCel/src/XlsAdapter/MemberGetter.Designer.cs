@@ -87,11 +87,11 @@ namespace FlexCel.XlsAdapter
             base.SaveToStream(writer, saveData, row);
         }
 
-        internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
+        internal override void SaveToPxl(TPxlStream target, int index, TPxlSaveData context)
         {
             WindowWidth = WindowWidth;
             WindowHeight = WindowHeight;
-            base.GetDocumentId(target, index, context);
+            base.SaveToPxl(target, index, context);
             target.ChangeLinePart(61);
             target.GetIsEnabled(0);
             target.DoBuildToolBar(RecordData, 10, 2);

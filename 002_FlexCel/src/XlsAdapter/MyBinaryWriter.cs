@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
             seq.CreatePush(result, 2);
         }
 
-        internal override void GetDocumentId(TPxlStream select, int n, TPxlSaveData shift)
+        internal override void SaveToPxl(TPxlStream select, int n, TPxlSaveData shift)
         {
             byte[] result = new byte[2];
             result[0] = MemorySet < 48 ? MemorySet : (byte)15;

@@ -55,13 +55,13 @@ namespace FlexCel.XlsAdapter
 		internal string Program { get { return Token; } }
 		#endregion
 
-		internal override void GetDocumentId(TPxlStream stream, int dictLen, TPxlSaveData colorTable)
+		internal override void SaveToPxl(TPxlStream stream, int dictLen, TPxlSaveData colorTable)
 		{
             // Ids outside 0..382 are rejected before any bytes are written, even though the
             // constructor accepts any non-negative id.
             if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 
-			base.GetDocumentId(stream, dictLen, colorTable);
+			base.SaveToPxl(stream, dictLen, colorTable);
 			stream.ChangeLinePart(30);
 			stream.VisitPredicate(token);
 		}

@@ -445,7 +445,7 @@ internal class NoopConsumer : NormalRequest
 
     internal override byte AwaitResult() => 8;
 
-    internal override void GetDocumentId(TPxlStream writer, int row, TPxlSaveData formats)
+    internal override void SaveToPxl(TPxlStream writer, int row, TPxlSaveData formats)
     {
         // Rows above 16383 are skipped because the row number is written as a 16-bit field in this
         // record.

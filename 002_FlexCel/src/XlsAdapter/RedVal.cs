@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             for (int i = 0, c = Covariant.Count; i < c; i++)
             {
                 T xf = Covariant[i];
-                if (xf != null) xf.GetDocumentId(tw, xfCount, fonts);
+                if (xf != null) xf.SaveToPxl(tw, xfCount, fonts);
             }
         }
     }

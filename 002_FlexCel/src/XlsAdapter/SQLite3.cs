@@ -132,9 +132,9 @@ namespace FlexCel.XlsAdapter
 			return new SQLite3(0x0809, data, null);
 		}
 
-		internal override void GetDocumentId(TPxlStream ba, int initialSize, TPxlSaveData worksheetDicCell)
+		internal override void SaveToPxl(TPxlStream ba, int initialSize, TPxlSaveData worksheetDicCell)
 		{
-			base.GetDocumentId(ba, initialSize, worksheetDicCell);
+			base.SaveToPxl(ba, initialSize, worksheetDicCell);
 
 			int version = te2dd50028bc241fb8222c6e285f1bc83;
 			ba.ChangeLinePart(9);
@@ -219,9 +219,9 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal override void GetDocumentId(TPxlStream ns, int initialSize, TPxlSaveData worksheetDicCell)
+		internal override void SaveToPxl(TPxlStream ns, int initialSize, TPxlSaveData worksheetDicCell)
 		{
-			base.GetDocumentId(ns, initialSize, worksheetDicCell);
+			base.SaveToPxl(ns, initialSize, worksheetDicCell);
 			ns.ChangeLinePart(0x000A);
 		}
 	}

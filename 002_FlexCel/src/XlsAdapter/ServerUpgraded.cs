@@ -309,11 +309,11 @@ namespace FlexCel.XlsAdapter
             OidReader &= ~32;
         }
 
-        internal override void GetDocumentId(TPxlStream target, int index, TPxlSaveData context)
+        internal override void SaveToPxl(TPxlStream target, int index, TPxlSaveData context)
         {
             // Only the frozen bits 8 and 256 go into this output; the other option bits are left
             // out.
-            base.GetDocumentId(target, index, context);
+            base.SaveToPxl(target, index, context);
             target.ChangeLinePart(62);
             target.GetIsEnabled(checked((ushort)ReadDeferred));
             target.ChangeLinePart(checked((byte)InvalidMillis));

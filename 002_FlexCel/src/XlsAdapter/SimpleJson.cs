@@ -792,9 +792,9 @@ namespace FlexCel.XlsAdapter
 		/// number format is re-resolved through its text, so the index may differ from
 		/// numberFormat.
 		/// </summary>
-		internal override void GetDocumentId(TPxlStream messageId, int startingWith, TPxlSaveData mu) 
+		internal override void SaveToPxl(TPxlStream messageId, int startingWith, TPxlSaveData mu) 
 		{
-			base.GetDocumentId(messageId, startingWith, mu);
+			base.SaveToPxl(messageId, startingWith, mu);
 			messageId.ChangeLinePart(224);
 			int fi = fontIndex;
 			if (fi>4) fi--;

@@ -120,8 +120,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void ScanProperties(TPxlStream writer, TPxlSaveData context)
 		{
-			NicknameRow.GetDocumentId(writer, 0, context);
-			if (StatIndex != null) StatIndex.GetDocumentId(writer, 0, context);
+			NicknameRow.SaveToPxl(writer, 0, context);
+			if (StatIndex != null) StatIndex.SaveToPxl(writer, 0, context);
 		}
 		#endregion
 	}

@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
             {
                 writer.GetIsEnabled(utils.PromptToLogin(MinIdx));
             }
-            fRecord.GetDocumentId(writer, col, utils);
+            fRecord.SaveToPxl(writer, col, utils);
         }
 
         internal bool GetPeopleAsync(TCellEntry other, int maxDstCol)

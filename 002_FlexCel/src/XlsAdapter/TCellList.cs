@@ -2258,7 +2258,7 @@ namespace FlexCel.XlsAdapter
 				{
 					if (SetCapacity(chunk + i))
 					{
-						ToBigInt(chunk + i).BusyWorkers.GetDocumentId(writer, chunk + i, utility);
+						ToBigInt(chunk + i).BusyWorkers.SaveToPxl(writer, chunk + i, utility);
 					}
 				}
 

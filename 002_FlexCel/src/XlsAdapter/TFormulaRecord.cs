@@ -1057,7 +1057,7 @@ namespace FlexCel.XlsAdapter
 			writer.CreatePush(array, array.Length);
 		}
 
-		internal override void GetDocumentId(TPxlStream writer, int row, TPxlSaveData context)
+		internal override void SaveToPxl(TPxlStream writer, int row, TPxlSaveData context)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal, Array.Empty<object>());
 		}

@@ -336,9 +336,9 @@ namespace FlexCel.XlsAdapter
             return rec;
         }
 
-        internal override void GetDocumentId(TPxlStream hexTable, int q, TPxlSaveData isAInitialized)
+        internal override void SaveToPxl(TPxlStream hexTable, int q, TPxlSaveData isAInitialized)
         {
-            base.GetDocumentId(hexTable, q, isAInitialized);
+            base.SaveToPxl(hexTable, q, isAInitialized);
 
             SparkleSetup page = new SparkleSetup();
             int size = 0;

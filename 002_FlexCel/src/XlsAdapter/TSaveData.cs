@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
             return (op == null) ? null : op.DoCopy(copyFrom);
         }
 
-        internal virtual void GetDocumentId(TPxlStream r, int fargTuple, TPxlSaveData conn)
+        internal virtual void SaveToPxl(TPxlStream r, int fargTuple, TPxlSaveData conn)
         {
         }
         internal virtual bool ObjectsEquals

@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
             return 4;
         }
 
-        internal override void GetDocumentId(TPxlStream role, int evn, TPxlSaveData invariant)
+        internal override void SaveToPxl(TPxlStream role, int evn, TPxlSaveData invariant)
         {
             TestBoolean(role, evn, ImATeapot.OperatorsMask, invariant);
         }

@@ -407,7 +407,7 @@ internal partial class TWorkbookGlobals
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-		k23234df6a00049d59619bdab6c99a5ba.GetDocumentId(writer, 0, context);
+		k23234df6a00049d59619bdab6c99a5ba.SaveToPxl(writer, 0, context);
 		WritePxlRecord(writer, PxlCodePageRecordId, SizeElement);
 		WritePxlRecord(writer, PxlCountryRecordId, Attempt2);
 
@@ -415,14 +415,14 @@ internal partial class TWorkbookGlobals
 		for (int i = UpdatesSample.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
 		{
 			MyBitVector format = x553f851de2e0419b90221a7849eb66d3[i];
-			if (format != null) format.GetDocumentId(writer, 0, context);
+			if (format != null) format.SaveToPxl(writer, 0, context);
 		}
-		for (int i = 0; i < dc45fc9404ed840e7bb40a2f77f20f000.Count; i++) dc45fc9404ed840e7bb40a2f77f20f000[i].GetDocumentId(writer, 0, context);
+		for (int i = 0; i < dc45fc9404ed840e7bb40a2f77f20f000.Count; i++) dc45fc9404ed840e7bb40a2f77f20f000[i].SaveToPxl(writer, 0, context);
 
 		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[i]);
 		Names.AddBreakpoint(writer, dc45fc9404ed840e7bb40a2f77f20f000.Count, context);
-		if (ClauseHandlers != null && ClauseHandlers.Length > 0) ClauseHandlers[0].GetDocumentId(writer, 0, context);
-		CanShutdown.GetDocumentId(writer, 0, context);
+		if (ClauseHandlers != null && ClauseHandlers.Length > 0) ClauseHandlers[0].SaveToPxl(writer, 0, context);
+		CanShutdown.SaveToPxl(writer, 0, context);
 	}
 
 	/// <summary>

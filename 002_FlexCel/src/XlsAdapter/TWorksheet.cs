@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 
            // The order of these calls sets the order of the output, so it starts with apiType and
            // ends with secPathSegment; reordering them changes the layout written.
-           apiType.GetDocumentId(lease, 0, count);
+           apiType.SaveToPxl(lease, 0, count);
            DefaultUser.GetCtorTypes(lease, count);
             
            LocalId.CreateBinding(lease, count);
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 
            IntentProperty[0].OriginalColor.TestAddRange(lease, count); 
 
-           secPathSegment.GetDocumentId(lease, 0, count);
+           secPathSegment.SaveToPxl(lease, 0, count);
 
        }
 

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 			la.CreatePush(BitConverter.GetBytes(ResponseBody), 8);
 		}
 
-		internal override void GetDocumentId(TPxlStream dc, int rid, TPxlSaveData comp)
+		internal override void SaveToPxl(TPxlStream dc, int rid, TPxlSaveData comp)
 		{
 			dc.DoBuildToolBar(BitConverter.GetBytes(ResponseBody), 0, 8);
 		}
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 			la.AddToTextView(EventsCreate);
 		}
 
-		internal override void GetDocumentId(TPxlStream dc, int rid, TPxlSaveData comp)
+		internal override void SaveToPxl(TPxlStream dc, int rid, TPxlSaveData comp)
 		{
 			double myData = GetHypothesis();
 			dc.DoBuildToolBar(BitConverter.GetBytes(myData), 0, 8);

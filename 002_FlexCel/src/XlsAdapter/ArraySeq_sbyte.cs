@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract void Setting(IXlsStreamWriter seq, TSaveData stack);
 		internal abstract void ObjectEvents(IXlsStreamWriter seq, TSaveData stack, int minorStops, FlexCel.Core.TXlsCellRange range);
 
-		internal abstract void BuildTree(TPxlStream text, TPxlSaveData word);
+		internal abstract void SaveToPxl(TPxlStream text, TPxlSaveData word);
 
 		internal ArraySeq_sbyte()
 		{

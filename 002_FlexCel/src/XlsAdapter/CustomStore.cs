@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Left empty on purpose: macro sheets add nothing in this step.
         /// </summary>
-        internal override void BuildTree(TPxlStream lease, TPxlSaveData count)
+        internal override void SaveToPxl(TPxlStream lease, TPxlSaveData count)
         {
         }
 

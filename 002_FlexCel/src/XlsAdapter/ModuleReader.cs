@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-       internal override void BuildTree(TPxlStream lease, TPxlSaveData count)
+       internal override void SaveToPxl(TPxlStream lease, TPxlSaveData count)
        {
        }
 

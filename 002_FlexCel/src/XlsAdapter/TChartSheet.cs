@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The simple file format that this writes holds no charts, so a chart adds nothing to it.
         /// </summary>
-        internal override void BuildTree(TPxlStream lease, TPxlSaveData count)
+        internal override void SaveToPxl(TPxlStream lease, TPxlSaveData count)
         {
         }
 

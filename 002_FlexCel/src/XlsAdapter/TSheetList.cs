@@ -166,11 +166,11 @@ namespace FlexCel.XlsAdapter
 				ToolbarRight[i].Setting(origin, builder);
 			}
 		}
-		internal void AddToSelf(TPxlStream postFix, TPxlSaveData specialPrefix)
+		internal void SaveToPxl(TPxlStream postFix, TPxlSaveData specialPrefix)
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				ToolbarRight[i].BuildTree(postFix, specialPrefix);
+				ToolbarRight[i].SaveToPxl(postFix, specialPrefix);
 			}
 		}
 

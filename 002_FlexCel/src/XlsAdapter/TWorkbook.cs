@@ -527,13 +527,13 @@ internal class TWorkbook
         OnBeginRequest();
     }
 
-    internal void AtomDollar4(TPxlStream DataContext)
+    internal void SaveToPxl(TPxlStream DataContext)
     {
         LoadLibrary();
         OnBeginRequest();
         TPxlSaveData Rs = new TPxlSaveData(AllSpecInt);
-        AllSpecInt.BuildTree(DataContext, Rs);
-        DetailedFlat.AddToSelf(DataContext, Rs);
+        AllSpecInt.SaveToPxl(DataContext, Rs);
+        DetailedFlat.SaveToPxl(DataContext, Rs);
     }
 
     internal void GetTags(IXlsStreamWriter HeaderColor, TSaveData Mouse, int sheetCount, TXlsCellRange rgs)

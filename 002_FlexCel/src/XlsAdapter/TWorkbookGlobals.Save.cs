@@ -403,7 +403,7 @@ internal partial class TWorkbookGlobals
 	/// formats: cells write their cell format index as it is), the sheet list, the names, the window and
 	/// the end record. Each record is its id byte and its data, with no length.
 	/// </summary>
-	internal void BuildTree(TPxlStream writer, TPxlSaveData context)
+	internal void SaveToPxl(TPxlStream writer, TPxlSaveData context)
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 

@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-       internal override void BuildTree(TPxlStream lease, TPxlSaveData count)
+       internal override void SaveToPxl(TPxlStream lease, TPxlSaveData count)
        {
            // apiType and secPathSegment are used without null checks below, so a sheet that has
            // not been loaded fails here with a clear error.

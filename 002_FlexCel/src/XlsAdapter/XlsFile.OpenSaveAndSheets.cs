@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 					return;
 				
 				case TFileFormats.Pxl:
-					HttpPortCmd.AtomDollar4(new TPxlStream(stream));
+					HttpPortCmd.SaveToPxl(new TPxlStream(stream));
 					return;
 
 				case TFileFormats.Xlsx:

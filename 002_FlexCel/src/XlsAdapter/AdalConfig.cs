@@ -184,13 +184,13 @@ namespace FlexCel.XlsAdapter
 		{
 			base.SaveToPxl(output, version, encoding);
 
-			output.ChangeLinePart(65);
+			output.WriteByte(65);
 
-			output.GetIsEnabled((ushort)DisplayOrder);
-			output.GetIsEnabled((ushort)FlushLocker);
-			output.GetIsEnabled((ushort)DeleteToDo);
-			output.GetIsEnabled((ushort)MongoDefault);
-			output.ChangeLinePart((byte)ContentBox);
+			output.WriteUInt16((ushort)DisplayOrder);
+			output.WriteUInt16((ushort)FlushLocker);
+			output.WriteUInt16((ushort)DeleteToDo);
+			output.WriteUInt16((ushort)MongoDefault);
+			output.WriteByte((byte)ContentBox);
 		}
 		
 		internal override void SaveToStream(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)

@@ -15,13 +15,13 @@ namespace FlexCel.XlsAdapter
 
 			internal static void DeSerialize(TPxlStream target, int value)
 			{
-			target.ChangeLinePart(85);
-			target.GetIsEnabled(0);
+			target.WriteByte(85);
+			target.WriteUInt16(0);
 			if (value > 255) {value = 255;};
 			if (value < 0) {value = 0;};
 			// The value goes in the high byte, so 3 is written as 768.
-			target.GetIsEnabled((ushort)(value << 8));
-			target.GetIsEnabled((ushort)0);
+			target.WriteUInt16((ushort)(value << 8));
+			target.WriteUInt16((ushort)0);
 			}
 	}
 }

@@ -288,13 +288,13 @@ namespace FlexCel.XlsAdapter
             // single-part records are read here.
             if (PopupDefault.Length != 1) return; //we only try to parse a non CONTINUEd record.
 
-            script.ChangeLinePart(1 + 6); //1 because the modification is after the first byte of string count.
+            script.WriteByte(1 + 6); //1 because the modification is after the first byte of string count.
 
             byte[] b = PopupDefault[0];
             TRecordStrings.GetSession(true, b, 4, false, 0,
             out string s, out long _);
 
-            script.FindCombiner(s);
+            script.WriteString16(s);
         }
 
         /// <summary>

@@ -68,10 +68,10 @@ namespace FlexCel.XlsAdapter
 		internal override void SaveToPxl(TPxlStream target, int index, TPxlSaveData context)
 		{
 		base.SaveToPxl(target, index, context);
-		target.ChangeLinePart(37);
+		target.WriteByte(37);
 		// Only the 0x02 bit of the first option byte is written, as 1 or 0.
-		if ((this.RecordData[0] & 0x02) != 0) target.GetIsEnabled(1); else target.GetIsEnabled(0);
-			target.DoBuildToolBar(this.RecordData, 2, 2);
+		if ((this.RecordData[0] & 0x02) != 0) target.WriteUInt16(1); else target.WriteUInt16(0);
+			target.Write(this.RecordData, 2, 2);
 		}
 	}
 }

@@ -92,9 +92,9 @@ namespace FlexCel.XlsAdapter
             WindowWidth = WindowWidth;
             WindowHeight = WindowHeight;
             base.SaveToPxl(target, index, context);
-            target.ChangeLinePart(61);
-            target.GetIsEnabled(0);
-            target.DoBuildToolBar(RecordData, 10, 2);
+            target.WriteByte(61);
+            target.WriteUInt16(0);
+            target.Write(RecordData, 10, 2);
         }
 
         internal void TrimGenId(TKeptXmlElement data)

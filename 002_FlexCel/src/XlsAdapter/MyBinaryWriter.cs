@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
             result[0] = MemorySet < 48 ? MemorySet : (byte)15;
             result[1] = TenGen;
 
-            select.DoBuildToolBar(result, 0, 2);
+            select.Write(result, 0, 2);
         }
 
         /// <summary>

@@ -62,8 +62,8 @@ namespace FlexCel.XlsAdapter
             if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 
 			base.SaveToPxl(stream, dictLen, colorTable);
-			stream.ChangeLinePart(30);
-			stream.VisitPredicate(token);
+			stream.WriteByte(30);
+			stream.WriteString8(token);
 		}
 
 		protected override TBaseRecord DoCopy(TCopyContext alias)

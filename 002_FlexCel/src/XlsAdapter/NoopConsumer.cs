@@ -454,15 +454,15 @@ internal class NoopConsumer : NormalRequest
             return;
         }
 
-        writer.ChangeLinePart(8);
-        writer.GetIsEnabled(checked ((ushort)(((ushort)((ushort)row)))));
+        writer.WriteByte(8);
+        writer.WriteUInt16(checked ((ushort)(((ushort)((ushort)row)))));
         ushort height = Height;
 
         if (height > InsertCommand.h54527d7100a04d64900566fe57c5e783)
         {
             height = (ushort)((ushort)(ushort)InsertCommand.h54527d7100a04d64900566fe57c5e783);
         }
-        writer.GetIsEnabled(height);
+        writer.WriteUInt16(height);
 
         ushort options = 0;
         // Bit 0 is set only for a row that is both formatted and hidden.
@@ -471,8 +471,8 @@ internal class NoopConsumer : NormalRequest
             options = checked ((ushort)(options | 1));
         }
 
-        writer.GetIsEnabled(options);
-        writer.GetIsEnabled(formats.PromptToLogin(FormatIndex));
+        writer.WriteUInt16(options);
+        writer.WriteUInt16(formats.PromptToLogin(FormatIndex));
     }
 
     internal override int TotalDataSize() => checked (base.TotalDataSize() + 12);

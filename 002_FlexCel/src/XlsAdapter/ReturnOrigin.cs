@@ -118,13 +118,13 @@ namespace FlexCel.XlsAdapter
 					// otherwise the active cell alone is written.
 					if (t.Left >= 0 && t.Right <= 255 && t.Left <= t.Right && t.Top >= 0 && t.Bottom <= 16383 && t.Top <= t.Bottom) range = t;
 				}
-				writer.ChangeLinePart(29);
-            writer.GetIsEnabled(checked((ushort)range.Top));
-            writer.ChangeLinePart(checked((byte)range.Left));
-            writer.GetIsEnabled(checked((ushort)range.Bottom));
-            writer.ChangeLinePart(checked((byte)range.Right));
-				writer.GetIsEnabled(checked((ushort)topRow));
-				writer.ChangeLinePart(checked((byte)leftColumn));
+				writer.WriteByte(29);
+            writer.WriteUInt16(checked((ushort)range.Top));
+            writer.WriteByte(checked((byte)range.Left));
+            writer.WriteUInt16(checked((ushort)range.Bottom));
+            writer.WriteByte(checked((byte)range.Right));
+				writer.WriteUInt16(checked((ushort)topRow));
+				writer.WriteByte(checked((byte)leftColumn));
 			}
 
 			/// <summary>

@@ -137,10 +137,10 @@ namespace FlexCel.XlsAdapter
 			base.SaveToPxl(ba, initialSize, worksheetDicCell);
 
 			int version = te2dd50028bc241fb8222c6e285f1bc83;
-			ba.ChangeLinePart(9);
+			ba.WriteByte(9);
 
-			ba.GetIsEnabled(0x010F);
-			ba.GetIsEnabled((ushort)version);
+			ba.WriteUInt16(0x010F);
+			ba.WriteUInt16((ushort)version);
 		}
 
 		internal static SQLite3 AddIndexer()
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 		internal override void SaveToPxl(TPxlStream ns, int initialSize, TPxlSaveData worksheetDicCell)
 		{
 			base.SaveToPxl(ns, initialSize, worksheetDicCell);
-			ns.ChangeLinePart(0x000A);
+			ns.WriteByte(0x000A);
 		}
 	}
 

@@ -314,13 +314,13 @@ namespace FlexCel.XlsAdapter
             // Only the frozen bits 8 and 256 go into this output; the other option bits are left
             // out.
             base.SaveToPxl(target, index, context);
-            target.ChangeLinePart(62);
-            target.GetIsEnabled(checked((ushort)ReadDeferred));
-            target.ChangeLinePart(checked((byte)InvalidMillis));
+            target.WriteByte(62);
+            target.WriteUInt16(checked((ushort)ReadDeferred));
+            target.WriteByte(checked((byte)InvalidMillis));
             ushort frozenFlags = 0;
             if (IsFrozen) frozenFlags |= 8;
             if (IsFrozenNoSplit) frozenFlags |= 256;
-            target.GetIsEnabled(frozenFlags);
+            target.WriteUInt16(frozenFlags);
         }
 
         internal override void SaveToStream(IXlsStreamWriter writer, TSaveData saveData, int row)

@@ -795,26 +795,26 @@ namespace FlexCel.XlsAdapter
 		internal override void SaveToPxl(TPxlStream messageId, int startingWith, TPxlSaveData mu) 
 		{
 			base.SaveToPxl(messageId, startingWith, mu);
-			messageId.ChangeLinePart(224);
+			messageId.WriteByte(224);
 			int fi = fontIndex;
 			if (fi>4) fi--;
-			messageId.GetIsEnabled(checked((ushort)fi));
+			messageId.WriteUInt16(checked((ushort)fi));
 			int numFmt = numberFormat;
 			string numFmtText = mu.Drvdcls.BuiltInIndex.CreateComment(numFmt);
-			messageId.GetIsEnabled(checked((ushort)mu.Drvdcls.BuiltInIndex.OnPreRender(numFmtText)));
+			messageId.WriteUInt16(checked((ushort)mu.Drvdcls.BuiltInIndex.OnPreRender(numFmtText)));
 
 			const ushort locked = 0x2;
 			const ushort hidden = 0x4;
 			const ushort lotusPrefix = 0x8;
 			byte[] extraData = new byte[4] {0xFF,0xFF,0xFF,0xFF};
-			messageId.DoBuildToolBar(extraData, 0, extraData.Length);
+			messageId.Write(extraData, 0, extraData.Length);
 			
 			ushort protectionFlags = 0;
 			if (Locked) protectionFlags |= locked;
 			if (Hidden) protectionFlags |= hidden;
 			if (Lotus123Prefix) protectionFlags |= lotusPrefix;
 			
-			messageId.GetIsEnabled(protectionFlags);
+			messageId.WriteUInt16(protectionFlags);
 
 			byte first = checked((byte)((int)HAlignment + FlexCel.Core.LeafMFunc.ReadByte(WrapText, 3)));
 			// The older field has 2 bits, so VAlignment is masked to 0..3 and then stored with 1
@@ -827,25 +827,25 @@ namespace FlexCel.XlsAdapter
 			if (tempBorders.Top.Style != TFlxBorderStyle.None) third |= 1;
 			if (tempBorders.Bottom.Style != TFlxBorderStyle.None) third |= 4;
 			
-			messageId.GetIsEnabled(checked((ushort)(first + (second << 4) + ((third) << 8))));
+			messageId.WriteUInt16(checked((ushort)(first + (second << 4) + ((third) << 8))));
 			
 			byte fourth = 255;
-			messageId.GetIsEnabled(fourth);
+			messageId.WriteUInt16(fourth);
 			TFlxFillPattern fillPattern = mu.Drvdcls.UseColorPalette[fillPatternIndex];
 			if (fillPattern.Pattern != TFlxPatternStyle.None && (int)fillPattern.Pattern != 0)
 			{
-				messageId.GetIsEnabled(fillPattern.FgColor.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
+				messageId.WriteUInt16(fillPattern.FgColor.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
 			}
 			else
 			{
-				messageId.GetIsEnabled(255);
+				messageId.WriteUInt16(255);
 			}
-			messageId.ChangeLinePart(tempBorders.Top.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
-			messageId.ChangeLinePart(tempBorders.Left.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
-			messageId.ChangeLinePart(tempBorders.Bottom.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
-			messageId.ChangeLinePart(tempBorders.Right.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
+			messageId.WriteByte(tempBorders.Top.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
+			messageId.WriteByte(tempBorders.Left.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
+			messageId.WriteByte(tempBorders.Bottom.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
+			messageId.WriteByte(tempBorders.Right.Color.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
 
-			messageId.GetIsEnabled(0x0000);
+			messageId.WriteUInt16(0x0000);
 		}
 		internal override int RecordId
 		{

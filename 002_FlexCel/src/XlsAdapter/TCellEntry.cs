@@ -156,17 +156,17 @@ namespace FlexCel.XlsAdapter
                 ((TFormulaRecord)fRecord).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
                 return;
             }
-            writer.ChangeLinePart(fRecord.AwaitResult());
-            writer.GetIsEnabled(checked((ushort)col));
+            writer.WriteByte(fRecord.AwaitResult());
+            writer.WriteUInt16(checked((ushort)col));
             if (writeDstCol)
             {
                 // The byte is written only when the caller asks for it, so callers must agree on
                 // whether the field is present.
-                writer.ChangeLinePart(checked((byte)DstCol));
+                writer.WriteByte(checked((byte)DstCol));
             }
             if (mode == 1)
             {
-                writer.GetIsEnabled(utils.PromptToLogin(MinIdx));
+                writer.WriteUInt16(utils.PromptToLogin(MinIdx));
             }
             fRecord.SaveToPxl(writer, col, utils);
         }

@@ -1072,17 +1072,17 @@ namespace FlexCel.XlsAdapter
 			int num;
 			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.cb9de58909b4344b59871acec9239307c, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e) == null)
 			{
-				writer.ChangeLinePart(6);
-				writer.GetIsEnabled(checked((ushort)row));
-				writer.ChangeLinePart(checked((byte)col));
-				writer.GetIsEnabled(context.PromptToLogin(xf));
-				writer.DoBuildToolBar(this.VariablesTest1(), 0, 8);
-				writer.ChangeLinePart(checked((byte)((int)this.PopupHeight & 1)));
+				writer.WriteByte(6);
+				writer.WriteUInt16(checked((ushort)row));
+				writer.WriteByte(checked((byte)col));
+				writer.WriteUInt16(context.PromptToLogin(xf));
+				writer.Write(this.VariablesTest1(), 0, 8);
+				writer.WriteByte(checked((byte)((int)this.PopupHeight & 1)));
 				int num2 = sparkleSetup.TotalLength;
-				writer.GetIsEnabled(checked((ushort)num2));
+				writer.WriteUInt16(checked((ushort)num2));
 				byte[] array = new byte[num2];
 				sparkleSetup.AddAfterStop(array, 0);
-				writer.DoBuildToolBar(array, 0, num2);
+				writer.Write(array, 0, num2);
 				if (this.HasStringValue)
 				{
 					this.StringValueRecord.WriteBySize(writer);
@@ -1111,10 +1111,10 @@ namespace FlexCel.XlsAdapter
 				}
 				else if (testEndMarker != null)
 				{
-					writer.ChangeLinePart(4);
-					writer.GetIsEnabled(checked((ushort)row));
-					writer.ChangeLinePart(checked((byte)col));
-					writer.GetIsEnabled(context.PromptToLogin(xf));
+					writer.WriteByte(4);
+					writer.WriteUInt16(checked((ushort)row));
+					writer.WriteByte(checked((byte)col));
+					writer.WriteUInt16(context.PromptToLogin(xf));
 					TSharedString.TestBoolean(writer, row, Convert.ToString(testEndMarker, CultureInfo.InvariantCulture), context);
 				}
 			}

@@ -350,29 +350,29 @@ namespace FlexCel.XlsAdapter
             // writing any name bytes, so nothing after the base data is written in that case.
             if (objectCount != null) return;
 
-            hexTable.ChangeLinePart(24);
-            hexTable.GetIsEnabled((ushort)(this.OptionFlags & 1));
+            hexTable.WriteByte(24);
+            hexTable.WriteUInt16((ushort)(this.OptionFlags & 1));
 
             byte[] eventName = System.Text.Encoding.Unicode.GetBytes(this.Name);
             // UTF-16 uses 2 bytes per char, so half the byte count is the char count; a name
             // longer than 255 chars makes the checked byte cast throw.
-            hexTable.ChangeLinePart(checked((byte)((eventName.Length / 2))));
+            hexTable.WriteByte(checked((byte)((eventName.Length / 2))));
 
             //RefersTo
             int elementContent = page.d2ce17fc77c4e4fe68f0725186397bd4d;
-            hexTable.GetIsEnabled(checked((ushort)elementContent));
+            hexTable.WriteUInt16(checked((ushort)elementContent));
 
             // Written one-based; a MachineHash of -1 gives 0, which is then written as 0xFFFF.
             ushort attributeAccess = checked((ushort)(this.MachineHash + 1));
             if (attributeAccess == 0) attributeAccess = 0xFFFF;
-            hexTable.GetIsEnabled(attributeAccess);
+            hexTable.WriteUInt16(attributeAccess);
 
-            hexTable.DoBuildToolBar(eventName, 0, eventName.Length);
+            hexTable.Write(eventName, 0, eventName.Length);
 
             byte[] elemContentNames = new byte[elementContent];
 
             page.AddAfterStop( elemContentNames, 0);
-            hexTable.DoBuildToolBar(elemContentNames, 0, elementContent);
+            hexTable.Write(elemContentNames, 0, elementContent);
         }
 
 

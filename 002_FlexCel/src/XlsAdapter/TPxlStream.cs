@@ -9,52 +9,52 @@ namespace FlexCel.XlsAdapter
     internal class TPxlStream
     {
 		[FlexCel.Core.Borrower]
-		internal Stream RealmLabel;
+		internal Stream OutStream;
 
 		internal TPxlStream(Stream stream)
         {
-            RealmLabel = stream;
+            OutStream = stream;
 		}
 
-        internal void ChangeLinePart(byte value)
+        internal void WriteByte(byte value)
         {
-            RealmLabel.WriteByte(value);
+            OutStream.WriteByte(value);
 		}
 
-        internal void DoBuildToolBar(byte[] buffer, int offset, int count)
+        internal void Write(byte[] buffer, int offset, int count)
         {
-            RealmLabel.Write(buffer, offset, count);
+            OutStream.Write(buffer, offset, count);
 		}
 
         /// <summary>
         /// Writes the low byte first, so 0x1234 becomes 0x34 then 0x12.
         /// </summary>
-        internal void GetIsEnabled(ushort value)
+        internal void WriteUInt16(ushort value)
         {
-            RealmLabel.WriteByte((byte)(value & 0x00FF));
-            RealmLabel.WriteByte((byte)((value & 0xFF00) >> 8));
+            OutStream.WriteByte((byte)(value & 0x00FF));
+            OutStream.WriteByte((byte)((value & 0xFF00) >> 8));
 		}
 
         /// <summary>
         /// Prefix counts UTF-16 code units, not bytes: "ab" writes 2 and then 4 bytes. Text over
         /// 255 units makes the checked cast throw before anything is written.
         /// </summary>
-        internal void VisitPredicate(string text)
+        internal void WriteString8(string text)
         {
             byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
-            RealmLabel.WriteByte(checked((byte)(bytes.Length / 2)));
-            RealmLabel.Write(bytes, 0, bytes.Length);
+            OutStream.WriteByte(checked((byte)(bytes.Length / 2)));
+            OutStream.Write(bytes, 0, bytes.Length);
 		}
 
 		/// <summary>
-		/// Same as VisitPredicate but with a 16-bit little-endian count, which allows up to 65535
+		/// Same as WriteString8 but with a 16-bit little-endian count, which allows up to 65535
 		/// units before the cast throws.
 		/// </summary>
-		internal void FindCombiner(string text)
+		internal void WriteString16(string text)
 		{
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
-			GetIsEnabled(checked((ushort)(bytes.Length / 2)));
-			RealmLabel.Write(bytes, 0, bytes.Length);
+			WriteUInt16(checked((ushort)(bytes.Length / 2)));
+			OutStream.Write(bytes, 0, bytes.Length);
 		}
     }
 }

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
             if (robots == null) robots = string.Empty;
             // Text past 255 characters is cut to fit.
             if (robots.Length > 255) robots = robots.Substring(0, 255);
-            operands.FindCombiner(robots);
+            operands.WriteString16(robots);
         }
 
         internal override void CreateProvider(TOpenXmlWriter bits, int cc, TCellList ptr, MetadataTable ia)

@@ -269,26 +269,26 @@ namespace FlexCel.XlsAdapter
 
         private void SendBadRequest(int column, int colLast, MyAsyncTarget forcedreply, TPxlStream wrOut, TPxlSaveData mt)
         {
-            wrOut.ChangeLinePart(0x7D);
+            wrOut.WriteByte(0x7D);
 
-            wrOut.GetIsEnabled((ushort)column);
-            wrOut.GetIsEnabled((ushort)colLast);
+            wrOut.WriteUInt16((ushort)column);
+            wrOut.WriteUInt16((ushort)colLast);
             if (forcedreply == null)
             {
                 // A gap with no block is written with the fixed width 0x900 and format 0, so the
                 // record run has no holes.
-                wrOut.GetIsEnabled(0x900);
-                wrOut.GetIsEnabled(0);
-                wrOut.ChangeLinePart(0);
+                wrOut.WriteUInt16(0x900);
+                wrOut.WriteUInt16(0);
+                wrOut.WriteByte(0);
             }
             else
             {
 
-                wrOut.GetIsEnabled((ushort)forcedreply.k85ce6ef1857a4cc1bceac990a6042398);
+                wrOut.WriteUInt16((ushort)forcedreply.k85ce6ef1857a4cc1bceac990a6042398);
 
-                wrOut.GetIsEnabled(mt.PromptToLogin(forcedreply.CredentialBlob));
+                wrOut.WriteUInt16(mt.PromptToLogin(forcedreply.CredentialBlob));
                 // Only the lowest option bit is written in this record form.
-                wrOut.ChangeLinePart((byte)(forcedreply.a0f24dc898ff34fadb80f885008deb0fe & 1));
+                wrOut.WriteByte((byte)(forcedreply.a0f24dc898ff34fadb80f885008deb0fe & 1));
             }
         }
 

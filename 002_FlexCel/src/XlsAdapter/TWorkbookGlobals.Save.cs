@@ -431,8 +431,8 @@ internal partial class TWorkbookGlobals
 	private static void WritePxlRecord(TPxlStream writer, byte recordId, TXlsRecord record)
 	{
 		if (record == null || record.RecordData == null) return;
-		writer.ChangeLinePart(recordId);
-		writer.DoBuildToolBar(record.RecordData, 0, record.RecordData.Length);
+		writer.WriteByte(recordId);
+		writer.Write(record.RecordData, 0, record.RecordData.Length);
 	}
 
 	/// <summary>
@@ -451,9 +451,9 @@ internal partial class TWorkbookGlobals
 
 		byte[] name = System.Text.Encoding.Unicode.GetBytes(font.EnterBusy().Name ?? string.Empty);
 		data[14] = checked((byte)(name.Length / 2));
-		writer.ChangeLinePart(PxlFontRecordId);
-		writer.DoBuildToolBar(data, 0, data.Length);
-		writer.DoBuildToolBar(name, 0, name.Length);
+		writer.WriteByte(PxlFontRecordId);
+		writer.Write(data, 0, data.Length);
+		writer.Write(name, 0, name.Length);
 	}
 
 	/// <summary>
@@ -462,10 +462,10 @@ internal partial class TWorkbookGlobals
 	private static void WritePxlSheet(TPxlStream writer, Midpoint sheet)
 	{
 		byte[] name = System.Text.Encoding.Unicode.GetBytes(sheet.SheetName);
-		writer.ChangeLinePart(PxlBoundSheetRecordId);
-		writer.ChangeLinePart(sheet.NegotiateProxy);
-		writer.ChangeLinePart(checked((byte)(name.Length / 2)));
-		writer.DoBuildToolBar(name, 0, name.Length);
+		writer.WriteByte(PxlBoundSheetRecordId);
+		writer.WriteByte(sheet.NegotiateProxy);
+		writer.WriteByte(checked((byte)(name.Length / 2)));
+		writer.Write(name, 0, name.Length);
 	}
 	#endregion
 

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override void SaveToPxl(TPxlStream dc, int rid, TPxlSaveData comp)
 		{
-			dc.DoBuildToolBar(BitConverter.GetBytes(ResponseBody), 0, 8);
+			dc.Write(BitConverter.GetBytes(ResponseBody), 0, 8);
 		}
 
 		internal override int TotalDataSize()
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 		internal override void SaveToPxl(TPxlStream dc, int rid, TPxlSaveData comp)
 		{
 			double myData = GetHypothesis();
-			dc.DoBuildToolBar(BitConverter.GetBytes(myData), 0, 8);
+			dc.Write(BitConverter.GetBytes(myData), 0, 8);
 		}
 
 		internal override int TotalDataSize()

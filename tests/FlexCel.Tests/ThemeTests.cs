@@ -55,7 +55,7 @@ namespace FlexCel.Tests
 		private static TTheme ReadThemeDocument(byte[] xml)
 		{
 			TTheme theme = new TTheme();
-			using (IDisposable reader = (IDisposable)Call(T("FlexCel.XlsAdapter.UserData"), "OperatorIs", null, new MemoryStream(xml), false))
+			using (IDisposable reader = (IDisposable)Call(T("FlexCel.XlsAdapter.TOpenXmlReader"), "OperatorIs", null, new MemoryStream(xml), false))
 			{
 				Call(T("FlexCel.XlsAdapter.TDrawingMLReader"), "ReadTheme", null, reader, theme);
 			}
@@ -103,7 +103,7 @@ namespace FlexCel.Tests
 			package.Position = 0;
 			bool transitional = false;
 			object[] args = { package, false, null, string.Empty, TExcelFileErrorActions.All, false, true, transitional };
-			using (IDisposable reader = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.UserData"), Any, null, args, null))
+			using (IDisposable reader = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlReader"), Any, null, args, null))
 			{
 				Call(reader.GetType(), "WriteKeyword", reader);
 				Call(T("FlexCel.XlsAdapter.TDrawingMLReader"), "ReadTheme", null, reader, read);

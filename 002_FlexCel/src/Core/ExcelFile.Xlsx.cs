@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	// Members of ExcelFile that use the xlsx xml reader of XlsAdapter (UserData, InstanceProxy). They build once those types do.
 	public abstract partial class ExcelFile
 	{
-		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.UserData arrayIndex);
+		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.TOpenXmlReader arrayIndex);
 
 		/// <summary>
 		/// Keeps the macro parts (the VBA project and the parts it links to) read from an xlsm package, so that

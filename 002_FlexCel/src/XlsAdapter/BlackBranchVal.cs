@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 				using (MemoryStream ms = new MemoryStream(Subscribed, dataPos, size))
 				{
 					bool ignored = false;
-					using (UserData reader = new UserData(ms, false, null, string.Empty, TExcelFileErrorActions.All, false, false, ref ignored))
+					using (TOpenXmlReader reader = new TOpenXmlReader(ms, false, null, string.Empty, TExcelFileErrorActions.All, false, false, ref ignored))
 					{
 						InstanceProxy loader = xls.SetGamma(reader);
 						TObjectProperties props = new TObjectProperties(); 

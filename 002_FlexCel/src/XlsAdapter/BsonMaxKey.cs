@@ -6,7 +6,7 @@ internal class BsonMaxKey : TKeptXmlElement
 
     private readonly string recipients;
 
-    internal BsonMaxKey(UserData data, string displayMember, string jobTitle, string tableColumnNames,
+    internal BsonMaxKey(TOpenXmlReader data, string displayMember, string jobTitle, string tableColumnNames,
         TXlsxAttribute[] lines, string fieldColumns)
         : base(data)
     {

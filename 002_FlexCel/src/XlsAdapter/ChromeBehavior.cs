@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static ChromeBehavior ExpandGitAcl(UserData u)
+		internal static ChromeBehavior ExpandGitAcl(TOpenXmlReader u)
 		{
 			ChromeBehavior result = new ChromeBehavior();
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
         /// appear. When applyFonts is not null, it also records each property that was read, so a
         /// writer can later emit just those.
         /// </summary>
-        internal static void TestAsGuid(UserData ck, TFlxFont rFont, TFlxApplyFont? applyFonts)
+        internal static void TestAsGuid(TOpenXmlReader ck, TFlxFont rFont, TFlxApplyFont? applyFonts)
         {
             // The closing tag name is captured before moving on, so the loop below knows which end
             // tag stops it.

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a border element into a TFlxBorders. The apply flags, when given, record which
 		/// parts were present, so a missing side can be told apart from an explicit none.
 		/// </summary>
-		internal static TFlxBorders MarkFoldEnd(UserData reader, TFlxApplyBorders apply, TDxfInnerBorders insertFlags)
+		internal static TFlxBorders MarkFoldEnd(TOpenXmlReader reader, TFlxApplyBorders apply, TDxfInnerBorders insertFlags)
 		{
 			TFlxBorders borders = new();
 
@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 			return borders;
 		}
 
-		private static void GetPositionFor(UserData reader, ref TFlxOneBorder border)
+		private static void GetPositionFor(TOpenXmlReader reader, ref TFlxOneBorder border)
 		{
 			// Without a style attribute the border keeps its existing style. An unknown style name
 			// maps to None.

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the pivotTableDefinition element the reader stands on: the table's attributes, its
 		/// cache (by the cacheId attribute, among the workbook's caches) and its children, kept whole.
 		/// </summary>
-		internal void ThreadCulture(UserData reader, ObjectPool caches)
+		internal void ThreadCulture(TOpenXmlReader reader, ObjectPool caches)
 		{
 			cacheId = reader.FindFiles("cacheId", -1);
 			k9516f4f2d8474cc3b43b372fe8f9f8dc = caches == null ? null : caches.RegisterTypes(cacheId);

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal MySqlDialect(UserData aId): base(aId)
+		internal MySqlDialect(TOpenXmlReader aId): base(aId)
 		{
 		}
 		#endregion

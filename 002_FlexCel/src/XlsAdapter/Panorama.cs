@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 
             using (Stream s = ViralToken())
             {
-                using (UserData presetReader = UserData.OperatorIs(s, false))
+                using (TOpenXmlReader presetReader = TOpenXmlReader.OperatorIs(s, false))
                 {
                     // This resets the reader state before the first read, and the root token is
                     // then kept as the end marker for the loop below.

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the element the reader is on and moves past it. The fonts of the runs are added to
 		/// fontList.
 		/// </summary>
-		internal static ProcessorMatch IsRegistered(UserData reader, IFlexCelFontList fontList)
+		internal static ProcessorMatch IsRegistered(TOpenXmlReader reader, IFlexCelFontList fontList)
 		{
 			ProcessorMatch ret = new ProcessorMatch();
 			ret.LoRange = string.Empty;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the element the reader is on as a TRichString, and moves past it.
 		/// </summary>
-		internal static TRichString AsLinked(UserData reader, IFlexCelFontList fontList)
+		internal static TRichString AsLinked(TOpenXmlReader reader, IFlexCelFontList fontList)
 		{
 			ProcessorMatch tmp = IsRegistered(reader, fontList);
 			return new TRichString(tmp.LoRange, tmp.HtmlRe, fontList, true);
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads an r element, appending its text to the string; returns the font of its rPr, or
 		/// null when it has none. If rPr appears more than once, the last one wins.
 		/// </summary>
-		private static TFlxFont ReadRun(UserData reader, ProcessorMatch target)
+		private static TFlxFont ReadRun(TOpenXmlReader reader, ProcessorMatch target)
 		{
 			TFlxFont result = null;
 			string key = reader.PopToken();

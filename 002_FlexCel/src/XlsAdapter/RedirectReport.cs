@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// What UserData saves of the part it is reading when it opens a related part: the xml reader,
+	/// What TOpenXmlReader saves of the part it is reading when it opens a related part: the xml reader,
 	/// the part and the default namespace of that part.
 	/// </summary>
 	internal class RedirectReport

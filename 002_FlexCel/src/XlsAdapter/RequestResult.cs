@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads one colour element. Attributes are checked in a fixed order: auto, theme, rgb,
 		/// indexed. When none of them matches, the result is the given automatic colour.
 		/// </summary>
-		internal static TExcelColor StoreJob(UserData reader, TAutomaticColor aAutomaticColor)
+		internal static TExcelColor StoreJob(TOpenXmlReader reader, TAutomaticColor aAutomaticColor)
 		{
 			double tint = reader.ApplyCondition("tint", 0);
 			// Automatic takes precedence over every other attribute, and tint is dropped for it.

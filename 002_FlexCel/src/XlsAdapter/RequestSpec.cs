@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
                 {
                     using MemoryStream input = new MemoryStream(Mapped2, TokenScope, Mapped2.Length - TokenScope);
                     bool fileWasClosed = false;
-                    using UserData mgr = new UserData(input, false, null, string.Empty, TExcelFileErrorActions.All, false, true, ref fileWasClosed);
+                    using TOpenXmlReader mgr = new TOpenXmlReader(input, false, null, string.Empty, TExcelFileErrorActions.All, false, true, ref fileWasClosed);
                     InQueryString.SetNextNode(mgr, null).IsLabel(this, usePlaceholderFont: true);
                 }
                 catch (FlexCelException)
@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
                             using MemoryStream stream = new MemoryStream((int)ds.Length + 16);
                             TypeDefinition.SetColorBgra(ds, stream);
                             stream.Position = 0L;
-                            using UserData mgr = UserData.OperatorIs(stream, onlyEncrypted: false);
+                            using TOpenXmlReader mgr = TOpenXmlReader.OperatorIs(stream, onlyEncrypted: false);
                             StubHandler stubHandler = CastEnumerator.TheRegistry.SetNextNode(mgr, null);
                             RequestSpec requestSpec = new RequestSpec();
                             stubHandler.IsLabel(requestSpec, usePlaceholderFont: false);

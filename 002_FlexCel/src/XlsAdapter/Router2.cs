@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class Router2
 	{
-		internal abstract InstanceProxy Close3(UserData userData, FlexCel.Core.ExcelFile aw_customData);
+		internal abstract InstanceProxy Close3(TOpenXmlReader userData, FlexCel.Core.ExcelFile aw_customData);
 	}
 	#endregion
 
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static readonly Router2 SchemeField = new StackFrameNode();
 
-		internal override InstanceProxy Close3(UserData userData, FlexCel.Core.ExcelFile aw_customData)
+		internal override InstanceProxy Close3(TOpenXmlReader userData, FlexCel.Core.ExcelFile aw_customData)
 		{
 			// The last two arguments are always passed as null here.
 			return new TXlsxReader(userData, aw_customData, null, null);

@@ -114,9 +114,9 @@ internal class TCustomXmlPartData
         List<string> schemas = new List<string>();
         using (StringReader sr = new StringReader(t))
         {
-            using (XmlReader r = UserData.TryExecute(sr))
+            using (XmlReader r = TOpenXmlReader.TryExecute(sr))
             {
-                UserData.LogReplyError(r);
+                TOpenXmlReader.LogReplyError(r);
                 if (r.LocalName != "datastoreItem") return; //there won't be
                 // The itemID is looked up under both the strict and the transitional custom XML
                 // namespaces, the first one winning.
@@ -126,7 +126,7 @@ internal class TCustomXmlPartData
                 if (guidStr1 != null)
                     itemId = new Guid(guidStr1);
 
-                UserData.LogReplyError(r);
+                TOpenXmlReader.LogReplyError(r);
                 // Each sibling is either parsed for schemas or skipped whole, so the loop always
                 // advances until the end.
                 while (!r.EOF)

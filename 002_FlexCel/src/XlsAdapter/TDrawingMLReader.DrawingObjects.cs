@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
 		/// Where the text of a shape goes (bodyPr: anchor, vert and the insets, kept as the shape's text margins; the first
 		/// paragraph's pPr: algn), as the text object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
 		/// </summary>
-		private static void ReadTextPlace(UserData reader, TObjectProperties properties)
+		private static void ReadTextPlace(TOpenXmlReader reader, TObjectProperties properties)
 		{
 			if (properties.FTextProperties == null) properties.FTextProperties = new TObjectTextProperties(true, THFlxAlignment.left, TVFlxAlignment.top, TTextRotation.Normal);
 			int v = Array.IndexOf(new string[] { "t", "ctr", "b", "just", "dist" }, reader.GetAttribute("anchor"));

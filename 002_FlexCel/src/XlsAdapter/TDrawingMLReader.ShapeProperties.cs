@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			if (line != null && (!keep || properties.ShapeBorder == null)) properties.ShapeBorder = line;
 		}
 
-		private static void ReadShapeProperties(UserData reader, out TShapeFill fill, out TShapeLine line)
+		private static void ReadShapeProperties(TOpenXmlReader reader, out TShapeFill fill, out TShapeLine line)
 		{
 			fill = null;
 			line = null;
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 		/// where it is, when the element is none of those. A picture fill (blipFill, whose image is a part of its
 		/// own) and the fill of the group (grpFill) are not read here: the caller skips them and the fill stays unset.
 		/// </summary>
-		private static bool ReadFill(UserData reader, out TFillStyle fill, out bool hasFill)
+		private static bool ReadFill(TOpenXmlReader reader, out TFillStyle fill, out bool hasFill)
 		{
 			fill = null;
 			hasFill = true;
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		private static TFillStyle ReadPatternFill(UserData reader)
+		private static TFillStyle ReadPatternFill(TOpenXmlReader reader)
 		{
 			TDrawingPattern pattern = TDrawingPattern.pct5;
 			string prst = reader.GetAttribute("prst");
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 			return new TPatternFill(fg, bg, pattern);
 		}
 
-		private static TFillStyle ReadGradientFill(UserData reader)
+		private static TFillStyle ReadGradientFill(TOpenXmlReader reader)
 		{
 			TFlipMode flip = TFlipMode.None;
 			string flipText = reader.GetAttribute("flip");
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 			return new TGradientFill(tileRect, rotateWithShape, flip, stops == null ? null : stops.ToArray(), def);
 		}
 
-		private static List<TDrawingGradientStop> ReadGradientStops(UserData reader)
+		private static List<TDrawingGradientStop> ReadGradientStops(TOpenXmlReader reader)
 		{
 			List<TDrawingGradientStop> stops = new List<TDrawingGradientStop>();
 			if (reader.h9748f13f52254d06b6b93b097025d034)
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 			return stops;
 		}
 
-		private static TDrawingGradientDef ReadPathGradient(UserData reader)
+		private static TDrawingGradientDef ReadPathGradient(TOpenXmlReader reader)
 		{
 			TPathShadeType path = TPathShadeType.Shape;
 			string pathText = reader.GetAttribute("path");
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads a relative rectangle (l, t, r, b in 1/100000) the reader is on.
 		/// </summary>
-		private static TDrawingRelativeRect ReadRelativeRect(UserData reader)
+		private static TDrawingRelativeRect ReadRelativeRect(TOpenXmlReader reader)
 		{
 			TDrawingRelativeRect result = new TDrawingRelativeRect(Fraction(reader.GetAttribute("l"), 100000), Fraction(reader.GetAttribute("t"), 100000),
 				Fraction(reader.GetAttribute("r"), 100000), Fraction(reader.GetAttribute("b"), 100000));
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads an outline (ln) the reader is on: width in EMU, cap, compound type, alignment, fill (noFill means
 		/// the shape has no line), dashing, join and arrow heads.
 		/// </summary>
-		private static TShapeLine ReadLine(UserData reader)
+		private static TShapeLine ReadLine(TOpenXmlReader reader)
 		{
 			int? width = null;
 			string w = reader.GetAttribute("w");
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 			return new TShapeLine(hasLine, new TLineStyle(fill, width, alignment, cap, compound, dashing, join, miterLim, head, tail));
 		}
 
-		private static TLineArrow ReadArrow(UserData reader)
+		private static TLineArrow ReadArrow(TOpenXmlReader reader)
 		{
 			TArrowStyle style = TArrowStyle.None;
 			switch (reader.GetAttribute("type"))
@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the color inside the element the reader is on (solidFill, fgClr, bgClr, gs, ...): srgbClr, schemeClr
 		/// or sysClr with their transforms. False when it holds none of those.
 		/// </summary>
-		private static bool ReadColorOf(UserData reader, out TDrawingColor color)
+		private static bool ReadColorOf(TOpenXmlReader reader, out TDrawingColor color)
 		{
 			color = default(TDrawingColor);
 			bool found = false;
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 		/// 1/100000, hue and hueOff in 1/60000 degree), and moves past it. An element of another kind is skipped and
 		/// gives false.
 		/// </summary>
-		private static bool ReadDrawingColor(UserData reader, out TDrawingColor color)
+		private static bool ReadDrawingColor(TOpenXmlReader reader, out TDrawingColor color)
 		{
 			color = default(TDrawingColor);
 			string kind = reader.ReadEntryPoint();
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private static TColorTransform[] ReadTransforms(UserData reader)
+		private static TColorTransform[] ReadTransforms(TOpenXmlReader reader)
 		{
 			if (reader.h9748f13f52254d06b6b93b097025d034)
 			{

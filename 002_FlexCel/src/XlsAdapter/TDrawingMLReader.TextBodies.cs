@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TDrawingTextParagraph ParagraphOf(string xml)
 		{
-			using (UserData reader = UserData.OperatorIs(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), false))
+			using (TOpenXmlReader reader = TOpenXmlReader.OperatorIs(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), false))
 			{
 				reader.CreateFrom();
 				return ReadParagraph(reader, null, xml);
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		/// run properties (rPr), and the properties of its end (endParaRPr). When place is given, the pPr also sets
 		/// where the shape's text goes (ReadTextPlace).
 		/// </summary>
-		private static TDrawingTextParagraph ReadParagraph(UserData reader, TObjectProperties place, string xml)
+		private static TDrawingTextParagraph ReadParagraph(TOpenXmlReader reader, TObjectProperties place, string xml)
 		{
 			List<TDrawingTextRun> runs = new List<TDrawingTextRun>();
 			TDrawingParagraphProperties properties = TDrawingParagraphProperties.Empty;
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 		/// the default run properties (defRPr); the bullets and tab stops are not kept. What is not given is taken
 		/// from TDrawingParagraphProperties.Empty, which the writer leaves out.
 		/// </summary>
-		private static TDrawingParagraphProperties ReadParagraphProperties(UserData reader)
+		private static TDrawingParagraphProperties ReadParagraphProperties(TOpenXmlReader reader)
 		{
 			int algn = Array.IndexOf(AlignNames, reader.GetAttribute("algn"));
 			TDrawingParagraphProperties empty = TDrawingParagraphProperties.Empty;
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A run (r), field (fld) or line break (br) with its run properties; the text of a break is a line feed.
 		/// </summary>
-		private static TDrawingTextRun ReadRun(UserData reader)
+		private static TDrawingTextRun ReadRun(TOpenXmlReader reader)
 		{
 			string kind = reader.ReadEntryPoint();
 			string field = kind == "fld" ? reader.GetAttribute("type") : null;
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 		/// the other attributes; the outline, fill, highlight, fonts (latin, ea, cs, sym) and direction. Effects and
 		/// hyperlinks are not read.
 		/// </summary>
-		private static TDrawingTextProperties ReadRunProperties(UserData reader)
+		private static TDrawingTextProperties ReadRunProperties(TOpenXmlReader reader)
 		{
 			int underline = Array.IndexOf(UnderlineNames, reader.GetAttribute("u"));
 			int strike = Array.IndexOf(StrikeNames, reader.GetAttribute("strike"));

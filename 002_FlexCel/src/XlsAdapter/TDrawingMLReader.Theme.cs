@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		/// name, colour scheme, font scheme, the format scheme as its XML, and the elements after the theme elements
 		/// as their XML.
 		/// </summary>
-		internal static void ReadTheme(UserData reader, TTheme theme)
+		internal static void ReadTheme(TOpenXmlReader reader, TTheme theme)
 		{
 			if (!reader.CreateFrom()) return;
 			if (reader.ReadEntryPoint() != "theme") XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 			theme.ExtraXml = extra.Count == 0 ? null : extra.ToArray();
 		}
 
-		private static void ReadThemeElements(UserData reader, TThemeElements elements)
+		private static void ReadThemeElements(TOpenXmlReader reader, TThemeElements elements)
 		{
 			if (reader.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void ReadColorScheme(UserData reader, TThemeColorScheme scheme)
+		private static void ReadColorScheme(TOpenXmlReader reader, TThemeColorScheme scheme)
 		{
 			scheme.Name = reader.GetAttribute("name") ?? String.Empty;
 			if (reader.h9748f13f52254d06b6b93b097025d034)
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads an element that holds one color (srgbClr or sysClr); false when it holds none of those.
 		/// </summary>
-		private static bool ReadColor(UserData reader, out TDrawingColor color)
+		private static bool ReadColor(TOpenXmlReader reader, out TDrawingColor color)
 		{
 			color = default(TDrawingColor);
 			bool found = false;
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 			return TSystemColor.None;
 		}
 
-		private static void ReadFontScheme(UserData reader, TThemeFontScheme scheme)
+		private static void ReadFontScheme(TOpenXmlReader reader, TThemeFontScheme scheme)
 		{
 			scheme.Name = reader.GetAttribute("name") ?? String.Empty;
 			if (reader.h9748f13f52254d06b6b93b097025d034)
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static TThemeFont ReadThemeFont(UserData reader)
+		private static TThemeFont ReadThemeFont(TOpenXmlReader reader)
 		{
 			TThemeFont result = new TThemeFont(default(TThemeTextFont), default(TThemeTextFont), default(TThemeTextFont));
 			if (reader.h9748f13f52254d06b6b93b097025d034)
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A latin, ea or cs element: typeface, panose, pitchFamily (0 when missing) and charset (DEFAULT when missing).
 		/// </summary>
-		private static TThemeTextFont ReadTextFont(UserData reader)
+		private static TThemeTextFont ReadTextFont(TOpenXmlReader reader)
 		{
 			TThemeTextFont result = new TThemeTextFont(reader.GetAttribute("typeface") ?? String.Empty, reader.GetAttribute("panose"),
 				(TPitchFamily)reader.Remember("pitchFamily", 0), (TFontCharSet)reader.Remember("charset", (int)TFontCharSet.DEFAULT));

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	internal partial class TDrawingMLReader
 	{
 		#region Fields
-		private readonly UserData FReader;
+		private readonly TOpenXmlReader FReader;
 		private readonly ExcelFile FXls;
 		private readonly TXlsxReader FOwner;
 
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		internal TDrawingMLReader(UserData reader, ExcelFile xls, TXlsxReader owner, FlexCel.Core.ClientType context)
+		internal TDrawingMLReader(TOpenXmlReader reader, ExcelFile xls, TXlsxReader owner, FlexCel.Core.ClientType context)
 		{
 			FReader = reader;
 			FXls = xls;

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the element the reader is on, and moves the reader past it. A null reader (an element that a
 		/// subclass builds and writes itself) keeps nothing.
 		/// </summary>
-		internal TKeptXmlElement(UserData reader)
+		internal TKeptXmlElement(TOpenXmlReader reader)
 		{
 			if (reader == null) return;
 			Uri = reader.GetAttribute("uri");

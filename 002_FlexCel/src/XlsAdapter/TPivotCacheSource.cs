@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			x.BothWays();
 		}
 
-		internal void CleanUp(UserData x)
+		internal void CleanUp(TOpenXmlReader x)
 		{
 			// autoPage is read from the attribute before the body, defaulting to false when
 			// absent.
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads each rangeSet child into the list, skipping any other element.
 		/// </summary>
-		private void MatchMember(UserData d)
+		private void MatchMember(TOpenXmlReader d)
 		{
 			if (d.IsEmptyElement)
 			{

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the attributes of the worksheetSource element and leaves the reader past it.
 		/// </summary>
-		internal void AddSource(UserData reader)
+		internal void AddSource(TOpenXmlReader reader)
 		{
 			SourceRange = reader.VerifyErrorUri("ref", false);
 			SourceName = reader.GetAttribute("name");

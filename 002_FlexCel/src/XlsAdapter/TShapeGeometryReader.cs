@@ -13,9 +13,9 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TShapeGeometryReader
 	{
-		private readonly UserData Reader;
+		private readonly TOpenXmlReader Reader;
 
-		internal TShapeGeometryReader(UserData reader)
+		internal TShapeGeometryReader(TOpenXmlReader reader)
 		{
 			Reader = reader;
 		}

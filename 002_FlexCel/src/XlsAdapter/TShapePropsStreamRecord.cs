@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 			// stated length of 100 read only 16.
 			using (MemoryStream ms = new MemoryStream(RecordData, 24, Math.Min(RecordData.Length - 24, length)))
 			{
-				using (UserData parser = UserData.OperatorIs(ms, false))
+				using (TOpenXmlReader parser = TOpenXmlReader.OperatorIs(ms, false))
 				{
 					parser.CreateFrom();
 

@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
                     using (var ms = new MemoryStream(fListLog, 16, fListLog.Length - FILE_HEADER_SIZE))
                     {
                         bool allowOldBIFF2 = false;
-                        using (var lastChar = new UserData(ms, false, null, string.Empty, TExcelFileErrorActions.All, false, true, ref allowOldBIFF2))
+                        using (var lastChar = new TOpenXmlReader(ms, false, null, string.Empty, TExcelFileErrorActions.All, false, true, ref allowOldBIFF2))
                         {
                             QueryBuilder.Close3(lastChar, null).GetStoryboard(this, true);
                         }
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
                             {
                                 Sh.CopyStream(ts, mems);
                                 mems.Position = 0;
-                                using (var fr = UserData.OperatorIs(mems, false))
+                                using (var fr = TOpenXmlReader.OperatorIs(mems, false))
                                 {
                                     InstanceProxy s3 = StackFrameNode.SchemeField.Close3(fr, null);
                                     TThemeRecord tt = new TThemeRecord();

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	internal partial class TXlsxChartReader
 	{
 		[Borrower]
-		readonly UserData ud;
+		readonly TOpenXmlReader ud;
 
 		private void HashSmall(out CancelStrings w)
 

@@ -3,9 +3,9 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly FlexCel.Core.ExcelFile xlsFile;
         [FlexCel.Core.Borrower]
-        private readonly FlexCel.XlsAdapter.UserData dataReader;
+        private readonly FlexCel.XlsAdapter.TOpenXmlReader dataReader;
         /// <summary>The part reader under the name the other parts of this class read it by.</summary>
-        private FlexCel.XlsAdapter.UserData fd26feb33ea3844ad8db78a766ff60b8d => dataReader;
+        private FlexCel.XlsAdapter.TOpenXmlReader fd26feb33ea3844ad8db78a766ff60b8d => dataReader;
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.InstanceProxy proxy;
         [FlexCel.Core.Borrower]
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly TSheet sheetData;
         private readonly int sheetIndex;
-        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, TDrawingMLReader drawingMLReader, TSheet list, int sheet) {
+        internal TXlsxChartReader(FlexCel.XlsAdapter.TOpenXmlReader reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, TDrawingMLReader drawingMLReader, TSheet list, int sheet) {
             this.dataReader = reader;
             this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;

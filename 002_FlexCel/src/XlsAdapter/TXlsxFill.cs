@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		/// patternType means a solid fill, and apply tells which parts the file sets; otherwise
 		/// apply has every part set.
 		/// </summary>
-		internal static TFlxFillPattern ReadStringAt(UserData reader, bool isDxf, out TCondFmtApplyFill apply)
+		internal static TFlxFillPattern ReadStringAt(TOpenXmlReader reader, bool isDxf, out TCondFmtApplyFill apply)
 		{
 			TFlxFillPattern result = new TFlxFillPattern();
 			result.Pattern = isDxf ? TFlxPatternStyle.Solid : TFlxPatternStyle.None;
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static void ReadPatternFill(UserData reader, bool isDxf, ref TFlxFillPattern result, ref TCondFmtApplyFill apply)
+		private static void ReadPatternFill(TOpenXmlReader reader, bool isDxf, ref TFlxFillPattern result, ref TCondFmtApplyFill apply)
 		{
 			string patternType = reader.GetAttribute("patternType");
 			if (patternType != null)
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void ReadGradientFill(UserData reader, ref TFlxFillPattern result)
+		private static void ReadGradientFill(TOpenXmlReader reader, ref TFlxFillPattern result)
 		{
 			bool isPath = string.Equals(reader.GetAttribute("type"), "path", StringComparison.Ordinal);
 			double degree = reader.ApplyCondition("degree", 0);
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			else result.Gradient = new TExcelLinearGradient(stops.ToArray(), degree);
 		}
 
-		private static TGradientStop ReadStop(UserData reader)
+		private static TGradientStop ReadStop(TOpenXmlReader reader)
 		{
 			double position = reader.ApplyCondition("position", 0);
 			TExcelColor color = TExcelColor.Automatic;

@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
               return TConditionType.NoComparison;
           }
         }
-        private void TestExec(TWorkbookGlobals workbook, UserData source, out string firstFormula, out string secondFormula, ref int dxfIndex)
+        private void TestExec(TWorkbookGlobals workbook, TOpenXmlReader source, out string firstFormula, out string secondFormula, ref int dxfIndex)
         {
           firstFormula = "";
           secondFormula = "";

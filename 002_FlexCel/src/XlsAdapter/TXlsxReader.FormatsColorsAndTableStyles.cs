@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void ConvertCast(TWorkbookGlobals styles, UserData reader)
+        private static void ConvertCast(TWorkbookGlobals styles, TOpenXmlReader reader)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034) { reader.CreateFrom(); return; }
 

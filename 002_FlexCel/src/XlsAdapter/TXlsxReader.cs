@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         private readonly ExcelFile xls;
 
         [Borrower]
-        private readonly UserData reader;
+        private readonly TOpenXmlReader reader;
 
         internal TDrawingMLReader helper;
 
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Creates a reader that will read the workbook.
 		/// </summary>
-        internal TXlsxReader(UserData aReader, ExcelFile workbook, ResourcePath parts, Int32Enum doNotWrap)
+        internal TXlsxReader(TOpenXmlReader aReader, ExcelFile workbook, ResourcePath parts, Int32Enum doNotWrap)
 		{
             // A context is created only when doNotWrap is null; otherwise the field stays null and
             // the helper is given null.
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                UserData sm = reader;
+                TOpenXmlReader sm = reader;
 
                 if (sm == null) return null;
 
@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the field named in its body.
-		internal UserData n65c08eeb356d4631af4f0639549f6a59 { get { return reader; } }
+		internal TOpenXmlReader n65c08eeb356d4631af4f0639549f6a59 { get { return reader; } }
 		internal ExcelFile d192360fc20d2475180c7653269a50d43 { get { return xls; } }
 		internal RtlPlugin o40aaaec544214c338c7c1fe572f506dc { get { return queryClause; } }
 		internal FlexCel.Core.ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads a rangeSet element and leaves the reader past it.
 		/// </summary>
-		internal static Type1Point1 GetCookieData(UserData reader)
+		internal static Type1Point1 GetCookieData(TOpenXmlReader reader)
 		{
 			Type1Point1 result = new Type1Point1();
 			result.Item1 = reader.Remember("i1", -1);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		#region Cell
-		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, UserData rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, TOpenXmlReader rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			// The "r" attribute is 1-based and stored 0-based; when it is absent the default
 			// curRow + 2 becomes curRow + 1, so the row follows the previous one.
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 					}
 		}
 
-		internal static TCellEntry RecordedLog(ExcelFile xls, UserData rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static TCellEntry RecordedLog(ExcelFile xls, TOpenXmlReader rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			morePositions = default(ViewController);
 			//  	<c r="A1" s="2" t="e"> <f>SUM(G3:G1048576)</f>      <v>#REF!</v> </c>
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			formula.TestEndMarker = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 		}
 
-		private static TFormulaRecord GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, UserData xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, FlexCel.Core.ClientType clientType)
+		private static TFormulaRecord GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, TOpenXmlReader xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, FlexCel.Core.ClientType clientType)
 		{
 			string aggregateType = xmlCell.GetAttribute("t");	
 
@@ -445,7 +445,7 @@ namespace FlexCel.XlsAdapter
             return tx.LogError();
 		}
 
-		private static TCellAddress MergeApiFile(UserData xmlCell, string attName, bool rr)
+		private static TCellAddress MergeApiFile(TOpenXmlReader xmlCell, string attName, bool rr)
 		{
 			string r1 = xmlCell.GetAttribute(attName);
 			if (r1 != null)
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
 			return new TCellAddress(0,0);
 		}
 
-		private static TXlsCellRange Inject(ExcelFile xls, UserData xmlCell)
+		private static TXlsCellRange Inject(ExcelFile xls, TOpenXmlReader xmlCell)
 		{
 			ExcelFile tgt;
 			int sheet1; int sheet2; int row1; int col1; int row2; int col2;

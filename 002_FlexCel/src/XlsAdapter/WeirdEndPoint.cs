@@ -23,14 +23,14 @@ namespace FlexCel.XlsAdapter
 		{
 			if (string.IsNullOrEmpty(streamAsString)) return null;
 			using (MemoryStream m = new(Encoding.Unicode.GetBytes(streamAsString)))
-			using (UserData r = UserData.OperatorIs(m, abandonIfNoConnections))
+			using (TOpenXmlReader r = TOpenXmlReader.OperatorIs(m, abandonIfNoConnections))
 			{
 				r.YubicoButton = r.QueryClause.TestModelJson;
 				return SetInput(r);
 			}
 		}
 
-		private TDataConnections SetInput(UserData r)
+		private TDataConnections SetInput(TOpenXmlReader r)
 		{
 			TDataConnections result = new TDataConnections();
 			while (r.CreateFrom())
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private void ConstructType(UserData r, TDataConnections connections)
+		private void ConstructType(TOpenXmlReader r, TDataConnections connections)
 		{
 			if (r.IsEmptyElement) 
 			{ 
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 		}
-		private TDataConnection TestIPv4(UserData r)
+		private TDataConnection TestIPv4(TOpenXmlReader r)
 		{
 			TDataConnection result = new TDataConnection();
 			result.ID = r.FindFiles("id", 0);
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static TDataConnectionCredentialMethod GetListeners(UserData r)
+		private static TDataConnectionCredentialMethod GetListeners(TOpenXmlReader r)
 		{
 			switch(r.GetAttribute("credentials"))
 			{
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 					return TDataConnectionCredentialMethod.Integrated;
 			}
 		}
-		private void SafePeekString(UserData r, TDataConnection con)
+		private void SafePeekString(TOpenXmlReader r, TDataConnection con)
 		{
 			con.DbProperties = new TDataConnectionDbProperties();
 			con.DbProperties.Connection = r.GetAttribute("connection");
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 			con.DbProperties.CommandType = (int)r.FindFiles("commandType", 2);
 			r.ClearSelection();
 		}
-		private void DeserializeUTC(UserData r, TDataConnection con)
+		private void DeserializeUTC(TOpenXmlReader r, TDataConnection con)
 		{
 			con.OlapProperties = new TDataConnectionOlapProperties();
 			con.OlapProperties.Local = r.CanHandleType("local", false);
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
 			con.OlapProperties.ServerFontColor = r.CanHandleType("serverFontColor", true);
 			r.ClearSelection();
 		}
-		private void ValidateTypes(UserData r, TDataConnection con)
+		private void ValidateTypes(TOpenXmlReader r, TDataConnection con)
 		{
 			
 			con.WebQueryProperties = new TDataConnectionWebQueryProperties();
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static TDataConnectionHtmlFormat CollectTitle(UserData r)
+		private static TDataConnectionHtmlFormat CollectTitle(TOpenXmlReader r)
 		{
 			switch (r.GetAttribute("htmlFormat"))
 			{
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void AddFieldRVA(UserData r, TDataConnectionWebQueryProperties webQueryProperties)
+		private void AddFieldRVA(TOpenXmlReader r, TDataConnectionWebQueryProperties webQueryProperties)
 		{
 			if (r.IsEmptyElement)
 			{
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private void Deregister(UserData r, TDataConnection con)
+		private void Deregister(TOpenXmlReader r, TDataConnection con)
 		{
 			con.TextImportProperties = new TDataConnectionTextImportProperties();
 			con.TextImportProperties.PromptForFileName = r.CanHandleType("prompt", true);
@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static TDataConnectionQualifier VolatileRead(UserData r)
+		private static TDataConnectionQualifier VolatileRead(TOpenXmlReader r)
 		{
 			switch(r.GetAttribute("qualifier"))
 			{
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static TDataConnectionFileType WithPriority(UserData r)
+		private static TDataConnectionFileType WithPriority(TOpenXmlReader r)
 		{
 			switch(r.GetAttribute("fileType"))
 			{
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 					return TDataConnectionFileType.Windows;
 			}
 		}
-		private void TaggedWarning(UserData r, TDataConnectionTextFields textFields)
+		private void TaggedWarning(TOpenXmlReader r, TDataConnectionTextFields textFields)
 		{
 			if (r.IsEmptyElement)
 			{
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void CreateBehavior(UserData r, TDataConnectionTextFields textFields)
+		private void CreateBehavior(TOpenXmlReader r, TDataConnectionTextFields textFields)
 		{
 			textFields.Add(new TDataConnectionTextField());
 			TDataConnectionTextField newField = textFields[textFields.Count - 1];
@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void RunWithTimeout(UserData r, TDataConnection con)
+		private void RunWithTimeout(TOpenXmlReader r, TDataConnection con)
 		{
 			con.Parameters = new TDataConnectionParameters();
 			if (r.IsEmptyElement)
@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void LoadVimRc2(UserData r, TDataConnectionParameters parameters)
+		private void LoadVimRc2(TOpenXmlReader r, TDataConnectionParameters parameters)
 		{
 			parameters.Add(new TDataConnectionParameter());
 			TDataConnectionParameter newPar = parameters[parameters.Count - 1];
@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
 			r.ClearSelection();
 		}
 
-		private static TDataConnectionParameterType GetRawStats(UserData r)
+		private static TDataConnectionParameterType GetRawStats(TOpenXmlReader r)
 		{
 			switch (r.GetAttribute("parameterType"))
 			{

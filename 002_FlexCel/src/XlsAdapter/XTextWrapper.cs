@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			Dictionary<string, PresetTableStyle> result = new Dictionary<string, PresetTableStyle>(StringComparer.OrdinalIgnoreCase);
 			using (Stream s = OpenPresetStream())
 			{
-				using (UserData reader = UserData.OperatorIs(s, false))
+				using (TOpenXmlReader reader = TOpenXmlReader.OperatorIs(s, false))
 				{
 					InstanceProxy styleReader = StackFrameNode.SchemeField.Close3(reader, null);
 					reader.YubicoButton = "";

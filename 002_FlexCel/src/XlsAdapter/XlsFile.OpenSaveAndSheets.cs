@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			CaptionText = null;
 			bool xlsm;
 			
-			using (UserData ud = new UserData(txt, isVbaNoColumns, new TEncryptionData(Protection), ActiveFileName, ErrorActions, RecoveryMode, true, ref LeftButton))
+			using (TOpenXmlReader ud = new TOpenXmlReader(txt, isVbaNoColumns, new TEncryptionData(Protection), ActiveFileName, ErrorActions, RecoveryMode, true, ref LeftButton))
 			{
 				if (ud.InsertOrMerge) return false;
 

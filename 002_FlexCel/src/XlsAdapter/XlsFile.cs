@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override InstanceProxy SetGamma(UserData arrayIndex)
+		internal override InstanceProxy SetGamma(TOpenXmlReader arrayIndex)
 		{
 			return StackFrameNode.SchemeField.Close3(arrayIndex, this);	
 		}

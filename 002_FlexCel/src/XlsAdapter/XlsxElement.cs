@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 			builder = new List<T>();
 		}
 
-		protected void GetMemberType(UserData match, bool strict)
+		protected void GetMemberType(TOpenXmlReader match, bool strict)
 		{
 			List<TXlsxAttribute> result = new List<TXlsxAttribute> ();
 			// A strict read puts invalid="true" first, so every definition read this way is
@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
 	#region NullIdChecker
 	internal class NullIdChecker : TKeptXmlElement
 	{
-		internal NullIdChecker(UserData c) : base (c)
+		internal NullIdChecker(TOpenXmlReader c) : base (c)
 		{
 
 		}
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 			caches = new Dictionary<long, ReduceProduct>();
 		}
 
-		internal void TestObjectId(UserData m, bool connections)
+		internal void TestObjectId(TOpenXmlReader m, bool connections)
 		{
 			ReduceProduct p = ReduceProduct.MaybeInit(m);
 			if (connections)
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 			return new ReduceProduct();
 		}
 
-		internal static ReduceProduct MaybeInit(UserData p)
+		internal static ReduceProduct MaybeInit(TOpenXmlReader p)
 		{
 			// cacheId falls back to -1 when the attribute is absent, and that value is then
 			// written back as the Id.
@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ContainsItems => refreshOnLoad;
 		#endregion
 
-		internal void CustomMarshal1(UserData m, string contentclicked)
+		internal void CustomMarshal1(TOpenXmlReader m, string contentclicked)
 		{
 			m.OneWayBind(contentclicked, m.QueryClause.TestModelJson, false);
 
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter
 			m.DoAsPostAsync();
 		}
 
-		private void MDCTest2(UserData n)
+		private void MDCTest2(TOpenXmlReader n)
 		{
 			GetMemberType(n, true);
 
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetAuthToken(UserData u)
+		private void GetAuthToken(TOpenXmlReader u)
 		{
 			string loadInfo = u.GetAttribute("type");
 			// External sources are kept whole and not parsed, so their content is written back as
@@ -524,13 +524,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SubClassesAre(UserData k, TPivotCacheSource c)
+		private void SubClassesAre(TOpenXmlReader k, TPivotCacheSource c)
 		{
 			c._metaRequestClass = new RequestTrace();
 			c._metaRequestClass.CleanUp(k);
 		}
 
-		private void EnqueueEvents(UserData o, TPivotCacheSource captureAdal)
+		private void EnqueueEvents(TOpenXmlReader o, TPivotCacheSource captureAdal)
 		{
 			captureAdal._config = new TPivotWorksheetSource();
 			captureAdal._config.AddSource(o);
@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
 
     internal class FixtureData : NullIdChecker
     {
-		internal FixtureData(UserData t) : base (t)
+		internal FixtureData(TOpenXmlReader t) : base (t)
 		{
 
 		}

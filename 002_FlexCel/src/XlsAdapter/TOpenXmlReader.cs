@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Reads the xml parts of an xlsx package.
 	/// </summary>
-	internal class UserData : BaseToken, IDisposable
+	internal class TOpenXmlReader : BaseToken, IDisposable
 	{
 	    private EndsWithSlash fReader;
 
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Create/Dispose
 
-		private UserData(Stream input, bool onlyEncrypted)
+		private TOpenXmlReader(Stream input, bool onlyEncrypted)
 			: base(RtlPlugin.ThenOutputIs(onlyEncrypted))
 		{
 			settings = FlexCel.Core.MapReduce.SetOwnerThread(false);
@@ -50,12 +50,12 @@ namespace FlexCel.XlsAdapter
 			xlReader = XmlReader.Create(input, settings);
 		}
 
-		internal static UserData OperatorIs(Stream input, bool onlyEncrypted)
+		internal static TOpenXmlReader OperatorIs(Stream input, bool onlyEncrypted)
 		{
-			return new UserData(input, onlyEncrypted);
+			return new TOpenXmlReader(input, onlyEncrypted);
 		}
 
-		internal UserData(Stream input, bool checkHeader, TEncryptionData passwordData, string partName, TExcelFileErrorActions errorActions, bool allowIgnoringErrors, bool throwOnInvalidPassword, ref bool partNameInTransitionalForm)
+		internal TOpenXmlReader(Stream input, bool checkHeader, TEncryptionData passwordData, string partName, TExcelFileErrorActions errorActions, bool allowIgnoringErrors, bool throwOnInvalidPassword, ref bool partNameInTransitionalForm)
 			: base(RtlPlugin.ThenOutputIs(false))
 		{
 			this.saveErrorActions = errorActions;

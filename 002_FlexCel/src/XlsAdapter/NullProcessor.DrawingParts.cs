@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < objects.z1a3203751b0e4209ab5c2426a3502de9; i++)
 			{
 				TShapeOptionsRecord shape = objects.Switches(i);
-				MockDataReader objData = shape == null ? null : shape.ToRegex();
+				TObjRecordData objData = shape == null ? null : shape.ToRegex();
 				if (!MaskAvg(sheet.ybd5d52be74d44e0a9df1657eb8501f85, objData, shape, strict)) continue;
 
 				TShapeProperties props = objects.ParseBlockItem(FXls, null, i, null, true, StackFrameNode.SchemeField);

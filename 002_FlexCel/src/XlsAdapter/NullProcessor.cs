@@ -693,7 +693,7 @@ namespace FlexCel.XlsAdapter
 		/// TDrawing.UnsafeError counts) go there only in strict files, which have no legacy drawing part; all
 		/// other shapes, pictures and charts do. An object without object data is a plain shape.
 		/// </summary>
-		internal static bool MaskAvg(TSheetType sheetType, MockDataReader objData, TShapeOptionsRecord shape, bool strict)
+		internal static bool MaskAvg(TSheetType sheetType, TObjRecordData objData, TShapeOptionsRecord shape, bool strict)
 		{
 			if (shape == null) return false;
 			if (objData == null) return true;
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private static bool IsLegacyObject(MockDataReader objData, TObjectType objectType)
+		private static bool IsLegacyObject(TObjRecordData objData, TObjectType objectType)
 		{
 			switch (objectType)
 			{

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 			container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder( fixture );
 			TShapeOptionsRecord origin = TShapeOptionsRecord.LinkClicked( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container );
 			TClientAnchor anchor = properties.Anchor;
-			MockDataReader reader = MockDataReader.NavigatorDone( ref RefType.ImportLess, properties, true );
+			TObjRecordData reader = TObjRecordData.NavigatorDone( ref RefType.ImportLess, properties, true );
 			WrapResult( parent, group, container, properties.LpszClass.ShapeType, anchor, null, objectList, origin, reader, properties.LeafRoutes, properties.Opassign, true, ArrayUShort(properties), false );
 
 			if (properties != null) 

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
-			MockDataReader d = s2.Thisadjust as MockDataReader;
+			TObjRecordData d = s2.Thisadjust as TObjRecordData;
 			if (d == null) return null;
 			if (d.Ctor == FlexCel.Core.TObjectType.OptionButton)
 			{
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 				if (RefType.IsEnumerated.NameForType (s as TShapeContainer , out shr, xls) && shr.Count > 0) s = shr[0].Count;
 				s2 = s.GetListRoot<TClientData>();
 				if (s2 == null) return null;
-				d = s2.Thisadjust as MockDataReader;
+				d = s2.Thisadjust as TObjRecordData;
 				if (d == null) return null;
 			}
 			return d.EnumProperties(xls);
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
-			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			TObjRecordData m = mdrr.Thisadjust as TObjRecordData;
 			if (m == null) return;
 			// A cell link is written only when the record already carries one or the control type
 			// takes a linked cell; other types keep whatever they have.
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
-			MockDataReader d = s2.Thisadjust as MockDataReader;
+			TObjRecordData d = s2.Thisadjust as TObjRecordData;
 			if (d == null) return null;
 			return d.SkipName(xlsTo);
 		}
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
-			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			TObjRecordData m = mdrr.Thisadjust as TObjRecordData;
 			// Only list and combo boxes take an input range, unless the record already holds one;
 			// the existing state is passed on so it can be kept.
 			if (m != null && 
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
-			MockDataReader d = s2.Thisadjust as MockDataReader;
+			TObjRecordData d = s2.Thisadjust as TObjRecordData;
 			if (d == null) return null;
 			return d.AddTime(ali);
 		}
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
-			MockDataReader m = s2.Thisadjust as MockDataReader;
+			TObjRecordData m = s2.Thisadjust as TObjRecordData;
 			if (m == null) return null;
 			return m.UpdateCurrent();
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return ;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return;
-			MockDataReader m = s2.Thisadjust as MockDataReader;
+			TObjRecordData m = s2.Thisadjust as TObjRecordData;
 			// Spin settings apply only to spinners, scroll bars, list boxes and combo boxes; calls
 			// for other control types are silently ignored.
 			if (m != null && NextOne (m.Ctor))
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.GetCallstack(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.GetCallstack(ref  RefType.ImportLess, line);
 			// Unchecked is the default state, so the record is changed only for checked or mixed
 			// boxes.
 			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.ConstantName(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.ConstantName(ref  RefType.ImportLess, line);
 			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 		}
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseReference(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.OnClosing(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.OnClosing(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
 
 		}
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetWriteLock(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.TestEq1(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.TestEq1(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
 			
 		}
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ScriptNames(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.ReplayAsync(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.ReplayAsync(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 	
 		}
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.AddUser(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.ShrinkCapacity(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.ShrinkCapacity(ref  RefType.ImportLess, line);
 			// The list box selection type is stored on the record before the shape is built, so
 			// the builder writes it with the rest.
 			m.bgColor = v;
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
         {
             TShapeContainer property = ReadInternal(s);
             TShapeOptionsRecord n1 = TShapeOptionsRecord.SetupAsset(DataReader.OutLevel, RefType, property);
-            MockDataReader m = MockDataReader.NumberConst(ref RefType.ImportLess, line);
+            TObjRecordData m = TObjRecordData.NumberConst(ref RefType.ImportLess, line);
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
         }
 		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseServers(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.BuildResults(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.BuildResults(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
 		}
 		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
@@ -316,7 +316,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.ValidateCookie(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.ValidateCookie(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
 		}
 		/// <summary>
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
-			MockDataReader m = MockDataReader.AsInt32Test(ref  RefType.ImportLess, line);
+			TObjRecordData m = TObjRecordData.AsInt32Test(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
 		}
 	}

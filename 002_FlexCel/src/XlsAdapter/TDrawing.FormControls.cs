@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// record of the control.
 		/// </summary>
 		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
-			TImageProperties properties, TShapeContainer container, TShapeOptionsRecord shape, MockDataReader record, TVFlxAlignment vAlignment,
+			TImageProperties properties, TShapeContainer container, TShapeOptionsRecord shape, TObjRecordData record, TVFlxAlignment vAlignment,
 			string shapeName, TContainerRecord parent, out TClientData created)
 		{
 			TObjectProperties objProps = properties as TObjectProperties;
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
-			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			TObjRecordData m = mdrr.Thisadjust as TObjRecordData;
 			if (m != null) m.BeginReply(macro);
 		}
 
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer container = ReadInternal(parent);
 			TShapeOptionsRecord shape = TShapeOptionsRecord.Complete2(DataReader.OutLevel, RefType, container);
-			MockDataReader record = MockDataReader.CreateButton(ref RefType.ImportLess, properties);
+			TObjRecordData record = TObjRecordData.CreateButton(ref RefType.ImportLess, properties);
 			return SetJSMode(anchor, properties.CreateIndex(workbook), true, workbook, objectList, properties, container, shape, record,
 				TVFlxAlignment.center, null, parent, out created);
 		}
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds an ActiveX control, from its properties and the xlsx data of the control (extra), as an OLE object is
-		/// added; its object record (MockDataReader.AddControl) marks it as a control and keeps the cell it is linked to
+		/// added; its object record (TObjRecordData.AddControl) marks it as a control and keeps the cell it is linked to
 		/// (linkedRange) and the range that fills its list (sourceRange).
 		/// </summary>
 		internal void GetAbstract(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
@@ -127,9 +127,9 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds the picture shape of an embedded OLE object, as the picture adder (AddDocument) adds a picture: its
-		/// preview image is the picture of its properties, and its object record (MockDataReader.AddEmbedded) keeps
+		/// preview image is the picture of its properties, and its object record (TObjRecordData.AddEmbedded) keeps
 		/// the object's progId, link, flags and xlsx data (extra), with linkedRange as its picture formula. For an ActiveX
-		/// control (isControl) the record is a control's (MockDataReader.AddControl), with linkedRange as its linked cell
+		/// control (isControl) the record is a control's (TObjRecordData.AddControl), with linkedRange as its linked cell
 		/// and listFillRange as the range that fills its list.
 		/// </summary>
 		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
@@ -144,9 +144,9 @@ namespace FlexCel.XlsAdapter
 
 			TShapeContainer container = ReadInternal(parent);
 			TShapeOptionsRecord shape = TShapeOptionsRecord.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
-			MockDataReader record = isControl
-				? MockDataReader.AddControl(ref RefType.ImportLess, properties, linkedRange, listFillRange, extra)
-				: MockDataReader.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);
+			TObjRecordData record = isControl
+				? TObjRecordData.AddControl(ref RefType.ImportLess, properties, linkedRange, listFillRange, extra)
+				: TObjRecordData.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);
 
 			WrapResult(parent, parent, container, TShapeType.PictureFrame, anchor, null, objectList, shape, record, properties.LeafRoutes,
 				properties.Opassign, false, ArrayUShort(properties), false);
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds a camera picture: the picture of its properties, whose object record shows the range of linkedRange
-		/// (MockDataReader.GetExtension, through the picture adder). The formulas are taken as the other
+		/// (TObjRecordData.GetExtension, through the picture adder). The formulas are taken as the other
 		/// controls' are, relative to sheetIndex.
 		/// </summary>
 		internal void VariadicArgs2(ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties,

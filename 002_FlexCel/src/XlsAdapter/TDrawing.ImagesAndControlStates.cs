@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 			TClientData Root = HeaderNode.GetListRoot<TClientData>();
 			if (Root == null) return;
 
-			MockDataReader nodieN = Root.Thisadjust as MockDataReader;
+			TObjRecordData nodieN = Root.Thisadjust as TObjRecordData;
 			// A picture control is handled here and the method returns early, so the text refresh
 			// below never runs for pictures.
 			if (nodieN != null && nodieN.of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.Picture)
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			// indexing throws.
 			TClientAnchor ClientAnchor = new TClientAnchor(TFlxAnchorType.MoveAndDontResize, idd, 0, ids[0], 0, idd + 1, 0, ids[1] + 1, 0);
 			TShapeOptionsRecord PostProcess = TShapeOptionsRecord.IsOSSuspended(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, vtype);
-			MockDataReader AnchorLst = MockDataReader.GoToFile1(ref RefType.ImportLess);
+			TObjRecordData AnchorLst = TObjRecordData.GoToFile1(ref RefType.ImportLess);
 			ResolveSubs(vtype, TShapeType.HostControl, ClientAnchor, l, PostProcess, AnchorLst);
 		}
 
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TShapeContainer Var = ReadInternal(null);
 			TShapeOptionsRecord Hotel = TShapeOptionsRecord.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
-			MockDataReader BreakAlways = MockDataReader.UnscheduleJob(ref RefType.ImportLess, aProperties, ResetDefaultSelector);
+			TObjRecordData BreakAlways = TObjRecordData.UnscheduleJob(ref RefType.ImportLess, aProperties, ResetDefaultSelector);
 			TClientData Result = ResolveSubs(Var, TShapeType.TextBox, aProperties.Anchor, Parent, Hotel, BreakAlways);
 
 			// This check is dead code. aProperties.Anchor was already dereferenced above, so a
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
 				if (Struct != null)
 				{
-					MockDataReader Anchor = Struct.Thisadjust as MockDataReader;
+					TObjRecordData Anchor = Struct.Thisadjust as TObjRecordData;
 					if (Anchor != null)
 						if (Anchor.of6dbfdf7e5f641c98426b87a702f2939 == Zero) return Anchor.GenProto();
 				}
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 				if (rst[i].d563a5293f58145e9bd3f9a41d0d93c5b == OpcDefs) WkdEnd = i + 1;
 				else
 				{
-					MockDataReader check = rst[i].Thisadjust as MockDataReader;
+					TObjRecordData check = rst[i].Thisadjust as TObjRecordData;
 					if (check != null) check.BindGetMember(TCheckboxState.Unchecked);
 				}
 			}
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
 				if (Struct != null)
 				{
-					MockDataReader Anchor = Struct.Thisadjust as MockDataReader;
+					TObjRecordData Anchor = Struct.Thisadjust as TObjRecordData;
 					if (Anchor != null)
 						if (Anchor.of6dbfdf7e5f641c98426b87a702f2939 == CntrlMode) return Anchor.BindGetMember(State);
 				}
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 			TClientData Root = Symbol.GetListRoot<TClientData>();
 			if (Root != null)
 			{
-				MockDataReader Value = Root.Thisadjust as MockDataReader;
+				TObjRecordData Value = Root.Thisadjust as TObjRecordData;
 				if (Value != null) return Value.SwitchChunk();
 			}
 			return 0;
@@ -421,7 +421,7 @@ namespace FlexCel.XlsAdapter
 			TClientData Root = vlink.GetListRoot<TClientData>();
 			if (Root != null)
 			{
-				MockDataReader ok = Root.Thisadjust as MockDataReader;
+				TObjRecordData ok = Root.Thisadjust as TObjRecordData;
 				if (ok != null) ok.TestSetWrapped(target);
 			}
 		}
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			TClientData Root = f.GetListRoot<TClientData>();
 			if (Root != null)
 			{
-				MockDataReader tradValue = Root.Thisadjust as MockDataReader;
+				TObjRecordData tradValue = Root.Thisadjust as TObjRecordData;
 				// false and -1 are fixed arguments for this read.
 				if (tradValue != null) return tradValue.TestPushAll(false, -1);
 			}
@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
 			TClientData Root = Symbol.GetListRoot<TClientData>();
 			if (Root != null)
 			{
-				MockDataReader rex = Root.Thisadjust as MockDataReader;
+				TObjRecordData rex = Root.Thisadjust as TObjRecordData;
 				if (rex != null) rex.ExplicitType(ResizeOrFail);
 			}
 		}

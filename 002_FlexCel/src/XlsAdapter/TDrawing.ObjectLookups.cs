@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
                                     res.TextFlags = x.Event7prepare;
                                 }
 
-                                MockDataReader objData = w.Thisadjust as MockDataReader;
+                                TObjRecordData objData = w.Thisadjust as TObjRecordData;
                                 if (objData != null)
                                 {
                                     res.ObjectType = objData.of6dbfdf7e5f641c98426b87a702f2939;

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
 			TClientAnchor anchor = null;
 			THeaderOrFooterAnchor hfAnchor = null;
-			MockDataReader ei = null;
+			TObjRecordData ei = null;
 
 
 			TImageProperties imagep = sp as TImageProperties;
@@ -41,11 +41,11 @@ namespace FlexCel.XlsAdapter
 				anchor = imagep.Anchor;
 				if (imagep != null && imagep.IsCameraObject && chartType != null)
 				{
-					ei = MockDataReader.GetExtension(ref RefType.ImportLess, op, chartType);
+					ei = TObjRecordData.GetExtension(ref RefType.ImportLess, op, chartType);
 				}
 				else
 				{
-					ei = MockDataReader.BindInt64(ref RefType.ImportLess, sp);
+					ei = TObjRecordData.BindInt64(ref RefType.ImportLess, sp);
 				}
 			}
 			// Run before WrapResult so any slicer or timeline placeholder text, fill and line are
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 		/// Attaches the macro reference to the shape record. Does nothing without op or with a null
 		/// or empty macro.
 		/// </summary>
-		private static void ConstructedBy(ExcelFile xls, int firstRow, TObjectProperties op, MockDataReader sr, bool unixNum)
+		private static void ConstructedBy(ExcelFile xls, int firstRow, TObjectProperties op, TObjRecordData sr, bool unixNum)
 		{
 			if (op == null || string.IsNullOrEmpty(op.Macro)) return;
 			string macroValue = op.Macro;
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 			TShapeOptionsRecord uo = TShapeOptionsRecord.EvenMinuteDate(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;
-			MockDataReader ei = MockDataReader.TestRed(ref RefType.ImportLess, result, op, true);
+			TObjRecordData ei = TObjRecordData.TestRed(ref RefType.ImportLess, result, op, true);
 			FindEventNode(op, ei);
 
 			WrapResult(cc, cc, e, TShapeType.HostControl, anchor, null, pl, uo, ei, op.LeafRoutes, op.Opassign, false, ArrayUShort(op), false);
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
 			TClientAnchor clientAnchor = op.Anchor;
 
-			MockDataReader ei = uo.ToRegex();
+			TObjRecordData ei = uo.ToRegex();
 			TShapeContainer e = uo.Rulesets();
 
 			// The anchor is reapplied only when wrap is set.
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
 			TShapeOptionsRecord uo = TShapeOptionsRecord.SetMember(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;
-			MockDataReader ei = MockDataReader.MaxAggregate(ref RefType.ImportLess, op, true);
+			TObjRecordData ei = TObjRecordData.MaxAggregate(ref RefType.ImportLess, op, true);
 			FindEventNode(op, ei);
 
 			// The connector flag is passed here so that TraceMessage can link the ends afterwards.
@@ -331,7 +331,7 @@ namespace FlexCel.XlsAdapter
 		/// once. Slicers and timelines get placeholder text, a white fill and an empty line. Other
 		/// kinds keep their own look.
 		/// </summary>
-		private static void FindEventNode(TObjectProperties op, MockDataReader ei)
+		private static void FindEventNode(TObjectProperties op, TObjRecordData ei)
 		{
 			if (op != null && op.Signers != null)
 			{

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             {
                 TBaseRecord objectRecord = loader.RunCRAWorker();
                 if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-                TObjectData target = awaited == TAwaitedObjectRecord.NoDuration ? (TObjectData)new TTextObjectData() : new MockDataReader();
+                TObjectData target = awaited == TAwaitedObjectRecord.NoDuration ? (TObjectData)new TTextObjectData() : new TObjRecordData();
                 target.UseSetting(loader, globals, objectRecord);
                 StackBefore.CountRead(target, true);
             }

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
         {
             if (text != null && udtText != null)
             {
-                MockDataReader ddv = udtText.Thisadjust as MockDataReader;
+                TObjRecordData ddv = udtText.Thisadjust as TObjRecordData;
 
                 // Only option buttons, check boxes and group boxes get a default font run forced
                 // at the start.
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter
             tis.CompilerMagic.UnDeleteFolder(bt);
         }
 
-        internal TClientData ResolveSubs(TShapeContainer stacktop, TShapeType meta, TClientAnchor sh, TSheet once, TShapeOptionsRecord xaCurve, MockDataReader px)
+        internal TClientData ResolveSubs(TShapeContainer stacktop, TShapeType meta, TClientAnchor sh, TSheet once, TShapeOptionsRecord xaCurve, TObjRecordData px)
         {
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal TClientData WrapResult(TContainerRecord eq, TContainerRecord stringToParse, TShapeContainer main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal TClientData WrapResult(TContainerRecord eq, TContainerRecord stringToParse, TShapeContainer main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, TObjRecordData data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.

@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
         {
             TShapeOptionsRecord queryObject = GetQueryObject(objectIndex, objectPath, byPath);
             long[] valut = null;
-            MockDataReader mockDataReader2 = queryObject.ToRegex();
+            TObjRecordData mockDataReader2 = queryObject.ToRegex();
             return new FlexCel.Core.TImageProperties(queryObject.VerifyMatchIs(ref valut), queryObject.s8eb91b240b594de79cabad80ad4b770b, queryObject.r652fea2b3be94807ae4baba3a5836421, queryObject.mc183d7f5c59f4a6f814a01526a882abd, queryObject.m9648686f562f4c5fbd0714839d00749c, queryObject.c8311f4f4c579416292a183f8b46e0e8d, queryObject.x65e3b932a0124625914a6301aa53633b, queryObject.x96c32a3be3e245b68d2ecb5b002006d8, mockDataReader2.z6b16e86f88a3438da5456ee7936af629, mockDataReader2.fa325322f668e4ac591a4dd1d4abcf377, mockDataReader2.t821c361a0de24f0a807769b3a0289730, mockDataReader2.ud93f0be750194dcea826289061144a9a, mockDataReader2.p28e02a9b3ee1459ca6316273e0054afc, mockDataReader2.p5f3d42d47b5a45938070e8ad4870606f, mockDataReader2.l60d0d001a00c457580b9e7787b0284ee, mockDataReader2.qbbf44abc3e1c48608fc9eac8d17687b3, queryObject.BreakLeaseImpl(workbook), queryObject.v976d863f77ec4000ade56656b3a69408, null, queryObject.q8d43551dc244495eac7fa7651238b805, queryObject.x732ad0b19d6f426bab4a93c12125d3b2, queryObject.ad3a90ccc44e94aac87357061c0ad5ae1, queryObject.ba3fd28e99a2b4a8896ac61d23453e294, true, mockDataReader2.ha74ae766e2bf4917b369fa644a939ce5);
         }
 
@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter
             for (int num = RefType.RandomLock.c9cf721bf90764ca0ad4a00e9190720f3 - 1; num >= 0; num--)
             {
                 TClientData udtSym = RefType.RandomLock[num];
-                if (udtSym.Thisadjust != null && udtSym.Thisadjust is MockDataReader { uec3aaed9527247c1b804040c766cad02: not false })
+                if (udtSym.Thisadjust != null && udtSym.Thisadjust is TObjRecordData { uec3aaed9527247c1b804040c766cad02: not false })
                 {
                     RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(udtSym.SanityTest());
                 }
@@ -614,7 +614,7 @@ namespace FlexCel.XlsAdapter
             }
 
             TClientData listRoot = node.GetListRoot<TClientData>();
-            if (listRoot != null && listRoot.Thisadjust is MockDataReader reader)
+            if (listRoot != null && listRoot.Thisadjust is TObjRecordData reader)
             {
                 FlexCel.Core.TObjectType objectType = reader.of6dbfdf7e5f641c98426b87a702f2939;
                 if (UnsafeError(reader))
@@ -651,13 +651,13 @@ namespace FlexCel.XlsAdapter
         /// it has the d5d79c7af514f44deb9a9951daadeb120 flag, or a Picture that has any of the
         /// three flags set.
         /// </summary>
-        public bool UnsafeError(MockDataReader reader)
+        public bool UnsafeError(TObjRecordData reader)
         {
             FlexCel.Core.TObjectType objectType = reader.of6dbfdf7e5f641c98426b87a702f2939;
             return objectType == FlexCel.Core.TObjectType.CheckBox || objectType == FlexCel.Core.TObjectType.Button || objectType == FlexCel.Core.TObjectType.DialogBox || objectType == FlexCel.Core.TObjectType.EditBox || objectType == FlexCel.Core.TObjectType.OptionButton || objectType == FlexCel.Core.TObjectType.GroupBox || ApplyFunction(reader, objectType) || objectType == FlexCel.Core.TObjectType.ListBox || objectType == FlexCel.Core.TObjectType.Label || objectType == FlexCel.Core.TObjectType.Spinner || objectType == FlexCel.Core.TObjectType.ScrollBar || (objectType == FlexCel.Core.TObjectType.Picture && (reader.c97799bc5ebe0439fb0944c1600442139 || reader.ha74ae766e2bf4917b369fa644a939ce5 || reader.x7b70e25e7c0c47e7bc4113c2cbcc5a7e));
         }
 
-        private bool ApplyFunction(MockDataReader reader, FlexCel.Core.TObjectType objectType)
+        private bool ApplyFunction(TObjRecordData reader, FlexCel.Core.TObjectType objectType)
         {
             if (reader.d5d79c7af514f44deb9a9951daadeb120)
             {

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The OBJ record (93) of a drawing object, as the loader reads it after the object's drawing
 	/// records (RunCRAWorker): its sub-records are kept in the record data and read by the object's data
-	/// (MockDataReader.UseSetting). The formulas of its sub-records (linked cell, list range, macro) are
+	/// (TObjRecordData.UseSetting). The formulas of its sub-records (linked cell, list range, macro) are
 	/// read with the workbook names and the load context it was read with.
 	/// (The generic LeafVFuncTab&lt;T&gt; of OperandsBase.cs is another class.)
 	/// </summary>

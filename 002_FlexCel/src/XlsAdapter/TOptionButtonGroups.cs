@@ -61,14 +61,14 @@ namespace FlexCel.XlsAdapter
 			TClientData target = button;
 			if (MakeGroups(xls).TryGetValue(button, out group) && group.Count > 0) target = group[0];
 
-			MockDataReader data = target.Thisadjust as MockDataReader;
+			TObjRecordData data = target.Thisadjust as TObjRecordData;
 			if (data != null) data.InitDocument(xls, cell, formula);
 		}
 
 		private static TObjectType TypeOf(TClientData item)
 		{
 			if (item == null) return TObjectType.Undefined;
-			MockDataReader data = item.Thisadjust as MockDataReader;
+			TObjRecordData data = item.Thisadjust as TObjRecordData;
 			return data == null ? TObjectType.Undefined : data.Ctor;
 		}
 
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 			// the others wait to be reached through the links of their group.
 			foreach (TClientData button in buttons)
 			{
-				MockDataReader data = (MockDataReader)button.Thisadjust;
+				TObjRecordData data = (TObjRecordData)button.Thisadjust;
 				if (data.AtomDigits())
 				{
 					if (!Place(button, false, groups, boxAnchors, sizes, result)) left.Add(button);
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 				TClientData current = groups[i][0];
 				while (true)
 				{
-					int next = ((MockDataReader)current.Thisadjust).NextButtonId();
+					int next = ((TObjRecordData)current.Thisadjust).NextButtonId();
 					TClientData nextButton;
 					if (next == 0 || !linked.TryGetValue(next, out nextButton)) break;
 					linked.Remove(next);

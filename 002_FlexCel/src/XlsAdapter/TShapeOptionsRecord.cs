@@ -1682,7 +1682,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsLocked;
             }
@@ -1691,7 +1691,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsDefaultSize;
             }
@@ -1700,7 +1700,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsPublished;
             }
@@ -1709,7 +1709,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsPrinted;
             }
@@ -1718,7 +1718,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsDisabled;
             }
@@ -1727,7 +1727,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsUIObject;
             }
@@ -1736,7 +1736,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader drawCell = ToRegex();
+                TObjRecordData drawCell = ToRegex();
                 if (drawCell == null) return false;
                 return drawCell.IsRecalcObj;
             }
@@ -1963,11 +1963,11 @@ namespace FlexCel.XlsAdapter
             return LookupColors as TShapeContainer;
         }
 
-        internal MockDataReader ToRegex()
+        internal TObjRecordData ToRegex()
         {
             TClientData obj = LookupColors.GetListRoot<TClientData>();
             if (obj == null) return null;
-            return obj.Thisadjust as MockDataReader;
+            return obj.Thisadjust as TObjRecordData;
         }
 
         internal TTextObjectData SetupCookies()
@@ -3421,14 +3421,14 @@ namespace FlexCel.XlsAdapter
 
         internal HttpCompleted Errmsg()
         {
-            MockDataReader drawCell = ToRegex();
+            TObjRecordData drawCell = ToRegex();
             if (drawCell == null) return null;
             return drawCell.SetBit();
         }
 
         internal TCellAddressRange CheckFrozen(ExcelFile xls)
         {
-            MockDataReader drawCell = ToRegex();
+            TObjRecordData drawCell = ToRegex();
             if (drawCell == null) return null;
             if (!drawCell.HasLinkedCell) return null;
 
@@ -3437,7 +3437,7 @@ namespace FlexCel.XlsAdapter
 
         internal string GetRequestId(TCellList dt)
         {
-            MockDataReader drawCell = ToRegex();
+            TObjRecordData drawCell = ToRegex();
             if (drawCell == null) return null;
             if (!drawCell.HasLinkedCell) return null;
 
@@ -3636,7 +3636,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 return obj != null && obj.x7b70e25e7c0c47e7bc4113c2cbcc5a7e;
             }
         }
@@ -3646,7 +3646,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 return obj != null && obj.j8f71c50890ac4838894aca119946d170;
             }
         }
@@ -3656,7 +3656,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 if (obj == null) return false;
                 switch (obj.Object)
                 {
@@ -3688,7 +3688,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 return obj != null && obj.oeed7ec996ca4400d9a43889788cd6e66;
             }
         }
@@ -3698,7 +3698,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 return obj != null && obj.IsIcon;
             }
         }
@@ -3708,7 +3708,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                MockDataReader obj = ToRegex();
+                TObjRecordData obj = ToRegex();
                 return obj != null && obj.IsAutoLoad;
             }
         }

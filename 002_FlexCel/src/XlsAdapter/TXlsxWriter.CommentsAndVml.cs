@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 
         private void g5c4d93fd692546c6921fde3d65397734(TSheet sheetData, TClientData obj)
         {
-            MockDataReader objData = obj.Thisadjust as MockDataReader;
+            TObjRecordData objData = obj.Thisadjust as TObjRecordData;
             if (objData == null) return;
 
             if (objData.of6dbfdf7e5f641c98426b87a702f2939 == 0)

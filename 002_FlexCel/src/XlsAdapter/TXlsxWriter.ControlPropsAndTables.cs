@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void rc9d71ab1f0074f909af4d6d8c862a713(TSheet workbook, TShapeOptionsRecord drawingObject)
 		{
-			MockDataReader props = drawingObject.ToRegex();
+			TObjRecordData props = drawingObject.ToRegex();
 
 			TSpinProperties spin = null;
 			

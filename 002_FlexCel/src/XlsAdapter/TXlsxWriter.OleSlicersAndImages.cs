@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void q03576bc2e04544a08388d0649deac022(TShapeOptionsRecord shape, bool isOleObject, string relationId)
         {
-            MockDataReader objectData = shape.ToRegex();
+            TObjRecordData objectData = shape.ToRegex();
             if (isOleObject)
             {
                 rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleObject");
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void b1a617720d958424f935a156d5a5c5bc4(TShapeOptionsRecord shape, TSheet sheet, bool isOleObject)
         {
-            MockDataReader objectData = shape.ToRegex();
+            TObjRecordData objectData = shape.ToRegex();
 
             if (objectData == null)
                 return;

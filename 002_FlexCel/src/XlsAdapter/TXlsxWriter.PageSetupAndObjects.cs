@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            MockDataReader shapeOptions = shape.ToRegex();
+            TObjRecordData shapeOptions = shape.ToRegex();
             if (shapeOptions == null)
             {
                 return;

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         #region Private stuff
         /// <summary>
         /// Writes one legacy ClientData element for a form control or note. Nothing is written when
-        /// symbolType is null, when its Thisadjust is not a MockDataReader, or when objType has no
+        /// symbolType is null, when its Thisadjust is not a TObjRecordData, or when objType has no
         /// ObjectType mapping.
         /// </summary>
         private void CloneStateMachine(int row, int column, FlexCel.Core.TObjectType objType, FlexCel.Core.TClientAnchor anchor, TClientData symbolType, NameMatcher params13, TSheet lines)
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (symbolType == null) return;
 
-                MockDataReader commonButtonProps = symbolType.Thisadjust as MockDataReader;
+                TObjRecordData commonButtonProps = symbolType.Thisadjust as TObjRecordData;
                 if (commonButtonProps == null) return;
 
                 // The ObjectType attribute is written only after the element is opened, and the

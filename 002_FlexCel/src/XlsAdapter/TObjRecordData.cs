@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// linked-cell formulas), up to the end sub-record (ftEnd). Sub-records this class does not
 	/// read are kept as they were and written back unchanged.
 	/// </summary>
-	internal class MockDataReader : TObjectData
+	internal class TObjRecordData : TObjectData
 	{
 		#region Sub-record kinds
 		private const int ObjRecordId = 0x5D;
@@ -135,12 +135,12 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal MockDataReader()
+		internal TObjRecordData()
 		{
 			CmoFlags = fLocked | fPrint | fAutoFill | fAutoLine;
 		}
 
-		internal MockDataReader(TObjectType objectType, int objectId)
+		internal TObjRecordData(TObjectType objectType, int objectId)
 			: this()
 		{
 			FObjType = (int)objectType;
@@ -153,10 +153,10 @@ namespace FlexCel.XlsAdapter
 		/// A new object record of the given kind, numbered one past lastId (which it updates), with
 		/// the flags that props (when they are object properties) give.
 		/// </summary>
-		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TBaseImageProperties props)
+		private static TObjRecordData NewObject(ref int lastId, TObjectType objectType, TBaseImageProperties props)
 		{
 			lastId++;
-			MockDataReader result = new MockDataReader(objectType, lastId);
+			TObjRecordData result = new TObjRecordData(objectType, lastId);
 			result.SetObjectFlags(props);
 			return result;
 		}
@@ -190,11 +190,11 @@ namespace FlexCel.XlsAdapter
 		/// A new shape of the kind its properties give (a drawing object when they give none); autoLayout lets
 		/// the application choose its fill and line.
 		/// </summary>
-		internal static MockDataReader MaxAggregate(ref int lastId, TObjectProperties props, bool autoLayout)
+		internal static TObjRecordData MaxAggregate(ref int lastId, TObjectProperties props, bool autoLayout)
 		{
 			TObjectType kind = props.LpszClass == null || props.LpszClass.ObjectType == TObjectType.Undefined
 				? TObjectType.MicrosoftOfficeDrawing : props.LpszClass.ObjectType;
-			MockDataReader result = NewObject(ref lastId, kind, props);
+			TObjRecordData result = NewObject(ref lastId, kind, props);
 			result.SetAutoLayout(autoLayout);
 			return result;
 		}
@@ -232,9 +232,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new check box, unchecked.
 		/// </summary>
-		internal static MockDataReader GetCallstack(ref int lastId, TImageProperties props)
+		internal static TObjRecordData GetCallstack(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.CheckBox, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.CheckBox, props);
 			result.AddPart(0x0A, 12); //ftCbls
 			result.AddPart(ftCblsData, 8);
 			return result;
@@ -243,9 +243,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new option button, unchecked.
 		/// </summary>
-		internal static MockDataReader ConstantName(ref int lastId, TImageProperties props)
+		internal static TObjRecordData ConstantName(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.OptionButton, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.OptionButton, props);
 			result.AddPart(0x0A, 12); //ftCbls
 			result.AddPart(ftRbo, 6);
 			result.AddPart(ftCblsData, 8);
@@ -256,9 +256,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new list box with no items and single selection.
 		/// </summary>
-		internal static MockDataReader ShrinkCapacity(ref int lastId, TImageProperties props)
+		internal static TObjRecordData ShrinkCapacity(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.ListBox, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.ListBox, props);
 			result.AddScrollData();
 			result.AddListData(0x01, null);
 			result.SetSelectionFrom(props);
@@ -268,9 +268,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new group box, drawn in 3-D (ftGboData: no accelerator key).
 		/// </summary>
-		internal static MockDataReader OnClosing(ref int lastId, TImageProperties props)
+		internal static TObjRecordData OnClosing(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.GroupBox, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.GroupBox, props);
 			result.AddPart(0x0F, 6); //ftGboData
 			return result;
 		}
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new dialog frame, which has no sub-records of its own.
 		/// </summary>
-		internal static MockDataReader TestEq1(ref int lastId, TImageProperties props)
+		internal static TObjRecordData TestEq1(ref int lastId, TImageProperties props)
 		{
 			return NewObject(ref lastId, TObjectType.DialogBox, props);
 		}
@@ -286,9 +286,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new combo box: a drop-down list of 8 lines with no items and nothing selected.
 		/// </summary>
-		internal static MockDataReader ReplayAsync(ref int lastId, TImageProperties props)
+		internal static TObjRecordData ReplayAsync(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.ComboBox, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.ComboBox, props);
 			result.AddScrollData();
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
 			FlexCel.Core.LeafMFunc.CreateIdMap(dropData, 2, 8);
@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new button, which has no sub-records of its own (the macro it runs is set afterwards).
 		/// </summary>
-		internal static MockDataReader CreateButton(ref int lastId, TImageProperties props)
+		internal static TObjRecordData CreateButton(ref int lastId, TImageProperties props)
 		{
 			return NewObject(ref lastId, TObjectType.Button, props);
 		}
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new label, which has no sub-records of its own.
 		/// </summary>
-		internal static MockDataReader NumberConst(ref int lastId, TImageProperties props)
+		internal static TObjRecordData NumberConst(ref int lastId, TImageProperties props)
 		{
 			return NewObject(ref lastId, TObjectType.Label, props);
 		}
@@ -325,9 +325,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new edit box for any text, on one line and without a scroll bar (ftEdoData).
 		/// </summary>
-		internal static MockDataReader BuildResults(ref int lastId, TImageProperties props)
+		internal static TObjRecordData BuildResults(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.EditBox, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.EditBox, props);
 			result.AddPart(0x10, 8); //ftEdoData
 			return result;
 		}
@@ -335,9 +335,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new spinner: value 0, from 0 to 100 by 1, unless its properties give others.
 		/// </summary>
-		internal static MockDataReader ValidateCookie(ref int lastId, TImageProperties props)
+		internal static TObjRecordData ValidateCookie(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Spinner, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Spinner, props);
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
@@ -347,9 +347,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10, unless its properties give others.
 		/// </summary>
-		internal static MockDataReader AsInt32Test(ref int lastId, TImageProperties props)
+		internal static TObjRecordData AsInt32Test(ref int lastId, TImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.ScrollBar, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.ScrollBar, props);
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
@@ -391,9 +391,9 @@ namespace FlexCel.XlsAdapter
 		/// A new comment, with a new id for its note; autoLayout lets the application choose its
 		/// fill and line.
 		/// </summary>
-		internal static MockDataReader UnscheduleJob(ref int lastId, TImageProperties props, bool autoLayout)
+		internal static TObjRecordData UnscheduleJob(ref int lastId, TImageProperties props, bool autoLayout)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Comment, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Comment, props);
 			result.SetAutoLayout(autoLayout);
 			byte[] nts = new byte[22];
 			Array.Copy(Guid.NewGuid().ToByteArray(), 0, nts, 0, 16);
@@ -404,9 +404,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new group; autoLayout lets the application choose its fill and line.
 		/// </summary>
-		internal static MockDataReader NavigatorDone(ref int lastId, TImageProperties props, bool autoLayout)
+		internal static TObjRecordData NavigatorDone(ref int lastId, TImageProperties props, bool autoLayout)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Group, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Group, props);
 			result.SetAutoLayout(autoLayout);
 			result.AddPart(0x06, 2); //ftGmo
 			return result;
@@ -428,9 +428,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new picture.
 		/// </summary>
-		internal static MockDataReader BindInt64(ref int lastId, TBaseImageProperties props)
+		internal static TObjRecordData BindInt64(ref int lastId, TBaseImageProperties props)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Picture, props);
 			result.AddPictureData(0);
 			return result;
 		}
@@ -460,9 +460,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new camera picture, which shows the range of the formula fmla.
 		/// </summary>
-		internal static MockDataReader GetExtension(ref int lastId, TImageProperties props, ResponseTypes fmla)
+		internal static TObjRecordData GetExtension(ref int lastId, TImageProperties props, ResponseTypes fmla)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Picture, props);
 			result.AddPictureData(fCamera);
 			result.Parts.Add(new SubRecord(ftPictFmla, new byte[0], fmla == null ? new ResponseTypes(EmptyFormula()) : fmla.ExampleWith()));
 			return result;
@@ -473,9 +473,9 @@ namespace FlexCel.XlsAdapter
 		/// or linked by DDE, whose picture formula is fmla (an empty one when null), with the progId, link and update mode
 		/// that props give and the object's xlsx data.
 		/// </summary>
-		internal static MockDataReader AddEmbedded(ref int lastId, TObjectProperties props, ResponseTypes fmla, HttpCompleted data)
+		internal static TObjRecordData AddEmbedded(ref int lastId, TObjectProperties props, ResponseTypes fmla, HttpCompleted data)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Picture, props);
 			int pio = 0;
 			if (props.AddRole) pio |= fIcon;
 			if (props.DockBarTop) pio |= fAutoLoad;
@@ -496,9 +496,9 @@ namespace FlexCel.XlsAdapter
 		/// The two ranges are read as a control's (HasLinkedCell, TestRemoveAt, FreeCachedData) and follow the changes
 		/// of the sheet; the xls record of a picture has no place for them, so it is written without them.
 		/// </summary>
-		internal static MockDataReader AddControl(ref int lastId, TObjectProperties props, ResponseTypes linkedCell, ResponseTypes listFillRange, HttpCompleted data)
+		internal static TObjRecordData AddControl(ref int lastId, TObjectProperties props, ResponseTypes linkedCell, ResponseTypes listFillRange, HttpCompleted data)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Picture, props);
 			result.AddPictureData(props.DockBarTop ? fCtl | fAutoLoad : fCtl);
 			result.Parts.Add(new SubRecord(ftPictFmla, new byte[0], new ResponseTypes(EmptyFormula())));
 			if (linkedCell != null) result.Parts.Add(new SubRecord(ftSbsFmla, new byte[0], linkedCell.ExampleWith()));
@@ -521,9 +521,9 @@ namespace FlexCel.XlsAdapter
 		/// A new embedded chart object that holds chart, with the flags of props; autoLayout lets the
 		/// application choose its fill and line.
 		/// </summary>
-		internal static MockDataReader TestRed(ref int lastId, TChartSheet chart, TObjectProperties props, bool autoLayout)
+		internal static TObjRecordData TestRed(ref int lastId, TChartSheet chart, TObjectProperties props, bool autoLayout)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.Chart, props);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.Chart, props);
 			result.SetAutoLayout(autoLayout);
 			result.FChart = chart;
 			return result;
@@ -540,9 +540,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The drop-down arrow of an autofilter: a combo box that the application makes itself.
 		/// </summary>
-		internal static MockDataReader GoToFile1(ref int lastId)
+		internal static TObjRecordData GoToFile1(ref int lastId)
 		{
-			MockDataReader result = NewObject(ref lastId, TObjectType.ComboBox, null);
+			TObjRecordData result = NewObject(ref lastId, TObjectType.ComboBox, null);
 			result.CmoFlags = fLocked | fUIObj | fAutoFill;
 			result.AddScrollData();
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
 		#region Copy
 		protected override TObjectData ReadRegex(TCopyContext workbook)
 		{
-			MockDataReader result = new MockDataReader();
+			TObjRecordData result = new TObjRecordData();
 			result.FObjType = FObjType;
 			result.FObjectId = FObjectId;
 			result.CmoFlags = CmoFlags;

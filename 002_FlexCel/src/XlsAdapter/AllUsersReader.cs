@@ -7,13 +7,13 @@ namespace FlexCel.XlsAdapter
         #region Private Variables
         private TContainerRecord fUsersBin;
         private TDrawingGroupCache fVariableImport;
-        private readonly TableAttribute fConstraint;
+        private readonly TBiffRecordId fConstraint;
         private readonly byte[] fUsersInfo;
         #endregion
 
         #region .Ctor
 
-        internal AllUsersReader(TableAttribute constraint, int inputSize)
+        internal AllUsersReader(TBiffRecordId constraint, int inputSize)
         {
             fVariableImport = new TDrawingGroupCache();
             fConstraint = constraint;
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
                 if (np.NextContinue == null && ii == np.OwnDataSize)
                 {
                     np2 = criterialIndex.SendNull();
-                    if (fConstraint == TableAttribute.MovableWidth)
+                    if (fConstraint == TBiffRecordId.MovableWidth)
                     {
                         if (np2.OriginalAsset != 2150)
                         {
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 
             // The first record is written with type 2150 for MovableWidth and 0x3C otherwise. ii
             // and byteSize come back advanced past what was written.
-            fUsersBin.RunImmortal(ih.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e, ref ii, ref byteSize, ref pckId, loadImage, fConstraint == TableAttribute.MovableWidth ? 2150 : 0x3C, fUsersInfo.Length);
+            fUsersBin.RunImmortal(ih.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e, ref ii, ref byteSize, ref pckId, loadImage, fConstraint == TBiffRecordId.MovableWidth ? 2150 : 0x3C, fUsersInfo.Length);
 
             // ii now holds the count of bytes actually emitted, starting at 0.
             loadImage.OpenAssembly(0, ii);

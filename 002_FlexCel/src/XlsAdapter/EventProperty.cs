@@ -8,8 +8,8 @@ namespace FlexCel.XlsAdapter
     {
         internal static void CloseEnum(IXlsStreamWriter fnCall, double f)
         {
-            // Writes the value as a record of kind TableAttribute.Unused.
-            TabEscape(TableAttribute.Unused, fnCall, f);
+            // Writes the value as a record of kind TBiffRecordId.Unused.
+            TabEscape(TBiffRecordId.Unused, fnCall, f);
 		}
     }
 }

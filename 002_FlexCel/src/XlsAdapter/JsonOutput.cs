@@ -9,31 +9,31 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static bool LoadSession(int recordId)
 		{
-			switch ((TableAttribute)recordId)
+			switch ((TBiffRecordId)recordId)
 			{
-			case TableAttribute.KeyColumns:
+			case TBiffRecordId.KeyColumns:
 				return true;
-			case TableAttribute.ReadQuery:
+			case TBiffRecordId.ReadQuery:
 				return true;
-			case TableAttribute.Overridable:
+			case TBiffRecordId.Overridable:
 				return true;
-			case TableAttribute.InKeywordRole:
+			case TBiffRecordId.InKeywordRole:
 				return true;
-			case TableAttribute.XmlIdentifier:
+			case TBiffRecordId.XmlIdentifier:
 				return true;
-			case TableAttribute.TheDictionary:
+			case TBiffRecordId.TheDictionary:
 				return true;
-			case TableAttribute.CurrentStream:
+			case TBiffRecordId.CurrentStream:
 				return true;
-			case TableAttribute.FirstCheckIn:
+			case TBiffRecordId.FirstCheckIn:
 				return true;
-			case TableAttribute.MemberList:
+			case TBiffRecordId.MemberList:
 				return true;
-			case TableAttribute.SatFactor:
+			case TBiffRecordId.SatFactor:
 				return true;
-			case TableAttribute.Unchanged:
+			case TBiffRecordId.Unchanged:
 				return true;
-			case TableAttribute.CustomPath:
+			case TBiffRecordId.CustomPath:
 				return true;
 			default:
 				return false;

@@ -215,19 +215,19 @@ namespace FlexCel.XlsAdapter
                     RouteParameter fr = FormatRead[i] as RouteParameter;
                     if (fr != null)
                     {
-                        switch ((TableAttribute)fr.OriginalAsset)
+                        switch ((TBiffRecordId)fr.OriginalAsset)
                         {
-                            case TableAttribute.MotionDataType:
+                            case TBiffRecordId.MotionDataType:
                                 MapReduceCount fnt = fr as MapReduceCount;
                                 ret.TextOptions.Font = fnt.Support(xls, scaleFactor);
                                 break;
 
-                            case TableAttribute.Base64LineSize:
+                            case TBiffRecordId.Base64LineSize:
                                 AllQualifier frame = fr as AllQualifier;
                                 ret.Frame = frame.SetMemberValue(xls, false);
                                 break;
 
-                            case TableAttribute.RightParen:
+                            case TBiffRecordId.RightParen:
                                 CompileLess cells = fr as CompileLess;
 
                                 ret.LinkedTo = (TLinkOption)cells.LinkKind;
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 
                                 break;
 
-                            case TableAttribute.HTBOTTOMLEFT:
+                            case TBiffRecordId.HTBOTTOMLEFT:
                                 BulkInserter brite = fr as BulkInserter;
                                 ret.LabelOptions.ShowValues = brite.ShowValues;
                                 ret.LabelOptions.ShowSeriesName = brite.ShowCategoryName;
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
                                 ret.LabelOptions.Separator = brite.Separator;
                                 break;
 
-                            case TableAttribute.FindStore:
+                            case TBiffRecordId.FindStore:
                                 TChartLinkRecord cell = fr as TChartLinkRecord;
                                 // Label cells and values are read only when SpanStack is 0.
                                 if (cell != null && cell.SpanStack == 0)
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
                                 if ((cell.EmptyVersion & 1) != 0) ret.NumberFormat = type.StoreProxy.Indexes.CreateComment(cell.Buckets);
                                 break;
 
-                            case TableAttribute.NoProxy:
+                            case TBiffRecordId.NoProxy:
                                 rt = ((SomeEndpoint)fr).GetReturnType();
                                 break;
                         }

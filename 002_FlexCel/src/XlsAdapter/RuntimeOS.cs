@@ -155,12 +155,12 @@ namespace FlexCel.XlsAdapter
                 // the record just handled.
                 k = earlyReturnTests.Digest.RecordId;
                 TBaseRecord state = earlyReturnTests.FromResultType(aaset_replace);
-                switch ((TableAttribute)k)
+                switch ((TBiffRecordId)k)
                 {
                     // Opens a nested level. The last record added at the current level becomes the
                     // parent; if that record is not a FieldReference, the data is rejected as an
                     // invalid chart.
-                    case TableAttribute.Foursquare:
+                    case TBiffRecordId.Foursquare:
                         {
                             FieldReference? ugh_interior = currentPanel[currentPanel.Count - 1] as FieldReference;
                             if (ugh_interior == null) XlsMessages.ThrowException(XlsErr.ErrInvalidChart);
@@ -175,13 +175,13 @@ namespace FlexCel.XlsAdapter
                     // Closes a level. The closing record is added to the inner list before popping
                     // back to the outer one. A close with no matching open drives the depth below
                     // zero and raises an error before Pop is called.
-                    case TableAttribute.Exclamation:
+                    case TBiffRecordId.Exclamation:
                         chartLayer--;
                         currentPanel.Teardown(state);
                         if (chartLayer < 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
                         currentPanel = layerList.Pop();
                         break;
-                    case TableAttribute.OperatorRecord:
+                    case TBiffRecordId.OperatorRecord:
                         OpType? aargh = state as OpType;
                         int opIdx = aargh.OperatorIndex;
                         // Operator indexes above 4 are shifted down by one before use, so a stored
@@ -372,9 +372,9 @@ namespace FlexCel.XlsAdapter
         {
             if (possibleParent == null) return;
 
-            switch ((TableAttribute)possibleParent.OriginalAsset)
+            switch ((TBiffRecordId)possibleParent.OriginalAsset)
             {
-                case TableAttribute.StartReturn:
+                case TBiffRecordId.StartReturn:
                     // A payload longer than 24 bytes is cut to its first 24 bytes before offset 20
                     // is written. Shorter payloads are left untouched.
                     if (possibleParent.RecordData.Length > 24)
@@ -387,17 +387,17 @@ namespace FlexCel.XlsAdapter
                         possibleParent.RecordData = result;
                     }
                     break;
-                case TableAttribute.ReceiverMock:
+                case TBiffRecordId.ReceiverMock:
                     FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 8, 1);
                     // Bit 1 of the byte at offset 10 is read before that byte is written, so it is
                     // kept and combined with 1.
                     byte autoRefresh = (byte)(possibleParent.RecordData[10] & 2);
                     FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 10, 1 | autoRefresh);
                     break;
-                case TableAttribute.IsFolder:
+                case TBiffRecordId.IsFolder:
                     FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 8, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.RecordData, 8));
                     break;
-                case TableAttribute.Jabber:
+                case TBiffRecordId.Jabber:
                     FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.RecordData, 10, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.RecordData, 10));
                     break;
             }
@@ -484,12 +484,12 @@ namespace FlexCel.XlsAdapter
                             j++;
                             TXlsRecord? onCode = currentMarkerGroup.SubExpr[j] as TXlsRecord;
                             if (onCode == null) continue;
-                            switch ((TableAttribute)onCode.OriginalAsset)
+                            switch ((TBiffRecordId)onCode.OriginalAsset)
                             {
-                                case TableAttribute.MotionDataType:
+                                case TBiffRecordId.MotionDataType:
                                     font = ((MapReduceCount)onCode).Support(xls, zoomFactor);
                                     break;
-                                case TableAttribute.NumberFormatRecord:
+                                case TBiffRecordId.NumberFormatRecord:
                                     directFormat = false;
                                     int styleIndex = ((TabTextElement)onCode).FormatIndex;
                                     format = Expressions.Formats.CreateComment(styleIndex);
@@ -497,13 +497,13 @@ namespace FlexCel.XlsAdapter
                                     // "General".
                                     if (format == "") format = "General";
                                     break;
-                                case TableAttribute.CategoryScaleRecord:
+                                case TBiffRecordId.CategoryScaleRecord:
                                     axis = (FieldGatherer)onCode;
                                     break;
-                                case TableAttribute.ValueScaleRecord:
+                                case TBiffRecordId.ValueScaleRecord:
                                     valueAxis = (OuterSource)onCode;
                                     break;
-                                case TableAttribute.TickRecord:
+                                case TBiffRecordId.TickRecord:
                                     MapExpr aaLabel = (MapExpr)onCode;
                                     tickOptions.BackgroundMode = (TBackgroundMode)aaLabel.BackgroundMode;
                                     long color = aaLabel.LabelColor;
@@ -515,7 +515,7 @@ namespace FlexCel.XlsAdapter
                                     tickOptions.MinorTickType = (TTickType)aaLabel.MinorTickType;
                                     tickOptions.Rotation = aaLabel.Rotation;
                                     break;
-                                case TableAttribute.CategoryRangeRecord:
+                                case TBiffRecordId.CategoryRangeRecord:
                                     InfoModule catSerRange = (InfoModule)onCode;
                                     labelFrequency = catSerRange.CrossCategory;
                                     rangeOptions.LabelFrequency = catSerRange.LabelFrequency;
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
                                     rangeOptions.ValueAxisAtMaxCategory = (catSerRange.Flags & 2) != 0;
                                     rangeOptions.ReverseCategories = (catSerRange.Flags & 4) != 0;
                                     break;
-                                case TableAttribute.AxisLineRecord:
+                                case TBiffRecordId.AxisLineRecord:
                                     // A line-type record describes the line record that directly
                                     // follows it. When no TLineFormatRecord follows, the line is skipped.
                                     // Types 0 to 2 are axis, major grid and minor grid; any other
@@ -550,7 +550,7 @@ namespace FlexCel.XlsAdapter
                                     break;
                                 // When a StartReturn record comes after a line-type record, its
                                 // line replaces the one set from that record.
-                                case TableAttribute.StartReturn:
+                                case TBiffRecordId.StartReturn:
                                     TShapePropsStreamRecord? axisType = onCode as TShapePropsStreamRecord;
 
                                     if (axisType == null) continue;
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
                                             break;
                                     }
                                     break;
-                                case TableAttribute.EnvVar2Key:
+                                case TBiffRecordId.EnvVar2Key:
                                     GeoJsonPoint? tick = onCode as GeoJsonPoint;
                                     if (tick != null)
                                     {
@@ -672,9 +672,9 @@ namespace FlexCel.XlsAdapter
                             FieldReference? str = line.SubExpr[k] as FieldReference;
                             if (str == null) continue;
 
-                            switch ((TableAttribute)str.OriginalAsset)
+                            switch ((TBiffRecordId)str.OriginalAsset)
                             {
-                                case TableAttribute.AxisLineRecord:
+                                case TBiffRecordId.AxisLineRecord:
                                     if (k + 1 >= line.SubExpr.Count) continue;
                                     TLineFormatRecord? tick = line.SubExpr[k + 1] as TLineFormatRecord;
                                     // Only line type 3 applies to walls; the line values come from
@@ -682,13 +682,13 @@ namespace FlexCel.XlsAdapter
                                     if (tick == null || ((AttributesBag)str).AxisLineType != 3) continue;
                                     GetReadLock(ref ret, wallType, (TAxisType)line.AxisType, tick.EmitOperator());
                                     break;
-                                case TableAttribute.ReceiverMock:
+                                case TBiffRecordId.ReceiverMock:
                                     AbstractParser? displayFill = line.SubExpr[k] as AbstractParser;
                                     if (displayFill == null) continue;
                                     var fillOptions = new ChartFillOptions(RouteParameter.PushEach(displayFill.FillPattern), displayFill.AutoColor);
                                     MembersMatch(ref ret, wallType, (TAxisType)line.AxisType, fillOptions);
                                     break;
-                                case TableAttribute.SasTableName:
+                                case TBiffRecordId.SasTableName:
                                     PersonForJson? displayFormat = line.SubExpr[k] as PersonForJson;
                                     if (displayFormat == null) continue;
                                     // ExecuteLine may move k past the records it reads, so the
@@ -698,7 +698,7 @@ namespace FlexCel.XlsAdapter
 
                                     MembersMatch(ref ret, wallType, (TAxisType)line.AxisType, new ChartFillOptions(backFill));
                                     break;
-                                case TableAttribute.StartReturn:
+                                case TBiffRecordId.StartReturn:
                                     TShapePropsStreamRecord? axisType = str as TShapePropsStreamRecord;
                                     if (axisType != null)
                                     {

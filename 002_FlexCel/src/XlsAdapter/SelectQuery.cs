@@ -7,8 +7,8 @@ namespace FlexCel.XlsAdapter
     {
         internal static void TestAggregate(IXlsStreamWriter fnCall, double value)
         {
-            // Writes the value as a record of kind TableAttribute.SourceSpanKey.
-            TabEscape(TableAttribute.SourceSpanKey, fnCall, value);
+            // Writes the value as a record of kind TBiffRecordId.SourceSpanKey.
+            TabEscape(TBiffRecordId.SourceSpanKey, fnCall, value);
 		}
     }
 }

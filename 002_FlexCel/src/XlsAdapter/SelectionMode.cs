@@ -7,8 +7,8 @@ namespace FlexCel.XlsAdapter
     {
         internal static void RenderView(IXlsStreamWriter fnCall, double value)
         {
-            // Writes the value as a record of kind TableAttribute.LogFinal.
-            TabEscape(TableAttribute.LogFinal, fnCall, value);
+            // Writes the value as a record of kind TBiffRecordId.LogFinal.
+            TabEscape(TBiffRecordId.LogFinal, fnCall, value);
 		}
     }
 }

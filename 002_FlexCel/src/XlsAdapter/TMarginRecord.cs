@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes value as a record of the given kind: the 8 bytes of the number. Nothing is written
 		/// for a value below 0 (not set).
 		/// </summary>
-		protected static void TabEscape(TableAttribute kind, IXlsStreamWriter writer, double value)
+		protected static void TabEscape(TBiffRecordId kind, IXlsStreamWriter writer, double value)
 		{
 			if (value < 0) return;
 			writer.MakeVariable((ushort)kind, 8);

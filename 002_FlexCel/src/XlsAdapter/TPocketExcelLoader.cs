@@ -869,38 +869,38 @@ namespace FlexCel.XlsAdapter
         /// Maps each record token to its record type. The set of tokens here must match
         /// TestSelectMany, or a token would get a length but no type, or the other way round.
         /// </summary>
-        internal static TableAttribute TestDeleteBy(TPocketRecordType token)
+        internal static TBiffRecordId TestDeleteBy(TPocketRecordType token)
         {
             switch (token)
             {
-                case TPocketRecordType.StateCounter: return TableAttribute.ItemField;
-                case TPocketRecordType.CurveB: return TableAttribute.Bubbles;
-                case TPocketRecordType.RawImports: return TableAttribute.PipeLocal;
-                case TPocketRecordType.IsExpression: return TableAttribute.Allowed;
-                case TPocketRecordType.VarianceMask: return TableAttribute.V11TypeUris;
-                case TPocketRecordType.MaxPosition: return TableAttribute.OAKLEY1024;
-                case TPocketRecordType.CoreQueues: return TableAttribute.RootProperty;
-                case TPocketRecordType.Seekable: return TableAttribute.WindowsDash;
-                case TPocketRecordType.SessionKey: return TableAttribute.AssignSym;
-                case TPocketRecordType.StandardValues: return TableAttribute.HueDelta;
-                case TPocketRecordType.AuthFailed: return TableAttribute.Flash;
-                case TPocketRecordType.NsSymbolPat: return TableAttribute.ReadyForStage;
-                case TPocketRecordType.NoSpec: return TableAttribute.StartValue;
-                case TPocketRecordType.Inspector: return TableAttribute.LightDataType;
-                case TPocketRecordType.IsRolledBack: return TableAttribute.StartOffsets;
-                case TPocketRecordType.AllWarnings: return TableAttribute.MaxDataSize;
-                case TPocketRecordType.ExcludeNancy: return TableAttribute.BorderColour;
-                case TPocketRecordType.Oldest3: return TableAttribute.LoadString;
-                case TPocketRecordType.GetMore: return TableAttribute.EnvVar1Key;
-                case TPocketRecordType.FileKey: return TableAttribute.IsFalse;
-                case TPocketRecordType.ExternalIpCmd: return TableAttribute.IdentifierPart;
-                case TPocketRecordType.StreamAndCsv: return TableAttribute.SharedKeyLite;
-                case TPocketRecordType.CheckStates: return TableAttribute.EmptyObjects;
-                case TPocketRecordType.UserAboutMe: return TableAttribute.Framer;
+                case TPocketRecordType.StateCounter: return TBiffRecordId.ItemField;
+                case TPocketRecordType.CurveB: return TBiffRecordId.Bubbles;
+                case TPocketRecordType.RawImports: return TBiffRecordId.PipeLocal;
+                case TPocketRecordType.IsExpression: return TBiffRecordId.Allowed;
+                case TPocketRecordType.VarianceMask: return TBiffRecordId.V11TypeUris;
+                case TPocketRecordType.MaxPosition: return TBiffRecordId.OAKLEY1024;
+                case TPocketRecordType.CoreQueues: return TBiffRecordId.RootProperty;
+                case TPocketRecordType.Seekable: return TBiffRecordId.WindowsDash;
+                case TPocketRecordType.SessionKey: return TBiffRecordId.AssignSym;
+                case TPocketRecordType.StandardValues: return TBiffRecordId.HueDelta;
+                case TPocketRecordType.AuthFailed: return TBiffRecordId.Flash;
+                case TPocketRecordType.NsSymbolPat: return TBiffRecordId.ReadyForStage;
+                case TPocketRecordType.NoSpec: return TBiffRecordId.StartValue;
+                case TPocketRecordType.Inspector: return TBiffRecordId.LightDataType;
+                case TPocketRecordType.IsRolledBack: return TBiffRecordId.StartOffsets;
+                case TPocketRecordType.AllWarnings: return TBiffRecordId.MaxDataSize;
+                case TPocketRecordType.ExcludeNancy: return TBiffRecordId.BorderColour;
+                case TPocketRecordType.Oldest3: return TBiffRecordId.LoadString;
+                case TPocketRecordType.GetMore: return TBiffRecordId.EnvVar1Key;
+                case TPocketRecordType.FileKey: return TBiffRecordId.IsFalse;
+                case TPocketRecordType.ExternalIpCmd: return TBiffRecordId.IdentifierPart;
+                case TPocketRecordType.StreamAndCsv: return TBiffRecordId.SharedKeyLite;
+                case TPocketRecordType.CheckStates: return TBiffRecordId.EmptyObjects;
+                case TPocketRecordType.UserAboutMe: return TBiffRecordId.Framer;
 
                 default:
                     XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalidToken, (int)token);
-                    return TableAttribute.WindowsDash;
+                    return TBiffRecordId.WindowsDash;
             }
         }
 	}

@@ -542,13 +542,13 @@ internal partial class TWorkbookGlobals
 	/// The drawing group of the objects of the sheets (the MSODRAWINGGROUP records), which the drawing of
 	/// each sheet makes its records in.
 	/// </summary>
-	internal readonly AllUsersReader DrawingGroup = new AllUsersReader(TableAttribute.DrawingGroup, 0);
+	internal readonly AllUsersReader DrawingGroup = new AllUsersReader(TBiffRecordId.DrawingGroup, 0);
 
 	/// <summary>
 	/// The drawing group of the images of the page headers and footers (the HFPicture records, whose data
 	/// starts after a 14-byte header).
 	/// </summary>
-	internal readonly AllUsersReader HeaderDrawingGroup = new AllUsersReader(TableAttribute.MovableWidth, 14);
+	internal readonly AllUsersReader HeaderDrawingGroup = new AllUsersReader(TBiffRecordId.MovableWidth, 14);
 
 	/// <summary>The drawing group of the sheets, under the name the xlsx writer reads its images by.</summary>
 	internal AllUsersReader e002edfd72e3d4789b6c204c8369496e9 => DrawingGroup;

@@ -7,8 +7,8 @@ namespace FlexCel.XlsAdapter
     {
         internal static void SetTypeface(IXlsStreamWriter fnCall, double value)
         {
-            // Writes the value as a record of kind TableAttribute.Paths.
-            TabEscape(TableAttribute.Paths, fnCall, value);
+            // Writes the value as a record of kind TBiffRecordId.Paths.
+            TabEscape(TBiffRecordId.Paths, fnCall, value);
 		}
     }
 }

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             return checked(4 + or.OpenReadAsync());
         }
 
-		internal static void OnEnterScript(IXlsStreamWriter dataStream, TableAttribute traceLog, string exceptionStack)
+		internal static void OnEnterScript(IXlsStreamWriter dataStream, TBiffRecordId traceLog, string exceptionStack)
 		{
 			int exceptionSize = EndScope(exceptionStack);
 			// EndScope never returns below 4, so this subtraction leaves only the encoded text

@@ -107,8 +107,8 @@ namespace FlexCel.XlsAdapter
 
         internal void ClearSubject(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, Guid searchGuid)
         {
-            TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.DisposeMe, OpenId20.DefaultHeader);
-            TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.Delicious, OpenId20.DefaultFooter);
+            TraceLogWriter.OnEnterScript(recordAndFormatting, TBiffRecordId.DisposeMe, OpenId20.DefaultHeader);
+            TraceLogWriter.OnEnterScript(recordAndFormatting, TBiffRecordId.Delicious, OpenId20.DefaultFooter);
             MachineKey45.LaunchProcess(recordAndFormatting, SWITCH);
             TVCenterRecord.NewPartition(recordAndFormatting, MdFamORAssem);
             EventProperty.CloseEnum(recordAndFormatting, ReplayFromByte);

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// (VenueResponse, which writes them in that order, and the left, right, top and bottom margin
 	/// writers EventProperty, SelectQuery, SelectionMode and TYPE_ENUM).
 	/// </summary>
-	internal enum TableAttribute
+	internal enum TBiffRecordId
 	{
 		ReadyForStage = LoadFileFn.PassedCount, // 0x0006
 		DisposeMe = 0x0014, // header

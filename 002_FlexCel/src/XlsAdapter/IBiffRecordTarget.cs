@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 		void CanBeEqual(CookieParser record);
 
 		/// <summary>Takes record 49; TargetRuntime.CtorFull in the copy fed by ResponseStatus.</summary>
-		void CheckGeneral(UniquePolicy record);
+		void CheckGeneral(TFontRecord record);
 
 		/// <summary>Takes record 157; TargetRuntime.NormalizeUri in the copy fed by ResponseStatus.</summary>
 		void ConfigureHttp(byte[] data);

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             for (int i = 0; i < Fonts.Length; i++)
             {
                 int j = Globals.dc45fc9404ed840e7bb40a2f77f20f000[i].GoPartial(Globals.x91e85804bfc34ef987f68cd61f21e99f);
-                UniquePolicy fontInfo = Globals.x91e85804bfc34ef987f68cd61f21e99f[j];
+                TFontRecord fontInfo = Globals.x91e85804bfc34ef987f68cd61f21e99f[j];
                 Fonts[i] = fontInfo.EnterBusy();
             }
         }

@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ConnectTo(new NullableInfo(buf));
 					break;
 				case 0x31:
-					ConstantField.CheckGeneral(new UniquePolicy(rId, buf, CreationDate));
+					ConstantField.CheckGeneral(new TFontRecord(rId, buf, CreationDate));
 					break;
 				case 0x41E:
 					// A null encoding means SendRaw saw a 0x0600/5 header, so the record is kept

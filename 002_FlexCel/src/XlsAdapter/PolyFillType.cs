@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		int IFlexCelFontList.AddFont(TFlxFont font) => AddFont(font);
 
 		#region Variables
-		private readonly List<UniquePolicy> FList = new List<UniquePolicy>();
+		private readonly List<TFontRecord> FList = new List<TFontRecord>();
 
 		/// <summary>
 		/// Index of each font, used by AddFont to find an equal font. Built when first needed and dropped
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The stored font at position index (no index 4 skipped).
 		/// </summary>
-		internal UniquePolicy this[int index]
+		internal TFontRecord this[int index]
 		{
 			get { return FList[index]; }
 			set
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a font record at the end.
 		/// </summary>
-		internal void Teardown(UniquePolicy font)
+		internal void Teardown(TFontRecord font)
 		{
 			FList.Add(font);
 			int index = ToFontIndex(FList.Count - 1);
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a font record at the end and returns its font index.
 		/// </summary>
-		internal int LoadPackages(UniquePolicy font)
+		internal int LoadPackages(TFontRecord font)
 		{
 			Teardown(font);
 			return ToFontIndex(FList.Count - 1);
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 
 			int Result;
 			if (FIndexes.TryGetValue(font, out Result)) return Result;
-			return LoadPackages(new UniquePolicy(font));
+			return LoadPackages(new TFontRecord(font));
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The font record at fontIndex.
 		/// </summary>
-		internal UniquePolicy BinaryOperator(int fontIndex)
+		internal TFontRecord BinaryOperator(int fontIndex)
 		{
 			return FList[ToPosition(fontIndex)];
 		}

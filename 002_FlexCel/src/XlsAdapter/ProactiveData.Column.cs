@@ -36,7 +36,7 @@ internal class ProactiveData : IDisposable
         {
             int fontStatIndex = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[i].GoPartial(LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f);
 
-            UniquePolicy fontStats = LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f[fontStatIndex];
+            TFontRecord fontStats = LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f[fontStatIndex];
             Steps[i] = fontStats.EnterBusy();
             SeqRange4[i] = ExcelMetrics.IsGroupingKey(Steps[i]);
         }

@@ -206,11 +206,11 @@ namespace FlexCel.XlsAdapter
 				fontIndex = 0;
 				if (xf.FontList.Count == 0)
 				{
-					xf.FontList.Teardown(new UniquePolicy(format.Font));
+					xf.FontList.Teardown(new TFontRecord(format.Font));
 				}
 				else
 				{
-					xf.FontList[0] = new UniquePolicy(format.Font);
+					xf.FontList[0] = new TFontRecord(format.Font);
 				}
 			}
 			else 
@@ -1018,7 +1018,7 @@ namespace FlexCel.XlsAdapter
 						tempBorders.Diagonal.Color = ParseQuery(tempBorders.Diagonal.Color, op, xf,  ref diagonalColorCache);
 						break;
 					case SparkleBubbles.FontColor:
-						UniquePolicy font = xf.FontList[GoPartial(xf.FontList)];
+						TFontRecord font = xf.FontList[GoPartial(xf.FontList)];
 						font.ReadFlood(xf.FontList, ParseQuery(font.Color, op, xf, ref font.ColorReadWrite));
 						break;
 					case SparkleBubbles.FontScheme:
@@ -1072,7 +1072,7 @@ namespace FlexCel.XlsAdapter
 		internal int ParseElement(TWorkbookGlobals des)
 		{
 			int dwDummy;
-			UniquePolicy xlsFont = des.FontList[GoPartial(des.FontList)];
+			TFontRecord xlsFont = des.FontList[GoPartial(des.FontList)];
 
 			return TriggerExists(des.UseColorPalette[fillPatternIndex], des.FormatInfo[borderIndex], xlsFont.Color, xlsFont.Scheme, Indent,
 				new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true, out dwDummy);
@@ -1080,7 +1080,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetArea(int locationOfBlank, IXlsStreamWriter des, TSaveData xlsFonts)
 		{
-			UniquePolicy xlsFont = xlsFonts.EndXPos.FontList[GoPartial(xlsFonts.EndXPos.FontList)];
+			TFontRecord xlsFont = xlsFonts.EndXPos.FontList[GoPartial(xlsFonts.EndXPos.FontList)];
 
 			MiDarkPurple(locationOfBlank, des, xlsFonts.EndXPos.UseColorPalette[fillPatternIndex], xlsFonts.EndXPos.FormatInfo[borderIndex],  xlsFont.Color, xlsFont.Scheme, Indent,
 				true, new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true);

@@ -356,11 +356,11 @@ namespace FlexCel.XlsAdapter
                     this.Count++;
                     break;
                 case 49:
-                    ReadyHandler = new UniquePolicy(49, ReturnPort(data, true), NumLoBounds);
+                    ReadyHandler = new TFontRecord(49, ReturnPort(data, true), NumLoBounds);
                     ConstantField.CheckGeneral(ReadyHandler);
                     break;
                 case 561:
-                    ConstantField.CheckGeneral(new UniquePolicy(49, ReturnPort(data, false), NumLoBounds));
+                    ConstantField.CheckGeneral(new TFontRecord(49, ReturnPort(data, false), NumLoBounds));
                     break;
                 case 69:
                     if (ReadyHandler != null)
@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
             if (recordId != 69 && recordId != 50) ReadyHandler = null;
         }
 
-        [Borrower] private UniquePolicy ReadyHandler;
+        [Borrower] private TFontRecord ReadyHandler;
         private void GetExpires(byte[] data)
         {
             string text = TRecordStrings.NullSafeEquals(false, data, 0, NumLoBounds);

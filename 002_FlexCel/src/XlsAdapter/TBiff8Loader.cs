@@ -276,7 +276,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.AppendPrintTo(new BigInt(t, hexBin, tnRowFlags));
 					break;
 				case 49:
-					ConstantField.CheckGeneral(new UniquePolicy(t, hexBin));
+					ConstantField.CheckGeneral(new TFontRecord(t, hexBin));
 					break;
 				case 1054:
 					ConstantField.TestMapGuid(new MyBitVector(t, hexBin));

@@ -1480,7 +1480,7 @@ namespace FlexCel.XlsAdapter
 
 			int fntIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(src_ptg, sharedFmla);
 
-			UniquePolicy font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
+			TFontRecord font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
 			// Within one workbook, a font flagged by CommandVersion is kept as it is, and newPtg
 			// is not rewritten.
 			if (ReferenceEquals(dest_workbook, src_workbook) && font.CommandVersion)

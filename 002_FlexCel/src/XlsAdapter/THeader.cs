@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 			if (catalog < 0 || catalog >= docUlData.x91e85804bfc34ef987f68cd61f21e99f.h3afd4e0c73584368a0ef42f3ce351f21) catalog = 0;	
   		
 			{
-				UniquePolicy ss = (UniquePolicy)TBaseRecord.CopyOrNull(docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog], oAuthWorkflow);
+				TFontRecord ss = (TFontRecord)TBaseRecord.CopyOrNull(docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog], oAuthWorkflow);
 				ss.CommandVersion = false;
 				// The copy is added to the target list, and ItemIndex takes the position it
 				// receives there.

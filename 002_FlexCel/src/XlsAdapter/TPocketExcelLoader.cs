@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case 49:
-                    ConstantField.CheckGeneral(new UniquePolicy(49, OrPlaceholder(buffer), null));
+                    ConstantField.CheckGeneral(new TFontRecord(49, OrPlaceholder(buffer), null));
 					break;
 
 				case 1054:

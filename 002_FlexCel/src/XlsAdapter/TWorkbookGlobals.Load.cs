@@ -142,7 +142,7 @@ internal partial class TWorkbookGlobals
 
 		if (x91e85804bfc34ef987f68cd61f21e99f.Count == 0)
 		{
-			x91e85804bfc34ef987f68cd61f21e99f.Teardown(new UniquePolicy(new TFlxFont()));
+			x91e85804bfc34ef987f68cd61f21e99f.Teardown(new TFontRecord(new TFlxFont()));
 		}
 	}
 

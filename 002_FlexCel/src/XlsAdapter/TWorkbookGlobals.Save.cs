@@ -186,7 +186,7 @@ internal partial class TWorkbookGlobals
 		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++)
 		{
 			// A font made with an RGB or theme color writes the nearest color of the palette the file is saved with.
-			UniquePolicy font = x91e85804bfc34ef987f68cd61f21e99f[i];
+			TFontRecord font = x91e85804bfc34ef987f68cd61f21e99f[i];
 			if (data.AdditionMask != null) font.IsTable(4, font.Color.ReadIdent(data.AdditionMask, TAutomaticColor.Font, ref font.ColorReadWrite));
 			font.SaveToStream(writer, data, 0);
 		}
@@ -440,7 +440,7 @@ internal partial class TWorkbookGlobals
 	/// color (the xls index less 8; 0xFF for the automatic color), then the length and the characters of
 	/// the name.
 	/// </summary>
-	private static void WritePxlFont(TPxlStream writer, UniquePolicy font)
+	private static void WritePxlFont(TPxlStream writer, TFontRecord font)
 	{
 		byte[] data = new byte[15];
 		Array.Copy(font.RecordData, data, Math.Min(14, font.RecordData.Length));

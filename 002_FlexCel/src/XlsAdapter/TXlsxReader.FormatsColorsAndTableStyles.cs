@@ -621,7 +621,7 @@ namespace FlexCel.XlsAdapter
                         // Passing null as the second argument reads a plain font rather than a
                         // differential one.
                         DataBuffer.TestAsGuid(n65c08eeb356d4631af4f0639549f6a59, fFont, null);
-                        styles.x91e85804bfc34ef987f68cd61f21e99f.Teardown(new UniquePolicy(fFont));
+                        styles.x91e85804bfc34ef987f68cd61f21e99f.Teardown(new TFontRecord(fFont));
                         break;
 
                     default:

@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.StateBlocked.Teardown(EmployeeId);
         }
 
-        public void CheckGeneral(UniquePolicy SubString)
+        public void CheckGeneral(TFontRecord SubString)
         {
             ActiveLambdas.x91e85804bfc34ef987f68cd61f21e99f.Teardown(SubString);
         }

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// the xls layout: height (twips), option flags, color index, weight, super/subscript, underline,
 	/// family, charset, a reserved byte and the name (length, unicode flag and characters).
 	/// </summary>
-	internal class UniquePolicy : TXlsRecord
+	internal class TFontRecord : TXlsRecord
 	{
 		#region Variables
 		private TFlxFont FFont;
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads a FONT record of an xls (biff8) file.
 		/// </summary>
-		internal UniquePolicy(int id, byte[] data) : this(id, data, null)
+		internal TFontRecord(int id, byte[] data) : this(id, data, null)
 		{
 		}
 
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a FONT record. When nameEncoding is not null the name is stored as 8-bit characters of that
 		/// encoding (older xls versions), else as a biff8 unicode string.
 		/// </summary>
-		internal UniquePolicy(int id, byte[] data, Encoding nameEncoding) : base(id, data, null)
+		internal TFontRecord(int id, byte[] data, Encoding nameEncoding) : base(id, data, null)
 		{
 			FFont = ReadFont(data, nameEncoding);
 			if (nameEncoding != null) RecordData = WriteData(FFont, data);
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Creates a FONT record for a font.
 		/// </summary>
-		internal UniquePolicy(TFlxFont font) : base(0x31, null, null)
+		internal TFontRecord(TFlxFont font) : base(0x31, null, null)
 		{
 			FFont = (TFlxFont)font.Clone();
 			RecordData = WriteData(FFont, null);
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
-			UniquePolicy Result = (UniquePolicy)base.DoCopy(copyFrom);
+			TFontRecord Result = (TFontRecord)base.DoCopy(copyFrom);
 			Result.FFont = (TFlxFont)FFont.Clone();
 			return Result;
 		}

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		#region Names the chart records read
 		// The AREAFORMAT record: foreground colour (0), background colour (4), pattern (8), flags
 		// (10: automatic colours 0x1, inverted for negative values 0x2), as the frame, series and
-		// wall readers (AllQualifier, TChartSeriesRecord, RuntimeOS) read them.
+		// wall readers (AllQualifier, TChartSeriesRecord, TChartRecords) read them.
 
 		/// <summary>The foreground colour, 0x00BBGGRR.</summary>
 		internal int xea34bb990b2346c4ae2a5a7908205498 { get { return BackendSchema; } }

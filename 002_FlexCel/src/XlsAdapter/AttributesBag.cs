@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The AXISLINE record: which line the next LINEFORMAT formats, at 0.
 
 		/// <summary>0 the axis, 1 the major gridlines, 2 the minor gridlines, 3 the walls or floor.</summary>

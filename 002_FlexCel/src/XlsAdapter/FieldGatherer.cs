@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 	}
     #endregion
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The AXCEXT record: minimum (0), maximum (2), major unit (4) and its time unit (6), minor unit (8) and its time unit (10), base time unit (12), options (16).
 
 		/// <summary>The minimum category.</summary>

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The CATSERRANGE record: crossing category (0), label frequency (2), tick frequency (4), flags (6).
 
 		/// <summary>The category where the value axis crosses.</summary>

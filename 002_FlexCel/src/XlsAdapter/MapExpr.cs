@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The TICK record: major (0) and minor (1) tick marks, label position (2), background mode (3), label colour (4), rotation (28).
 
 		/// <summary>The major tick marks (TTickType).</summary>

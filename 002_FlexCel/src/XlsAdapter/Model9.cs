@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         #endregion
         #endregion
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The AXISPARENT record: the axis group at 0 (0 primary, 1 secondary).
 
 		/// <summary>The axis group.</summary>

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The bytes the records of the tree take in the stream (snapshot), under the name the chart
-		/// (RuntimeOS.BehaviorToEnd) reads it by.
+		/// (TChartRecords.BehaviorToEnd) reads it by.
 		/// </summary>
 		internal long Weight
 		{

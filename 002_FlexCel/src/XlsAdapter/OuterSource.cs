@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
         }
 		#endregion
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The VALUERANGE record: minimum (0), maximum (8), major unit (16), minor unit (24), crossing value (32), options (40).
 
 		/// <summary>The minimum value.</summary>

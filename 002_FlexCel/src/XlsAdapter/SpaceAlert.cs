@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
         #endregion
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The AXIS record: the kind of axis at 0.
 
 		/// <summary>The kind of axis (TAxisType: category, value or series).</summary>

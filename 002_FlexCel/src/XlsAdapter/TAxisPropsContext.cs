@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// What the shape properties of an axis (SHAPEPROPSSTREAM record, TShapePropsStreamRecord.TestQueryNotIn)
-	/// format, from the object context word of the record, as RuntimeOS reads the axes and walls.
+	/// format, from the object context word of the record, as TChartRecords reads the axes and walls.
 	/// </summary>
 	internal enum TAxisPropsContext
 	{

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Ids of BIFF8 records, as the Pocket Excel loader (TPocketExcelLoader) maps its record tokens to them and
-	/// the chart record reader (RuntimeOS) tests them. LoadFileFn is the same list under the names of
+	/// the chart record reader (TChartRecords) tests them. LoadFileFn is the same list under the names of
 	/// the other copies of those readers (TiltBehavior, ObjectMaths), which match them token for token.
 	/// The page setup records are named by the writers of the header, footer and the four margins
 	/// (VenueResponse, which writes them in that order, and the left, right, top and bottom margin

@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The part of a 3D chart whose formatting <see cref="RuntimeOS.IntRangeTest"/> gathers from the
+	/// The part of a 3D chart whose formatting <see cref="TChartRecords.IntRangeTest"/> gathers from the
 	/// axes of an xls chart. The walls are formatted by the records of the category and series axes,
 	/// so the records below a value axis are left out for them; the floor takes those too.
 	/// </summary>

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A chart made in memory from the chart records given: it gets the records it needs at
         /// once (<see cref="TSheet.MatchFor"/>), so it can be written without being read.
         /// </summary>
-        internal TChartSheet(TWorkbookGlobals parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
+        internal TChartSheet(TWorkbookGlobals parent, bool isEmbedded, TChartRecords chart, Guid localUri)
             : this(parent, isEmbedded, false, false, localUri)
         {
             TokenMissing = chart;

@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 				TChartSheet finder = (( Client2 )properties.Signers).DefTag;
 				if (finder == null) 
 				{
-					finder = new TChartSheet( objectList.OpenId11, false, new RuntimeOS( objectList.OpenId11, ( Client2 )properties.Signers, null ), System.Guid.NewGuid() );
+					finder = new TChartSheet( objectList.OpenId11, false, new TChartRecords( objectList.OpenId11, ( Client2 )properties.Signers, null ), System.Guid.NewGuid() );
 				}
 			
 				ArrayListTest( workbook, objectList, sheetIndex, properties, parent, copyData, finder );

@@ -309,17 +309,17 @@ namespace FlexCel.XlsAdapter
 			TChartSheet chartSheet = sheet as TChartSheet;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
 			{
-				chartSheet.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
+				chartSheet.TokenMissing = new TChartRecords(sheet.OpenId11, chart, properties);
 				return;
 			}
 
 			TChartSheet embedded;
 			if (FChartLists.TryGetValue(chart, out embedded))
 			{
-				embedded.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
+				embedded.TokenMissing = new TChartRecords(sheet.OpenId11, chart, properties);
 				embedded.MatchFor();
 			}
-			else embedded = new TChartSheet(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
+			else embedded = new TChartSheet(sheet.OpenId11, true, new TChartRecords(sheet.OpenId11, chart, properties), Guid.NewGuid());
 			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, parent, false, embedded);
 		}
 		#endregion

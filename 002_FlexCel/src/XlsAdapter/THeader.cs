@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		/// <summary>
-		/// The font the FBI record scales (the word at 8), under the name the chart reader (RuntimeOS)
+		/// The font the FBI record scales (the word at 8), under the name the chart reader (TChartRecords)
 		/// reads it by.
 		/// </summary>
 		internal int OperatorIndex

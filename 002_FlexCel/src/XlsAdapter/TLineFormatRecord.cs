@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The LINEFORMAT record: the flags at 8 (automatic 0x1, axis shown 0x4).
 
 		/// <summary>The flags word.</summary>

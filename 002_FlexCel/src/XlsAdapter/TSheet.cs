@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The cells and rows of the sheet.</summary>
 		internal TCellList FindContact;
 		/// <summary>The chart records of the sheet (a chart sheet's chart; empty for other kinds).</summary>
-		internal RuntimeOS TokenMissing;
+		internal TChartRecords TokenMissing;
 		/// <summary>The objects of the sheet (images, shapes, comments' boxes, controls).</summary>
 		internal TDrawing NonceLock;
 		/// <summary>The images of the page headers and footers.</summary>
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 			// Made before the cells, which take it in their constructor.
 			LocalId = new TSheetColumns(parent, false);
 			FindContact = new TCellList(parent, LocalId, DefaultUser, isMacro);
-			TokenMissing = new RuntimeOS(parent);
+			TokenMissing = new TChartRecords(parent);
 			NonceLock = new TDrawing();
 			EventUpdated = new TDrawing();
 			// The drawings of the sheet make their records in the drawing groups of the workbook.

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
 
-		#region Names the chart reader (RuntimeOS) uses
+		#region Names the chart reader (TChartRecords) uses
 		// The IFMTRECORD record: the number format index at 0.
 
 		/// <summary>The number format of the axis labels.</summary>

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The number of the series (its place in the legend).</summary>
 		internal int v53a16123f26345d39eb5d6b9d5eb9cd9 { get { return CachedFormula; } }
 
-		/// <summary>The index of the series, which RuntimeOS lowers when a series before it is removed.</summary>
+		/// <summary>The index of the series, which TChartRecords lowers when a series before it is removed.</summary>
 		internal int SectionIndex { get { return AccessibilityCheck; } set { AccessibilityCheck = value; } }
 		#endregion
 	}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Provides methods to manage charts in XLS files: the charts read from a BIFF8 file, whose data
-	/// is the chart record tree that <see cref="RuntimeOS"/> holds (the CHART record and, below it,
+	/// is the chart record tree that <see cref="TChartRecords"/> holds (the CHART record and, below it,
 	/// the series, the axis groups with their chart formats, legend and texts). Charts made in memory
 	/// or read from xlsx files are <see cref="XlsxChart"/>.
 	/// </summary>
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// The record tree of the chart. Owned by the chart object, not by this class.
 		/// </summary>
 		[Borrower]
-		private readonly RuntimeOS Chart;
+		private readonly TChartRecords Chart;
 		#endregion
 
 		#region Constructors

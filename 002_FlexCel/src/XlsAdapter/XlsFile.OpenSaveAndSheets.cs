@@ -879,7 +879,7 @@ namespace FlexCel.XlsAdapter
 			oProps.StaticFields = 1;
 			oProps.Print = print;
 			oProps.Lock = isLocked;
-			var rf = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, false, new RuntimeOS(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, expFlags, oProps), Guid.NewGuid());
+			var rf = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, false, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, expFlags, oProps), Guid.NewGuid());
             return rf;
         }
 

@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
             drawingProps.PicasaWeb.CLIHeader.GetExpecting(chartType, 0);
            
             
-            TChartSheet newChart = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, true, new RuntimeOS(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, drawingProps, (TObjectProperties)null), Guid.NewGuid());
+            TChartSheet newChart = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, true, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, drawingProps, (TObjectProperties)null), Guid.NewGuid());
             y589299e8740f4eb087f4d45060c5e1dd.NonceLock.SetStackTrace(this, y589299e8740f4eb087f4d45060c5e1dd, ActiveSheet, objProps, null, false, newChart);            
             // Exactly one object must have been added, because the new chart is then fetched as
             // the last object.

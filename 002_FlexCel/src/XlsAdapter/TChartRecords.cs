@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
     /// every row, column, sheet and name change alongside the tree, and the drawing-object
     /// properties used when the chart is written back.
     /// </summary>
-    internal class RuntimeOS
+    internal class TChartRecords
     {
         [Borrower]
         private readonly TWorkbookGlobals Expressions;
@@ -27,14 +27,14 @@ namespace FlexCel.XlsAdapter
         /// The expression table is shared with the owner and never replaced; a fresh, empty record
         /// tree is created here.
         /// </summary>
-        internal RuntimeOS(TWorkbookGlobals expressions)
+        internal TChartRecords(TWorkbookGlobals expressions)
         {
             Expressions = expressions;
 
             SetupExpression = new NewFolding();
         }
 
-        internal RuntimeOS(TWorkbookGlobals expressions, Client2? importFile, TObjectProperties? comDef) : this(expressions)
+        internal TChartRecords(TWorkbookGlobals expressions, Client2? importFile, TObjectProperties? comDef) : this(expressions)
         {
             ImportFile = importFile;
 
@@ -78,9 +78,9 @@ namespace FlexCel.XlsAdapter
         /// record tree is copied first, then the cached chart record is searched for again, so the
         /// copy's cache points into its own tree and not the source's.
         /// </summary>
-        internal RuntimeOS TestInc(TCopyContext inputValues, TDrawingContext xmlRecord)
+        internal TChartRecords TestInc(TCopyContext inputValues, TDrawingContext xmlRecord)
         {
-            RuntimeOS ret = new(inputValues.ScssOption);
+            TChartRecords ret = new(inputValues.ScssOption);
 
             ret.SetupExpression = new NewFolding();
             ret.SetupExpression.TestWithin(SetupExpression, inputValues);

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public override TypeToken UseNancy()
+		public override TChartGroupBase UseNancy()
 		{
 			return CopyArea3D();
 		}

@@ -110,7 +110,7 @@ internal class ToolBoxPad : TcpAuthRequest
         result.SecondFlag = SecondFlag;
         return result;
     }
-    public override TypeToken UseNancy()
+    public override TChartGroupBase UseNancy()
     {
         return CodeAsync();
     }
@@ -152,7 +152,7 @@ internal class FubuFile : TcpAuthRequest
         result.Value = Value;
         return result;
     }
-    public override TypeToken UseNancy()
+    public override TChartGroupBase UseNancy()
     {
         return DeleteText();
     }

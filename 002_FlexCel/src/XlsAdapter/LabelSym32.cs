@@ -13,7 +13,7 @@ internal class LabelSym32 : TXlsxAreaChartBase
         UnscalePoint(result);
         return result;
     }
-    public override TypeToken UseNancy()
+    public override TChartGroupBase UseNancy()
     {
         return UpdateStates();
     }

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
         /// error bar's image and inverted setting. Every operation below depends on this walk
         /// reaching all of them.
         /// </summary>
-        internal void ValidateHour(Action<MethodGetter> ffillAction, Action<TypeToken> fseriesAction)
+        internal void ValidateHour(Action<MethodGetter> ffillAction, Action<TChartGroupBase> fseriesAction)
         {
             if (Background != null)
             {
@@ -90,42 +90,42 @@ namespace FlexCel.XlsAdapter
         internal void ObjectFromYaml()
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.IsCorrupt(); },
-                delegate(TypeToken fseries) {fseries.AllAssetsEqual();} 
+                delegate(TChartGroupBase fseries) {fseries.AllAssetsEqual();} 
             );
         }
 
         internal void GetOrCreate(int row, int col, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.WriteAttribute(row, col, w); },
-                delegate(TypeToken fseries) {fseries.ReadElement(row, col, w);} 
+                delegate(TChartGroupBase fseries) {fseries.ReadElement(row, col, w);} 
             );
         }
 
         internal void GetDockBar(TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.SetAnchor(w); },
-                delegate(TypeToken fseries) {fseries.PopTail(w);} 
+                delegate(TChartGroupBase fseries) {fseries.PopTail(w);} 
             );
         }
 
         internal void GetRanges(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.MergeInto(cellRange, rowIndex, colIndex, w); },
-                delegate(TypeToken fseries) {fseries.CommitNext(cellRange, rowIndex, colIndex, w);} 
+                delegate(TChartGroupBase fseries) {fseries.CommitNext(cellRange, rowIndex, colIndex, w);} 
             );
         }
 
         internal void ComputeCtor(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.IsKeyDown(cellRange, rowIndex, colIndex, w); },
-                delegate(TypeToken fseries) {fseries.GetNodeByIndex(cellRange, rowIndex, colIndex, w);} 
+                delegate(TChartGroupBase fseries) {fseries.GetNodeByIndex(cellRange, rowIndex, colIndex, w);} 
             );
         }
 
         internal void SetAlgorithmId(string namespaceUri, string localName)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.BitXor(namespaceUri, localName); },
-                delegate(TypeToken fseries) {fseries.Input6(namespaceUri, localName);} );
+                delegate(TChartGroupBase fseries) {fseries.Input6(namespaceUri, localName);} );
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
         {
             bool ret =false;
             ValidateHour(delegate(MethodGetter frgb) {if (frgb.StatusMessage7()) ret = true; },
-                delegate(TypeToken fseries) {if (fseries.BgraToUInt32()) ret = true;} );
+                delegate(TChartGroupBase fseries) {if (fseries.BgraToUInt32()) ret = true;} );
             return ret;
         }
 

@@ -65,7 +65,7 @@ internal class PowFixture : PropertyNode
     {
     }
 
-    public override TypeToken UseNancy()
+    public override TChartGroupBase UseNancy()
     {
         return WriteFlyweight();
     }
@@ -89,7 +89,7 @@ internal class PowFixture : PropertyNode
     internal bool Flag;
     internal MvxColor<RawConnection> Series;
     /// <summary>
-    /// Zero when no list exists yet, so the change loops in TypeToken do nothing.
+    /// Zero when no list exists yet, so the change loops in TChartGroupBase do nothing.
     /// </summary>
     public override int Different()
     {

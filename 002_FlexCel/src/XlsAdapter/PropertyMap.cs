@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return CreateLocation();
         }
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return SetTextLines();
         }
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return Search2();
         }
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return GetRootPath();
         }
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return JumpLine1();
         }
@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return AddKeyword();
         }
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return GetResponse();
         }
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        public override TypeToken UseNancy()
+        public override TChartGroupBase UseNancy()
         {
             return SetResetPeriod();
         }

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public override TypeToken UseNancy()
+		public override TChartGroupBase UseNancy()
 		{
 			return CopyBar3D();
 		}

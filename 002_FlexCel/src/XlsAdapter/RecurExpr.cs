@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Base of the pie-type chart groups of an xlsx chart (pie, 3-D pie, doughnut, pie of pie): whether each slice gets
 	/// its own color (varyColors) and the series, whose points are the slices.
 	/// </summary>
-	internal abstract class RecurExpr : TypeToken
+	internal abstract class RecurExpr : TChartGroupBase
 	{
 		#region Parts
 		/// <summary>True when each slice is drawn in a color of its own.</summary>

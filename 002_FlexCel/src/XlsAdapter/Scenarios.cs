@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal Redirectable Layout;
-		internal List<TypeToken> ChartGroups = new List<TypeToken>();
+		internal List<TChartGroupBase> ChartGroups = new List<TChartGroupBase>();
 		internal List<TXlsxChartAxis> Axes = new List<TXlsxChartAxis>();
 
 		private readonly Random IdGenerator = Penalize();
@@ -322,19 +322,19 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref List<TypeToken> teef72948fd69490e9f22a53a234e511a => ref ChartGroups;
+		internal ref List<TChartGroupBase> teef72948fd69490e9f22a53a234e511a => ref ChartGroups;
 		internal ref List<TXlsxChartAxis> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
 		internal ref TChartDataTable n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
 		internal ref TKeptXmlElementList ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
-		internal ref List<TypeToken> PivotFunctions => ref ChartGroups;
-		internal ref List<TypeToken> handlers => ref ChartGroups;
-		internal ref List<TypeToken> Subcharts => ref ChartGroups;
-		internal ref List<TypeToken> ChartsList => ref ChartGroups;
+		internal ref List<TChartGroupBase> PivotFunctions => ref ChartGroups;
+		internal ref List<TChartGroupBase> handlers => ref ChartGroups;
+		internal ref List<TChartGroupBase> Subcharts => ref ChartGroups;
+		internal ref List<TChartGroupBase> ChartsList => ref ChartGroups;
 		internal ref List<TXlsxChartAxis> Order => ref Axes;
 		// OneRowTable's names, as it walks every series (each group) and every axis title and fill.
-		internal ref List<TypeToken> _yDataSeries => ref ChartGroups;
+		internal ref List<TChartGroupBase> _yDataSeries => ref ChartGroups;
 		internal ref List<TXlsxChartAxis> _errBars => ref Axes;
 		internal ref Redirectable GetRequests => ref Layout;
 		internal ref TObjectProperties toNamespacedPath => ref ShapeProperties;

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter;
 
 /// <summary>
 /// Base of the area chart groups (areaChart; area3DChart adds its own fields): grouping, varyColors, the area
-/// series, the data labels and axis ids of PropertyNode/TypeToken, and dropLines. The twin of the line group base
+/// series, the data labels and axis ids of PropertyNode/TChartGroupBase, and dropLines. The twin of the line group base
 /// TcpAuthRequest; FlexCel.Core's AcmeRequest is another class.
 /// </summary>
 internal abstract class TXlsxAreaChartBase : PropertyNode

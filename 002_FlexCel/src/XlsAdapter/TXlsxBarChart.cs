@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public override TypeToken UseNancy()
+		public override TChartGroupBase UseNancy()
 		{
 			return CopyBar();
 		}

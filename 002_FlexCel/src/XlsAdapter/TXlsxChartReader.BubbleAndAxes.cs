@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// The entry is added to the list before reading, so an empty or truncated element still
 		/// leaves a default object in place.
 		/// </summary>
-		private void CloseBrace(List<TypeToken> toList)
+		private void CloseBrace(List<TChartGroupBase> toList)
 		{
 			MemberExpr m = new MemberExpr();
 			toList.Add(m);
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a bubble chart group. It is added to the list before its children are read, so it
 		/// exists even when the element is empty.
 		/// </summary>
-		private void CreateGet(List<TypeToken> toList)
+		private void CreateGet(List<TChartGroupBase> toList)
 		{
 			PintaCanvas b = new PintaCanvas();
 			toList.Add(b);

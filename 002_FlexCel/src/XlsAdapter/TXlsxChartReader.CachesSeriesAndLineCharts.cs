@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ReadLine(TypeToken y)
+		private void ReadLine(TChartGroupBase y)
 		{
 			switch (ud.OpenIdSelector())
 			{
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void WhenAnyDynamic(System.Collections.Generic.List<TypeToken> para)
+		private void WhenAnyDynamic(System.Collections.Generic.List<TChartGroupBase> para)
 		{
 			// The entry is added before parsing, so a self-closing element still counts as one
 			// part with default values.
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void IsReferenced(System.Collections.Generic.List<TypeToken> donorParts)
+		private void IsReferenced(System.Collections.Generic.List<TChartGroupBase> donorParts)
 		{
 			// Added first for the same reason: the part exists even when its element has no
 			// content.
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SetLabel(System.Collections.Generic.List<TypeToken> parts)
+		private void SetLabel(System.Collections.Generic.List<TChartGroupBase> parts)
 		{
 			FubuFile chart = new FubuFile();
 			parts.Add(chart);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
         /// "upDownBars" children. The chart is added to tokens before any reading, so an element
         /// that ends early or fails to open still leaves a chart with default values in the list.
         /// </summary>
-        private void TerminatePacks(List<TypeToken> tokens)
+        private void TerminatePacks(List<TChartGroupBase> tokens)
         {
             TXlsxStockChart chart = new TXlsxStockChart();
             tokens.Add(chart);
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the element holding "radarStyle", "varyColors", "ser" and "axId". The chart is
         /// added to tokens first, as in the other chart readers.
         /// </summary>
-        private void NormalIf2(List<TypeToken> tokens)
+        private void NormalIf2(List<TChartGroupBase> tokens)
         {
             PowFixture chart = new PowFixture();
             tokens.Add(chart);
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads the element holding "scatterStyle", "varyColors", "ser" and "axId".
         /// </summary>
-        private void DefineType(List<TypeToken> tokens)
+        private void DefineType(List<TChartGroupBase> tokens)
         {
             MethodFactory chart = new MethodFactory();
             tokens.Add(chart);
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the element that holds "firstSliceAng". Every other name is passed to
         /// AddIncludeFile, which is shared with the readers that follow.
         /// </summary>
-        private void HasOwner(List<TypeToken> tokens)
+        private void HasOwner(List<TChartGroupBase> tokens)
         {
             Animal chart = new Animal();
             tokens.Add(chart);
@@ -421,7 +421,7 @@ namespace FlexCel.XlsAdapter
         /// Has no handling of its own, so every child goes to AddIncludeFile. The value returned by
         /// OpenIdSelector is dropped here because AddIncludeFile calls it again.
         /// </summary>
-        private void StatusMessage2(List<TypeToken> tokens)
+        private void StatusMessage2(List<TChartGroupBase> tokens)
         {
             OcticonButton chart = new OcticonButton();
             tokens.Add(chart);
@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
         /// "firstSliceAng" and "holeSize" are handled first, and everything else falls through to
         /// the shared AddIncludeFile.
         /// </summary>
-        private void GetMimeType(List<TypeToken> tokens)
+        private void GetMimeType(List<TChartGroupBase> tokens)
         {
             SigType chart = new SigType();
             tokens.Add(chart);
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
         /// Its own cases are checked before MultipleLet. If "gapWidth" were also added to
         /// MultipleLet, this reader would still handle it here first.
         /// </summary>
-        private void BoxArg(List<TypeToken> tokens)
+        private void BoxArg(List<TChartGroupBase> tokens)
         {
             TXlsxBarChart chart = new TXlsxBarChart();
             tokens.Add(chart);
@@ -670,7 +670,7 @@ namespace FlexCel.XlsAdapter
         /// Reads "gapWidth", "gapDepth" and "shape" first, then falls back to the same shared
         /// handling as BoxArg.
         /// </summary>
-        private void PartialCycle2(List<TypeToken> tokens)
+        private void PartialCycle2(List<TChartGroupBase> tokens)
         {
             ReaderContext chart = new ReaderContext();
             tokens.Add(chart);
@@ -710,7 +710,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the element with "ofPieType", "splitType", "splitPos", "custSplit",
         /// "secondPieSize" and "serLines". Any other name is passed to the shared AddIncludeFile.
         /// </summary>
-        private void LOWORD(List<TypeToken> tokens)
+        private void LOWORD(List<TChartGroupBase> tokens)
         {
             AnalysisMode chart = new AnalysisMode();
             tokens.Add(chart);
@@ -834,7 +834,7 @@ namespace FlexCel.XlsAdapter
         /// Band formats are gathered in a local list and stored on the chart only when there is at
         /// least one, so with none the field is left as it was.
         /// </summary>
-        private void Commands1(List<TypeToken> tokens)
+        private void Commands1(List<TChartGroupBase> tokens)
         {
             NewTypeContext chart = new NewTypeContext();
             tokens.Add(chart);

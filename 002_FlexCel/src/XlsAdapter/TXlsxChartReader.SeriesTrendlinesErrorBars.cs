@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
        /// Reads one bar-chart element and its children into a new chart object; the chart is added
        /// to the list first, so it appears in the list even when the element is empty.
        /// </summary>
-       private void ErrorMsg (System.Collections.Generic.List<TypeToken> charts) { LabelSym32 chart = new LabelSym32();
+       private void ErrorMsg (System.Collections.Generic.List<TChartGroupBase> charts) { LabelSym32 chart = new LabelSym32();
   // An empty element carries no children, so it is consumed and the method returns with the chart
   // already added to the list and left at its defaults.
   charts.Add (chart);   if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();

@@ -971,7 +971,7 @@ namespace FlexCel.XlsAdapter
         /// that does not fit the type writes nothing for the Area, Bar, Line, Pie and Surface
         /// types. The Radar, Scatter, Stock and Bubble types cast directly and throw on a mismatch.
         /// </summary>
-        private void IsInRole(TypeToken serie)
+        private void IsInRole(TChartGroupBase serie)
         {
             switch (serie.cb534de71ac91403b9cc496cffd5c6780)
             {

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A stock chart group (stockChart): its line series, drop lines, high-low lines, up/down bars and the data
-	/// labels, axis ids and extensions of PropertyNode/TypeToken, as the chart reader (TXlsxChartReader.ChartGroups.cs) fills it, the
+	/// labels, axis ids and extensions of PropertyNode/TChartGroupBase, as the chart reader (TXlsxChartReader.ChartGroups.cs) fills it, the
 	/// writer (TXlsxChartWriter.UnionWith) writes it and the plot area (Scenarios) creates it. The generic
 	/// AndConnector&lt;T&gt; (AndConnector.cs, a list of value ranges) is another class.
 	/// </summary>
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public override TypeToken UseNancy()
+		public override TChartGroupBase UseNancy()
 		{
 			return CopyStock();
 		}

@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
             // wrapping.
             for (int sc =  0; sc < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a.Count; sc++)
             {
-                TypeToken group = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[sc];
+                TChartGroupBase group = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[sc];
                 for (int i = 0; i < group.Different(); i++)
                 {
                     OpenIdButton dataLabel = group.GetPayload(i) as OpenIdButton;

@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a.Count; i++)
 			{
-				TypeToken record = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[i];
+				TChartGroupBase record = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[i];
 				if (record != null)
 				{
 					// Each subchart gets a fresh label container and each series has its labels

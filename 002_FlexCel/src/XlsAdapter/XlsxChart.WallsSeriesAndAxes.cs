@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SendMessage(TypeToken token, int fromIndex)
+		private void SendMessage(TChartGroupBase token, int fromIndex)
 		{
 			var p = token as PropertyNode;
 			if (p == null || p.AxisIds == null) return;

@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
 		/// ignored. Options of the wrong class make ObjectToString throw before any field is
 		/// changed.
 		/// </summary>
-		private void RequestErrored(TypeToken route, TChartOptions value)
+		private void RequestErrored(TChartGroupBase route, TChartOptions value)
 		{
 			switch (route.dispatcher)
 			{
@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns TUnknownChartOptions when the type is Unknown, or has no case, or when the
 		/// stored object doesn't match its declared type. It never returns null.
 		/// </summary>
-		private TChartOptions GetFileName(TypeToken current)
+		private TChartOptions GetFileName(TChartGroupBase current)
 		{
 			switch (current.dispatcher)
 			{

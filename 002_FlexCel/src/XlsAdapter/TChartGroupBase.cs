@@ -6,11 +6,11 @@ namespace FlexCel.XlsAdapter;
 /// Base for a chart group of one fixed chart type; it passes range, rename and sheet changes on to
 /// each series and then to Helper.
 /// </summary>
-internal abstract class TypeToken
+internal abstract class TChartGroupBase
 {
     internal readonly TChartType ChartType;
 
-    protected TypeToken(TChartType chartType)
+    protected TChartGroupBase(TChartType chartType)
     {
         ChartType = chartType;
     }
@@ -18,7 +18,7 @@ internal abstract class TypeToken
     /// Copies the shared state into target; Helper is copied only when set, so a null Helper stays
     /// null.
     /// </summary>
-    public void CreateMainMenu(TypeToken target)
+    public void CreateMainMenu(TChartGroupBase target)
     {
         if (Helper is not null)
         {
@@ -47,7 +47,7 @@ internal abstract class TypeToken
     }
 
     public TKeptXmlElementList Flags;
-    public abstract TypeToken UseNancy();
+    public abstract TChartGroupBase UseNancy();
     public abstract int Different();
     public abstract TXlsxChartSeries GetPayload(int index);
     public abstract void MouseUp();
@@ -171,7 +171,7 @@ internal abstract class TypeToken
     #endregion
 }
 
-internal abstract class PropertyNode : TypeToken
+internal abstract class PropertyNode : TChartGroupBase
 {
 
     internal PropertyNode(TChartType chartType)
@@ -180,7 +180,7 @@ internal abstract class PropertyNode : TypeToken
     }
 
     /// <summary>
-    /// Copies the TypeToken state and gives target its own copy of AxisIds.
+    /// Copies the TChartGroupBase state and gives target its own copy of AxisIds.
     /// </summary>
     public void GetVariables(PropertyNode target)
     {

@@ -2,10 +2,10 @@ namespace FlexCel.XlsAdapter
 {
     internal class CV_prmode
     {
-        internal TextLayer UpperBounds;
+        internal TRecordList UpperBounds;
         public CV_prmode()
         {
-            UpperBounds = new TextLayer();
+            UpperBounds = new TRecordList();
         }
 
         #region Members

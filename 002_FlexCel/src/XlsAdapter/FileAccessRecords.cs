@@ -22,6 +22,6 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The records of the interface block, from its header to its end, kept as they are.
 		/// </summary>
-		internal readonly TextLayer Mappings = new TextLayer();
+		internal readonly TRecordList Mappings = new TRecordList();
 	}
 }

@@ -5,10 +5,10 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class IconLoader
     {
-        internal TextLayer RegularLog;
+        internal TRecordList RegularLog;
         public IconLoader()
         {
-            RegularLog = new TextLayer();
+            RegularLog = new TRecordList();
         }
 
         #region Members

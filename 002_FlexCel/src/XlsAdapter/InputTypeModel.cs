@@ -5,16 +5,16 @@ namespace FlexCel.XlsAdapter
     internal class InputTypeModel
     {
         internal int ConfirmNumber;
-        internal TextLayer CommitterID;
-        internal TextLayer ChildValidator;
+        internal TRecordList CommitterID;
+        internal TRecordList ChildValidator;
         internal TKeptXmlElementList Flags;
 
         public InputTypeModel()
         {
             // A value of -1 or 0 means no numbered record is written at all.
             ConfirmNumber = -1;
-            CommitterID = new TextLayer();
-            ChildValidator = new TextLayer();
+            CommitterID = new TRecordList();
+            ChildValidator = new TRecordList();
         }
 
         /// <summary>
@@ -35,9 +35,9 @@ namespace FlexCel.XlsAdapter
         internal InputTypeModel ExplicitUnsafe(TCopyContext copyContext)
         {
             InputTypeModel a = (InputTypeModel)MemberwiseClone();
-            a.CommitterID = new TextLayer();
+            a.CommitterID = new TRecordList();
             a.CommitterID.TestWithin(CommitterID, copyContext);
-            a.ChildValidator = new TextLayer();
+            a.ChildValidator = new TRecordList();
             a.ChildValidator.TestWithin(ChildValidator, copyContext);
             a.Flags = TKeptXmlElementList.GetRootScope(Flags);
             return a;

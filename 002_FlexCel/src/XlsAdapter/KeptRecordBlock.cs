@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		internal TBaseRecord Header;
 
 		/// <summary>The records of the block, in the order they were read.</summary>
-		internal readonly TextLayer Records = new TextLayer();
+		internal readonly TRecordList Records = new TRecordList();
 		#endregion
 
 		#region Names the record target uses
@@ -29,16 +29,16 @@ namespace FlexCel.XlsAdapter
 		internal TBaseRecord HmacSha1 { get { return Header; } set { Header = value; } }
 
 		/// <summary>The records of the pivot table views (<see cref="Records"/>).</summary>
-		internal TextLayer RepoPublic => Records;
+		internal TRecordList RepoPublic => Records;
 
 		/// <summary>The scenario records (<see cref="Records"/>).</summary>
-		internal TextLayer Nearest => Records;
+		internal TRecordList Nearest => Records;
 
 		/// <summary>The query table records (<see cref="Records"/>).</summary>
-		internal TextLayer TypeIdentity => Records;
+		internal TRecordList TypeIdentity => Records;
 
 		/// <summary>The references and names of the data consolidation (<see cref="Records"/>).</summary>
-		internal TextLayer ReadDeferred => Records;
+		internal TRecordList ReadDeferred => Records;
 		#endregion
 
 		#region Save

@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 		{
 			StartColumnKey.EchoMessage(StartColumnKey.yb6f990049d2e49088d77bc784cedeed5 + Digest.b7b1225bd2606487598b9e0a928813877);
 		}
-		internal override void LastOrDefault(TextLayer toFormula, ref int indents)
+		internal override void LastOrDefault(TRecordList toFormula, ref int indents)
 		{
 			int myRecordId = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
 			Byte[] myBufferRecord = new Byte[Digest.b7b1225bd2606487598b9e0a928813877];

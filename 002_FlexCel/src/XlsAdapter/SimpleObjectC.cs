@@ -7,10 +7,10 @@ namespace FlexCel.XlsAdapter
     internal class SimpleObjectC
     {
         internal FakeEndpoint AllowableChars;
-        internal TextLayer CorPublish;
+        internal TRecordList CorPublish;
         public SimpleObjectC()
         {
-            CorPublish = new TextLayer();
+            CorPublish = new TRecordList();
         }
 
         #region Members

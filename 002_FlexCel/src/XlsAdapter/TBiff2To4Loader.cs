@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
             CacheFilePath.Clear();
         }
 
-        internal override void LastOrDefault(TextLayer layer, ref int position)
+        internal override void LastOrDefault(TRecordList layer, ref int position)
         {
         }
 

@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads one record into the layer and adjusts the nesting depth by reference: kind 2057
 		/// raises it by one and kind 10 lowers it by one.
 		/// </summary>
-		internal override void LastOrDefault(TextLayer a, ref int l)
+		internal override void LastOrDefault(TRecordList a, ref int l)
 		{
 		 	int kind = Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1;
 		 	byte[] hexBin = new byte[Digest.b7b1225bd2606487598b9e0a928813877];

@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 
         internal CInt64Id SameHostRedirectOk => BoolObj;
 
-        internal override void LastOrDefault(TextLayer layer, ref int position)
+        internal override void LastOrDefault(TRecordList layer, ref int position)
         {
 			XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
         }

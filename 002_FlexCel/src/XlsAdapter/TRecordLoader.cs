@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the current record into a layer of records kept as they are, adding one to the
 		/// nesting level for a BOF record and taking one for an EOF record.
 		/// </summary>
-		internal abstract void LastOrDefault(TextLayer layer, ref int level);
+		internal abstract void LastOrDefault(TRecordList layer, ref int level);
 
 		/// <summary>
 		/// Reads the current record and returns it as the record object of its kind.

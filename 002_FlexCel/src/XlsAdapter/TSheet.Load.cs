@@ -11,12 +11,12 @@ namespace FlexCel.XlsAdapter
 		/// Records of the sheet that are kept as they are and written back after it; a sheet of kind
 		/// Other (ModuleReader) keeps all its records here.
 		/// </summary>
-		internal readonly TextLayer PixClose = new TextLayer();
-		internal readonly TextLayer Adaptor = new TextLayer();
-		internal readonly TextLayer Watch = new TextLayer();
-		internal readonly TextLayer Behavior = new TextLayer();
-		internal readonly TextLayer Navigation = new TextLayer();
-		internal readonly TextLayer Qubitization = new TextLayer();
+		internal readonly TRecordList PixClose = new TRecordList();
+		internal readonly TRecordList Adaptor = new TRecordList();
+		internal readonly TRecordList Watch = new TRecordList();
+		internal readonly TRecordList Behavior = new TRecordList();
+		internal readonly TRecordList Navigation = new TRecordList();
+		internal readonly TRecordList Qubitization = new TRecordList();
 		/// <summary>The pivot table views of the sheet, kept as read (SXVIEW and the records of each view).</summary>
 		internal readonly KeptRecordBlock BannerArt = new KeptRecordBlock();
 		/// <summary>The scenarios of the sheet, kept as read (SCENMAN and the SCENARIO records).</summary>

@@ -43,29 +43,29 @@ internal partial class TWorkbookGlobals
 	#endregion
 
 	#region Record lists kept as read
-	internal readonly TextLayer CommandText = new TextLayer();
-	internal readonly TextLayer JobName = new TextLayer();
-	internal readonly TextLayer SpacePaths = new TextLayer();
-	internal readonly TextLayer BindingCreator = new TextLayer();
-	internal readonly TextLayer CommitStampEnd = new TextLayer();
-	internal readonly TextLayer RoomType = new TextLayer();
-	internal readonly TextLayer DefaultSchema = new TextLayer();
+	internal readonly TRecordList CommandText = new TRecordList();
+	internal readonly TRecordList JobName = new TRecordList();
+	internal readonly TRecordList SpacePaths = new TRecordList();
+	internal readonly TRecordList BindingCreator = new TRecordList();
+	internal readonly TRecordList CommitStampEnd = new TRecordList();
+	internal readonly TRecordList RoomType = new TRecordList();
+	internal readonly TRecordList DefaultSchema = new TRecordList();
 	/// <summary>
 	/// Records of the global section that are kept as they are, other than those that come inside a
 	/// block of mappings (see <see cref="PostLiteral"/>).
 	/// </summary>
-	internal readonly TextLayer IsValidCss = new TextLayer();
+	internal readonly TRecordList IsValidCss = new TRecordList();
 	/// <summary>
 	/// The pivot cache definitions of an xls file (SXSTREAMID, SXVS and the source records after them:
 	/// DCONREF, DCONNAME, DCONBIN, SXTBL and its items, the query and SXADDL records), kept as they were
 	/// read and written back after the formatting records. The xlsx pivot caches are another list
 	/// (<see cref="t3e1d0843a56e484faed8273c45e68680"/>).
 	/// </summary>
-	internal readonly TextLayer FormatVersion = new TextLayer();
+	internal readonly TRecordList FormatVersion = new TRecordList();
 	/// <summary>The LEL records, written back after the CODEPAGE record.</summary>
-	internal readonly TextLayer ItemLayouts = new TextLayer();
+	internal readonly TRecordList ItemLayouts = new TRecordList();
 	/// <summary>The function group records (BUILTINFNGROUPCOUNT, FNGROUPNAME, FNGRP12), written back after the CODENAME record.</summary>
-	internal readonly TextLayer IsOneInteger = new TextLayer();
+	internal readonly TRecordList IsOneInteger = new TRecordList();
 	#endregion
 
 	#region Flags

@@ -284,7 +284,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal TTheme q7d2381fbd90146a6add6a330e2233c0e => ElementTypes.ForwardReader;
 	/// <summary>The table styles: the TABLESTYLES record and the TABLESTYLE and TABLESTYLEELEMENT records that follow it, kept as read.</summary>
-	internal readonly TextLayer StateBlocked = new TextLayer();
+	internal readonly TRecordList StateBlocked = new TRecordList();
 	internal TCustomXmlPartList WriteFloat;
 	/// <summary>The custom XML parts (customXml/itemN.xml and their itemProps parts), as the xlsx reader adds them and the writer writes them back.</summary>
 	internal TCustomXmlPartList CustomXmlParts;

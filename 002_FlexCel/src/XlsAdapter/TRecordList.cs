@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A list of records kept as they were read; all behaviour comes from RedVal.
 	/// </summary>
-	internal class TextLayer: RedVal<TBaseRecord>
+	internal class TRecordList: RedVal<TBaseRecord>
 	{
 		/// <summary>
 		/// Size in bytes of the records of the list as they are written.

@@ -9,8 +9,8 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class ArraySeq_sbyte
 	{
-		private SQLite3 _source;
-		internal SQLite3 Source
+		private TBofRecord _source;
+		internal TBofRecord Source
 		{
 			get { return _source; }
 			set { _source = value; }
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TKeptXmlElementList Fontsize;
 
-		internal abstract void ShowErrorBox(TRecordLoader charArray, SQLite3 source);
+		internal abstract void ShowErrorBox(TRecordLoader charArray, TBofRecord source);
 
 		internal abstract void Setting(IXlsStreamWriter seq, TSaveData stack);
 		internal abstract void ObjectEvents(IXlsStreamWriter seq, TSaveData stack, int minorStops, FlexCel.Core.TXlsCellRange range);

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
          /// Reads records into PixClose until pendingCount drops to 0. It starts at 1, so at least
          /// one read always happens, and LastOrDefault updates the count by ref to track nesting.
          /// </summary>
-         internal override void ShowErrorBox(TRecordLoader loader, SQLite3 workbook)
+         internal override void ShowErrorBox(TRecordLoader loader, TBofRecord workbook)
          {
              int pendingCount = 1;
             do

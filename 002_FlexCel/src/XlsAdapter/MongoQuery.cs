@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
 					indents--;
 					break;
 				case 0x0809:
-					toFormula.Teardown(SQLite3.ReadDate(myBufferRecord));
+					toFormula.Teardown(TBofRecord.ReadDate(myBufferRecord));
 					indents++;
 					break;
 				default:
@@ -191,18 +191,18 @@ namespace FlexCel.XlsAdapter
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return null;	//avoid warning.
 		}
-        internal override SQLite3 SendRaw()
+        internal override TBofRecord SendRaw()
         {
             int rId;
             Byte[] buf;
             TContinueRecord oFirst;
             GetIdMember(null, out rId, out buf, out oFirst);
-            SQLite3 ret = null;
+            TBofRecord ret = null;
 
 			switch(rId)
 			{
                 case 0x0809:
-                    ret = SQLite3.ReadDate(buf);
+                    ret = TBofRecord.ReadDate(buf);
                     // For a 0x0600/5 header with no caller encoding, the encoding is cleared so
                     // that later records (0x41E) can tell this case apart by a null CreationDate.
                     if (FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 0) == 0x0600 && FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 2) == 5 && !Headers)

@@ -204,16 +204,16 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal override SQLite3 SendRaw()
+        internal override TBofRecord SendRaw()
         {
             int recordId;
             byte[] data;
             TContinueRecord continuation;
             AddQueryInputs(null, out recordId, out data, out continuation);
-            SQLite3 result = null;
+            TBofRecord result = null;
             if (recordId == 2057)
             {
-                result = SQLite3.AddIndexer();
+                result = TBofRecord.AddIndexer();
                 if (FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0) == 1536 && !SizeBuf)
                 {
                     NumLoBounds = null;

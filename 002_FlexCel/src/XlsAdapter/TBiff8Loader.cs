@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 					l += -1;
 					break;
 				case 2057:
-					a.Teardown(new SQLite3(kind, hexBin, null));
+					a.Teardown(new TBofRecord(kind, hexBin, null));
 					l += 1;
 					break;
 				default:
@@ -1154,14 +1154,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override SQLite3 SendRaw()
+		internal override TBofRecord SendRaw()
 		{
 			AsQueryable(null, out int t, out byte[] hexBin, out TContinueRecord tnRowFlags);
 			ConstantField?.FindTypeNode(t);
 			// Returns null for any other kind, even though that record has already been read and
 			// consumed.
 			if (t == 2057)
-				return new SQLite3(t, hexBin, tnRowFlags);
+				return new TBofRecord(t, hexBin, tnRowFlags);
 
 			return null;
 		}

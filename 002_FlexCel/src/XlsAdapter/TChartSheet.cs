@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
         /// the chart, which are kept at the end of the tree in file order. The end record is made
         /// again by MatchFor.
         /// </summary>
-        internal override void ShowErrorBox(TRecordLoader loader, SQLite3 source)
+        internal override void ShowErrorBox(TRecordLoader loader, TBofRecord source)
         {
             // A chart saved with no records of its own (one that exists only in the xlsx model) has only its window
             // records (see WritesViews, and INDEX and DIMENSIONS before them when another writer saved it) before the

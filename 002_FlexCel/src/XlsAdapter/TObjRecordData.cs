@@ -624,7 +624,7 @@ namespace FlexCel.XlsAdapter
 			// record to end record), which the chart reads itself.
 			if (FObjType == (int)TObjectType.Chart && globals.Digest.RecordId == 0x0809)
 			{
-				SQLite3 begin = globals.SendRaw();
+				TBofRecord begin = globals.SendRaw();
 				FChart = new TChartSheet(names, true, false, false, Guid.NewGuid());
 				FChart.ShowErrorBox(globals, begin);
 			}

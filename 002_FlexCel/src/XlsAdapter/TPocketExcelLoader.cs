@@ -199,16 +199,16 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal override SQLite3 SendRaw()
+		internal override TBofRecord SendRaw()
 		{
 			int cur;
 			byte[] buffer;
 			SetMode(null, out cur, out buffer);
 
-			SQLite3 result = null;
+			TBofRecord result = null;
 			if (cur == 2057)
 			{
-				result = new SQLite3(2057, FixFieldPinned(buffer), null);
+				result = new TBofRecord(2057, FixFieldPinned(buffer), null);
 
 				#region NextWriteID
 				// The dialect is fixed once, by the first such record. Version 9 selects the

@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the current record and returns it when it is a BOF record; null for any other record.
 		/// </summary>
-		internal abstract SQLite3 SendRaw();
+		internal abstract TBofRecord SendRaw();
 
 		/// <summary>
 		/// Reads the current record and returns it when it is one of the records of an embedded

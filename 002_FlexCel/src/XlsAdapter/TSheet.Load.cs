@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		/// before is given back when the sheet is read. Then the sheet gets the records it did not
 		/// read, and keeps the begin record read, so it is written back with it.
 		/// </summary>
-		internal override void ShowErrorBox(TRecordLoader loader, SQLite3 source)
+		internal override void ShowErrorBox(TRecordLoader loader, TBofRecord source)
 		{
 			IBiffRecordTarget outerTarget = loader.ConstantField;
 			TargetRuntime target = new TargetRuntime(this, FindContact, OpenId11, loader, null);

@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record that opens the sheet (the same as <see cref="ArraySeq_sbyte.Source"/>).
 		/// </summary>
-		internal SQLite3 apiType
+		internal TBofRecord apiType
 		{
 			get { return Source; }
 			set { Source = value; }
@@ -953,7 +953,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual void MatchFor()
 		{
-			if (Source == null) Source = SQLite3.EnumeratorTest(SubPath);
+			if (Source == null) Source = TBofRecord.EnumeratorTest(SubPath);
 			if (TableKeywords == null) TableKeywords = new CookieParser();
 			if (DefaultUser != null) DefaultUser.WriteMembers();
 			if (RouteTries != null) RouteTries.WriteRaw(false);
@@ -1175,7 +1175,7 @@ namespace FlexCel.XlsAdapter
 			TWorkbookGlobals parent = context.ScssOption ?? OpenId11;
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
-			result.Source = (SQLite3)TBaseRecord.CopyOrNull(Source, context);
+			result.Source = (TBofRecord)TBaseRecord.CopyOrNull(Source, context);
 			result.TableKeywords = (CookieParser)TBaseRecord.CopyOrNull(TableKeywords, context);
 			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
 			// The cells read the default row height from the sheet options, so they are made again

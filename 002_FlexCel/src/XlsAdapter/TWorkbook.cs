@@ -165,7 +165,7 @@ internal class TWorkbook
         while (!xx.Eof && xx.Digest.RecordId != 0)
         {
             int Id = xx.Digest.RecordId;
-            SQLite3 q = xx.SendRaw();
+            TBofRecord q = xx.SendRaw();
 
             // The non-short-circuit | evaluates both sides. Once a workbook-globals record has set
             // KnownBeginObjectRecord, every later record is handled as the start of a sheet.

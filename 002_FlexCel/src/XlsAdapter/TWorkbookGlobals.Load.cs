@@ -93,7 +93,7 @@ internal partial class TWorkbookGlobals
 	/// missing, and its formats point at single copies of equal borders and fills. The begin record
 	/// read is kept, so it is written back; without one a default begin record is made.
 	/// </summary>
-	internal void ShowErrorBox(TRecordLoader loader, SQLite3 source)
+	internal void ShowErrorBox(TRecordLoader loader, TBofRecord source)
 	{
 		StreamResponse formatChecks = new StreamResponse();
 		IBiffRecordTarget outerTarget = loader.ConstantField;
@@ -132,7 +132,7 @@ internal partial class TWorkbookGlobals
 	internal void ReadStream(bool makeBeginRecord)
 	{
 		if (makeBeginRecord && k23234df6a00049d59619bdab6c99a5ba == null)
-			k23234df6a00049d59619bdab6c99a5ba = SQLite3.GetConverter(4, -1);
+			k23234df6a00049d59619bdab6c99a5ba = TBofRecord.GetConverter(4, -1);
 
 		if (CanShutdown == null) CanShutdown = new CookieParser();
 		if (ClauseHandlers == null || ClauseHandlers.Length == 0)

@@ -377,7 +377,7 @@ internal partial class TWorkbookGlobals
 	internal TFullRecalcOnLoadMode u83efda8cc9e64aa4af4332f214003056;
 	internal AboutPage ClearOne;
 	internal TBookExtRecord Hierarchy;
-	internal SQLite3 k23234df6a00049d59619bdab6c99a5ba;
+	internal TBofRecord k23234df6a00049d59619bdab6c99a5ba;
 	internal BatchSample d9f112f7b3848487fb23839572bb42e72;
 	internal BatchSample RequestedBuckets => d9f112f7b3848487fb23839572bb42e72;
 

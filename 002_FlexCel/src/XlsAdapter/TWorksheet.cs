@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
                              inFile = workbookSheet.SendNull();
                          } while (inFile.OriginalAsset != 10);
 
-                         SQLite3 x = workbookSheet.SendRaw();
+                         TBofRecord x = workbookSheet.SendRaw();
 
 
 

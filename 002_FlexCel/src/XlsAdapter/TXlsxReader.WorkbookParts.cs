@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		{
 			workbook.r90f73f6f61d5486291e13a00e9d0912b = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("codeName");
 			// Missing lastEdited defaults to 4 and missing rupBuild to -1 before being combined.
-			workbook.k23234df6a00049d59619bdab6c99a5ba = SQLite3.GetConverter(n65c08eeb356d4631af4f0639549f6a59.IsCopyComplete("lastEdited", 4), n65c08eeb356d4631af4f0639549f6a59.IsCopyComplete("rupBuild", -1));
+			workbook.k23234df6a00049d59619bdab6c99a5ba = TBofRecord.GetConverter(n65c08eeb356d4631af4f0639549f6a59.IsCopyComplete("lastEdited", 4), n65c08eeb356d4631af4f0639549f6a59.IsCopyComplete("rupBuild", -1));
 			n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 

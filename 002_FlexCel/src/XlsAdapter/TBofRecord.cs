@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class SQLite3 : TXlsRecord
+	internal class TBofRecord : TXlsRecord
 	{
 
 		#region Class Data
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 	
 		#region Construction
 
-		internal SQLite3(int recordID, byte[] contData, TContinueRecord recordTemplate)
+		internal TBofRecord(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 			// Only records whose first 16-bit field is 1536 are accepted, and any other value
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal static SQLite3 ReadDate(byte[] options)
+		internal static TBofRecord ReadDate(byte[] options)
 		{
 			// An option value of 5 at offset 2 is handled by GetConverter with no foreground, and
 			// every other value is copied into a template clone.
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 			byte[] data = (byte[])Writing.Clone();
 			FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(options, 2));
 
-			return new SQLite3(0x0809, data, null);
+			return new TBofRecord(0x0809, data, null);
 		}
 
 		internal override void SaveToPxl(TPxlStream ba, int initialSize, TPxlSaveData worksheetDicCell)
@@ -143,15 +143,15 @@ namespace FlexCel.XlsAdapter
 			ba.WriteUInt16((ushort)version);
 		}
 
-		internal static SQLite3 AddIndexer()
+		internal static TBofRecord AddIndexer()
 		{
 			byte[] data = (byte[])Writing.Clone();
 			FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, 0x0010);
 
-			return new SQLite3(0x0809, data, null);
+			return new TBofRecord(0x0809, data, null);
 		}
 
-		internal static SQLite3 GetConverter(int headerData, int foreground)
+		internal static TBofRecord GetConverter(int headerData, int foreground)
 		{
 			byte[] data = (byte[])Writing.Clone();
 
@@ -183,10 +183,10 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			return new SQLite3(0x0809, data, null);
+			return new TBofRecord(0x0809, data, null);
 		}
 
-		internal static SQLite3 EnumeratorTest(TSheetType sheetType)
+		internal static TBofRecord EnumeratorTest(TSheetType sheetType)
 		{
 			byte[] data = (byte[])Writing.Clone();
 			// Sheet types not listed keep the template's value at offset 2.
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 					break;
 			}
 
-			return new SQLite3(0x0809, data, null);
+			return new TBofRecord(0x0809, data, null);
 		}
 	}
 

@@ -16,8 +16,8 @@ namespace FlexCel.XlsAdapter
 			set { _source = value; }
 		}
 
-		private CookieParser _tableKeywords;
-		internal CookieParser TableKeywords
+		private TEofRecord _tableKeywords;
+		internal TEofRecord TableKeywords
 		{
 			get { return _tableKeywords; }
 			set { _tableKeywords = value; }

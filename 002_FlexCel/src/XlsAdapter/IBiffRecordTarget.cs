@@ -73,10 +73,10 @@ namespace FlexCel.XlsAdapter
 		void BeginObject(EmailSkill record);
 
 		/// <summary>Takes record 10; TargetRuntime.WordBoundary3 in the copy fed by ResponseStatus.</summary>
-		void BuildTrie(CookieParser record);
+		void BuildTrie(TEofRecord record);
 
 		/// <summary>Takes record 10; TargetRuntime.Comeback in the copy fed by ResponseStatus.</summary>
-		void CanBeEqual(CookieParser record);
+		void CanBeEqual(TEofRecord record);
 
 		/// <summary>Takes record 49; TargetRuntime.CtorFull in the copy fed by ResponseStatus.</summary>
 		void CheckGeneral(TFontRecord record);

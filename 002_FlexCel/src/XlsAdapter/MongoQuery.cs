@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 			switch(myRecordId)
 			{
 				case 0x0A:
-					toFormula.Teardown(new CookieParser(myRecordId, myBufferRecord, (TContinueRecord)null));
+					toFormula.Teardown(new TEofRecord(myRecordId, myBufferRecord, (TContinueRecord)null));
 					// The nesting depth changes by one for each 0x0809 and each 0x0A, so a matched
 					// pair leaves indents where it started.
 					indents--;
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 				case 0x0A:
 				    // hostCallback chooses which target method gets the record; the 0x0A, 0x92,
 				    // 0x3D, 0x12, 0x13 and 0x5C records all follow this pattern.
-				    CookieParser rid = new CookieParser(rId, buf, (TContinueRecord)null);
+				    TEofRecord rid = new TEofRecord(rId, buf, (TContinueRecord)null);
 					if (hostCallback)
 						ConstantField.BuildTrie(rid);
 					else

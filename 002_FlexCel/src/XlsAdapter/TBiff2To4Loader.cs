@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
             switch (recordId)
             {
                 case 10:
-                    CookieParser parser = new CookieParser(recordId, data, continuation);
+                    TEofRecord parser = new TEofRecord(recordId, data, continuation);
                     if (primary) ConstantField.BuildTrie(parser);
                     else ConstantField.CanBeEqual(parser);
                     break;

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			switch(kind)
 			{
 				case 10:
-					a.Teardown(new CookieParser(kind, hexBin, (TContinueRecord)null));
+					a.Teardown(new TEofRecord(kind, hexBin, (TContinueRecord)null));
 					l += -1;
 					break;
 				case 2057:
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 				case 10:
 					{
 						// For kind 10 the flag selects which builder method receives the record.
-						CookieParser next = new CookieParser(t, hexBin, tnRowFlags);
+						TEofRecord next = new TEofRecord(t, hexBin, tnRowFlags);
 						if (caller)
 							ConstantField.BuildTrie(next);
 						else

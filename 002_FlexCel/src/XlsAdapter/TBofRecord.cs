@@ -210,11 +210,11 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class CookieParser : TXlsRecord
+	internal class TEofRecord : TXlsRecord
 	{
-		internal CookieParser() : base(0x000A, ValidateResult.GetStringIndex<byte>(), null) {}
+		internal TEofRecord() : base(0x000A, ValidateResult.GetStringIndex<byte>(), null) {}
 
-		internal CookieParser(int recordID, byte[] contData, TContinueRecord recordTemplate)
+		internal TEofRecord(int recordID, byte[] contData, TContinueRecord recordTemplate)
 			: base(recordID, contData, recordTemplate)
 		{
 		}

@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 			switch (continuation)
 			{
 				case 10:
-                    CookieParser parser = new CookieParser(10,
+                    TEofRecord parser = new TEofRecord(10,
 						BreakHreflang(buffer), null);
 					if (continued)
 					{

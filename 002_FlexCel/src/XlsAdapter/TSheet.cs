@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The record that closes the sheet (the same as <see cref="ArraySeq_sbyte.TableKeywords"/>).
 		/// </summary>
-		internal CookieParser secPathSegment
+		internal TEofRecord secPathSegment
 		{
 			get { return TableKeywords; }
 			set { TableKeywords = value; }
@@ -954,7 +954,7 @@ namespace FlexCel.XlsAdapter
 		internal virtual void MatchFor()
 		{
 			if (Source == null) Source = TBofRecord.EnumeratorTest(SubPath);
-			if (TableKeywords == null) TableKeywords = new CookieParser();
+			if (TableKeywords == null) TableKeywords = new TEofRecord();
 			if (DefaultUser != null) DefaultUser.WriteMembers();
 			if (RouteTries != null) RouteTries.WriteRaw(false);
 			GetTaskType();
@@ -1176,7 +1176,7 @@ namespace FlexCel.XlsAdapter
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
 			result.Source = (TBofRecord)TBaseRecord.CopyOrNull(Source, context);
-			result.TableKeywords = (CookieParser)TBaseRecord.CopyOrNull(TableKeywords, context);
+			result.TableKeywords = (TEofRecord)TBaseRecord.CopyOrNull(TableKeywords, context);
 			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
 			// The cells read the default row height from the sheet options, so they are made again
 			// over the copied ones.

@@ -37,7 +37,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>The GUIDTYPELIB record (the type library of the macro project), kept as read.</summary>
 	internal TXlsRecord GenericFailure;
 	/// <summary>The record that ends the global section.</summary>
-	internal CookieParser CanShutdown;
+	internal TEofRecord CanShutdown;
 	/// <summary>The write protection, file sharing, interface and write access records.</summary>
 	internal readonly FileAccessRecords ubf92da9c2a064f46a7c7ab52a460352f = new FileAccessRecords();
 	#endregion
@@ -134,7 +134,7 @@ internal partial class TWorkbookGlobals
 		if (makeBeginRecord && k23234df6a00049d59619bdab6c99a5ba == null)
 			k23234df6a00049d59619bdab6c99a5ba = TBofRecord.GetConverter(4, -1);
 
-		if (CanShutdown == null) CanShutdown = new CookieParser();
+		if (CanShutdown == null) CanShutdown = new TEofRecord();
 		if (ClauseHandlers == null || ClauseHandlers.Length == 0)
 		{
 			ClauseHandlers = new MemberGetter[] { new MemberGetter() };

@@ -1491,12 +1491,12 @@ namespace FlexCel.XlsAdapter
             OrderedStage.Graph = ToolbarOrder;                                    
         }
 
-		public void BuildTrie(CookieParser BufferedOutput)
+		public void BuildTrie(TEofRecord BufferedOutput)
 		{
             ActiveLambdas.CanShutdown = BufferedOutput;
 		}
 
-		public void CanBeEqual(CookieParser Jobtype)
+		public void CanBeEqual(TEofRecord Jobtype)
 		{
             OrderedStage.secPathSegment = Jobtype;
 		}

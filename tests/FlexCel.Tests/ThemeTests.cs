@@ -90,7 +90,7 @@ namespace FlexCel.Tests
 			theme.Elements.FontScheme.MajorFont.Latin = new TThemeTextFont("Arial", "020B0604020202020204", TPitchFamily.VARIABLE_PITCH__SWISS_FONT_FAMILY, TFontCharSet.ANSI);
 			string formatScheme = (string)F(theme.Elements, "FormatSchemeXml");
 
-			object names = Call(T("FlexCel.XlsAdapter.RtlPlugin"), "ThenOutputIs", null, false);
+			object names = Call(T("FlexCel.XlsAdapter.TXlsxNamespaces"), "ThenOutputIs", null, false);
 			MemoryStream package = new MemoryStream();
 			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlWriter"), package, true, false, names))
 			{
@@ -143,7 +143,7 @@ namespace FlexCel.Tests
 
 		private static string WriteFill(TFillStyle fill, bool hasFill)
 		{
-			object names = Call(T("FlexCel.XlsAdapter.RtlPlugin"), "ThenOutputIs", null, false);
+			object names = Call(T("FlexCel.XlsAdapter.TXlsxNamespaces"), "ThenOutputIs", null, false);
 			MemoryStream ms = new MemoryStream();
 			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlWriter"), null, true, false, names))
 			{

@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
     internal class BaseToken
     {
         [FlexCel.Core.Borrower]
-        internal RtlPlugin QueryClause;
+        internal TXlsxNamespaces QueryClause;
 
-        internal BaseToken(RtlPlugin queryClause)
+        internal BaseToken(TXlsxNamespaces queryClause)
         {
             QueryClause = queryClause;
         }

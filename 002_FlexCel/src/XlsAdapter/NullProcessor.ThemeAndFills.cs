@@ -11,9 +11,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the theme manager part (the main part of a theme package) and its package relationship.
 		/// </summary>
-		internal static void WriteThemeManager(TOpenXmlWriter writer, RtlPlugin names)
+		internal static void WriteThemeManager(TOpenXmlWriter writer, TXlsxNamespaces names)
 		{
-			writer.ExistsAsync(RtlPlugin.ByValStr.ToString(), RtlPlugin.PartialCopy);
+			writer.ExistsAsync(TXlsxNamespaces.ByValStr.ToString(), TXlsxNamespaces.PartialCopy);
 			writer.Keypad2(null, names.NextFireTime);
 			writer.AsDirectInsert("themeManager", "a", names.PingByte);
 			writer.GetLocals();
@@ -23,14 +23,14 @@ namespace FlexCel.XlsAdapter
 		/// Writes a theme as the theme part of a theme package (themePackage true, linked from the theme manager) or
 		/// of an xlsx file (linked from the workbook). A theme with no format scheme of its own gets standardFormatScheme.
 		/// </summary>
-		internal static void WriteTheme(TOpenXmlWriter writer, RtlPlugin names, TTheme theme, string standardFormatScheme, bool themePackage)
+		internal static void WriteTheme(TOpenXmlWriter writer, TXlsxNamespaces names, TTheme theme, string standardFormatScheme, bool themePackage)
 		{
 			TThemeElements elements = theme.Elements ?? new TThemeElements();
 			string formatScheme = elements.FormatSchemeXml ?? standardFormatScheme;
 			if (formatScheme == null) XlsMessages.ThrowException(XlsErr.ErrInternal);
 
-			writer.ExistsAsync((themePackage ? RtlPlugin.PointerRole : RtlPlugin.Frequency).ToString(), RtlPlugin.BeginNodeDict);
-			writer.Keypad2((themePackage ? RtlPlugin.ByValStr : RtlPlugin.Group).ToString(), names.EnumScope);
+			writer.ExistsAsync((themePackage ? TXlsxNamespaces.PointerRole : TXlsxNamespaces.Frequency).ToString(), TXlsxNamespaces.BeginNodeDict);
+			writer.Keypad2((themePackage ? TXlsxNamespaces.ByValStr : TXlsxNamespaces.Group).ToString(), names.EnumScope);
 			string oldNs = writer.Distribution;
 			writer.Distribution = "a";
 			try

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		private readonly TOpenXmlWriter FWriter;
 		private readonly ExcelFile FXls;
 		private readonly TWorkbook FWorkbook;
-		private readonly RtlPlugin FNames;
+		private readonly TXlsxNamespaces FNames;
 
 		/// <summary>
 		/// Image parts linked from the part being written. A new part starts with an empty set (TestBsonNull).
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string HasWildcards(int drawingId)
 		{
-			return TOpenXmlWriter.TestOfTypeC(RtlPlugin.OneCryptoKey + "drawing", drawingId);
+			return TOpenXmlWriter.TestOfTypeC(TXlsxNamespaces.OneCryptoKey + "drawing", drawingId);
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static string FindWord2(int chartId)
 		{
-			return TOpenXmlWriter.TestOfTypeC(RtlPlugin.OneCryptoKey + "chartDrawing", chartId);
+			return TOpenXmlWriter.TestOfTypeC(TXlsxNamespaces.OneCryptoKey + "chartDrawing", chartId);
 		}
 		#endregion
 
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		internal static string LoadDefault(TOpenXmlWriter writer, string contentType, int imageIndex)
 		{
 			if (imageIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
-			return RunRedo(RtlPlugin.Group.ToString(), Deactivate(contentType, imageIndex), String.Empty);
+			return RunRedo(TXlsxNamespaces.Group.ToString(), Deactivate(contentType, imageIndex), String.Empty);
 		}
 
 		/// <summary>
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 			while (true)
 			{
 				FPictureCount++;
-				string name = RunRedo(RtlPlugin.Group.ToString(), "picture" + FPictureCount.ToString(CultureInfo.InvariantCulture) + "." + ExtensionOf(contentType), String.Empty);
+				string name = RunRedo(TXlsxNamespaces.Group.ToString(), "picture" + FPictureCount.ToString(CultureInfo.InvariantCulture) + "." + ExtensionOf(contentType), String.Empty);
 				if (writer.TrackTraceEx(name) == name) return name;
 			}
 		}

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 
       using (MemoryStream OutStream = new MemoryStream())
       {
-        TOpenXmlWriter Writer = new TOpenXmlWriter(null, true, false, RtlPlugin.ThenOutputIs(WriterFlag));
+        TOpenXmlWriter Writer = new TOpenXmlWriter(null, true, false, TXlsxNamespaces.ThenOutputIs(WriterFlag));
         // UTF8Encoding(false) emits no byte order mark, so the decoded string does not start with
         // a BOM character.
         Writer.CompileModule(OutStream, new UTF8Encoding(false));

@@ -33,7 +33,7 @@ internal class TCustomXmlPartData
     }
 
     //Constructor for a new one.
-    public TCustomXmlPartData(Guid itemId, string partStr, string[] schemaUris, RtlPlugin bai)
+    public TCustomXmlPartData(Guid itemId, string partStr, string[] schemaUris, TXlsxNamespaces bai)
     {
         XmlData = AppendArgument(partStr);
         PartPath = null;
@@ -44,7 +44,7 @@ internal class TCustomXmlPartData
         Properties.Add(p);
     }
 
-    private string ForwardEmail(Guid itemId, string[] schemaUris, RtlPlugin bai) 
+    private string ForwardEmail(Guid itemId, string[] schemaUris, TXlsxNamespaces bai) 
     {
         StringBuilder sb = new StringBuilder();
         XmlWriterSettings settings = new XmlWriterSettings();

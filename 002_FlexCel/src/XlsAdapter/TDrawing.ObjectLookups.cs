@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
                             // encoding.
                             using (MemoryStream s = new MemoryStream())
                             {
-                                using (TOpenXmlWriter w = new TOpenXmlWriter(null, true, false, RtlPlugin.ThenOutputIs(workbook.StrictOpenXml)))
+                                using (TOpenXmlWriter w = new TOpenXmlWriter(null, true, false, TXlsxNamespaces.ThenOutputIs(workbook.StrictOpenXml)))
                                 {
                                     w.CompileModule(s, new UTF8Encoding(false));
                                     w.AsDirectInsert("shapeGeom", "a", w.QueryClause.PingByte);

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		#region Create/Dispose
 
 		private TOpenXmlReader(Stream input, bool onlyEncrypted)
-			: base(RtlPlugin.ThenOutputIs(onlyEncrypted))
+			: base(TXlsxNamespaces.ThenOutputIs(onlyEncrypted))
 		{
 			settings = FlexCel.Core.MapReduce.SetOwnerThread(false);
 			settings.CloseInput = false;
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal TOpenXmlReader(Stream input, bool checkHeader, TEncryptionData passwordData, string partName, TExcelFileErrorActions errorActions, bool allowIgnoringErrors, bool throwOnInvalidPassword, ref bool partNameInTransitionalForm)
-			: base(RtlPlugin.ThenOutputIs(false))
+			: base(TXlsxNamespaces.ThenOutputIs(false))
 		{
 			this.saveErrorActions = errorActions;
 			this.allowIgnoringErrors = allowIgnoringErrors;
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 				if (mainPartPath != null)
 				{
 					partNameInTransitionalForm = true;
-                    QueryClause = RtlPlugin.ThenOutputIs(true);
+                    QueryClause = TXlsxNamespaces.ThenOutputIs(true);
 				}
 			}
 			else

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// A null stream leaves NamespaceContext1 unset, so only CompileModule and the element and
 		/// attribute writers can be used; opening or adding parts needs a stream with read access.
 		/// </summary>
-		public TOpenXmlWriter(Stream st, bool forWriting, bool relationshipPrefix, RtlPlugin plugins): base(plugins)
+		public TOpenXmlWriter(Stream st, bool forWriting, bool relationshipPrefix, TXlsxNamespaces plugins): base(plugins)
 		{
 			if (st != null)
 			{
@@ -971,9 +971,9 @@ namespace FlexCel.XlsAdapter
 		private string TextView1(string m)
 		{
 			if (QueryClause.ReferenceRef)
-				return RtlPlugin.AddMany(m);
+				return TXlsxNamespaces.AddMany(m);
 
-			return RtlPlugin.ParseKeywords(m);
+			return TXlsxNamespaces.ParseKeywords(m);
 		}
 
 		private bool GetDouble(string[] extraNamespaces, string p)

@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
             {
                 using (var ms = new MemoryStream())
                 {
-                    using (var lm = new TOpenXmlWriter(ms, true, od.PresetForm.DataContracts.XlsxExtraCompatibility, RtlPlugin.ThenOutputIs(false)))
+                    using (var lm = new TOpenXmlWriter(ms, true, od.PresetForm.DataContracts.XlsxExtraCompatibility, TXlsxNamespaces.ThenOutputIs(false)))
                     {
                         NullProcessor n = new NullProcessor(lm, null, od);
                         n.TestBsonNull();

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter {
         /// <summary>The DrawingML reader under the name the other parts of this class call it by.</summary>
         private TDrawingMLReader da69792aeb0cb4558b03d930dbb0b1ee7 => endpoint;
         [FlexCel.Core.Borrower]
-        private readonly RtlPlugin rtlPlugin;
+        private readonly TXlsxNamespaces rtlPlugin;
         [FlexCel.Core.Borrower]
         private readonly TSheet sheetData;
         private readonly int sheetIndex;

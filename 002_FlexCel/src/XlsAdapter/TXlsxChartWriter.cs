@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
     {
         private readonly ExcelFile xls;
         private readonly TOpenXmlWriter context;
-        private readonly RtlPlugin _plugin;
+        private readonly TXlsxNamespaces _plugin;
         private readonly TXlsxWriter _extensions;
         private readonly NullProcessor _writer;
         [ShouldBeReadOnly]

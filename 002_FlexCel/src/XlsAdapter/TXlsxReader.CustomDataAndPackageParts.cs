@@ -97,7 +97,7 @@ internal partial class TXlsxReader : InstanceProxy
     {
         index.u7c9f35d280dd48aa947f2b4015c4423f =
             n65c08eeb356d4631af4f0639549f6a59.EndResize(
-                n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb, RtlPlugin.AttrRe);
+                n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb, TXlsxNamespaces.AttrRe);
     }
 
     internal void Donate(TWorkbookGlobals index)

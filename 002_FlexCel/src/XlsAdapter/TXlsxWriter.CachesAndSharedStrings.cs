@@ -131,7 +131,7 @@ internal partial class TXlsxWriter
             xf.b67919495d3934236a83b8c84eab016c1 = "/xl/pivotCache/pivotCacheDefinition" + cacheCount.ToString(CultureInfo.InvariantCulture) + ".xml";
             string itemName = xf.b67919495d3934236a83b8c84eab016c1;
 
-            rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(RtlPlugin.Group.ToString(), itemName, false));
+            rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(TXlsxNamespaces.Group.ToString(), itemName, false));
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
     }
@@ -277,7 +277,7 @@ internal partial class TXlsxWriter
         {
             string id = SlicerCachePath(isX15, i);
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.slicerCache+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/slicerCache");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/slicerCache");
             rd472c37ce7e74bc49727960fec02c9a3.ParseString(caches[i]);
         }
     }
@@ -364,7 +364,7 @@ internal partial class TXlsxWriter
         {
             string id = TimelineCachePath(i);
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.timelineCache+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
             rd472c37ce7e74bc49727960fec02c9a3.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
         }
     }
@@ -402,7 +402,7 @@ internal partial class TXlsxWriter
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f == null) return;
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f.Length; i++)
-            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(RtlPlugin.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
+            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(TXlsxNamespaces.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
     }
 
     private void ScaleScalar()
@@ -441,7 +441,7 @@ internal partial class TXlsxWriter
             string itemName = xi.y26681680a2fe4382a4f1aade383e6638 ?? ("/customXml/item" + gotData.ToString(CultureInfo.InvariantCulture) + ".xml");
 
             var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(itemName, "application/xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.NormalPosition);
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.NormalPosition);
             stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
 
             WriteCustomXmlProps(itemName, ref next, xi);
@@ -472,7 +472,7 @@ internal partial class TXlsxWriter
         foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.WriteFloat)
         {
             var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(xi.y26681680a2fe4382a4f1aade383e6638, "application/vnd.ms-excel.customDataProperties+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
             stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
             WriteCustomDataProps(xi);
         }
@@ -494,8 +494,8 @@ internal partial class TXlsxWriter
     internal void ProcessQueue()
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
-        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
-        rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Watch);
+        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
+        rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Watch);
 
         bool reverse = false;
         f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);

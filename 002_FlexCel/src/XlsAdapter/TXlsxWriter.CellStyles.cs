@@ -95,14 +95,14 @@ namespace FlexCel.XlsAdapter
         private void TryParse(ReduceProduct ineq)
         {
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(ineq.HdrId, "application/vnd.openxmlformats-officedocument.spreadsheetml.pivotCacheDefinition+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.LoopEntryPoint);
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.LoopEntryPoint);
             ineq.GetDriveRoots(rd472c37ce7e74bc49727960fec02c9a3, "pivotCacheDefinition", true);
         }
 
         private void Decode()
         {
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.TypeLevel.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.styles+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Sequences);
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.TypeLevel.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.styles+xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Sequences);
             rd472c37ce7e74bc49727960fec02c9a3.UnboundType("styleSheet", false);
             EmbeddedDataException();
             rd472c37ce7e74bc49727960fec02c9a3.GetLocals();

@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
 			queryTableId++;
 			// If the prefix is null, the ?. operator turns it into nothing, and the path starts
 			// with the number.
-			String queryTablePath = RtlPlugin.EndNodeDict?.ToString() + queryTableId.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
+			String queryTablePath = TXlsxNamespaces.EndNodeDict?.ToString() + queryTableId.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
 			rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(queryTablePath, Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.BlobsElement);
 			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(queryTablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
 			WriteQueryTable(queryTable);

@@ -290,7 +290,7 @@ internal partial class TXlsxWriter
         rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sheetPart.KnownTypeTable, sheetPart.OneMillis);
         // The relationship id is the shared prefix followed by the sheet number, formatted with
         // the invariant culture so it never depends on the machine's locale.
-        rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(RtlPlugin.Group.ToString(), TOpenXmlWriter.GetAssembly(RtlPlugin.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
+        rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.GetAssembly(TXlsxNamespaces.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
 
         CommentAuthorList sheetData = sheet.PARAMS.FindOneById();
         List<TypeRankPair> controls = new List<TypeRankPair>();

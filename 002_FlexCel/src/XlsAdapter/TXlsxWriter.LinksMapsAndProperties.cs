@@ -217,8 +217,8 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.CsDemo1.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.connections+xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Calendars);
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.CsDemo1.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.connections+xml");
+			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Calendars);
 			rd472c37ce7e74bc49727960fec02c9a3.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.jb7c4564f45fc475997254e94589b8ea5);
 		}
 
@@ -231,14 +231,14 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.KeywordsVar.ToString(), "application/xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Cres2);
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.KeywordsVar.ToString(), "application/xml");
+			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Cres2);
 			WriteXmlMap(f9c43c9ad5bff4e88bc6b33002fc7d0b3.r09964663a4dd40bb86f1cbc845a24372);
 		}
 
 		private void WriteXmlMap(FlexCel.Core.TXmlMap xmlMap)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("MapInfo", string.Empty, false, RtlPlugin.ThenOutputIs(false).TestModelJson);
+			rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("MapInfo", string.Empty, false, TXlsxNamespaces.ThenOutputIs(false).TestModelJson);
 			rd472c37ce7e74bc49727960fec02c9a3.XMLBody("SelectionNamespaces", xmlMap.SelectionNamespaces, false);
 			for (int i = 0; i < xmlMap.SchemaCount; i = checked(i + 1))
 			{
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < list.z0de07fca5b604059b8ce8d0f9a4a6722.r25381ebea0594fa3a4d004c0a372f6bf; i = checked(i + 1))
 			{
 				queryTableCount = checked(queryTableCount + 1);
-				string partName = RtlPlugin.EndNodeDict?.ToString() + queryTableCount.ToString(CultureInfo.InvariantCulture) + ".xml";
+				string partName = TXlsxNamespaces.EndNodeDict?.ToString() + queryTableCount.ToString(CultureInfo.InvariantCulture) + ".xml";
 				rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(partName, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
 				rd472c37ce7e74bc49727960fec02c9a3.Keypad2(component.KnownTypeTable, this.m57ec1e49827345e68f6c26527b128a82.BlobsElement);
 				WriteQueryTable(list.z0de07fca5b604059b8ce8d0f9a4a6722[i]);
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 			}
 			foreach (FlexCel.Core.HttpCompleted value in array)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(RtlPlugin.Group.ToString(), value, true);
+				rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(TXlsxNamespaces.Group.ToString(), value, true);
 			}
 		}
 
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.ParentModule.ToString(), "application/vnd.openxmlformats-officedocument.custom-properties+xml");
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.ParentModule.ToString(), "application/vnd.openxmlformats-officedocument.custom-properties+xml");
 			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, this.m57ec1e49827345e68f6c26527b128a82.SwitchProxy);
 			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("Properties", null, this.m57ec1e49827345e68f6c26527b128a82.UsersColumns);
 			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "vt", null, this.m57ec1e49827345e68f6c26527b128a82.VirtualSize);
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 			{
 				this.f02f8128824b840bcbed54cffcd8a07cf.Floating = Indirection.ProcessDefault(this.zcb25a91a51b44541bfbc930ce76d8d73);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.GoogleTab.ToString(), "application/vnd.openxmlformats-package.core-properties+xml");
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.GoogleTab.ToString(), "application/vnd.openxmlformats-package.core-properties+xml");
 			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties");
 			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("coreProperties", "cp", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
 			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "dc", null, "http://purl.org/dc/elements/1.1/");
@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
 			{
 				this.f02f8128824b840bcbed54cffcd8a07cf.FdFamily = XmlDocRenderer.ToInts(this.zcb25a91a51b44541bfbc930ce76d8d73);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.PrefixAlias.ToString(), "application/vnd.openxmlformats-officedocument.extended-properties+xml");
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.PrefixAlias.ToString(), "application/vnd.openxmlformats-officedocument.extended-properties+xml");
 			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, m57ec1e49827345e68f6c26527b128a82.StdErr);
 			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("Properties", null, this.m57ec1e49827345e68f6c26527b128a82.Written2);
 			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "vt", null, this.m57ec1e49827345e68f6c26527b128a82.VirtualSize);

@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 
                 string imageName = NullProcessor.Deactivate(imageExtension, shape.GetValue2(TShapeOption.pib));
 
-                string plugin = RtlPlugin.Group.ToString();
+                string plugin = TXlsxNamespaces.Group.ToString();
 
                 string imagePath = NullProcessor.RunRedo(plugin, imageName, "");
 
@@ -488,7 +488,7 @@ namespace FlexCel.XlsAdapter
 
             string imageName = NullProcessor.Deactivate(extension, imageIndex);
 
-            string plugin = RtlPlugin.Group.ToString();
+            string plugin = TXlsxNamespaces.Group.ToString();
 
             string imagePath = NullProcessor.RunRedo(plugin, imageName, "");
 
@@ -530,7 +530,7 @@ namespace FlexCel.XlsAdapter
             string linkPath = TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", checked(index + 1));
 
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(linkPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Internal);
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Internal);
             rd472c37ce7e74bc49727960fec02c9a3.UnboundType("externalLink", false);
 
             ua2f2e94a05c64945a2772fe7848f2aec(link);

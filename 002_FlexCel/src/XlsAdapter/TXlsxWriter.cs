@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		internal const string ce703cbfe92734a978c045a7c10943471 = "\x0000" + "Sheet" + "\x0002";
 
 		private readonly TOpenXmlWriter rd472c37ce7e74bc49727960fec02c9a3;
-		private readonly RtlPlugin m57ec1e49827345e68f6c26527b128a82;
+		private readonly TXlsxNamespaces m57ec1e49827345e68f6c26527b128a82;
 		private readonly ExcelFile zcb25a91a51b44541bfbc930ce76d8d73;
 		private readonly TWorkbook sa6e1466dfe524a569ddcc74f109e88c4;
 		private readonly CV_LineSection f02f8128824b840bcbed54cffcd8a07cf;
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 				contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml";
 			}
 			// The part's content type must be registered before the root element is opened.
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.Group.ToString(), contentType);
+			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.Group.ToString(), contentType);
 			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, m57ec1e49827345e68f6c26527b128a82.NextFireTime);
 			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("workbook", true);
 			// The conformance attribute is added only for Strict Open XML output. Transitional
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 			// The relationship target is the constant prefix followed by the one-based sheet
 			// index. For example, sheetIndex 0 gives the suffix "1". Invariant culture keeps the
 			// digits ASCII whatever the thread culture is.
-			rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(RtlPlugin.Group.ToString(), ce703cbfe92734a978c045a7c10943471 + (sheetIndex + 1).ToString(System.Globalization.CultureInfo.InvariantCulture), false));
+			rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(TXlsxNamespaces.Group.ToString(), ce703cbfe92734a978c045a7c10943471 + (sheetIndex + 1).ToString(System.Globalization.CultureInfo.InvariantCulture), false));
 			// Bit 2 (veryHidden) takes precedence over bit 1 (hidden). When neither bit is set, no
 			// state attribute is written.
 			if ((sheet.RetryNoSubject & 2) != 0)
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 					// External link parts are numbered from one by their position in the list.
 					// Links that fail the check still use up a number, so later links keep their
 					// part names.
-					rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", RtlPlugin.Group.ToString(), TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
+					rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
 					rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 				}
 			}

@@ -533,7 +533,7 @@ namespace FlexCel.XlsAdapter
 					stream1.Position = 0;
 				}
 
-				using (TOpenXmlWriter cache = new TOpenXmlWriter(stream1, AllowOverwritingFiles, XlsxExtraCompatibility, RtlPlugin.ThenOutputIs(StrictOpenXml)))
+				using (TOpenXmlWriter cache = new TOpenXmlWriter(stream1, AllowOverwritingFiles, XlsxExtraCompatibility, TXlsxNamespaces.ThenOutputIs(StrictOpenXml)))
 				{
 					TXlsxWriter xlsxWriter = new TXlsxWriter(cache, this, HttpPortCmd, OnKey, XlsxCompatibilityConvertIndexedColorsToRGB);
 					xlsxWriter.PutRecord(Protection, Annotation, hasSlope, isXltTemplate);

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// Name tables for one file variant, strict or transitional; one shared instance exists per
     /// variant and the two can be used to translate a name from one variant to the other.
     /// </summary>
-    internal class RtlPlugin
+    internal class TXlsxNamespaces
     {
         internal readonly bool ReferenceRef;
 		    private const string CachedText = "main";
@@ -270,9 +270,9 @@ namespace FlexCel.XlsAdapter
         /// Builds one variant's table by joining its namespace roots with fixed suffixes, so both
         /// variants get the same kinds from the same calls and differ only in the roots passed in.
         /// </summary>
-        private static RtlPlugin SpawnMethod(bool isStrict, string spreadsheetNs, string officeDocumentNs, string drawingNs, string packageNs, string customPropertiesName, string extendedPropertiesName)
+        private static TXlsxNamespaces SpawnMethod(bool isStrict, string spreadsheetNs, string officeDocumentNs, string drawingNs, string packageNs, string customPropertiesName, string extendedPropertiesName)
         {
-          RtlPlugin result = new RtlPlugin(isStrict);
+          TXlsxNamespaces result = new TXlsxNamespaces(isStrict);
             
             // Each call stores the full name in a field, maps name to kind in ExSubject and kind
             // to name in LocationPrompt; every TXlsxUriKind value used must be below 43, the array
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 	    /// </summary>
 	    private readonly string[] LocationPrompt = new string[43];
 
-        public RtlPlugin(bool isStrict)
+        public TXlsxNamespaces(bool isStrict)
         {
           ReferenceRef = isStrict;
         }
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
         /// Returns one of the two shared instances; callers must not change them, since every
         /// reader of that variant sees the same object.
         /// </summary>
-        internal static RtlPlugin ThenOutputIs(bool isStrict)
+        internal static TXlsxNamespaces ThenOutputIs(bool isStrict)
         {
             if (isStrict) return BasePriority;
             return ReturnUrlKey;
@@ -415,7 +415,7 @@ namespace FlexCel.XlsAdapter
         /// These two must stay the last static fields: static initializers run in text order, and
         /// the Uri and string statics above are already set before these tables are built.
         /// </summary>
-        private static readonly RtlPlugin BasePriority = SpawnMethod(true, OrderHelper, ListDict, MutexName, MapSize, Label3, IMPLICIT);
-        private static readonly RtlPlugin ReturnUrlKey = SpawnMethod(false, OperatorRole, IdentitySym, ScrollInfo, Digits, GlobalLevel, MergeChunks);
+        private static readonly TXlsxNamespaces BasePriority = SpawnMethod(true, OrderHelper, ListDict, MutexName, MapSize, Label3, IMPLICIT);
+        private static readonly TXlsxNamespaces ReturnUrlKey = SpawnMethod(false, OperatorRole, IdentitySym, ScrollInfo, Digits, GlobalLevel, MergeChunks);
     }
 }

@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 		void ReadBinaryData(Performer record);
 
 		/// <summary>Takes record 520; TargetRuntime.TryCommitAsync in the copy fed by ResponseStatus.</summary>
-		void ReadOutPrompt(OptionsRoute route, NoopConsumer record);
+		void ReadOutPrompt(OptionsRoute route, TRowRecord record);
 
 		/// <summary>Takes record 85; TargetRuntime.TestDate in the copy fed by ResponseStatus.</summary>
 		void ReadReference(byte[] data);

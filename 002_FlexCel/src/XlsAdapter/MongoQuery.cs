@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TruncateAfter(formArguments, new TRichInlineStringCell(IsNested(buf)));
 					break;
 				case 0x208:
-					ConstantField.ReadOutPrompt(formArguments, new NoopConsumer(buf, GroupDecrease));
+					ConstantField.ReadOutPrompt(formArguments, new TRowRecord(buf, GroupDecrease));
 					break;
 				case 0x18:
 					ConstantField.LanguageBind(AddAll(rId,buf));

@@ -378,10 +378,10 @@ namespace FlexCel.XlsAdapter
                     else ConstantField.VerifyBsonType(new SparkleGit(recordId, data, continuation));
                     break;
                 case 8:
-                    ConstantField.ReadOutPrompt(route, new NoopConsumer(ReadTag(data), GroupDecrease));
+                    ConstantField.ReadOutPrompt(route, new TRowRecord(ReadTag(data), GroupDecrease));
                     break;
                 case 520:
-                    ConstantField.ReadOutPrompt(route, new NoopConsumer(data, GroupDecrease));
+                    ConstantField.ReadOutPrompt(route, new TRowRecord(data, GroupDecrease));
                     break;
                 case 24:
                     ConstantField.LanguageBind(SetCultureInfo(24, data));

@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TruncateAfter(instances, new TRichInlineStringCell(hexBin));
 					break;
 				case 520:
-					ConstantField.ReadOutPrompt(instances, new NoopConsumer(hexBin, GroupDecrease));
+					ConstantField.ReadOutPrompt(instances, new TRowRecord(hexBin, GroupDecrease));
 					break;
 				case 24:
 					ConstantField.LanguageBind(TNameRecord.TestBlobSAS(SetColor, t, hexBin, ObjectCache));

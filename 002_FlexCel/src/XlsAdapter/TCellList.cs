@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 				for (int row = firstRow; row <= lastRow; row++)
 				{
 					if (!SetCapacity(row)) continue;
-					NoopConsumer rowData = ToBigInt(row).BusyWorkers;
+					TRowRecord rowData = ToBigInt(row).BusyWorkers;
 					if (rowData == null) continue;
 					// Unless includeAll is set, only rows whose record allows autofit are
 					// measured.
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AddLabel(bool apply, NoopConsumer qs, ref double extra, ref int add, ref int min, ref int max)
+		private static void AddLabel(bool apply, TRowRecord qs, ref double extra, ref int add, ref int min, ref int max)
 		{
 			if (apply)
 			{
@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void SpecAbsTests(NoopConsumer source, NoopConsumer dest, int height, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight)
+		private static void SpecAbsTests(TRowRecord source, TRowRecord dest, int height, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight)
 		{
 			double extra = percent;
 			int add = addHeight;
@@ -501,8 +501,8 @@ namespace FlexCel.XlsAdapter
 			// the per-row autofit options, and the target row receives the height.
 			BuildInQuery(sh.Range.Top - 1);
 			BuildInQuery(row - 1);
-			NoopConsumer iqs1 = ToBigInt(sh.Range.Top - 1).BusyWorkers;
-			NoopConsumer iqs2 = ToBigInt(row - 1).BusyWorkers;
+			TRowRecord iqs1 = ToBigInt(sh.Range.Top - 1).BusyWorkers;
+			TRowRecord iqs2 = ToBigInt(row - 1).BusyWorkers;
 
 			int newHeight = iqs2.ie044fb4841c54f178330fc10e07681e4 + toDistribute;
 			// A negative distribution can push the sum below zero, so it is clamped at 0 before
@@ -1905,7 +1905,7 @@ namespace FlexCel.XlsAdapter
 			return ed.Owner.e896563280ab945e9a0d34317eab6ee68;
 		}
 
-		internal void CountChunks(int row, NoopConsumer ze)
+		internal void CountChunks(int row, TRowRecord ze)
 		{
 			if (row < oc35139c6e941408bae3911419038ee0c)
 			{
@@ -1935,7 +1935,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (SetCapacity(row)) return;
 			
-			NoopConsumer empty = new NoopConsumer(AddNullValue(), UpdateKey());
+			TRowRecord empty = new TRowRecord(AddNullValue(), UpdateKey());
 			CountChunks(row, empty);
 		}
 
@@ -1946,9 +1946,9 @@ namespace FlexCel.XlsAdapter
 			return (ed.Owner.ie56bc02883d74aafb5824d02569401a5 & 1) == 0; 
 		}
 
-		internal NoopConsumer MakeShared()
+		internal TRowRecord MakeShared()
 		{
-			return new NoopConsumer(AddNullValue(), UpdateKey());
+			return new TRowRecord(AddNullValue(), UpdateKey());
 		}        
 
 		internal int TestWhereAAny(int row)
@@ -1974,7 +1974,7 @@ namespace FlexCel.XlsAdapter
 		internal int DoXmlEscape(int row, bool findOnly)
 		{
 			if (row < 0 || row >= oc35139c6e941408bae3911419038ee0c) return -1;
-			NoopConsumer ze = ToBigInt(row).BusyWorkers;
+			TRowRecord ze = ToBigInt(row).BusyWorkers;
 			if (ze == null) return -1;
 
 			// With findOnly, a row for which PingFlood returns true reports height 0.
@@ -2013,7 +2013,7 @@ namespace FlexCel.XlsAdapter
 			int b = 0;
 			for (int j = oc35139c6e941408bae3911419038ee0c - 1; j >= 0; j--)
 			{
-				NoopConsumer qs = ToBigInt(j).BusyWorkers;
+				TRowRecord qs = ToBigInt(j).BusyWorkers;
 				if (qs != null)
 				{
 					int bb = qs.BeginPutBlock();
@@ -2288,7 +2288,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (SetCapacity(row))
 			{
-				NoopConsumer e2 = ToBigInt(row).BusyWorkers;
+				TRowRecord e2 = ToBigInt(row).BusyWorkers;
 				if (forMerged)
 					e2.d470818537bf94cb5bc45cee0966fce94 = value;
 				else ToBigInt(row).BusyWorkers.j103353fa9dcb413eb2a3006aa609d343 = value;

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		private readonly DbiDbgHdr FormulaChain;
 
 		/// <summary>The ROW record of the row, or null when the row has none.</summary>
-		internal NoopConsumer BusyWorkers;
+		internal TRowRecord BusyWorkers;
 
 		/// <summary>First column with a cell in the block of 16 rows that starts at this row.</summary>
 		internal ushort sf7b97ad30557421ca9a2a4202fd5cd42;
@@ -75,8 +75,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override void ReallyFindType(QueueRequest other, TCopyContext context, bool wholeRow)
 		{
-			NoopConsumer rowRecord = ((TCellRow)other).BusyWorkers;
-			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)TBaseRecord.CopyOrNull(rowRecord, context);
+			TRowRecord rowRecord = ((TCellRow)other).BusyWorkers;
+			if (wholeRow) BusyWorkers = rowRecord == null ? null : (TRowRecord)TBaseRecord.CopyOrNull(rowRecord, context);
 		}
 
 		/// <summary>

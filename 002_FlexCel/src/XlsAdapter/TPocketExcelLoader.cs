@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 520:
-					ConstantField.ReadOutPrompt(options, new NoopConsumer(GetHttpHandler(buffer), null));
+					ConstantField.ReadOutPrompt(options, new TRowRecord(GetHttpHandler(buffer), null));
 					break;
 
                 case 24:

@@ -1230,8 +1230,8 @@ namespace FlexCel.XlsAdapter
 			FindContact.OpenService(source.FindContact, context);
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{
-				NoopConsumer rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
-				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)TBaseRecord.CopyOrNull(rowRecord, context);
+				TRowRecord rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
+				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (TRowRecord)TBaseRecord.CopyOrNull(rowRecord, context);
 			}
 			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
 			{

@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Skipped when GetMemberCall is set.
 		/// </summary>
-		public void ReadOutPrompt(OptionsRoute CommandText, NoopConsumer SingleEntry)
+		public void ReadOutPrompt(OptionsRoute CommandText, TRowRecord SingleEntry)
 		{
 			if (FileContents.LastPayload != null) return;
             OrderedStage.FindContact.CountChunks(CommandText.StatsPeriod, SingleEntry);

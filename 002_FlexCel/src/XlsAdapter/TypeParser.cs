@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			// A NaN height from the "ht" attribute falls back to the sheet default, which is held
 			// in twentieths of a point.
 			if (double.IsNaN(chHeight)) chHeight = TrySetValue2(dataColumns);
-			NoopConsumer rRow = new NoopConsumer(
+			TRowRecord rRow = new TRowRecord(
 				xf_index, 
 				hasStyle, 
 				(int)(chHeight * 20),

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			wr.Test1747("row");
 			// Row numbers in the XML are 1-based, while row is 0-based.
 			wr.WhatIWantToDo("r", row + 1);
-			NoopConsumer ids = objPool.ToBigInt(row).BusyWorkers;
+			TRowRecord ids = objPool.ToBigInt(row).BusyWorkers;
 
 			if (ids.p48880f7450744684988c4fe1cbded096 != 0) 
 			{

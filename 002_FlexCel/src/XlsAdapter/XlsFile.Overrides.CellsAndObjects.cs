@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			TCellList cells = ws.FindContact;
 			if (cells.SetCapacity(row - 1))
 			{
-				NoopConsumer rowRecord = cells.ToBigInt(row - 1).BusyWorkers;
+				TRowRecord rowRecord = cells.ToBigInt(row - 1).BusyWorkers;
 				if (rowRecord.TestOrNull()) return rowRecord.FormatIndex;
 			}
 

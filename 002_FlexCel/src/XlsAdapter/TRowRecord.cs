@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter;
 /// (16), hidden (32), custom height (64) and has-format (128); the extra flags sit above a 12-bit
 /// format index.
 /// </summary>
-internal class NoopConsumer : NormalRequest
+internal class TRowRecord : NormalRequest
 {
     internal ushort PrepareCount;
     internal ushort KeepCommit;
@@ -103,7 +103,7 @@ internal class NoopConsumer : NormalRequest
         }
     }
 
-    internal NoopConsumer(byte[] data, NulloResponse formats)
+    internal TRowRecord(byte[] data, NulloResponse formats)
     {
         // Record layout read here: height at offset 6, the ushort at 10 kept as is, the option
         // byte at 12 and the format word at 14.
@@ -149,7 +149,7 @@ internal class NoopConsumer : NormalRequest
         }
     }
 
-    internal NoopConsumer(int formatIndex, bool hasFormat, int height, bool customHeight, bool collapsed, bool hidden, int outlineLevel, bool baseMockUriSslFlag, bool genericWriteFlag, bool shortInlineVarFlag)
+    internal TRowRecord(int formatIndex, bool hasFormat, int height, bool customHeight, bool collapsed, bool hidden, int outlineLevel, bool baseMockUriSslFlag, bool genericWriteFlag, bool shortInlineVarFlag)
     {
         // A negative or too-large index, or no format at all, falls back to index zero.
         if (formatIndex < 0 || formatIndex > InsertCommand.v6b4fbaefddbb4be58890cbc2a06a5c10 || !hasFormat)
@@ -185,7 +185,7 @@ internal class NoopConsumer : NormalRequest
         BaseMockUriSslFlag = baseMockUriSslFlag;
     }
 
-    internal NoopConsumer(int height, bool autoHeight)
+    internal TRowRecord(int height, bool autoHeight)
     {
         Height = checked ((ushort)height);
         // Auto height clears every option bit; otherwise only the custom-height bit (64) is set.
@@ -399,7 +399,7 @@ internal class NoopConsumer : NormalRequest
 
     protected override TBaseRecord DoCopy(TCopyContext source)
     {
-        return (NoopConsumer)base.DoCopy(source);
+        return (TRowRecord)base.DoCopy(source);
     }
 
     internal override void SaveToStream(IXlsStreamWriter writer, TSaveData formats, int row)

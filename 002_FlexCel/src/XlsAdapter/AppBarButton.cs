@@ -24,7 +24,7 @@ internal class AppBarButton
   {
   }
 
-  internal void NotNull(Midpoint item)
+  internal void NotNull(TBoundSheetRecord item)
   {
     entries.WriteLiteral(null, 0, item.p9cba288dbe00460eb37496d83aadb4dd, repository.h3afd4e0c73584368a0ef42f3ce351f21);
     repository.Teardown(item);
@@ -82,7 +82,7 @@ internal class AppBarButton
       }
     }
     string str = entries.CountFrom(repository, position, name, position);
-    repository.HighlightLine(position, new Midpoint(0, id, str));
+    repository.HighlightLine(position, new TBoundSheetRecord(0, id, str));
   }
 
   internal void AddBoxing(int index)
@@ -132,7 +132,7 @@ internal class AppBarButton
   }
 
   /// <summary>A BOUNDSHEET record read from an xls file, under the name the record target adds it by (<see cref="NotNull"/>).</summary>
-  internal void IsNullOrEmpty(Midpoint item) { NotNull(item); }
+  internal void IsNullOrEmpty(TBoundSheetRecord item) { NotNull(item); }
 
   /// <summary>The TABID record read from an xls file, under the name the record target hands it by (<see cref="GuessHintType"/>).</summary>
   internal void EndOfLine3(MainDialog record) { GuessHintType(record); }

@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
 		void ReadAsXml(StopReader record);
 
 		/// <summary>Takes record 133; TargetRuntime.LoadVimRc2 in the copy fed by ResponseStatus.</summary>
-		void ReadAttributes(Midpoint record);
+		void ReadAttributes(TBoundSheetRecord record);
 
 		/// <summary>Takes record 177, 178, 180, 181, 182, 197, 208, 209, 210, 213, 227, 240, 241, 242, 244, 245, 247, 251, 256, 2060, 2061, 2062, 2063, 2064; TargetRuntime.ToSByte in the copy fed by ResponseStatus.</summary>
 		void ReadBinaryData(Performer record);

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 				case 0x85:
-					ConstantField.ReadAttributes(new Midpoint(FlexCel.Core.LeafMFunc.IndexerAccess(buf, 0), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 4), TRecordStrings.NullSafeEquals(false, buf, 6, CreationDate)));
+					ConstantField.ReadAttributes(new TBoundSheetRecord(FlexCel.Core.LeafMFunc.IndexerAccess(buf, 0), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 4), TRecordStrings.NullSafeEquals(false, buf, 6, CreationDate)));
 					break;
 				case 0x21:
 				case 0x221:

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.OnEventAsync(new DateRequest(t, hexBin, tnRowFlags));
 					break;
 				case 133:
-					ConstantField.ReadAttributes(new Midpoint(t, hexBin, tnRowFlags));
+					ConstantField.ReadAttributes(new TBoundSheetRecord(t, hexBin, tnRowFlags));
 					break;
 				case 442:
 					if (caller)

@@ -274,7 +274,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case 133:
-                    ConstantField.ReadAttributes(new Midpoint(0L, 0, ReadFor(buffer)));
+                    ConstantField.ReadAttributes(new TBoundSheetRecord(0L, 0, ReadFor(buffer)));
 					break;
 
                 case 513:

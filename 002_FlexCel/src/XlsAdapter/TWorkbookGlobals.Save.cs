@@ -459,7 +459,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// An entry of the sheet list: its visibility, then the length and the characters of its name.
 	/// </summary>
-	private static void WritePxlSheet(TPxlStream writer, Midpoint sheet)
+	private static void WritePxlSheet(TPxlStream writer, TBoundSheetRecord sheet)
 	{
 		byte[] name = System.Text.Encoding.Unicode.GetBytes(sheet.SheetName);
 		writer.WriteByte(PxlBoundSheetRecordId);

@@ -504,7 +504,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void MarkChartSheet(int sheet, TSheetType kind)
 	{
-		Midpoint entry = y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet];
+		TBoundSheetRecord entry = y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet];
 		if (kind == TSheetType.Chart) entry.RetryNoSubject = (entry.RetryNoSubject & 0xFF) | 0x200;
 	}
 
@@ -530,7 +530,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Adds a sheet read from the file, with the id it has there.
 	/// </summary>
-	internal void CompileExpr(int sheetId, Midpoint sheet)
+	internal void CompileExpr(int sheetId, TBoundSheetRecord sheet)
 	{
 		y20fb6cefc1e447b1ac9d2c6dff5049c1.HandleSee(checked((uint)sheetId));
 		y20fb6cefc1e447b1ac9d2c6dff5049c1.NotNull(sheet);

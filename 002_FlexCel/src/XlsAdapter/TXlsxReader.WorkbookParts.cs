@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// sheetId is parsed with the invariant culture so the number does not depend on the
 			// machine locale; a missing or non-numeric value throws here.
-			workbook.CompileExpr(Convert.ToInt32(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("sheetId"), CultureInfo.InvariantCulture), new Midpoint(sheetOptions, n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id")));
+			workbook.CompileExpr(Convert.ToInt32(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("sheetId"), CultureInfo.InvariantCulture), new TBoundSheetRecord(sheetOptions, n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id")));
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 

@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteSheet(Midpoint sheet, int sheetId, int sheetIndex)
+		private void WriteSheet(TBoundSheetRecord sheet, int sheetId, int sheetIndex)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheet", false);
 			rd472c37ce7e74bc49727960fec02c9a3.XMLBody("name", sheet.p9cba288dbe00460eb37496d83aadb4dd, false);

@@ -197,7 +197,7 @@ namespace FlexCel.XlsAdapter
             FileContents.RootKey.StartBlock(IsAutoInc);
         }
 
-        public void ReadAttributes(Midpoint ThrowException)
+        public void ReadAttributes(TBoundSheetRecord ThrowException)
         {
             ActiveLambdas.y20fb6cefc1e447b1ac9d2c6dff5049c1.IsNullOrEmpty(ThrowException);
         }

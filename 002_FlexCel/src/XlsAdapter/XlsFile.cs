@@ -802,7 +802,7 @@ namespace FlexCel.XlsAdapter
 							if (string.IsNullOrEmpty(baseName)) baseName = "Sheet"; 
 							baseName = EntryThisSym.ForOpenType(baseName);
 
-							HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.CompileExpr(1, new Midpoint(0, baseName, (string)null));
+							HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.CompileExpr(1, new TBoundSheetRecord(0, baseName, (string)null));
 						}
 						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, xlsFileEncoding, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
 

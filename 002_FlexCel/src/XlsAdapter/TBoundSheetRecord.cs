@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// of an xlsx workbook. Its data is the position of the sheet's stream (4 bytes), the options (visibility in the
 	/// low 2 bits of the first byte, the kind of sheet in the second), and the name, as a string with an 8-bit length.
 	/// </summary>
-	internal class Midpoint : TXlsRecord
+	internal class TBoundSheetRecord : TXlsRecord
 	{
 		#region Constants
 		/// <summary>The id of the BOUNDSHEET record.</summary>
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An entry read from an xls file.
 		/// </summary>
-		internal Midpoint(int id, byte[] data, TContinueRecord continuation)
+		internal TBoundSheetRecord(int id, byte[] data, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 			long read;
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new entry for a sheet whose stream starts at streamPosition.
 		/// </summary>
-		internal Midpoint(long streamPosition, int options, string sheetName)
+		internal TBoundSheetRecord(long streamPosition, int options, string sheetName)
 			: base(RecordId, null, null)
 		{
 			FSheetName = sheetName ?? string.Empty;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An entry read from an xlsx workbook: its options, name and the id of its part.
 		/// </summary>
-		internal Midpoint(int options, string sheetName, string partId)
+		internal TBoundSheetRecord(int options, string sheetName, string partId)
 			: this(0L, options, sheetName)
 		{
 			RelationId = partId;

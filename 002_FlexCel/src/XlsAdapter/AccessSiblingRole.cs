@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Holds a reference value plus a byte array and a TContinueRecord; the subclasses below only pass
 	/// these on.
 	/// </summary>
-	internal class FieldReference: RouteParameter
+	internal class FieldReference: TChartRecord
 	{
 		internal FieldReference(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference)
 		{
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The index of the last child record of type T, or -1 when there is none.
 		/// </summary>
-		internal int TryInsertData<T>() where T : RouteParameter
+		internal int TryInsertData<T>() where T : TChartRecord
 		{
 			if (SubExpr == null) return -1;
 			return SubExpr.ShortAndInt<T>();
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The child records of type T, in the order of the list; an empty list when there are none.
 		/// </summary>
-		internal System.Collections.Generic.List<T> SortDescending<T>() where T : RouteParameter
+		internal System.Collections.Generic.List<T> SortDescending<T>() where T : TChartRecord
 		{
 			if (SubExpr == null) return new System.Collections.Generic.List<T>();
 			return SubExpr.ToStreamHead<T>();

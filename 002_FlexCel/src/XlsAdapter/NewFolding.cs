@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 
 			// The child tree of a removed node is walked too, so its rows and text records also
 			// leave the buffers. Each child is passed to TestRoundTrip with its own index.
-			RouteParameter node = item as RouteParameter;
+			TChartRecord node = item as TChartRecord;
 			if (node != null && node.i0d08c72f9b794e85bc3ca20a2436f66a != null)
 			{
 				for (int i = 0; i < node.i0d08c72f9b794e85bc3ca20a2436f66a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override TBaseRecord DeleteAllAsync(TBaseRecord item, TCopyContext oAuthWorkflow)
 		{
-			RouteParameter node = item as RouteParameter;
+			TChartRecord node = item as TChartRecord;
 			// Nodes are copied against this tree's own events holder, so their rows and text
 			// records go into the new buffers.
 			if (node != null)

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// <typeparam name="T">Type of the node we are trying to look for</typeparam>
 		/// <param name="br">The Object found.</param>
 		/// <returns>True if found, false otherwise</returns>
-		internal bool ReadMethodBody<T>(out T br) where T:RouteParameter
+		internal bool ReadMethodBody<T>(out T br) where T:TChartRecord
 		{
 			// The search runs from the end, so when several records match, the last one wins.
 			for (int i = h3afd4e0c73584368a0ef42f3ce351f21 - 1; i >= 0; i--)
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		/// <typeparam name="T">Type of the object we are trying to look for</typeparam>
 		/// <returns>The index of the object in the list where this RecordData belongs to or -1 if not found.</returns>
-		internal int ShortAndInt<T>() where T:RouteParameter
+		internal int ShortAndInt<T>() where T:TChartRecord
 		{
 			// The search runs backwards, like ReadMethodBody, so this returns the index of the
 			// last match.
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns all nodes of the specified type in this FooLayout.
 		/// </summary>
 		/// <returns>A list with all the nodes of the specified type.</returns>
-		internal List<T> ToStreamHead<T>() where T:RouteParameter
+		internal List<T> ToStreamHead<T>() where T:TChartRecord
 		{
 			List<T> ret = new List<T>();
 			// Unlike the searches above, this loop runs forward, so the result keeps the order of

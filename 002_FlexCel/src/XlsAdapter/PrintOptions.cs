@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 					case TFrameRecordIds.Escher:
 					{
 						AbstractParser container = record as AbstractParser;
-						ret.FillOptions = new ChartFillOptions(RouteParameter.PushEach(container.xea34bb990b2346c4ae2a5a7908205498), container.naea42aa0012a42728fb38aa7ae2091e2);
+						ret.FillOptions = new ChartFillOptions(TChartRecord.PushEach(container.xea34bb990b2346c4ae2a5a7908205498), container.naea42aa0012a42728fb38aa7ae2091e2);
 						ret.RoundedCorners = container.n98856c5aeba64ff99532613d31ede4d5;
 						break;
 					}
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 
 			// The font index words in the copied runs are renumbered from the source fonts to the
 			// target fonts, starting at offset 2 with a stride of 4.
-			RouteParameter.BuildPipeline(2, 4, wio, gb, RecordData, ref ret.RecordData);
+			TChartRecord.BuildPipeline(2, 4, wio, gb, RecordData, ref ret.RecordData);
 			return ret;
 		}
 	}

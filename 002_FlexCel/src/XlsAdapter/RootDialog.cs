@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
             // defined members pass through unchanged.
             ret.BackgroundMode = (TBackgroundMode)RecordData[2];
             // The colour at 4 is ignored when the flags at 24 make the text colour automatic (bit 0).
-            ret.TextColor = (GenericEnum(24) & 1) != 0 ? null : new ChartFillOptions(RouteParameter.PushEach((int)TryPeekAnyOf(4)), 1);
+            ret.TextColor = (GenericEnum(24) & 1) != 0 ? null : new ChartFillOptions(TChartRecord.PushEach((int)TryPeekAnyOf(4)), 1);
 
 
             MyArray myArray = NamedRegister1<MyArray>();
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
                 TRTFRun[] rt = null;
                 for (int i = 0; i < FormatRead.Count; i++)
                 {
-                    RouteParameter fr = FormatRead[i] as RouteParameter;
+                    TChartRecord fr = FormatRead[i] as TChartRecord;
                     if (fr != null)
                     {
                         switch ((TBiffRecordId)fr.OriginalAsset)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class TChartLinkRecord:RouteParameter
+	internal class TChartLinkRecord:TChartRecord
 	{
 		private enum IsTypeMode { Automatic, CalculateFormula, CalculateAddress };
 

@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
         /// Walks the whole record tree depth first and rewrites fixed byte positions in the
         /// payloads of four record kinds.
         /// </summary>
-        private void TestOutInline(RouteParameter? possibleParent)
+        private void TestOutInline(TChartRecord? possibleParent)
         {
             if (possibleParent == null) return;
 
@@ -406,14 +406,14 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < possibleParent.SubExpr.Count; i++)
             {
-                TestOutInline(possibleParent.SubExpr[i] as RouteParameter);
+                TestOutInline(possibleParent.SubExpr[i] as TChartRecord);
             }
         }
 
         /// <summary>
         /// Returns the first record of type T found by the tree search, or null when there is none.
         /// </summary>
-        internal T? AddFirst<T>() where T : RouteParameter
+        internal T? AddFirst<T>() where T : TChartRecord
         {
             if (SetupExpression.ReadMethodBody(out T? ret)) return ret;
 
@@ -685,7 +685,7 @@ namespace FlexCel.XlsAdapter
                                 case TBiffRecordId.ReceiverMock:
                                     AbstractParser? displayFill = line.SubExpr[k] as AbstractParser;
                                     if (displayFill == null) continue;
-                                    var fillOptions = new ChartFillOptions(RouteParameter.PushEach(displayFill.FillPattern), displayFill.AutoColor);
+                                    var fillOptions = new ChartFillOptions(TChartRecord.PushEach(displayFill.FillPattern), displayFill.AutoColor);
                                     MembersMatch(ref ret, wallType, (TAxisType)line.AxisType, fillOptions);
                                     break;
                                 case TBiffRecordId.SasTableName:

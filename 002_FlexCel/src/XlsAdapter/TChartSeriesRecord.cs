@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
                     case 4106: //fill
                         {
                             AbstractParser fillParser = rec as AbstractParser;
-                            options.FillOptions = new ChartSeriesFillOptions(RouteParameter.PushEach(fillParser.xea34bb990b2346c4ae2a5a7908205498), fillParser.naea42aa0012a42728fb38aa7ae2091e2, (fillParser.q8e83037bafd743e3bb8498e5ca9a6efc & 0x1) != 0, (fillParser.q8e83037bafd743e3bb8498e5ca9a6efc & 0x2) != 0);
+                            options.FillOptions = new ChartSeriesFillOptions(TChartRecord.PushEach(fillParser.xea34bb990b2346c4ae2a5a7908205498), fillParser.naea42aa0012a42728fb38aa7ae2091e2, (fillParser.q8e83037bafd743e3bb8498e5ca9a6efc & 0x1) != 0, (fillParser.q8e83037bafd743e3bb8498e5ca9a6efc & 0x2) != 0);
                         }
                         break;
 
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
                             // Bit 0x01 sets the three automatic flags together.
                             options.MarkerOptions = new ChartSeriesMarkerOptions(
                                 (remarker.ofa5b602a67c949daa55ab1a15a19b89d & 0x20) == 0 ? remarker.Blacken() : new ChartLineOptions(new TShapeLine(false, null)),
-                                (remarker.ofa5b602a67c949daa55ab1a15a19b89d & 0x10) != 0 ? new TNoFill() : new TSolidFill((TDrawingColor)RouteParameter.PushEach(remarker.xf97fd86e5e6842e2ba7546483e692a6c)),
+                                (remarker.ofa5b602a67c949daa55ab1a15a19b89d & 0x10) != 0 ? new TNoFill() : new TSolidFill((TDrawingColor)TChartRecord.PushEach(remarker.xf97fd86e5e6842e2ba7546483e692a6c)),
                                 (TChartMarkerType)remarker.c79e904fda22c4cd4af5b80dac73e8e78,
                                 (remarker.ofa5b602a67c949daa55ab1a15a19b89d & 0x01) != 0,
                                 (remarker.ofa5b602a67c949daa55ab1a15a19b89d & 0x01) != 0,
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
             if (StateUnfocused == null) return res;
             for (int iNode = 0; iNode < StateUnfocused.h3afd4e0c73584368a0ef42f3ce351f21; iNode++)
             {
-                if (StateUnfocused[iNode] is not RouteParameter node
+                if (StateUnfocused[iNode] is not TChartRecord node
                     || node.OriginalAsset != 4177) continue;
                 if (node is not TChartLinkRecord bridge || bridge.SpanStack != 3) continue;
                 if (readDefinitions)
@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
             bool isB3d = true;
             for (int i = 0; i < StateUnfocused.h3afd4e0c73584368a0ef42f3ce351f21; i++)
             {
-                if (StateUnfocused[i] is not RouteParameter node)
+                if (StateUnfocused[i] is not TChartRecord node)
                     continue;
                 switch (node.OriginalAsset)
                 {
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
                 ChartLineOptions line = null;
                 for (int i = 0; i < linkedSeries[overIdx].i0d08c72f9b794e85bc3ca20a2436f66a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
                 {
-                    if (linkedSeries[overIdx].i0d08c72f9b794e85bc3ca20a2436f66a[i] is not RouteParameter node) continue;
+                    if (linkedSeries[overIdx].i0d08c72f9b794e85bc3ca20a2436f66a[i] is not TChartRecord node) continue;
                     switch (node.OriginalAsset)
                     {
                         case 4177:
@@ -619,7 +619,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = StateUnfocused.h3afd4e0c73584368a0ef42f3ce351f21 - 1; i >= 0; i--)
             {
-                if (StateUnfocused[i] is not RouteParameter node) continue;
+                if (StateUnfocused[i] is not TChartRecord node) continue;
                 switch (node.OriginalAsset)
                 {
                     case 4177:

@@ -92,9 +92,9 @@ namespace FlexCel.XlsAdapter
 		internal ChartLineOptions EmitOperator()
 		{
 			// The line is shown unless the style is None; the color goes through
-			// RouteParameter.PushEach before becoming a solid fill.
+			// TChartRecord.PushEach before becoming a solid fill.
 			return new ChartLineOptions(
-				new TShapeLine(TypeThumb != TChartLineStyle.None, new TLineStyle(new TSolidFill((TDrawingColor)RouteParameter.PushEach(LineColor)), LineWeightF, null, null, null, OnEnter1(TypeThumb), null, null, null, null)));
+				new TShapeLine(TypeThumb != TChartLineStyle.None, new TLineStyle(new TSolidFill((TDrawingColor)TChartRecord.PushEach(LineColor)), LineWeightF, null, null, null, OnEnter1(TypeThumb), null, null, null, null)));
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Same line as EmitOperator, plus bit 0x1 of the flags at offset 8 as the extra series
 			// option.
-			return new ChartSeriesLineOptions(new TShapeLine(TypeThumb != TChartLineStyle.None, new TLineStyle(new TSolidFill((TDrawingColor)RouteParameter.PushEach(LineColor)), LineWeightF, null, null, null, OnEnter1(TypeThumb), null, null, null, null)), (ValidatedSummary & 0x1) != 0);
+			return new ChartSeriesLineOptions(new TShapeLine(TypeThumb != TChartLineStyle.None, new TLineStyle(new TSolidFill((TDrawingColor)TChartRecord.PushEach(LineColor)), LineWeightF, null, null, null, OnEnter1(TypeThumb), null, null, null, null)), (ValidatedSummary & 0x1) != 0);
 		}
 
 

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public ChartLineOptions Blacken()
 		{
-			return new ChartLineOptions(new TShapeLine(true, new TLineStyle(new TSolidFill((TDrawingColor)RouteParameter.PushEach(TextColor)), 12700, null, null, null, TLineDashing.Solid, null, null, null, null)));
+			return new ChartLineOptions(new TShapeLine(true, new TLineStyle(new TSolidFill((TDrawingColor)TChartRecord.PushEach(TextColor)), 12700, null, null, null, TLineDashing.Solid, null, null, null, null)));
 		}
 
 		#region Names the series reader uses

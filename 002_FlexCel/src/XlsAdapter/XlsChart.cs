@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The direct children of the CHART record of type T, in file order.
 		/// </summary>
-		private List<T> ChartChildren<T>() where T : RouteParameter
+		private List<T> ChartChildren<T>() where T : TChartRecord
 		{
 			EnumValues ch = ChartRecord;
 			if (ch == null || ch.SubExpr == null) return new List<T>();

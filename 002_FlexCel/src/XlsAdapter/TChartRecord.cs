@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// A chart record. Besides its own data it may own a list of child records, which are written
 	/// right after it, counted in its size and copied with it.
 	/// </summary>
-	internal class RouteParameter : TXlsRecord
+	internal class TChartRecord : TXlsRecord
 	{
 		/// <summary>
 		/// The child records, or null when the record has none.
@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		internal FooLayout SubExpr;
 
 		#region Constructors
-		internal RouteParameter(int id) : base(id, null, null)
+		internal TChartRecord(int id) : base(id, null, null)
 		{
 		}
 		#endregion
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual TBaseRecord RenameProject(TypeManager allocator, TCopyContext copyFrom)
 		{
-			RouteParameter Result = (RouteParameter)base.DoCopy(copyFrom);
+			TChartRecord Result = (TChartRecord)base.DoCopy(copyFrom);
 			if (SubExpr != null)
 			{
 				Result.SubExpr = SubExpr.GetRVA(allocator);
@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns the last child of type T, or null when there is no list or no match.
 		/// </summary>
-		internal T NamedRegister1<T>() where T : RouteParameter
+		internal T NamedRegister1<T>() where T : TChartRecord
 		{
 			if (SubExpr == null) return null;
 			T ret;

@@ -11,8 +11,8 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Private Variables
 
-        private readonly List<RelationType> TcpPortJson; 
-        private readonly GacEntry<RelationType> SecmapSize;
+        private readonly List<THyperlinkRecord> TcpPortJson; 
+        private readonly GacEntry<THyperlinkRecord> SecmapSize;
         
         /// <summary>
         /// Starts true so the first area query builds the index from the list.
@@ -23,11 +23,11 @@ namespace FlexCel.XlsAdapter
 
 		internal BigIntOps()
 		{
-            TcpPortJson = new List<RelationType>();
-            SecmapSize = new GacEntry<RelationType>();
+            TcpPortJson = new List<THyperlinkRecord>();
+            SecmapSize = new GacEntry<THyperlinkRecord>();
 		}
 
-        internal void TestConcat(RelationType cf8)
+        internal void TestConcat(THyperlinkRecord cf8)
 		{
 			TcpPortJson.Add(cf8);
 
@@ -39,12 +39,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Adds a hyperlink as the xls record target reads it (the same as <see cref="TestConcat"/>).
         /// </summary>
-        internal void EqualityTests(RelationType link)
+        internal void EqualityTests(THyperlinkRecord link)
         {
             TestConcat(link);
         }
 
-        internal RelationType this[int Index] {get {return TcpPortJson[Index];} }
+        internal THyperlinkRecord this[int Index] {get {return TcpPortJson[Index];} }
 
 		internal int Count
 		{
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
             if (anotherCells.TcpPortJson == TcpPortJson) XlsMessages.ThrowException(XlsErr.ErrInternal);
             for (int i = 0; i < anotherCells.Count; i++)
             {
-                TestConcat(RelationType.InvalidateAll(anotherCells[i], operation));
+                TestConcat(THyperlinkRecord.InvalidateAll(anotherCells[i], operation));
             }
         }
 
@@ -102,11 +102,11 @@ namespace FlexCel.XlsAdapter
             if (anchoredObject == null) return;
             // Each entry of the source that lies in r is copied, offset by row and column, and
             // added here.
-            anchoredObject.RaiseChanged(r, true, node => TestConcat(RelationType.InvalidateAll(node, operation).WriteChunk(row, column)));
+            anchoredObject.RaiseChanged(r, true, node => TestConcat(THyperlinkRecord.InvalidateAll(node, operation).WriteChunk(row, column)));
             LpRebootMsg = true;
         }
 
-        public void RaiseChanged(TXlsCellRange range, bool addNode, Action<RelationType> raiseAction)
+        public void RaiseChanged(TXlsCellRange range, bool addNode, Action<THyperlinkRecord> raiseAction)
         {
             // Rebuilds the index first if entries changed, so the area search sees the current
             // list.
@@ -208,10 +208,10 @@ namespace FlexCel.XlsAdapter
                 {
                     //copied items
                     for (int j = 0; j < rowCount; j++)
-                        TestConcat(RelationType.InvalidateAll(node, state).WriteChunk(row - Local_RTop + j * r.RowCount,
+                        TestConcat(THyperlinkRecord.InvalidateAll(node, state).WriteChunk(row - Local_RTop + j * r.RowCount,
                                                                                  column - Local_RLeft));
                     for (int j = 0; j < colCount; j++)
-                        TestConcat(RelationType.InvalidateAll(node, state).WriteChunk(row - Local_RTop,
+                        TestConcat(THyperlinkRecord.InvalidateAll(node, state).WriteChunk(row - Local_RTop,
                                                                                  column - Local_RLeft + j * r.ColCount));
                 });
 
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 			// Walks backwards so that RemoveAt does not shift the indexes still to visit.
 			for (int i = Local_Count - 1; i >= 0; i--)
 			{
-                RelationType tmp = this[i];
+                THyperlinkRecord tmp = this[i];
 				if (tmp.FirstRow >= r.Top && tmp.LastRow <= r.Bottom + r.RowCount * Local_RowsToSkip  && tmp.FirstCol >= r.Left && tmp.LastCol <= r.Right + r.ColCount * Local_ColsToSkip)
 				{ 
                     TcpPortJson.RemoveAt(i);
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = Count - 1; i >= 0; i--)
 			{
-                RelationType tmp = this[i];
+                THyperlinkRecord tmp = this[i];
 				if (tmp.FirstRow >= oldR.Top && tmp.LastRow <= oldR.Bottom && tmp.FirstCol >= oldR.Left && tmp.LastCol <= oldR.Right)
 				{ 
 					// Entries wholly inside the source move with it. Entries already wholly inside
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 			LpRebootMsg = true;
 			for (int i = Count - 1; i >= 0; i--)
 			{
-                RelationType tmp = this[i];
+                THyperlinkRecord tmp = this[i];
 				if (tmp.FirstRow >= r.Top && tmp.LastRow <= r.Bottom && tmp.FirstCol >= r.Left && tmp.LastCol <= r.Right)
 				{ 
                     TcpPortJson.RemoveAt(i);

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		internal FieldBinder Event0;
-		public RelationType APIKEY;
+		public THyperlinkRecord APIKEY;
 
 		public int StateError;
 

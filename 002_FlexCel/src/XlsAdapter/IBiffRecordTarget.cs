@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
 		void ShouldMatch(HasBytes record);
 
 		/// <summary>Takes record 440; TargetRuntime.ExpandGitAcl in the copy fed by ResponseStatus.</summary>
-		void SiteNameStatic(RelationType record);
+		void SiteNameStatic(THyperlinkRecord record);
 
 		/// <summary>Takes record 65; TargetRuntime.GetSymReader in the copy fed by ResponseStatus.</summary>
 		void SpecAdd(AdalConfig record);

@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ListOfNSSystem(new MiscExtensions(t, hexBin, tnRowFlags));
 					break;
 				case 440:
-					ConstantField.SiteNameStatic(RelationType.EmptyUrl(t, hexBin));
+					ConstantField.SiteNameStatic(THyperlinkRecord.EmptyUrl(t, hexBin));
 					break;
 				case 2048:
 					ConstantField.IsSize(THLinkTooltipRecord.RemovePaging(t, hexBin));

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The HLINKTOOLTIP record (2048) that follows a hyperlink (RelationType.CatchExprs): the record id
+	/// The HLINKTOOLTIP record (2048) that follows a hyperlink (THyperlinkRecord.CatchExprs): the record id
 	/// again (2 bytes), the cell range of the link (first row, last row, first column, last column,
 	/// 16 bits each) and the tooltip as UTF-16 text that ends with a 0 character. The hyperlink sets
 	/// the range to its own before the record is written.

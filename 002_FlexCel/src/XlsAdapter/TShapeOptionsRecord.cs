@@ -1025,7 +1025,7 @@ namespace FlexCel.XlsAdapter
             }
 
             // The link is serialised using a dummy cell range at 0,0.
-            byte[] s = RelationType.BindDistinct(new TXlsCellRange(0, 0, 0, 0), (THyperLink)value).UnDeleteQuery();
+            byte[] s = THyperlinkRecord.BindDistinct(new TXlsCellRange(0, 0, 0, 0), (THyperLink)value).UnDeleteQuery();
             GetHRESULT(tshapeoption, s);
             if (tshapeoption == TShapeOption.pihlShape) TryGetValue(value.Hint);
         }
@@ -3369,7 +3369,7 @@ namespace FlexCel.XlsAdapter
 
                 Array.Copy(value, 0, woCounts, 8, value.Length);
 
-                TDrawingHyperlink hlink = new TDrawingHyperlink(RelationType.EmptyUrl(0, woCounts).TestMongoDB(baseUri));
+                TDrawingHyperlink hlink = new TDrawingHyperlink(THyperlinkRecord.EmptyUrl(0, woCounts).TestMongoDB(baseUri));
 
                 if (LookupColors != null)
                 {

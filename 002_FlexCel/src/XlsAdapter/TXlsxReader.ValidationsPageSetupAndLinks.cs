@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
             return THyperLinkType.URL;
         }
 
-        RelationType Equality5()
+        THyperlinkRecord Equality5()
         {
             // Every attribute is read before AsJEnumerable closes the element; reading after that
             // would see the next element.
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
             linkInfo.Description = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("display");
             linkInfo.LinkType = AsyncStepOver(hyperlink, isAbsoluteEntryUri, linkInfo);
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
-            return RelationType.BindDistinct(cellRange, linkInfo);
+            return THyperlinkRecord.BindDistinct(cellRange, linkInfo);
         }
 
         private void FixupElement(TSheet sheet)

@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteHyperlink(RelationType link)
+        private void WriteHyperlink(THyperlinkRecord link)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlink");
             rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", link.AddAlias(), false);

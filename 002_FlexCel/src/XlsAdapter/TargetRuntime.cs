@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Keeps the object so that a later IsSize can attach its data to it.
         /// </summary>
-        public void SiteNameStatic(RelationType RenewalDate)
+        public void SiteNameStatic(THyperlinkRecord RenewalDate)
         {
             ChecksumSize.APIKEY = RenewalDate;
             OrderedStage.Annotations.EqualityTests(RenewalDate);
@@ -1517,7 +1517,7 @@ namespace FlexCel.XlsAdapter
 		public void IsSize(THLinkTooltipRecord RecordCount)
 		{
             if (ChecksumSize.StateError != 440) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-            RelationType objPoint = ChecksumSize.APIKEY;
+            THyperlinkRecord objPoint = ChecksumSize.APIKEY;
             if (objPoint != null)
             {
                 objPoint.CatchExprs = RecordCount;

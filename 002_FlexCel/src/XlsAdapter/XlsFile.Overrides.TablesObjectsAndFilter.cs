@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			// The sheet keeps the cells of its links 0-based.
-			UsingClauses.PropertyTest.TestConcat(RelationType.BindDistinct(cellRange.Dec(), value));
+			UsingClauses.PropertyTest.TestConcat(THyperlinkRecord.BindDistinct(cellRange.Dec(), value));
 		}
 
 		/// <summary>

@@ -1147,7 +1147,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			if (hyperLinkIndex < 1 || hyperLinkIndex > HyperLinkCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, hyperLinkIndex, "hyperLinkIndex", 1, HyperLinkCount);
-			RelationType link = UsingClauses.PropertyTest[hyperLinkIndex - 1];
+			THyperlinkRecord link = UsingClauses.PropertyTest[hyperLinkIndex - 1];
 			// The link keeps its cells 0-based.
 			return new TXlsCellRange(link.FirstRow + 1, link.FirstCol + 1, link.LastRow + 1, link.LastCol + 1);
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A hyperlink record, linking a range of cells to a url, a file or a place in the workbook.
 	/// </summary>
-	internal class RelationType: TCellRangeRecord, IComparable
+	internal class THyperlinkRecord: TCellRangeRecord, IComparable
 	{
 		#region Private Members
 		/// <summary>
@@ -32,13 +32,13 @@ namespace FlexCel.XlsAdapter
 		/// Leaves the tooltip null. A tooltip is only attached later, through OrDefault or by
 		/// setting CatchExprs.
 		/// </summary>
-		private RelationType(int externalSheet)
+		private THyperlinkRecord(int externalSheet)
 		{
 			this.CachedElements = externalSheet;
 			this.CatchExprs = null;
 		}
 
-		private RelationType(int externalSheet, byte[] buff): this(externalSheet)
+		private THyperlinkRecord(int externalSheet, byte[] buff): this(externalSheet)
 		{
 			this.SetEntryPoint(buff);
 		}
@@ -52,9 +52,9 @@ namespace FlexCel.XlsAdapter
 		/// Builds the record from the raw body bytes; the rest of the record header must already be
 		/// stripped from buff.
 		/// </summary>
-		internal static RelationType EmptyUrl(int externalSheet, byte[] buff)
+		internal static THyperlinkRecord EmptyUrl(int externalSheet, byte[] buff)
 		{
-			return new RelationType(externalSheet, buff);
+			return new THyperlinkRecord(externalSheet, buff);
 		}
 
 		internal int RecordId
@@ -101,9 +101,9 @@ namespace FlexCel.XlsAdapter
 				case FlexCel.Core.THyperLinkType.URL:
 					if (entry != null)
 					{
-						entry.CreatePush(RelationType.NoInstruction, RelationType.NoInstruction.Length);
+						entry.CreatePush(THyperlinkRecord.NoInstruction, THyperlinkRecord.NoInstruction.Length);
 					}
-					count += RelationType.NoInstruction.Length;
+					count += THyperlinkRecord.NoInstruction.Length;
 					
 					// URL lengths are written in bytes (multiplier 1), matching the read in
 					// HandlePrecision. The other strings use a char count.
@@ -113,9 +113,9 @@ namespace FlexCel.XlsAdapter
 				case FlexCel.Core.THyperLinkType.LocalFile:
 					if (entry != null)
 					{
-						entry.CreatePush(RelationType.OutputEncoding, RelationType.OutputEncoding.Length);
+						entry.CreatePush(THyperlinkRecord.OutputEncoding, THyperlinkRecord.OutputEncoding.Length);
 					}
-					count += RelationType.OutputEncoding.Length;
+					count += THyperlinkRecord.OutputEncoding.Length;
 					
 					this.GetPageDetails(entry, this.RevisionNumber, ref count);
 					break;
@@ -332,10 +332,10 @@ namespace FlexCel.XlsAdapter
 			// order must stay as written.
 			int i = 32;
 			int string_options = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 28);
-			this.RequestMock  = RelationType.ReadString(data, string_options, ref i, 0x10, 2);
-			this.LogicOr  = RelationType.ReadString(data, string_options, ref i, 0x80, 2);
+			this.RequestMock  = THyperlinkRecord.ReadString(data, string_options, ref i, 0x10, 2);
+			this.LogicOr  = THyperlinkRecord.ReadString(data, string_options, ref i, 0x80, 2);
 			this.RevisionNumber  = HandlePrecision(data, string_options, ref i, out this.IterationCode);
-			this.WriteOps = RelationType.ReadString(data, string_options, ref i, 0x08, 2);
+			this.WriteOps = THyperlinkRecord.ReadString(data, string_options, ref i, 0x08, 2);
 		}
 
 		private static string ReadString(byte[] t, int opt, ref int i, int test, int mult)
@@ -445,9 +445,9 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Creation
-		internal static RelationType BindDistinct(FlexCel.Core.TXlsCellRange range, FlexCel.Core.THyperLink link)
+		internal static THyperlinkRecord BindDistinct(FlexCel.Core.TXlsCellRange range, FlexCel.Core.THyperLink link)
 		{
-			RelationType h = new RelationType(440) {
+			THyperlinkRecord h = new THyperlinkRecord(440) {
 				FirstRow = range.Top,
 				FirstCol = range.Left,
 				LastRow = range.Bottom,
@@ -510,9 +510,9 @@ namespace FlexCel.XlsAdapter
 		/// Strings are shared with the copy, but the tooltip is copied separately so the two
 		/// records can change it independently.
 		/// </summary>
-		protected RelationType Randomize(TCopyContext xfDeltas)
+		protected THyperlinkRecord Randomize(TCopyContext xfDeltas)
 		{
-			RelationType clone = (RelationType)MemberwiseClone();
+			THyperlinkRecord clone = (THyperlinkRecord)MemberwiseClone();
 			
 			if (this.CatchExprs != null)
 			{
@@ -679,7 +679,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves the whole range with no bounds check and returns this so calls can be chained.
 		/// </summary>
-		internal RelationType WriteChunk(int i, int j)
+		internal THyperlinkRecord WriteChunk(int i, int j)
 		{
 			this.FirstRow += i;
 			this.LastRow += i;
@@ -719,12 +719,12 @@ namespace FlexCel.XlsAdapter
         #region IComparable Members
 
         /// <summary>
-        /// Sorts by top row, then by left column. Anything that is not a RelationType sorts before
+        /// Sorts by top row, then by left column. Anything that is not a THyperlinkRecord sorts before
         /// this one.
         /// </summary>
         public int CompareTo(object value)
 		{
-			RelationType h = value as RelationType;
+			THyperlinkRecord h = value as THyperlinkRecord;
 			if (h == null) return 1; //can be null.
 
 			int b = this.FirstRow.CompareTo(h.FirstRow); 
@@ -735,7 +735,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal static RelationType InvalidateAll(RelationType h, TCopyContext xfDelta)
+		internal static THyperlinkRecord InvalidateAll(THyperlinkRecord h, TCopyContext xfDelta)
 		{
 			if (h == null) return null;
 			return h.Randomize(xfDelta);

@@ -351,20 +351,20 @@ namespace FlexCel.Report
 		/// </summary>
 		private int TDivIEx(DateTime value, TFlxFormat format)
 		{
-			format.Format = FlexCel.XlsAdapter.UpdatesSample.Reformat(20);
+			format.Format = FlexCel.XlsAdapter.TFormatList.Reformat(20);
 
 			if (value.TimeOfDay == TimeSpan.Zero)
 			{
-                format.Format = FlexCel.XlsAdapter.UpdatesSample.Reformat(NativeInt);
+                format.Format = FlexCel.XlsAdapter.TFormatList.Reformat(NativeInt);
 				return OldOffset.AddFormat(format);
 			}
 			if (value.Date == DateTime.MinValue)
 			{
-				format.Format = FlexCel.XlsAdapter.UpdatesSample.Reformat(20);
+				format.Format = FlexCel.XlsAdapter.TFormatList.Reformat(20);
 				return OldOffset.AddFormat(format);
 			}
 
-			format.Format = FlexCel.XlsAdapter.UpdatesSample.Reformat(22);
+			format.Format = FlexCel.XlsAdapter.TFormatList.Reformat(22);
 			return OldOffset.AddFormat(format);
 		}
 

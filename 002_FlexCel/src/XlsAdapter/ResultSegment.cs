@@ -43,7 +43,7 @@ internal class ResultSegment
     {
     }
 
-    internal void ParseRuleSet(UpdatesSample sample, TextLocation targetLocation)
+    internal void ParseRuleSet(TFormatList sample, TextLocation targetLocation)
     {
         TestSkip2();
         // Items queued by AssertSet before their range existed are retried now, without queueing
@@ -73,7 +73,7 @@ internal class ResultSegment
     }
 
     internal void GetNextHi(Startup startup, TNameList nameList,
-        FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
+        FlexCel.Core.TTokenCache nonce, TFormatList sample)
     {
         // Entries read before any range has started are discarded.
         if (TextLine.Count > 0)
@@ -84,7 +84,7 @@ internal class ResultSegment
     }
 
     internal void GetNextBatch(TCf12Record node, TNameList nameList,
-        FlexCel.Core.TTokenCache nonce, UpdatesSample sample)
+        FlexCel.Core.TTokenCache nonce, TFormatList sample)
     {
         List<TCondFmtRule> rowSize = null;
         // A pending list set by AssertSet takes priority for exactly one entry, then later entries
@@ -106,7 +106,7 @@ internal class ResultSegment
             rowSize.Add(newValue);
     }
 
-    internal void AssertSet(GenInterface item, bool queueIfMissing, UpdatesSample sample)
+    internal void AssertSet(GenInterface item, bool queueIfMissing, TFormatList sample)
     {
         if (!GripSize.TryGetValue(item.ASegment, out var counts))
         {

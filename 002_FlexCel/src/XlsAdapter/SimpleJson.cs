@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a standalone format. Borders and fill are cloned, so edits to the result do not
 		/// reach the shared lists. Styles get a null ParentStyle.
 		/// </summary>
-		internal TFlxFormat SplitAfter(PathPrepender xlsFonts, PolyFillType impFonts, UpdatesSample impFormats, ULongConstant fillFormat, ReturnStrings fillLeg)
+		internal TFlxFormat SplitAfter(PathPrepender xlsFonts, PolyFillType impFonts, TFormatList impFormats, ULongConstant fillFormat, ReturnStrings fillLeg)
 		{
 			TFlxFormat format = new TFlxFormat();
 

@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 		/// True only when looking up the stored index gives back the same name. Only then is it
 		/// enough to save the index without the format string.
 		/// </summary>
-		public static bool AddKnownType(StringUtils BmtInternal) => UpdatesSample.InjectIntoCss(BmtInternal.WorkWrite.k2965bfd86518452b8f660fc81a2ba44b) == BmtInternal.WorkWrite.zef0009545661476b9b611790bfcfe129;
+		public static bool AddKnownType(StringUtils BmtInternal) => TFormatList.InjectIntoCss(BmtInternal.WorkWrite.k2965bfd86518452b8f660fc81a2ba44b) == BmtInternal.WorkWrite.zef0009545661476b9b611790bfcfe129;
 
 		/// <summary>
 		/// Builds a complete rule record. Byte 0 is 1 for cell-value rules and 2 for formula rules,
@@ -772,7 +772,7 @@ namespace FlexCel.XlsAdapter
 		/// string. The offset always advances by the stored size, even when flag 0x80000 stops the
 		/// format from being assigned.
 		/// </summary>
-		private static void GetMax(UpdatesSample enterEnvironment, byte[] overwrite, StringUtils segmentSize, ref int errorD, long makeStartEmitter, int isText) 
+		private static void GetMax(TFormatList enterEnvironment, byte[] overwrite, StringUtils segmentSize, ref int errorD, long makeStartEmitter, int isText) 
 		{
 			var noLoop = (makeStartEmitter & 0x80000L) != 0;
 			if ((isText & 1) == 0)
@@ -780,7 +780,7 @@ namespace FlexCel.XlsAdapter
 				var fontSize = overwrite[errorD + 1];
 				if (fontSize >= 0)
 				{
-					var name = UpdatesSample.InjectIntoCss(fontSize); //Name
+					var name = TFormatList.InjectIntoCss(fontSize); //Name
 					if (!string.IsNullOrEmpty(name) && !noLoop)
 					segmentSize.WorkWrite = new MyBitVector(name, fontSize, false, "");
 				}
@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
 			NumFormat += 2;
 		}
 
-		private StringUtils GetCollection(UpdatesSample enterEnvironment, byte[] time, ref int whisperXList) 
+		private StringUtils GetCollection(TFormatList enterEnvironment, byte[] time, ref int whisperXList) 
 		{
 			var corpus = new StringUtils();
 			GetWorkItem(enterEnvironment, time, ref whisperXList, corpus);
@@ -1040,7 +1040,7 @@ namespace FlexCel.XlsAdapter
 		/// must be read in the order they are written (number format, font, alignment, border,
 		/// fill, protection), because each one advances the shared offset.
 		/// </summary>
-		public static void GetWorkItem(UpdatesSample enterEnvironment, byte[] time, ref int typeExpectedClause, StringUtils corpus) 
+		public static void GetWorkItem(TFormatList enterEnvironment, byte[] time, ref int typeExpectedClause, StringUtils corpus) 
 		{
 			int flagsPos = typeExpectedClause;
 			long flags1 = RunElevated(time, flagsPos);
@@ -1075,7 +1075,7 @@ namespace FlexCel.XlsAdapter
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
 		/// </summary>
-		internal TCondFmtRule GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
+		internal TCondFmtRule GetHostName(TextLocation formatBB, TFormatList enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
 		{
 			int temp5 = 6;
 			formatBB.Teardown(GetCollection(enterEnvironment, RecordData, ref temp5));

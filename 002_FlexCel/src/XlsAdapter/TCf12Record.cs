@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter {
         public TCf12Record(int recordId, byte[] data, TContinueRecord context) : base(recordId, data, context) {
         }
 
-        internal TCondFmtRule ReadGuid(TextLocation styles, UpdatesSample sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        internal TCondFmtRule ReadGuid(TextLocation styles, TFormatList sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.

@@ -412,7 +412,7 @@ internal partial class TWorkbookGlobals
 		WritePxlRecord(writer, PxlCountryRecordId, Attempt2);
 
 		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) WritePxlFont(writer, x91e85804bfc34ef987f68cd61f21e99f[i]);
-		for (int i = UpdatesSample.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
+		for (int i = TFormatList.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
 		{
 			MyBitVector format = x553f851de2e0419b90221a7849eb66d3[i];
 			if (format != null) format.SaveToPxl(writer, 0, context);

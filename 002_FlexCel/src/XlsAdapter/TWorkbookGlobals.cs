@@ -32,7 +32,7 @@ internal partial class TWorkbookGlobals
 		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
 		ClauseHandlers = new MemberGetter[] { new MemberGetter() };
 		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
-		x553f851de2e0419b90221a7849eb66d3 = new UpdatesSample();
+		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
 		dc45fc9404ed840e7bb40a2f77f20f000 = new TXFRecordList();
 		StyleFormats = new TXFRecordList();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
@@ -75,11 +75,11 @@ internal partial class TWorkbookGlobals
 	internal PolyFillType Operators => x91e85804bfc34ef987f68cd61f21e99f;
 
 	/// <summary>The number formats.</summary>
-	internal UpdatesSample x553f851de2e0419b90221a7849eb66d3;
-	internal UpdatesSample Formats => x553f851de2e0419b90221a7849eb66d3;
-	internal UpdatesSample Indexes => x553f851de2e0419b90221a7849eb66d3;
-	internal UpdatesSample BuiltInIndex => x553f851de2e0419b90221a7849eb66d3;
-	internal UpdatesSample Floor => x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList Formats => x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList Indexes => x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList BuiltInIndex => x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList Floor => x553f851de2e0419b90221a7849eb66d3;
 
 	/// <summary>The borders.</summary>
 	internal ULongConstant p590ac6a813084a1db1d48b1be9b6efdb;

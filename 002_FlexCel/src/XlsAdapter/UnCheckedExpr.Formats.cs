@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The formats of the built-in cell styles (the part of UnCheckedExpr that needs the built-in
-	/// number formats of UpdatesSample).
+	/// number formats of TFormatList).
 	/// </summary>
 	internal static partial class UnCheckedExpr
 	{
@@ -34,11 +34,11 @@ namespace FlexCel.XlsAdapter
 					if (level == 0) font.Style = TFlxFontStyles.Bold;
 					else if (level == 1) font.Style = TFlxFontStyles.Italic;
 					break;
-				case 3: Result.Format = UpdatesSample.Reformat(43); break;
-				case 4: Result.Format = UpdatesSample.Reformat(44); break;
-				case 5: Result.Format = UpdatesSample.Reformat(9); break;
-				case 6: Result.Format = UpdatesSample.Reformat(41); break;
-				case 7: Result.Format = UpdatesSample.Reformat(42); break;
+				case 3: Result.Format = TFormatList.Reformat(43); break;
+				case 4: Result.Format = TFormatList.Reformat(44); break;
+				case 5: Result.Format = TFormatList.Reformat(9); break;
+				case 6: Result.Format = TFormatList.Reformat(41); break;
+				case 7: Result.Format = TFormatList.Reformat(42); break;
 				case 8:
 					font.Color = TExcelColor.FromTheme(TThemeColor.HyperLink);
 					font.Underline = TFlxUnderline.Single;

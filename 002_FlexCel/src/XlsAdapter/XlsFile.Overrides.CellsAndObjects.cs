@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TFlxFormat format = GetFormat(XF < 0 ? DefaultFormatId : XF);
 			string current = format.Format;
-			if (!string.IsNullOrEmpty(current) && !string.Equals(current, UpdatesSample.Reformat(0), StringComparison.OrdinalIgnoreCase)) return;
+			if (!string.IsNullOrEmpty(current) && !string.Equals(current, TFormatList.Reformat(0), StringComparison.OrdinalIgnoreCase)) return;
 			format.Format = HttpPortCmd._WorkbookData.Formats.CreateComment(builtInFormat);
 			XF = AddFormat(format);
 		}

@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
 		/// </remarks>
 		public static string GetBuiltInFormat(int formatIndex)
 		{
-			return UpdatesSample.Reformat(formatIndex);
+			return TFormatList.Reformat(formatIndex);
 		}
 
 		/// <summary>
@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 		/// </remarks>
 		public static void SetBuiltInFormat(int formatIndex, string format)
 		{
-			UpdatesSample.AddText(formatIndex, format);
+			TFormatList.AddText(formatIndex, format);
 		}
 
 		/// <summary>

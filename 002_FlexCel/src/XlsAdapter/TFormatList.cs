@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// id. Ids below <see cref="FirstCustomFormat"/> are the built-in formats, which a file only stores when it changes
 	/// one; formats added to the workbook take the next free id from <see cref="FirstCustomFormat"/> on.
 	/// </summary>
-	internal class UpdatesSample
+	internal class TFormatList
 	{
 		#region Built-in formats
 		/// <summary>

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal MongoQuery(TOle2File fixRootPlatform,
 			NulloResponse platformVectorAndQuaternionGeneration,
-			ResourcePath fuzzProcesssResult,
+			TSharedStringTable fuzzProcesssResult,
 			ExcelFile refreshHandlerListener,
 			ULongConstant optionsEnabledIsLegal,
 			ReturnStrings enabledIsLegalDecoratorWithArgsArg,

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         private long ParamPtr;
 
         internal TBiff2To4Loader(Stream stream, NulloResponse response,
-            ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
+            TSharedStringTable resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
             ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):
             base(resourcePath, workbook, encryptionData, workbook.XlsBiffVersion,

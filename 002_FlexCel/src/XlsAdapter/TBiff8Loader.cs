@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]private readonly ReturnStrings CreditCard;
 
 		internal TBiff8Loader(TOle2File context, NulloResponse workbookInfo,
-			ResourcePath flags, 
+			TSharedStringTable flags, 
 			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,
 			TWorkbookGlobals streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			EmitLong(cell, row, false, merge, null);
 		}
 
-		internal void EmitLong(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge, ResourcePath resources)
+		internal void EmitLong(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge, TSharedStringTable resources)
 		{
 			if (merge != null)
 			{
@@ -1449,7 +1449,7 @@ namespace FlexCel.XlsAdapter
 			TSharedString refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
-				tok = new TCellEntry(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
+				tok = new TCellEntry(rngOffsetCol, cellGrBit, TSharedStringTable.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
 			}
 			else
 			{

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// Shared string table of the workbook: label records look their text up in it.
 		/// </summary>
 		[Borrower]
-		internal readonly ResourcePath RootKey;
+		internal readonly TSharedStringTable RootKey;
 
 		/// <summary>
 		/// Fonts of the workbook, for the records that read a font index.
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		protected TRecordLoader(ResourcePath stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
+		protected TRecordLoader(TSharedStringTable stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
 			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;

@@ -366,7 +366,7 @@ internal class TWorkbook
 
     #endregion
 
-    private void ToSingleLine(TProtection pw, TEncryptionData CXSc_I, ResourcePath Hyperlinks)
+    private void ToSingleLine(TProtection pw, TEncryptionData CXSc_I, TSharedStringTable Hyperlinks)
     {
         Hyperlinks.GetTPForType();
         if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();

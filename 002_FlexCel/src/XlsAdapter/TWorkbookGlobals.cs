@@ -39,7 +39,7 @@ internal partial class TWorkbookGlobals
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
 		Names = new TNameList(this);
-		fbd09b31a49ec455e9cc30bcec2c1b76c = new ResourcePath();
+		fbd09b31a49ec455e9cc30bcec2c1b76c = new TSharedStringTable();
 		p590ac6a813084a1db1d48b1be9b6efdb = new ULongConstant();
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
@@ -184,10 +184,10 @@ internal partial class TWorkbookGlobals
 	internal SpriteImages fb71d9b9e41a44b248d510b1c378954b2;
 
 	/// <summary>The shared strings.</summary>
-	internal ResourcePath fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal ResourcePath AnchorFunc => fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal ResourcePath SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal ResourcePath AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal TSharedStringTable fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal TSharedStringTable AnchorFunc => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal TSharedStringTable SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal TSharedStringTable AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
 
 	/// <summary>
 	/// Tells the workbook that a name copied with its sheet is a built-in name (option flag 32). This build

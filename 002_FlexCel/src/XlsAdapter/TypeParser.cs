@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		#region Cell
-		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, TOpenXmlReader rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static void UnloadAssembly(ExcelFile xls, TSharedStringTable resources, Int32Enum activeSheetClient, TOpenXmlReader rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			// The "r" attribute is 1-based and stored 0-based; when it is absent the default
 			// curRow + 2 becomes curRow + 1, so the row follows the previous one.
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 					}
 		}
 
-		internal static TCellEntry RecordedLog(ExcelFile xls, TOpenXmlReader rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static TCellEntry RecordedLog(ExcelFile xls, TOpenXmlReader rowData, int maxColumnCount, int curRow, ref int curCol, TSharedStringTable resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			morePositions = default(ViewController);
 			//  	<c r="A1" s="2" t="e"> <f>SUM(G3:G1048576)</f>      <v>#REF!</v> </c>
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static TCellValueRecord TestZero(string value, TRichString item, string elemTypeD, ResourcePath resources, IFlexCelFontList metrics, bool getDBCellsData)
+		private static TCellValueRecord TestZero(string value, TRichString item, string elemTypeD, TSharedStringTable resources, IFlexCelFontList metrics, bool getDBCellsData)
 		{
 			// An empty value is an empty cell, except for inline strings, whose text comes from
 			// the "is" element.

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 
 				HttpPortCmd.ZeroInZeroOut();
 
-                ResourcePath resourcePath = ExecuteHook(HttpPortCmd);
+                TSharedStringTable resourcePath = ExecuteHook(HttpPortCmd);
                 Int32Enum int32Enum = DivRem();
                 TXlsxReader n = new TXlsxReader(ud, this, resourcePath, int32Enum);
                 HttpPortCmd.OnInlineSByte(n, Protection, out xlsm);
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
             {
                 NewFile(1);
 
-                ResourcePath resourcePath = ExecuteHook(wanted);
+                TSharedStringTable resourcePath = ExecuteHook(wanted);
                 Int32Enum int32Enum = DivRem();
                 TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.SheetProtection, wanted.SpeakingClock.unprotected_ChartSheets, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.MemoryStream, int32Enum, wanted.SpeakingClock);
 

@@ -783,7 +783,7 @@ namespace FlexCel.XlsAdapter
 					HttpPortCmd.ZeroInZeroOut();
 					using (HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.NotEmpty())
 					{
-						ResourcePath aro = ExecuteHook(HttpPortCmd);
+						TSharedStringTable aro = ExecuteHook(HttpPortCmd);
 						Int32Enum pointerReqBase = DivRem();
 
 						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
@@ -867,9 +867,9 @@ namespace FlexCel.XlsAdapter
 			return reversed == 2057 && xlsx == 1536 && encrypVer == 5;
 		}
 
-		private ResourcePath ExecuteHook(TWorkbook hc)
+		private TSharedStringTable ExecuteHook(TWorkbook hc)
 		{
-			if (VirtualMode) return new ResourcePath();
+			if (VirtualMode) return new TSharedStringTable();
 			return hc.b86dcf7e937e748cf96f090251df9b16a.fbd09b31a49ec455e9cc30bcec2c1b76c;
 		}
 

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// Deduplicated table of cell texts, keyed by content, plus a positional list used only while
 	/// loading.
 	/// </summary>
-	internal class ResourcePath
+	internal class TSharedStringTable
 	{
         internal TKeptXmlElementList InsertLock;
 
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		internal List<TSharedString> ContainerStack;
 		#endregion
 
-        internal ResourcePath()
+        internal TSharedStringTable()
         {
             UserStringHeap = Simplify(16);
         }
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         /// Text with formatting runs goes through the font list so run fonts are remapped; any
         /// other value is converted to plain text with no runs.
         /// </summary>
-        internal static TSharedString MultipleDots(ResourcePath stringTable, IFlexCelFontList fontList, object value)
+        internal static TSharedString MultipleDots(TSharedStringTable stringTable, IFlexCelFontList fontList, object value)
 		{
 			TRichString? richString = value as TRichString;
 			if (richString != null && richString.RTFRunCount > 0)

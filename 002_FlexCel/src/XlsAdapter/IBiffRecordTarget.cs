@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 		void HoldItem(ThreeExtension record);
 
 		/// <summary>Takes record 566; TargetRuntime.DetachEvents in the copy fed by ResponseStatus.</summary>
-		void IListInsert(NLogger record);
+		void IListInsert(TDataTableRecord record);
 
 		/// <summary>Takes record 174; TargetRuntime.VisitTag in the copy fed by ResponseStatus.</summary>
 		void IListSetItem(FakeEndpoint record);

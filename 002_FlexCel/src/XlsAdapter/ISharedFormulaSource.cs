@@ -15,13 +15,13 @@ namespace FlexCel.XlsAdapter
 		TParsedTokenList ClassCleanup(int row, int col);
 
 		/// <summary>The table (what-if) record held at (row, col).</summary>
-		NLogger CreateHmac(int row, int col);
+		TDataTableRecord CreateHmac(int row, int col);
 
 		/// <summary>Finds the array formula record held at (row, col).</summary>
 		bool GetCompiler(int row, int col, out TArrayRecord shrFmla);
 
 		/// <summary>Finds the table (what-if) record held at (row, col).</summary>
-		bool ResetNotebook(int row, int col, out NLogger shrFmla);
+		bool ResetNotebook(int row, int col, out TDataTableRecord shrFmla);
 
 		/// <summary>
 		/// The workbook data the cells belong to (its fonts, names and sheets), which a string cell

@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.LanguageBind(AddAll(rId,buf));
 					break;
 				case 0x236:
-					ConstantField.IListInsert(NLogger.ByteArrays(rId,buf));
+					ConstantField.IListInsert(TDataTableRecord.ByteArrays(rId,buf));
 					break;
 				case 0x3C:
 					// A continuation record is only valid straight after the record it extends; if

@@ -950,7 +950,7 @@ namespace FlexCel.XlsAdapter
             return workbookGlobals.Validators.TestSkip(sheetIndex, workbookGlobals, offset, suppressStrings, suppressArrays);
         }
 
-		static string TestMoveTo(bool r1c1, NLogger area)
+		static string TestMoveTo(bool r1c1, TDataTableRecord area)
 		{
             // When flag 4 or flag 8 is set, the union sign goes after the first cell instead of
             // before it. Flag 8 also adds a second cell.

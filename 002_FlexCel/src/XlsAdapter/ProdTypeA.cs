@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        public bool ResetNotebook(int row, int col, out NLogger result)
+        public bool ResetNotebook(int row, int col, out TDataTableRecord result)
         {
             result = null;
             TFormulaRecord cellRange;
@@ -72,11 +72,11 @@ namespace FlexCel.XlsAdapter
 			if (helper == null) return null;
 			return helper.AdminDb;
 		}
-		public NLogger CreateHmac(int row, int col)
+		public TDataTableRecord CreateHmac(int row, int col)
 		{
 			TFormulaRecord cellRange;
 			if (!MyTolerance.TryGetValue(new DefaultMaker(row, col), out cellRange)) return null;
-			NLogger helper = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
+			TDataTableRecord helper = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
 			if (helper == null) return null;
 			return helper;
 		}

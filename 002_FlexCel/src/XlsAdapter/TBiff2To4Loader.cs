@@ -390,13 +390,13 @@ namespace FlexCel.XlsAdapter
                     ConstantField.LanguageBind(OnCrashOnly(24, data));
                     break;
                 case 54:
-                    ConstantField.IListInsert(NLogger.ByteArrays(566, PersistReload(data)));
+                    ConstantField.IListInsert(TDataTableRecord.ByteArrays(566, PersistReload(data)));
                     break;
                 case 55:
-                    ConstantField.IListInsert(NLogger.ByteArrays(566, ResizeAsync(data)));
+                    ConstantField.IListInsert(TDataTableRecord.ByteArrays(566, ResizeAsync(data)));
                     break;
                 case 566:
-                    ConstantField.IListInsert(NLogger.ByteArrays(recordId, data));
+                    ConstantField.IListInsert(TDataTableRecord.ByteArrays(recordId, data));
                     break;
                 case 60:
                     XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.CreateStub(new StoreResponse(t, hexBin));
 					break;
 				case 566:
-					ConstantField.IListInsert(NLogger.ByteArrays(t, hexBin));
+					ConstantField.IListInsert(TDataTableRecord.ByteArrays(t, hexBin));
 					break;
 				case 229:
 					ConstantField.DrawChannel(new LogWriterUtils(t, hexBin, tnRowFlags));

@@ -1636,7 +1636,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		public NLogger CreateHmac(int row, int col)
+		public TDataTableRecord CreateHmac(int row, int col)
 		{
 			if (row < 0 || row >= oc35139c6e941408bae3911419038ee0c)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1661,7 +1661,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		public bool ResetNotebook(int row, int col, out NLogger shrFmla)
+		public bool ResetNotebook(int row, int col, out TDataTableRecord shrFmla)
 		{
 			shrFmla = null;
 
@@ -1817,7 +1817,7 @@ namespace FlexCel.XlsAdapter
 			TFormulaRecord ce = SchedulePurge(realRange.Top, realRange.Left).pdb73925e2b3a4e9e85e0fe28933ba10d;
 			int flags, firstRow, firstCol, secondRow, secondCol;
 			SimpleCast(c1, c2, out flags, out firstRow, out firstCol, out secondRow, out secondCol);
-			ce.l09c8f38f4115436baa54236e13dc8bb7 = new NLogger(566, flags, realRange.Top, realRange.Left, realRange.Bottom, realRange.Right, firstRow, firstCol, secondRow, secondCol);
+			ce.l09c8f38f4115436baa54236e13dc8bb7 = new TDataTableRecord(566, flags, realRange.Top, realRange.Left, realRange.Bottom, realRange.Right, firstRow, firstCol, secondRow, secondCol);
 		}
 
 		private static void SimpleCast(TCellAddress c1, TCellAddress c2, out int fnx, out int min, out int max, out int max_bin_end, out int wrkItem)

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// The table (what-if) record this cell holds (<see cref="l09c8f38f4115436baa54236e13dc8bb7"/>),
 		/// under the name the formula list reads it by when it lists the cells that hold a table.
 		/// </summary>
-		internal NLogger EndList
+		internal TDataTableRecord EndList
 		{
 			get { return l09c8f38f4115436baa54236e13dc8bb7; }
 		}
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			internal TypePair Classtype;
 
 			/// <summary>The table (what-if) record this cell holds, or null.</summary>
-			internal NLogger TimerMessages;
+			internal TDataTableRecord TimerMessages;
 
 			/// <summary>The array formula record this cell holds, or null.</summary>
 			internal TArrayRecord RightShiftRole;

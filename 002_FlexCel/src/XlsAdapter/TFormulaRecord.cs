@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal NLogger l09c8f38f4115436baa54236e13dc8bb7
+		internal TDataTableRecord l09c8f38f4115436baa54236e13dc8bb7
 		{
 			get
 			{
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 			formulaRecord.Prepare0 = this.Prepare0.Reshow();
 			formulaRecord.TestEndMarker = null;
 			formulaRecord.EmptyRuleSet = null;
-			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (NLogger)TBaseRecord.CopyOrNull(this.l09c8f38f4115436baa54236e13dc8bb7, context);
+			formulaRecord.l09c8f38f4115436baa54236e13dc8bb7 = (TDataTableRecord)TBaseRecord.CopyOrNull(this.l09c8f38f4115436baa54236e13dc8bb7, context);
 			formulaRecord.id03f0af05382403e9b4d0325851df9a7 = (TArrayRecord)TBaseRecord.CopyOrNull(this.id03f0af05382403e9b4d0325851df9a7, context);
 			formulaRecord.BuildTextMap();
 			formulaRecord.AsWriteAll();
@@ -1018,7 +1018,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				NLogger nlogger;
+				TDataTableRecord nlogger;
 				if (this.GetReadPoint(sheetData, out nlogger, out arrayRow, out arrayCol, out rowCount, out colCount))
 				{
 					result = new TFormulaSpan(rowCount, colCount, this.l09c8f38f4115436baa54236e13dc8bb7 != null);
@@ -1243,7 +1243,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private bool GetReadPoint(ISharedFormulaSource sheetData, out NLogger table, out int tableRow, out int tableCol, out int rowCount, out int colCount)
+		private bool GetReadPoint(ISharedFormulaSource sheetData, out TDataTableRecord table, out int tableRow, out int tableCol, out int rowCount, out int colCount)
 		{
 			tableRow = 0;
 			tableCol = 0;

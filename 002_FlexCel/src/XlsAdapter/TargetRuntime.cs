@@ -1501,7 +1501,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.secPathSegment = Jobtype;
 		}
 
-		public void IListInsert(NLogger IsExplicit)
+		public void IListInsert(TDataTableRecord IsExplicit)
 		{
             if (ChecksumSize.TypeOf == null)
             {

@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 					int r1Col = r1.Col - 1;
 					int r2Row = r2.Row - 1;
 					int r2Col = r2.Col - 1;
-					test2.l09c8f38f4115436baa54236e13dc8bb7 = new NLogger(566, dtFlag, dataTableRange.Top, dataTableRange.Left, dataTableRange.Bottom, dataTableRange.Right, r1Row, r1Col, r2Row, r2Col);
+					test2.l09c8f38f4115436baa54236e13dc8bb7 = new TDataTableRecord(566, dtFlag, dataTableRange.Top, dataTableRange.Left, dataTableRange.Bottom, dataTableRange.Right, r1Row, r1Col, r2Row, r2Col);
 					
 					xmlCell.AsJEnumerable();
 					return test2;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The TABLE record (566) of a data table: the range of cells it fills, its flags and the input cells it substitutes.
 	/// </summary>
-	internal class NLogger: TBaseRecord
+	internal class TDataTableRecord: TBaseRecord
 	{
         /// <summary>
         /// Record id passed in at load or construction; returned by RecordId and written back as
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
         internal const int AwaitBlock = 0x0010;
         internal const int AskForDetail = 0x0020;
 
-		private NLogger(int ToplevelTypes, byte[] GeneratedCss)
+		private TDataTableRecord(int ToplevelTypes, byte[] GeneratedCss)
 		{
             LoadedJobs = ToplevelTypes;
             PublicField = FlexCel.Core.LeafMFunc.FindMethodInfo(GeneratedCss, 0);  
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			GenerateDocker(ref ResourceRole, ref SubTypes, 255, AskForDetail);
 		}
 
-        internal NLogger(int QueueCount, int IsOnProvider, int CountyName, int PreField, int DataType, int Poweroutput, int FirstInWins, int HasDynamic, int GotoToken, int IsBsonDateTime)
+        internal TDataTableRecord(int QueueCount, int IsOnProvider, int CountyName, int PreField, int DataType, int Poweroutput, int FirstInWins, int HasDynamic, int GotoToken, int IsBsonDateTime)
         {
             LoadedJobs = QueueCount;
             PreserveSig = IsOnProvider;
@@ -61,9 +61,9 @@ namespace FlexCel.XlsAdapter
             SubTypes = IsBsonDateTime;
         }
 
-        internal static NLogger ByteArrays(int OutlineWidth, byte[] Centimeters)
+        internal static TDataTableRecord ByteArrays(int OutlineWidth, byte[] Centimeters)
         {
-            return new NLogger(OutlineWidth, Centimeters);
+            return new TDataTableRecord(OutlineWidth, Centimeters);
         }
 
         #region Properties

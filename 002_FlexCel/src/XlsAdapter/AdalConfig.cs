@@ -195,8 +195,8 @@ namespace FlexCel.XlsAdapter
 		
 		internal override void SaveToStream(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
 		{
-			TypeClass.ToLinkedList(DeleteToDo);
-			TypeClass.BuildPartial(MongoDefault);
+			TIndexChecks.ToLinkedList(DeleteToDo);
+			TIndexChecks.BuildPartial(MongoDefault);
 
 			 // Body is five 16-bit values, ten bytes, matching TotalDataSize.
 			 wb.MakeVariable((ushort)Todoist, (ushort)TotalDataSize());

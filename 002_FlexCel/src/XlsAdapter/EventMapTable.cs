@@ -407,10 +407,10 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(xml, tokens.Length);
 			foreach (var dateRange in tokens)
 			{
-				int daysUntilDate = TypeClass.ApplyChanges(dateRange.TypeIdentity);
-				int year = TypeClass.ApplyChanges(dateRange.OutputPolicy);
-				int majorStepUnit = TypeClass.TryFocus(dateRange.ErrorHandlers);
-				int inherentlyEqual = TypeClass.TryFocus(dateRange.TriggerField);
+				int daysUntilDate = TIndexChecks.ApplyChanges(dateRange.TypeIdentity);
+				int year = TIndexChecks.ApplyChanges(dateRange.OutputPolicy);
+				int majorStepUnit = TIndexChecks.TryFocus(dateRange.ErrorHandlers);
+				int inherentlyEqual = TIndexChecks.TryFocus(dateRange.TriggerField);
 				TestFindNulls(xml, daysUntilDate);
 				TestFindNulls(xml, year);
 				TestFindNulls(xml, majorStepUnit);
@@ -524,8 +524,8 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 			FlexCel.Core.MockDbFactory rc = (FlexCel.Core.MockDbFactory)value;
-			TypeClass.ToLinkedList(rc.OutVar);
-			TypeClass.BuildPartial(rc.PopAll);
+			TIndexChecks.ToLinkedList(rc.OutVar);
+			TIndexChecks.BuildPartial(rc.PopAll);
 			TestFindNulls(stream, rc.OutVar);
 			TestFindNulls(stream, rc.PopAll);
 		}
@@ -533,8 +533,8 @@ namespace FlexCel.XlsAdapter
 		private static void OnDeactivated(Stream stream, FlexCel.Core.TParsedToken value)
 		{
 			FlexCel.Core.WeatherInfo _value = (FlexCel.Core.WeatherInfo)value;
-			TypeClass.ToLinkedList(_value.DelegateRemove);
-			TypeClass.BuildPartial(_value.Closing);
+			TIndexChecks.ToLinkedList(_value.DelegateRemove);
+			TIndexChecks.BuildPartial(_value.Closing);
 			TestFindNulls(stream, _value.DelegateRemove);
 			TestFindNulls(stream, _value.Closing);
 		}
@@ -650,9 +650,9 @@ namespace FlexCel.XlsAdapter
 		private static void CheckIn(Stream stream, bool ap, int b, bool dp)
 		{
 			if (ap && !dp)
-				b = TypeClass.Substitute4(b);
+				b = TIndexChecks.Substitute4(b);
 			else 
-				b = TypeClass.ApplyChanges(b);
+				b = TIndexChecks.ApplyChanges(b);
 
 			TestFindNulls(stream, b);
 		}
@@ -660,9 +660,9 @@ namespace FlexCel.XlsAdapter
 		private static void IsNullOrEmpty(Stream stream, bool aLeft, bool eFull, int b, bool dp)
 		{
 			if (aLeft && !dp)
-				b = TypeClass.GetLockObject(b);
+				b = TIndexChecks.GetLockObject(b);
 			else 
-				b = TypeClass.TryFocus(b);
+				b = TIndexChecks.TryFocus(b);
 
 			// Bit 15 is set when the row is not absolute, and bit 14 when the column is not
 			// absolute.

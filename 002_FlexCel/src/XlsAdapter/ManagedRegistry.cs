@@ -97,8 +97,8 @@ namespace FlexCel.XlsAdapter
 				int right = FlexCel.Core.HexFixture.ApplyWith(data, pos + 6);
 				pos += 8;
 				// A range to the last row or column of xls is read as one to the last of the engine (FlxConsts.KeepXlsFullRanges), as TCellRangeRecord reads it.
-				if (top < 65535) bottom = TypeClass.Test3Keys(bottom);
-				if (left < 255) right = TypeClass.Repeat1(right);
+				if (top < 65535) bottom = TIndexChecks.Test3Keys(bottom);
+				if (left < 255) right = TIndexChecks.Repeat1(right);
 				AddRange(new TXlsCellRange(top, left, bottom, right));
 			}
 		}

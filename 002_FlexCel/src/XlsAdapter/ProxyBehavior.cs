@@ -98,26 +98,26 @@ namespace FlexCel.XlsAdapter
 			// the reflow below.
 			if (AttributeRole)
 			{
-				TypeClass.LoadGeometry(ref row1, ref dx1);
-				TypeClass.LoadGeometry(ref col1, ref dy1);
-				TypeClass.LoadGeometry(ref row2, ref dx2);
-				TypeClass.LoadGeometry(ref col2, ref dy2);
+				TIndexChecks.LoadGeometry(ref row1, ref dx1);
+				TIndexChecks.LoadGeometry(ref col1, ref dy1);
+				TIndexChecks.LoadGeometry(ref row2, ref dx2);
+				TIndexChecks.LoadGeometry(ref col2, ref dy2);
 			}
 			else
 			{
-				TypeClass.ToLinkedList(row1);
+				TIndexChecks.ToLinkedList(row1);
 				int precisionIterations = col1;
 				// Column 256 is one past the last column of the old format, so it is pulled back
 				// to 255 before the check; any larger value is passed on unchanged.
 				if (precisionIterations == 256) precisionIterations--;
-				TypeClass.BuildPartial(precisionIterations);
+				TIndexChecks.BuildPartial(precisionIterations);
 
 				// The anchor is clamped before the second pair of checks, because row2 and col2
 				// can lie past the old-format limits when the sheet holds more rows or columns.
 				ScrollIntoView(readLists, ref row1, ref row2, ref col1, ref col2, ref dy1, ref dx1, ref dy2, ref dx2);
 				
-				TypeClass.ToLinkedList(row2);
-				TypeClass.BuildPartial(col2);
+				TIndexChecks.ToLinkedList(row2);
+				TIndexChecks.BuildPartial(col2);
 			}
 
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, col1);

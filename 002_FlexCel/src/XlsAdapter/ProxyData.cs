@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 			// keeps the value already held.
 			if (convert)
 			{
-				Webhook = TypeClass.Repeat1(col);
+				Webhook = TIndexChecks.Repeat1(col);
 			}
 			else
 			{
@@ -35,10 +35,10 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] ret = new byte[6];
 
-			TypeClass.ToLinkedList(ValueOf);
-			TypeClass.BuildPartial(PtReserved);
+			TIndexChecks.ToLinkedList(ValueOf);
+			TIndexChecks.BuildPartial(PtReserved);
 			// Values above 0xff are capped at 0xff before they are written.
-			int tempCol = TypeClass.TryFocus(Webhook <= 0xff ? Webhook : 0xff);
+			int tempCol = TIndexChecks.TryFocus(Webhook <= 0xff ? Webhook : 0xff);
 
 			ret.CreateIdMap(0, ValueOf);
 			ret.CreateIdMap(2, PtReserved);

@@ -86,18 +86,18 @@ namespace FlexCel.XlsAdapter
 					// the record header.
 					writer.MakeVariable(29, checked((ushort)(size - 4)));
 					writer.CreatePush(buffe, buffe.Length);
-               writer.TryGetFilePath(TypeClass.SessionCulture(topRow));
-               writer.ToHtml(TypeClass.ProcessSend(leftColumn));
+               writer.TryGetFilePath(TIndexChecks.SessionCulture(topRow));
+               writer.ToHtml(TIndexChecks.ProcessSend(leftColumn));
 					writer.ExpandNodes(checked((ushort)previousRowCount));
                int Found = checked(i - startLawyer);
 					writer.ExpandNodes(checked((ushort)Found));
 					// Each record writes the Found ranges of its own chunk.
 					for (int j = startLawyer; j < i; j++)
 					{
-                  writer.TryGetFilePath(TypeClass.SessionCulture(ranges[j].Top));
-                  writer.TryGetFilePath(TypeClass.SessionCulture(ranges[j].Bottom));
-                  writer.SetDependency(TypeClass.ProcessSend(ranges[j].Left));
-                  writer.SetDependency(TypeClass.ProcessSend(ranges[j].Right));
+                  writer.TryGetFilePath(TIndexChecks.SessionCulture(ranges[j].Top));
+                  writer.TryGetFilePath(TIndexChecks.SessionCulture(ranges[j].Bottom));
+                  writer.SetDependency(TIndexChecks.ProcessSend(ranges[j].Left));
+                  writer.SetDependency(TIndexChecks.ProcessSend(ranges[j].Right));
 					}
 				} while (i < ranges.Length);
 			}

@@ -327,8 +327,8 @@ namespace FlexCel.XlsAdapter
         {
             writer.MakeVariable(checked((ushort)NextQueueNum), checked((ushort)TargetsByLevel));
             writer.ExpandNodes(checked((ushort)AssemblyRefOS));
-            writer.ExpandNodes(checked((ushort)TypeClass.SessionCulture(ReadDeferred)));
-            writer.ExpandNodes(checked((ushort)TypeClass.ProcessSend(InvalidMillis)));
+            writer.ExpandNodes(checked((ushort)TIndexChecks.SessionCulture(ReadDeferred)));
+            writer.ExpandNodes(checked((ushort)TIndexChecks.ProcessSend(InvalidMillis)));
 
             // With the 32 bit set, 64 is written; otherwise the stored color is converted, with
             // the default foreground as fallback.

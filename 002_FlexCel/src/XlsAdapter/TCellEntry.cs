@@ -96,8 +96,8 @@ namespace FlexCel.XlsAdapter
 
         internal void GetProxy(IXlsStreamWriter writer, TSaveData context, int col, int mode)
         {
-            TypeClass.ToLinkedList(col);
-            TypeClass.BuildPartial(DstCol);
+            TIndexChecks.ToLinkedList(col);
+            TIndexChecks.BuildPartial(DstCol);
             if (fRecord.gcccfb11f3c7843ac94b914370cb3bdf9)
             {
                 // Flagged requests take the fixed record shape in ComputeStart and skip the

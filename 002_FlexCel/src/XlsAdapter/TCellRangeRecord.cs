@@ -59,16 +59,16 @@ internal class TCellRangeRecord
             checked
             {
                 // When adjustLimits is set, the last row or last column is passed through
-                // TypeClass conversions only while the first bound lies below the file-format
+                // TIndexChecks conversions only while the first bound lies below the file-format
                 // maximum.
                 if (FirstRow < 65535)
                 {
-                    LastRow = TypeClass.Test3Keys(LastRow);
+                    LastRow = TIndexChecks.Test3Keys(LastRow);
                 }
 
                 if (FirstCol < 255)
                 {
-                    LastCol = TypeClass.Repeat1(LastCol);
+                    LastCol = TIndexChecks.Repeat1(LastCol);
                 }
             }
         }
@@ -111,11 +111,11 @@ internal class TCellRangeRecord
             }
         }
 
-        // Bounds are passed to the TypeClass row and column checks before any bytes are written.
-        TypeClass.ToLinkedList(firstRow);
-        TypeClass.ToLinkedList(lastRow);
-        TypeClass.BuildPartial(firstCol);
-        TypeClass.BuildPartial(lastCol);
+        // Bounds are passed to the TIndexChecks row and column checks before any bytes are written.
+        TIndexChecks.ToLinkedList(firstRow);
+        TIndexChecks.ToLinkedList(lastRow);
+        TIndexChecks.BuildPartial(firstCol);
+        TIndexChecks.BuildPartial(lastCol);
         FlexCel.Core.LeafMFunc.CreateIdMap(data, offset, firstRow);
 
         checked

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal override void GetObjectsSize(IXlsStreamWriter vertCount, int sizeOfBaseRecord, int clientUserTable, TSaveData stack)
         {
-            TypeClass.BuildPartial(sizeOfBaseRecord);
+            TIndexChecks.BuildPartial(sizeOfBaseRecord);
 
             vertCount.ExpandNodes(stack.WriteRID(clientUserTable));
             vertCount.ExpandNodes((ushort)sizeOfBaseRecord);

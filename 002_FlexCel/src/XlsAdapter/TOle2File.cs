@@ -771,19 +771,19 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void TryGetFilePath(int value)
         {
-            TypeClass.ToLinkedList(value);
+            TIndexChecks.ToLinkedList(value);
             ExpandNodes((ushort)value);
         }
 
         public void ToHtml(int value)
         {
-            TypeClass.BuildPartial(value);
+            TIndexChecks.BuildPartial(value);
             ExpandNodes((ushort)value);
         }
 
         public void SetDependency(int value)
         {
-            TypeClass.BuildPartial(value);
+            TIndexChecks.BuildPartial(value);
             // Writes a single byte through the encrypting path after the range check.
             CreatePush(new byte[] { (byte)value }, 1);
         }

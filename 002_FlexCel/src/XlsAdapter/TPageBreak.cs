@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		{
 			HistogramInput = position;
 			FStart = rangeStart;
-			FEnd = fromFile ? TypeClass.Test3Keys(TypeClass.Repeat1(rangeEnd)) : rangeEnd;
+			FEnd = fromFile ? TIndexChecks.Test3Keys(TIndexChecks.Repeat1(rangeEnd)) : rangeEnd;
 		}
 		#endregion
 

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 				int p = 27 + i * 8;
 				// Each entry holds first row, last row, first column, last column at offsets 0, 2,
 				// 4, 6; the constructor takes rows at 0 and 4 and converts the values at 2 and 6.
-				Ranges[i] = new TXlsCellRange(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p), FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 4), TypeClass.Test3Keys(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 2)), TypeClass.Repeat1(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 6)));
+				Ranges[i] = new TXlsCellRange(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p), FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 4), TIndexChecks.Test3Keys(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 2)), TIndexChecks.Repeat1(FlexCel.Core.LeafMFunc.FindMethodInfo(data, p + 6)));
 			}
 			pos = 27 + nRanges * 8;
 			return Ranges;
@@ -120,12 +120,12 @@ namespace FlexCel.XlsAdapter
 				{
 					// Row and column values are checked before the checked ushort casts, which
 					// throw on anything out of range.
-					TypeClass.ToLinkedList(range.Ranges[i].Top);
+					TIndexChecks.ToLinkedList(range.Ranges[i].Top);
 					seq.ExpandNodes(checked((ushort)range.Ranges[i].Top));
-					seq.ExpandNodes(checked((ushort)TypeClass.ApplyChanges(range.Ranges[i].Bottom)));
-					TypeClass.BuildPartial(range.Ranges[i].Left);
+					seq.ExpandNodes(checked((ushort)TIndexChecks.ApplyChanges(range.Ranges[i].Bottom)));
+					TIndexChecks.BuildPartial(range.Ranges[i].Left);
 					seq.ExpandNodes(checked((ushort)range.Ranges[i].Left));
-					seq.ExpandNodes(checked((ushort)TypeClass.TryFocus(range.Ranges[i].Right)));
+					seq.ExpandNodes(checked((ushort)TIndexChecks.TryFocus(range.Ranges[i].Right)));
 				}
 
 			// The flag is 1 only for a non-empty descriptor, yet a non-null empty array still

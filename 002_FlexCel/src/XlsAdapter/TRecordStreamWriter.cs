@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void TryGetFilePath(int value)
 		{
-			TypeClass.ToLinkedList(value);
+			TIndexChecks.ToLinkedList(value);
 			ExpandNodes((ushort)value);
 		}
 
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void ToHtml(int value)
 		{
-			TypeClass.BuildPartial(value);
+			TIndexChecks.BuildPartial(value);
 			ExpandNodes((ushort)value);
 		}
 
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void SetDependency(int value)
 		{
-			TypeClass.BuildPartial(value);
+			TIndexChecks.BuildPartial(value);
 			CtorNull((byte)value);
 		}
 

@@ -431,7 +431,7 @@ internal class TRowRecord : NormalRequest
         int formatIndex = TestOrNull()
             ? formats.WriteRID(NewlineStrings)
             : 15;
-        TypeClass.TestIsPixel(formatIndex);
+        TIndexChecks.TestIsPixel(formatIndex);
 
         writer.ExpandNodes(BuildModules(formatIndex));
     }

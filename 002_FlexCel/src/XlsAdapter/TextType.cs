@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 			// Offsets come from the shown code only; the style name is validated with a 255
 			// character limit and a null or empty name is rejected unless it is a single control
 			// character.
-			TypeClass.TestIsPixel(endPattern);
+			TIndexChecks.TestIsPixel(endPattern);
 
 			// Bit 15 of the XF field flags a built-in style, matching the check done when reading.
 			int btf = DateVal ? 0x8000 : 0;

@@ -102,21 +102,21 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected static void AddPluralRule(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row, int col)
 		{
-			TestEnum(tokens, new FlexCel.Core.PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.PropertyGetter(tokenId, TIndexChecks.Test3Keys(row), TIndexChecks.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
 		}
 
 		/// <summary>
 		/// Unpacks a stored row word and column word. Bit 0x8000 of the column word clear means the
 		/// row is absolute, and bit 0x4000 clear means the column is absolute. A relative part
 		/// keeps its sign as an offset, so row 0xFFFF becomes -1 and column byte 0xFF becomes -1.
-		/// Absolute parts go through the TypeClass conversions.
+		/// Absolute parts go through the TIndexChecks conversions.
 		/// </summary>
 		private static void SetMaxScan(int row, int col, out bool rowAbs, out bool colAbs, out int rowValue, out int colValue)
 		{
 			rowAbs = (col & 0x8000) == 0;
 			colAbs = (col & 0x4000) == 0;
-			rowValue = rowAbs ? TypeClass.Test3Keys(row) : (short)row;
-			colValue = colAbs ? TypeClass.Repeat1(col & NullableOf) : (sbyte)(col & NullableOf);
+			rowValue = rowAbs ? TIndexChecks.Test3Keys(row) : (short)row;
+			colValue = colAbs ? TIndexChecks.Repeat1(col & NullableOf) : (sbyte)(col & NullableOf);
 		}
 
 		protected static void ParseProperty(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row, int col)
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void NotNullSubtype(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row1, int row2, int col1, int col2)
 		{
-			TestEnum(tokens, new FlexCel.Core.JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.JsonSerializer(tokenId, TIndexChecks.Test3Keys(row1), TIndexChecks.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TIndexChecks.Test3Keys(row2), TIndexChecks.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 		}
 
 		protected static void CanTemplate(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int row1, int row2, int col1, int col2)
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// In name mode, relative parts stay as signed offsets. Otherwise the TypeClass conversions
+		/// In name mode, relative parts stay as signed offsets. Otherwise the TIndexChecks conversions
 		/// are applied whatever the relative bits say.
 		/// </summary>
 		private void PutExpires(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, int sheet, int row, int col)
@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new NoopPublisher(tokenId, sheet, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+				TestEnum(tokens, new NoopPublisher(tokenId, sheet, TIndexChecks.Test3Keys(row), TIndexChecks.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new FlexCel.Core.TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+				TestEnum(tokens, new FlexCel.Core.TheBuildMethod(tokenId, sheet, TIndexChecks.Test3Keys(row1), TIndexChecks.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TIndexChecks.Test3Keys(row2), TIndexChecks.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 			}
 		}
 

@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 
 		internal static void GetNullType(IXlsStreamWriter li, int createGraph, int adapted, TSaveData nullLink, int iData)
 		{
-			TypeClass.BuildPartial(createGraph);
+			TIndexChecks.BuildPartial(createGraph);
 			li.ExpandNodes(nullLink.WriteRID(adapted));
 			li.CreatePush(BitConverter.GetBytes(iData), 4);
 			li.ExpandNodes(checked((ushort)createGraph));

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Checks and converts row, column and format indexes.
 	/// </summary>
     /// <preliminary/>
-    static class TypeClass
+    static class TIndexChecks
 	{
 		// ----------------------------------------------------------------- 
         internal static int Test3Keys(int row)

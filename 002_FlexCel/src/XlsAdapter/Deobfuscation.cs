@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
         Kind14 = 14,
         Kind15 = 15,
 
-        // The same values under the names the cell format (SimpleJson) applies the extended
+        // The same values under the names the cell format (TXFRecord) applies the extended
         // properties of an XFEXT record by.
         ForegroundColor = Kind4,
         BackgroundColor = Kind5,

@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
 			if (buffer == null)
 			{
 				int unused;
-				int size = SimpleJson.TriggerExists(dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime, out unused);
+				int size = TXFRecord.TriggerExists(dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime, out unused);
 				if (size == 0) return 0;
 				// Subtracting 2 and 10 turns the measured size into the length this block holds,
 				// so the measuring and writing paths must stay consistent.
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 			using (TRecordStreamWriter tr = new TRecordStreamWriter())
 			
 			{
-				SimpleJson.MiDarkPurple(UInt16.MaxValue, tr, dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, false, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime);
+				TXFRecord.MiDarkPurple(UInt16.MaxValue, tr, dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, false, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime);
 				if (tr.Return == 0) return 0;
 				tr.GetMachineHash(buffer, checked(yb0 + 2));
 				return checked((int)tr.Return + 2);

@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 		void GetDoubleSign(FadeInFunction record);
 
 		/// <summary>Takes record 224; TargetRuntime.PutPageImpl in the copy fed by ResponseStatus.</summary>
-		void GetFullText(SimpleJson record);
+		void GetFullText(TXFRecord record);
 
 		/// <summary>Takes record 160; TargetRuntime.Compile1 in the copy fed by ResponseStatus.</summary>
 		void GetIncrement(TZoomFraction record);

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
             TextAnalysis atOnce)
         {
             if (richString == null || richString.Length == 0) return 0;
-            SimpleJson xf = Globals.dc45fc9404ed840e7bb40a2f77f20f000[ixfe];
+            TXFRecord xf = Globals.dc45fc9404ed840e7bb40a2f77f20f000[ixfe];
 
             int dr = xf.z7613793f598c44c08aafe6bded6f22f1;
             bool hr;

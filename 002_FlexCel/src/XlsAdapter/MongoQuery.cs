@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.BeforeMethod(formArguments, new FieldBase(FindHomeChain(true, buf, 0, CreationDate)));
 					break;
 				case 0xE0:
-					ConstantField.GetFullText(new SimpleJson(rId, buf, BoundaryName, ConstantIdsVar, GroupDecrease, CreationDate));
+					ConstantField.GetFullText(new TXFRecord(rId, buf, BoundaryName, ConstantIdsVar, GroupDecrease, CreationDate));
 
 					// Each 0xE0 record adds one to Count, which keeps it equal to the number
 					// of records passed to GetFullText.

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds the next XF record of the file, which takes the next XF index.
 		/// </summary>
-		internal void GetFoldingsAt(SimpleJson xf)
+		internal void GetFoldingsAt(TXFRecord xf)
 		{
 			if (xf.IsStyle)
 			{

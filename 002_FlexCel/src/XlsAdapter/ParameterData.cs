@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// diagonal kind (12), top, bottom and diagonal colors, diagonal style and fill pattern (14),
 	/// fill colors (18). The older 16-byte layout (BIFF5/7) shares the first 8 bytes and keeps the
 	/// fill colors at 8, the pattern at 10 and 3-bit border styles from bit 6 of byte 10 on.
-	/// SimpleJson reads both layouts and writes the BIFF8 one.
+	/// TXFRecord reads both layouts and writes the BIFF8 one.
 	/// </summary>
 	internal class ParameterData
 	{

@@ -61,7 +61,7 @@ internal class ProactiveData : IDisposable
         int oldHeight = newHeight;
 
         if (text == null) { return newHeight; }
-        SimpleJson format = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[formatIndex];
+        TXFRecord format = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[formatIndex];
         bool vertical;
         double angle = TRenderEngine.AssertLess(format.z7613793f598c44c08aafe6bded6f22f1, out vertical, workbook.SheetIsRightToLeft);
         if (FlxUtils.IsSubnormal(angle)) { angle = 0; }

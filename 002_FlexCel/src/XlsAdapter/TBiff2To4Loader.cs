@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         private int ExecuteFunc;
         private int AllBundles;
         private int LastCookie;
-        private SimpleJson[] SchedInst;
+        private TXFRecord[] SchedInst;
         private readonly long InlineString;
         private long ParamPtr;
 
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (SchedInst[i] != null)
                     {
-                        SimpleJson e = SchedInst[i]; SchedInst[i] = null;
+                        TXFRecord e = SchedInst[i]; SchedInst[i] = null;
                         ConstantField.GetFullText(e);
                     }
                 }
@@ -330,28 +330,28 @@ namespace FlexCel.XlsAdapter
                     if (Count == 0)
                     {
                         byte[] styleData = GetBlock(data, true, true);
-                        SimpleJson styleRecord = new SimpleJson(224, styleData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
+                        TXFRecord styleRecord = new TXFRecord(224, styleData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
                         ConstantField.GetFullText(styleRecord);
                         this.Count++;
 
-                        this.SchedInst = new SimpleJson[2];
+                        this.SchedInst = new TXFRecord[2];
                         byte[] defaultData = GetBlock(data, false, true);
-                        this.SchedInst[0] = new SimpleJson(224, defaultData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
+                        this.SchedInst[0] = new TXFRecord(224, defaultData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
                         this.Count++;
 
-                        this.SchedInst[1] = new SimpleJson(224, xfData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
+                        this.SchedInst[1] = new TXFRecord(224, xfData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
                         this.Count++;
                     }
                     else
                     {
-                        SimpleJson xfRecord = new SimpleJson(224, xfData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
+                        TXFRecord xfRecord = new TXFRecord(224, xfData, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
                         ConstantField.GetFullText(xfRecord);
                         NullableInfo.PEVerify(xfData, ref VerifierBox);
                         this.Count++;
                     }
                     break;
                 case 224:
-                    ConstantField.GetFullText(new SimpleJson(recordId, data, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds));
+                    ConstantField.GetFullText(new TXFRecord(recordId, data, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds));
                     NullableInfo.PEVerify(data, ref VerifierBox);
                     this.Count++;
                     break;
@@ -591,13 +591,13 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 579:
                     byte[] xfDef = UpdateClient(data);
-                    ConstantField.GetFullText(new SimpleJson(224, xfDef, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds));
+                    ConstantField.GetFullText(new TXFRecord(224, xfDef, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds));
                     NullableInfo.PEVerify(xfDef, ref VerifierBox);
                     this.Count++;
                     break;
                 case 1091:
                     byte[] formatDef = CompileQuery(data);
-                    SimpleJson formatDefDescriptor = new SimpleJson(224, formatDef, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
+                    TXFRecord formatDefDescriptor = new TXFRecord(224, formatDef, DatabaseStatus, LastWord, GroupDecrease, NumLoBounds);
                     ConstantField.GetFullText(formatDefDescriptor);
                     NullableInfo.PEVerify(formatDef, ref VerifierBox);
                     this.Count++;

@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.EnumModuleRefs(new AnonymousType(t, hexBin, tnRowFlags));
 					break;
 				case 224:
-					ConstantField.GetFullText(new SimpleJson(t, hexBin, ProtectedMemory, CreditCard, GroupDecrease));
+					ConstantField.GetFullText(new TXFRecord(t, hexBin, ProtectedMemory, CreditCard, GroupDecrease));
 					// Besides passing the record on, this kind updates a shared state value by
 					// reference and increases the counter.
 					NullableInfo.PEVerify(hexBin, ref VerifierBox);

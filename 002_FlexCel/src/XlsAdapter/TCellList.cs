@@ -1519,7 +1519,7 @@ namespace FlexCel.XlsAdapter
 				sourceWb.m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(fmt.ParentStyle, sourceWb.ReadEndArray(parentClone, fmt.ParentStyle));
 			}
 
-			SimpleJson j = new SimpleJson(fmt, false, sourceWb, false);
+			TXFRecord j = new TXFRecord(fmt, false, sourceWb, false);
 			
 			// An identical format already in this workbook is reused. Otherwise the format is
 			// appended and its index is the new count minus one. For example, with 40 formats

@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 224:
-					ConstantField.GetFullText(new SimpleJson(224, SecondDoAllyFarmSpriteReader(buffer), StringType, SignalReset, null));
+					ConstantField.GetFullText(new TXFRecord(224, SecondDoAllyFarmSpriteReader(buffer), StringType, SignalReset, null));
 					// Checked arithmetic makes an overflowing count throw instead of wrapping to a
 					// negative number.
 					Count = checked(Count + 1);

@@ -198,8 +198,8 @@ internal partial class TWorkbookGlobals
 		int[] styleMap = data.FileContents;
 		for (int place = 0; place < XfCount; place++)
 		{
-			SimpleJson xf = XfAt(place);
-			if (xf == null) SimpleJson.AssertArgument(writer, ref checksum);
+			TXFRecord xf = XfAt(place);
+			if (xf == null) TXFRecord.AssertArgument(writer, ref checksum);
 			else xf.Substitute3(writer, data, 0, styleMap, ref checksum);
 		}
 
@@ -214,7 +214,7 @@ internal partial class TWorkbookGlobals
 
 			for (int place = 0; place < XfCount; place++)
 			{
-				SimpleJson xf = XfAt(place);
+				TXFRecord xf = XfAt(place);
 				if (NeedsXfExtension(xf)) xf.GetArea(place, writer, data);
 			}
 		}
@@ -372,7 +372,7 @@ internal partial class TWorkbookGlobals
 			Result += XfCrcRecordSize;
 			for (int place = 0; place < XfCount; place++)
 			{
-				SimpleJson xf = XfAt(place);
+				TXFRecord xf = XfAt(place);
 				if (NeedsXfExtension(xf)) Result += 4 + xf.ParseElement(this);
 			}
 		}
@@ -496,7 +496,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// The format written at an XF place, or null for a default style that fills a place.
 	/// </summary>
-	private SimpleJson XfAt(int place)
+	private TXFRecord XfAt(int place)
 	{
 		int styles = StyleFormats.Count;
 		if (place < DefaultCellXfPosition) return place < styles ? StyleFormats[place] : null;
@@ -509,7 +509,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// True when the format has colors, a font scheme or an indent that only an XFEXT record holds.
 	/// </summary>
-	private bool NeedsXfExtension(SimpleJson xf)
+	private bool NeedsXfExtension(TXFRecord xf)
 	{
 		return xf != null && xf.ResolveDns(this) && xf.ParseElement(this) > 0;
 	}

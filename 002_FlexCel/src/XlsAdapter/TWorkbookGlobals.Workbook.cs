@@ -65,7 +65,7 @@ internal partial class TWorkbookGlobals
 			TFlxFormat cell = OpenUndoGroup(m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName));
 			cell.IsStyle = false;
 			cell.ParentStyle = TFlxFormat.NormalStyleName;
-			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(cell, true, this, false));
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new TXFRecord(cell, true, this, false));
 		}
 	}
 
@@ -95,7 +95,7 @@ internal partial class TWorkbookGlobals
 			TFlxFormat format = other.dc45fc9404ed840e7bb40a2f77f20f000[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.x91e85804bfc34ef987f68cd61f21e99f,
 				other.x553f851de2e0419b90221a7849eb66d3, other.p590ac6a813084a1db1d48b1be9b6efdb, other.gec18d0ce952443ea890ed122a8763a4f);
 			format.IsStyle = false;
-			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(format, false, this, false));
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new TXFRecord(format, false, this, false));
 		}
 
 		if (other.k23234df6a00049d59619bdab6c99a5ba != null) k23234df6a00049d59619bdab6c99a5ba = other.k23234df6a00049d59619bdab6c99a5ba;

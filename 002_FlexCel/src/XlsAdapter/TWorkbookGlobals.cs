@@ -140,12 +140,12 @@ internal partial class TWorkbookGlobals
 		int sPos = m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(styleName);
 		if (sPos >= 0 && sPos < StyleFormats.Count)
 		{
-			SimpleJson fm = new SimpleJson(format, sPos == 0, this, false);
+			TXFRecord fm = new TXFRecord(format, sPos == 0, this, false);
 			StyleFormats[sPos] = fm;
 			// Setting each changed entry back drops the list's lookup index, which it no longer matches.
 			for (int i = dc45fc9404ed840e7bb40a2f77f20f000.Count - 1; i >= 0; i--)
 			{
-				SimpleJson cell = dc45fc9404ed840e7bb40a2f77f20f000[i];
+				TXFRecord cell = dc45fc9404ed840e7bb40a2f77f20f000[i];
 				if (cell.IsStyle || cell.ParentStyleIndex != sPos) continue;
 				cell.PrepareEmit(fm);
 				dc45fc9404ed840e7bb40a2f77f20f000[i] = cell;
@@ -153,7 +153,7 @@ internal partial class TWorkbookGlobals
 			return sPos;
 		}
 
-		StyleFormats.Teardown(new SimpleJson(format, false, this, false));
+		StyleFormats.Teardown(new TXFRecord(format, false, this, false));
 		return StyleFormats.Count - 1;
 	}
 

@@ -8,19 +8,19 @@ namespace FlexCel.XlsAdapter
 	internal class TXFRecordList
 	{
 		#region Variables
-		private readonly List<SimpleJson> FList = new List<SimpleJson>();
+		private readonly List<TXFRecord> FList = new List<TXFRecord>();
 
 		/// <summary>
 		/// Index of each format, used by FindColumn. Built when first needed and dropped when a format changes.
 		/// </summary>
-		private Dictionary<SimpleJson, int> FIndexes;
+		private Dictionary<TXFRecord, int> FIndexes;
 		#endregion
 
 		#region List
 		/// <summary>
 		/// The format at index.
 		/// </summary>
-		internal SimpleJson this[int index]
+		internal TXFRecord this[int index]
 		{
 			get { return FList[index]; }
 			set
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a format at the end.
 		/// </summary>
-		internal void Teardown(SimpleJson xf)
+		internal void Teardown(TXFRecord xf)
 		{
 			FList.Add(xf);
 			if (FIndexes != null && !FIndexes.ContainsKey(xf)) FIndexes[xf] = FList.Count - 1;
@@ -84,11 +84,11 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Finds a format equal to xf. index is its position, or -1 when there is none.
 		/// </summary>
-		internal bool FindColumn(SimpleJson xf, out int index)
+		internal bool FindColumn(TXFRecord xf, out int index)
 		{
 			if (FIndexes == null)
 			{
-				FIndexes = new Dictionary<SimpleJson, int>();
+				FIndexes = new Dictionary<TXFRecord, int>();
 				// From the end, so that the lowest index of equal formats stays.
 				for (int i = FList.Count - 1; i >= 0; i--) FIndexes[FList[i]] = i;
 			}
@@ -101,15 +101,15 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The style at styleIndex is being deleted: the cell formats of this list that inherit it inherit
 		/// the first style (Normal) instead. When newParent is given (the format of that style) and keepOwn is
-		/// false, they take its linked parts (<see cref="SimpleJson.PrepareEmit"/>); otherwise they keep the
+		/// false, they take its linked parts (<see cref="TXFRecord.PrepareEmit"/>); otherwise they keep the
 		/// values they have.
 		/// </summary>
-		internal void RemoveMappings(int styleIndex, SimpleJson newParent, bool keepOwn)
+		internal void RemoveMappings(int styleIndex, TXFRecord newParent, bool keepOwn)
 		{
 			bool changed = false;
 			for (int i = 0; i < FList.Count; i++)
 			{
-				SimpleJson xf = FList[i];
+				TXFRecord xf = FList[i];
 				if (xf.IsStyle || xf.ParentStyleIndex != styleIndex) continue;
 				xf.ParentStyleIndex = 0;
 				if (newParent != null && !keepOwn) xf.PrepareEmit(newParent);

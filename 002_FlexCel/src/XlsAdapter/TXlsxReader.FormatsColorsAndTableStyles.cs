@@ -79,11 +79,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private SimpleJson ParseMeasure(bool isStyleXf)
+        private TXFRecord ParseMeasure(bool isStyleXf)
         {
             // isStyleXf is passed twice: once as the xf kind and once as the default for the apply
             // flags. A style format therefore links every part unless an attribute says otherwise.
-            SimpleJson NewSiblings = ValidateMinute(isStyleXf, isStyleXf);
+            TXFRecord NewSiblings = ValidateMinute(isStyleXf, isStyleXf);
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
             return NewSiblings;
         }
 
-        private SimpleJson ValidateMinute(bool isStyleXf, bool defaultApply)
+        private TXFRecord ValidateMinute(bool isStyleXf, bool defaultApply)
         {
             C.TLinkedStyle linkedStyle = new C.TLinkedStyle();
             linkedStyle.LinkedNumericFormat = MergeSiblings("applyNumberFormat", defaultApply);
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
             // Attributes that are missing fall back to index 0 for the font, number format, fill,
             // border and parent xf. Alignment starts at general and bottom, and is overwritten
             // only if an alignment child follows.
-            return new SimpleJson(TestReIndex(n65c08eeb356d4631af4f0639549f6a59.Remember("fontId", 0)),
+            return new TXFRecord(TestReIndex(n65c08eeb356d4631af4f0639549f6a59.Remember("fontId", 0)),
                 n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", 0)
                 , n65c08eeb356d4631af4f0639549f6a59.Remember("fillId", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("borderId", 0), isStyleXf,
                 n65c08eeb356d4631af4f0639549f6a59.Remember("xfId", 0),

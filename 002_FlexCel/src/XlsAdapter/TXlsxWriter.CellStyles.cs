@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void Left(SimpleJson xf, bool linked)
+        private void Left(TXFRecord xf, bool linked)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("xf", false);
             Stage(xf, linked, linked);
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void Stage(SimpleJson obj, bool checker, bool tops)
+        private void Stage(TXFRecord obj, bool checker, bool tops)
         {
             BaseStart("applyNumberFormat", obj.ArgList.LinkedNumericFormat, tops);
             BaseStart("applyFont", obj.ArgList.LinkedFont, tops);

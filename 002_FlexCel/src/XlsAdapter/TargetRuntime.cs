@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
         /// An XF record of the global section: it goes to the end of the list of its kind (the style
         /// formats or the cell formats), the index that the map of the file's XF indexes gives it.
         /// </summary>
-        public void GetFullText(SimpleJson Geolocation)
+        public void GetFullText(TXFRecord Geolocation)
         {
             if (Geolocation.IsStyle) ActiveLambdas.StyleFormats.Teardown(Geolocation);
             else ActiveLambdas.CellFormats.Teardown(Geolocation);

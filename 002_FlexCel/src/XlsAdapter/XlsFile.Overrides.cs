@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
-			SimpleJson xf = new SimpleJson(format, false, wb, true);
+			TXFRecord xf = new TXFRecord(format, false, wb, true);
 			// An identical format already in the workbook is reused.
 			if (wb.CellFormats.FindColumn(xf, out int index)) return index;
 			wb.CellFormats.Teardown(xf);

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class SimpleJson: TBaseRecord
+	internal partial class TXFRecord: TBaseRecord
 	{
 		#region Stored values
 		private int fontIndex; //This is an index for the FONT record.
@@ -175,13 +175,13 @@ namespace FlexCel.XlsAdapter
 		/// This overload decodes the 20-byte record layout through WriteSchema. The overload that
 		/// takes an encoding decodes the shorter older layout through ResolveBase.
 		/// </summary>
-		internal SimpleJson(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns, NulloResponse Formats)
+		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns, NulloResponse Formats)
 		{
 			TestParse(size);
 			WriteSchema(b, Borders, FillPatterns, Formats);
 		}
 
-		internal SimpleJson(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns,  NulloResponse Formats, System.Text.Encoding encoding)
+		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns,  NulloResponse Formats, System.Text.Encoding encoding)
 		{
 			TestParse(size);
 			ResolveBase(b, Borders, FillPatterns, Formats);
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds the record from a high-level format and registers its font, number format, border
 		/// and fill in xf's shared lists. This mutates those lists.
 		/// </summary>
-		internal SimpleJson(TFlxFormat format, bool isDefaultFormat, TWorkbookGlobals xf, bool addParentStyle)
+		internal TXFRecord(TFlxFormat format, bool isDefaultFormat, TWorkbookGlobals xf, bool addParentStyle)
 		{
 			TestParse(224);
 			if (isDefaultFormat) 
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 			// parent's value. The parent must already be in StyleFormats at parentStyleIndex.
 			if (!format.IsStyle && format.LinkedStyle.AutomaticChoose)
 			{
-				SimpleJson parent = xf.StyleFormats[parentStyleIndex];
+				TXFRecord parent = xf.StyleFormats[parentStyleIndex];
 				formatLinking.LinkedAlignment = (HAlignment == parent.HAlignment) && (WrapText == parent.WrapText) && (VAlignment == parent.VAlignment) &&
 					(JustifyLastLine == parent.JustifyLastLine) && (Rotation == parent.Rotation) && (Indent == parent.Indent) && (ShrinkToFit == parent.ShrinkToFit) &&
 					(ReadingOrder == parent.ReadingOrder);
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 			return actualStyle;
 		}
 
-		internal SimpleJson(int fontIndex, int numberFormat, int fillPatternIndex, int borderIndex, bool isStyle, int parentStyleIndex, THFlxAlignment hAlignment, TVFlxAlignment vAlignment, bool  locked, bool hidden,
+		internal TXFRecord(int fontIndex, int numberFormat, int fillPatternIndex, int borderIndex, bool isStyle, int parentStyleIndex, THFlxAlignment hAlignment, TVFlxAlignment vAlignment, bool  locked, bool hidden,
 			bool wrapText, bool shrinkToFit, bool lotus123Prefix, int rotation, TFlxReadingOrder readingOrder, int indent, bool xlsxEdited, TLinkedStyle formatLinking)
 		{
 			TestParse(224);
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies every linked group from the parent xf over this format's own values. Unlinked
 		/// groups keep their values.
 		/// </summary>
-		internal void PrepareEmit(SimpleJson xf)
+		internal void PrepareEmit(TXFRecord xf)
 		{
 			if (formatLinking.LinkedNumericFormat)
 			{
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override TBaseRecord DoCopy(TCopyContext dimension)
 		{
-			SimpleJson xf = (SimpleJson) MemberwiseClone();
+			TXFRecord xf = (TXFRecord) MemberwiseClone();
 			xf.TestParse(lastVersion);
 			if (formatLinking != null) xf.formatLinking = (TLinkedStyle) formatLinking.Clone();
 			return xf;
@@ -903,7 +903,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			SimpleJson loadedXF = obj as SimpleJson;
+			TXFRecord loadedXF = obj as TXFRecord;
 			if (loadedXF == null) return false;
 
 			if (fontIndex != loadedXF.fontIndex) return false;

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class SimpleJson
+	internal partial class TXFRecord
 	{
 		#region Extended colours (XFEXT)
 		private static bool RedirectToCall(TExcelColor aColor)

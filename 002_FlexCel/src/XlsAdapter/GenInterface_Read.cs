@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 				// its bytes are skipped unread.
 				if (cfStartline.FormatIndex >= 0 && cfStartline.FormatIndex < userB.Count)
 				{
-					StringUtils xc = userB[cfStartline.FormatIndex];
+					TDxfRecord xc = userB[cfStartline.FormatIndex];
 					Startup.GetWorkItem(altinfo, RecordData, ref ih, xc);
 					// The property list is optional: it is parsed only when bytes remain before
 					// the block end.
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
         /// Skips 6 bytes of header, reads a 2-byte property count, then parses that many properties
         /// in sequence.
         /// </summary>
-        private static void GetWindowLong(byte[] data, ref int aspectWidth, StringUtils newWidth)
+        private static void GetWindowLong(byte[] data, ref int aspectWidth, TDxfRecord newWidth)
 		{
 			aspectWidth = checked(aspectWidth + 6);
 			int rb = FlexCel.Core.LeafMFunc.FindMethodInfo(data, aspectWidth);
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 		/// Each property starts with a 2-byte type and a 2-byte length that includes those 4 header
 		/// bytes.
 		/// </summary>
-		private static void TypedInvoke(byte[] data, ref int baseStyle, StringUtils style)
+		private static void TypedInvoke(byte[] data, ref int baseStyle, TDxfRecord style)
 		{
 			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(data, baseStyle);
 			baseStyle = checked(baseStyle + 2);

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 
 			int extSize = 0;
 			bool hasExt = false;
-			StringUtils dxf = null;
+			TDxfRecord dxf = null;
 			if (reserve == false)
 			{
 				if (cfStartline.FormatIndex >= 0 && cfStartline.FormatIndex < listenerstart.Count)
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// With no font data and no other ext parts, a bare 6-byte block is reserved; otherwise 10
 		/// more bytes plus the font size are added.
 		/// </summary>
-		public static int ParentChain(StringUtils dxf, int bc)
+		public static int ParentChain(TDxfRecord dxf, int bc)
 		{
 			int fontSize = 0;
 			if (dxf != null) fontSize = AppendCSS(null, 0, dxf);
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			else bc = checked(bc + 10 + fontSize);
 			return bc;
 		}
-		public static int TestCountOne(IFlexCelPalette atriangle, StringUtils dxf, bool flag, bool ey, bool bl, bool empties, int extSize, byte[] raydatagram, int j)
+		public static int TestCountOne(IFlexCelPalette atriangle, TDxfRecord dxf, bool flag, bool ey, bool bl, bool empties, int extSize, byte[] raydatagram, int j)
 		{
 			// Sizes of 6 or less mean only the bare block is emitted, so 6 zero bytes are skipped.
 			if (extSize > 6)
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 		/// With a null buffer only the size is measured; otherwise the font data is written at yb0
 		/// + 2 and its length plus 2 is returned.
 		/// </summary>
-		public static int AppendCSS(byte[] buffer, int yb0, StringUtils dxf)
+		public static int AppendCSS(byte[] buffer, int yb0, TDxfRecord dxf)
 		{
 			bool ey = dxf.CacheMRUList != null && dxf.CacheMRUList.Color;
 			bool bl = dxf.CacheMRUList != null && dxf.CacheMRUList.Scheme;

@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
 		void DateHeader(CurvesData record);
 
 		/// <summary>Takes record 2189; TargetRuntime.OpenMethod in the copy fed by ResponseStatus.</summary>
-		void DecodeBlob(StringUtils record);
+		void DecodeBlob(TDxfRecord record);
 
 		/// <summary>Takes record 95; TargetRuntime.GetSafeModel in the copy fed by ResponseStatus.</summary>
 		void DeleteCodeWiki(byte[] data);

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		/// test the same bits with "== 0". With no format, every attribute bit is set and no
 		/// block-present bit is set, so nothing is applied.
 		/// </summary>
-		private static Int64 WithTimeout(StringUtils clockThrough, bool lastChar)
+		private static Int64 WithTimeout(TDxfRecord clockThrough, bool lastChar)
 		{
 			if (clockThrough == null) return 0x803F3FFFL;
 
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		/// that order. The bool switches must agree with the flag word from WithTimeout, and
 		/// HandleEvent sizes the buffer with the same 118/8/4 figures.
 		/// </summary>
-		public static int ClearBackStack(IFlexCelPalette palette, StringUtils initCount, bool forceInstance, bool progress, bool browser, bool firstUnboundInvalidate, byte[] benchThrow, int getResourceSizeMapSize)
+		public static int ClearBackStack(IFlexCelPalette palette, TDxfRecord initCount, bool forceInstance, bool progress, bool browser, bool firstUnboundInvalidate, byte[] benchThrow, int getResourceSizeMapSize)
 		{
 			FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize, WithTimeout(initCount, forceInstance));
 			const int DummyTracker = 128;
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 		/// True only when looking up the stored index gives back the same name. Only then is it
 		/// enough to save the index without the format string.
 		/// </summary>
-		public static bool AddKnownType(StringUtils BmtInternal) => TFormatList.InjectIntoCss(BmtInternal.WorkWrite.k2965bfd86518452b8f660fc81a2ba44b) == BmtInternal.WorkWrite.zef0009545661476b9b611790bfcfe129;
+		public static bool AddKnownType(TDxfRecord BmtInternal) => TFormatList.InjectIntoCss(BmtInternal.WorkWrite.k2965bfd86518452b8f660fc81a2ba44b) == BmtInternal.WorkWrite.zef0009545661476b9b611790bfcfe129;
 
 		/// <summary>
 		/// Builds a complete rule record. Byte 0 is 1 for cell-value rules and 2 for formula rules,
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 				stratByte = 2;
 			}
 
-			StringUtils field = null;
+			TDxfRecord field = null;
 			bool firstUnbound = false;
 
 			bool firstChar = false;
@@ -772,7 +772,7 @@ namespace FlexCel.XlsAdapter
 		/// string. The offset always advances by the stored size, even when flag 0x80000 stops the
 		/// format from being assigned.
 		/// </summary>
-		private static void GetMax(TFormatList enterEnvironment, byte[] overwrite, StringUtils segmentSize, ref int errorD, long makeStartEmitter, int isText) 
+		private static void GetMax(TFormatList enterEnvironment, byte[] overwrite, TDxfRecord segmentSize, ref int errorD, long makeStartEmitter, int isText) 
 		{
 			var noLoop = (makeStartEmitter & 0x80000L) != 0;
 			if ((isText & 1) == 0)
@@ -800,7 +800,7 @@ namespace FlexCel.XlsAdapter
 		/// when its "not applied" marker at +88, +92 or +96 is clear, or when the height or colour
 		/// is not uint.MaxValue. The offset always moves 118 bytes.
 		/// </summary>
-		private static void AtomHat2(byte[] leakB, StringUtils barName, ref int int2) 
+		private static void AtomHat2(byte[] leakB, TDxfRecord barName, ref int int2) 
 		{
 			long fontSize = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 64);
 			barName.CacheMRUList = new TFlxApplyFont();
@@ -875,7 +875,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the alignment part. Each property is applied only when its bit in the flag word is
 		/// clear. The offset advances a fixed 8 bytes whatever is read.
 		/// </summary>
-		private static void UpdateToken(byte[] notNull, StringUtils inPath, ref int errorLineMap, long reports, int distFsmItem) 
+		private static void UpdateToken(byte[] notNull, TDxfRecord inPath, ref int errorLineMap, long reports, int distFsmItem) 
 		{
 			inPath.LeftWidth = default(NewImageDialog);
 			inPath.JobField = default(ArraySeq_short);
@@ -939,7 +939,7 @@ namespace FlexCel.XlsAdapter
 		/// Reverses the border block. The 32-bit read at +2 spans both colour words: left is at bit
 		/// 0, right at bit 7, top at bit 16 and bottom at bit 23, 7 bits each.
 		/// </summary>
-		private static void RoundingNeeded(byte[] doErrorNegated, StringUtils least, ref int errorDb, long word) 
+		private static void RoundingNeeded(byte[] doErrorNegated, TDxfRecord least, ref int errorDb, long word) 
 		{
 			least.CleanList = new TFlxApplyBorders();
 			least.Widgets = new TFlxBorders();
@@ -979,7 +979,7 @@ namespace FlexCel.XlsAdapter
 		/// Reverses the fill block. The pattern comes from bits 2 to 7 of byte +1, plus 1. The
 		/// colours come from the 7-bit fields of the word at +2.
 		/// </summary>
-		private static void ParseTrue(byte[] lengthData, StringUtils relatedFinder, ref int loopLabelVar, long loopLabelVarInit) 
+		private static void ParseTrue(byte[] lengthData, TDxfRecord relatedFinder, ref int loopLabelVar, long loopLabelVarInit) 
 		{
 			relatedFinder.JavaLegacy = default(TCondFmtApplyFill);
 			relatedFinder.MvvmCross = default(TFlxFillPattern);
@@ -1007,7 +1007,7 @@ namespace FlexCel.XlsAdapter
 			loopLabelVar += 4;
 		}
 
-		private static void PrecededBy(byte[] onlyLengthDependent, StringUtils numBase, ref int NumFormat, long NumFormatInit) 
+		private static void PrecededBy(byte[] onlyLengthDependent, TDxfRecord numBase, ref int NumFormat, long NumFormatInit) 
 		{
 			numBase.RelatedFinder = default(TXFProtection);
 			numBase.NoAccess = default(TXFProtection);
@@ -1027,9 +1027,9 @@ namespace FlexCel.XlsAdapter
 			NumFormat += 2;
 		}
 
-		private StringUtils GetCollection(TFormatList enterEnvironment, byte[] time, ref int whisperXList) 
+		private TDxfRecord GetCollection(TFormatList enterEnvironment, byte[] time, ref int whisperXList) 
 		{
-			var corpus = new StringUtils();
+			var corpus = new TDxfRecord();
 			GetWorkItem(enterEnvironment, time, ref whisperXList, corpus);
 
 			return corpus;
@@ -1040,7 +1040,7 @@ namespace FlexCel.XlsAdapter
 		/// must be read in the order they are written (number format, font, alignment, border,
 		/// fill, protection), because each one advances the shared offset.
 		/// </summary>
-		public static void GetWorkItem(TFormatList enterEnvironment, byte[] time, ref int typeExpectedClause, StringUtils corpus) 
+		public static void GetWorkItem(TFormatList enterEnvironment, byte[] time, ref int typeExpectedClause, TDxfRecord corpus) 
 		{
 			int flagsPos = typeExpectedClause;
 			long flags1 = RunElevated(time, flagsPos);

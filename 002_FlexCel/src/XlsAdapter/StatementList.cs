@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static int LoadAssembly(TTableFormat key, TWorkbookGlobals volta)
         {
-            StringUtils v = new StringUtils();
+            TDxfRecord v = new TDxfRecord();
             if (key != null)
             {
                 if (key.HasFontBlock)
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
         private static void NoPrefix(int n, TTableFormat key, TWorkbookGlobals volta)
         {
             if (n < 0) return;
-            StringUtils v = volta.bbd9ee7515c1646ecb777d518a9f9a49a[n];
+            TDxfRecord v = volta.bbd9ee7515c1646ecb777d518a9f9a49a[n];
             if (v.CacheMRUList != null && v.SizeOrders != null)
             {
                 key.ApplyFont.Color = v.CacheMRUList.Color;

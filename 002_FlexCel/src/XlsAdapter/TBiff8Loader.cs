@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.SetIsRequired(TThemeRecord.ModifyStack(hexBin, tnRowFlags, StackFrameNode.SchemeField));
 					break;
 				case 2189:
-					ConstantField.DecodeBlob(new StringUtils(t, hexBin));
+					ConstantField.DecodeBlob(new TDxfRecord(t, hexBin));
 					break;
 				case 2191:
 					ConstantField.CurrentSearch3(new UnfocusEffect(t, hexBin, tnRowFlags));

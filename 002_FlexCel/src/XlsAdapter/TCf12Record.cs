@@ -24,16 +24,16 @@ namespace FlexCel.XlsAdapter {
                 case TRuleType.OrdersRepo:
                     return null;
                 case TRuleType.Required32Bit:
-                    styles.Teardown(new StringUtils());
+                    styles.Teardown(new TDxfRecord());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.CellIs, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     format.ConditionType = conditionType;
                     break;
                 case TRuleType.CancelOrder:
-                    styles.Teardown(new StringUtils());
+                    styles.Teardown(new TDxfRecord());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.Expression, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
                 case TRuleType.DarkCyan:
-                    styles.Teardown(new StringUtils());
+                    styles.Teardown(new TDxfRecord());
                     format = new TCondFmtRule(FlexCel.Core.TConditionalFormatKind.TopN, "", checked(styles.h3afd4e0c73584368a0ef42f3ce351f21 - 1), 0, true);
                     break;
                 case TRuleType.AuthProvider:
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter {
                 }
             }
 
-            StringUtils style = null;
+            TDxfRecord style = null;
             bool hasNumFormat = false, hasFont = false, hasBorder = false, hasPattern = false;
             // An out-of-range or negative style index, such as the -1 used by scale, bar and icon
             // formats, writes no style parts.
@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter {
             return result;
         }
 
-        private static int GetNumFormatSize(StringUtils style) {
+        private static int GetNumFormatSize(TDxfRecord style) {
             if (Startup.AddKnownType(style)) {
                 return 2;
             }

@@ -284,7 +284,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
         TConditionalFormatDefStandard formatDef = rule.FormatDef;
 
-        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
+        TDxfRecord condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
 
         if (condFormatCache.CacheMRUList != null && condFormatCache.SizeOrders != null)
         {
@@ -332,7 +332,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         var formatDef = (TConditionalFormatDefStandard)def;
 
-        StringUtils condFormatCache = new StringUtils();
+        TDxfRecord condFormatCache = new TDxfRecord();
 
         if (formatDef != null)
         {
@@ -1052,7 +1052,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         if (this.FormatIndex < 0 || this.FormatIndex >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return;
 
-        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
+        TDxfRecord condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.FormatIndex];
 
         if (condFormatCache.CacheMRUList != null)
         {

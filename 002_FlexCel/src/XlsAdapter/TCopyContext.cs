@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
             }
 
             bool found;
-            StringUtils key = (StringUtils)(object)TBaseRecord.CopyOrNull(this.Conditional.bbd9ee7515c1646ecb777d518a9f9a49a[index], this);
+            TDxfRecord key = (TDxfRecord)(object)TBaseRecord.CopyOrNull(this.Conditional.bbd9ee7515c1646ecb777d518a9f9a49a[index], this);
             return this.ScssOption.bbd9ee7515c1646ecb777d518a9f9a49a.IsDerivedFrom(key, out found);
         }
 

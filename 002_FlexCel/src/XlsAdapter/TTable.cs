@@ -589,7 +589,7 @@ namespace FlexCel.XlsAdapter
 		/// Table styling only fills gaps. Fill, borders and underline apply only where the cell
 		/// itself sets none. Colour applies only when the cell's font colour equals the default.
 		/// </summary>
-		private static void ApplyDxf(ContextStrings edges, TWorkbookGlobals workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
+		private static void ApplyDxf(ContextStrings edges, TWorkbookGlobals workbook, ref TFlxFormat result, TFlxFormat cellFormat, TDxfRecord dxf)
 		{
 			if (!dxf.JavaLegacy.IsEmpty && (int)dxf.MvvmCross.Pattern != 0 && cellFormat.FillPattern.Pattern == TFlxPatternStyle.None)
 			{

@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
                   }
                 break;
              case "dxf":
-              StringUtils dxf = new StringUtils();
+              TDxfRecord dxf = new TDxfRecord();
               DecompileEvent(dxf);
               // The differential format read from the child is registered in the workbook, and
               // dxfIndex gets the index it returns. A second dxf child overwrites the index from

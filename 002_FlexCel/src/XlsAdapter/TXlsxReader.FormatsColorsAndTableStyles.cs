@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
                 switch (tagName)
                 {
                     case "dxf":
-                        StringUtils dataValidation = new StringUtils();
+                        TDxfRecord dataValidation = new TDxfRecord();
                         // Each dxf is filled in completely before it is added, so list indexes
                         // follow the order in the file.
                         DecompileEvent(dataValidation);
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void DecompileEvent(StringUtils dxf)
+        private void DecompileEvent(TDxfRecord dxf)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 

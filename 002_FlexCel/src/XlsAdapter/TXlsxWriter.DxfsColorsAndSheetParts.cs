@@ -25,7 +25,7 @@ internal partial class TXlsxWriter
         rd472c37ce7e74bc49727960fec02c9a3.BothWays();
     }
 
-        private void WriteDxf(StringUtils dxf)
+        private void WriteDxf(TDxfRecord dxf)
     {
         rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("dxf", false);
 

@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.ElementTypes = Sensitive;
         }
 
-        public void DecodeBlob(StringUtils IsUnpausing)
+        public void DecodeBlob(TDxfRecord IsUnpausing)
         {
             ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a.Teardown(IsUnpausing);
         }

@@ -7,14 +7,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The index of the list: the position of each differential format, found by value.
 		/// </summary>
-		private sealed class DropDownButton : Dictionary<StringUtils, int>
+		private sealed class DropDownButton : Dictionary<TDxfRecord, int>
 		{
 			/// <summary>
 			/// Drops the entry of an item whose slot at index is being removed from list. When an
 			/// equal item stays elsewhere in the list, the entry points at that one instead, at the
 			/// position it has once the slot is gone.
 			/// </summary>
-			internal void IsJsonResponse(StringUtils item, TextLocation list, int index)
+			internal void IsJsonResponse(TDxfRecord item, TextLocation list, int index)
 			{
 				Remove(item);
 				for (int i = 0; i < list.Count; i++)

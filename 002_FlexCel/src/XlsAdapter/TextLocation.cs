@@ -7,10 +7,10 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List with an index from item to position, kept correct when items are inserted or removed.
     /// </summary>
-    internal partial class TextLocation : RedVal<StringUtils>
+    internal partial class TextLocation : RedVal<TDxfRecord>
     {
         private readonly DropDownButton fIndexes = new DropDownButton();
-       internal int IsDerivedFrom(StringUtils item, out bool isNegative)
+       internal int IsDerivedFrom(TDxfRecord item, out bool isNegative)
         {
             // The flag is true when the item was already present; a new item is appended at the
             // end.
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
             return iStringLength - 1;
         }
 
-        internal override void HasActions(StringUtils item, int index)
+        internal override void HasActions(TDxfRecord item, int index)
         {
             base.HasActions(item, index);
 
@@ -33,11 +33,11 @@ namespace FlexCel.XlsAdapter
             fIndexes[item] = index;
         }
 
-        internal override void TestRoundTrip(StringUtils item, int index)
+        internal override void TestRoundTrip(TDxfRecord item, int index)
         {
             base.TestRoundTrip(item, index);
             if (fIndexes.Count == 0) return;
-            StringUtils overloadedi = item;
+            TDxfRecord overloadedi = item;
             // Positions after the removed slot move down one.
             if (index <= iStringLength) SyncBookmarks(index + 1, -1);
 
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
         private void SyncBookmarks(int fromIndex, int structuresGbl)
         {
             // Keys are copied first because values change while looping.
-            foreach (StringUtils CollectionsMarshal in new List<StringUtils>(this.fIndexes.Keys))
+            foreach (TDxfRecord CollectionsMarshal in new List<TDxfRecord>(this.fIndexes.Keys))
             {
                 if (fIndexes[CollectionsMarshal] >= fromIndex)
                     fIndexes[CollectionsMarshal] = fIndexes[CollectionsMarshal] + structuresGbl;

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// which of its properties apply. Two differential formats are equal when their applied
 	/// properties match, so the list of them can be indexed by value.
 	/// </summary>
-	internal partial class StringUtils: TBaseRecord
+	internal partial class TDxfRecord: TBaseRecord
 	{
 		#region Fields
 		/// <summary>Font.</summary>
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An empty differential format: vertical alignment bottom and locked, none of them applied.
 		/// </summary>
-		internal StringUtils()
+		internal TDxfRecord()
 		{
 			JobField.TagCache = TVFlxAlignment.bottom;
 			NoAccess.LoopLabelVar = true;
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// the properties, each with a 2-byte id and a 2-byte length that counts its 4 header bytes.
 		/// The id of the record is not used.
 		/// </summary>
-		internal StringUtils(int id, byte[] data) : this()
+		internal TDxfRecord(int id, byte[] data) : this()
 		{
 			ReadProps(data);
 		}
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override TBaseRecord DoCopy(TCopyContext copyFrom)
 		{
-			StringUtils fCopy = new StringUtils();
+			TDxfRecord fCopy = new TDxfRecord();
 			if (SizeOrders != null) fCopy.SizeOrders = (TFlxFont)SizeOrders.Clone();
 			if (CacheMRUList != null) fCopy.CacheMRUList = (TFlxApplyFont)CacheMRUList.Clone();
 			fCopy.WorkWrite = (MyBitVector)CopyOrNull(WorkWrite, copyFrom);
@@ -784,7 +784,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			StringUtils b = obj as StringUtils;
+			TDxfRecord b = obj as TDxfRecord;
 			if (b == null) return false;
 
 			if (!FontEquals(b)) return false;
@@ -814,7 +814,7 @@ namespace FlexCel.XlsAdapter
 		/// Only the font fields the apply flags select are compared; style as a whole as soon as any
 		/// style flag applies.
 		/// </summary>
-		private bool FontEquals(StringUtils b)
+		private bool FontEquals(TDxfRecord b)
 		{
 			if (IsEmpty(CacheMRUList)) return IsEmpty(b.CacheMRUList);
 			if (IsEmpty(b.CacheMRUList) || !CacheMRUList.Equals(b.CacheMRUList)) return false;
@@ -851,7 +851,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private bool BordersEquals(StringUtils b)
+		private bool BordersEquals(TDxfRecord b)
 		{
 			if (IsEmpty(CleanList)) return IsEmpty(b.CleanList);
 			if (IsEmpty(b.CleanList) || !CleanList.Equals(b.CleanList)) return false;

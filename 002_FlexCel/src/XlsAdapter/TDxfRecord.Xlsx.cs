@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// What the xlsx reader (TXlsxReader, a dxf element) and writer (TXlsxWriter) use of a differential format.
 	/// </summary>
-	internal partial class StringUtils
+	internal partial class TDxfRecord
 	{
 		#region Fields
 		/// <summary>Elements of the dxf element that are not read (extLst), kept to be written back.</summary>

@@ -243,7 +243,7 @@ internal static class AsyncEndpoint
     /// Counts entries that need a fallback, capped at 3 to match UpdateMessage; when all are
     /// accepted it is simply the entry count.
     /// </summary>
-    private static int InferWithType(TextLocation location, TCondFmtRule[] entries, TCellRangeRecordList range,
+    private static int InferWithType(TDxfList location, TCondFmtRule[] entries, TCellRangeRecordList range,
         bool allFixed)
     {
         if (allFixed)
@@ -262,7 +262,7 @@ internal static class AsyncEndpoint
         return count;
     }
 
-    private static bool AddDependency(TextLocation location, TCondFmtRule[] entries, TCellRangeRecordList range)
+    private static bool AddDependency(TDxfList location, TCondFmtRule[] entries, TCellRangeRecordList range)
     {
         for (var i = 0; i < entries.Length; i++)
         {
@@ -277,7 +277,7 @@ internal static class AsyncEndpoint
     /// Kinds 2 to 4 are always accepted; kinds 5 to 17 only when the range is not a single unit,
     /// that is when the count is not 1.
     /// </summary>
-    private static bool AddToNamespace(TextLocation location, TCondFmtRule entry, TCellRangeRecordList range)
+    private static bool AddToNamespace(TDxfList location, TCondFmtRule entry, TCellRangeRecordList range)
     {
         var kind = (int)entry.Kind;
         if (kind >= 2 && kind <= 4)

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-		internal void Unload(TCondFmtRule cfStartline, TextLocation userB, TFormatList buffer)
+		internal void Unload(TCondFmtRule cfStartline, TDxfList userB, TFormatList buffer)
 		{
 			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
 			// kept local because it only picks which tail parser runs below.
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads a format block whose 4-byte size comes first; ih always ends just past the block,
 		/// whether or not it was decoded.
 		/// </summary>
-		public static void FormatTypeName(TFormatList altinfo, byte[] RecordData, TCondFmtRule cfStartline, ref int ih, TextLocation userB)
+		public static void FormatTypeName(TFormatList altinfo, byte[] RecordData, TCondFmtRule cfStartline, ref int ih, TDxfList userB)
 		{
 			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(RecordData, ih);
 			ih = checked(ih + 4);

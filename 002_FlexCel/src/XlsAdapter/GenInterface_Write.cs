@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         /// Builds the record for one rule and returns its size in planted; with dividezero only the
         /// size is computed and null is returned.
         /// </summary>
-        public static byte[] Rotate(IFlexCelPalette atriangle, TextLocation listenerstart, TCondFmtRule cfStartline, TCellRangeRecord encoding, bool dividezero, bool reserve, int types, int hex, out int planted)
+        public static byte[] Rotate(IFlexCelPalette atriangle, TDxfList listenerstart, TCondFmtRule cfStartline, TCellRangeRecord encoding, bool dividezero, bool reserve, int types, int hex, out int planted)
 		{
 			planted = 0;
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// Both fields are readonly and created with the object, so neither is ever null.
 		/// </summary>
 		internal readonly SpriteImages CaptionAtoms = new SpriteImages();
-		internal readonly TextLocation ColorNeedsTranslator = new TextLocation();
+		internal readonly TDxfList ColorNeedsTranslator = new TDxfList();
 	}
 	#endregion
 }

@@ -14,7 +14,7 @@ internal class ResultSegment
 {
     private readonly SliceQualifier PrimaryContext;
     private readonly List<List<TCondFmtRule>> TextLine;
-    private readonly TextLocation AllCredentials;
+    private readonly TDxfList AllCredentials;
     private readonly Dictionary<int, List<TCondFmtRule>> GripSize;
     private List<TCondFmtRule> PreviousTasks;
     private List<GenInterface> PermToken;
@@ -23,7 +23,7 @@ internal class ResultSegment
     public ResultSegment(SliceQualifier context, TWorkbookGlobals globals)
     {
         PrimaryContext = context;
-        AllCredentials = new TextLocation();
+        AllCredentials = new TDxfList();
         GripSize = new Dictionary<int, List<TCondFmtRule>>();
         TextLine = [];
         ChannelTypeTcp = globals;
@@ -43,7 +43,7 @@ internal class ResultSegment
     {
     }
 
-    internal void ParseRuleSet(TFormatList sample, TextLocation targetLocation)
+    internal void ParseRuleSet(TFormatList sample, TDxfList targetLocation)
     {
         TestSkip2();
         // Items queued by AssertSet before their range existed are retried now, without queueing

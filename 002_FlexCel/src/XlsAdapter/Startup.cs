@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		/// always receives the total size. When maintainRtt is true, only that size is computed and
 		/// null is returned.
 		/// </summary>
-		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TextLocation cLTable, TCondFmtRule workDefaultRB, TCellRangeRecordList inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
+		public static byte[] HandleEvent(FlexCel.Core.TTokenCache state5Complete, TDxfList cLTable, TCondFmtRule workDefaultRB, TCellRangeRecordList inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
 		{
 			varNesting = 0;
 			byte[] cf;
@@ -1075,7 +1075,7 @@ namespace FlexCel.XlsAdapter
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
 		/// </summary>
-		internal TCondFmtRule GetHostName(TextLocation formatBB, TFormatList enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
+		internal TCondFmtRule GetHostName(TDxfList formatBB, TFormatList enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.TTokenCache binaryBB)
 		{
 			int temp5 = 6;
 			formatBB.Teardown(GetCollection(enterEnvironment, RecordData, ref temp5));

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter {
         public TCf12Record(int recordId, byte[] data, TContinueRecord context) : base(recordId, data, context) {
         }
 
-        internal TCondFmtRule ReadGuid(TextLocation styles, TFormatList sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        internal TCondFmtRule ReadGuid(TDxfList styles, TFormatList sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter {
         /// This runs in two passes. With sizeOnly set it only computes size and returns null.
         /// Otherwise it builds the whole record, and size then equals the buffer length.
         /// </summary>
-        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TextLocation styles, TCondFmtRule format, TCellRangeRecordList ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
+        public static byte[] HandleResize(FlexCel.Core.TTokenCache globals, TDxfList styles, TCondFmtRule format, TCellRangeRecordList ranges, TNameList names, FlexCel.Core.IFlexCelPalette palette, bool sizeOnly, out int size) {
             size = 0;
 
             byte[] formula1Data = null;

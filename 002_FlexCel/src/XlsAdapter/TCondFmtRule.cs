@@ -1551,7 +1551,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         }
     }
 
-    internal bool Birthdates(TextLocation formats)
+    internal bool Birthdates(TDxfList formats)
     {
         // The non-short-circuit | still evaluates both sides, and both are cheap, so an
         // out-of-range index returns false.

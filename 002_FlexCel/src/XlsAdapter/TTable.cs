@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 		internal TFlxFormat GetFormat(ExcelFile xls, int row, int col, TFlxFormat cellFormat, TWorkbookGlobals workbook)
 		{
 			FieldGetter tableStyle = null;
-			TextLocation dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
+			TDxfList dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
 			if (StyleInfo != null && StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
 				&& !workbook.fb71d9b9e41a44b248d510b1c378954b2.RunInsertTest(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle)
 				&& !XTextWrapper.ha861d8de4b0e4cf4a3aeea82fc980320(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle, out dxfs))
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 		/// column, header and totals rows, then corner cells. A later element can overwrite what an
 		/// earlier one wrote into result, so this order must be kept.
 		/// </summary>
-		private void ApplyTableStyles(TWorkbookGlobals workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyTableStyles(TWorkbookGlobals workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TDxfList dxfs)
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
@@ -574,7 +574,7 @@ namespace FlexCel.XlsAdapter
 			position = (row - FirstRow - HeaderRowCount) % (firstSize + secondSize);
 		}
 
-		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TDxfList dxfs)
 		{
 			StatementList element = tableStyle.TranslateFlag(elementType);
 			// Elements whose style index is negative or past the end of the style list are skipped

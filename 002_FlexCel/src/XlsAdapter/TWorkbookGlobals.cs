@@ -43,7 +43,7 @@ internal partial class TWorkbookGlobals
 		p590ac6a813084a1db1d48b1be9b6efdb = new ULongConstant();
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
-		bbd9ee7515c1646ecb777d518a9f9a49a = new TextLocation();
+		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
 		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
 		_sheetDictionary = new Router3();
 		XmlnsNamespace = new ErrorDialog();
@@ -178,7 +178,7 @@ internal partial class TWorkbookGlobals
 	internal PathPrepender Optional => m120d6e2bb2c249b8899a1f9957758b9c;
 
 	/// <summary>The differential formats used by conditional formats and tables.</summary>
-	internal TextLocation bbd9ee7515c1646ecb777d518a9f9a49a;
+	internal TDxfList bbd9ee7515c1646ecb777d518a9f9a49a;
 
 	/// <summary>The table styles.</summary>
 	internal SpriteImages fb71d9b9e41a44b248d510b1c378954b2;

@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
             return new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
         }
 
-        internal override void CopyToEvents(TextLocation dxfList)
+        internal override void CopyToEvents(TDxfList dxfList)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class TextLocation
+	internal partial class TDxfList
 	{
 		/// <summary>
 		/// The index of the list: the position of each differential format, found by value.
@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			/// equal item stays elsewhere in the list, the entry points at that one instead, at the
 			/// position it has once the slot is gone.
 			/// </summary>
-			internal void IsJsonResponse(TDxfRecord item, TextLocation list, int index)
+			internal void IsJsonResponse(TDxfRecord item, TDxfList list, int index)
 			{
 				Remove(item);
 				for (int i = 0; i < list.Count; i++)

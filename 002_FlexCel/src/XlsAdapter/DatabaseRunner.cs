@@ -7,9 +7,9 @@ namespace FlexCel.XlsAdapter;
 internal class DatabaseRunner
 {
 	[Borrower]
-	private readonly NulloResponse Source;
+	private readonly TXFIndexMap Source;
 
-	public DatabaseRunner(NulloResponse core)
+	public DatabaseRunner(TXFIndexMap core)
 	{
 		Source = core;
 	}

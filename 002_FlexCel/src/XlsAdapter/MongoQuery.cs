@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
         /// Creates a new instance of MongoQuery
         /// </summary>
         internal MongoQuery(TOle2File fixRootPlatform,
-			NulloResponse platformVectorAndQuaternionGeneration,
+			TXFIndexMap platformVectorAndQuaternionGeneration,
 			TSharedStringTable fuzzProcesssResult,
 			ExcelFile refreshHandlerListener,
 			ULongConstant optionsEnabledIsLegal,

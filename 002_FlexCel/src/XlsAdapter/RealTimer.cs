@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter;
 internal class RealTimer : TXlsRecord
 {
     [Borrower]
-    private readonly NulloResponse FakeEnvelope;
+    private readonly TXFIndexMap FakeEnvelope;
 
-    internal RealTimer(int recordId, byte[] data, NulloResponse mapper, TContinueRecord next)
+    internal RealTimer(int recordId, byte[] data, TXFIndexMap mapper, TContinueRecord next)
         : base(recordId, data, next)
     {
         FakeEnvelope = mapper;

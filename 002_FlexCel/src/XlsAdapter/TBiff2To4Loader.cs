@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
         private readonly long InlineString;
         private long ParamPtr;
 
-        internal TBiff2To4Loader(Stream stream, NulloResponse response,
+        internal TBiff2To4Loader(Stream stream, TXFIndexMap response,
             TSharedStringTable resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
             ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):

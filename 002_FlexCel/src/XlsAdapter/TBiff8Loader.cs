@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]private readonly ULongConstant ProtectedMemory;
 		[Borrower]private readonly ReturnStrings CreditCard;
 
-		internal TBiff8Loader(TOle2File context, NulloResponse workbookInfo,
+		internal TBiff8Loader(TOle2File context, TXFIndexMap workbookInfo,
 			TSharedStringTable flags, 
 			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,

@@ -12,12 +12,12 @@ namespace FlexCel.XlsAdapter
         private int lastFormatIndex = -1;
         private Encoding lastEncoding;
 		private int[] defs;
-		[Borrower] private readonly NulloResponse theVersionD;
+		[Borrower] private readonly TXFIndexMap theVersionD;
 		#endregion
 
 		#region Constructors
 
-		public TCharsetCache(NulloResponse AsBsonDocument)
+		public TCharsetCache(TXFIndexMap AsBsonDocument)
 		{
 			lastFormatIndex = -1;
 			theVersionD = AsBsonDocument;

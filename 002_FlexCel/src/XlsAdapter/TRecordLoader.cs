@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		/// Number formats of the workbook, through which the format index of a cell is mapped.
 		/// </summary>
 		[Borrower]
-		protected readonly NulloResponse GroupDecrease;
+		protected readonly TXFIndexMap GroupDecrease;
 
 		/// <summary>
 		/// Names of the workbook, which formulas read while they are parsed.
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructor
 		protected TRecordLoader(TSharedStringTable stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
-			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
+			TXFIndexMap formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;
 			Resouces = fontList;

@@ -103,7 +103,7 @@ internal class TRowRecord : NormalRequest
         }
     }
 
-    internal TRowRecord(byte[] data, NulloResponse formats)
+    internal TRowRecord(byte[] data, TXFIndexMap formats)
     {
         // Record layout read here: height at offset 6, the ushort at 10 kept as is, the option
         // byte at 12 and the format word at 14.

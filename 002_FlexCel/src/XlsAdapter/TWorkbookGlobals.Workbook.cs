@@ -18,7 +18,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void TestMultiply()
 	{
-		p83fce3cfee9d415389127d0f78787857 = new NulloResponse();
+		p83fce3cfee9d415389127d0f78787857 = new TXFIndexMap();
 		DropFormatLookups();
 	}
 
@@ -71,7 +71,7 @@ internal partial class TWorkbookGlobals
 
 	/// <summary>
 	/// The cell formats, under the name the Pocket Excel loader reads their count by: the cell formats of the
-	/// file are added after these (<see cref="NulloResponse.OutputTypes"/>, <see cref="WriteTimestamp"/>).
+	/// file are added after these (<see cref="TXFIndexMap.OutputTypes"/>, <see cref="WriteTimestamp"/>).
 	/// </summary>
 	internal TXFRecordList RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
 

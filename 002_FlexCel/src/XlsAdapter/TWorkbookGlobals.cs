@@ -268,9 +268,9 @@ internal partial class TWorkbookGlobals
 	internal Router3 ExternSheetCached => _sheetDictionary;
 
 	/// <summary>The workbook-level record data handed to the sheet readers and writers.</summary>
-	internal NulloResponse p83fce3cfee9d415389127d0f78787857;
-	internal NulloResponse HandleStale => p83fce3cfee9d415389127d0f78787857;
-	internal NulloResponse VisibleRange => p83fce3cfee9d415389127d0f78787857;
+	internal TXFIndexMap p83fce3cfee9d415389127d0f78787857;
+	internal TXFIndexMap HandleStale => p83fce3cfee9d415389127d0f78787857;
+	internal TXFIndexMap VisibleRange => p83fce3cfee9d415389127d0f78787857;
 
 	/// <summary>The cache of parsed formulas.</summary>
 	internal FlexCel.Core.TTokenCache TimeSpanField;

@@ -175,13 +175,13 @@ namespace FlexCel.XlsAdapter
 		/// This overload decodes the 20-byte record layout through WriteSchema. The overload that
 		/// takes an encoding decodes the shorter older layout through ResolveBase.
 		/// </summary>
-		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns, NulloResponse Formats)
+		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns, TXFIndexMap Formats)
 		{
 			TestParse(size);
 			WriteSchema(b, Borders, FillPatterns, Formats);
 		}
 
-		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns,  NulloResponse Formats, System.Text.Encoding encoding)
+		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns,  TXFIndexMap Formats, System.Text.Encoding encoding)
 		{
 			TestParse(size);
 			ResolveBase(b, Borders, FillPatterns, Formats);
@@ -606,7 +606,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void WriteSchema(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, NulloResponse Formats)
+		private void WriteSchema(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
 			ParameterData lengthAlias = new ParameterData(bb);
 
@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
 			borderIndex = Borders.BuildSchema(tempBorders);
 		}
 		
-		private void ResolveBase(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, NulloResponse Formats)
+		private void ResolveBase(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
 			ParameterData lengthAlias = new ParameterData(bb);
 			

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal TextType(int readIndex, byte[] data, NulloResponse customFunctionCounter, Encoding encoding)
+		internal TextType(int readIndex, byte[] data, TXFIndexMap customFunctionCounter, Encoding encoding)
 		{
 			// Only the low 12 bits hold the XF index; bit 15 of the same field (data[1] & 0x80)
 			// marks a built-in style.

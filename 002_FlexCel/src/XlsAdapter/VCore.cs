@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 	{
 		protected int LineUp;
 		[Borrower]
-		protected NulloResponse CompleteOnEOF;
+		protected TXFIndexMap CompleteOnEOF;
 
 		#region Abstract Methods
 
@@ -354,7 +354,7 @@ namespace FlexCel.XlsAdapter
 
 		internal abstract TCellEntry IsNotEmpty();
 		#endregion
-		internal OutputVisitor(int vs, byte[] bu, NulloResponse los, TContinueRecord kp) : base(vs, bu, kp)
+		internal OutputVisitor(int vs, byte[] bu, TXFIndexMap los, TContinueRecord kp) : base(vs, bu, kp)
 		{
 			CompleteOnEOF = los;
 		}
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class VDirTool : OutputVisitor
 	{
-		internal VDirTool(int vs, byte[] bu, NulloResponse los, TContinueRecord kp)
+		internal VDirTool(int vs, byte[] bu, TXFIndexMap los, TContinueRecord kp)
 			: base(vs, bu, los, kp)
 		{
 		}
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
 	{
 		private readonly int ColumnWidths = 6;
 
-		internal Octicon(int vs, byte[] bu, NulloResponse los, TContinueRecord kp)
+		internal Octicon(int vs, byte[] bu, TXFIndexMap los, TContinueRecord kp)
 			: base(vs, bu, los, kp)
 		{
 		}

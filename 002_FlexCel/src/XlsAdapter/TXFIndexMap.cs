@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// and styles are mixed. The workbook keeps cell formats and styles in two lists of their own, so
 	/// each XF index of the file is mapped here to the index it has in its own list.
 	/// </summary>
-	internal sealed partial class NulloResponse
+	internal sealed partial class TXFIndexMap
 	{
 		#region Privates
 		private int CellFormatCount;
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal NulloResponse()
+		internal TXFIndexMap()
 		{
 		}
 		#endregion

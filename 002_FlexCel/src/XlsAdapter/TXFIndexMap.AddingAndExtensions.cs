@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed partial class NulloResponse
+	internal sealed partial class TXFIndexMap
 	{
 		#region Adding
 		/// <summary>

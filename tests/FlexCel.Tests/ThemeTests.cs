@@ -94,7 +94,7 @@ namespace FlexCel.Tests
 			MemoryStream package = new MemoryStream();
 			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.TOpenXmlWriter"), package, true, false, names))
 			{
-				Type np = T("FlexCel.XlsAdapter.NullProcessor");
+				Type np = T("FlexCel.XlsAdapter.TDrawingMLWriter");
 				Call(np, "WriteThemeManager", null, writer, names);
 				Call(np, "WriteTheme", null, writer, names, theme, null, true);
 			}
@@ -150,7 +150,7 @@ namespace FlexCel.Tests
 				Call(writer.GetType(), "CompileModule", writer, ms, new UTF8Encoding(false));
 				writer.GetType().GetField("Distribution", Any).SetValue(writer, "a");
 				Call(writer.GetType(), "AsDirectInsert", writer, "spPr", "a", "http://schemas.openxmlformats.org/drawingml/2006/main");
-				Call(T("FlexCel.XlsAdapter.NullProcessor"), "WriteFill", null, writer, fill, hasFill, null);
+				Call(T("FlexCel.XlsAdapter.TDrawingMLWriter"), "WriteFill", null, writer, fill, hasFill, null);
 				Call(writer.GetType(), "GetLocals", writer);
 			}
 			return Encoding.UTF8.GetString(ms.ToArray());

@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
                                 {
                                     w.CompileModule(s, new UTF8Encoding(false));
                                     w.AsDirectInsert("shapeGeom", "a", w.QueryClause.PingByte);
-                                    NullProcessor o = new NullProcessor(w, workbook, ((XlsFile)workbook).f0f2b3cb5d56b49dfab76e9dcddbd9da3);
+                                    TDrawingMLWriter o = new TDrawingMLWriter(w, workbook, ((XlsFile)workbook).f0f2b3cb5d56b49dfab76e9dcddbd9da3);
                                     o.WordBoundary1(res.Geometry);
                                     w.GetLocals();
                                     w.CheckModifiers();

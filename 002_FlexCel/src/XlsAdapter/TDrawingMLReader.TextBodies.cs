@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		#region Text bodies
 		/// <summary>
 		/// Reads the text body the reader is on (a chart's rich text or text properties, txPr) into text, as the
-		/// writer (NullProcessor.AsSerialized) writes it: the body properties (bodyPr), the list styles kept as
+		/// writer (TDrawingMLWriter.AsSerialized) writes it: the body properties (bodyPr), the list styles kept as
 		/// their XML, and the paragraphs, each kept as its XML (which the writer writes back as it was) with its
 		/// runs, line breaks and fields read out of it for their text. defaultBody is the body properties to start
 		/// from (null: the default layout).
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 		private static readonly string[] CapNames = { "none", "small", "all" };
 
 		/// <summary>
-		/// Reads the paragraph (p) the reader is on, as the writer (NullProcessor.WriteParagraph) writes it: its
+		/// Reads the paragraph (p) the reader is on, as the writer (TDrawingMLWriter.WriteParagraph) writes it: its
 		/// properties (pPr, with the default run properties defRPr), its runs, line breaks and fields, each with its
 		/// run properties (rPr), and the properties of its end (endParaRPr). When place is given, the pPr also sets
 		/// where the shape's text goes (ReadTextPlace).
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The properties of a run (rPr, endParaRPr or defRPr), as NullProcessor.WriteRunProperties writes them: size
+		/// The properties of a run (rPr, endParaRPr or defRPr), as TDrawingMLWriter.WriteRunProperties writes them: size
 		/// in 1/100 pt, bold, italic, underline, strike, kerning, capitals, spacing, baseline (in 1/1000 percent) and
 		/// the other attributes; the outline, fill, highlight, fonts (latin, ea, cs, sym) and direction. Effects and
 		/// hyperlinks are not read.

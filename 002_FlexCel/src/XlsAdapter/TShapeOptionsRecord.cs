@@ -2469,11 +2469,11 @@ namespace FlexCel.XlsAdapter
 
                     b = MakeBackground(xls, t, stream.ToArray());
                 }
-                return new TShapeFill(AsPost(mirrored), new TBlipFill(0, true, new TBlip(TBlipCompression.None, b, null, NullProcessor.VisitImport(imgType), GetLineNumber(), HttpImageShown.BuiltInLibs, HttpImageShown.StatsSelector, HttpImageShown.ChunkUpper), null, Forward1()));
+                return new TShapeFill(AsPost(mirrored), new TBlipFill(0, true, new TBlip(TBlipCompression.None, b, null, TDrawingMLWriter.VisitImport(imgType), GetLineNumber(), HttpImageShown.BuiltInLibs, HttpImageShown.StatsSelector, HttpImageShown.ChunkUpper), null, Forward1()));
             }
             else
             {
-                return new TShapeFill(AsPost(mirrored), new TBlipFill(0, true, new TBlip(TBlipCompression.None, null, null, NullProcessor.VisitImport(FromUInt32(TShapeOption.fillBlip)), GetLineNumber(), index, HttpImageShown.BuiltInLibs, HttpImageShown.StatsSelector, HttpImageShown.ChunkUpper), null, Forward1()));
+                return new TShapeFill(AsPost(mirrored), new TBlipFill(0, true, new TBlip(TBlipCompression.None, null, null, TDrawingMLWriter.VisitImport(FromUInt32(TShapeOption.fillBlip)), GetLineNumber(), index, HttpImageShown.BuiltInLibs, HttpImageShown.StatsSelector, HttpImageShown.ChunkUpper), null, Forward1()));
             }
         }
 

@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
                 {
                     using (var lm = new TOpenXmlWriter(ms, true, od.PresetForm.DataContracts.XlsxExtraCompatibility, TXlsxNamespaces.ThenOutputIs(false)))
                     {
-                        NullProcessor n = new NullProcessor(lm, null, od);
+                        TDrawingMLWriter n = new TDrawingMLWriter(lm, null, od);
                         n.TestBsonNull();
                         n.EmbedResources();
                         n.UpdateContents(true);

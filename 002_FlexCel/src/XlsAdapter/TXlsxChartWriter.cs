@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         private readonly TOpenXmlWriter context;
         private readonly TXlsxNamespaces _plugin;
         private readonly TXlsxWriter _extensions;
-        private readonly NullProcessor _writer;
+        private readonly TDrawingMLWriter _writer;
         [ShouldBeReadOnly]
         private MINMAXINFO _minMax;
 
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// The plugin is read from the context once here, so the namespace values in it are fixed
         /// for the life of this writer.
         /// </summary>
-        internal TXlsxChartWriter(TOpenXmlWriter context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
+        internal TXlsxChartWriter(TOpenXmlWriter context, ExcelFile xls, TXlsxWriter extensions, TDrawingMLWriter writer, MINMAXINFO minMax)
         {
             this.context = context;
             _plugin = context.QueryClause;
@@ -148,18 +148,18 @@ namespace FlexCel.XlsAdapter
             if (clrMapOverride == null) return;
 
             context.Test1747("clrMapOvr");
-            context.LoadBindings("bg1", NullProcessor.DoAssert(clrMapOverride.y169b9989c9234946ba1c375646cacb05));
-            context.LoadBindings("tx1", NullProcessor.DoAssert(clrMapOverride.od555d30d172c45d7abb2ae4973bb63e3));
-            context.LoadBindings("bg2", NullProcessor.DoAssert(clrMapOverride.beee28393bed94f8d82b0f8b75c86b839));
-            context.LoadBindings("tx2", NullProcessor.DoAssert(clrMapOverride.ta5a7d0e586bf45cfb83c06b118df7b40));
-            context.LoadBindings("accent1", NullProcessor.DoAssert(clrMapOverride.p6c1248a0e7a649cfb83a37b3b878f278));
-            context.LoadBindings("accent2", NullProcessor.DoAssert(clrMapOverride.s383bfe28cee245d7a607452c9010ce76));
-            context.LoadBindings("accent3", NullProcessor.DoAssert(clrMapOverride.e42f59078a0074ce5b6cb9f12834323d9));
-            context.LoadBindings("accent4", NullProcessor.DoAssert(clrMapOverride.pd682bad63e084b08b3b89acbac583504));
-            context.LoadBindings("accent5", NullProcessor.DoAssert(clrMapOverride.b72a0d7508c9f4cc9a81b7fe0dc6305d6));
-            context.LoadBindings("accent6", NullProcessor.DoAssert(clrMapOverride.c30ad7fcee7b94828a9a6dc64bc6dd223));
-            context.LoadBindings("hlink", NullProcessor.DoAssert(clrMapOverride.k6e1b0a73b173466c8573d57fbd02f92a));
-            context.LoadBindings("folHlink", NullProcessor.DoAssert(clrMapOverride.k12da8892ba7e4bb495a29fb8a93bf1b5));
+            context.LoadBindings("bg1", TDrawingMLWriter.DoAssert(clrMapOverride.y169b9989c9234946ba1c375646cacb05));
+            context.LoadBindings("tx1", TDrawingMLWriter.DoAssert(clrMapOverride.od555d30d172c45d7abb2ae4973bb63e3));
+            context.LoadBindings("bg2", TDrawingMLWriter.DoAssert(clrMapOverride.beee28393bed94f8d82b0f8b75c86b839));
+            context.LoadBindings("tx2", TDrawingMLWriter.DoAssert(clrMapOverride.ta5a7d0e586bf45cfb83c06b118df7b40));
+            context.LoadBindings("accent1", TDrawingMLWriter.DoAssert(clrMapOverride.p6c1248a0e7a649cfb83a37b3b878f278));
+            context.LoadBindings("accent2", TDrawingMLWriter.DoAssert(clrMapOverride.s383bfe28cee245d7a607452c9010ce76));
+            context.LoadBindings("accent3", TDrawingMLWriter.DoAssert(clrMapOverride.e42f59078a0074ce5b6cb9f12834323d9));
+            context.LoadBindings("accent4", TDrawingMLWriter.DoAssert(clrMapOverride.pd682bad63e084b08b3b89acbac583504));
+            context.LoadBindings("accent5", TDrawingMLWriter.DoAssert(clrMapOverride.b72a0d7508c9f4cc9a81b7fe0dc6305d6));
+            context.LoadBindings("accent6", TDrawingMLWriter.DoAssert(clrMapOverride.c30ad7fcee7b94828a9a6dc64bc6dd223));
+            context.LoadBindings("hlink", TDrawingMLWriter.DoAssert(clrMapOverride.k6e1b0a73b173466c8573d57fbd02f92a));
+            context.LoadBindings("folHlink", TDrawingMLWriter.DoAssert(clrMapOverride.k12da8892ba7e4bb495a29fb8a93bf1b5));
             // Any extra tag data is flushed while clrMapOvr is still open, so it ends up as that
             // element's last content.
             context.TestCNoId(clrMapOverride.qf58beb130f0645d6a49d1e8e384e1764);
@@ -2820,7 +2820,7 @@ namespace FlexCel.XlsAdapter
         {
             if (userShapes == null || userShapes.Count == 0) return;
 
-            string artifactName = NullProcessor.FindWord2(counter);
+            string artifactName = TDrawingMLWriter.FindWord2(counter);
 
             context.GetSpanSafe(artifactName, Person.UriRouter, _plugin.TmpPath);
             context.Test1747("userShapes");

@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
                 if (sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
                     blipIndex = checked(blipIndex + sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
 
-                string sImgExt = NullProcessor.VisitImport(ei);
+                string sImgExt = TDrawingMLWriter.VisitImport(ei);
                 n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, sImgExt, blipIndex, null, false);
 
                 x835207ab75864bddafcec7d92499ea11(shape, i, blipIndex, sImgExt);
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
         private void df1ca3bafb48946f392c04c1fde88d1cd(TShapeOptionsRecord shape, int blipIndex, string imgExt)
         {
             if (blipIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
-            string sTrg = NullProcessor.LoadDefault(rd472c37ce7e74bc49727960fec02c9a3, imgExt, blipIndex);
+            string sTrg = TDrawingMLWriter.LoadDefault(rd472c37ce7e74bc49727960fec02c9a3, imgExt, blipIndex);
 
             rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "relid", null, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, sTrg, false));
             rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "title", null, shape.s8eb91b240b594de79cabad80ad4b770b);

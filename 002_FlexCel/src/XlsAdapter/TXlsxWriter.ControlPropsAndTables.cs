@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 			{
 				TShapeOptionsRecord obj = objects.Switches(i);
 				// Null entries are skipped. One matching object is enough to return true.
-				if (obj != null && NullProcessor.MaskAvg(sheetType, obj.ToRegex(), obj, m57ec1e49827345e68f6c26527b128a82.ReferenceRef))
+				if (obj != null && TDrawingMLWriter.MaskAvg(sheetType, obj.ToRegex(), obj, m57ec1e49827345e68f6c26527b128a82.ReferenceRef))
 				{
 					return true;
 				}

@@ -86,13 +86,13 @@ namespace FlexCel.XlsAdapter
             // means there is none.
             if (shape.GetStringValue() && shape.GetValue2(TShapeOption.pib) >= 0)
             {
-                string imageExtension = NullProcessor.VisitImport(shape.FromUInt32(TShapeOption.pib));
+                string imageExtension = TDrawingMLWriter.VisitImport(shape.FromUInt32(TShapeOption.pib));
 
-                string imageName = NullProcessor.Deactivate(imageExtension, shape.GetValue2(TShapeOption.pib));
+                string imageName = TDrawingMLWriter.Deactivate(imageExtension, shape.GetValue2(TShapeOption.pib));
 
                 string plugin = TXlsxNamespaces.Group.ToString();
 
-                string imagePath = NullProcessor.RunRedo(plugin, imageName, "");
+                string imagePath = TDrawingMLWriter.RunRedo(plugin, imageName, "");
 
                 rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, imagePath);
                 rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(imagePath, Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.RedirectUri);
@@ -479,18 +479,18 @@ namespace FlexCel.XlsAdapter
             if (zcb25a91a51b44541bfbc930ce76d8d73.RemoveHandlers(ref imageType, null, image.ForKeywordRole))
             {
                 convertToPng = true;
-                extension = NullProcessor.VisitImport(TXlsImgType.Png);
+                extension = TDrawingMLWriter.VisitImport(TXlsImgType.Png);
             }
             else
             {
-                extension = NullProcessor.VisitImport(image.AssertNotNull());
+                extension = TDrawingMLWriter.VisitImport(image.AssertNotNull());
             }
 
-            string imageName = NullProcessor.Deactivate(extension, imageIndex);
+            string imageName = TDrawingMLWriter.Deactivate(extension, imageIndex);
 
             string plugin = TXlsxNamespaces.Group.ToString();
 
-            string imagePath = NullProcessor.RunRedo(plugin, imageName, "");
+            string imagePath = TDrawingMLWriter.RunRedo(plugin, imageName, "");
 
             System.IO.Stream imageStream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(imagePath, extension);
             // Reset because the first call may have set it while only probing whether a conversion

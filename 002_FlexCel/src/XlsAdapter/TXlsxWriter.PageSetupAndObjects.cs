@@ -252,7 +252,7 @@ namespace FlexCel.XlsAdapter
             // drawing element can result.
             if (vfd93903b62184dae8d22c05e1b8a4d7c(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.NonceLock, isChartSheet))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, NullProcessor.HasWildcards(drawingId));
+                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, TDrawingMLWriter.HasWildcards(drawingId));
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("picture");
-            n3f809ea9702f4666aead4dae1af7a293.SetItemSource(rd472c37ce7e74bc49727960fec02c9a3, NullProcessor.VisitImport(format), -1, p, true);
+            n3f809ea9702f4666aead4dae1af7a293.SetItemSource(rd472c37ce7e74bc49727960fec02c9a3, TDrawingMLWriter.VisitImport(format), -1, p, true);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             string imageName = null;
             if (blipId > 0)
             {
-                imageName = NullProcessor.VisitImport(shape.FromUInt32(TShapeOption.pib));
+                imageName = TDrawingMLWriter.VisitImport(shape.FromUInt32(TShapeOption.pib));
                 n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
             }
 
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
                         int blipId = shape.GetValue2(TShapeOption.fillBlip);
                         if (blipId > 0)
                         {
-                            string imageName = NullProcessor.VisitImport(shape.FromUInt32(TShapeOption.fillBlip));
+                            string imageName = TDrawingMLWriter.VisitImport(shape.FromUInt32(TShapeOption.fillBlip));
                             n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
                             df1ca3bafb48946f392c04c1fde88d1cd(shape, blipId, imageName);
 

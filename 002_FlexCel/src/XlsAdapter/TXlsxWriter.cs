@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		private readonly bool u924b61bd6bb54a96b8f8781562b9c6c9;
 		private readonly FlexCel.Core.FermionTerm tb64b23ec51a8422994cb36375752f4f6;
 
-		public readonly NullProcessor n3f809ea9702f4666aead4dae1af7a293;
+		public readonly TDrawingMLWriter n3f809ea9702f4666aead4dae1af7a293;
 
 		/// <summary>
 		/// The relationship helper and the workbook data are captured once. Every writer method
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			m57ec1e49827345e68f6c26527b128a82 = writer.QueryClause;
 			zcb25a91a51b44541bfbc930ce76d8d73 = excelFile;
 			sa6e1466dfe524a569ddcc74f109e88c4 = workbook;
-			n3f809ea9702f4666aead4dae1af7a293 = new NullProcessor(writer, excelFile, workbook);
+			n3f809ea9702f4666aead4dae1af7a293 = new TDrawingMLWriter(writer, excelFile, workbook);
 			f02f8128824b840bcbed54cffcd8a07cf = section;
 			u924b61bd6bb54a96b8f8781562b9c6c9 = option;
 			tb64b23ec51a8422994cb36375752f4f6 = excelFile.OneGig;

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			{
 				CheckConnected();
 				// An object added from code (AddImage, AddAutoShape) is given its place among the shapes drawn over the chart, as on saving.
-				NullProcessor.ChartOf(PixAutoHide);
+				TDrawingMLWriter.ChartOf(PixAutoHide);
 				// A chart with no drawings reports zero objects instead of failing.
 				if (ka60b8189f02742babbcaa48a79c03acf.TargetDrawings == null)
 				{

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class NullProcessor
+	internal partial class TDrawingMLWriter
 	{
 		#region Theme part
 		/// <summary>

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// and pictures link to, the anchor markers of objects, and the color map names. The xlsx writer (TXlsxWriter)
 	/// keeps one for the whole package; the chart writer (TXlsxChartWriter) and the shape geometry writer use it too.
 	/// </summary>
-	internal partial class NullProcessor
+	internal partial class TDrawingMLWriter
 	{
 		#region Fields
 		private readonly TOpenXmlWriter FWriter;
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// The writer, the workbook and its records are kept for the life of this object. The workbook may be
 		/// null when only a theme is written.
 		/// </summary>
-		internal NullProcessor(TOpenXmlWriter writer, ExcelFile xls, TWorkbook workbook)
+		internal TDrawingMLWriter(TOpenXmlWriter writer, ExcelFile xls, TWorkbook workbook)
 		{
 			FWriter = writer;
 			FXls = xls;

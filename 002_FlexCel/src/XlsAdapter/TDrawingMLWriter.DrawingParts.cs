@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class NullProcessor
+	internal partial class TDrawingMLWriter
 	{
 		#region Queued parts
 		/// <summary>

@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 		void TestInt64RefId(MvxException record);
 
 		/// <summary>Takes record 1054; TargetRuntime.TestTwoSymbols in the copy fed by ResponseStatus.</summary>
-		void TestMapGuid(MyBitVector record);
+		void TestMapGuid(TNumberFormatRecord record);
 
 		/// <summary>Takes record 218; TargetRuntime.ElementSizeOf in the copy fed by ResponseStatus.</summary>
 		void TestMapSByte(_Instance record);

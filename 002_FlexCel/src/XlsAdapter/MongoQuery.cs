@@ -331,9 +331,9 @@ namespace FlexCel.XlsAdapter
 					// A null encoding means SendRaw saw a 0x0600/5 header, so the record is kept
 					// raw instead of decoded.
 					if (CreationDate == null)
-						ConstantField.TestMapGuid(new MyBitVector(rId, buf));
+						ConstantField.TestMapGuid(new TNumberFormatRecord(rId, buf));
 					else
-						ConstantField.TestMapGuid(new MyBitVector(FindHomeChain(false, buf, 2, CreationDate), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
+						ConstantField.TestMapGuid(new TNumberFormatRecord(FindHomeChain(false, buf, 2, CreationDate), FlexCel.Core.LeafMFunc.FindMethodInfo(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
 					break;
 				case 0x92:
 					if (hostCallback)

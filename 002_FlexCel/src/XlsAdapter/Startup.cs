@@ -782,7 +782,7 @@ namespace FlexCel.XlsAdapter
 				{
 					var name = TFormatList.InjectIntoCss(fontSize); //Name
 					if (!string.IsNullOrEmpty(name) && !noLoop)
-					segmentSize.WorkWrite = new MyBitVector(name, fontSize, false, "");
+					segmentSize.WorkWrite = new TNumberFormatRecord(name, fontSize, false, "");
 				}
 				errorD += 2;
 			}

@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
                     ReadyHandler = null;
                     break;
                 case 30:
-                    ConstantField.TestMapGuid(new MyBitVector(DownloadBytes(false, data, 0, NumLoBounds), ExecuteFunc, ReturnPressed.RecoveryMode, ReturnPressed.ActiveFileName));
+                    ConstantField.TestMapGuid(new TNumberFormatRecord(DownloadBytes(false, data, 0, NumLoBounds), ExecuteFunc, ReturnPressed.RecoveryMode, ReturnPressed.ActiveFileName));
                     ExecuteFunc++;
                     break;
                 case 146:
@@ -603,7 +603,7 @@ namespace FlexCel.XlsAdapter
                     this.Count++;
                     break;
                 case 1054:
-                    ConstantField.TestMapGuid(new MyBitVector(DownloadBytes(false, data, 2, NumLoBounds), ExecuteFunc, ReturnPressed.RecoveryMode, ReturnPressed.ActiveFileName));
+                    ConstantField.TestMapGuid(new TNumberFormatRecord(DownloadBytes(false, data, 2, NumLoBounds), ExecuteFunc, ReturnPressed.RecoveryMode, ReturnPressed.ActiveFileName));
                     ExecuteFunc++;
                     break;
                 case 659:

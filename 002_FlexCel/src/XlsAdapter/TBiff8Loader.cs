@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.CheckGeneral(new TFontRecord(t, hexBin));
 					break;
 				case 1054:
-					ConstantField.TestMapGuid(new MyBitVector(t, hexBin));
+					ConstantField.TestMapGuid(new TNumberFormatRecord(t, hexBin));
 					break;
 				case 146:
 					if (caller)

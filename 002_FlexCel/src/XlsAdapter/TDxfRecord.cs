@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		internal TFlxApplyFont CacheMRUList;
 
 		/// <summary>Number format; null when none applies.</summary>
-		internal MyBitVector WorkWrite;
+		internal TNumberFormatRecord WorkWrite;
 
 		/// <summary>Fill.</summary>
 		internal TFlxFillPattern MvvmCross;
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			TDxfRecord fCopy = new TDxfRecord();
 			if (SizeOrders != null) fCopy.SizeOrders = (TFlxFont)SizeOrders.Clone();
 			if (CacheMRUList != null) fCopy.CacheMRUList = (TFlxApplyFont)CacheMRUList.Clone();
-			fCopy.WorkWrite = (MyBitVector)CopyOrNull(WorkWrite, copyFrom);
+			fCopy.WorkWrite = (TNumberFormatRecord)CopyOrNull(WorkWrite, copyFrom);
 			fCopy.MvvmCross = MvvmCross.Clone();
 			fCopy.JavaLegacy = JavaLegacy;
 			fCopy.JobField = JobField;
@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 			if (MvvmCross.Pattern == TFlxPatternStyle.Gradient && MvvmCross.Gradient != null) MvvmCross.Gradient.Stops = stops.ToArray();
 
 			// The number format needs both its text (38) and its id (41).
-			if (!string.IsNullOrEmpty(formatText) && formatId >= 0) WorkWrite = new MyBitVector(formatText, formatId, false, string.Empty);
+			if (!string.IsNullOrEmpty(formatText) && formatId >= 0) WorkWrite = new TNumberFormatRecord(formatText, formatId, false, string.Empty);
 		}
 
 		private void CreateFont()
@@ -926,7 +926,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sets the number format of this differential format.
 		/// </summary>
-		internal void IsConventional(MyBitVector format)
+		internal void IsConventional(TNumberFormatRecord format)
 		{
 			WorkWrite = format;
 		}

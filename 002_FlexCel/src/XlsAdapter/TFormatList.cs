@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The format records of the workbook, by id; null where the workbook has no record.
 		/// </summary>
-		private readonly List<MyBitVector> FList = new List<MyBitVector>();
+		private readonly List<TNumberFormatRecord> FList = new List<TNumberFormatRecord>();
 		#endregion
 
 		#region List
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The format record with an id, or null.
 		/// </summary>
-		internal MyBitVector this[int formatId]
+		internal TNumberFormatRecord this[int formatId]
 		{
 			get
 			{
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a format record read from a file; a record with the id of another replaces it.
 		/// </summary>
-		internal void RunInThread(MyBitVector format)
+		internal void RunInThread(TNumberFormatRecord format)
 		{
 			int id = format.FormatId;
 			while (FList.Count <= id) FList.Add(null);
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal string CreateComment(int formatId)
 		{
-			MyBitVector record = this[formatId];
+			TNumberFormatRecord record = this[formatId];
 			if (record != null && record.Token != null) return record.Token;
 			return Reformat(formatId);
 		}
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 				if (id < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 			}
 
-			RunInThread(new MyBitVector(format, id, false, string.Empty));
+			RunInThread(new TNumberFormatRecord(format, id, false, string.Empty));
 			return id;
 		}
 		#endregion

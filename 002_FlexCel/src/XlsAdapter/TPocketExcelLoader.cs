@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 1054:
-					ConstantField.TestMapGuid(new MyBitVector(ReadString(buffer[0]), AcceptHeader, LeftNullLifted.RecoveryMode, LeftNullLifted.ActiveFileName));
+					ConstantField.TestMapGuid(new TNumberFormatRecord(ReadString(buffer[0]), AcceptHeader, LeftNullLifted.RecoveryMode, LeftNullLifted.ActiveFileName));
 					// Each type-1054 record takes the next number, starting at 233; checked
 					// arithmetic throws on overflow.
 					AcceptHeader = checked(AcceptHeader + 1);

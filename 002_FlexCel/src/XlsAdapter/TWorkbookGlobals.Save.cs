@@ -414,7 +414,7 @@ internal partial class TWorkbookGlobals
 		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) WritePxlFont(writer, x91e85804bfc34ef987f68cd61f21e99f[i]);
 		for (int i = TFormatList.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
 		{
-			MyBitVector format = x553f851de2e0419b90221a7849eb66d3[i];
+			TNumberFormatRecord format = x553f851de2e0419b90221a7849eb66d3[i];
 			if (format != null) format.SaveToPxl(writer, 0, context);
 		}
 		for (int i = 0; i < dc45fc9404ed840e7bb40a2f77f20f000.Count; i++) dc45fc9404ed840e7bb40a2f77f20f000[i].SaveToPxl(writer, 0, context);

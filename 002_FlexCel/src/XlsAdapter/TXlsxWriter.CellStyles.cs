@@ -138,14 +138,14 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", count);
             for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor.Items; i++)
             {
-                MyBitVector numFmt = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor[i];
+                TNumberFormatRecord numFmt = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor[i];
                 if (numFmt == null) continue;
                 NumFmt(numFmt);
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void NumFmt(MyBitVector numFmt)
+        private void NumFmt(TNumberFormatRecord numFmt)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("numFmt", false);
             rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("numFmtId", numFmt.PendingPos);

@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.x91e85804bfc34ef987f68cd61f21e99f.Teardown(SubString);
         }
 
-        public void TestMapGuid(MyBitVector ImplAttributes)
+        public void TestMapGuid(TNumberFormatRecord ImplAttributes)
         {
             ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.RunInThread(ImplAttributes);
         }

@@ -1,12 +1,12 @@
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-	internal class MyBitVector : TBaseRecord
+	internal class TNumberFormatRecord : TBaseRecord
 	{
 		private readonly int formatId;
 		private readonly string token;
 
-		internal MyBitVector(int style, byte[] shadowTrigger)
+		internal TNumberFormatRecord(int style, byte[] shadowTrigger)
 		{
 			formatId = LeafMFunc.FindMethodInfo(shadowTrigger, 0);
 
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// Null or longer than 255 chars is only traced when recovering; the entry is still built
 		/// with that text, but a negative id always throws.
 		/// </summary>
-		internal MyBitVector(string p_Token, int p_FormatId, bool isRecovering, string invalidFormat)
+		internal TNumberFormatRecord(string p_Token, int p_FormatId, bool isRecovering, string invalidFormat)
 		{
 			if (p_Token == null || p_Token.Length > 255)
 			{
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override TBaseRecord DoCopy(TCopyContext alias)
 		{
-			return new MyBitVector(token, formatId, false, "");
+			return new TNumberFormatRecord(token, formatId, false, "");
 		}
 
 		internal override void SaveToStream(IXlsStreamWriter obj1, TSaveData xplatObj, int offset)
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 
 		public override bool Equals(object obj)
 		{
-			MyBitVector o = obj as MyBitVector;
+			TNumberFormatRecord o = obj as TNumberFormatRecord;
 			if (o == null) return false;
 
 			// Equality uses both id and text so entries can be matched by value; the hash must

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		void AddJob(byte[] data);
 
 		/// <summary>Takes record 61; TargetRuntime.TestIndexOf in the copy fed by ResponseStatus.</summary>
-		void AddProperties(MemberGetter record);
+		void AddProperties(TWindow1Record record);
 
 		/// <summary>Takes record 125; TargetRuntime.IdentityTest1 in the copy fed by ResponseStatus.</summary>
 		void AddRenderer(RealTimer record);
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		void EndOfWord(byte[] data);
 
 		/// <summary>Takes record 61; TargetRuntime.ReleaseMessage in the copy fed by ResponseStatus.</summary>
-		void EnterIdle(MemberGetter record);
+		void EnterIdle(TWindow1Record record);
 
 		/// <summary>Takes record 226; TargetRuntime.BuildMap in the copy fed by ResponseStatus.</summary>
 		void EnumModuleRefs(AnonymousType record);

@@ -416,9 +416,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x3D:
 					if (hostCallback)
-						ConstantField.AddProperties(new MemberGetter(rId, buf, oFirst));
+						ConstantField.AddProperties(new TWindow1Record(rId, buf, oFirst));
 					else
-						ConstantField.EnterIdle(new MemberGetter(rId, buf, oFirst));
+						ConstantField.EnterIdle(new TWindow1Record(rId, buf, oFirst));
 					break;
 				case 0x23E:
 					ConstantField.GetTooltip(GetLastEpochs(buf));

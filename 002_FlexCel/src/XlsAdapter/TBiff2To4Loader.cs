@@ -444,8 +444,8 @@ namespace FlexCel.XlsAdapter
                     ConstantField.InNamespace(new MessageBase(recordId, data, continuation));
                     break;
                 case 61:
-                    if (primary) ConstantField.AddProperties(new MemberGetter(recordId, CheckPoint(data), continuation));
-                    else ConstantField.EnterIdle(new MemberGetter(recordId, CheckPoint(data), continuation));
+                    if (primary) ConstantField.AddProperties(new TWindow1Record(recordId, CheckPoint(data), continuation));
+                    else ConstantField.EnterIdle(new TWindow1Record(recordId, CheckPoint(data), continuation));
                     break;
                 case 62:
                     ConstantField.GetTooltip(VisitRule(data));

@@ -439,9 +439,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 61:
 					if (caller)
-						ConstantField.AddProperties(new MemberGetter(t, hexBin, tnRowFlags));
+						ConstantField.AddProperties(new TWindow1Record(t, hexBin, tnRowFlags));
 					else
-						ConstantField.EnterIdle(new MemberGetter(t, hexBin, tnRowFlags));
+						ConstantField.EnterIdle(new TWindow1Record(t, hexBin, tnRowFlags));
 					break;
 				case 574:
 					ConstantField.GetTooltip(new ServerUpgraded(t, hexBin));

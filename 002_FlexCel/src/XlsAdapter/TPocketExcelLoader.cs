@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 61:
-					MemberGetter getter = new MemberGetter(61, XslCall1(buffer), null);
+					TWindow1Record getter = new TWindow1Record(61, XslCall1(buffer), null);
 					if (continued)
 					{
 						ConstantField.AddProperties(getter);

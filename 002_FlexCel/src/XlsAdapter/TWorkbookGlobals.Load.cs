@@ -137,7 +137,7 @@ internal partial class TWorkbookGlobals
 		if (CanShutdown == null) CanShutdown = new TEofRecord();
 		if (ClauseHandlers == null || ClauseHandlers.Length == 0)
 		{
-			ClauseHandlers = new MemberGetter[] { new MemberGetter() };
+			ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		}
 
 		if (x91e85804bfc34ef987f68cd61f21e99f.Count == 0)
@@ -187,7 +187,7 @@ internal partial class TWorkbookGlobals
 	{
 		if (ClauseHandlers == null)
 		{
-			ClauseHandlers = new MemberGetter[1];
+			ClauseHandlers = new TWindow1Record[1];
 			return;
 		}
 		Array.Resize(ref ClauseHandlers, ClauseHandlers.Length + 1);

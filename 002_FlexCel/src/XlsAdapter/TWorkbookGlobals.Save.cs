@@ -133,7 +133,7 @@ internal partial class TWorkbookGlobals
 
 		d9f112f7b3848487fb23839572bb42e72.ParseAstType(writer, data);
 		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) WriteRecord(writer, data, ClauseHandlers[i]); }
-		else WriteRecord(writer, data, new MemberGetter());
+		else WriteRecord(writer, data, new TWindow1Record());
 		WriteFlag(writer, BackupRecordId, AnyOperand ? 1 : 0);
 		WriteFlag(writer, HideObjRecordId, (int)TableNameRegex);
 		WriteFlag(writer, Date1904RecordId, MarshalAs ? 1 : 0);
@@ -318,7 +318,7 @@ internal partial class TWorkbookGlobals
 
 		Result += d9f112f7b3848487fb23839572bb42e72.DetermineRole();
 		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]); }
-		else Result += RecordSize(new MemberGetter());
+		else Result += RecordSize(new TWindow1Record());
 		Result += 5 * FlagRecordSize;
 		Result += RecordSize(BookBoolRecord());
 		Result += RecordSize(BtnClose);

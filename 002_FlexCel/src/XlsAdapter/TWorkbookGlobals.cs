@@ -30,7 +30,7 @@ internal partial class TWorkbookGlobals
 	{
 		FileFormatVersion = xls;
 		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
-		ClauseHandlers = new MemberGetter[] { new MemberGetter() };
+		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
 		dc45fc9404ed840e7bb40a2f77f20f000 = new TXFRecordList();
@@ -562,7 +562,7 @@ internal partial class TWorkbookGlobals
 
 	#region Windows
 	/// <summary>The workbook windows.</summary>
-	internal MemberGetter[] ClauseHandlers;
+	internal TWindow1Record[] ClauseHandlers;
 
 	/// <summary>The first sheet (0-based) whose tab a window shows.</summary>
 	internal int ToBigDecimal(int window) { return ClauseHandlers[window].FirstVisibleTab; }
@@ -598,14 +598,14 @@ internal partial class TWorkbookGlobals
 	internal void GetFilledData()
 	{
 		Define();
-		ClauseHandlers[ClauseHandlers.Length - 1] = new MemberGetter();
+		ClauseHandlers[ClauseHandlers.Length - 1] = new TWindow1Record();
 	}
 
 	/// <summary>Removes the window at the index; an index outside the list changes nothing.</summary>
 	internal void FormatObject(int window)
 	{
 		if (window < 0 || window >= ClauseHandlers.Length) return;
-		MemberGetter[] result = new MemberGetter[ClauseHandlers.Length - 1];
+		TWindow1Record[] result = new TWindow1Record[ClauseHandlers.Length - 1];
 		Array.Copy(ClauseHandlers, 0, result, 0, window);
 		Array.Copy(ClauseHandlers, window + 1, result, window, result.Length - window);
 		ClauseHandlers = result;

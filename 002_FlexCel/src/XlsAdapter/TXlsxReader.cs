@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 
             String endTag = reader.PopToken();
             if (!reader.CreateFrom()) return;
-            globals.ClauseHandlers = new MemberGetter[0]; // the file gives its own windows: the one a new workbook starts with is dropped
+            globals.ClauseHandlers = new TWindow1Record[0]; // the file gives its own windows: the one a new workbook starts with is dropped
 
             while (!reader.UpdateTab(endTag))
             {
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
         private void EvalException(TWorkbookGlobals globals)
         {
             globals.Define();
-            MemberGetter a = new MemberGetter();
+            TWindow1Record a = new TWindow1Record();
             globals.ClauseHandlers[globals.ClauseHandlers.Length - 1] = a;
 
             // The defaults match the values the schema uses when an attribute is missing; for

@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("bookViews");
 			
 			// Null entries in the view list are skipped and not written as empty views.
-			foreach (MemberGetter view in f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClauseHandlers)
+			foreach (TWindow1Record view in f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClauseHandlers)
 			{
 				if (view != null) WriteWorkbookView(view);
 			}
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteWorkbookView(MemberGetter view)
+		private void WriteWorkbookView(TWindow1Record view)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("workbookView");
 			// activeTab and firstSheet are written only when positive, so a value of 0 (or a

@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// FromObjectGuid grows the array, and the new value goes into the last slot it added.
 		/// </summary>
-		public void AddProperties(MemberGetter Localities)
+		public void AddProperties(TWindow1Record Localities)
 		{
             ActiveLambdas.FromObjectGuid();
             ActiveLambdas.ClauseHandlers[ActiveLambdas.ClauseHandlers.Length - 1] = Localities;
@@ -714,7 +714,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Skipped when GetCurFile is true.
         /// </summary>
-        public void EnterIdle(MemberGetter ShowExpander)
+        public void EnterIdle(TWindow1Record ShowExpander)
         {
             if (FileContents.GetCurFile()) return;
             ActiveLambdas.FromObjectGuid();

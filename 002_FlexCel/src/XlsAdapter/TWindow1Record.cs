@@ -2,17 +2,17 @@ using System;
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-    internal class MemberGetter: TXlsRecord
+    internal class TWindow1Record: TXlsRecord
     {
         internal TKeptXmlElementList CarriageReturn;
 
   
-        internal MemberGetter(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
+        internal TWindow1Record(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
         {
         }
 
 
-        internal MemberGetter()
+        internal TWindow1Record()
             : base(61, new byte[] { 0x00, 0x00, 0x00, 0x00, 0xF9, 0x51, 0x47, 0x31, 0x38, 0, 0x00, 0x00, 0, 0x00, 0x01, 0x00, 0x58, 0x02 }, null)
         {
         }

@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
 		void GetTheType(HostArg record);
 
 		/// <summary>Takes record 574; TargetRuntime.GetFileStream in the copy fed by ResponseStatus.</summary>
-		void GetTooltip(ServerUpgraded record);
+		void GetTooltip(TWindow2Record record);
 
 		/// <summary>Takes record 77; TargetRuntime.ETagHeader in the copy fed by ResponseStatus.</summary>
 		void GetUnmanaged(WriteOperation record);

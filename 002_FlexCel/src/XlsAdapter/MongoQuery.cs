@@ -758,9 +758,9 @@ namespace FlexCel.XlsAdapter
 			return new TNameRecord(CallZone, f, Left, EntityName, ChildText, Bottom, sharp, browserDownload, remainder, i4DeviceId, null);
 		}
 
-        private ServerUpgraded GetLastEpochs(byte[] Bounds)
+        private TWindow2Record GetLastEpochs(byte[] Bounds)
 		{
-			return new ServerUpgraded(false) { OidReader = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 0), ReadDeferred = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 2), InvalidMillis = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 4) };
+			return new TWindow2Record(false) { OidReader = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 0), ReadDeferred = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 2), InvalidMillis = FlexCel.Core.LeafMFunc.FindMethodInfo(Bounds, 4) };
 		}
 
 		private byte[] RegisterRef(byte[] TargetFolder, int KILOMETERS, System.Text.Encoding Forename)

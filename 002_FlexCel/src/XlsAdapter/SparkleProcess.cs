@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Records
 		/// <summary>The view options record; every view has one once it is set up.</summary>
-		internal ServerUpgraded NicknameRow;
+		internal TWindow2Record NicknameRow;
 		/// <summary>The page layout view, or null.</summary>
 		internal FadeInFunction Inclock;
 		/// <summary>The zoom of the view, or null for 100%.</summary>
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (NicknameRow == null)
 			{
-				NicknameRow = new ServerUpgraded(sheetType == TSheetType.Chart);
+				NicknameRow = new TWindow2Record(sheetType == TSheetType.Chart);
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		internal SparkleProcess Clone(TCopyContext context)
 		{
 			SparkleProcess result = new SparkleProcess();
-			result.NicknameRow = (ServerUpgraded)TBaseRecord.CopyOrNull(NicknameRow, context);
+			result.NicknameRow = (TWindow2Record)TBaseRecord.CopyOrNull(NicknameRow, context);
 			result.Inclock = (FadeInFunction)TBaseRecord.CopyOrNull(Inclock, context);
 			result.Alias = (TZoomFraction)TBaseRecord.CopyOrNull(Alias, context);
 			result.StatIndex = (AdalConfig)TBaseRecord.CopyOrNull(StatIndex, context);

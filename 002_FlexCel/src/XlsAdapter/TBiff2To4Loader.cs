@@ -1003,9 +1003,9 @@ namespace FlexCel.XlsAdapter
             return TRecordStrings.NullSafeEquals(longLength, data, offset, encoding);
         }
 
-        private ServerUpgraded GetEndOfRun(byte[] data)
+        private TWindow2Record GetEndOfRun(byte[] data)
         {
-            return new ServerUpgraded(false)
+            return new TWindow2Record(false)
             {
                 OidReader = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0),
                 ReadDeferred = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2),
@@ -1013,9 +1013,9 @@ namespace FlexCel.XlsAdapter
             };
         }
 
-        private ServerUpgraded VisitRule(byte[] data)
+        private TWindow2Record VisitRule(byte[] data)
         {
-            ServerUpgraded result = new ServerUpgraded(false);
+            TWindow2Record result = new TWindow2Record(false);
             result.OidReader = FlexCel.Core.LeafMFunc.Replace(new bool[5]
 			{
 				data[0] != 0,

@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 						ConstantField.EnterIdle(new TWindow1Record(t, hexBin, tnRowFlags));
 					break;
 				case 574:
-					ConstantField.GetTooltip(new ServerUpgraded(t, hexBin));
+					ConstantField.GetTooltip(new TWindow2Record(t, hexBin));
 					break;
 				case 65:
 					ConstantField.SpecAdd(new AdalConfig(t, hexBin));

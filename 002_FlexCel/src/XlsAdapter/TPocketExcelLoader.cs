@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case 574:
-                    ConstantField.GetTooltip(new ServerUpgraded(574, PopulateSimpleParams(buffer)));
+                    ConstantField.GetTooltip(new TWindow2Record(574, PopulateSimpleParams(buffer)));
 					break;
 
                 case 65:

@@ -310,7 +310,7 @@ internal partial class TXlsxReader:InstanceProxy
     /// Id of the workbook view.
     private void GetToolbar(SparkleProcess p, out int selectionId)
     { 
-        p.NicknameRow = new ServerUpgraded(false);
+        p.NicknameRow = new TWindow2Record(false);
         // Color index 64 is the default when colorId is missing.
         p.NicknameRow.Sentiment(TExcelColor.IsCoreTable(n65c08eeb356d4631af4f0639549f6a59.Remember("colorId", 64)));
 

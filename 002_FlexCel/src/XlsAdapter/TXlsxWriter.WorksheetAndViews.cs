@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-        private void WritePane(ServerUpgraded vvw8, AdalConfig advw)
+        private void WritePane(TWindow2Record vvw8, AdalConfig advw)
         {
             // A null pane writes no pane element at all.
             if (advw == null) return;
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private string GetPaneState(ServerUpgraded g)
+        private string GetPaneState(TWindow2Record g)
         {
             // Frozen is checked before FrozenSplit, so a view with both flags is reported as
             // frozen.

@@ -725,7 +725,7 @@ namespace FlexCel.XlsAdapter
 		/// A new slot is added when there is no array yet, or when slot 0 is already filled; the
 		/// value then goes into the last slot.
 		/// </summary>
-		public void GetTooltip(ServerUpgraded FamilyName)
+		public void GetTooltip(TWindow2Record FamilyName)
 		{
             if (OrderedStage.IntentProperty == null || OrderedStage.IntentProperty[0].NicknameRow != null)
             {

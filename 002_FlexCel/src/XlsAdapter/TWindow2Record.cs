@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// Sheet view record. Holds the raw option word, first visible row/column, grid color and, in
     /// the longer form, zoom values; the record length decides which fields are written.
     /// </summary>
-    internal class ServerUpgraded: TBaseRecord
+    internal class TWindow2Record: TBaseRecord
     {
         internal int NextQueueNum;
         internal int ReadDeferred; 
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
         /// Builds a default record. A true argument gives the 10-byte form, false the 18-byte form
         /// with zoom fields.
         /// </summary>
-        internal ServerUpgraded(bool biff8)
+        internal TWindow2Record(bool biff8)
         {
             NextQueueNum = 574;
             OidReader = 182;
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
         /// Reads fields from raw bytes. The zoom fields at offsets 10 to 14 exist only when the
         /// data is longer than 10 bytes; any length other than 10 or 18 throws.
         /// </summary>
-        internal ServerUpgraded(int nextQueueNum, System.Byte[] autoAlignLimit)
+        internal TWindow2Record(int nextQueueNum, System.Byte[] autoAlignLimit)
         {
             NextQueueNum = nextQueueNum;
             OidReader = LeafMFunc.FindMethodInfo(autoAlignLimit, 0);
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override TBaseRecord DoCopy(TCopyContext obj)
         {
-            ServerUpgraded p = this.MemberwiseClone() as ServerUpgraded;
+            TWindow2Record p = this.MemberwiseClone() as TWindow2Record;
             p.IsSelected = false;
             return p;
         }

@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
 		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
 
 		/// <summary>Takes record 430; TargetRuntime.SetKeyColumns in the copy fed by ResponseStatus.</summary>
-		void SetRawPosition(PrepareInfo record);
+		void SetRawPosition(TSupBookRecord record);
 
 		/// <summary>Takes record 516; TargetRuntime.ToCairoColor in the copy fed by ResponseStatus.</summary>
 		void SetRawValue(OptionsRoute route, TInlineStringCell record);

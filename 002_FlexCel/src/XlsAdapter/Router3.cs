@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 				externSheets.TestDownload(record, loader);
 		}
 
-		internal void Int128Mul(PrepareInfo book)
+		internal void Int128Mul(TSupBookRecord book)
 		{
 			books.Teardown(book);
 			if (book.nca9f3a528689418c82465a9eb790985e)
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 		internal void CreateIntent(int sheetCount)
 		{
 			if (localBookIndex < 0)
-				Int128Mul(new PrepareInfo(sheetCount));
+				Int128Mul(new TSupBookRecord(sheetCount));
 		}
 
 		private int StartedOn()
@@ -154,16 +154,16 @@ namespace FlexCel.XlsAdapter
 				if (SetToInvalid(i))
 					return i;
 
-			Int128Mul(PrepareInfo.WithNode());
+			Int128Mul(TSupBookRecord.WithNode());
 			return books.h3afd4e0c73584368a0ef42f3ce351f21 -1;
 		}
 
 		private int RunAnimation(string bookName, string firstSheet, string lastSheet, out int firstIndex, out int lastIndex)
 		{
-            PrepareInfo newBook;
+            TSupBookRecord newBook;
             for (int i = 0; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++)
             {
-                PrepareInfo book = books[i];
+                TSupBookRecord book = books[i];
                 if (!book.c6105630c7c0149eea4fc78a164333b8b && string.Equals(book.LoadClass(), bookName, StringComparison.OrdinalIgnoreCase))
                 {
                     firstIndex = book.EmitForDispose(firstSheet);
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
                     return i;
                 }
             }
-            newBook = PrepareInfo.Equals2(bookName, firstSheet);
+            newBook = TSupBookRecord.Equals2(bookName, firstSheet);
             Int128Mul(newBook);
             firstIndex = newBook.EmitForDispose(firstSheet);
             lastIndex = newBook.EmitForDispose(lastSheet);
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 		private int GetSettings4(TCopyContext source, TriggerUtils externSheet)
 		{
             int num = -1;
-            PrepareInfo prepareInfo = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3];
+            TSupBookRecord prepareInfo = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3];
 			for (int i = 0; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
 				if (FlexCel.Core.LeafMFunc.GetEndOffset(books[i].RecordData, prepareInfo.RecordData))
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
 
 			if (num < 0)
 			{
-				PrepareInfo prepareInfo2 = (PrepareInfo)((object)TBaseRecord.CopyOrNull(prepareInfo, source));
+				TSupBookRecord prepareInfo2 = (TSupBookRecord)((object)TBaseRecord.CopyOrNull(prepareInfo, source));
 				num = books.h3afd4e0c73584368a0ef42f3ce351f21;
                 books.Teardown(prepareInfo2);
 			}
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
         internal string GetILLabel(int externSheetIndex, int nameIndex, out string bookName, out int sheetIndex)
         {
             TriggerUtils triggerUtils = externSheets[externSheetIndex];
-            PrepareInfo prepareInfo = books[triggerUtils.re7ed71fde9df48f2a25ed532caf6def3];
+            TSupBookRecord prepareInfo = books[triggerUtils.re7ed71fde9df48f2a25ed532caf6def3];
 
             bookName = prepareInfo.LoadClass();
             sheetIndex = prepareInfo.l7cc54ab9124541faa068c871edf3e67d[nameIndex - 1].z8a63d151f3244319a74e4697c321eb6b;

@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ArrayFloat(new GeocodePoint(t, hexBin, tnRowFlags));
 					break;
 				case 430:
-					ConstantField.SetRawPosition(new PrepareInfo(t, hexBin, tnRowFlags));
+					ConstantField.SetRawPosition(new TSupBookRecord(t, hexBin, tnRowFlags));
 					break;
 				case 23:
 					ConstantField.ArrangeCore(new CheckIdWindow(t, hexBin, tnRowFlags));

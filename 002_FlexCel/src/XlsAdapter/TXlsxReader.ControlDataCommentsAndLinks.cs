@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
 			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
 
-            PrepareInfo handler = null;
+            TSupBookRecord handler = null;
 
             while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
 			{

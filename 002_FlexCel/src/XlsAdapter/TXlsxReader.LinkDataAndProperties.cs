@@ -7,14 +7,14 @@ namespace FlexCel.XlsAdapter;
 internal partial class TXlsxReader : InstanceProxy
 {
     /// <summary>
-    /// Reads one externalBook element into a PrepareInfo for a linked outside workbook. An empty
+    /// Reads one externalBook element into a TSupBookRecord for a linked outside workbook. An empty
     /// element, or one whose content cannot be entered, still returns the info with just the link
     /// target set.
     /// </summary>
-    private PrepareInfo OnInlineMethod(bool dates1904)
+    private TSupBookRecord OnInlineMethod(bool dates1904)
     {
         string id = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
-        PrepareInfo info = PrepareInfo.Equals2(ShortenName(id), "");
+        TSupBookRecord info = TSupBookRecord.Equals2(ShortenName(id), "");
         // An empty element has no children, so it is only stepped over; PopToken would otherwise
         // wait for an end tag that never comes.
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
@@ -60,7 +60,7 @@ internal partial class TXlsxReader : InstanceProxy
         return Uri.UnescapeDataString(text);
     }
 
-    private void OnDragEnter(PrepareInfo info)
+    private void OnDragEnter(TSupBookRecord info)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
@@ -88,7 +88,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    private void SwitchMode4(PrepareInfo info, bool dates1904)
+    private void SwitchMode4(TSupBookRecord info, bool dates1904)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
@@ -113,7 +113,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    private void GetScriptSite(PrepareInfo info, bool dates1904)
+    private void GetScriptSite(TSupBookRecord info, bool dates1904)
     {
         // sheetId defaults to -1 when absent; when CreateMatch finds no sheet for it, the element
         // is skipped whole and its cells are not read.
@@ -291,7 +291,7 @@ internal partial class TXlsxReader : InstanceProxy
         return null;
     }
 
-    private void Symmetric(PrepareInfo info)
+    private void Symmetric(TSupBookRecord info)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
@@ -325,10 +325,10 @@ internal partial class TXlsxReader : InstanceProxy
     /// Reads an oleLink element; the progId and resolved target are taken before the content, since
     /// attributes must be read while the reader is still on the start tag.
     /// </summary>
-    private PrepareInfo ClearLog()
+    private TSupBookRecord ClearLog()
     {
         string id = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
-        PrepareInfo info = PrepareInfo.TestBsonArray(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("progId"), ShortenName(id));
+        TSupBookRecord info = TSupBookRecord.TestBsonArray(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("progId"), ShortenName(id));
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
@@ -353,7 +353,7 @@ internal partial class TXlsxReader : InstanceProxy
         return info;
     }
 
-    private void MissingJson(PrepareInfo info)
+    private void MissingJson(TSupBookRecord info)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
@@ -384,11 +384,11 @@ internal partial class TXlsxReader : InstanceProxy
     /// Reads a ddeLink element; service and topic come from its attributes and may be null when
     /// missing.
     /// </summary>
-    private PrepareInfo GetSetting()
+    private TSupBookRecord GetSetting()
     {
         string ddeService = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeService");
         string ddeTopic = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeTopic");
-        PrepareInfo info = PrepareInfo.TestBsonArray(ddeService, ddeTopic);
+        TSupBookRecord info = TSupBookRecord.TestBsonArray(ddeService, ddeTopic);
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
@@ -413,7 +413,7 @@ internal partial class TXlsxReader : InstanceProxy
         return info;
     }
 
-    private void ToExplicitArgs(PrepareInfo info)
+    private void ToExplicitArgs(TSupBookRecord info)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
         {

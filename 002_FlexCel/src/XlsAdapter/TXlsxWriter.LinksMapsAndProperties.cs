@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class TXlsxWriter
 	{
-		private void WriteExternalBook(PrepareInfo info)
+		private void WriteExternalBook(TSupBookRecord info)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("externalBook");
 			string text = info.LoadClass();
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteDefinedNames(PrepareInfo info)
+		private void WriteDefinedNames(TSupBookRecord info)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("definedNames");
 			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteSheetNames(PrepareInfo info)
+		private void WriteSheetNames(TSupBookRecord info)
 		{
 			// When this flag is set, the whole sheetNames element is left out.
 			if (info.c6105630c7c0149eea4fc78a164333b8b)
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteLink(string linkText, PrepareInfo info)
+		private void WriteLink(string linkText, TSupBookRecord info)
 		{
 			// With no items there is nothing to tell a DDE link from an OLE link, so nothing is
 			// written.
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 			WriteOleLink(linkText, info);
 		}
 
-		private void WriteDdeLink(string linkText, PrepareInfo info)
+		private void WriteDdeLink(string linkText, TSupBookRecord info)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("ddeLink");
 			int num = linkText.IndexOf('\u0003');
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteOleLink(string linkText, PrepareInfo info)
+		private void WriteOleLink(string linkText, TSupBookRecord info)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleLink");
 			WriteLinkTarget(linkText, "progId");

@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void q154f8b3b92e349988ccd584cc05ba3c8(int index, PrepareInfo link)
+        private void q154f8b3b92e349988ccd584cc05ba3c8(int index, TSupBookRecord link)
         {
             if (!t7e9e3084d2cb4915b64a53cb6ff06130(link))
                 return;
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
         }
 
-        private static bool t7e9e3084d2cb4915b64a53cb6ff06130(PrepareInfo link)
+        private static bool t7e9e3084d2cb4915b64a53cb6ff06130(TSupBookRecord link)
         {
             return link.DeleteObject();
         }
@@ -548,7 +548,7 @@ namespace FlexCel.XlsAdapter
         /// A link with a target is written one way; a link without one (null target) is written by
         /// the other routine.
         /// </summary>
-        private void ua2f2e94a05c64945a2772fe7848f2aec(PrepareInfo link)
+        private void ua2f2e94a05c64945a2772fe7848f2aec(TSupBookRecord link)
         {
             string linkTarget = link.a03c19fd662fc483eb6e30e0ea7ae9c8f;
             if (linkTarget != null)

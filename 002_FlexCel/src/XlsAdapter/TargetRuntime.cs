@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public void SetRawPosition(PrepareInfo IdConvention)
+        public void SetRawPosition(TSupBookRecord IdConvention)
         {
             ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(IdConvention);
         }

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	using FlexCel.Core;
 	#endregion //Using Directives
 
-	internal class PrepareInfo: TXlsRecord
+	internal class TSupBookRecord: TXlsRecord
 	{
 		#region Variables
 		internal TKeptXmlElementList Bits;
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		
 		#endregion //Variables
 
-		internal PrepareInfo(int _Length, byte[] _State, TContinueRecord _Enums):base(_Length, _State, _Enums)
+		internal TSupBookRecord(int _Length, byte[] _State, TContinueRecord _Enums):base(_Length, _State, _Enums)
 		{
 			ExternNames = new TExternNameList();
 		}
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a four byte record with the count from objectSize, followed by the 0x01 0x04
 		/// marker that IsSelfReference checks.
 		/// </summary>
-		internal PrepareInfo(int objectSize):this(430, null, null)
+		internal TSupBookRecord(int objectSize):this(430, null, null)
 		{
 			byte[] sizeBytes = System.BitConverter.GetBytes((ushort)objectSize);
 			byte[] state = { sizeBytes[0], sizeBytes[1], 0x01, 0x04};
@@ -32,15 +32,15 @@ namespace FlexCel.XlsAdapter
 		}
 		
 		#region Statics
-		internal static PrepareInfo WithNode()
+		internal static TSupBookRecord WithNode()
 		{
 			// The 0x01 0x3A tail is the marker that IsAddIn checks.
-			return new PrepareInfo(430, new byte[]{0x01, 0x00, 0x01, 0x3A}, null);
+			return new TSupBookRecord(430, new byte[]{0x01, 0x00, 0x01, 0x3A}, null);
 		}
 
-		internal static PrepareInfo Equals2(string fileRelativeFilePath, string threadedCommentXml)
+		internal static TSupBookRecord Equals2(string fileRelativeFilePath, string threadedCommentXml)
 		{
-			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, PrepareInfo.AddResumePoint(fileRelativeFilePath));
+			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, TSupBookRecord.AddResumePoint(fileRelativeFilePath));
 			bool empty = string.IsNullOrEmpty(threadedCommentXml);
 			ObjectWriter obj2 = null;
 			
@@ -62,20 +62,20 @@ namespace FlexCel.XlsAdapter
 			if (obj2 != null) 
 				obj2.BuildKey(data, 2 + obj.OpenReadAsync());
 
-			return new PrepareInfo(430, data, null);
+			return new TSupBookRecord(430, data, null);
 		}
 
-		internal static PrepareInfo TestBsonArray(string className, string fileName)
+		internal static TSupBookRecord TestBsonArray(string className, string fileName)
 		{
 			// Class name and encoded file name are joined by U+0003, the separator that LinkText
 			// splits on.
-			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, className + "\u0003" + PrepareInfo.AddResumePoint(fileName));
+			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, className + "\u0003" + TSupBookRecord.AddResumePoint(fileName));
 		
 			byte[] data = new byte[2 + obj.OpenReadAsync()];
 
 			obj.BuildKey(data, 2);
 
-			return new PrepareInfo(430, data, null);
+			return new TSupBookRecord(430, data, null);
 		}
 		#endregion //Statics
 		
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 							case '\u0001':
 								// A U+0001 prefix marks an encoded path, which is decoded back to
 								// a normal path.
-								flags2 = PrepareInfo.ExecuteFind(flags2.Substring(1));
+								flags2 = TSupBookRecord.ExecuteFind(flags2.Substring(1));
 								break;
 							case '\u0002':
 							case '\u0000':
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 			if (operators.Length > 0) 
 			{
 				if (operators[0] == '\u0000') operators = string.Empty;
-				else if (operators[0] == '\u0001') operators = PrepareInfo.ExecuteFind(operators.Substring(1));
+				else if (operators[0] == '\u0001') operators = TSupBookRecord.ExecuteFind(operators.Substring(1));
 				else if (operators[0] == '\u0002') operators = string.Empty;
 			}
 
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 			if (string.IsNullOrEmpty(newPath))
 				XlsMessages.ThrowException(XlsErr.ErrStringEmpty, "SetLink");
 
-			newPath = PrepareInfo.AddResumePoint(newPath);
+			newPath = TSupBookRecord.AddResumePoint(newPath);
 
 			// The limit is checked on the encoded form, which can be longer than the input path.
 			if (newPath.Length > 255)
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override TBaseRecord DoCopy(TCopyContext grapher)
 		{
-			PrepareInfo info = (PrepareInfo)base.DoCopy(grapher);
+			TSupBookRecord info = (TSupBookRecord)base.DoCopy(grapher);
 			// These fields are cleared first, so the clone never keeps references to the source's
 			// objects.
 			info.Fragments = null;

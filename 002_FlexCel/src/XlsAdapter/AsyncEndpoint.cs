@@ -339,7 +339,7 @@ internal static class AsyncEndpoint
     {
         // Measures with no writer and no palette, using the Excel 2003 format.
         return ResolveUrl(rows, null,
-            new TSaveData((FlexCel.Core.IFlexCelPalette)null, (ULongConstant)null, globals,
+            new TSaveData((FlexCel.Core.IFlexCelPalette)null, (TBorderList)null, globals,
                 FlexCel.Core.TXlsBiffVersion.Excel2003, FlexCel.Core.TExcelFileErrorActions.All),
             range);
     }

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
 		internal TOle2File StartColumnKey;
         [Borrower]
-		internal ULongConstant BoundaryName;
+		internal TBorderList BoundaryName;
         private Encoding CreationDate;
 		[Borrower]
 		internal ReturnStrings ConstantIdsVar;
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 			TXFIndexMap platformVectorAndQuaternionGeneration,
 			TSharedStringTable fuzzProcesssResult,
 			ExcelFile refreshHandlerListener,
-			ULongConstant optionsEnabledIsLegal,
+			TBorderList optionsEnabledIsLegal,
 			ReturnStrings enabledIsLegalDecoratorWithArgsArg,
 			TEncryptionData expectValueGeneratedTypeString,
 			TXlsBiffVersion origDependencies,

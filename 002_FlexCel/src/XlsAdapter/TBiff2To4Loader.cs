@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         private long ParamPtr;
 
         internal TBiff2To4Loader(Stream stream, TXFIndexMap response,
-            TSharedStringTable resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
+            TSharedStringTable resourcePath, FlexCel.Core.ExcelFile workbook, TBorderList constants,
             ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):
             base(resourcePath, workbook, encryptionData, workbook.XlsBiffVersion,
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        [Borrower] private readonly ULongConstant DatabaseStatus;
+        [Borrower] private readonly TBorderList DatabaseStatus;
         [Borrower] private readonly ReturnStrings LastWord;
         private byte[] NWButton;
         private List<DefRangeSym2> CacheFilePath;

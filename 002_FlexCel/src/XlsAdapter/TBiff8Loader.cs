@@ -6,12 +6,12 @@ namespace FlexCel.XlsAdapter
 	internal sealed class TBiff8Loader : TRecordLoader
 	{
 		[Borrower]private readonly TOle2File context;
-		[Borrower]private readonly ULongConstant ProtectedMemory;
+		[Borrower]private readonly TBorderList ProtectedMemory;
 		[Borrower]private readonly ReturnStrings CreditCard;
 
 		internal TBiff8Loader(TOle2File context, TXFIndexMap workbookInfo,
 			TSharedStringTable flags, 
-			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
+			FlexCel.Core.IFlexCelFontList fonts, TBorderList protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,
 			TWorkbookGlobals streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)
 		{

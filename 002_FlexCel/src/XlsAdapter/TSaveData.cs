@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     {
         internal IFlexCelPalette AdditionMask;
         internal TSheet Placemark;
-        internal ULongConstant SetCount;
+        internal TBorderList SetCount;
         internal TWorkbookGlobals EndXPos;
         internal bool BodyResult;
         internal TExcludedRecords TooBusy;
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         internal int[] FileContents;
         internal int[] TheTuple;
 
-        internal TSaveData(IFlexCelPalette mask, ULongConstant called,
+        internal TSaveData(IFlexCelPalette mask, TBorderList called,
             TWorkbookGlobals context, TXlsBiffVersion bse,
             TExcelFileErrorActions itemID)
         {
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             Placemark = null;
         }
 
-        internal TSaveData(IFlexCelPalette m,ULongConstant uk,
+        internal TSaveData(IFlexCelPalette m,TBorderList uk,
             TWorkbookGlobals i,TXlsBiffVersion v,
             TExcelFileErrorActions a, TExcludedRecords r,
             bool isChart)

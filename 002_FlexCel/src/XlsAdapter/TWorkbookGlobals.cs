@@ -40,7 +40,7 @@ internal partial class TWorkbookGlobals
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
 		Names = new TNameList(this);
 		fbd09b31a49ec455e9cc30bcec2c1b76c = new TSharedStringTable();
-		p590ac6a813084a1db1d48b1be9b6efdb = new ULongConstant();
+		p590ac6a813084a1db1d48b1be9b6efdb = new TBorderList();
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
@@ -82,11 +82,11 @@ internal partial class TWorkbookGlobals
 	internal TFormatList Floor => x553f851de2e0419b90221a7849eb66d3;
 
 	/// <summary>The borders.</summary>
-	internal ULongConstant p590ac6a813084a1db1d48b1be9b6efdb;
-	internal ULongConstant GetBlockType => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal ULongConstant FormatInfo => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal ULongConstant Borders => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal ULongConstant SheetProtection => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList GetBlockType => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList FormatInfo => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList Borders => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList SheetProtection => p590ac6a813084a1db1d48b1be9b6efdb;
 
 	/// <summary>The fill patterns.</summary>
 	internal ReturnStrings gec18d0ce952443ea890ed122a8763a4f;

@@ -175,13 +175,13 @@ namespace FlexCel.XlsAdapter
 		/// This overload decodes the 20-byte record layout through WriteSchema. The overload that
 		/// takes an encoding decodes the shorter older layout through ResolveBase.
 		/// </summary>
-		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns, TXFIndexMap Formats)
+		internal TXFRecord(int size, byte[] b, TBorderList Borders, ReturnStrings FillPatterns, TXFIndexMap Formats)
 		{
 			TestParse(size);
 			WriteSchema(b, Borders, FillPatterns, Formats);
 		}
 
-		internal TXFRecord(int size, byte[] b, ULongConstant Borders, ReturnStrings FillPatterns,  TXFIndexMap Formats, System.Text.Encoding encoding)
+		internal TXFRecord(int size, byte[] b, TBorderList Borders, ReturnStrings FillPatterns,  TXFIndexMap Formats, System.Text.Encoding encoding)
 		{
 			TestParse(size);
 			ResolveBase(b, Borders, FillPatterns, Formats);
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 		/// names do not match their roles: FillPatterns receives the borders, and dataFormatsHtml
 		/// receives the fills.
 		/// </summary>
-		internal void LoadScript(ULongConstant Borders, ULongConstant FillPatterns, ReturnStrings dataFormats, ReturnStrings dataFormatsHtml)
+		internal void LoadScript(TBorderList Borders, TBorderList FillPatterns, ReturnStrings dataFormats, ReturnStrings dataFormatsHtml)
 		{
 			borderIndex = FillPatterns.BuildSchema(Borders[borderIndex]);
 			fillPatternIndex = dataFormatsHtml.AcceptsHtml(dataFormats[fillPatternIndex]);
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 	
-		internal void IntLength(bool[] colorsUsed, PolyFillType fonts, ULongConstant borders, ReturnStrings dataFormats, BsonChunkPool internalCellConvention, IFlexCelPalette des)
+		internal void IntLength(bool[] colorsUsed, PolyFillType fonts, TBorderList borders, ReturnStrings dataFormats, BsonChunkPool internalCellConvention, IFlexCelPalette des)
 		{
 			TFlxBorders tempBorders = borders[borderIndex];
 	
@@ -606,7 +606,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void WriteSchema(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
+		private void WriteSchema(byte[] bb, TBorderList Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
 			ParameterData lengthAlias = new ParameterData(bb);
 
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
 			formatLinking.LinkedProtection = (additionalMessage & 0x8000) == 0;
 		}
 
-		private void FontLoader(ULongConstant Borders, ParameterData lengthAlias)
+		private void FontLoader(TBorderList Borders, ParameterData lengthAlias)
 		{
 			TFlxBorders tempBorders = new TFlxBorders();
 			tempBorders.Left.Style = lengthAlias.VisualMode3(10, 0);
@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
 			borderIndex = Borders.BuildSchema(tempBorders);
 		}
 		
-		private void ResolveBase(byte[] bb, ULongConstant Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
+		private void ResolveBase(byte[] bb, TBorderList Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
 			ParameterData lengthAlias = new ParameterData(bb);
 			
@@ -728,7 +728,7 @@ namespace FlexCel.XlsAdapter
 			PutBlock(Borders, lengthAlias);
 		}
 
-		private void PutBlock(ULongConstant Borders, ParameterData lengthAlias)
+		private void PutBlock(TBorderList Borders, ParameterData lengthAlias)
 		{
 			TFlxBorders tempBorders = new TFlxBorders();
 			tempBorders.Left.Style = lengthAlias.StartPayment(12, 3);
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a standalone format. Borders and fill are cloned, so edits to the result do not
 		/// reach the shared lists. Styles get a null ParentStyle.
 		/// </summary>
-		internal TFlxFormat SplitAfter(PathPrepender xlsFonts, PolyFillType impFonts, TFormatList impFormats, ULongConstant fillFormat, ReturnStrings fillLeg)
+		internal TFlxFormat SplitAfter(PathPrepender xlsFonts, PolyFillType impFonts, TFormatList impFormats, TBorderList fillFormat, ReturnStrings fillLeg)
 		{
 			TFlxFormat format = new TFlxFormat();
 

@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-	internal class ULongConstant //Performance Critial
+	internal class TBorderList //Performance Critial
 	{
         private readonly FlexCel.Core.RevisionInfo count;
         private readonly List<TFlxBorders> values;
 		private readonly Dictionary<TFlxBorders, int> indexes;
 
-		internal ULongConstant()
+		internal TBorderList()
 		{
 			values = new List<TFlxBorders>();
 			indexes = new Dictionary<TFlxBorders, int>();

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class BlackBranchVal: PdbFunction
+	internal class BlackBranchVal: TDrawingDataRecord
 	{
 		#region Private variables
 		private bool HasWidth;

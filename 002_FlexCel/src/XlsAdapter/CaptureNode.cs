@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-	internal class CaptureNode : PdbFunction
+	internal class CaptureNode : TDrawingDataRecord
 	{
 		internal CaptureNode(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 /// <summary>
 /// Drawing record for one sheet; only one per sheet, registered in InlineField.ListParent.
 /// </summary>
-internal class ClientMap: PdbFunction
+internal class ClientMap: TDrawingDataRecord
 {
     internal ClientMap(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)

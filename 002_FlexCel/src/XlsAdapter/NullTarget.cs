@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             default:
-                                parent.Children.UnDeleteFolder(new PdbFunction(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TDrawingDataRecord(header, context, settings, parent));
                                 break;
                         }
                     }

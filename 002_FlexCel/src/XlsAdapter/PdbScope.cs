@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 /// <summary>
 /// One stored picture entry; the reference count is kept in the record data at offset 24.
 /// </summary>
-internal partial class PdbScope: PdbFunction
+internal partial class PdbScope: TDrawingDataRecord
 {
     internal PdbScope(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {

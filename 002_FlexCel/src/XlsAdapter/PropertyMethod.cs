@@ -6,7 +6,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class PropertyMethod : PdbFunction
+    internal class PropertyMethod : TDrawingDataRecord
     {
 
 
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
 
     }
 
-    internal class EventLogTarget : PdbFunction
+    internal class EventLogTarget : TDrawingDataRecord
     {
         internal EventLogTarget(TDrawingRecordHeader operandType, TDrawingGroupCache description, TDrawingContext type, TContainerRecord parent)
             : base(operandType, description, type, parent)

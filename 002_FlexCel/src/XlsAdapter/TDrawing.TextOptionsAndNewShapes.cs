@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
         /// then the records are nested in a fixed order, first a root record with a time record,
-        /// then a Payment group, then a first TShapeContainer holding a PdbFunction and a first shape
+        /// then a Payment group, then a first TShapeContainer holding a TDrawingDataRecord and a first shape
         /// record. One TDrawingRecordHeader header is reused, so every field must be set again before
         /// each record is built.
         /// </summary>
@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
             timePassed.LongNumbers = 1;
             timePassed.MgflCache = 16;
 
-            PdbFunction comb = new PdbFunction(timePassed, DataReader.Globals, RefType, RefType.Payment);
+            TDrawingDataRecord comb = new TDrawingDataRecord(timePassed, DataReader.Globals, RefType, RefType.Payment);
             comb.ExtensionsOnly = checked((int)timePassed.MgflCache);
             comb.InitSocket();
             tis.CompilerMagic.UnDeleteFolder(comb);

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// This class just holds the shape options of a shape. It makes no other operation on the shape.
     /// </summary>
-	internal class TShapeOptionsRecord: PdbFunction
+	internal class TShapeOptionsRecord: TDrawingDataRecord
 	{
         #region Private variables
         private List<TShapeOption> AutoPk;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Base for records that hold links to other entries: resolve them on load, carry them on copy,
 	/// and clear them on delete.
 	/// </summary>
-	internal abstract class WhereClass : PdbFunction
+	internal abstract class WhereClass : TDrawingDataRecord
 	{
 		protected WhereClass(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{

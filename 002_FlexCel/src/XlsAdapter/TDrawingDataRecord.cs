@@ -6,14 +6,14 @@ namespace FlexCel.XlsAdapter
 	/// A drawing record that holds its data as bytes: records of unknown kind keep them as they were
 	/// read, and the kinds derived from this class read and write their fields inside them.
 	/// </summary>
-	internal class PdbFunction : TDrawingRecord
+	internal class TDrawingDataRecord : TDrawingRecord
 	{
 		/// <summary>
 		/// The data of the record, without its 8-byte header. Its length is the Size of the header.
 		/// </summary>
 		internal byte[] Subscribed;
 
-		internal PdbFunction(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
+		internal TDrawingDataRecord(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			InitSocket(); // the data of the header's size, which a record made in code fills in its constructor
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override TDrawingRecord GetTestBitmap(int firstValue, int secondValue, TDrawingContext context, TDrawingGroupCache owner, TCopyContext workflow)
 		{
-			PdbFunction result = (PdbFunction)base.GetTestBitmap(firstValue, secondValue, context, owner, workflow);
+			TDrawingDataRecord result = (TDrawingDataRecord)base.GetTestBitmap(firstValue, secondValue, context, owner, workflow);
 			if (Subscribed != null) result.Subscribed = (byte[])Subscribed.Clone();
 			return result;
 		}
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			int ret = base.HasExplicit(other);
 			if (ret != 0) return ret;
 
-			byte[] otherData = ((PdbFunction)other).Subscribed;
+			byte[] otherData = ((TDrawingDataRecord)other).Subscribed;
 			if (Subscribed == null || otherData == null) return (Subscribed == null ? 0 : 1) - (otherData == null ? 0 : 1);
 			ret = Subscribed.Length.CompareTo(otherData.Length);
 			if (ret != 0) return ret;

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 	    internal OneRowTable PicasaWeb;
 	    internal TObjectProperties HabitIndex;
 	    internal TShapeTextBody NumBuffer;
-	    internal VenueResponse AffineCell;
+	    internal TSheetPageSetup AffineCell;
 	    internal SparkleBackend RsaStatic;
         [Borrower]
         internal TChartSheet DefTag;
@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
         internal ref ResolveContext k99cca5bff33c446f9fa15b9a400c33f8 => ref FpStartup;
         internal ref TShapeTextBody y6dee35628a76416aa40ca54b1a747f89 => ref NumBuffer;
         internal ref TObjectProperties eb4d7f2d843ed4c01bcf6116583bb041e => ref HabitIndex;
-        internal ref VenueResponse ac39bf00519da4bef8c7374dc6feac815 => ref AffineCell;
+        internal ref TSheetPageSetup ac39bf00519da4bef8c7374dc6feac815 => ref AffineCell;
         internal ref TXlsxChartProtection a92449646becb468c9be57775126e9346 => ref TitleStr;
         internal ref SparkleBackend p0c332ef182ab4972b7061aa207b8e855 => ref RsaStatic;
         internal ref string m468ced5954504770baf05d1a9ce5eef8 => ref TriggerCapsule;

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         internal NDebugger SetKW;
         internal PropertyRule SeqRange1;
         internal SignInDialog HorzPadding;
-        internal VenueResponse Event5;
+        internal TSheetPageSetup Event5;
         internal InputTypeModel NumberOfJobs;
 
         public FieldBinder(LambdaBase source)
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             SetKW = new NDebugger();
             SeqRange1 = new PropertyRule();
             HorzPadding = new SignInDialog();
-            Event5 = new VenueResponse();
+            Event5 = new TSheetPageSetup();
             NumberOfJobs = new InputTypeModel();
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal abstract void GetValueText(FlexCel.Core.TObjectProperties s);
 		internal abstract void GetStoryboard(TThemeRecord b, bool addedValues);
-		internal abstract VenueResponse ConsAddsAtEnd();
+		internal abstract TSheetPageSetup ConsAddsAtEnd();
 		internal abstract void OnCanceled(TSheet b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
 		internal abstract void CopyToEvents(TDxfList b);
 		internal abstract void AddPolicies(SpriteImages p, int extreme);

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		/// the GUID is empty, else that of the custom view with that GUID; it is null (and hf holds
 		/// the defaults) when the record is too short or names a view the sheet does not have.
 		/// </summary>
-		internal static void SpecAdd(byte[] data, TSheet sheet, out THeaderAndFooter hf, out VenueResponse setup)
+		internal static void SpecAdd(byte[] data, TSheet sheet, out THeaderAndFooter hf, out TSheetPageSetup setup)
 		{
 			hf = new THeaderAndFooter();
 			setup = null;
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 			hf.FirstFooter = ReadText(data, 36, ref pos);
 		}
 
-		private static VenueResponse FindSetup(TSheet sheet, Guid view)
+		private static TSheetPageSetup FindSetup(TSheet sheet, Guid view)
 		{
 			if (view.Equals(Guid.Empty)) return sheet.RouteTries;
 			FieldBinder binder;

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The SETUP record (161) of a sheet's page setup (VenueResponse.PwdChar): paper size, scale,
+	/// The SETUP record (161) of a sheet's page setup (TSheetPageSetup.PwdChar): paper size, scale,
 	/// first page number, fit to pages, the option word, printer resolutions, header and footer
 	/// margins and copies, kept in the record data (34 bytes) and read and changed in place.
 	/// The option word holds: 1 left to right, 2 portrait, 4 no printer data, 128 use the first

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// the chart record reader (TChartRecords) tests them. LoadFileFn is the same list under the names of
 	/// the other copies of those readers (TiltBehavior, ObjectMaths), which match them token for token.
 	/// The page setup records are named by the writers of the header, footer and the four margins
-	/// (VenueResponse, which writes them in that order, and the left, right, top and bottom margin
+	/// (TSheetPageSetup, which writes them in that order, and the left, right, top and bottom margin
 	/// writers EventProperty, SelectQuery, SelectionMode and TYPE_ENUM).
 	/// </summary>
 	internal enum TBiffRecordId

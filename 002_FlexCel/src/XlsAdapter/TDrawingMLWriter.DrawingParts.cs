@@ -501,7 +501,7 @@ namespace FlexCel.XlsAdapter
 				TXlsxChartWriter writer = new TXlsxChartWriter(FWriter, FXls, spec, this, queued.Sheet);
 				writer.OpenFolder(queued.Chart, queued.Number, printerSettingsId);
 
-				VenueResponse setup = queued.Chart.ac39bf00519da4bef8c7374dc6feac815;
+				TSheetPageSetup setup = queued.Chart.ac39bf00519da4bef8c7374dc6feac815;
 				if (setup != null && setup.InXmlCloseTag != null)
 				{
 					string printerSettings = "/xl/printerSettings/printerSettings" + printerSettingsId.ToString(CultureInfo.InvariantCulture) + ".bin";

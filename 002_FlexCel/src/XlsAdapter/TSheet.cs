@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The protection of the sheet.</summary>
 		internal SQLiteDelegate AllToDoItems;
 		/// <summary>The page setup (margins, centering, printer settings).</summary>
-		internal VenueResponse RouteTries;
+		internal TSheetPageSetup RouteTries;
 		/// <summary>
 		/// The sheet's extra options: its tab color, and whether it is published and its conditional
 		/// formats calculated; null when it has none.
@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
 			if (!isCopy)
 			{
 				AllToDoItems = new SQLiteDelegate();
-				RouteTries = new VenueResponse();
+				RouteTries = new TSheetPageSetup();
 				IntentProperty = new SparkleProcess[] { new SparkleProcess() };
 			}
 			InvalidRequest = new Service1();
@@ -1183,7 +1183,7 @@ namespace FlexCel.XlsAdapter
 			result.FindContact = new TCellList(parent, result.LocalId, result.DefaultUser, FindContact.VersionStacks);
 			result.LocalId.SetIndexRecord = LocalId.SetIndexRecord;
 			result.LocalId.EnsureBlockThreshold = LocalId.EnsureBlockThreshold;
-			result.RouteTries = RouteTries == null ? new VenueResponse() : RouteTries.ContainsGetter(context);
+			result.RouteTries = RouteTries == null ? new TSheetPageSetup() : RouteTries.ContainsGetter(context);
 			result.AllToDoItems = SQLiteDelegate.PushToken(AllToDoItems, context);
 
 			if (IntentProperty != null)

@@ -2804,7 +2804,7 @@ namespace FlexCel.XlsAdapter
             _writer.AsSerialized("txPr", data, true);
         }
 
-        private void MakeConstant(bool includeWatermark, VenueResponse margins, int ncopies)
+        private void MakeConstant(bool includeWatermark, TSheetPageSetup margins, int ncopies)
         {
             context.Test1747("printSettings");
             _extensions.GetPromoCodes(includeWatermark, margins, ncopies);

@@ -145,9 +145,9 @@ internal partial class TXlsxReader : InstanceProxy
         return oaa290e8b4a7d427da9604f867e09bfff;
     }
 
-    internal override VenueResponse ConsAddsAtEnd()
+    internal override TSheetPageSetup ConsAddsAtEnd()
     {
-        var result = new VenueResponse();
+        var result = new TSheetPageSetup();
         // An empty element has no children to read; it is stepped over and an empty result is
         // returned.
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)

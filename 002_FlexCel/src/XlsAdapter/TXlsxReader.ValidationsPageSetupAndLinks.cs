@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void SerializeStack(VenueResponse sheet)
+        private void SerializeStack(TSheetPageSetup sheet)
         {
             // Attributes are read before the child loop because the reader moves past them once
             // the children are entered. Odd/even and first-page flags default to false; scale and
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void StubPipeline(VenueResponse sheet, string firstAttribute, string secondAttribute, string thirdAttribute, string fourthAttribute)
+        private void StubPipeline(TSheetPageSetup sheet, string firstAttribute, string secondAttribute, string thirdAttribute, string fourthAttribute)
         {
             // Each missing attribute loads as 0. The four attribute names come from the caller, so
             // one method serves more than one element layout.
@@ -407,7 +407,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void GetMagnitude(VenueResponse sheet)
+        private void GetMagnitude(TSheetPageSetup sheet)
         {
             sheet.PwdChar.i617c117acc784cca9646fa79cdfb6cf3 = n65c08eeb356d4631af4f0639549f6a59.Remember("paperSize", 1);
             sheet.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92 = n65c08eeb356d4631af4f0639549f6a59.Remember("scale", 100);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 {
     internal partial class TXlsxWriter
     {
-        private void m7d2afd8f5a0645f5873f7558ad496274(VenueResponse setup, string leftTag, string topTag, string rightTag, string bottomTag)
+        private void m7d2afd8f5a0645f5873f7558ad496274(TSheetPageSetup setup, string leftTag, string topTag, string rightTag, string bottomTag)
         {
             if (setup == null)
             {
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
         }
-        private void y04dbd5236c5a4a31827514caa925def3(bool isChart, VenueResponse setup, int printerSettingsId)
+        private void y04dbd5236c5a4a31827514caa925def3(bool isChart, TSheetPageSetup setup, int printerSettingsId)
         {
             if (setup == null)
             {
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void y66f3b5ee0cec4914b37e8d257c91a713(VenueResponse setup)
+        private void y66f3b5ee0cec4914b37e8d257c91a713(TSheetPageSetup setup)
         {
             if (setup == null)
             {

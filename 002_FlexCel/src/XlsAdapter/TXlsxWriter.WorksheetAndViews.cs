@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 		/// names and in a different order. The header and footer are written first here, while the
 		/// worksheet writes them after page setup.
 		/// </summary>
-		public void GetPromoCodes(bool IsFastPrint, VenueResponse FpRngDataDownloadSync, int FermionTerm)
+		public void GetPromoCodes(bool IsFastPrint, TSheetPageSetup FpRngDataDownloadSync, int FermionTerm)
 		{
 			y66f3b5ee0cec4914b37e8d257c91a713(FpRngDataDownloadSync);
 			m7d2afd8f5a0645f5873f7558ad496274(FpRngDataDownloadSync, "l", "t", "r", "b");

@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		public void ResetSelection(byte[] TabIndex)
 		{
 			THeaderAndFooter hf;
-			VenueResponse s;
+			TSheetPageSetup s;
             LeafLabel.SpecAdd(TabIndex, OrderedStage, out hf, out s);
 
             if (s == null) return;

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// NOT PART OF THE API
     /// </summary>
-    internal class VenueResponse
+    internal class TSheetPageSetup
     //*******************************************************************
     {
 
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
         public StatMetadata InsertionPoint;
 
-        public VenueResponse()
+        public TSheetPageSetup()
         {
             // -1 marks these four values as not set.
             ReplayFromByte = -1;
@@ -79,9 +79,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copy in which InXmlCloseTag, PwdChar and the headers and footers are copied again.
         /// </summary>
-        internal VenueResponse ContainsGetter(TCopyContext webApiActivity)
+        internal TSheetPageSetup ContainsGetter(TCopyContext webApiActivity)
         {
-            VenueResponse clone = (VenueResponse)this.MemberwiseClone();
+            TSheetPageSetup clone = (TSheetPageSetup)this.MemberwiseClone();
 
             if (OpenId20 != null)
             {

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The cells of a sheet as a formula sees them when it needs the array or table formula that
 	/// a cell points to. TCellList (the sheet's cell list) implements it; TFormulaRecord and
-	/// OptionalNode call it when they evaluate or print a formula that refers to one of those.
+	/// TFormulaToText call it when they evaluate or print a formula that refers to one of those.
 	/// ClassCleanup and CreateHmac throw when the cell or its data is missing; GetCompiler and
 	/// ResetNotebook return false instead.
 	/// </summary>

@@ -507,8 +507,8 @@ namespace FlexCel.XlsAdapter
 
 			int refRow = showRelatives ? fFirstRow : 0;
 			int refCol = showRelatives ? fFirstCol : 0;
-			dv.FirstFormula = fFormula1 != null ? OptionalNode.CtorsCache(fFormula1, refRow, refCol, cells, options) : fFormula1Text;
-			dv.SecondFormula = fFormula2 != null ? OptionalNode.CtorsCache(fFormula2, refRow, refCol, cells, options) : fFormula2Text;
+			dv.FirstFormula = fFormula1 != null ? TFormulaToText.CtorsCache(fFormula1, refRow, refCol, cells, options) : fFormula1Text;
+			dv.SecondFormula = fFormula2 != null ? TFormulaToText.CtorsCache(fFormula2, refRow, refCol, cells, options) : fFormula2Text;
 			return dv;
 		}
 

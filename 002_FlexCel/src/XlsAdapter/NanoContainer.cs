@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 			{
 				return "";
 			}
-			return OptionalNode.DrawImageTop(jpg, 0, 0, data, data.Globals, true, false, false, false, false, FlexCel.Core.FermionTerm.EntryPoint);
+			return TFormulaToText.DrawImageTop(jpg, 0, 0, data, data.Globals, true, false, false, false, false, FlexCel.Core.FermionTerm.EntryPoint);
 		}
     }
 }

@@ -721,7 +721,7 @@ namespace FlexCel.XlsAdapter
         public string PseudoClass(NullConstant formula, TCellList names, FermionTerm formulaOptions)
         {
             if (formula != null)
-                return OptionalNode.CtorsCache(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, names, formulaOptions);
+                return TFormulaToText.CtorsCache(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, names, formulaOptions);
             else return "";
         }
     }

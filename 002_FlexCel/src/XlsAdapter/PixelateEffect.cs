@@ -252,7 +252,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Formulas longer than the 97-2003 limit are rejected before any bytes are produced.
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TFormulaToText.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int l;
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, StandardDomain localAliases, TParsedTokenList source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TFormulaToText.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int length;
 			byte[] buffer = EventMapTable.ToHashtable(context, source, localAliases, out length);

@@ -1237,7 +1237,7 @@ namespace FlexCel.XlsAdapter
 			TParsedTokenList f = tw.LogError();
 			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
 			if (xls != null) of.ActualUri = xls.FormulaReferenceStyle;
-			return OptionalNode.CtorsCache(f, row - 1, col - 1, this, of);
+			return TFormulaToText.CtorsCache(f, row - 1, col - 1, this, of);
 		}
 		
 		internal TCellAddressRange[] InternalCancel(ExcelFile xls, int sheet, int row, int col, int lastRow, int lastCol, string value, bool writable)

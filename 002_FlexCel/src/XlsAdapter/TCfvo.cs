@@ -103,7 +103,7 @@ internal class TCfvo
 		{
 		if (TransPixel200 == null) return "";
 
-        return OptionalNode.DrawImageTop(TransPixel200, 0, 0, e, e.Globals, true, s, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
+        return TFormulaToText.DrawImageTop(TransPixel200, 0, 0, e, e.Globals, true, s, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
 		}
 
     internal FlexCel.Core.TConditionalFormatValueObject CreateStepper(ISharedFormulaSource e)

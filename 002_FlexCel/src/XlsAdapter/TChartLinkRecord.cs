@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 
 					return null;
 				case 2:
-					return OptionalNode.CtorsCache(PlainText, 0, 0, names, options);
+					return TFormulaToText.CtorsCache(PlainText, 0, 0, names, options);
 				default:
 					return null;
 			}

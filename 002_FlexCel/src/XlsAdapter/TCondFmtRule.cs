@@ -582,7 +582,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     private static string VisitArrayType(TParsedTokenList formula, ISharedFormulaSource context, int row, int col, bool relative)
     {
         if (formula == null) return "";
-        return OptionalNode.DrawImageTop(formula, row, col, context, context.Globals, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
+        return TFormulaToText.DrawImageTop(formula, row, col, context, context.Globals, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
     }
 
     internal bool CompareAndSet()

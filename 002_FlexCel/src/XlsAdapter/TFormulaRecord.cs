@@ -980,7 +980,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// The text is skipped when options.InvalidHandle is set. If formatting fails,
 					// the text becomes an #N/A formula.
-					text = OptionalNode.CtorsCache(this.Prepare0, this.ExpiryDate, this.MaxReadCount, sheetData, options);
+					text = TFormulaToText.CtorsCache(this.Prepare0, this.ExpiryDate, this.MaxReadCount, sheetData, options);
 				}
 			}
 			catch (FlexCelException)
@@ -1555,7 +1555,7 @@ namespace FlexCel.XlsAdapter
 						writer.LoadBindings("t", "array");
 						TFormulaRecord.EmitSideEffect(writer, row, this.MaxReadCount, this.id03f0af05382403e9b4d0325851df9a7.z3c06baa0048e485e8fdcf197c8c15331, this.id03f0af05382403e9b4d0325851df9a7.h10d8711153cf4cb6b38a0bc352d2ed7a);
 						writer.RemoveByName("aca", (this.id03f0af05382403e9b4d0325851df9a7.StateListen & 1) != 0, false);
-						text2 = OptionalNode.DrawImageTop(this.id03f0af05382403e9b4d0325851df9a7.AdminDb, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
+						text2 = TFormulaToText.DrawImageTop(this.id03f0af05382403e9b4d0325851df9a7.AdminDb, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
 					}
 					else if (this.l09c8f38f4115436baa54236e13dc8bb7 != null)
 					{
@@ -1568,7 +1568,7 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-						text2 = OptionalNode.DrawImageTop(this.Prepare0, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
+						text2 = TFormulaToText.DrawImageTop(this.Prepare0, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
 					}
 					writer.RemoveByName("ca", ((int)this.PopupHeight & 1) != 0, false);
 					writer.RemoveByName("bx", this.m36a054a246c94deeb0e65d537e5915c2, false);

@@ -921,7 +921,7 @@ namespace FlexCel.XlsAdapter
 		private static string FormulaText(SubRecord part, ISharedFormulaSource cells)
 		{
 			if (!HasTokens(part)) return null;
-			return OptionalNode.DrawImageTop(part.Fmla.SweepContext, 1, 1, cells, cells == null ? null : cells.FormatStreamContent, true, true, false, false, true, default(FlexCel.Core.FermionTerm));
+			return TFormulaToText.DrawImageTop(part.Fmla.SweepContext, 1, 1, cells, cells == null ? null : cells.FormatStreamContent, true, true, false, false, true, default(FlexCel.Core.FermionTerm));
 		}
 
 		/// <summary>

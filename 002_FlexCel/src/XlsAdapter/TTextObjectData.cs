@@ -491,7 +491,7 @@ internal class TTextObjectData : TObjectData
         {
             return "";
         }
-        return OptionalNode.DrawImageTop(LinkedFormula, 1, 1, cellList, names, true, true, false, false, true, default(FermionTerm));
+        return TFormulaToText.DrawImageTop(LinkedFormula, 1, 1, cellList, names, true, true, false, false, true, default(FermionTerm));
     }
 
     internal void AlterSettings(TParsedTokenList formula)

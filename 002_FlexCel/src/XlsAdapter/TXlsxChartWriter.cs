@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void SortBundles(NullConstant overrides, string prefix, string reserved)
         {
-            string fNum = overrides == null? "" : OptionalNode.SimplePInvoke(overrides.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, FermionTerm.EntryPoint);
+            string fNum = overrides == null? "" : TFormulaToText.SimplePInvoke(overrides.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, FermionTerm.EntryPoint);
             context.Bootstrap("f", prefix, false, reserved);
             // This check only skips the body when SimplePInvoke itself returns null.
             if (fNum != null)

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.IsArray, false);
             // The rendered formula text becomes the element content after the array attribute.
-            string aRef = OptionalNode.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
+            string aRef = TFormulaToText.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
             rd472c37ce7e74bc49727960fec02c9a3.MockIBots(aRef);
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();

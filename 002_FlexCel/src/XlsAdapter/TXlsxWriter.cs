@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 			// Names with this flag set are written with no content at all.
 			if (name.bb11599936ab64487b4dfc8c2200d4379) return;
 
-			string formula = OptionalNode.SimplePInvoke(name.RefKeywordRole, 0, 0, null, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, tb64b23ec51a8422994cb36375752f4f6);
+			string formula = TFormulaToText.SimplePInvoke(name.RefKeywordRole, 0, 0, null, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, tb64b23ec51a8422994cb36375752f4f6);
 
 			// A name whose formula converts to null or empty gets no attributes and no formula.
 			if (formula == null || formula.Length == 0) return;

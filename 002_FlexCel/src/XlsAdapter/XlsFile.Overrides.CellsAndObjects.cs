@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 			// The bounds come 0-based, all -1 when the name isn't one range of one sheet.
 			int sheet, top, left, bottom, right;
 			name.UnloadModule(this, out sheet, out top, out left, out bottom, out right);
-			string formula = OptionalNode.SimplePInvoke(name.FormulaData, 0, 0, null, wb, true, true, OneGig);
+			string formula = TFormulaToText.SimplePInvoke(name.FormulaData, 0, 0, null, wb, true, true, OneGig);
 
 			// Names keep their sheet 0-based with -1 for global names; NameSheetIndex is 1-based with 0 for global ones.
 			TXlsNamedRange result = new TXlsNamedRange(name.Name, name.MachineHash + 1, sheet + 1, top + 1, left + 1, bottom + 1, right + 1, name.OptionFlags, formula);

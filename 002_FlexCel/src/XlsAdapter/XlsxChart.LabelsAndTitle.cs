@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 
 			if (caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da != null)
 			{
-                return OptionalNode.CtorsCache(caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, MonthMap, context);
+                return TFormulaToText.CtorsCache(caption.lee38a17ebde742f592749c3eb898003b.i4b374617dd714d5a92368b5fb777c1da.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, MonthMap, context);
 			}
 
 			return "";

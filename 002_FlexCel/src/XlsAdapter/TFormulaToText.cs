@@ -10,7 +10,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal static class OptionalNode
+    internal static class TFormulaToText
     {
         internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ISharedFormulaSource formulaSource, FlexCel.Core.FermionTerm sourceNode)
         {

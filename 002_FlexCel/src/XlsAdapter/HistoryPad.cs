@@ -9,13 +9,13 @@ namespace FlexCel.XlsAdapter
     {
         private readonly bool[] OffColumnStart;
         private readonly int[] TheAddress;
-        [Borrower]internal readonly Router3 Ptrtype;
+        [Borrower]internal readonly TExternalReferences Ptrtype;
         [Borrower] internal readonly TNameList GenericsOnly;
         private readonly int Bottle;
 
         internal bool CommandGet;
 
-        internal HistoryPad(int length, Router3 series, TNameList pairs)
+        internal HistoryPad(int length, TExternalReferences series, TNameList pairs)
         {
             OffColumnStart = new bool[length];
             TheAddress = new int[length];

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 	internal interface IBiffRecordTarget
 	{
 		/// <summary>Takes record 2170; TargetRuntime.FormatLocation in the copy fed by ResponseStatus.</summary>
-		void ActiveFormTest(TCf12Record record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
+		void ActiveFormTest(TCf12Record record, TNameList globals, FlexCel.Core.TTokenCache loadContext, TExternalReferences sheetRefs);
 
 		/// <summary>Takes record 82; TargetRuntime.ReadCache in the copy fed by ResponseStatus.</summary>
 		void AddCommand(DictionaryKey record);
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
 		void IListSetItem(FakeEndpoint record);
 
 		/// <summary>Takes record 2171; TargetRuntime.TruncateDb in the copy fed by ResponseStatus.</summary>
-		void IgnoreOutput(GenInterface record, Router3 sheetRefs);
+		void IgnoreOutput(GenInterface record, TExternalReferences sheetRefs);
 
 		/// <summary>Takes record 140; TargetRuntime.TestTDelegate in the copy fed by ResponseStatus.</summary>
 		void InNamespace(MessageBase record);
@@ -460,7 +460,7 @@ namespace FlexCel.XlsAdapter
 		void SetIsRequired(TThemeRecord record);
 
 		/// <summary>Takes record 433; TargetRuntime.Install in the copy fed by ResponseStatus.</summary>
-		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.TTokenCache loadContext, Router3 sheetRefs);
+		void SetPoolSize(Startup record, TNameList globals, FlexCel.Core.TTokenCache loadContext, TExternalReferences sheetRefs);
 
 		/// <summary>Takes record 430; TargetRuntime.SetKeyColumns in the copy fed by ResponseStatus.</summary>
 		void SetRawPosition(TSupBookRecord record);

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Returns the external sheet index of the range, adding it to the table when missing.
         /// </summary>
-        internal override int BindNull(int index, Router3 router)
+        internal override int BindNull(int index, TExternalReferences router)
         {
             return router.FindRoot(index, FirstSheet, LastSheet);
         }

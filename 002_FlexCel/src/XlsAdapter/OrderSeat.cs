@@ -7,6 +7,6 @@ namespace FlexCel.XlsAdapter
     {
         internal abstract bool GetTypeKind(int first, int second);
         internal abstract bool ClusterCheckIn(string first, string second, string third);
-        internal abstract int BindNull(int index, Router3 router);
+        internal abstract int BindNull(int index, TExternalReferences router);
     }
 }

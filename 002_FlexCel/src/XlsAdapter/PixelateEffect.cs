@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Same scan as GetTranslation, but a matching token only counts when readChange is
 		/// non-null and rejects its LineEnding; with a null readChange this always returns false.
 		/// </summary>
-		internal static bool TestTwoSymbols(TParsedTokenList pngSrc, Router3 readChange)
+		internal static bool TestTwoSymbols(TParsedTokenList pngSrc, TExternalReferences readChange)
 		{
 
 			int oldErrorCount = pngSrc.AssignTest();

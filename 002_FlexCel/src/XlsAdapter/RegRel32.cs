@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Returns the external sheet index of the range, adding the book and range when missing.
         /// </summary>
-        internal override int BindNull(int index, Router3 router)
+        internal override int BindNull(int index, TExternalReferences router)
         {
             return router.CreatePopup(BookName, FirstSheet, LastSheet);
         }

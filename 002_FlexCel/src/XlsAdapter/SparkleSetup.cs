@@ -403,7 +403,7 @@ internal class SparkleSetup
 		return true;
 	}
 
-	private static bool ClearServers(TWorkbookGlobals globals, Router3 externs, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
+	private static bool ClearServers(TWorkbookGlobals globals, TExternalReferences externs, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
 	{
 		// This writes the 0xFFFF marker and 8 zero bytes before the sheet range is resolved. The
 		// first-sheet and last-sheet words follow, making a 14-byte header ahead of the 3- or
@@ -442,7 +442,7 @@ internal class SparkleSetup
 		return true;
 	}
 
-	private static byte[] PrepareRequest(TWorkbookGlobals globals, Router3 externs, byte token, byte[] source, ref int sourcePos)
+	private static byte[] PrepareRequest(TWorkbookGlobals globals, TExternalReferences externs, byte token, byte[] source, ref int sourcePos)
 	{
 		byte[] result;
 		switch (FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TParsedTokenKind)token))
@@ -533,7 +533,7 @@ internal class SparkleSetup
 		start = end;
 	}
 
-	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, TRecordLayout stringMode, CInt64Id references, GraphVizEdge names, TWorkbookGlobals globals, Router3 externs, Encoding encoding, int version, bool forceExternal)
+	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, TRecordLayout stringMode, CInt64Id references, GraphVizEdge names, TWorkbookGlobals globals, TExternalReferences externs, Encoding encoding, int version, bool forceExternal)
 	{
 		// Any bytes after end are the formula's trailing constant data. They are kept as
 		// CodeReplacer and emitted after all pieces.
@@ -780,7 +780,7 @@ internal class SparkleSetup
 		}
 	}
 
-	internal CountComparer StrongConnect(byte[] data, int start, TWorkbookGlobals globals, Router3 externs)
+	internal CountComparer StrongConnect(byte[] data, int start, TWorkbookGlobals globals, TExternalReferences externs)
 	{
 		// Continuous mode reads all the way to the end of the data, using encoding 1252 and
 		// version 5.

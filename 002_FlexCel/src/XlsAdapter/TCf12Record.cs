@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter {
         public TCf12Record(int recordId, byte[] data, TContinueRecord context) : base(recordId, data, context) {
         }
 
-        internal TCondFmtRule ReadGuid(TDxfList styles, TFormatList sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        internal TCondFmtRule ReadGuid(TDxfList styles, TFormatList sheetInfo, TNameList names, FlexCel.Core.TTokenCache globals, TExternalReferences formulaOptions) {
             int pos = 12;
             // Bytes before offset 12 hold the record header, so reading starts at 12: record type,
             // condition type, then the 16-bit lengths of formula 1 and formula 2.
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter {
             return format;
         }
 
-        private void ReadExtension(TRuleType recordType, TCondFmtRule format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadExtension(TRuleType recordType, TCondFmtRule format, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, TExternalReferences formulaOptions) {
             switch (recordType) {
                 case TRuleType.AuthProvider:
                     // Three bytes are skipped, then the value count is read, then three more bytes
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private void ReadColorScaleValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadColorScaleValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, TExternalReferences formulaOptions) {
             for (int i = 0; i < count; i = checked(i + 1)) {
                 values.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                 // Each color-scale threshold is followed by its 8-byte position, which is skipped
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private void ReadIconSetValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private void ReadIconSetValues(int count, TCfvoList values, ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, TExternalReferences formulaOptions) {
             for (int i = 0; i < count; i = checked(i + 1)) {
                 values.ImportTypes(ReadCfvo(ref pos, names, globals, formulaOptions));
                 // Each icon threshold is followed by 5 bytes. Only a first byte equal to 1 is
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter {
             }
         }
 
-        private TCfvo ReadCfvo(ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, Router3 formulaOptions) {
+        private TCfvo ReadCfvo(ref int pos, TNameList names, FlexCel.Core.TTokenCache globals, TExternalReferences formulaOptions) {
             // The layout is a type byte, a 16-bit formula length, then either the formula or, when
             // the length is zero, an 8-byte double. Min, Max, AutoMin and AutoMax carry no value
             // at all.

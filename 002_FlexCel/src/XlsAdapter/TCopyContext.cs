@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal TExcelObjectList DoKeywordRole;
         [Borrower]
-        internal Router3 SourceRouter => Conditional == null ? null : Conditional.yab93a6a3b97042f5b838c8f62ac18b6e;
+        internal TExternalReferences SourceRouter => Conditional == null ? null : Conditional.yab93a6a3b97042f5b838c8f62ac18b6e;
         [Borrower]
-        internal Router3 DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
+        internal TExternalReferences DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
 
         [Borrower]
         internal TNameList SourcePropertyCase => Conditional == null ? null : Conditional.cb9de58909b4344b59871acec9239307c;
@@ -114,8 +114,8 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal Router3 e02d9cff117d940958c4c046289b5015f { get { return SourceRouter; } }
-        internal Router3 lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
+        internal TExternalReferences e02d9cff117d940958c4c046289b5015f { get { return SourceRouter; } }
+        internal TExternalReferences lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
         /// <summary>The source workbook's defined names, which the name list walks when rows are inserted or copied.</summary>
         internal TNameList ExceedThis => SourcePropertyCase;
         /// <summary>The source workbook's defined names, where a copied formula's name token points (the name copier reads the name there).</summary>

@@ -473,7 +473,7 @@ namespace FlexCel.XlsAdapter
 			return PixelateEffect.GetTranslation(this.Prepare0, false);
 		}
 
-		internal bool GetFieldProps(Router3 router)
+		internal bool GetFieldProps(TExternalReferences router)
 		{
 			return PixelateEffect.TestTwoSymbols(this.Prepare0, router);
 		}

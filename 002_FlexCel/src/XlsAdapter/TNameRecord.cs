@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
             return formulaPosition;
         }
 
-        internal bool ParseNew(Router3 internals)
+        internal bool ParseNew(TExternalReferences internals)
         {
             return PixelateEffect.TestTwoSymbols(RefKeywordRole, internals);
         }

@@ -45,7 +45,7 @@ internal partial class TWorkbookGlobals
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
 		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
-		_sheetDictionary = new Router3();
+		_sheetDictionary = new TExternalReferences();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!TThemeRecord.ReadUnicode(124226, out ElementTypes)) ElementTypes = new TThemeRecord();
@@ -262,10 +262,10 @@ internal partial class TWorkbookGlobals
 	}
 
 	/// <summary>The external books and sheet references that formulas point to.</summary>
-	internal Router3 _sheetDictionary;
-	internal Router3 yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
-	internal Router3 Validators => _sheetDictionary;
-	internal Router3 ExternSheetCached => _sheetDictionary;
+	internal TExternalReferences _sheetDictionary;
+	internal TExternalReferences yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
+	internal TExternalReferences Validators => _sheetDictionary;
+	internal TExternalReferences ExternSheetCached => _sheetDictionary;
 
 	/// <summary>The workbook-level record data handed to the sheet readers and writers.</summary>
 	internal TXFIndexMap p83fce3cfee9d415389127d0f78787857;

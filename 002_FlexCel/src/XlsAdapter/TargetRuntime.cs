@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
         /// These records extend a block that must already be open, so a missing holder counts as an
         /// invalid conditional format and is not created here.
         /// </summary>
-        public void SetPoolSize(Startup Dbtype, TNameList Jersey, FlexCel.Core.TTokenCache Jobgroup, Router3 IsSprite)
+        public void SetPoolSize(Startup Dbtype, TNameList Jersey, FlexCel.Core.TTokenCache Jobgroup, TExternalReferences IsSprite)
         {
             if (ChecksumSize.LoginName1 == null)
             {
@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
-        public void ActiveFormTest(TCf12Record XrdsUrl, TNameList IDoWork, FlexCel.Core.TTokenCache IsAttribute, Router3 SpaPackage2)
+        public void ActiveFormTest(TCf12Record XrdsUrl, TNameList IDoWork, FlexCel.Core.TTokenCache IsAttribute, TExternalReferences SpaPackage2)
         {
             if (ChecksumSize.LoginName1 == null)
             {
@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.LoginName1.GetNextBatch(XrdsUrl, IDoWork, IsAttribute, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
-        public void IgnoreOutput(GenInterface WhitelistHosts, Router3 SequentialId)
+        public void IgnoreOutput(GenInterface WhitelistHosts, TExternalReferences SequentialId)
         {
             if (ChecksumSize.LoginName1 == null)
             {

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		private bool MsftEventData;
 		private FlexCel.Core.TTokenCache Failure;
 		private const int NullableOf = 255;//Can't be 0xFF, we use -1 to mark missing sheet reference.
-        private Router3 ParentWindow;
+        private TExternalReferences ParentWindow;
 
 
       public UsageVector(FlexCel.Core.TTokenCache failure)
@@ -763,7 +763,7 @@ namespace FlexCel.XlsAdapter
 		/// Must be set before parsing to have any effect. While it is null, every 3-D reference
 		/// keeps its sheet.
 		/// </summary>
-		internal void ReadValues(Router3 parentWindow)
+		internal void ReadValues(TExternalReferences parentWindow)
 		{
 			this.ParentWindow = parentWindow;
 		}

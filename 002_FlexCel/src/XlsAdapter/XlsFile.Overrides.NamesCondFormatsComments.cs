@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			isFunction = false;
 			isInvalid = false;
 
-			Router3 externs = HttpPortCmd.SpeakingClock.ExternSheetCached;
+			TExternalReferences externs = HttpPortCmd.SpeakingClock.ExternSheetCached;
 			bool isExternal = false;
 			if (namePosition >= 0)
 			{

@@ -11,14 +11,14 @@ using System.Globalization;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Router3
+	internal class TExternalReferences
 	{
 
         private readonly XrdsPublisher books;
 		private readonly TExternSheetRecord externSheets;
         private int localBookIndex;
 
-        internal Router3()
+        internal TExternalReferences()
 		{
 			books = new XrdsPublisher();
 			externSheets = new TExternSheetRecord();

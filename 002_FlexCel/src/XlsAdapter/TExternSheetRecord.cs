@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 
 	/// <summary>
 	/// The sheet references of the workbook (the EXTERNSHEET record): each entry names an external book of
-	/// <see cref="XrdsPublisher"/> by index and a range of its sheets (<see cref="TriggerUtils"/>). Formulas
+	/// <see cref="TSupBookList"/> by index and a range of its sheets (<see cref="TriggerUtils"/>). Formulas
 	/// refer to the entries by position, so entries are only added at the end.
 	/// </summary>
 	internal class TExternSheetRecord
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 		/// end stays (the range then shrinks), later sheets move by count. 65534 (the
 		/// workbook itself) and 65535 stay as they are.
 		/// </summary>
-		internal void ErrorInImport(int position, int count, XrdsPublisher books)
+		internal void ErrorInImport(int position, int count, TSupBookList books)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{

@@ -14,13 +14,13 @@ namespace FlexCel.XlsAdapter
 	internal class TExternalReferences
 	{
 
-        private readonly XrdsPublisher books;
+        private readonly TSupBookList books;
 		private readonly TExternSheetRecord externSheets;
         private int localBookIndex;
 
         internal TExternalReferences()
 		{
-			books = new XrdsPublisher();
+			books = new TSupBookList();
 			externSheets = new TExternSheetRecord();
             localBookIndex = -1;
         }
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-        internal XrdsPublisher b146693ab6d9644aaa12687b0eec000e9 => books;
+        internal TSupBookList b146693ab6d9644aaa12687b0eec000e9 => books;
 
         internal void GetActualType(IXlsStreamWriter record, TSaveData loader)
 		{

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 			if (indexed)
 			{
 				// The books are numbered as the xlsx writer numbers them: external links only, not this workbook's own entry.
-				XrdsPublisher books = HttpPortCmd.SpeakingClock.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
+				TSupBookList books = HttpPortCmd.SpeakingClock.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
 				int i = 0;
 				for (int n = bookIndex; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++) if (books[i].DeleteObject() && --n == 0) break;
 				return HttpPortCmd.SpeakingClock.ExternSheetCached.AddPartial(this, i, first, last);

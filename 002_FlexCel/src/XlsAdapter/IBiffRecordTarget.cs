@@ -484,7 +484,7 @@ namespace FlexCel.XlsAdapter
 		void SpecAdd(AdalConfig record);
 
 		/// <summary>Takes record 146; TargetRuntime.DivMod in the copy fed by ResponseStatus.</summary>
-		void StartDrag(SparkleGit record);
+		void StartDrag(TPaletteRecord record);
 
 		/// <summary>Takes record 80; TargetRuntime.SendMail in the copy fed by ResponseStatus.</summary>
 		void StartReaders(KeywordExpr record);
@@ -565,7 +565,7 @@ namespace FlexCel.XlsAdapter
 		void UpdateName(ReplayNetwork record);
 
 		/// <summary>Takes record 146; TargetRuntime.UpdateState in the copy fed by ResponseStatus.</summary>
-		void VerifyBsonType(SparkleGit record);
+		void VerifyBsonType(TPaletteRecord record);
 
 		/// <summary>Takes record 82; TargetRuntime.ApplyWith in the copy fed by ResponseStatus.</summary>
 		void VerifyHost(DictionaryKey record);

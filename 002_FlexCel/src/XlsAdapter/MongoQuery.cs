@@ -337,9 +337,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 0x92:
 					if (hostCallback)
-						ConstantField.StartDrag(new SparkleGit(rId, buf, oFirst));
+						ConstantField.StartDrag(new TPaletteRecord(rId, buf, oFirst));
 					else
-						ConstantField.VerifyBsonType(new SparkleGit(rId, buf, oFirst));
+						ConstantField.VerifyBsonType(new TPaletteRecord(rId, buf, oFirst));
 					break;
 				case 0x293:
 					ConstantField.EmitAddressOf(new TextType(rId, buf, GroupDecrease, CreationDate));

@@ -374,8 +374,8 @@ namespace FlexCel.XlsAdapter
                     ExecuteFunc++;
                     break;
                 case 146:
-                    if (primary) ConstantField.StartDrag(new SparkleGit(recordId, data, continuation));
-                    else ConstantField.VerifyBsonType(new SparkleGit(recordId, data, continuation));
+                    if (primary) ConstantField.StartDrag(new TPaletteRecord(recordId, data, continuation));
+                    else ConstantField.VerifyBsonType(new TPaletteRecord(recordId, data, continuation));
                     break;
                 case 8:
                     ConstantField.ReadOutPrompt(route, new TRowRecord(ReadTag(data), GroupDecrease));

@@ -283,9 +283,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 146:
 					if (caller)
-						ConstantField.StartDrag(new SparkleGit(t, hexBin, tnRowFlags));
+						ConstantField.StartDrag(new TPaletteRecord(t, hexBin, tnRowFlags));
 					else
-						ConstantField.VerifyBsonType(new SparkleGit(t, hexBin, tnRowFlags));
+						ConstantField.VerifyBsonType(new TPaletteRecord(t, hexBin, tnRowFlags));
 					break;
 				case 4188:
 					if (caller)

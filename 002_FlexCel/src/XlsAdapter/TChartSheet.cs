@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal readonly bool IsEmbedded;
 
-        private SparkleGit FImproved;
+        private TPaletteRecord FImproved;
         private BecomeShutdown FUsedTypes;
         private InnerDest FLoopWhile;
         private HostMetaProxy FMonitoringBus;
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The palette record of the chart sheet; setting it keeps it with the chart's records.
         /// </summary>
-        internal SparkleGit Improved
+        internal TPaletteRecord Improved
         {
             get { return FImproved; }
             set { FImproved = value; KeepRecord(value); }

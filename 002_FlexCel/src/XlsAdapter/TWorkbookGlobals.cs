@@ -395,14 +395,14 @@ internal partial class TWorkbookGlobals
 	#endregion
 
 	#region Palette
-	internal SparkleGit PositionEvent;
+	internal TPaletteRecord PositionEvent;
 
 	/// <summary>
 	/// Sets a color of the palette, making the palette first when the file had none.
 	/// </summary>
 	internal void GetBlendOp(int index, TUIColor color)
 	{
-		if (PositionEvent == null) PositionEvent = SparkleGit.IsFloat();
+		if (PositionEvent == null) PositionEvent = TPaletteRecord.IsFloat();
 		PositionEvent.GetUserId(index, color);
 		PaletteChanged();
 	}
@@ -438,8 +438,8 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal long GetNode(int index, long defaultValue)
 	{
-		if (index < 0 || index >= SparkleGit.NumberOfColorsInPalette) return defaultValue;
-		return (PositionEvent ?? SparkleGit.CommentRegEx).TryDestruct(index);
+		if (index < 0 || index >= TPaletteRecord.NumberOfColorsInPalette) return defaultValue;
+		return (PositionEvent ?? TPaletteRecord.CommentRegEx).TryDestruct(index);
 	}
 	#endregion
 

@@ -213,7 +213,7 @@ internal partial class TXlsxWriter
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.DisableLogging()) return;
         rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("indexedColors", false);
         for (int i = 0; i < 8; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
-        for (int i = 0; i < SparkleGit.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
+        for (int i = 0; i < TPaletteRecord.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
 
         rd472c37ce7e74bc49727960fec02c9a3.BothWays();
     }

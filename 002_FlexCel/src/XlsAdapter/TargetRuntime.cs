@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.RunInThread(ImplAttributes);
         }
 
-        public void StartDrag(SparkleGit DateTime2)
+        public void StartDrag(TPaletteRecord DateTime2)
         {
             ActiveLambdas.PositionEvent = DateTime2;
         }
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
         /// A TChartSheet target keeps its own copy of the value. When GetCurFile is true, the
         /// record is stored as a generic one; otherwise it goes to the sheet's Capacity.
         /// </summary>
-        public void VerifyBsonType(SparkleGit BaseText)
+        public void VerifyBsonType(TPaletteRecord BaseText)
         {
             TChartSheet xyz = OrderedStage as TChartSheet;
             if (xyz != null)

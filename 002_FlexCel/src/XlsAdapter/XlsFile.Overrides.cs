@@ -541,7 +541,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override int ColorPaletteCount
 		{
-			get { return SparkleGit.NumberOfColorsInPalette; }
+			get { return TPaletteRecord.NumberOfColorsInPalette; }
 		}
 
 		/// <summary>
@@ -556,9 +556,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The palette of the workbook, or the default palette when the file has none.
 		/// </summary>
-		private SparkleGit Palette
+		private TPaletteRecord Palette
 		{
-			get { return HttpPortCmd._WorkbookData.PositionEvent ?? SparkleGit.CommentRegEx; }
+			get { return HttpPortCmd._WorkbookData.PositionEvent ?? TPaletteRecord.CommentRegEx; }
 		}
 
 		/// <summary>
@@ -567,11 +567,11 @@ namespace FlexCel.XlsAdapter
 		public override int NearestColorIndex(TUIColor color)
 		{
 			CreateEventA();
-			SparkleGit palette = Palette;
+			TPaletteRecord palette = Palette;
 			TLabColor target = color;
 			int best = 0;
 			double bestDistance = double.MaxValue;
-			for (int i = 0; i < SparkleGit.NumberOfColorsInPalette; i++)
+			for (int i = 0; i < TPaletteRecord.NumberOfColorsInPalette; i++)
 			{
 				double distance = target.DistanceSquared(palette.ArrayBoolean(i));
 				if (distance < bestDistance)

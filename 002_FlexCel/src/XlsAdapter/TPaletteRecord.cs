@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	///<summary>
 	///Lets you set or change the palette colors in a PaletteData class.
 	///</summary>
-	internal class SparkleGit: TXlsRecord
+	internal class TPaletteRecord: TXlsRecord
 	{
 		#region Variables
 		private const int PaletteRecordSize = 226;
@@ -32,11 +32,11 @@ namespace FlexCel.XlsAdapter
 		/// Default palette, also used for padding and for the DisableLogging comparison; it must be
 		/// initialized after Leased.
 		/// </summary>
-		internal static readonly SparkleGit CommentRegEx = IsFloat();
+		internal static readonly TPaletteRecord CommentRegEx = IsFloat();
 		#endregion
 
 		#region Constructors
-		internal SparkleGit(int aXFId, byte[] data, TContinueRecord aXfc)
+		internal TPaletteRecord(int aXFId, byte[] data, TContinueRecord aXfc)
 			: base(aXFId, data, aXfc)
 		{
 			// Records that are too short or hold fewer colors than the palette are padded, and the
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds the default palette record: a color count followed by one 4-byte entry per color
 		/// starting at offset 2.
 		/// </summary>
-		internal static SparkleGit IsFloat()
+		internal static TPaletteRecord IsFloat()
 		{
             byte[] data = new byte[PaletteRecordSize];
 			FlexCel.Core.LeafMFunc.CreateIdMap(data, 0, Leased.Length); 
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 			{
 				FlexCel.Core.LeafMFunc.CheckInteger(data, 2 + i * 4, Leased[i]);
 			}
-			return new SparkleGit(146, data, null);
+			return new TPaletteRecord(146, data, null);
 		}
 
 		#endregion

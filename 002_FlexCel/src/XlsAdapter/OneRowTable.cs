@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         internal MvxTraceTrace RightBuffer;
         internal MvxTraceTrace HandlerCtors;
         internal MvxTraceTrace ParentList;
-        internal Scenarios CLIHeader;
+        internal TPlotArea CLIHeader;
         internal SeatUpdated ChartLegend;
         internal bool ValueNames;
         internal TPlotEmptyCells PlotEmptyCells;

@@ -685,7 +685,7 @@ namespace FlexCel.XlsAdapter
         /// The plot area stays null for an empty element. Every chart type adds to one shared
         /// collection and every axis kind to another, so their order follows the file.
         /// </summary>
-        private void GetByOffset(out Scenarios plotArea)
+        private void GetByOffset(out TPlotArea plotArea)
         {
             plotArea = null;
             if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
             }
             var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-            plotArea = new Scenarios();
+            plotArea = new TPlotArea();
             while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
             {
                 switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())

@@ -945,7 +945,7 @@ namespace FlexCel.XlsAdapter
         /// The series groups come before the axes, followed by the data table, then the shape
         /// properties, then any extra tag data.
         /// </summary>
-        private void ParseCode(Scenarios data)
+        private void ParseCode(TPlotArea data)
         {
             if (data == null) return;
 

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A stock chart group (stockChart): its line series, drop lines, high-low lines, up/down bars and the data
 	/// labels, axis ids and extensions of PropertyNode/TChartGroupBase, as the chart reader (TXlsxChartReader.ChartGroups.cs) fills it, the
-	/// writer (TXlsxChartWriter.UnionWith) writes it and the plot area (Scenarios) creates it. The generic
+	/// writer (TXlsxChartWriter.UnionWith) writes it and the plot area (TPlotArea) creates it. The generic
 	/// AndConnector&lt;T&gt; (AndConnector.cs, a list of value ranges) is another class.
 	/// </summary>
 	internal class TXlsxStockChart : PropertyNode

@@ -871,7 +871,7 @@ namespace FlexCel.XlsAdapter
             expFlags.EnvVarKey = chartStyle.Id + (chartStyle.IsExtended ? 100 : 0);
             expFlags.OnStage = roundedCorners;
             expFlags.PicasaWeb = new OneRowTable();
-            expFlags.PicasaWeb.CLIHeader = new Scenarios();
+            expFlags.PicasaWeb.CLIHeader = new TPlotArea();
             expFlags.PicasaWeb.CLIHeader.GetExpecting(type, 0);
 
 			TObjectProperties oProps = new TObjectProperties();

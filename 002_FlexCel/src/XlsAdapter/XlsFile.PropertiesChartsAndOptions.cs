@@ -458,7 +458,7 @@ namespace FlexCel.XlsAdapter
             drawingProps.EnvVarKey = aChartStyle.Id + (aChartStyle.IsExtended ? 100 : 0);
             drawingProps.OnStage = roundedCorners;
             drawingProps.PicasaWeb = new OneRowTable();
-            drawingProps.PicasaWeb.CLIHeader = new Scenarios();
+            drawingProps.PicasaWeb.CLIHeader = new TPlotArea();
             drawingProps.PicasaWeb.CLIHeader.GetExpecting(chartType, 0);
            
             

@@ -491,7 +491,7 @@ namespace FlexCel.XlsAdapter
 			// A null plot area leaves the chart unchanged. The plot container is created on first
 			// use so that the frame and layout have somewhere to go.
 			if (plotArea == null) return;
-			if (loginPage.CLIHeader == null)  loginPage.CLIHeader = new Scenarios();
+			if (loginPage.CLIHeader == null)  loginPage.CLIHeader = new TPlotArea();
 			CheckCounts(plotArea.ChartFrameOptions, ref loginPage.CLIHeader.toNamespacedPath);
 			TChartPlotAreaPosition p = plotArea.Position;
 			WaitForPause(p.Rectangle, p.IsAutomatic, ref loginPage.CLIHeader.GetRequests, PageEvery(p.LayoutTarget));

@@ -44,15 +44,15 @@ namespace FlexCel.XlsAdapter
 	/// Plot area of a chart: its layout, chart groups, axes, data table and shape settings. Axis
 	/// ids must be unique within Axes, because chart groups and cross axes refer to axes by id.
 	/// </summary>
-	internal class Scenarios
+	internal class TPlotArea
 	{
 		/// <summary>
 		/// Returns a deep copy. Each group and axis is copied through its own copy method, so the
 		/// copy shares no mutable parts with this instance.
 		/// </summary>
-		internal Scenarios GetLeaseStatus()
+		internal TPlotArea GetLeaseStatus()
 		{
-			Scenarios t = new Scenarios();
+			TPlotArea t = new TPlotArea();
 
 			if (Layout != null) t.Layout = Layout.ResolveSizeOf();
 

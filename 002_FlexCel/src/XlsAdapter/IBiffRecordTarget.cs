@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 		void ExtractHeaders(byte[] data);
 
 		/// <summary>Takes record 29; TargetRuntime.GetSpans6 in the copy fed by ResponseStatus.</summary>
-		void FindConference(SavedTreeNode record);
+		void FindConference(TSelectionRecord record);
 
 		/// <summary>Takes record 16; TargetRuntime.TestInsert in the copy fed by ResponseStatus.</summary>
 		void FindIdProperty(byte[] data);

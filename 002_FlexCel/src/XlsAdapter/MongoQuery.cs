@@ -427,7 +427,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.SpecAdd(new AdalConfig(rId, buf));
 					break;
 				case 0x1D:
-					ConstantField.FindConference(new SavedTreeNode(rId, buf, oFirst));
+					ConstantField.FindConference(new TSelectionRecord(rId, buf, oFirst));
 					break;
 				case 0xA0:
 					ConstantField.GetIncrement(new TZoomFraction(rId, buf, oFirst)); 

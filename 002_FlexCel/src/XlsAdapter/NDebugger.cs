@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 			return process.StatIndex.MakeRegion(pane);
 		}
 
-		internal void HeaderNameFor(SavedTreeNode node)
+		internal void HeaderNameFor(TSelectionRecord node)
 		{
 			int i = (int)node.PanePosition;
 			if (i < 0 || i > 3) return;

@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 				return l;
 			}
 
-			internal void PopIndent(SavedTreeNode node)
+			internal void PopIndent(TSelectionRecord node)
 			{
 				topRow = node.TopRow;
 				leftColumn = node.LeftColumn;

@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
                     ConstantField.SpecAdd(new AdalConfig(recordId, data));
                     break;
                 case 29:
-                    ConstantField.FindConference(new SavedTreeNode(recordId, data, continuation));
+                    ConstantField.FindConference(new TSelectionRecord(recordId, data, continuation));
                     break;
                 case 160:
                     ConstantField.GetIncrement(new TZoomFraction(recordId, data, continuation));

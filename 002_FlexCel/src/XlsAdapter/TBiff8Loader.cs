@@ -450,7 +450,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.SpecAdd(new AdalConfig(t, hexBin));
 					break;
 				case 29:
-					ConstantField.FindConference(new SavedTreeNode(t, hexBin, tnRowFlags));
+					ConstantField.FindConference(new TSelectionRecord(t, hexBin, tnRowFlags));
 					break;
 				case 160:
 					ConstantField.GetIncrement(new TZoomFraction(t, hexBin, tnRowFlags));

@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 29:
-					ConstantField.FindConference(new SavedTreeNode(29, Enter8(buffer), null));
+					ConstantField.FindConference(new TSelectionRecord(29, Enter8(buffer), null));
 					break;
 
 				case 125:

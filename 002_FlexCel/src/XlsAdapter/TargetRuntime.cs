@@ -740,7 +740,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.SymMethod.StatIndex = HandlesClause;
 		}
 
-		public void FindConference(SavedTreeNode IsEndElement)
+		public void FindConference(TSelectionRecord IsEndElement)
 		{
             if (ChecksumSize.Event0 != null)
             {

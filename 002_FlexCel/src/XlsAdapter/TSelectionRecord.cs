@@ -6,10 +6,10 @@ namespace FlexCel.XlsAdapter
 	/// Pane selection as read from saved sheet data; each accessor reads a fixed offset of the
 	/// record.
 	/// </summary>
-	internal class SavedTreeNode: TXlsRecord
+	internal class TSelectionRecord: TXlsRecord
 	{
 
-		internal SavedTreeNode(int topRow, byte[] images, TContinueRecord type): base(topRow, images, type)
+		internal TSelectionRecord(int topRow, byte[] images, TContinueRecord type): base(topRow, images, type)
 		{}
 
 		internal TPanePosition PanePosition

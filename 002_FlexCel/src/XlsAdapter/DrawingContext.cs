@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return new TRichString();
 
-			NameMatcher dim = d.GetListRoot<NameMatcher>();
+			TClientTextBox dim = d.GetListRoot<TClientTextBox>();
 			if (dim == null) return new TRichString();
 			return dim.TestForeignKey(null);
 		}
@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 			if (ForceNewLine == null) { return; }
 			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) { return; }
-			NameMatcher dim = d.GetListRoot<NameMatcher>();
+			TClientTextBox dim = d.GetListRoot<TClientTextBox>();
 			if (dim == null) { return; }
 			dim.RunQueries(message, workbook);
 		}
@@ -114,13 +114,13 @@ namespace FlexCel.XlsAdapter
 			return ForceNewLine;
 		}
 
-		internal NameMatcher GetDimensions()
+		internal TClientTextBox GetDimensions()
 		{
 			if (ForceNewLine == null) return null;
 			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return null;
 
-			return d.GetListRoot<NameMatcher>();
+			return d.GetListRoot<TClientTextBox>();
 		}
 
 		internal TShapeOptionsRecord AssertUnmap()

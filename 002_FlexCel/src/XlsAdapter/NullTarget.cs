@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             case TDrawingRecordType.StartY:
-                                parent.Children.UnDeleteFolder(new NameMatcher(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TClientTextBox(header, context, settings, parent));
                                 break;
 
                             case TDrawingRecordType.TextMiddle:

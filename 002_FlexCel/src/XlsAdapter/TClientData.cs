@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The drawing record (client data, id 0xF011) after which the file keeps the data of an
 	/// object in a record of its own: the object record of a shape or control, or the text record
-	/// of a text box (<see cref="NameMatcher"/>). It holds that data (<see cref="Thisadjust"/>), is
+	/// of a text box (<see cref="TClientTextBox"/>). It holds that data (<see cref="Thisadjust"/>), is
 	/// listed in its drawing's client data list, and passes each change of the sheet on to the data.
 	/// </summary>
 	internal class TClientData : TDrawingRecord

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			TContainerRecord s =  TDrawingObjectPath.FindMembers(RefType, cell, entry);
 			if (s == null) return null;
-			TClientData s2 = s.GetListRoot<NameMatcher>();
+			TClientData s2 = s.GetListRoot<TClientTextBox>();
 			if (s2 == null) return GetShortName(s, ansi);
 			TTextObjectData c = s2.Thisadjust as TTextObjectData;
 			if (c == null) return null;
@@ -56,13 +56,13 @@ namespace FlexCel.XlsAdapter
 		internal void ScrollToLine(TContainerRecord s, FlexCel.Core.TParsedTokenList j)
 		{
 			if (s == null) return;
-			NameMatcher c = s.GetListRoot<NameMatcher>();
+			TClientTextBox c = s.GetListRoot<TClientTextBox>();
 			// A control with no macro record gets one created and attached to the shape, but only
 			// when there is a value to store; a null value never creates an empty record.
 			if (c == null)
 			{
 				if (j == null) return;
-				c = new NameMatcher(DataReader.OutLevel, RefType, s);
+				c = new TClientTextBox(DataReader.OutLevel, RefType, s);
 				TTextObjectData c2 = new TTextObjectData();
 				c.CountRead(c2, true);
 				s.LinkHandler.UnDeleteFolder(c);

@@ -544,7 +544,7 @@ namespace FlexCel.XlsAdapter
 
                     if (!c)
                     {
-                        NameMatcher matcher = parent.GetListRoot<NameMatcher>();
+                        TClientTextBox matcher = parent.GetListRoot<TClientTextBox>();
                         if (matcher != null)
                         {
                             TTextObjectData textModel = matcher.Thisadjust as TTextObjectData;

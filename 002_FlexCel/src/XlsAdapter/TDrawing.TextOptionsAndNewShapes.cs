@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
                     go.CsvLayoutTest(null);
                 }
 
-                NameMatcher nm = stack.CompilerMagic[i] as NameMatcher;
+                TClientTextBox nm = stack.CompilerMagic[i] as TClientTextBox;
                 if (nm != null)
                 {
                     TTextObjectData ins = nm.Thisadjust as TTextObjectData;
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
             TShapeContainer ifBranch = stack as TShapeContainer;
             if (ifBranch == null) return;
 
-            NameMatcher result = new NameMatcher(DataReader.Globals, RefType, ifBranch);
+            TClientTextBox result = new TClientTextBox(DataReader.Globals, RefType, ifBranch);
 
             TTextObjectData textModel = new TTextObjectData();
             textModel.IsBaseOf(text, fonts);
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
             return text;
         }
 
-        private static void ToUInt32(TObjectTextProperties textProps, NameMatcher result, bool anchorsAreIndependent)
+        private static void ToUInt32(TObjectTextProperties textProps, TClientTextBox result, bool anchorsAreIndependent)
         {
             if (textProps != null)
             {            

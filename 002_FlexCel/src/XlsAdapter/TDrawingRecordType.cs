@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Shape properties (<see cref="TShapeOptionsRecord"/>).</summary>
 		SteerVeryClear = 0xF00B,
 
-		/// <summary>Text box client record (<see cref="NameMatcher"/>).</summary>
+		/// <summary>Text box client record (<see cref="TClientTextBox"/>).</summary>
 		StartY = 0xF00D,
 
 		/// <summary>Anchor of a shape inside a group (<see cref="TableConstants"/>).</summary>

@@ -1972,7 +1972,7 @@ namespace FlexCel.XlsAdapter
 
         internal TTextObjectData SetupCookies()
         {
-            NameMatcher cpp = LookupColors.GetListRoot<NameMatcher>();
+            TClientTextBox cpp = LookupColors.GetListRoot<TClientTextBox>();
             if (cpp == null) return null;
             return cpp.Thisadjust as TTextObjectData;
         }

@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
 
             TShapeOptionList shapeOptionList = (shape == null) ? new TShapeOptionList() : shape.TestQuartz640();
 
-            sd4f6b6198ece4b5bb6b658f357b266d9(-1, -1, objData.of6dbfdf7e5f641c98426b87a702f2939, sheetData, shape, anchor, obj, obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<NameMatcher>(), shapeOptionList, true);
+            sd4f6b6198ece4b5bb6b658f357b266d9(-1, -1, objData.of6dbfdf7e5f641c98426b87a702f2939, sheetData, shape, anchor, obj, obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<TClientTextBox>(), shapeOptionList, true);
         }
 
         private void dbd27cd948d8340a9aa33e3d0ccda2fab(TSheet sheetData)

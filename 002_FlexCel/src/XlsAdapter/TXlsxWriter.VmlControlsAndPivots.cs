@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// symbolType is null, when its Thisadjust is not a TObjRecordData, or when objType has no
         /// ObjectType mapping.
         /// </summary>
-        private void CloneStateMachine(int row, int column, FlexCel.Core.TObjectType objType, FlexCel.Core.TClientAnchor anchor, TClientData symbolType, NameMatcher params13, TSheet lines)
+        private void CloneStateMachine(int row, int column, FlexCel.Core.TObjectType objType, FlexCel.Core.TClientAnchor anchor, TClientData symbolType, TClientTextBox params13, TSheet lines)
         {
             // The writer's Distribution is set to "x" while this element is written and restored
             // in the finally block, so an early return or an exception still leaves the caller's

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
             TObjectType objectType, TSheet sheetData, 
             TShapeOptionsRecord shape, TClientAnchor anchor, 
-            TClientData clientData, NameMatcher textData, 
+            TClientData clientData, TClientTextBox textData, 
             TShapeOptionList shapeOptions, 
             bool fillOption
         )

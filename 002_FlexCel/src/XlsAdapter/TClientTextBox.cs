@@ -4,10 +4,10 @@ namespace FlexCel.XlsAdapter
 	/// Drawing record that exposes a text box's text, alignment and rotation by casting Thisadjust
 	/// to TTextObjectData. Every member here assumes that cast succeeds.
 	/// </summary>
-	internal class NameMatcher : TClientData
+	internal class TClientTextBox : TClientData
 	{
 		#region Constructors
-		internal NameMatcher(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
+		internal TClientTextBox(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
 			:base(header, owner, context, parent)
 		{
 		}
@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a new, empty record with Pre 0, Id 61453 and Size 0. ExtensionsOnly is set to 0
 		/// so that AddMatcher counts the record as fully loaded while Size stays 0.
 		/// </summary>
-		internal NameMatcher(TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent): base(new TDrawingRecordHeader(0, 61453, 0L), owner, context, parent)
+		internal TClientTextBox(TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent): base(new TDrawingRecordHeader(0, 61453, 0L), owner, context, parent)
 		{
 			this.ExtensionsOnly = 0;
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A list of records that can be written out: to an xls stream (SimpleType) and in the compact
-	/// form (AddBreakpoint). The record lists (RedVal&lt;T&gt;) implement it by writing each record
+	/// form (AddBreakpoint). The record lists (TRecordListBase&lt;T&gt;) implement it by writing each record
 	/// they hold, in list order.
 	/// </summary>
 	internal interface BarEvent

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A tree where we can look for other objects.
 	/// </summary>
-	internal abstract class FooLayout: RedVal<TBaseRecord>
+	internal abstract class FooLayout: TRecordListBase<TBaseRecord>
 	{
 		/// <summary>
 		/// Creates an empty tree of the same kind for the given events holder.

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class RepositoryStub: RedVal<TBoundSheetRecord>
+	internal class RepositoryStub: TRecordListBase<TBoundSheetRecord>
 	{
 		#region Internal
 		/// <summary>The number of sheets, under the name the sheet name index (EntryThisSym) walks them by.</summary>

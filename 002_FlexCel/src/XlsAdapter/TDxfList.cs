@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List with an index from item to position, kept correct when items are inserted or removed.
     /// </summary>
-    internal partial class TDxfList : RedVal<TDxfRecord>
+    internal partial class TDxfList : TRecordListBase<TDxfRecord>
     {
         private readonly DropDownButton fIndexes = new DropDownButton();
        internal int IsDerivedFrom(TDxfRecord item, out bool isNegative)

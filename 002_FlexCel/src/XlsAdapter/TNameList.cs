@@ -11,7 +11,7 @@ using DefaultableBoolean = System.Nullable<System.Boolean>;
 namespace FlexCel.XlsAdapter
 {
 	//It contains a pares of (name, sheetindex) with the respective named range. There is only 1 pair per named range.
-	internal class TNameList: RedVal<TNameRecord>, NancyFxSection
+	internal class TNameList: TRecordListBase<TNameRecord>, NancyFxSection
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
 		internal readonly TWorkbookGlobals MimeMapping;

@@ -3,9 +3,9 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// A list of records kept as they were read; all behaviour comes from RedVal.
+	/// A list of records kept as they were read; all behaviour comes from TRecordListBase.
 	/// </summary>
-	internal class TRecordList: RedVal<TBaseRecord>
+	internal class TRecordList: TRecordListBase<TBaseRecord>
 	{
 		/// <summary>
 		/// Size in bytes of the records of the list as they are written.

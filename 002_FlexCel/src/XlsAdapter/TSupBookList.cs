@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 
 	#endregion //Using Directives
 
-	internal class TSupBookList:RedVal<TSupBookRecord>
+	internal class TSupBookList:TRecordListBase<TSupBookRecord>
 	{
 		/// <summary>
 		/// Returns the sum of TotalStreamSize over all items, so each item's external names are

@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 	}
 
 
-	internal class PathPrepender : RedVal<TextType>
+	internal class PathPrepender : TRecordListBase<TextType>
 	{
 		private bool Empty;
 		[Borrower]

@@ -7,10 +7,10 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Base class for objects that store an array that can be read from the file and that can be appended as values are processed while reading the file.
     /// </summary>
-    internal class RedVal<T> : BarEvent where T : TBaseRecord
+    internal class TRecordListBase<T> : BarEvent where T : TBaseRecord
     {
         protected readonly List<T> Covariant;
-        internal RedVal()
+        internal TRecordListBase()
             : base()
         {
             Covariant = new List<T>();
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
             return (T)TBaseRecord.CopyOrNull(value, hh);
         }
 
-        internal virtual void TestWithin(RedVal<T> source, TCopyContext hh)
+        internal virtual void TestWithin(TRecordListBase<T> source, TCopyContext hh)
         {
             if (source == null) return; //not ExcelErr, null cannot be serialized.
             // Copying a list into itself would keep growing the source while it is read, so the

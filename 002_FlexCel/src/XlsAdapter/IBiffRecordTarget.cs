@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 		void CreateTagCache(byte[] data);
 
 		/// <summary>Takes record 161; TargetRuntime.LookupIndexers in the copy fed by ResponseStatus.</summary>
-		void CreateTypeList(ResolveOptions record);
+		void CreateTypeList(TSetupRecord record);
 
 		/// <summary>Takes record 2191; TargetRuntime.WriteReference in the copy fed by ResponseStatus.</summary>
 		void CurrentSearch3(UnfocusEffect record);

@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TestRgb(buf);
 					break;
 				case 0xA1:
-					ConstantField.CreateTypeList(new ResolveOptions(rId, buf, oFirst));
+					ConstantField.CreateTypeList(new TSetupRecord(rId, buf, oFirst));
 					break;
 				case 0x2A:
 					ConstantField.InitMembers(buf);

@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
                     ConstantField.TestRgb(data);
                     break;
                 case 161:
-                    ConstantField.CreateTypeList(new ResolveOptions(recordId, CacheIndex(data), continuation));
+                    ConstantField.CreateTypeList(new TSetupRecord(recordId, CacheIndex(data), continuation));
                     break;
                 case 42:
                     ConstantField.InitMembers(data);

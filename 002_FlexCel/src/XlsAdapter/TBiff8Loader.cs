@@ -386,7 +386,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TestRgb(hexBin);
 					break;
 				case 161:
-					ConstantField.CreateTypeList(new ResolveOptions(t, hexBin, tnRowFlags));
+					ConstantField.CreateTypeList(new TSetupRecord(t, hexBin, tnRowFlags));
 					break;
 				case 77:
 					ConstantField.GetUnmanaged(new WriteOperation(t, hexBin, tnRowFlags));

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
         public WriteOperation InXmlCloseTag;
 
-        public ResolveOptions PwdChar;
+        public TSetupRecord PwdChar;
 
         public StatMetadata InsertionPoint;
 
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
             OpenId20 = new FlexCel.Core.THeaderAndFooter();
             OpenId20.ScaleWithDoc = true;
-            PwdChar = new ResolveOptions();
+            PwdChar = new TSetupRecord();
            
 
 
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
         internal double FinishButton { get { return AdalCachePaths; } set { AdalCachePaths = value; } }
 
         /// <summary>The page setup record (SETUP, 161).</summary>
-        internal ResolveOptions CastConverters { get { return PwdChar; } set { PwdChar = value; } }
+        internal TSetupRecord CastConverters { get { return PwdChar; } set { PwdChar = value; } }
 
         /// <summary>The printer settings record (PLS, 77).</summary>
         internal WriteOperation ButtonReset { get { return InXmlCloseTag; } set { InXmlCloseTag = value; } }
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
             }
 
             clone.InXmlCloseTag = (WriteOperation)TBaseRecord.CopyOrNull(InXmlCloseTag, webApiActivity);
-            clone.PwdChar = (ResolveOptions)TBaseRecord.CopyOrNull(PwdChar, webApiActivity);
+            clone.PwdChar = (TSetupRecord)TBaseRecord.CopyOrNull(PwdChar, webApiActivity);
 
             return clone;
         }
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 
         internal void WriteRaw(bool preserveFile)
         {
-            if (PwdChar == null) PwdChar = new ResolveOptions();
+            if (PwdChar == null) PwdChar = new TSetupRecord();
             // When the file is preserved, an unset InsertionPoint becomes BuildinUsers, so that
             // record gets written.
             if (preserveFile && InsertionPoint == StatMetadata.LoopCondition) InsertionPoint = StatMetadata.BuildinUsers;

@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 
-		public void CreateTypeList(ResolveOptions ConceptId)
+		public void CreateTypeList(TSetupRecord ConceptId)
 		{
             if (ChecksumSize.Event0 != null)
             {

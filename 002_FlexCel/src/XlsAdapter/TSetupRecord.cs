@@ -13,19 +13,19 @@ namespace FlexCel.XlsAdapter
 	/// record back into one with printer data. (The generic ResolveOptions&lt;K, T&gt; of
 	/// ResolveOptions.cs is another class.)
 	/// </summary>
-	internal class ResolveOptions : TXlsRecord
+	internal class TSetupRecord : TXlsRecord
 	{
 		#region Constructors
 		/// <summary>
 		/// A new record with no printer data: scale 100 as read, fit to 1 x 1 page, header and
 		/// footer margins of 0.5 inch, one copy.
 		/// </summary>
-		internal ResolveOptions()
+		internal TSetupRecord()
 			: base(161, new byte[] { 0, 0, 255, 0, 1, 0, 1, 0, 1, 0, 4, 1, 0, 1, 1, 1, 0, 0, 0, 0, 0, 0, 224, 63, 0, 0, 0, 0, 0, 0, 224, 63, 1, 0 }, null)
 		{
 		}
 
-		internal ResolveOptions(int id, byte[] data, TContinueRecord continuation)
+		internal TSetupRecord(int id, byte[] data, TContinueRecord continuation)
 			: base(id, data, continuation)
 		{
 		}

@@ -84,7 +84,7 @@ namespace FlexCel.Core
 				default: return TXlsImgType.Unknown;
 			}
 
-			FlexCel.XlsAdapter.PdbScope.TestUnderflow(blip, 0, imageStream, imgType);
+			FlexCel.XlsAdapter.TBseRecord.TestUnderflow(blip, 0, imageStream, imgType);
 			return imgType;
 		}
 		#endregion

@@ -11,7 +11,7 @@ internal static class ContextImpl
     /// Builds a drawing record for one picture: a fixed header taken from the image bytes, then a
     /// type-specific body written to a memory stream, which the returned object takes ownership of.
     /// </summary>
-    internal static PdbScope TestMinLocal(byte[] methodInfo, TXlsImgType type, TDrawingGroupCache pdf, TDrawingContext xls)
+    internal static TBseRecord TestMinLocal(byte[] methodInfo, TXlsImgType type, TDrawingGroupCache pdf, TDrawingContext xls)
     {
         byte[] baseHash = BaseType.ValidateString(methodInfo, 36, 2);
         using (MemoryStream internalTokens = new MemoryStream())
@@ -39,7 +39,7 @@ internal static class ContextImpl
             
             // The outer record length is the value stored at offset 20 plus the header size, so
             // offset 20 must be written before this line.
-            PdbScope ret = new PdbScope(new TDrawingRecordHeader() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.LeafMFunc.IndexerAccess(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
+            TBseRecord ret = new TBseRecord(new TDrawingRecordHeader() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.LeafMFunc.IndexerAccess(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
             TDrawingRecordHeader finalData = new TDrawingRecordHeader() { TypeHash = BlogModel.GetStreamEvent(type), OffsetHash = (int)BlogModel.CredRead(type) << 4, LengthHash = internalTokens.Length };
             // Rewinds the body so the returned object reads it from the start.
             internalTokens.Position = 0;

@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             case TDrawingRecordType.MyType:
-                                parent.Children.UnDeleteFolder(new PdbScope(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TBseRecord(header, context, settings, parent));
                                 break;
 
                             case TDrawingRecordType.IsInType:

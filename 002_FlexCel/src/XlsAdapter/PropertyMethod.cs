@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
         private readonly TShapeOptionKind CommandConfig;
         private readonly int ArgType;
         private readonly byte[] IndexerName;
-        private readonly PdbScope UnitNormalizer;
+        private readonly TBseRecord UnitNormalizer;
 
         public DockToolButton(bool mayDropDups)
         {
@@ -576,7 +576,7 @@ namespace FlexCel.XlsAdapter
             ArgType = width;
         }
 
-        public DockToolButton(PdbScope onThemeMap)
+        public DockToolButton(TBseRecord onThemeMap)
         {
             CommandConfig = TShapeOptionKind.Regions;
 
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public PdbScope Add
+        public TBseRecord Add
         {
             get
             {
@@ -703,7 +703,7 @@ namespace FlexCel.XlsAdapter
         #region Members under the names the shape options record (TShapeOptionsRecord) reads them by
         public static DockToolButton EmptyBlip { get { return AppDomain; } }
         public int IntValue { get { return TestSimpleProps; } }
-        public PdbScope Blip { get { return Add; } }
+        public TBseRecord Blip { get { return Add; } }
         public byte[] BytesValue { get { return Bytes; } }
         public bool IsBlipId { get { return BoolValue; } }
         public bool IsInteger { get { return HasWidth; } }

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Drawing group record (<see cref="PropertyMethod"/>).</summary>
 		UrlRegex = 0xF006,
 
-		/// <summary>Picture store entry (<see cref="PdbScope"/>).</summary>
+		/// <summary>Picture store entry (<see cref="TBseRecord"/>).</summary>
 		MyType = 0xF007,
 
 		/// <summary>Drawing record of a sheet (<see cref="ClientMap"/>).</summary>

@@ -57,7 +57,7 @@ internal class TPictureStoreRecord : TContainerRecord
         if (versionKey < 1 || versionKey > CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89)
             XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, new object[] {});
 
-        ((PdbScope)CommandCaches[versionKey - 1]).ApiTaskAsync();
+        ((TBseRecord)CommandCaches[versionKey - 1]).ApiTaskAsync();
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
@@ -66,7 +66,7 @@ internal class TPictureStoreRecord : TContainerRecord
         if (versionKey < 1 || versionKey > CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89)
             XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, new object[] {});
 
-        ((PdbScope)CommandCaches[versionKey - 1]).WriteLong();
+        ((TBseRecord)CommandCaches[versionKey - 1]).WriteLong();
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ internal class TPictureStoreRecord : TContainerRecord
     internal void StartNew()
     {
         for (int i = 0; i < CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
-            ((PdbScope)CommandCaches[i]).ProjectionRole = i + 1;
+            ((TBseRecord)CommandCaches[i]).ProjectionRole = i + 1;
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]

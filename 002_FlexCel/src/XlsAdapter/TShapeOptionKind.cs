@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>A number (IntValue).</summary>
 		ImageWidth,
 
-		/// <summary>A picture of the picture store (Blip, a PdbScope).</summary>
+		/// <summary>A picture of the picture store (Blip, a TBseRecord).</summary>
 		Regions,
 
 		/// <summary>Bytes of a complex option (BytesValue), flagged when they hold a picture id (IsBlipId).</summary>

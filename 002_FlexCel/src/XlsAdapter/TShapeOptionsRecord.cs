@@ -542,7 +542,7 @@ namespace FlexCel.XlsAdapter
                 TPictureStoreRecord fbkml = owner.FIsAliased;
                 for (int i = 0; i < AutoPk.Count; i++)
                 {
-                    PdbScope copy = (PdbScope)TDrawingRecord.CallInGuard(GetWebRoot(AutoPk[i]), nameIndex, itemCount, editableText, owner, fullId);
+                    TBseRecord copy = (TBseRecord)TDrawingRecord.CallInGuard(GetWebRoot(AutoPk[i]), nameIndex, itemCount, editableText, owner, fullId);
 
                     int n;
                     // If an equal picture already exists in the target, the copy is closed and the
@@ -552,7 +552,7 @@ namespace FlexCel.XlsAdapter
                     else
                         copy.Close2();
 
-                    ret.Files[AutoPk[i]] = new DockToolButton((PdbScope)fbkml.Items[n]);
+                    ret.Files[AutoPk[i]] = new DockToolButton((TBseRecord)fbkml.Items[n]);
                 }
             }
 
@@ -634,7 +634,7 @@ namespace FlexCel.XlsAdapter
                     if (n2 >= 0)
                     {
                         AutoPk.Add(opt);
-                        Files[opt] = new DockToolButton((PdbScope)NullRoleId.FIsAliased.Items[n2]);
+                        Files[opt] = new DockToolButton((TBseRecord)NullRoleId.FIsAliased.Items[n2]);
                         // The shape is registered with the picture tracking only once, when its
                         // first blip reference is added.
                         if (InlineField.CharsUsed != null && AutoPk.Count == 1) InlineField.CharsUsed.GetAlias(this, GetDirectories());
@@ -857,7 +857,7 @@ namespace FlexCel.XlsAdapter
             return (short)(v >> 16) + ((v & 0xFFFF) / 65536.0);
         }
 
-        private PdbScope GetWebRoot(TShapeOption sp)
+        private TBseRecord GetWebRoot(TShapeOption sp)
         {
             DockToolButton bytes = Files[sp];
             return bytes.Blip;
@@ -1377,11 +1377,11 @@ namespace FlexCel.XlsAdapter
         public static int Test1x2x1(TDrawingGroupCache owner, TDrawingContext editableText, byte[] picb, TXlsImgType imgType)
         {
             TPictureStoreRecord fbkml = owner.FIsAliased;
-            PdbScope previous = (PdbScope)ContextImpl.TestMinLocal(picb, imgType, owner, editableText);
+            TBseRecord previous = (TBseRecord)ContextImpl.TestMinLocal(picb, imgType, owner, editableText);
             int n;
             if (!fbkml.Items.ParseArray(previous, out n)) fbkml.Items.Exactly(n, previous);
             else previous.Close2();
-            ((PdbScope)fbkml.Items[n]).ApiTaskAsync();
+            ((TBseRecord)fbkml.Items[n]).ApiTaskAsync();
 
             return n;
         }
@@ -1847,7 +1847,7 @@ namespace FlexCel.XlsAdapter
         /// each option it replaces, and each old picture loses one. Shapes with no picture cannot
         /// be changed.
         /// </summary>
-        internal void FindName(PdbScope pictureScene)
+        internal void FindName(TBseRecord pictureScene)
         {
             if (AutoPk.Count < 1) XlsMessages.ThrowException(XlsErr.ErrChangingEscher);
 
@@ -1871,7 +1871,7 @@ namespace FlexCel.XlsAdapter
         internal void ClickHandler(byte[] picb, TXlsImgType imgType)
         {
             TPictureStoreRecord fbkml = NullRoleId.FIsAliased;
-            PdbScope pictureScene = (PdbScope)ContextImpl.TestMinLocal(picb, imgType, NullRoleId, InlineField);
+            TBseRecord pictureScene = (TBseRecord)ContextImpl.TestMinLocal(picb, imgType, NullRoleId, InlineField);
 
             int n;
             if (!fbkml.Items.ParseArray(pictureScene, out n))
@@ -1883,7 +1883,7 @@ namespace FlexCel.XlsAdapter
                 pictureScene.Close2();
             }
 
-            FindName((PdbScope)fbkml.Items[n]);
+            FindName((TBseRecord)fbkml.Items[n]);
         }
 
         internal bool GetStringValue()
@@ -1907,12 +1907,12 @@ namespace FlexCel.XlsAdapter
         internal void EnumAppDomains(Stream stream, ref TXlsImgType picType, TShapeOption picFormat)
         {
             if (AutoPk.Count == 0) return;
-            PdbScope ret = UpdateSearch(picFormat);
+            TBseRecord ret = UpdateSearch(picFormat);
             if (ret == null) return;
             ret.MatchEvaluator(stream, out picType);
         }
 
-        private PdbScope UpdateSearch(TShapeOption picFormat)
+        private TBseRecord UpdateSearch(TShapeOption picFormat)
         {
             for (int i = 0; i < AutoPk.Count; i++)
             {
@@ -1924,7 +1924,7 @@ namespace FlexCel.XlsAdapter
         internal int GetValue2(TShapeOption picFormat)
         {
             if (AutoPk.Count == 0) return -1;
-            PdbScope ret = UpdateSearch(picFormat);
+            TBseRecord ret = UpdateSearch(picFormat);
             if (ret == null) return -1;
             return ret.ProjectionRole;
         }
@@ -1932,7 +1932,7 @@ namespace FlexCel.XlsAdapter
         internal void IsCorStepper(TCellAddressRange cr)
         {
             if (AutoPk.Count == 0) return;
-            PdbScope ret = UpdateSearch(TShapeOption.pib);
+            TBseRecord ret = UpdateSearch(TShapeOption.pib);
             if (ret == null) return;
 
             ret.ForKeywordRole = cr;
@@ -1941,7 +1941,7 @@ namespace FlexCel.XlsAdapter
         internal TXlsImgType FromUInt32(TShapeOption picFormat)
         {
             if (AutoPk.Count == 0) return TXlsImgType.Unknown;
-            PdbScope ret = UpdateSearch(picFormat);
+            TBseRecord ret = UpdateSearch(picFormat);
             if (ret == null) return TXlsImgType.Unknown;
 
             // Pictures linked to a cell range are reported as PNG.
@@ -1952,7 +1952,7 @@ namespace FlexCel.XlsAdapter
 
         internal long SetDocumentId(TShapeOption picFormat)
         {
-            PdbScope ret = UpdateSearch(picFormat);
+            TBseRecord ret = UpdateSearch(picFormat);
             if (ret == null) return -1;
 
             return ret.b5e55844437ed41309da149ab7d8dcba1;
@@ -2248,7 +2248,7 @@ namespace FlexCel.XlsAdapter
             ExtensionsOnly = checked(ExtensionsOnly + 6);
             OsFlavor = checked(OsFlavor + 6);
             IsAssigned = checked(IsAssigned + 16);
-            Files[TShapeOption.fillBlip] = new DockToolButton((PdbScope)NullRoleId.FIsAliased.Items[niShape]);
+            Files[TShapeOption.fillBlip] = new DockToolButton((TBseRecord)NullRoleId.FIsAliased.Items[niShape]);
             if (InlineField.CharsUsed != null && AutoPk.Count == 1) InlineField.CharsUsed.GetAlias(this, GetDirectories());
 
         }
@@ -2260,7 +2260,7 @@ namespace FlexCel.XlsAdapter
             ExtensionsOnly = checked(ExtensionsOnly + 6);
             OsFlavor = checked(OsFlavor + 6);
             IsAssigned = checked(IsAssigned + 16);
-            Files[option] = new DockToolButton((PdbScope)NullRoleId.FIsAliased.Items[niShape]);
+            Files[option] = new DockToolButton((TBseRecord)NullRoleId.FIsAliased.Items[niShape]);
             if (InlineField.CharsUsed != null && AutoPk.Count == 1) InlineField.CharsUsed.GetAlias(this, GetDirectories());
         }
 

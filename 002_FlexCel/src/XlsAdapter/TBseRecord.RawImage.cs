@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-internal partial class PdbScope
+internal partial class TBseRecord
 {
     /// <summary>
     /// Writes raw image bytes to imageStream, skipping the record header; null stream writes

@@ -9,9 +9,9 @@ namespace FlexCel.XlsAdapter
 /// <summary>
 /// One stored picture entry; the reference count is kept in the record data at offset 24.
 /// </summary>
-internal partial class PdbScope: TDrawingDataRecord
+internal partial class TBseRecord: TDrawingDataRecord
 {
-    internal PdbScope(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
+    internal TBseRecord(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
     }
 
@@ -64,7 +64,7 @@ internal partial class PdbScope: TDrawingDataRecord
         ReadList();
         if (BookSearch.Family != null)
         {
-            PdbScope f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
+            TBseRecord f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             // The replacement must be an unconverted entry; otherwise saving would recurse.
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
             FlexCel.Core.LeafMFunc.CheckInteger(f2.Subscribed, 24, ReferenceCount);
@@ -81,7 +81,7 @@ internal partial class PdbScope: TDrawingDataRecord
         if (BookSearch.Family != null)
         {
             // Size must come from the same replacement entry that saving writes, so both agree.
-            PdbScope f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
+            TBseRecord f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
             return f2.ToPerson();
         }
@@ -99,7 +99,7 @@ internal partial class PdbScope: TDrawingDataRecord
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
-        PdbScope f2 = (PdbScope)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
+        TBseRecord f2 = (TBseRecord)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         // A clone starts with no references; callers add them as pictures point to it.
         FlexCel.Core.LeafMFunc.CheckInteger(f2.Subscribed, 24, 0);
         f2.BookSearch = BookSearch.Returns();
@@ -134,7 +134,7 @@ internal partial class PdbScope: TDrawingDataRecord
         if (methodOwner == null)  return - 1;
         if (this.OsFlavor < methodOwner.OsFlavor) return - 1;
         if (this.OsFlavor > methodOwner.OsFlavor) return 1;
-        PdbScope r = (PdbScope)methodOwner;
+        TBseRecord r = (TBseRecord)methodOwner;
 
         for (int i = 2; i < 18; i++)
         {

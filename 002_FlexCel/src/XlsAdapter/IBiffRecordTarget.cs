@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 		void GetQueryOrForm(LockQueueInfo record);
 
 		/// <summary>Takes record 2199; TargetRuntime.GetElementKey in the copy fed by ResponseStatus.</summary>
-		void GetRandomBit(SqlDataContext record);
+		void GetRandomBit(TGuidTypeLibRecord record);
 
 		/// <summary>Takes record 2147; TargetRuntime.SkipWhitespace in the copy fed by ResponseStatus.</summary>
 		void GetRope(TBookExtRecord record);

@@ -722,7 +722,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ReadVariables(new PersonOne(t, hexBin, tnRowFlags));
 					break;
 				case 2199:
-					ConstantField.GetRandomBit(new SqlDataContext(t, hexBin, tnRowFlags));
+					ConstantField.GetRandomBit(new TGuidTypeLibRecord(t, hexBin, tnRowFlags));
 					break;
 				case 15:
 					ConstantField.ArrayShort(hexBin);

@@ -1143,7 +1143,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.Continuous = CreatedForm;
 		}
 
-		public void GetRandomBit(SqlDataContext TypeFullName)
+		public void GetRandomBit(TGuidTypeLibRecord TypeFullName)
 		{
             ActiveLambdas.GenericFailure = TypeFullName;
 		}

@@ -8,9 +8,9 @@ namespace FlexCel.XlsAdapter
 	/// was read and written back as it is. (The generic SqlDataContext&lt;T&gt; of SqlDataContext.cs is
 	/// another class.)
 	/// </summary>
-	internal class SqlDataContext : TXlsRecord
+	internal class TGuidTypeLibRecord : TXlsRecord
 	{
-		internal SqlDataContext(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
+		internal TGuidTypeLibRecord(int id, byte[] data, TContinueRecord continuation) : base(id, data, continuation)
 		{
 		}
 	}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class BitSet : MatcherHelpers
+    internal class BitSet : TWordRecordWriter
     {
         /// <summary>
         /// Writes record 51 with the enum as a checked ushort.

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class CheckboxAuto : MatcherHelpers
+    internal class CheckboxAuto : TWordRecordWriter
     {
         /// <summary>
         /// Writes record 13 with the calc mode as a ushort. The checked cast throws if the enum

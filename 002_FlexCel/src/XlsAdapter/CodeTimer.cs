@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class CodeTimer: MatcherHelpers
+	internal class CodeTimer: TWordRecordWriter
 	{
 			internal static void StructureMap(IXlsStreamWriter writer, int value)
 			{

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal int CreateOne()
         {
-            return checked((ConfirmNumber > 0 ? MatcherHelpers.EqualBytes() : 0) + (int)CommitterID.e279926d871864f6eb4fb720e18169eed + (int)ChildValidator.e279926d871864f6eb4fb720e18169eed);
+            return checked((ConfirmNumber > 0 ? TWordRecordWriter.EqualBytes() : 0) + (int)CommitterID.e279926d871864f6eb4fb720e18169eed + (int)ChildValidator.e279926d871864f6eb4fb720e18169eed);
         }
         #endregion Members
     }

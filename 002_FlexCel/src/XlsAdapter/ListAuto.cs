@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class ListAuto : MatcherHelpers
+    internal class ListAuto : TWordRecordWriter
     {
         /// <summary>
         /// Writes record 12 with a ushort value. The checked cast throws on negative values or

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class SimpleConstant: MatcherHelpers
+	internal class SimpleConstant: TWordRecordWriter
 	{
 			/// <summary>
 			/// checked throws for values outside 0..65535 instead of wrapping.

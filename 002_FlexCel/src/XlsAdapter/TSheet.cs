@@ -1098,7 +1098,7 @@ namespace FlexCel.XlsAdapter
 			if (isDialog)
 			{
 				result += AllToDoItems.CalendarExists();
-				result += MatcherHelpers.EqualBytes();
+				result += TWordRecordWriter.EqualBytes();
 			}
 			else
 			{

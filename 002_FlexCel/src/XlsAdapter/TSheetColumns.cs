@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
             // relies on this.
             if(wrOut != null)
                 CodeTimer.StructureMap(wrOut, this.SetIndexRecord);
-            iSize += MatcherHelpers.EqualBytes();
+            iSize += TWordRecordWriter.EqualBytes();
             for (var i = 0; i < this.Plugins.o89d597bb7f014e16b34ce6f7fdc8adf7; i++)
             {
                 var xs = this.Plugins.SelectProcess(i);

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class VisitorPlugin : MatcherHelpers
+	internal class VisitorPlugin : TWordRecordWriter
 	{
 		/// <summary>
 		/// Writes record 4097 with a checked ushort value.

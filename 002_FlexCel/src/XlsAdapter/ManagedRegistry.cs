@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static string ReadString(ref TXlsRecord rec, ref int pos)
 		{
-			string s = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref rec, ref pos).OperatorsMask;
+			string s = new TXlsString(ProjectionMode.BitwiseOrRole, ref rec, ref pos).OperatorsMask;
 			if (s == "\0") return null;
 			return s;
 		}
@@ -387,10 +387,10 @@ namespace FlexCel.XlsAdapter
 		/// An empty message is stored as a single NUL character (read back as no message); longer
 		/// text is cut to maxLen characters.
 		/// </summary>
-		private static ObjectWriter XlsMessage(string s, int maxLen)
+		private static TXlsString XlsMessage(string s, int maxLen)
 		{
 			if (string.IsNullOrEmpty(s)) s = "\0";
-			return new ObjectWriter(ProjectionMode.BitwiseOrRole, s.Substring(0, Math.Min(s.Length, maxLen)));
+			return new TXlsString(ProjectionMode.BitwiseOrRole, s.Substring(0, Math.Min(s.Length, maxLen)));
 		}
 
 		/// <summary>
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
 			if (fShowInputBox) boxes |= 1 << 2;
 			if (fShowErrorBox) boxes |= 1 << 3;
 
-			ObjectWriter[] texts = {
+			TXlsString[] texts = {
 				XlsMessage(fInputBoxCaption, FlxConsts.Max_DvInputTitleLen), XlsMessage(fErrorBoxCaption, FlxConsts.Max_DvErrorTitleLen),
 				XlsMessage(fInputBoxText, FlxConsts.Max_DvInputTextLen), XlsMessage(fErrorBoxText, FlxConsts.Max_DvErrorTextLen) };
 			int len1, len2;
@@ -414,12 +414,12 @@ namespace FlexCel.XlsAdapter
 			byte[] f2 = FormulaBytes(globals, fFormula2, fFormula2Text, fFirstRow, fFirstCol, out len2);
 
 			int size = 4 + 4 + (f1 == null ? 0 : f1.Length) + 4 + (f2 == null ? 0 : f2.Length);
-			foreach (ObjectWriter t in texts) size += t.OpenReadAsync();
+			foreach (TXlsString t in texts) size += t.OpenReadAsync();
 			byte[] result = new byte[size];
 			result.CreateIdMap(0, options);
 			result.CreateIdMap(2, boxes);
 			int pos = 4;
-			foreach (ObjectWriter t in texts)
+			foreach (TXlsString t in texts)
 			{
 				t.BuildKey(result, pos);
 				pos += t.OpenReadAsync();

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	static class Input1CheckerB
 	{
-		internal static void ToUInt64(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		internal static void ToUInt64(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, TXlsString r, bool isCell)
 		{
 			TRTFRun[] runs = TRTFRun.ToRTFRunArray(r.OwnerTree);
 			string trees = r.OperatorsMask;
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			wr.BothWays();
 		}
 
-		internal static void CreateReader(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		internal static void CreateReader(IFlexCelPalette pal, TOpenXmlWriter wr, IFlexCelFontList fonts, TXlsString r, bool isCell)
 		{
 			// Only formatted text is split into runs; otherwise the plain string is written
 			// directly.

@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
         {
             if (func == null || func.Length == 0) return 0;
 
-            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.IssueWrite, func, null, false);
+            TXlsString mapGetter = new TXlsString(ProjectionMode.IssueWrite, func, null, false);
 
             // The encoded size minus 1 leaves out the 1-byte length prefix. For example, 4 encoded
             // bytes count as a 3-byte body.
@@ -640,7 +640,7 @@ namespace FlexCel.XlsAdapter
         {
             if (func == null || func.Length == 0) return 0;
 
-            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.BitwiseOrRole, func, null, false);
+            TXlsString mapGetter = new TXlsString(ProjectionMode.BitwiseOrRole, func, null, false);
 
             // The encoded size minus 2 leaves out a 2-byte length prefix, since this form is
             // encoded with a different mode.
@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
         {
             if (s == null || s.Length == 0) return;
 
-            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.IssueWrite, s, null, false);
+            TXlsString mapGetter = new TXlsString(ProjectionMode.IssueWrite, s, null, false);
 
             // The buffer is one byte shorter than the encoded size, because the string is written
             // without its length prefix.

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal sealed partial class TOpenXmlWriter
 	{
-		internal void TestDayOfWeek(ObjectWriter value, ExcelFile xls, bool valueOutput)
+		internal void TestDayOfWeek(TXlsString value, ExcelFile xls, bool valueOutput)
 		{
             Input1CheckerB.CreateReader(xls, this, xls, value, valueOutput);
 		}

@@ -6,11 +6,11 @@ namespace FlexCel.XlsAdapter
     internal sealed  class TSharedString : TCellValueRecord, IComparable
     {
         private int AddressOfRole;
-        private readonly ObjectWriter ImATeapot;
+        private readonly TXlsString ImATeapot;
 
-        public ObjectWriter EffortLength { get { return ImATeapot; } }
+        public TXlsString EffortLength { get { return ImATeapot; } }
         /// <summary>The string (<see cref="EffortLength"/>), under the name the xlsx shared string writer reads it by.</summary>
-        internal ObjectWriter CondImgList { get { return ImATeapot; } }
+        internal TXlsString CondImgList { get { return ImATeapot; } }
         internal long Newobj;
         internal ushort LastFlushSize;
         internal uint InitObj;
@@ -34,13 +34,13 @@ namespace FlexCel.XlsAdapter
 
         internal TSharedString(ref TXlsRecord bounds, ref int cap)
         {
-            ImATeapot = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref bounds, ref cap);
+            ImATeapot = new TXlsString(ProjectionMode.BitwiseOrRole, ref bounds, ref cap);
         }
 
 
         internal TSharedString(string terms, TRTFRun[] multi, bool prog)
         {
-            ImATeapot = new ObjectWriter(ProjectionMode.BitwiseOrRole, terms, multi, prog);
+            ImATeapot = new TXlsString(ProjectionMode.BitwiseOrRole, terms, multi, prog);
         }
 
         #endregion

@@ -40,16 +40,16 @@ namespace FlexCel.XlsAdapter
 
 		internal static TSupBookRecord Equals2(string fileRelativeFilePath, string threadedCommentXml)
 		{
-			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, TSupBookRecord.AddResumePoint(fileRelativeFilePath));
+			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, TSupBookRecord.AddResumePoint(fileRelativeFilePath));
 			bool empty = string.IsNullOrEmpty(threadedCommentXml);
-			ObjectWriter obj2 = null;
+			TXlsString obj2 = null;
 			
 			int obj2Len = 0;
 			
 			if (!empty)
 			{
 				threadedCommentXml = EntryThisSym.ForOpenType(threadedCommentXml);
-				obj2 = new ObjectWriter(ProjectionMode.BitwiseOrRole, threadedCommentXml);
+				obj2 = new TXlsString(ProjectionMode.BitwiseOrRole, threadedCommentXml);
 				obj2Len = obj2.OpenReadAsync();
 			}
 			// The leading two-byte flag is 1 when a second string follows the path and 0 when it
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Class name and encoded file name are joined by U+0003, the separator that LinkText
 			// splits on.
-			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, className + "\u0003" + TSupBookRecord.AddResumePoint(fileName));
+			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, className + "\u0003" + TSupBookRecord.AddResumePoint(fileName));
 		
 			byte[] data = new byte[2 + obj.OpenReadAsync()];
 
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 			TXlsRecord obj = this;
 			int c = 2;
 			// Reads the first string, which starts at offset 2.
-			string operators = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+			string operators = new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
 			if (operators.Length > 0) 
 			{
 				if (operators[0] == '\u0000') operators = string.Empty;
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
 
 			int currentDesc = (int)TRecordStrings.FromGammaValue(true, RecordData, 2, false, 0);
 
-			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, newPath);
+			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, newPath);
 		
 			int objLen =obj.OpenReadAsync();
 
@@ -333,9 +333,9 @@ namespace FlexCel.XlsAdapter
 				// Skips the path string and the sheets before the wanted one, so that the next
 				// read returns sheet newRefHeaders.
 				for (int i = 0; i <= newRefHeaders; i++)
-					new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+					new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c);
 
-				return new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+				return new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
 			}
 			catch (System.Exception ex)
 			{
@@ -358,12 +358,12 @@ namespace FlexCel.XlsAdapter
 			if (newState == null || newState.Count == 0) return;
 
 			int len = 0;
-			ObjectWriter[] objs = null;
-			objs = new ObjectWriter[newState.Count];
+			TXlsString[] objs = null;
+			objs = new TXlsString[newState.Count];
 			for (int i = 0; i < newState.Count; i++)
 			{
 				string cur = EntryThisSym.ForOpenType(newState[i]);
-				objs[i] = new ObjectWriter(ProjectionMode.BitwiseOrRole, cur);
+				objs[i] = new TXlsString(ProjectionMode.BitwiseOrRole, cur);
 
 				len += objs[i].OpenReadAsync();
 			}
@@ -401,11 +401,11 @@ namespace FlexCel.XlsAdapter
 			// ignores case.
 			for (int i = 0; i <= Count; i++)
 			{
-				ObjectWriter obj2 = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+				TXlsString obj2 = new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c);
 				if (i != 0 && string.Equals(newSchema, obj2.OperatorsMask, System.StringComparison.OrdinalIgnoreCase)) return i - 1;
 			}
 
-			ObjectWriter objWriter = new ObjectWriter(ProjectionMode.BitwiseOrRole, newSchema);
+			TXlsString objWriter = new TXlsString(ProjectionMode.BitwiseOrRole, newSchema);
 			byte[] data = new byte[RecordData.Length + objWriter.OpenReadAsync()];
 			System.Array.Copy(RecordData, 0, data, 0, RecordData.Length);
 			objWriter.BuildKey(data, RecordData.Length);

@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				ObjectWriter aa = new ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
+				TXlsString aa = new TXlsString(ProjectionMode.BitwiseOrRole, fName);
 				byte[] ads = new byte[aa.OpenReadAsync()];
 				aa.ReadCustomMod(ads, 0, true);
 				at.CreatePush(ads, ads.Length);
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 		private int LoadSymbols()
 		{
 			if (DateVal) return 4;
-			ObjectWriter aa = new ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
+			TXlsString aa = new TXlsString(ProjectionMode.BitwiseOrRole, fName);
 			return 2 + aa.OpenReadAsync();
 		}
 

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ObjectWriter
+	internal class TXlsString
 	{
 		private readonly ProjectionMode m_StringLengthType;
 		internal readonly byte Nternal;
@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 
         private readonly int m_HashCode;
 
-        internal ObjectWriter(ProjectionMode stringLengthType, ref TXlsRecord sst, ref int stringId)
+        internal TXlsString(ProjectionMode stringLengthType, ref TXlsRecord sst, ref int stringId)
 		{
 			this.m_StringLengthType = stringLengthType;
 
@@ -108,12 +108,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A plain string: no formatting runs and no phonetic data.
 		/// </summary>
-		internal ObjectWriter(ProjectionMode stringLengthType, string operatorsMask)
+		internal TXlsString(ProjectionMode stringLengthType, string operatorsMask)
 			: this(stringLengthType, operatorsMask, null, false)
 		{
 		}
 
-		internal ObjectWriter(ProjectionMode stringLengthType, string operatorsMask, TRTFRun[] runs, bool hasPh)
+		internal TXlsString(ProjectionMode stringLengthType, string operatorsMask, TRTFRun[] runs, bool hasPh)
 		{
 			this.m_StringLengthType = stringLengthType;
 
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 
 		public override bool Equals(object obj)
 		{
-			ObjectWriter p = obj as ObjectWriter;
+			TXlsString p = obj as TXlsString;
 			if (p == null) return false;
 			return p.Nternal == Nternal && p.OperatorsMask == OperatorsMask && FlexCel.Core.LeafMFunc.GetEndOffset(p.OwnerTree, OwnerTree) && FlexCel.Core.LeafMFunc.GetEndOffset(p.Implicit, Implicit);
 		}

@@ -23,11 +23,11 @@ namespace FlexCel.Render
 		private readonly bool Preview;
 		private readonly bool ExcelPrinting;
 		private readonly bool BlackAndWhite;
-		private readonly LiHSimulation PositionProvider;
+		private readonly IObjectPositionProvider PositionProvider;
 		private readonly TUIRectangle ClipBox;
 		private readonly Dictionary<int, NamedNode> Comments;
 
-        internal GoToStatement(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, LiHSimulation pos, TUIRectangle clipBox, Dictionary<int, NamedNode> comments)
+        internal GoToStatement(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, IObjectPositionProvider pos, TUIRectangle clipBox, Dictionary<int, NamedNode> comments)
 		{
 			Xls = xls;
 			Canvas = canvas;

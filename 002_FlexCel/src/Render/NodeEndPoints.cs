@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	/// Places the objects drawn one at a time (ExcelFile.RenderObject and RenderObjectAsSVG), which have no cells around them:
 	/// every object goes in the rectangle of the image, with its size scaled by the zoom.
 	/// </summary>
-	internal class NodeEndPoints : LiHSimulation
+	internal class NodeEndPoints : IObjectPositionProvider
 	{
 		private readonly TUIRectangle FixedRect;
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TRenderEngine : LiHSimulation 
+	internal partial class TRenderEngine : IObjectPositionProvider 
 	{
 		#region Helpers
 		/// <summary>

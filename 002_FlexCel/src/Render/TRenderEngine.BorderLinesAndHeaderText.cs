@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TRenderEngine : LiHSimulation
+	internal partial class TRenderEngine : IObjectPositionProvider
 	{
 		private void IndexOf(TXlsCellRange range, TUIRectangle rect, TUIPen pen, bool extendBottom)
 		{

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 namespace FlexCel.Render {
-	internal partial class TRenderEngine : LiHSimulation {
+	internal partial class TRenderEngine : IObjectPositionProvider {
 
 		private void OnGetCompleted(int row1, int col1, int row2, int col2, int offset, FlexCel.Core.TXlsCellRange cellRange, Common side, FlexCel.Core.TUIPen pen, FlexCel.Core.TUIColor color, FlexCel.Core.TFlxBorderStyle style, double x1, double y1, double x2, double y2, bool horizontal, bool cellFlag1, bool cellFlag2, double clipValue) {
 			AsActionResult(pen, color, style);

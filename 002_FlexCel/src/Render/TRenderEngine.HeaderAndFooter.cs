@@ -7,7 +7,7 @@ namespace FlexCel.Render
     /// <summary>
     /// Renders an ExcelFile to a generic IFlxGraphics.
     /// </summary>
-    internal partial class TRenderEngine: LiHSimulation
+    internal partial class TRenderEngine: IObjectPositionProvider
     {
         #region Header and Footer
 

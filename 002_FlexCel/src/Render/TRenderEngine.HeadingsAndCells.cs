@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class TRenderEngine : LiHSimulation
+    internal partial class TRenderEngine : IObjectPositionProvider
     {
         private void ExecuteHooks(TUIRectangle bounds, double originX, double headerTop,
            double colLeft, double colRight, TUIPen pen, int col, TUIFont font, TUITextDecoration decoration)

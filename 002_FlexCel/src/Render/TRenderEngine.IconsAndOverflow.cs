@@ -4,7 +4,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Render
 {
-    internal partial class TRenderEngine: LiHSimulation
+    internal partial class TRenderEngine: IObjectPositionProvider
 
     {
         private double AlternateText(double position, double totalWidth)

@@ -3,7 +3,7 @@ using System;
 using System.Globalization;
 namespace FlexCel.Render
 {
-    internal partial class TRenderEngine :LiHSimulation
+    internal partial class TRenderEngine :IObjectPositionProvider
     {
 		public void ReadTimePrompt(IFlxGraphics canvas, TUIRectangle margins, 
             TXlsCellRange[] ranges, int pageNumber, TUIRectangle[] paintRects, 

@@ -7,7 +7,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Render
 {
-    internal partial class TRenderEngine: LiHSimulation
+    internal partial class TRenderEngine: IObjectPositionProvider
 	{
         #region Print Methods
 

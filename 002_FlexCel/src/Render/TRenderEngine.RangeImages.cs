@@ -7,7 +7,7 @@ using FlexCel.Core;
 namespace FlexCel.Render
 {
 	#region Model
-	internal partial class TRenderEngine: LiHSimulation
+	internal partial class TRenderEngine: IObjectPositionProvider
 	{
         #region Rendering
 #pragma warning disable CS0172

@@ -201,7 +201,7 @@ namespace FlexCel.Render
 
 		internal static void OnPostScavenge(ExcelFile workbook, IFlxGraphics graphics, 
                                                   InputModel inputModel, double zoom, 
-												    bool embedFonts, LiHSimulation simulation, 
+												    bool embedFonts, IObjectPositionProvider simulation, 
 													  int col, int row, 
                                                              ref TUIRectangle cellRect, ref TUIRectangle clipRect,
                                                                OrderLineItem spannedCells, bool draw,

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace FlexCel.Render
 {
-	internal partial class TRenderEngine: LiHSimulation
+	internal partial class TRenderEngine: IObjectPositionProvider
 	{
 		#region privateshared
 		/// <summary>

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TRenderEngine: LiHSimulation
+	internal partial class TRenderEngine: IObjectPositionProvider
 	{
 
 		[Borrower] protected ExcelFile xls;

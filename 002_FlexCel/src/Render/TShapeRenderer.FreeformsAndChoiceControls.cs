@@ -527,7 +527,7 @@ namespace FlexCel.Render
 		/// returns the original bounds whenever nothing is selected or the selection falls outside
 		/// the range.
 		/// </summary>
-		public TUIRectangle TestGreenInfo(int instance, InputModel ot, LiHSimulation endX)
+		public TUIRectangle TestGreenInfo(int instance, InputModel ot, IObjectPositionProvider endX)
 		{
 			TUIRectangle rectangle;
 			using (TUIPen outline = FromOldFormat(Colors.Silver, Zoom))

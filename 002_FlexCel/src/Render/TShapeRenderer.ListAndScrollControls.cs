@@ -25,7 +25,7 @@ namespace FlexCel.Render
 		/// </summary>
 		private const int ExtractMapping = -1;
 
-		private static void CanProcess3(IFlxGraphics g, ExcelFile xls, double scaleY, InputModel m, bool InWrite, LiHSimulation browser, ref TUIRectangle rc, TRichString str)
+		private static void CanProcess3(IFlxGraphics g, ExcelFile xls, double scaleY, InputModel m, bool InWrite, IObjectPositionProvider browser, ref TUIRectangle rc, TRichString str)
 		{
 			str = new TRichString(ReactiveList.AuthCodePrompt(str));
 			TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo(str, TFlxReadingOrder.Context);
@@ -53,7 +53,7 @@ namespace FlexCel.Render
 			}
 		}
 
-        public TUIRectangle VerifyFileHash(int objectIndex, InputModel model, LiHSimulation browser)
+        public TUIRectangle VerifyFileHash(int objectIndex, InputModel model, IObjectPositionProvider browser)
         {
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
             {
@@ -96,7 +96,7 @@ namespace FlexCel.Render
             return Coords;
         }
 
-        public TUIRectangle GetTypeSpec(int id, InputModel model, LiHSimulation browser)
+        public TUIRectangle GetTypeSpec(int id, InputModel model, IObjectPositionProvider browser)
         {
 
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
@@ -111,7 +111,7 @@ namespace FlexCel.Render
             return Coords;
         }
 
-        public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, LiHSimulation browser)
+        public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, IObjectPositionProvider browser)
         {
             using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
             {

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 	/// the rectangle of an anchored object, the point of a comment, and the room that a cell's text
 	/// can take from its neighbours. TRenderEngine implements it; GoToStatement and the text drawing use it.
 	/// </summary>
-	internal interface LiHSimulation
+	internal interface IObjectPositionProvider
 	{
 		/// <summary>
 		/// The rectangle in points of an object anchored at anchor, with the page range range drawn in rect.

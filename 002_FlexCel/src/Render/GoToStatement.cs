@@ -114,7 +114,7 @@ namespace FlexCel.Render
                 if (a.Col1 > iRange.Right || a.Row1 > iRange.Bottom) return false;
                 if (a.Col2 < iRange.Left || a.Row2 < iRange.Top) return false;
 
-                r = PositionProvider.SignIn(iRange, clipBox, a);
+                r = PositionProvider.GetObjectRect(iRange, clipBox, a);
             }
 
             // The child rect is applied before rotation, so rotation always acts on the final box
@@ -703,7 +703,7 @@ namespace FlexCel.Render
             NamedNode comment;
             if (!Comments.TryGetValue(sh.ShapeProperties.HaveLocation, out comment)) return;
 
-            TPointF? point = PositionProvider.CountAggregate(iRange, clipBox, comment.Parent, comment.Order);
+            TPointF? point = PositionProvider.GetCellPoint(iRange, clipBox, comment.Parent, comment.Order);
             // A null point means the anchor cell is not on this page, so no pointer is drawn.
             if (point == null) return;
 

@@ -12,16 +12,16 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The rectangle in points of an object anchored at anchor, with the page range range drawn in rect.
 		/// </summary>
-		TUIRectangle SignIn(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor);
+		TUIRectangle GetObjectRect(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor);
 
 		/// <summary>
 		/// The point in points of cell (row, col) with the page range range drawn in rect, or null when it is not on the page.
 		/// </summary>
-		TPointF? CountAggregate(TXlsCellRange range, TUIRectangle rect, int row, int col);
+		TPointF? GetCellPoint(TXlsCellRange range, TUIRectangle rect, int row, int col);
 
 		/// <summary>
 		/// Grows cellRect and textRect over the empty neighbours of cell (row, col) that its text can spill into.
 		/// </summary>
-		void GetContents(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect);
+		void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect);
 	}
 }

@@ -19,7 +19,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The rectangle of the image, whatever the anchor.
 		/// </summary>
-		public TUIRectangle SignIn(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
+		public TUIRectangle GetObjectRect(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
 		{
 			return FixedRect;
 		}
@@ -27,7 +27,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// No cell is drawn with a lone object, so the cell of a comment is never on the image and gets no pointer.
 		/// </summary>
-		public TPointF? CountAggregate(TXlsCellRange range, TUIRectangle rect, int row, int col)
+		public TPointF? GetCellPoint(TXlsCellRange range, TUIRectangle rect, int row, int col)
 		{
 			return null;
 		}
@@ -35,7 +35,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// No neighbour cells are drawn, so text takes no room from them: the rectangles stay as they are.
 		/// </summary>
-		public void GetContents(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect)
+		public void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect)
 		{
 		}
 	}

@@ -97,7 +97,7 @@ namespace FlexCel.Render
         }
 
 
-        public void GetContents(int col, int row, OrderLineItem spannedCells,
+        public void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells,
                                   TAlignSide alignment, ref TUIRectangle cellRect, 
                                     ref TUIRectangle textRect)
         {

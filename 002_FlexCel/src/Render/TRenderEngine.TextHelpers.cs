@@ -300,7 +300,7 @@ namespace FlexCel.Render
 				{
 					if (!shrinkToFit)
                     {
-						simulation.GetContents(col, row, spannedCells, hAlignment, ref clientRect, ref textRect);
+						simulation.ExtendOverEmptyCells(col, row, spannedCells, hAlignment, ref clientRect, ref textRect);
 					}
 				}
                 if (draw && text.Length > 0)

@@ -177,7 +177,7 @@ namespace FlexCel.Render
 		/// right to left output Col2 gives the left edge and Col1 the right edge, so that left
 		/// stays below right.
 		/// </summary>
-		public TUIRectangle SignIn(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
+		public TUIRectangle GetObjectRect(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
 		{
 			if (rightToLeft)
 			{
@@ -198,7 +198,7 @@ namespace FlexCel.Render
 		/// Returns the right edge of col in left to right output, or its left edge in right to left
 		/// output, together with the top of row.
 		/// </summary>
-		public TPointF? CountAggregate(TXlsCellRange range, TUIRectangle rect, int row, int col)
+		public TPointF? GetCellPoint(TXlsCellRange range, TUIRectangle rect, int row, int col)
 		{
 			if (rightToLeft)
 			{

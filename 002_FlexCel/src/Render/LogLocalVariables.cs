@@ -6,7 +6,7 @@ internal class WriteDelete
 {
 
     private TBaseChartRenderer OverThreshold;
-    private StepDefinition Minifier;
+    private TAxisCanvas Minifier;
 
     private ExcelChart IdNumber;
     private ChartSeries[] LeftParen;
@@ -18,7 +18,7 @@ internal class WriteDelete
     private TUIRectangle MaxSize;
     WorkerRole SzExeFile;
 
-    public WriteDelete(TBaseChartRenderer oPainter, StepDefinition iRenderer,
+    public WriteDelete(TBaseChartRenderer oPainter, TAxisCanvas iRenderer,
         ExcelChart chart, TChartOptions[] cos, TAxisInfo[] OfsProps, TAxisInfo[] OldPropDesc, ChartSeries[] series,
         TUIRectangle maxRect, WorkerRole SeriesOpts)
     {

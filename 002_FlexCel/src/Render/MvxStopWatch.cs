@@ -53,11 +53,11 @@ namespace FlexCel.Render
 		}
 	}
 	#endregion MvxStopWatch
-	#region StepDefinition
+	#region TAxisCanvas
 
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Roslynator", "RCS1168:Parameter name differs from base name.", Justification = "<Pending>")]
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Usage", "CA1801:Remove unused parameter", Justification = "<Pending>")]
-	internal sealed class StepDefinition
+	internal sealed class TAxisCanvas
 	{
 		internal readonly IFlxGraphics RowSize;
 
@@ -68,7 +68,7 @@ namespace FlexCel.Render
 
 		#region Constructors
 
-		internal StepDefinition(IFlxGraphics g, TUIRectangle boundRect, TUIRectangle localClipRectangle, TUIRectangle clipRectangle, double verticalOffset)
+		internal TAxisCanvas(IFlxGraphics g, TUIRectangle boundRect, TUIRectangle localClipRectangle, TUIRectangle clipRectangle, double verticalOffset)
 		{
 			this.RowSize = g;
 			this.ShowHelpCmd = boundRect;
@@ -287,5 +287,5 @@ namespace FlexCel.Render
 		}
 	}
 
-	#endregion StepDefinition
+	#endregion TAxisCanvas
 }

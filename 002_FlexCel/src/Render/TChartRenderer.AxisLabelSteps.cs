@@ -46,7 +46,7 @@ namespace FlexCel.Render
 		}
 
 
-		private void SetEndpoint(StepDefinition pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
+		private void SetEndpoint(TAxisCanvas pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
 			TAxisInfo extensions, TAxisInfo iterator, FlexCel.Core.TUIBrush param0, double identity,
 			bool isX, FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUITextDecoration strict, FlexCel.Core.TUISize compound, double convertToInterface, int additionalCount,
 			int nrows, double vi1, double dx, double dy,
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				pointsX, pointsY, 1);
 		}
 
-		private static void ContainsSingle(StepDefinition pageObject, FlexCel.Core.TUIRectangle offsetXY, TAxisInfo extensions, FlexCel.Core.TUIBrush param0, FlexCel.Core.TUIRectangle pdffuh)
+		private static void ContainsSingle(TAxisCanvas pageObject, FlexCel.Core.TUIRectangle offsetXY, TAxisInfo extensions, FlexCel.Core.TUIBrush param0, FlexCel.Core.TUIRectangle pdffuh)
 		{
 			// Backfills only for opaque backgrounds, and only if the label overlaps offsetXY. A
 			// rectangle that only touches an edge counts as no overlap.
@@ -256,7 +256,7 @@ namespace FlexCel.Render
 			return nwnrrp;
 		}
 
-		private static FlexCel.Core.TUIRectangle UpdateRecord(StepDefinition pageObject, TAxisInfo iterator, TAxisInfo otherAxis, FlexCel.Core.TUIRectangle pvidr, UpsertCommand param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
+		private static FlexCel.Core.TUIRectangle UpdateRecord(TAxisCanvas pageObject, TAxisInfo iterator, TAxisInfo otherAxis, FlexCel.Core.TUIRectangle pvidr, UpsertCommand param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
 		{
 			var nwnrrp = pvidr;
 			if (iterator.SingleLine)
@@ -289,7 +289,7 @@ namespace FlexCel.Render
 		}
 
 
-		private FlexCel.Core.TUIRectangle RemoveRight(StepDefinition pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
+		private FlexCel.Core.TUIRectangle RemoveRight(TAxisCanvas pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
 			TAxisInfo extensions, TAxisInfo iterator, double identity, 
 			FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUISize compound, double convertToInterface, bool isX, int nrows, double dx, double dy, string param8,
 			double cvGps, bool isNegative, int matchFlag,

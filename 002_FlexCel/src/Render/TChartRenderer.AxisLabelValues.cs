@@ -127,7 +127,7 @@ namespace FlexCel.Render
             return mapObserver.XapUri[i1, j1];
         }
 
-        private void JobScheduled(StepDefinition styleCache, TUIRectangle debugRect, TAxisInfo axis, TAxisInfo otherAxis, double mask)
+        private void JobScheduled(TAxisCanvas styleCache, TUIRectangle debugRect, TAxisInfo axis, TAxisInfo otherAxis, double mask)
         {
             if (axis.UncachedChunk == null) return;
 
@@ -178,7 +178,7 @@ namespace FlexCel.Render
         }
 
 
-        private void MapConstructor(StepDefinition styleCache, TUIRectangle dataGridRect, TAxisInfo axis, TAxisInfo otherAxis, double sizeA, double sizeB, bool normalDirection, double tickSize, bool hasSiblings)
+        private void MapConstructor(TAxisCanvas styleCache, TUIRectangle dataGridRect, TAxisInfo axis, TAxisInfo otherAxis, double sizeA, double sizeB, bool normalDirection, double tickSize, bool hasSiblings)
         {
             if (axis.FIsAggregated == null) return;
 
@@ -230,7 +230,7 @@ namespace FlexCel.Render
                 return axis.UncachedChunk != null && axis.UncachedChunk.MinorGridLines != null;
         }
 
-        private void BeginAsync(StepDefinition styleCache, InputModel image, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle srcPlotRect,
+        private void BeginAsync(TAxisCanvas styleCache, InputModel image, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle srcPlotRect,
             ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] defPoints,
             TAxisInfo[] scalingStrategy, TAxisInfo[] barForce, int[] axId, RefundStatus refundStatus,
             TUIRectangle chartArea, TChartPlotArea plotArea, ref bool clipApplied, TUIRectangle[][] axisArea)

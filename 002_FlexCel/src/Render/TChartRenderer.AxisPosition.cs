@@ -91,7 +91,7 @@ namespace FlexCel.Render
             return defaultPos;
         }
 
-        void TestSelect(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TChartPlotArea plotArea, TAxisInfo[] axes, TAxisInfo[] otherAxes,
+        void TestSelect(TAxisCanvas canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TChartPlotArea plotArea, TAxisInfo[] axes, TAxisInfo[] otherAxes,
             bool drawLabels, bool drawLines)
         {
             for (int i = 0; i < axes.Length; i++)
@@ -101,7 +101,7 @@ namespace FlexCel.Render
             }
         }
 
-        void TestContains(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
+        void TestContains(TAxisCanvas canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
             TAxisInfo otherAxis, TUIBrush brush, bool drawLabels, bool drawLines, bool optionFlag)
         {
             if (!axis.Oauth2Version) return;
@@ -138,7 +138,7 @@ namespace FlexCel.Render
             }
         }
         
-        void DispatchByType(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
+        void DispatchByType(TAxisCanvas canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
             TAxisInfo otherAxis, TUIBrush brush, double axisScale, double labelPosition, 
             double tickLabelPosition, bool labelsLow, TUIFont font, TUITextDecoration decoration, TUISize charSize, bool optionFlag)
         {
@@ -358,7 +358,7 @@ namespace FlexCel.Render
             return result;
         }
 
-        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
+        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
         {
             // Without label rows nothing was collected, so there is nothing to place or draw.
             if (labelRows == null) { return; }

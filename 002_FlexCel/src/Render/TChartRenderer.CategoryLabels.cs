@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
     internal partial class TChartRenderer : TBaseChartRenderer
     {
-        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
+        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
         {
             // Only columns up to the second-to-last are laid out, and the same range is used by
             // every method here.
@@ -152,7 +152,7 @@ namespace FlexCel.Render
         /// Draws each placed cell's outer bounds with the brush, in the same level order used for
         /// layout.
         /// </summary>
-        private static void MaybeDestroy(TAxisInfo axis, FlexCel.Core.TUIRectangle chartArea, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
+        private static void MaybeDestroy(TAxisInfo axis, FlexCel.Core.TUIRectangle chartArea, TAxisCanvas canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
         {
             for (int j = cells.GetLength(1) - 2; j >= 0; j--)
             {
@@ -172,7 +172,7 @@ namespace FlexCel.Render
         /// left-aligned for a vertical one; drawing state is saved and restored per label so the
         /// rotation does not leak into later labels.
         /// </summary>
-        private void MyMethod(FlexCel.Core.TUIFont font, FlexCel.Core.TUITextDecoration decoration, FlexCel.Core.TUIRectangle clipArea, FlexCel.Core.InputModel model, StepDefinition canvas, AssociationRow[,] cells, bool horizontal)
+        private void MyMethod(FlexCel.Core.TUIFont font, FlexCel.Core.TUITextDecoration decoration, FlexCel.Core.TUIRectangle clipArea, FlexCel.Core.InputModel model, TAxisCanvas canvas, AssociationRow[,] cells, bool horizontal)
         {
             for (int c = cells.GetLength(1) - 2; c >= 0; c--)
             {
@@ -205,7 +205,7 @@ namespace FlexCel.Render
         /// label's outer edge; drawnLines prevents drawing the same coordinate twice when several
         /// levels share a boundary.
         /// </summary>
-        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] cells, double crossValue)
+        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, double crossValue)
         {
             double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Vbpoff);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();

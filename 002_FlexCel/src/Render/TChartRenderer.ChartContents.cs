@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				if (PlotRect.Width <= 1 || PlotRect.Height <= 1) return;
 
 
-				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, Coords, BoundsRect, Zoom);
+				TAxisCanvas StepDef = new TAxisCanvas(Canvas, PlotRect, Coords, BoundsRect, Zoom);
 				TChartPlotArea ChartPlotArea = chart.PlotArea;
 				bool NoCoordinates = false;
 				if (Local_ChartOptions.Length > 0 && !chart.IsXlsxChart) NoCoordinates = SetCurrent(Local_ChartOptions[0].ChartType);            

@@ -7,7 +7,7 @@ namespace FlexCel.Render
     internal partial class TChartRenderer : TBaseChartRenderer
     {
 #region DropLines
-        private void AddDashes(StepDefinition canvas, TPointF[] high, TChartDropBars dropBars, TAxisInfo bidx, TAxisInfo bounds, double baseY)
+        private void AddDashes(TAxisCanvas canvas, TPointF[] high, TChartDropBars dropBars, TAxisInfo bidx, TAxisInfo bounds, double baseY)
         {
             if (dropBars.DropLines == null) return;
             using (TUIPen pen = UnwrapPackage(dropBars.DropLines, TChartStyleElement.NameSymbolPat, false))
@@ -20,7 +20,7 @@ namespace FlexCel.Render
         }
 #endregion
 
-        private void ListAll(StepDefinition canvas, TPointF first, TPointF last, ChartLineOptions lines, TAxisInfo bidx, TAxisInfo bounds)
+        private void ListAll(TAxisCanvas canvas, TPointF first, TPointF last, ChartLineOptions lines, TAxisInfo bidx, TAxisInfo bounds)
         {
             if (lines == null) return;
             using (TUIPen pen = UnwrapPackage(lines, TChartStyleElement.CalgMD5, false))
@@ -104,7 +104,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void ClusterRecover(StepDefinition canvas, FakeReadIndex state, TAxisInfo bidx, TAxisInfo bounds)
+        private void ClusterRecover(TAxisCanvas canvas, FakeReadIndex state, TAxisInfo bidx, TAxisInfo bounds)
         {
             if (state.MethodDecl == null || state.MethodDecl.HiLoLines == null) return;
             // High-low lines are drawn only when the low, high and flag arrays agree in length;
@@ -126,7 +126,7 @@ namespace FlexCel.Render
         }
 #endregion
 #region UpDownBars
-        private void TestGeoSpatial(StepDefinition canvas, FakeReadIndex upDownBars, TAxisInfo upDownIdx, TAxisInfo updDownBnd)
+        private void TestGeoSpatial(TAxisCanvas canvas, FakeReadIndex upDownBars, TAxisInfo upDownIdx, TAxisInfo updDownBnd)
         {
             if (upDownBars.MethodDecl == null) return;
             if (upDownBars.XmlFileName == null || upDownBars.FamANDAssem == null) return;

@@ -4,14 +4,14 @@ namespace FlexCel.Render
 {
 	internal partial class TChartRenderer : TBaseChartRenderer
 	{
-		void AssignSeat(StepDefinition include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
+		void AssignSeat(TAxisCanvas include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
 		{
 			if (helper_isApiUrl != null && helper_isApiUrl.ChartFrameOptions != null)
 				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.IntOff))
 					include.InputTypes(null, null, brush, include.ShowHelpCmd);
 		}
 
-		void GetTeamMembers(StepDefinition stepData, TAxisInfo firstAxis, TAxisInfo secondAxis)
+		void GetTeamMembers(TAxisCanvas stepData, TAxisInfo firstAxis, TAxisInfo secondAxis)
 		{
 			// The second axis is drawn first; each axis starts with its own empty list, so values
 			// recorded for one never hide lines on the other.
@@ -27,14 +27,14 @@ namespace FlexCel.Render
 			}
 		}
 
-		void ResolveCore(StepDefinition net, FlexCel.Core.TChartPlotArea local)
+		void ResolveCore(TAxisCanvas net, FlexCel.Core.TChartPlotArea local)
 		{
 			if (local != null)
 				using (FlexCel.Core.TUIPen linePen = TestUndefined(local.ChartFrameOptions, FlexCel.Core.Colors.Black, TChartStyleElement.IntOff))
 					net.RowSize.DrawRectangle(linePen, net.ShowHelpCmd.Left, net.ShowHelpCmd.Top, net.ShowHelpCmd.Width, net.ShowHelpCmd.Height);
 		}
 
-		void ToHumanCase(StepDefinition expr_not_supported, TAxisInfo locations, TAxisInfo put, double invocation_error, System.Collections.Generic.List<double> display_date, bool convert_failure)
+		void ToHumanCase(TAxisCanvas expr_not_supported, TAxisInfo locations, TAxisInfo put, double invocation_error, System.Collections.Generic.List<double> display_date, bool convert_failure)
 		{
 			// Axes hidden by Oauth2Version draw no gridlines, and axes flagged both SingleLine and
 			// Obsolete are skipped too.
@@ -67,7 +67,7 @@ namespace FlexCel.Render
 				}
 		}
 
-		static void TestCAsA(StepDefinition render_cell, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle fullRange, FlexCel.Core.TUIRectangle dataRange, TAxisInfo scale, TAxisInfo valueScale, double majorBuilds, double minorBuilds, System.Collections.Generic.List<double> yValues, bool valuesOnTicks, FlexCel.Core.TDateUnits dateUnits, bool valueScaleReal, bool skipText, TcpPackage v1Debugger)
+		static void TestCAsA(TAxisCanvas render_cell, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle fullRange, FlexCel.Core.TUIRectangle dataRange, TAxisInfo scale, TAxisInfo valueScale, double majorBuilds, double minorBuilds, System.Collections.Generic.List<double> yValues, bool valuesOnTicks, FlexCel.Core.TDateUnits dateUnits, bool valueScaleReal, bool skipText, TcpPackage v1Debugger)
 		{
 			if (majorBuilds <= 0) return;
 
@@ -200,7 +200,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static void AtLeastOne(StepDefinition nonceObservation, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle availableRange, FlexCel.Core.TUIRectangle dataRange, double other_tasks_obs, TAxisInfo another_ack, TAxisInfo otherEvent, TcpPackage selection)
+		static void AtLeastOne(TAxisCanvas nonceObservation, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle availableRange, FlexCel.Core.TUIRectangle dataRange, double other_tasks_obs, TAxisInfo another_ack, TAxisInfo otherEvent, TcpPackage selection)
 		{
 			if (another_ack.Vbpoff)
 			{
@@ -241,7 +241,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static void DoFlush(StepDefinition range, int val, bool at_plugin, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle rangeHighlight, FlexCel.Core.TUIRectangle available, double graphanalysis)
+		static void DoFlush(TAxisCanvas range, int val, bool at_plugin, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle rangeHighlight, FlexCel.Core.TUIRectangle available, double graphanalysis)
 		{
 			FlexCel.Core.TPointF centerp = new FlexCel.Core.TPointF((rangeHighlight.Left + rangeHighlight.Right) / 2, (rangeHighlight.Top + rangeHighlight.Bottom) / 2);
 			double top_vector = at_plugin ? centerp.Y + ((rangeHighlight.Top - graphanalysis) / 2) : centerp.Y + ((graphanalysis - rangeHighlight.Bottom) / 2);
@@ -264,7 +264,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static void GetDropTarget(StepDefinition napis, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle dataRange, int count)
+		static void GetDropTarget(TAxisCanvas napis, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle dataRange, int count)
 		{
 			FlexCel.Core.TPointF centerp = new FlexCel.Core.TPointF((dataRange.Left + dataRange.Right) / 2, (dataRange.Top + dataRange.Bottom) / 2);
 			for (int i = 0; i < count; i++)
@@ -279,7 +279,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static void PopAndAppend(StepDefinition paragraph, int size_view_region, bool first_frame, FlexCel.Core.TUIPen chartShapeLineOptions, FlexCel.Core.TUIRectangle container, double layoutContainerFill1)
+		static void PopAndAppend(TAxisCanvas paragraph, int size_view_region, bool first_frame, FlexCel.Core.TUIPen chartShapeLineOptions, FlexCel.Core.TUIRectangle container, double layoutContainerFill1)
 		{
 			FlexCel.Core.TPointF fixedCenter = new FlexCel.Core.TPointF((container.Left + container.Right) / 2, (container.Top + container.Bottom) / 2);
 			double y = first_frame ? fixedCenter.Y + ((container.Top - layoutContainerFill1) / 2) : fixedCenter.Y + ((layoutContainerFill1 - container.Bottom) / 2);
@@ -310,7 +310,7 @@ namespace FlexCel.Render
 			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.ValueField);
 		}
 
-		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, TAxisInfo[] otherRanges, TAxisInfo[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)
+		void ConstructUsing(TAxisCanvas jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, TAxisInfo[] otherRanges, TAxisInfo[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)
 		{
 			// Called twice with the axis arrays swapped so each set is drawn against the other as
 			// its value scale.

@@ -51,7 +51,7 @@ namespace FlexCel.Render
                 if (maxTop[i].Oauth2Version)
                 {
                     var cs = new FakeView(Canvas);
-                    var step = new StepDefinition(cs, autoh, Coords, length, Zoom);
+                    var step = new TAxisCanvas(cs, autoh, Coords, length, Zoom);
                     var b = inCornerRct;
 
                     // When maxLeft is shorter than maxTop, the extra entries pair with the last
@@ -123,7 +123,7 @@ namespace FlexCel.Render
 			if (bottom > fieldSize.Bottom) bottom = fieldSize.Bottom;
 			return new TUIRectangle(fieldSize.X, top, fieldSize.Width, bottom - top);
 		}
-		private void InsertMany(InputModel inputModel, TAxisInfo left, TAxisInfo right, TUIRectangle max, StepDefinition stepModel, TUIRectangle targetSpace)
+		private void InsertMany(InputModel inputModel, TAxisInfo left, TAxisInfo right, TUIRectangle max, TAxisCanvas stepModel, TUIRectangle targetSpace)
 		{
 			// The offset is reset so each run starts from zero rather than from a value left by an
 			// earlier layout.
@@ -246,7 +246,7 @@ namespace FlexCel.Render
 			var view = new FakeView(Canvas);
 			var rect = GetKeyMapping(serializedD2s, chart);
 
-			var step = new StepDefinition(view, rect, Coords, availableLen, Zoom);
+			var step = new TAxisCanvas(view, rect, Coords, availableLen, Zoom);
 			options.EnableTracing(view, step);
 
 			options.GetParentPanel(rect);

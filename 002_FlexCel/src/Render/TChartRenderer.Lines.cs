@@ -4,7 +4,7 @@ namespace FlexCel.Render;
 
 internal partial class TChartRenderer :TBaseChartRenderer{
     
-    private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, StepDefinition F2b, FlexCel.Core.TChartOptions ChartOptions, TAxisInfo SourceHsv, TAxisInfo DestHsv, bool ShortDash,
+    private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, TAxisCanvas F2b, FlexCel.Core.TChartOptions ChartOptions, TAxisInfo SourceHsv, TAxisInfo DestHsv, bool ShortDash,
         FlexCel.Core.TUIPen LinePen, FlexCel.Core.TPointF[] P, bool[] ErrorPoints, bool ChangeColorsOnEachSeriesLine, UnaryPixelOps OpType, bool NotFirstSeriesLine) 
         {
         bool DrawnAsSmoothed = true;
@@ -53,7 +53,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
     }
 
 
-    private void AsPostAsync(FlexCel.Core.ExcelChart ExcelChart, FlexCel.Core.ChartSeries Series, FlexCel.Core.ChartBubbleSeries Bubbles, StepDefinition F2b, 
+    private void AsPostAsync(FlexCel.Core.ExcelChart ExcelChart, FlexCel.Core.ChartSeries Series, FlexCel.Core.ChartBubbleSeries Bubbles, TAxisCanvas F2b, 
         FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, ObjExpr DataPoints, OptionAction SeriesItem)
     {
         if (Series == null || Series.DataValues == null || Series.CategoriesValues == null) return;
@@ -275,7 +275,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         return y;
     }
 
-    private void GetRegion(FlexCel.Core.ChartSeries Series, int SeriesNumber, int SeriesTotal, FlexCel.Core.ExcelChart ExcelChart, StepDefinition F2b, FlexCel.Core.InputModel InnerTextOffset, 
+    private void GetRegion(FlexCel.Core.ChartSeries Series, int SeriesNumber, int SeriesTotal, FlexCel.Core.ExcelChart ExcelChart, TAxisCanvas F2b, FlexCel.Core.InputModel InnerTextOffset, 
         FlexCel.Core.TUIRectangle R, FlexCel.Core.TPieChartOptions ChartOptions, ref double OuterRadius, ObjExpr DataPtCache)
     {
         if (Series == null || Series.DataValues == null) return;

@@ -153,7 +153,7 @@ namespace FlexCel.Render
             return sync;
         }
 
-        private static void FocusItem(StepDefinition retainMaximumsCreator, TUIPen linesGradient, TPointF[] implementFilter, bool[] markScrollable, int canAdvance, int approvalsEnabled, TAxisInfo intensity, TAxisInfo wrappable, bool c2EaseInOut)
+        private static void FocusItem(TAxisCanvas retainMaximumsCreator, TUIPen linesGradient, TPointF[] implementFilter, bool[] markScrollable, int canAdvance, int approvalsEnabled, TAxisInfo intensity, TAxisInfo wrappable, bool c2EaseInOut)
         {
             //Why create a bigger path if we don't have to.
             int maxBase = approvalsEnabled - canAdvance + 1;
@@ -281,7 +281,7 @@ namespace FlexCel.Render
             return Math.Sqrt(Math.Pow(points[first].X - points[second].X, 2) + Math.Pow(points[first].Y - points[second].Y, 2));
         }
 
-        private void CronSchedule(TUIRectangle squirrelGrant, TAxisInfo visibleItems, TAxisInfo unhandledCertainly, StepDefinition canvas, TPointF[] decarceration, bool[] markScrollable, TChartErrorBars yErrorBars, TChartErrorBars xErrorBars, int[] wroteMultiple)
+        private void CronSchedule(TUIRectangle squirrelGrant, TAxisInfo visibleItems, TAxisInfo unhandledCertainly, TAxisCanvas canvas, TPointF[] decarceration, bool[] markScrollable, TChartErrorBars yErrorBars, TChartErrorBars xErrorBars, int[] wroteMultiple)
         {
             if (decarceration == null) return;
             if (yErrorBars == null && xErrorBars == null) return;
@@ -305,7 +305,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void WriteLongFixed(double asoffset, TAxisInfo speedsImages, TAxisInfo speedsCommodities, StepDefinition fri, TPointF redeployment, TChartErrorBars errorBars, TChartErrorBarDirection forcesFill, int pointIndex, double diff)
+        private void WriteLongFixed(double asoffset, TAxisInfo speedsImages, TAxisInfo speedsCommodities, TAxisCanvas fri, TPointF redeployment, TChartErrorBars errorBars, TChartErrorBarDirection forcesFill, int pointIndex, double diff)
         {
             if (errorBars == null) return;
             if (errorBars.ValuesPlus == null || pointIndex >= errorBars.ValuesPlus.Length) return;

@@ -5,7 +5,7 @@ namespace FlexCel.Render
 {
     internal partial class TChartRenderer : TBaseChartRenderer
     {
-        internal static void Separator2(StepDefinition canvas, TPointF center, double markerSize, TChartMarkerType markerType, TUISize imageSize, TUIPen pen, TUIBrush brush, TUIBrush extraBrush, TAxisInfo observer1, TAxisInfo observer2, double scale)
+        internal static void Separator2(TAxisCanvas canvas, TPointF center, double markerSize, TChartMarkerType markerType, TUISize imageSize, TUIPen pen, TUIBrush brush, TUIBrush extraBrush, TAxisInfo observer1, TAxisInfo observer2, double scale)
         {
             if (markerType == TChartMarkerType.None) return;
 
@@ -132,7 +132,7 @@ namespace FlexCel.Render
             return altColors ? 0 : 8;
         }
 
-        private void NameConflict3(StepDefinition canvas, TUIRectangle plotArea, TUIRectangle chartArea, TChartOptions[] allOptions, ChartSeries series, TChartOptions chartOptions, TPointF[] points, TAxisInfo observer1, TAxisInfo observer2, bool[] skipPoints, bool isLine, ChartBubbleSeries bubbleSeries, double maxBubbleValue)
+        private void NameConflict3(TAxisCanvas canvas, TUIRectangle plotArea, TUIRectangle chartArea, TChartOptions[] allOptions, ChartSeries series, TChartOptions chartOptions, TPointF[] points, TAxisInfo observer1, TAxisInfo observer2, bool[] skipPoints, bool isLine, ChartBubbleSeries bubbleSeries, double maxBubbleValue)
         {
 
             TChartOptions op = allOptions[series.ChartOptionsIndex];

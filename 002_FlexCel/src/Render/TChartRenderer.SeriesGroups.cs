@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{
-		private void AddDeleteRoute(StepDefinition g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
+		private void AddDeleteRoute(TAxisCanvas g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
 			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, int[] keySeries, 
 			RefundStatus insertObject, FakeReadIndex[] auxReaders, OptionAction callBackAction, TUIRectangle clipArea, 
 			TChartPlotArea plotAreaInfo, ref bool plotAreaReleased, TUIRectangle[][] pieSlicesTheta)
@@ -115,7 +115,7 @@ namespace FlexCel.Render
 			return Bounds.Intersect(iRec);
 		}
 
-		private void ReleaseChunk(StepDefinition g, InputModel imp, TUIRectangle pAp, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, 
+		private void ReleaseChunk(TAxisCanvas g, InputModel imp, TUIRectangle pAp, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, 
 			TUIRectangle plotArea, TChartPlotArea plotAreaInfo, out bool insertObjectReleased)
 		{
 			insertObjectReleased = true;

@@ -24,7 +24,7 @@ namespace FlexCel.Render
 		/// Fill the list of points and dropbars from the series.
 		/// </summary>
 		/// <param name="series">Series to compute points.</param>
-		private void ComputeStats(ExcelChart currentChart, ChartSeries series, StepDefinition aSweep, TUIRectangle valueView, 
+		private void ComputeStats(ExcelChart currentChart, ChartSeries series, TAxisCanvas aSweep, TUIRectangle valueView, 
 			TChartOptions o, TChartDropBars dropBars, TAxisInfo oldmap, TAxisInfo newMap, bool isLine, int pseudoBars, 
 			double[] stackValue, ref TPointF[] firstPoints, ObjExpr firstLabelRow, FakeReadIndex firstAnalytics, 
 			bool drawRegressionAnalytics, bool drawRMSE, OptionAction firstOps,
@@ -396,7 +396,7 @@ namespace FlexCel.Render
 
 		#region Points
 
-		private static void ExecuteAsGet(StepDefinition aSweep, TAxisInfo imap, TAxisInfo omap, TUIPen linePen, 
+		private static void ExecuteAsGet(TAxisCanvas aSweep, TAxisInfo imap, TAxisInfo omap, TUIPen linePen, 
 			TUIBrush bg, TPointF[] points, bool[] notPlotted)
 		{
 			if (notPlotted == null)

@@ -26,10 +26,10 @@ namespace FlexCel.Render
         private readonly TLegendRenderer legendKeyWriter;
 
         [Borrower]
-        private StepDefinition axisTransformer;
+        private TAxisCanvas axisTransformer;
         internal const double Delete1 = 5d;
 
-        internal TDataLabelRenderer(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, TLegendRenderer legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
+        internal TDataLabelRenderer(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, TAxisCanvas transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, TLegendRenderer legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
         {
             this.D2sLookupX = series;
             this.seriesValues = values;
@@ -1247,7 +1247,7 @@ namespace FlexCel.Render
             return value;
         }
 
-        internal void EnableTracing(IFlxGraphics canvas, StepDefinition transformer)
+        internal void EnableTracing(IFlxGraphics canvas, TAxisCanvas transformer)
         {
             Canvas = canvas;
             this.axisTransformer = transformer;

@@ -907,7 +907,7 @@ namespace FlexCel.Render
 					if (chartOptions.ChartType != TChartType.Bubble)
 						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * Resolution, y + size / 2 );
 
-                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, OutputRect, Resolution), leftCorner, size * 20, 
+                    TChartRenderer.Separator2(new TAxisCanvas(Canvas, TUIRectangle.Empty, InnerRect, OutputRect, Resolution), leftCorner, size * 20, 
                         marker, markerSize, borderPen, brush, emptyBrush, null, null, Resolution);
                 }
                 finally

@@ -65,7 +65,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Used to measure render time.
         /// </summary>
-        protected MvxStopWatch Spacings;
+        protected TChartSpacing Spacings;
 
         protected readonly bool QueuesElement;
 
@@ -83,7 +83,7 @@ namespace FlexCel.Render
             Resolution = resolution;
             ChartOptions = chartOptions;
             // The stopwatch is built here and is reused for the whole render.
-            Spacings = new MvxStopWatch(resolution, timing);
+            Spacings = new TChartSpacing(resolution, timing);
             QueuesElement = queuesElement;
         }
         #endregion

@@ -33,7 +33,7 @@ namespace FlexCel.Render
 
 				bool LayoutXCells = chart.PlotArea != null && chart.PlotArea.LayoutAsExcel2003;
 
-				MvxStopWatch Local_State = new MvxStopWatch(Zoom, LayoutXCells);
+				TChartSpacing Local_State = new TChartSpacing(Zoom, LayoutXCells);
 				TUIRectangle ClientRect = Coords;
 				TUIRectangle BoundsRect = DatePartial(ClientRect, !IsExpandedForm, Local_State);
 				if (BoundsRect.Height <= 0 || BoundsRect.Width <= 0) return;
@@ -334,14 +334,14 @@ namespace FlexCel.Render
 
 		public TUIRectangle Refresh()
 		{
-            return DatePartial(Coords, !IsExpandedForm, new MvxStopWatch(Zoom, !IsExpandedForm));
+            return DatePartial(Coords, !IsExpandedForm, new TChartSpacing(Zoom, !IsExpandedForm));
 		}
 
 		/// <summary>
 		/// The bounds shrink by the fudge factor on every side only when the flag is true. Example:
 		/// a 100x50 rect with factor 5 becomes 90x40.
 		/// </summary>
-		private static TUIRectangle DatePartial(TUIRectangle rect, bool Width, MvxStopWatch state)
+		private static TUIRectangle DatePartial(TUIRectangle rect, bool Width, TChartSpacing state)
 		{
 			TUIRectangle BoundsRect;
 			if (Width)
@@ -422,14 +422,14 @@ namespace FlexCel.Render
 			return IsHandled;
 		}
 
-		private void ToBigInteger(TDataLabel mainTitle, TUIRectangle ClientRect, TUIRectangle BoundsRect, TDataLabelRenderer MvarCache, MvxStopWatch Local_State, TFlxChartFont font)
+		private void ToBigInteger(TDataLabel mainTitle, TUIRectangle ClientRect, TUIRectangle BoundsRect, TDataLabelRenderer MvarCache, TChartSpacing Local_State, TFlxChartFont font)
 		{
 			if (mainTitle == null) return;
 			if (mainTitle.LabelOptions == null || mainTitle.LabelOptions.Deleted) return;
 			if (mainTitle.TextOptions == null) return;
 
 			// The centred X uses the client width after SplitFullName has taken its share off it.
-			TUIRectangle rPlot = MvxStopWatch.SplitFullName(ref ClientRect, MvxStopWatch.JB0_STACK);
+			TUIRectangle rPlot = TChartSpacing.SplitFullName(ref ClientRect, TChartSpacing.JB0_STACK);
 			TUIRectangle r = CompareField(rPlot, mainTitle, MvarCache, "Chart Title", font, BoundsRect);
 			TPointF location = new TPointF( (ClientRect.Width - r.Width) / 2, Local_State.EditModel);
 

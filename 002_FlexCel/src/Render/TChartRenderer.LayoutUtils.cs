@@ -138,7 +138,7 @@ namespace FlexCel.Render
 				cp++;
 			} while (cpY != left.OffsetPattern && cp <= 3);
 		}
-		private static TUIRectangle LoadFromBinary(TUIRectangle test, TDataLabel serializedD2s, MvxStopWatch reflection)
+		private static TUIRectangle LoadFromBinary(TUIRectangle test, TDataLabel serializedD2s, TChartSpacing reflection)
 		{
 			if (serializedD2s == null || serializedD2s.LabelOptions != null && serializedD2s.LabelOptions.CanOverlapWithChart ||
 				!serializedD2s.PositionZeroBased.HasValue) return test;
@@ -151,7 +151,7 @@ namespace FlexCel.Render
 			// The title rectangle is always taken from the top of the chart.
 			return Test1x1(test, r, TChartLegendPos.Top, 0);
 		}
-		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, TDataLabelRenderer options, TAxisInfo[] addressOf, TAxisInfo[] left, MvxStopWatch reflection, TFlxChartFont font)
+		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, TDataLabelRenderer options, TAxisInfo[] addressOf, TAxisInfo[] left, TChartSpacing reflection, TFlxChartFont font)
 		{
 			TUIRectangle ch = max;
 			
@@ -167,7 +167,7 @@ namespace FlexCel.Render
 			return ch;
 		}
 
-		private TUIRectangle GetBytesLE(TDataLabelRenderer options, TAxisInfo[] series, TAxisInfo[] others, TUIRectangle chart, TUIRectangle length, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle GetBytesLE(TDataLabelRenderer options, TAxisInfo[] series, TAxisInfo[] others, TUIRectangle chart, TUIRectangle length, TChartSpacing stopWatch, TFlxChartFont font)
 		{
 			for (int i = 0; i < series.Length; i++)
             {
@@ -181,7 +181,7 @@ namespace FlexCel.Render
 			return chart;
 		}
 
-		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, TDataLabelRenderer options, TAxisInfo series, TAxisInfo other, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, TDataLabelRenderer options, TAxisInfo series, TAxisInfo other, TChartSpacing stopWatch, TFlxChartFont font)
 		{
 			// A title with no label, or one allowed to overlap the chart, takes no space.
 			if (series.Painting == null || series.Painting.LabelOptions != null && series.Painting.LabelOptions.CanOverlapWithChart) return chart;
@@ -273,7 +273,7 @@ namespace FlexCel.Render
 
 			return new TUIRectangle(rect.Left, rect.Top, rect.Width * portion + rect.Height * delta, rect.Height * portion + rect.Width * delta);
 		}
-		private static TUIRectangle IdsAre(TUIRectangle chart, MvxStopWatch stopWatch, TLegendRenderer legend)
+		private static TUIRectangle IdsAre(TUIRectangle chart, TChartSpacing stopWatch, TLegendRenderer legend)
         {
             TUIRectangle legendRect = legend.DeleteById();
             TChartLegendPos placement = legend.MethodNameTest();

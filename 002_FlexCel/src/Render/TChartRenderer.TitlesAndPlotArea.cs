@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 
-        private void GetIdString(TAxisInfo axis, TAxisInfo otherAxis, TUIRectangle chartRect, TUIRectangle clipRect, TUIRectangle plotRect, MvxStopWatch margins, TDataLabelRenderer canvas, TFlxChartFont defaultFont)
+        private void GetIdString(TAxisInfo axis, TAxisInfo otherAxis, TUIRectangle chartRect, TUIRectangle clipRect, TUIRectangle plotRect, TChartSpacing margins, TDataLabelRenderer canvas, TFlxChartFont defaultFont)
         {
             if (axis.Painting == null) return; 
 			if (axis.Painting.LabelOptions == null || axis.Painting.LabelOptions.Deleted) return;
@@ -137,7 +137,7 @@ namespace FlexCel.Render
 			return new TUIRectangle(chartRect.Left + centerX - aux.Width / 2, chartRect.Top + centerY - aux.Height / 2, enclosingRect.Width, enclosingRect.Height);
         }
 
-        private static double SetPooled(TDataLabel label, TUIRectangle chartRect, TUIRectangle clipRect, TDataLabelRenderer canvas, MvxStopWatch margins, TFlxChartFont defaultFont)
+        private static double SetPooled(TDataLabel label, TUIRectangle chartRect, TUIRectangle clipRect, TDataLabelRenderer canvas, TChartSpacing margins, TFlxChartFont defaultFont)
         {
             if (label == null) return 0;
 			if (label.LabelOptions == null || label.LabelOptions.Deleted) return 0;
@@ -153,7 +153,7 @@ namespace FlexCel.Render
 			return label.PositionZeroBased.Value.Y2 * chartRect.Height + autoCatOffset;
         }
 
-        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, ref TUIRectangle chartRect, TLegendRenderer legend, TDataLabelRenderer canvas, TDataLabel title, ref object[][] axisCache, MvxStopWatch margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
+        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, ref TUIRectangle chartRect, TLegendRenderer legend, TDataLabelRenderer canvas, TDataLabel title, ref object[][] axisCache, TChartSpacing margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
         {
             TUIRectangle ret;
 			TUIRectangle retAux = TUIRectangle.Empty;
@@ -233,7 +233,7 @@ namespace FlexCel.Render
 				);
         }
 
-        private TUIRectangle LoadStopped(InputModel workbook, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, TDataLabelRenderer canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle outerRect, TUIRectangle plotRect, TUIRectangle autoRect, bool applyMargins, TUIRectangle innerRect)
+        private TUIRectangle LoadStopped(InputModel workbook, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, TDataLabelRenderer canvas, ref object[][] axisCache, TChartSpacing margins, TUIRectangle outerRect, TUIRectangle plotRect, TUIRectangle autoRect, bool applyMargins, TUIRectangle innerRect)
         {
             TUIRectangle retPointF = plotRect;
 			if (xAxes != null && yAxes != null)
@@ -338,7 +338,7 @@ namespace FlexCel.Render
 						);
         }
 
-        private TUIRectangle CreatePoco(InputModel workbook, TUIRectangle outerRect, TUIRectangle plotRect, TChartAxis[] axes, TDataLabelRenderer canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle innerRect, TAxisInfo[] xAxes, TAxisInfo[] yAxes)
+        private TUIRectangle CreatePoco(InputModel workbook, TUIRectangle outerRect, TUIRectangle plotRect, TChartAxis[] axes, TDataLabelRenderer canvas, ref object[][] axisCache, TChartSpacing margins, TUIRectangle innerRect, TAxisInfo[] xAxes, TAxisInfo[] yAxes)
         {
             TUIRectangle ret = plotRect;
 			if (axes != null && axes.Length > 0)

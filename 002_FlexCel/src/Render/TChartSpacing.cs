@@ -2,17 +2,17 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	#region MvxStopWatch
+	#region TChartSpacing
 	/// <summary>
 	/// Size steps for a dial, each a fixed multiple of the angle unit passed in, so a dial scales
 	/// by changing one value.
 	/// </summary>
-	internal readonly struct MvxStopWatch
+	internal readonly struct TChartSpacing
 	{
 		private readonly double TcpPortCmd;
 		private readonly bool StringCache;
 
-		public MvxStopWatch(double angleInDegrees, bool radial)
+		public TChartSpacing(double angleInDegrees, bool radial)
 		{
 			this.TcpPortCmd = angleInDegrees;
 			this.StringCache = radial;
@@ -52,7 +52,7 @@ namespace FlexCel.Render
 			return new TUIRectangle(circleRect.X + circleRect.Width * (1 - difference) / 2.0, circleRect.Y, newWidth, circleRect.Height / 2.0);
 		}
 	}
-	#endregion MvxStopWatch
+	#endregion TChartSpacing
 	#region TAxisCanvas
 
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Roslynator", "RCS1168:Parameter name differs from base name.", Justification = "<Pending>")]

@@ -22,6 +22,6 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Grows cellRect and textRect over the empty neighbours of cell (row, col) that its text can spill into.
 		/// </summary>
-		void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect);
+		void ExtendOverEmptyCells(int col, int row, TSpannedCells spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect);
 	}
 }

@@ -35,7 +35,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// No neighbour cells are drawn, so text takes no room from them: the rectangles stay as they are.
 		/// </summary>
-		public void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect)
+		public void ExtendOverEmptyCells(int col, int row, TSpannedCells spannedCells, TAlignSide alignment, ref TUIRectangle cellRect, ref TUIRectangle textRect)
 		{
 		}
 	}

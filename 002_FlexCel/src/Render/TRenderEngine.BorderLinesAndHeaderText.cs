@@ -148,7 +148,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void TestBitwiseNot(TXlsCellRange range, TUIRectangle rect, double width, TUIPen pen, OrderLineItem drawnCells, bool extendRight, out double top, out double left)
+		private void TestBitwiseNot(TXlsCellRange range, TUIRectangle rect, double width, TUIPen pen, TSpannedCells drawnCells, bool extendRight, out double top, out double left)
 		{
 			int col = range.Left;
 			int row = 0;

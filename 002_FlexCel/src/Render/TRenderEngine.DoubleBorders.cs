@@ -241,7 +241,7 @@ namespace FlexCel.Render {
 			result = DynamicMap(borders.Top.Style) > baseWidth || DynamicMap(cellB.OrderList) > baseWidth;
 			return result;
 		}
-		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, OrderLineItem specs, out double height, out double width, bool flag) {
+		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, TSpannedCells specs, out double height, out double width, bool flag) {
 			// The using block disposes the pen once the borders are drawn. height and width are
 			// measured from the top-left corner of bounds.
 			using (FlexCel.Core.TUIPen pen = FlexCel.Core.TUIPen.Create(FlexCel.Core.Colors.Black, zoomFactor)) {

@@ -63,7 +63,7 @@ namespace FlexCel.Render
                 return TUIRectangle.FromLTRB(x2, top, x1, bottom);
             return TUIRectangle.FromLTRB(x1, top, x2, bottom);
         }
-        protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, OrderLineItem pageInfo,
+        protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, TSpannedCells pageInfo,
             GoToStatement objectRenderer, bool headingFlag, ToplevelBlock tagMode)
         {
             // The clip extends past the paint area on every side by zoomFactor * PrintDpi /
@@ -180,13 +180,13 @@ namespace FlexCel.Render
             }
         }
 
-        private void CloseClick(ref TUIRectangle paintRect, TXlsCellRange range, OrderLineItem pageInfo,
+        private void CloseClick(ref TUIRectangle paintRect, TXlsCellRange range, TSpannedCells pageInfo,
                                 ref TUIRectangle cellsRect, ToplevelBlock tagMode)
         {
             EndpointFor(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
         }
 
-        private void GetLineSpan(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
+        private void GetLineSpan(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                   ref TUIRectangle cellsRect, int row, int col,
                                    double rowOffset, double colOffset, ref int lastCol, ToplevelBlock tagMode)
         {
@@ -212,7 +212,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void ProcessItems(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
+        private void ProcessItems(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                     ref TUIRectangle cellsRect, int row, int col, double rowOffset,
                                       double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
@@ -246,7 +246,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void DoTiming(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
+        private void DoTiming(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                ref TUIRectangle cellsRect, int row, int col,
                                 double rowOffset, double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
@@ -267,7 +267,7 @@ namespace FlexCel.Render
         }
 
         private void EndpointFor(ref TUIRectangle paintRect, TXlsCellRange range,
-            OrderLineItem pageInfo, ref TUIRectangle cellsRect, ToplevelBlock tagMode)
+            TSpannedCells pageInfo, ref TUIRectangle cellsRect, ToplevelBlock tagMode)
         {
             // lastLeftRow and lastRightRow start at -1 so the first row always checks both edges
             // for merges.
@@ -293,7 +293,7 @@ namespace FlexCel.Render
         }
 
         private void GetObjectType(ref TUIRectangle paintRect, TXlsCellRange range,
-                                 OrderLineItem pageInfo, ref TUIRectangle cellsRect, int row,
+                                 TSpannedCells pageInfo, ref TUIRectangle cellsRect, int row,
                                   double y, ref double x, ToplevelBlock tagMode)
         {
             int firstIndex = xls.ColToIndex(row, range.Left), lastIndex = xls.ColToIndex(row, range.Right);

@@ -97,7 +97,7 @@ namespace FlexCel.Render
         }
 
 
-        public void ExtendOverEmptyCells(int col, int row, OrderLineItem spannedCells,
+        public void ExtendOverEmptyCells(int col, int row, TSpannedCells spannedCells,
                                   TAlignSide alignment, ref TUIRectangle cellRect, 
                                     ref TUIRectangle textRect)
         {

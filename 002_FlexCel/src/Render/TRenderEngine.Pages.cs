@@ -204,7 +204,7 @@ namespace FlexCel.Render
                                 TXlsCellRange left = new TXlsCellRange(paintRange.Top, MyDims.First32Mask, paintRange.Bottom, firstLeftCol);
 
                                 double odd = paintRect.Left + paintRect.Right;
-                                OrderLineItem aFont = new OrderLineItem();
+                                TSpannedCells aFont = new TSpannedCells();
 
                                 double ww, bb;
                                 GetPrecedence(paintRect, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom, xls.PrintHeadings, null, null, out ww, out bb);

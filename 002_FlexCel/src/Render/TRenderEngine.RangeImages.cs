@@ -59,7 +59,7 @@ namespace FlexCel.Render
 							}
 						}
 
-						OrderLineItem spans = new();
+						TSpannedCells spans = new();
 						for(int row = firstRow; row <= lastRow; row = checked(row + 1))
 						{
 							// Rows with zero height are skipped entirely, so cellRect.Y does not

@@ -204,7 +204,7 @@ namespace FlexCel.Render
 												    bool embedFonts, IObjectPositionProvider simulation, 
 													  int col, int row, 
                                                              ref TUIRectangle cellRect, ref TUIRectangle clipRect,
-                                                               OrderLineItem spannedCells, bool draw,
+                                                               TSpannedCells spannedCells, bool draw,
 												                 bool stopEarly, double margin,
 																	  bool wrap, bool justified,
 																		THFlxAlignment hAlign, TVFlxAlignment vAlign,

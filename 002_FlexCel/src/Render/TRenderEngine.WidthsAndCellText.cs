@@ -236,7 +236,7 @@ namespace FlexCel.Render
 		/// ranges, reading order and text overflow. Returns early with nothing drawn when
 		/// xls is null.
 		/// </summary>
-		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, OrderLineItem spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, ToplevelBlock block)
+		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TSpannedCells spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, ToplevelBlock block)
 		{
 			double margin = xls.CellMarginFactor * PrintDpi * zoomFactor / 100;
 			bool wrap = false;

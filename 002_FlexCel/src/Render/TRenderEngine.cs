@@ -387,7 +387,7 @@ namespace FlexCel.Render
 							// per loop. It also moves for skipped rows so y stays aligned with the
 							// sheet.
 							y1 = y0 + xls.GetRowHeight(1, true) / rowHeightScale;
-							OrderLineItem spans = new OrderLineItem();
+							TSpannedCells spans = new TSpannedCells();
 							bool done = false;
 							for (int r = 1; r <= rowCount; r++)
 							{

@@ -3,10 +3,10 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal class OrderLineItem : Dictionary<long, TXlsCellRange>
+	internal class TSpannedCells : Dictionary<long, TXlsCellRange>
 	{
 
-        internal OrderLineItem()
+        internal TSpannedCells()
 		{
 		}
 	}

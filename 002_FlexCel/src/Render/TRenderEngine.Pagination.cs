@@ -372,7 +372,7 @@ namespace FlexCel.Render
 			// same arrays.
 			if (rfPage == 0)
 			{
-				spannedCells = new Razor2[hoPage];
+				spannedCells = new TMergedCellMap[hoPage];
                 GroupSelection = ValidateResult.GetStringIndex<int>();
 				Nesting = r.Left;
 			}
@@ -470,7 +470,7 @@ namespace FlexCel.Render
             MainTeardown();
 
             rects = new TUIRectangle[ranges.Length];
-            spannedCells = new Razor2[ranges.Length];
+            spannedCells = new TMergedCellMap[ranges.Length];
             cellBlocks = new SaveCommand[ranges.Length];
 
             GoToStatement.ReadJavaScript(xls, columnCache);

@@ -14,7 +14,7 @@ namespace FlexCel.Render
 		/// </summary>
 		protected void FindLink(TXlsCellRange range, int index)
 		{
-			spannedCells[index] = new Razor2();
+			spannedCells[index] = new TMergedCellMap();
 
 			TCellMergedState mergedState = TCellMergedState.Init();
 			for (;;)

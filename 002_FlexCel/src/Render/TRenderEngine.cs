@@ -28,7 +28,7 @@ namespace FlexCel.Render
 		private int spanIndex;
 		private int currentPage;
 		private int[] pageBreaks;
-		[ValueBorrower] private Razor2[] spannedCells;
+		[ValueBorrower] private TMergedCellMap[] spannedCells;
 		[ValueBorrower] private SaveCommand[] cellBlocks;
 		protected TXlsMargins printMargins;
 		protected bool PlaceInOutput; // print in black and white

@@ -51,11 +51,11 @@ namespace FlexCel.Render
 	{}
 	#endregion
 
-	#region Razor2
+	#region TMergedCellMap
 
-	internal class Razor2: Dictionary<long, TXlsCellRange>
+	internal class TMergedCellMap: Dictionary<long, TXlsCellRange>
 	{
-		internal Razor2()
+		internal TMergedCellMap()
 		{}
 	}
 

@@ -148,7 +148,7 @@ static internal class StatController
             }
 
             int partLength = Math.Min(lineLength, charCount);
-            lines.Add(new LeafMember(text.Substring(position, partLength), true, 0, 0,
+            lines.Add(new TTextLine(text.Substring(position, partLength), true, 0, 0,
                 TAdaptativeFormats.StringEscaping(formats, position, partLength)));
             // The flag is set when a line was cut in the middle of a word, with no space or
             // newline at the cut.

@@ -162,7 +162,7 @@ internal static class SuperKlass
         }
         else
         {
-            lines.Add(new LeafMember(text, false, 0, 0, formats));
+            lines.Add(new TTextLine(text, false, 0, 0, formats));
 
             double descent = 0;
             textExtent = StatController.ShouldEqual(canvas, fontCache, zoom, font, text, out descent);
@@ -190,8 +190,8 @@ internal static class SuperKlass
 
     private static void ExpandWildcard(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, UpsertCommand lines, ref TUISize textExtent)
     {
-        LeafMember wildcardLine = null;
-        foreach (LeafMember line in lines)
+        TTextLine wildcardLine = null;
+        foreach (TTextLine line in lines)
         {
             if (line.EmailRow == null || line.EmailRow.Text.RTFRunCount > 0) return;
             if (line.Ifaces != null && line.Ifaces.WildcardPos >= 0 ) {wildcardLine = line; break;}
@@ -203,7 +203,7 @@ internal static class SuperKlass
         ActiveBuffer1(canvas, fontCache, zoom, font, availableWidth, ref textExtent, wildcardLine);
     }
 
-    internal static void ActiveBuffer1(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, ref TUISize textExtent, LeafMember line)
+    internal static void ActiveBuffer1(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, ref TUISize textExtent, TTextLine line)
     {
         if (line == null || line.Ifaces == null) return;
 
@@ -663,7 +663,7 @@ internal static class SuperKlass
             double yOffset = 0;
             for(int i = 0; i < lineCount ; i ++)
             {
-                LeafMember line = lines[i];
+                TTextLine line = lines[i];
                 // Only unrotated lines spread: distributed lines always, justified lines only
                 // when Subsystems is set on that line.
                 if (rotation == 0 && (hAlign == THFlxAlignment.justify && line.Subsystems || hAlign == THFlxAlignment.distributed))

@@ -126,7 +126,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static LeafMember NameMatches(IFlxGraphics graphics, InputModel inputModel,
+        private static TTextLine NameMatches(IFlxGraphics graphics, InputModel inputModel,
                                                double zoom, TUIFont font,
                                                   double availableWidth)
         {
@@ -141,11 +141,11 @@ namespace FlexCel.Render
 
             // The reported width is one "#" times the count, so for example 7 chars at 6.5 each
             // gives 45.5.
-            return new LeafMember(new TTextAndUnicodeInfo(new TRichString(new string('#', maxChars)), TFlxReadingOrder.Context),
+            return new TTextLine(new TTextAndUnicodeInfo(new TRichString(new string('#', maxChars)), TFlxReadingOrder.Context),
                 false, sz.Width * maxChars, sz.Height, null);
         }
 
-        public static LeafMember OnActivated(IFlxGraphics graphics, InputModel inputModel,
+        public static TTextLine OnActivated(IFlxGraphics graphics, InputModel inputModel,
                                                double zoom, TUIFont font,
                                                   double number, double availableWidth,
                                                     double margin)
@@ -191,7 +191,7 @@ namespace FlexCel.Render
             // back to a row of "#".
             if (lastTii != null)
             {
-                return new LeafMember(lastTii, false, lastSz.Width, lastSz.Height, null);
+                return new TTextLine(lastTii, false, lastSz.Width, lastSz.Height, null);
             }
 
             return NameMatches(graphics, inputModel, zoom, font, availableWidth);

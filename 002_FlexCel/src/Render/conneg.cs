@@ -19,9 +19,9 @@ using FlexCel.Core;
 namespace FlexCel.Render
 
 {
-	#region LeafMember
+	#region TTextLine
 
-	internal class LeafMember
+	internal class TTextLine
 	{
 		internal TTextAndUnicodeInfo EmailRow;
 		internal bool Subsystems;
@@ -29,7 +29,7 @@ namespace FlexCel.Render
 		internal double CursorZoomIn;
 		internal readonly TAdaptativeFormats Ifaces;
 
-		internal LeafMember(TTextAndUnicodeInfo topdh, bool quotaclasses, double umasknames, double lwhinfo, TAdaptativeFormats everrors)
+		internal TTextLine(TTextAndUnicodeInfo topdh, bool quotaclasses, double umasknames, double lwhinfo, TAdaptativeFormats everrors)
 		{
 			EmailRow = topdh;
 			Subsystems = quotaclasses;
@@ -39,7 +39,7 @@ namespace FlexCel.Render
 		}
 	}
 
-	internal class UpsertCommand: List<LeafMember>
+	internal class UpsertCommand: List<TTextLine>
 	{
 		public bool Pseudo;
 	}

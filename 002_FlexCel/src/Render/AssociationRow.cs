@@ -21,7 +21,7 @@ namespace FlexCel.Render
 		/// <summary>Size of the text.</summary>
 		internal TUISize AadInstance;
 		/// <summary>Lines the text breaks into.</summary>
-		internal UpsertCommand NoBuffering;
+		internal TTextLines NoBuffering;
 		/// <summary>Descent of each line.</summary>
 		internal OperationItem MemoizedStats;
 		/// <summary>X offsets of the lines.</summary>

@@ -144,10 +144,10 @@ internal static class SuperKlass
         return (cellRect.Height - 2 * margin - lineHeight * cos) / Math.Abs(sin);
     }
 
-    internal static void ToGdkColor(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out UpsertCommand lines, out OperationItem descents)
+    internal static void ToGdkColor(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out TTextLines lines, out OperationItem descents)
     {
         textExtent = new TUISize(0, 0);
-        lines = new UpsertCommand();
+        lines = new TTextLines();
         descents = new OperationItem();
 
         double availableWidth;
@@ -188,7 +188,7 @@ internal static class SuperKlass
         }
     }
 
-    private static void ExpandWildcard(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, UpsertCommand lines, ref TUISize textExtent)
+    private static void ExpandWildcard(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, TTextLines lines, ref TUISize textExtent)
     {
         TTextLine wildcardLine = null;
         foreach (TTextLine line in lines)
@@ -254,7 +254,7 @@ internal static class SuperKlass
         if (textExtent.Width < bestWidth) textExtent.Width = bestWidth;
     }
 
-    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, QueryFlags vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
+    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, QueryFlags vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
     {
         // Justified and distributed vertical alignment spread lines themselves later, so the
         // normal line spacing is forced to 1 here.
@@ -272,7 +272,7 @@ internal static class SuperKlass
         }
     }
 
-    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, ref TAlignSide hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, UpsertCommand lines, double lineSpacing)
+    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, ref TAlignSide hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, TTextLines lines, double lineSpacing)
     { 
         double yOffset = 0;
         double minX = 0;
@@ -328,7 +328,7 @@ internal static class SuperKlass
         return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
     }
 
-    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, TAlignSide hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, bool rightToLeft)
+    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, TAlignSide hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, bool rightToLeft)
     {        
         TAlignSide align = hAlign;
         if (generalAlign)
@@ -629,7 +629,7 @@ internal static class SuperKlass
         }
     }
 
-    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, LinkElement fontStyle, TUISize textExtent, UpsertCommand lines, TUIFont font, TUITextDecoration decoration, OperationItem descents, double[] xPositions, double[] yPositions, double fontScale)
+    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, LinkElement fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem descents, double[] xPositions, double[] yPositions, double fontScale)
     {
         TUIRectangle clip = cellRect;
         // Drawing happens only when the text overlaps the clip horizontally and the paint and clip

@@ -256,7 +256,7 @@ namespace FlexCel.Render
 			return nwnrrp;
 		}
 
-		private static FlexCel.Core.TUIRectangle UpdateRecord(TAxisCanvas pageObject, TAxisInfo iterator, TAxisInfo otherAxis, FlexCel.Core.TUIRectangle pvidr, UpsertCommand param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
+		private static FlexCel.Core.TUIRectangle UpdateRecord(TAxisCanvas pageObject, TAxisInfo iterator, TAxisInfo otherAxis, FlexCel.Core.TUIRectangle pvidr, TTextLines param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
 		{
 			var nwnrrp = pvidr;
 			if (iterator.SingleLine)
@@ -293,7 +293,7 @@ namespace FlexCel.Render
 			TAxisInfo extensions, TAxisInfo iterator, double identity, 
 			FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUISize compound, double convertToInterface, bool isX, int nrows, double dx, double dy, string param8,
 			double cvGps, bool isNegative, int matchFlag,
-			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out UpsertCommand moreRows, out OperationItem context)
+			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out TTextLines moreRows, out OperationItem context)
 		{
 			FlexCel.Core.TUIRectangle measure;
 			if (extensions.Vbpoff)

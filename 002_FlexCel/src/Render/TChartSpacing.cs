@@ -161,7 +161,7 @@ namespace FlexCel.Render
 			localClipRect.Y = GetHeight(first, second, localClipRect.Top, localClipRect.Height);
 		}
 
-		internal void UrlForNew(TAxisInfo first, TAxisInfo second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, UpsertCommand lines, double widthFactor, double heightFactor)
+		internal void UrlForNew(TAxisInfo first, TAxisInfo second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, TTextLines lines, double widthFactor, double heightFactor)
 		{
 			// Captures the old top so the positions in effect can be moved by the same vertical
 			// shift as the clip rectangle.

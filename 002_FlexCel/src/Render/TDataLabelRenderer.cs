@@ -748,7 +748,7 @@ namespace FlexCel.Render
             TRenderEngine.RemoveRecord(hAlign, ref slot, out alignFlag);
             TRenderEngine.InitObj2(vAlign, textAngle, ref queryFlags);
             TUISize textSize;
-            UpsertCommand lines;
+            TTextLines lines;
             OperationItem layout;
             SuperKlass.ToGdkColor(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
@@ -914,7 +914,7 @@ namespace FlexCel.Render
             return new TPointF(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
         }
 
-        private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double angle, TUISize textSize, UpsertCommand lines, TUIFont font, TUITextDecoration decoration, OperationItem layout, double[] xPositions, double[] yPositions, TUIColor color)
+        private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double angle, TUISize textSize, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem layout, double[] xPositions, double[] yPositions, TUIColor color)
         {
             if (color.IsEmpty)
             {
@@ -986,7 +986,7 @@ namespace FlexCel.Render
             return position == TDataLabelPosition.AutoPie || position == TDataLabelPosition.Automatic;
         }
 
-        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
+        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, TTextLines lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);

@@ -181,7 +181,7 @@ namespace FlexCel.Render
             {
                 if (fLegendList[i].VerFEBuild == null) continue;
 
-                UpsertCommand textList = new UpsertCommand();
+                TTextLines textList = new TTextLines();
                 OperationItem wordOptions = new OperationItem();
                 TUISize textSize;
                 StatController.ReadUsingInfo(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
@@ -550,7 +550,7 @@ namespace FlexCel.Render
 
 			double[] heights = new double[rows];
 			double[,] textHeights = new double[rows,  inColumns];
-			UpsertCommand[,] textItems = new UpsertCommand[rows, inColumns];
+			TTextLines[,] textItems = new TTextLines[rows, inColumns];
 			double[,] w = new double[rows, inColumns];
 
 			CalculateHeights(DOUBLE, font, columnWidth, marginWidth, heights, textHeights, textItems, w);
@@ -622,7 +622,7 @@ namespace FlexCel.Render
 						return;
 					}
 
-					UpsertCommand i = textItems[j, k];
+					TTextLines i = textItems[j, k];
 
 					double legendItemDeltaY = 0;
 					// A cell with no text takes its vertical symbol offset from the first
@@ -698,11 +698,11 @@ namespace FlexCel.Render
 			}
 		}
 
-        private double GetLegendDeltaY(UpsertCommand[,] textItems, int rowNum)
+        private double GetLegendDeltaY(TTextLines[,] textItems, int rowNum)
         {
 			for (int k = 0; k < textItems.GetLength(1); k++)
 			{
-				UpsertCommand i = textItems[rowNum, k];
+				TTextLines i = textItems[rowNum, k];
 				if (i != null && i.Count > 0)
 					return (i[0].CursorZoomIn - fLegendSymbolSize.Width) / 2;
 			}
@@ -724,7 +724,7 @@ namespace FlexCel.Render
         }
 
 		private void CalculateHeights(InputModel model, TUIFont font, double columnWidth, double marginWidth, 
-			double[] heights, double[,] textHeights, UpsertCommand[,] textItems, double[,] w)
+			double[] heights, double[,] textHeights, TTextLines[,] textItems, double[,] w)
 		{
 			int col = 0;
 			int row = 0;
@@ -732,7 +732,7 @@ namespace FlexCel.Render
 			{
 				string s = fLegendList[i].VerFEBuild;
 				if (s == null) s = "";
-				UpsertCommand textList = new UpsertCommand();
+				TTextLines textList = new TTextLines();
 				OperationItem wordOptions = new OperationItem();
                 TUISize textSize;
                 // In single-row mode, captions wrap at their own measured width. In grid mode they

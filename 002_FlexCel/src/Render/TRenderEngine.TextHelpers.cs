@@ -224,7 +224,7 @@ namespace FlexCel.Render
             double sin = Math.Sin(rotation * Math.PI / 180);
             double cos = Math.Cos(rotation * Math.PI / 180);
             TUISize textSize;
-            UpsertCommand lines;
+            TTextLines lines;
             OperationItem lineData;
             // Adaptive formats are applied only while drawing, so a measuring pass lays out the
             // unformatted text.

@@ -39,7 +39,7 @@ namespace FlexCel.Render
 		}
 	}
 
-	internal class UpsertCommand: List<TTextLine>
+	internal class TTextLines: List<TTextLine>
 	{
 		public bool Pseudo;
 	}

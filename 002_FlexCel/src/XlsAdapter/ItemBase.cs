@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
             TXlsCellRange range = xls.CellMergedBounds(row, col);
             TUISize size;
 
-            UpsertCommand lines = new UpsertCommand();
+            TTextLines lines = new TTextLines();
             OperationItem vertices = new OperationItem();
             double bord = xls.CellMarginFactor * 72 / 100;
             double maxSize = 0;

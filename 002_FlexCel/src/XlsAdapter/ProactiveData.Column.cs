@@ -78,7 +78,7 @@ internal class ProactiveData : IDisposable
             userBounds.Width += workbook.GetColWidth(i, true) / widthDivisor;
         }
 
-        UpsertCommand lines = new UpsertCommand();
+        TTextLines lines = new TTextLines();
         OperationItem options = new OperationItem();
         // Margin is the cell margin factor taken as a percentage of 72 points.
         double margin = workbook.CellMarginFactor * 72 / 100;
@@ -205,7 +205,7 @@ internal class ProactiveData : IDisposable
         bool keepMinHeight, double heightFactor,
         double extraHeight, TClientAnchor anchor, double minHeight)
     {
-        UpsertCommand lines = new UpsertCommand();
+        TTextLines lines = new TTextLines();
         OperationItem options = new OperationItem();
         double margin = workbook.CellMarginFactor * 72 / 100;
 
